@@ -1,0 +1,287 @@
+using System;
+using System.Runtime.InteropServices;
+using Jalranix.DrxData.DrxProperties;
+using Jalranix.DrxDataManagers;
+using Jalranix.DrxEnums;
+using Jalranix.DrxUtils;
+
+namespace Jalranix.DrxData.DrxDeu
+{
+	/// <summary>
+	/// Holds one room's enclosure case for the floor-area dialog; a new instance always starts as
+	/// the regular case.
+	/// </summary>
+	[Guid("2FFD8A51-EEFE-41E6-ADB2-211C6E37EA95")]
+	public class DrxDeuFloorAreaCFADataDIN277_2016 : DrxCustomData
+	{
+		private RoomEnclosure mEnclosure;
+
+		public DrxDeuFloorAreaCFADataDIN277_2016()
+		{
+			Enclosure = RoomEnclosure.RoomEnclosureRegular;
+		}
+
+		private void releaseResources()
+		{
+		}
+
+		/// <summary>
+		/// Every comparison returns -10 whatever the argument, so no ordering or equality is
+		/// derived from the enclosure value.
+		/// </summary>
+		public override int CompareTo(object obj, int context)
+		{
+			return -10;
+		}
+
+		public override int CompareTo(object obj)
+		{   // IComparable
+			return -10;
+		}
+
+		public override object getDataId(int context)
+		{
+			return null;
+		}
+
+		public override object createNew()
+		{
+			return new DrxDeuFloorAreaCFADataDIN277_2016();
+		}
+
+		public override void copyFrom(object obj, int context)
+		{
+		}
+
+		/// <summary>
+		/// Builds the enclosure string-list property for native and category parameter types only;
+		/// other types add nothing and still succeed.
+		/// </summary>
+		public override ResultStatus createProperties(DrxPropertiesContext context)
+		{
+			DrxArray lList = null;
+			if (context == null)
+			{
+				// A missing context or property set fails, but a missing property group below
+				// yields success with nothing created.
+				return ResultStatus.ResultFailed;
+			}
+			DrxPropertyArrayArray lProperties = context.Properties;
+			int lSize = (lProperties != null) ? lProperties.size() : 0;
+			DrxPropertyArray lDrxPropertyArray = null;
+			ParametersType lParametersType = (ParametersType)context.Type;
+			int lAdd = context.Add;
+			// The choice list is disposed when this block ends, so the property builder must take
+			// what it needs from it during the call.
+			using (DrxArray list = new DrxArray())
+			{
+				lList = list;
+				if (lProperties == null)
+				{
+					return ResultStatus.ResultFailed;
+				}
+				switch (lParametersType)
+				{
+					case ParametersType.ParametersTypeNative:
+					case ParametersType.ParametersTypeCategory:
+						{
+							lProperties.createPropertyArray(out lDrxPropertyArray, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup), lSize);
+							if (lDrxPropertyArray == null)
+							{
+								return ResultStatus.ResultSuccess;
+							}
+							DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.ModuleAreaPlanning);
+							if (resourceManager == null)
+							{
+								return ResultStatus.ResultFailed;
+							}
+							// Order matters: regular first, then special, matching the two
+							// enclosure cases the dialog offers.
+							list.add((IComparable)resourceManager.getString("ParamRoomAssignmentsEnclosureRegularCaseRDIN277-2016"));
+							list.add((IComparable)resourceManager.getString("ParamRoomAssignmentsEnclosureSpecialCaseSDIN277-2016"));
+							DrxPropertyStringList.createProperty(DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), lDrxPropertyArray, 7, list, changeable: true);
+							break;
+						}
+				}
+			}
+			return ResultStatus.ResultSuccess;
+		}
+
+		/// <summary>
+		/// Writes the current enclosure into the dialog as its display string; the native and
+		/// category branches do the same work.
+		/// </summary>
+		public override ResultStatus setDataToDialog(DrxPropertiesContext context)
+		{
+			if (context == null)
+			{
+				return ResultStatus.ResultFailed;
+			}
+			using (DrxPropertyParameters drxPropertyParameters = new DrxPropertyParameters())
+			{
+				DrxPropertyArrayArray properties = context.Properties;
+				int add = context.Add;
+				if (properties == null)
+				{
+					return ResultStatus.ResultFailed;
+				}
+				using (DrxFloorAreaCFAData lCFAData = new DrxFloorAreaCFAData())
+				{
+					ParametersType type = (ParametersType)context.Type;
+					if (type != ParametersType.ParametersTypeNative)
+					{
+						if (type != ParametersType.ParametersTypeCategory)
+						{
+							// Parameter types other than native and category are ignored and
+							// reported as success.
+							return ResultStatus.ResultSuccess;
+						}
+						properties.getPropertyArray(out DrxPropertyArray lPropertyArray, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
+						if (lPropertyArray == null)
+						{
+							return ResultStatus.ResultSuccess;
+						}
+						DrxDeuRoomCategoryDataDIN277_2016.convertRoomEnclosureToString(Enclosure, out string myStr);
+						// Read-only state comes from a fresh default CFA data object, not from
+						// this instance, and no change notification is raised.
+						drxPropertyParameters.setStringValue(myStr, add, lCFAData.getPropertyReadOnly(DrxFloorAreaCFAData.EProperty.kEnclosure), doNotify: false);
+						DrxPropertyBase.setPropertyValue(DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), lPropertyArray, drxPropertyParameters);
+					}
+					else
+					{
+						properties.getPropertyArray(out DrxPropertyArray lPropertyArray2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
+						if (lPropertyArray2 == null)
+						{
+							return ResultStatus.ResultSuccess;
+						}
+						DrxDeuRoomCategoryDataDIN277_2016.convertRoomEnclosureToString(Enclosure, out string myStr2);
+						drxPropertyParameters.setStringValue(myStr2, add, lCFAData.getPropertyReadOnly(DrxFloorAreaCFAData.EProperty.kEnclosure), doNotify: false);
+						DrxPropertyBase.setPropertyValue(DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), lPropertyArray2, drxPropertyParameters);
+					}
+				}
+			}
+			return ResultStatus.ResultSuccess;
+		}
+
+		/// <summary>
+		/// Reads the chosen string back into the enclosure; if the group or value cannot be read,
+		/// the previous enclosure is kept unchanged.
+		/// </summary>
+		public override ResultStatus getDataFromDialog(DrxPropertiesContext context)
+		{
+			if (context == null)
+			{
+				return ResultStatus.ResultFailed;
+			}
+			using (DrxPropertyParameters drxPropertyParameters = new DrxPropertyParameters())
+			{
+				DrxPropertyArrayArray properties = context.Properties;
+				int add = context.Add;
+				if (properties == null)
+				{
+					return ResultStatus.ResultFailed;
+				}
+				using (DrxFloorAreaCFAData lCFAData = new DrxFloorAreaCFAData())
+				{
+					ParametersType type = (ParametersType)context.Type;
+					if (type == ParametersType.ParametersTypeNative)
+					{
+						properties.getPropertyArray(out DrxPropertyArray result, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
+						if (result != null && DrxPropertyStringList.getPropertyValue(out string myStr, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result) == ResultStatus.ResultSuccess)
+						{
+							// Writes the field directly, bypassing the property setter.
+							DrxDeuRoomCategoryDataDIN277_2016.convertStringToRoomEnclosure(myStr, out mEnclosure);
+						}
+					}
+					else
+					{
+						if (type != ParametersType.ParametersTypeCategory)
+						{
+							return ResultStatus.ResultSuccess;
+						}
+						properties.getPropertyArray(out DrxPropertyArray result2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
+						if (result2 != null && DrxPropertyStringList.getPropertyValue(out string myStr2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result2) == ResultStatus.ResultSuccess)
+						{
+							DrxDeuRoomCategoryDataDIN277_2016.convertStringToRoomEnclosure(myStr2, out mEnclosure);
+						}
+					}
+				}
+			}
+			return ResultStatus.ResultSuccess;
+		}
+
+		/// <summary>
+		/// Fails unless the property sits in a group whose parent has a grid view; otherwise
+		/// succeeds without changing any data.
+		/// </summary>
+		public override ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
+		{
+			if (propertyModified == null)
+			{
+				return ResultStatus.ResultFailed;
+			}
+			if (propertyModified.Parent == null)
+			{
+				return ResultStatus.ResultFailed;
+			}
+			if (propertyModified.Parent.Parent == null)
+			{
+				return ResultStatus.ResultFailed;
+			}
+			if (propertyModified.Parent.Parent.DataGridView == null)
+			{
+				return ResultStatus.ResultFailed;
+			}
+			getPropertyGroupName();
+			return ResultStatus.ResultSuccess;
+		}
+
+		/// <summary>
+		/// Only parameter type 8 is taken, and its value must be a boxed RoomEnclosure or the cast
+		/// throws; any other type is ignored with success.
+		/// </summary>
+		public override ResultStatus importParameter(int parameterType, object parameterValue)
+		{
+			if (parameterType == 8)
+			{
+				Enclosure = (RoomEnclosure)parameterValue;
+			}
+			return ResultStatus.ResultSuccess;
+		}
+
+		protected string getPropertyGroupName()
+		{
+			return null;
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				try
+				{
+					releaseResources();
+				}
+				finally
+				{
+					base.Dispose(disposing: true);
+				}
+			}
+			else
+			{
+				base.Dispose(disposing: false);
+			}
+		}
+
+		public RoomEnclosure Enclosure
+		{
+			get { return mEnclosure; }
+			set { mEnclosure = value; }
+		}
+
+		/// <summary>
+		/// Shared default instance, starting as the regular case.
+		/// </summary>
+		public static DrxDeuFloorAreaCFADataDIN277_2016 mDefaultData = new DrxDeuFloorAreaCFADataDIN277_2016();
+	}
+}

@@ -1,0 +1,78 @@
+using Jalranix.DrxEnums;
+using Jalranix.DrxUtils;
+using Jalranix.DrxUi;
+
+namespace Jalranix.DrxData
+{
+    /// <summary>
+    /// Dictionary of area calculation types, stored under its own key and tied to the area
+    /// calculation type parameter, with a default item whose name comes from the localized
+    /// resources.
+    /// </summary>
+    public class DrxDictionaryAreaCalculationType : DrxDictionaryData
+    {
+        #region Construction Destruction
+
+        public DrxDictionaryAreaCalculationType()
+            : base("JALRANIX_DICTIONARY_AREA_CALCULATION_TYPE", DrxAreaCalculationType.mDefaultData)
+        {
+            mbHasDefaultDictionaryItem = true;
+            msDefaultItemName = DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationType_DefaultDictionaryItemName);
+            mParameterId = Parameters.PARAM_AREA_CALCULATION_TYPE_GUID;
+        }
+
+        private void Dispose()
+        {
+        }
+        protected override void Dispose(bool A_0)
+        {
+            if (!A_0)
+            {
+                base.Dispose(false);
+                return;
+            }
+            try
+            {
+                Dispose();
+            }
+            finally
+            {
+                base.Dispose(true);
+            }
+        }
+
+        /// <summary>
+        /// New items are copies of the shared default data with their own id. Returns null if the
+        /// copy is not an area calculation type.
+        /// </summary>
+        public override DrxDictionaryItemData createNewItem()
+        {
+            //duplicate the default item
+            DrxAreaCalculationType loItemData = (DrxAreaCalculationType.mDefaultData.createNew()) as DrxAreaCalculationType;
+            if (loItemData == null)		//if bad item creation --> error
+                return null;
+            //set new handle
+            loItemData.getHandle().setNewId();
+            //set empty preview file
+            string emptyPreviewFile = "";
+            // The same empty string is passed for both file fields, so a new type starts with no
+            // output template.
+            loItemData.OutputTemplate = (new DrxFileInfo(emptyPreviewFile, emptyPreviewFile));
+            return loItemData;            
+        }
+
+        /// <summary>
+        /// The base result is ignored; success depends only on whether a default item of the right
+        /// type now exists.
+        /// </summary>
+        public override ResultStatus createDefaultItem()
+        {
+            base.createDefaultItem();
+            if (mDictionaryItems.get(msDefaultItemName) as DrxAreaCalculationType != null)
+                return ResultStatus.Success;
+            else
+                return ResultStatus.UnInitializedValue;
+        }
+        #endregion
+    }
+}

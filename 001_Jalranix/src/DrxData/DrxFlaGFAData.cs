@@ -1,0 +1,83 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.DrxEnums;
+using System.Collections.Generic;
+
+namespace Jalranix.DrxData
+{
+   /// <summary>
+   /// Holds the selections, output rows and totals for the gross area evaluation of net,
+   /// construction and gross area.
+   /// </summary>
+   public class DrxFlaGFAData : System.IDisposable
+   {
+      public void onRelease()
+      {
+      }
+
+      /// <summary> Dispose instance. </summary>
+      [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0 )
+      {
+         // The three selection arrays are released NFA, CFA, GFA; nested finally blocks keep a
+         // throwing Dispose from skipping the rest.
+         if ( A_0 )
+         {
+            try
+            {
+            }
+            finally
+            {
+               try
+               {
+                  this.mNFASelectionData.Dispose();
+               }
+               finally
+               {
+                  try
+                  {
+                     this.mCFASelectionData.Dispose();
+                  }
+                  finally
+                  {
+                     this.mGFASelectionData.Dispose();
+                  }
+               }
+            }
+         }
+      }
+
+      /// <summary> Release instance. </summary>
+      public void Dispose()
+      {
+         this.Dispose( true );
+         System.GC.SuppressFinalize( this );
+      }
+
+      public readonly DrxFloorAreaGFADataArray mGFASelectionData = null;
+      public readonly DrxFloorAreaCFADataArray mCFASelectionData = null;
+      public readonly DrxFloorAreaNFADataArray mNFASelectionData = null;
+      /// <summary>
+      /// Rows for the spreadsheet output; the list is not disposed, as entries are not released
+      /// here.
+      /// </summary>
+      public readonly List<DrxFlaGFAEntryData> mExcelData = null;
+
+      /// <summary>
+      /// Flag with no effect inside this class; it is only stored for callers.
+      /// </summary>
+      public bool hasContaining = false;
+
+      public DrxFloorDataBase mTotalNFA = null;
+      public DrxFloorDataBase mTotalCFA = null;
+      public DrxFloorDataBase mTotalGFA = null;
+
+      /// <summary>
+      /// The mPer fields sit beside the mTotal fields and are neither cleared nor disposed by this
+      /// class.
+      /// </summary>
+      public DrxFloorDataBase mPerNFA = null;
+      public DrxFloorDataBase mPerCFA = null;
+      public DrxFloorDataBase mPerGFA = null;
+   }
+}

@@ -1,0 +1,62 @@
+using System;
+
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+using Jalranix.DrxUtils;
+using Jalranix.DrxEnums;
+
+namespace Jalranix.DrxData
+{
+   /// <summary>
+   /// Array-level totals for the gross area evaluation, with rows kept in a string-keyed array.
+   /// </summary>
+   public class DrxFlaGFADataArray : System.IDisposable
+   {
+      public DrxFloorDataBase mTotalNFA = null;
+      public DrxFloorDataBase mTotalCFA = null;
+      public DrxFloorDataBase mTotalGFA = null;
+
+      public DrxFloorDataBase mPerNFA = null;
+      public DrxFloorDataBase mPerCFA = null;
+      public DrxFloorDataBase mPerGFA = null;
+
+      public readonly DrxStringArray mData = null;
+
+      /// <summary>
+      /// Always succeeds without reordering mData.
+      /// </summary>
+      public ResultStatus sort()
+      {
+         return ResultStatus.kSuccess;
+      }
+
+      public void onRelease()
+      {
+      }
+
+      /// <summary> Dispose instance. </summary>
+      [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+      protected virtual void Dispose ( [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool A_0 )
+      {
+         // Only mData is released; the floor totals are left to the garbage collector.
+         if ( A_0 )
+         {
+            try
+            {
+            }
+            finally
+            {
+               this.mData.Dispose();
+            }
+         }
+      }
+
+      /// <summary> Release instance. </summary>
+      public void Dispose()
+      {
+         this.Dispose( true );
+         System.GC.SuppressFinalize( this );
+      }
+   }
+}

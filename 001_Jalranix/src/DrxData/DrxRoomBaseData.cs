@@ -1,0 +1,221 @@
+using Jalranix.DrxEnums;
+
+namespace Jalranix.DrxData
+{
+    /// <summary>
+    /// Base for rooms and room groups, holding per-type area totals, circumference and the schedule
+    /// element ID.
+    /// </summary>
+    public abstract class DrxRoomBaseData : DrxParametersData
+    {
+        protected string mName;
+        protected double mLivingArea;
+        protected double mLivingNoReductionArea;
+        protected double mUnfinishedArea;
+        protected double mUnfinishedFixedReductionArea;
+        protected double mRealArea;
+        protected double mCircumference;
+        protected readonly DrxElementId mScheduleElementId;
+
+        private void ReleaseResources()
+        {
+        }
+
+        /// <summary>
+        /// Parameter persistence is not implemented here and reports kNoImplementation.
+        /// </summary>
+        public override ResultStatus getParameters(DrxPersistencyContext context)
+        {
+            return ResultStatus.kNoImplementation;
+        }
+
+        public override ResultStatus setParameters(DrxPersistencyContext context)
+        {
+            return ResultStatus.kNoImplementation;
+        }
+
+        /// <summary>
+        /// The base part is always copied. The area fields are copied only when the source is a
+        /// DrxRoomBaseData; for any other type they keep their values.
+        /// </summary>
+        public virtual void copyFrom(DrxParametersData data)
+        {
+            var drxRoomBaseData = (object)data as DrxRoomBaseData;
+            base.copyFrom(data, -1);
+            if (drxRoomBaseData != null)
+            {
+                mName = drxRoomBaseData.mName;
+                mLivingArea = drxRoomBaseData.mLivingArea;
+                mLivingNoReductionArea = drxRoomBaseData.mLivingNoReductionArea;
+                mUnfinishedArea = drxRoomBaseData.mUnfinishedArea;
+                mUnfinishedFixedReductionArea = drxRoomBaseData.mUnfinishedFixedReductionArea;
+                mRealArea = drxRoomBaseData.mRealArea;
+                mCircumference = drxRoomBaseData.mCircumference;
+                mScheduleElementId.setElement(drxRoomBaseData.mScheduleElementId.ElementId);
+            }
+        }
+
+        /// <summary>
+        /// Derived types must override this; otherwise kNoImplementation is returned.
+        /// </summary>
+        public virtual ResultStatus computeArea(DrxAreaCalculationContext context)
+        {
+            return ResultStatus.kNoImplementation;
+        }
+
+        /// <summary>
+        /// Adds another room's totals onto this one. kLivingUnfinishedRealArea adds all three
+        /// groups. kLivingUnfinished also adds real area, but not unfinished area. The no-reduction
+        /// living area is never accumulated. A null data argument is ignored.
+        /// </summary>
+        public void addArea(AreaCalculationType type, DrxRoomBaseData data)
+        {
+            if (data != null)
+            {
+                switch (type)
+                {
+                    case AreaCalculationType.kLiving:
+                    case AreaCalculationType.kLivingNoReductions:
+                    case AreaCalculationType.kLivingUnfinished:
+                    case AreaCalculationType.kLivingUnfinishedRealArea:
+                        mLivingArea = data.mLivingArea + mLivingArea;
+                        break;
+                }
+
+                if (type == AreaCalculationType.kUnFinished || type == AreaCalculationType.kLivingUnfinishedRealArea)
+                {
+                    mUnfinishedArea = data.mUnfinishedArea + mUnfinishedArea;
+                    mUnfinishedFixedReductionArea = data.mUnfinishedFixedReductionArea +
+                                                    mUnfinishedFixedReductionArea;
+                }
+
+                if (type == AreaCalculationType.kRealArea || type == AreaCalculationType.kLivingUnfinishedRealArea ||
+                    type == AreaCalculationType.kLivingUnfinished)
+                    mRealArea = data.mRealArea + mRealArea;
+            }
+        }
+        /// <summary>
+        /// mLivingNoReductionArea and the schedule element ID are not cleared here, so they survive
+        /// a reset.
+        /// </summary>
+        public virtual void reset()
+        {
+            mName = string.Empty;
+            mLivingArea = 0.0;
+            mUnfinishedArea = 0.0;
+            mUnfinishedFixedReductionArea = 0.0;
+            mRealArea = 0.0;
+            mCircumference = 0.0;
+        }
+        
+        /// <summary>
+        /// Unlisted types read as 0.0. Writing kLivingUnfinishedRealArea sets real, unfinished and
+        /// living area to the same value, while reading it returns 0.0. Writing any other unlisted
+        /// type is ignored.
+        /// </summary>
+        [System.Runtime.CompilerServices.IndexerName("Area")]
+        public double this[AreaCalculationType type]
+        {
+            get
+            {
+                if (type == AreaCalculationType.kLiving) return mLivingArea;
+                if (type == AreaCalculationType.kLivingNoReductions) return mLivingNoReductionArea;
+                if (type == AreaCalculationType.kUnFinished) return mUnfinishedArea;
+                if (type == AreaCalculationType.kUnfinishedFixedReduction) return mUnfinishedFixedReductionArea;
+                return type == AreaCalculationType.kRealArea ? mRealArea : 0.0;
+            }
+            set
+            {
+                if (type == AreaCalculationType.kLiving) mLivingArea = value;
+                else if (type == AreaCalculationType.kLivingNoReductions) mLivingNoReductionArea = value;
+                else if (type == AreaCalculationType.kUnFinished) mUnfinishedArea = value;
+                else if (type == AreaCalculationType.kUnfinishedFixedReduction) mUnfinishedFixedReductionArea = value;
+                else if (type == AreaCalculationType.kRealArea) mRealArea = value;
+                else
+                {
+                    if (type != AreaCalculationType.kLivingUnfinishedRealArea) return;
+                    mRealArea = value;
+                    mUnfinishedArea = value;
+                    mLivingArea = value;
+                }
+            }
+        }
+
+        public string Name
+        {
+            get { return mName; }
+            set { mName = value; }
+        }
+
+        public double LivingArea
+        {
+            get { return mLivingArea; }
+            set { mLivingArea = value; }
+        }
+
+        public double LivingNoReductionArea
+        {
+            get { return mLivingNoReductionArea; }
+            set { mLivingNoReductionArea = value; }
+        }
+
+        public double UnfinishedArea
+        {
+            get { return mUnfinishedArea; }
+            set { mUnfinishedArea = value; }
+        }
+
+        public double UnfinishedFixedReductionArea
+        {
+            get { return mUnfinishedFixedReductionArea; }
+            set { mUnfinishedFixedReductionArea = value; }
+        }
+
+        public double RealArea
+        {
+            get { return mRealArea; }
+            set { mRealArea = value; }
+        }
+
+        public double Circumference
+        {
+            get { return mCircumference; }
+            set { mCircumference = value; }
+        }
+
+        public DrxElementId ScheduleElementId
+        {
+            get { return mScheduleElementId; }
+        }
+
+        /// <summary>
+        /// The schedule element ID is disposed after the base Dispose, inside finally, so it is
+        /// released even if the base Dispose throws.
+        /// </summary>
+        protected override void Dispose([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    ReleaseResources();
+                }
+                finally
+                {
+                    try
+                    {
+                        base.Dispose(true);
+                    }
+                    finally
+                    {
+                        ((System.IDisposable) mScheduleElementId).Dispose();
+                    }
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+    }
+}

@@ -1,0 +1,848 @@
+using Jalranix.DrxEnums;
+using Jalranix.DrxUtils;
+using Jalranix.DrxData;
+using Jalranix.DrxData.DrxDeu;
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+
+namespace Jalranix.DrxDataManagers
+{
+    public class DrxAlgorithmDeuFloorAreaComputeDIN277_2016 : DrxAlgorithmCustom
+    {
+        public DrxAlgorithmDeuFloorAreaComputeDIN277_2016()
+        {
+        }
+
+        /// <summary>
+        /// Releases this class's resources before those of the base class. The finally block
+        /// ensures the base dispose runs even if _dispose throws.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    _dispose();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+
+        private void _dispose()
+        {
+        }
+
+        /// <summary>
+        /// Validates that the floor data and all three DIN 277 custom records exist, and sizes the
+        /// progress range. It fails when any record is missing or of another type.
+        /// </summary>
+        public override ResultStatus init()
+        {
+            // The floor data is read before base.init(). The null check follows it, so base
+            // initialisation runs even when init ends in eFail.
+            DrxFloorData floorAreaData = DrxFloorManager.instance().FloorAreaData;
+            base.init();
+            if (floorAreaData == null)
+            {
+                return ResultStatus.eFail;
+            }
+
+            // Only the first custom-data entry is used. It must be the DIN 277:2016 type,
+            // otherwise the computation is refused.
+            DrxDeuFloorDataBaseDIN277_2016 gFACustomDataBase = floorAreaData.GFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
+            if (gFACustomDataBase == null)
+            {
+                return ResultStatus.eFail;
+            }
+
+            DrxDeuFloorDataBaseDIN277_2016 cFACustomDataBase = floorAreaData.CFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
+            if (cFACustomDataBase == null)
+            {
+                return ResultStatus.eFail;
+            }
+
+            DrxDeuFloorDataBaseDIN277_2016 nFACustomDataBase = floorAreaData.NFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
+            if (nFACustomDataBase == null)
+            {
+                return ResultStatus.eFail;
+            }
+
+            if (gFACustomDataBase.UseSelection == YesNo.eYes)
+            {
+                // The step count must match the number of makeStep calls made in computeAreas.
+                // Each selected figure contributes one step per item in its selection.
+                mStepNumber += floorAreaData.GFASelectionData.size();
+            }
+            if (cFACustomDataBase.UseSelection == YesNo.eYes)
+            {
+                mStepNumber += floorAreaData.CFASelectionData.size();
+            }
+            if (nFACustomDataBase.UseSelection == YesNo.eYes)
+            {
+                mStepNumber += floorAreaData.NFASelectionData.size();
+            }
+            // In computed mode, each derived figure later walks the other two selections to build
+            // per-level formula entries. It therefore adds the sizes of both of those selections,
+            // matching the loops that follow.
+            if (mContext.FloorAreaCalculationType == FloorAreaCalculationType.eComputed)
+            {
+                if (gFACustomDataBase.UseSelection == YesNo.eNo)
+                {
+                    int num = floorAreaData.CFASelectionData.size() + floorAreaData.NFASelectionData.size();
+                    mStepNumber += num;
+                }
+                if (cFACustomDataBase.UseSelection == YesNo.eNo)
+                {
+                    int num = floorAreaData.GFASelectionData.size() + floorAreaData.NFASelectionData.size();
+                    mStepNumber += num;
+                }
+                if (nFACustomDataBase.UseSelection == YesNo.eNo)
+                {
+                    int num = floorAreaData.GFASelectionData.size() + floorAreaData.CFASelectionData.size();
+                    mStepNumber += num;
+                }
+            }
+            return ResultStatus.eSuccess;
+        }
+
+        public override ResultStatus run()
+        {
+            // A user break during base.run() still returns eSuccess. In that case no areas are
+            // computed.
+            if (base.run() == ResultStatus.eUserBreak)
+            {
+                return ResultStatus.eSuccess;
+            }
+
+            computeAreas();
+            return ResultStatus.eSuccess;
+        }
+
+        public override ResultStatus end()
+        {
+            base.end();
+            return ResultStatus.eSuccess;
+        }
+
+        /// <summary>
+        /// The context must be set before init or computeAreas. Both read the calculation type from
+        /// it.
+        /// </summary>
+        public void set(DrxFloorAreaCalculationContext context)
+        {
+            mContext = context;
+        }
+        protected DrxFloorAreaCalculationContext mContext;
+
+
+        /// <summary>
+        /// Sums the selected areas per enclosure type, derives the unselected figures, sets
+        /// percentages and, in computed mode, rebuilds the per-level formula lists. The status
+        /// returned is the one from the last getLevel call, or eSuccess.
+        /// </summary>
+        protected ResultStatus computeAreas()
+        {
+            ResultStatus status = ResultStatus.eSuccess;
+            DrxFloorData floorAreaData = DrxFloorManager.instance().FloorAreaData;
+            if (floorAreaData == null)
+            {
+                return ResultStatus.eFail;
+            }
+
+            DrxDeuFloorDataBaseDIN277_2016 gFACustomDataBase = floorAreaData.GFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
+            if (gFACustomDataBase == null)
+            {
+                return ResultStatus.eFail;
+            }
+
+            DrxDeuFloorDataBaseDIN277_2016 cFACustomDataBase = floorAreaData.CFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
+            if (cFACustomDataBase == null)
+            {
+                return ResultStatus.eFail;
+            }
+
+            DrxDeuFloorDataBaseDIN277_2016 nFACustomDataBase = floorAreaData.NFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
+            if (nFACustomDataBase == null)
+            {
+                return ResultStatus.eFail;
+            }
+
+            // The three figures are reset before summing because the totals accumulate. Without
+            // the reset, running the computation twice would double every area.
+            gFACustomDataBase.reset();
+            cFACustomDataBase.reset();
+            nFACustomDataBase.reset();
+            if (gFACustomDataBase.UseSelection == YesNo.eYes)
+            {
+                for (int i = 0; i < floorAreaData.GFASelectionData.size(); i++)
+                {
+                    makeStep();
+                    makeStep2();
+                    DrxFloorAreaGFAData drxFloorAreaGFAData = floorAreaData.GFASelectionData.getAt(i) as DrxFloorAreaGFAData;
+                    if (drxFloorAreaGFAData == null)
+                    {
+                        continue;
+                    }
+
+                    // A Sign of eNo marks an area to subtract. For example, a 40 m² item with Sign
+                    // eNo adds -40 to both the total and its enclosure bucket.
+                    double num = ((drxFloorAreaGFAData.Sign == YesNo.eYes) ? 1.0 : (-1.0));
+                    // Every selected item is added twice: once under the unknown enclosure, which
+                    // serves as the running total, and once more under its own enclosure type when
+                    // it carries DIN 277 data. An item without custom data therefore counts only
+                    // toward the total.
+                    gFACustomDataBase.addAreaByEnclosure(drxFloorAreaGFAData.Area * num, RoomEnclosure.eRoomEnclosureUnknown);
+                    if (drxFloorAreaGFAData.CustomDataArray.size() <= 0)
+                    {
+                        continue;
+                    }
+
+                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_ = drxFloorAreaGFAData.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                    if (drxDeuFloorAreaCFADataDIN277_ != null)
+                    {
+                        gFACustomDataBase.addAreaByEnclosure(drxFloorAreaGFAData.Area * num, drxDeuFloorAreaCFADataDIN277_.Enclosure);
+                    }
+                }
+            }
+
+            if (cFACustomDataBase.UseSelection == YesNo.eYes)
+            {
+                for (int j = 0; j < floorAreaData.CFASelectionData.size(); j++)
+                {
+                    makeStep();
+                    makeStep2();
+                    DrxFloorAreaCFAData drxFloorAreaCFAData = floorAreaData.CFASelectionData.getAt(j) as DrxFloorAreaCFAData;
+                    if (drxFloorAreaCFAData == null)
+                    {
+                        continue;
+                    }
+
+                    cFACustomDataBase.addAreaByEnclosure(drxFloorAreaCFAData.Area, RoomEnclosure.eRoomEnclosureUnknown);
+                    if (drxFloorAreaCFAData.CustomDataArray.size() <= 0)
+                    {
+                        continue;
+                    }
+
+                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_ = drxFloorAreaCFAData.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                    if (drxDeuFloorAreaCFADataDIN277_ != null)
+                    {
+                        cFACustomDataBase.addAreaByEnclosure(drxFloorAreaCFAData.Area, drxDeuFloorAreaCFADataDIN277_.Enclosure);
+                    }
+                }
+            }
+
+            if (nFACustomDataBase.UseSelection == YesNo.eYes)
+            {
+                for (int k = 0; k < floorAreaData.NFASelectionData.size(); k++)
+                {
+                    makeStep();
+                    makeStep2();
+                    DrxRoomData drxRoomData = floorAreaData.NFASelectionData.getAt(k) as DrxRoomData;
+                    if (drxRoomData == null)
+                    {
+                        continue;
+                    }
+
+                    // Net area uses the room's real area. The enclosure type comes from the room's
+                    // category custom data rather than from the room itself.
+                    nFACustomDataBase.addAreaByEnclosure(drxRoomData[AreaCalculationType.eAreaReal], RoomEnclosure.eRoomEnclosureUnknown);
+                    if (drxRoomData.CategoryData.CustomDataArray.size() <= 0)
+                    {
+                        continue;
+                    }
+
+                    DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_ = drxRoomData.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                    if (drxDeuRoomCategoryDataDIN277_ != null)
+                    {
+                        nFACustomDataBase.addAreaByEnclosure(drxRoomData[AreaCalculationType.eAreaReal], drxDeuRoomCategoryDataDIN277_.RoomEnclosure);
+                    }
+                }
+            }
+            // Any figure not taken from a selection is derived from the other two after all
+            // selected sums are complete. The two boolean flags passed to addAreas differ for the
+            // gross figure compared with the other two.
+            if (gFACustomDataBase.UseSelection == YesNo.eNo)
+            {
+                gFACustomDataBase.addAreas(cFACustomDataBase, nFACustomDataBase, true, false);
+            }
+
+            // The construction figure is derived after the gross figure. If both are unselected,
+            // it is built from a gross value that was itself just derived.
+            if (cFACustomDataBase.UseSelection == YesNo.eNo)
+            {
+                cFACustomDataBase.addAreas(gFACustomDataBase, nFACustomDataBase, false, true);
+            }
+
+            // The net figure is derived last. It can draw on gross and construction values derived
+            // in the two steps above.
+            if (nFACustomDataBase.UseSelection == YesNo.eNo)
+            {
+                nFACustomDataBase.addAreas(gFACustomDataBase, cFACustomDataBase, false, true);
+            }
+
+            // Percentages are relative to the gross area, which is always 100 %. For example,
+            // gross 1000, construction 150 and net 850 give 1.0, 0.15 and 0.85. When the gross
+            // area is zero, the percentages are left at whatever value reset() gave them, so no
+            // division by zero occurs.
+            if (DrxUtilDb.compare(gFACustomDataBase.Area, 0.0) != 0)
+            {
+                gFACustomDataBase.Percent = 1.0;
+                cFACustomDataBase.Percent = cFACustomDataBase.Area / gFACustomDataBase.Area;
+                nFACustomDataBase.Percent = nFACustomDataBase.Area / gFACustomDataBase.Area;
+            }
+
+            if (gFACustomDataBase.UseSelection == YesNo.eNo)
+            {
+                floorAreaData.GFASelectionData.updateFormulaData(gFACustomDataBase.Area);
+            }
+
+            if (cFACustomDataBase.UseSelection == YesNo.eNo)
+            {
+                floorAreaData.CFASelectionData.updateFormulaData(cFACustomDataBase.Area);
+            }
+
+            if (nFACustomDataBase.UseSelection == YesNo.eNo)
+            {
+                floorAreaData.NFASelectionData.updateFormulaData(nFACustomDataBase.Area);
+            }
+
+            DrxFloorAreaGFAData drxFloorAreaGFAData2 = null;
+            DrxFloorAreaCFAData drxFloorAreaCFAData2 = null;
+            DrxRoomData drxRoomData2 = null;
+            Level level = null;
+            // For a derived figure, the enclosure area is recomputed for the unknown bucket and
+            // for the enclosure of the first selection item only. The first item stands for the
+            // whole selection.
+            if (cFACustomDataBase.UseSelection == YesNo.eNo && floorAreaData.CFASelectionData.size() > 0)
+            {
+                cFACustomDataBase.updateEnclosureArea(RoomEnclosure.eRoomEnclosureUnknown);
+                if (floorAreaData.CFASelectionData.getAt(0) == null)
+                {
+                    // A null first item ends the method early with success. Every step below,
+                    // including the formula lists, is then skipped.
+                    return ResultStatus.eSuccess;
+                }
+
+                DrxFloorAreaCFAData drxFloorAreaCFAData3 = floorAreaData.CFASelectionData.getAt(0) as DrxFloorAreaCFAData;
+                if (drxFloorAreaCFAData3.CustomDataArray.size() > 0)
+                {
+                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_2 = drxFloorAreaCFAData3.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                    if (drxDeuFloorAreaCFADataDIN277_2 != null)
+                    {
+                        cFACustomDataBase.updateEnclosureArea(drxDeuFloorAreaCFADataDIN277_2.Enclosure);
+                    }
+                }
+            }
+
+            if (gFACustomDataBase.UseSelection == YesNo.eNo && floorAreaData.GFASelectionData.size() > 0)
+            {
+                gFACustomDataBase.updateEnclosureArea(RoomEnclosure.eRoomEnclosureUnknown);
+                if (floorAreaData.GFASelectionData.getAt(0) == null)
+                {
+                    return ResultStatus.eSuccess;
+                }
+
+                DrxFloorAreaGFAData drxFloorAreaGFAData3 = floorAreaData.GFASelectionData.getAt(0) as DrxFloorAreaGFAData;
+                if (drxFloorAreaGFAData3.CustomDataArray.size() > 0)
+                {
+                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_3 = drxFloorAreaGFAData3.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                    if (drxDeuFloorAreaCFADataDIN277_3 != null)
+                    {
+                        gFACustomDataBase.updateEnclosureArea(drxDeuFloorAreaCFADataDIN277_3.Enclosure);
+                    }
+                }
+            }
+
+            if (nFACustomDataBase.UseSelection == YesNo.eNo && floorAreaData.NFASelectionData.size() > 0)
+            {
+                nFACustomDataBase.updateEnclosureArea(RoomEnclosure.eRoomEnclosureUnknown);
+                if (floorAreaData.NFASelectionData.getAt(0) == null)
+                {
+                    return ResultStatus.eSuccess;
+                }
+
+                DrxRoomData drxRoomData3 = floorAreaData.NFASelectionData.getAt(0) as DrxRoomData;
+                if (drxRoomData3 != null)
+                {
+                    // The net figure is handled differently from the other two. The first room's
+                    // real area is added again to the totals here, instead of refreshing its
+                    // enclosure area.
+                    nFACustomDataBase.addAreaByEnclosure(drxRoomData3[AreaCalculationType.eAreaReal], RoomEnclosure.eRoomEnclosureUnknown);
+                    if (drxRoomData3.CategoryData.CustomDataArray.size() > 0)
+                    {
+                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_2 = drxRoomData3.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                        if (drxDeuRoomCategoryDataDIN277_2 != null)
+                        {
+                            nFACustomDataBase.addAreaByEnclosure(drxRoomData3[AreaCalculationType.eAreaReal], drxDeuRoomCategoryDataDIN277_2.RoomEnclosure);
+                        }
+                    }
+                }
+            }
+
+            if (mContext.FloorAreaCalculationType == FloorAreaCalculationType.eComputed)
+            {
+                // A single dictionary keyed by Revit Level.UniqueId groups entries per level
+                // across all three formula builds. Keys added while building gross entries are
+                // still present when construction and net entries are built.
+                Dictionary<string, object> dictionary = new Dictionary<string, object>();
+                DrxFloorAreaGFAData gFAFormulaItem = null;
+                DrxFloorAreaCFAData cFAFormulaItem = null;
+                DrxRoomData nFAFormulaItem = null;
+                drxFloorAreaGFAData2 = null;
+                drxFloorAreaCFAData2 = null;
+                drxRoomData2 = null;
+                level = null;
+                if (gFACustomDataBase.UseSelection == YesNo.eNo)
+                {
+                    bool flag = false;
+                    if (floorAreaData.GFASelectionData.size() > 0)
+                    {
+                        // The first gross selection item serves as the template for name, comment
+                        // and enclosure of every generated per-level gross entry.
+                        drxFloorAreaGFAData2 = floorAreaData.GFASelectionData.getAt(0) as DrxFloorAreaGFAData;
+                        flag = true;
+                    }
+
+                    // The existing gross formula list is rebuilt from scratch. This happens only
+                    // when gross is derived, so selected items are never removed from it here.
+                    floorAreaData.GFAFormulaData.removeAll();
+                    for (int l = 0; l < floorAreaData.CFASelectionData.size(); l++)
+                    {
+                        makeStep();
+                        makeStep2();
+                        DrxFloorAreaCFAData drxFloorAreaCFAData5 = floorAreaData.CFASelectionData.getAt(l) as DrxFloorAreaCFAData;
+                        if (drxFloorAreaCFAData5 == null || drxFloorAreaCFAData5.Level == null)
+                        {
+                            continue;
+                        }
+
+                        if (dictionary.ContainsKey(drxFloorAreaCFAData5.Level.UniqueId))
+                        {
+                            gFAFormulaItem = dictionary[drxFloorAreaCFAData5.Level.UniqueId] as DrxFloorAreaGFAData;
+                        }
+                        else
+                        {
+                            gFAFormulaItem = DrxFloorAreaGFAData.createInstance();
+                            dictionary.Add(drxFloorAreaCFAData5.Level.UniqueId, gFAFormulaItem);
+                            gFAFormulaItem.Level = drxFloorAreaCFAData5.Level;
+                            if (drxFloorAreaGFAData2 != null)
+                            {
+                                gFAFormulaItem.Comment = drxFloorAreaGFAData2.Comment;
+                                gFAFormulaItem.Name = drxFloorAreaGFAData2.Name;
+                                if (gFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaGFAData2.CustomDataArray.size() > 0)
+                                {
+                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_4 = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                    if (drxDeuFloorAreaCFADataDIN277_4 != null)
+                                    {
+                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_5 = drxFloorAreaGFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                        if (drxDeuFloorAreaCFADataDIN277_5 != null)
+                                        {
+                                            drxDeuFloorAreaCFADataDIN277_4.Enclosure = drxDeuFloorAreaCFADataDIN277_5.Enclosure;
+                                        }
+                                    }
+                                }
+                            }
+
+                            floorAreaData.GFAFormulaData.add(gFAFormulaItem);
+                        }
+
+                        if (gFAFormulaItem != null)
+                        {
+                            // A derived gross entry per level is construction plus net. For
+                            // example, 120 m² of construction and 880 m² of rooms on one level
+                            // give 1000 m².
+                            gFAFormulaItem.Area = drxFloorAreaCFAData5.Area + gFAFormulaItem.Area;
+                        }
+                    }
+
+                    for (int m = 0; m < floorAreaData.NFASelectionData.size(); m++)
+                    {
+                        makeStep();
+                        makeStep2();
+                        DrxRoomData drxRoomData4 = floorAreaData.NFASelectionData.getAt(m) as DrxRoomData;
+                        if (drxRoomData4 == null || drxRoomData4.Element == null)
+                        {
+                            continue;
+                        }
+
+                        // Rooms are grouped by the level found for their Revit element. Rooms
+                        // whose level cannot be found are skipped.
+                        status = DrxUtil.getLevel(drxRoomData4.Element, ref level);
+                        if (level != null)
+                        {
+                            if (dictionary.ContainsKey(level.UniqueId))
+                            {
+                                gFAFormulaItem = dictionary[level.UniqueId] as DrxFloorAreaGFAData;
+                            }
+                            else
+                            {
+                                gFAFormulaItem = DrxFloorAreaGFAData.createInstance();
+                                dictionary.Add(level.UniqueId, gFAFormulaItem);
+                                gFAFormulaItem.Level = level;
+                                if (drxFloorAreaGFAData2 != null)
+                                {
+                                    gFAFormulaItem.Comment = drxFloorAreaGFAData2.Comment;
+                                    gFAFormulaItem.Name = drxFloorAreaGFAData2.Name;
+                                    if (gFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaGFAData2.CustomDataArray.size() > 0)
+                                    {
+                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_6 = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                        if (drxDeuFloorAreaCFADataDIN277_6 != null)
+                                        {
+                                            DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_7 = drxFloorAreaGFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                            if (drxDeuFloorAreaCFADataDIN277_7 != null)
+                                            {
+                                                drxDeuFloorAreaCFADataDIN277_6.Enclosure = drxDeuFloorAreaCFADataDIN277_7.Enclosure;
+                                            }
+                                        }
+                                    }
+                                }
+
+                                floorAreaData.GFAFormulaData.add(gFAFormulaItem);
+                            }
+
+                            if (gFAFormulaItem != null)
+                            {
+                                gFAFormulaItem.Area = drxRoomData4.RealArea + gFAFormulaItem.Area;
+                            }
+                        }
+                    }
+
+                    // A template entry is only added when the loops produced nothing for gross. It
+                    // copies the template's level, name, comment and enclosure and keeps a zero
+                    // area.
+                    if (floorAreaData.GFASelectionData.size() == 0 && flag)
+                    {
+                        gFAFormulaItem = DrxFloorAreaGFAData.createInstance();
+                        dictionary.Add(drxFloorAreaGFAData2.Level.UniqueId, gFAFormulaItem);
+                        gFAFormulaItem.Level = drxFloorAreaGFAData2.Level;
+                        gFAFormulaItem.Comment = drxFloorAreaGFAData2.Comment;
+                        if (drxFloorAreaGFAData2 != null)
+                        {
+                            gFAFormulaItem.Name = drxFloorAreaGFAData2.Name;
+                            if (gFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaGFAData2.CustomDataArray.size() > 0)
+                            {
+                                DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_8 = gFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                if (drxDeuFloorAreaCFADataDIN277_8 != null)
+                                {
+                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_9 = drxFloorAreaGFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                    if (drxDeuFloorAreaCFADataDIN277_9 != null)
+                                    {
+                                        drxDeuFloorAreaCFADataDIN277_8.Enclosure = drxDeuFloorAreaCFADataDIN277_9.Enclosure;
+                                    }
+                                }
+                            }
+                        }
+
+                        floorAreaData.GFAFormulaData.add(gFAFormulaItem);
+                    }
+                }
+                else
+                {
+                    // When gross is selected, its selection items are placed into the formula list
+                    // as they are. No per-level grouping is done.
+                    for (int n = 0; n < floorAreaData.GFASelectionData.size(); n++)
+                    {
+                        drxFloorAreaGFAData2 = floorAreaData.GFASelectionData.getAt(n) as DrxFloorAreaGFAData;
+                        if (drxFloorAreaGFAData2 != null)
+                        {
+                            floorAreaData.GFAFormulaData.add(drxFloorAreaGFAData2);
+                        }
+                    }
+                }
+
+                if (cFACustomDataBase.UseSelection == YesNo.eNo)
+                {
+                    bool flag2 = false;
+                    if (floorAreaData.CFASelectionData.size() > 0)
+                    {
+                        // The first construction selection item serves as the template for
+                        // generated per-level construction entries.
+                        drxFloorAreaCFAData2 = floorAreaData.CFASelectionData.getAt(0) as DrxFloorAreaCFAData;
+                        flag2 = true;
+                    }
+
+                    floorAreaData.CFAFormulaData.removeAll();
+                    for (int num2 = 0; num2 < floorAreaData.GFASelectionData.size(); num2++)
+                    {
+                        makeStep();
+                        makeStep2();
+                        gFAFormulaItem = floorAreaData.GFASelectionData.getAt(num2) as DrxFloorAreaGFAData;
+                        if (gFAFormulaItem == null || gFAFormulaItem.Level == null)
+                        {
+                            continue;
+                        }
+
+                        if (dictionary.ContainsKey(gFAFormulaItem.Level.UniqueId))
+                        {
+                            cFAFormulaItem = dictionary[gFAFormulaItem.Level.UniqueId] as DrxFloorAreaCFAData;
+                        }
+                        else
+                        {
+                            cFAFormulaItem = DrxFloorAreaCFAData.createInstance();
+                            dictionary.Add(gFAFormulaItem.Level.UniqueId, cFAFormulaItem);
+                            cFAFormulaItem.Level = gFAFormulaItem.Level;
+                            if (drxFloorAreaCFAData2 != null)
+                            {
+                                cFAFormulaItem.Comment = drxFloorAreaCFAData2.Comment;
+                                cFAFormulaItem.Name = drxFloorAreaCFAData2.Name;
+                                if (cFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaCFAData2.CustomDataArray.size() > 0)
+                                {
+                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_10 = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                    if (drxDeuFloorAreaCFADataDIN277_10 != null)
+                                    {
+                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_11 = drxFloorAreaCFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                        if (drxDeuFloorAreaCFADataDIN277_11 != null)
+                                        {
+                                            drxDeuFloorAreaCFADataDIN277_10.Enclosure = drxDeuFloorAreaCFADataDIN277_11.Enclosure;
+                                        }
+                                    }
+                                }
+                            }
+
+                            floorAreaData.CFAFormulaData.add(cFAFormulaItem);
+                        }
+
+                        if (cFAFormulaItem != null)
+                        {
+                            // A derived construction entry per level is gross minus net. Gross
+                            // items marked with Sign eNo are subtracted. For example, gross 1000
+                            // minus rooms 880 on a level gives 120.
+                            if (YesNo.eNo == gFAFormulaItem.Sign)
+                                cFAFormulaItem.Area = cFAFormulaItem.Area - gFAFormulaItem.Area;
+                            else
+                                cFAFormulaItem.Area = cFAFormulaItem.Area + gFAFormulaItem.Area;
+                        }
+                    }
+
+                    for (int num3 = 0; num3 < floorAreaData.NFASelectionData.size(); num3++)
+                    {
+                        makeStep();
+                        makeStep2();
+                        DrxRoomData drxRoomData5 = floorAreaData.NFASelectionData.getAt(num3) as DrxRoomData;
+                        if (drxRoomData5 == null || drxRoomData5.Element == null)
+                        {
+                            continue;
+                        }
+
+                        status = DrxUtil.getLevel(drxRoomData5.Element, ref level);
+                        if (level != null)
+                        {
+                            if (dictionary.ContainsKey(level.UniqueId))
+                            {
+                                cFAFormulaItem = dictionary[level.UniqueId] as DrxFloorAreaCFAData;
+                            }
+                            else
+                            {
+                                cFAFormulaItem = DrxFloorAreaCFAData.createInstance();
+                                dictionary.Add(level.UniqueId, cFAFormulaItem);
+                                cFAFormulaItem.Level = level;
+                                if (drxFloorAreaCFAData2 != null)
+                                {
+                                    cFAFormulaItem.Comment = drxFloorAreaCFAData2.Comment;
+                                    cFAFormulaItem.Name = drxFloorAreaCFAData2.Name;
+                                    if (cFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaCFAData2.CustomDataArray.size() > 0)
+                                    {
+                                        DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_12 = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                        if (drxDeuFloorAreaCFADataDIN277_12 != null)
+                                        {
+                                            DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_13 = drxFloorAreaCFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                            if (drxDeuFloorAreaCFADataDIN277_13 != null)
+                                            {
+                                                drxDeuFloorAreaCFADataDIN277_12.Enclosure = drxDeuFloorAreaCFADataDIN277_13.Enclosure;
+                                            }
+                                        }
+                                    }
+                                }
+
+                                floorAreaData.CFAFormulaData.add(cFAFormulaItem);
+                            }
+
+                            if (cFAFormulaItem != null)
+                            {
+                                // Room real areas are taken away from the level's construction
+                                // entry.
+                                cFAFormulaItem.Area = cFAFormulaItem.Area - drxRoomData5.RealArea;
+                            }
+                        }
+                    }
+
+                    // A single empty construction entry copied from the template is added when no
+                    // per-level entry was produced.
+                    if (floorAreaData.CFAFormulaData.size() == 0 && flag2)
+                    {
+                        cFAFormulaItem = DrxFloorAreaCFAData.createInstance();
+                        dictionary.Add(drxFloorAreaCFAData2.Level.UniqueId, cFAFormulaItem);
+                        cFAFormulaItem.Level = drxFloorAreaCFAData2.Level;
+                        cFAFormulaItem.Comment = drxFloorAreaCFAData2.Comment;
+                        if (drxFloorAreaCFAData2 != null)
+                        {
+                            cFAFormulaItem.Name = drxFloorAreaCFAData2.Name;
+                            if (cFAFormulaItem.CustomDataArray.size() > 0 && drxFloorAreaCFAData2.CustomDataArray.size() > 0)
+                            {
+                                DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_14 = cFAFormulaItem.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                if (drxDeuFloorAreaCFADataDIN277_14 != null)
+                                {
+                                    DrxDeuFloorAreaCFADataDIN277_2016 drxDeuFloorAreaCFADataDIN277_15 = drxFloorAreaCFAData2.CustomDataArray.getAt(0) as DrxDeuFloorAreaCFADataDIN277_2016;
+                                    if (drxDeuFloorAreaCFADataDIN277_15 != null)
+                                    {
+                                        drxDeuFloorAreaCFADataDIN277_14.Enclosure = drxDeuFloorAreaCFADataDIN277_15.Enclosure;
+                                    }
+                                }
+                            }
+                        }
+
+                        floorAreaData.CFAFormulaData.add(cFAFormulaItem);
+                    }
+                }
+                else
+                {
+                    for (int num4 = 0; num4 < floorAreaData.CFASelectionData.size(); num4++)
+                    {
+                        drxFloorAreaCFAData2 = floorAreaData.CFASelectionData.getAt(num4) as DrxFloorAreaCFAData;
+                        if (drxFloorAreaCFAData2 != null)
+                        {
+                            floorAreaData.CFAFormulaData.add(drxFloorAreaCFAData2);
+                        }
+                    }
+                }
+
+                if (nFACustomDataBase.UseSelection == YesNo.eNo)
+                {
+                    if (floorAreaData.NFASelectionData.size() > 0)
+                    {
+                        // The first net selection room serves as the template for category name,
+                        // comments and enclosure. A generated net entry uses the Level itself as
+                        // its Element.
+                        drxRoomData2 = floorAreaData.NFASelectionData.getAt(0) as DrxRoomData;
+                    }
+
+                    floorAreaData.NFAFormulaData.removeAll();
+                    for (int num5 = 0; num5 < floorAreaData.GFASelectionData.size(); num5++)
+                    {
+                        makeStep();
+                        makeStep2();
+                        DrxFloorAreaGFAData drxFloorAreaGFAData6 = floorAreaData.GFASelectionData.getAt(num5) as DrxFloorAreaGFAData;
+                        if (drxFloorAreaGFAData6 == null || drxFloorAreaGFAData6.Level == null)
+                        {
+                            continue;
+                        }
+
+                        if (dictionary.ContainsKey(drxFloorAreaGFAData6.Level.UniqueId))
+                        {
+                            nFAFormulaItem = dictionary[drxFloorAreaGFAData6.Level.UniqueId] as DrxRoomData;
+                        }
+                        else
+                        {
+                            nFAFormulaItem = new DrxRoomData();
+                            dictionary.Add(drxFloorAreaGFAData6.Level.UniqueId, nFAFormulaItem);
+                            nFAFormulaItem.Element = drxFloorAreaGFAData6.Level;
+                            if (drxRoomData2 != null)
+                            {
+                                nFAFormulaItem.CategoryData.Name = drxRoomData2.CategoryData.Name;
+                                nFAFormulaItem.CategoryData.Comments = drxRoomData2.CategoryData.Comments;
+                                if (nFAFormulaItem.CategoryData.CustomDataArray.size() > 0 && drxRoomData2.CategoryData.CustomDataArray.size() > 0)
+                                {
+                                    DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_3 = nFAFormulaItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                                    if (drxDeuRoomCategoryDataDIN277_3 != null)
+                                    {
+                                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_4 = drxRoomData2.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                                        if (drxDeuRoomCategoryDataDIN277_4 != null)
+                                        {
+                                            drxDeuRoomCategoryDataDIN277_3.RoomEnclosure = drxDeuRoomCategoryDataDIN277_4.RoomEnclosure;
+                                        }
+                                    }
+                                }
+                            }
+
+                            floorAreaData.NFAFormulaData.add(nFAFormulaItem);
+                        }
+
+                        if (nFAFormulaItem != null)
+                        {
+                            // A derived net entry per level starts from the gross area. The gross
+                            // Sign is not applied here.
+                            nFAFormulaItem.RealArea = nFAFormulaItem.RealArea + drxFloorAreaGFAData6.Area;
+                        }
+                    }
+
+                    // The construction areas are subtracted per level, walking the selection
+                    // backwards. For example, gross 1000 minus construction 120 gives 880.
+                    for (int num6 = floorAreaData.CFASelectionData.size() - 1; num6 >= 0; num6--)
+                    {
+                        makeStep();
+                        makeStep2();
+                        DrxFloorAreaCFAData drxFloorAreaCFAData6 = floorAreaData.CFASelectionData.getAt(num6) as DrxFloorAreaCFAData;
+                        if (drxFloorAreaCFAData6 == null || drxFloorAreaCFAData6.Level == null)
+                        {
+                            continue;
+                        }
+
+                        if (dictionary.ContainsKey(drxFloorAreaCFAData6.Level.UniqueId))
+                        {
+                            nFAFormulaItem = dictionary[drxFloorAreaCFAData6.Level.UniqueId] as DrxRoomData;
+                        }
+                        else
+                        {
+                            nFAFormulaItem = new DrxRoomData();
+                            dictionary.Add(drxFloorAreaCFAData6.Level.UniqueId, nFAFormulaItem);
+                            nFAFormulaItem.Element = drxFloorAreaCFAData6.Level;
+                            if (drxRoomData2 != null)
+                            {
+                                nFAFormulaItem.CategoryData.Name = drxRoomData2.CategoryData.Name;
+                                nFAFormulaItem.CategoryData.Comments = drxRoomData2.CategoryData.Comments;
+                                if (nFAFormulaItem.CategoryData.CustomDataArray.size() > 0 && drxRoomData2.CategoryData.CustomDataArray.size() > 0)
+                                {
+                                    DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_5 = nFAFormulaItem.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                                    if (drxDeuRoomCategoryDataDIN277_5 != null)
+                                    {
+                                        DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_6 = drxRoomData2.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
+                                        if (drxDeuRoomCategoryDataDIN277_6 != null)
+                                        {
+                                            drxDeuRoomCategoryDataDIN277_5.RoomEnclosure = drxDeuRoomCategoryDataDIN277_6.RoomEnclosure;
+                                        }
+                                    }
+                                }
+                            }
+
+                            floorAreaData.NFAFormulaData.add(nFAFormulaItem);
+                        }
+
+                        if (nFAFormulaItem != null)
+                        {
+                            nFAFormulaItem.RealArea = nFAFormulaItem.RealArea - drxFloorAreaCFAData6.Area;
+                        }
+                    }
+
+                    // When nothing was generated, the template room is added as the only net
+                    // entry. It may be null when the net selection is empty.
+                    if (floorAreaData.NFAFormulaData.size() <= 0)
+                    {
+                        floorAreaData.NFAFormulaData.add(drxRoomData2);
+                    }
+                }
+                else
+                {
+                    // When net is selected, its rooms become the formula entries unchanged.
+                    for (int num7 = 0; num7 < floorAreaData.NFASelectionData.size(); num7++)
+                    {
+                        drxRoomData2 = floorAreaData.NFASelectionData.getAt(num7) as DrxRoomData;
+                        if (drxRoomData2 != null)
+                        {
+                            floorAreaData.NFAFormulaData.add(drxRoomData2);
+                        }
+                    }
+                }
+            }
+
+            return status;
+        }
+    }
+}

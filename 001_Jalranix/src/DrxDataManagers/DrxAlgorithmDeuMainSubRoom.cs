@@ -1,0 +1,158 @@
+using System;
+using Jalranix.DrxEnums;
+using Jalranix.DrxData;
+using Jalranix.DrxUtils;
+using Jalranix.DrxData.DrxDeu;
+using Jalranix.DrxDataManagers.DrxDeu;
+
+namespace Jalranix.DrxDataManagers
+{
+    /// <summary>
+    /// German-rule criteria. Each process call writes its verdict to mb on DrxAlgorithmContextData,
+    /// comparing md with a threshold from the options.
+    /// </summary>
+    public class DrxAlgorithmDeuMainSubRoom : DrxAlgorithmCustom
+    {
+        public DrxAlgorithmDeuMainSubRoom()
+        {
+        }
+
+        private void destroy()
+        {
+        }
+
+        /// <summary>
+        /// The base Dispose always runs, even if destroy throws.
+        /// </summary>
+        protected override void Dispose(Boolean A_0)
+        {
+            if (A_0)
+            {
+                try
+                {
+                    destroy();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+                base.Dispose(false);
+        }
+
+        public override ResultStatus init()
+        {
+            return ResultStatus.msSucceeded;
+        }
+
+        public override ResultStatus run()
+        {
+            return ResultStatus.msSucceeded;
+        }
+
+        public override ResultStatus end()
+        {
+            return ResultStatus.msSucceeded;
+        }
+
+        /// <summary>
+        /// Returns msBadInput for null data or missing options. Returns msFailed when data is not a
+        /// context object or the process type is not handled.
+        /// </summary>
+        public override ResultStatus process(ProcessType processType, object data)
+        {
+            if (data == null)
+                return ResultStatus.msBadInput;
+
+            ResultStatus returnStatus = ResultStatus.msFailed;
+
+            DrxDeuAreaCalculationOptionsData deuAreaCalculationOptionsData =
+                DrxManagerDeu.instance().getDeuAreaCalculationOptionsData(null);
+
+            if (deuAreaCalculationOptionsData == null)
+                return ResultStatus.msBadInput;
+
+            if (processType == ProcessType.msMainCriteria)
+            {
+                DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
+                if (algorithmContextData != null)
+                {
+                    // Balconies are never judged by the minimum area.
+                    if (algorithmContextData.mSubRoomType == SubRoomType.msBalcony)
+                        algorithmContextData.mb = false;
+                    else
+                        algorithmContextData.mb = DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.msEqual ||
+                                                DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.msLess ?
+                                                deuAreaCalculationOptionsData.IgnoreSubRoomAreaMin : false;
+
+                    returnStatus = ResultStatus.msSucceeded;
+                }
+            }
+            else if (processType == ProcessType.msSecondaryCriteria)
+            {
+                DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
+                if (algorithmContextData != null)
+                {
+                    // The configured minimum height is used only when IgnoreSubRoomHeightMin is
+                    // set; otherwise a fixed 1.5 m converted to feet applies.
+                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomHeightMin);
+
+                    if (!deuAreaCalculationOptionsData.IgnoreSubRoomHeightMin)
+                        cpr = DrxUtilDb.compare(algorithmContextData.md, DrxContext.currentContext().units().convertMeterToFeetLength(1.5));
+
+                    // True when md is at or below the chosen height.
+                    algorithmContextData.mb = cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess ? true : false;
+
+                    returnStatus = ResultStatus.msSucceeded;
+                }
+            }
+            else if (processType == ProcessType.msHeightCorrection)
+            {
+                DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
+                if (algorithmContextData != null)
+                {
+                    // md is compared with the riser count as a plain number. At or below it gives
+                    // IgnoreStairRiserNumber.
+                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, (Double)deuAreaCalculationOptionsData.StairRiserNumber);
+
+                    algorithmContextData.mb = cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess ?
+                        deuAreaCalculationOptionsData.IgnoreStairRiserNumber : false;
+
+                    returnStatus = ResultStatus.msSucceeded;
+                }
+            }
+            else if (processType == ProcessType.msHeightCorrectionUnderRoof)
+            {
+                DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
+                if (algorithmContextData != null)
+                {
+                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, (Double)deuAreaCalculationOptionsData.StairRiserNumber);
+
+                    // Under a roof the comparison is strict: equal to the riser count gives false.
+                    algorithmContextData.mb = cpr == CompareStatus.msLess && deuAreaCalculationOptionsData.IgnoreStairRiserNumber ?
+                        true : false;
+
+                    returnStatus = ResultStatus.msSucceeded;
+                }
+            }
+            else if (processType == ProcessType.msNicheHeightCorrection)
+            {
+                DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
+                if (algorithmContextData != null)
+                {
+                    CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.NichesHeightMin);
+
+                    // True only when the niche is at or below NichesHeightMin and
+                    // IncludeNichesGreater is set.
+                    algorithmContextData.mb = (cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess) && deuAreaCalculationOptionsData.IncludeNichesGreater ?
+                        true : false;
+
+                    returnStatus = ResultStatus.msSucceeded;
+                }
+            }
+
+            return returnStatus;
+        }
+    }
+}

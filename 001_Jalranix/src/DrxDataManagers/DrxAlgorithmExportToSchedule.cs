@@ -1,0 +1,154 @@
+using Jalranix.DrxData;
+using Jalranix.DrxDiagnosis;
+using Jalranix.DrxEnums;
+using Jalranix.DrxUtils;
+
+namespace Jalranix.DrxDataManagers
+{
+    public partial class DrxAlgorithmExportToSchedule : DrxAlgorithmStandard
+    {
+        public DrxAlgorithmExportToSchedule()
+            : base()
+        {
+        }
+
+        override protected void Dispose(bool bDisposing)
+        {
+            if (bDisposing)
+            {
+                try
+                {
+                    // add your cleanup here
+                }
+                finally
+                {
+                    //cleanup base
+                    base.Dispose(bDisposing);
+                }
+
+                return;
+            }
+
+            base.Dispose(false);
+        }
+
+        /// <summary>
+        /// With export enabled, the step count is the number of rooms plus room groups, for example
+        /// 12 rooms and 3 groups give 15 steps; otherwise a single step.
+        /// </summary>
+        override public DrxEnums.ResultStatus init()
+        {
+            DrxAreaCalculationType areaCalculationType = DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType;
+
+            if (areaCalculationType == null)
+            {
+                return DrxEnums.ResultStatus.kInvalidArguments;
+            }
+
+            if (areaCalculationType.ExportToSchedule.isSetFlag(
+                (uint)DrxEnums.DrxExportToScheduleFlag.eEnable))
+            {
+                // the calculation
+                mStepNumber = areaCalculationType.Selection.Rooms.Size
+                    + areaCalculationType.Selection.RoomGroups.Size;
+            }
+            else
+            {
+                mStepNumber = 1;
+            }
+
+            return (DrxEnums.ResultStatus.kSuccess);
+        }
+
+        /// <summary>
+        /// Exports in two passes: a first pass with kCountItems only counts the items, and a second
+        /// pass with kExportData writes them with this algorithm driving the progress bar.
+        /// </summary>
+        override public DrxEnums.ResultStatus run()
+        {
+            DrxPersistencyContext persistencyContext = null;
+            DrxData.DrxSurfacePersistencyContext exportToSchedulePersistencyContext = null;
+
+            DrxLogManager.instance().WriteLine("DrxAlgorithmExportToSchedule::run");
+
+            bool bProgress = true;
+
+            DrxAreaCalculationType areaCalculationType = DrxAreaCalculationManager.instance().LastCalculatedAreaCalculationType;
+
+            if (areaCalculationType == null)
+            {
+                return DrxEnums.ResultStatus.kInvalidArguments;
+            }
+
+            areaCalculationType.Selection.updateRoomSelection();
+
+            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(DrxEnums.Modules.kExportToSchedule);
+
+            if (resourceManager == null)
+            {
+                return DrxEnums.ResultStatus.kInvalidArguments;
+            }
+
+            if (areaCalculationType.ExportToSchedule.isSetFlag(
+                (uint)DrxEnums.DrxExportToScheduleFlag.eEnable))
+            {
+                bProgress = true;
+            }
+            else
+            {
+                bProgress = false;
+            }
+
+            DrxAreaTagManager.instance().initExport();
+
+            DrxEnums.ResultStatus resultStatus;
+
+            using (persistencyContext = new DrxPersistencyContext(DrxEnums.PersistencyType.kSet))
+            {
+                using (exportToSchedulePersistencyContext = new DrxData.DrxSurfacePersistencyContext(persistencyContext))
+                {
+                    exportToSchedulePersistencyContext.ExportToScheduleType = DrxData.DrxSurfacePersistencyContext.EExportToScheduleType.kCountItems;
+                    exportToSchedulePersistencyContext.AreaCalculationType = areaCalculationType;
+
+                    areaCalculationType.setParameters(exportToSchedulePersistencyContext);
+
+                    // When the count is zero, the export pass is skipped, but unused export
+                    // elements are still purged.
+                    if (exportToSchedulePersistencyContext.ExportToScheduleItemNumber > 0)
+                    {
+                        exportToSchedulePersistencyContext.ExportToScheduleType = DrxData.DrxSurfacePersistencyContext.EExportToScheduleType.kExportData;
+                        exportToSchedulePersistencyContext.ExportToScheduleAlgorithm = this;
+
+                        if (bProgress)
+                        {
+                            resetProgressBar2(exportToSchedulePersistencyContext.ExportToScheduleItemNumber, resourceManager.getString("Progress_AlgorithmExportToSchedule"));
+                        }
+
+                        areaCalculationType.setParameters(exportToSchedulePersistencyContext);
+
+                        if (bProgress)
+                        {
+                            completeProgressBar2();
+                        }
+                    }
+
+                    // count
+                    if (!bProgress)
+                    {
+                        makeStep();
+                    }
+
+                    resultStatus = purgeUnusedExportToScheduleElements();
+                }
+            }
+
+            return resultStatus;
+        }
+
+        override public DrxEnums.ResultStatus end()
+        {
+            base.end();
+            return DrxEnums.ResultStatus.kSuccess;
+        }
+    }
+}

@@ -1,0 +1,554 @@
+using System.Runtime.InteropServices;
+using Jalranix.DrxData;
+using Jalranix.DrxEnums;
+using Jalranix.DrxUtils;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+
+namespace Jalranix.DrxDataManagers
+{
+    /// <summary>
+    /// Computes the output summaries.
+    /// </summary>
+    public class DrxOutputManagerInt : DrxIAreasOutputManager
+    {
+        static private string sFormatLength;
+        
+        static private string sFormatArea;
+        
+        static private COleVariant formatNumberLength;
+        
+        static private COleVariant formatNumberArea;
+        
+        /// <summary>
+        /// Lazily created single instance returned by instance(); it is not guarded against
+        /// concurrent first calls.
+        /// </summary>
+        static private DrxIAreasOutputManager mInstance;
+
+        public DrxOutputManagerInt() { }
+        virtual public ResultStatus doIIBVFormOutput(DrxAreaCalculationType type, DrxFla2BVDataArray data)
+        {
+            return ResultStatus.notImplemented;
+        }
+
+        virtual public ResultStatus doWoflVFormOutput(DrxAreaCalculationType type, DrxFla2BVDataArray data)
+        {
+            return ResultStatus.notImplemented;
+        }
+
+        virtual public ResultStatus computeOutputData(DrxFloorData floorData, DrxFlaGFADataArray datasGFA)
+        {
+            ResultStatus ret = ResultStatus.success;
+
+            DrxFlaGFAData       data = null;
+            string str = null;
+            object info = null;
+            double totals;
+            // The non-formula pass runs before the formula pass, so entries from each land in
+            // mExcelData in that order for every level.
+            _computeGFA(false, floorData, data, datasGFA);
+            _computeGFA(true, floorData, data, datasGFA);
+
+            str = null;
+            for (int iii = 0; iii < datasGFA.mData.Count; ++iii)
+            {
+                ret = datasGFA.mData.getAt(iii, ref str, ref info);
+                data = info as DrxFlaGFAData;
+                if (data != null)
+                {
+                    totals = data.mTotalGFA.Area;
+                    // A gross total of zero would divide by zero, so all shares are set to 0
+                    // instead.
+                    if (DrxUtilDb.compare(totals, 0.0) == CompareStatus.equal)
+                    {
+                        data.mPerGFA.Area = 0.0;
+                        data.mPerCFA.Area = 0.0;
+                        data.mPerNFA.Area = 0.0;
+                    }
+                    else
+                    {
+                        // Dividing by one percent of the gross total gives shares in percent; for
+                        // gross 250 and net 200, totals becomes 2.5 and the net share is 80.
+                        totals = totals / 100.0;
+                        data.mPerGFA.Area = data.mTotalGFA.Area / totals;
+                        data.mPerNFA.Area = data.mTotalNFA.Area / totals;
+                        data.mPerCFA.Area = data.mTotalCFA.Area / totals;
+                    }
+                }
+            }
+
+            // The same percentage rule is applied to the grand totals across all levels.
+            totals = datasGFA.mTotalGFA.Area;
+            if (DrxUtilDb.compare(totals, 0.0) == CompareStatus.equal)
+            {
+                datasGFA.mPerGFA.Area = 0.0;
+                datasGFA.mPerCFA.Area = 0.0;
+                datasGFA.mPerNFA.Area = 0.0;
+            }
+            else
+            {
+                totals = totals / 100.0;
+                datasGFA.mPerGFA.Area = datasGFA.mTotalGFA.Area / totals;
+                datasGFA.mPerNFA.Area = datasGFA.mTotalNFA.Area / totals;
+                datasGFA.mPerCFA.Area = datasGFA.mTotalCFA.Area / totals;
+            }
+
+            return ret;
+        }        
+
+        static public DrxIAreasOutputManager instance()
+        {
+            if (mInstance == null)
+            {
+                mInstance = new DrxOutputManagerInt();
+                if ((object)mInstance == null)
+                {
+                    return null;
+                }
+            }
+            
+            return mInstance;
+        }
+        
+        protected ResultStatus _compute2BVFormGroup(int callLevel, Element group, DrxIntSortedArray roomsForVirtualGroup, ref DrxFla2BVData outputGroupData, ElementArray allRooms, DrxFla2BVDataArray datas2BV)
+        {
+            // Nesting deeper than 50 levels is treated as a circular group reference and stops the
+            // recursion.
+            if (callLevel >= 50)
+            {
+                return ResultStatus.circularReference;
+            }
+
+            if (group == null)
+            {
+                return ResultStatus.invalidData;
+            }
+
+            if (outputGroupData == null)
+            {
+                return ResultStatus.invalidData;
+            }
+            
+            ResultStatus ret = ResultStatus.success;
+            DrxRoomGroupData groupData = null;
+            DrxRoomDataForExport roomDataForExport = null;
+
+            ret = DrxRoomGroupManager.instance().getRoomGroupData(group, ref groupData);
+            if (ret != ResultStatus.success)
+            {
+                return ret;
+            }
+
+            // Only the top-level call records its group on the output; nested calls keep the outer
+            // group so rooms are exported against it.
+            if (callLevel <= 0)
+            {
+                outputGroupData.mRoomGroupData = groupData;
+            }
+
+            if (outputGroupData.mRoomGroupData == null)
+            {
+                return ResultStatus.invalidData;
+            }
+            
+            foreach (Element e in groupData.Elements)
+            {                
+                Room room = (e as Room);
+                // An element that is not a room is taken as a nested group and walked recursively;
+                // a failing nested call does not stop the outer loop.
+                if ((object)null == room)
+                {
+                    //just a virtual group
+                    if (callLevel >= 0)
+                    {
+                        _compute2BVFormGroup(callLevel + 1,
+                                             e,
+                                             roomsForVirtualGroup,
+                                             ref outputGroupData,
+                                             allRooms, datas2BV);
+                    }
+                    continue;
+                }                                                
+
+                if (DrxRoomManager.instance().isRoomNotDeleted(room))
+                {
+                    // Rooms are exported against the group being walked, not the outer group
+                    // recorded on the output.
+                    ret = DrxRoomManager.instance().getRoomDataForExport(room, groupData.Element, ref roomDataForExport);
+                    if ((object)roomDataForExport == null)
+                    {
+                        continue;
+                    }
+
+                    outputGroupData.mRoomDatas.add(roomDataForExport);                    
+                    // Removing the room id marks it as already grouped, so it is not also placed
+                    // in the virtual group.
+                    roomsForVirtualGroup.remove(((Element)room).Id.IntegerValue);                    
+                    // The returned status overwrites ret, so the method reports the result of the
+                    // last room handled.
+                    ret = DrxUtil.addUnique(allRooms, (Element)room);
+                }               
+            }
+
+            return ret;
+        }
+
+        protected ResultStatus _update2BVFormGroup(int callLevel, ref DrxElementIdArray elements, ref DrxFla2BVData outputGroupData)
+        {
+            // The same depth limit of 50 guards this recursion against circular group nesting.
+            if (callLevel >= 50)
+            {
+                return ResultStatus.circularReference;
+            }
+
+            DrxRoomDataForExport data = null;
+            ResultStatus ret = ResultStatus.success;
+
+            if (outputGroupData == null)
+            {
+                return ResultStatus.invalidData;
+            }
+
+            DrxRoomGroupData roomGroupData = null;
+
+            foreach (Element elem in elements)
+            {
+                Room rm = elem as Room;
+                if ((object)null == rm)
+                {
+                    // A negative call level disables descent into nested groups; only direct rooms
+                    // are refreshed.
+                    if (callLevel < 0)
+                    {
+                        continue;
+                    }
+
+                    roomGroupData = null;
+                    ret = DrxRoomGroupManager.instance().getRoomGroupData(elem, ref roomGroupData);
+                    switch (ret)
+                    {
+                        // A group that differs from the model data or is missing from the lookup
+                        // is still walked; any other status aborts.
+                        case ResultStatus.groupDiffersFromRevitData:
+                        case ResultStatus.groupNotInLookUpArray:
+                        case ResultStatus.success:
+                            DrxElementIdArray mb = roomGroupData.Elements;
+                            _update2BVFormGroup(callLevel + 1, ref mb, ref outputGroupData);
+                            break;
+                        default:
+                            return ret;
+                    }
+
+                    continue;
+                }
+
+                if (DrxRoomManager.instance().isRoomNotDeleted(rm))
+                {                    
+                    // Unlike the compute step, rooms here are exported against the group stored on
+                    // the output.
+                    ret = DrxRoomManager.instance().getRoomDataForExport(rm, outputGroupData.mRoomGroupData.Element, ref data);
+                    if ((object)data == null)
+                    {
+                        continue;
+                    }
+                                        
+                    outputGroupData.mRoomDatas.add(data);
+                }
+            }
+
+            return ret;
+        }
+
+        protected ResultStatus _computeGFA ( [MarshalAs (UnmanagedType.U1)] bool bFormulas, DrxFloorData floorData, DrxFlaGFAData GFAData, DrxFlaGFADataArray datasGFA)
+        {
+            ResultStatus ret = ResultStatus.success;
+            DrxResourceManager rmgr = DrxResourceManagerProvider.getResourceManager(Modules.flaGFA);
+            if ((object)null == rmgr)
+            {
+                return ResultStatus.invalidData;
+            }
+
+            string str5 = rmgr.getString("XLS_CFA_PREFIX");
+            string str4 = rmgr.getString("XLS_GFA_PREFIX");
+
+            string str3 = null;
+            Level pLevel = null;
+            // Net entries are sorted first so that the per-level lists receive them in sorted
+            // order.
+            floorData.NFAFormulaData.sort();
+            for (int jjj = 0; jjj < floorData.NFAFormulaData.size(); ++jjj)
+            {
+                DrxRoomData roomData = floorData.NFAFormulaData.getAt(jjj) as DrxRoomData;
+
+                if ((object)null == roomData || (object)null == roomData.Element)
+                {
+                    continue;
+                }
+
+                Level level = roomData.Element as Level;
+                if ((object)level != null)
+                {
+                    str3 = level.Name;
+                }
+                else
+                {
+                    ret = DrxUtil.getLevel(roomData.Element, ref pLevel);
+                    if ((ret == ResultStatus.success) && (pLevel != null))
+                    {
+                        str3 = pLevel.Name;
+                    }
+                    else
+                    {
+                        // Rooms whose level cannot be resolved are collected under this fixed key.
+                        str3 = "UnKnOnWn";
+                    }
+                }
+
+                // With selection set to no, only the formula pass takes entries; with yes, only
+                // the non-formula pass; any other value lets both passes take them.
+                if (YesNo.no != floorData.NFAData.UseSelection || bFormulas)
+                {
+                    if (YesNo.yes != floorData.NFAData.UseSelection || !bFormulas)
+                    {
+                        GFAData = datasGFA.mData.getAt(str3) as DrxFlaGFAData;
+
+                        if (null == GFAData)
+                        {
+                            GFAData = new DrxFlaGFAData();
+                            datasGFA.mData.insertSorted(str3, GFAData, DrxStringArray.getStringComparer());
+                        }
+                        DrxFlaGFAEntryData excelEntryData = new DrxFlaGFAEntryData();                        
+
+                        string currentValue = null;                        
+
+                        currentValue = roomData.Number;
+                        excelEntryData.mName = currentValue;
+                        // An empty room number falls back to the category name so every row has a
+                        // name.
+                        if (string.IsNullOrEmpty(currentValue))
+                        {
+                            excelEntryData.mName = roomData.CategoryData.Name;
+                        }                       
+
+                        currentValue = roomData.Name;
+                        excelEntryData.mDescription = currentValue;
+                        if (string.IsNullOrEmpty(currentValue))
+                        {
+                            // An empty room name falls back to the category name, or in the
+                            // formula pass to the category comments.
+                            if (!bFormulas)
+                            {
+                                excelEntryData.mDescription = roomData.CategoryData.Name;
+                            }
+                            else
+                            {
+                                excelEntryData.mDescription = roomData.CategoryData.Comments;
+                            }
+                        }
+
+                        excelEntryData.mRangeData.addArea(roomData[AreaCalculationType.kNFA]);
+                        excelEntryData.mGFAType = DrxFlaGFAEntryData.GFAType.kNFA;
+                        excelEntryData.mRoom.setElement(roomData.Element);
+                        GFAData.mExcelData.Add(excelEntryData);
+                        GFAData.mTotalNFA.addArea(roomData[AreaCalculationType.kNFA]);
+                        datasGFA.mTotalNFA.addArea(roomData[AreaCalculationType.kNFA]);
+                    }
+                }
+            }
+
+            for (int jjj = 0; jjj < floorData.CFAFormulaData.size(); ++jjj)
+            {
+                DrxFloorAreaCFAData floorCFAData = floorData.CFAFormulaData.getAt(jjj) as DrxFloorAreaCFAData;
+
+                if ((object)null == floorCFAData)
+                {
+                    continue;
+                }
+
+                if (YesNo.no != floorData.CFAData.UseSelection || bFormulas)
+                {
+                    if (YesNo.yes != floorData.CFAData.UseSelection || !bFormulas)
+                    {
+                        GFAData = datasGFA.mData.getAt(floorCFAData.Level.Name) as DrxFlaGFAData;
+
+                        if (null == GFAData)
+                        {
+                            GFAData = new DrxFlaGFAData();
+                            datasGFA.mData.insertSorted(floorCFAData.Level.Name, GFAData, DrxStringArray.getStringComparer());
+                        }
+
+                        DrxFlaGFAEntryData excelEntryData = new DrxFlaGFAEntryData();
+
+                        // Entries taken from a selection get the configured prefix so they can be
+                        // told apart from formula entries in the export.
+                        if ((YesNo.no == floorData.CFAData.UseSelection))
+                        {
+                            excelEntryData.mName = floorCFAData.Name;
+                        }
+                        else
+                        {
+                            excelEntryData.mName = str5 + floorCFAData.Name;
+                        }
+
+                        excelEntryData.mDescription = floorCFAData.Comment;
+                        excelEntryData.mRangeData.addArea(floorCFAData.Area);                        
+                        excelEntryData.mGFAType = DrxFlaGFAEntryData.GFAType.kCFA;                        
+                        GFAData.mExcelData.Add(excelEntryData);
+                        GFAData.mTotalCFA.addArea(floorCFAData.Area);                        
+                        datasGFA.mTotalCFA.addArea(floorCFAData.Area);
+                    }
+                }
+            }
+            
+            for (int jjj = 0; jjj < floorData.GFAFormulaData.size(); ++jjj)
+            {
+                DrxFloorAreaGFAData floorGFAData = floorData.GFAFormulaData.getAt(jjj) as DrxFloorAreaGFAData;
+                if ((object)null == floorGFAData)
+                {
+                    continue;
+                }
+                if (YesNo.no != floorData.GFAData.UseSelection || bFormulas)
+                {
+                    if (YesNo.yes != floorData.GFAData.UseSelection || !bFormulas)
+                    {
+                        GFAData = datasGFA.mData.getAt(floorGFAData.Level.Name) as DrxFlaGFAData;
+                        if (null == GFAData)
+                        {
+                            GFAData = new DrxFlaGFAData();
+                            datasGFA.mData.insertSorted(floorGFAData.Level.Name, GFAData, DrxStringArray.getStringComparer());
+                        }
+
+                        double area = floorGFAData.Area;
+                        // A sign of no marks an opening, so its area is subtracted from the level
+                        // and grand gross totals.
+                        if ((YesNo.no == floorGFAData.Sign)) //opening
+                        {
+                            area *= -1.0;
+                        }
+
+                        DrxFlaGFAEntryData excelEntryData = new DrxFlaGFAEntryData();
+                        
+                        if ((YesNo.no == floorData.GFAData.UseSelection))
+                        {
+                            excelEntryData.mName = floorGFAData.Name;
+                        }
+                        else
+                        {
+                            excelEntryData.mName = str4 + floorGFAData.Name;
+                        }
+
+                        excelEntryData.mDescription = floorGFAData.Comment;
+                        excelEntryData.mRangeData.addArea(area);                        
+                        excelEntryData.mGFAType = DrxFlaGFAEntryData.GFAType.kGFA;
+                        GFAData.mExcelData.Add(excelEntryData);
+                        GFAData.mTotalGFA.addArea(area);                        
+                        datasGFA.mTotalGFA.addArea(area);
+                    }
+                }
+            }
+
+            return ret;
+        }
+
+        /// <summary>
+        /// Computes the flanfatotals data from the given room and flanfa data.
+        /// </summary>
+        /// <param name="roomData"></param>
+        /// <param name="flaNFAData"></param>
+        /// <param name="flaNFADataArray"></param>
+        /// <returns></returns>
+        protected ResultStatus computeFlaNFATotalsData(DrxRoomData roomData,
+                                                        DrxFlaNFAData flaNFAData,
+                                                        DrxFlaNFADataArray flaNFADataArray)
+        {
+            ResultStatus ret = ResultStatus.success;
+
+
+            if (roomData == null)
+            {
+                return ResultStatus.invalidData;
+            }
+
+            if (flaNFAData == null)
+            {
+                return ResultStatus.invalidData;
+            }
+
+            if (flaNFADataArray == null)
+            {
+                return ResultStatus.invalidData;
+            }
+
+            // Totals are grouped by category comments both for this data and for the whole array,
+            // so one room adds to two totals.
+            DrxFlaNFATotalsData totalsData = DrxFlaNFATotalsData.getFromStringArrayAsInfo(roomData.CategoryData.Comments, flaNFAData.mTotalsByComments);
+
+            if (totalsData == null)
+            {
+                return ResultStatus.invalidData;
+            }
+
+            DrxFlaNFATotalsData totalsDataArr = DrxFlaNFATotalsData.getFromStringArrayAsInfo(roomData.CategoryData.Comments, flaNFADataArray.mTotalsByComments);
+
+            if (totalsDataArr == null)
+            {
+                return ResultStatus.invalidData;
+            }
+
+            // Sub-rooms of a room that is not placed add nothing, and neither does the room
+            // itself.
+            RoomState roomState = DrxRoomManager.instance().getRoomState(roomData.Element as Room);
+            
+            for (int i = 0; i < roomData.SubRoomDatas.size(); i++)
+            {
+                DrxSubRoomData subRoomData = roomData.SubRoomDatas.getAt(i) as DrxSubRoomData;
+
+                if (subRoomData == null)
+                {
+                    continue;
+                }
+
+                double result = subRoomData[AreaCalculationType.kNFA];
+                // Negative sub-rooms subtract their net area, but only when fully accountable;
+                // below 100 they are skipped entirely.
+                if (YesNo.no == subRoomData.SignPositive)
+                {
+                    result *= -1.0;
+                }
+
+                if ((subRoomData.Accountability < 100) && (YesNo.no == subRoomData.SignPositive))
+                {
+                    //ignore
+                    continue;
+                }
+
+                if (YesNo.yes == subRoomData.Ignore)
+                {
+                    continue;
+                }
+
+                if (roomState != RoomState.kPlaced)
+                {
+                    continue;
+                }
+
+                totalsData.addAreaAndHeightComputable(result, subRoomData.HeightComputable);
+                totalsDataArr.addAreaAndHeightComputable(result, subRoomData.HeightComputable);
+            }
+
+            if (roomState == RoomState.kPlaced)
+            {
+
+                // Overall totals take the room's full net area, independent of the sub-room signs
+                // and ignore flags applied above.
+                flaNFAData.mTotals.addArea(roomData[AreaCalculationType.kNFA]);
+                flaNFADataArray.mTotals.addArea(roomData[AreaCalculationType.kNFA]);
+            }
+                        
+            ret = ResultStatus.success;
+
+            return ret;
+        }        
+    }
+} // namespace Jalranix

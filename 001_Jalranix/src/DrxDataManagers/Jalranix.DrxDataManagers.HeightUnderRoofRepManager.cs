@@ -1,0 +1,451 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using Jalranix.DrxData;
+using Jalranix.DrxEnums;
+using Jalranix.DrxUtils;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace Jalranix.DrxDataManagers
+{
+	/// <summary>
+	/// Singleton manager for height-under-roof annotation symbols and their detail lines. It caches
+	/// per-element data, supplies working-element data for the default and import contexts, and
+	/// deletes cloned elements that cannot stand on their own.
+	/// </summary>
+	internal class DrxHeightUnderRoofRepManager : DrxIClonedElements, DrxIImportData, IDisposable
+	{
+		private readonly DrxFamily mHeightUnderRoofFamily;
+
+		private readonly DrxElementHandle mHeightUnderRoofLineHandle;
+
+		private string hiddenLineStyleName;
+
+		private readonly aq mCacheHeightUnderRoofRepData;
+
+		private readonly DrxArray mCacheHeightUnderRoofLineData;
+
+		private readonly DrxFamily mHeightUnderRoofFamilyACL;
+
+		private static DrxHeightUnderRoofRepManager mpManager = null;
+
+		public virtual ResultStatus getWorkingElementData(WorkingElementDataContext context, DrxElementHandlerManagerData elementHandlerManagerData)
+		{
+			if (elementHandlerManagerData == null)
+			{
+				return ResultStatus.Failed;
+			}
+			if (context == WorkingElementDataContext.Default)
+			{
+				elementHandlerManagerData.add(mHeightUnderRoofFamily, null);
+				elementHandlerManagerData.add(mHeightUnderRoofLineHandle, null);
+			}
+			else if (context == WorkingElementDataContext.Import)
+			{
+				// On import, the ACL family is registered with the main family as its counterpart.
+				// In the default context both entries have no counterpart.
+				elementHandlerManagerData.add(mHeightUnderRoofFamilyACL, mHeightUnderRoofFamily);
+			}
+			return ResultStatus.OK;
+		}
+
+		public virtual ResultStatus getData(WorkingElementDataContext context, Autodesk.Revit.DB.Element elem, ref object data)
+		{
+			DrxHeightUnderRoofRepData metData_ = null;
+			DrxHeightUnderRoofLineData metData_2 = null;
+			DrxPersistencyContext drxPersistencyContext = null;
+			ResultStatus result = ResultStatus.OK;
+			Autodesk.Revit.DB.Group group = null;
+			if (elem == null)
+			{
+				return ResultStatus.Failed;
+			}
+			if (context == WorkingElementDataContext.Default)
+			{
+				// The type checks use exact types, so subclasses of AnnotationSymbol, DetailLine
+				// or DetailArc count as not applicable.
+				if (((object)elem).GetType() == typeof(AnnotationSymbol))
+				{
+					metData_ = null;
+					// Elements inside a group are reported as Excluded and are never read into the
+					// cache.
+					DrxUtil.getGroup(elem, ref group);
+					if (group != null)
+					{
+						result = ResultStatus.Excluded;
+					}
+					else
+					{
+						result = getCachedHeightUnderRoofRepData(elem, ref metData_, true);
+						if (metData_ == null)
+						{
+							return ResultStatus.Failed;
+						}
+						data = metData_;
+					}
+				}
+				else if (((object)elem).GetType() != typeof(DetailLine) && ((object)elem).GetType() != typeof(DetailArc))
+				{
+					result = ResultStatus.NotApplicable;
+					data = null;
+				}
+				else
+				{
+					metData_2 = null;
+					// The element is fetched again from the current context's document by id. If
+					// it is no longer there, the call fails.
+					elem = DrxContext.currentContext().document().GetElement(elem.Id);
+					if (elem == null)
+					{
+						return ResultStatus.Failed;
+					}
+					DrxUtil.getGroup(elem, ref group);
+					if (group != null)
+					{
+						result = ResultStatus.Excluded;
+					}
+					else
+					{
+						result = getCacheHeightUnderRoofLineData(elem, ref metData_2, true);
+						// ElementNotFound is passed through with null data. Any other status with
+						// no data counts as a failure.
+						if (result != ResultStatus.ElementNotFound && metData_2 == null)
+						{
+							return ResultStatus.Failed;
+						}
+						data = metData_2;
+					}
+				}
+			}
+			else if (context == WorkingElementDataContext.Import)
+			{
+				using (DrxPersistencyContext metContext_ = new DrxPersistencyContext(PersistencyType.Revit))
+				{
+					drxPersistencyContext = metContext_;
+					// In the import context only detail lines and arcs produce import data.
+					// Annotation symbols fall through, keeping OK with data unchanged.
+					if (((object)elem).GetType() != typeof(AnnotationSymbol))
+					{
+						if (((object)elem).GetType() != typeof(DetailLine) && ((object)elem).GetType() != typeof(DetailArc))
+						{
+							result = ResultStatus.NotApplicable;
+							data = null;
+						}
+						else
+						{
+							elem = DrxContext.currentContext().document().GetElement(elem.Id);
+							if (elem == null)
+							{
+								return ResultStatus.Failed;
+							}
+							DrxUtil.getGroup(elem, ref group);
+							if (group != null)
+							{
+								result = ResultStatus.Excluded;
+							}
+							else
+							{
+								DrxHeightUnderRoofLineData data3 = new DrxHeightUnderRoofLineData();
+								if (data3 == null)
+								{
+									return ResultStatus.Failed;
+								}
+								drxPersistencyContext.Element = elem;
+								result = data3.getParameters(drxPersistencyContext);
+								// Outdated results stop the import here and are returned before
+								// any import data is built.
+								if (result == ResultStatus.OutdatedElement || result == ResultStatus.OutdatedSoftwareVersion)
+								{
+									return result;
+								}
+								DrxImportData importData = new DrxImportData();
+								if (importData == null)
+								{
+									return ResultStatus.Failed;
+								}
+								importData.ParametersData = data3;
+								// This cast requires a point location. A curve-based element has
+								// no LocationPoint, so the as-cast yields null and dereferencing
+								// .Point throws.
+								importData.Location = (elem.Location as LocationPoint).Point;
+								importData.HasFamilyInstance = true;
+								result = importData.getParameters(drxPersistencyContext);
+								data = importData;
+							}
+						}
+					}
+				}
+			}
+			else
+			{
+				result = ResultStatus.ContextNotAvailableYet;
+			}
+			return result;
+		}
+
+		public virtual ResultStatus fixClonedElementData(DrxParametersData data)
+		{
+			ResultStatus result = ResultStatus.OK;
+			if (data == null)
+			{
+				return ResultStatus.Failed;
+			}
+			if (data.Element == null)
+			{
+				return ResultStatus.Failed;
+			}
+			// Both this check and the one below use exact types. A cloned symbol is deleted only
+			// when it has lost its room. A cloned line is always deleted.
+			if (((object)data).GetType() == typeof(DrxHeightUnderRoofRepData))
+			{
+				DrxHeightUnderRoofRepData drxHeightUnderRoofRepData = data as DrxHeightUnderRoofRepData;
+				if (drxHeightUnderRoofRepData == null)
+				{
+					return ResultStatus.Failed;
+				}
+				if (drxHeightUnderRoofRepData.Room == null)
+				{
+					result = DrxUtil.deleteElement(drxHeightUnderRoofRepData.Element, true);
+				}
+			}
+			else if (((object)data).GetType() == typeof(DrxHeightUnderRoofLineData))
+			{
+				result = DrxUtil.deleteElement(data.Element, true);
+			}
+			else
+			{
+				// Any other data type is left alone and reported as NotApplicable.
+				result = ResultStatus.NotApplicable;
+			}
+			return result;
+		}
+
+		public virtual ResultStatus validateData(WorkingElementDataContext context, object data)
+		{
+			return ResultStatus.OK;
+		}
+
+		public virtual ResultStatus endSetData(WorkingElementDataContext context)
+		{
+			return ResultStatus.OK;
+		}
+
+		/// <summary>
+		/// The instance is created lazily and is not thread-safe. init runs once, on first
+		/// creation.
+		/// </summary>
+		public static DrxHeightUnderRoofRepManager instance()
+		{
+			if (mpManager == null)
+			{
+				mpManager = new DrxHeightUnderRoofRepManager();
+				if (mpManager != null)
+				{
+					mpManager.init();
+				}
+			}
+			return mpManager;
+		}
+
+		/// <summary>
+		/// This clears both caches and resets both families. The line handle and the hidden line
+		/// style name are kept.
+		/// </summary>
+		public void reset()
+		{
+			mCacheHeightUnderRoofRepData.reset();
+			mCacheHeightUnderRoofLineData.removeAll();
+			mHeightUnderRoofFamily.reset();
+			mHeightUnderRoofFamilyACL.reset();
+		}
+
+		public ResultStatus getCachedHeightUnderRoofRepData(Autodesk.Revit.DB.Element element, ref DrxHeightUnderRoofRepData cacheData, bool bCreateIfNotExist)
+		{
+			DrxPersistencyContext drxPersistencyContext = null;
+			ResultStatus resultStatus = ResultStatus.OK;
+			if (element == null)
+			{
+				return ResultStatus.Failed;
+			}
+			// The symbol cache is keyed by the element id's integer value. A hit returns the
+			// cached object without re-reading parameters. If the stored object is not rep data,
+			// the result is Failed and cacheData is left null.
+			object obj = mCacheHeightUnderRoofRepData.getAt(element.Id.IntegerValue);
+			if (obj != null)
+			{
+				DrxHeightUnderRoofRepData drxHeightUnderRoofRepData = obj as DrxHeightUnderRoofRepData;
+				cacheData = drxHeightUnderRoofRepData;
+				if (drxHeightUnderRoofRepData == null)
+				{
+					return ResultStatus.Failed;
+				}
+			}
+			else if (bCreateIfNotExist)
+			{
+				using (DrxPersistencyContext drxPersistencyContext2 = new DrxPersistencyContext(PersistencyType.Cached))
+				{
+					drxPersistencyContext = drxPersistencyContext2;
+					drxPersistencyContext.Element = element;
+					DrxHeightUnderRoofRepData drxHeightUnderRoofRepData2 = new DrxHeightUnderRoofRepData();
+					cacheData = drxHeightUnderRoofRepData2;
+					if (drxHeightUnderRoofRepData2 == null)
+					{
+						return ResultStatus.Failed;
+					}
+					resultStatus = drxHeightUnderRoofRepData2.getParameters(drxPersistencyContext);
+					// Outdated results are still cached, so the caller gets the data along with
+					// the outdated status. ElementNotFound nulls cacheData and stores nothing. Any
+					// other status leaves cacheData set but uncached, so the next call reads the
+					// parameters again.
+					switch (resultStatus)
+					{
+					case ResultStatus.OK:
+					case ResultStatus.OutdatedElement:
+					case ResultStatus.OutdatedSoftwareVersion:
+						mCacheHeightUnderRoofRepData.insertSorted(element.Id.IntegerValue, cacheData);
+						break;
+					case ResultStatus.ElementNotFound:
+						cacheData = null;
+						break;
+					}
+				}
+			}
+			return resultStatus;
+		}
+
+		public ResultStatus getCacheHeightUnderRoofLineData(Autodesk.Revit.DB.Element element, ref DrxHeightUnderRoofLineData cacheData, bool bCreateIfNotExist)
+		{
+			DrxPersistencyContext drxPersistencyContext = null;
+			ResultStatus result = ResultStatus.OK;
+			if (element == null)
+			{
+				return ResultStatus.Failed;
+			}
+			// The line cache is looked up by the element itself rather than by its integer id.
+			object obj = mCacheHeightUnderRoofLineData.get(element);
+			if (obj != null)
+			{
+				DrxHeightUnderRoofLineData drxHeightUnderRoofLineData = obj as DrxHeightUnderRoofLineData;
+				cacheData = drxHeightUnderRoofLineData;
+				if (drxHeightUnderRoofLineData == null)
+				{
+					return ResultStatus.Failed;
+				}
+			}
+			else if (bCreateIfNotExist)
+			{
+				cacheData = new DrxHeightUnderRoofLineData();
+				if (cacheData == null)
+				{
+					return ResultStatus.Failed;
+				}
+				using (DrxPersistencyContext drxPersistencyContext2 = new DrxPersistencyContext(PersistencyType.Cached))
+				{
+					drxPersistencyContext = drxPersistencyContext2;
+					drxPersistencyContext.Element = element;
+					result = cacheData.getParameters(drxPersistencyContext);
+					// Lines that are not found or not defined yet are not cached, so a later call
+					// reads them again. Every other result, including failures, is added to the
+					// cache.
+					switch (result)
+					{
+					case ResultStatus.ElementNotFound:
+					case ResultStatus.NotDefinedYet:
+						break;
+					default:
+						mCacheHeightUnderRoofLineData.add(cacheData);
+						break;
+					}
+				}
+			}
+			return result;
+		}
+
+		public DrxFamily HeightUnderRoofFamily
+		{
+			get
+			{
+				return mHeightUnderRoofFamily;
+			}
+		}
+
+		public DrxFamily HeightUnderRoofFamilyACL
+		{
+			get
+			{
+				return mHeightUnderRoofFamilyACL;
+			}
+		}
+
+		private void init()
+		{
+			// If the project resource manager is missing, init leaves hiddenLineStyleName null.
+			DrxResourceManagerProvider projectResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxProject, DrxUtil.getCommonAssembly());
+			if (projectResourceManager == null)
+			{
+				return;
+			}
+			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxAreaCalculationPlugin, DrxUtil.getCommonAssembly());
+			if (resourceManager != null)
+			{
+				// "<Hidden>" is written first, then overwritten by the resource string.
+				hiddenLineStyleName = "<Hidden>";
+				hiddenLineStyleName = resourceManager.getString("RevitTextHiddenLineType");
+			}
+		}
+
+		public void art()
+		{
+		}
+
+		/// <summary>
+		/// The nested try/finally blocks make sure every member is disposed even when an earlier
+		/// Dispose throws. Disposal runs in the reverse order of the field declarations.
+		/// </summary>
+		[HandleProcessCorruptedStateExceptions]
+		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool bDisposing)
+		{
+			if (bDisposing)
+			{
+				try
+				{
+					mHeightUnderRoofFamilyACL.Dispose();
+				}
+				finally
+				{
+					try
+					{
+						mCacheHeightUnderRoofLineData.Dispose();
+					}
+					finally
+					{
+						try
+						{
+							mCacheHeightUnderRoofRepData.Dispose();
+						}
+						finally
+						{
+							try
+							{
+								mHeightUnderRoofLineHandle.Dispose();
+							}
+							finally
+							{
+								mHeightUnderRoofFamily.Dispose();
+							}
+						}
+					}
+				}
+			}
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			// No finalizer is defined here, so this only matters for derived types that declare
+			// one.
+			GC.SuppressFinalize(this);
+		}
+	}
+}

@@ -1,0 +1,755 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics.CodeAnalysis;
+using System.Runtime.ExceptionServices;
+using System.Security;
+using System.Security.Permissions;
+
+// Internal
+using Jalranix.PrilavelEnums;
+using System.Drawing;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Jalranix.PrilavelDataManagers;
+using System.Runtime.InteropServices;
+using Jalranix.PrilavelParameters;
+using Jalranix.PrilavelDrawing;
+using Jalranix.PrilavelUtils;
+using Jalranix.PrilavelGeometry;
+
+namespace Jalranix.PrilavelData
+{
+    /// <summary>
+    /// Class that represents room AEC objects.
+    /// </summary>
+#pragma warning disable 1591
+    [Guid("63A222C1-6821-45f4-A1DD-5FB3762E9FDB")]
+    public class PrilavelRoomData : PrilavelRoomBaseData, PrilavelProperties.PrilavelIDataProperties
+    {
+        // Static members shared by all instances
+        static PrilavelRoomData mDefaultRoomData = null;
+
+        /// <summary>
+        /// All readonly members are owned by this object and released in Dispose; the bitmaps are
+        /// shared by reference and not disposed here.
+        /// </summary>
+        private PrilavelRoomCategoryData mCategoryData;
+        private string mNumber;
+        private readonly PrilavelElementIdArray mRoomGroupIds;
+        private readonly PrilavelRoomReductionData mReductionData;
+        private readonly PrilavelSubRoomDataArray mSubRoomDatas;
+        private readonly PrilavelElementIdArray mSubRoomElements;
+        private readonly PrilavelHeightUnderRoofDataArray mHeightUnderRoofDataArray;
+        private System.Drawing.Bitmap mBitmap;
+        private System.Drawing.Bitmap mBitmapWithReduction;
+        private readonly PrilavelElementId mDissectionGroup;
+        private readonly PrilavelElementMap mOldRoomTagTypes;
+        private readonly PrilavelElementId mRoomTag;
+        private int mnID;
+        private PrilavelEnums.YesNo mUseSelection;
+        private readonly PrilavelElementId mScheduleElementId4FloorArea;
+
+        /// <summary>
+        /// Mirrored property changed.
+        /// </summary>
+        /// <param name="propertyModified">Mirrored property changed.</param>
+        public virtual ResultStatus onPropertyModified(PrilavelProperties.PrilavelPropertyBase propertyModified)
+        {
+            return PrilavelEnums.ResultStatus.ResultStatus_SUCCESS;
+        }
+
+        /// <summary>
+        /// Gets ID of this object in context given.
+        /// </summary>
+        /// <param name="context">Context that ID should be relative to.</param>
+        /// <returns>ID in given context.</returns>
+        public override object getDataId(int context)
+        {
+            return mnID;
+        }
+
+        /// <summary>
+        /// Sets ID of this object in context given.
+        /// </summary>
+        /// <param name="newID">ID that will be set.</param>
+        public void setDataId(int newID)
+        {
+            mnID = newID;
+        }
+
+        /// <summary>
+        /// Read the information to object implementing the PrilavelParameters base class
+        /// </summary>
+        /// <param name="context">Context from which the information should be read</param>
+        /// <returns>The status of the operation</returns>
+        public override ResultStatus getParameters(PrilavelPersistencyContext context)
+        {
+            // Rooms saved with a version below this number stored the proportional reduction as a
+            // fraction instead of a percentage.
+            const int bugVersion = 102;
+            ResultStatus eResult = ResultStatus.ResultStatus_SUCCESS;
+            Autodesk.Revit.DB.Element elem;
+            bool readerror = false;
+            ElementArray subRoomDatas = null;
+            string name;
+
+            Autodesk.Revit.DB.Element element = null;
+
+            RoomTag roomTag = null;
+
+            elem = null;
+
+            subRoomDatas = null;
+            element = null;
+            roomTag = null;
+
+            Parameter param;
+            int version = 0;
+            int removeRoomLineUseSelection = -1;
+
+            eResult = ResultStatus.ResultStatus_SUCCESS;
+            // Sentinel used both for an unread numeric reduction type id and for the final type
+            // check.
+            const int invalidRoomReductionType = -1;
+
+            name = null;
+            readerror = false;
+
+            if (context == null)
+                return ResultStatus.ResultStatus_NULL_INPUT;
+
+            if (context.Type == PersistencyType.PersistencyType_SHARED_PARAMETERS)
+            {
+                removeRoomLineUseSelection = -1;
+                version = 0;
+                int reductionType = 0;
+                elem = context.Element as Autodesk.Revit.DB.Element;
+
+                // The version is read first because the scaling of the proportional reduction
+                // depends on it.
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_VERSION, ref version);
+
+                base.Element = elem;
+                // Sub-room data needs a main area entry before getAt(0) below can give the main
+                // sub-room.
+                mSubRoomDatas.checkMainArea(true);
+
+                param = elem.get_Parameter(BuiltInParameter.ROOM_NUMBER);
+                if (param != null)
+                {
+                    mNumber = param.AsString();
+                }
+
+                // A failed read leaves the previous area value, so data from another room can
+                // remain if this object is reused.
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_FINISHED_AREA_IMPORT, ref mLivingArea);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_UNFINISHED_AREA_IMPORT, ref mUnfinishedArea);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_REAL_AREA_IMPORT, ref mRealArea);
+                // This scaling runs before mReductionData.getParameters reads the import value, so
+                // it scales the value held before the read, and that read overwrites it. Example:
+                // 0.15 becomes 15.
+                if (version < bugVersion)
+                {
+
+                    // old DB used number in [0,1]; the new DB should use percents ([0,100])
+                    mReductionData.ProportionalReduction = mReductionData.ProportionalReduction * 100;
+                }
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_PERIMETER_IMPORT, ref mCircumference);
+                // The accountability is read into reductionType and applied only at the end, after
+                // the sub-rooms are loaded, because the Accountability setter writes to the first
+                // sub-room.
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_ACCOUNTABILITY_IMPORT, ref reductionType);
+
+                mCategoryData.getParameters(context);
+
+                // This overwrites the status of the earlier reads; only an empty type name is
+                // remembered, through readerror.
+                eResult = mReductionData.getParameters(context);
+                if (eResult == ResultStatus.ResultStatus_EMPTY_STRING)
+                {
+                    readerror = true;
+                }
+                PrilavelSubRoomData mainSubroom = null;
+
+                if (mSubRoomDatas.size() > 0)
+                {
+                    mainSubroom = mSubRoomDatas.getAt(0) as PrilavelSubRoomData;
+                }
+                else
+                {
+                    // With no sub-rooms there is nothing to attach the room, tag or dissection
+                    // group to, so this is reported as EMPTY.
+                    eResult = ResultStatus.ResultStatus_EMPTY;
+                }
+
+                if (mainSubroom != null)
+                {
+                    using (subRoomDatas = new ElementArray())
+                    {
+                        element = null;
+                        roomTag = null;
+                        eResult = mainSubroom.getRoomDataParameters(context, subRoomDatas, ref element, ref roomTag, mOldRoomTagTypes, ref removeRoomLineUseSelection, mScheduleElementId, mScheduleElementId4FloorArea, mRoomGroupIds);
+
+                        // The main sub-room falls back to the element being read when loading gave
+                        // it no room.
+                        if (mainSubroom.Room == null)
+                            mainSubroom.Room = elem;
+
+                        // The previous list is cleared first so that element ids from an earlier
+                        // read do not pile up.
+                        mSubRoomElements.clear();
+                        mSubRoomElements.add(subRoomDatas);
+
+                        if (element != null)
+                            mDissectionGroup.setElement(element);
+                        else mDissectionGroup.reset();
+
+                        mRoomTag.setElement(roomTag);
+                    }
+                }
+
+                // parameter read error, reset to default and save new version
+                if (readerror == true)
+                {
+                    // The category name is kept and all other category values are reset to the
+                    // defaults.
+                    name = mCategoryData.Name;
+                    mCategoryData.copyFrom(PrilavelRoomCategoryData.getDefaultData(), -1);
+                    mCategoryData.Name = name;
+
+                    // Keeps the current accountability so the assignment after this block does not
+                    // apply the value just read.
+                    reductionType = Accountability;
+                    mReductionData.ReductionType = RoomReductionType.RoomReductionType_NONE;
+                    eResult = ResultStatus.ResultStatus_EMPTY_STRING;
+                }
+
+                // Runs after sub-room loading; with no sub-rooms this has no effect.
+                Accountability = reductionType;
+            }
+            else if (context.Type == PersistencyType.PersistencyType_SCHEMA)
+            {
+                // nReductionTypeId starts at the sentinel so a numeric id counts only if the
+                // sub-room read supplies one.
+                int nAccountability = 0, nReductionTypeId = invalidRoomReductionType;
+                elem = context.Element as Autodesk.Revit.DB.Element;
+                base.Element = elem;
+                mSubRoomDatas.checkMainArea(true);
+
+                param = elem.get_Parameter(BuiltInParameter.ROOM_NUMBER);
+                if (param != null)
+                {
+                    mNumber = param.AsString();
+                }
+
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_LIVING_AREA, ref mLivingArea);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_UNFINISHED_AREA, ref mUnfinishedArea);
+                // Under the MF_AR standard the real area comes from the calculated parameter
+                // rather than the stored one.
+                PrilavelAreaCalculationOptionsData options = PrilavelAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+                Parameters areaType = Parameters.Parameters_ROOM_REAL_AREA;
+                if (options != null)
+                {
+                    if (options.CurrentStandard == PrilavelEnums.AreaCalculationStandard.AreaCalculationStandard_MF_AR)
+                    {
+                        areaType = Parameters.Parameters_ROOM_REAL_AREA_CALCULATED;
+                    }
+                }
+                PrilavelParametersManager.instance().getParameter(elem, areaType, ref mRealArea);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_PERIMETER, ref mCircumference);
+                // An empty accountability counts as a read error and causes the reset to defaults
+                // below.
+                if (PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_ACCOUNTABILITY, ref nAccountability) ==
+                    ResultStatus.ResultStatus_EMPTY_STRING) readerror = true;
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_REDUCTION_TYPE_PRILAVEL, ref name);
+
+                mCategoryData.getParameters(context);
+
+                eResult = mReductionData.getParameters(context);
+                if (eResult == ResultStatus.ResultStatus_EMPTY_STRING)
+                {
+                    readerror = true;
+                }
+                PrilavelSubRoomData mainSubRoom = null;
+
+                if (mSubRoomDatas.size() > 0)
+                {
+                    mainSubRoom = mSubRoomDatas.getAt(0) as PrilavelSubRoomData;
+                }
+                else
+                {
+                    eResult = ResultStatus.ResultStatus_EMPTY;
+                }
+
+                if (mainSubRoom != null)
+                {
+                    using (subRoomDatas = new ElementArray())
+                    {
+                        element = null;
+                        roomTag = null;
+                        eResult = mainSubRoom.getRoomDataParameters(context, subRoomDatas, ref element, ref roomTag, mOldRoomTagTypes, ref nReductionTypeId, mScheduleElementId, mScheduleElementId4FloorArea, mRoomGroupIds);
+
+                        if (mainSubRoom.Room == null)
+                            mainSubRoom.Room = elem;
+
+                        mSubRoomElements.clear();
+                        mSubRoomElements.add(subRoomDatas); // returns false, if size is 0
+
+                        if (element != null)
+                            mDissectionGroup.setElement(element);
+                        else mDissectionGroup.reset();
+
+                        // Unlike the shared-parameter path, a missing tag keeps the previously set
+                        // tag.
+                        if (roomTag != null)
+                            mRoomTag.setElement(roomTag);
+
+                        // When the name gave no known type, the numeric id from the sub-room read
+                        // is cast straight to the enum.
+                        if (mReductionData.ReductionType == PrilavelEnums.RoomReductionType._ENUM_ERROR_REPRESENTATIVE &&
+                            nReductionTypeId != invalidRoomReductionType)
+                            mReductionData.ReductionType = (RoomReductionType)nReductionTypeId;
+                    }
+                }
+
+                // parameter read error, reset to default and save new version
+                if ((int)mReductionData.ReductionType == invalidRoomReductionType || readerror == true)
+                {
+                    name = mCategoryData.Name;
+                    mCategoryData.copyFrom(PrilavelRoomCategoryData.getDefaultData(), -1);
+                    mCategoryData.Name = name;
+                    nAccountability = Accountability;
+                    mReductionData.ReductionType = RoomReductionType.RoomReductionType_NONE;
+                    eResult = ResultStatus.ResultStatus_EMPTY_STRING;
+                }
+
+                Accountability = nAccountability;
+            }
+
+            return eResult;
+        }
+
+        /// <summary>
+        /// Copy complete structure with deep copy.
+        /// </summary>
+        /// <param name="data">Source data for copying.</param>
+        public override void copyFrom(PrilavelParametersData data)
+        {
+            PrilavelRoomData otherData = data as PrilavelRoomData;
+            if (otherData != null)
+            {
+                // Copying is skipped entirely unless the source is a PrilavelRoomData.
+                base.copyFrom(data);
+
+                mCategoryData.copyFrom(otherData.mCategoryData, -1);
+                mNumber = otherData.mNumber;
+                // The reduction copy is placed before the sub-rooms because copyFrom on the
+                // sub-room array replaces the per-sub-room reduction values.
+                mReductionData.copyFrom(otherData.mReductionData);
+
+                mSubRoomDatas.copyFrom(otherData.mSubRoomDatas, -1);
+
+                // Cleared first so the copy ends up with exactly the source ids instead of both
+                // lists.
+                mSubRoomElements.Clear();
+                mSubRoomElements.add(otherData.mSubRoomElements);
+                mHeightUnderRoofDataArray.copyFrom(otherData.mHeightUnderRoofDataArray);
+
+                // copy the shallow references as well as for the room element itself (it just does copy the reference, not the room data:
+                mBitmap = otherData.mBitmap;
+
+                // this copy performs a shallow copy as well:
+                mScheduleElementId4FloorArea.setElement(otherData.mScheduleElementId4FloorArea.ElementId);
+
+                // Resolves the source group to an element; if it no longer resolves, the target is
+                // reset instead of keeping a stale id.
+                Autodesk.Revit.DB.Element dissectionGroup = otherData.mDissectionGroup.getElement();
+                if (dissectionGroup != null)
+                    mDissectionGroup.setElement(dissectionGroup);
+                else mDissectionGroup.reset();
+
+                mOldRoomTagTypes.op_Assign(otherData.mOldRoomTagTypes);
+
+                // The room tag id is shared by reference, not cloned.
+                mRoomTag.setElement(otherData.mRoomTag);
+
+                mRoomGroupIds.Clear();
+                mRoomGroupIds.add(otherData.mRoomGroupIds);
+            }
+        }
+
+        /// <summary>
+        /// Returns default values for room params
+        /// </summary>
+        /// <returns>Room data copy</returns>
+        public static PrilavelRoomData getDefaultData()
+        {
+            // Created lazily on first use and shared by all callers; changes through the returned
+            // reference affect every later default lookup.
+            if (mDefaultRoomData == null)
+                mDefaultRoomData = new PrilavelRoomData();
+
+            return mDefaultRoomData;
+        }
+
+        /// <summary>
+        /// Sets new room data to data used in operations for setting defaults.
+        /// </summary>
+        /// <param name="data">The new default room data.</param>
+        static public void setDefaultData(PrilavelRoomData data)
+        {
+            mDefaultRoomData = data;
+        }
+
+        /// <summary>
+        /// Copies properties from given object while keeping unique identifiers intact.
+        /// </summary>
+        /// <param name="data">Object containing data to copy.</param>
+        public void copyProperties(PrilavelRoomData data)
+        {
+            // The base part is copied even when data is null; only the room-specific part is
+            // skipped.
+            base.copyFrom(data);
+
+            // Sub-rooms, height-under-roof data, bitmaps, dissection group and tag are not copied
+            // here, so this room keeps its own geometry and identity.
+            if (data != null)
+            {
+                mCategoryData.copyFrom(data.CategoryData, -1);
+                mReductionData.copyFrom(data.ReductionData);
+                mNumber = data.mNumber;
+
+                mOldRoomTagTypes.op_Assign(data.mOldRoomTagTypes);
+
+                // this copy performs a shallow copy:
+                mScheduleElementId4FloorArea.setElement(data.mScheduleElementId4FloorArea.ElementId);
+
+                mRoomGroupIds.Clear();
+                mRoomGroupIds.add(data.mRoomGroupIds);
+            }
+        }
+
+        /// <summary>
+        /// Compute the profile under roof
+        /// </summary>
+        /// <param name="room">The room for which we create the profile</param>
+        /// <param name="profile">The profile under roof (this is the profile measured at the height line)</param>
+        /// <param name="mainSubroomProfile">the main subroom profile at its level</param>
+        /// <param name="dHeightLine">the height in direction of the measure height</param>
+        /// <param name="repType">the representation type</param>
+        /// <param name="heightLines">the height lines of subrooms</param>
+        /// <returns>Completion status of the operation.</returns>
+        public ResultStatus computeHeightUnderRoofData(Room room, PrilavelGeProfile profile, PrilavelGeProfile mainSubroomProfile,
+            double dHeightLine, PrilavelHeightUnderRoofRepData.HeightUnderRoofRepTypes repType, CurveArray heightLines)
+        {
+            if (room == null)
+                return ResultStatus.ResultStatus_NULL_INPUT;
+            if (profile == null)
+                return ResultStatus.ResultStatus_NULL_INPUT;
+            if (mainSubroomProfile == null)
+                return ResultStatus.ResultStatus_NULL_INPUT;
+            if (heightLines == null)
+                return ResultStatus.ResultStatus_NULL_INPUT;
+
+            PrilavelHeightUnderRoofData data = new PrilavelHeightUnderRoofData();
+
+            // The area is taken from the profile before the exterior rings are made non-void.
+            data.Area = profile.Area;
+            data.MeasuredHeight = dHeightLine;
+            data.RepType = repType;
+            data.Profile = profile;
+            // The caller's profile object is changed in place, not a copy.
+            data.Profile.makeAllExteriorRingsNonVoid();
+
+            // The checks below run after the profile was already changed; if they fail, data is
+            // dropped but the profile stays changed.
+            if (mSubRoomDatas.size() == 0)
+                return ResultStatus.ResultStatus_EMPTY;
+
+            PrilavelSubRoomData subRoom = mSubRoomDatas.getAt(0) as PrilavelSubRoomData;
+            // Height-under-roof data is added only when the first sub-room is the main one.
+            if (subRoom == null || subRoom.SubRoomType != SubRoomType.SubRoomType_MAIN)
+                return ResultStatus.ResultStatus_EMPTY;
+
+            data.BottomProfile = mainSubroomProfile;
+            if (data.BottomProfile == null)
+                return ResultStatus.ResultStatus_NULL_INPUT;
+            data.BottomProfile.makeAllExteriorRingsNonVoid();
+
+            data.HeightLines = heightLines;
+
+            // Appends without clearing, so repeated calls gather one entry per call.
+            mHeightUnderRoofDataArray.Add(data);
+
+            return ResultStatus.ResultStatus_SUCCESS;
+        }
+
+        /// <summary>
+        /// Clones this object  (reference counted).
+        /// </summary>
+        /// <returns>The new copy.</returns>
+        public PrilavelRoomData clone()
+        {
+            PrilavelRoomData data = new PrilavelRoomData();
+
+            // copyFrom copies the bitmap, tag and schedule id by reference, so the clone shares
+            // them with this object.
+            data.copyFrom(this);
+
+            return data;
+        }
+
+        /// <summary>
+        /// Resets the profiles.
+        /// </summary>
+        public override void reset()
+        {
+            base.reset();
+
+            int index = 0;
+            PrilavelSubRoomData subroom;
+            int n = mSubRoomDatas.size();
+            // Each sub-room is reset on its own; entries that are not PrilavelSubRoomData are
+            // skipped.
+            for (; index < n; index++)
+            {
+                subroom = mSubRoomDatas.getAt(index) as PrilavelSubRoomData;
+
+                if (subroom != null)
+                    subroom.reset();
+            }
+        }
+
+        /// <summary>
+        /// Creates new profile(s).
+        /// </summary>
+        public ResultStatus createProfilesWithFixedReduction()
+        {
+            // NONE and proportional reduction leave the profiles unchanged and still return
+            // success.
+            if (mReductionData.ReductionType == PrilavelEnums.RoomReductionType.RoomReductionType_FIXED_GLOBAL ||
+                mReductionData.ReductionType == PrilavelEnums.RoomReductionType.RoomReductionType_FIXED_BY_SUBAREAS)
+            {
+                PrilavelSubRoomData subRoom;
+                List<double> byEdgesReduction = new List<double>();
+
+                for (int i = 0; i < mSubRoomDatas.size(); ++i)
+                {
+                    subRoom = mSubRoomDatas.getAt(i) as PrilavelSubRoomData;
+
+                    if (subRoom != null)
+                    {
+                        // Per-edge values are used only in by-sub-areas mode; in global mode the
+                        // global value applies to every sub-room, even one marked by edges.
+                        if (PrilavelEnums.RoomReductionType.RoomReductionType_FIXED_GLOBAL != mReductionData.ReductionType
+                            && subRoom.IsReductionByEdges)
+                        {
+                            // Reduction by edges
+                            byEdgesReduction.Clear();
+                            // Copied into a local list so that flipping the sign does not change
+                            // the values stored on the sub-room.
+                            byEdgesReduction.AddRange(subRoom.ByEdgesReduction);
+
+                            // A negative sign flips every edge value. Example: 0.015 becomes
+                            // -0.015.
+                            if (subRoom.SignPositive == PrilavelEnums.YesNo.YesNo_No)
+                            {
+                                for (int j = 0; j < byEdgesReduction.Count; ++j)
+                                    byEdgesReduction[j] = byEdgesReduction[j] * -1;
+                            }
+
+                            subRoom.createProfileWithByEdgesReduction(byEdgesReduction);
+                        }
+                        else
+                        {
+                            // Fixed reduction
+                            double dReduction;
+                            if (PrilavelEnums.RoomReductionType.RoomReductionType_FIXED_GLOBAL == mReductionData.ReductionType)
+                                dReduction = mReductionData.FixedReductionGlobal;
+                            else dReduction = subRoom.FixedReduction;
+
+                            // Example: a global reduction of 0.015 on a sub-room with the negative
+                            // sign gives -0.015.
+                            if (subRoom.SignPositive == PrilavelEnums.YesNo.YesNo_No)
+                                dReduction = dReduction * -1.0;
+
+                            subRoom.createProfileWithFixedReduction(dReduction);
+                        }
+                    }
+                }
+            }
+
+            return PrilavelEnums.ResultStatus.ResultStatus_SUCCESS;
+        }
+
+        /// <summary>
+        /// Returns true if proeprty is read only. 
+        /// </summary>
+        /// <param name="prop">Property item.</param>
+        /// <returns>Always true.</returns>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public virtual bool getPropertyReadOnly(int prop)
+        {
+            // Every property of a room is shown as read-only.
+            return true;
+        }
+
+        /// <summary>
+        /// Releases the owned element ids, maps and arrays.
+        /// </summary>
+        /// <param name="disposing">True when called from Dispose.</param>
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            // Base disposal happens first; finally releases the owned members even if the base
+            // throws.
+            if (disposing)
+            {
+                try
+                {
+                    base.Dispose(true);
+                }
+                finally
+                {
+                    mScheduleElementId4FloorArea.Dispose();
+                    mRoomTag.Dispose();
+                    mOldRoomTagTypes.Dispose();
+                    mDissectionGroup.Dispose();
+                    mHeightUnderRoofDataArray.Dispose();
+                    mSubRoomElements.Dispose();
+                    mSubRoomDatas.Dispose();
+                    mReductionData.Dispose();
+                    mRoomGroupIds.Dispose();
+                }
+            }
+            else
+                base.Dispose(false);
+        }
+
+        #region Properties
+        public PrilavelRoomCategoryData CategoryData
+        {
+            get { return mCategoryData; }
+            set
+            {
+                // The value is copied into the owned category, not stored as a reference; the
+                // category's accountability is then passed to the first sub-room.
+                mCategoryData.copyFrom(value, -1);
+                Accountability = mCategoryData.Accountability;
+            }
+        }
+
+        /// <summary>
+        /// Gets or sets the accountability value of the first subroom.
+        /// </summary>
+        /// <remarks>
+        /// Gets subroom accountability value as int or 100 if subroom doesn't exist. Sets subroom accountability to a given value if subroom exists.
+        /// </remarks>
+        /// <returns>
+        /// Gets subroom's accountability value as int.
+        /// </returns>
+        /// <param name="value">
+        /// Determines subroom's accountability value. Can be RoomType_NOT_ACCOUNTABLE, RoomType_PROPORTIONAL_REDUCTION, RoomType_FIXED_REDUCTION.
+        /// </param>
+        public int Accountability
+        {
+            set
+            {
+                // With no sub-rooms the value is dropped without notice.
+                if (mSubRoomDatas.size() > 0)
+                {
+                    PrilavelSubRoomData tmp = mSubRoomDatas.getAt(0) as PrilavelSubRoomData;
+                    if (tmp != null)
+                    {
+                        tmp.Accountability = value;
+                    }
+                }
+            }
+            get
+            {
+                if (mSubRoomDatas.size() > 0)
+                {
+                    PrilavelSubRoomData tmp = mSubRoomDatas.getAt(0) as PrilavelSubRoomData;
+                    if (tmp != null)
+                    {
+                        return tmp.Accountability;
+                    }
+                }
+                // Defaults to 100 when there is no first sub-room of the right type.
+                return 100;
+            }
+        }
+        public string Number
+        {
+            get { return mNumber; }
+            set { mNumber = value; }
+        }
+        public System.Drawing.Bitmap Bitmap
+        {
+            get { return mBitmap; }
+            set { mBitmap = value; }
+        }
+        public System.Drawing.Bitmap BitmapWithReduction
+        {
+            get { return mBitmapWithReduction; }
+            set { mBitmapWithReduction = value; }
+        }
+
+        public PrilavelElementId DissectionGroup
+        {
+            get { return mDissectionGroup; }
+        }
+
+        public RoomTag RoomTag
+        {
+            // Each read resolves the stored id again, so a deleted tag comes back as whatever
+            // getElementRoomTag returns for it.
+            get { return mRoomTag.getElementRoomTag(); }
+            set { mRoomTag.setElement(value); }
+        }
+
+        public PrilavelElementIdArray SubRoomElements
+        {
+            get { return mSubRoomElements; }
+        }
+
+        public PrilavelElementId ScheduleElementId4FloorArea
+        {
+            get { return mScheduleElementId4FloorArea; }
+        }
+
+        public PrilavelEnums.YesNo UseSelection
+        {
+            get { return mUseSelection; }
+            set { mUseSelection = value; }
+        }
+
+        public PrilavelSubRoomDataArray SubRoomDatas
+        {
+            get { return mSubRoomDatas; }
+        }
+
+        public PrilavelHeightUnderRoofDataArray HeightUnderRoofDataArray
+        {
+            get { return mHeightUnderRoofDataArray; }
+        }
+
+        public PrilavelRoomReductionData ReductionData
+        {
+            get { return mReductionData; }
+        }
+
+        public PrilavelElementMap OldRoomTagTypes
+        {
+            get { return mOldRoomTagTypes; }
+        }
+
+        public PrilavelElementIdArray RoomGroupIds
+        {
+            get { return mRoomGroupIds; }
+        }
+
+        #endregion Properties
+    }
+#pragma warning restore 1591
+}

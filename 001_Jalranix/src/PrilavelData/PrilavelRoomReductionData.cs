@@ -1,0 +1,320 @@
+namespace Jalranix.PrilavelData
+{
+    using System;
+    using System.Collections.Generic;
+
+    // Internal
+    using PrilavelEnums;
+    using PrilavelDataManagers;
+    using PrilavelParameters;
+    using PrilavelUtils;
+    using Autodesk.Revit.DB;
+
+    /// <summary>
+    /// Room's specific data (parameters)
+    /// </summary>
+    public class PrilavelRoomReductionData : PrilavelParametersData
+    {
+        /// <summary>
+        /// Stored as read from or written to the room; the unit of the proportional value depends
+        /// on the data version the room was saved with, so callers must not assume a range here.
+        /// </summary>
+        double mdProportionalReduction;
+        double mdFixedReductionGlobal;
+        RoomReductionType mReductionType;
+
+        #region Construction/Destruction
+
+        /// <summary>
+        /// Constructor.
+        /// </summary>
+        public PrilavelRoomReductionData()
+        {
+            // Stays false if a field initialiser throws, so the finally block disposes the base
+            // part before the exception leaves the constructor.
+            bool bDisposeOnException = false;
+            try
+            {
+                mdProportionalReduction = 0.0;
+                mdFixedReductionGlobal = 0.0;
+                mReductionType = RoomReductionType.RoomReductionType_NONE;
+                
+                // Set as the last statement so that only a fully built object escapes the disposal
+                // in finally.
+                bDisposeOnException = true;
+            }
+            finally
+            {
+                if (bDisposeOnException == false)
+                    Dispose(true);
+            }
+        }
+
+
+        #endregion Construction/Destruction
+
+
+        #region Overridable
+
+        /// <summary>
+        /// Gets the parameters of a room.
+        /// </summary>
+        /// <param name="context">This object contains the information required for getting the parameters.</param>
+        /// <returns>Completion status of the operation.</returns>
+        public override ResultStatus getParameters(PrilavelPersistencyContext context)
+        {
+            // Stays success when the context type is neither schema nor shared parameters; in that
+            // case nothing is read and the fields keep their values.
+            ResultStatus result = ResultStatus.ResultStatus_SUCCESS;
+            string name = null;
+            string nameImport = null;
+            if (context == null)
+                return ResultStatus.ResultStatus_NULL_INPUT;
+
+            if (context.Type == PersistencyType.PersistencyType_SCHEMA)
+            {
+                name = null;
+                Element room = context.Element;
+                if (room == null)
+                    return ResultStatus.ResultStatus_NULL_INPUT;
+
+                // The base element is set before reading so that later writes on this data go to
+                // the same room.
+                base.Element = room;
+                // The return status of the two numeric reads is ignored; a missing value leaves
+                // the current field unchanged, and only the type read decides the result.
+                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_PROPORTIONAL_REDUCTION, ref mdProportionalReduction);
+                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_FIXED_REDUCTION_GLOBAL, ref mdFixedReductionGlobal);
+                result = PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_REDUCTION_TYPE, ref name);
+                // An empty or null type name is reported as EMPTY_STRING so the caller can treat
+                // the room as unreadable and reset it to defaults.
+                if (string.IsNullOrEmpty(name) == false)
+                    mReductionType = getReductionTypeFromName(name);
+                else
+                {
+                    mReductionType = RoomReductionType.RoomReductionType_NONE;
+                    result = ResultStatus.ResultStatus_EMPTY_STRING;
+                }
+            }
+            else if (context.Type == PersistencyType.PersistencyType_SHARED_PARAMETERS)
+            {
+                nameImport = null;
+                Element room = context.Element as Element;
+                if (room == null)
+                    return ResultStatus.ResultStatus_NULL_INPUT;
+
+                base.Element = room;
+                // Shared-parameter imports use their own parameter set and the import name lookup,
+                // which also accepts fixed English and German labels.
+                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_PROPORTIONAL_REDUCTION_IMPORT, ref mdProportionalReduction);
+                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_FIXED_REDUCTION_GLOBAL_IMPORT, ref mdFixedReductionGlobal);
+                result = PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_REDUCTION_TYPE_IMPORT, ref nameImport);
+                if (string.IsNullOrEmpty(nameImport) == false)
+                    mReductionType = getReductionTypeFromNameImport(nameImport);
+                else
+                {
+                    mReductionType = RoomReductionType.RoomReductionType_NONE;
+                    result = ResultStatus.ResultStatus_EMPTY_STRING;
+                }
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Sets the parameters of a room.
+        /// </summary>
+        /// <param name="context">This object contains the information required for setting the parameters.</param>
+        /// <returns>Completion status of the operation.</returns>
+        public override ResultStatus setParameters(PrilavelPersistencyContext context)
+        {
+            // Only the schema context is written; for any other context this returns success
+            // without touching the room.
+            ResultStatus result = ResultStatus.ResultStatus_SUCCESS;
+            string name;
+
+            if (context == null)
+                return ResultStatus.ResultStatus_NULL_INPUT;
+
+            if (context.Type == PersistencyType.PersistencyType_SCHEMA)
+            {
+                Element room = context.Element;
+                if (room == null)
+                    return ResultStatus.ResultStatus_NULL_INPUT;
+
+                PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_PROPORTIONAL_REDUCTION, mdProportionalReduction);
+                PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_FIXED_REDUCTION_GLOBAL, mdFixedReductionGlobal);
+                // The type is stored as a localised name in the current UI culture, so reading it
+                // back has to search every culture.
+                name = getReductionNameFromType(mReductionType);
+                // A null name means no resource manager or an unmapped type; the type parameter is
+                // then left unwritten and OUT_OF_INDEX is returned.
+                if (name != null)
+                    result = PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_REDUCTION_TYPE, name);
+                else
+                    result = ResultStatus.ResultStatus_OUT_OF_INDEX;
+            }
+
+            return result;
+        }
+
+        /// <summary>
+        /// Copy method of the class.
+        /// </summary>
+        /// <param name="data">Data to be copied from.</param>
+        public virtual void copyFrom(PrilavelParametersData data)
+        {
+            // The base part is copied even when the source is of another type; the reduction
+            // fields are copied only from a PrilavelRoomReductionData.
+            PrilavelRoomReductionData roomReductionData = data as PrilavelRoomReductionData;
+            base.copyFrom(data, -1);  // to make sure that anybody calls overrided method, but the corectly initialized data are copied
+            if (roomReductionData != null)
+            {
+                mdProportionalReduction = roomReductionData.mdProportionalReduction;
+                mdFixedReductionGlobal = roomReductionData.mdFixedReductionGlobal;
+                mReductionType = roomReductionData.mReductionType;
+            }
+        }
+
+        #endregion Overridable
+
+        #region Static methods
+
+        /// <summary>
+        ///  Gets the reduction type according the localized name given.
+        /// </summary>
+        /// <param name="name">The localized name of the reduction type.</param>
+        /// <returns>The reduction type.</returns>
+        public static RoomReductionType getReductionTypeFromName(string name)
+        {
+            Culture culture = Culture.Culture_ENGLISH;
+            PrilavelResourceManager resManager;
+
+            List<Culture> cultures = new List<Culture>();
+            // The UI culture goes first because it matches in most cases and ends the search
+            // early.
+            Culture uiCulture = PrilavelLocalisation.getUiCulture();
+
+            cultures.Add(uiCulture);
+
+            // Find localisation for given name. Itterate over all cultures (including the UI-culture, which
+            //  in most cases will be the right one. However, there can be cultures where names are not syntactically acceptable, so we have
+            //  to check all cultures.)
+            for (culture = Culture.Culture_ENGLISH; culture <= Culture.Culture_CHINESE_SIMPLIFIED; ++culture)
+            {
+                if (culture != uiCulture)
+                    cultures.Add(culture);
+            }
+
+            for (int i = 0; i < cultures.Count; i++)
+            {
+                culture = cultures[i];
+                resManager = PrilavelResourceManagerProvider.getResourceManager(Modules.Module_ROOMS, culture);
+                // A culture without room resources is skipped instead of ending the search.
+                if (resManager == null)
+                    continue;
+
+                if (name == resManager.getString("StrRoomReductionTypeNone"))
+                    return RoomReductionType.RoomReductionType_NONE;
+                if (name == resManager.getString("StrRoomReductionTypeProportional"))
+                    return RoomReductionType.RoomReductionType_PROPORTIONAL;
+                if (name == resManager.getString("StrRoomReductionTypeFixedGlobal"))
+                    return RoomReductionType.RoomReductionType_FIXED_GLOBAL;
+                if (name == resManager.getString("StrRoomReductionTypeFixedBySubareas"))
+                    return RoomReductionType.RoomReductionType_FIXED_BY_SUBAREAS;
+            }
+
+            // No culture matched; callers check for this value to tell an unknown name from NONE.
+            return RoomReductionType._ENUM_ERROR_REPRESENTATIVE;
+        }
+
+        /// <summary>
+        ///  Gets the reduction type according the localized name given.
+        /// </summary>
+        /// <param name="name">The localized name of the reduction type.</param>
+        /// <returns>The reduction type.</returns>
+        public static RoomReductionType getReductionTypeFromNameImport(string name)
+        {
+            // Localised names are tried first; the fixed literals below only catch labels that are
+            // not in the resources.
+            RoomReductionType eType = getReductionTypeFromName(name);
+            if (eType != RoomReductionType._ENUM_ERROR_REPRESENTATIVE)
+                return eType;
+
+            // Each type accepts one English and one German label, compared with exact case.
+            if (name == "No reduction" || name == "kein Putzabzug")
+                return RoomReductionType.RoomReductionType_NONE;
+            else if (name == "Proportional" || name == "Putzabzug in Prozent")
+                return RoomReductionType.RoomReductionType_PROPORTIONAL;
+            else if (name == "Fixed Global" || name == "Putzabzug Fertigmaß global")
+                return RoomReductionType.RoomReductionType_FIXED_GLOBAL;
+            else if (name == "Fixed By Subareas" || name == "Putzabzug Fertigmaß nach Teilflächen")
+                return RoomReductionType.RoomReductionType_FIXED_BY_SUBAREAS;
+
+            return RoomReductionType._ENUM_ERROR_REPRESENTATIVE;
+        }
+
+        /// <summary>
+        ///  Gets the localized name according the reduction type given.
+        /// </summary>
+        /// <param name="type">The reduction type.</param>
+        /// <returns>The localized name of the reduction type.</returns>
+        public static string getReductionNameFromType(RoomReductionType type)
+        {
+            // Uses the current UI culture only, so the name written depends on the language active
+            // at save time.
+            PrilavelResourceManager resManager = PrilavelResourceManagerProvider.getResourceManager(Modules.Module_ROOMS);
+            if (resManager == null)
+                return null;
+
+            switch (type)
+            {
+                case RoomReductionType.RoomReductionType_NONE:
+                    return resManager.getString("StrRoomReductionTypeNone");
+                case RoomReductionType.RoomReductionType_PROPORTIONAL:
+                    return resManager.getString("StrRoomReductionTypeProportional");
+                case RoomReductionType.RoomReductionType_FIXED_GLOBAL:
+                    return resManager.getString("StrRoomReductionTypeFixedGlobal");
+                case RoomReductionType.RoomReductionType_FIXED_BY_SUBAREAS:
+                    return resManager.getString("StrRoomReductionTypeFixedBySubareas");
+                // _ENUM_ERROR_REPRESENTATIVE and any other value have no name and give null.
+                default:
+                    return null;
+            }
+        }
+        
+
+        #endregion Static methods
+
+        #region Public methods
+
+        /// <summary>
+        /// Gets or sets the proportional reduction.
+        /// </summary>
+        public double ProportionalReduction
+        {
+            get { return mdProportionalReduction; }
+            set { mdProportionalReduction = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the fixed reduction - global.
+        /// </summary>
+        public double FixedReductionGlobal
+        {
+            get { return mdFixedReductionGlobal; }
+            set { mdFixedReductionGlobal = value; }
+        }
+
+        /// <summary>
+        /// Gets or sets the reduction type.
+        /// </summary>
+        public RoomReductionType ReductionType
+        {
+            get { return mReductionType; }
+            set { mReductionType = value; }
+        }
+
+        #endregion Public methods
+    }
+}

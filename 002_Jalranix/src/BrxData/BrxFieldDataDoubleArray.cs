@@ -1,0 +1,51 @@
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUtils;
+
+namespace Jalranix.BrxData
+{
+	/// <summary>
+	/// Holds a list of numbers. It starts as null, not empty, so callers must check before use.
+	/// </summary>
+	internal class BrxFieldDataDoubleArray : BrxFieldData
+	{
+		protected BrxDoubleArray mValue;
+
+		public BrxFieldDataDoubleArray()
+		{
+			bool callBase = false;
+			try
+			{
+				mValue = null;
+				callBase = true;
+			}
+			finally
+			{
+				// Releases base resources if construction fails before finishing.
+				if (!callBase)
+				{
+					base.Dispose(true);
+				}
+			}
+		}
+
+		public BrxDoubleArray Value
+		{
+			get
+			{
+				return mValue;
+			}
+			set
+			{
+				mValue = value;
+			}
+		}
+
+		[HandleProcessCorruptedStateExceptions]
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		{
+			base.Dispose(disposing);
+		}
+	}
+}

@@ -1,0 +1,323 @@
+using System;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using Jalranix;
+using Jalranix.BrxData;
+using Jalranix.BrxData.BrxProperties;
+using Jalranix.BrxEnums;
+using Jalranix.BrxParameters;
+using Jalranix.BrxUtils;
+
+namespace Jalranix.BrxData
+{
+	/// <summary>
+	/// Field definition for a list-of-doubles field; creates, copies and persists
+	/// BrxFieldDataDoubleArray values held in a BrxQuantityData field array.
+	/// </summary>
+	public class BrxFieldDefinitionDataDoubleArray : BrxFieldDefinitionData
+	{
+		public enum EFormatType
+		{
+			kDoubleArray
+		}
+
+		private string msDefaultValue;
+
+		private EFormatType mUiFormatType;
+
+		private bool mbSorted;
+
+		public string DefaultValue
+		{
+			get
+			{
+				return msDefaultValue;
+			}
+			set
+			{
+				msDefaultValue = value;
+			}
+		}
+
+		public EFormatType UiFormatType
+		{
+			get
+			{
+				return mUiFormatType;
+			}
+			set
+			{
+				mUiFormatType = value;
+			}
+		}
+
+		public bool Sorted
+		{
+			[return: MarshalAs(UnmanagedType.U1)]
+			get
+			{
+				return mbSorted;
+			}
+			[param: MarshalAs(UnmanagedType.U1)]
+			set
+			{
+				mbSorted = value;
+			}
+		}
+
+		public BrxFieldDefinitionDataDoubleArray()
+		{
+			// If any initialisation step throws, the flag stays false and the base object is
+			// disposed so a half-built instance is not left holding resources.
+			bool flag = false;
+			try
+			{
+				mFieldType = FieldTypes.kFieldDoubleArray;
+				mUiFormatType = EFormatType.kDoubleArray;
+				msDefaultValue = "";
+				mbSorted = false;
+				flag = true;
+			}
+			finally
+			{
+				if (!flag)
+				{
+					base.Dispose(true);
+				}
+			}
+		}
+
+		public override ResultStatus createProperties(BrxPropertiesContext context)
+		{
+			BrxPropertyBase brxPropertyBase = null;
+			// Fields that are not UI editable get no property and still report Success.
+			if (!mbUiEditable)
+			{
+				return ResultStatus.Success;
+			}
+			if (context == null)
+			{
+				return ResultStatus.InvalidContext;
+			}
+			BrxPropertyArrayArray properties = context.Properties;
+			if (properties == null)
+			{
+				return ResultStatus.InvalidContext;
+			}
+			BrxPropertyArray ppProperty = null;
+			BrxFieldDefinitionGroupData mUiGroupData = this.mUiGroupData;
+			if (mUiGroupData == null)
+			{
+				return ResultStatus.InvalidContext;
+			}
+			// Properties are grouped by the UI group name; the group array is created on first use
+			// with the group's index.
+			properties.getPropertyArray(ref ppProperty, mUiGroupData.Name.StringValue);
+			if (ppProperty == null)
+			{
+				properties.createPropertyArray(ref ppProperty, mUiGroupData.Name.StringValue, mUiGroupData.Index);
+				if (ppProperty == null)
+				{
+					return ResultStatus.InvalidContext;
+				}
+			}
+			if (mUiFormatType == EFormatType.kDoubleArray)
+			{
+				// The list is edited as a single text property; no other format type produces a
+				// property, leading to InvalidContext.
+				brxPropertyBase = BrxPropertyString.createProperty(mName.StringValue, ppProperty, mnUiIndex, mbUiMultiEdit);
+			}
+			if (brxPropertyBase == null)
+			{
+				return ResultStatus.InvalidContext;
+			}
+			brxPropertyBase.DataField = mDataField;
+			int i = 0;
+			// Only entries that are BrxDataValidation are copied onto the property; other items
+			// are skipped.
+			for (int count = mUiValidationArray.Items.Count; i < count; i++)
+			{
+				BrxDataValidation brxDataValidation = mUiValidationArray.Items[i] as BrxDataValidation;
+				if (brxDataValidation != null)
+				{
+					brxPropertyBase.ValidationArray.add(brxDataValidation);
+				}
+			}
+			brxPropertyBase.CanBeHidden = mbUIColumnCanBeHidden;
+			brxPropertyBase.VisibleByDefault = mbUIVisibleByDefault;
+			return ResultStatus.Success;
+		}
+
+		public override ResultStatus getParameters(BrxPersistencyContext context)
+		{
+			ResultStatus result = ResultStatus.Success;
+			if (context == null)
+			{
+				return ResultStatus.InvalidContext;
+			}
+			// The XML tree type only checks that a parser exists and reads nothing, returning
+			// Success.
+			if (context.Type == PersistencyType.kXMLTree)
+			{
+				if (context.XMLParser == null)
+				{
+					return ResultStatus.InvalidContext;
+				}
+			}
+			else if (context.Type == PersistencyType.kBuffer)
+			{
+				BrxParameterBufferData bufferData = context.BufferData;
+				bool flag = true;
+				BrxQuantityData brxQuantityData = (BrxQuantityData)context.AdditionalData;
+				if (brxQuantityData == null)
+				{
+					BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDoubleArray::getParameters, context additional data must be BrxQuantityData!");
+					return ResultStatus.DataError;
+				}
+				if (bufferData == null)
+				{
+					return ResultStatus.InvalidContext;
+				}
+				// mnDataIndex must point at this field's slot in FieldArray; an exact type match
+				// is required, so subclasses of BrxFieldDataDoubleArray are rejected as DataError.
+				BrxFieldData brxFieldData = brxQuantityData.FieldArray[mnDataIndex];
+				if (brxFieldData != null && brxFieldData.GetType() == typeof(BrxFieldDataDoubleArray))
+				{
+					BrxFieldDataDoubleArray brxFieldDataDoubleArray = (BrxFieldDataDoubleArray)brxQuantityData.FieldArray[mnDataIndex];
+					if (brxFieldDataDoubleArray == null)
+					{
+						return ResultStatus.InvalidContext;
+					}
+					// Reads the presence flag written by setParameters; when it is false the
+					// stored value and ValueNotSet are left untouched.
+					result = bufferData.getParameter(ref flag);
+					if (flag)
+					{
+						BrxDoubleArray brxDoubleArray = new BrxDoubleArray();
+						if (brxDoubleArray == null)
+						{
+							return ResultStatus.InvalidContext;
+						}
+						// A fresh BrxDoubleArray is filled from the buffer even when the field was
+						// created sorted, so a loaded value replaces a BrxDoubleSortedArray with a
+						// plain array.
+						result = ((BrxBufferData)bufferData).getParameter(brxDoubleArray);
+						brxFieldDataDoubleArray.Value = brxDoubleArray;
+						// Clearing ValueNotSet marks the field as loaded; this happens only when
+						// the flag said values follow.
+						brxFieldDataDoubleArray.ValueNotSet = false;
+					}
+				}
+				else
+				{
+					BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDoubleArray::getParameters, invalid field data type!");
+					result = ResultStatus.DataError;
+				}
+			}
+			return result;
+		}
+
+		public override ResultStatus setParameters(BrxPersistencyContext context)
+		{
+			ResultStatus result = ResultStatus.Success;
+			if (context == null)
+			{
+				return ResultStatus.InvalidContext;
+			}
+			// Only the buffer format writes anything; the XML tree type and any other type return
+			// Success without output.
+			if (context.Type != PersistencyType.kXMLTree && context.Type == PersistencyType.kBuffer)
+			{
+				BrxParameterBufferData bufferData = context.BufferData;
+				BrxQuantityData brxQuantityData = (BrxQuantityData)context.AdditionalData;
+				if (brxQuantityData == null)
+				{
+					BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDoubleArray::setParameters, context additional data must be BrxQuantityData!");
+					return ResultStatus.DataError;
+				}
+				if (bufferData == null)
+				{
+					return ResultStatus.InvalidContext;
+				}
+				BrxFieldData brxFieldData = brxQuantityData.FieldArray[mnDataIndex];
+				if (brxFieldData != null && brxFieldData.GetType() == typeof(BrxFieldDataDoubleArray))
+				{
+					BrxFieldDataDoubleArray brxFieldDataDoubleArray = (BrxFieldDataDoubleArray)brxQuantityData.FieldArray[mnDataIndex];
+					if (brxFieldDataDoubleArray == null)
+					{
+						return ResultStatus.InvalidContext;
+					}
+					((BrxBufferData)bufferData).addParameter((short)mDataField);
+					// A presence flag is written before the values so a reader can tell a null
+					// list from an empty one; getParameters reads the same flag first.
+					bool flag = (object)brxFieldDataDoubleArray.Value != null;
+					result = ((BrxBufferData)bufferData).addParameter(flag);
+					if (flag)
+					{
+						result = ((BrxBufferData)bufferData).addParameter(brxFieldDataDoubleArray.Value);
+					}
+				}
+				else
+				{
+					BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDoubleArray::setParameters, invalid field data type!");
+					result = ResultStatus.DataError;
+				}
+			}
+			return result;
+		}
+
+		public override BrxFieldData createFieldData()
+		{
+			BrxFieldDataDoubleArray brxFieldDataDoubleArray = new BrxFieldDataDoubleArray();
+			if (brxFieldDataDoubleArray == null)
+			{
+				return null;
+			}
+			// The Sorted option picks the array class at creation time; later changes to Sorted do
+			// not affect data already created.
+			if (mbSorted)
+			{
+				brxFieldDataDoubleArray.Value = new BrxDoubleSortedArray();
+			}
+			else
+			{
+				brxFieldDataDoubleArray.Value = new BrxDoubleArray();
+			}
+			if (brxFieldDataDoubleArray.Value == null)
+			{
+				return brxFieldDataDoubleArray;
+			}
+			return brxFieldDataDoubleArray;
+		}
+
+		public override void copyFieldData(BrxFieldData fieldDataTo, BrxFieldData fieldDataFrom, int context)
+		{
+			BrxFieldDataDoubleArray brxFieldDataDoubleArray = fieldDataTo as BrxFieldDataDoubleArray;
+			BrxFieldDataDoubleArray brxFieldDataDoubleArray2 = fieldDataFrom as BrxFieldDataDoubleArray;
+			if (brxFieldDataDoubleArray != null && brxFieldDataDoubleArray2 != null)
+			{
+				// Assigns the same array reference, so the source and target share one array and
+				// edits through either are seen by both.
+				brxFieldDataDoubleArray.Value = brxFieldDataDoubleArray2.Value;
+				brxFieldDataDoubleArray.ValueNotSet = brxFieldDataDoubleArray2.ValueNotSet;
+			}
+		}
+
+		[HandleProcessCorruptedStateExceptions]
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+		{
+			if (A_0)
+			{
+				try
+				{
+				}
+				finally
+				{
+					base.Dispose(true);
+				}
+				return;
+			}
+			base.Dispose(false);
+		}
+	}
+}

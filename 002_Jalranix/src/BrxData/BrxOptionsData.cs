@@ -1,0 +1,483 @@
+#region Namespaces
+using System;
+using System.Runtime.ExceptionServices;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUtils;
+using Jalranix.BrxUtils.Reflection;
+
+using Jalranix.BrxParameters;
+using Jalranix.BrxData.BrxParametersData;
+using Jalranix.BrxData.BrxProperties;
+
+using Jalranix.BrxDataManagers;
+
+using Jalranix.BrxApplication;
+using Jalranix.BrxUi;
+#endregion
+
+namespace Jalranix.BrxData
+{
+	/// <summary>
+	/// <para>BrxOptionsData class.</para>
+	/// </summary>
+	public partial class BrxOptionsData : BrxIPersistency, BrxIDataProperties, BrxIRegisterData, IDisposable
+    {
+        #region enums
+        /// <summary>
+        /// kSize follows the last real state and counts the states.
+        /// </summary>
+        public enum EXMLStatus
+        {
+            kInitial,
+            kWorkingFamilies,
+            kSize
+        }
+        #endregion
+
+        #region Public methods
+        /// <summary>
+        /// Only context -1 with the standard-enum data model compares anything, by standard type.
+        /// It accepts another options object or a boxed int. Every other case returns -1, so
+        /// nothing compares equal there.
+        /// </summary>
+        public virtual int CompareTo(Object obj, int context)
+        {
+            if (obj == null)
+            {
+                return 1;
+            }
+            if (context == -1)
+            {
+                BrxOptionsData optionsData = obj as BrxOptionsData;
+                if (mDataModel == InternationalizationDataModel.kStandardEnum)
+                {
+                    if (mStandardData != null)
+                    {
+                        if (optionsData != null && optionsData.mStandardData != null)
+                        {
+                            return mStandardData.Type.CompareTo(optionsData.mStandardData.Type);
+                        }
+                        else if (obj.GetType() == typeof(int))
+                        {
+                            return mStandardData.Type.CompareTo((int)obj);
+                        }
+                    }
+                }
+            }
+            return -1;
+        }
+
+        public virtual int CompareTo(Object obj)
+        {
+            return this.CompareTo(obj, -1);
+        }
+
+        /// <summary>
+        /// The base returns null, so setWorkingFamiliesDefaultFamily skips its reload path unless a
+        /// subclass overrides this.
+        /// </summary>
+        public virtual Object createNew(NewDataType newDataType)
+        {
+            return null;
+        }
+
+        public virtual void copyFrom(Object obj, int context)
+        {
+            BrxOptionsData optionsData = obj as BrxOptionsData;
+            if (optionsData != null)
+            {
+                if (mDataModel == InternationalizationDataModel.kStandardEnum)
+                {
+                    if (mStandardData != null)
+                    {
+                        mStandardData.copyFrom(obj, context);
+                    }
+                }
+            }
+        }
+
+        public virtual ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
+        {
+            if (mQuantityData != null)
+            {
+                return mQuantityData.onPropertyModified(propertyModified, context);
+            }
+            return ResultStatus.kSucceeded;
+        }
+        public virtual ResultStatus highlight(Object obj)
+        {
+            return ResultStatus.kOperationIsNotSupported;
+        }
+
+        public virtual void registerData(BrxRegisterContextData registerContextData)
+        {
+        }
+
+        public BrxParameterDefinitionShared getParameterDefinition()
+        {
+            BrxParameterDefinition definition = null;
+            BrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(this.mParameter, ref definition);
+            BrxParameterDefinitionShared parameterDefinition = definition as BrxParameterDefinitionShared;
+            if (parameterDefinition == null)
+            {
+                return null;
+            }
+            return parameterDefinition;
+        }
+
+        public virtual void reset()
+        {
+            mnCurrentStandard = -1;
+            mFirstProjectCulture = Culture.kNone;
+        }
+        public virtual ResultStatus resetToDefault()
+        {
+            return ResultStatus.kSucceeded;
+        }
+
+        /// <summary>
+        /// The working-family hooks below are defaults for a subclass to override. With them, the
+        /// count is 0 and the feature stays off.
+        /// </summary>
+        public virtual bool isWorkingFamiliesEnabled()
+        {
+            return false;
+        }
+        public virtual int getWorkingFamiliesCount()
+        {
+            return 0;
+        }
+        public virtual int getWorkingFamiliesModuleXMLId()
+        {
+            return -1;
+        }
+        public virtual int getWorkingFamiliesFamilyXMLId(int workingFamilyId)
+        {
+            return -1;
+        }
+        public virtual string getWorkingFamiliesModuleEditName()
+        {
+            return null;
+        }
+        public virtual int getWorkingFamiliesModuleEditIndex()
+        {
+            return -1;
+        }
+        public virtual string getWorkingFamiliesFamilyEditName(int workingFamilyId)
+        {
+            return null;
+        }
+        public virtual string getWorkingFamiliesDictionaryName(int workingFamilyId)
+        {
+            return null;
+        }
+        public virtual string getWorkingFamiliesDefaultFamilyName(int workingFamilyId)
+        {
+            return null;
+        }
+        public virtual bool isWorkingFamiliesWarningEnabled(Commands command)
+        {
+            return false;
+        }
+        /// <summary>
+        /// Resets every working-family dictionary. Working-family entries are added only when fewer
+        /// are stored than the count, and then one for each slot that has a default family name.
+        /// Slot i is given Id i.
+        /// </summary>
+        public ResultStatus checkWorkingFamilies()
+        {
+            // This is decided once before the loop, so a partly filled list is topped up from the
+            // start and can gain duplicate slots.
+            bool bAddToWorkingFamilies = (mWorkingFamilies.size() < getWorkingFamiliesCount());
+            
+            BrxResourceManager projectResourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kRevit);
+            int i;
+            for (i = 0; i < getWorkingFamiliesCount(); i++)
+            {
+                string name = getWorkingFamiliesDictionaryName(i);
+                if (name == null)
+                {
+                    continue;
+                }
+                BrxDictionaryFamilyGroupData dictionaryFamilyGroupData = BrxDictionaryManager.instance().getDictionary(name, false) as BrxDictionaryFamilyGroupData;
+                if (dictionaryFamilyGroupData != null)
+                {
+                    dictionaryFamilyGroupData.reset();
+                }
+                if (bAddToWorkingFamilies == true)
+                {
+                    BrxWorkingFamilyData workingFamilyData = new BrxWorkingFamilyData();
+                    if (workingFamilyData != null && projectResourceManager != null)
+                    {
+                        string defaultFamilyName = getWorkingFamiliesDefaultFamilyName(i);
+                        if (defaultFamilyName != null)
+                        {
+                            if (dictionaryFamilyGroupData != null)
+                            {
+                                dictionaryFamilyGroupData.FamilyGroup.DefaultFamily.FamilyName.set(defaultFamilyName, true, Modules.kRevit, BrxResourceManagerProvider.getProjectCulture());
+                            }
+
+                            workingFamilyData.Id = i;
+                            // The stored name is the localized resource string for the default
+                            // name, without its file extension. For example, "Beam.rfa" becomes
+                            // "Beam".
+                            workingFamilyData.FamilyName = BrxUtil.getFileNameWithoutExtension(projectResourceManager.getString(defaultFamilyName));
+                            mWorkingFamilies.add(workingFamilyData);
+                        }
+                    }
+                }
+            }
+            return ResultStatus.kSucceeded;
+        }
+        /// <summary>
+        /// For each working family, sets the group's default family to the stored family name plus
+        /// ".rfa". When a project used the module before and the stored family is not loaded or not
+        /// compatible, the name is first reloaded from the standards XML. It can show a
+        /// missing-family dialog and ask the application to check its family files.
+        /// </summary>
+        public ResultStatus setWorkingFamiliesDefaultFamily(bool bResetStandardByProject, bool bRevitProjectHasWorkedWithJALRANIXModuleBefore, BrxInternationalizationManager internationalizationManager)
+        {
+            if (isWorkingFamiliesEnabled() == false)
+            {
+                return ResultStatus.kSucceeded;
+            }
+
+            bool bDefaultFamilyModified = false;
+
+            BrxResourceManager projectResourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kRevit);
+            if(projectResourceManager == null)
+            {
+                return ResultStatus.kFailed;
+            }
+            
+            bool bWorkingFamilyLoaded = false;
+
+            // Without an active external command, kNone is used to decide whether warnings are
+            // shown.
+            Commands command = unchecked(Commands.kNone);
+            BrxExternalCommand externalCommand = BrxExternalCommand.getActiveCommand();
+            if(externalCommand != null)
+            {
+                command = externalCommand.Command;
+            }
+
+            bool bWarningEnabled = isWorkingFamiliesWarningEnabled(command);
+
+            int i;
+            for (i = 0; i < getWorkingFamiliesCount(); i++)
+            {
+                string name = getWorkingFamiliesDictionaryName(i);
+                if(name == null)
+                {
+                    continue;
+                }
+                BrxDictionaryFamilyGroupData dictionaryFamilyGroupData = BrxDictionaryManager.instance().getDictionary(name, false) as BrxDictionaryFamilyGroupData;
+                if (dictionaryFamilyGroupData != null)
+                {
+                    // The list is indexed by slot position, which assumes entry i belongs to slot
+                    // i, as checkWorkingFamilies builds it.
+                    BrxWorkingFamilyData workingFamilyData = mWorkingFamilies.getAt(i) as BrxWorkingFamilyData;
+                    if (workingFamilyData != null)
+                    {
+                        bool bDefaultFamilySet = false;
+                        if (bRevitProjectHasWorkedWithJALRANIXModuleBefore == true && dictionaryFamilyGroupData.FamilyGroup.isFamilyLoadedAndCompatibleWithTheGroup(workingFamilyData.FamilyName) == false)
+                        {
+                            if (bWarningEnabled == true && workingFamilyData.IsLoaded == true)
+                            {
+                                // The dialog is shown only for a family that was marked loaded
+                                // earlier and has since become unusable.
+                                bWorkingFamilyLoaded = true;
+                            }
+
+                            // A fresh options object is filled from the XML, so this object's own
+                            // list is not overwritten while it is being read.
+                            BrxOptionsData optionsData = createNew(NewDataType.kNewData) as BrxOptionsData;
+
+                            if (optionsData != null && internationalizationManager != null)
+                            {
+                                optionsData.checkWorkingFamilies();
+                                internationalizationManager.readStandardsXMLFile(optionsData);
+                                // Unlike getAt above, this lookup uses get, which goes by a key.
+                                BrxWorkingFamilyData dataTemp = optionsData.mWorkingFamilies.get(i) as BrxWorkingFamilyData;
+                                if (dataTemp != null && dataTemp.FamilyName != null)
+                                {
+                                    workingFamilyData.FamilyName = dataTemp.FamilyName;
+                                    using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kXml))
+                                    {
+                                        setParameters(persistencyContext);
+                                        string familyFile = workingFamilyData.FamilyName + ".rfa";
+                                        dictionaryFamilyGroupData.FamilyGroup.DefaultFamily.FamilyName.set(familyFile, false, Modules.kNone, default(Culture));
+                                        dictionaryFamilyGroupData.reset();
+                                    }
+                                    bDefaultFamilySet = true;
+                                }
+                            }
+                        }
+                        else
+                        {
+                            string familyFile = workingFamilyData.FamilyName + ".rfa";
+                            dictionaryFamilyGroupData.FamilyGroup.DefaultFamily.FamilyName.set(familyFile, false, Modules.kNone, default(Culture));
+                            bDefaultFamilySet = true;
+                        }
+
+                        // If the default family file is missing, the application is asked to check
+                        // its family files after the loop.
+                        if (bWarningEnabled == true && bDefaultFamilySet == true && dictionaryFamilyGroupData.FamilyGroup.DefaultFamily.familyFileExist() == false)
+                        {
+                            bDefaultFamilyModified = true;
+                        }
+                    }
+                }
+            }
+
+            if (bRevitProjectHasWorkedWithJALRANIXModuleBefore == true && bWorkingFamilyLoaded == true)
+            {
+                BrxResourceManager resourceManagerCommon = BrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+                if (resourceManagerCommon == null)
+                {
+                    return ResultStatus.kFailed;
+                }
+
+                BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog(), resourceManagerCommon.getString("TaskDialog_Title_WorkingFamilyMissing"),
+                                                                    resourceManagerCommon.getString("TaskDialog_WorkingFamilyMissing"),
+                                                                    TaskDialogButtons.TaskDialogButton_Ok);
+            }
+
+            if (bDefaultFamilyModified == true)
+            {
+                BrxExternalApplication externalApplication = BrxApplicationManager.instance()[mModule];
+                if (externalApplication == null)
+                {
+                    return ResultStatus.kFailed;
+                }
+                externalApplication.checkFamilyFiles();
+            }
+
+            return ResultStatus.kSucceeded;
+        }
+        #endregion
+
+        #region Public properties
+        public BrxStandardData StandardData
+        {
+            get { return mStandardData; }
+            set { mStandardData = value; }
+        }
+        public BrxQuantityData QuantityData
+        {
+            get { return mQuantityData; }
+            set { mQuantityData = value; }
+        }
+        public int CurrentStandard
+        {
+            get { return mnCurrentStandard; }
+            set { mnCurrentStandard = value; }
+        }
+        public Culture FirstProjectCulture
+        {
+            get { return mFirstProjectCulture; }
+            set { mFirstProjectCulture = value; }
+        }
+        public Parameters Parameter
+        {
+            get { return mParameter; }
+            set { mParameter = value; }
+        }
+        public Modules Module
+        {
+            get { return mModule; }
+            set { mModule = value; }
+        }
+        public BrxArray WorkingFamilies
+        {
+            get { return mWorkingFamilies; }
+        }
+        public InternationalizationDataModel DataModel
+        {
+            get { return mDataModel; }
+            set { mDataModel = value; }
+        }
+        #endregion
+
+        #region Protected methods
+        /// <summary>
+        /// <para>Release Managed and UnManaged resources. When Dispose = true, it is a deterministic call. When Dispose = false, it is a non-deterministic call equivalent to a destructor.</para>
+        /// </summary>
+        /// <param name="disposing"> Indicate the way of Dispose calling, deterministic (true) or non-deterministic (false).</param>
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose(bool disposing)
+        {
+            // Managed Resources.
+            if (disposing)
+            {
+                try
+                {
+                }
+                finally
+                {
+                    mWorkingFamilies.Dispose();
+                }
+            }
+        }
+        #endregion
+
+        #region Private methods
+        /// <summary>
+        /// Gets the dictionary for a slot, loads its family types if no names are cached yet, and
+        /// marks the slot as loaded. That flag later decides whether a missing-family warning is
+        /// shown.
+        /// </summary>
+        protected BrxDictionaryFamilyGroupData getWorkingFamiliesDictionaryFamilyGroupData(int workingFamilyId)
+        {
+            string name = getWorkingFamiliesDictionaryName(workingFamilyId);
+            if(name == null)
+            {
+                return null;
+            }
+            BrxDictionaryFamilyGroupData dictionaryData = BrxDictionaryManager.instance().getDictionary(name) as BrxDictionaryFamilyGroupData;
+            if (dictionaryData == null)
+            {
+                return null;
+            }
+
+            BrxArray familyNames = dictionaryData.getFamilyNames();
+            if (familyNames == null || familyNames.size() == 0)
+            {
+                dictionaryData.FamilyGroup.DefaultFamily.getFamilyTypes();
+            }
+
+            BrxWorkingFamilyData workingFamilyData = mWorkingFamilies.getAt(workingFamilyId) as BrxWorkingFamilyData;
+            if (workingFamilyData == null)
+            {
+                return null;
+            }
+            
+            // Returns null before setting the flag when the slot has no working-family entry.
+            workingFamilyData.IsLoaded = true;
+            return dictionaryData;
+        }
+        #endregion
+
+        #region Protected member variables
+        protected BrxStandardData mStandardData;
+        protected BrxQuantityData mQuantityData;
+        protected Culture mFirstProjectCulture;
+        protected int mnCurrentStandard;
+        protected Parameters mParameter;
+        protected Modules mModule;
+        protected readonly BrxArray mWorkingFamilies = new BrxArray();
+        protected InternationalizationDataModel mDataModel;
+        #endregion
+
+        #region Implement IDisposable interface
+        /// <summary>
+        /// <para>Deterministic call of either Dispose (true) or Destructor (false).</para>
+        /// </summary>
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+        #endregion
+    }
+}

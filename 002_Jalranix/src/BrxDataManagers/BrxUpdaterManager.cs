@@ -1,0 +1,432 @@
+using System;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Events;
+using Autodesk.Revit.UI.Events;
+using Jalranix.BrxApplication;
+using Jalranix.BrxData;
+using Jalranix.BrxEnums;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxUtils;
+
+namespace Jalranix.BrxDataManagers
+{
+  public partial class BrxUpdaterManager : BrxIEvents, BrxIUpdater, IDisposable
+  {
+    public enum EDataType
+    {
+      kElementBodyData = 0,
+      kSize = 1
+    }
+
+    /// <summary>
+    /// Dispatches one event to every registered document map; when several maps run, the returned
+    /// status is the last one assigned, so an earlier failure can be overwritten.
+    /// </summary>
+    public virtual ResultStatus onEvent(object obj, EventArgs args, EventType eventType)
+    {
+      if (!mbOn)
+        return ResultStatus.BXK_SUCCESS;
+      // An idle-time tick with nothing pending does no work, so the idle handler's repeated calls
+      // stay cheap.
+      if (eventType == EventType.kUpdateMaxTime && mUpdateStatus == UpdateStatus.ENotRequired)
+        return ResultStatus.BXK_SUCCESS;
+      Document Doc3 = null;
+      var resultStatus = ResultStatus.BXK_SUCCESS;
+      switch      (eventType)
+      {
+        case EventType.kDocCreated:   
+        case EventType.kDocOpened: 
+        case EventType.kViewActivated:   
+        case EventType.kDocSwitched:
+        case EventType.kElementDeleted:
+        {
+          var postDocEventArgs = args as PostDocEventArgs;
+          var revitApipDocEventArgs = args as RevitAPIPostDocEventArgs;
+          if (postDocEventArgs != null)
+            Doc3 = postDocEventArgs.Document;
+          else if (revitApipDocEventArgs != null)
+            Doc3 = revitApipDocEventArgs.Document;
+          else if (eventType == EventType.kElementDeleted)
+            Doc3 = obj as Document;
+          // Opening, switching and deleting always re-arm idle updates; view activation does so
+          // only when the new view allows it. A null document on these paths returns before any
+          // map is touched.
+          if (eventType == EventType.kDocOpened || eventType == EventType.kDocSwitched || eventType == EventType.kElementDeleted || (eventType == EventType.kViewActivated && canRegisterIdlingEventHandler(Doc3, args)))
+          {
+            if (Doc3 == null)
+              return ResultStatus.BXK_NULL_INPUT;
+            resultStatus = BrxApplicationEvents.instance().registerIdlingEventHandler();
+            BrxViewsManager.instance().reset();
+          }
+          int index1 = 0;
+          for (var size = mUpdaterElementDataArray.size(); index1 < size; ++index1)
+          {
+            var data = mUpdaterElementDataArray.getAt(index1) as BrxDocumentMap;
+            // A newly created document is forwarded even to maps whose default element data is not
+            // yet available; every other event needs isAvailable.
+            if (data != null && (eventType == EventType.kDocCreated || isAvailable(data)))
+            {
+              resultStatus = data.onEvent(obj, args, eventType);
+              // After the map has handled the event, its per-document records are rebuilt from
+              // scratch for these three event types.
+              if (eventType == EventType.kDocOpened || eventType == EventType.kDocSwitched || eventType == EventType.kElementDeleted)
+                resultStatus = onDocumentOpened(Doc3, data);
+            }
+          }
+          break;
+        }
+        case EventType.kElementsChanged:
+        case EventType.kElementAdded:
+        {
+          var updaterData = obj as UpdaterData;
+          var documentChangedEventArgs = args as DocumentChangedEventArgs;
+          // The element array is disposed when this case ends, so onElementsChanged must not keep
+          // a reference to it.
+          using (var elementArray = new ElementArray())
+          {
+            // Updater triggers and document-changed notifications carry the same added, modified
+            // and deleted id sets, so both paths feed onElementsChanged the same way.
+            if (updaterData != null)
+            {
+              Doc3 = updaterData.GetDocument();
+              if (Doc3 == null)
+                return ResultStatus.BXK_NULL_INPUT;
+              resultStatus = BrxUtil.convertElementIdsToElementArray(updaterData.GetAddedElementIds(), elementArray);
+              int index1 = 0;
+              for (var num = mUpdaterElementDataArray.size(); index1 < num; ++index1)
+              {
+                var data = mUpdaterElementDataArray.getAt(index1) as BrxDocumentMap;
+                if (data != null && isAvailable(data))
+                  resultStatus = onElementsChanged(Doc3, data, elementArray, updaterData.GetModifiedElementIds(), updaterData.GetDeletedElementIds());
+              }
+            }
+            else
+            {
+              if (documentChangedEventArgs == null)
+                return ResultStatus.BXK_NULL_INPUT;
+              Doc3 = documentChangedEventArgs.GetDocument();
+              if (Doc3 == null)
+                return ResultStatus.BXK_NULL_INPUT;
+              resultStatus = BrxUtil.convertElementIdsToElementArray(documentChangedEventArgs.GetAddedElementIds(), elementArray);
+              int index1 = 0;
+              for (var num = mUpdaterElementDataArray.size(); index1 < num; ++index1)
+              {
+                var data = mUpdaterElementDataArray.getAt(index1) as BrxDocumentMap;
+                if (data != null && isAvailable(data))
+                  resultStatus = onElementsChanged(Doc3, data, elementArray, documentChangedEventArgs.GetModifiedElementIds(), documentChangedEventArgs.GetDeletedElementIds());
+              }
+            }
+            // For updater triggers documentChangedEventArgs is null, so
+            // canRegisterIdlingEventHandler inspects no view and returns true.
+            if (canRegisterIdlingEventHandler(Doc3, documentChangedEventArgs))
+              resultStatus = BrxApplicationEvents.instance().registerIdlingEventHandler();
+          }
+          break;
+        }
+        case EventType.kUpdateMaxTime:
+          var updateContext = new BrxUpdateContextData();
+          resultStatus = update(updateContext);
+          break;
+      }
+      return resultStatus;
+    }
+
+    public virtual Guid getEventHandlerId()
+    {
+      return mId;
+    }
+
+    public virtual UpdateStatus getUpdateStatus()
+    {
+      return mUpdateStatus;
+    }
+
+    public virtual void setUpdateStatus(UpdateStatus status)
+    {
+      mUpdateStatus = status;
+      var mUpdateParent = this.mUpdateParent;
+      // A needed update is pushed up the parent chain, but only when the parent is not already
+      // marked, so the walk stops at the first marked ancestor. Other statuses are never
+      // propagated.
+      if (mUpdateParent == null || status != UpdateStatus.EApplicationUpdateNeeded || mUpdateParent.getUpdateStatus() == UpdateStatus.EApplicationUpdateNeeded)
+        return;
+      this.mUpdateParent.setUpdateStatus(UpdateStatus.EApplicationUpdateNeeded);
+    }
+
+    /// <summary>
+    /// Runs only the first available map that still needs work and returns its status; later maps
+    /// wait for the next idle tick. Once none needs work, the idle handler is unregistered.
+    /// </summary>
+    public virtual ResultStatus update(BrxUpdateContextData updateContext)
+    {
+      if (!mbOn)
+        return ResultStatus.BXK_SUCCESS;
+      int index = 0;
+      for (int size = mUpdaterElementDataArray.size(); index < size; ++index)
+      {
+        var data1 = mUpdaterElementDataArray.getAt(index) as BrxIUpdater;
+        if (data1 != null && data1.getUpdateStatus() != UpdateStatus.ENotRequired)
+        {
+          var data2 = data1 as BrxDocumentMap;
+          if (data2 != null && isAvailable(data2))
+            return data1.update(updateContext);
+        }
+      }
+      return BrxApplicationEvents.instance().unregisterIdlingEventHandler();
+    }
+
+    public virtual BrxIUpdater getUpdateParent()
+    {
+      return mUpdateParent;
+    }
+
+    public virtual void setUpdateParent(BrxIUpdater updater)
+    {
+      mUpdateParent = updater;
+    }
+
+    public static BrxUpdaterManager instance()
+    {
+      if (mInstance == null)
+      {
+        mInstance = new BrxUpdaterManager();
+        if (mInstance == null)
+          return null;
+      }
+      return mInstance;
+    }
+
+    /// <summary>
+    /// The data type is used directly as the slot index in mUpdaterElementDataArray. Only
+    /// kElementBodyData is handled; any other type leaves data1 null and returns BXK_NULL_INPUT.
+    /// </summary>
+    public ResultStatus registerUpdaterElementData(BrxUpdaterElementData updaterElementData, EDataType dataType)
+    {
+      BrxDocumentMap data1 = null;
+      BrxUpdaterElementDataArray updaterElementDataArray = new BrxUpdaterElementDataArray();
+      if (updaterElementData == null)
+        return ResultStatus.BXK_NULL_INPUT;
+      if (updaterElementDataArray == null)
+        return ResultStatus.BXK_NULL_INPUT;
+      switch (dataType)
+      {
+        case EDataType.kElementBodyData:
+          data1 = mUpdaterElementDataArray.getAt((int) dataType) as BrxDocumentMap;
+          break;
+      }
+      if (data1 == null)
+        return ResultStatus.BXK_NULL_INPUT;
+      // The chain map -> element-data array -> prototype element data is what isAvailable and
+      // onDocumentOpened walk, so both links must be set.
+      data1.DefaultData = updaterElementDataArray;
+      updaterElementDataArray.DefaultData = updaterElementData;
+      data1.setUpdateParent(this);
+      return ResultStatus.BXK_SUCCESS;
+    }
+
+    public ResultStatus getElementData(Element elem, EDataType dataType, ref BrxUpdaterElementData elementData)
+    {
+      if (!mbOn)
+        return ResultStatus.BXK_SUCCESS;
+      if (elem == null)
+        return ResultStatus.BXK_NULL_INPUT;
+      switch (dataType)
+      {
+        case EDataType.kElementBodyData:
+          // Looks up the element's array through its own document, so records never leak between
+          // open documents.
+          var elementDataArray = (mUpdaterElementDataArray.getAt((int) dataType) as BrxDocumentMap)?.getDocumentValue(elem.Document) as BrxUpdaterElementDataArray;
+          if (elementDataArray == null)
+            return ResultStatus.BXK_NULL_INPUT;
+          elementData = elementDataArray.getElementData(elem);
+          return ResultStatus.BXK_SUCCESS;
+        default:
+          return ResultStatus.BXK_INVLD_ARG;
+      }
+    }
+
+    public void reset()
+    {
+      mUpdaterElementDataArray.removeAll();
+    }
+
+    public int UpdateMaxTime
+    {
+      get
+      {
+        return mnUpdateMaxTime;
+      }
+      set
+      {
+        mnUpdateMaxTime = value;
+      }
+    }
+
+    public bool On
+    {
+      get
+      {
+        return mbOn;
+      }
+      set
+      {
+        mbOn = value;
+      }
+    }
+
+    /// <summary>
+    /// Rebuilds one document's records from the registered prototype: one fresh full record per
+    /// working element, each parented to the document's array, which is marked as needing an
+    /// update.
+    /// </summary>
+    protected ResultStatus onDocumentOpened(Document document, BrxDocumentMap map)
+    {
+      if (!mbOn)
+        return ResultStatus.BXK_SUCCESS;
+      using (var elementArray = new ElementArray())
+      {
+        if (document == null)
+          return ResultStatus.BXK_NULL_INPUT;
+        if (map == null)
+          return ResultStatus.BXK_NULL_INPUT;
+        var elementDataArray1 = map.DefaultData as BrxUpdaterElementDataArray;
+        if (elementDataArray1 == null)
+          return ResultStatus.BXK_NULL_INPUT;
+        var defaultData = elementDataArray1.DefaultData as BrxUpdaterElementData;
+        if (defaultData == null)
+          return ResultStatus.BXK_NULL_INPUT;
+        elementDataArray1 = map.getDocumentValue(document) as BrxUpdaterElementDataArray;
+        if (elementDataArray1 == null)
+          return ResultStatus.BXK_NULL_INPUT;
+        elementDataArray1.DefaultData = defaultData;
+        elementDataArray1.setUpdateParent(map);
+        elementDataArray1.setUpdateStatus(UpdateStatus.EApplicationUpdateNeeded);
+        // The status of getWorkingElements is kept only if there are no elements, since each
+        // setElementData call overwrites it.
+        var resultStatus = defaultData.getWorkingElements(document, elementArray);
+        int index = 0;
+        for (int size = elementArray.Size; index < size; ++index)
+        {
+          var element = elementArray[index];
+          // A null element or failed createNew stops the rebuild midway and leaves the records
+          // built so far in place.
+          if (element == null)
+            return ResultStatus.BXK_NULL_INPUT;
+          var elementData = defaultData.createNew(NewDataType.kFull) as BrxUpdaterElementData;
+          if (elementData == null)
+            return ResultStatus.BXK_NULL_INPUT;
+          elementData.ElementId = element.Id;
+          elementData.setUpdateParent(elementDataArray1);
+          resultStatus = elementDataArray1.setElementData(elementData);
+        }
+        return resultStatus;
+      }
+    }
+
+    protected bool isAvailable(BrxDocumentMap map)
+    {
+      if (map == null)
+        return false;
+      var defaultData = map.DefaultData as BrxUpdaterElementDataArray;
+      if (defaultData == null)
+        return false;
+      var data = defaultData.DefaultData as BrxUpdaterElementData;
+      return data != null && data.isAvailable();
+    }
+
+    /// <summary>
+    /// Returns false for perspective 3D views, schedules and internal views, unregistering the idle
+    /// handler as a side effect; true otherwise.
+    /// </summary>
+    protected bool canRegisterIdlingEventHandler(Document document, EventArgs args)
+    {
+      using (var elementArray = new ElementArray())
+      {
+        View3D view3 = null;
+        var flag1 = false;
+        var flag2 = false;
+        var documentChangedEventArgs = args as DocumentChangedEventArgs;
+        var viewActivatedEventArgs = args as ViewActivatedEventArgs;
+
+        if (documentChangedEventArgs != null)
+        {
+          if (document == null)
+            return false;
+          view3 = document.ActiveView as View3D;
+          // With no active view or an internal one, a single modified 3D view element is taken as
+          // the view being edited; zero or several matches keep the active view's own value.
+          if (document.ActiveView == null || document.ActiveView != null && document.ActiveView.ViewType == ViewType.Internal)
+          {
+            foreach (var modifiedElementId in documentChangedEventArgs.GetModifiedElementIds())
+            {
+              if (modifiedElementId == null)
+                continue;
+              var element = BrxElementId.getElement(modifiedElementId);
+              if (element == null)
+                continue;
+              // The exact-type test skips subclasses of View3D.
+              if (element.GetType() == typeof(Autodesk.Revit.DB.View3D))
+                elementArray.Append(element);
+            }
+            if (elementArray.Size == 1)
+              view3 = elementArray[0] as View3D;
+          }
+          if (document.ActiveView != null)
+          {
+            if (document.ActiveView.ViewType == ViewType.Schedule)
+              flag1 = true;
+            else if (document.ActiveView.ViewType == ViewType.Internal)
+              flag2 = true;
+          }
+        }
+        else if (viewActivatedEventArgs != null)
+        {
+          view3 = viewActivatedEventArgs.CurrentActiveView as View3D;
+          if (viewActivatedEventArgs.CurrentActiveView != null)
+          {
+            if (viewActivatedEventArgs.CurrentActiveView.ViewType == ViewType.Schedule)
+              flag1 = true;
+            else
+              flag2 = flag2 || viewActivatedEventArgs.CurrentActiveView.ViewType == ViewType.Internal;
+          }
+        }
+
+        // && binds before ||, so the perspective check applies only to a non-null view.
+        if (view3 != null && view3.IsPerspective || flag1 || flag2)
+        {
+          Jalranix.BrxApplication.BrxApplicationEvents.instance().unregisterIdlingEventHandler();
+          return false;
+        }
+        return true;
+      }
+    }
+
+    public void pl()
+    {
+    }
+
+    [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose(bool disposing)
+    {
+      if (disposing)
+      {
+        mUpdaterElementDataArray.Dispose();
+      }
+    }
+
+    public void Dispose()
+    {
+      Dispose(true);
+      GC.SuppressFinalize(this);
+    }
+
+    protected Guid mId;
+    protected UpdateStatus mUpdateStatus;
+    protected BrxIUpdater mUpdateParent;
+    protected readonly BrxArray mUpdaterElementDataArray;
+    protected int mnIndexMap;
+    protected int mnUpdateMaxTime;
+    protected bool mbOn;
+    protected static BrxUpdaterManager mInstance = null;
+  }
+}

@@ -1,0 +1,292 @@
+using Jalranix.CyvivikDataManagers;
+using Jalranix.CyvivikUi;
+using Jalranix.CyvivikEnums;
+using System;
+
+namespace Jalranix.CyvivikApplication
+{
+    /// <summary>
+    /// Singleton that holds the registered add-in modules and drives their command start, ending
+    /// and end steps.
+    /// </summary>
+    public class CyvivikApplicationManager : IDisposable
+    {
+        private static CyvivikApplicationManager mpManager = null;
+        private bool mbFirstJALRANIXCommandStarted;
+        private readonly System.Collections.Generic.List<CyvivikExternalApplication> mApplications = new System.Collections.Generic.List<CyvivikExternalApplication>();
+        public CyvivikApplicationManager() { mbFirstJALRANIXCommandStarted = false; }
+
+        public static CyvivikApplicationManager instance()
+        {
+            if (null == mpManager)
+            {
+                mpManager = new CyvivikApplicationManager();
+            }
+            return mpManager;
+        }
+
+        /// <summary>
+        /// Adding the same application twice has no effect; null gives eInvalidInput.
+        /// </summary>
+        public ResultStatus registerApplication(CyvivikExternalApplication application)
+        {
+            if (null == application)
+            {
+                return ResultStatus.eInvalidInput;
+            }
+
+            if (!mApplications.Contains(application))
+            {
+                mApplications.Add(application);
+            }
+
+            return ResultStatus.eOk;
+        }
+
+        public ResultStatus unregisterApplication(CyvivikExternalApplication application)
+        {
+            if (null == application)
+            {
+                return ResultStatus.eInvalidInput;
+            }
+
+            if (mApplications.Contains(application))
+            {
+                mApplications.Remove(application);
+            }
+
+            return ResultStatus.eOk;
+        }
+
+        /// <summary>
+        /// The passed application is only checked for null; every registered application gets the
+        /// start step.
+        /// </summary>
+        public ResultStatus commandStarted(CyvivikExternalApplication application)
+        {
+            if (null == application)
+            {
+                return ResultStatus.eInvalidInput;
+            }
+
+            // Must run first: the first command of the session registers objects and builds the
+            // field and quantity data that later steps read.
+            checkRegisterObjects();
+
+            // Notifications stay suppressed for the whole command and are switched back on only in
+            // commandEnded.
+            CyvivikApplicationEvents.instance().SuppressNotification = true;
+
+            foreach (CyvivikExternalApplication considerApplication in mApplications)
+            {
+                if (null != considerApplication)
+                {
+                    CyvivikInternationalizationManager internationalization = considerApplication.getInternationalizationManager();
+
+                    if (null != internationalization)
+                    {
+                        internationalization.onCommandStarted();
+                    }
+
+                    considerApplication.commandStarted();
+                }
+            }
+
+            // Views are reset after the modules have started, so each command begins without view
+            // state from an earlier one.
+            CyvivikViewsManager.instance().reset();
+
+            return ResultStatus.eOk;
+        }
+
+        public ResultStatus commandEnded(CyvivikExternalApplication application)
+        {
+            if (null == application)
+            {
+                return ResultStatus.eInvalidInput;
+            }
+
+            foreach (CyvivikExternalApplication considerApplication in mApplications)
+            {
+                if (null != considerApplication)
+                {
+                    considerApplication.commandEnded();
+                }
+            }
+
+            // Caches, parameters, views and bodies are reset after every module has ended, so
+            // nothing carries over into the next command.
+            Jalranix.CyvivikUtils.CyvivikCacheManager.instance().reset();
+            Jalranix.CyvivikParameters.CyvivikParametersManager.instance().reset(true);
+            CyvivikViewsManager.instance().reset();
+            CyvivikBodyManager.instance().reset();
+
+            // IMPORTANT - This is set in commandStarted
+            CyvivikApplicationEvents.instance().SuppressNotification = false;
+
+            return ResultStatus.eOk;
+        }
+
+        /// <summary>
+        /// Switches suppression on again and lets each module's internationalization handle the
+        /// ending step; commandEnded switches it back off.
+        /// </summary>
+        public ResultStatus commandEnding(CyvivikExternalApplication application, bool bSetPersistencyData)
+        {
+            if (null == application)
+            {
+                return ResultStatus.eInvalidInput;
+            }
+
+            CyvivikApplicationEvents.instance().SuppressNotification = true;
+
+            foreach (CyvivikExternalApplication considerApplication in mApplications)
+            {
+                if (null != considerApplication)
+                {
+                    CyvivikInternationalizationManager internationalization = considerApplication.getInternationalizationManager();
+
+                    if (null != internationalization)
+                    {
+                        internationalization.onCommandEnding(bSetPersistencyData);
+                    }
+                }
+            }
+
+            return ResultStatus.eOk;
+        }
+
+        /// <summary>
+        /// Runs its body only once per session. Modules registered after the first command never
+        /// get registerObjects called.
+        /// </summary>
+        public ResultStatus checkRegisterObjects()
+        {
+            if (!mbFirstJALRANIXCommandStarted)
+            {
+                mbFirstJALRANIXCommandStarted = true;
+
+                foreach (CyvivikExternalApplication considerApplication in mApplications)
+                {
+                    if (null != considerApplication)
+                    {
+                        considerApplication.registerObjects();
+                    }
+                }
+
+                // Fields are reset before quantity data is registered, so the registration works
+                // against fresh field definitions.
+                CyvivikUiFactory.instanceUi();
+
+                CyvivikFieldsManager.instance().reset();
+
+                CyvivikCyvivikQuantityConfigurationManager.instance().registerData();
+            }
+
+            return ResultStatus.eOk;
+        }
+
+        public System.Collections.Generic.List<CyvivikExternalApplication> Applications { get { return mApplications; } }
+        /// <summary>
+        /// Returns the first registered application whose module matches, or null when none does.
+        /// </summary>
+        [System.Runtime.CompilerServices.IndexerName("Application")]
+        public CyvivikExternalApplication this[Modules eModule]
+        {
+            get
+            {
+                foreach (CyvivikExternalApplication application in mApplications)
+                {
+                    if (null != application && eModule == application.module())
+                    {
+                        return application;
+                    }
+                }
+
+                return null;
+            }
+        }
+        public bool FirstJALRANIXCommandStarted { get { return mbFirstJALRANIXCommandStarted; } }
+
+        /// <summary>
+        /// Nothing changes when the dialog is cancelled (eInvalid) or the culture is already the
+        /// current one.
+        /// </summary>
+        public ResultStatus changeUILanguage(string helpFileName, string helpPage)
+        {
+            Culture targetUiCulture = CyvivikUi.CyvivikPrompt.showChangeUiCultureDialog(helpFileName, helpPage);
+
+            if (Culture.eInvalid == targetUiCulture || targetUiCulture == CyvivikDataManagers.CyvivikLocalisation.getUiCulture())
+            {
+                return ResultStatus.eOk;
+            }
+
+            CyvivikDataManagers.CyvivikLocalisation.setUiCulture(targetUiCulture);
+            CyvivikDataManagers.CyvivikResourceManagerProvider.reset();
+
+            // The project culture is kept in the range eEnglish to eGermanGermany; any culture
+            // outside it falls back to eEnglish.
+            Culture projectCulture = targetUiCulture;
+
+            if (projectCulture < Culture.eEnglish || projectCulture > Culture.eGermanGermany)
+            {
+                projectCulture = Culture.eEnglish;
+            }
+
+            CyvivikDataManagers.CyvivikResourceManagerProvider.setProjectCulture(projectCulture);
+
+            CyvivikUiCmnStringResources.instance().setUiCulture(targetUiCulture);
+
+            // Modules are told of the change only after the resource providers and shared strings
+            // already use the new culture.
+            foreach (CyvivikExternalApplication application in mApplications)
+            {
+                if (null != application)
+                {
+                    application.UILanguageChanged();
+                }
+            }
+
+            using (CyvivikXMLParser xmlParser = new CyvivikXMLParser())
+            {
+                string xmlConfigurationPath = CyvivikData.CyvivikApplicationOptions.getXMLConfigurationFile();
+                if (null != xmlConfigurationPath && xmlConfigurationPath.Length > 0)
+                {
+                    try
+                    {
+                        System.IO.FileInfo fInfo = new System.IO.FileInfo(xmlConfigurationPath);
+                        // The read-only flag is cleared first, since the writer cannot save over a
+                        // read-only file.
+                        fInfo.IsReadOnly = false;
+                        xmlParser.WriterInit(xmlConfigurationPath);
+                        xmlParser.setAttributeValue("/Configuration", "UILanguage", CyvivikLocalisation.getTextForConfigFromCulture(targetUiCulture));
+                        xmlParser.WriterSave();
+                    }
+                    catch (Exception)
+                    {
+                        // A failed save only shows an error dialog; the new culture stays active
+                        // for this session even though it was not written to the file.
+                        CyvivikDataManagers.CyvivikResourceManager resourceManager = CyvivikResourceManagerProvider.getResourceManager(Modules.cyvivikUi);
+
+                        if (null != resourceManager)
+                        {
+                            CyvivikUiManager.instance().showTaskDialog_Error(CyvivikUiManager.instance().getCurrentDialog(), resourceManager.getString("Task_Dialog_Error_XML"), String.Format(resourceManager.getString("Task_Dialog_Error_XML"), resourceManager.getString("ModuleNameBase")), xmlConfigurationPath + " " + resourceManager.getString("Task_Dialog_Error_XML_Desc"));
+                        }
+                    }
+                }
+            }
+
+            return ResultStatus.eOk;
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+    }
+}

@@ -1,0 +1,147 @@
+using Jalranix.CyvivikEnums;
+using Jalranix.CyvivikUtils;
+using Jalranix.CyvivikDataManagers;
+
+namespace Jalranix.CyvivikData
+{
+    /// <summary>
+    /// Field lists for one data type, one list per measurement standard, kept as field enum values
+    /// cast to int.
+    /// </summary>
+    public class CyvivikQuantityConfigurationData
+    {
+        protected DataType mDataType;
+        protected readonly System.Collections.Generic.List<CyvivikIntArray> mFields = new System.Collections.Generic.List<CyvivikIntArray>();
+        /// <summary>
+        /// Slot 0 holds the NRM1 fields and slot 1 the NRM2 fields; getFieldArray relies on both
+        /// slots existing from the start.
+        /// </summary>
+        public CyvivikQuantityConfigurationData()
+        {
+            CyvivikIntArray ozfield = new CyvivikIntArray();
+
+            mFields.Add(ozfield);
+
+            CyvivikIntArray onfield = new CyvivikIntArray();
+
+            mFields.Add(onfield);
+
+            mDataType = DataType.kPGType_Unknown;
+        }
+
+        /// <summary>
+        /// Returns eInvalidInput for any standard other than NRM1 or NRM2. Duplicates are not
+        /// rejected here.
+        /// </summary>
+        public ResultStatus addField(BuildingBookStandard standard, Fields field)
+        {
+            CyvivikIntArray fieldArray = getFieldArray(standard);
+
+            if (null == fieldArray)
+            {
+                return ResultStatus.eInvalidInput;
+            }
+
+            fieldArray.Add((int)field);
+
+            return ResultStatus.eOk;
+        }
+
+        /// <summary>
+        /// Returns the live list, not a copy, so callers that add to it change this configuration.
+        /// Returns null for an unmapped standard.
+        /// </summary>
+        public CyvivikIntArray getFieldArray(BuildingBookStandard standard)
+        {
+            int index;
+            switch (standard)
+            {
+                case BuildingBookStandard.kStandardNRM1:
+                    index = 0;
+                    break;
+                case BuildingBookStandard.kStandardNRM2:
+                    index = 1;
+                    break;
+                default:
+                    return null;
+            }
+
+            if (index < mFields.Count)
+            {
+                CyvivikIntArray fields = mFields[index];
+
+                if (null != fields)
+                {
+                    return fields;
+                }
+            }
+
+            return null;
+        }
+
+        /// <summary>
+        /// Rebuilds each field list from the definitions the fields manager knows, dropping fields
+        /// that have no definition.
+        /// </summary>
+        public void checkQuantityData()
+        {
+            using (CyvivikArray objArray = new CyvivikArray())
+            {
+                CyvivikFieldsManager fieldsManager = CyvivikFieldsManager.instance();
+
+                if (null == fieldsManager)
+                {
+                    return;
+                }
+
+                for (int index = 0; index < mFields.Count; index++)
+                {
+                    CyvivikIntArray fieldArray = mFields[index];
+
+                    if (null != fieldArray)
+                    {
+                        // The same scratch array is reused for every standard, so it must be
+                        // emptied before each pass.
+                        objArray.removeAll();
+
+                        for (int subindex = 0; subindex < fieldArray.Count; subindex++)
+                        {
+                            Fields field = (Fields)fieldArray[subindex];
+
+                            CyvivikFieldDefinitionData fieldDefinition = fieldsManager.getFieldDefinition(field);
+
+                            if (null != fieldDefinition)
+                            {
+                                // Each key pairs the definition's data index with the field, so
+                                // the rebuilt list follows the order the scratch array keeps for
+                                // these keys.
+                                CyvivikIntIntId key = new CyvivikIntIntId((int)fieldDefinition.DataIndex, (int)field);
+
+                                if (null != key)
+                                {
+                                    objArray.add(key);
+                                }
+                            }
+                        }
+
+                        // Cleared only after all keys are collected, because the loop above still
+                        // reads from this list.
+                        fieldArray.Clear();
+
+                        for (int subindex = 0; subindex < objArray.size(); subindex++)
+                        {
+                            CyvivikIntIntId key = objArray.getAt(subindex) as CyvivikIntIntId;
+
+                            if (null != key)
+                            {
+                                fieldArray.Add((int)key.Id2);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        public DataType DataType { get { return mDataType; } set { mDataType = value; } }
+    }
+}

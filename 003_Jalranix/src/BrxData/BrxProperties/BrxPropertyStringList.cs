@@ -1,0 +1,513 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Windows.Forms;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUi;
+using Jalranix.BrxUtils;
+
+namespace Jalranix.BrxData.BrxProperties
+{
+	/// <summary>
+	/// Text property offering a drop-down of string entries; with AddNewStringEntry set, typed text
+	/// not in the list may be added as a new entry.
+	/// </summary>
+	public class BrxPropertyStringList : BrxPropertyString
+	{
+		protected readonly List<string> mStringEntries;
+
+		protected ArrayList mDataSource;
+
+		protected bool mbAddNewStringEntry;
+
+		public List<string> StringEntries => mStringEntries;
+
+		public bool AddNewStringEntry
+		{
+			get
+			{
+				return mbAddNewStringEntry;
+			}
+			set
+			{
+				mbAddNewStringEntry = value;
+			}
+		}
+
+		/// <summary>
+		/// The base is disposed if field setup throws, so a half-built object releases what the
+		/// base acquired.
+		/// </summary>
+		public BrxPropertyStringList()
+		{
+			mStringEntries = new List<string>();
+			bool flag = false;
+			try
+			{
+				mbAddNewStringEntry = false;
+				mDataSource = null;
+				flag = true;
+			}
+			finally
+			{
+				if (!flag)
+				{
+					base.Dispose(true);
+				}
+			}
+		}
+
+		private void releaseResources()
+		{
+		}
+
+		public override ResultStatus validate(object value, BrxPropertiesContext context)
+		{
+			// num is 1 when CompareTo reports a difference for this value, and only then may a new
+			// entry be inserted.
+			int num = ((CompareTo(value, 1) == 0) ? 0 : 1);
+			BrxPropertyValue value2 = base.Value;
+			if (value2 == null)
+			{
+				return ResultStatus.kNullReference;
+			}
+			// Modified state is read before base validation, which may change it.
+			bool flag = value2[PropertyStatus.kModified];
+			ResultStatus resultStatus = base.validate(value, context);
+			if (mbAddNewStringEntry && (byte)num != 0)
+			{
+				if (!(mControl is BrxIPropertyGrid brxIPropertyGrid))
+				{
+					return ResultStatus.kNullReference;
+				}
+				if (!(brxIPropertyGrid.getCell(this) is DataGridViewComboBoxCell dataGridViewComboBoxCell))
+				{
+					return ResultStatus.kNullReference;
+				}
+				// The new text goes first in both the data source and the cell items so their
+				// indexes stay aligned.
+				mDataSource.Insert(0, value);
+				dataGridViewComboBoxCell.Items.Insert(0, value);
+				// A pending edit is committed before the value is pushed, otherwise the cell could
+				// keep the uncommitted text.
+				if (brxIPropertyGrid.isCurrentCellDirty())
+				{
+					brxIPropertyGrid.commitEdit(DataGridViewDataErrorContexts.Commit);
+				}
+				resultStatus = setValueToControl(value, context);
+			}
+			// The current value must be one of the choices; an empty input still counts as
+			// kEqualValues rather than invalid data.
+			if (mDataSource.IndexOf(value2.ValueCurrent) < 0)
+			{
+				if (value is string text && text == "")
+				{
+					GC.KeepAlive(this);
+					return ResultStatus.kEqualValues;
+				}
+				return ResultStatus.kInvalidData;
+			}
+			// On the first edit of a value that started as a multiple-values marker, the marker
+			// entry is removed from the list.
+			if (!flag && BrxPropertyValue.isValueMultiple(value2.ValueInitial))
+			{
+				setValueToControl(value2.ValueCurrent, context);
+				resultStatus = setDataSource(bAddValueMultiple: false);
+			}
+			return resultStatus;
+		}
+
+		public override ResultStatus connectToControl(Control control, BrxPropertiesContext context)
+		{
+			ResultStatus result = base.connectToControl(control, context);
+			BrxPropertyValue value = base.Value;
+			if (value == null)
+			{
+				return ResultStatus.kNullReference;
+			}
+			if (result != 0)
+			{
+				return result;
+			}
+			// With bAddValueMultiple true the list may start with the multiple-values marker when
+			// the current value is one.
+			setDataSource(bAddValueMultiple: true);
+			ResultStatus result2 = setValueToControl(value.ValueCurrent, context);
+			GC.KeepAlive(this);
+			return result2;
+		}
+
+		public override ResultStatus setValueToControl(object value, BrxPropertiesContext context)
+		{
+			if (!(mControl is BrxIPropertyGrid brxIPropertyGrid))
+			{
+				return ResultStatus.kNullReference;
+			}
+			if (!(brxIPropertyGrid.getCell(this) is DataGridViewComboBoxCell dataGridViewComboBoxCell))
+			{
+				return ResultStatus.kNullReference;
+			}
+			int num = mDataSource.IndexOf(value);
+			// A value not in the list is shown in the cell only when new entries are allowed; the
+			// data source is not extended here.
+			if (mbAddNewStringEntry && num < 0)
+			{
+				dataGridViewComboBoxCell.Items.Add(value);
+			}
+			// Only query grids forward the value to the base; other grids just keep the cell
+			// items.
+			if (brxIPropertyGrid.getGridType() == BrxGridType.kQuery)
+			{
+				GC.KeepAlive(this);
+				return base.setValueToControl(value, context);
+			}
+			return ResultStatus.kOk;
+		}
+
+		public override ResultStatus eventBeginEdit(DataGridViewCell cell, DataGridViewEditingControlShowingEventArgs e)
+		{
+			if (!(cell is DataGridViewComboBoxCell))
+			{
+				return ResultStatus.kNullReference;
+			}
+			if (e == null)
+			{
+				return ResultStatus.kNullReference;
+			}
+			if (!(e.Control is ComboBox comboBox))
+			{
+				GC.KeepAlive(this);
+				return ResultStatus.kNullReference;
+			}
+			// DropDown allows free typing for new entries; DropDownList restricts input to the
+			// listed items.
+			if (mbAddNewStringEntry)
+			{
+				comboBox.DropDownStyle = ComboBoxStyle.DropDown;
+			}
+			else
+			{
+				comboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+			}
+			GC.KeepAlive(this);
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
+		/// Unlike the other createProperty methods, an existing entry is reconfigured: its
+		/// validation rules and entries are cleared and replaced by the given strings, and
+		/// non-string items are skipped.
+		/// </summary>
+		public static BrxPropertyStringList createProperty(string name, BrxPropertyArray properties, int index, BrxArray stringList, bool multiEdit, bool addNewValues)
+		{
+			bool flag = false;
+			if (name == null)
+			{
+				return null;
+			}
+			if (properties == null)
+			{
+				return null;
+			}
+			if (!(properties.get(name) is BrxPropertyStringList brxPropertyStringList))
+			{
+				brxPropertyStringList = new BrxPropertyStringList();
+				if (brxPropertyStringList == null)
+				{
+					return null;
+				}
+				flag = true;
+			}
+			brxPropertyStringList.msName = name;
+			brxPropertyStringList.mnIndex = index;
+			brxPropertyStringList.msControlName = name;
+			brxPropertyStringList.mbMultiEdit = multiEdit;
+			brxPropertyStringList.mbAddNewStringEntry = addNewValues;
+			brxPropertyStringList.mValidationArray.removeAll();
+			brxPropertyStringList.mStringEntries.Clear();
+			int num = 0;
+			int num2 = stringList.size();
+			if (0 < num2)
+			{
+				do
+				{
+					if (stringList.getAt(num) is string item)
+					{
+						brxPropertyStringList.mStringEntries.Add(item);
+					}
+					num++;
+				}
+				while (num < num2);
+			}
+			// Only a newly created property is added, so an existing entry is not listed twice.
+			if (flag)
+			{
+				properties.add(brxPropertyStringList);
+			}
+			return brxPropertyStringList;
+		}
+
+		public static BrxPropertyStringList createProperty(string name, BrxPropertyArray properties, int index, BrxArray stringList, bool multiEdit)
+		{
+			return createProperty(name, properties, index, stringList, multiEdit, addNewValues: false);
+		}
+
+		public static ResultStatus clearEntries(string name, BrxPropertyArray properties, bool clearCell, bool deleteAllValues)
+		{
+			if (name == null)
+			{
+				return ResultStatus.kNullReference;
+			}
+			if (properties == null)
+			{
+				return ResultStatus.kNullReference;
+			}
+			if (!(properties.get(name) is BrxPropertyStringList brxPropertyStringList))
+			{
+				return ResultStatus.kNullReference;
+			}
+			// Cached choices are dropped; the next fill rebuilds them from the empty entry list.
+			brxPropertyStringList.mDataSource?.Clear();
+			brxPropertyStringList.mStringEntries?.Clear();
+			if (clearCell)
+			{
+				if (!(brxPropertyStringList.mControl is BrxIPropertyGrid brxIPropertyGrid))
+				{
+					return ResultStatus.kNullReference;
+				}
+				if (!(brxIPropertyGrid.getCell(brxPropertyStringList) is DataGridViewComboBoxCell dataGridViewComboBoxCell))
+				{
+					return ResultStatus.kNullReference;
+				}
+				if (dataGridViewComboBoxCell.Items == null)
+				{
+					return ResultStatus.kNullReference;
+				}
+				dataGridViewComboBoxCell.Items.Clear();
+			}
+			if (deleteAllValues)
+			{
+				brxPropertyStringList.mValues.removeAll();
+			}
+			return ResultStatus.kOk;
+		}
+
+		public static ResultStatus getPropertyValue(ref string value, string name, BrxPropertyArray properties)
+		{
+			if (name == null)
+			{
+				return ResultStatus.kNullReference;
+			}
+			if (properties == null)
+			{
+				return ResultStatus.kNullReference;
+			}
+			if (!(properties.get(name) is BrxPropertyStringList brxPropertyStringList))
+			{
+				return ResultStatus.kNullReference;
+			}
+			if (brxPropertyStringList.Value == null)
+			{
+				return ResultStatus.kNullReference;
+			}
+			string text = (value = brxPropertyStringList.Value.ValueCurrent as string);
+			if (text == null)
+			{
+				return ResultStatus.kNullReference;
+			}
+			// An unmodified value is still written to the caller but reported as kNotInUsed.
+			if (brxPropertyStringList.Value[PropertyStatus.kModified])
+			{
+				return ResultStatus.kOk;
+			}
+			return ResultStatus.kNotInUsed;
+		}
+
+		protected ResultStatus setDataSource(bool bAddValueMultiple)
+		{
+			if (isControlPropertyGrid(mControl))
+			{
+				if (!(mControl is BrxIPropertyGrid brxIPropertyGrid))
+				{
+					return ResultStatus.kNullReference;
+				}
+				if (!(brxIPropertyGrid.getCell(this) is DataGridViewComboBoxCell dataGridViewComboBoxCell))
+				{
+					return ResultStatus.kNullReference;
+				}
+				// An empty cell is filled from the data source; a filled one only loses a leading
+				// multiple-values marker while in list multi-edit mode.
+				if (dataGridViewComboBoxCell.Items.Count == 0)
+				{
+					getDataSource(bAddValueMultiple);
+					if (mDataSource == null)
+					{
+						return ResultStatus.kNullReference;
+					}
+					IEnumerator enumerator = mDataSource.GetEnumerator();
+					try
+					{
+						while (enumerator.MoveNext())
+						{
+							object current = enumerator.Current;
+							if (current != null)
+							{
+								dataGridViewComboBoxCell.Items.Add(current);
+							}
+						}
+					}
+					finally
+					{
+						if (enumerator is IDisposable disposable)
+						{
+							disposable.Dispose();
+						}
+					}
+				}
+				else if (mParent.Parent.EditMode == EditMode.kListMultiEdit)
+				{
+					if (mDataSource == null)
+					{
+						return ResultStatus.kNullReference;
+					}
+					if (BrxPropertyValue.isValueMultiple(dataGridViewComboBoxCell.Items[0]))
+					{
+						mDataSource.RemoveAt(0);
+						dataGridViewComboBoxCell.Items.RemoveAt(0);
+					}
+				}
+			}
+			else
+			{
+				ListControl listControl = mControl as ListControl;
+				if (listControl is ComboBox comboBox)
+				{
+					if (comboBox.Items.Count == 0)
+					{
+						if (mbAddNewStringEntry)
+						{
+							comboBox.DropDownStyle = ComboBoxStyle.DropDown;
+						}
+						else
+						{
+							comboBox.DropDownStyle = ComboBoxStyle.DropDownList;
+						}
+						getDataSource(bAddValueMultiple);
+						if (mDataSource == null)
+						{
+							return ResultStatus.kNullReference;
+						}
+						IEnumerator enumerator2 = mDataSource.GetEnumerator();
+						try
+						{
+							while (enumerator2.MoveNext())
+							{
+								object current2 = enumerator2.Current;
+								if (current2 != null)
+								{
+									comboBox.Items.Add(current2);
+								}
+							}
+						}
+						finally
+						{
+							if (enumerator2 is IDisposable disposable2)
+							{
+								disposable2.Dispose();
+							}
+						}
+					}
+					else if (BrxPropertyValue.isValueMultiple(mDataSource[0]))
+					{
+						mDataSource.RemoveAt(0);
+						comboBox.Items.RemoveAt(0);
+					}
+				}
+				else
+				{
+					if (listControl == null)
+					{
+						GC.KeepAlive(this);
+						return ResultStatus.kNullReference;
+					}
+					// A plain list control binds to the ArrayList directly, so removing the marker
+					// from the source is enough.
+					if (listControl.DataSource == null)
+					{
+						getDataSource(bAddValueMultiple);
+						if (mDataSource == null)
+						{
+							return ResultStatus.kNullReference;
+						}
+						listControl.DataSource = mDataSource;
+					}
+					else
+					{
+						if (mDataSource == null)
+						{
+							return ResultStatus.kNullReference;
+						}
+						if (mDataSource.Count > 0 && BrxPropertyValue.isValueMultiple(mDataSource[0]))
+						{
+							mDataSource.RemoveAt(0);
+						}
+					}
+				}
+			}
+			GC.KeepAlive(this);
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
+		/// Builds the choices once, only while no source exists and a value is present: an optional
+		/// multiple-values marker first, then the non-null string entries in order.
+		/// </summary>
+		protected void getDataSource(bool bAddValueMultiple)
+		{
+			if (mDataSource == null && Value is BrxPropertyValue brxPropertyValue && (mDataSource = new ArrayList()) != null)
+			{
+				if (bAddValueMultiple && BrxPropertyValue.isValueMultiple(brxPropertyValue.ValueCurrent))
+				{
+					mDataSource.Add(BrxPropertyValue.getValueMultiple());
+				}
+				IEnumerator<string> enumerator = mStringEntries.GetEnumerator();
+				try
+				{
+					while (enumerator.MoveNext())
+					{
+						string current = enumerator.Current;
+						if (current != null)
+						{
+							mDataSource.Add(current);
+						}
+					}
+				}
+				finally
+				{
+					if (enumerator is IDisposable disposable)
+					{
+						disposable.Dispose();
+					}
+				}
+			}
+			GC.KeepAlive(this);
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				try
+				{
+					releaseResources();
+				}
+				finally
+				{
+					base.Dispose(true);
+				}
+				return;
+			}
+			base.Dispose(false);
+		}
+	}
+}

@@ -1,0 +1,28 @@
+namespace Jalranix.CyvivikUi
+{
+    using System.Windows.Forms;
+
+    public class CyvivikUiDataGridViewDisableCheckBoxColumn : DataGridViewCheckBoxColumn
+    {
+        public CyvivikUiDataGridViewDisableCheckBoxColumn()
+        :base ()
+        {
+            bool flag = false;
+
+            try
+            {
+                // Every cell added to this column is cloned from this template. If creating it
+                // throws, the base column is disposed.
+                this.CellTemplate = new CyvivikUiDataGridViewDisableCheckBoxCell();
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+    }
+}

@@ -1,0 +1,127 @@
+using System.Windows.Forms;
+using Jalranix.DrxUtils;
+using Autodesk.Revit.DB;
+using DrxE = Jalranix.DrxEnums;
+using REA = Autodesk.Revit.Attributes;
+using RDB = Autodesk.Revit.DB;
+using RU = Jalranix.DrxUtils;
+using RUI = Autodesk.Revit.UI;
+using System;
+
+namespace Jalranix.DrxApplication
+{
+	/// <summary>
+	/// This base class provides basic member variables and access methods for external commands
+	/// </summary>
+	public class DrxExternalCommand : System.IDisposable
+	{
+		protected RUI.ExternalCommandData mCommandData;
+		protected string msMessage;
+		protected RDB.ElementSet mElements;
+		protected DrxExternalApplication mApplication;
+		protected RDB.Transaction mTransaction;
+		protected RUI.Result mResult;
+		protected DrxE.Commands mCommand;
+		protected string msSharedParameterFileName;
+
+		/// <summary>
+		/// Constructor of basic external command, it init some member variables to null/default
+		/// </summary>
+		public DrxExternalCommand()
+		{
+			mCommandData = null;
+			msMessage = null;
+			mElements = null;
+			mApplication = null;
+			mTransaction = null;
+			mResult = Autodesk.Revit.UI.Result.Succeeded;
+			// One below the first command value marks "no command assigned" until a derived
+			// command sets its own.
+			mCommand = DrxE.Commands.JalranixCommandFirst - 1;
+		}
+
+		#region handle disposable items
+		private void cleanUp()
+		{
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				this.cleanUp();
+			}
+		}
+		public void Dispose()
+		{
+			Dispose(true);
+			System.GC.SuppressFinalize(this);
+		}
+		#endregion
+
+		/// <summary>
+		/// The base implementation fails on purpose, so a derived command that does not override
+		/// run reports Failed.
+		/// </summary>
+		public virtual Autodesk.Revit.UI.Result run()
+		{
+			return Autodesk.Revit.UI.Result.Failed;
+		}
+
+		public virtual string name()
+		{
+			return string.Empty;
+		}
+
+		public virtual DrxExternalApplication externalApplication()
+		{
+			return null;
+		}
+
+		/// <summary>
+		/// Returns the static active command; it stays null unless a derived class assigns
+		/// mActiveCommand.
+		/// </summary>
+		public static DrxExternalCommand getActiveCommand()
+		{
+			return mActiveCommand;
+		}
+
+		/// <summary>
+		/// This method sets/gets the transaction member variable
+		/// </summary>
+		public RDB.Transaction Transaction
+		{
+			get
+			{
+				return mTransaction;
+			}
+			set
+			{
+				mTransaction = value;
+			}
+		}
+
+		/// <summary>
+		/// This method gets the result member variable
+		/// </summary>
+		public RUI.Result Result
+		{
+			get
+			{
+				return mResult;
+			}
+		}
+
+		public DrxE.Commands Command
+		{
+			get
+			{
+				return mCommand;
+			}
+		}
+
+
+		protected static DrxExternalCommand mActiveCommand = null;
+	}
+}

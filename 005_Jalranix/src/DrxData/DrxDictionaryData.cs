@@ -1,0 +1,328 @@
+using System;
+using System.Runtime.InteropServices;
+using Jalranix.DrxEnums;
+using Jalranix.DrxParameters;
+
+namespace Jalranix.DrxData
+{
+    /// <summary>
+    /// Dictionary backed by a parameter definition under a group named after the dictionary, bound
+    /// to the project information category.
+    /// </summary>
+    [Guid("195C31A0-8A99-4dc3-AFE5-5247D05F2BF0")]
+    public class DrxDictionaryData : DrxDictionaryBaseData
+    {
+        protected DrxParameterDefinitionGroupArray mParameterDefinitionGroupArray;
+
+        protected DrxParameterDefinitionExtended mParameterDefinition;
+
+        readonly protected DrxHandle mLastItemEditedHandle;
+
+        readonly protected DrxHandle mLastItemCalculatedHandle;
+
+        /// <summary>
+        /// Hides rather than overrides the base method, so calls through a DrxDictionaryBaseData
+        /// reference use the base version.
+        /// </summary>
+        public new void toString(ref string str)
+        {
+            if (str != null)
+            {
+                int count = this.mDictionaryItems.size();
+                for (int num = 0; num < count; num++)
+                {
+                    if (this.mDictionaryItems.getAt(num) is DrxDictionaryItemData drxDictionaryItemData)
+                    {
+                        drxDictionaryItemData.toString(ref str);
+                        str += Environment.NewLine;
+                    }
+                }
+            }
+        }
+
+        public override ResultStatus open()
+        {
+            using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.eGetAndSetInDrawingDatabase))
+            {
+                drxPersistencyContext.Element = DrxUtils.DrxContext.currentContext().document().ProjectInformation;
+                ResultStatus parameters = getParameters(drxPersistencyContext);
+                if (parameters != ResultStatus.eSuccess)
+                {
+                    return parameters;
+                }
+
+                if (this.mbHasDefaultDictionaryItem && this.mDictionaryItems.size() == 0)
+                {
+                    parameters = this.createDefaultItem();
+                }
+
+                this.mbOpened = true;
+                return parameters;
+            }
+        }
+
+        public override ResultStatus save()
+        {
+            return base.save();
+        }
+
+        public override ResultStatus duplicateItem(string dictionaryItemName, string dictionaryItemNewName)
+        {
+            if (dictionaryItemName == null ||
+                dictionaryItemNewName == null)
+            {
+                return ResultStatus.eFailed;
+            }
+
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            if (drxDictionaryItemData == null)
+            {
+                return ResultStatus.eFailed;
+            }
+
+            if (this.mDictionaryItems.get(dictionaryItemNewName) is DrxDictionaryItemData)
+            {
+                return ResultStatus.eKeyNameAlreadyInUse;
+            }
+            DrxDictionaryItemData drxDictionaryItemData2 = this.createNewItem();
+            if (drxDictionaryItemData2 == null)
+            {
+                return ResultStatus.eFailed;
+            }
+
+            drxDictionaryItemData2.copyFrom(drxDictionaryItemData);
+            drxDictionaryItemData2.Name = dictionaryItemNewName;
+            return this.mDictionaryItems.add(drxDictionaryItemData2);
+        }
+
+        public override ResultStatus deleteItem(string dictionaryItemName)
+        {
+            if (dictionaryItemName == null)
+            {
+                return ResultStatus.eFailed;
+            }
+
+            if (this.mbHasDefaultDictionaryItem && this.mDictionaryItems.size() < 2)
+            {
+                return ResultStatus.eNotAllowed;
+            }
+
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            if (drxDictionaryItemData == null)
+            {
+                return ResultStatus.eFailed;
+            }
+
+            return this.mDictionaryItems.remove(drxDictionaryItemData);
+        }
+
+        public override ResultStatus renameItem(string dictionaryItemName, string dictionaryItemNewName)
+        {
+            if (dictionaryItemName == null ||
+                dictionaryItemNewName == null)
+            {
+                return ResultStatus.eFailed;
+            }
+
+            DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+            if (drxDictionaryItemData == null)
+            {
+                return ResultStatus.eFailed;
+            }
+
+            this.mDictionaryItems.remove(drxDictionaryItemData);
+            drxDictionaryItemData.Name = dictionaryItemNewName;
+            this.mDictionaryItems.add(drxDictionaryItemData);
+            return ResultStatus.eSuccess;
+        }
+
+        /// <summary>
+        /// Looks up the definition without creating it, then reports true only if project
+        /// information already has a parameter with that definition's name.
+        /// </summary>
+        public override bool isCreated()
+        {
+            checkParameterDefinition(false);
+            if (mParameterDefinition == null)
+            {
+                return false;
+            }
+
+            foreach (Autodesk.Revit.DB.Parameter parameter in DrxUtils.DrxContext.currentContext().document().ProjectInformation.Parameters)
+            {
+                if (parameter == null)
+                {
+                    continue;
+                }
+
+                if (parameter.Definition == null)
+                {
+                    continue;
+                }
+
+                if (parameter.Definition.Name == this.mParameterDefinition.Name)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Dropping the cached definition makes the next checkParameterDefinition look it up again.
+        /// </summary>
+        public override void reset()
+        {
+            base.reset();
+            this.mParameterDefinition = null;
+        }
+
+        /// <summary>
+        /// Every item is visited even after a failure. The result becomes eFailed if any item fails
+        /// and stays eFailed from then on. Statuses other than eFailed count as success.
+        /// </summary>
+        public virtual ResultStatus updateElementReferences(DrxElementIdClonedArray elementIdClonedArray)
+        {
+            if (elementIdClonedArray == null)
+            {
+                return ResultStatus.eFailed;
+            }
+
+            ResultStatus result = ResultStatus.eSuccess;
+            int num = this.mDictionaryItems.size();
+            int num2 = 0;
+            if (0 < num)
+            {
+                do
+                {
+                    if (this.mDictionaryItems.getAt(num2) is DrxDictionaryItemData drxDictionaryItemData)
+                    {
+                        ResultStatus resultStatus;
+                        if (drxDictionaryItemData.updateElementReferences(elementIdClonedArray) != ResultStatus.eFailed)
+                        {
+                            resultStatus = result;
+                        }
+                        else
+                        {
+                            resultStatus = ResultStatus.eFailed;
+                        }
+                        result = resultStatus;
+                    }
+
+                    num2++;
+                } while (num2 < num);
+            }
+
+            return result;
+        }
+
+        public DrxParameterDefinitionExtended ParameterDefinition => mParameterDefinition;
+
+        /// <summary>
+        /// Null when the handle is null or no longer refers to an item in this dictionary.
+        /// </summary>
+        public DrxDictionaryItemData LastItemEdited
+        {
+            get
+            {
+                return !this.mLastItemEditedHandle.isNull() ? this.mDictionaryItems.get(this.mLastItemEditedHandle) as DrxDictionaryItemData : null;
+            }
+        }
+
+        public DrxHandle LastItemEditedHandle => mLastItemEditedHandle;
+
+        public DrxDictionaryItemData LastItemCalculated
+        {
+            get
+            {
+                return !this.mLastItemCalculatedHandle.isNull() ? this.mDictionaryItems.get(this.mLastItemCalculatedHandle) as DrxDictionaryItemData : null;
+            }
+        }
+
+        public DrxHandle LastItemCalculatedHandle => mLastItemCalculatedHandle;
+
+        /// <summary>
+        /// Resolves the definition once and caches it. The group named after the dictionary is
+        /// requested with the second argument true, and only if bCreateIfNotExist is true is the
+        /// parameter definition added when missing. The bCreateIfNotExist argument is not passed on
+        /// to the group lookup. A missing definition afterwards always yields
+        /// eKeyNameCannotBeEmpty, even if adding it had reported another status.
+        /// </summary>
+        protected ResultStatus checkParameterDefinition(bool bCreateIfNotExist)
+        {
+            ResultStatus result = ResultStatus.eSuccess;
+            if (this.mParameterDefinition == null)
+            {
+                if (this.msDictionaryName == null)
+                {
+                    return ResultStatus.eKeyNameCannotBeEmpty;
+                }
+
+                DrxParameterDefinitionGroupArray drxParameterDefinitionGroupArray = this.mParameterDefinitionGroupArray;
+                if (drxParameterDefinitionGroupArray == null)
+                {
+                    return ResultStatus.eKeyNameCannotBeEmpty;
+                }
+
+                DrxParameterDefinitionGroup groupByName = drxParameterDefinitionGroupArray.getGroupByName(this.msDictionaryName, true);
+                if (groupByName == null)
+                {
+                    return ResultStatus.eFailed;
+                }
+
+                DrxParameterDefinition parameterDefinitionByName = this.mParameterDefinitionGroupArray.ParameterDefinitionArray.getParameterDefinitionByName(this.msDictionaryName);
+                if (parameterDefinitionByName == null)
+                {
+                    result = this.mParameterDefinitionGroupArray.ParameterDefinitionArray.addParameterDefinitionExtended(this.msDictionaryName, this.mParameterId, groupByName, Autodesk.Revit.DB.BuiltInCategory.OST_ProjectInformation, ref this.mParameterDefinition);
+                }
+                else
+                {
+                    this.mParameterDefinition = parameterDefinitionByName as DrxParameterDefinitionExtended;
+                }
+            }
+
+            ResultStatus resultStatus;
+            if (this.mParameterDefinition != null)
+            {
+                resultStatus = result;
+            }
+            else
+            {
+                resultStatus = ResultStatus.eKeyNameCannotBeEmpty;
+            }
+
+            return resultStatus;
+        }
+
+        /// <summary>
+        /// Nested finally blocks make sure both handles are disposed even if disposing the items or
+        /// the other handle throws.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    base.Dispose(true);
+                }
+                finally
+                {
+                    try
+                    {
+                        this.mLastItemCalculatedHandle.Dispose();
+                    }
+                    finally
+                    {
+                        this.mLastItemEditedHandle.Dispose();
+                    }
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+    }
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Jalranix.DrxUtils;
+
+namespace Jalranix.DrxGeometry
+{
+    /// <summary>
+    /// Plane compared first by its distance from the origin, then by its normal.
+    /// </summary>
+    public class DrxPlane : IComparable, IDisposable
+    {
+        public DrxPlane(XYZ normal, XYZ origin)
+        {
+            set(normal, origin);
+        }
+
+        public DrxPlane()
+        {
+            mNormal = null;
+            mOrigin = null;
+            md = 0;
+        }
+
+        public override string ToString()
+        {
+            String result = "DrxPlane: ";
+            result += String.Format(", d: {0}", md);
+            return result;
+        }
+
+        public virtual int CompareTo(object obj)
+        {
+            if (mNormal == null)
+            {
+                return -1;
+            }
+
+            if (obj == null)
+            {
+                return 1;
+            }
+
+            DrxPlane b = obj as DrxPlane;
+            if (b == null)
+            {
+                return 1;
+            }
+            // md is unsigned, so planes on opposite sides of the origin at equal distance tie here
+            // and are told apart by the normal.
+            int result = (int)DrxUtilDb.compare(md, b.md);
+            if (result != 0)
+            {
+                return result;
+            }
+
+
+            return (int)DrxUtil.compare(mNormal, b.mNormal);
+        }
+
+        public void set(XYZ normal, XYZ origin)
+        {
+            mNormal = normal;
+            mOrigin = origin;
+            md = 0;
+
+            if (origin != null && normal != null)
+            {
+                // Projecting the origin onto a bound line from zero to the normal gives the
+                // distance of the plane from the world origin; this needs a normal that is not
+                // zero length.
+                Line line0 = Autodesk.Revit.DB.Line.CreateBound(XYZ.Zero, normal);
+                if (line0 != null)
+                {
+                    IntersectionResult result = line0.Project(mOrigin);
+                    if (result != null)
+                    {
+                        md = XYZ.Zero.DistanceTo(result.XYZPoint);
+                    }
+                }
+            }
+        }
+
+        public XYZ Normal
+        {
+            get
+            {
+                return mNormal;
+            }
+        }
+
+        public XYZ Origin
+        {
+            get
+            {
+                return mOrigin;
+            }
+        }
+
+        #region " Private or Protected Methods "
+
+        private XYZ mNormal;
+        private XYZ mOrigin;
+        private double md;
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+            }
+            else
+            {
+            }
+        }
+
+        #endregion
+
+        #region " IDisposable Implementation "
+
+        public void Dispose()
+        {
+            // Take yourself off the Finalization queue 
+            // to prevent finalization code for this object
+            // from executing a second time.
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,48 @@
+using Autodesk.Revit.DB;
+using Jalranix.DrxUtils;
+using Jalranix.DrxEnums;
+
+namespace Jalranix.DrxParameters
+{
+  public class DrxParameterDefinitionFamily : DrxParameterDefinition
+  {
+    public DrxParameterDefinitionFamily()
+    {
+    }
+
+    /// <summary>
+    /// When no definition is cached, the parameter is found by its name in the current culture, and
+    /// its definition is cached for the next calls. bCreateIfNotExist_ is ignored, so this class
+    /// never creates a parameter.
+    /// </summary>
+    public override ResultStatus getParameter(Element elem_, bool bCreateIfNotExist_, ref Parameter parameter_)
+    {
+      if(mDefinition == null)
+      {
+        if(elem_ == null)
+        {
+          return ResultStatus.eInvalidInput;
+        }
+        DrxUtil.getParameterByName(elem_, mName.StringValue, ref parameter_);
+        if(parameter_ == null)
+        {
+          return ResultStatus.eParameterNoDataExist;
+        }
+        var parameterDef = parameter_.Definition;
+        mDefinition = parameterDef;
+        if(parameterDef == null)
+        {
+          return ResultStatus.eInvalidInput;
+        }
+      }
+      if(elem_ == null)
+      {
+        return ResultStatus.eInvalidInput;
+      }
+      // Once a definition is cached, the lookup goes by definition, so an element without that
+      // parameter gives null with eSucceeded.
+      parameter_ = elem_.get_Parameter(mDefinition);
+      return ResultStatus.eSucceeded;
+    }
+  }
+}

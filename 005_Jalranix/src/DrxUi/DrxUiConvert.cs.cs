@@ -1,0 +1,89 @@
+#pragma warning disable 1591
+
+using Jalranix.DrxEnums;
+using Jalranix.DrxDataManagers;
+
+namespace Jalranix.DrxUi {
+  public class DrxUiConvert : System.IDisposable {
+    public DrxUiConvert() {
+    }
+    /// <summary>
+    /// Localized Yes/No text, or null when the UI resource manager is missing.
+    /// </summary>
+    public static string boolToYesNo(bool value) {
+      DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi);
+
+      if (pResMan == null)
+        return null;
+      return value ? pResMan.getString("TaskDialog_Yes") : pResMan.getString("TaskDialog_No");
+    }
+    /// <summary>
+    /// Accepts "Yes" in the current UI language or in the invariant culture, so values saved under
+    /// another language still parse. Anything else, including null, is false.
+    /// </summary>
+    public static bool yesNoToBool(string value) {
+      DrxResourceManager pResManLocated = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi);
+      DrxResourceManager pResManInvariant = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi, Culture.kInvariant);
+
+      if (pResManLocated == null)
+        return false;
+      if (pResManInvariant == null)
+        return false;
+      if (value == null)
+        return false;
+      if (!(value == pResManLocated.getString("TaskDialog_Yes") || value == pResManInvariant.getString("TaskDialog_Yes")))
+        return false;
+      return true;
+    }
+    public static string signToString(bool bPositive) {
+      return (bPositive) ? "+" : "-";
+    }
+    /// <summary>
+    /// Only an exact "+" is true; null, "-" and any other text give false.
+    /// </summary>
+    public static bool stringToSign(string value) {
+      if (value == null)
+        return false;
+      bool ret = (value == "+") ? true : false;
+      return ret;
+    }
+    public static string signYesNoToString(YesNo value) {
+      return (YesNo.kYes == value) ? "+" : "-";
+    }
+    public static YesNo stringToSignYesNo(string value) {
+      if (value == null)
+        return YesNo.kNo;
+      YesNo ret = (value == "+") ? YesNo.kYes : YesNo.kNo;
+      return ret;
+    }
+
+    public static string yesNoToString(YesNo value) {
+      DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi);
+      if (pResMan == null)
+        return null;
+      return (YesNo.kYes == value) ? pResMan.getString("TaskDialog_Yes") : pResMan.getString("TaskDialog_No");
+    }
+    /// <summary>
+    /// Unlike yesNoToBool, this matches only the current UI language, so an invariant-culture "Yes"
+    /// reads as kNo after a language switch.
+    /// </summary>
+    public static YesNo stringToYesNo(string value) {
+      DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi);
+      if (value == null)
+        return YesNo.kNo;
+      if (pResMan == null)
+        return YesNo.kNo;
+      YesNo ret = (value == pResMan.getString("TaskDialog_Yes")) ? YesNo.kYes : YesNo.kNo;
+      return ret;
+    }
+
+    protected virtual void Dispose(bool bDestructor) {
+    }
+    public void Dispose() {
+      Dispose(true);
+      System.GC.SuppressFinalize(this);
+    }
+  }
+}
+#pragma warning restore 1591
+// eof

@@ -1,0 +1,827 @@
+namespace Jalranix.DrxUtils
+{
+    using System;
+    using System.Runtime.ExceptionServices;
+    using Jalranix.DrxCollections;
+    using Jalranix.DrxCommon;
+    using Jalranix.DrxData;
+    using Jalranix.DrxDataManagers;
+    using Jalranix.DrxEnums;
+    using Autodesk.Revit.DB;
+    using Autodesk.Revit.DB.Architecture;
+
+    public partial class DrxCacheManager : IDisposable, DrxIEvents
+    {
+        protected Guid mId;
+        private static DrxCacheManager mpManager = null;
+        private readonly DrxMap mUniqueIdToElement;
+        private readonly DrxMap mCategoryIds;
+        private readonly DrxMap mObjectTypes;
+        private readonly DrxMap mElementIdToElementMap;
+        private readonly System.Collections.Generic.List<DrxMap> mElementArrayMaps;
+        private readonly DrxMap mFamilyNameToElementMap;
+        private readonly DrxMap mElementReferencesMap;
+        private DrxElementIdToElementIdArrayMap mStackedWallToWallsMap;
+        private DrxElementIdToElementIdArrayMap mWallToStackedWallMap;
+        private DrxElementIdToElementIdArrayMap mLevelElementsMap;
+        private bool mbIsCacheInitialized;
+
+        /// <summary>
+        /// Any document change drops every cached element, so later lookups rebuild the cache
+        /// against the document that is current at that time.
+        /// </summary>
+        public virtual ResultStatus onEvent(object obj, EventArgs args, EventType eventType)
+        {
+            if (eventType == EventType.kOnDocumentChanged)
+            {
+                this.reset();
+            }
+            return ResultStatus.eStatus_Success;
+        }
+
+        public virtual Guid getEventHandlerId()
+        {
+            return this.mId;
+        }
+
+        /// <summary>
+        /// Lazily creates a single shared manager. The second null test can never succeed after the
+        /// assignment above.
+        /// </summary>
+        public static DrxCacheManager instance()
+        {
+            if (mpManager == null)
+            {
+                mpManager = new DrxCacheManager();
+            }
+            if (mpManager == null)
+            {
+                return null;
+            }
+            return mpManager;
+        }
+
+        /// <summary>
+        /// Clears cached contents without disposing the maps. The stacked-wall and level maps are
+        /// set to null and are rebuilt by the next lookup that needs them.
+        /// </summary>
+        public void reset()
+        {
+            // Cleared first, so the next getElementById or getElementsByLevel call runs
+            // initElementCache again.
+            this.mbIsCacheInitialized = false;
+            this.mUniqueIdToElement.removeAll();
+            this.mElementIdToElementMap.removeAll();
+            this.mFamilyNameToElementMap.removeAll();
+            this.mElementReferencesMap.removeAll();
+            // Entries may be null, so each slot is checked before it is cleared.
+            for (int index = 0; index < this.mElementArrayMaps.Count; index++)
+            {
+                if (this.mElementArrayMaps[index] != null)
+                {
+                    this.mElementArrayMaps[index].removeAll();
+                }
+            }
+            this.mStackedWallToWallsMap = null;
+            this.mWallToStackedWallMap = null;
+            this.mLevelElementsMap = null;
+        }
+
+        public DrxMap getUniqueIdToElementSortedArray()
+        {
+            return this.mUniqueIdToElement;
+        }
+
+        /// <summary>
+        /// Returns null for the invalid id. Otherwise it tries the id map and falls back to the
+        /// current document, so a cache miss still finds elements that were never inserted.
+        /// </summary>
+        public Autodesk.Revit.DB.Element getElementById(int id)
+        {
+            if (id == ElementId.InvalidElementId.IntegerValue)
+            {
+                return null;
+            }
+            // The level map is built here, but the id map is not filled by initElementCache. It
+            // only receives elements through insertElementToElementArray.
+            if (!this.mbIsCacheInitialized)
+            {
+                this.initElementCache();
+            }
+            Autodesk.Revit.DB.Element element = this.mElementIdToElementMap.getValue(id) as Autodesk.Revit.DB.Element;
+            if (element == null)
+            {
+                Autodesk.Revit.DB.ElementId id2 = new Autodesk.Revit.DB.ElementId(id);
+                element = DrxContext.currentContext().document().GetElement(id2);
+                if (element == null)
+                {
+                    return null;
+                }
+            }
+            return element;
+        }
+
+        /// <summary>
+        /// Appends the elements it finds to the caller's array. Null ids and ids that resolve to
+        /// nothing are skipped without an error, so the result can be shorter than ids.
+        /// </summary>
+        public ResultStatus getElementsByIds(System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> ids, ElementArray elements)
+        {
+            if (ids == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            if (elements == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+
+            foreach (Autodesk.Revit.DB.ElementId elementIdToAdd in ids)
+            {
+                if (elementIdToAdd == null)
+                {
+                    continue;
+                }
+                Autodesk.Revit.DB.Element element;
+                element = this.mElementIdToElementMap.getValue(elementIdToAdd.IntegerValue) as Autodesk.Revit.DB.Element;
+                if (element == null)
+                {
+                    element = DrxContext.currentContext().document().GetElement(elementIdToAdd);
+                }
+                if (element == null)
+                {
+                    continue;
+                }
+                elements.Append(element);
+            }
+
+            return ResultStatus.eStatus_Success;
+        }
+
+        /// <summary>
+        /// Appends to elements rather than replacing its contents. When both flags are set, the
+        /// returned status is the one from the last add.
+        /// </summary>
+        public static ResultStatus getElementsByCategory(BuiltInCategory category, bool bIncludeElements, bool bIncludeTypes, DrxElementIdArray elements)
+        {
+            if (elements == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            if (new FilteredElementCollector(DrxContext.currentContext().document()) == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            ResultStatus success = ResultStatus.eStatus_Success;
+            if (bIncludeElements)
+            {
+                FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
+                if (collector == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                collector.WhereElementIsNotElementType().OfCategory(category);
+
+                System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> eids = collector.ToElementIds();
+                if (eids == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                success = elements.add(eids);
+                // Rooms without a level or a location are filtered out, the same rule
+                // initElementCache uses. The loop runs backwards so that removeAt does not shift
+                // entries still to be visited.
+                if (category == BuiltInCategory.OST_Rooms)
+                {
+                    // The loop covers the whole array, including entries the caller had already
+                    // put there, not just the ids added above.
+                    for (int i = elements.Count - 1; i >= 0; i--)
+                    {
+                        Room element = elements.getElementAt(i) as Room;
+                        if (element == null)
+                        {
+                            elements.removeAt(i);
+                        }
+                        else
+                        {
+                            if ((element.Level == null) || (element.Location == null))
+                            {
+                                elements.removeAt(i);
+                            }
+                        }
+                    }
+                }
+            }
+            if (bIncludeTypes)
+            {
+                FilteredElementCollector collector2 = new FilteredElementCollector(DrxContext.currentContext().document());
+                if (collector2 == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                collector2.WhereElementIsElementType().OfCategory(category);
+
+                System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> eids = collector2.ToElementIds();
+                if (eids == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                success = elements.add(eids);
+            }
+            return success;
+        }
+
+        /// <summary>
+        /// Appends matching ids to elements. The type filter applies only to instances; types are
+        /// collected with OfClass on the requested type directly.
+        /// </summary>
+        public static ResultStatus getElementsByClass(Type type, bool bIncludeElements, bool bIncludeTypes, DrxElementIdArray elements)
+        {
+            Type filterByType = null;
+            if (elements == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            if (type == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            if (new FilteredElementCollector(DrxContext.currentContext().document()) == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            ResultStatus success = ResultStatus.eStatus_Success;
+            if (bIncludeElements)
+            {
+                FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
+                if (collector == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                // DetailLine and DetailArc are gathered through the CurveElement class. Each
+                // result is then narrowed by its exact runtime type, so subclasses of the
+                // requested type are excluded.
+                if (type == typeof(DetailLine) || type == typeof(DetailArc))
+                {
+                    filterByType = typeof(CurveElement);
+                }
+                if (filterByType != null)
+                {
+                    collector.WhereElementIsNotElementType().OfClass(filterByType);
+                }
+                else
+                {
+                    collector.WhereElementIsNotElementType().OfClass(type);
+                }
+
+                System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> eids = collector.ToElementIds();
+                if (eids == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                if (filterByType != null)
+                {
+                    foreach (Autodesk.Revit.DB.ElementId elementId in eids)
+                    {
+                        if (elementId == null)
+                        {
+                            continue;
+                        }
+                        Autodesk.Revit.DB.Element element;
+                        element = DrxContext.currentContext().document().GetElement(elementId);
+                        if (element == null)
+                        {
+                            continue;
+                        }
+                        if (element.GetType() == type)
+                        {
+                            success = elements.add(elementId);
+                        }
+                    }
+                }
+                else
+                {
+                    success = elements.add(eids);
+                }
+            }
+            if (bIncludeTypes)
+            {
+                FilteredElementCollector collector2 = new FilteredElementCollector(DrxContext.currentContext().document());
+                if (collector2 == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                collector2.WhereElementIsElementType().OfClass(type);
+
+                System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> eids = collector2.ToElementIds();
+                if (eids == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                success = elements.add(eids);
+            }
+            return success;
+        }
+
+        /// <summary>
+        /// Builds the level map on first use. Only the elements for the given level are written
+        /// into the caller's array.
+        /// </summary>
+        public ResultStatus getElementsByLevel(Autodesk.Revit.DB.Level level, DrxElementIdArray elements)
+        {
+            if (level == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            if (!this.mbIsCacheInitialized)
+            {
+                this.initElementCache();
+            }
+            DrxElementIdToElementIdArrayMap levelElementsMap = this.mLevelElementsMap;
+            if (levelElementsMap == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            return levelElementsMap.getAt(level, elements);
+        }
+
+        /// <summary>
+        /// Runs once per reset. The flag is set before any work is done, so an early failure return
+        /// leaves the cache marked as initialized, and it is not retried until the next reset.
+        /// </summary>
+        public ResultStatus initElementCache()
+        {
+            Autodesk.Revit.DB.Level level = null;
+            string str = string.Empty;
+            if (this.mbIsCacheInitialized)
+            {
+                return ResultStatus.eStatus_Success;
+            }
+            this.mbIsCacheInitialized = true;
+            FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
+            if (collector == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+
+            System.Collections.Generic.IList<Autodesk.Revit.DB.Element> list = collector.WhereElementIsNotElementType().ToElements();
+            if (list == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            collector = new FilteredElementCollector(DrxContext.currentContext().document());
+            if (collector == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+
+            System.Collections.Generic.IList<Autodesk.Revit.DB.Element> list2 = collector.WhereElementIsElementType().ToElements();
+            if (list2 == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            // Element types are appended after instances, so both feed the level map in a single
+            // pass.
+            for (int i = 0; i < list2.Count; i++)
+            {
+                list.Add(list2[i]);
+            }
+            this.mLevelElementsMap = new DrxElementIdToElementIdArrayMap();
+            if (this.mLevelElementsMap == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            ResultStatus eStatus_Success = ResultStatus.eStatus_Success;
+            for (int j = 0; j < list.Count; j++)
+            {
+                Autodesk.Revit.DB.Element element = list[j];
+                if (element == null)
+                {
+                    continue;
+                }
+                // Elements in these four categories are fetched again by id from the document
+                // before their level is read.
+                if (((element.Category != null) && (element.Category.Id != null)) && (((element.Category.Id.IntegerValue == -2000997) || (element.Category.Id.IntegerValue == -2000999)) || ((element.Category.Id.IntegerValue == -2000898) || (element.Category.Id.IntegerValue == -2000996))))
+                {
+                    element = DrxContext.currentContext().document().GetElement(element.Id);
+                }
+                level = null;
+                eStatus_Success = DrxUtil.getLevel(element, ref level);
+                // Rooms that have no level or no location are kept out of the level map, matching
+                // getElementsByCategory.
+                if ((element.GetType() == typeof(Room)) && ((level == null) || (element.Location == null)))
+                {
+                    continue;
+                }
+                if (level != null)
+                {
+                    eStatus_Success = this.mLevelElementsMap.add(level, element);
+                }
+            }
+            return eStatus_Success;
+        }
+
+        /// <summary>
+        /// Looks in the cache first and stores document categories after they are resolved. A
+        /// category that cannot be resolved is not cached, so it is looked up again on every call.
+        /// </summary>
+        public ResultStatus getCategory(BuiltInCategory categoryID, ref Autodesk.Revit.DB.Category category)
+        {
+            Autodesk.Revit.DB.Category category2 = this.mCategoryIds.getValue((int)categoryID) as Autodesk.Revit.DB.Category;
+            category = category2;
+            if (category2 == null)
+            {
+                Autodesk.Revit.DB.Category category3 = DrxContext.currentContext().document().Settings.Categories[categoryID];
+                category = category3;
+                if (category3 == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                this.mCategoryIds.add((int)categoryID, category3);
+            }
+            return ResultStatus.eStatus_Success;
+        }
+
+        /// <summary>
+        /// Undoes insertElementToElementArray using the same slot layout as EType: 0 by runtime
+        /// type GUID, 1 category instances, 2 category types, 3 level, 4 annotation family. The
+        /// returned status comes from the last removal attempted.
+        /// </summary>
+        public ResultStatus removeElementFromElementArray(Autodesk.Revit.DB.Element element)
+        {
+            if (element == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            this.mElementIdToElementMap.remove(element.Id.IntegerValue);
+            Guid gUID = element.GetType().GUID;
+            ElementArray array = this.mElementArrayMaps[0].getValue(gUID) as ElementArray;
+            if (array != null)
+            {
+                DrxUtil.remove(array, element);
+            }
+            Autodesk.Revit.DB.Level level = null;
+            // The level is recomputed here rather than passed in, so it has to resolve to the same
+            // level used at insert time or the level slot keeps a stale entry.
+            ResultStatus eStatus = DrxUtil.getLevel(element, true, ref level);
+            if (level != null)
+            {
+                array = this.mElementArrayMaps[3].getValue(level.Id.IntegerValue) as ElementArray;
+                if (array != null)
+                {
+                    eStatus = DrxUtil.remove(array, element);
+                }
+            }
+            if (element.GetType() == typeof(AnnotationSymbol))
+            {
+                AnnotationSymbol symbol = element as AnnotationSymbol;
+                if (symbol == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                // Unlike insert, this dereferences the symbol type and family without null checks.
+                array = this.mElementArrayMaps[4].getValue(symbol.AnnotationSymbolType.Family.Id.IntegerValue) as ElementArray;
+                if (array != null)
+                {
+                    eStatus = DrxUtil.remove(array, symbol);
+                }
+            }
+
+            if (element.Category != null)
+            {
+                if (element is ElementType)
+                {
+                    array = this.mElementArrayMaps[2].getValue(element.Category.Id.IntegerValue) as ElementArray;
+                    if (array != null)
+                    {
+                        eStatus = DrxUtil.remove(array, element);
+                    }
+                }
+                else
+                {
+                    array = this.mElementArrayMaps[1].getValue(element.Category.Id.IntegerValue) as ElementArray;
+                    if (array != null)
+                    {
+                        eStatus = DrxUtil.remove(array, element);
+                    }
+                }
+            }
+            return eStatus;
+        }
+
+        /// <summary>
+        /// The level may be null, in which case the element is left out of the by-level slot. Slot
+        /// indices match EType.
+        /// </summary>
+        public ResultStatus insertElementToElementArray(Autodesk.Revit.DB.Element element, Autodesk.Revit.DB.Level level)
+        {
+            if (element == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            this.mElementIdToElementMap.add(element.Id.IntegerValue, element);
+            Guid gUID = element.GetType().GUID;
+            ResultStatus eStatus = DrxElementSortedArray.addElementInMap(element, gUID, this.mElementArrayMaps[0]);
+            if (level != null)
+            {
+                eStatus = DrxElementSortedArray.addElementInMap(element, level.Id.IntegerValue, this.mElementArrayMaps[3]);
+            }
+
+            // The match is on exact type, so subclasses of AnnotationSymbol are not indexed by
+            // family.
+            if (element.GetType() == typeof(AnnotationSymbol))
+            {
+                AnnotationSymbol symbol = element as AnnotationSymbol;
+                if (symbol == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                if (symbol.AnnotationSymbolType == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                if (symbol.AnnotationSymbolType.Family == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                eStatus = DrxElementSortedArray.addElementInMap(element, symbol.AnnotationSymbolType.Family.Id.IntegerValue, this.mElementArrayMaps[4]);
+            }
+            if (element.Category != null)
+            {
+                if (element is ElementType)
+                {
+                    eStatus = DrxElementSortedArray.addElementInMap(element, element.Category.Id.IntegerValue, this.mElementArrayMaps[2]);
+                }
+                else
+                {
+                    eStatus = DrxElementSortedArray.addElementInMap(element, element.Category.Id.IntegerValue, this.mElementArrayMaps[1]);
+                }
+            }
+            return eStatus;
+        }
+
+        /// <summary>
+        /// The level variable is reused across elements. It carries over if getLevel does not
+        /// assign it, so an element may be filed under the previous element's level.
+        /// </summary>
+        public ResultStatus insertElementCategoryToElementArray(BuiltInCategory category)
+        {
+            ResultStatus eStatus_Success = ResultStatus.eStatus_Success;
+            ElementId categoryId = new ElementId(category);
+            Autodesk.Revit.DB.Level level = null;
+            FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
+            if (collector == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+
+            System.Collections.Generic.IList<Autodesk.Revit.DB.Element> list = collector.OfCategoryId(categoryId).ToElements();
+            if (list == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+
+            foreach (Autodesk.Revit.DB.Element element in list)
+            {
+                if (element == null)
+                {
+                    continue;
+                }
+
+                DrxUtil.getLevel(element, true, ref level);
+                eStatus_Success = insertElementToElementArray(element, level);
+            }
+
+            return eStatus_Success;
+        }
+
+        /// <summary>
+        /// The key is the runtime type GUID, so there is one registered object per type.
+        /// </summary>
+        public ResultStatus registerObject(object @object)
+        {
+            if (@object == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            Guid gUID = @object.GetType().GUID;
+            return this.mObjectTypes.add(gUID, @object);
+        }
+
+        public ResultStatus getObject(ref Guid guid, ref object @object)
+        {
+            object value = this.mObjectTypes.getValue(guid);
+            @object = value;
+            ResultStatus eStatus_Success = ResultStatus.eStatus_Success;
+            if (value == null)
+            {
+                eStatus_Success = ResultStatus.eStatus_InvalidInput;
+            }
+            return eStatus_Success;
+        }
+
+        /// <summary>
+        /// A linear scan over the registered type GUIDs, comparing the byte form of each one.
+        /// ImpossibleMatch means no registered type matched.
+        /// </summary>
+        public ResultStatus getTypeOfObject(byte[] bytes, ref Guid guid)
+        {
+            Guid guid2 = new Guid();
+            System.IComparable obj2 = null;
+            object obj3 = null;
+            if (bytes == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            for (int i = 0; i < this.mObjectTypes.size(); i++)
+            {
+                this.mObjectTypes.getAt(i, ref obj2, ref obj3);
+                guid2 = (Guid)obj2;
+                byte[] buffer = guid2.ToByteArray();
+                if ((buffer != null) && System.Linq.Enumerable.SequenceEqual(bytes, buffer))
+                {
+                    guid = guid2;
+                    return ResultStatus.eStatus_Success;
+                }
+            }
+            return ResultStatus.eStatus_ImpossibleMatch;
+        }
+
+        /// <summary>
+        /// Replaces the stored collection in place if the element already has an entry, so a second
+        /// call overwrites the earlier list instead of merging with it.
+        /// </summary>
+        public ResultStatus setElementReferences(Autodesk.Revit.DB.Element elem, System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> refs)
+        {
+            ResultStatus eStatus_Success = ResultStatus.eStatus_Success;
+            int index = 0;
+            if (elem == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            if (refs == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            if (this.mElementReferencesMap.find(elem.Id.IntegerValue, ref index))
+            {
+                this.mElementReferencesMap.Values[index] = refs;
+                return eStatus_Success;
+            }
+            eStatus_Success = this.mElementReferencesMap.add(elem.Id.IntegerValue, refs);
+            return eStatus_Success;
+        }
+
+        public ResultStatus getElementReferences(Autodesk.Revit.DB.Element elem, ref System.Collections.Generic.List<Autodesk.Revit.DB.ElementId> refs)
+        {
+            if (elem == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            // Returns Success even when nothing is stored. refs is then null, and it is also null
+            // when the stored collection is not a List.
+            refs = this.mElementReferencesMap.getValue(elem.Id.IntegerValue) as System.Collections.Generic.List<Autodesk.Revit.DB.ElementId>;
+            return ResultStatus.eStatus_Success;
+        }
+
+        public ResultStatus getStackedWallWalls(Autodesk.Revit.DB.Element stackedWall, ElementArray walls)
+        {
+            if (stackedWall == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            if (walls == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            this.initStackedWallToWallsMap();
+            DrxElementIdToElementIdArrayMap stackedWallToWallsMap = this.mStackedWallToWallsMap;
+            if (stackedWallToWallsMap == null)
+            {
+                return ResultStatus.eStatus_InvalidInput;
+            }
+            return stackedWallToWallsMap.getAt(stackedWall, walls);
+        }
+
+        /// <summary>
+        /// Success only when the wall maps to exactly one stacked wall. Zero or several matches
+        /// give ImpossibleMatch and a null result.
+        /// </summary>
+        public ResultStatus getWallStackedWall(Autodesk.Revit.DB.Element wall, ref Autodesk.Revit.DB.Element stackedWall)
+        {
+            using (DrxElementIdArray array = new DrxElementIdArray())
+            {
+                if (wall == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                this.initStackedWallToWallsMap();
+
+                DrxElementIdToElementIdArrayMap map = this.mWallToStackedWallMap;
+                if (map == null)
+                {
+                    return ResultStatus.eStatus_InvalidInput;
+                }
+                map.getAt(wall, array);
+                if (array.Count == 1)
+                {
+                    Autodesk.Revit.DB.Element element;
+                    element = array.getElementAt(0);
+                    stackedWall = element;
+                    if (element == null)
+                    {
+                        return ResultStatus.eStatus_InvalidInput;
+                    }
+                    return ResultStatus.eStatus_Success;
+                }
+                stackedWall = null;
+                return ResultStatus.eStatus_ImpossibleMatch;
+            }
+        }
+
+        public DrxElementIdToElementIdArrayMap StackedWallToWallsMap
+        {
+            get
+            {
+                return this.mStackedWallToWallsMap;
+            }
+        }
+        /// <summary>
+        /// Index order of mElementArrayMaps. kSize is the number of slots.
+        /// </summary>
+        public enum EType
+        {
+            kByType,
+            kByCategoryElements,
+            kByCategoryElementTypes,
+            kByLevel,
+            kByFamily,
+            kSize
+        }
+
+        public void adc() { }
+
+        #region IDisposable Support
+        // IDisposable
+        [HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    mElementReferencesMap.Dispose();
+                }
+                finally
+                {
+                    try
+                    {
+                        mFamilyNameToElementMap.Dispose();
+                    }
+                    finally
+                    {
+                        try
+                        {
+                            mElementIdToElementMap.Dispose();
+
+                        }
+                        finally
+                        {
+                            try
+                            {
+                                mObjectTypes.Dispose();
+
+                            }
+                            finally
+                            {
+                                try
+                                {
+                                    mCategoryIds.Dispose();
+
+                                }
+                                finally
+                                {
+                                    try
+                                    {
+                                        mUniqueIdToElement.Dispose();
+
+                                    }
+                                    finally
+                                    {
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+        #endregion
+    }
+}

@@ -1,0 +1,162 @@
+using System;
+using System.Collections.Generic;
+using Jalranix.DrxEnums;
+using Autodesk.Revit.DB;
+
+namespace Jalranix.DrxUtils
+{
+    /// <summary>
+    /// This is the same as DrxInt64SortedArray, but this
+    /// class stores an additional object (opaque to this class).
+    /// This is used to store information along with the keys.
+    /// </summary>
+    [System.Reflection.DefaultMember("Item")]
+    public class DrxInt64InfoSortedArray : DrxInt64SortedArray
+    {
+        public DrxInt64InfoSortedArray()
+            : base()
+        {
+        }
+
+        /// <summary>
+        /// insert the value and the information associated with it,
+        ///  in the correct order based upon the key.
+        ///  Only one copy of the key is ever stored.
+        /// </summary>
+        /// <param name="insert">value to insert.</param>
+        /// <param name="info">additional information associated
+        /// with the key.</param>
+        /// <returns>eSucceeded</returns>
+        public ResultStatus insertSorted(long insert, object info)
+        {
+            if (Count > 0)
+            {
+                int insertPos = -1;
+                // find reports whether the key exists and, when it does not, sets insertPos to
+                // where it belongs; a key already present leaves both lists untouched, so its
+                // original info is kept.
+                if (!find(insert, 0, ref insertPos))
+                {
+                    Insert(insertPos, insert);
+                    // mInfos must be inserted at the same position as the key so that index i in
+                    // the base list and in mInfos always refer to the same entry.
+                    mInfos.Insert(insertPos, info);
+                }
+            }
+            else
+            {
+                Add(insert);
+                mInfos.Add(info);
+            }
+
+            return ResultStatus.eSucceeded;
+        }
+        public ResultStatus insertSorted_ElementArray(long insert, Element info)
+        {
+            int insertPos = 0;
+            if (info is null)
+                return ResultStatus.eFailed;
+
+            // When the key is absent, getAt leaves insertPos at the sorted slot for it, which the
+            // new ElementArray is inserted at below.
+            var mSelementArray = getAt(insert, ref insertPos);
+            if (mSelementArray is null)
+            {
+                Autodesk.Revit.DB.ElementArray tempElementArray = new();
+                if (tempElementArray is null)
+                    return ResultStatus.eFailed;
+                tempElementArray.Append(info);
+                Insert(insertPos, insert);
+                mInfos.Insert(insertPos, tempElementArray);
+            }
+            else
+            {
+                // An entry stored through insertSorted may hold info of another type; such a key
+                // cannot be extended and the call fails.
+                if (mSelementArray is not Autodesk.Revit.DB.ElementArray mSElementsArray)
+                    return ResultStatus.eFailed;
+                // Repeated calls with the same key gather elements into one ElementArray, each
+                // element once.
+                DrxUtil.addUnique(mSElementsArray, info);
+            }
+            return ResultStatus.eSucceeded;
+
+        }
+
+        /// <summary>
+        /// returns the information associated with a particular key.
+        /// </summary>
+        /// <param name="str">integer key to look for.</param>
+        /// <param name="index">Actual index in the array of that key; index is valid
+        ///  only if the key was found.</param>
+        /// <returns>mInfos[i] - The information associated with that key, or null.</returns>
+        public object getAt(long str, ref int index)
+        {
+            // Starting at 0 means an empty array reports index 0, the only valid insert position.
+            index = 0;
+            if (!find(str, 0, ref index))
+                return null;
+            object obj = mInfos[index];
+            GC.KeepAlive(this);
+            return obj;
+        }
+
+        /// <summary>
+        /// returns the key and the information at the
+        /// requested index.
+        /// </summary>
+        /// <param name="index">Index to look at.</param>
+        /// <param name="str">The key is returned in this variable.</param>
+        /// <param name="info">The information associated with this key is
+        /// returned in this variable.</param>
+        /// <returns>Ret - eSucceeded if the operation was a success, eoutOfRange if index was illegal.</returns>
+        public ResultStatus getAt(int index, ref long str, ref object info)
+        {
+            // Indexes outside 0..Count-1 return eoutOfRange and leave str and info unchanged.
+            if (index >= 0 && index < Count)
+            {
+                str = this[index];
+                info = mInfos[index];
+                return ResultStatus.eSucceeded;
+            }
+            return ResultStatus.eoutOfRange;
+        }
+
+        /// <summary>
+        /// resets the state of this array.  Previously added items are forgotten.
+        /// </summary>
+        public virtual void reset()
+        {
+            // Both lists are cleared together so keys and infos stay the same length.
+            Clear();
+            mInfos.Clear();
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    // The finally block ensures the base class is disposed even if releasing the
+                    // infos throws.
+                    releaseInfos();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+
+        private void releaseInfos()
+        {
+        }
+
+        private readonly List<object> mInfos = new List<object>();
+    }
+}

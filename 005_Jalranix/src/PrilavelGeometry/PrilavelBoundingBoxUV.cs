@@ -1,0 +1,309 @@
+using Autodesk.Revit.DB;
+using System.Runtime.InteropServices;
+using Jalranix.PrilavelUtils;
+using System.Runtime.ExceptionServices;
+using Jalranix.PrilavelEnums;
+
+namespace Jalranix.PrilavelGeometry
+{
+    /// <summary>
+    /// Габаритный прямоугольник в координатах UV
+    /// </summary>
+    public class PrilavelBoundingBoxUV : BoundingBoxUV
+    {
+        /// <summary>
+        /// Set by the first addU call, so the first U value replaces both Min.U and Max.U instead
+        /// of being compared with whatever the base box held. Cleared only by reset.
+        /// </summary>
+        private bool mbInitU;
+        /// <summary>
+        /// Same rule as mbInitU but for the V axis, so U and V can start at different times; an arc
+        /// may fill only one axis.
+        /// </summary>
+        private bool mbInitV;
+
+        /// <summary>
+        /// When set, points given as UV are mapped through it before being added, and middle maps
+        /// the centre back through its inverse. reset clears it.
+        /// </summary>
+        private Autodesk.Revit.DB.Transform mTransform;
+
+        /// <summary>
+        /// Ctor
+        /// </summary>
+        public PrilavelBoundingBoxUV()
+        {
+            // Stays false if reset throws, so the finally block releases the base object of a
+            // half-built box.
+            bool flag = false;
+            try
+            {
+                reset();
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+        /// <summary>
+        /// Уничтожить объект
+        /// Если true - объект только что создан и его можно уничтожить локально
+        /// </summary>
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            // On explicit dispose, cleanup runs first; the finally block still disposes the base
+            // even when cleanup throws.
+            if (disposing)
+            {
+                try
+                {
+                    cleanup();
+                    return;
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            base.Dispose(false);
+        }
+
+        private void cleanup()
+        {
+        }
+
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        /// <summary>
+        /// Пересекаются или нет боксы
+        /// </summary>
+        public bool intersect(PrilavelBoundingBoxUV box)
+        {
+            // A null box never intersects. Boxes that only touch count as intersecting, because
+            // only strictly Bigger or Smaller comparisons reject.
+            if (box == null)
+            {
+                return false;
+            }
+            if (PrilavelUtilDb.compare(Min.U, box.Max.U) == CompareStatus.Bigger)
+            {
+                return false;
+            }
+            if (PrilavelUtilDb.compare(Max.U, box.Min.U) == CompareStatus.Smaller)
+            {
+                return false;
+            }
+            if (PrilavelUtilDb.compare(Min.V, box.Max.V) == CompareStatus.Bigger)
+            {
+                return false;
+            }
+            return PrilavelUtilDb.compare(Max.V, box.Min.V) != CompareStatus.Smaller;
+        }
+        public void add(double u, double v)
+        {
+            addU(u);
+            addV(v);
+        }
+
+        public ResultStatus add(UV point)
+        {
+            if (point == null)
+            {
+                return ResultStatus.FailInvalidArguments;
+            }
+            // Only this UV overload applies the transform; the XYZ, BoundingBoxXYZ and box
+            // overloads all pass through here, so they are transformed too. The U and V overloads
+            // are not.
+            if (mTransform != null)
+            {
+                XYZ xYZ = new XYZ(point.U, point.V, 0.0);
+                if (xYZ != null)
+                {
+                    xYZ = mTransform.OfPoint(xYZ);
+                    if (xYZ != null)
+                    {
+                        add(xYZ.X, xYZ.Y);
+                        return ResultStatus.Ok;
+                    }
+                }
+            }
+            add(point.U, point.V);
+            return ResultStatus.Ok;
+        }
+        public ResultStatus add(BoundingBoxXYZ box)
+        {
+            if (box == null)
+            {
+                return ResultStatus.FailInvalidArguments;
+            }
+            // Only the X and Y of the two corners are used, so Z is dropped and any transform of
+            // the BoundingBoxXYZ itself is ignored.
+            add(new UV(box.Min.X, box.Min.Y));
+            return add(new UV(box.Max.X, box.Max.Y));
+        }
+        public ResultStatus add(XYZ point)
+        {
+            if (point == null)
+            {
+                return ResultStatus.FailInvalidArguments;
+            }
+            add(new UV(point.X, point.Y));
+            return ResultStatus.Ok;
+        }
+        public ResultStatus add(Curve curve)
+        {
+            if (curve == null)
+            {
+                return ResultStatus.FailInvalidArguments;
+            }
+            // The type must match exactly, so subclasses and all other curve types add nothing and
+            // still return Ok.
+            if (curve.GetType() == typeof(Line))
+            {
+                // For a line the two end points bound it, since it is straight.
+                add(curve.GetEndPoint(0));
+                add(curve.GetEndPoint(1));
+            }
+            else
+            {
+                if (!(curve.GetType() == typeof(Arc)))
+                {
+                    return ResultStatus.Ok;
+                }
+                Arc arc = (Arc)curve;
+                if (arc == null)
+                {
+                    return ResultStatus.FailInvalidArguments;
+                }
+                // Projecting the rightmost point of the full circle onto the arc gives the arc's
+                // rightmost point: the extreme itself when the arc passes through it, otherwise
+                // the nearest point, such as an end. Example: centre (0,0), radius 2, gives (2,0).
+                XYZ xYZ = arc.Center + XYZ.BasisX * arc.Radius;
+                IntersectionResult intersectionResult = arc.Project(xYZ);
+                if (intersectionResult != null)
+                {
+                    // Each extreme feeds only its own axis; its other coordinate may lie inside
+                    // the range and would not widen the box. Points added here skip the transform.
+                    addU(intersectionResult.XYZPoint.X);
+                }
+                XYZ xYZ2 = arc.Center - XYZ.BasisX * arc.Radius;
+                IntersectionResult intersectionResult2 = arc.Project(xYZ2);
+                if (intersectionResult2 != null)
+                {
+                    addU(intersectionResult2.XYZPoint.X);
+                }
+                XYZ xYZ3 = arc.Center + XYZ.BasisY * arc.Radius;
+                IntersectionResult intersectionResult3 = arc.Project(xYZ3);
+                if (intersectionResult3 != null)
+                {
+                    addV(intersectionResult3.XYZPoint.Y);
+                }
+                XYZ xYZ4 = arc.Center - XYZ.BasisY * arc.Radius;
+                IntersectionResult intersectionResult4 = arc.Project(xYZ4);
+                if (intersectionResult4 != null)
+                {
+                    addV(intersectionResult4.XYZPoint.Y);
+                }
+            }
+            return ResultStatus.Ok;
+        }
+        public ResultStatus add(PrilavelBoundingBoxUV box)
+        {
+            if (box == null)
+            {
+                return ResultStatus.FailInvalidArguments;
+            }
+            // The other box's Min and Max pass through the UV overload, so this box's transform is
+            // applied to them.
+            add(box.Min);
+            return add(box.Max);
+        }
+        public void addU(double u)
+        {
+            // The first value sets both bounds, so a single point gives a zero-length range.
+            if (!mbInitU)
+            {
+                Min = new UV(u, Min.V);
+                Max = new UV(u, Max.V);
+                mbInitU = true;
+            }
+            else if (PrilavelUtilDb.compare(u, Min.U) == CompareStatus.Smaller)
+            {
+                Min = new UV(u, Min.V);
+            }
+            else if (PrilavelUtilDb.compare(u, Max.U) == CompareStatus.Bigger)
+            {
+                Max = new UV(u, Max.V);
+            }
+        }
+        public void addV(double v)
+        {
+            if (!mbInitV)
+            {
+                Min = new UV(Min.U, v);
+                Max = new UV(Max.U, v);
+                mbInitV = true;
+            }
+            else if (PrilavelUtilDb.compare(v, Min.V) == CompareStatus.Smaller)
+            {
+                Min = new UV(Min.U, v);
+            }
+            else if (PrilavelUtilDb.compare(v, Max.V) == CompareStatus.Bigger)
+            {
+                Max = new UV(Max.U, v);
+            }
+        }
+        public void reset()
+        {
+            // Both flags are cleared, so the next add starts a new box; the old Min and Max stay
+            // until then.
+            mbInitU = false;
+            mbInitV = false;
+            mTransform = null;
+        }
+
+        public UV middle()
+        {
+            XYZ xYZ;
+            // The centre is taken in the transformed space where the bounds are kept, then mapped
+            // back by the inverse so the caller gets it in the input space.
+            UV uV = (Min + Max) * 0.5;
+            if (mTransform != null)
+            {
+                xYZ = new XYZ(uV.U, uV.V, 0.0);
+                if (xYZ != null)
+                {
+                    xYZ = mTransform.Inverse.OfPoint(xYZ);
+                    if (xYZ != null)
+                    {
+                        uV = new UV(xYZ.X, xYZ.Y);
+                    }
+                }
+            }
+            return uV;
+        }
+        /// <summary>
+        /// Zero for a single point. The value is only meaningful once addU has run.
+        /// </summary>
+        public double LengthU => Max.U - Min.U;
+
+        public double LengthV => Max.V - Min.V;
+
+        public Autodesk.Revit.DB.Transform Transform
+        {
+            get
+            {
+                return mTransform;
+            }
+            set
+            {
+                mTransform = value;
+            }
+        }
+    }
+}

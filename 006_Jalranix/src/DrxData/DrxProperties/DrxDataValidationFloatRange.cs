@@ -1,0 +1,118 @@
+using System.Runtime.InteropServices;
+
+namespace Jalranix.DrxData.DrxProperties;
+
+/// <summary>
+/// Range check for decimal numbers; mirrors the whole-number version with double bounds.
+/// </summary>
+public class DrxDataValidationFloatRange : DrxDataValidation
+{
+    protected double mdRangeMin;
+    protected double mdRangeMax;
+    protected double mdInterpretedValue;
+    protected bool mbUseUnitConversion;
+    protected Jalranix.DrxEnums.Units mUnit;
+    protected Jalranix.DrxEnums.ValidationRangeType mRangeType;
+
+    /// <summary>
+    /// Parameter order differs from the whole-number class: bMinimum comes before rangeType here.
+    /// Only one bound is set; the other stays 0.0.
+    /// </summary>
+    public DrxDataValidationFloatRange(double value, [MarshalAs(UnmanagedType.U1)] bool bMinimum, Jalranix.DrxEnums.ValidationRangeType rangeType, [MarshalAs(UnmanagedType.U1)] bool bUseUnitConverter, Jalranix.DrxEnums.Units unitType) 
+    { 
+    bool b = false ;
+ try {
+    if (bMinimum)
+    mdRangeMin = value;
+    else
+    mdRangeMax = value;
+    mRangeType = rangeType;
+    mdInterpretedValue = 0.0;
+    mbUseUnitConversion = bUseUnitConverter;
+    mUnit = unitType;
+        b = true;
+    } finally{
+        // Releases the base when the constructor did not reach its end.
+        if (!b){
+            base.Dispose(true);
+        }
+    }
+}
+
+    /// <summary>
+    /// Both bounds set as given, with no ordering check between min and max.
+    /// </summary>
+    public DrxDataValidationFloatRange(double min, double max, Jalranix.DrxEnums.ValidationRangeType rangeType, [MarshalAs(UnmanagedType.U1)] bool bUseUnitConverter, Jalranix.DrxEnums.Units unitType) 
+    { 
+    bool b = false ;
+ try {
+    mdRangeMin = min;
+    mdRangeMax = max;
+    mRangeType = rangeType;
+    mdInterpretedValue = 0.0;
+    mbUseUnitConversion = bUseUnitConverter;
+    mUnit = unitType;
+        b = true;
+    } finally{
+        if (!b){
+            base.Dispose(true);
+        }
+    }
+}
+
+    private void cleanup()
+    {
+
+    }
+
+    public double RangeMin {
+        get { return mdRangeMin; }
+        set { mdRangeMin = value; }
+    }
+
+    public double RangeMax {
+        get { return mdRangeMax; }
+        set { mdRangeMax = value; }
+    }
+
+    public double InterpretedValue {
+        get { return mdInterpretedValue; }
+        set { mdInterpretedValue = value; }
+    }
+
+    public Jalranix.DrxEnums.ValidationRangeType RangeType {
+        get { return mRangeType; }
+        set { mRangeType = value; }
+    }
+
+    public Jalranix.DrxEnums.Units Unit {
+        get { return mUnit; }
+        set { mUnit = value; }
+    }
+
+    public bool UseUnitConversion {
+        [return: MarshalAs(UnmanagedType.U1)]
+        get { return mbUseUnitConversion; }
+        [param: MarshalAs(UnmanagedType.U1)]
+        set { mbUseUnitConversion = value; }
+    }
+
+    /// <summary>
+    /// Both paths reach the base Dispose with the flag unchanged.
+    /// </summary>
+    protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+    {
+        if (disposing)
+        {
+            try {cleanup(); }
+            finally {
+                base.Dispose(true);
+            }
+        }
+        else
+        {
+            base.Dispose(false);
+        };
+    }
+
+}

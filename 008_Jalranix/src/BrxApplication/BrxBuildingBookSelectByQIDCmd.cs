@@ -1,0 +1,55 @@
+using Jalranix;
+using Jalranix.BrxApplication;
+using Jalranix.BrxData;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUi;
+using Jalranix.BrxUtils;
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+namespace Jalranix.BrxApplication
+{
+	/// <summary>
+	/// Command that selects elements by quantity ID; it has no run override, so all of its
+	/// behaviour comes from the base command.
+	/// </summary>
+	[Transaction(TransactionMode.Manual)]
+	[Regeneration(RegenerationOption.Manual)]
+	public class BrxBuildingBookSelectByQIDCmd : BrxExternalCommand, IExternalCommand
+	{
+		public BrxBuildingBookSelectByQIDCmd()
+		{
+			bool flag = false;
+			try
+			{
+				// The command id is what the base class dispatches on.
+				this.mCommand = Commands.CommandSelectCollection;
+				flag = true;
+			}
+			finally
+			{
+				if (!flag)
+				{
+					base.Dispose(true);
+				}
+			}
+		}
+
+		public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
+		{
+			return base.init(Projects.PROJECT_BUILDINGBOOK, commandData, ref message, elements);
+		}
+
+		public override string name()
+		{
+			return BrxUiCmnStringResources.getTransactionName("TransactionBuildingbookSelectByQID");
+		}
+
+		public override BrxExternalApplication externalApplication()
+		{
+			return BrxBuildingBookApp.getApplication();
+		}
+	}
+}

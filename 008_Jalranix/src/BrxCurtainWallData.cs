@@ -1,0 +1,736 @@
+namespace Jalranix
+{
+  namespace BrxData
+  {
+    using System;
+    using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+    using Autodesk.Revit.DB;
+    using Jalranix.BrxCommon;
+    using Jalranix.BrxDataManagers;
+    using Jalranix.BrxEnums;
+    using Jalranix.BrxData.BrxProperties;
+    using Jalranix.BrxUi;
+    using Jalranix.BrxUtils;
+    using Jalranix.BrxQuantities;
+
+    [Guid("8F4D5729-01ED-467A-8530-B5FBD8EF8B67")]
+    public class BrxCurtainWallData : BrxQuantityElementBaseData
+    {
+      public BrxCurtainWallData()
+      {
+      }
+      #region
+      /// <summary>
+      /// The numeric values are the DataIndex slots used in registerFields, for example kArea = 2
+      /// and kIgnore = 6. Reordering members moves data between slots. kSize counts the slots, here
+      /// 9.
+      /// </summary>
+      public enum EFields
+      {
+        kNone = -1,
+        kName = 0,
+        kComponents,
+        kArea,
+        kCircumference,
+        kLength,
+        kHeight,
+        kIgnore,
+        kQuantityId,
+        kHostQuantityId,
+        kSize
+      }
+      #endregion
+      #region
+      /// <summary>
+      /// Only context 5 adds the curtain-wall checks; every other context returns the base result
+      /// unchanged. For context 5 the order is overrides, then area, then element type, then
+      /// component arrays.
+      /// </summary>
+      public override int CompareTo ( object obj,  int context )
+      {
+        int status = base.CompareTo ( obj, context );
+        if (context != 5)
+        {
+          return status;
+        }
+        int overridesState = CompareOverrides ( obj );
+        if (overridesState != 0)
+        {
+          return overridesState;
+        }
+        BrxCurtainWallData data = obj as BrxCurtainWallData;
+        if (data == null)
+        {
+          return status;
+        }
+        BrxQuantityDataArray arrComponentsSelf = null;
+        BrxQuantityDataArray arrComponentsOther = null;
+        arrComponentsSelf = null;
+        arrComponentsOther = null;
+        double areaSelf = 0;
+        double areaOther = 0;
+        // Field index 2 is EFields.kArea and index 1 below is EFields.kComponents; these literals
+        // must follow the enum if its order changes.
+        base.getFieldValue ( 2, ref areaSelf);
+        data.getFieldValue ( 2, ref areaOther);
+        // Unequal areas return the base status, not a difference. A caller must not assume a
+        // nonzero result for walls with different areas.
+        if (BrxUtilDb.compare ( areaSelf, areaOther ) != CompareStatus.kEQUAL)
+        {
+          return status;
+        }
+        status = compareElementType ( data, true );
+        if (status != 0)
+        {
+          return status;
+        }
+        base.getFieldValue ( 1, ref arrComponentsSelf );
+        data.getFieldValue ( 1, ref arrComponentsOther );
+        // A missing component array on either side yields -1, so the result is not symmetric:
+        // comparing A to B and B to A with both arrays null each give -1.
+        if (arrComponentsSelf == null)
+        {
+          return -1;
+        }
+        if (arrComponentsOther == null)
+        {
+          return -1;
+        }
+        // The result of this size comparison is discarded, so two entries whose components differ
+        // only in count still compare as equal here.
+        BrxUtilDb.compare ( arrComponentsSelf.size(), arrComponentsOther.size() );
+        return 0;
+      }
+      /// <summary>
+      /// kFieldInit returns a bare instance. Every other request goes through the standard manager,
+      /// so the concrete subclass depends on the active building book standard. This returns null
+      /// when no manager is set or the result is not a BrxCurtainWallData.
+      /// </summary>
+      public override object createNew ( NewDataType newDataType )
+      {
+        if (newDataType == NewDataType.kFieldInit)
+        {
+          return new BrxCurtainWallData ();
+        }
+        BrxIData data = null;
+        BrxIStandardManager standardManagerIntf = BrxBuildingBookInternationalizationManager.instance ().StandardManager;
+        if (standardManagerIntf == null)
+        {
+          BrxUtil.dbgMessage ( string.Format ( "{0}::createInstance; standard manager not set!", "BrxCurtainWallData" ) );
+          return null;
+        }
+        standardManagerIntf.createData ( ref data, DataType.kCurtainWall );
+        BrxCurtainWallData curtainWallData = data as BrxCurtainWallData;
+        if (curtainWallData == null)
+        {
+          BrxUtil.dbgMessage ( string.Format ( "{0}::createInstance; failed!", "BrxCurtainWallData" ) );
+          return null;
+        }
+        return curtainWallData;
+      }
+      public override void copyFrom ( object obj, int context )
+      {
+        // Copying from any other type is silently ignored, leaving this entry unchanged.
+        if (obj is BrxCurtainWallData)
+        {
+          base.copyFrom ( obj, context );
+        }
+      }
+      public override ResultStatus createProperties ( BrxPropertiesContext context )
+      {
+        if (context == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+        if (context.Properties == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+        if (context.Properties.DataGridView == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+        // The context menu is built before the base properties, and any non-OK status stops the
+        // rest of the dialog setup.
+        ResultStatus status = createContextMenu ( context
+                                                , showContextMenuColumnConfiguration: false
+                                                , showContextMenuDatabase: false
+                                                , showContentMenuElements: true
+                                                , showContextMenuCategories: true
+                                                , showContextMenuDimension: true
+                                                , showContextMenuProcess: true
+                                                , applyToAll: true );
+        if (status != ResultStatus.kOK)
+        {
+          return status;
+        }
+        status = base.createProperties ( context );
+        if (status != ResultStatus.kOK)
+        {
+          return status;
+        }
+        // The trailing numbers are positions within the "FieldGroupBbiCurtainWall" group. They sit
+        // alongside the UiIndex values assigned in registerFields.
+        BrxBuildingbookUtil.componentCountParameterCreateProperty(context, "FieldGroupBbiCurtainWall", 3);
+        BrxBuildingbookUtil.levelParameterCreateProperty(context, "FieldGroupBbiCurtainWall", 10);
+        BrxInvisibleColumnsData invisibleColumnsData = new BrxInvisibleColumnsData(true, true, true, true, false);
+        return createInvisiblePropertiesToDialog("FieldGroupBbiCurtainWall", context, invisibleColumnsData);
+      }
+      public override ResultStatus setDataToDialog ( BrxPropertiesContext context )
+      {
+        // The base status is discarded; the dialog is always reported as filled.
+        ResultStatus status = base.setDataToDialog ( context );
+        return ResultStatus.kOK;
+      }
+      public override ResultStatus onPropertyModified (
+          BrxProperties.BrxPropertyBase propertyModified,
+          BrxPropertiesContext          context )
+      {
+        // The base handler runs first. Its failure stops processing before any null checks on the
+        // modified property.
+        ResultStatus status = base.onPropertyModified ( propertyModified, context );
+        if (status != ResultStatus.kOK)
+        {
+          return status;
+        }
+        if (propertyModified == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+        if (propertyModified.Parent == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+        BrxPropertyArrayArray properties = propertyModified.Parent.Parent;
+        if (properties == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+        if (properties.DataGridView == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+        if (propertyModified.Value == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+        if (propertyModified.Value.ValueCurrent == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+        // Edits made while a component row is current are forwarded to that component; otherwise
+        // nothing more is done here.
+        BrxSubcomponentData subComponentData = properties.CurrentData as BrxSubcomponentData;
+        if (subComponentData != null)
+        {
+          return subComponentData.onPropertyModified(propertyModified, context);
+        }
+        return ResultStatus.kOK;
+      }
+
+      /// <summary>
+      /// When face counting is enabled, only the components are processed and the method returns
+      /// early, skipping element highlighting and isolation.
+      /// </summary>
+      public override ResultStatus highlight ( object obj )
+      {
+        BrxHighlightContext highlightContext = obj as BrxHighlightContext;
+
+        BrxQuantityDataArray arrComponents = null;
+
+        if (highlightContext == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+        if ( highlightContext.CountFacesForHighlightEnabled )
+        {
+          if ( highlightContext.HighlightMethod == HighlightMethod.kNone || highlightContext.HighlightMethod == HighlightMethod.kCurve)
+          {
+            base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
+            highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
+          }
+
+          return ResultStatus.kOK;
+        }
+        if ( highlightContext.HighlightElements )
+        {
+          if ( highlightContext.HighlightMethod == HighlightMethod.kNone || highlightContext.HighlightMethod == HighlightMethod.kCurve)
+          {
+            base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
+            highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
+          }
+          else if (highlightContext.HighlightMethod == HighlightMethod.kElementId)
+          {
+            // The wall's own id is added only for the element-id method; the curve and none
+            // methods reach the wall through its components.
+            highlightContext.ElementIds.add ( mElementId.ElementId );
+            base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
+            highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
+          }
+          if (highlightContext.HighlightMethod != HighlightMethod.kElementId)
+          {
+            using (BrxElementIdArray relatedElements = new BrxElementIdArray ())
+            {
+              BrxUtil.getRelatedElements ( mElementId.getElement (), true, true, relatedElements );
+              // Related elements are routed into the transparency list here. In the isolate branch
+              // below they go into the isolate list instead.
+              BrxBuildingBookManager.instance().getElementsForIsolate ( relatedElements, highlightContext.ElementToSetTransparencyIds );
+              // The components are highlighted a second time in pre-selection mode with isolation
+              // off. The saved method and isolation flag are then restored so the rest of the call
+              // and later callers see the original settings. This is not exception-safe: a throw
+              // between save and restore leaves the context changed.
+              HighlightMethod savedHightlightMethod = highlightContext.HighlightMethod;
+              // HighlightIsolateMethod.PreSelection is cast into a HighlightMethod, so the two
+              // enums must keep matching values.
+              highlightContext.HighlightMethod = (HighlightMethod)HighlightIsolateMethod.PreSelection;
+              bool savedIsolateDisplayMode = highlightContext.IsolateElements;
+              highlightContext.IsolateElements = false;
+              base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
+              highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
+              highlightContext.HighlightMethod = savedHightlightMethod;
+              highlightContext.IsolateElements = savedIsolateDisplayMode;
+              BrxAlgorithmBuildingBookWall.highlightIsolateHost ( ParentData as BrxBuildingData, this, false, highlightContext );
+            }
+          }
+
+        }
+        // Isolation runs independently of the HighlightElements branch above, so both can apply in
+        // one call.
+        if (highlightContext.IsolateElements && (highlightContext.HighlightIsolateMethod == HighlightIsolateMethod.Default))
+        {
+          using (BrxElementIdArray relatedElements = new BrxElementIdArray ())
+          {
+            BrxUtil.getRelatedElements ( mElementId.getElement (), true, true, relatedElements );
+            BrxBuildingBookManager.instance().getElementsForIsolate ( relatedElements, highlightContext.ElementToIsolateIds );
+            base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
+            highlightContext.highlightQuantityDataArray ( arrComponents, true, false );
+            BrxAlgorithmBuildingBookWall.highlightIsolateHost ( ParentData as BrxBuildingData, this, true, highlightContext );
+          }
+        }
+
+        return ResultStatus.kOK;
+      }
+      public override void registerData ( BrxRegisterContextData registerContextData )
+      {
+        // A data-set registration only raises the priority and returns; fields are not registered
+        // on that path.
+        if (registerContextData != null && (registerContextData.Type == BrxRegisterContextData.EType.kRegisterDataSet))
+        {
+          registerContextData.Priority = BrxRegisterContextData.EPriority.kElementPriority;
+          return;
+        }
+        BrxQuantityConfigurationData newQuantityConfigurationData = new BrxQuantityConfigurationData ();
+        if (newQuantityConfigurationData != null)
+        {
+          // The order of these fields follows the EFields slots: name/count first, then
+          // components, area, circumference, length, height, ignore and the two id arrays.
+          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallComponentCount );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallComponentsExt );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallArea );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallCircumference );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallLength );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallHeight );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallElementIgnore );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kQuantityIdExt );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kHostQuantityIdExt );
+        }
+        registerData ( registerContextData, newQuantityConfigurationData );
+        registerFields ();
+      }
+
+      public override ResultStatus process ( ProcessType processType, BrxProcessContextData context )
+      {
+        switch (processType)
+        {
+          case ProcessType.kUpdateGeometry:
+            break;
+          case ProcessType.kAlgorithm:
+            break;
+          // Populate passes field indices 5 (height) and 0 (name) to the caller through ExtraData;
+          // their order is kept as added.
+          case ProcessType.kPopulate:
+            {
+              BrxIntArray arrFields = new BrxIntArray ();
+              arrFields.Add ( 5 );
+              arrFields.Add ( 0 );
+              context.ExtraData = arrFields;
+            }
+            break;
+          default:
+            return base.process ( processType, context );
+        }
+        return ResultStatus.kOK;
+      }
+      public override DataType getDataType ()
+      {
+        return DataType.kCurtainWall;
+      }
+
+      public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref string sValue )
+      {
+        // The structural flag is read from the wall instance parameter. When the element is not a
+        // Wall or has no such parameter, the result is an empty string with kOK.
+        if (nIndex == (int)Fields.kElementStructural)
+        {
+          sValue = "";
+          Wall wallElement = mElementId.getElement () as Wall;
+          if (wallElement != null)
+          {
+            Parameter paramStructuralUsage = wallElement.get_Parameter ( BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT );
+            if (paramStructuralUsage != null)
+            {
+              BrxUtil.convertSlabStructuralToString ( paramStructuralUsage.AsInteger (), ref sValue );
+            }
+          }
+          return ResultStatus.kOK;
+        }
+
+        if (nIndex == (int)Fields.kElementStructuralUsage)
+        {
+          sValue = "";
+          Wall revitWall = mElementId.getElement () as Wall;
+          if (revitWall != null)
+          {
+            BrxUtil.convertStructuralWallUsageToString ( revitWall.StructuralUsage, ref sValue );
+          }
+          return ResultStatus.kOK;
+        }
+        // This branch only prefills sValue and then still falls through to the base call, which
+        // may overwrite it.
+        if (nIndex == (int)Fields.kElementFunction)
+        {
+          sValue = "";
+          Element    element       = mElementId.getElement ();
+          if ( element != null )
+          {
+            Element      elemType;
+            elemType = BrxElementId.getElement ( element.GetTypeId () );
+            if (elemType != null)
+            {
+              Parameter paramFunction = elemType.get_Parameter ( BuiltInParameter.FUNCTION_PARAM );
+              if (paramFunction != null && paramFunction.HasValue)
+              {
+                BrxUtil.convertWallFunctionToString ( (WallFunction)paramFunction.AsInteger (), ref sValue );
+              }
+            }
+          }
+        }
+        return base.getGeneralFieldValueExt ( nIndex, ref sValue );
+      }
+      public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref bool bValue )
+      {
+        if (nIndex == (int)Fields.kIgnore)
+        {
+          return base.getFieldValueExt ( (int)EFields.kIgnore, ref bValue );
+        }
+
+        if (nIndex == (int)Fields.kElementStructural)
+        {
+          Wall wallElement = mElementId.getElement () as Wall;
+          if (wallElement != null)
+          {
+            Parameter paramStructuralUsage = wallElement.get_Parameter ( BuiltInParameter.WALL_STRUCTURAL_SIGNIFICANT );
+            if (paramStructuralUsage != null)
+            {
+              // The parameter is treated as a 0/1 integer. If the parameter is missing, bValue
+              // keeps whatever the caller passed in.
+              bValue = paramStructuralUsage.AsInteger () == 1;
+            }
+          }
+          return ResultStatus.kOK;
+        }
+
+        // Any other boolean index is rejected here rather than delegated to the base class.
+        return ResultStatus.kInvalidArg;
+      }
+      public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref BrxQuantityDataArray arr )
+      {
+        if (nIndex == (int)Fields.kComponents)
+        {
+          return getFieldValue ( (int)EFields.kComponents, ref arr );
+        } 
+        return ResultStatus.kInvalidArg;
+      }
+      public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref BrxIntArray intArray )
+      {
+        if (nIndex == (int)Fields.kQuantityComponentId)
+        {
+          return getFieldValueExt ( (int)EFields.kQuantityId, ref intArray );
+        }
+        if (nIndex == (int)Fields.kQuantityHostComponentId)
+        {
+          return getFieldValueExt ( (int)EFields.kHostQuantityId, ref intArray );
+        }
+        return ResultStatus.kInvalidArg;
+      }
+      public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref double dValue )
+      {
+        if (nIndex == (int)Fields.kArea)
+        {
+          return getFieldValueExt ( (int)EFields.kArea, ref dValue );
+        }         
+        return ResultStatus.kInvalidArg;
+      }
+
+      public override ResultStatus update ( BrxQuantityData oldData, BrxPropertiesContext context )
+      {
+        BrxCurtainWallData oldCurtainWallData = oldData as BrxCurtainWallData;
+        if (oldCurtainWallData == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+        // When the element type changed, the update is skipped entirely and still reports kOK, so
+        // the old values are not merged.
+        if (mElementTypeId.CompareTo ( oldCurtainWallData.mElementTypeId ) != 0)
+        {
+          return ResultStatus.kOK;
+        }
+        
+        base.update ( oldData, context );
+
+        // Geometry refresh is requested with a null context; process handles kUpdateGeometry
+        // without touching the context.
+        process ( ProcessType.kUpdateGeometry, null );
+
+        return ResultStatus.kOK;
+      }
+      public override ResultStatus setAdditionalDataToDialog ( BrxPropertiesContext context )
+      {
+        if (context == null)
+        {
+          return ResultStatus.kNullPtr;
+        }
+
+        BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, "FieldGroupBbiCurtainWall", 1, true, true);
+
+        BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiCurtainWall", this.mElementId.getElement (), true);
+
+        BrxInvisibleColumnsData invisibleColumnsData = new BrxInvisibleColumnsData(true, true, true, true, false);
+        return addInvisiblePropertiesToDialog("FieldGroupBbiCurtainWall", context, invisibleColumnsData); ;
+      }
+
+      public override string getFamily()
+      {
+        BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
+        if (resourceManager == null)
+        {
+          return "";
+        }
+        return resourceManager.getString("FamilyWallCurtain");
+      }
+
+      /// <summary>
+      /// Clones the cached prototype for kCurtainWall, returning null when no prototype is cached
+      /// or the clone has another type.
+      /// </summary>
+      public static BrxCurtainWallData createInstance ()
+      {
+        BrxCurtainWallData e = BrxCacheManager.getObject ( DataType.kCurtainWall ) as BrxCurtainWallData;
+        if (e == null)
+        {
+          return null;
+        }
+        BrxCurtainWallData n = e.createNew ( NewDataType.kFieldClone ) as BrxCurtainWallData;
+        return n;
+      }
+
+      /// <summary>
+      /// Every definition overwrites status, so the returned value reflects only the last
+      /// registration. Earlier failures are lost unless a null resource aborts first.
+      /// </summary>
+      public static ResultStatus registerFields ()
+      {
+        BrxFieldsManager fieldsManager = BrxFieldsManager.instance();
+        if (fieldsManager == null)
+        {        
+          return ResultStatus.kNullPtr;
+        }
+        ResultStatus status = ResultStatus.kOK;
+        BrxFieldDefinitionGroupData fieldDefinitionGroupData = new BrxFieldDefinitionGroupData ();
+        if (fieldDefinitionGroupData != null)
+        {
+          fieldDefinitionGroupData.Name.set ( "FieldGroupBbiCurtainWall", false );
+          fieldDefinitionGroupData.Index = 0;
+          fieldDefinitionGroupData.TreeLevels = 0;
+          status = fieldsManager.addFieldDefinitionGroup ( FieldGroups.kCurtainWallElement, DataType.kCurtainWall, fieldDefinitionGroupData );
+          BrxFieldDefinitionDataString data1 = new BrxFieldDefinitionDataString ();
+          if (data1 != null)
+          {
+            data1.Name.set ( "FieldElement" );
+            data1.UiGroupData = fieldDefinitionGroupData;
+            // UiIndex controls the column position in the dialog and DataIndex the storage slot.
+            // For example, components show first (UiIndex 1) while the name shows second (UiIndex
+            // 2).
+            data1.UiIndex = 2;
+            data1.DataIndex = 0;
+            data1.UiEditable = true;
+            data1.UiProcessReadOnly = true;
+            data1.UiProcessModified = false;
+            data1.UiReadOnly = false;
+            data1.UiMultiEdit = true;
+            data1.UIColumnCanBeHidden = false;
+            data1.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kElement; 
+            // The name field, at DataIndex 0, is registered under the component-count field id,
+            // matching the first addField call in registerData.
+            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallComponentCount, data1 );
+          }
+          BrxFieldDefinitionQuantityDataArray data2 = new BrxFieldDefinitionQuantityDataArray ();
+          if (data2 != null)
+          {
+            data2.Name.set ( "FieldComponents" );
+            data2.UiGroupData = fieldDefinitionGroupData;
+            data2.UiIndex = 1;
+            data2.DataIndex = 1;
+            data2.UiEditable = true;
+            data2.DefaultDataType = DataType.kCurtainWallComponent;
+            data2.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kDefault;
+            data2.UIColumnCanBeHidden = false;
+            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallComponentsExt, data2 );
+          }
+          BrxFieldDefinitionDataDouble data3 = new BrxFieldDefinitionDataDouble ();
+          if (data3 != null)
+          {
+            data3.Name.set ( "FieldArea" );
+            data3.UiGroupData = fieldDefinitionGroupData;
+            data3.UiIndex = 4;
+            data3.DataIndex = 2;
+            data3.UiEditable = true;
+            data3.UiProcessReadOnly = true;
+            data3.UiUnits = Units.kAreaFoot;
+            data3.UiProcessNotAvailable = true;
+            data3.UiProcessModified = true;
+            data3.UiCanBeOverriden = true;
+            data3.UiReadOnly = true;
+            data3.UiValidationArray.add ( fieldsManager.ValidatorArea );
+            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallArea, data3 );
+          }
+          BrxFieldDefinitionDataBoolean data4 = new BrxFieldDefinitionDataBoolean ();
+          if (data4 != null)
+          {
+            data4.Name.set ( "FieldIgnore" );
+            data4.UiGroupData = fieldDefinitionGroupData;
+            data4.UiIndex = 11;
+            data4.DataIndex = 6;
+            data4.UiEditable = true;
+            data4.UiReadOnly = false;
+            data4.UiProcessReadOnly = true;
+            data4.UiProcessModified = true;
+            data4.UiMultiEdit = true;
+            data4.UiValidationArray.add ( fieldsManager.ValidatorBool );
+            data4.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo; 
+            data4.UIColumnCanBeHidden = false;
+            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallElementIgnore, data4 );
+            // The group uses this definition to recognise the ignore column of its entries.
+            fieldDefinitionGroupData.IgnoreFieldDefinitionData = data4;
+          }
+          BrxFieldDefinitionDataDouble data5 = new BrxFieldDefinitionDataDouble ();
+          if (data5 != null)
+          {
+            data5.Name.set ( "FieldLength" );
+            data5.UiGroupData = fieldDefinitionGroupData;
+            data5.UiIndex = 6;
+            data5.DataIndex = 4;
+            data5.UiEditable = true;
+            data5.UiUnits = Units.kLengthFoot;
+            data5.UiProcessNotAvailable = true;
+            data5.UiProcessModified = true;
+            data5.UiCanBeOverriden = true;
+            data5.UiReadOnly = true;
+            data5.UiProcessReadOnly = true;
+            data5.UiValidationArray.add ( fieldsManager.ValidatorLength );
+            BrxStringResource strValueNotAvailable = new BrxStringResource ();
+            if ( strValueNotAvailable == null )
+            {
+              return ResultStatus.kNullPtr;
+            }
+            strValueNotAvailable.set ( "StrValueNotAvailable");
+            // When no length has been computed, the "StrValueNotAvailable" resource is shown
+            // instead of a number.
+            data5.UiShowWhenValueNotSet = strValueNotAvailable;
+            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallLength, data5 );
+          }
+          BrxFieldDefinitionDataDouble data6 = new BrxFieldDefinitionDataDouble ();
+          if (data6 != null)
+          {
+            data6.Name.set ( "FieldHeight");
+            data6.UiGroupData = fieldDefinitionGroupData;
+            data6.UiIndex = 7;
+            data6.DataIndex = 5;
+            data6.UiEditable = true;
+            data6.UiUnits = Units.kLengthFoot;
+            data6.UiProcessNotAvailable = true;
+            data6.UiProcessModified = true;
+            data6.UiCanBeOverriden = true;
+            data6.UiReadOnly = true;
+            data6.UiProcessReadOnly = true;
+            data6.UiValidationArray.add ( fieldsManager.ValidatorLength );
+            BrxStringResource strValueNotAvailable = new BrxStringResource ();
+            if ( strValueNotAvailable == null )
+            {
+              return ResultStatus.kNullPtr;
+            }
+            strValueNotAvailable.set ( "StrValueNotAvailable");
+            data6.UiShowWhenValueNotSet = strValueNotAvailable;
+            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallHeight, data6 );
+          }
+          BrxFieldDefinitionDataDouble data7 = new BrxFieldDefinitionDataDouble ();
+          if (data7 != null)
+          {
+            data7.Name.set ( "FieldCircumference");
+            data7.UiGroupData = fieldDefinitionGroupData;
+            data7.UiIndex = 5;
+            data7.DataIndex = 3;
+            data7.UiEditable = true;
+            data7.UiProcessModified = true;
+            data7.UiCanBeOverriden = true;
+            data7.UiReadOnly = true;
+            data7.UiProcessReadOnly = true;
+            data7.UiUnits = Units.kLengthFoot;
+            data7.UiProcessNotAvailable = true;
+            data7.UiValidationArray.add ( fieldsManager.ValidatorLength );
+            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallCircumference, data7 );
+          }
+          BrxFieldDefinitionDataIntegerArray data8 = new BrxFieldDefinitionDataIntegerArray ();
+          if (data8 != null)
+          {
+            data8.Name.set ( "FieldQuantityId");
+            data8.UiGroupData = fieldDefinitionGroupData;
+            data8.UiIndex = 9;
+            data8.DataIndex = 7;
+            data8.UiEditable = true;
+            // The quantity id list is kept sorted; the host id list below is not.
+            data8.Sorted = true;
+            BrxStringResource strValueNotAvailable = new BrxStringResource ();
+            if ( strValueNotAvailable == null )
+            {
+              return ResultStatus.kNullPtr;
+            }
+            strValueNotAvailable.set ( "StrValueNotAvailable");
+            data8.UiShowWhenValueNotSet = strValueNotAvailable;
+            status = fieldsManager.addFieldDefinition ( Fields.kQuantityIdExt, data8 );
+          }
+          BrxFieldDefinitionDataIntegerArray data9 = new BrxFieldDefinitionDataIntegerArray ();
+          if (data9 != null)
+          {
+            data9.Name.set ( "FieldHostQuantityId");
+            data9.UiGroupData = fieldDefinitionGroupData;
+            data9.UiIndex = 12;
+            data9.DataIndex = 8;
+            data9.UiEditable = true;
+            BrxStringResource strValueNotAvailable = new BrxStringResource ();
+            if ( strValueNotAvailable == null )
+            {
+              return ResultStatus.kNullPtr;
+            }
+            strValueNotAvailable.set ( "StrValueNotAvailable");
+            data9.UiShowWhenValueNotSet = strValueNotAvailable;
+            status = fieldsManager.addFieldDefinition ( Fields.kHostQuantityIdExt, data9 );
+          }
+        }
+        return status;
+      }
+    }
+    #endregion
+  }
+} 

@@ -1,0 +1,77 @@
+using Jalranix.BrxConstants;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUtils;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.UI;
+using System;
+using System.Runtime.InteropServices;
+
+namespace Jalranix.BrxData
+{
+    /// <summary>
+    /// Fixed GUID identifies this options type for COM interop; changing it breaks anything bound
+    /// to the old identity.
+    /// </summary>
+    [Guid("181D8AEB-1A9E-4FD7-B677-0371628FDE9F")]
+    public class BrxBuildingBookOptionsQuantityData : BrxQuantityData
+    {
+        public BrxBuildingBookOptionsQuantityData()
+        {
+        }
+
+        public override object createNew(NewDataType newDataType)
+        {
+            return new BrxBuildingBookOptionsQuantityData();
+        }
+
+        public override void registerData(BrxRegisterContextData registerContextData)
+        {
+            if (registerContextData != null)
+            {
+                if(registerContextData.Type == BrxRegisterContextData.EType.eData)
+                    registerContextData.Priority = BrxRegisterContextData.EPriority.ePriority2;
+            }
+
+            // The data type is fetched once so the cache, internationalization and configuration
+            // registrations all use the same key.
+            DataType eDataType = getDataType();
+            BrxQuantityConfigurationData configuration = new BrxQuantityConfigurationData();
+
+            // The cache gets its own new instance, not this object.
+            BrxCacheManager.registerObject(
+                eDataType,
+                this.createNew(NewDataType.eCache));
+
+            if (registerContextData != null)
+            {
+							if (registerContextData.InternationalizationManager != null)
+								registerContextData.InternationalizationManager.registerQuantityData(eDataType);
+            }
+            
+            // Configuration is registered before fields are added, so the manager holds the same
+            // object that later receives the fields.
+            BrxBrxQuantityConfigurationManager.instance().registerQuantityData(eDataType, configuration);
+
+            // Adds the quantity fields plus the inclusion switches and thresholds that the floor
+            // algorithm reads; removing one makes its getFieldValue calls fail.
+            if (configuration != null)
+            {
+							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eSingleQuantity);
+							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eGrossQuantity);
+							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eNetQuantity);
+							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eVolumeQuantity);
+							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldIncRentalOat);
+							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldVOBThresholdRentable);
+							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldIncUsableOat);
+							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldVOBThresholdUsable);
+            }
+        }
+
+        public override DataType getDataType()
+        {
+            return DataType.eBuildingBook_DataTypeOptionsQuantityData;
+        }
+    }
+}

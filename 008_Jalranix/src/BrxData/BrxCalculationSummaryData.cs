@@ -1,0 +1,276 @@
+using System.Collections.Generic;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUtils;
+using Jalranix.BrxUi;
+
+namespace Jalranix.BrxData
+{
+	/// <summary>
+	/// Calculation totals kept as one tree for the whole project and one tree per level. Each tree
+	/// has a flat list indexed by filter category that points into its nodes for direct lookup.
+	/// </summary>
+	public class BrxCalculationSummaryData
+	{
+		protected BrxCalculationSummarySubData mRootByProject;
+
+		protected BrxCalculationSummaryDataByLevelArray mRootByLevel;
+
+		protected List<BrxCalculationSummarySubData> mSummaryDataByProjectPt;
+
+		protected bool mbCalculated;
+
+		public BrxCalculationSummarySubData RootByProject
+		{
+			get
+			{
+				return mRootByProject;
+			}
+			set
+			{
+				mRootByProject = value;
+			}
+		}
+
+		public BrxCalculationSummaryDataByLevelArray RootByLevel
+		{
+			get
+			{
+				return mRootByLevel;
+			}
+			set
+			{
+				mRootByLevel = value;
+			}
+		}
+
+		public List<BrxCalculationSummarySubData> SummaryDataByProjectPt
+		{
+			get
+			{
+				return mSummaryDataByProjectPt;
+			}
+			set
+			{
+				mSummaryDataByProjectPt = value;
+			}
+		}
+
+		public bool Calculated
+		{
+			get
+			{
+				return mbCalculated;
+			}
+			set
+			{
+				mbCalculated = value;
+			}
+		}
+
+		public BrxCalculationSummaryData()
+		{
+			mRootByProject = null;
+			mRootByLevel = null;
+			mSummaryDataByProjectPt = null;
+			mbCalculated = false;
+			clear();
+		}
+
+		/// <summary>
+		/// Resizes the category list to one null slot per known category. If the category indexes
+		/// cannot be read, the root and the per-level data are left untouched.
+		/// </summary>
+		public void clear()
+		{
+			List<BrxCalculationSummarySubData> list = mSummaryDataByProjectPt;
+			if (list == null)
+			{
+				mSummaryDataByProjectPt = new List<BrxCalculationSummarySubData>();
+			}
+			else
+			{
+				list.Clear();
+			}
+			BrxIntArray intArray = null;
+			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kUnknown, ref intArray);
+			if (intArray != null)
+			{
+				int count = intArray.Count;
+				if (0 < count)
+				{
+					for (int num = count; num > 0; num = checked(num - 1))
+					{
+						mSummaryDataByProjectPt.Add(null);
+					}
+				}
+				mRootByProject = new BrxCalculationSummarySubData("PrOjEcT", 0);
+				for (BrxCalculationSummarySubData.EColumns eColumns = BrxCalculationSummarySubData.EColumns.kVolume; eColumns < BrxCalculationSummarySubData.EColumns.kSize; eColumns = (BrxCalculationSummarySubData.EColumns)checked((int)(eColumns + 1)))
+				{
+					mRootByProject[eColumns] = false;
+				}
+				BrxCalculationSummaryDataByLevelArray brxCalculationSummaryDataByLevelArray = mRootByLevel;
+				if (brxCalculationSummaryDataByLevelArray == null)
+				{
+					mRootByLevel = new BrxCalculationSummaryDataByLevelArray();
+				}
+				else
+				{
+					brxCalculationSummaryDataByLevelArray.removeAll();
+				}
+			}
+		}
+
+		/// <summary>
+		/// The project tree is copied into the existing root, so clear must have created
+		/// mRootByProject first. The category slots are reset and then re-pointed at this object's
+		/// own nodes, never at the source's. Each level is rebuilt with a freshly sized list in the
+		/// same way.
+		/// </summary>
+		public ResultStatus copyFrom(BrxCalculationSummaryData source)
+		{
+			if (source == null)
+			{
+				return ResultStatus.kInvalidArg;
+			}
+			mRootByProject.copyFrom(source.mRootByProject, -1);
+			BrxIntArray intArray = null;
+			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kUnknown, ref intArray);
+			if (intArray == null)
+			{
+				return ResultStatus.kInvalidArg;
+			}
+			int num = 0;
+			int num2 = intArray.Count;
+			if (0 < num2)
+			{
+				do
+				{
+					int index = intArray[num];
+					// Category values are used directly as list positions, so the list must
+					// already hold at least as many slots as clear added.
+					mSummaryDataByProjectPt[index] = null;
+					num = checked(num + 1);
+				}
+				while (num < num2);
+			}
+			updateSummaryDataReferences(mRootByProject, mSummaryDataByProjectPt);
+			mRootByLevel.removeAll();
+			num = 0;
+			num2 = source.mRootByLevel.size();
+			if (0 < num2)
+			{
+				do
+				{
+					if (source.mRootByLevel.getAt(num) is BrxCalculationSummaryDataByLevel brxCalculationSummaryDataByLevel)
+					{
+						BrxCalculationSummaryDataByLevel brxCalculationSummaryDataByLevel2 = new BrxCalculationSummaryDataByLevel();
+						brxCalculationSummaryDataByLevel2.SummaryDataPt = new List<BrxCalculationSummarySubData>();
+						brxCalculationSummaryDataByLevel2.copyFrom(brxCalculationSummaryDataByLevel, -1);
+						mRootByLevel.add(brxCalculationSummaryDataByLevel2);
+						int num3 = intArray.Count;
+						if (0 < num3)
+						{
+							for (int num4 = num3; num4 > 0; num4 = checked(num4 - 1))
+							{
+								brxCalculationSummaryDataByLevel2.SummaryDataPt.Add(null);
+							}
+						}
+						updateSummaryDataReferences(brxCalculationSummaryDataByLevel2.SummaryData, brxCalculationSummaryDataByLevel2.SummaryDataPt);
+					}
+					num = checked(num + 1);
+				}
+				while (num < num2);
+			}
+			mbCalculated = source.mbCalculated;
+			return ResultStatus.kSucceeded;
+		}
+
+		/// <summary>
+		/// Looking up an unknown level creates an empty entry for it as a side effect. kProject
+		/// returns the level's root node; categories outside the list return null.
+		/// </summary>
+		public BrxCalculationSummarySubData getSummaryDataForCategory(EFilterCategory filterCategory, string strLevel)
+		{
+			BrxCalculationSummarySubData summaryDataForLevel = mRootByLevel.getSummaryDataForLevel(strLevel);
+			if (summaryDataForLevel == null)
+			{
+				return null;
+			}
+			if (filterCategory == EFilterCategory.kProject)
+			{
+				return summaryDataForLevel;
+			}
+			List<BrxCalculationSummarySubData> summaryDataPtForLevel = mRootByLevel.getSummaryDataPtForLevel(strLevel);
+			if (summaryDataPtForLevel == null)
+			{
+				return null;
+			}
+			if ((int)filterCategory >= 0)
+			{
+				List<BrxCalculationSummarySubData> obj = summaryDataPtForLevel;
+				if ((int)filterCategory < obj.Count)
+				{
+					return summaryDataPtForLevel[(int)filterCategory];
+				}
+			}
+			return null;
+		}
+
+		public BrxCalculationSummarySubData getSummaryDataForCategory(EFilterCategory filterCategory)
+		{
+			if (filterCategory == EFilterCategory.kProject)
+			{
+				return mRootByProject;
+			}
+			if ((int)filterCategory >= 0)
+			{
+				List<BrxCalculationSummarySubData> obj = SummaryDataByProjectPt;
+				if ((int)filterCategory < obj.Count)
+				{
+					return mSummaryDataByProjectPt[(int)filterCategory];
+				}
+			}
+			return null;
+		}
+
+		/// <summary>
+		/// Walks the tree and records each node with a category of 0 or more in its category slot;
+		/// a later node with the same category replaces an earlier one. Nodes at grid level 3 and
+		/// below are not indexed, and kIgnored nodes are skipped below level 2.
+		/// </summary>
+		protected void updateSummaryDataReferences(BrxCalculationSummarySubData summarySubData, List<BrxCalculationSummarySubData> summaryDataPt)
+		{
+			if (summarySubData == null || summarySubData.GridLevel >= 3 || summaryDataPt == null)
+			{
+				return;
+			}
+			if ((int)summarySubData.FilterCategory >= 0)
+			{
+				if (summarySubData.FilterCategory == EFilterCategory.kIgnored && summarySubData.GridLevel > 1)
+				{
+					return;
+				}
+				summaryDataPt[(int)summarySubData.FilterCategory] = summarySubData;
+			}
+			if (summarySubData.Components == null)
+			{
+				return;
+			}
+			int num = 0;
+			int num2 = summarySubData.Components.size();
+			if (0 >= num2)
+			{
+				return;
+			}
+			do
+			{
+				if (summarySubData.Components.getAt(num) is BrxCalculationSummarySubData summarySubData2)
+				{
+					updateSummaryDataReferences(summarySubData2, summaryDataPt);
+				}
+				num = checked(num + 1);
+			}
+			while (num < num2);
+		}
+	}
+}

@@ -1,0 +1,847 @@
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUi;
+using Jalranix.BrxUtils;
+using Autodesk.Revit.DB;
+using System.Collections.Generic;
+namespace Jalranix.BrxData
+{
+    public partial class BrxCalculationSummaryDataManager
+    {
+        /// <summary>
+        /// Builds the curtain system category under the project node and under each level node.
+        /// Returns kInvalidInput on null input or a missing resource manager, kEmpty when there are
+        /// no items or none were counted, and kSucceeded otherwise. The project node is added to
+        /// parentNode before the loop and removed again if nothing was counted.
+        /// </summary>
+        protected ResultStatus _computeCurtainSystemSummary(BrxCalculationSummaryData summaryData, BrxCalculationSummarySubData parentNode, BrxBuildingBookCalculationTypeData typeData)
+        {
+            if (summaryData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (parentNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (typeData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            // An empty list returns before any node is added, so parentNode is left untouched.
+            if(typeData.BuildingData.CurtainSystems.size() <= 0)
+            {
+                return ResultStatus.kEmpty;
+            }
+            BrxUiCmnStringResources.instance();
+            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_CurtainSystems);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kStructures);
+            if (resourceManager == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            if (resourceManager2 == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxCalculationSummarySubData brxCalculationSummarySubData = new BrxCalculationSummarySubData(text, 1);
+            parentNode.Components.add(brxCalculationSummarySubData);
+            brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            // The project-level category node is also stored in slot 14 of the project pointer
+            // list; the same slot is set for each level at line 86 and cleared at line 98 when the
+            // category ends up empty.
+            summaryData.SummaryDataByProjectPt[14] = brxCalculationSummarySubData;
+            brxCalculationSummarySubData.FilterCategory = EFilterCategory.FCT_Curtain_Systems;
+            int ind = 0;
+            bool val = false;
+            for (int i = 0; i < typeData.BuildingData.CurtainSystems.size(); i++)
+            {
+                // Entries that are not BrxCurtainSystemData are skipped without counting.
+                if ((typeData.BuildingData.CurtainSystems.getAt(i) as BrxCurtainSystemData) is BrxCurtainSystemData brxCurtainSystemData)
+                {
+                    ((BrxQuantityData)brxCurtainSystemData).getFieldValue(6, ref val);
+                    // Items flagged by field 6, or with an Id of 3000000 or more, are never
+                    // counted at project or level level.
+                    if (val || brxCurtainSystemData.Id >= 3000000)
+                    {
+                        continue;
+                    }
+                    string text2 = brxCurtainSystemData.getLevel();
+                    // Items with no level are gathered under a shared "not associated" level name,
+                    // so they still count at project level only if that level node exists.
+                    if (string.IsNullOrEmpty(text2))
+                    {
+                        text2 = resourceManager2.getString("Str_Non_Associated_Level");
+                    }
+                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(text2);
+                    // An item whose level has no summary node is skipped entirely, including the
+                    // project totals, so project and level totals stay equal.
+                    if (summaryDataForLevel == null || summaryDataForLevel.Components == null)
+                    {
+                        continue;
+                    }
+                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(text2);
+                    if (summaryDataPtForLevel == null)
+                    {
+                        continue;
+                    }
+                    BrxCalculationSummarySubData brxCalculationSummarySubData2;
+                    // The level category node is looked up by its display text, so each level
+                    // holds one curtain system node however many items land on it.
+                    if (summaryDataForLevel.Components.find(text, ref ind))
+                    {
+                        brxCalculationSummarySubData2 = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
+                    }
+                    else
+                    {
+                        brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(text, 1);
+                        summaryDataForLevel.Components.add(brxCalculationSummarySubData2);
+                        brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                        summaryDataPtForLevel[14] = brxCalculationSummarySubData2;
+                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.FCT_Curtain_Systems;
+                    }
+                    if (brxCalculationSummarySubData2 != null)
+                    {
+                        // Each item is added twice: once under its level and once under the
+                        // project, so both trees hold the same counts and sums.
+                        _addCurtainSystemData(brxCalculationSummarySubData2, summaryDataForLevel, brxCurtainSystemData);
+                        _addCurtainSystemData(brxCalculationSummarySubData, parentNode, brxCurtainSystemData);
+                    }
+                }
+            }
+            // Count is bumped once per item that reached _addCurtainSystemData, so zero here means
+            // every item was skipped; the node and its pointer slot are then removed so empty
+            // categories do not show. Level nodes created in the loop are only created after an
+            // item passed the filters, so they are never left empty.
+            if(brxCalculationSummarySubData.Count <= 0)
+            {
+                summaryData.SummaryDataByProjectPt[14] = null;
+                parentNode.Components.remove(brxCalculationSummarySubData);
+                return ResultStatus.kEmpty;
+            }
+            return ResultStatus.kSucceeded;
+        }
+
+        /// <summary>
+        /// Adds one curtain system under curtainSystemsNode as family &gt; type, creating missing
+        /// nodes, and adds it to the count, area (field 2) and perimeter (field 3) of both. The
+        /// category node only gets its count raised. Returns the status of reading field 3, so a
+        /// failure reading field 2 is not reported.
+        /// </summary>
+        protected ResultStatus _addCurtainSystemData(BrxCalculationSummarySubData curtainSystemsNode, BrxCalculationSummarySubData parentNode, BrxCurtainSystemData curtainSystemData)
+        {
+            if (curtainSystemsNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (parentNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (curtainSystemData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            double val = 0.0;
+            double val2 = 0.0;
+            int ind = 0;
+            BrxCalculationSummarySubData brxCalculationSummarySubData2;
+            string family = curtainSystemData.getFamily();
+            string type = curtainSystemData.getType();
+            // Family and type nodes are matched by name, so two items of the same family and type
+            // add to one node; e.g. two systems of 10 and 15 area give a type node with Count 2
+            // and Area 25.
+            if (!curtainSystemsNode.Components.find(family, ref ind))
+            {
+                brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(family, 2);
+                curtainSystemsNode.Components.add(brxCalculationSummarySubData2);
+                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
+            }
+            else
+            {
+                brxCalculationSummarySubData2 = curtainSystemsNode.Components.getAt(ind) as BrxCalculationSummarySubData;
+            }
+            if (brxCalculationSummarySubData2 == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxCalculationSummarySubData brxCalculationSummarySubData;
+            if (!brxCalculationSummarySubData2.Components.find(type, ref ind))
+            {
+                brxCalculationSummarySubData = new BrxCalculationSummarySubData(type, 3);
+                brxCalculationSummarySubData2.Components.add(brxCalculationSummarySubData);
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
+            }
+            else
+            {
+                brxCalculationSummarySubData = brxCalculationSummarySubData2.Components.getAt(ind) as BrxCalculationSummarySubData;
+            }
+            ((BrxQuantityData)curtainSystemData).getFieldValue(2, ref val);
+            ResultStatus result = ((BrxQuantityData)curtainSystemData).getFieldValue(3, ref val2);
+            // The category count is raised here and nowhere else, which is what the empty check in
+            // the caller relies on.
+            curtainSystemsNode.Count++;
+            brxCalculationSummarySubData.Count++;
+            brxCalculationSummarySubData.Area += val;
+            brxCalculationSummarySubData.Circumference += val2;
+            brxCalculationSummarySubData2.Count++;
+            brxCalculationSummarySubData2.Area += val;
+            brxCalculationSummarySubData2.Circumference += val2;
+            return result;
+        }
+
+        /// <summary>
+        /// Builds the curtain panel category, like _computeCurtainSystemSummary but with pointer
+        /// slot 15, skip flag field 10 and _addCurtainPanelData for each item.
+        /// </summary>
+        protected ResultStatus _computeCurtainPanelSummary(BrxCalculationSummaryData summaryData, BrxCalculationSummarySubData parentNode, BrxBuildingBookCalculationTypeData typeData)
+        {
+            if (summaryData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (parentNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (typeData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if(typeData.BuildingData.CurtainPanels.size() <= 0)
+            {
+                return ResultStatus.kEmpty;
+            }
+            BrxUiCmnStringResources.instance();
+            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_CurtainPanels);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kStructures);
+            if (resourceManager == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            if (resourceManager2 == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxCalculationSummarySubData brxCalculationSummarySubData = new BrxCalculationSummarySubData(text, 1);
+            parentNode.Components.add(brxCalculationSummarySubData);
+            brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            // Slot 15 holds the project curtain panel node and is cleared at line 249 if nothing
+            // is counted.
+            summaryData.SummaryDataByProjectPt[15] = brxCalculationSummarySubData;
+            brxCalculationSummarySubData.FilterCategory = EFilterCategory.FCT_Curtain_Panels;
+            int ind = 0;
+            bool val = false;
+            for (int i = 0; i < typeData.BuildingData.CurtainPanels.size(); i++)
+            {
+                if ((typeData.BuildingData.CurtainPanels.getAt(i) as BrxCurtainPanelData) is BrxCurtainPanelData brxCurtainPanelData)
+                {
+                    ((BrxQuantityData)brxCurtainPanelData).getFieldValue(10, ref val);
+                    if (val || brxCurtainPanelData.Id >= 3000000)
+                    {
+                        continue;
+                    }
+                    string text2 = brxCurtainPanelData.getLevel();
+                    if (string.IsNullOrEmpty(text2))
+                    {
+                        text2 = resourceManager2.getString("Str_Non_Associated_Level");
+                    }
+                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(text2);
+                    if (summaryDataForLevel == null || summaryDataForLevel.Components == null)
+                    {
+                        continue;
+                    }
+                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(text2);
+                    if (summaryDataPtForLevel == null)
+                    {
+                        continue;
+                    }
+                    BrxCalculationSummarySubData brxCalculationSummarySubData2;
+                    if (summaryDataForLevel.Components.find(text, ref ind))
+                    {
+                        brxCalculationSummarySubData2 = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
+                    }
+                    else
+                    {
+                        brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(text, 1);
+                        summaryDataForLevel.Components.add(brxCalculationSummarySubData2);
+                        brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                        summaryDataPtForLevel[15] = brxCalculationSummarySubData2;
+                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.FCT_Curtain_Panels;
+                    }
+                    if (brxCalculationSummarySubData2 != null)
+                    {
+                        _addCurtainPanelData(brxCalculationSummarySubData2, summaryDataForLevel, brxCurtainPanelData);
+                        _addCurtainPanelData(brxCalculationSummarySubData, parentNode, brxCurtainPanelData);
+                    }
+                }
+            }
+            if(brxCalculationSummarySubData.Count <= 0)
+            {
+                summaryData.SummaryDataByProjectPt[15] = null;
+                parentNode.Components.remove(brxCalculationSummarySubData);
+                return ResultStatus.kEmpty;
+            }
+            return ResultStatus.kSucceeded;
+        }
+
+        /// <summary>
+        /// Adds one curtain panel as family &gt; type &gt; material, creating missing nodes, and
+        /// adds area (field 7), volume (field 8) and perimeter (field 9) to all three. Returns the
+        /// status of reading field 9.
+        /// </summary>
+        protected ResultStatus _addCurtainPanelData(BrxCalculationSummarySubData curtainPanelsNode, BrxCalculationSummarySubData parentNode, BrxCurtainPanelData curtainPanelData)
+        {
+            if (curtainPanelData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (parentNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (curtainPanelsNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            double val2 = 0.0;
+            double val3 = 0.0;
+            double val4 = 0.0;
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            if (resourceManager == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            string family = curtainPanelData.getFamily();
+            string type = curtainPanelData.getType();
+            int ind = 0;
+            BrxCalculationSummarySubData brxCalculationSummarySubData2;
+            if (!curtainPanelsNode.Components.find(family, ref ind))
+            {
+                brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(family, 2);
+                curtainPanelsNode.Components.add(brxCalculationSummarySubData2);
+                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
+            }
+            else
+            {
+                brxCalculationSummarySubData2 = curtainPanelsNode.Components.getAt(ind) as BrxCalculationSummarySubData;
+            }
+            if (brxCalculationSummarySubData2 == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxCalculationSummarySubData brxCalculationSummarySubData;
+            if (!brxCalculationSummarySubData2.Components.find(type, ref ind))
+            {
+                brxCalculationSummarySubData = new BrxCalculationSummarySubData(type, 3);
+                brxCalculationSummarySubData2.Components.add(brxCalculationSummarySubData);
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
+            }
+            else
+            {
+                brxCalculationSummarySubData = brxCalculationSummarySubData2.Components.getAt(ind) as BrxCalculationSummarySubData;
+            }
+            ElementId objId = null;
+            // Field 2 holds the panel material id; knoMaterial gives its own node label, and an
+            // unresolved or null id falls back to the "not available" label, so every panel gets a
+            // material node.
+            ResultStatus eResultStatus = ((BrxQuantityData)curtainPanelData).getFieldValueExt(2, ref objId);
+            string value;
+            if (eResultStatus == ResultStatus.knoMaterial)
+            {
+                BrxUiCmnStringResources.instance();
+                string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Units_mm);
+                value = text;
+            }
+            else if (objId != null)
+            {
+                Element element = new BrxElementId(objId).getElement();
+                if (element != null)
+                {
+                    value = element.Name;
+                }
+                else
+                {
+                    value = resourceManager.getString("Str_Material_NotAvailable");
+                }
+            }
+            else
+            {
+                value = resourceManager.getString("Str_Material_NotAvailable");
+            }
+            BrxCalculationSummarySubData brxCalculationSummarySubData4;
+            // Material nodes are matched by their label, so panels with different materials
+            // sharing one name fall into one node.
+            if (!brxCalculationSummarySubData.Components.find(value, ref ind))
+            {
+                brxCalculationSummarySubData4 = new BrxCalculationSummarySubData(value, 4);
+                brxCalculationSummarySubData.Components.add(brxCalculationSummarySubData4);
+                brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kCircumference] = true;
+            }
+            else
+            {
+                brxCalculationSummarySubData4 = brxCalculationSummarySubData.Components.getAt(ind) as BrxCalculationSummarySubData;
+            }
+            if (brxCalculationSummarySubData4 == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            ((BrxQuantityData)curtainPanelData).getFieldValue(7, ref val3);
+            ((BrxQuantityData)curtainPanelData).getFieldValue(8, ref val4);
+            ResultStatus result = ((BrxQuantityData)curtainPanelData).getFieldValue(9, ref val2);
+            // Sums go to material, type and family nodes alike, so each parent equals the sum of
+            // its children; the category node only counts.
+            curtainPanelsNode.Count++;
+            brxCalculationSummarySubData4.Count++;
+            brxCalculationSummarySubData4.Area += val3;
+            brxCalculationSummarySubData4.Volume += val4;
+            brxCalculationSummarySubData4.Circumference += val2;
+            brxCalculationSummarySubData.Count++;
+            brxCalculationSummarySubData.Area += val3;
+            brxCalculationSummarySubData.Volume += val4;
+            brxCalculationSummarySubData.Circumference += val2;
+            brxCalculationSummarySubData2.Count++;
+            brxCalculationSummarySubData2.Area += val3;
+            brxCalculationSummarySubData2.Volume += val4;
+            brxCalculationSummarySubData2.Circumference += val2;
+            return result;
+        }
+
+        /// <summary>
+        /// Builds the mullion category, like _computeCurtainSystemSummary but with pointer slot 16,
+        /// skip flag field 6 and _addCurtainMullionData for each item.
+        /// </summary>
+        protected ResultStatus _computeCurtainMullionSummary(BrxCalculationSummaryData summaryData, BrxCalculationSummarySubData parentNode, BrxBuildingBookCalculationTypeData typeData)
+        {
+            if (summaryData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (parentNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (typeData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if(typeData.BuildingData.CurtainMullions.size() <= 0)
+            {
+                return ResultStatus.kEmpty;
+            }
+            BrxUiCmnStringResources.instance();
+            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_Mullions);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kStructures);
+            if (resourceManager == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            if (resourceManager2 == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxCalculationSummarySubData brxCalculationSummarySubData = new BrxCalculationSummarySubData(text, 1);
+            parentNode.Components.add(brxCalculationSummarySubData);
+            brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            summaryData.SummaryDataByProjectPt[16] = brxCalculationSummarySubData;
+            brxCalculationSummarySubData.FilterCategory = EFilterCategory.FCT_Mullions;
+            int ind = 0;
+            bool val = false;
+            for (int i = 0; i < typeData.BuildingData.CurtainMullions.size(); i++)
+            {
+                if ((typeData.BuildingData.CurtainMullions.getAt(i) as BrxCurtainMullionData) is BrxCurtainMullionData brxCurtainMullionData)
+                {
+                    ((BrxQuantityData)brxCurtainMullionData).getFieldValue(6, ref val);
+                    if (val || brxCurtainMullionData.Id >= 3000000)
+                    {
+                        continue;
+                    }
+                    string text2 = brxCurtainMullionData.getLevel();
+                    if (string.IsNullOrEmpty(text2))
+                    {
+                        text2 = resourceManager2.getString("Str_Non_Associated_Level");
+                    }
+                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(text2);
+                    if (summaryDataForLevel == null || summaryDataForLevel.Components == null)
+                    {
+                        continue;
+                    }
+                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(text2);
+                    if (summaryDataPtForLevel == null)
+                    {
+                        continue;
+                    }
+                    BrxCalculationSummarySubData brxCalculationSummarySubData2;
+                    if (summaryDataForLevel.Components.find(text, ref ind))
+                    {
+                        brxCalculationSummarySubData2 = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
+                    }
+                    else
+                    {
+                        brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(text, 1);
+                        summaryDataForLevel.Components.add(brxCalculationSummarySubData2);
+                        brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                        summaryDataPtForLevel[16] = brxCalculationSummarySubData2;
+                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.FCT_Mullions;
+                    }
+                    if (brxCalculationSummarySubData2 != null)
+                    {
+                        _addCurtainMullionData(brxCalculationSummarySubData2, summaryDataForLevel, brxCurtainMullionData);
+                        _addCurtainMullionData(brxCalculationSummarySubData, parentNode, brxCurtainMullionData);
+                    }
+                }
+            }
+            if(brxCalculationSummarySubData.Count <= 0)
+            {
+                summaryData.SummaryDataByProjectPt[16] = null;
+                parentNode.Components.remove(brxCalculationSummarySubData);
+                return ResultStatus.kEmpty;
+            }
+            return ResultStatus.kSucceeded;
+        }
+
+        /// <summary>
+        /// Adds one mullion as family &gt; type &gt; material and adds volume (field 4) and length
+        /// (field 3) to all three nodes; material comes from the element id in field 1. Returns the
+        /// status of reading field 3.
+        /// </summary>
+        protected ResultStatus _addCurtainMullionData(BrxCalculationSummarySubData curtainMullionsNode, BrxCalculationSummarySubData parentNode, BrxCurtainMullionData curtainMullionData)
+        {
+            if (curtainMullionsNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (parentNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (curtainMullionData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            double val2 = 0.0;
+            double val3 = 0.0;
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            if (resourceManager == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            int ind = 0;
+            BrxCalculationSummarySubData brxCalculationSummarySubData2;
+            string family = curtainMullionData.getFamily();
+            string type = curtainMullionData.getType();
+            if (!curtainMullionsNode.Components.find(family, ref ind))
+            {
+                brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(family, 2);
+                curtainMullionsNode.Components.add(brxCalculationSummarySubData2);
+                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kLength] = true;
+            }
+            else
+            {
+                brxCalculationSummarySubData2 = curtainMullionsNode.Components.getAt(ind) as BrxCalculationSummarySubData;
+            }
+            if (brxCalculationSummarySubData2 == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxCalculationSummarySubData brxCalculationSummarySubData;
+            if (!brxCalculationSummarySubData2.Components.find(type, ref ind))
+            {
+                brxCalculationSummarySubData = new BrxCalculationSummarySubData(type, 3);
+                brxCalculationSummarySubData2.Components.add(brxCalculationSummarySubData);
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kLength] = true;
+            }
+            else
+            {
+                brxCalculationSummarySubData = brxCalculationSummarySubData2.Components.getAt(ind) as BrxCalculationSummarySubData;
+            }
+            ElementId objId = null;
+            ((BrxQuantityData)curtainMullionData).getFieldValue(1, ref objId);
+            // A missing or unresolved material id falls back to the "not available" label instead
+            // of failing.
+            Element element = new BrxElementId(objId).getElement();
+            string value;
+            if (element != null)
+            {
+                value = element.Name;
+            }
+            else
+            {
+                value = resourceManager.getString("Str_Material_NotAvailable");
+            }
+            BrxCalculationSummarySubData brxCalculationSummarySubData3;
+            if (!brxCalculationSummarySubData.Components.find(value, ref ind))
+            {
+                brxCalculationSummarySubData3 = new BrxCalculationSummarySubData(value, 4);
+                brxCalculationSummarySubData.Components.add(brxCalculationSummarySubData3);
+                brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kLength] = true;
+            }
+            else
+            {
+                brxCalculationSummarySubData3 = brxCalculationSummarySubData.Components.getAt(ind) as BrxCalculationSummarySubData;
+            }
+            if (brxCalculationSummarySubData3 == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            ((BrxQuantityData)curtainMullionData).getFieldValue(4, ref val3);
+            ResultStatus result = ((BrxQuantityData)curtainMullionData).getFieldValue(3, ref val2);
+            curtainMullionsNode.Count++;
+            brxCalculationSummarySubData3.Count++;
+            brxCalculationSummarySubData3.Volume += val3;
+            brxCalculationSummarySubData3.Length += val2;
+            brxCalculationSummarySubData.Count++;
+            brxCalculationSummarySubData.Volume += val3;
+            brxCalculationSummarySubData.Length += val2;
+            brxCalculationSummarySubData2.Count++;
+            brxCalculationSummarySubData2.Volume += val3;
+            brxCalculationSummarySubData2.Length += val2;
+            return result;
+        }
+
+        /// <summary>
+        /// Builds the multi-element part category. Unlike the other categories, the family and type
+        /// level is a single fixed node named "ElementMultiElementPart", built up front for the
+        /// project and on demand for each level; materials sit below it. Uses pointer slot 20 and
+        /// skip flag field 8.
+        /// </summary>
+        protected ResultStatus _computeMultiElemSummary(BrxCalculationSummaryData summaryData, BrxCalculationSummarySubData parentNode, BrxBuildingBookCalculationTypeData typeData)
+        {
+            if (summaryData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (parentNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (typeData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (typeData.BuildingData.MultiElementParts.size() <= 0)
+            {
+                return ResultStatus.kEmpty;
+            }
+            BrxUiCmnStringResources.instance();
+            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_MultiElements);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            if (resourceManager == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kStructures);
+            if (resourceManager2 == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            BrxCalculationSummarySubData brxCalculationSummarySubData = new BrxCalculationSummarySubData(text, 1);
+            parentNode.Components.add(brxCalculationSummarySubData);
+            brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            summaryData.SummaryDataByProjectPt[20] = brxCalculationSummarySubData;
+            brxCalculationSummarySubData.FilterCategory = EFilterCategory.FCT_Multi_Element_Parts;
+            // Family and type nodes carry the same label, so their lookups at lines 650 and 666
+            // find the right node only because each search runs in a different parent.
+            BrxCalculationSummarySubData brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 2);
+            brxCalculationSummarySubData.Components.add(brxCalculationSummarySubData2);
+            brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kArea] = true;
+            brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+            BrxCalculationSummarySubData brxCalculationSummarySubData3 = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 3);
+            brxCalculationSummarySubData2.Components.add(brxCalculationSummarySubData3);
+            brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kArea] = true;
+            brxCalculationSummarySubData3[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+            int ind = 0;
+            bool val = false;
+            for (int i = 0; i < typeData.BuildingData.MultiElementParts.size(); i++)
+            {
+                if ((typeData.BuildingData.MultiElementParts.getAt(i) as BrxMultiElementPartData) is BrxMultiElementPartData brxMultiElementPartData)
+                {
+                    ((BrxQuantityData)brxMultiElementPartData).getFieldValue(8, ref val);
+                    // Skipped items never reach _addMultiElemData, so the category count stays
+                    // zero if all are skipped and the node is dropped below.
+                    if (val || brxMultiElementPartData.Id >= 3000000)
+                    {
+                        continue;
+                    }
+                    string text2 = brxMultiElementPartData.getLevel();
+                    if (string.IsNullOrEmpty(text2))
+                    {
+                        text2 = resourceManager.getString("Str_Non_Associated_Level");
+                    }
+                    BrxCalculationSummarySubData summaryDataForLevel = summaryData.RootByLevel.getSummaryDataForLevel(text2);
+                    if (summaryDataForLevel == null || summaryDataForLevel.Components == null)
+                    {
+                        continue;
+                    }
+                    List<BrxCalculationSummarySubData> summaryDataPtForLevel = summaryData.RootByLevel.getSummaryDataPtForLevel(text2);
+                    if (summaryDataPtForLevel == null)
+                    {
+                        continue;
+                    }
+                    BrxCalculationSummarySubData brxCalculationSummarySubData5;
+                    if (summaryDataForLevel.Components.find(text, ref ind))
+                    {
+                        brxCalculationSummarySubData5 = summaryDataForLevel.Components.getAt(ind) as BrxCalculationSummarySubData;
+                    }
+                    else
+                    {
+                        brxCalculationSummarySubData5 = new BrxCalculationSummarySubData(text, 1);
+                        summaryDataForLevel.Components.add(brxCalculationSummarySubData5);
+                        brxCalculationSummarySubData5[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                        summaryDataPtForLevel[20] = brxCalculationSummarySubData5;
+                        brxCalculationSummarySubData5.FilterCategory = EFilterCategory.FCT_Multi_Element_Parts;
+                    }
+                    if (brxCalculationSummarySubData5 != null)
+                    {
+                        BrxCalculationSummarySubData brxCalculationSummarySubData4;
+                        if (brxCalculationSummarySubData5.Components.find(resourceManager2.getString("ElementMultiElementPart"), ref ind))
+                        {
+                            brxCalculationSummarySubData4 = brxCalculationSummarySubData5.Components.getAt(ind) as BrxCalculationSummarySubData;
+                        }
+                        else
+                        {
+                            brxCalculationSummarySubData4 = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 2);
+                            brxCalculationSummarySubData5.Components.add(brxCalculationSummarySubData4);
+                            brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                            brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                            brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                            brxCalculationSummarySubData4.FilterCategory = EFilterCategory.FCT_Multi_Element_Parts;
+                        }
+                        if (brxCalculationSummarySubData4 != null)
+                        {
+                            BrxCalculationSummarySubData brxCalculationSummarySubData6;
+                            if (brxCalculationSummarySubData4.Components.find(resourceManager2.getString("ElementMultiElementPart"), ref ind))
+                            {
+                                brxCalculationSummarySubData6 = brxCalculationSummarySubData4.Components.getAt(ind) as BrxCalculationSummarySubData;
+                            }
+                            else
+                            {
+                                brxCalculationSummarySubData6 = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 3);
+                                brxCalculationSummarySubData4.Components.add(brxCalculationSummarySubData6);
+                                brxCalculationSummarySubData6[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                                brxCalculationSummarySubData6[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                                brxCalculationSummarySubData6[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                                brxCalculationSummarySubData6.FilterCategory = EFilterCategory.FCT_Multi_Element_Parts;
+                            }
+                            if (brxCalculationSummarySubData6 != null)
+                            {
+                                // Both calls take the nodes explicitly, since the family and type
+                                // nodes are not found by item family or type here.
+                                _addMultiElemData(brxCalculationSummarySubData5, brxCalculationSummarySubData4, brxCalculationSummarySubData6, summaryDataForLevel, brxMultiElementPartData);
+                                _addMultiElemData(brxCalculationSummarySubData, brxCalculationSummarySubData2, brxCalculationSummarySubData3, parentNode, brxMultiElementPartData);
+                            }
+                        }
+                    }
+                }
+            }
+            if (brxCalculationSummarySubData.Count <= 0)
+            {
+                summaryData.SummaryDataByProjectPt[20] = null;
+                parentNode.Components.remove(brxCalculationSummarySubData);
+                return ResultStatus.kEmpty;
+            }
+            return ResultStatus.kSucceeded;
+        }
+
+        /// <summary>
+        /// Adds one multi-element part under typeNode by material (field 1) and adds area (field 2)
+        /// and volume (field 3) to the material, type and family nodes. Only the count of
+        /// multiElementPartsNode is raised. Returns the status of reading field 3.
+        /// </summary>
+        protected ResultStatus _addMultiElemData(BrxCalculationSummarySubData multiElementPartsNode, BrxCalculationSummarySubData famNode, BrxCalculationSummarySubData typeNode, BrxCalculationSummarySubData parentNode, BrxMultiElementPartData multiElementPartData)
+        {
+            if (multiElementPartsNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (famNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (typeNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (parentNode == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            if (multiElementPartData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            double val2 = 0.0;
+            double val3 = 0.0;
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            if (resourceManager == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            ElementId objId = null;
+            ((BrxQuantityData)multiElementPartData).getFieldValue(1, ref objId);
+            Element element = new BrxElementId(objId).getElement();
+            string value;
+            if (element != null)
+            {
+                value = element.Name;
+            }
+            else
+            {
+                value = resourceManager.getString("Str_Material_NotAvailable");
+            }
+            int ind = 0;
+            BrxCalculationSummarySubData brxCalculationSummarySubData;
+            // Unlike the other adders, a null material node here is not checked before its totals
+            // are raised.
+            if (!typeNode.Components.find(value, ref ind))
+            {
+                brxCalculationSummarySubData = new BrxCalculationSummarySubData(value, 4);
+                typeNode.Components.add(brxCalculationSummarySubData);
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+            }
+            else
+            {
+                brxCalculationSummarySubData = typeNode.Components.getAt(ind) as BrxCalculationSummarySubData;
+            }
+            ((BrxQuantityData)multiElementPartData).getFieldValue(2, ref val3);
+            ResultStatus result = ((BrxQuantityData)multiElementPartData).getFieldValue(3, ref val2);
+            multiElementPartsNode.Count++;
+            brxCalculationSummarySubData.Count++;
+            brxCalculationSummarySubData.Area += val3;
+            brxCalculationSummarySubData.Volume += val2;
+            typeNode.Count++;
+            typeNode.Area += val3;
+            typeNode.Volume += val2;
+            famNode.Count++;
+            famNode.Area += val3;
+            famNode.Volume += val2;
+            return result;
+        }
+    }
+}

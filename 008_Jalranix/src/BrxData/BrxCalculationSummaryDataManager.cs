@@ -1,0 +1,782 @@
+using System;
+using System.Collections.Generic;
+using Jalranix.BrxCommon;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxEnums;
+using Jalranix.BrxSystemManagers;
+using Jalranix.BrxUi;
+using Jalranix.BrxUtils;
+
+#nullable enable
+namespace Jalranix.BrxData
+{
+    public partial class BrxCalculationSummaryDataManager
+    {
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        public BrxCalculationSummaryDataManager() { }
+
+        /// <summary>
+        /// instance
+        /// </summary>
+        public static BrxCalculationSummaryDataManager? instance()
+        {
+            // Lazily creates the shared instance on first call; every later call returns the same
+            // object, so the summary manager is a process-wide singleton with no locking.
+            if (mpManager == null)
+            {
+                mpManager = new BrxCalculationSummaryDataManager();
+            }
+
+            if (mpManager == null)
+            {
+                return null;
+            }
+
+            return mpManager;
+        }
+
+        /// <summary>
+        /// Routes one filter category to its summary builder. Null arguments give Failed; a
+        /// category with no matching branch returns Ok without touching the tree, so callers cannot
+        /// tell "not handled" from "handled with results".
+        /// </summary>
+        public ResultStatus computeSummary(BrxCalculationSummaryData? summaryData, 
+            BrxCalculationSummarySubData? parentNode, 
+            BrxBuildingBookCalculationTypeData? typeData, 
+            EFilterCategory filterCategory)
+        {
+            if (summaryData == null)
+                return ResultStatus.Failed;
+
+            if (typeData == null)
+                return ResultStatus.Failed;
+
+            if(parentNode == null)
+                return ResultStatus.Failed;
+
+            ResultStatus retVal = ResultStatus.Ok;
+            // Columns and separated columns share one builder and differ only by the boolean flag
+            // passed at the call.
+            if (filterCategory == EFilterCategory.kWallsCategory)
+            {
+                retVal = _computeWallSummary(summaryData, parentNode, typeData);
+            }
+            else if(filterCategory == EFilterCategory.kBasicWallsCategory)
+            {
+                retVal = _computeBasicWallSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kCurtainWallsCategory)
+            {
+                retVal = _computeCurtainWallSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kStackedWallsCategory)
+            {
+                retVal = _computeStackedWallSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kWindowsCategory)
+            {
+                retVal = _computeWindowsSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kDoorsCategory)
+            {
+                retVal = _computeDoorsSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kOpeningsCategory)
+            {
+                retVal = _computeOpeningsSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kCurtainSystemsCategory)
+            {
+                retVal = _computeCurtainSystemSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kCurtainPanelsCategory)
+            {
+                retVal = _computeCurtainPanelSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kCurtainMullionsCategory)
+            {
+                retVal = _computeCurtainMullionSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kMultiElemCategory)
+            {
+                retVal = _computeMultiElemSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kFloorsCategory)
+            {
+                retVal = _computeFloorSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kStructuralFramingsCategory)
+            {
+                retVal = _computeStructuralFramingsSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kBeamSystemsCategory)
+            {
+                retVal = _computeBeamSystemsSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kTrussesCategory)
+            {
+                retVal = _computeTrussesSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kColumnsCategory)
+            {
+                retVal = _computeColumnsSummary(summaryData, parentNode, typeData, false);
+            }
+            else if (filterCategory == EFilterCategory.kSeparatedColumnsCategory)
+            {
+                retVal = _computeColumnsSummary(summaryData, parentNode, typeData, true);
+            }
+            else if (filterCategory == EFilterCategory.kCeilingsCategory)
+            {
+                retVal = _computeCeilingSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kCeilingsBasicCategory)
+            {
+                retVal = _computeCeilingBasicSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kCeilingsCompoundCategory)
+            {
+                retVal = _computeCeilingCompoundSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kRoofsCategory)
+            {
+                retVal = _computeRoofSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kRoofsBasicCategory)
+            {
+                retVal = _computeRoofBasicSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kRoofsGlazingCategory)
+            {
+                retVal = _computeRoofGlazingSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kRoofSoffitsCategory)
+            {
+                retVal = _computeRoofSoffitSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kStructFoundationCategory)
+            {
+                retVal = _computeStructuralFoundationSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kStructFoundationSlabCategory)
+            {
+                retVal = _computeStructuralFoundationSlabSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kStructFoundationIsolatedCategory)
+            {
+                retVal = _computeStructuralFoundationIsolatedSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kStairsCategory)
+            {
+                retVal = _computeStairSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kRampsCategory)
+            {
+                retVal = _computeRampSummary(summaryData, parentNode, typeData);
+            }
+            else if (filterCategory == EFilterCategory.kRailingsCategory)
+            {
+                retVal = _computeRailingSummary(summaryData, parentNode, typeData);
+            }
+
+            return retVal;
+        }
+
+        /// <summary>
+        /// computeSummary
+        /// </summary>
+        public ResultStatus computeSummary(BrxBuildingBookCalculationTypeData? typeData, BrxCalculationSummaryData? summaryData)
+        {
+            // Rebuilds the whole project summary for one calculation type. The data is cleared
+            // first, so results never accumulate across calls.
+            if (typeData == null)
+                return ResultStatus.Failed;
+
+            if (summaryData == null)
+                return ResultStatus.Failed;
+
+            // set the calculation type current
+            BrxBuildingBookCalculationContextData context = BrxBuildingBookManager.instance().CalculationContextData;
+            // Only fills the current calculation type when none is set; an existing current type
+            // is left as it is.
+            if (context.CurrentCalculationType == null)
+                context.CurrentCalculationType = typeData;
+
+            // reset the summary filter data
+            summaryData.clear();
+
+            BrxCalculationSummarySubDataArray summaryTypeDataArr = new BrxCalculationSummarySubDataArray();
+            BrxIntArray? categoryFilter = null;
+            // The category list is a set of enum indices for the all-category range; a null result
+            // means the range could not be resolved, and nothing is computed.
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kAllCategory, ref categoryFilter);
+            if (categoryFilter == null)
+            {
+                return ResultStatus.Failed;
+            }
+
+            // Each category is summed under the project root. Per-category results are ignored, so
+            // one failing category does not stop the others and the run still ends as Ok.
+            for (int i = 0; i < categoryFilter.Count; i++)
+            {
+                EFilterCategory curFilterCat = (EFilterCategory)categoryFilter[i];
+                ResultStatus retVal = computeSummary(summaryData, summaryData.RootByProject, typeData, curFilterCat);
+            }
+            // Marked calculated even if every category returned NoData or Failed.
+            summaryData.Calculated = true;
+
+            return ResultStatus.Ok;
+        }
+
+        /// <summary>
+        /// Builds the wall category branch, which groups the basic, curtain and stacked wall
+        /// branches under one project node.
+        /// </summary>
+        protected ResultStatus _computeWallSummary(BrxCalculationSummaryData summaryData,
+            BrxCalculationSummarySubData parentNode,
+            BrxBuildingBookCalculationTypeData typeData)
+        {
+            if (summaryData == null)
+                return ResultStatus.Failed;
+
+            if (parentNode == null)
+                return ResultStatus.Failed;
+
+            if (typeData == null)
+                return ResultStatus.Failed;
+
+            // NoData only when all three wall collections are empty; any single non-empty one
+            // continues to the sub-summaries.
+            if (typeData.BuildingData.Walls.size() <= 0 &&
+                typeData.BuildingData.CurtainWalls.size() <= 0 &&
+                typeData.BuildingData.StackedWalls.size() <= 0)
+            {
+                return ResultStatus.NoData;
+            }
+
+            if(BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook) == null)
+                return ResultStatus.Failed;
+
+            var res = BrxUiCmnStringResources.instance();
+            // The branch is attached and registered in the project lookup before the children are
+            // computed, because each child summary adds itself under this node.
+            BrxCalculationSummarySubData branchType = new BrxCalculationSummarySubData(BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kDetailedView), CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
+            parentNode.Components.add(branchType);
+            branchType[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kWallsCategory] = branchType;
+            branchType.FilterCategory = EFilterCategory.kWallsCategory;
+            bool allFailed = true;
+            // Children keep insertion order: basic, then curtain, then stacked.
+            branchType.Components.IsSorted = false;
+
+            // compute summary of basic walls
+            if (ResultStatus.Ok == computeSummary(summaryData, branchType, typeData, EFilterCategory.kBasicWallsCategory))
+            {
+                allFailed = false;
+            }
+            // compute the summary of curtain walls
+            if (ResultStatus.Ok == computeSummary(summaryData, branchType, typeData, EFilterCategory.kCurtainWallsCategory))
+            {
+                allFailed = false;
+            }
+
+            // compute the summary of stacked walls; if all are fatal, remove the branch
+            if (ResultStatus.Ok != computeSummary(summaryData, branchType, typeData, EFilterCategory.kStackedWallsCategory) &&
+                allFailed)
+            {
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kWallsCategory] = null;
+                parentNode.Components.remove(branchType);
+
+                return ResultStatus.NoData;
+            }
+
+            return ResultStatus.Ok;
+        }
+
+        /// <summary>
+        /// _computeBasicWallSummary
+        /// </summary>
+        protected ResultStatus _computeBasicWallSummary(BrxCalculationSummaryData summaryData,
+            BrxCalculationSummarySubData parentNode,
+            BrxBuildingBookCalculationTypeData typeData)
+        {
+            if (summaryData == null)
+                return ResultStatus.Failed;
+
+            if (parentNode == null)
+                return ResultStatus.Failed;
+
+            if (typeData == null)
+                return ResultStatus.Failed;
+
+            if (typeData.BuildingData.Walls.size() <= 0)
+            {
+                return ResultStatus.NoData;
+            }
+
+            var res = BrxUiCmnStringResources.instance();
+            string allTypesStr = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kDetailedView);
+
+            var resBM = BrxResourceManagerProvider.getResourceManager(Modules.Architecture);
+            if (resBM == null)
+                return ResultStatus.Failed;
+            var resBB = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+            if (resBB == null)
+                return ResultStatus.Failed;
+
+            // The project-level nodes are created up front and removed at the end if no wall was
+            // counted.
+            BrxCalculationSummarySubData branchType = new BrxCalculationSummarySubData(resBM.getString("FamilyWallBasic"), CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
+            parentNode.Components.add(branchType);
+            branchType[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kBasicWallsCategory] = branchType;
+            branchType.FilterCategory = EFilterCategory.kBasicWallsCategory;
+            BrxCalculationSummarySubData allTypes = new BrxCalculationSummarySubData(resBB.getString("Summary_BasicWall_AllTypes"), CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
+            branchType.Components.add(allTypes);
+            allTypes[BrxCalculationSummarySubData.EColumns.kCount] = true; // turn on count
+            bool notInBuildingModel = false;
+            for (int i = 0; i < typeData.BuildingData.Walls.size(); i++)
+            {
+                BrxWallData? wallElement = typeData.BuildingData.Walls.getAt(i) as BrxWallData;
+                if (wallElement == null)
+                    continue;
+
+                // Walls flagged as outside the building model are skipped and never counted in
+                // either tree.
+                wallElement.getFieldValue((int)EWallDataFields.kWall_NotInBuildingModelField, ref notInBuildingModel);
+                if (notInBuildingModel)
+                {
+                    continue;
+                }
+
+                // Elements with an Id of 3000000 or more are skipped; the same cutoff is used for
+                // stacked walls.
+                if (wallElement.Id >= 3000000)
+                {
+                    continue;
+                }
+
+                string level = wallElement.getLevel();
+                // Walls without a level are grouped under a shared label for unassociated levels
+                // instead of being dropped.
+                if (string.IsNullOrEmpty(level))
+                {
+                    level = resBB.getString("Str_Non_Associated_Level");
+                }
+                BrxCalculationSummarySubData? levelsumdata = 
+                    summaryData.RootByLevel.getSummaryDataForLevel(level);
+                // Walls whose level has no node in the level tree are skipped, so they count in
+                // neither tree, including the project totals.
+                if (levelsumdata == null || levelsumdata.Components == null)
+                    continue;
+
+                List<BrxCalculationSummarySubData>? summarySubDataPt =
+                    summaryData.RootByLevel.getSummaryDataPtForLevel(level);
+                if (summarySubDataPt == null)
+                    continue;
+
+                BrxCalculationSummarySubData? branchType1 = null;
+                int foundNodeIndex1 = 0;
+                // Per-level nodes are found by display text, so each level creates its category
+                // node only once, on the first wall it meets; later walls reuse the node. Two
+                // nodes with the same localized text would merge.
+                if (!levelsumdata.Components.find(allTypesStr, ref foundNodeIndex1))
+                {
+                    branchType1 = new BrxCalculationSummarySubData(allTypesStr, CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
+                    levelsumdata.Components.add(branchType1);
+                    branchType1[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                    branchType1[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                    branchType1[BrxCalculationSummarySubData.EColumns.kInnerReveals] = true;
+                    branchType1[BrxCalculationSummarySubData.EColumns.kOuterReveals] = true;
+                    // Only a newly created node is registered in the level's lookup, keyed by
+                    // filter category, which keeps one entry per category and level.
+                    summarySubDataPt[(int)EFilterCategory.kWallsCategory] = branchType1;
+                    branchType1.FilterCategory = EFilterCategory.kWallsCategory;
+                }
+                else
+                {
+                    branchType1 = levelsumdata.Components.getAt(foundNodeIndex1) as BrxCalculationSummarySubData;
+                }
+                if(branchType1 == null)
+                    continue;
+
+                BrxCalculationSummarySubData? branchTypeSub = null;
+                int foundNodeIndex = 0;
+                if (!branchType1.Components.find(resBM.getString("FamilyWallBasic"), ref foundNodeIndex))
+                {
+                    branchTypeSub = new BrxCalculationSummarySubData(resBM.getString("FamilyWallBasic"), CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
+                    branchType1.Components.add(branchTypeSub);
+                    branchTypeSub[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                    branchTypeSub[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                    branchTypeSub[BrxCalculationSummarySubData.EColumns.kInnerReveals] = true;
+                    branchTypeSub[BrxCalculationSummarySubData.EColumns.kOuterReveals] = true;
+                    summarySubDataPt[(int)EFilterCategory.kBasicWallsCategory] = branchTypeSub;
+                    branchTypeSub.FilterCategory = EFilterCategory.kBasicWallsCategory;
+                }
+                else
+                {
+                    branchTypeSub = branchType1.Components.getAt(foundNodeIndex) as BrxCalculationSummarySubData;
+                }
+                if(branchTypeSub == null)
+                    continue;
+
+                BrxCalculationSummarySubData? allTypesSubSub = null;
+                int foundNodeIndex2 = 0;
+                if (!branchTypeSub.Components.find(resBB.getString("Summary_BasicWall_AllTypes"), ref foundNodeIndex2))
+                {
+                    allTypesSubSub = new BrxCalculationSummarySubData(resBB.getString("Summary_BasicWall_AllTypes"), CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
+                    branchTypeSub.Components.add(allTypesSubSub);
+                    allTypesSubSub[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                    allTypesSubSub[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                    allTypesSubSub[BrxCalculationSummarySubData.EColumns.kInnerReveals] = true;
+                    allTypesSubSub[BrxCalculationSummarySubData.EColumns.kOuterReveals] = true;
+                }
+                else
+                {
+                    allTypesSubSub = branchTypeSub.Components.getAt(foundNodeIndex2) as BrxCalculationSummarySubData;
+                }
+                // Each wall is added twice: once to the level tree and once to the project tree.
+                // The counts and quantities in the two trees should therefore match for walls that
+                // reach this point.
+                _addBasicWallData(branchTypeSub, branchType1, allTypesSubSub!, wallElement);
+                _addBasicWallData(branchType, parentNode, allTypes, wallElement);
+            }
+
+            // No wall was counted, so the empty project nodes and the lookup entry are removed and
+            // NoData is returned. Per-level nodes are left in place.
+            if (allTypes.Count  <= 0)
+            {
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kBasicWallsCategory] = null;
+                branchType.Components.remove(allTypes);
+                parentNode.Components.remove(branchType);
+                return ResultStatus.NoData;
+
+            }
+
+            return ResultStatus.Ok;
+        }
+
+        /// <summary>
+        /// _addBasicWallData
+        /// </summary>
+        protected ResultStatus _addBasicWallData(BrxCalculationSummarySubData basicWallsNode,
+            BrxCalculationSummarySubData parentNode,
+            BrxCalculationSummarySubData allTypesNode,
+            BrxWallData wallData)
+        {
+            if (basicWallsNode == null)
+                return ResultStatus.Failed;
+
+            if (parentNode == null)
+                return ResultStatus.Failed;
+
+            if (allTypesNode == null)
+                return ResultStatus.Failed;
+
+            if (wallData == null)
+                return ResultStatus.Failed;
+
+            BrxCalculationSummarySubData? branchWallType, branchItem, branchType;
+
+            var resBB = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+            if (resBB == null)
+                return ResultStatus.Failed;
+
+            // get wall type
+            string wallType = wallData.getType();
+            int foundNodeIndexT = 0;
+            // Type nodes are matched by type name, so walls of the same type accumulate into one
+            // node.
+            if (!basicWallsNode.Components.find(wallType, ref foundNodeIndexT))
+            {
+                branchWallType = new BrxCalculationSummarySubData(wallType, CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
+                basicWallsNode.Components.add(branchWallType);
+                branchWallType[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            }
+            else
+            {
+                branchWallType = basicWallsNode.Components.getAt(foundNodeIndexT) as BrxCalculationSummarySubData;
+            }
+            if(branchWallType == null)
+                return ResultStatus.Failed;
+            
+            // set count value
+            basicWallsNode.Count++;
+            parentNode.Count++;
+            allTypesNode.Count++;
+            branchWallType.Count++;
+
+            // get layers' data of wall
+            ResultStatus resTmp = ResultStatus.Failed;
+            BrxQuantityDataArray? wallLayerArr = null;
+            resTmp = wallData.getFieldValue((int)EWallDataFields.kWall_LayerArrayField, ref wallLayerArr);
+            if (wallLayerArr == null)
+                return ResultStatus.Failed;
+
+            bool isCoreBoundary = false;
+            Autodesk.Revit.DB.ElementId? layerMatId = null;
+            double area = 0, volume = 0, innerReveals = 0, outerReveals = 0;
+            // Layer quantities are summed per material name. If two layers of one wall share a
+            // material, both add to the same item. For example, two 10 m² gypsum layers add 20 m²
+            // of area to that item.
+            for (int i = 0; i < wallLayerArr.size(); i++)
+            {
+                BrxWallLayerData? wallLayerData = wallLayerArr.getAt(i) as BrxWallLayerData;
+                if (wallLayerData == null)
+                    continue;
+
+                resTmp = wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_IsCoreBoundaryField, ref isCoreBoundary);
+                // Core-boundary entries are markers rather than material layers and add no
+                // quantities.
+                if (isCoreBoundary)
+                    continue;
+
+                wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_ElementIdField, ref layerMatId);
+                Autodesk.Revit.DB.Element? matElem = new BrxElementId(layerMatId).getElement();
+                string matName;
+                // Layers whose material element cannot be resolved are pooled under the "none"
+                // material label.
+                if (matElem != null)
+                {
+                    matName = matElem.Name;// For the material element, it should not be null.
+                }
+                else
+                {
+                    BrxUiCmnStringResources.instance();
+                    matName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kNoneMaterial);
+                }
+
+                // update the calculation summary data
+                wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_AreaField, ref area);
+                wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_VolumeField, ref volume);
+                wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_InnerRevealsField, ref innerReveals);
+                resTmp = wallLayerData.getFieldValue((int)EWallLayerDataFields.kWallLayer_OuterRevealsField, ref outerReveals);
+
+                int foundNodeIndex = 0;
+                if (!allTypesNode.Components.find(matName, ref foundNodeIndex))
+                {
+                    branchItem = new BrxCalculationSummarySubData(matName, CalculationSummaryHierarcyLevel.kHierarchylevelItem);
+                    allTypesNode.Components.add(branchItem);
+                    branchItem[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                    branchItem[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                    branchItem[BrxCalculationSummarySubData.EColumns.kInnerReveals] = true;
+                    branchItem[BrxCalculationSummarySubData.EColumns.kOuterReveals] = true;
+                }
+                else
+                {
+                    branchItem = allTypesNode.Components.getAt(foundNodeIndex) as BrxCalculationSummarySubData;
+                }
+                if(branchItem == null)
+                    continue;
+
+                branchItem.Area += area;
+                branchItem.Volume += volume;
+                branchItem.InnerReveals += innerReveals;
+                branchItem.OuterReveals += outerReveals;
+
+                int foundNodeIndex1 = 0;
+                if (!branchWallType.Components.find(matName, ref foundNodeIndex1))
+                {
+                    branchType = new BrxCalculationSummarySubData(matName, CalculationSummaryHierarcyLevel.kHierarchylevelItem);
+                    branchWallType.Components.add(branchType);
+                    branchType[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                    branchType[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                    branchType[BrxCalculationSummarySubData.EColumns.kInnerReveals] = true;
+                    branchType[BrxCalculationSummarySubData.EColumns.kOuterReveals] = true;
+                }
+                else
+                {
+                    branchType = branchWallType.Components.getAt(foundNodeIndex1) as BrxCalculationSummarySubData;
+                }
+                if(branchType == null)
+                    continue;
+
+                branchType.Area += area;
+                branchType.Volume += volume;
+                branchType.InnerReveals += innerReveals;
+                branchType.OuterReveals += outerReveals;
+            }
+
+            return resTmp;
+        }
+
+        /// <summary>
+        /// _computeStackedWallSummary
+        /// </summary>
+        protected ResultStatus _computeStackedWallSummary(BrxCalculationSummaryData summaryData,
+                BrxCalculationSummarySubData parentNode,
+                BrxBuildingBookCalculationTypeData typeData)
+        {
+            if (summaryData == null)
+                return ResultStatus.Failed;
+
+            if (parentNode == null)
+                return ResultStatus.Failed;
+
+            if (typeData == null)
+                return ResultStatus.Failed;
+
+            if (typeData.BuildingData.StackedWalls.size() <= 0)
+            {
+                return ResultStatus.NoData;
+            }
+
+            var res = BrxUiCmnStringResources.instance();
+            string allTypesStr = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kDetailedView);
+
+            var resBM = BrxResourceManagerProvider.getResourceManager(Modules.Architecture);
+            if (resBM == null)
+                return ResultStatus.Failed;
+            
+            var resBB = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+            if (resBB == null)
+                return ResultStatus.Failed;
+
+            // Unlike basic walls, the stacked-wall node is created directly under parentNode with
+            // no separate all-types level; the type nodes hang off it.
+            BrxCalculationSummarySubData allTypesNode = new BrxCalculationSummarySubData(resBM.getString("FamilyWallStacked"), CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
+            parentNode.Components.add(allTypesNode);
+            allTypesNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kStackedWallsCategory] = allTypesNode;
+            allTypesNode.FilterCategory = EFilterCategory.kStackedWallsCategory;
+            bool notInBuildingModel = false;
+            double area = 0, volume = 0;
+            for (int i = 0; i < typeData.BuildingData.StackedWalls.size(); i++)
+            {
+                BrxStackedWallData? wallElement = typeData.BuildingData.StackedWalls.getAt(i) as BrxStackedWallData;
+                if (wallElement == null)
+                    continue;
+
+                wallElement.getFieldValue((int)EStackedWallDataFields.kStackedWallDataFields_NotInBuildingModelField, ref notInBuildingModel);
+                if (notInBuildingModel)
+                {
+                    continue;
+                }
+
+                if (wallElement.Id >= 3000000)
+                {
+                    continue;
+                }
+
+                string level = wallElement.getLevel();
+                if (string.IsNullOrEmpty(level))
+                {
+                    level = resBB.getString("Str_Non_Associated_Level");
+                }
+                BrxCalculationSummarySubData? levelSumData = 
+                    summaryData.RootByLevel.getSummaryDataForLevel(level);
+                if (levelSumData == null || levelSumData.Components == null)
+                    continue;
+
+                List<BrxCalculationSummarySubData>? summarySubDataPt =
+                    summaryData.RootByLevel.getSummaryDataPtForLevel(level);
+                if (summarySubDataPt == null)
+                    continue;
+
+                BrxCalculationSummarySubData? categoryNode = null;
+                int foundNodeIndex1 = 0;
+                // Looks for the same category text that the basic-wall pass uses, so on a level
+                // where basic walls were processed first, stacked walls join that existing
+                // category node.
+                if (!levelSumData.Components.find(allTypesStr, ref foundNodeIndex1))
+                {
+                    categoryNode = new BrxCalculationSummarySubData(allTypesStr, CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
+                    levelSumData.Components.add(categoryNode);
+                    categoryNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                    categoryNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                    categoryNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                    summarySubDataPt[(int)EFilterCategory.kWallsCategory] = categoryNode;
+                    categoryNode.FilterCategory = EFilterCategory.kWallsCategory;
+                }
+                else
+                {
+                    categoryNode = levelSumData.Components.getAt(foundNodeIndex1) as BrxCalculationSummarySubData;
+                }
+                if(categoryNode == null)
+                    continue;
+
+                BrxCalculationSummarySubData? branchTypeForSub = null;
+                int foundNodeIndex = 0;
+                if (!categoryNode.Components.find(resBM.getString("FamilyWallStacked"), ref foundNodeIndex))
+                {
+                    branchTypeForSub = new BrxCalculationSummarySubData(resBM.getString("FamilyWallStacked"), CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
+                    categoryNode.Components.add(branchTypeForSub);
+                    branchTypeForSub[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                    branchTypeForSub[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                    branchTypeForSub[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                    summarySubDataPt[(int)EFilterCategory.kStackedWallsCategory] = branchTypeForSub;
+                    branchTypeForSub.FilterCategory = EFilterCategory.kStackedWallsCategory;
+                }
+                else
+                {
+                    branchTypeForSub = categoryNode.Components.getAt(foundNodeIndex) as BrxCalculationSummarySubData;
+                }
+                if(branchTypeForSub == null)
+                    continue;
+
+                string wallType = wallElement.getType();
+                BrxCalculationSummarySubData? branchType;
+                int foundNodeIndex3 = 0;
+                if (!branchTypeForSub.Components.find(wallType, ref foundNodeIndex3))
+                {
+                    branchType = new BrxCalculationSummarySubData(wallType, CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
+                    branchTypeForSub.Components.add(branchType);
+                    branchType[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                    branchType[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                    branchType[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                }
+                else
+                {
+                    branchType = branchTypeForSub.Components.getAt(foundNodeIndex3) as BrxCalculationSummarySubData;
+                }
+
+                BrxCalculationSummarySubData? branchType1;
+                int foundNodeIndex2 = 0;
+                if (!allTypesNode.Components.find(wallType, ref foundNodeIndex2))
+                {
+                    branchType1 = new BrxCalculationSummarySubData(wallType, CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
+                    allTypesNode.Components.add(branchType1);
+                    branchType1[BrxCalculationSummarySubData.EColumns.kCount] = true;
+                    branchType1[BrxCalculationSummarySubData.EColumns.kArea] = true;
+                    branchType1[BrxCalculationSummarySubData.EColumns.kVolume] = true;
+                }
+                else
+                {
+                    branchType1 = allTypesNode.Components.getAt(foundNodeIndex2) as BrxCalculationSummarySubData;
+                }
+
+                // parentNode.Count is increased here, while the basic-wall path increments
+                // parentNode only inside the per-level addition. Each tree level gets +1 per wall.
+                allTypesNode.Count++;
+                branchTypeForSub.Count++;
+                parentNode.Count++;
+                categoryNode.Count++;
+                branchType1!.Count++;
+                branchType!.Count++;
+
+                // Area and volume keep their previous values if a read fails, since they are
+                // declared outside the loop.
+                wallElement.getFieldValue((int)EStackedWallDataFields.kStackedWallDataFields_AreaField, ref area);
+                wallElement.getFieldValue((int)EStackedWallDataFields.kStackedWallDataFields_VolumeField, ref volume);
+
+                branchType1.Area += area;
+                branchType.Area += area;
+                branchType1.Volume += volume;
+                branchType.Volume += volume;
+            }
+
+            // With no counted stacked walls, the empty node and its lookup entry are removed and
+            // NoData is returned.
+            if (allTypesNode.Count  <= 0)
+            {
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kStackedWallsCategory] = null;
+                parentNode.Components.remove(allTypesNode);
+                return ResultStatus.NoData;
+            }
+
+            return ResultStatus.Ok;
+        }
+    }
+}
+#nullable disable

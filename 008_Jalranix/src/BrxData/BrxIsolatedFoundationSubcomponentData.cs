@@ -1,0 +1,881 @@
+using System;
+using System.Drawing;
+using System.Runtime.ExceptionServices;
+using Autodesk.Revit.DB;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUtils;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxUi;
+using Jalranix.BrxData.BrxProperties;
+using Units = Jalranix.BrxEnums.Units;
+
+namespace Jalranix.BrxData
+{
+    /// <summary>
+    /// One subcomponent of an isolated foundation, either an element or a part as IsPart says,
+    /// holding the model element ids it stands for and its position among its parent's
+    /// subcomponents.
+    /// </summary>
+    public class BrxIsolatedFoundationSubcomponentData : BrxQuantityElementBaseData
+    {
+        /// <summary>
+        /// The array is created once and never replaced. copyFrom refills it in place and Dispose
+        /// releases it.
+        /// </summary>
+        protected readonly BrxElementIdArray mElementIds;
+        protected bool mbIsPart;
+        protected int mnSubcomponentIndex;
+
+        /// <summary>
+        /// The data indexes used by the registered field definitions. kSize is the count of real
+        /// fields (8), and kNone (-1) is outside that range.
+        /// </summary>
+        public enum  EFields
+        {
+	        kNone = -1,
+	        kMaterial = 0,
+	        kElementCount,
+	        kThickness,
+	        kLength,
+	        kWidth,
+	        kVolume,
+	        kArea,
+	        kIgnore,
+	        kSize
+        }
+
+
+
+        /// <summary>
+        /// Returns 0 only at kCompareAllDependencies, and only when every check below matches. At
+        /// any other extensiveness, or on the first mismatch, the base result is returned
+        /// unchanged.
+        /// </summary>
+        public override int CompareTo(object obj, int context)
+        {
+            //compares the current instance against the obj param.
+            int nResult = base.CompareTo(obj, context);
+            // A lighter comparison keeps whatever the base decided and never reads the quantity
+            // fields.
+            if (context != (int)BrxUtilCompare.ECompareExtensiveness.kCompareAllDependencies)
+            {
+                return nResult;
+            }
+            BrxIsolatedFoundationSubcomponentData pData = obj as BrxIsolatedFoundationSubcomponentData;
+            if (pData == null)
+            {
+                return nResult;
+            }
+            double dValue1 = 0, dValue2 = 0;
+            ElementId eid1 = null;
+            // A part and an element are never treated as equal, even when their sizes match.
+            if (mbIsPart != pData.mbIsPart)
+            {
+                return nResult;
+            }
+            // The checks run in this order: width, length, thickness, volume, area. Each one uses
+            // BrxUtilDb.compare rather than ==, and a mismatch returns at once.
+            getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kWidth, ref dValue1);
+            pData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kWidth, ref dValue2);
+            if(BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kIsEqual)
+            {
+                return nResult; 
+            }
+            getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kLength, ref dValue1);
+            pData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kLength, ref dValue2);
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kIsEqual)
+            {
+                return nResult;
+            }
+            getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kThickness, ref dValue1);
+            pData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kThickness, ref dValue2);
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kIsEqual)
+            {
+                return nResult;
+            }
+            getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kVolume, ref dValue1);
+            pData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kVolume, ref dValue2);
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kIsEqual)
+            {
+                return nResult;
+            }
+            getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kArea, ref dValue1);
+            pData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kArea, ref dValue2);
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kIsEqual)
+            {
+                return nResult;
+            }
+            // If both own element ids resolve, their type elements must match. If either element
+            // or type id is missing, this check is skipped rather than failing.
+            if (ElementId != null && pData.ElementId != null)
+            {
+                Element pE1 = ElementId.getElement();
+                if (pE1 != null)
+                {
+                    if (pE1.GetTypeId() != null)
+                    {
+                        Element pET1 = BrxElementId.getElement(pE1.GetTypeId());
+                        Element pE2 = pData.ElementId.getElement();
+                        if (pE2 != null)
+                        {
+                            if (pE2.GetTypeId() != null)
+                            {
+                                Element pET2 = BrxElementId.getElement(pE2.GetTypeId());
+                                if (BrxUtil.compare(pET1, pET2) != CompareStatus.kIsEqual)
+                                {
+                                    return nResult;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            // The same type check is repeated on the first entry of each ElementIds array. It only
+            // runs when both arrays are non-empty.
+            if (ElementIds != null && ElementIds.Count > 0 &&
+                pData.ElementIds != null && pData.ElementIds.Count > 0)
+            {
+                Element pE1 = BrxElementId.getElement(ElementIds.getElementIdAt(0));
+                Element pE2 = BrxElementId.getElement(pData.ElementIds.getElementIdAt(0));
+                if (pE1 != null)
+                {
+                    if (pE1.GetTypeId() != null)
+                    {
+                        Element pET1 = BrxElementId.getElement(pE1.GetTypeId());
+                        if (pE2 != null)
+                        {
+                            if (pE2.GetTypeId() != null)
+                            {
+                                Element pET2 = BrxElementId.getElement(pE2.GetTypeId());
+                                if (BrxUtil.compare(pET1, pET2) != CompareStatus.kIsEqual)
+                                {
+                                    return nResult;
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            // Materials are compared by name, not by id. A material that does not resolve counts
+            // as an empty name, so two missing materials compare equal.
+            getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kMaterial, ref eid1);
+            BrxElementId eid = new BrxElementId(eid1);
+            Element ele = eid.getElement();
+            string s1 = string.Empty;
+            if (ele != null)
+            {
+                s1 = ele.Name;
+            }
+            pData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kMaterial, ref eid1);
+            eid = new BrxElementId(eid1);
+            ele = eid.getElement();
+            string s2 = string.Empty;
+            if (ele != null)
+            {
+                s2 = ele.Name;
+            }
+            // Reaching this line means every earlier check matched, so equal material names give 0
+            // and make the two objects one group.
+            return BrxUtilDb.compare(s1, s2) == CompareStatus.kIsEqual ? 0 : nResult;
+        }
+
+        /// <summary>
+        /// A shallow copy is a bare new instance. Any other kind is built through the standard
+        /// manager, so the current standard picks the concrete class. This returns null when there
+        /// is no manager or the result is not this type.
+        /// </summary>
+        public override object createNew(NewDataType newDataType)
+        {
+            if (newDataType == NewDataType.kShallowCopy)
+            {
+                return new BrxIsolatedFoundationSubcomponentData();
+            }
+            BrxIData pTmp = null;
+            BrxIStandardManager pManager = BrxBuildingBookInternationalizationManager.instance().StandardManager;
+            if (pManager == null)
+            {
+                BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!",
+                    typeof(BrxIsolatedFoundationSubcomponentData).Name));
+                return null;
+            }
+            pManager.createData(ref pTmp, DataType.kIsolatedFoudationSubcomponentData);
+            BrxIsolatedFoundationSubcomponentData pData = pTmp as BrxIsolatedFoundationSubcomponentData;
+            if (pData == null)
+            {
+                BrxUtil.dbgMessage(string.Format("{0}::createInstance; failed!",
+                    typeof(BrxIsolatedFoundationSubcomponentData).Name));
+                return null;
+            }
+            return pData;
+        }
+
+        /// <summary>
+        /// The element ids are replaced rather than merged, and this happens before the base copy.
+        /// The part flag and index are copied after it, so the base copy cannot overwrite them. An
+        /// object of any other type is ignored without error.
+        /// </summary>
+        public override void copyFrom(object obj, int context)
+        {
+            //copies this object from the specified object.
+            BrxIsolatedFoundationSubcomponentData pData = obj as BrxIsolatedFoundationSubcomponentData;
+            if (pData == null) return;
+            // Clearing first keeps ids from an earlier copy from piling up.
+            mElementIds.clear();
+            mElementIds.add(pData.mElementIds);
+            base.copyFrom(obj, context);
+            mbIsPart = pData.mbIsPart;
+            mnSubcomponentIndex = pData.mnSubcomponentIndex;
+        }
+
+        /// <summary>
+        /// In the line item interface context the id is the subcomponent index. Siblings are
+        /// therefore told apart by position, and two subcomponents with the same index collide
+        /// there.
+        /// </summary>
+        public override object getDataId(int context)
+        {
+            //Retrieves this object’s persistent id
+            //for the specified application-defined context.
+            if (context == (int)BrxDataContext.EContext.kLineItemInterface)
+            {
+                // Boxed int. Callers must unbox it as int, not as the type mnId returns.
+                return mnSubcomponentIndex as object;
+            }
+            return mnId as object;
+        }
+
+        /// <summary>
+        /// All three context levels must exist before the base creates its properties. If any is
+        /// missing, nothing is added.
+        /// </summary>
+        public override ResultStatus createProperties(BrxPropertiesContext context)
+        {
+            //Implements BrxIUiData::createProperties. 
+            if (context == null) return ResultStatus.kInvalidData;
+            if (context.Properties == null) return ResultStatus.kInvalidData;
+            if (context.Properties.DataGridView == null) return ResultStatus.kInvalidData;
+            base.createProperties(context);
+            // The level result is what gets returned. The result of the invisible-column step is
+            // not checked.
+            ResultStatus nResult = BrxBuildingbookUtil.levelParameterCreateProperty(context,
+                "FieldGroupBbiIsolatedFoundation", 
+                9);
+            BrxInvisibleColumnsData pDataInvisibleColumnsData =
+                new BrxInvisibleColumnsData(true, false, false, false, false);
+            createInvisiblePropertiesToDialog("FieldGroupBbiIsolatedFoundation", context, pDataInvisibleColumnsData);
+            return nResult;
+        }
+
+        public override ResultStatus onPropertyModified(BrxProperties.BrxPropertyBase propertyModified,
+            BrxPropertiesContext context)
+        {
+            ResultStatus nResult;
+            nResult = base.onPropertyModified(propertyModified, context);
+            if (nResult != ResultStatus.kSuccess)
+            {
+                return nResult;
+            }
+
+            // Only edits of the volume field in the common or edit-host grid trigger a refresh of
+            // the parent foundation.
+            if (context != null && propertyModified != null)
+            {
+                if (context.Type == PropertiesContextType.kCommon ||
+                    context.Type == PropertiesContextType.kEditHost)
+                {
+                    if ((Fields)propertyModified.DataField == Fields.kDataVolume)
+                    {
+                        BrxIsolatedFoundationData pParentData = ParentData as BrxIsolatedFoundationData;
+                        if (pParentData != null)
+                        {
+                            //Apply Changes To This Component Only
+                            pParentData.process(ProcessType.kResetSubdataModifyAssembly, null);
+                            BrxProperties.BrxPropertyArrayArray pValuesArray = context.Properties;
+                            if (pValuesArray == null)
+                            {
+                                return ResultStatus.kInvalidData;
+                            }
+                            // The parent's row is written while it is temporarily current, then
+                            // the row the user was on is restored. Without the restore, later
+                            // edits would land on the parent row.
+                            int nRow = pValuesArray.CurrentRow;
+                            pValuesArray.setCurrentRowById(pParentData.getDataId(-1));
+                            // The context type is left as kSetAll after this call returns.
+                            context.Type = PropertiesContextType.kSetAll;
+                            pParentData.setDataToDialog(context);
+                            pValuesArray.setCurrentRowByIndex(nRow);
+                        }
+                    }
+                }
+            }
+
+            // After a successful base call, this returns success only for a property that belongs
+            // to a parent group. A null or ungrouped property gives kInvalidData.
+            if (propertyModified == null)
+            {
+                return ResultStatus.kInvalidData;
+            }
+            if (propertyModified.Parent != null)
+            {
+                return ResultStatus.kSuccess;
+            }
+            return ResultStatus.kInvalidData;
+        }
+
+        /// <summary>
+        /// Builds the label shown in the Element cell: the localized word for part or element, a
+        /// space, then the index. With index 3 and a part, this is the part word followed by " 3".
+        /// </summary>
+        public string getSubcomponentName()
+        {
+            // Called first so the string table is loaded before the static lookups below.
+            BrxUiCmnStringResources.instance();
+            string strType = (mbIsPart) ?
+                BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kPart) :
+                BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElement);
+            return string.Format("{0} {1}", strType, mnSubcomponentIndex);
+        }
+
+        public BrxElementIdArray ElementIds
+        {
+            get { return mElementIds; }
+        }
+
+        public bool IsPart
+        {
+            get { return mbIsPart; }
+            set { mbIsPart = value; }
+        }
+
+        public int SubcomponentIndex
+        {
+            get { return mnSubcomponentIndex; }
+            set { mnSubcomponentIndex = value; }
+        }
+
+        public override ResultStatus setDataToDialog(BrxPropertiesContext context)
+        {
+            ResultStatus nResult = base.setDataToDialog(context);
+            if (nResult != ResultStatus.kSuccess)
+            {
+                return nResult;
+            }
+            using BrxPropertyParameters pGroupParameters = new BrxPropertyParameters();
+            if (context == null) return ResultStatus.kInvalidData;
+            if (context.Properties == null) return ResultStatus.kInvalidData;
+            BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+            if (pResourceManager == null) return ResultStatus.kInvalidData;
+            
+            BrxProperties.BrxPropertyArray pParts = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiIsolatedFoundation");
+            // Without the isolated foundation group there is no Element cell to fill. The base
+            // result is kept.
+            if (pParts == null) 
+                return nResult;
+            string strType = getSubcomponentName();
+            pGroupParameters.setStringValue(strType, false);
+            BrxProperties.BrxPropertyBase pProperty = pParts[pResourceManager.getString("FieldElement")] as BrxProperties.BrxPropertyBase;
+            // Points the current row at the last value of the Element property, so the label is
+            // written into the newest row.
+            if (pProperty != null)
+                context.Properties.setCurrentRowByIndex(pProperty.Values.size() - 1);
+            return BrxProperties.BrxPropertyBase.setPropertyValue(pResourceManager.getString("FieldElement"),
+                                                            pParts, pGroupParameters);
+        }
+
+        /// <summary>
+        /// Collects ids into the highlight context rather than drawing anything itself. Which lists
+        /// are filled depends on HighlightMethod and on IsolateElements.
+        /// </summary>
+        public override ResultStatus highlight(object obj)
+        {
+            BrxHighlightContext pHighlightContext;
+
+            pHighlightContext = obj as BrxHighlightContext;
+            if (pHighlightContext == null)
+                return ResultStatus.kInvalidData;
+
+            var pData = BrxBuildingBookManager.instance().CurrentEditedCalculationType?.BuildingData;
+            if (pHighlightContext.HighlightElements == true)
+            {
+                if (pHighlightContext.HighlightMethod == HighlightMethod.kSelectedColor
+                    || pHighlightContext.HighlightMethod == HighlightMethod.kSelectedTransparency)
+                {
+                    base.highlight(obj);
+                }
+                else
+                {
+                    // For host-and-parts, this subcomponent's own ids are always added.
+                    if (pHighlightContext.HighlightMethod == HighlightMethod.kHighlightHostAndAssociatedParts)
+                    {
+                        pHighlightContext.ElementIds.add(mElementIds);
+                        var pParent = mParentData as BrxQuantityElementBaseData;
+                        //#340509 - Highlight isolate from subcomponent hightlights the hosting system and the parts
+                        // hightlight isolate is the subcomponent 
+                        if (mElementIds.Count == 1 && pParent != null && pParent.ElementId != null &&
+                            pParent.ElementId.ElementId.IntegerValue == mElementIds[0].Id.IntegerValue)
+                        {
+                            var calcType = BrxBuildingBookManager.instance().CalculationContextData.CurrentCalculationType;
+                            if (calcType != null && calcType.ConsiderExistingParts == false)
+                            {
+                                using BrxElementIdArray pTempCollector = new BrxElementIdArray();
+                                BrxBuildingBookManager.instance().
+                                    getAssociatedPartsForIsolate(pParent.ElementId.ElementId, pTempCollector);
+                                pHighlightContext.ElementIds.add(pTempCollector);
+                            }
+
+                            return ResultStatus.kSuccess;
+                        }
+                    }
+                }               
+                // In host-and-parts mode the related-element expansion is skipped, so only the ids
+                // added above are used.
+                if (pHighlightContext.HighlightMethod != HighlightMethod.kHighlightHostAndAssociatedParts)
+                {
+                    // Ids of the elements that should be highlighted temporarily (considering highlight(false)).
+                    using BrxElementIdArray pTempIdCollector = new BrxElementIdArray();
+                    // The collector is seeded with the ids already marked, and those same ids are
+                    // removed again after the expansion. Only newly found related elements reach
+                    // getElementsForIsolate.
+                    pTempIdCollector.copyFrom(pHighlightContext.ElementToSetTransparencyIds);
+
+                    // Convert all elements of this object to sub elements 
+                    for (int i = 0; i < mElementIds.Count; i++)
+                        BrxUtil.getRelatedElements(mElementIds.getElementAt(i), true, true, pTempIdCollector);
+
+                    // And remove the elements that are already temporarily highlighted.
+                    pTempIdCollector.remove(pHighlightContext.ElementToSetTransparencyIds);
+                    BrxBuildingBookManager.instance().getElementsForIsolate(pTempIdCollector,
+                        pHighlightContext.ElementToSetTransparencyIds);
+                }
+            }
+            // The isolate list is built independently of the highlight branch above. It runs only
+            // for kHighlightSelected.
+            if (pHighlightContext.IsolateElements == true &&
+                pHighlightContext.HighlightIsolateMethod == HighlightIsolateMethod.kHighlightSelected)
+            {
+                // Ids of the elements that should be highlighted temporarily (considering kHighlightSelected).
+                using BrxElementIdArray pTempIdCollector = new BrxElementIdArray();
+                pTempIdCollector.copyFrom(pHighlightContext.ElementToIsolateIds);
+
+                // Convert all elements of this object to sub elements 
+                for (int i = 0; i < mElementIds.Count; i++)
+                    BrxUtil.getRelatedElements(mElementIds.getElementAt(i), true, true, pTempIdCollector);
+
+                // And remove the elements that are already temporarily highlighted.
+                pTempIdCollector.remove(pHighlightContext.ElementToIsolateIds);
+                BrxBuildingBookManager.instance().getElementsForIsolate(pTempIdCollector,
+                    pHighlightContext.ElementToIsolateIds); 
+            }
+            return ResultStatus.kSuccess;
+        }
+
+        /// <summary>
+        /// This data has no string or bool general fields of its own.
+        /// </summary>
+        public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
+        {
+            return ResultStatus.kNotSupported;
+        }
+        public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
+        {
+            return ResultStatus.kNotSupported;
+        }
+        /// <summary>
+        /// Double general fields come from the parent quantity element. Without a parent this is
+        /// kNotSupported.
+        /// </summary>
+        public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
+        {
+
+            var pData = mParentData as BrxQuantityElementBaseData;
+            if (pData != null)
+            {
+                return pData.getGeneralFieldValueExt(nIndex, ref dValue);
+            }
+            return ResultStatus.kNotSupported;
+        }
+
+        /// <summary>
+        /// A kRegister query is answered by raising the priority to kHighest and returning, without
+        /// registering anything. Every other context registers the eight fields below and the field
+        /// definitions.
+        /// </summary>
+        public override void registerData(BrxRegisterContextData registerContextData)
+        {
+            //Registers a quantity object if the criterion is met.
+            if (registerContextData != null &&
+                registerContextData.Type == BrxRegisterContextData.EType.kRegister)
+            {
+                //there is no need to go further, we have only data that is quantity, once registered the register context should contain highest priority record
+                //if the priority is lower, this means that already is_registered
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kHighest;
+                return;
+            }
+
+            var pConfigurationData = new BrxQuantityConfigurationData();
+            if (pConfigurationData != null)
+            {                
+                // These fields are added in the same set as EFields: material, count, thickness,
+                // length, width, volume, area, ignore.
+                pConfigurationData.addField
+                (
+                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.Fields.kElementTypeMaterial
+                );
+                pConfigurationData.addField
+                (
+                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.Fields.kSubComponentCount
+                );
+                pConfigurationData.addField
+                (
+                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.Fields.kDataThickness
+                );
+                pConfigurationData.addField
+                (
+                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.Fields.kDataLength
+                );
+                pConfigurationData.addField
+                (
+                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.Fields.kDataWidth
+                );
+                pConfigurationData.addField
+                (
+                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.Fields.kDataVolume
+                );
+                pConfigurationData.addField
+                (
+                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.Fields.kDataArea
+                );
+                pConfigurationData.addField
+                (
+                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.Fields.kIgnore
+                );
+
+            }
+            registerData(registerContextData, pConfigurationData);
+            //registers all the fields that the quantity data store.
+            registerFields();
+        }
+
+        /// <summary>
+        /// ElementIds is released in finally, so it is freed even when the base dispose throws. On
+        /// the finalizer path it is left alone and only the base runs.
+        /// </summary>
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    base.Dispose(true);
+                }
+                finally
+                {
+                    mElementIds?.Dispose();
+                }
+                return;
+            }
+            base.Dispose(false);
+        }
+
+        public override DataType getDataType()
+        {
+            return DataType.kIsolatedFoudationSubcomponentData;
+        }
+
+        /// <summary>
+        /// The calculation type and building data are read before dispatch on every call, whatever
+        /// the process type.
+        /// </summary>
+        public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
+        {
+            BrxBuildingBookCalculationTypeData pCalcType = BrxBuildingBookManager.instance().CurrentEditedCalculationType;
+            var pData = pCalcType?.BuildingData;
+
+            // The associativity test marks data as found before the base runs, so the base cannot
+            // report this subcomponent as unassociated. context must be non-null here.
+            if (processType == ProcessType.kTestAssociativity)
+            {
+                context.FoundData = true;
+                base.process(processType, context);
+                return ResultStatus.kSuccess;
+
+            }
+            else if (processType == ProcessType.kAskEntitiesCount)
+            {
+                // A subcomponent always counts as one entity, however many element ids it holds.
+                context.IntValue = 1;
+                return ResultStatus.kSuccess;
+            }
+            else if (processType == ProcessType.kAskDependsOn)
+            {
+                // For the value 5 only, this depends on the model when at least one element id is
+                // non-null. An empty array, or one holding only null ids, gives kNotDependent.
+                if (context.IntValue == 5)
+                {
+                    for (int i = 0; i < mElementIds.Count; i++)
+                    {
+                        if (mElementIds.getElementIdAt(i) != null)
+                            return ResultStatus.kSuccess;
+                    }
+                    return ResultStatus.kNotDependent;
+                }
+                else
+                {
+                    // calling the base, which will process the parent relations as well
+                    return base.process(ProcessType.kAskDependsOn, context);
+                }
+            }
+
+            return base.process(processType, context);
+        }
+
+        /// <summary>
+        /// The count cell shows the number of element ids, including 0. The invisible columns are
+        /// added only when the parent has a field definition group. Otherwise the count result is
+        /// returned.
+        /// </summary>
+        public override ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
+        {
+            using BrxElementId pEId = new BrxElementId();
+            if (context == null) return ResultStatus.kInvalidData;
+            int nCountElement = mElementIds.Size;
+            ResultStatus nResult =
+                BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, nCountElement);
+            // pEId is filled from the first id only when one exists, and it is disposed when the
+            // method ends.
+            if (nCountElement > 0)
+                pEId.setElement(mElementIds.getElementIdAt(0));
+            var pData = mParentData as BrxQuantityElementBaseData;
+            var pFieldDefintionGroupData = pData?.FieldDefinitionGroupData;
+            if (pFieldDefintionGroupData == null)
+                return nResult;
+
+            BrxInvisibleColumnsData pDataInvisibleColumnsData =
+                new BrxInvisibleColumnsData(true, false, false, false, false);
+            nResult = addInvisiblePropertiesToDialog("FieldGroupBbiIsolatedFoundation",
+                context, pDataInvisibleColumnsData);
+            return nResult;
+        }
+
+        /// <summary>
+        /// Returns null when the cache holds no object of this type, so callers must check for
+        /// null.
+        /// </summary>
+        public static BrxIsolatedFoundationSubcomponentData createInstance()
+        {
+            var pManager = BrxCacheManager.getObject(DataType.kIsolatedFoudationSubcomponentData);
+            var pCacheData = pManager as BrxIsolatedFoundationSubcomponentData;
+            if (pCacheData == null)
+            {
+                return null;
+            }
+            var cache = pCacheData.createNew(NewDataType.kShallow);
+            return cache as BrxIsolatedFoundationSubcomponentData;
+        }
+
+        /// <summary>
+        /// Registers the definition group and the field definitions under the subcomponent group.
+        /// Grid order follows UiIndex: count 1, material 2, area 3, volume 4, thickness 5, width 6,
+        /// length 7, ignore 10.
+        /// </summary>
+        public static ResultStatus registerFields()
+        {
+            //registers the fields
+            var pFieldsManager = BrxFieldsManager.instance();
+
+            var pStrValueNotAvailable = new BrxStringResource();
+            if (pStrValueNotAvailable == null)
+            {
+                return ResultStatus.kInvalidData;
+            }
+            // Shared by every field here as the text shown when a value is not set.
+            pStrValueNotAvailable.set("StrValueNotAvailable", true);
+
+            if (pFieldsManager == null)
+            {
+                return ResultStatus.kInvalidData;
+            }
+
+            BrxFieldDefinitionGroupData pGroupSession = new BrxFieldDefinitionGroupData();
+            pGroupSession.Name.set("FieldGroupBbiSubcomponent", false);
+            // The group sits at index 1 with a single tree level.
+            pGroupSession.Index = 1;
+            pGroupSession.TreeLevels = 1;
+            pFieldsManager.addFieldDefinitionGroup(FieldGroups.kIsolateFoundationGroup, DataType.kIsolatedFoudationSubcomponentData, pGroupSession);
+
+            BrxFieldDefinitionDataInteger pField;		
+
+            pField = new BrxFieldDefinitionDataInteger();
+            pField.Name.set("FieldComponentCount", true);
+            pField.UiGroupData = pGroupSession;
+            pField.UiIndex = 1;
+            // The count field is kept editable and can never be hidden from the grid.
+            pField.DataIndex = (int)EFields.kElementCount;
+            pField.UiEditable = true;
+            pField.UiProcessNotAvailable = true;
+            pField.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kDecimal;
+            pField.UiShowWhenValueNotSet = pStrValueNotAvailable;
+            pField.UIColumnCanBeHidden = false;
+
+
+            pFieldsManager.addFieldDefinition(Fields.kSubComponentCount, pField);
+
+            BrxFieldDefinitionDataDouble pField1 = new BrxFieldDefinitionDataDouble();
+
+            // Volume is computed by a multiply calculation. Its parent definition is linked back
+            // to this field before the field is registered.
+            BrxFieldCalculationData pCalcDataNew =
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kDataVolume, BrxFieldCalculationData.EType.kMultiply);
+            
+            if (pCalcDataNew != null)
+            {
+                pCalcDataNew.ParentFieldDefinitionData = pField1;
+            }
+
+            pField1.Name.set("FieldVolume", true);
+            pField1.UiGroupData = pGroupSession;
+            pField1.UiIndex = 4;
+            pField1.DataIndex = (int)EFields.kVolume;
+            pField1.UiEditable = true;
+            pField1.UiProcessModified = true;
+            pField1.UiCanBeOverriden = true;
+            pField1.UiProcessCanBeOverriden = true;
+            pField1.UiReadOnly = true;
+            pField1.UiProcessReadOnly = true;
+            pField1.UiUnits = Units.kExponent3;
+            pField1.FieldCalculationData = pCalcDataNew;
+            
+            // ComponentCountIndex 1 ties the volume to the count field registered above, which
+            // also has UiIndex 1.
+            pField1.ComponentCountIndex = 1;
+            pField1.UiShowWhenValueNotSet = pStrValueNotAvailable;
+            pField1.UiValidationArray.add(pFieldsManager.ValidatorVolume);
+
+            pFieldsManager.addFieldDefinition(Fields.kDataVolume, pField1);
+
+            BrxFieldDefinitionDataElementId pFieldType = new BrxFieldDefinitionDataElementId();
+            pFieldType.Name.set("FieldMaterial", true);
+            pFieldType.UiGroupData = pGroupSession;
+            pFieldType.UiIndex = 2;
+            pFieldType.DataIndex = (int)EFields.kMaterial;
+            pFieldType.UiEditable = true;
+            // The material is read-only and shown by name, or by id when the name cannot be
+            // resolved.
+            pFieldType.UiReadOnly = true;
+            pFieldType.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kNameOrId;
+
+            pFieldsManager.addFieldDefinition(Fields.kElementTypeMaterial, pFieldType);
+
+            BrxFieldDefinitionDataDouble pFieldArea = new BrxFieldDefinitionDataDouble();
+            pFieldArea.Name.set("FieldArea", true);
+            pFieldArea.UiGroupData = pGroupSession;
+            pFieldArea.UiIndex = 3;
+            pFieldArea.DataIndex = (int)EFields.kArea;
+            pFieldArea.UiEditable = true;
+            pFieldArea.UiProcessModified = true;
+            pFieldArea.UiCanBeOverriden = true;
+            pFieldArea.UiReadOnly = true;
+            pFieldArea.UiProcessReadOnly = true;
+            pFieldArea.UiUnits = Units.kExponent2;
+            pFieldArea.UiProcessNotAvailable = true;
+            pFieldArea.UiValidationArray.add(pFieldsManager.ValidatorArea);
+            pFieldArea.UiShowWhenValueNotSet = pStrValueNotAvailable;
+
+            pFieldsManager.addFieldDefinition(Fields.kDataArea, pFieldArea);
+
+            BrxFieldDefinitionDataDouble pField5 = new BrxFieldDefinitionDataDouble();
+            pField5.Name.set("FieldThickness", true);
+            pField5.UiGroupData = pGroupSession;
+            pField5.UiIndex = 5;
+            pField5.DataIndex = (int)EFields.kThickness;
+            pField5.UiEditable = true;
+            pField5.UiProcessNotAvailable = true;
+            pField5.UiUnits = Units.kDistance;
+            pField5.UiFilterValue = true;
+            pField5.UiProcessModified = true;
+            pField5.UiCanBeOverriden = true;
+            pField5.UiReadOnly = true;
+            pField5.UiProcessReadOnly = true;
+            // Thickness is the only field with a filter, and it uses the mask -2.0.
+            pField5.UIFilterMask = -2.0;
+            pField5.UiShowWhenValueNotSet = pStrValueNotAvailable;
+            pField5.UiValidationArray.add(pFieldsManager.ValidatorLength);
+
+            pFieldsManager.addFieldDefinition(Fields.kDataThickness, pField5);
+
+            BrxFieldDefinitionDataDouble pField2 = new BrxFieldDefinitionDataDouble();
+
+            pField2.Name.set("FieldWidth", true);
+            pField2.UiGroupData = pGroupSession;
+            pField2.UiIndex = 6;
+            pField2.DataIndex = (int)EFields.kWidth;
+            pField2.UiEditable = true;
+            pField2.UiUnits = Units.kDistance;
+            pField2.UiProcessModified = true;
+            pField2.UiCanBeOverriden = true;
+            pField2.UiReadOnly = true;
+            pField2.UiProcessReadOnly = true;
+            pField2.UiProcessNotAvailable = true;
+            pField2.UiValidationArray.add(pFieldsManager.ValidatorLength);
+            pField2.UiShowWhenValueNotSet = pStrValueNotAvailable;
+
+            pFieldsManager.addFieldDefinition(Fields.kDataWidth, pField2);
+
+            BrxFieldDefinitionDataDouble pField3 = new BrxFieldDefinitionDataDouble();
+
+            pField3.Name.set("FieldLength", true);
+            pField3.UiGroupData = pGroupSession;
+            pField3.UiIndex = 7;
+            pField3.DataIndex = (int)EFields.kLength;
+            pField3.UiEditable = true;
+            pField3.UiUnits = Units.kDistance;
+            pField3.UiProcessModified = true;
+            pField3.UiCanBeOverriden = true;
+            pField3.UiReadOnly = true;
+            pField3.UiProcessReadOnly = true;
+            pField3.UiProcessNotAvailable = true;
+            pField3.UiValidationArray.add(pFieldsManager.ValidatorLength);
+            pField3.UiShowWhenValueNotSet = pStrValueNotAvailable;
+
+            pFieldsManager.addFieldDefinition(Fields.kDataLength, pField3);
+
+            BrxFieldDefinitionDataBoolean pField4 = new BrxFieldDefinitionDataBoolean();
+
+            pField4.Name.set("FieldIgnore", true);
+            pField4.UiGroupData = pGroupSession;
+            pField4.UiIndex = 10;
+            pField4.DataIndex = (int)EFields.kIgnore;
+            pField4.UiEditable = true;
+            pField4.UiProcessModified = true;
+            // Ignore is the only field that is not read-only. Multi-edit is allowed, and its
+            // change is passed on to sub data through kModifyAppliesToSubComponent.
+            pField4.UiReadOnly = false;
+            pField4.UiProcessReadOnly = true;
+            pField4.UiProcessModified = true;
+            pField4.UiMultiEdit = true;
+            pField4.UiValidationArray.add(pFieldsManager.ValidatorBool);
+            pField4.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
+            pField4.UiApplyToSubDataField = Fields.kModifyAppliesToSubComponent;
+            pField4.UIColumnCanBeHidden = false;
+
+            // The ignore field is registered last, so its add result becomes the result of the
+            // whole method. Failures of the earlier adds are not reported.
+            var retVal = pFieldsManager.addFieldDefinition(Fields.kIgnore, pField4);
+
+            // Set after registration so the group points at the same ignore definition the manager
+            // now holds.
+            pGroupSession.IgnoreFieldDefinitionData = pField4;
+
+            return retVal;
+        }
+    }
+}

@@ -1,0 +1,260 @@
+using System;
+
+using Autodesk.Revit.Attributes;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.ExtensibleStorage;
+
+using Jalranix.BrxData;
+using Jalranix.BrxDiagnosis;
+using Jalranix.BrxEnums;
+using Jalranix.BrxGeometry;
+using Jalranix.BrxUtils;
+using Jalranix.BrxApplication;
+using Jalranix.BrxUi;
+
+namespace Jalranix.BrxDataManagers
+{
+    /// <summary>
+    /// Top-level calculation step. init builds the ordered chain of sub-operations. run executes
+    /// that chain and then computes the host quantity id parameters.
+    /// </summary>
+    public class BrxAlgorithmBuildingBookCalculation : BrxAlgorithmStandard
+    {
+        // Global static default object
+        public static BrxAlgorithmBuildingBookCalculation mDefaultData = new BrxAlgorithmBuildingBookCalculation();
+
+        public BrxAlgorithmBuildingBookCalculation() : base()
+        {
+        }
+
+        #region BrxAlgorithm
+        public override object createNew(NewDataType newDataType)
+        {
+            return new BrxAlgorithmBuildingBookCalculation();
+        }
+
+        /// <summary>
+        /// When there is no context, or the context is not an active upgrade, a new instance is
+        /// registered in the algorithm cache under BuildingBookCalculation. During an active
+        /// upgrade it only asks to be processed last.
+        /// </summary>
+        public override void registerData(BrxRegisterContextData registerContextData)
+        {
+            if (registerContextData == null || registerContextData.Type != BrxRegisterContextData.EType.UpgradeActive)
+            {
+                BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
+                if (cacheAlgorithmData != null)
+                {
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.BuildingBookCalculation, new BrxAlgorithmBuildingBookCalculation());
+                }
+            }
+            else
+            {
+                registerContextData.Priority = BrxRegisterContextData.EPriority.BrxLast;
+            }
+        }
+
+        /// <summary>
+        /// Steps run in the order they are added here: extraction and context preparation, then
+        /// each element kind, then parameter names, tags, view quantities and cleanup, and schedule
+        /// export last. The export reads quantities that the earlier steps produce, so it must stay
+        /// at the end.
+        /// </summary>
+        public override ResultStatus init()
+        {
+            // The same variable is passed by ref to every createAlgorithm call. Each following
+            // check tests whatever that call left in it.
+            BrxAlgorithmStandard subOp = null;
+
+            // Extract en calculation.
+            // Extract calculation solver parameters (volume, area and so on).
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.FindHookParameter);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ExtractDynamicCalculation);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ExportExtractData);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.PrepareContexts);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeRevisions);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ClearQuantitiesPA);
+
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.CacheDataCalculation);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            // Extract quantities
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeGirt);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeDownspout);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeDoor);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeWindow);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeLouver);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeOpening);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeSpecialPart);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeWall);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeColumn);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            // ComputeColumn is created a second time with ComputeColumns set to false, so the
+            // chain holds two column steps. The cast check makes sure the flag is set only on a
+            // BrxAlgorithmColumn.
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeColumn);
+            if ((subOp as BrxAlgorithmColumn) != null)
+            {
+                (subOp as BrxAlgorithmColumn).ComputeColumns = false;
+                addAlgorithm(subOp);
+            }
+            // These steps are added only when creation reports Success, not merely when subOp is
+            // non-null.
+            if (BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeColumnFireProtection) == ResultStatus.Success)
+            {
+                addAlgorithm(subOp);
+            }
+
+            if (BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeCeiling) == ResultStatus.Success)
+            {
+                addAlgorithm(subOp);
+            }
+
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeCoveringExterior);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeCoveringInterior);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeRoof);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeHostFrieze);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            // Apply DefinitionParameterNames
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ApplyDefinitionParameterNames);
+            addAlgorithm(subOp);
+            // Compute Sheet Tags
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeMeasureTag);
+            addAlgorithm(subOp);
+            // Process Views Quantities
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ProcessViewsQuantities);
+            addAlgorithm(subOp);
+            // Clean Unused Parameters information
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.RemoveUnusedQuantityIds);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.CorrectingTool);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            // Export to schedule
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ExportToSchedule);
+            if (subOp != null)
+            {
+                addAlgorithm(subOp);
+            }
+            // base.init is called only after the chain is complete, so it sees every step added
+            // above.
+            base.init();
+
+            // Resets the progress dialog to zero, with mStepNumber as its step count.
+            BrxUiManager.instance().UpdateProgressDialog(false, null, 0, mStepNumber, 0);
+            return ResultStatus.Success;
+        }
+
+
+        /// <summary>
+        /// A Cancel from the chain is reported to the caller as Success. FalseR stops the run
+        /// before host quantity ids are computed.
+        /// </summary>
+        public override ResultStatus run()
+        {
+            BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookCalculation::run");
+            if (base.run() == ResultStatus.Cancel)
+            {
+                return ResultStatus.Success;
+            }
+            // Definition parameters are checked between the two chain runs.
+            BrxBuildingBookScheduleParametersManager.instance().checkDefinitionParameter();
+            if (base.run() == ResultStatus.FalseR)
+            {
+                return ResultStatus.FalseR;
+            }
+            return BrxBuildingBookManager.instance().computeHostQuantityIdParameter();
+        }
+
+        public override ResultStatus end()
+        {
+            base.end();
+            base.end();
+            return ResultStatus.Success;
+        }
+        #endregion
+    }
+}

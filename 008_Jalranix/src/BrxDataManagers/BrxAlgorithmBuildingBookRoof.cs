@@ -1,0 +1,922 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Runtime.ExceptionServices;
+
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+
+using Jalranix.Brx;
+using Jalranix.BrxData;
+using Jalranix.BrxEnums;
+using Jalranix.BrxGeometry;
+using Jalranix.BrxDiagnosis;
+using Jalranix.BrxUi;
+using Jalranix.BrxUtils;
+
+namespace Jalranix.BrxDataManagers
+{
+    public partial class BrxAlgorithmBuildingBookRoof : BrxAlgorithmStandard
+    {
+        public override object createNew(Jalranix.BrxEnums.NewDataType newDataType)
+        {
+            return new BrxAlgorithmBuildingBookRoof();
+        }
+
+        public override void registerData(Jalranix.BrxData.BrxRegisterContextData registerContextData)
+        {
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kContextInitOrUpdate)
+            {
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kPriority3;
+                return;
+            }
+            else
+            {
+                BrxCacheAlgorithmData pCacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
+
+                if (pCacheAlgorithmData != null)
+                {
+                    pCacheAlgorithmData.registerAlgorithm(Jalranix.BrxEnums.AlgorithmType.kAlgorithmBuildingBookRoof, new BrxAlgorithmBuildingBookRoof());
+                }
+            }
+        }
+
+        public override Jalranix.BrxEnums.ResultStatus init()
+        {
+            mStepNumber = 1;
+
+            return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+        }
+
+        public override Jalranix.BrxEnums.ResultStatus end()
+        {
+            base.end();
+
+            return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool bIsDisposing)
+        {
+            if (bIsDisposing)
+            {
+                try
+                {
+                }
+                finally
+                {
+                    try
+                    {
+                        base.Dispose(bIsDisposing);
+                    }
+                    finally
+                    {
+                        mSubareaNames.Dispose();
+                    }
+                }
+            }
+            else
+                base.Dispose(bIsDisposing);
+        }
+
+        public override Jalranix.BrxEnums.ResultStatus runAlgorithmStandard()
+        {
+            BrxBuildingBookCalculationContextData pBuildingBookCalculationContextData = null;
+            BrxBuildingBookCalculationTypeData pCalculationTypeData = null;
+            BrxCacheRoofData pCacheRoofData = null;
+            BrxRoofData pNewRoofData = null;
+            BrxQuantityDataArray pQuantityDataArray = null;
+            BrxIntArray pRoofIndexIds = null;
+            string strRoofName = null;
+            BrxElementIdArray pRoofIds = null;
+            Element pRoof = null;
+            Element pRoofType = null;
+            Level pRoofLevel = null;
+            ElementId rRoofId;
+            int nRoofIndex = 0;
+            int nInPlaceRoofIndex = 0;
+            int i, j;
+            int nIds;
+            ResultStatus iRet;
+            CompoundStructure pStructure = null;
+            bool bMembraneLayerSet;
+            bool bAllPartsExcluded;
+            int nLayers;
+
+            BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookRoof::runAlgorithmStandard");
+
+            pBuildingBookCalculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
+
+            pRoofLevel = null;
+            pRoofIndexIds = null;
+            strRoofName = null;
+            pStructure = null;
+
+            nRoofIndex = 0;
+            nInPlaceRoofIndex = 0;
+
+
+            if (BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook) == null)
+                return ResultStatus.kFailed;
+
+            if (pBuildingBookCalculationContextData == null)
+                return ResultStatus.kFailed;
+
+
+            pCalculationTypeData = pBuildingBookCalculationContextData.CurrentCalculationType;
+
+            if (pCalculationTypeData == null)
+                return ResultStatus.kFailed;
+
+
+            pRoofIds = pBuildingBookCalculationContextData.BasicRoofIds;
+            if (pRoofIds == null)
+                return ResultStatus.kFailed;
+
+            nIds = pRoofIds.Size;
+
+            if (nIds <= 0)
+                return ResultStatus.kSucceeded;
+
+            resetProgressBar2(nIds, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kProgressOperationComputeRoofs));
+
+
+            if (pCalculationTypeData.SelectionFilter == null)
+                return ResultStatus.kFailed;
+
+            pQuantityDataArray = BrxBuildingBookManager.instance().CalculationContextData.OldCalculationType.BuildingData.RoofsBasic;
+
+            for (i = 0; i < nIds; i++)
+            {
+                makeStep2();
+
+                rRoofId = pRoofIds.getElementIdAt(i);
+
+                if (rRoofId == null)
+                    continue;
+
+                using (BrxLogWriter pLog = new BrxLogWriter("compute roof=" + " ElementId = " + rRoofId.ToString()))
+                {
+                    pRoof = pRoofIds.getElementAt(i);
+
+                    if (pRoof == null)
+                        continue;
+
+                    pCacheRoofData = pBuildingBookCalculationContextData.getElementCacheData(rRoofId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheRoofData;
+
+                    if (pCacheRoofData == null)
+                        continue;
+
+                    pRoofLevel = null;
+
+                    BrxUtil.getLevel(pRoof, ref pRoofLevel);
+
+                    {
+                        RoofBase roofBase = pRoof as RoofBase;
+                        if(roofBase != null)
+                        {
+                            if( roofBase.SlabShapeEditor != null)
+                            {
+                                var b = roofBase.SlabShapeEditor.IsEnabled;
+                            }
+                        }
+                    }
+
+                    bAllPartsExcluded = pCacheRoofData.isAllPartsExcluded();
+                    // OriginalWithParts differing from isAllPartsExcluded means the part setup no
+                    // longer matches the cached state, so a valid roof must be rebuilt from
+                    // scratch.
+                    if ((pCacheRoofData.OriginalWithParts != bAllPartsExcluded || pCacheRoofData.IsVoidInPlace) && pCacheRoofData.IsValid)
+                    {
+                        // recompute roof from scratch
+                    }
+                    else if (pCacheRoofData.IsValid || pCacheRoofData.IsVoidInPlace)
+                    {
+                        // A valid roof whose parts are all excluded contributes nothing and is
+                        // skipped, unless it is a void in-place roof, which is still computed.
+                        if (bAllPartsExcluded && !pCacheRoofData.IsVoidInPlace)
+                            continue;
+                    }
+                    else if (hasMaterialData(pCacheRoofData))
+                    {
+                        computeInvalidRoof(pCacheRoofData, pCalculationTypeData.BuildingData, ref nRoofIndex);
+                        continue;
+                    }
+                    else
+                    { // set roof data without material
+                        // Placeholder row for a roof that has neither valid geometry nor material
+                        // volume; it is still listed so the report shows the element.
+                        pNewRoofData = BrxRoofData.createInstance();
+
+                        if (pNewRoofData == null)
+                            continue;
+
+                        {
+                            pNewRoofData.ElementId.setElement(rRoofId);
+                            pNewRoofData.ElementTypeId.setElement(pRoof.GetTypeId());
+
+                            pNewRoofData.Id = pCalculationTypeData.BuildingData.NextDataID;
+                            // Placeholder ids are offset by 3000000 from NextDataID, e.g.
+                            // NextDataID 42 gives 3000042, keeping them apart from the ids of
+                            // computed roofs.
+                            pNewRoofData.Id += 3000000;
+                        }
+
+                        {
+                            pRoofType = pNewRoofData.ElementId.getElement();
+
+                            // In-place roofs and system roofs are numbered by separate counters,
+                            // so both sequences start at 1 independently.
+                            if (pCacheRoofData.IsInPlace) {
+                                nInPlaceRoofIndex = nInPlaceRoofIndex + 1;
+                                strRoofName = "";
+                                BrxBuildingBookManager.instance().formatElementName(pRoofType, nInPlaceRoofIndex, ref strRoofName);
+                            }
+                            else
+                            {
+                                nRoofIndex = nRoofIndex + 1;
+
+                                // The true flag differs from the computed branch below, which
+                                // passes false for the same naming call.
+                                strRoofName = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(pRoofType, EElementCategory.kRoofsBasic, true, nRoofIndex);
+                            }
+                        }
+
+                        ((BrxQuantityData)pNewRoofData).setFieldValue(0, strRoofName);
+                        
+                        ((BrxQuantityData)pNewRoofData).setFieldValue(2, -2.0);
+                        ((BrxQuantityData)pNewRoofData).setFieldValue(3, -2.0);
+                        
+                        // Fields 2 and 3 were set to -2.0 just above as the marker values for an
+                        // invalid roof.
+                        pNewRoofData.setSharedStringLevelType(pRoofType, pRoofLevel, null, pCalculationTypeData.BuildingData);
+                        
+                        ((BrxQuantityData)pNewRoofData).ParentData = pCalculationTypeData.BuildingData;
+
+                        // Marking the cache entry computed keeps later steps from treating this
+                        // roof as still pending.
+                        pCacheRoofData.Computed = true;
+                        pCalculationTypeData.BuildingData.addQuantityData(EElementCategory.kRoofsBasic, pNewRoofData);
+                        
+                        // Slot 18 of InvalidElements counts roofs reported without material; it
+                        // grows by one per placeholder row.
+                        pBuildingBookCalculationContextData.InvalidElements[18] = pBuildingBookCalculationContextData.InvalidElements[18]+1;
+
+                        continue;
+                    }
+
+                    pNewRoofData = BrxRoofData.createInstance();
+
+                    if (pNewRoofData == null)
+                        continue;
+
+                    { // set roof data
+                        pNewRoofData.ElementId.setElement(rRoofId);
+                        pNewRoofData.ElementTypeId.setElement(pRoof.GetTypeId());
+
+                        // Computed roofs use NextDataID unchanged, unlike the +3000000 offset
+                        // applied to placeholder rows.
+                        pNewRoofData.Id = pCalculationTypeData.BuildingData.NextDataID;
+
+                        pRoofType = pNewRoofData.ElementId.getElement();
+
+                        if (pCacheRoofData.IsInPlace)
+                        {
+                            nInPlaceRoofIndex = nInPlaceRoofIndex + 1;
+                            strRoofName = "";
+                            BrxBuildingBookManager.instance().formatElementName(pRoofType, nInPlaceRoofIndex, ref strRoofName);
+                        }
+                        else
+                        {
+                            nRoofIndex = nRoofIndex + 1;
+
+                            strRoofName = BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(pRoofType, EElementCategory.kRoofsBasic, false, nRoofIndex);
+                        }
+
+                        ((BrxQuantityData)pNewRoofData).setFieldValue(0, strRoofName);
+
+                        // This overload also returns the roof's CompoundStructure in pStructure,
+                        // which computeRoofLayer receives for every layer.
+                        pNewRoofData.setSharedStringLevelType(pRoofType, pRoofLevel, null, pCalculationTypeData.BuildingData, ref pStructure);
+                    }
+
+                    pNewRoofData.setQuantityId(pRoofType, true);
+
+                    ((BrxQuantityData)pNewRoofData).getFieldValue(6, ref pRoofIndexIds);
+
+                    // computeRoof must run before the layer loop; the flag read below is taken
+                    // before it is set, so each layer call sees the state from before this roof.
+                    computeRoof(pRoofType, pNewRoofData, pCacheRoofData, pCalculationTypeData);
+
+                    // The value read here is passed to every layer, and the cache flag is then set
+                    // so a membrane part is added only while the flag was still false.
+                    bMembraneLayerSet = pCacheRoofData.MembraneLayerSet;
+                    if (!bMembraneLayerSet)
+                        pCacheRoofData.MembraneLayerSet = true;
+
+                    nLayers = pCacheRoofData.Layers.Count;
+                    for (j = 0; j < nLayers; j++)
+                        computeRoofLayer(pRoofType, pNewRoofData, pCacheRoofData, pRoofIndexIds, pStructure, bMembraneLayerSet, j, pCalculationTypeData);
+
+                    ((BrxQuantityData)pNewRoofData).ParentData = pCalculationTypeData.BuildingData;
+
+                    // Calculation runs after all layers are attached, because the roof totals
+                    // depend on its child layer data.
+                    pNewRoofData.process(ProcessType.kProcessCalculate, null);
+
+                    pCacheRoofData.Computed = true;
+                    pCalculationTypeData.BuildingData.addQuantityData(EElementCategory.kRoofsBasic, pNewRoofData);
+                }
+            }
+
+            // After all roofs are added, the new roof list is matched against the array from the
+            // previous calculation type, with the property backup array supplied as extra data.
+            using (BrxPropertiesContext pPropertyContext = new BrxPropertiesContext())
+            {
+                pPropertyContext.ExtraData = pBuildingBookCalculationContextData.PropertyValueBackupArray;
+
+                iRet = pCalculationTypeData.BuildingData.RoofsBasic.update(pQuantityDataArray, pPropertyContext);
+
+                completeProgressBar2();
+
+                makeStep();
+
+                BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookRoof::runAlgorithmStandard done");
+            }
+
+            // The result of the final update is returned, so a roof loop that finishes without
+            // error can still report a failed update.
+            return iRet;
+        }
+
+        public ResultStatus addSubarea(Jalranix.BrxData.BrxRoofLayerSubareaData subareaData, Jalranix.BrxData.BrxQuantityDataArray quantityDataArray)
+        {
+            if (subareaData == null)
+                return ResultStatus.kFailed;
+
+            if (quantityDataArray == null)
+                return ResultStatus.kFailed;
+
+            return quantityDataArray.add(subareaData);
+        }
+
+        /// <summary>
+        /// Merges a subarea into an existing entry when the category, family name, element name and
+        /// the numeric fields 3 to 6 match; otherwise it names the subarea and appends it. Returns
+        /// kAreaMerged or kAreaIncreased.
+        /// </summary>
+        public ResultStatus groupSubarea(Jalranix.BrxData.BrxRoofLayerSubareaData roofLayerSubareaData, Jalranix.BrxData.BrxQuantityDataArray quantityDataArray)
+        {
+            BrxRoofLayerSubareaData pComputedRootLayerSubareaData = null;
+            Element pRoofElement;
+            Element pElementInQuantityArray;
+            BrxOutputTotalsData pSubareaTotal;
+            double dValue;
+            double dComputedValue;
+            int nIndex;
+            BrxFaceData brxNewFaceData;
+            BrxFaceData brxFaceData;
+            int nRoofIndex;
+            int nCount;
+            string strElementName = null;
+            string strFamilyType = null;
+            BrxIntArray progressArray = null; BrxIntArray pElementIdsArrayInQuantityArray = null;
+            ResultStatus iRet;
+
+            // The first element id of the subarea is taken as its roof element; without it the
+            // subarea cannot be matched or named.
+            pRoofElement = roofLayerSubareaData.ElementIds.getElementAt(0);
+
+            if (pRoofElement == null)
+                return ResultStatus.kFailed;
+
+            strFamilyType = null;
+            BrxUiUtil.getElementFamilyName(pRoofElement, ref strFamilyType);
+
+
+            nRoofIndex = 0;
+
+            nCount = quantityDataArray.size();
+
+
+            // Linear search; nRoofIndex stays below nCount only when a break finds a match, which
+            // the check after the loop relies on.
+            for (; nRoofIndex < nCount; ++nRoofIndex)
+            {
+
+                pComputedRootLayerSubareaData = quantityDataArray.getAt(nRoofIndex) as BrxRoofLayerSubareaData;
+
+                pElementInQuantityArray = pComputedRootLayerSubareaData.ElementIds.getElementAt(0);
+
+                if (pElementInQuantityArray == null)
+                    continue;
+
+                if (pRoofElement.Category.Id.IntegerValue != pElementInQuantityArray.Category.Id.IntegerValue)
+                    continue;
+
+                strElementName = null;
+                BrxUiUtil.getElementFamilyName(pElementInQuantityArray, ref strElementName);
+                if (string.Compare(strFamilyType, strElementName) != 0 || string.Compare(pRoofElement.Name, pElementInQuantityArray.Name) != 0)
+                    continue;
+
+                dValue = 0.0;
+                dComputedValue = 0.0;
+                ((BrxQuantityData)roofLayerSubareaData).getFieldValue(3, ref dValue);
+                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(3, ref dComputedValue);
+
+                // Fields 3 to 5 must agree within 1e-5; field 6 is compared with the looser
+                // tolerance of 1e-4.
+                if (Math.Abs(dValue - dComputedValue) > 1.0e-5)
+                    continue;
+
+                ((BrxQuantityData)roofLayerSubareaData).getFieldValue(4, ref dValue);
+                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(4, ref dComputedValue);
+
+                if (Math.Abs(dValue - dComputedValue) > 1.0e-5)
+                    continue;
+
+                ((BrxQuantityData)roofLayerSubareaData).getFieldValue(5, ref dValue);
+                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(5, ref dComputedValue);
+
+                if (Math.Abs(dValue - dComputedValue) > 1.0e-5)
+                    continue;
+
+                ((BrxQuantityData)roofLayerSubareaData).getFieldValue(6, ref dValue);
+                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(6, ref dComputedValue);
+
+                if (Math.Abs(dValue - dComputedValue) <= 1.0e-4)
+                    break;
+            }
+
+            // A match was found, so the new subarea's elements, ids, geometry and faces are folded
+            // into the existing entry and the new object is not added.
+            if (nRoofIndex < nCount)
+            {
+                pComputedRootLayerSubareaData.ElementIds.add(pRoofElement.Id);
+
+                progressArray = null; pElementIdsArrayInQuantityArray = null;
+                ((BrxQuantityData)roofLayerSubareaData).getFieldValue(7, ref progressArray);
+                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(7, ref pElementIdsArrayInQuantityArray);
+                if (progressArray != null && pElementIdsArrayInQuantityArray != null)
+                {
+                    // If the target array keeps sorted order, the ids are inserted in order;
+                    // otherwise they are appended as they come.
+                    BrxIntSortedArray intSortedArr = pElementIdsArrayInQuantityArray  as BrxIntSortedArray;
+                    if(intSortedArr != null)
+                        intSortedArr.addSorted(progressArray);
+                    else
+                        pElementIdsArrayInQuantityArray.AddRange(progressArray);
+                }
+
+                // Faces and solids are copied only when the first entry is present, so an empty
+                // list or a null first item leaves the existing entry's geometry unchanged.
+                if (roofLayerSubareaData.Faces != null && roofLayerSubareaData.Faces.Count > 0 && roofLayerSubareaData.Faces[0] != null)
+                {
+                    pComputedRootLayerSubareaData.Faces.copyFrom(roofLayerSubareaData.Faces);
+                }
+
+                if (roofLayerSubareaData.Solids != null && roofLayerSubareaData.Solids.Count > 0 && roofLayerSubareaData.Solids[0] != null)
+                {
+                    pComputedRootLayerSubareaData.Solids.copyFrom(roofLayerSubareaData.Solids);
+                    pComputedRootLayerSubareaData.SolidSolids.AddRange( roofLayerSubareaData.SolidSolids);
+                }
+
+                if (roofLayerSubareaData.FacesExteriorSurface != null)
+                {
+                    // nRoofIndex is reused here as a face counter; the match index is no longer
+                    // needed at this point.
+                    for (nRoofIndex = 0; nRoofIndex < roofLayerSubareaData.FacesExteriorSurface.Count; nRoofIndex++)
+                    {
+                        brxFaceData = roofLayerSubareaData.FacesExteriorSurface[nRoofIndex];
+
+                        if (brxFaceData == null)
+                            continue;
+
+                        // Each face is copied into a new BrxFaceData so the merged entry gets its
+                        // own face objects, not the ones from the incoming subarea.
+                        brxNewFaceData = new BrxFaceData();
+
+                        if (brxNewFaceData == null)
+                            continue;
+
+                        brxNewFaceData.copyFrom(brxFaceData);
+
+                        pComputedRootLayerSubareaData.FacesExteriorSurface.Add(brxNewFaceData);
+                    }
+                }
+
+                if (roofLayerSubareaData.FacesInteriorSurface != null)
+                {
+                    for (nRoofIndex = 0; nRoofIndex < roofLayerSubareaData.FacesInteriorSurface.Count; nRoofIndex++)
+                    {
+                        brxFaceData = roofLayerSubareaData.FacesInteriorSurface[nRoofIndex];
+
+                        if (brxFaceData == null)
+                            continue;
+
+                        brxNewFaceData = new BrxFaceData();
+
+                        if (brxNewFaceData == null)
+                            continue;
+
+                        brxNewFaceData.copyFrom(brxFaceData);
+
+                        pComputedRootLayerSubareaData.FacesInteriorSurface.Add(brxNewFaceData);
+                    }
+                }
+
+
+                // Field 0 of a merged subarea counts how many subareas it holds; each merge adds
+                // one.
+                nIndex = 0;
+                ((BrxQuantityData)pComputedRootLayerSubareaData).getFieldValue(0, ref nIndex);
+
+                nIndex = nIndex+1;
+                ((BrxQuantityData)pComputedRootLayerSubareaData).setFieldValue(0, nIndex);
+
+                return ResultStatus.kAreaMerged;
+            }
+
+            // An unmatched subarea gets a running name per element category, counted in
+            // mSubareaNames; the counter is updated before the name is formatted, so the first
+            // name uses index 1.
+            pSubareaTotal = BrxOutputTotalsData.getTotalFromMap(BrxUiCmnStringResources.instance().getElementNameByCategory(pRoofElement), mSubareaNames);
+
+            if (pSubareaTotal != null)
+            {
+                strElementName = null;
+                nIndex = pSubareaTotal.Count + 1;
+                pSubareaTotal.Count = nIndex;
+                BrxBuildingBookManager.instance().formatElementName(pRoofElement, nIndex, ref strElementName);
+
+                ((BrxQuantityData)roofLayerSubareaData).setFieldValue(1, strElementName);
+            }
+
+            // The result of addSubarea is not checked, and kAreaIncreased is returned in every
+            // case.
+            iRet = addSubarea(roofLayerSubareaData, quantityDataArray);
+
+            return ResultStatus.kAreaIncreased;
+        }
+
+        /// <summary>
+        /// Builds the layer data for one cached layer: optionally adds a membrane part, derives
+        /// exterior and interior faces from the unsubtracted solid, then creates a layer row with
+        /// its subareas for every part that is not excluded.
+        /// </summary>
+        protected ResultStatus computeRoofLayer(Element elemRoof, BrxRoofData roofData, BrxCacheRoofData cacheRoofData, BrxIntArray roofQIds, CompoundStructure structure, [MarshalAs(UnmanagedType.U1)] bool bMembraneLayerSet, int nLayerIndex, BrxBuildingBookCalculationTypeData typeData)
+        {
+            BrxCacheRoofLayerData pCacheRoofLayerData;
+            BrxRoofLayerData pNewRoofLayerData;
+            Level pRoofLevel = null;
+            int nIndex;
+            int nCount;
+            BrxCachePartData cachePartData;
+            BrxQuantityDataArray quantityDataArray = null;
+            BrxCachePartData cacheMembraneLayerData;
+            ElementId materialId;
+
+            if (cacheRoofData == null)
+                return ResultStatus.kFailed;
+
+            if (typeData == null)
+                return ResultStatus.kFailed;
+
+            pCacheRoofLayerData = cacheRoofData.Layers[nLayerIndex];
+
+            if (pCacheRoofLayerData == null)
+                return ResultStatus.kFailed;
+
+            if (roofQIds == null)
+                return ResultStatus.kFailed;
+
+            {   // add a membrane layer
+                // A membrane layer gets one synthetic part, and only when no membrane part was set
+                // earlier for this roof, so repeated computation does not add it twice.
+                if (pCacheRoofLayerData.TypeLayerData != null && pCacheRoofLayerData.TypeLayerData.isMembraneLayer() &&bMembraneLayerSet==false)
+                {
+                    cacheMembraneLayerData = new BrxCachePartData();
+
+                    if (cacheMembraneLayerData == null)
+                        return ResultStatus.kFailed;
+
+                    cacheMembraneLayerData.IsMembraneLayer  = true;
+
+                    pCacheRoofLayerData.Parts.Add(cacheMembraneLayerData);
+                }
+            }
+
+            {
+                if (pCacheRoofLayerData.TypeLayerData != null && !pCacheRoofLayerData.TypeLayerData.isMembraneLayer())
+                {
+                    // Without a valid unsubtracted layer solid, it is built by uniting the part
+                    // solids; the union only runs while the current layer solid is non-null.
+                    if (!BrxSolid.isValid(pCacheRoofLayerData.SolidWithoutSubstraction) && pCacheRoofLayerData.Parts.Count > 0)
+                    {
+                        for (nIndex = 0, nCount = pCacheRoofLayerData.Parts.Count; nIndex < nCount; nIndex++)
+                        {
+                            cachePartData = pCacheRoofLayerData.Parts[nIndex];
+
+                            if (cachePartData != null && cachePartData.SolidWithoutSubstraction != null && pCacheRoofLayerData.SolidWithoutSubstraction != null)
+                                pCacheRoofLayerData.SolidWithoutSubstraction = cachePartData.SolidWithoutSubstraction.boolOper(pCacheRoofLayerData.SolidWithoutSubstraction, BrxEnums.BrxBoolOperType.kUnite);
+                        }
+                    }
+
+                    if (BrxSolid.isValid(pCacheRoofLayerData.SolidWithoutSubstraction))
+                    {
+                        getSolidFaces(elemRoof, pCacheRoofLayerData.SolidWithoutSubstraction, pCacheRoofLayerData.TypeLayerData.Thickness, true, pCacheRoofLayerData.ExteriorFacesWS);
+                        getSolidFaces(elemRoof, pCacheRoofLayerData.SolidWithoutSubstraction, pCacheRoofLayerData.TypeLayerData.Thickness, false, pCacheRoofLayerData.InteriorFacesWS);
+                    }
+                }
+                else if (pCacheRoofLayerData.TypeLayerData == null)
+                {
+                    if (BrxSolid.isValid(pCacheRoofLayerData.SolidWithoutSubstraction))
+                    {
+                        getSolidFaces(elemRoof, pCacheRoofLayerData.SolidWithoutSubstraction, 0.0, true, pCacheRoofLayerData.ExteriorFacesWS);
+                        getSolidFaces(elemRoof, pCacheRoofLayerData.SolidWithoutSubstraction, 0.0, false, pCacheRoofLayerData.InteriorFacesWS);
+                    }
+                }
+            }
+
+            {   // create part data
+
+                for (nIndex = 0, nCount = pCacheRoofLayerData.Parts.Count; nIndex < nCount; nIndex++)
+                {
+                    cachePartData = pCacheRoofLayerData.Parts[nIndex];
+
+                    if (cachePartData == null)
+                        continue;
+
+                    if (cachePartData.IsExcluded)
+                        continue;
+
+
+                    {       // set data
+                        {
+                            pNewRoofLayerData = BrxRoofLayerData.createInstance();
+
+                            if (pNewRoofLayerData == null)
+                                continue;
+                        }
+
+
+                        ((BrxQuantityData)roofData).getFieldValue(1, ref quantityDataArray);
+
+                        if (quantityDataArray == null)
+                            continue;
+
+                        {
+                            pNewRoofLayerData.Id = typeData.BuildingData.NextDataID;
+                            pNewRoofLayerData.IsFromOriginalPart = cacheRoofData.OriginalWithParts;
+                            pNewRoofLayerData.IsInPlace = cacheRoofData.IsInPlace;
+                            // Part numbering restarts at 1 whenever the roof element changes.
+                            pNewRoofLayerData.LayerIndex = getRoofLayerPartIndex( elemRoof.Id);
+                            pNewRoofLayerData.PartConstruction = "";
+
+                            if (pCacheRoofLayerData.TypeLayerData != null)
+                                pNewRoofLayerData.LayerFunction = (byte)pCacheRoofLayerData.TypeLayerData.Function;
+                            else
+                                pNewRoofLayerData.PartConstruction = cachePartData.Construction;
+
+                            // Material choice: for original parts or in-place roofs, the part's
+                            // own material is used; otherwise the material of the original part,
+                            // falling back to the type layer material.
+                            if (cacheRoofData.OriginalWithParts)
+                            {
+                                if (cachePartData.Material != null)
+                                    ((BrxQuantityData)pNewRoofLayerData).setFieldValue(0, cachePartData.Material.ElementId);
+                            }
+                            else if (cacheRoofData.IsInPlace && cachePartData.Material != null)
+                            {
+                                ((BrxQuantityData)pNewRoofLayerData).setFieldValue(0, cachePartData.Material.ElementId);
+                            }
+                            else
+                            {
+                                if (cachePartData.MaterialFromOriginalPart != null)
+                                    materialId = cachePartData.MaterialFromOriginalPart.ElementId;
+                                else
+                                    materialId = pCacheRoofLayerData.TypeLayerData.MaterialId.ElementId;
+
+                                ((BrxQuantityData)pNewRoofLayerData).setFieldValue(0, materialId);
+                            }
+                            
+                            ((BrxQuantityData)pNewRoofLayerData).setFieldValue(5, false);
+                            ((BrxQuantityData)pNewRoofLayerData).setFieldValue(6, 2);
+
+                            if (cacheRoofData.OriginalWithParts && cachePartData.PartIds != null && cachePartData.PartIds.Size > 0)
+                                pNewRoofLayerData.OriginalPartElement.setElement( cachePartData.PartIds.getElementIdAt(0));
+                        }
+
+                        {
+                            pNewRoofLayerData.ParentData = roofData;
+
+
+                            quantityDataArray.add(pNewRoofLayerData);
+
+                            ((BrxQuantityData)pNewRoofLayerData).getFieldValue(1, ref quantityDataArray);
+
+                            if (quantityDataArray == null)
+                                continue;
+                        }
+
+                        {   // set subareas
+                            { 
+                                pRoofLevel = null;
+                                // The level is looked up again for each part, and the subareas are
+                                // computed before calculateAllFieldValues so that the layer totals
+                                // include them.
+                                BrxUtil.getLevel(elemRoof, ref pRoofLevel);
+
+                                computeSubareas(cacheRoofData, pNewRoofLayerData, cachePartData, quantityDataArray, pCacheRoofLayerData, pRoofLevel, roofQIds);
+                            }
+
+                            ((BrxQuantityData)pNewRoofLayerData).calculateAllFieldValues(null, null);
+                        }
+                    }
+
+                }
+            }
+
+            return ResultStatus.kSucceeded;
+        }
+
+        protected ResultStatus computeRoofLayerGeometry(BrxCacheRoofData cacheRoofData, BrxCacheRoofLayerData cacheLayerData, BrxCachePartData cachePartData, [MarshalAs(UnmanagedType.U1)] bool bIsSinglePartModified)
+        {
+
+            if (cacheRoofData == null)
+                return ResultStatus.kFailed;
+
+            if (cachePartData == null)
+                return ResultStatus.kFailed;
+
+            if (cacheLayerData == null)
+                return ResultStatus.kFailed;
+
+            if (cacheRoofData.Element == null)
+                return ResultStatus.kFailed;
+
+            Element element = cacheRoofData.Element;
+
+        
+
+            // Geometry can be missing only for membrane parts, in-place roofs or roofs already
+            // computed; anything else without an unsubtracted solid fails.
+            if (!cachePartData.IsMembraneLayer && !cacheRoofData.IsInPlace && !cacheRoofData.Computed && cachePartData.SolidWithoutSubstraction == null)
+                return ResultStatus.kFailed;
+
+            return ResultStatus.kSucceeded;
+        }
+
+        [return: MarshalAs(UnmanagedType.U1)]
+        protected bool hasMaterialData(BrxCacheRoofData cacheRoofData)
+        {
+            if (cacheRoofData == null)
+                return false;
+
+            BrxCacheLayerData cacheLayerData;
+
+            Element elemRoof = cacheRoofData.Element;
+
+            foreach (BrxCacheRoofLayerData layerCacheData in cacheRoofData.Layers)
+            {
+                cacheLayerData = layerCacheData;
+
+                if (cacheLayerData == null)
+                    continue;
+
+                if (cacheLayerData.Parts.Count > 0)
+                {
+                    // Only the first part of each layer is tested; the other parts are not
+                    // checked.
+                    if (cacheLayerData.Parts[0].Volume > 1.0e-6)
+                        return true;
+                }
+                else if (cacheLayerData.TypeLayerData != null && cacheLayerData.TypeLayerData.MaterialId != null && cacheLayerData.TypeLayerData.MaterialId.ElementId.IntegerValue != BrxBuildingBookManager.instance().NoMaterialElement.Id.IntegerValue && elemRoof.GetMaterialVolume(cacheLayerData.TypeLayerData.MaterialId.ElementId) > 1.0e-6)
+                    return true;
+            }
+
+            return false;
+        }
+
+        /// <summary>
+        /// Adds the touching area between solid1 and faces2 to dArea, without resetting it first,
+        /// along with the area of every extra face. For each touching face it records a reference
+        /// curve and an in-plane normal at right angles to that curve.
+        /// </summary>
+        public ResultStatus getTouchingFacesSurface(BrxSolid solid1, FaceArray faces2, ref double dArea, IList<CurveArrArray> faceCurvesTouching, IList<Curve> faceCurves, IList<XYZ> faceNormals, FaceArray extraFaces)
+        {
+            if (solid1 == null)
+                return ResultStatus.kFailed;
+
+            if (faces2 == null)
+                return ResultStatus.kFailed;
+
+            if (faceCurvesTouching == null)
+                return ResultStatus.kFailed;
+
+            if (faceCurves == null)
+                return ResultStatus.kFailed;
+
+            if (faceNormals == null)
+                return ResultStatus.kFailed;
+
+
+            // The output lists are cleared, but dArea is not, so the caller must set it to zero
+            // when a fresh total is needed.
+            faceCurvesTouching.Clear();
+            faceCurves.Clear();
+            faceNormals.Clear();
+
+
+            List<double> faceAreaTouching;
+            CurveArrArray faceCurvesTouchingEnt;
+            Curve faceCurvesEnt;
+            XYZ faceNormal;
+            Line line;
+            ResultStatus iRet;
+
+
+            faceAreaTouching = new List<double>();
+
+            iRet = BrxGeometryUtils.keepFirstFacesThatAreOnSecondFacesTouching(solid1, faces2, faceAreaTouching, faceCurvesTouching, extraFaces);
+
+            // Curves and normals are only filled when areas and curve loops line up one to one;
+            // otherwise the lists stay empty while the area is still added through the extra
+            // faces.
+            if (faceAreaTouching.Count == faceCurvesTouching.Count)
+            {
+                for (int nFace = 0, nCount = faceAreaTouching.Count; nFace < nCount; nFace++)
+                {
+                    dArea += faceAreaTouching[nFace];
+
+                    faceCurvesTouchingEnt = faceCurvesTouching[nFace];
+
+                    faceCurvesEnt = null;
+                    faceNormal = null;
+
+                    if (faceCurvesTouchingEnt != null && faceCurvesTouchingEnt.Size > 0 && faceCurvesTouchingEnt[0].Size > 1)
+                    {
+                        BrxGeometryUtils.getPlaneNormalFromCurves(faceCurvesTouchingEnt, ref faceNormal);
+
+                        faceCurvesEnt = faceCurvesTouchingEnt[0][0];
+
+                        // An arc lying in the face plane is replaced by its chord, so the
+                        // direction used for the normal runs from endpoint to endpoint.
+                        if (faceCurvesEnt.GetType() == typeof(Arc))
+                        {
+                            if (BrxGeometryUtils.isVectorsParallel(faceNormal, ((Arc)faceCurvesEnt).Normal))
+                            {
+                                line = null;
+        
+                                BrxGeometryUtils.createNewLine(faceCurvesEnt.GetEndPoint(0), faceCurvesEnt.GetEndPoint(1), ref line);
+
+                                if (line != null)
+                                    faceCurvesEnt = line;
+                            }
+                        }
+
+                        // Cross product of the curve direction with the plane normal gives an
+                        // in-plane vector at right angles to the edge; e.g. direction (1,0,0)
+                        // crossed with normal (0,0,1) gives (0,-1,0).
+                        faceNormal = (faceCurvesEnt.GetEndPoint(1) - faceCurvesEnt.GetEndPoint(0)).Normalize().CrossProduct(faceNormal).Normalize();
+                    }
+
+                    faceCurves.Add(faceCurvesEnt);
+                    faceNormals.Add(faceNormal);
+                }
+            }
+
+            // Extra faces are enumerated without a null check, so callers must pass a non-null
+            // extraFaces.
+            foreach (Face extraFace in extraFaces)
+            {
+                dArea += extraFace.Area;
+            }
+
+            return iRet;
+        }
+
+        /// <summary>
+        /// Returns a part index that rises by one per call for the same roof and restarts at 1 when
+        /// a different roof id is given.
+        /// </summary>
+        protected int getRoofLayerPartIndex(ElementId elId)
+        {
+            // the element is different - reset the part index to create new names
+            if (elId != mLayerIndexRoofId)
+            {
+                mLayerIndexParts = 0;
+                mLayerIndexRoofId = elId;
+            }
+
+            return mLayerIndexParts+=1;
+        }
+
+
+        protected  readonly Jalranix.BrxUtils.BrxMap mSubareaNames;    // list of total surface/volume per subarea type
+        protected ElementId mLayerIndexRoofId;                 // current roof in array of Roof parts 
+        protected int mLayerIndexParts;                    // next roof part index 
+    };
+
+}

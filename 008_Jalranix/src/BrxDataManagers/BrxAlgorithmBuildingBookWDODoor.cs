@@ -1,0 +1,106 @@
+namespace Jalranix.BrxDataManagers
+{
+    using Jalranix.BrxData;
+    using Jalranix.BrxEnums;
+    using Jalranix.BrxInterop;
+    using Jalranix.BrxUtils;
+    using Autodesk.Revit.DB;
+    using System;
+    using System.Diagnostics.CodeAnalysis;
+    using System.Runtime.ExceptionServices;
+    using System.Runtime.InteropServices;
+    using System.Security;
+    using System.Security.Permissions;
+
+    /// <summary>
+    /// Door step of the building book workflow; each instance is registered under
+    /// ALG_BLDG_BOOK_WDO_DOOR.
+    /// </summary>
+    public class BrxAlgorithmBuildingBookWDODoor : BrxAlgorithmStandard
+    {
+        public BrxAlgorithmBuildingBookWDODoor()
+        {
+        }
+
+        private void releaseResources()
+        {
+        }
+
+        public override object createNew(NewDataType newDataType)
+        {
+            return new BrxAlgorithmBuildingBookWDODoor();
+        }
+
+        public override void registerData(BrxRegisterContextData registerContextData)
+        {
+            // A context of type 0 only gets its priority set and nothing is registered; any other
+            // context, or a null one, registers a fresh instance with the cache instead.
+            if (registerContextData != null && registerContextData.Type == 0)
+            {
+                registerContextData.Priority = BrxRegisterContextData.EPriority.VERY_HIGH;
+            }
+            else
+            {
+                BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
+                // If the cache manager has no algorithm cache yet, registration is silently
+                // skipped.
+                if (cacheAlgorithmData != null)
+                {
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.ALG_BLDG_BOOK_WDO_DOOR, new BrxAlgorithmBuildingBookWDODoor());
+                }
+            }
+        }
+
+        public override ResultStatus init()
+        {
+            // The step counter restarts at 1 on every init, so a reused instance begins from the
+            // first step.
+            mStepNumber = 1;
+            return ResultStatus.Succeeded;
+        }
+
+        public override ResultStatus end()
+        {
+            base.end();
+            return ResultStatus.Succeeded;
+        }
+
+        protected WDODoorDIN computeDoorDINLeftRight(FamilyInstance door)
+        {
+            // A null door yields LEFTRIGHT_UNKNOWN rather than throwing.
+            if (door == null)
+            {
+                return WDODoorDIN.LEFTRIGHT_UNKNOWN;
+            }
+            WDODoorDIN none = WDODoorDIN.NONE;
+            // Only X and Y are kept, so the angle is measured in plan and any vertical component
+            // is ignored.
+            UV facing = new UV(door.FacingOrientation.X, door.FacingOrientation.Y);
+            UV hand = new UV(door.HandOrientation.X, door.HandOrientation.Y);
+            double angle = facing.AngleTo(hand);
+            // A facing of (0,1) and a hand of (0,-1) give an angle of pi, which returns NONE; any
+            // other angle returns RIGHT.
+            return ((BrxUtilDb.compare(angle, 3.1415926535897931) == CompareStatus.EQUAL) ? none : WDODoorDIN.RIGHT);
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    this.releaseResources();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+    }
+}

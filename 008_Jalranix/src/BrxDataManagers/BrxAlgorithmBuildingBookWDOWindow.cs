@@ -1,0 +1,84 @@
+namespace Jalranix.BrxDataManagers
+{
+    using Jalranix.BrxData;
+    using Jalranix.BrxEnums;
+    using Jalranix.BrxInterop;
+    using Jalranix.BrxUtils;
+    using Autodesk.Revit.DB;
+    using System;
+    using System.Runtime.ExceptionServices;
+    using System.Runtime.InteropServices;
+    using System.Security;
+    using System.Security.Permissions;
+
+    /// <summary>
+    /// Window step of the building book workflow; each instance is registered under
+    /// ALG_BLDG_BOOK_WDO_WINDOW.
+    /// </summary>
+    public class BrxAlgorithmBuildingBookWDOWindow : BrxAlgorithmStandard
+    {
+        public BrxAlgorithmBuildingBookWDOWindow()
+        {
+        }
+
+        private void releaseResources()
+        {
+        }
+
+        public override object createNew(NewDataType newDataType)
+        {
+            return new BrxAlgorithmBuildingBookWDOWindow();
+        }
+
+        public override void registerData(BrxRegisterContextData registerContextData)
+        {
+            // A context of type 0 only gets its priority set; any other context, or a null one,
+            // registers a fresh instance with the algorithm cache.
+            if (registerContextData != null && registerContextData.Type == 0)
+            {
+                registerContextData.Priority = BrxRegisterContextData.EPriority.VERY_HIGH;
+            }
+            else
+            {
+                BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
+                if (cacheAlgorithmData != null)
+                {
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.ALG_BLDG_BOOK_WDO_WINDOW, new BrxAlgorithmBuildingBookWDOWindow());
+                }
+            }
+        }
+
+        public override ResultStatus init()
+        {
+            // The step counter restarts at 1 on every init.
+            mStepNumber = 1;
+            return ResultStatus.Succeeded;
+        }
+
+        public override ResultStatus end()
+        {
+            base.end();
+            return ResultStatus.Succeeded;
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    this.releaseResources();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+    }
+}

@@ -1,0 +1,525 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+using Jalranix.BrxUtils;
+using Jalranix.BrxData;
+using Jalranix.BrxUi;
+using Autodesk.Revit.DB;
+using Jalranix.BrxClasses;
+using Jalranix.BrxGeometry;
+using Jalranix.BrxEnums;
+
+namespace Jalranix.BrxDataManagers
+{
+  public partial class BrxAlgorithmDetectElements : BrxAlgorithmStandard
+  {
+
+    /// <summary>
+    /// Collects reference planes from every family instance in the cache. The status of each call
+    /// is ignored and the method always returns OK.
+    /// </summary>
+    protected ResultStatus getInsertRefPlanesFromFamilies()
+    {
+      using (var elements = new BrxElementIdArray())
+      {
+        BrxCacheManager.instance();
+        BrxCacheManager.getElementsByClass(typeof(FamilyInstance), true, false, elements);
+
+        resetProgressBar2(elements.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.DetectElementsCollectRefPlanesFromFamilies));
+
+        foreach (Element elem in elements)
+        {
+          if (elem == null) continue;
+
+          makeStep2();
+
+          // A fresh wall cache is made for each instance, so no wall data is shared between
+          // families.
+          var wallCache = new BrxCacheWallWrapData();
+          ResultStatus retval = getInsertRefPlanesFromFamily(elem, false, wallCache);
+        }
+
+        completeProgressBar2();
+      }
+
+      return ResultStatus.OK;
+    }
+
+
+    /// <summary>
+    /// Collects deck profile curves from floors and foundation slabs in two passes: k = 0 for
+    /// floors, k = 1 for foundation slabs.
+    /// </summary>
+    protected ResultStatus getProfileCurvesFromFamilies()
+    {
+      BrxBuildingBookCalculationContextData calcCtxtData =
+        BrxBuildingBookManager.instance().CalculationContextData;
+
+      // The progress bar is sized from floors only, yet makeStep2 also runs for foundation slabs.
+      resetProgressBar2(calcCtxtData.FloorIds.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.DetectElementsCollectProfileCurvesFromFamilies));
+
+      BrxCacheProfileFamilyData familyData = null;
+
+      for (int k = 0; k < 2; k++)
+      {
+        BrxElementIdArray elemIds = null;
+        if (k == 0)
+          elemIds = calcCtxtData.FloorIds;
+        else if (k == 1)
+          elemIds = calcCtxtData.FoundationSlabIds;
+
+        if (elemIds == null)
+          continue;
+
+        foreach (Element elem in elemIds)
+        {
+          if (elem == null)
+            continue;
+
+          makeStep2();
+
+          Floor floor = elem as Floor;
+          if (floor == null)
+            continue;
+
+          if (floor.FloorType == null)
+            continue;
+
+          CompoundStructure cs = floor.FloorType.GetCompoundStructure();
+          if (cs == null)
+            continue;
+
+          IList<CompoundStructureLayer> layers = cs.GetLayers();
+          if (layers == null)
+            continue;
+
+          foreach (CompoundStructureLayer layer in layers)
+          {
+            // Only structural deck layers embedded as composite are read.
+            if (layer.Function != MaterialFunctionAssignment.StructuralDeck ||
+                layer.DeckEmbeddingType != StructDeckEmbeddingType.Composite)
+              continue;
+
+            ElementId profileId = layer.DeckProfileId;
+            if (profileId == null)
+              continue;
+
+            Element profileElem = BrxElementId.getElement(profileId);
+            if (profileElem == null)
+              continue;
+
+            FamilySymbol profileFamSymbol = profileElem as FamilySymbol;
+            if (profileFamSymbol == null)
+              continue;
+
+            familyData = new BrxCacheProfileFamilyData();
+            ResultStatus retval = getProfileCurvesFromFamily(profileFamSymbol, false, ref familyData);
+          }
+        }
+      }
+
+      completeProgressBar2();
+
+      return ResultStatus.OK;
+    }
+
+
+    protected ResultStatus getSignedDistanceFromCurve(Autodesk.Revit.DB.Curve curve, Autodesk.Revit.DB.XYZ point, ref double dist)
+    {
+      if (curve == null)
+        return ResultStatus.InvalidParameter;
+
+      if (point == null)
+        return ResultStatus.InvalidParameter;
+
+      IntersectionResult proj = curve.Project(point);
+      if (proj == null)
+        return ResultStatus.InvalidParameter;
+
+      dist = proj.Distance;
+      // The sign depends only on Y: a point with greater Y than its projection is positive. This
+      // assumes the curve runs roughly along X.
+      if (proj.XYZPoint.Y > point.Y)
+        dist = -dist;
+
+      return ResultStatus.OK;
+    }
+
+
+    /// <summary>
+    /// Finds the signed distance of a reference plane or element to a wall in a family document and
+    /// stores it in refPlaneData; locked is set true only when a dimension ties the element to a
+    /// wall face or to another locked reference plane. elIds holds the ids already on the recursion
+    /// path.
+    /// </summary>
+    protected ResultStatus getElementDistToWallComponent(Autodesk.Revit.DB.Document famDoc,
+                                                         Autodesk.Revit.DB.Element el,
+                                                         List<ElementId> elIds,
+                                                         ref BrxCacheRefPlaneWrapData refPlaneData)
+    {
+      if (el == null) return ResultStatus.InvalidParameter;
+      if (famDoc == null) return ResultStatus.InvalidParameter;
+      if (refPlaneData == null)
+        refPlaneData = new BrxCacheRefPlaneWrapData();
+
+      Autodesk.Revit.DB.XYZ pointEl = null;
+
+      if (el.GetType() == typeof(Autodesk.Revit.DB.ReferencePlane))
+      {
+        pointEl = (el as ReferencePlane).GetPlane().Origin;
+      }
+      else
+      {
+        Location loc = el.Location;
+        if (loc == null) return ResultStatus.InvalidParameter;
+
+        if (loc.GetType() == typeof(Autodesk.Revit.DB.LocationPoint))
+        {
+          pointEl = (loc as LocationPoint).Point;
+        }
+        else
+        {
+          Autodesk.Revit.DB.LocationCurve locCurve = loc as Autodesk.Revit.DB.LocationCurve;
+          if (locCurve == null) return ResultStatus.InvalidParameter;
+
+          // Normalized parameter 0.5 is the midpoint of the location curve.
+          pointEl = locCurve.Curve.Evaluate(0.5, true);
+        }
+      }
+
+      ResultStatus retval = ResultStatus.OK;
+
+      // Check walls first and set the DistFrom parameter
+      var wallclassfilter = new Autodesk.Revit.DB.ElementClassFilter(typeof(Autodesk.Revit.DB.Wall));
+      var collector = new Autodesk.Revit.DB.FilteredElementCollector(famDoc);
+      foreach (var e in collector.WherePasses(wallclassfilter).ToElements())
+      {
+        Autodesk.Revit.DB.Wall wall = e as Autodesk.Revit.DB.Wall;
+        if (wall == null) continue;
+
+        Autodesk.Revit.DB.LocationCurve locWallCurve = (wall as Autodesk.Revit.DB.Element).Location as Autodesk.Revit.DB.LocationCurve;
+        if (locWallCurve == null) continue;
+
+        // The distance is written straight into mDistFrom, so a wall that fails partway can still
+        // leave a value behind before the loop moves on.
+        if (getSignedDistanceFromCurve(locWallCurve.Curve, pointEl, ref refPlaneData.mDistFrom) != ResultStatus.OK) continue;
+
+        break;
+      }
+
+
+      // Check explicit (weak) dimensions
+
+      var dimclassfilter = new Autodesk.Revit.DB.ElementClassFilter(typeof(Autodesk.Revit.DB.Dimension));
+      collector = new Autodesk.Revit.DB.FilteredElementCollector(famDoc);
+
+      foreach (var e in collector.WherePasses(dimclassfilter).ToElements())
+      {
+        if (e == null) continue;
+
+        Autodesk.Revit.DB.Dimension dim = e as Autodesk.Revit.DB.Dimension;
+        if (dim == null) continue;
+
+        double dist = 0;
+        Autodesk.Revit.DB.FamilyParameter fp = null;
+        Autodesk.Revit.DB.Reference thereferEnc = null;
+
+        if (parseDimension(dim, el.Id, elIds, ref dist, ref fp, ref thereferEnc) != ResultStatus.OK) continue;
+
+        if (thereferEnc == null) continue;
+
+        // Skipping referenced ids already on the path stops the recursion below from looping when
+        // two reference planes dimension each other.
+        if (elIds.Contains(thereferEnc.ElementId)) continue;  // Avoid potential cyclic dependencies
+
+        Autodesk.Revit.DB.Element elNext = famDoc.GetElement(thereferEnc.ElementId);
+        if (elNext == null) continue;
+
+        if (elNext.GetType() == typeof(Autodesk.Revit.DB.Wall))
+        {
+          var geometryObject = elNext.GetGeometryObjectFromReference(thereferEnc);
+          if (geometryObject == null) continue;
+
+          if (thereferEnc.ElementReferenceType != Autodesk.Revit.DB.ElementReferenceType.REFERENCE_TYPE_SURFACE)
+            continue;
+
+          // A dimension without a family parameter gives a fixed distance. A labelled one sets the
+          // distance to 0 and counts the parameter name, so the distance follows the parameter
+          // value.
+          if (fp == null)
+          {
+            refPlaneData.mDistFrom = dist;
+          }
+          else
+          {
+            refPlaneData.mDistFrom = 0;
+
+            if (refPlaneData.mParamMap.ContainsKey(fp.Definition.Name) == false)
+              refPlaneData.mParamMap.Add(fp.Definition.Name, 1);
+            else
+              refPlaneData.mParamMap[fp.Definition.Name] += 1;
+          }
+
+          refPlaneData.mWallSide = 0;
+          Autodesk.Revit.DB.Wall wall = elNext as Autodesk.Revit.DB.Wall;
+          if (wall == null) continue;
+          if ((wall as Autodesk.Revit.DB.Element).Location == null) continue;
+          Autodesk.Revit.DB.LocationCurve loc = (wall as Autodesk.Revit.DB.Element).Location as Autodesk.Revit.DB.LocationCurve;
+          if (loc == null) continue;
+          Autodesk.Revit.DB.Curve curve = loc.Curve;
+          if (curve == null) continue;
+          Autodesk.Revit.DB.XYZ curvePoint = curve.Evaluate(0.5, true);
+          if (curvePoint == null) continue;
+
+          if (geometryObject.GetType() == typeof(Autodesk.Revit.DB.PlanarFace))
+          {
+            var planarFace = geometryObject as Autodesk.Revit.DB.PlanarFace;
+            if (planarFace == null) continue;
+
+            // Only faces whose normal is parallel to the Y axis are handled here. Other faces skip
+            // this dimension entirely, because continue leaves the loop.
+            if (!BrxGeometryUtils.isVectorsParallel(planarFace.FaceNormal, Autodesk.Revit.DB.XYZ.BasisY))
+            {
+             continue;
+            }
+
+            using( var plane = new BrxPlane(planarFace.FaceNormal, planarFace.Origin))
+            {
+              var proj = plane.project(pointEl);
+              if (proj == null) continue;
+              // The sign is taken from Y only: a face lying above the point makes the distance and
+              // the parameter counts negative.
+              if (proj.Y > pointEl.Y)
+              {
+                refPlaneData.mDistFrom = -refPlaneData.mDistFrom;
+                refPlaneData.negateParamMap();
+              }
+
+              var proj1 = plane.project(curvePoint);
+              if (proj1 == null) continue;
+
+              // mWallSide is 1 when the face lies on the +Y side of the wall's location line, and
+              // 2 otherwise.
+              if (proj1.Subtract(curvePoint).Normalize().IsAlmostEqualTo(Autodesk.Revit.DB.XYZ.BasisY))
+                refPlaneData.mWallSide = 1;
+              else
+                refPlaneData.mWallSide = 2;
+
+              refPlaneData.locked = true; // ReflPlane locked to wall
+              return retval;
+            }
+          }
+
+          // For wall references that are not planar faces, the sign comes from the point's side of
+          // the wall location curve.
+          double dist1 = 0;
+          if (getSignedDistanceFromCurve(curve, pointEl, ref dist1) == ResultStatus.OK)
+          {
+            if (dist1 < 0)
+            {
+              refPlaneData.mDistFrom = -refPlaneData.mDistFrom;
+              refPlaneData.negateParamMap();
+            }
+          }
+
+          refPlaneData.locked = true; // ReflPlane locked to wall
+          return retval;
+
+        }
+
+        if (elNext.GetType() == typeof(Autodesk.Revit.DB.ReferencePlane))
+        {
+          var refPlaneEncumbering = elNext as Autodesk.Revit.DB.ReferencePlane;
+          var refPlane = el as Autodesk.Revit.DB.ReferencePlane;
+
+          if (refPlaneEncumbering != null && refPlane != null && !BrxGeometryUtils.isVectorsParallel(refPlaneEncumbering.Normal, refPlane.Normal))
+            continue;
+
+          BrxCacheRefPlaneWrapData encRefPlaneData = null;
+          // The current id is added before recursing so the referenced plane cannot follow a
+          // dimension back to this one. The list is shared, so ids stay in it for later dimensions
+          // in this loop.
+          elIds.Add(el.Id);
+          // Only a referenced plane that is itself locked to a wall gives a usable distance;
+          // unlocked ones are skipped and the next dimension is tried.
+          if (getElementDistToWallComponent(famDoc, elNext, elIds, ref encRefPlaneData) != ResultStatus.OK || encRefPlaneData.locked != true)
+            continue;
+
+          Autodesk.Revit.DB.XYZ pointfrom = null;
+          if (elNext.GetType() == typeof(Autodesk.Revit.DB.ReferencePlane))
+          {
+            pointfrom = (elNext as Autodesk.Revit.DB.ReferencePlane).GetPlane().Origin;
+          }
+          else
+          {
+            Location loc = elNext.Location;
+            if (loc == null) return ResultStatus.InvalidParameter;
+
+            if (loc.GetType() == typeof(Autodesk.Revit.DB.LocationPoint))
+            {
+              pointfrom = (loc as LocationPoint).Point;
+            }
+            else
+            {
+              Autodesk.Revit.DB.LocationCurve locCurve = loc as Autodesk.Revit.DB.LocationCurve;
+              if (locCurve == null) return ResultStatus.InvalidParameter;
+
+              pointfrom = locCurve.Curve.Evaluate(0.5, true);
+            }
+          }
+
+          // When the referenced plane lies at greater Y, the dimension value and the parameter
+          // weight are negated. For example, a referenced plane at distance 10 with a 3 dimension
+          // gives 13 below it and 7 above it.
+          double paramMapSign = 1;
+          if (pointfrom.Y > pointEl.Y)
+          {
+            dist = -dist;
+            paramMapSign = -1;
+          }
+
+          refPlaneData.mWallSide = encRefPlaneData.mWallSide;
+          if (fp == null)
+          {
+            // Without a parameter the distances add up along the chain; with a parameter the
+            // dimension value is recorded only as a signed count in mParamMap.
+            refPlaneData.mDistFrom = encRefPlaneData.mDistFrom + dist;
+          }
+          else
+          {
+            refPlaneData.mDistFrom = encRefPlaneData.mDistFrom;
+
+            if (refPlaneData.mParamMap.ContainsKey(fp.Definition.Name) == false)
+              refPlaneData.mParamMap.Add(fp.Definition.Name, paramMapSign);
+            else
+              refPlaneData.mParamMap[fp.Definition.Name] += paramMapSign;
+          }
+
+          refPlaneData.locked = true; // ReflPlane locked to other refPlane encumbering them
+          return retval;
+        }
+      }
+
+      return retval;
+    }
+
+
+    /// <summary>
+    /// Fills solidIndices with the indices of opening bodies that overlap or lie inside elemBody
+    /// and returns Yes. If the body test finds nothing, it falls back to testing elemLine against
+    /// each opening. Returns Error when nothing is found or when elemLine is null. solidIndices is
+    /// appended to, not cleared.
+    /// </summary>
+    protected ResultStatus findIntersectingBodies(ref BrxArray openingBodies,
+                                                  BrxSolid elemBody,
+                                                  Autodesk.Revit.DB.Line elemLine,
+                                                  BrxCacheHostElementData hostCacheData,
+                                                  ref List<int> solidIndices,
+                                                  List<BrxSolid> solidBodies,
+                                                  bool substractFromHostBody)
+    {
+      if (openingBodies == null) { return ResultStatus.InvalidParameter; }
+
+      if (solidBodies != null) { solidBodies.Clear(); }
+
+      bool useOpeningBodiesAsCutter = true;
+      // If the host has a single opening body whose volume equals the host solid without openings,
+      // the openings are not used as the cutter. Overlaps then have the host solid subtracted
+      // instead.
+      if (hostCacheData != null && hostCacheData.GetType() == typeof(BrxCacheWDOHostData))
+      {
+        BrxCacheWDOHostData wdoHostData = (BrxCacheWDOHostData)hostCacheData;
+        if (wdoHostData.OpeningBodies.size() == 1)
+        {
+          BrxSolid openningBody = wdoHostData.OpeningBodies.getAt(0) as BrxSolid;
+          if (BrxUtilDb.compare(openningBody.Volume, wdoHostData.SolidWithoutWindowsDoorsOpenings.Volume) != CompareStatus.Equal)
+          {
+            useOpeningBodiesAsCutter = true;
+          }
+          else
+          {
+            useOpeningBodiesAsCutter = false;
+          }
+        }
+      }
+
+      if (elemBody != null)
+      {
+        for (int i = 0; i < openingBodies.size(); i++)
+        {
+          BrxSolid currOpeningBody = openingBodies.getAt(i) as BrxSolid;
+          if (!BrxSolid.isValid(currOpeningBody)) { continue; }
+
+          BrxBodyInterferenceType result = elemBody.bodyInterfere3(currOpeningBody);
+          if (result == BrxBodyInterferenceType.Inlaying || result == BrxBodyInterferenceType.Overlapping)
+          {
+            if (solidBodies != null)
+            {
+              if (result == BrxBodyInterferenceType.Overlapping)
+              {
+                // For an overlap only the shared part is kept. With substractFromHostBody set, the
+                // element body is also cut out of the opening body in place, which changes
+                // openingBodies for later callers.
+                BrxSolid overlaping = currOpeningBody.boolOper(elemBody, BrxBoolOperType.Intersection);
+                if (!useOpeningBodiesAsCutter)
+                {
+                  overlaping = overlaping.boolOper(hostCacheData.Solid, BrxBoolOperType.Difference);
+                }
+                if (overlaping != null)
+                {
+                  solidBodies.Add(overlaping);
+                }
+                if (substractFromHostBody)
+                {
+                  currOpeningBody.boolOper2(elemBody, BrxBoolOperType.Difference);
+                }
+              }
+              else
+              {
+                // An opening that lies inside the element is copied, so later edits to it leave
+                // the stored body unchanged.
+                solidBodies.Add(new BrxSolid(currOpeningBody.getSolid()));
+              }
+            }
+            if (solidIndices == null)
+            {
+              solidIndices = new List<int>();
+            }
+            solidIndices.Add(i);
+          }
+        }
+      }
+      // The line test runs only when the body test found nothing.
+      if (solidIndices != null && solidIndices.Count > 0)
+        return ResultStatus.Yes;
+      if (elemLine == null)
+      {
+        return ResultStatus.Error;
+      }
+      for (int i = 0; i < openingBodies.size(); i++)
+      {
+        BrxSolid currOpeningBody = openingBodies.getAt(i) as BrxSolid;
+        if (!BrxSolid.isValid(currOpeningBody)) { continue; }
+
+        if (currOpeningBody.intersectsCurve(elemLine))
+        {
+          if (solidIndices == null)
+          {
+            solidIndices = new List<int>();
+          }
+          solidIndices.Add(i);
+          if (solidBodies != null)
+          {
+            solidBodies.Add(currOpeningBody);
+          }
+        }
+      }
+      if (solidIndices != null && solidIndices.Count > 0)
+        return ResultStatus.Yes;
+      return ResultStatus.Error;
+    }
+
+  } // class BrxAlgorithmDetectElements
+} // namespace Jalranix.BrxDataManagers

@@ -1,0 +1,850 @@
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using Autodesk.Revit.DB.Analysis;
+using Jalranix.BrxApplication;
+using Jalranix.BrxData;
+using Jalranix.BrxEnums;
+using Jalranix.BrxDiagnosis;
+using Jalranix.BrxUi;
+using Jalranix.BrxUtils;
+
+namespace Jalranix.BrxDataManagers
+{
+    public partial class BrxAlgorithmDetectElements : BrxAlgorithmStandard
+    {
+        /// <summary>
+        /// Filters the cached beam systems in place down to those on a selected level (or with no
+        /// level, if allowed) and of a selected type. The three flags are only ever set to true
+        /// here, so the caller sees which filter stage emptied the result.
+        /// </summary>
+        protected ResultStatus detectBeamSystems(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
+        {
+            int selFamTypePos = 0;
+
+            if (contextData == null)
+                return ResultStatus.Failed;
+
+            var calcType = contextData.CurrentCalculationType;
+
+            if (calcType == null)
+                return ResultStatus.Failed;
+
+            BrxSelectionFilterData filter = calcType.SelectionFilter;
+            if (filter == null)
+                return ResultStatus.Failed;
+
+            BrxElementIdArray beamSystemIds = contextData.BeamSystemIds;
+            if (beamSystemIds == null)
+                return ResultStatus.Failed;
+            // Cleared first so that nothing from an earlier calculation type survives, even when
+            // no beam system types are selected.
+            beamSystemIds.clear();
+
+            if (filter.SelectedBeamSystemFamiliesAndTypes != null && filter.SelectedBeamSystemFamiliesAndTypes.Size > 0)
+            {
+                // Range is good as soon as any beam system type is selected, whether or not the
+                // model contains matching elements.
+                bGoodRange = true;
+                BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_StructuralFramingSystem, true, false, beamSystemIds);
+            }
+
+            if (beamSystemIds.Size > 0)
+            {
+                resetProgressBar2(beamSystemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.BeamsystemDetection));
+
+                // Count is re-read on every pass because removals shrink the array while the loop
+                // is running.
+                for (int i = 0; i < beamSystemIds.Count; i++)
+                {
+                    Autodesk.Revit.DB.Element beamSystem = beamSystemIds.getElementAt(i);
+
+                    if (beamSystem == null || beamSystem.DemolishedPhaseId != ElementId.InvalidElementId)
+                    {
+                        // After removeAt the next element moves into slot i, so i is stepped back
+                        // to check that slot again.
+                        beamSystemIds.removeAt(i);
+                        i--;
+                        // The progress bar was sized to the original element count, so every
+                        // element makes one step, including removed ones.
+                        makeStep2();
+                        continue;
+                    }
+
+                    Level level = null;
+                    BrxUtil.getElementLevel(beamSystem, ref level);
+
+                    if (level == null)
+                    {
+                        // Elements without a level are kept only when the filter allows
+                        // non-associated levels.
+                        if (!filter.NonAssociatedLevelChecked)
+                        {
+                            beamSystemIds.removeAt(i);
+                            i--;
+                            makeStep2();
+                            continue;
+                        }
+                    }
+                    else
+                    {
+                        int tmp2 = 0;
+
+                        if (!filter.SelectedLevels.find(level.Id, ref tmp2))
+                        {
+                            beamSystemIds.removeAt(i);
+                            i--;
+                            makeStep2();
+                            continue;
+                        }
+                    }
+
+                    // Set once an element passes the level check, even if its type is rejected
+                    // next. A true value with an empty result means the levels matched but the
+                    // types did not.
+                    bGoodLevels = true;
+
+                    if (!filter.SelectedBeamSystemFamiliesAndTypes.find(beamSystem.GetTypeId(), ref selFamTypePos))
+                    {
+                        beamSystemIds.removeAt(i);
+                        i--;
+                    }
+
+                    makeStep2();
+                }
+
+                completeProgressBar2();
+            }
+
+            if (beamSystemIds.Size > 0)
+            {
+                bGoodSelection = true;
+            }
+
+            return ResultStatus.Succeeded;
+        }
+
+        /// <summary>
+        /// Collects stairs into a temporary array and copies only the matches into
+        /// contextData.StairIds, so the cached array is never edited while it is being walked.
+        /// </summary>
+        protected ResultStatus detectStairs(BrxBuildingBookCalculationContextData contextData, ref bool goodRange, ref bool goodSelection, ref bool goodLevels)
+        {
+            BrxElementIdArray stairEleIds = null;
+            CallMakestep2Fun funObj = null;
+            BrxSelectionFilterData filter = contextData.CurrentCalculationType.SelectionFilter;
+
+            Level level = null;
+            contextData.StairIds.clear();
+
+            using (stairEleIds = new BrxElementIdArray())
+            {
+                int tmp = 0;
+
+                if (filter.SelectedStairFamiliesAndTypes != null && filter.SelectedStairFamiliesAndTypes.Size > 0)
+                {
+                    goodRange = true;
+                    BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_Stairs, true, false, stairEleIds);
+                }
+
+                // Without selected stair types nothing is collected, and the method returns before
+                // the progress bar is reset.
+                if (stairEleIds.Size == 0)
+                    return ResultStatus.Succeeded;
+
+                resetProgressBar2(stairEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.StairDetection));
+
+                List<ElementId> foundElements = new List<ElementId>();
+
+                for (int i = 0; i < stairEleIds.Size; i++)
+                {
+                    // Disposing CallMakestep2Fun at the end of the using block advances the
+                    // progress bar. A continue still leaves the block, so each element makes
+                    // exactly one step.
+                    using (funObj = new CallMakestep2Fun(this))
+                    {
+                        Autodesk.Revit.DB.Element element = stairEleIds.getElementAt(i);
+
+                        if (element.DemolishedPhaseId != ElementId.InvalidElementId)
+                            continue;
+
+                        level = null;
+                        BrxUtil.getLevel(element, ref level);
+
+                        if (level != null)
+                        {
+                            if (!filter.SelectedLevels.find(level.Id, ref tmp))
+                            {
+                                continue;
+                            }
+                        }
+                        else
+                        {
+                            if (!filter.NonAssociatedLevelChecked)
+                                continue;
+                        }
+
+                        // Set before the type check, so that a level match is reported even when
+                        // no stair type matches.
+                        goodLevels = true;
+
+                        if (!filter.SelectedStairFamiliesAndTypes.find(element.GetTypeId(), ref tmp))
+                        {
+                            continue;
+                        }
+
+                        foundElements.Add(stairEleIds.getElementIdAt(i));
+                    }
+                }
+
+                completeProgressBar2();
+
+                // Assigned rather than only raised, so this is false when nothing matched.
+                goodSelection = foundElements.Count > 0;
+                contextData.StairIds.add(foundElements);
+            }
+
+            return ResultStatus.Succeeded;
+        }
+
+        /// <summary>
+        /// Same filtering as detectStairs, applied to ramps and contextData.RampIds.
+        /// </summary>
+        protected ResultStatus detectRamps(BrxBuildingBookCalculationContextData contextData, ref bool goodRange, ref bool goodSelection, ref bool goodLevel)
+        {
+            CallMakestep2Fun funObj = null;
+
+            BrxSelectionFilterData filter = contextData.CurrentCalculationType.SelectionFilter;
+
+            Level level = null;
+            contextData.RampIds.clear();
+
+            using (BrxElementIdArray eleIds = new BrxElementIdArray())
+            {
+                int tmp = 0;
+
+                if (filter.SelectedRampFamiliesAndTypes != null && filter.SelectedRampFamiliesAndTypes.Size > 0)
+                {
+                    goodRange = true;
+                    BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_Ramps, true, false, eleIds);
+                }
+
+                if (eleIds.Size == 0)
+                    return ResultStatus.Succeeded;
+
+                resetProgressBar2(eleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.RampDetection));
+
+                List<ElementId> foundElements = new List<ElementId>();
+
+                for (int i = 0; i < eleIds.Size; i++)
+                {
+                    using (funObj = new CallMakestep2Fun(this))
+                    {
+                        Autodesk.Revit.DB.Element element = eleIds.getElementAt(i);
+
+                        if (element.DemolishedPhaseId != ElementId.InvalidElementId)
+                            continue;
+
+                        level = null;
+                        BrxUtil.getLevel(element, ref level);
+
+                        if (level != null)
+                        {
+                            if (!filter.SelectedLevels.find(level.Id, ref tmp))
+                            {
+                                continue;
+                            }
+                        }
+                        else
+                        {
+                            if (!filter.NonAssociatedLevelChecked)
+                                continue;
+                        }
+
+                        goodLevel = true;
+
+                        if (!filter.SelectedRampFamiliesAndTypes.find(element.GetTypeId(), ref tmp))
+                        {
+                            continue;
+                        }
+
+                        foundElements.Add(eleIds.getElementIdAt(i));
+                    }
+                }
+
+                completeProgressBar2();
+
+                goodSelection = foundElements.Count > 0;
+                contextData.RampIds.add(foundElements);
+            }
+
+            return ResultStatus.Succeeded;
+        }
+
+        /// <summary>
+        /// Same filtering as detectStairs, but railings are gathered straight from the document
+        /// instead of the cache.
+        /// </summary>
+        protected ResultStatus detectRailings(BrxBuildingBookCalculationContextData contextData, ref bool goodRange, ref bool goodSelection, ref bool goodLevel)
+        {
+            CallMakestep2Fun funObj = null;
+
+            BrxElementIdArray railingEleIds = null;
+            FilteredElementCollector collector = null;
+
+            BrxSelectionFilterData filter = contextData.CurrentCalculationType.SelectionFilter;
+
+            Level level = null;
+            contextData.RailingIds.clear();
+
+            using (railingEleIds = new BrxElementIdArray())
+            {
+                int tmp = 0;
+
+                if (filter.SelectedRailingFamiliesAndTypes != null && filter.SelectedRailingFamiliesAndTypes.Size > 0)
+                {
+                    goodRange = true;
+
+                    // Railings, their rails and top rails fall under three separate categories.
+                    // OR-ing the filters gathers all three in a single pass.
+                    var filterArr = new List<ElementFilter>()
+                    {
+                        new ElementCategoryFilter(Autodesk.Revit.DB.BuiltInCategory.OST_StairsRailingRail),
+                        new ElementCategoryFilter(Autodesk.Revit.DB.BuiltInCategory.OST_StairsRailing),
+                        new ElementCategoryFilter(Autodesk.Revit.DB.BuiltInCategory.OST_RailingTopRail)
+                    };
+
+                    var collectorRailing = new LogicalOrFilter(filterArr);
+
+
+                    using (collector = new FilteredElementCollector(BrxContext.currentContext().document()))
+                    {
+                        // WhereElementIsNotElementType keeps only placed instances. Type elements
+                        // in these categories would otherwise be included too.
+                        railingEleIds.add(collector.WhereElementIsNotElementType().WherePasses(collectorRailing).ToElementIds());
+                    }
+                }
+
+                if (railingEleIds.Size == 0)
+                    return ResultStatus.Succeeded;
+
+                resetProgressBar2(railingEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.RailingDetection));
+
+                List<ElementId> foundElements = new List<ElementId>();
+
+                for (int i = 0; i < railingEleIds.Size; i++)
+                {
+                    using (funObj = new CallMakestep2Fun(this))
+                    {
+                        Autodesk.Revit.DB.Element element = railingEleIds.getElementAt(i);
+
+                        if (element.DemolishedPhaseId != ElementId.InvalidElementId)
+                            continue;
+
+                        level = null;
+                        BrxUtil.getLevel(element, ref level);
+
+                        if (level != null)
+                        {
+                            if (!filter.SelectedLevels.find(level.Id, ref tmp))
+                            {
+                                continue;
+                            }
+                        }
+                        else
+                        {
+                            if (!filter.NonAssociatedLevelChecked)
+                                continue;
+                        }
+
+                        goodLevel = true;
+
+                        if (!filter.SelectedRailingFamiliesAndTypes.find(element.GetTypeId(), ref tmp))
+                        {
+                            continue;
+                        }
+
+                        foundElements.Add(element.Id);
+                    }
+                }
+
+                completeProgressBar2();
+
+                goodSelection = foundElements.Count > 0;
+                contextData.RailingIds.add(foundElements);
+            }
+
+            return ResultStatus.Succeeded;
+        }
+
+        /// <summary>
+        /// Sorts the hand-picked elements into per-kind id arrays of the context. Every array is
+        /// cleared first, so an empty selection leaves all groups empty.
+        /// </summary>
+        protected ResultStatus detectGraphicallySelection(BrxBuildingBookCalculationContextData contextData, ref bool bGoodGraphSel)
+        {
+            if (contextData == null)
+                return ResultStatus.Failed;
+
+            var calcType = contextData.CurrentCalculationType;
+            if (calcType == null)
+                return ResultStatus.Failed;
+
+            BrxSelectionFilterData filter = calcType.SelectionFilter;
+            if (filter == null)
+                return ResultStatus.Failed;
+
+            {
+                BrxElementIdArray tmpWallIds = contextData.WallIds;
+                if (tmpWallIds == null)
+                    return ResultStatus.Failed;
+                tmpWallIds.clear();
+
+                BrxElementIdArray tmpStackedWallIds = contextData.StackedWallIds;
+                if (tmpStackedWallIds == null)
+                    return ResultStatus.Failed;
+                tmpStackedWallIds.clear();
+
+                BrxElementIdArray tmpCurtainWallIds = contextData.CurtainWallIds;
+                if (tmpCurtainWallIds == null)
+                    return ResultStatus.Failed;
+                tmpCurtainWallIds.clear();
+
+                BrxElementIdArray tmpCurtainSystemIds = contextData.CurtainSystemIds;
+                if (tmpCurtainSystemIds == null)
+                    return ResultStatus.Failed;
+                tmpCurtainSystemIds.clear();
+
+                BrxElementIdArray tmpCurtainMullionIds = contextData.CurtainMullionIds;
+                if (tmpCurtainMullionIds == null)
+                    return ResultStatus.Failed;
+                tmpCurtainMullionIds.clear();
+
+                BrxElementIdArray tmpCurtainPanelIds = contextData.CurtainPanelIds;
+                if (tmpCurtainPanelIds == null)
+                    return ResultStatus.Failed;
+                tmpCurtainPanelIds.clear();
+
+                BrxElementIdArray tmpMultiElementPartIds = contextData.MultiElementPartIds;
+                if (tmpMultiElementPartIds == null)
+                    return ResultStatus.Failed;
+                tmpMultiElementPartIds.clear();
+
+                BrxElementIdArray tmpWindowIds = contextData.WindowIds;
+                if (tmpWindowIds == null)
+                    return ResultStatus.Failed;
+                tmpWindowIds.clear();
+
+                BrxElementIdArray tmpDoorIds = contextData.DoorIds;
+                if (tmpDoorIds == null)
+                    return ResultStatus.Failed;
+                tmpDoorIds.clear();
+
+                BrxElementIdArray tmpOpeningIds = contextData.OpeningIds;
+                if (tmpOpeningIds == null)
+                    return ResultStatus.Failed;
+                tmpOpeningIds.clear();
+
+                BrxElementIdArray tmpFloorIds = contextData.FloorIds;
+                if (tmpFloorIds == null)
+                    return ResultStatus.Failed;
+                tmpFloorIds.clear();
+
+                BrxElementIdArray tmpFoundationSlabIds = contextData.FoundationSlabIds;
+                if (tmpFoundationSlabIds == null)
+                    return ResultStatus.Failed;
+                tmpFoundationSlabIds.clear();
+
+                BrxElementIdArray tmpIsolatedFoundationIds = contextData.IsolatedFoundationIds;
+                if (tmpIsolatedFoundationIds == null)
+                    return ResultStatus.Failed;
+                tmpIsolatedFoundationIds.clear();
+
+                BrxElementIdArray tmpBeamSystemIds = contextData.BeamSystemIds;
+                tmpBeamSystemIds.clear();
+
+                BrxElementIdArray tmpTrussIds = contextData.TrussIds;
+                if (tmpTrussIds == null)
+                    return ResultStatus.Failed;
+                tmpTrussIds.clear();
+
+                BrxElementIdArray tmpStructuralFramingIds = contextData.StructuralFramingIds;
+                if (tmpStructuralFramingIds == null)
+                    return ResultStatus.Failed;
+                tmpStructuralFramingIds.clear();
+
+                BrxElementIdArray tmpColumnIds = contextData.ColumnIds;
+                if (tmpColumnIds == null)
+                    return ResultStatus.Failed;
+                tmpColumnIds.clear();
+
+                BrxElementIdArray tmpStructuralColumnIds = contextData.StructuralColumnIds;
+                if (tmpStructuralColumnIds == null)
+                    return ResultStatus.Failed;
+                tmpStructuralColumnIds.clear();
+
+                BrxElementIdArray tmpRoofIds = contextData.BasicCeilingIds;
+                if (tmpRoofIds == null)
+                    return ResultStatus.Failed;
+                tmpRoofIds.clear();
+
+                BrxElementIdArray tmpCompoundCeilingIds = contextData.CompoundCeilingIds;
+                if (tmpCompoundCeilingIds == null)
+                    return ResultStatus.Failed;
+                tmpCompoundCeilingIds.clear();
+
+
+                BrxElementIdArray tmpBasicRoofIds = contextData.BasicRoofIds;
+                if (tmpBasicRoofIds == null)
+                    return ResultStatus.Failed;
+                tmpBasicRoofIds.clear();
+
+                BrxElementIdArray tmpGlazingIds = contextData.GlazingRoofIds;
+                if (tmpGlazingIds == null)
+                    return ResultStatus.Failed;
+                tmpGlazingIds.clear();
+
+                BrxElementIdArray tmpRoofSoffitIds = contextData.RoofSoffitIds;
+                if (tmpRoofSoffitIds == null)
+                    return ResultStatus.Failed;
+                tmpRoofSoffitIds.clear();
+
+                BrxElementIdArray tmpStairs = contextData.StairIds;
+                tmpStairs.clear();
+
+                BrxElementIdArray tmpRamps = contextData.RampIds;
+                tmpRamps.clear();
+
+                BrxElementIdArray tmpRailings = contextData.RailingIds;
+                tmpRailings.clear();
+
+                int size = filter.SelectedElements.Size;
+
+                if (size == 0)
+                {
+                    return ResultStatus.Succeeded;
+                }
+
+                resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.PrognosisSelectiion));
+
+                for (int i = 0; i < size; i++)
+                {
+                    Autodesk.Revit.DB.Element element = filter.SelectedElements.getElementAt(i);
+                    // Stepped before the skip check, so null and demolished elements also advance
+                    // the bar.
+                    makeStep2();
+
+                    if (element == null || element.DemolishedPhaseId != ElementId.InvalidElementId)
+                        continue;
+
+                    // The order of these tests matters. Curtain walls and stacked walls are taken
+                    // before the general wall test, so each lands in its own group and not in
+                    // WallIds.
+                    if (BrxUtil.isElementCurtainWall(element))
+                    {
+                        tmpCurtainWallIds.add(element.Id);
+                        continue;
+                    }
+
+                    if (BrxUtil.isElementStackedWall(element))
+                    {
+                        tmpStackedWallIds.add(element);
+                        continue;
+                    }
+
+                    if (BrxUtil.isWall(element))
+                    {
+                        // Walls that replace a demolished filling are consumed here but added to
+                        // no group.
+                        if (!BrxUtil.isWallReplacementOfDemolishedFilling(element))
+                        {
+                            tmpWallIds.add(element.Id);
+                        }
+                        continue;
+                    }
+
+                    if (BrxUtil.isWindow(element))
+                    {
+                        tmpWindowIds.add(element.Id);
+                        continue;
+                    }
+
+                    if (BrxUtil.isDoor(element))
+                    {
+                        tmpDoorIds.add(element.Id);
+                        continue;
+                    }
+
+                    if (BrxUtil.isOpening(element))
+                    {
+                        tmpOpeningIds.add(element.Id);
+                        continue;
+                    }
+
+                    // No continue follows, so a part is also passed through the remaining tests
+                    // and can land in a second group as well.
+                    if (calcType.ConsiderExistingParts && BrxUtil.isPart(element))
+                    {
+                        tmpMultiElementPartIds.add(element.Id);
+                    }
+
+                    if (BrxUtil.isCurtainSystem(element))
+                    {
+                        tmpCurtainSystemIds.add(element.Id);
+                        continue;
+                    }
+
+                    if (BrxUtil.isCurtainWallMullion(element))
+                    {
+                        tmpCurtainMullionIds.add(element.Id);
+                        continue;
+                    }
+
+                    if (BrxUtil.isCurtainWallPanel(element))
+                    {
+                        tmpCurtainPanelIds.add(element.Id);
+                        continue;
+                    }
+
+                    if (BrxUtil.isFloor(element))
+                    {
+                        tmpFloorIds.add(element.Id);
+                        continue;
+                    }
+
+                    // Structural foundations are split into isolated foundations and slabs. Wall
+                    // foundations are consumed here without being added to any group.
+                    if (BrxUtil.isStructuralFoundation(element))
+                    {
+                        if (BrxUtil.isIsolatedFoundation(element))
+                            tmpIsolatedFoundationIds.add(element.Id);
+                        else if (!BrxUtil.isWallFoundation(element))
+                            tmpFoundationSlabIds.add(element.Id);
+
+                        continue;
+                    }
+
+                    if (BrxUtil.isBeamSystem(element))
+                    {
+                        tmpBeamSystemIds.add(element);
+                        continue;
+                    }
+
+                    if (BrxUtil.isColumn(element))
+                    {
+                        tmpColumnIds.add(element);
+                        continue;
+                    }
+
+                    if (BrxUtil.isStructuralColumn(element))
+                    {
+                        tmpStructuralColumnIds.add(element);
+                        continue;
+                    }
+
+                    if (BrxUtil.isStructuralFraming(element))
+                    {
+                        tmpStructuralFramingIds.add(element.Id);
+                        continue;
+                    }
+
+
+                    if (BrxUtil.isElementTruss(element))
+                    {
+                        tmpTrussIds.add(element.Id);
+                        continue;
+                    }
+
+                    if (BrxUtil.isCeiling(element))
+                    {
+                        // Non-basic ceilings are treated as compound ceilings.
+                        if (BrxUtil.isBasicCeiling(element))
+                            tmpRoofIds.add(element.Id);
+                        else
+                            tmpCompoundCeilingIds.add(element.Id);
+
+                        continue;
+                    }
+
+                    if (BrxUtil.isRoof(element))
+                    {
+                        // Any roof that is not basic goes to the glazing group.
+                        if (BrxUtil.isBasicRoof(element))
+                        {
+                            tmpBasicRoofIds.add(element.Id);
+                        }
+                        else
+                        {
+                            tmpGlazingIds.add(element.Id);
+                        }
+                        continue;
+                    }
+
+                    if (BrxUtil.isRoofSoffit(element))
+                    {
+                        tmpRoofSoffitIds.add(element.Id);
+                        continue;
+                    }
+
+                    if (BrxUtil.isElementStair(element))
+                    {
+                        tmpStairs.add(element.Id);
+                        continue;
+                    }
+
+                    if (BrxUtil.isElementRamp(element))
+                    {
+                        tmpRamps.add(element.Id);
+                        continue;
+                    }
+
+                    if (BrxUtil.isElementRail(element))
+                    {
+                        tmpRailings.add(element.Id);
+                        continue;
+                    }
+                }
+
+                int tmpIntRet;
+
+                // The graphical selection counts as good as long as at least one of the listed
+                // groups is non-empty.
+                if (tmpWallIds.Size <= 0 && tmpStackedWallIds.Size <= 0 && tmpCurtainWallIds.Size <= 0 && tmpCurtainSystemIds.Size <= 0 && tmpCurtainMullionIds.Size <= 0 && tmpCurtainPanelIds.Size <= 0 && tmpMultiElementPartIds.Size <= 0 && tmpWindowIds.Size <= 0 && tmpDoorIds.Size <= 0 && tmpOpeningIds.Size <= 0 && tmpFloorIds.Size <= 0 && tmpFoundationSlabIds.Size <= 0 && tmpColumnIds.Size <= 0 && tmpStructuralColumnIds.Size <= 0 && tmpStructuralFramingIds.Size <= 0 && tmpTrussIds.Size <= 0 && tmpRoofIds.Size <= 0 && tmpCompoundCeilingIds.Size <= 0 && tmpBasicRoofIds.Size <= 0 && tmpGlazingIds.Size <= 0 && tmpRoofSoffitIds.Size <= 0 && tmpStairs.Size <= 0 && tmpRamps.Size <= 0 && tmpRailings.Size <= 0)
+                {
+                    tmpIntRet = 0;
+                }
+                else
+                {
+                    tmpIntRet = 1;
+                }
+
+                bGoodGraphSel = (tmpIntRet > 0);
+            }
+
+
+            completeProgressBar2();
+
+            return ResultStatus.Succeeded;
+        }
+
+        /// <summary>
+        /// Prepares window, door, opening and curtain panel geometry. Model changes made here
+        /// happen inside a sub-transaction that is always rolled back, so the document ends
+        /// unchanged.
+        /// </summary>
+        protected ResultStatus detectWindowsDoorsOpenings(BrxBuildingBookCalculationContextData contextData)
+        {
+            ResultStatus ret;
+            BrxSubTransaction transaction = null;
+
+            List<ElementId> createdElementList = new List<ElementId>();
+
+            if (contextData == null)
+                return ResultStatus.Failed;
+
+            var curtainWallPanelIds = contextData.CurtainPanelIds;
+            var windowIds = contextData.WindowIds;
+            var doorIds = contextData.DoorIds;
+            var openingIds = contextData.OpeningIds;
+
+            if (curtainWallPanelIds == null)
+                return ResultStatus.Failed;
+
+            if (windowIds == null)
+                return ResultStatus.Failed;
+
+            if (doorIds == null)
+                return ResultStatus.Failed;
+
+            if (openingIds == null)
+                return ResultStatus.Failed;
+
+            makeStep();
+
+            // Calculate the number of progress steps.
+            int tmpNumOpeningAndDoor = openingIds.Size + doorIds.Size;
+            // Example with 2 openings, 3 doors, 5 windows and 4 panels. This gives 5, then 10.
+            int tmpNumWindows = tmpNumOpeningAndDoor + windowIds.Size;        // Add the total number of windows
+            // Integer division: (4 + 10) / 4 = 3 reserved steps. Each of the three later reserved
+            // phases receives this share.
+            int tmpNumReserved = (curtainWallPanelIds.Size + tmpNumWindows) / 4;
+            // Each panel is counted four times, so 4 panels give 16.
+            int tmpNumPositionedCurtainWallPanel = curtainWallPanelIds.Size * 4;
+            int tmpNumDoorsOpeningsAndCurtainWallPanel = openingIds.Size + tmpNumPositionedCurtainWallPanel;
+            int tmpNumDoorWoDOpeningsAndCurWallPanel = doorIds.Size + tmpNumDoorsOpeningsAndCurtainWallPanel;
+            // Continuing the example, 2 + 16 = 18 and then 3 + 18 = 21, for a total of 5 + 3 * 3 +
+            // 21 = 35 steps.
+            int totalSteps = windowIds.Size + tmpNumReserved * 3 + tmpNumDoorWoDOpeningsAndCurWallPanel;
+            resetProgressBar2(totalSteps, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.OpeningPreprocessing));
+            // Runs before the sub-transaction starts. Elements it creates are recorded in
+            // createdElementList so they can be deleted inside the transaction.
+            getElementsGeometryAndAddToCache(createdElementList);
+
+            using (transaction = new BrxSubTransaction())
+            {
+                try
+                {
+                    BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements - Start sub transaction");
+
+                    ret = transaction.start();
+
+                    bool tmpDeleted = false;
+
+                    // Deleting the created elements first keeps them out of the host solids
+                    // computed below. The rollback undoes the deletion afterwards.
+                    if (createdElementList.Count > 0)
+                    {
+                        BrxUtil.deleteElements(createdElementList);
+                        tmpDeleted = true;
+                    }
+
+                    //-----------------------------------
+                    // Remove CurtainPanel
+                    //-----------------------------------
+
+                    ret = removeCurtainPanelIntersectingElementCuts();
+
+                    // Windows, doors and openings are deleted before the host solids are read, so
+                    // the hosts are measured without their cuts. Order matters here.
+                    ret = deleteWindowsDoorsOpenings(tmpDeleted, tmpNumReserved);
+
+                    ret = getHostSolidsWithoutWindowDoorOpening(tmpNumReserved);
+
+                    //------------------------------------
+                    // Get panel geometry
+                    //------------------------------------------
+                    ret = getPanelGeometryWithoutSubtractions();
+                }
+                catch (Exception e)
+                {
+                    // Exceptions are logged and not rethrown, so the rollback and the later steps
+                    // still run.
+                    BrxUtil.dbgMessage(e.ToString());
+                }
+                finally
+                {
+                    // Rolled back in finally on every path, so all deletions made above are undone
+                    // and the document is restored.
+                    transaction.rollBack();
+                    BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements - Roll back sub transaction");
+                }
+
+                // Runs after the rollback, when the windows, doors and openings exist again, and
+                // uses the same reserved step share.
+                getWindowDoorOpeningBodies(tmpNumReserved);
+
+                // get subarea geometry
+                ret = getPanelSubareaGeometry();
+
+                // Sets the bar to complete even if the step estimate did not match the steps
+                // actually made.
+                completeProgressBar2();
+            }
+
+            return ret;
+        }
+    }
+}

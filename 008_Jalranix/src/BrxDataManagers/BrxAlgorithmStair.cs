@@ -1,0 +1,130 @@
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace Jalranix.BrxDataManagers
+{
+    public partial class BrxAlgorithmStair : BrxAlgorithmStandard
+    {
+        /// <summary>
+        /// Filled by the per-stair processing calls and read by postProcessStairSubcomponents. It
+        /// is cleared at the start of each run so that entries from an earlier run do not carry
+        /// over.
+        /// </summary>
+        private readonly List<BrxStairSubcomponentPostProcessData> mStairRunsToPostProcess = new List<BrxStairSubcomponentPostProcessData>();
+
+        public BrxAlgorithmStair()
+        {
+        }
+
+        /// <summary>
+        /// newDataType is ignored, so every request returns a fresh instance.
+        /// </summary>
+        public override object createNew(Jalranix.BrxEnums.NewDataType newDataType)
+        {
+            return new BrxAlgorithmStair();
+        }
+
+        public override void registerData(Jalranix.BrxData.BrxRegisterContextData registerContextData)
+        {
+            // A priority query only sets the priority and returns. The algorithm is registered
+            // only on the other calls.
+            if (registerContextData != null && registerContextData.Type == Jalranix.BrxData.BrxRegisterContextData.EType.kPriority)
+            {
+                registerContextData.Priority = Jalranix.BrxData.BrxRegisterContextData.EPriority.kHigh_2;
+                return;
+            }
+
+            Jalranix.BrxData.BrxCacheAlgorithmData cacheAlgorithmData = Jalranix.BrxUtils.BrxCacheManager.instance().getCacheAlgorithmData();
+            if (cacheAlgorithmData != null)
+            {
+                cacheAlgorithmData.registerAlgorithm(Jalranix.BrxEnums.AlgorithmType.kStair, new BrxAlgorithmStair());
+            }
+        }
+
+        public override Jalranix.BrxEnums.ResultStatus init()
+        {
+            base.init();
+            mStepNumber = 1;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
+        }
+
+        public override Jalranix.BrxEnums.ResultStatus runAlgorithmStandard()
+        {
+            Jalranix.BrxData.BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
+            var currentCalculationType = calculationContextData.CurrentCalculationType;
+            Jalranix.BrxData.BrxElementIdArray stairIds = calculationContextData.StairIds;
+            // With no stairs the method returns before the progress bar is reset and before the
+            // stair records are updated.
+            if (stairIds.Count == 0)
+            {
+                return Jalranix.BrxEnums.ResultStatus.kOk;
+            }
+
+            // The bar is sized to the stair count, and the loop below advances it once per stair.
+            resetProgressBar2(stairIds.Size, Jalranix.BrxUi.BrxUiConvertBuildingBook.progressOperationString(Jalranix.BrxData.EProgressOperations.kProcessStairs));
+            var oldStairData = calculationContextData.OldCalculationType.BuildingData.Stairs;
+
+            mStairRunsToPostProcess.Clear();
+            var stairsElementProcessList = new List<BrxStairProcessData>();
+            var multilevelStairsProcessList = new List<BrxStairProcessData>();
+            var linearStairsProcessList = new List<BrxStairProcessData>();
+            // Each stair goes into the id-ordered list and into exactly one of the two group
+            // lists. All three lists share the same process data objects.
+            for (int index = 0; index < stairIds.Size; index++)
+            {
+                var processData = new BrxStairProcessData(stairIds.getElementAt(index));
+                stairsElementProcessList.Add(processData);
+                if (Jalranix.BrxUtils.BrxUtil.isMultiStoryStair(processData.StairElement))
+                {
+                    multilevelStairsProcessList.Add(processData);
+                }
+                else
+                {
+                    linearStairsProcessList.Add(processData);
+                }
+            }
+
+            // These sorts reorder only the group lists. The loop below still walks the stairs in
+            // id order.
+            Module1.SortProcessMultistairs(multilevelStairsProcessList);
+            Module1.SortProcessLinearStairs(linearStairsProcessList);
+
+            for (int index = 0; index < stairsElementProcessList.Count; ++index)
+            {
+                makeStep2();
+                var stairProcessData = stairsElementProcessList[index];
+                Jalranix.BrxData.BrxStairData stairData;
+                // The branch depends on whether Stair is set, not on which group list the stair
+                // joined.
+                if (stairProcessData.Stair != null)
+                {
+                    stairData = Module1.ProcessMultilevelStairElement(index, stairProcessData, calculationContextData, mStairRunsToPostProcess);
+                }
+                else
+                {
+                    stairData = Module1.ProcessLinearStairElement(index, stairProcessData, calculationContextData, mStairRunsToPostProcess);
+                }
+
+                // A null result adds no quantity data for that stair.
+                if (stairData != null)
+                {
+                    currentCalculationType.BuildingData.addQuantityData(Jalranix.BrxData.EElementCategory.kStairs, stairData);
+                }
+            }
+
+            // Runs only after every stair has had the chance to add its runs to the post-process
+            // list.
+            postProcessStairSubcomponents(calculationContextData);
+
+            using (var propertiesContext = new Jalranix.BrxData.BrxPropertiesContext())
+            {
+                propertiesContext.ExtraData = calculationContextData.PropertyValueBackupArray;
+                calculationContextData.CurrentCalculationType.BuildingData.Stairs.update(oldStairData, propertiesContext);
+                completeProgressBar2();
+                makeStep();
+            }
+            return Jalranix.BrxEnums.ResultStatus.kOk;
+        }
+    }
+}

@@ -1,0 +1,1180 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.ExtensibleStorage;
+using Autodesk.Revit.DB.Structure;
+using Jalranix.RrxEnums;
+using Jalranix.RrxUtils;
+using Jalranix.RrxDataManagers;
+using Jalranix.RrxGeometry;
+
+namespace Jalranix.RrxData
+{
+    [Guid("3D32ABC3-90A4-466e-B149-3A2C37CE6F30")]
+    public class RrxQuantityIdData : RrxParametersData
+    {
+        #region Variable
+
+        private int mId;
+        private readonly RrxElementId mOwningElement;
+        private readonly RrxElementId mOwningRoom;
+        private RrxCurveCore mOwningSegment;
+        private int mnOwningUniqueId;
+        private XYZ mTagPosition;
+        private XYZ mLeaderPosition;
+        private Transform mTrans;
+        private readonly RrxElementId mTagElement;
+        private readonly RrxElementId mTagType;
+        private readonly RrxElementId mFinishSurfaceSymbolType;
+        private readonly RrxElementId mFinishMaterialSymbolType;
+        private readonly RrxElementId mPlanView;
+        private int mState;
+        private readonly Jalranix.RrxUtils.RrxArray mMaterialTags;
+        private bool mbIsImported;
+        private int mnRequestCount;
+
+        #endregion
+
+        #region Function
+
+        /// <summary>
+        /// Writes this object's data onto the element as an extensible-storage entity. Writing
+        /// needs the schema's vendor write access, so without it nothing is stored and kNoGranted
+        /// is returned. The element is remembered before the try, so it is set even when writing
+        /// fails.
+        /// </summary>
+        public virtual ResultStatus setParametersSchema(Element elem)
+        {
+            this.Element = elem;
+            try
+            {
+                // getPersistencySchema returns the registered schema if there is one, and builds
+                // it otherwise.
+                Schema schema = RrxQuantityIdData.getPersistencySchema();
+                if (schema == null || !schema.WriteAccessGranted())
+                {
+                    return ResultStatus.kNoGranted;
+                }
+                Entity entity = null;
+                // fillOutSchema always replaces the entity with a new one, so passing null in is
+                // expected.
+                this.fillOutSchema(ref entity);
+                if (entity != null)
+                {
+                    elem.SetEntity(entity);
+                }
+            }
+            catch (Exception)
+            {
+            }
+            return ResultStatus.kSuccess;
+        }
+
+        /// <summary>
+        /// Reads the stored entity back from the element, then derives the runtime-only fields:
+        /// leader position, plan view and finish surface type. Returns kItemNotFound when the
+        /// element has no valid entity for this schema. In that case the derived fields are left
+        /// untouched.
+        /// </summary>
+        public virtual ResultStatus getParametersSchema(Element elem)
+        {
+            ResultStatus result = ResultStatus.kSuccess;
+            this.Element = elem;
+            try
+            {
+                Schema schema = RrxQuantityIdData.getPersistencySchema();
+                Entity entity = elem.GetEntity(schema);
+                if (entity != null && entity.IsValid())
+                {
+                    this.fillInSchema(entity);
+                }
+                else
+                {
+                    return ResultStatus.kItemNotFound;
+                }
+            }
+            catch (Exception)
+            {
+            }
+            XYZ xyz = null;
+            LocationPoint locationPoint = elem.Location as LocationPoint;
+            View planView = null;
+            if (locationPoint != null)
+            {
+                xyz = locationPoint.Point;
+                this.mLeaderPosition = xyz;
+                XYZ tagPosition;
+                // The stored tag position takes priority for choosing the plan view. The element's
+                // own location height is used only when no tag position was read.
+                if ((tagPosition = this.mTagPosition) != null)
+                {
+                    result = RrxUtil.getFirstFloorPlanViewByHeight(tagPosition.Z, ref planView);
+                }
+                else
+                {
+                    result = RrxUtil.getFirstFloorPlanViewByHeight(xyz.Z, ref planView);
+                }
+                // The plan view is resolved by height alone, so two floor plans at the same level
+                // resolve to the first one found.
+                this.mPlanView.setElement(planView);
+            }
+            // The element's own type becomes the finish surface symbol type.
+            this.mFinishSurfaceSymbolType.setElement(RrxContext.currentContext().document().GetElement(elem.GetTypeId()));
+            // Freshly loaded data starts in state 0. flushData treats 0 as "nothing pending": when
+            // IsValid holds it returns kSuccess, and otherwise it deletes the tag element.
+            this.mState = 0;
+            return result;
+        }
+
+        /// <summary>
+        /// Builds a new entity holding every stored field except the material tag list, which
+        /// fillInSchema still reads. Field names must match getPersistencySchema exactly, or
+        /// GetField returns null and Set throws.
+        /// </summary>
+        public virtual void fillOutSchema(ref Entity entity)
+        {
+            Schema schema = RrxQuantityIdData.getPersistencySchema();
+            entity = new Entity(schema);
+            Field field = schema.GetField("Version");
+            Field field2 = schema.GetField("OwningElement");
+            Field field3 = schema.GetField("OwningRoom");
+            Field field4 = schema.GetField("OwningSegmentType");
+            Field field5 = schema.GetField("StartPt");
+            Field field6 = schema.GetField("EndPt");
+            Field field7 = schema.GetField("MidPt");
+            Field field8 = schema.GetField("BackupID");
+            Field field9 = schema.GetField("TagElement");
+            Field field10 = schema.GetField("TagPosition");
+            schema.GetField("MaterialTags");
+            Field field11 = schema.GetField("FinishMaterial");
+            Field field12 = schema.GetField("OwningUniqueId");
+            // The stored version is 108. fillInSchema reads it but does not branch on it.
+            entity.Set<int>(field, 108);
+            Entity entity2 = null;
+            this.mOwningElement.fillOutSchema(ref entity2);
+            if (entity2 != null)
+            {
+                entity.Set<Entity>(field2, entity2);
+            }
+            entity2 = null;
+            this.mOwningRoom.fillOutSchema(ref entity2);
+            if (entity2 != null)
+            {
+                entity.Set<Entity>(field3, entity2);
+            }
+            // With no owning segment, the type is kUndefined and all three points are zero. This
+            // lets the reader tell that there is no segment without the point fields being left
+            // empty.
+            RrxCurveType rrxCurveType = RrxCurveType.kUndefined;
+            XYZ xyz = XYZ.Zero;
+            XYZ xyz2 = XYZ.Zero;
+            XYZ xyz3 = XYZ.Zero;
+            if (this.OwningSegment != null)
+            {
+                rrxCurveType = this.OwningSegment.type;
+                xyz = this.OwningSegment.startPoint;
+                xyz2 = this.OwningSegment.endPoint;
+                xyz3 = this.OwningSegment.midPoint;
+            }
+            entity.Set<int>(field4, (int)rrxCurveType);
+            // XYZ fields are declared with the Length spec, so a unit must be given on Set and
+            // Get. Meters are used on both sides, so the values round-trip in internal feet.
+            entity.Set<XYZ>(field5, xyz, UnitTypeId.Meters);
+            entity.Set<XYZ>(field6, xyz2, UnitTypeId.Meters);
+            entity.Set<XYZ>(field7, xyz3, UnitTypeId.Meters);
+            entity.Set<int>(field8, this.mId);
+            entity2 = null;
+            this.mTagElement.fillOutSchema(ref entity2);
+            if (entity2 != null)
+            {
+                entity.Set<Entity>(field9, entity2);
+            }
+            entity.Set<XYZ>(field10, this.mTagPosition, UnitTypeId.Meters);
+            entity2 = null;
+            this.mFinishMaterialSymbolType.fillOutSchema(ref entity2);
+            if (entity2 != null)
+            {
+                entity.Set<Entity>(field11, entity2);
+            }
+            entity.Set<int>(field12, this.mnOwningUniqueId);
+        }
+
+        /// <summary>
+        /// Restores the fields from an entity built against this schema. The order of the Get calls
+        /// does not matter, but field names and types must match the schema, or Get throws.
+        /// </summary>
+        public virtual void fillInSchema(Entity entity)
+        {
+            Schema schema = RrxQuantityIdData.getPersistencySchema();
+            Field field = schema.GetField("Version");
+            Field field2 = schema.GetField("OwningElement");
+            Field field3 = schema.GetField("OwningRoom");
+            Field field4 = schema.GetField("OwningSegmentType");
+            Field field5 = schema.GetField("StartPt");
+            Field field6 = schema.GetField("EndPt");
+            Field field7 = schema.GetField("MidPt");
+            Field field8 = schema.GetField("BackupID");
+            Field field9 = schema.GetField("TagElement");
+            Field field10 = schema.GetField("TagPosition");
+            Field field11 = schema.GetField("MaterialTags");
+            Field field12 = schema.GetField("FinishMaterial");
+            Field field13 = schema.GetField("OwningUniqueId");
+            entity.Get<int>(field);
+            Entity entity2 = entity.Get<Entity>(field2);
+            this.mOwningElement.fillInSchema(entity2);
+            Entity entity3 = entity.Get<Entity>(field3);
+            this.mOwningRoom.fillInSchema(entity3);
+            int num = entity.Get<int>(field4);
+            XYZ xyz = entity.Get<XYZ>(field5, UnitTypeId.Meters);
+            XYZ xyz2 = entity.Get<XYZ>(field6, UnitTypeId.Meters);
+            XYZ xyz3 = entity.Get<XYZ>(field7, UnitTypeId.Meters);
+            // Segment type 6 is read back as "no segment" and leaves mOwningSegment null. Any
+            // other type value rebuilds the curve from the start, end and middle points.
+            if (num != 6)
+            {
+                this.mOwningSegment = new RrxCurveCore(xyz, xyz2, xyz3, (RrxCurveType)num);
+            }
+            else
+            {
+                this.mOwningSegment = null;
+            }
+            this.mId = entity.Get<int>(field8);
+            Entity entity4 = entity.Get<Entity>(field9);
+            this.mTagElement.fillInSchema(entity4);
+            this.mTagPosition = entity.Get<XYZ>(field10, UnitTypeId.Meters);
+            // The material tags read here are appended to whatever mMaterialTags already holds, so
+            // reading into an object that is not empty adds duplicates.
+            IList<Entity> list = entity.Get<IList<Entity>>(field11);
+            if (list != null)
+            {
+                foreach (Entity entity5 in list)
+                {
+                    if (entity5 != null)
+                    {
+                        RrxFinishMaterialData rrxFinishMaterialData = new RrxFinishMaterialData();
+                        if (rrxFinishMaterialData != null)
+                        {
+                            rrxFinishMaterialData.fillInSchema(entity5);
+                            // Entries whose first data id decodes to the invalid owner type are
+                            // dropped instead of being kept as empty tags.
+                            if (RrxFinishMaterialData.EOwnerType.kInvalid != (RrxFinishMaterialData.EOwnerType)rrxFinishMaterialData.getDataId(0))
+                            {
+                                this.mMaterialTags.add(rrxFinishMaterialData);
+                            }
+                        }
+                    }
+                }
+            }
+            Entity entity6 = entity.Get<Entity>(field12);
+            this.mFinishMaterialSymbolType.fillInSchema(entity6);
+            this.mnOwningUniqueId = entity.Get<int>(field13);
+        }
+
+        /// <summary>
+        /// Returns the schema for this GUID, registering it on first use. The sub-schemas are
+        /// ensured first, because SetSubSchemaGUID fields refer to them by GUID. A registered
+        /// schema cannot be changed, so adding, renaming or retyping a field here needs a new GUID.
+        /// The existing schema would otherwise keep being returned by Lookup.
+        /// </summary>
+        public new static Schema getPersistencySchema()
+        {
+            RrxElementId.getPersistencySchema();
+            RrxFinishMaterialData.getPersistencySchema();
+            Guid guid = new Guid("3D32ABC3-90A4-466e-B149-3A2C37CE6F30");
+            Schema schema = Schema.Lookup(guid);
+            if (schema != null)
+            {
+                return schema;
+            }
+            SchemaBuilder schemaBuilder = new SchemaBuilder(guid);
+            schemaBuilder.SetSchemaName("RrxQuantityIdData");
+            // Anyone may read the data, but writes are limited to the vendor id and application
+            // GUID set below. setParametersSchema checks this through WriteAccessGranted.
+            schemaBuilder.SetReadAccessLevel(AccessLevel.Public);
+            schemaBuilder.SetWriteAccessLevel(AccessLevel.Vendor);
+            schemaBuilder.SetVendorId("JALRANIX");
+            Guid guid2 = new Guid("01E82898-A3DA-4491-B71F-2A60AB9D3FAB");
+            schemaBuilder.SetApplicationGUID(guid2);
+            FieldBuilder fieldBuilder = schemaBuilder.AddSimpleField("Version", typeof(int));
+            fieldBuilder.SetDocumentation("Version of the structure");
+            fieldBuilder = schemaBuilder.AddSimpleField("OwningElement", typeof(Entity));
+            fieldBuilder.SetDocumentation("The owner of the ID");
+            Guid schemaGUID = RrxElementId.getSchemaGUID();
+            fieldBuilder.SetSubSchemaGUID(schemaGUID);
+            fieldBuilder = schemaBuilder.AddSimpleField("OwningRoom", typeof(Entity));
+            fieldBuilder.SetDocumentation("The owner room of the ID");
+            Guid schemaGUID2 = RrxElementId.getSchemaGUID();
+            fieldBuilder.SetSubSchemaGUID(schemaGUID2);
+            fieldBuilder = schemaBuilder.AddSimpleField("OwningSegmentType", typeof(int));
+            fieldBuilder.SetDocumentation("Owning segment type");
+            fieldBuilder = schemaBuilder.AddSimpleField("StartPt", typeof(XYZ));
+            fieldBuilder.SetSpec(SpecTypeId.Length);
+            fieldBuilder.SetDocumentation("Owning segment start point");
+            fieldBuilder = schemaBuilder.AddSimpleField("EndPt", typeof(XYZ));
+            fieldBuilder.SetSpec(SpecTypeId.Length);
+            fieldBuilder.SetDocumentation("Owning segment end point");
+            fieldBuilder = schemaBuilder.AddSimpleField("MidPt", typeof(XYZ));
+            fieldBuilder.SetSpec(SpecTypeId.Length);
+            fieldBuilder.SetDocumentation("Owning segment middle point");
+            fieldBuilder = schemaBuilder.AddSimpleField("BackupID", typeof(int));
+            fieldBuilder.SetDocumentation("Backup");
+            fieldBuilder = schemaBuilder.AddSimpleField("TagElement", typeof(Entity));
+            fieldBuilder.SetDocumentation("Tag Element");
+            Guid schemaGUID3 = RrxElementId.getSchemaGUID();
+            fieldBuilder.SetSubSchemaGUID(schemaGUID3);
+            fieldBuilder = schemaBuilder.AddSimpleField("TagPosition", typeof(XYZ));
+            fieldBuilder.SetSpec(SpecTypeId.Length);
+            fieldBuilder.SetDocumentation("Tag position");
+            // MaterialTags is the only array field. Each item is a RrxFinishMaterialData entity.
+            fieldBuilder = schemaBuilder.AddArrayField("MaterialTags", typeof(Entity));
+            fieldBuilder.SetDocumentation("Material Tags");
+            Guid schemaGUID4 = RrxFinishMaterialData.getSchemaGUID();
+            fieldBuilder.SetSubSchemaGUID(schemaGUID4);
+            fieldBuilder = schemaBuilder.AddSimpleField("FinishMaterial", typeof(Entity));
+            fieldBuilder.SetDocumentation("Finish material");
+            Guid schemaGUID5 = RrxElementId.getSchemaGUID();
+            fieldBuilder.SetSubSchemaGUID(schemaGUID5);
+            fieldBuilder = schemaBuilder.AddSimpleField("OwningUniqueId", typeof(int));
+            fieldBuilder.SetDocumentation("OwningUniqueID");
+            return schemaBuilder.Finish();
+        }
+
+        /// <summary>
+        /// Clears identity and ownership: id 0 and owning unique id -1. After this IsValid is false
+        /// until a positive id is set again. Position fields and the plan view are not cleared.
+        /// </summary>
+        public void reset()
+        {
+            this.mId = 0;
+            this.mOwningElement.reset();
+            this.mOwningRoom.reset();
+            this.mOwningSegment = null;
+            this.mnOwningUniqueId = -1;
+            this.mTagElement.reset();
+            this.mMaterialTags.op_Assign(null);
+            this.mTrans = Transform.Identity;
+            this.mMaterialTags.removeAll();
+        }
+
+        /// <summary>
+        /// Sets where the tag and its leader go. A null leader position is computed from the owning
+        /// segment or element, together with the outward direction. A null tag position is derived
+        /// from the leader: 0.4 m out along that direction, plus 0.015 m in +Y. For example, a
+        /// leader at (10, 5, 0) with direction (1, 0, 0) gives roughly 10 + 1.312 ft in X and 5 +
+        /// 0.049 ft in Y.
+        /// </summary>
+        public void setTagParameters(XYZ tagPosition, XYZ leaderPosition, FamilySymbol tagType, FamilySymbol finishSurfaceSymbolType, View planView)
+        {
+            XYZ xyz = null;
+            if (leaderPosition == null)
+            {
+                // xyz gets its direction only on this path. If a leader position is given but no
+                // tag position, xyz is still null when it is used below.
+                this.getTagLocation(ref leaderPosition, ref xyz);
+            }
+            this.mLeaderPosition = leaderPosition;
+            if (tagPosition != null)
+            {
+                this.mTagPosition = tagPosition;
+            }
+            else
+            {
+                double num = 0.4;
+                double num2 = RrxContext.currentContext().units().convertMeterToFeetLength(num);
+                this.mTagPosition = leaderPosition + xyz * num2;
+                XYZ xyz2 = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
+                this.mTagPosition = this.mTagPosition.Add(xyz2);
+            }
+            // The tag type is overwritten only with a valid element, so a bad argument keeps the
+            // previous type.
+            if (RrxUtil.isValidElement(tagType))
+            {
+                this.mTagType.setElement(tagType);
+            }
+            this.mFinishSurfaceSymbolType.setElement(finishSurfaceSymbolType);
+            this.mPlanView.setElement(planView);
+        }
+
+        /// <summary>
+        /// Applies the pending state to the model. State -1: nothing to do. State 1: reposition the
+        /// existing tag. State 2: create a new tag instance. State 3: recompute and write back,
+        /// then go to state 1. A state-1 object without an element is promoted to state 2, so it
+        /// gets created instead of being moved. Invalid data, or state 0, deletes the element and
+        /// its material tags and returns kObjectIsDeleted.
+        /// </summary>
+        public ResultStatus flushData(ref ElementId createdInst, ref ElementId inView)
+        {
+            Element element = this.Element;
+            if (element == null && this.mState == 1)
+            {
+                this.mState = 2;
+            }
+            if (this.mState != 0 && this.IsValid)
+            {
+                int state = this.mState;
+                if (state == -1)
+                {
+                    return ResultStatus.kSuccess;
+                }
+                if (state == 1)
+                {
+                    return this.processExistingState(ref createdInst, ref inView);
+                }
+                if (state == 3)
+                {
+                    return this.processUpdateState();
+                }
+                if (state == 2)
+                {
+                    return this.createNewInstForTag(ref createdInst, ref inView);
+                }
+                return ResultStatus.kSuccess;
+            }
+            else
+            {
+                if (element == null)
+                {
+                    return ResultStatus.kInvalidArgument;
+                }
+                RrxUtil.deleteElement(element, false);
+                RrxFinishMaterialData.deleteElements(this.mMaterialTags);
+                return ResultStatus.kObjectIsDeleted;
+            }
+        }
+
+        /// <summary>
+        /// Returns a point on the curve and the horizontal direction perpendicular to its tangent
+        /// there. A bound curve is sampled at normalized parameter 0.5, its middle. An unbound
+        /// curve has no normalized range, so raw parameter 0 is used.
+        /// </summary>
+        private ResultStatus getTagLocation(Curve curve, ref XYZ location, ref XYZ direction)
+        {
+            Transform transform;
+            if (curve == null)
+            {
+                return ResultStatus.kInvalidArgument;
+            }
+            if (curve.IsBound)
+            {
+                location = curve.Evaluate(0.5, true);
+                transform = curve.ComputeDerivatives(0.5, true);
+            }
+            else
+            {
+                location = curve.Evaluate(0.0, false);
+                transform = curve.ComputeDerivatives(0.0, false);
+            }
+            if (transform == null)
+            {
+                return ResultStatus.kInvalidArgument;
+            }
+            // BasisX of the derivative transform is the tangent, so the perpendicular of it points
+            // off the curve.
+            direction = RrxUtil.perpendicular(transform.BasisX).Normalize();
+            return ResultStatus.kSuccess;
+        }
+
+        /// <summary>
+        /// Works out a leader location at the room's level and an outward direction. It checks, in
+        /// order: the owning segment, a point-located element, a curve-located element, then the
+        /// element's bounding box in a temporary 3D view. In-place elements skip straight to the
+        /// bounding box. Returns kNotImplemented when there is no owning element or no bounding
+        /// box.
+        /// </summary>
+        public ResultStatus getTagLocation(ref XYZ location, ref XYZ direction)
+        {
+            Level level = null;
+            Element owningElement = this.OwningElement;
+            level = null;
+            XYZ xyz = null;
+            XYZ xyz2 = null;
+            RrxCurveCore rrxCurveCore = this.mOwningSegment;
+            if (rrxCurveCore != null)
+            {
+                xyz = rrxCurveCore.midPoint;
+                xyz2 = rrxCurveCore.endPoint - rrxCurveCore.startPoint;
+                // A segment of zero length yields no usable normal. xyz2 then stays the raw zero
+                // vector, so the checks below still see it as non-null and use it as the
+                // direction.
+                if (xyz2 != null && xyz2.GetLength() > 0.0)
+                {
+                    xyz2 = RrxUtil.perpendicular(xyz2);
+                    // Z is flattened so the direction lies in the plan. For example, a wall from
+                    // (0,0,0) to (10,0,0) gives a normal along ±Y.
+                    xyz2 = new XYZ(xyz2.X, xyz2.Y, 0.0);
+                    xyz2 = xyz2.Normalize();
+                }
+            }
+            double num = 0.0;
+            Element owningRoom = this.OwningRoom;
+            if (owningRoom != null)
+            {
+                RrxUtil.getLevel(owningRoom, ref level);
+                if (level != null)
+                {
+                    // The room's level elevation becomes the target height. Without a room or
+                    // level it stays 0.
+                    num = level.ProjectElevation;
+                }
+            }
+            if (owningElement != null)
+            {
+                bool flag = RrxUtil.isElementInPlace(owningElement);
+                direction = XYZ.BasisX;
+                if (owningElement.Location != null)
+                {
+                    LocationPoint locationPoint = owningElement.Location as LocationPoint;
+                    if (locationPoint != null && !flag)
+                    {
+                        XYZ point = locationPoint.Point;
+                        location = point;
+                        // Moves the point vertically onto the room level. For example, an element
+                        // at Z = 12 with the level at 10 is shifted by -2.
+                        XYZ xyz3 = new XYZ(0.0, 0.0, num - point.Z);
+                        location = location.Add(xyz3);
+                        if (owningElement.GetType() == typeof(FamilyInstance))
+                        {
+                            FamilyInstance familyInstance = owningElement as FamilyInstance;
+                            if (familyInstance.FacingOrientation != null)
+                            {
+                                direction = familyInstance.FacingOrientation;
+                            }
+                        }
+                        // When a segment is known, its midpoint and normal override the element's
+                        // own point and facing, but keep the level height.
+                        if (xyz != null && xyz2 != null)
+                        {
+                            location = new XYZ(xyz.X, xyz.Y, location.Z);
+                            direction = xyz2;
+                        }
+                        // The manager receives the direction along the wall, the perpendicular of
+                        // the normal, to resolve clashes with other tags.
+                        RrxQuantityIdManager.instance().resolveTagLocation(ref location, RrxUtil.perpendicular(direction), this);
+                        return ResultStatus.kSuccess;
+                    }
+                    LocationCurve locationCurve = owningElement.Location as LocationCurve;
+                    if (locationCurve != null && !flag)
+                    {
+                        this.getTagLocation(locationCurve.Curve, ref location, ref direction);
+                        XYZ xyz4 = new XYZ(0.0, 0.0, num - location.Z);
+                        XYZ xyz5 = location.Add(xyz4);
+                        location = xyz5;
+                        if (xyz != null && xyz2 != null)
+                        {
+                            location = new XYZ(xyz.X, xyz.Y, xyz5.Z);
+                            direction = xyz2;
+                        }
+                        // The direction is flipped when one unit step along it leaves the owning
+                        // room, so the tag ends up inside the room.
+                        if (this.mOwningRoom.getElementRoom() != null && !this.isPointInRoom(this.mOwningRoom.getElementRoom(), location + direction))
+                        {
+                            direction = -direction;
+                        }
+                        RrxQuantityIdManager.instance().resolveTagLocation(ref location, RrxUtil.perpendicular(direction), this);
+                        return ResultStatus.kSuccess;
+                    }
+                }
+                View view = null;
+                RrxViewsManager.instance().getTemporary3DView(ref view);
+                if (view == null)
+                {
+                    return ResultStatus.kInvalidArgument;
+                }
+                BoundingBoxXYZ boundingBoxXYZ = owningElement.get_BoundingBox(view);
+                if (boundingBoxXYZ != null)
+                {
+                    // The bounding box centre is projected onto the level height.
+                    XYZ xyz6 = (boundingBoxXYZ.Min + boundingBoxXYZ.Max) / 2.0;
+                    location = new XYZ(xyz6.X, xyz6.Y, num);
+                    // For an opening, only the direction is taken from the host's curve. The
+                    // location computed into xyz7 is discarded, so the box centre is kept.
+                    if (owningElement.GetType() == typeof(Opening))
+                    {
+                        Opening opening = owningElement as Opening;
+                        if (opening != null && opening.Host != null)
+                        {
+                            LocationCurve locationCurve2 = opening.Host.Location as LocationCurve;
+                            if (locationCurve2 != null)
+                            {
+                                XYZ xyz7 = new XYZ();
+                                this.getTagLocation(locationCurve2.Curve, ref xyz7, ref direction);
+                            }
+                        }
+                    }
+                    if (xyz != null && xyz2 != null)
+                    {
+                        location = new XYZ(xyz.X, xyz.Y, location.Z);
+                        direction = xyz2;
+                    }
+                    RrxQuantityIdManager.instance().resolveTagLocation(ref location, RrxUtil.perpendicular(direction), this);
+                    return ResultStatus.kSuccess;
+                }
+            }
+            return ResultStatus.kNotImplemented;
+        }
+
+        /// <summary>
+        /// Places one finish material label next to the tag in the tag's plan view. nrOfMaterial is
+        /// the label's index: 0 sits beside the tag, and each higher index is stacked 0.1481 m
+        /// further along ±Y. Returns null when the data, symbol type or plan view is missing, or
+        /// when creation fails.
+        /// </summary>
+        public Element createNewMaterialTag(RrxFinishMaterialData materialTagData, int nrOfMaterial, FamilySymbol finishMaterialSymbolType)
+        {
+            if (materialTagData == null)
+            {
+                return null;
+            }
+            if (finishMaterialSymbolType == null)
+            {
+                return null;
+            }
+            XYZ xyz = this.mTagPosition;
+            // Horizontal shifts by digit count of the id, 0.075 m per extra digit: 3 digits 0.075
+            // m, 4 digits 0.2 m, 5 digits 0.275 m, 6 digits 0.35 m, 7 digits 0.425 m. Other
+            // lengths get no shift.
+            double num = RrxContext.currentContext().units().convertMeterToFeetLength(0.075);
+            double num2 = RrxContext.currentContext().units().convertMeterToFeetLength(0.2);
+            double num3 = RrxContext.currentContext().units().convertMeterToFeetLength(0.275);
+            double num4 = RrxContext.currentContext().units().convertMeterToFeetLength(0.35);
+            double num5 = RrxContext.currentContext().units().convertMeterToFeetLength(0.425);
+            Face face = null;
+            View planView;
+            if ((planView = this.mPlanView.getElementView()) == null)
+            {
+                return null;
+            }
+            bool flag2 = false;
+            this.mFinishMaterialSymbolType.setElement(finishMaterialSymbolType);
+            // A non-zero PLAN_VIEW_NORTH value is treated as true north. This flips the vertical
+            // offsets below and rotates the label by angleBetweenProjectNorthAndTrueNorth.
+            Parameter parameter = planView.get_Parameter(BuiltInParameter.PLAN_VIEW_NORTH);
+            if (parameter != null)
+            {
+                int num6;
+                if (parameter.AsInteger() == 0)
+                {
+                    num6 = 0;
+                }
+                else
+                {
+                    num6 = 1;
+                }
+                flag2 = num6 != 0;
+            }
+            // Default distance from the tag to the label along the dominant axis: 0.375 m. When
+            // the tag sits mostly above or below the leader, 0.22405 m is used instead.
+            double num7 = RrxContext.currentContext().units().convertMeterToFeetLength(0.375);
+            XYZ xyz2 = (this.mTagPosition - this.mLeaderPosition).Normalize();
+            // If the tag lies mostly sideways of the leader, the label is shifted past the id
+            // text. For example, id 12345 pointing left moves it -0.275 m in X, and 0.075 m down,
+            // or up under true north. Then only the X part of the direction is kept.
+            if (Math.Abs(xyz2.X) > Math.Abs(xyz2.Y))
+            {
+                int num8 = this.mId;
+                int length = num8.ToString().Length;
+                double num9 = 0.0;
+                if (length == 3)
+                {
+                    num9 = num;
+                }
+                else if (length == 4)
+                {
+                    num9 = num2;
+                }
+                else if (length == 5)
+                {
+                    num9 = num3;
+                }
+                else if (length == 6)
+                {
+                    num9 = num4;
+                }
+                else if (length == 7)
+                {
+                    num9 = num5;
+                }
+                if (xyz2.X < 0.0)
+                {
+                    num9 = num9 * -1.0;
+                }
+                int num10 = -1;
+                if (!flag2)
+                {
+                    num10 = -num10;
+                }
+                int num11 = num10;
+                XYZ xyz3 = new XYZ(num9, RrxContext.currentContext().units().convertMeterToFeetLength(0.075) * (double)num11, 0.0);
+                xyz = xyz.Add(xyz3);
+                xyz2 = new XYZ(xyz2.X, 0.0, 0.0);
+            }
+            else
+            {
+                xyz2 = new XYZ(0.0, xyz2.Y, 0.0);
+                num7 = RrxContext.currentContext().units().convertMeterToFeetLength(0.22405);
+            }
+            xyz2 = xyz2.Normalize();
+            // For filling elements, when the probe point one unit along the direction falls
+            // outside the material's room, the tag is mirrored through the leader. For example,
+            // leader (0,0) and tag (1,0) give (-1,0). The direction is reversed with it.
+            if (RrxQuantityIdManager.instance().isFilling(this.OwningElement) && materialTagData.RoomId != null && materialTagData.RoomId.getElementRoom() != null && !this.isPointInRoom(materialTagData.RoomId.getElementRoom(), xyz + xyz2))
+            {
+                xyz = 2.0 * this.mLeaderPosition - this.mTagPosition;
+                xyz2 = -xyz2;
+            }
+            xyz = xyz + xyz2 * num7;
+            if (nrOfMaterial > 0)
+            {
+                num7 = RrxContext.currentContext().units().convertMeterToFeetLength(0.1481);
+                // Stacking always runs along Y. +Y is chosen only when the direction already
+                // points up, within 0.001 rad, and true north inverts it. For example, index 2
+                // moves 0.2962 m.
+                if (xyz2.AngleTo(XYZ.BasisY) < 0.001)
+                {
+                    xyz2 = XYZ.BasisY;
+                }
+                else
+                {
+                    xyz2 = -XYZ.BasisY;
+                }
+                if (flag2)
+                {
+                    xyz2 = -xyz2;
+                }
+                xyz = xyz + xyz2 * num7 * (double)nrOfMaterial;
+            }
+            FamilyInstance familyInstance = null;
+            if (face != null)
+            {
+                familyInstance = RrxUtil.createFaceBasedFamily(face, xyz, finishMaterialSymbolType);
+            }
+            else
+            {
+                // The label is placed at the plan view's level elevation, whatever height the
+                // computed point had.
+                xyz = new XYZ(xyz.X, xyz.Y, planView.GenLevel.Elevation);
+                RrxUtil.createFamilyInstance(xyz, finishMaterialSymbolType, planView.GenLevel, StructuralType.NonStructural, ref familyInstance);
+            }
+            if (familyInstance == null)
+            {
+                return null;
+            }
+            if (flag2)
+            {
+                Line line = Line.CreateBound(xyz, xyz + XYZ.BasisZ);
+                // Rotates about a vertical axis through the insertion point, so the label keeps
+                // its position.
+                ElementTransformUtils.RotateElement(RrxContext.currentContext().document(), familyInstance.Id, line, RrxQuantityIdData.angleBetweenProjectNorthAndTrueNorth);
+            }
+            materialTagData.MaterialTags.add(familyInstance);
+            return familyInstance;
+        }
+
+        #endregion
+
+        #region Property
+
+        public int Id
+        {
+            get { return mId; }
+            set { mId = value; }
+        }
+
+        public Element TagElement
+        {
+            get { return mTagElement.getElement(); }
+            set { mTagElement.setElement(value); }
+        }
+
+        public Transform Trans
+        {
+            get { return mTrans; }
+            set { mTrans = value; }
+        }
+
+        public Element OwningElement
+        {
+            get { return mOwningElement.getElement(); }
+            set { mOwningElement.setElement(value); }
+        }
+
+        public ElementId OwningElementId
+        {
+            get { return mOwningElement.ElementId; }
+        }
+
+        public Element OwningRoom
+        {
+            get { return mOwningRoom.getElement(); }
+            set { mOwningRoom.setElement(value); }
+        }
+
+        public RrxCurveCore OwningSegment
+        {
+            get { return mOwningSegment; }
+            set { mOwningSegment = value; }
+        }
+
+        public int OwningUniqueId
+        {
+            get { return mnOwningUniqueId; }
+            set { mnOwningUniqueId = value; }
+        }
+
+        public int State
+        {
+            get { return mState; }
+            set { mState = value; }
+        }
+
+        public Jalranix.RrxUtils.RrxArray MaterialTags
+        {
+            get { return mMaterialTags; }
+        }
+
+        public XYZ LeaderPosition
+        {
+            get { return mLeaderPosition; }
+        }
+
+        public bool IsValid
+        {
+            // Valid means a positive id, an owning element that still resolves, and a state other
+            // than 4. flushData deletes data that fails this.
+            [return: MarshalAs(UnmanagedType.U1)]
+            get { return mId > 0 && OwningElement != null && mState != 4; }
+        }
+
+        public bool IsImported
+        {
+            [return: MarshalAs(UnmanagedType.U1)]
+            get { return mbIsImported; }
+            [param: MarshalAs(UnmanagedType.U1)]
+            set { mbIsImported = value; }
+        }
+
+        public int RequestCount
+        {
+            get { return mnRequestCount; }
+            set { mnRequestCount = value; }
+        }
+
+        /// <summary>
+        /// Radians applied to material labels in true-north plan views. It is shared by all
+        /// instances and defaults to 0.
+        /// </summary>
+        public static double angleBetweenProjectNorthAndTrueNorth = 0.0;
+
+        #endregion
+
+        #region Private Internal Function
+
+        /// <summary>
+        /// Creates the finish surface instance at the leader position, dropped onto the plan view's
+        /// level, and reports it with the view. Every input must be set, or kNoGranted is returned
+        /// and nothing is created. The tag type is required here even though only the finish
+        /// surface symbol is instantiated.
+        /// </summary>
+        private ResultStatus createNewInstForTag(ref ElementId createdInst, ref ElementId inView)
+        {
+            ResultStatus result = ResultStatus.kSuccess;
+            FamilyInstance familyInstance = null;
+            FamilySymbol elementFamilySymbol = this.mTagType.getElementFamilySymbol();
+            FamilySymbol elementFamilySymbol2 = this.mFinishSurfaceSymbolType.getElementFamilySymbol();
+            familyInstance = null;
+            View elementView;
+            if (this.mTagPosition != null && this.mLeaderPosition != null && elementFamilySymbol != null && (elementView = this.mPlanView.getElementView()) != null && elementFamilySymbol2 != null)
+            {
+                Face face = null;
+                if (face == null)
+                {
+                    Level genLevel = elementView.GenLevel;
+                    if (genLevel != null)
+                    {
+                        // The stored leader position is also moved to the level height, so later
+                        // placement uses the same Z.
+                        XYZ xyz = new XYZ(this.mLeaderPosition.X, this.mLeaderPosition.Y, genLevel.Elevation);
+                        this.mLeaderPosition = xyz;
+                        result = RrxUtil.createFamilyInstanceForView(xyz, elementFamilySymbol2, genLevel, StructuralType.NonStructural, elementView, ref familyInstance);
+                        if (result != ResultStatus.kSuccess)
+                        {
+                            return ResultStatus.kFail;
+                        }
+                    }
+                }
+                createdInst = familyInstance.Id;
+                inView = elementView.Id;
+                return result;
+            }
+            result = ResultStatus.kNoGranted;
+            return result;
+        }
+
+        /// <summary>
+        /// Recomputes the leader and tag positions of an existing tag and moves it. With a segment,
+        /// the leader is its midpoint and the normal is flipped into the room. Otherwise the
+        /// element-based location is used, mapped through mTrans when one is set. The tag sits 0.4
+        /// m out plus 0.015 m in Y.
+        /// </summary>
+        private ResultStatus processExistingState(ref ElementId createdInst, ref ElementId inView)
+        {
+            XYZ xyz = null;
+            Level level = null;
+            ResultStatus resultStatus = ResultStatus.kSuccess;
+            xyz = XYZ.BasisX;
+            double num = RrxContext.currentContext().units().convertMeterToFeetLength(0.4);
+            Element element = this.Element;
+            if (this.OwningSegment != null)
+            {
+                this.mLeaderPosition = this.OwningSegment.midPoint;
+                xyz = this.OwningSegment.endPoint - this.OwningSegment.startPoint;
+                xyz = RrxUtil.perpendicular(xyz).Normalize();
+                if (this.mOwningRoom.getElementRoom() != null && !this.isPointInRoom(this.mOwningRoom.getElementRoom(), this.mLeaderPosition + xyz))
+                {
+                    xyz = -xyz;
+                }
+                this.mTagPosition = this.mLeaderPosition + xyz * num;
+                XYZ xyz2 = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
+                this.mTagPosition = this.mTagPosition.Add(xyz2);
+            }
+            else if (this.OwningElement != null)
+            {
+                this.getTagLocation(ref this.mLeaderPosition, ref xyz);
+                Transform trans = this.mTrans;
+                if (trans != null)
+                {
+                    this.mLeaderPosition = trans.OfPoint(this.mLeaderPosition);
+                }
+                this.mTagPosition = this.mLeaderPosition + xyz * num;
+                XYZ xyz3 = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
+                this.mTagPosition = this.mTagPosition.Add(xyz3);
+            }
+            Element owningRoom = this.OwningRoom;
+            if (owningRoom != null)
+            {
+                level = null;
+                resultStatus = RrxUtil.getLevel(owningRoom, ref level);
+                if (level != null)
+                {
+                    // Both points are moved to the room level's elevation, keeping their X and Y,
+                    // so leader and tag are coplanar with the plan.
+                    XYZ xyz4 = new XYZ(0.0, 0.0, level.ProjectElevation - this.mLeaderPosition.Z);
+                    this.mLeaderPosition = this.mLeaderPosition.Add(xyz4);
+                    XYZ xyz5 = new XYZ(0.0, 0.0, level.ProjectElevation - this.mTagPosition.Z);
+                    this.mTagPosition = this.mTagPosition.Add(xyz5);
+                }
+            }
+            xyz = (this.mTagPosition - this.mLeaderPosition).Normalize();
+            // Only the leader is adjusted for clashes. The tag position computed above is kept.
+            RrxQuantityIdManager.instance().resolveTagLocation(ref this.mLeaderPosition, RrxUtil.perpendicular(xyz), this);
+            View elementView = this.mPlanView.getElement() as View;
+            RrxQuantityIdManager.instance().setQuantityIdPosition(element, elementView, this.mTagPosition, this.mLeaderPosition);
+            // The element and view ids are reported back only when no tag exists yet and a
+            // quantity-id family is loaded.
+            if (this.TagElement == null && this.Element != null && RrxQuantityIdManager.instance().QuantityIdFamily != null)
+            {
+                createdInst = this.Element.Id;
+                inView = elementView.Id;
+            }
+            return resultStatus;
+        }
+
+        /// <summary>
+        /// Like processExistingState, but the segment normal is not flipped into the room and
+        /// nothing is dropped to the level. The parameters are written back and the state goes back
+        /// to 1.
+        /// </summary>
+        private ResultStatus processUpdateState()
+        {
+            XYZ xyz = null;
+            xyz = XYZ.BasisX;
+            double num = RrxContext.currentContext().units().convertMeterToFeetLength(0.4);
+            Element element = this.Element;
+            if (this.OwningSegment != null)
+            {
+                this.mLeaderPosition = this.OwningSegment.midPoint;
+                xyz = this.OwningSegment.endPoint - this.OwningSegment.startPoint;
+                xyz = RrxUtil.perpendicular(xyz).Normalize();
+                this.mTagPosition = this.mLeaderPosition + xyz * num;
+                XYZ xyz2 = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
+                this.mTagPosition = this.mTagPosition.Add(xyz2);
+            }
+            else if (this.OwningElement != null)
+            {
+                this.getTagLocation(ref this.mLeaderPosition, ref xyz);
+                this.mTagPosition = this.mLeaderPosition + xyz * num;
+                XYZ xyz3 = new XYZ(0.0, RrxContext.currentContext().units().convertMeterToFeetLength(0.015), 0.0);
+                this.mTagPosition = this.mTagPosition.Add(xyz3);
+            }
+            xyz = (this.mTagPosition - this.mLeaderPosition).Normalize();
+            RrxQuantityIdManager.instance().resolveTagLocation(ref this.mLeaderPosition, RrxUtil.perpendicular(xyz), this);
+            View elementView = this.mPlanView.getElement() as View;
+            RrxQuantityIdManager.instance().setQuantityIdPosition(element, elementView, this.mTagPosition, this.mLeaderPosition);
+            this.setParameters(this.Element);
+            this.State = 1;
+            return ResultStatus.kSuccess;
+        }
+
+        /// <summary>
+        /// Tests the point in 2D against the room's boundary profile, ignoring Z. False for a null
+        /// room, a null point, or a profile that cannot be built. The profile is disposed on every
+        /// path.
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        private bool isPointInRoom(Autodesk.Revit.DB.Architecture.Room room, XYZ point)
+        {
+            if (room == null)
+            {
+                return false;
+            }
+            if (point == null)
+            {
+                return false;
+            }
+            bool result = false;
+            RrxGeRoomProfile rrxGeRoomProfile = new RrxGeRoomProfile();
+            if (rrxGeRoomProfile.createFromRoom(room) == ResultStatus.kSuccess)
+            {
+                bool flag = result;
+
+                if (rrxGeRoomProfile.isPointInsideContour2(RrxUtil.XYZtoUV(point)))
+                    flag = true;
+
+                result = flag;
+            }
+            if (rrxGeRoomProfile != null)
+            {
+                ((IDisposable)rrxGeRoomProfile).Dispose();
+            }
+            return result;
+        }
+
+        #endregion
+
+
+        #region Function
+
+        public void dx()
+        {
+        }
+
+        /// <summary>
+        /// Each member is disposed inside its own finally block, so an exception from one still
+        /// lets the rest be released. The order is the base first, then the members in reverse
+        /// order of declaration.
+        /// </summary>
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    this.dx();
+                }
+                finally
+                {
+                    try
+                    {
+                        base.Dispose(true);
+                    }
+                    finally
+                    {
+                        try
+                        {
+                            IDisposable disposable = this.mMaterialTags;
+                            if (disposable != null)
+                            {
+                                disposable.Dispose();
+                            }
+                        }
+                        finally
+                        {
+                            try
+                            {
+                                IDisposable disposable2 = this.mPlanView;
+                                if (disposable2 != null)
+                                {
+                                    disposable2.Dispose();
+                                }
+                            }
+                            finally
+                            {
+                                try
+                                {
+                                    IDisposable disposable3 = this.mFinishMaterialSymbolType;
+                                    if (disposable3 != null)
+                                    {
+                                        disposable3.Dispose();
+                                    }
+                                }
+                                finally
+                                {
+                                    try
+                                    {
+                                        IDisposable disposable4 = this.mFinishSurfaceSymbolType;
+                                        if (disposable4 != null)
+                                        {
+                                            disposable4.Dispose();
+                                        }
+                                    }
+                                    finally
+                                    {
+                                        try
+                                        {
+                                            IDisposable disposable5 = this.mTagType;
+                                            if (disposable5 != null)
+                                            {
+                                                disposable5.Dispose();
+                                            }
+                                        }
+                                        finally
+                                        {
+                                            try
+                                            {
+                                                IDisposable disposable6 = this.mTagElement;
+                                                if (disposable6 != null)
+                                                {
+                                                    disposable6.Dispose();
+                                                }
+                                            }
+                                            finally
+                                            {
+                                                try
+                                                {
+                                                    IDisposable disposable7 = this.mOwningRoom;
+                                                    if (disposable7 != null)
+                                                    {
+                                                        disposable7.Dispose();
+                                                    }
+                                                }
+                                                finally
+                                                {
+                                                    IDisposable disposable8 = this.mOwningElement;
+                                                    if (disposable8 != null)
+                                                    {
+                                                        disposable8.Dispose();
+                                                    }
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+
+        #endregion
+
+        private static Schema msPersistencySchema = null;
+    }
+}

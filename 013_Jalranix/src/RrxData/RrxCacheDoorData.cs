@@ -1,0 +1,237 @@
+using Jalranix.RrxEnums;
+using Jalranix.RrxUtils;
+using Autodesk.Revit.DB;
+
+namespace Jalranix.RrxData
+{
+    /// <summary>
+    /// Door cache holding the host, the opening body with the wall it was cut from, optional inner
+    /// reveal bodies, and measured size values.
+    /// </summary>
+    public class RrxCacheDoorData : RrxCacheElementData
+    {
+        private readonly RrxElementId mHost;
+        private readonly RrxBody mOpeningBody;
+        private readonly RrxElementId mWallOfOpeningBody;
+        private RrxBody mBodyInnerReveal1;
+        private RrxBody mBodyInnerReveal2;
+        private readonly RrxElementId mRoomInnerReveal1;
+        private readonly RrxElementId mRoomInnerReveal2;
+        private bool mbInnerRevealComputed;
+        private double mdArea;
+        private double mdHeight;
+        private double mdLength;
+        private bool mbIsNiche;
+        private bool mbOpeningBodyComputed;
+        private XYZ mNormal;
+        private XYZ mLocation;
+        private bool mbRoomIdCalculatedSpecific;
+        private RrxWallSurfaceSubareaData mRoomIdCalculatedSpecificSubarea;
+        private readonly RrxSurfaceSubareaHiddenData mNicheData;
+
+        /// <summary>
+        /// The inner reveal bodies are optional and replaceable, so they are released and nulled
+        /// here rather than disposed with the readonly members. The subarea is only referenced, so
+        /// it is dropped without being disposed.
+        /// </summary>
+        private void clear()
+        {
+            RrxBody innerReveal1 = this.mBodyInnerReveal1;
+            if (innerReveal1 != null)
+            {
+                innerReveal1.Dispose();
+                this.mBodyInnerReveal1 = null;
+            }
+            RrxBody innerReveal2 = this.mBodyInnerReveal2;
+            if (innerReveal2 != null)
+            {
+                innerReveal2.Dispose();
+                this.mBodyInnerReveal2 = null;
+            }
+            this.mRoomIdCalculatedSpecificSubarea = null;
+        }
+
+        public override object createNew()
+        {
+            return new RrxCacheDoorData();
+        }
+
+        /// <summary>
+        /// Builds a slab by extruding each touch outline across the wall width, unites the slabs,
+        /// and intersects the given body with the result. The body is changed in place. Returns the
+        /// status of the last operation, so an earlier failed extrusion or curve fetch can be
+        /// masked by a later success.
+        /// </summary>
+        public ResultStatus correctInnerRevealBody(RrxArray bodyTouchDataArray, XYZ facingOrientation, double dWallWidth, RrxRoomCacheData roomCacheData, RrxBody body)
+        {
+            using (CurveArrArray curveArrArray = new CurveArrArray())
+            {
+                XYZ offset = null;
+                XYZ startPoint = null;
+                if (bodyTouchDataArray == null)
+                    return ResultStatus.eBadInput;
+                if (facingOrientation == null)
+                    return ResultStatus.eBadInput;
+                if (roomCacheData == null)
+                    return ResultStatus.eBadInput;
+                if (body == null)
+                    return ResultStatus.eBadInput;
+                ResultStatus resultStatus = ResultStatus.eSucceeded;
+                RrxBody unitedBody = null;
+                int count = bodyTouchDataArray.size();
+                for (int index = 0; index < count; index++)
+                {
+                    RrxBodyTouchData touchData = bodyTouchDataArray.getAt(index) as RrxBodyTouchData;
+                    if (touchData == null)
+                        continue;
+                    resultStatus = touchData.get3DCurves(curveArrArray);
+                    // The extrusion direction is fixed once, from the first entry that yields a
+                    // start point, and reused for all later entries. Entries before that point are
+                    // skipped.
+                    if (offset == null)
+                    {
+                        if (curveArrArray.Size > 0)
+                        {
+                            CurveArray curveArray = curveArrArray[0];
+                            if (curveArray != null && curveArray.Size > 0)
+                            {
+                                Curve curve = curveArray[0];
+                                if (curve != null)
+                                    startPoint = curve.GetEndPoint(0);
+                            }
+                        }
+                        if (startPoint == null)
+                            continue;
+                        // The direction is the facing direction scaled to the wall width. It is
+                        // flipped when it would point into the room, so the slab always grows away
+                        // from the room side.
+                        offset = facingOrientation.Normalize() * dWallWidth;
+                        if (roomCacheData.RoomClosedShell.contains(startPoint + offset))
+                            offset = offset.Negate();
+                    }
+                    RrxBody extrudedBody = new RrxBody();
+                    resultStatus = extrudedBody.extrude(curveArrArray, offset, 0);
+                    // The curve buffer is shared across iterations and must be emptied before the
+                    // next get3DCurves call.
+                    curveArrArray.Clear();
+                    if (unitedBody == null)
+                    {
+                        unitedBody = extrudedBody;
+                    }
+                    else
+                    {
+                        unitedBody.boolOper2(extrudedBody, RrxBoolOperType.eUnionSet);
+                        extrudedBody.Dispose();
+                    }
+                }
+                // With no usable touch data, body is left unchanged and the status reflects the
+                // last curve fetch.
+                if (unitedBody != null)
+                {
+                    resultStatus = body.boolOper2(unitedBody, RrxBoolOperType.eIntersectionSet);
+                    unitedBody.Dispose();
+                }
+                return resultStatus;
+            }
+        }
+
+        /// <summary>
+        /// Copies the opening body into the owned member rather than keeping the caller's instance,
+        /// so the caller still disposes pOpeningBody.
+        /// </summary>
+        public ResultStatus setOpeningBody(RrxBody pOpeningBody, ElementId wallId)
+        {
+            this.mOpeningBody.op_Assign(pOpeningBody);
+            this.mWallOfOpeningBody.setElement(wallId);
+            return ResultStatus.eSucceeded;
+        }
+
+        public RrxElementId Host
+        {
+            get { return this.mHost; }
+        }
+
+        public RrxBody OpeningBody
+        {
+            get { return this.mOpeningBody; }
+        }
+
+        public RrxElementId WallOfOpeningBody
+        {
+            get { return this.mWallOfOpeningBody; }
+        }
+
+        public double Area
+        {
+            get { return this.mdArea; }
+            set { this.mdArea = value; }
+        }
+
+        public double Height
+        {
+            get { return this.mdHeight; }
+            set { this.mdHeight = value; }
+        }
+
+        public double Length
+        {
+            get { return this.mdLength; }
+            set { this.mdLength = value; }
+        }
+
+        public bool IsNiche
+        {
+            get { return this.mbIsNiche; }
+            set { this.mbIsNiche = value; }
+        }
+
+        public bool RoomIdCalculatedSpecific
+        {
+            get { return this.mbRoomIdCalculatedSpecific; }
+            set { this.mbRoomIdCalculatedSpecific = value; }
+        }
+
+        public RrxWallSurfaceSubareaData RoomIdCalculatedSpecificSubarea
+        {
+            get { return this.mRoomIdCalculatedSpecificSubarea; }
+            set { this.mRoomIdCalculatedSpecificSubarea = value; }
+        }
+
+        public RrxSurfaceSubareaHiddenData NicheData
+        {
+            get { return this.mNicheData; }
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                try
+                {
+                    this.clear();
+                }
+                finally
+                {
+                    try
+                    {
+                        base.Dispose(true);
+                    }
+                    finally
+                    {
+                        RrxCacheDisposeUtil.disposeInOrder(
+                            this.mNicheData,
+                            this.mRoomInnerReveal2,
+                            this.mRoomInnerReveal1,
+                            this.mWallOfOpeningBody,
+                            this.mOpeningBody,
+                            this.mHost);
+                    }
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+    }
+}

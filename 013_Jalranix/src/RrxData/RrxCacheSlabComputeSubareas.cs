@@ -1,0 +1,98 @@
+using Jalranix.RrxEnums;
+using Jalranix.RrxGeometry;
+using Jalranix.RrxUtils;
+using Autodesk.Revit.DB;
+using System;
+using System.Runtime.ExceptionServices;
+
+namespace Jalranix.RrxData
+{
+	/// <summary>
+	/// Holds slab geometry while subareas are computed and disposes it: the bodies, each opening
+	/// body, and the subarea array.
+	/// </summary>
+	public class RrxCacheSlabComputeSubareas : IDisposable
+	{
+		public readonly RrxArray mOpeningBodies;
+
+		public RrxBody mBodyWithoutSubtractions;
+
+		public RrxBody mFullbody;
+
+		public RrxBody mOpeningBody;
+
+		public RrxBody mCeilBody;
+
+		public bool mbGetTouchingProfiles;
+
+		public bool mbGetOpeningBodies;
+
+		public bool mbGetDownFaces;
+
+		public readonly RrxIntInfoSortedArray mElemSlabSubareaArray;
+
+		[HandleProcessCorruptedStateExceptions]
+		protected virtual void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				try
+				{
+					this.releaseResources();
+				}
+				finally
+				{
+					try
+					{
+						// The nested finally blocks make sure both arrays are disposed even when
+						// an earlier release throws.
+						this.mElemSlabSubareaArray.Dispose();
+					}
+					finally
+					{
+						this.mOpeningBodies.Dispose();
+					}
+				}
+			}
+		}
+
+		private void releaseResources()
+		{
+			RrxBody body = this.mBodyWithoutSubtractions;
+			if (body != null)
+			{
+				body.Dispose();
+				this.mBodyWithoutSubtractions = null;
+			}
+			RrxBody body2 = this.mFullbody;
+			if (body2 != null)
+			{
+				body2.Dispose();
+				this.mFullbody = null;
+			}
+			int num = 0;
+			int num2 = this.mOpeningBodies.size();
+			if (num < num2)
+			{
+				do
+				{
+					// Non-RrxBody entries are skipped. The array is disposed after this loop, so
+					// the bodies are released first.
+					RrxBody body3 = this.mOpeningBodies.getAt(num) as RrxBody;
+					if (body3 != null)
+					{
+						body3.Dispose();
+					}
+					num++;
+				}
+				while (num < num2);
+			}
+		}
+
+		public void Dispose()
+		{
+			this.Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+	}
+}

@@ -1,0 +1,373 @@
+using System;
+
+using Jalranix.RrxUtils;
+using Jalranix.RrxUi;
+using Jalranix.RrxDataManagers;
+using Jalranix.RrxData.RrxProperties;
+using Jalranix.RrxEnums;
+
+using Autodesk.Revit.DB;
+
+namespace Jalranix.RrxData
+{
+	/// <summary>
+	/// Fixed COM identity for this data type; changing it breaks anything that resolves the type by
+	/// this GUID.
+	/// </summary>
+	[System.Runtime.InteropServices.GuidAttribute("99BC3E8B-FEFB-4afe-9E11-96B2D08D5D12")]
+	public class RrxMaterialStyleData : RrxDictionaryItemData, RrxProperties.RrxIDataProperties
+	{
+		/// <summary>
+		/// Shared static instance; all code that reads it sees the same object.
+		/// </summary>
+		public static RrxMaterialStyleData mDefaultData = new RrxMaterialStyleData();
+
+		readonly RrxMaterialsData mWallMaterials;
+		readonly RrxMaterialsData mFloorMaterials;
+		readonly RrxMaterialsData mSlabMaterials;
+		readonly RrxMaterialsData mCircumferenceMaterials;
+
+		/// <summary>
+		/// Copies the name and the four material sets into the existing fields; the context
+		/// argument is ignored, and an object of another type leaves this one unchanged.
+		/// </summary>
+		public override void copyFrom(object obj, int context)
+		{
+			RrxMaterialStyleData rhs = obj as RrxMaterialStyleData;
+			if (rhs != null)
+			{
+				msName = rhs.msName;
+				mWallMaterials.copyFrom(rhs.mWallMaterials);
+				mFloorMaterials.copyFrom(rhs.mFloorMaterials);
+				mSlabMaterials.copyFrom(rhs.mSlabMaterials);
+				mCircumferenceMaterials.copyFrom(rhs.mCircumferenceMaterials);
+			}
+		}
+
+		public override object createNew()
+		{
+			RrxMaterialStyleData data = new RrxMaterialStyleData();
+			if (data == null)
+			{
+				return null;
+			}
+			return data;
+		}
+
+		/// <summary>
+		/// Appends the name plus ", " so successive items build a comma-separated list; a null
+		/// string is left untouched.
+		/// </summary>
+		public override void toString(ref string str)
+		{
+			if (str != null)
+			{
+				str += msName;
+				str += ", ";
+			}
+		}
+
+		#region Interface Methods
+		/// <summary>
+		/// Must match the dictionary key used by RrxMaterialsManager, or styles will not be found
+		/// there.
+		/// </summary>
+		public override string dictionaryName()
+		{
+			return "DACH_DICTIONARY_RBI_MATERIAL_STYLE";
+		}
+		#endregion
+		#region RrxIData Members
+		/// <summary>
+		/// Builds four groups in order: wall, floor, ceiling, perimeter. Each has a source list and
+		/// a materials entry holding "_Custom_" and "_ByElement_" buttons. getDataFromDialog finds
+		/// these by their names, not their tags.
+		/// </summary>
+		public virtual ResultStatus createProperties(RrxPropertyArrayArray properties)
+		{
+			int nTag = 0;
+
+			if (properties == null)
+			{
+				return ResultStatus.kInternalError;
+			}
+			RrxPropertyArray pArray = null;
+
+			using (RrxArray matSources = new RrxArray())
+			{
+				RrxUiConvertRmq.materialSources(matSources);
+
+				//Create wall property group
+				properties.createPropertyArray(ref pArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropGroupWall), 0);
+
+				if (pArray != null)
+				{
+					//Create source of material
+					RrxPropertyStringList.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray, 0, matSources, false);
+					// The wall group uses tags 0 to 3. nTag then continues from 4, so the floor
+					// group gets 4 to 7, the ceiling 8 to 11 and the perimeter 12 to 15.
+					nTag = 2;
+					//Create element id array
+					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, 1) as RrxPropertyMultiple;
+					if (multiProperty != null)
+					{
+						RrxPropertyStringButton.createProperty("_Custom_", multiProperty.Properties, 2, "...", false);
+						// Set here, nTag stays at 2 when the materials entry cannot be created,
+						// and the later groups then reuse tags from 2 onward.
+						nTag = 4;
+						RrxPropertyStringButton.createProperty("_ByElement_", multiProperty.Properties, 3, "...", false);
+					}
+				}
+
+
+				//Create floor property group
+				properties.createPropertyArray(ref pArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropGroupFloor), 1);
+
+				if (pArray != null)
+				{
+					//Create source of material
+					RrxPropertyStringList.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray, nTag++, matSources, false);
+					int nTagAuto = nTag++;
+					//Create element id array
+					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, nTagAuto) as RrxPropertyMultiple;
+					if (multiProperty != null)
+					{
+						int nTagMenu = nTag++;
+						RrxPropertyStringButton.createProperty("_Custom_", multiProperty.Properties, nTagMenu, "...", false);
+						int nTagValue = nTag++;
+						RrxPropertyStringButton.createProperty("_ByElement_", multiProperty.Properties, nTagValue, "...", false);
+					}
+				}
+
+				//Create ceiling property group
+				properties.createPropertyArray(ref pArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropGroupCeiling), 2);
+
+				if (pArray != null)
+				{
+					//Create source of material
+					int nTagSource = nTag++;
+					RrxPropertyStringList.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray, nTagSource, matSources, false);
+					//Create element id array
+					int nMaterialsTag = nTag++;
+					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, nMaterialsTag) as RrxPropertyMultiple;
+
+					if (multiProperty != null)
+					{
+						int nTagMenu = nTag++;
+						RrxPropertyStringButton.createProperty("_Custom_", multiProperty.Properties, nTagMenu, "...", false);
+						int nTagValue = nTag++;
+						RrxPropertyStringButton.createProperty("_ByElement_", multiProperty.Properties, nTagValue, "...", false);
+					}
+				}
+
+				//Create circumference property group
+				properties.createPropertyArray(ref pArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropGroupRoomCircumference), 3);
+				if (pArray != null)
+				{
+					//Create source of material
+					int nTagSource = nTag++;
+					RrxPropertyStringList.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray, nTagSource, matSources, false);
+					//Create element id array
+					int nMaterialsTag = nTag++;
+
+					RrxPropertyMultiple multiProperty = RrxPropertyMultiple.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials), pArray, nMaterialsTag) as RrxPropertyMultiple;
+					// The perimeter group is created last, so returning early here skips only its
+					// buttons.
+					if (multiProperty == null)
+					{
+						return ResultStatus.kSuccess;
+					}
+					int nTagMenu = nTag++;
+					RrxPropertyStringButton.createProperty("_Custom_", multiProperty.Properties, nTagMenu, "...", false);
+					// The last button takes nTag without incrementing it, since no group follows.
+					RrxPropertyStringButton.createProperty("_ByElement_", multiProperty.Properties, nTag, "...", false);
+				}
+			}
+
+			return ResultStatus.kSuccess;
+		}
+
+		/// <summary>
+		/// Reads the source and the "_Custom_" material list of each group into the matching
+		/// material set. A missing group or failed read leaves that set unchanged. sValue is
+		/// reused, so each value is read fresh before use.
+		/// </summary>
+		public virtual ResultStatus getDataFromDialog(RrxPropertyArrayArray properties)
+		{
+			RrxPropertyArray pArray = null;
+			string sValue = null;
+			sValue = string.Empty;
+
+			pArray = null;
+
+			if (properties == null)
+			{
+				return ResultStatus.kInternalError;
+			}
+			properties.beginGettingData(this);
+
+			properties.getPropertyArray(ref pArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropGroupWall));
+			if (pArray != null)
+			{
+				//Get source of material
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				{
+					mWallMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
+				}
+				//Get element id array
+				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				{
+					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mWallMaterials.Materials);
+				}
+			}
+
+			properties.getPropertyArray(ref pArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropGroupFloor));
+			if (pArray != null)
+			{
+				//Get source of material
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				{
+					mFloorMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
+				}
+				//Get element id array
+				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				{
+					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mFloorMaterials.Materials);
+				}
+			}
+
+			properties.getPropertyArray(ref pArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropGroupCeiling));
+			if (pArray != null)
+			{
+				//Get source of material
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				{
+					// The ceiling group is stored in the slab material set.
+					mSlabMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
+				}
+				//Get element id array
+				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				{
+					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mSlabMaterials.Materials);
+				}
+			}
+
+			properties.getPropertyArray(ref pArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropGroupRoomCircumference));
+			if (pArray != null)
+			{
+				//Get source of material
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				{
+					mCircumferenceMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
+				}
+				//Get element id array
+				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				{
+					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mCircumferenceMaterials.Materials);
+				}
+			}
+
+			return ResultStatus.kSuccess;
+		}
+
+		public virtual ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
+		{
+			return ResultStatus.kSuccess;
+		}
+
+		public virtual ResultStatus highlight(object obj)
+		{
+			return ResultStatus.kNotImplemented;
+		}
+		#endregion
+
+		#region Properties
+		/// <summary>
+		/// The perimeter set is reached through kMaxMaterial; any other value not listed here
+		/// returns null.
+		/// </summary>
+		[System.Runtime.CompilerServices.IndexerName("Materials")]
+		public RrxMaterialsData this[MaterialType type]
+		{
+			get
+			{
+				switch (type)
+				{
+					case MaterialType.kWallMaterial:
+						{
+							return mWallMaterials;
+						}
+					case MaterialType.kFloorMaterial:
+						{
+							return mFloorMaterials;
+						}
+					case MaterialType.kSlabMaterial:
+						{
+							return mSlabMaterials;
+						}
+					case MaterialType.kMaxMaterial:
+						{
+							return mCircumferenceMaterials;
+						}
+					default:
+						{
+							return null;
+						}
+				}
+			}
+		}
+		#endregion
+
+		#region Disposing
+#pragma warning disable 1591
+		/// <summary>
+		/// The base is disposed first, and the finally block still releases the four material sets
+		/// if base disposal throws.
+		/// </summary>
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				try
+				{
+					base.Dispose(true);
+				}
+				finally
+				{
+					IDisposable disposableFields = mCircumferenceMaterials as IDisposable;
+					if (disposableFields != null)
+					{
+						disposableFields.Dispose();
+					}
+					disposableFields = mSlabMaterials as IDisposable;
+					if (disposableFields != null)
+					{
+						disposableFields.Dispose();
+					}
+					disposableFields = mFloorMaterials as IDisposable;
+					if (disposableFields != null)
+					{
+						disposableFields.Dispose();
+					}
+					disposableFields = mWallMaterials as IDisposable;
+					if (disposableFields != null)
+					{
+						disposableFields.Dispose();
+					}
+					disposableFields = null;
+				}
+			}
+			else
+			{
+				base.Dispose(false);
+			}
+		}
+#pragma warning restore 1591
+		#endregion
+	}
+
+}

@@ -1,0 +1,108 @@
+using System.Collections.Generic;
+
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+
+using Jalranix.RrxApplication;
+using Jalranix.RrxGeometry;
+using Jalranix.RrxUtils;
+using Jalranix.RrxEnums;
+using Jalranix.RrxRrxRvtClassWrapper;
+using Jalranix.RrxUi;
+
+namespace Jalranix.RrxData
+{
+    /// <summary>
+    /// A grid box that represents a room. It adds the room's element id, the curves of its room
+    /// separation lines, and a solid made from the room outline.
+    /// </summary>
+    public class RrxRoomBoxData : RrxBoxData
+    {
+        #region Members
+
+        protected readonly RrxElementId mElementId;
+        protected readonly CurveArray mRoomSeparationLines;
+        protected readonly RrxSolid mRoomSolid;
+        protected string msNumber;
+
+        /// <summary>
+        /// Collects the room separation curves and builds the room solid. If there is no document,
+        /// no room, or no boundary, nothing is filled in and msNumber stays unset.
+        /// </summary>
+        public void initFromRoom(Room room)
+        {
+            SpatialElementBoundaryOptions spatialElementBoundaryOptions = new SpatialElementBoundaryOptions();
+            Document document = RrxContext.currentContext().document();
+            if (document != null && room != null)
+            {
+                if (spatialElementBoundaryOptions != null)
+                {
+                    IList<IList<BoundarySegment>> boundarySegments = room.GetBoundarySegments(spatialElementBoundaryOptions);
+
+                    if (boundarySegments != null)
+                    {
+                        msNumber = room.Number;
+                        foreach(IList<BoundarySegment> boundarySegment in boundarySegments)
+                        {
+                            if (boundarySegment == null)
+                                continue;
+                            foreach(BoundarySegment segment in boundarySegment)
+                            {
+                                if (segment == null)
+                                    continue;
+                                Element e = document.GetElement(segment.ElementId);
+                                if (e != null)
+                                {
+                                    // Only segments that come from room boundary elements are
+                                    // kept. Segments from walls and other bounding elements are
+                                    // skipped.
+                                    if (RrxUtil.isRoomBoundary(e))
+                                    {
+                                        mRoomSeparationLines.Append(segment.GetCurve());
+                                    }
+                                }
+                            }
+                        }
+                        RrxGeRoomProfile bottomFace = new RrxGeRoomProfile();
+                        // The room outline is extruded 1000 units upward along Z, so the solid is
+                        // meant to reach well above any storey height.
+                        XYZ extrusionDirection = XYZ.BasisZ * 1000.0;
+                        if (bottomFace != null)
+                        {
+                            bottomFace.createFromRoom(room);
+                            mRoomSolid.extrude(bottomFace, extrusionDirection, 0.0);
+                        }
+                    }
+                }
+            }
+        }
+        #endregion
+
+
+        #region Properties
+        public RrxElementId ElementId
+        {
+            get
+            {
+                return mElementId;
+            }
+        }
+        #endregion
+
+        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+        protected override void Dispose(bool disposing)
+        {
+            // The base class is disposed first, then the objects owned by the room. With disposing
+            // false, only the base class is called.
+            if(disposing)
+            {
+                base.Dispose(true);
+                mRoomSolid.Dispose();
+                mRoomSeparationLines.Dispose();
+                mElementId.Dispose();
+            }
+            else
+                base.Dispose(false);
+        }
+    }
+}

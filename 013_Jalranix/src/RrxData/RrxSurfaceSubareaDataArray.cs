@@ -1,0 +1,181 @@
+using Jalranix.RrxEnums;
+using Jalranix.RrxUtils;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+
+namespace Jalranix.RrxData
+{
+    /// <summary>
+    /// List of subareas for one surface of a room, all sharing the parent face held here.
+    /// </summary>
+    public class RrxSurfaceSubareaDataArray : RrxArray
+    {
+        protected RrxFaceData mParentData;
+
+        public RrxSurfaceSubareaDataArray(
+            [MarshalAs(UnmanagedType.U1)] bool bSorted,
+            [MarshalAs(UnmanagedType.U1)] bool bUniqueNames,
+            int context) :
+            base(bSorted, bUniqueNames, context)
+        {
+            bool flag = false;
+            try
+            {
+                this.mParentData = (RrxFaceData)null;
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                    base.Dispose(true);
+            }
+        }
+
+        public RrxSurfaceSubareaDataArray()
+        {
+            bool flag = false;
+            try
+            {
+                this.mParentData = (RrxFaceData)null;
+                flag = true;
+            }
+            finally
+            {
+                if (!flag)
+                    base.Dispose(true);
+            }
+        }
+
+        private void ReleaseManaged()
+        {
+        }
+
+        /// <summary>
+        /// A true argument releases managed state and then always releases the base, even if that
+        /// release throws.
+        /// </summary>
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        {
+            if (A_0)
+            {
+                try
+                {
+                    this.ReleaseManaged();
+                }
+                finally
+                {
+                    base.Dispose(true);
+                }
+            }
+            else
+                base.Dispose(false);
+        }
+
+        public override void copyFrom(object obj, int context)
+        {
+            int index;
+            int num;
+            int subareaIndex;
+            if (context == 4)
+            {
+                RrxSurfaceSubareaData obj1 = obj as RrxSurfaceSubareaData;
+                if (obj1 != null)
+                {
+                    // Context 4 never replaces entries: every subarea already in this list is
+                    // overwritten from the single template, and an empty list or a non-subarea
+                    // argument changes nothing.
+                    for (index = 0; index <= this.size() - 1; ++index)
+                    {
+                        RrxSurfaceSubareaData at = this.getAt(index) as RrxSurfaceSubareaData;
+                        if (at != null)
+                            at.copyFrom((object)obj1, 4);
+                    }
+                }
+            }
+            else
+            {
+                RrxArray rrxArray = obj as RrxArray;
+                if (rrxArray != null)
+                {
+                    // Any other context rebuilds the list, so existing entries are dropped first;
+                    // a source that is not an RrxArray leaves the list untouched.
+                    this.removeAll();
+                    // Copying still proceeds when no parent is set, so the copies end up with a
+                    // null ParentData.
+                    if (this.mParentData == null)
+                        RrxUtil.dbgMessage("RrxSurfaceSubareaDataArray mParentData member is null!");
+                    for (num = 0; num <= rrxArray.size() - 1; ++num)
+                    {
+                        RrxSurfaceSubareaData at = rrxArray.getAt(num) as RrxSurfaceSubareaData;
+                        if (at != null)
+                        {
+                            RrxSurfaceSubareaData rrxSurfaceSubareaData2 = at.clone() as RrxSurfaceSubareaData;
+                            if (rrxSurfaceSubareaData2 != null)
+                            {
+                                // The clone is filled from its source with the caller's context,
+                                // then re-pointed at this list's parent face instead of the
+                                // source's.
+                                rrxSurfaceSubareaData2.copyFrom((object)at, context);
+                                rrxSurfaceSubareaData2.ParentData = this.mParentData;
+                                if (rrxSurfaceSubareaData2.ComponentData != null)
+                                {
+                                    // Subareas nested under the copy's component get the same
+                                    // parent, so the whole copied tree reports to this face.
+                                    for (subareaIndex = 0; subareaIndex <= rrxSurfaceSubareaData2.ComponentData.Subareas.size() - 1; ++subareaIndex)
+                                    {
+                                        RrxSurfaceSubareaData at2 = rrxSurfaceSubareaData2.ComponentData.Subareas.getAt(subareaIndex) as RrxSurfaceSubareaData;
+                                        if (at2 != null)
+                                            at2.ParentData = this.mParentData;
+                                    }
+                                }
+                                this.add((object)rrxSurfaceSubareaData2);
+                            }
+                        }
+                    }
+                }
+            }
+        }
+
+        public ResultStatus process(ProcessType processType, object data)
+        {
+            // The result is that of the last subarea processed; an empty list yields
+            // kPartiallyUndone.
+            ResultStatus resultStatus = ResultStatus.kPartiallyUndone;
+            RrxMap rrxMap = (RrxMap)null;
+            // Area collection requires the data argument to be an RrxMap; anything else fails
+            // before any subarea is visited.
+            if (processType == ProcessType.kCollectArea)
+            {
+                rrxMap = data as RrxMap;
+                if (rrxMap == null)
+                    return ResultStatus.kInvalidArguments;
+            }
+            else if (processType == ProcessType.kReportArea)
+                return ResultStatus.kPartiallyUndone;
+            for (int index = 0; index <= this.size() - 1; ++index)
+            {
+                RrxSurfaceSubareaData at = this.getAt(index) as RrxSurfaceSubareaData;
+                if (at != null)
+                {
+                    if (processType == ProcessType.kCollectArea)
+                        rrxMap.add((object)at, (object)this);
+                    resultStatus = at.process(processType, data);
+                }
+            }
+            return resultStatus;
+        }
+
+        public RrxFaceData ParentData
+        {
+            get
+            {
+                return this.mParentData;
+            }
+            set
+            {
+                this.mParentData = value;
+            }
+        }
+    }
+}

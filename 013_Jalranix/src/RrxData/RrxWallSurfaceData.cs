@@ -1,0 +1,239 @@
+using System;
+using System.Linq;
+using System.Runtime.ExceptionServices;
+using System.Runtime.InteropServices;
+using System.Windows.Markup;
+
+using Jalranix.RrxCom;
+using Jalranix.RrxCom.Db;
+using Jalranix.RrxCom.Ui;
+using Jalranix.RrxData.RrxProperties;
+using Jalranix.RrxEnums;
+using Jalranix.RrxGeometry;
+using Jalranix.RrxUi;
+using Jalranix.RrxUtils;
+
+namespace Jalranix.RrxData
+{
+	/// <summary>
+	/// Wall surface that is composed of several faces.
+	/// </summary>
+	public class RrxWallSurfaceData : RrxSurfaceData
+	{
+		#region Constructor/Destructor
+
+		public RrxWallSurfaceData()
+		{
+			try
+			{
+				// Sets the face array's default data, so faces of this surface are created from
+				// the wall face defaults.
+				mFaceArray.DefaultData = RrxWallFaceData.mDefaultData;
+			}
+			catch (Exception)
+			{
+				// If setup fails, the base resources are released before the exception is passed
+				// on.
+				base.Dispose(true);
+				throw;
+			}
+		}
+		/// <summary>
+		/// Shared prototype instance. Its construction needs RrxWallFaceData.mDefaultData when this
+		/// class is first used.
+		/// </summary>
+		public static RrxWallSurfaceData mDefaultData = new RrxWallSurfaceData();
+
+		#endregion Constructor/Destructor
+
+		#region IRrxData implementation
+
+		public override RrxEnums.ResultStatus getParameters(RrxPersistencyContext context)
+		{
+			RrxSurfacePersistencyContext SurfaceContext = context as RrxSurfacePersistencyContext;
+			if (SurfaceContext == null)
+				return ResultStatus.kInvalidArg;
+
+			// The parent room and the surface back-reference are set on both paths, so the base
+			// reader also sees them.
+			mParentData = SurfaceContext.RoomQuantityData;
+			SurfaceContext.SurfaceData = this;
+			// In the international 2011 roombook format, one wall face is read per surface. It
+			// supplies the description, type and elements.
+			if (SurfaceContext.IsRoombookInternational2011)
+			{
+				RrxWallFaceData RoomData = new RrxWallFaceData();
+				if (RoomData == null)
+					return ResultStatus.kInvalidArg;
+
+				// Get the parameters for the RrxWallFaceData.
+				RrxEnums.ResultStatus Result = RoomData.getParameters(context);
+
+				// Set the Surface properties upon RrxWallFaceData read
+				msDescription = RoomData.Description;
+				mType = RoomData.Type;
+				// The ID comes from the context counter, not from the stored data.
+				mnID = SurfaceContext.NextSurfaceID;
+				Elements.add(RoomData.Elements);
+
+				// Add the roomdata to the surface array.
+				if (mType != SurfaceType.kStraightLine)
+					Result = mFaceArray.add(RoomData);
+				// For straight-line surfaces no face is added, and the face read status is
+				// returned.
+				return Result;
+			}
+
+			return base.getParameters(context);
+		}
+
+		/// <summary>
+		/// Creates an new instance of this class.
+		/// </summary>
+		/// <returns></returns>
+		public override object createNew()
+		{
+			return new RrxWallSurfaceData();
+		}
+
+		/// <summary>
+		/// Creates common data properties for any sort of room.
+		/// </summary>
+		/// <param name="properties"></param>
+		/// <returns></returns>
+		public override RrxEnums.ResultStatus createProperties(RrxPropertyArrayArray properties)
+		{
+			// Unlike the floor and slab surfaces, the status from creating the wall face
+			// properties is passed back to the caller.
+			return RrxWallFaceData.mDefaultData.createProperties(properties);	// first add the basic entries
+		}
+
+		/// <summary>
+		/// Inserts the content from this class to the dialog.
+		/// </summary>
+		/// <param name="properties"></param>
+		/// <param name="bAdd"></param>
+		/// <returns></returns>
+		public override RrxEnums.ResultStatus setDataToDialog(RrxPropertyArrayArray properties, bool bAdd)
+		{
+			using (RrxPropertyParameters Parameters = new RrxPropertyParameters())
+			{
+
+				if (properties == null)
+					return ResultStatus.kInvalidArg;
+
+				// Must run before values are written, so the properties are bound to this object.
+				properties.beginSetingData(this, bAdd);
+
+
+				// Create the Readonly properties
+				RrxPropertyArray Array = null;
+				// If the wall surface group is missing, the height row is skipped, but the base
+				// values are still written.
+				properties.getPropertyArray(ref Array, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropGroup));
+				if (Array != null)
+				{
+					// Create Read Only properties
+					Parameters.setFloatValue(0, bAdd, true, true);
+					// The height row is always written as a read-only 0, whatever the faces
+					// contain.
+					RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropHeight), Array, Parameters);
+				}
+				base.setDataToDialog(properties, bAdd);
+			}
+			return ResultStatus.kSucess;
+		}
+
+		/// <summary>
+		/// Refreshes the access data by using the dialog content.
+		/// </summary>
+		/// <param name="properties"></param>
+		/// <returns></returns>
+		public override RrxEnums.ResultStatus getDataFromDialog(RrxPropertyArrayArray properties)
+		{
+			if (properties == null)
+				return ResultStatus.kInvalidArg;
+
+			properties.beginGettingData(this);
+			base.getDataFromDialog(properties);
+			return ResultStatus.kSucess;
+		}
+
+		/// <summary>
+		/// Called when a parameter has been changed in the dialog.
+		/// </summary>
+		/// <param name="propertyModified"></param>
+		/// <returns></returns>
+		public override RrxEnums.ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
+		{
+			return ResultStatus.kSucess;
+		}
+
+		/// <summary>
+		/// Called when the user has highlighted this item in the list.
+		/// </summary>
+		/// <param name="obj"></param>
+		/// <returns></returns>
+		public override RrxEnums.ResultStatus highlight(object obj)
+		{
+			base.highlight(obj);
+			return ResultStatus.kSucess;
+
+		}
+
+		/// <summary>
+		/// Indicate to the calling context, if we prefer to work with the array of
+		/// faces.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public override bool useFaceArray()
+		{
+			return true;
+		}
+		#endregion IRrxData implementation
+
+		public override RrxEnums.RoomSurfaceType getRoomSurfaceType()
+		{
+			return RoomSurfaceType.kWall;
+		}
+		#region To be overwritten by subclass
+		/// <summary>
+		/// Returns the reference to the active property group name when attached to
+		/// the dialog.
+		/// </summary>
+		/// <returns></returns>
+		override protected string getPropertyGroupName()
+		{
+			return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropGroup);
+		}
+		#endregion To be overwritten by subclass
+
+		#region Implementing Dispose Patterns
+
+		/// <summary>
+		/// Takes care of releasing COM handles, and releasing memory (2nd phase).
+		/// </summary>
+		/// <param name="disposing">if true, then dispose managed objects as well, 
+		/// if false dispose only unmanaged objects</param>
+		[HandleProcessCorruptedStateExceptions()]
+		override protected void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				try
+				{
+
+				}
+				finally
+				{
+					base.Dispose(true);
+				}
+			}
+			else
+			{
+				base.Dispose(false);
+			}
+		}
+		#endregion Implementing Dispose Patterns
+	}
+}

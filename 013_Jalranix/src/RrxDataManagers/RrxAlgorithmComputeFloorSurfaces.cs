@@ -1,0 +1,459 @@
+using Jalranix.RrxData;
+using Jalranix.RrxDiagnosis;
+using Jalranix.RrxEnums;
+using Jalranix.RrxGeometry;
+using Jalranix.RrxRoomQuantities;
+using Jalranix.RrxUtils;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using System.Drawing;
+using System.Runtime.ExceptionServices;
+
+namespace Jalranix.RrxDataManagers
+{
+	/// <summary>
+	/// Floor-surface step: finds where the floor touches each room, measures the touching faces and
+	/// adds door threshold areas.
+	/// </summary>
+	public class RrxAlgorithmComputeFloorSurfaces : RrxAlgorithmStandard
+	{
+		public RrxAlgorithmComputeFloorSurfaces()
+		{
+			mnId = 2;
+		}
+
+		private void releaseResources()
+		{
+		}
+
+		public override ResultStatus init()
+		{
+			RrxRoomQuantityCalculationStyle currentRoomQuantityCalculationStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
+			ResultStatus result;
+			if (currentRoomQuantityCalculationStyle == null)
+			{
+				result = ResultStatus.failure;
+			}
+			else
+			{
+				bool bCalculate = currentRoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.floor);
+				if (!bCalculate)
+				{
+					result = ResultStatus.success;
+				}
+				else
+				{
+					// Two progress steps are reserved per selected room; when floor calculation is
+					// switched off the step count is left untouched.
+					mStepNumber = currentRoomQuantityCalculationStyle.Selection.RoomSelection.Size * 2;
+					result = ResultStatus.success;
+				}
+			}
+			return result;
+		}
+
+		public override ResultStatus end()
+		{
+			base.end();
+			return ResultStatus.success;
+		}
+
+		/// <summary>
+		/// Fills faceBodyTouchDataArray with the faces where the floor body touches the room cut by
+		/// the floor. Fails when any cache entry or geometry it needs is missing.
+		/// </summary>
+		protected ResultStatus detectFaces(Element floorElem, Room room, RrxArray faceBodyTouchDataArray, ref Plane floorPlane, ref RrxBody roomCutByFloor)
+		{
+			XYZ xYZ = null;
+			XYZ origin = null;
+			XYZ xYZ2 = null;
+			RrxGeProfile rrxGeProfile = null;
+			bool flag = false;
+			if (floorElem == null)
+			{
+				return ResultStatus.failure;
+			}
+			if (room == null)
+			{
+				return ResultStatus.failure;
+			}
+			RrxCacheFloorCeilingData floorCeilingCacheData = RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(floorElem);
+			if (floorCeilingCacheData == null)
+			{
+				return ResultStatus.failure;
+			}
+			if (floorCeilingCacheData.Body == null)
+			{
+				return ResultStatus.failure;
+			}
+			if (floorCeilingCacheData.BodyWithoutSubtractions == null)
+			{
+				return ResultStatus.failure;
+			}
+			if (floorCeilingCacheData.LiftedBodyWithoutSubtractionsAsFloor == null)
+			{
+				return ResultStatus.failure;
+			}
+			RrxRoomCacheData roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
+			if (roomCacheData == null)
+			{
+				return ResultStatus.failure;
+			}
+			if (roomCacheData.RoomExtrusionForFloor == null)
+			{
+				return ResultStatus.failure;
+			}
+			// Reset before the Floor branch so non-Floor elements fall through to the boolean
+			// subtraction below.
+			floorPlane = null;
+			Floor floor = floorElem as Floor;
+			if (floor != null)
+			{
+				rrxGeProfile = RrxFullGeometryManager.instance().getProjectedProfile(floorElem, true);
+				if (rrxGeProfile == null)
+				{
+					return ResultStatus.failure;
+				}
+				// Any step in this chain can yield null; the plane is built only when a point, its
+				// projection onto the top face and the normal all exist.
+				UV uV = rrxGeProfile.pointInsideProfile();
+				if (uV != null)
+				{
+					xYZ = new XYZ(uV.U, uV.V, 0.0);
+				}
+				if (xYZ != null)
+				{
+					origin = floor.GetVerticalProjectionPoint(xYZ, FloorFace.Top);
+				}
+				if (origin != null)
+				{
+					xYZ2 = floor.GetNormalAtVerticalProjectionPoint(origin, FloorFace.Top);
+				}
+				if (xYZ2 != null)
+				{
+					// The normal is negated so the section keeps the part of the room extrusion
+					// that lies above the floor's top face.
+					floorPlane = Plane.CreateByNormalAndOrigin(-xYZ2, origin);
+				}
+			}
+			if (floorPlane != null)
+			{
+				RrxBody rrxBody2 = new RrxBody(roomCacheData.RoomExtrusionForFloor);
+				roomCutByFloor = rrxBody2;
+				rrxBody2.section(floorPlane);
+			}
+			else
+			{
+				// Without a top-face plane the room is cut by subtracting the lifted floor body
+				// instead.
+				roomCutByFloor = roomCacheData.RoomExtrusionForFloor.boolOper(floorCeilingCacheData.LiftedBodyWithoutSubtractionsAsFloor, RrxBoolOperType.subtraction);
+			}
+			if (roomCutByFloor == null)
+			{
+				return ResultStatus.failure;
+			}
+			ResultStatus result;
+			// The element body is computed on a copy, so the cached BodyWithoutSubtractions stays
+			// unchanged.
+			using (RrxBody rrxBody = new RrxBody(floorCeilingCacheData.BodyWithoutSubtractions))
+			{
+				RrxBody elementBody = rrxBody;
+				RrxRoomQuantityCalculationManager.instance().computeElementBody(ref elementBody, floorElem.Id, null, roomCacheData.WallElements);
+				result = roomCutByFloor.getTouchingProfilesConsideringSplitFaceRegions(rrxBody, BodyTouchComputeMode.None, faceBodyTouchDataArray, ref flag);
+				if (rrxGeProfile != null)
+				{
+					rrxGeProfile.Dispose();
+				}
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Sums the areas where door openings related to the room meet the floor top plane.
+		/// computedDoors grows with every door counted, so a door already listed is never counted
+		/// twice across calls. dThresholdArea is reset to zero on entry.
+		/// </summary>
+		protected ResultStatus computeThresholdArea(Element floorElem, RrxBody floorBody, Room room, bool isOfTypeFloorInsideRoom, RrxBody roomCutByFloor, RrxElementIdArray computedDoors, ref double dThresholdArea)
+		{
+			RrxBody liftedFloorBody = null;
+			ResultStatus result = ResultStatus.success;
+			RrxGeProfile rrxGeProfile = null;
+			RrxGeProfile rrxGeProfile2 = new RrxGeProfile();
+			dThresholdArea = 0.0;
+			if (floorElem == null)
+			{
+				return ResultStatus.failure;
+			}
+			if (floorBody == null)
+			{
+				return ResultStatus.failure;
+			}
+			if (room == null)
+			{
+				return ResultStatus.failure;
+			}
+			if (rrxGeProfile2 == null)
+			{
+				return ResultStatus.failure;
+			}
+			if (roomCutByFloor == null)
+			{
+				return ResultStatus.failure;
+			}
+			Floor floor = floorElem as Floor;
+			if (floor == null)
+			{
+				return ResultStatus.failure;
+			}
+			if (RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(floorElem) == null)
+			{
+				return ResultStatus.failure;
+			}
+			RrxRoomCacheData roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
+			foreach (Element current in roomCacheData.WallElements)
+			{
+				if (current == null)
+				{
+					continue;
+				}
+				RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(current);
+				if (wallCacheData == null)
+				{
+					continue;
+				}
+				foreach (Element current2 in wallCacheData.Doors)
+				{
+					if (current2 == null)
+					{
+						continue;
+					}
+					FamilyInstance familyInstance = current2 as FamilyInstance;
+					if (familyInstance == null)
+					{
+						continue;
+					}
+					int num = -1;
+					if (computedDoors.find(familyInstance.Id, ref num))
+					{
+						continue;
+					}
+					if (!RrxAlgorithmComputeWallSurfaces.isFamilyInstanceRelatedToRoom(familyInstance, room, true))
+					{
+						continue;
+					}
+					bool flag = false;
+					RrxCacheDoorData doorCacheData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(current2);
+					if (doorCacheData == null)
+					{
+						continue;
+					}
+					if (!doorCacheData.OpeningBody.isValid(0))
+					{
+						result = doorCacheData.computeOpeningBody(wallCacheData);
+					}
+					if (doorCacheData.OpeningBody == null)
+					{
+						continue;
+					}
+					// A door that misses the floor is tried again against the floor lifted by
+					// 0.656167979 internal units (feet, about 0.2 m), and the threshold plane is
+					// then raised by the same amount.
+					if (floorBody.bodyInterfere(doorCacheData.OpeningBody, 0.001, 0.0, false, false) == RrxBodyInterferenceType.disjoint)
+					{
+						flag = true;
+						if (liftedFloorBody == null)
+						{
+							Transform translation = Transform.CreateTranslation(new XYZ(0.0, 0.0, 0.656167979));
+							liftedFloorBody = new RrxBody();
+							liftedFloorBody.op_Assign(floorBody);
+							liftedFloorBody.transform(translation);
+						}
+						if (liftedFloorBody.bodyInterfere(doorCacheData.OpeningBody, 0.001, 0.0, false, false) == RrxBodyInterferenceType.disjoint)
+						{
+							// 1.0 exceeds the 0.2 cutoff, so on straight walls a door that misses
+							// the lifted floor is always skipped; only doors in arc walls get a
+							// measured distance.
+							double num2 = 1.0;
+							LocationCurve locationCurve = wallCacheData.Element.Location as LocationCurve;
+							if (locationCurve != null && locationCurve.Curve is Arc)
+							{
+								liftedFloorBody.getMinimumDistance(doorCacheData.OpeningBody, ref num2);
+							}
+							if (num2 > 0.2)
+							{
+								continue;
+							}
+						}
+					}
+					if (rrxGeProfile == null)
+					{
+						rrxGeProfile = RrxFullGeometryManager.instance().getProjectedProfile(floorElem, true);
+						if (rrxGeProfile == null)
+						{
+							continue;
+						}
+					}
+					// The top-face plane is rebuilt for each door because the lift depends on that
+					// door's flag.
+					UV uV = rrxGeProfile.pointInsideProfile();
+					XYZ xYZ = null;
+					XYZ origin = null;
+					XYZ xYZ2 = null;
+					Plane floorPlane = null;
+					Plane plane = null;
+					if (uV != null)
+					{
+						xYZ = new XYZ(uV.U, uV.V, 0.0);
+					}
+					if (xYZ != null)
+					{
+						origin = floor.GetVerticalProjectionPoint(xYZ, FloorFace.Top);
+					}
+					if (origin != null)
+					{
+						xYZ2 = floor.GetNormalAtVerticalProjectionPoint(origin, FloorFace.Top);
+					}
+					if (xYZ2 != null)
+					{
+						if (flag)
+						{
+							origin = new XYZ(origin.X, origin.Y, origin.Z + 0.656167979);
+						}
+						floorPlane = Plane.CreateByNormalAndOrigin(xYZ2, origin);
+						plane = Plane.CreateByNormalAndOrigin(-xYZ2, origin);
+					}
+					if (floorPlane == null)
+					{
+						continue;
+					}
+					if (plane == null)
+					{
+						continue;
+					}
+					RrxBody rrxBody2 = new RrxBody(doorCacheData.OpeningBody);
+					RrxBody rrxBody3 = new RrxBody(doorCacheData.OpeningBody);
+					ResultStatus resultStatus = rrxBody2.section(floorPlane);
+					ResultStatus resultStatus2 = rrxBody3.section(plane);
+					bool bSectionsValid = true;
+					// If the upward section fails but the downward one keeps the whole opening
+					// volume, the opening lies wholly on one side, and an empty body stands in for
+					// the upper half.
+					if (resultStatus != ResultStatus.success)
+					{
+						if (resultStatus2 != ResultStatus.success || RrxUtilDb.compare(rrxBody3.Volume, doorCacheData.OpeningBody.Volume) != CompareStatus.equalTo)
+						{
+							bSectionsValid = false;
+						}
+						else
+						{
+							rrxBody2 = new RrxBody();
+						}
+					}
+					else if (resultStatus2 != ResultStatus.success)
+					{
+						bSectionsValid = false;
+					}
+					if (bSectionsValid)
+					{
+						// When the halves do not touch, the opening is mirrored across the floor
+						// plane so the touching profile becomes the opening's footprint on that
+						// plane.
+						if (rrxBody2.bodyInterfere(rrxBody3, 0.001, 0.0, false, false) == RrxBodyInterferenceType.disjoint)
+						{
+							rrxBody2.Dispose();
+							rrxBody3.Dispose();
+							rrxBody2 = new RrxBody(doorCacheData.OpeningBody);
+							rrxBody3 = new RrxBody(doorCacheData.OpeningBody);
+							rrxBody3.mirror(floorPlane);
+						}
+						RrxArray rrxArray = new RrxArray(false, false, -1);
+						result = rrxBody2.getTouchingProfiles(rrxBody3, rrxArray, BodyTouchComputeMode.None, false);
+						if (rrxArray.size() > 0)
+						{
+							computedDoors.add(familyInstance.Id);
+							// Each touching profile's area is added, and the array entries are
+							// deleted once they have been counted.
+							for (int i = rrxArray.size() - 1; i >= 0; i--)
+							{
+								RrxBodyTouchData rrxBodyTouchData = rrxArray.getAt(i) as RrxBodyTouchData;
+								if (rrxBodyTouchData != null && rrxBodyTouchData.Profile != null)
+								{
+									dThresholdArea = rrxBodyTouchData.Profile.Area + dThresholdArea;
+								}
+							}
+							rrxArray.deleteAll();
+						}
+					}
+					rrxBody2.Dispose();
+					rrxBody3.Dispose();
+				}
+			}
+			if (liftedFloorBody != null)
+			{
+				liftedFloorBody.Dispose();
+			}
+			if (rrxGeProfile != null)
+			{
+				rrxGeProfile.Dispose();
+			}
+			return result;
+		}
+
+		/// <summary>
+		/// Sums the profile areas into dArea and unions them into one profile for width, depth and
+		/// diameter. For a FamilyInstance the measuring x direction is its hand orientation,
+		/// otherwise the Y axis.
+		/// </summary>
+		protected ResultStatus computeFaceData(Element floorElem, Room room, RrxArray bodyTouchDataArray, ref double dArea, ref double dWidth, ref double dDepth, ref double dDiameter)
+		{
+			using (RrxGeProfile rrxGeProfile = new RrxGeProfile())
+			{
+				if (floorElem == null)
+				{
+					return ResultStatus.failure;
+				}
+				if (bodyTouchDataArray == null)
+				{
+					return ResultStatus.failure;
+				}
+				dArea = 0.0;
+				for (int num = bodyTouchDataArray.size() - 1; num >= 0; num--)
+				{
+					RrxBodyTouchData rrxBodyTouchData = bodyTouchDataArray.getAt(num) as RrxBodyTouchData;
+					if (rrxBodyTouchData != null && rrxBodyTouchData.Profile != null)
+					{
+						dArea = rrxBodyTouchData.Profile.Area + dArea;
+						rrxGeProfile.unionWith2(rrxBodyTouchData.Profile);
+					}
+				}
+				XYZ dirX = XYZ.BasisY;
+				FamilyInstance familyInstance = floorElem as FamilyInstance;
+				if (familyInstance != null)
+				{
+					dirX = familyInstance.HandOrientation;
+				}
+				return rrxGeProfile.getDepthWidthDiameter(dirX, ref dDepth, ref dWidth, ref dDiameter);
+			}
+		}
+
+		[HandleProcessCorruptedStateExceptions]
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				try
+				{
+					releaseResources();
+				}
+				finally
+				{
+					base.Dispose(disposing);
+				}
+			}
+			else
+			{
+				base.Dispose(disposing);
+			}
+		}
+	}
+}

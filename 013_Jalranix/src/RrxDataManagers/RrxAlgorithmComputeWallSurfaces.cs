@@ -1,0 +1,2681 @@
+using System;
+using System.Collections.Generic;
+using System.Runtime.ExceptionServices;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Jalranix.RrxUtils;
+using Jalranix.RrxData;
+using Jalranix.RrxGeometry;
+using Jalranix.RrxEnums;
+using Jalranix.RrxUi;
+using Jalranix.RrxData.RrxProperties;
+using Jalranix.RrxDiagnosis;
+
+namespace Jalranix.RrxDataManagers
+{
+    public partial class RrxAlgorithmComputeWallSurfaces : RrxAlgorithmStandard
+    {
+        protected static RrxAlgorithmComputeWallSurfaces mActiveAlgorithm = null;
+        protected Boolean mbComputeWallSurfaces;
+        protected Boolean mbComputeDataForFloorSurface;
+        protected Boolean mbComputeDataForCeilingSurface;
+        protected readonly RrxMap mRoomToSegmentCountMap;
+        protected readonly RrxMap mRoomToWallCountMap;
+        protected int mnLastRoomId;
+        protected int mnLastRoomSteps;
+        protected int mnLastProgBar2RoomId;
+        protected int mnLastProgBar2RoomSteps;
+
+        public override ResultStatus init()
+        {
+            int nStepsPerRoom;
+            RrxRoomQuantityCalculationStyle roomQuantityCalculationStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
+
+            if (roomQuantityCalculationStyle == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+
+            // Wall computation takes precedence over floor data. The floor-surface opening search
+            // runs only when walls are not being computed, while ceiling data is decided
+            // independently of both.
+            if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.RST_Wall))
+            {
+                mbComputeWallSurfaces = true;
+            }
+            else if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.RST_Floor))
+            {
+                mbComputeDataForFloorSurface = true;
+            }
+
+            if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.RST_Ceiling))
+            {
+                mbComputeDataForCeilingSurface = true;
+            }
+
+            // With nothing selected for computation, the step counter and the segment map are left
+            // untouched.
+            if (!mbComputeWallSurfaces && !mbComputeDataForFloorSurface && !mbComputeDataForCeilingSurface)
+            {
+                return ResultStatus.S_Success; // nothing to compute
+            }
+
+            mStepNumber = 0;
+            mRoomToSegmentCountMap.removeAll();
+
+            foreach (Room element in roomQuantityCalculationStyle.Selection.RoomSelection)
+            {
+                if (element == null)
+                {
+                    continue;
+                }
+
+                // The step budget for each room feeds the first progress bar and is consumed per
+                // room by makeStep.
+                nStepsPerRoom = RrxUtil.getRoomSegmentCount(element);
+                if (nStepsPerRoom > 0)
+                {
+                    // A room with at least one boundary segment gets three extra steps on top of
+                    // its segment count, so 4 segments give 7 steps. A room with no segments
+                    // contributes 0 and never advances the bar.
+                    nStepsPerRoom += 3;
+                }
+
+                mStepNumber += nStepsPerRoom;
+                // The budget is keyed by the integer element id, which makeStep later looks up.
+                mRoomToSegmentCountMap.add(element.Id.IntegerValue, nStepsPerRoom);
+            }
+
+            return ResultStatus.S_Success;
+        }
+
+        public override ResultStatus end()
+        {
+            base.end();
+            mRoomToSegmentCountMap.deleteAll();
+            return ResultStatus.S_Success;
+        }
+
+        public override ResultStatus runAlgorithmStandard()
+        {
+            ResultStatus resultStatus;
+            RrxRoomQuantityCalculationStyle calculationStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
+            
+            if (calculationStyle == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            // A cancelled base run is reported as success, so callers do not treat a user cancel
+            // as an error.
+            resultStatus = base.run();
+            if (resultStatus == ResultStatus.S_Cancel)
+            {
+                return ResultStatus.S_Success;
+            }
+
+            int i, size;
+
+            i = 0;
+            size = RrxRoomQuantityCalculationManager.instance().CacheElementData.size();
+            // Opening bodies are collected for every cached wall before any room is processed, so
+            // findOpeningsForElements has bodies to match against.
+            for (; i < size; i++)
+            {
+                RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().CacheElementData.getAt(i) as RrxCacheWallData;
+                if (wallCacheData != null && RrxUtil.isWall(wallCacheData.Element))
+                {
+                    resultStatus = wallCacheData.getOpeningBodies();
+                }
+            }
+            // This map feeds makeStep2ForRoom and holds one second-bar step per wall element of
+            // each room.
+            mRoomToWallCountMap.removeAll();
+            int nWalls = 0;
+            foreach (Element element2 in calculationStyle.Selection.RoomSelection)
+            {
+                Room room = element2 as Room;
+                if (room == null)
+                {
+                    continue;
+                }
+
+                RrxRoomCacheData roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
+                if (roomCacheData == null)
+                {
+                    continue;
+                }
+                // Only rooms that have cache data add to the wall total.
+                nWalls += roomCacheData.WallElements.Size;
+                mRoomToWallCountMap.add(room.Id.IntegerValue, roomCacheData.WallElements.Size);
+            }
+
+            // The second bar is sized at 7 steps per selected room plus one per wall element. For
+            // 3 rooms with 10 walls in total, that is 31 steps. Rooms skipped later still count
+            // toward this total.
+            resetProgressBar2(calculationStyle.Selection.RoomSelection.Size * 7 + nWalls, RrxUiConvertRmq.roomQuantityOperationString(ERoomQuantityOperations.kChangeWallElementValue));
+            // The static reference lets the static computeSlabInsideRoomSubareas reach
+            // addWallSurface. It is cleared again after the room loop.
+            RrxAlgorithmComputeWallSurfaces.mActiveAlgorithm = this;
+            foreach (Element element3 in calculationStyle.Selection.RoomSelection)
+            {
+                // This step is taken before the null and type checks, so every selected room
+                // consumes one step.
+                this.makeStep2();
+                Room room2 = element3 as Room;
+                if (room2 == null)
+                {
+                    continue;
+                }
+                using (RrxLogWriter rrxLogWriter = new RrxLogWriter("RBI Compute walls for room" + " ElementId = " + room2.Id.IntegerValue.ToString()))
+                {
+                    RrxRoomCacheData roomCacheData2 = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room2, false);
+                    if (roomCacheData2 != null)
+                    {
+                        if (RrxMaterialsManager.instance().getMaterialStyleFromRoom(room2) != null)
+                        {
+                            RrxRoomQuantityData roomQuantityData = calculationStyle.getRoomQuantityData(room2, true);
+                            if (roomQuantityData != null)
+                            {
+                                // Wall surfaces from an earlier run are cleared before
+                                // recomputation, and even when the room is not ON.
+                                roomQuantityData.WallSurfaces.removeAll();
+                                if (RrxRoomManagerBase.instanceBase().getRoomState(room2) == RoomState.ON)
+                                {
+                                    this.makeStep(room2.Id.IntegerValue);
+                                    int structuralElementsNumber = roomCacheData2.WallElements.Size;
+                                    if (this.mbComputeDataForFloorSurface)
+                                    {
+                                        for (int l = 0; l < structuralElementsNumber; l++)
+                                        {
+                                            Element element4 = roomCacheData2.WallElements.getElementAt(l);
+                                            this.makeStep2ForRoom(room2.Id.IntegerValue);
+                                            if (element4 == null)
+                                            {
+                                                continue;
+                                            }
+                                            RrxCacheWallData roomCacheData3 = RrxRoomQuantityCalculationManager.instance().getWallCacheData(element4);
+                                            if (roomCacheData3 != null)
+                                            {
+                                                resultStatus = this.findOpeningsForElements(roomCacheData3);
+                                            }
+                                        }
+                                        this.makeStep(room2.Id.IntegerValue);
+                                    }
+                                    if (this.mbComputeWallSurfaces)
+                                    {
+                                        // The net shell must be computed before interior volumes
+                                        // are removed from it, and both must happen before the
+                                        // surfaces that depend on them are added.
+                                        resultStatus = RrxRoomQuantityCalculationManager.instance().computeFullRoomClosedShellNet(room2, roomCacheData2);
+                                        resultStatus = this.detectAndEliminateInteriorRoomVolumes(room2, roomCacheData2);
+                                        resultStatus = this.addWallSurfaces(room2, roomQuantityData, roomCacheData2, roomCacheData2.WallElements);
+                                        // Wall elements are handled before FWall elements, so
+                                        // surfaces from the first list are already in
+                                        // WallSurfaces.
+                                        resultStatus = this.addWallSurfaces(room2, roomQuantityData, roomCacheData2, roomCacheData2.FWallElements);
+                                        this.makeStep2();
+                                        resultStatus = this.computeStructuralSubareas(roomCacheData2, roomQuantityData, roomCacheData2.ColumnElements);
+                                        this.makeStep(room2.Id.IntegerValue);
+                                        // Beam and brace subareas are only computed when ceiling
+                                        // data is requested.
+                                        if (this.mbComputeDataForCeilingSurface)
+                                        {
+                                            this.makeStep2();
+                                            resultStatus = this.computeStructuralSubareas(roomCacheData2, roomQuantityData, roomCacheData2.BeamBraceElements);
+                                            this.makeStep(room2.Id.IntegerValue);
+                                        }
+                                        this.makeStep2();
+                                        resultStatus = this.computeTWallSubareas(roomCacheData2, roomQuantityData);
+                                        this.makeStep(room2.Id.IntegerValue);
+                                        this.makeStep2();
+                                        resultStatus = RrxAlgorithmComputeWallSurfaces.computeSlabInsideRoomSubareas(room2);
+                                        this.makeStep2();
+                                        resultStatus = this.computeNicheSubareas(roomCacheData2);
+                                        this.makeStep2();
+                                        // Areas are updated only after all subareas (structural,
+                                        // T-wall, slab, niche) have been attached.
+                                        for (int m = 0; m < roomQuantityData.WallSurfaces.size(); m++)
+                                        {
+                                            RrxSurfaceData rrxSurfaceData = roomQuantityData.WallSurfaces.getAt(m) as RrxSurfaceData;
+                                            if (rrxSurfaceData == null)
+                                            {
+                                                continue;
+                                            }
+                                            resultStatus = rrxSurfaceData.updateArea();
+                                            resultStatus = rrxSurfaceData.adjustQuantityParameters();
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            completeProgressBar2();
+            RrxAlgorithmComputeWallSurfaces.mActiveAlgorithm = null;
+            // Only the status of the last call made is returned, so an earlier failure can be
+            // masked by a later success.
+            return resultStatus;
+        }
+
+        public ResultStatus findOpeningsForElements(RrxArray openings, RrxElementIdArray elems, ElementId wallId)
+        {
+            ResultStatus resultStatus;
+            CurveArray curveArray = null;
+            RrxBody virtualBody = null;
+            RrxBody openingBody = null;
+            double num = 0.0;
+
+            if (openings == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+
+            foreach (Element element in elems)
+            {
+                if (element == null)
+                {
+                    continue;
+                }
+                if (element.Category == null)
+                {
+                    continue;
+                }
+
+                // The elevation is read for every element, but it is only used by the
+                // generic-model branch to lift the body. If the parameter is missing, the value
+                // from the previous element is kept.
+                Parameter parameter = element.get_Parameter(BuiltInParameter.INSTANCE_ELEVATION_PARAM);
+                if (parameter != null)
+                {
+                    num = parameter.AsDouble();
+                }
+                if (RrxUtil.isDoor(element) || RrxUtil.isWindow(element) || RrxUtil.isElementEmbededCurtainWall(element))
+                {
+                    RrxCacheDoorData doorCacheData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(element);
+                    if (doorCacheData == null)
+                    {
+                        continue;
+                    }
+                    doorCacheData.getBody();
+                    if (doorCacheData.Body == null)
+                    {
+                        continue;
+                    }
+                    // The cached door body is tried first. A box built around the placement point
+                    // is used only when no opening body interferes with it.
+                    resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(doorCacheData.Body, openings, ref openingBody);
+                    if (resultStatus == ResultStatus.S_False)
+                    {
+                        resultStatus = RrxAlgorithmComputeWallSurfaces.getFamilyInstanceVirtualBody(element, ref virtualBody);
+                        if (virtualBody == null)
+                        {
+                            continue;
+                        }
+                        resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(virtualBody, openings, ref openingBody);
+                    }
+                    if (resultStatus == ResultStatus.S_True)
+                    {
+                        if (openingBody == null)
+                        {
+                            continue;
+                        }
+                        doorCacheData.setOpeningBody(openingBody, wallId);
+                    }
+                }
+                else if (RrxUtil.isWallOpening(element))
+                {
+                    // The opening boundary is turned into points and extruded into a temporary
+                    // body used only for matching.
+                    curveArray = null;
+                    List<XYZ> points = new List<XYZ>();
+                    resultStatus = RrxGeometryUtils.getOpeningBoundary(element, ref curveArray);
+                    resultStatus = RrxGeometryUtils.getPointsFromCurves(curveArray, points);
+                    virtualBody = new RrxBody();
+                    resultStatus = virtualBody.extrude(points, null);
+                    resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(virtualBody, openings, ref openingBody);
+                    if (resultStatus == ResultStatus.S_True)
+                    {
+                        if (openingBody == null)
+                        {
+                            continue;
+                        }
+                        RrxCacheDoorData doorCacheData2 = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(element);
+                        if (doorCacheData2 == null)
+                        {
+                            continue;
+                        }
+                        doorCacheData2.setOpeningBody(openingBody, wallId);
+                    }
+                }
+                else if (RrxUtil.isGenericModelOpening(element))
+                {
+                    RrxCacheDoorData doorCacheData3 = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(element);
+                    if (doorCacheData3 == null)
+                    {
+                        continue;
+                    }
+                    doorCacheData3.getBody();
+                    // A generic model with no body, or with zero volume, gets the placement-box
+                    // body. That body is stored on the cache entry and reused from then on.
+                    if (doorCacheData3.Body == null || (doorCacheData3.Body != null && RrxUtilDb.isEqual(doorCacheData3.Body.Volume, 0.0)))
+                    {
+                        resultStatus = RrxAlgorithmComputeWallSurfaces.getFamilyInstanceVirtualBody(element, ref virtualBody);
+                        if (virtualBody == null)
+                        {
+                            continue;
+                        }
+                        doorCacheData3.Body = virtualBody;
+                    }
+                    resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(doorCacheData3.Body, openings, ref openingBody);
+                    if (resultStatus == ResultStatus.S_True)
+                    {
+                        if (openingBody == null)
+                        {
+                            continue;
+                        }
+                        doorCacheData3.setOpeningBody(openingBody, wallId);
+                    }
+                    else if (num < 0.0)
+                    {
+                        RrxBody body = doorCacheData3.Body;
+                        if (body == null)
+                        {
+                            return ResultStatus.E_NullPointer;
+                        }
+                        // The body is lifted by minus the elevation. For an elevation of -0.5, it
+                        // moves up by 0.5. The translation changes the cached body itself, not a
+                        // copy.
+                        Transform transform = Transform.CreateTranslation(new XYZ(0.0, 0.0, -num));
+                        body.transform(transform);
+                        resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(body, openings, ref openingBody);
+                        if (resultStatus == ResultStatus.S_True)
+                        {
+                            if (openingBody == null)
+                            {
+                                continue;
+                            }
+                            doorCacheData3.setOpeningBody(openingBody, wallId);
+                        }
+                    }
+                }
+            }
+            return ResultStatus.S_Success;
+        }
+
+        public ResultStatus findOpeningsForElements(RrxCacheWallData cacheWallData)
+        {
+            ResultStatus resultStatus;
+            using (RrxMap rrxMap = new RrxMap())
+            {
+                List<RrxBody> list = new List<RrxBody>();
+                List<List<Element>> list2 = new List<List<Element>>();
+
+                if (cacheWallData == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+
+                // Openings are matched only once per wall, unless some element is hosted by
+                // several walls. In that case the match is repeated on every call.
+                if (cacheWallData.OpeningBodies.size() > 0 && (!cacheWallData.OpeningBodyInitialised || cacheWallData.HasElemsWithMultipleHosts))
+                {
+                    cacheWallData.OpeningBodyInitialised = true;
+                    this.findOpeningsForElements(cacheWallData.OpeningBodies, cacheWallData.Doors, cacheWallData.ElementId);
+                    this.findOpeningsForElements(cacheWallData.OpeningBodies, cacheWallData.Windows, cacheWallData.ElementId);
+                    this.findOpeningsForElements(cacheWallData.OpeningBodies, cacheWallData.Openings, cacheWallData.ElementId);
+                    resultStatus = this.findOpeningsForElements(cacheWallData.OpeningBodies, cacheWallData.EmbededCurtainWalls, cacheWallData.ElementId);
+                    // The order here is Openings, Windows, Embedded Curtain Walls, then Doors. In
+                    // overlapping groups, the members handled first keep more of the shared
+                    // volume.
+                    List<Element> list3 = new List<Element>();
+                    foreach (Element element4 in cacheWallData.Openings)
+                    {
+                        if (element4 == null)
+                        {
+                            continue;
+                        }
+                        list3.Add(element4);
+                    }
+                    foreach (Element element2 in cacheWallData.Windows)
+                    {
+                        if (element2 == null)
+                        {
+                            continue;
+                        }
+                        list3.Add(element2);
+                    }
+                    foreach (Element element3 in cacheWallData.EmbededCurtainWalls)
+                    {
+                        if (element3 == null)
+                        {
+                            continue;
+                        }
+                        list3.Add(element3);
+                    }
+                    foreach (Element element in cacheWallData.Doors)
+                    {
+                        if (element == null)
+                        {
+                            continue;
+                        }
+                        list3.Add(element);
+                    }
+                    foreach (Element element5 in list3)
+                    {
+                        RrxCacheDoorData doorCacheData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(element5);
+                        if (doorCacheData == null)
+                        {
+                            continue;
+                        }
+                        int num = 0;
+                        int count = list.Count;
+                        // Each element joins the first group whose representative body intersects
+                        // its opening body, or else starts a new group. The representative is the
+                        // opening body of the first member.
+                        while (num < count && list[num].bodyInterfere(doorCacheData.OpeningBody) != RrxBodyInterferenceType.eIntersect)
+                        {
+                            num++;
+                        }
+                        int num2;
+                        if (num == count)
+                        {
+                            list.Add(doorCacheData.OpeningBody);
+                            list2.Add(new List<Element>());
+                            num2 = list.Count - 1;
+                        }
+                        else
+                        {
+                            num2 = num;
+                        }
+                        list2[num2].Add(element5);
+                    }
+
+                    if (0 < list.Count)
+                    {
+                        int num = 0;
+                        int count = list.Count;
+                        do
+                        {
+                            // A copy of the representative is taken so the running remainder can
+                            // be reduced without touching the group's first body.
+                            RrxBody rrxBody = new RrxBody(list[num]);
+                            List<Element> list4 = list2[num];
+                            // Single-member groups keep their opening body unchanged.
+                            if (list4.Count > 1)
+                            {
+                                foreach (Element element6 in list4)
+                                {
+                                    RrxCacheDoorData doorCacheData2 = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(element6);
+                                    if (doorCacheData2 == null)
+                                    {
+                                        continue;
+                                    }
+                                    // The opening body is recomputed against this wall before it
+                                    // is clipped.
+                                    resultStatus = doorCacheData2.computeOpeningBody(cacheWallData);
+                                    if (doorCacheData2.OpeningBody != null)
+                                    {
+                                        // Each member's body is clipped to the volume still left
+                                        // in the group, and then its share is removed from that
+                                        // remainder. This stops two overlapping openings from
+                                        // claiming the same volume.
+                                        RrxBody rrxBody2 = doorCacheData2.OpeningBody.boolOper(rrxBody, RrxBoolOperType.eIntersect);
+                                        if (rrxBody2 != null)
+                                        {
+                                            doorCacheData2.setOpeningBody(rrxBody2, cacheWallData.ElementId);
+                                            // setOpeningBody is followed by disposing the
+                                            // intersection, so the door data is expected to keep
+                                            // its own copy.
+                                            rrxBody2.Dispose();
+
+                                            RrxBody rrxBody3 = rrxBody.boolOper(doorCacheData2.OpeningBody, RrxBoolOperType.eSubtract);
+                                            if (rrxBody3 != null)
+                                            {
+                                                if (rrxBody != null)
+                                                {
+                                                    rrxBody.Dispose();
+                                                }
+                                                rrxBody = rrxBody3;
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                            if (rrxBody != null)
+                            {
+                                rrxBody.Dispose();
+                            }
+                        }
+                        while (++num < count);
+                    }
+                    // If no opening was grouped, this returns the status of the curtain-wall
+                    // search.
+                    return resultStatus;
+                }
+                return ResultStatus.S_Success;
+            }
+        }
+
+        public ResultStatus splitFaceWithTWalls(Element elem, RrxRoomQuantityData roomQuantityData, RrxRoomCacheData roomCacheData, bool bHasSubAreas, ref RrxArray touchingProfileList, RrxWallSurfaceData wallSurfaceData)
+        {
+            ResultStatus resultStatus = ResultStatus.S_Success;
+            Curve locationCurve = null;
+            // T-wall and H-wall entries are kept only when their owner is this element.
+            int size = roomCacheData.TWallElements.size();
+            bool result = false;
+            List<RrxWallTData> list = new List<RrxWallTData>();
+
+            if (touchingProfileList == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+
+            RrxCacheWallData rrxCacheWallData = RrxRoomQuantityCalculationManager.instance().getElementCacheData(elem) as RrxCacheWallData;
+            for (int i = 0; i < size; i++)
+            {
+                RrxWallTData rrxWallTData = roomCacheData.TWallElements.getAt(i) as RrxWallTData;
+                if (rrxWallTData != null && rrxWallTData.WallOwnerTId != null && !(rrxWallTData.WallOwnerTId.ElementId == null) && rrxWallTData.WallOwnerTId.ElementId.IntegerValue == elem.Id.IntegerValue)
+                {
+                    result = true;
+                    list.Add(rrxWallTData);
+                }
+            }
+            int size2 = roomCacheData.HWallElements.size();
+            locationCurve = null;
+            RrxGeometryUtils.getWallLocationCurve(elem, ref locationCurve);
+            // A wall whose location curve is not a straight line is returned unchanged, after the
+            // T walls are collected but before the H walls are.
+            if (locationCurve != null && locationCurve.GetType() != typeof(Line))
+            {
+                return ResultStatus.S_Success;
+            }
+            for (int j = 0; j < size2; j++)
+            {
+                RrxWallTData rrxWallTData2 = roomCacheData.HWallElements.getAt(j) as RrxWallTData;
+                if (rrxWallTData2 != null && rrxWallTData2.WallOwnerTId != null && !(rrxWallTData2.WallOwnerTId.ElementId == null) && rrxWallTData2.WallOwnerTId.ElementId.IntegerValue == elem.Id.IntegerValue)
+                {
+                    result = true;
+                    list.Add(rrxWallTData2);
+                }
+            }
+
+            // Faces are rebuilt only when there are T or H walls owned by this element, or when
+            // the room has columns.
+            if (result || roomCacheData.ColumnElements.Size > 0)
+            {
+                int size3 = touchingProfileList.size();
+                using (ElementSet elementSet = new ElementSet())
+                {
+                    List<RrxGeProfile> subtractedProfiles = new List<RrxGeProfile>();
+                    RrxArray rrxArray = new RrxArray(false, false, 0);
+                    for (int k = 0; k < size3; k++)
+                    {
+                        RrxFaceBodyTouchData rrxFaceBodyTouchData = touchingProfileList.getAt(k) as RrxFaceBodyTouchData;
+                        if (rrxFaceBodyTouchData != null && rrxFaceBodyTouchData.BodyTouchDataArray != null)
+                        {
+                            RrxArray bodyTouchDataArray = rrxFaceBodyTouchData.BodyTouchDataArray;
+                            // Non-planar faces are passed through unsplit.
+                            if (rrxFaceBodyTouchData.Face != null && rrxFaceBodyTouchData.Face.GetType() != typeof(PlanarFace))
+                            {
+                                rrxArray.add(rrxFaceBodyTouchData);
+                            }
+                            else
+                            {
+                                RrxGeProfile rrxGeProfile = new RrxGeProfile();
+                                RrxGeProfile rrxGeProfile2 = new RrxGeProfile();
+                                int size4 = bodyTouchDataArray.size();
+                                for (int l = 0; l < size4; l++)
+                                {
+                                    RrxBodyTouchData rrxBodyTouchData = bodyTouchDataArray.getAt(l) as RrxBodyTouchData;
+                                    if (rrxBodyTouchData != null && rrxBodyTouchData.Profile != null)
+                                    {
+                                        rrxGeProfile.addRingsFrom(rrxBodyTouchData.Profile);
+                                        // The subtracted profiles are collected separately for
+                                        // each touch-data entry, and are later merged back into
+                                        // pieces they touch.
+                                        subtractedProfiles.Clear();
+                                        foreach (RrxWallTData rrxWallTData3 in list)
+                                        {
+                                            if (rrxWallTData3.Body == null)
+                                            {
+                                                continue;
+                                            }
+                                            using (RrxBody rrxBody = new RrxBody(rrxWallTData3.Body))
+                                            {
+                                                // A T-wall body reaching below the full room shell
+                                                // is first clipped to the shell, so only the part
+                                                // inside the room is subtracted.
+                                                if (RrxUtilDb.isSmaller(rrxBody.BoundingBox.Min.Z, roomCacheData.FullRoomClosedShell.BoundingBox.Min.Z))
+                                                {
+                                                    using (RrxBody rrxBody5 = new RrxBody(roomCacheData.FullRoomClosedShell))
+                                                    {
+                                                        RrxBody rrxBody4 = rrxBody.boolOper(rrxBody5, RrxBoolOperType.eIntersect);
+                                                        if (rrxBody4 != null)
+                                                        {
+                                                            rrxBody.op_Assign(rrxBody4);
+                                                        }
+                                                    }
+                                                }
+                                                RrxArray rrxArray2 = new RrxArray(false, false, 0);
+                                                rrxBody.getTouchingProfiles(rrxCacheWallData.Body, rrxArray2, true);
+                                                for (int m = 0; m < rrxArray2.size(); m++)
+                                                {
+                                                    RrxBodyTouchData rrxBodyTouchData2 = rrxArray2.getAt(m) as RrxBodyTouchData;
+                                                    // A touching profile is subtracted only when it lies
+                                                    // in the same plane as the face, with an equal
+                                                    // origin and normal.
+                                                    if (rrxBodyTouchData2 != null && rrxBodyTouchData2.Profile != null && RrxUtil.compare(rrxBodyTouchData2.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.eEqual && RrxUtil.compare(rrxBodyTouchData2.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.eEqual)
+                                                    {
+                                                        resultStatus = rrxGeProfile.subtractProfile2(rrxBodyTouchData2.Profile);
+                                                        subtractedProfiles.Add(rrxBodyTouchData2.Profile);
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        foreach (Element element2 in roomCacheData.ColumnElements)
+                                        {
+                                            if (element2 == null)
+                                            {
+                                                continue;
+                                            }
+                                            RrxCacheElementData elementCacheData = RrxRoomQuantityCalculationManager.instance().getElementCacheData(element2);
+                                            if (elementCacheData == null)
+                                            {
+                                                continue;
+                                            }
+                                            if (elementCacheData.Body == null)
+                                            {
+                                                continue;
+                                            }
+                                            using (RrxBody rrxBody6 = new RrxBody(elementCacheData.Body))
+                                            {
+                                                // The wall body is first removed from the column
+                                                // body, so that only the column's contact on the
+                                                // wall face is left.
+                                                rrxBody6.boolOper2(rrxCacheWallData.Body, RrxBoolOperType.eSubtract);
+                                                // Columns reaching below or above the room shell are
+                                                // clipped to it before their touching profiles are
+                                                // taken.
+                                                if (RrxUtilDb.isSmaller(rrxBody6.BoundingBox.Min.Z, roomCacheData.FullRoomClosedShell.BoundingBox.Min.Z) || RrxUtilDb.isBigger(rrxBody6.BoundingBox.Max.Z, roomCacheData.FullRoomClosedShell.BoundingBox.Max.Z))
+                                                {
+                                                    using (RrxBody rrxBody10 = new RrxBody(roomCacheData.FullRoomClosedShell))
+                                                    {
+                                                        RrxBody rrxBody9 = rrxBody6.boolOper(rrxBody10, RrxBoolOperType.eIntersect);
+                                                        if (rrxBody9 != null)
+                                                        {
+                                                            rrxBody6.op_Assign(rrxBody9);
+                                                        }
+                                                    }
+                                                }
+                                                RrxArray rrxArray3 = new RrxArray(false, false, -1);
+                                                rrxBody6.getTouchingProfiles(rrxCacheWallData.Body, rrxArray3, true);
+                                                for (int num = 0; num < rrxArray3.size(); num++)
+                                                {
+                                                    RrxBodyTouchData rrxBodyTouchData3 = rrxArray3.getAt(num) as RrxBodyTouchData;
+                                                    if (rrxBodyTouchData3 == null || rrxBodyTouchData3.Profile == null)
+                                                    {
+                                                        continue;
+                                                    }
+                                                    if (RrxUtil.compare(rrxBodyTouchData3.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.eEqual && RrxUtil.compare(rrxBodyTouchData3.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.eEqual)
+                                                    {
+                                                        resultStatus = rrxGeProfile.subtractProfile2(rrxBodyTouchData3.Profile);
+                                                        subtractedProfiles.Add(rrxBodyTouchData3.Profile);
+                                                    }
+                                                }
+                                            }
+                                        }
+                                        if (rrxGeProfile != null)
+                                        {
+                                            // Void rings are moved into a second profile,
+                                            // iterating backwards so that removal keeps the
+                                            // indices valid. Each void is later assigned to the
+                                            // outer ring that contains it.
+                                            for (int num2 = rrxGeProfile.ringCount() - 1; num2 >= 0; num2--)
+                                            {
+                                                RrxGeRing rrxGeRing2 = rrxGeProfile.get_Ring(num2);
+                                                if (rrxGeRing2 != null && rrxGeRing2.IsVoid)
+                                                {
+                                                    rrxGeProfile.removeRingAt(num2);
+                                                    rrxGeProfile2.addRing(rrxGeRing2);
+                                                }
+                                            }
+                                            RrxGeProfile outerContour = rrxGeProfile.getOuterContour();
+                                            // The outer contour replaces the profile whenever one
+                                            // exists. With T walls or columns present, it replaces
+                                            // the profile even when it is null, and then no split
+                                            // faces are produced.
+                                            if (outerContour != null || list.Count > 0 || roomCacheData.ColumnElements.Size > 0)
+                                            {
+                                                rrxGeProfile = outerContour;
+                                            }
+                                            if (rrxGeProfile != null)
+                                            {
+                                                int num3 = rrxGeProfile.ringCount();
+                                                // Each outer ring becomes its own face entry,
+                                                // carrying the plane, transform and elevation of the
+                                                // source touch data.
+                                                for (int num4 = 0; num4 < num3; num4++)
+                                                {
+                                                    RrxGeRing rrxGeRing = rrxGeProfile.get_Ring(num4);
+                                                    if (rrxGeRing == null)
+                                                    {
+                                                        continue;
+                                                    }
+                                                    RrxGeProfile rrxGeProfile3 = new RrxGeProfile();
+                                                    rrxGeProfile3.addRing(rrxGeRing);
+                                                    for (int num5 = rrxGeProfile2.ringCount() - 1; num5 >= 0; num5--)
+                                                    {
+                                                        RrxGeRing rrxGeRing3 = rrxGeProfile2.get_Ring(num5);
+                                                        // Only voids lying inside this ring are moved to
+                                                        // this face. Each void is used once.
+                                                        if (rrxGeRing3 != null && rrxGeRing3.isInsideOf(rrxGeRing))
+                                                        {
+                                                            rrxGeProfile2.removeRingAt(num5);
+                                                            rrxGeProfile3.addRing(rrxGeRing3);
+                                                        }
+                                                    }
+                                                    for (int num6 = 0; num6 < subtractedProfiles.Count; num6++)
+                                                    {
+                                                        RrxGeProfile rrxGeProfile4 = rrxGeProfile3.unionWith(subtractedProfiles[num6]);
+                                                        // A subtracted profile is merged back only when the
+                                                        // union leaves the ring count unchanged, meaning it
+                                                        // joins the piece without creating a new island. It
+                                                        // is then emptied so no other piece takes it.
+                                                        if (rrxGeProfile4 != null && rrxGeProfile4.RingCount == rrxGeProfile3.RingCount)
+                                                        {
+                                                            rrxGeProfile3 = rrxGeProfile4;
+                                                            subtractedProfiles[num6].removeAllRings();
+                                                        }
+                                                    }
+                                                    RrxArray rrxArray5 = new RrxArray();
+                                                    RrxBodyTouchData rrxBodyTouchData5 = new RrxBodyTouchData();
+                                                    rrxBodyTouchData5.setPlane(rrxBodyTouchData.Plane.Normal, rrxBodyTouchData.Plane.Origin);
+                                                    rrxBodyTouchData5.Profile = rrxGeProfile3;
+                                                    rrxBodyTouchData5.PlanePoint = rrxBodyTouchData.PlanePoint;
+                                                    rrxBodyTouchData5.Transform = rrxBodyTouchData.Transform;
+                                                    rrxBodyTouchData5.PlaneDirection = rrxBodyTouchData.PlaneDirection;
+                                                    rrxBodyTouchData5.ProjectedElevation = rrxBodyTouchData.ProjectedElevation;
+                                                    rrxArray5.add(rrxBodyTouchData5);
+                                                    RrxFaceBodyTouchData rrxFaceBodyTouchData2 = new RrxFaceBodyTouchData();
+                                                    rrxFaceBodyTouchData2.Face = rrxFaceBodyTouchData.Face;
+                                                    // The split entries keep the original face, and
+                                                    // SplitFace is left null.
+                                                    rrxFaceBodyTouchData2.SplitFace = null;
+                                                    rrxFaceBodyTouchData2.BodyTouchDataArray = rrxArray5;
+                                                    rrxArray.add(rrxFaceBodyTouchData2);
+                                                }
+                                            }
+                                        }
+                                    }
+                                }
+                            }
+                        }
+                    }
+                    // The caller's list is replaced by the rebuilt one. Non-planar faces were
+                    // already copied in, so they survive.
+                    touchingProfileList = rrxArray;
+                }
+            }
+            return resultStatus;
+        }
+
+        public ResultStatus addWallSurfaces(Room room, RrxRoomQuantityData roomQuantityData, RrxRoomCacheData roomCacheData, RrxElementIdArray wallIds)
+        {
+            if (room == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomQuantityData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomCacheData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (wallIds == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+
+            // Each wall consumes one second-bar step before it is checked.
+            for (int i = 0; i < wallIds.Size; i++)
+            {
+                Element elementAt = wallIds.getElementAt(i);
+                this.makeStep2ForRoom(room.Id.IntegerValue);
+                if (elementAt != null)
+                {
+                    RrxWallFaceData rrxWallFaceData = null;
+                    if (this.addWallSurface(elementAt, roomQuantityData, roomCacheData, true, null, ref rrxWallFaceData) == ResultStatus.S_Skip)
+                    {
+                        // A skipped wall is removed from the caller's list. Decrementing i means
+                        // the element that shifts into this slot is visited next, while num keeps
+                        // the original index for removeAt.
+                        int num = i--;
+                        wallIds.removeAt(num);
+                    }
+                    else
+                    {
+                        // Only walls that were not skipped take a first-bar step.
+                        this.makeStep(room.Id.IntegerValue);
+                    }
+                }
+            }
+            return ResultStatus.S_Success;
+        }
+
+        public static ResultStatus computeSlabInsideRoomSubareas(Room room)
+        {
+            ResultStatus resultStatus;
+            RrxCurveVectorBox rrxCurveVectorBox = null;
+            RrxWallFaceData rrxWallFaceData = null;
+            RrxArray rrxArray = null;
+            RrxArray rrxArray2 = null;
+            RrxBody rrxBody2 = null;
+            RrxSurfaceData rrxWallSurfaceData = null;
+            RrxSurfaceSubareaData rrxSurfaceSubareaData = null;
+            RrxBodyInterferenceType rrxBodyInterferenceType;
+            double num = 0.0;
+            bool result = false;
+
+            resultStatus = ResultStatus.S_Success;
+            RrxRoomQuantityCalculationStyle rrxRoomQuantityCalculationStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
+            if (room == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (rrxRoomQuantityCalculationStyle == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            RrxRoomCacheData roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
+            if (roomCacheData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomCacheData.FullRoomClosedShell == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            RrxRoomQuantityData roomQuantityData = rrxRoomQuantityCalculationStyle.getRoomQuantityData(room, false);
+            if (roomQuantityData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            foreach (Element element in roomCacheData.SlabInsideRoomElements)
+            {
+                try
+                {
+                    if (element == null)
+                    {
+                        continue;
+                    }
+                    // Basic ceilings are never treated as slab-in-room surfaces.
+                    if (RrxUtil.isBasicCeiling(element))
+                    {
+                        continue;
+                    }
+                    RrxCacheFloorCeilingData floorCeilingCacheData = RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(element);
+                    if (floorCeilingCacheData == null)
+                    {
+                        continue;
+                    }
+                    if (floorCeilingCacheData.Body == null)
+                    {
+                        continue;
+                    }
+                    // Only the part of the slab inside the full room shell is considered. An
+                    // invalid intersection is dropped and its result stays false, so the slab can
+                    // still become its own surface.
+                    rrxBody2 = roomCacheData.FullRoomClosedShell.boolOper(floorCeilingCacheData.Body, RrxBoolOperType.eIntersect);
+                    if (!RrxGeometryUtils.isValidSolid(rrxBody2))
+                    {
+                        if (rrxBody2 != null)
+                        {
+                            rrxBody2.Dispose();
+                            rrxBody2 = null;
+                        }
+                    }
+                    else
+                    {
+                        result = false;
+                        foreach (Element element2 in roomCacheData.WallElements)
+                        {
+                            if (element2 == null)
+                            {
+                                continue;
+                            }
+                            RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(element2);
+                            if (wallCacheData == null)
+                            {
+                                continue;
+                            }
+                            if (wallCacheData.Body == null)
+                            {
+                                continue;
+                            }
+                            rrxBodyInterferenceType = wallCacheData.Body.bodyInterfere(rrxBody2);
+                            if (RrxBodyInterferenceType.eNoCommon == rrxBodyInterferenceType)
+                            {
+                                // When there is no contact at default tolerance, a looser check
+                                // with 0.01 is tried before the wall is skipped.
+                                rrxBodyInterferenceType = wallCacheData.Body.bodyInterfere(rrxBody2, 0.01);
+                                if (RrxBodyInterferenceType.eNoCommon == rrxBodyInterferenceType)
+                                {
+                                    continue;
+                                }
+                            }
+                            rrxArray = null;
+                            num = 0.0;
+                            using (rrxCurveVectorBox = new RrxCurveVectorBox())
+                            {
+                                resultStatus = rrxCurveVectorBox.init(element2);
+                                resultStatus = RrxRoomCacheData.getElementSurfaceArea(wallCacheData.Body, rrxBody2, true, ref num, rrxCurveVectorBox, ref rrxArray);
+                                if (rrxArray == null)
+                                {
+                                    continue;
+                                }
+                                if (rrxArray.size() == 0)
+                                {
+                                    continue;
+                                }
+                                if (RrxUtilDb.isEqual(num, 0.0))
+                                {
+                                    continue;
+                                }
+                                resultStatus = roomQuantityData.WallSurfaces.getSurfaceDataByElement(element2, ref rrxWallSurfaceData);
+                                if (rrxWallSurfaceData == null)
+                                {
+                                    continue;
+                                }
+                                // Faces are walked backwards because faces can be removed during
+                                // the loop.
+                                for (int num2 = rrxWallSurfaceData.FaceArray.size() - 1; num2 >= 0; num2--)
+                                {
+                                    rrxWallFaceData = rrxWallSurfaceData.FaceArray.getAt(num2) as RrxWallFaceData;
+                                    if (rrxWallFaceData == null)
+                                    {
+                                        continue;
+                                    }
+                                    rrxArray2 = new RrxArray(false, false, -1);
+                                    resultStatus = RrxBodyTouchData.getTouchingProfiles(rrxWallFaceData.TouchingProfile, rrxArray, rrxArray2);
+                                    if (rrxArray2 == null || rrxArray2.size() == 0)
+                                    {
+                                        continue;
+                                    }
+                                    bool bSurfaceAreaIntersectElemCurve = false;
+                                    num = 0.0;
+                                    rrxCurveVectorBox.init(element2);
+                                    resultStatus = getElementSurfaceArea(ref num, rrxCurveVectorBox, ref rrxArray2, null, ref bSurfaceAreaIntersectElemCurve);
+                                    rrxSurfaceSubareaData = rrxWallFaceData.getSubAreaAutomaticMain();
+                                    // The slab's touching area is hidden from the face's automatic
+                                    // main subarea.
+                                    resultStatus = rrxWallFaceData.subtractHiddenSubarea(rrxArray2, rrxSurfaceSubareaData);
+                                    rrxArray2.deleteAll();
+                                    // A face is removed when its main subarea falls below this
+                                    // area threshold, the same threshold addFacesToWallSurface
+                                    // uses when it drops faces.
+                                    if (rrxSurfaceSubareaData != null && rrxSurfaceSubareaData.Area < 0.0538195520835486)
+                                    {
+                                        rrxWallSurfaceData.FaceArray.removeAt(num2);
+                                        rrxWallFaceData.Dispose();
+                                        rrxWallFaceData = null;
+                                    }
+                                    // The result is set once any wall face touched the slab, even
+                                    // if that face was removed afterwards.
+                                    result = true;
+                                }
+                                rrxArray.deleteAll();
+                            }
+                        }
+                    }
+                    // A slab that touches no wall face becomes a surface of its own. This is only
+                    // possible while the algorithm is running, because the reference is set only
+                    // during runAlgorithmStandard.
+                    if (!result && mActiveAlgorithm != null)
+                    {
+                        resultStatus = mActiveAlgorithm.addWallSurface(element, roomQuantityData, roomCacheData, false, null, ref rrxWallFaceData);
+                    }
+                }
+                catch (Exception ex)
+                {
+                    string message = ex.Message;
+                }
+            }
+            foreach (Element element3 in roomCacheData.FloorElements)
+            {
+                try
+                {
+                    if (element3 == null)
+                    {
+                        continue;
+                    }
+                    RrxCacheFloorCeilingData floorCeilingCacheData = RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(element3);
+                    if (floorCeilingCacheData == null)
+                    {
+                        continue;
+                    }
+                    if (floorCeilingCacheData.Body == null)
+                    {
+                        continue;
+                    }
+                    double max = floorCeilingCacheData.Body.BoundingBox.Max.Z;
+                    double min2 = roomCacheData.FullRoomClosedShell.BoundingBox.Min.Z;
+                    // Floor elements whose top lies above the bottom of the room shell are added
+                    // as wall surfaces. The active-algorithm reference is used here without the
+                    // null check applied to slabs.
+                    if (max > min2)
+                    {
+                        resultStatus = mActiveAlgorithm.addWallSurface(element3, roomQuantityData, roomCacheData, false, null, ref rrxWallFaceData);
+                    }
+                }
+                catch (Exception ex2)
+                {
+                    string message2 = ex2.Message;
+                }
+            }
+            return ResultStatus.S_Success;
+        }
+
+        public static ResultStatus getFamilyInstanceVirtualBody(Element elem, ref RrxBody body)
+        {
+            FamilyInstance familyInstance = elem as FamilyInstance;
+            LocationPoint locationPoint = elem.Location as LocationPoint;
+            using (CurveArray curveArray = new CurveArray())
+            {
+                Line line = null;
+                Element host = null;
+                if (familyInstance == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                XYZ facing = familyInstance.FacingOrientation;
+                if (facing == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                XYZ hand = familyInstance.HandOrientation;
+                if (hand == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                if (locationPoint == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                // The host width sets the size of the box. Hosts that are not walls get the fixed
+                // fallback.
+                RrxCacheManager.instance().getElementHost(familyInstance, ref host);
+                Wall wall = host as Wall;
+                double width;
+                if (wall != null)
+                {
+                    width = wall.Width;
+                }
+                else
+                {
+                    width = 0.3;
+                }
+                XYZ start = locationPoint.Point;
+                if (start == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                // The box is a square of side equal to the width, centred on the placement point,
+                // with the same height. For a width of 0.2, the corner lies 0.1 back along facing
+                // and 0.1 back along hand, and each edge is 0.2 long.
+                double halfWidth = width * 0.5;
+                start = start - facing * halfWidth;
+                start = start - hand * halfWidth;
+
+                XYZ[] directions = new XYZ[] { facing, hand, -facing, -hand };
+                // The directions are taken in the order facing, hand, minus facing, minus hand, so
+                // the four lines close the square at the start corner.
+                foreach (XYZ direction in directions)
+                {
+                    XYZ end = start + direction * width;
+                    RrxGeometryUtils.createNewLine(start, end, ref line);
+                    if (line == null)
+                    {
+                        return ResultStatus.E_NullPointer;
+                    }
+                    curveArray.Append(line);
+                    start = end;
+                }
+
+                body = new RrxBody();
+                // The extrusion starts from the placement point's height and goes upward by the
+                // width.
+                return body.extrude(curveArray, XYZ.BasisZ * width, 0.0);
+            }
+        }
+
+        public static ResultStatus findIntersectingBodies(RrxBody elemBody, RrxArray openingBodies, ref RrxBody openingBody)
+        {
+            int num = -1;
+            double num2 = 0.0;
+            if (elemBody == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (openingBodies == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            int num3 = openingBodies.size();
+            // Every opening body is tested. The one whose intersection with the element has the
+            // largest volume wins.
+            for (int i = 0; i < num3; i++)
+            {
+                RrxBody rrxBody = openingBodies.getAt(i) as RrxBody;
+                // The ref argument is overwritten on every pass. On S_False it holds whatever
+                // entry was examined last, so callers rely on it only after S_True.
+                openingBody = rrxBody;
+                if (rrxBody == null)
+                {
+                    continue;
+                }
+                RrxBodyInterferenceType rrxBodyInterferenceType = elemBody.bodyInterfere(rrxBody);
+                if (rrxBodyInterferenceType == RrxBodyInterferenceType.eIntersect || rrxBodyInterferenceType == RrxBodyInterferenceType.eOverlap)
+                {
+                    // The first interfering index is recorded even if the boolean intersection
+                    // fails. So any interference yields S_True, even when no volume could be
+                    // measured.
+                    num = ((num >= 0) ? num : i);
+                    RrxBody rrxBody2 = openingBody.boolOper(elemBody, RrxBoolOperType.eIntersect);
+                    if (rrxBody2 != null)
+                    {
+                        if (RrxUtilDb.isBigger(rrxBody2.Volume, num2))
+                        {
+                            num = i;
+                            num2 = rrxBody2.Volume;
+                        }
+                        rrxBody2.Dispose();
+                    }
+                }
+            }
+
+            if (num >= 0)
+            {
+                openingBody = openingBodies.getAt(num) as RrxBody;
+                return ResultStatus.S_True;
+            }
+            return ResultStatus.S_False;
+        }
+
+        public static bool isFamilyInstanceRelatedToRoom(FamilyInstance familyInstance, Room room, bool asFromRoom)
+        {
+            XYZ xyz = null;
+            XYZ xyz2 = null;
+            LocationPoint locationPoint = null;
+            RrxRoomCacheData roomCacheData = null;
+            BoundingBoxXYZ boundingBoxXYZ = null;
+            Line line = null;
+            Line line2 = null;
+            Line line3 = null;
+            Element elementHost = null;
+
+            if (familyInstance == null)
+            {
+                return false;
+            }
+            if (room == null)
+            {
+                return false;
+            }
+            // The instance is fetched again from the current document, so a stale or deleted
+            // instance returns false.
+            familyInstance = RrxContext.currentContext().document().GetElement(familyInstance.Id) as FamilyInstance;
+            if (familyInstance == null)
+            {
+                return false;
+            }
+            roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
+            if (roomCacheData == null)
+            {
+                return false;
+            }
+
+            locationPoint = familyInstance.Location as LocationPoint;
+            // A placement point at the origin is treated as missing, and the bottom centre of the
+            // bounding box is used instead.
+            if (locationPoint != null && locationPoint.Point.DistanceTo(XYZ.Zero) > 1E-07)
+            {
+                if (asFromRoom)
+                {
+                    // The probe point lies 4 units from the placement point along the facing
+                    // direction. It goes against facing when the test is from the room side, and
+                    // with it otherwise.
+                    xyz = locationPoint.Point - familyInstance.FacingOrientation * 4.0;
+                }
+                else
+                {
+                    xyz = locationPoint.Point + familyInstance.FacingOrientation * 4.0;
+                }
+                xyz2 = locationPoint.Point;
+            }
+            else
+            {
+                boundingBoxXYZ = familyInstance.get_BoundingBox(null);
+                if (boundingBoxXYZ != null)
+                {
+                    XYZ xyz3 = (boundingBoxXYZ.Max + boundingBoxXYZ.Min) / 2.0;
+                    xyz = new XYZ(xyz3.X, xyz3.Y, boundingBoxXYZ.Min.Z);
+                    xyz2 = xyz;
+                    if (asFromRoom)
+                    {
+                        xyz = xyz - familyInstance.FacingOrientation * 4.0;
+                    }
+                    else
+                    {
+                        xyz = xyz + familyInstance.FacingOrientation * 4.0;
+                    }
+                }
+            }
+            if (xyz != null)
+            {
+                if (roomCacheData.RoomExtrusion.contains(xyz))
+                {
+                    return true;
+                }
+                if (xyz2 != null)
+                {
+                    line = null;
+                    RrxGeometryUtils.createNewLine(xyz, xyz2, ref line);
+                    // If the probe point is outside the room, the segment back to the placement
+                    // point may still cross it.
+                    if (roomCacheData.RoomExtrusion.segmentIntersectsBody(line))
+                    {
+                        return true;
+                    }
+                }
+            }
+            // Windows get an extra test. Two lines span the window length and are offset to each
+            // side of the host by twice the wall width.
+            if (locationPoint != null && RrxUtil.isWindow(familyInstance))
+            {
+                double num2 = RrxRoomQuantityCalculationManager.instance().getLength(familyInstance);
+                RrxCacheManager.instance().getElementHost(familyInstance, ref elementHost);
+                double num = 0.0;
+                Wall wall = elementHost as Wall;
+                if (wall != null)
+                {
+                    num = wall.Width;
+                }
+                // For a length of 1.2 and a wall width of 0.3, the lines run 0.6 each way along
+                // hand and lie 0.6 off the centre on either side.
+                double num3 = num2 * 0.5;
+                XYZ xyz6 = locationPoint.Point + num3 * familyInstance.HandOrientation;
+                XYZ xyz8 = locationPoint.Point - num3 * familyInstance.HandOrientation;
+                XYZ xyz10 = num * 2.0 * familyInstance.FacingOrientation;
+                line2 = null;
+                line3 = null;
+                RrxGeometryUtils.createNewLine(xyz6 - xyz10, xyz8 - xyz10, ref line2);
+                RrxGeometryUtils.createNewLine(xyz6 + xyz10, xyz8 + xyz10, ref line3);
+                if (roomCacheData.RoomExtrusion.segmentIntersectsBody(line2) || roomCacheData.RoomExtrusion.segmentIntersectsBody(line3))
+                {
+                    return true;
+                }
+            }
+            return false;
+        }
+
+        public static ResultStatus getElementSurfaceArea(ref double area, RrxCurveVectorBox box, ref RrxArray bodyTouchDataArray, Element elem, ref bool bSurfaceAreaIntersectElemCurve)
+        {
+            Curve curve = null;
+            ResultStatus result = ResultStatus.S_Success;
+            FamilyInstance familyInstance;
+            RrxFaceBodyTouchData rrxFaceBodyTouchData;
+
+            using (RrxBodyTouchDataOptions rrxBodyTouchDataOptions = new RrxBodyTouchDataOptions())
+            {
+                // The area is reset on every call, including the nested calls for face entries,
+                // and then accumulated from the leaf profiles.
+                area = 0.0;
+                if (bodyTouchDataArray == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                // Face entries recurse into their own touch arrays. Plain touch data adds its
+                // profile area and extends the box.
+                for (int num = bodyTouchDataArray.size() - 1; num >= 0; num--)
+                {
+                    object at = bodyTouchDataArray.getAt(num);
+                    if (at != null)
+                    {
+                        if (at.GetType() == typeof(RrxFaceBodyTouchData))
+                        {
+                            rrxFaceBodyTouchData = (at as RrxFaceBodyTouchData);
+                            if (rrxFaceBodyTouchData != null && rrxFaceBodyTouchData.BodyTouchDataArray != null)
+                            {
+                                RrxArray bodyTouchDataArray2 = rrxFaceBodyTouchData.BodyTouchDataArray;
+                                // Each nested call restarts the area at zero, so with several face
+                                // entries only the contributions after the last nested call remain
+                                // in the total.
+                                result = getElementSurfaceArea(ref area, box, ref bodyTouchDataArray2, elem, ref bSurfaceAreaIntersectElemCurve);
+                            }
+                        }
+                        else
+                        {
+                            if (at.GetType() == typeof(RrxBodyTouchData))
+                            {
+                                RrxBodyTouchData rrxBodyTouchData;
+                                if ((rrxBodyTouchData = (at as RrxBodyTouchData)) != null && rrxBodyTouchData.Profile != null)
+                                {
+                                    area += rrxBodyTouchData.Profile.Area;
+                                    if (box != null)
+                                    {
+                                        result = box.add(rrxBodyTouchData);
+                                    }
+                                }
+                            }
+                        }
+                    }
+                }
+                // The intersection flag is only computed when an element is passed. All callers in
+                // this class pass null.
+                if (elem != null)
+                {
+                    curve = null;
+                    RrxGeometryUtils.getWallLocationCurve(elem, ref curve);
+                    familyInstance = elem as FamilyInstance;
+                    if (familyInstance != null && curve != null)
+                    {
+                        Plane.CreateByOriginAndBasis(curve.GetEndPoint(0), familyInstance.HandOrientation, familyInstance.FacingOrientation);
+                        result = RrxBodyTouchData.isSurfaceAreaIntersectingCurve(curve.Clone(), bodyTouchDataArray, ref bSurfaceAreaIntersectElemCurve);
+                    }
+                }
+            }
+            return result;
+        }
+
+        protected ResultStatus computeSubareas(RrxRoomCacheData roomCacheData, RrxWallFaceData wallSurfaceData, bool bAddMainSubareaOnly, RrxCurveVectorBox box)
+        {
+            ResultStatus resultStatus;
+            RrxStandardData standardData = null;
+            RrxCacheWallData rrxCacheWallData = null;
+            if (roomCacheData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (wallSurfaceData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            RrxRoomQuantityData ownerRoomQuantityData = wallSurfaceData.getOwnerRoomQuantityData();
+            if (ownerRoomQuantityData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            // The subarea type passed to createData is expected to give wall subarea data. Any
+            // other result aborts with E_NullPointer.
+            RrxRoomQuantityCalculationManager.instance().createData(ref standardData, 2);
+            RrxWallSurfaceSubareaData rrxWallSurfaceSubareaData = standardData as RrxWallSurfaceSubareaData;
+            if (rrxWallSurfaceSubareaData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            RrxCacheWallBaseData columnCacheData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(wallSurfaceData.Element);
+            rrxWallSurfaceSubareaData.Elements.add(wallSurfaceData.Element);
+            // The main subarea starts with the full face area and height. Openings are added
+            // afterwards as negative subareas.
+            rrxWallSurfaceSubareaData.Area = wallSurfaceData.Area;
+            rrxWallSurfaceSubareaData.AreaWoReduction = wallSurfaceData.Area;
+            rrxWallSurfaceSubareaData.Type = SurfaceType.ST_Wall;
+            rrxWallSurfaceSubareaData.formatName(null, -1);
+            rrxWallSurfaceSubareaData.SignPositive = YesNo.eYes;
+            rrxWallSurfaceSubareaData.ParentData = wallSurfaceData;
+            rrxWallSurfaceSubareaData.Height = wallSurfaceData.Height;
+            rrxWallSurfaceSubareaData.HeightWoReduction = wallSurfaceData.Height;
+            if (box != null)
+            {
+                // The length comes from the box's X range. When that is zero, it is derived from
+                // area and height. For an area of 10 and a height of 2.5, the length is 4.
+                rrxWallSurfaceSubareaData.Length = box.RangeX.Distance;
+                if (RrxUtilDb.isEqual(rrxWallSurfaceSubareaData.Length, 0.0) && !RrxUtilDb.isEqual(wallSurfaceData.Height, 0.0))
+                {
+                    rrxWallSurfaceSubareaData.Length = wallSurfaceData.Area / wallSurfaceData.Height;
+                }
+            }
+            else
+            {
+                if (columnCacheData != null)
+                {
+                    // Without a box, the length is taken per room from the column cache data.
+                    rrxWallSurfaceSubareaData.Length = columnCacheData[roomCacheData.Room];
+                }
+            }
+            rrxWallSurfaceSubareaData.ID = ownerRoomQuantityData.NextSurfaceID;
+            rrxWallSurfaceSubareaData.QuantityIds.AddRange(wallSurfaceData.QuantityIds);
+            resultStatus = rrxWallSurfaceSubareaData.setRoomID();
+            wallSurfaceData.Subareas.add(rrxWallSurfaceSubareaData);
+            // The main subarea is always added. Openings are only added when subareas are
+            // requested and the element is a wall.
+            if (bAddMainSubareaOnly)
+            {
+                return resultStatus;
+            }
+            rrxCacheWallData = (columnCacheData as RrxCacheWallData);
+            if (rrxCacheWallData == null)
+            {
+                return ResultStatus.S_Success;
+            }
+            // Openings are matched to this wall before their subareas are built.
+            this.findOpeningsForElements(rrxCacheWallData);
+            foreach (Element elem in rrxCacheWallData.Doors)
+            {
+                resultStatus = this.addSubarea(elem, roomCacheData, wallSurfaceData);
+            }
+            foreach (Element elem2 in rrxCacheWallData.Windows)
+            {
+                resultStatus = this.addSubarea(elem2, roomCacheData, wallSurfaceData);
+            }
+            foreach (Element elem3 in rrxCacheWallData.Openings)
+            {
+                resultStatus = this.addSubarea(elem3, roomCacheData, wallSurfaceData);
+            }
+            foreach (Element elem4 in rrxCacheWallData.EmbededCurtainWalls)
+            {
+                resultStatus = this.addSubarea(elem4, roomCacheData, wallSurfaceData);
+            }
+            return ResultStatus.S_Success;
+        }
+
+        protected ResultStatus addSubarea(Element elem, RrxRoomCacheData roomCacheData, RrxWallFaceData wallSurfaceData)
+        {
+            RrxStandardData standardData = null;
+            RrxBody rrxBody = null;
+            RrxBody rrxBody4 = null;
+            RrxArray rrxArray = null;
+            XYZ facing = null;
+            bool bIsNiche = false;
+            bool Boolean_ = false;
+            RrxArray rrxArray2 = new RrxArray(false, false, -1);
+            FamilyInstance familyInstance = elem as FamilyInstance;
+            Room room = null;
+            Room room2 = null;
+
+            if (wallSurfaceData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomCacheData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            RrxRoomQuantityData ownerRoomQuantityData = wallSurfaceData.getOwnerRoomQuantityData();
+            if (ownerRoomQuantityData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            RrxCacheDoorData rrxCacheDoorData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(elem);
+            if (familyInstance != null)
+            {
+                Boolean_ = RrxAlgorithmComputeWallSurfaces.isFamilyInstanceRelatedToRoom(familyInstance, roomCacheData.Room, ref room, ref room2);
+            }
+            RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(wallSurfaceData.Element);
+            // The opening body is recomputed when it is invalid or was computed for a different
+            // wall.
+            if (rrxCacheDoorData != null && wallCacheData != null && (!rrxCacheDoorData.OpeningBody.isValid(0) || rrxCacheDoorData.WallOfOpeningBody.ElementId.IntegerValue != wallCacheData.ElementId.IntegerValue))
+            {
+                rrxCacheDoorData.computeOpeningBody(wallCacheData);
+            }
+            // Without room information from the instance, an opening counts for this room if its
+            // body touches the room shell, or if it does so after being stretched by 2 toward the
+            // room.
+            if (room == null && room2 == null && rrxCacheDoorData != null && rrxCacheDoorData.OpeningBody != null)
+            {
+                if (roomCacheData.RoomClosedShell.bodyInterfere(rrxCacheDoorData.OpeningBody) != RrxBodyInterferenceType.eNoCommon)
+                {
+                    Boolean_ = true;
+                }
+                else
+                {
+                    facing = null;
+                    if (familyInstance != null)
+                    {
+                        facing = familyInstance.FacingOrientation;
+                    }
+                    else if (RrxUtil.isOpening(elem))
+                    {
+                        using (CurveArray curveArray = new CurveArray())
+                        {
+                            CurveArray curveArray2 = curveArray;
+                            RrxUtil.getOpeningBoundaryCurves(elem, wallCacheData.Element, null, ref curveArray2, ref facing);
+                            XYZ xyz = roomCacheData.RoomClosedShell.Centroid - rrxCacheDoorData.OpeningBody.Centroid;
+                            // The facing of a plain opening is flipped to point from the opening
+                            // toward the room centroid.
+                            if (xyz != null && facing.DotProduct(xyz) < 0.0)
+                            {
+                                facing = facing.Negate();
+                            }
+                        }
+                    }
+                    if (facing != null)
+                    {
+                        using (RrxBody rrxBody2 = new RrxBody(rrxCacheDoorData.OpeningBody))
+                        {
+                            if (rrxBody2.UseSolid)
+                            {
+                                // The body is converted to the modeler representation before
+                                // stretching.
+                                rrxBody2.switchToAModelerBody();
+                            }
+                            rrxBody2.stretch(facing, 2.0);
+                            if (roomCacheData.RoomClosedShell.bodyInterfere(rrxBody2) != RrxBodyInterferenceType.eNoCommon)
+                            {
+                                Boolean_ = true;
+                            }
+                        }
+                    }
+                }
+            }
+            // Elements not related to this room produce no subarea and still report success.
+            if (!Boolean_)
+            {
+                return ResultStatus.S_Success;
+            }
+
+            RrxRoomQuantityCalculationManager.instance().createData(ref standardData, 2);
+            RrxWallSurfaceSubareaData wallSurfaceSubareaData = standardData as RrxWallSurfaceSubareaData;
+            if (wallSurfaceSubareaData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            wallSurfaceSubareaData.Elements.add(elem);
+            wallSurfaceSubareaData.Type = SurfaceType.ST_WallOpening;
+            // Opening subareas are negative, so they reduce the face area.
+            wallSurfaceSubareaData.SignPositive = YesNo.eNo;
+            wallSurfaceSubareaData.ParentData = wallSurfaceData;
+            wallSurfaceSubareaData.formatName(wallSurfaceData.Subareas, -1);
+            if (rrxCacheDoorData != null)
+            {
+                rrxBody = rrxCacheDoorData.getInnerRevealBody(roomCacheData.Room, ref rrxArray, wallCacheData, true);
+                if (RrxGeometryUtils.isValidSolid(rrxBody) && !RrxUtil.isElementCurvedWall(wallSurfaceData.Element))
+                {
+                    // The reveal body is clipped to a slab around the face. The slab is 1.5 times
+                    // the wall width, or 10 for hosts that are not walls. Curved walls are left
+                    // unclipped.
+                    double num = 10.0;
+                    Wall wall = wallSurfaceData.Element as Wall;
+                    if (wall != null)
+                    {
+                        num = wall.Width * 1.5;
+                    }
+                    using (RrxBody rrxBody3 = new RrxBody(rrxBody))
+                    {
+                        if (RrxRoomQuantityCalculationManager.instance().getFaceBody(wallSurfaceData, num, ref rrxBody4) == ResultStatus.S_Success && RrxGeometryUtils.isValidSolid(rrxBody4))
+                        {
+                            rrxBody.boolOper2(rrxBody4, RrxBoolOperType.eIntersect);
+                        }
+                        // If clipping leaves no valid solid, the unclipped copy is restored.
+                        if (!RrxGeometryUtils.isValidSolid(rrxBody))
+                        {
+                            if (rrxBody != null)
+                            {
+                                rrxBody.Dispose();
+                            }
+                            rrxBody = new RrxBody(rrxBody3);
+                        }
+                    }
+                }
+                bIsNiche = rrxCacheDoorData.IsNiche;
+            }
+            // On curved walls, the opening body is intersected with the face geometry directly
+            // instead of with the stored touching profiles.
+            if (RrxUtil.isElementCurvedWall(wallSurfaceData.Element))
+            {
+                rrxCacheDoorData.OpeningBody.getTouchingProfiles(wallSurfaceData.GeoFace, rrxArray2, BodyTouchComputeMode.BTCM_FIXED, true);
+            }
+            else
+            {
+                using (RrxTolerance tolerance = new RrxTolerance(0.01))
+                {
+                    RrxBodyTouchData.getTouchingProfiles(wallSurfaceData.TouchingProfile, rrxArray, rrxArray2);
+                    // If no profile matched at the looser tolerance, the reveal body is rebuilt in
+                    // its other mode and matched again at a much tighter tolerance.
+                    if (rrxArray2 == null || rrxArray2.size() == 0)
+                    {
+                        if (rrxArray != null && rrxArray.size() > 0)
+                        {
+                            rrxArray.deleteAll();
+                            using (RrxTolerance tolerance2 = new RrxTolerance(1e-06))
+                            {
+                                rrxCacheDoorData.getInnerRevealBody(roomCacheData.Room, ref rrxArray, wallCacheData, false);
+                                RrxBodyTouchData.getTouchingProfiles(wallSurfaceData.TouchingProfile, rrxArray, rrxArray2);
+                            }
+                        }
+                    }
+                    if (rrxArray != null)
+                    {
+                        rrxArray.deleteAll();
+                    }
+                }
+            }
+            if (rrxArray2 != null && rrxArray2.size() != 0)
+            {
+                bool bContinue = false;
+                double num2 = 0.0;
+                using (RrxCurveVectorBox rrxCurveVectorBox = new RrxCurveVectorBox())
+                {
+                    rrxCurveVectorBox.init(wallSurfaceData.Element);
+                    RrxAlgorithmComputeWallSurfaces.getElementSurfaceArea(ref num2, rrxCurveVectorBox, ref rrxArray2, null, ref bContinue);
+                    wallSurfaceSubareaData.Area = num2;
+                    wallSurfaceSubareaData.AreaWoReduction = wallSurfaceSubareaData.Area;
+                    wallSurfaceSubareaData.Height = RrxRoomQuantityCalculationManager.instance().getHeight(elem);
+                    wallSurfaceSubareaData.HeightWoReduction = wallSurfaceSubareaData.Height;
+                    wallSurfaceSubareaData.Length = RrxRoomQuantityCalculationManager.instance().getLength(elem);
+                    // A zero-area result is discarded and still reports success.
+                    if (RrxUtilDb.isEqual(wallSurfaceSubareaData.Area, 0.0))
+                    {
+                        wallSurfaceSubareaData.Dispose();
+                        return ResultStatus.S_Success;
+                    }
+                    // Inner reveals are measured only for real openings that have a valid reveal
+                    // body. Niches are excluded.
+                    if (RrxGeometryUtils.isValidSolid(rrxBody) && !bIsNiche)
+                    {
+                        double num3 = 0.0;
+                        if (wallCacheData != null)
+                        {
+                            RrxArray rrxArray3 = null;
+                            RrxRoomCacheData.getElementSurfaceArea(wallCacheData.Body, rrxBody, false, ref num3, null, ref rrxArray3);
+                            wallSurfaceSubareaData.InnerReveals = num3;
+                        }
+                    }
+                    wallSurfaceSubareaData.TouchingProfile = rrxArray2;
+                    wallSurfaceSubareaData.ID = ownerRoomQuantityData.NextSurfaceID;
+                    if (!bIsNiche)
+                    {
+                        wallSurfaceSubareaData.setQuantityId();
+                    }
+                    wallSurfaceSubareaData.setRoomID();
+                    // A niche is not listed as a subarea. Its area is hidden from the main subarea
+                    // and recorded on the niche data, and the wall remembers the niche element.
+                    if (bIsNiche)
+                    {
+                        RrxSurfaceSubareaData subAreaAutomaticMain = wallSurfaceData.getSubAreaAutomaticMain();
+                        if (subAreaAutomaticMain == null)
+                        {
+                            return ResultStatus.E_NullPointer;
+                        }
+                        if (wallCacheData == null)
+                        {
+                            return ResultStatus.E_NullPointer;
+                        }
+                        wallCacheData.Niches.add(elem);
+                        wallSurfaceData.subtractHiddenSubarea(wallSurfaceSubareaData.TouchingProfile, subAreaAutomaticMain);
+                        return rrxCacheDoorData.NicheData.addHiddenSubarea(num2, wallSurfaceData);
+                    }
+                    else
+                    {
+                        return wallSurfaceData.Subareas.add(wallSurfaceSubareaData);
+                    }
+                }
+            }
+            // S_False means the opening produced no touching profile on this face.
+            wallSurfaceSubareaData.Dispose();
+            return ResultStatus.S_False;
+        }
+
+        protected ResultStatus getStructuralElementAndRoomBodies(Element elem, RrxRoomCacheData roomCacheData, RrxArray bodiesToDelete, bool bWorkingWithBeamBraces, ref RrxBody bodyElemInRoom, ref RrxBody bodyRoom, ref RrxCacheWallBaseData cacheColumnData)
+        {
+            RrxBody rrxBody2;
+            RrxBody rrxBody3;
+
+            if (elem == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomCacheData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+
+            // The cache entry is also returned to the caller through the ref argument.
+            RrxCacheWallBaseData rrxCacheWallBaseData = (cacheColumnData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(elem));
+            if (rrxCacheWallBaseData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            // The caller owns the bodies placed in this list, and it is cleared first. A body
+            // freshly built for the cache is stored there and not added, while copies and
+            // intersections are added.
+            bodiesToDelete.deleteAll();
+            if (cacheColumnData.Body == null)
+            {
+                rrxBody3 = RrxBodyManager.instance().getBody(elem);
+                if (rrxBody3 == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                cacheColumnData.Body = rrxBody3;
+            }
+            else
+            {
+                rrxBody3 = new RrxBody(cacheColumnData.Body);
+                bodiesToDelete.add(rrxBody3);
+            }
+
+            // The element body is clipped to the full room shell. If that leaves no valid solid,
+            // the unclipped body is used, or for beams and braces, a shell stretched upward by
+            // 1.1.
+            rrxBody2 = rrxBody3.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.eIntersect);
+            bodyElemInRoom = rrxBody2;
+
+            if (!RrxGeometryUtils.isValidSolid(rrxBody2))
+            {
+                if (bodyElemInRoom != null)
+                {
+                    bodyElemInRoom.Dispose();
+                    bodyElemInRoom = null;
+                }
+                if (bWorkingWithBeamBraces)
+                {
+                    using (RrxBody rrxBody9 = new RrxBody(roomCacheData.FullRoomClosedShell))
+                    {
+                        rrxBody9.stretch(XYZ.BasisZ, 1.1);
+                        bodyElemInRoom = rrxBody3.boolOper(rrxBody9, RrxBoolOperType.eIntersect);
+                    }
+                }
+                if (bodyElemInRoom == null)
+                {
+                    bodyElemInRoom = rrxBody3;
+                }
+            }
+            else
+            {
+                bodiesToDelete.add(bodyElemInRoom);
+            }
+
+            if (RrxUtil.isColumn(elem))
+            {
+                bool flag = false;
+                rrxBody3.checkIsCylindrical();
+                // A cylindrical column is rebuilt through getBody with the extra arguments, and
+                // the manager's BodyType is restored afterwards. The room body is then the shell
+                // minus the column, with a fix-up retry if that fails.
+                if (rrxBody3.IsCylindrical)
+                {
+                    int bodyType = RrxBodyManager.instance().BodyType;
+                    bodyElemInRoom = RrxBodyManager.instance().getBody(elem, 64, 5);
+                    RrxBodyManager.instance().BodyType = bodyType;
+                    if (bodyElemInRoom != null)
+                    {
+                        bodiesToDelete.add(bodyElemInRoom);
+                        if (rrxBody3.isValid(0))
+                        {
+                            bodyRoom = roomCacheData.FullRoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.eSubtract);
+                            if (bodyRoom == null)
+                            {
+                                bodyRoom = roomCacheData.FullRoomClosedShell.boolOperWithFix(bodyElemInRoom, RrxBoolOperType.eSubtract);
+                            }
+                            RrxBody rrxBody8 = bodyElemInRoom.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.eIntersect);
+                            bodyElemInRoom = rrxBody8;
+                            // If the intersection fails, the full rebuilt column body is used.
+                            if (rrxBody8 == null)
+                            {
+                                bodyElemInRoom = RrxBodyManager.instance().getBody(elem, 64, 5);
+                            }
+                            flag = true;
+                        }
+                    }
+                }
+                else if (rrxBody3.HasCylindricalFaces)
+                {
+                    // For columns with only some cylindrical faces, a bounding box block around
+                    // the column is clipped to the full shell and united with the room shell
+                    // before the column is subtracted.
+                    using (RrxBody rrxBody10 = new RrxBody())
+                    {
+                        RrxBoundingBoxXYZ boundingBox = bodyElemInRoom.BoundingBox;
+                        List<XYZ> points = new List<XYZ>();
+                        if (boundingBox != null)
+                        {
+                            XYZ point = boundingBox.Min;
+                            points.Add(point);
+                            // The four corners of the bounding box base are taken in turn and then
+                            // extruded by the box height.
+                            point = point + XYZ.BasisX * boundingBox.RangeX.Distance;
+                            points.Add(point);
+                            point = point + XYZ.BasisY * boundingBox.RangeY.Distance;
+                            points.Add(point);
+                            point = point - XYZ.BasisX * boundingBox.RangeX.Distance;
+                            points.Add(point);
+                            XYZ extrusion = new XYZ(0.0, 0.0, boundingBox.RangeZ.Distance);
+                            rrxBody10.extrude(points, extrusion);
+                        }
+                        else
+                        {
+                            rrxBody10.op_Assign(bodyElemInRoom);
+                            // Without a bounding box, a copy of the body scaled by 1.1 stands in
+                            // for the block.
+                            rrxBody10.scale(1.1);
+                        }
+                        rrxBody10.boolOper2(roomCacheData.FullRoomClosedShell, RrxBoolOperType.eIntersect);
+                        rrxBody10.boolOper2(roomCacheData.RoomClosedShell, RrxBoolOperType.eUnion);
+                        if (rrxBody10.isValid(0))
+                        {
+                            RrxBody rrxBody5 = rrxBody10.boolOper(bodyElemInRoom, RrxBoolOperType.eSubtract);
+                            bodyRoom = rrxBody5;
+                            if (rrxBody5 != null)
+                            {
+                                flag = true;
+                            }
+                        }
+                    }
+                }
+                // If neither special case produced a room body, the plain room shell is used.
+                if (!flag)
+                {
+                    bodyRoom = roomCacheData.RoomClosedShell;
+                }
+            }
+            else
+            {
+                RrxBody rrxBody11;
+                // For elements that are not columns, the net shell is used when it is valid, and
+                // the full shell otherwise.
+                if (RrxGeometryUtils.isValidSolid(roomCacheData.FullRoomClosedShellNet))
+                {
+                    rrxBody11 = roomCacheData.FullRoomClosedShellNet;
+                }
+                else
+                {
+                    rrxBody11 = roomCacheData.FullRoomClosedShell;
+                }
+                rrxBody2 = rrxBody11.boolOper(rrxBody3, RrxBoolOperType.eSubtract);
+                bodyRoom = rrxBody2;
+                if (rrxBody2 != null)
+                {
+                    bodiesToDelete.add(rrxBody2);
+                }
+            }
+
+            // The last fallback is the room shell united with the element part, minus the whole
+            // element. Any failure in this step returns E_NullPointer.
+            if (bodyRoom == null)
+            {
+                RrxBody rrxBody12 = roomCacheData.RoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.eUnion);
+                bodyRoom = rrxBody12;
+                if (rrxBody12 == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                bodiesToDelete.add(rrxBody12);
+                RrxBody rrxBody13 = bodyRoom.boolOper(rrxBody3, RrxBoolOperType.eSubtract);
+                bodyRoom = rrxBody13;
+                if (rrxBody13 == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                bodiesToDelete.add(rrxBody13);
+            }
+            bodyRoom.deleteEmptyFaces();
+            return ResultStatus.S_Success;
+        }
+
+        protected ResultStatus computeTWallSubareas(RrxRoomCacheData roomCacheData, RrxRoomQuantityData roomQuantityData)
+        {
+            if (roomCacheData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomQuantityData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomCacheData.Room == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomCacheData.RoomProfile == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomCacheData.FullRoomProfile == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            // T walls are processed before H walls. Only the status of the H-wall pass is
+            // returned.
+            this.addTWallSubareas(roomCacheData, roomQuantityData, true);
+            return this.addTWallSubareas(roomCacheData, roomQuantityData, false);
+        }
+
+        protected ResultStatus addTWallSubareas(RrxRoomCacheData roomCacheData, RrxRoomQuantityData roomQuantityData, bool bComputeTWalls)
+        {
+            ResultStatus resultStatus = ResultStatus.S_Success;
+            RrxArray array;
+            Element element;
+            Element element2;
+            RrxCacheWallData rrxCacheWallData;
+
+            if (roomCacheData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomQuantityData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (bComputeTWalls)
+            {
+                array = roomCacheData.TWallElements;
+            }
+            else
+            {
+                array = roomCacheData.HWallElements;
+            }
+            if (array == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+
+            int num = array.size();
+            for (int i = 0; i < num; i++)
+            {
+                RrxWallTData rrxWallTData = array.getAt(i) as RrxWallTData;
+
+                if (rrxWallTData != null && rrxWallTData.Body != null && (element = rrxWallTData.WallTId.getElement()) != null && (element2 = rrxWallTData.WallOwnerTId.getElement()) != null && (rrxCacheWallData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(element2)) != null && rrxCacheWallData.BodyWithoutSubtractions != null)
+                {
+                    RrxCacheWallData wallCacheData = RrxRoomQuantityCalculationManager.instance().getWallCacheData(element);
+                    if (wallCacheData != null && wallCacheData.Body != null)
+                    {
+                        using (RrxArray array2 = new RrxArray())
+                        {
+                            int val = 0;
+                            bool val2 = false;
+                            using (RrxElementIdArray rrxElementIdArray = new RrxElementIdArray())
+                            {
+                                using (RrxArray controlArray = new RrxArray())
+                                {
+                                    // The owner wall is passed as the only element to check
+                                    // against.
+                                    rrxElementIdArray.add(element2);
+                                    resultStatus = this.detectStructuralElementTouchingWallElements(element, rrxWallTData.Body, roomQuantityData, array2, ref val, ref val2, false, true, rrxElementIdArray, wallCacheData, controlArray, 0);
+                                }
+                            }
+                        }
+                    }
+                }
+            }
+            return resultStatus;
+        }
+
+        protected ResultStatus separateQids(RrxWallFaceData wallSurfaceData)
+        {
+            RrxQuantityIdData rrxQuantityIdData = null;
+
+            if (wallSurfaceData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            int subareaCount = wallSurfaceData.Subareas.size();
+            for (int i = 0; i < subareaCount; i++)
+            {
+                RrxSurfaceSubareaData rrxSurfaceSubareaData = wallSurfaceData.Subareas.getAt(i) as RrxSurfaceSubareaData;
+                if (rrxSurfaceSubareaData == null || rrxSurfaceSubareaData.Type != SurfaceType.ST_TWall || rrxSurfaceSubareaData.TouchingProfile == null)
+                {
+                    continue;
+                }
+                // The centre is the average of one point per touch profile. Each point is the mean
+                // of that profile's ring centroids, lifted by the projected elevation and taken
+                // back through the inverse transform. Two rings centred at (0,0) and (2,0) give
+                // (1,0) before the transform.
+                int profileCount = rrxSurfaceSubareaData.TouchingProfile.size();
+                if (profileCount == 0)
+                {
+                    continue;
+                }
+                XYZ center = XYZ.Zero;
+                for (int j = 0; j < profileCount; j++)
+                {
+                    RrxBodyTouchData touchData = rrxSurfaceSubareaData.TouchingProfile.getAt(j) as RrxBodyTouchData;
+                    int ringCount = touchData.Profile.RingCount;
+                    if (ringCount == 0)
+                    {
+                        continue;
+                    }
+                    UV centroid = UV.Zero;
+                    for (int k = 0; k < ringCount; k++)
+                    {
+                        centroid = centroid + touchData.Profile.get_Ring(k).Centroid;
+                    }
+                    centroid = centroid / (double)ringCount;
+                    XYZ point = RrxUtil.UVtoXYZ(centroid);
+                    point = Transform.CreateTranslation(new XYZ(0.0, 0.0, touchData.ProjectedElevation)).OfPoint(point);
+                    point = touchData.Transform.Inverse.OfPoint(point);
+                    center = center + point;
+                }
+                // Profiles with no rings still count in the divisor.
+                center = center / (double)profileCount;
+
+                double minDistance = double.MaxValue;
+                int closestId = -1;
+                int quantityIdCount = rrxSurfaceSubareaData.QuantityIds.Count;
+                if (quantityIdCount > 0)
+                {
+                    for (int m = 0; m < quantityIdCount; m++)
+                    {
+                        if (ResultStatus.S_Success == RrxQuantityIdManager.instance().getQuantityIdDataFromId(rrxSurfaceSubareaData.QuantityIds[m], ref rrxQuantityIdData) && rrxQuantityIdData != null && rrxQuantityIdData.OwningSegment != null)
+                        {
+                            XYZ midPoint = rrxQuantityIdData.OwningSegment.midPoint;
+                            if (midPoint != null)
+                            {
+                                double distance = midPoint.DistanceTo(center);
+                                if (distance < minDistance)
+                                {
+                                    minDistance = distance;
+                                    closestId = rrxQuantityIdData.Id;
+                                }
+                            }
+                        }
+                    }
+                    if (closestId != -1)
+                    {
+                        // A T-wall subarea keeps only the quantity id whose owning segment
+                        // midpoint lies closest to its centre. If no id resolves, the list is left
+                        // as it was.
+                        rrxSurfaceSubareaData.QuantityIds.Clear();
+                        rrxSurfaceSubareaData.QuantityIds.Add(closestId);
+                    }
+                }
+            }
+
+            return ResultStatus.S_Success;
+        }
+
+        protected void makeStep(int roomId)
+        {
+            if (this.mnLastRoomId != roomId)
+            {
+                // When the room changes, the budget left over from the previous room is flushed
+                // first. A room that stopped after 5 of its 7 steps emits its 2 pending steps
+                // here, so the bar total matches init.
+                if (this.mnLastRoomSteps > 0)
+                {
+                    do
+                    {
+                        base.makeStep();
+                    }
+                    while (--mnLastRoomSteps > 0);
+                }
+                this.mnLastRoomSteps = (int)this.mRoomToSegmentCountMap.getValue(roomId);
+                this.mnLastRoomId = roomId;
+            }
+            // Once a room's budget is used up, further calls for that room do nothing.
+            if (this.mnLastRoomSteps > 0)
+            {
+                base.makeStep();
+                this.mnLastRoomSteps--;
+            }
+        }
+
+        protected void makeStep2ForRoom(int roomId)
+        {
+            // This works like makeStep, but for the second bar, with budgets taken from the
+            // per-room wall counts.
+            if (this.mnLastProgBar2RoomId != roomId)
+            {
+                if (this.mnLastProgBar2RoomSteps > 0)
+                {
+                    do
+                    {
+                        base.makeStep2();
+                    }
+                    while (--mnLastProgBar2RoomSteps > 0);
+                }
+                this.mnLastProgBar2RoomSteps = (int)this.mRoomToWallCountMap.getValue(roomId);
+                this.mnLastProgBar2RoomId = roomId;
+            }
+            if (this.mnLastProgBar2RoomSteps > 0)
+            {
+                base.makeStep2();
+                this.mnLastProgBar2RoomSteps--;
+            }
+        }
+
+        protected ResultStatus checkWallJoinToColumns(RrxRoomCacheData roomCacheData, RrxCacheWallData cacheWallData, RrxBody wallBody, ref double dLengthNegative)
+        {
+            ResultStatus resultStatus = ResultStatus.S_Success;
+            Wall wall;
+            if (roomCacheData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (cacheWallData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if ((wall = (cacheWallData.Element as Wall)) == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+
+            foreach (Element element2 in roomCacheData.ColumnElements)
+            {
+                if (element2 == null)
+                {
+                    continue;
+                }
+                RrxCacheWallBaseData rrxCacheWallBaseData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(element2);
+                if (rrxCacheWallBaseData == null)
+                {
+                    continue;
+                }
+                if (rrxCacheWallBaseData.Body == null)
+                {
+                    rrxCacheWallBaseData.Body = RrxBodyManager.instance().getBody(element2);
+                }
+                if (rrxCacheWallBaseData.Body == null)
+                {
+                    continue;
+                }
+                // Only columns that interfere with the unsubtracted wall body are considered.
+                RrxBodyInterferenceType rrxBodyInterferenceType = rrxCacheWallBaseData.Body.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions);
+                if (RrxBodyInterferenceType.eNoCommon == rrxBodyInterferenceType)
+                {
+                    continue;
+                }
+                using (RrxBody rrxBody = new RrxBody(cacheWallData.BodyWithoutSubtractions))
+                {
+                    using (RrxCurveVectorBox rrxCurveVectorBox = new RrxCurveVectorBox())
+                    {
+                        using (CurveArrArray curveArrArray = new CurveArrArray())
+                        {
+                            rrxBody.boolOper2(rrxCacheWallBaseData.Body, RrxBoolOperType.eIntersect);
+                            rrxCurveVectorBox.init(wall);
+                            rrxBody.getCurves(curveArrArray, false, null);
+                            resultStatus = rrxCurveVectorBox.add(curveArrArray);
+                            // A column is removed from the wall and its length subtracted only
+                            // when the overlap spans the full wall width. For a wall of width 0.3,
+                            // an overlap 0.3 deep and 0.5 long reduces the length by 0.5.
+                            if (RrxUtilDb.isEqual(wall.Width, rrxCurveVectorBox.RangeY.Distance))
+                            {
+                                resultStatus = wallBody.boolOper2(rrxCacheWallBaseData.Body, RrxBoolOperType.eSubtract);
+                                dLengthNegative -= rrxCurveVectorBox.RangeX.Distance;
+                            }
+                        }
+                    }
+                }
+            }
+            return resultStatus;
+        }
+
+        protected ResultStatus addFacesToWallSurface(Element elem, RrxRoomQuantityData roomQuantityData, RrxRoomCacheData roomCacheData, bool bHasSubAreas, RrxArray touchingProfileList, RrxWallSurfaceData wallSurfaceData, ref RrxWallFaceData wallFaceData)
+        {
+            ResultStatus resultStatus = ResultStatus.S_Success;
+            RrxBodyTouchData rrxBodyTouchData = null;
+            XYZ xyz = null;
+
+            using (RrxCurveVectorBox rrxCurveVectorBox = new RrxCurveVectorBox())
+            {
+                bool bSurfaceAreaIntersectElemCurve = false;
+                double num3 = 0.0;
+                RrxRoomQuantityCalculationStyle rrxRoomQuantityCalculationStyle = null;
+
+                if (elem == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                if (roomQuantityData == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                if (roomCacheData == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                if (touchingProfileList == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+                if (wallSurfaceData == null)
+                {
+                    return ResultStatus.E_NullPointer;
+                }
+
+                // Room boundary lines become a single model-curve surface with only a length. That
+                // length is taken per room from the cache, or from the curve itself.
+                if (RrxUtil.isRoomBoundary(elem))
+                {
+                    double num2 = 0.0;
+                    RrxCacheWallBaseData rrxCacheWallBaseData = RrxRoomQuantityCalculationManager.instance().getElementCacheData(elem) as RrxCacheWallBaseData;
+                    if (rrxCacheWallBaseData != null)
+                    {
+                        num2 = rrxCacheWallBaseData[roomCacheData.Room];
+                    }
+                    else
+                    {
+                        ModelCurve modelCurve = elem as ModelCurve;
+                        if (modelCurve != null)
+                        {
+                            num2 = modelCurve.GeometryCurve.Length;
+                        }
+                    }
+                    RrxWallFaceData result = null;
+                    roomQuantityData.WallSurfaces.add(wallSurfaceData);
+                    resultStatus = roomQuantityData.addWallSurface(elem, null, SurfaceType.ST_ModelCurve, 0.0, num2, 0.0, null, null, true, true, ref result);
+                    // The parent's quantity ids also receive the first id of the new entry,
+                    // without duplicates.
+                    if (result != null && result.QuantityIds.Count > 0 && result.ParentData != null && !result.ParentData.QuantityIds.Contains(result.QuantityIds[0]))
+                    {
+                        result.ParentData.QuantityIds.Add(result.QuantityIds[0]);
+                    }
+                    return resultStatus;
+                }
+
+                FamilyInstance familyInstance = elem as FamilyInstance;
+                int count = touchingProfileList.size();
+                for (int i = 0; i < count; i++)
+                {
+                    RrxFaceBodyTouchData rrxFaceBodyTouchData = touchingProfileList.getAt(i) as RrxFaceBodyTouchData;
+                    // Faces with no touch data are skipped before any box is set up.
+                    if (rrxFaceBodyTouchData == null || rrxFaceBodyTouchData.BodyTouchDataArray.size() == 0)
+                    {
+                        continue;
+                    }
+                    bool flag = false;
+                    if (familyInstance != null)
+                    {
+                        if ((rrxBodyTouchData = (rrxFaceBodyTouchData.BodyTouchDataArray.getAt(0) as RrxBodyTouchData)) == null)
+                        {
+                            continue;
+                        }
+                        PlanarFace planarFace = rrxFaceBodyTouchData.Face as PlanarFace;
+                        if (planarFace != null)
+                        {
+                            try
+                            {
+                                // For family instances, the box axes are the plane direction and
+                                // its cross product with the face normal. If that product is zero,
+                                // the plane normal is used instead, and if that is also zero, the
+                                // vertical.
+                                xyz = rrxBodyTouchData.PlaneDirection.CrossProduct(planarFace.FaceNormal);
+                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.eEqual && rrxBodyTouchData.Plane != null && rrxBodyTouchData.Plane.Normal != null)
+                                {
+                                    xyz = rrxBodyTouchData.PlaneDirection.CrossProduct(rrxBodyTouchData.Plane.Normal);
+                                }
+                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.eEqual)
+                                {
+                                    xyz = XYZ.BasisZ;
+                                }
+                                rrxCurveVectorBox.init(rrxBodyTouchData.PlanePoint, rrxBodyTouchData.PlaneDirection, xyz);
+                                flag = true;
+                            }
+                            catch (Exception)
+                            {
+                            }
+                        }
+                    }
+
+                    if (!flag && (RrxUtil.isFloor(elem) || RrxUtil.isCeiling(elem) || RrxUtil.isRoof(elem)))
+                    {
+                        if (rrxBodyTouchData == null)
+                        {
+                            if (rrxFaceBodyTouchData.BodyTouchDataArray != null && rrxFaceBodyTouchData.BodyTouchDataArray.size() > 0)
+                            {
+                                rrxBodyTouchData = (rrxFaceBodyTouchData.BodyTouchDataArray.getAt(0) as RrxBodyTouchData);
+                            }
+                        }
+                        if (rrxBodyTouchData != null)
+                        {
+                            rrxCurveVectorBox.init(rrxBodyTouchData.PlanePoint, rrxBodyTouchData.PlaneDirection, XYZ.BasisZ);
+                            flag = true;
+                        }
+                    }
+                    // Straight walls measure along the location line. Anything not covered by the
+                    // cases above falls back to the element's own box.
+                    if (!flag && RrxUtil.isWall(elem))
+                    {
+                        LocationCurve locationCurve = elem.Location as LocationCurve;
+                        Curve curve = null;
+                        if (locationCurve != null)
+                        {
+                            curve = locationCurve.Curve;
+                        }
+                        if (curve != null && curve.GetType() == typeof(Line))
+                        {
+                            rrxCurveVectorBox.init(curve.GetEndPoint(0), curve.GetEndPoint(1) - curve.GetEndPoint(0), XYZ.BasisZ);
+                            flag = true;
+                        }
+                    }
+                    if (!flag)
+                    {
+                        rrxCurveVectorBox.init(elem);
+                    }
+
+                    RrxArray bodyTouchDataArray = rrxFaceBodyTouchData.BodyTouchDataArray;
+                    resultStatus = RrxAlgorithmComputeWallSurfaces.getElementSurfaceArea(ref num3, rrxCurveVectorBox, ref bodyTouchDataArray, null, ref bSurfaceAreaIntersectElemCurve);
+                    // Faces below the area threshold are dropped and disposed, except on room
+                    // boundaries. Decrementing i and count keeps the loop on the entry that shifts
+                    // into this slot.
+                    if (num3 < 0.0538195520835486 && !RrxUtil.isRoomBoundary(elem))
+                    {
+                        touchingProfileList.removeAt(i);
+                        rrxFaceBodyTouchData.Dispose();
+                        i--;
+                        count--;
+                        continue;
+                    }
+
+                    wallFaceData = new RrxWallFaceData();
+                    wallFaceData.Elements.add(elem);
+                    wallFaceData.Type = SurfaceType.ST_WallFace;
+                    wallFaceData.Area = num3;
+                    wallFaceData.AreaWoReduction = num3;
+                    // The face height is the vertical extent of the measuring box.
+                    wallFaceData.Height = rrxCurveVectorBox.RangeZ.Distance;
+                    wallFaceData.HeightWoReduction = wallFaceData.Height;
+                    wallFaceData.ID = roomQuantityData.NextSurfaceID;
+                    wallFaceData.ParentData = wallSurfaceData;
+                    Face result2;
+                    if (rrxFaceBodyTouchData.SplitFace != null)
+                    {
+                        result2 = rrxFaceBodyTouchData.SplitFace;
+                    }
+                    else
+                    {
+                        result2 = rrxFaceBodyTouchData.Face;
+                    }
+                    wallFaceData.GeoFace = result2;
+                    bool materialsAdapted = false;
+                    // When a hidden-subarea context is active and the style requests adapted
+                    // materials, the materials are copied from that face instead of read from the
+                    // geometry.
+                    if (RrxSurfaceSubareaHiddenData.mCurrentData != null && RrxSurfaceSubareaHiddenData.mCurrentData.FaceData != null)
+                    {
+                        if (rrxRoomQuantityCalculationStyle == null)
+                        {
+                            rrxRoomQuantityCalculationStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
+                        }
+                        if (rrxRoomQuantityCalculationStyle != null && rrxRoomQuantityCalculationStyle.CalculationRangeStyle.StructuralElementsOverrideMaterialsType == StructuralElementsOverrideMaterialsType.ESEO_AdaptedMaterials)
+                        {
+                            wallFaceData.MaterialsData.Materials.add(RrxSurfaceSubareaHiddenData.mCurrentData.FaceData.MaterialsData.Materials);
+                            materialsAdapted = true;
+                        }
+                    }
+                    if (!materialsAdapted)
+                    {
+                        Face result3;
+                        if (rrxFaceBodyTouchData.SplitFace != null)
+                        {
+                            result3 = rrxFaceBodyTouchData.SplitFace;
+                        }
+                        else
+                        {
+                            result3 = rrxFaceBodyTouchData.Face;
+                        }
+                        wallFaceData.setMaterials(result3, rrxFaceBodyTouchData.OwnerElementId);
+                    }
+                    // Faces are numbered from one in the order they are added to the surface.
+                    wallFaceData.Description = string.Format("{0} {1}{2}", RrxUiCmnStringResources.instance().getElementNameByCategory(elem), RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_Face), wallSurfaceData.FaceArray.size() + 1);
+                    RrxArray bodyTouchDataArray2 = rrxFaceBodyTouchData.BodyTouchDataArray;
+                    wallFaceData.TouchingProfile = bodyTouchDataArray2;
+                    // The main subarea is always created. Opening subareas are created only when
+                    // bHasSubAreas is set.
+                    this.computeSubareas(roomCacheData, wallFaceData, !bHasSubAreas, rrxCurveVectorBox);
+                    if (bodyTouchDataArray2 != null)
+                    {
+                        RrxWallSurfaceSubareaData rrxWallSurfaceSubareaData = wallFaceData.getSubAreaAutomaticMain() as RrxWallSurfaceSubareaData;
+                        if (rrxWallSurfaceSubareaData != null)
+                        {
+                            rrxWallSurfaceSubareaData.TouchingProfile = bodyTouchDataArray2;
+                        }
+                    }
+                    if (bHasSubAreas)
+                    {
+                        wallFaceData.updateArea();
+                        wallFaceData.groupSubareas();
+                        wallFaceData.renameSubareas();
+                    }
+                    // The surface area is the sum of its face areas, read after any subarea update
+                    // has been applied.
+                    wallSurfaceData.Area = wallFaceData.Area + wallSurfaceData.Area;
+                    wallSurfaceData.FaceArray.add(wallFaceData);
+                    resultStatus = wallFaceData.setQuantityIdOnFaceAndMainSubarea();
+                    wallSurfaceData.EcsTransform = RrxBody.getTransform(elem);
+                }
+                // A surface is added to the room only if at least one face survived.
+                if (wallSurfaceData.FaceArray.size() > 0)
+                {
+                    resultStatus = roomQuantityData.WallSurfaces.add(wallSurfaceData);
+                }
+            }
+            return resultStatus;
+        }
+
+        protected ResultStatus getRoomBody(Element elem, RrxCacheWallData cacheWallData, RrxGeRoomProfile roomProfile, RrxRoomCacheData roomCacheData, RrxObjectInstance objectInstance, WallKind wallKind, ref bool bIsWallOnOuterContour, ref BodyTouchComputeMode bodyTouchComputeMode, ref RrxBody roomBody)
+        {
+            RrxBody rrxBody = null;
+            int num = 0;
+            RrxBody rrxBody2;
+
+            if (elem == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomCacheData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (cacheWallData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomProfile == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomCacheData.WallOnOuterContourIds.find(elem, ref num))
+            {
+                bIsWallOnOuterContour = true;
+            }
+            // Walls listed for the net shell skip every other choice.
+            if (roomCacheData.WallIdsToComputeWithFullRoomClosedShellNet.find(elem, ref num))
+            {
+                roomBody = roomCacheData.FullRoomClosedShellNet;
+                return ResultStatus.S_Success;
+            }
+            if (roomCacheData.SpatialGeometry.UseRoomClosedShell)
+            {
+                rrxBody2 = (roomBody = roomCacheData.SpatialGeometry.RoomClosedShell);
+                if (rrxBody2 != null && roomBody.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.eIntersect)
+                {
+                    rrxBody = roomBody.boolOper(cacheWallData.BodyWithoutSubtractions, RrxBoolOperType.eSubtract);
+                    // The room shell minus the wall is used only when it is a valid solid with
+                    // positive volume. It is then handed to objectInstance, which presumably owns
+                    // its disposal.
+                    if (RrxGeometryUtils.isValidSolid(rrxBody) && rrxBody.Volume > 0.0)
+                    {
+                        roomBody = rrxBody;
+                        objectInstance.Instance = rrxBody;
+                        // A wall reaching higher than the reduced room body switches the touch
+                        // computation to fixed mode.
+                        if (cacheWallData.BodyWithoutSubtractions.BoundingBox.RangeZ.Max > roomBody.BoundingBox.RangeZ.Max)
+                        {
+                            bodyTouchComputeMode = BodyTouchComputeMode.BTCM_FIXED;
+                        }
+                    }
+                    else
+                    {
+                        if (rrxBody != null)
+                        {
+                            rrxBody.Dispose();
+                        }
+                    }
+                }
+            }
+            else
+            {
+                roomBody = roomCacheData.RoomClosedShell;
+                if (wallKind == WallKind.Basic)
+                {
+                    if (roomCacheData.FullRoomClosedShell.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.eIntersect)
+                    {
+                        using (RrxBody rrxBody3 = new RrxBody(cacheWallData.BodyWithoutSubtractions))
+                        {
+                            // For basic walls, the wall is stretched by 1.1 both up and down
+                            // before it is subtracted, so the cut goes through the full height of
+                            // the shell.
+                            rrxBody3.stretch(XYZ.BasisZ, 1.1);
+                            rrxBody3.stretch(-XYZ.BasisZ, 1.1);
+                            rrxBody = roomCacheData.FullRoomClosedShell.boolOper(rrxBody3, RrxBoolOperType.eSubtract);
+                            roomBody = rrxBody;
+                            // The subtraction is kept only when it did not grow the shell.
+                            // Otherwise the full shell is used.
+                            if (rrxBody != null && roomCacheData.FullRoomClosedShell.Volume >= roomBody.Volume)
+                            {
+                                objectInstance.Instance = roomBody;
+                            }
+                            else
+                            {
+                                roomBody = roomCacheData.FullRoomClosedShell;
+                            }
+                        }
+                    }
+                    else
+                    {
+                        roomBody = roomCacheData.FullRoomClosedShell;
+                    }
+                }
+                else
+                {
+                    // Walls that are not basic use the full shell only when they are listed as S
+                    // walls, and the room shell otherwise.
+                    if (roomCacheData.SWallElements.find(elem, ref num))
+                    {
+                        roomBody = roomCacheData.FullRoomClosedShell;
+                    }
+                }
+            }
+            return ResultStatus.S_Success;
+        }
+
+        protected ResultStatus detectAndEliminateInteriorRoomVolumes(Room room, RrxRoomCacheData roomCacheData)
+        {
+            ResultStatus resultStatus;
+            RrxGeProfile projectedProfile = null;
+
+            if (room == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            if (roomCacheData == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
+            // The net shell is projected to plan and its rings are united. Areas of the room
+            // outline not covered by that projection are interior volumes.
+            roomCacheData.FullRoomClosedShellNet.projectOnPlane(plane, false, ref projectedProfile);
+            if (projectedProfile == null)
+            {
+                return ResultStatus.E_NullPointer;
+            }
+            projectedProfile.uniteAllRings2();
+            RrxGeProfile interiorProfile = roomCacheData.RoomProfile.subtractProfile(projectedProfile);
+            if (interiorProfile != null)
+            {
+                for (int num = interiorProfile.RingCount - 1; num >= 0; num--)
+                {
+                    using (RrxBody rrxBody = new RrxBody())
+                    {
+                        RrxGeRing ringAt = interiorProfile.get_Ring(num);
+                        if (ringAt == null)
+                        {
+                            continue;
+                        }
+                        // Each uncovered ring is extruded over the room height from the level
+                        // elevation and then subtracted. The result replaces the net shell only
+                        // when it stays valid.
+                        rrxBody.extrude(ringAt, XYZ.BasisZ * roomCacheData.RoomHeight, room.Level.Elevation);
+                        RrxBody rrxBody2 = roomCacheData.FullRoomClosedShellNet.boolOper(rrxBody, RrxBoolOperType.eSubtract);
+                        if (rrxBody2 == null)
+                        {
+                            continue;
+                        }
+                        if (rrxBody2.isValid(1))
+                        {
+                            if (roomCacheData.FullRoomClosedShellNet != null)
+                            {
+                                roomCacheData.FullRoomClosedShellNet.Dispose();
+                                roomCacheData.FullRoomClosedShellNet = null;
+                            }
+                            roomCacheData.FullRoomClosedShellNet = rrxBody2;
+                        }
+                        else
+                        {
+                            rrxBody2.Dispose();
+                        }
+                    }
+                }
+            }
+
+            if (projectedProfile != null)
+            {
+                projectedProfile.Dispose();
+                projectedProfile = null;
+            }
+            using (RrxArray array = new RrxArray())
+            {
+                resultStatus = roomCacheData.FullRoomClosedShellNet.splitInDistinctBodyArray(array);
+                // When the net shell falls apart into several bodies, every piece that does not
+                // overlap the Revit room shell is removed.
+                if (array.size() > 1 && roomCacheData.RoomClosedShellRevit != null)
+                {
+                    for (int i = 0; i < array.size(); i++)
+                    {
+                        RrxBody rrxBody3 = array.getAt(i) as RrxBody;
+                        if (rrxBody3 == null)
+                        {
+                            continue;
+                        }
+                        RrxBody body2_ = roomCacheData.RoomClosedShellRevit.boolOper(rrxBody3, RrxBoolOperType.eIntersect);
+                        if (body2_ == null || !body2_.isValid(1))
+                        {
+                            resultStatus = roomCacheData.FullRoomClosedShellNet.boolOper2(rrxBody3, RrxBoolOperType.eSubtract);
+                        }
+                        if (body2_ != null)
+                        {
+                            body2_.Dispose();
+                        }
+                    }
+                }
+                array.deleteAll();
+            }
+            return resultStatus;
+        }
+
+        [HandleProcessCorruptedStateExceptions]
+        protected override void Dispose(bool bDisposing)
+        {
+            if (bDisposing)
+            {
+                // Both maps are disposed even if the base dispose throws, the wall map first and
+                // then the segment map.
+                try
+                {
+                    base.Dispose(true);
+                }
+                finally
+                {
+                    try
+                    {
+                        this.mRoomToWallCountMap.Dispose();
+                    }
+                    finally
+                    {
+                        this.mRoomToSegmentCountMap.Dispose();
+                    }
+                }
+            }
+            else
+            {
+                base.Dispose(false);
+            }
+        }
+    }
+}

@@ -1,0 +1,79 @@
+using Jalranix.RrxUtils;
+using Jalranix.RrxExcelOutput;
+using Jalranix.RrxDataManagers;
+using ATL;
+
+namespace Jalranix.RrxDataManagers
+{
+    public partial class RrxExcelManager
+    {
+        /// <summary>
+        /// Shared by every caller; only one worksheet, workbook and application are tracked at a
+        /// time.
+        /// </summary>
+        public static unsafe CWorksheet* mSheet = null;
+
+        public static unsafe CWorkbook* mBook = null;
+
+        public static unsafe CApplication* mApp = null;
+        public static bool bFmtLengthSpecial = false;
+        public static bool bFmtAreaSpecial = false;
+        public static bool bFmtVolumeSpecial = false;
+        public static string szFmtLength = null;
+        public static string szFmtArea = null;
+        public static string szFmtVolume = null;
+        /// <summary>
+        /// Added to column positions when writing, so 0 means no offset.
+        /// </summary>
+        protected static int dColShift = 0;
+
+        public RrxExcelManager()
+        {
+        }
+        /// <summary>
+        /// Always starts without the second option; use the two-argument overload to pass true.
+        /// </summary>
+        public static unsafe bool startExcel(m* sFileName)
+        {
+            return startExcel(sFileName, false);
+        }
+        /// <summary>
+        /// Reports true even if cleanup did nothing, so callers cannot detect a failed shutdown
+        /// here.
+        /// </summary>
+        public static bool stopExcel()
+        {
+            cleanVariables();
+            return true;
+        }
+        public static void setColumnShift(int column)
+        {
+            dColShift = column;
+        }
+    }
+}
+
+namespace ATL
+{
+    [System.Runtime.CompilerServices.NativeCppClassAttribute()]
+    [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size = 8)]
+    public struct m
+    {
+        /// <summary>
+        /// Opaque 8-byte handle; copies and destruction must go through copyConstruct and destruct.
+        /// </summary>
+        private long data;
+        [System.Runtime.CompilerServices.SpecialName]
+        public static unsafe void copyConstruct(m* target, m* source)
+        {
+            Module1.agz(target, source);
+        }
+
+        [System.Runtime.CompilerServices.SpecialName]
+        public static unsafe void destruct(m* target)
+        {
+            Module1.aho(target);
+        }
+
+    }
+}

@@ -1,0 +1,53 @@
+using System.Windows.Forms;
+
+using Jalranix.RrxData;
+using Jalranix.RrxData.RrxProperties;
+using Jalranix.RrxEnums;
+using Jalranix.RrxExcel;
+using Jalranix.RrxUi;
+using Jalranix.RrxUtils;
+using Microsoft.Win32;
+using Jalranix.RrxCom;
+
+namespace Jalranix.RrxDataManagers
+{
+	public class RrxRoomOutputManagerDeu : RrxIRoomOutputManager
+	{
+		protected static string sFormatLength;
+		protected static string sFormatArea;
+		/// <summary>
+		/// Unmanaged number-format pointers, shared by all instances. This class never assigns or
+		/// frees them.
+		/// </summary>
+		protected static unsafe global::COleVariant* formatNumberLength;
+		protected static unsafe global::COleVariant* formatNumberArea;
+		protected static RrxIRoomOutputManager mInstance;
+
+		public RrxRoomOutputManagerDeu()
+			: base()
+		{
+		}
+
+		public virtual string getOutputFullPath()
+		{
+			// The result is the export path, then Excel\VOB\, then a folder for the UI culture. No
+			// separator is added after the export path, so that path must end in one.
+			return Jalranix.RrxUtils.RrxUtil.getExportPath() + "Excel" + @"\" + "VOB" + @"\" + RrxLocalisation.getTextForConfigFromCulture(RrxLocalisation.getUiCulture());
+		}
+
+		/// <summary>
+		/// Lazily creates one shared instance. This is not synchronized, so two threads could each
+		/// create one. The null check after new can never be true.
+		/// </summary>
+		static public RrxIRoomOutputManager instance()
+		{
+			if (mInstance == null)
+			{
+				mInstance = new RrxRoomOutputManagerDeu();
+				if (mInstance == null)
+					return null;
+			}
+			return mInstance;
+		}
+	}
+}

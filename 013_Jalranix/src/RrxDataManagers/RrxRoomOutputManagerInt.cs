@@ -1,0 +1,45 @@
+using Jalranix.RrxDataManagers;
+using Jalranix.RrxUtils;
+using Jalranix.RrxData;
+using Jalranix.RrxEnums;
+using Jalranix.RrxPresentation;
+using Jalranix.RrxExcelOutput;
+
+namespace Jalranix.RrxDataManagers
+{
+    public class RrxRoomOutputManagerInt : RrxIRoomOutputManager
+    {
+        protected static string sFormatLength;
+        protected static string sFormatArea;
+        protected static unsafe COleVariant* formatNumberLength = null;
+        protected static unsafe COleVariant* formatNumberArea = null;
+
+        protected static RrxIRoomOutputManager mInstance = null;
+
+        public RrxRoomOutputManagerInt()
+        {
+        }
+        public virtual string getOutputFullPath()
+        {
+            // Builds ExportPath + "Excel\International\" + a folder per UI culture, e.g.
+            // "...Excel\International\de"; no trailing separator is added.
+            string outputPath = RrxUtil.getExportPath() + "Excel" + "\\" + "International" + "\\" + RrxLocalisation.getTextForConfigFromCulture(RrxLocalisation.getUiCulture());
+            return outputPath;
+        }
+        /// <summary>
+        /// Lazily creates one shared instance; not guarded for concurrent first calls.
+        /// </summary>
+        public static RrxIRoomOutputManager instance()
+        {
+            if (mInstance == null)
+            {
+                mInstance = new RrxRoomOutputManagerInt();
+                if (mInstance == null)
+                {
+                    return null;
+                }
+            }
+            return mInstance;
+        }
+    }
+}

@@ -1,0 +1,427 @@
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Events;
+using Autodesk.Revit.UI;
+using Autodesk.Revit.UI.Events;
+using Jalranix.RrxUtils;
+using Jalranix.RrxEnums;
+using Jalranix.RrxDataManagers;
+
+namespace Jalranix.RrxApplication
+{
+    public partial class RrxApplicationEvents : IDisposable
+    {
+        /// <summary>
+        /// One shared instance. Every static forwarder reaches it through instance(), so the
+        /// suppression flags and the active document are shared process-wide.
+        /// </summary>
+        private static RrxApplicationEvents mInstance = null;
+
+        /// <summary>
+        /// Read only by the saving and saving-as forwarders.
+        /// </summary>
+        private bool mbSuppressNotification;
+        private bool mbSuppressDialogBox;
+        /// <summary>
+        /// Set only by viewActivated. Export and idling events are dropped while it is null.
+        /// </summary>
+        private Document mActiveDocument;
+        /// <summary>
+        /// Kept in registration order; duplicates are not checked.
+        /// </summary>
+        private readonly List<RrxIEvents> mEventHandlers = new List<RrxIEvents>();
+        private EventHandler<IdlingEventArgs> mEventHandlerIdle;
+        private UIControlledApplication mUiApp;
+
+        public RrxApplicationEvents()
+        {
+              mbSuppressNotification = false;
+              mbSuppressDialogBox = false;
+              mActiveDocument = null;
+              mEventHandlerIdle = null;
+              mUiApp = null;
+
+        }
+
+        private void releaseResources()
+        {
+            
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+                releaseResources();
+        }
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>
+        /// Forwarded with no null or family-document check, unlike the created, opened and saved
+        /// events.
+        /// </summary>
+        public static void documentCreating(Object obj, DocumentCreatingEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentCreating);
+        }
+
+        /// <summary>
+        /// Null arguments, a null document and family documents are ignored.
+        /// </summary>
+        public static void documentCreated(Object obj, DocumentCreatedEventArgs args)
+        {
+            if (args != null)
+            {
+                Document doc = args.Document;
+                if ((doc != null) && !doc.IsFamilyDocument)
+                {                    
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentCreated);
+                }
+            }
+        }
+
+        public static void documentOpening(Object obj, DocumentOpeningEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentOpening);
+        }
+
+        /// <summary>
+        /// Handlers run inside an RrxContext for the opened document, and the context is disposed
+        /// once they return.
+        /// </summary>
+        public static void documentOpened(Object obj, DocumentOpenedEventArgs args)
+        {
+            if (args != null)
+            {
+                Document doc = args.Document;
+                if ((doc != null) && !doc.IsFamilyDocument)
+                {
+                    using (RrxContext pRrxContext = new RrxContext(doc))
+                    {
+                        RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentOpened);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Skipped while SuppressNotification is set, and for family documents. Saved and SavedAs
+        /// do not check the flag, so a suppressed save still sends its completion event.
+        /// </summary>
+        public static void documentSaving(Object obj, DocumentSavingEventArgs args)
+        {
+            if (args != null)
+            {
+                Document doc = args.Document;
+
+                if (doc != null)
+                {
+                    if(!RrxApplicationEvents.instance().mbSuppressNotification && !doc.IsFamilyDocument)
+                    {
+                        using (RrxContext pRrxContext = new RrxContext(doc))
+                        {
+                            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSaving);
+                        }
+                    }
+                }
+            }
+        }
+
+        public static void documentSaved(Object obj, DocumentSavedEventArgs args)
+        {
+            if (args != null)
+            {
+                Document doc = args.Document;
+                if ((doc != null) && !doc.IsFamilyDocument)
+                {
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSaved);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Same suppression rules as documentSaving.
+        /// </summary>
+        public static void documentSavingAs(Object obj, DocumentSavingAsEventArgs args)
+        {
+            if (args != null)
+            {
+                Document doc = args.Document;
+
+                if (doc != null)
+                {
+                    if (!RrxApplicationEvents.instance().mbSuppressNotification && !doc.IsFamilyDocument)
+                    {
+                        using (RrxContext pRrxContext = new RrxContext(doc))
+                        {
+                            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSavingAs);
+                        }
+                    }
+                }
+            }
+        }
+
+        public static void documentSavedAs(Object obj, DocumentSavedAsEventArgs args)
+        {
+            if (args != null)
+            {
+                Document doc = args.Document;
+                if ((doc != null) && !doc.IsFamilyDocument)
+                {
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSavedAs);
+                }
+            }
+        }
+
+        public static void documentSynchronizedWithCentral(Object obj, DocumentSynchronizedWithCentralEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSynchronizedWithCentral);
+        }
+
+        public static void documentSynchronizingWithCentral(Object obj, DocumentSynchronizingWithCentralEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSynchronizingWithCentral);
+        }
+
+
+        public static void documentPrinting(Object obj, DocumentPrintingEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentPrinting);
+        }
+
+
+        public static void documentPrinted(Object obj, DocumentPrintedEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentPrinted);
+        }
+
+
+        public static void documentClosing(Object obj, DocumentClosingEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentClosing);
+        }
+
+        public static void documentClosed(Object obj, DocumentClosedEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentClosed);
+        }
+
+
+        /// <summary>
+        /// Reuses a context that is already current instead of opening a second one. A context is
+        /// built around the changed document only when none is current.
+        /// </summary>
+        public static void documentChanged(Object obj, DocumentChangedEventArgs args)
+        {
+            if (args != null)
+            {
+                if (RrxContext.currentContext() == null)
+                {
+                    using (RrxContext rrxContext = new RrxContext(args.GetDocument()))
+                    {
+                        RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentChanged);
+                    }
+                }
+                else
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentChanged);
+
+            }
+        }
+
+        /// <summary>
+        /// Acts only while SuppressDialogBox is set and both sender and arguments are non-null.
+        /// Every dialog then gets result 2, except task dialogs with the id below.
+        /// </summary>
+        public static void dialogBoxShowing(Object obj, DialogBoxShowingEventArgs args)
+        {
+            if ((obj != null) && (args != null))
+            {
+                if (RrxApplicationEvents.instance().mbSuppressDialogBox)
+                {
+                    TaskDialogShowingEventArgs taskDialogFlag = args as TaskDialogShowingEventArgs;
+                    if (taskDialogFlag != null)
+                    {
+                        // Task dialogs with this id are let through suppression and still show.
+                        if (taskDialogFlag.DialogId != "RrxTaskDialog")
+                            args.OverrideResult(2);
+                    }
+                    else
+                        args.OverrideResult(2);
+                }
+            }
+        }
+
+        public static void fileImporting(Object obj, FileImportingEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doFileImporting);
+        }
+
+
+        public static void fileImported(Object obj, FileImportedEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doFileImported);
+        }
+
+        /// <summary>
+        /// Uses the document from the last view activation, not one from the event. Nothing is
+        /// forwarded before the first view is activated.
+        /// </summary>
+        public static void fileExporting(Object obj, FileExportingEventArgs args)
+        {
+            if (RrxApplicationEvents.instance().mActiveDocument != null)
+            {
+                using (RrxContext pRrxContext = new RrxContext(RrxApplicationEvents.instance().mActiveDocument))
+                {
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doFileExporting);
+                }
+            }
+
+        }
+
+        public static void fileExported(Object obj, FileExportedEventArgs args)
+        {
+            if (RrxApplicationEvents.instance().mActiveDocument != null)
+            {
+                using (RrxContext pRrxContext = new RrxContext(RrxApplicationEvents.instance().mActiveDocument))
+                {
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doFileExported);
+                }
+            }
+
+        }
+        public static void applicationClosing(Object obj, ApplicationClosingEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doApplicationClosing);
+        }
+
+        public static void viewActivating(Object obj, ViewActivatingEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doViewActivating);
+        }
+
+        /// <summary>
+        /// The document is stored before handlers run, so they and later export and idling events
+        /// see the newly active document.
+        /// </summary>
+        public static void viewActivated(Object obj, ViewActivatedEventArgs args)
+        {
+            if (args != null)
+            {
+                RrxApplicationEvents.instance().mActiveDocument = args.Document;
+                RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doViewActivated);
+            }
+        }
+        public static void viewPrinting(Object obj, ViewPrintingEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doViewPrinting);
+        }
+
+        public static void viewPrinted(Object obj, ViewPrintedEventArgs args)
+        {
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doViewPrinted);
+        }
+
+        public static void idling(Object obj, IdlingEventArgs args)
+        {
+            if (RrxApplicationEvents.instance().mActiveDocument != null)
+            {
+                using (RrxContext pRrxContext = new RrxContext(RrxApplicationEvents.instance().mActiveDocument))
+                {
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doIdle);
+                }
+            }
+        }
+
+        /// <summary>
+        /// Subscribes the static forwarders to Revit events. Calling it again adds each forwarder a
+        /// second time, and every event is then forwarded twice.
+        /// </summary>
+        public ResultStatus initApplicationEvents(UIControlledApplication pApp)
+        {
+            if (pApp == null)
+            {
+                return ResultStatus.InvalidArgument;
+            }
+
+            pApp.ControlledApplication.DocumentCreated += new EventHandler<DocumentCreatedEventArgs>(RrxApplicationEvents.documentCreated);
+            pApp.ControlledApplication.DocumentOpened += new EventHandler<DocumentOpenedEventArgs>(RrxApplicationEvents.documentOpened);
+            pApp.ControlledApplication.DocumentSaving += new EventHandler<DocumentSavingEventArgs>(RrxApplicationEvents.documentSaving);
+            pApp.ControlledApplication.DocumentSavingAs += new EventHandler<DocumentSavingAsEventArgs>(RrxApplicationEvents.documentSavingAs);
+            pApp.ControlledApplication.DocumentSynchronizedWithCentral += new EventHandler<DocumentSynchronizedWithCentralEventArgs>(RrxApplicationEvents.documentSynchronizedWithCentral);
+            pApp.ControlledApplication.DocumentSynchronizingWithCentral += new EventHandler<DocumentSynchronizingWithCentralEventArgs>(RrxApplicationEvents.documentSynchronizingWithCentral);
+            pApp.ControlledApplication.DocumentClosing += new EventHandler<DocumentClosingEventArgs>(RrxApplicationEvents.documentClosing);
+            pApp.ControlledApplication.DocumentChanged += new EventHandler<DocumentChangedEventArgs>(RrxApplicationEvents.documentChanged);
+            pApp.DialogBoxShowing += new EventHandler<DialogBoxShowingEventArgs>(RrxApplicationEvents.dialogBoxShowing);
+            pApp.ControlledApplication.FileExporting += new EventHandler<FileExportingEventArgs>(RrxApplicationEvents.fileExporting);
+            pApp.ControlledApplication.FileExported += new EventHandler<FileExportedEventArgs>(RrxApplicationEvents.fileExported);
+
+            pApp.ViewActivated += new EventHandler<ViewActivatedEventArgs>(RrxApplicationEvents.viewActivated);
+            mUiApp = pApp;
+
+            return ResultStatus.Succeeded;
+        }
+
+        /// <summary>
+        /// A null handler gives InvalidArgument.
+        /// </summary>
+        public ResultStatus registerEventHandler(RrxIEvents obj)
+        {
+            if (obj == null)
+            {
+                return ResultStatus.InvalidArgument;
+            }
+            mEventHandlers.Add(obj);
+            return ResultStatus.Succeeded;
+            
+        }
+
+        public ResultStatus registerIdlingEventHandler()
+        {
+            return ResultStatus.Succeeded;
+        }
+
+        public ResultStatus unregisterIdlingEventHandler()
+        {
+            return ResultStatus.Succeeded;
+        }
+
+        /// <summary>
+        /// Affects only the saving and saving-as events.
+        /// </summary>
+        public bool SuppressNotification
+        {
+            set { mbSuppressNotification = value; }
+            get { return mbSuppressNotification; }
+        }
+
+        /// <summary>
+        /// While set, dialogs get an overridden result; see dialogBoxShowing.
+        /// </summary>
+        public bool SuppressDialogBox
+        {
+            set{ mbSuppressDialogBox = value;}
+            get{ return mbSuppressDialogBox;}
+        }
+
+
+        /// <summary>
+        /// Created on the first call and kept for the life of the process.
+        /// </summary>
+        public static RrxApplicationEvents instance()
+        {
+            if (mInstance == null)
+            {
+                mInstance = new RrxApplicationEvents();
+                if (mInstance == null)
+                {
+                    return null;
+                }
+            }
+            return mInstance;
+        }
+    }
+}

@@ -1,0 +1,509 @@
+using System;
+using System.Windows.Forms;
+using Jalranix.RrxEnums;
+
+namespace Jalranix.RrxData
+{
+    public partial class RrxDataValidation : IDisposable
+    {
+
+        /// <summary>
+        /// Starts false, so no dialog is shown until ShowErrors is set. A failed status is returned
+        /// either way.
+        /// </summary>
+        private bool mShowErrors;
+        private Form mParent;
+
+        public RrxDataValidation(System.Windows.Forms.Form parent)
+        {
+            mParent = parent;
+        }
+
+        public Jalranix.RrxEnums.ValidationStatus validatePercent(object value, bool intOnly, string errorTitle, string errorMessage)
+        {
+            // A null value returns kEmptyInput at once and never shows a dialog, even with
+            // ShowErrors on.
+            if (null == value)
+            {
+                return ValidationStatus.kEmptyInput;
+            }
+
+            ValidationStatus retStatus;
+
+            Units format = Units.kUnitsPercent;
+
+            Units vtemp;
+            if (intOnly)
+            {
+                vtemp = Units.kUnitsPercentInt;
+            }
+            else
+            {
+                vtemp = Units.kUnitsPercent;
+            }
+            format = vtemp;
+
+            Type retype = value.GetType();
+            // The bounds are passed in the value's own type: int 0 and 100, double 0.0 and 100.0,
+            // or string "0" and "100". Any other type, such as long or decimal, is reported as
+            // kEmptyInput.
+            if (retype == typeof(System.Int32))
+            {
+                retStatus = validateRange(value, 0, 100, ValidationRangeType.krtClosedClosed, format);
+            }
+            else
+                if (retype == typeof(System.Double))
+                {
+                    retStatus = validateRange(value, 0.0, 100.0, ValidationRangeType.krtClosedClosed, format);
+                }
+                else
+                    if (retype == typeof(System.String))
+                    {
+                        retStatus = validateRange(value, "0", "100", ValidationRangeType.krtClosedClosed, format);
+                    }
+                    else
+                    {
+                        retStatus = ValidationStatus.kEmptyInput;
+                    }
+
+
+            // A dialog appears only when ShowErrors is set. The status is returned unchanged
+            // whether or not one is shown.
+            if (ValidationStatus.krValid != retStatus)
+            {
+                if (mShowErrors == true)
+                {
+                    string err = getErrorMessage(retStatus, Units.kUnitsInt, ValidationRangeType.krtClosedClosed, 0, 100);
+                    RrxUi.RrxUiManager.instance().showTaskDialog_InstructionContent(
+                        RrxUi.RrxUiManager.instance().getCurrentDialog(),
+                        errorTitle,
+                        errorMessage,
+                        err,
+                        Jalranix.RrxEnums.TaskDialogButtons.kOk
+                        );
+                }
+            }
+
+            return retStatus;
+        }
+
+
+        /// <summary>
+        /// Shared outcome of the three private range checks. krtCompareStringsEqual means the value
+        /// passed both bound checks, not that it equals a bound. krtCompareError means it failed
+        /// the lower check, and krtCompareStringsSecond means it failed the upper check.
+        /// </summary>
+        private Jalranix.RrxEnums.CompareStatus validateRange(string value, string valueMin, string valueMax, ValidationRangeType rangeType)
+        {
+            // Any null argument gives krtCompareStringsError, a status none of the bound checks
+            // produce.
+            if (value == null)
+                return CompareStatus.krtCompareStringsError;
+            if (valueMin == null)
+                return CompareStatus.krtCompareStringsError;
+            if (valueMax == null)
+                return CompareStatus.krtCompareStringsError;
+
+            Jalranix.RrxEnums.CompareStatus retStatus3;
+            Jalranix.RrxEnums.CompareStatus retStatus2;
+
+            retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMin);
+            if (Jalranix.RrxEnums.CompareStatus.krtCompareError != retStatus3)
+            {
+                // A value equal to the minimum passes only when the lower end is closed, that is
+                // krtClosedClosed or krtClosedOpened.
+                if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
+                    ((Jalranix.RrxEnums.ValidationRangeType.krtOpenedClosed != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                   )
+                {
+                    retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMax);
+                    if (Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond != retStatus3)
+                    {
+                        // A value equal to the maximum passes only when the upper end is closed.
+                        // Example: for 0 to 100 with krtClosedOpened, 0 passes and 100 gives
+                        // krtCompareStringsSecond.
+                        if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
+                            ((Jalranix.RrxEnums.ValidationRangeType.krtClosedOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                           )
+                        {
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual;
+
+                        }
+                        else
+                        {
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                        }
+                    }
+                    else
+                    {
+                        retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                    }
+                }
+                else
+                {
+                    retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+                }
+
+            }
+            else
+            {
+                retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+            }
+
+            return retStatus2;
+        }
+
+
+        /// <summary>
+        /// Same bound rules as the string and int overloads. The three bodies are kept identical,
+        /// so a change to one has to be made to all of them.
+        /// </summary>
+        private Jalranix.RrxEnums.CompareStatus validateRange(double value, double valueMin, double valueMax, ValidationRangeType rangeType)
+        {
+            Jalranix.RrxEnums.CompareStatus retStatus3;
+            Jalranix.RrxEnums.CompareStatus retStatus2;
+
+            retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMin);
+            if (Jalranix.RrxEnums.CompareStatus.krtCompareError != retStatus3)
+            {
+                if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
+                    ((Jalranix.RrxEnums.ValidationRangeType.krtOpenedClosed != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                   )
+                {
+                    retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMax);
+                    if (Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond != retStatus3)
+                    {
+                        if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
+                            ((Jalranix.RrxEnums.ValidationRangeType.krtClosedOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                           )
+                        {
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual;
+
+                        }
+                        else
+                        {
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                        }
+                    }
+                    else
+                    {
+                        retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                    }
+                }
+                else
+                {
+                    retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+                }
+
+            }
+            else
+            {
+                retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+            }
+
+            return retStatus2;
+        }
+        private Jalranix.RrxEnums.CompareStatus validateRange(int value, int valueMin, int valueMax, ValidationRangeType rangeType)
+        {
+            Jalranix.RrxEnums.CompareStatus retStatus3;
+            Jalranix.RrxEnums.CompareStatus retStatus2;
+
+            retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMin);
+            if (Jalranix.RrxEnums.CompareStatus.krtCompareError != retStatus3)
+            {
+                if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
+                    ((Jalranix.RrxEnums.ValidationRangeType.krtOpenedClosed != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                   )
+                {
+                    retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMax);
+                    if (Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond != retStatus3)
+                    {
+                        if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
+                            ((Jalranix.RrxEnums.ValidationRangeType.krtClosedOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                           )
+                        {
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual;
+
+                        }
+                        else
+                        {
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                        }
+                    }
+                    else
+                    {
+                        retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                    }
+                }
+                else
+                {
+                    retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+                }
+
+            }
+            else
+            {
+                retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+
+            }
+            return retStatus2;
+        }
+
+
+        /// <summary>
+        /// A null value or bound returns kEmptyInput before any check and shows no dialog. On a
+        /// failed check, the dialog shows errorTitle and errorMessage with a detail line built from
+        /// the same format, range type and bounds.
+        /// </summary>
+        public Jalranix.RrxEnums.ValidationStatus validateRange(object value, object valueMin, object valueMax, ValidationRangeType rangeType, Units format, string errorTitle, string errorMessage)
+        {
+            if (null == value)
+            {
+                return ValidationStatus.kEmptyInput;
+            }
+
+            if (null == valueMin)
+            {
+                return ValidationStatus.kEmptyInput;
+            }
+
+            if (null == valueMax)
+            {
+                return ValidationStatus.kEmptyInput;
+            }
+
+            Jalranix.RrxEnums.ValidationStatus retStatus = validateRange(value, valueMin, valueMax, rangeType, format);
+            if (ValidationStatus.krValid != retStatus)
+            {
+                if (mShowErrors == true)
+                {
+                    string err = getErrorMessage(retStatus, format, rangeType, valueMin, valueMax);
+                    RrxUi.RrxUiManager.instance().showTaskDialog_InstructionContent(
+                        RrxUi.RrxUiManager.instance().getCurrentDialog(),
+                        errorTitle,
+                        errorMessage,
+                       err,
+                      Jalranix.RrxEnums.TaskDialogButtons.kOk
+                      );
+                }
+            }
+            return retStatus;
+        }
+
+        /// <summary>
+        /// flag for showing error message
+        /// </summary>
+        public bool ShowErrors
+        {
+            get { return mShowErrors; }
+            set { mShowErrors = value; }
+        }
+
+        public Form Parent
+        {
+            get { return mParent; }
+            set { mParent = value; }
+        }
+        /// <summary>
+        /// Turns a status into the localized detail line. Returns null when the UI module's
+        /// resource manager is unavailable, and an empty string for krValid.
+        /// </summary>
+        public string getErrorMessage(Jalranix.RrxEnums.ValidationStatus errStatus, Units unit, ValidationRangeType rangeType, object minValue, object maxValue)
+        {
+            Jalranix.RrxDataManagers.RrxResourceManager rrxResMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kRrxUiModule);
+            if (null == rrxResMgr)
+            {
+                return null;
+            }
+
+            string errMessage;
+            if (ValidationStatus.krValid == errStatus)
+            {
+                errMessage = "";
+            }
+            else if (ValidationStatus.krInt == errStatus)
+            {
+                errMessage = rrxResMgr.getString("TaskDialog_Validate_NotInteger");
+            }
+            else
+                if (ValidationStatus.krReal == errStatus)
+                {
+                    errMessage = rrxResMgr.getString("TaskDialog_Validate_NotNumber");
+                }
+                else
+                    if (ValidationStatus.krPercent == errStatus)
+                    {
+                        errMessage = rrxResMgr.getString("TaskDialog_Validate_NotPercent");
+                    }
+                    else
+                        if (ValidationStatus.krCompareError == errStatus)
+                        {
+                            string instruction;
+                            // Both bounds are converted in the given unit without scaling before
+                            // they are placed into the message.
+                            string valueMinString = RrxUi.RrxUiManager.instance().convertObjectToStringNoScaling(minValue, unit);
+                            string valueMaxString = RrxUi.RrxUiManager.instance().convertObjectToStringNoScaling(maxValue, unit);
+                            if (ValidationRangeType.krtClosedClosed == rangeType)
+                            {
+                                instruction = rrxResMgr.getString("ERROR_NotInRange_LeftClosedRightClosed");
+                            }
+                            else
+
+                                if (ValidationRangeType.krtClosedOpened == rangeType)
+                                {
+                                    instruction = rrxResMgr.getString("ERROR_NotInRange_LeftClosedRightOpened");
+                                }
+                                else
+                                    if (ValidationRangeType.krtOpenedClosed == rangeType)
+                                    {
+                                        instruction = rrxResMgr.getString("ERROR_NotInRange_LeftOpenedRightClosed");
+                                    }
+                                    else
+                                        if (ValidationRangeType.krtOpenedOpened == rangeType)
+                                        {
+                                            instruction = rrxResMgr.getString("ERROR_NotInRange_LeftOpenedRightOpened");
+                                        }
+                                        else
+                                        {
+                                            instruction = rrxResMgr.getString("ERROR_NotInRange");
+                                        }
+
+                            // Each range string is a format with {0} for the lower bound and {1}
+                            // for the upper bound. An unrecognized range type still gets both
+                            // bounds through ERROR_NotInRange.
+                            errMessage = String.Format(instruction, valueMinString, valueMaxString);
+                        }
+                        else
+                            if (ValidationStatus.kEmptyInput == errStatus)
+                            {
+                                // kEmptyInput and any status not listed above share the generic
+                                // invalid-input text.
+                                errMessage = rrxResMgr.getString("TaskDialog_Validate_Invalid");
+                            }
+                            else
+                            {
+                                errMessage = rrxResMgr.getString("TaskDialog_Validate_Invalid");
+                            }
+
+
+            return errMessage;
+        }
+
+        /// <summary>
+        /// Checks a double against the unit format alone. Formats not listed here stay krInvalid.
+        /// </summary>
+        private Jalranix.RrxEnums.ValidationStatus validateValue(double value, Units format)
+        {
+            Jalranix.RrxEnums.ValidationStatus retStatus = Jalranix.RrxEnums.ValidationStatus.krInvalid;
+            if ((Jalranix.RrxEnums.Units.kUnitsInt == format) || (Jalranix.RrxEnums.Units.kUnitsPercentInt == format))
+            {
+                // Any double, even a whole number like 5.0, is rejected as krInt where an integer
+                // format is required.
+                retStatus = ValidationStatus.krInt;
+            }
+            else
+                if (Jalranix.RrxEnums.Units.kUnitsPercent == format || Jalranix.RrxEnums.Units.kUnitsAngle == format)
+                {
+                    // Percent and angle both use the same test as a closed range from 0 to 100, so
+                    // both bounds themselves are accepted.
+                    if (CompareStatus.krtCompareError != Jalranix.RrxUtils.RrxUtilDb.compare(value, 0.0) &&
+                        CompareStatus.krtCompareStringsSecond != Jalranix.RrxUtils.RrxUtilDb.compare(value, 100.0))
+                    {
+                        retStatus = ValidationStatus.krValid;
+                    }
+                }
+                else
+                    if (Jalranix.RrxEnums.Units.kUnitsLength == format ||
+                        Jalranix.RrxEnums.Units.kUnitsReal == format ||
+                        Jalranix.RrxEnums.Units.kUnitsGeometry == format ||
+                        Jalranix.RrxEnums.Units.kUnitsGeometryHigh == format ||
+                        Jalranix.RrxEnums.Units.kUnitsGeometryLow == format
+                        )
+                    {
+                        // Length, real and geometry formats accept any double without a range
+                        // check.
+                        retStatus = ValidationStatus.krValid;
+                    }
+            return retStatus;
+
+        }
+
+        /// <summary>
+        /// Integer counterpart. Integer, length and geometry formats take any int, while percent,
+        /// integer percent and angle need 0 to 100 inclusive.
+        /// </summary>
+        private Jalranix.RrxEnums.ValidationStatus validateValue(int value, Units format)
+        {
+            Jalranix.RrxEnums.ValidationStatus retStatus = Jalranix.RrxEnums.ValidationStatus.krInvalid;
+            if ((Jalranix.RrxEnums.Units.kUnitsInt == format) ||
+                (Jalranix.RrxEnums.Units.kUnitsLength == format) ||
+                (Jalranix.RrxEnums.Units.kUnitsGeometry == format) ||
+                (Jalranix.RrxEnums.Units.kUnitsGeometryHigh == format) ||
+                (Jalranix.RrxEnums.Units.kUnitsGeometryLow == format)
+                )
+            {
+                retStatus = ValidationStatus.krValid;
+            }
+            else
+                if (Jalranix.RrxEnums.Units.kUnitsPercent == format || Jalranix.RrxEnums.Units.kUnitsPercentInt == format || Jalranix.RrxEnums.Units.kUnitsAngle == format)
+                {
+                    if (CompareStatus.krtCompareError != Jalranix.RrxUtils.RrxUtilDb.compare(value, 0) &&
+                        CompareStatus.krtCompareStringsSecond != Jalranix.RrxUtils.RrxUtilDb.compare(value, 100))
+                    {
+                        retStatus = ValidationStatus.krValid;
+                    }
+                }
+            return retStatus;
+
+        }
+        /// <summary>
+        /// show error information for input value
+        /// </summary>
+        private void showTaskDialog(Jalranix.RrxEnums.ValidationStatus errStatus,
+            string errorTitle,
+            string errMessage,
+            Units unit, ValidationRangeType rangeType, object minValue, object maxValue)
+        {
+            // Shown regardless of ShowErrors. The owner window is whichever dialog RrxUiManager
+            // reports as current.
+            string instruction = getErrorMessage(errStatus, unit, rangeType, minValue, maxValue);
+
+            RrxUi.RrxUiManager.instance().showTaskDialog_InstructionContent(
+                RrxUi.RrxUiManager.instance().getCurrentDialog(),
+                errorTitle,
+                errMessage,
+                instruction,
+                Jalranix.RrxEnums.TaskDialogButtons.kOk
+                );
+        }
+
+        #region IDisposable 成员
+
+        /// <summary>
+        /// Resources are released only when disposing is true; a call with false does nothing.
+        /// </summary>
+        protected virtual void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                this.releaseResources();
+            }
+        }
+
+        public void Dispose()
+        {
+            this.Dispose(true);
+            // Once Dispose has run, the collector is told to skip any finalization of this object.
+            GC.SuppressFinalize(this);
+        }
+
+
+        private void releaseResources()
+        {
+        }
+
+
+    }
+
+    #endregion
+}

@@ -1,0 +1,123 @@
+namespace Jalranix.RrxData {
+    using System;
+    using System.Runtime.InteropServices;
+    
+    
+    /// <summary>
+    /// RrxObjectData.
+    /// </summary>
+    public abstract partial class RrxObjectData : RrxIData, RrxIPersistency, System.IDisposable {
+        
+        /// <summary>
+        /// The handle of this object data.
+        /// </summary>
+        protected readonly RrxHandle mHandle;
+        
+        /// <summary>
+        /// The handles of the object data referencing this one.
+        /// </summary>
+        protected readonly RrxHandleArray mReferencesToMe;
+        
+        private void destroy() {
+        }
+        
+        /// <summary>
+        /// Dispose.
+        /// </summary>
+        /// <param name="disposing"></param>
+        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing) {
+            // The nested finally blocks make sure the back-reference list and then the handle are
+            // disposed even if destroy or an earlier Dispose throws. The handle is always disposed
+            // last.
+            if (disposing) {
+                try {
+                    this.destroy();
+                } finally {
+                    try {
+                        ((System.IDisposable)(this.mReferencesToMe)).Dispose();
+                    }
+                    finally {
+                        ((System.IDisposable)(this.mHandle)).Dispose();
+                    }
+                }
+            }
+        }
+        
+        public virtual int CompareTo(object obj, int context) {
+            return this.CompareTo(obj);
+        }
+        
+        public virtual object getDataId(int context) {
+            // The id is this object's handle Guid, boxed as object.
+            return this.mHandle.Id;
+        }
+        
+        public virtual object createNew() {
+            return null;
+        }
+        
+        public virtual void copyFrom(object obj, int context) {
+        }
+        
+        public virtual Jalranix.RrxEnums.ResultStatus getData(ref System.Guid guid, ref RrxObjectData data) {
+            return Jalranix.RrxEnums.ResultStatus.EwwNotImplemented;
+        }
+        
+        /// <summary>
+        /// setReference.
+        /// </summary>
+        /// <param name="ownedHandle"></param>
+        /// <param name="objectData"></param>
+        public Jalranix.RrxEnums.ResultStatus setReference(RrxHandle ownedHandle, RrxObjectData objectData) {
+            // A null handle or null target returns EwwError and changes nothing.
+            if ((ownedHandle == null)) {
+                return Jalranix.RrxEnums.ResultStatus.EwwError;
+            }
+            if ((objectData == null)) {
+                return Jalranix.RrxEnums.ResultStatus.EwwError;
+            }
+            // A self-reference is refused: if ownedHandle is this object's own handle or
+            // objectData is this object, EwwAlreadyExist is returned and no list changes.
+            if ((!object.ReferenceEquals(this.mHandle, ownedHandle) 
+                        && !object.ReferenceEquals(this, objectData))) {
+                // An empty handle refers to nothing, so there is no old back-reference to remove.
+                if ((ownedHandle.isNull() == false)) {
+                    if ((ownedHandle.ObjectData == null)) {
+                        return Jalranix.RrxEnums.ResultStatus.EwwError;
+                    }
+                    RrxHandleArray ownedReferences = ownedHandle.ObjectData.mReferencesToMe;
+                    if ((ownedReferences == null)) {
+                        return Jalranix.RrxEnums.ResultStatus.EwwError;
+                    }
+                    // This object is removed from the old target's back-references before it is
+                    // added to the new one, so it stays listed only under its current target.
+                    // ownedHandle itself is not repointed here.
+                    ownedReferences.remove(this.mHandle);
+                }
+                RrxHandleArray referencesToMe = objectData.mReferencesToMe;
+                // Failing here returns after the removal above, so the old back-reference is
+                // already gone.
+                if ((referencesToMe == null)) {
+                    return Jalranix.RrxEnums.ResultStatus.EwwError;
+                }
+                referencesToMe.add(this.mHandle);
+                return Jalranix.RrxEnums.ResultStatus.EwwOk;
+            }
+            return Jalranix.RrxEnums.ResultStatus.EwwAlreadyExist;
+        }
+        
+        public RrxHandle getHandle() {
+            return this.mHandle;
+        }
+        
+        protected RrxHandleArray getReferencesToMe() {
+            return this.mReferencesToMe;
+        }
+        
+        public void Dispose() {
+            this.Dispose(true);
+            System.GC.SuppressFinalize(this);
+        }
+    }
+}

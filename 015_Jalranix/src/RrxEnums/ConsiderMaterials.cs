@@ -1,0 +1,9 @@
+namespace Jalranix.RrxEnums
+{
+    public enum ConsiderMaterials
+    {
+        kUndefined = -1,
+        kAllMaterials = 0,
+        kFinishMaterials = 1
+    }
+}

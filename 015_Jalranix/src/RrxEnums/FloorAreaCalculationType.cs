@@ -1,0 +1,9 @@
+namespace Jalranix.RrxEnums
+{
+    public enum FloorAreaCalculationType
+    {
+        kInvalid = -1,
+        kForEdit = 0,
+        kForOutput = 1
+    }
+}

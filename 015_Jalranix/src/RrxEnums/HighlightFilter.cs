@@ -1,0 +1,9 @@
+namespace Jalranix.RrxEnums
+{
+    public enum HighlightFilter
+    {
+        kUndefined = -1,
+        kRoomAndSelected = 0,
+        kSelectedOnly = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace Jalranix.RrxEnums
+{
+    public enum StructuralElementsOverrideMaterialsType
+    {
+        kInvalid = -1,
+        kNoOverride = 0,
+        kOverride = 1
+    }
+}

@@ -1,0 +1,9 @@
+namespace Jalranix.RrxEnums
+{
+    public enum YesNo
+    {
+        kNone = -1,
+        kNo = 0,
+        kYes = 1
+    }
+}

@@ -1,0 +1,207 @@
+using System;
+
+
+using RrxEnums = Jalranix.RrxEnums;
+using RrxDataMgrs = Jalranix.RrxDataManagers;
+using System.Windows.Forms;
+
+namespace Jalranix.RrxUi
+{
+	/// <summary>
+	/// Maps a ResultStatus to the title, instruction and content text of a task dialog.
+	/// </summary>
+	public class RrxTaskDlgResult
+	{
+		public void toString(RrxEnums.ResultStatus status, Object minVal, Object maxVal, RrxEnums.ValidationRangeType rangeType)
+		{
+			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kTools, System.Reflection.Assembly.GetExecutingAssembly());
+
+			// These defaults remain for any status not handled by the switch, including kSuccess.
+			this.msTitle = "ErRoR";
+			this.msMainInstruction = "";
+			this.msContentText = "NoTiMpLeMeNtEdYeT";
+			this.msDetailText = "---";
+			switch (status)
+			{
+				case RrxEnums.ResultStatus.kInvalidParameter:
+				case RrxEnums.ResultStatus.kInputError:
+				{
+					this.Title = resMgr.getString("TaskDialog_InvalidValue_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_InvalidValue_Instr");
+					this.ContentText = resMgr.getString("TaskDialog_InvalidValue_Content");
+					break;
+				}
+				case RrxEnums.ResultStatus.kFail:
+					// Only the instruction is set for this status, so the title and content keep
+					// their defaults.
+					this.MainInstruction = "kFail";
+					break;
+				case RrxEnums.ResultStatus.kConversionFailed:
+					this.MainInstruction = "kConversionFailed";
+					break;
+				case RrxEnums.ResultStatus.kConvertWrongUnit:
+					this.Title = resMgr.getString("TaskDialog_ConvertWrongUnit_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_ConvertWrongUnit_Instr");
+					string temp = resMgr.getString("TaskDialog_ConvertWrongUnit_Content");
+					// The unit name comes from UnitType, which must be set before calling;
+					// otherwise the field's default value is used.
+					this.ContentText = string.Format(temp, getStringFromUnitType(mUnitType));
+					break;
+				case RrxEnums.ResultStatus.kRrxTransLengthOutOfRange:
+				case RrxEnums.ResultStatus.kRrxTransAreaOutOfRange:
+				case RrxEnums.ResultStatus.kRrxTransVolumeOutOfRange:
+				case RrxEnums.ResultStatus.kRrxTransOutOfRange_Date:
+				case RrxEnums.ResultStatus.kRrxTransOutOfRange_Time:
+				{
+					this.Title = resMgr.getString("TaskDialog_OutOfRange_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_OutOfRange_Instr");
+					// The content lists the allowed bounds, formatted according to the range type.
+					this.ContentText = getStringForRange(minVal, maxVal, rangeType);
+					break;
+				}
+				case RrxEnums.ResultStatus.kRrxTransTypeDuplicate:
+				{
+					this.Title = resMgr.getString("TaskDialog_TypeDuplicate_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_TypeDuplicate_Instr");	
+					this.ContentText = resMgr.getString("TaskDialog_TypeDuplicate_Content");
+					break;
+				}
+				case RrxEnums.ResultStatus.kRrxTransNotNumeric:
+					this.MainInstruction = "kNotNumeric";
+					break;
+				case RrxEnums.ResultStatus.kRrxTransNotInteger:
+				{
+					this.Title = resMgr.getString("TaskDialog_NotInteger_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_NotInteger_Instr");
+					this.ContentText = resMgr.getString("TaskDialog_NotInteger_Content");
+					break;
+				}
+				case RrxEnums.ResultStatus.kRrxTransNotAlphaNumeric:
+					this.MainInstruction = "kNotAlphaNumeric";
+					break;
+				case RrxEnums.ResultStatus.kRrxTransEmptyString:
+				{
+					this.Title = resMgr.getString("TaskDialog_EmptyString_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_EmptyString_Instr");
+					this.ContentText = resMgr.getString("TaskDialog_EmptyString_Content");
+					break;
+				}
+				case RrxEnums.ResultStatus.kRrxTransContainsSpecialChars:
+				{
+					this.Title = resMgr.getString("TaskDialog_SpecialChars_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_SpecialChars_Instr");
+					// The content is cleared so the default placeholder text is not shown for this
+					// status.
+					this.ContentText = "";
+					break;
+				}
+			}
+		}
+
+		//////////////////////////////////////////////////////////////////////
+		//						protected members implementation			//
+		//////////////////////////////////////////////////////////////////////
+
+		protected string getStringForRange(Object minVal, Object maxVal, RrxEnums.ValidationRangeType rangeType)
+		{
+			string sTemp;
+			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kTools, System.Reflection.Assembly.GetExecutingAssembly());
+			if (RrxEnums.ValidationRangeType.kRangeClosedClosed == rangeType)
+			{
+				sTemp = resMgr.getString("ERROR_NotInRange_LeftClosedRightClosed");
+			}
+			else if (RrxEnums.ValidationRangeType.kRangeClosedOpened == rangeType)
+			{
+				sTemp = resMgr.getString("ERROR_NotInRange_LeftClosedRightOpened");	
+			}
+			else if (RrxEnums.ValidationRangeType.kRangeOpenedClosed == rangeType)
+			{
+				sTemp = resMgr.getString("ERROR_NotInRange_LeftOpenedRightClosed");	
+			}
+			else if (RrxEnums.ValidationRangeType.kRangeOpenedOpened == rangeType)
+			{
+				sTemp = resMgr.getString("ERROR_NotInRange_LeftOpenedRightOpened");
+			}
+			else
+			{
+				sTemp = resMgr.getString("ERROR_NotInRange");
+			}
+			// The resource string is expected to use {0} for the minimum and {1} for the maximum.
+			return string.Format(sTemp, minVal, maxVal);
+		}
+
+		protected string getStringFromUnitType(RrxEnums.Units type)
+		{
+			string strUnit;
+			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kTools, System.Reflection.Assembly.GetExecutingAssembly());
+
+			// Any unit other than length, area or volume yields an empty string.
+			strUnit = "";
+			if (RrxEnums.Units.kLength == type)
+			{
+				strUnit = resMgr.getString("UnitType_Length");
+			}
+			else if (RrxEnums.Units.kArea == type)
+			{
+				strUnit = resMgr.getString("UnitType_Area");
+			}
+			else if (RrxEnums.Units.kVolume == type)
+			{
+				strUnit = resMgr.getString("UnitType_Volume");
+			}
+			return strUnit;
+		}
+
+		private string msTitle;
+		private string msMainInstruction;
+		private string msContentText;
+		private string msDetailText;
+		private RrxEnums.Units mUnitType;
+
+		public string Title
+		{
+			get {
+				return msTitle;
+			}
+			set {
+				msTitle = value;
+			}
+		}
+		public string MainInstruction
+		{
+			get {
+				return msMainInstruction;
+			}
+			set {
+				msMainInstruction = value;
+			}
+		}
+		public string ContentText
+		{
+			get {
+				return msContentText;
+			}
+			set {
+				msContentText = value;
+			}
+		}
+		public string DetailText
+		{
+			get {
+				return msDetailText;
+			}
+			set {
+				msDetailText = value;
+			}
+		}
+		public RrxEnums.Units UnitType
+		{
+			get {
+				return mUnitType;
+			}
+			set {
+				mUnitType = value;
+			}
+		}
+	}
+}
