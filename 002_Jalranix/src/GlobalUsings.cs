@@ -1,0 +1,1 @@
+// The Brx family's joins to a class that stands in another family under another prefix.
