@@ -102,12 +102,12 @@ namespace Jalranix.RrxData
                             if ( it != null )
                             {
                                 DataGridViewCell cell = it.createDataGridViewCell();
-                                mPropertyCells.add(it.msName, cell);
+                                mPropertyCells.add(it.Name, cell);
                             }
                             ++index;
                     } while (index < size);
                 }
-                string name = mCurrentProperty.msName ;
+                string name = mCurrentProperty.Name ;
                 DataGridViewCell value = mPropertyCells.getValue(name) as DataGridViewCell ;
                 GC.KeepAlive(this);
                 return value ;
@@ -123,7 +123,7 @@ namespace Jalranix.RrxData
                     mProperties.add(prop) ;
                     if ( mCurrentProperty == null )
                         mCurrentProperty = prop ;
-                    prop.mGridPropertyColumn = this ;
+                    prop.GridPropertyColumn = this ;
                 }
             }
             /// <summary>
@@ -149,7 +149,7 @@ namespace Jalranix.RrxData
                         {
                             it = mProperties.getAt(index) as RrxPropertyBase ;
                             if ( it != null )
-                                it.mGridPropertyColumn = this;
+                                it.GridPropertyColumn = this;
                             ++index;
                         } while (index < size);
                     }
@@ -159,7 +159,7 @@ namespace Jalranix.RrxData
                 if (mPropertyCells.size() > 0)
                 {
                     {
-                        RrxIPropertyGrid propertyGrid = mCurrentProperty.mParent.Parent.DataGridView as RrxIPropertyGrid ;
+                        RrxIPropertyGrid propertyGrid = mCurrentProperty.Parent.Parent.DataGridView as RrxIPropertyGrid ;
                         if ( propertyGrid != null )
                         {
                             mPropertyCells.removeAll();

@@ -1,10 +1,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
-using Jalranix.RrxCommon;
 using Jalranix.RrxEnums;
-using Jalranix.RrxProperties;
-using Jalranix.RrxRegistry;
 using Jalranix.RrxUtils;
 
 namespace Jalranix.RrxData;
@@ -28,6 +25,24 @@ public class RrxPropertyValue : RrxIData, IDisposable
 	protected object mValueCustom;
 
 	protected readonly RrxBitFlag mStatus;
+
+	/// <summary>
+	/// The status bits run from kNone to kIgnoreValidation, the range the Status indexer reaches.
+	/// </summary>
+	public RrxPropertyValue()
+	{
+		mStatus = new RrxBitFlag((uint)PropertyStatus.kIgnoreValidation);
+	}
+
+	/// <summary>
+	/// The value becomes both the initial and the current value.
+	/// </summary>
+	public RrxPropertyValue(object value)
+		: this()
+	{
+		mValueInitial = value;
+		mValueCurrent = value;
+	}
 
 	[IndexerName("Status")]
 	public bool this[PropertyStatus status]

@@ -1,9 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
-using Jalranix.RrxCommon;
 using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxEnums;
-using Jalranix.RrxRegistry;
 using Jalranix.RrxUtils;
 
 namespace Jalranix.RrxData;

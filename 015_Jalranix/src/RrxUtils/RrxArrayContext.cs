@@ -2,8 +2,6 @@ using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using Jalranix.RrxEnums;
-using Jalranix.RrxMessages;
-using Jalranix.RrxProjectCommon;
 using System.Runtime.InteropServices;
 using System.Runtime.CompilerServices;
 
@@ -183,7 +181,7 @@ namespace Jalranix.RrxUtils
                 {
                     if (array != null)
                     {
-                        if (array.mnContext == context)
+                        if (array.Context == context)
                         {
                             GC.KeepAlive(this);
                             return array;

@@ -254,6 +254,42 @@ namespace Jalranix.RrxUtils
             return result;
         }
 
+        // --------------------------------------------------------------------
+        /// <summary>
+        /// Where str is matchStr followed by a number ("Wall 3" for "Wall"), maxIndex is raised to
+        /// that number; any other str leaves it as it is.
+        /// </summary>
+        public static ResultStatus getMaxIndex(string str, string matchStr, ref int maxIndex)
+        {
+            if (str == null || matchStr == null)
+            {
+                return ResultStatus.kNullReference;
+            }
+            if (!str.StartsWith(matchStr, StringComparison.Ordinal))
+            {
+                return ResultStatus.kNotFound;
+            }
+            string rest = str.Substring(matchStr.Length).Trim();
+            if (rest.Length == 0 || rest.Length > 9)
+            {
+                return ResultStatus.kNotNumeric;
+            }
+            int nr = 0;
+            foreach (char ch in rest)
+            {
+                if (!isNumber(ch))
+                {
+                    return ResultStatus.kNotNumeric;
+                }
+                nr = nr * 10 + (ch - '0');
+            }
+            if (nr > maxIndex)
+            {
+                maxIndex = nr;
+            }
+            return ResultStatus.kOk;
+        }
+
         // -------------------------------------------------------------------
         public static RrxBitFlag getDebugFlags()
         {
@@ -278,7 +314,7 @@ namespace Jalranix.RrxUtils
                     if (key != null && key.GetType() == typeof(Int32))
                     {
                         int flags = (Int32)key;
-                        mDebugFlags = flags;
+                        mDebugFlags.op_Assign(flags);
                     }
                 }
             }
@@ -326,7 +362,7 @@ namespace Jalranix.RrxUtils
                 if (regkey != null)
                 {
                     string nameOfKey = "DebugFlags"; //value
-                    regkey.SetValue(nameOfKey, (Int32)mDebugFlags);
+                    regkey.SetValue(nameOfKey, mDebugFlags.toInt());
                 }
             }
         }

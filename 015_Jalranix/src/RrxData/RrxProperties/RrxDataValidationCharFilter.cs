@@ -1,10 +1,8 @@
 using System;
 using System.Globalization;
 using System.Runtime.InteropServices;
-using Jalranix.RrxCommon;
 using Jalranix.RrxData;
 using Jalranix.RrxEnums;
-using Jalranix.RrxRegistry;
 using Jalranix.RrxUtils;
 
 namespace Jalranix.RrxData.RrxProperties;

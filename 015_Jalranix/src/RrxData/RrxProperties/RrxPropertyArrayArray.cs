@@ -83,6 +83,17 @@ namespace Jalranix.RrxData.RrxProperties
         protected int mnInfo;
         protected System.Windows.Forms.ImageList mImageList;
 
+        /// <summary>
+        /// Child property arrays are found by name and by index, as RrxPropertyArray finds its
+        /// properties. The row arrays keep the order rows are added in.
+        /// </summary>
+        public RrxPropertyArrayArray() : base(true, -1, true, 0)
+        {
+            mDataInfoArray = new Jalranix.RrxUtils.RrxArray(false, false, -1);
+            mDataIdRemovedArray = new Jalranix.RrxUtils.RrxArray(false, false, -1);
+            mDataInfoRemovedArray = new Jalranix.RrxUtils.RrxArray(false, false, -1);
+        }
+
         private void disposeManaged()
         {
         }
@@ -252,7 +263,7 @@ namespace Jalranix.RrxData.RrxProperties
                     this.setCurrentRowByIndex(nIndex);
                     break;
                 case Jalranix.RrxEnums.EditMode.kListMultiEdit:
-                case Jalranix.RrxEnums.EditMode.kDataEdit:
+                case Jalranix.RrxEnums.EditMode.kListSingleEdit:
                     // These modes do not look the data up; the first row is always used.
                     this.setCurrentRowByIndex(0);
                     break;
