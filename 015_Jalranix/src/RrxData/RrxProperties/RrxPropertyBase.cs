@@ -28,6 +28,16 @@ namespace Jalranix.RrxData.RrxProperties
         protected System.Windows.Forms.DataGridViewContentAlignment mGridCellAlignment;
 
         /// <summary>
+        /// A new property holds no values yet and no index: RrxPropertyArray.add gives it its
+        /// position.
+        /// </summary>
+        public RrxPropertyBase() {
+            mValues = new RrxPropertyValueArray();
+            mValidationArray = new RrxDataValidationArray();
+            mnIndex = -1;
+        }
+
+        /// <summary>
         /// Dispatches on context. kType compares by control name, kIndex by mnIndex, kValues
         /// compares the current row's value with obj; any other context returns -2.
         /// </summary>
