@@ -1,1 +1,3 @@
 // The Brx family's joins to a class that stands in another family under another prefix.
+global using BrxBitFlag = Jalranix.RrxUtils.RrxBitFlag;
+global using BrxTolerance = Jalranix.RrxUtils.RrxTolerance;

@@ -146,12 +146,12 @@ namespace Jalranix
                         return ResultStatus.kNullReference;
                     }
                     // Reports a value only when it was modified; a modified value that is not a
-                    // string gives kInvalidValue with value set to null.
+                    // string gives kInvalidData with value set to null.
                     if (brxPropertyStringButton.Value != null && brxPropertyStringButton.Value[PropertyStatus.kModified])
                     {
 						string text = brxPropertyStringButton.Value.ValueCurrent as string;
                         value = text;
-						return ((text != null) ? ResultStatus.kOk : ResultStatus.kInvalidValue);
+						return ((text != null) ? ResultStatus.kOk : ResultStatus.kInvalidData);
                     }
                     // value is left untouched when the property was not modified.
                     return ResultStatus.kNotModified;

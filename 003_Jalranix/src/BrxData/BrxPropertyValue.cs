@@ -14,8 +14,21 @@ namespace Jalranix.BrxData
         protected object mValueInitial;
         protected object mValueCurrent;
         protected object mValueCustom;
-        protected readonly BrxBitFlag mStatus;
+        protected readonly BrxBitFlag mStatus = new BrxBitFlag((uint)PropertyStatus.kSize);
         protected bool mbResetOverride;
+
+        public BrxPropertyValue()
+        {
+        }
+
+        /// <summary>
+        /// Starts unmodified: initial and current value are both value.
+        /// </summary>
+        public BrxPropertyValue(object value)
+        {
+            mValueInitial = value;
+            mValueCurrent = value;
+        }
 
         //***************************************************************************
         // Core destructor work
@@ -173,11 +186,11 @@ namespace Jalranix.BrxData
         [IndexerName("Status")]
         public bool this[PropertyStatus status]
         {
-            // An index at or past kPropertyStatuses reads as false instead of throwing.
+            // An index at or past kSize reads as false instead of throwing.
             get
             {
                 int nIndex = (int) status;
-                if (nIndex < (int) PropertyStatus.kPropertyStatuses)
+                if (nIndex < (int) PropertyStatus.kSize)
                 {
                     bool mod = mStatus.isModified((uint) status);
                     GC.KeepAlive(this);
@@ -190,7 +203,7 @@ namespace Jalranix.BrxData
             {
                 int nIndex = (int) status;
                 // Writes to indexes out of range are ignored without any error.
-                if (nIndex < (int) PropertyStatus.kPropertyStatuses)
+                if (nIndex < (int) PropertyStatus.kSize)
                 {
                     mStatus.setModified((uint) status, value);
                     GC.KeepAlive(this);

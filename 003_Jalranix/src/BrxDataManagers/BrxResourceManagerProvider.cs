@@ -45,7 +45,7 @@ namespace Jalranix.BrxDataManagers
             // kInvalid falls back to kFirst, so an unset culture still picks a row of the table.
             culture = culture != Culture.kInvalid ? culture : Culture.kFirst;
 
-            // Culture must be below Culture.kMax and module below Modules.kMax, or the list
+            // Culture must be at most Culture.kLast and module below Modules.kSize, or the list
             // indexing throws.
             pData = ResourceManagers[(int)culture][(int)module];
 
@@ -162,12 +162,12 @@ namespace Jalranix.BrxDataManagers
             return mProjectCulture;
         }
         /// <summary>
-        /// Only kName or kNameReplce are stored; any other value is ignored, so only reset returns
+        /// Only kFirst or kGerman are stored; any other value is ignored, so only reset returns
         /// it to kInvalid.
         /// </summary>
         public static void setProjectCulture(Culture culture)
         {
-            if (culture == Culture.kName || culture == Culture.kNameReplce)
+            if (culture == Culture.kFirst || culture == Culture.kGerman)
                 mProjectCulture = culture;
         }
 
@@ -235,7 +235,7 @@ namespace Jalranix.BrxDataManagers
                 return str;
 
             // A project value outside the listed range uses the kNone entry.
-            if ((int)proj < 0 || (int)proj > (int)Projects.kBuildingbookCalculation)
+            if ((int)proj < 0 || (int)proj > (int)Projects.kBuildingBook)
                 proj = Projects.kNone;
 
             const string toReplace = "{MODULE}";
@@ -268,17 +268,17 @@ namespace Jalranix.BrxDataManagers
         }
 
         /// <summary>
-        /// Builds a Culture.kMax by Modules.kMax table of nulls; getResourceManager fills each cell
+        /// Builds a Culture.kLast + 1 by Modules.kSize table of nulls; getResourceManager fills each cell
         /// on first use.
         /// </summary>
         protected static void checkResourceManagers()
         {
             if (ResourceManagers.Count <= 0)
             {
-                for (uint culture = 0; culture < (uint)Culture.kMax; ++culture)
+                for (uint culture = 0; culture <= (uint)Culture.kLast; ++culture)
                 {
                     System.Collections.Generic.List<BrxResourceManager> list = new System.Collections.Generic.List<BrxResourceManager>();
-                    for (uint i = 0; i < (int)Modules.kMax; ++i)
+                    for (uint i = 0; i < (int)Modules.kSize; ++i)
                         list.Add(null);
 
                     ResourceManagers.Add(list);

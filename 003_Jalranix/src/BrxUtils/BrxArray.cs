@@ -174,7 +174,7 @@ namespace Jalranix.BrxUtils
             /// <summary>
             /// public member functions
             /// </summary>
-            public ResultStatus @add(IComparable key)
+            public virtual ResultStatus @add(IComparable key)
             {
                 int index = 0;
                 return add(key, ref index);
@@ -350,6 +350,48 @@ namespace Jalranix.BrxUtils
             {
                 int index = 0;
                 return find(key, ref index);
+            }
+            /// <summary>
+            /// Removes the entry matching key; index gives where it stood.
+            /// </summary>
+            public ResultStatus remove(object key, ref int index)
+            {
+                if (false == find(key, ref index))
+                    return ResultStatus.kNotFound;
+                mKeys.RemoveAt(index);
+                GC.KeepAlive(this);
+                return ResultStatus.kOk;
+            }
+            public virtual ResultStatus remove(object key)
+            {
+                int index = 0;
+                return remove(key, ref index);
+            }
+            /// <summary>
+            /// Compares the entry at index with key: doubles and case-insensitive strings as the
+            /// flags say, else the entry's CompareTo in this array's context.
+            /// </summary>
+            protected int compareTo(int index, object key)
+            {
+                IComparable entry = mKeys[index];
+                if (true == mbKeyIsDouble && entry is double && key is double)
+                    return (int)BrxUtilDb.compare((double)entry, (double)key);
+                if (true == mbKeyIsStringNotCaseSensitive && entry is string && key is string)
+                    return (int)BrxUtilDb.compare((string)entry, (string)key, false);
+                BrxIData data = entry as BrxIData;
+                if (null != data && -1 != mnContext)
+                    return data.CompareTo(key, mnContext);
+                return entry.CompareTo(key);
+            }
+            /// <summary>
+            /// Arrays order by their ids; anything else sorts first.
+            /// </summary>
+            public virtual int CompareTo(object obj)
+            {
+                BrxArray arr = obj as BrxArray;
+                if (null == arr)
+                    return 1;
+                return mId.CompareTo(arr.mId);
             }
             public int size()
             {

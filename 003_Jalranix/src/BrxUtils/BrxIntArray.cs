@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 
-using Jalranix.BrxGeometry;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;

@@ -265,6 +265,24 @@ namespace Jalranix.BrxUtils
             return retStr;
         }
 
+        /// <summary>
+        /// Where str is matchStr followed by a number (spaces around it allowed), maxIndex is
+        /// raised to that number: "Room 3" against "Room" gives at least 3.
+        /// </summary>
+        public static ResultStatus getMaxIndex(string str, string matchStr, ref int maxIndex)
+        {
+            if (str == null || matchStr == null)
+                return ResultStatus.kNullReference;
+            if (!str.StartsWith(matchStr, StringComparison.Ordinal))
+                return ResultStatus.kNotFound;
+            int nr;
+            if (!int.TryParse(str.Substring(matchStr.Length).Trim(), out nr))
+                return ResultStatus.kNotNumeric;
+            if (nr > maxIndex)
+                maxIndex = nr;
+            return ResultStatus.kOk;
+        }
+
         // ======================================================================
         // debug flags
 
@@ -301,7 +319,7 @@ namespace Jalranix.BrxUtils
             {
                 // Created once and cached. Later calls return the same instance, and registry
                 // changes are not read again until the process restarts.
-                mDebugFlags = new Jalranix.BrxUtils.BrxBitFlag((uint)EDebugFlags.kSize);
+                mDebugFlags = new BrxBitFlag((uint)EDebugFlags.kSize);
 
                 {
                     Microsoft.Win32.RegistryKey? registryKey = Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\Autodesk\\BuildingbookRevit\\27.0" + "\\_Debug_Status_");
@@ -566,7 +584,7 @@ namespace Jalranix.BrxUtils
 
                 foreach (var it in mArrays)
                 {
-                    if (it != null && it.mnContext == context)
+                    if (it != null && it.Context == context)
                     {
                         System.GC.KeepAlive(this);
                         return it;

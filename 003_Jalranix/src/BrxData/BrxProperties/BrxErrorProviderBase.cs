@@ -31,10 +31,10 @@ namespace Jalranix.BrxData.BrxProperties
 
         public virtual ResultStatus showError(BrxPropertyBase _property, ResultStatus res, BrxPropertiesContext context)
         {
-            // Returns kException when a property is given and kNullReference when it is null.
+            // Returns kError when a property is given and kNullReference when it is null.
             if (_property != null)
             {
-                return ResultStatus.kException;
+                return ResultStatus.kError;
             }
             else
             {

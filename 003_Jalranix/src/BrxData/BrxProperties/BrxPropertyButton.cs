@@ -108,7 +108,7 @@ namespace Jalranix.BrxData.BrxProperties
     }
 
     /// <summary>
-    /// value is written only on kOk or kDataTypeError; an unmodified property yields kNotModified
+    /// value is written only on kOk or kInvalidData; an unmodified property yields kNotModified
     /// and leaves value untouched.
     /// </summary>
     public static Jalranix.BrxEnums.ResultStatus getPropertyValue(
@@ -130,7 +130,7 @@ namespace Jalranix.BrxData.BrxProperties
       {
         object data = p.Value.ValueCurrent;
         value = data;
-        return (data == null) ? BrxEnums.ResultStatus.kDataTypeError : BrxEnums.ResultStatus.kOk;
+        return (data == null) ? BrxEnums.ResultStatus.kInvalidData : BrxEnums.ResultStatus.kOk;
       }
 
       return BrxEnums.ResultStatus.kNotModified;

@@ -1,5 +1,4 @@
 using System;
-using Jalranix.BrxData.BrxPropertiesUI;
 using Jalranix.BrxData.BrxProperties;
 using System.Windows.Forms;
 using Jalranix.BrxDataManagers;
@@ -277,7 +276,7 @@ namespace Jalranix.BrxData.BrxProperties
             if ( property.Value[ PropertyStatus.kModified ] )
                 return ResultStatus.kOk;
             else
-                return ResultStatus.kFalse;
+                return ResultStatus.kNotModified;
         }
 
         /// <summary>

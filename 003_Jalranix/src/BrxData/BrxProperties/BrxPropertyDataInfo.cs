@@ -28,6 +28,19 @@ namespace Jalranix.BrxData.BrxProperties
     {
     }
 
+    /// <summary>
+    /// Another info is compared by its DataId, anything else directly against DataId; -1 when
+    /// DataId is not comparable or obj is null.
+    /// </summary>
+    public virtual int CompareTo(object obj)
+    {
+      IComparable cmp = mDataId as IComparable;
+      if (cmp == null || obj == null)
+        return -1;
+      BrxPropertyDataInfo pdItem = obj as BrxPropertyDataInfo;
+      return cmp.CompareTo(pdItem != null ? pdItem.mDataId : obj);
+    }
+
     public object DataId
 
     {

@@ -377,7 +377,7 @@ namespace Jalranix.BrxData.BrxProperties
                 ret = BrxUtilDb.compare(val, filterVal);
                 if (filterOperator == FilterOperator.kEquals)
                 {
-                    if (ret == CompareStatus.kEqual)
+                    if (ret == CompareStatus.kEquals)
                     {
                         GC.KeepAlive(this);
                         return ResultStatus.kDoNotFilterOut;
@@ -388,7 +388,7 @@ namespace Jalranix.BrxData.BrxProperties
 
                 if (filterOperator == FilterOperator.kDiffers)
                 {
-                    if (ret == CompareStatus.kEqual)
+                    if (ret == CompareStatus.kEquals)
                         return ResultStatus.kFilterOut;
 
                     return ResultStatus.kDoNotFilterOut;
@@ -404,7 +404,7 @@ namespace Jalranix.BrxData.BrxProperties
 
                 if (filterOperator == FilterOperator.kLessOrEqual)
                 {
-                    if (ret == CompareStatus.kSmaller || ret == CompareStatus.kEqual)
+                    if (ret == CompareStatus.kSmaller || ret == CompareStatus.kEquals)
                         return ResultStatus.kDoNotFilterOut;
 
                     return ResultStatus.kFilterOut;
@@ -420,7 +420,7 @@ namespace Jalranix.BrxData.BrxProperties
 
                 if (filterOperator == FilterOperator.kBiggerOrEqual)
                 {
-                    if (ret == CompareStatus.kBigger || ret == CompareStatus.kEqual)
+                    if (ret == CompareStatus.kBigger || ret == CompareStatus.kEquals)
                         return ResultStatus.kDoNotFilterOut;
 
                     return ResultStatus.kFilterOut;

@@ -97,7 +97,7 @@ namespace Jalranix.BrxData.BrxProperties
 
     /// <summary>
     /// value is written only when the property is marked modified; a null current value then yields
-    /// kDataTypeError.
+    /// kInvalidData.
     /// </summary>
     public static Jalranix.BrxEnums.ResultStatus getPropertyValue(
               ref object value,
@@ -118,7 +118,7 @@ namespace Jalranix.BrxData.BrxProperties
       {
         object data = p.Value.ValueCurrent;
         value = data;
-        return (data == null) ? BrxEnums.ResultStatus.kDataTypeError : BrxEnums.ResultStatus.kOk;
+        return (data == null) ? BrxEnums.ResultStatus.kInvalidData : BrxEnums.ResultStatus.kOk;
       }
 
       return BrxEnums.ResultStatus.kNotModified;

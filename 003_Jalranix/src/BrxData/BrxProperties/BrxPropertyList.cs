@@ -384,7 +384,7 @@ namespace Jalranix.BrxData.BrxProperties
         {
           value = propertyList.Value.ValueCurrent;
         }
-        return value != null ? ResultStatus.kOk : ResultStatus.kNullObject;
+        return value != null ? ResultStatus.kOk : ResultStatus.kNullReference;
       }
 
       // Value wasn't modified.

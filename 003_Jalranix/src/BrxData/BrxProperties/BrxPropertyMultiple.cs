@@ -168,13 +168,13 @@ namespace Jalranix.BrxData.BrxProperties
 					if (mProperties.getAt(num) is BrxPropertyBase brxPropertyBase)
 					{
 						DataGridViewCell obj2 = brxPropertyBase.createDataGridViewCell();
-						mPropertyCells.add(brxPropertyBase.msName, obj2);
+						mPropertyCells.add(brxPropertyBase.Name, obj2);
 					}
 					num++;
 				}
 				while (num < num2);
 			}
-			string name = mCurrentProperty.msName;
+			string name = mCurrentProperty.Name;
 			DataGridViewCell result = mPropertyCells.getValue(name) as DataGridViewCell;
 			GC.KeepAlive(this);
 			return result;
@@ -193,7 +193,7 @@ namespace Jalranix.BrxData.BrxProperties
 				{
 					mCurrentProperty = prop;
 				}
-				prop.mGridPropertyColumn = this;
+				prop.GridPropertyColumn = this;
 			}
 		}
 
@@ -217,7 +217,7 @@ namespace Jalranix.BrxData.BrxProperties
 					{
 						if (mProperties.getAt(num) is BrxPropertyBase brxPropertyBase2)
 						{
-							brxPropertyBase2.mGridPropertyColumn = this;
+							brxPropertyBase2.GridPropertyColumn = this;
 						}
 						num++;
 					}
@@ -237,7 +237,7 @@ namespace Jalranix.BrxData.BrxProperties
 			// which calls createDataGridViewCell again to build the cells anew.
 			if (brxPropertyBase != previousProperty)
 			{
-				if (brxPropertyBase.mParent.Parent.DataGridView is BrxIPropertyGrid brxIPropertyGrid)
+				if (brxPropertyBase.Parent.Parent.DataGridView is BrxIPropertyGrid brxIPropertyGrid)
 				{
 					mPropertyCells.removeAll();
 					brxIPropertyGrid.recreateRow(this);

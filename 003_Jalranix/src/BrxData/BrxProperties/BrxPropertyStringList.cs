@@ -315,12 +315,12 @@ namespace Jalranix.BrxData.BrxProperties
 			{
 				return ResultStatus.kNullReference;
 			}
-			// An unmodified value is still written to the caller but reported as kNotInUsed.
+			// An unmodified value is still written to the caller but reported as kNotModified.
 			if (brxPropertyStringList.Value[PropertyStatus.kModified])
 			{
 				return ResultStatus.kOk;
 			}
-			return ResultStatus.kNotInUsed;
+			return ResultStatus.kNotModified;
 		}
 
 		protected ResultStatus setDataSource(bool bAddValueMultiple)
