@@ -184,6 +184,39 @@ namespace Jalranix
                     }
                     return brxPropertyInteger;
                 }
+                /// <summary>
+                /// As the float property: kNotModified leaves value untouched; errors are shown
+                /// only for properties that are validated, available and editable.
+                /// </summary>
+                public static ResultStatus getPropertyValue(ref int value, string name, BrxPropertyArray properties, bool bShowErrors)
+                {
+                    ResultStatus ret = ResultStatus.kOk;
+                    if (name == null || properties == null)
+                        return ResultStatus.kNullReference;
+                    BrxPropertyInteger prop = properties.get(name) as BrxPropertyInteger;
+                    if (prop == null || prop.Value == null)
+                        return ResultStatus.kNullReference;
+                    object converted = null;
+                    using (BrxPropertiesContext context = new BrxPropertiesContext())
+                    {
+                        context.Type = PropertiesContextType.kEventGetPropertyValue;
+                        if (bShowErrors &&
+                            prop.Value[PropertyStatus.kIgnoreValidation] == false &&
+                            prop.Value[PropertyStatus.kNotAvailable] == false &&
+                            prop.Value[PropertyStatus.kUiReadOnly] == false)
+                        {
+                            prop.mbShowErrors = true;
+                            ret = prop.validateAndConvert(prop.Value.ValueCurrent, context, ref converted);
+                            prop.mbShowErrors = false;
+                            if (ret != ResultStatus.kOk)
+                                return ret;
+                        }
+                        if (prop.Value[PropertyStatus.kModified] == false)
+                            return ResultStatus.kNotModified;
+                        value = Convert.ToInt32(prop.Value.ValueCurrent);
+                    }
+                    return ret;
+                }
                 public static ResultStatus getPropertyValue(ref int value, string name, BrxPropertyArray properties)
                 {
                     return getPropertyValue(ref value, name, properties, false);

@@ -145,6 +145,33 @@ namespace Jalranix.BrxData.BrxProperties
         }
         
         /// <summary>
+        /// The inverse of convertValueToString: the localized text for true or false, in any case.
+        /// Other text gives kInvalidInput and leaves converted unchanged.
+        /// </summary>
+        public ResultStatus convertValueFromString(string value, BrxPropertiesContext context, ref bool converted)
+        {
+            if (( value == null ))
+            {
+                return ResultStatus.kNullReference;
+            }
+
+            BrxResourceManager resourceMngr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase );
+            if (( resourceMngr == null ))
+            {
+                return ResultStatus.kNullReference;
+            }
+
+            if (String.Compare( value, resourceMngr.getString( ("PropertyValue_True") ), true ) == 0)
+                converted = true;
+            else if (String.Compare( value, resourceMngr.getString( ("PropertyValue_False") ), true ) == 0)
+                converted = false;
+            else
+                return ResultStatus.kInvalidInput;
+
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Binds the control through the base class and then shows the current value in it.
         /// </summary>
         public override ResultStatus connectToControl(Control control, BrxPropertiesContext context)

@@ -154,9 +154,9 @@ namespace Jalranix.BrxData.BrxProperties
 			{
 				dataGridViewComboBoxCell.Items.Add(value);
 			}
-			// Only query grids forward the value to the base; other grids just keep the cell
+			// Only grid views forward the value to the base; other grids just keep the cell
 			// items.
-			if (brxIPropertyGrid.getGridType() == BrxGridType.kQuery)
+			if (brxIPropertyGrid.getGridType() == GridType.kGridView)
 			{
 				GC.KeepAlive(this);
 				return base.setValueToControl(value, context);
