@@ -205,6 +205,36 @@ namespace Jalranix
 			}
 	    }
 
+	    // Reads the number in str, given in unit, as a value in the standard unit of its type
+	    // (feet, square feet, cubic feet).
+	    public unsafe ResultStatus parseStringToStandard(string str, double* val, string unit, Units unitType)
+	    {
+		if (null == str || null == unit)
+		    return ResultStatus.kNullReference;
+		BrxUnitData unitData = getUnit(unit);
+		if (null == unitData)
+		    return ResultStatus.kInvalidInput;
+		if (unitData.Type != unitType)
+		    return ResultStatus.kConvertWrongUnitType;
+		double number;
+		if (!double.TryParse(str.Trim(), out number))
+		    return ResultStatus.kNotNumeric;
+		*val = number * unitData.Multiply;
+		return ResultStatus.kOk;
+	    }
+
+	    // Converts a value in the standard unit to toUnit.
+	    public unsafe ResultStatus convertFromStandard(double val, string toUnit, double* result)
+	    {
+		if (null == toUnit)
+		    return ResultStatus.kNullReference;
+		BrxUnitData unitData = getUnit(toUnit);
+		if (null == unitData)
+		    return ResultStatus.kInvalidInput;
+		*result = val / unitData.Multiply;
+		return ResultStatus.kOk;
+	    }
+
 	    // Überprüft auf Kompatibilität von Einheiten/Symbolen
 	    public ResultStatus compatibleUnits(String unit1, String unit2)
 	    {

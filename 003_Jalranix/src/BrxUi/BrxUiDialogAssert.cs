@@ -145,6 +145,29 @@ namespace Jalranix.BrxUi
 			base.ShowDialog(this.mRevitWindowWrapper);
 			return mResult;
 		}
+		/// <summary>
+		/// Finds the host's main window once, as the owner of the dialog; without a titled main
+		/// window the owner handle is zero.
+		/// </summary>
+		private void checkHandle()
+		{
+			if (mRevitWindowWrapper != null)
+				return;
+			Process currentProcess = Process.GetCurrentProcess();
+			if (String.IsNullOrEmpty(currentProcess.MainWindowTitle))
+				currentProcess.Refresh();
+			mRevitWindowHandle = String.IsNullOrEmpty(currentProcess.MainWindowTitle) ? IntPtr.Zero : currentProcess.MainWindowHandle;
+			mRevitWindowWrapper = new BrxUiRevitWindowWrapper(mRevitWindowHandle);
+		}
+
+		private void BrxUiDialogAssert_Load(object sender, System.EventArgs e)
+		{
+		}
+
+		private void BrxUiDialogAssert_FormClosing(object sender, FormClosingEventArgs e)
+		{
+		}
+
 		#region Windows Form Designer generated code
 		/// <summary>
 		/// Required method for Designer support - do not modify
