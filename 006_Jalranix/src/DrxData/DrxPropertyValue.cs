@@ -21,6 +21,25 @@ public class DrxPropertyValue : DrxIData, IDisposable
     /// </summary>
     protected static string msValueMultiple = "VARIABLE";
 
+    /// <summary>
+    /// A new value holds no values; of its flags only kUiVisible is set.
+    /// </summary>
+    public DrxPropertyValue()
+    {
+        mStatus = new DrxBitFlag((uint)PropertyStatus.kSize);
+        mStatus.setModified((uint)PropertyStatus.kUiVisible, true);
+    }
+
+    /// <summary>
+    /// value becomes both the initial and the current value.
+    /// </summary>
+    public DrxPropertyValue(object value)
+        : this()
+    {
+        mValueInitial = value;
+        mValueCurrent = value;
+    }
+
     private void cleanup()
     {
 

@@ -2,7 +2,6 @@ namespace Jalranix.DrxDataManagers
 {
     using System;
     using System.Windows.Forms;
-    using System.Windows.Controls;
 
     public class DrxDbFactory : IDisposable
     {

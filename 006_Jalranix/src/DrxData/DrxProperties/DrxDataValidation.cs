@@ -66,7 +66,7 @@ public class DrxDataValidation : DrxIDataValidation, System.IDisposable
 
 		// The field is read once so the provider that is checked is the one that gets called.
 		DrxErrorProviderBase errorProvider = mErrorProvider;
-		if (errorProvider != null && showError && funcResult != ResultStatus.kSuccess)
+		if (errorProvider != null && showError && funcResult != ResultStatus.kOk)
 		{
 			errorProvider.showError(null, funcResult);
 		}
@@ -87,7 +87,7 @@ public class DrxDataValidation : DrxIDataValidation, System.IDisposable
 		if (mErrorProvider != null)
 		{
 			DrxPropertyBase prop = mProperty;
-			if (prop != null && prop.ShowErrors && funcResult != ResultStatus.kSuccess)
+			if (prop != null && prop.ShowErrors && funcResult != ResultStatus.kOk)
 			{
 				mErrorProvider.showError(mProperty, funcResult);
 			}

@@ -22,7 +22,7 @@ public class DrxErrorProviderBase : IDisposable
 
     public virtual ResultStatus showError(DrxPropertyBase _property, ResultStatus res)
     {
-        return (_property != null) ? ResultStatus.kNotImplemented : ResultStatus.kNullReference;
+        return (_property != null) ? ResultStatus.kNotImplementedYet : ResultStatus.kNullReference;
     }
 
     public DrxIDataValidation Validator {

@@ -2,7 +2,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using Jalranix.DrxBase;
 using Jalranix.DrxEnums;
 
 namespace Jalranix.DrxData.DrxProperties;

@@ -14,9 +14,9 @@ namespace Jalranix.DrxData.DrxProperties;
 /// </summary>
 public class DrxPropertyMultiple : DrxPropertyBase
 {
-    protected readonly DrxPropertyArray mProperties = null;
+    protected readonly DrxPropertyArray mProperties = new DrxPropertyArray();
     protected DrxPropertyBase mCurrentProperty = null;
-    protected readonly DrxMap mPropertyCells = null;
+    protected readonly DrxMap mPropertyCells = new DrxMap();
 
     private void er()
     {

@@ -1,0 +1,95 @@
+using System;
+using Jalranix.DrxEnums;
+using Jalranix.DrxUtils;
+
+namespace Jalranix.DrxDataManagers
+{
+    /// <summary>
+    /// Culture names and the UI culture of each project (written after the Rrx family's
+    /// RrxLocalisation).
+    /// </summary>
+    public partial class DrxLocalisation
+    {
+        /// <summary>
+        /// Holds the UI culture per project, keyed by the provider's current project.
+        /// </summary>
+        private static DrxMap UiCultures = null;
+
+        /// <summary>
+        /// Accepts either a culture name such as "de-de" or a three-letter config code such as
+        /// "deu", without case. Null or unknown text gives kInvalid, the empty string kFirst.
+        /// </summary>
+        public static Culture getCultureFromText(string text)
+        {
+            if (null == text)
+                return Culture.kInvalid;
+            if (String.Compare(text, "", true) == 0 || String.Compare(text, "enu", true) == 0)
+                return Culture.kFirst;
+            if (String.Compare(text, "de-de", true) == 0 || String.Compare(text, "deu", true) == 0)
+                return Culture.kGerman;
+            if (String.Compare(text, "ru-ru", true) == 0 || String.Compare(text, "rus", true) == 0)
+                return Culture.kRussian;
+            if (String.Compare(text, "pl-pl", true) == 0 || String.Compare(text, "plk", true) == 0)
+                return Culture.kPolish;
+            if (String.Compare(text, "pt-br", true) == 0 || String.Compare(text, "ptb", true) == 0)
+                return Culture.kBrazil;
+            if (String.Compare(text, "fr-fr", true) == 0 || String.Compare(text, "fra", true) == 0)
+                return Culture.kFrench;
+            return Culture.kInvalid;
+        }
+
+        /// <summary>
+        /// Culture name for a culture; kFirst and any unmatched culture both give "", the
+        /// invariant culture.
+        /// </summary>
+        public static string getTextFromCulture(Culture culture)
+        {
+            switch (culture)
+            {
+                case Culture.kGerman: return "de-de";
+                case Culture.kRussian: return "ru-ru";
+                case Culture.kPolish: return "pl-pl";
+                case Culture.kBrazil: return "pt-br";
+                case Culture.kFrench: return "fr-fr";
+            }
+            return "";
+        }
+
+        public static string getTextForConfigFromCulture(Culture culture)
+        {
+            switch (culture)
+            {
+                case Culture.kFirst: return "enu";
+                case Culture.kGerman: return "deu";
+                case Culture.kRussian: return "rus";
+                case Culture.kPolish: return "plk";
+                case Culture.kBrazil: return "ptb";
+                case Culture.kFrench: return "fra";
+            }
+            return "";
+        }
+
+        /// <summary>
+        /// Returns kInvalid until setUiCulture has been called for the current project.
+        /// </summary>
+        public static Culture getUiCulture()
+        {
+            if (UiCultures == null)
+                UiCultures = new DrxMap();
+            object currentProjectCulture = UiCultures.getValue(DrxResourceManagerProvider.getCurrentProject());
+            if (currentProjectCulture == null)
+                return Culture.kInvalid;
+            return (Culture)currentProjectCulture;
+        }
+
+        /// <summary>
+        /// Stores the culture under the project that is current at the time of the call.
+        /// </summary>
+        public static void setUiCulture(Culture culture)
+        {
+            if (UiCultures == null)
+                UiCultures = new DrxMap();
+            UiCultures.setValue(DrxResourceManagerProvider.getCurrentProject(), culture);
+        }
+    }
+}
