@@ -24,7 +24,12 @@ namespace Jalranix.Tests.p006
             DrxPropertyCheckBox box = DrxPropertyCheckBox.createProperty("chkHeated", group, 0, false);
             Assert.Same(box, DrxPropertyCheckBox.createProperty("chkHeated", group, 5, true));
             Assert.Same(box, all.getPropertyByName("chkHeated", "General"));
-            box.Values.add(new DrxPropertyValue(false));
+            using (var parameters = new DrxPropertyParameters())
+            {
+                parameters.setValue(false, true, false, false, null);
+                Assert.Equal(ResultStatus.kOk, DrxPropertyBase.setPropertyValue("chkHeated", group, parameters));
+                Assert.Equal(ResultStatus.kNotFound, DrxPropertyBase.setPropertyValue("chkOther", group, parameters));
+            }
 
             bool value = true;
             Assert.Equal(ResultStatus.kNotModified, DrxPropertyCheckBox.getPropertyValue(ref value, "chkHeated", group));
@@ -106,6 +111,45 @@ namespace Jalranix.Tests.p006
             multiple.setCurrentProperty("HeightPick");
             Assert.Same(button, multiple.CurrentProperty);
             Assert.Equal("pick", multiple.Value.ValueCurrent);
+        }
+
+        [Fact]
+        public void SettingValuesAddsRowsOrMarksDifferingItems()
+        {
+            var all = new DrxPropertyArrayArray();
+            DrxPropertyArray group = Group(all);
+            DrxPropertyButton name = DrxPropertyButton.createProperty("Name", group, 0, "");
+            using (var parameters = new DrxPropertyParameters())
+            {
+                // One row per item; the second row is not available, so it is read-only too.
+                parameters.setStringValue("Office", true, false, false);
+                DrxPropertyBase.setPropertyValue("Name", group, parameters);
+                parameters.setStringValue("Kitchen", true, false, true);
+                DrxPropertyBase.setPropertyValue("Name", group, parameters);
+                Assert.Equal(2, name.Values.size());
+                all.setCurrentRowByIndex(1);
+                Assert.Equal("Kitchen", name.Value.ValueCurrent);
+                Assert.True(name.Value[PropertyStatus.kUiReadOnly]);
+                Assert.False(name.Value[PropertyStatus.kModified]);
+
+                // An update rewrites the current row, leaving it unmodified.
+                parameters.setStringValue("Hall", false, false, false);
+                DrxPropertyBase.setPropertyValue("Name", group, parameters);
+                Assert.Equal("Hall", name.Value.ValueInitial);
+                Assert.Equal("Office", name.Values.getValueAt(0).ValueCurrent);
+
+                // Editing several items in one list: differing values show the marker.
+                var list = new DrxPropertyArrayArray { EditMode = EditMode.kListMultiEdit };
+                DrxPropertyArray listGroup = Group(list);
+                DrxPropertyButton listName = DrxPropertyButton.createProperty("Name", listGroup, 0, "");
+                parameters.setStringValue("Office", true, false, false);
+                DrxPropertyBase.setPropertyValue("Name", listGroup, parameters);
+                DrxPropertyBase.setPropertyValue("Name", listGroup, parameters);
+                Assert.Equal("Office", listName.Value.ValueCurrent);
+                parameters.setStringValue("Kitchen", true, false, false);
+                DrxPropertyBase.setPropertyValue("Name", listGroup, parameters);
+                Assert.True(DrxPropertyValue.isValueMultiple(listName.Value.ValueCurrent));
+            }
         }
 
         [Fact]

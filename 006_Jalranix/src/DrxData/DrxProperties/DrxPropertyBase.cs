@@ -173,6 +173,92 @@ namespace Jalranix.DrxData.DrxProperties
         }
 
         /// <summary>
+        /// With kAdd a value is appended for a newly selected item; otherwise the current row's
+        /// initial and current values are both reset. In list multi-edit, later items share the
+        /// first item's value, which turns into the "multiple values" marker when they differ.
+        /// </summary>
+        public ResultStatus setValue(DrxPropertyParameters propertyParams)
+        {
+            if (propertyParams == null || mParent == null)
+            {
+                return ResultStatus.kNullReference;
+            }
+            DrxPropertyValue v;
+            if (propertyParams[PropertyParametersStatus.kAdd])
+            {
+                if (EditMode == EditMode.kListMultiEdit && mValues.size() > 0)
+                {
+                    v = Value;
+                    if (v == null)
+                    {
+                        return ResultStatus.kNullReference;
+                    }
+                    if (!DrxPropertyValue.isValueMultiple(v.ValueCurrent) && v.CompareTo(propertyParams.Value) != 0)
+                    {
+                        v.ValueCurrent = DrxPropertyValue.getValueMultiple();
+                        v.ValueInitial = DrxPropertyValue.getValueMultiple();
+                    }
+                }
+                else
+                {
+                    v = new DrxPropertyValue(propertyParams.Value);
+                }
+                if (mParent.Parent == null)
+                {
+                    return ResultStatus.kNullReference;
+                }
+                // A value that is not available is also read-only in the UI.
+                v[PropertyStatus.kUiReadOnly] = propertyParams[PropertyParametersStatus.kReadOnly] || propertyParams[PropertyParametersStatus.kNotAvailable];
+                v[PropertyStatus.kUiTextBoxBtnReadOnly] = propertyParams[PropertyParametersStatus.kUiTextBoxBtnReadOnly];
+                v[PropertyStatus.kUiTextBoxBtnEnableButton] = propertyParams[PropertyParametersStatus.kUiTextBoxBtnEnableButton];
+                v[PropertyStatus.kNotAvailable] = propertyParams[PropertyParametersStatus.kNotAvailable];
+                v[PropertyStatus.kShowModifiedValue] = propertyParams[PropertyParametersStatus.kShowModifiedValue];
+                v[PropertyStatus.kForceValueModified] = propertyParams[PropertyParametersStatus.kForceValueModified];
+                // ValueCustom, when given, is shown in a grid cell in place of Value.
+                if (propertyParams.ValueCustom != null)
+                {
+                    v[PropertyStatus.kUiCustomValue] = true;
+                    v.ValueCustom = propertyParams.ValueCustom;
+                }
+                mValues.add(v);
+            }
+            else
+            {
+                v = Value;
+                if (v == null)
+                {
+                    return ResultStatus.kNullReference;
+                }
+                v.ValueInitial = propertyParams.Value;
+                v.ValueCurrent = propertyParams.Value;
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Looks the property up by name and sets it. The alignment is copied only when it is not
+        /// NotSet, so an earlier alignment survives later calls that leave it unset.
+        /// </summary>
+        public static ResultStatus setPropertyValue(string name, DrxPropertyArray properties, DrxPropertyParameters propertyParams)
+        {
+            if (name == null || propertyParams == null || properties == null)
+            {
+                return ResultStatus.kNullReference;
+            }
+            DrxPropertyBase property = properties.get(name) as DrxPropertyBase;
+            if (property == null)
+            {
+                return ResultStatus.kNotFound;
+            }
+            ResultStatus status = property.setValue(propertyParams);
+            if (propertyParams.GridCellAlignment != DataGridViewContentAlignment.NotSet)
+            {
+                property.mGridCellAlignment = propertyParams.GridCellAlignment;
+            }
+            return status;
+        }
+
+        /// <summary>
         /// In a grid, the cell is made read-only as the value says and the grid becomes the control
         /// if none is set yet. Otherwise the named child control is found, hooked to Validating,
         /// and its visibility and enabled state are taken from the current value.
