@@ -9,6 +9,11 @@ namespace Jalranix.DrxUtils
     /// </summary>
     public partial class DrxUtilDb
     {
+        /// <summary>
+        /// The converter between internal values and the texts shown; a module sets its own.
+        /// </summary>
+        public static DrxUnitBase unitConverter = null;
+
         public static CompareStatus compare(long x, long y)
         {
             if (x == y) return CompareStatus.kEquals;
@@ -61,6 +66,34 @@ namespace Jalranix.DrxUtils
                 return double.IsNaN(d1) ? CompareStatus.kSmaller : CompareStatus.kBigger;
             }
             return (CompareStatus)Math.Sign(diff);
+        }
+
+        /// <summary>
+        /// Values within the distance tolerance of each other are equal, never smaller or bigger.
+        /// </summary>
+        public static bool isSmaller(double d1, double d2)
+        {
+            return compare(d1, d2) == CompareStatus.kSmaller;
+        }
+
+        public static bool isSmallerOrEqual(double d1, double d2)
+        {
+            return compare(d1, d2) != CompareStatus.kBigger;
+        }
+
+        public static bool isEqual(double d1, double d2)
+        {
+            return compare(d1, d2) == CompareStatus.kEquals;
+        }
+
+        public static bool isBigger(double d1, double d2)
+        {
+            return compare(d1, d2) == CompareStatus.kBigger;
+        }
+
+        public static bool isBiggerOrEqual(double d1, double d2)
+        {
+            return compare(d1, d2) != CompareStatus.kSmaller;
         }
     }
 }

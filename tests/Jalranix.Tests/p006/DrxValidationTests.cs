@@ -84,6 +84,31 @@ namespace Jalranix.Tests.p006
         }
 
         [Fact]
+        public void PropertyValidatorsRunInOrderAndReportForTheProperty()
+        {
+            var property = new DrxPropertyCheckBox { Name = "Name" };
+            var provider = new RecordingProvider();
+            var alphaNumeric = new DrxDataValidationCharFilter(DrxDataValidationCharFilter.EType.kAlphaNumeric, null) { ErrorProvider = provider };
+            var taken = new DrxArray();
+            taken.add("Office1");
+            var unique = new DrxDataValidationCharFilter(DrxDataValidationCharFilter.EType.kAllChars, taken) { ErrorProvider = provider };
+            Assert.Equal(ResultStatus.kNullReference, property.ValidationArray.add(unique, null));
+            property.ValidationArray.add(alphaNumeric, property);
+            property.ValidationArray.add(unique, property);
+            Assert.Same(property, unique.Property);
+
+            object interpreted = null;
+            Assert.Equal(ResultStatus.kOk, property.ValidationArray.validate("Office2", ref interpreted));
+            Assert.Equal("Office2", interpreted);
+            Assert.Equal(ResultStatus.kInvalidInput, property.ValidationArray.validate("Office 2", ref interpreted));
+            Assert.Equal(ResultStatus.kAlreadyInList, property.ValidationArray.validate("Office1", ref interpreted));
+            Assert.Equal(2, provider.Calls);
+            property.ShowErrors = false;
+            Assert.Equal(ResultStatus.kAlreadyInList, property.ValidationArray.validate("Office1", ref interpreted));
+            Assert.Equal(2, provider.Calls);
+        }
+
+        [Fact]
         public void ErrorProviderReadsRangeAndUnitFromValidator()
         {
             var provider = new RecordingProvider();

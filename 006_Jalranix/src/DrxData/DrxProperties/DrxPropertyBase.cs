@@ -24,6 +24,7 @@ namespace Jalranix.DrxData.DrxProperties
 
         protected internal string msName;
         protected readonly DrxPropertyValueArray mValues = new DrxPropertyValueArray();
+        protected readonly DrxDataValidationArray mValidationArray = new DrxDataValidationArray();
         protected internal DrxPropertyArray mParent;
         protected int mnIndex;
         protected bool mbMultiEdit;
@@ -385,6 +386,11 @@ namespace Jalranix.DrxData.DrxProperties
             return status;
         }
 
+        public virtual ResultStatus eventBeginEdit(DataGridViewCell cell, DataGridViewEditingControlShowingEventArgs e)
+        {
+            return ResultStatus.kOk;
+        }
+
         public virtual DataGridViewCell createDataGridViewCell()
         {
             return null;
@@ -448,6 +454,41 @@ namespace Jalranix.DrxData.DrxProperties
         }
 
         /// <summary>
+        /// Counts the rows holding value. For the current row the control's text is used in place
+        /// of the stored value, so edits not yet taken over count too.
+        /// </summary>
+        public int countValues(object value)
+        {
+            int count = 0;
+            if (value == null)
+            {
+                return 0;
+            }
+            for (int iRow = 0; iRow < mValues.size(); ++iRow)
+            {
+                if (iRow != mParent.Parent.CurrentRow)
+                {
+                    DrxPropertyValue stored = mValues.getValueAt(iRow);
+                    if (stored != null && stored.CompareTo(value) == 0)
+                    {
+                        ++count;
+                    }
+                }
+                else
+                {
+                    using (DrxPropertyValue shown = new DrxPropertyValue(getValueFromControl()))
+                    {
+                        if (shown.CompareTo(value) == 0)
+                        {
+                            ++count;
+                        }
+                    }
+                }
+            }
+            return count;
+        }
+
+        /// <summary>
         /// Applies value to every row by moving the current row and restores the previous row
         /// afterward; only the last row's status is returned.
         /// </summary>
@@ -507,6 +548,7 @@ namespace Jalranix.DrxData.DrxProperties
         }
 
         public DrxPropertyValueArray Values { get { return mValues; } }
+        public DrxDataValidationArray ValidationArray { get { return mValidationArray; } }
         public Control Control { get { return mControl; } }
         public string Name { get { return msName; } set { msName = value; } }
         public string ControlName { get { return msControlName; } set { msControlName = value; } }
@@ -535,7 +577,14 @@ namespace Jalranix.DrxData.DrxProperties
         {
             if (disposing)
             {
-                mValues.Dispose();
+                try
+                {
+                    mValidationArray.Dispose();
+                }
+                finally
+                {
+                    mValues.Dispose();
+                }
             }
         }
 
