@@ -145,6 +145,21 @@ public class DrxResourceManager : IDisposable
         return getString(true, resID);
     }
 
+    /// <summary>
+    /// An icon resource, looked up in the same culture as the strings; null when it is missing.
+    /// </summary>
+    public System.Drawing.Icon getIcon(string resID)
+    {
+        try
+        {
+            return mResMgr?.GetObject(resID, mCultInfo) as System.Drawing.Icon;
+        }
+        catch (Exception)
+        {
+            return null;
+        }
+    }
+
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]
     bool disposing)
     {

@@ -6,6 +6,7 @@ using Xunit;
 
 namespace Jalranix.Tests.p006
 {
+    [Collection("p006 WinForms")]
     public class DrxPropertyTests
     {
         // A dialog's property set: one group holding the given property with one row of value.
