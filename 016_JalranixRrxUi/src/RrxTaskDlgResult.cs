@@ -14,7 +14,7 @@ namespace Jalranix.RrxUi
 	{
 		public void toString(RrxEnums.ResultStatus status, Object minVal, Object maxVal, RrxEnums.ValidationRangeType rangeType)
 		{
-			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kTools, System.Reflection.Assembly.GetExecutingAssembly());
+			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
 
 			// These defaults remain for any status not handled by the switch, including kSuccess.
 			this.msTitle = "ErRoR";
@@ -23,8 +23,7 @@ namespace Jalranix.RrxUi
 			this.msDetailText = "---";
 			switch (status)
 			{
-				case RrxEnums.ResultStatus.kInvalidParameter:
-				case RrxEnums.ResultStatus.kInputError:
+				case RrxEnums.ResultStatus.kInvalidInput:
 				{
 					this.Title = resMgr.getString("TaskDialog_InvalidValue_Title");
 					this.MainInstruction = resMgr.getString("TaskDialog_InvalidValue_Instr");
@@ -39,7 +38,7 @@ namespace Jalranix.RrxUi
 				case RrxEnums.ResultStatus.kConversionFailed:
 					this.MainInstruction = "kConversionFailed";
 					break;
-				case RrxEnums.ResultStatus.kConvertWrongUnit:
+				case RrxEnums.ResultStatus.kConvertWrongUnitType:
 					this.Title = resMgr.getString("TaskDialog_ConvertWrongUnit_Title");
 					this.MainInstruction = resMgr.getString("TaskDialog_ConvertWrongUnit_Instr");
 					string temp = resMgr.getString("TaskDialog_ConvertWrongUnit_Content");
@@ -47,11 +46,7 @@ namespace Jalranix.RrxUi
 					// otherwise the field's default value is used.
 					this.ContentText = string.Format(temp, getStringFromUnitType(mUnitType));
 					break;
-				case RrxEnums.ResultStatus.kRrxTransLengthOutOfRange:
-				case RrxEnums.ResultStatus.kRrxTransAreaOutOfRange:
-				case RrxEnums.ResultStatus.kRrxTransVolumeOutOfRange:
-				case RrxEnums.ResultStatus.kRrxTransOutOfRange_Date:
-				case RrxEnums.ResultStatus.kRrxTransOutOfRange_Time:
+				case RrxEnums.ResultStatus.kOutOfRange:
 				{
 					this.Title = resMgr.getString("TaskDialog_OutOfRange_Title");
 					this.MainInstruction = resMgr.getString("TaskDialog_OutOfRange_Instr");
@@ -59,34 +54,34 @@ namespace Jalranix.RrxUi
 					this.ContentText = getStringForRange(minVal, maxVal, rangeType);
 					break;
 				}
-				case RrxEnums.ResultStatus.kRrxTransTypeDuplicate:
+				case RrxEnums.ResultStatus.kAlreadyInList:
 				{
 					this.Title = resMgr.getString("TaskDialog_TypeDuplicate_Title");
 					this.MainInstruction = resMgr.getString("TaskDialog_TypeDuplicate_Instr");	
 					this.ContentText = resMgr.getString("TaskDialog_TypeDuplicate_Content");
 					break;
 				}
-				case RrxEnums.ResultStatus.kRrxTransNotNumeric:
+				case RrxEnums.ResultStatus.kNotNumeric:
 					this.MainInstruction = "kNotNumeric";
 					break;
-				case RrxEnums.ResultStatus.kRrxTransNotInteger:
+				case RrxEnums.ResultStatus.kNotInteger:
 				{
 					this.Title = resMgr.getString("TaskDialog_NotInteger_Title");
 					this.MainInstruction = resMgr.getString("TaskDialog_NotInteger_Instr");
 					this.ContentText = resMgr.getString("TaskDialog_NotInteger_Content");
 					break;
 				}
-				case RrxEnums.ResultStatus.kRrxTransNotAlphaNumeric:
+				case RrxEnums.ResultStatus.kNotAlphaNumeric:
 					this.MainInstruction = "kNotAlphaNumeric";
 					break;
-				case RrxEnums.ResultStatus.kRrxTransEmptyString:
+				case RrxEnums.ResultStatus.kEmptyString:
 				{
 					this.Title = resMgr.getString("TaskDialog_EmptyString_Title");
 					this.MainInstruction = resMgr.getString("TaskDialog_EmptyString_Instr");
 					this.ContentText = resMgr.getString("TaskDialog_EmptyString_Content");
 					break;
 				}
-				case RrxEnums.ResultStatus.kRrxTransContainsSpecialChars:
+				case RrxEnums.ResultStatus.kContainsSpecialChars:
 				{
 					this.Title = resMgr.getString("TaskDialog_SpecialChars_Title");
 					this.MainInstruction = resMgr.getString("TaskDialog_SpecialChars_Instr");
@@ -105,20 +100,20 @@ namespace Jalranix.RrxUi
 		protected string getStringForRange(Object minVal, Object maxVal, RrxEnums.ValidationRangeType rangeType)
 		{
 			string sTemp;
-			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kTools, System.Reflection.Assembly.GetExecutingAssembly());
-			if (RrxEnums.ValidationRangeType.kRangeClosedClosed == rangeType)
+			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
+			if (RrxEnums.ValidationRangeType.kLeftClosedRightClosed == rangeType)
 			{
 				sTemp = resMgr.getString("ERROR_NotInRange_LeftClosedRightClosed");
 			}
-			else if (RrxEnums.ValidationRangeType.kRangeClosedOpened == rangeType)
+			else if (RrxEnums.ValidationRangeType.kLeftClosedRightOpened == rangeType)
 			{
 				sTemp = resMgr.getString("ERROR_NotInRange_LeftClosedRightOpened");	
 			}
-			else if (RrxEnums.ValidationRangeType.kRangeOpenedClosed == rangeType)
+			else if (RrxEnums.ValidationRangeType.kLeftOpenedRightClosed == rangeType)
 			{
 				sTemp = resMgr.getString("ERROR_NotInRange_LeftOpenedRightClosed");	
 			}
-			else if (RrxEnums.ValidationRangeType.kRangeOpenedOpened == rangeType)
+			else if (RrxEnums.ValidationRangeType.kLeftOpenedRightOpened == rangeType)
 			{
 				sTemp = resMgr.getString("ERROR_NotInRange_LeftOpenedRightOpened");
 			}
@@ -133,7 +128,7 @@ namespace Jalranix.RrxUi
 		protected string getStringFromUnitType(RrxEnums.Units type)
 		{
 			string strUnit;
-			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kTools, System.Reflection.Assembly.GetExecutingAssembly());
+			RrxDataMgrs.RrxResourceManager resMgr = RrxDataMgrs.RrxResourceManagerProvider.getResourceManager((RrxEnums.Modules)RrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
 
 			// Any unit other than length, area or volume yields an empty string.
 			strUnit = "";

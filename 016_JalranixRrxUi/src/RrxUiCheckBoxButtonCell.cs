@@ -311,7 +311,7 @@ namespace Jalranix.RrxUi
 
                         if(bClickedOnce || bCheckChanged)
                         {
-                            if( !prop.Value.get_Status(Jalranix.RrxEnums.PropertyStatus.ReadOnly))
+                            if( !prop.Value[Jalranix.RrxEnums.PropertyStatus.kUiReadOnly])
                             {
                                 DataGridView.BeginEdit(true);
                                 if(bCheckChanged)
@@ -336,8 +336,8 @@ namespace Jalranix.RrxUi
                         }
                         if (bClickedOnce||bBtnChanged)
                         {
-                            if( prop.Value.get_Status(Jalranix.RrxEnums.PropertyStatus.Visible) &&
-                                !prop.Value.get_Status(Jalranix.RrxEnums.PropertyStatus.ReadOnly))
+                            if( prop.Value[Jalranix.RrxEnums.PropertyStatus.kUiVisible] &&
+                                !prop.Value[Jalranix.RrxEnums.PropertyStatus.kUiReadOnly])
                             {
                                 DataGridView.BeginEdit(true);
 

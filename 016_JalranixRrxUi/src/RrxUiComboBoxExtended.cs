@@ -4,7 +4,7 @@ using System.Windows.Forms;
 
 using Jalranix.RrxUtils;
 
-public partial class Module1
+internal partial class Module1
 {
     /// <summary>
     /// Used to move the drop-down list window without resizing it.

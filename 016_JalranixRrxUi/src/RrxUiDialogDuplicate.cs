@@ -182,7 +182,7 @@ namespace Jalranix.RrxUi
 					object temp = null;
 					RrxEnums.ResultStatus res = filter.validate(msNewName, ref temp);
 					// we should NOT close the dialog if the name get out of range...
-					if (res != RrxEnums.ResultStatus.kSuccess)
+					if (res != RrxEnums.ResultStatus.kOk)
 					// "fail" -> message
 					{
 						RrxTaskDlgResult result = new RrxTaskDlgResult();

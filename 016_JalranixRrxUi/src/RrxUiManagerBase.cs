@@ -86,15 +86,15 @@ namespace Jalranix.RrxUi
 		public RrxEnums.ResultStatus getExcelTemplates(string path, ref RrxUtils.RrxArray files)
 		{
 			if (path == null)
-				return RrxEnums.ResultStatus.kInvalidParameter;
+				return RrxEnums.ResultStatus.kInvalidInput;
 
 			if (files == null)
-				return RrxEnums.ResultStatus.kInvalidParameter;
+				return RrxEnums.ResultStatus.kInvalidInput;
 
-			RrxEnums.ResultStatus res = RrxEnums.ResultStatus.kSuccess;
+			RrxEnums.ResultStatus res = RrxEnums.ResultStatus.kOk;
 			DirectoryInfo di = new DirectoryInfo(path);
 			if (!di.Exists)
-				return RrxEnums.ResultStatus.kPathNotFound;
+				return RrxEnums.ResultStatus.kFileNotFound;
 
 			files.removeAll();
 
@@ -115,7 +115,7 @@ namespace Jalranix.RrxUi
 
 			// 2. set return status
 			res = (files.size() > 0)
-				? RrxEnums.ResultStatus.kSuccess : RrxEnums.ResultStatus.kPathNotFound;
+				? RrxEnums.ResultStatus.kOk : RrxEnums.ResultStatus.kFileNotFound;
 
 			return res;
 		}
@@ -362,14 +362,14 @@ namespace Jalranix.RrxUi
 
 		public static RrxEnums.ResultStatus appendSystemMenuItem(int windowHandle, int menuItemID, string menuText, bool addSpacer)
 		{
-			RrxEnums.ResultStatus sts = RrxEnums.ResultStatus.kSuccess;
+			RrxEnums.ResultStatus sts = RrxEnums.ResultStatus.kOk;
 
 			int hMenu = GetSystemMenu(windowHandle, 0);
 			for (int i = GetMenuItemCount(hMenu) - 1; i >= 0; i--)
 			{
 				if (GetMenuItemID(hMenu, i) == menuItemID)
 				{
-					return RrxEnums.ResultStatus.kAlreadyExist;
+					return RrxEnums.ResultStatus.kAlreadyInList;
 				}
 			}
 

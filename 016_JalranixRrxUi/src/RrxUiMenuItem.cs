@@ -19,7 +19,7 @@ public class RrxUiMenuItem : System.Windows.Forms.ToolStripMenuItem
 		try
 		{
 			mContextMenuCallBack = callBackObject;
-			mMenuItemId = MenuItems.innNone;
+			mMenuItemId = MenuItems.kInvalid;
 			isOk = true;
 		}
 		finally

@@ -85,13 +85,13 @@ namespace Jalranix.RrxUi;
         
         public override void OnMenuItemClick(MenuItems value)
         {
-            if(value == MenuItems.kItemTreeExpandAll)
+            if(value == MenuItems.kExpandAll)
             {
                 expandAll();
             }
             else
             {
-                if(value != MenuItems.kItemTreeCollapseAll)
+                if(value != MenuItems.kCollapseAll)
                 {
                     base.OnMenuItemClick(value);
                 }
@@ -148,7 +148,7 @@ namespace Jalranix.RrxUi;
                     rowNum--;
                 } while(rowNum >= 0);
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         
         /// <summary>
@@ -176,7 +176,7 @@ namespace Jalranix.RrxUi;
             }
             // Keeps the control reachable until the state has been read.
             GC.KeepAlive(this);
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         
         /// <summary>
@@ -229,7 +229,7 @@ namespace Jalranix.RrxUi;
                     FirstDisplayedScrollingRowIndex = oldVScrollPosition;
                 }
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         
         public void ExpandNode(RrxUiTreeGridNode node, bool forceExpand)
@@ -462,7 +462,7 @@ namespace Jalranix.RrxUi;
                     nodeIndex--;
                 } while(nodeIndex >= 0);
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
           }
           
           /// <summary>
@@ -516,7 +516,7 @@ namespace Jalranix.RrxUi;
             {
                 return ResultStatus.kInvalidData;
             }
-            ResultStatus result = ResultStatus.kSuccess;
+            ResultStatus result = ResultStatus.kOk;
             RrxUiTreeGridNode currRow;
             var iRow = 0;
             var rowCount = RowCount;
@@ -530,15 +530,15 @@ namespace Jalranix.RrxUi;
                         var dataInfo = mPropertyArrayArray.getPropertyDataInfoAt(iRow);
                         if(dataInfo != null)
                         {
-                            // kDataNotFound and kNoUi leave the row unfiltered, so it is shown
+                            // kNotFound and kFail leave the row unfiltered, so it is shown
                             // again only if its parent is expanded, while any other result hides
                             // and collapses it.
                             RrxUiVirtualTreeNode filterNode = mTreeViewExtendedRootNode;
                             result = mTreeViewExtended.isNodeFiltered(dataInfo.Data, filterNode);
                             switch(result)
                             {
-                                case ResultStatus.kDataNotFound:
-                                case ResultStatus.kNoUi:
+                                case ResultStatus.kNotFound:
+                                case ResultStatus.kFail:
                                     if(currRow.Parent != null && currRow.Parent.isExpanded())
                                     {
                                         currRow.Visible = true;
@@ -565,7 +565,7 @@ namespace Jalranix.RrxUi;
         /// <summary>
         /// overridden to fix selection of hidden tree grid nodes
         /// </summary>
-        public override void OnSelectionChanged(EventArgs e)
+        protected override void OnSelectionChanged(EventArgs e)
         {
             if(!mbTreeOnSelectionChanged)
             {

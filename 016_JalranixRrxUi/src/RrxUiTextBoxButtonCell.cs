@@ -59,8 +59,8 @@ namespace Jalranix.RrxUi
 							// actually uses.
 							oProperty.ButtonWidth = oEditControl.setButtonWidth(oProperty.ButtonWidth);
 
-							oEditControl.TextReadOnly = oProperty.Value.get_Status(PropertyStatus.OnlyShown);
-							oEditControl.ButtonEnabled = oProperty.Value.get_Status(PropertyStatus.EditDialog);
+							oEditControl.TextReadOnly = oProperty.Value[PropertyStatus.kUiTextBoxBtnReadOnly];
+							oEditControl.ButtonEnabled = oProperty.Value[PropertyStatus.kUiTextBoxBtnEnableButton];
 						}
 
 						var oBackColor = base.Style.BackColor;
@@ -325,8 +325,8 @@ namespace Jalranix.RrxUi
 							// the text acts only when bClickedOnce is armed.
 							if (bClickedOnce || bMouseOnBtn)
 							{
-								if (oProperty.Value.get_Status(PropertyStatus.EditDialog) &&
-										!oProperty.Value.get_Status(PropertyStatus.ReadOnly))
+								if (oProperty.Value[PropertyStatus.kUiTextBoxBtnEnableButton] &&
+										!oProperty.Value[PropertyStatus.kUiReadOnly])
 								{
 									DataGridView.BeginEdit(true);
 

@@ -213,9 +213,9 @@ namespace Jalranix.RrxUi
         public Jalranix.RrxEnums.ResultStatus addChildNode(RrxUiTreeGridNode node)
         {
             if (null == mNodes)
-                return Jalranix.RrxEnums.ResultStatus.HandleError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             if (null == node)
-                return Jalranix.RrxEnums.ResultStatus.HandleError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
 
             // Parent and grid must be set before onNodeAdded runs, because cells wired up there
             // see this node as their owner.
@@ -231,15 +231,15 @@ namespace Jalranix.RrxUi
             node.TreeIndex = mNodes.size();
             node.onNodeAdded();
             GC.KeepAlive(this);
-            return Jalranix.RrxEnums.ResultStatus.Success;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         public Jalranix.RrxEnums.ResultStatus removeChildNode(RrxUiTreeGridNode node)
         {
             if (null == mNodes)
-                return Jalranix.RrxEnums.ResultStatus.HandleError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             if (null == node)
-                return Jalranix.RrxEnums.ResultStatus.HandleError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
 
             int index = 0;
             // A direct child is removed here without clearing its parent, grid or TreeIndex.
@@ -247,7 +247,7 @@ namespace Jalranix.RrxUi
             {
                 mNodes.removeAt(index);
                 GC.KeepAlive(this);
-                return Jalranix.RrxEnums.ResultStatus.Success;
+                return Jalranix.RrxEnums.ResultStatus.kOk;
             }
             else
             {
@@ -257,17 +257,17 @@ namespace Jalranix.RrxUi
                 for (; i < count; ++i)
                 {
                     RrxUiTreeGridNode childNode = mNodes.getAt(i) as RrxUiTreeGridNode;
-                    if (null != childNode && Jalranix.RrxEnums.ResultStatus.Success == childNode.removeChildNode(node))
+                    if (null != childNode && Jalranix.RrxEnums.ResultStatus.kOk == childNode.removeChildNode(node))
                     {
                         GC.KeepAlive(this);
-                        return Jalranix.RrxEnums.ResultStatus.Success;
+                        return Jalranix.RrxEnums.ResultStatus.kOk;
                     }
                 }
             }
 
             // NotFound is returned only after every subtree reports failure; a null node or a
             // missing child list gives HandleError instead.
-            return Jalranix.RrxEnums.ResultStatus.NotFound;
+            return Jalranix.RrxEnums.ResultStatus.kNotFound;
         }
 
 

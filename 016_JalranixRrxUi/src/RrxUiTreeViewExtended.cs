@@ -196,12 +196,12 @@ namespace Jalranix.RrxUi
         public ResultStatus isNodeFiltered(RrxIData data, RrxUiVirtualTreeNode startingNode)
         {
             if (null == data)
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             if (startingNode == null) {
                 RrxUiVirtualTreeNodeArray mVirtualNodes = this.mVirtualNodes;
                 if (null == mVirtualNodes) {
                     GC.KeepAlive(this);
-                    return ResultStatus.kItemNotFound;
+                    return ResultStatus.kNotFound;
                 }
                 ResultStatus resultStatus = mVirtualNodes.isNodeFiltered(data);
                 GC.KeepAlive(this);

@@ -749,9 +749,9 @@ namespace Jalranix.RrxUi
         /// <returns>
         /// ResultStatus is:
         /// kNotFound if it does not find the specified node,
-        /// kTrue if the node is found and is filtered
-        /// kFalse if the node is not filtered
-        /// kInvalidArg if the data is not valid (turns to null)
+        /// kOk if the node is found and is filtered
+        /// kFail if the node is not filtered
+        /// kInvalidInput if the data is not valid (turns to null)
         /// </returns>
         // ====================================================================
         public ResultStatus isNodeFiltered(RrxIData data)
@@ -763,7 +763,7 @@ namespace Jalranix.RrxUi
             
             if (data == null)
             {
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
             }
             
             System.IComparable tempData = mData;
@@ -775,11 +775,11 @@ namespace Jalranix.RrxUi
                 {
                     if (IsFiltered)
                     {
-                        status = ResultStatus.kTrue;
+                        status = ResultStatus.kOk;
                     }
                     else
                     {
-                        status = ResultStatus.kFalse;
+                        status = ResultStatus.kFail;
                     }
                     return status;
                 }
@@ -789,7 +789,7 @@ namespace Jalranix.RrxUi
             {        
                 if (mNodes.size() > 0)
                 {        
-                    // Only the first subtree result of kTrue or kFalse is returned; kNotFound from
+                    // Only the first subtree result of kOk or kFail is returned; kNotFound from
                     // every child falls through to kNotFound.
                     ResultStatus rc = this.mNodes.isNodeFiltered(data);
                     GC.KeepAlive(this);

@@ -82,9 +82,9 @@ namespace Jalranix.RrxUi
         /// <returns>
         /// ResultStatus is:
         /// kNotFound if it does not find the specified node,
-        /// kTrue if the node is found and is filtered
-        /// kFalse if the node is not filtered
-        /// kInvalidArg if the data is not valid (turns to null)
+        /// kOk if the node is found and is filtered
+        /// kFail if the node is not filtered
+        /// kInvalidInput if the data is not valid (turns to null)
         /// </returns>
         // ====================================================================
         public ResultStatus isNodeFiltered(RrxIData data)
@@ -94,7 +94,7 @@ namespace Jalranix.RrxUi
 
             if (data == null)
             {
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
             }
             // mKeys is read directly, so this search does not clear deletion marks the way getAt
             // does.
@@ -104,9 +104,9 @@ namespace Jalranix.RrxUi
                 if (mKeys[i] is RrxUiVirtualTreeNode node)
                 {
                     status = node.isNodeFiltered(data);
-                    // Only a definite answer stops the search; kNotFound and kInvalidArg from a
+                    // Only a definite answer stops the search; kNotFound and kInvalidInput from a
                     // child let it go on.
-                    if ((status == ResultStatus.kFalse) || (status == ResultStatus.kTrue))
+                    if ((status == ResultStatus.kFail) || (status == ResultStatus.kOk))
                     {
                         return status;
                     }

@@ -1131,7 +1131,7 @@ namespace Jalranix.RrxUi
             Type propGridType = propGrid.GetType();
             if (propGridType == null)
             {
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
             }
 
             // get private field of PropertyGrid containing the GridView.
@@ -1139,12 +1139,12 @@ namespace Jalranix.RrxUi
                         BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.GetField,
                         null, propGrid, null);
             if (gridView == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             Type gridViewType = gridView.GetType();
             if (gridViewType == null)
             {
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
             }
 
             // get private method of GridView that moves the splitter.
@@ -1152,7 +1152,7 @@ namespace Jalranix.RrxUi
                             BindingFlags.Instance | BindingFlags.NonPublic);
             if (moveSplitterTo == null)
             {
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
             }
 
             // "invoke" that MoveSplitterTo method to set the position of the splitter.
@@ -1161,7 +1161,7 @@ namespace Jalranix.RrxUi
             // PropertyGrid internals makes this throw or return Failed rather than fail to
             // compile.
             moveSplitterTo.Invoke(gridView, args);
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
     }
 
