@@ -13,7 +13,7 @@ namespace Jalranix.CyvivikUi
             {
                 // Every cell added to this column is cloned from this template. If creating it
                 // throws, the base column is disposed.
-                this.CellTemplate = new CyvivikUiDataGridViewDisableCheckBoxCell();
+                this.CellTemplate = new Jalranix.BrxUi.BrxUiDataGridViewDisableCheckBoxCell();
                 flag = true;
             }
             finally
