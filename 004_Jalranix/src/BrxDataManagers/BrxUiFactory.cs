@@ -37,7 +37,7 @@ namespace Jalranix.BrxDataManagers
 
     public override DataGridViewCell createBrxUiDataGridViewDisableButtonCell()
     {
-      BrxUiDataGridViewDisableButtonCell cell = new BrxUiDataGridViewDisableButtonCell();
+      Jalranix.CyvivikUi.CyvivikUiDataGridViewDisableButtonCell cell = new Jalranix.CyvivikUi.CyvivikUiDataGridViewDisableButtonCell();
       if ( cell == null )
         return null;
       return cell;

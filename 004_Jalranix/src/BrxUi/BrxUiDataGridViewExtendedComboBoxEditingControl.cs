@@ -8,7 +8,7 @@ namespace Jalranix.BrxUi
     /// Editing control hosted by the grid for the extended combo box cell; it tracks its own row
     /// and dirty state.
     /// </summary>
-    public class BrxUiDataGridViewExtendedComboBoxEditingControl : BrxUiComboBoxExtended,
+    public class BrxUiDataGridViewExtendedComboBoxEditingControl : Jalranix.CyvivikUi.CyvivikUiComboBoxExtended,
                                                                    IDataGridViewEditingControl
     {
         DataGridView dataGridView;

@@ -119,6 +119,29 @@ namespace Jalranix.BrxUi
       }
       static EPromptType mPromptType;
 
+      /// <summary>
+      /// name is the dialog's registry key for its saved window state (see BrxWindowState).
+      /// The minimum widths start at -1, meaning "not known yet" to checkCollapsedWidth.
+      /// </summary>
+      public BrxUiDialog(string name, BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor)
+      {
+         mState = new BrxBitFlag((uint)EState.kSize);
+         mPropertyGridArray = new List<DataGridView>();
+         mPrompt = prompt;
+         mHelpExecutor = helpExecutor;
+         mnMinDialogWidthExpanded = -1;
+         mnMinDialogWidthCollapsed = -1;
+         mWindowState = new BrxWindowState(this, name ?? GetType().Name);
+      }
+
+      public BrxUiDialog(string name, BrxIFormatQuantityData prompt) : this(name, prompt, null)
+      {
+      }
+
+      public BrxUiDialog() : this(null, null, null)
+      {
+      }
+
       public void InitializeComponent()
       {
       }
@@ -176,7 +199,7 @@ namespace Jalranix.BrxUi
          DialogResult ret;
 
          // Dialog strings loaded from resources
-         BrxResourceManager acadStrings = BrxResourceManagerProvider.getResourceManager(Modules.kMAadAU, Assembly.GetExecutingAssembly());
+         BrxResourceManager acadStrings = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi, Assembly.GetExecutingAssembly());
          Text = BrxResourceManagerProvider._replaceFirstPlaceholderWithProjectName(Text);
 
          // add "this" to the stack of dialogs, this allows us to handle the prompts

@@ -21,7 +21,7 @@ namespace Jalranix.BrxUi
          {
             mContextMenuCallBack = callBackObject;
             // if we're here, then we're allocated without exception
-            mMenuItemId = MenuItems.kMenuNone;
+            mMenuItemId = MenuItems.kInvalid;
             contructed = true;
          }
          finally
@@ -40,7 +40,7 @@ namespace Jalranix.BrxUi
          {
             mContextMenuCallBack = null;
             // if we're here, then we're allocated without exception
-            mMenuItemId = MenuItems.kMenuNone;
+            mMenuItemId = MenuItems.kInvalid;
             contructed = true;
          }
          finally

@@ -48,26 +48,26 @@ namespace Jalranix.BrxUi
           {
             // prevent the current row from changing values while sorting, the current
             // row will be restored after the sorting is complete
-            treeGridView.onCellEvent( CellEvent.kOnToggleStateCollapsing );
+            treeGridView.onCellEvent( CellEvent.kBeforeCollapse );
 
             int nodesCollapsed = node.collapse();
             // The count of nodes hidden by the collapse tells the grid how many rows to remove.
             treeGridView.CollapseNode( node, nodesCollapsed );
 
             // restore the current row highlight that changes while sorting
-            treeGridView.onCellEvent( CellEvent.kOnToggleStateCollapsed );
+            treeGridView.onCellEvent( CellEvent.kAfterCollapse );
           }
           else
           {
             // prevent the current row from changing values while sorting, the current
             // row will be restored after the sorting is complete
-            treeGridView.onCellEvent( CellEvent.kOnToggleStateExpanding );
+            treeGridView.onCellEvent( CellEvent.kBeforeExpand );
 
             int nodesExpanded = node.expand();
             treeGridView.ExpandNode( node, nodesExpanded );
 
             // restore the current row highlight that changes while sorting
-            treeGridView.onCellEvent( CellEvent.kOnToggleStateExpanded );
+            treeGridView.onCellEvent( CellEvent.kAfterExpand );
           }
         }
       }

@@ -19,6 +19,34 @@ namespace Jalranix.BrxUi
 			kDeleted = 2
 		}
 
+		/// <summary>
+		/// The selection list is kept unsorted (in the order nodes were picked); the tree starts
+		/// empty and unfiltered.
+		/// </summary>
+		public BrxUiTreeViewExtended()
+		{
+			mSelectedNodes = new BrxArray (false, true, -1) ;
+			mExpandedNodes = new BrxArray () ;
+			mSelectedTreeBrush = new SolidBrush (SystemColors.Highlight) ;
+			reset () ;
+		}
+
+		/// <summary>
+		/// Rebuilds the tree nodes from the virtual nodes, leaving out nodes of nodeType
+		/// (kIgnoreFiltering leaves none out) and branches that do not contain text. VisibleLevels
+		/// limits the depth built; -1 builds every level.
+		/// </summary>
+		public void filter (int nodeType, string text)
+		{
+			int levels = mnVisibleLevels < 0 ? int.MaxValue : mnVisibleLevels ;
+			BeginUpdate () ;
+			mSelectedNodes.removeAll () ;
+			Nodes.Clear () ;
+			_addVirtualNodesToTree (nodeType, text, levels, false, mVirtualNodes, null) ;
+			_updateTreeNodeTextCollapse (levels, null) ;
+			EndUpdate () ;
+		}
+
     	/// <summary>
     	/// Builds tree nodes for one level of virtualNodes and recurses into children. filterLevel
     	/// is the number of levels still to build: at 0 nothing is added, so 1 adds only this
@@ -306,11 +334,9 @@ namespace Jalranix.BrxUi
 				}
 			}
 			mVirtualNodes = new BrxUiVirtualTreeNodeArray () ;
-			mVirtualNodes.IsSorted = false ;
 			mVirtualNodes.UniqueItems = false ;
 			Nodes.Clear () ;
 			mSelectedNodes.deleteAll () ;
-			mSelectedNodes.IsSorted = false ;
 		}
 
         /// <summary>
@@ -363,13 +389,13 @@ namespace Jalranix.BrxUi
 
 
         /// <summary>
-        /// Returns kBadParameter for null data and kFail when there is neither a starting node nor
+        /// Returns kInvalidInput for null data and kFail when there is neither a starting node nor
         /// a virtual node list.
         /// </summary>
         public ResultStatus isNodeFiltered (BrxIData data, BrxUiVirtualTreeNode startingNode)
 		{
 			if (data == null)
-				return ResultStatus.kBadParameter;
+				return ResultStatus.kInvalidInput;
 			if (startingNode == null)
 			{
 				if (mVirtualNodes != null)

@@ -252,6 +252,32 @@ namespace Jalranix.BrxUi
 			return true;
 		}
 
+		/// <summary>
+		/// Reads back a list saveIntArrToReg wrote ("120,80,45"); defValue stands in when nothing
+		/// is saved. Entries that are not numbers are skipped.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		public bool loadIntArrFromReg(string regPath, string regSubKey, ref BrxIntArray arr, string defValue)
+		{
+			var regKey = Registry.CurrentUser.CreateSubKey(this.m_regPath + "\\" + regPath);
+			var value = regKey.GetValue(regSubKey, defValue) as string;
+			if(null == arr)
+			{
+				arr = new BrxIntArray();
+			}
+			arr.Clear();
+			foreach(var item in (value ?? "").Split(','))
+			{
+				int number;
+				if(int.TryParse(item, out number))
+				{
+					arr.Add(number);
+				}
+			}
+			GC.KeepAlive(this);
+			return true;
+		}
+
 		[return: MarshalAs(UnmanagedType.U1)]
 		public bool saveGridStateToReg(string regPath, BrxDataGridViewState state)
 		{
@@ -632,6 +658,83 @@ namespace Jalranix.BrxUi
 			return true;
 		}
 
+		/// <summary>
+		/// Puts back what saveGridCtrl stored: widths and display order by column position, the
+		/// hidden columns by their property Index (after the leading "-123"), and the sort.
+		/// </summary>
+		[return: MarshalAs(UnmanagedType.U1)]
+		private bool loadGridCtrl(Control ctrl, Microsoft.Win32.RegistryKey key)
+		{
+			var gridCtrl = ctrl as System.Windows.Forms.DataGridView;
+			if(null == gridCtrl)
+			{
+				return false;
+			}
+			var columns = gridCtrl.Columns;
+			var widths = ((key.GetValue("ColumnWidths", "") as string) ?? "").Split(',');
+			var order = ((key.GetValue("ColumnOrder", "") as string) ?? "").Split(',');
+			var hidden = ((key.GetValue("ColumnVisibility", "") as string) ?? "").Split(',');
+			for(var i = 0; i < columns.Count; ++i)
+			{
+				int number;
+				if(i < widths.Length && int.TryParse(widths[i], out number) && number > 0)
+				{
+					columns[i].Width = number;
+				}
+				if(i < order.Length && int.TryParse(order[i], out number) && number >= 0 && number < columns.Count)
+				{
+					columns[i].DisplayIndex = number;
+				}
+				var prop = columns[i].Tag as BrxData.BrxProperties.BrxPropertyBase;
+				if(hidden[0] == "-123" && null != prop)
+				{
+					columns[i].Visible = Array.IndexOf(hidden, prop.Index.ToString(), 1) < 0;
+				}
+			}
+			var sortColumn = Convert.ToInt32(key.GetValue("SortedColumn", -1));
+			var sortOrder = Convert.ToInt32(key.GetValue("SortedOrder", -1));
+			if(sortColumn >= 0 && sortColumn < columns.Count)
+			{
+				gridCtrl.Sort(columns[sortColumn], sortOrder == (int)SortOrder.Descending ? System.ComponentModel.ListSortDirection.Descending : System.ComponentModel.ListSortDirection.Ascending);
+			}
+			GC.KeepAlive(this);
+			return true;
+		}
+
+		[return: MarshalAs(UnmanagedType.U1)]
+		private bool loadPropGridCtrl(Control ctrl, Microsoft.Win32.RegistryKey key)
+		{
+			var propCtrl = ctrl as PropertyGrid;
+			if(null == propCtrl)
+			{
+				return false;
+			}
+			// A missing value (-1) leaves the splitter where it is.
+			var splitterPos = Convert.ToInt32(key.GetValue("PropGridSplitter", -1));
+			if(splitterPos >= 0)
+			{
+				setPropertyGridSplitterPos(propCtrl, splitterPos);
+			}
+			GC.KeepAlive(this);
+			return true;
+		}
+
+		/// <summary>
+		/// Reads the label column width from the grid's internal view (the non-public "gridView"
+		/// field and its "labelWidth" field), the width setPropertyGridSplitterPos moves; -1 when
+		/// the framework has no such members.
+		/// </summary>
+		private int getPropertyGridSplitterPos(PropertyGrid propGrid)
+		{
+			var gridView = typeof(PropertyGrid).GetField("gridView", BindingFlags.NonPublic | BindingFlags.Instance)?.GetValue(propGrid);
+			var labelWidth = gridView?.GetType().GetField("labelWidth", BindingFlags.NonPublic | BindingFlags.Instance);
+			if(null == labelWidth)
+			{
+				return -1;
+			}
+			return Convert.ToInt32(labelWidth.GetValue(gridView));
+		}
+
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool loadTextBoxCtrl(Control ctrl, Microsoft.Win32.RegistryKey key)
 		{
@@ -816,8 +919,8 @@ namespace Jalranix.BrxUi
 		}
 		/// <summary>
 		/// Reaches the grid's internal view through reflection on the non-public "gridView" field
-		/// and its "MoveSplitterTo" method. Any missing step returns Busy instead of throwing, so a
-		/// framework that renames these members only loses the splitter position. Succeeded is
+		/// and its "MoveSplitterTo" method. Any missing step returns kFail instead of throwing, so a
+		/// framework that renames these members only loses the splitter position. kOk is
 		/// returned only after the invoke runs.
 		/// </summary>
 		private static ResultStatus setPropertyGridSplitterPos(PropertyGrid propGrid, int newPos)
@@ -825,29 +928,29 @@ namespace Jalranix.BrxUi
 			var type = propGrid.GetType();
 			if(null == type)
 			{
-				return ResultStatus.Busy;
+				return ResultStatus.kFail;
 			}
 			var gridView = type.InvokeMember("gridView", BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetField, null, propGrid, null);
 			if(null == gridView)
 			{
-				return ResultStatus.Busy;
+				return ResultStatus.kFail;
 			}
 			var viewType = gridView.GetType();
 			if(null == viewType)
 			{
-				return ResultStatus.Busy;
+				return ResultStatus.kFail;
 			}
 			var methodInfo = viewType.GetMethod("MoveSplitterTo", BindingFlags.Instance | BindingFlags.NonPublic);
 			if(null == methodInfo)
 			{
-				return ResultStatus.Busy;
+				return ResultStatus.kFail;
 			}
 			var pos = new object[]
 			{
 				newPos
 			};
 			methodInfo.Invoke(gridView, pos);
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
 		private bool saveExpandableGroupCtrl(Control ctrl, Microsoft.Win32.RegistryKey key)

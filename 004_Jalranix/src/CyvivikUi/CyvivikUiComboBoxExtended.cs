@@ -4,7 +4,7 @@ namespace Jalranix.CyvivikUi
     using System.Windows.Forms;
     using System.Drawing;
     using System.Runtime.InteropServices;
-    using Jalranix.CyvivikUtils;
+    using Jalranix.BrxUtils;
 
     public partial class CyvivikUiComboBoxExtended : ComboBox
     {
@@ -244,6 +244,36 @@ namespace Jalranix.CyvivikUi
         public void releaseResources() { }
 
         /// <summary>
+        /// Widens the drop-down list to the widest item text (plus its image and the scroll bar).
+        /// A null item measures every item again, starting from the control width.
+        /// </summary>
+        protected void updateDropDownListWidth(object item)
+        {
+            int width = DropDownWidth;
+            if (item == null)
+            {
+                width = Width > 10 ? Width : 10;
+                foreach (object entry in Items)
+                    width = Math.Max(width, measureItemWidth(entry));
+            }
+            else
+            {
+                width = Math.Max(width, measureItemWidth(item));
+            }
+            DropDownWidth = width;
+        }
+
+        private int measureItemWidth(object item)
+        {
+            int width = TextRenderer.MeasureText(GetItemText(item), Font).Width;
+            if (mImgList != null && item is string text && mImgIndex.find(text))
+                width += mImgList.ImageSize.Width + 8;
+            if (Items.Count > MaxDropDownItems)
+                width += SystemInformation.VerticalScrollBarWidth;
+            return width;
+        }
+
+        /// <summary>
         /// The image map is disposed in a finally block, so it is released even if releaseResources
         /// or base.Dispose throws. The finalizer path touches only the base class.
         /// </summary>
@@ -273,7 +303,7 @@ namespace Jalranix.CyvivikUi
             }
         }
 
-        private readonly Jalranix.CyvivikUtils.CyvivikMap mImgIndex = new Jalranix.CyvivikUtils.CyvivikMap(new CyvivikMap.CyvivikMapKeyType(CyvivikMap.CyvivikMapKeyType.StringType), new CyvivikMap.CyvivikMapValueType(CyvivikMap.CyvivikMapValueType.IntType));
+        private readonly BrxMap mImgIndex = new BrxMap();
         private System.Windows.Forms.ImageList mImgList = null;
         private bool mbResized = false;
         private bool mbOwnerDraw = false;
