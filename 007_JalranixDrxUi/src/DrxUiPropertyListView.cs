@@ -64,6 +64,16 @@ namespace Jalranix.DrxUi
 
 		protected bool mbShowChangedCells;
 
+		/// <summary>
+		/// The grid owns its property array array and is its DataGridView, so that properties
+		/// added to it can reach the grid.
+		/// </summary>
+		public DrxUiPropertyListView()
+		{
+			mPropertyArrayArray = new DrxPropertyArrayArray();
+			mPropertyArrayArray.DataGridView = this;
+		}
+
 		public DrxPropertyArrayArray PropertyArrayArray => mPropertyArrayArray;
 
 		public bool ShowMessageWhenEmpty
@@ -254,10 +264,10 @@ namespace Jalranix.DrxUi
 		/// </summary>
 		public ResultStatus init()
 		{
-			DrxResourceManager dataModeResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kModuleDrxUi, Assembly.GetExecutingAssembly());
+			DrxResourceManager dataModeResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase, Assembly.GetExecutingAssembly());
 			if (dataModeResourceManager == null)
 			{
-				return ResultStatus.kInvalidArgument;
+				return ResultStatus.kNullReference;
 			}
 			base.RowHeadersVisible = false;
 			base.AllowUserToAddRows = false;
@@ -282,13 +292,13 @@ namespace Jalranix.DrxUi
 				string paramColumnTitle = dataModeResourceManager.getString("PropertyListView_ColumnTitleParameter");
 				if (paramColumnTitle == null)
 				{
-					return ResultStatus.kInvalidArgument;
+					return ResultStatus.kNullReference;
 				}
 				base.Columns.Add(paramColumnTitle, paramColumnTitle);
 				string valueColumnTitle = dataModeResourceManager.getString("PropertyListView_ColumnTitleValue");
 				if (valueColumnTitle == null)
 				{
-					return ResultStatus.kInvalidArgument;
+					return ResultStatus.kNullReference;
 				}
 				base.Columns.Add(valueColumnTitle, valueColumnTitle);
 				base.Columns[0].SortMode = DataGridViewColumnSortMode.NotSortable;
@@ -306,7 +316,7 @@ namespace Jalranix.DrxUi
 			{
 				do
 				{
-					DrxPropertyArray ppArray = mPropertyArrayArray.getAt(nArray, 0) as DrxPropertyArray;
+					DrxPropertyArray ppArray = mPropertyArrayArray.getAt(nArray) as DrxPropertyArray;
 					if (ppArray != null)
 					{
 						DataGridViewRow nGroupRow = new DataGridViewRow();
@@ -323,7 +333,7 @@ namespace Jalranix.DrxUi
 							{
 								do
 								{
-									DrxPropertyBase? ppBase = ppArray.getAt(nProp, 0) as DrxPropertyBase;
+									DrxPropertyBase? ppBase = ppArray.getAt(nProp) as DrxPropertyBase;
 									if (ppBase != null)
 									{
 										DataGridViewRow nPropRow = new DataGridViewRow();
@@ -336,7 +346,7 @@ namespace Jalranix.DrxUi
 											base.Rows.Add(nPropRow);
 											// Only the first enabled property gets the initial
 											// selection; disabled rows are skipped.
-											if (mnLastSelectedCell == -1 && !ppBase.Value.get_Status(PropertyStatus.kDisabled))
+											if (mnLastSelectedCell == -1 && !ppBase.Value[PropertyStatus.kUiReadOnly])
 											{
 												nPropRow.Cells[1].Selected = true;
 												mnLastSelectedCell = base.RowCount - 1;
@@ -384,12 +394,12 @@ namespace Jalranix.DrxUi
 					nRow++;
 					if (nRow >= base.RowCount)
 					{
-						return ResultStatus.kSuccess;
+						return ResultStatus.kOk;
 					}
 				}
 				base.CurrentCell = nCurrentCell;
 			}
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -397,7 +407,7 @@ namespace Jalranix.DrxUi
 		/// </summary>
 		public ResultStatus update()
 		{
-			if (mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kEditNone)
+			if (mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kListSingleEdit)
 			{
 				mPropertyArrayArray.connectToControl(this);
 			}
@@ -405,7 +415,7 @@ namespace Jalranix.DrxUi
 			{
 				_ = mPropertyArrayArray.EditMode;
 			}
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public void parentShown()
@@ -424,7 +434,7 @@ namespace Jalranix.DrxUi
 			{
 				return;
 			}
-			property_.Value.set_Status(status, flag);
+			property_.Value[status] = flag;
 			if (base.ColumnCount != 2)
 			{
 				return;
@@ -439,7 +449,7 @@ namespace Jalranix.DrxUi
 			{
 				return;
 			}
-			if (status == PropertyStatus.kDisabled)
+			if (status == PropertyStatus.kUiReadOnly)
 			{
 				cell.ReadOnly = flag;
 				actualCell.ReadOnly = flag;
@@ -466,17 +476,17 @@ namespace Jalranix.DrxUi
 		{
 			if (property_ == null)
 			{
-				return ResultStatus.kInvalidArgument;
+				return ResultStatus.kNullReference;
 			}
 			DataGridViewCell? cell = getCell(property_);
 			if (cell == null)
 			{
-				return ResultStatus.kInvalidArgument;
+				return ResultStatus.kNullReference;
 			}
 			int index = cell.RowIndex;
 			if (base.Rows[index].Cells[0] == null)
 			{
-				return ResultStatus.kInvalidArgument;
+				return ResultStatus.kNullReference;
 			}
 			Control focusedControl = FindFocusedControl(base.Parent);
 			if (focusedControl == this)
@@ -486,7 +496,7 @@ namespace Jalranix.DrxUi
 			DataGridViewRow row = new DataGridViewRow();
 			if (row == null)
 			{
-				return ResultStatus.kInvalidArgument;
+				return ResultStatus.kNullReference;
 			}
 			row.CreateCells(this);
 			initCell(row, 0, null, property_);
@@ -506,7 +516,7 @@ namespace Jalranix.DrxUi
 			{
 				focusedControl.Focus();
 			}
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -526,7 +536,7 @@ namespace Jalranix.DrxUi
 				base.Columns.RemoveAt(nCol);
 			}
 			restoreEventNotifications();
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -729,7 +739,7 @@ namespace Jalranix.DrxUi
 			{
 				return;
 			}
-			DrxResourceManager DataModeResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kModuleDrxUi, Assembly.GetExecutingAssembly());
+			DrxResourceManager DataModeResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase, Assembly.GetExecutingAssembly());
 			if (DataModeResourceManager == null)
 			{
 				return;
@@ -759,7 +769,7 @@ namespace Jalranix.DrxUi
 				DataGridViewCell? parentArray = null;
 				Rectangle squareRect = default(Rectangle);
 				DrxPropertyArray cArray = cell.Tag as DrxPropertyArray;
-				DrxResourceManager DataModeResourceManagerIcon = DrxResourceManagerProvider.getResourceManager(Modules.kModuleDrxUi, Assembly.GetExecutingAssembly());
+				DrxResourceManager DataModeResourceManagerIcon = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase, Assembly.GetExecutingAssembly());
 				if (cArray == null)
 				{
 					return;
@@ -921,7 +931,7 @@ namespace Jalranix.DrxUi
 				return;
 			}
 			DrxPropertyButton? drxPropertyButton = val.Tag as DrxPropertyButton;
-			if (drxPropertyButton != null && !drxPropertyButton.Value.get_Status(PropertyStatus.kDisabled) && mPropertyArrayArray.DataPropertyEditor != null)
+			if (drxPropertyButton != null && !drxPropertyButton.Value[PropertyStatus.kUiReadOnly] && mPropertyArrayArray.DataPropertyEditor != null)
 			{
 				mPropertyArrayArray.DataPropertyEditor.startSubdialog(drxPropertyButton);
 			}
@@ -1093,7 +1103,7 @@ namespace Jalranix.DrxUi
 			}
 			if (base.CurrentCell.RowIndex <= base.RowCount && base.CurrentCell.RowIndex >= 0)
 			{
-				if (mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kEditNone || mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kEditReadOnlyPropertiesOnly)
+				if (mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kListSingleEdit || mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kListMultiEdit)
 				{
 					int selectIndex = base.CurrentCell.RowIndex;
 					int moveIndex = selectIndex;
@@ -1153,7 +1163,7 @@ namespace Jalranix.DrxUi
 								continue;
 							}
 							DrxPropertyBase? nNextProperty = cell2.Tag as DrxPropertyBase;
-							if (nNextProperty != null && !nNextProperty.Value.get_Status(PropertyStatus.kDisabled) && cell2.Visible)
+							if (nNextProperty != null && !nNextProperty.Value[PropertyStatus.kUiReadOnly] && cell2.Visible)
 							{
 								if (cell != null && cell.Tag != null && cell.Tag!.GetType().IsSubclassOf(typeof(DrxPropertyBase)) && !cell.Tag!.GetType().IsSubclassOf(typeof(DrxPropertyArray)))
 								{
@@ -1196,7 +1206,7 @@ namespace Jalranix.DrxUi
 					DrxPropertyCheckBox? checkBox = currentCell.Tag as DrxPropertyCheckBox;
 					if (checkBox != null)
 					{
-						bool currentAllFlag = checkBox.Value.get_Status(PropertyStatus.kDisabled);
+						bool currentAllFlag = checkBox.Value[PropertyStatus.kUiReadOnly];
 						if (currentAllFlag || !currentCell.Visible)
 						{
 							return;
@@ -1376,7 +1386,7 @@ namespace Jalranix.DrxUi
 				if (property_.Value != null)
 				{
 					EColors nEColorTmp = nEColor;
-					nEColor = ((!property_.Value.get_Status(PropertyStatus.kDisabled)) ? nEColorTmp : EColors.kProperty_TextDisabled);
+					nEColor = ((!property_.Value[PropertyStatus.kUiReadOnly]) ? nEColorTmp : EColors.kProperty_TextDisabled);
 				}
 				if (cellIndex == 1)
 				{
