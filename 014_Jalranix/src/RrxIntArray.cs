@@ -203,7 +203,7 @@ namespace Jalranix
                         mInfos.Insert(index, info);
                     }
                 }
-                return RrxEnums.ResultStatus.okay;
+                return RrxEnums.ResultStatus.kOk;
             }
 
             public RrxEnums.ResultStatus insertSorted_ElementArray(
@@ -218,7 +218,7 @@ namespace Jalranix
 
                 if (info == null)
                 {
-                    return RrxEnums.ResultStatus.invalidArgument;
+                    return RrxEnums.ResultStatus.kInvalidInput;
                 }
 
                 // On a miss getAt leaves index at the insert position, which the new key and its
@@ -244,12 +244,12 @@ namespace Jalranix
 
                     if (array == null)
                     {
-                        return RrxEnums.ResultStatus.invalidArgument;
+                        return RrxEnums.ResultStatus.kInvalidInput;
                     }
 
                     RrxUtil.addUnique(array, info);
                 }
-                return RrxEnums.ResultStatus.okay;
+                return RrxEnums.ResultStatus.kOk;
             }
 
             public RrxEnums.ResultStatus insertSorted_ObjectArray(
@@ -264,7 +264,7 @@ namespace Jalranix
 
                 if (obj == null)
                 {
-                    return RrxEnums.ResultStatus.invalidArgument;
+                    return RrxEnums.ResultStatus.kInvalidInput;
                 }
 
                 existing = getAt(insert, ref index);
@@ -287,12 +287,12 @@ namespace Jalranix
 
                     if (array == null)
                     {
-                        return RrxEnums.ResultStatus.invalidArgument;
+                        return RrxEnums.ResultStatus.kInvalidInput;
                     }
 
                     array.add(obj);
                 }
-                return RrxEnums.ResultStatus.okay;
+                return RrxEnums.ResultStatus.kOk;
             }
 
 
@@ -321,10 +321,10 @@ namespace Jalranix
                     str = this[index];
 
                     info = mInfos[index];
-                    return RrxEnums.ResultStatus.okay;
+                    return RrxEnums.ResultStatus.kOk;
                 }
                 else
-                    return RrxEnums.ResultStatus.indexOutOfBounds;
+                    return RrxEnums.ResultStatus.kOutOfRange;
             }
 
             /// <summary>

@@ -83,7 +83,7 @@ namespace Jalranix
                 RrxHighlightContext context = obj as RrxHighlightContext;
                 if (context == null) 
                 {
-                    return ResultStatus.RrxToolError;
+                    return ResultStatus.kError;
                 }
                 
                 // The furniture is recoloured black only when there are ids and a view, because
@@ -94,7 +94,7 @@ namespace Jalranix
                     RrxUtil.setElementsColor(context.FurnitureElementIds, Colors.Black, v);
                 }
 
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
 
             private void releaseManaged()
@@ -241,15 +241,15 @@ namespace Jalranix
             {
                 if (moduleName == null)
                 {
-                    return ResultStatus.RrxToolError;
+                    return ResultStatus.kError;
                 }
 
-                ResultStatus status = ResultStatus.Ok;
+                ResultStatus status = ResultStatus.kOk;
               
                 RrxResourceManager sResMgr = RrxResourceManagerProvider.getStartupResourceManager(Modules.Quantification);
                 if (sResMgr == null)
                 {
-                    return ResultStatus.RrxToolError;
+                    return ResultStatus.kError;
                 }
 
                 String ribbonTab = sResMgr.getString("RibbonTabQuantification");
@@ -307,7 +307,7 @@ namespace Jalranix
                     // a second time.
                     if (tp.Name.CompareTo(ribbonPanelName) == 0)
                     {
-                        return ResultStatus.Ok;
+                        return ResultStatus.kOk;
                     }
                 }
 
@@ -319,13 +319,13 @@ namespace Jalranix
 
                 if (rPanel == null)
                 {
-                    return ResultStatus.RrxToolError;
+                    return ResultStatus.kError;
                 }
                 // The title is set only on a newly created panel; a panel that already exists
                 // keeps its own title.
                 rPanel.Title = defaultTitle;
 
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
             #endregion
 
@@ -339,7 +339,7 @@ namespace Jalranix
                 // Turning off resizing keeps the user from dragging the row header width that the
                 // row-number painting sets.
                 grid.RowHeadersWidthSizeMode = DataGridViewRowHeadersWidthSizeMode.DisableResizing;
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
             #endregion
 
@@ -366,7 +366,7 @@ namespace Jalranix
                             System.Reflection.BindingFlags.Instance).SetValue(control, new RrxUiCustomServiceProvider(propGrid));
                     }
                 }
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
             #endregion
 
@@ -381,25 +381,25 @@ namespace Jalranix
                 RrxResourceManager mgr = RrxResourceManagerProvider.getResourceManager(Modules.Quantification);
                 if (mgr == null)
                 {
-                    return ResultStatus.RrxToolError;
+                    return ResultStatus.kError;
                 }
                 if (elem == null)
                 {
-                    return ResultStatus.RrxToolError;
+                    return ResultStatus.kError;
                 }
                 FamilyInstance fi = elem as FamilyInstance;
                 if (fi != null)
                 {
                     if (fi.Symbol == null)
                     {
-                        return ResultStatus.RrxToolError;
+                        return ResultStatus.kError;
                     }
                     if (fi.Symbol.Family == null)
                     {
-                        return ResultStatus.RrxToolError;
+                        return ResultStatus.kError;
                     }
                     familyName = fi.Symbol.Family.Name;
-                    return ResultStatus.Ok;
+                    return ResultStatus.kOk;
                 }
 
                 if (elem.Category != null)
@@ -417,7 +417,7 @@ namespace Jalranix
                         WallType wType = type as WallType;
                         if (wType == null)
                         {
-                            return ResultStatus.RrxToolError;
+                            return ResultStatus.kError;
                         }
                         if (wType.Kind == WallKind.Basic)
                         {
@@ -446,7 +446,7 @@ namespace Jalranix
                         RoofType host = type as RoofType;
                         if (host == null)
                         {
-                            return ResultStatus.RrxToolError;
+                            return ResultStatus.kError;
                         }
                         // A roof type with a compound structure is treated as basic, and one
                         // without it as sloped glazing.
@@ -465,7 +465,7 @@ namespace Jalranix
                         HostObjAttributes host = type as HostObjAttributes;
                         if (host == null)
                         {
-                            return ResultStatus.RrxToolError;
+                            return ResultStatus.kError;
                         }
                         // This check is the reverse of the roof case: a ceiling type without a
                         // compound structure is named as basic.
@@ -530,9 +530,9 @@ namespace Jalranix
                 // by the caller still returns Ok.
                 if (familyName != null)
                 {
-                    return ResultStatus.Ok;
+                    return ResultStatus.kOk;
                 }
-                return ResultStatus.RrxToolError;
+                return ResultStatus.kError;
             }
             #endregion
 

@@ -344,7 +344,7 @@ namespace Jalranix.RrxApplication
         {
             if (pApp == null)
             {
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             pApp.ControlledApplication.DocumentCreated += new EventHandler<DocumentCreatedEventArgs>(RrxApplicationEvents.documentCreated);
@@ -362,7 +362,7 @@ namespace Jalranix.RrxApplication
             pApp.ViewActivated += new EventHandler<ViewActivatedEventArgs>(RrxApplicationEvents.viewActivated);
             mUiApp = pApp;
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -372,21 +372,21 @@ namespace Jalranix.RrxApplication
         {
             if (obj == null)
             {
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             mEventHandlers.Add(obj);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
             
         }
 
         public ResultStatus registerIdlingEventHandler()
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus unregisterIdlingEventHandler()
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

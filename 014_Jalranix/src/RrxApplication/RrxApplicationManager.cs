@@ -51,7 +51,7 @@ namespace Jalranix.RrxApplication
         {
             if (application == null)
             {
-                return ResultStatus.RR_Invalid_Pointer;
+                return ResultStatus.kNullReference;
             }
             else
             {
@@ -63,7 +63,7 @@ namespace Jalranix.RrxApplication
                 }
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace Jalranix.RrxApplication
         {
             if (application == null)
             {
-                return ResultStatus.RR_Invalid_Pointer;
+                return ResultStatus.kNullReference;
             }
             else
             {
@@ -85,7 +85,7 @@ namespace Jalranix.RrxApplication
                 }
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace Jalranix.RrxApplication
         {
             if (application == null)
             {
-                return ResultStatus.RR_Invalid_Pointer;
+                return ResultStatus.kNullReference;
             }
 
             // The first command to start triggers the one-time object registration, and this must
@@ -127,7 +127,7 @@ namespace Jalranix.RrxApplication
             // without state left by a previous command.
             RrxViewsManager.instance().reset();
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace Jalranix.RrxApplication
         {
             if (application == null)
             {
-                return ResultStatus.RR_Invalid_Pointer;
+                return ResultStatus.kNullReference;
             }
 
             // Call the command ended method
@@ -168,7 +168,7 @@ namespace Jalranix.RrxApplication
             //
             RrxApplicationEvents.instance().SuppressNotification = false;
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace Jalranix.RrxApplication
                 RrxUiFactory.instanceUi();
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -236,7 +236,7 @@ namespace Jalranix.RrxApplication
                     // session.
                     if ((strConfigFile == null) || (strConfigFile.Length <= 0))
                     {
-                        return ResultStatus.RR_Success;
+                        return ResultStatus.kOk;
                     }
 
                     try
@@ -270,7 +270,7 @@ namespace Jalranix.RrxApplication
 
             // Success is returned even when saving failed; the user only learns of it through the
             // error dialog.
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         #region Disposable Methods

@@ -70,7 +70,7 @@ namespace Jalranix.RrxApplication
                 {
                     // Each call below overwrites status and it is never checked, so a failing
                     // registration does not stop startup; only exceptions reach the catch.
-                    ResultStatus status = ResultStatus.kSucess;
+                    ResultStatus status = ResultStatus.kOk;
                     mApplication = this;
 
                     // for the updater
@@ -163,11 +163,11 @@ namespace Jalranix.RrxApplication
         {
             //Notify the Dictionary Manager that a new command has started.
             RrxDictionaryManager.instance().reset();
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
         public override ResultStatus commandEnded()
         {
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
         public override System.String name()
         {
@@ -188,12 +188,12 @@ namespace Jalranix.RrxApplication
             if (buildData != null)
                 RrxApplicationEvents.instance().registerEventHandler(buildData);
             RrxUiUtil ui = RrxUiUtil.getInstance();
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus UILanguageChanged()
         {
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Returns null until OnStartup has run.

@@ -3,7 +3,6 @@ namespace Jalranix.RrxApplication
     using System;
     using Jalranix.RrxEnums;
     using Jalranix.RrxDataManagers;
-    using Jalranix.RrxDataManagers.RrxDbManagers.RrxDb;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.UI;
 

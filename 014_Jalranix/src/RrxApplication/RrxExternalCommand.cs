@@ -58,7 +58,7 @@ namespace Jalranix.RrxApplication
         }
         public virtual ResultStatus onCommandCompleted()
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public static RrxExternalCommand getActiveCommand()

@@ -23,7 +23,7 @@ namespace Jalranix.RrxData
 
 		public virtual ResultStatus setParameters(RrxPersistencyContext context)
 		{
-			return ResultStatus.SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -42,17 +42,17 @@ namespace Jalranix.RrxData
 					lConfigParser.DataReader = this;
 					if (lConfigFile == null)
 					{
-						return ResultStatus.INCOMPLETED;
+						return ResultStatus.kFileNotFound;
 					}
 					lConfigParser.init(lConfigFile);
 					lConfigParser.getData();
 				}
 				catch (System.Exception)
 				{
-					return ResultStatus.SUCCEEDED;
+					return ResultStatus.kOk;
 				}
 			}
-			return ResultStatus.SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>

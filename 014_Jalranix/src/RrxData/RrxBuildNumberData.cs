@@ -8,7 +8,6 @@ using Jalranix.RrxUtils;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxApplication;
 using Jalranix.RrxParameters;
-using Jalranix.RrxLogger;
 using Jalranix.RrxData;
 
 namespace Jalranix.RrxData
@@ -57,7 +56,7 @@ namespace Jalranix.RrxData
 			{
 				setBuildNumberForAllModules();
 			}
-			return ResultStatus.SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		public virtual Guid getEventHandlerId()
@@ -158,7 +157,7 @@ namespace Jalranix.RrxData
 							{
 								return;
 							}
-							if (lRShBB.getParameters(RrxContext.currentContext().document().ProjectInformation) != ResultStatus.SUCCEEDED)
+							if (lRShBB.getParameters(RrxContext.currentContext().document().ProjectInformation) != ResultStatus.kOk)
 							{
 								return;
 							}

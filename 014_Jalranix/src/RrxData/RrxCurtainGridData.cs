@@ -35,7 +35,7 @@ namespace Jalranix.RrxData
         {
             if (curtainPanelMap == null)
             {
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             
             int i;
@@ -51,7 +51,7 @@ namespace Jalranix.RrxData
                 curtainPanelMap.add(panelData.PanelId.ElementId, panelData.InsertIds);
             }
             
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public RrxElementId OwnerId
@@ -186,7 +186,7 @@ namespace Jalranix.RrxData
 
                 if (elemWallType == null)
                 {
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 }
 
                 ElementType elemWallTypeDup = null;
@@ -197,12 +197,12 @@ namespace Jalranix.RrxData
 
                 if (name == null)
                 {
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 }
 
                 // Duplicate changes the document, so the caller must have a transaction open.
                 elemWallTypeCloned = elemWallTypeDup = elemWallType.Duplicate(name);
-                status = ResultStatus.Succeeded;
+                status = ResultStatus.kOk;
                 
                 return status;
             }

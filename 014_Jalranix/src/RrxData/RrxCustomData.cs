@@ -114,7 +114,7 @@ namespace Jalranix.RrxData
 		{
 			// Base dialog hooks report failure. Subclasses that show data on a dialog override
 			// them.
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 		/// <summary>
@@ -122,7 +122,7 @@ namespace Jalranix.RrxData
 		/// </summary>
 		public virtual ResultStatus setDataToDialog(RrxPropertyArrayArray properties, bool bAdd)
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 		/// <summary>
@@ -130,7 +130,7 @@ namespace Jalranix.RrxData
 		/// </summary>
 		public virtual ResultStatus getDataFromDialog(RrxPropertyArrayArray properties)
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 		/// <summary>
@@ -140,17 +140,17 @@ namespace Jalranix.RrxData
 		{
 			// Returns kNotImplemented, not kFailure, so callers can tell an unhandled change apart
 			// from a failed one.
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public virtual ResultStatus highlight(object obj)
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}  		
 
 		public virtual ResultStatus afterSetDataToDialog(RrxPropertyArrayArray properties)
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 		/// <summary>
@@ -173,17 +173,17 @@ namespace Jalranix.RrxData
 		public virtual ResultStatus resetToDefault()
 		{
 			// Nothing to reset in the base, so it reports success.
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus process(ProcessType processType, object data) 
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 		public virtual ResultStatus update(RrxCustomData customDataFrom)
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 	    /// <summary>

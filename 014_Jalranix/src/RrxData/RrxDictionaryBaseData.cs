@@ -94,11 +94,11 @@ namespace Jalranix.RrxData {
         }
         
         public virtual Jalranix.RrxEnums.ResultStatus getParameters(RrxPersistencyContext context) {
-            return Jalranix.RrxEnums.ResultStatus.EwwUnimplemented;
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
         }
         
         public virtual Jalranix.RrxEnums.ResultStatus setParameters(RrxPersistencyContext context) {
-            return Jalranix.RrxEnums.ResultStatus.EwwUnimplemented;
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
         }
         
         /// <summary>
@@ -124,17 +124,17 @@ namespace Jalranix.RrxData {
         
         public virtual Jalranix.RrxEnums.ResultStatus createDefaultItem() {
             if ((this.mWorkWithData == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             RrxDictionaryItemData item = this.createNewItem();
             if ((item == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             // The default item gets msDefaultItemName and goes straight into the collection
             // without a name lookup.
             item.Name = this.msDefaultItemName;
             this.mDictionaryItems.add(item);
-            return Jalranix.RrxEnums.ResultStatus.EwwOk;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
         
         public virtual Jalranix.RrxEnums.ResultStatus open(int contextType) {
@@ -151,7 +151,7 @@ namespace Jalranix.RrxData {
                 // On a failed load mbOpened stays false, so a later getDictionary call with open
                 // set tries again. The base getParameters always returns EwwUnimplemented, so a
                 // derived class must override it to open at all.
-                if ((status == Jalranix.RrxEnums.ResultStatus.EwwOk) == false) {
+                if ((status == Jalranix.RrxEnums.ResultStatus.kOk) == false) {
                     return status;
                 }
                 // The default item is created only when loading left the dictionary empty. If that
@@ -191,10 +191,10 @@ namespace Jalranix.RrxData {
                 context = created;
                 context.Element = Jalranix.RrxUtils.RrxContext.currentContext().document().ProjectInformation;
                 status = this.setParameters(context);
-                if ((status == Jalranix.RrxEnums.ResultStatus.EwwOk) == false) {
+                if ((status == Jalranix.RrxEnums.ResultStatus.kOk) == false) {
                     return status;
                 }
-                return Jalranix.RrxEnums.ResultStatus.EwwOk;
+                return Jalranix.RrxEnums.ResultStatus.kOk;
             }
             finally {
                 if (((context == null) 
@@ -212,11 +212,11 @@ namespace Jalranix.RrxData {
             // created. The stored item is a new object; the caller's object is only copied from.
             RrxDictionaryItemData existing = (this.mDictionaryItems.get(dictionaryItemName, -2) as RrxDictionaryItemData);
             if ((existing != null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwElementNameClash;
+                return Jalranix.RrxEnums.ResultStatus.kAlreadyInList;
             }
             RrxDictionaryItemData item = this.createNewItem();
             if ((item == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             item.copyFrom(dictionaryItemData, -1);
             // The name is set after copyFrom so that it overrides any name copied from the source.
@@ -231,22 +231,22 @@ namespace Jalranix.RrxData {
             // Null names and an unknown source return EwwError. A target name that is already
             // taken returns EwwElementNameClash.
             if ((dictionaryItemName == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             if ((dictionaryItemNewName == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             RrxDictionaryItemData source = (this.mDictionaryItems.get(dictionaryItemName, -2) as RrxDictionaryItemData);
             if ((source == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             RrxDictionaryItemData existing = (this.mDictionaryItems.get(dictionaryItemNewName, -2) as RrxDictionaryItemData);
             if ((existing != null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwElementNameClash;
+                return Jalranix.RrxEnums.ResultStatus.kAlreadyInList;
             }
             RrxDictionaryItemData item = this.createNewItem();
             if ((item == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             item.copyFrom(source, -1);
             item.Name = dictionaryItemNewName;
@@ -258,18 +258,18 @@ namespace Jalranix.RrxData {
         /// </summary>
         public virtual Jalranix.RrxEnums.ResultStatus deleteItem(string dictionaryItemName) {
             if ((dictionaryItemName == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             // When a default item is required, the last item cannot be deleted. This check runs
             // before the name lookup, so with one item even an unknown name gets
             // EwwLastGeneratedData.
             if ((this.mbHasDefaultDictionaryItem 
                         && (this.mDictionaryItems.size() < 2))) {
-                return Jalranix.RrxEnums.ResultStatus.EwwLastGeneratedData;
+                return Jalranix.RrxEnums.ResultStatus.kNotExecutable;
             }
             RrxDictionaryItemData item = (this.mDictionaryItems.get(dictionaryItemName, -2) as RrxDictionaryItemData);
             if ((item == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             return this.mDictionaryItems.remove(item);
         }
@@ -279,21 +279,21 @@ namespace Jalranix.RrxData {
         /// </summary>
         public virtual Jalranix.RrxEnums.ResultStatus renameItem(string dictionaryItemName, string dictionaryItemNewName) {
             if ((dictionaryItemName == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             if ((dictionaryItemNewName == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             RrxDictionaryItemData item = (this.mDictionaryItems.get(dictionaryItemName, -2) as RrxDictionaryItemData);
             if ((item == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             // The same object is removed and re-added around the rename so that it is filed under
             // its new name. Its handle does not change.
             this.mDictionaryItems.remove(item);
             item.Name = dictionaryItemNewName;
             this.mDictionaryItems.add(item);
-            return Jalranix.RrxEnums.ResultStatus.EwwOk;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
         
         /// <summary>
@@ -399,7 +399,7 @@ namespace Jalranix.RrxData {
         }
         
         public virtual Jalranix.RrxEnums.ResultStatus loadFamilyInFamilyGroup(string familyPath) {
-            return Jalranix.RrxEnums.ResultStatus.EwwNotSupported;
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementable;
         }
         
         public bool Opened {

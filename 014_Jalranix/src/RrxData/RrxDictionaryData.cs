@@ -6,8 +6,6 @@ using Autodesk.Revit.DB;
 using Jalranix.RrxParameters;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
-using RrxDebugging;
-using Jalranix.RrxText;
 
 namespace Jalranix.RrxData
 {
@@ -89,7 +87,7 @@ namespace Jalranix.RrxData
 
 				// On a read failure the method returns before mbOpened is set, leaving the
 				// dictionary unopened.
-				if (result != ResultStatus.Succeeded)
+				if (result != ResultStatus.kOk)
 					return (result);
 
 				// A default item is created only when the read returned nothing, so an opened
@@ -137,25 +135,25 @@ namespace Jalranix.RrxData
 			string dictionaryItemNewName)
 		{
 			if (dictionaryItemName == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			if (dictionaryItemNewName == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
 
 			if (idata == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			// A name that is already in use is refused, so item names stay unique within the
 			// dictionary.
 			if (mDictionaryItems.get(dictionaryItemNewName) is RrxDictionaryItemData)
-				return (ResultStatus.AlreadyExist);
+				return (ResultStatus.kAlreadyInList);
 
 			RrxDictionaryItemData duplicateItemData = this.createNewItem();
 
 			if (duplicateItemData == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			duplicateItemData.copyFrom(idata);
 
@@ -178,16 +176,16 @@ namespace Jalranix.RrxData
         public override ResultStatus deleteItem(string dictionaryItemName)
 		{
 			if (dictionaryItemName == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			// When a default item is required, the last remaining item can never be deleted.
 			if (mbHasDefaultDictionaryItem == true && mDictionaryItems.size() < 2)
-				return (ResultStatus.InvalidOperation);
+				return (ResultStatus.kNotImplementable);
 
 			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
 
 			if (idata == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			return (mDictionaryItems.remove(idata));
 		} //deleteItem()
@@ -208,15 +206,15 @@ namespace Jalranix.RrxData
         public override ResultStatus renameItem(string dictionaryItemName, string dictionaryItemNewName)
 		{
 			if (dictionaryItemName == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			if (dictionaryItemNewName == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
 
 			if (idata == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			// The item is removed and then re-added under its new name so that lookup by name uses
 			// the new key; the new name is not checked against existing items.
@@ -226,7 +224,7 @@ namespace Jalranix.RrxData
 
 			mDictionaryItems.add(idata);
 
-			return (ResultStatus.Succeeded);
+			return (ResultStatus.kOk);
 		} //renameItem()
 
 
@@ -301,24 +299,24 @@ namespace Jalranix.RrxData
 		/// </summary>
 		protected ResultStatus checkParameterDefinition(bool bCreateIfNotExist)
 		{
-			ResultStatus result = ResultStatus.Succeeded;
+			ResultStatus result = ResultStatus.kOk;
 
 			if (mParameterDefinition == null)
 			{
 				RrxParameterDefinition p = null;
 
 				if (msDictionaryName == null)
-					return (ResultStatus.Failed);
+					return (ResultStatus.kFail);
 
 				RrxParameterDefinitionGroupArray pa = mParameterDefinitionGroupArray;
 				if (pa == null)
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 
 				// The group is looked up by the dictionary name; the true argument is passed
 				// through to getGroupByName as it stands.
 				RrxParameterDefinitionGroup g = pa.getGroupByName(msDictionaryName, true);
 				if (g == null)
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 
 				p = mParameterDefinitionGroupArray.ParameterDefinitionArray.getParameterDefinitionByName(msDictionaryName);
 
@@ -338,7 +336,7 @@ namespace Jalranix.RrxData
 			}
 
 			if (mParameterDefinition == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			return (result);
 		} //checkParameterDefinition()

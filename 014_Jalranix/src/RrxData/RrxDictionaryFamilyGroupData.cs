@@ -5,7 +5,6 @@ using Jalranix.RrxUtils;
 using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB;
 using Jalranix.RrxEnums;
-using Jalranix.RrxMemory;
 
 namespace Jalranix.RrxData
 {
@@ -50,23 +49,23 @@ namespace Jalranix.RrxData
         //     Opens the dictionary group.
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of success, ResultStatus.Failed or one of the
+        //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
         public override ResultStatus open()
         {
             if (mWorkWithData == null)
-                return RrxEnums.ResultStatus.Failed;
+                return RrxEnums.ResultStatus.kFail;
 
             RrxFamilyGroup group = mFamilyGroup;
 
             if (group == null)
-                return RrxEnums.ResultStatus.Failed;
+                return RrxEnums.ResultStatus.kFail;
 
             ResultStatus status = group.getFamilies();
             // The default family must exist because its name becomes the initial active
             // dictionary.
             if (mFamilyGroup.DefaultFamily == null)
-                return RrxEnums.ResultStatus.Failed;
+                return RrxEnums.ResultStatus.kFail;
 
             // The dictionaries are rebuilt before the active name is set, since
             // updateDictionaryItems looks that name up in them.
@@ -82,14 +81,14 @@ namespace Jalranix.RrxData
         //     Saves data to disk.
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of success, ResultStatus.Failed or one of the
+        //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
 
         //  save 会发现在这种情况下，如果检查任何家庭类型字典更改和字典系列为此他们相应的  
         //  “工作与”的数据
         public override ResultStatus save()
         {
-            RrxEnums.ResultStatus status = RrxEnums.ResultStatus.Succeeded;
+            RrxEnums.ResultStatus status = RrxEnums.ResultStatus.kOk;
          
             for (int i = 0; i < mFamilyDictionaries.size(); i++)
             {
@@ -354,7 +353,7 @@ namespace Jalranix.RrxData
         //     The path of the family within the file system..
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of success, ResultStatus.Failed or one of the
+        //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
         public override ResultStatus loadFamilyInFamilyGroup(string familyPath)
         {
@@ -363,15 +362,15 @@ namespace Jalranix.RrxData
             RrxFamilyGroup group = mFamilyGroup;
 
             if (group == null)
-                return RrxEnums.ResultStatus.Failed;
+                return RrxEnums.ResultStatus.kFail;
 
             if (group.DefaultFamily == null)
-                return RrxEnums.ResultStatus.Failed;
+                return RrxEnums.ResultStatus.kFail;
 
             // The dictionaries are only saved and refreshed after a Succeeded load. AlreadyExists
             // and the other statuses leave them untouched.
             ResultStatus status = mFamilyGroup.loadFamily(familyPath, ref family);
-            if (status == ResultStatus.Succeeded)
+            if (status == ResultStatus.kOk)
             {
                 // Pending edits are saved before the refresh, because
                 // refreshFamilyTypeDictionaries discards and recreates all dictionary objects.
@@ -414,7 +413,7 @@ namespace Jalranix.RrxData
                     RrxDictionaryFamilyTypeData familyTypeDict = new RrxDictionaryFamilyTypeData(fam.NameWithoutExtension, mWorkWithData, fam);
                     // A dictionary whose open fails is dropped, so mFamilyDictionaries can be
                     // shorter than the group.
-                    if (familyTypeDict != null && familyTypeDict.open() == ResultStatus.Succeeded)
+                    if (familyTypeDict != null && familyTypeDict.open() == ResultStatus.kOk)
                         mFamilyDictionaries.add(familyTypeDict);
                 }
             }

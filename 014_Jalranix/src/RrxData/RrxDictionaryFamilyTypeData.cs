@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Jalranix.RrxUtils;
 using Jalranix.RrxEnums;
 using Jalranix.RrxParameters;
-using RrxDebugging;
 using System.Runtime.ExceptionServices;
 
 namespace Jalranix.RrxData
@@ -38,12 +37,12 @@ namespace Jalranix.RrxData
 			RrxElementSortedArray elementarr = new RrxElementSortedArray();
 			RrxDictionaryItemData dictionaryItemData;
 			Autodesk.Revit.DB.ElementType elementType = null;
-			ResultStatus result = ResultStatus.Succeeded;
+			ResultStatus result = ResultStatus.kOk;
 
 			using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.Storage))
 			{
 				if (mWorkWithData == null)
-					return (ResultStatus.Failed);
+					return (ResultStatus.kFail);
 
 				// The family types are refreshed before being listed; the returned status is later
 				// overwritten by the item reads.
@@ -52,7 +51,7 @@ namespace Jalranix.RrxData
 				mFamily.Types.convertToElementArray(elementarr);
 
 				if (elementarr == null)
-					return (ResultStatus.Failed);
+					return (ResultStatus.kFail);
 
 				for (i = 0, n = elementarr.Size; i < n; i++)
 				{
@@ -111,7 +110,7 @@ namespace Jalranix.RrxData
 				result = mFamily.Types.convertToElementArray(elementarr);
 
 				if (elementarr == null)
-					return (ResultStatus.Failed);
+					return (ResultStatus.kFail);
 
 				// Each item is written to the element type it is bound to; elementarr is built but
 				// not used in this loop.
@@ -129,11 +128,11 @@ namespace Jalranix.RrxData
 
 				// Only the status of the last item written is checked, so an earlier failure is
 				// hidden when a later write succeeds.
-				if (result != ResultStatus.Succeeded)
+				if (result != ResultStatus.kOk)
 					return (result);
 			}
 
-			return (ResultStatus.Succeeded);
+			return (ResultStatus.kOk);
 		} //save()
 
 
@@ -153,37 +152,37 @@ namespace Jalranix.RrxData
 			RrxDictionaryItemData dictionaryItemData)
 		{
 			if (dictionaryItemName == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			if (dictionaryItemData == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			// New items are built by duplicating the element type of the first item, so the family
 			// must already have at least one type.
 			RrxDictionaryItemData template = mDictionaryItems.getAt(0) as RrxDictionaryItemData;
 			if (template == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			if (mDictionaryItems.get(dictionaryItemName) is RrxDictionaryItemData)
-				return (ResultStatus.AlreadyExist);
+				return (ResultStatus.kAlreadyInList);
 
             Autodesk.Revit.DB.ElementType newElementType;
 			Autodesk.Revit.DB.ElementType templateelemtype = template.Element as Autodesk.Revit.DB.ElementType;
 			if (templateelemtype == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			// The model type is duplicated before the item is created; if a later step fails, the
 			// new type stays in the model with no item for it.
 			newElementType = templateelemtype.Duplicate(dictionaryItemName);
 
 			if (newElementType == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			RrxDictionaryItemData duplicateItemData;
 			duplicateItemData = createNewItem();
 
 			if (duplicateItemData == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			// Settings come from the passed item while the element comes from the new type, so the
 			// item and its type begin in step.
@@ -193,7 +192,7 @@ namespace Jalranix.RrxData
 			duplicateItemData.Name = dictionaryItemName;
 			mDictionaryItems.add(duplicateItemData);
 
-			return (ResultStatus.Succeeded);
+			return (ResultStatus.kOk);
 		} //addItem()
 
 
@@ -215,36 +214,36 @@ namespace Jalranix.RrxData
 			string dictionaryItemNewName)
 		{
 			if (dictionaryItemName == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			if (dictionaryItemNewName == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
 
 			if (idata == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			if (mDictionaryItems.get(dictionaryItemNewName) is RrxDictionaryItemData)
-				return (ResultStatus.AlreadyExist);
+				return (ResultStatus.kAlreadyInList);
 
             Autodesk.Revit.DB.ElementType newElementType;
 			Autodesk.Revit.DB.ElementType elemtype = idata.Element as Autodesk.Revit.DB.ElementType;
 			if (elemtype == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			// Duplicating the model type first gives the copy its own element to store settings
 			// on; the name must be accepted by Revit as a new type name.
 			newElementType = elemtype.Duplicate(dictionaryItemNewName);
 
 			if (newElementType == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			RrxDictionaryItemData duplicateItemData;
 			duplicateItemData = createNewItem();
 
 			if (duplicateItemData == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			duplicateItemData.copyFrom(idata);
 			duplicateItemData.Element = newElementType;
@@ -252,7 +251,7 @@ namespace Jalranix.RrxData
 			duplicateItemData.Name = dictionaryItemNewName;
 			mDictionaryItems.add(duplicateItemData);
 
-			return (ResultStatus.Succeeded);
+			return (ResultStatus.kOk);
 		} //duplicateItem()
 
 
@@ -269,16 +268,16 @@ namespace Jalranix.RrxData
         public override ResultStatus deleteItem(string dictionaryItemName)
 		{
 			if (dictionaryItemName == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			// When a default item is required, the last type cannot be deleted.
 			if (mbHasDefaultDictionaryItem == true && mDictionaryItems.size() < 2)
-				return (ResultStatus.InvalidOperation);
+				return (ResultStatus.kNotImplementable);
 
 			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
 
 			if (idata == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			// The family type is removed from the model together with the dictionary entry.
 			RrxUtil.deleteElement(idata.Element, true);
@@ -303,22 +302,22 @@ namespace Jalranix.RrxData
         public override ResultStatus renameItem(string dictionaryItemName, string dictionaryItemNewName)
 		{
 			if (dictionaryItemName == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			if (dictionaryItemNewName == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			RrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as RrxDictionaryItemData;
 
 			if (idata == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			// The item is removed before the element check, so if the element is null the item is
 			// not re-added and is lost from the dictionary.
 			mDictionaryItems.remove(idata);
 
 			if (idata.Element == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			// The model type is renamed first, so a name Revit rejects throws before the item's
 			// own name changes.
@@ -328,7 +327,7 @@ namespace Jalranix.RrxData
 
 			mDictionaryItems.add(idata);
 
-			return (ResultStatus.Succeeded);
+			return (ResultStatus.kOk);
 		} //renameItem()
 
 

@@ -77,13 +77,13 @@ namespace Jalranix.RrxData
         }
         public override ResultStatus getData(ref Guid guid, ref RrxObjectData data)
         {
-            ResultStatus resultStatus = ResultStatus.EResultSuccess;
+            ResultStatus resultStatus = ResultStatus.kOk;
             // A subclass must override dictionaryName, because the base returns null and the
             // lookup then gets no name.
             RrxDictionaryBaseData dictionary = RrxDictionaryManager.instance().getDictionary(this.dictionaryName());
             if (dictionary == null)
             {
-                return ResultStatus.ENotFound;
+                return ResultStatus.kNotFound;
             }
             RrxObjectData rrxObjectData = dictionary.DictionaryItems.get(guid) as RrxObjectData;
             // The out value is assigned before the null check, so callers receive null together
@@ -91,7 +91,7 @@ namespace Jalranix.RrxData
             data = rrxObjectData;
             if (rrxObjectData == null)
             {
-                resultStatus = ResultStatus.EDataNotFound;
+                resultStatus = ResultStatus.kNotFound;
             }
             return resultStatus;
         }

@@ -5,7 +5,6 @@ using Jalranix.RrxEnums;
 using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.ApplicationServices;
-using Jalranix.RrxMemory;
 using Autodesk.Revit.DB.Mechanical;
 using Jalranix.RrxDataManagers;
 using Autodesk.Revit.DB.Events;
@@ -37,7 +36,7 @@ namespace Jalranix.RrxData
         //     The event type.
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of sucess, ResultStatus.Failed or one of the other
+        //     ResultStatus.kOk in case of sucess, ResultStatus.kFail or one of the other
         //     Jalranix.RrxEnums.ResultStatus failed enumerations in case of an error. Be aware that this
         //     function should return Failed in case of an error, alternatively more specific failed
         //     values
@@ -51,11 +50,11 @@ namespace Jalranix.RrxData
                 Autodesk.Revit.DB.Events.DocumentClosingEventArgs dcevent = args as Autodesk.Revit.DB.Events.DocumentClosingEventArgs;
                 int shiftIndex = -1;
                 if (dcevent == null)
-                    return Jalranix.RrxEnums.ResultStatus.Failed;
+                    return Jalranix.RrxEnums.ResultStatus.kFail;
 
                 Document document = dcevent.Document;
                 if (document == null)
-                    return Jalranix.RrxEnums.ResultStatus.Failed;
+                    return Jalranix.RrxEnums.ResultStatus.kFail;
 
 
                 if (mActiveDocumentId.Document != null)
@@ -71,7 +70,7 @@ namespace Jalranix.RrxData
                 {
                     ResultStatus status = this.removeAt(shiftIndex);
 
-                    if (status != (ResultStatus)ResultStatus.Succeeded)
+                    if (status != (ResultStatus)ResultStatus.kOk)
                         return status;
                 }
 
@@ -98,7 +97,7 @@ namespace Jalranix.RrxData
 
 
                 if (doc == null)
-                    return Jalranix.RrxEnums.ResultStatus.Failed;
+                    return Jalranix.RrxEnums.ResultStatus.kFail;
 
                 RrxIData defaultData = (RrxIData)mDefaultData;
                 if (defaultData != null)
@@ -106,13 +105,13 @@ namespace Jalranix.RrxData
                     object data = defaultData.createNew();
                     RrxDocumentId documentId = new RrxDocumentId(doc);
                     if (data == null)
-                        return Jalranix.RrxEnums.ResultStatus.Failed;
+                        return Jalranix.RrxEnums.ResultStatus.kFail;
                     if (documentId == null)
-                        return Jalranix.RrxEnums.ResultStatus.Failed;
+                        return Jalranix.RrxEnums.ResultStatus.kFail;
                     return this.add(documentId, data);
                 }
             }
-            return Jalranix.RrxEnums.ResultStatus.Succeeded;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
 
@@ -166,7 +165,7 @@ namespace Jalranix.RrxData
             }
             // no updates
             mUpdateStatus = UpdateStatus.NoChanges;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -191,7 +190,7 @@ namespace Jalranix.RrxData
         //     Zero based index.
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of success, ResultStatus.Failed or one of the
+        //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
         public override ResultStatus removeAt(int index)
         {
@@ -244,24 +243,24 @@ namespace Jalranix.RrxData
         //     The object, e.g. a Jalranix.RrxData.RrxDictionaryManager.
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of success, ResultStatus.Failed or one of the
+        //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
         public Jalranix.RrxEnums.ResultStatus setDocumentValue(Document document, object obj)
         {
             if (document == null)
-                return Jalranix.RrxEnums.ResultStatus.Failed;
+                return Jalranix.RrxEnums.ResultStatus.kFail;
 
             if (obj == null)
-                return Jalranix.RrxEnums.ResultStatus.Failed;
+                return Jalranix.RrxEnums.ResultStatus.kFail;
 
             int index = 0;
             // An existing association is never replaced; AlreadyExists is returned instead.
             if (find(document, ref index))
-                return Jalranix.RrxEnums.ResultStatus.AlreadyExists;
+                return Jalranix.RrxEnums.ResultStatus.kAlreadyInList;
 
             RrxDocumentId documentId = new RrxDocumentId(document);
             if (documentId == null)
-                return Jalranix.RrxEnums.ResultStatus.Failed;
+                return Jalranix.RrxEnums.ResultStatus.kFail;
 
             return add(documentId, obj);
         }
@@ -275,12 +274,12 @@ namespace Jalranix.RrxData
         //     The document.
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of success, ResultStatus.Failed or one of the
+        //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
         public Jalranix.RrxEnums.ResultStatus removeDocument(Document document)
         {
             if (document == null)
-                return Jalranix.RrxEnums.ResultStatus.Failed;
+                return Jalranix.RrxEnums.ResultStatus.kFail;
 
             if (mActiveDocumentId.CompareTo(document) == 0)
             {
@@ -308,12 +307,12 @@ namespace Jalranix.RrxData
         //     The document.
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of success, ResultStatus.Failed or one of the
+        //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
         public Jalranix.RrxEnums.ResultStatus setActiveDocument(Document document)
         {
             if (document == null)
-                return Jalranix.RrxEnums.ResultStatus.Failed;
+                return Jalranix.RrxEnums.ResultStatus.kFail;
 
             // Activation silently does nothing for an unmapped document, yet Succeeded is still
             // returned.
@@ -326,7 +325,7 @@ namespace Jalranix.RrxData
                     mActiveData = obj;
                 }
             }
-            return Jalranix.RrxEnums.ResultStatus.Succeeded;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
 

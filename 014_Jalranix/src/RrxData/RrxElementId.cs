@@ -13,7 +13,6 @@ using System.Security.Permissions;
 
 using Jalranix.RrxEnums;
 using Jalranix.RrxParameters;
-using Jalranix.RrxSchema;
 using Jalranix.RrxUtils;
 
 namespace Jalranix.RrxData
@@ -144,21 +143,21 @@ namespace Jalranix.RrxData
         {
             // check for a valid storage buffer at this location
             if (context == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             RrxParameterBufferData pBuffer = context.BufferData;
             if (pBuffer == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             // read from storage buffer
             Element dummy = null;
             // A failed read resets the object, yet the method still reports SUCCESS. Only a
             // missing context or buffer is reported as an error.
-            if (pBuffer.getParameter(ref dummy) == ResultStatus.SUCCESS)
+            if (pBuffer.getParameter(ref dummy) == ResultStatus.kOk)
                 setElement(dummy);
             else
                 reset();
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// set parameters to storage buffer
@@ -169,10 +168,10 @@ namespace Jalranix.RrxData
         {
             // check for a valid storage buffer at this location
             if (context == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             RrxParameterBufferData pBuffer = context.BufferData;
             if (pBuffer == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             // add a single parameter
             Element elem = this.getElement();

@@ -164,12 +164,12 @@ namespace Jalranix.RrxData
 			{
 				if (context == null)
 				{
-					return RrxEnums.ResultStatus.status_InvalidParameter;
+					return RrxEnums.ResultStatus.kInvalidInput;
 				}
 				RrxParameterBufferData parameters = context.BufferData;
 				if (parameters == null)
 				{
-					return RrxEnums.ResultStatus.status_InvalidParameter;
+					return RrxEnums.ResultStatus.kInvalidInput;
 				}
 				ElementArray parameterArray = array;
 				// The buffer fills the given array in place, and its elements are then appended to
@@ -190,12 +190,12 @@ namespace Jalranix.RrxData
 			{
 				if (context == null)
 				{
-					return RrxEnums.ResultStatus.status_InvalidParameter;
+					return RrxEnums.ResultStatus.kInvalidInput;
 				}
 				RrxParameterBufferData parameters = context.BufferData;
 				if (parameters == null)
 				{
-					return RrxEnums.ResultStatus.status_InvalidParameter;
+					return RrxEnums.ResultStatus.kInvalidInput;
 				}
 				// Only ids that still resolve to an element are written, so ids of deleted
 				// elements are lost from the buffer.
@@ -376,10 +376,10 @@ namespace Jalranix.RrxData
 		/// 
 		public ResultStatus add(RrxElementIdArray item)
 		{
-			ResultStatus result = ResultStatus.status_OK;
+			ResultStatus result = ResultStatus.kOk;
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			// Only the status of the last item added is returned, so an earlier failure is hidden
 			// when a later add succeeds. The same holds for the other bulk add and remove
@@ -397,10 +397,10 @@ namespace Jalranix.RrxData
 		/// 
 		public ResultStatus add(ICollection<ElementId> item)
 		{
-			ResultStatus result = ResultStatus.status_OK;
+			ResultStatus result = ResultStatus.kOk;
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			// Null ids are skipped silently, and the status is unaffected by them.
 			foreach (ElementId id in item)
@@ -420,10 +420,10 @@ namespace Jalranix.RrxData
 		/// 
 		public ResultStatus add(ElementArray item) 
 		{
-			ResultStatus result = ResultStatus.status_OK;
+			ResultStatus result = ResultStatus.kOk;
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			foreach (Element element in item)
 			{
@@ -449,7 +449,7 @@ namespace Jalranix.RrxData
 		{
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			return add(item.IntegerValue);
 		}
@@ -462,11 +462,11 @@ namespace Jalranix.RrxData
 		{
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			if (item.Id == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			return add(item.Id.IntegerValue);
 		}
@@ -489,7 +489,7 @@ namespace Jalranix.RrxData
 		{
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 
 			if (index >= 0 && index <= mIds.Count)
@@ -504,9 +504,9 @@ namespace Jalranix.RrxData
 				{
 					mIds.Insert(index, item.IntegerValue);
 				}
-				return ResultStatus.status_OK;
+				return ResultStatus.kOk;
 			}
-			return ResultStatus.status_InvalidIndex;
+			return ResultStatus.kOutOfRange;
 		}
 
 		/// <summary> Add an element at the specifies Index in this class										<para>*/
@@ -518,7 +518,7 @@ namespace Jalranix.RrxData
 		{
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			// A null Id on the element is passed on and rejected by the ElementId overload.
 			return addAt(item.Id, index);
@@ -535,15 +535,15 @@ namespace Jalranix.RrxData
 		{
 			if (elem == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			if (key == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			if (map == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 
 			RrxElementIdArray list = null;
@@ -555,7 +555,7 @@ namespace Jalranix.RrxData
 				list = new RrxElementIdArray();
 				if (list == null)
 				{
-					return ResultStatus.status_InvalidParameter;
+					return ResultStatus.kInvalidInput;
 				}
 				map.add(key, list);
 			}
@@ -564,13 +564,13 @@ namespace Jalranix.RrxData
 				list = value as RrxElementIdArray;
 				if (list == null)
 				{
-					return ResultStatus.status_InvalidParameter;
+					return ResultStatus.kInvalidInput;
 				}
 			}
 
 			list.add(elem);
 
-			return ResultStatus.status_OK;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary> retrieve the indexed element object from this class</summary>
@@ -612,10 +612,10 @@ namespace Jalranix.RrxData
       ///
 		public ResultStatus remove(ICollection<ElementId> item) 
 		{
-			ResultStatus result = ResultStatus.status_OK;
+			ResultStatus result = ResultStatus.kOk;
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			} 
 			foreach (ElementId id in item)
 			{
@@ -638,7 +638,7 @@ namespace Jalranix.RrxData
 		{
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			int index = -1;
 			// The loop walks backwards so that RemoveAt does not shift the items not yet visited.
@@ -651,7 +651,7 @@ namespace Jalranix.RrxData
 					mIds.RemoveAt(i);
 				}
 			}
-			return ResultStatus.status_OK;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary> remove all elements from a class from this class. The remover will always					<para>
@@ -662,10 +662,10 @@ namespace Jalranix.RrxData
       ///
 		public ResultStatus remove(ElementArray item) 
 		{
-			ResultStatus result = ResultStatus.status_OK;
+			ResultStatus result = ResultStatus.kOk;
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			} 
 			foreach (Element element in item)
 			{
@@ -691,9 +691,9 @@ namespace Jalranix.RrxData
 			if (index >= 0 && index < mIds.Count)
 			{
 				mIds.RemoveAt(index);
-				return ResultStatus.status_OK;
+				return ResultStatus.kOk;
 			}
-			return ResultStatus.status_InvalidIndex;
+			return ResultStatus.kOutOfRange;
 		}
 
 		///<summary> Clears all the data.</summary>
@@ -772,7 +772,7 @@ namespace Jalranix.RrxData
 		{
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			// The target is cleared first, and unresolved ids are skipped, so the result can hold
 			// fewer items than Count.
@@ -785,7 +785,7 @@ namespace Jalranix.RrxData
 					item.Append(element);
 				}
 			}
-			return ResultStatus.status_OK;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary> Converts the class to an standard List<ElementId>											
@@ -796,7 +796,7 @@ namespace Jalranix.RrxData
 		{
 			if (item == null)
 			{
-				return ResultStatus.status_InvalidParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			item.Clear();
 			for (int i = 0; i < mIds.Count; ++i)
@@ -807,7 +807,7 @@ namespace Jalranix.RrxData
 					item.Add(id);
 				}
 			}
-			return ResultStatus.status_OK;
+			return ResultStatus.kOk;
 		}
 
       /// <summary> check the elements in here for validity - NOTE:
@@ -835,7 +835,7 @@ namespace Jalranix.RrxData
 					mIds.RemoveAt(i);
 				}
 			}
-			return ResultStatus.status_OK;
+			return ResultStatus.kOk;
 		}
 
 		///<summary> Debug utility getting the array content as a readable string

@@ -42,8 +42,8 @@ namespace Jalranix.RrxData
             // creates no key.
             ResultStatus rCode = 0;
 
-            if (null == elemIdKey) return ResultStatus.INVALID_VALUE;
-            if (null == elemIdValues) return ResultStatus.INVALID_VALUE;
+            if (null == elemIdKey) return ResultStatus.kInvalidData;
+            if (null == elemIdValues) return ResultStatus.kInvalidData;
 
             IEnumerator<RRx.ElementId> idEtor = elemIdValues.GetEnumerator();
 
@@ -69,8 +69,8 @@ namespace Jalranix.RrxData
         {
             ResultStatus rCode = 0;
 
-            if (null == elemIdKey) return ResultStatus.INVALID_VALUE;
-            if (null == elemIdValues) return ResultStatus.INVALID_VALUE;
+            if (null == elemIdKey) return ResultStatus.kInvalidData;
+            if (null == elemIdValues) return ResultStatus.kInvalidData;
 
             for (int nInner = 0, nInnerCnt = elemIdValues.Size; nInner < nInnerCnt; ++nInner)
             {
@@ -83,7 +83,7 @@ namespace Jalranix.RrxData
         }
         public ResultStatus add(RRx.Element elemKey, RrxElementIdArray elemValues)
         {
-            if (null == elemKey) return ResultStatus.INVALID_VALUE;
+            if (null == elemKey) return ResultStatus.kInvalidData;
 
             return this.add(elemKey.Id, elemValues);
         }
@@ -91,8 +91,8 @@ namespace Jalranix.RrxData
         {
             ResultStatus rCode = 0;
 
-            if (null == elemKey) return ResultStatus.INVALID_VALUE;
-            if (null == elemValues) return ResultStatus.INVALID_VALUE;
+            if (null == elemKey) return ResultStatus.kInvalidData;
+            if (null == elemValues) return ResultStatus.kInvalidData;
 
             IEnumerator valEtor = elemValues.GetEnumerator();
 
@@ -117,8 +117,8 @@ namespace Jalranix.RrxData
         }
         public ResultStatus add(RRx.ElementId elemIdKey, RRx.ElementId elemIdValue)
         {
-            if (null == elemIdKey) return ResultStatus.INVALID_VALUE;
-            if (null == elemIdValue) return ResultStatus.INVALID_VALUE;
+            if (null == elemIdKey) return ResultStatus.kInvalidData;
+            if (null == elemIdValue) return ResultStatus.kInvalidData;
 
             int nInsertionPoint = 0;
             RrxElementIdArray elemIdValues;
@@ -127,7 +127,7 @@ namespace Jalranix.RrxData
             {
                 // Guards against the two lists having different lengths.
                 if (nInsertionPoint >= mElementIdArrayArray.Count)
-                    return ResultStatus.OUT_OF_BOUNDS;
+                    return ResultStatus.kOutOfRange;
 
                 elemIdValues = mElementIdArrayArray[nInsertionPoint];
             }
@@ -139,7 +139,7 @@ namespace Jalranix.RrxData
 
                 elemIdValues = new RrxElementIdArray();
                 if (null == elemIdValues)
-                    return ResultStatus.INVALID_VALUE;
+                    return ResultStatus.kInvalidData;
 
                 // Adding to an empty list and inserting at position 0 give the same result here.
                 if (mElementIdArrayArray.Count == 0)
@@ -152,8 +152,8 @@ namespace Jalranix.RrxData
         }
         public ResultStatus add(RRx.Element elemKey, RRx.Element elemValue)
         {
-            if (null == elemKey) return ResultStatus.INVALID_VALUE;
-            if (null == elemValue) return ResultStatus.INVALID_VALUE;
+            if (null == elemKey) return ResultStatus.kInvalidData;
+            if (null == elemValue) return ResultStatus.kInvalidData;
 
             return this.add(elemKey.Id, elemValue.Id);
         }
@@ -162,7 +162,7 @@ namespace Jalranix.RrxData
             ref RRx.Element elemKey,
             ICollection<RRx.ElementId> arr)
         {
-            if (null == arr) return ResultStatus.INVALID_VALUE;
+            if (null == arr) return ResultStatus.kInvalidData;
 
             // Both lists are bounds-checked so a length mismatch yields OUT_OF_BOUNDS rather than
             // an exception.
@@ -176,19 +176,19 @@ namespace Jalranix.RrxData
                     : null;
 
                 if (null == mElementIdArrayArray[index])
-                    return ResultStatus.INVALID_VALUE;
+                    return ResultStatus.kInvalidData;
 
                 // Values are appended to the caller's collection, not replacing its contents.
                 return mElementIdArrayArray[index].convertToElementIdList(arr);
             }
-            return ResultStatus.OUT_OF_BOUNDS;
+            return ResultStatus.kOutOfRange;
         }
         public ResultStatus getAt(
             int index,
             ref RRx.Element elemKey,
             RrxElementIdArray arr)
         {
-            if (null == arr) return ResultStatus.INVALID_VALUE;
+            if (null == arr) return ResultStatus.kInvalidData;
 
             if (index >= 0 && index < mElementIdArray.Count && index < mElementIdArrayArray.Count)
             {
@@ -198,18 +198,18 @@ namespace Jalranix.RrxData
                     : null;
 
                 if (null == mElementIdArrayArray[index])
-                    return ResultStatus.INVALID_VALUE;
+                    return ResultStatus.kInvalidData;
 
                 return arr.add(mElementIdArrayArray[index]);
             }
-            return ResultStatus.OUT_OF_BOUNDS;
+            return ResultStatus.kOutOfRange;
         }
         public ResultStatus getAt(
             int index,
             ref RRx.Element elemKey,
             RRx.ElementArray arr)
         {
-            if (null == arr) return ResultStatus.INVALID_VALUE;
+            if (null == arr) return ResultStatus.kInvalidData;
 
             if (index >= 0 && index < mElementIdArray.Count && index < mElementIdArrayArray.Count)
             {
@@ -219,11 +219,11 @@ namespace Jalranix.RrxData
                     : null;
 
                 if (null == mElementIdArrayArray[index])
-                    return ResultStatus.INVALID_VALUE;
+                    return ResultStatus.kInvalidData;
 
                 return mElementIdArrayArray[index].convertToElementArray(arr);
             }
-            return ResultStatus.OUT_OF_BOUNDS;
+            return ResultStatus.kOutOfRange;
         }
         public ResultStatus getAt(
             RRx.ElementId elemKey,
@@ -231,17 +231,17 @@ namespace Jalranix.RrxData
         {
             int nInsertionPoint = 0;
 
-            if (null == elemKey) return ResultStatus.INVALID_VALUE;
-            if (null == arr) return ResultStatus.INVALID_VALUE;
+            if (null == elemKey) return ResultStatus.kInvalidData;
+            if (null == arr) return ResultStatus.kInvalidData;
             // A key that is not present leaves arr unchanged.
             if (false == mElementIdArray.find(elemKey, ref nInsertionPoint))
-                return ResultStatus.NOT_FOUND;
+                return ResultStatus.kNotFound;
 
             if (nInsertionPoint >= mElementIdArrayArray.Count)
-                return ResultStatus.OUT_OF_BOUNDS;
+                return ResultStatus.kOutOfRange;
 
             if (null == mElementIdArrayArray[nInsertionPoint])
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             return arr.add(mElementIdArrayArray[nInsertionPoint]);
         }
@@ -251,16 +251,16 @@ namespace Jalranix.RrxData
         {
             int nInsertionPoint = 0;
 
-            if (null == elemKey) return ResultStatus.INVALID_VALUE;
-            if (null == arr) return ResultStatus.INVALID_VALUE;
+            if (null == elemKey) return ResultStatus.kInvalidData;
+            if (null == arr) return ResultStatus.kInvalidData;
             if (false == mElementIdArray.find(elemKey, ref nInsertionPoint))
-                return ResultStatus.NOT_FOUND;
+                return ResultStatus.kNotFound;
 
             if (nInsertionPoint >= mElementIdArrayArray.Count)
-                return ResultStatus.OUT_OF_BOUNDS;
+                return ResultStatus.kOutOfRange;
 
             if (null == mElementIdArrayArray[nInsertionPoint])
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             return arr.add(mElementIdArrayArray[nInsertionPoint]);
         }
@@ -270,16 +270,16 @@ namespace Jalranix.RrxData
         {
             int nInsertionPoint = 0;
 
-            if (null == elemKey) return ResultStatus.INVALID_VALUE;
-            if (null == arr) return ResultStatus.INVALID_VALUE;
+            if (null == elemKey) return ResultStatus.kInvalidData;
+            if (null == arr) return ResultStatus.kInvalidData;
             if (false == mElementIdArray.find(elemKey, ref nInsertionPoint))
-                return ResultStatus.NOT_FOUND;
+                return ResultStatus.kNotFound;
 
             if (nInsertionPoint >= mElementIdArrayArray.Count)
-                return ResultStatus.OUT_OF_BOUNDS;
+                return ResultStatus.kOutOfRange;
 
             if (null == mElementIdArrayArray[nInsertionPoint])
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             return mElementIdArrayArray[nInsertionPoint].convertToElementArray(arr);
         }
@@ -326,18 +326,18 @@ namespace Jalranix.RrxData
         {
             int nInsertionPoint = 0;
 
-            if (null == elemKey) return ResultStatus.INVALID_VALUE;
+            if (null == elemKey) return ResultStatus.kInvalidData;
 
             if (false == mElementIdArray.find(elemKey, ref nInsertionPoint))
-                return ResultStatus.NOT_FOUND;
+                return ResultStatus.kNotFound;
 
             if (nInsertionPoint >= mElementIdArrayArray.Count)
-                return ResultStatus.OUT_OF_BOUNDS;
+                return ResultStatus.kOutOfRange;
 
             // Both entries are removed at the same index so the lists stay paired.
             mElementIdArray.removeAt(nInsertionPoint);
             mElementIdArrayArray.RemoveAt(nInsertionPoint);
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
         public void clear()
         {

@@ -33,14 +33,14 @@ namespace Jalranix.RrxData
       mMap.getAt(index, ref elemKey, ref info);
       if (info == null)
       {
-        return ResultStatus.eNullObject;
+        return ResultStatus.kNullReference;
       }
 
       // A stored value that is not an Element yields eNullObject, with elemInfo set to null.
       Element refElement = info as Element;
       elemInfo = refElement;
 
-      return ReferenceEquals(refElement, null) ? ResultStatus.eNullObject : ResultStatus.eSucceeded;
+      return ReferenceEquals(refElement, null) ? ResultStatus.kNullReference : ResultStatus.kOk;
     }
     /// <summary>
     /// Returns null for a null key, a missing key, or a stored value that is not an Element.
@@ -79,7 +79,7 @@ namespace Jalranix.RrxData
       var stat = mMap.setAt(elemKey, elemInfo);
 
       // Only a missing key triggers the add; any other failure status is returned as is.
-      if (stat == ResultStatus.eItemNotFound)
+      if (stat == ResultStatus.kNotFound)
       {
         if (bAddIfNotExist)
         {

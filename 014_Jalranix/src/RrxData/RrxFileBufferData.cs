@@ -89,7 +89,7 @@ namespace Jalranix.RrxData
             {
                 Array.Resize(ref mFileBuffer, 49000);
                 if (mFileBuffer == null)
-                    return ResultStatus.Error;
+                    return ResultStatus.kError;
 
                 mnBufferLength = 49000;
                 mnDataIndex = 0;
@@ -109,7 +109,7 @@ namespace Jalranix.RrxData
                 mnDataIndex += bytearr2.Length;
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         // Summary:
@@ -121,7 +121,7 @@ namespace Jalranix.RrxData
         public override ResultStatus addParameter(String value)
         {
             if (value == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
             // The stored length is the character count as 4 bytes; the text follows as UTF-16 with
             // 2 bytes per character, so the reader doubles the count.
             return addParameter(StorageType.STRING, BitConverter.GetBytes(value.Length), System.Text.Encoding.Unicode.GetBytes(value));
@@ -140,13 +140,13 @@ namespace Jalranix.RrxData
             checkBuffer(5);
 
             if (mFileBuffer == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
 
             if ((mnDataIndex + 5) > mFileBuffer.Length)
-                return ResultStatus.CorruptDataBuffer;
+                return ResultStatus.kInvalidData;
 
             if (mFileBuffer[mnDataIndex] != RrxBufferData.mStorageTypeByteArray)
-                return ResultStatus.WrongDataTypeInBuffer;
+                return ResultStatus.kInvalidData;
 
             int length = BitConverter.ToInt32(mFileBuffer, mnDataIndex + 1);
             // Refill again once the payload length is known, so the whole array is in memory
@@ -154,15 +154,15 @@ namespace Jalranix.RrxData
             checkBuffer(length + 5);
 
             if ((mnDataIndex + length + 5) > mFileBuffer.Length)
-                return ResultStatus.CorruptDataBuffer;
+                return ResultStatus.kInvalidData;
 
             Array.Resize(ref value, length);
             if (value == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
 
             Array.Copy(mFileBuffer, mnDataIndex + 5, value, 0, length);
             mnDataIndex += length + 5;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         // Summary:
@@ -176,13 +176,13 @@ namespace Jalranix.RrxData
             checkBuffer(5);
 
             if (mFileBuffer == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
 
             if ((mnDataIndex + 5) > mFileBuffer.Length)
-                return ResultStatus.CorruptDataBuffer;
+                return ResultStatus.kInvalidData;
 
             if (mFileBuffer[mnDataIndex] != RrxBufferData.mStorageTypeString)
-                return ResultStatus.WrongDataTypeInBuffer;
+                return ResultStatus.kInvalidData;
 
             // The stored count is in characters; the byte length is twice that. Example: a stored
             // 10 means 20 bytes of text after the 5-byte header.
@@ -190,17 +190,17 @@ namespace Jalranix.RrxData
             checkBuffer(length + 5);
 
             if ((mnDataIndex + length + 5) > mFileBuffer.Length)
-                return ResultStatus.CorruptDataBuffer;
+                return ResultStatus.kInvalidData;
 
             // Encoding.Unicode.GetChars never returns null, so the null check below cannot
             // trigger.
             String psvalue = new String(System.Text.Encoding.Unicode.GetChars(mFileBuffer, mnDataIndex + 5, length));
             value = psvalue;
             if (psvalue == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
 
             mnDataIndex += length + 5;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         // Summary:
@@ -214,17 +214,17 @@ namespace Jalranix.RrxData
             checkBuffer(9);
 
             if (mFileBuffer == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
 
             if ((mnDataIndex + 9) > mFileBuffer.Length)     // one type byte + 8 bytes for an UInt64
-                return ResultStatus.CorruptDataBuffer;
+                return ResultStatus.kInvalidData;
 
             if (mFileBuffer[mnDataIndex] != RrxBufferData.mStorageTypeDouble)
-                return ResultStatus.WrongDataTypeInBuffer;
+                return ResultStatus.kInvalidData;
 
             value = BitConverter.ToDouble(mFileBuffer, mnDataIndex + 1);
             mnDataIndex += 9;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         // Summary:
@@ -238,17 +238,17 @@ namespace Jalranix.RrxData
             checkBuffer(5);
 
             if (mFileBuffer == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
 
             if ((mnDataIndex + 5) > mFileBuffer.Length)     // one type byte + 4 bytes for a 32bit int
-                return ResultStatus.CorruptDataBuffer;
+                return ResultStatus.kInvalidData;
 
             if (mFileBuffer[mnDataIndex] != RrxBufferData.mStorageTypeInt32)
-                return ResultStatus.WrongDataTypeInBuffer;
+                return ResultStatus.kInvalidData;
 
             value = BitConverter.ToInt32(mFileBuffer, mnDataIndex + 1);
             mnDataIndex += 5;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         // Summary:
@@ -264,14 +264,14 @@ namespace Jalranix.RrxData
             // Unlike the other getters there is no null check on the buffer here, so a failed
             // first read throws instead of returning Error.
             if ((mnDataIndex + 2) > mFileBuffer.Length)     // one type byte + 1 byte for 8 bit bool
-                return ResultStatus.CorruptDataBuffer;
+                return ResultStatus.kInvalidData;
 
             if (mFileBuffer[mnDataIndex] != RrxBufferData.mStorageTypeBool)
-                return ResultStatus.WrongDataTypeInBuffer;
+                return ResultStatus.kInvalidData;
 
             value = BitConverter.ToBoolean(mFileBuffer, mnDataIndex + 1);
             mnDataIndex += 2;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         // Summary:
@@ -290,7 +290,7 @@ namespace Jalranix.RrxData
             // tracking nesting in mnBlockStartCount, until the wanted tag is found.
             checkBuffer(1);
 
-            ResultStatus status = ResultStatus.BlockNotFound;
+            ResultStatus status = ResultStatus.kNotFound;
             byte toFind;
             if (bBlockStart)
                 toFind = RrxBufferData.mStorageTypeBlockStart;
@@ -302,14 +302,14 @@ namespace Jalranix.RrxData
             int nCurrentLevel = mnBlockStartCount;
 
             if (mFileBuffer == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
 
             if (bBlockStart)
             {
                 // This is a block start so if the type of the parameter at the current position is not a block start
                 // then the block cannot be found
                 if (mFileBuffer[mnDataIndex] != toFind)
-                    return ResultStatus.BlockNotFound;
+                    return ResultStatus.kNotFound;
             }
 
             int n = mnDataIndex;
@@ -318,7 +318,7 @@ namespace Jalranix.RrxData
             while (n < mFileBuffer.Length)
             {
                 if ((n + 1) > mFileBuffer.Length)   // one type byte + 1 byte of data
-                    return ResultStatus.CorruptDataBuffer;
+                    return ResultStatus.kInvalidData;
 
                 if (mFileBuffer[n] == toFind)
                 {
@@ -327,7 +327,7 @@ namespace Jalranix.RrxData
                     if (bBlockStart)
                     {
                         ++mnBlockStartCount;
-                        status = ResultStatus.Succeeded;
+                        status = ResultStatus.kOk;
                         break;
                     }
                     else
@@ -336,7 +336,7 @@ namespace Jalranix.RrxData
                         // tag that brings the level one below the level at entry.
                         if (nCurrentLevel - --mnBlockStartCount == 1)
                         {
-                            status = ResultStatus.Succeeded;
+                            status = ResultStatus.kOk;
                             break;
                         }
                     }
@@ -360,7 +360,7 @@ namespace Jalranix.RrxData
                 else if (mFileBuffer[n] == RrxBufferData.mStorageTypeString)
                 {
                     if ((n + 3) > mFileBuffer.Length)    // one type byte + byte array length should be at least 2 bytes
-                        return ResultStatus.CorruptDataBuffer;
+                        return ResultStatus.kInvalidData;
 
                     // With coding version 101 the string length is read as 2 bytes here, which
                     // differs from the 4-byte length that addParameter(String) writes.
@@ -371,7 +371,7 @@ namespace Jalranix.RrxData
 
                         int nNewIndex = mnDataIndex + nStringSize * 2 + 3;
                         if (nNewIndex > mFileBuffer.Length) // one type byte + 2 bytes for string length and the string data converted from short
-                            return ResultStatus.CorruptDataBuffer;
+                            return ResultStatus.kInvalidData;
 
                         mnDataIndex = nNewIndex;
                     }
@@ -383,13 +383,13 @@ namespace Jalranix.RrxData
                 else if (mFileBuffer[n] == RrxBufferData.mStorageTypeByteArray)
                 {
                     if ((n + 5) > mFileBuffer.Length)     // one type byte + 4 bytes for the array length
-                        return ResultStatus.CorruptDataBuffer;
+                        return ResultStatus.kInvalidData;
 
                     int length = BitConverter.ToInt32(mFileBuffer, n + 1);
                     int nNext = mnDataIndex + length + 5;
 
                     if (nNext > mFileBuffer.Length) // on type byte + 4 bytes for the length and the length of the actual data
-                        return ResultStatus.CorruptDataBuffer;
+                        return ResultStatus.kInvalidData;
                     mnDataIndex = nNext;
                 }
                 else if (mFileBuffer[n] == RrxBufferData.mStorageTypeBlockEnd)
@@ -405,7 +405,7 @@ namespace Jalranix.RrxData
                 else        // invalid type
                 {
                     if ((mnDataIndex + mFileBuffer.Length) > mFileBuffer.Length)
-                        return ResultStatus.CorruptDataBuffer;
+                        return ResultStatus.kInvalidData;
                 }
 
                 n = mnDataIndex;
@@ -428,7 +428,7 @@ namespace Jalranix.RrxData
             {
                 readFromFile();
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         // Summary:
@@ -436,13 +436,13 @@ namespace Jalranix.RrxData
         private ResultStatus writeToFile()
         {
             if (mFileBuffer == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
 
             if (mFileStream == null)
                 mFileStream = File.OpenWrite(msFileName);
 
             if (mFileStream == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
 
             try
             {
@@ -459,7 +459,7 @@ namespace Jalranix.RrxData
             // index 0.
             mFileBuffer = null; ;
             mnDataIndex = 0;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         private ResultStatus readFromFile()
@@ -481,7 +481,7 @@ namespace Jalranix.RrxData
             }
 
             if (mFileStream == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
 
             try
             {
@@ -489,7 +489,7 @@ namespace Jalranix.RrxData
                 {
                     Array.Resize(ref mFileBuffer, 49000);
                     if (mFileBuffer == null)
-                        return ResultStatus.Error;
+                        return ResultStatus.kError;
 
                     mnBufferLength = 49000;
                     mnDataIndex = 0;
@@ -505,7 +505,7 @@ namespace Jalranix.RrxData
                 RrxUtil.dbgMessage("RrxFileBufferData::addParameter");
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus endSetParametersFile()
@@ -514,10 +514,10 @@ namespace Jalranix.RrxData
             // flushes only when full.
             writeToFile();
             if (mFileStream == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
             mFileStream.Flush();
             mFileStream.Close();
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Only closes the stream; the field keeps the closed stream rather than being set to null.
@@ -525,9 +525,9 @@ namespace Jalranix.RrxData
         public ResultStatus endGetParametersFile()
         {
             if (mFileStream == null)
-                return ResultStatus.Error;
+                return ResultStatus.kError;
             mFileStream.Close();
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         protected override void Dispose(bool disposing)

@@ -203,14 +203,14 @@ namespace Jalranix.RrxData
     /// </summary>
     /// <param name="plane">Plane on which the given curves lie</param>
     /// <param name="highlightCurves">Curves which will be stored in variable mCurvesDict</param>
-    /// <returns>ResultStatus.Ok - if curves were processed, ResultStatus.Error - otherwise</returns>
+    /// <returns>ResultStatus.kOk - if curves were processed, ResultStatus.kError - otherwise</returns>
     public ResultStatus addCurves(Plane plane, HighLightCurves highlightCurves)
     {
       if (plane == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       if (highlightCurves == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       // Same filter rule as for selection lines: Show_All keeps every pair, and
       // ShowSelectedRoomsOnly keeps only non-room curves.
@@ -224,7 +224,7 @@ namespace Jalranix.RrxData
       if (isSectionBoxEnabled())
         mSectionBox.add(highlightCurves.cArrArray);
 
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
 

@@ -94,27 +94,27 @@ namespace Jalranix.RrxData
       ViewPlan record;
 
       if (level == null)
-        return (ResultStatus.ARGUMENT_NULL);
+        return (ResultStatus.kNullReference);
       // The type must be exactly Level; a subclass is rejected as a bad type.
       if (!(level.GetType() == typeof(Level)))
-        return (ResultStatus.ARGUMENT_BADTYPE);
+        return (ResultStatus.kInvalidInput);
       int index = 0;
       if (!mLevels.find(level, ref index))
-        return (ResultStatus.ITEM_NOT_FOUND);
+        return (ResultStatus.kNotFound);
       record = mLevels.getAt(level) as ViewPlan;
       view = record;
 
       if (record != null)
-        return (ResultStatus.SUCCESS);
+        return (ResultStatus.kOk);
 
       // A level that is found with no ViewPlan stored gives ARGUMENT_NULL, not ITEM_NOT_FOUND, and
       // view is set to null.
-      return (ResultStatus.ARGUMENT_NULL);
+      return (ResultStatus.kNullReference);
     }
 
     public ResultStatus getLevels(ElementArray levels)
     {
-      ResultStatus er = ResultStatus.SUCCESS;
+      ResultStatus er = ResultStatus.kOk;
       Element element = null;
       Object info = null;
 
@@ -180,7 +180,7 @@ namespace Jalranix.RrxData
           continue;
         mLevels.insertSorted(viewPlan.GenLevel, viewPlan);
       }
-      return (ResultStatus.SUCCESS);
+      return (ResultStatus.kOk);
     }
     #endregion
 

@@ -61,7 +61,7 @@ namespace Jalranix.RrxData {
         }
         
         public virtual Jalranix.RrxEnums.ResultStatus getData(ref System.Guid guid, ref RrxObjectData data) {
-            return Jalranix.RrxEnums.ResultStatus.EwwNotImplemented;
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
         }
         
         /// <summary>
@@ -72,10 +72,10 @@ namespace Jalranix.RrxData {
         public Jalranix.RrxEnums.ResultStatus setReference(RrxHandle ownedHandle, RrxObjectData objectData) {
             // A null handle or null target returns EwwError and changes nothing.
             if ((ownedHandle == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             if ((objectData == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             // A self-reference is refused: if ownedHandle is this object's own handle or
             // objectData is this object, EwwAlreadyExist is returned and no list changes.
@@ -84,11 +84,11 @@ namespace Jalranix.RrxData {
                 // An empty handle refers to nothing, so there is no old back-reference to remove.
                 if ((ownedHandle.isNull() == false)) {
                     if ((ownedHandle.ObjectData == null)) {
-                        return Jalranix.RrxEnums.ResultStatus.EwwError;
+                        return Jalranix.RrxEnums.ResultStatus.kError;
                     }
                     RrxHandleArray ownedReferences = ownedHandle.ObjectData.mReferencesToMe;
                     if ((ownedReferences == null)) {
-                        return Jalranix.RrxEnums.ResultStatus.EwwError;
+                        return Jalranix.RrxEnums.ResultStatus.kError;
                     }
                     // This object is removed from the old target's back-references before it is
                     // added to the new one, so it stays listed only under its current target.
@@ -99,12 +99,12 @@ namespace Jalranix.RrxData {
                 // Failing here returns after the removal above, so the old back-reference is
                 // already gone.
                 if ((referencesToMe == null)) {
-                    return Jalranix.RrxEnums.ResultStatus.EwwError;
+                    return Jalranix.RrxEnums.ResultStatus.kError;
                 }
                 referencesToMe.add(this.mHandle);
-                return Jalranix.RrxEnums.ResultStatus.EwwOk;
+                return Jalranix.RrxEnums.ResultStatus.kOk;
             }
-            return Jalranix.RrxEnums.ResultStatus.EwwAlreadyExist;
+            return Jalranix.RrxEnums.ResultStatus.kAlreadyInList;
         }
         
         public RrxHandle getHandle() {

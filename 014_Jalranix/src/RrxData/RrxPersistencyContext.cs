@@ -55,7 +55,7 @@ namespace Jalranix.RrxData
         public ResultStatus setParameters(RrxArray arr)
         {
             if (null == arr)
-                return ResultStatus.eInvalidDataError;
+                return ResultStatus.kInvalidData;
             int index;
             for (index = 0; index < arr.size(); index = index + 1)
             {
@@ -63,7 +63,7 @@ namespace Jalranix.RrxData
                 if (null != persistency)
                     persistency.setParameters(this);
             }
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         #endregion public methods

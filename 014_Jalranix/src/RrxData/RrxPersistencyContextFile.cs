@@ -58,18 +58,18 @@ namespace Jalranix.RrxData
         {
             RrxFileBufferData buffer = mBufferData as RrxFileBufferData;
             if (buffer == null)
-			    { return ResultStatus.RrxErrorBadArgument; }
+			    { return ResultStatus.kInvalidInput; }
             buffer.endSetParametersFile();
-			return ResultStatus.RrxSucceeded; 
+			return ResultStatus.kOk; 
         }
 
         public ResultStatus endGetParameters()
         {
             RrxFileBufferData buffer = mBufferData as RrxFileBufferData;
             if (buffer == null)
-			    { return ResultStatus.RrxErrorBadArgument; }
+			    { return ResultStatus.kInvalidInput; }
             buffer.endGetParametersFile();
-            return ResultStatus.RrxSucceeded;
+            return ResultStatus.kOk;
         }
     }
 }

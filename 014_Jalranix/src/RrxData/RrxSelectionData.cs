@@ -46,11 +46,11 @@ namespace Jalranix.RrxData
     /// Add given curves to highlight lines.
     /// </summary>
     /// <param name="curves">CurveArray which contains Curves which will be stored in variable mHighlightLines</param>
-    /// <returns>Result of Add_Curves (ResultStatus.Ok - if it added given curves to lines, ResultStatus.Error - otherwise ) </returns>
+    /// <returns>Result of Add_Curves (ResultStatus.kOk - if it added given curves to lines, ResultStatus.kError - otherwise ) </returns>
     public ResultStatus addCurves(CurveArray curves)
     {
       if (curves == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       // Collinear curves are joined before the plane is taken from them and before they are added
       // to the map and line list.

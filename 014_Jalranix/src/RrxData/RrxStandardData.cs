@@ -83,7 +83,7 @@ namespace Jalranix.RrxData
                 }
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace Jalranix.RrxData
                 }
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace Jalranix.RrxData
             ResultStatus eCurrent;
             ResultStatus eReturn;
 
-            eReturn = ResultStatus.RR_Success;
+            eReturn = ResultStatus.kOk;
 
             for (int i = 0; i < mCustomDataArray.size(); ++i)
             {
@@ -127,7 +127,7 @@ namespace Jalranix.RrxData
                 if (data != null)
                 {
                     eCurrent = data.getDataFromDialog(properties);
-                    if (eCurrent != ResultStatus.RR_Success)
+                    if (eCurrent != ResultStatus.kOk)
                     {
                         eReturn = eCurrent;
                     }
@@ -153,7 +153,7 @@ namespace Jalranix.RrxData
                 }
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -164,7 +164,7 @@ namespace Jalranix.RrxData
         public override ResultStatus highlight(object obj)
         {
             // The container never highlights anything, even if a child supports it.
-            return ResultStatus.RR_Not_Supported;
+            return ResultStatus.kNotImplementable;
         }
 
         /// <summary>
@@ -183,7 +183,7 @@ namespace Jalranix.RrxData
                 }
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -238,14 +238,14 @@ namespace Jalranix.RrxData
                     // The first child that fails to reset stops the loop, so later children keep
                     // their old values. The failure is not reported; the method still returns
                     // success.
-                    if (data.resetToDefault() != ResultStatus.RR_Success)
+                    if (data.resetToDefault() != ResultStatus.kOk)
                     {
                         break;
                     }
                 }
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -258,7 +258,7 @@ namespace Jalranix.RrxData
             ResultStatus eCurrent;
             ResultStatus eReturn;
 
-            eReturn = ResultStatus.RR_Success;
+            eReturn = ResultStatus.kOk;
 
             for (int i = 0; i < mCustomDataArray.size(); ++i)
             {
@@ -266,7 +266,7 @@ namespace Jalranix.RrxData
                 if (dataCustom != null)
                 {
                     eCurrent = dataCustom.process(processType, data);
-                    if (eCurrent != ResultStatus.RR_Success)
+                    if (eCurrent != ResultStatus.kOk)
                     {
                         eReturn = eCurrent;
                     }

@@ -70,7 +70,7 @@ namespace Jalranix.RrxData
 
 	    if (mBody == null)
 	    {
-		return ResultStatus.kERROR;
+		return ResultStatus.kError;
 	    }
 
 	    // The context is shared and changed in place, so it must carry this element's id before
@@ -85,7 +85,7 @@ namespace Jalranix.RrxData
 		mUpdateStatus = UpdateStatus.kUT_Clean;
 	    }
 
-	    return ResultStatus.kSUCCESS;
+	    return ResultStatus.kOk;
 	}
 
 	/// <summary>
@@ -96,12 +96,12 @@ namespace Jalranix.RrxData
 	{
 	    if (addedElems == null)
 	    {
-		return ResultStatus.kERROR;
+		return ResultStatus.kError;
 	    }
 
 	    if (elems == null)
 	    {
-		return ResultStatus.kERROR;
+		return ResultStatus.kError;
 	    }
 
 	    foreach (Element e in addedElems)
@@ -138,20 +138,20 @@ namespace Jalranix.RrxData
 		}
 	    }
 
-	    return ResultStatus.kSUCCESS;
+	    return ResultStatus.kOk;
 	}
 
 	public override ResultStatus getWorkingElements(Document document, ElementArray elems)
 	{
-	    ResultStatus status = ResultStatus.kSUCCESS;
+	    ResultStatus status = ResultStatus.kOk;
 	    if (document == null)
 	    {
-		return ResultStatus.kERROR;
+		return ResultStatus.kError;
 	    }
 
 	    if (elems == null)
 	    {
-		return ResultStatus.kERROR;
+		return ResultStatus.kError;
 	    }
 
 	    FilteredElementCollector collector = new FilteredElementCollector(document);
@@ -176,7 +176,7 @@ namespace Jalranix.RrxData
 	    LogicalOrFilter filter = new LogicalOrFilter(filters);
 	    if (filter == null)
 	    {
-		return ResultStatus.kERROR;
+		return ResultStatus.kError;
 	    }
 
 	    collector = collector.WherePasses(filter);
@@ -185,7 +185,7 @@ namespace Jalranix.RrxData
 	    ICollection<Element> v3dports = collector.WhereElementIsNotElementType().ToElements();
 	    if (v3dports == null)
 	    {
-		return ResultStatus.kERROR;
+		return ResultStatus.kError;
 	    }
 
 	    foreach (Element p in v3dports)
@@ -227,7 +227,7 @@ namespace Jalranix.RrxData
 	    RrxViewsManager mngr = RrxViewsManager.instance();
 	    // The view found here is discarded; availability depends only on whether the search
 	    // succeeds.
-	    return (mngr.findTemporary3DView(ref tempView) == ResultStatus.kSUCCESS);
+	    return (mngr.findTemporary3DView(ref tempView) == ResultStatus.kOk);
 	}
 
 	#region BodyAccessors

@@ -103,7 +103,7 @@ namespace Jalranix.RrxData {
     public virtual RrxEnums.ResultStatus update( RrxUpdateContextData updateContext ) {
       // The base update has no work of its own and always succeeds.
       mUpdateStatus = RrxEnums.UpdateStatus.Updated;
-      return RrxEnums.ResultStatus.Succeeded;
+      return RrxEnums.ResultStatus.kOk;
     }
 
     public virtual RrxIUpdater getUpdateParent() {
@@ -122,11 +122,11 @@ namespace Jalranix.RrxData {
     /// Both overloads report a bad parameter unless a derived type overrides them.
     /// </summary>
     public virtual RrxEnums.ResultStatus getWorkingElements( ElementArray addedElems, ElementArray elems ) {
-      return RrxEnums.ResultStatus.FailedBadParameter;
+      return RrxEnums.ResultStatus.kInvalidInput;
     }
 
     public virtual RrxEnums.ResultStatus getWorkingElements( Document document, ElementArray elems ) {
-      return RrxEnums.ResultStatus.FailedBadParameter;
+      return RrxEnums.ResultStatus.kInvalidInput;
     }
 
     public virtual bool isAvailable() {

@@ -83,7 +83,7 @@ namespace Jalranix.RrxData
       // i is declared outside the loop so that after the loop it tells whether every item was
       // visited.
       int i = 0;
-      ResultStatus stat = ResultStatus.Ok;
+      ResultStatus stat = ResultStatus.kOk;
 
       // if no update pending just exit
       if (mUpdateStatus == UpdateStatus.NoChange)
@@ -125,7 +125,7 @@ namespace Jalranix.RrxData
       }
 
       // should only get here if the max update time is exceeded
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
     // CRrxUpdaterElementDataArray::getUpdateParent
@@ -194,7 +194,7 @@ namespace Jalranix.RrxData
     {
       if (data == null)
       {
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
       }
 
       // The parent link of the added data is not set here.

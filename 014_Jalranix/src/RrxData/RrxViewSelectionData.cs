@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Mechanical;
 using Jalranix.RrxUtils;
-using Jalranix.RrxDb;
 using Jalranix.RrxUi;
 
 namespace Jalranix.RrxData

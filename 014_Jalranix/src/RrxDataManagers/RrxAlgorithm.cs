@@ -78,21 +78,21 @@ namespace Jalranix.RrxDataManagers
 
         public virtual ResultStatus init()
         {
-            return ResultStatus.RRX_SUCCESS;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus run(RrxAlgorithm algorithm)
         {
             if (algorithm == null)
             {
-                return ResultStatus.RRX_ERROR_NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             // The result of init is ignored. Only RRX_EXIT from run skips end, and any other run
             // result still calls end.
             algorithm.init();
-            if (algorithm.run() == ResultStatus.RRX_EXIT)
+            if (algorithm.run() == ResultStatus.kNotExecutable)
             {
-                return ResultStatus.RRX_EXIT;
+                return ResultStatus.kNotExecutable;
             }
             return algorithm.end();
         }
@@ -101,12 +101,12 @@ namespace Jalranix.RrxDataManagers
         {
             // The base run only reports success when a step count was set, for example by a
             // derived init.
-            return (this.mStepNumber != 0) ? ResultStatus.RRX_SUCCESS : ResultStatus.RRX_ERROR_NOT_IMPLEMENTED;
+            return (this.mStepNumber != 0) ? ResultStatus.kOk : ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus end()
         {
-            return ResultStatus.RRX_SUCCESS;
+            return ResultStatus.kOk;
         }
 
         public int getStepNumber()

@@ -50,7 +50,7 @@ namespace Jalranix.RrxDataManagers
                 // here.
                 this.mStepNumber = item.StepNumber + this.mStepNumber;
             }
-            return ResultStatus.RRX_SUCCESS;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus run()
@@ -65,15 +65,15 @@ namespace Jalranix.RrxDataManagers
                 }
                 // An exit from any child stops the loop at once. The later children do not run,
                 // and its own end is not reached through the static run.
-                if (item.run() == ResultStatus.RRX_EXIT)
+                if (item.run() == ResultStatus.kNotExecutable)
                 {
-                    return ResultStatus.RRX_EXIT;
+                    return ResultStatus.kNotExecutable;
                 }
                 // The child's completed steps are added only after it finishes, so the total
                 // trails during a child's run.
                 this.mnActualStepNumber = item.ActualStepNumber + this.mnActualStepNumber;
             }
-            return ResultStatus.RRX_SUCCESS;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
@@ -89,7 +89,7 @@ namespace Jalranix.RrxDataManagers
                 // Child results are ignored, and end always reports success.
                 item.end();
             }
-            return ResultStatus.RRX_SUCCESS;
+            return ResultStatus.kOk;
         }
 
         public void addAlgorithm(RrxAlgorithm algorithm)

@@ -68,7 +68,7 @@ namespace Jalranix.RrxDataManagers
 		{
 			// The base result is ignored; this step always reports RESULT_OK.
 			base.end();
-			return ResultStatus.RESULT_OK;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -82,7 +82,7 @@ namespace Jalranix.RrxDataManagers
 		public override ResultStatus init()
 		{
 			base.init();
-			return ResultStatus.RESULT_OK;
+			return ResultStatus.kOk;
 		}
 
 		[HandleProcessCorruptedStateExceptions]
@@ -101,7 +101,7 @@ namespace Jalranix.RrxDataManagers
 		public override ResultStatus run()
 		{
 			base.run();
-			return ResultStatus.RESULT_OK;
+			return ResultStatus.kOk;
 		}
 	}
 }

@@ -38,23 +38,23 @@ namespace Jalranix.RrxDataManagers
         {
             // init refuses to run until a HighlightContext has been assigned through the property.
             if (mHighlightContext == null)
-                return ResultStatus.eNullArgument;
+                return ResultStatus.kNullReference;
 
             base.init();
             // Set after base.init so this step number is not overwritten by the base
             // initialisation.
             mStepNumber = 500;
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
             if (mHighlightContext == null)
-                return ResultStatus.eNullArgument;
+                return ResultStatus.kNullReference;
 
             base.end();
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         public RrxHighlightContext HighlightContext

@@ -35,7 +35,7 @@ namespace Jalranix.RrxDataManagers
                 }
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Jalranix.RrxDataManagers
 
             mAlgorithmCustomArray.run();
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -61,7 +61,7 @@ namespace Jalranix.RrxDataManagers
         {
             base.end();
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -71,7 +71,7 @@ namespace Jalranix.RrxDataManagers
         {
             // Override point for the algorithm's own work; by default it does nothing and
             // succeeds.
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -82,7 +82,7 @@ namespace Jalranix.RrxDataManagers
         /// <param name="algorithmStandard">The found RrxAlgorithmStandard object</param>
         public ResultStatus getSubAlgorithmById(int id, ref RrxAlgorithmStandard algorithmStandard)
         {
-            ResultStatus eReturn = ResultStatus.RR_Success;
+            ResultStatus eReturn = ResultStatus.kOk;
             int i;
             // Returns the first entry whose mnId equals id. Entries that are not
             // RrxAlgorithmStandard are skipped, but the ref argument is still overwritten while
@@ -105,7 +105,7 @@ namespace Jalranix.RrxDataManagers
             {
                 algorithmStandard = null;
 
-                eReturn = ResultStatus.RR_String_Not_Found;
+                eReturn = ResultStatus.kNotFound;
             }
 
             return eReturn;

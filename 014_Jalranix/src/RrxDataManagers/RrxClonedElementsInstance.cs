@@ -30,7 +30,7 @@ namespace Jalranix.RrxDataManagers
       /// </summary>
       public virtual ResultStatus fixClonedElementData(RrxData.RrxParametersData data)
       {
-         return ResultStatus.NOT_IMPLEMENTED;
+         return ResultStatus.kNotImplementedYet;
       }
 
       public virtual RrxUtils.RrxIElementDataArray getWorkingElementData()
@@ -40,7 +40,7 @@ namespace Jalranix.RrxDataManagers
 
       public virtual ResultStatus getData(Element elem, ref RrxData.RrxParametersData data)
       {
-         return ResultStatus.NOT_IMPLEMENTED;
+         return ResultStatus.kNotImplementedYet;
       }
 
       /// <summary>
@@ -50,7 +50,7 @@ namespace Jalranix.RrxDataManagers
       /// </summary>
       public ResultStatus checkForClonedElements(ref bool bExistClonedElements, ref bool bExistOrphanElements)
       {
-         ResultStatus res = ResultStatus.SUCCEEDED;
+         ResultStatus res = ResultStatus.kOk;
          using (ElementArray elements = new ElementArray())
          {
             Jalranix.RrxData.RrxParametersData data = null;
@@ -78,19 +78,19 @@ namespace Jalranix.RrxDataManagers
                            {
                               // Elements the handler cannot interpret are skipped without marking
                               // anything.
-                              case ResultStatus.FAILED_INVALID_ELEMENT_DATA:
-                              case ResultStatus.FAILED_INVALID_ELEMENT_TYPE: continue;
+                              case ResultStatus.kInvalidData:
+                              case ResultStatus.kNotThatKindOfElement: continue;
                            }
                            if (data == null) continue;
 
                            // Only the two SUCCEEDED_* statuses collect data. Any other status is
                            // ignored.
-                           if (res == ResultStatus.SUCCEEDED_CLONED_DATA)
+                           if (res == ResultStatus.kElementCloned)
                            {
                               bExistClonedElements = true;
                               dataArr.Add(data);
                            }
-                           else if (res == ResultStatus.SUCCEEDED_ORPHAN_ELEMENT)
+                           else if (res == ResultStatus.kElementReferencesLost)
                            {
                               bExistOrphanElements = true;
                               dataArr.Add(data);
@@ -119,7 +119,7 @@ namespace Jalranix.RrxDataManagers
 
       public ResultStatus fixClonedElements()
       {
-         ResultStatus res = ResultStatus.SUCCEEDED;
+         ResultStatus res = ResultStatus.kOk;
          foreach (KeyValuePair<RrxIClonedElements, RrxParametersDataArray> kvp in mObjects)
          {
             RrxIClonedElements pClone = kvp.Key;

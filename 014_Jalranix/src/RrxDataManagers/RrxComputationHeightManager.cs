@@ -103,7 +103,7 @@ namespace Jalranix.RrxDataManagers
                 if (level != null)
                     this.setLevelComputationHeight(level, dComputationHeightValue);
             }
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace Jalranix.RrxDataManagers
                     }
                 }
             }
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace Jalranix.RrxDataManagers
             }
             // Returned only when no level has that name; a read-only parameter still comes back as
             // success.
-            return ResultStatus.kNotExists;
+            return ResultStatus.kNotFound;
         }
 
         /// <summary>
@@ -202,7 +202,7 @@ namespace Jalranix.RrxDataManagers
         {
             if (data == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             return this.setLevelComputationHeight(pLevel, data.ComputationHeight);
         }
@@ -217,7 +217,7 @@ namespace Jalranix.RrxDataManagers
         {
             if (pLevel == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if ((int)RrxUtilDb.compare(dComputationHeightValue, 0.0) == -1)
@@ -234,7 +234,7 @@ namespace Jalranix.RrxDataManagers
                     param.Set(dComputationHeightValue);
                 }
             }
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// since 2.1
@@ -246,22 +246,22 @@ namespace Jalranix.RrxDataManagers
         {
             if (data == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             if (pLevel == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             // On kParameterNotSet the data is left unchanged.
             Parameter param = pLevel.get_Parameter(BuiltInParameter.LEVEL_ROOM_COMPUTATION_HEIGHT);
             if (param == null)
             {
-                return ResultStatus.kParameterNotSet;
+                return ResultStatus.kNotSet;
             }
             data.ComputationHeight = param.AsDouble();
 
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// since 2.1
@@ -273,17 +273,17 @@ namespace Jalranix.RrxDataManagers
         {
             if (pLevel == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             Parameter param = pLevel.get_Parameter(BuiltInParameter.LEVEL_ROOM_COMPUTATION_HEIGHT);
             if (param == null)
             {
-                return ResultStatus.kParameterNotSet;
+                return ResultStatus.kNotSet;
             }
             *dComputationHeightValue = param.AsDouble();
 
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// since 2.1
@@ -295,18 +295,18 @@ namespace Jalranix.RrxDataManagers
         {
             if (pRoom == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             // Uses the room parameter ROOM_COMPUTATION_HEIGHT, not the level one.
             Parameter param = pRoom.get_Parameter(BuiltInParameter.ROOM_COMPUTATION_HEIGHT);
             if (param == null)
             {
-                return ResultStatus.kParameterNotSet;
+                return ResultStatus.kNotSet;
             }
             *dComputationHeightValue = param.AsDouble();
 
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// since 2.1
@@ -340,7 +340,7 @@ namespace Jalranix.RrxDataManagers
                 }
             }
 
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// since 2.1
@@ -354,7 +354,7 @@ namespace Jalranix.RrxDataManagers
             {
                 // An empty map means nothing was stored or reset() ran in between; nothing is
                 // written in that case.
-                return ResultStatus.kNoValueStored;
+                return ResultStatus.kNotSet;
             }
             // Loop through all the stored levels and set the computation height.
             foreach (KeyValuePair<Level, RrxLevelData> root in this.levelComputationHeightMap)
@@ -372,7 +372,7 @@ namespace Jalranix.RrxDataManagers
                 }
             }
 
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -42,7 +42,7 @@ namespace Jalranix.RrxDataManagers
         {
             if (initialWall.GetType() != typeof(Autodesk.Revit.DB.Wall) && initialWall.GetType() != typeof(Autodesk.Revit.DB.CurtainSystem))
             {
-                return ResultStatus.WrongArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             RrxGeProfile geometricContour = null;
@@ -54,11 +54,11 @@ namespace Jalranix.RrxDataManagers
             List<RrxGeRing> curtainContours = new List<RrxGeRing>();
             Level level = null;
 
-            ResultStatus status = ResultStatus.BadGeometry;
+            ResultStatus status = ResultStatus.kInvalidData;
 
             if (null == initialWall)
             {
-                return ResultStatus.BadPointer;
+                return ResultStatus.kNullReference;
             }
 
             if (initialWall.GetType() != typeof(Autodesk.Revit.DB.CurtainSystem))
@@ -67,7 +67,7 @@ namespace Jalranix.RrxDataManagers
 
                 if (null == level)
                 {
-                    return ResultStatus.BadPointer;
+                    return ResultStatus.kNullReference;
                 }
             }
 
@@ -78,7 +78,7 @@ namespace Jalranix.RrxDataManagers
             // The level is taken again from the bottom of the element's bounding box in the
             // temporary 3D view, replacing the level found above. Only when no such view is
             // available does it fall back to RrxUtil.getLevel.
-            if (RrxViewsManager.instance().getTemporary3DView(ref activeview) == ResultStatus.Succeeded && null != activeview)
+            if (RrxViewsManager.instance().getTemporary3DView(ref activeview) == ResultStatus.kOk && null != activeview)
             {
                 level = Jalranix.RrxUtils.RrxUtil.getLevelAtHeight(initialWall.get_BoundingBox(activeview).Min.Z);
             }
@@ -86,7 +86,7 @@ namespace Jalranix.RrxDataManagers
             {
                 status = RrxUtil.getLevel(initialWall, true, ref level);
 
-                if (status != ResultStatus.Succeeded)
+                if (status != ResultStatus.kOk)
                 {
                     return status;
                 }
@@ -94,7 +94,7 @@ namespace Jalranix.RrxDataManagers
 
 			if (null == level)
             {
-                return ResultStatus.BadPointer;
+                return ResultStatus.kNullReference;
             }
 
             detectedContour = null;
@@ -103,14 +103,14 @@ namespace Jalranix.RrxDataManagers
 
             if ( null == outerProfile )
             {
-                return ResultStatus.BadGeometry;
+                return ResultStatus.kInvalidData;
             }
 
             RrxGeProfile innerProfile = outerProfile.getOuterContour();
 			
             if( null == innerProfile )
             {
-                return ResultStatus.BadGeometry;
+                return ResultStatus.kInvalidData;
             }
 
             // The first ring of the outer contour is forced to be filled, so it takes part in
@@ -142,7 +142,7 @@ namespace Jalranix.RrxDataManagers
 
             if (it == null)
             {
-                return ResultStatus.BadGeometry;
+                return ResultStatus.kInvalidData;
             }
 
             using (ElementArray checkedElements = new ElementArray())
@@ -445,7 +445,7 @@ namespace Jalranix.RrxDataManagers
                                 detectedContour = nearestContour;
                                 detectedWalls.Append(initialWall);
 
-                                status = ResultStatus.Succeeded;
+                                status = ResultStatus.kOk;
 
                                 break;
                             }
@@ -468,13 +468,13 @@ namespace Jalranix.RrxDataManagers
         /// </summary>
         public ResultStatus detectCurtainSystemCountour(CurtainSystem curtainSystem, ref RrxGeRing detectedContour)
         {
-            ResultStatus status = ResultStatus.BadGeometry;
+            ResultStatus status = ResultStatus.kInvalidData;
 
             RrxGeProfile curtainContour = RrxFullGeometryManager.instance().getProjectedProfile(curtainSystem, true);
 
             if (null == curtainContour)
             {
-                return ResultStatus.BadGeometry;
+                return ResultStatus.kInvalidData;
             }
 
             RrxGeRing current, nearestFront, nearestBack;
@@ -535,7 +535,7 @@ namespace Jalranix.RrxDataManagers
             if ((outerContour != null) && (outerContour.RingCount > 0))
             {
                 detectedContour = outerContour[0];
-                status = ResultStatus.Succeeded;
+                status = ResultStatus.kOk;
             }
 
             return status;
@@ -564,7 +564,7 @@ namespace Jalranix.RrxDataManagers
             }
             else
             {
-                return ResultStatus.WrongArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             List<Element> joinedElements = new List<Element>();
@@ -597,12 +597,12 @@ namespace Jalranix.RrxDataManagers
                         detectedContour = resultContours[0];
                         detectedCurves.Append(initialCurve);
 
-                        return ResultStatus.Succeeded;
+                        return ResultStatus.kOk;
                     }
                 }
             }
 
-            return ResultStatus.BadGeometry;
+            return ResultStatus.kInvalidData;
         }
 
         /// <summary>
@@ -613,7 +613,7 @@ namespace Jalranix.RrxDataManagers
         /// </summary>
         public ResultStatus filterCurveCountours(ElementArray allCurves, List<ElementArray> detectedCurves, List<RrxGeRing> detectedContours)
         {
-            var status = ResultStatus.Failed;
+            var status = ResultStatus.kFail;
 
             CurveArray allCurvesForOperation = new CurveArray();
 
@@ -640,7 +640,7 @@ namespace Jalranix.RrxDataManagers
 
             if (resultContours == null)
             {
-                return ResultStatus.BadGeometry;
+                return ResultStatus.kInvalidData;
             }
 
             for (int i = 0; i < resultContours.RingCount; i++)
@@ -648,7 +648,7 @@ namespace Jalranix.RrxDataManagers
                 if (resultContours[i].isClosed() && resultContours[i].isValidRing())
                 {
                     detectedContours.Add(resultContours[i]);
-                    status = ResultStatus.Succeeded;
+                    status = ResultStatus.kOk;
 
                     ElementArray currentCurves = new ElementArray();
 
@@ -683,7 +683,7 @@ namespace Jalranix.RrxDataManagers
             joinedElements.Add(element);
             recursiveFindJoinedElements(allowedTypes, element, joinedElements, iContourDetection);
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -697,7 +697,7 @@ namespace Jalranix.RrxDataManagers
         {
             if (checkedElement.Location.GetType() != typeof(Autodesk.Revit.DB.LocationCurve))
             {
-                return ResultStatus.BadLocation;
+                return ResultStatus.kInvalidData;
             }
 
             {
@@ -705,12 +705,12 @@ namespace Jalranix.RrxDataManagers
 
                 if (null == locCurve)
                 {
-                    return ResultStatus.BadLocation;
+                    return ResultStatus.kInvalidData;
                 }
 
                 if (iContourDetection == null)
                 {
-                    return ResultStatus.BadPointer;
+                    return ResultStatus.kNullReference;
                 }
 
                 // checking for the joints with other elements
@@ -761,7 +761,7 @@ namespace Jalranix.RrxDataManagers
                 }
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -780,7 +780,7 @@ namespace Jalranix.RrxDataManagers
 
             View activeView = null;
 
-            if (RrxViewsManager.instance().getTemporary3DView(ref activeView) == ResultStatus.Succeeded && null != activeView)
+            if (RrxViewsManager.instance().getTemporary3DView(ref activeView) == ResultStatus.kOk && null != activeView)
             {
                 boundingBox = elem.get_BoundingBox(activeView);
 

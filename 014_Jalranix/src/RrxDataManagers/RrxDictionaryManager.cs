@@ -101,7 +101,7 @@ namespace Jalranix.RrxDataManagers {
         /// </summary>
         public Jalranix.RrxEnums.ResultStatus registerDictionary(RrxDictionaryBaseData dictionary) {
             if ((dictionary == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             return this.mDictionaries.add(dictionary);
         }

@@ -13,8 +13,8 @@ namespace Jalranix.RrxDataManagers {
     /// data so all values have the new working id values instead of the previous cloned Id values.
     /// </summary>
     /// <param name="data">Data to evaluate and fix up.</param>
-    /// <returns>RrxEnums.ResultStatus.kSuccess if data is fixed up based on cloned element; else error or
-    /// RrxEnums.ResultStatus.kNoActionTaken if the data does not need to be updated.</returns>
+    /// <returns>RrxEnums.ResultStatus.kOk if data is fixed up based on cloned element; else error or
+    /// RrxEnums.ResultStatus.kNotModified if the data does not need to be updated.</returns>
     RrxEnums.ResultStatus fixClonedElementData(RrxParametersData data);
     /// <summary>Query the list of elements that are attached to the project as working elements vs. cloned elements.</summary>
     /// <returns>List of working elements by Ids.</returns>
@@ -24,7 +24,7 @@ namespace Jalranix.RrxDataManagers {
     /// </summary>
     /// <param name="elem">Element to query.</param>
     /// <param name="data">Element data for the specific element.</param>
-    /// <returns>RrxStatusCode.kSuccess if successful; else error or RrxEnums.ResultStatus.kNoActionTaken if
+    /// <returns>RrxStatusCode.kSuccess if successful; else error or RrxEnums.ResultStatus.kNotModified if
     /// the element is not cloned.</returns>
     RrxEnums.ResultStatus getData (Autodesk.Revit.DB.Element elem, ref RrxParametersData data);
   };

@@ -304,7 +304,7 @@ namespace Jalranix.RrxDataManagers
                     elementData = elementDataArray.getElementData(elem);
                     break;
                 default:
-                    return ResultStatus.kNotImplemented;
+                    return ResultStatus.kNotImplementedYet;
             }
 
             return ResultStatus.kOk;

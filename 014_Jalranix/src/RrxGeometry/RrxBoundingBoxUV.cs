@@ -51,7 +51,7 @@ namespace Jalranix.RrxGeometry
 
       public ResultStatus Include(UV point)
       {
-         if (point == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+         if (point == null) return ResultStatus.kInvalidInput;
          // With a transform set, the point is lifted to Z = 0, mapped, and only the mapped X and Y
          // are kept. For example, a 90° rotation about Z turns (1, 0) into (0, 1).
          if (mTransform != null)
@@ -63,17 +63,17 @@ namespace Jalranix.RrxGeometry
                if (rotPoint != null)
                {
                   Include(rotPoint.X, rotPoint.Y);
-                  return ResultStatus.SUCCEEDED;
+                  return ResultStatus.kOk;
                }
             }
          }
          Include(point.U, point.V);
-         return ResultStatus.SUCCEEDED;
+         return ResultStatus.kOk;
       }
 
       public ResultStatus Include(BoundingBoxXYZ box)
       {
-         if (box == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+         if (box == null) return ResultStatus.kInvalidInput;
          // Only the min and max corners are added, with Z dropped, so the box grows to the plan
          // footprint of the 3D box.
          Include(new UV(box.Min.X, box.Min.Y));
@@ -82,14 +82,14 @@ namespace Jalranix.RrxGeometry
 
       public ResultStatus Include(XYZ point)
       {
-         if (point == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+         if (point == null) return ResultStatus.kInvalidInput;
          Include(new UV(point.X, point.Y));
-         return ResultStatus.SUCCEEDED;
+         return ResultStatus.kOk;
       }
 
       public ResultStatus Include(Curve curve)
       {
-         if (curve == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+         if (curve == null) return ResultStatus.kInvalidInput;
          // Exact type checks: only Line and Arc are handled. Any other curve type adds nothing and
          // still returns SUCCEEDED.
          if (curve.GetType() == typeof(Line))
@@ -100,7 +100,7 @@ namespace Jalranix.RrxGeometry
          else if (curve.GetType() == typeof(Arc))
          {
             Arc arc = (Arc)curve;
-            if (arc == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+            if (arc == null) return ResultStatus.kInvalidInput;
 
             // Points one radius from the center along ±X and ±Y are projected onto the arc, giving
             // the arc point nearest each extreme. For a full arc centered at (0,0) with radius 2,
@@ -124,12 +124,12 @@ namespace Jalranix.RrxGeometry
             if (y2 != null) addV(y2.XYZPoint.Y);
          }
 
-         return ResultStatus.SUCCEEDED;
+         return ResultStatus.kOk;
       }
 
       public ResultStatus Include(RrxBoundingBoxUV box)
       {
-         if (box == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+         if (box == null) return ResultStatus.kInvalidInput;
          Include(box.Min);
          return Include(box.Max);
       }

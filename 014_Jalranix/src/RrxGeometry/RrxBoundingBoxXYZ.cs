@@ -74,17 +74,17 @@ namespace Jalranix.RrxGeometry
         {
             if (point == null)
             {
-                return ResultStatus.NullPointer;
+                return ResultStatus.kNullReference;
             }
             add(point.X, point.Y, point.Z);
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus add(Face face)
         {
             if (face == null)
             {
-                return ResultStatus.NullPointer;
+                return ResultStatus.kNullReference;
             }
             foreach (EdgeArray edgeArray in face.EdgeLoops)
             {
@@ -103,7 +103,7 @@ namespace Jalranix.RrxGeometry
                     }
                 }
             }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus add(RrxBodyTouchData bodyTouchData)
@@ -114,14 +114,14 @@ namespace Jalranix.RrxGeometry
             {
                 if (bodyTouchData == null)
                 {
-                    return ResultStatus.NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 bodyTouchData.get3DCurves(curves);
                 add(curves);
                 object curvesObject = curves;
                 RrxUtil.clearObject(ref curvesObject);
             }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus add(RrxBody body)
@@ -129,7 +129,7 @@ namespace Jalranix.RrxGeometry
             var list = new List<XYZ>();
             if (body == null)
             {
-                return ResultStatus.NullPointer;
+                return ResultStatus.kNullReference;
             }
             body.getVertices(list);
             int item;
@@ -138,39 +138,39 @@ namespace Jalranix.RrxGeometry
             {
                 add(list[item]);
             }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus add(RrxBoundingBoxXYZ box)
         {
             if (box == null)
             {
-                return ResultStatus.NullPointer;
+                return ResultStatus.kNullReference;
             }
             add(box.Min);
             add(box.Max);
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus add(BoundingBoxXYZ box)
         {
             if (box == null)
             {
-                return ResultStatus.NullPointer;
+                return ResultStatus.kNullReference;
             }
             add(box.Min);
             add(box.Max);
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus add(CurveArrArray curves)
         {
             // The result is the status of the last non-null inner array only. An empty or all-null
             // collection gives Success.
-            var num = ResultStatus.Success;
+            var num = ResultStatus.kOk;
             if (curves == null)
             {
-                return ResultStatus.NullPointer;
+                return ResultStatus.kNullReference;
             }
             foreach (CurveArray curveArray in curves)
             {
@@ -186,10 +186,10 @@ namespace Jalranix.RrxGeometry
         {
             // The result is the status of the last non-null curve only, so an earlier failure can
             // be hidden by a later success.
-            var num = ResultStatus.Success;
+            var num = ResultStatus.kOk;
             if (curves == null)
             {
-                return ResultStatus.NullPointer;
+                return ResultStatus.kNullReference;
             }
             foreach (Curve curve in curves)
             {
@@ -205,7 +205,7 @@ namespace Jalranix.RrxGeometry
         {
             if (curve == null)
             {
-                return ResultStatus.NullPointer;
+                return ResultStatus.kNullReference;
             }
             // The type is matched exactly, so subclasses and curve types other than Line and Arc
             // add nothing but still return Success.
@@ -220,7 +220,7 @@ namespace Jalranix.RrxGeometry
                 var radius = arc.Radius;
                 if (arc == null)
                 {
-                    return ResultStatus.NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (arc.IsBound)
                 {
@@ -232,7 +232,7 @@ namespace Jalranix.RrxGeometry
                         // A bound arc's extent is not just its endpoints. Points one radius from
                         // the centre along the start derivative directions, both signs, are
                         // projected back onto the arc so each lands on the curve.
-                        return ResultStatus.NullPointer;
+                        return ResultStatus.kNullReference;
                     }
                     var center = arc.Center + (transform.BasisX * radius);
                     var intersectionResult = arc.Project(center);
@@ -265,11 +265,11 @@ namespace Jalranix.RrxGeometry
                     // along XDirection and YDirection are added directly.
                     if (arc.XDirection == null)
                     {
-                        return ResultStatus.NullPointer;
+                        return ResultStatus.kNullReference;
                     }
                     if (arc.YDirection == null)
                     {
-                        return ResultStatus.NullPointer;
+                        return ResultStatus.kNullReference;
                     }
                     add(arc.Center + (arc.XDirection * radius));
                     add(arc.Center - (arc.XDirection * radius));
@@ -277,7 +277,7 @@ namespace Jalranix.RrxGeometry
                     add(arc.Center - (arc.YDirection * radius));
                 }
             }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public void addX(double x)

@@ -63,7 +63,7 @@ namespace Jalranix.RrxGeometry
         {
             if (curves == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (mbCollectGeometry)
             {
@@ -80,7 +80,7 @@ namespace Jalranix.RrxGeometry
                     RrxFace face = new RrxFace(curveArray);
                     if (face != null)
                     {
-                        if (mFaceGeometry.add(face) == ResultStatus.OK)
+                        if (mFaceGeometry.add(face) == ResultStatus.kOk)
                         {
                             // The curve array is appended only when its face was accepted, keeping
                             // the collected outlines and the faces in step.
@@ -96,7 +96,7 @@ namespace Jalranix.RrxGeometry
                     mCurveArray = null;
                 }
             }
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus add(Curve curve)
@@ -108,7 +108,7 @@ namespace Jalranix.RrxGeometry
 
             if (curve == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (mbCollectGeometry)
             {
@@ -138,12 +138,12 @@ namespace Jalranix.RrxGeometry
                 {
                     if (mPoints[index] == null)
                     {
-                        return ResultStatus.BadParameter;
+                        return ResultStatus.kInvalidInput;
                     }
                     currentPoint = mPoints[index];
                     if (previousPoint != null)
                     {
-                        if (RrxGeometryUtils.createNewLine(previousPoint, currentPoint, ref line) == ResultStatus.OK && line != null)
+                        if (RrxGeometryUtils.createNewLine(previousPoint, currentPoint, ref line) == ResultStatus.kOk && line != null)
                         {
                             if (mCurveArray == null)
                             {
@@ -159,7 +159,7 @@ namespace Jalranix.RrxGeometry
                     previousPoint = currentPoint;
                 }
             }
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus add(XYZ point)
@@ -178,25 +178,25 @@ namespace Jalranix.RrxGeometry
 
             if (point == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (mCurve == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (mVector == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             IntersectionResult result = mCurve.Project(point);
             if (result == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             curvePoint = result.XYZPoint;
             if (curvePoint == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             // The normalized parameter is clamped to 0..1 so points beyond either end still count
             // at the nearest end; for a 10-unit curve, a projection at normalized 1.2 gives a
@@ -219,7 +219,7 @@ namespace Jalranix.RrxGeometry
                 derivatives = mCurve.ComputeDerivatives(parameter, true);
                 if (derivatives == null)
                 {
-                    return ResultStatus.BadParameter;
+                    return ResultStatus.kInvalidInput;
                 }
                 sideDirection = derivatives.BasisY.Normalize();
             }
@@ -228,13 +228,13 @@ namespace Jalranix.RrxGeometry
                 direction = (mCurve.GetEndPoint(1) - mCurve.GetEndPoint(0)).Normalize();
                 if (direction == null)
                 {
-                    return ResultStatus.BadParameter;
+                    return ResultStatus.kInvalidInput;
                 }
                 sideDirection = mVector.CrossProduct(direction).Normalize();
             }
             if (sideDirection == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             // The height axis runs through the curve point along the up vector; the distance from
             // the point to this axis is the side offset, and the axis foot's distance from the
@@ -242,23 +242,23 @@ namespace Jalranix.RrxGeometry
             axisLine = Line.CreateUnbound(curvePoint, mVector);
             if (axisLine == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             result = axisLine.Project(point);
             if (result == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             axisPoint = result.XYZPoint;
             if (axisPoint == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             sideOffset = axisPoint.DistanceTo(point);
             direction = (point - axisPoint).Normalize();
             if (direction == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             // Distances are always positive, so the sign is taken from which side of the side
             // direction the point lies; a point at (0,-2,0) against side (0,1,0) gives a side
@@ -271,7 +271,7 @@ namespace Jalranix.RrxGeometry
             direction = (axisPoint - curvePoint).Normalize();
             if (direction == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             // Height is negative when the axis foot lies below the curve point along the up
             // vector.
@@ -295,7 +295,7 @@ namespace Jalranix.RrxGeometry
                     mPoints.Add(profilePoint);
                 }
             }
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus init(XYZ linePoint, XYZ lineDirection, XYZ vector)
@@ -304,15 +304,15 @@ namespace Jalranix.RrxGeometry
 
             if (linePoint == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (lineDirection == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (vector == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             // The line is made 10000000000 units each way from the point so that it works as
             // unbounded for projection while still having a length and end points.
@@ -324,34 +324,34 @@ namespace Jalranix.RrxGeometry
             // Extents are reset after each new frame since earlier extents were measured against
             // the previous curve and vector.
             reset();
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus init(Curve curve, XYZ vector)
         {
             if (curve == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (vector == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             mCurve = curve;
             mVector = vector;
             reset();
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus init(Element element)
         {
             if (element == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (element.Category == null)
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Elements of these categories with a location curve always use world Z as the up
@@ -366,7 +366,7 @@ namespace Jalranix.RrxGeometry
                     mCurve = curve.Curve;
                     mVector = XYZ.BasisZ; // force Z to be used always
                     reset();
-                    return ResultStatus.OK;
+                    return ResultStatus.kOk;
                 }
             }
 
@@ -402,9 +402,9 @@ namespace Jalranix.RrxGeometry
                 // set a frame, so OK can be returned with the previous curve and vector still in
                 // place.
                 reset();
-                return ResultStatus.OK;
+                return ResultStatus.kOk;
             }
-            return ResultStatus.Fail;
+            return ResultStatus.kFail;
         }
 
         #region Properties
@@ -480,7 +480,7 @@ namespace Jalranix.RrxGeometry
                 base.add(profiles);
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         public void dbgDrawBox(XYZ BodyCentroid, Colors color)

@@ -521,7 +521,7 @@ namespace Jalranix.RrxGeometry
                         // Faces that fail validation are skipped, and the validator's output
                         // object is ignored.
                         ResultStatus vrs = facesValidation.validate(f, ref tmp);
-                        if (vrs != ResultStatus.SUCCEEDED)
+                        if (vrs != ResultStatus.kOk)
                             continue;
                     }
 
@@ -624,40 +624,40 @@ namespace Jalranix.RrxGeometry
         public ResultStatus getElementProfile(Element elem, Level level, ref RrxGeProfile profile)
         {
             if (elem == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             if (level == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             // Profiles are keyed by the pair of element id and level id, so one element can hold a
             // different profile per level.
             RrxIntIntId idComp = new RrxIntIntId(elem.Id.IntegerValue, level.Id.IntegerValue);
             if (idComp == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             var profIn = mRoomElementsProfilesMap.getValue(idComp) as RrxGeProfile;
             // profile is overwritten on a miss too, so the caller's previous value becomes null.
             profile = profIn;
             if (profIn != null)
             {
-                return ResultStatus.SUCCEEDED;
+                return ResultStatus.kOk;
             }
 
 
-            return ResultStatus.GRAPHICS_DATA_NOT_AVAILABLE;
+            return ResultStatus.kNotFound;
         }
 
         public ResultStatus addElementProfile(Element elem, Level level, RrxGeProfile profile)
         {
             if (elem == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             if (level == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             RrxIntIntId idComp = new RrxIntIntId(elem.Id.IntegerValue, level.Id.IntegerValue);
             if (idComp == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
            
 
             // A null profile is not rejected here. What happens on a repeated key is up to the
@@ -713,7 +713,7 @@ namespace Jalranix.RrxGeometry
                         loopArr = new CurveArray();
                         // Loops that fail conversion are left out, but the face still adds its
                         // CurveArrArray, which may be empty.
-                        if (RrxUtil.convertEdgeArrayToCurveArray(eArr, f, ref loopArr) == ResultStatus.SUCCEEDED)
+                        if (RrxUtil.convertEdgeArrayToCurveArray(eArr, f, ref loopArr) == ResultStatus.kOk)
                         {
                             if (transf != null)
                             {
@@ -864,12 +864,12 @@ namespace Jalranix.RrxGeometry
                 // arrTo is appended to, never cleared.
                 arrTo = new List<CurveArrArray>();
                 if (null == arrTo)
-                    return ResultStatus.INVALID_VALUE;
+                    return ResultStatus.kInvalidData;
             }
 
             // A null source returns INVALID_VALUE after arrTo may already have been created.
             if (null == arrFrom)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             foreach (CurveArrArray cArrArr in arrFrom)
             {
@@ -885,7 +885,7 @@ namespace Jalranix.RrxGeometry
                 }
             }
             #endregion
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
         #endregion
 

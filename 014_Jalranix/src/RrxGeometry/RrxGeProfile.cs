@@ -242,27 +242,27 @@ namespace Jalranix.RrxGeometry
 		public ResultStatus addRing(RrxGeRing ring)
 		{
 			if (ring == null)
-				return ResultStatus.EqErrorInvalidArgs;
+				return ResultStatus.kInvalidInput;
 
 			if (Math.Abs(ring.Area) < 0.0001)
-				return ResultStatus.EqErrorInvalidDataOrSign;
+				return ResultStatus.kInvalidData;
 
 			mRings.Add(ring);
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
 		/// This function adds copy of a given ring.
 		/// </summary>
 		/// <param name="ring">A RrxGeRing object</param>
-		/// <returns>ResultStatus.EqSuccess on success or an error.</returns>
+		/// <returns>ResultStatus.kOk on success or an error.</returns>
 		public ResultStatus addRingCopy(RrxGeRing ring)
 		{
 			if (ring == null)
-				return ResultStatus.EqErrorInvalidArgs;
+				return ResultStatus.kInvalidInput;
 
 			if (Math.Abs(ring.Area) < 0.0001)
-				return ResultStatus.EqErrorInvalidDataOrSign;
+				return ResultStatus.kInvalidData;
 
 			// The copy takes the source segments but not IsVoid, so the new ring keeps whatever
 			// default a new RrxGeRing has.
@@ -273,7 +273,7 @@ namespace Jalranix.RrxGeometry
 				mRings.Add(_ring);
 			}
 
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -282,16 +282,16 @@ namespace Jalranix.RrxGeometry
 		/// </summary>
 		public ResultStatus addRingsFrom(IList<IList<BoundarySegment>> arrArr)
 		{
-			ResultStatus rs = ResultStatus.EqSuccess;
+			ResultStatus rs = ResultStatus.kOk;
 
 			if (arrArr == null)
-				return ResultStatus.EqErrorInvalidArgs;
+				return ResultStatus.kInvalidInput;
 
 
 			foreach (IList<BoundarySegment> arr in arrArr)
 			{
 				rs = addRingFrom(arr);
-				if (rs != ResultStatus.EqSuccess)
+				if (rs != ResultStatus.kOk)
 					return rs;
 			}
 
@@ -309,13 +309,13 @@ namespace Jalranix.RrxGeometry
 		/// This function adds collections copy of a given curves.
 		/// </summary>
 		/// <param name="curves">A pointer to a Revit CurveArrArray object</param>
-		/// <returns>ResultStatus.EqSuccess on success or an error.</returns>
+		/// <returns>ResultStatus.kOk on success or an error.</returns>
 		public ResultStatus addRingsFrom(CurveArrArray curves)
 		{
 			// Unlike addRing, this path adds rings straight to mRings, so null or zero-area rings
 			// are not filtered out.
 			if (curves == null)
-				return ResultStatus.EqErrorInvalidArgs;
+				return ResultStatus.kInvalidInput;
 
 			using (CurveArrArrayIterator it = curves.ForwardIterator())
 			{
@@ -326,14 +326,14 @@ namespace Jalranix.RrxGeometry
 				}
 			}
 
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
 		/// This function adds rings from a given profile.
 		/// </summary>
 		/// <param name="profile">A RrxGeProfile object</param>
-		/// <returns>ResultStatus.EqSuccess on success or an error.</returns>
+		/// <returns>ResultStatus.kOk on success or an error.</returns>
 		public ResultStatus addRingsFrom(RrxGeProfile profile)
 		{
 			// Each ring is copied, so the source profile keeps ownership of its rings. addRing
@@ -350,7 +350,7 @@ namespace Jalranix.RrxGeometry
 				addRing(oRing);
 			}
 
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -371,13 +371,13 @@ namespace Jalranix.RrxGeometry
 				element = null;
 
 				if (RrxContext.currentContext().document() == null)
-					return ResultStatus.EqErrorInvalidArgs;
+					return ResultStatus.kInvalidInput;
 
 				if (arr == null)
-					return ResultStatus.EqErrorInvalidArgs;
+					return ResultStatus.kInvalidInput;
 
 				if (elementIds == null)
-					return ResultStatus.EqErrorInvalidArgs;
+					return ResultStatus.kInvalidInput;
 
 				foreach (BoundarySegment oTempBoundarySegment in arr)
 				{
@@ -407,14 +407,14 @@ namespace Jalranix.RrxGeometry
 				// curves and elementIds are filled in the same loop with null segments skipped, so
 				// entry n of one matches entry n of the other.
 				rs = _ring.addSegmentsFrom(curves, elementIds);
-				if (rs != ResultStatus.EqSuccess)
+				if (rs != ResultStatus.kOk)
 					return rs;
 
 				_ring.closeRing();
 				mRings.Add(_ring);
 				object oCurves = curves;
 				RrxUtil.clearObject(ref oCurves);
-				return ResultStatus.EqSuccess;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -433,7 +433,7 @@ namespace Jalranix.RrxGeometry
 		/// ring(s) pointers from the other profile.
 		/// </summary>
 		/// <param name="profile">A reference to a RrxGeProfile object</param>
-		/// <returns>ResultStatus.EqSuccess on success or an error.</returns>
+		/// <returns>ResultStatus.kOk on success or an error.</returns>
 		public ResultStatus transferRingsFrom(ref RrxGeProfile profile)
 		{
 			// Moves ring references rather than copies and then empties the source, so each ring
@@ -443,7 +443,7 @@ namespace Jalranix.RrxGeometry
 
 			RrxGeProfile oTempProfile = profile;
 			if (oTempProfile == null)
-				return ResultStatus.EqErrorInvalidArgs;
+				return ResultStatus.kInvalidInput;
 
 			iSize = oTempProfile.mRings.Count;
 			for (; i < iSize; i++)
@@ -454,25 +454,25 @@ namespace Jalranix.RrxGeometry
 
 			profile.mRings.Clear();
 
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
 		/// This function returns a bounding box of this profile. 
 		/// </summary>
 		/// <param name="box">A pointer to RrxBoundingBoxUV object</param>
-		/// <returns>ResultStatus.EqSuccess on success or an error.</returns>
+		/// <returns>ResultStatus.kOk on success or an error.</returns>
 		public ResultStatus getBox(RrxBoundingBoxUV box)
 		{
 			// Rings only add to the box and it is never reset here, so the caller must reset it or
 			// get the union with whatever the box held before.
 			if (box == null)
-				return ResultStatus.EqErrorInvalidArgs;
+				return ResultStatus.kInvalidInput;
 
 			foreach (RrxGeRing ring in mRings)
 				ring.getBox(box);
 
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -554,14 +554,14 @@ namespace Jalranix.RrxGeometry
 		/// This function subtract a given profile from this profile.
 		/// </summary>
 		/// <param name="profile">A RrxGeProfile object</param>
-		/// <returns>ResultStatus.EqSuccess on success or an error.</returns>
+		/// <returns>ResultStatus.kOk on success or an error.</returns>
 		public ResultStatus subtractProfile2(RrxGeProfile profile)
 		{
 			// If the subtraction leaves nothing while this profile's area is bigger than the cut,
 			// the result counts as degenerate: this profile is kept unchanged and a warning is
 			// returned. On success every old ring is disposed and the result rings move in.
 			if (profile == null)
-				return ResultStatus.EqErrorInvalidArgs;
+				return ResultStatus.kInvalidInput;
 
 			RrxGeProfile res = subtractProfile(profile);
 			// A null result leaves this profile unchanged and still returns EqSuccess.
@@ -575,7 +575,7 @@ namespace Jalranix.RrxGeometry
 					if (RrxUtilDb.isBigger(dArea, dProfileArea))
 					{
 						res.Dispose();
-						return ResultStatus.EqWarningDegeneratedResult;
+						return ResultStatus.kInvalidData;
 					}
 				}
 
@@ -599,25 +599,25 @@ namespace Jalranix.RrxGeometry
 
 				res.Dispose();
 			}
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
 		/// This function unite a given profile with this profile. The result is stored in this profile
 		/// </summary>
 		/// <param name="profile">A RrxGeProfile object</param>
-		/// <returns>ResultStatus.EqSuccess on success or an error.</returns>
+		/// <returns>ResultStatus.kOk on success or an error.</returns>
 		public ResultStatus unionWith2(RrxGeProfile profile)
 		{
 			if (profile == null)
-				return ResultStatus.EqErrorInvalidArgs;
+				return ResultStatus.kInvalidInput;
 
 			// When this profile is empty the other profile's rings are copied in and no union is
 			// run.
 			if (mRings.Count == 0)
 			{
 				addRingsFrom(profile);
-				return ResultStatus.EqSuccess;
+				return ResultStatus.kOk;
 			}
 
 			RrxGeProfile res = unionWith(profile);
@@ -642,7 +642,7 @@ namespace Jalranix.RrxGeometry
 
 				res.Dispose();
 			}
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1139,7 +1139,7 @@ public void uniteAllRings2()
 					mRings[0].IsVoid = false;
 				}
 
-				return ResultStatus.EqSuccess;
+				return ResultStatus.kOk;
 			}
 
 			for (int i = 0; i < mRings.Count; i++)
@@ -1170,7 +1170,7 @@ public void uniteAllRings2()
 					mRings[i].IsVoid = true;
 			}
 
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1210,7 +1210,7 @@ public void uniteAllRings2()
 					}
 				}
 			}
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1247,10 +1247,10 @@ public void uniteAllRings2()
 			RrxGeRing ring = null;
 
 			if (RrxUtilDb.compare(dOffset, 0) == CompareStatus.EqEqual)
-				return ResultStatus.EqErrorInvalidDataOrSign;
+				return ResultStatus.kInvalidData;
 
 			if (mRings.Count == 0)
-				return ResultStatus.EqErrorInvalidDataOrSign;
+				return ResultStatus.kInvalidData;
 
 			profile = new RrxGeProfile();
 			iSize = mRings.Count;
@@ -1266,19 +1266,19 @@ public void uniteAllRings2()
 
 				// On any failure the output is emptied and the status is OperationFailed; a ring
 				// with near-zero area after the offset also counts as a failure.
-				if (mRings[i].offset(dOffset, ref ring) != ResultStatus.EqSuccess)
+				if (mRings[i].offset(dOffset, ref ring) != ResultStatus.kOk)
 				{
 					profile.mRings.Clear();
-					return ResultStatus.EqOperationFailed;
+					return ResultStatus.kFail;
 				}
 
-				if (profile.addRing(ring) != ResultStatus.EqSuccess)
+				if (profile.addRing(ring) != ResultStatus.kOk)
 				{
 					profile.mRings.Clear();
-					return ResultStatus.EqOperationFailed;
+					return ResultStatus.kFail;
 				}
 			}
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus offset(double dOffset, ref RrxGeProfile profile)
@@ -1299,7 +1299,7 @@ public void uniteAllRings2()
 			RrxGeRing ring;
 
 			if (arr == null)
-				return ResultStatus.EqErrorInvalidArgs;
+				return ResultStatus.kInvalidInput;
 
 			iSize = mRings.Count;
 			for (i = 0; i < iSize; i++)
@@ -1316,7 +1316,7 @@ public void uniteAllRings2()
 				}
 			}
 
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1330,10 +1330,10 @@ public void uniteAllRings2()
 		{
 			RrxBoundingBoxUV box = new RrxBoundingBoxUV();
 			if (verticalAxis == null)
-				return ResultStatus.EqErrorInvalidArgs;
+				return ResultStatus.kInvalidInput;
 
 			if (box == null)
-				return ResultStatus.EqErrorInvalidArgs;
+				return ResultStatus.kInvalidInput;
 
 			// The box is turned so verticalAxis lines up with +Y; V length then gives height along
 			// that axis and U length gives width.
@@ -1343,7 +1343,7 @@ public void uniteAllRings2()
 
 			dHeight = box.LengthV;
 			dWidth = box.LengthU;
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus getDepthWidthDiameter(XYZ orientation, ref double dDepth, ref double dWidth, ref double dDiameter)
@@ -1427,7 +1427,7 @@ public void uniteAllRings2()
 				mRings.Add(ring);
 			}
 
-			return ResultStatus.EqSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public void untessellate()

@@ -188,14 +188,14 @@ namespace Jalranix.RrxGeometry
             
             // we don't want the transferred ring to attempt segments destruction
             ring.mSegments = null;
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
         
         public unsafe ResultStatus rearangeContour()
         {
             NativeGeometry.setStartEqualToEndOfCurvesOnContour(mSegments);
             
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
         
         /// 
@@ -234,11 +234,11 @@ namespace Jalranix.RrxGeometry
                 XYZ orientation, ref double dDepth, ref double dWidth, ref double dDiameter )
         {
             if (null == orientation)
-                return ResultStatus.eInvalidDataError;
+                return ResultStatus.kInvalidData;
             
             RrxBoundingBoxUV bbox = new RrxBoundingBoxUV();
             if (null == bbox)
-                return ResultStatus.eInvalidDataError;
+                return ResultStatus.kInvalidData;
             
             // Rotates about Z by the angle from orientation to the Y axis. An orientation along +Y
             // gives angle 0, so the box stays axis-aligned.

@@ -99,7 +99,7 @@ namespace Jalranix.RrxGeometry
       }
       return (false);
     }
-    public ResultStatus addElement(Element elem) => ResultStatus.SUCCESS;
+    public ResultStatus addElement(Element elem) => ResultStatus.kOk;
 
 
 
@@ -153,24 +153,24 @@ namespace Jalranix.RrxGeometry
     {
       PlanarFace longValue = value as PlanarFace;
       if (longValue == null)
-        return (ResultStatus.VALIDATION_FAILED);
+        return (ResultStatus.kInvalidData);
       {
         // Either facing direction is accepted, so a face pointing up and one pointing down both
         // count as horizontal.
         if ((RrxUtil.compare(longValue.FaceNormal, XYZ.BasisZ) != CompareStatus.IDENTICAL) &&
            (RrxUtil.compare(longValue.FaceNormal, -XYZ.BasisZ) != CompareStatus.IDENTICAL))
-          return (ResultStatus.VALIDATION_FAILED);
+          return (ResultStatus.kInvalidData);
       }
 
       {
         // The height check uses RrxUtilDb.compare on the face origin Z, so it passes only when
         // that compare reports identical.
         if (RrxUtilDb.compare(longValue.Origin.Z, mdHeight) == CompareStatus.IDENTICAL)
-          return (ResultStatus.SUCCESS);
+          return (ResultStatus.kOk);
       }
 
 
-      return (ResultStatus.VALIDATION_FAILED);
+      return (ResultStatus.kInvalidData);
     }
   }
 };

@@ -129,7 +129,7 @@ namespace Jalranix.RrxGeometry
         {
             if (array == null || curves == null)
             {
-                return ResultStatus.rsNullParameter;
+                return ResultStatus.kNullReference;
             }
 
             foreach (Curve curve in curves)
@@ -143,7 +143,7 @@ namespace Jalranix.RrxGeometry
                 // lines already processed stay in the array when it returns early.
                 if (curve.GetType() != typeof(Line))
                 {
-                    return ResultStatus.rsInvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 RrxPoint start = new RrxPoint(curve.GetEndPoint(0));
@@ -159,7 +159,7 @@ namespace Jalranix.RrxGeometry
                 }
             }
 
-            return ResultStatus.rsOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

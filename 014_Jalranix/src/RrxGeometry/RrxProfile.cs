@@ -29,7 +29,7 @@ namespace Jalranix.RrxGeometry
     {
       if (profile == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
       mCurves.Clear();
       foreach (Curve curve in profile.mCurves)
@@ -46,7 +46,7 @@ namespace Jalranix.RrxGeometry
         }
         mCurves.Append(curveToAdd);
       }
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -54,7 +54,7 @@ namespace Jalranix.RrxGeometry
     /// </summary>
     public ResultStatus initFromElements(ElementArray elArray)
     {
-      ResultStatus status = ResultStatus.eSuccess;
+      ResultStatus status = ResultStatus.kOk;
       Curve crv = null;
       mCurves.Clear();
       foreach (Element element in elArray)
@@ -80,7 +80,7 @@ namespace Jalranix.RrxGeometry
     /// </summary>
     public ResultStatus setCurves(CurveArray curveArray)
     {
-      ResultStatus status = ResultStatus.eSuccess;
+      ResultStatus status = ResultStatus.kOk;
       mCurves.Clear();
       foreach (Curve crv in curveArray)
       {
@@ -101,7 +101,7 @@ namespace Jalranix.RrxGeometry
       //error guards
       if (bsa == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       mCurves.Clear();
@@ -114,7 +114,7 @@ namespace Jalranix.RrxGeometry
         mCurves.Append(bs.GetCurve());
       }
 
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -125,14 +125,14 @@ namespace Jalranix.RrxGeometry
       ////error guards
       if (exteriorProfile == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
       // Both profiles must have the same, non-zero curve count and list corresponding curves in
       // the same order. Vertex k of the result is the midpoint of vertex k of each profile, e.g.
       // (0,0,0) and (0,2,0) give (0,1,0).
       if (this.mCurves.Size != exteriorProfile.mCurves.Size || this.mCurves.Size <= 0)
       {
-        return ResultStatus.eFailed;
+        return ResultStatus.kFail;
       }
 
       // An existing middleProfile is appended to, not cleared.
@@ -142,7 +142,7 @@ namespace Jalranix.RrxGeometry
       }
       if (middleProfile == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
                  
       XYZ startPoint = null;
@@ -151,7 +151,7 @@ namespace Jalranix.RrxGeometry
       XYZ prevPoint = null;
       XYZ prevPointExt = null;
       int ctr = 0;
-      ResultStatus status = ResultStatus.eSuccess;
+      ResultStatus status = ResultStatus.kOk;
 
       foreach (Curve thisProfileCurve in this.mCurves)
       {
@@ -212,7 +212,7 @@ namespace Jalranix.RrxGeometry
     {
       if (mCurves.Size <= 0)
       {
-        return ResultStatus.eUnsupportedOperation;
+        return ResultStatus.kNotImplementable;
       }
       else if (mCurves.Size == 1)
       {
@@ -232,7 +232,7 @@ namespace Jalranix.RrxGeometry
           point = mCurves[0].GetEndPoint(0);
         }
       }
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -252,11 +252,11 @@ namespace Jalranix.RrxGeometry
           point = mCurves[currentCurve].GetEndPoint(0);
         }
 
-        return ResultStatus.eSuccess;
+        return ResultStatus.kOk;
       }
       else
       {
-        return ResultStatus.eFailed;
+        return ResultStatus.kFail;
       }
     }
 
@@ -312,9 +312,9 @@ namespace Jalranix.RrxGeometry
     {
       if (index < 0 || index > mCurves.Size)
       {
-        return ResultStatus.eFailed;
+        return ResultStatus.kFail;
       }
-      ResultStatus status = ResultStatus.eSuccess;
+      ResultStatus status = ResultStatus.kOk;
       if (mCurves.Size == 1)
       {
         point = mCurves[0].GetEndPoint(index);
@@ -369,7 +369,7 @@ namespace Jalranix.RrxGeometry
       // run gives π.
       if (index < 1 || index >= mCurves.Size)
       {
-        return ResultStatus.eFailed;
+        return ResultStatus.kFail;
       }
 
 
@@ -399,7 +399,7 @@ namespace Jalranix.RrxGeometry
     {
       if (index < 0 || index >= mCurves.Size)
       {
-        return ResultStatus.eFailed;
+        return ResultStatus.kFail;
       }
       // A refPoint on neither end of the curve yields end 0.
       if (RrxUtil.compare(mCurves[index].GetEndPoint(0), refPoint) == CompareStatus.eSame)
@@ -411,7 +411,7 @@ namespace Jalranix.RrxGeometry
         point = mCurves[index].GetEndPoint(0);
       }
 
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -464,7 +464,7 @@ namespace Jalranix.RrxGeometry
       double length = this.length();
       RrxUtilDb.compare(length, offset);
 
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -477,12 +477,12 @@ namespace Jalranix.RrxGeometry
       List<double> distanceArray = new List<double>();
       
       int iterations = 0;
-      ResultStatus status = ResultStatus.eSuccess;
+      ResultStatus status = ResultStatus.kOk;
 
       this.getPointAtParam(offset, ref point);
       if (point == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       points.Clear();
@@ -497,19 +497,19 @@ namespace Jalranix.RrxGeometry
         Arc arc = Arc.Create(point, distance, 0.0, 2 * Math.PI, XYZ.BasisX, XYZ.BasisY);
         if (arc == null)
         {
-          status = ResultStatus.eInvalidParameter;
+          status = ResultStatus.kInvalidInput;
           break;
         }
 
         status = this.intersect(arc, ref intersectionResults, distanceArray);
-        if (status != ResultStatus.eSuccess)
+        if (status != ResultStatus.kOk)
         {
           break;
         }
 
         if (intersectionResults == null)
         {
-          status = ResultStatus.eInvalidParameter;
+          status = ResultStatus.kInvalidInput;
           break;
         }
         else if (intersectionResults.Size <= 0)
@@ -619,7 +619,7 @@ namespace Jalranix.RrxGeometry
         i += 1;
       }
 
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -637,7 +637,7 @@ namespace Jalranix.RrxGeometry
     {
       if (point == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       foreach (Curve crv in mCurves)
@@ -657,14 +657,14 @@ namespace Jalranix.RrxGeometry
           Transform transform = crv.ComputeDerivatives(proj.Parameter, false);
           if (transform == null)
           {
-            return ResultStatus.eInvalidParameter;
+            return ResultStatus.kInvalidInput;
           }
           direction = transform.BasisX;
-          return ResultStatus.eSuccess;
+          return ResultStatus.kOk;
         }
       }
 
-      return ResultStatus.eFailed;
+      return ResultStatus.kFail;
     }
 
     /// <summary>
@@ -674,7 +674,7 @@ namespace Jalranix.RrxGeometry
     {
       if (index < 0 || index >= mCurves.Size)
       {
-        return ResultStatus.eFailed;
+        return ResultStatus.kFail;
       }
 
       // For lines the direction comes from chain vertices, so it follows chain order even for a
@@ -693,12 +693,12 @@ namespace Jalranix.RrxGeometry
         Transform transform = mCurves[index].ComputeDerivatives(0.0, true);
         if (transform == null)
         {
-          return ResultStatus.eInvalidParameter;
+          return ResultStatus.kInvalidInput;
         }
         direction = transform.BasisX.Normalize();
       }
 
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -708,7 +708,7 @@ namespace Jalranix.RrxGeometry
     {
       if (point == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       *param = 0.0;
@@ -729,13 +729,13 @@ namespace Jalranix.RrxGeometry
           // at the total length.
           double parameterAdd = crv.ComputeNormalizedParameter(proj.Parameter) * crv.Length;
           *param = *param + parameterAdd;
-          return ResultStatus.eSuccess;
+          return ResultStatus.kOk;
         }
 
         *param = crv.Length + *param;
       }
 
-      return ResultStatus.eFailed;
+      return ResultStatus.kFail;
     }
 
     /// <summary>
@@ -761,7 +761,7 @@ namespace Jalranix.RrxGeometry
         }
       }
 
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -794,15 +794,15 @@ namespace Jalranix.RrxGeometry
     {
       if (curve1 == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
       if (curve2 == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
       if (intersectionPoints == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // Lines are extended to unbounded lines and arcs to full circles, so intersections beyond
@@ -813,16 +813,16 @@ namespace Jalranix.RrxGeometry
       intResultArray = null;
       if (curve1Unbound == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
       if (curve2Unbound == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
       curve1Unbound.Intersect(curve2Unbound, out intResultArray);
       if (intResultArray == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       intersectionPoints.Clear();
@@ -835,7 +835,7 @@ namespace Jalranix.RrxGeometry
         intersectionPoints.Add(intResult.XYZPoint);
       }
 
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -854,7 +854,7 @@ namespace Jalranix.RrxGeometry
       index2 = 1;
       if(mCurves.Size <= 0)
       {
-        return ResultStatus.eUnsupportedOperation;
+        return ResultStatus.kNotImplementable;
       }
       if(!atStart)
       {
@@ -865,12 +865,12 @@ namespace Jalranix.RrxGeometry
 
       if(mCurves[index].GetType() != typeof(Line))
       {
-        return ResultStatus.eLineIsExpected;
+        return ResultStatus.kNotThatKindOfElement;
       }
       line = (Line)mCurves[index];
       if(line == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // endPoint is the free end of the first or last line and startPoint the vertex it shares
@@ -885,7 +885,7 @@ namespace Jalranix.RrxGeometry
       // round, so this fails instead.
       if(RrxUtilDb.isSmaller(line.Length + distance, 0.0))
       {
-        return ResultStatus.eUnableToCreateLine;
+        return ResultStatus.kFail;
       }
       endPoint = endPoint + vector * distance;
 
@@ -893,7 +893,7 @@ namespace Jalranix.RrxGeometry
       // short cannot be created. Distance -2 on a line of length 2 ends here.
       if (endPoint.DistanceTo(startPoint) < 0.001)
       {
-        return ResultStatus.eSuccess;
+        return ResultStatus.kOk;
       }
 
       // The new line keeps chain order. At the start it runs from the free end to the shared
@@ -909,7 +909,7 @@ namespace Jalranix.RrxGeometry
       
       if(line == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       mCurves[index] = line;
@@ -929,7 +929,7 @@ namespace Jalranix.RrxGeometry
       RrxBoundingBoxUV box = this.getBox();
       if (box == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // The box center stands for the inside and is placed at Z 0, so the profile is treated as
@@ -953,7 +953,7 @@ namespace Jalranix.RrxGeometry
     {
       if (referenceProfile == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       int index0 = atStart? 0 : referenceProfile.mCurves.Size;
@@ -978,33 +978,33 @@ namespace Jalranix.RrxGeometry
       Line line = Line.CreateUnbound(refPoint0, RrxUtil.perpendicular(refDirction0));
       if (line == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       Line line2 = Line.CreateUnbound(point0, direction0);
       if (line2 == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       IntersectionResultArray intersections = null;
       line2.Intersect(line, out intersections);
       XYZ intersect = null;  
       ResultStatus status = RrxUtil.getPoint(intersections, ref intersect);
-      if (status != ResultStatus.eSuccess)
+      if (status != ResultStatus.kOk)
       {
         return status;
       }
 
       if (intersect == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // Ends already lined up are left untouched.
       if (RrxUtil.compare(intersect, point0) == CompareStatus.eSame)
       {
-        return ResultStatus.eSuccess;
+        return ResultStatus.kOk;
       }
 
       XYZ vector = (intersect - point0).Normalize();
@@ -1162,11 +1162,11 @@ namespace Jalranix.RrxGeometry
     {
       if (curve1 == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
       if (curve2 == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // The two lines join curve1's start to curve2's end and curve1's end to curve2's start. They
@@ -1176,17 +1176,17 @@ namespace Jalranix.RrxGeometry
       Curve otherCurve = Line.CreateBound(curve1.GetEndPoint(1), curve2.GetEndPoint(0));
       if (curve == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
       if (otherCurve == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
       IntersectionResultArray intersectionResultArray = null;    
       int flag = (curve.Intersect(otherCurve, out intersectionResultArray) == SetComparisonResult.Overlap) ? 1 : 0;
       result = (flag != 0);
 
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -1194,7 +1194,7 @@ namespace Jalranix.RrxGeometry
     /// </summary>
     private ResultStatus getPointAtParam(double param, ref XYZ point)
     {
-      ResultStatus status = ResultStatus.eFailed;
+      ResultStatus status = ResultStatus.kFail;
       double crvsLen = 0.0;
 
       foreach (Curve curve in mCurves)
@@ -1210,7 +1210,7 @@ namespace Jalranix.RrxGeometry
         if (RrxUtilDb.compare(param, curve.Length + crvsLen) == CompareStatus.eLess)
         {
           point = curve.Evaluate((param - crvsLen) / curve.Length, true);
-          status = ResultStatus.eSuccess;
+          status = ResultStatus.kOk;
           break;
         }
         crvsLen = curve.Length + crvsLen;
@@ -1226,10 +1226,10 @@ namespace Jalranix.RrxGeometry
     {
       if (segments == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
-      ResultStatus status = ResultStatus.eSuccess;
+      ResultStatus status = ResultStatus.kOk;
       XYZ startPoint = null;
       XYZ endPoint = null;
       segments.Clear();
@@ -1272,12 +1272,12 @@ namespace Jalranix.RrxGeometry
     {
       if (segments == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (intersectionPoints == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       Line line = (Line)segments[*index - 1];
@@ -1285,17 +1285,17 @@ namespace Jalranix.RrxGeometry
 
       if (line == null)
       {
-        return ResultStatus.eEnexpectedBehavior;
+        return ResultStatus.kError;
       }
 
       if (line2 == null)
       {
-        return ResultStatus.eEnexpectedBehavior;
+        return ResultStatus.kError;
       }
 
       if (intersectionPoints.Count <= 0)
       {
-        return ResultStatus.eEnexpectedBehavior;
+        return ResultStatus.kError;
       }
 
       XYZ v = (line.GetEndPoint(0) - line.GetEndPoint(1)).Normalize();
@@ -1304,7 +1304,7 @@ namespace Jalranix.RrxGeometry
       // The end of the earlier segment and the start of the later one both move to the first
       // intersection point, joining them at the corner.
       ResultStatus status1 = setCurveEndPoint(intersectionPoints[0], false, ref curve);
-      if (status1 != ResultStatus.eSuccess)
+      if (status1 != ResultStatus.kOk)
       {
         return status1;
       }
@@ -1312,16 +1312,16 @@ namespace Jalranix.RrxGeometry
 
       Curve curve2 = segments[*index];
       ResultStatus status2 = setCurveEndPoint(intersectionPoints[0], true, ref curve2);
-      if (status2 != ResultStatus.eSuccess)
+      if (status2 != ResultStatus.kOk)
       {
         return status2;
       }
       segments[*index] = curve2;
 
-      ResultStatus status3 = ResultStatus.eSuccess;
+      ResultStatus status3 = ResultStatus.kOk;
       if ((object)v == (object)(line.GetEndPoint(1) - line.GetEndPoint(0)).Normalize())
       {
-        status3 = ResultStatus.eEnexpectedBehavior;
+        status3 = ResultStatus.kError;
       }
 
       return status3;
@@ -1329,12 +1329,12 @@ namespace Jalranix.RrxGeometry
 
     private unsafe ResultStatus connectLineArcSegments(List<Curve> segments, double distance, int* index, int* index2, List<XYZ> intersectionPoints)
     {
-      return ResultStatus.eFailed;
+      return ResultStatus.kFail;
     }
 
     private unsafe ResultStatus connectArcArcSegments(List<Curve> segments, double distance, int* index, int* index2, List<XYZ> intersectionPoints)
     {
-      return ResultStatus.eFailed;
+      return ResultStatus.kFail;
     }
 
     /// <summary>
@@ -1344,11 +1344,11 @@ namespace Jalranix.RrxGeometry
     {
       if (profile == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
       if (segments == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // The target's curves are replaced; null segments are skipped and order is kept.
@@ -1369,7 +1369,7 @@ namespace Jalranix.RrxGeometry
         while (index < size);
       }
 
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -1410,12 +1410,12 @@ namespace Jalranix.RrxGeometry
     {
       if (curve == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (point == null)
       {
-        return ResultStatus.eInvalidParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (curve.GetType() == typeof(Line))
@@ -1435,18 +1435,18 @@ namespace Jalranix.RrxGeometry
         // too short to create. Non-line curves come back unchanged with eSuccess.
         if (point.DistanceTo(curve.GetEndPoint(index2)) < 0.001)
         {
-          return ResultStatus.eEnexpectedBehavior;
+          return ResultStatus.kError;
         }
 
         if (startPoint)
         {
           curve = Line.CreateBound(point, curve.GetEndPoint(1));
-          return ResultStatus.eSuccess;
+          return ResultStatus.kOk;
         }
         curve = Line.CreateBound(curve.GetEndPoint(0), point);
       }
 
-      return ResultStatus.eSuccess;
+      return ResultStatus.kOk;
     }
 
     [HandleProcessCorruptedStateExceptions]

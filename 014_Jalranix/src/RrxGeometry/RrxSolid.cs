@@ -122,19 +122,19 @@ namespace Jalranix.RrxGeometry
         {
             if (solid == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             if (solid.mSolid == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             // Assigning from itself, or from an object wrapping an equal solid, copies nothing.
             // This check also keeps the source solid from being disposed below.
             if (CompareTo(solid) == 0)
             {
-                return ResultStatus.eSuccess;
+                return ResultStatus.kOk;
             }
 
             if (mSolid != null)
@@ -149,7 +149,7 @@ namespace Jalranix.RrxGeometry
             setSolid(temp);
             // eInvalidArgInCall means setSolid left no solid, for example for a copy with neither
             // volume nor area.
-            return (mSolid != null) ? ResultStatus.eSuccess : ResultStatus.eInvalidArgInCall;
+            return (mSolid != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
         }
 
         public Solid getSolid()
@@ -349,7 +349,7 @@ namespace Jalranix.RrxGeometry
             mSolidCurves.Clear();
             mInfo = null;
 
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus slice(Curve curve, XYZ normal, ref RrxSolid solid)
@@ -361,23 +361,23 @@ namespace Jalranix.RrxGeometry
 
         public ResultStatus getFacesOnTopOfCurve(Curve curve, XYZ normal, bool bIfCurveIsInvalidGetMaxAreaFace, FaceArray faceArray)
         {
-            ResultStatus rStatus = ResultStatus.eSuccess;
+            ResultStatus rStatus = ResultStatus.kOk;
             FaceArray fArray = getFaceArray();
             IntersectionResultArray intArr = null;
 
             if (mSolid == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             if (fArray == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             if (faceArray == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             // Without a curve, either the face with the largest area is returned or nothing is
@@ -410,7 +410,7 @@ namespace Jalranix.RrxGeometry
                 }
                 else
                 {
-                    rStatus = ResultStatus.eIgnore;
+                    rStatus = ResultStatus.kIgnoreElement;
                 }
 
                 return rStatus;
@@ -418,7 +418,7 @@ namespace Jalranix.RrxGeometry
 
             if (normal == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             // These are exact runtime type checks, so only Line and Arc curves take part.
@@ -453,7 +453,7 @@ namespace Jalranix.RrxGeometry
                     xyz = xyz.Normalize();
                     if (xyz == null)
                     {
-                        return ResultStatus.eInvalidArgInCall;
+                        return ResultStatus.kInvalidInput;
                     }
                     if (RrxUtil.isPerpendicular(pFace.FaceNormal, normal) && RrxUtil.isPerpendicular(pFace.FaceNormal, xyz))
                     {
@@ -518,7 +518,7 @@ namespace Jalranix.RrxGeometry
                             // Normal is not made unit length, so its length scales how far away a
                             // face can be found.
                             rStatus = RrxGeometryUtils.createNewLine(xyz - normal * 1000, xyz + normal * 1000, ref projectingLine);
-                            if (rStatus == ResultStatus.eSuccess && projectingLine != null)
+                            if (rStatus == ResultStatus.kOk && projectingLine != null)
                             {
                                 nInt = face.Intersect(projectingLine, out intArr);
                                 // Subset means the probe lies in the face. Setting j to 5 ends the
@@ -654,7 +654,7 @@ namespace Jalranix.RrxGeometry
                 }
             }
 
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         public static Solid copySolid(RrxSolid solid)
@@ -762,12 +762,12 @@ namespace Jalranix.RrxGeometry
             FaceArray fArray = getFaceArray();
             if (curve == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             if (fArray == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             point1 = null;
@@ -832,14 +832,14 @@ namespace Jalranix.RrxGeometry
 
             // eSuccess is returned even with no hit, and then both points are null. point2 is null
             // when only one hit was found.
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus boolOper2(RrxSolid solid, RrxBoolOperType boolOper)
         {
             if (solid == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             try
@@ -887,7 +887,7 @@ namespace Jalranix.RrxGeometry
             }
 
             // The result is eSuccess whether or not the operation ran.
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus extrude(RrxGeRing ring, XYZ extrusionVector, double elevation)
@@ -896,16 +896,16 @@ namespace Jalranix.RrxGeometry
 
             if (ring == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             if (ca == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             ResultStatus rStatus = ring.getCurves(ca);
-            if (rStatus != ResultStatus.eSuccess)
+            if (rStatus != ResultStatus.kOk)
             {
                 return rStatus;
             }
@@ -919,16 +919,16 @@ namespace Jalranix.RrxGeometry
 
             if (profile == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             if (ca == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             ResultStatus rStatus = profile.getCurves(ca);
-            if (rStatus != ResultStatus.eSuccess)
+            if (rStatus != ResultStatus.kOk)
             {
                 return rStatus;
             }
@@ -953,7 +953,7 @@ namespace Jalranix.RrxGeometry
 
         public ResultStatus extrude(IList<IList<BoundarySegment>> bsaa, XYZ extrusionVector, double zOffset)
         {
-            ResultStatus rStatus = ResultStatus.eSuccess;
+            ResultStatus rStatus = ResultStatus.kOk;
             // Each boundary loop is extruded on its own and united into this solid, so loops add
             // to any solid already held. The returned status is that of the last loop.
             foreach (IList<BoundarySegment> bsa in bsaa)
@@ -970,7 +970,7 @@ namespace Jalranix.RrxGeometry
                     continue;
                 }
 
-                if (rStatus == ResultStatus.eSuccess)
+                if (rStatus == ResultStatus.kOk)
                 {
                     rStatus = boolOper2(tempSolid, RrxBoolOperType.eBoolUnion);
                 }
@@ -1027,8 +1027,8 @@ namespace Jalranix.RrxGeometry
             List<Curve> oldCurveArray = null;
             Curve newCurve = null;
 
-            ResultStatus statusSucess = ResultStatus.eSuccess;
-            ResultStatus statusFail = ResultStatus.eInvalidArgInCall;
+            ResultStatus statusSucess = ResultStatus.kOk;
+            ResultStatus statusFail = ResultStatus.kInvalidInput;
 
             if (profile == null)
             {
@@ -1152,7 +1152,7 @@ namespace Jalranix.RrxGeometry
             {
                 // Any exception in building the loops or the extrusion is reported as
                 // eInsufficientBuffer.
-                return ResultStatus.eInsufficientBuffer;
+                return ResultStatus.kOutOfRange;
             }
 
             return statusSucess;
@@ -1166,24 +1166,24 @@ namespace Jalranix.RrxGeometry
             dTouchingArea = 0d;
             if (solid == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             if (touchingProfiles == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             FaceArray thisFaces = getFaceArray();
             if (thisFaces == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             FaceArray otherFaces = solid.getFaceArray();
             if (otherFaces == null)
             {
-                return ResultStatus.eInvalidArgInCall;
+                return ResultStatus.kInvalidInput;
             }
 
             foreach (Face thisFace in thisFaces)
@@ -1278,7 +1278,7 @@ namespace Jalranix.RrxGeometry
                 }
             }
 
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         public RrxCurveVectorBox ComputeOrientedBoundingBox2()

@@ -87,9 +87,9 @@ namespace Jalranix.RrxGeometry
             // cannot tell them apart.
             RrxSolid solid = mSolid;
             if (null == solid)
-                return ResultStatus.eInvalidDataError;
+                return ResultStatus.kInvalidData;
             if (null == box)
-                return ResultStatus.eInvalidDataError;
+                return ResultStatus.kInvalidData;
             return box.add(solid);
         }
 

@@ -160,24 +160,24 @@ namespace Jalranix.RrxParameters
         {
             if (parameterList == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (index >= 0 && index < parameterList.Count)
             {
                 RrxParameter item = parameterList[index];
                 if (item == null)
                 {
-                    return ResultStatus.InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 item.msName = name;
                 item.mParameterGroup = group;
                 item.mbVisible = visible;
                 item.mType = type;
                 item.mBuiltInCategory = builtInCategory;
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
             // Any index outside 0..Count-1 is reported as OutOfMemory, not InvalidInput.
-            return ResultStatus.OutOfMemory;
+            return ResultStatus.kError;
         }
     }
 }

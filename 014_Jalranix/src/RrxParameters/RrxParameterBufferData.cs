@@ -44,9 +44,9 @@ namespace Jalranix.RrxParameters
         public ResultStatus addParameter(RrxArray value, RrxPersistencyContext context)
         {
             if (value == null)
-                return ResultStatus.RrxErrorBadArgument;
+                return ResultStatus.kInvalidInput;
             if (context == null)
-                return ResultStatus.RrxErrorBadArgument;
+                return ResultStatus.kInvalidInput;
 
             int nCount = value.size();
             addParameter(nCount);
@@ -61,7 +61,7 @@ namespace Jalranix.RrxParameters
                     persistValue.setParameters(context);
             }
 
-            return ResultStatus.RrxSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>   Add an array of persist architectures. </summary>
@@ -81,7 +81,7 @@ namespace Jalranix.RrxParameters
             bool bNull = (value == null);
             addParameter(bNull);
             if (bNull)
-                return ResultStatus.RrxSucceeded;
+                return ResultStatus.kOk;
 
             using (context = new RrxPersistencyContext(PersistencyType.Running))
             {
@@ -89,18 +89,18 @@ namespace Jalranix.RrxParameters
                 value.setParameters(context);
             }
 
-            return ResultStatus.RrxSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>   get a RrxArray from the buffer. </summary>
         public ResultStatus getParameter(RrxArray value, RrxPersistencyContext context) 
         {
             if (value == null)
-				{ return ResultStatus.RrxErrorBadArgument; }
+				{ return ResultStatus.kInvalidInput; }
             if (value.DefaultData == null)
-				{ return ResultStatus.RrxErrorBadArgument; }
+				{ return ResultStatus.kInvalidInput; }
             if (context == null)
-				{ return ResultStatus.RrxErrorBadArgument; }
+				{ return ResultStatus.kInvalidInput; }
 
             int nCount = 0;
             getParameter(ref nCount);
@@ -113,7 +113,7 @@ namespace Jalranix.RrxParameters
                 RrxIPersistency persistDefaultValue = defaultValue as RrxIPersistency;
                 if (persistDefaultValue != null) 
                 {
-                    if (persistDefaultValue.getParameters(context) == ResultStatus.RrxSucceeded)
+                    if (persistDefaultValue.getParameters(context) == ResultStatus.kOk)
                     {
                         RrxIData resultData = defaultValue as RrxIData;
                         if (resultData != null)
@@ -121,7 +121,7 @@ namespace Jalranix.RrxParameters
                     }
                 }
             }
-            return ResultStatus.RrxSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>   get a RrxArray from the buffer. </summary>
@@ -141,17 +141,17 @@ namespace Jalranix.RrxParameters
             bool bNull = true;
             getParameter(ref bNull);
             if (bNull)
-				{ return ResultStatus.RrxSucceeded; }
+				{ return ResultStatus.kOk; }
 
             using (context = new RrxPersistencyContext(PersistencyType.Running))
             {
                 context.BufferData = this;
                 if (defaultData == null)
-                    { return ResultStatus.RrxErrorBadArgument; }
+                    { return ResultStatus.kInvalidInput; }
                 RrxIPersistency persistDefaultValue = defaultData.createNew() as RrxIPersistency;
                 value = persistDefaultValue;
                 if (persistDefaultValue == null)
-                    { return ResultStatus.RrxErrorBadArgument; }
+                    { return ResultStatus.kInvalidInput; }
                 return persistDefaultValue.getParameters(context);
             }
         }
@@ -198,22 +198,22 @@ namespace Jalranix.RrxParameters
         /// </summary>
         public ResultStatus beginGetParameters(Element elem, RrxParameterDefinitionShared parameterDefinition, ref int version)
         {
-            ResultStatus status = ResultStatus.RrxSucceeded;
+            ResultStatus status = ResultStatus.kOk;
             
             status = getParameters(elem, parameterDefinition);
-            if (status == ResultStatus.RrxFileNotFound)
-                return ResultStatus.RrxFileNotFound;
+            if (status == ResultStatus.kFileNotFound)
+                return ResultStatus.kFileNotFound;
 
-            if (status == ResultStatus.RrxSucceeded && mnBufferLength == 0)
+            if (status == ResultStatus.kOk && mnBufferLength == 0)
             {
                 mbBlocksEnabled = true;
-                return ResultStatus.RrxSucceeded;
+                return ResultStatus.kOk;
             }
 
             status = getBlockStart();
-            if (status == ResultStatus.RrxData)
+            if (status == ResultStatus.kError)
                 mbBlocksEnabled = false;
-            else if (status == ResultStatus.RrxSucceeded)
+            else if (status == ResultStatus.kOk)
                 mbBlocksEnabled = true;
             else
                 return status;
@@ -224,16 +224,16 @@ namespace Jalranix.RrxParameters
         public ResultStatus beginGetParameters(Element elem, Parameters rangeStart, Parameters rangeEnd, ref int version)
         {
             ResultStatus status = getParameters(elem, rangeStart, rangeEnd);
-            if (status == ResultStatus.RrxSucceeded && mnBufferLength == 0)
+            if (status == ResultStatus.kOk && mnBufferLength == 0)
             {
                 mbBlocksEnabled = true;
-                return ResultStatus.RrxSucceeded;
+                return ResultStatus.kOk;
             }
 
             status = getBlockStart();
-            if (status == ResultStatus.RrxData)
+            if (status == ResultStatus.kError)
                 mbBlocksEnabled = false;
-            else if (status == ResultStatus.RrxSucceeded)
+            else if (status == ResultStatus.kOk)
                 mbBlocksEnabled = true;
             else
                 return status;
@@ -243,7 +243,7 @@ namespace Jalranix.RrxParameters
 
         public ResultStatus endGetParameters()
         {
-            ResultStatus status = ResultStatus.RrxSucceeded;
+            ResultStatus status = ResultStatus.kOk;
             if (mbBlocksEnabled)
                 status = getBlockEnd();
             return status;
@@ -256,16 +256,16 @@ namespace Jalranix.RrxParameters
         /// </summary>
         protected virtual ResultStatus getParameters(Element elem, RrxParameterDefinitionShared parameterDefinition)
         {
-            ResultStatus status = ResultStatus.RrxSucceeded;
+            ResultStatus status = ResultStatus.kOk;
             string buffer = null;
             string next = string.Empty;
             Parameter param = null;
             int nOffset = 0;
             RrxParameterDefinitionExtended extParameterDefinition = parameterDefinition as RrxParameterDefinitionExtended;
             if (elem == null)                   
-                return ResultStatus.RrxErrorBadArgument;
+                return ResultStatus.kInvalidInput;
             if (parameterDefinition == null)
-                return ResultStatus.RrxErrorBadArgument;
+                return ResultStatus.kInvalidInput;
 
             // We can have a series of consequtive big parameters
             for (int i = 0; i <= 1000; i++)
@@ -282,7 +282,7 @@ namespace Jalranix.RrxParameters
                 }
                 // We don't have the parameter.
                 if (param == null)
-                    return ResultStatus.RrxErrorBadArgument;
+                    return ResultStatus.kInvalidInput;
                 
                 // A parameter with no string is treated like an empty one, which ends the chain.
                 buffer = param.AsString() ?? "";
@@ -295,7 +295,7 @@ namespace Jalranix.RrxParameters
                     // carries the header.
                     status = decodeBufferFromString(ref buffer, ref nOffset, i == 0);
                     // mBuffer is left partly filled on failure, and only the read index is reset.
-                    if (status != ResultStatus.RrxSucceeded)
+                    if (status != ResultStatus.kOk)
                     {
                         mnDataIndex = 0;
                         return status;
@@ -335,10 +335,10 @@ namespace Jalranix.RrxParameters
             int nOffset = 0;
 
             if (elem == null)
-				{ return ResultStatus.RrxErrorBadArgument; }
+				{ return ResultStatus.kInvalidInput; }
 
             status = RrxParametersManager.instance().checkParameterDefinition(elem, rangeStart);
-            if (status != ResultStatus.RrxSucceeded)
+            if (status != ResultStatus.kOk)
 				{ return status; }
 
             for (Parameters i = rangeStart; (int)i <= (int)rangeEnd; i++)
@@ -353,7 +353,7 @@ namespace Jalranix.RrxParameters
                         next = buffer.Substring(buffer.Length - 1);
                         buffer = buffer.Remove(buffer.Length - 1);
                         status = decodeBufferFromString(ref buffer, ref nOffset, i == rangeStart);
-                        if (status != ResultStatus.RrxSucceeded)
+                        if (status != ResultStatus.kOk)
                         {
                             mnDataIndex = 0;
                             return status;
@@ -377,7 +377,7 @@ namespace Jalranix.RrxParameters
         protected virtual ResultStatus setParameters(Element elem, Parameters rangeStart, Parameters rangeEnd)
         {
             if (elem == null)                   
-				{ return ResultStatus.RrxErrorBadArgument; }
+				{ return ResultStatus.kInvalidInput; }
 
             buildBuffer();
 
@@ -394,9 +394,9 @@ namespace Jalranix.RrxParameters
             byte[] aBufferLen = BitConverter.GetBytes(nyLen);
 
             if (aVersionType == null)
-                return ResultStatus.RrxErrorBadArgument;
+                return ResultStatus.kInvalidInput;
             if (aBufferLen == null)
-                return ResultStatus.RrxErrorBadArgument;
+                return ResultStatus.kInvalidInput;
             
             int BufferSize = mBuffer.Length();
             // For example, a BufferSize of 100000 gives ceil(100000/48999) = 3 chunks.
@@ -408,7 +408,7 @@ namespace Jalranix.RrxParameters
             nEnd = (Parameters)(nBinsMax + nBins + (int)rangeStart - 1);
 
             status = RrxParametersManager.instance().checkParameterDefinitions(elem, rangeStart, nEnd);
-            if (status != ResultStatus.RrxSucceeded)
+            if (status != ResultStatus.kOk)
 				{ return status; }
 
             nStart = rangeStart;

@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Jalranix.RrxData;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
-using RrxDebugging;
 using System.Runtime.ExceptionServices;
 using StorageType = Jalranix.RrxEnums.StorageType;
 
@@ -109,7 +108,7 @@ namespace Jalranix.RrxParameters
 
 			Array.Resize(ref buffer, n);
 			if (buffer == null)
-				return (ResultStatus.InvalidOperation);
+				return (ResultStatus.kNotImplementable);
 
 			buffer[0] = Convert.ToByte(type);
 
@@ -130,7 +129,7 @@ namespace Jalranix.RrxParameters
 
 			writeDataToOutput(buffer);
 
-			return (ResultStatus.Succeeded);
+			return (ResultStatus.kOk);
 		} //addParameter()
 
 
@@ -145,7 +144,7 @@ namespace Jalranix.RrxParameters
         public override ResultStatus addParameter(string value)
 		{
 			if (value == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			msBufferString.Append(value);
 
@@ -167,7 +166,7 @@ namespace Jalranix.RrxParameters
 		/// <param name="buffer">Input data, a block of chars to be written.</param>
 		protected virtual ResultStatus writeDataToOutput(byte[] buffer)
 		{
-			ResultStatus result = ResultStatus.Succeeded;
+			ResultStatus result = ResultStatus.kOk;
 
 			if (buffer != null && buffer.Length > 0)
 			{
@@ -202,7 +201,7 @@ namespace Jalranix.RrxParameters
 						// checked, so a failed write still leaves an empty block.
 						Array.Clear(mTempBuffer, 0, 49000);
 						tempBufferSize = 0;
-						if (result != ResultStatus.Succeeded)
+						if (result != ResultStatus.kOk)
 							return (result);
 					}
 					if (startLoc >= length)
@@ -234,7 +233,7 @@ namespace Jalranix.RrxParameters
 					// unwritten remainder begins past the failed slice.
 					msBufferString.Remove(0, len);
 
-					if (r == ResultStatus.Succeeded)
+					if (r == ResultStatus.kOk)
 					{
 						if (msBufferString.Length > 0)
 							continue;
@@ -247,7 +246,7 @@ namespace Jalranix.RrxParameters
 				return (r);
 			}
 
-			return (ResultStatus.Succeeded);
+			return (ResultStatus.kOk);
 		} //writeStringToOutput()
 
 
@@ -270,7 +269,7 @@ namespace Jalranix.RrxParameters
 			Parameter elemparam = null;
 			int dataIndex = 0;
 
-			r = ResultStatus.Succeeded;
+			r = ResultStatus.kOk;
 			s = null;
 
 			string stmp = string.Empty;
@@ -278,9 +277,9 @@ namespace Jalranix.RrxParameters
 			elemparam = null;
 
 			if (elem == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 			if (parameterDefinition == null)
-				return (ResultStatus.Failed);
+				return (ResultStatus.kFail);
 
 			RrxParameterDefinitionExtended pd = parameterDefinition as RrxParameterDefinitionExtended;
 
@@ -297,7 +296,7 @@ namespace Jalranix.RrxParameters
 					elemparam = pd.getNextParameter(false);
 				}
 
-				if (r == ResultStatus.OutOfRange)
+				if (r == ResultStatus.kOutOfRange)
 				{
 					break;
 				}
@@ -306,7 +305,7 @@ namespace Jalranix.RrxParameters
 				{
 					// A gap in the chain fails the whole read, even after earlier pieces were
 					// decoded.
-					return (ResultStatus.Failed);
+					return (ResultStatus.kFail);
 				}
 				else
 				{
@@ -326,7 +325,7 @@ namespace Jalranix.RrxParameters
 							// which reads it in the older format.
 							if (i == 0 && mnVersion < 103)
 								return (base.getParameters(elem, parameterDefinition));
-							if (r != ResultStatus.Succeeded)
+							if (r != ResultStatus.kOk)
 							{
 								mnDataIndex = 0;
 								return (r);

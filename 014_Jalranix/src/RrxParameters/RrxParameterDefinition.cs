@@ -106,12 +106,12 @@ namespace Jalranix.RrxParameters
             // List<int>).
             if (value == null)
             {
-                return RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return RrxEnums.ResultStatus.kInvalidInput;
             }
 
             Jalranix.RrxEnums.ResultStatus resStatus = getParameter(elem, bCreateIfNotExist, ref paramValue);
 
-            if (resStatus != RrxEnums.ResultStatus.RRX_SUCCESS)
+            if (resStatus != RrxEnums.ResultStatus.kOk)
             {
                 return resStatus;
             }
@@ -131,7 +131,7 @@ namespace Jalranix.RrxParameters
         {
             if (null == elem)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             Parameter parameter = null;
@@ -142,7 +142,7 @@ namespace Jalranix.RrxParameters
 
             if (null == parameter)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             string v = parameter.AsString();
@@ -155,7 +155,7 @@ namespace Jalranix.RrxParameters
                 value = string.Empty;
             }
 
-            return Jalranix.RrxEnums.ResultStatus.RRX_SUCCESS;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         public Jalranix.RrxEnums.ResultStatus getParameter(Element elem, ref double value)
@@ -167,7 +167,7 @@ namespace Jalranix.RrxParameters
         {
             if (null == elem)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             Parameter parameter = null;
@@ -176,7 +176,7 @@ namespace Jalranix.RrxParameters
 
             if (null == parameter)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             // AsDouble returns Revit internal units, and no conversion is done here.
@@ -184,14 +184,14 @@ namespace Jalranix.RrxParameters
 
             value = v;
 
-            return Jalranix.RrxEnums.ResultStatus.RRX_SUCCESS;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         public Jalranix.RrxEnums.ResultStatus getParameter(Element elem, bool bCreateIfNotExist, ref bool value)
         {
             if (null == elem)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             Parameter parameter = null;
@@ -200,7 +200,7 @@ namespace Jalranix.RrxParameters
 
             if (null == parameter)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             int v = parameter.AsInteger();
@@ -210,14 +210,14 @@ namespace Jalranix.RrxParameters
 
             value = bVal;
 
-            return Jalranix.RrxEnums.ResultStatus.RRX_SUCCESS;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         public Jalranix.RrxEnums.ResultStatus getParameter(Element elem, bool bCreateIfNotExist, ref int value)
         {
             if (null == elem)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             Parameter parameter = null;
@@ -226,36 +226,36 @@ namespace Jalranix.RrxParameters
 
             if (null == parameter)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             int v = parameter.AsInteger();
 
             value = v;
 
-            return Jalranix.RrxEnums.ResultStatus.RRX_SUCCESS;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         public virtual Jalranix.RrxEnums.ResultStatus getParameter(Element elem, ref Parameter parameter)
         {
-            return Jalranix.RrxEnums.ResultStatus.RRX_NOT_IMPLEMENTED;
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
         }
 
         public virtual Jalranix.RrxEnums.ResultStatus getParameter(Element elem, bool bCreateIfNotExist, ref Parameter parameter)
         {
-            return Jalranix.RrxEnums.ResultStatus.RRX_NOT_IMPLEMENTED;
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
         }
 
         public virtual Jalranix.RrxEnums.ResultStatus remove()
         {
-            return Jalranix.RrxEnums.ResultStatus.RRX_NOT_IMPLEMENTED;
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
         }
 
         public Jalranix.RrxEnums.ResultStatus setParameter(Element elem, ElementId value)
         {
             if (null == elem)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             Parameter parameter = null;
@@ -266,25 +266,25 @@ namespace Jalranix.RrxParameters
 
             if (null == parameter)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             // A read-only parameter is reported as not settable, and Set is never attempted.
             if (parameter.IsReadOnly == true)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_PARAMETER_IS_NOT_SETTABLE;
+                return Jalranix.RrxEnums.ResultStatus.kNotCompatible;
             }
 
             parameter.Set(value);
 
-            return Jalranix.RrxEnums.ResultStatus.RRX_SUCCESS;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         public Jalranix.RrxEnums.ResultStatus setParameter(Element elem, double value)
         {
             if (null == elem)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             Parameter parameter = null;
@@ -293,24 +293,24 @@ namespace Jalranix.RrxParameters
 
             if (null == parameter)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (parameter.IsReadOnly == true)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_PARAMETER_IS_NOT_SETTABLE;
+                return Jalranix.RrxEnums.ResultStatus.kNotCompatible;
             }
 
             parameter.Set(value);
 
-            return Jalranix.RrxEnums.ResultStatus.RRX_SUCCESS;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         public Jalranix.RrxEnums.ResultStatus setParameter(Element elem, int value)
         {
             if (null == elem)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             Parameter parameter = null;
@@ -319,17 +319,17 @@ namespace Jalranix.RrxParameters
 
             if (null == parameter)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (parameter.IsReadOnly == true)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_PARAMETER_IS_NOT_SETTABLE;
+                return Jalranix.RrxEnums.ResultStatus.kNotCompatible;
             }
 
             parameter.Set(value);
 
-            return Jalranix.RrxEnums.ResultStatus.RRX_SUCCESS;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         public Jalranix.RrxEnums.ResultStatus setParameter(Element elem, bool value)
@@ -348,14 +348,14 @@ namespace Jalranix.RrxParameters
 
             if (value == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             // The list is stored as text, so the target parameter must take a string value. A
             // conversion failure returns before the element is touched.
             Jalranix.RrxEnums.ResultStatus resStatus = RrxUtil.convertIntListToString(value, ref strParamValue);
 
-            if (resStatus != Jalranix.RrxEnums.ResultStatus.RRX_SUCCESS)
+            if (resStatus != Jalranix.RrxEnums.ResultStatus.kOk)
             {
                 return resStatus;
             }
@@ -369,7 +369,7 @@ namespace Jalranix.RrxParameters
         {
             if (null == elem)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             Parameter parameter = null;
@@ -378,17 +378,17 @@ namespace Jalranix.RrxParameters
 
             if (null == parameter)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (parameter.IsReadOnly == true)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_PARAMETER_IS_NOT_SETTABLE;
+                return Jalranix.RrxEnums.ResultStatus.kNotCompatible;
             }
 
             parameter.Set(value);
 
-            return Jalranix.RrxEnums.ResultStatus.RRX_SUCCESS;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         public virtual void reset()

@@ -18,24 +18,24 @@ namespace Jalranix.RrxParameters
         {
             if (parameterDefinition == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (parameterDefinition.Name == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             // An empty name is reported as not settable, while a null name counts as an invalid
             // parameter.
             if (parameterDefinition.Name.Length <= 0)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_PARAMETER_IS_NOT_SETTABLE;
+                return Jalranix.RrxEnums.ResultStatus.kNotCompatible;
             }
 
             if (parameterDefinition.ParameterGroup == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             // This is an exact type test, so only a plain RrxParameterDefinitionShared gets the
@@ -48,12 +48,12 @@ namespace Jalranix.RrxParameters
                 {
                     if (pPDefShared.Type == ParameterType.Invalid)
                     {
-                        return Jalranix.RrxEnums.ResultStatus.RRX_PARAMETER_IS_NOT_SETTABLE;
+                        return Jalranix.RrxEnums.ResultStatus.kNotCompatible;
                     }
 
                     if (pPDefShared.BuiltInCategory == BuiltInCategory.INVALID)
                     {
-                        return Jalranix.RrxEnums.ResultStatus.RRX_PARAMETER_IS_NOT_SETTABLE;
+                        return Jalranix.RrxEnums.ResultStatus.kNotCompatible;
                     }
                 }
             }
@@ -68,17 +68,17 @@ namespace Jalranix.RrxParameters
         {
             if (newParameterDefinitionShared == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (paramName == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (parameterGroup == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             // The name source is set before the id range check, so a definition rejected below
@@ -105,7 +105,7 @@ namespace Jalranix.RrxParameters
 
             RrxUtil.dbgMessage("RrxParameterDefinitionArray::addParameterDefinitionShared(); invalid parameter id!");
             
-            return Jalranix.RrxEnums.ResultStatus.RRX_PARAMETER_IS_NOT_SETTABLE;
+            return Jalranix.RrxEnums.ResultStatus.kNotCompatible;
         }
 
         public Jalranix.RrxEnums.ResultStatus addParameterDefinitionShared(string paramName, bool bParamNameIsResourceName, Parameters paramId, int paramIdIndex, RrxParameterDefinitionGroup parameterGroup,
@@ -113,12 +113,12 @@ namespace Jalranix.RrxParameters
         {
             if (paramName == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (parameterGroup == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             // The new definition goes back through the ref argument before it is validated, so the
@@ -126,7 +126,7 @@ namespace Jalranix.RrxParameters
             parameterDefinitionShared = new RrxParameterDefinitionShared();
             if (parameterDefinitionShared == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             return addParameterDefinitionShared(parameterDefinitionShared, paramName, bParamNameIsResourceName, paramId, paramIdIndex, parameterGroup, visible, paramType, builtInCategory);
@@ -136,19 +136,19 @@ namespace Jalranix.RrxParameters
         {
             if (paramName == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (parameterGroup == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             RrxParameterDefinitionExtended parameterDef = new RrxParameterDefinitionExtended();
 
             if (parameterDef == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             // Extended definitions are always Text, hidden and index 0. Their name is taken
@@ -160,19 +160,19 @@ namespace Jalranix.RrxParameters
         {
             if (paramName == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (parameterGroup == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             RrxParameterDefinitionFamily newParameterDefinitionFamily = new RrxParameterDefinitionFamily();
 
             if (newParameterDefinitionFamily == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.RRX_INVALID_PARAM;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
             }
 
             // Family names are literal, belong to the Generic module and are fixed to the USA
@@ -276,7 +276,7 @@ namespace Jalranix.RrxParameters
                 }
             }
 
-            return Jalranix.RrxEnums.ResultStatus.RRX_SUCCESS;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         public int Count

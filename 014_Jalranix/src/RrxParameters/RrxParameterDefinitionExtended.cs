@@ -31,13 +31,13 @@ namespace Jalranix.RrxParameters
             }
             if (parameter == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // Remembers the element and rewinds the numbered walk, so getNextParameter starts
             // again at suffix 1 after each successful lookup.
             mElement = elem;
             mnParameterDefinitionIndex = 0;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
        
 

@@ -22,7 +22,7 @@ namespace Jalranix.RrxParameters
         public ResultStatus setCultureToProjectResource(Culture culture)
         {
             mName.reset(culture);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public string Name

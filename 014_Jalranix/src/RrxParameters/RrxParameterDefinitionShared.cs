@@ -60,7 +60,7 @@ namespace Jalranix.RrxParameters
 
         public override ResultStatus remove()
         {
-            ResultStatus res = ResultStatus.SUCCESS;
+            ResultStatus res = ResultStatus.kOk;
             // A definition not yet resolved is looked up through the manager first, so removal
             // works on a parameter created in an earlier session.
             if (mDefinition == null)
@@ -82,12 +82,12 @@ namespace Jalranix.RrxParameters
                 }
                 else
                 {
-                    res = ResultStatus.ERROR_RESOURCE_NOT_FOUND;
+                    res = ResultStatus.kNotFound;
                 }
             }
             else
             {
-                res = ResultStatus.ERROR_RESOURCE_NOT_FOUND;
+                res = ResultStatus.kNotFound;
             }
 
             return res;
@@ -324,14 +324,14 @@ namespace Jalranix.RrxParameters
             {
                 if (elem == null)
                 {
-                    return ResultStatus.ERROR_RESOURCE_NOT_FOUND;
+                    return ResultStatus.kNotFound;
                 }
 
                 RrxUtil.getParameterByName(elem, mName.StringValue, ref parameter);
                 Parameter param = parameter;
                 if (param == null)
                 {
-                    return ResultStatus.ERROR_RESOURCE_NOT_FOUND;
+                    return ResultStatus.kNotFound;
                 }
 
                 Definition def = param.Definition;
@@ -339,19 +339,19 @@ namespace Jalranix.RrxParameters
                 mDefinition = def;
                 if (def == null)
                 {
-                    return ResultStatus.ERROR_RESOURCE_NOT_FOUND;
+                    return ResultStatus.kNotFound;
                 }
             }
             if (elem == null)
             {
-                return ResultStatus.ERROR_RESOURCE_NOT_FOUND;
+                return ResultStatus.kNotFound;
             }
 
             // May yield null when this element lacks the parameter, yet SUCCESS is still returned;
             // callers must check the parameter itself.
             parameter = elem.get_Parameter(mDefinition);
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
     }
 }

@@ -31,12 +31,12 @@ namespace Jalranix.RrxParameters
         {
             if (list == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             RrxParameterGroup rrxParameterGroup = new RrxParameterGroup();
             rrxParameterGroup.msName = name;
             list.Add(rrxParameterGroup);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
     }
 }

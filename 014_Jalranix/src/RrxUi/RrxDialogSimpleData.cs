@@ -9,7 +9,6 @@ using Jalranix.RrxDataManagers;
 using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
-using Jalranix.RrxUi.RrxProperties;
 
 namespace Jalranix.RrxUi
 {

@@ -270,7 +270,7 @@ namespace Jalranix.RrxUi
 		{
 			string strTransKey             = null;
 			RrxResourceManager rrxRscMngr  = RrxResourceManagerProvider.getResourceManager(Modules.kROOMBOOK_UI);
-			ResultStatus    status         = ResultStatus.kFailure;
+			ResultStatus    status         = ResultStatus.kFail;
 
 			// A missing resource manager returns null before any fallback is tried, so the English
 			// names apply only when the manager exists.
@@ -286,7 +286,7 @@ namespace Jalranix.RrxUi
 
 			status = rrxRscMngr.getString(resKey, ref strTransKey);
 
-			if(status == ResultStatus.kSuccess)
+			if(status == ResultStatus.kOk)
 			{
 				return strTransKey;
 			}

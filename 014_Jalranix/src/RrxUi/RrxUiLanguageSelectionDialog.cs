@@ -6,7 +6,6 @@ using System.Collections.Generic;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
 using Jalranix.RrxDataManagers;
-using Jalranix.RrxErrors;
 
 namespace Jalranix.RrxUi
 {

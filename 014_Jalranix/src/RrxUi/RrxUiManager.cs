@@ -7,14 +7,8 @@ using System.Windows.Forms;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUi;
 using Jalranix.RrxData.RrxProperties;
-using Jalranix.RrxData.RrxBo;
-using Jalranix.RrxDataManagers.RrxDbManagers;
-using Jalranix.RrxDataManagers.RrxDbManagers.RrxDb;
-using Jalranix.RrxUi.RrxDatabases;
 using Jalranix.RrxUtils;
 
-using Jalranix.RrxDataManagers.RrxBoManagers;
-using Jalranix.RrxDataManagers.RrxUiManagers;
 using Jalranix.RrxDataManagers;
 
 
@@ -702,7 +696,7 @@ namespace Jalranix.RrxUi
             {
             if (null == availableCultures)
                 {
-                return ResultStatus.INVALID_ARGUMENT;
+                return ResultStatus.kInvalidInput;
                 }
             FileInfo fi;
             // Placeholder name used for projects other than the international one, so no language
@@ -742,7 +736,7 @@ namespace Jalranix.RrxUi
                 {
                 availableCultures.Add(Culture.Culture_fr_FR);
                 }
-            return ResultStatus.SUCCES;
+            return ResultStatus.kOk;
             }
         }
     }

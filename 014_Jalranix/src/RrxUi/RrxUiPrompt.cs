@@ -61,36 +61,36 @@ namespace Jalranix.RrxUi
         /// </summary>
         /// <param name="statusPrompt">The message to display on the Revit UI for the user.</param>
         /// <param name="line">The referenced line if succeeded.</param>
-        /// <returns>ResultStatus.eNullArgument, if the variable 'statusPrompt' is null.</returns>
+        /// <returns>ResultStatus.kNullReference, if the variable 'statusPrompt' is null.</returns>
         public static ResultStatus selectLine(string statusPrompt, ref ModelLine line)
         {
             ModelLine retLine = null;
             if (statusPrompt == null)
             {
-                return ResultStatus.eNullArgument;
+                return ResultStatus.kNullReference;
             }
 
             Element element = null;
             ResultStatus retStatus = selectModelLine(statusPrompt, ref element);
-            if (retStatus != ResultStatus.eSucceeded)
+            if (retStatus != ResultStatus.kOk)
                 return retStatus;
 
             // Exact type check, so an element of a subclass of ModelLine is rejected as
             // eWrongElement.
             if (element.GetType() != typeof(ModelLine))
-                return ResultStatus.eWrongElement;
+                return ResultStatus.kNotThatKindOfElement;
             retLine = (ModelLine)element;
 
             line = retLine;
 
             if (retLine != null)
-                return ResultStatus.eSucceeded;
+                return ResultStatus.kOk;
 
-            return ResultStatus.eNullArgument;
+            return ResultStatus.kNullReference;
         }
 
         /// <summary>
-        /// This method return a ResultStatus.eCanceled if the user abort the process, and ResultStatus.eFailed
+        /// This method return a ResultStatus.kTransactionAborted if the user abort the process, and ResultStatus.kFail
         /// if the process fails.
         /// </summary>
         public static ResultStatus selectModelLineChain(bool isInteriour, string statusPrompt, CurveArray curveArray)
@@ -101,13 +101,13 @@ namespace Jalranix.RrxUi
 
         public static ResultStatus showElements(ElementArray elements)
         {
-            ResultStatus retStatus = ResultStatus.eSucceeded;
+            ResultStatus retStatus = ResultStatus.kOk;
             
             List<ElementId> elementIds = new List<ElementId>();
             // A null array is reported before anything is shown; an array with no valid elements
             // gives eNoSelectedObjects instead.
             if (elements == null)
-                return ResultStatus.eNullArgument;
+                return ResultStatus.kNullReference;
 
             foreach (Element element in elements)
             {
@@ -123,7 +123,7 @@ namespace Jalranix.RrxUi
             }
             else
             {
-                retStatus = ResultStatus.eNoSelectedObjects;
+                retStatus = ResultStatus.kNoSelection;
             }
             return retStatus;
         }
@@ -134,7 +134,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static ResultStatus showElements(ElementSet elementSet)
         {
-            ResultStatus retStatus = ResultStatus.eSucceeded;
+            ResultStatus retStatus = ResultStatus.kOk;
 
             ElementSet elementIds = new ElementSet();
             foreach (Element element in elementSet)
@@ -151,7 +151,7 @@ namespace Jalranix.RrxUi
             }
             else
             {
-                retStatus = ResultStatus.eNoSelectedObjects;
+                retStatus = ResultStatus.kNoSelection;
             }
             return retStatus;
         }

@@ -517,7 +517,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public virtual ResultStatus getCurrentData(ref RrxIDataProperties data)
         {
-            return ResultStatus.NotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -527,7 +527,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public virtual ResultStatus startSubdialog(object value)
         {
-            return ResultStatus.NotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -536,7 +536,7 @@ namespace Jalranix.RrxUi
         public virtual ResultStatus onPropertyEvent(System.Windows.Forms.Control ctrl, Object obj, PropertyEvent propEvent, ref object result)
         {
             updateData(false);
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -546,7 +546,7 @@ namespace Jalranix.RrxUi
         public virtual ResultStatus getSubDataArray(Jalranix.RrxData.RrxProperties.RrxIDataProperties data, ref RrxArray dataArr)
         {
             dataArr = null;
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         #endregion

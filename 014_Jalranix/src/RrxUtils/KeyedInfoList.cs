@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
 using Jalranix.RrxEnums;
-using Jalranix.RrxMemory;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Jalranix.BinaryDataStream;
 
 namespace Jalranix.RrxUtils
 {

@@ -22,13 +22,10 @@ using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.DB.Structure.StructuralSections;
 
-using Jalranix.RrxCommon.Util;
 
-using Jalranix.RrxCommonDb.Util;
 using Jalranix.RrxEnums;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxGeometry;
-using Jalranix.RrxCommonUi.Util;
 using System.Threading;
 
 using System.Runtime.ExceptionServices;
@@ -90,7 +87,7 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public virtual ResultStatus update(RrxUpdateContextData updateContext)
         {
-            if (updateContext.ElementId == null) return ResultStatus.kNotValid;
+            if (updateContext.ElementId == null) return ResultStatus.kInvalidData;
             Element pElem = RrxContext.currentContext().document().GetElement(updateContext.ElementId);
             return setGeometry(pElem, updateContext);
         }
@@ -134,12 +131,12 @@ namespace Jalranix.RrxUtils
         {
             CurveArray arr = new CurveArray();
 
-            if (ring == null) return ResultStatus.kNotValid;
+            if (ring == null) return ResultStatus.kInvalidData;
 
-            if (arr == null) return ResultStatus.kNotValid;
+            if (arr == null) return ResultStatus.kInvalidData;
 
             ResultStatus retStatus = ring.getCurves(arr);
-            if (retStatus != ResultStatus.kSucceeded) return retStatus;
+            if (retStatus != ResultStatus.kOk) return retStatus;
 
             return extrude(arr, extrusionVector, elevation);
         }
@@ -153,12 +150,12 @@ namespace Jalranix.RrxUtils
         public ResultStatus extrude(RrxGeProfile profile, XYZ extrusionVector, double elevation)
         {
             CurveArrArray arr = new CurveArrArray();
-            if (profile == null) return ResultStatus.kNotValid;
+            if (profile == null) return ResultStatus.kInvalidData;
 
-            if (arr == null) return ResultStatus.kNotValid;
+            if (arr == null) return ResultStatus.kInvalidData;
 
             ResultStatus retStatus = profile.getCurves(arr);
-            if (retStatus != ResultStatus.kSucceeded) return retStatus;
+            if (retStatus != ResultStatus.kOk) return retStatus;
 
             return extrude(arr, extrusionVector, elevation);
         }
@@ -193,7 +190,7 @@ namespace Jalranix.RrxUtils
             // Each loop is extruded on its own and united into this body. A failed extrusion skips
             // that union, and later loops go on. The result is the status of the last loop, and an
             // empty list gives kSucceeded with no change.
-            ResultStatus status = ResultStatus.kSucceeded;
+            ResultStatus status = ResultStatus.kOk;
 
             foreach (IList<BoundarySegment> bsa in bsaa)
             {
@@ -205,7 +202,7 @@ namespace Jalranix.RrxUtils
 
                 if (b != null)
                 {
-                    if (status == ResultStatus.kSucceeded)
+                    if (status == ResultStatus.kOk)
                         status = boolOper2(b, RrxBoolOperType.kUNION);
                     b.Dispose();
                     b = null;
@@ -253,12 +250,12 @@ namespace Jalranix.RrxUtils
             List<ElementId> pPathReferenceSet = null;
 
             if (pElem == null)
-                return ResultStatus.kNotValid;
+                return ResultStatus.kInvalidData;
 
             // Walls that replace demolished filling are left without geometry.
             if (pElem.GetType() == typeof(Wall) && RrxUtil.isWallReplacementOfDemolishedFilling(pElem))
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
 
             // Marks the element as being built, so that createBodyFromIdset skips it when
@@ -287,7 +284,7 @@ namespace Jalranix.RrxUtils
                 createBodyFromIdset(pElem.Id, pPathReferenceSet, options);
             }
             RrxBodyManager.instance().ActiveElementsForSetGeometry.remove(pElem);
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -297,8 +294,8 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public ResultStatus setGeometryFromSolid(Solid solid, bool makeSolidCopy)
         {
-            if (solid == null) return ResultStatus.kNotValid;
-            ResultStatus status = ResultStatus.kSucceeded;
+            if (solid == null) return ResultStatus.kInvalidData;
+            ResultStatus status = ResultStatus.kOk;
 
             mbUseSolid = true;
             if (makeSolidCopy)
@@ -310,7 +307,7 @@ namespace Jalranix.RrxUtils
                 setSolid(solid);
             }
 
-            status = m_Solid == null ? ResultStatus.kFailed : ResultStatus.kSucceeded;
+            status = m_Solid == null ? ResultStatus.kFail : ResultStatus.kOk;
 
             return status;
         }
@@ -409,10 +406,10 @@ namespace Jalranix.RrxUtils
         {
             // Both bodies must be in solid mode. Neither input is changed; the result goes into a
             // new body in solidResult, and any body already there is disposed.
-            if (solid == null) return ResultStatus.kNotValid;
+            if (solid == null) return ResultStatus.kInvalidData;
 
             if (!this.mbUseSolid || !solid.mbUseSolid)
-                return ResultStatus.kWrongInput;
+                return ResultStatus.kInvalidInput;
 
             Solid myresult = null;
             {
@@ -440,7 +437,7 @@ namespace Jalranix.RrxUtils
 
                     if (myresult == null)
                     {
-                        return ResultStatus.kFailed;
+                        return ResultStatus.kFail;
                     }
                 }
                 if (solidResult != null)
@@ -453,15 +450,15 @@ namespace Jalranix.RrxUtils
 
                 if (retSolid == null)
                 {
-                    return ResultStatus.kNotValid;
+                    return ResultStatus.kInvalidData;
                 }
                 retSolid.setSolid(myresult);
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
         }
         public ResultStatus boolOper2(RrxBody __unnamed000, RrxBoolOperType __unnamed001, bool doNotModifyInput)
         {
-            if (__unnamed000 == null) return ResultStatus.kNotValid;
+            if (__unnamed000 == null) return ResultStatus.kInvalidData;
             return boolOper2(__unnamed000, __unnamed001);
         }
 
@@ -471,11 +468,11 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public ResultStatus boolOperSolid2(RrxBody solid, RrxBoolOperType boolOperType)
         {
-            ResultStatus retStatus = ResultStatus.kSucceeded;
-            if (solid == null) return ResultStatus.kNotValid;
+            ResultStatus retStatus = ResultStatus.kOk;
+            if (solid == null) return ResultStatus.kInvalidData;
 
             if (!this.mbUseSolid || !solid.mbUseSolid)
-                return ResultStatus.kWrongInput;
+                return ResultStatus.kInvalidInput;
 
             //in order to speed up the subtraction, check whether two boundingboxs intersect first
             RrxBoundingBoxXYZ thisbox = this.BoundingBox;
@@ -485,7 +482,7 @@ namespace Jalranix.RrxUtils
             if ( (thisbox != null) && (thatbox != null) && 
                     (boolOperType == RrxBoolOperType.kDIFFERENCE) && !thisbox.intersect(thatbox))
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
             try
             {
@@ -494,12 +491,12 @@ namespace Jalranix.RrxUtils
             }
             catch (Exception e1)
             {
-                retStatus = ResultStatus.kFailed;
+                retStatus = ResultStatus.kFail;
             }
 
             // On success the cached box, curves, faces and edges belong to the old solid and are
             // dropped. On failure they are kept.
-            if (retStatus == ResultStatus.kSucceeded)
+            if (retStatus == ResultStatus.kOk)
             {
                 setIsModified();
                 this.mFaceArray = (null);
@@ -649,14 +646,14 @@ namespace Jalranix.RrxUtils
             // Solid faces only: a null m_Solid gives kNotValid even in modeler mode. Matching
             // faces are added to the caller's array without clearing it. Changes the validator
             // makes to the element object are discarded.
-            if (faceArray == null) return ResultStatus.kNotValid;
+            if (faceArray == null) return ResultStatus.kInvalidData;
 
-            if (m_Solid == null) return ResultStatus.kNotValid;
+            if (m_Solid == null) return ResultStatus.kInvalidData;
 
             FaceArray fArray = getSolidFaces();
             if (fArray == null)
             {
-                return ResultStatus.kNotValid;
+                return ResultStatus.kInvalidData;
             }
 
             foreach (Face pFace in fArray)
@@ -667,13 +664,13 @@ namespace Jalranix.RrxUtils
                 if (validator != null)
                 {
                     object o = element;
-                    if (validator.validate(pFace, ref o) != ResultStatus.kSucceeded)
+                    if (validator.validate(pFace, ref o) != ResultStatus.kOk)
                         continue;
                 }
 
                 faceArray.Append(pFace);
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /*!
@@ -737,9 +734,9 @@ namespace Jalranix.RrxUtils
             // First collects this body's faces (flag true), then the faces of obj (flag false).
             // When obj is given, entries that did not get faces from both sides are removed. The
             // result holds only the last addFace status.
-            if (profiles == null) return ResultStatus.kNotValid;
+            if (profiles == null) return ResultStatus.kInvalidData;
 
-            ResultStatus retStatus = ResultStatus.kSucceeded;
+            ResultStatus retStatus = ResultStatus.kOk;
 
             bool bHandleBodyTouchDataAsLoop = false;
             if ((computeMode & BodyTouchComputeMode.kBODY_TOUCH_DATA_AS_LOOP) != 0)
@@ -749,12 +746,12 @@ namespace Jalranix.RrxUtils
 
             if (mbUseSolid)
             {
-                if (this.m_Solid == null) return ResultStatus.kNotValid;
+                if (this.m_Solid == null) return ResultStatus.kInvalidData;
 
                 FaceArray fArray = getSolidFaces();
                 if (fArray == null)
                 {
-                    return ResultStatus.kNotValid;
+                    return ResultStatus.kInvalidData;
                 }
 
                 foreach (Face pFace in fArray)
@@ -802,16 +799,16 @@ namespace Jalranix.RrxUtils
                 {
                     RrxBody body = (obj as RrxBody);
                     if (body == null)
-                        return ResultStatus.kNotValid;
+                        return ResultStatus.kInvalidData;
 
                     if (body.mbUseSolid)
                     {
-                        if (body.m_Solid == null) return ResultStatus.kNotValid;
+                        if (body.m_Solid == null) return ResultStatus.kInvalidData;
 
                         FaceArray fArray = body.getSolidFaces();
                         if (fArray == null)
                         {
-                            return ResultStatus.kNotValid;
+                            return ResultStatus.kInvalidData;
                         }
 
                         foreach (Face pFace in fArray)
@@ -864,7 +861,7 @@ namespace Jalranix.RrxUtils
                     // suppose the CurveArrArray is a CCW-loop
                     CurveArrArray curveArrArray = obj as CurveArrArray;
                     if (curveArrArray == null)
-                        return ResultStatus.kNotValid;
+                        return ResultStatus.kInvalidData;
 
                     foreach (CurveArray curveArray in curveArrArray)
                     {
@@ -878,7 +875,7 @@ namespace Jalranix.RrxUtils
                 {
                     Face pFace = obj as Face;
                     if (pFace == null)
-                        return ResultStatus.kNotValid;
+                        return ResultStatus.kInvalidData;
 
                     // for slope roof, we don't compute the normal of each face
 
@@ -931,24 +928,24 @@ namespace Jalranix.RrxUtils
             using (RrxArray profiles = new RrxArray())
             {
                 if ((computeMode & BodyTouchComputeMode.kWITHOUT_REFERENCE) == 0 && obj == null)
-                    return ResultStatus.kNotValid;
+                    return ResultStatus.kInvalidData;
 
                 // a vertical cylinder gives no profiles when vertical faces are ignored
                 if ((computeMode & BodyTouchComputeMode.kIGNORE_VERTICAL_FACES) != 0
                     && obj != null
                     && obj.GetType() == typeof(CylindricalFace)
                     && RrxGeometryUtils.isVectorsParallel((obj as CylindricalFace).Axis, XYZ.BasisZ))
-                    return ResultStatus.kSucceeded;
+                    return ResultStatus.kOk;
 
                 if (bodyTouchDataArray == null)
-                    return ResultStatus.kNotValid;
+                    return ResultStatus.kInvalidData;
 
                 // The 1e-5 tolerance object lives for the whole computation and is disposed on
                 // return.
                 using (RrxTolerance tol = new RrxTolerance(1e-5))
                 {
                     // Get the vertical profiles.
-                    ResultStatus retStatus = ResultStatus.kSucceeded;
+                    ResultStatus retStatus = ResultStatus.kOk;
 
                     // tessellation curved edges if obj (better be a planar face)  is specified.
                     getBodyTouchIntersection(obj, computeMode, profiles);
@@ -993,7 +990,7 @@ namespace Jalranix.RrxUtils
                             RrxBodyTouchData profile = (profiles.getAt(ii2) as RrxBodyTouchData);
                             if (profile == null) continue;
 
-                            if (profile.processFace(m_ComputeMode) != ResultStatus.kSucceeded)
+                            if (profile.processFace(m_ComputeMode) != ResultStatus.kOk)
                             {
                                 profile.Dispose();
                                 profiles.removeAt(ii2);
@@ -1026,10 +1023,10 @@ namespace Jalranix.RrxUtils
         */
         public ResultStatus getTouchingProfiles(RrxArray bodyArray, RrxArray bodyTouchDataArray, bool ignoreHorizontalProfiles, bool ignoreVerticalProfiles, bool planeFromInputGeometryIsOk)
         {
-            if (bodyArray == null) return ResultStatus.kNotValid;
-            if (bodyTouchDataArray == null) return ResultStatus.kNotValid;
+            if (bodyArray == null) return ResultStatus.kInvalidData;
+            if (bodyTouchDataArray == null) return ResultStatus.kInvalidData;
 
-            ResultStatus retStatus = ResultStatus.kSucceeded;
+            ResultStatus retStatus = ResultStatus.kOk;
 
             BodyTouchComputeMode computeMode = BodyTouchComputeMode.kDEFAULT;
 
@@ -1098,7 +1095,7 @@ namespace Jalranix.RrxUtils
                 return RrxUtil.projectOnPlane(this.m_Body, plane, bUniteAllRings, ref result);
             }
 
-            return ResultStatus.kCouldNotProject;
+            return ResultStatus.kFail;
         }
         public ResultStatus projectOnPlane(Plane plane, ref RrxGeProfile result)
         {
@@ -1122,7 +1119,7 @@ namespace Jalranix.RrxUtils
             }
             else
             {
-                retStatus = ResultStatus.kNotApplicable;
+                retStatus = ResultStatus.kNotImplementable;
             }
             return retStatus;
         }
@@ -1188,17 +1185,17 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public unsafe ResultStatus doThreadSafeMergeCoplanarEntities(AModeler.Body* body)
         {
-            if (body == null) return ResultStatus.kFailed;
+            if (body == null) return ResultStatus.kFail;
             if (global::Module1.crh((AModeler.Entity*)(body)) == 1 && global::Module1.crg((AModeler.Entity*)(body)) <= 4)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             global::Module1.cqb((AModeler.Entity*)(body), false, false, (Module1.voidF*)0);
             // Bridge marks are set again after the merge.
             setBodyBridges(body);
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1225,7 +1222,7 @@ namespace Jalranix.RrxUtils
         public static unsafe ResultStatus boolOperUniteTouchingBodies(RrxArray bodies)
         {
             if (bodies == null)
-                return ResultStatus.kNotValid;
+                return ResultStatus.kInvalidData;
 
             int nBody = bodies.size();
 
@@ -1253,7 +1250,7 @@ namespace Jalranix.RrxUtils
                     }
                 }
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -1405,7 +1402,7 @@ namespace Jalranix.RrxUtils
             // get the first points
             pEdge = loop.get_Item(0);
             List<UV> retPoints = tessellateEdge(pEdge, face);
-            if (retPoints == null) return ResultStatus.kNotValid;
+            if (retPoints == null) return ResultStatus.kInvalidData;
             // The last point of an edge is left out because the next edge starts there.
             for (int i = 0, o2 = retPoints.Count - 1; i < o2; i++)
             {
@@ -1449,7 +1446,7 @@ namespace Jalranix.RrxUtils
                     {
                         object pointsObject = points;
                         RrxUtil.clearObject(ref pointsObject);
-                        return ResultStatus.kFailed;
+                        return ResultStatus.kFail;
                     }
 
                     pEdge = loop.get_Item(jEdgeIndex);
@@ -1457,7 +1454,7 @@ namespace Jalranix.RrxUtils
                     retPoints = tessellateEdge(pEdge, face);
 
                     if (retPoints == null)
-                        return ResultStatus.kNotValid;
+                        return ResultStatus.kInvalidData;
 
                     if (tmpLast is IDisposable)
                         ((IDisposable)(tmpLast)).Dispose();
@@ -1490,7 +1487,7 @@ namespace Jalranix.RrxUtils
             if (tmpLast is IDisposable)
                 ((IDisposable)(tmpLast)).Dispose();
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /*!
@@ -1661,7 +1658,7 @@ namespace Jalranix.RrxUtils
 
                     // If one loop cannot be chained, the list is returned before any cell is made,
                     // so it is still empty.
-                    if (ResultStatus.kSucceeded != getArrangedPointsFromEdges(face, loopEdge, ref points))
+                    if (ResultStatus.kOk != getArrangedPointsFromEdges(face, loopEdge, ref points))
                     {
                         return faces;
                     }
@@ -2302,7 +2299,7 @@ namespace Jalranix.RrxUtils
             Autodesk.Revit.DB.Options options)
         {
             Element elem = RrxContext.currentContext().document().GetElement(elemId);
-            if (elem == null) return ResultStatus.kNotValid;
+            if (elem == null) return ResultStatus.kInvalidData;
             mElementId.setElement(elemId);
 
             if (elem.GetType() == typeof(Wall))
@@ -2317,12 +2314,12 @@ namespace Jalranix.RrxUtils
                 }
             }
 
-            if (elem != null && getBodyFromUpdaterManager(elem) != ResultStatus.kSucceeded)
+            if (elem != null && getBodyFromUpdaterManager(elem) != ResultStatus.kOk)
             {
                 GeometryElement ge = elem.get_Geometry(options);
                 if (ge == null)
                 {
-                    return ResultStatus.kWrongInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 List<Solid> solids = new List<Solid>();
@@ -2414,7 +2411,7 @@ namespace Jalranix.RrxUtils
                 }
             }
             
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -2568,11 +2565,11 @@ namespace Jalranix.RrxUtils
             // Both loops stop on null or when they come back to the first face or edge, so chains
             // that are null-terminated and chains that wrap around are both handled.
             if (body == null)
-                return ResultStatus.kNotValid;
+                return ResultStatus.kInvalidData;
 
             AModeler.Face* pFace = global::Module1.cox(body);
             if (pFace == null)
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
 
             do
             {
@@ -2610,7 +2607,7 @@ namespace Jalranix.RrxUtils
             }
             while (pFace != null && pFace != global::Module1.cox(body));
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         private unsafe ResultStatus setBodyBridges()
         {
@@ -2627,7 +2624,7 @@ namespace Jalranix.RrxUtils
             RrxUpdaterElementData elemData = null;
 
             if (pElem == null)
-                return ResultStatus.kNotValid;
+                return ResultStatus.kInvalidData;
 
             // When BodyType is 0 or the category id is one of those listed, the updater data is
             // looked up. Otherwise elemData stays null and kNotFound is returned.
@@ -2642,7 +2639,7 @@ namespace Jalranix.RrxUtils
                         || pElem.Category.Id.IntegerValue == -2000171)))
             {
                 retStatus = RrxUpdaterManager.instance().getElementData(pElem, RrxUpdaterManager.EDataType.kElementBodyData, ref elemData);
-                if (retStatus != ResultStatus.kSucceeded)
+                if (retStatus != ResultStatus.kOk)
                     return ResultStatus.kNotFound;
             }
 
@@ -2652,15 +2649,15 @@ namespace Jalranix.RrxUtils
             {
                 RrxUpdaterElementBodyData bodyData = elemData as RrxUpdaterElementBodyData;
                 if (bodyData == null)
-                    return ResultStatus.kNotValid;
+                    return ResultStatus.kInvalidData;
 
                 if (bodyData.Body == null)
-                    return ResultStatus.kNotValid;
+                    return ResultStatus.kInvalidData;
 
                 // op_Assign stores the cached solid without copying, so this body shares it with
                 // the updater data. In-place boolean operations here would change the cached body.
                 op_Assign(bodyData.Body);
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
 
             return ResultStatus.kNotFound;

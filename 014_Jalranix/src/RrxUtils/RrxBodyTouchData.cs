@@ -123,52 +123,52 @@ namespace Jalranix.RrxUtils {
 		public ResultStatus interfereWithElement(Element elem, ref bool bInterfere) {
 			using (new RrxTolerance(0.001)) {
 				if (elem == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (mProfile == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (RrxUtilDb.isEqual(mPlane.Normal.Z, 0d) == false) {
-					return ResultStatus.SE_BAD_TOXIC_FACE;
+					return ResultStatus.kInvalidData;
 				}
 				if (mTransform == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				LocationCurve locationCurve = elem.Location as LocationCurve;
 				if (locationCurve == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (locationCurve.Curve == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				UV uv = mProfile.pointInsideProfile();
 				if (uv == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (mPlane == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				// Profile coordinates lie in the flattened frame at mdProjectedElevation. The
 				// inverse of mTransform returns them to model space.
 				XYZ pt = new XYZ(uv.U, uv.V, mdProjectedElevation);
 				if (pt == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				pt = mTransform.Inverse.OfPoint(pt);
 				if (pt == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				IntersectionResult intersectionResult = locationCurve.Curve.Project(pt);
 				if (intersectionResult == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				Transform transform = locationCurve.Curve.ComputeDerivatives(intersectionResult.Parameter, false);
 				if (transform == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				double angle = transform.BasisX.AngleTo(mPlaneDirection);
 				bInterfere = (RrxUtilDb.isEqual(angle, 0d) == false && RrxUtilDb.isEqual(angle, Math.PI) == false);
-				return ResultStatus.SE_SUCCEEDED;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -181,17 +181,17 @@ namespace Jalranix.RrxUtils {
 			using (CurveArrArray curveArrArray = new CurveArrArray()) {
 				Transform transform = Transform.CreateTranslation(new XYZ(0d, 0d, mdProjectedElevation));
 				if (body == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (transform == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				RrxGeProfile mProfile2 = mProfile;
 				if (mProfile2 == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (mTransform == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				int ringCount = mProfile2.RingCount;
 				for (int i = 0; i < ringCount; i++) {
@@ -218,13 +218,13 @@ namespace Jalranix.RrxUtils {
 							XYZ nearestPoint = body.closestPointOnBody(endPoint);
 							if (nearestPoint != null && RrxUtilDb.isBigger(endPoint.DistanceTo(nearestPoint), 0.15)) {
 								bInterfere = false;
-								return ResultStatus.SE_SUCCEEDED;
+								return ResultStatus.kOk;
 							}
 						}
 					}
 				}
 				bInterfere = true;
-				return ResultStatus.SE_SUCCEEDED;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -262,14 +262,14 @@ namespace Jalranix.RrxUtils {
 
 		public ResultStatus generateHashLines(bool bClearArray, HatchDetailLevel hatchDetails, CurveArrArray curveArrArray) {
 			if (curveArrArray == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			if (bClearArray) {
 				curveArrArray.Clear();
 			}
 			RrxGeProfile mProfile2 = mProfile;
 			if (mProfile2 == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			int num = mProfile2.RingCount;
 			for (int i = 0; i < num; i++) {
@@ -290,7 +290,7 @@ namespace Jalranix.RrxUtils {
 					RrxGeRing.setUseGlobalLengthTolerance(useGlobalLengthTolerance);
 				}
 			}
-			return ResultStatus.SE_SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus generateHashLines(HatchDetailLevel hatchDetails, CurveArrArray curveArray) {
@@ -343,11 +343,11 @@ namespace Jalranix.RrxUtils {
 		/// </summary>
 		public ResultStatus generateFillProfiles(CurveArrArray curveArrArray, List<bool> voidList) {
 			if (curveArrArray == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			RrxGeProfile mProfile2 = mProfile;
 			if (mProfile2 == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			int num = mProfile2.RingCount;
 			for (int i = 0; i < num; i++) {
@@ -374,7 +374,7 @@ namespace Jalranix.RrxUtils {
 					RrxGeRing.setUseGlobalLengthTolerance(useGlobalLengthTolerance);
 				}
 			}
-			return ResultStatus.SE_SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -385,15 +385,15 @@ namespace Jalranix.RrxUtils {
 		/// </summary>
 		public ResultStatus get3DCurves(CurveArrArray curves) {
 			if (curves == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			RrxGeProfile mProfile2 = this.mProfile;
 			if (mProfile2 == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			mProfile2.getCurves(curves);
 			if (curves.Size == 0) {
-				return ResultStatus.SE_NO_MATCHING_ELEMENT;
+				return ResultStatus.kNotFound;
 			}
 			Transform transform = Transform.CreateTranslation(new XYZ(0d, 0d, (double)mdProjectedElevation));
 			RrxGeometryUtils.transformCurves(curves, transform);
@@ -408,22 +408,22 @@ namespace Jalranix.RrxUtils {
 		/// </summary>
 		public static unsafe ResultStatus addFace(CurveArray curveArray, RrxArray arr, bool bFirstBody, bool ignoreInsideFace) {
 			if (arr == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			if (curveArray == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			RrxBodyTouchData mRetData = new RrxBodyTouchData();
 			if (mRetData == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			Plane plane = null;
 			ResultStatus resultStatus = RrxGeometryUtils.getPlaneFromCurves(curveArray, ref plane);
-			if (resultStatus != ResultStatus.SE_SUCCEEDED) {
+			if (resultStatus != ResultStatus.kOk) {
 				return resultStatus;
 			}
 			if (plane == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			mRetData.setPlane(plane.Normal, plane.Origin);
 			RrxGeometryUtils.getCentroidFromCurves(curveArray, ref mRetData.mCentroid);
@@ -454,7 +454,7 @@ namespace Jalranix.RrxUtils {
 			CurveArray curveArray2 = null;
 			convertCurveArrayToGeometryFace(curveArray, mRetData.mAPlane, ref curveArray2);
 			if (curveArray2 == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			// First-body loops go to mCurves. Second-body loops also become RrxFace objects. A
 			// loop whose face mFaceGeometry1 rejects does not reach mCurves1, and the flag makes
@@ -464,7 +464,7 @@ namespace Jalranix.RrxUtils {
 			} else {
 				RrxFace rrxFace = new RrxFace(curveArray2);
 				if (rrxFace != null) {
-					if (mRetData.mFaceGeometry1.add(rrxFace) == ResultStatus.SE_SUCCEEDED) {
+					if (mRetData.mFaceGeometry1.add(rrxFace) == ResultStatus.kOk) {
 						mRetData.mCurves1.Append(curveArray2);
 					} else {
 						rrxFace.Dispose();
@@ -472,7 +472,7 @@ namespace Jalranix.RrxUtils {
 				}
 				mRetData.mbCurves1TakeFromCurveArray = true;
 			}
-			return ResultStatus.SE_SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -482,22 +482,22 @@ namespace Jalranix.RrxUtils {
 		/// </summary>
 		public static ResultStatus addFaceAndTesselated(Face face, CurveArray tessCurveArray, RrxArray arr) {
 			if (arr == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			if (tessCurveArray == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			RrxBodyTouchData mRetData = new RrxBodyTouchData();
 			if (mRetData == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			Plane plane = null;
 			ResultStatus resultStatus = RrxGeometryUtils.getPlaneFromCurves(tessCurveArray, ref plane);
-			if (resultStatus != ResultStatus.SE_SUCCEEDED) {
+			if (resultStatus != ResultStatus.kOk) {
 				return resultStatus;
 			}
 			if (plane == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			mRetData.setPlane(plane.Normal, plane.Origin);
 			int num = -1;
@@ -533,7 +533,7 @@ namespace Jalranix.RrxUtils {
 			}
 			mRetData.mCurves.Append(tessCurveArray);
 			mRetData.mCurves1.Append(tessCurveArray);
-			return ResultStatus.SE_SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -545,24 +545,24 @@ namespace Jalranix.RrxUtils {
 		public static ResultStatus createFace(Face face, Transform instanceTransform, ref RrxBodyTouchData bodyTouchData) {
 			using (new RrxTolerance(0.0001)) {
 				if (face == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				bodyTouchData = new RrxBodyTouchData();
 				if (bodyTouchData == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				PlanarFace planarFace = face as PlanarFace;
 				if (planarFace != null) {
 					if (instanceTransform != null) {
 						bodyTouchData.setPlane(instanceTransform.OfVector(planarFace.FaceNormal), instanceTransform.OfPoint(planarFace.Origin));
 						if (bodyTouchData.mPlane == null) {
-							return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+							return ResultStatus.kInvalidInput;
 						}
 						bodyTouchData.mCentroid = instanceTransform.OfPoint(RrxGeometryUtils.centroid(face));
 					} else {
 						bodyTouchData.setPlane(planarFace);
 						if (bodyTouchData.mPlane == null) {
-							return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+							return ResultStatus.kInvalidInput;
 						}
 						bodyTouchData.mCentroid = RrxGeometryUtils.centroid(face);
 					}
@@ -577,7 +577,7 @@ namespace Jalranix.RrxUtils {
 					if (RrxUtilDb.isEqual(bodyTouchData.mPlane.Normal.Z, 0)) {
 						Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
 						if (plane == null) {
-							return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+							return ResultStatus.kInvalidInput;
 						}
 						bodyTouchData.mPlaneDirection = RrxBody.getPlanesIntersectionVector(bodyTouchData.mPlane, plane, ref intersectionPoint);
 					} else {
@@ -595,21 +595,21 @@ namespace Jalranix.RrxUtils {
 					}
 					RrxGeometryUtils.getProfileElevation(bodyTouchData.mCurves, ref bodyTouchData.mPlanePoint);
 					if (bodyTouchData.mPlanePoint == null) {
-						return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+						return ResultStatus.kInvalidInput;
 					}
 					RrxGeometryUtils.getCurveLoops(bodyTouchData.mCurves, true);
 					RrxGeometryUtils.transformCurves(bodyTouchData.mCurves, bodyTouchData.mTransform);
 					RrxGeometryUtils.cutOverlapingSegmentsFromCurves(bodyTouchData.mCurves);
 					bodyTouchData.mProfile = RrxGeProfile.createFromCurves(bodyTouchData.mCurves);
 					if (bodyTouchData.mProfile == null) {
-						return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+						return ResultStatus.kInvalidInput;
 					}
 					if (bodyTouchData.mCurves.Size > 0 && bodyTouchData.mCurves[0].Size > 0 && !(bodyTouchData.mCurves[0][0] == null)) {
 						bodyTouchData.mdProjectedElevation = bodyTouchData.mCurves[0][0].GetEndPoint(0).Z;
 					}
 					bodyTouchData.mProfile.makeAllExteriorRingsNonVoid();
 				}
-				return ResultStatus.SE_SUCCEEDED;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -623,19 +623,19 @@ namespace Jalranix.RrxUtils {
 		public static ResultStatus createFaceNonPlanar(Face face, Transform instanceTransform, RrxArray bodyTouchDataArray) {
 			using (new RrxTolerance(0.0001)) {
 				if (face == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (!(bodyTouchDataArray != null)) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				Mesh mesh = face.Triangulate();
 				if (mesh == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (instanceTransform != null) {
 					mesh = mesh.get_Transformed(instanceTransform);
 					if (mesh == null) {
-						return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+						return ResultStatus.kInvalidInput;
 					}
 				}
 				for (int i = 0; i < mesh.NumTriangles; i++) {
@@ -699,7 +699,7 @@ namespace Jalranix.RrxUtils {
 					if (RrxUtilDb.isEqual(rrxBodyTouchData2.mPlane.Normal.Z, 0)) {
 						Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
 						if (plane == null) {
-							return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+							return ResultStatus.kInvalidInput;
 						}
 						rrxBodyTouchData2.mPlaneDirection = RrxBody.getPlanesIntersectionVector(rrxBodyTouchData2.mPlane, plane, ref intersectionPoint);
 					} else if (RrxUtilDb.isEqual(Math.Abs(rrxBodyTouchData2.mPlane.Normal.Z), 1)) {
@@ -715,7 +715,7 @@ namespace Jalranix.RrxUtils {
 					}
 					RrxGeometryUtils.getProfileElevation(rrxBodyTouchData2.mCurves, ref rrxBodyTouchData2.mPlanePoint);
 					if (rrxBodyTouchData2.mPlanePoint == null) {
-						return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+						return ResultStatus.kInvalidInput;
 					}
 					RrxGeometryUtils.getCurveLoops(rrxBodyTouchData2.mCurves, true);
 					RrxGeometryUtils.transformCurves(rrxBodyTouchData2.mCurves, rrxBodyTouchData2.mTransform);
@@ -723,12 +723,12 @@ namespace Jalranix.RrxUtils {
 					RrxGeProfile rrxGeProfile = RrxGeProfile.createFromCurves(rrxBodyTouchData2.mCurves);
 					rrxBodyTouchData2.mProfile = rrxGeProfile;
 					if (rrxGeProfile == null) {
-						return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+						return ResultStatus.kInvalidInput;
 					}
 					rrxGeProfile.makeAllExteriorRingsNonVoid();
 					num2--;
 				}
-				return ResultStatus.SE_SUCCEEDED;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -739,21 +739,21 @@ namespace Jalranix.RrxUtils {
 		/// </summary>
 		public static ResultStatus addBodyTouchData(RrxBodyTouchData data, RrxArray arr) {
 			if (data == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			if (arr == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
-			ResultStatus result = ResultStatus.SE_SUCCEEDED;
+			ResultStatus result = ResultStatus.kOk;
 			int num = -1;
 			if (arr.find(data, ref num) == true) {
 				RrxBodyTouchData rrxBodyTouchData = arr.getAt(num) as RrxBodyTouchData;
 				if (rrxBodyTouchData == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				RrxGeProfile rrxGeProfile = rrxBodyTouchData.mProfile.unionWith(data.mProfile);
 				if (rrxGeProfile == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				RrxGeProfile oldProfile = rrxBodyTouchData.mProfile;
 				if (oldProfile != null) {
@@ -808,20 +808,20 @@ namespace Jalranix.RrxUtils {
 		public static ResultStatus getTouchingProfiles(RrxArray arr1, RrxArray arr2, RrxArray arrResult) {
 			using (RrxArray rrxArray = new RrxArray()) {
 				if (arr1 == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (arr2 == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (arrResult == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				getBodyTouchIntersection(arr1, arr2, rrxArray);
 				using (new RrxBodyTouchDataOptions()) {
 					for (int i = rrxArray.size() - 1; i >= 0; i--) {
 						RrxBodyTouchData rrxBodyTouchData = rrxArray.getAt(i) as RrxBodyTouchData;
 						if (rrxBodyTouchData != null) {
-							if (rrxBodyTouchData.processFace(BodyTouchComputeMode.BTCM_PARALLEL) != ResultStatus.SE_SUCCEEDED) {
+							if (rrxBodyTouchData.processFace(BodyTouchComputeMode.BTCM_PARALLEL) != ResultStatus.kOk) {
 								rrxBodyTouchData.Dispose();
 								rrxArray.removeAt(i);
 							} else {
@@ -832,12 +832,12 @@ namespace Jalranix.RrxUtils {
 					}
 				}
 			}
-			return ResultStatus.SE_SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus setPlane(PlanarFace face) {
 			if (face == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			XYZ faceNormal = null;
 			RrxGeometryUtils.getFaceNormal(face, ref faceNormal);
@@ -855,10 +855,10 @@ namespace Jalranix.RrxUtils {
 		public static ResultStatus isSurfaceAreaIntersectingCurve(Curve curve, RrxArray touchingProfiles, ref bool bResult) {
 			using (RrxRange rrxRange = new RrxRange()) {
 				if (curve == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (touchingProfiles == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				bResult = false;
 				XYZ endPoint = curve.GetEndPoint(1);
@@ -885,7 +885,7 @@ namespace Jalranix.RrxUtils {
 					bResult = true;
 				}
 			}
-			return ResultStatus.SE_SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -894,16 +894,16 @@ namespace Jalranix.RrxUtils {
 		/// at the end. The returned status is that of the last call made.
 		/// </summary>
 		public static ResultStatus getBodyTouchIntersection(RrxArray arr1, RrxArray arr2, RrxArray arrResult) {
-			ResultStatus mRetVal = ResultStatus.SE_SUCCEEDED;
+			ResultStatus mRetVal = ResultStatus.kOk;
 			using (CurveArrArray curveArrArray = new CurveArrArray()) {
 				if (arr1 == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (arr2 == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (arrResult == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				bool bTriangulation = false;
 				for (int i = arr1.size() - 1; i >= 0; i--) {
@@ -962,7 +962,7 @@ namespace Jalranix.RrxUtils {
 		/// </summary>
 		public static ResultStatus splitBodyTouchDataArray(RrxArray arr) {
 			if (arr == null) {
-				return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+				return ResultStatus.kInvalidInput;
 			}
 			using (RrxArray rrxArray = new RrxArray(false, false, -1)) {
 				int num = arr.size() - 1;
@@ -1003,7 +1003,7 @@ namespace Jalranix.RrxUtils {
 					}
 				}
 			}
-			return ResultStatus.SE_SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1123,34 +1123,34 @@ namespace Jalranix.RrxUtils {
 			bool bFirstProfileOnly = (((int)computeMode >> 6) & 1) != 0;
 			using (new RrxTolerance(0.003)) {
 				if (mPlane == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				mTransform = Transform.Identity;
 				double angle = XYZ.BasisZ.AngleTo(mPlane.Normal);
 				// Bit 1 rejects horizontal planes, where the normal lies along +Z or -Z.
 				if (((int)computeMode & 1) != 0) {
 					if (RrxUtilDb.isEqual(angle, 0) || RrxUtilDb.isEqual(angle, Math.PI)) {
-						return ResultStatus.SE_GEOMETRIC_INTERSECTION_CALCULATION_FAILED;
+						return ResultStatus.kFail;
 					}
 				}
 				// Bit 2 rejects planes whose normal is at a right angle to Z, i.e. vertical
 				// planes.
 				if (((int)computeMode & 2) != 0) {
 					if (RrxUtilDb.isEqual(angle, 1.5707963267948966d) || RrxUtilDb.isEqual(angle, 4.71238898038469d)) {
-						return ResultStatus.SE_GEOMETRIC_INTERSECTION_CALCULATION_FAILED;
+						return ResultStatus.kFail;
 					}
 				}
 				// Bits 4 or 8 keep only planes whose normal points below the horizontal. Any angle
 				// to +Z of pi/2 or less fails.
 				if (((int)computeMode & 12) != 0) {
 					if (RrxUtilDb.isSmaller(angle, 1.5707963267948966) || RrxUtilDb.isEqual(angle, 1.5707963267948966)) {
-						return ResultStatus.SE_GEOMETRIC_INTERSECTION_CALCULATION_FAILED;
+						return ResultStatus.kFail;
 					}
 				}
 				// Bit 512 keeps only near-vertical planes. A normal with |Z| above 0.01 fails.
 				if (((int)computeMode & 512) != 0) {
 					if (RrxUtilDb.isBigger(Math.Abs(mPlane.Normal.Z), 0.01)) {
-						return ResultStatus.SE_GEOMETRIC_INTERSECTION_CALCULATION_FAILED;
+						return ResultStatus.kFail;
 					}
 				}
 				XYZ intersectionPoint = null;
@@ -1162,7 +1162,7 @@ namespace Jalranix.RrxUtils {
 				if (RrxUtilDb.isEqual(mPlane.Normal.Z, 0)) {
 					Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
 					if (plane == null) {
-						return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+						return ResultStatus.kInvalidInput;
 					}
 					mPlaneDirection = RrxBody.getPlanesIntersectionVector(mPlane, plane, ref intersectionPoint);
 				} else {
@@ -1196,7 +1196,7 @@ namespace Jalranix.RrxUtils {
 				// model space.
 				RrxGeometryUtils.getProfileElevation(mCurves, ref mPlanePoint);
 				if (mPlanePoint == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				// Triangulated data goes straight to createProfile, without loop sorting or
 				// overlap cutting.
@@ -1214,7 +1214,7 @@ namespace Jalranix.RrxUtils {
 					prof = RrxGeProfile.createFromCurves(mCurves);
 				}
 				if (prof == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (bFirstProfileOnly) {
 					int num2 = prof.RingCount;
@@ -1236,12 +1236,12 @@ namespace Jalranix.RrxUtils {
 					prof.makeAllExteriorRingsNonVoid();
 					mProfile = prof;
 					prof = null;
-					return ResultStatus.SE_SUCCEEDED;
+					return ResultStatus.kOk;
 				}
 				XYZ xYZ5 = null;
 				RrxGeometryUtils.getProfileElevation(mCurves1, ref xYZ5);
 				if (xYZ5 == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				// The plane point ends up at the lower of the two faces' elevations.
 				if (RrxUtilDb.isSmaller(xYZ5.Z, mPlanePoint.Z)) {
@@ -1282,7 +1282,7 @@ namespace Jalranix.RrxUtils {
 						}
 					}
 					if (prof1 == null) {
-						return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+						return ResultStatus.kInvalidInput;
 					}
 					// Both profiles get exterior rings marked solid and self-intersections
 					// resolved before the boolean intersection.
@@ -1308,18 +1308,18 @@ namespace Jalranix.RrxUtils {
 				// inner face is the contact area. It is copied so that prof and prof1 stay
 				// disposable by the caller.
 				if (mProfile == null) {
-					if (RrxGeometryUtils.isCurveLoopInsideCurveLoop(mCurves, prof.pointInsideProfile(), mCurves1, prof1, ref bInside) == ResultStatus.SE_SUCCEEDED && bInside) {
+					if (RrxGeometryUtils.isCurveLoopInsideCurveLoop(mCurves, prof.pointInsideProfile(), mCurves1, prof1, ref bInside) == ResultStatus.kOk && bInside) {
 						RrxGeProfile insideProfile = new RrxGeProfile();
 						mProfile = insideProfile;
 						if (insideProfile == null) {
-							return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+							return ResultStatus.kInvalidInput;
 						}
 						insideProfile.addRingsFrom(prof);
-					} else if (RrxGeometryUtils.isCurveLoopInsideCurveLoop(mCurves1, prof1.pointInsideProfile(), mCurves, prof, ref bInside) == ResultStatus.SE_SUCCEEDED && bInside) {
+					} else if (RrxGeometryUtils.isCurveLoopInsideCurveLoop(mCurves1, prof1.pointInsideProfile(), mCurves, prof, ref bInside) == ResultStatus.kOk && bInside) {
 						RrxGeProfile insideProfile1 = new RrxGeProfile();
 						mProfile = insideProfile1;
 						if (insideProfile1 == null) {
-							return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+							return ResultStatus.kInvalidInput;
 						}
 						insideProfile1.addRingsFrom(prof1);
 					}
@@ -1337,7 +1337,7 @@ namespace Jalranix.RrxUtils {
 					}
 				}
 				if (mProfile == null) {
-					return ResultStatus.SE_GEOMETRIC_INTERSECTION_CALCULATION_FAILED;
+					return ResultStatus.kFail;
 				}
 				// All flattened curves share one Z, so the first curve's start gives the elevation
 				// that get3DCurves adds back.
@@ -1350,7 +1350,7 @@ namespace Jalranix.RrxUtils {
 				if (((int)computeMode & 16) != 0) {
 					RrxGeProfile outerContour2 = mProfile.getOuterContour();
 					if (outerContour2 == null) {
-						return ResultStatus.SE_GEOMETRIC_INTERSECTION_CALCULATION_FAILED;
+						return ResultStatus.kFail;
 					}
 					RrxGeProfile mProfile4 = this.mProfile;
 					if (mProfile4 != null) {
@@ -1359,7 +1359,7 @@ namespace Jalranix.RrxUtils {
 					}
 					this.mProfile = outerContour2;
 				}
-				return ResultStatus.SE_SUCCEEDED;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -1383,16 +1383,16 @@ namespace Jalranix.RrxUtils {
 			using (CurveArrArray curveArrArray2 = new CurveArrArray()) {
 				RrxGeProfile rrxGeProfile = null;
 				if (transform == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (curveArrArray == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				profile = null;
 				foreach (CurveArray current in curveArrArray) {
 					if (!(current == null)) {
 						ResultStatus projectedGeometry = getProjectedGeometry(current, transform, ref dProjectedElevation, ref rrxGeProfile);
-						if (projectedGeometry == ResultStatus.SE_SUCCEEDED && rrxGeProfile != null) {
+						if (projectedGeometry == ResultStatus.kOk && rrxGeProfile != null) {
 							RrxGeProfile rrxGeProfile2 = profile;
 							if (rrxGeProfile2 == null) {
 								profile = rrxGeProfile;
@@ -1408,11 +1408,11 @@ namespace Jalranix.RrxUtils {
 				}
 				RrxGeProfile rrxGeProfile3 = profile;
 				if (rrxGeProfile3 == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				rrxGeProfile3.uniteAllRings(true);
 			}
-			return ResultStatus.SE_SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1422,20 +1422,20 @@ namespace Jalranix.RrxUtils {
 		public static ResultStatus getProjectedGeometry(CurveArray curveArray, Transform transform, ref double dProjectedElevation, ref RrxGeProfile profile) {
 			using (CurveArrArray curveArrArray = new CurveArrArray()) {
 				if (curveArray == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				curveArrArray.Append(curveArray);
 				if (transform != null) {
 					RrxGeometryUtils.transformCurves(curveArrArray, transform);
 				}
 				if (curveArray.Size <= 0) {
-					return ResultStatus.SE_WRONG_INPUT_PARAMETER_CURVES;
+					return ResultStatus.kInvalidInput;
 				}
 				if (curveArray[0] == null) {
-					return ResultStatus.SE_WRONG_INPUT_PARAMETER_CURVES;
+					return ResultStatus.kInvalidInput;
 				}
 				if (curveArray[0].GetEndPoint(0) == null) {
-					return ResultStatus.SE_WRONG_INPUT_PARAMETER_CURVES;
+					return ResultStatus.kInvalidInput;
 				}
 				if (curveArrArray.Size > 0 && curveArrArray[0] != null && curveArrArray[0].Size > 0 && !(curveArrArray[0][0] == null)) {
 					dProjectedElevation = curveArrArray[0][0].GetEndPoint(0).Z;
@@ -1445,14 +1445,14 @@ namespace Jalranix.RrxUtils {
 				RrxGeProfile rrxGeProfile = RrxGeProfile.createFromCurves(curveArrArray);
 				profile = rrxGeProfile;
 				if (rrxGeProfile == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (RrxUtilDb.isEqual(rrxGeProfile.Area, 0)) {
-					return ResultStatus.SE_WRONG_INPUT_PARAMETER_CURVES;
+					return ResultStatus.kInvalidInput;
 				}
 				profile.makeAllExteriorRingsNonVoid();
 			}
-			return ResultStatus.SE_SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1464,10 +1464,10 @@ namespace Jalranix.RrxUtils {
 			using (CurveArrArray curveArrArray = new CurveArrArray()) {
 				RrxGeProfile rrxGeProfile = null;
 				if (mTransform == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (!mbCurves1TakeFromCurveArray) {
-					return ResultStatus.SE_BAD_TOXIC_FACE;
+					return ResultStatus.kInvalidData;
 				}
 				int i = 0;
 				int num = mFaceGeometry1.size();
@@ -1480,7 +1480,7 @@ namespace Jalranix.RrxUtils {
 							RrxGeometryUtils.setFirstAndLastLinesPointsEqual(rrxFace.CurveArray, 0.001);
 						}
 						ResultStatus projectedGeometry = getProjectedGeometry(rrxFace.CurveArray, mTransform, ref dProjectedElevation, ref rrxGeProfile);
-						if (projectedGeometry == ResultStatus.SE_SUCCEEDED && rrxGeProfile != null) {
+						if (projectedGeometry == ResultStatus.kOk && rrxGeProfile != null) {
 							RrxGeProfile rrxGeProfile2 = profile;
 							if (rrxGeProfile2 == null) {
 								profile = rrxGeProfile;
@@ -1497,11 +1497,11 @@ namespace Jalranix.RrxUtils {
 				}
 				RrxGeProfile rrxGeProfile3 = profile;
 				if (rrxGeProfile3 == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				rrxGeProfile3.uniteAllRings(true);
 			}
-			return ResultStatus.SE_SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1512,16 +1512,16 @@ namespace Jalranix.RrxUtils {
 			using (CurveArrArray curveArrArray2 = new CurveArrArray()) {
 				RrxGeProfile rrxGeProfile = null;
 				if (transform == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				if (curveArrArray == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				profile = null;
 				foreach (CurveArray current in curveArrArray) {
 					if (!(current == null)) {
 						ResultStatus projectedGeometry = getProjectedGeometry(current, transform, ref dProjectedElevation, ref rrxGeProfile);
-						if (projectedGeometry == ResultStatus.SE_SUCCEEDED && rrxGeProfile != null) {
+						if (projectedGeometry == ResultStatus.kOk && rrxGeProfile != null) {
 							RrxGeProfile rrxGeProfile2 = profile;
 							if (rrxGeProfile2 == null) {
 								profile = rrxGeProfile;
@@ -1537,11 +1537,11 @@ namespace Jalranix.RrxUtils {
 				}
 				RrxGeProfile rrxGeProfile3 = profile;
 				if (rrxGeProfile3 == null) {
-					return ResultStatus.SE_ERROR_BAD_INPUT_PARAMETER;
+					return ResultStatus.kInvalidInput;
 				}
 				rrxGeProfile3.removeInteriorRings();
 			}
-			return ResultStatus.SE_SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>

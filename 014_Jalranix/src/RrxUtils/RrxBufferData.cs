@@ -73,7 +73,7 @@ namespace Jalranix.RrxUtils
         {
             RrxBufferStackData bufstackdata = new RrxBufferStackData();
 
-            if (bufstackdata == null) return ResultStatus.InvalidInput;
+            if (bufstackdata == null) return ResultStatus.kInvalidInput;
 
             bufstackdata.mByteArray1 = bytearr;
             bufstackdata.mByteArray2 = bytearr2;
@@ -85,7 +85,7 @@ namespace Jalranix.RrxUtils
             if (bytearr != null) mnBufferLength += bytearr.Length;
             if (bytearr2 != null) mnBufferLength += bytearr2.Length;
 
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -93,10 +93,10 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public virtual ResultStatus addParameter(Plane value)
         {
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
             addParameter(value.Origin);
             addParameter(value.Normal);
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -104,12 +104,12 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public virtual ResultStatus addParameter(Transform value)
         {
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
             addParameter(value.Origin);
             addParameter(value.BasisX);
             addParameter(value.BasisY);
             addParameter(value.BasisZ);
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -117,19 +117,19 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public virtual ResultStatus addParameter(XYZ value)
         {
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
             addParameter(value.X);
             addParameter(value.Y);
             addParameter(value.Z);
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus addParameter(UV value)
         {
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
             addParameter(value.U);
             addParameter(value.V);
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -138,11 +138,11 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public virtual ResultStatus addParameter(List<Int32> value)
         {
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
             addParameter(value.Count);
             for (int i = 0; i < value.Count; ++i)
                 addParameter(value[i]);
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -150,11 +150,11 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public virtual ResultStatus addParameter(ElementArray value)
         {
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
             addParameter(value.Size);
             for (int i = 0; i < value.Size; ++i)
                 addParameter(value[i]);
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus addParameter(Element value)
@@ -171,13 +171,13 @@ namespace Jalranix.RrxUtils
                 bytearr = RrxUtil.compressUniqueIdToBytes(sUniqueId);
             }
 
-            if (bytearr == null) return ResultStatus.InvalidInput;
+            if (bytearr == null) return ResultStatus.kInvalidInput;
             return addParameter(StorageType.ElementId, bytearr, null);
         }
 
         public virtual ResultStatus addParameter(Byte[] value)
         {
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
             // The Int32 length goes ahead of the bytes: a 3-byte array becomes 1 + 4 + 3 = 8
             // bytes.
             return addParameter(StorageType.ByteArray, BitConverter.GetBytes(value.Length), value);
@@ -188,13 +188,13 @@ namespace Jalranix.RrxUtils
             // The 16 Guid bytes follow the type byte, 17 in all, which is the size getToBlock
             // skips.
             Byte[] bytearr = value.ToByteArray();
-            if (bytearr == null) return ResultStatus.InvalidInput;
+            if (bytearr == null) return ResultStatus.kInvalidInput;
             return addParameter(StorageType.Guid, bytearr, null);
         }
 
         public virtual ResultStatus addParameter(String value)
         {
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
             // The text goes to msBufferString and the record stores the total length after
             // appending. Writing "ab" then "xyz" stores 2, then 5. An empty string stores the same
             // total as the string before it.
@@ -224,30 +224,30 @@ namespace Jalranix.RrxUtils
             // flag is false.
             Boolean bVal = (value == null ? true : false);
             addParameter(bVal);
-            if (bVal == true) return ResultStatus.Normal;
+            if (bVal == true) return ResultStatus.kOk;
             addParameter(value);
 
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus addParameterNullable(Transform value)
         {
             Boolean bVal = (value == null ? true : false);
             addParameter(bVal);
-            if (bVal == true) return ResultStatus.Normal;
+            if (bVal == true) return ResultStatus.kOk;
             addParameter(value);
 
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus addParameterNullable(XYZ value)
         {
             Boolean bVal = (value == null ? true : false);
             addParameter(bVal);
-            if (bVal == true) return ResultStatus.Normal;
+            if (bVal == true) return ResultStatus.kOk;
             addParameter(value);
 
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus addBlockStart()
@@ -275,7 +275,7 @@ namespace Jalranix.RrxUtils
 
             planeval = Plane.CreateByNormalAndOrigin(normal, origin);
             value = planeval;
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
 
             return err;
         }
@@ -296,7 +296,7 @@ namespace Jalranix.RrxUtils
             // Start from identity, then overwrite the origin and all three bases with the values
             // read.
             value = Transform.Identity;
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
             value.Origin = origin;
             value.BasisX = basisX;
             value.BasisY = basisY;
@@ -317,7 +317,7 @@ namespace Jalranix.RrxUtils
             err = getParameter(ref z);
 
             value = new XYZ(x, y, z);
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
 
             return err;
         }
@@ -332,7 +332,7 @@ namespace Jalranix.RrxUtils
             err = getParameter(ref v);
 
             value = new UV(u, v);
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
 
             return err;
         }
@@ -344,7 +344,7 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public virtual ResultStatus getParameter(List<Int32> value)
         {
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
 
             Int32 i = 0;
             Int32 sz = 0;
@@ -352,7 +352,7 @@ namespace Jalranix.RrxUtils
             ResultStatus err;
 
             err = getParameter(ref sz);
-            if (err != ResultStatus.Normal) return err;
+            if (err != ResultStatus.kOk) return err;
 
             value.Clear();
             for (i = 0; i < sz; ++i)
@@ -370,12 +370,12 @@ namespace Jalranix.RrxUtils
             ResultStatus err2;
             Element elem = null;
 
-            if (value == null) return ResultStatus.InvalidInput;
+            if (value == null) return ResultStatus.kInvalidInput;
 
             size = 0;
 
             err2 = getParameter(ref size);
-            if (err2 != ResultStatus.Normal) return err2;
+            if (err2 != ResultStatus.kOk) return err2;
 
             value.Clear();
 
@@ -388,7 +388,7 @@ namespace Jalranix.RrxUtils
                     if (elem != null)
                         value.Append(elem);
                     else
-                        err2 = ResultStatus.ElementIdInvalid;
+                        err2 = ResultStatus.kInvalidInput;
                 }
                 --size;
             }
@@ -405,26 +405,26 @@ namespace Jalranix.RrxUtils
             Byte[] bytearr;
             Int32 valLen = 0;
 
-            if (mBuffer.IsEmpty()) return ResultStatus.InvalidInput;
+            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
 
             bytearr = mBuffer.Substring(mnDataIndex, 5);
-            if (bytearr == null) return ResultStatus.StringSubscriptionFailed;
+            if (bytearr == null) return ResultStatus.kOutOfRange;
 
-            if (bytearr[0] != mStorageTypeByteArray) return ResultStatus.StorageTypeInvalid;
+            if (bytearr[0] != mStorageTypeByteArray) return ResultStatus.kNotCompatible;
 
             valLen = BitConverter.ToInt32(bytearr, 1);
             bytearr = mBuffer.Substring(mnDataIndex + 5, valLen);
-            if (bytearr == null) return ResultStatus.StringSubscriptionFailed;
+            if (bytearr == null) return ResultStatus.kOutOfRange;
 
             Array.Resize<Byte>(ref value, valLen);
             Byte[] valPtr = value;
-            if (valPtr == null) return ResultStatus.InvalidInput;
+            if (valPtr == null) return ResultStatus.kInvalidInput;
 
             Array.Copy(bytearr, 0, valPtr, 0, valLen);
 
             mnDataIndex += (valLen + 5);
 
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getParameter(ref String value)
@@ -435,78 +435,78 @@ namespace Jalranix.RrxUtils
             Byte[] bytearr;
             Int32 strlen = 0;
 
-            if (mBuffer.IsEmpty()) return ResultStatus.InvalidInput;
+            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
 
             bytearr = mBuffer.Substring(mnDataIndex, 3);	// should have 1, 2 bytes for the string length
-            if (bytearr == null) return ResultStatus.StringSubscriptionFailed;
+            if (bytearr == null) return ResultStatus.kOutOfRange;
 
-            if (bytearr[0] != mStorageTypeString) return ResultStatus.StorageTypeInvalid;
+            if (bytearr[0] != mStorageTypeString) return ResultStatus.kNotCompatible;
 
             // The Int16 holds a UTF-16 character count, so bytes = count * 2: 5 characters give 10
             // bytes after the 3-byte header, 13 in all.
             strlen = BitConverter.ToInt16(bytearr, 1) * 2;
             bytearr = mBuffer.Substring(mnDataIndex + 3, strlen);  // get string only
-            if (bytearr == null) return ResultStatus.StringSubscriptionFailed;
+            if (bytearr == null) return ResultStatus.kOutOfRange;
 
             String strval = new String(System.Text.Encoding.Unicode.GetChars(bytearr, 0, strlen));
             value = strval;
-            if (strval == null) return ResultStatus.InvalidInput;
+            if (strval == null) return ResultStatus.kInvalidInput;
 
             mnDataIndex += (strlen + 3);
 
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getParameter(ref Double value)
         {
             Byte[] bytearr;
 
-            if (mBuffer.IsEmpty()) return ResultStatus.InvalidInput;
+            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
 
             // should have 1, 8 bytes for the double value
             bytearr = mBuffer.Substring(mnDataIndex, 9);
-            if (bytearr == null) return ResultStatus.StringSubscriptionFailed;
+            if (bytearr == null) return ResultStatus.kOutOfRange;
 
-            if (bytearr[0] != mStorageTypeDouble) return ResultStatus.StorageTypeInvalid;
+            if (bytearr[0] != mStorageTypeDouble) return ResultStatus.kNotCompatible;
 
             value = BitConverter.ToDouble(bytearr, 1);
             mnDataIndex += 9;
 
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getParameter(ref Int32 value)
         {
             Byte[] bytearr;
 
-            if (mBuffer.IsEmpty()) return ResultStatus.InvalidInput;
+            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
 
             bytearr = mBuffer.Substring(mnDataIndex, 5);	// should have 1, 4 bytes for the integer value
-            if (bytearr == null) return ResultStatus.StringSubscriptionFailed;
+            if (bytearr == null) return ResultStatus.kOutOfRange;
 
-            if (bytearr[0] != mStorageTypeInt32) return ResultStatus.StorageTypeInvalid;
+            if (bytearr[0] != mStorageTypeInt32) return ResultStatus.kNotCompatible;
 
             value = BitConverter.ToInt32(bytearr, 1);
             mnDataIndex += 5;
 
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getParameter(ref Boolean value)
         {
             Byte[] bytearr;
 
-            if (mBuffer.IsEmpty()) return ResultStatus.InvalidInput;
+            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
 
             bytearr = mBuffer.Substring(mnDataIndex, 2);	// should have 1, 1 byte for the boolean value
-            if (bytearr == null) return ResultStatus.StringSubscriptionFailed;
+            if (bytearr == null) return ResultStatus.kOutOfRange;
 
-            if (bytearr[0] != mStorageTypeBool) return ResultStatus.StorageTypeInvalid;
+            if (bytearr[0] != mStorageTypeBool) return ResultStatus.kNotCompatible;
 
             value = BitConverter.ToBoolean(bytearr, 1);
             mnDataIndex += 2;
 
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -519,12 +519,12 @@ namespace Jalranix.RrxUtils
             Int32 strlen = 0;
             Int32 end;
 
-            if (mBuffer.IsEmpty()) return ResultStatus.InvalidInput;
+            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
 
             bytearr = mBuffer.Substring(mnDataIndex, 5);
-            if (bytearr == null) return ResultStatus.StringSubscriptionFailed;
+            if (bytearr == null) return ResultStatus.kOutOfRange;
 
-            if (bytearr[0] != mStorageTypeString) return ResultStatus.StorageTypeInvalid;
+            if (bytearr[0] != mStorageTypeString) return ResultStatus.kNotCompatible;
 
             strlen = BitConverter.ToInt32(bytearr, 1);
             
@@ -533,12 +533,12 @@ namespace Jalranix.RrxUtils
             // that offset: stored 2, then 5, yield "ab", then "xyz".
             if (mnStringCodingVersion == 102)
             {
-                if (msBufferString.Length < strlen) return ResultStatus.StorageTypeInvalid;
+                if (msBufferString.Length < strlen) return ResultStatus.kNotCompatible;
 
                 end = mnBufferStringIndex;
                 String strval = msBufferString.ToString(end, strlen - end);
                 value = strval;
-                if (strval == null) return ResultStatus.InvalidInput;
+                if (strval == null) return ResultStatus.kInvalidInput;
 
                 mnDataIndex += 5;
                 mnBufferStringIndex = strlen;
@@ -548,16 +548,16 @@ namespace Jalranix.RrxUtils
                 // Above 102 the stored number is taken as a character count starting at the
                 // current string index.
                 end = mnBufferStringIndex;
-                if (msBufferString.Length < (end + strlen)) return ResultStatus.StorageTypeInvalid;
+                if (msBufferString.Length < (end + strlen)) return ResultStatus.kNotCompatible;
                 String strval = msBufferString.ToString(end, strlen);
                 value = strval;
-                if (strval == null) return ResultStatus.InvalidInput;
+                if (strval == null) return ResultStatus.kInvalidInput;
 
                 mnDataIndex += 5;
                 mnBufferStringIndex += strlen;
             }
 
-            return ResultStatus.Normal;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getParameterNullable(ref Plane value)
@@ -571,7 +571,7 @@ namespace Jalranix.RrxUtils
                 value.Dispose();
                 value = null;
             }
-            if (bVal == true) return ResultStatus.Normal;
+            if (bVal == true) return ResultStatus.kOk;
             return getParameter(ref value);
         }
 
@@ -584,7 +584,7 @@ namespace Jalranix.RrxUtils
                 value.Dispose();
                 value = null;
             }
-            if (bVal == true) return ResultStatus.Normal;
+            if (bVal == true) return ResultStatus.kOk;
             return getParameter(ref value);
         }
 
@@ -599,7 +599,7 @@ namespace Jalranix.RrxUtils
                     ((IDisposable)value).Dispose();
                 value = null;
             }
-            if (bVal == true) return ResultStatus.Normal;
+            if (bVal == true) return ResultStatus.kOk;
             return getParameter(ref value);
         }
 
@@ -683,7 +683,7 @@ namespace Jalranix.RrxUtils
         protected virtual ResultStatus getToBlock([MarshalAs(UnmanagedType.U1)] Boolean bBlockStart)
         {
             Byte[] bytearr;
-            ResultStatus err = ResultStatus.UnknowError;
+            ResultStatus err = ResultStatus.kError;
             Int32 idx1;
             Byte bystorage;
             if (bBlockStart) bystorage = mStorageTypeBlockStart;
@@ -696,14 +696,14 @@ namespace Jalranix.RrxUtils
             Int32 i;
             Int32 strlen;
 
-            if (mBuffer.IsEmpty()) return ResultStatus.InvalidInput;
+            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
 
             if (bBlockStart)
             {
                 bytearr = mBuffer.Substring(mnDataIndex, 1);
-                if (bytearr == null) return ResultStatus.StringSubscriptionFailed;
+                if (bytearr == null) return ResultStatus.kOutOfRange;
 
-                if (bytearr[0] != bystorage) return ResultStatus.UnknowError;
+                if (bytearr[0] != bystorage) return ResultStatus.kError;
             }
         
             len = mBuffer.Length();
@@ -711,7 +711,7 @@ namespace Jalranix.RrxUtils
             for (idx1 = mnDataIndex; idx1 < len; idx1 = mnDataIndex)
             {
                 bytearr = mBuffer.Substring(idx1, 1);
-                if (bytearr == null) return ResultStatus.StringSubscriptionFailed;
+                if (bytearr == null) return ResultStatus.kOutOfRange;
 
                 if (bytearr[0] == bystorage)
                 {
@@ -719,12 +719,12 @@ namespace Jalranix.RrxUtils
                     if (bBlockStart)
                     {
                         ++mnBlockStartCount;
-                        err = ResultStatus.Normal;
+                        err = ResultStatus.kOk;
                         break;
                     }
                     if (count > --mnBlockStartCount)
                     {
-                        err = ResultStatus.Normal;
+                        err = ResultStatus.kOk;
                         break;
                     }
                 }
@@ -736,21 +736,21 @@ namespace Jalranix.RrxUtils
                 else if (bytearr[0] == mStorageTypeString)
                 {
                     bytearr = mBuffer.Substring(mnDataIndex, 3);
-                    if (bytearr == null) { err = ResultStatus.StringSubscriptionFailed; break; }
+                    if (bytearr == null) { err = ResultStatus.kOutOfRange; break; }
                     // Version 101 keeps characters inline after an Int16 count. Otherwise the
                     // stored offset becomes mnBufferStringIndex, so a later string read starts
                     // after the skipped text.
                     if (mnStringCodingVersion == 101)
                     {
                         strlen = BitConverter.ToInt16(bytearr, 1) * 2;   // bytes are half, so need to double it
-                        if (mBuffer.Substring(mnDataIndex + 3, strlen) == null) { err = ResultStatus.StringSubscriptionFailed; break; }
+                        if (mBuffer.Substring(mnDataIndex + 3, strlen) == null) { err = ResultStatus.kOutOfRange; break; }
 
                         mnDataIndex += (strlen + 3);
                     }
                     else
                     {
                         bytearr = mBuffer.Substring(mnDataIndex, 5);
-                        if (bytearr == null) { err = ResultStatus.StringSubscriptionFailed; break; }
+                        if (bytearr == null) { err = ResultStatus.kOutOfRange; break; }
                         mnBufferStringIndex = BitConverter.ToInt32(bytearr, 1);
 
                         mnDataIndex += 5;
@@ -759,10 +759,10 @@ namespace Jalranix.RrxUtils
                 else if (bytearr[0] == mStorageTypeByteArray)
                 {
                     bytearr = mBuffer.Substring(mnDataIndex, 5);   // this contains length of bytearray as integer
-                    if (bytearr == null) { err = ResultStatus.StringSubscriptionFailed; break; }
+                    if (bytearr == null) { err = ResultStatus.kOutOfRange; break; }
                     i = BitConverter.ToInt32(bytearr, 1);
 
-                    if (mBuffer.Substring(mnDataIndex + 5, i) == null) { err = ResultStatus.StringSubscriptionFailed; break; }
+                    if (mBuffer.Substring(mnDataIndex + 5, i) == null) { err = ResultStatus.kOutOfRange; break; }
                     mnDataIndex += (i + 5);
                 }
                 else if (bytearr[0] == mStorageTypeBlockEnd)
@@ -779,7 +779,7 @@ namespace Jalranix.RrxUtils
                 }
                 else if (mnDataIndex > 0)
                 {
-                    err = ResultStatus.Normal;
+                    err = ResultStatus.kOk;
                     break;
                 }
             }

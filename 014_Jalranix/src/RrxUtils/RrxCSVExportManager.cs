@@ -106,7 +106,7 @@ namespace Jalranix.RrxUtils
 		/// <param name="s">Input string to be inserted.</param>
 		public ResultStatus insertStr(int row, int col, string s)
 		{
-			ResultStatus result = ResultStatus.Succeeded;
+			ResultStatus result = ResultStatus.kOk;
 
 			// Cells are only accepted while CSV output is on; with output off or no filer the call
 			// reports InvalidOperation and the cell is dropped.
@@ -117,10 +117,10 @@ namespace Jalranix.RrxUtils
 					mCSVFiler.insertStr(row, col, s);
 				}
 				else
-					result = ResultStatus.InvalidOperation;
+					result = ResultStatus.kNotImplementable;
 			}
 			else
-				result = ResultStatus.InvalidOperation;
+				result = ResultStatus.kNotImplementable;
 
 			return (result);
 		} //insertStr()
@@ -133,7 +133,7 @@ namespace Jalranix.RrxUtils
 		/// </summary>		
 		public ResultStatus writeToFile()
 		{
-			ResultStatus result = ResultStatus.Succeeded;
+			ResultStatus result = ResultStatus.kOk;
 
 			if (this.mIsCSVOutput == true)
 			{
@@ -149,7 +149,7 @@ namespace Jalranix.RrxUtils
 				mStringWriter.Write(mCSVFiler.StringBuilderContent.ToString());
 			}
 			else
-				result = ResultStatus.OK;
+				result = ResultStatus.kOk;
 
 			return (result);
 		} //writeToFile()
@@ -165,7 +165,7 @@ namespace Jalranix.RrxUtils
 			// Replaces the filer with an empty one, discarding every cell inserted so far.
 			mCSVFiler = new RrxCsvFiler();
 
-			return (ResultStatus.Succeeded);
+			return (ResultStatus.kOk);
 		} //clearFiler()
 
 
@@ -180,7 +180,7 @@ namespace Jalranix.RrxUtils
 			// filer is null.
 			mCSVFiler = new RrxCsvFiler();
 
-			return (ResultStatus.Succeeded);
+			return (ResultStatus.kOk);
 		} //init()
 
 
@@ -194,7 +194,7 @@ namespace Jalranix.RrxUtils
 			if (mStringWriter != null)
 				mStringWriter.Close();
 
-			return (ResultStatus.Succeeded);
+			return (ResultStatus.kOk);
 		} //close()
 
 
@@ -210,7 +210,7 @@ namespace Jalranix.RrxUtils
 			// directory separator, e.g. "C:\out\" + "a.csv".
 			this.mCSVFileName = this.mCSVPath + fileName;
 
-			return (ResultStatus.Succeeded);
+			return (ResultStatus.kOk);
 		} //setOutputFilename()
 
 
@@ -222,7 +222,7 @@ namespace Jalranix.RrxUtils
 		/// <param name="col">Input column number.</param>
 		public ResultStatus removeColumn(int col)
 		{
-			ResultStatus result = ResultStatus.Succeeded;
+			ResultStatus result = ResultStatus.kOk;
 
 			if (this.mIsCSVOutput == true)
 			{
@@ -231,10 +231,10 @@ namespace Jalranix.RrxUtils
 					mCSVFiler.removeColumn(col);
 				}
 				else
-					result = ResultStatus.InvalidOperation;
+					result = ResultStatus.kNotImplementable;
 			}
 			else
-				result = ResultStatus.InvalidOperation;
+				result = ResultStatus.kNotImplementable;
 
 			return (result);
 		} //removeColumn()
@@ -248,17 +248,17 @@ namespace Jalranix.RrxUtils
 		/// <param name="s">Input string.</param>
 		private ResultStatus write(string s)
 		{
-			ResultStatus result = ResultStatus.Succeeded;
+			ResultStatus result = ResultStatus.kOk;
 
 			if (this.mIsCSVOutput == true)
 			{
 				if (mStringWriter != null)
 					mStringWriter.Write(s);
 				else
-					result = ResultStatus.OK;
+					result = ResultStatus.kOk;
 			}
 			else
-				result = ResultStatus.OK;
+				result = ResultStatus.kOk;
 
 			return (result);
 		} //write()

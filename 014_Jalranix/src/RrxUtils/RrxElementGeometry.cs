@@ -35,7 +35,7 @@ namespace Jalranix.RrxUtils
                 {
                     do
                     {
-                        if ((mElementBodyList.getAt(i, ref nId, ref pvUserData) == ResultStatus.Succeeded) && (pvUserData != null))
+                        if ((mElementBodyList.getAt(i, ref nId, ref pvUserData) == ResultStatus.kOk) && (pvUserData != null))
                         {
                             IDisposable tempDisposable = pvUserData as IDisposable;
                             if (tempDisposable != null)

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Autodesk.Revit.DB;
-using Jalranix.RrxMemory;
 using Autodesk.Revit;
 using Jalranix.RrxEnums;
 using Jalranix.RrxData;

@@ -72,7 +72,7 @@ namespace Jalranix.RrxUtils
     {
       if (arr == null)
       {
-        return ResultStatus.eNullObject;
+        return ResultStatus.kNullReference;
       }
 
       using (var enm = arr.GetEnumerator())
@@ -84,7 +84,7 @@ namespace Jalranix.RrxUtils
         }
       }
 
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -174,15 +174,15 @@ namespace Jalranix.RrxUtils
     {
       if (elem == null)
       {
-        return ResultStatus.eNullObject;
+        return ResultStatus.kNullReference;
       }
       if (key == null)
       {
-        return ResultStatus.eNullObject;
+        return ResultStatus.kNullReference;
       }
       if (map == null)
       {
-        return ResultStatus.eNullObject;
+        return ResultStatus.kNullReference;
       }
 
       RrxElementSortedArray a = null;
@@ -192,7 +192,7 @@ namespace Jalranix.RrxUtils
         a = new RrxElementSortedArray();
         if (ReferenceEquals(a, null))
         {
-          return ResultStatus.eNullObject;
+          return ResultStatus.kNullReference;
         }
         map.add(key, a);
       }
@@ -201,13 +201,13 @@ namespace Jalranix.RrxUtils
         a = refa as RrxElementSortedArray;
         if (ReferenceEquals(a, null))
         {
-          return ResultStatus.eNullObject;
+          return ResultStatus.kNullReference;
         }
       }
 
       a.Append(elem);
 
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>

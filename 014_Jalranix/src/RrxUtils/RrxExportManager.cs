@@ -51,7 +51,7 @@ namespace Jalranix.RrxUtils
                 set3DViewParameterInMaterialFamily(false);
             }
 
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
         public virtual Guid getEventHandlerId() { return mId; }
         public static RrxExportManager instance()
@@ -83,7 +83,7 @@ namespace Jalranix.RrxUtils
                 if (eltypes == null)
                 {
                     // family not found...
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 // 3DView- parameter is settable?
@@ -115,7 +115,7 @@ namespace Jalranix.RrxUtils
                     }
                 }
             }
-            return ResultStatus.kSucess;
+            return ResultStatus.kOk;
         }
 
         private Boolean get3DViewParameterFromType(ElementType type)

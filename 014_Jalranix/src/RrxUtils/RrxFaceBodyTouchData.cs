@@ -1,7 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
 using Jalranix.RrxGeometry;
-using Jalranix.RrxUiUtils;
 using Jalranix.RrxEnums;
 
 namespace Jalranix.RrxUtils
@@ -65,12 +64,12 @@ namespace Jalranix.RrxUtils
     public static Jalranix.RrxEnums.ResultStatus splitTouchingProfile( ref RrxArray mainTouchingProfile , RrxArray subareaTouchingProfile )
     {
       if ( mainTouchingProfile == null )
-        return Jalranix.RrxEnums.ResultStatus.kInvalidArgument;
+        return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
 
       if ( subareaTouchingProfile == null )
-        return Jalranix.RrxEnums.ResultStatus.kInvalidArgument;
+        return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
 
-      Jalranix.RrxEnums.ResultStatus rStatus = Jalranix.RrxEnums.ResultStatus.kSucceeded;
+      Jalranix.RrxEnums.ResultStatus rStatus = Jalranix.RrxEnums.ResultStatus.kOk;
       
       RrxBodyTouchData bodyTouchData = null;
 
@@ -216,10 +215,10 @@ namespace Jalranix.RrxUtils
     public static Jalranix.RrxEnums.ResultStatus createFaceBodyTouchDataArray( RrxArray bodyTouchDataArray , RrxArray faceBodyTouchDataArray )
     {
       if ( bodyTouchDataArray == null )
-        return Jalranix.RrxEnums.ResultStatus.kInvalidArgument;
+        return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
 
       if ( faceBodyTouchDataArray == null )
-        return Jalranix.RrxEnums.ResultStatus.kInvalidArgument;
+        return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
 
       int bodyTouchDataCount = bodyTouchDataArray.size();
 
@@ -247,7 +246,7 @@ namespace Jalranix.RrxUtils
         faceBodyTouchDataArray.add( faceBodyTouchData );
       }
 
-      return Jalranix.RrxEnums.ResultStatus.kSucceeded;
+      return Jalranix.RrxEnums.ResultStatus.kOk;
     }
 
     public Autodesk.Revit.DB.Face Face

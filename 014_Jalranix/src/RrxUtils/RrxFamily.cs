@@ -46,7 +46,7 @@ namespace Jalranix.RrxUtils
                     // With no cached types and no loaded family, this returns success with an
                     // empty list.
                     if (!isFamilyLoaded())
-                        return ResultStatus.kSuccess;
+                        return ResultStatus.kOk;
 
                     // Fills the type cache without loading the file; its status is not checked.
                     getFamilyTypes(false);
@@ -69,7 +69,7 @@ namespace Jalranix.RrxUtils
                         break;
 
                     default:
-                        return ResultStatus.kUnsupportedObjectType;
+                        return ResultStatus.kNotImplementable;
                 }
                 return status;
             }
@@ -92,11 +92,11 @@ namespace Jalranix.RrxUtils
                 return ResultStatus.kNotFound;
             Family family = mFamily;
             if (family == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             RrxUtil.deleteElement(family, false);
 
             reset();
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         public ResultStatus setCultureToProjectResource(Culture culture, String familyName)
         {
@@ -104,7 +104,7 @@ namespace Jalranix.RrxUtils
             // the name is resolved again.
             reset();
             mFamilyName.reset(culture);
-            return  ResultStatus.kSuccess;
+            return  ResultStatus.kOk;
         }
         /// <summary>
         /// Does nothing while mTypes holds anything, so call reset() first to rebuild it. Types
@@ -115,22 +115,22 @@ namespace Jalranix.RrxUtils
         {
             IEnumerator<ElementId> it = null;
             ISet<ElementId> familySymbolIds = null;
-            ResultStatus status = ResultStatus.kSuccess;
+            ResultStatus status = ResultStatus.kOk;
             FamilySymbol pType;
             String familyName;
 
             familyName = RrxUtil.getFileNameWithoutExtension(mFamilyName.StringValue);
             if (0 < mTypes.Size)
             {  // already loaded
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
             
             if (bLoadFamily && !isInternalFamily)
             {  // load the family file
                 status = RrxUtil.loadFamily(mPath, mFamilyName.StringValue, ref mFamily);
                 // Every load failure is reported as kInvalidFamilyFileName.
-                if (ResultStatus.kSuccess != status)                
-                    return ResultStatus.kInvalidFamilyFileName;                
+                if (ResultStatus.kOk != status)                
+                    return ResultStatus.kInvalidInput;                
             }
 
             if (mFamily != null)
@@ -158,7 +158,7 @@ namespace Jalranix.RrxUtils
                     getRoomTagTypes();
                     break;
             }
-            return mTypes.Size == 0 ? ResultStatus.kNoDataAvailable : ResultStatus.kSuccess;
+            return mTypes.Size == 0 ? ResultStatus.kNotFound : ResultStatus.kOk;
         }
         public ResultStatus getFamilyTypes()
         {
@@ -175,7 +175,7 @@ namespace Jalranix.RrxUtils
             Element element;
 
             if (String.IsNullOrEmpty(typeName))
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             it = mTypes.GetEnumerator();
             while (it.MoveNext())
             {
@@ -187,7 +187,7 @@ namespace Jalranix.RrxUtils
                 if (typeName.CompareTo(element.Name) == 0)
                 {
                     typeElem = element;
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
             }
             return ResultStatus.kNotFound;
@@ -233,7 +233,7 @@ namespace Jalranix.RrxUtils
                 return mFlags.isSetFlag((uint)RrxFamily.Flags.kIsFamilyLoaded);
             family = null;
             mFlags.setFlag((uint)RrxFamily.Flags.kCheckedFamilyLoaded, true);
-            if (ResultStatus.kSuccess == RrxUtil.isFamilyLoaded(mFamilyName.StringValue, ref family))
+            if (ResultStatus.kOk == RrxUtil.isFamilyLoaded(mFamilyName.StringValue, ref family))
             {
                 mFlags.setFlag((uint)RrxFamily.Flags.kIsFamilyLoaded, true);
                 if (mFamily == null)
@@ -292,7 +292,7 @@ namespace Jalranix.RrxUtils
             Family family = null;
 
             status = RrxCacheManager.instance().getFamilyByName(familyName, ref family);
-            if (status == ResultStatus.kSuccess)
+            if (status == ResultStatus.kOk)
                 status = RrxCacheManager.instance().getElementsOfFamily(family, ref elements);
             return status;
         }
@@ -314,15 +314,15 @@ namespace Jalranix.RrxUtils
 
             familyName = RrxUtil.getFileNameWithoutExtension(mFamilyName.StringValue);
             if (familyName == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (RrxContext.currentContext().application() != null && RrxContext.currentContext().document() != null)
             {
                 collector = new FilteredElementCollector(RrxContext.currentContext().document());
                 if (collector == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 ids = collector.OfClass(typeof(FamilySymbol)).ToElementIds();
                 if (ids == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 mTypes.clear();
                 it = ids.GetEnumerator();
                 while (it.MoveNext())
@@ -339,7 +339,7 @@ namespace Jalranix.RrxUtils
                     if (familyName == param.AsString())
                         mTypes.Append(element);
                 }
-                return mTypes.Size == 0 ? ResultStatus.kNotFound : ResultStatus.kSuccess;
+                return mTypes.Size == 0 ? ResultStatus.kNotFound : ResultStatus.kOk;
             }
             return ResultStatus.kNotFound;
         }

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Jalranix.RrxMemory;
 using Autodesk.Revit.DB;
-using Jalranix.RrxAddinRevit;
 using Jalranix.RrxEnums;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
@@ -92,7 +90,7 @@ namespace Jalranix.RrxUtils
         //      用 族贴图 重置项目资源
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of success, ResultStatus.Failed or one of the
+        //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
         public Jalranix.RrxEnums.ResultStatus resetProjectResource()
         {
@@ -111,7 +109,7 @@ namespace Jalranix.RrxUtils
         //     The parameter name which will be translated into the culture based language.
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of success, ResultStatus.Failed or one of the
+        //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
         public Jalranix.RrxEnums.ResultStatus setCultureToProjectResource(Jalranix.RrxEnums.Culture culture, string parameterName)
         {
@@ -187,7 +185,7 @@ namespace Jalranix.RrxUtils
         //     not specified).
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of success, ResultStatus.Failed or one of the
+        //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
         public Jalranix.RrxEnums.ResultStatus getFamilies()
         {
@@ -205,7 +203,7 @@ namespace Jalranix.RrxUtils
                     fam.getFamilyTypes();
                 }
             }
-            return (RrxEnums.ResultStatus)RrxEnums.ResultStatus.Succeeded;
+            return (RrxEnums.ResultStatus)RrxEnums.ResultStatus.kOk;
         }
 
         // 将看到兼容族的组和 
@@ -219,7 +217,7 @@ namespace Jalranix.RrxUtils
         //     Full path.
         //
         // Returns:
-        //     ResultStatus.Succeeded in case of success, ResultStatus.Failed or one of the
+        //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
         public virtual ResultStatus loadFamily(string familyPath, ref Autodesk.Revit.DB.Family family)
         {
@@ -241,22 +239,22 @@ namespace Jalranix.RrxUtils
                     // keepFamilyLoaded is returned.
                     if (SubTransStatus != Autodesk.Revit.DB.TransactionStatus.Started)
                     {
-                        status = RrxEnums.ResultStatus.keepFamilyLoaded;
+                        status = RrxEnums.ResultStatus.kTransactionAborted;
                         return status;
                     }
                     //--------------
-                    if (RrxUtil.isFamilyLoaded(familyPath, ref family) == ResultStatus.Succeeded)
+                    if (RrxUtil.isFamilyLoaded(familyPath, ref family) == ResultStatus.kOk)
                     {
                         // A family with the same path that is already in the project is reported
                         // as AlreadyExists, which commits the empty sub-transaction; an
                         // incompatible one rolls back.
                         if (!isFamilyCompatibleWithTheGroup(family))
                         {
-                            status =  RrxEnums.ResultStatus.FamilyNotCompatible;
+                            status =  RrxEnums.ResultStatus.kNotCompatible;
                             return status;
                         }
 
-                        status = RrxEnums.ResultStatus.AlreadyExists;
+                        status = RrxEnums.ResultStatus.kAlreadyInList;
                         return status;
                     }
 
@@ -276,13 +274,13 @@ namespace Jalranix.RrxUtils
                             reset();
                             init();
                             getFamilies();
-                            status = RrxEnums.ResultStatus.Succeeded;
+                            status = RrxEnums.ResultStatus.kOk;
                         }
                         else
-                            status = RrxEnums.ResultStatus.FamilyNotCompatible;
+                            status = RrxEnums.ResultStatus.kNotCompatible;
                     }
                     else
-                        status = RrxEnums.ResultStatus.AlreadyExists;
+                        status = RrxEnums.ResultStatus.kAlreadyInList;
 
 
 
@@ -290,13 +288,13 @@ namespace Jalranix.RrxUtils
                 }
                 catch (Exception)
                 {
-                    status = RrxEnums.ResultStatus.Failed;
+                    status = RrxEnums.ResultStatus.kFail;
                 }
                 finally
                 {
                     // Only FamilyNotCompatible and Failed roll back. Succeeded, AlreadyExists and
                     // keepFamilyLoaded all commit when the sub-transaction started.
-                    if (status != Jalranix.RrxEnums.ResultStatus.FamilyNotCompatible && status != Jalranix.RrxEnums.ResultStatus.Failed)
+                    if (status != Jalranix.RrxEnums.ResultStatus.kNotCompatible && status != Jalranix.RrxEnums.ResultStatus.kFail)
                     {
                             if (SubTransStatus == (Autodesk.Revit.DB.TransactionStatus.Started))
                                 subTransaction.Commit();
@@ -309,7 +307,7 @@ namespace Jalranix.RrxUtils
                 }
             }
             // This is reached only after an exception in the try block.
-            return RrxEnums.ResultStatus.Failed;
+            return RrxEnums.ResultStatus.kFail;
         }
 
         //

@@ -6,10 +6,7 @@ using Autodesk.Revit.DB;
 using Jalranix.RrxData;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxEnums;
-using Jalranix.RrxCommonDb;
-using Jalranix.RrxCommonUi;
 using Jalranix.RrxGeometry;
-using Jalranix.RrxDataStructure;
 
 namespace Jalranix.RrxUtils
 {
@@ -71,15 +68,15 @@ namespace Jalranix.RrxUtils
 			Document doc = RrxContext.currentContext().document();
 			if (doc == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (boundary == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (references == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			foreach (IList<BoundarySegment> loop in boundary)
 			{
@@ -109,7 +106,7 @@ namespace Jalranix.RrxUtils
 					}
 				}
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -121,11 +118,11 @@ namespace Jalranix.RrxUtils
 			Solid solid = geometrySolid(pGeoObj);
 			if (solid == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (references == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			foreach (Face face in solid.Faces)
 			{
@@ -152,7 +149,7 @@ namespace Jalranix.RrxUtils
 					}
 				}
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -163,27 +160,27 @@ namespace Jalranix.RrxUtils
 		{
 			if (boundary == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			curves.Clear();
 			foreach (BoundarySegment seg in boundary)
 			{
 				if (seg == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				Curve crv = seg.GetCurve();
 				if (crv == (GeometryObject)null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				curves.Append(crv);
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -194,42 +191,42 @@ namespace Jalranix.RrxUtils
 		{
 			if (boundary == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			curves.Clear();
 			foreach (IList<BoundarySegment> loop in boundary)
 			{
 				if (loop == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				CurveArray loopCrvs = new CurveArray();
 				if (loopCrvs == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				ResultStatus rc = convert(loop, loopCrvs);
 				curves.Append(loopCrvs);
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		public static ResultStatus getOpeningBoundary(Element elem, ref CurveArray curves)
 		{
-			var rc = ResultStatus.SUCCESS;
+			var rc = ResultStatus.kOk;
 			Autodesk.Revit.DB.Opening opn = elem as Autodesk.Revit.DB.Opening;
 			if (opn == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			curves = RrxContext.currentContext().application().Create.NewCurveArray();
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			// Rectangular openings give two or four corner points. Two points are spread into four
 			// corners, two at each Z, and the edges are drawn between consecutive points. The
@@ -245,11 +242,11 @@ namespace Jalranix.RrxUtils
 					XYZ ptStart = opn.BoundaryRect[1];
 					if (ptEnd == null)
 					{
-						return ResultStatus.FAIL;
+						return ResultStatus.kFail;
 					}
 					if (ptStart == null)
 					{
-						return ResultStatus.FAIL;
+						return ResultStatus.kFail;
 					}
 					double zHgh, zLow;
 					if (RrxUtilDb.isBigger(ptEnd.Z, ptStart.Z))
@@ -265,7 +262,7 @@ namespace Jalranix.RrxUtils
 					pts = new List<XYZ>();
 					if (pts == null)
 					{
-						return ResultStatus.FAIL;
+						return ResultStatus.kFail;
 					}
 					pts.Add(new XYZ(ptEnd.X, ptEnd.Y, zHgh));
 					pts.Add(new XYZ(ptStart.X, ptStart.Y, zHgh));
@@ -278,7 +275,7 @@ namespace Jalranix.RrxUtils
 				}
 				if (pts == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				for (int i = 0, cnt = pts.Count - 1; i < cnt; i += 1)
 				{
@@ -306,23 +303,23 @@ namespace Jalranix.RrxUtils
 				XYZ endv = pts[pts.Count - 1];
 				if (endv == null)
 				{
-					rc = ResultStatus.FAIL;
+					rc = ResultStatus.kFail;
 				}
 				else if (start == null)
 				{
-					rc = ResultStatus.FAIL;
+					rc = ResultStatus.kFail;
 				}
 				else
 				{
 					var bigLengthVar = endv.DistanceTo(start);
 					if (bigLengthVar < Module1.bdz)
 					{
-						rc = ResultStatus.FAIL_INVALID_DATA;
+						rc = ResultStatus.kInvalidData;
 					}
 					else
 					{
 						var line = Line.CreateBound(endv, start);
-						rc = ResultStatus.SUCCESS;
+						rc = ResultStatus.kOk;
 						if (line != (GeometryObject)null)
 						{
 							curves.Append(line);
@@ -404,7 +401,7 @@ namespace Jalranix.RrxUtils
 			int i, j, cnt1, cnt;
 			XYZ prevPt = null;
 			Line prevLine = null;
-			Jalranix.RrxEnums.ResultStatus rc = ResultStatus.SUCCESS;
+			Jalranix.RrxEnums.ResultStatus rc = ResultStatus.kOk;
 			SortedPointMap ptCrvIdxMap = null;
 			object obj = null;
 			CurveArray otherCurves = null;
@@ -413,11 +410,11 @@ namespace Jalranix.RrxUtils
 			List<int> listNext = null;
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (curves.Size == 0)
 			{
-				return ResultStatus.EMPTY;
+				return ResultStatus.kNotFound;
 			}
 
 			cnt = curves.Size;
@@ -570,11 +567,11 @@ namespace Jalranix.RrxUtils
 			isCollinear = false;
 			if (curve1 == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (curve2 == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			Line line1 = curve1 as Line;
 			Line line2 = curve2 as Line;
@@ -583,12 +580,12 @@ namespace Jalranix.RrxUtils
 				Transform T1 = line1.ComputeDerivatives(0, false);
 				if (T1 == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				Transform T2 = line2.ComputeDerivatives(0, false);
 				if (T2 == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				if (RrxUtil.compare(T1.BasisX.Normalize(), T2.BasisX.Normalize()) != 0 &&
 					RrxUtil.compare(T1.BasisX.Normalize(), -T2.BasisX.Normalize()) != 0)
@@ -618,15 +615,15 @@ namespace Jalranix.RrxUtils
 					isCollinear = false;
 				}
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		public static Jalranix.RrxEnums.ResultStatus cutOverlapingSegmentsFromCurves(CurveArrArray curves)
 		{
-			Jalranix.RrxEnums.ResultStatus rc = ResultStatus.SUCCESS;
+			Jalranix.RrxEnums.ResultStatus rc = ResultStatus.kOk;
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			foreach (CurveArray curvelist in curves)
 			{
@@ -651,11 +648,11 @@ namespace Jalranix.RrxUtils
 
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (curves.Size < 2)
 			{
-				return ResultStatus.SUCCESS;
+				return ResultStatus.kOk;
 			}
 			foreach (Curve cIter in curves)
 			{
@@ -764,15 +761,15 @@ namespace Jalranix.RrxUtils
 					curves.Append(curveStore[i]);
 				}
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		public static Jalranix.RrxEnums.ResultStatus setConsecutiveLinesPointsEqual(CurveArrArray curves, double tol)
 		{
-			Jalranix.RrxEnums.ResultStatus rc = ResultStatus.SUCCESS;
+			Jalranix.RrxEnums.ResultStatus rc = ResultStatus.kOk;
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			foreach (CurveArray curvelist in curves)
 			{
@@ -797,22 +794,22 @@ namespace Jalranix.RrxUtils
 			Line newLine = null;
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 
 			if (curves.Size < 2)
 			{
-				return ResultStatus.SUCCESS;
+				return ResultStatus.kOk;
 			}
 			// The first line's previous neighbour is the last one, which closes the loop.
 			Curve prevCurve = curves[curves.Size - 1];
 			if (prevCurve == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (prevCurve.GetType() != typeof(Line))
 			{
-				return ResultStatus.FAIL_INVALID_DATA;
+				return ResultStatus.kInvalidData;
 			}
 			foreach (Curve crv in curves)
 			{
@@ -822,7 +819,7 @@ namespace Jalranix.RrxUtils
 				}
 				if (crv.GetType() != typeof(Line))
 				{
-					return ResultStatus.FAIL_INVALID_DATA;
+					return ResultStatus.kInvalidData;
 				}
 
 				Line currLine = crv as Line;
@@ -847,18 +844,18 @@ namespace Jalranix.RrxUtils
 					curves.Append(newLines[i]);
 				}
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		public static Jalranix.RrxEnums.ResultStatus setFirstAndLastLinesPointsEqual(CurveArray curves, double tol)
 		{
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (curves.Size < 3)
 			{
-				return ResultStatus.FAIL_INVALID_DATA;
+				return ResultStatus.kInvalidData;
 			}
 			Curve prevCurve = curves[curves.Size - 1];
 			int i, cnt;
@@ -889,7 +886,7 @@ namespace Jalranix.RrxUtils
 				}
 				prevCurve = curves[i];
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		//Should work both for normalized or non-normalized points
@@ -901,7 +898,7 @@ namespace Jalranix.RrxUtils
 			distBetween = 0;
 			if (points == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			isCollinear = false;
 			int cnt = points.Count;
@@ -949,7 +946,7 @@ namespace Jalranix.RrxUtils
 									// triple is not collinear, the result simply stays false.
 									if (isCollinear)
 									{
-										return ResultStatus.FAIL_INVALID_NUMBER_OF_POINTS;
+										return ResultStatus.kInvalidInput;
 									}
 								}
 							}
@@ -957,30 +954,30 @@ namespace Jalranix.RrxUtils
 					}
 				}
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		public static Jalranix.RrxEnums.ResultStatus getPointsFromCurves(CurveArray curves, List<XYZ> points)
 		{
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (points == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			points.Clear();
 			foreach (Curve curve in curves)
 			{
 				if (curve == (GeometryObject)null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				IList<XYZ> pnts = curve.Tessellate();
 				if (pnts == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				foreach (XYZ p in pnts)
 				{
@@ -991,7 +988,7 @@ namespace Jalranix.RrxUtils
 					RrxUtil.appendUnique(p, points, 1e-6);
 				}
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1005,14 +1002,14 @@ namespace Jalranix.RrxUtils
 			XYZ ctr = null;
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			XYZ normalStore = null;
 			foreach (Curve crv in curves)
 			{
 				if (crv == (GeometryObject)null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				if (RrxUtilDb.isEqual(crv.Length, 0))
 				{
@@ -1046,7 +1043,7 @@ namespace Jalranix.RrxUtils
 							{
 								continue;
 							}
-							return ResultStatus.SUCCESS;
+							return ResultStatus.kOk;
 						}
 					}
 				}
@@ -1109,12 +1106,12 @@ namespace Jalranix.RrxUtils
 					{
 						continue;
 					}
-					return ResultStatus.SUCCESS;
+					return ResultStatus.kOk;
 				}
 			}
 			// NOT_FOUND means every direction was parallel or degenerate, as with all-collinear
 			// lines.
-			return ResultStatus.NOT_FOUND;
+			return ResultStatus.kNotFound;
 		}
 
 		/// <summary>
@@ -1128,14 +1125,14 @@ namespace Jalranix.RrxUtils
 			int pointCnt = 0;
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			point = null;
 			foreach (Curve crv in curves)
 			{
 				if (crv == (GeometryObject)null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				if (RrxUtilDb.isEqual(crv.Length, 0))
 				{
@@ -1172,22 +1169,22 @@ namespace Jalranix.RrxUtils
 				double d = pointCnt;
 				point = new XYZ(point.X / d, point.Y / d, pt.Z / d);
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		public static Jalranix.RrxEnums.ResultStatus getLoop(RrxPoint point, RrxMap curveMap, CurveArray ca, bool bConsiderBridges)
 		{
 			if (point == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (ca == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (curveMap == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			// Recursive walk of the point-to-curves map that gathers one connected loop into ca. A
 			// point is marked while it is visited, and only UNPROCESSED neighbours are entered.
@@ -1195,12 +1192,12 @@ namespace Jalranix.RrxUtils
 			int index = 0;
 			if (!curveMap.find(point, ref index))
 			{
-				return ResultStatus.NOT_FOUND;
+				return ResultStatus.kNotFound;
 			}
 			RrxArray valueCrvAryPnts = ((List<object>)curveMap.Values)[index] as RrxArray;
 			if (valueCrvAryPnts == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			for (int i = 0, cnt = valueCrvAryPnts.size(); i < cnt; i += 1)
 			{
@@ -1259,10 +1256,10 @@ namespace Jalranix.RrxUtils
 			// positions. The visited point is then removed from the map.
 			if (!curveMap.find(point, ref index))
 			{
-				return ResultStatus.NOT_FOUND;
+				return ResultStatus.kNotFound;
 			}
 			curveMap.removeAt(index);
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 
 		}
 
@@ -1277,10 +1274,10 @@ namespace Jalranix.RrxUtils
 		/// </summary>
 		public static Jalranix.RrxEnums.ResultStatus getProfileElevation(CurveArrArray curves, ref XYZ elevation)
 		{
-			Jalranix.RrxEnums.ResultStatus rc = ResultStatus.SUCCESS;
+			Jalranix.RrxEnums.ResultStatus rc = ResultStatus.kOk;
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (curves.Size > 0 && curves[0].Size > 0)
 			{
@@ -1303,7 +1300,7 @@ namespace Jalranix.RrxUtils
 			}
 			else
 			{
-				rc = ResultStatus.FAIL_INVALID_DATA;
+				rc = ResultStatus.kInvalidData;
 			}
 
 
@@ -1346,19 +1343,19 @@ namespace Jalranix.RrxUtils
 		{
 			if (pt1 == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (pt2 == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			var length = pt1.DistanceTo(pt2);
 			if (length < Module1.bdz)
 			{
-				return ResultStatus.FAIL_INVALID_DATA;
+				return ResultStatus.kInvalidData;
 			}
 			line = Line.CreateBound(pt1, pt2);
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1371,18 +1368,18 @@ namespace Jalranix.RrxUtils
 			XYZ pointStart, XYZ pointEnd, XYZ pointOnCurve, XYZ normal, bool bPointOnCurveIsInTheMiddleOfCurve, ref Arc arc)
 		{
 			XYZ xAxis, yAxis;
-			ResultStatus rc = ResultStatus.SUCCESS;
+			ResultStatus rc = ResultStatus.kOk;
 			if (pointStart == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (pointEnd == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (pointOnCurve == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			try
 			{
@@ -1396,7 +1393,7 @@ namespace Jalranix.RrxUtils
 					{
 						if (normal == null)
 						{
-							return ResultStatus.FAIL;
+							return ResultStatus.kFail;
 						}
 						XYZ center = ((pointStart + pointOnCurve) / 2);
 						xAxis = (pointStart - pointOnCurve).Normalize();
@@ -1405,7 +1402,7 @@ namespace Jalranix.RrxUtils
 					}
 					else
 					{
-						return ResultStatus.FAIL_INVALID_DATA;
+						return ResultStatus.kInvalidData;
 					}
 				}
 				else
@@ -1418,7 +1415,7 @@ namespace Jalranix.RrxUtils
 			{
 				RrxUtil.dbgMessage(e.ToString());
 				arc = null;
-				rc = ResultStatus.FAIL_LIBRARY_API;
+				rc = ResultStatus.kFail;
 			}
 
 
@@ -1430,10 +1427,10 @@ namespace Jalranix.RrxUtils
 			XYZ center, double radius, double startAngle,
 			double endAngle, XYZ xAxis, XYZ yAxis, ref Arc arc)
 		{
-			ResultStatus rc = ResultStatus.SUCCESS;
+			ResultStatus rc = ResultStatus.kOk;
 			if (center == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			// Rejects a tiny radius, reversed angles and near-zero spans before the API call.
 			// Missing axes default to world X and Y.
@@ -1455,11 +1452,11 @@ namespace Jalranix.RrxUtils
 				{
 					RrxUtil.dbgMessage(e.ToString());
 					arc = null;
-					rc = ResultStatus.FAIL_LIBRARY_API;
+					rc = ResultStatus.kFail;
 				}
 				return rc;
 			}
-			return ResultStatus.FAIL_INVALID_DATA;
+			return ResultStatus.kInvalidData;
 		}
 
 		public static Jalranix.RrxEnums.ResultStatus createNewArc(XYZ center, double radius, double startAngle, double endAngle, ref Arc arc)
@@ -1643,14 +1640,14 @@ namespace Jalranix.RrxUtils
 		/// </summary>
 		public static Jalranix.RrxEnums.ResultStatus reverseCurve(ref Curve curve)
 		{
-			var rc = ResultStatus.SUCCESS;
+			var rc = ResultStatus.kOk;
 			if (curve == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (!curve.IsBound)
 			{
-				return ResultStatus.FAIL_CONFLICT;
+				return ResultStatus.kFail;
 			}
 			if (curve.GetType() == typeof(Line))
 			{
@@ -1658,23 +1655,23 @@ namespace Jalranix.RrxUtils
 				var endPoint2 = curve.GetEndPoint(1);
 				if (endPoint2 == null)
 				{
-					rc = ResultStatus.FAIL;
+					rc = ResultStatus.kFail;
 				}
 				else if (endPoint == null)
 				{
-					rc = ResultStatus.FAIL;
+					rc = ResultStatus.kFail;
 				}
 				else
 				{
 					var bigLengthVar = endPoint2.DistanceTo(endPoint);
 					if (bigLengthVar < Module1.bdz)
 					{
-						rc = ResultStatus.FAIL_INVALID_DATA;
+						rc = ResultStatus.kInvalidData;
 					}
 					else
 					{
 						var line = Line.CreateBound(endPoint2, endPoint);
-						rc = ResultStatus.SUCCESS;
+						rc = ResultStatus.kOk;
 						curve = line;
 					}
 				}
@@ -1683,22 +1680,22 @@ namespace Jalranix.RrxUtils
 			{
 				if (!(curve.GetType() == typeof(Arc)))
 				{
-					return ResultStatus.FAIL_CONFLICT;
+					return ResultStatus.kFail;
 				}
 				XYZ endPoint3 = curve.GetEndPoint(0);
 				if (endPoint3 == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				XYZ endPoint4 = curve.GetEndPoint(1);
 				if (endPoint4 == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				XYZ midPoint = curve.Evaluate(0.5, true);
 				if (midPoint == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				var arc = Arc.Create(endPoint4, endPoint3, midPoint);
 				curve = arc;
@@ -1715,11 +1712,11 @@ namespace Jalranix.RrxUtils
 			int i = 0;
 			if (loop == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (face == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			// The u and v moments accumulate into the caller's variables, so several loops of one
 			// face add together. Inner loops wind the other way and so take away from the outer
@@ -1760,7 +1757,7 @@ namespace Jalranix.RrxUtils
 			u = u + a2;
 			var b2 = (uvCur.V + uvStart.V) * b;
 			v = b2 + v;
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		public static XYZ centroid(Face face)
@@ -2140,7 +2137,7 @@ namespace Jalranix.RrxUtils
 			XYZ normal;
 			if (points == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			XYZ pointPrev = null;
 			XYZ pointNext = null;
@@ -2149,7 +2146,7 @@ namespace Jalranix.RrxUtils
 			{
 				if (pointCurr == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				if (pointPrev == null)
 				{
@@ -2192,7 +2189,7 @@ namespace Jalranix.RrxUtils
 							}
 							else
 							{
-								return ResultStatus.SUCCESS;
+								return ResultStatus.kOk;
 							}
 						}
 						continue;
@@ -2200,7 +2197,7 @@ namespace Jalranix.RrxUtils
 
 				}
 			}
-			return ResultStatus.NOT_FOUND;
+			return ResultStatus.kNotFound;
 		}
 
 
@@ -2271,15 +2268,15 @@ namespace Jalranix.RrxUtils
 			double date = 0.0;
 			if (faces1 == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (faces2 == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (plane == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			for (i = 0, cnt = faces1.Count; i < cnt; i += 1)
 			{
@@ -2298,13 +2295,13 @@ namespace Jalranix.RrxUtils
 					// Stops at the first face pair whose overlap is more than 3e-3 square units
 					// and reports it as intersecting. NOT_FOUND means no pair overlapped that
 					// much.
-					if (getTouchingAreaOfPlanarFaces(planarFace1, planarFace2, plane, ref date) == ResultStatus.SUCCESS && RrxUtilDb.isBigger(date, 3e-3))
+					if (getTouchingAreaOfPlanarFaces(planarFace1, planarFace2, plane, ref date) == ResultStatus.kOk && RrxUtilDb.isBigger(date, 3e-3))
 					{
-						return ResultStatus.FAIL_FACES_INTERSECT;
+						return ResultStatus.kFail;
 					}
 				}
 			}
-			return ResultStatus.NOT_FOUND;
+			return ResultStatus.kNotFound;
 		}
 
 		//Should work for normalised non-normalised points
@@ -2326,21 +2323,21 @@ namespace Jalranix.RrxUtils
 			dTouchingArea = 0;
 			if (planarFace1 == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (planarFace2 == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (plane == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			cca1 = new CurveArrArray();
 			cca11 = new CurveArrArray();
 			if (cca1 == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 
 			poly2 = new RrxGeProfile();
@@ -2392,7 +2389,7 @@ namespace Jalranix.RrxUtils
 					}
 				}
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		public static Jalranix.RrxEnums.ResultStatus projectOnPlane(CurveArrArray curveArrArray, Transform transform, RrxGeProfile profile)
@@ -2401,15 +2398,15 @@ namespace Jalranix.RrxUtils
 			RrxObjectInstance poly = null;
 			if (transform == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (curveArrArray == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (profile == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			// The profile is emptied first, so it only ever holds the rings of this call's curves.
 			// The input curves are transformed in place.
@@ -2421,7 +2418,7 @@ namespace Jalranix.RrxUtils
 			{
 				if (projectedPoly == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				// Marks every exterior ring as solid, whatever its winding, so later area and
 				// intersection work treats the outer rings as filled.
@@ -2436,7 +2433,7 @@ namespace Jalranix.RrxUtils
 					projectedPoly = null;
 				}
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -2450,11 +2447,11 @@ namespace Jalranix.RrxUtils
 			IntersectionResultArray iraResults = null;
 			if (curve == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (curves == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			point1 = null;
 			point2 = null;
@@ -2497,7 +2494,7 @@ namespace Jalranix.RrxUtils
 					}
 				}
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		public static void drawSolid(Solid solid, Colors color)
@@ -2508,7 +2505,7 @@ namespace Jalranix.RrxUtils
 			using (CurveArray curves = new CurveArray())
 			{
 				Element elem = null;
-				ResultStatus rc = ResultStatus.SUCCESS;
+				ResultStatus rc = ResultStatus.kOk;
 				List<ElementId> elemIds = new List<ElementId>();
 				RrxMap plnMap = null;
 				if (solid == (GeometryObject)null || curves == null)
@@ -2550,7 +2547,7 @@ namespace Jalranix.RrxUtils
 								rc = RrxUtil.addArcToProject(arc, color, false, ref elem);
 							}
 						}
-						if (rc == ResultStatus.SUCCESS)
+						if (rc == ResultStatus.kOk)
 						{
 							if (elem != null)
 							{
@@ -2716,7 +2713,7 @@ namespace Jalranix.RrxUtils
 			Transform translate;
 			if (elemWall == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			LocationCurve locWallCurve = elemWall.Location as LocationCurve;
 			if (locWallCurve != null && locWallCurve.Curve != (GeometryObject)null)
@@ -2728,28 +2725,28 @@ namespace Jalranix.RrxUtils
 				body = RrxBodyManager.instance().getBody(elemWall);
 				if (body == null || body.SurfaceArea < 1e-7 && Math.Abs(body.Volume) < 1e-7)
 				{
-					return ResultStatus.FAIL_LIBRARY_API;
+					return ResultStatus.kFail;
 				}
 				Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
 				if (plane == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				profile = null;
 
 				body.projectOnPlane(plane, true, ref profile);
 				if (profile == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				pLocationCurve = profile.getMiddleCurve();
 			}
 			if (pLocationCurve == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			boundWall = elemWall.get_BoundingBox(null);
-			if (boundWall == null) return ResultStatus.SUCCESS;
+			if (boundWall == null) return ResultStatus.kOk;
 			originTest = pLocationCurve.Evaluate(0, true);
 			if (originTest == null)
 			{
@@ -2757,25 +2754,25 @@ namespace Jalranix.RrxUtils
 				{
 					originTest = pLocationCurve.GetEndPoint(0);
 				}
-				if (originTest == null) return ResultStatus.SUCCESS;
+				if (originTest == null) return ResultStatus.kOk;
 			}
 			var difVar = boundWall.Min.Z - originTest.Z;
 
 			// A missing box or start point still gives SUCCESS, with the curve left at its first
 			// height.
-			if (RrxUtilDb.isEqual(boundWall.Min.Z, originTest.Z)) return ResultStatus.SUCCESS;
+			if (RrxUtilDb.isEqual(boundWall.Min.Z, originTest.Z)) return ResultStatus.kOk;
 			translate = Transform.CreateTranslation(new XYZ(0, 0, difVar));
 			if (translate == null)
 			{
-				return ResultStatus.SUCCESS;
+				return ResultStatus.kOk;
 			}
 			temp = pLocationCurve.CreateTransformed(translate);
 			pLocationCurve = temp;
 			if (temp == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 		public static Jalranix.RrxEnums.ResultStatus getPlanesIntersectionVector(Plane pPlane1, Plane pPlane2, ref XYZ pDir, ref XYZ pPoint)
 		{
@@ -2788,11 +2785,11 @@ namespace Jalranix.RrxUtils
 			pPoint = null;
 			if (pPlane1 == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (pPlane2 == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			// The cross product of the two normals is the direction of the line where the planes
 			// meet. A near-zero length means the planes are parallel and no single line exists.
@@ -2816,9 +2813,9 @@ namespace Jalranix.RrxUtils
 					pPlane2.Origin - pPlane1.Origin) /
 				pPlane2.Normal.DotProduct(vector2 - point);
 				pPoint = pt + dist * (vector2 - point);
-				return ResultStatus.SUCCESS;
+				return ResultStatus.kOk;
 			}
-			return ResultStatus.FAIL_LIBRARY_API;
+			return ResultStatus.kFail;
 		}
 
 		/// <summary>
@@ -2831,7 +2828,7 @@ namespace Jalranix.RrxUtils
 			IEnumerator<GeometryObject> iter;
 			GeometryObject geoObj;
 			Solid solid;
-			ResultStatus rc = ResultStatus.SUCCESS;
+			ResultStatus rc = ResultStatus.kOk;
 			if (pGeoObj != (GeometryObject)null)
 			{
 
@@ -2914,16 +2911,16 @@ namespace Jalranix.RrxUtils
 			SortedPointMap ptCrvIdxMap = objSortedCurves as SortedPointMap;
 			if (ptCrvIdxMap == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			if (line == (GeometryObject)null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			XYZ pt = line.GetEndPoint(endPoint);
 			if (pt == null)
 			{
-				return ResultStatus.FAIL;
+				return ResultStatus.kFail;
 			}
 			object arr = ptCrvIdxMap.getAt(pt);
 			if (arr == null)
@@ -2932,7 +2929,7 @@ namespace Jalranix.RrxUtils
 				curveIndexes = pList;
 				if (pList == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 				ptCrvIdxMap.insertSorted(pt, pList);
 			}
@@ -2942,10 +2939,10 @@ namespace Jalranix.RrxUtils
 				curveIndexes = pList;
 				if (pList == null)
 				{
-					return ResultStatus.FAIL;
+					return ResultStatus.kFail;
 				}
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 	}
 }

@@ -47,7 +47,7 @@ namespace Jalranix.RrxUtils
                     mInfos.Insert(index, info);
                 }
             }
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -59,7 +59,7 @@ namespace Jalranix.RrxUtils
             int index = 0;
             if (info == null)
             {
-                return ResultStatus.OutOfMemory;
+                return ResultStatus.kError;
             }
             // On a miss, index comes back as the sorted insertion slot used below.
             object anything = getAt(insert, ref index);
@@ -68,7 +68,7 @@ namespace Jalranix.RrxUtils
                 ElementArray array = new ElementArray();
                 if (array == null)
                 {
-                    return ResultStatus.OutOfMemory;
+                    return ResultStatus.kError;
                 }
                 array.Append(info);
                 Insert(index, insert);
@@ -81,11 +81,11 @@ namespace Jalranix.RrxUtils
                 ElementArray array = anything as ElementArray;
                 if (array == null)
                 {
-                    return ResultStatus.OutOfMemory;
+                    return ResultStatus.kError;
                 }
                 RrxUtil.addUnique(array, info);
             }
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -96,7 +96,7 @@ namespace Jalranix.RrxUtils
             int index = 0;
             if (obj == null)
             {
-                return ResultStatus.OutOfMemory;
+                return ResultStatus.kError;
             }
             object anything = getAt(insert, ref index);
             if (anything == null)
@@ -104,7 +104,7 @@ namespace Jalranix.RrxUtils
                 RrxArray array = new RrxArray(false, false, -1);
                 if (array == null)
                 {
-                    return ResultStatus.OutOfMemory;
+                    return ResultStatus.kError;
                 }
                 array.add(obj);
                 Insert(index, insert);
@@ -115,11 +115,11 @@ namespace Jalranix.RrxUtils
                 RrxArray array = anything as RrxArray;
                 if (array == null)
                 {
-                    return ResultStatus.OutOfMemory;
+                    return ResultStatus.kError;
                 }
                 array.add(obj);
             }
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -146,9 +146,9 @@ namespace Jalranix.RrxUtils
             {
                 str = this[index];
                 info = mInfos[index];
-                return ResultStatus.OK;
+                return ResultStatus.kOk;
             }
-            return ResultStatus.InvalidOperation;
+            return ResultStatus.kNotImplementable;
         }
 
         public void removeAt(int index)

@@ -89,11 +89,11 @@ namespace Jalranix.RrxUtils
         public ResultStatus Include(RrxRange value)
         {
             if (value == null)
-                return ResultStatus.nameDuplicated;
+                return ResultStatus.kAlreadyInList;
 
             Include(value.mdMin);
             Include(value.mdMax);
-            return ResultStatus.success;
+            return ResultStatus.kOk;
         }
 
         public void scale(double dValue)

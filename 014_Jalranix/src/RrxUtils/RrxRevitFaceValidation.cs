@@ -30,7 +30,7 @@ namespace Jalranix.RrxUtils
         {
             Autodesk.Revit.DB.Face face = value as Autodesk.Revit.DB.Face;
             if (face == null)
-                return Jalranix.RrxEnums.ResultStatus.kInvalidVariant;
+                return Jalranix.RrxEnums.ResultStatus.kInvalidData;
             // The curve and end tangents are computed only once: after the first face sets mCurve,
             // later calls reuse the cached tangents even if interpretedValue names another
             // element.
@@ -39,25 +39,25 @@ namespace Jalranix.RrxUtils
                 // interpretedValue must hold the Element whose location curve defines the path.
                 Autodesk.Revit.DB.Element elementA = interpretedValue as Autodesk.Revit.DB.Element;
                 if ( elementA == null )
-                    return Jalranix.RrxEnums.ResultStatus.kInvalidVariant;
+                    return Jalranix.RrxEnums.ResultStatus.kInvalidData;
                 Autodesk.Revit.DB.LocationCurve locationCurve = elementA.Location as Autodesk.Revit.DB.LocationCurve;
                 if (locationCurve != null)
                 {
                     mCurve = locationCurve.Curve;
                 }
                 if (mCurve == null)
-                    return Jalranix.RrxEnums.ResultStatus.kInvalidVariant;
+                    return Jalranix.RrxEnums.ResultStatus.kInvalidData;
                 if ( mType == EType.kSideNoEndPointFaces )
                 {
                     // Normalized parameters 0.0 and 1.0 give the tangents at the path's start and
                     // end; their BasisX is the unit tangent used as the end-face normal.
                     Autodesk.Revit.DB.Transform transform = mCurve.ComputeDerivatives(0.0, true);
                     if (transform == null) 
-                        return RrxEnums.ResultStatus.kInvalidVariant;
+                        return RrxEnums.ResultStatus.kInvalidData;
                     mNormalStartPoint = transform.BasisX;
                     Autodesk.Revit.DB.Transform transform2 = mCurve.ComputeDerivatives(1.0, true);
                     if (transform2 == null)
-                        return RrxEnums.ResultStatus.kInvalidVariant;
+                        return RrxEnums.ResultStatus.kInvalidData;
                     mNormalEndPoint = transform2.BasisX;
                 }
             }
@@ -66,14 +66,14 @@ namespace Jalranix.RrxUtils
             if (face.GetType() == typeof(Autodesk.Revit.DB.PlanarFace))
             {
                 if (face == null)
-                    return Jalranix.RrxEnums.ResultStatus.kInvalidVariant;
+                    return Jalranix.RrxEnums.ResultStatus.kInvalidData;
                 Autodesk.Revit.DB.PlanarFace planarFace = face as Autodesk.Revit.DB.PlanarFace;
                 if ((mType == EType.kSideNoEndPointFaces) || (mType == EType.kSideFaces))
                 {
                     // Rejects faces whose normal is parallel to Z, that is top or bottom faces.
                     if (RrxGeometryUtils.isVectorsParallel(planarFace.FaceNormal, XYZ.BasisZ))
                     {
-                        return RrxEnums.ResultStatus.kRrxGeomFaceNormalSelectedNotValid;
+                        return RrxEnums.ResultStatus.kInvalidData;
                     }
                 }
                 if (mType == EType.kSideNoEndPointFaces)
@@ -83,13 +83,13 @@ namespace Jalranix.RrxUtils
                     if (RrxGeometryUtils.isVectorsParallel(
                         planarFace.FaceNormal, mNormalStartPoint) || RrxGeometryUtils.isVectorsParallel(planarFace.FaceNormal, mNormalEndPoint))
                     {
-                        return RrxEnums.ResultStatus.kRrxGeomFaceNormalSelectedNotValid;
+                        return RrxEnums.ResultStatus.kInvalidData;
                     }
                 }
-                // kNotProcessed is returned when the face passes every check.
-                return Jalranix.RrxEnums.ResultStatus.kNotProcessed;
+                // kOk is returned when the face passes every check.
+                return Jalranix.RrxEnums.ResultStatus.kOk;
             }
-            return RrxEnums.ResultStatus.kRrxGeomFaceNormalSelectedNotValid;
+            return RrxEnums.ResultStatus.kInvalidData;
         }
         
         /// <summary>

@@ -43,11 +43,11 @@ namespace Jalranix.RrxUtils
     {
         if (insert == null)
         {
-            return ResultStatus.InvalidArgument;
+            return ResultStatus.kInvalidInput;
         }
         if (comparer == null)
         {
-            return ResultStatus.InvalidArgument;
+            return ResultStatus.kInvalidInput;
         }
         int nPlace;
         if (Count == 0)
@@ -65,7 +65,7 @@ namespace Jalranix.RrxUtils
                 // unique names: already there, nothing to insert
                 if (mbUniqueNames)
                 {
-                    return ResultStatus.Ok;
+                    return ResultStatus.kOk;
                 }
                 // there is at least one already, find where it should go
                 nPlace = -1 - nPlace;
@@ -75,7 +75,7 @@ namespace Jalranix.RrxUtils
             Insert(nInsert, insert);
             mInfos.Insert(nInsert, info);
         }
-        return ResultStatus.Ok;
+        return ResultStatus.kOk;
     }
 
     // for RrxElemArray - an array of Element*, have to take a different argument and make a copy
@@ -86,11 +86,11 @@ namespace Jalranix.RrxUtils
     {
         if (insert == null)
         {
-            return ResultStatus.InvalidArgument;
+            return ResultStatus.kInvalidInput;
         }
         if (info == null)
         {
-            return ResultStatus.InvalidArgument;
+            return ResultStatus.kInvalidInput;
         }
         // if not found is ok, we insert into the first slot and return.
         object objectInfo = getAt(insert);
@@ -102,7 +102,7 @@ namespace Jalranix.RrxUtils
             // new never returns null, so this branch does not run.
             if (elementArray == null)
             {
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             elementArray.Append(info);
             if (comparer == null)
@@ -121,12 +121,12 @@ namespace Jalranix.RrxUtils
             var infoArray = objectInfo as Autodesk.Revit.DB.ElementArray;
             if (infoArray == null)
             {
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             // insert entry uniquely
             RrxUtil.addUnique(infoArray, info);
         }
-        return ResultStatus.Ok;
+        return ResultStatus.kOk;
     }
 
     // same as get, but return info
@@ -157,9 +157,9 @@ namespace Jalranix.RrxUtils
         {
             str = base[index];
             info = mInfos[index];
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
-        return ResultStatus.IndexBeyondArrayBounds;
+        return ResultStatus.kOutOfRange;
     }
 
     // CRrxStringArray::removeAt
@@ -167,18 +167,18 @@ namespace Jalranix.RrxUtils
     {
         if (str == null)
         {
-            return ResultStatus.InvalidArgument;
+            return ResultStatus.kInvalidInput;
         }
         // Only one entry is removed, even when there are duplicates.
         int nFound = BinarySearch(str, getStringComparer());
         if (nFound < 0)
         {
-            return ResultStatus.FileNotFound;
+            return ResultStatus.kFileNotFound;
         }
         // remove the item at the index
         RemoveAt(nFound);
         mInfos.RemoveAt(nFound);
-        return ResultStatus.Ok;
+        return ResultStatus.kOk;
     }
 
     /// <summary>

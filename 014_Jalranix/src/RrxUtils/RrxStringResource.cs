@@ -38,7 +38,7 @@ namespace Jalranix.RrxUtils
         public ResultStatus SetSource( String str,  bool bIsStringResource,  Modules module,  Culture culture)
         {
             if (str == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (bIsStringResource)
             {
                 msStringName = str;
@@ -51,7 +51,7 @@ namespace Jalranix.RrxUtils
             }
             mModule = module;
             reset(culture);
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Only resource-backed strings are looked up again; plain text is left as is and mCulture
@@ -66,7 +66,7 @@ namespace Jalranix.RrxUtils
                 if (pResource == null)
                 {
                     RrxUtil.dbgMessage("RrxStringResource::StringValue() could not find resource manager");
-                    return ResultStatus.kIndexOutOfRange;
+                    return ResultStatus.kOutOfRange;
                 }
                 str = pResource.getString(msStringName);
                 // Stored before the null check, so a missing key clears any text from an earlier
@@ -75,11 +75,11 @@ namespace Jalranix.RrxUtils
                 if (str == null)
                 {
                     RrxUtil.dbgMessage("RrxStringResource::StringValue() could not find string resource");
-                    return ResultStatus.kIndexOutOfRange;
+                    return ResultStatus.kOutOfRange;
                 }
                 mCulture = culture;
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         public String StringValue => msStringValue;
 #region IDisposable Members

@@ -40,23 +40,23 @@ namespace Jalranix.RrxUtils
             using (var dists = new RrxRange())
             {
                 if (pt1 == null)
-                    return Jalranix.RrxEnums.ResultStatus.BadInput;
+                    return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
                 if (pt2 == null)
-                    return Jalranix.RrxEnums.ResultStatus.BadInput;
+                    return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
                 if (pt3 == null)
-                    return Jalranix.RrxEnums.ResultStatus.BadInput;
+                    return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
 
                 // The unprojected points are kept because the distance from each point to its
                 // projection is used below as its offset from the plane.
                 var p1 = mPlane.project(pt1);
                 if (p1 == null)
-                    return Jalranix.RrxEnums.ResultStatus.BadInput;
+                    return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
                 var p2 = mPlane.project(pt2);
                 if (p2 == null)
-                    return Jalranix.RrxEnums.ResultStatus.BadInput;
+                    return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
                 var p3 = mPlane.project(pt3);
                 if (p3 == null)
-                    return Jalranix.RrxEnums.ResultStatus.BadInput;
+                    return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
 
                 var triCurves = new Autodesk.Revit.DB.CurveArray();
                 Autodesk.Revit.DB.CurveArray overlapCurves = null;
@@ -67,30 +67,30 @@ namespace Jalranix.RrxUtils
                 var count = 0;
 
                 if (triCurves == null)
-                    return Jalranix.RrxEnums.ResultStatus.BadInput;
+                    return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
 
                 line = null;
                 // The edges run p1 to p2, p2 to p3, then p3 to p1, so the three form one closed
                 // loop in order.
                 ret = RrxGeometryUtils.createNewLine(p1, p2, ref line);
-                if (ret != Jalranix.RrxEnums.ResultStatus.Ok)
-                    return Jalranix.RrxEnums.ResultStatus.Failed;
+                if (ret != Jalranix.RrxEnums.ResultStatus.kOk)
+                    return Jalranix.RrxEnums.ResultStatus.kFail;
                 if (line == null)
-                    return Jalranix.RrxEnums.ResultStatus.Failed;
+                    return Jalranix.RrxEnums.ResultStatus.kFail;
                 triCurves.Append(line);
 
                 ret = RrxGeometryUtils.createNewLine(p2, p3, ref line);
-                if (ret != Jalranix.RrxEnums.ResultStatus.Ok)
-                    return Jalranix.RrxEnums.ResultStatus.Failed;
+                if (ret != Jalranix.RrxEnums.ResultStatus.kOk)
+                    return Jalranix.RrxEnums.ResultStatus.kFail;
                 if (line == null)
-                    return Jalranix.RrxEnums.ResultStatus.Failed;
+                    return Jalranix.RrxEnums.ResultStatus.kFail;
                 triCurves.Append(line);
 
                 ret = RrxGeometryUtils.createNewLine(p3, p1, ref line);
-                if (ret != Jalranix.RrxEnums.ResultStatus.Ok)
-                    return Jalranix.RrxEnums.ResultStatus.Failed;
+                if (ret != Jalranix.RrxEnums.ResultStatus.kOk)
+                    return Jalranix.RrxEnums.ResultStatus.kFail;
                 if (line == null)
-                    return Jalranix.RrxEnums.ResultStatus.Failed;
+                    return Jalranix.RrxEnums.ResultStatus.kFail;
                 triCurves.Append(line);
 
                 // Every reference curve is tested against every projected edge. The count is of
@@ -160,17 +160,17 @@ namespace Jalranix.RrxUtils
                     overlapCurves = triCurves;
 
                 if (overlapCurves == null)
-                    return Jalranix.RrxEnums.ResultStatus.Ok;
+                    return Jalranix.RrxEnums.ResultStatus.kOk;
 
                 // The array is created on the first overlap, so CurveArray stays null until then.
                 if (mCurveArray == null)
                     mCurveArray = new Autodesk.Revit.DB.CurveArrArray();
 
                 if (mCurveArray == null)
-                    return Jalranix.RrxEnums.ResultStatus.BadInput;
+                    return Jalranix.RrxEnums.ResultStatus.kInvalidInput;
 
                 mCurveArray.Append(overlapCurves);
-                return Jalranix.RrxEnums.ResultStatus.Ok;
+                return Jalranix.RrxEnums.ResultStatus.kOk;
             }
         }
 

@@ -87,7 +87,7 @@ namespace Jalranix.RrxUtils
           str = _toString(value, Units.Volume, round);
         }
       }
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
     // METHOD: fromDouble
@@ -119,7 +119,7 @@ namespace Jalranix.RrxUtils
           newVal = val;
       }
 
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
     public UnitType RrxUnit2UnitType(Units unit)

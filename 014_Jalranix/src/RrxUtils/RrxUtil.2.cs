@@ -23,10 +23,10 @@ namespace Jalranix.RrxUtils
         public static ResultStatus addCurvesToStream(CurveArray curves, Colors color, View view, List<ElementId> elemIdList, ref CurveArray highlightLines)
         {
             if (curves == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (elemIdList == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             // A null highlightLines is replaced by a fresh array, so the caller always receives
             // the bound lines through the ref argument.
@@ -34,7 +34,7 @@ namespace Jalranix.RrxUtils
             {
                 highlightLines = new CurveArray();
                 if (highlightLines == null)
-                    return ResultStatus.NULL_PTR;
+                    return ResultStatus.kNullReference;
             }
 
             int count = curves.Size;
@@ -92,7 +92,7 @@ namespace Jalranix.RrxUtils
                     elemIdList.Add(elem.Id);
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -104,7 +104,7 @@ namespace Jalranix.RrxUtils
             List<ElementId> ids = new List<ElementId>();;
 
             if (elem == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             ids.Add(elem.Id);
 
@@ -120,13 +120,13 @@ namespace Jalranix.RrxUtils
             List<ElementId> ids = new List<ElementId>();
 
             if (elem == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             ids.Add(elem.Id);
 
             setElementsColor(ids, color, RrxContext.currentContext().view());
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -155,7 +155,7 @@ namespace Jalranix.RrxUtils
         public static ResultStatus setElementsColor(RrxElementIdArray ids, Colors color, View view)
         {
             if (view == null || ids == null || ids.Count == 0)
-                return ResultStatus.ILLEGAL_PARAM;
+                return ResultStatus.kInvalidInput;
 
             List<ElementId> list = new List<ElementId>();
             ids.convertToElementIdList(list);
@@ -181,7 +181,7 @@ namespace Jalranix.RrxUtils
 
             setElementsColor(ids, color, RrxContext.currentContext().view());
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace Jalranix.RrxUtils
         public static ResultStatus setElementsColorAndLineWeight(List<ElementId> ids, Colors color, int lineWeight, View view)
         {
             if (view == null || ids == null || ids.Count == 0)
-                return ResultStatus.ILLEGAL_PARAM;
+                return ResultStatus.kInvalidInput;
 
             // One OverrideGraphicSettings instance is shared by every element in the loop and
             // disposed once at the end.
@@ -215,7 +215,7 @@ namespace Jalranix.RrxUtils
 
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -226,10 +226,10 @@ namespace Jalranix.RrxUtils
         public unsafe static ResultStatus closestPoint(IntersectionResultArray intersectionResult, XYZ point, int* indexClosestPoint)
         {
             if (intersectionResult == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (point == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             double minDistance = 0.0;
             int index = 0;
@@ -237,7 +237,7 @@ namespace Jalranix.RrxUtils
 
             // An empty array returns NULL_DATA and leaves *indexClosestPoint unwritten.
             if (intersectionResult.Size == 0)
-                return ResultStatus.NULL_DATA;
+                return ResultStatus.kNullReference;
 
             foreach (IntersectionResult result in intersectionResult)
             {
@@ -259,7 +259,7 @@ namespace Jalranix.RrxUtils
                 index++;
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -304,14 +304,14 @@ namespace Jalranix.RrxUtils
         public static ResultStatus getPoint(IntersectionResultArray intResArray, ref XYZ point)
         {
             if (intResArray == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (intResArray.Size <= 0)
-                return ResultStatus.NULL_DATA;
+                return ResultStatus.kNullReference;
 
             point = intResArray[0].XYZPoint;
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -323,19 +323,19 @@ namespace Jalranix.RrxUtils
         {
             if (points == null)
             {
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
             }
 
             if (point == null)
             {
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
             }
 
             int count = points.Count;
 
             if (count <= 0)
             {
-                return ResultStatus.ERROR;
+                return ResultStatus.kError;
             }
 
             *index = 0;
@@ -354,7 +354,7 @@ namespace Jalranix.RrxUtils
                 }
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -426,13 +426,13 @@ namespace Jalranix.RrxUtils
         public unsafe static ResultStatus IsArcClockwise(XYZ center, XYZ start, XYZ end, bool *isClockWise)
         {
             if (center == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (start == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (end == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             XYZ v1 = end - start;
             XYZ v2 = start - center;
@@ -449,7 +449,7 @@ namespace Jalranix.RrxUtils
                 *isClockWise = isZUp;
             }	
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -461,21 +461,21 @@ namespace Jalranix.RrxUtils
         public static ResultStatus getCurveFromElement(Element element, ref Curve curve)
         {
             if (element == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (element.GetType().IsSubclassOf(typeof(ModelCurve)))
             {
                 ModelCurve curveElement = element as ModelCurve;
 
                 if (curveElement == null)
-                    return ResultStatus.NULL_PTR;
+                    return ResultStatus.kNullReference;
 
                 Curve mdlCurve = curveElement.GeometryCurve;
 
                 curve =  mdlCurve;
 
                 if (mdlCurve == null)
-                    return ResultStatus.NULL_PTR;
+                    return ResultStatus.kNullReference;
             }
 
             if (element.GetType().IsSubclassOf(typeof(DetailCurve)))
@@ -483,14 +483,14 @@ namespace Jalranix.RrxUtils
                 DetailCurve detailCurveElem = element as DetailCurve;
 
                 if (detailCurveElem == null)
-                    return ResultStatus.NULL_PTR;
+                    return ResultStatus.kNullReference;
 
                 Curve detailCurve = detailCurveElem.GeometryCurve;
 
                 curve = detailCurve;
 
                 if (detailCurve == null)
-                    return ResultStatus.NULL_PTR;
+                    return ResultStatus.kNullReference;
             }
 
             if (element.GetType() == typeof(Wall))
@@ -498,22 +498,22 @@ namespace Jalranix.RrxUtils
                 Wall wall = element as Wall;
 
                 if (wall == null)
-                    return ResultStatus.NULL_PTR;
+                    return ResultStatus.kNullReference;
 
                 LocationCurve wallLocation = wall.Location as LocationCurve;
 
                 if (wallLocation == null)
-                    return ResultStatus.NULL_PTR;
+                    return ResultStatus.kNullReference;
 
                 Curve locationCurve = wallLocation.Curve;
 
                 curve = locationCurve;
 
                 if (locationCurve == null)
-                    return ResultStatus.NULL_PTR;
+                    return ResultStatus.kNullReference;
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -525,7 +525,7 @@ namespace Jalranix.RrxUtils
             Line line = null;
 
             if (obj == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (obj.GetType() == typeof(Edge))
             {
@@ -534,17 +534,17 @@ namespace Jalranix.RrxUtils
                 Edge edge = obj as Edge;
 
                 if (edge == null)
-                    return ResultStatus.NULL_PTR;
+                    return ResultStatus.kNullReference;
 
                 RrxGeometryUtils.createNewLine(edge.Evaluate(0.0), edge.Evaluate(1.0), ref line);
 
                 curve = line;
 
                 if (line == null)
-                    return ResultStatus.NULL_PTR;
+                    return ResultStatus.kNullReference;
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -554,13 +554,13 @@ namespace Jalranix.RrxUtils
         public static ResultStatus getCurvesFromPlanarFace(PlanarFace face, CurveArray curves)
         {
             if (face == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (face.EdgeLoops == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (curves == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             foreach (EdgeArray array in face.EdgeLoops)
             {
@@ -576,7 +576,7 @@ namespace Jalranix.RrxUtils
                 }
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -653,10 +653,10 @@ namespace Jalranix.RrxUtils
         public unsafe static ResultStatus getElementFromArrayByName(ElementArray elements, string name, int* index)
         {
             if (elements == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (name == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             int size = elements.Size;
 
@@ -668,10 +668,10 @@ namespace Jalranix.RrxUtils
                     continue;
 
                 if (elements[*index].Name.CompareTo(name) == 0)
-                    return ResultStatus.OK;
+                    return ResultStatus.kOk;
             }
 
-            return ResultStatus.NOT_FOUND;
+            return ResultStatus.kNotFound;
         }
 
         /// <summary>
@@ -701,12 +701,12 @@ namespace Jalranix.RrxUtils
         public static ResultStatus convertElementArrayToString(ElementArray elements, ref string str)
         {
             if (elements == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (str == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
-            ResultStatus status = ResultStatus.OK;
+            ResultStatus status = ResultStatus.kOk;
 
             bool first = true;
             str = string.Empty;
@@ -735,10 +735,10 @@ namespace Jalranix.RrxUtils
         public static ResultStatus convertStringToElementArray(string str, ElementArray elements)
         {
             if (str == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (elements == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             elements.Clear();
 
@@ -759,7 +759,7 @@ namespace Jalranix.RrxUtils
                     elements.Append(elem);
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -769,10 +769,10 @@ namespace Jalranix.RrxUtils
         public static ResultStatus convertIntListToString(List<int> elements, ref string str)
         {
             if (elements == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (str == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
 
             bool first = true;
@@ -788,16 +788,16 @@ namespace Jalranix.RrxUtils
                 first = false;
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus convertStringToIntList(string str, List<int> elements)
         {
             if (str == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             if (elements == null)
-                return ResultStatus.NULL_PTR;
+                return ResultStatus.kNullReference;
 
             elements.Clear();
 
@@ -819,7 +819,7 @@ namespace Jalranix.RrxUtils
                 elements.Add(id);
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -836,7 +836,7 @@ namespace Jalranix.RrxUtils
             FilteredElementIterator iter = coll.GetElementIterator();
 
             if (iter == null)
-                return ResultStatus.NOT_FOUND;
+                return ResultStatus.kNotFound;
 
             iter.Reset();
             while (iter.MoveNext())
@@ -846,7 +846,7 @@ namespace Jalranix.RrxUtils
                     views.Insert(view);
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
     }
 }

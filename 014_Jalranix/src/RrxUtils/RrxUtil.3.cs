@@ -20,11 +20,11 @@ namespace Jalranix.RrxUtils
             RrxArray viewElevationArray = RrxCacheManager.instance().getViewElevationArray();
             if (viewElevationArray == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (viewElevationArray.size() == 0)
             {
-                return ResultStatus._kIgnorableError;
+                return ResultStatus.kIgnoreElement;
             }
             double mdId = 0.0;
             bool flag2 = false;
@@ -59,7 +59,7 @@ namespace Jalranix.RrxUtils
             // If no entry was usable, index stays -1 and the lookup decides what view ends up as.
             // The method still returns success in that case.
             view = RrxElementId.getElement(index) as View;
-            return ResultStatus._kSuccess;
+            return ResultStatus.kOk;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -98,7 +98,7 @@ namespace Jalranix.RrxUtils
         {
             if (edge == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (face != null)
             {
@@ -108,7 +108,7 @@ namespace Jalranix.RrxUtils
             {
                 curve = edge.AsCurve();
             }
-            return ResultStatus._kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace Jalranix.RrxUtils
             Curve curve = null;
             if (edges == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (curves == null)
             {
@@ -132,16 +132,16 @@ namespace Jalranix.RrxUtils
             }
             if (curves == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             foreach (Edge edge in edges)
             {
-                if ((convertEdgeToCurve(edge, face, ref curve) == ResultStatus._kSuccess) && (curve != null))
+                if ((convertEdgeToCurve(edge, face, ref curve) == ResultStatus.kOk) && (curve != null))
                 {
                     curves.Append(curve);
                 }
             }
-            return ResultStatus._kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -153,7 +153,7 @@ namespace Jalranix.RrxUtils
             CurveArray array = null;
             if (edges == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (curves == null)
             {
@@ -165,17 +165,17 @@ namespace Jalranix.RrxUtils
             }
             if (curves == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             foreach (EdgeArray current in edges)
             {
                 array = null;
-                if ((convertEdgeArrayToCurveArray(current, face, ref array) == ResultStatus._kSuccess) && (array != null))
+                if ((convertEdgeArrayToCurveArray(current, face, ref array) == ResultStatus.kOk) && (array != null))
                 {
                     curves.Append(array);
                 }
             }
-            return ResultStatus._kSuccess;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus getFaces(GeometryObject pGeoObj, FaceType faceType, double value, FaceArray faces)
@@ -201,12 +201,12 @@ namespace Jalranix.RrxUtils
         {
             if (pGeoElem == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             IEnumerator<GeometryObject> enumerator = pGeoElem.GetEnumerator();
             if (enumerator == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             while (enumerator.MoveNext())
             {
@@ -247,7 +247,7 @@ namespace Jalranix.RrxUtils
                     }
                 }
             }
-            return ResultStatus._kSuccess;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus getSolidsFromSymbolGeometry(GeometryElement pGeoElem, List<Solid> solids)
@@ -312,11 +312,11 @@ namespace Jalranix.RrxUtils
         {
             if (elems == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (elems2 == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             foreach (Element element in elems2)
             {
@@ -326,25 +326,25 @@ namespace Jalranix.RrxUtils
                 }
                 addUnique(elems, element);
             }
-            return ResultStatus._kSuccess;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus addUnique(ElementArray elems, Element elem)
         {
             if (elems == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (elem == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (contains(elems, elem) >= 0)
             {
-                return ResultStatus._kDuplicateError;
+                return ResultStatus.kAlreadyInList;
             }
             elems.Append(elem);
-            return ResultStatus._kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -357,12 +357,12 @@ namespace Jalranix.RrxUtils
                 arrTo = new CurveArray();
                 if (arrTo == null)
                 {
-                    return ResultStatus._kNullArgumentError;
+                    return ResultStatus.kNullReference;
                 }
             }
             if (arrFrom == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             foreach (Curve current in arrFrom)
             {
@@ -377,18 +377,18 @@ namespace Jalranix.RrxUtils
                 }
                 arrTo.Append(clone);
             }
-            return ResultStatus._kSuccess;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus copy(List<ElementId> arrTo, ElementArray arrFrom)
         {
             if (arrTo == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (arrFrom == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             foreach (Element element in arrFrom)
             {
@@ -398,18 +398,18 @@ namespace Jalranix.RrxUtils
                 }
                 arrTo.Add(element.Id);
             }
-            return ResultStatus._kSuccess;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus copy(ElementArray arrTo, ElementArray arrFrom)
         {
             if (arrTo == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (arrFrom == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             foreach (Element element in arrFrom)
             {
@@ -419,18 +419,18 @@ namespace Jalranix.RrxUtils
                 }
                 arrTo.Append(element);
             }
-            return ResultStatus._kSuccess;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus remove(ElementArray elems, Element elem)
         {
             if (elems == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (elem == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             // Collects survivors into a temporary array, then refills elems. Every entry with the
             // same id is removed, along with null entries.
@@ -453,7 +453,7 @@ namespace Jalranix.RrxUtils
         public static bool isFamilyLoaded(string familyName)
         {
             Family family = null;
-            return (isFamilyLoaded(familyName, ref family) == ResultStatus._kSuccess);
+            return (isFamilyLoaded(familyName, ref family) == ResultStatus.kOk);
         }
 
         /// <summary>
@@ -467,24 +467,24 @@ namespace Jalranix.RrxUtils
             IDictionary<string, string> libraryPaths = RrxContext.currentContext().application().GetLibraryPaths();
             if (libraryPath == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (fileName == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (libraryPaths == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             ResultStatus status = isFamilyLoaded(fileName, ref family);
-            if (status == ResultStatus._kSuccess)
+            if (status == ResultStatus.kOk)
             {
                 return status;
             }
             if (!libraryPaths.ContainsKey("Roombook Library"))
             {
-                return ResultStatus._kIgnorableError;
+                return ResultStatus.kIgnoreElement;
             }
             string str = libraryPaths["Roombook Library"];
             // A missing library entry is ignorable, not an error.
@@ -495,14 +495,14 @@ namespace Jalranix.RrxUtils
         public static bool loadFamily(string libraryPath, string fileName)
         {
             Family family = null;
-            return (loadFamily(libraryPath, fileName, ref family) == ResultStatus._kSuccess);
+            return (loadFamily(libraryPath, fileName, ref family) == ResultStatus.kOk);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool loadFamily(string fileName)
         {
             Family family = null;
-            return (loadFamily(fileName, ref family) == ResultStatus._kSuccess);
+            return (loadFamily(fileName, ref family) == ResultStatus.kOk);
         }
 
         /// <summary>
@@ -513,26 +513,26 @@ namespace Jalranix.RrxUtils
         {
             if (familyName == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if (types == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             if ((RrxContext.currentContext().application() == null) || (RrxContext.currentContext().document() == null))
             {
-                return ResultStatus._kIgnorableError;
+                return ResultStatus.kIgnoreElement;
             }
             types.clear();
             FilteredElementCollector collector = new FilteredElementCollector(RrxContext.currentContext().document());
             if (collector == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             ICollection<ElementId> collection = collector.OfClass(typeof(FamilySymbol)).ToElementIds();
             if (collection == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             foreach (ElementId current in collection)
             {
@@ -552,9 +552,9 @@ namespace Jalranix.RrxUtils
             }
             if (types.Size != 0)
             {
-                return ResultStatus._kSuccess;
+                return ResultStatus.kOk;
             }
-            return ResultStatus._kIgnorableError;
+            return ResultStatus.kIgnoreElement;
         }
 
         public static double transformToRadian(double angle) => 
@@ -822,7 +822,7 @@ namespace Jalranix.RrxUtils
         {
             if (elem == null)
             {
-                return ResultStatus._kNullArgumentError;
+                return ResultStatus.kNullReference;
             }
             Group groupElement = null;
             ElementId groupId = elem.GroupId;
@@ -834,10 +834,10 @@ namespace Jalranix.RrxUtils
                 group = groupElement;
                 if (group != null)
                 {
-                    return ResultStatus._kSuccess;
+                    return ResultStatus.kOk;
                 }
             }
-            return ResultStatus._kNotFound;
+            return ResultStatus.kNotFound;
         }
     }
 }

@@ -11,7 +11,6 @@ namespace Jalranix.RrxUtils
 	using Autodesk.Revit.DB;
 	using Autodesk.Revit.UI;
 
-	using Jalranix.Rrx;
 	using Jalranix.RrxApplication;
 	using Jalranix.RrxData;
 	using Jalranix.RrxEnums;
@@ -48,7 +47,7 @@ namespace Jalranix.RrxUtils
 			// end, so nothing done to it reaches the project.
 			Document document = ((Element)family).Document.EditFamily(family) as Document;
 
-			ResultStatus resultStatus = ResultStatus.Succeeded;
+			ResultStatus resultStatus = ResultStatus.kOk;
 
 			if (list == null)
 			{
@@ -138,10 +137,10 @@ namespace Jalranix.RrxUtils
 		public static ResultStatus getIntValuesFromString(string str, List<int> intArray)
 		{
 			if (str == null)
-				return ResultStatus.Succeeded;
+				return ResultStatus.kOk;
 
 			if (intArray == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 
 			intArray.Clear();
@@ -162,7 +161,7 @@ namespace Jalranix.RrxUtils
 				intArray.Add(item);
 			}
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -172,7 +171,7 @@ namespace Jalranix.RrxUtils
 		public static ResultStatus setIntValuesToString(ref string str, List<int> intArray)
 		{
 			if (intArray == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 			str = string.Empty;
 
@@ -191,13 +190,13 @@ namespace Jalranix.RrxUtils
 				i++;
 			}
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public static ResultStatus deleteElements(List<ElementId> elems, [MarshalAs(UnmanagedType.U1)] bool bRemoveFromCache)
 		{
 			if (elems == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 
 			foreach (var current in elems)
@@ -205,7 +204,7 @@ namespace Jalranix.RrxUtils
 				deleteElement(current, bRemoveFromCache);
 			}
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -217,7 +216,7 @@ namespace Jalranix.RrxUtils
 		{
 			if (elems == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 
 
@@ -278,13 +277,13 @@ namespace Jalranix.RrxUtils
 				}
 			}
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public static ResultStatus deleteElements(ElementArray elems, [MarshalAs(UnmanagedType.U1)] bool bRemoveFromCache)
 		{
 			if (elems == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 
 			foreach (Element current in elems)
@@ -292,7 +291,7 @@ namespace Jalranix.RrxUtils
 				deleteElement(current, bRemoveFromCache);
 			}
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -306,19 +305,19 @@ namespace Jalranix.RrxUtils
 			{
 				if (elem == null)
 				{
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 				}
 			}
 			else if (elem == null)
 			{
 				elemUniqueId = "00000000-0000-0000-0000-000000000000-00000000";
-				return ResultStatus.Succeeded;
+				return ResultStatus.kOk;
 			}
 
 
 			elemUniqueId = elem.UniqueId;
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public static ResultStatus convert(ArrayList elemUniqueIds, Document document, ElementArray elems, [MarshalAs(UnmanagedType.U1)] bool bAllowNullReferences)
@@ -326,13 +325,13 @@ namespace Jalranix.RrxUtils
 			Element element = null;
 
 			if (elems == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 			if (elemUniqueIds == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 			if (document == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 
 
@@ -359,7 +358,7 @@ namespace Jalranix.RrxUtils
 				index++;
 			}
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -375,7 +374,7 @@ namespace Jalranix.RrxUtils
 
 				if (elems == null)
 				{
-					return Jalranix.RrxEnums.ResultStatus.Failed;
+					return Jalranix.RrxEnums.ResultStatus.kFail;
 				}
 
 				str = string.Empty;
@@ -403,17 +402,17 @@ namespace Jalranix.RrxUtils
 				}
 			}
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public static ResultStatus convert(ElementArray elems, ArrayList elemUniqueIds, [MarshalAs(UnmanagedType.U1)] bool bAllowNullReferences)
 		{
 			string elemUniqueId = null;
 			if (elems == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 			if (elemUniqueIds == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 			elemUniqueIds.Clear();
 
@@ -437,7 +436,7 @@ namespace Jalranix.RrxUtils
 
 			}
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -453,7 +452,7 @@ namespace Jalranix.RrxUtils
 			{
 				if (elems == null)
 				{
-					return Jalranix.RrxEnums.ResultStatus.Failed;
+					return Jalranix.RrxEnums.ResultStatus.kFail;
 				}
 
 				i = 0;
@@ -472,14 +471,14 @@ namespace Jalranix.RrxUtils
 
 				if (validElems.Size == elems.Size)
 				{
-					return Jalranix.RrxEnums.ResultStatus.Succeeded;
+					return Jalranix.RrxEnums.ResultStatus.kOk;
 				}
 
 				elems.Clear();
 
 				if (validElems.Size <= 0)
 				{
-					return Jalranix.RrxEnums.ResultStatus.Succeeded;
+					return Jalranix.RrxEnums.ResultStatus.kOk;
 				}
 
 				// copy is called with the cleared array first and the valid elements second, which
@@ -492,7 +491,7 @@ namespace Jalranix.RrxUtils
 		{
 			if (button == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 
 
@@ -501,11 +500,11 @@ namespace Jalranix.RrxUtils
 			makeTransparentBitmap(button.Image, usePixelColorFromX, usePixelColorFromY, ref bitmap);
 
 			if (bitmap == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 			button.Image = bitmap;
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -518,7 +517,7 @@ namespace Jalranix.RrxUtils
 		{
 			if (img == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 
 	
@@ -527,14 +526,14 @@ namespace Jalranix.RrxUtils
 	
 			if (img2 == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 
 			System.Drawing.Color pixelColor = img2.GetPixel(usePixelColorFromX, usePixelColorFromY);
 
 			bitmap.MakeTransparent(pixelColor);
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public static Assembly getCommonAssembly()
@@ -670,7 +669,7 @@ namespace Jalranix.RrxUtils
 				}
 			}
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public static ElementType getElementType(Element elem)
@@ -951,17 +950,17 @@ namespace Jalranix.RrxUtils
 			Autodesk.Revit.DB.Architecture.Room room2 = room as Autodesk.Revit.DB.Architecture.Room;
 
 			if (room == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 			if (element == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 			if (boundaryArray == null)
 			{
 				boundaryArray = new List<Autodesk.Revit.DB.BoundarySegment>();
 			}
 
-			ResultStatus resultStatus = ResultStatus.Succeeded;
+			ResultStatus resultStatus = ResultStatus.kOk;
 
 			Element elem = null;
 
@@ -970,17 +969,17 @@ namespace Jalranix.RrxUtils
 			Document document = RrxContext.currentContext().document();
 
 			if (document == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 			if (options == null)
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 
 			// If room is not a Room, room2 is null and this call throws.
 			foreach (IList<BoundarySegment> current in room2.GetBoundarySegments(options))
 			{
 				if (current == null)
 				{
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 				}
 
 				foreach (BoundarySegment current2 in current)
@@ -988,7 +987,7 @@ namespace Jalranix.RrxUtils
 
 					if (current2 == null)
 						continue;
-					resultStatus = ResultStatus.Succeeded;
+					resultStatus = ResultStatus.kOk;
 
 					elem = document.GetElement(current2.ElementId);
 
@@ -999,7 +998,7 @@ namespace Jalranix.RrxUtils
 						// is skipped.
 						resultStatus = getBoundarySegmentElement(current2, current, ref elem);
 	
-						if ((resultStatus != ResultStatus.Succeeded || elem == null))
+						if ((resultStatus != ResultStatus.kOk || elem == null))
 							continue;
 					}
 

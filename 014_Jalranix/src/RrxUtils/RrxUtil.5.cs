@@ -26,9 +26,9 @@ namespace Jalranix.RrxUtils
         {
             Document doc = RrxContext.currentContext().document();
             if ( null == doc )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
             if ( null == segment )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
             Element element = RrxContext.currentContext().document().GetElement( segment.ElementId );
             // segmentElement is overwritten here, so it is null whenever the segment's own id does
             // not resolve. The neighbour search below relies on that null to tell whether the
@@ -38,11 +38,11 @@ namespace Jalranix.RrxUtils
             {
                 Curve segmentCurve = segment.GetCurve();
                 if ( null == segmentCurve )
-                    return ResultStatus.RrxInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 if ( null == boundary )
-                    return ResultStatus.RrxInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 if ( false == segmentCurve.IsBound )
-                    return ResultStatus.RrxNoDataAvailable;
+                    return ResultStatus.kNotFound;
                 // The chord from start to end point is the reference direction for the angle test.
                 // Only bound curves have end points, which is why unbound curves are rejected just
                 // above.
@@ -63,7 +63,7 @@ namespace Jalranix.RrxUtils
                         break;
                 }
                 if ( ( null == segmentOnBoundary ) || ( i == count ) )
-                    return ResultStatus.RrxNoDataAvailable;
+                    return ResultStatus.kNotFound;
                 // nOffset holds how many wall-less segments the forward pass skipped. The backward
                 // pass is compared against it.
                 int nOffset = 0;
@@ -128,7 +128,7 @@ namespace Jalranix.RrxUtils
                                     if ( ( null == segmentElement ) || ( nOffset > curOffset ) )
                                         segmentElement = curElement;
 
-                                    return ResultStatus.RrxInvalidParameter;
+                                    return ResultStatus.kInvalidInput;
                                 }
                                 // A forward hit is only recorded here. The backward pass may still
                                 // replace it.
@@ -141,9 +141,9 @@ namespace Jalranix.RrxUtils
 
                 // This is also reached when only a forward neighbour qualified, with
                 // segmentElement left set.
-                return ResultStatus.RrxNoDataAvailable;
+                return ResultStatus.kNotFound;
             }
-            return ResultStatus.RrxSuccess;
+            return ResultStatus.kOk;
         }
         public static bool isElementBeam( Element elem )
         {
@@ -199,7 +199,7 @@ namespace Jalranix.RrxUtils
             if ( ( null != type ) && ( type.Kind == WallKind.Curtain ) )
             {
                 Element hostElem = null;
-                if ( ResultStatus.RrxSuccess == RrxCacheManager.instance().isEmbeddedCurtainWall( elem, ref hostElem ) )
+                if ( ResultStatus.kOk == RrxCacheManager.instance().isEmbeddedCurtainWall( elem, ref hostElem ) )
                     return true;
             }
             return false;
@@ -259,11 +259,11 @@ namespace Jalranix.RrxUtils
                 return false;
 
             RrxParameterDefinitionShared paramDef = paramGroup.get_ItemById( Parameters.Mark ) as RrxParameterDefinitionShared;
-            if ( ( null != paramDef ) && ( ResultStatus.RrxSuccess == paramDef.getParameter( elem, ref mark ) ) && ( null != mark ) && ( 0 != mark.Length ) )
+            if ( ( null != paramDef ) && ( ResultStatus.kOk == paramDef.getParameter( elem, ref mark ) ) && ( null != mark ) && ( 0 != mark.Length ) )
                 return true;
 
             paramDef = paramGroup.get_ItemById( Parameters.TagNumber ) as RrxParameterDefinitionShared;
-            if ( ( null != paramDef ) && ( ResultStatus.RrxSuccess == paramDef.getParameter( elem, ref tagNumber ) ) && ( 0 != tagNumber ) )
+            if ( ( null != paramDef ) && ( ResultStatus.kOk == paramDef.getParameter( elem, ref tagNumber ) ) && ( 0 != tagNumber ) )
                 return true;
             return false;
         }
@@ -313,11 +313,11 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public static ResultStatus convertElementIdsToElementArray( ICollection<ElementId> elementIds, ElementArray elements )
         {
-            ResultStatus status = ResultStatus.RrxSuccess;
+            ResultStatus status = ResultStatus.kOk;
             if ( null == elementIds )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
             if ( null == elements )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             foreach ( ElementId id in elementIds )
             {
@@ -459,26 +459,26 @@ namespace Jalranix.RrxUtils
             View view = null;
             RrxViewsManager.instance().getTemporary3DView( ref view );
             if ( null == view )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             BoundingBoxXYZ boundingBox = elem.get_BoundingBox( view );
             if ( null == boundingBox )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             Outline outline = new Outline( boundingBox.Min, boundingBox.Max );
             if ( null == outline )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             BoundingBoxIntersectsFilter filter = new BoundingBoxIntersectsFilter( outline );
             if ( null == filter )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             FilteredElementCollector collector = new FilteredElementCollector( RrxContext.currentContext().document() );
             if ( null == collector )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
             IList<Element> elements = collector.OfClass( typeof( HostObject ) ).WherePasses( filter ).ToElements();
             if ( null == elements )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
             foreach ( Element curElem in elements )
             {
                 HostObject host1 = curElem as HostObject;
@@ -496,12 +496,12 @@ namespace Jalranix.RrxUtils
                     if ( id.Compare( elem.Id ) == 0 )
                     {
                         host = curElem;
-                        return ResultStatus.RrxSuccess;
+                        return ResultStatus.kOk;
                     }
                 }
             }
 
-            return ResultStatus.RrxNoDataAvailable;
+            return ResultStatus.kNotFound;
         }
 
         /// <summary>
@@ -512,15 +512,15 @@ namespace Jalranix.RrxUtils
         public static ResultStatus getRelatedElements( Element elem, bool findForHost, bool findCutElements, RrxElementIdArray relatedElements )
         {
             if ( null == elem )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if ( null == relatedElements )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             int nIndex = 0;
 
             if ( true == relatedElements.find( elem.Id, ref nIndex ) )
-                return ResultStatus.RrxSuccess;
+                return ResultStatus.kOk;
 
             // With findForHost set, the walk first climbs to the host (family instance host,
             // opening host, or for a wall the host found by bounding box). Collection then starts
@@ -531,7 +531,7 @@ namespace Jalranix.RrxUtils
                 {
                     FamilyInstance instance = elem as FamilyInstance;
                     if ( null == instance )
-                        return ResultStatus.RrxInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     if ( null != instance.Host )
                         return getRelatedElements( instance.Host, findForHost, findCutElements, relatedElements );
                 }
@@ -541,7 +541,7 @@ namespace Jalranix.RrxUtils
                     {
                         Opening opening = elem as Opening;
                         if ( null == opening )
-                            return ResultStatus.RrxInvalidArgument;
+                            return ResultStatus.kInvalidInput;
                         if ( null != opening.Host )
                             return getRelatedElements( opening.Host, findForHost, findCutElements, relatedElements );
                     }
@@ -594,7 +594,7 @@ namespace Jalranix.RrxUtils
                     }
                 }
             }
-            return ResultStatus.RrxSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -676,12 +676,12 @@ namespace Jalranix.RrxUtils
         public static ResultStatus transactionComitAndNew( string name )
         {
             RrxExternalCommand command = RrxExternalCommand.getActiveCommand();
-            ResultStatus status = ResultStatus.RrxSuccess;
+            ResultStatus status = ResultStatus.kOk;
             Transaction oldTrans = null;
 
             Transaction newTrans = new Transaction( RrxContext.currentContext().document(), name );
             if ( null == newTrans )
-                return ResultStatus.RrxInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             try
             {
@@ -690,19 +690,19 @@ namespace Jalranix.RrxUtils
                 if ( ( null != oldTrans ) && ( true == oldTrans.HasStarted() ) )
                 {
                     if ( false == RrxContext.currentContext().document().IsModified )
-                        return ResultStatus.RrxSuccess;
+                        return ResultStatus.kOk;
 
                     // Warning suppression is attached before Commit, so that failures raised
                     // during commit go through the suppresser.
                     RrxWarningSuppresser.supressWarnings( oldTrans );
 
                     TransactionStatus transStatus = oldTrans.Commit();
-                    status = ( ( transStatus == TransactionStatus.Committed ) ? status : ResultStatus.RrxDBError );
+                    status = ( ( transStatus == TransactionStatus.Committed ) ? status : ResultStatus.kError );
                 }
             }
             catch ( Exception )
             {
-                status = ResultStatus.RrxEnvironmentError;
+                status = ResultStatus.kError;
             }
 
             // The command is detached from the old transaction before Start. If Start fails, the
@@ -716,8 +716,8 @@ namespace Jalranix.RrxUtils
                 TransactionStatus newTransStatus = newTrans.Start();
                 if ( newTransStatus != TransactionStatus.Started )
                 {
-                    status = ResultStatus.RrxTransError;
-                    return ResultStatus.RrxTransError;
+                    status = ResultStatus.kTransactionAborted;
+                    return ResultStatus.kTransactionAborted;
                 }
 
                 RrxWarningSuppresser.supressWarnings( newTrans );
@@ -727,7 +727,7 @@ namespace Jalranix.RrxUtils
             }
             catch ( Exception )
             {
-                status = ResultStatus.RrxEnvironmentError;
+                status = ResultStatus.kError;
             }
 
             return status;
@@ -740,7 +740,7 @@ namespace Jalranix.RrxUtils
         public static ResultStatus transactionComit()
         {
             RrxExternalCommand command = RrxExternalCommand.getActiveCommand();
-            ResultStatus status = ResultStatus.RrxSuccess;
+            ResultStatus status = ResultStatus.kOk;
             Transaction oldTrans = null;
 
             try
@@ -752,14 +752,14 @@ namespace Jalranix.RrxUtils
                 {
                     transStatus = oldTrans.Commit();
 
-                    status = ( ( transStatus == TransactionStatus.Committed ) ? status : ResultStatus.RrxDBError );
+                    status = ( ( transStatus == TransactionStatus.Committed ) ? status : ResultStatus.kError );
                 }
                 if ( null != command )
                     command.Transaction = null;
             }
             catch ( Exception )
             {
-                status = ResultStatus.RrxEnvironmentError;
+                status = ResultStatus.kError;
             }
             return status;
         }

@@ -8,7 +8,6 @@ using Jalranix.RrxData;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using NameValuesKeystrokes;
 
 #region Namespaces
 #endregion
@@ -487,7 +486,7 @@ namespace Jalranix.RrxUtils
     {
       if (linkInstance == null)
       {
-        return ResultStatus.RST_INVALID_PARAMETER;
+        return ResultStatus.kInvalidInput;
       }
 
       string strName = linkInstance.Name;
@@ -520,7 +519,7 @@ namespace Jalranix.RrxUtils
         }
       }
 
-      return ResultStatus.RST_SUCCESS;
+      return ResultStatus.kOk;
     }
 
     public static String getFormatedLinkInstanceName(RevitLinkInstance linkInstance)
@@ -557,19 +556,19 @@ namespace Jalranix.RrxUtils
     {
       if (pOpeningElem == null)
       {
-        return ResultStatus.RST_INVALID_PARAMETER;
+        return ResultStatus.kInvalidInput;
       }
 
       if (isGenericModelOpening(pOpeningElem))
       {
-        return ResultStatus.RST_OPENING_TYPE_NOT_SUPPORTED;
+        return ResultStatus.kNotImplementable;
       }
 
       // Cast to Opening element
       Opening pOpening = pOpeningElem as Opening;
       if (pOpening == null)
       {
-        return ResultStatus.RST_INVALID_PARAMETER;
+        return ResultStatus.kInvalidInput;
       }
 
       // Begin extract the boundary curves
@@ -590,13 +589,13 @@ namespace Jalranix.RrxUtils
         // only an empty list is rejected here.
         if (boundryRect == null || boundryRect.Count == 0)
         {
-          return ResultStatus.RST_FAIL;
+          return ResultStatus.kFail;
         }
 
 
         if (pHost == null)
         {
-          return ResultStatus.RST_INVALID_PARAMETER;
+          return ResultStatus.kInvalidInput;
         }
 
         // The normal will be the cross product of the location curve and the opening vector: 
@@ -616,7 +615,7 @@ namespace Jalranix.RrxUtils
         RrxGeometryUtils.getWallLocationCurve(pHost, ref locCurve);
         if (locCurve == null)
         {
-            return ResultStatus.RST_FAIL;
+            return ResultStatus.kFail;
         }
 
         XYZ locCurveNormal = XYZ.Zero;
@@ -706,7 +705,7 @@ namespace Jalranix.RrxUtils
         // put through pTransform like the curves are.
         pNormal = (boundryRect[0] - boundryRect[2]).CrossProduct(boundryRect[1] - boundryRect[2]).Normalize();
 
-          return ResultStatus.RST_SUCCESS;
+          return ResultStatus.kOk;
       }
       else
       {
@@ -774,7 +773,7 @@ namespace Jalranix.RrxUtils
         }
       }
 
-      return ResultStatus.RST_SUCCESS;
+      return ResultStatus.kOk;
     }
 
     public static ResultStatus getShaftTopAndBotttomElevation(Element opening, ref double dShaftOpeningTopElevation, ref double dShaftOpeningBottomElevation)
@@ -837,7 +836,7 @@ namespace Jalranix.RrxUtils
         }
       }
 
-      return ResultStatus.RST_SUCCESS;
+      return ResultStatus.kOk;
     }
 
     /// <summary>

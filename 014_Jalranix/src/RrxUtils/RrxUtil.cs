@@ -8,7 +8,6 @@ using System.Runtime.CompilerServices;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
-using Jalranix.RrxDb;
 using Jalranix.RrxData;
 using Jalranix.RrxEnums;
 
@@ -249,7 +248,7 @@ namespace Jalranix.RrxUtils
         public static ResultStatus addArcToProject(Arc arc, Colors color, [MarshalAs(UnmanagedType.U1)] bool bDetailCurve, ref Element curve)
         {
             if (arc == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             // The sketch plane is created before the view check. For a detail curve it is never
             // used, but it is still added to the document.
@@ -259,7 +258,7 @@ namespace Jalranix.RrxUtils
             List<ElementId> elemIdList = new List<ElementId>();
 
             if (view == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             // A detail curve is drawn only in the current view, while a model curve lies on the
             // arc's own plane. Its normal and centre are used for that plane, so the arc always
@@ -271,14 +270,14 @@ namespace Jalranix.RrxUtils
 
             Element newCurve = curve;
             if (newCurve == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             elemIdList.Add(newCurve.Id);
 
             //change color
             setElementsColor(elemIdList, color, view);
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus addArcToProject(Arc arc, Colors color, ref Element curve)
@@ -290,7 +289,7 @@ namespace Jalranix.RrxUtils
         public static ResultStatus addEllipseToProject(Ellipse ellipse, Colors color, [MarshalAs(UnmanagedType.U1)] bool bDetailCurve, ref Element curve)
         {
             if (ellipse == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             Plane plane = Plane.CreateByNormalAndOrigin(ellipse.Normal, ellipse.Center);
             SketchPlane sketchPlane = SketchPlane.Create(RrxContext.currentContext().document(), plane);
@@ -298,7 +297,7 @@ namespace Jalranix.RrxUtils
             List<ElementId> elemIdList = new List<ElementId>();
 
             if (view == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             if (bDetailCurve)
                 curve = RrxContext.currentContext().document().Create.NewDetailCurve(view, ellipse);
@@ -307,14 +306,14 @@ namespace Jalranix.RrxUtils
 
             Element newCurve = curve;
             if (newCurve == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             elemIdList.Add(newCurve.Id);
 
             //change color
             setElementsColor(elemIdList, color, view);
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus addEllipseToProject(Ellipse ellipse, Colors color, ref Element curve)
@@ -328,7 +327,7 @@ namespace Jalranix.RrxUtils
             Plane plane = null;
 
             if (hermiteSpline == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             plane = null;
             View view = RrxContext.currentContext().view();
@@ -336,21 +335,21 @@ namespace Jalranix.RrxUtils
 
             IList<XYZ> pnts = hermiteSpline.ControlPoints;
             if (pnts == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             if (view == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             // A spline has no single normal, so the sketch plane is fitted through its control
             // points. If no plane can be found, nothing is drawn.
             RrxGeometryUtils.getPlaneFromPoints(pnts, ref plane);
 
             if (plane == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             SketchPlane sketchPlane = SketchPlane.Create(RrxContext.currentContext().document(), plane);
             if (sketchPlane == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             //create new 3D line based on this plane
             newCurve = RrxContext.currentContext().document().Create.NewModelCurve(hermiteSpline, sketchPlane);
@@ -359,24 +358,24 @@ namespace Jalranix.RrxUtils
             curve = newCurve;
 
             if (newCurve == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             elemIdList.Add(newCurve.Id);
 
             //change color
             setElementsColor(elemIdList, color, view);
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus addFaceToProject(Face face, Colors color, ref Group group)
         {
             Curve curve = null;
             if (face == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             if (face.EdgeLoops == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
 			Element elem = null;
             
@@ -402,7 +401,7 @@ namespace Jalranix.RrxUtils
                         status = addArcToProject(curve as Arc, color, false, ref elem);
                     // The same elem variable is reused across all edges, and it is only added to
                     // the group when the call that just ran succeeded.
-                    if (status == ResultStatus.SUCCEEDED && elem != null)
+                    if (status == ResultStatus.kOk && elem != null)
                         ids.Add(elem.Id);
                 }
             }
@@ -413,9 +412,9 @@ namespace Jalranix.RrxUtils
                 Group newGroup = RrxContext.currentContext().document().Create.NewGroup(ids);
                 group = newGroup;
                 if (newGroup == null)
-                    return ResultStatus.FAILED;
+                    return ResultStatus.kFail;
             }
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus addFaceToProject(Face face, Colors color)
@@ -427,7 +426,7 @@ namespace Jalranix.RrxUtils
         public static ResultStatus addBoundaryToProject(IList<IList<BoundarySegment>> boundary, Colors color)
         {
             if (boundary == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             foreach (IList<BoundarySegment> segmentList in boundary)
             {
@@ -450,16 +449,16 @@ namespace Jalranix.RrxUtils
                 }
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus addPlanarFaceToProject(CurveArray curves, Plane plane, Colors color, ref Group group)
         {
             if (curves == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             if (plane == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             SketchPlane sketchPlane = SketchPlane.Create(RrxContext.currentContext().document(), plane);
             List<ElementId> ElemIdsInGroup = new List<ElementId>();
@@ -486,9 +485,9 @@ namespace Jalranix.RrxUtils
 			Group newGroup = RrxContext.currentContext().document().Create.NewGroup(ElemIds);
             group = newGroup;
 			if (newGroup != null)
-            	return ResultStatus.SUCCEEDED;
+            	return ResultStatus.kOk;
 			else
-				return ResultStatus.FAILED;
+				return ResultStatus.kFail;
 
         }
 
@@ -502,28 +501,28 @@ namespace Jalranix.RrxUtils
         {
             CurveArray curves = null;
             if (face == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             // The CurveArray is disposed when the block ends, after the curves have been turned
             // into model curves, so the group returned outside the block no longer depends on it.
             using (curves = new CurveArray())
             {
                 if (face == null)
-                    return ResultStatus.FAILED;
+                    return ResultStatus.kFail;
 
                 ResultStatus status;
-                if ((status = getCurvesFromPlanarFace(face, curves)) != ResultStatus.SUCCEEDED)
+                if ((status = getCurvesFromPlanarFace(face, curves)) != ResultStatus.kOk)
                     return status;
 
                 // The face's normal and origin define the sketch plane, so its curves lie in that
                 // plane.
                 Plane facePlane = Plane.CreateByNormalAndOrigin(face.FaceNormal, face.Origin);
 
-                if ((status = addPlanarFaceToProject(curves, facePlane, color, ref group)) != ResultStatus.SUCCEEDED)
+                if ((status = addPlanarFaceToProject(curves, facePlane, color, ref group)) != ResultStatus.kOk)
                     return status;
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus addPlanarFaceToProject(PlanarFace face, Colors color)
@@ -535,22 +534,22 @@ namespace Jalranix.RrxUtils
         public static ResultStatus addCurvesToProject(View view, CurveArray curves, Plane plane, Colors color, List<ElementId> elemIdList, List<ElementId> sketchPlaneIdList)
         {
             if (curves == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             if (plane == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             if (elemIdList == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             // An empty curve array is reported as FAILED_NO_DATA rather than FAILED, so callers
             // can tell "nothing to draw" apart from a real failure.
             if (curves.Size == 0)
-                return ResultStatus.FAILED_NO_DATA;
+                return ResultStatus.kNotFound;
 
             SketchPlane sketchPlane = SketchPlane.Create(RrxContext.currentContext().document(), plane);
             if (sketchPlane == null)
-                return ResultStatus.FAILED;
+                return ResultStatus.kFail;
 
             // The ids of the sketch planes created here, including any fallback planes, are
             // returned through sketchPlaneIdList when the caller supplies one.
@@ -623,7 +622,7 @@ namespace Jalranix.RrxUtils
             if (view != null)
                 setElementsColorAndLineWeight(list, color, 4, view);
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
 
         }
 

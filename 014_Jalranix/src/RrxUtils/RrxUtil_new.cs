@@ -327,9 +327,9 @@ namespace Jalranix.RrxUtils {
       RrxGeometry.RrxGeProfile profileProj = null;
       // 1. Wrong input
       if (solid == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
       if (plane == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       // Rotation that turns the plane normal into the z direction.
       XYZ normal = plane.Normal;
@@ -395,7 +395,7 @@ namespace Jalranix.RrxUtils {
         // Each face is projected on its own; the resulting rings are merged into the caller's
         // profile below.
         ResultStatus result = projectOnPlane(curveArrArr, transform, bUniteAllRings, ref profileProj);
-        if (result == ResultStatus.Err_SUCCESS && profileProj != null) {
+        if (result == ResultStatus.kOk && profileProj != null) {
           // The first successful projection becomes the result profile itself; later ones only
           // hand over their rings.
           if (null == profile)
@@ -414,12 +414,12 @@ namespace Jalranix.RrxUtils {
       }
       // Now we need to make unionization of all rings.
       if (null == profile)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
       // Uniting is done once after all faces are merged, not per face, so overlapping rings from
       // different faces are joined.
       if (bUniteAllRings)
         profile.uniteAllRings(true);
-      return ResultStatus.Err_SUCCESS;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -460,9 +460,9 @@ namespace Jalranix.RrxUtils {
         profileProj = null;
         // wrong input
         if (null == transform)
-          return ResultStatus.Error;
+          return ResultStatus.kError;
         if (null == curveArrArray)
-          return ResultStatus.Error;
+          return ResultStatus.kError;
 
         // Unlike the solid overload, this overload always replaces whatever profile the caller
         // passed in.
@@ -473,7 +473,7 @@ namespace Jalranix.RrxUtils {
           // Each loop is projected separately so a failed or empty loop is skipped without losing
           // the others.
           ResultStatus result = projectOnPlane(curveArr, transform, ref profileProj);
-          if (result == ResultStatus.Err_SUCCESS && profileProj != null) {
+          if (result == ResultStatus.kOk && profileProj != null) {
             if (null == profile)
               profile = profileProj;
             else {
@@ -487,12 +487,12 @@ namespace Jalranix.RrxUtils {
           }
         } // foreach (CurveArray curveArr in curveArrArray)
         if (null == profile)
-          return ResultStatus.Error;
+          return ResultStatus.kError;
         // A null profile here means no loop produced a result, so the caller gets Error and
         // profile stays null.
         if (bUniteAllRings)
           profile.uniteAllRings(true);
-        return ResultStatus.Err_SUCCESS;
+        return ResultStatus.kOk;
       } // try
       finally {
         if (curveArrArrayTmp != null) {
@@ -534,7 +534,7 @@ namespace Jalranix.RrxUtils {
                                               ref RrxGeometry.RrxGeProfile profile) {
       CurveArrArray curveArrArray = null;
       if (null == curveArray)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
       // Only a non-empty array with a usable first curve is projected; anything else returns
       // Warning and leaves profile unchanged.
       if (curveArray.Size > 0 && curveArray[0] != null && curveArray[0].GetEndPoint(0) != null) {
@@ -553,15 +553,15 @@ namespace Jalranix.RrxUtils {
           RrxGeometryUtils.cutOverlapingSegmentsFromCurves(curveArrArray);
           profile = RrxGeometry.RrxGeProfile.createFromCurves(curveArrArray);
           if (profile == null)
-            return ResultStatus.Error;
+            return ResultStatus.kError;
           // A profile with zero area, such as a loop lying in a line, is reported as Warning, not
           // success; profile still holds it.
           if (isEqual(profile.Area, 0.0))
-            return ResultStatus.Warning;
+            return ResultStatus.kInvalidData;
           // Exterior rings are forced to be solid, so a loop built in reverse order still counts
           // as filled area.
           profile.makeAllExteriorRingsNonVoid();
-          return ResultStatus.Err_SUCCESS;
+          return ResultStatus.kOk;
         }
         finally {
           // The wrapper array is disposed whatever path is taken, including the early returns
@@ -569,7 +569,7 @@ namespace Jalranix.RrxUtils {
           curveArrArray.Dispose();
         }
       }
-      return ResultStatus.Warning;
+      return ResultStatus.kInvalidData;
     }
 
     public static FamilyInstance createFaceBasedFamily(Face face,
@@ -616,13 +616,13 @@ namespace Jalranix.RrxUtils {
                                                     Level level,
                                                     StructuralType structuralType,
                                                     ref FamilyInstance familyInstance) {
-      ResultStatus result = ResultStatus.Err_SUCCESS;
+      ResultStatus result = ResultStatus.kOk;
       // wrong input
       if (famSym == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
       // wrong input
       if (location == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       // Cleared first so the caller never gets an instance from an earlier call; if creation
       // throws, the result stays success with a null instance, so callers must check the instance
@@ -650,7 +650,7 @@ namespace Jalranix.RrxUtils {
           }
         }
         else
-          result = ResultStatus.Err_FAULT;
+          result = ResultStatus.kError;
       } // try
       catch (System.Exception) {
       }
@@ -682,10 +682,10 @@ namespace Jalranix.RrxUtils {
           }
           --i;
         }
-        return ResultStatus.Err_SUCCESS;
+        return ResultStatus.kOk;
       }
       else // nothing found
-        return ResultStatus.Err_SUCCESS;
+        return ResultStatus.kOk;
     }
 
     public static bool isElementInPlace(Element elem) {

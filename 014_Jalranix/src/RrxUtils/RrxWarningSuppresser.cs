@@ -54,7 +54,7 @@ namespace Jalranix.RrxUtils
         {
             // suppress all warning and error dialogs
             FailureHandlingOptions fho; 
-            Jalranix.RrxEnums.ResultStatus status = Jalranix.RrxEnums.ResultStatus.SUCCESS;
+            Jalranix.RrxEnums.ResultStatus status = Jalranix.RrxEnums.ResultStatus.kOk;
             try
             {
                 fho = t.GetFailureHandlingOptions();
@@ -68,7 +68,7 @@ namespace Jalranix.RrxUtils
             {
                 // Setting the handling options failed, so this transaction keeps Revit's default
                 // failure dialogs.
-                status = Jalranix.RrxEnums.ResultStatus.TRANSACTION_SETFAILUREHANDLING_FAILED;
+                status = Jalranix.RrxEnums.ResultStatus.kCommittFailed;
             }
             return status;
         }

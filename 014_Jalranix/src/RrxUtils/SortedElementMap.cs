@@ -59,7 +59,7 @@ namespace Jalranix.RrxUtils
         }
       }
 
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public object getAt(Element str)
     {
@@ -75,19 +75,19 @@ namespace Jalranix.RrxUtils
     {
       if (index < 0 || index >= mKeys.Count)
       {
-        return ResultStatus.eIndexOutOfRange;
+        return ResultStatus.kOutOfRange;
       }
 
       str = mKeys[index];
       info = mInfos[index];
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus setAt(Element str, object info)
     {
       int index = 0;
       if (!find(str, ref index))
       {
-        return ResultStatus.eItemNotFound;
+        return ResultStatus.kNotFound;
       }
 
       return setAtIndex(index, info);
@@ -96,18 +96,18 @@ namespace Jalranix.RrxUtils
     {
       if (index < 0 || index >= mKeys.Count)
       {
-        return ResultStatus.eIndexOutOfRange;
+        return ResultStatus.kOutOfRange;
       }
 
       mInfos[index] = info;
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus removeAt(Element str)
     {
       int index = 0;
       if (!find(str, ref index))
       {
-        return ResultStatus.eItemNotFound;
+        return ResultStatus.kNotFound;
       }
 
       return removeAtIndex(index);
@@ -116,12 +116,12 @@ namespace Jalranix.RrxUtils
     {
       if (index < 0 || index >= mKeys.Count)
       {
-        return ResultStatus.eIndexOutOfRange;
+        return ResultStatus.kOutOfRange;
       }
 
       mKeys.RemoveAt(index);
       mInfos.RemoveAt(index);
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>

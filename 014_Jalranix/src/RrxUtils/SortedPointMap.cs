@@ -39,7 +39,7 @@ namespace Jalranix.RrxUtils
         }
       }
 
-      return ResultStatus.SUCCESS;
+      return ResultStatus.kOk;
     }
 
     public object getAt(XYZ str)
@@ -56,10 +56,10 @@ namespace Jalranix.RrxUtils
       {
         str = mKeys[index];
         info = mInfos[index];
-        return ResultStatus.SUCCESS;
+        return ResultStatus.kOk;
       }
 
-      return ResultStatus.ARGUMENT_OUT_TYPE;
+      return ResultStatus.kInvalidInput;
     }
 
 

@@ -30,16 +30,16 @@ namespace Jalranix.RrxData.RrxProperties
             // A null property is reported as an allocation error before anything is shown, even
             // when the result is Ok.
             if (_property == null)
-                return ResultStatus.AllocationError;
+                return ResultStatus.kError;
 
-            if (res != ResultStatus.Ok)
+            if (res != ResultStatus.kOk)
             {
                 taskResult = new RrxTaskDlgResult();
 
                 // The dialog result object is created before this check, so a missing validator
                 // returns without showing anything.
                 if (validator == null)
-                    return ResultStatus.AllocationError;
+                    return ResultStatus.kError;
 
                 double minValue = 0; double maxValue = 0;
                 unitType = 0;
@@ -67,7 +67,7 @@ namespace Jalranix.RrxData.RrxProperties
 
             // The return is ValueNotOk whether or not an error was shown, so callers get this
             // value even when res was Ok.
-            return ResultStatus.ValueNotOk;
+            return ResultStatus.kInvalidData;
         }
 
         /// <summary>

@@ -47,12 +47,12 @@ namespace Jalranix.RrxData.RrxProperties
     {
       String strValue = null;
       ResultStatus stat = RrxPropertyStringList.getPropertyValue( ref strValue, name, properties );
-      if ( stat != ResultStatus.Ok )
+      if ( stat != ResultStatus.kOk )
         return stat;
       // The stored text is mapped back with the same converter family that produced the entries,
       // so both must agree on their strings.
       value = RrxUiConvert.yesNoToBool( strValue );
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -90,10 +90,10 @@ namespace Jalranix.RrxData.RrxProperties
     {
       String strValue = null;
       ResultStatus stat = RrxPropertyStringList.getPropertyValue( ref strValue, name, properties );
-      if ( stat != ResultStatus.Ok )
+      if ( stat != ResultStatus.kOk )
         return stat;
       value = RrxUiConvert.stringToSign( strValue );
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
     public static ResultStatus setPropertyValueStringListSign( bool value, string name, RrxPropertyArray properties, bool bAdd, bool bReadOnly, bool bNotAvailable )
@@ -165,31 +165,31 @@ namespace Jalranix.RrxData.RrxProperties
     public static ResultStatus getPropertyValueStringListDictionaryItems( RrxHandle value, string name, RrxPropertyArray properties )
     {
       if ( name == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
       if ( properties == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       RrxPropertyStringList propertyStringList = properties.get(name) as RrxPropertyStringList;
       if ( propertyStringList == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       // A property with no defined value is reported as an unmet update condition, not as a bad
       // argument.
       if ( !propertyStringList.Value.get_Status( PropertyStatus.ValueDefined ) )
-        return ResultStatus.UpdateConditionNotMet;
+        return ResultStatus.kNotModified;
       string path = propertyStringList.Value.ValueCurrent as string;
       if ( path == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
       // value is only checked at this point because its current item is needed just to find which
       // dictionary to search.
       if ( value == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
       RrxDictionaryItemData dictItemData = value.ObjectData as RrxDictionaryItemData;
       if ( dictItemData == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
       RrxDictionaryBaseData dict = RrxDictionaryManager.instance().getDictionary(dictItemData.dictionaryName());
       if ( dict == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
       // family group dictionary requires call version getDictionaryItemByName
       if (dict.isFamilyGroup())
         dictItemData = dict.getDictionaryItemByName( path );
@@ -198,10 +198,10 @@ namespace Jalranix.RrxData.RrxProperties
 
       // A name that is not in the dictionary leaves value untouched.
       if ( dictItemData == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       value.setHandle( dictItemData.getHandle() );
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -210,26 +210,26 @@ namespace Jalranix.RrxData.RrxProperties
     public static ResultStatus setPropertyValueStringListDictionaryItems( RrxHandle value, string name, RrxPropertyArray properties, bool bAdd )
     {
       if ( name == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
       if ( properties == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
       if ( value == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
       RrxDictionaryItemData dictItemData = value.ObjectData as RrxDictionaryItemData;
       if ( dictItemData == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       RrxDictionaryBaseData dictData = RrxDictionaryManager.instance().getDictionary(dictItemData.dictionaryName());
       if ( dictData == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
       // keys is not used below, but a null result still makes the call fail.
       RrxArray keys = dictData.getItemNames(false);
       if ( keys == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       RrxPropertyStringList propertyStringList = properties.get(name) as RrxPropertyStringList;
       if ( propertyStringList == null )
-        return ResultStatus.InvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       RrxPropertyParameters parameters = new RrxPropertyParameters();
       ResultStatus stat;
