@@ -91,7 +91,7 @@ namespace Jalranix
                 if (context.FurnitureElementIds != null && context.FurnitureElementIds.Count > 0 && context.ViewId != null)
                 {
                     View v = context.ViewId.getElement() as View;
-                    RrxUtil.setElementsColor(context.FurnitureElementIds, Colors.Black, v);
+                    RrxUtil.setElementsColor(context.FurnitureElementIds, Colors.kBlack, v);
                 }
 
                 return ResultStatus.kOk;
@@ -140,7 +140,7 @@ namespace Jalranix
 
             public static string BoundaryLocationType2String(SpatialElementBoundaryLocation blt)
             {
-                RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.Quantification);
+                RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
                 // The resource keys for CoreBoundary and CoreCenter appear crossed relative to
                 // their names; the mapping is kept as written, so any change alters the text shown
                 // to users.
@@ -246,7 +246,7 @@ namespace Jalranix
 
                 ResultStatus status = ResultStatus.kOk;
               
-                RrxResourceManager sResMgr = RrxResourceManagerProvider.getStartupResourceManager(Modules.Quantification);
+                RrxResourceManager sResMgr = RrxResourceManagerProvider.getStartupResourceManager(Modules.kRrxBase);
                 if (sResMgr == null)
                 {
                     return ResultStatus.kError;
@@ -289,7 +289,7 @@ namespace Jalranix
                                                         ref RibbonPanel ribbonPanel)
             {
 
-                RrxResourceManager resourceMgr = RrxResourceManagerProvider.getStartupResourceManager(Modules.Quantification);
+                RrxResourceManager resourceMgr = RrxResourceManagerProvider.getStartupResourceManager(Modules.kRrxBase);
 
                 String ribbonTab = resourceMgr.getString("RibbonTabQuantification");
                 List<RibbonPanel> tps = RrxContext.currentContext().GetRibbonPanels(ribbonTab);
@@ -378,7 +378,7 @@ namespace Jalranix
             /// </summary>
             public static ResultStatus getElementFamilyName(Element elem, ref string familyName)
             {
-                RrxResourceManager mgr = RrxResourceManagerProvider.getResourceManager(Modules.Quantification);
+                RrxResourceManager mgr = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
                 if (mgr == null)
                 {
                     return ResultStatus.kError;

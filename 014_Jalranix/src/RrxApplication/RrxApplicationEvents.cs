@@ -66,7 +66,7 @@ namespace Jalranix.RrxApplication
         /// </summary>
         public static void documentCreating(Object obj, DocumentCreatingEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentCreating);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentCreating);
         }
 
         /// <summary>
@@ -79,14 +79,14 @@ namespace Jalranix.RrxApplication
                 Document doc = args.Document;
                 if ((doc != null) && !doc.IsFamilyDocument)
                 {                    
-                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentCreated);
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentCreated);
                 }
             }
         }
 
         public static void documentOpening(Object obj, DocumentOpeningEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentOpening);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentOpening);
         }
 
         /// <summary>
@@ -102,7 +102,7 @@ namespace Jalranix.RrxApplication
                 {
                     using (RrxContext pRrxContext = new RrxContext(doc))
                     {
-                        RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentOpened);
+                        RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentOpened);
                     }
                 }
             }
@@ -124,7 +124,7 @@ namespace Jalranix.RrxApplication
                     {
                         using (RrxContext pRrxContext = new RrxContext(doc))
                         {
-                            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSaving);
+                            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentSaving);
                         }
                     }
                 }
@@ -138,7 +138,7 @@ namespace Jalranix.RrxApplication
                 Document doc = args.Document;
                 if ((doc != null) && !doc.IsFamilyDocument)
                 {
-                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSaved);
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentSaved);
                 }
             }
         }
@@ -158,7 +158,7 @@ namespace Jalranix.RrxApplication
                     {
                         using (RrxContext pRrxContext = new RrxContext(doc))
                         {
-                            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSavingAs);
+                            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentSavingAs);
                         }
                     }
                 }
@@ -172,42 +172,42 @@ namespace Jalranix.RrxApplication
                 Document doc = args.Document;
                 if ((doc != null) && !doc.IsFamilyDocument)
                 {
-                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSavedAs);
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentSavedAs);
                 }
             }
         }
 
         public static void documentSynchronizedWithCentral(Object obj, DocumentSynchronizedWithCentralEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSynchronizedWithCentral);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentSynchronizedWithCentral);
         }
 
         public static void documentSynchronizingWithCentral(Object obj, DocumentSynchronizingWithCentralEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentSynchronizingWithCentral);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentSynchronizingWithCentral);
         }
 
 
         public static void documentPrinting(Object obj, DocumentPrintingEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentPrinting);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentPrinting);
         }
 
 
         public static void documentPrinted(Object obj, DocumentPrintedEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentPrinted);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentPrinted);
         }
 
 
         public static void documentClosing(Object obj, DocumentClosingEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentClosing);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentClosing);
         }
 
         public static void documentClosed(Object obj, DocumentClosedEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentClosed);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentClosed);
         }
 
 
@@ -223,11 +223,11 @@ namespace Jalranix.RrxApplication
                 {
                     using (RrxContext rrxContext = new RrxContext(args.GetDocument()))
                     {
-                        RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentChanged);
+                        RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentChanged);
                     }
                 }
                 else
-                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doDocumentChanged);
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kDocumentChanged);
 
             }
         }
@@ -257,13 +257,13 @@ namespace Jalranix.RrxApplication
 
         public static void fileImporting(Object obj, FileImportingEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doFileImporting);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kFileImporting);
         }
 
 
         public static void fileImported(Object obj, FileImportedEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doFileImported);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kFileImported);
         }
 
         /// <summary>
@@ -276,7 +276,7 @@ namespace Jalranix.RrxApplication
             {
                 using (RrxContext pRrxContext = new RrxContext(RrxApplicationEvents.instance().mActiveDocument))
                 {
-                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doFileExporting);
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kFileExporting);
                 }
             }
 
@@ -288,19 +288,19 @@ namespace Jalranix.RrxApplication
             {
                 using (RrxContext pRrxContext = new RrxContext(RrxApplicationEvents.instance().mActiveDocument))
                 {
-                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doFileExported);
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kFileExported);
                 }
             }
 
         }
         public static void applicationClosing(Object obj, ApplicationClosingEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doApplicationClosing);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kApplicationClosing);
         }
 
         public static void viewActivating(Object obj, ViewActivatingEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doViewActivating);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kViewActivating);
         }
 
         /// <summary>
@@ -312,17 +312,17 @@ namespace Jalranix.RrxApplication
             if (args != null)
             {
                 RrxApplicationEvents.instance().mActiveDocument = args.Document;
-                RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doViewActivated);
+                RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kViewActivated);
             }
         }
         public static void viewPrinting(Object obj, ViewPrintingEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doViewPrinting);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kViewPrinting);
         }
 
         public static void viewPrinted(Object obj, ViewPrintedEventArgs args)
         {
-            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doViewPrinted);
+            RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kViewPrinted);
         }
 
         public static void idling(Object obj, IdlingEventArgs args)
@@ -331,7 +331,7 @@ namespace Jalranix.RrxApplication
             {
                 using (RrxContext pRrxContext = new RrxContext(RrxApplicationEvents.instance().mActiveDocument))
                 {
-                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.doIdle);
+                    RrxApplicationEvents.instance().notifyEventHandlers(obj, args, EventType.kIdling);
                 }
             }
         }

@@ -213,7 +213,7 @@ namespace Jalranix.RrxApplication
             Culture eCultureOutput = RrxPrompt.showChangeUiCultureDialog(helpFileName, helpPage);
             // Nothing changes when the dialog is cancelled (RR_INVALID) or when the same language
             // is chosen again.
-            if (eCultureOutput != Culture.RR_INVALID && eCultureOutput != RrxLocalisation.getUiCulture())
+            if (eCultureOutput != Culture.kInvalid && eCultureOutput != RrxLocalisation.getUiCulture())
             {
                 // Update application UI language
                 //
@@ -256,7 +256,7 @@ namespace Jalranix.RrxApplication
                     }
                     catch (Exception)
                     {
-                        pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.RR_ALGORITHMS);
+                        pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
                         if (pResourceManager != null)
                         {
                             RrxUiManager.instance().showTaskDialog_Error(

@@ -64,7 +64,7 @@ namespace Jalranix.RrxApplication
 
             // A context with no assigned project wraps the whole startup, so code that asks for
             // the current context during registration has one to use.
-            using (RrxContext dummyContext = new RrxContext(Jalranix.RrxEnums.Projects.kUnassignedProject, application, false))
+            using (RrxContext dummyContext = new RrxContext(Jalranix.RrxEnums.Projects.kNone, application, false))
             {
                 try
                 {
@@ -136,7 +136,7 @@ namespace Jalranix.RrxApplication
 
                     // The resource manager fetched here is not used afterwards; the earlier handle
                     // lookup is not used either.
-                    RrxResourceManager resWindowsDebugMessages = RrxResourceManagerProvider.getResourceManager(Modules.kUnassignedModule, RrxUtil.getCommonAssembly());
+                    RrxResourceManager resWindowsDebugMessages = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase, RrxUtil.getCommonAssembly());
 
                     return Autodesk.Revit.UI.Result.Succeeded;
                 }
@@ -144,7 +144,7 @@ namespace Jalranix.RrxApplication
                 {
                     // The error text is built from resource keys; if startup fails, the full
                     // exception text is shown to the user in the task dialog.
-                    RrxResourceManager res = RrxResourceManagerProvider.getResourceManager(Modules.kUnassignedModule, RrxUtil.getCommonAssembly());
+                    RrxResourceManager res = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase, RrxUtil.getCommonAssembly());
                     RrxUiManager.instance().showTaskDialog_Error(RrxUiManager.instance().getCurrentDialog(),
                                                                 res.getString("TaskDialog_ApplicationLoadFailed"),
                                                                 string.Format(res.getString("ERROR_DachCommand_Crashed"), res.getString("ModuleNameBase")),
@@ -173,16 +173,16 @@ namespace Jalranix.RrxApplication
         {
             // Reads resources from the executing assembly, while the other lookups in this class
             // use RrxUtil.getCommonAssembly().
-            RrxResourceManager res = RrxResourceManagerProvider.getResourceManager(Modules.kUnassignedModule, Assembly.GetExecutingAssembly());
+            RrxResourceManager res = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase, Assembly.GetExecutingAssembly());
             // Returns null when no resource manager is found; callers must handle a null name.
             if (res == null) return null;
             return res.getString("ModuleNameBase");
         }
-        public override Modules module() { return Modules.kUnassignedModule; }
+        public override Modules module() { return Modules.kRrxBase; }
 
         public override ResultStatus registerObjects()
         {
-            RrxBuildNumberData buildData = new RrxBuildNumberData(Modules.kUnassignedModule);
+            RrxBuildNumberData buildData = new RrxBuildNumberData(Modules.kRrxBase);
             // The build-number data is registered as an event handler, so it receives the
             // application events for the unassigned module.
             if (buildData != null)

@@ -17,8 +17,8 @@ namespace Jalranix.RrxData
 
 		public RrxApplicationOptions()
 		{
-			mCalculationStandard = Jalranix.RrxEnums.RoomBookStandard.UNDEFINED;
-			mUiCulture = Jalranix.RrxEnums.Culture.UNDEFINED;
+			mCalculationStandard = Jalranix.RrxEnums.RoomBookStandard.kInvalid;
+			mUiCulture = Jalranix.RrxEnums.Culture.kInvalid;
 		}
 
 		public virtual ResultStatus setParameters(RrxPersistencyContext context)
@@ -69,7 +69,7 @@ namespace Jalranix.RrxData
 			RrxEnums.Projects module = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getCurrentProject();
 			switch (module)
 			{
-				case Projects.ACHIEVECALC:
+				case Projects.kRoomBook:
 					lConfigFilePath += "RoombookConfig.xml";
 					break;
 			}
@@ -84,13 +84,13 @@ namespace Jalranix.RrxData
 		{
 			if (101 == id)
 			{
-				return Jalranix.RrxEnums.RoomBookStandard.IBC;
+				return Jalranix.RrxEnums.RoomBookStandard.kDeu;
 			}
 			if (102 == id)
 			{
-				return Jalranix.RrxEnums.RoomBookStandard.INTERNATIONAL;
+				return Jalranix.RrxEnums.RoomBookStandard.kInternational;
 			}
-			return Jalranix.RrxEnums.RoomBookStandard.UNDEFINED;
+			return Jalranix.RrxEnums.RoomBookStandard.kInvalid;
 		}
 
 		/// <summary>
@@ -99,11 +99,11 @@ namespace Jalranix.RrxData
 		/// </summary>
 		public static int getIdFromRoomBookStandard(RoomBookStandard standard)
 		{
-			if (Jalranix.RrxEnums.RoomBookStandard.IBC == standard)
+			if (Jalranix.RrxEnums.RoomBookStandard.kDeu == standard)
 			{
 				return 101;
 			}
-			if (Jalranix.RrxEnums.RoomBookStandard.INTERNATIONAL == standard)
+			if (Jalranix.RrxEnums.RoomBookStandard.kInternational == standard)
 			{
 				return 102;
 			}

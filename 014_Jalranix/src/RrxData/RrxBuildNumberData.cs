@@ -27,15 +27,15 @@ namespace Jalranix.RrxData
 			mHistory = new List<RrxBuildNumberHistoryData>();
 			mModule = module;
 			// Each module has a fixed current build number; FRAMEWORK and unlisted modules get 0.
-			if(Modules.ROOMQUANTITIES == module)
+			if(Modules.kRoomQuantities == module)
 			{
 				mnCurrentBuildNumber = 256;
 			}
-			else if(Modules.ACHIEVECALC == module)
+			else if(Modules.kRoomBookInternational == module)
 			{
 				mnCurrentBuildNumber = 1103;
 			}
-            else if (Modules.FRAMEWORK == module)
+            else if (Modules.kRrxBase == module)
             {
                 mnCurrentBuildNumber = 0;
             }
@@ -52,7 +52,7 @@ namespace Jalranix.RrxData
 		{
 			// Build numbers are refreshed for all modules whenever a document is opened or
 			// changed; other events are ignored.
-			if (eventType == EventType.DOCUMENT_CHANGED || eventType == EventType.DOCUMENT_OPENED)
+			if (eventType == EventType.kDocumentChanged || eventType == EventType.kDocumentOpened)
 			{
 				setBuildNumberForAllModules();
 			}
@@ -70,7 +70,7 @@ namespace Jalranix.RrxData
 		/// </summary>
 		public static void getBuildNumberToStringForAllModules(Modules MainModule, ref string str, ref string strDetails)
 		{
-			RrxResourceManager lRm = RrxResourceManagerProvider.getResourceManager(Modules.FRAMEWORK);
+			RrxResourceManager lRm = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 			RrxBuildNumberData lRRSB = null;
 			RrxBuildNumberData lRShBB = null;
 			List<RrxExternalApplication> lApp = Jalranix.RrxApplication.RrxApplicationManager.instance().Applications;
@@ -85,22 +85,22 @@ namespace Jalranix.RrxData
 
 			if ((lRm != null) && (lApp != null))
 			{
-				if (Modules.CALCULATION == MainModule)
+				if (Modules.kAreaCalculation == MainModule)
 				{
 					str = lRm.getString("StrBuildNumberCmdTextAreaCalculation");
 					strDetails = lRm.getString("StrBuildNumberDetailsCmdTextAreaCalculation");
 				}
-				else if (Modules.WINDERSTAIR == MainModule)
+				else if (Modules.kWinderStair == MainModule)
 				{
 					str = lRm.getString("StrBuildNumberCmdTextWinderStair");
 					strDetails = lRm.getString("StrBuildNumberDetailsCmdTextWinderStair");
 				}
-				else if(Modules.ROOMQUANTITIES == MainModule)
+				else if(Modules.kRoomQuantities == MainModule)
 				{
 					str = lRm.getString("StrBuildNumberCmdTextRoomQuantities");					
 					strDetails = lRm.getString("StrBuildNumberDetailsCmdTextRoomQuantities");
 				}
-                else if (Modules.ACHIEVECALC == MainModule)
+                else if (Modules.kRoomBookInternational == MainModule)
                 {
                     // ACHIEVECALC and BUILDANALYTICS texts carry a {BUILD_NUMBER} placeholder that
                     // is replaced with a fixed "2018"; the other modules' texts are used as read.
@@ -108,7 +108,7 @@ namespace Jalranix.RrxData
                     str = s1.Replace("{BUILD_NUMBER}", "2018");
                     strDetails = lRm.getString("StrBuildNumberDetailsCmdTextRoombookExtension");
                 }
-                else if (Modules.BUILDANALYTICS == MainModule)
+                else if (Modules.kBuildingPartQuantities == MainModule)
                 {
                     string bu1 = lRm.getString("StrBuildNumberCmdTextBuildingPartQuantities");
                     str = bu1.Replace("{BUILD_NUMBER}", "2018");
@@ -131,7 +131,7 @@ namespace Jalranix.RrxData
 						}
 						// Records whether the ROOMQUANTITIES application is loaded; only then is
 						// its own entry expected to have supplied the details.
-						if (lApplic.module() == Modules.ROOMQUANTITIES)
+						if (lApplic.module() == Modules.kRoomQuantities)
 						{
 							bFromRacalculat = true;
 						}
@@ -143,9 +143,9 @@ namespace Jalranix.RrxData
 				// missing.
 				if (bFromRacalculat == false)
 				{
-					if (MainModule == Modules.ACHIEVECALC)
+					if (MainModule == Modules.kRoomBookInternational)
 					{
-						using (lRShBB = new RrxBuildNumberData(Modules.ROOMQUANTITIES))
+						using (lRShBB = new RrxBuildNumberData(Modules.kRoomQuantities))
 						{
 							def = lRShBB.ParameterDefinition as Jalranix.RrxParameters.RrxParameterDefinitionShared;
 							if (def == null)

@@ -25,21 +25,21 @@ namespace Jalranix.RrxData
             // ShowErrors on.
             if (null == value)
             {
-                return ValidationStatus.kEmptyInput;
+                return ValidationStatus.kInvalidEntry;
             }
 
             ValidationStatus retStatus;
 
-            Units format = Units.kUnitsPercent;
+            Units format = Units.kPercent;
 
             Units vtemp;
             if (intOnly)
             {
-                vtemp = Units.kUnitsPercentInt;
+                vtemp = Units.kPercentInt;
             }
             else
             {
-                vtemp = Units.kUnitsPercent;
+                vtemp = Units.kPercent;
             }
             format = vtemp;
 
@@ -49,31 +49,31 @@ namespace Jalranix.RrxData
             // kEmptyInput.
             if (retype == typeof(System.Int32))
             {
-                retStatus = validateRange(value, 0, 100, ValidationRangeType.krtClosedClosed, format);
+                retStatus = validateRange(value, 0, 100, ValidationRangeType.kLeftClosedRightClosed, format);
             }
             else
                 if (retype == typeof(System.Double))
                 {
-                    retStatus = validateRange(value, 0.0, 100.0, ValidationRangeType.krtClosedClosed, format);
+                    retStatus = validateRange(value, 0.0, 100.0, ValidationRangeType.kLeftClosedRightClosed, format);
                 }
                 else
                     if (retype == typeof(System.String))
                     {
-                        retStatus = validateRange(value, "0", "100", ValidationRangeType.krtClosedClosed, format);
+                        retStatus = validateRange(value, "0", "100", ValidationRangeType.kLeftClosedRightClosed, format);
                     }
                     else
                     {
-                        retStatus = ValidationStatus.kEmptyInput;
+                        retStatus = ValidationStatus.kInvalidEntry;
                     }
 
 
             // A dialog appears only when ShowErrors is set. The status is returned unchanged
             // whether or not one is shown.
-            if (ValidationStatus.krValid != retStatus)
+            if (ValidationStatus.kNoError != retStatus)
             {
                 if (mShowErrors == true)
                 {
-                    string err = getErrorMessage(retStatus, Units.kUnitsInt, ValidationRangeType.krtClosedClosed, 0, 100);
+                    string err = getErrorMessage(retStatus, Units.kInteger, ValidationRangeType.kLeftClosedRightClosed, 0, 100);
                     RrxUi.RrxUiManager.instance().showTaskDialog_InstructionContent(
                         RrxUi.RrxUiManager.instance().getCurrentDialog(),
                         errorTitle,
@@ -98,56 +98,56 @@ namespace Jalranix.RrxData
             // Any null argument gives krtCompareStringsError, a status none of the bound checks
             // produce.
             if (value == null)
-                return CompareStatus.krtCompareStringsError;
+                return CompareStatus.kInvalid;
             if (valueMin == null)
-                return CompareStatus.krtCompareStringsError;
+                return CompareStatus.kInvalid;
             if (valueMax == null)
-                return CompareStatus.krtCompareStringsError;
+                return CompareStatus.kInvalid;
 
             Jalranix.RrxEnums.CompareStatus retStatus3;
             Jalranix.RrxEnums.CompareStatus retStatus2;
 
             retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMin);
-            if (Jalranix.RrxEnums.CompareStatus.krtCompareError != retStatus3)
+            if (Jalranix.RrxEnums.CompareStatus.kInvalid != retStatus3)
             {
                 // A value equal to the minimum passes only when the lower end is closed, that is
                 // krtClosedClosed or krtClosedOpened.
-                if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
-                    ((Jalranix.RrxEnums.ValidationRangeType.krtOpenedClosed != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                if ((Jalranix.RrxEnums.CompareStatus.kEquals != retStatus3) ||
+                    ((Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightClosed != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightOpened != rangeType))
                    )
                 {
                     retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMax);
-                    if (Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond != retStatus3)
+                    if (Jalranix.RrxEnums.CompareStatus.kSmaller != retStatus3)
                     {
                         // A value equal to the maximum passes only when the upper end is closed.
                         // Example: for 0 to 100 with krtClosedOpened, 0 passes and 100 gives
                         // krtCompareStringsSecond.
-                        if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
-                            ((Jalranix.RrxEnums.ValidationRangeType.krtClosedOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                        if ((Jalranix.RrxEnums.CompareStatus.kEquals != retStatus3) ||
+                            ((Jalranix.RrxEnums.ValidationRangeType.kLeftClosedRightOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightOpened != rangeType))
                            )
                         {
-                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual;
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kEquals;
 
                         }
                         else
                         {
-                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
                         }
                     }
                     else
                     {
-                        retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                        retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
                     }
                 }
                 else
                 {
-                    retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+                    retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
                 }
 
             }
             else
             {
-                retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+                retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
             }
 
             return retStatus2;
@@ -164,41 +164,41 @@ namespace Jalranix.RrxData
             Jalranix.RrxEnums.CompareStatus retStatus2;
 
             retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMin);
-            if (Jalranix.RrxEnums.CompareStatus.krtCompareError != retStatus3)
+            if (Jalranix.RrxEnums.CompareStatus.kInvalid != retStatus3)
             {
-                if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
-                    ((Jalranix.RrxEnums.ValidationRangeType.krtOpenedClosed != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                if ((Jalranix.RrxEnums.CompareStatus.kEquals != retStatus3) ||
+                    ((Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightClosed != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightOpened != rangeType))
                    )
                 {
                     retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMax);
-                    if (Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond != retStatus3)
+                    if (Jalranix.RrxEnums.CompareStatus.kSmaller != retStatus3)
                     {
-                        if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
-                            ((Jalranix.RrxEnums.ValidationRangeType.krtClosedOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                        if ((Jalranix.RrxEnums.CompareStatus.kEquals != retStatus3) ||
+                            ((Jalranix.RrxEnums.ValidationRangeType.kLeftClosedRightOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightOpened != rangeType))
                            )
                         {
-                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual;
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kEquals;
 
                         }
                         else
                         {
-                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
                         }
                     }
                     else
                     {
-                        retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                        retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
                     }
                 }
                 else
                 {
-                    retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+                    retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
                 }
 
             }
             else
             {
-                retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+                retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
             }
 
             return retStatus2;
@@ -209,41 +209,41 @@ namespace Jalranix.RrxData
             Jalranix.RrxEnums.CompareStatus retStatus2;
 
             retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMin);
-            if (Jalranix.RrxEnums.CompareStatus.krtCompareError != retStatus3)
+            if (Jalranix.RrxEnums.CompareStatus.kInvalid != retStatus3)
             {
-                if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
-                    ((Jalranix.RrxEnums.ValidationRangeType.krtOpenedClosed != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                if ((Jalranix.RrxEnums.CompareStatus.kEquals != retStatus3) ||
+                    ((Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightClosed != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightOpened != rangeType))
                    )
                 {
                     retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMax);
-                    if (Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond != retStatus3)
+                    if (Jalranix.RrxEnums.CompareStatus.kSmaller != retStatus3)
                     {
-                        if ((Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual != retStatus3) ||
-                            ((Jalranix.RrxEnums.ValidationRangeType.krtClosedOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.krtOpenedOpened != rangeType))
+                        if ((Jalranix.RrxEnums.CompareStatus.kEquals != retStatus3) ||
+                            ((Jalranix.RrxEnums.ValidationRangeType.kLeftClosedRightOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightOpened != rangeType))
                            )
                         {
-                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsEqual;
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kEquals;
 
                         }
                         else
                         {
-                            retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
                         }
                     }
                     else
                     {
-                        retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareStringsSecond;
+                        retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
                     }
                 }
                 else
                 {
-                    retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+                    retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
                 }
 
             }
             else
             {
-                retStatus2 = Jalranix.RrxEnums.CompareStatus.krtCompareError;
+                retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
 
             }
             return retStatus2;
@@ -259,21 +259,21 @@ namespace Jalranix.RrxData
         {
             if (null == value)
             {
-                return ValidationStatus.kEmptyInput;
+                return ValidationStatus.kInvalidEntry;
             }
 
             if (null == valueMin)
             {
-                return ValidationStatus.kEmptyInput;
+                return ValidationStatus.kInvalidEntry;
             }
 
             if (null == valueMax)
             {
-                return ValidationStatus.kEmptyInput;
+                return ValidationStatus.kInvalidEntry;
             }
 
             Jalranix.RrxEnums.ValidationStatus retStatus = validateRange(value, valueMin, valueMax, rangeType, format);
-            if (ValidationStatus.krValid != retStatus)
+            if (ValidationStatus.kNoError != retStatus)
             {
                 if (mShowErrors == true)
                 {
@@ -310,56 +310,56 @@ namespace Jalranix.RrxData
         /// </summary>
         public string getErrorMessage(Jalranix.RrxEnums.ValidationStatus errStatus, Units unit, ValidationRangeType rangeType, object minValue, object maxValue)
         {
-            Jalranix.RrxDataManagers.RrxResourceManager rrxResMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kRrxUiModule);
+            Jalranix.RrxDataManagers.RrxResourceManager rrxResMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kBaseUi);
             if (null == rrxResMgr)
             {
                 return null;
             }
 
             string errMessage;
-            if (ValidationStatus.krValid == errStatus)
+            if (ValidationStatus.kNoError == errStatus)
             {
                 errMessage = "";
             }
-            else if (ValidationStatus.krInt == errStatus)
+            else if (ValidationStatus.kErrorNotInteger == errStatus)
             {
                 errMessage = rrxResMgr.getString("TaskDialog_Validate_NotInteger");
             }
             else
-                if (ValidationStatus.krReal == errStatus)
+                if (ValidationStatus.kErrorNotNumber == errStatus)
                 {
                     errMessage = rrxResMgr.getString("TaskDialog_Validate_NotNumber");
                 }
                 else
-                    if (ValidationStatus.krPercent == errStatus)
+                    if (ValidationStatus.kErrorNotPercent == errStatus)
                     {
                         errMessage = rrxResMgr.getString("TaskDialog_Validate_NotPercent");
                     }
                     else
-                        if (ValidationStatus.krCompareError == errStatus)
+                        if (ValidationStatus.kError == errStatus)
                         {
                             string instruction;
                             // Both bounds are converted in the given unit without scaling before
                             // they are placed into the message.
                             string valueMinString = RrxUi.RrxUiManager.instance().convertObjectToStringNoScaling(minValue, unit);
                             string valueMaxString = RrxUi.RrxUiManager.instance().convertObjectToStringNoScaling(maxValue, unit);
-                            if (ValidationRangeType.krtClosedClosed == rangeType)
+                            if (ValidationRangeType.kLeftClosedRightClosed == rangeType)
                             {
                                 instruction = rrxResMgr.getString("ERROR_NotInRange_LeftClosedRightClosed");
                             }
                             else
 
-                                if (ValidationRangeType.krtClosedOpened == rangeType)
+                                if (ValidationRangeType.kLeftClosedRightOpened == rangeType)
                                 {
                                     instruction = rrxResMgr.getString("ERROR_NotInRange_LeftClosedRightOpened");
                                 }
                                 else
-                                    if (ValidationRangeType.krtOpenedClosed == rangeType)
+                                    if (ValidationRangeType.kLeftOpenedRightClosed == rangeType)
                                     {
                                         instruction = rrxResMgr.getString("ERROR_NotInRange_LeftOpenedRightClosed");
                                     }
                                     else
-                                        if (ValidationRangeType.krtOpenedOpened == rangeType)
+                                        if (ValidationRangeType.kLeftOpenedRightOpened == rangeType)
                                         {
                                             instruction = rrxResMgr.getString("ERROR_NotInRange_LeftOpenedRightOpened");
                                         }
@@ -374,7 +374,7 @@ namespace Jalranix.RrxData
                             errMessage = String.Format(instruction, valueMinString, valueMaxString);
                         }
                         else
-                            if (ValidationStatus.kEmptyInput == errStatus)
+                            if (ValidationStatus.kInvalidEntry == errStatus)
                             {
                                 // kEmptyInput and any status not listed above share the generic
                                 // invalid-input text.
@@ -394,35 +394,35 @@ namespace Jalranix.RrxData
         /// </summary>
         private Jalranix.RrxEnums.ValidationStatus validateValue(double value, Units format)
         {
-            Jalranix.RrxEnums.ValidationStatus retStatus = Jalranix.RrxEnums.ValidationStatus.krInvalid;
-            if ((Jalranix.RrxEnums.Units.kUnitsInt == format) || (Jalranix.RrxEnums.Units.kUnitsPercentInt == format))
+            Jalranix.RrxEnums.ValidationStatus retStatus = Jalranix.RrxEnums.ValidationStatus.kInvalidEntry;
+            if ((Jalranix.RrxEnums.Units.kInteger == format) || (Jalranix.RrxEnums.Units.kPercentInt == format))
             {
                 // Any double, even a whole number like 5.0, is rejected as krInt where an integer
                 // format is required.
-                retStatus = ValidationStatus.krInt;
+                retStatus = ValidationStatus.kErrorNotInteger;
             }
             else
-                if (Jalranix.RrxEnums.Units.kUnitsPercent == format || Jalranix.RrxEnums.Units.kUnitsAngle == format)
+                if (Jalranix.RrxEnums.Units.kPercent == format || Jalranix.RrxEnums.Units.kPercentReduction == format)
                 {
                     // Percent and angle both use the same test as a closed range from 0 to 100, so
                     // both bounds themselves are accepted.
-                    if (CompareStatus.krtCompareError != Jalranix.RrxUtils.RrxUtilDb.compare(value, 0.0) &&
-                        CompareStatus.krtCompareStringsSecond != Jalranix.RrxUtils.RrxUtilDb.compare(value, 100.0))
+                    if (CompareStatus.kInvalid != Jalranix.RrxUtils.RrxUtilDb.compare(value, 0.0) &&
+                        CompareStatus.kSmaller != Jalranix.RrxUtils.RrxUtilDb.compare(value, 100.0))
                     {
-                        retStatus = ValidationStatus.krValid;
+                        retStatus = ValidationStatus.kNoError;
                     }
                 }
                 else
-                    if (Jalranix.RrxEnums.Units.kUnitsLength == format ||
-                        Jalranix.RrxEnums.Units.kUnitsReal == format ||
-                        Jalranix.RrxEnums.Units.kUnitsGeometry == format ||
-                        Jalranix.RrxEnums.Units.kUnitsGeometryHigh == format ||
-                        Jalranix.RrxEnums.Units.kUnitsGeometryLow == format
+                    if (Jalranix.RrxEnums.Units.kLength == format ||
+                        Jalranix.RrxEnums.Units.kDouble == format ||
+                        Jalranix.RrxEnums.Units.kLength == format ||
+                        Jalranix.RrxEnums.Units.kLength == format ||
+                        Jalranix.RrxEnums.Units.kLength == format
                         )
                     {
                         // Length, real and geometry formats accept any double without a range
                         // check.
-                        retStatus = ValidationStatus.krValid;
+                        retStatus = ValidationStatus.kNoError;
                     }
             return retStatus;
 
@@ -434,23 +434,23 @@ namespace Jalranix.RrxData
         /// </summary>
         private Jalranix.RrxEnums.ValidationStatus validateValue(int value, Units format)
         {
-            Jalranix.RrxEnums.ValidationStatus retStatus = Jalranix.RrxEnums.ValidationStatus.krInvalid;
-            if ((Jalranix.RrxEnums.Units.kUnitsInt == format) ||
-                (Jalranix.RrxEnums.Units.kUnitsLength == format) ||
-                (Jalranix.RrxEnums.Units.kUnitsGeometry == format) ||
-                (Jalranix.RrxEnums.Units.kUnitsGeometryHigh == format) ||
-                (Jalranix.RrxEnums.Units.kUnitsGeometryLow == format)
+            Jalranix.RrxEnums.ValidationStatus retStatus = Jalranix.RrxEnums.ValidationStatus.kInvalidEntry;
+            if ((Jalranix.RrxEnums.Units.kInteger == format) ||
+                (Jalranix.RrxEnums.Units.kLength == format) ||
+                (Jalranix.RrxEnums.Units.kLength == format) ||
+                (Jalranix.RrxEnums.Units.kLength == format) ||
+                (Jalranix.RrxEnums.Units.kLength == format)
                 )
             {
-                retStatus = ValidationStatus.krValid;
+                retStatus = ValidationStatus.kNoError;
             }
             else
-                if (Jalranix.RrxEnums.Units.kUnitsPercent == format || Jalranix.RrxEnums.Units.kUnitsPercentInt == format || Jalranix.RrxEnums.Units.kUnitsAngle == format)
+                if (Jalranix.RrxEnums.Units.kPercent == format || Jalranix.RrxEnums.Units.kPercentInt == format || Jalranix.RrxEnums.Units.kPercentReduction == format)
                 {
-                    if (CompareStatus.krtCompareError != Jalranix.RrxUtils.RrxUtilDb.compare(value, 0) &&
-                        CompareStatus.krtCompareStringsSecond != Jalranix.RrxUtils.RrxUtilDb.compare(value, 100))
+                    if (CompareStatus.kInvalid != Jalranix.RrxUtils.RrxUtilDb.compare(value, 0) &&
+                        CompareStatus.kSmaller != Jalranix.RrxUtils.RrxUtilDb.compare(value, 100))
                     {
-                        retStatus = ValidationStatus.krValid;
+                        retStatus = ValidationStatus.kNoError;
                     }
                 }
             return retStatus;

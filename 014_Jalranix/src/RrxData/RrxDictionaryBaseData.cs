@@ -143,7 +143,7 @@ namespace Jalranix.RrxData {
             try {
                 // The context is disposed in the finally block on every return path, including the
                 // early error return.
-                RrxPersistencyContext created = new RrxPersistencyContext(Jalranix.RrxEnums.PersistencyType.EwePersistencyDocument);
+                RrxPersistencyContext created = new RrxPersistencyContext(Jalranix.RrxEnums.PersistencyType.kElementParameters);
                 context = created;
                 context.Element = Jalranix.RrxUtils.RrxContext.currentContext().document().ProjectInformation;
                 context.DataType = contextType;
@@ -187,7 +187,7 @@ namespace Jalranix.RrxData {
             RrxPersistencyContext context = null;
             Jalranix.RrxEnums.ResultStatus status;
             try {
-                RrxPersistencyContext created = new RrxPersistencyContext(Jalranix.RrxEnums.PersistencyType.EwePersistencyDocument);
+                RrxPersistencyContext created = new RrxPersistencyContext(Jalranix.RrxEnums.PersistencyType.kElementParameters);
                 context = created;
                 context.Element = Jalranix.RrxUtils.RrxContext.currentContext().document().ProjectInformation;
                 status = this.setParameters(context);

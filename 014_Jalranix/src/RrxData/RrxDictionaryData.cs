@@ -77,7 +77,7 @@ namespace Jalranix.RrxData
 		{		
 			ResultStatus result;
 
-			using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.Storage))
+			using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.kElementParameters))
 			{
 				// The dictionary is stored on the project information element, so there is one
 				// such dictionary per document.

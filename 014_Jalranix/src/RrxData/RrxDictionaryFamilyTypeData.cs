@@ -39,7 +39,7 @@ namespace Jalranix.RrxData
 			Autodesk.Revit.DB.ElementType elementType = null;
 			ResultStatus result = ResultStatus.kOk;
 
-			using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.Storage))
+			using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.kElementParameters))
 			{
 				if (mWorkWithData == null)
 					return (ResultStatus.kFail);
@@ -105,7 +105,7 @@ namespace Jalranix.RrxData
 			ResultStatus result;
 			RrxDictionaryItemData dictionaryItemData;
 
-			using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.Storage))
+			using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.kElementParameters))
 			{
 				result = mFamily.Types.convertToElementArray(elementarr);
 

@@ -45,7 +45,7 @@ namespace Jalranix.RrxData
         {
             // On close, the active pointers are cleared before removing the entry, so
             // getActiveData never returns data belonging to a closed document.
-            if (eventType == EventType.doc_close_begin)
+            if (eventType == EventType.kDocumentClosing)
             {
                 Autodesk.Revit.DB.Events.DocumentClosingEventArgs dcevent = args as Autodesk.Revit.DB.Events.DocumentClosingEventArgs;
                 int shiftIndex = -1;
@@ -81,14 +81,14 @@ namespace Jalranix.RrxData
 
             // New, open and idling events all try to add a fresh data object. For a document that
             // is already mapped, the result depends on how add treats a duplicate key.
-            if (eventType == EventType.doc_new || eventType == EventType.doc_open || eventType == EventType.idling)
+            if (eventType == EventType.kDocumentCreated || eventType == EventType.kDocumentOpened || eventType == EventType.kIdling)
             {
                 Document doc = null;
                 if (sdevent != null)
                     doc = sdevent.Document;
                 else if (rdevent != null)
                     doc = rdevent.Document;
-                else if (eventType == EventType.idling)
+                else if (eventType == EventType.kIdling)
                 {
                     // Idling arguments do not carry a document, so the caller has to pass it as
                     // obj.
@@ -137,10 +137,10 @@ namespace Jalranix.RrxData
             {
                 // Only ChangesPending is propagated upward; clearing a status never clears the
                 // parent's status.
-                if (status == UpdateStatus.ChangesPending)
+                if (status == UpdateStatus.kNotUpdated)
                 {
-                    if (updateParent.getUpdateStatus() != UpdateStatus.ChangesPending)
-                        mUpdateParent.setUpdateStatus(UpdateStatus.ChangesPending);
+                    if (updateParent.getUpdateStatus() != UpdateStatus.kNotUpdated)
+                        mUpdateParent.setUpdateStatus(UpdateStatus.kNotUpdated);
                 }
             }
         }
@@ -150,7 +150,7 @@ namespace Jalranix.RrxData
             // The active document's data is updated first. Only one pending member is updated per
             // call, and the map is marked NoChanges only when none is pending.
             RrxIUpdater memberUpdater = mActiveData as RrxIUpdater;
-            if (memberUpdater != null && memberUpdater.getUpdateStatus() != UpdateStatus.NoChanges)
+            if (memberUpdater != null && memberUpdater.getUpdateStatus() != UpdateStatus.kUpdated)
             {
                 return memberUpdater.update(updateContext);
             }
@@ -158,13 +158,13 @@ namespace Jalranix.RrxData
             for (int i = 0; i < size(); i++)
             {
                 memberUpdater = mValues[i] as RrxIUpdater;
-                if (memberUpdater != null && memberUpdater.getUpdateStatus() != UpdateStatus.NoChanges)
+                if (memberUpdater != null && memberUpdater.getUpdateStatus() != UpdateStatus.kUpdated)
                 {
                     return memberUpdater.update(updateContext);
                 }
             }
             // no updates
-            mUpdateStatus = UpdateStatus.NoChanges;
+            mUpdateStatus = UpdateStatus.kUpdated;
             return ResultStatus.kOk;
         }
 
@@ -209,7 +209,7 @@ namespace Jalranix.RrxData
         public void reset()
         {
             removeAll();
-            mUpdateStatus = UpdateStatus.ChangesPending;
+            mUpdateStatus = UpdateStatus.kNotUpdated;
         }
 
         //

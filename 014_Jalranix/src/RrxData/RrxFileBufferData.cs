@@ -124,7 +124,7 @@ namespace Jalranix.RrxData
                 return ResultStatus.kError;
             // The stored length is the character count as 4 bytes; the text follows as UTF-16 with
             // 2 bytes per character, so the reader doubles the count.
-            return addParameter(StorageType.STRING, BitConverter.GetBytes(value.Length), System.Text.Encoding.Unicode.GetBytes(value));
+            return addParameter(StorageType.kString, BitConverter.GetBytes(value.Length), System.Text.Encoding.Unicode.GetBytes(value));
         }
 
         // Summary:

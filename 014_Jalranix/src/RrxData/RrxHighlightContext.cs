@@ -118,7 +118,7 @@ namespace Jalranix.RrxData
       if( mCancel == (YesNo)(-1) && nElementCount > 10000)
       {
         RrxResourceManager resourceManager = RrxResourceManagerProvider
-                                            .getResourceManager(Modules.RRX_HIGHLIGHT);
+                                            .getResourceManager(Modules.kRrxBase);
         // The limit is formatted into the main instruction text.
         string caption = string.Format(resourceManager.getString("TaskDialog_Highlight_Element_Limit_MainInstructions"), 10000);
 
@@ -130,15 +130,15 @@ namespace Jalranix.RrxData
                     resourceManager.getString("TaskDialog_Title_Highlight_Element_Limit"),
                     caption,
                     null,
-                    TaskDialogButtons.Ok,
+                    TaskDialogButtons.kOk,
                     resourceManager.getString("TaskDialog_Continue"),
                     resourceManager.getString("TaskDialog_Highlight_Element_Limit_Continue"),
                     resourceManager.getString("TaskDialog_Return"),
                     resourceManager.getString("TaskDialog_Highlight_Element_Limit_Return"),
-                    null, null, null, null, TaskDialogButtons.Cancel) == TaskDialogButtons.Ok)
-            mCancel = YesNo.RRX_NO;
+                    null, null, null, null, TaskDialogButtons.kCancel) == TaskDialogButtons.kOk)
+            mCancel = YesNo.kNo;
           else
-            mCancel = YesNo.RRX_YES;
+            mCancel = YesNo.kYes;
         }
       }
     }
@@ -214,7 +214,7 @@ namespace Jalranix.RrxData
 
       // Same filter rule as for selection lines: Show_All keeps every pair, and
       // ShowSelectedRoomsOnly keeps only non-room curves.
-      if ((!highlightCurves.isRoom && mHighlightFilter == HighlightFilter.ShowSelectedRoomsOnly) || mHighlightFilter == HighlightFilter.Show_All)
+      if ((!highlightCurves.isRoom && mHighlightFilter == HighlightFilter.kSelectedOnly) || mHighlightFilter == HighlightFilter.kRoomAndSelected)
       {
         KeyValuePair<Autodesk.Revit.DB.Plane, HighLightCurves> pair = new KeyValuePair<Autodesk.Revit.DB.Plane, HighLightCurves>(plane, highlightCurves);
         mCurvesDict.Add(pair);

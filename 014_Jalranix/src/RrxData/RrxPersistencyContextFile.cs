@@ -11,7 +11,7 @@ namespace Jalranix.RrxData
     public class RrxPersistencyContextFile : RrxPersistencyContext 
     {
         public RrxPersistencyContextFile(string fileName)
-            : base(PersistencyType.File)
+            : base(PersistencyType.kFileBinary)
         {
             try 
             {

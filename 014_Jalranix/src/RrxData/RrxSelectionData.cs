@@ -59,8 +59,8 @@ namespace Jalranix.RrxData
       // Lines are kept for every selection under Show_All. Under ShowSelectedRoomsOnly they are
       // kept only when this selection is not a room. Any other filter, including the unset value
       // -1, keeps none.
-      if ((!mbIsRoom && mHighlightContext.HighlightFilter == HighlightFilter.ShowSelectedRoomsOnly)
-        || mHighlightContext.HighlightFilter == HighlightFilter.Show_All)
+      if ((!mbIsRoom && mHighlightContext.HighlightFilter == HighlightFilter.kSelectedOnly)
+        || mHighlightContext.HighlightFilter == HighlightFilter.kRoomAndSelected)
       {
         // This flag skips both the plane map and the line list, but the section box below still
         // receives the curves.
@@ -108,11 +108,11 @@ namespace Jalranix.RrxData
 
       // Selection modes exclude rooms, while room-separator modes apply to every selection. Any
       // other mode, including the unset value -1, gives false.
-      if (isolateAndSectionBox == IsolateAndSectionBox.IsolateOnlyOnSelection
-        || IsolateAndSectionBox.IsolateAndSectionBoxOnSelection == isolateAndSectionBox)
+      if (isolateAndSectionBox == IsolateAndSectionBox.kSelectedIsolateOnly
+        || IsolateAndSectionBox.kSelectedIsolateAndSectionBox == isolateAndSectionBox)
         return !mbIsRoom;
-      else if (isolateAndSectionBox == IsolateAndSectionBox.IsolateOnlyOnSelectedRoomSeparators
-        || IsolateAndSectionBox.IsolateAndSectionBoxOnSelectedRoomSeparators == isolateAndSectionBox)
+      else if (isolateAndSectionBox == IsolateAndSectionBox.kRoomIsolateOnly
+        || IsolateAndSectionBox.kRoomIsolateAndSectionBox == isolateAndSectionBox)
         return true;
 
       return false;
@@ -195,9 +195,9 @@ namespace Jalranix.RrxData
         // after IsRoom to keep another colour.
         mbIsRoom = value;
         if (value)
-          mColor = Colors.Yellow;
+          mColor = Colors.kYellow;
         else
-          mColor = Colors.Black;
+          mColor = Colors.kBlack;
       }
     }
 

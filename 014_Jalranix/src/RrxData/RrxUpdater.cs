@@ -44,7 +44,7 @@ namespace Jalranix.RrxData
                             // so they work on that document.
                             using (RrxContext d = new RrxContext(data.GetDocument()))
                             {
-                                Evt.notifyEventHandlers(data, new EventArgs(), EventType.atRrxEvent_Extension15);
+                                Evt.notifyEventHandlers(data, new EventArgs(), EventType.kElementsChanged);
                             }
                         }
                     }

@@ -80,9 +80,9 @@ namespace Jalranix.RrxData
 
 	    // Only a clean body marks this entry clean; any other body status leaves the earlier
 	    // status unchanged.
-	    if (mBody.getUpdateStatus() == UpdateStatus.kUT_Clean)
+	    if (mBody.getUpdateStatus() == UpdateStatus.kUpdated)
 	    {
-		mUpdateStatus = UpdateStatus.kUT_Clean;
+		mUpdateStatus = UpdateStatus.kUpdated;
 	    }
 
 	    return ResultStatus.kOk;

@@ -30,7 +30,7 @@ namespace Jalranix.RrxData
       {
         // This is plain field assignment and cannot throw, so the catch does not run in practice.
         mnElementUpdateIndex = 0;
-        mUpdateStatus = UpdateStatus.MustUpdate;
+        mUpdateStatus = UpdateStatus.kNotUpdated;
         mUpdateParent = null;
       }
       catch (Exception)
@@ -68,10 +68,10 @@ namespace Jalranix.RrxData
       RrxIUpdater parent = mUpdateParent;
 
       //-- update parent if one exists and it is an update item
-      if (parent != null && status == UpdateStatus.MustUpdate
-          && parent.getUpdateStatus() != UpdateStatus.MustUpdate)
+      if (parent != null && status == UpdateStatus.kNotUpdated
+          && parent.getUpdateStatus() != UpdateStatus.kNotUpdated)
       {
-        mUpdateParent.setUpdateStatus(UpdateStatus.MustUpdate);
+        mUpdateParent.setUpdateStatus(UpdateStatus.kNotUpdated);
       }
     }
 
@@ -86,7 +86,7 @@ namespace Jalranix.RrxData
       ResultStatus stat = ResultStatus.kOk;
 
       // if no update pending just exit
-      if (mUpdateStatus == UpdateStatus.NoChange)
+      if (mUpdateStatus == UpdateStatus.kUpdated)
       {
         return stat;
       }
@@ -101,7 +101,7 @@ namespace Jalranix.RrxData
       {
         var data = getAt(i) as RrxIUpdater;
         //-- update data if it allows it
-        if (data != null && data.getUpdateStatus() != UpdateStatus.NoChange)
+        if (data != null && data.getUpdateStatus() != UpdateStatus.kUpdated)
         {
           stat = data.update(updateContext);
           // The time is checked only after an item that actually updated, so each call updates at
@@ -119,7 +119,7 @@ namespace Jalranix.RrxData
       {
         // finished updating all collection items, no timeout occurred.
         // Now safe to mark RrxUpdaterElementDataArray as not needing update.
-        mUpdateStatus = UpdateStatus.NoChange;
+        mUpdateStatus = UpdateStatus.kUpdated;
         // return result from last loop
         return stat;
       }
@@ -167,7 +167,7 @@ namespace Jalranix.RrxData
       // set update element member variables to their default values
 
       mnElementUpdateIndex = 0;
-      mUpdateStatus = UpdateStatus.MustUpdate;
+      mUpdateStatus = UpdateStatus.kNotUpdated;
     }
 
     //-- CRrxUpdaterElementDataArray::elementsChanged

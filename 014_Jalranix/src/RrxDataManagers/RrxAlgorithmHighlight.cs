@@ -114,7 +114,7 @@ namespace Jalranix.RrxDataManagers
                 if (mHighlightContext != null && mHighlightContext.ViewId != null)
                 {
                     View theView = mHighlightContext.ViewId.getElement() as View;
-                    if (theView != null && mHighlightContext.HighlightMode != HighlightMode.ePersistentColor)
+                    if (theView != null && mHighlightContext.HighlightMode != HighlightMode.kFill)
                     {
                         List<ElementId> elementIds = new List<ElementId>();
                         elementIds.Add(mHatchInstance.Id);

@@ -304,13 +304,13 @@ namespace Jalranix.RrxDataManagers
                         // A ring is a front candidate only if it lies within 0.2 of the front end,
                         // and the closest candidate wins. Rings farther away are never joined to
                         // this end.
-                        if ((RrxUtilDb.compare(System.Math.Abs(currentF), 0.2) == CompareStatus.Less) && (RrxUtilDb.compare(currentF, minFront) == CompareStatus.Less))
+                        if ((RrxUtilDb.compare(System.Math.Abs(currentF), 0.2) == CompareStatus.kSmaller) && (RrxUtilDb.compare(currentF, minFront) == CompareStatus.kSmaller))
                         {
                             nearestFrontRing = outerRing;
                             minFront = currentF;
                         }
 
-                        if ((RrxUtilDb.compare(System.Math.Abs(currentB), 0.2) == CompareStatus.Less) && (RrxUtilDb.compare(currentB, minBack) == CompareStatus.Less))
+                        if ((RrxUtilDb.compare(System.Math.Abs(currentB), 0.2) == CompareStatus.kSmaller) && (RrxUtilDb.compare(currentB, minBack) == CompareStatus.kSmaller))
                         {
                             nearestBackRing = outerRing;
                             minBack = currentB;
@@ -894,7 +894,7 @@ namespace Jalranix.RrxDataManagers
             {
                 double angle = XYZ.BasisZ.AngleTo(currentToProcess.SketchPlane.GetPlane().Normal);
 
-                if (RrxUtilDb.compare(angle, 0.0) != CompareStatus.Equal)
+                if (RrxUtilDb.compare(angle, 0.0) != CompareStatus.kEquals)
                 {
                     Transform currentTransform = Transform.CreateRotationAtPoint(XYZ.BasisZ.CrossProduct(currentToProcess.SketchPlane.GetPlane().Normal), angle, XYZ.Zero);
                     currentCurve = currentCurve.CreateTransformed(currentTransform);

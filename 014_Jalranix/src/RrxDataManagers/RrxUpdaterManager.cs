@@ -36,7 +36,7 @@ namespace Jalranix.RrxDataManagers
 
             // Idling matters only while something is marked as needing an update.
             if ((eventType == EventType.kIdling) && 
-                (mUpdateStatus == UpdateStatus.kNotNeedUpdate))
+                (mUpdateStatus == UpdateStatus.kUpdated))
                 return ResultStatus.kOk;
 
             var elements = new ElementArray();
@@ -50,7 +50,7 @@ namespace Jalranix.RrxDataManagers
                 // application, document and view events reach the map loop below.
                 switch (eventType)
                 {
-                    case (EventType.kUpdaterExecute):
+                    case (EventType.kElementsChanged):
                     case (EventType.kDocumentChanged):
                         var updaterData = obj as UpdaterData;
                         var documentChangedEventArgs = args as DocumentChangedEventArgs;
@@ -104,11 +104,11 @@ namespace Jalranix.RrxDataManagers
                         var ctxData = new RrxUpdateContextData();
                         resultStatus = update(ctxData);                        
                         return resultStatus;
-                    case (EventType.kApplicationStarting):
-                    case (EventType.kDocumentDelete):
+                    case (EventType.kDACHCommandExecutedFirstTime):
+                    case (EventType.kDocumentClosing):
                     case (EventType.kDocumentClosed):
-                    case (EventType.kViewChanged):
-                    case (EventType.kDocumentSaveAsCompleted):
+                    case (EventType.kViewActivated):
+                    case (EventType.kDocumentSavedAs):
                         {
                             // The document comes from whichever post-document args type was
                             // passed. Save-as may instead pass the document itself as obj.
@@ -119,16 +119,16 @@ namespace Jalranix.RrxDataManagers
                                 document = eventArgs.Document;
                             else if (revitEventArgs != null)
                                 document = revitEventArgs.Document;
-                            else if (eventType == EventType.kDocumentSaveAsCompleted)
+                            else if (eventType == EventType.kDocumentSavedAs)
                                 document = obj as Document;
 
                             // Close, delete and save-as always reschedule idle work, but a view
                             // change does so only for a perspective 3D view. The view check runs
                             // only for kViewChanged because || stops early.
-                            if (eventType == EventType.kDocumentDelete ||
+                            if (eventType == EventType.kDocumentClosing ||
                                 eventType == EventType.kDocumentClosed ||
-                                eventType == EventType.kDocumentSaveAsCompleted ||
-                                (eventType == EventType.kViewChanged && canRegisterIdlingEventHandler(document, args)))
+                                eventType == EventType.kDocumentSavedAs ||
+                                (eventType == EventType.kViewActivated && canRegisterIdlingEventHandler(document, args)))
                             {
                                 // kApplicationStarting never enters this block, so it goes on to
                                 // the map loop with a null document.
@@ -154,13 +154,13 @@ namespace Jalranix.RrxDataManagers
                     {
                         // Maps get the application-start event even when isAvailable is false for
                         // them.
-                        if (eventType == EventType.kApplicationStarting || isAvailable(map))
+                        if (eventType == EventType.kDACHCommandExecutedFirstTime || isAvailable(map))
                         {
                             resultStatus = map.onEvent(obj, args, eventType);
 
-                            if (eventType == EventType.kDocumentDelete ||
+                            if (eventType == EventType.kDocumentClosing ||
                                 eventType == EventType.kDocumentClosed ||
-                                eventType == EventType.kDocumentSaveAsCompleted)
+                                eventType == EventType.kDocumentSavedAs)
                             {
                                 // After a document event, the map's data for that document is
                                 // rebuilt from the registered prototype.
@@ -195,9 +195,9 @@ namespace Jalranix.RrxDataManagers
                 // Only kNeedUpdate goes up the chain. Clearing the status here leaves the parent
                 // marked. Skipping parents that are already marked stops the walk up the chain
                 // early.
-                if (status == UpdateStatus.kNeedUpdate)
+                if (status == UpdateStatus.kNotUpdated)
                 {
-                    if (parent.getUpdateStatus() != UpdateStatus.kNeedUpdate) mUpdateParent.setUpdateStatus(UpdateStatus.kNeedUpdate);
+                    if (parent.getUpdateStatus() != UpdateStatus.kNotUpdated) mUpdateParent.setUpdateStatus(UpdateStatus.kNotUpdated);
                 }
             }
         }
@@ -214,7 +214,7 @@ namespace Jalranix.RrxDataManagers
                 var updater = mUpdaterElementDataArray.getAt(n) as RrxIUpdater;
                 if (updater != null)
                 {
-                    if (updater.getUpdateStatus() != UpdateStatus.kNotNeedUpdate)
+                    if (updater.getUpdateStatus() != UpdateStatus.kUpdated)
                     {   
                         var map = updater as RrxDocumentMap; 
                         // An unavailable map is skipped even when marked, so it cannot keep the
@@ -370,7 +370,7 @@ namespace Jalranix.RrxDataManagers
                 updaterElementDataArray.DefaultData = updaterElementData;
                 updaterElementDataArray.setUpdateParent(map);
                 // Marked so the next idle update processes the newly registered elements.
-                updaterElementDataArray.setUpdateStatus(UpdateStatus.kNeedUpdate);
+                updaterElementDataArray.setUpdateStatus(UpdateStatus.kNotUpdated);
 
                 // register all element data
                 var resultStatus = updaterElementData.getWorkingElements(document, elements);

@@ -36,10 +36,10 @@ namespace Jalranix.RrxGeometry
       {
          if (box == null) return false;
 
-         if (RrxUtilDb.compare(Min.U, box.Max.U) == CompareStatus.BIG) return false;
-         if (RrxUtilDb.compare(Max.U, box.Min.U) == CompareStatus.SMALL) return false;
-         if (RrxUtilDb.compare(Min.V, box.Max.V) == CompareStatus.BIG) return false;
-         if (RrxUtilDb.compare(Max.V, box.Min.V) == CompareStatus.SMALL) return false;
+         if (RrxUtilDb.compare(Min.U, box.Max.U) == CompareStatus.kBigger) return false;
+         if (RrxUtilDb.compare(Max.U, box.Min.U) == CompareStatus.kSmaller) return false;
+         if (RrxUtilDb.compare(Min.V, box.Max.V) == CompareStatus.kBigger) return false;
+         if (RrxUtilDb.compare(Max.V, box.Min.V) == CompareStatus.kSmaller) return false;
          return true;
       }
 
@@ -146,11 +146,11 @@ namespace Jalranix.RrxGeometry
          }
          else
          {
-            if (RrxUtilDb.compare(u, Min.U) == CompareStatus.SMALL)
+            if (RrxUtilDb.compare(u, Min.U) == CompareStatus.kSmaller)
             {
                base.Min = new UV(u, Min.V);
             }
-            if (RrxUtilDb.compare(u, Max.U) == CompareStatus.BIG)
+            if (RrxUtilDb.compare(u, Max.U) == CompareStatus.kBigger)
             {
                base.Max = new UV(u, Max.V);
             }
@@ -167,11 +167,11 @@ namespace Jalranix.RrxGeometry
          }
          else
          {
-            if (RrxUtilDb.compare(v, Min.V) == CompareStatus.SMALL)
+            if (RrxUtilDb.compare(v, Min.V) == CompareStatus.kSmaller)
             {
                base.Min = new UV(Min.U, v);
             }
-            if (RrxUtilDb.compare(v, Max.V) == CompareStatus.BIG)
+            if (RrxUtilDb.compare(v, Max.V) == CompareStatus.kBigger)
             {
                base.Max = new UV(Max.U, v);
             }

@@ -100,7 +100,7 @@ namespace Jalranix.RrxGeometry
             // Any point that does not match the start returns the start. This includes a point
             // that matches neither end. For example, with ends A and B, passing A gives B, and
             // passing any other point gives A.
-            if (RrxUtil.compare(point, mCurve.GetEndPoint(0)) == CompareStatus.csEqual)
+            if (RrxUtil.compare(point, mCurve.GetEndPoint(0)) == CompareStatus.kEquals)
             {
                 return mCurve.GetEndPoint(1);
             }

@@ -498,9 +498,9 @@ namespace Jalranix.RrxGeometry
             XYZ v_X = v_Z.CrossProduct(v_Y).Normalize();
 
             // unit vectors
-            RrxUtil.addLineToProject(BodyCentroid, BodyCentroid + v_Y, Colors.GRE_BOX, null, false, ref _de);
-            RrxUtil.addLineToProject(BodyCentroid, BodyCentroid + v_X, Colors.BLU_BOX, null, false, ref _de);
-            RrxUtil.addLineToProject(BodyCentroid, BodyCentroid + v_Z, Colors.RED_BOX, null, false, ref _de);
+            RrxUtil.addLineToProject(BodyCentroid, BodyCentroid + v_Y, Colors.kGreen, null, false, ref _de);
+            RrxUtil.addLineToProject(BodyCentroid, BodyCentroid + v_X, Colors.kBlue, null, false, ref _de);
+            RrxUtil.addLineToProject(BodyCentroid, BodyCentroid + v_Z, Colors.kRed, null, false, ref _de);
 
             // box borders
             v_0 = BodyCentroid + v_Y * _hw + v_X * _hd + v_Z * _hh;

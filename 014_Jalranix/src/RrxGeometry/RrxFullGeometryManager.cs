@@ -124,11 +124,11 @@ namespace Jalranix.RrxGeometry
             XYZ ptEnd;
             IntersectionResultArray intResultArr = null;
 
-            var up = PlaneSectionType.CURVE_NOT_PLANAR;
+            var up = PlaneSectionType.kError;
 
             // Unbound curves have no endpoints to test and are never cut.
             if (!curve.IsBound)
-                return PlaneSectionType.CURVE_NOT_PLANAR;
+                return PlaneSectionType.kError;
 
             // An existing array is appended to, not replaced. Callers that want only this curve's
             // pieces must pass null.
@@ -160,17 +160,17 @@ namespace Jalranix.RrxGeometry
                         crossPt = ptEnd;
                     Autodesk.Revit.DB.Line Line3D = Autodesk.Revit.DB.Line.CreateBound(crossPt, pt);
                     result.Append(Line3D);
-                    up = PlaneSectionType.CURVE_OUTSIDE_OF_PLANE;
+                    up = PlaneSectionType.kIntersect;
                 }
                 else if (((ptStart + ptEnd) / 2).Z > zHeight)// curve is entirely on one side
                 {
-                    up = PlaneSectionType.CURVE_ABOVE_PLANE;
+                    up = PlaneSectionType.kAbove;
                     if (keepUpper)
                         result.Append(curve);
                 }
                 else
                 {
-                    up = PlaneSectionType.CURVE_BELOW_PLANE;
+                    up = PlaneSectionType.kBelow;
                     if (!keepUpper)
                         result.Append(curve);
                 }
@@ -212,13 +212,13 @@ namespace Jalranix.RrxGeometry
                     {
                         if (arcCenter.Z > zHeight)
                         {
-                            up = PlaneSectionType.CURVE_ABOVE_PLANE;
+                            up = PlaneSectionType.kAbove;
                             if (keepUpper)
                                 result.Append(curve);
                         }
                         else
                         {
-                            up = PlaneSectionType.CURVE_BELOW_PLANE;
+                            up = PlaneSectionType.kBelow;
                             if (!keepUpper)
                                 result.Append(curve);
                         }
@@ -262,7 +262,7 @@ namespace Jalranix.RrxGeometry
                             XYZ projOnFlat = arc.Project(chopPt).XYZPoint;
                             Autodesk.Revit.DB.Arc arc3D = Autodesk.Revit.DB.Arc.Create(cutPt, interPt, projOnFlat);
                             result.Append(arc3D);
-                            return PlaneSectionType.CURVE_OUTSIDE_OF_PLANE;
+                            return PlaneSectionType.kIntersect;
                         } // intResultSize == 1
                         else if (intResultArr.Size == 2) //chop the whole thing in two halves
                         {
@@ -298,7 +298,7 @@ namespace Jalranix.RrxGeometry
                                 Autodesk.Revit.DB.Arc arc2 = Autodesk.Revit.DB.Arc.Create(ptEnd, cutPt2, actualIntPt2);
                                 result.Append(arc1);
                                 result.Append(arc2);
-                                return PlaneSectionType.CURVE_OUTSIDE_OF_PLANE;
+                                return PlaneSectionType.kIntersect;
                             }
                             else // keep the piece between the two intersection points
                             {
@@ -310,7 +310,7 @@ namespace Jalranix.RrxGeometry
                                 XYZ actualIntPt1 = arc.Project(randPt1).XYZPoint;
                                 Autodesk.Revit.DB.Arc arc1 = Autodesk.Revit.DB.Arc.Create(p1, p2, actualIntPt1);
                                 result.Append(arc1);
-                                return PlaneSectionType.CURVE_OUTSIDE_OF_PLANE;
+                                return PlaneSectionType.kIntersect;
                             }
 
 
@@ -324,13 +324,13 @@ namespace Jalranix.RrxGeometry
                 {
                     if (arcCenter.Z > zHeight)
                     {
-                        up = PlaneSectionType.CURVE_ABOVE_PLANE;
+                        up = PlaneSectionType.kAbove;
                         if (keepUpper)
                             result.Append(curve);
                     }
                     else
                     {
-                        up = PlaneSectionType.CURVE_BELOW_PLANE;
+                        up = PlaneSectionType.kBelow;
                         if (!keepUpper)
                             result.Append(curve);
                     }
@@ -375,7 +375,7 @@ namespace Jalranix.RrxGeometry
                             newCurveArray = null;
                             // CURVE_NOT_PLANAR curves are dropped, so a loop can come back open or
                             // empty. The cut ends are not joined.
-                            if (sectionCurveAtZ(c, zHeight, keepUpper, ref newCurveArray) != PlaneSectionType.CURVE_NOT_PLANAR)
+                            if (sectionCurveAtZ(c, zHeight, keepUpper, ref newCurveArray) != PlaneSectionType.kError)
                             {
                                 foreach (Curve nc in newCurveArray)
                                     caNew.Append(nc);
@@ -504,7 +504,7 @@ namespace Jalranix.RrxGeometry
 
             if (geoElem != null)
             {
-                RrxUtil.getFaces(geoElem, FaceType.HORIZONTAL, 0, faceArr);
+                RrxUtil.getFaces(geoElem, FaceType.kTopAndBottom, 0, faceArr);
 
                 FaceArray faceArrHoriz = new FaceArray();
                 int faceArrSize = faceArr.Size;
@@ -750,13 +750,13 @@ namespace Jalranix.RrxGeometry
             // A point exactly at zHeight counts as below, the same rule sectionCurveAtZ uses.
             if (point.Z > zHeight)
             {
-                up = PlaneSectionType.CURVE_ABOVE_PLANE;
+                up = PlaneSectionType.kAbove;
                 if (keepUpper)
                     result.Append(curve);
             }
             else
             {
-                up = PlaneSectionType.CURVE_BELOW_PLANE;
+                up = PlaneSectionType.kBelow;
                 if (!keepUpper)
                     result.Append(curve);
             }

@@ -1246,7 +1246,7 @@ public void uniteAllRings2()
 
 			RrxGeRing ring = null;
 
-			if (RrxUtilDb.compare(dOffset, 0) == CompareStatus.EqEqual)
+			if (RrxUtilDb.compare(dOffset, 0) == CompareStatus.kEquals)
 				return ResultStatus.kInvalidData;
 
 			if (mRings.Count == 0)

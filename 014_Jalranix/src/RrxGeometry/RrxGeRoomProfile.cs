@@ -157,15 +157,15 @@ namespace Jalranix.RrxGeometry
       {
         // Either facing direction is accepted, so a face pointing up and one pointing down both
         // count as horizontal.
-        if ((RrxUtil.compare(longValue.FaceNormal, XYZ.BasisZ) != CompareStatus.IDENTICAL) &&
-           (RrxUtil.compare(longValue.FaceNormal, -XYZ.BasisZ) != CompareStatus.IDENTICAL))
+        if ((RrxUtil.compare(longValue.FaceNormal, XYZ.BasisZ) != CompareStatus.kEquals) &&
+           (RrxUtil.compare(longValue.FaceNormal, -XYZ.BasisZ) != CompareStatus.kEquals))
           return (ResultStatus.kInvalidData);
       }
 
       {
         // The height check uses RrxUtilDb.compare on the face origin Z, so it passes only when
         // that compare reports identical.
-        if (RrxUtilDb.compare(longValue.Origin.Z, mdHeight) == CompareStatus.IDENTICAL)
+        if (RrxUtilDb.compare(longValue.Origin.Z, mdHeight) == CompareStatus.kEquals)
           return (ResultStatus.kOk);
       }
 

@@ -66,7 +66,7 @@ namespace Jalranix.RrxGeometry
             {
                 // A plane with both normal and d negated is the same geometric plane, so it counts
                 // as equal. For example, normal (0,0,1) with d -5 equals normal (0,0,-1) with d 5.
-                if (RrxUtilDb.compare(-mD, other.mD) == CompareStatus.csEqual && RrxUtil.compare(-mNormal, other.mNormal) == CompareStatus.csEqual)
+                if (RrxUtilDb.compare(-mD, other.mD) == CompareStatus.kEquals && RrxUtil.compare(-mNormal, other.mNormal) == CompareStatus.kEquals)
                 {
                     return 0;
                 }

@@ -60,7 +60,7 @@ namespace Jalranix.RrxGeometry
                     RrxPoint other = obj as RrxPoint;
 
                     status = RrxUtilDb.compare(mdDistance, other.mdDistance);
-                    if (status != CompareStatus.csEqual)
+                    if (status != CompareStatus.kEquals)
                     {
                         return (int)status;
                     }

@@ -222,8 +222,8 @@ namespace Jalranix.RrxGeometry
       {
         // With two or more curves the chain start is the end of curve 0 that is not shared with
         // curve 1, so a first curve stored in reverse still gives the right start.
-        if (RrxUtil.compare(mCurves[0].GetEndPoint(1), mCurves[1].GetEndPoint(0)) != CompareStatus.eSame &&
-          RrxUtil.compare(mCurves[0].GetEndPoint(1), mCurves[1].GetEndPoint(1)) != CompareStatus.eSame)
+        if (RrxUtil.compare(mCurves[0].GetEndPoint(1), mCurves[1].GetEndPoint(0)) != CompareStatus.kEquals &&
+          RrxUtil.compare(mCurves[0].GetEndPoint(1), mCurves[1].GetEndPoint(1)) != CompareStatus.kEquals)
         {
           point = mCurves[0].GetEndPoint(1);
         }
@@ -243,7 +243,7 @@ namespace Jalranix.RrxGeometry
       if (currentPoint != null && currentCurve >= 0 && currentCurve < mCurves.Size)
       {
         // A currentPoint on neither end of the curve yields end 0.
-        if (RrxUtil.compare(currentPoint, mCurves[currentCurve].GetEndPoint(0)) == CompareStatus.eSame)
+        if (RrxUtil.compare(currentPoint, mCurves[currentCurve].GetEndPoint(0)) == CompareStatus.kEquals)
         {
           point = mCurves[currentCurve].GetEndPoint(1);
         }
@@ -337,8 +337,8 @@ namespace Jalranix.RrxGeometry
         // For an inner vertex, the shared point of curves i-1 and i is the end of curve i-1 that
         // touches curve i. If its end 1 touches neither end of curve i, curve i-1 runs against the
         // chain and its end 0 is the shared point.
-        if (RrxUtil.compare(mCurves[i - 1].GetEndPoint(1), mCurves[i].GetEndPoint(0)) != CompareStatus.eSame &&
-          RrxUtil.compare(mCurves[i - 1].GetEndPoint(1), mCurves[i].GetEndPoint(1)) != CompareStatus.eSame)
+        if (RrxUtil.compare(mCurves[i - 1].GetEndPoint(1), mCurves[i].GetEndPoint(0)) != CompareStatus.kEquals &&
+          RrxUtil.compare(mCurves[i - 1].GetEndPoint(1), mCurves[i].GetEndPoint(1)) != CompareStatus.kEquals)
         {
           point = mCurves[i - 1].GetEndPoint(0);
         }
@@ -402,7 +402,7 @@ namespace Jalranix.RrxGeometry
         return ResultStatus.kFail;
       }
       // A refPoint on neither end of the curve yields end 0.
-      if (RrxUtil.compare(mCurves[index].GetEndPoint(0), refPoint) == CompareStatus.eSame)
+      if (RrxUtil.compare(mCurves[index].GetEndPoint(0), refPoint) == CompareStatus.kEquals)
       {
         point = mCurves[index].GetEndPoint(1);
       }
@@ -537,7 +537,7 @@ namespace Jalranix.RrxGeometry
           if (points.Count > 1)
           {
             point = intersectionResults[0].XYZPoint;
-            if (RrxUtil.compare(points[(points.Count - 2)], point) == CompareStatus.eSame)
+            if (RrxUtil.compare(points[(points.Count - 2)], point) == CompareStatus.kEquals)
             {
               point = intersectionResults[1].XYZPoint;
             }
@@ -546,7 +546,7 @@ namespace Jalranix.RrxGeometry
           {
             // On the first step neither hit is a point already taken, so the choice rests on the
             // values intersect wrote into distanceArray.
-            if (RrxUtilDb.compare(distanceArray[0], distanceArray[1]) == CompareStatus.eLess)
+            if (RrxUtilDb.compare(distanceArray[0], distanceArray[1]) == CompareStatus.kSmaller)
             {
               point = intersectionResults[1].XYZPoint;
             }
@@ -587,7 +587,7 @@ namespace Jalranix.RrxGeometry
       while (i < mCurves.Size)
       {
         double crvLen = mCurves[i].Length;
-        GeometryType geomType = mCurves[i].GetType() == typeof(Line) ? GeometryType.eLine : GeometryType.eCurve;
+        GeometryType geomType = mCurves[i].GetType() == typeof(Line) ? GeometryType.kLine : GeometryType.kArc;
 
         CompareStatus compareStatus;
         double param;
@@ -597,12 +597,12 @@ namespace Jalranix.RrxGeometry
           // tolerance is snapped so the curve's end is hit exactly.
           param = profileLengthSoFar / crvLen;
           compareStatus = RrxUtilDb.compare(param, 1.0);
-          if (compareStatus == CompareStatus.eBigger)
+          if (compareStatus == CompareStatus.kBigger)
           {
             break;
           }
 
-          if (compareStatus == CompareStatus.eSame)
+          if (compareStatus == CompareStatus.kEquals)
           {
             param = 1.0;
           }
@@ -613,7 +613,7 @@ namespace Jalranix.RrxGeometry
           profileLengthSoFar += step;
           compareStatus = RrxUtilDb.compare(profileLengthSoFar, crvLen);
         }
-        while (compareStatus == CompareStatus.eLess || compareStatus == CompareStatus.eSame);
+        while (compareStatus == CompareStatus.kSmaller || compareStatus == CompareStatus.kEquals);
 
         profileLengthSoFar = profileLengthSoFar - crvLen;
         i += 1;
@@ -649,7 +649,7 @@ namespace Jalranix.RrxGeometry
 
         //project point on curve
         IntersectionResult proj = crv.Project(point);
-        if (proj != null && RrxUtilDb.compare(proj.Distance, 0.0) == CompareStatus.eSame)
+        if (proj != null && RrxUtilDb.compare(proj.Distance, 0.0) == CompareStatus.kEquals)
         {
           // The first curve holding the point wins, so at a shared vertex the earlier curve
           // decides. The derivative follows that curve's stored direction and, unlike
@@ -721,7 +721,7 @@ namespace Jalranix.RrxGeometry
 
         //project point on curve
         IntersectionResult proj = crv.Project(point);
-        if (proj != null && RrxUtilDb.compare(proj.Distance, 0.0) == CompareStatus.eSame)
+        if (proj != null && RrxUtilDb.compare(proj.Distance, 0.0) == CompareStatus.kEquals)
         {
           // The distance along the matched curve is measured from its own end 0, and earlier
           // curves add their full length. Example: with curves of length 3 and 5, a point 2 along
@@ -1002,7 +1002,7 @@ namespace Jalranix.RrxGeometry
       }
 
       // Ends already lined up are left untouched.
-      if (RrxUtil.compare(intersect, point0) == CompareStatus.eSame)
+      if (RrxUtil.compare(intersect, point0) == CompareStatus.kEquals)
       {
         return ResultStatus.kOk;
       }
@@ -1015,12 +1015,12 @@ namespace Jalranix.RrxGeometry
       // the end, outward equals direction0, so the sign flips when the vector differs from it.
       if (atStart)
       {
-        if (RrxUtil.compare(vector, direction0) == CompareStatus.eSame)
+        if (RrxUtil.compare(vector, direction0) == CompareStatus.kEquals)
           distance *= -1;
       }
       else
       {
-        if (RrxUtil.compare(vector, direction0) != CompareStatus.eSame)
+        if (RrxUtil.compare(vector, direction0) != CompareStatus.kEquals)
           distance *= -1;
       }
 
@@ -1207,7 +1207,7 @@ namespace Jalranix.RrxGeometry
         // This is the inverse of getPointParameter: with curves of length 3 and 5, param 4 gives
         // the point 1 along the second curve. A param at or past the total length gives eFailed
         // and leaves point unchanged, so the very end of the profile is never returned.
-        if (RrxUtilDb.compare(param, curve.Length + crvsLen) == CompareStatus.eLess)
+        if (RrxUtilDb.compare(param, curve.Length + crvsLen) == CompareStatus.kSmaller)
         {
           point = curve.Evaluate((param - crvsLen) / curve.Length, true);
           status = ResultStatus.kOk;

@@ -241,7 +241,7 @@ namespace Jalranix.RrxGeometry
                 {
                     // Later slabs are united into the first one, and the status of each union is
                     // not checked.
-                    ResultStatus rStatus = solidOut.boolOper2(cMembraneSolid, RrxBoolOperType.eBoolUnion);
+                    ResultStatus rStatus = solidOut.boolOper2(cMembraneSolid, RrxBoolOperType.kBoolOperUnite);
                 }
             }
 
@@ -628,10 +628,10 @@ namespace Jalranix.RrxGeometry
                             {
                                 continue;
                             }
-                            if (RrxUtil.compare(cylindricalFaceAcc.Axis, cylfinderAcc.Axis) == CompareStatus.eCmpIdentical &&
-                                RrxUtil.compare(cylindricalFaceAcc.get_Radius(0), cylfinderAcc.get_Radius(0)) == CompareStatus.eCmpIdentical &&
-                                RrxUtil.compare(cylindricalFaceAcc.get_Radius(1), cylfinderAcc.get_Radius(1)) == CompareStatus.eCmpIdentical &&
-                                RrxUtil.compare(cylindricalFaceAcc.Origin, cylfinderAcc.Origin) == CompareStatus.eCmpIdentical)
+                            if (RrxUtil.compare(cylindricalFaceAcc.Axis, cylfinderAcc.Axis) == CompareStatus.kEquals &&
+                                RrxUtil.compare(cylindricalFaceAcc.get_Radius(0), cylfinderAcc.get_Radius(0)) == CompareStatus.kEquals &&
+                                RrxUtil.compare(cylindricalFaceAcc.get_Radius(1), cylfinderAcc.get_Radius(1)) == CompareStatus.kEquals &&
+                                RrxUtil.compare(cylindricalFaceAcc.Origin, cylfinderAcc.Origin) == CompareStatus.kEquals)
                             {
                                 bSimilarFacesExists = false;
                                 foreach (Face f in faceArray)
@@ -702,7 +702,7 @@ namespace Jalranix.RrxGeometry
                 Solid intersectingSolid = masSolid;
                 if (intersectingSolid != null && RrxGeometryUtils.isValidSolid(intersectingSolid) == true)
                 {
-                    return RrxBodyInterferenceType.eHasIntersection;
+                    return RrxBodyInterferenceType.kBodiesInterfere;
                 }
             }
 
@@ -719,12 +719,12 @@ namespace Jalranix.RrxGeometry
 
                     if (miniDistance < 1e-06)
                     {
-                        return RrxBodyInterferenceType.eTouch;
+                        return RrxBodyInterferenceType.kBodiesTouch;
                     }
                 }
             }
 
-            return RrxBodyInterferenceType.eNoInterference;
+            return RrxBodyInterferenceType.kBodiesDoNotInterfere;
         }
 
         public bool intersectsCurve(Curve curve)
@@ -864,7 +864,7 @@ namespace Jalranix.RrxGeometry
 
             // A union into an empty object takes a copy of the other solid, so the caller may
             // dispose the argument afterwards.
-            if (mSolid == null && boolOper == RrxBoolOperType.eBoolUnion && solid.mSolid != null)
+            if (mSolid == null && boolOper == RrxBoolOperType.kBoolOperUnite && solid.mSolid != null)
             {
                 setSolid((solid == null) ? null : copySolid(solid.mSolid, solid.BoundingBox));
             }
@@ -972,7 +972,7 @@ namespace Jalranix.RrxGeometry
 
                 if (rStatus == ResultStatus.kOk)
                 {
-                    rStatus = boolOper2(tempSolid, RrxBoolOperType.eBoolUnion);
+                    rStatus = boolOper2(tempSolid, RrxBoolOperType.kBoolOperUnite);
                 }
 
                 // Disposing the temporary is allowed because boolOper2 never keeps the argument's
@@ -1225,7 +1225,7 @@ namespace Jalranix.RrxGeometry
                     PlanarFace otherPlanarFace = otherFace as PlanarFace;
                     Plane otherPlane = Plane.CreateByNormalAndOrigin(otherPlanarFace.FaceNormal, otherPlanarFace.Origin);
                     XYZ otherPlanePoint = RrxGeometryUtils.projectPointOnPlane(XYZ.Zero, otherPlane);
-                    if (RrxUtil.compare(thisPlanePoint, otherPlanePoint) != CompareStatus.eCmpIdentical)
+                    if (RrxUtil.compare(thisPlanePoint, otherPlanePoint) != CompareStatus.kEquals)
                     {
                         continue;
                     }

@@ -67,7 +67,7 @@ namespace Jalranix.RrxParameters
         /// <summary>   Add an array of persist architectures. </summary>
         public ResultStatus addParameter(RrxArray value)
         {
-            using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.Running))
+            using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.kElementParameters))
             { 
                 return addParameter(value, context); 
             }
@@ -83,7 +83,7 @@ namespace Jalranix.RrxParameters
             if (bNull)
                 return ResultStatus.kOk;
 
-            using (context = new RrxPersistencyContext(PersistencyType.Running))
+            using (context = new RrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 context.BufferData = this;
                 value.setParameters(context);
@@ -127,7 +127,7 @@ namespace Jalranix.RrxParameters
         /// <summary>   get a RrxArray from the buffer. </summary>
         public ResultStatus getParameter(RrxArray value)
         {
-            using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.Running))
+            using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 return getParameter(value, context);
             }
@@ -143,7 +143,7 @@ namespace Jalranix.RrxParameters
             if (bNull)
 				{ return ResultStatus.kOk; }
 
-            using (context = new RrxPersistencyContext(PersistencyType.Running))
+            using (context = new RrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 context.BufferData = this;
                 if (defaultData == null)

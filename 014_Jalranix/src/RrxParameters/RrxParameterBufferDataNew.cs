@@ -150,7 +150,7 @@ namespace Jalranix.RrxParameters
 
 			// Only the type byte and the 4-byte length go to the binary stream; the characters
 			// themselves go to msBufferString and are written separately.
-			return (addParameter(StorageType.String,
+			return (addParameter(StorageType.kString,
 				System.BitConverter.GetBytes((Int32)value.Length), null));
 		} //addParameter()
 

@@ -44,7 +44,7 @@ namespace Jalranix.RrxUi
         {
             // The grid is filled only when the module's resource manager exists. Without it the
             // dialog opens empty.
-            if (RrxResourceManagerProvider.getResourceManager(Modules.ECRx) != null)
+            if (RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase) != null)
             {
                 RrxIDataProperties rrxIDataProperties = base.mData as RrxIDataProperties;
                 if (rrxIDataProperties != null)
@@ -56,7 +56,7 @@ namespace Jalranix.RrxUi
                         // written into them and before init builds the rows.
                         rrxIDataProperties.createProperties(rrxUiPropertyListView.PropertyArrayArray);
                         rrxIDataProperties.setDataToDialog(this.mDataGridView.PropertyArrayArray, true);
-                        this.mDataGridView.PropertyArrayArray.EditMode = EditMode.EDataGridView;
+                        this.mDataGridView.PropertyArrayArray.EditMode = EditMode.kGridMultiEdit;
                         this.mDataGridView.PropertyArrayArray.WorkWithData = rrxIDataProperties;
                         this.mDataGridView.init();
                     }
@@ -85,7 +85,7 @@ namespace Jalranix.RrxUi
         }
         public override void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.ECRx);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
             if (resourceManager != null)
             {
                 string @string = resourceManager.getString("Help_FileName");

@@ -123,7 +123,7 @@ namespace Jalranix.RrxUi
 			// up again on every call.
 			if (string.IsNullOrEmpty(szString))
 			{
-				RrxResourceManager rrxResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kROOMBOOK_UI);
+				RrxResourceManager rrxResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 				if (rrxResourceManager == null)
 				{
 					// Each failure returns null and leaves the slot empty, so a later call tries
@@ -269,7 +269,7 @@ namespace Jalranix.RrxUi
 		public static string getTransactionName(string resKey)
 		{
 			string strTransKey             = null;
-			RrxResourceManager rrxRscMngr  = RrxResourceManagerProvider.getResourceManager(Modules.kROOMBOOK_UI);
+			RrxResourceManager rrxRscMngr  = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			ResultStatus    status         = ResultStatus.kFail;
 
 			// A missing resource manager returns null before any fallback is tried, so the English

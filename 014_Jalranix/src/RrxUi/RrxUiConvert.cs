@@ -21,7 +21,7 @@ namespace Jalranix.RrxUi
 		/// </summary>
 		public static string boolToYesNo(bool value)
 		{
-			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			string result;
 			if (resourceManager == null)
 			{
@@ -47,7 +47,7 @@ namespace Jalranix.RrxUi
 		/// </summary>
 		public static bool yesNoToBool(string value)
 		{
-			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			bool result;
 			if (resourceManager == null)
 			{
@@ -108,12 +108,12 @@ namespace Jalranix.RrxUi
 		}
 
 		/// <summary>
-		/// Any value other than YesNo.YES, including undefined enum values, is written as "-".
+		/// Any value other than YesNo.kYes, including undefined enum values, is written as "-".
 		/// </summary>
 		public static string signYesNoToString(YesNo value)
 		{
 			string result;
-			if (YesNo.YES == value)
+			if (YesNo.kYes == value)
 			{
 				result = "+";
 			}
@@ -129,15 +129,15 @@ namespace Jalranix.RrxUi
 			YesNo result;
 			if (value == null)
 			{
-				result = YesNo.NO;
+				result = YesNo.kNo;
 			}
 			else if (value == "+")
 			{
-				result = YesNo.YES;
+				result = YesNo.kYes;
 			}
 			else
 			{
-				result = YesNo.NO;
+				result = YesNo.kNo;
 			}
 			return result;
 		}
@@ -148,7 +148,7 @@ namespace Jalranix.RrxUi
 		/// </summary>
 		public static string yesNoToString(YesNo value)
 		{
-			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			string result;
 			if (resourceManager == null)
 			{
@@ -156,7 +156,7 @@ namespace Jalranix.RrxUi
 			}
 			else
 			{
-				if (YesNo.YES == value)
+				if (YesNo.kYes == value)
 				{
 					result = resourceManager.getString("TaskDialog_Yes");
 				}
@@ -170,23 +170,23 @@ namespace Jalranix.RrxUi
 
 		public static YesNo stringToYesNo(string value)
 		{
-			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			YesNo result;
 			if (value == null)
 			{
-				result = YesNo.NO;
+				result = YesNo.kNo;
 			}
 			else if (resourceManager == null)
 			{
-				result = YesNo.NO;
+				result = YesNo.kNo;
 			}
 			else if (value == resourceManager.getString("TaskDialog_Yes"))
 			{
-				result = YesNo.YES;
+				result = YesNo.kYes;
 			}
 			else
 			{
-				result = YesNo.NO;
+				result = YesNo.kNo;
 			}
 			return result;
 		}
@@ -196,37 +196,37 @@ namespace Jalranix.RrxUi
 		/// </summary>
 		public static string isolateAndSectionBoxToString(IsolateAndSectionBox value)
 		{
-			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			string result;
 			if (resourceManager == null)
 			{
 				result = null;
 			}
-			else if (IsolateAndSectionBox.NONE == value)
+			else if (IsolateAndSectionBox.kNone == value)
 			{
 				result = resourceManager.getString("UiIsolateAndSectionBox_None");
 			}
-			else if (IsolateAndSectionBox.ISOLATE_SELECTED == value)
+			else if (IsolateAndSectionBox.kSelectedIsolateOnly == value)
 			{
 				result = resourceManager.getString("UiIsolateAndSectionBox_SelectedIsolate");
 			}
-			else if (IsolateAndSectionBox.SECTION_BOX_SELECTED == value)
+			else if (IsolateAndSectionBox.kSelectedSectionBoxOnly == value)
 			{
 				result = resourceManager.getString("UiIsolateAndSectionBox_SelectedSectionBox");
 			}
-			else if (IsolateAndSectionBox.ISOLATE_AND_SECTION_BOX_SELECTED == value)
+			else if (IsolateAndSectionBox.kSelectedIsolateAndSectionBox == value)
 			{
 				result = resourceManager.getString("UiIsolateAndSectionBox_SelectedIsolateAndSectionBox");
 			}
-			else if (IsolateAndSectionBox.ISOLATE_ROOM == value)
+			else if (IsolateAndSectionBox.kRoomIsolateOnly == value)
 			{
 				result = resourceManager.getString("UiIsolateAndSectionBox_RoomIsolate");
 			}
-			else if (IsolateAndSectionBox.SECTION_BOX_ROOM == value)
+			else if (IsolateAndSectionBox.kRoomSectionBoxOnly == value)
 			{
 				result = resourceManager.getString("UiIsolateAndSectionBox_RoomSectionBox");
 			}
-			else if (IsolateAndSectionBox.ISOLATE_AND_SECTION_BOX_ROOM == value)
+			else if (IsolateAndSectionBox.kRoomIsolateAndSectionBox == value)
 			{
 				result = resourceManager.getString("UiIsolateAndSectionBox_RoomIsolateAndSectionBox");
 			}
@@ -243,64 +243,64 @@ namespace Jalranix.RrxUi
 		/// </summary>
 		public static IsolateAndSectionBox stringToIsolateAndSectionBox(string value)
 		{
-			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			IsolateAndSectionBox result;
 			if (value == null)
 			{
-				result = IsolateAndSectionBox.NONE;
+				result = IsolateAndSectionBox.kNone;
 			}
 			else if (resourceManager == null)
 			{
-				result = IsolateAndSectionBox.NONE;
+				result = IsolateAndSectionBox.kNone;
 			}
 			else if (value == resourceManager.getString("UiIsolateAndSectionBox_None"))
 			{
-				result = IsolateAndSectionBox.NONE;
+				result = IsolateAndSectionBox.kNone;
 			}
 			else if (value == resourceManager.getString("UiIsolateAndSectionBox_SelectedIsolate"))
 			{
-				result = IsolateAndSectionBox.ISOLATE_SELECTED;
+				result = IsolateAndSectionBox.kSelectedIsolateOnly;
 			}
 			else if (value == resourceManager.getString("UiIsolateAndSectionBox_SelectedSectionBox"))
 			{
-				result = IsolateAndSectionBox.SECTION_BOX_SELECTED;
+				result = IsolateAndSectionBox.kSelectedSectionBoxOnly;
 			}
 			else if (value == resourceManager.getString("UiIsolateAndSectionBox_SelectedIsolateAndSectionBox"))
 			{
-				result = IsolateAndSectionBox.ISOLATE_AND_SECTION_BOX_SELECTED;
+				result = IsolateAndSectionBox.kSelectedIsolateAndSectionBox;
 			}
 			else if (value == resourceManager.getString("UiIsolateAndSectionBox_RoomIsolate"))
 			{
-				result = IsolateAndSectionBox.ISOLATE_ROOM;
+				result = IsolateAndSectionBox.kRoomIsolateOnly;
 			}
 			else if (value == resourceManager.getString("UiIsolateAndSectionBox_RoomSectionBox"))
 			{
-				result = IsolateAndSectionBox.SECTION_BOX_ROOM;
+				result = IsolateAndSectionBox.kRoomSectionBoxOnly;
 			}
 			else if (value == resourceManager.getString("UiIsolateAndSectionBox_RoomIsolateAndSectionBox"))
 			{
-				result = IsolateAndSectionBox.ISOLATE_AND_SECTION_BOX_ROOM;
+				result = IsolateAndSectionBox.kRoomIsolateAndSectionBox;
 			}
 			else
 			{
-				result = IsolateAndSectionBox.NONE;
+				result = IsolateAndSectionBox.kNone;
 			}
 			return result;
 		}
 
 		public static string highlightFilterToString(HighlightFilter value)
 		{
-			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			string result;
 			if (resourceManager == null)
 			{
 				result = null;
 			}
-			else if (HighlightFilter.HIGHLIGHT_FILTER_ROOM_AND_SELECTED == value)
+			else if (HighlightFilter.kRoomAndSelected == value)
 			{
 				result = resourceManager.getString("UiHighlightFilter_RoomAndSelected");
 			}
-			else if (HighlightFilter.HIGHLIGHT_FILTER_SELECTED_ONLY == value)
+			else if (HighlightFilter.kSelectedOnly == value)
 			{
 				result = resourceManager.getString("UiHighlightFilter_SelectedOnly");
 			}
@@ -319,44 +319,44 @@ namespace Jalranix.RrxUi
 		/// </summary>
 		public static HighlightFilter stringToHighlightFilter(string value)
 		{
-			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			HighlightFilter result;
 			if (value == null)
 			{
-				result = HighlightFilter.HIGHLIGHT_FILTER_INVALID;
+				result = HighlightFilter.kUndefined;
 			}
 			else if (resourceManager == null)
 			{
-				result = HighlightFilter.HIGHLIGHT_FILTER_INVALID;
+				result = HighlightFilter.kUndefined;
 			}
 			else if (value == resourceManager.getString("UiHighlightFilter_RoomAndSelected"))
 			{
-				result = HighlightFilter.HIGHLIGHT_FILTER_ROOM_AND_SELECTED;
+				result = HighlightFilter.kRoomAndSelected;
 			}
 			else if (value == resourceManager.getString("UiHighlightFilter_SelectedOnly"))
 			{
-				result = HighlightFilter.HIGHLIGHT_FILTER_SELECTED_ONLY;
+				result = HighlightFilter.kSelectedOnly;
 			}
 			else
 			{
-				result = HighlightFilter.HIGHLIGHT_FILTER_INVALID;
+				result = HighlightFilter.kUndefined;
 			}
 			return result;
 		}
 
 		public static string highlightModeToString(HighlightMode value)
 		{
-			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			string result;
 			if (resourceManager == null)
 			{
 				result = null;
 			}
-			else if (HighlightMode.HIGHLIGH_MODE_LINES == value)
+			else if (HighlightMode.kLines == value)
 			{
 				result = resourceManager.getString("UiHighlightMode_Lines");
 			}
-			else if (HighlightMode.HIGHLIGH_MODE_FILL == value)
+			else if (HighlightMode.kFill == value)
 			{
 				result = resourceManager.getString("UiHighlightMode_Fill");
 			}
@@ -371,27 +371,27 @@ namespace Jalranix.RrxUi
 
 		public static HighlightMode stringToHighlightMode(string value)
 		{
-			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			HighlightMode result;
 			if (value == null)
 			{
-				result = HighlightMode.HIGHLIGHT_MODE_INVALID;
+				result = HighlightMode.kUndefined;
 			}
 			else if (resourceManager == null)
 			{
-				result = HighlightMode.HIGHLIGHT_MODE_INVALID;
+				result = HighlightMode.kUndefined;
 			}
 			else if (value == resourceManager.getString("UiHighlightMode_Lines"))
 			{
-				result = HighlightMode.HIGHLIGH_MODE_LINES;
+				result = HighlightMode.kLines;
 			}
 			else if (value == resourceManager.getString("UiHighlightMode_Fill"))
 			{
-				result = HighlightMode.HIGHLIGH_MODE_FILL;
+				result = HighlightMode.kFill;
 			}
 			else
 			{
-				result = HighlightMode.HIGHLIGHT_MODE_INVALID;
+				result = HighlightMode.kUndefined;
 			}
 			return result;
 		}

@@ -176,7 +176,7 @@ namespace Jalranix.RrxUi
 					lValidation.ShowErrors = false;
 					// DIMENSIONLESS properties skip range checking and use the base string
 					// conversion.
-					if (lProperty.Format != Jalranix.RrxEnums.Units.DIMENSIONLESS)
+					if (lProperty.Format != Jalranix.RrxEnums.Units.kGeneric)
 					{
 						RrxEnums.ValidationStatus lStatus = lValidation.validateRange(value, lProperty.ValueMin, lProperty.ValueMax,
 							lProperty.RangeType, lProperty.Format, null, null);
@@ -296,7 +296,7 @@ namespace Jalranix.RrxUi
 			if (lDescriptor != null)
 			{
 				RrxUiCustomProperty lProperty = lDescriptor.Property;
-				if (lProperty.Format != Jalranix.RrxEnums.Units.DIMENSIONLESS)
+				if (lProperty.Format != Jalranix.RrxEnums.Units.kGeneric)
 				{
 					using (RrxDataValidation lValidation = new RrxDataValidation(null))
 					{

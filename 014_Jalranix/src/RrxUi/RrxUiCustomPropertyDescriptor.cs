@@ -53,10 +53,10 @@ namespace Jalranix.RrxUi
                 // another namespace also gets a custom converter.
                 if (m_Property.Type.Name == typeof(RrxUiCustomPropertyList).Name)
                 {
-                    // Formats other than Units.Custom get a validating converter. A drop-down flag
+                    // Formats other than Units.kString get a validating converter. A drop-down flag
                     // selects the editable variant. The flag must equal kDropDown exactly, so a
                     // combination of flags falls through to the non-editable converter.
-                    if (m_Property.Format != Units.Custom)
+                    if (m_Property.Format != Units.kString)
                     {
                         if (m_Property.Flags == RrxUiCustomPropertyFlags.kDropDown)
                         {
@@ -187,7 +187,7 @@ namespace Jalranix.RrxUi
                 // by its full type name, compared ignoring case.
                 if (string.Compare(form.GetType().FullName, "System.Windows.Forms.PropertyGridInternal.GridErrorDlg", true, CultureInfo.InvariantCulture) == 0)
                 {
-                    RrxResourceManager resMan = RrxResourceManagerProvider.getResourceManager(Modules.Common);
+                    RrxResourceManager resMan = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
                     // When the resource manager, the selected custom descriptor or its property is
                     // unavailable, the error is dismissed with OK and no message is shown.
                     if (resMan == null)
@@ -254,7 +254,7 @@ namespace Jalranix.RrxUi
                             errorMessageTitle,
                             errorMessageText,
                             null,
-                            Jalranix.RrxEnums.TaskDialogButtons.TDB_OK);
+                            Jalranix.RrxEnums.TaskDialogButtons.kOk);
                         return DialogResult.Cancel;
                     }
                 }

@@ -49,16 +49,16 @@ namespace Jalranix.RrxUi
 
 
             Projects currentProject = RrxResourceManagerProvider.getCurrentProject();
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.RrxExcel);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational_Excel);
 
             // The resource string is used as a format with one placeholder for the module name.
             // Other projects keep it unformatted.
             String title = resourceManager.getString("UI_DialogTitle_ChangeUILanguage");
-            if(currentProject == Projects.RrxAreaCalculation)
+            if(currentProject == Projects.kAreaCalculation)
             {
                 title = String.Format(title, resourceManager.getString("ModuleNameAreaCalculation"));
             }
-            else if (currentProject == Projects.RrxRoomBookInternational)
+            else if (currentProject == Projects.kRoomBook)
             {
                 title = String.Format(title, resourceManager.getString("ModuleNameRoomBookInternational"));
             }
@@ -117,13 +117,13 @@ namespace Jalranix.RrxUi
         }
 
         /// <summary>
-        /// Returns Culture.Unknown when nothing is selected; SelectedIndex is -1 in that case.
+        /// Returns Culture.kInvalid when nothing is selected; SelectedIndex is -1 in that case.
         /// </summary>
         public Culture getSelectedCulture()
         {
             if(this.cmbLanguages.SelectedIndex < 0)
             {
-                return Culture.Unknown;
+                return Culture.kInvalid;
             }
             // Throws if the combo holds more items than availableCultures.
             return this.availableCultures[this.cmbLanguages.SelectedIndex];

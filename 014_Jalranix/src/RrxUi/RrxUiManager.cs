@@ -471,47 +471,47 @@ namespace Jalranix.RrxUi
             {
             if (Autodesk.Revit.UI.TaskDialogResult.CommandLink1 == dDlgRes)
                 {
-                return TaskDialogButtons.btCommandLink1;
+                return TaskDialogButtons.kOption1;
                 }
             if (Autodesk.Revit.UI.TaskDialogResult.CommandLink2 == dDlgRes)
                 {
-                return TaskDialogButtons.btCommandLink2;
+                return TaskDialogButtons.kOption2;
                 }
             if (Autodesk.Revit.UI.TaskDialogResult.CommandLink3 == dDlgRes)
                 {
-                return TaskDialogButtons.btCommandLink3;
+                return TaskDialogButtons.kOption3;
                 }
             if (Autodesk.Revit.UI.TaskDialogResult.CommandLink4 == dDlgRes)
                 {
-                return TaskDialogButtons.btCommandLink4;
+                return TaskDialogButtons.kOption4;
                 }
 
             if (Autodesk.Revit.UI.TaskDialogResult.Ok == dDlgRes)
                 {
-                return TaskDialogButtons.btOK;
+                return TaskDialogButtons.kOk;
                 }
             else if (Autodesk.Revit.UI.TaskDialogResult.Cancel == dDlgRes)
                 {
-                return TaskDialogButtons.btCancel;
+                return TaskDialogButtons.kCancel;
                 }
             else if (Autodesk.Revit.UI.TaskDialogResult.No == dDlgRes)
                 {
-                return TaskDialogButtons.btNo;
+                return TaskDialogButtons.kNo;
                 }
             else if (Autodesk.Revit.UI.TaskDialogResult.Yes == dDlgRes)
                 {
-                return TaskDialogButtons.btYes;
+                return TaskDialogButtons.kYes;
                 }
             else if (Autodesk.Revit.UI.TaskDialogResult.Retry == dDlgRes)
                 {
-                return TaskDialogButtons.btRetry;
+                return TaskDialogButtons.kRetry;
                 }
             else if (Autodesk.Revit.UI.TaskDialogResult.Close == dDlgRes)
                 {
-                return TaskDialogButtons.btClose;
+                return TaskDialogButtons.kClose;
                 }
 
-            return TaskDialogButtons.btNone;
+            return TaskDialogButtons.kNone;
             }
 
 
@@ -522,44 +522,44 @@ namespace Jalranix.RrxUi
         /// </summary>
         public virtual Autodesk.Revit.UI.TaskDialogResult convertTaskDlgRes2DlgRes(TaskDialogButtons taskRes)
             {
-            if (TaskDialogButtons.btCommandLink1 == taskRes)
+            if (TaskDialogButtons.kOption1 == taskRes)
                 {
                 return Autodesk.Revit.UI.TaskDialogResult.CommandLink1;
                 }
-            if (TaskDialogButtons.btCommandLink2 == taskRes)
+            if (TaskDialogButtons.kOption2 == taskRes)
                 {
                 return Autodesk.Revit.UI.TaskDialogResult.CommandLink2;
                 }
-            if (TaskDialogButtons.btCommandLink3 == taskRes)
+            if (TaskDialogButtons.kOption3 == taskRes)
                 {
                 return Autodesk.Revit.UI.TaskDialogResult.CommandLink3;
                 }
-            if (TaskDialogButtons.btCommandLink4 == taskRes)
+            if (TaskDialogButtons.kOption4 == taskRes)
                 {
                 return Autodesk.Revit.UI.TaskDialogResult.CommandLink4;
                 }
 
-            if (TaskDialogButtons.btOK == taskRes)
+            if (TaskDialogButtons.kOk == taskRes)
                 {
                 return Autodesk.Revit.UI.TaskDialogResult.Ok;
                 }
-            else if (TaskDialogButtons.btYes == taskRes)
+            else if (TaskDialogButtons.kYes == taskRes)
                 {
                 return Autodesk.Revit.UI.TaskDialogResult.Yes;
                 }
-            else if (TaskDialogButtons.btNo == taskRes)
+            else if (TaskDialogButtons.kNo == taskRes)
                 {
                 return Autodesk.Revit.UI.TaskDialogResult.No;
                 }
-            else if (TaskDialogButtons.btRetry == taskRes)
+            else if (TaskDialogButtons.kRetry == taskRes)
                 {
                 return Autodesk.Revit.UI.TaskDialogResult.Retry;
                 }
-            else if (TaskDialogButtons.btClose == taskRes)
+            else if (TaskDialogButtons.kClose == taskRes)
                 {
                 return Autodesk.Revit.UI.TaskDialogResult.Close;
                 }
-            else if (TaskDialogButtons.btCancel == taskRes)
+            else if (TaskDialogButtons.kCancel == taskRes)
                 {
                 return Autodesk.Revit.UI.TaskDialogResult.Cancel;
                 }
@@ -573,7 +573,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public override string getCommonString(String strName)
             {
-            RrxResourceManager rsm = RrxResourceManagerProvider.getResourceManager(Modules.common_ui_revit_dll);
+            RrxResourceManager rsm = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (null == rsm)
                 {
                 return null;
@@ -596,9 +596,9 @@ namespace Jalranix.RrxUi
                 mpValidatorLength = new RrxDataValidationFloatRange(
                                                                     (-1.0e6 / RrxContext.currentContext().units().getScaleLength()),
                                                                     (1.0e6 / RrxContext.currentContext().units().getScaleLength()),
-                                                                    ValidationRangeType.RangeClosed,
+                                                                    ValidationRangeType.kLeftClosedRightClosed,
                                                                     true,
-                                                                    Units.unLocalLength);
+                                                                    Units.kLength);
                 // erp is always non-null just after new, so this branch never returns; the
                 // validator null check likewise follows a constructor.
                 if (null == erp)
@@ -633,9 +633,9 @@ namespace Jalranix.RrxUi
                 mpValidatorArea = new RrxDataValidationFloatRange(
                                                                 (-1.0e6 / RrxContext.currentContext().units().getScaleArea()),
                                                                 (1.0e6 / RrxContext.currentContext().units().getScaleArea()),
-                                                                ValidationRangeType.RangeClosed,
+                                                                ValidationRangeType.kLeftClosedRightClosed,
                                                                 true,
-                                                                Units.unLocalArea);
+                                                                Units.kArea);
                 if (null == erp)
                     {
                     return null;
@@ -667,9 +667,9 @@ namespace Jalranix.RrxUi
                 mpValidatorVolume = new RrxDataValidationFloatRange(
                                                                     (-1.0e6 / RrxContext.currentContext().units().getScaleVolume()),
                                                                     (1.0e6 / RrxContext.currentContext().units().getScaleVolume()),
-                                                                    ValidationRangeType.RangeClosed,
+                                                                    ValidationRangeType.kLeftClosedRightClosed,
                                                                     true,
-                                                                    Units.unLocalVolume);
+                                                                    Units.kVolume);
                 if (null == erp)
                     {
                     return null;
@@ -703,38 +703,38 @@ namespace Jalranix.RrxUi
             // folder is matched and only the neutral culture is reported.
             string fileName = "UnKnOwN.PrOjEcT.dll";
             Projects currentProject = RrxResourceManagerProvider.getCurrentProject();
-            if(Projects.Projects_International == currentProject)
+            if(Projects.kRoomBook == currentProject)
             {
                 fileName = "RoomBookInternational.resources.dll";
             }
-            availableCultures.Add(Culture.Culture_neutral);
+            availableCultures.Add(Culture.kNeutral);
             // The path is joined by plain concatenation, so it must already end with a separator.
             string path = RrxUtilDb.getRevitExtendedApplicationPath();
             fi = new FileInfo(path + "de-de" + "/" + fileName);
             // new FileInfo never returns null; the Exists check alone decides.
             if (null != fi && fi.Exists)
                 {
-                availableCultures.Add(Culture.Culture_de_DE);
+                availableCultures.Add(Culture.kGerman);
                 }
             fi = new FileInfo(path + "ru-ru" + "/" + fileName);
             if (null != fi && fi.Exists)
                 {
-                availableCultures.Add(Culture.Culture_ru_RU);
+                availableCultures.Add(Culture.kRussian);
                 }
             fi = new FileInfo(path + "pl-pl" + "/" + fileName);
             if (null != fi && fi.Exists)
                 {
-                availableCultures.Add(Culture.Culture_pl_PL);
+                availableCultures.Add(Culture.kPolish);
                 }
             fi = new FileInfo(path + "pt-br" + "/" + fileName);
             if (null != fi && fi.Exists)
                 {
-                availableCultures.Add(Culture.Culture_pt_BR);
+                availableCultures.Add(Culture.kBrazil);
                 }
             fi = new FileInfo(path + "fr-fr" + "/" + fileName);
             if (null != fi && fi.Exists)
                 {
-                availableCultures.Add(Culture.Culture_fr_FR);
+                availableCultures.Add(Culture.kFrench);
                 }
             return ResultStatus.kOk;
             }

@@ -194,11 +194,11 @@ namespace Jalranix.RrxUi
                             // When the intersection is equidistant from both ends there is no
                             // shorter side to drop, so the pair is skipped.
                             CompareStatus compareStatus = RrxUtilDb.compare(dist1, dist2);
-                            if (compareStatus == CompareStatus.eLess)
+                            if (compareStatus == CompareStatus.kSmaller)
                             {
                                 trimLine1 = Line.CreateBound(curveIntersection.XYZPoint, testCurve.GetEndPoint(1));
                             }
-                            else if (compareStatus == CompareStatus.eGreater)
+                            else if (compareStatus == CompareStatus.kBigger)
                             {
                                 trimLine1 = Line.CreateBound(testCurve.GetEndPoint(0), curveIntersection.XYZPoint);
                             }
@@ -211,11 +211,11 @@ namespace Jalranix.RrxUi
                             dist2 = curve.GetEndPoint(1).DistanceTo(curveIntersection.XYZPoint);
                             Line trimLine2;
                             compareStatus = RrxUtilDb.compare(dist1, dist2);
-                            if (compareStatus == CompareStatus.eLess)
+                            if (compareStatus == CompareStatus.kSmaller)
                             {
                                 trimLine2 = Line.CreateBound(curveIntersection.XYZPoint, curve.GetEndPoint(1));
                             }
-                            else if (compareStatus == CompareStatus.eGreater)
+                            else if (compareStatus == CompareStatus.kBigger)
                             {
                                 trimLine2 = Line.CreateBound(curve.GetEndPoint(0), curveIntersection.XYZPoint);
                             }

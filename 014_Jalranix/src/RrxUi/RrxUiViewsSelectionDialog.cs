@@ -69,7 +69,7 @@ namespace Jalranix.RrxUi
                 mHelpID = helpPage;
                 mHelpFile = helpFileName;
 
-                RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.SchedUI);
+                RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
                 if (rm != null)
                 {
                     //Populate view types combo
@@ -372,7 +372,7 @@ namespace Jalranix.RrxUi
             {
                 mbCurrentViewOnly = viewSel.CurrentViewOnly;
 
-                RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.SchedUI);
+                RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
                 if (rm != null)
                 {
                     if (mbCurrentViewOnly)
@@ -491,7 +491,7 @@ namespace Jalranix.RrxUi
 
         public override void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.SchedUI);
+            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (pResourceManager != null)
             {
                 helpFileName = mHelpFile;
@@ -656,7 +656,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         protected void getCheckProperty()
         {
-            RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.SchedUI);
+            RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (rm != null)
             {
                 if (grdViews.PropertyArrayArray != null)
@@ -716,7 +716,7 @@ namespace Jalranix.RrxUi
             // The current checks are saved into the data before the mode changes, so switching
             // modes and back keeps the user's selection.
             this.getDataFromDialog();
-            RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.SchedUI);
+            RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (rm != null)
             {
                 if (cmbViewTypes.Text == rm.getString("ViewType_CurrentViewOnly"))

@@ -75,10 +75,10 @@ namespace Jalranix.RrxUtils
             mUpdateStatus = status;
             if (mUpdateParent != null)
             {
-                if (status == UpdateStatus.kOutDated
-                && mUpdateParent.getUpdateStatus() != UpdateStatus.kOutDated)
+                if (status == UpdateStatus.kNotUpdated
+                && mUpdateParent.getUpdateStatus() != UpdateStatus.kNotUpdated)
                 {
-                    mUpdateParent.setUpdateStatus(UpdateStatus.kOutDated);
+                    mUpdateParent.setUpdateStatus(UpdateStatus.kNotUpdated);
                 }
             }
         }
@@ -203,7 +203,7 @@ namespace Jalranix.RrxUtils
                 if (b != null)
                 {
                     if (status == ResultStatus.kOk)
-                        status = boolOper2(b, RrxBoolOperType.kUNION);
+                        status = boolOper2(b, RrxBoolOperType.kBoolOperUnite);
                     b.Dispose();
                     b = null;
                 }
@@ -320,7 +320,7 @@ namespace Jalranix.RrxUtils
             if (mbUseSolid)
                 RrxUtil.PaintSolid(m_Solid, 1d);
             else
-                drawAModelerBody(m_Body, Colors.kWhite, false);
+                drawAModelerBody(m_Body, Colors.kLightGray, false);
         }
         /*!
             \brief Aug_drawBodyWithColor: Draw the B-Rep.
@@ -383,7 +383,7 @@ namespace Jalranix.RrxUtils
                 do
                 {
                     string valueString = null;
-                    RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kSqm, ((double)global::Module1.cqq(pFace)), ref valueString);
+                    RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kArea, ((double)global::Module1.cqq(pFace)), ref valueString);
 
                     faceInfo2[i, (0)] = (((int)i)).ToString();
                     faceInfo2[i, (1)] = valueString;
@@ -423,7 +423,7 @@ namespace Jalranix.RrxUtils
                 // unchanged.
                 if (myresult == null)
                 {
-                    if (boolOperType == RrxBoolOperType.kUNION)
+                    if (boolOperType == RrxBoolOperType.kBoolOperUnite)
                     {
                         if (this.m_Solid != null && solid.m_Solid == null)
                         {
@@ -480,7 +480,7 @@ namespace Jalranix.RrxUtils
             // Only for a difference: disjoint boxes leave nothing to subtract, so the solid is
             // left as it is. Union and intersection always run.
             if ( (thisbox != null) && (thatbox != null) && 
-                    (boolOperType == RrxBoolOperType.kDIFFERENCE) && !thisbox.intersect(thatbox))
+                    (boolOperType == RrxBoolOperType.kBoolOperSubtract) && !thisbox.intersect(thatbox))
             {
                 return ResultStatus.kOk;
             }
@@ -518,7 +518,7 @@ namespace Jalranix.RrxUtils
             // is remembered while the scan goes on. Entries that are not RrxBody are skipped.
             if (this.m_Body != null && bodyArray != null)
             {
-                RrxBodyInterferenceType retStatus = RrxBodyInterferenceType.kNotInterfere;
+                RrxBodyInterferenceType retStatus = RrxBodyInterferenceType.kBodiesDoNotInterfere;
                 int allbodies = 0;
                 allbodies = 0;
                 int nBody = bodyArray.size();
@@ -530,10 +530,10 @@ namespace Jalranix.RrxUtils
                         RrxBodyInterferenceType retResult = this.bodyInterfere(body);
                         switch (retResult)
                         {
-                            case RrxBodyInterferenceType.kInterfere:
-                                return RrxBodyInterferenceType.kInterfere;
-                            case RrxBodyInterferenceType.kInterfereOnlyByTouching:
-                                retStatus = RrxBodyInterferenceType.kInterfereOnlyByTouching;
+                            case RrxBodyInterferenceType.kBodiesInterfere:
+                                return RrxBodyInterferenceType.kBodiesInterfere;
+                            case RrxBodyInterferenceType.kBodiesTouch:
+                                retStatus = RrxBodyInterferenceType.kBodiesTouch;
                                 break;
                         }
                     }
@@ -541,7 +541,7 @@ namespace Jalranix.RrxUtils
                 }
                 return retStatus;
             }
-            return (RrxBodyInterferenceType.kNotInterfere);
+            return (RrxBodyInterferenceType.kBodiesDoNotInterfere);
         }
         /// <summary>
         /// With bCheckWithSwitch false the bounding-box pre-check is skipped and the default
@@ -555,7 +555,7 @@ namespace Jalranix.RrxUtils
             // Bodies with disjoint bounding boxes cannot interfere, so the modeler conversion is
             // skipped.
             if (!this.BoundingBox.intersect(body.BoundingBox))
-                return RrxBodyInterferenceType.kNotInterfere;
+                return RrxBodyInterferenceType.kBodiesDoNotInterfere;
 
             // method must not change the instances
             // therefore two copies were generated
@@ -739,7 +739,7 @@ namespace Jalranix.RrxUtils
             ResultStatus retStatus = ResultStatus.kOk;
 
             bool bHandleBodyTouchDataAsLoop = false;
-            if ((computeMode & BodyTouchComputeMode.kBODY_TOUCH_DATA_AS_LOOP) != 0)
+            if ((computeMode & BodyTouchComputeMode.kGetOuterContour) != 0)
             {
                 bHandleBodyTouchDataAsLoop = true;
             }
@@ -817,7 +817,7 @@ namespace Jalranix.RrxUtils
                                 continue;
 
                             // for slope roof, we don't compute the normal of each face
-                            if (pFace.GetType() != typeof(PlanarFace) && ((computeMode & BodyTouchComputeMode.kBODY_TOUCH_COMPUTE_MODE_WITH_TESSELLATION) != 0))
+                            if (pFace.GetType() != typeof(PlanarFace) && ((computeMode & BodyTouchComputeMode.kIgnoreUpFacesNPlan) != 0))
                             {
                                 XYZ normal = null;
 
@@ -879,7 +879,7 @@ namespace Jalranix.RrxUtils
 
                     // for slope roof, we don't compute the normal of each face
 
-                    if (pFace.GetType() != typeof(PlanarFace) && ((computeMode & BodyTouchComputeMode.kBODY_TOUCH_COMPUTE_MODE_WITH_TESSELLATION) != 0))
+                    if (pFace.GetType() != typeof(PlanarFace) && ((computeMode & BodyTouchComputeMode.kIgnoreUpFacesNPlan) != 0))
                     {
                         XYZ normal = null;
                         RrxGeometryUtils.getFaceNormal(pFace, ref normal);
@@ -917,7 +917,7 @@ namespace Jalranix.RrxUtils
         */
         public ResultStatus getTouchingProfiles(RrxBody body, RrxArray bodyTouchDataArray, bool planeFromInputGeometryIsOk)
         {
-            return getTouchingProfiles(body, bodyTouchDataArray, BodyTouchComputeMode.kIGNORE_HORIZONTAL_FACES, planeFromInputGeometryIsOk);
+            return getTouchingProfiles(body, bodyTouchDataArray, BodyTouchComputeMode.kIgnoreHorizontal, planeFromInputGeometryIsOk);
         }
         /// <summary>
         /// Without kWITHOUT_REFERENCE a null obj is rejected. Always returns kSucceeded after the
@@ -927,11 +927,11 @@ namespace Jalranix.RrxUtils
         {
             using (RrxArray profiles = new RrxArray())
             {
-                if ((computeMode & BodyTouchComputeMode.kWITHOUT_REFERENCE) == 0 && obj == null)
+                if ((computeMode & BodyTouchComputeMode.kIgnoreInsideFaces) == 0 && obj == null)
                     return ResultStatus.kInvalidData;
 
                 // a vertical cylinder gives no profiles when vertical faces are ignored
-                if ((computeMode & BodyTouchComputeMode.kIGNORE_VERTICAL_FACES) != 0
+                if ((computeMode & BodyTouchComputeMode.kIgnoreVertical) != 0
                     && obj != null
                     && obj.GetType() == typeof(CylindricalFace)
                     && RrxGeometryUtils.isVectorsParallel((obj as CylindricalFace).Axis, XYZ.BasisZ))
@@ -971,13 +971,13 @@ namespace Jalranix.RrxUtils
                         // is also included in profiles. And this should alwasy be true by far according to the existing implementation of background updater elements
                         // if it is false (i.e. the computing mode does not contains kBODY_TOUCH_COMPUTE_MODE_WITH_TESSEALTION)
                         // the BodyTouchData.TessellationBeenApplied should be set to true for computing this time !!
-                        if ((computeMode & BodyTouchComputeMode.kBODY_TOUCH_COMPUTE_MODE_WITH_TESSELLATION) != 0)
+                        if ((computeMode & BodyTouchComputeMode.kIgnoreUpFacesNPlan) != 0)
                         {
                             // The tessellation bit is known to be set here, so XOR clears it.
                             // processFace then does not tessellate again for references that were
                             // tessellated once already.
                             if (bTessellatedFace)
-                                m_ComputeMode = computeMode ^ BodyTouchComputeMode.kBODY_TOUCH_COMPUTE_MODE_WITH_TESSELLATION;
+                                m_ComputeMode = computeMode ^ BodyTouchComputeMode.kIgnoreUpFacesNPlan;
 
                             // This changes the caller's array, and the change stays after return.
                             bodyTouchDataArray.UniqueItems = false;
@@ -1028,14 +1028,14 @@ namespace Jalranix.RrxUtils
 
             ResultStatus retStatus = ResultStatus.kOk;
 
-            BodyTouchComputeMode computeMode = BodyTouchComputeMode.kDEFAULT;
+            BodyTouchComputeMode computeMode = BodyTouchComputeMode.kDefault;
 
             // The horizontal flag replaces kDEFAULT, and the vertical flag is added on top.
             // Example: both true gives kIGNORE_HORIZONTAL_FACES | kIGNORE_VERTICAL_FACES. Profiles
             // from all bodies go into the one output array.
-            computeMode = ignoreHorizontalProfiles == true ? BodyTouchComputeMode.kIGNORE_HORIZONTAL_FACES : computeMode;
+            computeMode = ignoreHorizontalProfiles == true ? BodyTouchComputeMode.kIgnoreHorizontal : computeMode;
             if (ignoreVerticalProfiles == true)
-                computeMode = computeMode | BodyTouchComputeMode.kIGNORE_VERTICAL_FACES;
+                computeMode = computeMode | BodyTouchComputeMode.kIgnoreVertical;
 
             {
                 int allbodies = 0;
@@ -1236,9 +1236,9 @@ namespace Jalranix.RrxUtils
                     {
                         RrxBody body2 = (bodies.getAt(j) as RrxBody);
                         if (body2 != null && body2.m_Body != null
-                        && body2.bodyInterfere(body1) != RrxBodyInterferenceType.kNotInterfere)
+                        && body2.bodyInterfere(body1) != RrxBodyInterferenceType.kBodiesDoNotInterfere)
                         {
-                            body1.boolOper2(body2, RrxBoolOperType.kUNION);
+                            body1.boolOper2(body2, RrxBoolOperType.kBoolOperUnite);
                             // The merged partner is removed and disposed. nBody is reduced to
                             // match the shorter array.
                             bodies.removeAt(j);
@@ -2392,7 +2392,7 @@ namespace Jalranix.RrxUtils
 
                         if (!bSolidCopied)
                         {
-                            RrxBody retBody = boolOper(solidTemp, RrxBoolOperType.kUNION);
+                            RrxBody retBody = boolOper(solidTemp, RrxBoolOperType.kBoolOperUnite);
                             if (retBody != null)
                             {
                                 // The union is accepted only if it has more volume than the
@@ -2488,7 +2488,7 @@ namespace Jalranix.RrxUtils
                     nextId = i + 1;
 
                 if (RrxUtil.compare(face.Evaluate(points[i]), face.Evaluate(points[nextId])) !=
-                    CompareStatus.kEQUAL)
+                    CompareStatus.kEquals)
                 {
                     points2.Add(points[i]);
                 }
@@ -2590,7 +2590,7 @@ namespace Jalranix.RrxUtils
                             {
                                 if (global::Module1.cpe(pOther) != null && global::Module1.cpe(pEdge) != null
                                     && RrxUtilDb.compare(global::Module1.cqu((AModeler.Vector3d*)global::Module1.cpo(global::Module1.cpe(pOther)),
-                                        (AModeler.Vector3d*)global::Module1.cpo(global::Module1.cpe(pEdge))), 0) == CompareStatus.kEQUAL)
+                                        (AModeler.Vector3d*)global::Module1.cpo(global::Module1.cpe(pEdge))), 0) == CompareStatus.kEquals)
                                 {
                                     global::Module1.coc((AModeler.Entity*)pEdge, global::Module1.aaq);
                                     break;
@@ -2645,7 +2645,7 @@ namespace Jalranix.RrxUtils
 
             // Only an up-to-date cached body is used. Anything else makes the caller build the
             // geometry from the element.
-            if (elemData != null && elemData.getUpdateStatus() == UpdateStatus.kUpToDate)
+            if (elemData != null && elemData.getUpdateStatus() == UpdateStatus.kUpdated)
             {
                 RrxUpdaterElementBodyData bodyData = elemData as RrxUpdaterElementBodyData;
                 if (bodyData == null)
@@ -2698,15 +2698,15 @@ namespace Jalranix.RrxUtils
                         {
                             plane1 = Plane.CreateByNormalAndOrigin(planarFace.FaceNormal, planarFace.Origin);
                         }
-                        else if (RrxUtil.compare(plane1.Origin, planarFace.Origin) != CompareStatus.kEQUAL
-                            || RrxUtil.compare(plane1.Normal, planarFace.FaceNormal) != CompareStatus.kEQUAL)
+                        else if (RrxUtil.compare(plane1.Origin, planarFace.Origin) != CompareStatus.kEquals
+                            || RrxUtil.compare(plane1.Normal, planarFace.FaceNormal) != CompareStatus.kEquals)
                         {
                             if (plane2 == null)
                             {
                                 plane2 = Plane.CreateByNormalAndOrigin(planarFace.FaceNormal, planarFace.Origin);
                             }
-                            else if (RrxUtil.compare(plane2.Origin, planarFace.Origin) != CompareStatus.kEQUAL
-                                || RrxUtil.compare(plane2.Normal, planarFace.FaceNormal) != CompareStatus.kEQUAL)
+                            else if (RrxUtil.compare(plane2.Origin, planarFace.Origin) != CompareStatus.kEquals
+                                || RrxUtil.compare(plane2.Normal, planarFace.FaceNormal) != CompareStatus.kEquals)
                             {
                                 mbIsCylindrical = false;
                             }
@@ -2726,9 +2726,9 @@ namespace Jalranix.RrxUtils
 
                         if (axis != null)
                         {
-                            if (RrxUtil.compare(axis, cylFace.Axis) != CompareStatus.kEQUAL
-                                || RrxUtil.compare(radius0, cylFace.get_Radius(0)) != CompareStatus.kEQUAL
-                                || RrxUtil.compare(radius1, cylFace.get_Radius(1)) != CompareStatus.kEQUAL)
+                            if (RrxUtil.compare(axis, cylFace.Axis) != CompareStatus.kEquals
+                                || RrxUtil.compare(radius0, cylFace.get_Radius(0)) != CompareStatus.kEquals
+                                || RrxUtil.compare(radius1, cylFace.get_Radius(1)) != CompareStatus.kEquals)
                             {
                                 mbIsCylindrical = false;
                             }

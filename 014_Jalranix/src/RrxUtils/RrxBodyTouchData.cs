@@ -316,7 +316,7 @@ namespace Jalranix.RrxUtils {
 							CurveArrArray curveArrArray = new CurveArrArray();
 							List<bool> list = new List<bool>();
 
-							if (highlightContext.HighlightContext.HighlightMode == HighlightMode.SELECT_MODE) {
+							if (highlightContext.HighlightContext.HighlightMode == HighlightMode.kLines) {
 								bodyTouchData.generateFillProfiles(curveArrArray, list);
 
 								HighLightCurves highLightCurves = new HighLightCurves();
@@ -361,7 +361,7 @@ namespace Jalranix.RrxUtils {
 						transform = mTransform2.Inverse;
 					}
 					CurveArray curveArray = new CurveArray();
-					rrxGeRing.generateHashLines(mPlanePoint, mPlane.Normal, transform, HatchDetailLevel.HDL_LOW, null, curveArray);
+					rrxGeRing.generateHashLines(mPlanePoint, mPlane.Normal, transform, HatchDetailLevel.kHatchDensity0, null, curveArray);
 					if (curveArray != null) {
 						// 0.00328084 ft is 1 mm. Endpoints of neighbouring lines, and of the last
 						// and first line, within that distance are made to coincide so the loop
@@ -526,7 +526,7 @@ namespace Jalranix.RrxUtils {
 				if (!(curve == null)) {
 					XYZ endPoint = curve.GetEndPoint(0);
 					IntersectionResult intersectionResult = face.Project(endPoint);
-					if (!(intersectionResult != null) || RrxUtil.compare(intersectionResult.XYZPoint, endPoint) != CompareStatus.SE_EQUAL) {
+					if (!(intersectionResult != null) || RrxUtil.compare(intersectionResult.XYZPoint, endPoint) != CompareStatus.kEquals) {
 						return resultStatus;
 					}
 				}
@@ -590,7 +590,7 @@ namespace Jalranix.RrxUtils {
 							bodyTouchData.mPlaneDirection = bodyTouchData.mPlaneDirection.CrossProduct(XYZ.BasisZ);
 						}
 					}
-					if (!RrxUtilDb.isEqual(angle, 0d) && !RrxUtilDb.isEqual(angle, Math.PI) && RrxUtil.compare(bodyTouchData.mPlaneDirection, XYZ.Zero) != CompareStatus.SE_EQUAL) {
+					if (!RrxUtilDb.isEqual(angle, 0d) && !RrxUtilDb.isEqual(angle, Math.PI) && RrxUtil.compare(bodyTouchData.mPlaneDirection, XYZ.Zero) != CompareStatus.kEquals) {
 						bodyTouchData.mTransform = Transform.CreateRotationAtPoint(bodyTouchData.mPlaneDirection, angle, XYZ.Zero);
 					}
 					RrxGeometryUtils.getProfileElevation(bodyTouchData.mCurves, ref bodyTouchData.mPlanePoint);
@@ -710,7 +710,7 @@ namespace Jalranix.RrxUtils {
 						rrxBodyTouchData2.mPlaneDirection = xYZ.Normalize();
 						rrxBodyTouchData2.mPlaneDirection = rrxBodyTouchData2.mPlaneDirection.CrossProduct(XYZ.BasisZ);
 					}
-					if (!RrxUtilDb.isEqual(angle, 0d) && !RrxUtilDb.isEqual(angle, Math.PI) && RrxUtil.compare(rrxBodyTouchData2.mPlaneDirection, XYZ.Zero) != CompareStatus.SE_EQUAL) {
+					if (!RrxUtilDb.isEqual(angle, 0d) && !RrxUtilDb.isEqual(angle, Math.PI) && RrxUtil.compare(rrxBodyTouchData2.mPlaneDirection, XYZ.Zero) != CompareStatus.kEquals) {
 						rrxBodyTouchData2.mTransform = Transform.CreateRotationAtPoint(rrxBodyTouchData2.mPlaneDirection, angle, XYZ.Zero);
 					}
 					RrxGeometryUtils.getProfileElevation(rrxBodyTouchData2.mCurves, ref rrxBodyTouchData2.mPlanePoint);
@@ -821,7 +821,7 @@ namespace Jalranix.RrxUtils {
 					for (int i = rrxArray.size() - 1; i >= 0; i--) {
 						RrxBodyTouchData rrxBodyTouchData = rrxArray.getAt(i) as RrxBodyTouchData;
 						if (rrxBodyTouchData != null) {
-							if (rrxBodyTouchData.processFace(BodyTouchComputeMode.BTCM_PARALLEL) != ResultStatus.kOk) {
+							if (rrxBodyTouchData.processFace(BodyTouchComputeMode.kDefault) != ResultStatus.kOk) {
 								rrxBodyTouchData.Dispose();
 								rrxArray.removeAt(i);
 							} else {
@@ -1180,7 +1180,7 @@ namespace Jalranix.RrxUtils {
 				// along the in-plane direction perpendicular to the axis, is tested. If its Z
 				// still differs from the origin's by more than 0.001, the plane was tilted further
 				// instead, and the opposite angle is used.
-				if (!RrxUtilDb.isEqual(angle, 0) && !RrxUtilDb.isEqual(angle, Math.PI) && RrxUtil.compare(mPlaneDirection, XYZ.Zero) != CompareStatus.SE_EQUAL) {
+				if (!RrxUtilDb.isEqual(angle, 0) && !RrxUtilDb.isEqual(angle, Math.PI) && RrxUtil.compare(mPlaneDirection, XYZ.Zero) != CompareStatus.kEquals) {
 					XYZ xYZ2 = mPlaneDirection.CrossProduct(mPlane.Normal);
 					Transform value = Transform.CreateRotationAtPoint(mPlaneDirection, angle, XYZ.Zero);
 					mTransform = value;

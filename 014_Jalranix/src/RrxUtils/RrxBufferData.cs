@@ -17,15 +17,15 @@ namespace Jalranix.RrxUtils
         /// Type codes cached as bytes so a record's leading byte can be compared directly. Every
         /// record is one of these bytes followed by its payload.
         /// </summary>
-        protected static Byte mStorageTypeBool = System.Convert.ToByte(StorageType.Boolean);
-        protected static Byte mStorageTypeInt32 = System.Convert.ToByte(StorageType.Integer);
-        protected static Byte mStorageTypeDouble = System.Convert.ToByte(StorageType.Double);
-        protected static Byte mStorageTypeElementId = System.Convert.ToByte(StorageType.ElementId);
-        protected static Byte mStorageTypeString = System.Convert.ToByte(StorageType.String);
-        protected static Byte mStorageTypeByteArray = System.Convert.ToByte(StorageType.ByteArray);
-        protected static Byte mStorageTypeBlockEnd = System.Convert.ToByte(StorageType.BlockEnd);
-        protected static Byte mStorageTypeBlockStart = System.Convert.ToByte(StorageType.BlockStart);
-        protected static Byte mStorageTypeGuid = System.Convert.ToByte(StorageType.Guid);
+        protected static Byte mStorageTypeBool = System.Convert.ToByte(StorageType.kBool);
+        protected static Byte mStorageTypeInt32 = System.Convert.ToByte(StorageType.kInt32);
+        protected static Byte mStorageTypeDouble = System.Convert.ToByte(StorageType.kDouble);
+        protected static Byte mStorageTypeElementId = System.Convert.ToByte(StorageType.kElementId);
+        protected static Byte mStorageTypeString = System.Convert.ToByte(StorageType.kString);
+        protected static Byte mStorageTypeByteArray = System.Convert.ToByte(StorageType.kByteArray);
+        protected static Byte mStorageTypeBlockEnd = System.Convert.ToByte(StorageType.kBlockEnd);
+        protected static Byte mStorageTypeBlockStart = System.Convert.ToByte(StorageType.kBlockStart);
+        protected static Byte mStorageTypeGuid = System.Convert.ToByte(StorageType.kGuid);
 
         /// <summary>
         /// Built bytes that the get methods read from, filled by buildBuffer.
@@ -172,7 +172,7 @@ namespace Jalranix.RrxUtils
             }
 
             if (bytearr == null) return ResultStatus.kInvalidInput;
-            return addParameter(StorageType.ElementId, bytearr, null);
+            return addParameter(StorageType.kElementId, bytearr, null);
         }
 
         public virtual ResultStatus addParameter(Byte[] value)
@@ -180,7 +180,7 @@ namespace Jalranix.RrxUtils
             if (value == null) return ResultStatus.kInvalidInput;
             // The Int32 length goes ahead of the bytes: a 3-byte array becomes 1 + 4 + 3 = 8
             // bytes.
-            return addParameter(StorageType.ByteArray, BitConverter.GetBytes(value.Length), value);
+            return addParameter(StorageType.kByteArray, BitConverter.GetBytes(value.Length), value);
         }
 
         public virtual ResultStatus addParameter(ref Guid value)
@@ -189,7 +189,7 @@ namespace Jalranix.RrxUtils
             // skips.
             Byte[] bytearr = value.ToByteArray();
             if (bytearr == null) return ResultStatus.kInvalidInput;
-            return addParameter(StorageType.Guid, bytearr, null);
+            return addParameter(StorageType.kGuid, bytearr, null);
         }
 
         public virtual ResultStatus addParameter(String value)
@@ -199,23 +199,23 @@ namespace Jalranix.RrxUtils
             // appending. Writing "ab" then "xyz" stores 2, then 5. An empty string stores the same
             // total as the string before it.
             msBufferString.Append(value);
-            return addParameter(StorageType.String, BitConverter.GetBytes(msBufferString.Length), null);
+            return addParameter(StorageType.kString, BitConverter.GetBytes(msBufferString.Length), null);
         }
 
         public virtual ResultStatus addParameter(Double value)
         {
-            return addParameter(StorageType.Double, BitConverter.GetBytes(value), null);
+            return addParameter(StorageType.kDouble, BitConverter.GetBytes(value), null);
         }
 
         public virtual ResultStatus addParameter(Int32 value)
         {
-            return addParameter(StorageType.Integer, BitConverter.GetBytes(value), null);
+            return addParameter(StorageType.kInt32, BitConverter.GetBytes(value), null);
         }
 
         public virtual ResultStatus addParameter([MarshalAs(UnmanagedType.U1)] Boolean value)
         {
             // BitConverter gives one byte for a Boolean, so the record is 2 bytes.
-            return addParameter(StorageType.Boolean, BitConverter.GetBytes(value), null);
+            return addParameter(StorageType.kBool, BitConverter.GetBytes(value), null);
         }
 
         public virtual ResultStatus addParameterNullable(Plane value)
@@ -253,12 +253,12 @@ namespace Jalranix.RrxUtils
         public virtual ResultStatus addBlockStart()
         {
             // Block markers have no payload, one byte each.
-            return addParameter(StorageType.BlockStart, null, null);
+            return addParameter(StorageType.kBlockStart, null, null);
         }
 
         public virtual ResultStatus addBlockEnd()
         {
-            return addParameter(StorageType.BlockEnd, null, null);
+            return addParameter(StorageType.kBlockEnd, null, null);
         }
 
         public virtual ResultStatus getParameter(ref Plane value)

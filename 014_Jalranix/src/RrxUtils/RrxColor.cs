@@ -38,19 +38,19 @@ namespace Jalranix.RrxUtils
             }
             switch (color)
             {
-                case Colors.eRed:
-                case Colors.eYellow:
-                case Colors.eGreen:
-                case Colors.eCyan:
-                case Colors.eBlue:
-                case Colors.eMagenta:
-                case Colors.eDarkGray:
-                case Colors.eLightGray:
-                case Colors.eBlack:
+                case Colors.kRed:
+                case Colors.kYellow:
+                case Colors.kGreen:
+                case Colors.kCyan:
+                case Colors.kBlue:
+                case Colors.kMagenta:
+                case Colors.kDarkGray:
+                case Colors.kLightGray:
+                case Colors.kBlack:
                     // Relies on eRed..eBlack having the integer values 0..8; a value outside that
                     // range would throw from the list indexer.
                     return mColors[(int) color];
-                case Colors.eInvalid:
+                case Colors.kNone:
                     return Color.InvalidColorValue;
                 default:
                     // Any Colors value not listed, including ones added later, yields null rather

@@ -102,7 +102,7 @@ namespace Jalranix.RrxUtils
 
             if (element == null)
             {
-                return RrxBodyInterferenceType.noIntersect;
+                return RrxBodyInterferenceType.kBodiesDoNotInterfere;
             }
 
             if (mView == null)
@@ -116,7 +116,7 @@ namespace Jalranix.RrxUtils
             view = mView;
             if(view == null)
             {
-                 return RrxBodyInterferenceType.noIntersect;
+                 return RrxBodyInterferenceType.kBodiesDoNotInterfere;
             }
 
             // Box prefilter: the element box grows by mPoint on each side. For example, Min
@@ -131,7 +131,7 @@ namespace Jalranix.RrxUtils
                 mBoxReference.add(box.Max + mPoint);
                 if (!mBodyReference.BoundingBox.intersect(mBoxReference))
                 {
-                    return RrxBodyInterferenceType.noIntersect;
+                    return RrxBodyInterferenceType.kBodiesDoNotInterfere;
                 }
             }
 
@@ -163,7 +163,7 @@ namespace Jalranix.RrxUtils
 
                 if (Body == null)
                 {
-                    return RrxBodyInterferenceType.noIntersect;
+                    return RrxBodyInterferenceType.kBodiesDoNotInterfere;
                 }
                 // From here on the cache owns the body.
                 mElementBodyList.insertSorted(element.Id.IntegerValue, Body);

@@ -218,7 +218,7 @@ namespace Jalranix.RrxUtils
     {
       if (arr == null)
       {
-        return CompareStatus.eFirstArgumentIsGreater;
+        return CompareStatus.kBigger;
       }
       if (Size != arr.Size)
       {
@@ -231,13 +231,13 @@ namespace Jalranix.RrxUtils
       for (; i < size; i += 1)
       {
         result = Jalranix.RrxUtils.RrxUtil.compare(base[i], arr[i]);
-        if (result != CompareStatus.eIsEqual)
+        if (result != CompareStatus.kEquals)
         {
           return result;
         }
       }
 
-      return CompareStatus.eIsEqual;
+      return CompareStatus.kEquals;
     }
 
     [HandleProcessCorruptedStateExceptions]

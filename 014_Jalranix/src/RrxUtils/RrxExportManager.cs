@@ -42,11 +42,11 @@ namespace Jalranix.RrxUtils
         /// </summary>
         public virtual ResultStatus onEvent(Object obj, EventArgs args, EventType eventType)
         {
-            if (eventType == EventType.atRrxEvent_Extension7)
+            if (eventType == EventType.kFileExporting)
             {
                 set3DViewParameterInMaterialFamily(true);
             }
-            else if (eventType == EventType.atRrxEvent_Extension6)
+            else if (eventType == EventType.kFileExported)
             {
                 set3DViewParameterInMaterialFamily(false);
             }
@@ -124,7 +124,7 @@ namespace Jalranix.RrxUtils
 
             // Gives false, meaning "not visible", when there is no resource manager, no type, or
             // no parameter, so those types get turned on at export time.
-            RrxResourceManager resProjectManager = RrxResourceManagerProvider.getProjectResourceManager(Modules.kCommonModule, RrxUtil.getCommonAssembly());
+            RrxResourceManager resProjectManager = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase_Project, RrxUtil.getCommonAssembly());
             if (resProjectManager == null) return false;
 
             if (type == null) return false;

@@ -606,7 +606,7 @@ namespace Jalranix.RrxUtils
 			{
 				Arc ac1 = curve1 as Arc;
 				Arc ac2 = curve2 as Arc;
-				if (ac1 != (GeometryObject)null && ac2 != (GeometryObject)null && RrxUtil.compare(ac1.Center, ac2.Center) == CompareStatus.EQUAL && RrxUtilDb.isEqual(ac1.Radius, ac2.Radius))
+				if (ac1 != (GeometryObject)null && ac2 != (GeometryObject)null && RrxUtil.compare(ac1.Center, ac2.Center) == CompareStatus.kEquals && RrxUtilDb.isEqual(ac1.Radius, ac2.Radius))
 				{
 					isCollinear = true;
 				}
@@ -1478,23 +1478,23 @@ namespace Jalranix.RrxUtils
 		{
 			if (curves1 == null)
 			{
-				return CompareStatus.SMALLER;
+				return CompareStatus.kSmaller;
 			}
 			if (curves2 == null)
 			{
-				return CompareStatus.BIGGER;
+				return CompareStatus.kBigger;
 			}
 			CompareStatus rc;
 			int cnt1 = curves1.Size;
 			rc = (CompareStatus)cnt1.CompareTo(curves2.Size);
-			if (rc != CompareStatus.EQUAL)
+			if (rc != CompareStatus.kEquals)
 			{
 				return rc;
 			}
 			double length1 = getLength(curves1);
 			double length2 = getLength(curves2);
 			rc = RrxUtilDb.compare(length1, length2);
-			if (rc != CompareStatus.EQUAL)
+			if (rc != CompareStatus.kEquals)
 			{
 				return rc;
 			}
@@ -1502,17 +1502,17 @@ namespace Jalranix.RrxUtils
 			{
 				if (crv1 == (GeometryObject)null)
 				{
-					return CompareStatus.SMALLER;
+					return CompareStatus.kSmaller;
 				}
 				bool found = false;
 				foreach (Curve crv2 in curves2)
 				{
 					if (crv2 == (GeometryObject)null)
 					{
-						return CompareStatus.BIGGER;
+						return CompareStatus.kBigger;
 					}
 					rc = RrxUtil.compare(crv1, crv2);
-					if (rc == CompareStatus.EQUAL)
+					if (rc == CompareStatus.kEquals)
 					{
 						found = true;
 						break;
@@ -1520,10 +1520,10 @@ namespace Jalranix.RrxUtils
 				}
 				if (!found)
 				{
-					return CompareStatus.SMALLER;
+					return CompareStatus.kSmaller;
 				}
 			}
-			return CompareStatus.EQUAL;
+			return CompareStatus.kEquals;
 		}
 
 		public static double getLength(CurveArray curves)
@@ -1604,7 +1604,7 @@ namespace Jalranix.RrxUtils
 				}
 				if (isVectorsParallel(arc1.Normal, arc2.Normal))
 				{
-					if (RrxUtil.compare(arc1.Center, arc2.Center) == CompareStatus.EQUAL)
+					if (RrxUtil.compare(arc1.Center, arc2.Center) == CompareStatus.kEquals)
 					{
 						rc = true;
 					}

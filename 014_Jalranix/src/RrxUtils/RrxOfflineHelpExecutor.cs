@@ -53,7 +53,7 @@ namespace Jalranix.RrxUtils
             {
                 // The file name is read from resources only on the first call and then cached, so
                 // a later change of resource culture does not affect it.
-                RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.E_REVIT_DUCT_TOOLS);
+                RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
                 helpFile = rm.getString("Help_FileName");
             }
             // Path to the installed application chm

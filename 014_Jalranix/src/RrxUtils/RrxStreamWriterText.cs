@@ -95,7 +95,7 @@ namespace Jalranix.RrxUtils
             if (text != null)
             {
                 text1 = null;
-                RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.Length, value, ref text1);
+                RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kLength, value, ref text1);
                 text += (string.Format("{0}(m)", text1));
                 writeLine(text);
             }
@@ -109,7 +109,7 @@ namespace Jalranix.RrxUtils
             {
                 value = round(value, c_dConvert);
                 text1 = null;
-                RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.Area, value, ref text1);
+                RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kArea, value, ref text1);
                 text += (string.Format("{0}(m2)", text1));
                 writeLine(text);
             }

@@ -19,8 +19,8 @@ namespace Jalranix.RrxUtils
         {
             msStringName = null;
             msStringValue = null;
-            mModule = Modules.kInvalid;
-            mCulture = Culture.kInvalidCulture;
+            mModule = Modules.kNone;
+            mCulture = Culture.kInvalid;
         }
         /// <summary>
         /// A null argument leaves this object unchanged.

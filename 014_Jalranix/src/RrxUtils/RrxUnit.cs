@@ -27,64 +27,64 @@ namespace Jalranix.RrxUtils
       // Every call reads the unit settings of the current document, so a document has to be open.
       Autodesk.Revit.DB.Units db = RrxContext.currentContext().document().GetUnits();
       // AutoLength, Null and any type not listed below leave str unchanged, yet still return Ok.
-      if (Units.AutoLength != typ && Units.Null != typ)
+      if (Units.kGeneric != typ && Units.kInvalid != typ)
       {
-        if (Units.LengthWithUnits == typ)
+        if (Units.kString == typ)
         {
           // cast to integer, truncates
           int hndl = (int)value;
           // _toString convert a double to a localized string
           str = formatDoubleForUI(hndl, db.GetFormatOptions( UnitType.UT_Length ).Accuracy);
         }
-        else if (Units.RealLength == typ)
+        else if (Units.kDouble == typ)
         {
           value = RrxContext.currentContext().units().getScaleLength()*value;
           // _toString convert a double to a localized string
           str = formatDoubleForUI(value, db.GetFormatOptions( UnitType.UT_Length ).Accuracy);
         }
-        else if (Units.Integer == typ)
+        else if (Units.kInteger == typ)
         {
           int nValue = (int)value;
           // The value is truncated first, so this format only prints digits.
           str = nValue.ToString("0.");
         }
-        else if (Units.Percent == typ)
+        else if (Units.kPercent == typ)
         {
           // _toString convert a double to a localized string
           str = formatDoubleForUI(value*100.0, db.GetFormatOptions( UnitType.UT_Area ).Accuracy);
         }
-        else if (Units.RealPercent == typ)
+        else if (Units.kPercentReduction == typ)
         {
           double dValue = value;
           // Fixed three decimals with no unit rounding and no scaling.
           str = dValue.ToString("0.000");
         }
-        else if (Units.RealLengthUser == typ)
+        else if (Units.kFixedReduction == typ)
         {
           // internal to user units conversion
           double dValue = RrxContext.currentContext().units().getScaleLength()*value;
           str = dValue.ToString("0.000");
         }
-        else if (Units.Length == typ)
+        else if (Units.kLength == typ)
         {
           double round = db.GetFormatOptions( UnitType.UT_Length ).Accuracy;
           value = RrxContext.currentContext().units().getScaleLength()*value;
           // _toString convert a double to a localized string
-          str = _toString(value, Units.Length, round);
+          str = _toString(value, Units.kLength, round);
         }
-        else if (Units.Area == typ)
+        else if (Units.kArea == typ)
         {
           double round = db.GetFormatOptions( UnitType.UT_Area ).Accuracy;
           value = RrxContext.currentContext().units().getScaleArea()*value;
           // _toString convert a double to a localized string
-          str = _toString(value, Units.Area, round);
+          str = _toString(value, Units.kArea, round);
         }
-        else if (Units.Volume == typ)
+        else if (Units.kVolume == typ)
         {
           double round = db.GetFormatOptions( UnitType.UT_Volume ).Accuracy;
           value = RrxContext.currentContext().units().getScaleVolume()*value;
           // _toString convert a double to a localized string
-          str = _toString(value, Units.Volume, round);
+          str = _toString(value, Units.kVolume, round);
         }
       }
       return ResultStatus.kOk;
@@ -95,21 +95,21 @@ namespace Jalranix.RrxUtils
     public override ResultStatus fromDouble(Units unitType, double val, ref double newVal)
     {
       // internal to user units conversion
-      if (Units.Length == unitType || Units.RealLengthUser == unitType)
+      if (Units.kLength == unitType || Units.kFixedReduction == unitType)
       {
         // Divides by the scale that toString multiplies by, so a length round-trips. Length and
         // RealLengthUser share this branch.
         newVal = (val/RrxContext.currentContext().units().getScaleLength());
       }
-      else if (Units.Area == unitType)
+      else if (Units.kArea == unitType)
       {
         newVal = (val/RrxContext.currentContext().units().getScaleArea());
       }
-      else if (Units.Volume == unitType)
+      else if (Units.kVolume == unitType)
       {
         newVal = (val/RrxContext.currentContext().units().getScaleVolume());
       }
-      else if (Units.Percent == unitType)
+      else if (Units.kPercent == unitType)
       {
         // Inverse of the *100 that toString uses for Percent.
         newVal = (val/100.0);
@@ -124,11 +124,11 @@ namespace Jalranix.RrxUtils
 
     public UnitType RrxUnit2UnitType(Units unit)
     {
-      if (unit == Units.Length)
+      if (unit == Units.kLength)
         return UnitType.UT_Length;
-      else if (unit == Units.Area)
+      else if (unit == Units.kArea)
         return UnitType.UT_Area;
-      else if (unit == Units.Volume)
+      else if (unit == Units.kVolume)
         return UnitType.UT_Volume;
       // Any other unit falls back to UT_Custom, and getUnitSymbol then looks up that format.
       return UnitType.UT_Custom;  // unused enumerator
@@ -147,7 +147,7 @@ namespace Jalranix.RrxUtils
 
             // A rounding of zero means the value is printed as a whole number with no
             // pre-rounding.
-            if (RrxUtilDb.compare(rounding, 0.0) == CompareStatus.Equal)
+            if (RrxUtilDb.compare(rounding, 0.0) == CompareStatus.kEquals)
             {
                 res = value.ToString(strFormat);
             }
@@ -156,14 +156,14 @@ namespace Jalranix.RrxUtils
                 value = round(value, rounding);
                 // if not integer, then add a "."
                 const string strPoint = ".";
-                if (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.Less)
+                if (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
                 {
                     // The point and the zero loop use the same test; rounding values of 1 or more
                     // give an integer format.
                     strFormat += strPoint;
                 }
                 // trailing zeros
-                if (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.Less)
+                if (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
                 {
                     // Adds one decimal place for each power of ten needed to bring rounding up to
                     // 1. Example: 0.01 gives "0.00" and 0.5 gives "0.0".
@@ -171,7 +171,7 @@ namespace Jalranix.RrxUtils
                     {
                         strFormat += "0";
                         rounding *= 10.0;
-                    } while (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.Less);
+                    } while (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller);
                 }
                 double dValue = value;
                 res = dValue.ToString(strFormat);
@@ -208,7 +208,7 @@ namespace Jalranix.RrxUtils
       {
         string strFormat = "0";
 
-        if (RrxUtilDb.compare(rounding, 0.0) == CompareStatus.Equal)
+        if (RrxUtilDb.compare(rounding, 0.0) == CompareStatus.kEquals)
         {
           res = val.ToString(strFormat);
         }
@@ -217,18 +217,18 @@ namespace Jalranix.RrxUtils
           val = round(val, rounding);
           // if not integer, then add a "."
           const string strPoint = ".";
-          if (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.Less)
+          if (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
           {
             strFormat += strPoint;
           }
           // trailing zeros
-          if (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.Less)
+          if (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
           {
             do
             {
               strFormat += "0";
               rounding *= 10.0;
-            } while (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.Less);
+            } while (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller);
           }
           double dValue = val;
           res = dValue.ToString(strFormat);

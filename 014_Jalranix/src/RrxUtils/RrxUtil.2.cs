@@ -250,7 +250,7 @@ namespace Jalranix.RrxUtils
                     minDistance = distance;
                     set = false;
                 }
-                else if (compare(distance, minDistance) == CompareStatus.NEQ_SMALLER)
+                else if (compare(distance, minDistance) == CompareStatus.kSmaller)
                 {
                     *indexClosestPoint = index;
                     minDistance = distance;
@@ -292,7 +292,7 @@ namespace Jalranix.RrxUtils
             if (direction == null)
                 return direction;
 
-            if (compare(direction.X, 0.0) == CompareStatus.EQ && compare(direction.Y, 0.0) == CompareStatus.EQ)
+            if (compare(direction.X, 0.0) == CompareStatus.kEquals && compare(direction.Y, 0.0) == CompareStatus.kEquals)
                 return rotate(direction, Math.PI / 2.0, XYZ.BasisX);
 
             return rotate(direction, Math.PI / 2.0, XYZ.BasisZ);
@@ -347,7 +347,7 @@ namespace Jalranix.RrxUtils
             {
                 distance = point.DistanceTo(points[currentIndex]);
 
-                if (compare(dist, distance) == CompareStatus.NEQ_GREATER)
+                if (compare(dist, distance) == CompareStatus.kBigger)
                 {
                     *index = currentIndex;
                     dist = distance;
@@ -392,29 +392,29 @@ namespace Jalranix.RrxUtils
         {
             if (vector == null)
             {
-                return Location.UNKNOWN;
+                return Location.kInvalid;
             }
             if (axis == null)
             {
-                return Location.UNKNOWN;
+                return Location.kInvalid;
             }
 
             double angle = vector.AngleOnPlaneTo(axis, XYZ.BasisZ);
 
-            if (compare(angle, 0.0) == CompareStatus.EQ)
+            if (compare(angle, 0.0) == CompareStatus.kEquals)
             {
-                return Location.ON_AXIS;
+                return Location.kOnAxis;
             }
-            if (compare(angle, Math.PI) == CompareStatus.EQ)
+            if (compare(angle, Math.PI) == CompareStatus.kEquals)
             {
-                return Location.ON_AXIS;
+                return Location.kOnAxis;
             }
-            if (compare(angle, Math.PI) != CompareStatus.NEQ_SMALLER)
+            if (compare(angle, Math.PI) != CompareStatus.kSmaller)
             {
-                return Location.INSIDE;
+                return Location.kLeft;
             }
 
-            return Location.OUTSIDE;
+            return Location.kRight;
         }
 
         /// <summary>
@@ -439,13 +439,13 @@ namespace Jalranix.RrxUtils
             XYZ cross = perpendicular(v2).CrossProduct(v1);
             cross = cross.Normalize();
 
-            if (compare(cross, XYZ.Zero) == CompareStatus.EQ)
+            if (compare(cross, XYZ.Zero) == CompareStatus.kEquals)
             {
                 *isClockWise = false;
             }
             else
             {
-                bool isZUp = compare(cross.Z, 0.0) == CompareStatus.NEQ_GREATER;	
+                bool isZUp = compare(cross.Z, 0.0) == CompareStatus.kBigger;	
                 *isClockWise = isZUp;
             }	
 
@@ -607,7 +607,7 @@ namespace Jalranix.RrxUtils
 
                     for (int i = 0; i < count; i++)
                     {
-                        if (compare(level.ProjectElevation, levels[i].ProjectElevation) == CompareStatus.NEQ_GREATER)
+                        if (compare(level.ProjectElevation, levels[i].ProjectElevation) == CompareStatus.kBigger)
                             index++;
                     }
 

@@ -40,7 +40,7 @@ namespace Jalranix.RrxUtils
                 // Takes an exact match when nothing is chosen yet, or when the current choice is
                 // not itself exact or is site-suspect. It also takes one whose id is lower than a
                 // positive current id.
-                if ((RrxUtilDb.compare(id.mdId, height) == CompareStatus._kEqual) && ((index < 0) || ((index > 0) && (id.mnId < index)) || !RrxUtilDb.isEqual(mdId, height) || flag2))
+                if ((RrxUtilDb.compare(id.mdId, height) == CompareStatus.kEquals) && ((index < 0) || ((index > 0) && (id.mnId < index)) || !RrxUtilDb.isEqual(mdId, height) || flag2))
                 {
                     index = id.mnId;
                     mdId = id.mdId;
@@ -49,7 +49,7 @@ namespace Jalranix.RrxUtils
                     // from replacing it.
                     flag = true;
                 }
-                else if (!flag && ((index < 0) || ((RrxUtilDb.compare(mdId, height) == CompareStatus._kGreater) && (RrxUtilDb.compare(id.mdId, mdId) == CompareStatus._kLess)) || ((RrxUtilDb.compare(mdId, height) == CompareStatus._kLess) && (RrxUtilDb.compare(id.mdId, height) == CompareStatus._kLess) && (RrxUtilDb.compare(id.mdId, mdId) == CompareStatus._kGreater)) || (RrxUtilDb.isEqual(mdId, id.mdId) && (flag2 || (id.mnId < index)))))
+                else if (!flag && ((index < 0) || ((RrxUtilDb.compare(mdId, height) == CompareStatus.kBigger) && (RrxUtilDb.compare(id.mdId, mdId) == CompareStatus.kSmaller)) || ((RrxUtilDb.compare(mdId, height) == CompareStatus.kSmaller) && (RrxUtilDb.compare(id.mdId, height) == CompareStatus.kSmaller) && (RrxUtilDb.compare(id.mdId, mdId) == CompareStatus.kBigger)) || (RrxUtilDb.isEqual(mdId, id.mdId) && (flag2 || (id.mnId < index)))))
                 {
                     index = id.mnId;
                     mdId = id.mdId;
@@ -272,7 +272,7 @@ namespace Jalranix.RrxUtils
             int count = pointList.Count;
             for (int index = 0; index < count; index++)
             {
-                if (RrxUtilDb.compare(pointList[index], point) == CompareStatus._kEqual)
+                if (RrxUtilDb.compare(pointList[index], point) == CompareStatus.kEquals)
                 {
                     return index;
                 }

@@ -59,7 +59,7 @@ namespace Jalranix.RrxUtils
                     if ( null == segmentOnBoundary )
                         continue;
                     Curve curve = segmentOnBoundary.GetCurve();
-                    if ( CompareStatus.RrxCurvesAreCoincident == compare( curve, segmentCurve ) )
+                    if ( CompareStatus.kEquals == compare( curve, segmentCurve ) )
                         break;
                 }
                 if ( ( null == segmentOnBoundary ) || ( i == count ) )
@@ -440,12 +440,12 @@ namespace Jalranix.RrxUtils
 
         public static ResultStatus getElementMaterials( Element element, RrxElementIdArray materials )
         {
-            return getElementMaterials( element, MaterialsType.RrxMaterialTypeAny, FacePosition.RrxFacePositionUnknown, double.NaN, double.NaN, materials );
+            return getElementMaterials( element, MaterialsType.kAllMaterials, FacePosition.kUndefined, double.NaN, double.NaN, materials );
         }
 
         public static ResultStatus getElementMaterials( Element element, ElementArray materials )
         {
-            return getElementMaterials( element, MaterialsType.RrxMaterialTypeAny, FacePosition.RrxFacePositionUnknown, double.NaN, double.NaN, materials );
+            return getElementMaterials( element, MaterialsType.kAllMaterials, FacePosition.kUndefined, double.NaN, double.NaN, materials );
         }
 
         /// <summary>
@@ -606,7 +606,7 @@ namespace Jalranix.RrxUtils
             if ( null == view )
                 return String.Empty;
 
-            RrxResourceManager resMan = RrxResourceManagerProvider.getResourceManager( Modules.RrxUtilsModule );
+            RrxResourceManager resMan = RrxResourceManagerProvider.getResourceManager( Modules.kRrxBase );
 
             string strViewType;
             if ( ViewType.FloorPlan == view.ViewType )

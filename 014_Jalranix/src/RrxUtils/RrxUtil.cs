@@ -44,9 +44,9 @@ namespace Jalranix.RrxUtils
             // A null value sorts before any non-null value, and two nulls are equal. The same
             // convention is used in every compare overload that checks for null.
             if (x == null)
-                return y == null ? CompareStatus.EQUALS : CompareStatus.LESS;
+                return y == null ? CompareStatus.kEquals : CompareStatus.kSmaller;
             else if (y == null)
-                return CompareStatus.GREATER;
+                return CompareStatus.kBigger;
 
            return RrxUtilDb.compare(x.ElementId.IntegerValue, y.ElementId.IntegerValue);
         }
@@ -71,9 +71,9 @@ namespace Jalranix.RrxUtils
         public static CompareStatus compare(Document x, Document y)
         {
             if (x == null)
-                return y == null ? CompareStatus.EQUALS : CompareStatus.LESS;
+                return y == null ? CompareStatus.kEquals : CompareStatus.kSmaller;
             else if (y == null)
-                return CompareStatus.GREATER;
+                return CompareStatus.kBigger;
 
             else
             {
@@ -89,9 +89,9 @@ namespace Jalranix.RrxUtils
         public static CompareStatus compare(Element x, Element y)
         {
             if (x == null)
-                return y == null ? CompareStatus.EQUALS : CompareStatus.LESS;
+                return y == null ? CompareStatus.kEquals : CompareStatus.kSmaller;
             else if (y == null)
-                return CompareStatus.GREATER;
+                return CompareStatus.kBigger;
 
            return RrxUtilDb.compare(x.Id.IntegerValue, y.Id.IntegerValue);
         }
@@ -100,16 +100,16 @@ namespace Jalranix.RrxUtils
         public static CompareStatus compare(Curve c1, Curve c2)
         {
             if (c1 == null)
-                return c2 == null ? CompareStatus.EQUALS : CompareStatus.LESS;
+                return c2 == null ? CompareStatus.kEquals : CompareStatus.kSmaller;
             else if (c2 == null)
-                return CompareStatus.GREATER;
+                return CompareStatus.kBigger;
 
             // Curves are ordered by length first, then by their sorted start and end points, then
             // by runtime type, and for arcs by radius, centre and parameter midpoint. The first
             // difference found decides the result.
             CompareStatus diff;
             //compare curve length
-            if ((diff = RrxUtilDb.compare(c1.Length, c2.Length)) != CompareStatus.EQUALS)
+            if ((diff = RrxUtilDb.compare(c1.Length, c2.Length)) != CompareStatus.kEquals)
                 return diff;
 
 
@@ -118,24 +118,24 @@ namespace Jalranix.RrxUtils
             // here. Example: a line from (1,0,0) to (0,0,0) is read as running from (0,0,0) to
             // (1,0,0).
             int startPoint1 = 0, endPoint1 = 1, startPoint2 = 0, endPoint2 = 1;
-            if (compare(c1.GetEndPoint(0), c1.GetEndPoint(1)) == CompareStatus.GREATER)
+            if (compare(c1.GetEndPoint(0), c1.GetEndPoint(1)) == CompareStatus.kBigger)
             {
                 startPoint1 = 1;
                 endPoint1 = 0;
             }
 
-            if (compare(c2.GetEndPoint(0), c2.GetEndPoint(1)) == CompareStatus.GREATER)
+            if (compare(c2.GetEndPoint(0), c2.GetEndPoint(1)) == CompareStatus.kBigger)
             {
                 startPoint2 = 1;
                 endPoint2 = 0;
             }
           
             //compare start points
-            if ((diff = compare(c1.GetEndPoint(startPoint1), c2.GetEndPoint(startPoint2))) != CompareStatus.EQUALS)
+            if ((diff = compare(c1.GetEndPoint(startPoint1), c2.GetEndPoint(startPoint2))) != CompareStatus.kEquals)
                 return diff;
 
             //compare end points
-            if ((diff = compare(c1.GetEndPoint(endPoint1), c2.GetEndPoint(endPoint2))) != CompareStatus.EQUALS)
+            if ((diff = compare(c1.GetEndPoint(endPoint1), c2.GetEndPoint(endPoint2))) != CompareStatus.kEquals)
                 return diff;
 
             // The type GUID comparison is cast straight to CompareStatus, so the result is only
@@ -150,28 +150,28 @@ namespace Jalranix.RrxUtils
             // lines and arcs are compared further; any other curve type that gets this far returns
             // UNCHECKED rather than an ordering.
             if (c1.GetType() == typeof(Line))
-                return CompareStatus.EQUALS;
+                return CompareStatus.kEquals;
             else if (c1.GetType() == typeof(Arc))
             {
                 //compare arc radius
                 Arc arc1 = c1 as Arc;
                 Arc arc2 = c2 as Arc;
                 if (arc1 == null)
-                    return arc2 == null ? CompareStatus.EQUALS : CompareStatus.LESS;
+                    return arc2 == null ? CompareStatus.kEquals : CompareStatus.kSmaller;
                 else if (arc2 == null)
-                    return CompareStatus.GREATER;
+                    return CompareStatus.kBigger;
 
-                if ((diff = RrxUtilDb.compare(arc1.Radius, arc2.Radius)) != CompareStatus.EQUALS)
+                if ((diff = RrxUtilDb.compare(arc1.Radius, arc2.Radius)) != CompareStatus.kEquals)
                     return diff;
 
                 //compare arc origin
-                if ((diff = compare(arc1.Center, arc2.Center)) != CompareStatus.EQUALS)
+                if ((diff = compare(arc1.Center, arc2.Center)) != CompareStatus.kEquals)
                     return diff;
                 //compare midpoint
                 return compare(arc1.Evaluate(0.5, true), arc2.Evaluate(0.5, true));
             }
             else
-                return CompareStatus.UNCHECKED;
+                return CompareStatus.kInvalid;
            
         }
 
@@ -183,10 +183,10 @@ namespace Jalranix.RrxUtils
             // point overloads do not check for null and expect both points to be non-null.
             for (int i = 0; i<2; ++i)
             {
-                if ((diff = RrxUtilDb.compare(p1[i], p2[i])) != CompareStatus.EQUALS)
+                if ((diff = RrxUtilDb.compare(p1[i], p2[i])) != CompareStatus.kEquals)
                     return diff;
             }
-            return CompareStatus.EQUALS;
+            return CompareStatus.kEquals;
         }
 
         // Compare 3d points
@@ -197,10 +197,10 @@ namespace Jalranix.RrxUtils
             // differs decides the order, so (0,5,5) sorts below (1,0,0).
             for (int i = 0; i < 3; ++i)
             {
-                if ((diff = RrxUtilDb.compare(p1[i], p2[i])) != CompareStatus.EQUALS)
+                if ((diff = RrxUtilDb.compare(p1[i], p2[i])) != CompareStatus.kEquals)
                     return diff;
             }
-            return CompareStatus.EQUALS;
+            return CompareStatus.kEquals;
         }
                   
         /// <summary>
@@ -634,7 +634,7 @@ namespace Jalranix.RrxUtils
         public static ResultStatus addCurvesToProject(CurveArray curves, Plane plane, List<ElementId> elemIdList, List<ElementId> sketchPlaneIdList)
         {
             // When no colour is given, this overload uses magenta.
-            return addCurvesToProject(RrxContext.currentContext().view(), curves, plane, Colors.MAGENTA, elemIdList, sketchPlaneIdList);
+            return addCurvesToProject(RrxContext.currentContext().view(), curves, plane, Colors.kMagenta, elemIdList, sketchPlaneIdList);
         }
 
         public static ResultStatus addCurvesToProject(CurveArray curves, Plane plane, List<ElementId> elemIdList)
@@ -652,7 +652,7 @@ namespace Jalranix.RrxUtils
         {
             Group group = null;
             // When no colour is given, this overload uses cyan.
-            return addCurvesToProject(curves, Colors.CYAN, ref group);
+            return addCurvesToProject(curves, Colors.kCyan, ref group);
         }
 
 #endregion

@@ -144,11 +144,11 @@ namespace Jalranix.RrxUtils
         int iMidle = (iHigh + iLow) / 2;
         index = iMidle;
         var compareResult = RrxUtil.compare(mKeys[iMidle], value);
-        if (compareResult == CompareStatus.eIsEqual)
+        if (compareResult == CompareStatus.kEquals)
         {
           return true;
         }
-        else if (compareResult == CompareStatus.eFirstArgumentIsGreater)
+        else if (compareResult == CompareStatus.kBigger)
         {
           iHigh = index - 1;
         }
@@ -161,7 +161,7 @@ namespace Jalranix.RrxUtils
       // After a miss, index is the last probed slot; if that key is smaller than value, the
       // insertion point is one to the right. Example: keys 2,5 and value 7 end at index 1, then
       // move to 2.
-      if (RrxUtil.compare(mKeys[index], value) == CompareStatus.eSecondArgumentIsGreater)
+      if (RrxUtil.compare(mKeys[index], value) == CompareStatus.kSmaller)
       {
         index += 1;
       }

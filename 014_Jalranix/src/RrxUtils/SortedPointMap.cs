@@ -72,22 +72,22 @@ namespace Jalranix.RrxUtils
       if (mKeys.Count == 0)
         return false;
       int left = 0; int right = mKeys.Count - 1;
-      CompareStatus cs = CompareStatus.IDENTICAL;
+      CompareStatus cs = CompareStatus.kEquals;
       while (left <= right)
       {
         int mid = (left + right) / 2;
         index = mid;
         cs = RrxUtil.compare(mKeys[mid], value);
-        if (cs == CompareStatus.IDENTICAL)
+        if (cs == CompareStatus.kEquals)
           return (true);
-        else if (cs == CompareStatus.GREATER)
+        else if (cs == CompareStatus.kBigger)
           right = index - 1;
         else
           left = index + 1;
       }
 
       // The last probe was smaller than value, so the slot is just after it.
-      if (cs == CompareStatus.LESS)
+      if (cs == CompareStatus.kSmaller)
         ++index;
 
       return (false);

@@ -55,14 +55,14 @@ namespace Jalranix.RrxData.RrxProperties
                 RrxUtilDb.unitConverter.toString(unitType, minValue, ref errorText);
                 RrxUtilDb.unitConverter.toString(unitType, maxValue, ref extraDetailText);
 
-                taskResult.toString(res, errorText, extraDetailText, ValidationRangeType.MinMax);
+                taskResult.toString(res, errorText, extraDetailText, ValidationRangeType.kLeftClosedRightClosed);
 
                 RrxUiManager.instance().showTaskDialog_InstructionContent(
                     RrxUiManager.instance().getCurrentDialog(),
                     taskResult.Title,
                     taskResult.MainInstruction,
                     taskResult.ContentText,
-                    TaskDialogButtons.Ok);
+                    TaskDialogButtons.kOk);
             }
 
             // The return is ValueNotOk whether or not an error was shown, so callers get this
