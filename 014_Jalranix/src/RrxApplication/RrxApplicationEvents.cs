@@ -390,6 +390,29 @@ namespace Jalranix.RrxApplication
         }
 
         /// <summary>
+        /// Passes the event to every registered handler in registration order. Each handler runs
+        /// in its own try block, so one that throws does not stop the rest; the handlers' results
+        /// are not collected. A null sender or null args reach no handler.
+        /// </summary>
+        public ResultStatus notifyEventHandlers(Object obj, EventArgs args, EventType eventType)
+        {
+            if (obj == null) return ResultStatus.kInvalidInput;
+            if (args == null) return ResultStatus.kInvalidInput;
+            int count = mEventHandlers.Count;
+            for (int i = 0; i < count; i++)
+            {
+                try
+                {
+                    mEventHandlers[i].onEvent(obj, args, eventType);
+                }
+                catch (Exception)
+                {
+                }
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Affects only the saving and saving-as events.
         /// </summary>
         public bool SuppressNotification

@@ -21,6 +21,38 @@ namespace Jalranix.RrxData
 			mUiCulture = Jalranix.RrxEnums.Culture.kInvalid;
 		}
 
+		/// <summary>
+		/// Called for every element start of the configuration file: the UI language comes from the
+		/// Configuration element read at file level, the calculation standard from a Module
+		/// element's DefaultStandard id.
+		/// </summary>
+		public virtual ResultStatus getParameters(RrxPersistencyContext context)
+		{
+			ResultStatus ret = ResultStatus.kOk;
+			string strValue = null;
+			int nValue = 0;
+			if (context != null && context.XMLParser != null)
+			{
+				if (context.XMLParser.isStatus(0) && context.XMLParser.CurrentRecordName == "Configuration")
+				{
+					ret = context.XMLParser.getAttributeValue("UILanguage", ref strValue);
+					if (ret == ResultStatus.kOk && strValue != null)
+					{
+						mUiCulture = RrxLocalisation.getCultureFromText(strValue);
+					}
+				}
+				else if (context.XMLParser.CurrentRecordName == "Module")
+				{
+					ret = context.XMLParser.getAttributeValue("DefaultStandard", ref nValue);
+					if (ret == ResultStatus.kOk)
+					{
+						mCalculationStandard = getRoomBookStandardFromId(nValue);
+					}
+				}
+			}
+			return ret;
+		}
+
 		public virtual ResultStatus setParameters(RrxPersistencyContext context)
 		{
 			return ResultStatus.kOk;

@@ -46,6 +46,16 @@ namespace Jalranix.RrxData
 		/// Null or non-RrxCustomData input returns 1. Only the kRoomOnBuildingTypeType context
 		/// compares by type. Any other context returns -1 whatever obj is.
 		/// </summary>
+		public virtual ResultStatus getParameters(RrxPersistencyContext context)
+		{
+			return ResultStatus.kNotImplementedYet;
+		}
+
+		public virtual ResultStatus setParameters(RrxPersistencyContext context)
+		{
+			return ResultStatus.kNotImplementedYet;
+		}
+
 		public virtual int CompareTo(object obj, int context)
 		{
 

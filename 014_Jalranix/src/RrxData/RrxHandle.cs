@@ -67,6 +67,28 @@ namespace Jalranix.RrxData {
             return this.CompareTo(obj);
         }
         
+        /// <summary>
+        /// Orders handles by their Guid; a bare Guid is compared with this handle's id.
+        /// </summary>
+        public virtual int CompareTo(object obj) {
+            RrxHandle other = (obj as RrxHandle);
+            if ((other != null)) {
+                return this.mId.CompareTo(other.mId);
+            }
+            if ((obj is System.Guid)) {
+                return this.mId.CompareTo((System.Guid)obj);
+            }
+            return 1;
+        }
+        
+        public virtual Jalranix.RrxEnums.ResultStatus getParameters(RrxPersistencyContext context) {
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
+        }
+        
+        public virtual Jalranix.RrxEnums.ResultStatus setParameters(RrxPersistencyContext context) {
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
+        }
+        
         public virtual object getDataId(int context) {
             return this.mId;
         }

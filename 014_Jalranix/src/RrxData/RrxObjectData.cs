@@ -18,6 +18,14 @@ namespace Jalranix.RrxData {
         /// </summary>
         protected readonly RrxHandleArray mReferencesToMe;
         
+        /// <summary>
+        /// Every object data owns a fresh handle and an empty list of the handles referring to it.
+        /// </summary>
+        protected RrxObjectData() {
+            this.mHandle = new RrxHandle(false);
+            this.mReferencesToMe = new RrxHandleArray();
+        }
+        
         private void destroy() {
         }
         
@@ -46,6 +54,25 @@ namespace Jalranix.RrxData {
         
         public virtual int CompareTo(object obj, int context) {
             return this.CompareTo(obj);
+        }
+        
+        /// <summary>
+        /// Orders object data by their handles.
+        /// </summary>
+        public virtual int CompareTo(object obj) {
+            RrxObjectData other = (obj as RrxObjectData);
+            if ((other != null)) {
+                return this.mHandle.CompareTo(other.mHandle);
+            }
+            return this.mHandle.CompareTo(obj);
+        }
+        
+        public virtual Jalranix.RrxEnums.ResultStatus getParameters(RrxPersistencyContext context) {
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
+        }
+        
+        public virtual Jalranix.RrxEnums.ResultStatus setParameters(RrxPersistencyContext context) {
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
         }
         
         public virtual object getDataId(int context) {

@@ -26,6 +26,16 @@ namespace Jalranix.RrxData
             return -10;
         }
 
+        public virtual RrxEnums.ResultStatus getParameters(RrxPersistencyContext context)
+        {
+            return RrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual RrxEnums.ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            return RrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         public virtual object getDataId(int context)
         {
             return null;

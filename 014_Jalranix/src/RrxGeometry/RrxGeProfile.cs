@@ -109,6 +109,16 @@ namespace Jalranix.RrxGeometry
 			return CompareTo(obj, -1);
 		}
 
+		public virtual ResultStatus getParameters(RrxPersistencyContext context)
+		{
+			return ResultStatus.kNotImplementedYet;
+		}
+
+		public virtual ResultStatus setParameters(RrxPersistencyContext context)
+		{
+			return ResultStatus.kNotImplementedYet;
+		}
+
 		public virtual object getDataId(int context)
 		{
 			return null;

@@ -259,6 +259,16 @@ namespace Jalranix.RrxGeometry
             }
             return status;
         }
+        public virtual ResultStatus getParameters(RrxPersistencyContext context)
+        {
+            return ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            return ResultStatus.kNotImplementedYet;
+        }
+
         #region properties
         
         public int SegmentCount { get { return NativeGeometry.getCurveCountOfContour(this.mSegments); } }

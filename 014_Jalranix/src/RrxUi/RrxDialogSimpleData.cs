@@ -83,7 +83,7 @@ namespace Jalranix.RrxUi
         {
             this.mDataGridView.parentShown();
         }
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
             RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
             if (resourceManager != null)

@@ -57,7 +57,7 @@ namespace Jalranix.RrxUi
         //
         //   helpPage:
         //     A string reference to store the parameters of the dialog.
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
             helpFileName = mHelpFileName;
             helpPage = mHelpPage;

@@ -489,7 +489,7 @@ namespace Jalranix.RrxUi
             // Do not put any code here.
         }//dialogShown end
 
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
             RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (pResourceManager != null)

@@ -641,7 +641,7 @@ namespace Jalranix.RrxUtils
             \return kSucceeded if everything went fine\n
                 kNotValid if bad input.
         */
-        public ResultStatus getFaces(Element element, RrxProperties.RrxIDataValidation validator, FaceArray faceArray)
+        public ResultStatus getFaces(Element element, RrxData.RrxProperties.RrxIDataValidation validator, FaceArray faceArray)
         {
             // Solid faces only: a null m_Solid gives kNotValid even in modeler mode. Matching
             // faces are added to the caller's array without clearing it. Changes the validator

@@ -6,7 +6,7 @@ namespace Jalranix.RrxUtils
         /// Raw native pointer; it is null until something assigns it, and this class does not free
         /// it.
         /// </summary>
-        public unsafe Jalranix.AModeler.Face* mFace;
+        public unsafe AModeler.Face* mFace;
 
         public unsafe RrxBodyFace()
         {

@@ -44,6 +44,38 @@ namespace Jalranix.RrxUtils {
 			return -1;
 		}
 
+		/// <summary>
+		/// Orders by the plane point, the data id: X, then Y, then Z. Data without a plane point
+		/// never compare equal.
+		/// </summary>
+		public virtual int CompareTo(object obj) {
+			RrxBodyTouchData other = obj as RrxBodyTouchData;
+			if (other == null) {
+				return 1;
+			}
+			if (mPlanePoint == null || other.mPlanePoint == null) {
+				return -1;
+			}
+			int result = mPlanePoint.X.CompareTo(other.mPlanePoint.X);
+			if (result == 0) {
+				result = mPlanePoint.Y.CompareTo(other.mPlanePoint.Y);
+			}
+			if (result == 0) {
+				result = mPlanePoint.Z.CompareTo(other.mPlanePoint.Z);
+			}
+			return result;
+		}
+
+		public virtual ResultStatus getParameters(RrxPersistencyContext context)
+		{
+			return ResultStatus.kNotImplementedYet;
+		}
+
+		public virtual ResultStatus setParameters(RrxPersistencyContext context)
+		{
+			return ResultStatus.kNotImplementedYet;
+		}
+
 		public virtual object getDataId(int context) {
 			return mPlanePoint;
 		}

@@ -15,6 +15,20 @@ namespace Jalranix.RrxUtils
     public partial class RrxContext : IDisposable
     {		
 		/// <summary>
+		/// A null document leaves the context reset and does not make it current.
+		/// </summary>
+		public RrxContext(Document document)
+		{
+			reset();
+			if (null != document)
+			{
+				mDocument = document;
+				mApplication = document.Application;
+				initializations();
+			}
+		}
+
+		/// <summary>
 		/// Only the controlled application is stored. The UI application, document, UI document and
 		/// view stay null for a context built this way.
 		/// </summary>
@@ -184,7 +198,67 @@ namespace Jalranix.RrxUtils
 		/// </summary>
 		public static RrxContext currentContext () { return mCurrentContext; }
 
+		/// <summary>
+		/// Puts the thread's UI culture back to the one setUiCulture replaced.
+		/// </summary>
+		public void resetUiCulture()
+		{
+			if (null != mUiCultureOld)
+			{
+				System.Threading.Thread.CurrentThread.CurrentUICulture = mUiCultureOld;
+				mUiCultureOld = null;
+			}
+		}
+
 		#region Private members
+
+		/// <summary>
+		/// Makes this context the current one; the context that was current before comes back
+		/// when this one is disposed.
+		/// </summary>
+		void initializations()
+		{
+			mPreviousContext = mCurrentContext;
+			mCurrentContext = this;
+		}
+
+		/// <summary>
+		/// Switches the thread's UI culture to the add-in's culture for the current project and
+		/// keeps the previous one for resetUiCulture. With bInitFromConfigFile the culture is first
+		/// read from the configuration file, when the file names one.
+		/// </summary>
+		void setUiCulture(bool bInitFromConfigFile)
+		{
+			if (bInitFromConfigFile)
+			{
+				using (Jalranix.RrxData.RrxApplicationOptions options = new Jalranix.RrxData.RrxApplicationOptions())
+				{
+					options.initFromXMLfile();
+					if (options.UiCulture != Jalranix.RrxEnums.Culture.kInvalid)
+						RrxLocalisation.setUiCulture(options.UiCulture);
+				}
+			}
+			mUiCultureOld = System.Threading.Thread.CurrentThread.CurrentUICulture;
+			System.Threading.Thread.CurrentThread.CurrentUICulture =
+				new CultureInfo(RrxLocalisation.getTextFromCulture(RrxLocalisation.getUiCulture()));
+		}
+
+		/// <summary>
+		/// The host refuses a tab name that already exists; that tab is then used as it is.
+		/// </summary>
+		void CreateRibbonTab(string tabName)
+		{
+			try
+			{
+				if (null != mUIApplication)
+					mUIApplication.CreateRibbonTab(tabName);
+				else if (null != mUIControlledApplication)
+					mUIControlledApplication.CreateRibbonTab(tabName);
+			}
+			catch (Autodesk.Revit.Exceptions.ArgumentException)
+			{
+			}
+		}
 
 		void setApplication (Autodesk.Revit.ApplicationServices.Application application)
         {
@@ -224,6 +298,7 @@ namespace Jalranix.RrxUtils
 		}
 		
 		static RrxContext mCurrentContext = null;
+		RrxContext mPreviousContext;
         Autodesk.Revit.ApplicationServices.Application mApplication;
 		Autodesk.Revit.ApplicationServices.ControlledApplication mControlledApplication;
 		UIControlledApplication mUIControlledApplication;
@@ -246,6 +321,8 @@ namespace Jalranix.RrxUtils
             if (bDisposing)
             {
                 this.resetUiCulture();
+                if (mCurrentContext == this)
+                    mCurrentContext = mPreviousContext;
             }
             else
             {

@@ -1,5 +1,4 @@
 using Autodesk.Revit.UI;
-using System.Windows.Interop;
 
 namespace Jalranix.RrxUtils
 {

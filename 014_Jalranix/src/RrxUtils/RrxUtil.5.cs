@@ -9,8 +9,6 @@ using Autodesk.Revit.DB.Structure;
 using Jalranix.RrxParameters;
 using Jalranix.RrxApplication;
 using System.Windows;
-using System.Windows.Interop;
-using System.Windows.Controls;
 
 namespace Jalranix.RrxUtils
 {
