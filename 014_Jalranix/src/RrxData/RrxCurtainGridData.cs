@@ -13,7 +13,7 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxCurtainGridData : IDisposable
     {
-        protected readonly RrxElementId mOwnerId;
+        protected readonly RrxElementId mOwnerId = new RrxElementId();
         protected static RrxElementIdArray mPanelWallIds = null;
         protected static RrxElementIdArray mPanelCurtainWallIds = null;
         protected static RrxElementIdArray mPanelIds = null;
@@ -23,9 +23,9 @@ namespace Jalranix.RrxData
         protected int mnULineCount;
         protected int mnVLineCount;
 
-        protected readonly List<RrxCurtainGridPanelData> mPanelDataArray;
-        protected readonly RrxElementIdArray mInsertIds;
-        protected readonly RrxElementIdArray mSubCurtainGridIds;
+        protected readonly List<RrxCurtainGridPanelData> mPanelDataArray = new List<RrxCurtainGridPanelData>();
+        protected readonly RrxElementIdArray mInsertIds = new RrxElementIdArray();
+        protected readonly RrxElementIdArray mSubCurtainGridIds = new RrxElementIdArray();
 
         /// <summary>
         /// Adds one entry per panel, keyed by the panel's element id. A null map gives

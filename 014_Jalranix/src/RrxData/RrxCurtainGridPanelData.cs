@@ -9,13 +9,13 @@ namespace Jalranix.RrxData
 {
     public class RrxCurtainGridPanelData : IDisposable
     {
-        protected readonly RrxElementId mCurtainWallId;
-        protected readonly RrxElementId mPanelId;
-        protected readonly RrxElementIdArray mInsertIds;
-        protected readonly RrxElementIdArray mInsertWallIds;
+        protected readonly RrxElementId mCurtainWallId = new RrxElementId();
+        protected readonly RrxElementId mPanelId = new RrxElementId();
+        protected readonly RrxElementIdArray mInsertIds = new RrxElementIdArray();
+        protected readonly RrxElementIdArray mInsertWallIds = new RrxElementIdArray();
         protected CurveArrArray         mCurves;
         protected XYZ                   mPoint;
-        protected readonly RrxBoundingBoxXYZ            mBox;
+        protected readonly RrxBoundingBoxXYZ mBox = new RrxBoundingBoxXYZ();
 
         /// <summary>
         /// Null or empty input leaves curves, point and box unchanged. Only the first loop feeds

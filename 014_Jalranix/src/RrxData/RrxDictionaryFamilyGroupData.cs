@@ -19,7 +19,7 @@ namespace Jalranix.RrxData
         /// There is one family-type dictionary per group member, rebuilt by
         /// refreshFamilyTypeDictionaries and owned and disposed by this object.
         /// </summary>
-        protected readonly RrxArray mFamilyDictionaries;     
+        protected readonly RrxArray mFamilyDictionaries = new RrxArray();     
         protected RrxFamilyGroup    mFamilyGroup;           //族组
 
         [HandleProcessCorruptedStateExceptions]

@@ -15,7 +15,7 @@ namespace Jalranix.RrxData
 	/// </summary>
 	public class RrxDictionaryFamilyTypeData : RrxDictionaryBaseData
 	{
-		protected readonly RrxFamily mFamily;
+		protected readonly RrxFamily mFamily = new RrxFamily();
 
 
         /// <summary>

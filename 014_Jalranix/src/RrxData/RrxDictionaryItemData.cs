@@ -13,7 +13,7 @@ namespace Jalranix.RrxData
     public class RrxDictionaryItemData : RrxObjectData
     {
         protected string msName;
-        protected readonly RrxElementId mElement;
+        protected readonly RrxElementId mElement = new RrxElementId();
         protected RrxDictionaryBaseData mOwnerDictionary;
 
         private void ReleaseManaged()

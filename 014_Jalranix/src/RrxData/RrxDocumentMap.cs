@@ -340,7 +340,7 @@ namespace Jalranix.RrxData
             return mActiveData;
         }
 
-        protected readonly RrxDocumentId mActiveDocumentId;
+        protected readonly RrxDocumentId mActiveDocumentId = new RrxDocumentId();
         protected object mActiveData;
         protected int mnUpdaterIndex;
 

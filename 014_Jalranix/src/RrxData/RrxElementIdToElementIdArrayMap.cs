@@ -21,11 +21,11 @@ namespace Jalranix.RrxData
         /// Key array; find reports either the key's position or the position where it would be
         /// inserted.
         /// </summary>
-        readonly RrxElementIdArray mElementIdArray;
+        readonly RrxElementIdArray mElementIdArray = new RrxElementIdArray();
         /// <summary>
         /// Value lists, one per key, indexed in step with mElementIdArray.
         /// </summary>
-        readonly List<RrxElementIdArray> mElementIdArrayArray;
+        readonly List<RrxElementIdArray> mElementIdArrayArray = new List<RrxElementIdArray>();
 
         /**
             Destructor.

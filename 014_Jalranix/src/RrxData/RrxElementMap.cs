@@ -20,7 +20,7 @@ namespace Jalranix.RrxData
     /// Maps a key element to an info element; values are stored as object in the underlying map and
     /// cast back on read.
     /// </summary>
-    readonly Jalranix.RrxUtils.SortedElementMap mMap;
+    readonly Jalranix.RrxUtils.SortedElementMap mMap = new Jalranix.RrxUtils.SortedElementMap();
     void cleanup()
     {
     }

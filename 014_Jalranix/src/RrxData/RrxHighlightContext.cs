@@ -34,16 +34,16 @@ namespace Jalranix.RrxData
     /// <summary>
     /// All the elements are copied to list mFurnitureElementIds to easily Delete them from a View (in method RrxTranUtilities.deleteElements)
     /// </summary>
-    protected readonly RrxElementIdArray mFurnitureElementIds;
+    protected readonly RrxElementIdArray mFurnitureElementIds = new RrxElementIdArray();
 
 
-    protected readonly RrxElementIdArray mElementToDeleteIds;
-    protected readonly RrxElementIdArray mElementToIsolateIds;
+    protected readonly RrxElementIdArray mElementToDeleteIds = new RrxElementIdArray();
+    protected readonly RrxElementIdArray mElementToIsolateIds = new RrxElementIdArray();
 
     protected bool mbHighlightElements;
     protected bool mbIsolateElements;
 
-    protected readonly RrxElementId mViewId;
+    protected readonly RrxElementId mViewId = new RrxElementId();
 
     /// <summary>
     /// (YesNo)(-1) means the user has not been asked yet. checkElementLimit asks only in that state
@@ -53,12 +53,12 @@ namespace Jalranix.RrxData
 
     protected bool mbCountFacesForHighlightEnabled;
     protected int mnTotalCountOfFacesForHighlight;
-    protected readonly List<RrxSelectionData> mSelectionData;
+    protected readonly List<RrxSelectionData> mSelectionData = new List<RrxSelectionData>();
 
     /// <summary>
     /// Instance of RrxBoundingBoxXYZ that holds bounding boxes of section box and it is built based on click for Remove Stamping (RrxCommand41) in Isolate mode or Isolate and Section Box mode, but only if the select element is only one.
     /// </summary>
-    protected readonly RrxBoundingBoxXYZ mSectionBox;
+    protected readonly RrxBoundingBoxXYZ mSectionBox = new RrxBoundingBoxXYZ();
 
     /// <summary>
     /// This is a list of pairs, not a dictionary, so the same plane can appear more than once and

@@ -11,7 +11,7 @@ namespace Jalranix.RrxData
   /// </summary>
   public class RrxLevelPlanViewData : IDisposable
   {
-    private readonly SortedElementMap mLevels;
+    private readonly SortedElementMap mLevels = new SortedElementMap();
 
     #region Assignment operator
 

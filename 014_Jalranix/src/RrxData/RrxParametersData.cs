@@ -15,7 +15,7 @@ namespace Jalranix.RrxData
     /// </summary>
     public abstract class RrxParametersData : RrxIData, IDisposable
     {
-        readonly RrxElementId mElement;
+        readonly RrxElementId mElement = new RrxElementId();
 
         public abstract ResultStatus getParameters(Element elem);
 

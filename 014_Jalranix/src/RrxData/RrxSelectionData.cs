@@ -209,12 +209,12 @@ namespace Jalranix.RrxData
     /// </summary>
     protected RrxHighlightContext mHighlightContext = null;
 
-    protected readonly List<RrxIHighlight> mData;
-    protected readonly RrxElementIdArray mElementIds;
-    protected readonly CurveArray mHighlightLines;
-    protected readonly RrxMap mPlaneToCurveArrayMap;
+    protected readonly List<RrxIHighlight> mData = new List<RrxIHighlight>();
+    protected readonly RrxElementIdArray mElementIds = new RrxElementIdArray();
+    protected readonly CurveArray mHighlightLines = new CurveArray();
+    protected readonly RrxMap mPlaneToCurveArrayMap = new RrxMap();
     protected Colors mColor;
-    protected readonly RrxElementId mMaterialId;
+    protected readonly RrxElementId mMaterialId = new RrxElementId();
     protected bool mbIsRoom;
 #endregion
 

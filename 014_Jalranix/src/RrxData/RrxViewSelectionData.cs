@@ -13,7 +13,7 @@ namespace Jalranix.RrxData
         {
         }
 
-        private readonly RrxElementIdArray mViewSelection;
+        private readonly RrxElementIdArray mViewSelection = new RrxElementIdArray();
         private bool mbCurrentViewOnly;
 
         public virtual int CompareTo(object obj, int context)

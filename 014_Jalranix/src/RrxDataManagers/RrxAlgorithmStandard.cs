@@ -174,7 +174,7 @@ namespace Jalranix.RrxDataManagers
         /// <summary>
         /// The custom algorithm array content.
         /// </summary>
-        protected readonly RrxAlgorithmArray mAlgorithmCustomArray;
+        protected readonly RrxAlgorithmArray mAlgorithmCustomArray = new RrxAlgorithmArray();
 
         /// <summary>
         /// The Id associated with the algorithm.

@@ -13,13 +13,13 @@ namespace Jalranix.RrxDataManagers
 
 		private ViewDetailLevel mDetailLevel;
 
-		private readonly RrxArray mBodyCache;
+		private readonly RrxArray mBodyCache = new RrxArray();
 
 		private int mnBodyType;
 
 		private BoundingBoxXYZ mTempView3DBox;
 
-		private readonly RrxElementIdArray mActiveElementsForSetGeometry;
+		private readonly RrxElementIdArray mActiveElementsForSetGeometry = new RrxElementIdArray();
 
 		private double mdSolidMinimVolume;
 

@@ -15,7 +15,7 @@ namespace Jalranix.RrxDataManagers {
         static RrxDictionaryManager mInstance = null;
         
         //the registered dictionaries
-        readonly RrxArray mDictionaries;
+        readonly RrxArray mDictionaries = new RrxArray();
         
         private void destroy() {
         }

@@ -23,7 +23,7 @@ namespace Jalranix.RrxDataManagers
         protected Guid mId;
         protected UpdateStatus mUpdateStatus;
         protected RrxIUpdater mUpdateParent;
-        protected readonly RrxArray mUpdaterElementDataArray;
+        protected readonly RrxArray mUpdaterElementDataArray = new RrxArray();
         protected int mnIndexMap;
         protected int mnUpdateMaxTime;
         protected bool mbOn;

@@ -18,6 +18,7 @@ namespace Jalranix.RrxDataManagers
 
         protected string mFileName;
         protected XmlTextReader mXMLReader;
+        protected XmlDocument mXMLDocument;
         protected readonly Stack<KeyValuePair<int, int>> mStatus = new Stack<KeyValuePair<int, int>>();
         protected RrxIPersistency mDataReader;
         protected readonly RrxPersistencyContext mContext = new RrxPersistencyContext(PersistencyType.kXML);
@@ -165,6 +166,41 @@ namespace Jalranix.RrxDataManagers
                 popStatus();
             }
             return true;
+        }
+
+        /// <summary>
+        /// Loads the whole file for editing; setAttributeValue changes it in memory and WriterSave
+        /// writes it back.
+        /// </summary>
+        public int WriterInit(string fileName)
+        {
+            mFileName = fileName;
+            mXMLDocument = new XmlDocument();
+            mXMLDocument.XmlResolver = null;
+            mXMLDocument.Load(fileName);
+            return 0;
+        }
+
+        /// <summary>
+        /// strNode is an XPath below the document; a node that is not found gives kNotFound.
+        /// </summary>
+        public ResultStatus setAttributeValue(string strNode, string attrName, string attrVal)
+        {
+            if (mXMLDocument == null || mXMLDocument.DocumentElement == null)
+                return ResultStatus.kNotSet;
+            XmlElement node = mXMLDocument.SelectSingleNode(strNode) as XmlElement;
+            if (node == null)
+                return ResultStatus.kNotFound;
+            node.SetAttribute(attrName, attrVal);
+            return ResultStatus.kOk;
+        }
+
+        public ResultStatus WriterSave()
+        {
+            if (mXMLDocument == null)
+                return ResultStatus.kNotSet;
+            mXMLDocument.Save(mFileName);
+            return ResultStatus.kOk;
         }
 
         #region IDisposable

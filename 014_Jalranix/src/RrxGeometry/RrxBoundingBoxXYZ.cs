@@ -521,9 +521,9 @@ namespace Jalranix.RrxGeometry
         private void csl()
         {
         }
-        private readonly RrxRange mRangeX;
-        private readonly RrxRange mRangeY;
-        private readonly RrxRange mRangeZ;
+        private readonly RrxRange mRangeX = new RrxRange();
+        private readonly RrxRange mRangeY = new RrxRange();
+        private readonly RrxRange mRangeZ = new RrxRange();
         private XYZ mMin;
         private XYZ mMax;
         #endregion "Member Variables"

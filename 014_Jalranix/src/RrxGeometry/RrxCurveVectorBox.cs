@@ -16,10 +16,10 @@ namespace Jalranix.RrxGeometry
         private XYZ mVector;
         private bool mbCollectGeometry;
         // Retrieves the CurveArray of each face
-        private readonly CurveArrArray mCurveArrArray;
-        private readonly RrxArray mFaceGeometry;
+        private readonly CurveArrArray mCurveArrArray = new CurveArrArray();
+        private readonly RrxArray mFaceGeometry = new RrxArray();
         private CurveArray mCurveArray; 
-        private readonly List<XYZ> mPoints;
+        private readonly List<XYZ> mPoints = new List<XYZ>();
 
         private void releaseResources()
         {

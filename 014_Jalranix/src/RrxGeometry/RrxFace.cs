@@ -15,7 +15,7 @@ namespace Jalranix.RrxGeometry
         /// <summary>
         /// The face owns this array and disposes it in Dispose.
         /// </summary>
-        private readonly CurveArray mCurveArray;   // bounding curves, end-to-end
+        private readonly CurveArray mCurveArray = new CurveArray();   // bounding curves, end-to-end
         private XYZ mMidPoint;               // midpoint of 1st curve
         private double mdPerimeter;             // perimeter of face
 

@@ -21,16 +21,16 @@ namespace Jalranix.RrxGeometry
     {
         private static RrxFullGeometryManager mpInstance = null;
 
-        private readonly Dictionary<object, object> mGeometryCache;
-        private readonly Dictionary<object, object> mStairCache;
-        private readonly List<string> mUpdatedLevels;
+        private readonly Dictionary<object, object> mGeometryCache = new Dictionary<object, object>();
+        private readonly Dictionary<object, object> mStairCache = new Dictionary<object, object>();
+        private readonly List<string> mUpdatedLevels = new List<string>();
         private bool mbInitialized;
         private bool mbCacheIs3D;
         private bool mJoinWalls;
 
         private ResultStatus mLastOperationResultStatus;
 
-        private readonly RrxMap mRoomElementsProfilesMap;
+        private readonly RrxMap mRoomElementsProfilesMap = new RrxMap();
 
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace Jalranix.RrxGeometry
 {
   public class RrxGeRoomProfile : RrxGeProfile, RrxIData
   {
-    protected readonly RrxElementId mRoom;
+    protected readonly RrxElementId mRoom = new RrxElementId();
     protected double mdRoomComputationHeight;
 
     public override int CompareTo(object obj, int context) { return (CompareTo(obj)); }

@@ -19,7 +19,7 @@ namespace Jalranix.RrxGeometry
     /// stored in either direction. Point, vertex and direction lookups rely on this order rather
     /// than on each curve's own start and end.
     /// </summary>
-    private readonly CurveArray mCurves;
+    private readonly CurveArray mCurves = new CurveArray();
 
     /// <summary>
     /// Copies the data from another profile

@@ -449,12 +449,12 @@ namespace Jalranix.RrxParameters
         // Protected Members
         // ---------------------------------------------------------------------
 
-        protected readonly RrxStringResource mName;
+        protected readonly RrxStringResource mName = new RrxStringResource();
         /// <summary>
         /// The field is readonly, yet its Id1 and Id2 are still changed through the Id property
         /// when a definition is registered.
         /// </summary>
-        protected readonly RrxIntIntId mId;
+        protected readonly RrxIntIntId mId = new RrxIntIntId();
         protected RrxParameterDefinitionGroup mParameterGroup;
         protected Definition mDefinition;
 

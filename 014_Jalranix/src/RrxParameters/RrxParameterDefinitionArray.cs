@@ -317,6 +317,6 @@ namespace Jalranix.RrxParameters
         // ---------------------------------------------------------------------
         // Protected Members
         // ---------------------------------------------------------------------
-        private readonly RrxArray mParameterDefinitionArray;
+        private readonly RrxArray mParameterDefinitionArray = new RrxArray();
     }
 }

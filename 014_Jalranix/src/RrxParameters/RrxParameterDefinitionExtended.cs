@@ -13,7 +13,7 @@ namespace Jalranix.RrxParameters
     /// </summary>
     public class RrxParameterDefinitionExtended : RrxParameterDefinitionShared
     {
-        private readonly RrxParameterDefinitionArray mParameterDefinitionArray;
+        private readonly RrxParameterDefinitionArray mParameterDefinitionArray = new RrxParameterDefinitionArray();
 
         private Element mElement;
 

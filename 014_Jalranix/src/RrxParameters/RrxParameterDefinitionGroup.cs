@@ -13,7 +13,7 @@ namespace Jalranix.RrxParameters
     /// </summary>
     public class RrxParameterDefinitionGroup : RrxParameterDefinitionArray
     {
-        private readonly RrxStringResource mName;
+        private readonly RrxStringResource mName = new RrxStringResource();
         private ParameterGroups mParameterGroup;
 
         /// <summary>

@@ -26,7 +26,7 @@ namespace Jalranix.RrxUi
 		/// </summary>
 		private Array mStringResources;
 
-		private readonly RrxMap mCategoryToElementNameMap;
+		private readonly RrxMap mCategoryToElementNameMap = new RrxMap();
 
 		/// <summary>
 		/// Each value other than kInvalid is an array index. Adding or reordering entries shifts

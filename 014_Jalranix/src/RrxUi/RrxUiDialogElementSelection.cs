@@ -19,7 +19,7 @@ namespace Jalranix.RrxUi
         /// Maps the id strings held in the selection list to their elements; it is disposed
         /// together with the dialog.
         /// </summary>
-        private readonly RrxMap mDocumentMaterialsMap;
+        private readonly RrxMap mDocumentMaterialsMap = new RrxMap();
 
         private String mHelpFileName;
         private String mHelpPage;

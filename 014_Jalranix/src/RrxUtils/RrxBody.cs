@@ -3018,13 +3018,13 @@ namespace Jalranix.RrxUtils
         /// <summary>
         /// Readonly, so it is reset in place rather than replaced.
         /// </summary>
-        readonly RrxBoundingBoxXYZ mBoundingBox;
-        readonly List<CurveArrArray> mSolidCurves;
+        readonly RrxBoundingBoxXYZ mBoundingBox = new RrxBoundingBoxXYZ();
+        readonly List<CurveArrArray> mSolidCurves = new List<CurveArrArray>();
         Transform mSolidTransform;
-        readonly RrxElementId mElementId;
+        readonly RrxElementId mElementId = new RrxElementId();
         #endregion
         #region Local Members
-		readonly FaceArray mFaces;
+		readonly FaceArray mFaces = new FaceArray();
         int mnFaceIndex;
         bool mbUpdateGeometry;
         bool mbUpdateTransform;

@@ -6,9 +6,9 @@ using Jalranix.RrxEnums;
 
 namespace Jalranix.RrxUtils {
   public class RrxBodyPlanar : RrxBody {
-    private readonly RrxElementId mElementId;
-    private readonly RrxElementIdArray mElementReferences;
-    private readonly RrxCurveVectorBox mPlanarGeometry;
+    private readonly RrxElementId mElementId = new RrxElementId();
+    private readonly RrxElementIdArray mElementReferences = new RrxElementIdArray();
+    private readonly RrxCurveVectorBox mPlanarGeometry = new RrxCurveVectorBox();
     /// <summary>
     /// Copies base body state first, then the planar fields only when the source is also planar; a
     /// null source or self-copy leaves this body unchanged.

@@ -19,8 +19,8 @@ namespace Jalranix.RrxUtils {
 		/// Face loops of the first body; mCurves1 holds those of the second.
 		/// </summary>
 		readonly CurveArrArray mCurves;
-		readonly CurveArrArray mCurves1;
-		readonly RrxArray mFaceGeometry1;
+		readonly CurveArrArray mCurves1 = new CurveArrArray();
+		readonly RrxArray mFaceGeometry1 = new RrxArray();
 		RrxGeProfile mProfile;
 		Transform mTransform;
 		double mdProjectedElevation;

@@ -12,7 +12,7 @@ namespace Jalranix.RrxUtils
         private double mdTolLen = 0;
         private double mdTolAng = 0;
         private bool mbUseGlobalLengthTolerance = false;
-        private readonly RrxAModelerOptions mAModelerOptions;
+        private readonly RrxAModelerOptions mAModelerOptions = new RrxAModelerOptions();
 
         #region Constructor/Destructor
         /// <summary>

@@ -17,13 +17,13 @@ namespace Jalranix.RrxUtils
         /// <summary>
         /// The main body's THIS box
         /// </summary>
-        public readonly RrxGeom.RrxBoundingBoxXYZ mBox;
+        public readonly RrxGeom.RrxBoundingBoxXYZ mBox = new RrxGeom.RrxBoundingBoxXYZ();
 
         /// <summary>
         /// The points that make up the ouline of the main body's THIS box
         /// as it intersects a THAT body.
         /// </summary>
-        public readonly Autodesk.Revit.DB.CurveArrArray mCurves;
+        public readonly Autodesk.Revit.DB.CurveArrArray mCurves = new Autodesk.Revit.DB.CurveArrArray();
 
         public void ResetState()
         {

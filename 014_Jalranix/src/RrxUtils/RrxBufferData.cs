@@ -30,7 +30,7 @@ namespace Jalranix.RrxUtils
         /// <summary>
         /// Built bytes that the get methods read from, filled by buildBuffer.
         /// </summary>
-        protected readonly RrxHugeBufferData mBuffer;
+        protected readonly RrxHugeBufferData mBuffer = new RrxHugeBufferData();
         /// <summary>
         /// Byte size the buffer will have once built: one type byte plus the payload of each
         /// record. A Double adds 9.
@@ -49,7 +49,7 @@ namespace Jalranix.RrxUtils
         /// Records queued by the add methods in call order. They are written to mBuffer by
         /// buildBuffer.
         /// </summary>
-        protected readonly List<RrxBufferStackData> mStack;
+        protected readonly List<RrxBufferStackData> mStack = new List<RrxBufferStackData>();
         /// <summary>
         /// Selects the string layout when reading. At 101 and below the characters sit inline in
         /// the buffer; above 101 they sit in msBufferString.

@@ -15,8 +15,8 @@ namespace Jalranix.RrxUtils
     {
         protected View mView;
         protected XYZ mPoint;
-        protected readonly RrxBoundingBoxXYZ mBoxReference;
-        protected readonly RrxIntInfoSortedArray mElementBodyList;
+        protected readonly RrxBoundingBoxXYZ mBoxReference = new RrxBoundingBoxXYZ();
+        protected readonly RrxIntInfoSortedArray mElementBodyList = new RrxIntInfoSortedArray();
         protected RrxBody mBodyReference;
 
         /// <summary>

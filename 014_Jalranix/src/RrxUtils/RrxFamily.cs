@@ -16,11 +16,11 @@ namespace Jalranix.RrxUtils
             kRoomTagType,
             kSpecialtyEquipmentType
         }
-        private  readonly RrxElementIdArray      mTypes;
-        private  readonly RrxStringResource      mFamilyName;
+        private  readonly RrxElementIdArray mTypes = new RrxElementIdArray();
+        private  readonly RrxStringResource mFamilyName = new RrxStringResource();
         private  String                         mPath;
         private  Type                           mType;
-        private  readonly RrxBitFlag             mFlags;
+        private  readonly RrxBitFlag mFlags = new RrxBitFlag(32);
         private  Family                         mFamily;
         private  bool                           isInternalFamily;
 

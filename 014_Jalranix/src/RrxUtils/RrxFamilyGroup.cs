@@ -26,7 +26,7 @@ namespace Jalranix.RrxUtils
         protected string                mGroupSignatureStandardIndependent;
         protected bool                  mbInitialized;
 
-        protected readonly RrxFamily    mDefaultFamily;   //默认族（loaded）
+        protected readonly RrxFamily mDefaultFamily = new RrxFamily();   //默认族（loaded）
 
         //
         // Summary:

@@ -16,7 +16,7 @@ namespace Jalranix.RrxUtils
     /// </summary>
     public class RrxTriangleData : IDisposable
     {
-        private readonly RrxGeom.RrxPlane mPlane;
+        private readonly RrxGeom.RrxPlane mPlane = new RrxGeom.RrxPlane();
 
         private Autodesk.Revit.DB.XYZ mPoint1;
         private Autodesk.Revit.DB.XYZ mPoint2;

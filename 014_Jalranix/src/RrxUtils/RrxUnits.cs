@@ -16,7 +16,7 @@ namespace Jalranix.RrxUtils
         private double mScaleLength;
         private double mScaleArea;
         private double mScaleVolume; 
-        private readonly RrxBitFlag mScaleInit;
+        private readonly RrxBitFlag mScaleInit = new RrxBitFlag(32);
 
         protected virtual void Dispose(bool disposing)
         {
