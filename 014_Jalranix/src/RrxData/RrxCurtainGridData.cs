@@ -13,7 +13,7 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxCurtainGridData : IDisposable
     {
-        protected readonly RrxElementId mOwnerId;
+        protected readonly RrxElementId mOwnerId = new RrxElementId();
         protected static RrxElementIdArray mPanelWallIds = null;
         protected static RrxElementIdArray mPanelCurtainWallIds = null;
         protected static RrxElementIdArray mPanelIds = null;
@@ -23,9 +23,9 @@ namespace Jalranix.RrxData
         protected int mnULineCount;
         protected int mnVLineCount;
 
-        protected readonly List<RrxCurtainGridPanelData> mPanelDataArray;
-        protected readonly RrxElementIdArray mInsertIds;
-        protected readonly RrxElementIdArray mSubCurtainGridIds;
+        protected readonly List<RrxCurtainGridPanelData> mPanelDataArray = new List<RrxCurtainGridPanelData>();
+        protected readonly RrxElementIdArray mInsertIds = new RrxElementIdArray();
+        protected readonly RrxElementIdArray mSubCurtainGridIds = new RrxElementIdArray();
 
         /// <summary>
         /// Adds one entry per panel, keyed by the panel's element id. A null map gives
@@ -35,7 +35,7 @@ namespace Jalranix.RrxData
         {
             if (curtainPanelMap == null)
             {
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             
             int i;
@@ -51,7 +51,7 @@ namespace Jalranix.RrxData
                 curtainPanelMap.add(panelData.PanelId.ElementId, panelData.InsertIds);
             }
             
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public RrxElementId OwnerId
@@ -186,7 +186,7 @@ namespace Jalranix.RrxData
 
                 if (elemWallType == null)
                 {
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 }
 
                 ElementType elemWallTypeDup = null;
@@ -197,12 +197,12 @@ namespace Jalranix.RrxData
 
                 if (name == null)
                 {
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 }
 
                 // Duplicate changes the document, so the caller must have a transaction open.
                 elemWallTypeCloned = elemWallTypeDup = elemWallType.Duplicate(name);
-                status = ResultStatus.Succeeded;
+                status = ResultStatus.kOk;
                 
                 return status;
             }

@@ -36,10 +36,10 @@ namespace Jalranix.RrxGeometry
       {
          if (box == null) return false;
 
-         if (RrxUtilDb.compare(Min.U, box.Max.U) == CompareStatus.BIG) return false;
-         if (RrxUtilDb.compare(Max.U, box.Min.U) == CompareStatus.SMALL) return false;
-         if (RrxUtilDb.compare(Min.V, box.Max.V) == CompareStatus.BIG) return false;
-         if (RrxUtilDb.compare(Max.V, box.Min.V) == CompareStatus.SMALL) return false;
+         if (RrxUtilDb.compare(Min.U, box.Max.U) == CompareStatus.kBigger) return false;
+         if (RrxUtilDb.compare(Max.U, box.Min.U) == CompareStatus.kSmaller) return false;
+         if (RrxUtilDb.compare(Min.V, box.Max.V) == CompareStatus.kBigger) return false;
+         if (RrxUtilDb.compare(Max.V, box.Min.V) == CompareStatus.kSmaller) return false;
          return true;
       }
 
@@ -51,7 +51,7 @@ namespace Jalranix.RrxGeometry
 
       public ResultStatus Include(UV point)
       {
-         if (point == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+         if (point == null) return ResultStatus.kInvalidInput;
          // With a transform set, the point is lifted to Z = 0, mapped, and only the mapped X and Y
          // are kept. For example, a 90° rotation about Z turns (1, 0) into (0, 1).
          if (mTransform != null)
@@ -63,17 +63,17 @@ namespace Jalranix.RrxGeometry
                if (rotPoint != null)
                {
                   Include(rotPoint.X, rotPoint.Y);
-                  return ResultStatus.SUCCEEDED;
+                  return ResultStatus.kOk;
                }
             }
          }
          Include(point.U, point.V);
-         return ResultStatus.SUCCEEDED;
+         return ResultStatus.kOk;
       }
 
       public ResultStatus Include(BoundingBoxXYZ box)
       {
-         if (box == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+         if (box == null) return ResultStatus.kInvalidInput;
          // Only the min and max corners are added, with Z dropped, so the box grows to the plan
          // footprint of the 3D box.
          Include(new UV(box.Min.X, box.Min.Y));
@@ -82,14 +82,14 @@ namespace Jalranix.RrxGeometry
 
       public ResultStatus Include(XYZ point)
       {
-         if (point == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+         if (point == null) return ResultStatus.kInvalidInput;
          Include(new UV(point.X, point.Y));
-         return ResultStatus.SUCCEEDED;
+         return ResultStatus.kOk;
       }
 
       public ResultStatus Include(Curve curve)
       {
-         if (curve == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+         if (curve == null) return ResultStatus.kInvalidInput;
          // Exact type checks: only Line and Arc are handled. Any other curve type adds nothing and
          // still returns SUCCEEDED.
          if (curve.GetType() == typeof(Line))
@@ -100,7 +100,7 @@ namespace Jalranix.RrxGeometry
          else if (curve.GetType() == typeof(Arc))
          {
             Arc arc = (Arc)curve;
-            if (arc == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+            if (arc == null) return ResultStatus.kInvalidInput;
 
             // Points one radius from the center along ±X and ±Y are projected onto the arc, giving
             // the arc point nearest each extreme. For a full arc centered at (0,0) with radius 2,
@@ -124,12 +124,12 @@ namespace Jalranix.RrxGeometry
             if (y2 != null) addV(y2.XYZPoint.Y);
          }
 
-         return ResultStatus.SUCCEEDED;
+         return ResultStatus.kOk;
       }
 
       public ResultStatus Include(RrxBoundingBoxUV box)
       {
-         if (box == null) return ResultStatus.FAILED_INVALID_PARAMETER;
+         if (box == null) return ResultStatus.kInvalidInput;
          Include(box.Min);
          return Include(box.Max);
       }
@@ -146,11 +146,11 @@ namespace Jalranix.RrxGeometry
          }
          else
          {
-            if (RrxUtilDb.compare(u, Min.U) == CompareStatus.SMALL)
+            if (RrxUtilDb.compare(u, Min.U) == CompareStatus.kSmaller)
             {
                base.Min = new UV(u, Min.V);
             }
-            if (RrxUtilDb.compare(u, Max.U) == CompareStatus.BIG)
+            if (RrxUtilDb.compare(u, Max.U) == CompareStatus.kBigger)
             {
                base.Max = new UV(u, Max.V);
             }
@@ -167,11 +167,11 @@ namespace Jalranix.RrxGeometry
          }
          else
          {
-            if (RrxUtilDb.compare(v, Min.V) == CompareStatus.SMALL)
+            if (RrxUtilDb.compare(v, Min.V) == CompareStatus.kSmaller)
             {
                base.Min = new UV(Min.U, v);
             }
-            if (RrxUtilDb.compare(v, Max.V) == CompareStatus.BIG)
+            if (RrxUtilDb.compare(v, Max.V) == CompareStatus.kBigger)
             {
                base.Max = new UV(Max.U, v);
             }

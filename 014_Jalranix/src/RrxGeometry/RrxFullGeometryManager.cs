@@ -21,16 +21,16 @@ namespace Jalranix.RrxGeometry
     {
         private static RrxFullGeometryManager mpInstance = null;
 
-        private readonly Dictionary<object, object> mGeometryCache;
-        private readonly Dictionary<object, object> mStairCache;
-        private readonly List<string> mUpdatedLevels;
+        private readonly Dictionary<object, object> mGeometryCache = new Dictionary<object, object>();
+        private readonly Dictionary<object, object> mStairCache = new Dictionary<object, object>();
+        private readonly List<string> mUpdatedLevels = new List<string>();
         private bool mbInitialized;
         private bool mbCacheIs3D;
         private bool mJoinWalls;
 
         private ResultStatus mLastOperationResultStatus;
 
-        private readonly RrxMap mRoomElementsProfilesMap;
+        private readonly RrxMap mRoomElementsProfilesMap = new RrxMap();
 
 
         /// <summary>
@@ -124,11 +124,11 @@ namespace Jalranix.RrxGeometry
             XYZ ptEnd;
             IntersectionResultArray intResultArr = null;
 
-            var up = PlaneSectionType.CURVE_NOT_PLANAR;
+            var up = PlaneSectionType.kError;
 
             // Unbound curves have no endpoints to test and are never cut.
             if (!curve.IsBound)
-                return PlaneSectionType.CURVE_NOT_PLANAR;
+                return PlaneSectionType.kError;
 
             // An existing array is appended to, not replaced. Callers that want only this curve's
             // pieces must pass null.
@@ -160,17 +160,17 @@ namespace Jalranix.RrxGeometry
                         crossPt = ptEnd;
                     Autodesk.Revit.DB.Line Line3D = Autodesk.Revit.DB.Line.CreateBound(crossPt, pt);
                     result.Append(Line3D);
-                    up = PlaneSectionType.CURVE_OUTSIDE_OF_PLANE;
+                    up = PlaneSectionType.kIntersect;
                 }
                 else if (((ptStart + ptEnd) / 2).Z > zHeight)// curve is entirely on one side
                 {
-                    up = PlaneSectionType.CURVE_ABOVE_PLANE;
+                    up = PlaneSectionType.kAbove;
                     if (keepUpper)
                         result.Append(curve);
                 }
                 else
                 {
-                    up = PlaneSectionType.CURVE_BELOW_PLANE;
+                    up = PlaneSectionType.kBelow;
                     if (!keepUpper)
                         result.Append(curve);
                 }
@@ -212,13 +212,13 @@ namespace Jalranix.RrxGeometry
                     {
                         if (arcCenter.Z > zHeight)
                         {
-                            up = PlaneSectionType.CURVE_ABOVE_PLANE;
+                            up = PlaneSectionType.kAbove;
                             if (keepUpper)
                                 result.Append(curve);
                         }
                         else
                         {
-                            up = PlaneSectionType.CURVE_BELOW_PLANE;
+                            up = PlaneSectionType.kBelow;
                             if (!keepUpper)
                                 result.Append(curve);
                         }
@@ -262,7 +262,7 @@ namespace Jalranix.RrxGeometry
                             XYZ projOnFlat = arc.Project(chopPt).XYZPoint;
                             Autodesk.Revit.DB.Arc arc3D = Autodesk.Revit.DB.Arc.Create(cutPt, interPt, projOnFlat);
                             result.Append(arc3D);
-                            return PlaneSectionType.CURVE_OUTSIDE_OF_PLANE;
+                            return PlaneSectionType.kIntersect;
                         } // intResultSize == 1
                         else if (intResultArr.Size == 2) //chop the whole thing in two halves
                         {
@@ -298,7 +298,7 @@ namespace Jalranix.RrxGeometry
                                 Autodesk.Revit.DB.Arc arc2 = Autodesk.Revit.DB.Arc.Create(ptEnd, cutPt2, actualIntPt2);
                                 result.Append(arc1);
                                 result.Append(arc2);
-                                return PlaneSectionType.CURVE_OUTSIDE_OF_PLANE;
+                                return PlaneSectionType.kIntersect;
                             }
                             else // keep the piece between the two intersection points
                             {
@@ -310,7 +310,7 @@ namespace Jalranix.RrxGeometry
                                 XYZ actualIntPt1 = arc.Project(randPt1).XYZPoint;
                                 Autodesk.Revit.DB.Arc arc1 = Autodesk.Revit.DB.Arc.Create(p1, p2, actualIntPt1);
                                 result.Append(arc1);
-                                return PlaneSectionType.CURVE_OUTSIDE_OF_PLANE;
+                                return PlaneSectionType.kIntersect;
                             }
 
 
@@ -324,13 +324,13 @@ namespace Jalranix.RrxGeometry
                 {
                     if (arcCenter.Z > zHeight)
                     {
-                        up = PlaneSectionType.CURVE_ABOVE_PLANE;
+                        up = PlaneSectionType.kAbove;
                         if (keepUpper)
                             result.Append(curve);
                     }
                     else
                     {
-                        up = PlaneSectionType.CURVE_BELOW_PLANE;
+                        up = PlaneSectionType.kBelow;
                         if (!keepUpper)
                             result.Append(curve);
                     }
@@ -375,7 +375,7 @@ namespace Jalranix.RrxGeometry
                             newCurveArray = null;
                             // CURVE_NOT_PLANAR curves are dropped, so a loop can come back open or
                             // empty. The cut ends are not joined.
-                            if (sectionCurveAtZ(c, zHeight, keepUpper, ref newCurveArray) != PlaneSectionType.CURVE_NOT_PLANAR)
+                            if (sectionCurveAtZ(c, zHeight, keepUpper, ref newCurveArray) != PlaneSectionType.kError)
                             {
                                 foreach (Curve nc in newCurveArray)
                                     caNew.Append(nc);
@@ -504,7 +504,7 @@ namespace Jalranix.RrxGeometry
 
             if (geoElem != null)
             {
-                RrxUtil.getFaces(geoElem, FaceType.HORIZONTAL, 0, faceArr);
+                RrxUtil.getFaces(geoElem, FaceType.kTopAndBottom, 0, faceArr);
 
                 FaceArray faceArrHoriz = new FaceArray();
                 int faceArrSize = faceArr.Size;
@@ -521,7 +521,7 @@ namespace Jalranix.RrxGeometry
                         // Faces that fail validation are skipped, and the validator's output
                         // object is ignored.
                         ResultStatus vrs = facesValidation.validate(f, ref tmp);
-                        if (vrs != ResultStatus.SUCCEEDED)
+                        if (vrs != ResultStatus.kOk)
                             continue;
                     }
 
@@ -624,40 +624,40 @@ namespace Jalranix.RrxGeometry
         public ResultStatus getElementProfile(Element elem, Level level, ref RrxGeProfile profile)
         {
             if (elem == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             if (level == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             // Profiles are keyed by the pair of element id and level id, so one element can hold a
             // different profile per level.
             RrxIntIntId idComp = new RrxIntIntId(elem.Id.IntegerValue, level.Id.IntegerValue);
             if (idComp == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             var profIn = mRoomElementsProfilesMap.getValue(idComp) as RrxGeProfile;
             // profile is overwritten on a miss too, so the caller's previous value becomes null.
             profile = profIn;
             if (profIn != null)
             {
-                return ResultStatus.SUCCEEDED;
+                return ResultStatus.kOk;
             }
 
 
-            return ResultStatus.GRAPHICS_DATA_NOT_AVAILABLE;
+            return ResultStatus.kNotFound;
         }
 
         public ResultStatus addElementProfile(Element elem, Level level, RrxGeProfile profile)
         {
             if (elem == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             if (level == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             RrxIntIntId idComp = new RrxIntIntId(elem.Id.IntegerValue, level.Id.IntegerValue);
             if (idComp == null)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
            
 
             // A null profile is not rejected here. What happens on a repeated key is up to the
@@ -713,7 +713,7 @@ namespace Jalranix.RrxGeometry
                         loopArr = new CurveArray();
                         // Loops that fail conversion are left out, but the face still adds its
                         // CurveArrArray, which may be empty.
-                        if (RrxUtil.convertEdgeArrayToCurveArray(eArr, f, ref loopArr) == ResultStatus.SUCCEEDED)
+                        if (RrxUtil.convertEdgeArrayToCurveArray(eArr, f, ref loopArr) == ResultStatus.kOk)
                         {
                             if (transf != null)
                             {
@@ -750,13 +750,13 @@ namespace Jalranix.RrxGeometry
             // A point exactly at zHeight counts as below, the same rule sectionCurveAtZ uses.
             if (point.Z > zHeight)
             {
-                up = PlaneSectionType.CURVE_ABOVE_PLANE;
+                up = PlaneSectionType.kAbove;
                 if (keepUpper)
                     result.Append(curve);
             }
             else
             {
-                up = PlaneSectionType.CURVE_BELOW_PLANE;
+                up = PlaneSectionType.kBelow;
                 if (!keepUpper)
                     result.Append(curve);
             }
@@ -864,12 +864,12 @@ namespace Jalranix.RrxGeometry
                 // arrTo is appended to, never cleared.
                 arrTo = new List<CurveArrArray>();
                 if (null == arrTo)
-                    return ResultStatus.INVALID_VALUE;
+                    return ResultStatus.kInvalidData;
             }
 
             // A null source returns INVALID_VALUE after arrTo may already have been created.
             if (null == arrFrom)
-                return ResultStatus.INVALID_VALUE;
+                return ResultStatus.kInvalidData;
 
             foreach (CurveArrArray cArrArr in arrFrom)
             {
@@ -885,7 +885,7 @@ namespace Jalranix.RrxGeometry
                 }
             }
             #endregion
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
         #endregion
 

@@ -15,8 +15,8 @@ namespace Jalranix.RrxUtils
     {
         protected View mView;
         protected XYZ mPoint;
-        protected readonly RrxBoundingBoxXYZ mBoxReference;
-        protected readonly RrxIntInfoSortedArray mElementBodyList;
+        protected readonly RrxBoundingBoxXYZ mBoxReference = new RrxBoundingBoxXYZ();
+        protected readonly RrxIntInfoSortedArray mElementBodyList = new RrxIntInfoSortedArray();
         protected RrxBody mBodyReference;
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Jalranix.RrxUtils
                 {
                     do
                     {
-                        if ((mElementBodyList.getAt(i, ref nId, ref pvUserData) == ResultStatus.Succeeded) && (pvUserData != null))
+                        if ((mElementBodyList.getAt(i, ref nId, ref pvUserData) == ResultStatus.kOk) && (pvUserData != null))
                         {
                             IDisposable tempDisposable = pvUserData as IDisposable;
                             if (tempDisposable != null)
@@ -102,7 +102,7 @@ namespace Jalranix.RrxUtils
 
             if (element == null)
             {
-                return RrxBodyInterferenceType.noIntersect;
+                return RrxBodyInterferenceType.kBodiesDoNotInterfere;
             }
 
             if (mView == null)
@@ -116,7 +116,7 @@ namespace Jalranix.RrxUtils
             view = mView;
             if(view == null)
             {
-                 return RrxBodyInterferenceType.noIntersect;
+                 return RrxBodyInterferenceType.kBodiesDoNotInterfere;
             }
 
             // Box prefilter: the element box grows by mPoint on each side. For example, Min
@@ -131,7 +131,7 @@ namespace Jalranix.RrxUtils
                 mBoxReference.add(box.Max + mPoint);
                 if (!mBodyReference.BoundingBox.intersect(mBoxReference))
                 {
-                    return RrxBodyInterferenceType.noIntersect;
+                    return RrxBodyInterferenceType.kBodiesDoNotInterfere;
                 }
             }
 
@@ -163,7 +163,7 @@ namespace Jalranix.RrxUtils
 
                 if (Body == null)
                 {
-                    return RrxBodyInterferenceType.noIntersect;
+                    return RrxBodyInterferenceType.kBodiesDoNotInterfere;
                 }
                 // From here on the cache owns the body.
                 mElementBodyList.insertSorted(element.Id.IntegerValue, Body);
