@@ -11,7 +11,7 @@ dotnet build tests/Jalranix.Tests/Jalranix.Tests.csproj -nologo -v q -clp:NoSumm
 runner="$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe"
 log=$(mktemp)
 set +e
-MONO_IOMAP=all xvfb-run -a mono "$runner" tests/Jalranix.Tests/bin/Debug/net48/Jalranix.Tests.dll -noshadow "$@" | tee "$log"
+MONO_IOMAP=all xvfb-run -a mono "$runner" tests/Jalranix.Tests/bin/Debug/net48/Jalranix.Tests.dll -noshadow -parallel none "$@" | tee "$log"
 rc=${PIPESTATUS[0]}
 set -e
 total=$(sed -n 's/.*Total: \([0-9]*\), Errors: \([0-9]*\), Failed: \([0-9]*\), Skipped: \([0-9]*\).*/\1 \2 \3 \4/p' "$log" | tail -1)
