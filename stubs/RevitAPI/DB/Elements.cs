@@ -1,0 +1,585 @@
+// Revit API stand-in: Autodesk.Revit.DB element kinds (levels, walls, floors, roofs, ceilings,
+// families and instances, materials, views, groups, openings, model/detail curves, ...).
+// Geometry is built plainly: walls and floors are extrusions of their sketch.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public abstract partial class Location { }
+    public partial class LocationCurve : Location
+    {
+        internal LocationCurve(Curve c) { Curve = c; }
+        public Curve Curve { get; set; }
+    }
+    public partial class LocationPoint : Location
+    {
+        internal LocationPoint(XYZ p) { Point = p; }
+        public XYZ Point { get; set; }
+        public double Rotation { get; internal set; }
+    }
+
+    public partial class ElementType : Element
+    {
+        public string FamilyName { get; internal set; } = "";
+        public bool CanBeDeleted => true;
+        public virtual ElementType Duplicate(string name)
+        {
+            var t = (ElementType)MemberwiseClone();
+            typeof(Element).GetField("mParams", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance)
+                .SetValue(t, new List<Parameter>());
+            mDoc.Add(t, Category?.BuiltInCategory ?? BuiltInCategory.INVALID);
+            t.mName = name;
+            foreach (var p in mParams) t.AddParameter(p.Definition, p.mValue, p.IsReadOnly);
+            return t;
+        }
+    }
+
+    public partial class Level : Element
+    {
+        public double Elevation { get => get_Parameter(BuiltInParameter.LEVEL_ELEV)?.AsDouble() ?? 0; set => SetBuiltIn(BuiltInParameter.LEVEL_ELEV, value); }
+        public double ProjectElevation => Elevation;
+        public static Level Create(Document doc, double elevation) { var l = doc.Add(new Level(), BuiltInCategory.OST_Levels); l.Elevation = elevation; l.mName = "Level " + elevation; return l; }
+    }
+
+    public partial class HostObjAttributes : ElementType
+    {
+        internal CompoundStructure mStructure;
+        public CompoundStructure GetCompoundStructure() => mStructure;
+        public void SetCompoundStructure(CompoundStructure s) => mStructure = s;
+    }
+    public partial class WallType : HostObjAttributes
+    {
+        public WallKind Kind { get; internal set; } = WallKind.Basic;
+        public double Width => mStructure?.GetWidth() ?? get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM)?.AsDouble() ?? 0;
+        public WallFunction Function { get; set; } = WallFunction.Interior;
+    }
+    public partial class FloorType : HostObjAttributes { public bool IsFoundationSlab { get; internal set; } }
+    public partial class CeilingType : HostObjAttributes { }
+    public partial class RoofType : HostObjAttributes { }
+
+    public partial class HostObject : Element
+    {
+        public IList<ElementId> FindInserts(bool addRectOpenings, bool includeShadows, bool includeEmbeddedWalls, bool includeSharedEmbeddedInserts)
+            => mDoc.mElements.Values.Where(e => e is FamilyInstance fi && fi.Host == this || e is Opening o && o.Host == this).Select(e => e.Id).ToList();
+        internal double BaseElevation => (mDoc.GetElement(LevelId) as Level)?.Elevation ?? 0;
+    }
+
+    public partial class Wall : HostObject
+    {
+        public WallType WallType { get => mDoc.GetElement(mTypeId) as WallType; set => ChangeTypeId(value.Id); }
+        public double Width => WallType?.Width ?? 0;
+        public bool Flipped { get; internal set; }
+        public XYZ Orientation { get { var c = (Location as LocationCurve)?.Curve; if (c == null) return XYZ.BasisY; XYZ d = (c.GetEndPoint(1) - c.GetEndPoint(0)).Normalize(); var o = new XYZ(d.Y, -d.X, 0); return Flipped ? -o : o; } }
+        public CurtainGrid CurtainGrid { get; internal set; }
+        public bool IsStackedWall => WallType?.Kind == WallKind.Stacked;
+        public Structure.StructuralWallUsage StructuralUsage { get; set; }
+        public double Height => get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0;
+        public static Wall Create(Document doc, Curve curve, ElementId levelId, bool structural)
+        {
+            var w = doc.Add(new Wall { LevelId = levelId, Location = new LocationCurve(curve) }, BuiltInCategory.OST_Walls);
+            w.mTypeId = doc.mElements.Values.OfType<WallType>().FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
+            w.InitParameters(10, 0);
+            return w;
+        }
+        internal void InitParameters(double height, double baseOffset)
+        {
+            SetBuiltIn(BuiltInParameter.WALL_USER_HEIGHT_PARAM, height);
+            SetBuiltIn(BuiltInParameter.WALL_BASE_OFFSET, baseOffset);
+            SetBuiltIn(BuiltInParameter.WALL_BASE_CONSTRAINT, LevelId);
+            SetBuiltIn(BuiltInParameter.WALL_ATTR_ROOM_BOUNDING, 1);
+            AddComputed(BuiltInParameter.CURVE_ELEM_LENGTH, StorageType.Double, () => (Location as LocationCurve)?.Curve.Length ?? 0);
+            AddComputed(BuiltInParameter.HOST_AREA_COMPUTED, StorageType.Double, () => ((Location as LocationCurve)?.Curve.Length ?? 0) * Height);
+        }
+        /// <summary>The wall as a box: its location curve offset by half its width, extruded by its height.</summary>
+        public override GeometryElement get_Geometry(Options options)
+        {
+            var c = (Location as LocationCurve)?.Curve;
+            if (c == null) return new GeometryElement();
+            double z = BaseElevation + (get_Parameter(BuiltInParameter.WALL_BASE_OFFSET)?.AsDouble() ?? 0), h = Height, w = Math.Max(Width, 1e-3) / 2;
+            var pts = c.Tessellate().Select(p => new XYZ(p.X, p.Y, z)).ToList();
+            XYZ Side(int i, double s)
+            {
+                XYZ d = (pts[Math.Min(i + 1, pts.Count - 1)] - pts[Math.Max(i - 1, 0)]).Normalize();
+                return pts[i] + new XYZ(d.Y, -d.X, 0) * s;
+            }
+            var ring = Enumerable.Range(0, pts.Count).Select(i => Side(i, w)).Concat(Enumerable.Range(0, pts.Count).Reverse().Select(i => Side(i, -w))).ToList();
+            var loop = new CurveLoop();
+            for (int i = 0; i < ring.Count; i++) loop.Append(Line.CreateBound(ring[i], ring[(i + 1) % ring.Count]));
+            return new GeometryElement(Solid.Extrude(new[] { loop }, XYZ.BasisZ, h));
+        }
+    }
+
+    /// <summary>Floors, ceilings, roofs: a sketch of closed loops extruded by a thickness.</summary>
+    public partial class CeilingAndFloor : HostObject
+    {
+        internal CurveArrArray mSketch = new CurveArrArray();
+        internal double mThickness = 0.5;
+        internal double mOffset;
+        internal CurveArrArray Sketch => mSketch;
+        public override GeometryElement get_Geometry(Options options)
+        {
+            if (mSketch.IsEmpty) return new GeometryElement();
+            double z = BaseElevation + mOffset;
+            var t = Transform.CreateTranslation(new XYZ(0, 0, z - mThickness));
+            var loops = mSketch.Select(a => CurveLoop.Create(a.Select(c => c.CreateTransformed(Transform.CreateTranslation(new XYZ(0, 0, -c.GetEndPoint(0).Z))).CreateTransformed(t)).ToList())).ToList();
+            return new GeometryElement(Solid.Extrude(loops, XYZ.BasisZ, mThickness));
+        }
+        internal double SketchArea()
+        {
+            double a = 0;
+            foreach (CurveArray loop in mSketch)
+            {
+                var pts = loop.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList();
+                double s = 0; for (int i = 0; i < pts.Count; i++) s += pts[i].X * pts[(i + 1) % pts.Count].Y - pts[(i + 1) % pts.Count].X * pts[i].Y;
+                a += s / 2;
+            }
+            return Math.Abs(a);
+        }
+    }
+    public partial class Floor : CeilingAndFloor
+    {
+        public FloorType FloorType { get => mDoc.GetElement(mTypeId) as FloorType; set => ChangeTypeId(value.Id); }
+        public double SpanDirectionAngle { get; internal set; }
+    }
+    public partial class Ceiling : CeilingAndFloor { }
+    public partial class RoofBase : HostObject
+    {
+        internal CurveArrArray mSketch = new CurveArrArray();
+        public RoofType RoofType { get => mDoc.GetElement(mTypeId) as RoofType; set => ChangeTypeId(value.Id); }
+        public CurtainGridSet CurtainGrids => new CurtainGridSet();
+    }
+    public partial class FootPrintRoof : RoofBase { }
+    public partial class ExtrusionRoof : RoofBase { }
+
+    public partial class Family : Element
+    {
+        internal readonly List<ElementId> mSymbols = new List<ElementId>();
+        public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(mSymbols);
+        public Category FamilyCategory { get => Category; set => Category = value; }
+        public bool IsInPlace { get; internal set; }
+        public bool IsEditable => true;
+        public bool IsUserCreated => true;
+    }
+
+    public partial class FamilySymbol : ElementType
+    {
+        internal GeometryElement mGeometry;
+        public Family Family => mDoc.GetElement(mFamilyId) as Family;
+        internal ElementId mFamilyId = ElementId.InvalidElementId;
+        public bool IsActive { get; private set; } = true;
+        public void Activate() => IsActive = true;
+        public override GeometryElement get_Geometry(Options options) => mGeometry;
+    }
+    public partial class AnnotationSymbolType : FamilySymbol { }
+
+    public partial class Instance : Element
+    {
+        public Transform GetTransform()
+        {
+            var t = Transform.Identity;
+            if (Location is LocationPoint lp) { t = Transform.CreateRotation(XYZ.BasisZ, lp.Rotation); t.Origin = lp.Point; }
+            return t;
+        }
+        public Transform GetTotalTransform() => GetTransform();
+    }
+
+    public partial class FamilyInstance : Instance
+    {
+        internal Element mHost;
+        public FamilySymbol Symbol { get => mDoc.GetElement(mTypeId) as FamilySymbol; set => ChangeTypeId(value.Id); }
+        public Element Host => mHost;
+        public Reference HostFace { get; internal set; }
+        public double HostParameter { get; internal set; }
+        public Element SuperComponent { get; internal set; }
+        public ICollection<ElementId> GetSubComponentIds() => mDoc.mElements.Values.OfType<FamilyInstance>().Where(f => f.SuperComponent == this).Select(f => f.Id).ToList();
+        public XYZ FacingOrientation { get; internal set; } = XYZ.BasisY;
+        public XYZ HandOrientation { get; internal set; } = XYZ.BasisX;
+        public bool FacingFlipped { get; internal set; }
+        public bool HandFlipped { get; internal set; }
+        public bool Mirrored { get; internal set; }
+        public bool CanFlipFacing => true;
+        public void flipFacing() { FacingFlipped = !FacingFlipped; FacingOrientation = -FacingOrientation; }
+        public void flipHand() { HandFlipped = !HandFlipped; HandOrientation = -HandOrientation; }
+        public Architecture.Room Room => FromRoom ?? ToRoom;
+        public Architecture.Room FromRoom { get; internal set; }
+        public Architecture.Room ToRoom { get; internal set; }
+        public Structure.StructuralType StructuralType { get; internal set; } = Structure.StructuralType.NonStructural;
+        public Structure.StructuralInstanceUsage StructuralUsage { get; set; } = Structure.StructuralInstanceUsage.Undefined;
+        public override GeometryElement get_Geometry(Options options)
+        {
+            var g = Symbol?.get_Geometry(options);
+            return g == null ? null : new GeometryElement(new GeometryInstance(g, GetTransform()));
+        }
+    }
+    public partial class Panel : FamilyInstance { }
+    public partial class Mullion : FamilyInstance { }
+    public partial class AnnotationSymbol : FamilyInstance
+    {
+        public IList<Leader> GetLeaders() => new List<Leader>();
+    }
+    public partial class Leader
+    {
+        public XYZ End { get; set; }
+        public XYZ Elbow { get; set; }
+    }
+
+    public partial class Material : Element
+    {
+        public Color Color { get; set; } = new Color(128, 128, 128);
+        public int Transparency { get; set; }
+        public int Shininess { get; set; }
+        public int Smoothness { get; set; }
+        public string MaterialClass { get; set; } = "";
+        public string MaterialCategory { get; set; } = "";
+        public ElementId AppearanceAssetId { get; set; } = ElementId.InvalidElementId;
+        public static ElementId Create(Document doc, string name) { var m = doc.Add(new Material(), BuiltInCategory.OST_Materials); m.mName = name; return m.Id; }
+        public Material Duplicate(string name) { var m = mDoc.Add(new Material { Color = Color, MaterialClass = MaterialClass }, BuiltInCategory.OST_Materials); m.mName = name; return m; }
+    }
+
+    public partial class View : Element
+    {
+        public ViewType ViewType { get; internal set; } = ViewType.FloorPlan;
+        public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
+        public DisplayStyle DisplayStyle { get; set; } = DisplayStyle.Wireframe;
+        public int Scale { get; set; } = 100;
+        public bool IsTemplate { get; internal set; }
+        public bool CanBePrinted => !IsTemplate;
+        public Level GenLevel => mDoc.GetElement(LevelId) as Level;
+        public SketchPlane SketchPlane { get; set; }
+        public XYZ ViewDirection { get; internal set; } = XYZ.BasisZ;
+        public XYZ UpDirection { get; internal set; } = XYZ.BasisY;
+        public XYZ RightDirection { get; internal set; } = XYZ.BasisX;
+        public XYZ Origin { get; internal set; } = XYZ.Zero;
+        public BoundingBoxXYZ CropBox { get; set; }
+        public bool CropBoxActive { get; set; }
+        readonly HashSet<ElementId> mHidden = new HashSet<ElementId>();
+        readonly HashSet<int> mHiddenCategories = new HashSet<int>();
+        readonly Dictionary<ElementId, OverrideGraphicSettings> mOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();
+        public void HideElements(ICollection<ElementId> ids) { foreach (var i in ids) mHidden.Add(i); }
+        public void UnhideElements(ICollection<ElementId> ids) { foreach (var i in ids) mHidden.Remove(i); }
+        public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId id) => !mHidden.Contains(id);
+        public void SetCategoryHidden(ElementId categoryId, bool hide) { if (hide) mHiddenCategories.Add(categoryId.IntegerValue); else mHiddenCategories.Remove(categoryId.IntegerValue); }
+        public bool GetCategoryHidden(ElementId categoryId) => mHiddenCategories.Contains(categoryId.IntegerValue);
+        public bool CanCategoryBeHidden(ElementId categoryId) => true;
+        public void SetElementOverrides(ElementId id, OverrideGraphicSettings o) => mOverrides[id] = o;
+        public OverrideGraphicSettings GetElementOverrides(ElementId id) => mOverrides.TryGetValue(id, out var o) ? o : new OverrideGraphicSettings();
+        public bool IsHidden(ElementId id) => mHidden.Contains(id);
+    }
+    public enum TemporaryViewMode { TemporaryHideIsolate, RevealHiddenElements, WorksharingDisplay }
+    public partial class ViewPlan : View { }
+    public partial class View3D : View
+    {
+        public bool IsPerspective => false;
+        public static View3D CreateIsometric(Document doc, ElementId viewFamilyTypeId)
+        {
+            var v = doc.Add(new View3D { ViewType = ViewType.ThreeD, ViewDirection = new XYZ(-1, 1, -1).Normalize() }, BuiltInCategory.OST_Views);
+            v.mName = "{3D}"; return v;
+        }
+        public ViewOrientation3D GetOrientation() => new ViewOrientation3D(Origin, UpDirection, ViewDirection);
+        public void SetOrientation(ViewOrientation3D o) { Origin = o.EyePosition; UpDirection = o.UpDirection; ViewDirection = o.ForwardDirection; }
+        public BoundingBoxXYZ GetSectionBox() => CropBox;
+        public void SetSectionBox(BoundingBoxXYZ b) => CropBox = b;
+        public bool IsSectionBoxActive { get; set; }
+    }
+    public partial class ViewOrientation3D
+    {
+        public ViewOrientation3D(XYZ eye, XYZ up, XYZ forward) { EyePosition = eye; UpDirection = up; ForwardDirection = forward; }
+        public XYZ EyePosition { get; }
+        public XYZ UpDirection { get; }
+        public XYZ ForwardDirection { get; }
+    }
+    public partial class TableView : View { }
+    public partial class ViewSchedule : TableView { }
+
+    public partial class OverrideGraphicSettings
+    {
+        public Color ProjectionLineColor { get; private set; } = Color.InvalidColorValue;
+        public ElementId SurfaceForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
+        public Color SurfaceForegroundPatternColor { get; private set; } = Color.InvalidColorValue;
+        public bool Halftone { get; private set; }
+        public OverrideGraphicSettings SetProjectionLineColor(Color c) { ProjectionLineColor = c; return this; }
+        public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId id) { SurfaceForegroundPatternId = id; return this; }
+        public OverrideGraphicSettings SetSurfaceForegroundPatternColor(Color c) { SurfaceForegroundPatternColor = c; return this; }
+        public OverrideGraphicSettings SetHalftone(bool b) { Halftone = b; return this; }
+    }
+
+    public partial class Color
+    {
+        public static Color InvalidColorValue => new Color(0, 0, 0) { IsValid = false };
+        public Color(byte red, byte green, byte blue) { Red = red; Green = green; Blue = blue; }
+        public byte Red { get; set; }
+        public byte Green { get; set; }
+        public byte Blue { get; set; }
+        public bool IsValid { get; private set; } = true;
+    }
+
+    public partial class GroupType : ElementType
+    {
+        public GroupSet Groups { get { var s = new GroupSet(); foreach (var g in mDoc.mElements.Values.OfType<Group>().Where(g => g.mTypeId == Id)) s.Insert(g); return s; } }
+    }
+    public partial class Group : Element
+    {
+        internal readonly List<ElementId> mMembers = new List<ElementId>();
+        public GroupType GroupType { get => mDoc.GetElement(mTypeId) as GroupType; set => ChangeTypeId(value.Id); }
+        public IList<ElementId> GetMemberIds() => mMembers.ToList();
+        public ICollection<ElementId> UngroupMembers() { var m = mMembers.ToList(); foreach (var id in m) { var e = mDoc.GetElement(id); if (e != null) e.GroupId = ElementId.InvalidElementId; } mDoc.Delete(Id); return m; }
+    }
+
+    public partial class Opening : Element
+    {
+        internal CurveArray mBoundary = new CurveArray();
+        public Element Host { get; internal set; }
+        public CurveArray BoundaryCurves => mBoundary;
+        public bool IsRectBoundary { get; internal set; }
+        public IList<XYZ> BoundaryRect { get; internal set; }
+    }
+
+    public partial class CurveElement : Element
+    {
+        public Curve GeometryCurve { get => (Location as LocationCurve)?.Curve; set { if (Location is LocationCurve lc) lc.Curve = value; else Location = new LocationCurve(value); } }
+        public SketchPlane SketchPlane { get; set; }
+        public GraphicsStyle LineStyle { get; set; }
+        public override GeometryElement get_Geometry(Options options) => new GeometryElement(GeometryCurve);
+    }
+    public partial class ModelCurve : CurveElement { }
+    public partial class ModelLine : ModelCurve { }
+    public partial class ModelArc : ModelCurve { }
+    public partial class DetailCurve : CurveElement { }
+    public partial class DetailLine : DetailCurve { }
+    public partial class DetailArc : DetailCurve { }
+    public partial class GraphicsStyle : Element { public Category GraphicsStyleCategory { get; internal set; } }
+
+    public partial class SketchPlane : Element
+    {
+        internal Plane mPlane;
+        public static SketchPlane Create(Document doc, Plane plane) { var s = doc.Add(new SketchPlane { mPlane = plane }, BuiltInCategory.INVALID); return s; }
+        public Plane GetPlane() => mPlane;
+    }
+    public partial class ReferencePlane : Element
+    {
+        public XYZ BubbleEnd { get; internal set; } = XYZ.Zero;
+        public XYZ FreeEnd { get; internal set; } = XYZ.BasisX;
+        public XYZ Normal { get; internal set; } = XYZ.BasisY;
+        public Plane GetPlane() => Plane.CreateByNormalAndOrigin(Normal, BubbleEnd);
+    }
+
+    public partial class Part : Element
+    {
+        internal readonly List<LinkElementId> mSources = new List<LinkElementId>();
+        public ICollection<LinkElementId> GetSourceElementIds() => mSources.ToList();
+        public ElementId OriginalCategoryId { get; internal set; } = ElementId.InvalidElementId;
+        public ElementId GetSourceElementOriginalCategoryId() => OriginalCategoryId;
+        public double GetVolume() => (get_Geometry(new Options())?.OfType<Solid>().Sum(s => s.Volume)) ?? 0;
+    }
+    public partial class LinkElementId
+    {
+        public LinkElementId(ElementId hostId) { HostElementId = hostId; }
+        public ElementId HostElementId { get; }
+        public ElementId LinkedElementId => ElementId.InvalidElementId;
+        public ElementId LinkInstanceId => ElementId.InvalidElementId;
+    }
+    /// <summary>Parts made from an element: the part list of an element, found in the document.</summary>
+    public static partial class PartUtils
+    {
+        public static bool HasAssociatedParts(Document doc, ElementId id) => GetAssociatedParts(doc, id, true, true).Count > 0;
+        public static ICollection<ElementId> GetAssociatedParts(Document doc, ElementId id, bool includePartsWithAssociatedParts, bool includeAllChildren)
+            => doc.mElements.Values.OfType<Part>().Where(p => p.mSources.Any(s => s.HostElementId == id)).Select(p => p.Id).ToList();
+        public static bool IsMergedPart(Part p) => p.mSources.Count > 1;
+        public static bool AreElementsValidForCreateParts(Document doc, ICollection<ElementId> ids) => ids.All(i => doc.GetElement(i) is HostObject);
+        public static void CreateParts(Document doc, ICollection<ElementId> ids)
+        {
+            foreach (var id in ids)
+            {
+                var host = doc.GetElement(id);
+                var p = doc.Add(new Part { OriginalCategoryId = host.Category?.Id ?? ElementId.InvalidElementId, LevelId = host.LevelId }, BuiltInCategory.OST_Parts);
+                p.mSources.Add(new LinkElementId(id)); p.mName = host.Name;
+                p.SetBuiltIn(BuiltInParameter.DPART_MATERIAL_BY_ORIGINAL, 1);
+                p.SetBuiltIn(BuiltInParameter.DPART_IS_USED_IN_QUANTITY_TAKEOFF, 1);
+            }
+        }
+        public static bool IsPartDerivedFromLink(Part p) => false;
+    }
+
+    public partial class ProjectInfo : Element
+    {
+        public string Number { get; set; } = "";
+        public string ClientName { get; set; } = "";
+        public string Address { get; set; } = "";
+        public string Status { get; set; } = "";
+        public string BuildingName { get; set; } = "";
+        public string Author { get; set; } = "";
+        public string IssueDate { get; set; } = "";
+        public string OrganizationName { get; set; } = "";
+    }
+    public partial class ProjectLocation : Element { }
+    public partial class LinePatternElement : Element { }
+    public partial class Dimension : Element
+    {
+        public double? Value { get; internal set; }
+        public Curve Curve { get; internal set; }
+    }
+    public partial class WallSweep : Element
+    {
+        internal WallSweepInfo mInfo = new WallSweepInfo(WallSweepType.Sweep, false);
+        public WallSweepInfo GetWallSweepInfo() => mInfo;
+        public IList<ElementId> GetHostIds() => new List<ElementId>();
+    }
+    public partial class WallSweepInfo
+    {
+        public WallSweepInfo(WallSweepType type, bool vertical) { WallSweepType = type; IsVertical = vertical; }
+        public WallSweepType WallSweepType { get; set; }
+        public bool IsVertical { get; set; }
+        public double Distance { get; set; }
+        public double WallOffset { get; set; }
+    }
+    public partial class WallFoundation : Element { public ElementId WallId { get; internal set; } = ElementId.InvalidElementId; }
+    public partial class RevitLinkInstance : Instance
+    {
+        internal Document mLinkDoc;
+        public Document GetLinkDocument() => mLinkDoc;
+    }
+    public partial class RevitLinkType : ElementType { }
+
+    public partial class CompoundStructure
+    {
+        internal readonly List<CompoundStructureLayer> mLayers = new List<CompoundStructureLayer>();
+        public static CompoundStructure CreateSimpleCompoundStructure(IList<CompoundStructureLayer> layers) { var c = new CompoundStructure(); c.mLayers.AddRange(layers); return c; }
+        public IList<CompoundStructureLayer> GetLayers() => mLayers.ToList();
+        public void SetLayers(IList<CompoundStructureLayer> layers) { mLayers.Clear(); mLayers.AddRange(layers); }
+        public int LayerCount => mLayers.Count;
+        public double GetWidth() => mLayers.Sum(l => l.Width);
+        public double GetLayerWidth(int i) => mLayers[i].Width;
+        public ElementId GetMaterialId(int i) => mLayers[i].MaterialId;
+        public MaterialFunctionAssignment GetLayerFunction(int i) => mLayers[i].Function;
+        public int GetFirstCoreLayerIndex() => Math.Max(0, mLayers.FindIndex(l => l.Function == MaterialFunctionAssignment.Structure));
+        public int GetLastCoreLayerIndex() { int i = mLayers.FindLastIndex(l => l.Function == MaterialFunctionAssignment.Structure); return i < 0 ? mLayers.Count - 1 : i; }
+        public StructDeckEmbeddingType StructuralMaterialIndex => StructDeckEmbeddingType.Bound;
+        public bool IsVerticallyCompound => false;
+    }
+    public partial class CompoundStructureLayer
+    {
+        public CompoundStructureLayer() { }
+        public CompoundStructureLayer(double width, MaterialFunctionAssignment function, ElementId materialId) { Width = width; Function = function; MaterialId = materialId; }
+        public double Width { get; set; }
+        public MaterialFunctionAssignment Function { get; set; }
+        public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
+        public int LayerId { get; internal set; }
+        public bool IsCore => Function == MaterialFunctionAssignment.Structure;
+        public StructDeckEmbeddingType DeckEmbeddingType { get; set; } = StructDeckEmbeddingType.Bound;
+    }
+
+    public partial class CurtainGrid
+    {
+        internal readonly List<ElementId> mPanels = new List<ElementId>();
+        internal readonly List<ElementId> mMullions = new List<ElementId>();
+        public ICollection<ElementId> GetPanelIds() => mPanels.ToList();
+        public ICollection<ElementId> GetMullionIds() => mMullions.ToList();
+        public ICollection<ElementId> GetUGridLineIds() => new List<ElementId>();
+        public ICollection<ElementId> GetVGridLineIds() => new List<ElementId>();
+        public int NumPanelRows => 1;
+        public int NumPanelColumns => mPanels.Count;
+    }
+    public partial class CurtainGridSet : ObjectSet<CurtainGrid> { }
+    public partial class CurtainGridLine : Element { public Curve FullCurve { get; internal set; } }
+    public partial class CurtainSystem : HostObject { public CurtainGridSet CurtainGrids { get; } = new CurtainGridSet(); }
+
+    public partial class Units
+    {
+        public Units(UnitSystem system) { System = system; }
+        public UnitSystem System { get; }
+        readonly Dictionary<UnitType, FormatOptions> mFormats = new Dictionary<UnitType, FormatOptions>();
+        public FormatOptions GetFormatOptions(UnitType t) => mFormats.TryGetValue(t, out var f) ? f : new FormatOptions(t == UnitType.UT_Area ? DisplayUnitType.DUT_SQUARE_METERS : t == UnitType.UT_Volume ? DisplayUnitType.DUT_CUBIC_METERS : DisplayUnitType.DUT_METERS);
+        public void SetFormatOptions(UnitType t, FormatOptions f) => mFormats[t] = f;
+    }
+    public enum UnitSystem { Metric, Imperial }
+    public partial class FormatOptions
+    {
+        public FormatOptions() { }
+        public FormatOptions(DisplayUnitType unit) { DisplayUnits = unit; }
+        public DisplayUnitType DisplayUnits { get; set; } = DisplayUnitType.DUT_METERS;
+        public double Accuracy { get; set; } = 0.01;
+        public bool UseDefault { get; set; }
+        public bool SuppressTrailingZeros { get; set; }
+    }
+    /// <summary>Feet and square/cubic feet to the display unit and back.</summary>
+    public static partial class UnitUtils
+    {
+        internal static double Factor(DisplayUnitType u)
+        {
+            switch (u)
+            {
+                case DisplayUnitType.DUT_METERS: case DisplayUnitType.DUT_METERS_CENTIMETERS: return 0.3048;
+                case DisplayUnitType.DUT_CENTIMETERS: return 30.48;
+                case DisplayUnitType.DUT_MILLIMETERS: return 304.8;
+                case DisplayUnitType.DUT_DECIMAL_INCHES: case DisplayUnitType.DUT_FRACTIONAL_INCHES: return 12;
+                case DisplayUnitType.DUT_SQUARE_METERS: return 0.09290304;
+                case DisplayUnitType.DUT_SQUARE_CENTIMETERS: return 929.0304;
+                case DisplayUnitType.DUT_SQUARE_MILLIMETERS: return 92903.04;
+                case DisplayUnitType.DUT_SQUARE_INCHES: return 144;
+                case DisplayUnitType.DUT_HECTARES: return 0.09290304e-4;
+                case DisplayUnitType.DUT_ACRES: return 1 / 43560.0;
+                case DisplayUnitType.DUT_CUBIC_METERS: return 0.028316846592;
+                case DisplayUnitType.DUT_CUBIC_CENTIMETERS: return 28316.846592;
+                case DisplayUnitType.DUT_CUBIC_MILLIMETERS: return 28316846.592;
+                case DisplayUnitType.DUT_CUBIC_INCHES: return 1728;
+                case DisplayUnitType.DUT_CUBIC_YARDS: return 1 / 27.0;
+                case DisplayUnitType.DUT_LITERS: return 28.316846592;
+                case DisplayUnitType.DUT_GALLONS_US: return 7.48051948;
+                default: return 1;
+            }
+        }
+        public static double ConvertFromInternalUnits(double value, DisplayUnitType unit) => value * Factor(unit);
+        public static double ConvertToInternalUnits(double value, DisplayUnitType unit) => value / Factor(unit);
+    }
+    public static partial class UnitFormatUtils
+    {
+        public static string Format(Units units, UnitType unitType, double value, bool maxAccuracy, bool forEditing)
+        {
+            var f = units.GetFormatOptions(unitType);
+            return UnitUtils.ConvertFromInternalUnits(value, f.DisplayUnits).ToString(maxAccuracy ? "0.########" : "0.##");
+        }
+    }
+
+    public static partial class JoinGeometryUtils
+    {
+        static readonly HashSet<(int, int)> sJoined = new HashSet<(int, int)>();
+        static (int, int) Key(Element a, Element b) => (Math.Min(a.Id.IntegerValue, b.Id.IntegerValue), Math.Max(a.Id.IntegerValue, b.Id.IntegerValue));
+        public static bool AreElementsJoined(Document doc, Element a, Element b) => sJoined.Contains(Key(a, b));
+        public static void JoinGeometry(Document doc, Element a, Element b) => sJoined.Add(Key(a, b));
+        public static void UnjoinGeometry(Document doc, Element a, Element b) => sJoined.Remove(Key(a, b));
+        public static ICollection<ElementId> GetJoinedElements(Document doc, Element e)
+            => sJoined.Where(k => k.Item1 == e.Id.IntegerValue || k.Item2 == e.Id.IntegerValue).Select(k => new ElementId(k.Item1 == e.Id.IntegerValue ? k.Item2 : k.Item1)).ToList();
+    }
+    public static partial class SolidSolidCutUtils
+    {
+        public static void RemoveCutBetweenSolids(Document doc, Element a, Element b) { }
+        public static bool CutExistsBetweenElements(Element a, Element b, out bool firstCutsSecond) { firstCutsSecond = false; return false; }
+    }
+
+    public partial class AddInId
+    {
+        public AddInId(Guid id) { GetGUID = () => id; }
+        readonly Func<Guid> GetGUID;
+        public Guid GetGuid() => GetGUID();
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    /// <summary>Family-document parameters (a project document has none).</summary>
+    public partial class FamilyManager
+    {
+        internal readonly List<FamilyParameter> mParams = new List<FamilyParameter>();
+        public FamilyParameterSet Parameters { get { var s = new FamilyParameterSet(); foreach (var p in mParams) s.Insert(p); return s; } }
+        public FamilyParameter get_Parameter(string name) => mParams.FirstOrDefault(p => p.Definition.Name == name);
+    }
+    public partial class FamilyParameter
+    {
+        public Definition Definition { get; internal set; }
+        public bool IsInstance { get; internal set; }
+        public bool IsShared => Definition is ExternalDefinition;
+    }
+    public partial class FamilyParameterSet : ObjectSet<FamilyParameter> { }
+}

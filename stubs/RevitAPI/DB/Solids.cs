@@ -1,0 +1,243 @@
+// Revit API stand-in: Autodesk.Revit.DB solids, faces and edges as plain polyhedra
+// (planar polygon faces, straight edges), and GeometryElement/GeometryInstance.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Autodesk.Revit.DB
+{
+    public partial class Edge : GeometryObject
+    {
+        internal Curve mCurve;
+        internal Face mFace0, mFace1;
+        internal Edge(Curve c, Face f) { mCurve = c; mFace0 = f; }
+        public Curve AsCurve() => mCurve;
+        public Curve AsCurveFollowingFace(Face f) => mCurve;
+        public double ApproximateLength => mCurve.Length;
+        public XYZ Evaluate(double p) => mCurve.Evaluate(p, true);
+        public IList<XYZ> Tessellate() => mCurve.Tessellate();
+        public Face GetFace(int i) => i == 0 ? mFace0 : mFace1;
+        public Reference Reference => null;
+    }
+
+    /// <summary>A face: one or more closed polygons in a plane (the first is the outer one).</summary>
+    public abstract partial class Face : GeometryObject
+    {
+        internal List<List<XYZ>> mLoops = new List<List<XYZ>>();
+        internal XYZ mNormal = XYZ.BasisZ, mOrigin = XYZ.Zero, mXVec = XYZ.BasisX, mYVec = XYZ.BasisY;
+        public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
+        public Reference Reference { get; internal set; }
+        public bool IsTwoSided => false;
+        public bool OrientationMatchesSurfaceOrientation => true;
+        internal void SetLoops(List<List<XYZ>> loops)
+        {
+            mLoops = loops;
+            var pts = loops[0];
+            XYZ n = XYZ.Zero;
+            for (int i = 0; i < pts.Count; i++) n = n + pts[i].CrossProduct(pts[(i + 1) % pts.Count]);
+            mNormal = n.IsZeroLength() ? XYZ.BasisZ : n.Normalize();
+            mOrigin = pts[0];
+            mXVec = (pts.Count > 1 ? pts[1] - pts[0] : XYZ.BasisX).Normalize();
+            mYVec = mNormal.CrossProduct(mXVec);
+        }
+        UV ToUV(XYZ p) { XYZ d = p - mOrigin; return new UV(d.DotProduct(mXVec), d.DotProduct(mYVec)); }
+        static double LoopArea(IList<UV> l) { double a = 0; for (int i = 0; i < l.Count; i++) a += l[i].CrossProduct(l[(i + 1) % l.Count]); return a / 2; }
+        public double Area
+        {
+            get
+            {
+                double outer = Math.Abs(LoopArea(mLoops[0].Select(ToUV).ToList()));
+                return outer - mLoops.Skip(1).Sum(l => Math.Abs(LoopArea(l.Select(ToUV).ToList())));
+            }
+        }
+        public EdgeArrayArray EdgeLoops
+        {
+            get
+            {
+                var r = new EdgeArrayArray();
+                foreach (var l in mLoops)
+                {
+                    var ea = new EdgeArray();
+                    for (int i = 0; i < l.Count; i++) if (!l[i].IsAlmostEqualTo(l[(i + 1) % l.Count])) ea.Append(new Edge(Line.CreateBound(l[i], l[(i + 1) % l.Count]), this));
+                    r.Append(ea);
+                }
+                return r;
+            }
+        }
+        public IList<CurveLoop> GetEdgesAsCurveLoops() => EdgeLoops.Select(ea => CurveLoop.Create(ea.Select(e => e.AsCurve()).ToList())).ToList();
+        public XYZ Evaluate(UV p) => mOrigin + mXVec * p.U + mYVec * p.V;
+        public XYZ ComputeNormal(UV p) => mNormal;
+        public BoundingBoxUV GetBoundingBox()
+        {
+            var uv = mLoops[0].Select(ToUV).ToList();
+            return new BoundingBoxUV(uv.Min(p => p.U), uv.Min(p => p.V), uv.Max(p => p.U), uv.Max(p => p.V));
+        }
+        public IntersectionResult Project(XYZ p)
+        {
+            UV uv = ToUV(p);
+            if (!IsInside(uv)) return null;
+            return new IntersectionResult { UVPoint = uv, XYZPoint = Evaluate(uv), Distance = Math.Abs((p - mOrigin).DotProduct(mNormal)) };
+        }
+        /// <summary>Point in the outer loop and in none of the holes (even-odd over all loops).</summary>
+        public bool IsInside(UV p)
+        {
+            bool inside = false;
+            foreach (var l in mLoops)
+            {
+                var uv = l.Select(ToUV).ToList();
+                for (int i = 0, j = uv.Count - 1; i < uv.Count; j = i++)
+                    if ((uv[i].V > p.V) != (uv[j].V > p.V) && p.U < (uv[j].U - uv[i].U) * (p.V - uv[i].V) / (uv[j].V - uv[i].V) + uv[i].U) inside = !inside;
+            }
+            return inside;
+        }
+        public bool IsInside(UV p, out IntersectionResult r) { r = IsInside(p) ? new IntersectionResult { UVPoint = p, XYZPoint = Evaluate(p) } : null; return r != null; }
+        public SetComparisonResult Intersect(Curve c) => Intersect(c, out _);
+        public SetComparisonResult Intersect(Curve c, out IntersectionResultArray results)
+        {
+            results = new IntersectionResultArray();
+            var pts = c.Tessellate();
+            for (int i = 0; i + 1 < pts.Count; i++)
+            {
+                double d0 = (pts[i] - mOrigin).DotProduct(mNormal), d1 = (pts[i + 1] - mOrigin).DotProduct(mNormal);
+                if (d0 * d1 > 0 || d0 == d1) continue;
+                XYZ p = pts[i] + (pts[i + 1] - pts[i]) * (d0 / (d0 - d1));
+                UV uv = ToUV(p);
+                if (IsInside(uv)) results.Append(new IntersectionResult { XYZPoint = p, UVPoint = uv });
+            }
+            return results.Size > 0 ? SetComparisonResult.Overlap : SetComparisonResult.Disjoint;
+        }
+        public Mesh Triangulate() => Triangulate(0);
+        public Mesh Triangulate(double detail)
+        {
+            var m = new Mesh();
+            var l = mLoops[0];
+            for (int i = 1; i + 1 < l.Count; i++) { m.mTriangles.Add(new MeshTriangle(l[0], l[i], l[i + 1])); }
+            m.mVertices.AddRange(l);
+            return m;
+        }
+    }
+
+    public partial class PlanarFace : Face
+    {
+        internal PlanarFace(List<List<XYZ>> loops) { SetLoops(loops); }
+        public XYZ FaceNormal => mNormal;
+        public XYZ Normal => mNormal;
+        public XYZ Origin => mOrigin;
+        public XYZ XVector => mXVec;
+        public XYZ YVector => mYVec;
+    }
+    public partial class CylindricalFace : Face
+    {
+        public XYZ Axis { get; internal set; } = XYZ.BasisZ;
+        public XYZ Origin => mOrigin;
+    }
+
+    public partial class Mesh : GeometryObject
+    {
+        internal readonly List<XYZ> mVertices = new List<XYZ>();
+        internal readonly List<MeshTriangle> mTriangles = new List<MeshTriangle>();
+        public IList<XYZ> Vertices => mVertices;
+        public int NumTriangles => mTriangles.Count;
+        public MeshTriangle get_Triangle(int i) => mTriangles[i];
+    }
+    public partial class MeshTriangle
+    {
+        readonly XYZ[] mV;
+        internal MeshTriangle(XYZ a, XYZ b, XYZ c) { mV = new[] { a, b, c }; }
+        public XYZ get_Vertex(int i) => mV[i];
+    }
+
+    /// <summary>A closed polyhedron.</summary>
+    public partial class Solid : GeometryObject
+    {
+        internal readonly List<Face> mFaces = new List<Face>();
+        public FaceArray Faces { get { var a = new FaceArray(); foreach (var f in mFaces) a.Append(f); return a; } }
+        public EdgeArray Edges { get { var a = new EdgeArray(); foreach (var f in mFaces) foreach (var l in f.EdgeLoops) foreach (var e in l) a.Append(e); return a; } }
+        public double SurfaceArea => mFaces.Sum(f => f.Area);
+        /// <summary>Divergence theorem over the triangulated faces.</summary>
+        public double Volume
+        {
+            get
+            {
+                double v = 0;
+                foreach (var f in mFaces) foreach (var l in f.mLoops.Take(1))
+                        for (int i = 1; i + 1 < l.Count; i++) v += l[0].DotProduct(l[i].CrossProduct(l[i + 1])) / 6;
+                return Math.Abs(v);
+            }
+        }
+        public XYZ ComputeCentroid()
+        {
+            var pts = mFaces.SelectMany(f => f.mLoops[0]).ToList();
+            return pts.Count == 0 ? XYZ.Zero : new XYZ(pts.Average(p => p.X), pts.Average(p => p.Y), pts.Average(p => p.Z));
+        }
+        public BoundingBoxXYZ GetBoundingBox()
+        {
+            var pts = mFaces.SelectMany(f => f.mLoops.SelectMany(l => l)).ToList();
+            if (pts.Count == 0) return new BoundingBoxXYZ();
+            return new BoundingBoxXYZ { Min = new XYZ(pts.Min(p => p.X), pts.Min(p => p.Y), pts.Min(p => p.Z)), Max = new XYZ(pts.Max(p => p.X), pts.Max(p => p.Y), pts.Max(p => p.Z)) };
+        }
+        internal static Solid Extrude(IList<CurveLoop> loops, XYZ dir, double dist)
+        {
+            var s = new Solid();
+            var rings = loops.Select(l => l.SelectMany(c => c.Tessellate().Take(c.Tessellate().Count - 1)).ToList()).ToList();
+            XYZ off = dir.Normalize() * dist;
+            var bottom = rings.Select(r => r.AsEnumerable().Reverse().ToList()).ToList();
+            var top = rings.Select(r => r.Select(p => p + off).ToList()).ToList();
+            s.mFaces.Add(new PlanarFace(bottom)); s.mFaces.Add(new PlanarFace(top));
+            foreach (var r in rings)
+                for (int i = 0; i < r.Count; i++)
+                {
+                    XYZ a = r[i], b = r[(i + 1) % r.Count];
+                    s.mFaces.Add(new PlanarFace(new List<List<XYZ>> { new List<XYZ> { a, b, b + off, a + off } }));
+                }
+            return s;
+        }
+        public Solid CreateTransformed(Transform t)
+        {
+            var s = new Solid();
+            foreach (var f in mFaces) s.mFaces.Add(new PlanarFace(f.mLoops.Select(l => l.Select(t.OfPoint).ToList()).ToList()));
+            return s;
+        }
+    }
+
+    public static partial class GeometryCreationUtilities
+    {
+        public static Solid CreateExtrusionGeometry(IList<CurveLoop> profile, XYZ direction, double distance) => Solid.Extrude(profile, direction, distance);
+    }
+
+    public static partial class SolidUtils
+    {
+        public static Solid CreateTransformed(Solid s, Transform t) => s.CreateTransformed(t);
+    }
+
+    public partial class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
+    {
+        internal readonly List<GeometryObject> mObjects = new List<GeometryObject>();
+        internal GeometryElement(params GeometryObject[] objs) { mObjects.AddRange(objs.Where(o => o != null)); }
+        public GeometryElement GetTransformed(Transform t)
+            => new GeometryElement(mObjects.Select(o => o is Solid s ? s.CreateTransformed(t) : o is Curve c ? (GeometryObject)c.CreateTransformed(t) : o).ToArray());
+        public IEnumerator<GeometryObject> GetEnumerator() => mObjects.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => mObjects.GetEnumerator();
+        internal IEnumerable<XYZ> Points()
+        {
+            foreach (var o in mObjects)
+            {
+                if (o is Solid s) foreach (var f in s.mFaces) foreach (var l in f.mLoops) foreach (var p in l) yield return p;
+                if (o is Curve c) foreach (var p in c.Tessellate()) yield return p;
+                if (o is GeometryInstance gi) foreach (var p in gi.GetInstanceGeometry().Points()) yield return p;
+            }
+        }
+    }
+
+    public partial class GeometryInstance : GeometryObject
+    {
+        internal GeometryElement mSymbolGeometry;
+        internal GeometryInstance(GeometryElement symbolGeometry, Transform t) { mSymbolGeometry = symbolGeometry; Transform = t; }
+        public Transform Transform { get; }
+        public GeometryElement SymbolGeometry => mSymbolGeometry;
+        public GeometryElement GetSymbolGeometry() => mSymbolGeometry;
+        public GeometryElement GetInstanceGeometry() => mSymbolGeometry.GetTransformed(Transform);
+        public GeometryElement GetInstanceGeometry(Transform t) => mSymbolGeometry.GetTransformed(t.Multiply(Transform));
+    }
+}

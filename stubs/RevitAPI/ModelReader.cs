@@ -1,0 +1,206 @@
+// Revit API stand-in: reads a model from a small plain XML file into a Document (System.Xml).
+// Lengths are in feet (Revit's internal unit). Elements come in order, each referring only to
+// elements read before it; the file's ids become the element ids. Format (see stubs/Revit/models/sample.xml):
+//   <model title="...">
+//     <material id name color="r,g,b" class=""/>
+//     <level id name elevation/>
+//     <wallType|floorType|ceilingType|roofType id name [width] [function]> <layer width function material/>* </...>
+//     <wall id name type level height [baseOffset] [flipped]> curve </wall>
+//     <floor|ceiling|roof id name type level [offset] [thickness]> <loop> curve* </loop>+ </...>
+//     <room id name number level [height]> <loop> <segment [element]> curve </segment>* </loop>+ </room>
+//     <family id name category="OST_Doors"> <symbol id name/>* </family>
+//     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>
+//     <view id name [type="FloorPlan"] [level] [active="true"]/>
+//   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
+//   any element may hold <param builtin="BUILT_IN_NAME"|name="Name" type="double|int|string|id" value=""/>.
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Xml;
+using Autodesk.Revit.DB.Architecture;
+
+namespace Autodesk.Revit.DB
+{
+    internal static class ModelReader
+    {
+        static readonly CultureInfo Inv = CultureInfo.InvariantCulture;
+        static double D(XmlElement x, string a, double def = 0) => x.HasAttribute(a) ? double.Parse(x.GetAttribute(a), Inv) : def;
+        static XYZ P(string s) { var c = s.Split(',').Select(v => double.Parse(v.Trim(), Inv)).ToArray(); return new XYZ(c[0], c[1], c.Length > 2 ? c[2] : 0); }
+        static ElementId Id(XmlElement x, string a) => x.HasAttribute(a) ? new ElementId(int.Parse(x.GetAttribute(a), Inv)) : ElementId.InvalidElementId;
+        static IEnumerable<XmlElement> Kids(XmlElement x, string name = null) => x.ChildNodes.OfType<XmlElement>().Where(k => name == null || k.Name == name);
+        static Curve C(XmlElement x)
+        {
+            if (x.Name == "line") return Line.CreateBound(P(x.GetAttribute("from")), P(x.GetAttribute("to")));
+            if (x.Name == "arc") return Arc.Create(P(x.GetAttribute("from")), P(x.GetAttribute("to")), P(x.GetAttribute("through")));
+            return null;
+        }
+        static Curve FirstCurve(XmlElement x) => Kids(x).Select(C).FirstOrDefault(c => c != null);
+        static CurveArrArray Loops(XmlElement x)
+        {
+            var r = new CurveArrArray();
+            foreach (var l in Kids(x, "loop")) { var a = new CurveArray(); foreach (var c in Kids(l).Select(C).Where(c => c != null)) a.Append(c); r.Append(a); }
+            return r;
+        }
+
+        internal static void Read(Document doc, string path)
+        {
+            var xml = new XmlDocument();
+            xml.Load(path);
+            var root = xml.DocumentElement;
+            if (root.HasAttribute("title")) doc.Title = root.GetAttribute("title");
+            foreach (var x in Kids(root))
+            {
+                Element e = Make(doc, x);
+                if (e == null) continue;
+                if (x.HasAttribute("name")) e.mName = x.GetAttribute("name");
+                foreach (var p in Kids(x, "param")) Param(doc, e, p);
+            }
+        }
+
+        static T Add<T>(Document doc, XmlElement x, T e, BuiltInCategory bic) where T : Element
+        {
+            doc.Add(e, bic);
+            if (x.HasAttribute("id"))
+            {
+                doc.mElements.Remove(e.Id.IntegerValue);
+                e.Id = Id(x, "id");
+                doc.mElements[e.Id.IntegerValue] = e;
+            }
+            if (x.HasAttribute("level")) e.LevelId = Id(x, "level");
+            if (x.HasAttribute("type")) e.mTypeId = Id(x, "type");
+            return e;
+        }
+
+        static HostObjAttributes Layers(Document doc, XmlElement x, HostObjAttributes t)
+        {
+            var layers = Kids(x, "layer").Select(l => new CompoundStructureLayer(D(l, "width"),
+                (MaterialFunctionAssignment)Enum.Parse(typeof(MaterialFunctionAssignment), l.HasAttribute("function") ? l.GetAttribute("function") : "Structure"), Id(l, "material"))).ToList();
+            if (layers.Count > 0) t.mStructure = CompoundStructure.CreateSimpleCompoundStructure(layers);
+            return t;
+        }
+
+        static Element Make(Document doc, XmlElement x)
+        {
+            switch (x.Name)
+            {
+                case "material":
+                {
+                    var m = Add(doc, x, new Material(), BuiltInCategory.OST_Materials);
+                    if (x.HasAttribute("color")) { var c = x.GetAttribute("color").Split(','); m.Color = new Color(byte.Parse(c[0]), byte.Parse(c[1]), byte.Parse(c[2])); }
+                    m.MaterialClass = x.GetAttribute("class");
+                    return m;
+                }
+                case "level":
+                {
+                    var l = Add(doc, x, new Level(), BuiltInCategory.OST_Levels);
+                    l.Elevation = D(x, "elevation");
+                    return l;
+                }
+                case "wallType":
+                {
+                    var t = (WallType)Layers(doc, x, Add(doc, x, new WallType(), BuiltInCategory.OST_Walls));
+                    t.FamilyName = "Basic Wall";
+                    if (x.HasAttribute("width")) t.SetBuiltIn(BuiltInParameter.WALL_ATTR_WIDTH_PARAM, D(x, "width"), true);
+                    if (x.HasAttribute("function")) t.Function = (WallFunction)Enum.Parse(typeof(WallFunction), x.GetAttribute("function"));
+                    t.SetBuiltIn(BuiltInParameter.FUNCTION_PARAM, (int)t.Function);
+                    return t;
+                }
+                case "floorType": return Layers(doc, x, Add(doc, x, new FloorType { FamilyName = "Floor" }, BuiltInCategory.OST_Floors));
+                case "ceilingType": return Layers(doc, x, Add(doc, x, new CeilingType { FamilyName = "Compound Ceiling" }, BuiltInCategory.OST_Ceilings));
+                case "roofType": return Layers(doc, x, Add(doc, x, new RoofType { FamilyName = "Basic Roof" }, BuiltInCategory.OST_Roofs));
+                case "wall":
+                {
+                    var w = Add(doc, x, new Wall { Location = new LocationCurve(FirstCurve(x)), Flipped = x.GetAttribute("flipped") == "true" }, BuiltInCategory.OST_Walls);
+                    w.InitParameters(D(x, "height", 10), D(x, "baseOffset"));
+                    return w;
+                }
+                case "floor":
+                case "ceiling":
+                {
+                    CeilingAndFloor f = x.Name == "floor" ? (CeilingAndFloor)new Floor() : new Ceiling();
+                    Add(doc, x, f, x.Name == "floor" ? BuiltInCategory.OST_Floors : BuiltInCategory.OST_Ceilings);
+                    f.mSketch = Loops(x); f.mOffset = D(x, "offset");
+                    var st = (doc.GetElement(f.mTypeId) as HostObjAttributes)?.GetCompoundStructure();
+                    f.mThickness = D(x, "thickness", st?.GetWidth() ?? 0.5);
+                    f.AddComputed(BuiltInParameter.HOST_AREA_COMPUTED, StorageType.Double, () => f.SketchArea());
+                    f.SetBuiltIn(BuiltInParameter.FLOOR_ATTR_THICKNESS_PARAM, f.mThickness, true);
+                    if (f is Floor) f.SetBuiltIn(BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL, 0);
+                    return f;
+                }
+                case "roof":
+                {
+                    var r = Add(doc, x, new FootPrintRoof(), BuiltInCategory.OST_Roofs);
+                    r.mSketch = Loops(x);
+                    r.SetBuiltIn(BuiltInParameter.ROOF_LEVEL_OFFSET_PARAM, D(x, "offset"));
+                    return r;
+                }
+                case "room":
+                {
+                    var r = Add(doc, x, new Room { Number = x.GetAttribute("number"), mHeight = D(x, "height", 10) }, BuiltInCategory.OST_Rooms);
+                    foreach (var l in Kids(x, "loop"))
+                        r.mBoundary.Add(Kids(l, "segment").Select(s => new BoundarySegment(FirstCurve(s), Id(s, "element")) { mDoc = doc }).ToList());
+                    r.InitParameters();
+                    r.SetBuiltIn(BuiltInParameter.ROOM_NAME, x.GetAttribute("name"));
+                    r.SetBuiltIn(BuiltInParameter.ROOM_NUMBER, r.Number);
+                    r.SetBuiltIn(BuiltInParameter.ROOM_COMPUTATION_HEIGHT, 0.0);
+                    r.SetBuiltIn(BuiltInParameter.LEVEL_PARAM, r.LevelId, true);
+                    return r;
+                }
+                case "family":
+                {
+                    var bic = x.HasAttribute("category") ? (BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), x.GetAttribute("category")) : BuiltInCategory.OST_GenericModel;
+                    var f = Add(doc, x, new Family(), bic);
+                    f.mName = x.GetAttribute("name");
+                    foreach (var s in Kids(x, "symbol"))
+                    {
+                        var sym = Add(doc, s, new FamilySymbol { FamilyName = f.mName, mFamilyId = f.Id }, bic);
+                        sym.mName = s.GetAttribute("name");
+                        f.mSymbols.Add(sym.Id);
+                        foreach (var p in Kids(s, "param")) Param(doc, sym, p);
+                    }
+                    return f;
+                }
+                case "instance":
+                {
+                    var sym = doc.GetElement(Id(x, "symbol")) as FamilySymbol;
+                    var i = Add(doc, x, new FamilyInstance { mHost = doc.GetElement(Id(x, "host")), Location = new LocationPoint(P(x.GetAttribute("point"))) { Rotation = D(x, "rotation") } },
+                                sym?.Category?.BuiltInCategory ?? BuiltInCategory.OST_GenericModel);
+                    i.mTypeId = sym?.Id ?? ElementId.InvalidElementId;
+                    i.mName = sym?.Name ?? "";
+                    if (i.LevelId == ElementId.InvalidElementId && i.mHost != null) i.LevelId = i.mHost.LevelId;
+                    i.FromRoom = doc.GetElement(Id(x, "fromRoom")) as Room;
+                    i.ToRoom = doc.GetElement(Id(x, "toRoom")) as Room;
+                    if (i.mHost != null) i.SetBuiltIn(BuiltInParameter.HOST_ID_PARAM, i.mHost.Id, true);
+                    i.SetBuiltIn(BuiltInParameter.FAMILY_LEVEL_PARAM, i.LevelId, true);
+                    return i;
+                }
+                case "view":
+                {
+                    var vt = x.HasAttribute("type") ? (ViewType)Enum.Parse(typeof(ViewType), x.GetAttribute("type")) : ViewType.FloorPlan;
+                    View v = vt == ViewType.ThreeD ? new View3D() : vt == ViewType.FloorPlan || vt == ViewType.CeilingPlan ? new ViewPlan() : new View();
+                    v.ViewType = vt;
+                    Add(doc, x, v, BuiltInCategory.OST_Views);
+                    if (v is ViewPlan) v.SetBuiltIn(BuiltInParameter.PLAN_VIEW_LEVEL, (doc.GetElement(v.LevelId) as Level)?.Name ?? "");
+                    if (x.GetAttribute("active") == "true" || doc.ActiveView == null) doc.ActiveView = v;
+                    return v;
+                }
+            }
+            return null;
+        }
+
+        /// <summary>A parameter value: a built-in parameter, or a named one (a project parameter).</summary>
+        static void Param(Document doc, Element e, XmlElement p)
+        {
+            string type = p.HasAttribute("type") ? p.GetAttribute("type") : "string", v = p.GetAttribute("value");
+            object value = type == "double" ? double.Parse(v, Inv) : type == "int" ? int.Parse(v, Inv) : type == "id" ? (object)new ElementId(int.Parse(v, Inv)) : v;
+            if (p.HasAttribute("builtin")) { e.SetBuiltIn((BuiltInParameter)Enum.Parse(typeof(BuiltInParameter), p.GetAttribute("builtin")), value); return; }
+            var def = new InternalDefinition
+            {
+                Name = p.GetAttribute("name"),
+                ParameterType = type == "double" ? ParameterType.Number : type == "int" ? ParameterType.Integer : type == "id" ? ParameterType.Material : ParameterType.Text
+            };
+            e.AddParameter(def, value);
+        }
+    }
+}
