@@ -21,9 +21,9 @@ namespace Jalranix.BrxData.BrxProperties
     {
         // Fields
         protected string msName;
-        protected readonly BrxPropertyValueArray mValues;
+        protected readonly BrxPropertyValueArray mValues = new BrxPropertyValueArray();
         protected BrxPropertyArray mParent;
-        protected readonly BrxDataValidationArray mValidationArray;
+        protected readonly BrxDataValidationArray mValidationArray = new BrxDataValidationArray();
         protected int mnIndex;
         protected bool mbMultiEdit;
         protected bool mbShowErrors;

@@ -12,7 +12,7 @@ namespace Jalranix.BrxData.BrxProperties
 	/// </summary>
 	public class BrxPropertyMultiple : BrxPropertyBase
 	{
-		protected readonly BrxPropertyArray mProperties;
+		protected readonly BrxPropertyArray mProperties = new BrxPropertyArray();
 
 		protected BrxPropertyBase mCurrentProperty;
 
@@ -20,7 +20,7 @@ namespace Jalranix.BrxData.BrxProperties
 		/// Cells of all children keyed by child name, built together on first request and cleared
 		/// when the current child changes.
 		/// </summary>
-		protected readonly BrxMap mPropertyCells;
+		protected readonly BrxMap mPropertyCells = new BrxMap();
 
 		public BrxPropertyArray Properties => mProperties;
 
