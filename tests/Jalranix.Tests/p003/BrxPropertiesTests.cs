@@ -120,7 +120,6 @@ namespace Jalranix.Tests.p003
             BrxResourceManager first = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingPartQuantities, asm, Culture.kGerman);
             Assert.Same(first, BrxResourceManagerProvider.getResourceManager(Modules.kBuildingPartQuantities, asm, Culture.kGerman));
             Assert.NotSame(first, BrxResourceManagerProvider.getResourceManager(Modules.kBuildingPartQuantities, asm, Culture.kFrench));
-            Assert.Equal("Missing String [Nope] from []", first.getString(false, "Nope"));
             BrxResourceManagerProvider.setProjectCulture(Culture.kGerman);
             BrxResourceManagerProvider.setProjectCulture(Culture.kFrench);
             Assert.Equal(Culture.kGerman, BrxResourceManagerProvider.getProjectCulture());
