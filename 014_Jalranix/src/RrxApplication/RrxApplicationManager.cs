@@ -51,7 +51,7 @@ namespace Jalranix.RrxApplication
         {
             if (application == null)
             {
-                return ResultStatus.RR_Invalid_Pointer;
+                return ResultStatus.kNullReference;
             }
             else
             {
@@ -63,7 +63,7 @@ namespace Jalranix.RrxApplication
                 }
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -75,7 +75,7 @@ namespace Jalranix.RrxApplication
         {
             if (application == null)
             {
-                return ResultStatus.RR_Invalid_Pointer;
+                return ResultStatus.kNullReference;
             }
             else
             {
@@ -85,7 +85,7 @@ namespace Jalranix.RrxApplication
                 }
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -97,7 +97,7 @@ namespace Jalranix.RrxApplication
         {
             if (application == null)
             {
-                return ResultStatus.RR_Invalid_Pointer;
+                return ResultStatus.kNullReference;
             }
 
             // The first command to start triggers the one-time object registration, and this must
@@ -127,7 +127,7 @@ namespace Jalranix.RrxApplication
             // without state left by a previous command.
             RrxViewsManager.instance().reset();
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace Jalranix.RrxApplication
         {
             if (application == null)
             {
-                return ResultStatus.RR_Invalid_Pointer;
+                return ResultStatus.kNullReference;
             }
 
             // Call the command ended method
@@ -168,7 +168,7 @@ namespace Jalranix.RrxApplication
             //
             RrxApplicationEvents.instance().SuppressNotification = false;
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace Jalranix.RrxApplication
                 RrxUiFactory.instanceUi();
             }
 
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -213,7 +213,7 @@ namespace Jalranix.RrxApplication
             Culture eCultureOutput = RrxPrompt.showChangeUiCultureDialog(helpFileName, helpPage);
             // Nothing changes when the dialog is cancelled (RR_INVALID) or when the same language
             // is chosen again.
-            if (eCultureOutput != Culture.RR_INVALID && eCultureOutput != RrxLocalisation.getUiCulture())
+            if (eCultureOutput != Culture.kInvalid && eCultureOutput != RrxLocalisation.getUiCulture())
             {
                 // Update application UI language
                 //
@@ -236,7 +236,7 @@ namespace Jalranix.RrxApplication
                     // session.
                     if ((strConfigFile == null) || (strConfigFile.Length <= 0))
                     {
-                        return ResultStatus.RR_Success;
+                        return ResultStatus.kOk;
                     }
 
                     try
@@ -256,7 +256,7 @@ namespace Jalranix.RrxApplication
                     }
                     catch (Exception)
                     {
-                        pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.RR_ALGORITHMS);
+                        pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
                         if (pResourceManager != null)
                         {
                             RrxUiManager.instance().showTaskDialog_Error(
@@ -270,7 +270,7 @@ namespace Jalranix.RrxApplication
 
             // Success is returned even when saving failed; the user only learns of it through the
             // error dialog.
-            return ResultStatus.RR_Success;
+            return ResultStatus.kOk;
         }
 
         #region Disposable Methods

@@ -3,7 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Plumbing;
 using Autodesk.Revit.DB.Mechanical;
 using Jalranix.RrxUtils;
-using Jalranix.RrxDb;
 using Jalranix.RrxUi;
 
 namespace Jalranix.RrxData
@@ -14,7 +13,7 @@ namespace Jalranix.RrxData
         {
         }
 
-        private readonly RrxElementIdArray mViewSelection;
+        private readonly RrxElementIdArray mViewSelection = new RrxElementIdArray();
         private bool mbCurrentViewOnly;
 
         public virtual int CompareTo(object obj, int context)
@@ -25,6 +24,16 @@ namespace Jalranix.RrxData
         public virtual int CompareTo(object obj)
         {
             return -10;
+        }
+
+        public virtual RrxEnums.ResultStatus getParameters(RrxPersistencyContext context)
+        {
+            return RrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual RrxEnums.ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            return RrxEnums.ResultStatus.kNotImplementedYet;
         }
 
         public virtual object getDataId(int context)

@@ -69,7 +69,7 @@ namespace Jalranix.RrxUi
                 mHelpID = helpPage;
                 mHelpFile = helpFileName;
 
-                RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.SchedUI);
+                RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
                 if (rm != null)
                 {
                     //Populate view types combo
@@ -372,7 +372,7 @@ namespace Jalranix.RrxUi
             {
                 mbCurrentViewOnly = viewSel.CurrentViewOnly;
 
-                RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.SchedUI);
+                RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
                 if (rm != null)
                 {
                     if (mbCurrentViewOnly)
@@ -489,9 +489,9 @@ namespace Jalranix.RrxUi
             // Do not put any code here.
         }//dialogShown end
 
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.SchedUI);
+            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (pResourceManager != null)
             {
                 helpFileName = mHelpFile;
@@ -517,7 +517,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public virtual ResultStatus getCurrentData(ref RrxIDataProperties data)
         {
-            return ResultStatus.NotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -527,7 +527,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public virtual ResultStatus startSubdialog(object value)
         {
-            return ResultStatus.NotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -536,7 +536,7 @@ namespace Jalranix.RrxUi
         public virtual ResultStatus onPropertyEvent(System.Windows.Forms.Control ctrl, Object obj, PropertyEvent propEvent, ref object result)
         {
             updateData(false);
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -546,7 +546,7 @@ namespace Jalranix.RrxUi
         public virtual ResultStatus getSubDataArray(Jalranix.RrxData.RrxProperties.RrxIDataProperties data, ref RrxArray dataArr)
         {
             dataArr = null;
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         #endregion
@@ -656,7 +656,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         protected void getCheckProperty()
         {
-            RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.SchedUI);
+            RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (rm != null)
             {
                 if (grdViews.PropertyArrayArray != null)
@@ -716,7 +716,7 @@ namespace Jalranix.RrxUi
             // The current checks are saved into the data before the mode changes, so switching
             // modes and back keeps the user's selection.
             this.getDataFromDialog();
-            RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.SchedUI);
+            RrxResourceManager rm = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (rm != null)
             {
                 if (cmbViewTypes.Text == rm.getString("ViewType_CurrentViewOnly"))

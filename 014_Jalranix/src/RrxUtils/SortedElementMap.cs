@@ -59,7 +59,7 @@ namespace Jalranix.RrxUtils
         }
       }
 
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public object getAt(Element str)
     {
@@ -75,19 +75,19 @@ namespace Jalranix.RrxUtils
     {
       if (index < 0 || index >= mKeys.Count)
       {
-        return ResultStatus.eIndexOutOfRange;
+        return ResultStatus.kOutOfRange;
       }
 
       str = mKeys[index];
       info = mInfos[index];
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus setAt(Element str, object info)
     {
       int index = 0;
       if (!find(str, ref index))
       {
-        return ResultStatus.eItemNotFound;
+        return ResultStatus.kNotFound;
       }
 
       return setAtIndex(index, info);
@@ -96,18 +96,18 @@ namespace Jalranix.RrxUtils
     {
       if (index < 0 || index >= mKeys.Count)
       {
-        return ResultStatus.eIndexOutOfRange;
+        return ResultStatus.kOutOfRange;
       }
 
       mInfos[index] = info;
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus removeAt(Element str)
     {
       int index = 0;
       if (!find(str, ref index))
       {
-        return ResultStatus.eItemNotFound;
+        return ResultStatus.kNotFound;
       }
 
       return removeAtIndex(index);
@@ -116,12 +116,12 @@ namespace Jalranix.RrxUtils
     {
       if (index < 0 || index >= mKeys.Count)
       {
-        return ResultStatus.eIndexOutOfRange;
+        return ResultStatus.kOutOfRange;
       }
 
       mKeys.RemoveAt(index);
       mInfos.RemoveAt(index);
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -144,11 +144,11 @@ namespace Jalranix.RrxUtils
         int iMidle = (iHigh + iLow) / 2;
         index = iMidle;
         var compareResult = RrxUtil.compare(mKeys[iMidle], value);
-        if (compareResult == CompareStatus.eIsEqual)
+        if (compareResult == CompareStatus.kEquals)
         {
           return true;
         }
-        else if (compareResult == CompareStatus.eFirstArgumentIsGreater)
+        else if (compareResult == CompareStatus.kBigger)
         {
           iHigh = index - 1;
         }
@@ -161,7 +161,7 @@ namespace Jalranix.RrxUtils
       // After a miss, index is the last probed slot; if that key is smaller than value, the
       // insertion point is one to the right. Example: keys 2,5 and value 7 end at index 1, then
       // move to 2.
-      if (RrxUtil.compare(mKeys[index], value) == CompareStatus.eSecondArgumentIsGreater)
+      if (RrxUtil.compare(mKeys[index], value) == CompareStatus.kSmaller)
       {
         index += 1;
       }
