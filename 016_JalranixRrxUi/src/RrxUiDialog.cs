@@ -96,6 +96,29 @@ public class RrxUiDialog : System.Windows.Forms.Form
 	private static EPromptState mPromptState;
 	private static EPromptType mPromptType;
 
+	/**
+	 Dialog whose window state is kept under registryName; prompt and helpExecutor may be null.
+	 (The constructors are written from the callers: the decompiled class came without them.)
+	*/
+	public RrxUiDialog(string registryName, RrxIFormatQuantityData prompt, RrxIHelpExecutor helpExecutor)
+	{
+		mState = new RrxBitFlag((uint)EState.kSize);
+		mPropertyGridArray = new List<DataGridView>();
+		mPrompt = prompt;
+		mHelpExecutor = helpExecutor;
+		mWindowState = (registryName != null) ? new RrxWindowState(this, registryName) : new RrxWindowState();
+	}
+
+	public RrxUiDialog(string registryName, RrxIFormatQuantityData prompt)
+		: this(registryName, prompt, null)
+	{
+	}
+
+	public RrxUiDialog()
+		: this(null, null, null)
+	{
+	}
+
 	private void ds()
 	{
 	}
@@ -176,7 +199,7 @@ public class RrxUiDialog : System.Windows.Forms.Form
 		addControlsToWindowState();
 		CausesValidation = false;
 
-		RrxResourceManager rsmgr = RrxResourceManagerProvider.getResourceManager(Modules.rsCommonUi, Assembly.GetExecutingAssembly());
+		RrxResourceManager rsmgr = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi, Assembly.GetExecutingAssembly());
 		Text = RrxResourceManagerProvider._replaceFirstPlaceholderWithProjectName(Text);
 
 		// A dialog that is already stacked is being reopened after a prompt. It keeps its owner
@@ -789,7 +812,7 @@ public class RrxUiDialog : System.Windows.Forms.Form
 		// 0x0112 is WM_SYSCOMMAND. Item 678 is the system menu entry added in showDialog.
 		if (m.Msg == 0x0112)
 		{
-			nint menuItemId = m.WParam;
+			IntPtr menuItemId = m.WParam;
 			if (menuItemId.ToInt32() == 678 && mPrompt!=null)
 			{
 				mPrompt.showBuildNumber();

@@ -176,7 +176,7 @@ namespace Jalranix.RrxUi
 			// Validation runs only on closing through OK; Cancel or the close box skip it.
 			if (mOkClicked)
 			{
-				using (RrxDataValidationCharFilter filter = new RrxDataValidationCharFilter(RrxDataValidationCharFilter.EType.kFilter_TypeDuplicate, mNames))
+				using (RrxDataValidationCharFilter filter = new RrxDataValidationCharFilter(RrxDataValidationCharFilter.EType.kAllChars, mNames))
 				{
 					filter.CaseSensitive = mbCaseSensitive;
 					object temp = null;
@@ -186,8 +186,8 @@ namespace Jalranix.RrxUi
 					// "fail" -> message
 					{
 						RrxTaskDlgResult result = new RrxTaskDlgResult();
-						result.toString(res, null, null, RrxEnums.ValidationRangeType.kNone);
-						RrxUiManagerBase.instanceBase().showTaskDialog_InstructionContent(RrxUiManagerBase.instanceBase().getCurrentDialog(), result.Title, result.MainInstruction, result.ContentText, RrxEnums.TaskDialogButtons.kTDB_Ok);
+						result.toString(res, null, null, RrxEnums.ValidationRangeType.kDontCare);
+						RrxUiManagerBase.instanceBase().showTaskDialog_InstructionContent(RrxUiManagerBase.instanceBase().getCurrentDialog(), result.Title, result.MainInstruction, result.ContentText, RrxEnums.TaskDialogButtons.kOk);
 						// Cancelling the close keeps the dialog open so the user can correct the
 						// duplicate name.
 						e.Cancel = true;

@@ -376,7 +376,7 @@ namespace Jalranix.RrxUi
 		private bool checkLimitReached() {
 			// With 3 picked, 2 selected and a limit of 4, 3 + 2 > 4 triggers the message.
 			if (this.mListBoxTo.Items.Count + this.mListBoxFrom.SelectedIndices.Count > this.mMaxItems && this.mMaxItems > 0) {
-				RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.commonUi, Assembly.GetExecutingAssembly());
+				RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi, Assembly.GetExecutingAssembly());
 				// Without a resource manager the add is still refused, only silently.
 				if (resourceManager == null) {GC.KeepAlive(this);return true;}
 				
@@ -386,7 +386,7 @@ namespace Jalranix.RrxUi
 				instruction = string.Format(resourceManager.getString("TaskDialog_TooManyMaterials_Instr"), this.mMaxItems.ToString());
 				title = resourceManager.getString("TaskDialog_TooManyMaterials_Title");
 
-				RrxUiManagerBase.instanceBase().showTaskDialog_Instruction(RrxUiManagerBase.instanceBase().getCurrentDialog(), title, instruction, TaskDialogButtons.ok);
+				RrxUiManagerBase.instanceBase().showTaskDialog_Instruction(RrxUiManagerBase.instanceBase().getCurrentDialog(), title, instruction, TaskDialogButtons.kOk);
 				GC.KeepAlive(this);
 				return true;
 			}

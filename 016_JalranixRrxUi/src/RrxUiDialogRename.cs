@@ -189,7 +189,7 @@ namespace Jalranix.RrxUi
 				object newText = null; /**< will be converted to value type defined by edit type */
 				ResultStatus status;
 				
-				using (RrxDataValidationCharFilter filter = new RrxDataValidationCharFilter(RrxDataValidationCharFilter.EType.forbiddenChar, this.mNames)) {
+				using (RrxDataValidationCharFilter filter = new RrxDataValidationCharFilter(RrxDataValidationCharFilter.EType.kAllExceptSpecial, this.mNames)) {
 					
 					filter.CaseSensitive = this.mbCaseSensitive;
 					
@@ -197,13 +197,13 @@ namespace Jalranix.RrxUi
 					// sensitivity given to the constructor.
 					status = filter.validate(msNewName, ref newText);
 					
-					if (status != ResultStatus.ok) {
+					if (status != ResultStatus.kOk) {
 						RrxTaskDlgResult dlgResult = new RrxTaskDlgResult();
 						
 						// get message for status
-						dlgResult.toString(status, null, null, ValidationRangeType.inside);
+						dlgResult.toString(status, null, null, ValidationRangeType.kDontCare);
 						// let some one perform dialog handling.
-						RrxUiManagerBase.instanceBase().showTaskDialog_InstructionContent(RrxUiManagerBase.instanceBase().getCurrentDialog(), dlgResult.Title, dlgResult.MainInstruction, dlgResult.ContentText, TaskDialogButtons.ok);
+						RrxUiManagerBase.instanceBase().showTaskDialog_InstructionContent(RrxUiManagerBase.instanceBase().getCurrentDialog(), dlgResult.Title, dlgResult.MainInstruction, dlgResult.ContentText, TaskDialogButtons.kOk);
 						
 						// Keeps the dialog open so the user can correct the name.
 						e.Cancel = true;

@@ -156,7 +156,6 @@ namespace Jalranix.RrxUi
             }
             this.mVirtualNodes = new RrxUiVirtualTreeNodeArray();
             RrxUiVirtualTreeNodeArray virtualNodes = this.mVirtualNodes;
-            virtualNodes.IsSorted = false;
             virtualNodes.UniqueItems = false;
             base.Nodes.Clear();
             // Done after Nodes.Clear so the selection list holds no detached nodes.

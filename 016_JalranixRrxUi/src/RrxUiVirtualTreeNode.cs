@@ -196,7 +196,6 @@ namespace Jalranix.RrxUi
             mDisplayType = NodeDisplayType.kNormal;
             // Children keep insertion order and may repeat; ordering is left to the caller, for
             // example via CompareTo.
-            mNodes.IsSorted = false;
             mNodes.UniqueItems = false;
 			GC.KeepAlive(this);
         }

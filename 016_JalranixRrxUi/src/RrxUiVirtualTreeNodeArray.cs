@@ -24,7 +24,7 @@ namespace Jalranix.RrxUi
         /// Constructor
         /// </summary>
         // ====================================================================
-        public RrxUiVirtualTreeNodeArray() : base()
+        public RrxUiVirtualTreeNodeArray() : base(false, false, -1)
         {
         }
 

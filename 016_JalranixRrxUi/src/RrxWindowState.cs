@@ -1158,7 +1158,7 @@ namespace Jalranix.RrxUi
             // "invoke" that MoveSplitterTo method to set the position of the splitter.
             Object[] args = { newPos };
             // MoveSplitterTo is reached through reflection on a non-public member, so a change to
-            // PropertyGrid internals makes this throw or return Failed rather than fail to
+            // PropertyGrid internals makes this throw or return kFail rather than fail to
             // compile.
             moveSplitterTo.Invoke(gridView, args);
             return ResultStatus.kOk;
