@@ -126,7 +126,7 @@ namespace Jalranix.BrxUi
             // if the parent item does not exist, add it without menu id and no call back object
             if (parentMenu == null)
             {
-               // A header created here has no callback and keeps the kMenuNone id.
+               // A header created here has no callback and keeps the kInvalid id.
                parentMenu = new BrxUiMenuItem(null);
                parentMenu.Text = menuItemName;
                parentMenu.Name = menuItemName;
@@ -157,7 +157,7 @@ namespace Jalranix.BrxUi
          {
             BrxUiMenuItem parentMenu = null;
             // Sub-items that share a menu name are grouped under the first top-level item with
-            // that name. Its MenuItemId stays kMenuNone.
+            // that name. Its MenuItemId stays kInvalid.
             var menuItems = contextMenu.Items.Find(menuItemName, false);
             if (menuItems.Length > 0)
             {

@@ -8,10 +8,7 @@ using System.Windows.Forms.VisualStyles;
 using System.Reflection; 
 using System.Runtime.InteropServices;
 
-using Jalranix.BrxAcad;
-using Jalranix.BrxComponents;
 using Jalranix.BrxData;
-using Jalranix.BrxDb;
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
@@ -32,11 +29,11 @@ namespace Jalranix.BrxUi
         /// <param name="value">The menu item to execute</param>
         public override void OnMenuItemClick(MenuItems value)
         {
-            if (value == MenuItems.ExpandAll)
+            if (value == MenuItems.kExpandAll)
             {
                 expandAll();
             }
-            else if (value == MenuItems.CollapseAll)
+            else if (value == MenuItems.kCollapseAll)
             {
                 collapseAll();
             }
@@ -94,7 +91,7 @@ namespace Jalranix.BrxUi
             }
 
             GC.KeepAlive(this);
-            return ResultStatus.OK; 
+            return ResultStatus.kOk; 
         }
 
         public override ResultStatus restoreGridState()
@@ -153,7 +150,7 @@ namespace Jalranix.BrxUi
                 if (nyPos < RowCount)
                     FirstDisplayedScrollingRowIndex = nyPos;
             }
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         public override void clear([MarshalAs(UnmanagedType.U1)] bool bSaveTempGridState)
@@ -186,26 +183,26 @@ namespace Jalranix.BrxUi
         /// </summary>
         /// <param name="filter">The filter to be applied</param>
         /// <param name="failedFilterIndex">The index of the filter that failed</param>
-        /// <returns>An index indicating the errored filter index or <see cref="BrxEnums.ResultStatus.OK"/> if succeeded</returns>
+        /// <returns>An index indicating the errored filter index or <see cref="BrxEnums.ResultStatus.kOk"/> if succeeded</returns>
         public override ResultStatus applyFilter(BrxPropertyFilterSet filter, ref int failedFilterIndex)
         {
             if (filter == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // No filters were set in the filter set
             if (filter.Filter1 == null)
             {
                 GC.KeepAlive(this);
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // No filters were set in the filter set
             if (filter.Filter2 == null)
             {
                 GC.KeepAlive(this);
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             ResultStatus status;
@@ -223,7 +220,7 @@ namespace Jalranix.BrxUi
             // NodeVisibleFilter and NodeFilteredOut are normal outcomes of the walk; only other
             // statuses are failures, and failedFilterIndex tells which filter (1 or 2) caused
             // them.
-            if (status != ResultStatus.OK && status != ResultStatus.NodeVisibleFilter && status != ResultStatus.NodeFilteredOut)
+            if (status != ResultStatus.kOk && status != ResultStatus.kDoNotFilterOut && status != ResultStatus.kFilterOut)
             {
                 failedFilterIndex = 1;
                 GC.KeepAlive(this);
@@ -239,7 +236,7 @@ namespace Jalranix.BrxUi
             {
                 node = mRoot;
                 status = _applyFilterToNode(false, false, node, property, filter.Filter2);
-                if (status != ResultStatus.OK && status != ResultStatus.NodeVisibleFilter && status != ResultStatus.NodeFilteredOut)
+                if (status != ResultStatus.kOk && status != ResultStatus.kDoNotFilterOut && status != ResultStatus.kFilterOut)
                 {
                     failedFilterIndex = 2;
                     GC.KeepAlive(this);
@@ -285,7 +282,7 @@ namespace Jalranix.BrxUi
         /// <summary>
         /// Initializes the tree grid: disables column sorting and collapses all nodes
         /// </summary>
-        /// <returns><see cref="BrxEnums.ResultStatus.OK"/></returns>
+        /// <returns><see cref="BrxEnums.ResultStatus.kOk"/></returns>
         public ResultStatus initTreeGrid()
         {
             // Column sorting is turned off so header clicks cannot reorder rows out of tree order.
@@ -295,7 +292,7 @@ namespace Jalranix.BrxUi
             }
             
             collapseAll();
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -428,7 +425,7 @@ namespace Jalranix.BrxUi
         public void expandAll()
         {
             // Save the cell states
-            onCellEvent(CellEvent.SaveGridCellsStateNoScrolling);
+            onCellEvent(CellEvent.kBeforeExpandAll);
 
             if (mRoot != null)
             {
@@ -441,7 +438,7 @@ namespace Jalranix.BrxUi
                 updateRowNodeLinks(-1);
 
                 // Restore the cell states
-                onCellEvent(CellEvent.RestoreGridCellsStateNoScrolling);
+                onCellEvent(CellEvent.kAfterExpandAll);
             }
         }
 
@@ -462,7 +459,7 @@ namespace Jalranix.BrxUi
             }
 
             // Save the cell states
-            onCellEvent(CellEvent.SaveGridCellsStateScrollToFirst);
+            onCellEvent(CellEvent.kBeforeCollapseAll);
 
             // Collapsing needs at least one row and column to place the current cell on.
             if (RowCount > 0 && ColumnCount > 0)
@@ -482,7 +479,7 @@ namespace Jalranix.BrxUi
             updateRowNodeLinks(-1);
 
             // Restore the selection if exists
-            onCellEvent(CellEvent.RestoreGridCellsStateScrollToFirst);
+            onCellEvent(CellEvent.kAfterCollapseAll);
         }
 
         /// <summary>
@@ -495,7 +492,7 @@ namespace Jalranix.BrxUi
             if (arr == null)
             {
                 GC.KeepAlive(this);
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             var oldRows = Rows.Count;
@@ -573,7 +570,7 @@ namespace Jalranix.BrxUi
             // Going from the last row up collapses deeper nodes before their parents.
             for (i = Rows.Count - 1; i >= 0; i--)
             {
-                var itrTreeRow = Rows[i] as BrxTreeGridNode;
+                var itrTreeRow = Rows[i].Tag as BrxTreeGridNode;
                 if ((itrTreeRow != null) && (itrTreeRow.isExpanded() == false))
                 {
                     CollapseNode(itrTreeRow as BrxTreeGridNode, itrTreeRow.Nodes.size());
@@ -581,7 +578,7 @@ namespace Jalranix.BrxUi
             }
 
             GC.KeepAlive(this);
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -724,7 +721,7 @@ namespace Jalranix.BrxUi
                         continue;
                     }
                     bool bNewStyle = false;
-                    if (properties != null && properties.Value != null && properties.Value.get_Status(PropertyStatus.NotAvailable))
+                    if (properties != null && properties.Value != null && properties.Value[PropertyStatus.kNotAvailable])
                     {
                         bNewStyle = true;
                     }
@@ -740,9 +737,9 @@ namespace Jalranix.BrxUi
                             }
                         }
                     }
-                    else if (cell.GetType() == typeof(BrxUiDataGridViewDisableButtonCell))
+                    else if (cell.GetType() == typeof(Jalranix.CyvivikUi.CyvivikUiDataGridViewDisableButtonCell))
                     {
-                        if (cell is BrxUiDataGridViewDisableButtonCell tex)
+                        if (cell is Jalranix.CyvivikUi.CyvivikUiDataGridViewDisableButtonCell tex)
                         {
                             tex.NotAvailable = bNewStyle;
                         }
@@ -792,7 +789,7 @@ namespace Jalranix.BrxUi
         /// <returns></returns>
         public override GridType getGridType()
         {
-            return GridType.TreeView;
+            return GridType.kTreeView;
         }
 
         /// <summary>
@@ -866,10 +863,10 @@ namespace Jalranix.BrxUi
         {
             switch (cellEvent)
             {
-                case CellEvent.SaveGridCellsState:
-                case CellEvent.SaveGridCellState:
-                case CellEvent.SaveGridCellsStateNoScrolling:
-                case CellEvent.SaveGridCellsStateScrollToFirst:
+                case CellEvent.kBeforeExpand:
+                case CellEvent.kBeforeCollapse:
+                case CellEvent.kBeforeExpandAll:
+                case CellEvent.kBeforeCollapseAll:
 
                     // Selection is stored per data key rather than per row index, so it survives
                     // sorting, filtering and expanding, all of which move rows.
@@ -920,10 +917,10 @@ namespace Jalranix.BrxUi
                             savedCells.add(cell.ColumnIndex);
                     }
                     break;
-                case CellEvent.RestoreGridCellsState:
-                case CellEvent.RestoreGridCellState:
-                case CellEvent.RestoreGridCellsStateNoScrolling:
-                case CellEvent.RestoreGridCellsStateScrollToFirst:
+                case CellEvent.kAfterExpand:
+                case CellEvent.kAfterCollapse:
+                case CellEvent.kAfterExpandAll:
+                case CellEvent.kAfterCollapseAll:
                 default:
 
                     IComparable key1;
@@ -987,7 +984,7 @@ namespace Jalranix.BrxUi
             }
 
             GC.KeepAlive(this);
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         #endregion
@@ -1002,6 +999,15 @@ namespace Jalranix.BrxUi
         #endregion
 
         #region Methods
+
+        public BrxUiPropertyTreeGridView()
+        {
+            mTreeGridNodeStack = new List<BrxTreeGridNode>();
+            mSavedTreeState = new List<BrxTreeGridNode>();
+            mSavedTreeStateDataIds = new List<int>();
+            mTempSavedCells = new BrxMap();
+            constructorInit();
+        }
 
         protected void constructorInit()
         {
@@ -1190,7 +1196,7 @@ namespace Jalranix.BrxUi
             // Out-of-range indexes are ignored.
             if (index >= 0 && index < RowCount)
             {
-                var node = Rows[index] as BrxTreeGridNode;
+                var node = Rows[index].Tag as BrxTreeGridNode;
                 if (node != null)
                 {
                     mRoot.removeChildNode(node);
@@ -1289,43 +1295,43 @@ namespace Jalranix.BrxUi
 
             if (node == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             if (propertyToFilter == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             if (filter == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             using BrxPropertiesContext context = new BrxPropertiesContext();
 
-            var status = ResultStatus.OK;
+            var status = ResultStatus.kOk;
 
             var bVisibility = false;
-            context.Type = PropertiesContextType.Grid;
+            context.Type = PropertiesContextType.kNone;
             var gridTag = node.GridTag;
             if (gridTag == null)
             {
                 GC.KeepAlive(this);
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             if (gridTag.Data == null)
             {
                 GC.KeepAlive(this);
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             if (mPropertyArrayArray.DataInfoArray.find(gridTag.Data, ref index) == false)
             {
                 // No grid row exists for the current grid item    
                 GC.KeepAlive(this);
-                return ResultStatus.NodeVisibleFilter;
+                return ResultStatus.kDoNotFilterOut;
             }
 
             // Get the property value for that row
@@ -1333,13 +1339,13 @@ namespace Jalranix.BrxUi
             if (dataValue == null)
             {
                 GC.KeepAlive(this);
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             if (dataValue.ValueCurrent == null)
             {
                 GC.KeepAlive(this);
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             mPropertyArrayArray.setCurrentRowByIndex(index);
 
@@ -1357,7 +1363,7 @@ namespace Jalranix.BrxUi
 
             // We validate the data only if the property wasn't validated 
             // meaning - the status wasn't set to ok or to Error
-            if (dataValue.get_Status(PropertyStatus.NotAvailable) == false && bLevelVisibility == true)
+            if (dataValue[PropertyStatus.kNotAvailable] == false && bLevelVisibility == true)
             {
                 object o2Compare = null;
 
@@ -1372,7 +1378,7 @@ namespace Jalranix.BrxUi
 
                 // Meaning the value we want to filter could not be converted into the correct value
                 // for the current property
-                if (status != ResultStatus.OK)
+                if (status != ResultStatus.kOk)
                 {
                     GC.KeepAlive(this);
                     return status;
@@ -1385,7 +1391,7 @@ namespace Jalranix.BrxUi
 
                 // Property visible
                 // Only the root node does not have a row
-                if (status == ResultStatus.NodeVisibleFilter && node != mRoot)
+                if (status == ResultStatus.kDoNotFilterOut && node != mRoot)
                 {
                     bVisibility = true;
                 } 
@@ -1416,9 +1422,9 @@ namespace Jalranix.BrxUi
                     // This function will be called recursively for both root and child nodes
                     // root node do not have visibility property set to true or false in the above evaluation
                     // so it will never set visible attribute to any of its child 
-                    if (status == ResultStatus.OK || status == ResultStatus.NodeVisibleFilter || status == ResultStatus.NodeFilteredOut)
+                    if (status == ResultStatus.kOk || status == ResultStatus.kDoNotFilterOut || status == ResultStatus.kFilterOut)
                     {
-                        if (status == ResultStatus.NodeVisibleFilter)
+                        if (status == ResultStatus.kDoNotFilterOut)
                             bVisible = true;
                     }
                     else
@@ -1432,7 +1438,7 @@ namespace Jalranix.BrxUi
             
             // We filter this node if it's not visible and its childs are not visible, and it's parents are not visible
             // meaning we don't need to display it
-            if (status != ResultStatus.NodeVisibleFilter && bVisible == false && bParentVisible == false)
+            if (status != ResultStatus.kDoNotFilterOut && bVisible == false && bParentVisible == false)
             {
                 if (gridTag.FilteredOut == false)
                 {
@@ -1440,7 +1446,7 @@ namespace Jalranix.BrxUi
                 }
 
                 gridTag.FilteredOut = true;
-                status = ResultStatus.NodeFilteredOut;
+                status = ResultStatus.kFilterOut;
             }
             else if (bFirstFilter == true)       // Setting the all values (not set in the first filter)
             {
@@ -1453,11 +1459,11 @@ namespace Jalranix.BrxUi
                 }
 
                 gridTag.FilteredOut = false;
-                status = ResultStatus.NodeVisibleFilter;
+                status = ResultStatus.kDoNotFilterOut;
             }
             else
             {
-                status = gridTag.FilteredOut == true ? ResultStatus.NodeFilteredOut : ResultStatus.NodeVisibleFilter;
+                status = gridTag.FilteredOut == true ? ResultStatus.kFilterOut : ResultStatus.kDoNotFilterOut;
             }
 
             GC.KeepAlive(this);
@@ -1468,13 +1474,13 @@ namespace Jalranix.BrxUi
         {
             if (node == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             if (node.GridTag == null)
             {
                 GC.KeepAlive(this);
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // Set the original values for the current node
@@ -1491,7 +1497,7 @@ namespace Jalranix.BrxUi
                 }
             }
 
-            return ResultStatus.OK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
