@@ -17,13 +17,45 @@ namespace Jalranix.RrxData
 
 		public RrxApplicationOptions()
 		{
-			mCalculationStandard = Jalranix.RrxEnums.RoomBookStandard.UNDEFINED;
-			mUiCulture = Jalranix.RrxEnums.Culture.UNDEFINED;
+			mCalculationStandard = Jalranix.RrxEnums.RoomBookStandard.kInvalid;
+			mUiCulture = Jalranix.RrxEnums.Culture.kInvalid;
+		}
+
+		/// <summary>
+		/// Called for every element start of the configuration file: the UI language comes from the
+		/// Configuration element read at file level, the calculation standard from a Module
+		/// element's DefaultStandard id.
+		/// </summary>
+		public virtual ResultStatus getParameters(RrxPersistencyContext context)
+		{
+			ResultStatus ret = ResultStatus.kOk;
+			string strValue = null;
+			int nValue = 0;
+			if (context != null && context.XMLParser != null)
+			{
+				if (context.XMLParser.isStatus(0) && context.XMLParser.CurrentRecordName == "Configuration")
+				{
+					ret = context.XMLParser.getAttributeValue("UILanguage", ref strValue);
+					if (ret == ResultStatus.kOk && strValue != null)
+					{
+						mUiCulture = RrxLocalisation.getCultureFromText(strValue);
+					}
+				}
+				else if (context.XMLParser.CurrentRecordName == "Module")
+				{
+					ret = context.XMLParser.getAttributeValue("DefaultStandard", ref nValue);
+					if (ret == ResultStatus.kOk)
+					{
+						mCalculationStandard = getRoomBookStandardFromId(nValue);
+					}
+				}
+			}
+			return ret;
 		}
 
 		public virtual ResultStatus setParameters(RrxPersistencyContext context)
 		{
-			return ResultStatus.SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -42,17 +74,17 @@ namespace Jalranix.RrxData
 					lConfigParser.DataReader = this;
 					if (lConfigFile == null)
 					{
-						return ResultStatus.INCOMPLETED;
+						return ResultStatus.kFileNotFound;
 					}
 					lConfigParser.init(lConfigFile);
 					lConfigParser.getData();
 				}
 				catch (System.Exception)
 				{
-					return ResultStatus.SUCCEEDED;
+					return ResultStatus.kOk;
 				}
 			}
-			return ResultStatus.SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -69,7 +101,7 @@ namespace Jalranix.RrxData
 			RrxEnums.Projects module = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getCurrentProject();
 			switch (module)
 			{
-				case Projects.ACHIEVECALC:
+				case Projects.kRoomBook:
 					lConfigFilePath += "RoombookConfig.xml";
 					break;
 			}
@@ -84,13 +116,13 @@ namespace Jalranix.RrxData
 		{
 			if (101 == id)
 			{
-				return Jalranix.RrxEnums.RoomBookStandard.IBC;
+				return Jalranix.RrxEnums.RoomBookStandard.kDeu;
 			}
 			if (102 == id)
 			{
-				return Jalranix.RrxEnums.RoomBookStandard.INTERNATIONAL;
+				return Jalranix.RrxEnums.RoomBookStandard.kInternational;
 			}
-			return Jalranix.RrxEnums.RoomBookStandard.UNDEFINED;
+			return Jalranix.RrxEnums.RoomBookStandard.kInvalid;
 		}
 
 		/// <summary>
@@ -99,11 +131,11 @@ namespace Jalranix.RrxData
 		/// </summary>
 		public static int getIdFromRoomBookStandard(RoomBookStandard standard)
 		{
-			if (Jalranix.RrxEnums.RoomBookStandard.IBC == standard)
+			if (Jalranix.RrxEnums.RoomBookStandard.kDeu == standard)
 			{
 				return 101;
 			}
-			if (Jalranix.RrxEnums.RoomBookStandard.INTERNATIONAL == standard)
+			if (Jalranix.RrxEnums.RoomBookStandard.kInternational == standard)
 			{
 				return 102;
 			}

@@ -26,7 +26,7 @@ namespace Jalranix.RrxUi
 		/// </summary>
 		private Array mStringResources;
 
-		private readonly RrxMap mCategoryToElementNameMap;
+		private readonly RrxMap mCategoryToElementNameMap = new RrxMap();
 
 		/// <summary>
 		/// Each value other than kInvalid is an array index. Adding or reordering entries shifts
@@ -123,7 +123,7 @@ namespace Jalranix.RrxUi
 			// up again on every call.
 			if (string.IsNullOrEmpty(szString))
 			{
-				RrxResourceManager rrxResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kROOMBOOK_UI);
+				RrxResourceManager rrxResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 				if (rrxResourceManager == null)
 				{
 					// Each failure returns null and leaves the slot empty, so a later call tries
@@ -269,8 +269,8 @@ namespace Jalranix.RrxUi
 		public static string getTransactionName(string resKey)
 		{
 			string strTransKey             = null;
-			RrxResourceManager rrxRscMngr  = RrxResourceManagerProvider.getResourceManager(Modules.kROOMBOOK_UI);
-			ResultStatus    status         = ResultStatus.kFailure;
+			RrxResourceManager rrxRscMngr  = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
+			ResultStatus    status         = ResultStatus.kFail;
 
 			// A missing resource manager returns null before any fallback is tried, so the English
 			// names apply only when the manager exists.
@@ -286,7 +286,7 @@ namespace Jalranix.RrxUi
 
 			status = rrxRscMngr.getString(resKey, ref strTransKey);
 
-			if(status == ResultStatus.kSuccess)
+			if(status == ResultStatus.kOk)
 			{
 				return strTransKey;
 			}
