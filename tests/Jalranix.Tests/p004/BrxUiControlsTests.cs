@@ -7,6 +7,7 @@ using Xunit;
 
 namespace Jalranix.Tests.p004
 {
+    [Collection("p004 WinForms")]
     public class BrxUiControlsTests
     {
         [Fact]
