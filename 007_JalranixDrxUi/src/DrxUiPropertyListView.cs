@@ -150,8 +150,9 @@ namespace Jalranix.DrxUi
 		}
 
 		/// <summary>
-		/// Finds the value cell whose tag matches property_.GridPropertyColumn by a linear scan of
-		/// column 1. Returns null for a null property, an empty grid, or any column count other
+		/// Finds the value cell whose tag matches property_.GridPropertyColumn (the
+		/// DrxPropertyMultiple it belongs to) or, when it has none, the property itself, by a linear
+		/// scan of column 1. Returns null for a null property, an empty grid, or any column count other
 		/// than two.
 		/// </summary>
 		public virtual DataGridViewCell? getCell(DrxPropertyBase property_)
@@ -172,7 +173,7 @@ namespace Jalranix.DrxUi
 				while (true)
 				{
 					cell = base.Rows[nIndex].Cells[1];
-					if (cell != null && property_.GridPropertyColumn.Equals(cell.Tag))
+					if (cell != null && (property_.GridPropertyColumn ?? property_).Equals(cell.Tag))
 					{
 						break;
 					}
@@ -316,7 +317,7 @@ namespace Jalranix.DrxUi
 			{
 				do
 				{
-					DrxPropertyArray ppArray = mPropertyArrayArray.getAt(nArray) as DrxPropertyArray;
+					DrxPropertyArray ppArray = mPropertyArrayArray.getAt(nArray, 0) as DrxPropertyArray;
 					if (ppArray != null)
 					{
 						DataGridViewRow nGroupRow = new DataGridViewRow();
@@ -333,7 +334,7 @@ namespace Jalranix.DrxUi
 							{
 								do
 								{
-									DrxPropertyBase? ppBase = ppArray.getAt(nProp) as DrxPropertyBase;
+									DrxPropertyBase? ppBase = ppArray.getAt(nProp, 0) as DrxPropertyBase;
 									if (ppBase != null)
 									{
 										DataGridViewRow nPropRow = new DataGridViewRow();
