@@ -20,9 +20,20 @@ namespace Jalranix.Tests.p007
         }
 
         // Two groups, "General" with Name and Area, "Finish" with Floor.
+        private class KeyGrid : DrxUiPropertyListView
+        {
+            public bool Press(Keys key) => ProcessDataArrowKeys(key, false);
+        }
+
         private static DrxUiPropertyListView Grid(out DrxPropertyString name, out DrxPropertyString floor, out DrxPropertyArray finish)
         {
-            var grid = new DrxUiPropertyListView { Width = 404, Height = 300 };
+            return Grid<DrxUiPropertyListView>(out name, out floor, out finish);
+        }
+
+        private static T Grid<T>(out DrxPropertyString name, out DrxPropertyString floor, out DrxPropertyArray finish)
+            where T : DrxUiPropertyListView, new()
+        {
+            var grid = new T { Width = 404, Height = 300 };
             DrxPropertyArray general = null;
             finish = null;
             grid.PropertyArrayArray.createPropertyArray(ref general, "General", 0);
@@ -84,6 +95,24 @@ namespace Jalranix.Tests.p007
                 grid.setStatus(floor, PropertyStatus.kUiReadOnly, false);
                 Assert.False(grid.getCell(floor).ReadOnly);
                 Assert.Equal(grid[DrxUiPropertyListView.EColors.kProperty_TextEnabled], grid.Rows[4].Cells[1].Style.ForeColor);
+            }
+        }
+
+        [Fact]
+        public void DownKeySkipsGroupRowsAndReadOnlyProperties()
+        {
+            using (KeyGrid grid = Grid<KeyGrid>(out DrxPropertyString name, out DrxPropertyString floor, out DrxPropertyArray finish))
+            {
+                grid.CurrentCell = grid.Rows[1].Cells[1];
+                Assert.True(grid.Press(Keys.Down));
+                Assert.Equal(2, grid.CurrentCell.RowIndex);
+                Assert.True(grid.Press(Keys.Down));
+                Assert.Equal(4, grid.CurrentCell.RowIndex);
+
+                grid.setStatus(floor, PropertyStatus.kUiReadOnly, true);
+                grid.CurrentCell = grid.Rows[2].Cells[1];
+                Assert.True(grid.Press(Keys.Down));
+                Assert.Equal(2, grid.CurrentCell.RowIndex);
             }
         }
     }
