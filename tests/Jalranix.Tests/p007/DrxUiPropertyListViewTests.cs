@@ -19,7 +19,6 @@ namespace Jalranix.Tests.p007
             return property;
         }
 
-        // Two groups, "General" with Name and Area, "Finish" with Floor.
         private class KeyGrid : DrxUiPropertyListView
         {
             public bool Press(Keys key) => ProcessDataArrowKeys(key, false);
@@ -30,6 +29,7 @@ namespace Jalranix.Tests.p007
             return Grid<DrxUiPropertyListView>(out name, out floor, out finish);
         }
 
+        // Two groups, "General" with Name and Area, "Finish" with Floor.
         private static T Grid<T>(out DrxPropertyString name, out DrxPropertyString floor, out DrxPropertyArray finish)
             where T : DrxUiPropertyListView, new()
         {
