@@ -12,7 +12,7 @@ namespace Jalranix.RrxData {
 
     public RrxUpdaterElementData() {
       mElementId = null;
-      mUpdateStatus = RrxEnums.UpdateStatus.NeedsUpdate;
+      mUpdateStatus = RrxEnums.UpdateStatus.kNotUpdated;
       mUpdateParent = null;
     }
 
@@ -94,15 +94,15 @@ namespace Jalranix.RrxData {
     public virtual void setUpdateStatus( RrxEnums.UpdateStatus status ) {
       mUpdateStatus = status;
       RrxIUpdater updateParent = mUpdateParent;
-      if (updateParent != null && status == RrxEnums.UpdateStatus.NeedsUpdate
-        && updateParent.getUpdateStatus() != RrxEnums.UpdateStatus.NeedsUpdate) {
-        mUpdateParent.setUpdateStatus( RrxEnums.UpdateStatus.NeedsUpdate );
+      if (updateParent != null && status == RrxEnums.UpdateStatus.kNotUpdated
+        && updateParent.getUpdateStatus() != RrxEnums.UpdateStatus.kNotUpdated) {
+        mUpdateParent.setUpdateStatus( RrxEnums.UpdateStatus.kNotUpdated );
       }
     }
 
     public virtual RrxEnums.ResultStatus update( RrxUpdateContextData updateContext ) {
       // The base update has no work of its own and always succeeds.
-      mUpdateStatus = RrxEnums.UpdateStatus.Updated;
+      mUpdateStatus = RrxEnums.UpdateStatus.kUpdated;
       return RrxEnums.ResultStatus.kOk;
     }
 
@@ -115,7 +115,7 @@ namespace Jalranix.RrxData {
     }
 
     public virtual void reset() {
-      setUpdateStatus( RrxEnums.UpdateStatus.NeedsUpdate );
+      setUpdateStatus( RrxEnums.UpdateStatus.kNotUpdated );
     }
 
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Autodesk.Revit.Exceptions;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
@@ -337,6 +338,69 @@ namespace Jalranix.RrxDataManagers
         {
             get { return mbOn; }
             set { mbOn = value; }
+        }
+
+        /// <summary>
+        /// Brings the document's element data up to date with one change: data is created for the
+        /// working elements among the added ones, the data of modified elements is marked for the
+        /// next update, and the data of deleted elements is dropped.
+        /// </summary>
+        protected ResultStatus onElementsChanged(Document document, RrxDocumentMap map, ElementArray addedElements,
+                                                 ICollection<ElementId> modifiedElementIds, ICollection<ElementId> deletedElementIds)
+        {
+            if (!mbOn)
+                return ResultStatus.kOk;
+            if (document == null || map == null)
+                return ResultStatus.kFail;
+
+            var updaterElementDataArray = map.getDocumentValue(document) as RrxUpdaterElementDataArray;
+            if (updaterElementDataArray == null)
+                return ResultStatus.kFail;
+            var updaterElementData = updaterElementDataArray.DefaultData as RrxUpdaterElementData;
+            if (updaterElementData == null)
+                return ResultStatus.kFail;
+
+            var resultStatus = ResultStatus.kOk;
+            if (addedElements != null && addedElements.Size > 0)
+            {
+                using (var workingElements = new ElementArray())
+                {
+                    resultStatus = updaterElementData.getWorkingElements(addedElements, workingElements);
+                    foreach (Element elem in workingElements)
+                    {
+                        if (elem == null)
+                            continue;
+                        RrxUpdaterElementData newData = updaterElementData.createNew() as RrxUpdaterElementData;
+                        if (newData == null)
+                            return ResultStatus.kFail;
+                        newData.ElementId = elem.Id;
+                        newData.setUpdateParent(updaterElementDataArray);
+                        newData.setUpdateStatus(UpdateStatus.kNotUpdated);
+                        resultStatus = updaterElementDataArray.setElementData(newData);
+                    }
+                }
+            }
+
+            if (modifiedElementIds != null)
+            {
+                foreach (ElementId elementId in modifiedElementIds)
+                {
+                    RrxUpdaterElementData data = updaterElementDataArray.getElementData(document.GetElement(elementId));
+                    if (data != null)
+                        data.setUpdateStatus(UpdateStatus.kNotUpdated);
+                }
+            }
+
+            if (deletedElementIds != null)
+            {
+                foreach (ElementId elementId in deletedElementIds)
+                {
+                    if (elementId != null)
+                        updaterElementDataArray.remove(elementId.IntegerValue);
+                }
+            }
+
+            return resultStatus;
         }
 
         protected ResultStatus onDocumentOpened(Document document, RrxDocumentMap map)

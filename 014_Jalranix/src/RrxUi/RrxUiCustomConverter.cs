@@ -180,7 +180,7 @@ namespace Jalranix.RrxUi
 					{
 						RrxEnums.ValidationStatus lStatus = lValidation.validateRange(value, lProperty.ValueMin, lProperty.ValueMax,
 							lProperty.RangeType, lProperty.Format, null, null);
-						if (lStatus != RrxEnums.ValidationStatus.NO_ERROR)
+						if (lStatus != RrxEnums.ValidationStatus.kNoError)
 						{
 							// The rejected input is kept in TempValue so the grid can show or
 							// restore it after the exception.
@@ -303,7 +303,7 @@ namespace Jalranix.RrxUi
 						lValidation.ShowErrors = false;
 						RrxEnums.ValidationStatus lStatus = lValidation.validateRange(value, lProperty.ValueMin, lProperty.ValueMax,
 							lProperty.RangeType, lProperty.Format, null, null);
-						if (lStatus != RrxEnums.ValidationStatus.NO_ERROR)
+						if (lStatus != RrxEnums.ValidationStatus.kNoError)
 						{
 							lProperty.TempValue = value;
 							if (null != lProperty.List && lProperty.List.Count > 0)

@@ -38,7 +38,7 @@ namespace Jalranix.RrxUtils
                 try
                 {
                     elementIds = new RrxData.RrxElementIdArray();
-                    status = RrxCacheManager.instance().getElementsByClass(mTypes[i], true, false, elementIds);  //首先得到缓存数
+                    status = RrxCacheManager.getElementsByClass(mTypes[i], true, false, elementIds);  //首先得到缓存数
 
                     for (int j = 0; j < elementIds.Size; j++)
                     {

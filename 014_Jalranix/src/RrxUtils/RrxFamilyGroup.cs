@@ -362,7 +362,7 @@ namespace Jalranix.RrxUtils
             try
             {
                 families = new RrxData.RrxElementIdArray();
-                RrxCacheManager.instance().getElementsByClass(typeof(Autodesk.Revit.DB.Family), true, false, families);  //首先得到家庭缓存的组数  RrxCacheManager 缓存管理初始化
+                RrxCacheManager.getElementsByClass(typeof(Autodesk.Revit.DB.Family), true, false, families);  //首先得到家庭缓存的组数  RrxCacheManager 缓存管理初始化
 
                 for (int i = 0; i < families.Size; i++)
                 {
