@@ -1,0 +1,16 @@
+#!/usr/bin/env bash
+# Starts the add-ins in the stand-in host: builds Jalranix.dll and the host, then runs
+#   Revit.exe bin/Debug/net48/Jalranix.addin <model> [command]
+# under Mono (xvfb gives the dialogs a display). Installs mono-complete and xvfb where missing.
+#   ./start.sh [model.xml] [command class]     (model defaults to the sample model)
+set -euo pipefail
+cd "$(dirname "$0")"
+if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
+  apt-get update -qq
+  DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb xauth >/dev/null
+fi
+dotnet build Jalranix.csproj -nologo -v q -clp:NoSummary >/dev/null
+dotnet build stubs/Revit/Revit.csproj -nologo -v q -clp:NoSummary >/dev/null
+model="${1:-stubs/Revit/models/sample.xml}"
+shift || true
+MONO_IOMAP=all exec xvfb-run -a mono stubs/Revit/bin/Debug/net48/Revit.exe bin/Debug/net48/Jalranix.addin "$model" "$@"
