@@ -562,6 +562,29 @@ namespace Jalranix.BrxData.BrxProperties
         }
 
         /// <summary>
+        /// Adds to names the names of the properties of the group named groupName, or of every
+        /// group when groupName is empty.
+        /// </summary>
+        public Jalranix.BrxEnums.ResultStatus getPropertyNames(string groupName, ref Jalranix.BrxUtils.BrxArray names)
+        {
+            if (groupName == null || names == null)
+                return Jalranix.BrxEnums.ResultStatus.kNullReference;
+            for (int i = 0, n = this.size(); i < n; i++)
+            {
+                Jalranix.BrxData.BrxProperties.BrxPropertyArray group = this.getAt(i) as Jalranix.BrxData.BrxProperties.BrxPropertyArray;
+                if (group == null || (groupName.Length > 0 && groupName != group.Name))
+                    continue;
+                for (int j = 0, m = group.size(); j < m; j++)
+                {
+                    Jalranix.BrxData.BrxProperties.BrxPropertyBase property = group.getAt(j) as Jalranix.BrxData.BrxProperties.BrxPropertyBase;
+                    if (property != null && property.Name != null)
+                        names.@add(property.Name);
+                }
+            }
+            return Jalranix.BrxEnums.ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Makes current the specific data id.
         /// </summary>
         /// <param name="dataId">data Id to be made current</param>
