@@ -665,6 +665,19 @@ namespace Jalranix.BrxData.BrxProperties
                 return null;
             }
 
+            // An empty group name searches every group, first match wins.
+            if (propertyGroupName.Length == 0)
+            {
+                for (int i = 0, n = this.size(); i < n; i++)
+                {
+                    propertyArray = this.getAt(i) as Jalranix.BrxData.BrxProperties.BrxPropertyArray;
+                    Jalranix.BrxData.BrxProperties.BrxPropertyBase found = propertyArray?.get(propertyName) as Jalranix.BrxData.BrxProperties.BrxPropertyBase;
+                    if (found != null)
+                        return found;
+                }
+                return null;
+            }
+
             // The status is ignored; a null propertyArray covers both a missing group and a wrong
             // type.
             this.getPropertyArray(ref propertyArray, propertyGroupName);
