@@ -1,13 +1,26 @@
 using System;
+using System.Drawing;
+using Jalranix.RrxUtils;
 
 namespace Jalranix.RrxUi
 {
     /// <summary>
-    /// filter, which reapplyFilter and the Room Book dialogs call and no copy declares, written
-    /// from its callers and the helpers beside it.
+    /// The constructor and filter, which the Room Book dialogs and reapplyFilter call and no copy
+    /// declares, written from their callers and the helpers beside them.
     /// </summary>
     public partial class RrxUiTreeViewExtended
     {
+        /// <summary>
+        /// An empty tree: no virtual nodes, nothing selected or saved.
+        /// </summary>
+        public RrxUiTreeViewExtended()
+        {
+            this.mSelectedNodes = new RrxArray();
+            this.mExpandedNodes = new RrxArray();
+            this.mVirtualNodes = new RrxUiVirtualTreeNodeArray();
+            this.mSelectedTreeBrush = new SolidBrush(SystemColors.Highlight);
+        }
+
         /// <summary>
         /// Rebuilds the tree nodes from the virtual nodes, leaving out nodes of type nodeType
         /// (-123: none) and nodes that neither match text nor hold a match (null or "": all
