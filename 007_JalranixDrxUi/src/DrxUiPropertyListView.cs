@@ -64,6 +64,16 @@ namespace Jalranix.DrxUi
 
 		protected bool mbShowChangedCells;
 
+		/// <summary>
+		/// The grid owns its property array array and is its DataGridView, so that properties
+		/// added to it can reach the grid.
+		/// </summary>
+		public DrxUiPropertyListView()
+		{
+			mPropertyArrayArray = new DrxPropertyArrayArray();
+			mPropertyArrayArray.DataGridView = this;
+		}
+
 		public DrxPropertyArrayArray PropertyArrayArray => mPropertyArrayArray;
 
 		public bool ShowMessageWhenEmpty
@@ -140,8 +150,9 @@ namespace Jalranix.DrxUi
 		}
 
 		/// <summary>
-		/// Finds the value cell whose tag matches property_.GridPropertyColumn by a linear scan of
-		/// column 1. Returns null for a null property, an empty grid, or any column count other
+		/// Finds the value cell whose tag matches property_.GridPropertyColumn (the
+		/// DrxPropertyMultiple it belongs to) or, when it has none, the property itself, by a linear
+		/// scan of column 1. Returns null for a null property, an empty grid, or any column count other
 		/// than two.
 		/// </summary>
 		public virtual DataGridViewCell? getCell(DrxPropertyBase property_)
@@ -162,7 +173,7 @@ namespace Jalranix.DrxUi
 				while (true)
 				{
 					cell = base.Rows[nIndex].Cells[1];
-					if (cell != null && property_.GridPropertyColumn.Equals(cell.Tag))
+					if (cell != null && (property_.GridPropertyColumn ?? property_).Equals(cell.Tag))
 					{
 						break;
 					}
@@ -254,10 +265,10 @@ namespace Jalranix.DrxUi
 		/// </summary>
 		public ResultStatus init()
 		{
-			DrxResourceManager dataModeResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kModuleDrxUi, Assembly.GetExecutingAssembly());
+			DrxResourceManager dataModeResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase, Assembly.GetExecutingAssembly());
 			if (dataModeResourceManager == null)
 			{
-				return ResultStatus.kInvalidArgument;
+				return ResultStatus.kNullReference;
 			}
 			base.RowHeadersVisible = false;
 			base.AllowUserToAddRows = false;
@@ -282,13 +293,13 @@ namespace Jalranix.DrxUi
 				string paramColumnTitle = dataModeResourceManager.getString("PropertyListView_ColumnTitleParameter");
 				if (paramColumnTitle == null)
 				{
-					return ResultStatus.kInvalidArgument;
+					return ResultStatus.kNullReference;
 				}
 				base.Columns.Add(paramColumnTitle, paramColumnTitle);
 				string valueColumnTitle = dataModeResourceManager.getString("PropertyListView_ColumnTitleValue");
 				if (valueColumnTitle == null)
 				{
-					return ResultStatus.kInvalidArgument;
+					return ResultStatus.kNullReference;
 				}
 				base.Columns.Add(valueColumnTitle, valueColumnTitle);
 				base.Columns[0].SortMode = DataGridViewColumnSortMode.NotSortable;
@@ -336,7 +347,7 @@ namespace Jalranix.DrxUi
 											base.Rows.Add(nPropRow);
 											// Only the first enabled property gets the initial
 											// selection; disabled rows are skipped.
-											if (mnLastSelectedCell == -1 && !ppBase.Value.get_Status(PropertyStatus.kDisabled))
+											if (mnLastSelectedCell == -1 && !ppBase.Value[PropertyStatus.kUiReadOnly])
 											{
 												nPropRow.Cells[1].Selected = true;
 												mnLastSelectedCell = base.RowCount - 1;
@@ -384,12 +395,12 @@ namespace Jalranix.DrxUi
 					nRow++;
 					if (nRow >= base.RowCount)
 					{
-						return ResultStatus.kSuccess;
+						return ResultStatus.kOk;
 					}
 				}
 				base.CurrentCell = nCurrentCell;
 			}
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -397,7 +408,7 @@ namespace Jalranix.DrxUi
 		/// </summary>
 		public ResultStatus update()
 		{
-			if (mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kEditNone)
+			if (mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kListSingleEdit)
 			{
 				mPropertyArrayArray.connectToControl(this);
 			}
@@ -405,7 +416,7 @@ namespace Jalranix.DrxUi
 			{
 				_ = mPropertyArrayArray.EditMode;
 			}
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public void parentShown()
@@ -424,7 +435,7 @@ namespace Jalranix.DrxUi
 			{
 				return;
 			}
-			property_.Value.set_Status(status, flag);
+			property_.Value[status] = flag;
 			if (base.ColumnCount != 2)
 			{
 				return;
@@ -439,7 +450,7 @@ namespace Jalranix.DrxUi
 			{
 				return;
 			}
-			if (status == PropertyStatus.kDisabled)
+			if (status == PropertyStatus.kUiReadOnly)
 			{
 				cell.ReadOnly = flag;
 				actualCell.ReadOnly = flag;
@@ -466,17 +477,17 @@ namespace Jalranix.DrxUi
 		{
 			if (property_ == null)
 			{
-				return ResultStatus.kInvalidArgument;
+				return ResultStatus.kNullReference;
 			}
 			DataGridViewCell? cell = getCell(property_);
 			if (cell == null)
 			{
-				return ResultStatus.kInvalidArgument;
+				return ResultStatus.kNullReference;
 			}
 			int index = cell.RowIndex;
 			if (base.Rows[index].Cells[0] == null)
 			{
-				return ResultStatus.kInvalidArgument;
+				return ResultStatus.kNullReference;
 			}
 			Control focusedControl = FindFocusedControl(base.Parent);
 			if (focusedControl == this)
@@ -486,7 +497,7 @@ namespace Jalranix.DrxUi
 			DataGridViewRow row = new DataGridViewRow();
 			if (row == null)
 			{
-				return ResultStatus.kInvalidArgument;
+				return ResultStatus.kNullReference;
 			}
 			row.CreateCells(this);
 			initCell(row, 0, null, property_);
@@ -506,7 +517,7 @@ namespace Jalranix.DrxUi
 			{
 				focusedControl.Focus();
 			}
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -526,7 +537,7 @@ namespace Jalranix.DrxUi
 				base.Columns.RemoveAt(nCol);
 			}
 			restoreEventNotifications();
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -729,7 +740,7 @@ namespace Jalranix.DrxUi
 			{
 				return;
 			}
-			DrxResourceManager DataModeResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kModuleDrxUi, Assembly.GetExecutingAssembly());
+			DrxResourceManager DataModeResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase, Assembly.GetExecutingAssembly());
 			if (DataModeResourceManager == null)
 			{
 				return;
@@ -759,7 +770,7 @@ namespace Jalranix.DrxUi
 				DataGridViewCell? parentArray = null;
 				Rectangle squareRect = default(Rectangle);
 				DrxPropertyArray cArray = cell.Tag as DrxPropertyArray;
-				DrxResourceManager DataModeResourceManagerIcon = DrxResourceManagerProvider.getResourceManager(Modules.kModuleDrxUi, Assembly.GetExecutingAssembly());
+				DrxResourceManager DataModeResourceManagerIcon = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase, Assembly.GetExecutingAssembly());
 				if (cArray == null)
 				{
 					return;
@@ -921,7 +932,7 @@ namespace Jalranix.DrxUi
 				return;
 			}
 			DrxPropertyButton? drxPropertyButton = val.Tag as DrxPropertyButton;
-			if (drxPropertyButton != null && !drxPropertyButton.Value.get_Status(PropertyStatus.kDisabled) && mPropertyArrayArray.DataPropertyEditor != null)
+			if (drxPropertyButton != null && !drxPropertyButton.Value[PropertyStatus.kUiReadOnly] && mPropertyArrayArray.DataPropertyEditor != null)
 			{
 				mPropertyArrayArray.DataPropertyEditor.startSubdialog(drxPropertyButton);
 			}
@@ -1093,7 +1104,7 @@ namespace Jalranix.DrxUi
 			}
 			if (base.CurrentCell.RowIndex <= base.RowCount && base.CurrentCell.RowIndex >= 0)
 			{
-				if (mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kEditNone || mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kEditReadOnlyPropertiesOnly)
+				if (mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kListSingleEdit || mPropertyArrayArray.EditMode == Jalranix.DrxEnums.EditMode.kListMultiEdit)
 				{
 					int selectIndex = base.CurrentCell.RowIndex;
 					int moveIndex = selectIndex;
@@ -1153,7 +1164,7 @@ namespace Jalranix.DrxUi
 								continue;
 							}
 							DrxPropertyBase? nNextProperty = cell2.Tag as DrxPropertyBase;
-							if (nNextProperty != null && !nNextProperty.Value.get_Status(PropertyStatus.kDisabled) && cell2.Visible)
+							if (nNextProperty != null && !nNextProperty.Value[PropertyStatus.kUiReadOnly] && cell2.Visible)
 							{
 								if (cell != null && cell.Tag != null && cell.Tag!.GetType().IsSubclassOf(typeof(DrxPropertyBase)) && !cell.Tag!.GetType().IsSubclassOf(typeof(DrxPropertyArray)))
 								{
@@ -1196,7 +1207,7 @@ namespace Jalranix.DrxUi
 					DrxPropertyCheckBox? checkBox = currentCell.Tag as DrxPropertyCheckBox;
 					if (checkBox != null)
 					{
-						bool currentAllFlag = checkBox.Value.get_Status(PropertyStatus.kDisabled);
+						bool currentAllFlag = checkBox.Value[PropertyStatus.kUiReadOnly];
 						if (currentAllFlag || !currentCell.Visible)
 						{
 							return;
@@ -1376,7 +1387,7 @@ namespace Jalranix.DrxUi
 				if (property_.Value != null)
 				{
 					EColors nEColorTmp = nEColor;
-					nEColor = ((!property_.Value.get_Status(PropertyStatus.kDisabled)) ? nEColorTmp : EColors.kProperty_TextDisabled);
+					nEColor = ((!property_.Value[PropertyStatus.kUiReadOnly]) ? nEColorTmp : EColors.kProperty_TextDisabled);
 				}
 				if (cellIndex == 1)
 				{

@@ -46,6 +46,16 @@ namespace Jalranix.RrxData
 		/// Null or non-RrxCustomData input returns 1. Only the kRoomOnBuildingTypeType context
 		/// compares by type. Any other context returns -1 whatever obj is.
 		/// </summary>
+		public virtual ResultStatus getParameters(RrxPersistencyContext context)
+		{
+			return ResultStatus.kNotImplementedYet;
+		}
+
+		public virtual ResultStatus setParameters(RrxPersistencyContext context)
+		{
+			return ResultStatus.kNotImplementedYet;
+		}
+
 		public virtual int CompareTo(object obj, int context)
 		{
 
@@ -114,7 +124,7 @@ namespace Jalranix.RrxData
 		{
 			// Base dialog hooks report failure. Subclasses that show data on a dialog override
 			// them.
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 		/// <summary>
@@ -122,7 +132,7 @@ namespace Jalranix.RrxData
 		/// </summary>
 		public virtual ResultStatus setDataToDialog(RrxPropertyArrayArray properties, bool bAdd)
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 		/// <summary>
@@ -130,7 +140,7 @@ namespace Jalranix.RrxData
 		/// </summary>
 		public virtual ResultStatus getDataFromDialog(RrxPropertyArrayArray properties)
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 		/// <summary>
@@ -140,17 +150,17 @@ namespace Jalranix.RrxData
 		{
 			// Returns kNotImplemented, not kFailure, so callers can tell an unhandled change apart
 			// from a failed one.
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public virtual ResultStatus highlight(object obj)
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}  		
 
 		public virtual ResultStatus afterSetDataToDialog(RrxPropertyArrayArray properties)
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 		/// <summary>
@@ -173,17 +183,17 @@ namespace Jalranix.RrxData
 		public virtual ResultStatus resetToDefault()
 		{
 			// Nothing to reset in the base, so it reports success.
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus process(ProcessType processType, object data) 
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 		public virtual ResultStatus update(RrxCustomData customDataFrom)
 		{
-			return ResultStatus.kFailure;
+			return ResultStatus.kFail;
 		}
 
 	    /// <summary>

@@ -34,16 +34,16 @@ namespace Jalranix.RrxData
     /// <summary>
     /// All the elements are copied to list mFurnitureElementIds to easily Delete them from a View (in method RrxTranUtilities.deleteElements)
     /// </summary>
-    protected readonly RrxElementIdArray mFurnitureElementIds;
+    protected readonly RrxElementIdArray mFurnitureElementIds = new RrxElementIdArray();
 
 
-    protected readonly RrxElementIdArray mElementToDeleteIds;
-    protected readonly RrxElementIdArray mElementToIsolateIds;
+    protected readonly RrxElementIdArray mElementToDeleteIds = new RrxElementIdArray();
+    protected readonly RrxElementIdArray mElementToIsolateIds = new RrxElementIdArray();
 
     protected bool mbHighlightElements;
     protected bool mbIsolateElements;
 
-    protected readonly RrxElementId mViewId;
+    protected readonly RrxElementId mViewId = new RrxElementId();
 
     /// <summary>
     /// (YesNo)(-1) means the user has not been asked yet. checkElementLimit asks only in that state
@@ -53,12 +53,12 @@ namespace Jalranix.RrxData
 
     protected bool mbCountFacesForHighlightEnabled;
     protected int mnTotalCountOfFacesForHighlight;
-    protected readonly List<RrxSelectionData> mSelectionData;
+    protected readonly List<RrxSelectionData> mSelectionData = new List<RrxSelectionData>();
 
     /// <summary>
     /// Instance of RrxBoundingBoxXYZ that holds bounding boxes of section box and it is built based on click for Remove Stamping (RrxCommand41) in Isolate mode or Isolate and Section Box mode, but only if the select element is only one.
     /// </summary>
-    protected readonly RrxBoundingBoxXYZ mSectionBox;
+    protected readonly RrxBoundingBoxXYZ mSectionBox = new RrxBoundingBoxXYZ();
 
     /// <summary>
     /// This is a list of pairs, not a dictionary, so the same plane can appear more than once and
@@ -118,7 +118,7 @@ namespace Jalranix.RrxData
       if( mCancel == (YesNo)(-1) && nElementCount > 10000)
       {
         RrxResourceManager resourceManager = RrxResourceManagerProvider
-                                            .getResourceManager(Modules.RRX_HIGHLIGHT);
+                                            .getResourceManager(Modules.kRrxBase);
         // The limit is formatted into the main instruction text.
         string caption = string.Format(resourceManager.getString("TaskDialog_Highlight_Element_Limit_MainInstructions"), 10000);
 
@@ -130,15 +130,15 @@ namespace Jalranix.RrxData
                     resourceManager.getString("TaskDialog_Title_Highlight_Element_Limit"),
                     caption,
                     null,
-                    TaskDialogButtons.Ok,
+                    TaskDialogButtons.kOk,
                     resourceManager.getString("TaskDialog_Continue"),
                     resourceManager.getString("TaskDialog_Highlight_Element_Limit_Continue"),
                     resourceManager.getString("TaskDialog_Return"),
                     resourceManager.getString("TaskDialog_Highlight_Element_Limit_Return"),
-                    null, null, null, null, TaskDialogButtons.Cancel) == TaskDialogButtons.Ok)
-            mCancel = YesNo.RRX_NO;
+                    null, null, null, null, TaskDialogButtons.kCancel) == TaskDialogButtons.kOk)
+            mCancel = YesNo.kNo;
           else
-            mCancel = YesNo.RRX_YES;
+            mCancel = YesNo.kYes;
         }
       }
     }
@@ -203,18 +203,18 @@ namespace Jalranix.RrxData
     /// </summary>
     /// <param name="plane">Plane on which the given curves lie</param>
     /// <param name="highlightCurves">Curves which will be stored in variable mCurvesDict</param>
-    /// <returns>ResultStatus.Ok - if curves were processed, ResultStatus.Error - otherwise</returns>
+    /// <returns>ResultStatus.kOk - if curves were processed, ResultStatus.kError - otherwise</returns>
     public ResultStatus addCurves(Plane plane, HighLightCurves highlightCurves)
     {
       if (plane == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       if (highlightCurves == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       // Same filter rule as for selection lines: Show_All keeps every pair, and
       // ShowSelectedRoomsOnly keeps only non-room curves.
-      if ((!highlightCurves.isRoom && mHighlightFilter == HighlightFilter.ShowSelectedRoomsOnly) || mHighlightFilter == HighlightFilter.Show_All)
+      if ((!highlightCurves.isRoom && mHighlightFilter == HighlightFilter.kSelectedOnly) || mHighlightFilter == HighlightFilter.kRoomAndSelected)
       {
         KeyValuePair<Autodesk.Revit.DB.Plane, HighLightCurves> pair = new KeyValuePair<Autodesk.Revit.DB.Plane, HighLightCurves>(plane, highlightCurves);
         mCurvesDict.Add(pair);
@@ -224,7 +224,7 @@ namespace Jalranix.RrxData
       if (isSectionBoxEnabled())
         mSectionBox.add(highlightCurves.cArrArray);
 
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
 

@@ -18,6 +18,14 @@ namespace Jalranix.RrxData {
         /// </summary>
         protected readonly RrxHandleArray mReferencesToMe;
         
+        /// <summary>
+        /// Every object data owns a fresh handle and an empty list of the handles referring to it.
+        /// </summary>
+        protected RrxObjectData() {
+            this.mHandle = new RrxHandle(false);
+            this.mReferencesToMe = new RrxHandleArray();
+        }
+        
         private void destroy() {
         }
         
@@ -48,6 +56,25 @@ namespace Jalranix.RrxData {
             return this.CompareTo(obj);
         }
         
+        /// <summary>
+        /// Orders object data by their handles.
+        /// </summary>
+        public virtual int CompareTo(object obj) {
+            RrxObjectData other = (obj as RrxObjectData);
+            if ((other != null)) {
+                return this.mHandle.CompareTo(other.mHandle);
+            }
+            return this.mHandle.CompareTo(obj);
+        }
+        
+        public virtual Jalranix.RrxEnums.ResultStatus getParameters(RrxPersistencyContext context) {
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
+        }
+        
+        public virtual Jalranix.RrxEnums.ResultStatus setParameters(RrxPersistencyContext context) {
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
+        }
+        
         public virtual object getDataId(int context) {
             // The id is this object's handle Guid, boxed as object.
             return this.mHandle.Id;
@@ -61,7 +88,7 @@ namespace Jalranix.RrxData {
         }
         
         public virtual Jalranix.RrxEnums.ResultStatus getData(ref System.Guid guid, ref RrxObjectData data) {
-            return Jalranix.RrxEnums.ResultStatus.EwwNotImplemented;
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
         }
         
         /// <summary>
@@ -72,10 +99,10 @@ namespace Jalranix.RrxData {
         public Jalranix.RrxEnums.ResultStatus setReference(RrxHandle ownedHandle, RrxObjectData objectData) {
             // A null handle or null target returns EwwError and changes nothing.
             if ((ownedHandle == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             if ((objectData == null)) {
-                return Jalranix.RrxEnums.ResultStatus.EwwError;
+                return Jalranix.RrxEnums.ResultStatus.kError;
             }
             // A self-reference is refused: if ownedHandle is this object's own handle or
             // objectData is this object, EwwAlreadyExist is returned and no list changes.
@@ -84,11 +111,11 @@ namespace Jalranix.RrxData {
                 // An empty handle refers to nothing, so there is no old back-reference to remove.
                 if ((ownedHandle.isNull() == false)) {
                     if ((ownedHandle.ObjectData == null)) {
-                        return Jalranix.RrxEnums.ResultStatus.EwwError;
+                        return Jalranix.RrxEnums.ResultStatus.kError;
                     }
                     RrxHandleArray ownedReferences = ownedHandle.ObjectData.mReferencesToMe;
                     if ((ownedReferences == null)) {
-                        return Jalranix.RrxEnums.ResultStatus.EwwError;
+                        return Jalranix.RrxEnums.ResultStatus.kError;
                     }
                     // This object is removed from the old target's back-references before it is
                     // added to the new one, so it stays listed only under its current target.
@@ -99,12 +126,12 @@ namespace Jalranix.RrxData {
                 // Failing here returns after the removal above, so the old back-reference is
                 // already gone.
                 if ((referencesToMe == null)) {
-                    return Jalranix.RrxEnums.ResultStatus.EwwError;
+                    return Jalranix.RrxEnums.ResultStatus.kError;
                 }
                 referencesToMe.add(this.mHandle);
-                return Jalranix.RrxEnums.ResultStatus.EwwOk;
+                return Jalranix.RrxEnums.ResultStatus.kOk;
             }
-            return Jalranix.RrxEnums.ResultStatus.EwwAlreadyExist;
+            return Jalranix.RrxEnums.ResultStatus.kAlreadyInList;
         }
         
         public RrxHandle getHandle() {

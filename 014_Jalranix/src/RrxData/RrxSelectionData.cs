@@ -46,11 +46,11 @@ namespace Jalranix.RrxData
     /// Add given curves to highlight lines.
     /// </summary>
     /// <param name="curves">CurveArray which contains Curves which will be stored in variable mHighlightLines</param>
-    /// <returns>Result of Add_Curves (ResultStatus.Ok - if it added given curves to lines, ResultStatus.Error - otherwise ) </returns>
+    /// <returns>Result of Add_Curves (ResultStatus.kOk - if it added given curves to lines, ResultStatus.kError - otherwise ) </returns>
     public ResultStatus addCurves(CurveArray curves)
     {
       if (curves == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       // Collinear curves are joined before the plane is taken from them and before they are added
       // to the map and line list.
@@ -59,8 +59,8 @@ namespace Jalranix.RrxData
       // Lines are kept for every selection under Show_All. Under ShowSelectedRoomsOnly they are
       // kept only when this selection is not a room. Any other filter, including the unset value
       // -1, keeps none.
-      if ((!mbIsRoom && mHighlightContext.HighlightFilter == HighlightFilter.ShowSelectedRoomsOnly)
-        || mHighlightContext.HighlightFilter == HighlightFilter.Show_All)
+      if ((!mbIsRoom && mHighlightContext.HighlightFilter == HighlightFilter.kSelectedOnly)
+        || mHighlightContext.HighlightFilter == HighlightFilter.kRoomAndSelected)
       {
         // This flag skips both the plane map and the line list, but the section box below still
         // receives the curves.
@@ -108,11 +108,11 @@ namespace Jalranix.RrxData
 
       // Selection modes exclude rooms, while room-separator modes apply to every selection. Any
       // other mode, including the unset value -1, gives false.
-      if (isolateAndSectionBox == IsolateAndSectionBox.IsolateOnlyOnSelection
-        || IsolateAndSectionBox.IsolateAndSectionBoxOnSelection == isolateAndSectionBox)
+      if (isolateAndSectionBox == IsolateAndSectionBox.kSelectedIsolateOnly
+        || IsolateAndSectionBox.kSelectedIsolateAndSectionBox == isolateAndSectionBox)
         return !mbIsRoom;
-      else if (isolateAndSectionBox == IsolateAndSectionBox.IsolateOnlyOnSelectedRoomSeparators
-        || IsolateAndSectionBox.IsolateAndSectionBoxOnSelectedRoomSeparators == isolateAndSectionBox)
+      else if (isolateAndSectionBox == IsolateAndSectionBox.kRoomIsolateOnly
+        || IsolateAndSectionBox.kRoomIsolateAndSectionBox == isolateAndSectionBox)
         return true;
 
       return false;
@@ -195,9 +195,9 @@ namespace Jalranix.RrxData
         // after IsRoom to keep another colour.
         mbIsRoom = value;
         if (value)
-          mColor = Colors.Yellow;
+          mColor = Colors.kYellow;
         else
-          mColor = Colors.Black;
+          mColor = Colors.kBlack;
       }
     }
 
@@ -209,12 +209,12 @@ namespace Jalranix.RrxData
     /// </summary>
     protected RrxHighlightContext mHighlightContext = null;
 
-    protected readonly List<RrxIHighlight> mData;
-    protected readonly RrxElementIdArray mElementIds;
-    protected readonly CurveArray mHighlightLines;
-    protected readonly RrxMap mPlaneToCurveArrayMap;
+    protected readonly List<RrxIHighlight> mData = new List<RrxIHighlight>();
+    protected readonly RrxElementIdArray mElementIds = new RrxElementIdArray();
+    protected readonly CurveArray mHighlightLines = new CurveArray();
+    protected readonly RrxMap mPlaneToCurveArrayMap = new RrxMap();
     protected Colors mColor;
-    protected readonly RrxElementId mMaterialId;
+    protected readonly RrxElementId mMaterialId = new RrxElementId();
     protected bool mbIsRoom;
 #endregion
 

@@ -13,7 +13,7 @@ namespace Jalranix.RrxParameters
     /// </summary>
     public class RrxParameterDefinitionGroup : RrxParameterDefinitionArray
     {
-        private readonly RrxStringResource mName;
+        private readonly RrxStringResource mName = new RrxStringResource();
         private ParameterGroups mParameterGroup;
 
         /// <summary>
@@ -22,7 +22,7 @@ namespace Jalranix.RrxParameters
         public ResultStatus setCultureToProjectResource(Culture culture)
         {
             mName.reset(culture);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public string Name

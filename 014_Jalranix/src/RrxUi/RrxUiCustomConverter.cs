@@ -176,11 +176,11 @@ namespace Jalranix.RrxUi
 					lValidation.ShowErrors = false;
 					// DIMENSIONLESS properties skip range checking and use the base string
 					// conversion.
-					if (lProperty.Format != Jalranix.RrxEnums.Units.DIMENSIONLESS)
+					if (lProperty.Format != Jalranix.RrxEnums.Units.kGeneric)
 					{
 						RrxEnums.ValidationStatus lStatus = lValidation.validateRange(value, lProperty.ValueMin, lProperty.ValueMax,
 							lProperty.RangeType, lProperty.Format, null, null);
-						if (lStatus != RrxEnums.ValidationStatus.NO_ERROR)
+						if (lStatus != RrxEnums.ValidationStatus.kNoError)
 						{
 							// The rejected input is kept in TempValue so the grid can show or
 							// restore it after the exception.
@@ -296,14 +296,14 @@ namespace Jalranix.RrxUi
 			if (lDescriptor != null)
 			{
 				RrxUiCustomProperty lProperty = lDescriptor.Property;
-				if (lProperty.Format != Jalranix.RrxEnums.Units.DIMENSIONLESS)
+				if (lProperty.Format != Jalranix.RrxEnums.Units.kGeneric)
 				{
 					using (RrxDataValidation lValidation = new RrxDataValidation(null))
 					{
 						lValidation.ShowErrors = false;
 						RrxEnums.ValidationStatus lStatus = lValidation.validateRange(value, lProperty.ValueMin, lProperty.ValueMax,
 							lProperty.RangeType, lProperty.Format, null, null);
-						if (lStatus != RrxEnums.ValidationStatus.NO_ERROR)
+						if (lStatus != RrxEnums.ValidationStatus.kNoError)
 						{
 							lProperty.TempValue = value;
 							if (null != lProperty.List && lProperty.List.Count > 0)

@@ -19,7 +19,7 @@ namespace Jalranix.RrxUi
         /// Maps the id strings held in the selection list to their elements; it is disposed
         /// together with the dialog.
         /// </summary>
-        private readonly RrxMap mDocumentMaterialsMap;
+        private readonly RrxMap mDocumentMaterialsMap = new RrxMap();
 
         private String mHelpFileName;
         private String mHelpPage;
@@ -57,7 +57,7 @@ namespace Jalranix.RrxUi
         //
         //   helpPage:
         //     A string reference to store the parameters of the dialog.
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
             helpFileName = mHelpFileName;
             helpPage = mHelpPage;
