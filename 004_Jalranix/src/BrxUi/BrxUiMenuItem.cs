@@ -190,6 +190,18 @@ namespace Jalranix.BrxUi
          }
       }
 
+      /// <summary>
+      /// A click hands the item's id to the callback object; header items (no id) do nothing.
+      /// </summary>
+      protected override void OnClick(System.EventArgs e)
+      {
+         base.OnClick(e);
+         if (mContextMenuCallBack != null && mMenuItemId != MenuItems.kInvalid)
+         {
+            mContextMenuCallBack.OnMenuItemClick(mMenuItemId);
+         }
+      }
+
       public MenuItems MenuItemId
       {
          get
