@@ -217,7 +217,7 @@ namespace Jalranix.BrxUi
             // FilteredOut on nodes that match, so an earlier filter does not linger.
             property = mPropertyArrayArray.getPropertyByName(filter.Filter1.PropertyName, unused);
             status = _applyFilterToNode(true, false, node, property, filter.Filter1);
-            // NodeVisibleFilter and NodeFilteredOut are normal outcomes of the walk; only other
+            // kDoNotFilterOut and kFilterOut are normal outcomes of the walk; only other
             // statuses are failures, and failedFilterIndex tells which filter (1 or 2) caused
             // them.
             if (status != ResultStatus.kOk && status != ResultStatus.kDoNotFilterOut && status != ResultStatus.kFilterOut)
