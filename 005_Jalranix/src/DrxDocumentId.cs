@@ -2,10 +2,8 @@ using System;
 
 using Autodesk.Revit.Attributes;
 
-using SysUtil = Jalranix.DrxUtils.DrxSysUtil;
 using EnumDefs = Jalranix.DrxEnums;
 using DrxUtil = Jalranix.DrxUtils.DrxUtil;
-using DrxUKey = Jalranix.DrxDataManagers.DrxUKey;
 
 using Document = Autodesk.Revit.DB.Document;
 using DrxCmdData = Autodesk.Revit.UI.ExternalCommandData;

@@ -1,13 +1,8 @@
 using System;
 
-using SysUtil = Jalranix.DrxUtils.DrxSysUtil;
-using UtilData = Jalranix.DrxUtils.DrxUtilData;
 using Array = Jalranix.DrxUtils.DrxArray;
 using EnumDefs = Jalranix.DrxEnums;
 using DrxUtil = Jalranix.DrxUtils.DrxUtil;
-using DrxUKey = Jalranix.DrxDataManagers.DrxUKey;
-using PersistencyUtil = Jalranix.DrxUtils.DrxPersistencyUtil;
-using DocData = Jalranix.DrxData.DrxDocumentData;
 
 using DrxUIApp = Autodesk.Revit.UI.UIApplication;
 using DrxCmdData = Autodesk.Revit.UI.ExternalCommandData;
@@ -20,7 +15,6 @@ using DBEntityFilter = Autodesk.Revit.DB.ElementIntersectsElementFilter;
 using DBCategory = Autodesk.Revit.DB.BuiltInCategory;
 using Document = Autodesk.Revit.DB.Document;
 
-using DrxData = Jalranix.DrxData.DrxData;
 using DrxDocumentId = Jalranix.DrxData.DrxDocumentId;
 
 namespace Jalranix
@@ -54,7 +48,7 @@ namespace Jalranix
             /// </summary>
             public virtual EnumDefs.ResultStatus onEvent(object obj, System.EventArgs args, EnumDefs.EventType eventType)
             {
-                EnumDefs.ResultStatus nResult = EnumDefs.ResultStatus.kSucceeded;
+                EnumDefs.ResultStatus nResult = EnumDefs.ResultStatus.kOk;
 
                 if (eventType == EnumDefs.EventType.DocumentClosed)
                 {
@@ -79,7 +73,7 @@ namespace Jalranix
                     if (find(document, ref nIndex))
                     {
                         nResult = removeAt(nIndex);
-                        if (nResult != EnumDefs.ResultStatus.kSucceeded)
+                        if (nResult != EnumDefs.ResultStatus.kOk)
                             return nResult;
                     }
                 }
@@ -139,9 +133,9 @@ namespace Jalranix
 
                 DrxIUpdater updater = mUpdateParent;
                 if (updater != null)
-                    if (status == EnumDefs.UpdateStatus.kRequiresUpdate)
-                        if (updater.getUpdateStatus() != EnumDefs.UpdateStatus.kRequiresUpdate)
-                            mUpdateParent.setUpdateStatus(EnumDefs.UpdateStatus.kRequiresUpdate);
+                    if (status == EnumDefs.UpdateStatus.kNotUpdated)
+                        if (updater.getUpdateStatus() != EnumDefs.UpdateStatus.kNotUpdated)
+                            mUpdateParent.setUpdateStatus(EnumDefs.UpdateStatus.kNotUpdated);
             }
 
             /// <summary>
@@ -153,7 +147,7 @@ namespace Jalranix
             {
                 DrxIUpdater updater = mActiveData as DrxIUpdater;
                 if (updater != null)
-                    if (updater.getUpdateStatus() != EnumDefs.UpdateStatus.kUpToDate)
+                    if (updater.getUpdateStatus() != EnumDefs.UpdateStatus.kUpdated)
                         return updater.update(updateContext);
 
                 int nIndex = 0;
@@ -163,12 +157,12 @@ namespace Jalranix
                 {
                     updater = Values[nIndex] as DrxIUpdater;
                     if (updater != null)
-                        if (updater.getUpdateStatus() != EnumDefs.UpdateStatus.kUpToDate)
+                        if (updater.getUpdateStatus() != EnumDefs.UpdateStatus.kUpdated)
                             return updater.update(updateContext);
                     ++nIndex;
                 }
-                mUpdateStatus = EnumDefs.UpdateStatus.kUpToDate;
-                return EnumDefs.ResultStatus.kSucceeded;
+                mUpdateStatus = EnumDefs.UpdateStatus.kUpdated;
+                return EnumDefs.ResultStatus.kOk;
             }
 
             public virtual DrxIUpdater getUpdateParent()
@@ -196,7 +190,7 @@ namespace Jalranix
             public void reset()
             {
                 removeAll();
-                mUpdateStatus = EnumDefs.UpdateStatus.kRequiresUpdate;
+                mUpdateStatus = EnumDefs.UpdateStatus.kNotUpdated;
             }
 
             /// <summary>
@@ -222,7 +216,7 @@ namespace Jalranix
                 if (obj == null)
                     return EnumDefs.ResultStatus.kInvalidInput;
                 if (find(document, ref nIndex) == true)
-                    return EnumDefs.ResultStatus.kDataExists;
+                    return EnumDefs.ResultStatus.kAlreadyInList;
 
                 DrxDocumentId documentId = new DrxDocumentId(document);
                 if (documentId == null)
@@ -266,9 +260,9 @@ namespace Jalranix
                     }
                 }
                 else
-                    return EnumDefs.ResultStatus.kSucceeded;
+                    return EnumDefs.ResultStatus.kOk;
 
-                return EnumDefs.ResultStatus.kSucceeded;
+                return EnumDefs.ResultStatus.kOk;
             }
 
             public object getActiveData()

@@ -7,7 +7,6 @@ using EnumDefs = Jalranix.DrxEnums;
 using DBDocument = Autodesk.Revit.DB.Document;
 using ElemArray = Autodesk.Revit.DB.ElementArray;
 
-using ArrayData = Jalranix.DrxData.DrxData;
 using DrxElementIdArray = Jalranix.DrxData.DrxElementIdArray;
 
 namespace Jalranix
@@ -31,7 +30,7 @@ namespace Jalranix
             public virtual EnumDefs.ResultStatus getAllElementsInProject(ElemArray elements)
             {
                 DrxElementIdArray eleIds = null;
-                EnumDefs.ResultStatus nResult = EnumDefs.ResultStatus.kSucceeded;
+                EnumDefs.ResultStatus nResult = EnumDefs.ResultStatus.kOk;
                 // The output array is cleared first, so results never mix with earlier content.
                 elements.Clear();
                 int i = 0;

@@ -1,14 +1,9 @@
 using System;
 using System.Collections.Generic;
 
-using SysUtil = Jalranix.DrxUtils.DrxSysUtil;
-using UtilData = Jalranix.DrxUtils.DrxUtilData;
 using DrxUtil = Jalranix.DrxUtils.DrxUtil;
 using EnumDefs = Jalranix.DrxEnums;
-using DrxUKey = Jalranix.DrxDataManagers.DrxUKey;
-using DocData = Jalranix.DrxData.DrxDocumentData;
 using Context = Jalranix.DrxUtils.DrxContext;
-using PersistentStorage = Jalranix.DrxUtils.DrxPersistentStorage;
 using FileParamData = Jalranix.DrxData.DrxParametersData;
 using DrxFamily = Jalranix.DrxUtils.DrxFamily;
 
@@ -94,7 +89,7 @@ namespace Jalranix
                 // zero.
                 if (settings0 != null)
                     mnProjLineWeight = settings0.ProjectionLineWeight;
-                return EnumDefs.ResultStatus.kSucceeded;
+                return EnumDefs.ResultStatus.kOk;
             }
 
             public virtual EnumDefs.ResultStatus setParameters(DrxPersistencyContext context)
@@ -113,7 +108,7 @@ namespace Jalranix
                 {
                     DrxFamily family = context.AdditionalData as DrxFamily;
                     if (family != null)
-                        if (family.getFamilyTypeByName(mTypeName, ref typeElement) == EnumDefs.ResultStatus.kSucceeded)
+                        if (family.getFamilyTypeByName(mTypeName, ref typeElement) == EnumDefs.ResultStatus.kOk)
                             if (typeElement != null)
                                 element.ChangeTypeId(typeElement.Id);
                 }
@@ -157,7 +152,7 @@ namespace Jalranix
                 else
                     view.UnhideElements(elementIds);
 
-                return EnumDefs.ResultStatus.kSucceeded;
+                return EnumDefs.ResultStatus.kOk;
             }
 
             public DrxParametersData ParametersData

@@ -1,21 +1,14 @@
 using System;
 
-using SysUtil = Jalranix.DrxUtils.DrxSysUtil;
-using UtilData = Jalranix.DrxUtils.DrxUtilData;
 using EnumDefs = Jalranix.DrxEnums;
 using DrxUtil = Jalranix.DrxUtils.DrxUtil;
 using DrxUtilDb = Jalranix.DrxUtils.DrxUtilDb;
-using DrxUKey = Jalranix.DrxDataManagers.DrxUKey;
-using DocData = Jalranix.DrxData.DrxDocumentData;
-using DBUnit = Jalranix.DrxUtils.DrxUtilDb.DBUnit;
 
 using Document = Autodesk.Revit.DB.Document;
 using Parameter = Autodesk.Revit.DB.Parameter;
-using ArrayData = Jalranix.DrxData.DrxData;
 using DBStorageType = Autodesk.Revit.DB.StorageType;
 using DBElementId = Autodesk.Revit.DB.ElementId;
 using DefintionType = Autodesk.Revit.DB.InternalDefinition;
-using PersistencyUtil = Jalranix.DrxUtils.DrxPersistencyUtil;
 
 using FlagType = Autodesk.Revit.DB.ParameterType;
 
@@ -109,6 +102,52 @@ namespace Jalranix
             {
                 Dispose(true);
                 GC.SuppressFinalize(this);
+            }
+
+            /// <summary>
+            /// Reads name, storage type and value of the Revit parameter the array hands over in
+            /// the context's AdditionalData.
+            /// </summary>
+            public virtual EnumDefs.ResultStatus getParameters(Jalranix.DrxData.DrxPersistencyContext context)
+            {
+                Parameter parameter = (context != null) ? context.AdditionalData as Parameter : null;
+                if (parameter == null || parameter.Definition == null)
+                    return EnumDefs.ResultStatus.kInvalidInput;
+
+                msName = parameter.Definition.Name;
+                mStorageType = parameter.StorageType;
+                switch (mStorageType)
+                {
+                    case DBStorageType.Double: mValue = parameter.AsDouble(); break;
+                    case DBStorageType.Integer: mValue = parameter.AsInteger(); break;
+                    case DBStorageType.String: mValue = parameter.AsString(); break;
+                    case DBStorageType.ElementId: mValue = parameter.AsElementId(); break;
+                    default: mValue = null; break;
+                }
+                return EnumDefs.ResultStatus.kOk;
+            }
+
+            /// <summary>
+            /// Writes the stored value back to the Revit parameter handed over in AdditionalData;
+            /// read-only parameters and values of another storage type are left alone.
+            /// </summary>
+            public virtual EnumDefs.ResultStatus setParameters(Jalranix.DrxData.DrxPersistencyContext context)
+            {
+                Parameter parameter = (context != null) ? context.AdditionalData as Parameter : null;
+                if (parameter == null)
+                    return EnumDefs.ResultStatus.kInvalidInput;
+                if (parameter.IsReadOnly || parameter.StorageType != mStorageType || mValue == null)
+                    return EnumDefs.ResultStatus.kNotModified;
+
+                switch (mStorageType)
+                {
+                    case DBStorageType.Double: parameter.Set((double)mValue); break;
+                    case DBStorageType.Integer: parameter.Set((int)mValue); break;
+                    case DBStorageType.String: parameter.Set((string)mValue); break;
+                    case DBStorageType.ElementId: parameter.Set((DBElementId)mValue); break;
+                    default: return EnumDefs.ResultStatus.kNotModified;
+                }
+                return EnumDefs.ResultStatus.kOk;
             }
         }
     }

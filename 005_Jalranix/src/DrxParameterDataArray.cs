@@ -1,19 +1,13 @@
 using System;
 
-using SysUtil = Jalranix.DrxUtils.DrxSysUtil;
-using UtilData = Jalranix.DrxUtils.DrxUtilData;
 using DrxArray = Jalranix.DrxUtils.DrxArray;
 using EnumDefs = Jalranix.DrxEnums;
 using DrxUtil = Jalranix.DrxUtils.DrxUtil;
 using DrxUtilDb = Jalranix.DrxUtils.DrxUtilDb;
-using DrxUKey = Jalranix.DrxDataManagers.DrxUKey;
-using DocData = Jalranix.DrxData.DrxDocumentData;
-using PersistencyUtil = Jalranix.DrxUtils.DrxPersistencyUtil;
 using DrxContext = Jalranix.DrxUtils.DrxContext;
 
 using DBDocument = Autodesk.Revit.DB.Document;
 using DBParamater = Autodesk.Revit.DB.Parameter;
-using ArrayData = Jalranix.DrxData.DrxData;
 using DBDefinitionType = Autodesk.Revit.DB.InternalDefinition;
 using DBBuiltInParameter = Autodesk.Revit.DB.BuiltInParameter;
 
@@ -70,13 +64,13 @@ namespace Jalranix
 
             public virtual EnumDefs.ResultStatus getParameters(DrxData.DrxPersistencyContext context)
             {
-                EnumDefs.ResultStatus nResult = EnumDefs.ResultStatus.kSucceeded;
+                EnumDefs.ResultStatus nResult = EnumDefs.ResultStatus.kOk;
                 if (context == null)
                     return EnumDefs.ResultStatus.kInvalidInput;
 
                 // Only kComplete persistency does anything; other types return success with no
                 // change.
-                if(context.Type == EnumDefs.PersistencyType.kComplete)
+                if(context.Type == EnumDefs.PersistencyType.kElementParametersImport)
                 {
                     if (context.Element == null)
                         return EnumDefs.ResultStatus.kInvalidInput;
@@ -116,11 +110,11 @@ namespace Jalranix
 
             public virtual EnumDefs.ResultStatus setParameters(DrxData.DrxPersistencyContext context)
             {
-                EnumDefs.ResultStatus nResult = EnumDefs.ResultStatus.kSucceeded;
+                EnumDefs.ResultStatus nResult = EnumDefs.ResultStatus.kOk;
                 if (context == null)
                     return EnumDefs.ResultStatus.kInvalidInput;
 
-                if (context.Type == EnumDefs.PersistencyType.kComplete)
+                if (context.Type == EnumDefs.PersistencyType.kElementParametersImport)
                 {
                     if (context.Element == null)
                         return EnumDefs.ResultStatus.kInvalidInput;

@@ -1,11 +1,8 @@
 using System;
 using System.Collections.Generic;
 
-using SysUtil = Jalranix.DrxUtils.DrxSysUtil;
 using EnumDefs = Jalranix.DrxEnums;
 using DrxUtil = Jalranix.DrxUtils.DrxUtil;
-using DrxUKey = Jalranix.DrxDataManagers.DrxUKey;
-using DocData = Jalranix.DrxData.DrxDocumentData;
 
 using Document = Autodesk.Revit.DB.Document;
 using DrxElemId = Jalranix.DrxData.DrxElementId;

@@ -2,11 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using SysUtil =   Jalranix.DrxUtils.DrxSysUtil;
 using EnumDefs =  Jalranix.DrxEnums;
 using DrxUtil =   Jalranix.DrxUtils.DrxUtil;
-using DrxUKey =   Jalranix.DrxDataManagers.DrxUKey;
-using DocData =   Jalranix.DrxData.DrxDocumentData;
 
 using Document =    Autodesk.Revit.DB.Document;
 using DBXYZ =       Autodesk.Revit.DB.XYZ;
@@ -56,7 +53,7 @@ namespace Jalranix
                             mInfos.Insert(index, info);
                         }
                 }
-                return EnumDefs.ResultStatus.kSucceeded;
+                return EnumDefs.ResultStatus.kOk;
             }
 
             /// <summary>
@@ -80,10 +77,10 @@ namespace Jalranix
                 {
                     str = mKeys[index];
                     info = mInfos[index];
-                    return EnumDefs.ResultStatus.kSucceeded;
+                    return EnumDefs.ResultStatus.kOk;
                 }
                 else
-                    return EnumDefs.ResultStatus.kRangeError;
+                    return EnumDefs.ResultStatus.kOutOfRange;
             }
 
             //  find()
@@ -94,7 +91,7 @@ namespace Jalranix
             {
                 int logicalEnd, firstElement, testElement;
                 int numOfElements = mKeys.Count;
-                EnumDefs.CompareStatus compareResult=EnumDefs.CompareStatus.kEqual;
+                EnumDefs.CompareStatus compareResult=EnumDefs.CompareStatus.kEquals;
 
                 firstElement = 0;
                 logicalEnd = numOfElements - 1;
@@ -111,10 +108,10 @@ namespace Jalranix
 
                     // find the result of the comparison
                     compareResult = DrxUtil.compare(mKeys[testElement], value);
-                    if (compareResult == EnumDefs.CompareStatus.kEqual)
+                    if (compareResult == EnumDefs.CompareStatus.kEquals)
                         return true;
 
-                    if (compareResult == EnumDefs.CompareStatus.kGreater)
+                    if (compareResult == EnumDefs.CompareStatus.kBigger)
                         logicalEnd = index - 1;
                     else
                         firstElement = index + 1;
@@ -123,7 +120,7 @@ namespace Jalranix
                 // After a miss the last probe was either just above or just below the value; if it
                 // was less, the insertion point is one past it. For keys 1,3,5 and value 4: last
                 // probe 3, so index becomes 2.
-                if (compareResult == EnumDefs.CompareStatus.kLess)
+                if (compareResult == EnumDefs.CompareStatus.kSmaller)
                     index = index + 1;
 
                 return false;

@@ -1,10 +1,7 @@
 using System;
 
-using SysUtil = Jalranix.DrxUtils.DrxSysUtil;
 using EnumDefs = Jalranix.DrxEnums;
 using DrxUtil = Jalranix.DrxUtils.DrxUtil;
-using DocData = Jalranix.DrxData.DrxDocumentData;
-using DrxUKey = Jalranix.DrxDataManagers.DrxUKey;
 
 namespace Jalranix
 {
@@ -110,6 +107,20 @@ namespace Jalranix
                 {
                     mbIsLoaded = value;
                 }
+            }
+
+            /// <summary>
+            /// A working family record holds nothing of its own in the project: reading and
+            /// writing report kNotImplementedYet, as the family's data bases do.
+            /// </summary>
+            public virtual EnumDefs.ResultStatus getParameters(DrxPersistencyContext context)
+            {
+                return EnumDefs.ResultStatus.kNotImplementedYet;
+            }
+
+            public virtual EnumDefs.ResultStatus setParameters(DrxPersistencyContext context)
+            {
+                return EnumDefs.ResultStatus.kNotImplementedYet;
             }
 
             protected virtual void Dispose(bool disposing)

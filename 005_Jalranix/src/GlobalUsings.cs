@@ -1,1 +1,2 @@
 // The Drx family's joins to a class that stands in another family under another prefix.
+global using DrxIntIntId = Jalranix.BrxUtils.BrxIntIntId;

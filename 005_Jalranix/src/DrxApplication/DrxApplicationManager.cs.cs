@@ -39,7 +39,7 @@ namespace Jalranix.DrxApplication {
       if (!mApplications.Contains(application)) {
         mApplications.Add(application);
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     public ResultStatus unregisterApplication(DrxExternalApplication application) {
       if (null == application) {
@@ -48,7 +48,7 @@ namespace Jalranix.DrxApplication {
       if (mApplications.Contains(application)) {
         mApplications.Remove(application);
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Only the argument's null check uses it; every registered add-in gets notified. Notifications
@@ -77,7 +77,7 @@ namespace Jalranix.DrxApplication {
 
       DrxViewsManager.instance().reset();
 
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     public ResultStatus commandEnded (DrxExternalApplication application) {
       if (null == application) {
@@ -99,7 +99,7 @@ namespace Jalranix.DrxApplication {
       DrxBodyManager.instance().reset();
       DrxApplicationEvents.instance().SuppressNotification = false;
 
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Tells each internationalization manager whether to persist its data. Notifications are not
@@ -121,7 +121,7 @@ namespace Jalranix.DrxApplication {
         }
       }
 
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Runs once per process: the flag is set before the add-ins register, so a later command never
@@ -140,7 +140,7 @@ namespace Jalranix.DrxApplication {
         }
         DrxUiFactory.instanceUi();
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     public ResultStatus changeUILanguage (string helpFileName, string helpPage) {
 
@@ -192,7 +192,7 @@ namespace Jalranix.DrxApplication {
         }
       }
 
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool bDestructor) {
       if (bDestructor) {

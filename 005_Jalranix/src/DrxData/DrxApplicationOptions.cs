@@ -22,23 +22,23 @@ namespace Jalranix.DrxData
 		/// while the file-level status is on top.
 		/// </summary>
 		public virtual ResultStatus getParameters(DrxPersistencyContext context) {
-			ResultStatus result = ResultStatus.Succeeded;
+			ResultStatus result = ResultStatus.kOk;
 			string stringData;
 			int intData = 0;
 			stringData = null;
 			if (context != null && context.XMLParser != null) {
 				if (context.XMLParser.isStatus((int)ParserStatus.File) == true && context.XMLParser.CurrentRecordName == "Configuration") {
 					result = context.XMLParser.getAttributeValue("UILanguage", ref stringData);
-					if (result == ResultStatus.Succeeded && stringData != null) {
+					if (result == ResultStatus.kOk && stringData != null) {
 						mUiCulture = DrxLocalisation.getCultureFromText(stringData);
 					}
 				} else if (context.XMLParser.CurrentRecordName == "Module") {
 					// Only a Module element whose UID equals ModuleUID supplies DefaultStandard;
 					// other modules leave Standard as it was.
 					result = context.XMLParser.getAttributeValue("UID", ref intData);
-					if (result == ResultStatus.Succeeded && intData == mnModuleUID) {
+					if (result == ResultStatus.kOk && intData == mnModuleUID) {
 						result = context.XMLParser.getAttributeValue("DefaultStandard", ref intData);
-						if (result == ResultStatus.Succeeded) {
+						if (result == ResultStatus.kOk) {
 							mnStandard = intData;
 						}
 					}
@@ -47,7 +47,7 @@ namespace Jalranix.DrxData
 			return result;
 		}
 		public virtual ResultStatus setParameters(DrxPersistencyContext context) {
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 		/// <summary>
 		/// Read and parse failures are caught, so the result is Succeeded even when nothing was
@@ -66,14 +66,14 @@ namespace Jalranix.DrxData
 					}
 					parser.DataReader = this;
 					if (configFilePath == null) {
-						return ResultStatus.ErrorNotAvailable;
+						return ResultStatus.kError;
 					}
 					parser.init(configFilePath);
 					ResultStatus result = parser.getData();
 				} catch (Exception) {
 				}
 			}
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 		public static string getXMLConfigurationFile() {
 			string tmpStr = DrxUtilDb.getRevitExtendedApplicationPath();

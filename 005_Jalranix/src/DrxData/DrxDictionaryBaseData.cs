@@ -102,12 +102,12 @@ namespace Jalranix.DrxData
 
         public virtual ResultStatus getParameters(DrxPersistencyContext context)
         {
-            return ResultStatus.eNotImplementedYet;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus setParameters(DrxPersistencyContext context)
         {
-            return ResultStatus.eNotImplementedYet;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -115,17 +115,17 @@ namespace Jalranix.DrxData
         /// </summary>
         public virtual ResultStatus resetProjectResource()
         {
-            return ResultStatus.eNotImplementedYet;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus purgeProjectResource()
         {
-            return ResultStatus.eNotImplementedYet;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus setCultureToProjectResource(Culture culture)
         {
-            return ResultStatus.eNotImplementedYet;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -160,18 +160,18 @@ namespace Jalranix.DrxData
         {
             if (this.mWorkWithData == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             DrxDictionaryItemData drxDictionaryItemData = createNewItem();
             if (drxDictionaryItemData == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             drxDictionaryItemData.Name = this.msDefaultItemName;
             this.mDictionaryItems.add(drxDictionaryItemData);
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -182,11 +182,11 @@ namespace Jalranix.DrxData
         /// </summary>
         public virtual ResultStatus open()
         {
-            using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.eGetAndSetInDrawingDatabase))
+            using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 drxPersistencyContext.Element = DrxUtils.DrxContext.currentContext().document().ProjectInformation;
                 ResultStatus parameters = getParameters(drxPersistencyContext);
-                if (parameters != ResultStatus.eSuccess)
+                if (parameters != ResultStatus.kOk)
                 {
                     return parameters;
                 }
@@ -210,17 +210,17 @@ namespace Jalranix.DrxData
         /// </summary>
         public virtual ResultStatus save()
         {
-            using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.eGetAndSetInDrawingDatabase))
+            using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 drxPersistencyContext.Element = DrxUtils.DrxContext.currentContext().document().ProjectInformation;
                 ResultStatus parameters = setParameters(drxPersistencyContext);
-                if (parameters != ResultStatus.eSuccess)
+                if (parameters != ResultStatus.kOk)
                 {
                     return parameters;
                 }
             }
 
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -232,13 +232,13 @@ namespace Jalranix.DrxData
         {
             if (this.mDictionaryItems.get(dictionaryItemName) is DrxDictionaryItemData)
             {
-                return ResultStatus.eKeyNameAlreadyInUse;
+                return ResultStatus.kAlreadyInList;
             }
 
             DrxDictionaryItemData drxDictionaryItemData = createNewItem();
             if (drxDictionaryItemData == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             drxDictionaryItemData.copyFrom(dictionaryItemData);
@@ -255,24 +255,24 @@ namespace Jalranix.DrxData
             if (dictionaryItemName == null ||
                 dictionaryItemNewName == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             if (this.mDictionaryItems.get(dictionaryItemNewName) is DrxDictionaryItemData)
             {
-                return ResultStatus.eKeyNameAlreadyInUse;
+                return ResultStatus.kAlreadyInList;
             }
 
             DrxDictionaryItemData drxDictionaryItemData2 = this.createNewItem();
             if (drxDictionaryItemData2 == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             drxDictionaryItemData2.copyFrom(drxDictionaryItemData);
@@ -288,18 +288,18 @@ namespace Jalranix.DrxData
         {
             if (dictionaryItemName == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             if (this.mbHasDefaultDictionaryItem && this.mDictionaryItems.size() < 2)
             {
-                return ResultStatus.eNotAllowed;
+                return ResultStatus.kNotExecutable;
             }
 
             DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             return this.mDictionaryItems.remove(drxDictionaryItemData);
@@ -315,19 +315,19 @@ namespace Jalranix.DrxData
             if (dictionaryItemName == null ||
                 dictionaryItemNewName == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             this.mDictionaryItems.remove(drxDictionaryItemData);
             drxDictionaryItemData.Name = dictionaryItemNewName;
             this.mDictionaryItems.add(drxDictionaryItemData);
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -420,7 +420,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public virtual ResultStatus loadFamilyInFamilyGroup(string familyPath)
         {
-            return ResultStatus.eKeyNameCannotBeEmpty;
+            return ResultStatus.kEmptyString;
         }
 
         public virtual DrxArrayContext getDictionaryItems()

@@ -42,11 +42,11 @@ namespace Jalranix.DrxData
 
         public override ResultStatus open()
         {
-            using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.eGetAndSetInDrawingDatabase))
+            using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 drxPersistencyContext.Element = DrxUtils.DrxContext.currentContext().document().ProjectInformation;
                 ResultStatus parameters = getParameters(drxPersistencyContext);
-                if (parameters != ResultStatus.eSuccess)
+                if (parameters != ResultStatus.kOk)
                 {
                     return parameters;
                 }
@@ -71,23 +71,23 @@ namespace Jalranix.DrxData
             if (dictionaryItemName == null ||
                 dictionaryItemNewName == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             if (this.mDictionaryItems.get(dictionaryItemNewName) is DrxDictionaryItemData)
             {
-                return ResultStatus.eKeyNameAlreadyInUse;
+                return ResultStatus.kAlreadyInList;
             }
             DrxDictionaryItemData drxDictionaryItemData2 = this.createNewItem();
             if (drxDictionaryItemData2 == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             drxDictionaryItemData2.copyFrom(drxDictionaryItemData);
@@ -99,18 +99,18 @@ namespace Jalranix.DrxData
         {
             if (dictionaryItemName == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             if (this.mbHasDefaultDictionaryItem && this.mDictionaryItems.size() < 2)
             {
-                return ResultStatus.eNotAllowed;
+                return ResultStatus.kNotExecutable;
             }
 
             DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             return this.mDictionaryItems.remove(drxDictionaryItemData);
@@ -121,19 +121,19 @@ namespace Jalranix.DrxData
             if (dictionaryItemName == null ||
                 dictionaryItemNewName == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             DrxDictionaryItemData drxDictionaryItemData = this.mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
             if (drxDictionaryItemData == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             this.mDictionaryItems.remove(drxDictionaryItemData);
             drxDictionaryItemData.Name = dictionaryItemNewName;
             this.mDictionaryItems.add(drxDictionaryItemData);
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -186,10 +186,10 @@ namespace Jalranix.DrxData
         {
             if (elementIdClonedArray == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
-            ResultStatus result = ResultStatus.eSuccess;
+            ResultStatus result = ResultStatus.kOk;
             int num = this.mDictionaryItems.size();
             int num2 = 0;
             if (0 < num)
@@ -199,13 +199,13 @@ namespace Jalranix.DrxData
                     if (this.mDictionaryItems.getAt(num2) is DrxDictionaryItemData drxDictionaryItemData)
                     {
                         ResultStatus resultStatus;
-                        if (drxDictionaryItemData.updateElementReferences(elementIdClonedArray) != ResultStatus.eFailed)
+                        if (drxDictionaryItemData.updateElementReferences(elementIdClonedArray) != ResultStatus.kFail)
                         {
                             resultStatus = result;
                         }
                         else
                         {
-                            resultStatus = ResultStatus.eFailed;
+                            resultStatus = ResultStatus.kFail;
                         }
                         result = resultStatus;
                     }
@@ -251,24 +251,24 @@ namespace Jalranix.DrxData
         /// </summary>
         protected ResultStatus checkParameterDefinition(bool bCreateIfNotExist)
         {
-            ResultStatus result = ResultStatus.eSuccess;
+            ResultStatus result = ResultStatus.kOk;
             if (this.mParameterDefinition == null)
             {
                 if (this.msDictionaryName == null)
                 {
-                    return ResultStatus.eKeyNameCannotBeEmpty;
+                    return ResultStatus.kEmptyString;
                 }
 
                 DrxParameterDefinitionGroupArray drxParameterDefinitionGroupArray = this.mParameterDefinitionGroupArray;
                 if (drxParameterDefinitionGroupArray == null)
                 {
-                    return ResultStatus.eKeyNameCannotBeEmpty;
+                    return ResultStatus.kEmptyString;
                 }
 
                 DrxParameterDefinitionGroup groupByName = drxParameterDefinitionGroupArray.getGroupByName(this.msDictionaryName, true);
                 if (groupByName == null)
                 {
-                    return ResultStatus.eFailed;
+                    return ResultStatus.kFail;
                 }
 
                 DrxParameterDefinition parameterDefinitionByName = this.mParameterDefinitionGroupArray.ParameterDefinitionArray.getParameterDefinitionByName(this.msDictionaryName);
@@ -289,7 +289,7 @@ namespace Jalranix.DrxData
             }
             else
             {
-                resultStatus = ResultStatus.eKeyNameCannotBeEmpty;
+                resultStatus = ResultStatus.kEmptyString;
             }
 
             return resultStatus;

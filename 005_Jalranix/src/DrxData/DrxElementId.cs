@@ -140,16 +140,16 @@ namespace Jalranix.DrxData
         public virtual ResultStatus getParameters(DrxPersistencyContext context)
         {
             if (context == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             DrxParameterBufferData data = context.BufferData;
             if (data == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             Autodesk.Revit.DB.Element element = null;
             // If reading fails, the id is cleared instead of keeping its previous value, and the
             // method still reports SUCCESS.
-            if (data.getParameter(ref element) == ResultStatus.SUCCESS)
+            if (data.getParameter(ref element) == ResultStatus.kOk)
             {
                 this.setElement(element);
             }
@@ -159,7 +159,7 @@ namespace Jalranix.DrxData
                 // explicitly.
                 this.mElementId = null;
             }
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -170,12 +170,12 @@ namespace Jalranix.DrxData
         public virtual ResultStatus setParameters(DrxPersistencyContext context)
         {
             if (context == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             Autodesk.Revit.DB.Element element;
             DrxParameterBufferData data = context.BufferData;
             if (data == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             // A null or non-positive id is written as a null element, so it reads back as null.
             if (isNull())
                 element = null;

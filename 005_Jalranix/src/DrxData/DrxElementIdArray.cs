@@ -3,7 +3,6 @@ namespace Jalranix.DrxData
 	using System;
 	using Jalranix.DrxEnums;
 	using Jalranix.DrxUtils;
-	using Jalranix.DrxDocument;
 	using Jalranix.DrxParameters;
 	using Autodesk.Revit.DB;
 	using System.Runtime.InteropServices;
@@ -210,11 +209,11 @@ namespace Jalranix.DrxData
 		    using (t = new ElementArray())
 			{
 				if (context == null)
-					return ResultStatus.NullPointer;
+					return ResultStatus.kNullReference;
 
 				parameterData = context.BufferData;
 				if (parameterData == null)
-					return ResultStatus.NullPointer;
+					return ResultStatus.kNullReference;
 
 				ElementArray buffer = t;
                 parameterData.getParameter(ref buffer);
@@ -235,11 +234,11 @@ namespace Jalranix.DrxData
 			using (t = new ElementArray())
 			{
 				if (context == null)
-					return ResultStatus.NullPointer;
+					return ResultStatus.kNullReference;
 
 				parameterData = context.BufferData;
 				if (parameterData == null)
-					return ResultStatus.NullPointer;
+					return ResultStatus.kNullReference;
 
 				convertToElementArray(t);
 				return ((DrxBufferData)parameterData).addParameter(t);				
@@ -264,13 +263,13 @@ namespace Jalranix.DrxData
 		public ResultStatus add(DrxElementIdArray item)
 		{
 			if (item == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			int nSize = item.mIds.Count;
 			for (int i = 0; i < nSize; i++)
 				mIds.Add(item.mIds[i]);
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -278,9 +277,9 @@ namespace Jalranix.DrxData
 		/// </summary>
 		public ResultStatus add(ICollection<ElementId> item)
 		{
-			ResultStatus status = ResultStatus.Succeeded;
+			ResultStatus status = ResultStatus.kOk;
 			if (item == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			foreach (ElementId id in item)
 			{
@@ -293,9 +292,9 @@ namespace Jalranix.DrxData
 
 		public ResultStatus add(ElementArray item)
 		{
-			ResultStatus status = ResultStatus.Succeeded;
+			ResultStatus status = ResultStatus.kOk;
 			if (item == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			foreach (Element elem in item)
 			{
@@ -319,13 +318,13 @@ namespace Jalranix.DrxData
 		public ResultStatus addSorted(DrxElementIdArray item)
 		{
 			if (item == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			int nSize = item.mIds.Count;
 			for (int i = 0; i < nSize; i++)
 				mIds.addSorted(item.mIds[i]);
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -335,19 +334,19 @@ namespace Jalranix.DrxData
 		public ResultStatus addAt(Element item, int index)
 		{
 			if (item == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 			if (item.Id == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			if (index < 0 || index > mIds.Count)
-				return ResultStatus.IndexOutOfBounds;
+				return ResultStatus.kOutOfRange;
 
 			if (mIds.Count == 0)
 				mIds.Add(item.Id.IntegerValue);
 			else
 				mIds.Insert(index, item.Id.IntegerValue);
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -357,11 +356,11 @@ namespace Jalranix.DrxData
 		public static ResultStatus addElementInMap(Element elem, IComparable key, DrxMap map)
 		{
 			if (elem == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 			if (key == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 			if (map == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			DrxElementIdArray ids;
 			object value = map.getValue(key);
@@ -369,17 +368,17 @@ namespace Jalranix.DrxData
 			{
 				ids = new DrxElementIdArray();
 				if (ids == null)
-					return ResultStatus.NullPointer;
+					return ResultStatus.kNullReference;
 				map.add(key, ids);
 			}
 			else
 			{
 				ids = value as DrxElementIdArray;
 				if (ids == null)
-					return ResultStatus.NullPointer;
+					return ResultStatus.kNullReference;
 			}
 			ids.add(elem);
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public Element getElementAt(int item)
@@ -404,9 +403,9 @@ namespace Jalranix.DrxData
 
 		public ResultStatus remove(ICollection<ElementId> item)
 		{
-			ResultStatus status = ResultStatus.Succeeded;
+			ResultStatus status = ResultStatus.kOk;
 			if (item == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			foreach (ElementId id in item)
 			{
@@ -424,7 +423,7 @@ namespace Jalranix.DrxData
 		public ResultStatus remove(DrxElementIdArray item)
 		{
 			if (item == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			int nIndex = -1;
 			for (int i = mIds.Count - 1; i >= 0; i--)
@@ -433,14 +432,14 @@ namespace Jalranix.DrxData
 				if (item.mIds.find(nId, 0, ref nIndex))
 					mIds.RemoveAt(i);
 			}
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus remove(ElementArray item)
 		{
-			ResultStatus status = ResultStatus.Succeeded;
+			ResultStatus status = ResultStatus.kOk;
 			if (item == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			foreach (Element elem in item)
 			{
@@ -456,10 +455,10 @@ namespace Jalranix.DrxData
 		public ResultStatus removeAt(int index)
 		{
 			if (index < 0 || index >= mIds.Count)
-				return ResultStatus.IndexOutOfBounds;
+				return ResultStatus.kOutOfRange;
 
 			mIds.RemoveAt(index);
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public void clear()
@@ -503,7 +502,7 @@ namespace Jalranix.DrxData
 		public ResultStatus convertToElementArray(ElementArray item)
 		{
 			if (item == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			item.Clear();
 			int nSize = mIds.Count;
@@ -513,13 +512,13 @@ namespace Jalranix.DrxData
 				if (elem != null)
 					item.Append(elem);
 			}
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus convertToElementIdList(ICollection<ElementId> item)
 		{
 			if (item == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			item.Clear();
 			int nSize = mIds.Count;
@@ -529,13 +528,13 @@ namespace Jalranix.DrxData
 				if (id != null)
 					item.Add(id);
 			}
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus convertToElementSet(ElementSet item)
 		{
 			if (item == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			item.Clear();
 			int nSize = mIds.Count;
@@ -545,7 +544,7 @@ namespace Jalranix.DrxData
 				if (elem != null)
 					item.Insert(elem);
 			}
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -560,7 +559,7 @@ namespace Jalranix.DrxData
 				if (elem == null)
 					mIds.RemoveAt(i);
 			}
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -569,9 +568,9 @@ namespace Jalranix.DrxData
 		public ResultStatus intersect(DrxElementIdArray idArray, DrxElementIdArray result)
 		{
 			if (idArray == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 			if (result == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 
 			return mIds.intersect(idArray.mIds, result.mIds);
 		}

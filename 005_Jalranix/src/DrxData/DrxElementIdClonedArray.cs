@@ -21,11 +21,11 @@ namespace Jalranix.DrxData
         public ResultStatus addElementInitial(DrxElementId elemIdInitial, DrxElementIdArray elemIdInitialReferences)
         {
             if(elemIdInitial == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             var newElement = new DrxElementIdCloned();
             if (newElement == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             newElement.InitialId.setElement(elemIdInitial);
             if (elemIdInitialReferences != null)
@@ -43,28 +43,28 @@ namespace Jalranix.DrxData
         public ResultStatus setElementNew(DrxElementId elemIdInitial, DrxElementId elemIdNew)
         {
             if(elemIdInitial == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             DrxElementIdCloned elemIdNewPair = this.get(elemIdInitial) as DrxElementIdCloned;
             // A missing pair is reported as NULL_POINTER, not NO_MATCH.
             if (elemIdNewPair == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             // A null new id leaves it unchanged, and a null wrapper clears it.
             elemIdNewPair.NewId.setElement(elemIdNew);
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus addElementInitialAndNew(DrxElementId elemIdInitial, DrxElementId elemIdNew)
         {
             if(elemIdInitial == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             if(elemIdNew == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             var newElement = new DrxElementIdCloned();
             if (newElement == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             newElement.InitialId.setElement(elemIdInitial);
             newElement.NewId.setElement(elemIdNew);
@@ -81,7 +81,7 @@ namespace Jalranix.DrxData
         {
             DrxElementIdCloned elemIdNewPair = null;
             if (elemIdNewReferences == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             if (elemIdInitial != null)
             {
@@ -101,7 +101,7 @@ namespace Jalranix.DrxData
             }
 
             if (elemIdNewPair == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
 
             // Reverse iteration adds the new references in reverse order of the initial
@@ -116,7 +116,7 @@ namespace Jalranix.DrxData
                 }
             }
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -129,9 +129,9 @@ namespace Jalranix.DrxData
             using(var newElementArray = new DrxElementIdArray())
             {
                 if (elementArray == null)
-                    return ResultStatus.NULL_POINTER;
+                    return ResultStatus.kNullReference;
 
-                ResultStatus stat = ResultStatus.SUCCESS;
+                ResultStatus stat = ResultStatus.kOk;
 
                 bool newElemFound = false;
                 int iCount = elementArray.Size;
@@ -162,7 +162,7 @@ namespace Jalranix.DrxData
 
                 elementArray.clear();
                 elementArray.add(newElementArray);
-                return ResultStatus.NEW_ELEMENTS_FOUND;
+                return ResultStatus.kFound;
             }
         }
 
@@ -175,7 +175,7 @@ namespace Jalranix.DrxData
             using(var elementIdArray = new DrxElementIdArray())
             {
                 if (elementArray == null)
-                    return ResultStatus.NULL_POINTER;
+                    return ResultStatus.kNullReference;
 
                 elementIdArray.add(elementArray);
                 var stat = getElementNew(elementIdArray);

@@ -27,11 +27,11 @@ namespace Jalranix.DrxData
         public ResultStatus add(Autodesk.Revit.DB.Element elemKey, DrxElementIdArray elemValues)
         {
             if (elemKey == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             if (elemValues == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
-            ResultStatus rtStatus = ResultStatus.SUCCESS;
+            ResultStatus rtStatus = ResultStatus.kOk;
             foreach (Autodesk.Revit.DB.Element currentElement in elemValues)
             {
                 if (currentElement == null)
@@ -43,11 +43,11 @@ namespace Jalranix.DrxData
         public ResultStatus add(Autodesk.Revit.DB.Element elemKey, Autodesk.Revit.DB.ElementArray elemValues)
         {
             if (elemKey == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             if (elemValues == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
-            ResultStatus rtStatus = ResultStatus.SUCCESS;
+            ResultStatus rtStatus = ResultStatus.kOk;
             foreach (Autodesk.Revit.DB.Element currentElement in elemValues)
             {
                 if (currentElement == null)
@@ -68,9 +68,9 @@ namespace Jalranix.DrxData
         public ResultStatus add(Autodesk.Revit.DB.Element elemKey, Autodesk.Revit.DB.Element elemValue)
         {
             if (elemKey == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             if (elemValue == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             int i = 0;
             DrxElementIdArray elemIdArray;
@@ -80,7 +80,7 @@ namespace Jalranix.DrxData
             {
                 // This guards against the two arrays having gone out of step.
                 if (i >= this.mElementIdArrayArray.Count)
-                    return ResultStatus.INVALID_INDEX;
+                    return ResultStatus.kOutOfRange;
 
                 elemIdArray = this.mElementIdArrayArray[i];
             }
@@ -91,7 +91,7 @@ namespace Jalranix.DrxData
                 this.mElementIdArray.addAt(elemKey, i);
                 elemIdArray = new DrxElementIdArray();
                 if (elemIdArray == null)
-                    return ResultStatus.NULL_POINTER;
+                    return ResultStatus.kNullReference;
 
                 if (this.mElementIdArrayArray.Count == 0)
                 {
@@ -108,7 +108,7 @@ namespace Jalranix.DrxData
         public ResultStatus getAt(int index, ref Autodesk.Revit.DB.Element elemKey, DrxElementIdArray arr)
         {
             if (arr == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             if(index >= 0 && index < this.mElementIdArray.Count && index < mElementIdArrayArray.Count)
             {
@@ -126,18 +126,18 @@ namespace Jalranix.DrxData
                 elemKey = elem;
 
                 if(mElementIdArrayArray[index] == null)
-                    return ResultStatus.NULL_POINTER;
+                    return ResultStatus.kNullReference;
                 
                 // Values are appended to arr, not replacing what it already holds.
                 return arr.add(mElementIdArrayArray[index]);
             }
 
-            return ResultStatus.INVALID_INDEX;
+            return ResultStatus.kOutOfRange;
         }
         public ResultStatus getAt(int index, ref Autodesk.Revit.DB.Element elemKey, Autodesk.Revit.DB.ElementArray arr)
         {
             if(arr == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             if (index >= 0 && index < this.mElementIdArray.Count && index < mElementIdArrayArray.Count)
             {
@@ -154,32 +154,32 @@ namespace Jalranix.DrxData
                 elemKey = elem;
 
                 if (mElementIdArrayArray[index] == null)
-                    return ResultStatus.NULL_POINTER;
+                    return ResultStatus.kNullReference;
 
                 // The conversion resolves each id in the current document.
                 return mElementIdArrayArray[index].convertToElementArray(arr);
             }
 
-            return ResultStatus.INVALID_INDEX;
+            return ResultStatus.kOutOfRange;
         }
 
         public ResultStatus getAt(Autodesk.Revit.DB.ElementId elemKey, DrxElementIdArray arr)
         {
             int i = 0;
             if(elemKey == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             if(arr == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             if(this.mElementIdArray.find(elemKey, ref i) == false)
-                return ResultStatus.NO_MATCH;
+                return ResultStatus.kNotFound;
 
             // This guards against the two arrays having gone out of step.
             if (i >= this.mElementIdArrayArray.Count)
-                return ResultStatus.INVALID_INDEX;
+                return ResultStatus.kOutOfRange;
 
             if(mElementIdArrayArray[i] == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             return arr.add(mElementIdArrayArray[i]);
         }
@@ -188,7 +188,7 @@ namespace Jalranix.DrxData
             // The lookup is by Id, so an element from another document with the same id still
             // matches.
             if(elemKey == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             return getAt(elemKey.Id, arr);
         }
@@ -196,18 +196,18 @@ namespace Jalranix.DrxData
         {
             int i = 0;
             if(elemKey == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             if(arr == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             if(this.mElementIdArray.find(elemKey, ref i) == false)
-                return ResultStatus.NO_MATCH;
+                return ResultStatus.kNotFound;
 
             if (i >= this.mElementIdArrayArray.Count)
-                return ResultStatus.INVALID_INDEX;
+                return ResultStatus.kOutOfRange;
 
             if(mElementIdArrayArray[i] == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             return mElementIdArrayArray[i].convertToElementArray(arr);
         }
@@ -247,13 +247,13 @@ namespace Jalranix.DrxData
         {
             int i = 0;
             if (elemKey == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             if (!this.mElementIdArray.find(elemKey, ref i))
-                return ResultStatus.NO_MATCH;
+                return ResultStatus.kNotFound;
             
             if (i >= this.mElementIdArrayArray.Count)
-                return ResultStatus.INVALID_INDEX;
+                return ResultStatus.kOutOfRange;
 
             // Any status from removing the value is returned, but the emptiness check still runs
             // afterwards.
@@ -268,9 +268,9 @@ namespace Jalranix.DrxData
         public ResultStatus remove(Autodesk.Revit.DB.Element elemKey, Autodesk.Revit.DB.Element elemValue, bool bRemoveElemKeyIfIdArrayIsEmpty)
         {
             if (elemKey == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             if (elemValue == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             return remove(elemKey.Id, elemValue.Id, bRemoveElemKeyIfIdArrayIsEmpty);
         }
@@ -279,18 +279,18 @@ namespace Jalranix.DrxData
         {
             int i = 0;
             if (elemKey == null)
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
 
             if (!this.mElementIdArray.find(elemKey, ref i))
-                return ResultStatus.NO_MATCH;
+                return ResultStatus.kNotFound;
 
             if (i >= this.mElementIdArrayArray.Count)
-                return ResultStatus.INVALID_INDEX;
+                return ResultStatus.kOutOfRange;
 
             // Both arrays are removed at the same index to keep them parallel.
             this.mElementIdArray.removeAt(i);
             this.mElementIdArrayArray.RemoveAt(i);
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         public void clear()

@@ -3,9 +3,6 @@ using System.Runtime.ExceptionServices;
 using Autodesk.Revit.DB;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
-using Jalranix.DrxRevitApi;
-using Jalranix.DrxRevitApiCore;
-using Jalranix.DrxRevitApiUi;
 
 namespace Jalranix.DrxData
 {
@@ -15,7 +12,7 @@ namespace Jalranix.DrxData
 	/// </summary>
 	public class DrxLevelPlanViewData : IDisposable
 	{
-        private readonly g mLevels;
+        private readonly DrxSortedElementMap mLevels = new DrxSortedElementMap();
 
         public DrxLevelPlanViewData op_Assign(DrxLevelPlanViewData data)
 		{
@@ -84,30 +81,30 @@ namespace Jalranix.DrxData
 			int ppnPos = 0;
 			if (level == null)
             {
-                return ResultStatus.BadArgument;
+                return ResultStatus.kInvalidInput;
             }
             // Requires exactly Level; a subclass of Level is rejected.
             if (level.GetType() != typeof(Autodesk.Revit.DB.Level))
             {
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Missing means the level has no entry, while BadArgument below means the entry exists
             // but holds no ViewPlan.
             if (!mLevels.find(level, ref ppnPos))
             {
-                return ResultStatus.Missing;
+                return ResultStatus.kNotFound;
             }
 
             ViewPlan viewPlan = mLevels.getAt(level) as ViewPlan;
 			view = viewPlan;
-			ResultStatus result = ((viewPlan != null) ? ResultStatus.Okay : ResultStatus.BadArgument);
+			ResultStatus result = ((viewPlan != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput);
 			return result;
 		}
 
 		public ResultStatus getLevels(ElementArray levels)
 		{
-			ResultStatus resultStatus = ResultStatus.Okay;
+			ResultStatus resultStatus = ResultStatus.kOk;
 			Element pKey = null;
 			object pValue = null;
 			// The caller's array is cleared first. The status returned is the one from the last
@@ -127,7 +124,7 @@ namespace Jalranix.DrxData
 		public ResultStatus reset()
 		{
 			mLevels.reset();
-			return ResultStatus.Okay;
+			return ResultStatus.kOk;
 		}
 
 		public ViewSet AllViews
@@ -165,7 +162,7 @@ namespace Jalranix.DrxData
 					mLevels.insertSorted(viewPlan2.GenLevel, viewPlan2);
 				}
 			}
-			return ResultStatus.Okay;
+			return ResultStatus.kOk;
 		}
 
 		[HandleProcessCorruptedStateExceptions]

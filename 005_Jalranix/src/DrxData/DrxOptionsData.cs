@@ -4,10 +4,6 @@ using Jalranix.DrxEnums;
 using Jalranix.DrxData;
 using Jalranix.DrxData.DrxProperties;
 using Jalranix.DrxParameters;
-using Jalranix.DrxPersistency;
-using Jalranix.DrxRevitApi;
-using Jalranix.DrxRevitApiCore;
-using Jalranix.DrxRevitApiUi;
 using Jalranix.DrxUtils;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxUi;
@@ -96,12 +92,12 @@ namespace Jalranix.DrxData
 		{
 			if (context == null)
 			{
-				return ResultStatus.BadArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			DrxPropertyArrayArray properties = context.Properties;
 			if (properties == null)
 			{
-				return ResultStatus.BadArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			DrxPropertyArray ppPropertyArray = null;
 			int num = 0;
@@ -132,7 +128,7 @@ namespace Jalranix.DrxData
 					}
 				}
 			}
-			return ResultStatus.Okay;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus setDataToDialog(DrxPropertiesContext context)
@@ -141,26 +137,26 @@ namespace Jalranix.DrxData
 			{
 				if (context == null)
 				{
-					return ResultStatus.BadArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				bool add = context.Add;
 				base.setDataToDialog(context);
 				DrxPropertyArrayArray properties = context.Properties;
 				if (properties == null)
 				{
-					return ResultStatus.BadArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				DrxPropertyArray ppPropertyArray = null;
 				// Base data is already written to the dialog before this point, so returning Okay
 				// here only skips the working-family part.
 				if (!isWorkingFamiliesEnabled())
 				{
-					return ResultStatus.Okay;
+					return ResultStatus.kOk;
 				}
 				properties.getPropertyArray(ref ppPropertyArray, getWorkingFamiliesModuleEditName());
 				if (ppPropertyArray == null)
 				{
-					return ResultStatus.Okay;
+					return ResultStatus.kOk;
 				}
 				int num = 0;
 				int num2 = getWorkingFamiliesCount();
@@ -178,9 +174,9 @@ namespace Jalranix.DrxData
 						num++;
 					}
 					while (num < num2);
-					return ResultStatus.Okay;
+					return ResultStatus.kOk;
 				}
-				return ResultStatus.Okay;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -190,24 +186,24 @@ namespace Jalranix.DrxData
 			string ppszValue = null;
 			if (context == null)
             {
-                return ResultStatus.BadArgument;
+                return ResultStatus.kInvalidInput;
             }
             // Working-family values are only read back when the base read succeeded; any other
             // status is returned unchanged.
             ResultStatus dataFromDialog = base.getDataFromDialog(context);
 			switch (dataFromDialog)
 			{
-				case ResultStatus.Okay:
-				case ResultStatus.Modified:
+				case ResultStatus.kOk:
+				case ResultStatus.kParameterValueAltered:
 					{
 						DrxPropertyArrayArray properties = context.Properties;
 						if (properties == null)
 						{
-							return ResultStatus.BadArgument;
+							return ResultStatus.kInvalidInput;
 						}
 						if (properties.DataGridView == null)
 						{
-							return ResultStatus.BadArgument;
+							return ResultStatus.kInvalidInput;
 						}
 						if (isWorkingFamiliesEnabled())
 						{
@@ -223,7 +219,7 @@ namespace Jalranix.DrxData
 									{
 										// Only slots whose list value was read successfully are
 										// overwritten; the others keep their current family name.
-										if (DrxPropertyStringList.getPropertyValue(ref ppszValue, getWorkingFamiliesFamilyEditName(num), drxPropertyArray) == ResultStatus.Okay && mWorkingFamilies.getAt(num) is DrxWorkingFamilyData drxWorkingFamilyData)
+										if (DrxPropertyStringList.getPropertyValue(ref ppszValue, getWorkingFamiliesFamilyEditName(num), drxPropertyArray) == ResultStatus.kOk && mWorkingFamilies.getAt(num) is DrxWorkingFamilyData drxWorkingFamilyData)
 										{
 											drxWorkingFamilyData.FamilyName = ppszValue;
 										}
@@ -235,7 +231,7 @@ namespace Jalranix.DrxData
 						}
 						// Returns Okay even when the base reported Modified, so that distinction
 						// is not passed on to the caller.
-						return ResultStatus.Okay;
+						return ResultStatus.kOk;
 					}
 				default:
 					return dataFromDialog;
@@ -246,19 +242,19 @@ namespace Jalranix.DrxData
 		{
 			if (propertyModified == null)
 			{
-				return ResultStatus.BadArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			if (propertyModified.Parent == null)
 			{
-				return ResultStatus.BadArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			if (propertyModified.Parent.Parent == null)
 			{
-				return ResultStatus.BadArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			// Only checks that the modified property sits in a grid-backed array; no option data
 			// is changed here.
-			ResultStatus result = ((propertyModified.Parent.Parent.DataGridView != null) ? ResultStatus.Okay : ResultStatus.BadArgument);
+			ResultStatus result = ((propertyModified.Parent.Parent.DataGridView != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput);
 			return result;
 		}
 
@@ -396,7 +392,7 @@ namespace Jalranix.DrxData
 					}
 				}
 			}
-			return ResultStatus.Okay;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -409,7 +405,7 @@ namespace Jalranix.DrxData
 		{
 			if (!isWorkingFamiliesEnabled())
 			{
-				return ResultStatus.Okay;
+				return ResultStatus.kOk;
 			}
 			bool flag = false;
 			DrxResourceManager projectResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.Parameters);
@@ -420,7 +416,7 @@ namespace Jalranix.DrxData
 			}
 			if (projectResourceManager == null)
 			{
-				return ResultStatus.BadArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			bool flag2 = isWorkingFamiliesWarningEnabled(command);
 			int i = 0;
@@ -461,7 +457,7 @@ namespace Jalranix.DrxData
                             drxWorkingFamilyData.FamilyName = drxWorkingFamilyData2.FamilyName;
                             // The data-file persistency context is opened around setParameters and
                             // the dictionary update, so both happen within that context.
-                            using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.DataFile))
+                            using (DrxPersistencyContext drxPersistencyContext = new DrxPersistencyContext(PersistencyType.kXML))
                             {
                                 setParameters(drxPersistencyContext);
                                 string text = drxWorkingFamilyData.FamilyName + ".rfa";
@@ -488,7 +484,7 @@ namespace Jalranix.DrxData
 					DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.Revit);
 					if (resourceManager == null)
                     {
-                        return ResultStatus.BadArgument;
+                        return ResultStatus.kInvalidInput;
                     }
                     // At most one dialog is shown, after the loop, however many families are
                     // missing.
@@ -499,12 +495,12 @@ namespace Jalranix.DrxData
 					DrxExternalApplication drxExternalApplication = DrxApplicationManager.instance()[mModule];
 					if (drxExternalApplication == null)
                     {
-                        return ResultStatus.BadArgument;
+                        return ResultStatus.kInvalidInput;
                     }
                     drxExternalApplication.checkFamilyFiles();
 				}
 			}
-			return ResultStatus.Okay;
+			return ResultStatus.kOk;
 		}
 
 		[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]

@@ -75,12 +75,12 @@ namespace Jalranix.DrxData
         /// </summary>
         public virtual ResultStatus getParameters(DrxPersistencyContext context)
         {
-            return ResultStatus.NOT_IMPLEMENTED_YET;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus setParameters(DrxPersistencyContext context)
         {
-            return ResultStatus.NOT_IMPLEMENTED_YET;
+            return ResultStatus.kNotImplementedYet;
         }
 
 

@@ -74,7 +74,7 @@ namespace Jalranix.DrxData
 		public ResultStatus setParameters(DrxArray arr)
 		{
 			if (arr == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 				
 			int index = 0;
 			int arraySize = arr.size();
@@ -87,7 +87,7 @@ namespace Jalranix.DrxData
 				index = index + 1;
 			}
 			
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		#region Properties

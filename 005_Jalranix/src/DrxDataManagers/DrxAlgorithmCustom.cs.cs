@@ -32,21 +32,21 @@ namespace Jalranix.DrxDataManagers {
     protected int mnType;
     public override ResultStatus init() {
       base.init();
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     public override ResultStatus run() {
       base.run();
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     public override ResultStatus end() {
       base.end();
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Default reports kToImplement; subclasses override it to take part in processing.
     /// </summary>
     public virtual ResultStatus process (ProcessType processType, System.Object data) {
-      return ResultStatus.kToImplement;
+      return ResultStatus.kNotImplementedYet;
     }
     public virtual DrxCustomData getOptionsData () {
       return null;

@@ -26,7 +26,7 @@ namespace Jalranix.DrxDataManagers {
           }               
         } while (++a < a_count);
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     public override ResultStatus run() {
       base.run();
@@ -35,14 +35,14 @@ namespace Jalranix.DrxDataManagers {
       
       mAlgorithmCustomArray.run();
       
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     public override ResultStatus end() {
       base.end();
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     public virtual ResultStatus runAlgorithmStandard() {
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Null data is refused before any custom step sees it. The result of each custom step's
@@ -62,14 +62,14 @@ namespace Jalranix.DrxDataManagers {
           }
         } while (++a < a_count);
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Searches direct children only, not nested ones. The out value is set on each pass and is
     /// null with kFalse when no id matches; if ids repeat, the first match wins.
     /// </summary>
     public ResultStatus getSubAlgorithmById (int id, ref DrxAlgorithmStandard algorithmStandard) {
-      ResultStatus ret = ResultStatus.kSuccess; 
+      ResultStatus ret = ResultStatus.kOk; 
       // search
       int a = 0;
       int a_count = mAlgorithms.Count;
@@ -84,7 +84,7 @@ namespace Jalranix.DrxDataManagers {
       }
       if (a >= a_count) {
         algorithmStandard = null;
-        ret = ResultStatus.kFalse;
+        ret = ResultStatus.kFail;
       }
       return ret;
     }

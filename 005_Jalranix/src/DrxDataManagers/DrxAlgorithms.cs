@@ -71,7 +71,7 @@ namespace Jalranix.DrxDataManagers
         /// <returns>A Jalranix.DrxEnums.ResultStatus containing the result of the algorithm or an error if it's the case.</returns>
         public virtual ResultStatus init()
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -84,9 +84,9 @@ namespace Jalranix.DrxDataManagers
             // override run to do the work.
             if (mStepNumber == 0) //nu am un numar de pasi
             {
-                return ResultStatus.NotApplicable; //not implemented
+                return ResultStatus.kNotImplementable; //not implemented
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -95,7 +95,7 @@ namespace Jalranix.DrxDataManagers
         /// <returns>A Jalranix.DrxEnums.ResultStatus flag specifing how the algorithm output was.</returns>
         public virtual ResultStatus end()
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -298,7 +298,7 @@ namespace Jalranix.DrxDataManagers
                     mStepNumber += algorithm.getStepNumber();//iau numarul total de pasi
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -314,14 +314,14 @@ namespace Jalranix.DrxDataManagers
                 {
                     // The first child that cancels stops the loop, so later children are never run
                     // and their steps are not counted.
-                    if (algorithm.run() == ResultStatus.Canceled)
-                        return ResultStatus.Canceled;
+                    if (algorithm.run() == ResultStatus.kTransactionAborted)
+                        return ResultStatus.kTransactionAborted;
                     // The steps each child has completed are added to this array's count once that
                     // child's run returns.
                     mnActualStepNumber += algorithm.ActualStepNumber; //iau pasii trecuti
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -338,7 +338,7 @@ namespace Jalranix.DrxDataManagers
                     algorithm.end();
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

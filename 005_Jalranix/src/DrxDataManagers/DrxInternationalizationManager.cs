@@ -97,12 +97,12 @@ namespace Jalranix.DrxDataManagers
             // The reset work is committed here and a new transaction is opened, so callers
             // continue inside an open transaction after the reset.
             DrxUtil.transactionComitAndNew("DrxInternationalizationManager::resetProjectResource");
-            return ResultStatus.STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus purgeProjectResource()
         {
-            return ResultStatus.STATUS_NOT_IMPLEMENTED;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus setCultureToProjectResource(Culture culture)
@@ -118,7 +118,7 @@ namespace Jalranix.DrxDataManagers
 
             DrxResourceManagerProvider.setProjectCulture(culture);
 
-            return ResultStatus.STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -129,16 +129,16 @@ namespace Jalranix.DrxDataManagers
         /// </summary>
         public ResultStatus onCommandEnding([MarshalAs(UnmanagedType.U1)] bool bSetPersistencyData)
         {
-            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kIfModified))
+            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 if (mOptionsData == null)
                 {
-                    return ResultStatus.STATUS_INVALID_PARAMETER;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 mOptionsData.setParameters(persistencyContext);
             }
-            return ResultStatus.STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public void reset()
@@ -165,7 +165,7 @@ namespace Jalranix.DrxDataManagers
             DrxIStandardManager standardManager = mStandardManager;
             if (standardManager == null)
             {
-                return ResultStatus.STATUS_INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             }
 
             ResultStatus retVal = standardManager.registerProjectResourceHandler(mProjectResourceHandlerArray);
@@ -185,22 +185,22 @@ namespace Jalranix.DrxDataManagers
             DrxImportDataInstance importInstance = DrxImportDataInstance.instance();
             if (importInstance == null)
             {
-                return ResultStatus.STATUS_INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             }
             importInstance.reset();
 
             if (mStandardManager == null)
             {
                 DrxUtil.dbgMessage("DrxInternationalizationManager::importData, standard manager not set!");
-                return ResultStatus.STATUS_INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             }
 
             // The data managers must be registered before getElementData, since getElementData
             // reads element data through them. The data read here is written back by
             // setElementData only after the new standard and its options are in place.
-            mStandardManager.registerDataManagers(WorkingElementDataContext.kReset, importInstance);
+            mStandardManager.registerDataManagers(WorkingElementDataContext.kChangeStandard, importInstance);
 
-            importInstance.getElementData(WorkingElementDataContext.kReset);
+            importInstance.getElementData(WorkingElementDataContext.kChangeStandard);
 
             // Reset project resources
             resetProjectResource();
@@ -210,14 +210,14 @@ namespace Jalranix.DrxDataManagers
             setStandardAndCustomManager(standardNew);
             if (mStandardManager == null)
             {
-                return ResultStatus.STATUS_INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             }
 
             createOptionsData(standardNew);
             DrxOptionsData od = mOptionsData;
             if (od == null)
             {
-                return ResultStatus.STATUS_INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             }
 
             // The options are filled from the standards XML file before the project culture is
@@ -237,19 +237,19 @@ namespace Jalranix.DrxDataManagers
             // or element data carries over into a later import or reset.
             importInstance.reset();
 
-            return ResultStatus.STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus initProjectResourceHandlers()
         {
-            return ResultStatus.STATUS_NOT_IMPLEMENTED;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus createOptionsData(int standard)
         {
             if (mStandardManager == null)
             {
-                return ResultStatus.STATUS_INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             }
 
             // Any earlier options object is disposed before the new one is created, so at most one
@@ -269,25 +269,25 @@ namespace Jalranix.DrxDataManagers
 
             if (pOptionsData == null)
             {
-                return ResultStatus.STATUS_INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             }
 
             // The current standard is set before checkWorkingFamilies, which therefore works
             // against the newly chosen standard.
             pOptionsData.CurrentStandard = standard;
             mOptionsData.checkWorkingFamilies();
-            return ResultStatus.STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus detectPreviousVersion(ref Modules previousModuleVersion, ref Culture culture, ref int standard)
         {
-            return ResultStatus.STATUS_INVALID_FILE_FORMAT;
+            return ResultStatus.kInvalidData;
         }
 
         public ResultStatus getOptionsData(ref DrxOptionsData optionsData)
         {
             optionsData = mOptionsData;
-            return ResultStatus.STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -306,23 +306,23 @@ namespace Jalranix.DrxDataManagers
                 if (optionsData == null)
                 {
                     DrxUtil.dbgMessage("DrxInternationalizationManager::getStandards, Options Data not set!");
-                    return ResultStatus.STATUS_NOT_INITIALIZED;
+                    return ResultStatus.kNotSet;
                 }
 
                 using (DrxOptionsData data = optionsData.createNew() as DrxOptionsData)
                 {
                     if (data == null)
                     {
-                        return ResultStatus.STATUS_INVALID_PARAMETER;
+                        return ResultStatus.kInvalidInput;
                     }
                     if (sFileName == null)
                     {
-                        return ResultStatus.STATUS_INVALID_PARAMETER;
+                        return ResultStatus.kInvalidInput;
                     }
                     if (string.IsNullOrEmpty(msModuleXMLStandardFileName))
                     {
                         DrxUtil.dbgMessage("DrxInternationalizationManager::readStandardsXMLFile; xml standards file name not set!");
-                        return ResultStatus.STATUS_NOT_INITIALIZED;
+                        return ResultStatus.kNotSet;
                     }
                     sFileName += msModuleXMLStandardFileName;
                     try
@@ -331,7 +331,7 @@ namespace Jalranix.DrxDataManagers
                         if (sFileName == null)
                         {
                             pReader.Dispose();
-                            return ResultStatus.STATUS_INVALID_PARAMETER;
+                            return ResultStatus.kInvalidInput;
                         }
                         
                         pReader.init(sFileName);
@@ -349,7 +349,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            return ResultStatus.STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus getStandardNames(DrxArray arr)
@@ -358,13 +358,13 @@ namespace Jalranix.DrxDataManagers
             {
                 if (arr == null)
                 {
-                    return ResultStatus.STATUS_INVALID_PARAMETER;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 arr.removeAll();
 
                 ResultStatus ret = getStandards(standardArray);
-                if (ret != ResultStatus.STATUS_SUCCEEDED)
+                if (ret != ResultStatus.kOk)
                 {
                     return ret;
                 }
@@ -388,14 +388,14 @@ namespace Jalranix.DrxDataManagers
                     }
                 }
             }
-            return ResultStatus.STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus readConfigurationXMLFile(DrxApplicationOptions applicationOptions)
         {
             if (applicationOptions == null)
             {
-                return ResultStatus.STATUS_INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             }
             
             // The module UID must be assigned before initFromXMLfile so the options are read for
@@ -404,7 +404,7 @@ namespace Jalranix.DrxDataManagers
 
             applicationOptions.initFromXMLfile();
                 
-            return ResultStatus.STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -422,17 +422,17 @@ namespace Jalranix.DrxDataManagers
                 string sFileName = DrxUtilDb.getRevitExtendedApplicationPath();
                 if (sFileName == null)
                 {
-                    return ResultStatus.STATUS_INVALID_PARAMETER;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 if (optionsData == null)
                 {
-                    return ResultStatus.STATUS_INVALID_PARAMETER;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (string.IsNullOrEmpty(msModuleXMLStandardFileName))
                 {
                     DrxUtil.dbgMessage("DrxInternationalizationManager::readStandardsXMLFile; xml standards file name not set!");
-                    return ResultStatus.STATUS_NOT_INITIALIZED;
+                    return ResultStatus.kNotSet;
                 }
                 sFileName += msModuleXMLStandardFileName;
                 try
@@ -441,7 +441,7 @@ namespace Jalranix.DrxDataManagers
                     if (sFileName == null)
                     {
                         pReader.Dispose();
-                        return ResultStatus.STATUS_INVALID_PARAMETER;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     pReader.init(sFileName);
@@ -454,7 +454,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            return ResultStatus.STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         protected virtual ResultStatus readOptionsDataFromPreviousVersion(ref Modules previousModuleVersion)
@@ -463,7 +463,7 @@ namespace Jalranix.DrxDataManagers
             if (standardManager == null)
             {
                 DrxUtil.dbgMessage("DrxInternationalizationManager::readOptionsDataFromPreviousVersion, standard manager not set!");
-                return ResultStatus.STATUS_INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             }
 
             return standardManager.readOptionsDataFromPreviousVersion(ref previousModuleVersion);
@@ -474,20 +474,20 @@ namespace Jalranix.DrxDataManagers
             DrxImportDataInstance importInstance = DrxImportDataInstance.instance();
             if (importInstance == null)
             {
-                return ResultStatus.STATUS_INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             }
             importInstance.reset();
 
             if (mStandardManager == null)
             {
                 DrxUtil.dbgMessage("DrxInternationalizationManager::importData, standard manager not set!");
-                return ResultStatus.STATUS_INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             }
 
             // The order is fixed: read the old element data, purge the old version's resources,
             // reset the parameters, then write the data back. Purging before the read would lose
             // the data being imported.
-            mStandardManager.registerDataManagers(WorkingElementDataContext.kImport, importInstance);
+            mStandardManager.registerDataManagers(WorkingElementDataContext.kImportData, importInstance);
 
             // The progress bar only advances when a progress dialog is open, so an import without
             // a dialog runs the same steps silently.
@@ -496,7 +496,7 @@ namespace Jalranix.DrxDataManagers
 				DrxUiManager.instance().ProgressDialogPerfomStep(false);
 			}
 
-            importInstance.getElementData(WorkingElementDataContext.kImport);
+            importInstance.getElementData(WorkingElementDataContext.kImportData);
 
             mStandardManager.purgeProjectResourceData(previousModuleVersion);
 
@@ -518,7 +518,7 @@ namespace Jalranix.DrxDataManagers
 
         protected virtual ResultStatus init()
         {
-            return ResultStatus.STATUS_NOT_IMPLEMENTED;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>

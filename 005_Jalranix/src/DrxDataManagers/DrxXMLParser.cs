@@ -30,10 +30,10 @@ namespace Jalranix.DrxDataManagers
 		}
  		public virtual ResultStatus getData()  {
 			if (mXMLReader == null) {
-				return ResultStatus.ErrorNotAvailable;
+				return ResultStatus.kError;
 			}
 			if (mDataReader == null) {
-				return ResultStatus.ErrorNotAvailable;
+				return ResultStatus.kError;
 			}
 			mContext.XMLParser = this;
 			// Reads to the end of the file; every element start is passed to the data reader
@@ -43,7 +43,7 @@ namespace Jalranix.DrxDataManagers
 			// The reader is closed after one pass, so getData cannot be repeated without calling
 			// init again.
 			mXMLReader.Close();
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 		public int init(string fileName) {
 			mFileName = fileName;
@@ -64,7 +64,7 @@ namespace Jalranix.DrxDataManagers
 			// A missing attribute gives ErrorNotAvailable and leaves value unchanged; otherwise
 			// the text goes through yesNoToBool.
 			if (stringValue == null) {
-				return ResultStatus.ErrorNotAvailable;
+				return ResultStatus.kError;
 			}
 			value = DrxUiConvert.yesNoToBool(stringValue);
 			return output;
@@ -72,11 +72,11 @@ namespace Jalranix.DrxDataManagers
 		public ResultStatus getAttributeValue(string attributeName,
 											ref string value) {
 			if (attributeName == null) {
-				return ResultStatus.ErrorNotAvailable;
+				return ResultStatus.kError;
 			}
 			var attributeValue = mAttributes.getValue(attributeName) as string;
 			value = attributeValue;
-			return attributeValue != null ? ResultStatus.Succeeded : ResultStatus.ErrorNotAvailable;
+			return attributeValue != null ? ResultStatus.kOk : ResultStatus.kError;
 		}
 		/// <summary>
 		/// Stores the element depth with the status so popStatus can unwind to it; on a text node
@@ -200,24 +200,24 @@ namespace Jalranix.DrxDataManagers
 		public ResultStatus setAttributeValue(string strNode, string attrName,
 											string attrVal) {
 			XmlElement pNode;
-			ResultStatus rs = ResultStatus.Succeeded;
+			ResultStatus rs = ResultStatus.kOk;
 			pNode = mXMLDocument.DocumentElement.SelectSingleNode(strNode) as XmlElement;
 			if (pNode != null) {
 				pNode.SetAttribute(attrName,attrVal);
 			} else {
-				rs = ResultStatus.ErrorError;
+				rs = ResultStatus.kError;
 			}
 			return rs;
 		}
 
 
 		public ResultStatus WriterSave() {
-			ResultStatus rs = ResultStatus.Succeeded;
+			ResultStatus rs = ResultStatus.kOk;
 			if (mXMLDocument != null && mXMLReader != null)	{
 				mXMLReader.Close();
 				mXMLDocument.Save(mFileName);
 			} else {
-				rs = ResultStatus.ErrorError;
+				rs = ResultStatus.kError;
 			}
 			return rs;
 		}

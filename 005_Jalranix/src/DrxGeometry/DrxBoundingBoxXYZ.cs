@@ -2,6 +2,7 @@ using System;
 using Autodesk.Revit.DB;
 using Jalranix.DrxUtils;
 using Jalranix.DrxEnums;
+using Jalranix.PrilavelGeometry;
 using System.Collections.Generic;
 
 namespace Jalranix.DrxGeometry
@@ -143,20 +144,20 @@ namespace Jalranix.DrxGeometry
         {
             if (point == null)
             {
-                return ResultStatus.EInvaildArgument;
+                return ResultStatus.kInvalidInput;
             }
             add(point.X, point.Y, point.Z);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus add(GeometryObject pGeoObj)
         {
-            ResultStatus stat = ResultStatus.Succeeded;
+            ResultStatus stat = ResultStatus.kOk;
             CurveArray pCurves = null;
             CurveArrArray pCurvesArr = null;
             if (pGeoObj == null)
             {
-                return ResultStatus.EInvaildArgument;
+                return ResultStatus.kInvalidInput;
             }
             try
             {
@@ -217,7 +218,7 @@ namespace Jalranix.DrxGeometry
             }
             catch (Exception)
             {
-                stat = ResultStatus.EFailed;
+                stat = ResultStatus.kFail;
             }
             return stat;
         }
@@ -230,7 +231,7 @@ namespace Jalranix.DrxGeometry
             {
                 if (bodyTouchData == null)
                 {
-                    return ResultStatus.EInvaildArgument;
+                    return ResultStatus.kInvalidInput;
                 }
                 bodyTouchData.get3DCurves(edgesCurves);
                 // The status from adding the curves is discarded, so this overload always reports
@@ -239,14 +240,14 @@ namespace Jalranix.DrxGeometry
                 object edgesObject = edgesCurves;
                 DrxUtil.clearObject(ref edgesObject);
             }            
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus add(DrxGeProfile profile)
         {
             if (profile == null)
             {
-                return ResultStatus.EInvaildArgument;
+                return ResultStatus.kInvalidInput;
             }
             for (int i = profile.ringCount() - 1; i >= 0; --i)
             {
@@ -263,24 +264,24 @@ namespace Jalranix.DrxGeometry
                     add(ring.get_Segment(j));
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
-        public ResultStatus add(DrxSolid solid)
+        public ResultStatus add(PrilavelSolid solid)
         {
             if (solid == null)
             {
-                return ResultStatus.EInvaildArgument;
+                return ResultStatus.kInvalidInput;
             }
             // The status from adding the wrapped solid is not passed on.
             add(solid.getSolid());
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         public ResultStatus add(DrxBody body)
         {
             List<XYZ> points = new List<XYZ>();
             if ( body == null)
             {
-                return ResultStatus.EInvaildArgument;
+                return ResultStatus.kInvalidInput;
             }
             body.getVertices(points);
             // Iterates in reverse. The order does not matter for min and max, so the result is the
@@ -289,42 +290,42 @@ namespace Jalranix.DrxGeometry
             {
                 add(points[i]);
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus add(DrxBoundingBoxXYZ box)
         {
             if (box == null)
             {
-                return ResultStatus.EInvaildArgument;
+                return ResultStatus.kInvalidInput;
             }
             // Only the two corners are added, which is enough because both boxes are axis-aligned
             // here.
             add(box.Min);
             add(box.Max);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus add(BoundingBoxXYZ box)
         {
             if (box == null)
             {
-                return ResultStatus.EInvaildArgument;
+                return ResultStatus.kInvalidInput;
             }
             // Uses the Revit box's Min and Max as given, with no Transform applied. A rotated or
             // offset BoundingBoxXYZ is treated as if it were in model coordinates.
             add(box.Min);
             add(box.Max);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus add(CurveArrArray curves)
         {
-            ResultStatus stat = ResultStatus.Succeeded;
+            ResultStatus stat = ResultStatus.kOk;
 
             if (curves == null)
             {
-                return ResultStatus.EInvaildArgument;
+                return ResultStatus.kInvalidInput;
             }
             // Null inner arrays are skipped. The result is the status of the last array processed.
             foreach (CurveArray curveArray in curves)
@@ -340,11 +341,11 @@ namespace Jalranix.DrxGeometry
 
         public virtual ResultStatus add(CurveArray curves)
         {
-            ResultStatus ret = ResultStatus.Succeeded;
+            ResultStatus ret = ResultStatus.kOk;
 
             if (curves == null)
             {
-                return ResultStatus.EInvaildArgument;
+                return ResultStatus.kInvalidInput;
             }
             foreach (Curve curve in curves)
             {
@@ -361,7 +362,7 @@ namespace Jalranix.DrxGeometry
         {
             if (curve == null)
             {
-                return ResultStatus.EInvaildArgument;
+                return ResultStatus.kInvalidInput;
             }
             // Only Line and Arc are handled. Other curve types, such as splines and ellipses, add
             // nothing yet still return Succeeded.
@@ -376,7 +377,7 @@ namespace Jalranix.DrxGeometry
                 double tmp = arc.Radius;
                 if (arc == null)
                 {
-                    return ResultStatus.EInvaildArgument;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (arc.IsBound)
                 {
@@ -385,7 +386,7 @@ namespace Jalranix.DrxGeometry
                     Transform trf = arc.ComputeDerivatives(0.0, true);
                     if (trf == null)
                     {
-                        return ResultStatus.EInvaildArgument;
+                        return ResultStatus.kInvalidInput;
                     }
                     XYZ maxX = arc.Center + (trf.BasisX * arc.Radius);
                     // For a bound arc, an extreme point may lie outside the arc's span. Projection
@@ -419,11 +420,11 @@ namespace Jalranix.DrxGeometry
                 {
                     if (arc.XDirection == null)
                     {
-                        return ResultStatus.EInvaildArgument;
+                        return ResultStatus.kInvalidInput;
                     }
                     if (arc.YDirection == null)
                     {
-                        return ResultStatus.EInvaildArgument;
+                        return ResultStatus.kInvalidInput;
                     }
                     // An unbound arc is a full circle, so the points at plus and minus radius
                     // along its X and Y directions are on the curve. Example: a center at (0,0,0)
@@ -435,7 +436,7 @@ namespace Jalranix.DrxGeometry
                     add(arc.Center - (arc.YDirection * arc.Radius));
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         // analysis

@@ -92,7 +92,7 @@ namespace Jalranix.DrxGeometry
             }
             // Any point that does not match the start within tolerance returns the start,
             // including a point on neither end.
-            if (DrxUtil.compare(point, mCurve.GetEndPoint(0)) == CompareStatus.EQUAL)
+            if (DrxUtil.compare(point, mCurve.GetEndPoint(0)) == CompareStatus.kEquals)
             {
                 return mCurve.GetEndPoint(1);
             }

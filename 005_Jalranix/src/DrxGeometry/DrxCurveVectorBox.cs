@@ -84,7 +84,7 @@ namespace Jalranix.DrxGeometry
         {
             if (curves == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             // Starting with a null array makes each CurveArray added produce at most one face,
@@ -103,7 +103,7 @@ namespace Jalranix.DrxGeometry
                 {
                     // The loop goes into the outline list only when the face is accepted, so
                     // CurveArrArray and the face collection stay in step.
-                    if (mFaceGeometry.add(f) == ResultStatus.NO_ERROR)
+                    if (mFaceGeometry.add(f) == ResultStatus.kOk)
                     {
                         mCurveArrArray.Append(mCurveArray);
                     }
@@ -115,14 +115,14 @@ namespace Jalranix.DrxGeometry
                 mCurveArray = null;
             }
             
-            return ResultStatus.NO_ERROR;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus add(Curve curve)
         {
             if (curve == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             // Points are cleared per curve so that each curve produces its own chain of segments.
@@ -147,14 +147,14 @@ namespace Jalranix.DrxGeometry
                 {
                     if (mPoints[i] == null)
                     {
-                        return ResultStatus.INVALID_ARGUMENTS;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     XYZ cur = mPoints[i];
                     if (prev != null)
                     {
                         Line l = null;
-                        if (DrxGeometryUtils.createNewLine(prev, cur, ref l) == ResultStatus.NO_ERROR && l != null)
+                        if (DrxGeometryUtils.createNewLine(prev, cur, ref l) == ResultStatus.kOk && l != null)
                         {
                             if (mCurveArray == null)
                             {
@@ -170,7 +170,7 @@ namespace Jalranix.DrxGeometry
                 }
             }
             
-            return ResultStatus.NO_ERROR;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -180,29 +180,29 @@ namespace Jalranix.DrxGeometry
         {
             if (point == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             if (mCurve == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             if (mVector == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             IntersectionResult result = mCurve.Project(point);
             if (result == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             XYZ resultPoint = result.XYZPoint;
             if (resultPoint == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             double dParamLen = mCurve.ComputeNormalizedParameter(result.Parameter);
@@ -228,7 +228,7 @@ namespace Jalranix.DrxGeometry
                 Transform tForm = mCurve.ComputeDerivatives(dParamLen, true);
                 if (tForm == null)
                 {
-                    return ResultStatus.INVALID_ARGUMENTS;
+                    return ResultStatus.kInvalidInput;
                 }
                 normToCurve = tForm.BasisY.Normalize();
             }
@@ -237,14 +237,14 @@ namespace Jalranix.DrxGeometry
                 XYZ dir = (mCurve.GetEndPoint(1) - mCurve.GetEndPoint(0)).Normalize();
                 if (dir == null)
                 {
-                    return ResultStatus.INVALID_ARGUMENTS;
+                    return ResultStatus.kInvalidInput;
                 }
                 normToCurve = dir.CrossProduct(mVector).Normalize();
             }
 
             if (normToCurve == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             // Projecting onto the line through the foot point along the vector splits the offset
@@ -252,30 +252,30 @@ namespace Jalranix.DrxGeometry
             Line l0 = Line.CreateUnbound(resultPoint, mVector);
             if (l0 == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             result = l0.Project(point);
             if (result == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             XYZ planarPoint = result.XYZPoint;
             if (planarPoint == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             double yPos = planarPoint.DistanceTo(point);
             XYZ dir1 = (planarPoint - point).Normalize();
             if (dir1 == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
             // The sign is decided by comparing directions within tolerance: pointing the same way
             // as the normal stays positive, any other direction is negative.
-            if (DrxUtil.compare(dir1, normToCurve) != CompareStatus.EQUAL)
+            if (DrxUtil.compare(dir1, normToCurve) != CompareStatus.kEquals)
             {
                 yPos = yPos * -1d;
             }
@@ -284,9 +284,9 @@ namespace Jalranix.DrxGeometry
             dir1 = (planarPoint - resultPoint).Normalize();
             if (dir1 == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
-            if (DrxUtil.compare(dir1, mVector) != CompareStatus.EQUAL)
+            if (DrxUtil.compare(dir1, mVector) != CompareStatus.kEquals)
             {
                 zPos = zPos * -1d;
             }
@@ -304,24 +304,24 @@ namespace Jalranix.DrxGeometry
                 }
             }
             
-            return ResultStatus.NO_ERROR;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus init(XYZ linePoint, XYZ lineDirection, XYZ vector)
         {
             if (linePoint == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             if (lineDirection == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             if (vector == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             Line l = null;
@@ -333,38 +333,38 @@ namespace Jalranix.DrxGeometry
             mVector = vector;
             reset();
 
-            return ResultStatus.NO_ERROR;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus init(Curve curve, XYZ vector)
         {
             if (curve == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             if (vector == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             mCurve = curve;
             mVector = vector;
             reset();
 
-            return ResultStatus.NO_ERROR;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus init(Element element)
         {
             if (element == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             if (element.Category == null)
             {
-                return ResultStatus.INVALID_ARGUMENTS;
+                return ResultStatus.kInvalidInput;
             }
 
             // Curve-based elements of these categories use their location curve with a vertical
@@ -379,7 +379,7 @@ namespace Jalranix.DrxGeometry
                     mCurve = lc.Curve;
                     mVector = XYZ.BasisZ;
                     reset();
-                    return ResultStatus.NO_ERROR;
+                    return ResultStatus.kOk;
                 }
             }
 
@@ -400,11 +400,11 @@ namespace Jalranix.DrxGeometry
                     mVector = pFI.HandOrientation.CrossProduct(pFI.FacingOrientation);
                 }
                 reset();
-                return ResultStatus.NO_ERROR;
+                return ResultStatus.kOk;
             }
             
             // Element types not handled above leave the box unchanged.
-            return ResultStatus.NOT_YET_IMPLEMENTED;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public XYZ getRangeXMiddlePoint()
@@ -568,7 +568,7 @@ namespace Jalranix.DrxGeometry
             }
             newArrArr.Dispose();
             newArrArr = null;
-            return ResultStatus.NO_ERROR;
+            return ResultStatus.kOk;
         }
     
         #region " Protected Member Methods "

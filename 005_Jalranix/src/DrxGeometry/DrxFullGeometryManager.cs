@@ -456,7 +456,7 @@ namespace Jalranix.DrxGeometry
                         objectWhy = null;
                         // Faces rejected by the validator are skipped before the extra operation
                         // runs on them.
-                        if (facesValidation.validate(face, ref objectWhy) != EDrx.ResultStatus.SUCCEEDED)
+                        if (facesValidation.validate(face, ref objectWhy) != EDrx.ResultStatus.kOk)
                             continue;
                     }
 
@@ -545,10 +545,10 @@ namespace Jalranix.DrxGeometry
         public EDrx.ResultStatus getElementProfile(Element elem, Level level, ref DrxGeProfile profile)
         {
             if (elem == null)
-                return EDrx.ResultStatus.INVALID_INPUT;
+                return EDrx.ResultStatus.kInvalidInput;
 
             if (level == null)
-                return EDrx.ResultStatus.INVALID_INPUT;
+                return EDrx.ResultStatus.kInvalidInput;
 
             DrxGeProfile prof = null;
             // The key is built from integer ids only, so the same element on different levels is
@@ -559,11 +559,11 @@ namespace Jalranix.DrxGeometry
             if (prof == null)
             {
                 profile = null;
-                return EDrx.ResultStatus.ELEMENT_NOT_FOUND;
+                return EDrx.ResultStatus.kNotFound;
             }
 
             profile = prof;
-            return EDrx.ResultStatus.SUCCEEDED;
+            return EDrx.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -573,10 +573,10 @@ namespace Jalranix.DrxGeometry
         public EDrx.ResultStatus addElementProfile(Element elem, Level level, DrxGeProfile profile)
         {
             if (elem == null)
-                return EDrx.ResultStatus.INVALID_INPUT;
+                return EDrx.ResultStatus.kInvalidInput;
 
             if (level == null)
-                return EDrx.ResultStatus.INVALID_INPUT;
+                return EDrx.ResultStatus.kInvalidInput;
             var pair = new DrxIntIntId(elem.Id.IntegerValue, level.Id.IntegerValue);
 
             return mRoomElementsProfilesMap.add(pair, profile);
@@ -621,7 +621,7 @@ namespace Jalranix.DrxGeometry
                     {
                         curvesArrayTmp = new CurveArray();
 
-                        if (DrxUtil.convertEdgeArrayToCurveArray(edgeArray, pFace, ref curvesArrayTmp) == EDrx.ResultStatus.SUCCEEDED)
+                        if (DrxUtil.convertEdgeArrayToCurveArray(edgeArray, pFace, ref curvesArrayTmp) == EDrx.ResultStatus.kOk)
                         {
                             if (transf != null)
                             {
@@ -778,7 +778,7 @@ namespace Jalranix.DrxGeometry
             }
 
             if (arrFrom == null)
-                return EDrx.ResultStatus.INVALID_INPUT;
+                return EDrx.ResultStatus.kInvalidInput;
 
             foreach (CurveArrArray curve in arrFrom)
             {
@@ -791,7 +791,7 @@ namespace Jalranix.DrxGeometry
                 }
             }
 
-            return EDrx.ResultStatus.SUCCEEDED;
+            return EDrx.ResultStatus.kOk;
         }
         #endregion
 

@@ -40,7 +40,7 @@ namespace Jalranix.DrxGeometry
                     }
 
                     CompareStatus comp = DrxUtilDb.compare(mdDistance, point.mdDistance);
-                    if (comp != CompareStatus.EQUAL)
+                    if (comp != CompareStatus.kEquals)
                     {
                         return (int)comp;
                     }

@@ -76,11 +76,11 @@ namespace Jalranix.DrxParameters
     {
       if(value_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       string value = null;
       var rs = getParameter(elem_, ref value);
-      if(rs != ResultStatus.eSucceeded)
+      if(rs != ResultStatus.kOk)
       {
         return rs;
       }
@@ -91,7 +91,7 @@ namespace Jalranix.DrxParameters
     {
       if(elem_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       Parameter parameter = null;
       // A read passes false, so a missing parameter is never created by a getter and gives
@@ -99,7 +99,7 @@ namespace Jalranix.DrxParameters
       this.getParameter(elem_, false, ref parameter);
       if(parameter == null)
       {
-        return ResultStatus.eParameterNoDataExist;
+        return ResultStatus.kParameterNotInitialized;
       }
       string parameterAsString = parameter.AsString();
       value_ = parameterAsString;
@@ -108,62 +108,62 @@ namespace Jalranix.DrxParameters
         // A parameter with no string value reads as empty, so callers never get null on success.
         value_ = string.Empty;
       }
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus getParameter(Element elem_, ref bool value_)
     {
       if(elem_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       Parameter parameter = null;
       this.getParameter(elem_, false, ref parameter);
       if(parameter == null)
       {
-        return ResultStatus.eParameterNoDataExist;
+        return ResultStatus.kParameterNotInitialized;
       }
       // Any nonzero integer is read as true, for example 2 gives true.
       int num = (parameter.AsInteger() != 0) ? 1 : 0;
       value_ = (0 != num);
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus getParameter(Element elem_, ref int value_)
     {
       if(elem_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       Parameter parameter = null;
       this.getParameter(elem_, false, ref parameter);
       if(parameter == null)
       {
-        return ResultStatus.eParameterNoDataExist;
+        return ResultStatus.kParameterNotInitialized;
       }
       value_ = parameter.AsInteger();
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus getParameter(Element elem_, ref double value_)
     {
       if(elem_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       Parameter parameter = null;
       this.getParameter(elem_, false, ref parameter);
       if(parameter == null)
       {
-        return ResultStatus.eParameterNoDataExist;
+        return ResultStatus.kParameterNotInitialized;
       }
       parameter.AsString();
       value_ = parameter.AsDouble();
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// This base has no lookup and always fails; only the derived definitions find the parameter.
     /// </summary>
     public virtual ResultStatus getParameter(Element elem_, bool bCreateIfNotExist_, ref Parameter parameter_)
     {
-      return ResultStatus.eParameterInvalidDefinition;
+      return ResultStatus.kInvalidData;
     }
     public ResultStatus setParameter(Element elem_, bool value_)
     {
@@ -174,7 +174,7 @@ namespace Jalranix.DrxParameters
     {
       if(elem_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       Parameter parameter = null;
       // A write passes true, so a derived definition may create the parameter. If none comes back,
@@ -182,25 +182,25 @@ namespace Jalranix.DrxParameters
       this.getParameter(elem_, true, ref parameter);
       if(parameter == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       if(parameter.IsReadOnly)
       {
-        return ResultStatus.eParameterIsReadOnly;
+        return ResultStatus.kNotModified;
       }
       // The result of Set() is ignored, so eSucceeded only means the write was attempted.
       parameter.Set(value_);
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus setParameter(Element elem_, System.Collections.Generic.List<int> value_)
     {
       string value = string.Empty;
       if(value_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       var rs = DrxUtil.convertIntListToString(value_, ref value);
-      if(rs != ResultStatus.eSucceeded)
+      if(rs != ResultStatus.kOk)
       {
         return rs;
       }
@@ -211,65 +211,65 @@ namespace Jalranix.DrxParameters
     {
       if(elem_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       Parameter parameter = null;
       this.getParameter(elem_, true, ref parameter);
       if(parameter == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       if(parameter.IsReadOnly)
       {
-        return ResultStatus.eParameterIsReadOnly;
+        return ResultStatus.kNotModified;
       }
       parameter.Set(value_);
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus setParameter(Element elem_, double value_)
     {
       if(elem_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       Parameter parameter = null;
       this.getParameter(elem_, true, ref parameter);
       if(parameter == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       if(parameter.IsReadOnly)
       {
-        return ResultStatus.eParameterIsReadOnly;
+        return ResultStatus.kNotModified;
       }
       parameter.Set(value_);
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus setParameter(Element elem_, int value_)
     {
       if(elem_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       Parameter parameter = null;
       this.getParameter(elem_, true, ref parameter);
       if(parameter == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       if(parameter.IsReadOnly)
       {
-        return ResultStatus.eParameterIsReadOnly;
+        return ResultStatus.kNotModified;
       }
       parameter.Set(value_);
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// This base has nothing to remove; the shared definitions override this.
     /// </summary>
     public virtual ResultStatus remove()
     {
-      return ResultStatus.eParameterInvalidDefinition;
+      return ResultStatus.kInvalidData;
     }
     public Definition Definition
     {

@@ -21,28 +21,28 @@ namespace Jalranix.DrxParameters
       {
         if(elem_ == null)
         {
-          return ResultStatus.eInvalidInput;
+          return ResultStatus.kInvalidInput;
         }
         DrxUtil.getParameterByName(elem_, mName.StringValue, ref parameter_);
         if(parameter_ == null)
         {
-          return ResultStatus.eParameterNoDataExist;
+          return ResultStatus.kParameterNotInitialized;
         }
         var parameterDef = parameter_.Definition;
         mDefinition = parameterDef;
         if(parameterDef == null)
         {
-          return ResultStatus.eInvalidInput;
+          return ResultStatus.kInvalidInput;
         }
       }
       if(elem_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       // Once a definition is cached, the lookup goes by definition, so an element without that
       // parameter gives null with eSucceeded.
       parameter_ = elem_.get_Parameter(mDefinition);
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
   }
 }

@@ -34,7 +34,7 @@ namespace Jalranix.DrxParameters
     }
     public override ResultStatus remove()
     {
-      ResultStatus status = ResultStatus.eSucceeded;
+      ResultStatus status = ResultStatus.kOk;
       if (mDefinition == null)
       {
         // Tries to resolve the definition first, so remove() can work on a definition that has not
@@ -52,12 +52,12 @@ namespace Jalranix.DrxParameters
         }
         else
         {
-            status = ResultStatus.eParameterSharedDefinitionNotFound;
+            status = ResultStatus.kSharedParameterDefinitionNotFound;
         }
       }
       else
       {
-          status = ResultStatus.eParameterSharedDefinitionNotFound;
+          status = ResultStatus.kSharedParameterDefinitionNotFound;
       }
       return status;
     }
@@ -79,7 +79,7 @@ namespace Jalranix.DrxParameters
       } while (culture <= Culture.kCultureSize_ - 1);
       // The cached definition is dropped so that it does not point to the last culture tried.
       reset();
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     public virtual ResultStatus setCultureToProjectResource(Culture culture_)
     {
@@ -156,7 +156,7 @@ namespace Jalranix.DrxParameters
         mName.reset(culture);
         DrxResourceManagerProvider.setProjectCulture(culture);
         if(DrxParametersManager.instance().checkParameterDefinition(this, false) ==
-            ResultStatus.eSucceeded)
+            ResultStatus.kOk)
         {
           var definition = mDefinition;
           if(definition != null && DrxContext.currentContext().document().ParameterBindings.Contains(definition))

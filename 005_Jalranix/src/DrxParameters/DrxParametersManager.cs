@@ -44,25 +44,25 @@ namespace Jalranix.DrxParameters
 		{
 			DB.Parameter parameter = null;
 			DB.ElementId parameterId = null;
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultFailed;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kFail;
 
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			// Name lookup goes through the helper; any non-success status from it is passed back
 			// unchanged, so callers see the helper's own failure codes.
 			resultStatus = DrxUtil.getParameterByName(elem, parameterName, ref parameter);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			if (parameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			// An unset element-id parameter yields an id with a non-positive integer value, which
@@ -80,7 +80,7 @@ namespace Jalranix.DrxParameters
 				value = null;
 			}
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -93,18 +93,18 @@ namespace Jalranix.DrxParameters
 		public DrxEnums.ResultStatus getParameter(DB.Element elem, string parameterName, List<int> value)
 		{
 			System.String tmp = null;
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultFailed;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kFail;
 
 			if (value == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			// The list is filled from the parameter's string form, so the stored text must be in
 			// the format the conversion helper parses.
 			resultStatus = getParameter(elem, parameterName, ref tmp);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
@@ -126,24 +126,24 @@ namespace Jalranix.DrxParameters
 		public DrxEnums.ResultStatus getParameter(DB.Element elem, string parameterName, ref string value)
 		{
 			string parameterValue = null;
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultFailed;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kFail;
 			DB.Parameter parameter = null;
 
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			resultStatus = DrxUtil.getParameterByName(elem, parameterName, ref parameter);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			if (parameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			// A parameter with no string value returns null here; it is mapped to an empty string
@@ -155,7 +155,7 @@ namespace Jalranix.DrxParameters
 			{
 				value = string.Empty;
 			}
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -167,30 +167,30 @@ namespace Jalranix.DrxParameters
 		/// <returns></returns>
 		public DrxEnums.ResultStatus getParameter(DB.Element elem, string parameterName, ref double value)
 		{
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultFailed;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kFail;
 			DB.Parameter parameter = null;
 
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			resultStatus = DrxUtil.getParameterByName(elem, parameterName, ref parameter);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			if (parameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			// The raw double is returned as stored, in internal units, with no unit conversion.
 			value = parameter.AsDouble();
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -202,31 +202,31 @@ namespace Jalranix.DrxParameters
 		/// <returns></returns>
 		public DrxEnums.ResultStatus getParameter(DB.Element elem, string parameterName, ref bool value)
 		{
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultFailed;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kFail;
 			DB.Parameter parameter = null;
 
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			resultStatus = DrxUtil.getParameterByName(elem, parameterName, ref parameter);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			if (parameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			// Any non-zero stored integer counts as true, so values such as 2 or -1 read as true,
 			// not only 1.
 			int tmp = (parameter.AsInteger() == 0)?0:1;
 			value = (tmp != 0);
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -238,29 +238,29 @@ namespace Jalranix.DrxParameters
 		/// <returns></returns>
 		public DrxEnums.ResultStatus getParameter(DB.Element elem, string parameterName, ref int value)
 		{
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultFailed;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kFail;
 			DB.Parameter parameter = null;
 
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			resultStatus = DrxUtil.getParameterByName(elem, parameterName, ref parameter);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			if (parameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			value = parameter.AsInteger();
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -273,16 +273,16 @@ namespace Jalranix.DrxParameters
 		public DrxEnums.ResultStatus getParameter(DB.Element elem, DrxEnums.Parameters parameter ,List<int> value)
 		{
 			System.String tmp = null;
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultFailed;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kFail;
 
 			if (value == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			resultStatus = getParameter(elem, parameter, ref tmp);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
@@ -303,7 +303,7 @@ namespace Jalranix.DrxParameters
 		{
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			DrxParameterDefinitionShared parameterDefinition = null;
@@ -319,7 +319,7 @@ namespace Jalranix.DrxParameters
 			}
 			if (revitParameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterNotFound;
+				return DrxEnums.ResultStatus.kNotFound;
 			}
 
 			string parameterValue = null;
@@ -330,7 +330,7 @@ namespace Jalranix.DrxParameters
 			{
 				value = string.Empty;
 			}
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -344,7 +344,7 @@ namespace Jalranix.DrxParameters
 		{
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			DB.Parameter revitParameter = null;
@@ -357,13 +357,13 @@ namespace Jalranix.DrxParameters
 
 			if (revitParameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterNotFound;
+				return DrxEnums.ResultStatus.kNotFound;
 			}
 
 			string stringValue = revitParameter.AsString(); // Actually, this line can be removed but the stringvalue is not used beneath; keep it for clarification; Every parameter can get a string value 
 			value = revitParameter.AsDouble();
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -377,7 +377,7 @@ namespace Jalranix.DrxParameters
 		{
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			DrxParameterDefinitionShared parameterDefinition = null;
@@ -390,14 +390,14 @@ namespace Jalranix.DrxParameters
 
 			if (revitParameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterNotFound;
+				return DrxEnums.ResultStatus.kNotFound;
 			}
 
 			// Same rule as the name-based reader: any non-zero integer reads as true.
 			int tmp = (revitParameter.AsInteger() == 0)?0:1;
 			value = (tmp != 0);
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -411,7 +411,7 @@ namespace Jalranix.DrxParameters
 		{
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			DB.Parameter revitParameter = null;
 			DrxParameterDefinitionShared parameterDefinition = null;
@@ -423,12 +423,12 @@ namespace Jalranix.DrxParameters
 
 			if (revitParameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterNotFound;
+				return DrxEnums.ResultStatus.kNotFound;
 			}
 
 			value = revitParameter.AsInteger();
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -474,25 +474,25 @@ namespace Jalranix.DrxParameters
 			// built-in parameter ids directly.
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			DB.Parameter parameter = elem.get_Parameter(parameterId);
 
 			if (parameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			else if (parameter.IsReadOnly)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterReadOnly;
+				return DrxEnums.ResultStatus.kNotModified;
 			}
 
 			// The status returned by Set is not checked, so a type mismatch still reports success;
 			// a Revit transaction must be open for the write to apply.
 			parameter.Set(value);
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -505,32 +505,32 @@ namespace Jalranix.DrxParameters
 		public DrxEnums.ResultStatus setParameter(DB.Element elem, string parameterName, double value)
 		{
 			DB.Parameter parameter = null;
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultFailed;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kFail;
 
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			resultStatus = DrxUtil.getParameterByName(elem, parameterName, ref parameter);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			if (parameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			else if (parameter.IsReadOnly)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterReadOnly;
+				return DrxEnums.ResultStatus.kNotModified;
 			}
 
 			parameter.Set(value);
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -543,7 +543,7 @@ namespace Jalranix.DrxParameters
 		public DrxEnums.ResultStatus setParameter(DB.Element elem, string parameterName, DB.Element value)
 		{
 			DB.Parameter parameter = null;
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultFailed;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kFail;
 			// A null element is written as InvalidElementId, which clears the reference instead of
 			// failing.
 			DB.ElementId parameterId = DB.ElementId.InvalidElementId;
@@ -556,23 +556,23 @@ namespace Jalranix.DrxParameters
 			// straight to the name lookup.
 			resultStatus = DrxUtil.getParameterByName(elem, parameterName, ref parameter);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			if (parameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			else if (parameter.IsReadOnly)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterReadOnly;
+				return DrxEnums.ResultStatus.kNotModified;
 			}
 
 			parameter.Set(parameterId);
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -585,32 +585,32 @@ namespace Jalranix.DrxParameters
 		public DrxEnums.ResultStatus setParameter(DB.Element elem, string parameterName, int value)
 		{
 			DB.Parameter parameter = null;
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultFailed;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kFail;
 
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			resultStatus = DrxUtil.getParameterByName(elem, parameterName, ref parameter);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			if (parameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			else if (parameter.IsReadOnly)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterReadOnly;
+				return DrxEnums.ResultStatus.kNotModified;
 			}
 
 			parameter.Set(value);
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -642,14 +642,14 @@ namespace Jalranix.DrxParameters
 
 			if (value == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			// The list is stored as a single string; a conversion failure stops the write before
 			// the element is touched.
 			DrxEnums.ResultStatus resultStatus = DrxUtil.convertIntListToString(value, ref tmp);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
@@ -669,32 +669,32 @@ namespace Jalranix.DrxParameters
 		public DrxEnums.ResultStatus setParameter(DB.Element elem, string parameterName, string value)
 		{
 			DB.Parameter parameter = null;
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultFailed;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kFail;
 
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			resultStatus = DrxUtil.getParameterByName(elem, parameterName, ref parameter);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			if (parameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			else if (parameter.IsReadOnly)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterReadOnly;
+				return DrxEnums.ResultStatus.kNotModified;
 			}
 
 			parameter.Set(value);
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -708,7 +708,7 @@ namespace Jalranix.DrxParameters
 		{
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			DrxParameterDefinitionShared parameterDefinition = null;
@@ -724,16 +724,16 @@ namespace Jalranix.DrxParameters
 
 			if (revitParameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			else if (revitParameter.IsReadOnly)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterReadOnly;
+				return DrxEnums.ResultStatus.kNotModified;
 			}
 
 			revitParameter.Set(value);
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -747,7 +747,7 @@ namespace Jalranix.DrxParameters
 		{
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			DrxParameterDefinitionShared parameterDefinition = null;
@@ -760,16 +760,16 @@ namespace Jalranix.DrxParameters
 
 			if (revitParameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			else if (revitParameter.IsReadOnly)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterReadOnly;
+				return DrxEnums.ResultStatus.kNotModified;
 			}
 
 			revitParameter.Set(value);
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -798,12 +798,12 @@ namespace Jalranix.DrxParameters
 			tmp = string.Empty;
 			if (value == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			DrxEnums.ResultStatus resultStatus = DrxUtil.convertIntListToString(value, ref tmp);
 
-			if (resultStatus != DrxEnums.ResultStatus.JalranixResultSuccess)
+			if (resultStatus != DrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
@@ -824,7 +824,7 @@ namespace Jalranix.DrxParameters
 		{
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			DrxParameterDefinitionShared parameterDefinition = null;
@@ -837,16 +837,16 @@ namespace Jalranix.DrxParameters
 
 			if (revitParameter == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			else if (revitParameter.IsReadOnly)
 			{
-				return DrxEnums.ResultStatus.JalranixResultParameterReadOnly;
+				return DrxEnums.ResultStatus.kNotModified;
 			}
 
 			revitParameter.Set(value);
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -860,19 +860,19 @@ namespace Jalranix.DrxParameters
 		{
 			if (mDefinitionGroup == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			if (paramName == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			// if the parameter is already defined in the range of this group, return it (it'll override the variable from the last invokation)
 
 			mParameterDefinition = mDefinitionGroup.Definitions[paramName];
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -884,7 +884,7 @@ namespace Jalranix.DrxParameters
 		/// <returns></returns>
 		public DrxEnums.ResultStatus getParameterDefinition(DrxEnums.Parameters parameterId, ref DrxParameterDefinitionShared parameterDefinition)
 		{
-			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.JalranixResultSuccess;
+			DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kOk;
 
 			// Only definitions of the shared kind are accepted; an entry of another kind returns
 			// InvalidDataType while the out value is set to null.
@@ -895,14 +895,14 @@ namespace Jalranix.DrxParameters
 				parameterDefinition = sharedDefinition;
 				if (sharedDefinition == null)
 				{
-					return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+					return DrxEnums.ResultStatus.kInvalidData;
 				}
 			}
 			else
 			{
 				// An unknown id returns NoData and leaves the caller's definition reference
 				// unchanged.
-				resultStatus = DrxEnums.ResultStatus.JalranixResultNoData;
+				resultStatus = DrxEnums.ResultStatus.kNotSet;
 			}
 
 			return resultStatus;
@@ -956,7 +956,7 @@ namespace Jalranix.DrxParameters
 		{
 			if (groupName == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			// The calculation-data group is kept under a separate name for German projects, so
@@ -974,7 +974,7 @@ namespace Jalranix.DrxParameters
 			// repeated calls for the same group.
 			if (tmpDefinitionGroup != null && tmpDefinitionGroup.Name.CompareTo(groupName) == 0)
 			{
-				return DrxEnums.ResultStatus.JalranixResultSuccess;
+				return DrxEnums.ResultStatus.kOk;
 			}
 
 			// mDefinitionFile must already be opened by getSharedParametersFile, otherwise this
@@ -984,12 +984,12 @@ namespace Jalranix.DrxParameters
 
 			if (definitionGroups == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			if (groupName == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			mDefinitionGroup = definitionGroups[groupName];
@@ -1005,7 +1005,7 @@ namespace Jalranix.DrxParameters
 				mDefinitionGroup = definitionGroups[groupName]; // retrieve again
 			}
 
-			DrxEnums.ResultStatus result = (mDefinitionGroup != null) ? DrxEnums.ResultStatus.JalranixResultSuccess : DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+			DrxEnums.ResultStatus result = (mDefinitionGroup != null) ? DrxEnums.ResultStatus.kOk : DrxEnums.ResultStatus.kInvalidData;
 
 			return result;
 		}
@@ -1025,12 +1025,12 @@ namespace Jalranix.DrxParameters
 
 			if (mDefinitionGroup == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			if (paramName == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			DB.Definition tmpDefinition = null;
 			// An existing definition with this name is reused as is; the requested type and
@@ -1054,12 +1054,12 @@ namespace Jalranix.DrxParameters
 
 					if (mParameterDefinition == null)
 					{
-						return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+						return DrxEnums.ResultStatus.kInvalidData;
 					}
 				}
 			}
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1071,12 +1071,12 @@ namespace Jalranix.DrxParameters
 		{
 			if (mParameterDefinition == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			if (categorySet == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			if (DrxContext.currentContext().isApplicationValid())
@@ -1089,14 +1089,14 @@ namespace Jalranix.DrxParameters
 			DB.InstanceBinding bindingInstance = mBindingInstance;
 			if (bindingInstance == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			// The binding covers exactly the given categories; an empty set produces a binding
 			// that applies to no category.
 			bindingInstance.Categories = categorySet;
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		#region disposable stuff
@@ -1133,7 +1133,7 @@ namespace Jalranix.DrxParameters
 			// the application's shared-parameter file setting has changed since.
 			if (mDefinitionFile != null) // already set, return it
 			{
-				return DrxEnums.ResultStatus.JalranixResultSuccess;
+				return DrxEnums.ResultStatus.kOk;
 			}
 
 			var mResourceManager = DrxDataManagers.DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.Project, DrxUtil.getCommonAssembly());
@@ -1141,7 +1141,7 @@ namespace Jalranix.DrxParameters
 			// assumed, that shared parameters file is located next to application
 			if (mResourceManager == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			string fileName = string.Empty;
@@ -1155,7 +1155,7 @@ namespace Jalranix.DrxParameters
 
 			if (!fileExists)
 			{
-				return DrxEnums.ResultStatus.JalranixResultFileNotFound;
+				return DrxEnums.ResultStatus.kFileNotFound;
 			}
 
 			// Setting the filename changes the application-wide shared-parameter file, not just
@@ -1167,7 +1167,7 @@ namespace Jalranix.DrxParameters
 				mDefinitionFile = DrxContext.currentContext().application().OpenSharedParameterFile();
 			}
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1180,19 +1180,19 @@ namespace Jalranix.DrxParameters
 		{
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			DB.Parameter p = elem.get_Parameter(DB.BuiltInParameter.WALL_ATTR_ROOM_BOUNDING);
 			if (p == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 			//revit stores the flag as integer value, so we have to convert it
 			int tmp = (p.AsInteger() == 0)?0:1;
 			bRoomBounding = (tmp != 0);
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		public DrxEnums.ResultStatus getParameterRoomName(DB.Element elem, ref string sName)
@@ -1201,7 +1201,7 @@ namespace Jalranix.DrxParameters
 
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			//try to get the revit "ROOM_NAME" parameter
@@ -1222,14 +1222,14 @@ namespace Jalranix.DrxParameters
 				}
 			}
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		public DrxEnums.ResultStatus getParameterWallSweepOfset(DB.Element elem, ref double dOffset)
 		{
 			if (elem == null)
 			{
-				return DrxEnums.ResultStatus.JalranixResultInvalidDataType;
+				return DrxEnums.ResultStatus.kInvalidData;
 			}
 
 			DB.Parameter p = elem.get_Parameter(DB.BuiltInParameter.WALL_SWEEP_OFFSET_PARAM);
@@ -1240,7 +1240,7 @@ namespace Jalranix.DrxParameters
 				dOffset = p.AsDouble();
 			}
 
-			return DrxEnums.ResultStatus.JalranixResultSuccess;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		private static DrxParametersManager mpManager = null;

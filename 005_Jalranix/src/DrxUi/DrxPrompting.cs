@@ -37,7 +37,7 @@ namespace Jalranix.DrxUi
     {
       // A null prompt is treated as no input rather than passed on to the selection call.
       if (statusPrompt == null)
-        return ResultStatus.kNoInput;
+        return ResultStatus.kNoSelection;
 
       Element rvtElement = null;
       ResultStatus status = selectModelLine(statusPrompt, ref rvtElement);
@@ -47,14 +47,14 @@ namespace Jalranix.DrxUi
       // The exact type is compared, so an element whose runtime type is a subclass of ModelLine is
       // rejected as the wrong object.
       if (rvtElement.GetType() != typeof(ModelLine))
-        return ResultStatus.kWrongObject;
+        return ResultStatus.kNotThatKindOfElement;
 
       ModelLine modelLine = rvtElement as ModelLine;
       line = modelLine;
 
       // The ref argument is overwritten here, so on success the caller's previous line is always
       // replaced.
-      return (modelLine != null) ? ResultStatus.kOk : ResultStatus.kNoInput;
+      return (modelLine != null) ? ResultStatus.kOk : ResultStatus.kNoSelection;
     }
 
 
@@ -74,7 +74,7 @@ namespace Jalranix.DrxUi
     {
       // An empty set is reported as a highlight error before the view is changed.
       if (elementSet.Size == 0)
-        return ResultStatus.kHighlightErr;
+        return ResultStatus.kError;
 
       // The view is switched to the elements first, so the cross selection runs in a view that
       // shows them.
@@ -118,7 +118,7 @@ namespace Jalranix.DrxUi
       // An id not found in the current document returns no input instead of a highlight error.
       Element element = DrxContext.currentContext().document().GetElement(elementId);
       if (element == null)
-        return ResultStatus.kNoInput;
+        return ResultStatus.kNoSelection;
 
       ElementSet elementSet = new ElementSet();
       elementSet.Insert(element);
@@ -195,11 +195,11 @@ namespace Jalranix.DrxUi
 
             Line subCurveLine;
 
-            if (compareStatus == CompareStatus.SufficientlyLess)
+            if (compareStatus == CompareStatus.kSmaller)
             {
                 subCurveLine = Autodesk.Revit.DB.Line.CreateBound(result.XYZPoint, subCurve.GetEndPoint(1));
             }
-            else if (compareStatus == CompareStatus.SufficientlyGreater)
+            else if (compareStatus == CompareStatus.kBigger)
             {
                 subCurveLine = Autodesk.Revit.DB.Line.CreateBound(subCurve.GetEndPoint(0), result.XYZPoint);
             }
@@ -218,11 +218,11 @@ namespace Jalranix.DrxUi
 
             CompareStatus compareStatus1 = DrxUtilDb.compare(distance3, distance4);
 
-            if (compareStatus1 == CompareStatus.SufficientlyLess)
+            if (compareStatus1 == CompareStatus.kSmaller)
             {
               trim = Autodesk.Revit.DB.Line.CreateBound(result.XYZPoint, curve.GetEndPoint(1));
             }
-            else if (compareStatus1 == CompareStatus.SufficientlyGreater)
+            else if (compareStatus1 == CompareStatus.kBigger)
             {
               trim = Autodesk.Revit.DB.Line.CreateBound(curve.GetEndPoint(0), result.XYZPoint);
             }

@@ -184,7 +184,7 @@ namespace Jalranix.DrxUi {
         return null;
       if (null == resKey)
         return null;
-      if (ResultStatus.kSuccess != pResMan.getString(resKey, ref resString)) {
+      if (ResultStatus.kOk != pResMan.getString(resKey, ref resString)) {
         if (resKey == "TransactionAreaCalculation")
           resString = "Area Calculation";
         else if (resKey == "TransactionAreaCalculationCommandEditRoomAssignments")
@@ -215,7 +215,7 @@ namespace Jalranix.DrxUi {
       if (pStrings == null)
         return ResultStatus.kInvalidInput;
       System.Array.Clear(mStringResources, 0, pStrings.Length);
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
     protected virtual void Dispose(bool bDestructor) {

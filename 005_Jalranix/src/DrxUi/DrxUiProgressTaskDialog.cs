@@ -468,13 +468,13 @@ namespace Jalranix.DrxUi
         {
             DrxAlgorithm algo = mAlgorithm;
             if (algo == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             // The result of init is not checked. A Canceled run returns before end is called, so
             // end only runs after a run that was not cancelled.
             algo.init();
-            if (mAlgorithm.run() == ResultStatus.Canceled)
-                return ResultStatus.Canceled;
+            if (mAlgorithm.run() == ResultStatus.kTransactionAborted)
+                return ResultStatus.kTransactionAborted;
             ResultStatus status = mAlgorithm.end();
             return status;
         }

@@ -324,25 +324,25 @@ namespace Jalranix.DrxUi
 
         public virtual ResultStatus getCurrentData(ref DrxIDataProperties data)
         {
-            return ResultStatus.kNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus startSubdialog(object value)
         {
-            return ResultStatus.kNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
         {
             updateData(false);
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getSubDataArray(DrxIDataProperties data, ref DrxArray dataArr)
         {
             // This grid has no sub-rows, so a null array is returned with success.
             dataArr = null;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         // Specific to this dialog

@@ -84,10 +84,10 @@ namespace Jalranix.DrxUtils
             mUpdateStatus = status;
             // A need-update status is passed up only when the parent does not already have it.
             // This stops repeated walks up the parent chain.
-            if (mUpdateParent != null && status == UpdateStatus.kNeedUpdate &&
-                mUpdateParent.getUpdateStatus() != UpdateStatus.kNeedUpdate)
+            if (mUpdateParent != null && status == UpdateStatus.kNotUpdated &&
+                mUpdateParent.getUpdateStatus() != UpdateStatus.kNotUpdated)
             {
-                mUpdateParent.setUpdateStatus(UpdateStatus.kNeedUpdate);
+                mUpdateParent.setUpdateStatus(UpdateStatus.kNotUpdated);
             }
         }
 
@@ -98,7 +98,7 @@ namespace Jalranix.DrxUtils
             // Without an element id there is nothing to rebuild from.
             if (updateContext.ElementId == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
             Element pElem = DrxContext.currentContext().document().GetElement(updateContext.ElementId);
 
@@ -169,14 +169,14 @@ namespace Jalranix.DrxUtils
             CurveArray arrCurves = new CurveArray();
             if (ring == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
             if (arrCurves == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
             ResultStatus rs = ring.getCurves(arrCurves);
-            if (rs != ResultStatus.kSucceeded)
+            if (rs != ResultStatus.kOk)
             {
                 return rs;
             }
@@ -190,14 +190,14 @@ namespace Jalranix.DrxUtils
             CurveArrArray arrCurves = new CurveArrArray();
             if (profile == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
             if (arrCurves == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
             ResultStatus rs = profile.getCurves(arrCurves);
-            if (rs != ResultStatus.kSucceeded)
+            if (rs != ResultStatus.kOk)
             {
                 return rs;
             }
@@ -229,7 +229,7 @@ namespace Jalranix.DrxUtils
 
             if (arr == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
 
             if (arr.Size > 1)
@@ -241,7 +241,7 @@ namespace Jalranix.DrxUtils
                 // curve's end point. Every tessellation is then flipped so the collected points
                 // run in one consistent direction.
                 CompareStatus cs = DrxUtil.compare(cu1.GetEndPoint(0), cu2.GetEndPoint(1));
-                if (cs == CompareStatus.kEqual)
+                if (cs == CompareStatus.kEquals)
                 {
                     bReverseOrientation = true;
                 }
@@ -326,7 +326,7 @@ namespace Jalranix.DrxUtils
         public ResultStatus extrude(IList<IList<BoundarySegment>> bsaa, XYZ extrusionVector, double zOffset)
         {
             DrxBody body;
-            ResultStatus rs = ResultStatus.kSucceeded; 
+            ResultStatus rs = ResultStatus.kOk; 
             foreach(IList<BoundarySegment> bsa in bsaa)
             {
                 if(bsa == null)
@@ -338,7 +338,7 @@ namespace Jalranix.DrxUtils
                 rs = body.extrude(bsa, extrusionVector, zOffset);
                 if(body != null)
                 { 
-                    if(rs == ResultStatus.kSucceeded)
+                    if(rs == ResultStatus.kOk)
                     {
                         rs = boolOper2(body, DrxBoolOperType.kUnion);
                     }
@@ -392,12 +392,12 @@ namespace Jalranix.DrxUtils
 
             if (pElem == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
             // Walls that replace a demolished filling get no body, and the call reports success.
             if (pElem.GetType() == typeof(Wall) && DrxUtil.isWallReplacementOfDemolishedFilling(pElem))
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
 
             // Any previous native body is released before the rebuild, so a failed rebuild leaves
@@ -410,7 +410,7 @@ namespace Jalranix.DrxUtils
             // they are recorded in the cache.
             if (references == null)
             {
-                if (getBodyFromUpdaterManager(pElem) != ResultStatus.kSucceeded)
+                if (getBodyFromUpdaterManager(pElem) != ResultStatus.kOk)
                 {
                     setGeometry(pElem, null);
                 }
@@ -421,7 +421,7 @@ namespace Jalranix.DrxUtils
                 DrxCacheManager.instance().setElementReferences(pElem, references);
                 createBodyFromIdset(pElem.Id, references, op);
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public unsafe Element drawBody(Colors color, bool groupFaces)
@@ -540,11 +540,11 @@ namespace Jalranix.DrxUtils
             Body* a = null;
             int nIndex;
             bool bWriteProfileInFile = (computeMode & (BodyTouchComputeMode.kWriteProfilesInFIle)) == BodyTouchComputeMode.kWriteProfilesInFIle ? true : false;
-            ResultStatus rs = ResultStatus.kSucceeded;
+            ResultStatus rs = ResultStatus.kOk;
 
             if (profiles == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
 
             // The caller's array is emptied first. Only the profiles from this call are returned.
@@ -576,7 +576,7 @@ namespace Jalranix.DrxUtils
                     DrxBody body2 = obj as DrxBody;
                     if (body2 == null)
                     {
-                        return ResultStatus.kInvalidArgs;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     for (a = body2.m_Body; a != null; a = a->getNext())
@@ -599,7 +599,7 @@ namespace Jalranix.DrxUtils
                     CurveArrArray array = obj as CurveArrArray;
                     if (array == null)
                     {
-                        return ResultStatus.kInvalidArgs;
+                        return ResultStatus.kInvalidInput;
                     }
                     foreach (CurveArray curveArray in array)
                     {
@@ -646,14 +646,14 @@ namespace Jalranix.DrxUtils
             {
                 if (obj == null || bodyTouchDataArray == null)
                 {
-                    return ResultStatus.kInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
             }
             else
             {
                 if (bodyTouchDataArray == null)
                 {
-                    return ResultStatus.kInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
             }
 
@@ -665,7 +665,7 @@ namespace Jalranix.DrxUtils
             }
             if (mTouchingProfiles == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
 
             using (DrxTolerance tempTolerance = new DrxTolerance(0.00001))
@@ -685,7 +685,7 @@ namespace Jalranix.DrxUtils
                         if (data != null)
                         {
                             rs = data.processFace(computeMode);
-                            if (rs != ResultStatus.kSucceeded)
+                            if (rs != ResultStatus.kOk)
                             {
                                 data.Dispose();
                                 mTouchingProfiles.removeAt(index);
@@ -702,7 +702,7 @@ namespace Jalranix.DrxUtils
             }
 
             // The result is success even when single profiles failed; those are just removed.
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         // getTouchingProfiles
@@ -712,14 +712,14 @@ namespace Jalranix.DrxUtils
           bool ignoreHorizontalProfiles,
           bool ignoreVerticalProfiles)
         {
-            ResultStatus rs = ResultStatus.kSucceeded;
+            ResultStatus rs = ResultStatus.kOk;
             if (bodyArray == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
             if (bodyTouchDataArray == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
 
             BodyTouchComputeMode computeMode = BodyTouchComputeMode.kNone;
@@ -752,19 +752,19 @@ namespace Jalranix.DrxUtils
             {
                 if (body == null)
                 {
-                    return ResultStatus.kInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (plane == null)
                 {
-                    return ResultStatus.kInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (curve == null)
                 {
-                    return ResultStatus.kInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (profiles == null)
                 {
-                    return ResultStatus.kInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 bResult = false;
@@ -798,12 +798,12 @@ namespace Jalranix.DrxUtils
                             if (horizontalCurveRange.contains(dAngle))
                             {
                                 bResult = true;
-                                return ResultStatus.kSucceeded;
+                                return ResultStatus.kOk;
                             }
                         }
                     }
                 }
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
         }
 
@@ -821,13 +821,13 @@ namespace Jalranix.DrxUtils
         {
             if (body == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             body->doThreadSafeMergeCoplanarEntities(false, false, 0);
             setBodyBridges(body);
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         static public unsafe void doMergeCoplanarEntities()
@@ -952,7 +952,7 @@ namespace Jalranix.DrxUtils
             aPoints = tessellateEdge(edge, face);
             if (aPoints == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
 
             // The last tessellation point of each forward edge is left out because the next edge
@@ -1005,7 +1005,7 @@ namespace Jalranix.DrxUtils
                     {
                         object pointsObject = points;
                         DrxUtil.clearObject(ref pointsObject);
-                        return ResultStatus.kFailed;
+                        return ResultStatus.kFail;
                     }
 
                     edge = loop.get_Item(nRecScan);
@@ -1013,7 +1013,7 @@ namespace Jalranix.DrxUtils
                     aPoints = tessellateEdge(edge, face);
                     if (aPoints == null)
                     {
-                        return ResultStatus.kInvalidArgs;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     using (DrxObjectInstance ptsContainer = new DrxObjectInstance(aPoints))
@@ -1039,7 +1039,7 @@ namespace Jalranix.DrxUtils
                     }
                 } while (nCounter != nSize);
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         protected unsafe ResultStatus stitchFacesTolerant(Body* pBody)
@@ -1206,7 +1206,7 @@ namespace Jalranix.DrxUtils
                     List<UV> fPoints = new List<UV>();
                     // If any loop cannot be chained into a closed polygon, the whole face yields
                     // no triangles.
-                    if (ResultStatus.kSucceeded != getArrangedPointsFromEdges(face, localEdgesArray, ref fPoints))
+                    if (ResultStatus.kOk != getArrangedPointsFromEdges(face, localEdgesArray, ref fPoints))
                     {
                         return retVal;
                     }
@@ -1914,7 +1914,7 @@ namespace Jalranix.DrxUtils
                 // Points are compared after mapping to 3D, so distinct UV values that land on the
                 // same spot, such as either side of a periodic seam, also collapse. The list is
                 // treated as closed: the last point is compared with the first.
-                if (DrxUtil.compare(face.Evaluate(points[index]), face.Evaluate(points[nextInd])) != CompareStatus.kEqual)
+                if (DrxUtil.compare(face.Evaluate(points[index]), face.Evaluate(points[nextInd])) != CompareStatus.kEquals)
                 {
                     newPoints.Add(points[index]);
                 }
@@ -1998,14 +1998,14 @@ namespace Jalranix.DrxUtils
         {
             if (body == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
             AModeler.Edge* pEdge;
             AModeler.Face* pFace = body->getFaces();
 
             if (pFace == null)
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
             // Faces and loop edges are ring lists. Iteration stops either on null or on returning
             // to the first element.
@@ -2031,7 +2031,7 @@ namespace Jalranix.DrxUtils
                                     break;
                                 }
                                 if (newEdge->getVertex() != null && pEdge->getVertex() != null &&
-                                    DrxUtilDb.compare(((Vector3d*)newEdge->getVertex()->getPoint())->distanceTo((Vector3d*)pEdge->getVertex()->getPoint()), 0.0) == CompareStatus.kEqual)
+                                    DrxUtilDb.compare(((Vector3d*)newEdge->getVertex()->getPoint())->distanceTo((Vector3d*)pEdge->getVertex()->getPoint()), 0.0) == CompareStatus.kEquals)
                                 {
                                     ((Entity*)pEdge)->setFlags(Entity.kBridgeFlag);
                                     break;
@@ -2044,7 +2044,7 @@ namespace Jalranix.DrxUtils
                     pFace = (AModeler.Face*)pFace->getNext();
                 }
             } while (pFace != null && pFace != body->getFaces());
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         unsafe private ResultStatus setBodyBridges()
@@ -2060,7 +2060,7 @@ namespace Jalranix.DrxUtils
 
             if (pElem == null)
             {
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
 
             // The updater cache is consulted only for the normal body type or for the listed
@@ -2079,7 +2079,7 @@ namespace Jalranix.DrxUtils
                 ))
                 )
             {
-                if ((rs = DrxUpdaterManager.instance().getElementData(pElem, DrxUpdaterManager.EDataType.kElementBodyData, ref pData)) != ResultStatus.kSucceeded)
+                if ((rs = DrxUpdaterManager.instance().getElementData(pElem, DrxUpdaterManager.EDataType.kElementBodyData, ref pData)) != ResultStatus.kOk)
                 {
                     return ResultStatus.kNotFound;
                 }
@@ -2090,15 +2090,15 @@ namespace Jalranix.DrxUtils
                 pBodyData = pData as DrxUpdaterElementBodyData;
                 if (pBodyData == null)
                 {
-                    return ResultStatus.kInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (pBodyData.Body == null)
                 {
-                    return ResultStatus.kInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
                 // The cached body is used only when its data is marked updated.
                 op_Assign(pBodyData.Body);
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
             return ResultStatus.kNotFound;
         }
@@ -2133,15 +2133,15 @@ namespace Jalranix.DrxUtils
                     {
                         firstPlane = Autodesk.Revit.DB.Plane.CreateByNormalAndOrigin(localPlanarFace.FaceNormal, localPlanarFace.Origin);
                     }
-                    else if (DrxUtil.compare(firstPlane.Origin, localPlanarFace.Origin) != CompareStatus.kEqual ||
-                        DrxUtil.compare(firstPlane.Normal, localPlanarFace.FaceNormal) != CompareStatus.kEqual)
+                    else if (DrxUtil.compare(firstPlane.Origin, localPlanarFace.Origin) != CompareStatus.kEquals ||
+                        DrxUtil.compare(firstPlane.Normal, localPlanarFace.FaceNormal) != CompareStatus.kEquals)
                     {
                         if (secondPlane == null)
                         {
                             secondPlane = Autodesk.Revit.DB.Plane.CreateByNormalAndOrigin(localPlanarFace.FaceNormal, localPlanarFace.Origin);
                         }
-                        else if (DrxUtil.compare(secondPlane.Origin, localPlanarFace.Origin) != CompareStatus.kEqual ||
-                            DrxUtil.compare(secondPlane.Normal, localPlanarFace.FaceNormal) != CompareStatus.kEqual)
+                        else if (DrxUtil.compare(secondPlane.Origin, localPlanarFace.Origin) != CompareStatus.kEquals ||
+                            DrxUtil.compare(secondPlane.Normal, localPlanarFace.FaceNormal) != CompareStatus.kEquals)
                         {
                             mbIsCylindrical = false;
                         }
@@ -2163,9 +2163,9 @@ namespace Jalranix.DrxUtils
                     }
                     if (axis != null)
                     {
-                        if (DrxUtil.compare(axis, localCylindricalFace.Axis) != CompareStatus.kEqual ||
-                            DrxUtil.compare(radius0, localCylindricalFace.get_Radius(0)) != CompareStatus.kEqual ||
-                            DrxUtil.compare(radius1, localCylindricalFace.get_Radius(1)) != CompareStatus.kEqual)
+                        if (DrxUtil.compare(axis, localCylindricalFace.Axis) != CompareStatus.kEquals ||
+                            DrxUtil.compare(radius0, localCylindricalFace.get_Radius(0)) != CompareStatus.kEquals ||
+                            DrxUtil.compare(radius1, localCylindricalFace.get_Radius(1)) != CompareStatus.kEquals)
                         {
                             mbIsCylindrical = false;
                         }

@@ -28,6 +28,33 @@ namespace Jalranix.DrxUtils
         private bool mbCurves1TakeFromCurveArray;
 
         /// <summary>
+        /// Orders by the plane point: X, then Y, then Z (after the Rrx family's copy). Data without
+        /// a plane point never compare equal.
+        /// </summary>
+        public virtual int CompareTo(object obj)
+        {
+            DrxBodyTouchData other = obj as DrxBodyTouchData;
+            if (other == null)
+            {
+                return 1;
+            }
+            if (mPlanePoint == null || other.mPlanePoint == null)
+            {
+                return -1;
+            }
+            int result = mPlanePoint.X.CompareTo(other.mPlanePoint.X);
+            if (result == 0)
+            {
+                result = mPlanePoint.Y.CompareTo(other.mPlanePoint.Y);
+            }
+            if (result == 0)
+            {
+                result = mPlanePoint.Z.CompareTo(other.mPlanePoint.Z);
+            }
+            return result;
+        }
+
+        /// <summary>
         /// Destructor for a DrxBodyTouchData object.
         /// </summary>
         private unsafe void afx()
@@ -99,53 +126,53 @@ namespace Jalranix.DrxUtils
             {
                 // check input
                 if ( elem == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 if ( mProfile == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 // Only vertical faces (normal with zero Z) are handled, because the test compares
                 // against the horizontal plane direction.
                 if ( !DrxUtilDb.isEqual( mPlane.Normal.Z, 0.0 ) )
-                    return ResultStatus.NotImplemented;
+                    return ResultStatus.kNotImplementedYet;
                 if ( mTransform == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 // get element
                 LocationCurve wallLocationCurve = elem.Location as LocationCurve;
                 if ( wallLocationCurve == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 if ( wallLocationCurve.Curve == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 // find a point that is in the profile
                 UV point = mProfile.pointInsideProfile();
                 if ( point == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 // the point is now projected on the plane of the face
                 if ( mPlane == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 // The point found in the flat profile is lifted to the elevation the profile was
                 // projected at, then mapped back by the inverse transform into model space.
                 XYZ xyz = new XYZ( point.U, point.V, mdProjectedElevation );
                 if ( xyz == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 // mTransform rotates face geometry into the XY plane, so its inverse undoes that
                 // rotation.
                 xyz = mTransform.Inverse.OfPoint( xyz );
                 if ( xyz == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 // project that point on the wall location line
                 IntersectionResult intersectionResult = wallLocationCurve.Curve.Project( xyz );
                 if ( intersectionResult == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
 
                 // compute the derivative at that point along the wall location line
                 Transform transform = wallLocationCurve.Curve.ComputeDerivatives( intersectionResult.Parameter, false );
                 if ( transform == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 // test if the curve is not parallel to the direction of the face plane
                 double dAngle = transform.BasisX.AngleTo( mPlaneDirection );
@@ -154,7 +181,7 @@ namespace Jalranix.DrxUtils
                 // value unchanged.
                 bInterfere = !DrxUtilDb.isEqual( dAngle, 0.0 ) && !DrxUtilDb.isEqual( dAngle, Math.PI );
 
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
         }
 
@@ -169,17 +196,17 @@ namespace Jalranix.DrxUtils
             using (CurveArrArray curveArrArray1 = new CurveArrArray())
             {
                 if (body == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 // The profile is stored flat at Z = 0, so each point is first raised to
                 // mdProjectedElevation and only then rotated back with the inverse of mTransform.
                 Transform transform = Transform.CreateTranslation(new XYZ(0.0, 0.0, mdProjectedElevation));
                 if (transform == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 DrxGeometry.DrxGeProfile profile = mProfile;
                 if (profile == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 if (mTransform == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 for (int index = 0; index < profile.RingCount; ++index)
                 {
                     DrxGeometry.DrxGeRing drxGeRing = profile[index];
@@ -206,7 +233,7 @@ namespace Jalranix.DrxUtils
                                             if (xyz != null && DrxUtilDb.isBigger(endPoint.DistanceTo(xyz), 0.15))
                                             {
                                                 bInterfere = false;
-                                                return ResultStatus.Succeeded;
+                                                return ResultStatus.kOk;
                                             }
                                         }
                                     }
@@ -218,7 +245,7 @@ namespace Jalranix.DrxUtils
                 // Reached only when every checked start point lies within 0.15 of the body,
                 // including the case where the profile has no rings or segments.
                 bInterfere = true;
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
         }
 
@@ -276,13 +303,13 @@ namespace Jalranix.DrxUtils
         {
             // check input parms
             if ( curves == null )
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             // The curves are appended to whatever the caller passed in, so any existing content is
             // transformed as well; mProfile and mTransform must be set before this call.
             mProfile.getCurves( curves );
             if (curves.Size == 0)
-                return ResultStatus.NoData;
+                return ResultStatus.kNotSet;
             // Same order as in interfereWithBody: raise to the projected elevation first, then
             // undo the rotation into the XY plane.
             Transform transform = Transform.CreateTranslation(new XYZ(0.0, 0.0, mdProjectedElevation));
@@ -299,14 +326,14 @@ namespace Jalranix.DrxUtils
         /// <returns> The status of the operation. </returns>
         public static ResultStatus addBodyTouchData( DrxBodyTouchData data, DrxArray arr )
         {
-            ResultStatus status = ResultStatus.Succeeded;
+            ResultStatus status = ResultStatus.kOk;
             int index = -1;
             
             // check input parms
             if ( data == null )
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             if ( arr == null )
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             // check for a data that is already in this collection
             if ( arr.find( data, ref index ) )
@@ -315,12 +342,12 @@ namespace Jalranix.DrxUtils
                 // add this profile to it
                 DrxBodyTouchData dstData = arr.getAt(index) as DrxBodyTouchData;
                 if (dstData == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 // The union is built before the old profile is disposed; if the union fails the
                 // existing profile is left intact and data is not added.
                 var profile = dstData.mProfile.unionWith(data.mProfile);
                 if (profile == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 DrxGeometry.DrxGeProfile old = dstData.mProfile;
                 if (old != null)
                 {
@@ -397,12 +424,12 @@ namespace Jalranix.DrxUtils
         {
             DrxArray arr = null;
             CurveArrArray curveArrArray1 = null;
-            ResultStatus status = ResultStatus.Succeeded;
+            ResultStatus status = ResultStatus.kOk;
 
             // check input parameters
             // return if curveArrArray is invalid - the output is the same as the input
             if ( curveArrArray == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             using (arr = new DrxArray())
             {
@@ -475,7 +502,7 @@ namespace Jalranix.DrxUtils
                                     // rotation axis.
                                     if ( !DrxUtilDb.isEqual( dAngle, 0.0 ) && !DrxUtilDb.isEqual( dAngle, Math.PI ) )
                                     {
-                                        if ( DrxUtil.compare(pData.mPlaneDirection, XYZ.Zero) != CompareStatus.EqualTo)
+                                        if ( DrxUtil.compare(pData.mPlaneDirection, XYZ.Zero) != CompareStatus.kEquals)
                                         {
                                             // rotate about the plane direction, so that the profile is aligned with the X-Y plane
                                             pData.mTransform = Transform.CreateRotationAtPoint(pData.mPlaneDirection, dAngle, XYZ.Zero);
@@ -612,7 +639,7 @@ namespace Jalranix.DrxUtils
             using (DrxTolerance normalTolerance = new DrxTolerance(0.0001))
             {
                 if ( mPlane == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 mTransform = Transform.Identity;
                 // The angle between the face normal and Z falls in 0..PI: 0 faces up, PI faces
@@ -623,26 +650,26 @@ namespace Jalranix.DrxUtils
                 if ((computeMode & BodyTouchComputeMode.ExcludeHorizontal) != 0 &&
                     (DrxUtilDb.isEqual( angle, 0.0)   ||	DrxUtilDb.isEqual( angle, Math.PI)))
                 {
-                    return ResultStatus.NotApplicable;
+                    return ResultStatus.kNotImplementable;
                 }
 
                 // skip vertical faces if requested
                 if ((computeMode & BodyTouchComputeMode.ExcludeVertical) != 0 && 
                     (DrxUtilDb.isEqual( angle, Math.PI/2.0) 
                     || DrxUtilDb.isEqual( angle, 3.0*Math.PI/2.0) ))
-                    return ResultStatus.NotApplicable;
+                    return ResultStatus.kNotImplementable;
 
                 // skip faces that do not face downwards if requested
                 if ((computeMode & (BodyTouchComputeMode.BottomFacesOnly | BodyTouchComputeMode.FirstFaceOnly)) != 0 && 
                     (DrxUtilDb.isSmaller( angle, Math.PI/2.0) || DrxUtilDb.isEqual( angle, Math.PI/2.0)))
-                    return ResultStatus.NotApplicable;
+                    return ResultStatus.kNotImplementable;
 
                 if ( DrxUtilDb.isEqual( mPlane.Normal.Z, 0.0 ) )
                 {
                     // find the line of intersection of the plane of the face and the XY plane
                     Plane XYPlane = Plane.CreateByNormalAndOrigin( XYZ.BasisZ, XYZ.Zero );
                     if ( XYPlane == null )
-                        return ResultStatus.InvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     XYZ planePoint = null;
                     mPlaneDirection = DrxBody.getPlanesIntersectionVector( mPlane, XYPlane, ref planePoint );
                 }
@@ -662,7 +689,7 @@ namespace Jalranix.DrxUtils
 
                 if ( !DrxUtilDb.isEqual( angle, 0.0 ) && !DrxUtilDb.isEqual( angle, Math.PI ) )
                 {
-                    if (DrxUtil.compare(mPlaneDirection, XYZ.Zero) != CompareStatus.EqualTo)
+                    if (DrxUtil.compare(mPlaneDirection, XYZ.Zero) != CompareStatus.kEquals)
                     {
                         // rotate about the plane direction, so that the profile is aligned with the X-Y plane
                         mTransform = Transform.CreateRotationAtPoint(mPlaneDirection, angle, XYZ.Zero);
@@ -672,7 +699,7 @@ namespace Jalranix.DrxUtils
                 // the lower of the two faces.
                 DrxGeometryUtils.getProfileElevation( mCurves, ref mPlanePoint);
                 if ( mPlanePoint == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 
                 // The order of the steps matters: loops are built from model-space curves, then
                 // rotated flat, then overlapping segments are cut, and only then is the profile
@@ -686,7 +713,7 @@ namespace Jalranix.DrxUtils
                 DrxGeometry.DrxGeProfile profile = DrxGeometry.DrxGeProfile.createFromCurves( mCurves );
                 prof = profile;
                 if ( profile == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 // In FirstFaceOnly mode the opposite faces are ignored, and ownership of the
                 // profile passes to mProfile, so prof is cleared to stop the caller from disposing
@@ -699,13 +726,13 @@ namespace Jalranix.DrxUtils
 
                     mProfile = prof;
                     prof = null;
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
                 }
 
                 XYZ wallPoint = null;
                 DrxGeometryUtils.getProfileElevation( mCurves1, ref wallPoint);
                 if ( wallPoint == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 // record common 
                 if (DrxUtilDb.isSmaller( wallPoint.Z, mPlanePoint.Z) ) 
@@ -734,7 +761,7 @@ namespace Jalranix.DrxUtils
 
 
                 if ( prof1 == null )
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 prof.makeAllExteriorRingsNonVoid();
 
@@ -789,7 +816,7 @@ namespace Jalranix.DrxUtils
 
                 // otherwise return failure
                 if (mProfile == null)
-                    return ResultStatus.NotApplicable;
+                    return ResultStatus.kNotImplementable;
 
                 if (mCurves.Size > 0 
                     && mCurves[0].Size > 0 
@@ -807,7 +834,7 @@ namespace Jalranix.DrxUtils
                     //we are only interested in the outer contour; throw away the voids - they should be present in both planes anyway
                     DrxGeometry.DrxGeProfile outerIntersectContour = mProfile.getOuterContour();
                     if (outerIntersectContour == null)
-                        return ResultStatus.NotApplicable;
+                        return ResultStatus.kNotImplementable;
 
                     if (mProfile != null)
                     {
@@ -817,7 +844,7 @@ namespace Jalranix.DrxUtils
 
                     mProfile = outerIntersectContour;
                 }
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
         }
 
@@ -859,9 +886,9 @@ namespace Jalranix.DrxUtils
             {
                 DrxGeometry.DrxGeProfile profile1 = null;
                 if (transform == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 if (curveArrArray == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 // The output is reset to null, so an earlier profile held by the caller is not
                 // disposed here and has to be released by the caller.
                 profile = null;
@@ -871,7 +898,7 @@ namespace Jalranix.DrxUtils
                         continue;
 
                     ResultStatus status = getProjectedGeometry(curveArray, transform, ref dProjectedElevation, ref profile1);
-                    if (status == ResultStatus.Succeeded && profile1 != null)
+                    if (status == ResultStatus.kOk && profile1 != null)
                     {
                         // have we started the profile?
                         if (profile == null)
@@ -892,11 +919,11 @@ namespace Jalranix.DrxUtils
                     }
                 }
                 if (profile == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 // Rings gathered from separate curve arrays may overlap, so they are united into
                 // one outline.
                 profile.uniteAllRings(true);
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
         }
 
@@ -913,7 +940,7 @@ namespace Jalranix.DrxUtils
             using (CurveArrArray curveArrArray = new CurveArrArray())
             {
                 if (curveArray == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 curveArrArray.Append( curveArray );
                 
                 // process the curve array
@@ -942,7 +969,7 @@ namespace Jalranix.DrxUtils
                     // make a profile from the curvearray
                     profile = DrxGeometry.DrxGeProfile.createFromCurves( curveArrArray );
                     if (profile == null)
-                        return ResultStatus.InvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     // A profile with zero area (within the current tolerance) is returned to the
                     // caller together with a Failed status and is not disposed here.
                     if (!DrxUtilDb.isEqual(profile.Area, 0.0))
@@ -952,14 +979,14 @@ namespace Jalranix.DrxUtils
                     else
                     {
                         // a profile with no area does not include any dimensional information
-                        return ResultStatus.Failed;
+                        return ResultStatus.kFail;
                     }
                 }
                 else
                 {
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 }
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
         }
 
@@ -975,11 +1002,11 @@ namespace Jalranix.DrxUtils
             {
                 DrxGeometry.DrxGeProfile profile1 = null;
                 if (mTransform == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 if (!mbCurves1TakeFromCurveArray)
                 {
-                    return ResultStatus.NotImplemented;
+                    return ResultStatus.kNotImplementedYet;
                 }
                 
                 // Each face of the opposite geometry is projected with this object's transform; a
@@ -987,7 +1014,7 @@ namespace Jalranix.DrxUtils
                 for (int i = 0; i < mFaceGeometry1.size(); ++i)
                 {
                     var face = mFaceGeometry1.getAt(i) as DrxGeometry.DrxFace;
-                    if (face != null && getProjectedGeometry(face.CurveArray, mTransform, ref dProjectedElevation, ref profile1) == ResultStatus.Succeeded && profile1 != null)
+                    if (face != null && getProjectedGeometry(face.CurveArray, mTransform, ref dProjectedElevation, ref profile1) == ResultStatus.kOk && profile1 != null)
                     {
                         // have we started the profile?
                         if (profile == null)
@@ -1006,9 +1033,9 @@ namespace Jalranix.DrxUtils
                     }
                 }
                 if (profile == null)
-                    return ResultStatus.InvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 profile.uniteAllRings(true);
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
         }
 

@@ -78,7 +78,7 @@ namespace Jalranix.DrxUtils
         {
             DrxBufferStackData bufferStackData = new DrxBufferStackData();
             if (bufferStackData == null)
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
 
             bufferStackData.mByteArray1 = bytearr;
             bufferStackData.mByteArray2 = bytearr2;
@@ -95,7 +95,7 @@ namespace Jalranix.DrxUtils
             {
                 mnBufferLength = mnBufferLength + bytearr2.Length;
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -105,14 +105,14 @@ namespace Jalranix.DrxUtils
         public ResultStatus addParameter(Autodesk.Revit.DB.XYZ value)
         {
             if (value == null)
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             double d = value.X;
             addParameter(StorageType.Double, BitConverter.GetBytes(d), null);
             double d1 = value.Y;
             addParameter(StorageType.Double, BitConverter.GetBytes(d1), null);
             double z = value.Z;
             addParameter(StorageType.Double, BitConverter.GetBytes(z), null);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -122,13 +122,13 @@ namespace Jalranix.DrxUtils
         {
             if (value == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             double d = value.U;
             addParameter(StorageType.Double, BitConverter.GetBytes(d), null);
             double d1 = value.V;
             addParameter(StorageType.Double, BitConverter.GetBytes(d1), null);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Count-prefixed: one Int32 entry for the count, then one Int32 entry per item. For
@@ -138,7 +138,7 @@ namespace Jalranix.DrxUtils
         {
             if (value == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             int count = value.Count;
             addParameter(StorageType.Int32, BitConverter.GetBytes(count), null);
@@ -147,7 +147,7 @@ namespace Jalranix.DrxUtils
                 int d = value[i];
                 addParameter(StorageType.Int32, BitConverter.GetBytes(d), null);
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Count-prefixed like the int list. Each element is written through the Element overload,
@@ -157,7 +157,7 @@ namespace Jalranix.DrxUtils
         {
             if (value == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             int size = value.Size;
             addParameter(StorageType.Int32, BitConverter.GetBytes(size), null);
@@ -165,7 +165,7 @@ namespace Jalranix.DrxUtils
             {
                 addParameter(value[i]);
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -185,7 +185,7 @@ namespace Jalranix.DrxUtils
             }
             if (byteArray == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             return addParameter (StorageType.ElementId, byteArray, null);
         }
@@ -196,7 +196,7 @@ namespace Jalranix.DrxUtils
         public ResultStatus addParameter(Byte[] value)
         {
             if (value == null)
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             Byte[] byteArray = BitConverter.GetBytes(value.Length);
             return addParameter(StorageType.ByteArray, byteArray, value);
         }
@@ -208,7 +208,7 @@ namespace Jalranix.DrxUtils
             Byte[] byteArray = value.ToByteArray ();
             if (byteArray == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             return addParameter (StorageType.Guid, byteArray, null);
         }
@@ -223,7 +223,7 @@ namespace Jalranix.DrxUtils
         {
             if (value == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             string strA = msBufferString + value;
             msBufferString = strA;
@@ -272,7 +272,7 @@ namespace Jalranix.DrxUtils
             value = xYZs;
             if (xYZs == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             return parameter;
         }
@@ -287,7 +287,7 @@ namespace Jalranix.DrxUtils
             value = uV;
             if (uV == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             return parameter;
         }
@@ -300,12 +300,12 @@ namespace Jalranix.DrxUtils
         {
             if (value == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             int num1 = 0;
             int num2 = 0;
             ResultStatus parameter = getParameter(ref num2);
-            if (parameter != ResultStatus.Succeeded)
+            if (parameter != ResultStatus.kOk)
             {
                 return parameter;
             }
@@ -327,13 +327,13 @@ namespace Jalranix.DrxUtils
         {
             if (value == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
-            ResultStatus result = ResultStatus.Succeeded;
+            ResultStatus result = ResultStatus.kOk;
             Element item = null;
             int num1 = 0;
             ResultStatus parameter = getParameter(ref num1);
-            if (parameter != ResultStatus.Succeeded)
+            if (parameter != ResultStatus.kOk)
             {
                 return parameter;
             }
@@ -347,7 +347,7 @@ namespace Jalranix.DrxUtils
                 }
                 else
                 {
-                    result = ResultStatus.Failed;
+                    result = ResultStatus.kFail;
                 }
             }
             return result;
@@ -363,30 +363,30 @@ namespace Jalranix.DrxUtils
             Byte[] byteArray = mBuffer;
             if (byteArray == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             int ptr = mnDataIndex;
             if (ptr + 5 > byteArray.Length)
             {
-                return ResultStatus.OutBoundry;
+                return ResultStatus.kOutOfRange;
             }
             if (byteArray[ptr] != mStorageTypeByteArray)
             {
-                return ResultStatus.MissMatch;
+                return ResultStatus.kInvalidData;
             }
             int num = BitConverter.ToInt32(mBuffer, mnDataIndex + 1);
             if (mnDataIndex + num + 5 > mBuffer.Length)
             {
-                return ResultStatus.OutBoundry;
+                return ResultStatus.kOutOfRange;
             }
             Array.Resize<Byte>(ref value, num);
             if (value == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             Array.Copy(mBuffer, mnDataIndex + 5, value, 0, num);
             mnDataIndex = mnDataIndex + num + 5;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Versions above 101 use the length-index format through getParameterString2. Otherwise
@@ -402,17 +402,17 @@ namespace Jalranix.DrxUtils
             Byte[] byteArray = mBuffer;
             if (byteArray == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             int ptr = mnDataIndex;
             if (ptr + 3 > byteArray.Length)
             {
-                return ResultStatus.OutBoundry;
+                return ResultStatus.kOutOfRange;
             }
             int mnBufferLength;
             if (byteArray[ptr] != mStorageTypeString)
             {
-                return ResultStatus.MissMatch;
+                return ResultStatus.kInvalidData;
             }
             short num = BitConverter.ToInt16(mBuffer, mnDataIndex + 1);
             byteArray = mBuffer;
@@ -421,16 +421,16 @@ namespace Jalranix.DrxUtils
             ptr = mnDataIndex;
             if (mnBufferLength + ptr + 3 > byteArray.Length)
             {
-                return ResultStatus.OutBoundry;
+                return ResultStatus.kOutOfRange;
             }
             String text = Encoding.Unicode.GetString(byteArray, ptr + 3, mnBufferLength);
             value = text;
             if (text == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             mnDataIndex = mnDataIndex + mnBufferLength + 3;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Tag plus 8 bytes. The read position only advances on success, so a failed read can be
@@ -441,20 +441,20 @@ namespace Jalranix.DrxUtils
             byte[] byteArray = mBuffer;
             if (byteArray == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             int ptr = mnDataIndex;
             if (ptr + 9 > byteArray.Length)
             {
-                return ResultStatus.OutBoundry;
+                return ResultStatus.kOutOfRange;
             }
             if (byteArray[ptr] != mStorageTypeDouble)
             {
-                return ResultStatus.MissMatch;
+                return ResultStatus.kInvalidData;
             }
             value = BitConverter.ToDouble(mBuffer, mnDataIndex + 1);
             mnDataIndex = mnDataIndex + 9;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Tag plus 4 bytes.
@@ -464,20 +464,20 @@ namespace Jalranix.DrxUtils
             Byte[] byteArray = mBuffer;
             if (byteArray == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             int ptr = mnDataIndex;
             if (ptr + 5 > byteArray.Length)
             {
-                return ResultStatus.OutBoundry;
+                return ResultStatus.kOutOfRange;
             }
             if (byteArray[ptr] != mStorageTypeInt32)
             {
-                return ResultStatus.MissMatch;
+                return ResultStatus.kInvalidData;
             }
             value = BitConverter.ToInt32(mBuffer, mnDataIndex + 1);
             mnDataIndex = mnDataIndex + 5;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Tag plus 1 byte, matching BitConverter.GetBytes(bool).
@@ -487,20 +487,20 @@ namespace Jalranix.DrxUtils
             byte[] byteArray = mBuffer;
             if (byteArray == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             int ptr = mnDataIndex;
             if (ptr + 2 > byteArray.Length)
             {
-                return ResultStatus.OutBoundry;
+                return ResultStatus.kOutOfRange;
             }
             if (byteArray[ptr] != mStorageTypeBool)
             {
-                return ResultStatus.MissMatch;
+                return ResultStatus.kInvalidData;
             }
             value = BitConverter.ToBoolean(mBuffer, mnDataIndex + 1);
             mnDataIndex = mnDataIndex + 2;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Each String entry holds the end offset of its text within msBufferString. The text runs
@@ -514,37 +514,37 @@ namespace Jalranix.DrxUtils
             Byte[] byteArray = mBuffer;
             if (byteArray == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             int ptr = mnDataIndex;
             if (ptr + 5 > byteArray.Length)
             {
-                return ResultStatus.OutBoundry;
+                return ResultStatus.kOutOfRange;
             }
             String text;
             if (byteArray[ptr] != mStorageTypeString)
             {
-                return ResultStatus.MissMatch;
+                return ResultStatus.kInvalidData;
             }
             int num1 = BitConverter.ToInt32(mBuffer, mnDataIndex + 1);
             if (msBufferString == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             if (msBufferString.Length < num1)
             {
-                return ResultStatus.MissMatch;
+                return ResultStatus.kInvalidData;
             }
             num = mnBufferStringIndex;
             text = msBufferString.Substring(num, num1 - num);
             value = text;
             if (text == null)
             {
-                return ResultStatus.OutOfMem;
+                return ResultStatus.kError;
             }
             mnDataIndex = mnDataIndex + 5;
             mnBufferStringIndex = num1;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus getBlockStart()
@@ -648,7 +648,7 @@ namespace Jalranix.DrxUtils
         protected ResultStatus getToBlock([MarshalAs(UnmanagedType.U1)] bool bBlockStart)
         {
             int num = 0;
-            ResultStatus result = ResultStatus.BlockMismatch;
+            ResultStatus result = ResultStatus.kInvalidData;
             byte blockType = 0;
             if (bBlockStart)
             {
@@ -663,13 +663,13 @@ namespace Jalranix.DrxUtils
             Byte[] byteArray = mBuffer;
             if (byteArray == null)
             {
-                return  ResultStatus.OutOfMem;
+                return  ResultStatus.kError;
             }
             // The current byte is indexed without a bounds check, so the read position must be
             // inside the buffer.
             if (bBlockStart && byteArray[mnDataIndex] != blockType)
             {
-                return ResultStatus.BlockMismatch;
+                return ResultStatus.kInvalidData;
             }
             int ptr = mnDataIndex;
             while (ptr < mBuffer.Length)
@@ -677,7 +677,7 @@ namespace Jalranix.DrxUtils
                 byteArray = mBuffer;
                 if (ptr + 1 > byteArray.Length)
                 {
-                    return ResultStatus.OutBoundry;
+                    return ResultStatus.kOutOfRange;
                 }
                 if (byteArray[ptr] == blockType)
                 {
@@ -688,14 +688,14 @@ namespace Jalranix.DrxUtils
                         this.mnBlockStartCount = mnBlockStartCount1;
                         if (blockStartCount >= mnBlockStartCount1 + 1)
                         {
-                            result = ResultStatus.Succeeded;
+                            result = ResultStatus.kOk;
                             break;
                         }
                     }
                     else
                     {
                         this.mnBlockStartCount = this.mnBlockStartCount + 1;
-                        result = ResultStatus.Succeeded;
+                        result = ResultStatus.kOk;
                         break;
                     }
                 }
@@ -722,7 +722,7 @@ namespace Jalranix.DrxUtils
                     int num1 = ptr;
                     if (num1 + 3 > byteArray.Length)
                     {
-                        result = ResultStatus.OutBoundry;
+                        result = ResultStatus.kOutOfRange;
                         break;
                     }
                     else
@@ -736,7 +736,7 @@ namespace Jalranix.DrxUtils
                             num = mnDataIndex + num2 * 2 + 3;
                             if (num > mBuffer.Length)
                             {
-                                result = ResultStatus.OutBoundry;
+                                result = ResultStatus.kOutOfRange;
                                 break;
                             }
                             else
@@ -771,7 +771,7 @@ namespace Jalranix.DrxUtils
                             int num3 = mBuffer.Length;
                             if (mnDataIndex + num3 > num3)
                             {
-                                result = ResultStatus.OutBoundry;
+                                result = ResultStatus.kOutOfRange;
                                 break;
                             }
                         }
@@ -783,7 +783,7 @@ namespace Jalranix.DrxUtils
                     int num4 = ptr;
                     if (num4 + 5 > byteArray.Length)
                     {
-                        result = ResultStatus.OutBoundry;
+                        result = ResultStatus.kOutOfRange;
                         break;
                     }
                     else
@@ -792,7 +792,7 @@ namespace Jalranix.DrxUtils
                         num = mnDataIndex + num5 + 5;
                         if (num > mBuffer.Length)
                         {
-                            result = ResultStatus.OutBoundry;
+                            result = ResultStatus.kOutOfRange;
                             break;
                         }
                         else

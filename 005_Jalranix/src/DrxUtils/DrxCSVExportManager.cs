@@ -1,6 +1,5 @@
 using System;
 using Jalranix.DrxDataManagers;
-using Jalranix.DrxDebug;
 using Jalranix.DrxEnums;
 using System.IO;
 using System.Runtime.InteropServices;
@@ -87,7 +86,7 @@ namespace Jalranix.DrxUtils
 			int col,
 			string s)
 		{
-			ResultStatus rStatus = ResultStatus.Succeeded;
+			ResultStatus rStatus = ResultStatus.kOk;
 			// With output off or no filer set, the cell is dropped and ObjectInvalid is returned;
 			// the filer's own status is not passed back.
 			if(this.mIsCSVOutput)
@@ -99,12 +98,12 @@ namespace Jalranix.DrxUtils
 				}
 				else
 				{
-					rStatus = ResultStatus.ObjectInvalid;
+					rStatus = ResultStatus.kInvalidData;
 				}
 			}
 			else
 			{
-				rStatus = ResultStatus.ObjectInvalid;
+				rStatus = ResultStatus.kInvalidData;
 			}
 
 			return rStatus;
@@ -113,7 +112,7 @@ namespace Jalranix.DrxUtils
 		//////////////////////////////////////////////////////
 		public ResultStatus clearFiler()
 		{
-			ResultStatus rStatus = ResultStatus.Succeeded;
+			ResultStatus rStatus = ResultStatus.kOk;
 
 			// Replaces the filer outright, so earlier rows and the built text are no longer
 			// reached through this manager.
@@ -124,7 +123,7 @@ namespace Jalranix.DrxUtils
 		//////////////////////////////////////////////////////
 		public ResultStatus init()
 		{
-			ResultStatus rStatus = ResultStatus.Succeeded;
+			ResultStatus rStatus = ResultStatus.kOk;
 
 			// Must run before insertStr or removeColumn, because the filer starts out null and
 			// those calls then return ObjectInvalid.
@@ -136,7 +135,7 @@ namespace Jalranix.DrxUtils
 		//////////////////////////////////////////////////////
 		public ResultStatus close()
 		{
-			ResultStatus rStatus = ResultStatus.Succeeded;
+			ResultStatus rStatus = ResultStatus.kOk;
 
 			// Closing does not null the writer, so a later write reaches a closed stream.
 			if(mStringWriter != null) mStringWriter.Close();
@@ -148,7 +147,7 @@ namespace Jalranix.DrxUtils
 		static DrxCSVExportManager instance(
 			string fileName)
 		{
-			ResultStatus rStatus = ResultStatus.Succeeded;
+			ResultStatus rStatus = ResultStatus.kOk;
 
 			if(mpManager == null)
 			{
@@ -168,8 +167,8 @@ namespace Jalranix.DrxUtils
 		public ResultStatus setOutputFilename(
 			string fileName)
 		{
-			ResultStatus rStatus = ResultStatus.Succeeded;
-			if(fileName == null) return ResultStatus.Failed;
+			ResultStatus rStatus = ResultStatus.kOk;
+			if(fileName == null) return ResultStatus.kFail;
 			// A bare name with no slash or backslash is prefixed with CSVPath by plain
 			// concatenation, so CSVPath needs its own trailing separator: "C:\out\" + "a.csv"
 			// gives "C:\out\a.csv".
@@ -189,7 +188,7 @@ namespace Jalranix.DrxUtils
 		public ResultStatus removeColumn(
 			int col)
 		{
-			ResultStatus rStatus = ResultStatus.Succeeded;
+			ResultStatus rStatus = ResultStatus.kOk;
 			if(this.mIsCSVOutput)
 			{
 				DrxCsvFiler pFiler = CSVFiler;
@@ -199,12 +198,12 @@ namespace Jalranix.DrxUtils
 				}
 				else
 				{
-					rStatus = ResultStatus.ObjectInvalid;
+					rStatus = ResultStatus.kInvalidData;
 				}
 			}
 			else
 			{
-				rStatus = ResultStatus.ObjectInvalid;
+				rStatus = ResultStatus.kInvalidData;
 			}
 
 			return rStatus;
@@ -214,7 +213,7 @@ namespace Jalranix.DrxUtils
 		ResultStatus write(
 			string str)
 		{
-			ResultStatus rStatus = ResultStatus.Succeeded;
+			ResultStatus rStatus = ResultStatus.kOk;
 
 			// Both the disabled state and a missing writer report ResourceReadError.
 			if(this.mIsCSVOutput)
@@ -226,12 +225,12 @@ namespace Jalranix.DrxUtils
 				}
 				else
 				{
-					rStatus = ResultStatus.ResourceReadError;
+					rStatus = ResultStatus.kError;
 				}
 			}
 			else
 			{
-				rStatus = ResultStatus.ResourceReadError;
+				rStatus = ResultStatus.kError;
 			}
 			return rStatus;
 		}

@@ -2,8 +2,6 @@ namespace Jalranix.DrxUtils
 {
     using System;
     using System.Runtime.ExceptionServices;
-    using Jalranix.DrxCollections;
-    using Jalranix.DrxCommon;
     using Jalranix.DrxData;
     using Jalranix.DrxDataManagers;
     using Jalranix.DrxEnums;
@@ -36,7 +34,7 @@ namespace Jalranix.DrxUtils
             {
                 this.reset();
             }
-            return ResultStatus.eStatus_Success;
+            return ResultStatus.kOk;
         }
 
         public virtual Guid getEventHandlerId()
@@ -129,11 +127,11 @@ namespace Jalranix.DrxUtils
         {
             if (ids == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (elements == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             foreach (Autodesk.Revit.DB.ElementId elementIdToAdd in ids)
@@ -155,7 +153,7 @@ namespace Jalranix.DrxUtils
                 elements.Append(element);
             }
 
-            return ResultStatus.eStatus_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -166,26 +164,26 @@ namespace Jalranix.DrxUtils
         {
             if (elements == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (new FilteredElementCollector(DrxContext.currentContext().document()) == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
-            ResultStatus success = ResultStatus.eStatus_Success;
+            ResultStatus success = ResultStatus.kOk;
             if (bIncludeElements)
             {
                 FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
                 if (collector == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 collector.WhereElementIsNotElementType().OfCategory(category);
 
                 System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> eids = collector.ToElementIds();
                 if (eids == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 success = elements.add(eids);
                 // Rooms without a level or a location are filtered out, the same rule
@@ -217,14 +215,14 @@ namespace Jalranix.DrxUtils
                 FilteredElementCollector collector2 = new FilteredElementCollector(DrxContext.currentContext().document());
                 if (collector2 == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 collector2.WhereElementIsElementType().OfCategory(category);
 
                 System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> eids = collector2.ToElementIds();
                 if (eids == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 success = elements.add(eids);
             }
@@ -240,23 +238,23 @@ namespace Jalranix.DrxUtils
             Type filterByType = null;
             if (elements == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (type == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (new FilteredElementCollector(DrxContext.currentContext().document()) == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
-            ResultStatus success = ResultStatus.eStatus_Success;
+            ResultStatus success = ResultStatus.kOk;
             if (bIncludeElements)
             {
                 FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
                 if (collector == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 // DetailLine and DetailArc are gathered through the CurveElement class. Each
                 // result is then narrowed by its exact runtime type, so subclasses of the
@@ -277,7 +275,7 @@ namespace Jalranix.DrxUtils
                 System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> eids = collector.ToElementIds();
                 if (eids == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (filterByType != null)
                 {
@@ -309,14 +307,14 @@ namespace Jalranix.DrxUtils
                 FilteredElementCollector collector2 = new FilteredElementCollector(DrxContext.currentContext().document());
                 if (collector2 == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 collector2.WhereElementIsElementType().OfClass(type);
 
                 System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> eids = collector2.ToElementIds();
                 if (eids == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 success = elements.add(eids);
             }
@@ -331,7 +329,7 @@ namespace Jalranix.DrxUtils
         {
             if (level == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (!this.mbIsCacheInitialized)
             {
@@ -340,7 +338,7 @@ namespace Jalranix.DrxUtils
             DrxElementIdToElementIdArrayMap levelElementsMap = this.mLevelElementsMap;
             if (levelElementsMap == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             return levelElementsMap.getAt(level, elements);
         }
@@ -355,30 +353,30 @@ namespace Jalranix.DrxUtils
             string str = string.Empty;
             if (this.mbIsCacheInitialized)
             {
-                return ResultStatus.eStatus_Success;
+                return ResultStatus.kOk;
             }
             this.mbIsCacheInitialized = true;
             FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
             if (collector == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             System.Collections.Generic.IList<Autodesk.Revit.DB.Element> list = collector.WhereElementIsNotElementType().ToElements();
             if (list == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             collector = new FilteredElementCollector(DrxContext.currentContext().document());
             if (collector == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             System.Collections.Generic.IList<Autodesk.Revit.DB.Element> list2 = collector.WhereElementIsElementType().ToElements();
             if (list2 == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // Element types are appended after instances, so both feed the level map in a single
             // pass.
@@ -389,9 +387,9 @@ namespace Jalranix.DrxUtils
             this.mLevelElementsMap = new DrxElementIdToElementIdArrayMap();
             if (this.mLevelElementsMap == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
-            ResultStatus eStatus_Success = ResultStatus.eStatus_Success;
+            ResultStatus eStatus_Success = ResultStatus.kOk;
             for (int j = 0; j < list.Count; j++)
             {
                 Autodesk.Revit.DB.Element element = list[j];
@@ -435,11 +433,11 @@ namespace Jalranix.DrxUtils
                 category = category3;
                 if (category3 == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 this.mCategoryIds.add((int)categoryID, category3);
             }
-            return ResultStatus.eStatus_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -451,7 +449,7 @@ namespace Jalranix.DrxUtils
         {
             if (element == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             this.mElementIdToElementMap.remove(element.Id.IntegerValue);
             Guid gUID = element.GetType().GUID;
@@ -477,7 +475,7 @@ namespace Jalranix.DrxUtils
                 AnnotationSymbol symbol = element as AnnotationSymbol;
                 if (symbol == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 // Unlike insert, this dereferences the symbol type and family without null checks.
                 array = this.mElementArrayMaps[4].getValue(symbol.AnnotationSymbolType.Family.Id.IntegerValue) as ElementArray;
@@ -517,7 +515,7 @@ namespace Jalranix.DrxUtils
         {
             if (element == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             this.mElementIdToElementMap.add(element.Id.IntegerValue, element);
             Guid gUID = element.GetType().GUID;
@@ -534,15 +532,15 @@ namespace Jalranix.DrxUtils
                 AnnotationSymbol symbol = element as AnnotationSymbol;
                 if (symbol == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (symbol.AnnotationSymbolType == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (symbol.AnnotationSymbolType.Family == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 eStatus = DrxElementSortedArray.addElementInMap(element, symbol.AnnotationSymbolType.Family.Id.IntegerValue, this.mElementArrayMaps[4]);
             }
@@ -566,19 +564,19 @@ namespace Jalranix.DrxUtils
         /// </summary>
         public ResultStatus insertElementCategoryToElementArray(BuiltInCategory category)
         {
-            ResultStatus eStatus_Success = ResultStatus.eStatus_Success;
+            ResultStatus eStatus_Success = ResultStatus.kOk;
             ElementId categoryId = new ElementId(category);
             Autodesk.Revit.DB.Level level = null;
             FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
             if (collector == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             System.Collections.Generic.IList<Autodesk.Revit.DB.Element> list = collector.OfCategoryId(categoryId).ToElements();
             if (list == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             foreach (Autodesk.Revit.DB.Element element in list)
@@ -602,7 +600,7 @@ namespace Jalranix.DrxUtils
         {
             if (@object == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             Guid gUID = @object.GetType().GUID;
             return this.mObjectTypes.add(gUID, @object);
@@ -612,10 +610,10 @@ namespace Jalranix.DrxUtils
         {
             object value = this.mObjectTypes.getValue(guid);
             @object = value;
-            ResultStatus eStatus_Success = ResultStatus.eStatus_Success;
+            ResultStatus eStatus_Success = ResultStatus.kOk;
             if (value == null)
             {
-                eStatus_Success = ResultStatus.eStatus_InvalidInput;
+                eStatus_Success = ResultStatus.kInvalidInput;
             }
             return eStatus_Success;
         }
@@ -631,7 +629,7 @@ namespace Jalranix.DrxUtils
             object obj3 = null;
             if (bytes == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             for (int i = 0; i < this.mObjectTypes.size(); i++)
             {
@@ -641,10 +639,10 @@ namespace Jalranix.DrxUtils
                 if ((buffer != null) && System.Linq.Enumerable.SequenceEqual(bytes, buffer))
                 {
                     guid = guid2;
-                    return ResultStatus.eStatus_Success;
+                    return ResultStatus.kOk;
                 }
             }
-            return ResultStatus.eStatus_ImpossibleMatch;
+            return ResultStatus.kNotCompatible;
         }
 
         /// <summary>
@@ -653,15 +651,15 @@ namespace Jalranix.DrxUtils
         /// </summary>
         public ResultStatus setElementReferences(Autodesk.Revit.DB.Element elem, System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> refs)
         {
-            ResultStatus eStatus_Success = ResultStatus.eStatus_Success;
+            ResultStatus eStatus_Success = ResultStatus.kOk;
             int index = 0;
             if (elem == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (refs == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (this.mElementReferencesMap.find(elem.Id.IntegerValue, ref index))
             {
@@ -676,29 +674,29 @@ namespace Jalranix.DrxUtils
         {
             if (elem == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // Returns Success even when nothing is stored. refs is then null, and it is also null
             // when the stored collection is not a List.
             refs = this.mElementReferencesMap.getValue(elem.Id.IntegerValue) as System.Collections.Generic.List<Autodesk.Revit.DB.ElementId>;
-            return ResultStatus.eStatus_Success;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus getStackedWallWalls(Autodesk.Revit.DB.Element stackedWall, ElementArray walls)
         {
             if (stackedWall == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (walls == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             this.initStackedWallToWallsMap();
             DrxElementIdToElementIdArrayMap stackedWallToWallsMap = this.mStackedWallToWallsMap;
             if (stackedWallToWallsMap == null)
             {
-                return ResultStatus.eStatus_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             return stackedWallToWallsMap.getAt(stackedWall, walls);
         }
@@ -713,14 +711,14 @@ namespace Jalranix.DrxUtils
             {
                 if (wall == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 this.initStackedWallToWallsMap();
 
                 DrxElementIdToElementIdArrayMap map = this.mWallToStackedWallMap;
                 if (map == null)
                 {
-                    return ResultStatus.eStatus_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 map.getAt(wall, array);
                 if (array.Count == 1)
@@ -730,12 +728,12 @@ namespace Jalranix.DrxUtils
                     stackedWall = element;
                     if (element == null)
                     {
-                        return ResultStatus.eStatus_InvalidInput;
+                        return ResultStatus.kInvalidInput;
                     }
-                    return ResultStatus.eStatus_Success;
+                    return ResultStatus.kOk;
                 }
                 stackedWall = null;
-                return ResultStatus.eStatus_ImpossibleMatch;
+                return ResultStatus.kNotCompatible;
             }
         }
 

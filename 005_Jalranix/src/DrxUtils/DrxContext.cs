@@ -10,13 +10,8 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB.Architecture;
 
 using Jalranix.DrxData;
-using Jalranix.DrXUi;
-using Jalranix.DrxEvents;
-using Jalranix.DrxUiProgressWindows;
-using Jalranix.DrxDebug;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
-using Jalranix.DrxRevitDbWrapper.DB.UI;
 
 namespace Jalranix.DrxUtils
 {

@@ -41,7 +41,7 @@ namespace Jalranix.DrxUtils
 			int col,
 			string s)
 		{
-			ResultStatus rStatus = ResultStatus.Succeeded;
+			ResultStatus rStatus = ResultStatus.kOk;
 			List < string > list = null;
 
 			try
@@ -98,7 +98,7 @@ namespace Jalranix.DrxUtils
 		//////////////////////////////////////////////////////
 		public ResultStatus writeToStringBuilder()
 		{
-			ResultStatus rStatus = ResultStatus.Succeeded;
+			ResultStatus rStatus = ResultStatus.kOk;
 			foreach(KeyValuePair<int, List<string>> kvp in this.mContent)
 			{
 				string stringRow = "";
@@ -118,7 +118,7 @@ namespace Jalranix.DrxUtils
 		//////////////////////////////////////////////////////
 		public ResultStatus removeColumn(int col)
 		{
-			ResultStatus rStatus = ResultStatus.Succeeded;
+			ResultStatus rStatus = ResultStatus.kOk;
 			foreach(KeyValuePair<int, List<string>> kvp in this.mContent)
 			{
 				// Rows shorter than or equal to col are skipped, so one removal can leave rows of

@@ -120,7 +120,7 @@ namespace Jalranix.DrxUtils
 					if (!isFamilyLoaded())
 					{
 						//familyname is not inserted yet
-						return ResultStatus.eSucceeded;
+						return ResultStatus.kOk;
 					}
 					// Passes false so this read-only query never loads the family into the
 					// project.
@@ -134,7 +134,7 @@ namespace Jalranix.DrxUtils
 				// Any Type value added later lands here until it gets its own branch.
 				if (mType != Type.kRoomTagType)
 				{
-					return ResultStatus.eNotImplemented;
+					return ResultStatus.kNotImplementedYet;
 				}
 				DrxCacheManager.instance();
 				DrxCacheManager.getElementsByCategory(BuiltInCategory.OST_Rooms, true, false, elementIds);
@@ -166,17 +166,17 @@ namespace Jalranix.DrxUtils
 		{
 			if (!isFamilyLoaded())
 			{
-				return ResultStatus.eObjectDoesNotExist;
+				return ResultStatus.kNotFound;
 			}
 			if (mFamily == null)
 			{
-				return ResultStatus.eNullPtr;
+				return ResultStatus.kNullReference;
 			}
 			DrxUtil.deleteElement(mFamily, false);
 
 			reset();
 
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 
@@ -195,7 +195,7 @@ namespace Jalranix.DrxUtils
 			// Leaves the object cleared, with the name set to the last culture visited.
 			reset();
 
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 
@@ -207,7 +207,7 @@ namespace Jalranix.DrxUtils
 		{
 			reset();
 			mFamilyName.reset(culture);
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -217,13 +217,13 @@ namespace Jalranix.DrxUtils
 		/// <returns></returns>
 		private ResultStatus getFamilyTypes(bool bLoadFamily)
 		{
-			ResultStatus retVal = ResultStatus.eSucceeded;
+			ResultStatus retVal = ResultStatus.kOk;
 			string familyName = DrxUtil.getFileNameWithoutExtension(mFamilyName.StringValue);
 
 			ISet<ElementId> elementIds = null;
 			if (mTypes.Size > 0)
 			{
-				return ResultStatus.eSucceeded;
+				return ResultStatus.kOk;
 			}
 
 			// When the family is internal, mFamily keeps whatever isFamilyLoaded found, and
@@ -234,9 +234,9 @@ namespace Jalranix.DrxUtils
 				//them
 
 				retVal = DrxUtil.loadFamily(mPath, mFamilyName.StringValue, ref mFamily);
-				if (retVal != ResultStatus.eSucceeded)
+				if (retVal != ResultStatus.kOk)
 				{
-					return ResultStatus.eFamilyNotLoaded;
+					return ResultStatus.kFamilyNotFound;
 				}
 			}
 
@@ -276,10 +276,10 @@ namespace Jalranix.DrxUtils
 						break;
 			}
 
-			ResultStatus status = ResultStatus.eSucceeded;
+			ResultStatus status = ResultStatus.kOk;
 			if (mTypes.Size == 0)
 			{
-				status = ResultStatus.eNoTypesDefined;
+				status = ResultStatus.kNotFound;
 			}
 			return status;
 		}
@@ -358,7 +358,7 @@ namespace Jalranix.DrxUtils
 
 			family = null;
 			mFlags.setFlag((uint)Flags.kCheckedFamilyLoaded, true);
-			if(DrxUtil.isFamilyLoaded(mFamilyName.StringValue, ref family) == ResultStatus.eSucceeded)
+			if(DrxUtil.isFamilyLoaded(mFamilyName.StringValue, ref family) == ResultStatus.kOk)
 			{
 				//Revit might have untyped glif data for the families that are inside the data works that are not loaded in the
 				//project (so the annotation symbol may have a family but it cannot be accessible because we need to read the family
@@ -385,13 +385,13 @@ namespace Jalranix.DrxUtils
 		{
 			if (sTypeName == null)
 			{
-				return ResultStatus.eNullPtr;
+				return ResultStatus.kNullReference;
 			}
 
 			Autodesk.Revit.DB.Family family = mFamily;
 			if (family == null)
 			{
-				return ResultStatus.eNullPtr;
+				return ResultStatus.kNullReference;
 			}
 
 			ISet<ElementId> elementIds = family.GetFamilySymbolIds();
@@ -411,12 +411,12 @@ namespace Jalranix.DrxUtils
 					if (sTypeName.CompareTo(familySymbol.Name) == 0)
 					{
 						type = familySymbol;
-						return ResultStatus.eSucceeded;
+						return ResultStatus.kOk;
 					}
 				}
 			}
 
-			return ResultStatus.eObjectDoesNotExist;
+			return ResultStatus.kNotFound;
 		}
 
 		public DrxElementSortedArray Types => mTypes;
@@ -481,10 +481,10 @@ namespace Jalranix.DrxUtils
 
 		public ResultStatus getFamilyAnnotationSymbols(string familyName, ElementArray elements)
 		{
-			ResultStatus status = ResultStatus.eFailed;
+			ResultStatus status = ResultStatus.kFail;
 			Autodesk.Revit.DB.Family family = null;
 			status = DrxCacheManager.instance().getFamilyByName(familyName, ref family);
-			if (status == ResultStatus.eSucceeded)
+			if (status == ResultStatus.kOk)
 			{
 				status = DrxCacheManager.instance().getElementsOfFamily(family, ref elements);
 			}
@@ -505,29 +505,29 @@ namespace Jalranix.DrxUtils
 			string nativeRoomTagName = DrxUtil.getFileNameWithoutExtension(mFamilyName.StringValue);
 			if (nativeRoomTagName == null)
 			{
-					return ResultStatus.eNullPtr;
+					return ResultStatus.kNullReference;
 			}
 			Autodesk.Revit.ApplicationServices.Application application = DrxContext.currentContext().application();
 			if(application == null)
 			{
-				return ResultStatus.eObjectDoesNotExist;
+				return ResultStatus.kNotFound;
 			}
 
 			Document doc = DrxContext.currentContext().document();
 
 			if (doc == null)
 			{
-				return ResultStatus.eObjectDoesNotExist;
+				return ResultStatus.kNotFound;
 			}
 			FilteredElementCollector collector = new FilteredElementCollector(doc);
 			if (collector == null)
 			{
-				return ResultStatus.eNullPtr;
+				return ResultStatus.kNullReference;
 			}
 			var elements = collector.OfClass(typeof(FamilySymbol)).ToElementIds();
 			if (elements == null)
 			{
-				return ResultStatus.eNullPtr;
+				return ResultStatus.kNullReference;
 			}
 
 			mTypes.Clear();
@@ -554,10 +554,10 @@ namespace Jalranix.DrxUtils
 				}
 			}
 
-			ResultStatus result = ResultStatus.eSucceeded;
+			ResultStatus result = ResultStatus.kOk;
 			if (mTypes.Size == 0)
 			{
-					result = ResultStatus.eObjectDoesNotExist;
+					result = ResultStatus.kNotFound;
 			}
 			return result;
 		}

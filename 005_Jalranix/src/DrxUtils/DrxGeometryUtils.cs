@@ -78,8 +78,8 @@ namespace Jalranix.DrxUtils
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
         public static DrxEnums.ResultStatus getReferences(IList<IList<BoundarySegment>> boundary, Type referenceType,
             DrxData.DrxElementIdArray references) {
-            if (boundary == null) return DrxEnums.ResultStatus.InvalidInput;
-            if (references == null)  return DrxEnums.ResultStatus.InvalidInput;
+            if (boundary == null) return DrxEnums.ResultStatus.kInvalidInput;
+            if (references == null)  return DrxEnums.ResultStatus.kInvalidInput;
             
             foreach (var boundarySegment in boundary) {
                 if (boundarySegment == null) continue;
@@ -100,7 +100,7 @@ namespace Jalranix.DrxUtils
                 }
             }
        
-            return DrxEnums.ResultStatus.Success;
+            return DrxEnums.ResultStatus.kOk;
         }
         
         /// <summary>
@@ -113,8 +113,8 @@ namespace Jalranix.DrxUtils
         public static DrxEnums.ResultStatus getReferences(GeometryObject pGeoObj, Type referenceType,
             DrxData.DrxElementIdArray references) {
             var solid = geometrySolid(pGeoObj);
-            if (solid == null)   return DrxEnums.ResultStatus.InvalidInput; 
-            if (references == null)  return DrxEnums.ResultStatus.InvalidInput;
+            if (solid == null)   return DrxEnums.ResultStatus.kInvalidInput; 
+            if (references == null)  return DrxEnums.ResultStatus.kInvalidInput;
            
             foreach (Face face in solid.Faces) {
                 if (face == null) continue;
@@ -130,7 +130,7 @@ namespace Jalranix.DrxUtils
                     }
                 }
             }
-            return DrxEnums.ResultStatus.Success;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -140,17 +140,17 @@ namespace Jalranix.DrxUtils
         /// <param name="curves">Output curve list</param>
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
         public static DrxEnums.ResultStatus convert(IList<BoundarySegment> boundary,CurveArray curves) {
-            if (boundary == null) return DrxEnums.ResultStatus.InvalidInput; 
-            if (curves == null)  return DrxEnums.ResultStatus.InvalidInput;
+            if (boundary == null) return DrxEnums.ResultStatus.kInvalidInput; 
+            if (curves == null)  return DrxEnums.ResultStatus.kInvalidInput;
             // The output is cleared first; on a null segment or curve it is left partly filled.
             curves.Clear();
             foreach (BoundarySegment bSegment in boundary) {
-                if (bSegment == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (bSegment == null) return DrxEnums.ResultStatus.kInvalidInput;
                 var crv = bSegment.GetCurve();
-                if (crv == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (crv == null) return DrxEnums.ResultStatus.kInvalidInput;
                 curves.Append(crv);
             }
-            return DrxEnums.ResultStatus.Success;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -160,18 +160,18 @@ namespace Jalranix.DrxUtils
         /// <param name="curves">Output curve list</param>
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
         public static DrxEnums.ResultStatus convert(IList<IList<BoundarySegment>> boundary, CurveArrArray curves) {
-            if (boundary == null)  return DrxEnums.ResultStatus.InvalidInput;
-            if (curves == null)  return DrxEnums.ResultStatus.InvalidInput;
+            if (boundary == null)  return DrxEnums.ResultStatus.kInvalidInput;
+            if (curves == null)  return DrxEnums.ResultStatus.kInvalidInput;
             curves.Clear();
             foreach (var segmentList in boundary) {
-                if (segmentList == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (segmentList == null) return DrxEnums.ResultStatus.kInvalidInput;
                 var curveArray = new CurveArray();
-                if (curveArray == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (curveArray == null) return DrxEnums.ResultStatus.kInvalidInput;
                 // A failure in an inner loop is ignored, and its partial array is still appended.
                 var lstatus = convert(segmentList, curveArray);
                 curves.Append(curveArray);
             }
-            return DrxEnums.ResultStatus.Success;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -182,15 +182,15 @@ namespace Jalranix.DrxUtils
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
         public static DrxEnums.ResultStatus getOpeningBoundary(Element elem, ref CurveArray curves) {
             Opening oOpening;
-            DrxEnums.ResultStatus lstatus = DrxEnums.ResultStatus.Success;
+            DrxEnums.ResultStatus lstatus = DrxEnums.ResultStatus.kOk;
 
             Line line      = null;
 
             oOpening = elem as Opening;
-            if (oOpening == null) return DrxEnums.ResultStatus.InvalidInput;
+            if (oOpening == null) return DrxEnums.ResultStatus.kInvalidInput;
 
             curves = DrxContext.currentContext().application().Create.NewCurveArray();
-            if  (curves == null) return DrxEnums.ResultStatus.InvalidInput;
+            if  (curves == null) return DrxEnums.ResultStatus.kInvalidInput;
             IList<XYZ> pts; 
 
             // A rectangular opening gives either two diagonal corners or four corners; other
@@ -201,8 +201,8 @@ namespace Jalranix.DrxUtils
                 if (cnt == 2){
                     var p1 = oOpening.BoundaryRect[0];
                     var p2 = oOpening.BoundaryRect[1];
-                    if (p1 == null) return DrxEnums.ResultStatus.InvalidInput;
-                    if (p2 == null) return DrxEnums.ResultStatus.InvalidInput;
+                    if (p1 == null) return DrxEnums.ResultStatus.kInvalidInput;
+                    if (p2 == null) return DrxEnums.ResultStatus.kInvalidInput;
                     double z1;
                     double z2;
                     // With two corners, the lower Z becomes the bottom edge and the higher the
@@ -215,7 +215,7 @@ namespace Jalranix.DrxUtils
                         z2 = p2.Z;
                     }
                     pts = new List<XYZ>();
-                    if (pts == null) return DrxEnums.ResultStatus.InvalidInput;
+                    if (pts == null) return DrxEnums.ResultStatus.kInvalidInput;
                     pts.Add(new XYZ(p1.X, p1.Y, z1));
                     pts.Add(new XYZ(p2.X, p2.Y, z1));
                     pts.Add(new XYZ(p2.X, p2.Y, z2));
@@ -223,7 +223,7 @@ namespace Jalranix.DrxUtils
                 }
                 else if (cnt == 4)
                     pts = oOpening.BoundaryRect;
-                if (pts == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (pts == null) return DrxEnums.ResultStatus.kInvalidInput;
                 int i;
                 // Lines join consecutive corners, and the last line closes back to the first
                 // corner; failed lines are skipped and the final status is that of the closing
@@ -231,10 +231,10 @@ namespace Jalranix.DrxUtils
                 int cnt2 = pts.Count-1;
                 for (i = 0; i < cnt2; ++i) {
                     lstatus = createNewLine(pts[i], pts[i+1], ref line);
-                    if (lstatus == DrxEnums.ResultStatus.Success && line != null) curves.Append(line);
+                    if (lstatus == DrxEnums.ResultStatus.kOk && line != null) curves.Append(line);
                 }
                 lstatus = createNewLine(pts[i], pts[0], ref line);
-                if (lstatus == DrxEnums.ResultStatus.Success && line != null) curves.Append(line);
+                if (lstatus == DrxEnums.ResultStatus.kOk && line != null) curves.Append(line);
             } else {
                 foreach (Curve curve in oOpening.BoundaryCurves) {
                     if (curve == null) continue;
@@ -256,10 +256,10 @@ namespace Jalranix.DrxUtils
             List<int> newPtLn = null;
             List<int> newPtEnd = null;
 
-            if (curves == null) return DrxEnums.ResultStatus.InvalidInput;
-            if (curves.Size == 0) return DrxEnums.ResultStatus.InvalidCondition;
+            if (curves == null) return DrxEnums.ResultStatus.kInvalidInput;
+            if (curves.Size == 0) return DrxEnums.ResultStatus.kInvalidData;
 
-            var lstatus = DrxEnums.ResultStatus.Success;
+            var lstatus = DrxEnums.ResultStatus.kOk;
             XYZ tmpPt = null;
             object tmp = null;
             int cnt = curves.Size;
@@ -387,47 +387,47 @@ namespace Jalranix.DrxUtils
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
         public static DrxEnums.ResultStatus isCurvesCollinear(Curve curve1, Curve curve2, ref bool isCollinear) {
             isCollinear = false;
-            if (curve1 == null) return DrxEnums.ResultStatus.InvalidInput;
-            if (curve2 == null) return DrxEnums.ResultStatus.InvalidInput;
+            if (curve1 == null) return DrxEnums.ResultStatus.kInvalidInput;
+            if (curve2 == null) return DrxEnums.ResultStatus.kInvalidInput;
             var line1 = curve1 as Line;
             var line2 = curve2 as Line;
             if (line1 != null && line2 != null) {
                 var transform_1 = curve1.ComputeDerivatives(0.0, false);
-                if (transform_1 == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (transform_1 == null) return DrxEnums.ResultStatus.kInvalidInput;
                 var transform_2 = curve2.ComputeDerivatives(0.0, false);
-                if (transform_2 == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (transform_2 == null) return DrxEnums.ResultStatus.kInvalidInput;
 
                 // Lines are collinear when their directions match up to sign and the vector
                 // between their origins lies along the first direction.
                 isCollinear = (DrxUtil.compare(
                                  transform_1.BasisX.Normalize(),
                                  transform_2.BasisX.Normalize()) ==
-                             DrxEnums.CompareStatus.Equal
+                             DrxEnums.CompareStatus.kEquals
                               ||
                               DrxUtil.compare(
                                   transform_1.BasisX.Normalize(),
                                   -transform_2.BasisX.Normalize()) ==
-                              DrxEnums.CompareStatus.Equal) &&
+                              DrxEnums.CompareStatus.kEquals) &&
                             (DrxUtil.compare(
                                  (transform_1.Origin - transform_2.Origin).Normalize(),
                                  transform_1.BasisX.Normalize()) ==
-                             DrxEnums.CompareStatus.Equal
+                             DrxEnums.CompareStatus.kEquals
                              || 
                              DrxUtil.compare(
                                  (transform_2.Origin - transform_1.Origin).Normalize(),
                                  transform_1.BasisX.Normalize()) ==
-                             DrxEnums.CompareStatus.Equal);
+                             DrxEnums.CompareStatus.kEquals);
             }
             else {
                 Arc arc1 = curve1 as Arc;
                 Arc arc2 = curve2 as Arc;
                 if (arc1 != null && arc2 != null) {
                     isCollinear = DrxUtil.compare(arc1.Center, arc2.Center) ==
-                                  DrxEnums.CompareStatus.Equal &&
+                                  DrxEnums.CompareStatus.kEquals &&
                                   DrxUtilDb.isEqual(arc1.Radius, arc2.Radius);
                 }
             }
-            return DrxEnums.ResultStatus.Success;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -436,8 +436,8 @@ namespace Jalranix.DrxUtils
         /// <param name="curves">Input curve array array </param>
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
         public static DrxEnums.ResultStatus cutOverlapingSegmentsFromCurves(CurveArrArray curves) {
-            DrxEnums.ResultStatus lstatus = DrxEnums.ResultStatus.Success;
-           if (curves == null) return DrxEnums.ResultStatus.InvalidInput;
+            DrxEnums.ResultStatus lstatus = DrxEnums.ResultStatus.kOk;
+           if (curves == null) return DrxEnums.ResultStatus.kInvalidInput;
             foreach (CurveArray cA in curves) {
                 if (cA == null) continue;
                 lstatus = cutOverlapingSegmentsFromCurves(cA);
@@ -455,8 +455,8 @@ namespace Jalranix.DrxUtils
             Line newLine = null;
             var crvs = new List<Curve>();
 
-            if (curves == null)     return DrxEnums.ResultStatus.InvalidInput;
-            if (curves.Size < 2)   return DrxEnums.ResultStatus.Success;
+            if (curves == null)     return DrxEnums.ResultStatus.kInvalidInput;
+            if (curves.Size < 2)   return DrxEnums.ResultStatus.kOk;
             
             foreach (Curve crv in curves) {
                 if (crv == null) continue;            // don't count Null enabled curves
@@ -487,13 +487,13 @@ namespace Jalranix.DrxUtils
                 int indx_0 = 0, indx_1 = 0;
                 // Picks which ends to measure between: the ends facing away from the shared point.
                 // If no ends coincide, the start of crv1 is measured to the start of crv0.
-                if (DrxUtil.compare(crv1.GetEndPoint(0), crv0.GetEndPoint(1)) == DrxEnums.CompareStatus.Equal) {
+                if (DrxUtil.compare(crv1.GetEndPoint(0), crv0.GetEndPoint(1)) == DrxEnums.CompareStatus.kEquals) {
                     indx_0 = 1;
                 }
-                else if (DrxUtil.compare(crv1.GetEndPoint(1), crv0.GetEndPoint(0)) == DrxEnums.CompareStatus.Equal) {
+                else if (DrxUtil.compare(crv1.GetEndPoint(1), crv0.GetEndPoint(0)) == DrxEnums.CompareStatus.kEquals) {
                     indx_1 = 1;
                 }
-                else if (DrxUtil.compare(crv1.GetEndPoint(0), crv0.GetEndPoint(0)) == DrxEnums.CompareStatus.Equal) {
+                else if (DrxUtil.compare(crv1.GetEndPoint(0), crv0.GetEndPoint(0)) == DrxEnums.CompareStatus.kEquals) {
                     indx_0 = 1;
                     indx_1 = 1;
                 }
@@ -524,7 +524,7 @@ namespace Jalranix.DrxUtils
                     // The pair is replaced by one line between the two measured ends; --i rechecks
                     // the new line against its next neighbour.
                     var lstatus = createNewLine(crv0.GetEndPoint(indx_1), crv1.GetEndPoint(indx_0), ref newLine);
-                    if (lstatus == DrxEnums.ResultStatus.Success) {
+                    if (lstatus == DrxEnums.ResultStatus.kOk) {
                         crvs[i] = newLine;
                         crvs.RemoveAt(indx);
                         --i;
@@ -539,7 +539,7 @@ namespace Jalranix.DrxUtils
                 if (crvs[i] == null) continue;
                 curves.Append(crvs[i]);
             }
-            return DrxEnums.ResultStatus.Success;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -549,8 +549,8 @@ namespace Jalranix.DrxUtils
         /// <param name="tol">Input distance within which to match points</param>
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
         public static DrxEnums.ResultStatus setConsecutiveLinesPointsEqual(CurveArrArray curves, double tol) {
-            if (curves == null)         return DrxEnums.ResultStatus.InvalidInput;
-            DrxEnums.ResultStatus lstatus = DrxEnums.ResultStatus.Success;
+            if (curves == null)         return DrxEnums.ResultStatus.kInvalidInput;
+            DrxEnums.ResultStatus lstatus = DrxEnums.ResultStatus.kOk;
             foreach (CurveArray cA in curves) {
                 if (cA == null) continue;
                 lstatus = setConsecutiveLinesPointsEqual(cA, tol);
@@ -569,21 +569,21 @@ namespace Jalranix.DrxUtils
             Line newLine = null;
             var crvs = new List<Curve>();
             cCurr= null;
-            if (curves == null)              return DrxEnums.ResultStatus.InvalidInput;
-            if (curves.Size<2)            return DrxEnums.ResultStatus.Success;
+            if (curves == null)              return DrxEnums.ResultStatus.kInvalidInput;
+            if (curves.Size<2)            return DrxEnums.ResultStatus.kOk;
             // The walk starts from the last curve so that the first curve is checked against it,
             // closing the loop.
             cPrev = curves[curves.Size-1];
-            if(cPrev == null)     return DrxEnums.ResultStatus.InvalidInput;
+            if(cPrev == null)     return DrxEnums.ResultStatus.kInvalidInput;
             
             // Only Lines are handled; any other curve type returns before the array is modified.
-            if (cPrev.GetType() != typeof(Line)) return DrxEnums.ResultStatus.OperationNotSupported; // not coded yet
+            if (cPrev.GetType() != typeof(Line)) return DrxEnums.ResultStatus.kNotImplementable; // not coded yet
             
             foreach (Curve cIt in curves) {
                 cCurr = cIt;
                 if (cCurr == null) continue;            // don't count Null enabled curves
                 
-                if (cCurr.GetType() != typeof(Line)) return DrxEnums.ResultStatus.OperationNotSupported; // not coded yet
+                if (cCurr.GetType() != typeof(Line)) return DrxEnums.ResultStatus.kNotImplementable; // not coded yet
                 // When the gap to the previous end exceeds tol, the current line is rebuilt to
                 // start at the previous end point, keeping its own end.
                 if (Math.Abs(cPrev.GetEndPoint(1).DistanceTo(cCurr.GetEndPoint(0))) > tol) {
@@ -601,7 +601,7 @@ namespace Jalranix.DrxUtils
                 if (crvs[i] == null) continue;
                 curves.Append(crvs[i]);
             }
-            return DrxEnums.ResultStatus.Success;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -612,14 +612,14 @@ namespace Jalranix.DrxUtils
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
         public static DrxEnums.ResultStatus isPointsCollinear(List<XYZ> points, ref bool isCollinear) {
             if  (points == null)
-                return DrxEnums.ResultStatus.InvalidInput;
+                return DrxEnums.ResultStatus.kInvalidInput;
             isCollinear = false;  // '0 points' not deemed collinear
             XYZ pprev, pSecond, pt; 
             pprev = null;
             pSecond = null;
             double len_a = 0, len_b, len_c;
 
-            var lstatus = DrxEnums.ResultStatus.Success;
+            var lstatus = DrxEnums.ResultStatus.kOk;
             int cnt = points.Count;
             for (int i = 0; i < cnt; ++i) {
                 pt = points[i];
@@ -651,7 +651,7 @@ namespace Jalranix.DrxUtils
                     else
                     {
                         if (isCollinear) {
-                            lstatus = DrxEnums.ResultStatus.NonCompliantCondition; // 3 mutually non-collinear points on same plane
+                            lstatus = DrxEnums.ResultStatus.kInvalidData; // 3 mutually non-collinear points on same plane
                             break;
                         } //else isCollinear equals false - will try again
                     }
@@ -666,13 +666,13 @@ namespace Jalranix.DrxUtils
         /// <param name="points">Output points</param>
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
         public static DrxEnums.ResultStatus getPointsFromCurves(CurveArray curves, List<XYZ> points) {
-            if (curves == null) return DrxEnums.ResultStatus.InvalidInput;
-            if (points == null) return DrxEnums.ResultStatus.InvalidInput;
+            if (curves == null) return DrxEnums.ResultStatus.kInvalidInput;
+            if (points == null) return DrxEnums.ResultStatus.kInvalidInput;
             points.Clear();
             foreach (Curve curve in curves) {
-                if (curve == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (curve == null) return DrxEnums.ResultStatus.kInvalidInput;
                 var tsltd_Pnts = curve.Tessellate();
-                if (tsltd_Pnts == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (tsltd_Pnts == null) return DrxEnums.ResultStatus.kInvalidInput;
                 foreach (XYZ pt in tsltd_Pnts) {
                     if (pt == null) continue;
                     // Tessellated points are kept only if not within 0.000001 of one already
@@ -680,7 +680,7 @@ namespace Jalranix.DrxUtils
                     DrxUtil.appendUnique(pt, points, 0.000001);
                 }
             }
-            return DrxEnums.ResultStatus.Success;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -693,9 +693,9 @@ namespace Jalranix.DrxUtils
             XYZ vec = null;
             XYZ vec_tmp;
             XYZ org = null;
-            if (curves == null) return DrxEnums.ResultStatus.InvalidInput;
+            if (curves == null) return DrxEnums.ResultStatus.kInvalidInput;
             foreach (Curve cur in curves) {
-                if (cur == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (cur == null) return DrxEnums.ResultStatus.kInvalidInput;
                 if (DrxUtilDb.isEqual(cur.Length, 0.0)) continue;
                 if (vec == null) {
                     org = cur.GetEndPoint(0);
@@ -708,17 +708,17 @@ namespace Jalranix.DrxUtils
                 else {
                     vec_tmp = (cur.GetEndPoint(1) - cur.GetEndPoint(0)).Normalize();
                     if (vec_tmp == null) continue;
-                    if (DrxUtil.compare(vec, vec_tmp) != DrxEnums.CompareStatus.Equal && 
-                        DrxUtil.compare(vec, -vec_tmp) != DrxEnums.CompareStatus.Equal) {
+                    if (DrxUtil.compare(vec, vec_tmp) != DrxEnums.CompareStatus.kEquals && 
+                        DrxUtil.compare(vec, -vec_tmp) != DrxEnums.CompareStatus.kEquals) {
                         var pln_tmp = Plane.CreateByNormalAndOrigin(vec.CrossProduct(vec_tmp).Normalize(), org);
                         plane = pln_tmp;
                         if (pln_tmp == null) continue;
-                        return DrxEnums.ResultStatus.Success;
+                        return DrxEnums.ResultStatus.kOk;
                     }
                 }
             }
             // NotFound when all curves are parallel or zero length, since no normal can be formed.
-            return DrxEnums.ResultStatus.NotFound;
+            return DrxEnums.ResultStatus.kNotFound;
         }
 
         /// <summary>
@@ -732,18 +732,18 @@ namespace Jalranix.DrxUtils
         public static DrxEnums.ResultStatus getLoop(DrxGeometry.DrxPoint point, DrxMap curveMap, CurveArray ca,
             bool bConsiderBridges) {
             DrxGeometry.DrxPoint dPoint = null;
-            if (point == null) return DrxEnums.ResultStatus.InvalidInput;
-            if (ca == null) return DrxEnums.ResultStatus.InvalidInput;
-            if (curveMap == null) return DrxEnums.ResultStatus.InvalidInput;
+            if (point == null) return DrxEnums.ResultStatus.kInvalidInput;
+            if (ca == null) return DrxEnums.ResultStatus.kInvalidInput;
+            if (curveMap == null) return DrxEnums.ResultStatus.kInvalidInput;
             int indx = 0;
             // Info 1 marks this point as visited; neighbours whose info is not 0 are not entered
             // again.
             point.setInfo(1);
             if (curveMap.find(point, ref indx) == false) {
-                return DrxEnums.ResultStatus.NotFound;
+                return DrxEnums.ResultStatus.kNotFound;
             }
             var pts_list = curveMap.Values[indx] as DrxArray;
-            if (pts_list == null) return DrxEnums.ResultStatus.InvalidInput;
+            if (pts_list == null) return DrxEnums.ResultStatus.kInvalidInput;
             int cnt = pts_list.size();
 
             for (var i = 0; i < cnt; ++i)
@@ -769,11 +769,11 @@ namespace Jalranix.DrxUtils
                 }
             }
             if (curveMap.find(point, ref indx) == false) {
-                return DrxEnums.ResultStatus.NotFound;
+                return DrxEnums.ResultStatus.kNotFound;
             }
             // The visited point is removed from the map after its curves are walked.
             curveMap.removeAt(indx);
-            return DrxEnums.ResultStatus.Success;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -793,9 +793,9 @@ namespace Jalranix.DrxUtils
         /// <param name="elevation">Output max elevation</param>
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
         public static DrxEnums.ResultStatus getProfileElevation(CurveArrArray curves, ref XYZ elevation) {
-            DrxEnums.ResultStatus lstatus = DrxEnums.ResultStatus.Success;
+            DrxEnums.ResultStatus lstatus = DrxEnums.ResultStatus.kOk;
 
-            if (curves == null) return DrxEnums.ResultStatus.InvalidInput;
+            if (curves == null) return DrxEnums.ResultStatus.kInvalidInput;
             // Only the first array and its first curve are checked for emptiness; the highest end
             // point over all curves is returned as an XYZ.
             if (curves.Size > 0 && curves[0].Size > 0)
@@ -811,7 +811,7 @@ namespace Jalranix.DrxUtils
                 }
                 elevation = elev;
             }
-            else lstatus = DrxEnums.ResultStatus.OperationNotSupported;
+            else lstatus = DrxEnums.ResultStatus.kNotImplementable;
 
             return lstatus;
         }
@@ -842,37 +842,37 @@ namespace Jalranix.DrxUtils
         /// <param name="curves2">Input second set of curves</param>
         /// <returns>-1 of curves1 &lt; curves2, 0 if they are identical, 1 otherwise</returns>
         public static DrxEnums.CompareStatus compare(CurveArray curves1, CurveArray curves2) {
-            if (curves1 == null) return DrxEnums.CompareStatus.LessThan;
-            if (curves2 == null) return DrxEnums.CompareStatus.GreaterThan;
+            if (curves1 == null) return DrxEnums.CompareStatus.kSmaller;
+            if (curves2 == null) return DrxEnums.CompareStatus.kBigger;
 
                 DrxEnums.CompareStatus cs;
 
                 // Order is decided first by curve count, then by total length, then by matching
                 // each curve of the first set to some curve of the second.
                 if ((cs = (DrxEnums.CompareStatus) curves1.Size.CompareTo(curves2.Size)) !=
-                    DrxEnums.CompareStatus.Equal)
+                    DrxEnums.CompareStatus.kEquals)
                     return cs;
 
                 var len1 = getLength(curves1);
                 var len2 = getLength(curves2);
-                if ((cs = DrxUtilDb.compare(len1, len2)) != DrxEnums.CompareStatus.Equal)
+                if ((cs = DrxUtilDb.compare(len1, len2)) != DrxEnums.CompareStatus.kEquals)
                     return cs;
 
                 foreach (Curve curruve1 in curves1) {
-                    if (curruve1 == null) return DrxEnums.CompareStatus.LessThan;
+                    if (curruve1 == null) return DrxEnums.CompareStatus.kSmaller;
                     var bFound = false;
                     foreach (Curve curruve2 in curves2) {
-                        if (curruve2 == null) return DrxEnums.CompareStatus.GreaterThan;
+                        if (curruve2 == null) return DrxEnums.CompareStatus.kBigger;
                         cs = DrxUtil.compare(curruve1, curruve2);
-                        if (cs == DrxEnums.CompareStatus.Equal) {
+                        if (cs == DrxEnums.CompareStatus.kEquals) {
                             bFound = true;
                             break;
                         }
                     }
                     // Any unmatched curve gives LessThan regardless of which set is larger.
-                    if (!bFound) return DrxEnums.CompareStatus.LessThan;
+                    if (!bFound) return DrxEnums.CompareStatus.kSmaller;
                 }
-                return DrxEnums.CompareStatus.Equal;
+                return DrxEnums.CompareStatus.kEquals;
         }
 
         /// <summary>
@@ -930,7 +930,7 @@ namespace Jalranix.DrxUtils
                 if (arc1 == null) return false;
                 if (arc2 == null) return false;
                 // Two arcs count as parallel when they share a center, whatever their radii.
-                bParallel = DrxUtil.compare(arc1.Center, arc2.Center) == DrxEnums.CompareStatus.Equal;
+                bParallel = DrxUtil.compare(arc1.Center, arc2.Center) == DrxEnums.CompareStatus.kEquals;
             }
             return bParallel;
         }
@@ -947,10 +947,10 @@ namespace Jalranix.DrxUtils
             // and the computed tolerance is written through the second pointer.
             int i, j, cnt;
 
-            if (((CurveArray) *curves) == null)  return DrxEnums.ResultStatus.InvalidInput;
+            if (((CurveArray) *curves) == null)  return DrxEnums.ResultStatus.kInvalidInput;
             cnt = 0;
             foreach (Curve curve in ((CurveArray) * curves)) {
-                if (curve == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (curve == null) return DrxEnums.ResultStatus.kInvalidInput;
                 if (curve.GetType() != typeof(Line)) cnt++;
             }
             if (((CurveArray) *curves).Size >= 2) {
@@ -1045,12 +1045,12 @@ namespace Jalranix.DrxUtils
                             // A curve joins the chain when either of its ends lies within the
                             // tolerance of the current chain end; the chain end then moves to its
                             // far end.
-                            if (DrxUtilDb.compare(dist, *tolerance) != DrxEnums.CompareStatus.GreaterThan) {
+                            if (DrxUtilDb.compare(dist, *tolerance) != DrxEnums.CompareStatus.kBigger) {
                                 sortedCurves.Append(curve2);
                                 if (sortedInfoArray != null)
                                     sortedInfoArray.Add(infoArray[j]);
                                 if (DrxUtilDb.compare(curve2.GetEndPoint(0).DistanceTo(pt), *tolerance) !=
-                                    DrxEnums.CompareStatus.GreaterThan) {
+                                    DrxEnums.CompareStatus.kBigger) {
                                     pt = curve2.GetEndPoint(1);
                                 }
                                 else
@@ -1074,8 +1074,8 @@ namespace Jalranix.DrxUtils
                     // the last curve, i.e. the chain does not close; the input array is left
                     // holding nulls in the taken slots.
                     if (DrxUtilDb.compare(sortedCurves[0].GetEndPoint(0).DistanceTo(sortedCurves[cnt - 1].
-                            GetEndPoint(0)), *tolerance) == DrxEnums.CompareStatus.GreaterThan && DrxUtilDb.compare( sortedCurves[0].GetEndPoint(1).DistanceTo(sortedCurves[cnt-1].GetEndPoint(0)), *tolerance) == DrxEnums.CompareStatus.GreaterThan &&  DrxUtilDb.compare(sortedCurves[0].GetEndPoint(0).DistanceTo(sortedCurves[cnt-1].GetEndPoint(1)),*tolerance) == DrxEnums.CompareStatus.GreaterThan && DrxUtilDb.compare(sortedCurves[0].GetEndPoint(1).DistanceTo(sortedCurves[cnt-1].GetEndPoint(1)),*tolerance) == DrxEnums.CompareStatus.GreaterThan)
-                        return DrxEnums.ResultStatus.OperationNotSupported;
+                            GetEndPoint(0)), *tolerance) == DrxEnums.CompareStatus.kBigger && DrxUtilDb.compare( sortedCurves[0].GetEndPoint(1).DistanceTo(sortedCurves[cnt-1].GetEndPoint(0)), *tolerance) == DrxEnums.CompareStatus.kBigger &&  DrxUtilDb.compare(sortedCurves[0].GetEndPoint(0).DistanceTo(sortedCurves[cnt-1].GetEndPoint(1)),*tolerance) == DrxEnums.CompareStatus.kBigger && DrxUtilDb.compare(sortedCurves[0].GetEndPoint(1).DistanceTo(sortedCurves[cnt-1].GetEndPoint(1)),*tolerance) == DrxEnums.CompareStatus.kBigger)
+                        return DrxEnums.ResultStatus.kNotImplementable;
                     ((CurveArray) *curves).Clear();
                  
                     if (infoArray != null)
@@ -1089,12 +1089,12 @@ namespace Jalranix.DrxUtils
                         if (sortedInfoArray != null)
                             infoArray.Add(sortedInfoArray[i]);
                     }
-                    return DrxEnums.ResultStatus.Success;
+                    return DrxEnums.ResultStatus.kOk;
                 }
             }
 
             // Reached for fewer than two curves, or for exactly two Lines.
-            return DrxEnums.ResultStatus.OperationNotSupported;
+            return DrxEnums.ResultStatus.kNotImplementable;
         }
 
         /// <summary>
@@ -1153,32 +1153,32 @@ namespace Jalranix.DrxUtils
             XYZ endPt, startPt;
             Line offsetCurveLine = null;
   
-            if (curve == null)                          return DrxEnums.ResultStatus.InvalidInput;
+            if (curve == null)                          return DrxEnums.ResultStatus.kInvalidInput;
             if (curve.GetType() == typeof(Line)) {
                 var vec = (curve.GetEndPoint(1) - curve.GetEndPoint(0)).Normalize();
                 var curveLengthTmp = curve.Length;
-                if (vec == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (vec == null) return DrxEnums.ResultStatus.kInvalidInput;
                 // Despite the name, a line is extended along its own direction by the offset at
                 // both ends; e.g. length 10 with offset 1 gives length 12. Non-line curves are
                 // returned unchanged.
                 startPt = curve.GetEndPoint(0) - vec * dXDirectionOffset;
                 endPt = curve.GetEndPoint(1) + vec * dXDirectionOffset;
-                if (startPt == null) return DrxEnums.ResultStatus.InvalidInput;
-                if (endPt == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (startPt == null) return DrxEnums.ResultStatus.kInvalidInput;
+                if (endPt == null) return DrxEnums.ResultStatus.kInvalidInput;
                 if (bSetCurveToXOYPlane) {
                     startPt = new XYZ(startPt.X, startPt.Y, 0);
                     endPt = new XYZ(endPt.X, endPt.Y, 0);
-                    if (startPt == null) return DrxEnums.ResultStatus.InvalidInput;
-                    if (endPt == null) return DrxEnums.ResultStatus.InvalidInput;
+                    if (startPt == null) return DrxEnums.ResultStatus.kInvalidInput;
+                    if (endPt == null) return DrxEnums.ResultStatus.kInvalidInput;
                 }
                 createNewLine(startPt, endPt, ref offsetCurveLine);
-                if (offsetCurveLine == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (offsetCurveLine == null) return DrxEnums.ResultStatus.kInvalidInput;
                 offsetCurve = offsetCurveLine;
             }
             else {
                  offsetCurve = curve;
             }
-            return DrxEnums.ResultStatus.Success;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1189,35 +1189,35 @@ namespace Jalranix.DrxUtils
         /// <param name="intersectionPoint">Output projected point</param>
         /// <returns>Success if all goes well, InvalidInput otherwise, or NoIntersection if there is no projection</returns>
         public static DrxEnums.ResultStatus projectPointOnCurve(XYZ point, Curve curve, ref XYZ intersectionPoint) {
-            if (point == null) return DrxEnums.ResultStatus.InvalidInput;
-            if (curve == null) return DrxEnums.ResultStatus.InvalidInput;
+            if (point == null) return DrxEnums.ResultStatus.kInvalidInput;
+            if (curve == null) return DrxEnums.ResultStatus.kInvalidInput;
             if (curve.GetType() == typeof(Arc))
             {
                 Arc arc = curve as Arc;
-                if (arc == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (arc == null) return DrxEnums.ResultStatus.kInvalidInput;
                 if (!arc.IsBound)
                 {
                         // An unbound arc is rebuilt as a full circle so Project can act on a bound
                         // curve.
                         var arc2 = Arc.Create(arc.Center, arc.Radius, 0, 2*Math.PI, arc.XDirection,
                             arc.YDirection);
-                        if (arc2 == null) return DrxEnums.ResultStatus.InvalidInput;
+                        if (arc2 == null) return DrxEnums.ResultStatus.kInvalidInput;
                         curve = arc2;
                 }
                 else if (DrxUtilDb.isEqual((arc.Length/arc.Radius),Math.PI)){
 
                     var p = arc.Evaluate(0.5, true);
                     intersectionPoint = p;
-                    return p == null ? DrxEnums.ResultStatus.InvalidInput : DrxEnums.ResultStatus.Success;
+                    return p == null ? DrxEnums.ResultStatus.kInvalidInput : DrxEnums.ResultStatus.kOk;
                 }
             }
             var resPoint = curve.Project(point);
             if (resPoint != null) {
                 var p = resPoint.XYZPoint;
                 intersectionPoint = p;
-                return p == null ? DrxEnums.ResultStatus.InvalidInput : DrxEnums.ResultStatus.Success;
+                return p == null ? DrxEnums.ResultStatus.kInvalidInput : DrxEnums.ResultStatus.kOk;
             }
-            return DrxEnums.ResultStatus.NoIntersection;
+            return DrxEnums.ResultStatus.kNotFound;
         }
 
         /// <summary>
@@ -1229,8 +1229,8 @@ namespace Jalranix.DrxUtils
         public static DrxEnums.ResultStatus getTopElevationOfBottomFaces(List<Solid> solidArray, ref double dElevation) {
             using (DrxRange range = new DrxRange())
             {
-                if (solidArray == null) return DrxEnums.ResultStatus.OperationNotSupported;
-                if (solidArray.Count == 0) return DrxEnums.ResultStatus.OperationNotSupported;
+                if (solidArray == null) return DrxEnums.ResultStatus.kNotImplementable;
+                if (solidArray.Count == 0) return DrxEnums.ResultStatus.kNotImplementable;
 
                 var downVec = -XYZ.BasisZ;
 
@@ -1249,14 +1249,14 @@ namespace Jalranix.DrxUtils
                         if (face.GetType() != typeof(PlanarFace)) continue;
                         var planarFace = face as PlanarFace;
                         if (planarFace == null) continue;
-                        if (DrxUtil.compare(planarFace.FaceNormal, downVec) != DrxEnums.CompareStatus.Equal) continue;
+                        if (DrxUtil.compare(planarFace.FaceNormal, downVec) != DrxEnums.CompareStatus.kEquals) continue;
                         range.add(planarFace.Origin.Z);
                     }
                 }
                 // When no downward face is found, the range's default Max is returned with
                 // Success.
                 dElevation = range.Max;
-                return DrxEnums.ResultStatus.Success;
+                return DrxEnums.ResultStatus.kOk;
             }
         }
 
@@ -1271,10 +1271,10 @@ namespace Jalranix.DrxUtils
         static DrxEnums.ResultStatus addLineToPointCache(Line line, int endPoint, object objSortedCurves, ref List<int> curveIndexes) {
             List<int> tmp;
             bc sortedCurves = objSortedCurves as bc;
-            if (sortedCurves == null) return DrxEnums.ResultStatus.InvalidInput;
-            if (line == null) return DrxEnums.ResultStatus.InvalidInput;
+            if (sortedCurves == null) return DrxEnums.ResultStatus.kInvalidInput;
+            if (line == null) return DrxEnums.ResultStatus.kInvalidInput;
             XYZ prt = line.GetEndPoint(endPoint);
-            if (prt == null) return DrxEnums.ResultStatus.InvalidInput;
+            if (prt == null) return DrxEnums.ResultStatus.kInvalidInput;
             // Returns the existing index list for this point, or inserts an empty one, so all
             // lines sharing an end point share one list.
             object tmpVal = sortedCurves.getAt(prt);
@@ -1282,15 +1282,15 @@ namespace Jalranix.DrxUtils
             {
                 tmp = new List<int>();
                 curveIndexes = tmp;
-                if (tmp == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (tmp == null) return DrxEnums.ResultStatus.kInvalidInput;
                 sortedCurves.insertSorted(prt, tmp);
             }
             else {
                 tmp = tmpVal as List<int>;
                 curveIndexes = tmp;
-                if (tmp == null) return DrxEnums.ResultStatus.InvalidInput;
+                if (tmp == null) return DrxEnums.ResultStatus.kInvalidInput;
             }
-            return DrxEnums.ResultStatus.Success;
+            return DrxEnums.ResultStatus.kOk;
         }
     }
 }

@@ -49,13 +49,13 @@ namespace Jalranix.DrxUtils
                 mInfos.Add(info);
             }
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
         public ResultStatus insertSorted_ElementArray(long insert, Element info)
         {
             int insertPos = 0;
             if (info is null)
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
 
             // When the key is absent, getAt leaves insertPos at the sorted slot for it, which the
             // new ElementArray is inserted at below.
@@ -64,7 +64,7 @@ namespace Jalranix.DrxUtils
             {
                 Autodesk.Revit.DB.ElementArray tempElementArray = new();
                 if (tempElementArray is null)
-                    return ResultStatus.eFailed;
+                    return ResultStatus.kFail;
                 tempElementArray.Append(info);
                 Insert(insertPos, insert);
                 mInfos.Insert(insertPos, tempElementArray);
@@ -74,12 +74,12 @@ namespace Jalranix.DrxUtils
                 // An entry stored through insertSorted may hold info of another type; such a key
                 // cannot be extended and the call fails.
                 if (mSelementArray is not Autodesk.Revit.DB.ElementArray mSElementsArray)
-                    return ResultStatus.eFailed;
+                    return ResultStatus.kFail;
                 // Repeated calls with the same key gather elements into one ElementArray, each
                 // element once.
                 DrxUtil.addUnique(mSElementsArray, info);
             }
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
 
         }
 
@@ -117,9 +117,9 @@ namespace Jalranix.DrxUtils
             {
                 str = this[index];
                 info = mInfos[index];
-                return ResultStatus.eSucceeded;
+                return ResultStatus.kOk;
             }
-            return ResultStatus.eoutOfRange;
+            return ResultStatus.kOutOfRange;
         }
 
         /// <summary>

@@ -132,17 +132,17 @@ public class DrxInt64SortedArray : List<long>, IDisposable
         int num;
         if (intArray == null)
         {
-            return ResultStatus.ksNullPtr;
+            return ResultStatus.kNullReference;
         }
         else if (result == null)
         {
-            return ResultStatus.ksNullPtr;
+            return ResultStatus.kNullReference;
         }
 
         num = intArray.Count;
         if (num == 0)
         {
-            return ResultStatus.ksSuccess;
+            return ResultStatus.kOk;
         }
 
         result.Clear();
@@ -162,7 +162,7 @@ public class DrxInt64SortedArray : List<long>, IDisposable
             k++;
         } while (nStartIndex < num2 && k < num);
 
-        return ResultStatus.ksSuccess;
+        return ResultStatus.kOk;
     }
 
     protected virtual void Dispose(bool disposing)

@@ -70,7 +70,7 @@ namespace Jalranix.DrxUtils
 					mInfos.Insert(nIndex, info);
 				}
 			}
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 		
 		/// <summary>
@@ -83,7 +83,7 @@ namespace Jalranix.DrxUtils
 			Autodesk.Revit.DB.ElementArray t = null; 
 			int index = 0;
 			if (info == null)
-				   return ResultStatus.NullPointer;
+				   return ResultStatus.kNullReference;
 		    
 	        // getAt leaves index at the insertion point on a miss, which the insert below relies
 	        // on.
@@ -92,7 +92,7 @@ namespace Jalranix.DrxUtils
 			{
 				t = new Autodesk.Revit.DB.ElementArray();
 				if (t == null)
-				    return ResultStatus.NullPointer;
+				    return ResultStatus.kNullReference;
 				t.Append(info);
 				Insert(index, insert);	
 				mInfos.Insert(index, t);
@@ -101,10 +101,10 @@ namespace Jalranix.DrxUtils
 			{
 				t = item as Autodesk.Revit.DB.ElementArray;
 				if (t == null)
-				    return ResultStatus.NullPointer;
+				    return ResultStatus.kNullReference;
 				DrxUtil.addUnique(t, info);
 			}
-			return ResultStatus.Succeeded;			
+			return ResultStatus.kOk;			
 		}
 		#endregion
 		
@@ -128,9 +128,9 @@ namespace Jalranix.DrxUtils
 			{
 				str = this[index];
 				info = mInfos[index];
-				return ResultStatus.Succeeded;
+				return ResultStatus.kOk;
 			}
-		 	return ResultStatus.IndexOutOfBounds;
+		 	return ResultStatus.kOutOfRange;
 		}
 		#endregion
 		

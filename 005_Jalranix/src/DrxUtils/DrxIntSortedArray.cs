@@ -137,14 +137,14 @@ namespace Jalranix.DrxUtils
 			int nIndex = 0;
 			int nStartIndex = 0;
 			if (intArray == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 			if (result == null)
-				return ResultStatus.NullPointer;
+				return ResultStatus.kNullReference;
 				
 			int arraySize = intArray.Count;
 			// An empty input returns before result is cleared, so result keeps whatever it held.
 			if (arraySize == 0)
-			    return ResultStatus.Succeeded;
+			    return ResultStatus.kOk;
 			    				
             result.Clear();
 			int pointcloudSize = Count;		
@@ -163,7 +163,7 @@ namespace Jalranix.DrxUtils
 				}
 				while (nStartIndex < pointcloudSize && i < arraySize);
 				
-				return ResultStatus.Succeeded;
+				return ResultStatus.kOk;
 		}
 		#endregion
 	}

@@ -80,7 +80,7 @@ namespace Jalranix.DrxUtils
     {
       if(str_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       if(bIsStringResource_)
       {
@@ -98,7 +98,7 @@ namespace Jalranix.DrxUtils
       // The result of reset() is ignored here, so set() succeeds even when the resource lookup
       // fails and StringValue stays null.
       reset(culture_);
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// The given string fills the slot of the first culture and also becomes the current value, so
@@ -108,12 +108,12 @@ namespace Jalranix.DrxUtils
     {
       if(sCodedStrByCultureEnu_ == null)
       {
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
       }
       mType = EType.kCodedStringByCulture;
       mStringValueByCultureArray.setAt((int)Culture.kFRAApp_CultureEnu, sCodedStrByCultureEnu_);
       msStringValue = sCodedStrByCultureEnu_;
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Only fills a slot; StringValue changes only on the next reset() with that culture.
@@ -138,13 +138,13 @@ namespace Jalranix.DrxUtils
           if(string.IsNullOrEmpty(msStringName))
           {
             DrxUtil.dbgMessage("DrxStringResource::reset() string resource name not defined!");
-            return ResultStatus.eSpecificLoginError;
+            return ResultStatus.kError;
           }
           var resourceManager = DrxResourceManagerProvider.getResourceManager(mModule, culture_);
           if(resourceManager == null)
           {
             DrxUtil.dbgMessage("DrxStringResource::reset() could not find resource manager");
-            return ResultStatus.eSpecificLoginError;
+            return ResultStatus.kError;
           }
           var s = resourceManager.getString(msStringName);
           // The value is cleared before the null check, so a failed lookup leaves StringValue null
@@ -153,7 +153,7 @@ namespace Jalranix.DrxUtils
           if(s == null)
           {
             DrxUtil.dbgMessage("DrxStringResource::reset() could not find string resource");
-            return ResultStatus.eSpecificLoginError;
+            return ResultStatus.kError;
           }
           mCulture = culture_;
         }
@@ -167,7 +167,7 @@ namespace Jalranix.DrxUtils
         }
         break;
       };
-      return ResultStatus.eSucceeded;
+      return ResultStatus.kOk;
     }
     protected String msStringName;
     protected String msStringValue;

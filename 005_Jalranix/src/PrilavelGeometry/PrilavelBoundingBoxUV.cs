@@ -1,8 +1,9 @@
 using Autodesk.Revit.DB;
+using Jalranix.DrxEnums;
+using Jalranix.DrxGeometry;
+using Jalranix.DrxUtils;
 using System.Runtime.InteropServices;
-using Jalranix.PrilavelUtils;
 using System.Runtime.ExceptionServices;
-using Jalranix.PrilavelEnums;
 
 namespace Jalranix.PrilavelGeometry
 {
@@ -90,19 +91,19 @@ namespace Jalranix.PrilavelGeometry
             {
                 return false;
             }
-            if (PrilavelUtilDb.compare(Min.U, box.Max.U) == CompareStatus.Bigger)
+            if (DrxUtilDb.compare(Min.U, box.Max.U) == CompareStatus.kBigger)
             {
                 return false;
             }
-            if (PrilavelUtilDb.compare(Max.U, box.Min.U) == CompareStatus.Smaller)
+            if (DrxUtilDb.compare(Max.U, box.Min.U) == CompareStatus.kSmaller)
             {
                 return false;
             }
-            if (PrilavelUtilDb.compare(Min.V, box.Max.V) == CompareStatus.Bigger)
+            if (DrxUtilDb.compare(Min.V, box.Max.V) == CompareStatus.kBigger)
             {
                 return false;
             }
-            return PrilavelUtilDb.compare(Max.V, box.Min.V) != CompareStatus.Smaller;
+            return DrxUtilDb.compare(Max.V, box.Min.V) != CompareStatus.kSmaller;
         }
         public void add(double u, double v)
         {
@@ -114,7 +115,7 @@ namespace Jalranix.PrilavelGeometry
         {
             if (point == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             // Only this UV overload applies the transform; the XYZ, BoundingBoxXYZ and box
             // overloads all pass through here, so they are transformed too. The U and V overloads
@@ -128,18 +129,18 @@ namespace Jalranix.PrilavelGeometry
                     if (xYZ != null)
                     {
                         add(xYZ.X, xYZ.Y);
-                        return ResultStatus.Ok;
+                        return ResultStatus.kOk;
                     }
                 }
             }
             add(point.U, point.V);
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
         public ResultStatus add(BoundingBoxXYZ box)
         {
             if (box == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             // Only the X and Y of the two corners are used, so Z is dropped and any transform of
             // the BoundingBoxXYZ itself is ignored.
@@ -150,16 +151,16 @@ namespace Jalranix.PrilavelGeometry
         {
             if (point == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             add(new UV(point.X, point.Y));
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
         public ResultStatus add(Curve curve)
         {
             if (curve == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             // The type must match exactly, so subclasses and all other curve types add nothing and
             // still return Ok.
@@ -173,12 +174,12 @@ namespace Jalranix.PrilavelGeometry
             {
                 if (!(curve.GetType() == typeof(Arc)))
                 {
-                    return ResultStatus.Ok;
+                    return ResultStatus.kOk;
                 }
                 Arc arc = (Arc)curve;
                 if (arc == null)
                 {
-                    return ResultStatus.FailInvalidArguments;
+                    return ResultStatus.kInvalidInput;
                 }
                 // Projecting the rightmost point of the full circle onto the arc gives the arc's
                 // rightmost point: the extreme itself when the arc passes through it, otherwise
@@ -210,13 +211,13 @@ namespace Jalranix.PrilavelGeometry
                     addV(intersectionResult4.XYZPoint.Y);
                 }
             }
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
         public ResultStatus add(PrilavelBoundingBoxUV box)
         {
             if (box == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             // The other box's Min and Max pass through the UV overload, so this box's transform is
             // applied to them.
@@ -232,11 +233,11 @@ namespace Jalranix.PrilavelGeometry
                 Max = new UV(u, Max.V);
                 mbInitU = true;
             }
-            else if (PrilavelUtilDb.compare(u, Min.U) == CompareStatus.Smaller)
+            else if (DrxUtilDb.compare(u, Min.U) == CompareStatus.kSmaller)
             {
                 Min = new UV(u, Min.V);
             }
-            else if (PrilavelUtilDb.compare(u, Max.U) == CompareStatus.Bigger)
+            else if (DrxUtilDb.compare(u, Max.U) == CompareStatus.kBigger)
             {
                 Max = new UV(u, Max.V);
             }
@@ -249,11 +250,11 @@ namespace Jalranix.PrilavelGeometry
                 Max = new UV(Max.U, v);
                 mbInitV = true;
             }
-            else if (PrilavelUtilDb.compare(v, Min.V) == CompareStatus.Smaller)
+            else if (DrxUtilDb.compare(v, Min.V) == CompareStatus.kSmaller)
             {
                 Min = new UV(Min.U, v);
             }
-            else if (PrilavelUtilDb.compare(v, Max.V) == CompareStatus.Bigger)
+            else if (DrxUtilDb.compare(v, Max.V) == CompareStatus.kBigger)
             {
                 Max = new UV(Max.U, v);
             }

@@ -1,8 +1,9 @@
 using System.Collections.Generic;
-using Jalranix.PrilavelEnums;
 using Autodesk.Revit.DB;
+using Jalranix.DrxEnums;
+using Jalranix.DrxGeometry;
+using Jalranix.DrxUtils;
 using System;
-using Jalranix.PrilavelUtils;
 using System.Collections;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
@@ -25,8 +26,8 @@ namespace Jalranix.PrilavelGeometry
         /// </summary>
         private FaceArray mFaceArray;
 
-        private readonly PrilavelBoundingBoxXYZ mBoundingBox;
-        public PrilavelBoundingBoxXYZ BoundingBox
+        private readonly DrxBoundingBoxXYZ mBoundingBox;
+        public DrxBoundingBoxXYZ BoundingBox
         {
             get
             {
@@ -112,11 +113,11 @@ namespace Jalranix.PrilavelGeometry
         {
             if (solid == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             if (solid.mSolid == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             // The previous solid is disposed before the copy is taken, so the source must be a
             // different object from this one.
@@ -130,11 +131,11 @@ namespace Jalranix.PrilavelGeometry
             // A failed copy leaves mSolid null, and the call reports FailInvalidArguments.
             if (!(mSolid == null))
             {
-                resultStatus = ResultStatus.Ok;
+                resultStatus = ResultStatus.kOk;
             }
             else
             {
-                resultStatus = ResultStatus.FailInvalidArguments;
+                resultStatus = ResultStatus.kInvalidInput;
             }
             return resultStatus;
         }
@@ -148,32 +149,32 @@ namespace Jalranix.PrilavelGeometry
         /// <summary>
         /// Логические операции между солидами
         /// </summary>
-        public ResultStatus boolOper(PrilavelSolid solid, PrilavelBoolOperType boolOper)
+        public ResultStatus boolOper(PrilavelSolid solid, DrxBoolOperType boolOper)
         {
             Autodesk.Revit.DB.Solid solid2;
-            ResultStatus resultStatus = ResultStatus.Ok;
+            ResultStatus resultStatus = ResultStatus.kOk;
             solid2 = null;
             if (solid == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             if (solid.mSolid == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             if (mSolid == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             try
             {
-                // The enum value is cast directly, so PrilavelBoolOperType must keep the same
+                // The enum value is cast directly, so DrxBoolOperType must keep the same
                 // numbering as BooleanOperationsType.
                 solid2 = BooleanOperationsUtils.ExecuteBooleanOperation(mSolid, solid.mSolid, (BooleanOperationsType)boolOper);
             }
             catch (Exception)
             {
-                resultStatus = ResultStatus.Fail;
+                resultStatus = ResultStatus.kFail;
             }
             if (solid2 != null)
             {
@@ -187,17 +188,17 @@ namespace Jalranix.PrilavelGeometry
         public static ResultStatus boolOperUnite(ref PrilavelSolid solidToModify, PrilavelSolid solidToUnite)
         {
             Autodesk.Revit.DB.Solid solid;
-            ResultStatus resultStatus = ResultStatus.Ok;
+            ResultStatus resultStatus = ResultStatus.kOk;
             if (solidToModify == null)
             {
                 // A null target takes the other object itself, not a copy, so both references then
                 // share one wrapper.
                 solidToModify = solidToUnite;
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
             if (!isValid(solidToUnite))
             {
-                return ResultStatus.FatalInvalidSolid;
+                return ResultStatus.kInvalidData;
             }
             // An empty or degenerate target is replaced by a copy of the other solid rather than
             // united with it.
@@ -213,11 +214,11 @@ namespace Jalranix.PrilavelGeometry
             }
             catch (Exception)
             {
-                resultStatus = ResultStatus.Fail;
+                resultStatus = ResultStatus.kFail;
             }
             // A union whose volume is not above 1e-6 is dropped, and the target keeps its old
             // solid while still reporting Ok.
-            if (solid != null && PrilavelUtilDb.isBigger(solid.Volume, 1E-06))
+            if (solid != null && DrxUtilDb.isBigger(solid.Volume, 1E-06))
             {
                 solidToModify.setSolid(solid);
             }
@@ -241,15 +242,15 @@ namespace Jalranix.PrilavelGeometry
             FaceArray faceArray = getSolidFaces();
             if (faceArray == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             if (curve == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             if (mSolid == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             // Both outputs stay null when nothing crosses, and the call still returns Ok; callers
             // must check the points.
@@ -291,9 +292,9 @@ namespace Jalranix.PrilavelGeometry
                         // the current span; it then replaces the nearer end, so the pair moves
                         // toward the two farthest hits. Example: points at 0 and 4 with a hit at 6
                         // give 6+2=8 > 4, and the pair becomes 0 and 6.
-                        if (PrilavelUtilDb.isBigger(distance1 + distance2, distance))
+                        if (DrxUtilDb.isBigger(distance1 + distance2, distance))
                         {
-                            if (PrilavelUtilDb.isBigger(distance1, distance2))
+                            if (DrxUtilDb.isBigger(distance1, distance2))
                             {
                                 distance = distance1;
                                 point2 = xYZ;
@@ -307,24 +308,24 @@ namespace Jalranix.PrilavelGeometry
                     }
                 }
             }
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Строит солид путем выдавливания кольца на бесконечную высоту по указанному направлению
         /// </summary>
-        public ResultStatus extrude(PrilavelGeRing ring, Autodesk.Revit.DB.XYZ extrusionVector, double elevation)
+        public ResultStatus extrude(DrxGeRing ring, Autodesk.Revit.DB.XYZ extrusionVector, double elevation)
         {
             CurveArray curveArray = new CurveArray();
             if (ring == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             if (curveArray == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             ResultStatus resultStatus = ring.getCurves(curveArray);
-            if (resultStatus != ResultStatus.Ok)
+            if (resultStatus != ResultStatus.kOk)
             {
                 return resultStatus;
             }
@@ -333,19 +334,19 @@ namespace Jalranix.PrilavelGeometry
         /// <summary>
         /// Строит солид путем выдавливания профиля (ломаного) кольца на бесконечную высоту по указанному направлению
         /// </summary>
-        public ResultStatus extrude(PrilavelGeProfile profile, Autodesk.Revit.DB.XYZ extrusionVector, double elevation)
+        public ResultStatus extrude(DrxGeProfile profile, Autodesk.Revit.DB.XYZ extrusionVector, double elevation)
         {
             CurveArrArray curveArrArray = new CurveArrArray();
             if (profile == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             if (curveArrArray == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             ResultStatus resultStatus = profile.getCurves(curveArrArray);
-            if (resultStatus != ResultStatus.Ok)
+            if (resultStatus != ResultStatus.kOk)
             {
                 return resultStatus;
             }
@@ -374,7 +375,7 @@ namespace Jalranix.PrilavelGeometry
             bool flag = false;
             if (arr == null)
             {
-                return ResultStatus.FailInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             // The ring counts as reversed when the first curve's start equals the second curve's
             // end, so each curve's tessellated points are put in reverse order below.
@@ -382,7 +383,7 @@ namespace Jalranix.PrilavelGeometry
             {
                 Autodesk.Revit.DB.Curve first = arr[0];
                 Autodesk.Revit.DB.Curve second = arr[1];
-                flag = (PrilavelUtil.compare(first.GetEndPoint(0), second.GetEndPoint(1)) == CompareStatus.Equal);
+                flag = (DrxUtil.compare(first.GetEndPoint(0), second.GetEndPoint(1)) == CompareStatus.kEquals);
             }
             foreach (Autodesk.Revit.DB.Curve curve in arr)
             {
@@ -421,10 +422,10 @@ namespace Jalranix.PrilavelGeometry
                     // Points shared by neighbouring curves appear twice in tessellation; points
                     // closer than 1e-6 to one already kept are dropped so the outline has no
                     // zero-length edges.
-                    PrilavelUtil.appendUnique(xYZ, xyzArray, 1E-06);
+                    DrxUtil.appendUnique(xYZ, xyzArray, 1E-06);
                 }
                 object oTo = list;
-                PrilavelUtil.clearObject(ref oTo);
+                DrxUtil.clearObject(ref oTo);
                 if (list is IDisposable disposable)
                 {
                     disposable.Dispose();
@@ -432,7 +433,7 @@ namespace Jalranix.PrilavelGeometry
             }
             ResultStatus resultStatus = extrude(xyzArray, extrusionVector, bTransformVerticalGeometry);
             object oTo2 = xyzArray;
-            PrilavelUtil.clearObject(ref oTo2);
+            DrxUtil.clearObject(ref oTo2);
             return resultStatus;
         }
         /// <summary>
@@ -447,7 +448,7 @@ namespace Jalranix.PrilavelGeometry
         /// </summary>
         public ResultStatus extrude(IList<IList<BoundarySegment>> bsaa, XYZ extrusionVector, double zOffset)
         {
-            ResultStatus resultStatus = ResultStatus.Ok;
+            ResultStatus resultStatus = ResultStatus.kOk;
             // Each boundary loop is extruded separately and united into this solid. The returned
             // status is only that of the last loop handled.
             foreach (IList<BoundarySegment> current in bsaa)
@@ -461,9 +462,9 @@ namespace Jalranix.PrilavelGeometry
                 using (PrilavelSolid prilavelSolid = new PrilavelSolid())
                 {
                     resultStatus = prilavelSolid.extrude(current, extrusionVector, zOffset);
-                    if (resultStatus == ResultStatus.Ok)
+                    if (resultStatus == ResultStatus.kOk)
                     {
-                        resultStatus = boolOper(prilavelSolid, PrilavelBoolOperType.Unite);
+                        resultStatus = boolOper(prilavelSolid, DrxBoolOperType.Unite);
                     }
                 }
             }
@@ -516,7 +517,7 @@ namespace Jalranix.PrilavelGeometry
             }
             // A solid counts as valid only if its volume is greater than 1e-6; an empty or
             // near-flat solid is rejected.
-            return PrilavelUtilDb.isBigger(solid.Volume, 1E-06);
+            return DrxUtilDb.isBigger(solid.Volume, 1E-06);
         }
         [return: MarshalAs(UnmanagedType.U1)]
         /// <summary>
@@ -539,7 +540,7 @@ namespace Jalranix.PrilavelGeometry
             {
                 num = 0.0;
             }
-            return PrilavelUtilDb.isBigger(num, 1E-06);
+            return DrxUtilDb.isBigger(num, 1E-06);
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Jalranix.DrxData.DrxProperties
 
         DrxIDataValidation validator = mValidator;
         if (validator == null)
-          return ResultStatus.kNoInput;
+          return ResultStatus.kInvalidInput;
 
         Units unit = default(Units);
         double upper = 0.0;
@@ -57,7 +57,7 @@ namespace Jalranix.DrxData.DrxProperties
 
       // The result is kCancel whether or not an error was shown, so callers cannot tell from it
       // that a dialog appeared.
-      return ResultStatus.kCancel;
+      return ResultStatus.kTransactionAborted;
     }
 
     #region IDisposable

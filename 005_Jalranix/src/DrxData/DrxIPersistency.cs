@@ -1,0 +1,14 @@
+using Jalranix.DrxEnums;
+
+namespace Jalranix.DrxData
+{
+   /// <summary>
+   /// Data that reads and writes itself through a persistency context (written after the Rrx
+   /// family's RrxIPersistency).
+   /// </summary>
+   public interface DrxIPersistency
+   {
+      ResultStatus getParameters(DrxPersistencyContext context);
+      ResultStatus setParameters(DrxPersistencyContext context);
+   }
+}

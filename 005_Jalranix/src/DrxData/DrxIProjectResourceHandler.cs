@@ -1,0 +1,14 @@
+using Jalranix.DrxEnums;
+
+namespace Jalranix.DrxData
+{
+   /// <summary>
+   /// Holds resources in the project that follow the project's culture (written after the Rrx
+   /// family's RrxIProjectResourceHandler).
+   /// </summary>
+   public interface DrxIProjectResourceHandler
+   {
+      ResultStatus resetProjectResource();
+      ResultStatus setCultureToProjectResource(Culture culture);
+   }
+}

@@ -1,0 +1,342 @@
+using System;
+using System.Linq;
+using Autodesk.Revit.DB;
+using Jalranix.DrxEnums;
+using Jalranix.DrxUtils;
+using Jalranix.DrxData;
+using Jalranix.DrxParameters;
+
+using Jalranix.DrxUi;
+
+namespace Jalranix.DrxDataManagers
+{
+  /// <summary>
+  /// Singleton that reads element data from the project and writes it back in three passes: family
+  /// types, elements, and deferred repeat items.
+  /// </summary>
+  public class DrxImportDataInstance : IDisposable
+  {
+    readonly DrxArray mElementHandlerManagerDataArray = new DrxArray();
+    static DrxImportDataInstance mInstance = null;
+    /// <summary>
+    /// This is the last context passed to getElementData, and setElementData reuses it for its
+    /// second pass.
+    /// </summary>
+    WorkingElementDataContext mContext = WorkingElementDataContext.kClonedElements;
+    readonly DrxElementIdClonedArray mElementIdClonedArray = new DrxElementIdClonedArray();
+
+    // Disposable class implementation - Start
+    #region IDisposable Members
+    [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+    protected virtual void Dispose(bool A_0)
+    {
+      if (A_0)
+      {
+        try
+        {
+
+        }
+        finally
+        {
+          try
+          {
+            mElementIdClonedArray.Dispose();
+          }
+          finally
+          {
+            mElementHandlerManagerDataArray.Dispose();
+          }
+        }
+      }
+    }
+
+    public void Dispose()
+    {
+      Dispose(true);
+      System.GC.SuppressFinalize(this);
+    }
+    #endregion
+    // Disposable class implementation - End
+
+    public ResultStatus getElementData(WorkingElementDataContext context)
+    {
+      ResultStatus resultStatus = ResultStatus.eSucceeded;
+      using (ElementArray elementArray = new ElementArray())
+      {
+        object loObject = null;
+
+        int liCountElementHandlerManager = mElementHandlerManagerDataArray.size();
+        int liElementHandlerManager;
+
+        // The context is saved here so that setElementData writes back in the same context that
+        // was read.
+        mContext = context;
+
+        for (liElementHandlerManager = 0; liElementHandlerManager < liCountElementHandlerManager; ++liElementHandlerManager)
+        {
+          DrxElementHandlerManagerData loElementHandlerManager = mElementHandlerManagerDataArray.getAt(liElementHandlerManager) as DrxElementHandlerManagerData;
+          if (loElementHandlerManager != null)
+          {
+            DrxIImportData loImportData = loElementHandlerManager.ImportData as DrxIImportData;
+            if (loImportData != null)
+            {
+              resultStatus = loImportData.getWorkingElementData(context, loElementHandlerManager);
+
+              int liElementHandler;
+              int liCountElementHandler = loElementHandlerManager.ElementHandlerArray.size();
+              for (liElementHandler = 0; liElementHandler < liCountElementHandler; ++liElementHandler)
+              {
+                DrxElementHandlerData loElementHandler = loElementHandlerManager.ElementHandlerArray.getAt(liElementHandler) as DrxElementHandlerData;
+                if (loElementHandler != null)
+                {
+                  DrxIElementHandler loIElementHandler = loElementHandler.ElementHandler;
+                  if (loIElementHandler != null)
+                  {
+                    DrxFamily loFamilyElementHandler = null;
+
+                    // This is an exact type match, so subclasses of DrxFamily are not treated as
+                    // families here.
+                    if (loIElementHandler.GetType() == typeof(DrxFamily))
+                    {
+                      loFamilyElementHandler = loIElementHandler as DrxFamily;
+                      (loIElementHandler as DrxFamily).FamilyName.reset(DrxResourceManagerProvider.getProjectCulture());
+                    }
+
+                    resultStatus = loIElementHandler.getAllElementsInProject(elementArray);
+                    foreach (Element loElement in elementArray)
+                    {
+                      // Test if Element is ok
+                      if (loElement == null)
+                        continue;
+
+                      // This is reset for every element so a null result from getData cannot reuse
+                      // data from the previous element.
+                      loObject = null;
+                      resultStatus = loImportData.getData(context, loElement, ref loObject);
+
+                      // Test if element doesnt accept getData
+                      if (resultStatus == ResultStatus.eFamilySymbolNotFound || resultStatus == ResultStatus.eInvalidFamilyType)
+                        continue;
+                      // Test if element is a clone element
+                      else if (resultStatus == ResultStatus.eElementClonedOrCopied || resultStatus == ResultStatus.eOrphanCopiedElement)
+                        continue;
+                      else if (loObject == null)
+                        continue;
+
+                      // Test if is not a Drx element Data
+                      DrxImportData loElementData = loObject as DrxImportData;
+
+                      if (loElementData == null)
+                        continue;
+
+                      loElementHandler.ElementDataArray.add(loElementData);
+                    }
+
+                    // Get the data from the family types
+                    if (loFamilyElementHandler != null && loElementHandler.ElementTypeSetDataHandler != null && context == WorkingElementDataContext.kImportData)
+                    {
+                      // If we didnt get the family types, try reload it and try to get the family types
+                      if ((loFamilyElementHandler as DrxFamily).DBFamily == null)
+                      {
+                        bool lbFamilyLoaded = loFamilyElementHandler.isFamilyLoaded();
+                        // If the family cannot be loaded, only the family-type step is skipped,
+                        // because this continue moves to the next element handler.
+                        if (!lbFamilyLoaded || ((loFamilyElementHandler as DrxFamily).DBFamily == null))
+                          continue;
+                      }
+
+                      DrxParameterUtil.getParametersFromFamilyTypes((loFamilyElementHandler as DrxFamily).DBFamily, (loFamilyElementHandler as DrxFamily).FamilyId, loElementHandler.ElementTypeDataArray);
+                      resultStatus = loImportData.validateData(WorkingElementDataContext.kImportData, loElementHandler.ElementTypeDataArray);
+                    }
+                  }
+                }
+              }
+            }
+          }
+        }
+      }
+
+      return resultStatus;
+    }
+
+    public void add(DrxIImportData @object)
+    {
+      if (@object != null)
+      {
+        // If the object doesnt exist in the datalist
+        if (!mElementHandlerManagerDataArray.find(@object))
+        {
+          DrxElementHandlerManagerData loObject = new DrxElementHandlerManagerData();
+          if (loObject != null)
+          {
+            loObject.ImportData = @object;
+            mElementHandlerManagerDataArray.add(loObject);
+          }
+        }
+      }
+    }
+
+    /// <summary>
+    /// The order of the passes matters. Family types are written first and the model is
+    /// regenerated, so element data is then set against the updated types. Deferred items are
+    /// written last, after everything has been imported and regenerated.
+    /// </summary>
+    public ResultStatus setElementData()
+    {
+      ResultStatus resultStatus = ResultStatus.eSucceeded;
+
+      // First iteration
+      // Set the parameters of the family types
+      int liCountElementHandlerManager = mElementHandlerManagerDataArray.size();
+      for (int liElementHandlerManagerIndex = 0; liElementHandlerManagerIndex < liCountElementHandlerManager; ++liElementHandlerManagerIndex)
+      {
+        DrxElementHandlerManagerData loElementHandlerManager = mElementHandlerManagerDataArray.getAt(liElementHandlerManagerIndex) as DrxElementHandlerManagerData;
+        if (loElementHandlerManager != null && loElementHandlerManager.ImportData != null)
+        {
+          for (int liElementHandlerIndex = 0; liElementHandlerIndex < loElementHandlerManager.ElementHandlerArray.size(); ++liElementHandlerIndex)
+          {
+            DrxElementHandlerData loElementHandler = loElementHandlerManager.ElementHandlerArray.getAt(liElementHandlerIndex) as DrxElementHandlerData;
+            if (loElementHandler != null && loElementHandler.ElementTypeSetDataHandler != null)
+            {
+              DrxIElementHandler loIElementHandler = loElementHandler.ElementTypeSetDataHandler as DrxIElementHandler;
+
+              if (loIElementHandler != null && loIElementHandler.GetType() == typeof(DrxFamily))
+              {
+                // If we didnt get the family types, try reload it and try to get the family types
+                if ((loIElementHandler as DrxFamily).DBFamily == null)
+                  resultStatus = (loIElementHandler as DrxFamily).getFamilyTypes();
+
+                for (int liParameterFamilyTypes = 0; liParameterFamilyTypes < loElementHandler.ElementTypeDataArray.size(); ++liParameterFamilyTypes)
+                {
+                  DrxParameterDataArray lElementParamFamilyTypes = loElementHandler.ElementTypeDataArray.getAt(liParameterFamilyTypes) as DrxParameterDataArray;
+                  if (lElementParamFamilyTypes != null)
+                    resultStatus = DrxParameterUtil.setParametersFromFamilyTypes(loIElementHandler, lElementParamFamilyTypes);
+                }
+              }
+            }
+          }
+        }
+      }
+
+      // Regenerate
+      //----------------
+      DrxUtil.documentRegenerate(null);
+      //----------------
+
+      // Second iteration
+      // Setting actual data
+      for (int liElementHandlerManagerIndex = 0; liElementHandlerManagerIndex < liCountElementHandlerManager; ++liElementHandlerManagerIndex)
+      {
+        DrxElementHandlerManagerData loElementHandlerManager = mElementHandlerManagerDataArray.getAt(liElementHandlerManagerIndex) as DrxElementHandlerManagerData;
+        if (loElementHandlerManager != null)
+        {
+          DrxIImportData loIImportData = loElementHandlerManager.ImportData as DrxIImportData;
+          if (loIImportData != null)
+          {
+            // The dialog is advanced twice per import handler, once before setting data and once
+            // after endSetData, so its step count must allow two steps per handler.
+            if (DrxUiManager.instance().getCurrentProgressDialog() != null)
+              DrxUiManager.instance().ProgressDialogPerfomStep(false);
+
+            for (int liElementHandlerIndex = 0; liElementHandlerIndex < loElementHandlerManager.ElementHandlerArray.size(); ++liElementHandlerIndex)
+            {
+              DrxElementHandlerData loElementHandler = loElementHandlerManager.ElementHandlerArray.getAt(liElementHandlerIndex) as DrxElementHandlerData;
+              if (loElementHandler != null)
+              {
+                for (int liElementDataIndex = 0; liElementDataIndex < loElementHandler.ElementDataArray.size(); ++liElementDataIndex)
+                {
+                  DrxImportData loImportData = loElementHandler.ElementDataArray.getAt(liElementDataIndex) as DrxImportData;
+                  if (loImportData != null)
+                    loIImportData.setData(mContext, loImportData);
+                }
+              }
+            }
+
+            // endSetData runs once per handler after all its elements have been set. A failing
+            // setData result in this pass is ignored.
+            resultStatus = loIImportData.endSetData(mContext);
+
+            if (DrxUiManager.instance().getCurrentProgressDialog() != null)
+              DrxUiManager.instance().ProgressDialogPerfomStep(false);
+          }
+        }
+      }
+
+      // Regenerate
+      //------------------
+      DrxUtil.documentRegenerate(null);
+      //------------------
+
+      // Third iteration
+      // Process all elements that need it after all the elements were imported
+      for (int liElementHandlerManagerIndex = 0; liElementHandlerManagerIndex < liCountElementHandlerManager; ++liElementHandlerManagerIndex)
+      {
+        DrxElementHandlerManagerData loElementHandlerManager = mElementHandlerManagerDataArray.getAt(liElementHandlerManagerIndex) as DrxElementHandlerManagerData;
+        if (loElementHandlerManager != null)
+        {
+          DrxIImportData loIImportData = loElementHandlerManager.ImportData as DrxIImportData;
+          if (loIImportData != null)
+          {
+            for (int liElementHandlerIndex = 0; liElementHandlerIndex < loElementHandlerManager.ElementHandlerArray.size(); ++liElementHandlerIndex)
+            {
+              DrxElementHandlerData loElementHandler = loElementHandlerManager.ElementHandlerArray.getAt(liElementHandlerIndex) as DrxElementHandlerData;
+              if (loElementHandler != null)
+              {
+                for (int liElementDataIndex = 0; liElementDataIndex < loElementHandler.ElementDataArray.size(); ++liElementDataIndex)
+                {
+                  DrxImportData loImportData = loElementHandler.ElementDataArray.getAt(liElementDataIndex) as DrxImportData;
+                  if (loImportData != null)
+                    resultStatus = loIImportData.setData(WorkingElementDataContext.kUpdateReferenceIds, loImportData);
+                }
+              }
+            }
+          }
+        }
+      }
+
+      return resultStatus;
+    }
+
+    /// <summary>
+    /// Clears the collected handlers and cloned ids so the singleton can be reused for another run.
+    /// Registered handlers must then be added again.
+    /// </summary>
+    public void reset()
+    {
+      mElementHandlerManagerDataArray.removeAll();
+      mElementIdClonedArray.removeAll();
+    }
+
+    public DrxElementIdClonedArray ElementIdClonedArray
+    {
+      get
+      {
+        return mElementIdClonedArray;
+      }
+    }
+
+    public DrxArray ElementHandlerManagerDataArray
+    {
+      get
+      {
+        return mElementHandlerManagerDataArray;
+      }
+    }
+
+    /// <summary>
+    /// Creates the instance lazily on first use. There is no locking, so two threads calling this
+    /// at the same time could each create an instance.
+    /// </summary>
+    public static DrxImportDataInstance instance()
+    {
+      if (mInstance == null)
+      {
+        mInstance = new DrxImportDataInstance();
+        if (mInstance == null)
+          return null;
+      }
+
+      return mInstance;
+    }
+  }
+}

@@ -1,0 +1,17 @@
+using Autodesk.Revit.DB;
+using Jalranix.DrxEnums;
+
+namespace Jalranix.DrxUtils
+{
+   /// <summary>
+   /// Hands out the elements of one kind in the project (written after the Brx family's
+   /// BrxIElementHandler).
+   /// </summary>
+   public interface DrxIElementHandler
+   {
+      /// <summary>
+      /// Fills the caller's ElementArray in place with every element in the project.
+      /// </summary>
+      ResultStatus getAllElementsInProject(ElementArray elements);
+   }
+}

@@ -1,0 +1,10 @@
+namespace Jalranix.DrxUtils
+{
+   /// <summary>
+   /// What dialogs are handed to format quantities (after the Rrx family's RrxIFormatQuantityData;
+   /// the Drx callers call none of its members).
+   /// </summary>
+   public interface DrxIFormatQuantityData
+   {
+   }
+}
