@@ -37,7 +37,7 @@ namespace Jalranix
             /// Readonly wrapper reused for every active document; only its Document is swapped, so
             /// the instance itself is never replaced.
             /// </summary>
-            protected readonly DrxDocumentId mActiveDocumentId;
+            protected readonly DrxDocumentId mActiveDocumentId = new DrxDocumentId();
             protected object mActiveData;
 
             protected int mnUpdaterIndex;

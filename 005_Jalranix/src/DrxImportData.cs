@@ -27,14 +27,14 @@ namespace Jalranix
         {
             private DrxParametersData mParametersData;
             private DBXYZ mLocation;
-            private readonly DrxElementId mOwnerViewId;
+            private readonly DrxElementId mOwnerViewId = new DrxElementId();
             private bool mbHasFamilyInstance;
             private object mAdditionalData;
 
             private string mTypeName;
             private Color mProjColor;
             private bool mbIsHidden;
-            private readonly DrxElementId mProjLinePatternId;
+            private readonly DrxElementId mProjLinePatternId = new DrxElementId();
             private int mnProjLineWeight;
 
             public virtual int CompareTo(object obj)
@@ -67,7 +67,7 @@ namespace Jalranix
                 if (element.OwnerViewId != null)
                     view = Context.currentContext().document().GetElement(element.OwnerViewId) as DBView;
                 else
-                    DrxUtil.getView(element, EnumDefs.Modules.kRvtModule, ref view);
+                    DrxUtil.getView(element, EnumDefs.Modules.kNone, ref view);
 
                 if (view == null)
                     return EnumDefs.ResultStatus.kInvalidInput;
@@ -117,7 +117,7 @@ namespace Jalranix
                 if (element.OwnerViewId != null)
                     view = Context.currentContext().document().GetElement(element.OwnerViewId) as DBView;
                 else
-                    DrxUtil.getView(element, EnumDefs.Modules.kRvtModule, ref view);
+                    DrxUtil.getView(element, EnumDefs.Modules.kNone, ref view);
 
                 if (view == null)
                     return EnumDefs.ResultStatus.kInvalidInput;

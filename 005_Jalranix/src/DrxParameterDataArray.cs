@@ -35,7 +35,7 @@ namespace Jalranix
                 try
                 {
                     msName = null;
-                    mFamilyId = EnumDefs.FamilyId.None;
+                    mFamilyId = EnumDefs.FamilyId.kInvalid;
                 }
                 catch
                 {

@@ -179,7 +179,7 @@ namespace Jalranix.DrxApplication {
             catch (System.Exception) {
               // Any failure to write is shown to the user instead of being thrown; the culture
               // change already made in memory stays in place.
-              DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi);
+              DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
               if (null != pResMan) {
                 string str1 = pResMan.getString("Task_Dialog_Error_XML");
                 string str2 = string.Format(pResMan.getString("Task_Dialog_Error_XML"), pResMan.getString("ModuleNameBase"));

@@ -37,7 +37,7 @@ namespace Jalranix.DrxApplication
 			mResult = Autodesk.Revit.UI.Result.Succeeded;
 			// One below the first command value marks "no command assigned" until a derived
 			// command sets its own.
-			mCommand = DrxE.Commands.JalranixCommandFirst - 1;
+			mCommand = DrxE.Commands.kAreabook_AreaCalculation - 1;
 		}
 
 		#region handle disposable items

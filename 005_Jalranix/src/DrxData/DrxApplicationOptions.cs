@@ -12,7 +12,7 @@ namespace Jalranix.DrxData
 		public DrxApplicationOptions() {
 			mnStandard = -1;
 			mnModuleUID = -1;
-			mUiCulture = Culture.Invalid;
+			mUiCulture = Culture.kInvalid;
 		} 
 
 		private void cleanup()  {
@@ -52,7 +52,7 @@ namespace Jalranix.DrxData
 		/// <summary>
 		/// Read and parse failures are caught, so the result is Succeeded even when nothing was
 		/// read, except when no configuration path exists; options then keep their defaults of -1
-		/// and Culture.Invalid.
+		/// and Culture.kInvalid.
 		/// </summary>
 		public ResultStatus initFromXMLfile() {
 			using (DrxXMLParser parser = new DrxXMLParser()) {

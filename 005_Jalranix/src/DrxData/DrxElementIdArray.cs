@@ -14,7 +14,7 @@ namespace Jalranix.DrxData
     #region Class
 	public partial class DrxElementIdArray: IComparable, IEnumerable, DrxIPersistency, IDisposable
 	{
-		private readonly DrxIntSortedArray mIds = null;
+		private readonly DrxIntSortedArray mIds = new DrxIntSortedArray();
 		
 		#region Finalizing
 		private void DisposeInternal()
@@ -305,6 +305,56 @@ namespace Jalranix.DrxData
 				status = add(elem.Id.IntegerValue);
 			}
 			return status;
+		}
+
+		/// <summary>
+		/// Adds the id in sorted order, as find and intersect need; an id already present is not
+		/// added again. (Written from the callers: the part of this partial class that held the
+		/// single-id members is not in the first commit.)
+		/// </summary>
+		public ResultStatus add(int item)
+		{
+			mIds.addSorted(item);
+			return ResultStatus.kOk;
+		}
+
+		public ResultStatus add(ElementId item)
+		{
+			if (item == null)
+				return ResultStatus.kInvalidInput;
+			return add(item.IntegerValue);
+		}
+
+		public ResultStatus add(Element item)
+		{
+			if (item == null)
+				return ResultStatus.kInvalidInput;
+			if (item.Id == null)
+				return ResultStatus.kInvalidInput;
+			return add(item.Id.IntegerValue);
+		}
+
+		/// <summary>
+		/// Removes the id; an id not in the array leaves it unchanged.
+		/// </summary>
+		public ResultStatus remove(int item)
+		{
+			mIds.remove(item);
+			return ResultStatus.kOk;
+		}
+
+		public ResultStatus remove(ElementId item)
+		{
+			if (item == null)
+				return ResultStatus.kInvalidInput;
+			return remove(item.IntegerValue);
+		}
+
+		public ResultStatus remove(Element item)
+		{
+			if (item == null || item.Id == null)
+				return ResultStatus.kInvalidInput;
+			return remove(item.Id.IntegerValue);
 		}
 
 		public ResultStatus Append(Element item)

@@ -10,9 +10,9 @@ namespace Jalranix.DrxData
     /// </summary>
     public class DrxElementIdCloned : IComparable, IDisposable
     {
-        private readonly DrxElementId mInitialId;
-        private readonly DrxElementId mNewId;
-        private readonly DrxElementIdArray mInitialIdReferences;
+        private readonly DrxElementId mInitialId = new DrxElementId();
+        private readonly DrxElementId mNewId = new DrxElementId();
+        private readonly DrxElementIdArray mInitialIdReferences = new DrxElementIdArray();
 
         private void disposeManaged()
         {

@@ -13,8 +13,8 @@ namespace Jalranix.DrxData
     /// </summary>
     public class DrxElementIdToElementIdArrayMap : IDisposable
     {
-        private readonly DrxElementIdArray mElementIdArray;
-        private readonly List<DrxElementIdArray> mElementIdArrayArray;
+        private readonly DrxElementIdArray mElementIdArray = new DrxElementIdArray();
+        private readonly List<DrxElementIdArray> mElementIdArrayArray = new List<DrxElementIdArray>();
 
         private void disposeManaged()
         {
@@ -113,7 +113,7 @@ namespace Jalranix.DrxData
             if(index >= 0 && index < this.mElementIdArray.Count && index < mElementIdArrayArray.Count)
             {
                 // Keys are stored as integers; a negative value resolves to a null key element.
-                int iFamElementId = this.mElementIdArray[index];
+                int iFamElementId = this.mElementIdArray.op_Subscript(index);
                 Autodesk.Revit.DB.Element elem;
                 if (iFamElementId < 0)
                 {
@@ -141,7 +141,7 @@ namespace Jalranix.DrxData
 
             if (index >= 0 && index < this.mElementIdArray.Count && index < mElementIdArrayArray.Count)
             {
-                int iFamElementId = this.mElementIdArray[index];
+                int iFamElementId = this.mElementIdArray.op_Subscript(index);
                 Autodesk.Revit.DB.Element elem;
                 if (iFamElementId < 0)
                 {
@@ -216,7 +216,7 @@ namespace Jalranix.DrxData
         {
             if(index >= 0 && index < this.mElementIdArray.Count)
             {
-                int iFamElementId = this.mElementIdArray[index];
+                int iFamElementId = this.mElementIdArray.op_Subscript(index);
                 Autodesk.Revit.DB.Element elem;
                 if (iFamElementId < 0)
                 {

@@ -36,7 +36,7 @@ namespace Jalranix.DrxData
 		/// Indexed by working-family id; entry i is expected to describe family slot i, as
 		/// checkWorkingFamilies adds them in id order.
 		/// </summary>
-		protected readonly DrxArray mWorkingFamilies;
+		protected readonly DrxArray mWorkingFamilies = new DrxArray();
 
 		public int CurrentStandard
 		{
@@ -119,7 +119,7 @@ namespace Jalranix.DrxData
 							DrxArray familyNames = workingFamiliesDictionaryFamilyGroupData.getFamilyNames();
 							if (familyNames != null)
                             {
-								DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.Revit);
+								DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kDrxBase);
                                 int num2 = num;
 								num++;
 								DrxPropertyStringList.createProperty(getWorkingFamiliesFamilyEditName(i), ppPropertyArray, num2, familyNames, false, false);
@@ -359,7 +359,7 @@ namespace Jalranix.DrxData
 			// Defaults are only appended when the list is shorter than the expected count, so a
 			// second call on a filled list does not duplicate entries.
 			int num = ((mWorkingFamilies.size() < getWorkingFamiliesCount()) ? 1 : 0);
-			DrxResourceManager projectResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.Parameters);
+			DrxResourceManager projectResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.kDrxBase_Project);
 			for (int i = 0; i < getWorkingFamiliesCount(); i++)
 			{
 				string workingFamiliesDictionaryName = getWorkingFamiliesDictionaryName(i);
@@ -381,7 +381,7 @@ namespace Jalranix.DrxData
 						string workingFamiliesDefaultFamilyName = getWorkingFamiliesDefaultFamilyName(i);
 						if (workingFamiliesDefaultFamilyName != null)
 						{
-							drxDictionaryFamilyGroupData?.FamilyGroup.DefaultFamily.FamilyName.set(workingFamiliesDefaultFamilyName, true, Jalranix.DrxEnums.Modules.Parameters, DrxResourceManagerProvider.getProjectCulture());
+							drxDictionaryFamilyGroupData?.FamilyGroup.DefaultFamily.FamilyName.set(workingFamiliesDefaultFamilyName, true, Jalranix.DrxEnums.Modules.kDrxBase_Project, DrxResourceManagerProvider.getProjectCulture());
 							drxWorkingFamilyData.Id = i;
 							// The stored name is the default file name from the project resources
 							// without its extension; ".rfa" is added back when writing the
@@ -408,7 +408,7 @@ namespace Jalranix.DrxData
 				return ResultStatus.kOk;
 			}
 			bool flag = false;
-			DrxResourceManager projectResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.Parameters);
+			DrxResourceManager projectResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.kDrxBase_Project);
 			Commands command = (Commands)(-1);
 			if (DrxExternalCommand.getActiveCommand() is DrxExternalCommand drxExternalCommand)
 			{
@@ -481,14 +481,14 @@ namespace Jalranix.DrxData
                 while (++i < num);
 				if (bRevitProjectHasWorkedWithJALRANIXModuleBefore && flag3)
 				{
-					DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.Revit);
+					DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kDrxBase);
 					if (resourceManager == null)
                     {
                         return ResultStatus.kInvalidInput;
                     }
                     // At most one dialog is shown, after the loop, however many families are
                     // missing.
-                    DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_WorkingFamilyMissing"), resourceManager.getString("TaskDialog_WorkingFamilyMissing"), TaskDialogButtons.Ok);
+                    DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_WorkingFamilyMissing"), resourceManager.getString("TaskDialog_WorkingFamilyMissing"), TaskDialogButtons.kOk);
 				}
 				if (flag)
 				{

@@ -8,7 +8,7 @@ namespace Jalranix.DrxDataManagers {
   /// A standard step that owns an array of custom steps, run after its own work.
   /// </summary>
   public class DrxAlgorithmStandard : DrxAlgorithmArray {
-    protected readonly DrxAlgorithmArray mAlgorithmCustomArray;
+    protected readonly DrxAlgorithmArray mAlgorithmCustomArray = new DrxAlgorithmArray();
     protected int mnId;
     public override ResultStatus init() {
       base.init();

@@ -78,7 +78,7 @@ namespace Jalranix.DrxDataManagers
 		public void cachePurge() { }
 		private Autodesk.Revit.DB.ViewDetailLevel mDetailLevel;
 
-		private readonly DrxArray mBodyCache;
+		private readonly DrxArray mBodyCache = new DrxArray();
 		private int mnBodyType;
 
 		#endregion

@@ -299,7 +299,7 @@ namespace Jalranix.DrxDataManagers
         {
             using (DrxXMLParser pReader = new DrxXMLParser())
             {
-                DrxResourceManager pResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kApplication);
+                DrxResourceManager pResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
                 string sFileName = DrxUtilDb.getRevitExtendedApplicationPath();
                 DrxOptionsData optionsData = mOptionsData;
@@ -370,10 +370,10 @@ namespace Jalranix.DrxDataManagers
                 }
 
                 // An empty or unreadable standards file still yields one entry, because the list
-                // falls back to AreaCalculationStandard.Brasilian.
+                // falls back to AreaCalculationStandard.kInternational.
                 if (standardArray.size() == 0)
                 {
-                    standardArray.add(AreaCalculationStandard.Brasilian);
+                    standardArray.add(AreaCalculationStandard.kInternational);
                 }
 
                 for (int i = 0, n = standardArray.size(); i < n; i++)
@@ -417,7 +417,7 @@ namespace Jalranix.DrxDataManagers
             using (DrxXMLParser pReader = new DrxXMLParser())
             {
 
-                DrxResourceManager pResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kApplication);
+                DrxResourceManager pResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
                 string sFileName = DrxUtilDb.getRevitExtendedApplicationPath();
                 if (sFileName == null)
@@ -529,7 +529,7 @@ namespace Jalranix.DrxDataManagers
         {
             if (DrxUiManager.instance().getCurrentProgressDialog() != null)
             {
-                DrxResourceManager pResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kApplication);
+                DrxResourceManager pResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
                 if (pResourceManager == null)
 				{
 					return;

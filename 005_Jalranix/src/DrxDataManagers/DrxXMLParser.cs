@@ -18,12 +18,12 @@ namespace Jalranix.DrxDataManagers
 		protected string mFileName;
 		protected XmlDocument mXMLDocument;
 		protected XmlTextReader mXMLReader;
-		protected readonly Stack mStatus;
+		protected readonly Stack mStatus = new Stack();
 		protected DrxIPersistency mDataReader;
-		protected readonly DrxPersistencyContext mContext;
+		protected readonly DrxPersistencyContext mContext = new DrxPersistencyContext(PersistencyType.kXML);
 		protected string msCurrentRecordName;
 		protected string msCurrentRecordValue;
-		protected readonly DrxMap mAttributes;
+		protected readonly DrxMap mAttributes = new DrxMap();
 		#endregion
 		
 		private void cleanup() {

@@ -15,13 +15,13 @@ namespace Jalranix.DrxGeometry
     public class DrxBoundingBoxXYZ : IDisposable
     {
         /// <since where="Revit API released in 2016"/>
-        readonly DrxRange mRangeX;
+        readonly DrxRange mRangeX = new DrxRange();
 
         /// <since where="Revit API released in 2016"/>
-        readonly DrxRange mRangeY;
+        readonly DrxRange mRangeY = new DrxRange();
 
         /// <since where="Revit API released in 2016"/>
-        readonly DrxRange mRangeZ;
+        readonly DrxRange mRangeZ = new DrxRange();
 
         /// <since where="Revit API released in 2016"/>
         XYZ mMin;

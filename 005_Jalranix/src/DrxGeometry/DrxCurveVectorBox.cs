@@ -21,14 +21,14 @@ namespace Jalranix.DrxGeometry
         private Curve mCurve;
         private XYZ mVector;
         private bool mbCollectGeometry;
-        private readonly CurveArrArray mCurveArrArray;
-        private readonly DrxArray mFaceGeometry;
+        private readonly CurveArrArray mCurveArrArray = new CurveArrArray();
+        private readonly DrxArray mFaceGeometry = new DrxArray();
         private CurveArray mCurveArray;
 
         //
         // Temporary storage only
 		//
-        private readonly List<XYZ> mPoints;
+        private readonly List<XYZ> mPoints = new List<XYZ>();
 
         //
         // Disposer helper method.

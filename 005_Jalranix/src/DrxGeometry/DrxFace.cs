@@ -52,7 +52,7 @@ namespace Jalranix.DrxGeometry
 
         #region " Private or Protected Methods "
 
-        private readonly CurveArray mCurveArray;
+        private readonly CurveArray mCurveArray = new CurveArray();
         private XYZ mMidPoint;
         private double mdPerimeter;
 

@@ -14,7 +14,7 @@ namespace Jalranix.DrxGeometry
     {
         private readonly Dictionary<object, object> mGeometryCache;
         private readonly Dictionary<object, object> mStairCache;
-        private readonly List<String> mUpdatedLevels;
+        private readonly List<String> mUpdatedLevels = new List<String>();
         bool mbInitialized;
         bool mbCacheIs3D;
         static DrxFullGeometryManager mpInstance = null;
@@ -27,7 +27,7 @@ namespace Jalranix.DrxGeometry
         /// Holds the geometry profiles of known elements, one profile per element and level.
         /// The key is a pair of the element's integer id and its level's integer id, and the value is a DrxGeProfile
         /// </summary>
-        private readonly DrxMap mRoomElementsProfilesMap;
+        private readonly DrxMap mRoomElementsProfilesMap = new DrxMap();
 
         /// <summary>
         /// Lazily created single instance that is not thread-guarded; callers share its caches.

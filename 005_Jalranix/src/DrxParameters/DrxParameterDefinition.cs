@@ -311,8 +311,8 @@ namespace Jalranix.DrxParameters
         mParameterGroup = value;
       }
     }
-    protected readonly DrxStringResource mName;
-    protected readonly DrxIntIntId mId;
+    protected readonly DrxStringResource mName = new DrxStringResource();
+    protected readonly DrxIntIntId mId = new DrxIntIntId();
     protected DrxParameterDefinitionGroup mParameterGroup;
     protected Definition mDefinition;
 

@@ -83,7 +83,7 @@ namespace Jalranix.DrxParameters
 
             // The name source is set before the id range check, so a definition rejected below
             // still carries its name.
-            newParameterDefinitionShared.ResourceName.SetSource(paramName, bParamNameIsResourceName, Jalranix.DrxEnums.Modules.kRrxBase, DrxResourceManagerProvider.getProjectCulture());
+            newParameterDefinitionShared.ResourceName.SetSource(paramName, bParamNameIsResourceName, Jalranix.DrxEnums.Modules.kDrxBase, DrxResourceManagerProvider.getProjectCulture());
 
             // Id1 must lie in 0..101 inclusive. Outside that range nothing is stored in the array
             // or in the group.
@@ -177,7 +177,7 @@ namespace Jalranix.DrxParameters
 
             // Family names are literal, belong to the Generic module and are fixed to the USA
             // culture. Shared names use the project culture instead.
-            newParameterDefinitionFamily.ResourceName.SetSource(paramName, false, Jalranix.DrxEnums.Modules.kRrxBase, Jalranix.DrxEnums.Culture.kNeutral);
+            newParameterDefinitionFamily.ResourceName.SetSource(paramName, false, Jalranix.DrxEnums.Modules.kDrxBase, Jalranix.DrxEnums.Culture.kNeutral);
 
             // Family ids skip the 0..101 check applied to shared ids, and Id2 is always 0.
             newParameterDefinitionFamily.Id.Id1 = (int)paramId;

@@ -92,7 +92,7 @@ namespace Jalranix.DrxParameters
                 return ResultStatus.kAlreadyInList;
 
             parameterDefinitionGroup = new DrxParameterDefinitionGroup();
-            parameterDefinitionGroup.ResourceName.SetSource(groupName, true, Modules.kRrxBase, DrxResourceManagerProvider.getProjectCulture());
+            parameterDefinitionGroup.ResourceName.SetSource(groupName, true, Modules.kDrxBase, DrxResourceManagerProvider.getProjectCulture());
             parameterDefinitionGroup.ParameterGroup = group;
             Add(parameterDefinitionGroup);
 

@@ -69,14 +69,14 @@ namespace Jalranix.DrxParameters
     {
       // Removes the bindings for the name in every culture, since the project may hold it under
       // any of them. Afterwards the name stays in the last culture.
-      Culture culture = Culture.kFRAApp_CultureEnu;
+      Culture culture = Culture.kFirst;
       do
       {
         reset();
         mName.reset(culture);
         resetProjectResource();
         culture = culture + 1;
-      } while (culture <= Culture.kCultureSize_ - 1);
+      } while (culture <= Culture.kLast);
       // The cached definition is dropped so that it does not point to the last culture tried.
       reset();
       return ResultStatus.kOk;
@@ -147,7 +147,7 @@ namespace Jalranix.DrxParameters
     {
       var cultureCurrentProject = mName.Culture;
       bool bFound = false;
-      for(var culture = Culture.kFRAApp_CultureEnu; culture <= Culture.kCultureSize_ - 1;
+      for(var culture = Culture.kFirst; culture <= Culture.kLast;
           ++culture)
       {
         DrxParametersManager.instance().reset(true);
@@ -174,7 +174,7 @@ namespace Jalranix.DrxParameters
       mName.reset(cultureCurrentProject);
       // If the project culture was unknown, the provider is reset instead of being set to the
       // unknown culture.
-      if(cultureCurrentProject == Culture.kCultureUnknown)
+      if(cultureCurrentProject == Culture.kInvalid)
       {
         DrxResourceManagerProvider.reset();
       }

@@ -963,7 +963,7 @@ namespace Jalranix.DrxParameters
 			// German and other projects use different groups in the same file.
 			if ((!string.IsNullOrEmpty(groupName)) && (groupName.CompareTo("Roombook Calculation Data") == 0))
 			{
-				if (Jalranix.DrxDataManagers.DrxResourceManagerProvider.getProjectCulture() == Jalranix.DrxEnums.Culture.German)
+				if (Jalranix.DrxDataManagers.DrxResourceManagerProvider.getProjectCulture() == Jalranix.DrxEnums.Culture.kGerman)
 				{
 					groupName = "Roombook Calculation Data German";
 				}
@@ -1136,7 +1136,7 @@ namespace Jalranix.DrxParameters
 				return DrxEnums.ResultStatus.kOk;
 			}
 
-			var mResourceManager = DrxDataManagers.DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.Project, DrxUtil.getCommonAssembly());
+			var mResourceManager = DrxDataManagers.DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.kDrxBase_Project, DrxUtil.getCommonAssembly());
 
 			// assumed, that shared parameters file is located next to application
 			if (mResourceManager == null)
@@ -1251,7 +1251,7 @@ namespace Jalranix.DrxParameters
 
 		private DB.InstanceBinding mBindingInstance;
 
-		private readonly DrxParameterDefinitionGroupArray mParameterDefinitionGroupArray;
+		private readonly DrxParameterDefinitionGroupArray mParameterDefinitionGroupArray = new DrxParameterDefinitionGroupArray();
 		private DrxEnums.Culture mProjectCulture;
 	}
 }

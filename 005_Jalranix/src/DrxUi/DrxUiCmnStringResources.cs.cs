@@ -64,7 +64,7 @@ namespace Jalranix.DrxUi {
 
     System.Array mStringKeys;
     System.Array mStringResources;
-    readonly DrxMap mCategoryToElementNameMap;
+    readonly DrxMap mCategoryToElementNameMap = new DrxMap();
     /// <summary>
     /// Created on first call and never replaced; the null check after construction can never fire,
     /// since a constructor either returns an object or throws.
@@ -85,7 +85,7 @@ namespace Jalranix.DrxUi {
     public string getString(EStrings key) {
       string pStringBuffer = mStringResources.GetValue((int)key) as string;
       if (System.String.IsNullOrEmpty(pStringBuffer)) {
-        DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi);
+        DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
         if (null == pResMan)
           return null;
         string pName = mStringKeys.GetValue((int)key) as string;
@@ -178,7 +178,7 @@ namespace Jalranix.DrxUi {
     /// </summary>
     public static string getTransactionName(string resKey) {
       string resString = "";
-      DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi);
+      DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
       resString = null;
       if (null == pResMan)
         return null;

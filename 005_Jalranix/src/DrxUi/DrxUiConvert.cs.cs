@@ -11,7 +11,7 @@ namespace Jalranix.DrxUi {
     /// Localized Yes/No text, or null when the UI resource manager is missing.
     /// </summary>
     public static string boolToYesNo(bool value) {
-      DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi);
+      DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 
       if (pResMan == null)
         return null;
@@ -22,8 +22,8 @@ namespace Jalranix.DrxUi {
     /// another language still parse. Anything else, including null, is false.
     /// </summary>
     public static bool yesNoToBool(string value) {
-      DrxResourceManager pResManLocated = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi);
-      DrxResourceManager pResManInvariant = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi, Culture.kInvariant);
+      DrxResourceManager pResManLocated = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
+      DrxResourceManager pResManInvariant = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi, Culture.kNeutral);
 
       if (pResManLocated == null)
         return false;
@@ -58,7 +58,7 @@ namespace Jalranix.DrxUi {
     }
 
     public static string yesNoToString(YesNo value) {
-      DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi);
+      DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
       if (pResMan == null)
         return null;
       return (YesNo.kYes == value) ? pResMan.getString("TaskDialog_Yes") : pResMan.getString("TaskDialog_No");
@@ -68,7 +68,7 @@ namespace Jalranix.DrxUi {
     /// reads as kNo after a language switch.
     /// </summary>
     public static YesNo stringToYesNo(string value) {
-      DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kModuleUi);
+      DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
       if (value == null)
         return YesNo.kNo;
       if (pResMan == null)

@@ -246,7 +246,7 @@ namespace Jalranix.DrxUi
         /// <returns>true if the secondary data was incumbently retrieved</returns>
         public bool refreshSecondaryData( string msg, int minVal, int maxVal, int position)
         {
-            DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.MD_Context);
+            DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             // Without a resource manager nothing is changed and false is returned, so the bar
             // keeps its old range.
             if (pResMan == null)
@@ -373,7 +373,7 @@ namespace Jalranix.DrxUi
         {
             InitializeComponent();
 
-            DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.MD_Context);
+            DrxResourceManager pResMan = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 
             // Fonts, colours, texts and the helper form are set only when a resource manager is
             // available. Otherwise the designer defaults stay.

@@ -31,9 +31,9 @@ namespace Jalranix.DrxUtils
         private bool mIsElemFromGroup;
         private bool mbIsCylindrical;
         private bool mbHasCylindricalFaces;
-        private readonly DrxBoundingBoxXYZ mBoundingBox;
+        private readonly DrxBoundingBoxXYZ mBoundingBox = new DrxBoundingBoxXYZ();
         static private DrxArray mTouchingProfiles;
-        private readonly FaceArray mFaces;
+        private readonly FaceArray mFaces = new FaceArray();
         private int mnFaceIndex;
         private bool mbUpdateGeometry;
         private bool mbUpdateTransform;

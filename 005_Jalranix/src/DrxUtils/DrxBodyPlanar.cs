@@ -55,9 +55,9 @@ namespace Jalranix.DrxUtils
 
         #region " Private Member Methods "
 
-        private readonly DrxElementId mElementId;
-        private readonly DrxElementIdArray mElementReferences;
-        private readonly DrxCurveVectorBox mPlanarGeometry;
+        private readonly DrxElementId mElementId = new DrxElementId();
+        private readonly DrxElementIdArray mElementReferences = new DrxElementIdArray();
+        private readonly DrxCurveVectorBox mPlanarGeometry = new DrxCurveVectorBox();
 
         #endregion
 

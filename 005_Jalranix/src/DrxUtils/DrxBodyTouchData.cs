@@ -19,9 +19,9 @@ namespace Jalranix.DrxUtils
         private XYZ mCentroid;
         private XYZ mPlanePoint;
         private XYZ mPlaneDirection;
-        private readonly CurveArrArray mCurves;
-        private readonly CurveArrArray mCurves1;
-        private readonly DrxArray mFaceGeometry1;
+        private readonly CurveArrArray mCurves = new CurveArrArray();
+        private readonly CurveArrArray mCurves1 = new CurveArrArray();
+        private readonly DrxArray mFaceGeometry1 = new DrxArray();
         private DrxGeometry.DrxGeProfile mProfile;
         private Transform mTransform;
         private double mdProjectedElevation;

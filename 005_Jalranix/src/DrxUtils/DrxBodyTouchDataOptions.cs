@@ -17,7 +17,7 @@ namespace Jalranix.DrxUtils
         /// This is owned by this object and disposed with it. Its own dispose restores the absolute
         /// and normal tolerances.
         /// </summary>
-        readonly DrxAModelerOptions mAModelerOptions;
+        readonly DrxAModelerOptions mAModelerOptions = new DrxAModelerOptions();
 
         /// <summary>
         /// Restores the stored length and angle tolerances and the ring flag to global state. Every

@@ -24,15 +24,15 @@ namespace Jalranix.DrxUtils
         /// Tag bytes are cached here so readers and the skip logic compare raw buffer bytes against
         /// the same values the writer emits.
         /// </summary>
-        protected static byte mStorageTypeBool = Convert.ToByte(StorageType.Bool);
-        protected static byte mStorageTypeInt32 = Convert.ToByte(StorageType.Int32);
-        protected static byte mStorageTypeDouble = Convert.ToByte(StorageType.Double);
-        protected static byte mStorageTypeElementId = Convert.ToByte(StorageType.ElementId);
-        protected static byte mStorageTypeString = Convert.ToByte(StorageType.String);
-        protected static byte mStorageTypeByteArray = Convert.ToByte(StorageType.ByteArray);
-        protected static byte mStorageTypeBlockEnd = Convert.ToByte(StorageType.BlockEnd);
-        protected static byte mStorageTypeBlockStart = Convert.ToByte(StorageType.BlockStart);
-        protected static byte mStorageTypeGuid = Convert.ToByte(StorageType.Guid);
+        protected static byte mStorageTypeBool = Convert.ToByte(StorageType.kBool);
+        protected static byte mStorageTypeInt32 = Convert.ToByte(StorageType.kInt32);
+        protected static byte mStorageTypeDouble = Convert.ToByte(StorageType.kDouble);
+        protected static byte mStorageTypeElementId = Convert.ToByte(StorageType.kElementId);
+        protected static byte mStorageTypeString = Convert.ToByte(StorageType.kString);
+        protected static byte mStorageTypeByteArray = Convert.ToByte(StorageType.kByteArray);
+        protected static byte mStorageTypeBlockEnd = Convert.ToByte(StorageType.kBlockEnd);
+        protected static byte mStorageTypeBlockStart = Convert.ToByte(StorageType.kBlockStart);
+        protected static byte mStorageTypeGuid = Convert.ToByte(StorageType.kGuid);
 
         protected byte[] mBuffer;
         protected int mnBufferLength;
@@ -107,11 +107,11 @@ namespace Jalranix.DrxUtils
             if (value == null)
                 return ResultStatus.kError;
             double d = value.X;
-            addParameter(StorageType.Double, BitConverter.GetBytes(d), null);
+            addParameter(StorageType.kDouble, BitConverter.GetBytes(d), null);
             double d1 = value.Y;
-            addParameter(StorageType.Double, BitConverter.GetBytes(d1), null);
+            addParameter(StorageType.kDouble, BitConverter.GetBytes(d1), null);
             double z = value.Z;
-            addParameter(StorageType.Double, BitConverter.GetBytes(z), null);
+            addParameter(StorageType.kDouble, BitConverter.GetBytes(z), null);
             return ResultStatus.kOk;
         }
 
@@ -125,9 +125,9 @@ namespace Jalranix.DrxUtils
                 return ResultStatus.kError;
             }
             double d = value.U;
-            addParameter(StorageType.Double, BitConverter.GetBytes(d), null);
+            addParameter(StorageType.kDouble, BitConverter.GetBytes(d), null);
             double d1 = value.V;
-            addParameter(StorageType.Double, BitConverter.GetBytes(d1), null);
+            addParameter(StorageType.kDouble, BitConverter.GetBytes(d1), null);
             return ResultStatus.kOk;
         }
         /// <summary>
@@ -141,11 +141,11 @@ namespace Jalranix.DrxUtils
                 return ResultStatus.kError;
             }
             int count = value.Count;
-            addParameter(StorageType.Int32, BitConverter.GetBytes(count), null);
+            addParameter(StorageType.kInt32, BitConverter.GetBytes(count), null);
             for (int i = 0; i < value.Count; i++)
             {
                 int d = value[i];
-                addParameter(StorageType.Int32, BitConverter.GetBytes(d), null);
+                addParameter(StorageType.kInt32, BitConverter.GetBytes(d), null);
             }
             return ResultStatus.kOk;
         }
@@ -160,7 +160,7 @@ namespace Jalranix.DrxUtils
                 return ResultStatus.kError;
             }
             int size = value.Size;
-            addParameter(StorageType.Int32, BitConverter.GetBytes(size), null);
+            addParameter(StorageType.kInt32, BitConverter.GetBytes(size), null);
             for (int i = 0; i < value.Size; i++)
             {
                 addParameter(value[i]);
@@ -187,7 +187,7 @@ namespace Jalranix.DrxUtils
             {
                 return ResultStatus.kError;
             }
-            return addParameter (StorageType.ElementId, byteArray, null);
+            return addParameter (StorageType.kElementId, byteArray, null);
         }
         /// <summary>
         /// Payload is a 4-byte length followed by the raw bytes, so an empty array still costs 5
@@ -198,7 +198,7 @@ namespace Jalranix.DrxUtils
             if (value == null)
                 return ResultStatus.kError;
             Byte[] byteArray = BitConverter.GetBytes(value.Length);
-            return addParameter(StorageType.ByteArray, byteArray, value);
+            return addParameter(StorageType.kByteArray, byteArray, value);
         }
         /// <summary>
         /// Writes the 16 bytes from Guid.ToByteArray after the tag, 17 bytes total.
@@ -210,7 +210,7 @@ namespace Jalranix.DrxUtils
             {
                 return ResultStatus.kError;
             }
-            return addParameter (StorageType.Guid, byteArray, null);
+            return addParameter (StorageType.kGuid, byteArray, null);
         }
 
         /// <summary>
@@ -228,19 +228,19 @@ namespace Jalranix.DrxUtils
             string strA = msBufferString + value;
             msBufferString = strA;
             byte[] bytes = BitConverter.GetBytes(strA.Length);
-            return addParameter(StorageType.String, bytes, null);
+            return addParameter(StorageType.kString, bytes, null);
         }
         public ResultStatus addParameter(double value)
         {
-            return addParameter(StorageType.Double, BitConverter.GetBytes(value), null);
+            return addParameter(StorageType.kDouble, BitConverter.GetBytes(value), null);
         }
         public ResultStatus addParameter(int value)
         {
-            return addParameter(StorageType.Int32, BitConverter.GetBytes(value), null);
+            return addParameter(StorageType.kInt32, BitConverter.GetBytes(value), null);
         }
         public ResultStatus addParameter([MarshalAs(UnmanagedType.U1)] bool value)
         {
-            return addParameter(StorageType.Bool, BitConverter.GetBytes(value), null);
+            return addParameter(StorageType.kBool, BitConverter.GetBytes(value), null);
         }
 
         /// <summary>
@@ -248,11 +248,11 @@ namespace Jalranix.DrxUtils
         /// </summary>
         public ResultStatus addBlockStart()
         {
-            return addParameter(StorageType.BlockStart, null, null);
+            return addParameter(StorageType.kBlockStart, null, null);
         }
         public ResultStatus addBlockEnd()
         {
-            return addParameter(StorageType.BlockEnd, null, null);
+            return addParameter(StorageType.kBlockEnd, null, null);
         }
 
         /// <summary>

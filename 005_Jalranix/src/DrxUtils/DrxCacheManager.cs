@@ -12,13 +12,13 @@ namespace Jalranix.DrxUtils
     {
         protected Guid mId;
         private static DrxCacheManager mpManager = null;
-        private readonly DrxMap mUniqueIdToElement;
-        private readonly DrxMap mCategoryIds;
-        private readonly DrxMap mObjectTypes;
-        private readonly DrxMap mElementIdToElementMap;
-        private readonly System.Collections.Generic.List<DrxMap> mElementArrayMaps;
-        private readonly DrxMap mFamilyNameToElementMap;
-        private readonly DrxMap mElementReferencesMap;
+        private readonly DrxMap mUniqueIdToElement = new DrxMap();
+        private readonly DrxMap mCategoryIds = new DrxMap();
+        private readonly DrxMap mObjectTypes = new DrxMap();
+        private readonly DrxMap mElementIdToElementMap = new DrxMap();
+        private readonly System.Collections.Generic.List<DrxMap> mElementArrayMaps = new System.Collections.Generic.List<DrxMap>();
+        private readonly DrxMap mFamilyNameToElementMap = new DrxMap();
+        private readonly DrxMap mElementReferencesMap = new DrxMap();
         private DrxElementIdToElementIdArrayMap mStackedWallToWallsMap;
         private DrxElementIdToElementIdArrayMap mWallToStackedWallMap;
         private DrxElementIdToElementIdArrayMap mLevelElementsMap;
@@ -30,7 +30,7 @@ namespace Jalranix.DrxUtils
         /// </summary>
         public virtual ResultStatus onEvent(object obj, EventArgs args, EventType eventType)
         {
-            if (eventType == EventType.kOnDocumentChanged)
+            if (eventType == EventType.kDocumentChanged)
             {
                 this.reset();
             }

@@ -34,9 +34,9 @@ namespace Jalranix.DrxUtils
 
             // The upper bound is UNKNOWN itself, so every valid colour must be declared before
             // UNKNOWN in the enum.
-            if ((int)color >= 0 && (int)color <= (int)DrxEnums.Colors.UNKNOWN)
+            if ((int)color >= 0 && (int)color <= (int)DrxEnums.Colors.kNone)
             {
-                if (color == DrxEnums.Colors.UNKNOWN)
+                if (color == DrxEnums.Colors.kNone)
                 {
                     return Color.InvalidColorValue;
                 }

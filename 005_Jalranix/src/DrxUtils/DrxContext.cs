@@ -401,6 +401,52 @@ namespace Jalranix.DrxUtils
 		//////////////////////////////////////////////////////
 		//////////////////////////////////////////////////////
 		static DrxContext mCurrentContext = null;
+		DrxContext mPreviousContext;
+		//////////////////////////////////////////////////////
+		//////////////////////////////////////////////////////
+		/// <summary>
+		/// Makes this context the current one; the context that was current before comes back
+		/// when this one is disposed (after the Rrx family's RrxContext).
+		/// </summary>
+		void initializations()
+		{
+			mPreviousContext = mCurrentContext;
+			mCurrentContext = this;
+		}
+		//////////////////////////////////////////////////////
+		//////////////////////////////////////////////////////
+		/// <summary>
+		/// The host refuses a tab name that already exists; that tab is then used as it is.
+		/// </summary>
+		void CreateRibbonTab(string tabName)
+		{
+			try
+			{
+				if(null != mUIApplication)
+					mUIApplication.CreateRibbonTab(tabName);
+				else if(null != mUIControlledApplication)
+					mUIControlledApplication.CreateRibbonTab(tabName);
+			}
+			catch(Autodesk.Revit.Exceptions.ArgumentException)
+			{
+			}
+		}
+		//////////////////////////////////////////////////////
+		//////////////////////////////////////////////////////
+		/// <summary>
+		/// Gives the thread back the UI culture it had before setUiCulture and makes the previous
+		/// context current again.
+		/// </summary>
+		void destroy()
+		{
+			if(mUiCultureOld != null)
+			{
+				System.Threading.Thread.CurrentThread.CurrentUICulture = mUiCultureOld;
+				mUiCultureOld = null;
+			}
+			if(mCurrentContext == this)
+				mCurrentContext = mPreviousContext;
+		}
 		protected virtual void Dispose(bool disposing)
 		{
 			// Managed cleanup runs only on explicit Dispose, never from a finalizer.

@@ -19,13 +19,13 @@ namespace Jalranix.DrxUtils
 		/// Cache of the family's types. Empty means not fetched yet, so readers refill it on
 		/// demand, and reset() clears it.
 		/// </summary>
-		private readonly DrxElementSortedArray mTypes;
+		private readonly DrxElementSortedArray mTypes = new DrxElementSortedArray();
 
 		/// <summary>
 		/// Used to keep the corresponding family name for a specific culture in order to be able to compare comparing 
 		/// the family type.
 		/// </summary>
-		private readonly DrxStringResource mFamilyName;
+		private readonly DrxStringResource mFamilyName = new DrxStringResource();
 
 		/// <summary>
 		/// Storing the path for family types that are going to be copied to project
@@ -40,7 +40,7 @@ namespace Jalranix.DrxUtils
 		/// <summary>
 		/// Family flags
 		/// </summary>
-		private readonly DrxBitFlag mFlags;
+		private readonly DrxBitFlag mFlags = new DrxBitFlag();
 
 		/// <summary>
 		/// used for the families that are already copied to project
@@ -82,7 +82,7 @@ namespace Jalranix.DrxUtils
 		/// </summary>
 		public void init(string familyName, string path, Type type, FamilyId familyId)
 		{
-			mFamilyName.set(familyName, true, Modules.kAll, DrxResourceManagerProvider.getProjectCulture());
+			mFamilyName.set(familyName, true, Modules.kDrxBase_Project, DrxResourceManagerProvider.getProjectCulture());
 
 			if (familyName != null)
 			{
@@ -185,7 +185,7 @@ namespace Jalranix.DrxUtils
 			// Walks every supported culture, switching the name to that culture and deleting the
 			// matching family if it is loaded. reset() runs before each switch so the loaded check
 			// is recomputed for the new name, not answered from the cached flag.
-			for (Culture culture = Culture.kEnglish_US; (int)culture < (int)Culture.kSupportedCulturesSize; culture++)
+			for (Culture culture = Culture.kFirst; (int)culture <= (int)Culture.kLast; culture++)
 			{
 				reset();
 				mFamilyName.reset(culture);

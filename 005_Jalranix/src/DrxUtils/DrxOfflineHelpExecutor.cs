@@ -43,7 +43,7 @@ namespace Jalranix.DrxUtils
       // later calls.
       if (this.helpFile == null)
       {
-        DrxResourceManager manager = DrxResourceManagerProvider.getResourceManager(Modules.DRX_PLUGIN);
+        DrxResourceManager manager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
         this.helpFile = manager.getString("HELP_FILENAME");
       }
 

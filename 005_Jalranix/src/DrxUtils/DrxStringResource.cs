@@ -66,7 +66,7 @@ namespace Jalranix.DrxUtils
         msStringValue = data_.msStringValue;
         mModule = data_.mModule;
         mCulture = data_.mCulture;
-        for(int i = (int)Culture.kCultureSize_; --i >= 0; )
+        for(int i = ((int)Culture.kLast + 1); --i >= 0; )
         {
           mStringValueByCultureArray.setAt(i, data_.mStringValueByCultureArray.getAt(i));
         }
@@ -111,7 +111,7 @@ namespace Jalranix.DrxUtils
         return ResultStatus.kInvalidInput;
       }
       mType = EType.kCodedStringByCulture;
-      mStringValueByCultureArray.setAt((int)Culture.kFRAApp_CultureEnu, sCodedStrByCultureEnu_);
+      mStringValueByCultureArray.setAt((int)Culture.kFirst, sCodedStrByCultureEnu_);
       msStringValue = sCodedStrByCultureEnu_;
       return ResultStatus.kOk;
     }
@@ -175,9 +175,9 @@ namespace Jalranix.DrxUtils
     protected Culture mCulture;
     protected EType mType;
     /// <summary>
-    /// There is one slot per culture, so any culture below kCultureSize_ can be used as an index.
+    /// There is one slot per culture, so any culture up to kLast can be used as an index.
     /// </summary>
-    protected readonly DrxArray mStringValueByCultureArray = new DrxArray((int)Culture.kCultureSize_, 1, true);
+    protected readonly DrxArray mStringValueByCultureArray = new DrxArray(((int)Culture.kLast + 1), 1, true);
     protected virtual void Dispose(bool disposing)
     {
       if(disposing)

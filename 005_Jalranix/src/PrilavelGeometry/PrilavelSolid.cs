@@ -26,7 +26,7 @@ namespace Jalranix.PrilavelGeometry
         /// </summary>
         private FaceArray mFaceArray;
 
-        private readonly DrxBoundingBoxXYZ mBoundingBox;
+        private readonly DrxBoundingBoxXYZ mBoundingBox = new DrxBoundingBoxXYZ();
         public DrxBoundingBoxXYZ BoundingBox
         {
             get

@@ -24,7 +24,7 @@ namespace Jalranix.DrxData.DrxProperties
         Units unit = default(Units);
         double upper = 0.0;
         double lower = 0.0;
-        ValidationRangeType type = ValidationRangeType.kNone;
+        ValidationRangeType type = ValidationRangeType.kDontCare;
         string strUpper = null;
         string strLower = null;
         getValidatorData(validator, ref unit, ref upper, ref lower, ref type);
