@@ -1,4 +1,5 @@
-// The Drx family's part of the decompiled C++/CLI helper class (its process-wide values).
+// The Drx family's part of the decompiled C++/CLI helper class: its process-wide values and the
+// native geometry kernel's tolerance settings, kept here as plain values.
 internal partial class Module1
 {
 	/// <summary>
@@ -6,4 +7,42 @@ internal partial class Module1
 	/// process.
 	/// </summary>
 	internal static bool it;
+
+	static double mdTolLen = 1e-08;
+	static double mdTolAng = 1e-08;
+	static double mdAbsoluteTolerance = 1e-08;
+	static double mdNormalTolerance = 1e-08;
+
+	internal static void setTolerance(double tolLen, double tolAng)
+	{
+		mdTolLen = tolLen;
+		mdTolAng = tolAng;
+	}
+
+	internal static double getTolLen()
+	{
+		return mdTolLen;
+	}
+
+	internal static double getTolAng()
+	{
+		return mdTolAng;
+	}
+
+	internal static void set_absoluteTolerance(double value)
+	{
+		mdAbsoluteTolerance = value;
+	}
+
+	internal static void set_normalTolerance(double value)
+	{
+		mdNormalTolerance = value;
+	}
+
+	/// <summary>
+	/// Releases a native kernel object; the stand-in's objects are not natively allocated.
+	/// </summary>
+	internal static unsafe void delete(void* pointer, ulong size)
+	{
+	}
 }

@@ -30,7 +30,7 @@ namespace Jalranix.DrxData
         /// <summary>
         /// all items for this dictionary
         /// </summary>
-        readonly protected DrxArrayContext mDictionaryItems;
+        readonly protected DrxArrayContext mDictionaryItems = new DrxArrayContext(true, -1, true, -2);
 
         /// <summary>
         /// When set, the dictionary must always hold at least one item: open creates one if none
@@ -241,7 +241,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
-            drxDictionaryItemData.copyFrom(dictionaryItemData);
+            drxDictionaryItemData.copyFrom(dictionaryItemData, -1);
             drxDictionaryItemData.Name = dictionaryItemName;
             return this.mDictionaryItems.add(drxDictionaryItemData);
         }
@@ -275,7 +275,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
-            drxDictionaryItemData2.copyFrom(drxDictionaryItemData);
+            drxDictionaryItemData2.copyFrom(drxDictionaryItemData, -1);
             drxDictionaryItemData2.Name = dictionaryItemNewName;
             return this.mDictionaryItems.add(drxDictionaryItemData2);
         }

@@ -16,9 +16,9 @@ namespace Jalranix.DrxData
 
         protected DrxParameterDefinitionExtended mParameterDefinition;
 
-        readonly protected DrxHandle mLastItemEditedHandle;
+        readonly protected DrxHandle mLastItemEditedHandle = new DrxHandle(true);
 
-        readonly protected DrxHandle mLastItemCalculatedHandle;
+        readonly protected DrxHandle mLastItemCalculatedHandle = new DrxHandle(true);
 
         /// <summary>
         /// Hides rather than overrides the base method, so calls through a DrxDictionaryBaseData
@@ -90,7 +90,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
-            drxDictionaryItemData2.copyFrom(drxDictionaryItemData);
+            drxDictionaryItemData2.copyFrom(drxDictionaryItemData, -1);
             drxDictionaryItemData2.Name = dictionaryItemNewName;
             return this.mDictionaryItems.add(drxDictionaryItemData2);
         }

@@ -85,7 +85,7 @@ namespace Jalranix.DrxData
             {
                 return ResultStatus.kNotFound;
             }
-            DrxObjectData rrxObjectData = dictionary.DictionaryItems.get(guid) as DrxObjectData;
+            DrxObjectData rrxObjectData = dictionary.getDictionaryItems().get(guid) as DrxObjectData;
             // The out value is assigned before the null check, so callers receive null together
             // with EDataNotFound.
             data = rrxObjectData;

@@ -69,6 +69,37 @@ namespace Jalranix.DrxDataManagers
 			value = DrxUiConvert.yesNoToBool(stringValue);
 			return output;
 		}
+		/// <summary>
+		/// value is left unchanged when the attribute is missing or not an integer (after the Rrx
+		/// family's RrxXMLParser).
+		/// </summary>
+		public ResultStatus getAttributeValue(string attributeName, ref int value) {
+			string stringValue = null;
+			ResultStatus status = getAttributeValue(attributeName, ref stringValue);
+			if (status != ResultStatus.kOk) {
+				return status;
+			}
+			int intValue;
+			if (!int.TryParse(stringValue, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out intValue)) {
+				return ResultStatus.kNotInteger;
+			}
+			value = intValue;
+			return ResultStatus.kOk;
+		}
+		/// <summary>
+		/// Opens the file and loads it whole for editing; setAttributeValue changes it in memory and
+		/// WriterSave closes the reader and writes it back.
+		/// </summary>
+		public int WriterInit(string fileName) {
+			if (init(fileName) != 0) {
+				return -1;
+			}
+			mFileName = fileName;
+			mXMLDocument = new XmlDocument();
+			mXMLDocument.XmlResolver = null;
+			mXMLDocument.Load(mXMLReader);
+			return 0;
+		}
 		public ResultStatus getAttributeValue(string attributeName,
 											ref string value) {
 			if (attributeName == null) {

@@ -64,3 +64,15 @@ namespace Jalranix.DrxEnums
       kOkCancel = 9
    };
 }
+
+namespace Jalranix.DrxEnums
+{
+   /// <summary>
+   /// Statuses the XML parser keeps on its stack; File is the file level, 0 (written from the
+   /// callers: DrxXMLParser.init and the data readers' isStatus(0)).
+   /// </summary>
+   public enum ParserStatus
+   {
+      File = 0
+   };
+}

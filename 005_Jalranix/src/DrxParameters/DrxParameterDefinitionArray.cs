@@ -1,322 +1,402 @@
 using System;
-using System.Runtime.ExceptionServices;
 using Autodesk.Revit.DB;
-using Jalranix.DrxDataManagers;
-using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
-
+using Jalranix.DrxUi;
+using Jalranix.DrxData;
+using Jalranix.DrxEnums;
+using Jalranix.DrxDataManagers;
 
 namespace Jalranix.DrxParameters
 {
     /// <summary>
-    /// Registry of parameter definitions, searchable by id, position or name. Definitions added
-    /// through the helpers below are also added to their group.
+    /// Holds parameter definitions either positionally or in slots indexed by the Parameters id
+    /// when mbUseParametersEnum is set.
     /// </summary>
     public class DrxParameterDefinitionArray : IDisposable
     {
-        public Jalranix.DrxEnums.ResultStatus addParameterDefinition(DrxParameterDefinition parameterDefinition)
+        private readonly DrxArray mParameterDefinitionArray = new DrxArray(false, false, -1);
+        private bool mbUseParametersEnum;
+
+        /// <summary>
+        /// Validates a definition and stores it. Exactly shared definitions also need a valid type
+        /// and category.
+        /// </summary>
+        public ResultStatus addParameterDefinition(
+            DrxParameterDefinition parameterDefinition)
         {
             if (parameterDefinition == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterDefinition.Name == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
-            // An empty name is reported as not settable, while a null name counts as an invalid
-            // parameter.
             if (parameterDefinition.Name.Length <= 0)
             {
-                return Jalranix.DrxEnums.ResultStatus.kNotCompatible;
+                return (ResultStatus.kInvalidData);
             }
 
             if (parameterDefinition.ParameterGroup == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
-            // This is an exact type test, so only a plain DrxParameterDefinitionShared gets the
-            // Type and BuiltInCategory checks. DrxParameterDefinitionExtended is passed in as a
-            // shared definition but is stored without them.
             if (parameterDefinition.GetType() == typeof(DrxParameterDefinitionShared))
             {
-                DrxParameterDefinitionShared pPDefShared = parameterDefinition as DrxParameterDefinitionShared;
-                if (pPDefShared != null)
+                DrxParameterDefinitionShared pDefShared;
+                pDefShared = parameterDefinition as DrxParameterDefinitionShared;
+                if (pDefShared != null)
                 {
-                    if (pPDefShared.Type == ParameterType.Invalid)
+                    if (pDefShared.Type == Autodesk.Revit.DB.ParameterType.Invalid)
                     {
-                        return Jalranix.DrxEnums.ResultStatus.kNotCompatible;
+                        return (ResultStatus.kInvalidData);
                     }
 
-                    if (pPDefShared.BuiltInCategory == BuiltInCategory.INVALID)
+                    if (pDefShared.BuiltInCategory == BuiltInCategory.INVALID)
                     {
-                        return Jalranix.DrxEnums.ResultStatus.kNotCompatible;
+                        return (ResultStatus.kInvalidData);
                     }
                 }
             }
 
-            Jalranix.DrxEnums.ResultStatus retVal = mParameterDefinitionArray.add(parameterDefinition);
+            if (mbUseParametersEnum)
+            {
+                DrxIntIntId id = parameterDefinition.Id;
+                if (id == null)
+                {
+                    DrxUtil.dbgMessage("DrxParameterDefinitionArray::addParameterDefinition; " + 
+                        "parameter definition id invalid!");
+                    return (ResultStatus.kInvalidData);
+                }
 
-            return retVal;
+                // A slot that does not hold the default marker is already taken. This is only
+                // reported, and setAt still overwrites it.
+                if ( !Object.ReferenceEquals(mParameterDefinitionArray.getAt (id.Id1), 
+                    DrxParameterDefinition.mDefaultData))
+                {
+                    DrxUtil.dbgMessage("DrxParameterDefinitionArray::addParameterDefinition; " + 
+                        "parameter definition allready set for this id!");
+                }
+
+                return (mParameterDefinitionArray.setAt (id.Id1, parameterDefinition));
+            }
+
+            return (mParameterDefinitionArray.add (parameterDefinition));
         }
 
-        private Jalranix.DrxEnums.ResultStatus addParameterDefinitionShared(DrxParameterDefinitionShared newParameterDefinitionShared, string paramName, bool bParamNameIsResourceName, Parameters paramId, int paramIdIndex, DrxParameterDefinitionGroup parameterGroup,
-            bool visible, ParameterType paramType, BuiltInCategory builtInCategory)
+        /// <summary>
+        /// The resource name is set before the id range check, so a rejected definition keeps its
+        /// new name.
+        /// </summary>
+        private ResultStatus addParameterDefinitionShared(
+            DrxParameterDefinitionShared newParameterDefinitionShared,
+            String paramName,
+            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bParamNameIsResourceName,
+            Parameters paramId,
+            Int32 paramIdIndex,
+            DrxParameterDefinitionGroup parameterGroup,
+            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool visible,
+            Autodesk.Revit.DB.ParameterType paramType,
+            Autodesk.Revit.DB.BuiltInCategory builtInCategory)
         {
             if (newParameterDefinitionShared == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
             if (paramName == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterGroup == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
-            // The name source is set before the id range check, so a definition rejected below
-            // still carries its name.
-            newParameterDefinitionShared.ResourceName.SetSource(paramName, bParamNameIsResourceName, Jalranix.DrxEnums.Modules.kDrxBase, DrxResourceManagerProvider.getProjectCulture());
+            newParameterDefinitionShared.ResourceName.set (paramName,
+                bParamNameIsResourceName, Modules.kDrxBase, 
+                DrxResourceManagerProvider.getProjectCulture());
 
-            // Id1 must lie in 0..101 inclusive. Outside that range nothing is stored in the array
-            // or in the group.
-            if ((int)paramId >= 0 && (int)paramId <= 101)
+            if (paramId < Parameters.kParFirst ||
+                paramId > Parameters.kParLast)
             {
-                newParameterDefinitionShared.Id.Id1 = (int)paramId;
-                newParameterDefinitionShared.Id.Id2 = paramIdIndex;
-                newParameterDefinitionShared.ParameterGroup = parameterGroup;
-                newParameterDefinitionShared.Visible = visible;
-                newParameterDefinitionShared.Type = paramType;
-                newParameterDefinitionShared.BuiltInCategory = builtInCategory;
-                
-                // The array's status is not returned, and the caller gets the group's status
-                // instead.
-                addParameterDefinition(newParameterDefinitionShared);
-                
-                return parameterGroup.addParameterDefinition(newParameterDefinitionShared);
+                DrxUtil.dbgMessage("DrxParameterDefinitionArray::addParameterDefinitionShared(); invalid parameter id!");
+                return (ResultStatus.kInvalidData);
             }
 
-            DrxUtil.dbgMessage("DrxParameterDefinitionArray::addParameterDefinitionShared(); invalid parameter id!");
-            
-            return Jalranix.DrxEnums.ResultStatus.kNotCompatible;
+            newParameterDefinitionShared.Id.Id1 = (Int32)paramId;
+            newParameterDefinitionShared.Id.Id2 = paramIdIndex;
+            newParameterDefinitionShared.ParameterGroup = parameterGroup;
+            newParameterDefinitionShared.Visible = visible;
+            newParameterDefinitionShared.Type = paramType;
+            newParameterDefinitionShared.BuiltInCategory = builtInCategory;
+            // The result of adding to this array is ignored. The returned status comes only from
+            // adding to the group.
+            addParameterDefinition(newParameterDefinitionShared);
+
+            return (parameterGroup.addParameterDefinition(newParameterDefinitionShared));
         }
 
-        public Jalranix.DrxEnums.ResultStatus addParameterDefinitionShared(string paramName, bool bParamNameIsResourceName, Parameters paramId, int paramIdIndex, DrxParameterDefinitionGroup parameterGroup,
-            bool visible, ParameterType paramType, BuiltInCategory builtInCategory, ref DrxParameterDefinitionShared parameterDefinitionShared)
+        public ResultStatus addParameterDefinitionShared(
+            String paramName,
+            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bParamNameIsResourceName,
+            Parameters paramId,
+            Int32 paramIdIndex,
+            DrxParameterDefinitionGroup parameterGroup,
+            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool visible,
+            Autodesk.Revit.DB.ParameterType paramType,
+            Autodesk.Revit.DB.BuiltInCategory builtInCategory,
+            ref DrxParameterDefinitionShared parameterDefinitionShared)
         {
             if (paramName == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterGroup == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
-            // The new definition goes back through the ref argument before it is validated, so the
-            // caller holds it even when registration fails.
-            parameterDefinitionShared = new DrxParameterDefinitionShared();
-            if (parameterDefinitionShared == null)
+            DrxParameterDefinitionShared pDefShared;
+            pDefShared = new DrxParameterDefinitionShared();
+            // The out value is assigned before validation, so the caller holds the object even
+            // when it is rejected.
+            parameterDefinitionShared = pDefShared;
+            if (pDefShared == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
-            return addParameterDefinitionShared(parameterDefinitionShared, paramName, bParamNameIsResourceName, paramId, paramIdIndex, parameterGroup, visible, paramType, builtInCategory);
+            return (addParameterDefinitionShared(pDefShared, paramName,
+                bParamNameIsResourceName, paramId, paramIdIndex, parameterGroup,
+                visible, paramType, builtInCategory));
         }
 
-        public Jalranix.DrxEnums.ResultStatus addParameterDefinitionExtended(string paramName, Parameters paramId, DrxParameterDefinitionGroup parameterGroup, BuiltInCategory builtInCategory)
+        public ResultStatus
+        addParameterDefinitionExtended(
+            String paramName,
+            Parameters paramId,
+            DrxParameterDefinitionGroup parameterGroup,
+            Autodesk.Revit.DB.BuiltInCategory builtInCategory,
+            ref DrxParameterDefinitionExtended parameterDefinitionExtended)
         {
             if (paramName == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterGroup == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
-            DrxParameterDefinitionExtended parameterDef = new DrxParameterDefinitionExtended();
-
-            if (parameterDef == null)
+            DrxParameterDefinitionExtended pDefExt;
+            pDefExt = new DrxParameterDefinitionExtended();
+            parameterDefinitionExtended = pDefExt;
+            if (pDefExt == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
-            // Extended definitions are always Text, hidden and index 0. Their name is taken
-            // literally, not as a resource key.
-            return addParameterDefinitionShared(parameterDef, paramName, false, paramId, 0, parameterGroup, false, ParameterType.Text, builtInCategory);
+            // Extended definitions are always hidden Text parameters with index 0.
+            return (addParameterDefinitionShared(pDefExt, paramName, false,
+                paramId, 0, parameterGroup, false /* visible */,
+                Autodesk.Revit.DB.ParameterType.Text, builtInCategory));
         }
 
-        public Jalranix.DrxEnums.ResultStatus addParameterDefinitionFamily(string paramName, Jalranix.DrxEnums.Parameters paramId, DrxParameterDefinitionGroup parameterGroup)
+        public ResultStatus
+        addParameterDefinitionFamily(
+            String paramName,
+            Parameters paramId,
+            DrxParameterDefinitionGroup parameterGroup)
         {
             if (paramName == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterGroup == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
-            DrxParameterDefinitionFamily newParameterDefinitionFamily = new DrxParameterDefinitionFamily();
+            DrxParameterDefinitionFamily pDefFam;
+            pDefFam = new DrxParameterDefinitionFamily();
 
-            if (newParameterDefinitionFamily == null)
+            if (pDefFam == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
+                return (ResultStatus.kInvalidInput);
             }
 
-            // Family names are literal, belong to the Generic module and are fixed to the USA
-            // culture. Shared names use the project culture instead.
-            newParameterDefinitionFamily.ResourceName.SetSource(paramName, false, Jalranix.DrxEnums.Modules.kDrxBase, Jalranix.DrxEnums.Culture.kNeutral);
+            // Family names are literal and bound to no module or culture.
+            pDefFam.ResourceName.set(paramName, false, Modules.kNone,
+                Culture.kInvalid);
 
-            // Family ids skip the 0..101 check applied to shared ids, and Id2 is always 0.
-            newParameterDefinitionFamily.Id.Id1 = (int)paramId;
-            newParameterDefinitionFamily.Id.Id2 = 0;
-            newParameterDefinitionFamily.ParameterGroup = parameterGroup;
+            pDefFam.Id.Id1 = (Int32)paramId;
+            pDefFam.Id.Id2 = 0;
+            pDefFam.ParameterGroup = parameterGroup;
 
-            addParameterDefinition(newParameterDefinitionFamily);
-            
-            return parameterGroup.addParameterDefinition(newParameterDefinitionFamily);
+            addParameterDefinition(pDefFam);
+
+            return (parameterGroup.addParameterDefinition(pDefFam));
         }
 
-        public DrxParameterDefinition get_ItemById(Parameters paramId)
+        public DrxParameterDefinition
+        getParameterDefinitionByName(String name)
         {
-            // The key is (paramId, 0), so a shared definition registered with a nonzero index
-            // cannot be found here. The temporary key is disposed after the lookup.
-            using (DrxIntIntId id = new DrxIntIntId((int)paramId, 0))
-            {
-                return mParameterDefinitionArray.get(id) as DrxParameterDefinition;
-            }
-        }
+            Int32 i = 0;
+            DrxParameterDefinition pDef;
+            Int32 count = mParameterDefinitionArray.size();
 
-        public DrxParameterDefinition this[int index]
-        {
-            get
+            if (name == null)
             {
-                return mParameterDefinitionArray.getAt(index) as DrxParameterDefinition;
-            }
-        }
-
-        public DrxParameterDefinition getParameterDefinitionByName(string name)
-        {
-            int dbgOffset = 0;
-            DrxParameterDefinition pParameterDefinition;
-            int count = mParameterDefinitionArray.size();
-
-            if(name == null)
-            {
-                return null;
+                return (null);
             }
 
-            if (count > 0)
+            // In name context the array is indexed by name, so a keyed lookup replaces the linear
+            // scan.
+            if (mParameterDefinitionArray.Context ==
+                -2)
             {
-                for (dbgOffset = 0; dbgOffset < count; dbgOffset++)
+                /// the faster one, because it is an indexed array
+                return (mParameterDefinitionArray.get (name) as DrxParameterDefinition);
+            }
+
+            /// Sigh, gotta go through the whole array anyway
+            if (0 < count)
+            {
+                do
                 {
-                    pParameterDefinition = mParameterDefinitionArray.getAt(dbgOffset) as DrxParameterDefinition;
-                    // This is a linear scan with an ordinal, case-sensitive comparison on Name,
-                    // and the first match wins. A null name returns null before the scan.
-                    if ( (pParameterDefinition != null) && (pParameterDefinition.Name == name))
+                    pDef = mParameterDefinitionArray.getAt (i) as DrxParameterDefinition;
+                    if (pDef != null)
                     {
-                        return pParameterDefinition;
+                        // String equality is ordinal and case-sensitive.
+                        if (pDef.Name == name)
+                        {
+                            return (pDef);
+                        }
                     }
+                    i += 1;
                 }
+                while (i < count);
             }
 
-            return null;
+            return (null);
         }
 
         public void reset()
         {
-            int dbgOffset = 0;
-            DrxParameterDefinition pParameterDefinition = null;
-            int count = mParameterDefinitionArray.size();
+            Int32 i = 0;
+            DrxParameterDefinition pDef;
+            Int32 count = mParameterDefinitionArray.size();
 
-            if (count > 0)
+            if (0 < count)
             {
-                // Only each cached Revit Definition is cleared, and the entries stay in the array.
-                for (dbgOffset = 0; dbgOffset < count; dbgOffset++)
+                do
                 {
-                    pParameterDefinition = mParameterDefinitionArray.getAt(dbgOffset) as DrxParameterDefinition;
-                    if (pParameterDefinition != null)
+                    pDef = mParameterDefinitionArray.getAt (i) as DrxParameterDefinition;
+                    if (pDef != null)
                     {
-                        pParameterDefinition.reset();
+                        pDef.reset();
                     }
+                    i += 1;
                 }
+                while (i < count);
             }
         }
 
-
-        public Jalranix.DrxEnums.ResultStatus remove()
+        /// <summary>
+        /// Removes every binding and ignores individual results, so it always returns statusOk.
+        /// </summary>
+        public ResultStatus remove()
         {
-            int dbgOffset = 0;
-            DrxParameterDefinition pParameterDefinition = null;
-            int count = mParameterDefinitionArray.size();
+            Int32 i = 0;
+            DrxParameterDefinition pDef;
+            Int32 count = mParameterDefinitionArray.size();
 
-            if (count > 0)
+            if (0 < count)
             {
-                for (dbgOffset = 0; dbgOffset < count; dbgOffset++)
+                do
                 {
-                    pParameterDefinition = mParameterDefinitionArray.getAt(dbgOffset) as DrxParameterDefinition;
-                    if (pParameterDefinition != null)
+                    pDef = mParameterDefinitionArray.getAt (i) as DrxParameterDefinition;
+                    if (pDef != null)
                     {
-                        // Per-definition statuses are not collected. The method always returns
-                        // DRX_SUCCESS and leaves the entries in the array.
-                        pParameterDefinition.remove();
+                        pDef.remove();
                     }
+                    i += 1;
                 }
+                while (i < count);
             }
 
-            return Jalranix.DrxEnums.ResultStatus.kOk;
+            return (ResultStatus.kOk);
         }
 
-        public int Count
+        public Int32 Count
         {
-            get
-            {
-                return mParameterDefinitionArray.size();
+            get 
+            { 
+                return (mParameterDefinitionArray.size()); 
             }
         }
 
-        #region IDisposable Members
-        [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool disposing)
+        public DrxParameterDefinition get_ItemById(Parameters paramId)
+        {
+            // In enum mode the id is used as a slot index. Otherwise the search uses the key (id,
+            // 0), so definitions with a non-zero index are not found.
+            if (mbUseParametersEnum)
+            {
+                return (mParameterDefinitionArray.getAt ((Int32)paramId)
+                    as DrxParameterDefinition);
+            }
+
+            DrxParameterDefinition pDef;
+            using (DrxIntIntId id = new DrxIntIntId ((Int32)paramId, 0))
+            {
+                pDef = mParameterDefinitionArray.get (id) as DrxParameterDefinition;
+            }
+            return (pDef);
+        }
+
+        public DrxParameterDefinition this[Int32 index]
+        {
+            get 
+            {
+                return (mParameterDefinitionArray.getAt (index) 
+                    as DrxParameterDefinition);
+            }
+        }
+
+        //-----------------------------------------------------------
+        public void od()
+        {
+            return;
+        }
+
+        [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+        protected virtual void Dispose(
+            [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool disposing)
         {
             if (disposing)
             {
                 try
                 {
-                    if (mParameterDefinitionArray != null)
-                    {
-                        mParameterDefinitionArray.Dispose();
-                    }
                 }
                 finally
                 {
-                    // Free any other managed objects here.
+                    mParameterDefinitionArray.Dispose();
                 }
             }
         }
+
         public void Dispose()
         {
             Dispose(true);
             GC.SuppressFinalize(this);
         }
-        #endregion
-
-
-        // ---------------------------------------------------------------------
-        // Protected Members
-        // ---------------------------------------------------------------------
-        private readonly DrxArray mParameterDefinitionArray = new DrxArray();
     }
 }

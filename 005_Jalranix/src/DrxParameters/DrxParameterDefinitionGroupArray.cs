@@ -58,7 +58,7 @@ namespace Jalranix.DrxParameters
             if (bCreateIfNotExist)
             {
                 DrxParameterDefinitionGroup newParameterDefinitionGroup = new DrxParameterDefinitionGroup();
-                newParameterDefinitionGroup.ResourceName.SetSource(groupName, false, Modules.kNone, Culture.kInvalid);
+                newParameterDefinitionGroup.ResourceName.set(groupName, false, Modules.kNone, Culture.kInvalid);
                 Add(newParameterDefinitionGroup);
                 return newParameterDefinitionGroup;
             }
@@ -92,7 +92,7 @@ namespace Jalranix.DrxParameters
                 return ResultStatus.kAlreadyInList;
 
             parameterDefinitionGroup = new DrxParameterDefinitionGroup();
-            parameterDefinitionGroup.ResourceName.SetSource(groupName, true, Modules.kDrxBase, DrxResourceManagerProvider.getProjectCulture());
+            parameterDefinitionGroup.ResourceName.set(groupName, true, Modules.kDrxBase, DrxResourceManagerProvider.getProjectCulture());
             parameterDefinitionGroup.ParameterGroup = group;
             Add(parameterDefinitionGroup);
 

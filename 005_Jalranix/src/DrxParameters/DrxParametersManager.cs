@@ -1124,6 +1124,59 @@ namespace Jalranix.DrxParameters
 		#endregion disposable stuff
 
 		/// <summary>
+		/// Resolves the Revit definition of a shared definition from the document's parameter
+		/// bindings, by name. With bCreateIfNotExist a definition not bound yet is created in the
+		/// shared parameter file, in its group, and bound to its category as an instance
+		/// parameter. (Written from the callers; the document must be open for changes.)
+		/// </summary>
+		public DrxEnums.ResultStatus checkParameterDefinition(DrxParameterDefinitionShared definition, bool bCreateIfNotExist)
+		{
+			if (definition == null || definition.Name == null)
+				return DrxEnums.ResultStatus.kInvalidInput;
+			if (definition.Definition != null)
+				return DrxEnums.ResultStatus.kOk;
+			DB.Document document = DrxContext.currentContext() != null ? DrxContext.currentContext().document() : null;
+			if (document == null)
+				return DrxEnums.ResultStatus.kNullReference;
+
+			DB.DefinitionBindingMapIterator iterator = document.ParameterBindings.ForwardIterator();
+			while (iterator.MoveNext())
+			{
+				DB.Definition revitDefinition = iterator.Key;
+				if (revitDefinition != null && revitDefinition.Name == definition.Name)
+				{
+					definition.Definition = revitDefinition;
+					return DrxEnums.ResultStatus.kOk;
+				}
+			}
+			if (!bCreateIfNotExist)
+				return DrxEnums.ResultStatus.kNotFound;
+
+			DrxEnums.ResultStatus status = getSharedParametersFile();
+			if (status != DrxEnums.ResultStatus.kOk)
+				return status;
+			if (mDefinitionFile == null)
+				return DrxEnums.ResultStatus.kSharedParameterFileNotfound;
+			string groupName = (definition.ParameterGroup != null && definition.ParameterGroup.Name != null) ? definition.ParameterGroup.Name : "Jalranix";
+			status = getDefinitionGroup(groupName);
+			if (status != DrxEnums.ResultStatus.kOk)
+				return status;
+			status = createParameterDefinition(definition.Name, definition.Type, definition.Visible);
+			if (status != DrxEnums.ResultStatus.kOk)
+				return status;
+
+			DB.CategorySet categorySet = new DB.CategorySet();
+			DB.Category category = document.Settings.Categories.get_Item(definition.BuiltInCategory);
+			if (category == null)
+				return DrxEnums.ResultStatus.kNotFound;
+			categorySet.Insert(category);
+			DB.InstanceBinding binding = new DB.InstanceBinding(categorySet);
+			document.ParameterBindings.Insert(mParameterDefinition, binding, definition.RevitParameterGroup);
+			definition.Definition = mParameterDefinition;
+			return DrxEnums.ResultStatus.kOk;
+		}
+
+		/// <summary>
 		/// This method sets the shared parameters file of the current document; if it is already set, it returns the mDefinitionFile (if defined)
 		/// </summary>
 		/// <returns></returns>

@@ -323,6 +323,39 @@ namespace Jalranix.DrxUtils
         /// stored count. Any null item makes the result Failed while the loop still consumes every
         /// entry.
         /// </summary>
+        /// <summary>
+        /// Reads an element written by addParameter(Element): the ElementId tag and the 20 bytes of
+        /// the compressed unique id, looked up in the current document. (Written from its callers;
+        /// the counterpart of addParameter(Element).)
+        /// </summary>
+        public ResultStatus getParameter(ref Element value)
+        {
+            value = null;
+            if (mBuffer == null)
+            {
+                return ResultStatus.kError;
+            }
+            int ptr = mnDataIndex;
+            if (ptr + 21 > mBuffer.Length)
+            {
+                return ResultStatus.kOutOfRange;
+            }
+            if (mBuffer[ptr] != mStorageTypeElementId)
+            {
+                return ResultStatus.kInvalidData;
+            }
+            Byte[] bytes = new Byte[20];
+            Array.Copy(mBuffer, ptr + 1, bytes, 0, 20);
+            mnDataIndex = ptr + 21;
+            Autodesk.Revit.DB.Document document = DrxContext.currentContext() != null ? DrxContext.currentContext().document() : null;
+            if (document == null)
+            {
+                return ResultStatus.kNullReference;
+            }
+            value = document.GetElement(DrxUtil.decompressUniqueIdFromBytes(bytes));
+            return (value != null) ? ResultStatus.kOk : ResultStatus.kNotFound;
+        }
+
         public ResultStatus getParameter(ref ElementArray value)
         {
             if (value == null)

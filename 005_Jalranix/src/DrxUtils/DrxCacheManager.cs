@@ -429,7 +429,7 @@ namespace Jalranix.DrxUtils
             category = category2;
             if (category2 == null)
             {
-                Autodesk.Revit.DB.Category category3 = DrxContext.currentContext().document().Settings.Categories[categoryID];
+                Autodesk.Revit.DB.Category category3 = DrxContext.currentContext().document().Settings.Categories.get_Item(categoryID);
                 category = category3;
                 if (category3 == null)
                 {
@@ -735,6 +735,119 @@ namespace Jalranix.DrxUtils
                 stackedWall = null;
                 return ResultStatus.kNotCompatible;
             }
+        }
+
+        /// <summary>
+        /// Builds the stacked wall to member walls map and its inverse once; reset drops them.
+        /// (Written from the callers; the part of this partial class that held it is not in the
+        /// first commit.)
+        /// </summary>
+        private void initStackedWallToWallsMap()
+        {
+            if (this.mStackedWallToWallsMap != null && this.mWallToStackedWallMap != null)
+            {
+                return;
+            }
+            this.mStackedWallToWallsMap = new DrxElementIdToElementIdArrayMap();
+            this.mWallToStackedWallMap = new DrxElementIdToElementIdArrayMap();
+            Document document = DrxContext.currentContext().document();
+            if (document == null)
+            {
+                return;
+            }
+            foreach (Element element in new FilteredElementCollector(document).OfClass(typeof(Wall)))
+            {
+                Wall stackedWall = element as Wall;
+                if (stackedWall == null || !stackedWall.IsStackedWall)
+                {
+                    continue;
+                }
+                foreach (ElementId memberId in stackedWall.GetStackedWallMemberIds())
+                {
+                    Element member = document.GetElement(memberId);
+                    if (member == null)
+                    {
+                        continue;
+                    }
+                    this.mStackedWallToWallsMap.add(stackedWall, member);
+                    this.mWallToStackedWallMap.add(member, stackedWall);
+                }
+            }
+        }
+
+        /// <summary>
+        /// The loaded family of that name, cached by name (after the Rrx family's copy).
+        /// </summary>
+        public ResultStatus getFamilyByName(string familyName, ref Family family)
+        {
+            if (familyName == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            family = this.mFamilyNameToElementMap.getValue(familyName) as Family;
+            if (family != null)
+            {
+                return ResultStatus.kOk;
+            }
+            foreach (Element element in new FilteredElementCollector(DrxContext.currentContext().document()).OfClass(typeof(Family)))
+            {
+                if (element.Name == familyName)
+                {
+                    family = (Family)element;
+                    this.mFamilyNameToElementMap.add(familyName, family);
+                    return ResultStatus.kOk;
+                }
+            }
+            return ResultStatus.kFamilyNotFound;
+        }
+
+        /// <summary>
+        /// Appends the placed elements whose type is a symbol of family (after the Rrx family's
+        /// copy).
+        /// </summary>
+        public ResultStatus getElementsOfFamily(Family family, ref ElementArray elements)
+        {
+            if (family == null || elements == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            Document document = DrxContext.currentContext().document();
+            foreach (Element element in new FilteredElementCollector(document).WhereElementIsNotElementType())
+            {
+                FamilySymbol symbol = document.GetElement(element.GetTypeId()) as FamilySymbol;
+                if (symbol != null && symbol.Family != null && symbol.Family.Id == family.Id)
+                {
+                    elements.Append(element);
+                }
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// kOk with hostElem set when a wall of the document holds elem among its embedded inserts;
+        /// kNotFound otherwise (after the Rrx family's copy).
+        /// </summary>
+        public ResultStatus isEmbeddedCurtainWall(Element elem, ref Element hostElem)
+        {
+            hostElem = null;
+            if (elem == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            foreach (Element element in new FilteredElementCollector(DrxContext.currentContext().document()).OfClass(typeof(Wall)))
+            {
+                Wall wall = element as Wall;
+                if (wall == null || wall.Id == elem.Id)
+                {
+                    continue;
+                }
+                if (wall.FindInserts(false, false, true, false).Contains(elem.Id))
+                {
+                    hostElem = wall;
+                    return ResultStatus.kOk;
+                }
+            }
+            return ResultStatus.kNotFound;
         }
 
         public DrxElementIdToElementIdArrayMap StackedWallToWallsMap

@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
+using Jalranix.DrxApplication;
 using Jalranix.DrxData;
 using Jalranix.DrxEnums;
 
@@ -67,7 +68,7 @@ namespace Jalranix.DrxUtils
                     return null;
                 }
     
-                return DrxContext.currentContext().application().Create.NewUV(point.X, point.Y);
+                return new UV(point.X, point.Y);
             }
     
             public static ResultStatus convertIntListToString(List<int> elements, ref string str)
@@ -185,10 +186,7 @@ namespace Jalranix.DrxUtils
                 return ResultStatus.kOk;
             }
     
-            public static ResultStatus getFaces(GeometryObject pGeoObj, FaceType faceType, double value, FaceArray faces)
-            {
-                return getFaces(pGeoObj, faceType, value, false, faces);
-            }
+
     
             public static ResultStatus addUnique(ElementArray elems, ElementArray elems2)
             {
@@ -485,7 +483,7 @@ namespace Jalranix.DrxUtils
     				return elementType;
     
     
-    			element = DrxElementId.getElement(elem.Document, typeId) as ElementType;
+    			element = elem.Document.GetElement(typeId) as ElementType;
     
     			return element as ElementType;
     		}
@@ -658,7 +656,7 @@ namespace Jalranix.DrxUtils
                                 // always measured toward the side being searched. The neighbour
                                 // qualifies only when the angle is strictly below PI.
                                 double angle = segmentDir.AngleOnPlaneTo( curDir, ( double ) ( -dir ) * ( XYZ.BasisZ ) );
-                                if ( -1 == ( int ) compare( angle, Math.PI ) )
+                                if ( -1 == ( int ) DrxUtilDb.compare( angle, Math.PI ) )
                                 {
                                     // The backward pass picks the closer qualifying wall. A forward
                                     // hit wins ties, because it is replaced only when its offset is
@@ -961,6 +959,213 @@ namespace Jalranix.DrxUtils
                         return diff;
                 }
                 return CompareStatus.kEquals;
+            }
+
+        public static ResultStatus convertEdgeToCurve(Edge edge, Autodesk.Revit.DB.Face face, ref Curve curve)
+                {
+                    if (edge == null)
+                    {
+                        return ResultStatus.kNullReference;
+                    }
+                    if (face != null)
+                    {
+                        curve = edge.AsCurveFollowingFace(face);
+                    }
+                    else
+                    {
+                        curve = edge.AsCurve();
+                    }
+                    return ResultStatus.kOk;
+                }
+        
+        public static int contains(List<XYZ> pointList, XYZ point)
+                {
+                    if (pointList == null)
+                    {
+                        return -1;
+                    }
+                    if (point == null)
+                    {
+                        return -1;
+                    }
+                    int count = pointList.Count;
+                    for (int index = 0; index < count; index++)
+                    {
+                        if (compare(pointList[index], point) == CompareStatus.kEquals)
+                        {
+                            return index;
+                        }
+                    }
+                    return -1;
+                }
+        
+        public static int contains(ElementArray elems, Element elem)
+                {
+                    if (elems == null)
+                    {
+                        return -1;
+                    }
+                    if (elem == null)
+                    {
+                        return -1;
+                    }
+                    int size = elems.Size;
+                    for (int index = 0; index < size; index++)
+                    {
+                        if (elems[index].Id == elem.Id)
+                        {
+                            return index;
+                        }
+                    }
+                    return -1;
+                }
+        
+        static public ResultStatus setElementsColor(List<ElementId> ids, Colors color, View view)
+        		{
+        			if (view != null && ids != null && ids.Count >= 1)
+        			{
+        				OverrideGraphicSettings graphicSetting = new OverrideGraphicSettings();
+        				{
+        					// The same colour goes to projection lines and to the surface foreground
+        					// pattern, and one settings object is reused for every id.
+        					graphicSetting.SetProjectionLineColor(DrxColor.getColor(color));
+        					graphicSetting.SetSurfaceForegroundPatternColor(DrxColor.getColor(color));
+        
+        					foreach (ElementId id in ids)
+        					{
+        						if (id == null)
+        							continue;
+        
+        						view.SetElementOverrides(id, graphicSetting);
+        					}
+        
+        					return ResultStatus.kOk;
+        				}
+        			}
+        
+        			// A null view, a null list or an empty list all give kInvalidInput; nothing is
+        			// overridden.
+        			return ResultStatus.kInvalidInput;
+        		}
+
+        /// <summary>
+        /// Finds a loaded family by name, with or without its file extension. (Written from the
+        /// callers; no copy holds it.)
+        /// </summary>
+        public static ResultStatus isFamilyLoaded(string familyName, ref Family family)
+        {
+            family = null;
+            Document document = DrxContext.currentContext() != null ? DrxContext.currentContext().document() : null;
+            if (familyName == null || document == null)
+                return ResultStatus.kInvalidInput;
+            string name = getFileNameWithoutExtension(Path.GetFileName(familyName));
+            foreach (Family candidate in new FilteredElementCollector(document).OfClass(typeof(Family)))
+            {
+                if (candidate.Name == name || candidate.Name == familyName)
+                {
+                    family = candidate;
+                    return ResultStatus.kOk;
+                }
+            }
+            return ResultStatus.kFamilyNotFound;
+        }
+
+        /// <summary>
+        /// Loads the family file into the current document. (Written from the callers.)
+        /// </summary>
+        public static ResultStatus loadFamily(string fileName, ref Family family)
+        {
+            family = null;
+            Document document = DrxContext.currentContext() != null ? DrxContext.currentContext().document() : null;
+            if (fileName == null || document == null)
+                return ResultStatus.kInvalidInput;
+            if (!File.Exists(fileName))
+                return ResultStatus.kFileNotFound;
+            return document.LoadFamily(fileName, out family) ? ResultStatus.kOk : ResultStatus.kFail;
+        }
+
+        /// <summary>
+        /// The element's level; with bCheckHost an element without a level of its own takes its
+        /// host's level. (Written from the callers.)
+        /// </summary>
+        public static ResultStatus getLevel(Element elem, bool bCheckHost, ref Level level)
+        {
+            level = null;
+            if (elem == null || elem.Document == null)
+                return ResultStatus.kInvalidInput;
+            level = elem.Document.GetElement(elem.LevelId) as Level;
+            if (level == null && bCheckHost && elem is FamilyInstance instance && instance.Host != null)
+                level = elem.Document.GetElement(instance.Host.LevelId) as Level;
+            return (level != null) ? ResultStatus.kOk : ResultStatus.kNotFound;
+        }
+
+            public static byte[] compressUniqueIdToBytes(string id)
+            {
+                byte[] buffer = new byte[20];
+                if (buffer == null)
+                {
+                    return null;
+                }
+                if (id.Length != 0x2d)
+                {
+                    return null;
+                }
+                int index = 0;
+                int num2 = 0;
+                while (index < 0x2d)
+                {
+                    // On a dash the index steps back 1 so that the += 2 below lands on the next digit.
+                    // That makes every byte come from two adjacent digits.
+                    if (0 == ((char) id[index]).CompareTo('-'))
+                    {
+                        index--;
+                    }
+                    else
+                    {
+                        byte num3 = Convert.ToByte(id[index].ToString(), 0x10);
+                        byte num5 = Convert.ToByte(id[index + 1].ToString(), 0x10);
+                        // High nibble first, so "a5" becomes 0xA5.
+                        byte num6 = (byte) ((num3 * 0x10) + num5);
+                        buffer[num2] = num6;
+                        num2++;
+                    }
+                    index += 2;
+                }
+                return buffer;
+            }
+    
+            public static string decompressUniqueIdFromBytes(byte[] id)
+            {
+                string empty = string.Empty;
+                if (id == null)
+                {
+                    return empty;
+                }
+                if (id.Length != 0x14)
+                {
+                    return empty;
+                }
+                int index = 0;
+                do
+                {
+                    int num2 = index;
+                    // A dash goes before bytes 4, 6, 8, 10 and 16, the same positions the byte packer
+                    // skipped.
+                    if (((((4 == num2) || (6 == num2)) || (8 == num2)) || (10 == num2)) || (0x10 == num2))
+                    {
+                        empty = empty + "-";
+                    }
+                    byte num3 = id[index];
+                    byte num = (byte) (num3 >> 4);
+                    // The left shift truncates to a byte, which drops the high nibble. The following
+                    // right shift then leaves only the low nibble.
+                    num3 = (byte) (num3 << 4);
+                    byte num4 = (byte) (num3 >> 4);
+                    empty = empty + Convert.ToString(num, 0x10) + Convert.ToString(num4, 0x10);
+                    index++;
+                }
+                while (index < 20);
+                return empty;
             }
 
         /// <summary>

@@ -1,0 +1,19 @@
+namespace Jalranix.DrxUtils
+{
+    /// <summary>
+    /// Part 005's members of the Drx family's DrxUtilDb (written after the Rrx family's RrxUtilDb).
+    /// </summary>
+    public partial class DrxUtilDb
+    {
+        /// <summary>
+        /// The add-in's own folder with a trailing backslash, so callers can append a file name
+        /// directly.
+        /// </summary>
+        public static string getRevitExtendedApplicationPath()
+        {
+            string assembly = System.Reflection.Assembly.GetExecutingAssembly().Location;
+            if (assembly == null) return null;
+            return System.IO.Path.GetDirectoryName(assembly) + @"\";
+        }
+    }
+}

@@ -1,0 +1,99 @@
+// Revit API stand-in: members part 005 calls
+using System;
+
+namespace Autodesk.Revit.DB
+{
+    // The Drx family's PrilavelBoundingBoxUV derives from BoundingBoxUV and overrides its
+    // Dispose(bool), as Revit's API objects have.
+    public partial class BoundingBoxUV : IDisposable
+    {
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+
+        protected virtual void Dispose(bool disposing)
+        {
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    // Revit's API objects are disposable; part 005 creates its definition options in a using.
+    public partial class ExternalDefinitionCreationOptions : IDisposable
+    {
+        public void Dispose()
+        {
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public partial class Document
+    {
+        /// <summary>
+        /// Loads a family file: the stand-in does not read the file's content; it adds a family
+        /// named after the file, with one type of the same name (a family of that name already in
+        /// the document is returned as it is).
+        /// </summary>
+        public bool LoadFamily(string filename, out Family family)
+        {
+            family = null;
+            if (string.IsNullOrEmpty(filename) || !System.IO.File.Exists(filename))
+                return false;
+            string name = System.IO.Path.GetFileNameWithoutExtension(filename);
+            foreach (Element e in mElements.Values)
+            {
+                if (e is Family existing && existing.Name == name)
+                {
+                    family = existing;
+                    return true;
+                }
+            }
+            Family f = Add(new Family(), BuiltInCategory.OST_GenericModel);
+            f.mName = name;
+            FamilySymbol symbol = Add(new FamilySymbol { FamilyName = name, mFamilyId = f.Id }, BuiltInCategory.OST_GenericModel);
+            symbol.mName = name;
+            f.mSymbols.Add(symbol.Id);
+            family = f;
+            return true;
+        }
+    }
+}
+
+namespace Autodesk.Revit.ApplicationServices
+{
+    public partial class Application
+    {
+        /// <summary>
+        /// The named library folders of the installation; the stand-in has none configured.
+        /// </summary>
+        public System.Collections.Generic.IDictionary<string, string> GetLibraryPaths()
+        {
+            return new System.Collections.Generic.Dictionary<string, string>();
+        }
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public partial class AnnotationSymbol
+    {
+        public AnnotationSymbolType AnnotationSymbolType => Document?.GetElement(GetTypeId()) as AnnotationSymbolType;
+    }
+
+    public partial class Wall
+    {
+        /// <summary>
+        /// The member walls of a stacked wall; the stand-in's models hold stacked walls without
+        /// separate members.
+        /// </summary>
+        public System.Collections.Generic.IList<ElementId> GetStackedWallMemberIds()
+        {
+            return new System.Collections.Generic.List<ElementId>();
+        }
+    }
+}
