@@ -109,12 +109,6 @@ namespace Jalranix.BrxUi
         /// </summary>
         // ====================================================================
         private bool mbIsExpanded;
-        // ====================================================================
-        /// <summary>
-        /// Set when this node is to be deleted in the next refresh
-        /// </summary>
-        // ====================================================================
-        private bool mbMarkedForDeletion;
         #region BrxUiVirtualTreeNode Constructors/Destructor and Init Functions
 
         // ====================================================================
@@ -182,14 +176,12 @@ namespace Jalranix.BrxUi
         public void init(int nodeType, string baseText, string formattingText)
         {
 			
-            // init replaces the child array, so calling it on a live node drops all its children
-            // and their deletion marks.
+            // init replaces the child array, so calling it on a live node drops all its children.
             mText = baseText;
 			mTextFormatter = formattingText;
             mNodes = new BrxUiVirtualTreeNodeArray();
             mData = null;			
             mbIsExpanded = false;
-            mbMarkedForDeletion = false;
             mbIsInTree = false;
             mbIsFilteredByNodeType = false;
             mbIsFilteredByText = false;
@@ -354,8 +346,6 @@ namespace Jalranix.BrxUi
                 {
                     do
                     {
-                        // getAt on the child array clears each child's deletion mark, so counting
-                        // children here also keeps them through the next removeDeletedNodes.
                         if (mNodes.getAt(num) is BrxUiVirtualTreeNode node && !node.IsFiltered)
                         {
                             i = i + 1;
@@ -398,27 +388,6 @@ namespace Jalranix.BrxUi
             }
         }
         
-
-        // ====================================================================
-        /// <summary>
-        /// The format of how to use the text, the text of the parent/children,
-        /// the other data,  etc
-        /// </summary>
-        /// <value>
-        ///     The property provides the format of the display data.
-        /// </value>
-        // ====================================================================
-        public string TextFormatter
-        {
-            get
-            {        
-                return mTextFormatter;
-            }
-            set
-            {
-                mTextFormatter = value;
-            }
-        }
 
         // ====================================================================
         /// <summary>
@@ -707,67 +676,6 @@ namespace Jalranix.BrxUi
         }
         #endregion  // #Region Interface Related Stuff for:  IComparable
 
-        // ====================================================================
-        /// <summary>
-        /// Mark this node and all nodes under this node to be deleted upon
-        /// the next call to removeDeletedNodes()
-        /// </summary>
-        // ====================================================================
-        public void markAllForDeletion()
-        {
-            // The mark is set before recursing, so the whole subtree is marked even if nothing is
-            // later read back.
-            mbMarkedForDeletion = true;
-            int i = 0;
-            int num = mNodes.size();
-            if (0 < num)
-            {
-                do
-                {
-                    // Reading children with getAt clears each child's mark before it recurses, so
-                    // after this call only this node stays marked, not its children.
-                    if (mNodes.getAt(i) is BrxUiVirtualTreeNode node)
-                    {
-                        node.markAllForDeletion();
-                    }
-                    i = i + 1;
-                }
-                while (i < num);
-            }
-            GC.KeepAlive(this);
-        }
-        
-        // ====================================================================
-        /// <summary>
-        /// Clear the deletion mark of this node, so that it is kept when
-        /// removeDeletedNodes is called.
-        /// </summary>
-        // ====================================================================
-        public void removeMarkForDeletion()
-        {
-            // This is called for every child read through BrxUiVirtualTreeNodeArray.getAt, so any
-            // access between marking and removal keeps the node.
-            mbMarkedForDeletion = false;
-        }
-      
-        // ====================================================================
-        /// <summary>
-        /// Removed nodes that have been specifically removed with the 
-        /// markAllForDeletion call
-        /// </summary>
-        /// <returns>
-        /// true if this nodes is to be deleted in the next refresh
-        /// </returns>
-        // ====================================================================
-        public bool removeDeletedNodes()
-        {
-            // Children are pruned first; the caller then decides whether to remove this node from
-            // the returned flag.
-            mNodes.removeDeletedNodes();
-            GC.KeepAlive(this);
-            return mbMarkedForDeletion;
-         }
-        
         // ====================================================================
         /// <summary>
         /// Determines whether the node, or any subnode is the node which has

@@ -40,33 +40,6 @@ namespace Jalranix.BrxUi
         {
         }
 
-        #region Interface Related Stuff for:  BrxArray
-        // ====================================================================
-        /// <summary>
-        /// Retrieves a value at the specified index.
-        /// </summary>
-        /// <param name="index">
-        /// Index of array
-        /// </param>
-        /// <returns>
-        /// The element of the array at the specified index.
-        /// </returns>
-        // ====================================================================   
-        public override IComparable getAt(int index)
-        {
-            // Any read through getAt clears the node's deletion mark, so marking then reading an
-            // item means it will not be removed.
-            IComparable rc = base.getAt(index);
-            
-            if (rc is BrxUiVirtualTreeNode node)
-            {
-                node.removeMarkForDeletion();
-            }
-            GC.KeepAlive(this);
-            return rc;
-        }
-        
-        #endregion      // #Region Interface Related Stuff for:  BrxArray
 
         #endregion  // #region BrxUiVirtualTreeNodeArray Functions
         #region BrxUiVirtualTreeNodeArray Public Functions
@@ -96,8 +69,6 @@ namespace Jalranix.BrxUi
             {
                 return ResultStatus.kInvalidInput;
             }
-            // mKeys is read directly, so this search does not clear deletion marks the way getAt
-            // does.
             int num2 = mKeys.Count;
             for (i = 0; i < num2; i++)
             {
@@ -116,40 +87,6 @@ namespace Jalranix.BrxUi
             return ResultStatus.kNotFound;
         }
 
-        // ====================================================================
-        /// <summary>
-        /// Mark all nodes and all subnodes, so that when removeDeletedNodes
-        /// is called, the BrxUiVirtualTreeNode will be removed
-        /// </summary>
-        // ====================================================================
-        public void markAllForDeletion()
-        {
-            // mKeys is read directly so the marks set here are not cleared by getAt.
-            for (int i = mKeys.Count - 1; i >= 0; i += -1)
-            {
-                if (mKeys[i] is BrxUiVirtualTreeNode node)
-                {
-                    node.markAllForDeletion();
-                }
-            }
-            
-            GC.KeepAlive(this);
-        }
-
-        // ====================================================================
-        /// <summary>
-        /// Removed nodes that have been specifically removed with the 
-        /// markAllForDeletion call
-        /// </summary>
-        // ====================================================================
-        public void removeDeletedNodes()
-        {
-            // The loop runs backwards so removeAt does not shift the indices still to visit; each
-            // child is pruned before it is tested for its own removal.
-            for (int i = mKeys.Count - 1; i >= 0; i += -1)
-                if (mKeys[i] is BrxUiVirtualTreeNode node && node.removeDeletedNodes())
-                    removeAt(i);
-        }
         #endregion  // #region BrxUiVirtualTreeNodeArray Public Functions
         #region       Interface Related Stuff for:  BrxIndexedArray which implements BrxArray
 

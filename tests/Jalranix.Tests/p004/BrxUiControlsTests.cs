@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.Windows.Forms;
+using Jalranix.BrxDataManagers;
 using Jalranix.BrxUi;
 using Jalranix.CyvivikUi;
 using Xunit;
@@ -63,6 +64,14 @@ namespace Jalranix.Tests.p004
                 cell.NotAvailable = true;
                 Assert.IsType<BrxUiDataGridViewDisableCheckBoxCell>(cell.Clone());
             }
+        }
+
+        [Fact]
+        public void UiFactoryStandsInForTheBaseFactory()
+        {
+            BrxUiFactory.instanceUi();
+            Assert.IsType<BrxUiTreeGridCell>(BrxDbFactory.instanceDb().createBrxUiTreeGridCell());
+            Assert.IsType<CyvivikUiDataGridViewDisableButtonCell>(BrxDbFactory.instanceDb().createBrxUiDataGridViewDisableButtonCell());
         }
     }
 }
