@@ -7,6 +7,8 @@ if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb xauth >/dev/null
 fi
+make -s -C stubs/user32
+export LD_LIBRARY_PATH="$PWD/stubs/user32${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 dotnet build tests/Jalranix.Tests/Jalranix.Tests.csproj -nologo -v q -clp:NoSummary
 runner="$(ls -d ~/.nuget/packages/xunit.runner.console/2.9.3/tools/net48)/xunit.console.exe"
 log=$(mktemp)

@@ -9,6 +9,8 @@ if ! command -v mono >/dev/null || ! command -v xvfb-run >/dev/null; then
   apt-get update -qq
   DEBIAN_FRONTEND=noninteractive apt-get install -y -qq mono-complete xvfb xauth >/dev/null
 fi
+make -s -C stubs/user32
+export LD_LIBRARY_PATH="$PWD/stubs/user32${LD_LIBRARY_PATH:+:$LD_LIBRARY_PATH}"
 dotnet build Jalranix.csproj -nologo -v q -clp:NoSummary >/dev/null
 dotnet build stubs/Revit/Revit.csproj -nologo -v q -clp:NoSummary >/dev/null
 model="${1:-stubs/Revit/models/sample.xml}"
