@@ -57,6 +57,10 @@ namespace Autodesk.Revit.ApplicationServices
         public event EventHandler<ViewPrintedEventArgs> ViewPrinted;
         public event EventHandler<FailuresProcessingEventArgs> FailuresProcessing;
 
+        readonly List<string> mJournal = new List<string>();
+        public void WriteJournalComment(string comment, bool timeStamp) => mJournal.Add((timeStamp ? DateTime.Now.ToString("s") + " " : "") + comment);
+        /// <summary>Library name to folder (the stand-in's only library is the temp folder).</summary>
+        public IDictionary<string, string> GetLibraryPaths() => new Dictionary<string, string> { { "Imperial Library", System.IO.Path.GetTempPath() } };
         internal void RaiseDocumentChanged(DocumentChangedEventArgs a) => DocumentChanged?.Invoke(this, a);
 
         /// <summary>Opens a model from its plain XML file (see ModelReader); raises DocumentOpening/Opened.</summary>
@@ -166,6 +170,8 @@ namespace Autodesk.Revit.Creation
         public Arc NewArc(XYZ end0, XYZ end1, XYZ pointOnArc) => Arc.Create(end0, end1, pointOnArc);
         public Plane NewPlane(XYZ normal, XYZ origin) => Plane.CreateByNormalAndOrigin(normal, origin);
         public Options NewGeometryOptions() => new Options();
+        public UV NewUV(double u, double v) => new UV(u, v);
+        public ViewSet NewViewSet() => new ViewSet();
     }
 
     /// <summary>Creates elements in a document.</summary>
@@ -226,6 +232,13 @@ namespace Autodesk.Revit.Creation
             t.OwnerViewId = viewId; t.Location = new LocationPoint(t.TagHeadPosition);
             t.mTypeId = mDoc.mElements.Values.OfType<DB.Architecture.RoomTagType>().FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
             return t;
+        }
+        /// <summary>A new instance of a group type at a point: copies of the type's members moved there.</summary>
+        public Group PlaceGroup(XYZ location, GroupType type)
+        {
+            var g = mDoc.Add(new Group(), BuiltInCategory.OST_IOSDetailGroups);
+            g.mTypeId = type.Id; g.mName = type.Name; g.Location = new LocationPoint(location);
+            return g;
         }
         public Group NewGroup(ICollection<ElementId> ids)
         {

@@ -42,7 +42,8 @@ namespace Autodesk.Revit.DB
         public Category Category { get; internal set; }
         public string UniqueId => "stub-" + Id.IntegerValue.ToString("D8");
         public ElementId LevelId { get; internal set; } = ElementId.InvalidElementId;
-        public Location Location { get; internal set; }
+        Location mLocation;
+        public Location Location { get => mLocation; internal set { mLocation = value; if (value is LocationCurve lc) lc.mOwner = this; } }
         public ElementId GroupId { get; internal set; } = ElementId.InvalidElementId;
         public ElementId OwnerViewId { get; internal set; } = ElementId.InvalidElementId;
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;

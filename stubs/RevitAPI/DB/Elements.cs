@@ -217,7 +217,7 @@ namespace Autodesk.Revit.DB
     public partial class Mullion : FamilyInstance { }
     public partial class AnnotationSymbol : FamilyInstance
     {
-        public IList<Leader> GetLeaders() => new List<Leader>();
+        public IList<Leader> GetLeaders() => mLeaders.ToList();
     }
     public partial class Leader
     {

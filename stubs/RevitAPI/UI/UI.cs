@@ -102,7 +102,7 @@ namespace Autodesk.Revit.UI
         public UIDocument OpenAndActivateDocument(string path)
         {
             var doc = Application.OpenDocumentFile(path);
-            ActiveUIDocument = new UIDocument(doc);
+            ActiveUIDocument = new UIDocument(doc) { mApp = this };
             var view = doc.ActiveView ?? new FilteredElementCollector(doc).OfClass(typeof(View)).Cast<View>().FirstOrDefault();
             if (view != null) ActivateView(view);
             return ActiveUIDocument;
@@ -111,7 +111,7 @@ namespace Autodesk.Revit.UI
         public void ActivateView(View view)
         {
             var doc = view.Document;
-            if (ActiveUIDocument == null || ActiveUIDocument.Document != doc) ActiveUIDocument = new UIDocument(doc);
+            if (ActiveUIDocument == null || ActiveUIDocument.Document != doc) ActiveUIDocument = new UIDocument(doc) { mApp = this };
             var prev = doc.ActiveView;
             ViewActivating?.Invoke(this, new Events.ViewActivatingEventArgs { CurrentActiveView = prev, NewActiveView = view });
             doc.ActiveView = view;
@@ -136,6 +136,8 @@ namespace Autodesk.Revit.UI
     public partial class UIDocument
     {
         public UIDocument(Document doc) { Document = doc; Selection = new Selection.Selection(doc); }
+        internal UIApplication mApp;
+        public UIApplication Application => mApp;
         public Document Document { get; }
         public Selection.Selection Selection { get; }
         public View ActiveView { get => Document.ActiveView; set => Document.ActiveView = value; }
@@ -163,6 +165,12 @@ namespace Autodesk.Revit.UI
         public ContextualHelp(ContextualHelpType type, string path) { HelpType = type; HelpPath = path; }
         public ContextualHelpType HelpType { get; set; }
         public string HelpPath { get; set; }
+        /// <summary>Opens the help: a web address or help file with the system's handler.</summary>
+        public void Launch()
+        {
+            if (HelpType == ContextualHelpType.ContextId || string.IsNullOrEmpty(HelpPath)) return;
+            try { System.Diagnostics.Process.Start(HelpPath); } catch (Exception) { }
+        }
     }
 
     public partial class RibbonPanel
