@@ -282,6 +282,7 @@ namespace Autodesk.Revit.DB
                     mById[(int)bic] = c; mMap[c.Name] = c;
                 }
         }
+        [System.Runtime.CompilerServices.IndexerName("Items")] public Category this[BuiltInCategory bic] => get_Item(bic);
         public Category get_Item(BuiltInCategory bic) => mById.TryGetValue((int)bic, out var c) ? c : null;
         public new Category get_Item(string name) => base.get_Item(name);
         internal Category Find(ElementId id) => id != null && mById.TryGetValue(id.IntegerValue, out var c) ? c : null;

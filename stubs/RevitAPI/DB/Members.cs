@@ -140,6 +140,8 @@ namespace Autodesk.Revit.DB
         public XYZ Axis { get; internal set; } = XYZ.BasisZ;
         public XYZ Origin => mOrigin;
         public double HalfAngle { get; internal set; }
+        internal XYZ[] mRadius = { XYZ.BasisX, XYZ.BasisY };
+        public XYZ get_Radius(int i) => mRadius[i];
     }
 
     public partial class Curve
@@ -229,6 +231,7 @@ namespace Autodesk.Revit.DB
     }
 
     public partial class Part { public bool Excluded { get; set; } }
+    public partial class FamilyInstance { public bool Invisible { get; internal set; } }
     public partial class Panel { public Transform Transform => GetTransform(); }
     public partial class Mullion { public LocationCurve LocationCurve => Location as LocationCurve; }
 
@@ -306,10 +309,21 @@ namespace Autodesk.Revit.DB
     }
     public partial class ModelCurveArrArray : ObjectArray<ModelCurveArray> { }
 
-    public partial class Extrusion : Element { public bool IsSolid { get; set; } = true; }
+    public partial class Extrusion : Element
+    {
+        public bool IsSolid { get; set; } = true;
+        public bool Visible { get; set; } = true;
+        public double StartOffset { get; set; }
+        public double EndOffset { get; set; } = 1;
+        public Sketch Sketch { get; internal set; } = new Sketch();
+    }
     public partial class IndependentTag : Element { public ElementId TaggedLocalElementId { get; internal set; } = ElementId.InvalidElementId; }
     public partial class ReferencePoint : Element { public XYZ Position { get; set; } = XYZ.Zero; }
-    public partial class Sketch : Element { public CurveArrArray Profile { get; internal set; } = new CurveArrArray(); }
+    public partial class Sketch : Element
+    {
+        public CurveArrArray Profile { get; internal set; } = new CurveArrArray();
+        public SketchPlane SketchPlane { get; internal set; }
+    }
     public partial class SlabEdge : Element { }
 
     public partial class RevitLinkType
@@ -481,8 +495,20 @@ namespace Autodesk.Revit.DB.Architecture
 {
     public partial class Railing { public bool HasHost => HostId != ElementId.InvalidElementId; }
     public partial class Stairs { public int ActualTreadsNumber { get; internal set; } public int ActualRisersNumber { get; internal set; } }
-    public partial class StairsRun : Element { public double ActualRunWidth { get; internal set; } }
-    public partial class StairsLanding : Element { public double Thickness { get; internal set; } }
+    public partial class StairsRun : Element
+    {
+        public double ActualRunWidth { get; internal set; }
+        internal CurveLoop mFootprint = new CurveLoop(), mPath = new CurveLoop();
+        public CurveLoop GetFootprintBoundary() => mFootprint;
+        public CurveLoop GetStairsPath() => mPath;
+    }
+    public partial class StairsLanding : Element
+    {
+        public double Thickness { get; internal set; }
+        internal CurveLoop mFootprint = new CurveLoop(), mPath = new CurveLoop();
+        public CurveLoop GetFootprintBoundary() => mFootprint;
+        public CurveLoop GetStairsPath() => mPath;
+    }
 }
 
 namespace Autodesk.Revit.DB.Structure

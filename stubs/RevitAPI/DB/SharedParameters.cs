@@ -101,8 +101,9 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public partial class ExternalDefinitionCreationOptions
+    public partial class ExternalDefinitionCreationOptions : IDisposable
     {
+        public void Dispose() { }
         public ExternalDefinitionCreationOptions(string name, ParameterType type) { Name = name; Type = type; }
         public ExternalDefinitionCreationOptions(string name, ForgeTypeId type) { Name = name; Type = ParameterTypeOf(type); }
         internal static ParameterType ParameterTypeOf(ForgeTypeId t)

@@ -177,7 +177,7 @@ namespace Autodesk.Revit.UI
     {
         internal RibbonPanel(string tab, string name) { Tab = tab; Name = name; Title = name; }
         public string Tab { get; }
-        public string Name { get; }
+        public string Name { get; set; }
         public string Title { get; set; }
         public bool Enabled { get; set; } = true;
         public bool Visible { get; set; } = true;
@@ -262,7 +262,7 @@ namespace Autodesk.Revit.UI
         /// <summary>The buttons in the pull-down, in order: read by the host.</summary>
         public List<PushButton> Buttons { get; } = new List<PushButton>();
         public PushButton AddPushButton(PushButtonData data) { var b = (PushButton)data.Create(); Buttons.Add(b); return b; }
-        public IList<RibbonItem> GetItems() => Buttons.Cast<RibbonItem>().ToList();
+        public IList<PushButton> GetItems() => Buttons.ToList();
         public void AddSeparator() { }
     }
     public partial class SplitButton : PulldownButton
