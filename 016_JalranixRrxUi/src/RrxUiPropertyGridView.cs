@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
@@ -45,6 +46,10 @@ namespace Jalranix.RrxUi
         protected int oldVScrollPosition;
         protected int oldCellCol;
         protected int oldCellRow;
+        /// <summary>
+        /// Menu commands switched off through enableMenuItem.
+        /// </summary>
+        protected readonly List<MenuItems> mDisabledMenuItems = new List<MenuItems>();
 
         public RrxUiPropertyGridView()
         {
@@ -119,6 +124,68 @@ namespace Jalranix.RrxUi
                     {
                         mPropertyArrayArray.removeValueAt(nRow);
                         _removeRow(nRow);
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Switches a menu command on or off, in the grid's context menu too.
+        /// </summary>
+        public void enableMenuItem(MenuItems item, bool enabled)
+        {
+            mDisabledMenuItems.Remove(item);
+            if (!enabled)
+            {
+                mDisabledMenuItems.Add(item);
+            }
+            if (ContextMenuStrip != null)
+            {
+                foreach (ToolStripItem menuItem in ContextMenuStrip.Items)
+                {
+                    RrxUiMenuItem uiMenuItem = menuItem as RrxUiMenuItem;
+                    if (uiMenuItem != null && uiMenuItem.MenuItemId == item)
+                    {
+                        uiMenuItem.Enabled = enabled;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// A command can run when it is not switched off and, where it works on rows
+        /// (bNeedsRows), the grid has a selected or current row.
+        /// </summary>
+        public bool canRunMenuCommand(MenuItems item, bool bNeedsRows)
+        {
+            if (mDisabledMenuItems.Contains(item))
+            {
+                return false;
+            }
+            return !bNeedsRows || SelectedRows.Count > 0 || CurrentRow != null;
+        }
+
+        /// <summary>
+        /// Puts value into the cells of the property named propertyName, in the selected rows
+        /// (or the current row when none is selected) or, without bSelectedRows, in every row;
+        /// each cell passes it on to its row's property.
+        /// </summary>
+        public void setValueCurrent(string propertyName, object value, bool bSelectedRows)
+        {
+            for (int nCol = 0; nCol < ColumnCount; nCol++)
+            {
+                RrxPropertyBase property_ = Columns[nCol].Tag as RrxPropertyBase;
+                if (property_ == null || property_.Name != propertyName)
+                {
+                    continue;
+                }
+                for (int nRow = 0; nRow < RowCount; nRow++)
+                {
+                    bool bApply = !bSelectedRows || Rows[nRow].Selected ||
+                        (SelectedRows.Count == 0 && CurrentRow != null && CurrentRow.Index == nRow);
+                    if (bApply && !Rows[nRow].Cells[nCol].ReadOnly)
+                    {
+                        Rows[nRow].Cells[nCol].Value = value;
                     }
                 }
             }

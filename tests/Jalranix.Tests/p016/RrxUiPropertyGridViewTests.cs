@@ -70,6 +70,12 @@ namespace Jalranix.Tests.p016
                 grid.getSelectedData(data, selected);
                 Assert.Equal(1, selected.size());
                 Assert.Equal("Bath", ((NamedData)selected.getAt(0)).Name);
+
+                // A value applied to the selected rows reaches their properties only.
+                grid.setValueCurrent("Name", "Hall", true);
+                Assert.Equal("Kitchen", name.Value.ValueCurrent);
+                grid.PropertyArrayArray.setCurrentRowByIndex(1);
+                Assert.Equal("Hall", name.Value.ValueCurrent);
             }
         }
     }
