@@ -5,26 +5,9 @@ namespace Autodesk.Revit.DB
 {
     // The Drx family's PrilavelBoundingBoxUV derives from BoundingBoxUV and overrides its
     // Dispose(bool), as Revit's API objects have.
-    public partial class BoundingBoxUV : IDisposable
+    public partial class BoundingBoxUV
     {
-        public void Dispose()
-        {
-            Dispose(true);
-            GC.SuppressFinalize(this);
-        }
-
         protected virtual void Dispose(bool disposing)
-        {
-        }
-    }
-}
-
-namespace Autodesk.Revit.DB
-{
-    // Revit's API objects are disposable; part 005 creates its definition options in a using.
-    public partial class ExternalDefinitionCreationOptions : IDisposable
-    {
-        public void Dispose()
         {
         }
     }
@@ -64,27 +47,8 @@ namespace Autodesk.Revit.DB
     }
 }
 
-namespace Autodesk.Revit.ApplicationServices
-{
-    public partial class Application
-    {
-        /// <summary>
-        /// The named library folders of the installation; the stand-in has none configured.
-        /// </summary>
-        public System.Collections.Generic.IDictionary<string, string> GetLibraryPaths()
-        {
-            return new System.Collections.Generic.Dictionary<string, string>();
-        }
-    }
-}
-
 namespace Autodesk.Revit.DB
 {
-    public partial class AnnotationSymbol
-    {
-        public AnnotationSymbolType AnnotationSymbolType => Document?.GetElement(GetTypeId()) as AnnotationSymbolType;
-    }
-
     public partial class Wall
     {
         /// <summary>
