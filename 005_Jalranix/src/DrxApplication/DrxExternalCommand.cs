@@ -79,6 +79,17 @@ namespace Jalranix.DrxApplication
 		}
 
 		/// <summary>
+		/// Whether the commands' transactions drop warnings (after the Rrx family's
+		/// RrxExternalCommand; nothing in the Drx family turns it on).
+		/// </summary>
+		protected static bool mDisableWarnings = false;
+
+		public static bool isWarningsDisabled()
+		{
+			return mDisableWarnings;
+		}
+
+		/// <summary>
 		/// Returns the static active command; it stays null unless a derived class assigns
 		/// mActiveCommand.
 		/// </summary>

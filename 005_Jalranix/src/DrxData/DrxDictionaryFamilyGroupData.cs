@@ -91,7 +91,7 @@ namespace Jalranix.DrxData
          
             for (int i = 0; i < mFamilyDictionaries.size(); i++)
             {
-                DrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i);
+                DrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i) as DrxDictionaryFamilyTypeData;
                 if (familyTypeDict != null)
                 {
                     // Every dictionary is saved, but only the status of the last one is returned,
@@ -148,11 +148,11 @@ namespace Jalranix.DrxData
 
 			for (int i = 0; i < mFamilyDictionaries.size(); i++)
 			{
-				DrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i);
+				DrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i) as DrxDictionaryFamilyTypeData;
 				if (familyTypeDict != null)
 				{
 					// Names are listed in group order, which puts the default family first.
-					names.add(familyTypeDict.msDictionaryName);
+					names.add(familyTypeDict.DictionaryName);
 				}
 			}
 			return names;
@@ -176,10 +176,10 @@ namespace Jalranix.DrxData
 
 			for (int i = 0; i < mFamilyDictionaries.size(); i++)
 			{
-				DrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i);
+				DrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i) as DrxDictionaryFamilyTypeData;
 				if (familyTypeDict != null)
 				{
-					dictName = familyTypeDict.msDictionaryName;
+					dictName = familyTypeDict.DictionaryName;
 				}
 
 				// Each item name is prefixed with its dictionary, for example "Elbow : 90deg",
@@ -214,8 +214,8 @@ namespace Jalranix.DrxData
 
 			for (int i = 0; i < mFamilyDictionaries.size(); i++)
 			{
-				DrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i);
-				if (familyTypeDict != null && familyTypeDict.msDictionaryName.CompareTo(familyDictionaryName) == 0)
+				DrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i) as DrxDictionaryFamilyTypeData;
+				if (familyTypeDict != null && familyTypeDict.DictionaryName.CompareTo(familyDictionaryName) == 0)
 				{
 					msActiveFamilyDictionary = familyDictionaryName;
 					updateDictionaryItems();
@@ -246,8 +246,8 @@ namespace Jalranix.DrxData
 		{
 			for (int i = 0; i < mFamilyDictionaries.size(); i++)
 			{
-				DrxDictionaryBaseData familyDict = mFamilyDictionaries.getAt(i);
-				if (familyDict != null && familyDict.msDictionaryName.CompareTo(msActiveFamilyDictionary) == 0)
+				DrxDictionaryBaseData familyDict = mFamilyDictionaries.getAt(i) as DrxDictionaryBaseData;
+				if (familyDict != null && familyDict.DictionaryName.CompareTo(msActiveFamilyDictionary) == 0)
 				{
 					return familyDict;
 				}
@@ -312,7 +312,7 @@ namespace Jalranix.DrxData
 				{
 					// An empty or unknown type name falls back to the dictionary's default item,
 					// and then to its first item.
-					typeName = getActiveFamilyDictionary().msDefaultItemName;
+					typeName = getActiveFamilyDictionary().DefaultItemName;
 
                     if (mDictionaryItems.get(typeName) == null)
                     {
@@ -408,7 +408,7 @@ namespace Jalranix.DrxData
             {
                 for (int i = 0; i < group.size(); i++)
                 {
-                    DrxFamily fam = mFamilyGroup.getAt(i);
+                    DrxFamily fam = mFamilyGroup.getAt(i) as DrxFamily;
                     DrxDictionaryFamilyTypeData familyTypeDict = new DrxDictionaryFamilyTypeData(fam.NameWithoutExtension, mWorkWithData, fam);
                     // A dictionary whose open fails is dropped, so mFamilyDictionaries can be
                     // shorter than the group.
@@ -425,18 +425,18 @@ namespace Jalranix.DrxData
 
             for (int i = 0; i < mFamilyDictionaries.size(); i++)
             {
-                familyTypeDict = mFamilyDictionaries.getAt(i);
+                familyTypeDict = mFamilyDictionaries.getAt(i) as DrxDictionaryFamilyTypeData;
                 // If no name matches, the loop ends on the last dictionary, whose items are then
                 // copied in.
-                if (familyTypeDict != null && familyTypeDict.msDictionaryName.CompareTo(msActiveFamilyDictionary) == 0)
+                if (familyTypeDict != null && familyTypeDict.DictionaryName.CompareTo(msActiveFamilyDictionary) == 0)
                     break;
             }
             if (familyTypeDict != null)
             {
                 mDictionaryItems.removeAll();
-                for (int i = 0; i < familyTypeDict.mDictionaryItems.size(); i++)
+                for (int i = 0; i < familyTypeDict.getDictionaryItems().size(); i++)
                 {
-                    mDictionaryItems.add(familyTypeDict.mDictionaryItems.getAt(i));
+                    mDictionaryItems.add(familyTypeDict.getDictionaryItems().getAt(i));
                 }
             }
         }

@@ -56,7 +56,7 @@ namespace Jalranix.DrxData
                             data2.copyFrom(data1, -1);
                             // Children must point back to this container and not to the source, or
                             // later parent lookups would reach the other object.
-                            data2.mParentStandardData = this;
+                            data2.ParentStandardData = this;
 
                             mCustomDataArray.add(data2);
                         }
@@ -205,7 +205,7 @@ namespace Jalranix.DrxData
                 DrxCustomData customdata1 = mCustomDataArray.getAt(i) as DrxCustomData;
                 if (customdata1 != null)
                 {
-                    int nType = customdata1.mnType;
+                    int nType = customdata1.Type;
                     // Children are matched only by mnType, with the first match winning. If two
                     // children share a type, the second source child is copied onto the first
                     // target child as well, and a child type absent from the clone is dropped
@@ -216,7 +216,7 @@ namespace Jalranix.DrxData
                         customdata2.copyFrom(customdata1, -1);
                         // The child is re-parented to the new clone so that it does not refer back
                         // to this original.
-                        customdata2.mParentStandardData = structure;
+                        customdata2.ParentStandardData = structure;
                     }
                 }
             }
@@ -294,12 +294,12 @@ namespace Jalranix.DrxData
                     // exactly, and subclasses do not match.
                     if (classType == null)
                     {
-                        if (data.mnType == dataType)
+                        if (data.Type == dataType)
                         {
                             return data;
                         }
                     }
-                    else if ((data.GetType() == classType) && (data.mnType == dataType))
+                    else if ((data.GetType() == classType) && (data.Type == dataType))
                     {
                         return data;
                     }

@@ -81,9 +81,7 @@ namespace Jalranix.DrxDataManagers
 			DrxDictionaryBaseData dictionary = mDictionaries.get(dictionaryName) as DrxDictionaryBaseData;
 			if (dictionary != null)
 			{
-				Culture culture = Culture.kInvalid;
-				// Asks about a single culture, starting from Undefined.
-				return dictionary.isCreated(true, ref culture);
+				return dictionary.isCreated();
 			}
 			return false;
 		}
@@ -112,15 +110,7 @@ namespace Jalranix.DrxDataManagers
 			{
 				return ResultStatus.kInvalidInput;
 			}
-			// For extensible-storage dictionaries the parameter definition is resolved, and
-			// created if absent, at registration. Its status replaces the status of the add.
 			ResultStatus resultStatus = mDictionaries.add(dictionary);
-
-			DrxDictionaryData extensibleStorageDictionary = dictionary as DrxDictionaryData;
-			if (extensibleStorageDictionary != null)
-			{
-				resultStatus = extensibleStorageDictionary.checkParameterDefinition(true);
-			}
 
 			return resultStatus;
 		}

@@ -123,6 +123,57 @@ namespace Jalranix.DrxDataManagers
         #endregion
 
         /// <summary>
+        /// Sets up the options at the start of a command (written from its callers: the
+        /// application manager's commandStarted and the modules' overrides, which read
+        /// mOptionsData and mbImportDataInCurrentCommand afterwards). The first command
+        /// initializes the manager; the standard comes from the configuration file, its managers
+        /// and options are created, the options are read from the project, and a project of a
+        /// previous module version is imported once.
+        /// </summary>
+        public virtual ResultStatus onCommandStarted()
+        {
+            mbImportDataInCurrentCommand = false;
+            if (!mbInitialized)
+            {
+                init();
+                mbInitialized = true;
+            }
+
+            if (mOptionsData == null)
+            {
+                int standard = -1;
+                using (DrxApplicationOptions applicationOptions = new DrxApplicationOptions())
+                {
+                    readConfigurationXMLFile(applicationOptions);
+                    standard = applicationOptions.Standard;
+                }
+                setStandardAndCustomManager(standard);
+                createOptionsData(standard);
+            }
+            if (mOptionsData == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+
+            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+            {
+                mOptionsData.getParameters(persistencyContext);
+            }
+
+            Modules previousModuleVersion = Modules.kNone;
+            Culture culture = Culture.kInvalid;
+            int previousStandard = -1;
+            detectPreviousVersion(ref previousModuleVersion, ref culture, ref previousStandard);
+            if (previousModuleVersion != Modules.kNone)
+            {
+                mPreviousModuleVersion = previousModuleVersion;
+                importData(previousModuleVersion);
+                mbImportDataInCurrentCommand = true;
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// The options are written through a context that persists only modified data. If no
         /// options exist yet, the result is STATUS_INVALID_PARAMETER and nothing is written. The
         /// bSetPersistencyData argument is not read.

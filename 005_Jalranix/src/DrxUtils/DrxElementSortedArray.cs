@@ -17,25 +17,9 @@ namespace Jalranix.DrxUtils
    */
   public class DrxElementSortedArray : ElementArray, IComparable
   {
-    /// <summary>
-    /// On failure, isException stays false and the base array is disposed before the exception
-    /// leaves the constructor.
-    /// </summary>
     public DrxElementSortedArray(ElementArray arr)
     {
-      bool isException = false;
-      try
-      {
-        addSorted(arr);
-        isException = true;
-      }
-      finally
-      {
-        if (!isException)
-        {
-          base.Dispose(true);
-        }
-      }
+      addSorted(arr);
     }
     public DrxElementSortedArray()
     {

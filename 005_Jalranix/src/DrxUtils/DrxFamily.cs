@@ -40,7 +40,7 @@ namespace Jalranix.DrxUtils
 		/// <summary>
 		/// Family flags
 		/// </summary>
-		private readonly DrxBitFlag mFlags = new DrxBitFlag();
+		private readonly DrxBitFlag mFlags = new DrxBitFlag((uint)Flags.kSize);
 
 		/// <summary>
 		/// used for the families that are already copied to project
@@ -154,7 +154,7 @@ namespace Jalranix.DrxUtils
 			}
 			string strA = mFamilyName.StringValue;
 			string strB = drxFamily.mFamilyName.StringValue;
-			return DrxUtilDb.compare(strA, strB);
+			return (int)DrxUtilDb.compare(strA, strB);
 		}
 
 
@@ -342,6 +342,29 @@ namespace Jalranix.DrxUtils
 				//we are not unloading the built-in ones... we are only unloading the external families
 				mFamily = null;
 			}
+		}
+
+		/// <summary>
+		/// True when the family file is found as given or below one of the application's
+		/// library folders. (Written from its caller, DrxOptionsData.)
+		/// </summary>
+		public bool familyFileExist()
+		{
+			string fileName = mFamilyName.StringValue;
+			if (string.IsNullOrEmpty(fileName))
+				return false;
+			string relative = ((mPath ?? string.Empty) + fileName).TrimStart('/', '\\');
+			if (System.IO.File.Exists(relative))
+				return true;
+			Autodesk.Revit.ApplicationServices.Application application = DrxContext.currentContext() != null ? DrxContext.currentContext().application() : null;
+			if (application == null)
+				return false;
+			foreach (string libraryPath in application.GetLibraryPaths().Values)
+			{
+				if (System.IO.File.Exists(System.IO.Path.Combine(libraryPath, relative)))
+					return true;
+			}
+			return false;
 		}
 
 		public bool isFamilyLoaded()

@@ -51,7 +51,7 @@ namespace Jalranix.DrxUtils
             DrxFamilyGroup other = (obj as DrxFamilyGroup);
             if (other == null)
                 return 1;
-            return DrxUtilDb.compare(mDefaultFamily.Name, other.mDefaultFamily.Name);
+            return (int)DrxUtilDb.compare(mDefaultFamily.Name, other.mDefaultFamily.Name);
         }
 
         ///   
@@ -111,10 +111,7 @@ namespace Jalranix.DrxUtils
         // Returns:
         //     ResultStatus.kOk in case of success, ResultStatus.kFail or one of the
         //     other failed ResultStatus enumeration value in case of an error
-        public Jalranix.DrxEnums.ResultStatus setCultureToProjectResource(Jalranix.DrxEnums.Culture culture, string parameterName)
-        {
-            return mDefaultFamily.setCultureToProjectResource(culture, parameterName);
-        }
+
 
         //
         // Summary:
@@ -127,6 +124,18 @@ namespace Jalranix.DrxUtils
         // Returns:
         //     true if the family is compatible with the group; otherwise, false.
         [return: MarshalAs(UnmanagedType.U1)]
+        /// <summary>
+        /// True when a family of that name (with or without its file extension) is loaded in the
+        /// document and fits the group. (Written from its caller, DrxOptionsData.)
+        /// </summary>
+        public bool isFamilyLoadedAndCompatibleWithTheGroup(string familyName)
+        {
+            Autodesk.Revit.DB.Family family = null;
+            if (DrxUtil.isFamilyLoaded(familyName, ref family) != Jalranix.DrxEnums.ResultStatus.kOk || family == null)
+                return false;
+            return isFamilyCompatibleWithTheGroup(family);
+        }
+
         public virtual bool isFamilyCompatibleWithTheGroup(Autodesk.Revit.DB.Family fam)
         {
             if (fam == null)
@@ -362,7 +371,7 @@ namespace Jalranix.DrxUtils
             try
             {
                 families = new DrxData.DrxElementIdArray();
-                DrxCacheManager.instance().getElementsByClass(typeof(Autodesk.Revit.DB.Family), true, false, families);  //首先得到家庭缓存的组数  DrxCacheManager 缓存管理初始化
+                DrxCacheManager.getElementsByClass(typeof(Autodesk.Revit.DB.Family), true, false, families);  //首先得到家庭缓存的组数  DrxCacheManager 缓存管理初始化
 
                 for (int i = 0; i < families.Size; i++)
                 {
@@ -377,7 +386,8 @@ namespace Jalranix.DrxUtils
 
                         if (isFamilyCompatibleWithTheGroup(fam))
                         {
-                            DrxFamily rrxfam = new DrxFamily(fam, mType);
+                            DrxFamily rrxfam = new DrxFamily();
+                            rrxfam.init(fam.Name, string.Empty, mType, FamilyId.kInvalid);
                             add(rrxfam);
                         }
                     }

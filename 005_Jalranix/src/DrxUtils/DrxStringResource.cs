@@ -177,7 +177,20 @@ namespace Jalranix.DrxUtils
     /// <summary>
     /// There is one slot per culture, so any culture up to kLast can be used as an index.
     /// </summary>
-    protected readonly DrxArray mStringValueByCultureArray = new DrxArray(((int)Culture.kLast + 1), 1, true);
+    protected readonly DrxArray mStringValueByCultureArray = newCultureSlots();
+
+    /// <summary>
+    /// One empty slot per culture, unsorted, as setAt and getAt by culture index need.
+    /// </summary>
+    static DrxArray newCultureSlots()
+    {
+      DrxArray slots = new DrxArray(false, false, -1);
+      for(int i = 0; i <= (int)Culture.kLast; i++)
+      {
+        slots.add(string.Empty);
+      }
+      return slots;
+    }
     protected virtual void Dispose(bool disposing)
     {
       if(disposing)

@@ -12,7 +12,7 @@ namespace Jalranix.DrxUtils
     // scale of volume in session of current document
     private double mScaleVolume;
     // set init flag of each scale above of current document
-    private readonly DrxBitFlag mScaleInit = new DrxBitFlag();
+    private readonly DrxBitFlag mScaleInit = new DrxBitFlag(4);
 
     private void _dispose()
     {

@@ -376,7 +376,7 @@ namespace Jalranix.DrxUtils
                 return (loadFamily(fileName, ref family) == ResultStatus.kOk);
             }
     
-            public static ResultStatus getFamilyAnnotationTypes(string familyName, DrxElementIdArray types)
+            public static ResultStatus getFamilyAnnotationTypes(string familyName, ElementArray types)
             {
                 if (familyName == null)
                 {
@@ -390,7 +390,7 @@ namespace Jalranix.DrxUtils
                 {
                     return ResultStatus.kIgnoreElement;
                 }
-                types.clear();
+                types.Clear();
                 FilteredElementCollector collector = new FilteredElementCollector(DrxContext.currentContext().document());
                 if (collector == null)
                 {
@@ -414,7 +414,7 @@ namespace Jalranix.DrxUtils
                     }
                     if (familyName == element.Family.Name)
                     {
-                        types.add(element);
+                        types.Append(element);
                     }
                 }
                 if (types.Size != 0)
@@ -1213,6 +1213,17 @@ namespace Jalranix.DrxUtils
             if (bRegenerate)
                 document.Regenerate();
             return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// A null id counts as invalid, the same as the host's invalid-id marker (after the Brx
+        /// family's copy).
+        /// </summary>
+        public static bool isValidElementId(ElementId elemId)
+        {
+            if (elemId == null)
+                return false;
+            return elemId.Compare(ElementId.InvalidElementId) != 0;
         }
 
         public static bool isValidElement(Element element)

@@ -27,7 +27,6 @@ namespace Jalranix.DrxUtils
             IList<FailureMessageAccessor> failures = a.GetFailureMessages();
             foreach (FailureMessageAccessor i in failures)
             {
-                FailureDefinitionId fid = i.GetFailureDefinitionId();
                 FailureSeverity severity = i.GetSeverity();
                 if (severity == FailureSeverity.Warning)
                 {

@@ -1,0 +1,404 @@
+using System;
+using Autodesk.Revit;
+using Autodesk.Revit.DB;
+using Jalranix.DrxUtils;
+using Jalranix.DrxEnums;
+using Jalranix.DrxParameters;
+using System.Runtime.ExceptionServices;
+
+namespace Jalranix.DrxData
+{
+	/// <summary>
+	/// 
+	/// Sample DrxDictionaryData using Family Object in a project file.
+	/// 
+	/// </summary>
+	public class DrxDictionaryFamilyTypeData : DrxDictionaryBaseData
+	{
+		protected readonly DrxFamily mFamily = new DrxFamily();
+
+		/// <summary>
+		/// The dictionary of one family's types, named after the family, with the prototype item
+		/// of its group dictionary. (Written from its caller, DrxDictionaryFamilyGroupData.)
+		/// </summary>
+		public DrxDictionaryFamilyTypeData(string dictionaryName, DrxDictionaryItemData workWithData, DrxFamily family)
+		{
+			msDictionaryName = dictionaryName;
+			mWorkWithData = workWithData;
+			if (family != null)
+			{
+				mFamily = family;
+			}
+		}
+
+
+        /// <summary>
+        /// 
+        /// This function will read dictionary item data
+        /// items from an existing Revit element.
+        /// 
+        /// For each individual type of the family:
+        ///
+        ///     We ReadElements all of them. All of their
+        ///     DrxDictionaryItemData are set correctly.
+        /// 
+        /// </summary>
+        /// <returns>Returns the status of the operation. If not Succeeded,
+        /// this indicates an error occurred during the operation.</returns>
+        public override ResultStatus open()
+		{
+			int i, n;
+			DrxElementSortedArray elementarr = new DrxElementSortedArray();
+			DrxDictionaryItemData dictionaryItemData;
+			Autodesk.Revit.DB.ElementType elementType = null;
+			ResultStatus result = ResultStatus.kOk;
+
+			using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kElementParameters))
+			{
+				if (mWorkWithData == null)
+					return (ResultStatus.kFail);
+
+				// The family types are refreshed before being listed; the returned status is later
+				// overwritten by the item reads.
+				result = mFamily.getFamilyTypes();
+
+				DrxUtil.copy(elementarr, mFamily.Types);
+
+				if (elementarr == null)
+					return (ResultStatus.kFail);
+
+				for (i = 0, n = elementarr.Size; i < n; i++)
+				{
+					// Each element type of the family becomes one dictionary item, read from that
+					// type's own parameters.
+					elementType = elementarr[i] as ElementType;
+
+					if (elementType != null)
+					{
+						dictionaryItemData = createNewItem();
+						if (dictionaryItemData != null)
+						{
+							context.Element = elementType;
+
+							// A failed read on one type does not stop the loop; the item is still
+							// added and only the last status is returned.
+							result = dictionaryItemData.getParameters(context);
+
+							mDictionaryItems.add(dictionaryItemData);
+						}
+					} //if
+				} //for
+
+				mbOpened = true;
+			}
+
+			return (result);
+		} //open()
+
+
+        /// <summary>
+        /// 
+        /// This function write current data items to an existing Revit element.
+        /// 
+        /// For each card in the Project Browser:
+        /// 
+        ///  1. Check out ALL the stamp card in the project file. That is, for
+        ///     each individual type of the family member.
+        ///      
+        ///  2. Find all mDictionaryData items associated with this family type.
+        ///     Assign dictionary item data to them. Assign the element to each of
+        ///     them.
+        ///  
+        /// </summary>
+        /// <returns>Returns the status of the operation. If not Succeeded,
+        /// this indicates an error occurred during the operation.</returns>
+        public override ResultStatus save()
+		{
+			DrxElementSortedArray elementarr = new DrxElementSortedArray();
+			int i, n;
+			ResultStatus result;
+			DrxDictionaryItemData dictionaryItemData;
+
+			using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kElementParameters))
+			{
+				result = DrxUtil.copy(elementarr, mFamily.Types);
+
+				if (elementarr == null)
+					return (ResultStatus.kFail);
+
+				// Each item is written to the element type it is bound to; elementarr is built but
+				// not used in this loop.
+				for (i = 0, n = mDictionaryItems.size(); i < n; i++)
+				{
+					dictionaryItemData = mDictionaryItems.getAt(i) as DrxDictionaryItemData;
+
+					if (dictionaryItemData != null)
+					{
+						context.Element = dictionaryItemData.Element;
+
+						result = dictionaryItemData.setParameters(context);
+					}
+				}
+
+				// Only the status of the last item written is checked, so an earlier failure is
+				// hidden when a later write succeeds.
+				if (result != ResultStatus.kOk)
+					return (result);
+			}
+
+			return (ResultStatus.kOk);
+		} //save()
+
+
+        /// <summary>
+        /// 
+        /// This function add a new dictionary item in the tree data structure.
+        /// This function should be accessed from Dictionary Editor constructed
+        /// in Dictionary UI level.
+        /// 
+        /// </summary>
+        /// <param name="dictionaryItemName">The dictionary item name.</param>
+        /// <param name="dictionaryItemData">The dictionary item data object with
+        /// which new instance will be created.</param>
+        /// <returns>Returns the status of the operation. If not Succeeded,
+        /// this indicates an error occurred during the operation.</returns>
+        public override ResultStatus addItem(string dictionaryItemName,
+			DrxDictionaryItemData dictionaryItemData)
+		{
+			if (dictionaryItemName == null)
+				return (ResultStatus.kFail);
+
+			if (dictionaryItemData == null)
+				return (ResultStatus.kFail);
+
+			// New items are built by duplicating the element type of the first item, so the family
+			// must already have at least one type.
+			DrxDictionaryItemData template = mDictionaryItems.getAt(0) as DrxDictionaryItemData;
+			if (template == null)
+				return (ResultStatus.kFail);
+
+			if (mDictionaryItems.get(dictionaryItemName) is DrxDictionaryItemData)
+				return (ResultStatus.kAlreadyInList);
+
+            Autodesk.Revit.DB.ElementType newElementType;
+			Autodesk.Revit.DB.ElementType templateelemtype = template.Element as Autodesk.Revit.DB.ElementType;
+			if (templateelemtype == null)
+				return (ResultStatus.kFail);
+
+			// The model type is duplicated before the item is created; if a later step fails, the
+			// new type stays in the model with no item for it.
+			newElementType = templateelemtype.Duplicate(dictionaryItemName);
+
+			if (newElementType == null)
+				return (ResultStatus.kFail);
+
+			DrxDictionaryItemData duplicateItemData;
+			duplicateItemData = createNewItem();
+
+			if (duplicateItemData == null)
+				return (ResultStatus.kFail);
+
+			// Settings come from the passed item while the element comes from the new type, so the
+			// item and its type begin in step.
+			duplicateItemData.copyFrom(dictionaryItemData, -1);
+			duplicateItemData.Element = newElementType;
+
+			duplicateItemData.Name = dictionaryItemName;
+			mDictionaryItems.add(duplicateItemData);
+
+			return (ResultStatus.kOk);
+		} //addItem()
+
+
+        /// <summary>
+        /// 
+        /// This function duplicates the specified dictionary item by
+        /// creating a copy of the dictionary item with a specified or
+        /// given new name. This function should be accessed from
+        /// Dictionary Editor constructed in Dictionary UI level.
+        /// 
+        /// </summary>
+        /// <param name="dictionaryItemName">The name of the dictionary
+        /// item entry to be duplicated.</param>
+        /// <param name="dictionaryItemNewName">The new name with which
+        /// the dictionary item entry is to be duplicated.</param>
+        /// <returns>Returns the status of the operation. If not Succeeded,
+        /// this indicates an error occurred during the operation.</returns>
+        public override ResultStatus duplicateItem(string dictionaryItemName,
+			string dictionaryItemNewName)
+		{
+			if (dictionaryItemName == null)
+				return (ResultStatus.kFail);
+
+			if (dictionaryItemNewName == null)
+				return (ResultStatus.kFail);
+
+			DrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+
+			if (idata == null)
+				return (ResultStatus.kFail);
+
+			if (mDictionaryItems.get(dictionaryItemNewName) is DrxDictionaryItemData)
+				return (ResultStatus.kAlreadyInList);
+
+            Autodesk.Revit.DB.ElementType newElementType;
+			Autodesk.Revit.DB.ElementType elemtype = idata.Element as Autodesk.Revit.DB.ElementType;
+			if (elemtype == null)
+				return (ResultStatus.kFail);
+
+			// Duplicating the model type first gives the copy its own element to store settings
+			// on; the name must be accepted by Revit as a new type name.
+			newElementType = elemtype.Duplicate(dictionaryItemNewName);
+
+			if (newElementType == null)
+				return (ResultStatus.kFail);
+
+			DrxDictionaryItemData duplicateItemData;
+			duplicateItemData = createNewItem();
+
+			if (duplicateItemData == null)
+				return (ResultStatus.kFail);
+
+			duplicateItemData.copyFrom(idata, -1);
+			duplicateItemData.Element = newElementType;
+
+			duplicateItemData.Name = dictionaryItemNewName;
+			mDictionaryItems.add(duplicateItemData);
+
+			return (ResultStatus.kOk);
+		} //duplicateItem()
+
+
+        /// <summary>
+        /// 
+        /// This function deletes the specified dictionary item from the
+        /// tree data structure. This function should be accessed from
+        /// Dictionary Editor constructed in Dictionary UI level.
+        /// </summary>
+        /// <param name="dictionaryItemName">The dictionary item name to
+        /// be deleted.</param>
+        /// <returns>Returns the status of the operation. If not Succeeded,
+        /// this indicates an error occurred during the operation.</returns>
+        public override ResultStatus deleteItem(string dictionaryItemName)
+		{
+			if (dictionaryItemName == null)
+				return (ResultStatus.kFail);
+
+			// When a default item is required, the last type cannot be deleted.
+			if (mbHasDefaultDictionaryItem == true && mDictionaryItems.size() < 2)
+				return (ResultStatus.kNotImplementable);
+
+			DrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+
+			if (idata == null)
+				return (ResultStatus.kFail);
+
+			// The family type is removed from the model together with the dictionary entry.
+			DrxUtil.deleteElement(idata.Element, true);
+
+			return (mDictionaryItems.remove(idata));
+		} //deleteItem()
+
+
+        /// <summary>
+        /// 
+        /// This function rename the specified dictionary item from the
+        /// tree data structure. This function should be accessed from
+        /// Dictionary Editor constructed in Dictionary UI level.
+        /// 
+        /// </summary>
+        /// <param name="dictionaryItemName">The original dictionary
+        /// item name.</param>
+        /// <param name="dictionaryItemNewName">The new dictionary item
+        /// name.</param>
+        /// <returns>Returns the status of the operation. If not Succeeded,
+        /// this indicates an error occurred during the operation.</returns>
+        public override ResultStatus renameItem(string dictionaryItemName, string dictionaryItemNewName)
+		{
+			if (dictionaryItemName == null)
+				return (ResultStatus.kFail);
+
+			if (dictionaryItemNewName == null)
+				return (ResultStatus.kFail);
+
+			DrxDictionaryItemData idata = mDictionaryItems.get(dictionaryItemName) as DrxDictionaryItemData;
+
+			if (idata == null)
+				return (ResultStatus.kFail);
+
+			// The item is removed before the element check, so if the element is null the item is
+			// not re-added and is lost from the dictionary.
+			mDictionaryItems.remove(idata);
+
+			if (idata.Element == null)
+				return (ResultStatus.kFail);
+
+			// The model type is renamed first, so a name Revit rejects throws before the item's
+			// own name changes.
+			idata.Element.Name = dictionaryItemNewName;
+
+			idata.Name = dictionaryItemNewName;
+
+			mDictionaryItems.add(idata);
+
+			return (ResultStatus.kOk);
+		} //renameItem()
+
+
+        /// <summary>
+        /// 
+        /// This function checks if the dictionary has been initialized.
+        /// 
+        /// </summary>
+        /// <returns>Returns whether the dictionary has been created.</returns>
+        public override bool isCreated()
+		{
+			// The dictionary exists exactly when its family is loaded in the document.
+			return (mFamily.isFamilyLoaded());
+		} //isCreated()
+
+
+        /// <summary>
+        /// 
+        /// Reset dictionary data pointer in case the dictionary is
+        /// deleted in the DRX_File -> Manage Title Block Defaults tool.
+        /// 
+        /// </summary>
+        public override void reset()
+		{
+			base.reset();
+			mFamily.reset();
+		} //reset()
+
+
+        /// <summary>
+        /// 
+        /// Function is called when Revit actually wants to remove the
+        /// object from the Revit database.
+        /// 
+        /// </summary>
+        /// <param name="Param1">If true, perform final cleanup; if false,
+        /// return because this could be called from the garbage collector
+        /// finalizer.</param>
+        [HandleProcessCorruptedStateExceptions]
+		protected override void Dispose(bool Param1)
+		{
+			if (Param1)
+			{
+				try
+				{
+					base.Dispose(true);
+				}
+				finally
+				{
+					// The family is disposed even when the base disposal throws.
+					mFamily.Dispose();
+				}
+			}
+			else
+			{
+				base.Dispose(false);
+			}
+		} //Dispose()
+	} //DrxDictionaryFamilyTypeData
+}
