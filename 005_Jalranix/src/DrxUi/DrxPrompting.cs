@@ -158,6 +158,81 @@ namespace Jalranix.DrxUi
     }
 
     /// <summary>
+    /// Lets the user pick one element in the current view. (Written from its caller, selectLine;
+    /// the part of this partial class that held the picking members is not in the first commit.)
+    /// </summary>
+    protected static ResultStatus selectModelLine(string statusPrompt, ref Element element)
+    {
+      element = null;
+      UIDocument uiDocument = DrxContext.currentContext() != null ? DrxContext.currentContext().uiDocument() : null;
+      if (uiDocument == null)
+        return ResultStatus.kNullReference;
+      try
+      {
+        Reference reference = uiDocument.Selection.PickObject(ObjectType.Element, new DrxWallsLinesFilter(), statusPrompt);
+        if (reference != null)
+          element = uiDocument.Document.GetElement(reference);
+      }
+      catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+      {
+        return ResultStatus.kNoSelection;
+      }
+      return (element != null) ? ResultStatus.kOk : ResultStatus.kNoSelection;
+    }
+
+    /// <summary>
+    /// Lets the user pick the model lines of a chain; their curves are appended to curveArray and
+    /// level is the level of the first line. (Written from its caller; isInteriour, the side the
+    /// chain encloses, is not needed for the picking itself.)
+    /// </summary>
+    public static ResultStatus selectModelLineChain(bool isInteriour, string statusPrompt, CurveArray curveArray, ref Level level)
+    {
+      if (curveArray == null)
+        return ResultStatus.kInvalidInput;
+      UIDocument uiDocument = DrxContext.currentContext() != null ? DrxContext.currentContext().uiDocument() : null;
+      if (uiDocument == null)
+        return ResultStatus.kNullReference;
+      IList<Reference> references;
+      try
+      {
+        references = uiDocument.Selection.PickObjects(ObjectType.Element, new DrxWallsLinesFilter(), statusPrompt);
+      }
+      catch (Autodesk.Revit.Exceptions.OperationCanceledException)
+      {
+        return ResultStatus.kNoSelection;
+      }
+      foreach (Reference reference in references)
+      {
+        ModelCurve modelCurve = uiDocument.Document.GetElement(reference) as ModelCurve;
+        if (modelCurve == null || modelCurve.GeometryCurve == null)
+          continue;
+        curveArray.Append(modelCurve.GeometryCurve);
+        if (level == null)
+          DrxUtil.getLevel(modelCurve, true, ref level);
+      }
+      return (curveArray.Size > 0) ? ResultStatus.kOk : ResultStatus.kNoSelection;
+    }
+
+    /// <summary>
+    /// Selects the elements in the user interface, so they show highlighted. (Written from its
+    /// caller, highlight.)
+    /// </summary>
+    protected static ResultStatus runCrossSelectionForHighlight(ElementArray elementArray)
+    {
+      UIDocument uiDocument = DrxContext.currentContext() != null ? DrxContext.currentContext().uiDocument() : null;
+      if (uiDocument == null || elementArray == null)
+        return ResultStatus.kNullReference;
+      List<ElementId> ids = new List<ElementId>();
+      foreach (Element element in elementArray)
+      {
+        if (element != null)
+          ids.Add(element.Id);
+      }
+      uiDocument.Selection.SetElementIds(ids);
+      return (ids.Count > 0) ? ResultStatus.kOk : ResultStatus.kError;
+    }
+
+    /// <summary>
     /// Intersects the passed line with each curve  in the passed array that is in the same
     /// plane as the passed line.  If an intersection exists then the lines are trimmed back
     /// to the nearest endpoint of the other

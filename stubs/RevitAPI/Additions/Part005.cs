@@ -92,3 +92,17 @@ namespace Autodesk.Revit.DB
         public ViewFamily ViewFamily { get; set; }
     }
 }
+
+namespace Autodesk.Revit.UI
+{
+    public partial class UIDocument
+    {
+        public void ShowElements(Autodesk.Revit.DB.ElementSet elements)
+        {
+            System.Collections.Generic.List<Autodesk.Revit.DB.ElementId> ids = new System.Collections.Generic.List<Autodesk.Revit.DB.ElementId>();
+            foreach (Autodesk.Revit.DB.Element element in elements)
+                ids.Add(element.Id);
+            ShowElements(ids);
+        }
+    }
+}
