@@ -160,8 +160,8 @@ namespace Jalranix.DrxUtils
         break;
         case EType.kCodedStringByCulture:
         {
-          // A culture that was never added gives null here, and that null becomes the current
-          // value.
+          // A culture that was never added gives its empty slot here, and that becomes the
+          // current value.
           msStringValue = mStringValueByCultureArray.getAt((int)culture_) as String;
           mCulture = culture_;
         }
