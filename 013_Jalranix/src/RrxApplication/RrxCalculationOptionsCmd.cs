@@ -7,7 +7,6 @@ using Jalranix.RrxUi;
 using Jalranix.RrxData;
 using Jalranix.RrxEnums;
 using Jalranix.RrxDataManagers;
-using Jalranix.RrxCommon;
 using System.Security;
 
 namespace Jalranix.RrxApplication

@@ -4,7 +4,6 @@ using System.Reflection;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Jalranix.RrxCommon;
 using Jalranix.RrxData;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxEnums;

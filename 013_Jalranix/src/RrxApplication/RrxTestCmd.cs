@@ -11,12 +11,8 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.ApplicationServices;
 
 using Jalranix.RrxApplication;
-using Jalranix.RrxElements;
-using Jalranix.RrxDatabase;
-using Jalranix.RrxRooms;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUi;
-using Jalranix.RrxUiSettings;
 using Jalranix.RrxUtils;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxData;

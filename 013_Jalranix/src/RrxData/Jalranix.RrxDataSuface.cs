@@ -7,8 +7,6 @@ using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxData;
 using Autodesk.Revit.DB;
-using RrxCommonDb;
-using Jalranix.RrxDirectXRendererRevitWrapper;
 
 namespace Jalranix.RrxData
 {

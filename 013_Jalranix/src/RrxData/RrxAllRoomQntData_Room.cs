@@ -4,12 +4,10 @@ namespace Jalranix.RrxData
 
     using System;
     using System.Windows;
-    using System.Windows.Controls;
 
     using Autodesk.Revit.DB;
     using Autodesk.Revit.UI;
     using Autodesk.Revit.DB.Events;
-    using Autodesk.Revit.DB.Mechanical;
     using Autodesk.Revit.DB.Architecture;
 
     using Jalranix.RrxUi;

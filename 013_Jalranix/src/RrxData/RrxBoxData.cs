@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 
 using Jalranix.RrxApplication;
-using Jalranix.RrxDatabase;
 using Jalranix.RrxEnums;
 using Jalranix.RrxGeometry;
-using Jalranix.RrxRrxRvtClassWrapper;
 using Jalranix.RrxUtils;
 
 namespace Jalranix.RrxData

@@ -3,7 +3,6 @@ using System.Runtime.CompilerServices;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.DB.Mechanical;
 
 using Jalranix.RrxUtils;
 using Jalranix.RrxEnums;

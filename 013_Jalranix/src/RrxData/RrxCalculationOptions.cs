@@ -1,12 +1,10 @@
 using System;
 using Autodesk.Revit.DB;
 using Jalranix.RrxEnums;
-using Jalranix.RrxRevitApi;
 using Jalranix.RrxParameters;
 using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxUtils;
 using Jalranix.RrxUi;
-using Jalranix.RrxQuantities;
 using Jalranix.RrxDataManagers;
 
 namespace Jalranix.RrxData

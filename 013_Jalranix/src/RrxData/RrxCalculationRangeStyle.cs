@@ -5,14 +5,10 @@ using System.Runtime.ExceptionServices;
 using System.Security;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using Jalranix.Rrx.DirectXRendererRevitWrapper;
-using Jalranix.RrxData.Db;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
 using Jalranix.RrxUi;
 using Jalranix.RrxData.RrxProperties;
-using Jalranix.RrxWrap.Db;
-using Jalranix.RrxWrap;
 
 namespace Jalranix.RrxData {
 	[Guid("4BEDF9D7-A771-4324-85E2-3BCB70B04D87")]

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
-using Jalranix.RrxBaseDb;
 using Jalranix.RrxUi;
 
 namespace Jalranix.RrxData

@@ -1,8 +1,5 @@
 using System;
-using Jalranix.RrxCommonDbEReportUi;
 using Jalranix.RrxEnums;
-using Jalranix.RrxRoomQuantities;
-using Jalranix.RrxRoomQuantitiesConversionUtils;
 using Jalranix.RrxUi;
 using Jalranix.RrxUtils;
 using Autodesk.Revit.DB;

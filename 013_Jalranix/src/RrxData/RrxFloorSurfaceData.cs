@@ -4,9 +4,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Windows.Markup;
 
-using Jalranix.RrxCom;
-using Jalranix.RrxCom.Db;
-using Jalranix.RrxCom.Ui;
 using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxEnums;
 using Jalranix.RrxGeometry;

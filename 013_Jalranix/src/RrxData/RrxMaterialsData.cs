@@ -5,7 +5,6 @@ using Jalranix.RrxUtils;
 using Jalranix.RrxDataManagers;
 using System.Windows;
 using System.Windows.Forms;
-using Jalranix.RrxDebug;
 using System.Runtime.InteropServices;
 
 namespace Jalranix.RrxData

@@ -7,7 +7,6 @@ using Jalranix.RrxApplication;
 using Jalranix.RrxGeometry;
 using Jalranix.RrxUtils;
 using Jalranix.RrxEnums;
-using Jalranix.RrxRrxRvtClassWrapper;
 using Jalranix.RrxUi;
 
 namespace Jalranix.RrxData

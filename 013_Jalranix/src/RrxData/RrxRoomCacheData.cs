@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.DB.Mechanical;
 
 using Jalranix.RrxData;
 using Jalranix.RrxUtils;

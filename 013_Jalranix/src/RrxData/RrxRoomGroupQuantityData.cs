@@ -8,7 +8,6 @@ using Jalranix.RrxUi;
 using Jalranix.RrxUtils;
 using Autodesk.Revit.UI;
 using System.Windows.Forms;
-using Jalranix.RrxComFormsCtrls;
 
 namespace Jalranix.RrxData
 {

@@ -3,8 +3,6 @@ using System.Runtime.ExceptionServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using System.Windows.Forms;
-using Jalranix.RrxImages;
-using Jalranix.RrxRoomQuantities;
 using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxParameters;

@@ -5,13 +5,9 @@ using System.Runtime.InteropServices;
 using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxEnums;
-using Jalranix.RrxFilter;
-using Jalranix.RrxPlatform;
-using Jalranix.RrxRoomQuantities;
 using Jalranix.RrxUi;
 using Jalranix.RrxUtils;
 
-using Jalranix.RrxUtils.RrxExportHelper;
 
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB;

@@ -3,9 +3,6 @@ using System.Windows.Forms.VisualStyles;
 
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxEnums;
-using Jalranix.RrxRrxRvtClassWrapper;
-using Jalranix.RrxUiSettings;
-using Jalranix.RrxRooms;
 using Jalranix.RrxUi;
 
 using Autodesk.Revit.DB;

@@ -10,13 +10,10 @@ using RxDm = Jalranix.RrxDataManagers;
 using RxCmnDb = Jalranix.RrxData;
 using RxCmnDbProp = Jalranix.RrxData.RrxProperties;
 using RxCmnDm = Jalranix.RrxDataManagers;
-using RxCmnDlgs = Jalranix.RrxDialogs;
 using RxCmnEnums = Jalranix.RrxEnums;
 using RxCmnGe = Jalranix.RrxGeometry;
-using RxCmnMath = Jalranix.RrxMath;
 using RxCmnUi = Jalranix.RrxUi;
 using RxCmnUtils = Jalranix.RrxUtils;
-using RxDeCnst = Jalranix.RrxData.RrxContainerString;
 
 namespace Jalranix.RrxData
 {

@@ -13,7 +13,6 @@ namespace Jalranix.RrxData
   using Jalranix.RrxEnums;
   using Jalranix.RrxUtils;
   using Jalranix.RrxGeometry;
-  using Jalranix.RrxRQ;
   using Jalranix.RrxUi;
   using Jalranix.RrxData;
   using Jalranix.RrxDataManagers;

@@ -1,14 +1,10 @@
 using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Plumbing;
-using Autodesk.Revit.DB.Electrical;
 using Autodesk.Revit.DB.Architecture;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxEnums;
 using Jalranix.RrxGeometry;
-using Jalranix.RrxRoomQuantities;
 using Jalranix.RrxUi;
 using Jalranix.RrxUtils;
 using Jalranix.RrxData.RrxProperties;

@@ -11,8 +11,6 @@ using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
 using System.Windows.Forms;
-using Jalranix.RrxComFormsCtrls;
-using Jalranix.RrxCalculations;
 using System.Runtime.ExceptionServices;
 
 namespace Jalranix.RrxData

@@ -3,7 +3,6 @@ using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Jalranix.RrxUi;
 using Jalranix.RrxUtils;
-using Jalranix.RrxCalculations;
 using Jalranix.RrxEnums;
 using System.Runtime.ExceptionServices;
 

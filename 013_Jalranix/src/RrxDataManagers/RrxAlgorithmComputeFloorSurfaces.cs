@@ -2,7 +2,6 @@ using Jalranix.RrxData;
 using Jalranix.RrxDiagnosis;
 using Jalranix.RrxEnums;
 using Jalranix.RrxGeometry;
-using Jalranix.RrxRoomQuantities;
 using Jalranix.RrxUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;

@@ -6,7 +6,6 @@ using Jalranix.RrxData;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUi;
 using Jalranix.RrxUtils;
-using Jalranix.RrxUiWrapper;
 using Jalranix.RrxDiagnosis;
 
 namespace Jalranix.RrxDataManagers

@@ -1,5 +1,4 @@
 using Jalranix.RrxUtils;
-using Jalranix.RrxExcelOutput;
 using Jalranix.RrxDataManagers;
 using ATL;
 

@@ -1,9 +1,7 @@
 using System;
 using Jalranix.RrxData;
 using Jalranix.RrxDataManagers;
-using RrxCommon;
 using Jalranix.RrxEnums;
-using Jalranix.RrxXml;
 
 
 namespace Jalranix.RrxDataManagers

@@ -3,11 +3,9 @@ using System.Windows.Forms;
 using Jalranix.RrxData;
 using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxEnums;
-using Jalranix.RrxExcel;
 using Jalranix.RrxUi;
 using Jalranix.RrxUtils;
 using Microsoft.Win32;
-using Jalranix.RrxCom;
 
 namespace Jalranix.RrxDataManagers
 {

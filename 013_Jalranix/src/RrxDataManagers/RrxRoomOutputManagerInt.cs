@@ -2,8 +2,6 @@ using Jalranix.RrxDataManagers;
 using Jalranix.RrxUtils;
 using Jalranix.RrxData;
 using Jalranix.RrxEnums;
-using Jalranix.RrxPresentation;
-using Jalranix.RrxExcelOutput;
 
 namespace Jalranix.RrxDataManagers
 {

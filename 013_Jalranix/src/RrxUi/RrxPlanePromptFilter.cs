@@ -3,9 +3,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB.Structure;
 using Jalranix.RrxUtils;
-using Jalranix.RrxMaterialStyles;
-using Jalranix.RrxModel;
-using Jalranix.RrxFill;
 using Jalranix.RrxDataManagers;
 
 namespace Jalranix.RrxUi

@@ -3,13 +3,9 @@ using System.Collections.Generic;
 using Autodesk.Revit.UI.Selection;
 using Autodesk.Revit.DB;
 using Jalranix.RrxUtils;
-using Jalranix.RrxMaterialStyles;
-using Jalranix.RrxModel;
 using Jalranix.RrxData;
-using Jalranix.RrxQuantities;
 using Jalranix.RrxEnums;
 using Jalranix.RrxDataManagers;
-using Jalranix.RrxFill;
 
 namespace Jalranix.RrxUi
 {

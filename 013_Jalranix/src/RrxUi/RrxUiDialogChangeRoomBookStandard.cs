@@ -8,7 +8,6 @@ using System.Runtime.ExceptionServices;
 using Jalranix.RrxEnums;
 using Jalranix.RrxDiagnosis;
 using Jalranix.RrxUtils;
-using Jalranix.RrxUiWrapper;
 using Jalranix.RrxData;
 using Jalranix.RrxDataManagers;
 

@@ -4,16 +4,11 @@ using System.ComponentModel;
 using System.Drawing.Imaging;
 using System.Windows.Forms;
 
-using Jalranix.RrxCommon;
 using Jalranix.RrxData;
 using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxDataManagers;
-using Jalranix.RrxDataWrapper;
-using Jalranix.RrxDataWrapper.RrxProperties;
 using Jalranix.RrxEnums;
 using Jalranix.RrxGeometry;
-using Jalranix.RrxRendererLib;
-using Jalranix.RrxUi.RrxProperties;
 using Jalranix.RrxUtils;
 
 using Autodesk.Revit.DB;

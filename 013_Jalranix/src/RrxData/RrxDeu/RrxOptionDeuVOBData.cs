@@ -5,7 +5,6 @@ using Jalranix.RrxEnums;
 using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxDataManagers.RrxDeu;
-using Jalranix.RrxBaseDb;
 using Jalranix.RrxUi;
 
 

@@ -6,7 +6,6 @@ namespace Jalranix.RrxDataManagers.RrxDeu
     using Jalranix.RrxData.RrxDeu;
     using Jalranix.RrxDiagnosis;
     using Jalranix.RrxEnums;
-    using Jalranix.RrxEnums.RrxDeu;
     using Jalranix.RrxUtils;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Architecture;
