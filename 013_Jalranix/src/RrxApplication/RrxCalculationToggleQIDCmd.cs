@@ -34,7 +34,7 @@ namespace Jalranix.RrxApplication
         /// <returns></returns>
         public virtual Result Execute(ExternalCommandData commandData, ref string message, Autodesk.Revit.DB.ElementSet elements)
         {
-            return init(Projects.RoomCalculation, commandData, ref message, elements);
+            return init(Projects.kRoomBook, commandData, ref message, elements);
         }
 
         public override Autodesk.Revit.UI.Result run()

@@ -34,7 +34,7 @@ namespace Jalranix.RrxApplication
         public virtual Result Execute(ExternalCommandData commandData, ref string message, Autodesk.Revit.DB.ElementSet elements)
         {
 
-            return init(Projects.RoomCalculation, commandData, ref message, elements);
+            return init(Projects.kRoomBook, commandData, ref message, elements);
 
         }
 
@@ -42,9 +42,9 @@ namespace Jalranix.RrxApplication
         {
             // Both resource managers are required: one supplies the help file name, the other the
             // language selection topic.
-            RrxDataManagers.RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.RRXSHARED);
+            RrxDataManagers.RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
-            RrxDataManagers.RrxResourceManager resourceManagerRes = RrxResourceManagerProvider.getResourceManager(Modules.RRXRES);
+            RrxDataManagers.RrxResourceManager resourceManagerRes = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
             if (null == resourceManager)
             {

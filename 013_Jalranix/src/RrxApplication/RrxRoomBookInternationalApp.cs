@@ -21,13 +21,56 @@ namespace Jalranix.RrxApplication
     public class RrxRoomBookInternationalApp : RrxExternalApplication, IExternalApplication
     {
         /// <summary>
-        /// Nothing in this class assigns this field, so getApplication returns whatever other code
-        /// has stored here, and it may be null.
+        /// Set in OnStartup; getApplication returns null before it.
         /// </summary>
         private static RrxRoomBookInternationalApp mApplication = null;
 
         // Does the current Revit document have work data created by the RoomQuantities module.
         private bool mbCurrentDocumentHasWorkToRoomQuantitiesModule = false;
+
+        //----------------------------------------------------------------------
+        public virtual Result OnStartup( UIControlledApplication application )
+        {
+            if( application == null ) return Result.Failed;
+
+            using( RrxContext startupContext = new RrxContext( Projects.kRoomBook, application, false ) )
+            {
+                // Register this module with the framework; registerApplication only lists it.
+                mApplication = this;
+                RrxApplicationManager.instance().registerApplication( this );
+                RrxApplicationEvents.instance().initApplicationEvents( application );
+                registerObjects();
+
+                // The module's panel on the quantification tab, its buttons named by command class.
+                RrxResourceManager ibpres = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational, Assembly.GetExecutingAssembly() );
+                RibbonPanel panel = null;
+                if( ibpres == null || RrxUiUtil.getApplicationRibbonPannel( "RIBBON_PANEL_ROOMBOOK", ibpres.getString( "RibbonPannelTitle" ), ref panel ) != ResultStatus.kOk || panel == null )
+                    return Result.Failed;
+
+                string path = Assembly.GetExecutingAssembly().Location;
+                string ns = typeof( RrxRoomBookInternationalApp ).Namespace + ".";
+                Func<string, PushButtonData> button = cmd =>
+                {
+                    PushButtonData data = new PushButtonData( cmd, cmd, path, ns + cmd );
+                    if( Type.GetType( ns + cmd + "Availability" ) != null )
+                        data.AvailabilityClassName = ns + cmd + "Availability";
+                    return data;
+                };
+                panel.AddItem( button( "RrxCalculationStyleCmd" ) );
+                panel.AddItem( button( "RrxCalculationOptionsCmd" ) );
+                PulldownButton surfMat = panel.AddItem( new PulldownButtonData( "RIBBON_RMQ_SurfMat_Lvl1", "RIBBON_RMQ_SurfMat_Lvl1" ) ) as PulldownButton;
+                surfMat.AddPushButton( button( "RrxApplyMaterialStyleCmd" ) );
+                surfMat.AddPushButton( button( "RrxMaterialStyleCmd" ) );
+                PulldownButton toggleSym = panel.AddItem( new PulldownButtonData( "RIBBON_RMQ_ToggleSym_Lvl1", "RIBBON_RMQ_ToggleSym_Lvl1" ) ) as PulldownButton;
+                toggleSym.AddPushButton( button( "RrxCalculationToggleQIDCmd" ) );
+                toggleSym.AddPushButton( button( "RrxCalculationToggleFinishSymCmd" ) );
+                panel.AddItem( button( "RrxChangeUILanguageRBICmd" ) );
+
+                foreach( RibbonItem item in panel.GetItems() )
+                    translateRibbonItem( item );
+            }
+            return Result.Succeeded;
+        }
 
         //----------------------------------------------------------------------
         public virtual Result OnShutdown( UIControlledApplication application )
@@ -48,7 +91,7 @@ namespace Jalranix.RrxApplication
             // Check if active command belongs to this module.
             if( ( RrxExternalCommand.getActiveCommand() != null ) &&
                 ( RrxExternalCommand.getActiveCommand().externalApplication() != null ) &&
-                ( RrxExternalCommand.getActiveCommand().externalApplication().module() == Modules.ROOMBOOKINTERNATIONAL ) )
+                ( RrxExternalCommand.getActiveCommand().externalApplication().module() == Modules.kRoomBookInternational ) )
             {
                 // Check if this document has work created by the RoomQuantities module.
                 if( RrxUpdaterElementBodyData.mDefaultData != null )
@@ -63,7 +106,7 @@ namespace Jalranix.RrxApplication
                 RrxRoomQuantityCalculationManager.instance().checkProjectResourceLanguage();
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         //----------------------------------------------------------------------
@@ -82,7 +125,7 @@ namespace Jalranix.RrxApplication
             if( ( RrxExternalCommand.getActiveCommand() != null ) &&
                 ( RrxExternalCommand.getActiveCommand().Result == Result.Succeeded ) &&
                 ( RrxExternalCommand.getActiveCommand().externalApplication() != null ) &&
-                ( RrxExternalCommand.getActiveCommand().externalApplication().module() == Modules.ROOMBOOKINTERNATIONAL ) )
+                ( RrxExternalCommand.getActiveCommand().externalApplication().module() == Modules.kRoomBookInternational ) )
             {
                 // Check if this document has work created by the RoomQuantities module.
                 if( RrxUpdaterElementBodyData.mDefaultData != null )
@@ -105,12 +148,12 @@ namespace Jalranix.RrxApplication
                         RrxUpdaterManager.instance().onEvent(
                             RrxContext.currentContext().document(),
                             null,
-                            EventType.DOCUMENT_WORK_CREATED );
+                            EventType.kDACHCommandExecutedFirstTime );
                     }
                 }
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         //----------------------------------------------------------------------
@@ -118,7 +161,7 @@ namespace Jalranix.RrxApplication
         {
             // Use combined resource manager to find correct (culture sensitive) name for module.
             RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(
-                Modules.COMMON );
+                Modules.kRrxBase );
 
             // A missing common resource manager gives a null name and no exception, so callers
             // must handle a null module name.
@@ -130,7 +173,7 @@ namespace Jalranix.RrxApplication
         //----------------------------------------------------------------------
         public override Modules module()
         {
-            return Modules.ROOMBOOKINTERNATIONAL;
+            return Modules.kRoomBookInternational;
         }
 
         //----------------------------------------------------------------------
@@ -175,16 +218,16 @@ namespace Jalranix.RrxApplication
             RrxParameterDefinitionArray pdefArray = RrxParametersManager.instance().ParameterDefinitionGroupArray.ParameterDefinitionArray;
             // The project resource manager for the RoomQuantities module gives the localized name
             // of the RoomQuantities material-type parameter further down.
-            RrxResourceManager pdefResMgr = RrxResourceManagerProvider.getProjectResourceManager( Modules.ROOMQUANTITIES );
+            RrxResourceManager pdefResMgr = RrxResourceManagerProvider.getProjectResourceManager( Modules.kRoomQuantities );
             RrxLocalisation.getUiCulture();
             // Any failed lookup before the first parameter is added ends registration with
             // INTERNAL_ERROR and leaves no parameters registered.
-            if( pdefResMgr == null ) return ResultStatus.INTERNAL_ERROR;
-            if( pdefArray == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pdefResMgr == null ) return ResultStatus.kError;
+            if( pdefArray == null ) return ResultStatus.kError;
             // The second argument is true, so the lookup is allowed to create the group if it is
             // missing; a null result still means failure.
             pgroupDef = RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroupByName( "RoomBookInternational", true );
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // Addresses issue TFS#48825 - 2633 - label and group name for "measurements" parameter, resource language is not changing
             // Hereby: switch from getting resource string for parameter name (i.e., the label of the parameter) to use no-culture-
@@ -192,7 +235,7 @@ namespace Jalranix.RrxApplication
 
             // We need a shared parameter for the wall surface material type group parameter,
             // otherwise it does not show up in schedules.
-            pdefArray.addParameterDefinitionShared( "ParamRoomMaterialType", true, Parameters.ROOM_MATERIAL_TYPE,
+            pdefArray.addParameterDefinitionShared( "ParamRoomMaterialType", true, Parameters.kParRbiRoomMaterialType,
                 0, pgroupDef, true, Autodesk.Revit.DB.ParameterType.Text, BuiltInCategory.OST_Rooms, out psharedDef );
 
             // Set the Texts de and en as Guid
@@ -210,7 +253,7 @@ namespace Jalranix.RrxApplication
             // Add parameter for storing the room book international options as a persistent string in the document.
             pdefArray.addParameterDefinitionShared(
                 "RoomBookInternationalOptions",
-                Parameters.ROOM_BOOK_INTERNATIONAL_OPTIONS,
+                Parameters.kParRbiOptions,
                 pgroupDef,
                 BuiltInCategory.OST_ProjectInformation,
                 out psharedDef );
@@ -230,7 +273,7 @@ namespace Jalranix.RrxApplication
             // Add parameter for storing the room book international build number as a persistent string in the document.
             pdefArray.addParameterDefinitionShared(
                 "RoomBookInternationalBuildNumber",
-                Parameters.ROOM_BOOK_INTERNATIONAL_BUILD_NUMBER,
+                Parameters.kParRbiBuildNumber,
                 pgroupDef,
                 BuiltInCategory.OST_ProjectInformation,
                 out psharedDef );
@@ -250,7 +293,7 @@ namespace Jalranix.RrxApplication
             // Add document level extended data other modules can add data to.
             pdefArray.addParameterDefinitionShared(
                 "RoomBookQIDExtendedData",
-                Parameters.ROOM_BOOK_QID_EXT_DATA,
+                Parameters.kParRbiQuantityIdExtendedData,
                 pgroupDef,
                 BuiltInCategory.OST_SpecialityEquipment,
                 out psharedDef );
@@ -270,13 +313,13 @@ namespace Jalranix.RrxApplication
             // The following parameters belong to the RoomQuantities group and are registered here
             // too, so documents made by that module can be read.
             pgroupDef = RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroupByName( "RoomQuantities", true );
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pgroupDef == null ) return ResultStatus.kError;
             // bShared is false, so this material-type parameter is not shared, unlike the one
             // above. Its name comes from a localized resource rather than a fixed English key.
             pdefArray.addParameterDefinitionShared(
                 pdefResMgr.getString( "ParamRoomMaterialType" ),
                 bShared,
-                Parameters.ROOM_MATERIAL_TYPE_ROOMQUANTITIES,
+                Parameters.kParRmqRoomMaterialType,
                 0,
                 pgroupDef,
                 true,
@@ -299,7 +342,7 @@ namespace Jalranix.RrxApplication
             // Add parameter for storing the room quantities build number as a persistent string in the document.
             pdefArray.addParameterDefinitionShared(
                 "RoomQuantitiesBuildNumber",
-                Parameters.ROOM_QUANTITIES_BUILD_NUMBER,
+                Parameters.kParRmqBuildNumber,
                 pgroupDef,
                 BuiltInCategory.OST_ProjectInformation,
                 out psharedDef );
@@ -316,7 +359,7 @@ namespace Jalranix.RrxApplication
             // Add parameter for storing the room quantities options as a persistent string in the document.
             pdefArray.addParameterDefinitionShared(
                 "RoomQuantitiesOptions",
-                Parameters.ROOM_QUANTITIES_OPTIONS,
+                Parameters.kParRmqOptions,
                 pgroupDef,
                 BuiltInCategory.OST_ProjectInformation,
                 out psharedDef );
@@ -332,17 +375,17 @@ namespace Jalranix.RrxApplication
 
             // Create new parameter group for parameters which should only be applied to Room Quantity Schedules.
             RrxParametersManager.instance().ParameterDefinitionGroupArray.createGroup(
-                ParameterGroups.SCHEDULE, "ParamGroupRoombookSchedule", out pgroupDef );
+                ParameterGroups.kRoombookSchedule, "ParamGroupRoombookSchedule", out pgroupDef );
             // createGroup returns the group through its out argument. A null here stops
             // registration, and every schedule parameter below stays unregistered.
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // Schedule parameters used for all 2012 schedules.
             // The Element ID of the room quantity in the model.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_QuantityElementId",
                 true,
-                Parameters.HIDDEN_QUANTITY_ELEMENT_ID,
+                Parameters.kRbiScheduleQuantityElementId,
                 0,
                 pgroupDef,
                 true,
@@ -367,7 +410,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_HostElementId",
                 true,
-                Parameters.HIDDEN_HOST_ID,
+                Parameters.kRbiScheduleHostElementId,
                 0,
                 pgroupDef,
                 true,
@@ -387,7 +430,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_HostFaceId",
                 true,
-                Parameters.HIDDEN_HOST_FACE_ID,
+                Parameters.kRbiScheduleHostFaceId,
                 0,
                 pgroupDef,
                 true,
@@ -407,7 +450,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_HostElementName",
                 true,
-                Parameters.HIDDEN_HOST_NAME,
+                Parameters.kRbiScheduleHostElementName,
                 0,
                 pgroupDef,
                 true,
@@ -427,7 +470,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_HostElementSurfaceName",
                 true,
-                Parameters.HIDDEN_HOST_FACE_NAME,
+                Parameters.kRbiScheduleHostElementSurfaceName,
                 0,
                 pgroupDef,
                 true,
@@ -447,7 +490,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_SubareaName",
                 true,
-                Parameters.HIDDEN_SUBAREA_NAME,
+                Parameters.kRbiScheduleSubareaName,
                 0,
                 pgroupDef,
                 true,
@@ -467,7 +510,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_SubareaSurfaceName",
                 true,
-                Parameters.HIDDEN_SUBAREA_FACE_NAME,
+                Parameters.kRbiScheduleSubareaSurfaceName,
                 0,
                 pgroupDef,
                 true,
@@ -487,7 +530,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_MainCategory",
                 true,
-                Parameters.SCHEDULE_PARAM_MAIN_CATEGORY,
+                Parameters.kRbiScheduleMainCategory,
                 0,
                 pgroupDef,
                 true,
@@ -507,7 +550,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Subcategory",
                 true,
-                Parameters.SCHEDULE_PARAM_SUBCATEGORY,
+                Parameters.kRbiScheduleSubcategory,
                 0,
                 pgroupDef,
                 true,
@@ -527,7 +570,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_MaterialFinishing",
                 true,
-                Parameters.SCHEDULE_PARAM_MATERIAL_FINISHING,
+                Parameters.kRbiScheduleMaterialFinishing,
                 0,
                 pgroupDef,
                 true,
@@ -550,7 +593,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomNumber",
                 true,
-                Parameters.SCHEDULE_PARAM_ROOM_NUMBER,
+                Parameters.kRbiScheduleRoomNumber,
                 0,
                 pgroupDef,
                 true,
@@ -570,7 +613,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomName",
                 true,
-                Parameters.SCHEDULE_PARAM_ROOM_NAME,
+                Parameters.kRbiScheduleRoomName,
                 0,
                 pgroupDef,
                 true,
@@ -590,7 +633,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomGroup",
                 true,
-                Parameters.SCHEDULE_PARAM_ROOM_GROUP,
+                Parameters.kRbiScheduleRoomGroup,
                 0,
                 pgroupDef,
                 true,
@@ -610,7 +653,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomCategory",
                 true,
-                Parameters.SCHEDULE_PARAM_ROOM_CATEGORY_NAME,
+                Parameters.kRbiScheduleRoomCategory,
                 0,
                 pgroupDef,
                 true,
@@ -630,7 +673,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomLevel",
                 true,
-                Parameters.SCHEDULE_PARAM_ROOM_LEVEL,
+                Parameters.kRbiScheduleRoomLevel,
                 0,
                 pgroupDef,
                 true,
@@ -650,7 +693,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomId",
                 true,
-                Parameters.HIDDEN_ROOM_ID,
+                Parameters.kRbiScheduleRoomId,
                 0,
                 pgroupDef,
                 true,
@@ -670,7 +713,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_QuantityId",
                 true,
-                Parameters.HIDDEN_QUANTITY_ID,
+                Parameters.kRbiScheduleQuantityId,
                 0,
                 pgroupDef,
                 true,
@@ -692,7 +735,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_MaterialId",
                 true,
-                Parameters.SCHEDULE_PARAM_MATERIAL_ID,
+                Parameters.kRbiScheduleMaterialId,
                 0,
                 pgroupDef,
                 true,
@@ -715,7 +758,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_QuantityType",
                 true,
-                Parameters.SCHEDULE_PARAM_QUANTITY_TYPE,
+                Parameters.kRbiScheduleQuantityType,
                 0,
                 pgroupDef,
                 true,
@@ -735,7 +778,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_QuantityDetectionType",
                 true,
-                Parameters.SCHEDULE_PARAM_QUANTITY_DETECTION_TYPE,
+                Parameters.kRbiScheduleQuantityDetectionType,
                 0,
                 pgroupDef,
                 true,
@@ -755,7 +798,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_HeightDepth",
                 true,
-                Parameters.SCHEDULE_PARAM_HEIGHT_DEPTH,
+                Parameters.kRbiScheduleHeightDepth,
                 0,
                 pgroupDef,
                 true,
@@ -775,7 +818,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Diameter",
                 true,
-                Parameters.SCHEDULE_PARAM_DIAMETER,
+                Parameters.kRbiScheduleDiameter,
                 0,
                 pgroupDef,
                 true,
@@ -795,7 +838,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_SurfaceNet",
                 true,
-                Parameters.SCHEDULE_PARAM_SURFACE_NET,
+                Parameters.kRbiScheduleSurfaceNet,
                 0,
                 pgroupDef,
                 true,
@@ -815,7 +858,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_SurfaceGross",
                 true,
-                Parameters.SCHEDULE_PARAM_SURFACE_GROSS,
+                Parameters.kRbiScheduleSurfaceGross,
                 0,
                 pgroupDef,
                 true,
@@ -835,7 +878,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_SurfaceVob",
                 true,
-                Parameters.SCHEDULE_PARAM_SURFACE_VOB,
+                Parameters.kRbiScheduleSurfaceVob,
                 0,
                 pgroupDef,
                 true,
@@ -855,7 +898,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Measurements",
                 true,
-                Parameters.SCHEDULE_PARAM_MEASUREMENTS,
+                Parameters.kRbiScheduleMeasurements,
                 0,
                 pgroupDef,
                 true,
@@ -875,7 +918,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_InnerReveals",
                 true,
-                Parameters.SCHEDULE_PARAM_INNER_REVEALS,
+                Parameters.kRbiScheduleInnerReveals,
                 0,
                 pgroupDef,
                 true,
@@ -895,7 +938,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_ThresholdArea",
                 true,
-                Parameters.SCHEDULE_PARAM_THRESHOLD_AREA,
+                Parameters.kRbiScheduleThresholdArea,
                 0,
                 pgroupDef,
                 true,
@@ -915,7 +958,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Comments",
                 true,
-                Parameters.SCHEDULE_PARAM_COMMENTS,
+                Parameters.kRbiScheduleComments,
                 0,
                 pgroupDef,
                 true,
@@ -935,7 +978,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Description",
                 true,
-                Parameters.SCHEDULE_PARAM_DESCRIPTION,
+                Parameters.kRbiScheduleDescription,
                 0,
                 pgroupDef,
                 true,
@@ -955,7 +998,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Count",
               true,
-              Parameters.SCHEDULE_PARAM_COUNT,
+              Parameters.kRbiScheduleCount,
               0,
               pgroupDef,
               true,
@@ -975,7 +1018,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_LengthWidth",
               true,
-              Parameters.SCHEDULE_PARAM_LENGTH_WIDTH,
+              Parameters.kRbiScheduleLengthWidth,
               0,
               pgroupDef,
               true,
@@ -995,7 +1038,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Project",
               true,
-              Parameters.SCHEDULE_PARAM_PROJECT_NAME,
+              Parameters.kRbiScheduleProject,
               0,
               pgroupDef,
               true,
@@ -1015,7 +1058,7 @@ namespace Jalranix.RrxApplication
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Link",
               true,
-              Parameters.SCHEDULE_PARAM_LINK_NAME,
+              Parameters.kRbiScheduleLink,
               0,
               pgroupDef,
               true,
@@ -1034,7 +1077,7 @@ namespace Jalranix.RrxApplication
             // The area calculation options.
             pdefArray.addParameterDefinitionShared(
                 "AreaCalculationOptions",
-                Parameters.AREA_CALCULATION_OPTIONS,
+                Parameters.kParACIAreaCalculationOptions,
                 pgroupDef,
                 BuiltInCategory.OST_ProjectInformation,
                 out psharedDef );
@@ -1051,14 +1094,14 @@ namespace Jalranix.RrxApplication
             // Add ACI material and style extended data parameter.
             pdefArray.addParameterDefinitionExtended(
                 "JALRANIX_EXTENDED_DATA_ACI_GENERICANNOTATION",
-                Parameters.ACI_EXT_DATA,
+                Parameters.kParACIRoomExtendedData,
                 pgroupDef,
                 BuiltInCategory.OST_GenericAnnotation );
 
             // Add material and style extended data parameter.
             pdefArray.addParameterDefinitionExtended(
                 "RoomExtendedData",
-                Parameters.ROOM_EXT_DATA,
+                Parameters.kParRoomExtendedData,
                 pgroupDef,
                 BuiltInCategory.OST_Rooms );
             // Register parameter groups.
@@ -1066,18 +1109,18 @@ namespace Jalranix.RrxApplication
                 "BuildingPartQuantities", true );
             // The BuildingPartQuantities group is fetched or created first. pgroupDef is then
             // replaced by the schedule group created next.
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // Create schedule parameter group.
             RrxParametersManager.instance().ParameterDefinitionGroupArray.createGroup(
-                ParameterGroups.BUILDING_PART_SCHEDULE, "ParamGroupBPQSchedule", out pgroupDef );
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+                ParameterGroups.kBuildingPartsSchedule, "ParamGroupBPQSchedule", out pgroupDef );
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // The quantity element id of a building part quantities schedule entry.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQQuantityID",
               true,
-              Parameters.SCHEDULE_PARAM_BPQ_QUANTITY_ID,
+              Parameters.kBPQScheduleQuantityID,
               0,
               pgroupDef,
               true,
@@ -1099,18 +1142,18 @@ namespace Jalranix.RrxApplication
             // Register parameter groups.
             pgroupDef = RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroupByName(
                 "BuildingBookQuantities", true );
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // Create schedule parameter group.
             RrxParametersManager.instance().ParameterDefinitionGroupArray.createGroup(
-                ParameterGroups.BUILDING_BOOK_SCHEDULE, "ParamGroupBBQSchedule", out pgroupDef );
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+                ParameterGroups.kBuildingBookSchedule, "ParamGroupBBQSchedule", out pgroupDef );
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // The quantity element id of a building book quantities schedule entry.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_BBQQuantityID",
               true,
-              Parameters.SCHEDULE_PARAM_BBQ_QUANTITY_ID,
+              Parameters.kBBQScheduleQuantityID,
               0,
               pgroupDef,
               true,
@@ -1130,14 +1173,14 @@ namespace Jalranix.RrxApplication
             }
 
             // Everything seems ok.
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         //----------------------------------------------------------------------
         public override ResultStatus UILanguageChanged()
         {
             // Only in external applications
-            if( RrxResourceManagerProvider.getCurrentProject() != Projects.EXTERNAL ) return ResultStatus.NOT_ACCEPTED;
+            if( RrxResourceManagerProvider.getCurrentProject() != Projects.kRoomBook ) return ResultStatus.kNotExecutable;
 
             // Reset local language resources Common module
             RrxUiCmnStringResources.instance().resetStrings();
@@ -1155,12 +1198,12 @@ namespace Jalranix.RrxApplication
 
             // Get resources
 
-            RrxResourceManager ibpres = RrxResourceManagerProvider.getResourceManager( Modules.ROOMBOOKINTERNATIONAL, RrxUtil.getCommonAssembly() );
+            RrxResourceManager ibpres = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational, RrxUtil.getCommonAssembly() );
             // The resource managers are fetched before any ribbon change, so a missing one leaves
             // all panels untouched.
-            if( ibpres == null ) return ResultStatus.INTERNAL_ERROR;
-            RrxResourceManager cmnres = RrxResourceManagerProvider.getStartupResourceManager( Modules.COMMON );
-            if( cmnres == null ) return ResultStatus.INTERNAL_ERROR;
+            if( ibpres == null ) return ResultStatus.kError;
+            RrxResourceManager cmnres = RrxResourceManagerProvider.getStartupResourceManager( Modules.kRrxBase );
+            if( cmnres == null ) return ResultStatus.kError;
             // The tab name itself comes from the startup resources, so panels are found by the tab
             // title they were created with.
             string RibbonTabQuan = cmnres.getString( "RibbonTabQuantification" );
@@ -1192,7 +1235,7 @@ namespace Jalranix.RrxApplication
                 }
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         //----------------------------------------------------------------------
@@ -1206,21 +1249,21 @@ namespace Jalranix.RrxApplication
         {
             // Resource managers are fetched on every call, recursive calls included, and a missing
             // one makes this item fail without any change to it.
-            if( rbnItm == null ) return ResultStatus.INTERNAL_ERROR;
+            if( rbnItm == null ) return ResultStatus.kError;
 
             PushButton rbnBtn;
             PulldownButton rbnPBtn;
-            RrxResourceManager ribbonres = RrxResourceManagerProvider.getResourceManager( Modules.ROOMBOOKINTERNATIONAL, Assembly.GetExecutingAssembly() );
-            RrxResourceManager cmnRibbonres = RrxResourceManagerProvider.getResourceManager( Modules.COMMON, RrxUtil.getCommonAssembly() );
-            if( ribbonres == null ) return ResultStatus.INTERNAL_ERROR;
-            if( cmnRibbonres == null ) return ResultStatus.INTERNAL_ERROR;
+            RrxResourceManager ribbonres = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational, Assembly.GetExecutingAssembly() );
+            RrxResourceManager cmnRibbonres = RrxResourceManagerProvider.getResourceManager( Modules.kRrxBase, RrxUtil.getCommonAssembly() );
+            if( ribbonres == null ) return ResultStatus.kError;
+            if( cmnRibbonres == null ) return ResultStatus.kError;
 
             // Push buttons are matched by the full name of their command class, so renaming a
             // command class stops its button from being relabelled.
             if( rbnItm.ItemType == RibbonItemType.PushButton )
             {
                 rbnBtn = rbnItm as PushButton;
-                if( rbnBtn == null ) return ResultStatus.INTERNAL_ERROR;
+                if( rbnBtn == null ) return ResultStatus.kError;
 
                 // Each button gets five values from the resources: a label, a tooltip, a long
                 // description, and a small and a large image. Lvl1 to Lvl3 are the three text
@@ -1287,7 +1330,7 @@ namespace Jalranix.RrxApplication
             else if( rbnItm.ItemType == RibbonItemType.PulldownButton )
             {
                 rbnPBtn = rbnItm as PulldownButton;
-                if( rbnPBtn == null ) return ResultStatus.INTERNAL_ERROR;
+                if( rbnPBtn == null ) return ResultStatus.kError;
 
                 // Pulldown buttons have no command class, so they are matched by their Name, which
                 // is the same key as their Lvl1 label resource.
@@ -1311,7 +1354,7 @@ namespace Jalranix.RrxApplication
                 // The child buttons of every pulldown are translated, matched or not. A null child
                 // list makes this call fail after the pulldown has already been relabelled.
                 IList<PushButton> rbnPBtnItems = rbnPBtn.GetItems();
-                if( rbnPBtnItems == null ) return ResultStatus.INTERNAL_ERROR;
+                if( rbnPBtnItems == null ) return ResultStatus.kError;
 
                 foreach( RibbonItem rbnItem in rbnPBtnItems )
                 {
@@ -1324,7 +1367,7 @@ namespace Jalranix.RrxApplication
 
             // Item types other than push and pulldown buttons are left unchanged and still return
             // SUCCEEDED.
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
     }
 }

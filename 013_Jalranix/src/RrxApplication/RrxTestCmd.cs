@@ -29,7 +29,7 @@ namespace Jalranix.RrxApplication
         {
             if (strDll == null || panel == null)
                 return;
-            RrxResourceManager res = RrxResourceManagerProvider.getResourceManager(Modules.RRX_MODULE_ROOMS, Assembly.GetExecutingAssembly());
+            RrxResourceManager res = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational, Assembly.GetExecutingAssembly());
             PushButtonData buttonData = new PushButtonData
             (
                 "Test GIM",
@@ -51,7 +51,7 @@ namespace Jalranix.RrxApplication
         #region from IExternalCommand
         public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            return init(Projects.RRX_PROJECT_GBC, commandData, ref message, elements);
+            return init(Projects.kRoomBook, commandData, ref message, elements);
         }
         #endregion
 

@@ -61,7 +61,7 @@ namespace Jalranix.RrxData
         {
             // Reads nothing and always reports success; the instance keeps whatever room, link and
             // totals it was built with.
-            return (ResultStatus.SUCCEEDED);
+            return (ResultStatus.kOk);
         }
 
         /// <summary>
@@ -99,7 +99,7 @@ namespace Jalranix.RrxData
         {
             if (mTotalsMap == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             RrxArray surfaceArray = new RrxArray();
@@ -150,7 +150,7 @@ namespace Jalranix.RrxData
                 calculateFurnishing(roomData);
             }
 
-            return (ResultStatus.SUCCEEDED);
+            return (ResultStatus.kOk);
         }
 
         /// <summary>
@@ -160,26 +160,26 @@ namespace Jalranix.RrxData
         {
             if (roomData == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (roomData.WallSurfaces == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
-            RrxResourceManager resManager = RrxResourceManagerProvider.getResourceManager(Modules.ALL_ROOM_QUANTITIES);
+            RrxResourceManager resManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
 
             if (resManager == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             // Window areas are collected under this localized name as if it were a material;
             // fillMaterialTag compares against the same resource string to label that row.
             string resWindowString = resManager.getString("XLS_ALLQT_WINDOW_AREA");
 
-            ResultStatus result = ResultStatus.SUCCEEDED;
+            ResultStatus result = ResultStatus.kOk;
             RrxArray tempSurfaceArray = new RrxArray();
 
             double windowArea;
@@ -282,7 +282,7 @@ namespace Jalranix.RrxData
 
                                 // Anything not explicitly YES, including an unset value, makes the
                                 // area a deduction: 10.0 becomes -10.0.
-                                if (compSurface.SignPositive != YesNo.YES)
+                                if (compSurface.SignPositive != YesNo.kYes)
                                 {
                                     signedNetArea = signedNetArea * -1.0;
                                 }
@@ -290,10 +290,10 @@ namespace Jalranix.RrxData
                                 // Under VOB a subarea whose custom data says not to calculate
                                 // contributes zero area, while its reveal area is still added
                                 // below. Without VOB data the signed area stays as it is.
-                                if (mStandard == RoomBookStandard.VOB)
+                                if (mStandard == RoomBookStandard.kDeu)
                                 {
                                     RrxDeuVOBData vobData = compSurface.getCustomData(null, 0) as RrxDeuVOBData;
-                                    if ((vobData != null) && (vobData.CalculationVOB != YesNo.YES))
+                                    if ((vobData != null) && (vobData.CalculationVOB != YesNo.kYes))
                                     {
                                         signedNetArea = 0.0;
                                     }
@@ -334,12 +334,12 @@ namespace Jalranix.RrxData
                                 // schedule.
                                 if (matIdArray.Size <= 0)
                                 {
-                                    RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.ALL_ROOM_QUANTITIES);
+                                    RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                                     if (resManager1 == null)
                                     {
                                         // A missing resource manager aborts the pass with totals
                                         // already added so far left in the map.
-                                        return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                                        return (ResultStatus.kInvalidInput);
                                     }
 
                                     RrxARQFinalTotalsData tmpData1 = RrxARQFinalTotalsData.getFinalTotalFromMap(resManager1.getString("Str_Material_NotAvailable"), this.mTotalsMap);
@@ -377,15 +377,15 @@ namespace Jalranix.RrxData
                             winTmpData.SurfaceData = setData;
                         }
 
-                        if (surfaceData.SignPositive != YesNo.YES)
+                        if (surfaceData.SignPositive != YesNo.kYes)
                         {
                             signedNetArea = signedNetArea * -1.0;
                         }
 
-                        if (mStandard == RoomBookStandard.VOB)
+                        if (mStandard == RoomBookStandard.kDeu)
                         {
                             RrxDeuVOBData vobData = surfaceData.getCustomData(null, 0) as RrxDeuVOBData;
-                            if ((vobData != null) && (vobData.CalculationVOB != YesNo.YES))
+                            if ((vobData != null) && (vobData.CalculationVOB != YesNo.kYes))
                             {
                                 signedNetArea = 0.0;
                             }
@@ -419,10 +419,10 @@ namespace Jalranix.RrxData
 
                         if (matIdArray.Size <= 0)
                         {
-                            RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.ALL_ROOM_QUANTITIES);
+                            RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                             if (resManager1 == null)
                             {
-                                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                                return (ResultStatus.kInvalidInput);
                             }
 
                             RrxARQFinalTotalsData tmpData1 = RrxARQFinalTotalsData.getFinalTotalFromMap(resManager1.getString("Str_Material_NotAvailable"), this.mTotalsMap);
@@ -445,19 +445,19 @@ namespace Jalranix.RrxData
         /// </summary>
         protected ResultStatus calculateFloorSurfaces(RrxRoomQuantityData roomData)
         {
-            ResultStatus result = ResultStatus.SUCCEEDED;
+            ResultStatus result = ResultStatus.kOk;
             RrxArray tempSubareaArray = new RrxArray();
             RrxElementIdArray matIdArray = new RrxElementIdArray();
             double thresholdArea;
 
             if (roomData == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (roomData.FloorSurfaces == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
             foreach (object obj in roomData.FloorSurfaces)
             {
@@ -521,18 +521,18 @@ namespace Jalranix.RrxData
                                 double signedA = compSurfaceData.Number;
                                 double signedArea = compSurfaceData.Area * signedA;
 
-                                if (compSurfaceData.SignPositive != YesNo.YES)
+                                if (compSurfaceData.SignPositive != YesNo.kYes)
                                 {
                                     signedArea = signedArea * -1.0;
                                 }
 
-                                if (mStandard == RoomBookStandard.VOB)
+                                if (mStandard == RoomBookStandard.kDeu)
                                 {
                                     // Floors and slabs read custom data with index 1 while walls
                                     // and the circumference use 0; the index chooses which VOB
                                     // record is read.
                                     RrxDeuVOBData vobData = compSurfaceData.getCustomData(null, 1) as RrxDeuVOBData;
-                                    if ((vobData != null) && (vobData.CalculationVOB != YesNo.YES))
+                                    if ((vobData != null) && (vobData.CalculationVOB != YesNo.kYes))
                                     {
                                         signedArea = 0.0;
                                     }
@@ -570,10 +570,10 @@ namespace Jalranix.RrxData
 
                                 if (matIdArray.Size <= 0)
                                 {
-                                    RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.ALL_ROOM_QUANTITIES);
+                                    RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                                     if (resManager1 == null)
                                     {
-                                        return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                                        return (ResultStatus.kInvalidInput);
                                     }
 
                                     RrxARQFinalTotalsData tmpData1 = RrxARQFinalTotalsData.getFinalTotalFromMap(resManager1.getString("Str_Material_NotAvailable"), this.mTotalsMap);
@@ -598,15 +598,15 @@ namespace Jalranix.RrxData
                         double signedA1 = surfaceData.Number;
                         double signedArea1 = surfaceData.Area * signedA1;
 
-                        if (surfaceData.SignPositive != YesNo.YES)
+                        if (surfaceData.SignPositive != YesNo.kYes)
                         {
                             signedArea1 = signedArea1 * -1.0;
                         }
 
-                        if (mStandard == RoomBookStandard.VOB)
+                        if (mStandard == RoomBookStandard.kDeu)
                         {
                             RrxDeuVOBData vobData = surfaceData.getCustomData(null, 1) as RrxDeuVOBData;
-                            if ((vobData != null) && (vobData.CalculationVOB != YesNo.YES))
+                            if ((vobData != null) && (vobData.CalculationVOB != YesNo.kYes))
                             {
                                 signedArea1 = 0.0;
                             }
@@ -645,10 +645,10 @@ namespace Jalranix.RrxData
 
                         if (matIdArray.Size <= 0)
                         {
-                            RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.ALL_ROOM_QUANTITIES);
+                            RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                             if (resManager1 == null)
                             {
-                                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                                return (ResultStatus.kInvalidInput);
                             }
 
                             RrxARQFinalTotalsData tmpData1 = RrxARQFinalTotalsData.getFinalTotalFromMap(resManager1.getString("Str_Material_NotAvailable"), this.mTotalsMap);
@@ -676,18 +676,18 @@ namespace Jalranix.RrxData
         /// </summary>
         protected ResultStatus calculateSlabSurfaces(RrxRoomQuantityData roomData)
         {
-            ResultStatus result = ResultStatus.SUCCEEDED;
+            ResultStatus result = ResultStatus.kOk;
             RrxArray tempSurfaceArray = new RrxArray();
             RrxElementIdArray matIdArray = new RrxElementIdArray();
 
             if (roomData == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (roomData.SlabSurfaces == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             foreach (object obj in roomData.SlabSurfaces)
@@ -750,15 +750,15 @@ namespace Jalranix.RrxData
                                 double signedA = compSurfaceData.Number;
                                 double signedArea = compSurfaceData.Area * signedA;
 
-                                if (compSurfaceData.SignPositive != YesNo.YES)
+                                if (compSurfaceData.SignPositive != YesNo.kYes)
                                 {
                                     signedArea = signedArea * -1.0;
                                 }
 
-                                if (mStandard == RoomBookStandard.VOB)
+                                if (mStandard == RoomBookStandard.kDeu)
                                 {
                                     RrxDeuVOBData vobData = compSurfaceData.getCustomData(null, 1) as RrxDeuVOBData;
-                                    if ((vobData != null) && (vobData.CalculationVOB != YesNo.YES))
+                                    if ((vobData != null) && (vobData.CalculationVOB != YesNo.kYes))
                                     {
                                         signedArea = 0.0;
                                     }
@@ -789,10 +789,10 @@ namespace Jalranix.RrxData
 
                                 if (matIdArray.Size <= 0)
                                 {
-                                    RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.ALL_ROOM_QUANTITIES);
+                                    RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                                     if (resManager1 == null)
                                     {
-                                        return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                                        return (ResultStatus.kInvalidInput);
                                     }
 
                                     RrxARQFinalTotalsData tmpData1 = RrxARQFinalTotalsData.getFinalTotalFromMap(resManager1.getString("Str_Material_NotAvailable"), this.mTotalsMap);
@@ -812,15 +812,15 @@ namespace Jalranix.RrxData
                         double signedA1 = surfaceData.Number;
                         double signedArea1 = surfaceData.Area * signedA1;
 
-                        if (surfaceData.SignPositive != YesNo.YES)
+                        if (surfaceData.SignPositive != YesNo.kYes)
                         {
                             signedArea1 = signedArea1 * -1.0;
                         }
 
-                        if (mStandard == RoomBookStandard.VOB)
+                        if (mStandard == RoomBookStandard.kDeu)
                         {
                             RrxDeuVOBData vobData = surfaceData.getCustomData(null, 1) as RrxDeuVOBData;
-                            if ((vobData != null) && (vobData.CalculationVOB != YesNo.YES))
+                            if ((vobData != null) && (vobData.CalculationVOB != YesNo.kYes))
                             {
                                 signedArea1 = 0.0;
                             }
@@ -851,10 +851,10 @@ namespace Jalranix.RrxData
 
                         if (matIdArray.Size <= 0)
                         {
-                            RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.ALL_ROOM_QUANTITIES);
+                            RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                             if (resManager1 == null)
                             {
-                                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                                return (ResultStatus.kInvalidInput);
                             }
 
                             RrxARQFinalTotalsData tmpData1 = RrxARQFinalTotalsData.getFinalTotalFromMap(resManager1.getString("Str_Material_NotAvailable"), this.mTotalsMap);
@@ -877,18 +877,18 @@ namespace Jalranix.RrxData
         /// </summary>
         protected ResultStatus calculateRoomCircumf(RrxRoomQuantityData roomData)
         {
-            ResultStatus result = ResultStatus.SUCCEEDED;
+            ResultStatus result = ResultStatus.kOk;
             RrxArray tempSurfaceArray = new RrxArray();
             RrxElementIdArray matIdArray = new RrxElementIdArray();
 
             if (roomData == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (roomData.Circumferences == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             for (int setIndex = 0, s = roomData.Circumferences.size(); setIndex < s; setIndex++)
@@ -913,17 +913,17 @@ namespace Jalranix.RrxData
                 // different schedule column.
                 double signedArea = setData.Length;
 
-                if (setData.SignPositive != YesNo.YES)
+                if (setData.SignPositive != YesNo.kYes)
                 {
                     signedArea = signedArea * -1.0;
                 }
 
-                if (mStandard == RoomBookStandard.VOB)
+                if (mStandard == RoomBookStandard.kDeu)
                 {
                     RrxDeuVOBData vobData = setData.getCustomData(null, 0) as RrxDeuVOBData;
                     // The first circumference set is never zeroed by VOB; only later sets can be
                     // excluded, so the main perimeter always counts.
-                    if ((vobData != null) && (vobData.CalculationVOB != YesNo.YES) && (setIndex > 0))
+                    if ((vobData != null) && (vobData.CalculationVOB != YesNo.kYes) && (setIndex > 0))
                     {
                         signedArea = 0.0;
                     }
@@ -954,10 +954,10 @@ namespace Jalranix.RrxData
 
                 if (matIdArray.Size <= 0)
                 {
-                    RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.ALL_ROOM_QUANTITIES);
+                    RrxResourceManager resManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                     if (resManager1 == null)
                     {
-                        return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                        return (ResultStatus.kInvalidInput);
                     }
 
                     RrxARQFinalTotalsData tmpData1 = RrxARQFinalTotalsData.getFinalTotalFromMap(resManager1.getString("Str_Material_NotAvailable"), this.mTotalsMap);
@@ -982,12 +982,12 @@ namespace Jalranix.RrxData
 
             if (roomData == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (roomData.FurnishingObjects == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             for (int i = 0, s = roomData.FurnishingObjects.size(); i < s; i++)
@@ -1016,7 +1016,7 @@ namespace Jalranix.RrxData
                 tmpData.SurfaceData = furnishData;
             }
 
-            return (ResultStatus.SUCCEEDED);
+            return (ResultStatus.kOk);
         }
 
         /// <summary>
@@ -1080,22 +1080,22 @@ namespace Jalranix.RrxData
         {
             if (scheduleParametersManager == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (scheduleTag == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (finalTotalData == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (mRoom == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             string materialNameString = null;
@@ -1104,7 +1104,7 @@ namespace Jalranix.RrxData
             RrxRoomCacheData cacheData = null;
 
             // Get resource manager
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.ALL_ROOM_QUANTITIES);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
 
             string naString = RrxUiCmnStringResources.instance().getString(RrxUiCmnStringResources.EStrings.NOT_AVAILABLE);
 
@@ -1304,7 +1304,7 @@ namespace Jalranix.RrxData
             // set, but group, category and quantity id are not.
             if (cacheData == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             // Set Group category string
@@ -1342,17 +1342,17 @@ namespace Jalranix.RrxData
         {
             if (scheduleParametersManager == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (scheduleTag == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (mRoom == null)
             {
-                return (ResultStatus.FAILED_INVALID_INPUT_PARAMETERS);
+                return (ResultStatus.kInvalidInput);
             }
 
             string materialNameString = null;
@@ -1360,7 +1360,7 @@ namespace Jalranix.RrxData
 
             // Get resource manager
             string naString = RrxUiCmnStringResources.instance().getString(RrxUiCmnStringResources.EStrings.NOT_AVAILABLE);
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.ALL_ROOM_QUANTITIES);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
 
             materialNameString = null;
 
@@ -1457,7 +1457,7 @@ namespace Jalranix.RrxData
                     ids.deleteAll();
 
                     // Get quantity id
-                    if (RrxQuantityIdManager.instance().getQuantityId(this.mRoom, this.mRoom, ref ids) == ResultStatus.FOUND)
+                    if (RrxQuantityIdManager.instance().getQuantityId(this.mRoom, this.mRoom, ref ids) == ResultStatus.kFound)
                     {
 
                         if (ids.size() > 0)

@@ -67,18 +67,18 @@ namespace Jalranix.RrxData
         public ResultStatus getSolidFromDistinctSolidArray(RrxPlane plane, RrxRoomBoxData boxData)
         {
             if (plane == null)
-                return ResultStatus.RrxInvalidParameterValue;
+                return ResultStatus.kInvalidInput;
             if (boxData  == null)
-                return ResultStatus.RrxInvalidParameterValue;
+                return ResultStatus.kInvalidInput;
             // The bodies are already split and all of them have been used up, so there is nothing
             // left to hand out.
             if (mbInitDistinctSolidArray && mDistinctSolidArray.Count == 0)
-                return ResultStatus.RrxSuccess;
+                return ResultStatus.kOk;
             List<PlanarFace> faces = new List<PlanarFace>();
             List<PlanarFace> roomBoxFaces = new List<PlanarFace>();
             List<RrxSolid> roomSeparationSolids = new List<RrxSolid>();
 
-            ResultStatus eStatus = ResultStatus.RrxFailure;
+            ResultStatus eStatus = ResultStatus.kFail;
             using (RrxPlane planeCopy = new RrxPlane())
             {
                 getDistinctSolidArray();
@@ -100,7 +100,7 @@ namespace Jalranix.RrxData
                         // The room solid has no face in this plane, so no touching area can be
                         // found.
                         if (roomBoxFaces.Count == 0)
-                            return ResultStatus.RrxFailure;
+                            return ResultStatus.kFail;
                         ResultStatus eFaceFacesStatus = RrxGeometryUtils.findTouchingAreaOfPlanarFaces(faces, roomBoxFaces, plane);
                         if (eFaceFacesStatus == ResultStatus.RrxIntersect)
                         {
@@ -126,8 +126,8 @@ namespace Jalranix.RrxData
                                 // other room can take it. The cached room faces are then cleared,
                                 // because the union has changed the room solid.
                                 mDistinctSolidArray.RemoveAt(i);
-                                boxData.mSolid.boolOper2(body, RrxBoolOperType.RRX_BOOL_UNION);
-                                eStatus = ResultStatus.RrxSuccess;
+                                boxData.mSolid.boolOper2(body, RrxBoolOperType.kBoolOperUnite);
+                                eStatus = ResultStatus.kOk;
                                 roomBoxFaces.Clear();
                                 // A body may carry a room separation solid in Info. That solid is
                                 // collected here.
@@ -166,7 +166,7 @@ namespace Jalranix.RrxData
                 ResultStatus eStatus = body.intersectWithCurve(line, ref xStart, ref xEnd);
                 // A hit at either end point is enough. The method returns straight away after
                 // RemoveAt, so the cached iSize is never used after the list gets shorter.
-                if (eStatus  == ResultStatus.RrxSuccess && (xStart != null || xEnd != null))
+                if (eStatus  == ResultStatus.kOk && (xStart != null || xEnd != null))
                 {
                     mDistinctSolidArray.RemoveAt(i);
                     return body;

@@ -23,9 +23,9 @@ namespace Jalranix.RrxData
     {
       mCalculationDetailLevel = ViewDetailLevel.Undefined;
 
-      mComputationHeight = ComputationHeight.Undefined;
-      mFirstCalculationCulture = Culture.Undefined;
-      mCalculationStandard = RoomBookStandard.Undefined;
+      mComputationHeight = ComputationHeight.kUndefined;
+      mFirstCalculationCulture = Culture.kInvalid;
+      mCalculationStandard = RoomBookStandard.kInvalid;
 
       mdSolidMinimVolume = 0;
     }
@@ -68,10 +68,10 @@ namespace Jalranix.RrxData
     {
       if (properties == null)
       {
-        return ResultStatus.ArgumentNull;
+        return ResultStatus.kNullReference;
       }
       base.createProperties(properties);
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -84,13 +84,13 @@ namespace Jalranix.RrxData
       {
         if (properties == null)
         {
-          return ResultStatus.ArgumentNull;
+          return ResultStatus.kNullReference;
         }
         // Starting the data transfer must come before the base call, which then writes its own
         // properties into the same array.
         properties.beginSetingData(this, bAdd);
         base.setDataToDialog(properties, bAdd);
-        return ResultStatus.Succeeded;
+        return ResultStatus.kOk;
       }
     }
 
@@ -98,7 +98,7 @@ namespace Jalranix.RrxData
     {
       if (properties == null)
       {
-        return ResultStatus.ArgumentNull;
+        return ResultStatus.kNullReference;
       }
 
       // The transfer is started against this object before the base class reads values back, and
@@ -111,16 +111,16 @@ namespace Jalranix.RrxData
     {
       if (propertyModified == null)
       {
-        return ResultStatus.ArgumentNull;
+        return ResultStatus.kNullReference;
       }
 
       base.onPropertyModified(propertyModified);
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     public override ResultStatus highlight(object obj)
     {
-      return ResultStatus.NotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -157,11 +157,11 @@ namespace Jalranix.RrxData
       RrxParameterDefinitionShared _rpds = getParameterDefinition();
       if (_rpds == null)
       {
-        return ResultStatus.ArgumentNull;
+        return ResultStatus.kNullReference;
       }
 
       _rpds.reset();
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -184,9 +184,9 @@ namespace Jalranix.RrxData
     /// </summary>
     public ResultStatus getRoomBookStandards(RrxArray arr)
     {
-      ResultStatus _er = ResultStatus.Succeeded;
+      ResultStatus _er = ResultStatus.kOk;
 
-      RrxResourceManager _rrm = RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Modules.RoomBook);
+      RrxResourceManager _rrm = RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
 
       using (RrxXMLParser _rxp = new RrxXMLParser())
       {
@@ -197,7 +197,7 @@ namespace Jalranix.RrxData
           // A null file path returns ArgumentNull without showing the error dialog.
           if (xmlFile == null)
           {
-            return ResultStatus.ArgumentNull;
+            return ResultStatus.kNullReference;
           }
           _rxp.init(xmlFile);   // file
 
@@ -214,11 +214,11 @@ namespace Jalranix.RrxData
             _rrm.getString("Task_Dialog_Error_XML"),
             string.Format(_rrm.getString("Task_Dialog_Error_XML"), _rrm.getString("ModuleNameBase")),
             xmlFile + " " + _rrm.getString("Task_Dialog_Error_XML_Desc"));
-          return ResultStatus.Succeeded;
+          return ResultStatus.kOk;
         }
       }
 
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -231,13 +231,13 @@ namespace Jalranix.RrxData
       {
         if (arr == null)
         {
-          return ResultStatus.ArgumentNull;
+          return ResultStatus.kNullReference;
         }
 
         arr.removeAll();
 
         ResultStatus _rs = getRoomBookStandards(_arr);
-        if (_rs != ResultStatus.Succeeded)
+        if (_rs != ResultStatus.kOk)
         {
           return _rs;
         }
@@ -246,7 +246,7 @@ namespace Jalranix.RrxData
         // entry.
         if (_arr.size() == 0)
         {
-          _arr.add(RoomBookStandard.None);
+          _arr.add(RoomBookStandard.kInvalid);
         }
         for (int i = 0, n = _arr.size(); i < n; i++)
         {
@@ -260,7 +260,7 @@ namespace Jalranix.RrxData
         }
       }
 
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>

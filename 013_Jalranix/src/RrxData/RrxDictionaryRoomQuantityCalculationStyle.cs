@@ -116,14 +116,14 @@ namespace Jalranix.RrxData
             RrxRoomQuantityCalculationStyle defaultDictData = mDictionaryItems.get(msDefaultItemName, -2) as RrxRoomQuantityCalculationStyle;
             if (null == defaultDictData)
             {
-               return ResultStatus.MemoryAllocationFailure;
+               return ResultStatus.kNullReference;
             }
 
             /*
              * Default calc style at loading time has ALL rooms in its selection
              */
             RrxRoomQuantityCalculationManager.instance().getAllRoomsInProject(defaultDictData.Selection.Rooms, false);
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
     }
 }

@@ -43,14 +43,14 @@ namespace Jalranix.RrxData
 
         public override ResultStatus add(IComparable key)
         {
-            ResultStatus retStatus = ResultStatus.SUCCESS;
+            ResultStatus retStatus = ResultStatus.kOk;
 
             // Any key that is null or not an RrxFaceData is rejected with INVALID_DATA and never
             // reaches the base list.
             if ((key as RrxFaceData) == null)
             {
                 RrxUtil.dbgMessage("Face Data Array add only face data objects!");
-                retStatus = ResultStatus.INVALID_DATA;
+                retStatus = ResultStatus.kInvalidData;
                 return retStatus;
             }
 
@@ -102,7 +102,7 @@ namespace Jalranix.RrxData
         {
             // faceData is overwritten while scanning, so it is reset to null below unless a match
             // was found.
-            ResultStatus retStatus = ResultStatus.ELEMENT_NOT_FOUND;//Default to ELEMENT_NOT_FOUND
+            ResultStatus retStatus = ResultStatus.kNotFound;//Default to ELEMENT_NOT_FOUND
 
             int id = 0;
             for (int i = 0; i < mKeys.Count; i++)
@@ -112,12 +112,12 @@ namespace Jalranix.RrxData
                 // same element are never returned.
                 if (faceData != null && faceData.Elements.find(elemIntegerId, ref id))
                 {
-                    retStatus = ResultStatus.SUCCESS;
+                    retStatus = ResultStatus.kOk;
                     break;
                 }
             }
 
-            if (retStatus != ResultStatus.SUCCESS)
+            if (retStatus != ResultStatus.kOk)
                 faceData = null;
 
             return retStatus;
@@ -128,10 +128,10 @@ namespace Jalranix.RrxData
             // Null ids are reported as INVALID_DATA, never as ELEMENT_NOT_FOUND, and faceData is
             // left untouched in that case.
             if (elemId == null)
-                return ResultStatus.INVALID_DATA;
+                return ResultStatus.kInvalidData;
 
             if (elemId.ElementId == null)
-                return ResultStatus.INVALID_DATA;
+                return ResultStatus.kInvalidData;
             
             return this.getSurfaceDataByElement(elemId.ElementId.IntegerValue, ref faceData);
         }
@@ -139,10 +139,10 @@ namespace Jalranix.RrxData
         public  ResultStatus getSurfaceDataByElement(Autodesk.Revit.DB.Element elem, ref RrxFaceData faceData)
         {
             if (elem == null)
-                return ResultStatus.INVALID_DATA;
+                return ResultStatus.kInvalidData;
 
             if (elem.Id == null)
-                return ResultStatus.INVALID_DATA;
+                return ResultStatus.kInvalidData;
 
             return this.getSurfaceDataByElement(elem.Id.IntegerValue, ref faceData);
         }
@@ -183,14 +183,14 @@ namespace Jalranix.RrxData
         {
             // Only scheduling contexts export; every other context type returns SUCCESS without
             // writing anything.
-            if (context.Type == PersistencyType.SCHEDULING)
+            if (context.Type == PersistencyType.kSchedule)
             {
                 RrxSurfacePersistencyContext surfaceContext = context as RrxSurfacePersistencyContext;
 
                 // A scheduling context that is not a surface context cannot carry the face index,
                 // so it is refused.
                 if (surfaceContext == null)
-                    return ResultStatus.INVALID_DATA;
+                    return ResultStatus.kInvalidData;
 
                 RrxFaceData faceData;
                 for (int i = 0, count = this.size(); i < count; i++)
@@ -206,7 +206,7 @@ namespace Jalranix.RrxData
                     }
                 }
             }
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         #endregion Public operators

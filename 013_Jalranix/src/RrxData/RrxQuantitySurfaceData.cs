@@ -50,7 +50,7 @@ namespace Jalranix.RrxData
         {
             RrxPropertyArray propArray = null;
             if (properties == null || properties.DataGridView == null)
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
 
             createContextMenu(properties);
 
@@ -77,7 +77,7 @@ namespace Jalranix.RrxData
         {
             RrxPropertyParameters properyParameter = null;
             if (properties == null)
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             using (properyParameter = new RrxPropertyParameters())
             {
                 properties.beginSetingData(this, bAdd);
@@ -86,12 +86,12 @@ namespace Jalranix.RrxData
                 // beginSetingData has already run when the group is missing, and BadParameter is
                 // returned with the data half set.
                 if (propArray == null)
-                    return ResultStatus.BadParameter;
+                    return ResultStatus.kInvalidInput;
 
                 base.setDataToDialog(propArray, bAdd);
       
                 // Sign
-                RrxPropertyUtil.setPropertyValueStringListSign((mSignPositive == YesNo.YES), RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_PropSign),
+                RrxPropertyUtil.setPropertyValueStringListSign((mSignPositive == YesNo.kYes), RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_PropSign),
                         propArray, bAdd, getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kSign), false);
 
                 // Length
@@ -99,12 +99,12 @@ namespace Jalranix.RrxData
                 RrxPropertyBase.setPropertyValue(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kCircumferenceSurface_PropLength), propArray, properyParameter);
              
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus highlight(Object obj)
@@ -123,12 +123,12 @@ namespace Jalranix.RrxData
             selectionData = obj as RrxSelectionData;
 
             if (selectionData == null)
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
 
             hgltContext = selectionData.HighlightContext;
 
             if (hgltContext == null)
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
 
             if (hgltContext.HighlightElements == true)
             {
@@ -234,7 +234,7 @@ namespace Jalranix.RrxData
 
             // end of isolate
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public override void copyFrom(object obj, int context)
@@ -270,7 +270,7 @@ namespace Jalranix.RrxData
         //!  Get a number that allows to identity which data class is this;
         public override MaterialType getMaterialType()
         {
-            return MaterialType.WALL;
+            return MaterialType.kWall;
         }
 
         /// <summary>
@@ -279,13 +279,13 @@ namespace Jalranix.RrxData
         /// </summary>
         public override RoomSurfaceType getRoomSurfaceType()
         {
-            return RoomSurfaceType.CEILING;
+            return RoomSurfaceType.kCeiling;
         }
 
         public override ResultStatus validateData()
         {
             Element pElem = Element; 
-            ResultStatus ret = ResultStatus.Succeeded;
+            ResultStatus ret = ResultStatus.kOk;
             RrxQuantityIdData pQuantityIdData = null;   
 
             // Only general surfaces are checked; any other type returns Succeeded without touching
@@ -293,7 +293,7 @@ namespace Jalranix.RrxData
             if (mType == SurfaceType.GENERAL)
             {
                 if (pElem == null)
-                    return ResultStatus.RRX_BAD_ROOM_CIRCUMFERENCE;
+                    return ResultStatus.kInvalidData;
 
                 Curve pCurve = null;
                 // IsSubclassOf is false for the exact type itself, so an element whose runtime
@@ -309,7 +309,7 @@ namespace Jalranix.RrxData
                 }
                 
                 if (pCurve == null)
-                    return ResultStatus.RRX_BAD_ROOM_CIRCUMFERENCE;
+                    return ResultStatus.kInvalidData;
 
                 // The length always comes from the live curve, so every validation overwrites a
                 // value typed earlier.
@@ -319,7 +319,7 @@ namespace Jalranix.RrxData
 
                 // A missing prefix still counts as success; any other status from the lookup is
                 // passed on, though the branch below can replace it.
-                ret = ret == ResultStatus.kNoPrefix ? ResultStatus.Succeeded : ret;
+                ret = ret == ResultStatus.kNoPrefix ? ResultStatus.kOk : ret;
 
                 // An imported quantity id that more than one element has asked for is replaced by
                 // a freshly created id, so this element stops sharing it; the id list then holds
@@ -341,7 +341,7 @@ namespace Jalranix.RrxData
             // Length is rounded or converted in circumference units after the base parameters are
             // adjusted.
             adjustQuantityParameters(ref mdLength, Jalranix.RrxEnums.Units.ROOM_CIRCUMFERENCE_UNITS);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         protected override bool getPropertyEnabled(RrxSurfaceBaseData.EProperty prop)
@@ -408,11 +408,11 @@ namespace Jalranix.RrxData
                 style = RrxDataManagers.RrxMaterialsManager.instance().getMaterialStyleFromRoom(this.Elements.getElementAt(0));
 
                 if (style == null)
-                    return ResultStatus.BadParameter;
+                    return ResultStatus.kInvalidInput;
 
                 // The circumference takes the wall entry of the room's style, matching
                 // getMaterialType.
-                RrxMaterialsData tempMD = style[MaterialType.WALL];
+                RrxMaterialsData tempMD = style[MaterialType.kWall];
 
                 if (tempMD != null)
                 {
@@ -423,7 +423,7 @@ namespace Jalranix.RrxData
                     mOriginalMaterials.add(tempMD.Materials);
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -540,7 +540,7 @@ namespace Jalranix.RrxData
         {
             RrxPropertyArray propArray = null;
             if (properties == null || properties.DataGridView == null)
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             
             createContextMenu(properties);
             RrxPropertyBase property = null;
@@ -548,7 +548,7 @@ namespace Jalranix.RrxData
             if (dataGrid != null)
             {
                 // disable highlight in data grid for Furnishing
-                dataGrid.enableMenuItem(MenuItems.HIGHLIGHT, false);
+                dataGrid.enableMenuItem(MenuItems.kHighlight, false);
             }
 
             properties.createPropertyArray(ref propArray, RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kFurnitureSurface_PropGroup), 0);
@@ -571,7 +571,7 @@ namespace Jalranix.RrxData
                 RrxPropertyString.createProperty(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_Notes),
                             propArray, (int)EProperty.kNotes, false);                
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -579,14 +579,14 @@ namespace Jalranix.RrxData
         {
             RrxPropertyParameters propertyParameters = null;
             if (properties == null)
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             using (propertyParameters = new RrxPropertyParameters())
             {
                 properties.beginSetingData(this, bAdd);
                 RrxPropertyArray propArray = null;
                 properties.getPropertyArray(ref propArray, RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kFurnitureSurface_PropGroup));
                 if (propArray == null)
-                    return ResultStatus.BadParameter;
+                    return ResultStatus.kInvalidInput;
 
                 base.setDataToDialog(propArray, bAdd);
                 propertyParameters.setIntValue(mnNumber, bAdd);
@@ -608,7 +608,7 @@ namespace Jalranix.RrxData
                 RrxPropertyBase.setPropertyValue(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_Notes), propArray, propertyParameters);
                 
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -616,7 +616,7 @@ namespace Jalranix.RrxData
         {          
             RrxPropertyArray propArray = null;
             if (properties == null)
-                return ResultStatus.BadParameter;
+                return ResultStatus.kInvalidInput;
             properties.beginGettingData(this);
             properties.getPropertyArray(ref propArray, RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kFurnitureSurface_PropGroup));
             if (propArray != null)
@@ -624,18 +624,18 @@ namespace Jalranix.RrxData
                 // base object handle common properties only
                 base.getDataFromDialog(propArray);
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus onPropertyModified(RrxPropertyBase propertyModified )
 		{
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
 		}
 		
 		//!  Get a number that allows to identity which data class is this;
         public override MaterialType getMaterialType()
         {
-			return MaterialType.NONE;
+			return MaterialType.kInvalid;
 		}
 
         public override RoomSurfaceType getRoomSurfaceType()
@@ -650,10 +650,10 @@ namespace Jalranix.RrxData
             if (mType == SurfaceType.GENERAL)
             {
                 if (Element == null)
-                    return ResultStatus.RRX_BAD_1ST_ELEMENT;
+                    return ResultStatus.kInvalidData;
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public override bool useFaceArray()

@@ -502,7 +502,7 @@ namespace Jalranix.RrxData
         public ResultStatus             createContextMenu(
                 RrxPropertyArrayArray           propertyArrayArray)
         {
-            RrxResourceManager  resourceManger = RrxResourceManagerProvider.getResourceManager(Modules.E_DATA);
+            RrxResourceManager  resourceManger = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
             if (propertyArrayArray == null ||
                 propertyArrayArray.DataGridView == null ||
                 resourceManger == null) return(ResultStatus.eInvalidInput);
@@ -518,7 +518,7 @@ namespace Jalranix.RrxData
 
             RrxUiMenuItem.addMenuItem(contextMenuStrip, contextMenuProvider,
                                       resourceManger.getString("MenuItem_Highlight"),
-                                      MenuItems.E_MENUITEM_HIGHLIGHT,
+                                      MenuItems.kHighlight,
                                       propertyArrayArray.getImageForIndex(0));
 
             propertyArrayArray.DataGridView.ContextMenuStrip = contextMenuStrip;

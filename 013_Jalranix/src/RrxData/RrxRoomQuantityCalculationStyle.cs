@@ -154,14 +154,14 @@ namespace Jalranix.RrxData
 
             if (properties == null)
             {
-                return ResultStatus.Small;
+                return ResultStatus.kNullReference;
             }
 
             // RoomBook Base Service
-            RrxResourceManager stringManager = RrxResourceManagerProvider.getResourceManager(Modules.UI);
+            RrxResourceManager stringManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (stringManager == null)
             {
-                return ResultStatus.Small;
+                return ResultStatus.kNullReference;
             }
 
             // Standard Property Group
@@ -271,13 +271,13 @@ namespace Jalranix.RrxData
             {
                 if (properties == null)
                 {
-                    return ResultStatus.Small;
+                    return ResultStatus.kNullReference;
                 }
 
-                stringManager = RrxResourceManagerProvider.getResourceManager(Modules.UI);
+                stringManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
                 if (stringManager == null)
                 {
-                    return ResultStatus.Small;
+                    return ResultStatus.kNullReference;
                 }
 
                 // Must come before any setPropertyValue so the property set knows which item and
@@ -438,7 +438,7 @@ namespace Jalranix.RrxData
                     RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleAllRoomQuantities), array, parameters);
                 }
 
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
         }
         /// <summary>
@@ -456,7 +456,7 @@ namespace Jalranix.RrxData
 
             if (properties == null)
             {
-                return ResultStatus.Small;
+                return ResultStatus.kNullReference;
             }
 
             // Must come before any property is read.
@@ -466,7 +466,7 @@ namespace Jalranix.RrxData
             properties.getPropertyArray(ref array, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropGroupSelection));
             if (array != null)
             {
-                if (RrxPropertyButton.getPropertyValue(ref selection, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropSelection), array) == ResultStatus.Ok)
+                if (RrxPropertyButton.getPropertyValue(ref selection, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropSelection), array) == ResultStatus.kOk)
                 {
                     RrxRoomQuantitySelectionData selectionData = selection as RrxRoomQuantitySelectionData;
                     if (selectionData != null)
@@ -487,7 +487,7 @@ namespace Jalranix.RrxData
 
             if (array != null)
             {
-                if (RrxPropertyStringList.getPropertyValue(ref sName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropOutputType), array) == ResultStatus.Ok)
+                if (RrxPropertyStringList.getPropertyValue(ref sName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropOutputType), array) == ResultStatus.kOk)
                 {
                     // The output type is changed only when the list value could be read.
                     mOutputType = RrxUiConvertRmq.stringToOutputType(sName);
@@ -501,7 +501,7 @@ namespace Jalranix.RrxData
                     RrxPropertyStringList.getPropertyValue(ref msOutputTemplate, "Template_Excel", propertyOutput.Properties);
                 }
 
-                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropOutputIncludeSketch), array) == ResultStatus.Ok)
+                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropOutputIncludeSketch), array) == ResultStatus.kOk)
                 {
                     mbIncludeSketch = bName;
                 }
@@ -512,52 +512,52 @@ namespace Jalranix.RrxData
 
             if (array != null)
             {
-                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToSchedule), array) == ResultStatus.Ok)
+                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToSchedule), array) == ResultStatus.kOk)
                 {
                     mbExportToSchedule = bName;
                 }
 
-                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleWall), array) == ResultStatus.Ok)
+                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleWall), array) == ResultStatus.kOk)
                 {
                     // This bit index must match the one setDataToDialog reads for the wall
                     // checkbox.
                     mExportToScheduleType.setFlag(0, bName);
                 }
 
-                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleFloor), array) == ResultStatus.Ok)
+                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleFloor), array) == ResultStatus.kOk)
                 {
                     mExportToScheduleType.setFlag(1, bName);
                 }
 
-                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleCeiling), array) == ResultStatus.Ok)
+                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleCeiling), array) == ResultStatus.kOk)
                 {
                     mExportToScheduleType.setFlag(2, bName);
                 }
 
-                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleRoomCircumference), array) == ResultStatus.Ok)
+                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleRoomCircumference), array) == ResultStatus.kOk)
                 {
                     mExportToScheduleType.setFlag(3, bName);
                 }
 
-                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleFurnitureObjects), array) == ResultStatus.Ok)
+                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleFurnitureObjects), array) == ResultStatus.kOk)
                 {
                     mExportToScheduleType.setFlag(4, bName);
                 }
 
-                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleAllRoomQuantities), array) == ResultStatus.Ok)
+                if (RrxPropertyCheckBox.getPropertyValue(ref bName, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleAllRoomQuantities), array) == ResultStatus.kOk)
                 {
                     mExportToScheduleType.setFlag(5, bName);
                 }
             }
 
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// RrxIDictionaryItemData.onPropertyModified
         /// </summary>
         public virtual ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
         {
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// RrxIDictionaryItemData.highlight
@@ -565,7 +565,7 @@ namespace Jalranix.RrxData
         public virtual ResultStatus highlight(object obj)
         {
             // Highlighting is not supported for this item type, and it always reports Object.
-            return ResultStatus.Object;
+            return ResultStatus.kNotImplementable;
         }
 
         #endregion
@@ -687,7 +687,7 @@ namespace Jalranix.RrxData
             // true, style is never dereferenced.
             if ((style == null) && (bUpdateArea == false))
             {
-                return ResultStatus.Small;
+                return ResultStatus.kNullReference;
             }
 
             // A style-driven update marks this style as updated and stamps the project version. An
@@ -699,7 +699,7 @@ namespace Jalranix.RrxData
             }
 
             int i = mRoomQuantityDataArray.size() - 1;
-            ResultStatus res = ResultStatus.Ok;
+            ResultStatus res = ResultStatus.kOk;
 
             using (RrxElementSortedArray allRooms = new RrxElementSortedArray())
             {
@@ -707,7 +707,7 @@ namespace Jalranix.RrxData
                 // already have been set above.
                 if (i < 0)
                 {
-                    return ResultStatus.Ok; // nothing to change
+                    return ResultStatus.kOk; // nothing to change
                 }
 
                 // Get Room data and update it
@@ -757,10 +757,10 @@ namespace Jalranix.RrxData
             // changing this style.
             if (options == null)
             {
-                return ResultStatus.Small;
+                return ResultStatus.kNullReference;
             }
 
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -823,7 +823,7 @@ namespace Jalranix.RrxData
             RrxRoomQuantityData roomQuantityData;
             // Undefined is returned when there is no non-null room data. Otherwise only the status
             // of the last processed room is returned.
-            ResultStatus res = ResultStatus.Undefined;
+            ResultStatus res = ResultStatus.kNotSet;
 
             while (i < size)
             {

@@ -45,7 +45,7 @@ namespace Jalranix.RrxData
         override public ResultStatus createProperties(RrxProperties.RrxPropertyArrayArray properties)
         {
             if (properties == null)
-                return ResultStatus.RrxInvalidParameterValue;
+                return ResultStatus.kInvalidInput;
             RrxProperties.RrxPropertyArray pArray = null;
             ResultStatus eStatus = properties.createPropertyArray
             (
@@ -95,13 +95,13 @@ namespace Jalranix.RrxData
         override public ResultStatus setDataToDialog(RrxProperties.RrxPropertyArrayArray properties, bool bAdd)
         {
             if (properties == null)
-                return ResultStatus.RrxInvalidParameterValue;
+                return ResultStatus.kInvalidInput;
             using (RrxProperties.RrxPropertyParameters parms = new RrxProperties.RrxPropertyParameters())
             {
                 RrxProperties.RrxPropertyArray pArray = null;
                 properties.getPropertyArray(ref pArray, "RoomSpaceSettings");
                 if (pArray == null)
-                    return ResultStatus.RrxSuccess;
+                    return ResultStatus.kOk;
 
                 // The same parameter object is reused for all three check boxes, so setValue has
                 // to run again before each setPropertyValue call.
@@ -127,7 +127,7 @@ namespace Jalranix.RrxData
                     parms
                 );
             }
-            return ResultStatus.RrxSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -139,11 +139,11 @@ namespace Jalranix.RrxData
             using (RrxProperties.RrxPropertyParameters parms = new RrxProperties.RrxPropertyParameters())
             {
                 if (properties == null)
-                    return ResultStatus.RrxInvalidParameterValue;
+                    return ResultStatus.kInvalidInput;
                 RrxProperties.RrxPropertyArray pArray = null;
                 properties.getPropertyArray(ref pArray, "RoomSpaceSettings");
                 if (pArray == null)
-                    return ResultStatus.RrxSuccess;
+                    return ResultStatus.kOk;
                 // bValue is shared between the three reads. It is copied into a field only after a
                 // successful read, so a failed read never writes a stale value.
                 bool bValue = false;
@@ -152,7 +152,7 @@ namespace Jalranix.RrxData
                     ref bValue,
                     "Draw Boxes",
                     pArray
-                ) == ResultStatus.RrxSuccess)
+                ) == ResultStatus.kOk)
                 {
                     mbDrawBoxes = bValue;
                 }
@@ -162,7 +162,7 @@ namespace Jalranix.RrxData
                     ref bValue,
                     "Draw Room Boxes",
                     pArray
-                ) == ResultStatus.RrxSuccess)
+                ) == ResultStatus.kOk)
                 {
                     mbDrawRoomBoxes = bValue;
                 }
@@ -174,16 +174,16 @@ namespace Jalranix.RrxData
                     ref bValue,
                     "Draw Grid",
                     pArray
-                ) != ResultStatus.RrxSuccess)
-                    return ResultStatus.RrxSuccess;
+                ) != ResultStatus.kOk)
+                    return ResultStatus.kOk;
                 mbDrawGrid = bValue;
             }
-            return ResultStatus.RrxSuccess;
+            return ResultStatus.kOk;
         }
 
         override public ResultStatus onPropertyModified(RrxProperties.RrxPropertyBase propertyModified)
         {
-            return ResultStatus.RrxSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace Jalranix.RrxData
         /// </summary>
         override public ResultStatus highlight(object obj)
         {
-            return ResultStatus.RrxInterrupted;
+            return ResultStatus.kTransactionAborted;
         }
 
         public bool DrawBoxes

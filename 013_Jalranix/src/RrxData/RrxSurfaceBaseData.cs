@@ -270,7 +270,7 @@ namespace Jalranix.RrxData
       [MarshalAs(UnmanagedType.U1)] bool useTreView)
     {
       if (properties == null)
-        return ResultStatus.NullInputPointer;
+        return ResultStatus.kNullReference;
       // Description is always created. Materials and Area depend on getPropertyEnabled. The
       // quantity ID and type properties are read-only, while the Ignore property is editable.
       string propertyName1 = getPropertyName(EProperty.kDescription);
@@ -286,7 +286,7 @@ namespace Jalranix.RrxData
       if (getPropertyEnabled(EProperty.kArea))
       {
         string propertyName2 = getPropertyName(EProperty.kArea);
-        RrxPropertyBase rrxPropertyBase = RrxPropertyFloat.createProperty(propertyName2, properties, propIndexArea, Units.Area, true);
+        RrxPropertyBase rrxPropertyBase = RrxPropertyFloat.createProperty(propertyName2, properties, propIndexArea, Units.kArea, true);
         rrxPropertyBase.ValidationArray.add(RrxUiManager.instance().getStdAreaValidator(), rrxPropertyBase);
       }
       string @string = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropId);
@@ -295,23 +295,23 @@ namespace Jalranix.RrxData
       RrxPropertyCheckBox.createProperty(string2, properties, propIndexIgnore, true);
       string string3 = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropType);
       RrxPropertyString.createProperty(string3, properties, propIndexType, false);
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     public override ResultStatus process(ProcessType processType, object data)
     {
-      ResultStatus resultStatus = ResultStatus.NotImplemented;
+      ResultStatus resultStatus = ResultStatus.kNotImplementedYet;
       // Renumbering quantity IDs only collects a running maximum. Id1 ends up holding the largest
       // surface ID seen across all calls.
       if (processType == ProcessType.RenumerateQuantityIds)
       {
         RrxIntIntId rrxIntIntId = data as RrxIntIntId;
         if (rrxIntIntId == null)
-          return ResultStatus.NullInputPointer;
+          return ResultStatus.kNullReference;
         int mnId = mnID;
         if (mnId > rrxIntIntId.Id1)
           rrxIntIntId.Id1 = mnId;
-        resultStatus = ResultStatus.Succeeded;
+        resultStatus = ResultStatus.kOk;
       }
       else if (processType == ProcessType.RenumerateSurfaceIds)
       {
@@ -320,11 +320,11 @@ namespace Jalranix.RrxData
         int out2 = out1 = -1;
         RrxMap rrxMap = data as RrxMap;
         if (rrxMap == null)
-          return ResultStatus.NullInputPointer;
+          return ResultStatus.kNullReference;
         // Checked after the map, so a missing map reports first. A surface not found in the map
         // still returns Succeeded.
         if (oOwnerRoomQuantityData == null)
-          return ResultStatus.NullInputPointer;
+          return ResultStatus.kNullReference;
         if (rrxMap.find(mnID, ref out1))
         {
           RrxArray rrxArray = rrxMap.Values[out1] as RrxArray;
@@ -350,7 +350,7 @@ namespace Jalranix.RrxData
               RrxUtil.dbgMessage("Surface found in map and not found in array!");
           }
         }
-        resultStatus = ResultStatus.Succeeded;
+        resultStatus = ResultStatus.kOk;
       }
       else if (processType != ProcessType.RefreshSurfaceData && processType == ProcessType.ResetPrimaryFields)
         resultStatus = base.process(ProcessType.ResetPrimaryFields, data);
@@ -370,7 +370,7 @@ namespace Jalranix.RrxData
     public virtual ResultStatus getMaterials(RrxElementIdArray materials)
     {
       if (materials == null)
-        return ResultStatus.NullInputPointer;
+        return ResultStatus.kNullReference;
       return materials.add(mMaterialsData.Materials);
     }
 
@@ -386,12 +386,12 @@ namespace Jalranix.RrxData
 
     public virtual ResultStatus update(RrxSurfaceBaseData surfaceData)
     {
-      return ResultStatus.NotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     public virtual ResultStatus getTagLocation(ref XYZ location, ref XYZ direction)
     {
-      return ResultStatus.ProcessFailed;
+      return ResultStatus.kFail;
     }
 
     // Formats the name of a surface.
@@ -412,7 +412,7 @@ namespace Jalranix.RrxData
 
     public string getCategoryName()
     {
-      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.RoomBook);
+      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
       if (resourceManager == null)
         return null;
       if (mType == SurfaceType.Invalid)
@@ -433,7 +433,7 @@ namespace Jalranix.RrxData
 
     public virtual ResultStatus setQuantityId()
     {
-      return ResultStatus.ProcessFailed;
+      return ResultStatus.kFail;
     }
 
     public ResultStatus setQuantityId(
@@ -453,7 +453,7 @@ namespace Jalranix.RrxData
       {
         Element parent = room;
         if (elem == null || room == null || quantityIds == null)
-          return ResultStatus.NullInputPointer;
+          return ResultStatus.kNullReference;
         if (elem.GetType() == typeof (ModelLine) || elem.GetType() == typeof (ModelArc) || (elem.GetType() == typeof (DetailLine) || elem.GetType() == typeof (DetailArc)))
           parent = null;
         RrxUtil.isWall(elem);
@@ -465,7 +465,7 @@ namespace Jalranix.RrxData
         if (bCreateUniqueQuantityId)
         {
           ResultStatus quantityId = RrxQuantityIdManager.instance().createQuantityId(mnID, elem, room, ref poQuantityId);
-          if (quantityId == ResultStatus.Succeeded && poQuantityId != null)
+          if (quantityId == ResultStatus.kOk && poQuantityId != null)
             rrxArray.add((IComparable) poQuantityId);
         }
         else
@@ -476,7 +476,7 @@ namespace Jalranix.RrxData
             ResultStatus quantityId = RrxQuantityIdManager.instance().getQuantityId(rrxSurfaceSubareaData.TouchingProfile, elem, parent, surface, ref poQuantityId);
             // The lookup reports a found existing ID as PropertyHasntBeenModified, not as
             // Succeeded.
-            if (quantityId == ResultStatus.PropertyHasntBeenModified && poQuantityId != null)
+            if (quantityId == ResultStatus.kNotModified && poQuantityId != null)
             {
               rrxArray.add((IComparable) poQuantityId);
               flag = true;
@@ -505,7 +505,7 @@ namespace Jalranix.RrxData
                 else
                   poCurve1 = new RrxCurveCore(first);
                 ResultStatus quantityId = RrxQuantityIdManager.instance().getQuantityId(poCurve1, -1, elem, parent, ref poQuantityId);
-                if (quantityId == ResultStatus.PropertyHasntBeenModified && poQuantityId != null)
+                if (quantityId == ResultStatus.kNotModified && poQuantityId != null)
                 {
                   rrxArray.add((IComparable) poQuantityId);
                   flag = true;
@@ -519,12 +519,12 @@ namespace Jalranix.RrxData
             RrxArray quantityIdArray = rrxArray;
             // Creation is also tried when the lookup reports success but adds nothing to the
             // array.
-            if (RrxQuantityIdManager.instance().getQuantityId(elem, parent, trans, ref quantityIdArray) != ResultStatus.PropertyHasntBeenModified || rrxArray.size() <= 0)
+            if (RrxQuantityIdManager.instance().getQuantityId(elem, parent, trans, ref quantityIdArray) != ResultStatus.kNotModified || rrxArray.size() <= 0)
             {
               if (rrxSurfaceSubareaData != null)
               {
                 ResultStatus quantityId = RrxQuantityIdManager.instance().createQuantityId(rrxSurfaceSubareaData.TouchingProfile, elem, parent, surface, ref poQuantityId);
-                if (quantityId == ResultStatus.Succeeded && poQuantityId != null)
+                if (quantityId == ResultStatus.kOk && poQuantityId != null)
                 {
                   rrxArray.add((IComparable) poQuantityId);
                   flag = true;
@@ -550,7 +550,7 @@ namespace Jalranix.RrxData
                     else
                       poCurve1 = new RrxCurveCore(first);
                     ResultStatus quantityId = RrxQuantityIdManager.instance().createQuantityId(poCurve1, -1, elem, parent, ref poQuantityId);
-                    if (quantityId == ResultStatus.Succeeded && poQuantityId != null)
+                    if (quantityId == ResultStatus.kOk && poQuantityId != null)
                     {
                       rrxArray.add((IComparable) poQuantityId);
                       flag = true;
@@ -575,14 +575,14 @@ namespace Jalranix.RrxData
         {
           RrxQuantityIdData rrxQuantityIdData = rrxArray.getAt(index) as RrxQuantityIdData;
           if (rrxQuantityIdData == null)
-            return ResultStatus.NullInputPointer;
+            return ResultStatus.kNullReference;
           if (!quantityIds.Contains(rrxQuantityIdData.Id))
           {
             rrxQuantityIdData.Trans = trans;
             quantityIds.Add(rrxQuantityIdData.Id);
           }
         }
-        return ResultStatus.Succeeded;
+        return ResultStatus.kOk;
       }
     }
 
@@ -609,7 +609,7 @@ namespace Jalranix.RrxData
       int num;
       int num1;
       int num2;
-      if (units == Units.Length)
+      if (units == Units.kLength)
       {
         // The int casts overflow for values beyond int.MaxValue steps, about 7 million feet of
         // length.
@@ -620,7 +620,7 @@ namespace Jalranix.RrxData
           num1 = num3;
         value = (double) num1 * 0.0032808398950131233;
       }
-      else if (units == Units.Area)
+      else if (units == Units.kArea)
       {
         num = (int) Math.Floor(value / 1.076391041671E-05);
         num2 = (int) Math.Ceiling(value / 1.076391041671E-05);
@@ -628,14 +628,14 @@ namespace Jalranix.RrxData
           num = num2;
         value = (double) num * 1.076391041671E-05;
       }
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     [MethodImpl(MethodImplOptions.Synchronized)]
     public virtual ResultStatus adjustQuantityParameters()
     {
-      adjustQuantityParameters(ref mdArea, Units.Area);
-      return ResultStatus.Succeeded;
+      adjustQuantityParameters(ref mdArea, Units.kArea);
+      return ResultStatus.kOk;
     }
 
     // Virtual methods
@@ -697,17 +697,17 @@ namespace Jalranix.RrxData
       switch (type)
       {
         case RoomSurfaceType.CeilingVOB:
-          return RoomBookExportToScheduleType.Ceiling;
+          return RoomBookExportToScheduleType.kCeiling;
         case RoomSurfaceType.FloorVOB:
-          return RoomBookExportToScheduleType.Floor;
+          return RoomBookExportToScheduleType.kFloor;
         case RoomSurfaceType.WallVOB:
-          return RoomBookExportToScheduleType.Wall;
+          return RoomBookExportToScheduleType.kWall;
         case RoomSurfaceType.VoidVOBin:
           return RoomBookExportToScheduleType.Void;
         case RoomSurfaceType.VoidVOBout:
           return RoomBookExportToScheduleType.Pilaster;
         default:
-          return RoomBookExportToScheduleType.Invalid;
+          return RoomBookExportToScheduleType.kInvalid;
       }
     }
 
@@ -736,7 +736,7 @@ namespace Jalranix.RrxData
       mbHasMaterialsDataOverride = false;
       mMaterialsData.Materials.Clear();
       mMaterialsData.Materials.add(mOriginalMaterials);
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     public double Area

@@ -134,10 +134,10 @@ namespace Jalranix.RrxData
             try
             {
                 this.mnNumber = 1;
-                this.mSignPositive = YesNo.NotSet;
+                this.mSignPositive = YesNo.kNone;
                 this.mParentData = (RrxFaceData)null;
                 this.mComponentData = (RrxFaceData)null;
-                this.mMakesHoleInHost = YesNo.NotSet;
+                this.mMakesHoleInHost = YesNo.kNone;
                 // The touching profile may hold the same body touch entry more than once.
                 this.mTouchingProfile.AllowDuplicates = true;
                 this.mEcsTransform = (Transform)null;
@@ -237,7 +237,7 @@ namespace Jalranix.RrxData
         public ResultStatus createProperties(RrxPropertyArray properties, int propIndexArea, int propIndexType, int propIndexDescription, int propIndexMaterials, int propIndexQuantityIds, int propIndexNumber, int propIndexSign, int propIndexCalculationVOB, int propIndexAttached, int propIndexIgnore, [MarshalAs(UnmanagedType.U1)] bool useTreView)
         {
             if (properties == null)
-                return ResultStatus.InvalidMethodParameter;
+                return ResultStatus.kInvalidInput;
             ResultStatus status = this.createProperties(properties, propIndexArea, propIndexType, propIndexDescription, propIndexMaterials, propIndexQuantityIds, propIndexIgnore, useTreView);
             // The number row is added with false and the sign row with true as the last argument.
             RrxPropertyInteger.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropNumber), properties, propIndexNumber, false);
@@ -259,7 +259,7 @@ namespace Jalranix.RrxData
         /// </summary>
         public override ResultStatus createProperties(RrxPropertyArrayArray properties)
         {
-            return ResultStatus.SubFunctionNoResult;
+            return ResultStatus.kNotFound;
         }
 
         /// <summary>
@@ -270,14 +270,14 @@ namespace Jalranix.RrxData
         {
             RrxPropertyParameters parameters = (RrxPropertyParameters)null;
             if (properties == null)
-                return ResultStatus.InvalidMethodParameter;
+                return ResultStatus.kInvalidInput;
             base.setDataToDialog(properties, bAdd);
             try
             {
                 parameters = new RrxPropertyParameters();
                 parameters.setIntValue(this.mnNumber, bAdd, true, false, (object)null);
                 RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropNumber), properties, parameters);
-                RrxPropertyUtil.setPropertyValueStringListSign(this.mSignPositive == YesNo.Yes, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropSign), properties, bAdd, this.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kSign, false, false), false);
+                RrxPropertyUtil.setPropertyValueStringListSign(this.mSignPositive == YesNo.kYes, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropSign), properties, bAdd, this.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kSign, false, false), false);
             }
             finally
             {
@@ -285,22 +285,22 @@ namespace Jalranix.RrxData
                 if (parameters != null)
                     parameters.Dispose();
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus setDataToDialog(RrxPropertyArrayArray properties, [MarshalAs(UnmanagedType.U1)] bool bAdd)
         {
-            return ResultStatus.SubFunctionNoResult;
+            return ResultStatus.kNotFound;
         }
 
         public override ResultStatus getDataFromDialog(RrxPropertyArrayArray properties)
         {
-            return ResultStatus.SubFunctionNoResult;
+            return ResultStatus.kNotFound;
         }
 
         public override ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
         {
-            return ResultStatus.SubFunctionNoResult;
+            return ResultStatus.kNotFound;
         }
 
         /// <summary>
@@ -317,16 +317,16 @@ namespace Jalranix.RrxData
             {
                 curveArraySelector = obj as RrxSelectionData;
                 if (curveArraySelector == null)
-                    return ResultStatus.InvalidMethodParameter;
+                    return ResultStatus.kInvalidInput;
                 highlightContext = curveArraySelector.HighlightContext;
                 if (highlightContext == null)
-                    return ResultStatus.InvalidMethodParameter;
+                    return ResultStatus.kInvalidInput;
                 // On a room pass with face counting off, a subarea that is already highlighted is
                 // skipped once and its flag is cleared, so the next pass draws it again.
                 if (!highlightContext.CountFacesForHighlightEnabled && curveArraySelector.IsRoom && this.AlreadyHighlighted)
                 {
                     this.AlreadyHighlighted = false;
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
                 }
                 if (highlightContext.HighlightElements)
                 {
@@ -411,7 +411,7 @@ namespace Jalranix.RrxData
                 // Isolation runs whether or not elements are highlighted, because the check on the
                 // highlight flag wraps only the drawing steps.
                 if (!curveArraySelector.isIsolateActiveOnSelection())
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
                 RrxElementIdArray ecElementIds = new RrxElementIdArray();
                 try
                 {
@@ -429,7 +429,7 @@ namespace Jalranix.RrxData
                     if (ecElementIds != null)
                         ecElementIds.Dispose();
                 }
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
             finally
             {
@@ -445,7 +445,7 @@ namespace Jalranix.RrxData
         /// </summary>
         public override ResultStatus process(ProcessType processType, object data)
         {
-            ResultStatus resultStatus = ResultStatus.SubFunctionNoResult;
+            ResultStatus resultStatus = ResultStatus.kNotFound;
             bool flag = false;
             switch (processType)
             {
@@ -455,11 +455,11 @@ namespace Jalranix.RrxData
                     flag = true;
                     break;
                 case ProcessType.ProcessedForEvent:
-                    resultStatus = ResultStatus.Succeeded;
+                    resultStatus = ResultStatus.kOk;
                     flag = true;
                     break;
                 case ProcessType.CreateNew:
-                    return ResultStatus.SubFunctionNoResult;
+                    return ResultStatus.kNotFound;
                 case ProcessType.Print:
                     resultStatus = base.process(processType, data);
                     break;
@@ -481,11 +481,11 @@ namespace Jalranix.RrxData
         public static ResultStatus getTagLocation(Curve curve, ref XYZ location, ref XYZ direction)
         {
             if (curve == (Curve)null)
-                return ResultStatus.InvalidMethodParameter;
+                return ResultStatus.kInvalidInput;
             if (location == null)
-                return ResultStatus.InvalidMethodParameter;
+                return ResultStatus.kInvalidInput;
             if (direction == null)
-                return ResultStatus.InvalidMethodParameter;
+                return ResultStatus.kInvalidInput;
             Transform transform;
             if (curve.IsBound)
             {
@@ -498,11 +498,11 @@ namespace Jalranix.RrxData
                 transform = curve.ComputeDerivatives(0.0, false);
             }
             if (transform == null)
-                return ResultStatus.InvalidMethodParameter;
+                return ResultStatus.kInvalidInput;
             // BasisX of the derivative transform is the first derivative, that is, the tangent at
             // the point.
             direction = RrxUtil.perpendicular(transform.BasisX).Normalize();
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -536,7 +536,7 @@ namespace Jalranix.RrxData
                         if (familyInstance.FacingOrientation != null)
                             direction = familyInstance.FacingOrientation;
                     }
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
                 }
                 LocationCurve locationCurve = element.Location as LocationCurve;
                 if (locationCurve != null)
@@ -547,14 +547,14 @@ namespace Jalranix.RrxData
                         XYZ xyz = new XYZ(0.0, 0.0, ownerLevel.ProjectElevation - location.Z);
                         location = location.Add(xyz);
                     }
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
                 }
                 // The bounding-box path sets the location but still returns SubFunctionNoResult,
                 // and it leaves the direction unchanged.
                 Autodesk.Revit.DB.View view3D = (Autodesk.Revit.DB.View)null;
                 RrxViewsManager.instance().getTemporary3DView(ref view3D);
                 if (view3D == null)
-                    return ResultStatus.InvalidMethodParameter;
+                    return ResultStatus.kInvalidInput;
                 BoundingBoxXYZ boundingBoxXyz = element.get_BoundingBox(view3D);
                 if (boundingBoxXyz != null)
                 {
@@ -562,12 +562,12 @@ namespace Jalranix.RrxData
                     location = new XYZ(xyz.X, xyz.Y, boundingBoxXyz.Min.Z);
                 }
             }
-            return ResultStatus.SubFunctionNoResult;
+            return ResultStatus.kNotFound;
         }
 
         public ResultStatus computeAreaFromComponentData(RrxUiPropertyGridView grid)
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -577,19 +577,19 @@ namespace Jalranix.RrxData
         public ResultStatus getOwnerSurfaceSubareaData(RrxArray arr, ref RrxSurfaceSubareaData ownerSubareaData)
         {
             if (arr == null)
-                return ResultStatus.InvalidMethodParameter;
+                return ResultStatus.kInvalidInput;
             for (int index = arr.size() - 1; index >= 0; --index)
             {
                 ownerSubareaData = arr.getAt(index) as RrxSurfaceSubareaData;
                 if (ownerSubareaData != null && ownerSubareaData.ComponentData != null && ownerSubareaData.ComponentData.Subareas.get((object)this.mnID) != null)
-                    return ResultStatus.ObjectFound;
+                    return ResultStatus.kFound;
             }
-            return ResultStatus.ObjectNotFound;
+            return ResultStatus.kNotFound;
         }
 
         public override ResultStatus validateData()
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus adjustQuantityParameters()
@@ -598,7 +598,7 @@ namespace Jalranix.RrxData
             RrxFaceData mComponentData = this.mComponentData;
             if (mComponentData != null)
                 mComponentData.adjustQuantityParameters();
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -636,7 +636,7 @@ namespace Jalranix.RrxData
         /// </summary>
         public ResultStatus addFacesAsComponentAreas(Element element, RrxArray bodyTouchDataArray, SurfaceType surfaceType, RrxFaceData defaultFaceData, [MarshalAs(UnmanagedType.U1)] bool bSetQuantityIds, ref int itemCount)
         {
-            ResultStatus status = ResultStatus.Succeeded;
+            ResultStatus status = ResultStatus.kOk;
             RrxWallSurfaceSubareaData wallSubareaData = (RrxWallSurfaceSubareaData)null;
             RrxFloorSlabSurfaceSubareaData slabSubareaData = (RrxFloorSlabSurfaceSubareaData)null;
             RrxCurveVectorBox curveVectorBox = new RrxCurveVectorBox();
@@ -647,15 +647,15 @@ namespace Jalranix.RrxData
                 double perimeter = 0.0;
                 Room room = (Room)null;
                 if (element == null || bodyTouchDataArray == null || defaultFaceData == null)
-                    return ResultStatus.InvalidMethodParameter;
+                    return ResultStatus.kInvalidInput;
                 RoomSurfaceType roomSurfaceType = defaultFaceData.getRoomSurfaceType();
                 // Any earlier component face is replaced without being disposed here.
                 this.mComponentData = defaultFaceData.createNew() as RrxFaceData;
                 if (this.mComponentData == null)
-                    return ResultStatus.InvalidMethodParameter;
+                    return ResultStatus.kInvalidInput;
                 RrxFaceData parentData = this.mParentData;
                 if (parentData == null || parentData.getSubAreaAutomaticMain() == null)
-                    return ResultStatus.InvalidMethodParameter;
+                    return ResultStatus.kInvalidInput;
                 RrxRoomQuantityData roomQuantityData = this.mParentData.getOwnerRoomQuantityData();
                 if (roomQuantityData != null)
                     room = roomQuantityData.Room;
@@ -697,13 +697,13 @@ namespace Jalranix.RrxData
                                 // 2.5 gives 2.4. Heights of 1e-6 or less give a length of 0 to
                                 // avoid dividing by zero.
                                 double length = height > 1e-06 ? area / height : 0.0;
-                                status = RrxWallFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, length, height, YesNo.Yes, (RrxArray)null, false, ref wallSubareaData);
+                                status = RrxWallFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, length, height, YesNo.kYes, (RrxArray)null, false, ref wallSubareaData);
                             }
                             finally
                             {
                                 boundingBox.Dispose();
                             }
-                            if (status != ResultStatus.Succeeded || wallSubareaData == null)
+                            if (status != ResultStatus.kOk || wallSubareaData == null)
                                 continue;
                             faceSubareaData = wallSubareaData;
                         }
@@ -728,15 +728,15 @@ namespace Jalranix.RrxData
                             // The output is reset before each call, so a failed add cannot leave
                             // the previous subarea in place.
                             slabSubareaData = (RrxFloorSlabSurfaceSubareaData)null;
-                            status = RrxSlabFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, width, depth, perimeter, YesNo.Yes, (RrxPropertyString)null, (RrxArray)null, (RrxArray)null, false, ref slabSubareaData);
-                            if (status != ResultStatus.Succeeded || slabSubareaData == null)
+                            status = RrxSlabFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, width, depth, perimeter, YesNo.kYes, (RrxPropertyString)null, (RrxArray)null, (RrxArray)null, false, ref slabSubareaData);
+                            if (status != ResultStatus.kOk || slabSubareaData == null)
                                 continue;
                             faceSubareaData = slabSubareaData;
                         }
                         else
                         {
                             RrxUtil.dbgMessage("This method works for wall, slab, ceiling surface type only!");
-                            return ResultStatus.InvalidObjectType;
+                            return ResultStatus.kNotThatKindOfElement;
                         }
                         if (bSetQuantityIds)
                         {
@@ -772,8 +772,8 @@ namespace Jalranix.RrxData
                         {
                             double length = curveVectorBox.RangeX.Distance;
                             double height = curveVectorBox.RangeZ.Distance;
-                            status = RrxWallFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, length, height, YesNo.Yes, (RrxArray)null, false, ref wallSubareaData);
-                            if (status != ResultStatus.Succeeded || wallSubareaData == null)
+                            status = RrxWallFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, length, height, YesNo.kYes, (RrxArray)null, false, ref wallSubareaData);
+                            if (status != ResultStatus.kOk || wallSubareaData == null)
                                 continue;
                             bodySubareaData = wallSubareaData;
                         }
@@ -785,15 +785,15 @@ namespace Jalranix.RrxData
                             XYZ orientation = familyInstance != null ? familyInstance.HandOrientation : bodyTouchData.Profile.getOrientation();
                             bodyTouchData.Profile.getDepthWidthDiameter(orientation, ref depth, ref width, ref perimeter);
                             slabSubareaData = (RrxFloorSlabSurfaceSubareaData)null;
-                            status = RrxSlabFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, width, depth, perimeter, YesNo.Yes, (RrxPropertyString)null, (RrxArray)null, (RrxArray)null, false, ref slabSubareaData);
-                            if (status != ResultStatus.Succeeded || slabSubareaData == null)
+                            status = RrxSlabFaceData.addSubarea(this.mComponentData.Subareas, this.mParentData, element, (ElementArray)null, surfaceType, area, width, depth, perimeter, YesNo.kYes, (RrxPropertyString)null, (RrxArray)null, (RrxArray)null, false, ref slabSubareaData);
+                            if (status != ResultStatus.kOk || slabSubareaData == null)
                                 continue;
                             bodySubareaData = slabSubareaData;
                         }
                         else
                         {
                             RrxUtil.dbgMessage("This method works for wall, slab, ceiling surface type only!");
-                            return ResultStatus.InvalidObjectType;
+                            return ResultStatus.kNotThatKindOfElement;
                         }
                         if (bSetQuantityIds)
                         {
@@ -857,25 +857,25 @@ namespace Jalranix.RrxData
           RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kControl);
           bool flag = true;
           if (propertyArrayArray == null || propertyArrayArray.DataGridView == null || resourceManager == null)
-            return ResultStatus.InvalidMethodParameter;
+            return ResultStatus.kInvalidInput;
           RrxIUiContextMenu rrxIuiContextMenu = propertyArrayArray.DataGridView as RrxIUiContextMenu;
           if (rrxIuiContextMenu == null)
-            return ResultStatus.InvalidMethodParameter;
+            return ResultStatus.kInvalidInput;
           ContextMenuStrip contextMenuStrip = new ContextMenuStrip();
           bool canEditRoomQuantity;
           if (RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle.Updated)
             canEditRoomQuantity = flag;
           else
             canEditRoomQuantity = false;
-          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_AddRowSelectElements"), MenuItems.AddRowSelectElements, canEditRoomQuantity, propertyArrayArray.getImageForIndex(13));
-          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_AddRow"), MenuItems.AddRow, canEditRoomQuantity, propertyArrayArray.getImageForIndex(3));
-          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_DeleteRow"), MenuItems.DeleteRow, canEditRoomQuantity, propertyArrayArray.getImageForIndex(4));
-          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_Highlight"), MenuItems.Highlight, propertyArrayArray.getImageForIndex(0));
-          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_DeleteOverrides"), MenuItems.DeleteOverrides, canEditRoomQuantity, propertyArrayArray.getImageForIndex(5));
-          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_ExpandAll"), MenuItems.ExpandAll, propertyArrayArray.getImageForIndex(1));
-          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_CollapseAll"), MenuItems.CollapseAll, propertyArrayArray.getImageForIndex(2));
+          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_AddRowSelectElements"), MenuItems.kAddSelection, canEditRoomQuantity, propertyArrayArray.getImageForIndex(13));
+          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_AddRow"), MenuItems.kAdd, canEditRoomQuantity, propertyArrayArray.getImageForIndex(3));
+          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_DeleteRow"), MenuItems.kDelete, canEditRoomQuantity, propertyArrayArray.getImageForIndex(4));
+          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_Highlight"), MenuItems.kHighlight, propertyArrayArray.getImageForIndex(0));
+          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_DeleteOverrides"), MenuItems.kDeleteOverrides, canEditRoomQuantity, propertyArrayArray.getImageForIndex(5));
+          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_ExpandAll"), MenuItems.kExpandAll, propertyArrayArray.getImageForIndex(1));
+          RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIuiContextMenu, resourceManager.getString("MenuItem_CollapseAll"), MenuItems.kCollapseAll, propertyArrayArray.getImageForIndex(2));
           propertyArrayArray.DataGridView.ContextMenuStrip = contextMenuStrip;
-          return ResultStatus.Succeeded;
+          return ResultStatus.kOk;
         }
 
         protected override string getPropertyName(RrxSurfaceBaseData.EProperty prop)
@@ -909,10 +909,10 @@ namespace Jalranix.RrxData
         protected ResultStatus getParameterSurfaceDataId(RrxParameterBufferData bufferData, [MarshalAs(UnmanagedType.U1)] bool bComponentData)
         {
             if (bufferData == null)
-                return ResultStatus.InvalidMethodParameter;
+                return ResultStatus.kInvalidInput;
             int data = -1;
             ResultStatus parameter = bufferData.getParameter(ref data);
-            if (parameter != ResultStatus.Succeeded) {
+            if (parameter != ResultStatus.kOk) {
               return parameter;
             }
             if (data >= 0) {
@@ -922,7 +922,7 @@ namespace Jalranix.RrxData
                 this.mComponentData = rrxFaceData;
               }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -931,7 +931,7 @@ namespace Jalranix.RrxData
         protected ResultStatus addParameterSurfaceDataId(RrxParameterBufferData bufferData, [MarshalAs(UnmanagedType.U1)] bool bComponentData)
         {
             if (bufferData == null)
-                return ResultStatus.InvalidMethodParameter;
+                return ResultStatus.kInvalidInput;
             int data = -1;
             if (bComponentData && this.mComponentData != null)
                 data = this.mComponentData.ID;
@@ -940,7 +940,7 @@ namespace Jalranix.RrxData
 
         protected virtual ResultStatus exportToSchedule(Element exportToScheduleElement)
         {
-            return ResultStatus.NotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
     }
 }

@@ -109,12 +109,12 @@ namespace Jalranix.RrxData
     {
       if (subareaData == null)
       {
-        return ResultStatus.InvalidInputs;
+        return ResultStatus.kInvalidInput;
       }
 
       if (faceData == null)
       {
-        return ResultStatus.InvalidInputs;
+        return ResultStatus.kInvalidInput;
       }
 
       // Only a strictly bigger area, as judged by RrxUtilDb.isBigger, replaces the kept maximum,
@@ -132,7 +132,7 @@ namespace Jalranix.RrxData
       // to all of them.
       mSubareaArray.add(subareaData);
 
-      return ResultStatus.Successful;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -146,7 +146,7 @@ namespace Jalranix.RrxData
     {
       if (faceData == null)
       {
-        return ResultStatus.InvalidInputs;
+        return ResultStatus.kInvalidInput;
       }
 
       // This overload tracks only the area number and its face; it never touches mSubareaMaxData
@@ -157,7 +157,7 @@ namespace Jalranix.RrxData
         mFaceData = faceData;
       }
 
-      return ResultStatus.Successful;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -185,25 +185,25 @@ namespace Jalranix.RrxData
     {
       if (roomQuantityData == null)
       {
-        return ResultStatus.InvalidInputs;
+        return ResultStatus.kInvalidInput;
       }
 
       // Both the face and the largest subarea must have been set by addHiddenSubarea(subareaData,
       // faceData) first; the area-only overload sets the face but not the largest subarea.
       if (mFaceData == null)
       {
-        return ResultStatus.InvalidInputs;
+        return ResultStatus.kInvalidInput;
       }
 
       if (mSubareaMaxData == null)
       {
-        return ResultStatus.InvalidInputs;
+        return ResultStatus.kInvalidInput;
       }
 
       // not faceWall, just exit.
       if (mFaceData.GetType() != typeof(RrxWallFaceData))
       {
-        return ResultStatus.Successful;
+        return ResultStatus.kOk;
       }
 
       RrxWallSurfaceSubareaData subareaData;
@@ -219,14 +219,14 @@ namespace Jalranix.RrxData
         Element element = mSubareaMaxData.Element;
         if (element == null)
         {
-          return ResultStatus.InvalidInputs;
+          return ResultStatus.kInvalidInput;
         }
 
         // Check surface in room.
         result = roomQuantityData.WallSurfaces.getSurfaceDataByElement(
                 element, ref wallSurfaceData);
 
-        if (result == ResultStatus.Found
+        if (result == ResultStatus.kFound
           && wallSurfaceData != null)
         {
           surfacePositiveData = wallSurfaceData;
@@ -239,7 +239,7 @@ namespace Jalranix.RrxData
             result = faceData.getSubareaDataByElement(element.Id.IntegerValue, ref foundSubareaData);
           }
 
-          if (result == ResultStatus.Found
+          if (result == ResultStatus.kFound
             && foundSubareaData != null)
           {
             surfacePositiveData = foundSubareaData;
@@ -248,7 +248,7 @@ namespace Jalranix.RrxData
           {
             // Check subarea in the wall surface inner the roomQuantityData.
             result = roomQuantityData.WallSurfaces.getSubareaDataByElement(element.Id.IntegerValue, ref foundSubareaData);
-            if (result == ResultStatus.Found
+            if (result == ResultStatus.kFound
               && foundSubareaData != null)
             {
               surfacePositiveData = foundSubareaData;
@@ -259,7 +259,7 @@ namespace Jalranix.RrxData
         // When none of the three lookups finds data, nothing is added to any hidden subarea.
         if (surfacePositiveData == null)
         {
-          return ResultStatus.InvalidInputs;
+          return ResultStatus.kInvalidInput;
         }
       }
 
@@ -277,7 +277,7 @@ namespace Jalranix.RrxData
         }
       }
 
-      return ResultStatus.Successful;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -311,13 +311,13 @@ namespace Jalranix.RrxData
 
       if (roomQuantityData == null)
       {
-        return ResultStatus.InvalidInputs;
+        return ResultStatus.kInvalidInput;
       }
 
       // An empty array is a success with nothing to do.
       if (limitIndex == 0)
       {
-        return ResultStatus.Successful;
+        return ResultStatus.kOk;
       }
 
       for (; index < limitIndex; index++)
@@ -334,7 +334,7 @@ namespace Jalranix.RrxData
         }
       }
 
-      return ResultStatus.Successful;
+      return ResultStatus.kOk;
     }
 
     private void releaseManagedResources()

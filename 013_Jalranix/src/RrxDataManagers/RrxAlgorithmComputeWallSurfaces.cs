@@ -33,22 +33,22 @@ namespace Jalranix.RrxDataManagers
 
             if (roomQuantityCalculationStyle == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             // Wall computation takes precedence over floor data. The floor-surface opening search
             // runs only when walls are not being computed, while ceiling data is decided
             // independently of both.
-            if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.RST_Wall))
+            if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kWall))
             {
                 mbComputeWallSurfaces = true;
             }
-            else if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.RST_Floor))
+            else if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kFloor))
             {
                 mbComputeDataForFloorSurface = true;
             }
 
-            if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.RST_Ceiling))
+            if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kCeiling))
             {
                 mbComputeDataForCeilingSurface = true;
             }
@@ -57,7 +57,7 @@ namespace Jalranix.RrxDataManagers
             // untouched.
             if (!mbComputeWallSurfaces && !mbComputeDataForFloorSurface && !mbComputeDataForCeilingSurface)
             {
-                return ResultStatus.S_Success; // nothing to compute
+                return ResultStatus.kOk; // nothing to compute
             }
 
             mStepNumber = 0;
@@ -86,14 +86,14 @@ namespace Jalranix.RrxDataManagers
                 mRoomToSegmentCountMap.add(element.Id.IntegerValue, nStepsPerRoom);
             }
 
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
             base.end();
             mRoomToSegmentCountMap.deleteAll();
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus runAlgorithmStandard()
@@ -103,14 +103,14 @@ namespace Jalranix.RrxDataManagers
             
             if (calculationStyle == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             // A cancelled base run is reported as success, so callers do not treat a user cancel
             // as an error.
             resultStatus = base.run();
-            if (resultStatus == ResultStatus.S_Cancel)
+            if (resultStatus == ResultStatus.kTransactionAborted)
             {
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
 
             int i, size;
@@ -268,7 +268,7 @@ namespace Jalranix.RrxDataManagers
 
             if (openings == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             foreach (Element element in elems)
@@ -305,7 +305,7 @@ namespace Jalranix.RrxDataManagers
                     // The cached door body is tried first. A box built around the placement point
                     // is used only when no opening body interferes with it.
                     resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(doorCacheData.Body, openings, ref openingBody);
-                    if (resultStatus == ResultStatus.S_False)
+                    if (resultStatus == ResultStatus.kNotFound)
                     {
                         resultStatus = RrxAlgorithmComputeWallSurfaces.getFamilyInstanceVirtualBody(element, ref virtualBody);
                         if (virtualBody == null)
@@ -314,7 +314,7 @@ namespace Jalranix.RrxDataManagers
                         }
                         resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(virtualBody, openings, ref openingBody);
                     }
-                    if (resultStatus == ResultStatus.S_True)
+                    if (resultStatus == ResultStatus.kFound)
                     {
                         if (openingBody == null)
                         {
@@ -334,7 +334,7 @@ namespace Jalranix.RrxDataManagers
                     virtualBody = new RrxBody();
                     resultStatus = virtualBody.extrude(points, null);
                     resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(virtualBody, openings, ref openingBody);
-                    if (resultStatus == ResultStatus.S_True)
+                    if (resultStatus == ResultStatus.kFound)
                     {
                         if (openingBody == null)
                         {
@@ -368,7 +368,7 @@ namespace Jalranix.RrxDataManagers
                         doorCacheData3.Body = virtualBody;
                     }
                     resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(doorCacheData3.Body, openings, ref openingBody);
-                    if (resultStatus == ResultStatus.S_True)
+                    if (resultStatus == ResultStatus.kFound)
                     {
                         if (openingBody == null)
                         {
@@ -381,7 +381,7 @@ namespace Jalranix.RrxDataManagers
                         RrxBody body = doorCacheData3.Body;
                         if (body == null)
                         {
-                            return ResultStatus.E_NullPointer;
+                            return ResultStatus.kNullReference;
                         }
                         // The body is lifted by minus the elevation. For an elevation of -0.5, it
                         // moves up by 0.5. The translation changes the cached body itself, not a
@@ -389,7 +389,7 @@ namespace Jalranix.RrxDataManagers
                         Transform transform = Transform.CreateTranslation(new XYZ(0.0, 0.0, -num));
                         body.transform(transform);
                         resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(body, openings, ref openingBody);
-                        if (resultStatus == ResultStatus.S_True)
+                        if (resultStatus == ResultStatus.kFound)
                         {
                             if (openingBody == null)
                             {
@@ -400,7 +400,7 @@ namespace Jalranix.RrxDataManagers
                     }
                 }
             }
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus findOpeningsForElements(RrxCacheWallData cacheWallData)
@@ -413,7 +413,7 @@ namespace Jalranix.RrxDataManagers
 
                 if (cacheWallData == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
 
                 // Openings are matched only once per wall, unless some element is hosted by
@@ -553,13 +553,13 @@ namespace Jalranix.RrxDataManagers
                     // search.
                     return resultStatus;
                 }
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
         }
 
         public ResultStatus splitFaceWithTWalls(Element elem, RrxRoomQuantityData roomQuantityData, RrxRoomCacheData roomCacheData, bool bHasSubAreas, ref RrxArray touchingProfileList, RrxWallSurfaceData wallSurfaceData)
         {
-            ResultStatus resultStatus = ResultStatus.S_Success;
+            ResultStatus resultStatus = ResultStatus.kOk;
             Curve locationCurve = null;
             // T-wall and H-wall entries are kept only when their owner is this element.
             int size = roomCacheData.TWallElements.size();
@@ -568,7 +568,7 @@ namespace Jalranix.RrxDataManagers
 
             if (touchingProfileList == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             RrxCacheWallData rrxCacheWallData = RrxRoomQuantityCalculationManager.instance().getElementCacheData(elem) as RrxCacheWallData;
@@ -588,7 +588,7 @@ namespace Jalranix.RrxDataManagers
             // T walls are collected but before the H walls are.
             if (locationCurve != null && locationCurve.GetType() != typeof(Line))
             {
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
             for (int j = 0; j < size2; j++)
             {
@@ -824,19 +824,19 @@ namespace Jalranix.RrxDataManagers
         {
             if (room == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (wallIds == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             // Each wall consumes one second-bar step before it is checked.
@@ -847,7 +847,7 @@ namespace Jalranix.RrxDataManagers
                 if (elementAt != null)
                 {
                     RrxWallFaceData rrxWallFaceData = null;
-                    if (this.addWallSurface(elementAt, roomQuantityData, roomCacheData, true, null, ref rrxWallFaceData) == ResultStatus.S_Skip)
+                    if (this.addWallSurface(elementAt, roomQuantityData, roomCacheData, true, null, ref rrxWallFaceData) == ResultStatus.kIgnoreElement)
                     {
                         // A skipped wall is removed from the caller's list. Decrementing i means
                         // the element that shifts into this slot is visited next, while num keeps
@@ -862,7 +862,7 @@ namespace Jalranix.RrxDataManagers
                     }
                 }
             }
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus computeSlabInsideRoomSubareas(Room room)
@@ -879,29 +879,29 @@ namespace Jalranix.RrxDataManagers
             double num = 0.0;
             bool result = false;
 
-            resultStatus = ResultStatus.S_Success;
+            resultStatus = ResultStatus.kOk;
             RrxRoomQuantityCalculationStyle rrxRoomQuantityCalculationStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
             if (room == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (rrxRoomQuantityCalculationStyle == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxRoomCacheData roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData.FullRoomClosedShell == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxRoomQuantityData roomQuantityData = rrxRoomQuantityCalculationStyle.getRoomQuantityData(room, false);
             if (roomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             foreach (Element element in roomCacheData.SlabInsideRoomElements)
             {
@@ -1075,7 +1075,7 @@ namespace Jalranix.RrxDataManagers
                     string message2 = ex2.Message;
                 }
             }
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus getFamilyInstanceVirtualBody(Element elem, ref RrxBody body)
@@ -1088,21 +1088,21 @@ namespace Jalranix.RrxDataManagers
                 Element host = null;
                 if (familyInstance == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 XYZ facing = familyInstance.FacingOrientation;
                 if (facing == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 XYZ hand = familyInstance.HandOrientation;
                 if (hand == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (locationPoint == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 // The host width sets the size of the box. Hosts that are not walls get the fixed
                 // fallback.
@@ -1120,7 +1120,7 @@ namespace Jalranix.RrxDataManagers
                 XYZ start = locationPoint.Point;
                 if (start == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 // The box is a square of side equal to the width, centred on the placement point,
                 // with the same height. For a width of 0.2, the corner lies 0.1 back along facing
@@ -1138,7 +1138,7 @@ namespace Jalranix.RrxDataManagers
                     RrxGeometryUtils.createNewLine(start, end, ref line);
                     if (line == null)
                     {
-                        return ResultStatus.E_NullPointer;
+                        return ResultStatus.kNullReference;
                     }
                     curveArray.Append(line);
                     start = end;
@@ -1157,11 +1157,11 @@ namespace Jalranix.RrxDataManagers
             double num2 = 0.0;
             if (elemBody == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (openingBodies == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             int num3 = openingBodies.size();
             // Every opening body is tested. The one whose intersection with the element has the
@@ -1199,9 +1199,9 @@ namespace Jalranix.RrxDataManagers
             if (num >= 0)
             {
                 openingBody = openingBodies.getAt(num) as RrxBody;
-                return ResultStatus.S_True;
+                return ResultStatus.kFound;
             }
-            return ResultStatus.S_False;
+            return ResultStatus.kNotFound;
         }
 
         public static bool isFamilyInstanceRelatedToRoom(FamilyInstance familyInstance, Room room, bool asFromRoom)
@@ -1324,7 +1324,7 @@ namespace Jalranix.RrxDataManagers
         public static ResultStatus getElementSurfaceArea(ref double area, RrxCurveVectorBox box, ref RrxArray bodyTouchDataArray, Element elem, ref bool bSurfaceAreaIntersectElemCurve)
         {
             Curve curve = null;
-            ResultStatus result = ResultStatus.S_Success;
+            ResultStatus result = ResultStatus.kOk;
             FamilyInstance familyInstance;
             RrxFaceBodyTouchData rrxFaceBodyTouchData;
 
@@ -1335,7 +1335,7 @@ namespace Jalranix.RrxDataManagers
                 area = 0.0;
                 if (bodyTouchDataArray == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 // Face entries recurse into their own touch arrays. Plain touch data adds its
                 // profile area and extends the box.
@@ -1397,16 +1397,16 @@ namespace Jalranix.RrxDataManagers
             RrxCacheWallData rrxCacheWallData = null;
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (wallSurfaceData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxRoomQuantityData ownerRoomQuantityData = wallSurfaceData.getOwnerRoomQuantityData();
             if (ownerRoomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             // The subarea type passed to createData is expected to give wall subarea data. Any
             // other result aborts with E_NullPointer.
@@ -1414,7 +1414,7 @@ namespace Jalranix.RrxDataManagers
             RrxWallSurfaceSubareaData rrxWallSurfaceSubareaData = standardData as RrxWallSurfaceSubareaData;
             if (rrxWallSurfaceSubareaData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxCacheWallBaseData columnCacheData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(wallSurfaceData.Element);
             rrxWallSurfaceSubareaData.Elements.add(wallSurfaceData.Element);
@@ -1459,7 +1459,7 @@ namespace Jalranix.RrxDataManagers
             rrxCacheWallData = (columnCacheData as RrxCacheWallData);
             if (rrxCacheWallData == null)
             {
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
             // Openings are matched to this wall before their subareas are built.
             this.findOpeningsForElements(rrxCacheWallData);
@@ -1479,7 +1479,7 @@ namespace Jalranix.RrxDataManagers
             {
                 resultStatus = this.addSubarea(elem4, roomCacheData, wallSurfaceData);
             }
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus addSubarea(Element elem, RrxRoomCacheData roomCacheData, RrxWallFaceData wallSurfaceData)
@@ -1498,16 +1498,16 @@ namespace Jalranix.RrxDataManagers
 
             if (wallSurfaceData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxRoomQuantityData ownerRoomQuantityData = wallSurfaceData.getOwnerRoomQuantityData();
             if (ownerRoomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxCacheDoorData rrxCacheDoorData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(elem);
             if (familyInstance != null)
@@ -1574,14 +1574,14 @@ namespace Jalranix.RrxDataManagers
             // Elements not related to this room produce no subarea and still report success.
             if (!Boolean_)
             {
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
 
             RrxRoomQuantityCalculationManager.instance().createData(ref standardData, 2);
             RrxWallSurfaceSubareaData wallSurfaceSubareaData = standardData as RrxWallSurfaceSubareaData;
             if (wallSurfaceSubareaData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             wallSurfaceSubareaData.Elements.add(elem);
             wallSurfaceSubareaData.Type = SurfaceType.ST_WallOpening;
@@ -1605,7 +1605,7 @@ namespace Jalranix.RrxDataManagers
                     }
                     using (RrxBody rrxBody3 = new RrxBody(rrxBody))
                     {
-                        if (RrxRoomQuantityCalculationManager.instance().getFaceBody(wallSurfaceData, num, ref rrxBody4) == ResultStatus.S_Success && RrxGeometryUtils.isValidSolid(rrxBody4))
+                        if (RrxRoomQuantityCalculationManager.instance().getFaceBody(wallSurfaceData, num, ref rrxBody4) == ResultStatus.kOk && RrxGeometryUtils.isValidSolid(rrxBody4))
                         {
                             rrxBody.boolOper2(rrxBody4, RrxBoolOperType.eIntersect);
                         }
@@ -1670,7 +1670,7 @@ namespace Jalranix.RrxDataManagers
                     if (RrxUtilDb.isEqual(wallSurfaceSubareaData.Area, 0.0))
                     {
                         wallSurfaceSubareaData.Dispose();
-                        return ResultStatus.S_Success;
+                        return ResultStatus.kOk;
                     }
                     // Inner reveals are measured only for real openings that have a valid reveal
                     // body. Niches are excluded.
@@ -1698,11 +1698,11 @@ namespace Jalranix.RrxDataManagers
                         RrxSurfaceSubareaData subAreaAutomaticMain = wallSurfaceData.getSubAreaAutomaticMain();
                         if (subAreaAutomaticMain == null)
                         {
-                            return ResultStatus.E_NullPointer;
+                            return ResultStatus.kNullReference;
                         }
                         if (wallCacheData == null)
                         {
-                            return ResultStatus.E_NullPointer;
+                            return ResultStatus.kNullReference;
                         }
                         wallCacheData.Niches.add(elem);
                         wallSurfaceData.subtractHiddenSubarea(wallSurfaceSubareaData.TouchingProfile, subAreaAutomaticMain);
@@ -1716,7 +1716,7 @@ namespace Jalranix.RrxDataManagers
             }
             // S_False means the opening produced no touching profile on this face.
             wallSurfaceSubareaData.Dispose();
-            return ResultStatus.S_False;
+            return ResultStatus.kNotFound;
         }
 
         protected ResultStatus getStructuralElementAndRoomBodies(Element elem, RrxRoomCacheData roomCacheData, RrxArray bodiesToDelete, bool bWorkingWithBeamBraces, ref RrxBody bodyElemInRoom, ref RrxBody bodyRoom, ref RrxCacheWallBaseData cacheColumnData)
@@ -1726,18 +1726,18 @@ namespace Jalranix.RrxDataManagers
 
             if (elem == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             // The cache entry is also returned to the caller through the ref argument.
             RrxCacheWallBaseData rrxCacheWallBaseData = (cacheColumnData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(elem));
             if (rrxCacheWallBaseData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             // The caller owns the bodies placed in this list, and it is cleared first. A body
             // freshly built for the cache is stored there and not added, while copies and
@@ -1748,7 +1748,7 @@ namespace Jalranix.RrxDataManagers
                 rrxBody3 = RrxBodyManager.instance().getBody(elem);
                 if (rrxBody3 == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 cacheColumnData.Body = rrxBody3;
             }
@@ -1901,42 +1901,42 @@ namespace Jalranix.RrxDataManagers
                 bodyRoom = rrxBody12;
                 if (rrxBody12 == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 bodiesToDelete.add(rrxBody12);
                 RrxBody rrxBody13 = bodyRoom.boolOper(rrxBody3, RrxBoolOperType.eSubtract);
                 bodyRoom = rrxBody13;
                 if (rrxBody13 == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 bodiesToDelete.add(rrxBody13);
             }
             bodyRoom.deleteEmptyFaces();
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus computeTWallSubareas(RrxRoomCacheData roomCacheData, RrxRoomQuantityData roomQuantityData)
         {
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData.Room == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData.RoomProfile == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData.FullRoomProfile == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             // T walls are processed before H walls. Only the status of the H-wall pass is
             // returned.
@@ -1946,7 +1946,7 @@ namespace Jalranix.RrxDataManagers
 
         protected ResultStatus addTWallSubareas(RrxRoomCacheData roomCacheData, RrxRoomQuantityData roomQuantityData, bool bComputeTWalls)
         {
-            ResultStatus resultStatus = ResultStatus.S_Success;
+            ResultStatus resultStatus = ResultStatus.kOk;
             RrxArray array;
             Element element;
             Element element2;
@@ -1954,11 +1954,11 @@ namespace Jalranix.RrxDataManagers
 
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (bComputeTWalls)
             {
@@ -1970,7 +1970,7 @@ namespace Jalranix.RrxDataManagers
             }
             if (array == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             int num = array.size();
@@ -2010,7 +2010,7 @@ namespace Jalranix.RrxDataManagers
 
             if (wallSurfaceData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             int subareaCount = wallSurfaceData.Subareas.size();
             for (int i = 0; i < subareaCount; i++)
@@ -2059,7 +2059,7 @@ namespace Jalranix.RrxDataManagers
                 {
                     for (int m = 0; m < quantityIdCount; m++)
                     {
-                        if (ResultStatus.S_Success == RrxQuantityIdManager.instance().getQuantityIdDataFromId(rrxSurfaceSubareaData.QuantityIds[m], ref rrxQuantityIdData) && rrxQuantityIdData != null && rrxQuantityIdData.OwningSegment != null)
+                        if (ResultStatus.kOk == RrxQuantityIdManager.instance().getQuantityIdDataFromId(rrxSurfaceSubareaData.QuantityIds[m], ref rrxQuantityIdData) && rrxQuantityIdData != null && rrxQuantityIdData.OwningSegment != null)
                         {
                             XYZ midPoint = rrxQuantityIdData.OwningSegment.midPoint;
                             if (midPoint != null)
@@ -2084,7 +2084,7 @@ namespace Jalranix.RrxDataManagers
                 }
             }
 
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         protected void makeStep(int roomId)
@@ -2139,19 +2139,19 @@ namespace Jalranix.RrxDataManagers
 
         protected ResultStatus checkWallJoinToColumns(RrxRoomCacheData roomCacheData, RrxCacheWallData cacheWallData, RrxBody wallBody, ref double dLengthNegative)
         {
-            ResultStatus resultStatus = ResultStatus.S_Success;
+            ResultStatus resultStatus = ResultStatus.kOk;
             Wall wall;
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (cacheWallData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if ((wall = (cacheWallData.Element as Wall)) == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             foreach (Element element2 in roomCacheData.ColumnElements)
@@ -2206,7 +2206,7 @@ namespace Jalranix.RrxDataManagers
 
         protected ResultStatus addFacesToWallSurface(Element elem, RrxRoomQuantityData roomQuantityData, RrxRoomCacheData roomCacheData, bool bHasSubAreas, RrxArray touchingProfileList, RrxWallSurfaceData wallSurfaceData, ref RrxWallFaceData wallFaceData)
         {
-            ResultStatus resultStatus = ResultStatus.S_Success;
+            ResultStatus resultStatus = ResultStatus.kOk;
             RrxBodyTouchData rrxBodyTouchData = null;
             XYZ xyz = null;
 
@@ -2218,23 +2218,23 @@ namespace Jalranix.RrxDataManagers
 
                 if (elem == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (roomQuantityData == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (roomCacheData == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (touchingProfileList == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (wallSurfaceData == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
 
                 // Room boundary lines become a single model-curve surface with only a length. That
@@ -2455,19 +2455,19 @@ namespace Jalranix.RrxDataManagers
 
             if (elem == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (cacheWallData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomProfile == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData.WallOnOuterContourIds.find(elem, ref num))
             {
@@ -2477,7 +2477,7 @@ namespace Jalranix.RrxDataManagers
             if (roomCacheData.WallIdsToComputeWithFullRoomClosedShellNet.find(elem, ref num))
             {
                 roomBody = roomCacheData.FullRoomClosedShellNet;
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
             if (roomCacheData.SpatialGeometry.UseRoomClosedShell)
             {
@@ -2551,7 +2551,7 @@ namespace Jalranix.RrxDataManagers
                     }
                 }
             }
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus detectAndEliminateInteriorRoomVolumes(Room room, RrxRoomCacheData roomCacheData)
@@ -2561,11 +2561,11 @@ namespace Jalranix.RrxDataManagers
 
             if (room == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
             // The net shell is projected to plan and its rings are united. Areas of the room
@@ -2573,7 +2573,7 @@ namespace Jalranix.RrxDataManagers
             roomCacheData.FullRoomClosedShellNet.projectOnPlane(plane, false, ref projectedProfile);
             if (projectedProfile == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             projectedProfile.uniteAllRings2();
             RrxGeProfile interiorProfile = roomCacheData.RoomProfile.subtractProfile(projectedProfile);

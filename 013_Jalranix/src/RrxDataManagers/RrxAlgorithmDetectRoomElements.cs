@@ -39,20 +39,20 @@ public class RrxAlgorithmDetectRoomElements :
     if (a_RoomQuantityCalculationStyle == null ||
         a_RoomQuantityCalculationStyle.Selection == null ||
         a_RoomQuantityCalculationStyle.Selection.RoomSelection == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     // The progress step count scales with the number of selected rooms: five steps per room plus
     // seven fixed steps. Example: 4 rooms give 27 steps.
     mStepNumber = a_RoomQuantityCalculationStyle.Selection.RoomSelection.Size * 5 + 7;
 
     bool bSubtractAreaDiv = !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.Area) &&
-                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.Floor) &&
-                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.Ceiling) &&
-                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.Wall);
+                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kFloor) &&
+                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kCeiling) &&
+                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kWall);
 
     bool bSubtractWallDiv = !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.Area) &&
-                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.Floor) &&
-                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.Ceiling) &&
+                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kFloor) &&
+                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kCeiling) &&
                             !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.Wall_Sub);
 
     // When none of the area-related quantities are calculated, two steps per room plus three fixed
@@ -65,7 +65,7 @@ public class RrxAlgorithmDetectRoomElements :
     if (bSubtractWallDiv)
       mStepNumber += -a_RoomQuantityCalculationStyle.Selection.RoomSelection.Size * 2 - 1;
 
-    return ResultStatus.Ok;
+    return ResultStatus.kOk;
   }
 
   //
@@ -74,7 +74,7 @@ public class RrxAlgorithmDetectRoomElements :
   public override ResultStatus end ()
   {
     base.end ();
-    return ResultStatus.Ok;
+    return ResultStatus.kOk;
   }
 
   //
@@ -82,7 +82,7 @@ public class RrxAlgorithmDetectRoomElements :
   //
   protected ResultStatus detectRevealsSweeps (RrxElementIdArray walls, RrxElementIdArray curtainWalls)
   {
-    ResultStatus a_rsStatus = ResultStatus.Ok;
+    ResultStatus a_rsStatus = ResultStatus.kOk;
 
     // Each wall is linked in both directions with the reveals and sweeps that reference it: the
     // reveal/sweep records its host wall, and the wall records the hosted element. The hosted
@@ -136,16 +136,16 @@ public class RrxAlgorithmDetectRoomElements :
     elemBody = null;
 
     if (elem == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     if (roomClosedShell == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     RrxBody a_Body = RrxBodyManager.instance ().getBody (elem);
     elemBody = a_Body;
 
     if (a_Body == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     return subtractBodyFromRoomClosedShell (a_Body, roomClosedShell, elem);
   }
@@ -157,26 +157,26 @@ public class RrxAlgorithmDetectRoomElements :
                                                           RrxBody roomClosedShell,
                                                           Element elem)
   {
-    ResultStatus a_rsStatus = ResultStatus.Ok;
+    ResultStatus a_rsStatus = ResultStatus.kOk;
 
     if (bodyElem == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     if (roomClosedShell == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     // Only the Intersect case changes the shell; every other interference result falls through to
     // Cancelled.
     RrxBodyInterferenceType a_eInterferenceType = roomClosedShell.bodyInterfere (bodyElem);
-    if (a_eInterferenceType == RrxBodyInterferenceType.Intersect)
+    if (a_eInterferenceType == RrxBodyInterferenceType.kBodiesInterfere)
     {
       RrxBoundingBoxXYZ a_BoundingBoxElem = bodyElem.BoundingBox;
       if (a_BoundingBoxElem == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
 
       RrxBoundingBoxXYZ a_BoundingBoxRoom = roomClosedShell.BoundingBox;
       if (a_BoundingBoxRoom == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
 
       // Only elements whose top reaches more than 0.5 model units above the room's lowest point
       // are cut away; anything lower is left in place and the method still returns the current
@@ -193,9 +193,9 @@ public class RrxAlgorithmDetectRoomElements :
         // room shell only in the band above the element, never below it.
         RrxBody a_BodyElemLifted = bodyElem.getLiftedBody (dLift - a_BoundingBoxElem.Min.Z);
         if (a_BodyElemLifted == null)
-          return ResultStatus.Failed;
+          return ResultStatus.kFail;
 
-        a_rsStatus = roomClosedShell.boolOper2 (a_BodyElemLifted, RrxBoolOperType.Subtraction);
+        a_rsStatus = roomClosedShell.boolOper2 (a_BodyElemLifted, RrxBoolOperType.kBoolOperSubtract);
 
         // The lifted body is a new object owned here and is disposed after the subtraction. The
         // caller's body is left untouched.
@@ -207,7 +207,7 @@ public class RrxAlgorithmDetectRoomElements :
 
     // Cancelled means the element's body does not intersect the room shell (distinct or
     // contained), so nothing was subtracted. Callers must not treat this as an error.
-    return ResultStatus.Cancelled;
+    return ResultStatus.kTransactionAborted;
   }
   
   //
@@ -229,11 +229,11 @@ public class RrxAlgorithmDetectRoomElements :
       List<XYZ> a_lPoints = new List<XYZ> ();
       int iIndex0 = 0;
 
-      if (elemTOwners == null)  return ResultStatus.Failed;
-      if (elemTs == null)       return ResultStatus.Failed;
-      if (elemsWithOneEndPointInsideRoom == null) return ResultStatus.Failed;
-      if (elemsWithMoreEndPointsInsideRoom == null) return ResultStatus.Failed;
-      if (roomCacheData == null) return ResultStatus.Failed;
+      if (elemTOwners == null)  return ResultStatus.kFail;
+      if (elemTs == null)       return ResultStatus.kFail;
+      if (elemsWithOneEndPointInsideRoom == null) return ResultStatus.kFail;
+      if (elemsWithMoreEndPointsInsideRoom == null) return ResultStatus.kFail;
+      if (roomCacheData == null) return ResultStatus.kFail;
 
       RrxBody a_BodyRoomClosedShell = new RrxBody (roomCacheData.RoomClosedShell);
 
@@ -271,7 +271,7 @@ public class RrxAlgorithmDetectRoomElements :
           RrxBodyInterferenceType eTOverlapsTOwner = a_CacheWallDataTOwner.Body.bodyInterfere(a_CacheWallDataTs.Body);
 
           // T walls with very distant bounding boxes are getting a fast response
-          if (eTOverlapsTOwner == RrxBodyInterferenceType.Distinct)
+          if (eTOverlapsTOwner == RrxBodyInterferenceType.kBodiesDoNotInterfere)
             continue;
 
           RrxBody a_BodyOverlapTs;
@@ -281,7 +281,7 @@ public class RrxAlgorithmDetectRoomElements :
           if (eTOverlapsTOwner == RrxBodyInterferenceType.InBox)
             a_BodyOverlapTs = new RrxBody (a_CacheWallDataTs.Body);
           else
-            a_BodyOverlapTs = a_CacheWallDataTs.Body.boolOper (a_CacheWallDataTOwner.Body, RrxBoolOperType.Subtraction);
+            a_BodyOverlapTs = a_CacheWallDataTs.Body.boolOper (a_CacheWallDataTOwner.Body, RrxBoolOperType.kBoolOperSubtract);
 
           if (a_BodyOverlapTs == null)
             continue;
@@ -300,7 +300,7 @@ public class RrxAlgorithmDetectRoomElements :
             if (a_BodyElem != null)
               a_BodyElem.Dispose ();
 
-            if (bDetectTWalls && eGeoInterference == RrxBodyInterferenceType.Distinct) // Neither is T Wall
+            if (bDetectTWalls && eGeoInterference == RrxBodyInterferenceType.kBodiesDoNotInterfere) // Neither is T Wall
               continue;
 
             //
@@ -323,7 +323,7 @@ public class RrxAlgorithmDetectRoomElements :
               // A T junction is confirmed when the axis curves do not meet in exactly one point,
               // or when they meet at a point that is not an end of the owner's curve. Meeting at
               // an owner end point means a corner, not a T.
-              if (rs != ResultStatus.Ok ||
+              if (rs != ResultStatus.kOk ||
                   a_lPoints.Count != 1 ||
                   RrxUtil.compare (a_lPoints[0], a_Curve.GetEndPoint (0)) != CompareStatus.Ok && RrxUtil.compare (a_lPoints[0], a_Curve.GetEndPoint (1)) != CompareStatus.Ok)   // OUTPUT
               {
@@ -338,7 +338,7 @@ public class RrxAlgorithmDetectRoomElements :
               IntersectionResult a_IntersectionResult = null;
               double a_dAngle = 0.0;
 
-              if (rs == ResultStatus.Ok && a_lPoints.Count == 1)
+              if (rs == ResultStatus.kOk && a_lPoints.Count == 1)
               {
                 a_IntersectionResult = a_Curve.Project (a_lPoints[0]);        // INPUT
                 if (a_IntersectionResult != null)
@@ -362,7 +362,7 @@ public class RrxAlgorithmDetectRoomElements :
                 }
               }
 
-              if (eGeoInterference != RrxBodyInterferenceType.Distinct) // T Wall or Overlaping
+              if (eGeoInterference != RrxBodyInterferenceType.kBodiesDoNotInterfere) // T Wall or Overlaping
               {
                 bFound = true;
                 break;
@@ -444,7 +444,7 @@ public class RrxAlgorithmDetectRoomElements :
       if (a_BodyRoomClosedShell != null)
         a_BodyRoomClosedShell.Dispose ();
 
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
   }
   
@@ -463,16 +463,16 @@ public class RrxAlgorithmDetectRoomElements :
     XYZ a_FaceNormal = null;
 
     if (roomCacheData == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     Room a_Room = roomCacheData.Room;
     RrxGeRoomProfile a_GeRoomProfile = RrxRoomQuantityCalculationManager.instance ().RoomProfiles.get (a_Room) as RrxGeRoomProfile;
     if (a_GeRoomProfile == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     a_ProfileContour0 = a_GeRoomProfile.getOuterContour ();
     if (a_ProfileContour0 == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     //
     //----------------------------------------------------------------------
@@ -540,15 +540,15 @@ public class RrxAlgorithmDetectRoomElements :
       }
 
       if (bSubtractFromRoomClosedShell)
-        roomCacheData.RoomClosedShell.boolOper2 (a_CacheElementData.Body, RrxBoolOperType.Subtraction);
+        roomCacheData.RoomClosedShell.boolOper2 (a_CacheElementData.Body, RrxBoolOperType.kBoolOperSubtract);
       else
-        roomCacheData.FullRoomClosedShell.boolOper2 (a_CacheElementData.Body, RrxBoolOperType.Subtraction);
+        roomCacheData.FullRoomClosedShell.boolOper2 (a_CacheElementData.Body, RrxBoolOperType.kBoolOperSubtract);
     }
 
     if (a_ProfileContour0 != null)
       a_ProfileContour0.Dispose ();
 
-    return ResultStatus.Ok;
+    return ResultStatus.kOk;
   }
   
   //
@@ -556,7 +556,7 @@ public class RrxAlgorithmDetectRoomElements :
   //
   protected ResultStatus addCurtainSystemBodies (RrxRoomCacheData      roomCacheData)              // INPUT
   {
-    ResultStatus rs = ResultStatus.Ok;
+    ResultStatus rs = ResultStatus.kOk;
     View a_View = null;
     IList<IList<BoundarySegment>> a_BoundarySegments = null;
 
@@ -569,11 +569,11 @@ public class RrxAlgorithmDetectRoomElements :
     Element a_Elem;
 
     if (roomCacheData == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     Room a_Room = roomCacheData.Room;
     if (a_Room == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     SpatialElementBoundaryOptions a_SpatialElementBoundaryOptions = new SpatialElementBoundaryOptions ();
 
@@ -582,12 +582,12 @@ public class RrxAlgorithmDetectRoomElements :
     a_CurveArrArrays = null;
 
     Document a_Doc = RrxContext.currentContext ().document ();
-    if (a_Doc == null) return ResultStatus.Failed;
-    if (a_SpatialElementBoundaryOptions == null) return ResultStatus.Failed;
+    if (a_Doc == null) return ResultStatus.kFail;
+    if (a_SpatialElementBoundaryOptions == null) return ResultStatus.kFail;
 
     a_BoundarySegments = a_Room.GetBoundarySegments (a_SpatialElementBoundaryOptions);
     if (a_BoundarySegments == null)
-      return ResultStatus.Failed;
+      return ResultStatus.kFail;
 
     foreach (IList<BoundarySegment> a_BoundarySegmentLoop in a_BoundarySegments)
     {
@@ -597,7 +597,7 @@ public class RrxAlgorithmDetectRoomElements :
       {
         if (a_Segment == null) continue;
 
-        rs = ResultStatus.Ok;
+        rs = ResultStatus.kOk;
 
         a_Elem = a_Doc.GetElement (a_Segment.ElementId);
         // An exact type match is used, so only CurtainSystem elements themselves are handled.
@@ -617,7 +617,7 @@ public class RrxAlgorithmDetectRoomElements :
             {
               a_GeometryOptions = RrxContext.currentContext ().application ().Create.NewGeometryOptions ();
               if (a_GeometryOptions == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
               a_GeometryOptions.View = a_View3d;
               a_GeometryOptions.ComputeReferences = false;
@@ -674,7 +674,7 @@ public class RrxAlgorithmDetectRoomElements :
             {
               a_ElemExtrusion = a_BodyExtrusion;
               rs = a_ElemExtrusion.extrude (a_ProfileAcc, a_Offset, RrxUtil.getRoomElevation (a_Room));
-              roomCacheData.FullRoomClosedShell.boolOper2 (a_ElemExtrusion, RrxBoolOperType.Union);
+              roomCacheData.FullRoomClosedShell.boolOper2 (a_ElemExtrusion, RrxBoolOperType.kBoolOperUnite);
             }
             finally
             {

@@ -31,7 +31,7 @@ namespace Jalranix.RrxDataManagers
             // account for some of them.
             mStepNumber = 6;
 
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -41,7 +41,7 @@ namespace Jalranix.RrxDataManagers
         {
             base.end();
 
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -94,7 +94,7 @@ namespace Jalranix.RrxDataManagers
 
             pTime.stop();
 
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -256,7 +256,7 @@ namespace Jalranix.RrxDataManagers
                                 if (bIsValid)
                                 {
                                     pResultSolid = RrxSolidConst.boolOper(pCurrentBoxData.Solid, pSolidConst,
-                                        RrxBoolOperType.Difference /* boolean type */);
+                                        RrxBoolOperType.kBoolOperSubtract /* boolean type */);
 
                                     // The element is recorded only when the subtraction really
                                     // removed volume, so elements that merely touch the cell's
@@ -299,7 +299,7 @@ namespace Jalranix.RrxDataManagers
         {
             if (null == elementIds)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             elementIds.clear();
@@ -330,7 +330,7 @@ namespace Jalranix.RrxDataManagers
         {
             int nMaxProgressBarPosition = 0;
 
-            Colors eRoomColor = Colors.Red;
+            Colors eRoomColor = Colors.kRed;
 
             RrxTime pTime = new RrxTime();
 
@@ -370,7 +370,7 @@ namespace Jalranix.RrxDataManagers
 
                         if ((int)eRoomColor >= 9)
                         {
-                            eRoomColor = Colors.Red;
+                            eRoomColor = Colors.kRed;
                         }
                     }
                 }
@@ -390,7 +390,7 @@ namespace Jalranix.RrxDataManagers
                     pBoxData = mRoomBoxArray[nIndex];
                     if (null != pBoxData)
                     {
-                        drawBox(pBoxData, Colors.Black);
+                        drawBox(pBoxData, Colors.kBlack);
                     }
                 }
             }
@@ -418,13 +418,13 @@ namespace Jalranix.RrxDataManagers
                     {
                         // Each grid is drawn one unit outside the min face (here Z - 1) so that it
                         // does not overlap the boxes' own faces.
-                        if (RrxGeometryUtils.createNewLine(new XYZ(mCoordinates[i].X, pStart.Y, pStart.Z - 1.0), new XYZ(mCoordinates[i].X, pEnd.Y, pStart.Z - 1), ref pLine) == ResultStatus.Success
+                        if (RrxGeometryUtils.createNewLine(new XYZ(mCoordinates[i].X, pStart.Y, pStart.Z - 1.0), new XYZ(mCoordinates[i].X, pEnd.Y, pStart.Z - 1), ref pLine) == ResultStatus.kOk
                          && null != pLine)
                         {
                             pCurveArray.Append(pLine);
                         }
 
-                        if (RrxGeometryUtils.createNewLine(new XYZ(pStart.X, mCoordinates[i].Y, pStart.Z - 1.0), new XYZ(pEnd.X, mCoordinates[i].Y, pStart.Z - 1), ref pLine) == ResultStatus.Success
+                        if (RrxGeometryUtils.createNewLine(new XYZ(pStart.X, mCoordinates[i].Y, pStart.Z - 1.0), new XYZ(pEnd.X, mCoordinates[i].Y, pStart.Z - 1), ref pLine) == ResultStatus.kOk
                          && null != pLine)
                         {
                             pCurveArray.Append(pLine);
@@ -440,7 +440,7 @@ namespace Jalranix.RrxDataManagers
                     // be selected or deleted as one unit.
                     if (pGroupMemberIds.Count > 0)
                     {
-                        RrxUtil.setElementsColor(pGroupMemberIds, Colors.Black, RrxContext.currentContext().view());
+                        RrxUtil.setElementsColor(pGroupMemberIds, Colors.kBlack, RrxContext.currentContext().view());
                         RrxContext.currentContext().document().Create.NewGroup(pGroupMemberIds);
                     }
 
@@ -452,13 +452,13 @@ namespace Jalranix.RrxDataManagers
                     // the XZ plane
                     for (i = 0; i < nMax; i++)
                     {
-                        if (RrxGeometryUtils.createNewLine(new XYZ(mCoordinates[i].X, pStart.Y - 1.0, pStart.Z), new XYZ(mCoordinates[i].X, pStart.Y - 1, pEnd.Z), ref pLine) == ResultStatus.Success
+                        if (RrxGeometryUtils.createNewLine(new XYZ(mCoordinates[i].X, pStart.Y - 1.0, pStart.Z), new XYZ(mCoordinates[i].X, pStart.Y - 1, pEnd.Z), ref pLine) == ResultStatus.kOk
                          && null != pLine)
                         {
                             pCurveArray.Append(pLine);
                         }
 
-                        if (RrxGeometryUtils.createNewLine(new XYZ(pStart.X, pStart.Y - 1.0, mCoordinates[i].Z), new XYZ(pEnd.X, pStart.Y - 1, mCoordinates[i].Z), ref pLine) == ResultStatus.Success
+                        if (RrxGeometryUtils.createNewLine(new XYZ(pStart.X, pStart.Y - 1.0, mCoordinates[i].Z), new XYZ(pEnd.X, pStart.Y - 1, mCoordinates[i].Z), ref pLine) == ResultStatus.kOk
                          && null != pLine)
                         {
                             pCurveArray.Append(pLine);
@@ -470,7 +470,7 @@ namespace Jalranix.RrxDataManagers
 
                     if (pGroupMemberIds.Count > 0)
                     {
-                        RrxUtil.setElementsColor(pGroupMemberIds, Colors.Black, RrxContext.currentContext().view());
+                        RrxUtil.setElementsColor(pGroupMemberIds, Colors.kBlack, RrxContext.currentContext().view());
                         RrxContext.currentContext().document().Create.NewGroup(pGroupMemberIds);
                     }
                     pCurveArray.Clear();
@@ -479,13 +479,13 @@ namespace Jalranix.RrxDataManagers
                     // the YZ plane
                     for (i = 0; i < nMax; i++)
                     {
-                        if (RrxGeometryUtils.createNewLine(new XYZ(pStart.X - 1.0, pStart.Y, mCoordinates[i].Z), new XYZ(pStart.X - 1, pEnd.Y, mCoordinates[i].Z), ref pLine) == ResultStatus.Success
+                        if (RrxGeometryUtils.createNewLine(new XYZ(pStart.X - 1.0, pStart.Y, mCoordinates[i].Z), new XYZ(pStart.X - 1, pEnd.Y, mCoordinates[i].Z), ref pLine) == ResultStatus.kOk
                          && null != pLine)
                         {
                             pCurveArray.Append(pLine);
                         }
 
-                        if (RrxGeometryUtils.createNewLine(new XYZ(pStart.X - 1.0, mCoordinates[i].Y, pStart.Z), new XYZ(pStart.X - 1, mCoordinates[i].Y, pEnd.Z), ref pLine) == ResultStatus.Success
+                        if (RrxGeometryUtils.createNewLine(new XYZ(pStart.X - 1.0, mCoordinates[i].Y, pStart.Z), new XYZ(pStart.X - 1, mCoordinates[i].Y, pEnd.Z), ref pLine) == ResultStatus.kOk
                          && null != pLine)
                         {
                             pCurveArray.Append(pLine);
@@ -497,7 +497,7 @@ namespace Jalranix.RrxDataManagers
 
                     if (pGroupMemberIds.Count > 0)
                     {
-                        RrxUtil.setElementsColor(pGroupMemberIds, Colors.Black, RrxContext.currentContext().view());
+                        RrxUtil.setElementsColor(pGroupMemberIds, Colors.kBlack, RrxContext.currentContext().view());
                         RrxContext.currentContext().document().Create.NewGroup(pGroupMemberIds);
                     }
                 }
@@ -596,7 +596,7 @@ namespace Jalranix.RrxDataManagers
             RrxDirectionData pDirectionData;
             List<RrxBoxData> boxesToProcess;
             List<RrxDirectionData> directionDataArray;
-            ResultStatus eRs = ResultStatus.Success;
+            ResultStatus eRs = ResultStatus.kOk;
 
             using (pRrxPlane)
             {
@@ -605,12 +605,12 @@ namespace Jalranix.RrxDataManagers
 
                 if (null == contextData)
                 {
-                    return ResultStatus.InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 if (null == directionDataArray)
                 {
-                    return ResultStatus.InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 int level = contextData.Level;
@@ -621,7 +621,7 @@ namespace Jalranix.RrxDataManagers
 
                 if (null == contextData.RoomBoxData)
                 {
-                    return ResultStatus.InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 count = contextData.BoxesToProcess.Count;
@@ -666,7 +666,7 @@ namespace Jalranix.RrxDataManagers
                         pDirectionData.setPlane(pRrxPlane, mBoxMax.Min, mLength, pBoxData);
                         eRs = pBoxDataAux.getSolidFromDistinctSolidArray(pRrxPlane, contextData.RoomBoxData);
 
-                        if (ResultStatus.Success != eRs)
+                        if (ResultStatus.kOk != eRs)
                         {
                             continue;
                         }

@@ -111,11 +111,11 @@ namespace Jalranix.RrxDataManagers
         {
             RrxIRoomOutputManager outputManager = null;
 
-            if (RoomBookStandard.International == RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject)
+            if (RoomBookStandard.kInternational == RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject)
             {
                 outputManager = RrxRoomOutputManagerInt.instance();
             }
-            else if (RoomBookStandard.German == RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject)
+            else if (RoomBookStandard.kDeu == RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject)
             {
                 outputManager = RrxRoomOutputManagerDeu.instance();
             }

@@ -56,7 +56,7 @@ namespace Jalranix.RrxUi
         rfc.Add(rrxFamilyFillHighlight);
       }
 
-      ResultStatus ers = ResultStatus.Succeeded;
+      ResultStatus ers = ResultStatus.kOk;
 
       string stMissingFamilyNameList = string.Empty;
       int _nbMissing = 0;
@@ -67,7 +67,7 @@ namespace Jalranix.RrxUi
         // entries are skipped.
         if (_rfm != null && _rfm.isFamilyLoaded() == false && _rfm.familyFileExist() == false)
         {
-          ers = ResultStatus.Failed;
+          ers = ResultStatus.kFail;
 
           // adding the missing family Name in the list of missing families
           if (_nbMissing > 0)
@@ -81,22 +81,22 @@ namespace Jalranix.RrxUi
         }
       }
 
-      if (ers == ResultStatus.Failed)
+      if (ers == ResultStatus.kFail)
       {
-        RrxResourceManager _rrmLocal = RrxResourceManagerProvider.getResourceManager(Modules.RoomQuantities);
-        RrxResourceManager _rrmBase = RrxResourceManagerProvider.getResourceManager(Modules.RoomBook);
+        RrxResourceManager _rrmLocal = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
+        RrxResourceManager _rrmBase = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
 
         // A missing resource manager or library map returns ArgumentNull without showing any
         // dialog to the user.
         if (_rrmLocal == null)
-          return ResultStatus.ArgumentNull;
+          return ResultStatus.kNullReference;
         if (_rrmBase == null)
-          return ResultStatus.ArgumentNull;
+          return ResultStatus.kNullReference;
 
         // report the user
         System.Collections.Generic.IDictionary<string, string> d = RrxUtils.RrxContext.currentContext().application().GetLibraryPaths();
         if (d == null)
-          return ResultStatus.ArgumentNull;
+          return ResultStatus.kNullReference;
         // The details message needs the "Roombook Library" path. Without it, a dialog about the
         // missing library name is shown instead.
         if (d.ContainsKey("Roombook Library"))
@@ -108,7 +108,7 @@ namespace Jalranix.RrxUi
             _rrmLocal.getString("TaskDialog_Title_MissingFamily_RoomQuantities"),
             _rrmLocal.getString("ERROR_MissingFamily_RoomQuantities_SurfaceMaterialType"),
             _stLibraryName,
-        TaskDialogButtons.Ok);
+        TaskDialogButtons.kOk);
           }
           else
           {
@@ -119,7 +119,7 @@ namespace Jalranix.RrxUi
           _rrmLocal.getString("TaskDialog_Title_MissingFamily_RoomQuantities_SurfaceMaterialType"),
           _rrmLocal.getString("ERROR_MissingFamily_RoomQuantities_Calculation"),
           _stLibraryName,
-      TaskDialogButtons.Ok);
+      TaskDialogButtons.kOk);
           }
 
         }
@@ -130,7 +130,7 @@ namespace Jalranix.RrxUi
               _rrmBase.getString("TaskDialog_Title_MissingRoombookLibraryName"),
               _rrmBase.getString("ERROR_MissingRoombookLibraryName"),
               _rrmBase.getString("ERROR_MissingRoombookLibraryName_Details"),
-              TaskDialogButtons.Ok);
+              TaskDialogButtons.kOk);
         }
       }
 
@@ -143,7 +143,7 @@ namespace Jalranix.RrxUi
     /// </summary>
     public static string filterPromptText(FilterType ft)
     {
-      RrxResourceManager _rrm = RrxResourceManagerProvider.getResourceManager(Modules.RoomQuantities);
+      RrxResourceManager _rrm = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
       if (_rrm == null)
         return string.Empty;
 

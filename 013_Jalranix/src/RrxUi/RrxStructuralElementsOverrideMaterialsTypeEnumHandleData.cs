@@ -24,7 +24,7 @@ namespace Jalranix.RrxUi
         {
             // All four members look up the Room module resource manager on each call, so the
             // strings follow whatever resources it serves at that moment.
-            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.Room);
+            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             if (pResourceManager == null)
             {
                 // With no resource manager there is no description, and callers get null rather
@@ -40,7 +40,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public override string convertEnumItemToString(int item)
         {
-            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.Room);
+            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             if (pResourceManager == null)
             {
                 return null;
@@ -75,7 +75,7 @@ namespace Jalranix.RrxUi
         {
             // Matching is against the current localized text, so a string saved under another
             // language returns -1.
-            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.Room);
+            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             if (pResourceManager == null)
             {
                 return -1;
@@ -102,7 +102,7 @@ namespace Jalranix.RrxUi
         {
             // A null array or a missing resource manager leaves arr untouched; otherwise it is
             // emptied and refilled.
-            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.Room);
+            RrxResourceManager pResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             if (arr != null && pResourceManager != null)
             {
                 arr.removeAll();

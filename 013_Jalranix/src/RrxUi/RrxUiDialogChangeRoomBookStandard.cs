@@ -132,7 +132,7 @@ namespace Jalranix.RrxUi
 
     #region Methods
 
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
             RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kCommon);
 

@@ -145,7 +145,7 @@ namespace Jalranix.RrxUi
             // Unknown marks the end of the range and gets no list entry. The list is filled from
             // the first type in order, so item index equals (int)ft, and every other method
             // depends on that mapping.
-            for (FurnitureType ft = FurnitureType.Arm_Chair; ft < FurnitureType.Unknown; ft++)
+            for (FurnitureType ft = FurnitureType.Arm_Chair; ft < FurnitureType.kInvalid; ft++)
             {
                 // Items are only ever added here, so this should run once per dialog; a second
                 // call would append a duplicate set of entries.
@@ -195,9 +195,9 @@ namespace Jalranix.RrxUi
         /// <param name="helpFileName">The file name of the help file</param>
         /// <param name="helpPage">The page or topic in the help file</param>
         //*****************************************************************************
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            RrxResourceManager m_ResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.RoomQuantity);
+            RrxResourceManager m_ResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
 
             // When no resource manager is available, both ref arguments keep the values the caller
             // passed in.
@@ -230,13 +230,13 @@ namespace Jalranix.RrxUi
         ///  Called from derived classes, which should return the current data
         /// attributes/values that are available for editing in the form.
         /// </summary>
-        /// <returns>ResultStatus.Succeeded if successful</returns>
+        /// <returns>ResultStatus.kOk if successful</returns>
         //*************************************************************************
         public virtual ResultStatus getCurrentData(ref RrxIDataProperties data)
         {
             // data is left unchanged; the dialog edits m_CurrentCalculationType directly and not
             // through this interface.
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -247,7 +247,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public virtual ResultStatus startSubdialog(object value)
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -264,7 +264,7 @@ namespace Jalranix.RrxUi
         //************************************************************************
         public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -284,7 +284,7 @@ namespace Jalranix.RrxUi
             // No array data belongs to this dialog, so callers get null back together with
             // Succeeded.
             dataArr = null;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         #endregion // Dialog Methods
 
@@ -306,7 +306,7 @@ namespace Jalranix.RrxUi
             // Item positions match FurnitureType values, because setDataToDialog adds one item per
             // type in enum order starting at Arm_Chair. This loop starts at 0, so it assumes
             // Arm_Chair is 0.
-            for (ft = 0; ft <= FurnitureType.Unknown - 1; ++ft)
+            for (ft = 0; ft <= FurnitureType.kInvalid - 1; ++ft)
             {
 
                 if ((int)ft == index)
@@ -469,7 +469,7 @@ namespace Jalranix.RrxUi
             // Writes every checkbox back into the style on OK only, so Cancel leaves
             // m_CurrentCalculationType unchanged. Index (int)ft relies on the same order used in
             // setDataToDialog.
-            for (FurnitureType ft = FurnitureType.Arm_Chair; ft < FurnitureType.Unknown; ft++)
+            for (FurnitureType ft = FurnitureType.Arm_Chair; ft < FurnitureType.kInvalid; ft++)
             {
                 var value = mCheckListFurnitureElements.GetItemChecked((int)ft);
                 m_CurrentCalculationType.CalculationRangeStyle[ft] = value;
@@ -484,7 +484,7 @@ namespace Jalranix.RrxUi
             // Detached so that checking every item does not trigger one recount per item against a
             // half-updated list; a single recount follows below.
             this.mCheckListFurnitureElements.ItemCheck -= this.mCheckListFurnitureElements_ItemCheck;
-            for (FurnitureType ft = 0; ft <= FurnitureType.Unknown - 1; ++ft)
+            for (FurnitureType ft = 0; ft <= FurnitureType.kInvalid - 1; ++ft)
             {
                 this.mCheckListFurnitureElements.SetItemChecked((int)ft, true);
             }
@@ -499,7 +499,7 @@ namespace Jalranix.RrxUi
             // Detached for the same reason as in mButtonCheckAll_Click: to skip a recount per
             // item.
             this.mCheckListFurnitureElements.ItemCheck -= this.mCheckListFurnitureElements_ItemCheck;
-            for (FurnitureType ft = 0; ft <= FurnitureType.Unknown - 1; ++ft)
+            for (FurnitureType ft = 0; ft <= FurnitureType.kInvalid - 1; ++ft)
             {
                 this.mCheckListFurnitureElements.SetItemChecked((int)ft, false);
             }

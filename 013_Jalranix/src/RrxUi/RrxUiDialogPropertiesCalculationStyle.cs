@@ -388,7 +388,7 @@ namespace Jalranix.RrxUi
             dlgPropsData?.dialogShown();
         }
 
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
             RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kC);
 

@@ -130,7 +130,7 @@ namespace Jalranix.RrxUi
 
         #region Help Handling
 
-        public override void getHelpPage( ref string helpFileName, ref string helpPage )
+        public virtual void getHelpPage( ref string helpFileName, ref string helpPage )
         {
             RrxResourceManager rrxResMan = RrxResourceManagerProvider.getResourceManager( Modules.kModuleMaterials );
             if( rrxResMan != null )

@@ -120,7 +120,7 @@ namespace Jalranix.RrxUi
     {
     }
 
-    public override void getHelpPage(ref string helpFileName, ref string helpPage)
+    public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
     {
       string id;
       RrxResourceManager resourceMgrType = RrxResourceManagerProvider.getResourceManager(Modules.kRrxApplyMaterial);

@@ -139,7 +139,7 @@ namespace Jalranix.RrxUi
         }
 
 
-        public override void getHelpPage( ref string helpFileName, ref string helpPage )
+        public virtual void getHelpPage( ref string helpFileName, ref string helpPage )
         {
             RrxDataManagers.RrxResourceManager resourceManager =
                 RrxResourceManagerProvider.getResourceManager( Modules.kRoombook );
@@ -932,7 +932,7 @@ namespace Jalranix.RrxUi
 
             RrxGeProfile contour = new RrxGeProfile();
 
-            RrxArray touchDataArray = new RrxArray( false, false );
+            RrxArray touchDataArray = new RrxArray( false, false, -1 );
 
             RrxBodyTouchData touchData = null;
             if (fi != null)
@@ -1300,7 +1300,7 @@ namespace Jalranix.RrxUi
                         kSurfaceSubarea_PropIgnore)) as
                     RrxPropertyBase;
 
-            using (RrxArray columnArray = new RrxArray( false, false ))
+            using (RrxArray columnArray = new RrxArray( false, false, -1 ))
             {
                 RrxSurfaceSubareaData subAreaParent = null;
                 getDlgData( columnArray );
@@ -1568,7 +1568,7 @@ namespace Jalranix.RrxUi
 
         private ResultStatus getDlgData()
         {
-            using ( RrxArray dataArray = new RrxArray( false, false ) )
+            using ( RrxArray dataArray = new RrxArray( false, false, -1 ) )
             {
                 return getDlgData( dataArray );
             }

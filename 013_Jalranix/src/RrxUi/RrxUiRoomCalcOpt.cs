@@ -88,7 +88,7 @@ namespace Jalranix.RrxUi
         /// The help page is only looked up when a help file name was found; otherwise helpPage is
         /// left unchanged.
         /// </summary>
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
             RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             if (resourceManager != null)

@@ -241,7 +241,7 @@ namespace Jalranix.RrxUi
             RrxQuantityIdManager.instance().startRecordingNewIds() ;
         }
 
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
             RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
             if (resourceManager != null)

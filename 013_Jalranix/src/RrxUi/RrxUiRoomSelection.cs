@@ -121,7 +121,7 @@ namespace Jalranix.RrxUi
             return;
         }
 
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
             Jalranix.RrxDataManagers.RrxResourceManager resourceMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kRrxCommon);
             if (resourceMgr != null)

@@ -203,7 +203,7 @@ namespace Jalranix.RrxUi
     {
       // The manager is requested for the RrxUi module. If it is null, every getString call returns
       // null until resetStrings obtains one.
-      mResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.RrxUi);
+      mResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
       // Both arrays are sized by kSize, so every enum member from 0 up to kSize - 1 has one key
       // slot and one cache slot. For example, kRangeType_PropGroup is 0 and maps to slot 0 in both
       // arrays.
@@ -455,7 +455,7 @@ namespace Jalranix.RrxUi
       mInstance.mResourceManager = null;
       // This runs before the cache is cleared, so that strings loaded after the reset come from
       // the newly provided manager.
-      mInstance.mResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.RrxUi);
+      mInstance.mResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 
       mInstance.mStringResources = null;
       // A new array is allocated rather than cleared in place. Its size is again kSize, so the

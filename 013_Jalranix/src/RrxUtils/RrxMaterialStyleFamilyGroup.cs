@@ -99,7 +99,7 @@ namespace Jalranix.RrxUtils
             // Status drives the finally block: only FamilyIsNotRrxFamily and
             // ErrorCreatingParameterBinding roll the sub transaction back; every other result,
             // including early returns, commits.
-            ResultStatus status = ResultStatus.DataNotFound;
+            ResultStatus status = ResultStatus.kNotFound;
 
             ElementId FamilyID = null;
 
@@ -111,7 +111,7 @@ namespace Jalranix.RrxUtils
             bool bChangeSS = false;
             if (st == null)
             {
-                return ResultStatus.MemoryAllocationFailure;
+                return ResultStatus.kNullReference;
             }
 
             try 
@@ -119,7 +119,7 @@ namespace Jalranix.RrxUtils
                 ses = st.Start();
                 if (TransactionStatus.Started != ses)
                 {
-                    status = ResultStatus.TransactionStarting;
+                    status = ResultStatus.kTransactionAborted;
                     return status;
                 }
 
@@ -128,15 +128,15 @@ namespace Jalranix.RrxUtils
 
                 // An already loaded family is never reloaded; a compatible one reports
                 // ErrorAlreadyExists so callers can tell it apart from a fresh load.
-                if (ResultStatus.Ok == status)
+                if (ResultStatus.kOk == status)
                 {
                     // if family is already loaded check for conditions
                     if (false == isFamilyCompatibleWithTheGroup(family))
                     {
-                        return ResultStatus.FamilyIsNotRrxFamily;
+                        return ResultStatus.kNotJalranixElement;
                     }
 
-                    status = ResultStatus.ErrorAlreadyExists;
+                    status = ResultStatus.kAlreadyInList;
                     return status;
                 }
 
@@ -157,7 +157,7 @@ namespace Jalranix.RrxUtils
 
                         getFamilies();
 
-                        status = ResultStatus.Ok;
+                        status = ResultStatus.kOk;
                     }
                     else
                     {
@@ -211,34 +211,34 @@ namespace Jalranix.RrxUtils
 
                             if (false == upgradeFamilies)
                             {
-                                status = ResultStatus.FamilyIsNotRrxFamily;
+                                status = ResultStatus.kNotJalranixElement;
                             }
                             else
                             {
                                 bChangeSS = true;
-                                status = ResultStatus.Ok;
+                                status = ResultStatus.kOk;
                             }
                         }
                         else
                         {
-                            status = ResultStatus.FamilyIsNotRrxFamily;
+                            status = ResultStatus.kNotJalranixElement;
                         }
                     }
                 }
                 else
                 {
-                    status = ResultStatus.ErrorAlreadyExists;
+                    status = ResultStatus.kAlreadyInList;
                 }
             }
             catch(Exception)
             {
                 // Any exception is mapped to this status so the finally block rolls the load back.
-                status = ResultStatus.ErrorCreatingParameterBinding;
+                status = ResultStatus.kError;
             }
             finally
             {
-                if (ResultStatus.FamilyIsNotRrxFamily == status ||
-                    ResultStatus.ErrorCreatingParameterBinding == status)
+                if (ResultStatus.kNotJalranixElement == status ||
+                    ResultStatus.kError == status)
                 {
                     if (TransactionStatus.Started == ses)
                         st.RollBack();
@@ -280,22 +280,22 @@ namespace Jalranix.RrxUtils
         {
             // All four material kinds must match in the same culture; the first mismatch rejects
             // that culture.
-            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.Wall, culture, "Wall material source by element", "Wall material", 10))
+            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kWall, culture, "Wall material source by element", "Wall material", 10))
             {
                 return false;
             }
 
-            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.Floor, culture, "Floor material source by element", "Floor material", 10))
+            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kFloor, culture, "Floor material source by element", "Floor material", 10))
             {
                 return false;
             }
 
-            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.Ceiling, culture, "Ceiling material source by element", "Ceiling material", 10))
+            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kSlab, culture, "Ceiling material source by element", "Ceiling material", 10))
             {
                 return false;
             }
 
-            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.Circumference, culture, "Circumference material source by element", "Circumference material", 10))
+            if (false == RrxFamilyGroupFunctions.isFamilyParamsCompatibleWithTheGroupInCulture2(familySymbol, MaterialType.kCircumference, culture, "Circumference material source by element", "Circumference material", 10))
             {
                 return false;
             }

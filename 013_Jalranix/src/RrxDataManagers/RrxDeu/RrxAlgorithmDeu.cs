@@ -68,7 +68,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             // before creating any.
             if (null == mAlgorithmStandard)
             {
-                return ResultStatus.MemoryAllocationFailure;
+                return ResultStatus.kNullReference;
             }
 
             // Makes the DACH manager exist before the children are created, since it is used again
@@ -83,7 +83,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             VOBAlgo = new RrxAlgorithmDeuVOB();
             if (null == VOBAlgo)
             {
-                return ResultStatus.MemoryAllocationFailure;
+                return ResultStatus.kNullReference;
             }
             VOBAlgo.Type = 0;
             /*
@@ -100,7 +100,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             bandusurfaceVOBAlgo = new RrxAlgorithmDeuVOB();
             if (null == bandusurfaceVOBAlgo)
             {
-                return ResultStatus.MemoryAllocationFailure;
+                return ResultStatus.kNullReference;
             }
             // Bandu surface and floor children both use Type 1; only the wall child uses Type 0.
             bandusurfaceVOBAlgo.Type = 1;
@@ -115,7 +115,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             floorVOBAlgo = new RrxAlgorithmDeuVOB();
             if (null == floorVOBAlgo)
             {
-                return ResultStatus.MemoryAllocationFailure;
+                return ResultStatus.kNullReference;
             }
             floorVOBAlgo.Type = 1;
             /*
@@ -129,13 +129,13 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             /*
              * Attach the wall custom algorithm to its standard sub algorithm
              */
-            if (mAlgorithmStandard.getSubAlgorithmById(1, ref standard) == ResultStatus.Ok && null != standard)
+            if (mAlgorithmStandard.getSubAlgorithmById(1, ref standard) == ResultStatus.kOk && null != standard)
             {
                 standard.AlgorithmCustomArray.addAlgorithm(VOBAlgo);
             }
 
 
-            if (mAlgorithmStandard.getSubAlgorithmById(2, ref standard) == ResultStatus.Ok && null != standard)
+            if (mAlgorithmStandard.getSubAlgorithmById(2, ref standard) == ResultStatus.kOk && null != standard)
             {
                 standard.AlgorithmCustomArray.addAlgorithm(bandusurfaceVOBAlgo);
                 bandusurfaceVOBAlgo.AlgorithmStandard = standard;
@@ -144,7 +144,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             /*
              * Floor custom algorithm
              */
-            if (mAlgorithmStandard.getSubAlgorithmById(3, ref standard) == ResultStatus.Ok && null != standard)
+            if (mAlgorithmStandard.getSubAlgorithmById(3, ref standard) == ResultStatus.kOk && null != standard)
             {
                 standard.AlgorithmCustomArray.addAlgorithm(floorVOBAlgo);
                 floorVOBAlgo.AlgorithmStandard = standard;
@@ -153,7 +153,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             // Custom data dependencies are checked only once every child is attached.
             RrxManagerDeu.instance().checkCustomDataDependencies();
 
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         /*
@@ -163,7 +163,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
         {
             ResultStatus status = base.run();
             // An ignored algorithm is reported as success so callers do not treat it as a failure.
-            return (status == ResultStatus.IgnoringAlgorithm) ? ResultStatus.Ok : status;
+            return (status == ResultStatus.kIgnoreElement) ? ResultStatus.kOk : status;
         }
 
         /*
@@ -174,7 +174,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             // The base end result is dropped; end always reports Ok.
             base.end();
 
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
     }
 }

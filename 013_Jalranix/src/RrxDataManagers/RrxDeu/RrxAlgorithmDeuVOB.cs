@@ -38,7 +38,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
         public override ResultStatus init()
         {
             base.init();
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -54,7 +54,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             RrxRoomQuantityCalculationStyle currentRoomQuantityCalculationStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
             if (currentRoomQuantityCalculationStyle == null)
             {
-                return ResultStatus.Failure;
+                return ResultStatus.kFail;
             }
             IEnumerator enumerator = currentRoomQuantityCalculationStyle.Selection.RoomSelection.GetEnumerator();
             try
@@ -134,7 +134,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
         public override ResultStatus end()
         {
             base.end();
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -179,18 +179,18 @@ namespace Jalranix.RrxDataManagers.RrxDeu
         {
             if (surfaceSubareaData == null)
             {
-                return ResultStatus.Failure;
+                return ResultStatus.kFail;
             }
             RrxDeuVOBData data = surfaceSubareaData.getCustomData(null, this.mnType) as RrxDeuVOBData;
             if (data == null)
             {
-                return ResultStatus.Failure;
+                return ResultStatus.kFail;
             }
             data.Type = this.mnType;
             data.ParentStandardData = surfaceSubareaData;
             data.setCalculationVOB(surfaceSubareaData);
             surfaceSubareaData.CustomDataArray.add(data);
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -201,7 +201,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
         {
             if (surfaceData == null)
             {
-                return ResultStatus.Failure;
+                return ResultStatus.kFail;
             }
             for (int i = 0; i < surfaceData.Subareas.size(); i++)
             {
@@ -214,7 +214,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
                     setVOBOnSurfaceData(surfaceSubareaData.ComponentData);
                 }
             }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
     }
 }

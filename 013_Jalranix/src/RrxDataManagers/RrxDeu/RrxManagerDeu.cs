@@ -61,14 +61,14 @@ namespace Jalranix.RrxDataManagers.RrxDeu
         {
             RrxRoomQuantityCalculationManager.instance().resetProjectResource();
 
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus setCultureToProjectResource(Culture culture)
         {
             RrxRoomQuantityCalculationManager.instance().setCultureToProjectResource(culture);
 
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -86,11 +86,11 @@ namespace Jalranix.RrxDataManagers.RrxDeu
                     // option record is attached.
                     if (standardData == null)
                     {
-                        return ResultStatus.Failure;
+                        return ResultStatus.kFail;
                     }
                     if (wallOptionData == null)
                     {
-                        return ResultStatus.Failure;
+                        return ResultStatus.kFail;
                     }
                     wallOptionData.Type = 0;
                     wallOptionData.ParentStandardData = standardData;
@@ -100,7 +100,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
                     RrxOptionDeuVOBData floorOptionData = new RrxOptionDeuVOBData();
                     if (floorOptionData == null)
                     {
-                        return ResultStatus.Failure;
+                        return ResultStatus.kFail;
                     }
                     floorOptionData.Type = 1;
                     floorOptionData.ParentStandardData = standardData;
@@ -111,14 +111,14 @@ namespace Jalranix.RrxDataManagers.RrxDeu
                     RrxDeuVOBData wallVobData = new RrxDeuVOBData();
                     if (standardData == null)
                     {
-                        return ResultStatus.Failure;
+                        return ResultStatus.kFail;
                     }
                     if (wallVobData == null)
                     {
-                        return ResultStatus.Failure;
+                        return ResultStatus.kFail;
                     }
                     wallVobData.Type = 0;
-                    wallVobData.CalculationVOB = YesNo.Yes;
+                    wallVobData.CalculationVOB = YesNo.kYes;
                     wallVobData.ParentStandardData = standardData;
                     standardData.CustomDataArray.add(wallVobData);
                     break;
@@ -127,22 +127,22 @@ namespace Jalranix.RrxDataManagers.RrxDeu
                     RrxDeuVOBData floorVobData = new RrxDeuVOBData();
                     if (standardData == null)
                     {
-                        return ResultStatus.Failure;
+                        return ResultStatus.kFail;
                     }
                     if (floorVobData == null)
                     {
-                        return ResultStatus.Failure;
+                        return ResultStatus.kFail;
                     }
                     floorVobData.Type = 1;
-                    floorVobData.CalculationVOB = YesNo.Yes;
+                    floorVobData.CalculationVOB = YesNo.kYes;
                     floorVobData.ParentStandardData = standardData;
                     standardData.CustomDataArray.add(floorVobData);
                     break;
 
                 default:
-                    return ResultStatus.InvalidInput;
+                    return ResultStatus.kInvalidInput;
             }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -159,7 +159,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             {
                 RrxFloorSlabSurfaceSubareaData.mDefaultData.CustomDataArray.add(RrxDeuVOBData.mDefaultData);
             }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -226,7 +226,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             RrxOptionDeuVOBData optionData = this.getOptionData(DeuComponents.kWallOpenings) as RrxOptionDeuVOBData;
             if (optionData != null)
             {
-                if (optionData.IgnoreOpenings == YesNo.Yes)
+                if (optionData.IgnoreOpenings == YesNo.kYes)
                 {
                     wallIgnoreText = "true";
                 }
@@ -240,7 +240,7 @@ namespace Jalranix.RrxDataManagers.RrxDeu
             RrxOptionDeuVOBData floorOptionData = this.getOptionData(DeuComponents.kFloorOpenings) as RrxOptionDeuVOBData;
             if (floorOptionData != null)
             {
-                if (floorOptionData.IgnoreOpenings == YesNo.Yes)
+                if (floorOptionData.IgnoreOpenings == YesNo.kYes)
                 {
                     floorIgnoreText = "true";
                 }
