@@ -42,7 +42,8 @@ namespace Autodesk.Revit.DB
         public Category Category { get; internal set; }
         public string UniqueId => "stub-" + Id.IntegerValue.ToString("D8");
         public ElementId LevelId { get; internal set; } = ElementId.InvalidElementId;
-        public Location Location { get; internal set; }
+        Location mLocation;
+        public Location Location { get => mLocation; internal set { mLocation = value; if (value is LocationCurve lc) lc.mOwner = this; } }
         public ElementId GroupId { get; internal set; } = ElementId.InvalidElementId;
         public ElementId OwnerViewId { get; internal set; } = ElementId.InvalidElementId;
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;
@@ -281,6 +282,7 @@ namespace Autodesk.Revit.DB
                     mById[(int)bic] = c; mMap[c.Name] = c;
                 }
         }
+        [System.Runtime.CompilerServices.IndexerName("Items")] public Category this[BuiltInCategory bic] => get_Item(bic);
         public Category get_Item(BuiltInCategory bic) => mById.TryGetValue((int)bic, out var c) ? c : null;
         public new Category get_Item(string name) => base.get_Item(name);
         internal Category Find(ElementId id) => id != null && mById.TryGetValue(id.IntegerValue, out var c) ? c : null;
