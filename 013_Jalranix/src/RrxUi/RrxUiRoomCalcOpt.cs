@@ -12,7 +12,7 @@ namespace Jalranix.RrxUi
     /// Dialog that edits the room calculation options shown in a property grid and lets the user
     /// switch the active calculation standard; it also acts as the grid's property editor.
     /// </summary>
-    public class RrxUiRoomCalcOpt : RrxUiDialog, RrxProperties.RrxIDataPropertiesEditor
+    public class RrxUiRoomCalcOpt : RrxUiDialog, RrxData.RrxProperties.RrxIDataPropertiesEditor
     {
         #region Constructors
         public RrxUiRoomCalcOpt(RrxIFormatQuantityData prompt) : base("CalculationOptions", prompt)
@@ -122,7 +122,7 @@ namespace Jalranix.RrxUi
         {
         }
 
-        public virtual ResultStatus getCurrentData(ref RrxProperties.RrxIDataProperties data)
+        public virtual ResultStatus getCurrentData(ref RrxData.RrxProperties.RrxIDataProperties data)
         {
             return ResultStatus.kNotImplementedError;
         }
@@ -138,7 +138,7 @@ namespace Jalranix.RrxUi
         }
 
         // Compute the array of data info which serves as input to the property grid
-        public virtual ResultStatus getSubDataArray(RrxProperties.RrxIDataProperties data, ref RrxArray dataArr)
+        public virtual ResultStatus getSubDataArray(RrxData.RrxProperties.RrxIDataProperties data, ref RrxArray dataArr)
         {
             dataArr = null;
             return ResultStatus.kSuccess;
