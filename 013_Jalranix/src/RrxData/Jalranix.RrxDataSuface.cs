@@ -119,7 +119,7 @@ namespace Jalranix.RrxData
 
             if (properties == null)
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
             // set general prpperties
@@ -146,7 +146,7 @@ namespace Jalranix.RrxData
 
             base.createProperties(properties);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
 
         }
 
@@ -167,10 +167,10 @@ namespace Jalranix.RrxData
             // recalculation here.
             if (propertyModified == null)
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
 
         }
 
@@ -188,7 +188,7 @@ namespace Jalranix.RrxData
         public override ResultStatus highlight(object obj)
         {
             base.highlight(obj);
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -244,7 +244,7 @@ namespace Jalranix.RrxData
             // Only floor slab subareas are passed on to the base update.
             if (!(surfaceSubareaData is RrxFloorSlabSurfaceSubareaData))
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
             return base.update(surfaceSubareaData, surfaceMap);
@@ -262,7 +262,7 @@ namespace Jalranix.RrxData
             RrxSurfaceBaseData.adjustQuantityParameters(ref mdDepth, Units.LEN_DECIMETER);
             RrxSurfaceBaseData.adjustQuantityParameters(ref mdDiameter, Units.LEN_DECIMETER);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary> 
@@ -365,12 +365,12 @@ namespace Jalranix.RrxData
             RrxScheduleParametersManager schedule = RrxScheduleParametersManager.instance();
             if (exportToScheduleElement == null)
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
             if (schedule == null)
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
             // Depth is written to the Length parameter, and width to Width.
@@ -378,7 +378,7 @@ namespace Jalranix.RrxData
             schedule.setParameter(exportToScheduleElement, Jalranix.RrxEnums.Parameters.kParameterWidth, mdWidth);
             schedule.setParameter(exportToScheduleElement, Jalranix.RrxEnums.Parameters.kParameterDiameter, mdDiameter);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
     }
 }

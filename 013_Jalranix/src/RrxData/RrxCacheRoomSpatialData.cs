@@ -27,11 +27,11 @@ namespace Jalranix.RrxData
     public ResultStatus detectCeilingSurfaces(List<RrxBody> bodyArray)
     {
       if (bodyArray == null)
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       if (mSpatialGeometry == null)
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       if (mSlabElements.Size == 0)
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
 
       // Keep only slabs that are not hosting non-planar downward faces.
       int i;
@@ -61,7 +61,7 @@ namespace Jalranix.RrxData
       // Every slab may have been filtered out above; bodyArray is then returned without the shell
       // filter or the slab faces.
       if (mSlabElements.Size == 0)
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
 
       // Set before the filtering so callers know bodyArray was cut down to the room's closed
       // shell.
@@ -71,7 +71,7 @@ namespace Jalranix.RrxData
       for (i = bodyArray.Count - 1; i >= 0; --i)
       {
         RrxBody body2 = bodyArray[i];
-        if (body2 != null && mRoomClosedShell.bodyInterfere(body2) == RrxBodyInterferenceType.kNoInterfere)
+        if (body2 != null && mRoomClosedShell.bodyInterfere(body2) == RrxBodyInterferenceType.kBodiesDoNotInterfere)
           bodyArray.RemoveAt(i);
       }
       // Slab face bodies are appended after the shell filter, so they are never dropped for
@@ -94,7 +94,7 @@ namespace Jalranix.RrxData
         bodyArray.Add(faceBody);
       }
 
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
 
     public RrxElementIdArray SlabElements

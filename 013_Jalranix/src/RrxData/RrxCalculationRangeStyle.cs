@@ -166,7 +166,7 @@ namespace Jalranix.RrxData {
 				}
 			}
 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -186,11 +186,11 @@ namespace Jalranix.RrxData {
 			if (propertyModified == null)
 				return ResultStatus.kInvalidData;
 
-		    return ResultStatus.kSucceeded;
+		    return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus highlight(object obj) {
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		// Utilities

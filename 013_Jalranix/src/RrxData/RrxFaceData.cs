@@ -66,7 +66,7 @@ namespace Jalranix.RrxData
     {
       if (properties == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       ResultStatus status = createProperties(properties, 
@@ -87,7 +87,7 @@ namespace Jalranix.RrxData
     }
     public override ResultStatus createProperties(RrxProperties.RrxPropertyArrayArray properties)
     {
-      return ResultStatus.kUnknown;
+      return ResultStatus.kNotSet;
     }
     public ResultStatus setDataToDialog(RrxProperties.RrxPropertyArray properties, bool bAdd)
     {
@@ -95,7 +95,7 @@ namespace Jalranix.RrxData
       {
         if (properties == null)
         {
-          return ResultStatus.kFailed;
+          return ResultStatus.kFail;
         }
 
         base.setDataToDialog(properties, bAdd);
@@ -111,11 +111,11 @@ namespace Jalranix.RrxData
         }
         RrxProperties.RrxPropertyButton.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropEdit), properties, propParams);
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public override ResultStatus setDataToDialog(RrxProperties.RrxPropertyArrayArray properties, bool bAdd)
     {
-      return ResultStatus.kUnknown;
+      return ResultStatus.kNotSet;
     }
     public ResultStatus getDataFromDialog(RrxProperties.RrxPropertyArray properties)
     {
@@ -124,7 +124,7 @@ namespace Jalranix.RrxData
 
       if (properties == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       base.getDataFromDialog(properties);
       // The override flag is only cleared here, never set. Text that exactly equals the names of
@@ -133,7 +133,7 @@ namespace Jalranix.RrxData
       if (getPropertyEnabled(EProperty.kMaterials) &&
           !getPropertyReadOnly(EProperty.kMaterials, false, false))
       {
-        if (RrxProperties.RrxPropertyStringButton.getPropertyValue(ref sMaterials, getPropertyName(EProperty.kMaterials), properties) == ResultStatus.kSucceeded)
+        if (RrxProperties.RrxPropertyStringButton.getPropertyValue(ref sMaterials, getPropertyName(EProperty.kMaterials), properties) == ResultStatus.kOk)
         {
           if (sMaterials != null)
           {
@@ -145,18 +145,18 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public override ResultStatus getDataFromDialog(RrxProperties.RrxPropertyArrayArray properties)
     {
-      return ResultStatus.kUnknown;
+      return ResultStatus.kNotSet;
     }
     #endregion
 
     #region public RrxSurfaceData implementation
     public override ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
     {
-      return ResultStatus.kUnknown;
+      return ResultStatus.kNotSet;
     }
     public override ResultStatus highlight(Object obj)
     {
@@ -166,13 +166,13 @@ namespace Jalranix.RrxData
       selectedData = obj as RrxSelectionData;
       if (selectedData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       highlightContext = selectedData.HighlightContext;
       if (highlightContext == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       // A room selection with face counting turned off skips the highlight once, resetting
@@ -182,7 +182,7 @@ namespace Jalranix.RrxData
           AlreadyHighlighted)
       {
         AlreadyHighlighted = false;
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
       }
 
       if (highlightContext.HighlightElements)
@@ -194,7 +194,7 @@ namespace Jalranix.RrxData
           RrxSurfaceSubareaData subareaData = getSubAreaAutomaticMain();
           if (subareaData == null)
           {
-            return ResultStatus.kFailed;
+            return ResultStatus.kFail;
           }
           subareaData.highlight(obj);
         }
@@ -206,11 +206,11 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public override ResultStatus process(ProcessType processType, Object data)
     {
-      ResultStatus status = ResultStatus.kUnknown;
+      ResultStatus status = ResultStatus.kNotSet;
       switch (processType)
       {
         // Reinitialize and post-owner-update also run the base handling. Finalize only reaches the
@@ -263,7 +263,7 @@ namespace Jalranix.RrxData
     }
     public virtual RoomSurfaceType getRoomSurfaceType()
     {
-      return RoomSurfaceType.kUnknown;
+      return RoomSurfaceType.kInvalid;
     }
     /// <summary>
     /// A bound curve is evaluated at its normalized midpoint (parameter 0.5). An unbound curve is
@@ -277,15 +277,15 @@ namespace Jalranix.RrxData
 
       if (curve == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (location == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (direction == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (curve.IsBound)
       {
@@ -299,11 +299,11 @@ namespace Jalranix.RrxData
       }
       if (tmpTransform == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       direction = RrxUtil.perpendicular(tmpTransform.BasisX).Normalize();
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Point-located elements tag at their point along the X axis. Curve-located elements tag at
@@ -323,7 +323,7 @@ namespace Jalranix.RrxData
         {
           location = locationPoint.Point;
           direction = Autodesk.Revit.DB.XYZ.BasisX;
-          return ResultStatus.kSucceeded;
+          return ResultStatus.kOk;
         }
         
         else
@@ -332,7 +332,7 @@ namespace Jalranix.RrxData
           if (locationCurve != null)
           {
             getTagLocation(locationCurve.Curve, ref location, ref direction);
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
           }
           else
           {
@@ -340,7 +340,7 @@ namespace Jalranix.RrxData
             RrxViewsManager.instance().getTemporary3DView(ref view);
             if (view == null)
             {
-              return ResultStatus.kFailed;
+              return ResultStatus.kFail;
             }
 
             BoundingBoxXYZ bbox = element.get_BoundingBox(view);
@@ -352,7 +352,7 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kUnknown;
+      return ResultStatus.kNotSet;
     }
     public override ResultStatus setQuantityId()
     {
@@ -396,7 +396,7 @@ namespace Jalranix.RrxData
     {
       RrxIntIntId id = null;
       int row;
-      ResultStatus status = ResultStatus.kSucceeded;
+      ResultStatus status = ResultStatus.kOk;
       double area = 0;
       bool first = false;
       int count;
@@ -487,15 +487,15 @@ namespace Jalranix.RrxData
       int count;
       RrxSurfaceSubareaData subSubAreaData;
       int nextId;
-      ResultStatus status = ResultStatus.kSucceeded;
+      ResultStatus status = ResultStatus.kOk;
 
       if (arrayTo == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (arrayFrom == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       for (toRow = arrayTo.size() - 1; toRow >= 0; --toRow)
@@ -609,7 +609,7 @@ namespace Jalranix.RrxData
       RrxRoomQuantityData ownerRoomQuantityData = getOwnerRoomQuantityData();
       if (ownerRoomQuantityData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       using (id = new RrxIntIntId())
@@ -662,7 +662,7 @@ namespace Jalranix.RrxData
           // Only subareas that validate are given quantity IDs, owner fixups and a place in
           // arrayTo. One that fails validation is dropped from the result.
           status = subareaData1.validateData();
-          if (status == ResultStatus.kSucceeded)
+          if (status == ResultStatus.kOk)
           {
             RrxQuantityIdManager.instance().updateQidsForManualAreas(subareaData1.QuantityIds, subareaData1.Element, 
                                                                      subareaData1.Elements.Count, subareaData1.getOwnerRoomQuantityData().Room);
@@ -701,13 +701,13 @@ namespace Jalranix.RrxData
     public virtual ResultStatus update(RrxFaceData surfaceData, bool bUpdateArea, bool bUpdateSubareas, RrxUtils.RrxMap surfaceMap)
     {
       bool bTmpValue;
-      ResultStatus status = ResultStatus.kSucceeded;
+      ResultStatus status = ResultStatus.kOk;
 
       if (bUpdateArea == false)
       {
         if (surfaceData == null)
         {
-          return ResultStatus.kFailed;
+          return ResultStatus.kFail;
         }
 
         if (surfaceData[RoomSurfaceModifiedFields.kFirst])
@@ -748,11 +748,11 @@ namespace Jalranix.RrxData
     {
       int subSubRow, subSubCount;
       RrxSurfaceSubareaData subSubAreaData;
-      ResultStatus status = ResultStatus.kSucceeded;
+      ResultStatus status = ResultStatus.kOk;
 
       if (getOwnerRoomQuantityData() == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       // Only an automatic component area validates its subareas. The returned status reflects the
       // last subarea validated.
@@ -787,18 +787,18 @@ namespace Jalranix.RrxData
           subareaData.adjustQuantityParameters();
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public override ResultStatus getMaterials(RrxElementIdArray materials)
     {
       RrxRoomQuantityData roomQuantityData = getOwnerRoomQuantityData();
       if (materials == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (roomQuantityData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       return base.getMaterials(materials);
     }
@@ -844,7 +844,7 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public override RrxRoomQuantityData getOwnerRoomQuantityData()
     {
@@ -865,32 +865,32 @@ namespace Jalranix.RrxData
     {
       ContextMenuStrip contextMenu;
       RrxIUiContextMenu ownerNode;
-      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kUnknown);
+      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kNone);
 
       bool enabled = true;
       if (propertyArrayArray == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       else if (propertyArrayArray.DataGridView == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       else if (resourceManager == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       ownerNode = propertyArrayArray.DataGridView as RrxIUiContextMenu;
       if (ownerNode == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       contextMenu = new ContextMenuStrip();
       if (contextMenu == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       // The editing items are disabled until the edited calculation style is updated. Highlight,
@@ -901,12 +901,12 @@ namespace Jalranix.RrxData
                                 enabled, propertyArrayArray.getImageForIndex(13));
       RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_AddRowSelectFace"), MenuItems.kAddElements2, 
                                 enabled, propertyArrayArray.getImageForIndex(12));
-      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_DeleteRow"), MenuItems.kDeleteRows, 
+      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_DeleteRow"), MenuItems.kDelete, 
                                 enabled, propertyArrayArray.getImageForIndex(4));
 
-      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_Highlight"), MenuItems.kHighlightRows, 
+      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_Highlight"), MenuItems.kHighlight, 
                                 propertyArrayArray.getImageForIndex(0));
-      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_DeleteOverrides"), MenuItems.kRestoreOverridenValues, 
+      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_DeleteOverrides"), MenuItems.kDeleteOverrides, 
                                 enabled, propertyArrayArray.getImageForIndex(5));
 
       RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_ExpandAll"), MenuItems.kExpandAll, 
@@ -917,7 +917,7 @@ namespace Jalranix.RrxData
 
       propertyArrayArray.DataGridView.ContextMenuStrip = contextMenu;
 
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus renameSubareas()
     {
@@ -937,7 +937,7 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -1263,7 +1263,7 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
 
     public ResultStatus groupSubareas()
@@ -1289,15 +1289,15 @@ namespace Jalranix.RrxData
       subareaData = getSubAreaAutomaticMain();
       if (subareaData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (subareaData.ComponentData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (roomQuantityData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       for (subareaRow = 0, subareaCount = mSubareas.size(); subareaRow < subareaCount; ++subareaRow)
@@ -1318,11 +1318,11 @@ namespace Jalranix.RrxData
       }
       if (mParentData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       subareaData.ID = roomQuantityData.NextSurfaceID;
       mSubareas.add(subareaData);
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -1342,7 +1342,7 @@ namespace Jalranix.RrxData
       outputArray = new RrxSurfaceSubareaDataArray(false, true, -1);
       if (outputArray == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       outputArray.ParentData = this;
       subareas = outputArray;
@@ -1350,7 +1350,7 @@ namespace Jalranix.RrxData
       subareaData = getSubAreaAutomaticMain();
       if (subareaData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       status = subareas.add(subareaData);
       for (row = 0; row < count; ++row)
@@ -1403,14 +1403,14 @@ namespace Jalranix.RrxData
 
       if (hiddenBodyTouchDataArray == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (mainSubareaData == null)
       {
         mainSubareaData = getSubAreaAutomaticMain();
         if (mainSubareaData == null)
         {
-          return ResultStatus.kFailed;
+          return ResultStatus.kFail;
         }
       }
       RrxBodyTouchData.subtractFaces(mTouchingProfile, hiddenBodyTouchDataArray);
@@ -1418,7 +1418,7 @@ namespace Jalranix.RrxData
       RrxAlgorithmComputeWallSurfaces.getElementSurfaceArea(ref area, null, ref mTouchingProfile, null, ref geoError);
       mainSubareaData.Area = area;
       mainSubareaData.AreaWoReduction = area;
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     #endregion
     #endregion
@@ -1476,7 +1476,7 @@ namespace Jalranix.RrxData
       /*
       * by default system should not export anything to the schedule.
       */
-      return ResultStatus.kNotProcessed;
+      return ResultStatus.kNotModified;
     }
     /// <summary>
     /// Subareas are removed first, and the base, attached array and subarea array are disposed in

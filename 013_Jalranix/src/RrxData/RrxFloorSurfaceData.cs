@@ -51,7 +51,7 @@ namespace Jalranix.RrxData
 		{
 			RrxSurfacePersistencyContext SurfaceContext = context as RrxSurfacePersistencyContext;
 			if (SurfaceContext == null)
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 
 			// The parent room and the surface back-reference are set on both paths, before the
 			// format check, so the base reader also sees them.
@@ -64,7 +64,7 @@ namespace Jalranix.RrxData
 			{
 				RrxFloorFaceData RoomData = new RrxFloorFaceData();
 				if (RoomData == null)
-					return ResultStatus.kInvalidArg;
+					return ResultStatus.kInvalidInput;
 
 				// Get the parameters for the RrxFloorFaceData.
 				RrxEnums.ResultStatus Result = RoomData.getParameters(context);
@@ -109,7 +109,7 @@ namespace Jalranix.RrxData
 			// face.
 			RrxFloorFaceData.mDefaultData.createProperties(properties);	// first add the basic entries
 
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -124,7 +124,7 @@ namespace Jalranix.RrxData
 			{
 
 				if (properties == null)
-					return ResultStatus.kInvalidArg;
+					return ResultStatus.kInvalidInput;
 
 				// Must run before any value is written, so the properties are bound to this object
 				// for this pass.
@@ -145,7 +145,7 @@ namespace Jalranix.RrxData
 				// The base call runs inside the using block, so Parameters is still alive while
 				// the base values are written.
 				base.setDataToDialog(properties, bAdd);
-				return ResultStatus.kSucess;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -157,11 +157,11 @@ namespace Jalranix.RrxData
 		public override RrxEnums.ResultStatus getDataFromDialog(RrxPropertyArrayArray properties)
 		{
 			if (properties == null)
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 
 			properties.beginGettingData(this);
 			base.getDataFromDialog(properties);
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -171,7 +171,7 @@ namespace Jalranix.RrxData
 		/// <returns></returns>
 		public override RrxEnums.ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
 		{
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -182,7 +182,7 @@ namespace Jalranix.RrxData
 		public override RrxEnums.ResultStatus highlight(object obj)
 		{
 			base.highlight(obj);
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 
 		}
 

@@ -89,7 +89,7 @@ namespace Jalranix.RrxData
 
 			if (properties == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			RrxPropertyArray pArray = null;
 
@@ -175,7 +175,7 @@ namespace Jalranix.RrxData
 					// buttons.
 					if (multiProperty == null)
 					{
-						return ResultStatus.kSuccess;
+						return ResultStatus.kOk;
 					}
 					int nTagMenu = nTag++;
 					RrxPropertyStringButton.createProperty("_Custom_", multiProperty.Properties, nTagMenu, "...", false);
@@ -184,7 +184,7 @@ namespace Jalranix.RrxData
 				}
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -202,7 +202,7 @@ namespace Jalranix.RrxData
 
 			if (properties == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			properties.beginGettingData(this);
 
@@ -210,13 +210,13 @@ namespace Jalranix.RrxData
 			if (pArray != null)
 			{
 				//Get source of material
-				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kOk)
 				{
 					mWallMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
 				}
 				//Get element id array
 				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
-				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kOk)
 				{
 					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mWallMaterials.Materials);
 				}
@@ -226,13 +226,13 @@ namespace Jalranix.RrxData
 			if (pArray != null)
 			{
 				//Get source of material
-				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kOk)
 				{
 					mFloorMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
 				}
 				//Get element id array
 				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
-				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kOk)
 				{
 					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mFloorMaterials.Materials);
 				}
@@ -242,14 +242,14 @@ namespace Jalranix.RrxData
 			if (pArray != null)
 			{
 				//Get source of material
-				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kOk)
 				{
 					// The ceiling group is stored in the slab material set.
 					mSlabMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
 				}
 				//Get element id array
 				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
-				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kOk)
 				{
 					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mSlabMaterials.Materials);
 				}
@@ -259,29 +259,29 @@ namespace Jalranix.RrxData
 			if (pArray != null)
 			{
 				//Get source of material
-				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kOk)
 				{
 					mCircumferenceMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
 				}
 				//Get element id array
 				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
-				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kOk)
 				{
 					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mCircumferenceMaterials.Materials);
 				}
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
 		{
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus highlight(object obj)
 		{
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 		#endregion
 

@@ -319,7 +319,7 @@ namespace Jalranix.RrxData
 
                 // A missing prefix still counts as success; any other status from the lookup is
                 // passed on, though the branch below can replace it.
-                ret = ret == ResultStatus.kNoPrefix ? ResultStatus.kOk : ret;
+                ret = ret == ResultStatus.kNotFound ? ResultStatus.kOk : ret;
 
                 // An imported quantity id that more than one element has asked for is replaced by
                 // a freshly created id, so this element stops sharing it; the id list then holds

@@ -157,7 +157,7 @@ namespace Jalranix.RrxData
       using (RrxBodyTouchDataOptions options = new RrxBodyTouchDataOptions())
       {
 
-        ResultStatus resultStatus = ResultStatus.kNull;
+        ResultStatus resultStatus = ResultStatus.kNullReference;
         List<RrxGeProfile> mainLineTouchingProfiles = new List<RrxGeProfile>();
 
         RrxBody elemBody = elemGeometry as RrxBody;
@@ -165,13 +165,13 @@ namespace Jalranix.RrxData
         area = 0;
         if (bodyRoom == null)
         {
-          return (ResultStatus.kFailed);
+          return (ResultStatus.kFail);
         }
         // A null element geometry is accepted only when the compute mode says the body of geometry
         // is valid.
         if ((((computeMode & BodyTouchComputeMode.kBodyOfGeometryValid) == 0)) && (elemGeometry == null))
         {
-          return (ResultStatus.kFailed);
+          return (ResultStatus.kFail);
         }
         if (bodyTouchDataArray == null)
         {
@@ -180,7 +180,7 @@ namespace Jalranix.RrxData
 
           if (bodyTouchDataArray == null)
           {
-            return (ResultStatus.kFailed);
+            return (ResultStatus.kFail);
           }
         }
 
@@ -282,7 +282,7 @@ namespace Jalranix.RrxData
       // Uses the column cache for any element, so elements without a column cache entry fail here.
       RrxCacheElementData columnCacheData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(elem);
       if (columnCacheData == null)
-        return (ResultStatus.kFailed);
+        return (ResultStatus.kFail);
 
       // Measured against the shell that was cut down by the full room closed shell net, not the
       // initial shell.

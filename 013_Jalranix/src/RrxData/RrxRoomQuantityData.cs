@@ -293,19 +293,19 @@ namespace Jalranix.RrxData
             {
                 // A call without selection data or without a highlight context does nothing and
                 // reports kNullParameter.
-                return ResultStatus.kNullParameter;
+                return ResultStatus.kNullReference;
             }
             RrxHighlightContext context = selectionData.HighlightContext;
             if (context == null)
             {
-                return ResultStatus.kNullParameter;
+                return ResultStatus.kNullReference;
             }
             // obtain a copy
             bool bHighlightElements = context.HighlightElements;
 
             // This walks every enum value up to kFurnishingObjects. Values without a case, such as
             // kCircumference, leave the array null and are skipped.
-            for (int type = 0; type <= (int)RoomSurfaceType.kFurnishingObjects; type++)
+            for (int type = 0; type <= (int)RoomSurfaceType.kFurnitureObjects; type++)
             {
                 RrxSurfaceDataArray selectedSurfaceArray = null;
                 switch (type)
@@ -316,10 +316,10 @@ namespace Jalranix.RrxData
                     case (int)RoomSurfaceType.kFloor:
                         selectedSurfaceArray = FloorSurfaces;
                         break;
-                    case (int)RoomSurfaceType.kSlab:
+                    case (int)RoomSurfaceType.kCeiling:
                         selectedSurfaceArray = SlabSurfaces;
                         break;
-                    case (int)RoomSurfaceType.kFurnishingObjects:
+                    case (int)RoomSurfaceType.kFurnitureObjects:
                         selectedSurfaceArray = FurnishingObjects;
                         break;
                 }
@@ -329,7 +329,7 @@ namespace Jalranix.RrxData
                     // if highlighting elements for furnishing objects, don't want to highlight the
                     // elements in the way as well.
                     //
-                    if (RoomSurfaceType.kFurnishingObjects == (RoomSurfaceType)type)
+                    if (RoomSurfaceType.kFurnitureObjects == (RoomSurfaceType)type)
                     {
                         // Element highlighting is switched off for furnishing objects so that
                         // elements in their way are not highlighted as well. The caller's setting
@@ -379,7 +379,7 @@ namespace Jalranix.RrxData
             bool bSetQuantityIds,
             bool bAddWallSurfaceToRoomQuantityData)
         {
-            ResultStatus status = ResultStatus.kBadObject;
+            ResultStatus status = ResultStatus.kInvalidInput;
             //
             // remainders of ungrouped contour curve elements
             //
@@ -391,7 +391,7 @@ namespace Jalranix.RrxData
                 bool bAddSlabSurfaceToRoomQuantityData = bSetQuantityIds;
                 if (elems == null || ids == null)
                 {
-                    return ResultStatus.kNullParameter;
+                    return ResultStatus.kNullReference;
                 }
                 // With an empty element array no branch runs and the status stays kBadObject. The
                 // id flush and the commit below still run.
@@ -404,7 +404,7 @@ namespace Jalranix.RrxData
                             continue;
                         }
                         System.Type typeOfElement = elem.GetType();
-                        if (RoomSurfaceType.kFurnishingObjects == surfaceType)
+                        if (RoomSurfaceType.kFurnitureObjects == surfaceType)
                         {
                             RrxFurnishingObjectData furnishingObjectData = null;
                             //
@@ -418,7 +418,7 @@ namespace Jalranix.RrxData
                             }
                             // The status becomes kManualData even when the furnishing object could
                             // not be added.
-                            status = ResultStatus.kManualData;
+                            status = ResultStatus.kNotModified;
                         }
                         else if (RoomSurfaceType.kWall == surfaceType)
                         {
@@ -450,7 +450,7 @@ namespace Jalranix.RrxData
                                     ids.add((IComparable)boundaryWallFaceData.getDataId(-1));
                                     quantityIds.AddRange(boundaryWallFaceData.QuantityIds);
                                 }
-                                status = ResultStatus.kManualData;
+                                status = ResultStatus.kNotModified;
                             }
                             else
                             {
@@ -633,12 +633,12 @@ namespace Jalranix.RrxData
                                             }
                                         }
                                     }
-                                    status = ResultStatus.kManualData;
+                                    status = ResultStatus.kNotModified;
                                 }
                             }
                         }
                         else if (RoomSurfaceType.kFloor == surfaceType ||
-                                 RoomSurfaceType.kSlab == surfaceType)
+                                 RoomSurfaceType.kCeiling == surfaceType)
                         {
                             // Model and detail lines and arcs are not measured here; they are
                             // collected as remainders and later joined into contours.
@@ -833,7 +833,7 @@ namespace Jalranix.RrxData
                                 }
                                 else
                                     // treat slab case
-                                    if (RoomSurfaceType.kSlab == surfaceType)
+                                    if (RoomSurfaceType.kCeiling == surfaceType)
                                     {
                                         //
                                         // track down the objects touching or intruding the slab to
@@ -991,7 +991,7 @@ namespace Jalranix.RrxData
                                 //
                                 // floor
                                 //
-                                status = ResultStatus.kManualData;
+                                status = ResultStatus.kNotModified;
                             }
                             else
                             {
@@ -1000,7 +1000,7 @@ namespace Jalranix.RrxData
                                 remainders.Append(elem);
                             }
                         }
-                        else if (RoomSurfaceType.kCircumference == surfaceType)
+                        else if (RoomSurfaceType.kRoomCircumference == surfaceType)
                         {
                             double length = 0D;
                             Autodesk.Revit.DB.Curve curve = null;
@@ -1022,7 +1022,7 @@ namespace Jalranix.RrxData
                                     quantityIds.AddRange(circumferenceData.QuantityIds);
                                 }
                             }
-                            status = ResultStatus.kManualData;
+                            status = ResultStatus.kNotModified;
                         }
                     }
                     //
@@ -1071,7 +1071,7 @@ namespace Jalranix.RrxData
                                     ids.add((IComparable)wallFaceData.getDataId(-1));
                                     quantityIds.AddRange(wallFaceData.QuantityIds);
                                 }
-                                status = ResultStatus.kManualData;
+                                status = ResultStatus.kNotModified;
                             }
                             else
                                 if (surfaceType == RoomSurfaceType.kFloor)
@@ -1111,11 +1111,11 @@ namespace Jalranix.RrxData
                                         // it includes the new contour.
                                         floorSurfaceData.updateArea();
                                     }
-                                    status = ResultStatus.kManualData;
+                                    status = ResultStatus.kNotModified;
                                 }
                                 else
                                 {
-                                    if (surfaceType == RoomSurfaceType.kSlab)
+                                    if (surfaceType == RoomSurfaceType.kCeiling)
                                     {
                                         RrxSlabFaceData slabData = null;
                                         RrxGeProfile profile = new RrxGeProfile();
@@ -1138,7 +1138,7 @@ namespace Jalranix.RrxData
                                             ids.add((IComparable)slabData.getDataId(-1));
                                             quantityIds.AddRange(slabData.QuantityIds);
                                         }
-                                        status = ResultStatus.kManualData;
+                                        status = ResultStatus.kNotModified;
                                     }
                                 }
                         }
@@ -1218,7 +1218,7 @@ namespace Jalranix.RrxData
                     wallSurfaceData = new RrxWallSurfaceData();
                     if (wallSurfaceData == null)
                     {
-                        return ResultStatus.kNullParameter;
+                        return ResultStatus.kNullReference;
                     }
                     wallSurfaceData.Area = dArea;
                     wallSurfaceData.AreaWoReduction = dArea;
@@ -1251,7 +1251,7 @@ namespace Jalranix.RrxData
                 {
                     wallSurfaceData.Dispose();
                 }
-                return ResultStatus.kNullParameter;
+                return ResultStatus.kNullReference;
             }
             wallFace.Area = dArea;
             wallFaceData.AreaWoReduction = dArea;
@@ -1379,7 +1379,7 @@ namespace Jalranix.RrxData
                 surfaceData = floorSurfaceData;
                 if (floorSurfaceData == null)
                 {
-                    return ResultStatus.kNullParameter;
+                    return ResultStatus.kNullReference;
                 }
                 floorSurfaceData.Type = eSurfaceType;
                 if (pElem != null)
@@ -1431,14 +1431,14 @@ namespace Jalranix.RrxData
             {
                 if (surfaceData == null)
                 {
-                    return ResultStatus.kNullParameter;
+                    return ResultStatus.kNullReference;
                 }
                 SurfaceType subareaType;
                 RrxFloorFaceData floorFace = new RrxFloorFaceData();
                 floorFaceData = floorFace;
                 if (floorFace == null)
                 {
-                    return ResultStatus.kNullParameter;
+                    return ResultStatus.kNullReference;
                 }
                 floorFace.Area = dArea;
                 floorFace.ThresholdArea = dThresholdArea;
@@ -1511,7 +1511,7 @@ namespace Jalranix.RrxData
 
                 if (subareaData == null)
                 {
-                    return ResultStatus.kNullParameter;
+                    return ResultStatus.kNullReference;
                 }
                 //
                 // set the touching profile on the main subarea
@@ -1561,7 +1561,7 @@ namespace Jalranix.RrxData
             surfaceData = slabSurfaceData;
             if (slabSurfaceData == null)
             {
-                return ResultStatus.kNullParameter;
+                return ResultStatus.kNullReference;
             }
             slabSurfaceData.Type = eSurfaceType;
             if (pElem != null)
@@ -1620,7 +1620,7 @@ namespace Jalranix.RrxData
                     surfaceData = new RrxSlabSurfaceData();
                     if (surfaceData == null)
                     {
-                        return ResultStatus.kNullParameter;
+                        return ResultStatus.kNullReference;
                     }
                     surfaceData.Area = dArea;
                     surfaceData.Type = eSurfaceType;
@@ -1650,7 +1650,7 @@ namespace Jalranix.RrxData
             slabSurfaceData = faceData;
             if (faceData == null)
             {
-                return ResultStatus.kNullParameter;
+                return ResultStatus.kNullReference;
             }
             // The face takes the next id before setSlabSurfaceData fills it in.
             slabSurfaceData.ID = NextSurfaceID;
@@ -1713,14 +1713,14 @@ namespace Jalranix.RrxData
                 RrxSlabFaceData faceData;
                 if (surfaceData == null)
                 {
-                    return ResultStatus.kNullParameter;
+                    return ResultStatus.kNullReference;
                 }
 
                 faceData = new RrxSlabFaceData();
                 slabFaceData = faceData;
                 if (faceData == null)
                 {
-                    return ResultStatus.kNullParameter;
+                    return ResultStatus.kNullReference;
                 }
                 // The face takes the surface's element, which the ModelLine naming test below
                 // depends on.
@@ -1792,7 +1792,7 @@ namespace Jalranix.RrxData
                     ref subareaData);
                 if (subareaData == null)
                 {
-                    return ResultStatus.kNullParameter;
+                    return ResultStatus.kNullReference;
                 }
                 //
                 // set the touching profile on the main subarea
@@ -1897,11 +1897,11 @@ namespace Jalranix.RrxData
             SurfaceType subareaType;
             if (slabFaceData == null)
             {
-                return ResultStatus.kNullParameter;
+                return ResultStatus.kNullReference;
             }
             if (surfaceData == null)
             {
-                return ResultStatus.kNullParameter;
+                return ResultStatus.kNullReference;
             }
             // A surface without a usable type adopts the type of its first face.
             if (surfaceData.Type == SurfaceType.kUndefined ||
@@ -1998,7 +1998,7 @@ namespace Jalranix.RrxData
             roomCircumferenceData = roomCircumference;
             if (roomCircumference == null)
             {
-                return ResultStatus.kNullParameter;
+                return ResultStatus.kNullReference;
             }
             roomCircumference.Type = eSurfaceType;
             roomCircumferenceData.Length = dLength;
@@ -2026,7 +2026,7 @@ namespace Jalranix.RrxData
             }
             roomCircumferenceData.ParentData = this;
             // now update quantity id's on contours
-            ResultStatus status = roomCircumferenceData.setQuantityId(pElem, mRoom, RoomSurfaceType.kCircumference, eSurfaceType, true, roomCircumferenceData.QuantityIds);
+            ResultStatus status = roomCircumferenceData.setQuantityId(pElem, mRoom, RoomSurfaceType.kRoomCircumference, eSurfaceType, true, roomCircumferenceData.QuantityIds);
             //
             mCircumferences.add(roomCircumferenceData);
             return status;
@@ -2060,7 +2060,7 @@ namespace Jalranix.RrxData
             furnishingData = furnishingObject;
             if (furnishingObject == null)
             {
-                return ResultStatus.kNullParameter;
+                return ResultStatus.kNullReference;
             }
             furnishingData.ID = NextSurfaceID;
             // Each furnishing object starts with a count of 1.
@@ -2171,12 +2171,12 @@ namespace Jalranix.RrxData
             data = null;
             if (arrayTo == null)
             {
-                return ResultStatus.kNullParameter;
+                return ResultStatus.kNullReference;
             }
             // Merging needs a source array; an area-only update does not.
             if (!bUpdateArea && (arrayFrom == null))
             {
-                return ResultStatus.kNullParameter;
+                return ResultStatus.kNullReference;
             }
             // Recalculated entries take over stored data from the source entry with the same
             // element.
@@ -2301,7 +2301,7 @@ namespace Jalranix.RrxData
             {
                 if (roomQuantityData == null)
                 {
-                    return ResultStatus.kNullParameter;
+                    return ResultStatus.kNullReference;
                 }
 
 
@@ -2548,19 +2548,19 @@ namespace Jalranix.RrxData
                 {
                     if (null != getRoomSurfaceData(surfaceDataId, mSlabSurfaces))
                     {
-                        return RoomSurfaceType.kSlab;
+                        return RoomSurfaceType.kCeiling;
                     }
                     else
                     {
                         if (null != getRoomSurfaceData(surfaceDataId, mCircumferences))
                         {
-                            return RoomSurfaceType.kCircumference;
+                            return RoomSurfaceType.kRoomCircumference;
                         }
                         else
                         {
                             if (null != getRoomSurfaceData(surfaceDataId, mFurnishingObjects))
                             {
-                                return RoomSurfaceType.kFurnishingObjects;
+                                return RoomSurfaceType.kFurnitureObjects;
                             }
                         }
                     }
@@ -2598,7 +2598,7 @@ namespace Jalranix.RrxData
                     stream.writeArea("FloorSurfaces TotalArea: ", sum);
                     mFloorSurfaces.listAllParameters(stream);
 
-                    RrxArray slabSurfaceArray = get_SurfaceDataArray(RoomSurfaceType.kSlab);
+                    RrxArray slabSurfaceArray = get_SurfaceDataArray(RoomSurfaceType.kCeiling);
                     double measure = RrxRoomQuantityCalculationManager.instance().getTotalArea(slabSurfaceArray);
                     stream.writeArea("SlabSurfaces TotalArea: ", measure);
                     mSlabSurfaces.listAllParameters(stream);
@@ -2624,7 +2624,7 @@ namespace Jalranix.RrxData
         /// <returns></returns>
         public ResultStatus process(ProcessType processType, object data)
         {
-            ResultStatus status = ResultStatus.kNotProcessed;
+            ResultStatus status = ResultStatus.kNotModified;
             if (processType == ProcessType.kCompile ||
                processType == ProcessType.kCompileIds)
             {
@@ -2737,15 +2737,15 @@ namespace Jalranix.RrxData
             {
                 return mFloorSurfaces;
             }
-            if (type == RoomSurfaceType.kSlab)
+            if (type == RoomSurfaceType.kCeiling)
             {
                 return mSlabSurfaces;
             }
-            if (type == RoomSurfaceType.kFurnishingObjects)
+            if (type == RoomSurfaceType.kFurnitureObjects)
             {
                 return mFurnishingObjects;
             }
-            if (type == RoomSurfaceType.kCircumference)
+            if (type == RoomSurfaceType.kRoomCircumference)
             {
                 return mCircumferences;
             }

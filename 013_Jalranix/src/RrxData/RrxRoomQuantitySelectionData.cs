@@ -64,7 +64,7 @@ namespace Jalranix.RrxData {
             }
             
             // Always reports success.
-            return ResultStatus.kSucceeded;    
+            return ResultStatus.kOk;    
         }
 
         //================================================================

@@ -49,7 +49,7 @@ namespace Jalranix.RrxData
 		{
 			RrxSurfacePersistencyContext SurfaceContext = context as RrxSurfacePersistencyContext;
 			if (SurfaceContext == null)
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 
 			// The parent room and the surface back-reference are set on both paths, so the base
 			// reader also sees them.
@@ -61,7 +61,7 @@ namespace Jalranix.RrxData
 			{
 				RrxSlabFaceData RoomData = new RrxSlabFaceData();
 				if (RoomData == null)
-					return ResultStatus.kInvalidArg;
+					return ResultStatus.kInvalidInput;
 
 				// Get the parameters for the RrxSlabFaceData.
 				RrxEnums.ResultStatus Result = RoomData.getParameters(context);
@@ -104,7 +104,7 @@ namespace Jalranix.RrxData
 			// dropped, and success is always returned.
 			RrxSlabFaceData.mDefaultData.createProperties(properties);	// first add the basic entries
 
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -116,13 +116,13 @@ namespace Jalranix.RrxData
 		public override RrxEnums.ResultStatus setDataToDialog(RrxPropertyArrayArray properties, bool bAdd)
 		{
 			if (properties == null)
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 
 			// Unlike the floor and wall surfaces, no read-only rows are added here. Only the base
 			// values are written.
 			properties.beginSetingData(this, bAdd);
 			base.setDataToDialog(properties, bAdd);
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -133,11 +133,11 @@ namespace Jalranix.RrxData
 		public override RrxEnums.ResultStatus getDataFromDialog(RrxPropertyArrayArray properties)
 		{
 			if (properties == null)
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 
 			properties.beginGettingData(this);
 			base.getDataFromDialog(properties);
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -147,7 +147,7 @@ namespace Jalranix.RrxData
 		/// <returns></returns>
 		public override RrxEnums.ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
 		{
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -158,7 +158,7 @@ namespace Jalranix.RrxData
 		public override RrxEnums.ResultStatus highlight(object obj)
 		{
 			base.highlight(obj);
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 
 		}
 
@@ -175,7 +175,7 @@ namespace Jalranix.RrxData
 
 		public override RrxEnums.RoomSurfaceType getRoomSurfaceType()
 		{
-			return RoomSurfaceType.kSlab;
+			return RoomSurfaceType.kCeiling;
 		}
 		#region To be overwritten by subclass
 		/// <summary>

@@ -69,7 +69,7 @@ namespace Jalranix.RrxData
             RrxPropertyArrayArray properties
         )
         {
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus setDataToDialog(
@@ -84,7 +84,7 @@ namespace Jalranix.RrxData
             {
                 if (properties == null)
                 {
-                    return ResultStatus.kFailure;
+                    return ResultStatus.kFail;
                 }
                 RrxPropertyArray propArray = null;
                 properties.getPropertyArray(ref propArray,
@@ -121,7 +121,7 @@ namespace Jalranix.RrxData
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus getDataFromDialog(
@@ -135,7 +135,7 @@ namespace Jalranix.RrxData
             {
                 if (properties == null)
                 {
-                    return ResultStatus.kFailure;
+                    return ResultStatus.kFail;
                 }
                 RrxPropertyArray propArray = null;
                 properties.getPropertyArray(ref propArray,
@@ -144,13 +144,13 @@ namespace Jalranix.RrxData
                 // returned.
                 if (propArray == null)
                 {
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
                 // Call base class method.
                 base.getDataFromDialog(propArray);
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus onPropertyModified(
@@ -158,7 +158,7 @@ namespace Jalranix.RrxData
         )
         {
             // Property changes are always passed on to the fallback handling.
-            return ResultStatus.kFallback;
+            return ResultStatus.kNotImplementable;
         }
 
         public override ResultStatus highlight(Object obj)
@@ -166,13 +166,13 @@ namespace Jalranix.RrxData
             RrxSelectionData selection = obj as RrxSelectionData;
             if (selection == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             RrxHighlightContext context = selection.HighlightContext;
             if (context == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             // When face counting is off and a room is selected, a surface already highlighted is
@@ -182,7 +182,7 @@ namespace Jalranix.RrxData
                 && AlreadyHighlighted)
             {
                 AlreadyHighlighted = false;
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
 
             if (context.HighlightElements)
@@ -197,7 +197,7 @@ namespace Jalranix.RrxData
                     (FaceArray.getAt(index) as RrxFaceData).highlight(obj);
                 }
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus process(
@@ -205,7 +205,7 @@ namespace Jalranix.RrxData
             Object data
         )
         {
-            ResultStatus resultStatus = ResultStatus.kFallback;
+            ResultStatus resultStatus = ResultStatus.kNotImplementable;
 
             switch (processType)
             {
@@ -227,11 +227,11 @@ namespace Jalranix.RrxData
                         // recorded in it together with the array that holds it.
                         if (processType == ProcessType.kGenerateMaterialData)
                         {
-                            resultStatus = ResultStatus.kSuccess;
+                            resultStatus = ResultStatus.kOk;
                             map = data as RrxMap;
                             if (map == null)
                             {
-                                return ResultStatus.kFailure;
+                                return ResultStatus.kFail;
                             }
                         }
                         for (
@@ -262,7 +262,7 @@ namespace Jalranix.RrxData
                 // are not visited for it.
                 case ProcessType.kEvaluateModifiedParameters:
                     {
-                        return ResultStatus.kFallback;
+                        return ResultStatus.kNotImplementable;
                     }
             }
 
@@ -305,7 +305,7 @@ namespace Jalranix.RrxData
 
         public virtual RoomSurfaceType getRoomSurfaceType()
         {
-            return RoomSurfaceType.kUnknown;
+            return RoomSurfaceType.kInvalid;
         }
 
         public ResultStatus updateArea()
@@ -314,13 +314,13 @@ namespace Jalranix.RrxData
                 RrxIntIntId faceId = new RrxIntIntId(0, 0)
                 )
             {
-                ResultStatus resultStatus = ResultStatus.kSuccess;
+                ResultStatus resultStatus = ResultStatus.kOk;
                 // The area is reset before the ignore check, so an ignored surface always reports
                 // an area of zero.
                 mdArea = 0;
                 if (Ignore)
                 {
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
                 RrxFaceData faceData;
                 for (
@@ -352,7 +352,7 @@ namespace Jalranix.RrxData
             RrxMap surfaceMap
         )
         {
-            ResultStatus resultStatus = ResultStatus.kSuccess;
+            ResultStatus resultStatus = ResultStatus.kOk;
             // With bUpdateArea set, only the area is recomputed and surfaceData may be null;
             // without it, surfaceData is required and its fields, materials and faces are merged
             // into this surface.
@@ -360,7 +360,7 @@ namespace Jalranix.RrxData
             {
                 if (surfaceData == null)
                 {
-                    return ResultStatus.kFailure;
+                    return ResultStatus.kFail;
                 }
                 // Each field is taken over only when the source marks it as modified, so
                 // unmodified fields keep this surface's own values.
@@ -427,15 +427,15 @@ namespace Jalranix.RrxData
         {
             if (faceDataFrom == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
             if (surfaceDataTo == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
             if (ecsTo == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             RrxSurfaceBaseData baseData = null;
@@ -451,7 +451,7 @@ namespace Jalranix.RrxData
                 );
 
             faceDataTo = baseData as RrxFaceData;
-            if (resultStatus == ResultStatus.kSuccess)
+            if (resultStatus == ResultStatus.kOk)
             {
                 double area = faceDataTo.Area;
                 // The area with and without reduction are both set to the matched face's area, so
@@ -465,7 +465,7 @@ namespace Jalranix.RrxData
                 RrxSurfaceSubareaData subareaFrom = faceDataFrom.getSubAreaAutomaticMain();
                 if (subareaFrom == null)
                 {
-                    return ResultStatus.kFailure;
+                    return ResultStatus.kFail;
                 }
                 subareaFrom.Area = area;
                 subareaFrom.AreaWoReduction = area;
@@ -481,7 +481,7 @@ namespace Jalranix.RrxData
                 RrxSurfaceSubareaData subareaTo = faceDataTo.getSubAreaAutomaticMain();
                 if (subareaTo == null)
                 {
-                    return ResultStatus.kFailure;
+                    return ResultStatus.kFail;
                 }
                 subareaFrom.copyFrom(subareaTo, -6);
 
@@ -509,7 +509,7 @@ namespace Jalranix.RrxData
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus adjustQuantityParameters()
@@ -525,7 +525,7 @@ namespace Jalranix.RrxData
                     faceData.adjustQuantityParameters();
                 }
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override RrxRoomQuantityData getOwnerRoomQuantityData()
@@ -554,26 +554,26 @@ namespace Jalranix.RrxData
 
             if (propertyArrayArray == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
             if (propertyArrayArray.DataGridView == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
             if (resourceManager == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
             RrxIUiContextMenu contextMenu =
                 propertyArrayArray.DataGridView as RrxIUiContextMenu;
             if (contextMenu == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
             ContextMenuStrip contextMenuStripNew = new ContextMenuStrip();
             if (contextMenuStripNew == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             // Row add, delete and override reset are enabled only when the edited calculation
@@ -584,29 +584,29 @@ namespace Jalranix.RrxData
 
             RrxUiMenuItem.addMenuItem(contextMenuStripNew, contextMenu,
                 resourceManager.getString("MenuItem_AddRowSelectElements"),
-                MenuItems.kAddRow, bRowDeletable,
+                MenuItems.kAdd, bRowDeletable,
                 propertyArrayArray.getImageForIndex(13));
             RrxUiMenuItem.addMenuItem(contextMenuStripNew, contextMenu,
                 resourceManager.getString("MenuItem_DeleteRow"),
-                MenuItems.kDeleteRow,
+                MenuItems.kDelete,
                 bRowDeletable,
                 propertyArrayArray.getImageForIndex(4));
 
             RrxUiMenuItem.addMenuItem(contextMenuStripNew, contextMenu,
               resourceManager.getString("MenuItem_Highlight"),
-              MenuItems.kHighlightRoom,
+              MenuItems.kHighlight,
               propertyArrayArray.getImageForIndex(0));
 
             RrxUiMenuItem.addMenuItem(contextMenuStripNew, contextMenu,
               resourceManager.getString("MenuItem_DeleteOverrides"),
-              MenuItems.kRevertOverrides,
+              MenuItems.kDeleteOverrides,
               bRowDeletable,
              propertyArrayArray.getImageForIndex(5));
             // The new menu replaces whatever context menu the grid had before.
             propertyArrayArray.DataGridView.ContextMenuStrip =
                 contextMenuStripNew;
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public void listAllParameters(RrxStreamWriterText stream)
@@ -667,17 +667,17 @@ namespace Jalranix.RrxData
 
             if (exportToScheduleElement == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (roomBookStringResources == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (scheduleParameterManager == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             // The element's own id is written first, before any check on the owning room, so it is
@@ -722,13 +722,13 @@ namespace Jalranix.RrxData
             // are still written but the call reports failure.
             if (roomQuantityData == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             Room room = roomQuantityData.Room;
             if (room == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             scheduleParameterManager.setParameter(exportToScheduleElement,
@@ -833,7 +833,7 @@ namespace Jalranix.RrxData
                     room,
                     room,
                     transform,
-                    ref quantityIdsCast) == ResultStatus.kDuplicateId
+                    ref quantityIdsCast) == ResultStatus.kAlreadyInList
                     &&
                     quantityIds.size() > 0)
                 {
@@ -848,7 +848,7 @@ namespace Jalranix.RrxData
                     Parameters.kExportProjectRoomQuantityId,
                     quantityId);
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus setQuantityId()
@@ -856,11 +856,11 @@ namespace Jalranix.RrxData
             Element element = Element;
             if (element == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
             if (mParentData == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
             // The quantity ids are set from this surface's element, the owning room, the room
             // surface type and the surface type, and stored in this surface's id list.
@@ -869,7 +869,7 @@ namespace Jalranix.RrxData
                 getRoomSurfaceType(),
                 mType, false,
                 mQuantityIds);
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         #endregion

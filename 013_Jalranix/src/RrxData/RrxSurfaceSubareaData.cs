@@ -606,7 +606,7 @@ namespace Jalranix.RrxData
         /// because those component areas carry their own materials.
         /// </summary>
         [return: MarshalAs(UnmanagedType.U1)]
-        public override bool getPropertyEnabled(RrxSurfaceBaseData.EProperty prop)
+        protected override bool getPropertyEnabled(RrxSurfaceBaseData.EProperty prop)
         {
             if (prop == RrxSurfaceBaseData.EProperty.kMaterials)
             {

@@ -141,7 +141,7 @@ namespace Jalranix.RrxData
         {
             // The result is that of the last subarea processed; an empty list yields
             // kPartiallyUndone.
-            ResultStatus resultStatus = ResultStatus.kPartiallyUndone;
+            ResultStatus resultStatus = ResultStatus.kFail;
             RrxMap rrxMap = (RrxMap)null;
             // Area collection requires the data argument to be an RrxMap; anything else fails
             // before any subarea is visited.
@@ -149,10 +149,10 @@ namespace Jalranix.RrxData
             {
                 rrxMap = data as RrxMap;
                 if (rrxMap == null)
-                    return ResultStatus.kInvalidArguments;
+                    return ResultStatus.kInvalidInput;
             }
             else if (processType == ProcessType.kReportArea)
-                return ResultStatus.kPartiallyUndone;
+                return ResultStatus.kFail;
             for (int index = 0; index <= this.size() - 1; ++index)
             {
                 RrxSurfaceSubareaData at = this.getAt(index) as RrxSurfaceSubareaData;

@@ -49,7 +49,7 @@ namespace Jalranix.RrxData
 			RrxPropertyArray propertyArray = null;
 
 			if (properties == null)
-				return ResultStatus.kInvalidParameters;
+				return ResultStatus.kInvalidInput;
 
 			createContextMenu(properties);
 
@@ -87,13 +87,13 @@ namespace Jalranix.RrxData
 			using (RrxPropertyParameters pParameters = new RrxPropertyParameters())
 			{
 				if (properties == null)
-					return ResultStatus.kInvalidParameters;
+					return ResultStatus.kInvalidInput;
 
 				properties.beginSetingData(this, bAdd, (int)RrxPropertyParameters.EOperations.kWrite); // init
 				properties.getPropertyArray(ref propertyArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropGroup)); // Get the group
 				// A missing wall-surface group is not an error; the dialog simply shows no height.
 				if (propertyArray == null)
-					return ResultStatus.kSucceeded;
+					return ResultStatus.kOk;
 
 				setDataToDialog(propertyArray,  bAdd);
 
@@ -103,7 +103,7 @@ namespace Jalranix.RrxData
 				RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropHeight), propertyArray, pParameters);
 			}
 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		// Get the objects values from the dialog box control
@@ -112,7 +112,7 @@ namespace Jalranix.RrxData
 			RrxPropertyArray propertyArray = null;
 
 			if (properties == null)
-				return ResultStatus.kInvalidParameters;
+				return ResultStatus.kInvalidInput;
 
 			properties.beginGettingData(this);
 			properties.getPropertyArray(ref propertyArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropGroup));// Get the group
@@ -124,19 +124,19 @@ namespace Jalranix.RrxData
 				RrxPropertyFloat.getPropertyValue(ref mdHeight, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropHeight), propertyArray);				
 			}
 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		// Handles the property being changed
 		public override ResultStatus onPropertyModified( RrxPropertyBase propertyModified)
 		{		
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus highlight(Object obj)
 		{
 			base.highlight(obj);
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override void copyFrom(Object obj, int context)
@@ -195,7 +195,7 @@ namespace Jalranix.RrxData
             ResultStatus retStatus = base.update(surfaceData, bUpdateArea, bUpdateSubareas, surfaceMap);
 
             if (wallFaceData == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
 			return retStatus;
 		}
@@ -205,7 +205,7 @@ namespace Jalranix.RrxData
 			// A failed base validation returns before the face values are overwritten from the
 			// main subarea.
 			ResultStatus retStatus = base.validateData();
-			if (retStatus != ResultStatus.kSucceeded)
+			if (retStatus != ResultStatus.kOk)
 				return retStatus;
 			// Area and height of the face are taken from the automatic main subarea. Area without
 			// reduction is set to the main subarea's Area, not to its AreaWoReduction. If there is
@@ -219,7 +219,7 @@ namespace Jalranix.RrxData
 				mdHeightWoReduction = wallSurfaceSubareaData.HeightWoReduction;
 			}
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -235,7 +235,7 @@ namespace Jalranix.RrxData
 			RrxSurfaceBaseData.adjustQuantityParameters(ref mdHeight, Units.kFeet_Inches);
 			RrxSurfaceBaseData.adjustQuantityParameters(ref mdHeightWoReduction, Units.kFeet_Inches); 
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
 		}
 		/// <summary>
 		/// create the wall manual subareas
@@ -261,11 +261,11 @@ namespace Jalranix.RrxData
             {
                 {
 					if (elems == null)
-						return ResultStatus.kInvalidParameters;
+						return ResultStatus.kInvalidInput;
 					if (newDataArray == null)
-						return ResultStatus.kInvalidParameters;
+						return ResultStatus.kInvalidInput;
 					if (subAreas == null)
-						return ResultStatus.kInvalidParameters;
+						return ResultStatus.kInvalidInput;
 
 					// find the Room in TDataManager for receiving QuantityId
 					pSubData = null;
@@ -351,7 +351,7 @@ namespace Jalranix.RrxData
 						List<ElementArray> elementArrayList = new List<ElementArray>();
 						List<RrxGeRing> Bboxes = new List<RrxGeRing>();
 
-						if (RrxContourDetectionManager.instance().filterCurveCountours(projectElements, elementArrayList, Bboxes) == ResultStatus.kSucceeded)
+						if (RrxContourDetectionManager.instance().filterCurveCountours(projectElements, elementArrayList, Bboxes) == ResultStatus.kOk)
 						{
 							if (Bboxes.Count > 0)
 							{
@@ -433,7 +433,7 @@ namespace Jalranix.RrxData
 			// kInvalidParameters even if createSubarea returned a more specific status.
 			RrxWallSurfaceSubareaData pRetData = wallSurfaceSubareaData;
 			if (pRetData == null)
-				return ResultStatus.kInvalidParameters;
+				return ResultStatus.kInvalidInput;
 			if (subAreas != null)
 			{
 				subAreas.add(pRetData);
@@ -518,7 +518,7 @@ namespace Jalranix.RrxData
 			// rejected.
 			if ((eSurfaceType != SurfaceType.kPseudoSubArea && pElem == null) ||
 				subAreas == null)
-				return ResultStatus.kInvalidParameters;
+				return ResultStatus.kInvalidInput;
 
 			ResultStatus retStatus;
 			// With no parent given, the parent is taken from the first existing subarea. An empty
@@ -526,19 +526,19 @@ namespace Jalranix.RrxData
 			if (parentData == null)
 			{
 				if (subAreas.size() == 0)
-					return ResultStatus.kNoDataSetYet;
+					return ResultStatus.kNotSet;
 
 				RrxWallSurfaceSubareaData firstSubAreaData = subAreas.getAt(0) as RrxWallSurfaceSubareaData;
 				if (firstSubAreaData == null)
-					return ResultStatus.kInvalidParameters;
+					return ResultStatus.kInvalidInput;
 				parentData = firstSubAreaData.ParentData;
 				if (parentData == null)
-					return ResultStatus.kInvalidParameters;
+					return ResultStatus.kInvalidInput;
 			}
 
 			RrxRoomQuantityData roomQuantityData = parentData.getOwnerRoomQuantityData();
 			if (roomQuantityData == null)
-				return ResultStatus.kInvalidParameters;
+				return ResultStatus.kInvalidInput;
 
 			RrxStandardData subareaData = null;
             // The calculation manager creates the subarea object. If it is not a
@@ -662,16 +662,16 @@ namespace Jalranix.RrxData
 			if (pAutoMainSubarea != null)
 				dPerimeter = pAutoMainSubarea.Length;
 			if (exportToScheduleElement == null)
-				return ResultStatus.kInvalidParameters;
+				return ResultStatus.kInvalidInput;
 			if (parameterManager == null)
-				return ResultStatus.kInvalidParameters;
+				return ResultStatus.kInvalidInput;
 			// The perimeter and height are written into the kHoststhickness and kTotalThickness
 			// schedule parameters, and kCladcount is always set to 0.
 			parameterManager.setParameter(exportToScheduleElement, Parameters.kHoststhickness, dPerimeter);
 			parameterManager.setParameter(exportToScheduleElement, Parameters.kTotalThickness, mdHeight);
 			parameterManager.setParameter(exportToScheduleElement, Parameters.kCladcount, 0.0);
 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		// dtor

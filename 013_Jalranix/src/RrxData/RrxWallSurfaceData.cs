@@ -49,7 +49,7 @@ namespace Jalranix.RrxData
 		{
 			RrxSurfacePersistencyContext SurfaceContext = context as RrxSurfacePersistencyContext;
 			if (SurfaceContext == null)
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 
 			// The parent room and the surface back-reference are set on both paths, so the base
 			// reader also sees them.
@@ -61,7 +61,7 @@ namespace Jalranix.RrxData
 			{
 				RrxWallFaceData RoomData = new RrxWallFaceData();
 				if (RoomData == null)
-					return ResultStatus.kInvalidArg;
+					return ResultStatus.kInvalidInput;
 
 				// Get the parameters for the RrxWallFaceData.
 				RrxEnums.ResultStatus Result = RoomData.getParameters(context);
@@ -117,7 +117,7 @@ namespace Jalranix.RrxData
 			{
 
 				if (properties == null)
-					return ResultStatus.kInvalidArg;
+					return ResultStatus.kInvalidInput;
 
 				// Must run before values are written, so the properties are bound to this object.
 				properties.beginSetingData(this, bAdd);
@@ -138,7 +138,7 @@ namespace Jalranix.RrxData
 				}
 				base.setDataToDialog(properties, bAdd);
 			}
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -149,11 +149,11 @@ namespace Jalranix.RrxData
 		public override RrxEnums.ResultStatus getDataFromDialog(RrxPropertyArrayArray properties)
 		{
 			if (properties == null)
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 
 			properties.beginGettingData(this);
 			base.getDataFromDialog(properties);
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -163,7 +163,7 @@ namespace Jalranix.RrxData
 		/// <returns></returns>
 		public override RrxEnums.ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
 		{
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -174,7 +174,7 @@ namespace Jalranix.RrxData
 		public override RrxEnums.ResultStatus highlight(object obj)
 		{
 			base.highlight(obj);
-			return ResultStatus.kSucess;
+			return ResultStatus.kOk;
 
 		}
 

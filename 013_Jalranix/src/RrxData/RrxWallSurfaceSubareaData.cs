@@ -168,7 +168,7 @@ namespace Jalranix.RrxData
 
             if (properties == null)
             {
-                return ResultStatus.kInvalidState;
+                return ResultStatus.kInvalidData;
             }
 
             // The context menu is set up before the property groups are added.
@@ -180,10 +180,10 @@ namespace Jalranix.RrxData
                 // The base helper receives the common property indices; the wall-specific length,
                 // height, reveals and room ID follow.
                 createProperties(pGroup, (int)EIndex.kIndexArea, (int)EIndex.kIndexType, (int)EIndex.kIndexDescription, (int)EIndex.kIndexMaterials, (int)EIndex.kIndexQuantityIds, (int)EIndex.kIndexNumber, (int)EIndex.kIndexSign, (int)EIndex.kIndexCalculationVOB, (int)EIndex.kIndexAttached, (int)EIndex.kIndexIgnore, true);
-                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceWallSubarea_PropLengthWidth), pGroup, (int)EIndex.kIndexLength, Units.kDefaultLength, true);
-                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceWallSubarea_PropHeight), pGroup, (int)EIndex.kIndexHeight, Units.kDefaultLength, true);
+                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceWallSubarea_PropLengthWidth), pGroup, (int)EIndex.kIndexLength, Units.kLength, true);
+                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceWallSubarea_PropHeight), pGroup, (int)EIndex.kIndexHeight, Units.kLength, true);
                 // Inner reveals are shown with area units, unlike length and height.
-                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceWallSubarea_PropInnerReveals), pGroup, (int)EIndex.kIndexInnerReveals, Units.kDefaultArea, true);
+                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceWallSubarea_PropInnerReveals), pGroup, (int)EIndex.kIndexInnerReveals, Units.kArea, true);
                 // Room ID is created with false where the other wall properties pass true.
                 RrxPropertyString.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceWallSubarea_PropRoomID), pGroup, (int)EIndex.kIndexRoomID, false);
             }
@@ -192,23 +192,23 @@ namespace Jalranix.RrxData
 
             base.createProperties(properties);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
         {
             if (propertyModified == null)
             {
-                return ResultStatus.kInvalidState;
+                return ResultStatus.kInvalidData;
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus highlight(Object obj)
         {
             base.highlight(obj);
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -224,11 +224,11 @@ namespace Jalranix.RrxData
             RrxArray pIdArr = null;
             RrxArray pIdArrHelper = null;
 
-            ResultStatus status = ResultStatus.kSuccess;
+            ResultStatus status = ResultStatus.kOk;
 
             if (Element == null)
             {
-                return ResultStatus.kInvalidState;
+                return ResultStatus.kInvalidData;
             }
 
             if (RrxUtil.isDoor(Element) || RrxUtil.isWindow(Element))
@@ -236,7 +236,7 @@ namespace Jalranix.RrxData
                 FamilyInstance pFamily = Element as FamilyInstance;
                 if (pFamily == null)
                 {
-                    return ResultStatus.kInvalidState;
+                    return ResultStatus.kInvalidData;
                 }
 
                 // Each room lookup is guarded on its own, so a failure on one leaves the other two
@@ -303,9 +303,9 @@ namespace Jalranix.RrxData
 
                     // Having no quantity id is not treated as an error; the room ID stays as it
                     // was.
-                    if (status == ResultStatus.kNoData)
+                    if (status == ResultStatus.kNotFound)
                     {
-                        status = ResultStatus.kSuccess;
+                        status = ResultStatus.kOk;
                     }
                 }
                 else
@@ -361,7 +361,7 @@ namespace Jalranix.RrxData
             // kInvalidState.
             if (!(surfaceSubareaData is RrxWallSurfaceSubareaData))
             {
-                return ResultStatus.kInvalidState;
+                return ResultStatus.kInvalidData;
             }
 
             return base.update(surfaceSubareaData, surfaceMap);
@@ -369,17 +369,17 @@ namespace Jalranix.RrxData
 
         public override RrxEnums.ResultStatus adjustQuantityParameters()
         {
-            RrxEnums.ResultStatus status = RrxEnums.ResultStatus.kSuccess;
+            RrxEnums.ResultStatus status = RrxEnums.ResultStatus.kOk;
 
             // The base values are adjusted first, then each wall value with its unit: lengths for
             // the dimensions, area for the reveals.
             base.adjustQuantityParameters();
 
-            RrxSurfaceBaseData.adjustQuantityParameters(ref mdLengthWidth, RrxEnums.Units.kDefaultLength);
-            RrxSurfaceBaseData.adjustQuantityParameters(ref mdHeight, RrxEnums.Units.kDefaultLength);
-            RrxSurfaceBaseData.adjustQuantityParameters(ref mdHeightWoReduction, RrxEnums.Units.kDefaultLength);
-            RrxSurfaceBaseData.adjustQuantityParameters(ref mdRise, RrxEnums.Units.kDefaultLength);
-            RrxSurfaceBaseData.adjustQuantityParameters(ref mdInnerReveals, RrxEnums.Units.kDefaultArea);
+            RrxSurfaceBaseData.adjustQuantityParameters(ref mdLengthWidth, RrxEnums.Units.kLength);
+            RrxSurfaceBaseData.adjustQuantityParameters(ref mdHeight, RrxEnums.Units.kLength);
+            RrxSurfaceBaseData.adjustQuantityParameters(ref mdHeightWoReduction, RrxEnums.Units.kLength);
+            RrxSurfaceBaseData.adjustQuantityParameters(ref mdRise, RrxEnums.Units.kLength);
+            RrxSurfaceBaseData.adjustQuantityParameters(ref mdInnerReveals, RrxEnums.Units.kArea);
 
             return status;
         }
@@ -463,11 +463,11 @@ namespace Jalranix.RrxData
 
             if (exportToScheduleElement == null)
             {
-                return RrxEnums.ResultStatus.kInvalidState;
+                return RrxEnums.ResultStatus.kInvalidData;
             }
             if (pScheduleParamManager == null)
             {
-                return RrxEnums.ResultStatus.kInvalidState;
+                return RrxEnums.ResultStatus.kInvalidData;
             }
 
             // Only height, side length, diameter and reveals are written here; room ID and rise
@@ -477,7 +477,7 @@ namespace Jalranix.RrxData
             pScheduleParamManager.setParameter(exportToScheduleElement, RrxEnums.Parameters.kDiameter, mdDiameter);
             pScheduleParamManager.setParameter(exportToScheduleElement, RrxEnums.Parameters.kReveals, mdInnerReveals);
 
-            return RrxEnums.ResultStatus.kSuccess;
+            return RrxEnums.ResultStatus.kOk;
         }
     }
 }

@@ -31,7 +31,7 @@ namespace Jalranix.RrxDataManagers
         /// </summary>
         public ResultStatus getDocumentForLinkInstance(RevitLinkInstance instance, ref Document doc)
         {
-            ResultStatus res = ResultStatus.kSuccess;
+            ResultStatus res = ResultStatus.kOk;
             if (instance == null)
                 return res;
             ElementId typeId = instance.GetTypeId();
@@ -39,7 +39,7 @@ namespace Jalranix.RrxDataManagers
             ExternalFileReference extRef = linkType.GetExternalFileReference();
             if (extRef == null)
             {
-                return ResultStatus.kInputNotSet;
+                return ResultStatus.kNotSet;
             }
             // The link path is made user visible so it can be compared with Document.PathName; the
             // comparison is exact and case sensitive.
@@ -61,12 +61,12 @@ namespace Jalranix.RrxDataManagers
         /// </summary>
         public ResultStatus getCategoryFromDocument(BuiltInCategory category, Document doc, List<Element> elements)
         {
-            ResultStatus res = ResultStatus.kSuccess;
+            ResultStatus res = ResultStatus.kOk;
 
             FilteredElementCollector collector = new FilteredElementCollector(doc);
             if (collector == null)
             {
-                return ResultStatus.kInputNotSet;
+                return ResultStatus.kNotSet;
             }
             collector.WhereElementIsNotElementType()
                 .OfCategory(category);
@@ -100,7 +100,7 @@ namespace Jalranix.RrxDataManagers
         /// </summary>
         public static ResultStatus groupFurnishingObjects(ref RrxArray objects)
         {
-            ResultStatus res = ResultStatus.kSuccess;
+            ResultStatus res = ResultStatus.kOk;
 
             using (RrxArray arr = new RrxArray())
             using (RrxArray added = new RrxArray())
@@ -216,7 +216,7 @@ namespace Jalranix.RrxDataManagers
                     }
                 }
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -234,7 +234,7 @@ namespace Jalranix.RrxDataManagers
         public override ResultStatus end()
         {
             base.end();
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         #endregion
 

@@ -26,17 +26,17 @@ namespace Jalranix.RrxDataManagers
             Jalranix.RrxData.RrxRoomQuantityCalculationStyle oCalcStyle = RrxDataManagers.RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
             if (oCalcStyle == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.kNullInput;
+                return Jalranix.RrxEnums.ResultStatus.kNullReference;
             }
             // When base surfaces are switched off, init still reports success but leaves
             // mStepNumber untouched, so no per-room steps are planned.
             if (oCalcStyle.CalculationRangeStyle.get_Calculate(Jalranix.RrxEnums.RoomSurfaceType.kSurfaceBase) == false)
             {
-                return Jalranix.RrxEnums.ResultStatus.kNoError;
+                return Jalranix.RrxEnums.ResultStatus.kOk;
             }
             // One step per selected room, so the step count equals the size of the room selection.
             mStepNumber = oCalcStyle.Selection.RoomSelection.Size;
-            return Jalranix.RrxEnums.ResultStatus.kNoError;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         /*****************************************************************************************/
@@ -45,7 +45,7 @@ namespace Jalranix.RrxDataManagers
         {
             // The base cleanup runs first; the result is always kNoError whatever it did.
             base.end();
-            return Jalranix.RrxEnums.ResultStatus.kNoError;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
          
         /*****************************************************************************************/
@@ -61,32 +61,32 @@ namespace Jalranix.RrxDataManagers
             RrxData.RrxCacheFloorCeilingData pFloorCeilingData;
             Autodesk.Revit.DB.BoundingBoxXYZ ObjBBox = null;
 
-            Jalranix.RrxEnums.ResultStatus eResult = Jalranix.RrxEnums.ResultStatus.kNoError;
+            Jalranix.RrxEnums.ResultStatus eResult = Jalranix.RrxEnums.ResultStatus.kOk;
 
             XYZ FamilyHandOrientation = XYZ.BasisY;
             FamilyInstance fi = null;
 
             if (slabElem == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.kNullInput;
+                return Jalranix.RrxEnums.ResultStatus.kNullReference;
             }
             if (room == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.kNullInput;
+                return Jalranix.RrxEnums.ResultStatus.kNullReference;
             }
 
             // get pointer on body + the room cache informations
             pFloorCeilingData = RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(slabElem);
             if (pFloorCeilingData == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.kNullInput;
+                return Jalranix.RrxEnums.ResultStatus.kNullReference;
             }
             // The room cache is only looked up here, not built, so a room without cached data ends
             // the computation with kNullInput.
             RoomData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
             if (RoomData == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.kNullInput;
+                return Jalranix.RrxEnums.ResultStatus.kNullReference;
             }
             
             // hand 
@@ -101,7 +101,7 @@ namespace Jalranix.RrxDataManagers
             RrxGeometry.RrxGeProfile pGeProfile = RrxGeometry.RrxFullGeometryManager.instance().getProjectedProfile(slabElem, true, ObjBBox);
             if (pGeProfile == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.kNullInput;
+                return Jalranix.RrxEnums.ResultStatus.kNullReference;
             }
 
             // compute intersect with room profile
@@ -115,13 +115,13 @@ namespace Jalranix.RrxDataManagers
                 pOuterContour = pSlabProfile.getOuterContour();
                 if (pOuterContour == null)
                 {
-                    return Jalranix.RrxEnums.ResultStatus.kNullInput;
+                    return Jalranix.RrxEnums.ResultStatus.kNullReference;
                 }
                 // An outer contour with no rings has nothing to measure, so the method stops with
                 // kEmptyData before any body work.
                 if (pOuterContour.RingCount == 0)
                 {
-                    return Jalranix.RrxEnums.ResultStatus.kEmptyData;
+                    return Jalranix.RrxEnums.ResultStatus.kEmptyArray;
                 }
                 // get depth, width, diamter
                 eResult = pOuterContour.getDepthWidthDiameter(FamilyHandOrientation, ref dDepth, ref dWidth, ref dDiameter);
@@ -140,13 +140,13 @@ namespace Jalranix.RrxDataManagers
             bool bBodyTooSmall = false;
             if (pBodyModified == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.kNullInput;
+                return Jalranix.RrxEnums.ResultStatus.kNullReference;
             }
             pRoomExtr = RoomData.RoomExtrusion;
             if (pRoomExtr == null)
             {
                 pBodyModified.Dispose();
-                return Jalranix.RrxEnums.ResultStatus.kNullInput;
+                return Jalranix.RrxEnums.ResultStatus.kNullReference;
             }
             // After this the body holds only the part of the slab inside the room extrusion.
             pBodyModified.boolOper2(pRoomExtr, (RrxEnums.RrxBoolOperType.kIntersectType));
@@ -198,7 +198,7 @@ namespace Jalranix.RrxDataManagers
             // Bodies above 0.001 in volume are kept as they are; only thinner ones are lifted.
             if (pBody.Volume > 0.001) // minimum guaranted by body intersect computation
             {
-                return Jalranix.RrxEnums.ResultStatus.kNoError;
+                return Jalranix.RrxEnums.ResultStatus.kOk;
             }
             pBody = body;
             // The lift height is a fixed value; if lifting fails the original body is kept and
@@ -206,7 +206,7 @@ namespace Jalranix.RrxDataManagers
             RrxUtils.RrxBody pBodyThicker = pBody.getLiftedBody(0.463436);
             if (pBodyThicker == null)
             {
-                return Jalranix.RrxEnums.ResultStatus.kFatal;
+                return Jalranix.RrxEnums.ResultStatus.kFail;
             }
             pBody = body;
             if (pBody != null)
@@ -217,7 +217,7 @@ namespace Jalranix.RrxDataManagers
                 body = null;
             }
             body = pBodyThicker;
-            return Jalranix.RrxEnums.ResultStatus.kNoError;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
 
@@ -226,10 +226,10 @@ namespace Jalranix.RrxDataManagers
         protected Jalranix.RrxEnums.ResultStatus computeFaceData(Autodesk.Revit.DB.Element slabElem, Autodesk.Revit.DB.Architecture.Room room, RrxUtils.RrxArray bodyTouchDataArray,
                ref double dArea, ref double dWidth, ref double dDepth, ref double dDiameter)
         {
-            if (slabElem == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
-            if (bodyTouchDataArray == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+            if (slabElem == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
+            if (bodyTouchDataArray == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             
-            Jalranix.RrxEnums.ResultStatus eResult = Jalranix.RrxEnums.ResultStatus.kNoError;
+            Jalranix.RrxEnums.ResultStatus eResult = Jalranix.RrxEnums.ResultStatus.kOk;
 
             using (RrxGeometry.RrxGeProfile pSlabProfile = new RrxGeometry.RrxGeProfile())
             {
@@ -249,7 +249,7 @@ namespace Jalranix.RrxDataManagers
                 // returned, with dArea left at 0.
                 if (RrxUtils.RrxUtilDb.isEqual(dArea, 0) == true)
                 {
-                    return Jalranix.RrxEnums.ResultStatus.kEmptyData;
+                    return Jalranix.RrxEnums.ResultStatus.kEmptyArray;
                 }
 
                 // for slab(floor/ceil/floorBase) we take fi.handOrientation in count to compute the width and depth so that better meets the design intent of user.

@@ -325,7 +325,7 @@ public class RrxAlgorithmDetectRoomElements :
               // an owner end point means a corner, not a T.
               if (rs != ResultStatus.kOk ||
                   a_lPoints.Count != 1 ||
-                  RrxUtil.compare (a_lPoints[0], a_Curve.GetEndPoint (0)) != CompareStatus.Ok && RrxUtil.compare (a_lPoints[0], a_Curve.GetEndPoint (1)) != CompareStatus.Ok)   // OUTPUT
+                  RrxUtil.compare (a_lPoints[0], a_Curve.GetEndPoint (0)) != CompareStatus.kEquals && RrxUtil.compare (a_lPoints[0], a_Curve.GetEndPoint (1)) != CompareStatus.kEquals)   // OUTPUT
               {
                 bFound = true;
                 break;

@@ -49,14 +49,14 @@ namespace Jalranix.RrxDataManagers
       i = 0;
       if (theCalculationStyle == null)
         {
-        return ResultStatus.kFailure;
+        return ResultStatus.kFail;
         }
       else
         if (theCalculationStyle.ExportToSchedule == false)
           {
           // this is correct !
           mStepNumber = 0;
-          return ResultStatus.kSuccess;
+          return ResultStatus.kOk;
           }
 
         // Counts how many of the six export-type flags, bits 0 to 5, are set. Flags 0, 2 and 3 set
@@ -70,7 +70,7 @@ namespace Jalranix.RrxDataManagers
         while (i < 6);
 
         mStepNumber = iStepNumber;
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
     } // end init
 
     //----------------------------------------------------------------
@@ -93,14 +93,14 @@ namespace Jalranix.RrxDataManagers
 
       theCalculationStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
       if (theCalculationStyle == null)
-        return ResultStatus.kFailure;
+        return ResultStatus.kFail;
       else
         if (theCalculationStyle.ExportToSchedule == false)
           {
           // Summary entries from earlier runs are removed even when export is off, so no stale
           // totals stay in the model.
           deleteOldAllRoomQIDs();
-          return ResultStatus.kSuccess;
+          return ResultStatus.kOk;
           }
 
       // setParameters for export item number
@@ -178,7 +178,7 @@ namespace Jalranix.RrxDataManagers
     public override ResultStatus end()
     {
         base.end();
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
     }
 
 
@@ -195,7 +195,7 @@ namespace Jalranix.RrxDataManagers
       RrxCacheManager        cacheManager;
       Autodesk.Revit.DB.Parameter      param = null;
 
-      status = ResultStatus.kSuccess;
+      status = ResultStatus.kOk;
       string rmTagAllRoomQuantities; //must be de same like string value "CalculationType_PropExportToScheduleAllRoomQuantities" in CommonRes.strings
 
       List <Element> rooms = null;
@@ -206,8 +206,8 @@ namespace Jalranix.RrxDataManagers
 
       AktFI = null;
 
-      propRM = RrxResourceManagerProvider.getProjectResourceManager(Modules.kCalculation, RrxUtil.getCommonAssembly());
-      myRM = RrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+      propRM = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRoomQuantities, RrxUtil.getCommonAssembly());
+      myRM = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
       // Without a project resource manager the parameter name is empty, and the lookup for each
       // element is then expected to fail.
@@ -231,7 +231,7 @@ namespace Jalranix.RrxDataManagers
               continue;
 
             status = RrxUtil.getParameterByName(AktFI, subCategoryPropName, ref param);
-            if (status == ResultStatus.kSuccess && param != null)
+            if (status == ResultStatus.kOk && param != null)
             {
               rmTagAllRoomQuantities = param.AsString();
               // An element is deleted only when its subcategory parameter holds the localized

@@ -52,14 +52,14 @@ namespace Jalranix.RrxDataManagers
 		/// </summary>
 		public ResultStatus checkMaterialStyles()
 		{
-			ResultStatus resStatus = ResultStatus.kFailedComponentsNotLoaded;
+			ResultStatus resStatus = ResultStatus.kFail;
 			checkDictionaryMaterialStyle();
 			RrxDictionaryFamilyGroupData dict = mDictionary as RrxDictionaryFamilyGroupData;
 			if (dict != null)
 			{
 				if (dict.FamilyGroup.DefaultFamily.isFamilyLoaded())
 				{
-					return ResultStatus.kSuccess;
+					return ResultStatus.kOk;
 				}
 				else
 				{
@@ -186,14 +186,14 @@ namespace Jalranix.RrxDataManagers
 			}
 			// An empty parameter value counts as missing, so a room with a blank shared parameter
 			// still falls back to the named parameters.
-			if ((mParameterDefinitionRoomMaterialStyle.getParameter(elem, ref matStyleName) != ResultStatus.kSuccess) || (matStyleName == null || matStyleName.Length == 0))
+			if ((mParameterDefinitionRoomMaterialStyle.getParameter(elem, ref matStyleName) != ResultStatus.kOk) || (matStyleName == null || matStyleName.Length == 0))
 			{
 				prm = null;
-				if (RrxUtil.getParameterByName(elem, "Material Typ", ref prm) == ResultStatus.kSuccess && prm != null)
+				if (RrxUtil.getParameterByName(elem, "Material Typ", ref prm) == ResultStatus.kOk && prm != null)
 				{
 					matStyleName = prm.AsString();
 				}
-				else if (RrxUtil.getParameterByName(elem, "Material Type", ref prm) == ResultStatus.kSuccess && prm != null)
+				else if (RrxUtil.getParameterByName(elem, "Material Type", ref prm) == ResultStatus.kOk && prm != null)
 				{
 					matStyleName = prm.AsString();
 				}
@@ -217,19 +217,19 @@ namespace Jalranix.RrxDataManagers
 		{
 			if (elem == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 
 			if (materialStyleName == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 
 			checkParameterDefinitionRoomMaterialType();
 			RrxParameterDefinitionShared def = mParameterDefinitionRoomMaterialStyle;
 			if (def == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			return def.setParameter(elem, materialStyleName);
 		}
@@ -240,16 +240,16 @@ namespace Jalranix.RrxDataManagers
 		/// </summary>
 		public ResultStatus setMaterialStyleNameToRooms(RrxRoomMaterialStyleDataArray arr)
 		{
-			ResultStatus resStatus = ResultStatus.kSuccess;
+			ResultStatus resStatus = ResultStatus.kOk;
 			if (arr == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 
 			checkParameterDefinitionRoomMaterialType();
 			if (mParameterDefinitionRoomMaterialStyle == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			int i = 0;
 			int n = arr.size();
@@ -272,20 +272,20 @@ namespace Jalranix.RrxDataManagers
 		/// </summary>
 		public ResultStatus convertMaterialElementArrayToNames(RrxElementIdArray materials, RrxArray arr)
 		{
-			RrxResourceManager pManager = RrxResourceManagerProvider.getResourceManager(Modules.kModuleMaterials);
+			RrxResourceManager pManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
 
 			if (materials == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 
 			if (pManager == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			if (arr == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			arr.removeAll();
 
@@ -307,12 +307,12 @@ namespace Jalranix.RrxDataManagers
 				String sMaterialNotAvail = pManager.getString("Str_Material_NotAvailable");
 				if (sMaterialNotAvail == null)
 				{
-					return ResultStatus.kInternalError;
+					return ResultStatus.kError;
 				}
 				arr.add(sMaterialNotAvail);
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 
@@ -323,15 +323,15 @@ namespace Jalranix.RrxDataManagers
 		public ResultStatus convertMaterialElementArrayToNames(RrxElementIdArray materials, ref string names)
 		{
 			string sMaterials;
-			RrxResourceManager pManager = RrxResourceManagerProvider.getResourceManager(Modules.kModuleMaterials);
+			RrxResourceManager pManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
 
 			if (pManager == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			if (materials == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 
 			sMaterials = materials.toString();
@@ -341,7 +341,7 @@ namespace Jalranix.RrxDataManagers
 				names = pManager.getString("Str_Material_NotAvailable");
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 		#endregion
 
@@ -389,7 +389,7 @@ namespace Jalranix.RrxDataManagers
 				if (noMaterialElement == null)
 				{
 					string sNameForEmpty = "none";
-					RrxResourceManager pManager = RrxResourceManagerProvider.getResourceManager(Modules.kModuleMaterials);
+					RrxResourceManager pManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
 					if (pManager != null)
 					{
 						sNameForEmpty = pManager.getString("Str_Material_NotAvailable");

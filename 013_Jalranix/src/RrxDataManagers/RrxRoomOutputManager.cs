@@ -51,7 +51,7 @@ namespace Jalranix.RrxDataManagers
 
             if (outputManager == null)
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
             return outputManager.doRoomQntOutput(xltFile, style);

@@ -59,11 +59,11 @@ namespace Jalranix.RrxDataManagers
             {
                 DocumentClosingEventArgs closingArgs = args as DocumentClosingEventArgs;
                 if (closingArgs == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 Document document = closingArgs.Document as Document;
                 if (document == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 mCacheElementDataMap.remove(document);
 
@@ -132,14 +132,14 @@ namespace Jalranix.RrxDataManagers
                     break;
                 case 2:
                     data = new RrxWallSurfaceSubareaData();
-                    if (CalculationOptions.CalculationStandard == RoomBookStandard.kRBRichtlinie)
+                    if (CalculationOptions.CalculationStandard == RoomBookStandard.kDeu)
                         customManager = RrxManagerDeu.instance();
                     else
                         customManager = null;
                     break;
                 case 3:
                     data = new RrxFloorSlabSurfaceSubareaData();
-                    if (CalculationOptions.CalculationStandard == RoomBookStandard.kRBRichtlinie)
+                    if (CalculationOptions.CalculationStandard == RoomBookStandard.kDeu)
                         customManager = RrxManagerDeu.instance();
                     else
                         customManager = null;
@@ -149,7 +149,7 @@ namespace Jalranix.RrxDataManagers
             }
             RrxStandardData standardData = data as RrxStandardData;
             if (standardData == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             RrxCustomData customData = null;
             if (customManager != null)
@@ -169,14 +169,14 @@ namespace Jalranix.RrxDataManagers
                     break;
                 case 2:
                     standardData = new RrxWallSurfaceSubareaData();
-                    if (CalculationOptions.CalculationStandard == RoomBookStandard.kRBRichtlinie)
+                    if (CalculationOptions.CalculationStandard == RoomBookStandard.kDeu)
                         customManager = RrxManagerDeu.instance();
                     else
                         customManager = null;
                     break;
                 case 3:
                     standardData = new RrxFloorSlabSurfaceSubareaData();
-                    if (CalculationOptions.CalculationStandard == RoomBookStandard.kRBRichtlinie)
+                    if (CalculationOptions.CalculationStandard == RoomBookStandard.kDeu)
                         customManager = RrxManagerDeu.instance();
                     else
                         customManager = null;
@@ -186,7 +186,7 @@ namespace Jalranix.RrxDataManagers
             }
             RrxStandardData data = standardData as RrxStandardData;
             if (data == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             RrxCustomData customData = null;
             if (customManager != null)
@@ -213,7 +213,7 @@ namespace Jalranix.RrxDataManagers
                     using (RrxCalculationOptions RoomBookStandardCheck = new RrxCalculationOptions())
                     {
                         RoomBookStandardCheck.getParameters(null);
-                        if (RoomBookStandardCheck.CalculationStandard == RoomBookStandard.kUnconstrained)
+                        if (RoomBookStandardCheck.CalculationStandard == RoomBookStandard.kInvalid)
                             standard = RoomBookStandardByApplication;
                         else
                             standard = RoomBookStandardCheck.CalculationStandard;
@@ -221,7 +221,7 @@ namespace Jalranix.RrxDataManagers
                 }
                 if (standard != RoomBookStandard.kInternational)
                 {
-                    if (standard == RoomBookStandard.kRBRichtlinie)
+                    if (standard == RoomBookStandard.kDeu)
                         mRoomBookCustomManager = RrxManagerDeu.instance();
 
                     if (mRoomBookCustomManager != null)
@@ -246,7 +246,7 @@ namespace Jalranix.RrxDataManagers
         {
             if (mRoomBookCustomManager == null && roomBookStandard != RoomBookStandard.kInternational)
             {
-                if (roomBookStandard == RoomBookStandard.kRBRichtlinie)
+                if (roomBookStandard == RoomBookStandard.kDeu)
                 {
                     mRoomBookCustomManager = RrxManagerDeu.instance();
                 }
@@ -300,7 +300,7 @@ namespace Jalranix.RrxDataManagers
             mRoomProfiles.deleteAll();
             mRoomProfilesAtComputationHeight.deleteAll();
 
-            mRoomBookStandardByApplication = RoomBookStandard.kUnconstrained;
+            mRoomBookStandardByApplication = RoomBookStandard.kInvalid;
             mRoomBookCustomManager = null;
 
             mnProgressRoomNumber = -1;
@@ -342,15 +342,15 @@ namespace Jalranix.RrxDataManagers
                 ResultStatus resultStatus;
 
                 if (projectResourceManager == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 if (roomQuantityCalculationStyle == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 RrxBodyManager.instance().TempView3DBox = null;
 
                 mRoomQuantityCalculationStyleTmp = new RrxRoomQuantityCalculationStyle();
                 if (mRoomQuantityCalculationStyleTmp == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 DateTime startTime = DateTime.Now;
                 mCurrentCalculationStartTime = startTime;
 
@@ -361,16 +361,16 @@ namespace Jalranix.RrxDataManagers
                 string output = roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kWall) ? "Yes" : "No";
                 RrxLogManager.instance().WriteLine("Wall surfaces: " + output);
 
-                output = roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kSlab) ? "Yes" : "No";
+                output = roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kCeiling) ? "Yes" : "No";
                 RrxLogManager.instance().WriteLine("Floor surfaces: " + output);
 
                 output = roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kCeiling) ? "Yes" : "No";
                 RrxLogManager.instance().WriteLine("Ceiling surfaces: " + output);
 
-                output = roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kCircumference) ? "Yes" : "No";
+                output = roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kRoomCircumference) ? "Yes" : "No";
                 RrxLogManager.instance().WriteLine("Room circumferences: " + output);
 
-                output = roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kFurnishing) ? "Yes" : "No";
+                output = roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kFurnitureObjects) ? "Yes" : "No";
                 RrxLogManager.instance().WriteLine("Furniture elements: " + output);
 
                 RrxLogManager.instance().WriteLine("Standard: " + RrxApplicationOptions.getIdFromRoomBookStandard(CalculationOptions.CalculationStandard));
@@ -409,7 +409,7 @@ namespace Jalranix.RrxDataManagers
                     RrxLogManager.instance().WriteLine("The international standard doesn't contain any settings");
                     RrxLogManager.instance().WriteLine(">");
                 }
-                else if (RoomBookStandardByProject == RoomBookStandard.kRBRichtlinie)
+                else if (RoomBookStandardByProject == RoomBookStandard.kDeu)
                 {
                     RrxManagerDeu.instance().writeSettingsToJournalFile();
                 }
@@ -418,9 +418,9 @@ namespace Jalranix.RrxDataManagers
                 if (roomQuantityCalculationAlgorithm != null)
                 {
                     algorithmCustom = null;
-                    if (standard != RoomBookStandard.kUnconstrained)
+                    if (standard != RoomBookStandard.kInvalid)
                     {
-                        if (standard == RoomBookStandard.kRBRichtlinie)
+                        if (standard == RoomBookStandard.kDeu)
                             algorithmCustom = new RrxAlgorithmDeu(roomQuantityCalculationAlgorithm);
                     }
                 }
@@ -508,11 +508,11 @@ namespace Jalranix.RrxDataManagers
         {
             RrxRoomQuantityCalculationStyle calculationStyle = mCurrentRoomQuantityCalculationStyle;
             if (calculationStyle == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             RrxRoomQuantityCalculationStyle calculationStyleCashe = mRoomQuantityCalculationStyleTmp;
             if (calculationStyleCashe == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             mbUpdateInProgress = true;
 
@@ -684,12 +684,12 @@ namespace Jalranix.RrxDataManagers
         public ResultStatus getOutputTemplateFiles(RrxArray arr)
         {
             if (arr == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             arr.removeAll();
 
             string outputFullPath = RrxRoomOutputManager.instance().getOutputFullPath();
             if (outputFullPath == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             RrxArray templateFiles = new RrxArray();
             ResultStatus resultStatus = RrxUiManagerBase.instanceBase().getExcelTemplates(outputFullPath, ref templateFiles);
@@ -720,13 +720,13 @@ namespace Jalranix.RrxDataManagers
         public ResultStatus getAllRoomsInProject(ElementArray rooms, bool includeLink)
         {
             if (rooms == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (mAllRoomsInProject == null)
             {
                 mAllRoomsInProject = new ElementArray();
                 if (mAllRoomsInProject == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 RrxRoomManagerBase.instanceBase().getAllRoomsInProject(mAllRoomsInProject, includeLink);
             }
             return RrxUtil.copy(rooms, mAllRoomsInProject);
@@ -748,7 +748,7 @@ namespace Jalranix.RrxDataManagers
 
             FilteredElementCollector collector = new FilteredElementCollector(RrxContext.currentContext().document());
             if (collector == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             collector.WhereElementIsNotElementType();
             collector.OfCategory(BuiltInCategory.OST_RvtLinks);
             ICollection<Element> revitLinkInstances = collector.ToElements();
@@ -839,8 +839,8 @@ namespace Jalranix.RrxDataManagers
             createData(ref standardData, 0);
             calculationOptions1 = standardData as RrxCalculationOptions;
             if (calculationOptions1 == null)
-                return ResultStatus.kInvalidArgument;
-            if (calculationOptions1.getParameters(null) == ResultStatus.kOptionsMandatoryFile)
+                return ResultStatus.kInvalidInput;
+            if (calculationOptions1.getParameters(null) == ResultStatus.kFileNotFound)
             {
                 RrxResourceManagerProvider.reset();
                 RrxResourceManagerProvider.setProjectCulture(CalculationOptions.FirstCalculationCulture);
@@ -858,7 +858,7 @@ namespace Jalranix.RrxDataManagers
         public ResultStatus updateCultureToProjectResource(Culture culture)
         {
             RrxParameterDefinitionShared parameterDefinition = null;
-            RrxResourceManager projectResourceManager = RrxResourceManagerProvider.getProjectResourceManager(Modules.kCommon, RrxUtil.getCommonAssembly(), culture);
+            RrxResourceManager projectResourceManager = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase, RrxUtil.getCommonAssembly(), culture);
             RrxDictionaryFamilyGroupData dictionary = RrxDictionaryManager.instance().getDictionary("DACH_DICTIONARY_RBI_MATERIAL_STYLE", -1, false) as RrxDictionaryFamilyGroupData;
             if (dictionary != null)
             {
@@ -973,15 +973,15 @@ namespace Jalranix.RrxDataManagers
                     if (mCurrentRoomQuantityCalculationStyle != null && mCurrentRoomQuantityCalculationStyle.CalculationRangeStyle.ConsideredHeightWidth == ConsideredHeightWidth.kConstructionDependent)
                     {
                         parameter = elem.get_Parameter(BuiltInParameter.WINDOW_WIDTH);
-                        if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEqual || parameter == null)
+                        if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEquals || parameter == null)
                         {
                             if (elementType != null)
                                 parameter = elementType.get_Parameter(BuiltInParameter.WINDOW_WIDTH);
                         }
-                        if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEqual || parameter == null)
+                        if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEquals || parameter == null)
                         {
                             parameter = elem.get_Parameter(BuiltInParameter.DOOR_WIDTH);
-                            if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEqual || parameter == null)
+                            if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEquals || parameter == null)
                             {
                                 if (elementType != null)
                                     parameter = elementType.get_Parameter(BuiltInParameter.DOOR_WIDTH);
@@ -991,15 +991,15 @@ namespace Jalranix.RrxDataManagers
                     else
                     {
                         parameter = elem.get_Parameter(BuiltInParameter.DOOR_WIDTH);
-                        if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEqual || parameter == null)
+                        if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEquals || parameter == null)
                         {
                             if (elementType != null)
                                 parameter = elementType.get_Parameter(BuiltInParameter.DOOR_WIDTH);
                         }
-                        if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEqual || parameter == null)
+                        if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEquals || parameter == null)
                         {
                             parameter = elem.get_Parameter(BuiltInParameter.WINDOW_WIDTH);
-                            if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEqual || parameter == null)
+                            if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEquals || parameter == null)
                             {
                                 if (elementType != null)
                                     parameter = elementType.get_Parameter(BuiltInParameter.WINDOW_WIDTH);
@@ -1047,7 +1047,7 @@ namespace Jalranix.RrxDataManagers
         public ResultStatus getFaceBody(RrxFaceData faceData, double dWidth, ref Body body)
         {
             if (faceData == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (faceData.BodyIndex < 0)
             {
@@ -1058,23 +1058,23 @@ namespace Jalranix.RrxDataManagers
 
                     RrxBodyTouchData touchData = faceData.TouchingProfile.getAt(0) as RrxBodyTouchData;
                     if (touchData == null)
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     touchData.get3DCurves(curvesArray);
 
                     XYZ perpendicular = RrxUtil.perpendicular(touchData.PlaneDirection);
                     if (perpendicular == null)
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     perpendicular = perpendicular.Normalize() * dWidth;
 
                     Transform translate = Transform.CreateTranslation(perpendicular);
                     if (translate == null)
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
 
                     RrxGeometryUtils.transformCurves(curvesArray, translate);
 
                     Body faceBody = new Body();
                     if (faceBody == null)
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
 
                     perpendicular = perpendicular * (dWidth * -2);
                     faceBody.extrude(curvesArray, perpendicular, 0.0);
@@ -1092,7 +1092,7 @@ namespace Jalranix.RrxDataManagers
             {
                 Body returnBody = mFaceBodyMap.getAt(faceData.BodyIndex) as Body;
                 body = returnBody;
-                return (returnBody != null) ? ResultStatus.kOk : ResultStatus.kInvalidArgument;
+                return (returnBody != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
             }
             return ResultStatus.kInvalidInput;
         }
@@ -1104,7 +1104,7 @@ namespace Jalranix.RrxDataManagers
         public ResultStatus removeTagsFromElements(RrxArray arr)
         {
             if (arr == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             RrxQuantityIdData quantityIdData = null;
             for (int i = arr.size() - 1; i >= 0; --i)
@@ -1201,9 +1201,9 @@ namespace Jalranix.RrxDataManagers
         public ResultStatus getElementsForIsolate(RrxElementIdArray elements, RrxElementIdArray ids)
         {
             if (elements == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (ids == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             for (int i = 0, size = elements.Size; i < size; ++i)
             {
                 Element element = elements.getElementAt(i);
@@ -1224,9 +1224,9 @@ namespace Jalranix.RrxDataManagers
         public ResultStatus setIgnoreFlag(RrxSurfaceDataArray arrSurfaces, bool bIgnored)
         {
             if (arrSurfaces == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (arrSurfaces.size() <= 0)
-                return ResultStatus.kInvalidContext;
+                return ResultStatus.kInvalidInput;
             for (int i = 0, size = arrSurfaces.size(); i < size; ++i)
             {
                 RrxSurfaceData surfaceData = arrSurfaces.getAt(i) as RrxSurfaceData;
@@ -1254,7 +1254,7 @@ namespace Jalranix.RrxDataManagers
         public ResultStatus setIgnoreFlag(RrxRoomQuantityData roomData, bool bIgnored)
         {
             if (roomData == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             setIgnoreFlag(roomData.WallSurfaces, bIgnored);
             setIgnoreFlag(roomData.FloorSurfaces, bIgnored);
             setIgnoreFlag(roomData.SlabSurfaces, bIgnored);
@@ -1272,11 +1272,11 @@ namespace Jalranix.RrxDataManagers
         {
             Body bodyElemInRoomPart = null;
             if (bodyElemInRoom == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (elemId == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (elementIds == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             bool boolFirstNoneMatchingElement = false;
             foreach (Element element in elementIds)
             {
@@ -1293,7 +1293,7 @@ namespace Jalranix.RrxDataManagers
 
                     // Only elements whose body really intersects are subtracted; the intersection
                     // result is only a test and is disposed at once.
-                    if (bodyElemInRoom.boolOperSolid(bodyNextElement, RrxBoolOperType.kIntersection, ref bodyElemInRoomPart) == ResultStatus.kOk
+                    if (bodyElemInRoom.boolOperSolid(bodyNextElement, RrxBoolOperType.kBoolOperIntersect, ref bodyElemInRoomPart) == ResultStatus.kOk
                         && RrxGeometryUtils.isValidSolid(bodyElemInRoomPart) == true)
                     {
                         if (bodyElemInRoomPart != null)
@@ -1307,7 +1307,7 @@ namespace Jalranix.RrxDataManagers
                         // may become the first.
                         if ((boolFirstNoneMatchingElement == false) && (objectInstance != null))
                         {
-                            if (bodyElemInRoom.boolOperSolid(bodyNextElement, RrxBoolOperType.kDifference, ref bodyElemInRoomPart) == ResultStatus.kOk
+                            if (bodyElemInRoom.boolOperSolid(bodyNextElement, RrxBoolOperType.kBoolOperSubtract, ref bodyElemInRoomPart) == ResultStatus.kOk
                                 && RrxGeometryUtils.isValidSolid(bodyElemInRoomPart) == true)
                             {
                                 bodyElemInRoom = bodyElemInRoomPart;
@@ -1324,7 +1324,7 @@ namespace Jalranix.RrxDataManagers
                         }
                         else
                         {
-                            bodyElemInRoom.boolOperSolid2(bodyNextElement, RrxBoolOperType.kDifference);
+                            bodyElemInRoom.boolOperSolid2(bodyNextElement, RrxBoolOperType.kBoolOperSubtract);
                         }
                         boolFirstNoneMatchingElement = true;
                     }
@@ -1352,10 +1352,10 @@ namespace Jalranix.RrxDataManagers
         private ResultStatus addRoomGroupDataToArray(RrxRoomQuantityCalculationStyle style, ElementArray styleRoomSelection, RevitLinkInstance linkInstance, ElementArray rooms, ElementArray roomsComputed, ElementArray roomsToCompute, RrxRoomGroupQuantityData roomGroupQuantityData)
         {
             if (style == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (roomGroupQuantityData == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             roomsToCompute.Clear();
             for (int i = 0, size = rooms.Size; i < size; ++i)
@@ -1392,7 +1392,7 @@ namespace Jalranix.RrxDataManagers
 
             // An empty result reports kInvalidContext so the caller can skip the group.
             if (roomsToCompute.Size == 0)
-                return ResultStatus.kInvalidContext;
+                return ResultStatus.kInvalidInput;
 
             roomGroupQuantityData.RoomDataArray.Context = -4;
             if (roomGroupQuantityData.RoomDataArray.IsSorted == false)
@@ -1437,18 +1437,18 @@ namespace Jalranix.RrxDataManagers
         {
             ResultStatus resultStatus = ResultStatus.kOk;
             if (algorithmStandard == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             algorithmCustom = null;
 
-            if (roomBookStandard == RoomBookStandard.kUnconstrained)
-                resultStatus = ResultStatus.kNotDefined;
-            else if (roomBookStandard == RoomBookStandard.kRBRichtlinie)
+            if (roomBookStandard == RoomBookStandard.kInvalid)
+                resultStatus = ResultStatus.kNotSet;
+            else if (roomBookStandard == RoomBookStandard.kDeu)
             {
                 RrxAlgorithmDeu algorithmDeu = new RrxAlgorithmDeu(algorithmStandard);
                 algorithmCustom = algorithmDeu;
                 if (algorithmCustom == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
             }
             return resultStatus;
         }
@@ -1468,7 +1468,7 @@ namespace Jalranix.RrxDataManagers
             ResultStatus resultStatus = createData(ref standardData, 0, value);
             mCalculationOptions = standardData as RrxCalculationOptions;
             if (mCalculationOptions == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             mCalculationOptions.CalculationStandard = value;
             mCalculationOptions.resetToDefault();
 
@@ -1486,11 +1486,11 @@ namespace Jalranix.RrxDataManagers
             Body bodyFullRoomClosedShellNetPart = null;
 
             if (elem == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (roomCacheData == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (roomProfile == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (roomCacheData.FullRoomClosedShellNet == null)
             {
                 if (roomCacheData.SpatialGeometry.UseRoomClosedShell)
@@ -1499,7 +1499,7 @@ namespace Jalranix.RrxDataManagers
                     roomCacheData.FullRoomClosedShellNet = new Body(roomCacheData.FullRoomClosedShell);
             }
             if (roomCacheData.FullRoomClosedShellNet == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             RrxCacheWallData wallCacheData = cacheElementData as RrxCacheWallData;
             if (wallCacheData != null)
             {
@@ -1513,7 +1513,7 @@ namespace Jalranix.RrxDataManagers
                     boolReferenceInOuterContour = roomProfile.containsReference(elem.Id);
                     if (boolReferenceInOuterContour == false && roomCacheData.FullRoomClosedShell != null)
                     {
-                        Body bodyCheck = roomCacheData.FullRoomClosedShell.boolOper(wallCacheData.BodyWithoutSubtractions, RrxBoolOperType.kIntersection);
+                        Body bodyCheck = roomCacheData.FullRoomClosedShell.boolOper(wallCacheData.BodyWithoutSubtractions, RrxBoolOperType.kBoolOperIntersect);
                         if (bodyCheck == null || bodyCheck.Volume < 0.01)
                             boolWallOnOuterContour = true;
                         if (bodyCheck != null)
@@ -1533,7 +1533,7 @@ namespace Jalranix.RrxDataManagers
                 // listed in SWallElements.
                 if ((boolWallOnOuterContour || wallCacheData.Openings.Size > 0 || boolReferenceInOuterContour == false) && wallKind == WallKind.Basic)
                 {
-                    if (roomCacheData.FullRoomClosedShellNet.bodyInterfereConst(wallCacheData.BodyWithoutSubtractions) == RrxBodyInterferenceType.kIntersecting)
+                    if (roomCacheData.FullRoomClosedShellNet.bodyInterfereConst(wallCacheData.BodyWithoutSubtractions) == RrxBodyInterferenceType.kBodiesInterfere)
                     {
                         using (Body bodyStretchedWallHeight = new Body(wallCacheData.BodyWithoutSubtractions))
                         {
@@ -1543,7 +1543,7 @@ namespace Jalranix.RrxDataManagers
                             // the wall.
                             bodyStretchedWallHeight.stretch(XYZ.BasisZ, 1.1);
                             bodyStretchedWallHeight.stretch(-XYZ.BasisZ, 1.1);
-                            Body bodyAfterBoolOper = roomCacheData.FullRoomClosedShellNet.boolOper(bodyStretchedWallHeight, RrxBoolOperType.kDifference);
+                            Body bodyAfterBoolOper = roomCacheData.FullRoomClosedShellNet.boolOper(bodyStretchedWallHeight, RrxBoolOperType.kBoolOperSubtract);
                             if (bodyAfterBoolOper == null)
                                 return ResultStatus.kOk;
 
@@ -1597,7 +1597,7 @@ namespace Jalranix.RrxDataManagers
                 RrxCacheFloorCeilingData floorCeilingData = cacheElementData as RrxCacheFloorCeilingData;
                 if (floorCeilingData != null)
                 {
-                    bodyFullRoomClosedShellNetPart = roomCacheData.FullRoomClosedShellNet.boolOper(floorCeilingData.Body, RrxBoolOperType.kDifference);
+                    bodyFullRoomClosedShellNetPart = roomCacheData.FullRoomClosedShellNet.boolOper(floorCeilingData.Body, RrxBoolOperType.kBoolOperSubtract);
                     if (bodyFullRoomClosedShellNetPart != null)
                     {
                         // A floor or ceiling cut is kept only when it does not increase the
@@ -1690,7 +1690,7 @@ namespace Jalranix.RrxDataManagers
         private readonly RrxArray mRoomProfiles = null;
         private readonly RrxArray mRoomProfilesAtComputationHeight = null;
 
-        private RoomBookStandard mRoomBookStandardByApplication = RoomBookStandard.kUnconstrained;
+        private RoomBookStandard mRoomBookStandardByApplication = RoomBookStandard.kInvalid;
         private RrxICustomManager mRoomBookCustomManager = null;
 
         private int mnProgressRoomNumber = -1;
@@ -1775,7 +1775,7 @@ namespace Jalranix.RrxDataManagers
                         return null;
                     }
                     ResultStatus resultStatus = mCalculationOptions.getParameters(null);
-                    if (resultStatus == ResultStatus.kOptionsMandatoryFile)
+                    if (resultStatus == ResultStatus.kFileNotFound)
                     {
                         resultStatus = importOldOptions();
                         if (resultStatus != ResultStatus.kOk)
@@ -1813,7 +1813,7 @@ namespace Jalranix.RrxDataManagers
                     _ = CalculationOptions;
                 RrxCalculationOptions calculationOptions = mCalculationOptions;
                 if (calculationOptions == null)
-                    return RoomBookStandard.kUnconstrained;
+                    return RoomBookStandard.kInvalid;
                 return calculationOptions.CalculationStandard;
             }
         }
@@ -1824,7 +1824,7 @@ namespace Jalranix.RrxDataManagers
         {
             get
             {
-                if (mRoomBookStandardByApplication == RoomBookStandard.kUnconstrained)
+                if (mRoomBookStandardByApplication == RoomBookStandard.kInvalid)
                 {
                     using (RrxApplicationOptions appOptions = new RrxApplicationOptions())
                     {
@@ -1850,7 +1850,7 @@ namespace Jalranix.RrxDataManagers
 
         public RrxICustomManager get_RoomBookCustomManager(RoomBookStandard std)
         {
-            if (std == RoomBookStandard.kRBRichtlinie)
+            if (std == RoomBookStandard.kDeu)
                 return RrxManagerDeu.instance();
             return null;
         }
@@ -1866,7 +1866,7 @@ namespace Jalranix.RrxDataManagers
             {
                 if (std == RoomBookStandard.kInternational)
                     return this;
-                if (std == RoomBookStandard.kRBRichtlinie)
+                if (std == RoomBookStandard.kDeu)
                     return RrxManagerDeu.instance();
                 return null;
             }

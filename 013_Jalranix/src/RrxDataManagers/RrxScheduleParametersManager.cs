@@ -40,10 +40,10 @@ namespace Jalranix.RrxDataManagers
         /// <Summary>Set the specified parameter as the project resource (overloaded methods)</Summary>
         public Jalranix.RrxEnums.ResultStatus setParameter(Autodesk.Revit.DB.Element materialSpecialty, Jalranix.RrxEnums.Parameters param, Autodesk.Revit.DB.ElementId val)
         {
-            if (materialSpecialty == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+            if (materialSpecialty == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             // Only the type name is accepted for an ElementId value; every other parameter returns
             // kFalse.
-            if (param != Jalranix.RrxEnums.Parameters.kRoomMaterial_TypeName) { return Jalranix.RrxEnums.ResultStatus.kFalse; }
+            if (param != Jalranix.RrxEnums.Parameters.kRoomMaterial_TypeName) { return Jalranix.RrxEnums.ResultStatus.kNotFound; }
             // The definitions are loaded lazily on the first set. If the group was missing, the
             // array stays empty and loading is tried again on every call.
             if (mParameterDefinitions.size() == 0)
@@ -56,14 +56,14 @@ namespace Jalranix.RrxDataManagers
             // parameter handled here falls inside the
             // CompletePaint..CompletePaintTrimPaintProductId range.
             Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int)param - (int)Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint) as Jalranix.RrxParameters.RrxParameterDefinition;
-            if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+            if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             return (pParamDef.setParameter(materialSpecialty, val));
         }
         /*****************************************************************************************/
         /// <Summary>Set the specified parameter as the project resource (overloaded methods)</Summary>
         public Jalranix.RrxEnums.ResultStatus setParameter(Autodesk.Revit.DB.Element materialSpecialty, Jalranix.RrxEnums.Parameters param, double val)
         {
-            if (materialSpecialty == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+            if (materialSpecialty == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             // Each overload accepts only the parameters whose values have its type; any other
             // parameter returns kFalse without touching the element.
             switch (param)
@@ -83,17 +83,17 @@ namespace Jalranix.RrxDataManagers
                     }
                     // Same offset indexing as the ElementId overload.
                     Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int) param - (int)Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint) as Jalranix.RrxParameters.RrxParameterDefinition;
-                    if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+                    if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
                     return (pParamDef.setParameter(materialSpecialty, val));
                 default:
-                    return (Jalranix.RrxEnums.ResultStatus.kFalse);
+                    return (Jalranix.RrxEnums.ResultStatus.kNotFound);
             }
         }
         /*****************************************************************************************/
         /// <Summary>Set the specified parameter as the project resource (overloaded methods)</Summary>
         public Jalranix.RrxEnums.ResultStatus setParameter(Autodesk.Revit.DB.Element materialSpecialty, Jalranix.RrxEnums.Parameters param, int val)
         {
-            if (materialSpecialty == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+            if (materialSpecialty == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             switch (param)
             {
                 case Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint:
@@ -109,17 +109,17 @@ namespace Jalranix.RrxDataManagers
                     }
                     // Same offset indexing as the ElementId overload.
                     Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int)param - (int)Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint) as Jalranix.RrxParameters.RrxParameterDefinition;
-                    if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+                    if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
                     return (pParamDef.setParameter(materialSpecialty, val));
                 default:
-                    return (Jalranix.RrxEnums.ResultStatus.kFalse);
+                    return (Jalranix.RrxEnums.ResultStatus.kNotFound);
             }
         }
         /*****************************************************************************************/
         /// <Summary>Set the specified parameter as the project resource (overloaded methods)</Summary>
         public Jalranix.RrxEnums.ResultStatus setParameter(Autodesk.Revit.DB.Element materialSpecialty, Jalranix.RrxEnums.Parameters param, string val)
         {
-            if (materialSpecialty == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+            if (materialSpecialty == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             switch (param)
             {
                 case Jalranix.RrxEnums.Parameters.kRoomMaterial_Project_StyleName:
@@ -148,10 +148,10 @@ namespace Jalranix.RrxDataManagers
                     }
                     // Same offset indexing as the ElementId overload.
                     Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int)param - (int)Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint) as Jalranix.RrxParameters.RrxParameterDefinition;
-                    if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+                    if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
                     return (pParamDef.setParameter(materialSpecialty, val));
                 default:
-                    return (Jalranix.RrxEnums.ResultStatus.kFalse);
+                    return (Jalranix.RrxEnums.ResultStatus.kNotFound);
             }
         }
         /*****************************************************************************************/
@@ -189,7 +189,7 @@ namespace Jalranix.RrxDataManagers
         public Jalranix.RrxEnums.ResultStatus resetProjectResource()
         {
             Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
-            if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+            if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             // Parameters that are not shared definitions are skipped silently.
             for (Jalranix.RrxEnums.Parameters param = Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint; param <= Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintTrimPaintProductId; param++)
             {
@@ -199,7 +199,7 @@ namespace Jalranix.RrxDataManagers
                     pDefinition.resetProjectResource();
                 }
             }
-            return Jalranix.RrxEnums.ResultStatus.kNoError;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -208,7 +208,7 @@ namespace Jalranix.RrxDataManagers
         public Jalranix.RrxEnums.ResultStatus setCultureToProjectResource(Jalranix.RrxEnums.Culture culture)
         {
             Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
-            if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+            if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             // The culture is set on the group first and then on each shared definition in the
             // range.
             pGroup.setCultureToProjectResource(culture);
@@ -220,7 +220,7 @@ namespace Jalranix.RrxDataManagers
                     pDefinition.setCultureToProjectResource(culture);
                 }
             }
-            return Jalranix.RrxEnums.ResultStatus.kNoError;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -273,7 +273,7 @@ namespace Jalranix.RrxDataManagers
 
 
             Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
-            if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullInput; }
+            if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
 
             // The definitions are created in list order; entries missing from the group or not
             // shared are skipped.
@@ -286,7 +286,7 @@ namespace Jalranix.RrxDataManagers
                 }
             }
 
-            return Jalranix.RrxEnums.ResultStatus.kNoError;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         #endregion  // Methods

@@ -134,7 +134,7 @@ namespace Jalranix.RrxUi
 
         public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
             if (theResourceManager == null)
                 return;
@@ -283,7 +283,7 @@ namespace Jalranix.RrxUi
 
         private void mComboBoxStandard_SelectedIndexChanged(object sender, EventArgs e)
         {
-            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
             if (theResourceManager == null)
                 return;
@@ -305,7 +305,7 @@ namespace Jalranix.RrxUi
         private void OK_Click(object sender, EventArgs e)
         {
             TaskDialogButtons localResult = default(TaskDialogButtons);
-            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
             // the data is passed back to the caller and checked in its OK_Click, except
             // the change of the standard, which is handled by this dialog
@@ -385,7 +385,7 @@ namespace Jalranix.RrxUi
                         catch (Exception)
                         {
                             // inform the user about such problem
-                            RrxResourceManager theResourceManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kBase);
+                            RrxResourceManager theResourceManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
                             if (theResourceManager1 != null)
                             {
                                 RrxUiManager.instance().showTaskDialog_Error((System.Windows.Forms.IWin32Window)RrxUiManager.instance().getCurrentDialog(),

@@ -34,7 +34,7 @@ namespace Jalranix.RrxUi
             // close that arrives without it is ignored.
             if( mPropertyButton != null )
             {
-                RrxResourceManager rrxResManMat = RrxResourceManagerProvider.getResourceManager( Modules.kModuleMaterials );
+                RrxResourceManager rrxResManMat = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
                 if( rrxResManMat != null )
                 {
                     if( res == DialogResult.OK )
@@ -91,7 +91,7 @@ namespace Jalranix.RrxUi
             }
 
             // Set data to embedded properties editor.
-            RrxResourceManager rrxResMan = RrxResourceManagerProvider.getResourceManager( Modules.kModuleMaterials );
+            RrxResourceManager rrxResMan = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
             RrxUiDialogPropertiesData dataDlg = dlgPropsData;
             if( ( rrxResMan != null ) && ( dataDlg != null ) )
             {
@@ -132,7 +132,7 @@ namespace Jalranix.RrxUi
 
         public virtual void getHelpPage( ref string helpFileName, ref string helpPage )
         {
-            RrxResourceManager rrxResMan = RrxResourceManagerProvider.getResourceManager( Modules.kModuleMaterials );
+            RrxResourceManager rrxResMan = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
             if( rrxResMan != null )
             {
                 string fileName = rrxResMan.getString( "Help_FileName" );
@@ -176,7 +176,7 @@ namespace Jalranix.RrxUi
             {
                 return dataDlg.getCurrentData( ref data );
             }
-            return ResultStatus.kRrxStatus_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -199,15 +199,15 @@ namespace Jalranix.RrxUi
                         if( ( mPropertyMultiple.Name == RrxUiStringResources.getString( RrxUiStringResources.EStrings.kMaterialType_PropMaterials ) ) &&
                                 ( mPropertyButton.Name == "_Custom_" ) )
                         {
-                            RrxResourceManager resManMat = RrxResourceManagerProvider.getResourceManager( Modules.kModuleMaterials );
+                            RrxResourceManager resManMat = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
                             RrxResourceManager resManCmd = RrxResourceManagerProvider.getResourceManager( Modules.kModuleCommands );
                             if( resManMat == null )
                             {
-                                return ResultStatus.kRrxStatus_Undefined;
+                                return ResultStatus.kNotSet;
                             }
                             if( resManCmd == null )
                             {
-                                return ResultStatus.kRrxStatus_Undefined;
+                                return ResultStatus.kNotSet;
                             }
                             materials = new RrxElementIdArray();
                             string title;
@@ -238,11 +238,11 @@ namespace Jalranix.RrxUi
                                 mDialogMaterialsSelection.showDialog();
                                 return result;
                             }
-                            return ResultStatus.kRrxStatus_Undefined;
+                            return ResultStatus.kNotSet;
                         }
                     }
                 }
-                return ResultStatus.kRrxStatus_Success;
+                return ResultStatus.kOk;
             }
             finally
             {
@@ -265,7 +265,7 @@ namespace Jalranix.RrxUi
                         RrxPropertyBase prop = obj as RrxPropertyBase;
                         if( prop == null )
                         {
-                            return ResultStatus.kRrxStatus_Undefined;
+                            return ResultStatus.kNotSet;
                         }
                         // Only a change of the Source property can switch a group between
                         // by-element and custom materials, so other child states leave the buttons
@@ -332,16 +332,16 @@ namespace Jalranix.RrxUi
                         // kRrxStatus_Cancel is returned so the removal does not go ahead.
                         if( RrxMaterialsManager.instance().isMaterialStyleApplied( materialStyle ) == true )
                         {
-                            RrxResourceManager resMan = RrxResourceManagerProvider.getResourceManager( Modules.kModuleMaterials );
+                            RrxResourceManager resMan = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
                             if( resMan == null )
                             {
-                                return ResultStatus.kRrxStatus_Undefined;
+                                return ResultStatus.kNotSet;
                             }
                             string title        = resMan.getString( "TaskDialog_Title_MaterialAlreadyApplied" );
                             string instructions = resMan.getString( "TaskDialog_Instr_MaterialAlreadyApplied" );
                             // Display warning dialog on not allowed removing a Material Style which is already applied to rooms.
                             RrxUiManager.instance().showTaskDialog_Instruction( RrxUiManager.instance().getCurrentDialog(), title, instructions, TaskDialogButtons.kButtonOK );
-                            return ResultStatus.kRrxStatus_Cancel;
+                            return ResultStatus.kTransactionAborted;
                         }
                         else
                         {
@@ -353,7 +353,7 @@ namespace Jalranix.RrxUi
                 default:
                     break;
             }
-            return ResultStatus.kRrxStatus_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -362,7 +362,7 @@ namespace Jalranix.RrxUi
         public virtual ResultStatus getSubDataArray( RrxIDataProperties data, ref RrxArray dataArr )
         {
             dataArr = null;
-            return ResultStatus.kRrxStatus_Success;
+            return ResultStatus.kOk;
         }
 
         #endregion // Dialog Editor

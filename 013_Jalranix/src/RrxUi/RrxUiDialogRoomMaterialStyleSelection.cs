@@ -54,7 +54,7 @@ namespace Jalranix.RrxUi
         this.mMaterialStyleGrid.PropertyArrayArray.DataPropertyEditor = this;
         this.mMaterialStyleGrid.PropertyArrayArray.ImageList = this.mImgLst16x16;
 
-        RrxResourceManager resourceMgrType = RrxResourceManagerProvider.getResourceManager(Modules.kRrxApplyMaterial);
+        RrxResourceManager resourceMgrType = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
         if (resourceMgrType != null)
         {
           // Column widths come from resources; without the resource manager the grid keeps the
@@ -123,7 +123,7 @@ namespace Jalranix.RrxUi
     public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
     {
       string id;
-      RrxResourceManager resourceMgrType = RrxResourceManagerProvider.getResourceManager(Modules.kRrxApplyMaterial);
+      RrxResourceManager resourceMgrType = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
       if (resourceMgrType != null)
       {
         helpFileName = resourceMgrType.getString("Help_FileName");
@@ -207,12 +207,12 @@ namespace Jalranix.RrxUi
     {
       // This editor supplies no data of its own; returning kNoPropertyEvent leaves grid handling
       // to its default.
-      return RrxEnums.ResultStatus.kNoPropertyEvent;
+      return RrxEnums.ResultStatus.kNotFound;
     }
 
     public virtual RrxEnums.ResultStatus startSubdialog(object value)
     {
-      return RrxEnums.ResultStatus.kNoPropertyEvent;
+      return RrxEnums.ResultStatus.kNotFound;
     }
 
     public virtual RrxEnums.ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
@@ -395,7 +395,7 @@ namespace Jalranix.RrxUi
 
     private void btnRoomHighlight_Click(object sender, EventArgs e)
     {
-      RrxResourceManager resourceMgrType = RrxResourceManagerProvider.getResourceManager(Modules.kUI);
+      RrxResourceManager resourceMgrType = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
       if (resourceMgrType != null)
       {
         // Highlighting needs whole rows selected; selecting single cells gives a message instead.

@@ -142,7 +142,7 @@ namespace Jalranix.RrxUi
         public virtual void getHelpPage( ref string helpFileName, ref string helpPage )
         {
             RrxDataManagers.RrxResourceManager resourceManager =
-                RrxResourceManagerProvider.getResourceManager( Modules.kRoombook );
+                RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
             if (resourceManager != null)
             {
                 string _helpFileName = resourceManager.getString( "Help_FileName" );
@@ -246,7 +246,7 @@ namespace Jalranix.RrxUi
         public override void subdialogClosed( RrxUiDialog dlg, DialogResult res )
         {
             RrxDataManagers.RrxResourceManager resourceManager =
-                RrxResourceManagerProvider.getResourceManager( Modules.kRoombook );
+                RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
             if (resourceManager != null)
             {
                 if (mDialogMaterialsSelection != null && mPropertyStringButton != null &&
@@ -286,7 +286,7 @@ namespace Jalranix.RrxUi
                             // The initial value is replaced as well, so the new materials count as
                             // the baseline and not as an edit.
                             mPropertyStringButton.Value.set_Status(
-                                PropertyStatus.kPropertyStatusChanged,
+                                PropertyStatus.kModified,
                                 false );
                             mPropertyStringButton.Value.ValueInitial = newData;
                             mPropertyStringButton.setValueCurrent( newData );
@@ -338,7 +338,7 @@ namespace Jalranix.RrxUi
                                         if (((string)valueCurrent).CompareTo( valueInitialOldStr ) == 0)
                                         {
                                             propertyLocal.Value.set_Status(
-                                                PropertyStatus.kPropertyStatusChanged, false );
+                                                PropertyStatus.kModified, false );
                                             propertyLocal.Value.ValueInitial = newData;
                                             propertyLocal.setValueCurrent( newData );
                                         }
@@ -362,7 +362,7 @@ namespace Jalranix.RrxUi
                                     if (((string)valueCurrent).CompareTo( valueInitialOldStr ) == 0)
                                     {
                                         property.Value.set_Status(
-                                            PropertyStatus.kPropertyStatusChanged,
+                                            PropertyStatus.kModified,
                                             false );
                                         property.Value.ValueInitial = newData;
                                         property.setValueCurrent( newData );
@@ -412,7 +412,7 @@ namespace Jalranix.RrxUi
 
         public virtual ResultStatus getCurrentData( ref RrxIDataProperties data )
         {
-            return ResultStatus.kNotSupported;
+            return ResultStatus.kNotImplementable;
         }
 
 
@@ -431,22 +431,22 @@ namespace Jalranix.RrxUi
                          RrxUiStringResources.
                          EStrings.
                          kSurfaceSubarea_PropMaterials) )
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
 
             RrxDataManagers.RrxResourceManager resourceManager =
-                RrxResourceManagerProvider.getResourceManager(Modules.kRoombook);
+                RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
 
             RrxDataManagers.RrxResourceManager generalResourceManager =
-                RrxResourceManagerProvider.getResourceManager(Modules.kGeneral);
+                RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
             if (resourceManager == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (generalResourceManager == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             RrxPropertyArray parrArray =
@@ -499,7 +499,7 @@ namespace Jalranix.RrxUi
                 // default command link, ends here without opening it.
                 if ( TaskDialogButtons.kYes != result)
                 {
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
             }
 
@@ -530,11 +530,11 @@ namespace Jalranix.RrxUi
 
                     mDialogMaterialsSelection.showDialog();
 
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
             }
 
-            return ResultStatus.kInvalidArgument;
+            return ResultStatus.kInvalidInput;
         }
 
 
@@ -543,17 +543,17 @@ namespace Jalranix.RrxUi
         {
             // While this flag is false, every grid event is ignored.
             if (Module1.ly == false)
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
 
             if ( propEvent == PropertyEvent.kPropertyItemMenuClick )
             {
                 MenuItems index = (MenuItems)obj;
-                if (index == MenuItems.kItemAdd)
+                if (index == MenuItems.kAdd)
                 {
                     doAddItem( ref result );
                 }
                 else
-                if (index == MenuItems.kItemAddSubArea)
+                if (index == MenuItems.kAddSelection)
                 {
                     // mSelectElements tells the selection callback whether whole elements or
                     // single faces are being picked.
@@ -561,23 +561,23 @@ namespace Jalranix.RrxUi
                     base.startSelection();
                 }
                 else
-                if (index == MenuItems.kItemAddSubAreaFace)
+                if (index == MenuItems.kAddFaceSelection)
                 {
                     mSelectElements = false;
                     base.startSelection();
                 }
                 else
-                if (index == MenuItems.kItemDel)
+                if (index == MenuItems.kDelete)
                 {
                     doDeleteRows( ref result );
                 }
                 else
-                if (index == MenuItems.kItemDelMaterialOverride)
+                if (index == MenuItems.kDeleteOverrides)
                 {
                     doDeleteMaterialOverrides( ref result );
                 }
                 else
-                if (index == MenuItems.kItemHighlight)
+                if (index == MenuItems.kHighlight)
                 {
                     if (canMakeHighlight( true ))
                         base.startHighlight();
@@ -588,7 +588,7 @@ namespace Jalranix.RrxUi
             if ( propEvent == PropertyEvent.kPropertyItemRefresh )
             {
                 MenuItems index = (MenuItems)obj;
-                if (index == MenuItems.kItemDel)
+                if (index == MenuItems.kDelete)
                 {
                     getDlgData();
                 }
@@ -598,13 +598,13 @@ namespace Jalranix.RrxUi
             {
                 RrxPropertyBase property = obj as RrxPropertyBase;
                 if (property == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 RrxSurfaceSubareaData subarea =
                     mPropertyGrid.PropertyArrayArray.getCurrentData() as
                         RrxSurfaceSubareaData;
                 if (subarea == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 if (RrxUiStringResources.getString(
                         RrxUiStringResources.EStrings.kWallSurface_PropDescription) ==
@@ -643,7 +643,7 @@ namespace Jalranix.RrxUi
 
                         RrxPropertyBase propertyBase = obj as RrxPropertyBase;
                         if ( propertyBase == null)
-                            return ResultStatus.kInvalidArgument;
+                            return ResultStatus.kInvalidInput;
 
                         // ValueCurrent is cast straight to bool, so the Ignore property must
                         // always hold a boolean.
@@ -683,7 +683,7 @@ namespace Jalranix.RrxUi
                                         // cannot be edited while the parent ignores them.
                                         mPropertyGrid.setStatus(
                                             rrxPropertyBase,
-                                            PropertyStatus.kPropertyStatusReadOnly,
+                                            PropertyStatus.kUiReadOnly,
                                             ignored );
                                         updateRow();
                                     }
@@ -718,7 +718,7 @@ namespace Jalranix.RrxUi
 
                     RrxPropertyBase propertyBase = obj as RrxPropertyBase;
                     if ( propertyBase == null )
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
 
                     string signText = propertyBase.Value.ValueCurrent as string;
 
@@ -738,7 +738,7 @@ namespace Jalranix.RrxUi
                 // Any handled change marks the current subarea as modified in this dialog.
                 subarea.DataModifiedInDialog = true;
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
 
@@ -746,10 +746,10 @@ namespace Jalranix.RrxUi
         {
             RrxSurfaceData surface = data as RrxSurfaceData;
             if (surface == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             dataArr = surface.FaceArray;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         #endregion
@@ -787,7 +787,7 @@ namespace Jalranix.RrxUi
 
         private ResultStatus addSubAreas(ElementArray elems)
         {
-            ResultStatus res = ResultStatus.kSuccess;
+            ResultStatus res = ResultStatus.kOk;
 
             RrxArray wallSubAreaList = new RrxArray();
 
@@ -809,17 +809,17 @@ namespace Jalranix.RrxUi
             // These checks run after the style swap above, so any early return here leaves the
             // dialog's style set as current.
             if (elems == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (faceArray == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             // wallSubAreaList was just constructed, so this check can never fail.
             if (wallSubAreaList == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (propertyArray == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             RrxPropertyString descrSubArea =
                 propertyArray.get(RrxUiStringResources.
@@ -889,19 +889,19 @@ namespace Jalranix.RrxUi
                 RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
 
             if (elem == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (faceArray == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (newSubAreasArray == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (propertyArray == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if ((GeometryObject) face == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle =
                 mRoomQuantityCalculationStyle;
@@ -920,7 +920,7 @@ namespace Jalranix.RrxUi
             }
 
             if (elem == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             // Pending grid edits are written back into mData first, so the lookups and additions
             // below work on the values the user currently sees.
@@ -1039,7 +1039,7 @@ namespace Jalranix.RrxUi
                             {
                                 BoundingBoxUV boundingBox = face.GetBoundingBox();
                                 if (boundingBox == null)
-                                    return ResultStatus.kInvalidArgument;
+                                    return ResultStatus.kInvalidInput;
 
                                 // For non-vertical faces the extents of the face's UV box are used
                                 // directly, with U as height and V as depth.
@@ -1262,7 +1262,7 @@ namespace Jalranix.RrxUi
                 RrxUiManagerBase rrxUiManagerBase = RrxUiManagerBase.instanceBase();
 
                 RrxDataManagers.RrxResourceManager resourceManager =
-                    RrxResourceManagerProvider.getResourceManager( Modules.kRoombook );
+                    RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
 
                 rrxUiManagerBase.showTaskDialog_Instruction(
                     rrxUiManagerBase.getCurrentDialog(),
@@ -1329,14 +1329,14 @@ namespace Jalranix.RrxUi
                 }
 
                 if (subAreaParent == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 if ( property3 == null )
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 if ( subAreaParent.ComponentData == null )
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 if ( subAreaParent.ComponentData.Subareas.size() == 0 )
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
 
                 int currentRowIndex = mPropertyGrid.PropertyArrayArray.CurrentRow;
 
@@ -1408,7 +1408,7 @@ namespace Jalranix.RrxUi
                 // The row that was current before is restored, since the loop above moved the
                 // current row.
                 mPropertyGrid.PropertyArrayArray.setCurrentRowByIndex( currentRowIndex );
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
         }
 
@@ -1433,7 +1433,7 @@ namespace Jalranix.RrxUi
                     RrxUiStringResources.
                         getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropIgnore),
                     parArr) !=
-                 ResultStatus.kKeyNotFound )
+                 ResultStatus.kNotFound )
             {
                 subAreaData =
                     mPropertyGrid.PropertyArrayArray.getCurrentData() as
@@ -1447,7 +1447,7 @@ namespace Jalranix.RrxUi
                 if ( rrxPropertyTreeGrid != null)
                     mPropertyGrid.setStatus(
                         rrxPropertyTreeGrid,
-                        PropertyStatus.kPropertyStatusReadOnly,
+                        PropertyStatus.kUiReadOnly,
                         subAreaData.getPropertyReadOnly(
                             RrxSurfaceBaseData.EProperty.kDescription,
                             true,
@@ -1462,7 +1462,7 @@ namespace Jalranix.RrxUi
                 if (rrxPropertyStringButton != null)
                     mPropertyGrid.setStatus(
                         rrxPropertyStringButton,
-                        PropertyStatus.kPropertyStatusReadOnly,
+                        PropertyStatus.kUiReadOnly,
                         subAreaData.getPropertyReadOnly(
                             RrxSurfaceBaseData.EProperty.kMaterials, true, isManualSubarea ));
 
@@ -1475,7 +1475,7 @@ namespace Jalranix.RrxUi
                 if ((rrxPropertyStringList != null) )
                     mPropertyGrid.setStatus(
                         rrxPropertyStringList,
-                        PropertyStatus.kPropertyStatusReadOnly,
+                        PropertyStatus.kUiReadOnly,
                         subAreaData.getPropertyReadOnly(
                             RrxSurfaceBaseData.EProperty.kSign, true, isManualSubarea) );
 
@@ -1488,7 +1488,7 @@ namespace Jalranix.RrxUi
                 if ((rrxPropertyFloat != null))
                     mPropertyGrid.setStatus(
                         rrxPropertyFloat,
-                        PropertyStatus.kPropertyStatusReadOnly,
+                        PropertyStatus.kUiReadOnly,
                         subAreaData.getPropertyReadOnly(
                             RrxSurfaceBaseData.EProperty.kArea, true, isManualSubarea) );
 
@@ -1501,7 +1501,7 @@ namespace Jalranix.RrxUi
                 if (rrxPropertyStringList2 != null)
                     mPropertyGrid.setStatus(
                         rrxPropertyStringList2,
-                        PropertyStatus.kPropertyStatusReadOnly,
+                        PropertyStatus.kUiReadOnly,
                         subAreaData.getPropertyReadOnly(
                             RrxSurfaceBaseData.EProperty.kCalculationVOB, true,
                             isManualSubarea) );
@@ -1516,7 +1516,7 @@ namespace Jalranix.RrxUi
                 if (rrxPropertyInteger != null)
                     mPropertyGrid.setStatus(
                         rrxPropertyInteger,
-                        PropertyStatus.kPropertyStatusReadOnly,
+                        PropertyStatus.kUiReadOnly,
                         true );
             }
         }
@@ -1612,7 +1612,7 @@ namespace Jalranix.RrxUi
 
         private void btnSubareasHighlight_Click(object sender, EventArgs e)
         {
-            if (mPropertyGrid.canRunMenuCommand(MenuItems.kItemHighlight, true))
+            if (mPropertyGrid.canRunMenuCommand(MenuItems.kHighlight, true))
                 if (canMakeHighlight( true ))
                     base.startHighlight();
         }
@@ -1621,21 +1621,21 @@ namespace Jalranix.RrxUi
         {
             RrxUiPropertyTreeGridView rrxUiPropertyTreeGridView = mPropertyGrid;
             if (rrxUiPropertyTreeGridView != null)
-                rrxUiPropertyTreeGridView.OnMenuItemClick( MenuItems.kItemExpandeAll );
+                rrxUiPropertyTreeGridView.OnMenuItemClick( MenuItems.kExpandAll );
         }
 
         private void mBtnCollapseAll_Click(object sender, EventArgs e)
         {
             RrxUiPropertyTreeGridView rrxUiPropertyTreeGridView = mPropertyGrid;
             if (rrxUiPropertyTreeGridView != null)
-                rrxUiPropertyTreeGridView.OnMenuItemClick( MenuItems.kItemCollapseAll );
+                rrxUiPropertyTreeGridView.OnMenuItemClick( MenuItems.kCollapseAll );
         }
 
         private void mBtnDelMatOverride_Click(object sender, EventArgs e)
         {
             RrxUiPropertyTreeGridView rrxUiPropertyTreeGridView = mPropertyGrid;
             if (rrxUiPropertyTreeGridView != null)
-                rrxUiPropertyTreeGridView.OnMenuItemClick( MenuItems.kItemDelMaterialOverride );
+                rrxUiPropertyTreeGridView.OnMenuItemClick( MenuItems.kDeleteOverrides );
 
         }
 
@@ -1643,14 +1643,14 @@ namespace Jalranix.RrxUi
         {
             RrxUiPropertyTreeGridView rrxUiPropertyTreeGridView = mPropertyGrid;
             if (rrxUiPropertyTreeGridView != null)
-                rrxUiPropertyTreeGridView.OnMenuItemClick( MenuItems.kItemDel );
+                rrxUiPropertyTreeGridView.OnMenuItemClick( MenuItems.kDelete );
         }
 
         private void mBtnAddRow_Click(object sender, EventArgs e)
         {
             RrxUiPropertyTreeGridView rrxUiPropertyTreeGridView = mPropertyGrid;
             if (rrxUiPropertyTreeGridView != null)
-                rrxUiPropertyTreeGridView.OnMenuItemClick( MenuItems.kItemAdd );
+                rrxUiPropertyTreeGridView.OnMenuItemClick( MenuItems.kAdd );
         }
 
         private void doDeleteRows(ref Object result)
@@ -1659,7 +1659,7 @@ namespace Jalranix.RrxUi
 
             RrxArray columnArray = result as RrxArray;
             RrxDataManagers.RrxResourceManager resourceManager =
-                RrxResourceManagerProvider.getResourceManager( Modules.kRoombook );
+                RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
 
             if (resourceManager != null)
             {
@@ -1953,7 +1953,7 @@ namespace Jalranix.RrxUi
                         mPropertyGrid.PropertyArrayArray.setCurrentRowByIndex(foundIndex);
                         // Clearing the changed flag before setValue makes the reset look like the
                         // row's original value instead of a user edit.
-                        property.Value.set_Status(PropertyStatus.kPropertyStatusChanged, false);
+                        property.Value.set_Status(PropertyStatus.kModified, false);
                         property.setValue(args);
 
                         // test starts at 0 and only becomes -1 for a subarea that is not
@@ -1963,7 +1963,7 @@ namespace Jalranix.RrxUi
                         if (test >= 0)
                         {
                             mPropertyGrid.PropertyArrayArray.setCurrentRowByIndex(test);
-                            property.Value.set_Status(PropertyStatus.kPropertyStatusChanged,
+                            property.Value.set_Status(PropertyStatus.kModified,
                                                       false);
                             property.setValue(args);
                         }
@@ -2054,7 +2054,7 @@ namespace Jalranix.RrxUi
                                     columnA.ID,
                                     surface.Element,
                                     rrxRoomQuantityData.Room,
-                                    ref quantityIdData) == ResultStatus.kSuccess)
+                                    ref quantityIdData) == ResultStatus.kOk)
                             {
                                 if (quantityIdData != null)
                                 {

@@ -42,14 +42,14 @@ namespace Jalranix.RrxUi
                 // grid is initialised from them.
                 calculationOptions.createProperties(mGrdOptions.PropertyArrayArray);
                 calculationOptions.setDataToDialog(mGrdOptions.PropertyArrayArray, true);
-                mGrdOptions.PropertyArrayArray.EditMode = EditMode.kNone;
+                mGrdOptions.PropertyArrayArray.EditMode = EditMode.kInvalid;
                 mGrdOptions.PropertyArrayArray.WorkWithData = calculationOptions;
                 mGrdOptions.PropertyArrayArray.DataPropertyEditor = this;
                 mGrdOptions.init();
                 // Allow the rule to change the dialog behavior
                 calculationOptions.afterSetDataToDialog(mGrdOptions.PropertyArrayArray);
                 // Special messages when there are no options for a standard
-                if (calculationOptions.CalculationStandard == Jalranix.RrxEnums.RoomBookStandard.kSelectedLanguage)
+                if (calculationOptions.CalculationStandard == Jalranix.RrxEnums.RoomBookStandard.kInternational)
                 {
                     // This standard has no options, so the empty grid shows an explanatory message
                     // instead of a blank list.
@@ -124,24 +124,24 @@ namespace Jalranix.RrxUi
 
         public virtual ResultStatus getCurrentData(ref RrxData.RrxProperties.RrxIDataProperties data)
         {
-            return ResultStatus.kNotImplementedError;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus startSubdialog(object value)
         {
-            return ResultStatus.kNotImplementedError;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
         {
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         // Compute the array of data info which serves as input to the property grid
         public virtual ResultStatus getSubDataArray(RrxData.RrxProperties.RrxIDataProperties data, ref RrxArray dataArr)
         {
             dataArr = null;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -206,7 +206,7 @@ namespace Jalranix.RrxUi
         {
             RrxCalculationOptions calculationOptions = mData as RrxCalculationOptions;
             if (calculationOptions != null && 
-                calculationOptions.getDataFromDialog(mGrdOptions.PropertyArrayArray) == ResultStatus.kSuccess)
+                calculationOptions.getDataFromDialog(mGrdOptions.PropertyArrayArray) == ResultStatus.kOk)
             {
                 DialogResult = DialogResult.OK;
                 Close();

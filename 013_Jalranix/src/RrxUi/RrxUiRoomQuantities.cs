@@ -180,7 +180,7 @@ namespace Jalranix.RrxUi
                     if (mCurrentData.RoomQuantityData != null)
                     {
                         string szText = null ;
-                        RrxUtilDb.unitConverter.toString( Units.kLength_t, mCurrentData.RoomQuantityData.WallHeightReduction, ref szText ); 
+                        RrxUtilDb.unitConverter.toString( Units.kLength, mCurrentData.RoomQuantityData.WallHeightReduction, ref szText ); 
                         mTxtWallHeightReduction.Text = szText ;
                     }
 
@@ -207,7 +207,7 @@ namespace Jalranix.RrxUi
         public override void getDataFromDialog()
         {
             RrxDataGridViewState poGridState = null;
-            if (mCurrentData.RoomQuantityData != null && mCurrentData.SurfaceType != RoomSurfaceType.kNone)
+            if (mCurrentData.RoomQuantityData != null && mCurrentData.SurfaceType != RoomSurfaceType.kInvalid)
             {
                 getDlgData();
             }
@@ -223,14 +223,14 @@ namespace Jalranix.RrxUi
 			poGridState = getGrdState(RoomSurfaceType.kFloor);
 			szListName = mGrdQuatities.Name + "_" + RrxUiConvertRmq.roomSurfaceTypeToString(RoomSurfaceType.kFloor);
 			mWindowState.saveGridStateToReg(szListName, "ColumnWidths", poGridState); 
-			poGridState = getGrdState(RoomSurfaceType.kSlab);
-			szListName = mGrdQuatities.Name + "_" + RrxUiConvertRmq.roomSurfaceTypeToString(RoomSurfaceType.kSlab);
+			poGridState = getGrdState(RoomSurfaceType.kCeiling);
+			szListName = mGrdQuatities.Name + "_" + RrxUiConvertRmq.roomSurfaceTypeToString(RoomSurfaceType.kCeiling);
 			mWindowState.saveGridStateToReg(szListName, "ColumnWidths", poGridState); 
-			poGridState = getGrdState(RoomSurfaceType.kCircumference);
-			szListName = mGrdQuatities.Name + "_" + RrxUiConvertRmq.roomSurfaceTypeToString(RoomSurfaceType.kCircumference);
+			poGridState = getGrdState(RoomSurfaceType.kRoomCircumference);
+			szListName = mGrdQuatities.Name + "_" + RrxUiConvertRmq.roomSurfaceTypeToString(RoomSurfaceType.kRoomCircumference);
 			mWindowState.saveGridStateToReg(szListName, "ColumnWidths", poGridState); 
-			poGridState = getGrdState(RoomSurfaceType.kFurniture);
-			szListName = mGrdQuatities.Name + "_" + RrxUiConvertRmq.roomSurfaceTypeToString(RoomSurfaceType.kFurniture);
+			poGridState = getGrdState(RoomSurfaceType.kFurnitureObjects);
+			szListName = mGrdQuatities.Name + "_" + RrxUiConvertRmq.roomSurfaceTypeToString(RoomSurfaceType.kFurnitureObjects);
 			mWindowState.saveGridStateToReg(szListName, "ColumnWidths", poGridState); 
 
 			mWindowState.saveStringToReg(mCmbUseView.Name, "Value", mCmbUseView.Text);  
@@ -243,7 +243,7 @@ namespace Jalranix.RrxUi
 
         public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
             if (resourceManager != null)
             {
                 string str = resourceManager.getString("Help_FileName"); 
@@ -349,7 +349,7 @@ namespace Jalranix.RrxUi
 
         public override void subdialogClosed(Jalranix.RrxUi.RrxUiDialog dlg, System.Windows.Forms.DialogResult res)
         {
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
             if (resourceManager != null)
             {
                 bool bUpdate = false;
@@ -481,7 +481,7 @@ namespace Jalranix.RrxUi
         }
         public virtual ResultStatus getCurrentData(ref RrxIDataProperties data)
         {
-            return ResultStatus.kNotApplicable;
+            return ResultStatus.kNotImplementable;
         }
 
         public virtual ResultStatus onPropertyEvent(System.Windows.Forms.Control ctrl, object obj, PropertyEvent propEvent, ref object result)
@@ -489,17 +489,17 @@ namespace Jalranix.RrxUi
             if (propEvent == PropertyEvent.kButton)
             {
                 MenuItems poMenuItem = (MenuItems)obj;
-                if (poMenuItem == MenuItems.kSelectElements)
+                if (poMenuItem == MenuItems.kAddSelection)
                 {
                     mbSelectElements = true;
                     base.startSelection();
                 }
-                else if (poMenuItem == MenuItems.kSelectFaces)
+                else if (poMenuItem == MenuItems.kAddFaceSelection)
                 {
                     mbSelectElements = false;
                     base.startSelection();
                 }
-                else if (poMenuItem == MenuItems.kDeleteRow)
+                else if (poMenuItem == MenuItems.kDelete)
                 {
                     doDeleteRows(ref result);
                 }
@@ -508,14 +508,14 @@ namespace Jalranix.RrxUi
                     mbHighlightPrompt = true ;
                     base.startHighlight();
                 }
-                else if (poMenuItem == MenuItems.kDeleteMateriaOverride	)
+                else if (poMenuItem == MenuItems.kDeleteOverrides	)
                 {
                     doDeleteMaterialOverrides();
                 }
             }
             else if (propEvent == PropertyEvent.kMessage)
             {
-                if ((MenuItems)obj == MenuItems.kDeleteRow)
+                if ((MenuItems)obj == MenuItems.kDelete)
                 {
                     updateData(false, false, true);
                     updateRoomTree(true);
@@ -526,20 +526,20 @@ namespace Jalranix.RrxUi
             {
                 if (Module1.lz)
                 {
-                    return ResultStatus.kNone;
+                    return ResultStatus.kOk;
                 }
                 RrxPropertyBase property = obj as RrxPropertyBase;
                 if (property == null)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
                 if (property.GetType() == typeof(RrxPropertyButton))
                 {
-                    return ResultStatus.kNone;
+                    return ResultStatus.kOk;
                 }
                 // Circumference rows and string-list edits change totals immediately, so the grid
                 // data is reread at once.
-                if (mCurrentData.SurfaceType == RoomSurfaceType.kCircumference || obj.GetType() == typeof(RrxPropertyStringList))
+                if (mCurrentData.SurfaceType == RoomSurfaceType.kRoomCircumference || obj.GetType() == typeof(RrxPropertyStringList))
                 {
                     updateData(false, false, true);
                 }
@@ -557,7 +557,7 @@ namespace Jalranix.RrxUi
                     prop = obj as RrxPropertyBase;
                     if (prop == null)
                     {
-                        return ResultStatus.kFailed;
+                        return ResultStatus.kFail;
                     }
                     // All faces of a surface take the surface's ignore state, and their ignore
                     // check boxes become read-only while ignored.
@@ -582,7 +582,7 @@ namespace Jalranix.RrxUi
                             if (subPropIgnore != null)
                             {
                                 subPropIgnore.setValueCurrent(bIgnore);
-                                mGrdQuatities.setStatus(subPropIgnore, PropertyStatus.kReadonly, bIgnore);
+                                mGrdQuatities.setStatus(subPropIgnore, PropertyStatus.kUiReadOnly, bIgnore);
                                 updateRow();
                             }
                             // Returns to the surface row after each face so the next offset is
@@ -671,7 +671,7 @@ namespace Jalranix.RrxUi
                 }
             }
             bNothingChanged = false ;
-            return ResultStatus.kNone;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getSubDataArray(RrxIDataProperties data, ref RrxArray dataArr)
@@ -679,10 +679,10 @@ namespace Jalranix.RrxUi
             RrxSurfaceData surface = data as RrxSurfaceData;
             if (surface == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             dataArr = surface.FaceArray;
-            return ResultStatus.kNone;
+            return ResultStatus.kOk;
         }
 
         #endregion
@@ -837,7 +837,7 @@ namespace Jalranix.RrxUi
 
         private void updateData([MarshalAs(UnmanagedType.U1)] bool updateGrid, [MarshalAs(UnmanagedType.U1)] bool clearGridStates, [MarshalAs(UnmanagedType.U1)] bool getDialogData)
         {
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
             if (resourceManager != null)
             {
                 string szTotal = null;
@@ -852,7 +852,7 @@ namespace Jalranix.RrxUi
                         if (mCurrentData.TreeLevel != RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kRoom && mTreeRooms.SelectedNodes.size() == 1)
                         {
                             mGrdQuatities.MessageWhenEmpty = resourceManager.getString("Info_QuantityNoDataInGrid");  //Means no Data For Grid in message..
-                            if (mLastData.RoomQuantityData != null && mLastData.SurfaceType != RoomSurfaceType.kNone)
+                            if (mLastData.RoomQuantityData != null && mLastData.SurfaceType != RoomSurfaceType.kInvalid)
                             {
                                 // Grid edits are written back into the previously shown data
                                 // before the grid is rebuilt for the new selection; otherwise
@@ -877,7 +877,7 @@ namespace Jalranix.RrxUi
                                 // not write dialog values back into data that is no longer shown.
                                 mLastData.op_Assign((RrxUiRoomQuantitiesTreeData)null);
                                 string s = null;
-                                RrxUtilDb.unitConverter.toString( Units.kLength_t, 0.0, ref s );
+                                RrxUtilDb.unitConverter.toString( Units.kLength, 0.0, ref s );
                                 mLblTotalValue.Text = string.Format(resourceManager.getString("Dialog_RoomQuantities_Total"), s);
                                 szTotal = s;
                             }
@@ -901,28 +901,28 @@ namespace Jalranix.RrxUi
 								}
                                 if (mCurrentData.SurfaceType == RoomSurfaceType.kWall)
                                 {
-                                    RrxUtilDb.unitConverter.toString( Units.kArea_t, RrxRoomQuantityCalculationManager.instance().getTotalArea(currentQuantitiesArray), ref szTotal ); 
+                                    RrxUtilDb.unitConverter.toString( Units.kArea, RrxRoomQuantityCalculationManager.instance().getTotalArea(currentQuantitiesArray), ref szTotal ); 
                                     str3 = resourceManager.getString("Dialog_RoomQuantities_Total_Area");
                                 }
                                 else if (mCurrentData.SurfaceType == RoomSurfaceType.kFloor)
                                 {
-                                    RrxUtilDb.unitConverter.toString( Units.kArea_t, RrxRoomQuantityCalculationManager.instance().getTotalArea(currentQuantitiesArray), ref szTotal ); 
+                                    RrxUtilDb.unitConverter.toString( Units.kArea, RrxRoomQuantityCalculationManager.instance().getTotalArea(currentQuantitiesArray), ref szTotal ); 
                                     str3 = resourceManager.getString("Dialog_RoomQuantities_Total_Area");
                                 }
-                                else if (mCurrentData.SurfaceType == RoomSurfaceType.kSlab)
+                                else if (mCurrentData.SurfaceType == RoomSurfaceType.kCeiling)
                                 {
-                                    RrxUtilDb.unitConverter.toString(Units.kArea_t, RrxRoomQuantityCalculationManager.instance().getTotalArea(currentQuantitiesArray), ref szTotal); 
+                                    RrxUtilDb.unitConverter.toString(Units.kArea, RrxRoomQuantityCalculationManager.instance().getTotalArea(currentQuantitiesArray), ref szTotal); 
                                     str3 = resourceManager.getString("Dialog_RoomQuantities_Total_Area");
                                 }
-                                else if (mCurrentData.SurfaceType == RoomSurfaceType.kFurniture)
+                                else if (mCurrentData.SurfaceType == RoomSurfaceType.kFurnitureObjects)
                                 {
                                     int nCount = RrxRoomQuantityCalculationManager.instance().getTotalNumber(currentQuantitiesArray);
                                     szTotal = nCount.ToString();
                                     str3 = resourceManager.getString("Dialog_RoomQuantities_Total_Count");
                                 }
-                                else if (mCurrentData.SurfaceType == RoomSurfaceType.kCircumference)
+                                else if (mCurrentData.SurfaceType == RoomSurfaceType.kRoomCircumference)
                                 {
-                                    RrxUtilDb.unitConverter.toString( Units.kLength_t, RrxRoomQuantityCalculationManager.instance().getTotalLength(currentQuantitiesArray), ref szTotal ); 
+                                    RrxUtilDb.unitConverter.toString( Units.kLength, RrxRoomQuantityCalculationManager.instance().getTotalLength(currentQuantitiesArray), ref szTotal ); 
                                     str3 = resourceManager.getString("Dialog_RoomQuantities_Total_Length");
                                 }
                                 // The height reduction text still belongs to the previously shown
@@ -932,13 +932,13 @@ namespace Jalranix.RrxUi
                                 {
                                     double wallHeightReduction;
                                     wallHeightReduction = 0.0;
-                                    RrxUtilDb.unitConverter.fromString( Units.kLength_t, mTxtWallHeightReduction.Text, ref wallHeightReduction ); 
+                                    RrxUtilDb.unitConverter.fromString( Units.kLength, mTxtWallHeightReduction.Text, ref wallHeightReduction ); 
                                     mLastData.RoomQuantityData.WallHeightReduction = wallHeightReduction;
                                 }
                                 if (mCurrentData.SurfaceType == RoomSurfaceType.kWall)
                                 {
                                 	string szStr = null ;
-                                    RrxUtilDb.unitConverter.toString( Units.kLength_t, mCurrentData.RoomQuantityData.WallHeightReduction, ref szStr  ); 
+                                    RrxUtilDb.unitConverter.toString( Units.kLength, mCurrentData.RoomQuantityData.WallHeightReduction, ref szStr  ); 
                                     mTxtWallHeightReduction.Text = szStr ;
 
                                 }
@@ -954,7 +954,7 @@ namespace Jalranix.RrxUi
                             mGrdQuatities.MessageWhenEmpty = resourceManager.getString("Info_QuantityNoSelectSurfaceElementFace" ); //Means no Data For Grid because of no selection.
                             string szStr = null ;
 
-                            RrxUtilDb.unitConverter.toString( Units.kLength_t, 0.0, ref szStr  ); 
+                            RrxUtilDb.unitConverter.toString( Units.kLength, 0.0, ref szStr  ); 
 
                             mLblTotalValue.Text = string.Format(resourceManager.getString("Dialog_RoomQuantities_Total"), szStr);
                             mGrdQuatities.Invalidate();
@@ -966,7 +966,7 @@ namespace Jalranix.RrxUi
                         mGrdQuatities.MessageWhenEmpty = resourceManager.getString("Info_QuantityNoSelectSurfaceElementFace");  //Means no Data For Grid
                             string szStr = null ;
 
-                            RrxUtilDb.unitConverter.toString( Units.kLength_t, 0.0, ref szStr  ); 
+                            RrxUtilDb.unitConverter.toString( Units.kLength, 0.0, ref szStr  ); 
 
                             mLblTotalValue.Text = string.Format(resourceManager.getString("Dialog_RoomQuantities_Total"), szStr);
                         mGrdQuatities.Invalidate();
@@ -992,10 +992,10 @@ namespace Jalranix.RrxUi
                 // circumference rows have no faces to expand, so expand and collapse are disabled
                 // for them.
                 bool bEnableSingleSurface = mCurrentData.TreeLevel == RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kSurfaceType || mCurrentData.TreeLevel == RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kElement || mCurrentData.TreeLevel == RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kFace;
-                bool bEnable = bEnableSingleSurface && mCurrentData.SurfaceType != RoomSurfaceType.kFurniture && mCurrentData.SurfaceType != RoomSurfaceType.kCircumference;
+                bool bEnable = bEnableSingleSurface && mCurrentData.SurfaceType != RoomSurfaceType.kFurnitureObjects && mCurrentData.SurfaceType != RoomSurfaceType.kRoomCircumference;
                 // Removing material overrides also requires an updated calculation style and is
                 // not offered for furniture.
-                bool bUpdateFilter = bEnableSingleSurface && !mbSkipCalculation && RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle.Updated && mCurrentData.SurfaceType != RoomSurfaceType.kFurniture;
+                bool bUpdateFilter = bEnableSingleSurface && !mbSkipCalculation && RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle.Updated && mCurrentData.SurfaceType != RoomSurfaceType.kFurnitureObjects;
                 mBtnExpandAll.Enabled = bEnable;
                 mBtnCollapseAll.Enabled = bEnable;
                 mBtnDelMatOverride.Enabled = bUpdateFilter;
@@ -1032,7 +1032,7 @@ namespace Jalranix.RrxUi
             if (data != null && mbInitialize && RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle.Updated)
             {
                 double wallHeightReduction = 0;
-                RrxUtilDb.unitConverter.fromString( Units.kLength_t, mTxtWallHeightReduction.Text, ref wallHeightReduction ); 
+                RrxUtilDb.unitConverter.fromString( Units.kLength, mTxtWallHeightReduction.Text, ref wallHeightReduction ); 
                 data.WallHeightReduction = wallHeightReduction;
                 data.updateHeightReduction(true);
             }
@@ -1143,15 +1143,15 @@ namespace Jalranix.RrxUi
             bool bSub = false;
             string szGroup = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropGroup);
             // The property group name depends on the surface type; walls use the default group.
-            if (mCurrentData.SurfaceType == RoomSurfaceType.kFloor || mCurrentData.SurfaceType == RoomSurfaceType.kSlab)
+            if (mCurrentData.SurfaceType == RoomSurfaceType.kFloor || mCurrentData.SurfaceType == RoomSurfaceType.kCeiling)
             {
                 szGroup = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kFloorSurface_PropGroup);
             }
-            else if (mCurrentData.SurfaceType == RoomSurfaceType.kFurniture)
+            else if (mCurrentData.SurfaceType == RoomSurfaceType.kFurnitureObjects)
             {
                 szGroup = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kFurnitureSurface_PropGroup);
             }
-            else if (mCurrentData.SurfaceType == RoomSurfaceType.kCircumference)
+            else if (mCurrentData.SurfaceType == RoomSurfaceType.kRoomCircumference)
             {
                 szGroup = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCircumferenceSurface_PropGroup);
             }
@@ -1165,32 +1165,32 @@ namespace Jalranix.RrxUi
                     RrxPropertyStringButton prop33 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropMaterials)) as RrxPropertyStringButton;
                     if (prop33 != null)
                     {
-                        mGrdQuatities.setStatus(prop33, PropertyStatus.kReadonly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kMaterials, true, bSub));
+                        mGrdQuatities.setStatus(prop33, PropertyStatus.kUiReadOnly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kMaterials, true, bSub));
                     }
                     RrxPropertyButton prop2 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropEdit)) as RrxPropertyButton;
                     if (prop2 != null)
                     {
-                        mGrdQuatities.setStatus(prop2, PropertyStatus.kReadonly, bSub);
+                        mGrdQuatities.setStatus(prop2, PropertyStatus.kUiReadOnly, bSub);
                     }
                     RrxPropertyStringList prop3 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropSign)) as RrxPropertyStringList;
                     if (prop3 != null)
                     {
-                        mGrdQuatities.setStatus(prop3, PropertyStatus.kReadonly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kSign, true, bSub));
+                        mGrdQuatities.setStatus(prop3, PropertyStatus.kUiReadOnly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kSign, true, bSub));
                     }
                     RrxPropertyFloat prop4 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropArea)) as RrxPropertyFloat;
                     if (prop4 != null)
                     {
-                        mGrdQuatities.setStatus(prop4, PropertyStatus.kReadonly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kArea, true, bSub));
+                        mGrdQuatities.setStatus(prop4, PropertyStatus.kUiReadOnly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kArea, true, bSub));
                     }
                     RrxPropertyStringList prop5 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceSubarea_PropCalculationVOB)) as RrxPropertyStringList;
                     if (prop5 != null)
                     {
-                        mGrdQuatities.setStatus(prop5, PropertyStatus.kReadonly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kCalculationVOB, true, bSub));
+                        mGrdQuatities.setStatus(prop5, PropertyStatus.kUiReadOnly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kCalculationVOB, true, bSub));
                     }
                     RrxPropertyString prop6 = ((Jalranix.RrxUtils.RrxArray)(data)).get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kWallSurface_PropDescription)) as RrxPropertyString;
                     if (prop6 != null)
                     {
-                        mGrdQuatities.setStatus(prop6, PropertyStatus.kReadonly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kDescription, true, bSub));
+                        mGrdQuatities.setStatus(prop6, PropertyStatus.kUiReadOnly, surfaceOrFase.getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kDescription, true, bSub));
                     }
                 }
             }
@@ -1265,7 +1265,7 @@ namespace Jalranix.RrxUi
         {
             if (surfaceDataArray == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             RrxFaceData faceData;
             int surfaceCount = surfaceDataArray.size();
@@ -1296,7 +1296,7 @@ namespace Jalranix.RrxUi
                     }
                 }
             }
-            return ResultStatus.kNone;
+            return ResultStatus.kOk;
         }
 
         private ResultStatus getSurfaceAndFaceArrayForTreeItem(TreeNode node, [MarshalAs(UnmanagedType.U1)]bool includeDoubles, RrxArray dataArray)
@@ -1304,7 +1304,7 @@ namespace Jalranix.RrxUi
             int index = 0;
             if (node == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             if (!includeDoubles)
             {
@@ -1316,14 +1316,14 @@ namespace Jalranix.RrxUi
                     (node.Parent != null) &&
                     (mTreeRooms.SelectedNodes.find(node.Parent, ref index)))
                 {
-                    return ResultStatus.kNone;
+                    return ResultStatus.kOk;
                 }
                 if ((node.Level > 1) &&
                     (node.Parent != null) &&
                     (node.Parent.Parent != null) &&
                     (mTreeRooms.SelectedNodes.find(node.Parent.Parent, ref index)))
                 {
-                    return ResultStatus.kNone;
+                    return ResultStatus.kOk;
                 }
                 if ((node.Level > 2) &&
                     (node.Parent != null) &&
@@ -1331,17 +1331,17 @@ namespace Jalranix.RrxUi
                     (node.Parent.Parent.Parent != null) &&
                     (mTreeRooms.SelectedNodes.find(node.Parent.Parent.Parent, ref index)))
                 {
-                    return ResultStatus.kNone;
+                    return ResultStatus.kOk;
                 }
             }
             RrxUiRoomQuantitiesTreeData tag = node.Tag as RrxUiRoomQuantitiesTreeData;
             if (tag == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             if (tag.RoomQuantityData == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             // Each tree level adds data of a different granularity: the whole room, all surfaces
             // of one type, a single surface, or a single face.
@@ -1363,9 +1363,9 @@ namespace Jalranix.RrxUi
             }
             else
             {
-                return ResultStatus.kNotSupported;
+                return ResultStatus.kNotImplementable;
             }
-            return ResultStatus.kNone;
+            return ResultStatus.kOk;
         }
 
         private ResultStatus refreshSurfaceArea(RrxSurfaceData surfaceData)
@@ -1411,13 +1411,13 @@ namespace Jalranix.RrxUi
                         if (baseProp != null)
                         {
 							string szArea = null;
-                            RrxUtilDb.unitConverter.toString( Units.kArea_t, area, ref szArea ); 
+                            RrxUtilDb.unitConverter.toString( Units.kArea, area, ref szArea ); 
                             baseProp.setValueCurrent(szArea);
                         }
                     }
                 }
             }
-            return ResultStatus.kNone;
+            return ResultStatus.kOk;
         }
 
         private void updateRoomTree([MarshalAs(UnmanagedType.U1)] bool bReApplyFilter)
@@ -1442,7 +1442,7 @@ namespace Jalranix.RrxUi
                 RrxArray arrData = null;
                 RrxRoomQuantityCalculationStyle roomQuantityCalculationStyle = mData as Jalranix.RrxData.RrxRoomQuantityCalculationStyle;
 
-                RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
+                RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                 if (resourceManager == null)
                 {
                     return;
@@ -1543,7 +1543,7 @@ namespace Jalranix.RrxUi
                     }
 
                     node = new RrxUiVirtualTreeNode(0, name, resourceManager.getString("Tree_Level_NameFormat"));
-                    node.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kFirst, null, RoomSurfaceType.kNone);
+                    node.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kFirst, null, RoomSurfaceType.kInvalid);
 
                     if (mTreeRooms.VirtualNodes.find(node, ref index))
                     {
@@ -1573,7 +1573,7 @@ namespace Jalranix.RrxUi
                         string configuration = room.Number; 
                         szRoomNameNumber = string.Format("{0} : {1}", szText, configuration);
                         RoomState eRoomState = RrxRoomManagerBase.instanceBase().getRoomState(room);
-                        if (eRoomState == RoomState.kRoomNotPlaced || eRoomState == RoomState.kRoomNotEnclosed)
+                        if (eRoomState == RoomState.kNotPlaced || eRoomState == RoomState.kNotEnclosed)
                         {
                             szRoomNameNumber += (" (" + RrxRoomManagerBase.getRoomStateName(eRoomState) + ")");
                         }
@@ -1583,7 +1583,7 @@ namespace Jalranix.RrxUi
                             szRoomNameNumber += (" : " + szLinkInstance);
                         }
                         node2 = new RrxUiVirtualTreeNode(0, szRoomNameNumber);
-                        node2.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kRoom, data, RoomSurfaceType.kNone);
+                        node2.Data = new RrxUiRoomQuantitiesTreeData(RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kRoom, data, RoomSurfaceType.kInvalid);
                         if (node.Nodes.find(node2, ref index))
                         {
                             using (node2 as IDisposable)
@@ -1688,7 +1688,7 @@ namespace Jalranix.RrxUi
             int index = 0;
             RrxSurfaceDataArray array;
             string name;
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
             if (resourceManager == null)
             {
                 return null;
@@ -1707,18 +1707,18 @@ namespace Jalranix.RrxUi
                 surfaceStr = resourceManager.getString("Tree_SurfaceType_NameFormat_Floors");
                 bHasSubs = true;
             }
-            else if (surfaceType == RoomSurfaceType.kSlab)
+            else if (surfaceType == RoomSurfaceType.kCeiling)
             {
                 surfaceStr = resourceManager.getString("Tree_SurfaceType_NameFormat_Ceilings");
                 array = roomQuantityData.SlabSurfaces;
                 bHasSubs = true;
             }
-            else if (surfaceType == RoomSurfaceType.kCircumference)
+            else if (surfaceType == RoomSurfaceType.kRoomCircumference)
             {
                 surfaceStr = "{0}";
                 array = roomQuantityData.Circumferences;
             }
-            else if (surfaceType == RoomSurfaceType.kFurniture)
+            else if (surfaceType == RoomSurfaceType.kFurnitureObjects)
             {
                 surfaceStr = resourceManager.getString("Tree_SurfaceType_NameFormat_Furniture");
                 array = roomQuantityData.FurnishingObjects;
@@ -1890,7 +1890,7 @@ namespace Jalranix.RrxUi
             }
             else
             {
-                RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
+                RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                 mGrdQuatities.clear(true);
                 mGrdQuatities.MessageWhenEmpty = resourceManager.getString("Info_QuantityDataNotAvailable");
                 mGrdQuatities.Invalidate();
@@ -1932,15 +1932,15 @@ namespace Jalranix.RrxUi
             {
                 defaultData = RrxFloorFaceData.mDefaultData;
             }
-            else if (mCurrentData.SurfaceType == RoomSurfaceType.kSlab)
+            else if (mCurrentData.SurfaceType == RoomSurfaceType.kCeiling)
             {
                 defaultData = RrxSlabFaceData.mDefaultData;
             }
-            else if (mCurrentData.SurfaceType == RoomSurfaceType.kFurniture)
+            else if (mCurrentData.SurfaceType == RoomSurfaceType.kFurnitureObjects)
             {
                 defaultData = RrxFurnishingObjectData.mDefaultData;
             }
-            else if (mCurrentData.SurfaceType == RoomSurfaceType.kCircumference)
+            else if (mCurrentData.SurfaceType == RoomSurfaceType.kRoomCircumference)
             {
                 defaultData = RrxRoomCircumferenceData.mDefaultData;
             }
@@ -2019,7 +2019,7 @@ namespace Jalranix.RrxUi
                 }
                 else
                 {
-                    RoomSurfaceType lastSurfaceType = RoomSurfaceType.kNone;
+                    RoomSurfaceType lastSurfaceType = RoomSurfaceType.kInvalid;
                     int nodeCount = mTreeRooms.SelectedNodes.size();
                     for (int i = 0; i < nodeCount; i++)
                     {
@@ -2061,7 +2061,7 @@ namespace Jalranix.RrxUi
                             }
                             else if (data.TreeLevel == RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kSurfaceType || data.TreeLevel == RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kElement || data.TreeLevel == RrxUiRoomQuantitiesTreeData.RoomQuantitiesTreeLevel.kFace)
                             {
-                                if (data.SurfaceType == RoomSurfaceType.kCircumference || data.SurfaceType == RoomSurfaceType.kFurniture)
+                                if (data.SurfaceType == RoomSurfaceType.kRoomCircumference || data.SurfaceType == RoomSurfaceType.kFurnitureObjects)
                                 {
                                     bAddFace = false;
                                 }
@@ -2071,7 +2071,7 @@ namespace Jalranix.RrxUi
                                 }
                                 // Selected nodes of mixed surface types cannot be edited together,
                                 // so add and ignore actions are turned off.
-                                if (data.SurfaceType != lastSurfaceType && lastSurfaceType != RoomSurfaceType.kNone)
+                                if (data.SurfaceType != lastSurfaceType && lastSurfaceType != RoomSurfaceType.kInvalid)
                                 {
                                     bUnignore = false;
                                     bIgnore = false;
@@ -3173,7 +3173,7 @@ namespace Jalranix.RrxUi
             }
             else
             {
-                RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
+                RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                 if (resourceManager != null)
                 {
                     RrxUiManager.instance().showTaskDialog_Instruction(RrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_CannotDeleteQuantity" ), resourceManager.getString("TaskDialog_CannotDeleteAutomaticQuantity" ), TaskDialogButtons.kOk);  
@@ -3229,7 +3229,7 @@ namespace Jalranix.RrxUi
                     this.mGrdQuatities.PropertyArrayArray.setCurrentRowByIndex(index);
                     // The reset value becomes both the initial and the current value with default
                     // status, so the cell no longer shows as changed.
-                    property.Value.set_Status(Jalranix.RrxEnums.PropertyStatus.kDefault, false);
+                    property.Value.set_Status(Jalranix.RrxEnums.PropertyStatus.kNone, false);
                     property.Value.ValueInitial = szMaterialName;
                     property.setValueCurrent(szMaterialName);
                 }
@@ -3259,16 +3259,16 @@ namespace Jalranix.RrxUi
             string hi, lo ;
             hi = lo = null;
             string text;
-            using (var range2 = new RrxDataValidationFloatRange( -1000000 / RrxContext.currentContext().units().getScaleLength() , 1000000 / RrxContext.currentContext().units().getScaleLength(), ValidationRangeType.kStrictRange, true, Units.kLength_t))
+            using (var range2 = new RrxDataValidationFloatRange( -1000000 / RrxContext.currentContext().units().getScaleLength() , 1000000 / RrxContext.currentContext().units().getScaleLength(), ValidationRangeType.kStrictRange, true, Units.kLength))
             {
               object val = null;
                 range = range2;
                 status = range.validate(mTxtWallHeightReduction.Text, ref val);
-                if (status != ResultStatus.kNone)
+                if (status != ResultStatus.kOk)
                 {
                     hi = lo = null;
-                    RrxUtilDb.unitConverter.toString( Units.kLength_t, -1000000 / RrxContext.currentContext().units().getScaleLength(), ref lo ); 
-                    RrxUtilDb.unitConverter.toString( Units.kLength_t, 1000000 / RrxContext.currentContext().units().getScaleLength(), ref hi ); 
+                    RrxUtilDb.unitConverter.toString( Units.kLength, -1000000 / RrxContext.currentContext().units().getScaleLength(), ref lo ); 
+                    RrxUtilDb.unitConverter.toString( Units.kLength, 1000000 / RrxContext.currentContext().units().getScaleLength(), ref hi ); 
                     result = new RrxTaskDlgResult();
                     result.toString(status, lo, hi, ValidationRangeType.kStrictRange);
                     RrxUiManager.instance().showTaskDialog_InstructionContent(RrxUiManager.instance().getCurrentDialog(), result.Title, result.MainInstruction, result.ContentText, TaskDialogButtons.kOk);
@@ -3278,7 +3278,7 @@ namespace Jalranix.RrxUi
                 {
                     text = null;
                     // Valid input is rewritten in the formatted length form.
-                    RrxUtilDb.unitConverter.toString( Units.kLength_t, range.InterpretedValue, ref text );  
+                    RrxUtilDb.unitConverter.toString( Units.kLength, range.InterpretedValue, ref text );  
                     mTxtWallHeightReduction.Text = text;
                 }
             }
@@ -3331,7 +3331,7 @@ namespace Jalranix.RrxUi
             RrxUiPropertyTreeGridView dataGridView = mGrdQuatities;
             if (dataGridView != null)
             {
-                dataGridView.OnMenuItemClick(MenuItems.kDeleteRow);
+                dataGridView.OnMenuItemClick(MenuItems.kDelete);
             }
         }
         
@@ -3340,13 +3340,13 @@ namespace Jalranix.RrxUi
             RrxUiPropertyTreeGridView dataGridView = mGrdQuatities;
             if (dataGridView != null)
             {
-                dataGridView.OnMenuItemClick(MenuItems.kDeleteMateriaOverride);
+                dataGridView.OnMenuItemClick(MenuItems.kDeleteOverrides);
             }
         }
             
         private void mBtnExpandCollapse_Click(object sender, EventArgs e)
         {
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
             if (resourceManager != null)
             {
                 toggleCollapse();
@@ -3415,7 +3415,7 @@ namespace Jalranix.RrxUi
             }
             else
             {
-                RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
+                RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                 if (resourceManager != null)
                 {
                     RrxUiManager.instance().showTaskDialog_Instruction(RrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_CannotHighlightTreeItem" ), resourceManager.getString("TaskDialog_CannotHighlightTreeItem" ), TaskDialogButtons.kOk);
@@ -3425,7 +3425,7 @@ namespace Jalranix.RrxUi
         
         private void mBtnFilterApply_Click(object sender, EventArgs e)
         {
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
             if (resourceManager != null)
             {
                 mTreeRooms.filter(-123, mEdtFilter.Text);
@@ -3502,7 +3502,7 @@ namespace Jalranix.RrxUi
             mbUpdatingUI = true;
             mTreeRooms.restoreState();
             mbUpdatingUI = false;
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantity);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
             if (resourceManager != null)
             {
                 if (mbExpanded)
@@ -3732,7 +3732,7 @@ namespace Jalranix.RrxUi
             if (e.Node != null)
             {
                 poGridState = null;
-                if (mCurrentData.SurfaceType != RoomSurfaceType.kNone && mGrdQuatities.ColumnCount > 0)
+                if (mCurrentData.SurfaceType != RoomSurfaceType.kInvalid && mGrdQuatities.ColumnCount > 0)
                 {
                     poGridState = getGrdState(mCurrentData.SurfaceType);
                     if (poGridState != null)

@@ -325,7 +325,7 @@ namespace Jalranix.RrxUi
         {
             int selectedCount = getSelectedRoomCount();
             // resource manager
-            Jalranix.RrxDataManagers.RrxResourceManager resMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kRrxCommon);
+            Jalranix.RrxDataManagers.RrxResourceManager resMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kRrxBase);
             if (resMgr != null)
             {
                 bool enableCheckNone = true;
@@ -350,7 +350,7 @@ namespace Jalranix.RrxUi
         {
             int selectedCount = getSelectedRoomGroupCount();
             // resource manager
-            Jalranix.RrxDataManagers.RrxResourceManager resMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kRrxCommon);
+            Jalranix.RrxDataManagers.RrxResourceManager resMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kRrxBase);
             if (resMgr != null)
             {
                 bool enableCheckNone = true;
@@ -448,7 +448,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         private void btnRoomsHighlight_Click(object sender, EventArgs e)
         {
-            RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(Modules.kRrxUI);
+            RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resMgr != null)
             {
                 if (grdRooms.SelectedRows.Count < 1)
@@ -467,7 +467,7 @@ namespace Jalranix.RrxUi
         }
         private void btnGroupsHighlight_Click(object sender, EventArgs e)
         {
-            RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(Modules.kRrxUI);
+            RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resMgr != null)
             {
                 if (grdGroups.SelectedRows.Count < 1)

@@ -123,7 +123,7 @@ namespace Jalranix.RrxUi
 
         public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            Jalranix.RrxDataManagers.RrxResourceManager resourceMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kRrxCommon);
+            Jalranix.RrxDataManagers.RrxResourceManager resourceMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kRrxBase);
             if (resourceMgr != null)
             {
                 string helpFile = resourceMgr.getString("Help_FileName");
@@ -244,7 +244,7 @@ namespace Jalranix.RrxUi
         public virtual Jalranix.RrxEnums.ResultStatus getCurrentData(ref Jalranix.RrxData.RrxProperties.RrxIDataProperties data)
         {
             // Not supported by this dialog; always reports failure.
-            return Jalranix.RrxEnums.ResultStatus.kFailed;
+            return Jalranix.RrxEnums.ResultStatus.kFail;
         }
 
         /// <summary>
@@ -255,7 +255,7 @@ namespace Jalranix.RrxUi
         public virtual Jalranix.RrxEnums.ResultStatus startSubdialog(Object value)
         {
             // No sub dialog exists here; always reports failure.
-            return Jalranix.RrxEnums.ResultStatus.kFailed;
+            return Jalranix.RrxEnums.ResultStatus.kFail;
         }
 
         /// <summary>
@@ -288,7 +288,7 @@ namespace Jalranix.RrxUi
             }
             
             // Returns success for every event, including ones that are not handled.
-            return Jalranix.RrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -301,7 +301,7 @@ namespace Jalranix.RrxUi
         {
             // This dialog has no nested data, so callers get null with a success status.
             dataArr = null;
-            return Jalranix.RrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
         #endregion
     

@@ -80,9 +80,9 @@ namespace Jalranix.RrxData.RrxDeu
             indexCalculationVOB = this.getPropertyCalculationVOBIndex(properties);
 
             if (properties == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             if (propGroupName == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             properties.getPropertyArray(ref properyArray, propGroupName);
             if (properyArray != null)
@@ -103,11 +103,11 @@ namespace Jalranix.RrxData.RrxDeu
                 propGroupName = this.getPropertyGroupName(properties);
                 int indexCalculationVOB = this.getPropertyCalculationVOBIndex(properties);
                 if (properties == null)
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 if (data == null)
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 if (propGroupName == null)
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
 
                 properties.getPropertyArray(ref propertyArray, propGroupName);
                 // A missing property group is not an error; the VOB row simply is not shown.
@@ -124,13 +124,13 @@ namespace Jalranix.RrxData.RrxDeu
 
         public override ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
         {
-            return ResultStatus.kNoPropertyEvent;
+            return ResultStatus.kNotFound;
         }
 
         public override ResultStatus highlight(object obj)
         {
             // Parent DEU highlights the entire object
-            return ResultStatus.kIgnoreData;
+            return ResultStatus.kIgnoreElement;
         }
 
         public override ResultStatus process(ProcessType processType, object data)
@@ -153,25 +153,25 @@ namespace Jalranix.RrxData.RrxDeu
         public override ResultStatus update(RrxCustomData customDataFrom)
         {
             if (customDataFrom == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             RrxFaceData parentFaceData;
 
             RrxDeuVOBData customDataVOBFrom = customDataFrom as RrxDeuVOBData;
             if (customDataVOBFrom == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             RrxSurfaceSubareaData surfaceSubareaBase = mParentStandardData as RrxSurfaceSubareaData;
             if (surfaceSubareaBase == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             RrxSurfaceSubareaData surfaceSubareaBaseFrom = customDataFrom.ParentStandardData as RrxSurfaceSubareaData;
             if (surfaceSubareaBaseFrom == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             parentFaceData = surfaceSubareaBase.ParentData;
             if (parentFaceData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             var bIsOverride = customDataVOBFrom.mbIsOverride;
             mbIsOverride = bIsOverride;
@@ -185,7 +185,7 @@ namespace Jalranix.RrxData.RrxDeu
                 // otherwise a major refactoring of the code might be required (copy, move...)
                 if (((parentFaceData.getRoomSurfaceType() == RoomSurfaceType.kWall && RrxManagerDeu.instance().CopyVobForWallArea)
                     || ((parentFaceData.getRoomSurfaceType() == RoomSurfaceType.kCeiling || parentFaceData.getRoomSurfaceType() == RoomSurfaceType.kFloor) && RrxManagerDeu.instance().CopyVobForFloorSlabArea))
-                    && (surfaceSubareaBase.compareArea(surfaceSubareaBaseFrom.Area) == CompareStatus.kEqual))
+                    && (surfaceSubareaBase.compareArea(surfaceSubareaBaseFrom.Area) == CompareStatus.kEquals))
                 {
                     mCalculationVOB = customDataVOBFrom.mCalculationVOB;
                 }

@@ -112,7 +112,7 @@ namespace Jalranix.RrxData.RrxDeu
       string propertyGroupName = getPropertyGroupName();
 
       //Get parameters.
-      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxModuleDeu);
+      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
       if (resourceManager == null)
         return ResultStatus.kError;
 
@@ -170,7 +170,7 @@ namespace Jalranix.RrxData.RrxDeu
       {
         //Get parameters.
         string propertyGroupName = getPropertyGroupName();
-        RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxModuleDeu);
+        RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
         if (resourceManager == null)
           return ResultStatus.kError;
         if (propertyGroupName == null)
@@ -210,7 +210,7 @@ namespace Jalranix.RrxData.RrxDeu
         RrxPropertyBase.setPropertyValue(resourceManager.getString("CalculationOptionsDeuVOB_PropMinArea"), propertyArray, parameters);
 
         //Check if this is a new VOB data set -> calculation needed
-        if (mLastComputationIgnoreOpenings == IgnoreOpenings && RrxUtilDb.compare(mdLastComputationMinArea, MinArea) == Jalranix.RrxEnums.CompareStatus.kEqual)
+        if (mLastComputationIgnoreOpenings == IgnoreOpenings && RrxUtilDb.compare(mdLastComputationMinArea, MinArea) == Jalranix.RrxEnums.CompareStatus.kEquals)
         {
           // The settings are unchanged since the last computation, so the copy flag stays true and
           // no recalculation is requested.
@@ -267,7 +267,7 @@ namespace Jalranix.RrxData.RrxDeu
       // throws a NullReferenceException.
       RrxUiPropertyListView propertyListView = propertyArrayArray.DataGridView as RrxUiPropertyListView;
       string propertyGroupName = getPropertyGroupName();
-      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxModuleDeu);
+      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
       RrxPropertyFloat propertyMinArea = null;
 
       /* Toggle the read-only status of MinArea based on whether "Yes" or "No" is selected
@@ -284,14 +284,14 @@ namespace Jalranix.RrxData.RrxDeu
           // edit has not yet been committed to the data members.
           ResultStatus resultStatus = Jalranix.RrxData.RrxProperties.RrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreOpenings, resourceManager.getString("CalculationOptionsDeuVOB_PropIgnore"), propertyArray);
           if (resultStatus != ResultStatus.kOk)
-            return ResultStatus.kInvalidParameter;
+            return ResultStatus.kInvalidInput;
 
           propertyMinArea = propertyArray.get(resourceManager.getString("CalculationOptionsDeuVOB_PropMinArea")) as RrxPropertyFloat;
           if (propertyMinArea == null)
             return ResultStatus.kError;
 
           //Assign the new read-only/read-write attribute for this property
-          propertyListView.setStatus(propertyMinArea, PropertyStatus.kReadOnly, !bIgnoreOpenings);
+          propertyListView.setStatus(propertyMinArea, PropertyStatus.kUiReadOnly, !bIgnoreOpenings);
         }
       }
 
@@ -310,7 +310,7 @@ namespace Jalranix.RrxData.RrxDeu
     /// </returns>
     public override ResultStatus highlight(object obj)
     {
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -332,7 +332,7 @@ namespace Jalranix.RrxData.RrxDeu
       //Validate the input
       using (RrxPropertyParameters parameters = new RrxPropertyParameters())
       {
-        RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxModuleDeu);
+        RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
         if (resourceManager == null)
           return ResultStatus.kError;
 
@@ -360,7 +360,7 @@ namespace Jalranix.RrxData.RrxDeu
         RrxUiPropertyListView propertyListView = properties.DataGridView as RrxUiPropertyListView;
 
         // Set MinArea Read-Only if openings are not ignored
-        propertyListView.setStatus(propertyMinArea, PropertyStatus.kReadOnly, IgnoreOpenings == Jalranix.RrxEnums.YesNo.kNo ? true : false);
+        propertyListView.setStatus(propertyMinArea, PropertyStatus.kUiReadOnly, IgnoreOpenings == Jalranix.RrxEnums.YesNo.kNo ? true : false);
       }
       return ResultStatus.kOk;
 
@@ -382,7 +382,7 @@ namespace Jalranix.RrxData.RrxDeu
       using (RrxXMLParser xmlParser = new RrxXMLParser())
       {
         string sXMLFile = RrxRoomQuantityCalculationManager.instance().getXMLRoomBookStandardsFile();
-        RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxModule);
+        RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
         try
         {
           // Setting this object as DataReader means getData pushes the parsed values straight into
@@ -404,7 +404,7 @@ namespace Jalranix.RrxData.RrxDeu
                                                         resourceManager.getString("Task_Dialog_Error_XML"),
                                                         string.Format(resourceManager.getString("Task_Dialog_Error_XML"), resourceManager.getString("ModuleNameBase")),
                                                         sXMLFile + " " + resourceManager.getString("Task_Dialog_Error_XML_Desc"));
-          return ResultStatus.kFailure;
+          return ResultStatus.kFail;
         }
       }
       return resultStatus;
@@ -508,7 +508,7 @@ namespace Jalranix.RrxData.RrxDeu
     protected string getPropertyGroupName()
     {
       string sGroupName = null;
-      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxModuleDeu);
+      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
       if (resourceManager == null)
         return null;
 
