@@ -10,7 +10,7 @@
 //     <room id name number level [height]> <loop> <segment [element]> curve </segment>* </loop>+ </room>
 //     <family id name category="OST_Doors"> <symbol id name/>* </family>
 //     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>
-//     <view id name [type="FloorPlan"] [level] [active="true"]/>
+//     <view id name [viewType="FloorPlan"] [level] [active="true"]/>
 //   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
 //   any element may hold <param builtin="BUILT_IN_NAME"|name="Name" type="double|int|string|id" value=""/>.
 using System;
@@ -150,8 +150,8 @@ namespace Autodesk.Revit.DB
                 case "family":
                 {
                     var bic = x.HasAttribute("category") ? (BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), x.GetAttribute("category")) : BuiltInCategory.OST_GenericModel;
-                    var f = Add(doc, x, new Family(), bic);
-                    f.mName = x.GetAttribute("name");
+                    var f = Add(doc, x, new Family(), BuiltInCategory.INVALID);
+                    f.mName = x.GetAttribute("name"); f.mFamilyCategory = doc.Settings.Categories.get_Item(bic);
                     foreach (var s in Kids(x, "symbol"))
                     {
                         var sym = Add(doc, s, new FamilySymbol { FamilyName = f.mName, mFamilyId = f.Id }, bic);
@@ -177,7 +177,7 @@ namespace Autodesk.Revit.DB
                 }
                 case "view":
                 {
-                    var vt = x.HasAttribute("type") ? (ViewType)Enum.Parse(typeof(ViewType), x.GetAttribute("type")) : ViewType.FloorPlan;
+                    var vt = x.HasAttribute("viewType") ? (ViewType)Enum.Parse(typeof(ViewType), x.GetAttribute("viewType")) : ViewType.FloorPlan;
                     View v = vt == ViewType.ThreeD ? new View3D() : vt == ViewType.FloorPlan || vt == ViewType.CeilingPlan ? new ViewPlan() : new View();
                     v.ViewType = vt;
                     Add(doc, x, v, BuiltInCategory.OST_Views);

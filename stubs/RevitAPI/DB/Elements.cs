@@ -157,7 +157,8 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<ElementId> mSymbols = new List<ElementId>();
         public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(mSymbols);
-        public Category FamilyCategory { get => Category; set => Category = value; }
+        internal Category mFamilyCategory;
+        public Category FamilyCategory { get => mFamilyCategory; set => mFamilyCategory = value; }
         public bool IsInPlace { get; internal set; }
         public bool IsEditable => true;
         public bool IsUserCreated => true;
