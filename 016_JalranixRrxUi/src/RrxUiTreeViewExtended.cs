@@ -156,7 +156,6 @@ namespace Jalranix.RrxUi
             }
             this.mVirtualNodes = new RrxUiVirtualTreeNodeArray();
             RrxUiVirtualTreeNodeArray virtualNodes = this.mVirtualNodes;
-            virtualNodes.IsSorted = false;
             virtualNodes.UniqueItems = false;
             base.Nodes.Clear();
             // Done after Nodes.Clear so the selection list holds no detached nodes.
@@ -196,12 +195,12 @@ namespace Jalranix.RrxUi
         public ResultStatus isNodeFiltered(RrxIData data, RrxUiVirtualTreeNode startingNode)
         {
             if (null == data)
-                return ResultStatus.kInvalidArgs;
+                return ResultStatus.kInvalidInput;
             if (startingNode == null) {
                 RrxUiVirtualTreeNodeArray mVirtualNodes = this.mVirtualNodes;
                 if (null == mVirtualNodes) {
                     GC.KeepAlive(this);
-                    return ResultStatus.kItemNotFound;
+                    return ResultStatus.kNotFound;
                 }
                 ResultStatus resultStatus = mVirtualNodes.isNodeFiltered(data);
                 GC.KeepAlive(this);

@@ -196,7 +196,6 @@ namespace Jalranix.RrxUi
             mDisplayType = NodeDisplayType.kNormal;
             // Children keep insertion order and may repeat; ordering is left to the caller, for
             // example via CompareTo.
-            mNodes.IsSorted = false;
             mNodes.UniqueItems = false;
 			GC.KeepAlive(this);
         }
@@ -749,9 +748,9 @@ namespace Jalranix.RrxUi
         /// <returns>
         /// ResultStatus is:
         /// kNotFound if it does not find the specified node,
-        /// kTrue if the node is found and is filtered
-        /// kFalse if the node is not filtered
-        /// kInvalidArg if the data is not valid (turns to null)
+        /// kOk if the node is found and is filtered
+        /// kFail if the node is not filtered
+        /// kInvalidInput if the data is not valid (turns to null)
         /// </returns>
         // ====================================================================
         public ResultStatus isNodeFiltered(RrxIData data)
@@ -763,7 +762,7 @@ namespace Jalranix.RrxUi
             
             if (data == null)
             {
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
             }
             
             System.IComparable tempData = mData;
@@ -775,11 +774,11 @@ namespace Jalranix.RrxUi
                 {
                     if (IsFiltered)
                     {
-                        status = ResultStatus.kTrue;
+                        status = ResultStatus.kOk;
                     }
                     else
                     {
-                        status = ResultStatus.kFalse;
+                        status = ResultStatus.kFail;
                     }
                     return status;
                 }
@@ -789,7 +788,7 @@ namespace Jalranix.RrxUi
             {        
                 if (mNodes.size() > 0)
                 {        
-                    // Only the first subtree result of kTrue or kFalse is returned; kNotFound from
+                    // Only the first subtree result of kOk or kFail is returned; kNotFound from
                     // every child falls through to kNotFound.
                     ResultStatus rc = this.mNodes.isNodeFiltered(data);
                     GC.KeepAlive(this);

@@ -21,7 +21,7 @@ namespace Jalranix.BrxUi
          {
             mContextMenuCallBack = callBackObject;
             // if we're here, then we're allocated without exception
-            mMenuItemId = MenuItems.kMenuNone;
+            mMenuItemId = MenuItems.kInvalid;
             contructed = true;
          }
          finally
@@ -40,7 +40,7 @@ namespace Jalranix.BrxUi
          {
             mContextMenuCallBack = null;
             // if we're here, then we're allocated without exception
-            mMenuItemId = MenuItems.kMenuNone;
+            mMenuItemId = MenuItems.kInvalid;
             contructed = true;
          }
          finally
@@ -126,7 +126,7 @@ namespace Jalranix.BrxUi
             // if the parent item does not exist, add it without menu id and no call back object
             if (parentMenu == null)
             {
-               // A header created here has no callback and keeps the kMenuNone id.
+               // A header created here has no callback and keeps the kInvalid id.
                parentMenu = new BrxUiMenuItem(null);
                parentMenu.Text = menuItemName;
                parentMenu.Name = menuItemName;
@@ -157,7 +157,7 @@ namespace Jalranix.BrxUi
          {
             BrxUiMenuItem parentMenu = null;
             // Sub-items that share a menu name are grouped under the first top-level item with
-            // that name. Its MenuItemId stays kMenuNone.
+            // that name. Its MenuItemId stays kInvalid.
             var menuItems = contextMenu.Items.Find(menuItemName, false);
             if (menuItems.Length > 0)
             {
@@ -187,6 +187,18 @@ namespace Jalranix.BrxUi
                   parentMenu.DropDownItems.Add(subItem);
                }
             }
+         }
+      }
+
+      /// <summary>
+      /// A click hands the item's id to the callback object; header items (no id) do nothing.
+      /// </summary>
+      protected override void OnClick(System.EventArgs e)
+      {
+         base.OnClick(e);
+         if (mContextMenuCallBack != null && mMenuItemId != MenuItems.kInvalid)
+         {
+            mContextMenuCallBack.OnMenuItemClick(mMenuItemId);
          }
       }
 

@@ -12,7 +12,7 @@ namespace Jalranix.RrxData {
 
     public RrxUpdaterElementData() {
       mElementId = null;
-      mUpdateStatus = RrxEnums.UpdateStatus.NeedsUpdate;
+      mUpdateStatus = RrxEnums.UpdateStatus.kNotUpdated;
       mUpdateParent = null;
     }
 
@@ -94,16 +94,16 @@ namespace Jalranix.RrxData {
     public virtual void setUpdateStatus( RrxEnums.UpdateStatus status ) {
       mUpdateStatus = status;
       RrxIUpdater updateParent = mUpdateParent;
-      if (updateParent != null && status == RrxEnums.UpdateStatus.NeedsUpdate
-        && updateParent.getUpdateStatus() != RrxEnums.UpdateStatus.NeedsUpdate) {
-        mUpdateParent.setUpdateStatus( RrxEnums.UpdateStatus.NeedsUpdate );
+      if (updateParent != null && status == RrxEnums.UpdateStatus.kNotUpdated
+        && updateParent.getUpdateStatus() != RrxEnums.UpdateStatus.kNotUpdated) {
+        mUpdateParent.setUpdateStatus( RrxEnums.UpdateStatus.kNotUpdated );
       }
     }
 
     public virtual RrxEnums.ResultStatus update( RrxUpdateContextData updateContext ) {
       // The base update has no work of its own and always succeeds.
-      mUpdateStatus = RrxEnums.UpdateStatus.Updated;
-      return RrxEnums.ResultStatus.Succeeded;
+      mUpdateStatus = RrxEnums.UpdateStatus.kUpdated;
+      return RrxEnums.ResultStatus.kOk;
     }
 
     public virtual RrxIUpdater getUpdateParent() {
@@ -115,18 +115,18 @@ namespace Jalranix.RrxData {
     }
 
     public virtual void reset() {
-      setUpdateStatus( RrxEnums.UpdateStatus.NeedsUpdate );
+      setUpdateStatus( RrxEnums.UpdateStatus.kNotUpdated );
     }
 
     /// <summary>
     /// Both overloads report a bad parameter unless a derived type overrides them.
     /// </summary>
     public virtual RrxEnums.ResultStatus getWorkingElements( ElementArray addedElems, ElementArray elems ) {
-      return RrxEnums.ResultStatus.FailedBadParameter;
+      return RrxEnums.ResultStatus.kInvalidInput;
     }
 
     public virtual RrxEnums.ResultStatus getWorkingElements( Document document, ElementArray elems ) {
-      return RrxEnums.ResultStatus.FailedBadParameter;
+      return RrxEnums.ResultStatus.kInvalidInput;
     }
 
     public virtual bool isAvailable() {

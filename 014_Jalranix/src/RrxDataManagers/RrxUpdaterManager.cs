@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Autodesk.Revit.Exceptions;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
@@ -23,7 +24,7 @@ namespace Jalranix.RrxDataManagers
         protected Guid mId;
         protected UpdateStatus mUpdateStatus;
         protected RrxIUpdater mUpdateParent;
-        protected readonly RrxArray mUpdaterElementDataArray;
+        protected readonly RrxArray mUpdaterElementDataArray = new RrxArray();
         protected int mnIndexMap;
         protected int mnUpdateMaxTime;
         protected bool mbOn;
@@ -36,7 +37,7 @@ namespace Jalranix.RrxDataManagers
 
             // Idling matters only while something is marked as needing an update.
             if ((eventType == EventType.kIdling) && 
-                (mUpdateStatus == UpdateStatus.kNotNeedUpdate))
+                (mUpdateStatus == UpdateStatus.kUpdated))
                 return ResultStatus.kOk;
 
             var elements = new ElementArray();
@@ -50,7 +51,7 @@ namespace Jalranix.RrxDataManagers
                 // application, document and view events reach the map loop below.
                 switch (eventType)
                 {
-                    case (EventType.kUpdaterExecute):
+                    case (EventType.kElementsChanged):
                     case (EventType.kDocumentChanged):
                         var updaterData = obj as UpdaterData;
                         var documentChangedEventArgs = args as DocumentChangedEventArgs;
@@ -104,11 +105,11 @@ namespace Jalranix.RrxDataManagers
                         var ctxData = new RrxUpdateContextData();
                         resultStatus = update(ctxData);                        
                         return resultStatus;
-                    case (EventType.kApplicationStarting):
-                    case (EventType.kDocumentDelete):
+                    case (EventType.kDACHCommandExecutedFirstTime):
+                    case (EventType.kDocumentClosing):
                     case (EventType.kDocumentClosed):
-                    case (EventType.kViewChanged):
-                    case (EventType.kDocumentSaveAsCompleted):
+                    case (EventType.kViewActivated):
+                    case (EventType.kDocumentSavedAs):
                         {
                             // The document comes from whichever post-document args type was
                             // passed. Save-as may instead pass the document itself as obj.
@@ -119,16 +120,16 @@ namespace Jalranix.RrxDataManagers
                                 document = eventArgs.Document;
                             else if (revitEventArgs != null)
                                 document = revitEventArgs.Document;
-                            else if (eventType == EventType.kDocumentSaveAsCompleted)
+                            else if (eventType == EventType.kDocumentSavedAs)
                                 document = obj as Document;
 
                             // Close, delete and save-as always reschedule idle work, but a view
                             // change does so only for a perspective 3D view. The view check runs
                             // only for kViewChanged because || stops early.
-                            if (eventType == EventType.kDocumentDelete ||
+                            if (eventType == EventType.kDocumentClosing ||
                                 eventType == EventType.kDocumentClosed ||
-                                eventType == EventType.kDocumentSaveAsCompleted ||
-                                (eventType == EventType.kViewChanged && canRegisterIdlingEventHandler(document, args)))
+                                eventType == EventType.kDocumentSavedAs ||
+                                (eventType == EventType.kViewActivated && canRegisterIdlingEventHandler(document, args)))
                             {
                                 // kApplicationStarting never enters this block, so it goes on to
                                 // the map loop with a null document.
@@ -154,13 +155,13 @@ namespace Jalranix.RrxDataManagers
                     {
                         // Maps get the application-start event even when isAvailable is false for
                         // them.
-                        if (eventType == EventType.kApplicationStarting || isAvailable(map))
+                        if (eventType == EventType.kDACHCommandExecutedFirstTime || isAvailable(map))
                         {
                             resultStatus = map.onEvent(obj, args, eventType);
 
-                            if (eventType == EventType.kDocumentDelete ||
+                            if (eventType == EventType.kDocumentClosing ||
                                 eventType == EventType.kDocumentClosed ||
-                                eventType == EventType.kDocumentSaveAsCompleted)
+                                eventType == EventType.kDocumentSavedAs)
                             {
                                 // After a document event, the map's data for that document is
                                 // rebuilt from the registered prototype.
@@ -195,9 +196,9 @@ namespace Jalranix.RrxDataManagers
                 // Only kNeedUpdate goes up the chain. Clearing the status here leaves the parent
                 // marked. Skipping parents that are already marked stops the walk up the chain
                 // early.
-                if (status == UpdateStatus.kNeedUpdate)
+                if (status == UpdateStatus.kNotUpdated)
                 {
-                    if (parent.getUpdateStatus() != UpdateStatus.kNeedUpdate) mUpdateParent.setUpdateStatus(UpdateStatus.kNeedUpdate);
+                    if (parent.getUpdateStatus() != UpdateStatus.kNotUpdated) mUpdateParent.setUpdateStatus(UpdateStatus.kNotUpdated);
                 }
             }
         }
@@ -214,7 +215,7 @@ namespace Jalranix.RrxDataManagers
                 var updater = mUpdaterElementDataArray.getAt(n) as RrxIUpdater;
                 if (updater != null)
                 {
-                    if (updater.getUpdateStatus() != UpdateStatus.kNotNeedUpdate)
+                    if (updater.getUpdateStatus() != UpdateStatus.kUpdated)
                     {   
                         var map = updater as RrxDocumentMap; 
                         // An unavailable map is skipped even when marked, so it cannot keep the
@@ -304,7 +305,7 @@ namespace Jalranix.RrxDataManagers
                     elementData = elementDataArray.getElementData(elem);
                     break;
                 default:
-                    return ResultStatus.kNotImplemented;
+                    return ResultStatus.kNotImplementedYet;
             }
 
             return ResultStatus.kOk;
@@ -339,6 +340,69 @@ namespace Jalranix.RrxDataManagers
             set { mbOn = value; }
         }
 
+        /// <summary>
+        /// Brings the document's element data up to date with one change: data is created for the
+        /// working elements among the added ones, the data of modified elements is marked for the
+        /// next update, and the data of deleted elements is dropped.
+        /// </summary>
+        protected ResultStatus onElementsChanged(Document document, RrxDocumentMap map, ElementArray addedElements,
+                                                 ICollection<ElementId> modifiedElementIds, ICollection<ElementId> deletedElementIds)
+        {
+            if (!mbOn)
+                return ResultStatus.kOk;
+            if (document == null || map == null)
+                return ResultStatus.kFail;
+
+            var updaterElementDataArray = map.getDocumentValue(document) as RrxUpdaterElementDataArray;
+            if (updaterElementDataArray == null)
+                return ResultStatus.kFail;
+            var updaterElementData = updaterElementDataArray.DefaultData as RrxUpdaterElementData;
+            if (updaterElementData == null)
+                return ResultStatus.kFail;
+
+            var resultStatus = ResultStatus.kOk;
+            if (addedElements != null && addedElements.Size > 0)
+            {
+                using (var workingElements = new ElementArray())
+                {
+                    resultStatus = updaterElementData.getWorkingElements(addedElements, workingElements);
+                    foreach (Element elem in workingElements)
+                    {
+                        if (elem == null)
+                            continue;
+                        RrxUpdaterElementData newData = updaterElementData.createNew() as RrxUpdaterElementData;
+                        if (newData == null)
+                            return ResultStatus.kFail;
+                        newData.ElementId = elem.Id;
+                        newData.setUpdateParent(updaterElementDataArray);
+                        newData.setUpdateStatus(UpdateStatus.kNotUpdated);
+                        resultStatus = updaterElementDataArray.setElementData(newData);
+                    }
+                }
+            }
+
+            if (modifiedElementIds != null)
+            {
+                foreach (ElementId elementId in modifiedElementIds)
+                {
+                    RrxUpdaterElementData data = updaterElementDataArray.getElementData(document.GetElement(elementId));
+                    if (data != null)
+                        data.setUpdateStatus(UpdateStatus.kNotUpdated);
+                }
+            }
+
+            if (deletedElementIds != null)
+            {
+                foreach (ElementId elementId in deletedElementIds)
+                {
+                    if (elementId != null)
+                        updaterElementDataArray.remove(elementId.IntegerValue);
+                }
+            }
+
+            return resultStatus;
+        }
+
         protected ResultStatus onDocumentOpened(Document document, RrxDocumentMap map)
         {
             if (!mbOn)
@@ -370,7 +434,7 @@ namespace Jalranix.RrxDataManagers
                 updaterElementDataArray.DefaultData = updaterElementData;
                 updaterElementDataArray.setUpdateParent(map);
                 // Marked so the next idle update processes the newly registered elements.
-                updaterElementDataArray.setUpdateStatus(UpdateStatus.kNeedUpdate);
+                updaterElementDataArray.setUpdateStatus(UpdateStatus.kNotUpdated);
 
                 // register all element data
                 var resultStatus = updaterElementData.getWorkingElements(document, elements);

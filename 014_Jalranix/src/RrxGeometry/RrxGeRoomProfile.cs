@@ -10,7 +10,7 @@ namespace Jalranix.RrxGeometry
 {
   public class RrxGeRoomProfile : RrxGeProfile, RrxIData
   {
-    protected readonly RrxElementId mRoom;
+    protected readonly RrxElementId mRoom = new RrxElementId();
     protected double mdRoomComputationHeight;
 
     public override int CompareTo(object obj, int context) { return (CompareTo(obj)); }
@@ -99,7 +99,7 @@ namespace Jalranix.RrxGeometry
       }
       return (false);
     }
-    public ResultStatus addElement(Element elem) => ResultStatus.SUCCESS;
+    public ResultStatus addElement(Element elem) => ResultStatus.kOk;
 
 
 
@@ -153,24 +153,24 @@ namespace Jalranix.RrxGeometry
     {
       PlanarFace longValue = value as PlanarFace;
       if (longValue == null)
-        return (ResultStatus.VALIDATION_FAILED);
+        return (ResultStatus.kInvalidData);
       {
         // Either facing direction is accepted, so a face pointing up and one pointing down both
         // count as horizontal.
-        if ((RrxUtil.compare(longValue.FaceNormal, XYZ.BasisZ) != CompareStatus.IDENTICAL) &&
-           (RrxUtil.compare(longValue.FaceNormal, -XYZ.BasisZ) != CompareStatus.IDENTICAL))
-          return (ResultStatus.VALIDATION_FAILED);
+        if ((RrxUtil.compare(longValue.FaceNormal, XYZ.BasisZ) != CompareStatus.kEquals) &&
+           (RrxUtil.compare(longValue.FaceNormal, -XYZ.BasisZ) != CompareStatus.kEquals))
+          return (ResultStatus.kInvalidData);
       }
 
       {
         // The height check uses RrxUtilDb.compare on the face origin Z, so it passes only when
         // that compare reports identical.
-        if (RrxUtilDb.compare(longValue.Origin.Z, mdHeight) == CompareStatus.IDENTICAL)
-          return (ResultStatus.SUCCESS);
+        if (RrxUtilDb.compare(longValue.Origin.Z, mdHeight) == CompareStatus.kEquals)
+          return (ResultStatus.kOk);
       }
 
 
-      return (ResultStatus.VALIDATION_FAILED);
+      return (ResultStatus.kInvalidData);
     }
   }
 };
