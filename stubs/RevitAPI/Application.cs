@@ -210,6 +210,13 @@ namespace Autodesk.Revit.Creation
             => Place(new FamilyInstance { StructuralType = type }, location, symbol, host, null);
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, Element host, Level level, Structure.StructuralType type)
             => Place(new FamilyInstance { StructuralType = type }, location, symbol, host, level);
+        /// <summary>A face-based instance: placed at the point, facing along the reference direction.</summary>
+        public FamilyInstance NewFamilyInstance(Face face, XYZ location, XYZ referenceDirection, FamilySymbol symbol)
+        {
+            var f = Place(new FamilyInstance(), location, symbol, null, null);
+            f.HostFace = face.Reference; f.HandOrientation = referenceDirection.Normalize(); f.FacingOrientation = face.ComputeNormal(UV.Zero);
+            return f;
+        }
         public FamilyInstance NewFamilyInstance(XYZ location, FamilySymbol symbol, View view)
         { var f = Place(new FamilyInstance(), location, symbol, null, null); f.OwnerViewId = view.Id; return f; }
         FamilyInstance Place(FamilyInstance f, XYZ location, FamilySymbol symbol, Element host, Level level)

@@ -227,6 +227,8 @@ namespace Autodesk.Revit.DB
 
     public partial class Wall
     {
+        public bool IsStackedWallMember => StackedWallOwnerId != ElementId.InvalidElementId;
+        public ElementId StackedWallOwnerId { get; internal set; } = ElementId.InvalidElementId;
         public void Flip() { var old = Flipped; mDoc?.Changed(this, () => Flipped = old); Flipped = !Flipped; }
     }
 
@@ -514,4 +516,50 @@ namespace Autodesk.Revit.DB.Architecture
 namespace Autodesk.Revit.DB.Structure
 {
     public partial class Truss { public FamilySymbol TrussType => mDoc.GetElement(mTypeId) as FamilySymbol; }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public enum ViewFamily { Invalid, ThreeDimensional, FloorPlan, CeilingPlan, Section, Elevation, Drafting, Schedule }
+    public partial class ViewFamilyType : ElementType { public ViewFamily ViewFamily { get; internal set; } }
+
+    /// <summary>Moves elements: a rotation about an axis of their location point or curve.</summary>
+    public static partial class ElementTransformUtils
+    {
+        public static void RotateElement(Document doc, ElementId id, Line axis, double angle)
+        {
+            var e = doc.GetElement(id);
+            var t = Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin);
+            switch (e?.Location)
+            {
+                case LocationPoint lp: { var old = (lp.Point, lp.Rotation); doc.Changed(e, () => { lp.Point = old.Item1; lp.Rotation = old.Item2; }); lp.Point = t.OfPoint(lp.Point); lp.Rotation += angle; break; }
+                case LocationCurve lc: { var old = lc.Curve; doc.Changed(e, () => lc.Curve = old); lc.Curve = lc.Curve.CreateTransformed(t); break; }
+            }
+            if (e is FamilyInstance fi) { fi.FacingOrientation = t.OfVector(fi.FacingOrientation); fi.HandOrientation = t.OfVector(fi.HandOrientation); }
+        }
+    }
+
+    /// <summary>Adaptive components: an instance with one placement point (a reference point) per symbol.</summary>
+    public static partial class AdaptiveComponentInstanceUtils
+    {
+        public static FamilyInstance CreateAdaptiveComponentInstance(Document doc, FamilySymbol symbol)
+        {
+            var f = doc.Create.NewFamilyInstance(XYZ.Zero, symbol, Structure.StructuralType.NonStructural);
+            var p = doc.Add(new ReferencePoint(), BuiltInCategory.INVALID);
+            p.mName = "Adaptive Point 1"; f.mPlacementPoints.Add(p.Id);
+            return f;
+        }
+        public static IList<ElementId> GetInstancePointElementRefIds(FamilyInstance instance) => instance.mPlacementPoints.ToList();
+        public static bool IsAdaptiveComponentInstance(FamilyInstance instance) => instance.mPlacementPoints.Count > 0;
+    }
+    public partial class FamilyInstance { internal readonly List<ElementId> mPlacementPoints = new List<ElementId>(); }
+}
+
+namespace Autodesk.Revit.DB.ExtensibleStorage
+{
+    /// <summary>An element that only holds extensible-storage entities.</summary>
+    public partial class DataStorage : Element
+    {
+        public static DataStorage Create(Document doc) => doc.Add(new DataStorage(), BuiltInCategory.INVALID);
+    }
 }

@@ -9,8 +9,9 @@ namespace Autodesk.Revit.DB
 {
     public enum SpatialElementBoundaryLocation { Finish = 0, Center = 1, CoreCenter = 2, CoreBoundary = 3 }
 
-    public partial class SpatialElementBoundaryOptions
+    public partial class SpatialElementBoundaryOptions : IDisposable
     {
+        public void Dispose() { }
         public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { get; set; } = SpatialElementBoundaryLocation.Finish;
         public bool StoreFreeBoundaryFaces { get; set; }
     }
