@@ -89,7 +89,9 @@ namespace Autodesk.Revit.UI.Events
     public partial class DialogBoxShowingEventArgs : RevitAPIPreEventArgs
     {
         public string DialogId { get; internal set; } = "";
-        public bool OverrideResult(int result) { return true; }
+        internal int? mResult;
+        /// <summary>Dismisses the dialog with this result instead of showing it.</summary>
+        public bool OverrideResult(int result) { mResult = result; return true; }
     }
     public partial class TaskDialogShowingEventArgs : DialogBoxShowingEventArgs { public string Message { get; internal set; } = ""; }
     public partial class ApplicationClosingEventArgs : RevitAPIPreEventArgs { }

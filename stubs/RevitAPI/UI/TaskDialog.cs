@@ -39,8 +39,15 @@ namespace Autodesk.Revit.UI
         public static TaskDialogResult Show(string title, string mainInstruction, TaskDialogCommonButtons buttons, TaskDialogResult defaultButton)
             => new TaskDialog(title) { MainInstruction = mainInstruction, CommonButtons = buttons, DefaultButton = defaultButton }.Show();
 
+        /// <summary>
+        /// Raises DialogBoxShowing first (as Revit does): a handler that calls OverrideResult dismisses
+        /// the dialog with that result; otherwise the dialog is shown as a modal form.
+        /// </summary>
         public TaskDialogResult Show()
         {
+            var args = new Events.TaskDialogShowingEventArgs { DialogId = Id, Message = MainInstruction, Cancellable = false };
+            UIApplication.sCurrent?.RaiseDialogBoxShowing(args);
+            if (args.mResult.HasValue) return (TaskDialogResult)args.mResult.Value;
             var result = TaskDialogResult.Cancel;
             using (var form = new Form { Text = Title, FormBorderStyle = FormBorderStyle.FixedDialog, MaximizeBox = false, MinimizeBox = false, StartPosition = FormStartPosition.CenterScreen, AutoSize = true, AutoSizeMode = AutoSizeMode.GrowAndShrink, ControlBox = AllowCancellation })
             {

@@ -76,8 +76,12 @@ namespace Autodesk.Revit.UI
     {
         readonly UIControlledApplication mControlled;
         public UIApplication(ApplicationServices.Application app) : this(app, null) { }
+        /// <summary>The session's UI application: TaskDialog raises its DialogBoxShowing event.</summary>
+        internal static UIApplication sCurrent;
+        internal void RaiseDialogBoxShowing(Events.DialogBoxShowingEventArgs a) => DialogBoxShowing?.Invoke(this, a);
         internal UIApplication(ApplicationServices.Application app, UIControlledApplication controlled)
         {
+            sCurrent = this;
             Application = app;
             mControlled = controlled ?? new UIControlledApplication(app) { };
             mControlled.mUIApp = this;
