@@ -22,16 +22,11 @@ namespace Autodesk.Revit.ApplicationServices
         public string VersionNumber { get; set; } = "2021";
         public string VersionName => "Revit " + VersionNumber;
         public string VersionBuild { get; set; } = "stand-in";
-        public string SubVersionNumber => VersionNumber + ".0";
         public ProductType Product => ProductType.Revit;
         public LanguageType Language { get; set; } = LanguageType.English_USA;
-        public string Username { get; set; } = Environment.UserName;
         public string SharedParametersFilename { get; set; } = "";
         public string CurrentUsersDataFolderPath => System.IO.Path.GetTempPath();
-        public string RecordingJournalFilename => "";
         public double ShortCurveTolerance => 1.0 / 256;
-        public double VertexTolerance => 1.0 / 1024;
-        public double AngleTolerance => Math.PI / 1800;
         public bool IsValidObject => true;
 
         public event EventHandler<DocumentCreatingEventArgs> DocumentCreating;
@@ -163,12 +158,7 @@ namespace Autodesk.Revit.Creation
         public TypeBinding NewTypeBinding(CategorySet c) => new TypeBinding(c);
         public TypeBinding NewTypeBinding() => new TypeBinding();
         public CurveArray NewCurveArray() => new CurveArray();
-        public CurveArrArray NewCurveArrArray() => new CurveArrArray();
-        public ElementArray NewElementArray() => new ElementArray();
         public XYZ NewXYZ(double x, double y, double z) => new XYZ(x, y, z);
-        public Line NewLineBound(XYZ a, XYZ b) => Line.CreateBound(a, b);
-        public Arc NewArc(XYZ end0, XYZ end1, XYZ pointOnArc) => Arc.Create(end0, end1, pointOnArc);
-        public Plane NewPlane(XYZ normal, XYZ origin) => Plane.CreateByNormalAndOrigin(normal, origin);
         public Options NewGeometryOptions() => new Options();
         public UV NewUV(double u, double v) => new UV(u, v);
         public ViewSet NewViewSet() => new ViewSet();
@@ -179,7 +169,6 @@ namespace Autodesk.Revit.Creation
     {
         readonly DB.Document mDoc;
         internal Document(DB.Document doc) { mDoc = doc; }
-        public Level NewLevel(double elevation) => Level.Create(mDoc, elevation);
         public Floor NewFloor(CurveArray profile, bool structural) => NewFloor(profile, null, null, structural);
         public Floor NewFloor(CurveArray profile, FloorType type, Level level, bool structural)
         {
@@ -226,19 +215,6 @@ namespace Autodesk.Revit.Creation
             f.LevelId = level?.Id ?? host?.LevelId ?? ElementId.InvalidElementId;
             f.mName = symbol.Name;
             return f;
-        }
-        public AnnotationSymbol NewAnnotationSymbol(XYZ location, AnnotationSymbolType type, View view)
-        {
-            var a = mDoc.Add(new AnnotationSymbol(), BuiltInCategory.OST_GenericAnnotation);
-            a.mTypeId = type.Id; a.Location = new LocationPoint(location); a.OwnerViewId = view.Id; a.mName = type.Name;
-            return a;
-        }
-        public DB.Architecture.RoomTag NewRoomTag(LinkElementId roomId, UV point, ElementId viewId)
-        {
-            var t = mDoc.Add(new DB.Architecture.RoomTag { Room = mDoc.GetElement(roomId.HostElementId) as DB.Architecture.Room, TagHeadPosition = new XYZ(point.U, point.V, 0) }, BuiltInCategory.OST_RoomTags);
-            t.OwnerViewId = viewId; t.Location = new LocationPoint(t.TagHeadPosition);
-            t.mTypeId = mDoc.mElements.Values.OfType<DB.Architecture.RoomTagType>().FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
-            return t;
         }
         /// <summary>A new instance of a group type at a point: copies of the type's members moved there.</summary>
         public Group PlaceGroup(XYZ location, GroupType type)

@@ -28,7 +28,7 @@ namespace Autodesk.Revit.DB.Events
     public partial class DocumentSavingEventArgs : RevitAPIPreDocEventArgs { }
     public partial class DocumentSavedEventArgs : RevitAPIPostDocEventArgs { }
     public partial class DocumentSavingAsEventArgs : RevitAPIPreDocEventArgs { public string PathName { get; internal set; } }
-    public partial class DocumentSavedAsEventArgs : RevitAPIPostDocEventArgs { public string OriginalPath { get; internal set; } }
+    public partial class DocumentSavedAsEventArgs : RevitAPIPostDocEventArgs { }
     public partial class DocumentSynchronizingWithCentralEventArgs : RevitAPIPreDocEventArgs { }
     public partial class DocumentSynchronizedWithCentralEventArgs : RevitAPIPostDocEventArgs { }
     public partial class DocumentPrintingEventArgs : RevitAPIPreDocEventArgs { }
@@ -61,7 +61,6 @@ namespace Autodesk.Revit.DB.Events
         public ICollection<ElementId> GetModifiedElementIds(ElementFilter f) => Filter(mModified, f);
         ICollection<ElementId> Filter(ICollection<ElementId> ids, ElementFilter f)
         { var r = new List<ElementId>(); foreach (var i in ids) { var e = Document.GetElement(i); if (e != null && f.PassesFilter(e)) r.Add(i); } return r; }
-        public IList<string> GetTransactionNames() => mNames;
         public UndoOperation Operation => UndoOperation.TransactionCommitted;
     }
 }
@@ -71,8 +70,6 @@ namespace Autodesk.Revit.UI.Events
     using Autodesk.Revit.DB.Events;
     public partial class IdlingEventArgs : RevitAPIEventArgs
     {
-        public bool IsDefaultIdlingPeriod => true;
-        public void SetRaiseWithoutDelay() { }
     }
     public partial class ViewActivatingEventArgs : RevitAPIPreEventArgs
     {

@@ -18,13 +18,9 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public SchemaBuilder SetVendorId(string id) { mSchema.VendorId = id; return this; }
         public SchemaBuilder SetApplicationGUID(Guid g) { mSchema.ApplicationGUID = g; return this; }
         public SchemaBuilder SetDocumentation(string d) { mSchema.Documentation = d; return this; }
-        public static bool GUIDIsValid(Guid g) => g != Guid.Empty;
-        public static bool AcceptableName(string name) => !string.IsNullOrEmpty(name) && (char.IsLetter(name[0]) || name[0] == '_') && name.All(c => char.IsLetterOrDigit(c) || c == '_');
-        public bool Ready() => mSchema.SchemaName != null;
         FieldBuilder Add(string name, Type t, Type key, ContainerType c) { var f = new Field(mSchema, name, t, key, c); mSchema.mFields.Add(f); return new FieldBuilder(f); }
         public FieldBuilder AddSimpleField(string name, Type t) => Add(name, t, null, ContainerType.Simple);
         public FieldBuilder AddArrayField(string name, Type t) => Add(name, t, null, ContainerType.Array);
-        public FieldBuilder AddMapField(string name, Type key, Type value) => Add(name, value, key, ContainerType.Map);
         public Schema Finish() { Schema.sSchemas[mSchema.GUID] = mSchema; return mSchema; }
     }
 
@@ -33,10 +29,8 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         readonly Field mField;
         internal FieldBuilder(Field f) { mField = f; }
         public FieldBuilder SetDocumentation(string d) { mField.Documentation = d; return this; }
-        public FieldBuilder SetUnitType(UnitType u) { mField.UnitType = u; return this; }
         public FieldBuilder SetSpec(ForgeTypeId spec) { mField.UnitType = UnitType.UT_Length; return this; }
         public FieldBuilder SetSubSchemaGUID(Guid g) { mField.SubSchemaGUID = g; return this; }
-        public bool NeedsUnits() => mField.ValueType == typeof(double) || mField.ValueType == typeof(float) || mField.ValueType == typeof(XYZ) || mField.ValueType == typeof(UV);
     }
 
     public enum ContainerType { Simple, Array, Map }
@@ -55,11 +49,7 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public AccessLevel WriteAccessLevel { get; internal set; } = AccessLevel.Public;
         public bool IsValidObject => true;
         public static Schema Lookup(Guid g) => sSchemas.TryGetValue(g, out var s) ? s : null;
-        public static IList<Schema> ListSchemas() => sSchemas.Values.ToList();
-        public static void EraseSchemaAndAllEntities(Schema s, bool overrideWriteAccessWithUserPermission) => sSchemas.Remove(s.GUID);
-        public IList<Field> ListFields() => mFields.ToList();
         public Field GetField(string name) => mFields.FirstOrDefault(f => f.FieldName == name);
-        public bool ReadAccessGranted() => true;
         public bool WriteAccessGranted() => true;
     }
 
@@ -74,7 +64,6 @@ namespace Autodesk.Revit.DB.ExtensibleStorage
         public string Documentation { get; internal set; } = "";
         public UnitType UnitType { get; internal set; } = UnitType.UT_Custom;
         public Guid SubSchemaGUID { get; internal set; }
-        public Schema SubSchema => Schema.Lookup(SubSchemaGUID);
         public bool IsValidObject => true;
     }
 
@@ -135,13 +124,6 @@ namespace Autodesk.Revit.DB
             mDoc?.Changed(this, () => { if (old == null) mEntities.Remove(g); else mEntities[g] = old; });
             mEntities[g] = new Entity(entity);
         }
-        public bool DeleteEntity(Schema s)
-        {
-            if (!mEntities.TryGetValue(s.GUID, out var old)) return false;
-            mDoc?.Changed(this, () => mEntities[s.GUID] = old);
-            return mEntities.Remove(s.GUID);
-        }
-        public IList<Guid> GetEntitySchemaGuids() => mEntities.Keys.ToList();
     }
 
     public partial class ForgeTypeId

@@ -35,7 +35,6 @@ namespace Autodesk.Revit.DB
         public int Size => mItems.Count;
         public bool IsEmpty => mItems.Count == 0;
         public bool Insert(T item) { if (Contains(item)) return false; mItems.Add(item); return true; }
-        public int Erase(T item) => mItems.Remove(item) ? 1 : 0;
         public virtual bool Contains(T item) => mItems.Contains(item);
         public void Clear() => mItems.Clear();
         public IEnumerator<T> GetEnumerator() => mItems.GetEnumerator();

@@ -25,19 +25,10 @@ namespace Autodesk.Revit.DB
         public FilteredElementCollector OfCategoryId(ElementId c) => Where(e => e.Category?.Id == c);
         public FilteredElementCollector WhereElementIsElementType() => Where(e => e is ElementType);
         public FilteredElementCollector WhereElementIsNotElementType() => Where(e => !(e is ElementType));
-        public FilteredElementCollector WhereElementIsViewIndependent() => Where(e => !e.ViewSpecific);
         public FilteredElementCollector WherePasses(ElementFilter f) => Where(f.PassesFilter);
-        public FilteredElementCollector Excluding(ICollection<ElementId> ids) => Where(e => !ids.Contains(e.Id));
-        public FilteredElementCollector OwnedByView(ElementId viewId) => Where(e => e.OwnerViewId == viewId);
-        public FilteredElementCollector IntersectWith(FilteredElementCollector o) { var ids = new HashSet<ElementId>(o.ToElementIds()); return Where(e => ids.Contains(e.Id)); }
-        public FilteredElementCollector UnionWith(FilteredElementCollector o) { mSet = mSet.Concat(o.mSet).Distinct().ToList(); return this; }
         public IList<Element> ToElements() => mSet.ToList();
         public ICollection<ElementId> ToElementIds() => mSet.Select(e => e.Id).ToList();
-        public Element FirstElement() => mSet.FirstOrDefault();
-        public ElementId FirstElementId() => mSet.FirstOrDefault()?.Id ?? ElementId.InvalidElementId;
-        public int GetElementCount() => mSet.Count();
         public FilteredElementIterator GetElementIterator() => new FilteredElementIterator(mSet);
-        public FilteredElementIdIterator GetElementIdIterator() => new FilteredElementIdIterator(mSet.Select(e => e.Id));
         public IEnumerator<Element> GetEnumerator() => mSet.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
         public void Dispose() { }
@@ -51,7 +42,6 @@ namespace Autodesk.Revit.DB
         public void Reset() => mPos = -1;
         public Element Current => mItems[mPos];
         object IEnumerator.Current => Current;
-        public bool IsDone() => mPos >= mItems.Count;
         public void Dispose() { }
     }
     public partial class FilteredElementIdIterator : IEnumerator<ElementId>

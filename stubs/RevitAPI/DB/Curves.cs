@@ -150,8 +150,6 @@ namespace Autodesk.Revit.DB
         public static Ellipse CreateCurve(XYZ center, double xRadius, double yRadius, XYZ xAxis, XYZ yAxis, double startParam, double endParam)
             => new Ellipse(center, xRadius, yRadius, xAxis, yAxis, startParam, endParam);
         public XYZ Center => mCenter;
-        public double RadiusX => mRx;
-        public double RadiusY => mRy;
         public XYZ XDirection => mX;
         public XYZ YDirection => mY;
         public XYZ Normal => mX.CrossProduct(mY);
@@ -182,13 +180,10 @@ namespace Autodesk.Revit.DB
     {
         readonly List<Curve> mCurves = new List<Curve>();
         public static CurveLoop Create(IList<Curve> curves) { var l = new CurveLoop(); l.mCurves.AddRange(curves); return l; }
-        public static CurveLoop CreateViaCopy(CurveLoop loop) => Create(loop.mCurves);
         public void Append(Curve c) => mCurves.Add(c);
-        public int NumberOfCurves() => mCurves.Count;
         public double GetExactLength() => mCurves.Sum(c => c.Length);
         public bool IsOpen() => mCurves.Count == 0 || !mCurves[0].GetEndPoint(0).IsAlmostEqualTo(mCurves[mCurves.Count - 1].GetEndPoint(1), 1e-6);
         public void Flip() { var r = mCurves.Select(c => c.CreateReversed()).Reverse().ToList(); mCurves.Clear(); mCurves.AddRange(r); }
-        public bool HasPlane() => mCurves.Count > 0;
         public Plane GetPlane()
         {
             var pts = mCurves.SelectMany(c => c.Tessellate()).ToList();
@@ -196,7 +191,6 @@ namespace Autodesk.Revit.DB
             for (int i = 0; i < pts.Count; i++) n = n + pts[i].CrossProduct(pts[(i + 1) % pts.Count]);
             return Plane.CreateByNormalAndOrigin(n.IsZeroLength() ? XYZ.BasisZ : n, pts[0]);
         }
-        public bool IsCounterclockwise(XYZ normal) => GetPlane().Normal.DotProduct(normal) > 0;
         public void Transform(Transform t) { var r = mCurves.Select(c => c.CreateTransformed(t)).ToList(); mCurves.Clear(); mCurves.AddRange(r); }
         public IEnumerator<Curve> GetEnumerator() => mCurves.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => mCurves.GetEnumerator();

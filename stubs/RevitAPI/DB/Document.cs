@@ -27,8 +27,6 @@ namespace Autodesk.Revit.DB
         public string Title { get; internal set; }
         public string PathName { get; internal set; }
         public bool IsFamilyDocument { get; internal set; }
-        public bool IsLinked { get; internal set; }
-        public bool IsWorkshared => false;
         public bool IsReadOnly => false;
         public bool IsModified { get; internal set; }
         public bool IsModifiable => mTransaction != null;
@@ -76,12 +74,10 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> Delete(ICollection<ElementId> ids) => ids.ToList().SelectMany(Delete).ToList();
         public void Regenerate() { }
         public Units GetUnits() => mUnits;
-        public void SetUnits(Units u) => mUnits = u;
         Units mUnits = new Units(UnitSystem.Metric);
         public bool Close() => Close(false);
         public bool Close(bool save) { Application.mDocuments.Remove(this); return true; }
         public void Save() { IsModified = false; }
-        public void SaveAs(string path) { PathName = path; Title = System.IO.Path.GetFileNameWithoutExtension(path); }
         public override string ToString() => Title;
     }
 
@@ -100,10 +96,8 @@ namespace Autodesk.Revit.DB
         public Transaction(Document doc, string name) { mDoc = doc; mName = name; }
         public bool IsValidObject => true;
         public string GetName() => mName;
-        public void SetName(string name) => mName = name;
         public TransactionStatus GetStatus() => mStatus;
         public bool HasStarted() => mStatus == TransactionStatus.Started;
-        public bool HasEnded() => mStatus == TransactionStatus.Committed || mStatus == TransactionStatus.RolledBack;
         public FailureHandlingOptions GetFailureHandlingOptions() => mOptions;
         public void SetFailureHandlingOptions(FailureHandlingOptions o) => mOptions = o;
         public TransactionStatus Start(string name) { mName = name; return Start(); }
@@ -164,7 +158,6 @@ namespace Autodesk.Revit.DB
         public TransactionGroup(Document doc, string name) { }
         public TransactionStatus Start() => mStatus = TransactionStatus.Started;
         public TransactionStatus Commit() => mStatus = TransactionStatus.Committed;
-        public TransactionStatus Assimilate() => mStatus = TransactionStatus.Committed;
         public TransactionStatus RollBack() => mStatus = TransactionStatus.RolledBack;
         public bool HasStarted() => mStatus == TransactionStatus.Started;
         public void Dispose() { }
@@ -174,21 +167,17 @@ namespace Autodesk.Revit.DB
     {
         internal IFailuresPreprocessor mPreprocessor;
         public FailureHandlingOptions SetFailuresPreprocessor(IFailuresPreprocessor p) { mPreprocessor = p; return this; }
-        public IFailuresPreprocessor GetFailuresPreprocessor() => mPreprocessor;
         public FailureHandlingOptions SetClearAfterRollback(bool b) => this;
-        public FailureHandlingOptions SetForcedModalHandling(bool b) => this;
     }
     public interface IFailuresPreprocessor { FailureProcessingResult PreprocessFailures(FailuresAccessor accessor); }
     public partial class FailuresAccessor
     {
         public IList<FailureMessageAccessor> GetFailureMessages() => new List<FailureMessageAccessor>();
         public void DeleteWarning(FailureMessageAccessor m) { }
-        public void DeleteAllWarnings() { }
         public void ResolveFailure(FailureMessageAccessor m) { }
     }
     public partial class FailureMessageAccessor
     {
-        public string GetDescriptionText() => "";
         public FailureSeverity GetSeverity() => FailureSeverity.Warning;
     }
     public enum FailureSeverity { None, Warning, Error, DocumentCorruption }

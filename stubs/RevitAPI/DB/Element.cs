@@ -47,12 +47,10 @@ namespace Autodesk.Revit.DB
         public ElementId GroupId { get; internal set; } = ElementId.InvalidElementId;
         public ElementId OwnerViewId { get; internal set; } = ElementId.InvalidElementId;
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;
-        public bool Pinned { get; set; }
         public bool IsValidObject => mDoc != null && mDoc.mElements.ContainsKey(Id.IntegerValue);
         public void Dispose() { }
 
         public ParameterSet Parameters { get { BindParameters(); var s = new ParameterSet(); foreach (var p in mParams) s.Insert(p); return s; } }
-        public IList<Parameter> GetOrderedParameters() { BindParameters(); return mParams.ToList(); }
         public Parameter get_Parameter(BuiltInParameter bip)
             => mParams.FirstOrDefault(p => p.Definition is InternalDefinition d && d.BuiltInParameter == bip && bip != BuiltInParameter.INVALID);
         public Parameter get_Parameter(Definition def)
@@ -63,11 +61,9 @@ namespace Autodesk.Revit.DB
         }
         public Parameter get_Parameter(Guid guid) { BindParameters(); return mParams.FirstOrDefault(p => p.Definition is ExternalDefinition e && e.GUID == guid); }
         public Parameter LookupParameter(string name) { BindParameters(); return mParams.FirstOrDefault(p => p.Definition.Name == name); }
-        public IList<Parameter> GetParameters(string name) { BindParameters(); return mParams.Where(p => p.Definition.Name == name).ToList(); }
 
         public ElementId GetTypeId() => mTypeId;
         public virtual ElementId ChangeTypeId(ElementId typeId) { var old = mTypeId; mDoc?.Changed(this, () => mTypeId = old); mTypeId = typeId; return Id; }
-        public bool CanHaveTypeAssigned() => !(this is ElementType);
         public virtual GeometryElement get_Geometry(Options options) => null;
         /// <summary>Box of the element's geometry, or of its location.</summary>
         public virtual BoundingBoxXYZ get_BoundingBox(View view)
@@ -131,27 +127,6 @@ namespace Autodesk.Revit.DB
         public int AsInteger() => Value is int i ? i : Value is bool b ? (b ? 1 : 0) : Value is double d ? (int)d : 0;
         public string AsString() => StorageType == StorageType.String ? Value as string : null;
         public ElementId AsElementId() => Value as ElementId ?? ElementId.InvalidElementId;
-        /// <summary>The value as shown in Revit: numbers in project units (metres for lengths).</summary>
-        public string AsValueString()
-        {
-            object v = Value;
-            switch (v)
-            {
-                case null: return null;
-                case string s: return s;
-                case ElementId id: return Element?.Document?.GetElement(id)?.Name ?? "";
-                case int i: return Definition.ParameterType == ParameterType.YesNo ? (i != 0 ? "Yes" : "No") : i.ToString();
-                case double d:
-                    switch (Definition.ParameterType)
-                    {
-                        case ParameterType.Length: return (d * 0.3048).ToString("0.00") + " m";
-                        case ParameterType.Area: return (d * 0.09290304).ToString("0.00") + " m²";
-                        case ParameterType.Volume: return (d * 0.028316846592).ToString("0.00") + " m³";
-                        default: return d.ToString("0.##");
-                    }
-            }
-            return v.ToString();
-        }
         bool Store(object v)
         {
             if (IsReadOnly) return false;
@@ -164,7 +139,6 @@ namespace Autodesk.Revit.DB
         public bool Set(int v) => (StorageType == StorageType.Integer || StorageType == StorageType.Double) && Store(StorageType == StorageType.Double ? (object)(double)v : v);
         public bool Set(string v) => StorageType == StorageType.String && Store(v);
         public bool Set(ElementId v) => StorageType == StorageType.ElementId && Store(v);
-        public bool SetValueString(string s) { double d; return double.TryParse(s, out d) && Set(d); }
     }
 
     public abstract partial class Definition
@@ -194,7 +168,6 @@ namespace Autodesk.Revit.DB
         internal StorageType mStorage;
         public BuiltInParameter BuiltInParameter { get; internal set; } = BuiltInParameter.INVALID;
         public ElementId Id { get; internal set; }
-        public bool VariesAcrossGroups { get; internal set; }
         internal override StorageType StorageType => BuiltInParameter != BuiltInParameter.INVALID ? mStorage : base.StorageType;
         /// <summary>The one definition of a built-in parameter; its storage from the first value stored.</summary>
         internal static InternalDefinition Of(BuiltInParameter bip, object value)
@@ -240,13 +213,9 @@ namespace Autodesk.Revit.DB
         public BuiltInCategory BuiltInCategory => Enum.IsDefined(typeof(BuiltInCategory), Id.IntegerValue) ? (BuiltInCategory)Id.IntegerValue : BuiltInCategory.INVALID;
         public Category Parent { get; internal set; }
         public CategoryNameMap SubCategories { get; } = new CategoryNameMap();
-        public bool AllowsBoundParameters => true;
-        public bool CanAddSubcategory => Parent == null;
         public bool HasMaterialQuantities { get; internal set; }
-        public bool IsCuttable { get; internal set; }
         public CategoryType CategoryType { get; internal set; } = CategoryType.Model;
         public Material Material { get; set; }
-        public Color LineColor { get; set; } = new Color(0, 0, 0);
         public static Category GetCategory(Document doc, BuiltInCategory bic) => doc.Settings.Categories.get_Item(bic);
         public static Category GetCategory(Document doc, ElementId id) => doc.Settings.Categories.Find(id);
     }
@@ -286,11 +255,5 @@ namespace Autodesk.Revit.DB
         public Category get_Item(BuiltInCategory bic) => mById.TryGetValue((int)bic, out var c) ? c : null;
         public new Category get_Item(string name) => base.get_Item(name);
         internal Category Find(ElementId id) => id != null && mById.TryGetValue(id.IntegerValue, out var c) ? c : null;
-        public Category NewSubcategory(Category parent, string name)
-        {
-            var c = new Category { Id = new ElementId(-3000000 - mById.Count), Name = name, Parent = parent, CategoryType = parent.CategoryType };
-            mById[c.Id.IntegerValue] = c; parent.SubCategories.mMap[name] = c;
-            return c;
-        }
     }
 }

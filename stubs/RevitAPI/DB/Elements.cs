@@ -23,7 +23,6 @@ namespace Autodesk.Revit.DB
     public partial class ElementType : Element
     {
         public string FamilyName { get; internal set; } = "";
-        public bool CanBeDeleted => true;
         public virtual ElementType Duplicate(string name)
         {
             var t = (ElementType)MemberwiseClone();
@@ -47,7 +46,6 @@ namespace Autodesk.Revit.DB
     {
         internal CompoundStructure mStructure;
         public CompoundStructure GetCompoundStructure() => mStructure;
-        public void SetCompoundStructure(CompoundStructure s) => mStructure = s;
     }
     public partial class WallType : HostObjAttributes
     {
@@ -55,7 +53,7 @@ namespace Autodesk.Revit.DB
         public double Width => mStructure?.GetWidth() ?? get_Parameter(BuiltInParameter.WALL_ATTR_WIDTH_PARAM)?.AsDouble() ?? 0;
         public WallFunction Function { get; set; } = WallFunction.Interior;
     }
-    public partial class FloorType : HostObjAttributes { public bool IsFoundationSlab { get; internal set; } }
+    public partial class FloorType : HostObjAttributes { }
     public partial class CeilingType : HostObjAttributes { }
     public partial class RoofType : HostObjAttributes { }
 
@@ -73,7 +71,6 @@ namespace Autodesk.Revit.DB
         public bool Flipped { get; internal set; }
         public XYZ Orientation { get { var c = (Location as LocationCurve)?.Curve; if (c == null) return XYZ.BasisY; XYZ d = (c.GetEndPoint(1) - c.GetEndPoint(0)).Normalize(); var o = new XYZ(d.Y, -d.X, 0); return Flipped ? -o : o; } }
         public CurtainGrid CurtainGrid { get; internal set; }
-        public bool IsStackedWall => WallType?.Kind == WallKind.Stacked;
         public Structure.StructuralWallUsage StructuralUsage { get; set; }
         public double Height => get_Parameter(BuiltInParameter.WALL_USER_HEIGHT_PARAM)?.AsDouble() ?? 0;
         public static Wall Create(Document doc, Curve curve, ElementId levelId, bool structural)
@@ -141,7 +138,6 @@ namespace Autodesk.Revit.DB
     public partial class Floor : CeilingAndFloor
     {
         public FloorType FloorType { get => mDoc.GetElement(mTypeId) as FloorType; set => ChangeTypeId(value.Id); }
-        public double SpanDirectionAngle { get; internal set; }
     }
     public partial class Ceiling : CeilingAndFloor { }
     public partial class RoofBase : HostObject
@@ -158,10 +154,8 @@ namespace Autodesk.Revit.DB
         internal readonly List<ElementId> mSymbols = new List<ElementId>();
         public ISet<ElementId> GetFamilySymbolIds() => new HashSet<ElementId>(mSymbols);
         internal Category mFamilyCategory;
-        public Category FamilyCategory { get => mFamilyCategory; set => mFamilyCategory = value; }
         public bool IsInPlace { get; internal set; }
         public bool IsEditable => true;
-        public bool IsUserCreated => true;
     }
 
     public partial class FamilySymbol : ElementType
@@ -192,17 +186,12 @@ namespace Autodesk.Revit.DB
         public FamilySymbol Symbol { get => mDoc.GetElement(mTypeId) as FamilySymbol; set => ChangeTypeId(value.Id); }
         public Element Host => mHost;
         public Reference HostFace { get; internal set; }
-        public double HostParameter { get; internal set; }
         public Element SuperComponent { get; internal set; }
         public ICollection<ElementId> GetSubComponentIds() => mDoc.mElements.Values.OfType<FamilyInstance>().Where(f => f.SuperComponent == this).Select(f => f.Id).ToList();
         public XYZ FacingOrientation { get; internal set; } = XYZ.BasisY;
         public XYZ HandOrientation { get; internal set; } = XYZ.BasisX;
         public bool FacingFlipped { get; internal set; }
         public bool HandFlipped { get; internal set; }
-        public bool Mirrored { get; internal set; }
-        public bool CanFlipFacing => true;
-        public void flipFacing() { FacingFlipped = !FacingFlipped; FacingOrientation = -FacingOrientation; }
-        public void flipHand() { HandFlipped = !HandFlipped; HandOrientation = -HandOrientation; }
         public Architecture.Room Room => FromRoom ?? ToRoom;
         public Architecture.Room FromRoom { get; internal set; }
         public Architecture.Room ToRoom { get; internal set; }
@@ -229,12 +218,7 @@ namespace Autodesk.Revit.DB
     public partial class Material : Element
     {
         public Color Color { get; set; } = new Color(128, 128, 128);
-        public int Transparency { get; set; }
-        public int Shininess { get; set; }
-        public int Smoothness { get; set; }
         public string MaterialClass { get; set; } = "";
-        public string MaterialCategory { get; set; } = "";
-        public ElementId AppearanceAssetId { get; set; } = ElementId.InvalidElementId;
         public static ElementId Create(Document doc, string name) { var m = doc.Add(new Material(), BuiltInCategory.OST_Materials); m.mName = name; return m.Id; }
         public Material Duplicate(string name) { var m = mDoc.Add(new Material { Color = Color, MaterialClass = MaterialClass }, BuiltInCategory.OST_Materials); m.mName = name; return m; }
     }
@@ -260,10 +244,6 @@ namespace Autodesk.Revit.DB
         readonly Dictionary<ElementId, OverrideGraphicSettings> mOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();
         public void HideElements(ICollection<ElementId> ids) { foreach (var i in ids) mHidden.Add(i); }
         public void UnhideElements(ICollection<ElementId> ids) { foreach (var i in ids) mHidden.Remove(i); }
-        public bool IsElementVisibleInTemporaryViewMode(TemporaryViewMode mode, ElementId id) => !mHidden.Contains(id);
-        public void SetCategoryHidden(ElementId categoryId, bool hide) { if (hide) mHiddenCategories.Add(categoryId.IntegerValue); else mHiddenCategories.Remove(categoryId.IntegerValue); }
-        public bool GetCategoryHidden(ElementId categoryId) => mHiddenCategories.Contains(categoryId.IntegerValue);
-        public bool CanCategoryBeHidden(ElementId categoryId) => true;
         public void SetElementOverrides(ElementId id, OverrideGraphicSettings o) => mOverrides[id] = o;
         public OverrideGraphicSettings GetElementOverrides(ElementId id) => mOverrides.TryGetValue(id, out var o) ? o : new OverrideGraphicSettings();
         public bool IsHidden(ElementId id) => mHidden.Contains(id);
@@ -278,10 +258,6 @@ namespace Autodesk.Revit.DB
             var v = doc.Add(new View3D { ViewType = ViewType.ThreeD, ViewDirection = new XYZ(-1, 1, -1).Normalize() }, BuiltInCategory.OST_Views);
             v.mName = "{3D}"; return v;
         }
-        public ViewOrientation3D GetOrientation() => new ViewOrientation3D(Origin, UpDirection, ViewDirection);
-        public void SetOrientation(ViewOrientation3D o) { Origin = o.EyePosition; UpDirection = o.UpDirection; ViewDirection = o.ForwardDirection; }
-        public BoundingBoxXYZ GetSectionBox() => CropBox;
-        public void SetSectionBox(BoundingBoxXYZ b) => CropBox = b;
         public bool IsSectionBoxActive { get; set; }
     }
     public partial class ViewOrientation3D
@@ -301,9 +277,7 @@ namespace Autodesk.Revit.DB
         public Color SurfaceForegroundPatternColor { get; private set; } = Color.InvalidColorValue;
         public bool Halftone { get; private set; }
         public OverrideGraphicSettings SetProjectionLineColor(Color c) { ProjectionLineColor = c; return this; }
-        public OverrideGraphicSettings SetSurfaceForegroundPatternId(ElementId id) { SurfaceForegroundPatternId = id; return this; }
         public OverrideGraphicSettings SetSurfaceForegroundPatternColor(Color c) { SurfaceForegroundPatternColor = c; return this; }
-        public OverrideGraphicSettings SetHalftone(bool b) { Halftone = b; return this; }
     }
 
     public partial class Color
@@ -325,7 +299,6 @@ namespace Autodesk.Revit.DB
         internal readonly List<ElementId> mMembers = new List<ElementId>();
         public GroupType GroupType { get => mDoc.GetElement(mTypeId) as GroupType; set => ChangeTypeId(value.Id); }
         public IList<ElementId> GetMemberIds() => mMembers.ToList();
-        public ICollection<ElementId> UngroupMembers() { var m = mMembers.ToList(); foreach (var id in m) { var e = mDoc.GetElement(id); if (e != null) e.GroupId = ElementId.InvalidElementId; } mDoc.Delete(Id); return m; }
     }
 
     public partial class Opening : Element
@@ -341,7 +314,6 @@ namespace Autodesk.Revit.DB
     {
         public Curve GeometryCurve { get => (Location as LocationCurve)?.Curve; set { if (Location is LocationCurve lc) lc.Curve = value; else Location = new LocationCurve(value); } }
         public SketchPlane SketchPlane { get; set; }
-        public GraphicsStyle LineStyle { get; set; }
         public override GeometryElement get_Geometry(Options options) => new GeometryElement(GeometryCurve);
     }
     public partial class ModelCurve : CurveElement { }
@@ -350,7 +322,7 @@ namespace Autodesk.Revit.DB
     public partial class DetailCurve : CurveElement { }
     public partial class DetailLine : DetailCurve { }
     public partial class DetailArc : DetailCurve { }
-    public partial class GraphicsStyle : Element { public Category GraphicsStyleCategory { get; internal set; } }
+    public partial class GraphicsStyle : Element { }
 
     public partial class SketchPlane : Element
     {
@@ -361,7 +333,6 @@ namespace Autodesk.Revit.DB
     public partial class ReferencePlane : Element
     {
         public XYZ BubbleEnd { get; internal set; } = XYZ.Zero;
-        public XYZ FreeEnd { get; internal set; } = XYZ.BasisX;
         public XYZ Normal { get; internal set; } = XYZ.BasisY;
         public Plane GetPlane() => Plane.CreateByNormalAndOrigin(Normal, BubbleEnd);
     }
@@ -371,15 +342,12 @@ namespace Autodesk.Revit.DB
         internal readonly List<LinkElementId> mSources = new List<LinkElementId>();
         public ICollection<LinkElementId> GetSourceElementIds() => mSources.ToList();
         public ElementId OriginalCategoryId { get; internal set; } = ElementId.InvalidElementId;
-        public ElementId GetSourceElementOriginalCategoryId() => OriginalCategoryId;
-        public double GetVolume() => (get_Geometry(new Options())?.OfType<Solid>().Sum(s => s.Volume)) ?? 0;
     }
     public partial class LinkElementId
     {
         public LinkElementId(ElementId hostId) { HostElementId = hostId; }
         public ElementId HostElementId { get; }
         public ElementId LinkedElementId => ElementId.InvalidElementId;
-        public ElementId LinkInstanceId => ElementId.InvalidElementId;
     }
     /// <summary>Parts made from an element: the part list of an element, found in the document.</summary>
     public static partial class PartUtils
@@ -400,19 +368,12 @@ namespace Autodesk.Revit.DB
                 p.SetBuiltIn(BuiltInParameter.DPART_IS_USED_IN_QUANTITY_TAKEOFF, 1);
             }
         }
-        public static bool IsPartDerivedFromLink(Part p) => false;
     }
 
     public partial class ProjectInfo : Element
     {
         public string Number { get; set; } = "";
-        public string ClientName { get; set; } = "";
-        public string Address { get; set; } = "";
         public string Status { get; set; } = "";
-        public string BuildingName { get; set; } = "";
-        public string Author { get; set; } = "";
-        public string IssueDate { get; set; } = "";
-        public string OrganizationName { get; set; } = "";
     }
     public partial class ProjectLocation : Element { }
     public partial class LinePatternElement : Element { }
@@ -433,13 +394,11 @@ namespace Autodesk.Revit.DB
         public WallSweepType WallSweepType { get; set; }
         public bool IsVertical { get; set; }
         public double Distance { get; set; }
-        public double WallOffset { get; set; }
     }
     public partial class WallFoundation : Element { public ElementId WallId { get; internal set; } = ElementId.InvalidElementId; }
     public partial class RevitLinkInstance : Instance
     {
         internal Document mLinkDoc;
-        public Document GetLinkDocument() => mLinkDoc;
     }
     public partial class RevitLinkType : ElementType { }
 
@@ -448,16 +407,9 @@ namespace Autodesk.Revit.DB
         internal readonly List<CompoundStructureLayer> mLayers = new List<CompoundStructureLayer>();
         public static CompoundStructure CreateSimpleCompoundStructure(IList<CompoundStructureLayer> layers) { var c = new CompoundStructure(); c.mLayers.AddRange(layers); return c; }
         public IList<CompoundStructureLayer> GetLayers() => mLayers.ToList();
-        public void SetLayers(IList<CompoundStructureLayer> layers) { mLayers.Clear(); mLayers.AddRange(layers); }
         public int LayerCount => mLayers.Count;
         public double GetWidth() => mLayers.Sum(l => l.Width);
-        public double GetLayerWidth(int i) => mLayers[i].Width;
-        public ElementId GetMaterialId(int i) => mLayers[i].MaterialId;
-        public MaterialFunctionAssignment GetLayerFunction(int i) => mLayers[i].Function;
         public int GetFirstCoreLayerIndex() => Math.Max(0, mLayers.FindIndex(l => l.Function == MaterialFunctionAssignment.Structure));
-        public int GetLastCoreLayerIndex() { int i = mLayers.FindLastIndex(l => l.Function == MaterialFunctionAssignment.Structure); return i < 0 ? mLayers.Count - 1 : i; }
-        public StructDeckEmbeddingType StructuralMaterialIndex => StructDeckEmbeddingType.Bound;
-        public bool IsVerticallyCompound => false;
     }
     public partial class CompoundStructureLayer
     {
@@ -466,8 +418,6 @@ namespace Autodesk.Revit.DB
         public double Width { get; set; }
         public MaterialFunctionAssignment Function { get; set; }
         public ElementId MaterialId { get; set; } = ElementId.InvalidElementId;
-        public int LayerId { get; internal set; }
-        public bool IsCore => Function == MaterialFunctionAssignment.Structure;
         public StructDeckEmbeddingType DeckEmbeddingType { get; set; } = StructDeckEmbeddingType.Bound;
     }
 
@@ -477,13 +427,9 @@ namespace Autodesk.Revit.DB
         internal readonly List<ElementId> mMullions = new List<ElementId>();
         public ICollection<ElementId> GetPanelIds() => mPanels.ToList();
         public ICollection<ElementId> GetMullionIds() => mMullions.ToList();
-        public ICollection<ElementId> GetUGridLineIds() => new List<ElementId>();
-        public ICollection<ElementId> GetVGridLineIds() => new List<ElementId>();
-        public int NumPanelRows => 1;
-        public int NumPanelColumns => mPanels.Count;
     }
     public partial class CurtainGridSet : ObjectSet<CurtainGrid> { }
-    public partial class CurtainGridLine : Element { public Curve FullCurve { get; internal set; } }
+    public partial class CurtainGridLine : Element { }
     public partial class CurtainSystem : HostObject { public CurtainGridSet CurtainGrids { get; } = new CurtainGridSet(); }
 
     public partial class Units
@@ -492,7 +438,6 @@ namespace Autodesk.Revit.DB
         public UnitSystem System { get; }
         readonly Dictionary<UnitType, FormatOptions> mFormats = new Dictionary<UnitType, FormatOptions>();
         public FormatOptions GetFormatOptions(UnitType t) => mFormats.TryGetValue(t, out var f) ? f : new FormatOptions(t == UnitType.UT_Area ? DisplayUnitType.DUT_SQUARE_METERS : t == UnitType.UT_Volume ? DisplayUnitType.DUT_CUBIC_METERS : DisplayUnitType.DUT_METERS);
-        public void SetFormatOptions(UnitType t, FormatOptions f) => mFormats[t] = f;
     }
     public enum UnitSystem { Metric, Imperial }
     public partial class FormatOptions
@@ -501,8 +446,6 @@ namespace Autodesk.Revit.DB
         public FormatOptions(DisplayUnitType unit) { DisplayUnits = unit; }
         public DisplayUnitType DisplayUnits { get; set; } = DisplayUnitType.DUT_METERS;
         public double Accuracy { get; set; } = 0.01;
-        public bool UseDefault { get; set; }
-        public bool SuppressTrailingZeros { get; set; }
     }
     /// <summary>Feet and square/cubic feet to the display unit and back.</summary>
     public static partial class UnitUtils
@@ -532,7 +475,6 @@ namespace Autodesk.Revit.DB
             }
         }
         public static double ConvertFromInternalUnits(double value, DisplayUnitType unit) => value * Factor(unit);
-        public static double ConvertToInternalUnits(double value, DisplayUnitType unit) => value / Factor(unit);
     }
     public static partial class UnitFormatUtils
     {
@@ -548,22 +490,17 @@ namespace Autodesk.Revit.DB
         static readonly HashSet<(int, int)> sJoined = new HashSet<(int, int)>();
         static (int, int) Key(Element a, Element b) => (Math.Min(a.Id.IntegerValue, b.Id.IntegerValue), Math.Max(a.Id.IntegerValue, b.Id.IntegerValue));
         public static bool AreElementsJoined(Document doc, Element a, Element b) => sJoined.Contains(Key(a, b));
-        public static void JoinGeometry(Document doc, Element a, Element b) => sJoined.Add(Key(a, b));
         public static void UnjoinGeometry(Document doc, Element a, Element b) => sJoined.Remove(Key(a, b));
-        public static ICollection<ElementId> GetJoinedElements(Document doc, Element e)
-            => sJoined.Where(k => k.Item1 == e.Id.IntegerValue || k.Item2 == e.Id.IntegerValue).Select(k => new ElementId(k.Item1 == e.Id.IntegerValue ? k.Item2 : k.Item1)).ToList();
     }
     public static partial class SolidSolidCutUtils
     {
         public static void RemoveCutBetweenSolids(Document doc, Element a, Element b) { }
-        public static bool CutExistsBetweenElements(Element a, Element b, out bool firstCutsSecond) { firstCutsSecond = false; return false; }
     }
 
     public partial class AddInId
     {
         public AddInId(Guid id) { GetGUID = () => id; }
         readonly Func<Guid> GetGUID;
-        public Guid GetGuid() => GetGUID();
     }
 }
 
@@ -579,7 +516,6 @@ namespace Autodesk.Revit.DB
     public partial class FamilyParameter
     {
         public Definition Definition { get; internal set; }
-        public bool IsInstance { get; internal set; }
         public bool IsShared => Definition is ExternalDefinition;
     }
     public partial class FamilyParameterSet : ObjectSet<FamilyParameter> { }

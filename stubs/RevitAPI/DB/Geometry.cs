@@ -44,8 +44,6 @@ namespace Autodesk.Revit.DB
         public bool IsAlmostEqualTo(XYZ o) => IsAlmostEqualTo(o, 1e-9);
         public bool IsAlmostEqualTo(XYZ o, double tol) => DistanceTo(o) <= tol;
         public bool IsZeroLength() => GetLength() == 0;
-        public bool IsUnitLength() => Math.Abs(GetLength() - 1) < 1e-9;
-        public static bool IsWithinLengthLimits(XYZ p) => Math.Abs(p.X) < 1e8 && Math.Abs(p.Y) < 1e8 && Math.Abs(p.Z) < 1e8;
         public static XYZ operator +(XYZ a, XYZ b) => a.Add(b);
         public static XYZ operator -(XYZ a, XYZ b) => a.Subtract(b);
         public static XYZ operator -(XYZ a) => a.Negate();
@@ -58,8 +56,6 @@ namespace Autodesk.Revit.DB
     public partial class UV
     {
         public static readonly UV Zero = new UV(0, 0);
-        public static readonly UV BasisU = new UV(1, 0);
-        public static readonly UV BasisV = new UV(0, 1);
         readonly double mU, mV;
         public UV() { }
         public UV(double u, double v) { mU = u; mV = v; }
@@ -117,8 +113,6 @@ namespace Autodesk.Revit.DB
             t.Origin = n * (2 * n.DotProduct(plane.Origin));
             return t;
         }
-        public bool IsIdentity => Origin.IsZeroLength() && BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
-        public bool IsTranslation => BasisX.IsAlmostEqualTo(XYZ.BasisX) && BasisY.IsAlmostEqualTo(XYZ.BasisY) && BasisZ.IsAlmostEqualTo(XYZ.BasisZ);
         public double Scale => BasisX.GetLength();
         public double Determinant => BasisX.TripleProduct(BasisY, BasisZ);
         public XYZ OfVector(XYZ v) => BasisX * v.X + BasisY * v.Y + BasisZ * v.Z;
@@ -156,7 +150,6 @@ namespace Autodesk.Revit.DB
         }
         public static Plane CreateByOriginAndBasis(XYZ origin, XYZ basisX, XYZ basisY)
             => new Plane { Origin = origin, XVec = basisX.Normalize(), YVec = basisY.Normalize(), Normal = basisX.CrossProduct(basisY).Normalize() };
-        public static Plane CreateByThreePoints(XYZ a, XYZ b, XYZ c) => CreateByNormalAndOrigin((b - a).CrossProduct(c - a), a);
         public void Project(XYZ p, out UV uv, out double distance)
         {
             XYZ d = p - Origin;
@@ -184,7 +177,6 @@ namespace Autodesk.Revit.DB
     public partial class GeometryObject
     {
         public bool IsElementGeometry => true;
-        public ElementId GraphicsStyleId { get; set; } = ElementId.InvalidElementId;
         public int Id { get; internal set; } = -1;
         public Visibility Visibility { get; set; } = Visibility.Visible;
     }
@@ -197,7 +189,6 @@ namespace Autodesk.Revit.DB
     public partial class Options
     {
         public bool ComputeReferences { get; set; }
-        public bool IncludeNonVisibleObjects { get; set; }
         public ViewDetailLevel DetailLevel { get; set; } = ViewDetailLevel.Medium;
         public View View { get; set; }
     }
@@ -208,8 +199,6 @@ namespace Autodesk.Revit.DB
         public UV UVPoint { get; set; }
         public double Parameter { get; set; }
         public double Distance { get; set; }
-        public Edge EdgeObject { get; set; }
-        public double EdgeParameter { get; set; }
     }
 
     public partial class Reference
@@ -220,7 +209,5 @@ namespace Autodesk.Revit.DB
         public ElementId LinkedElementId { get; set; } = ElementId.InvalidElementId;
         public Reference(Element e) { ElementId = e.Id; ElementReferenceType = ElementReferenceType.REFERENCE_TYPE_NONE; }
         internal Reference(ElementId id, ElementReferenceType type) { ElementId = id; ElementReferenceType = type; }
-        public string ConvertToStableRepresentation(Document doc) => ElementId.IntegerValue.ToString();
-        public static Reference ParseFromStableRepresentation(Document doc, string s) => new Reference(new ElementId(int.Parse(s.Split(':')[0])), ElementReferenceType.REFERENCE_TYPE_NONE);
     }
 }

@@ -67,7 +67,6 @@ namespace Autodesk.Revit.DB
     {
         public WorksetId(int id) { IntegerValue = id; }
         public int IntegerValue { get; }
-        public static WorksetId InvalidWorksetId => new WorksetId(-1);
         public override bool Equals(object o) => o is WorksetId w && w.IntegerValue == IntegerValue;
         public override int GetHashCode() => IntegerValue;
     }
@@ -83,7 +82,6 @@ namespace Autodesk.Revit.DB
     public partial class WorksetTable
     {
         public Workset GetWorkset(WorksetId id) => new Workset(id, id.IntegerValue == 0 ? "Workset1" : "Workset" + id.IntegerValue);
-        public WorksetId GetActiveWorksetId() => new WorksetId(0);
     }
 
     public partial class Document
@@ -221,8 +219,6 @@ namespace Autodesk.Revit.DB
         public bool CanUseTemporaryVisibilityModes() => !IsTemplate;
         public bool IsInTemporaryViewMode(TemporaryViewMode mode) => mTempMode == mode;
         public void DisableTemporaryViewMode(TemporaryViewMode mode) { if (mTempMode == mode) mTempMode = null; }
-        public void IsolateElementsTemporary(ICollection<ElementId> ids) => mTempMode = TemporaryViewMode.TemporaryHideIsolate;
-        public void HideElementsTemporary(ICollection<ElementId> ids) => mTempMode = TemporaryViewMode.TemporaryHideIsolate;
     }
 
     public partial class Wall
@@ -287,8 +283,6 @@ namespace Autodesk.Revit.DB
     public partial class SlabShapeEditor
     {
         public bool IsEnabled { get; private set; }
-        public void Enable() => IsEnabled = true;
-        public void ResetSlabShape() => IsEnabled = false;
     }
 
     public partial class FootPrintRoof
@@ -319,7 +313,7 @@ namespace Autodesk.Revit.DB
         public double EndOffset { get; set; } = 1;
         public Sketch Sketch { get; internal set; } = new Sketch();
     }
-    public partial class IndependentTag : Element { public ElementId TaggedLocalElementId { get; internal set; } = ElementId.InvalidElementId; }
+    public partial class IndependentTag : Element { }
     public partial class ReferencePoint : Element { public XYZ Position { get; set; } = XYZ.Zero; }
     public partial class Sketch : Element
     {
@@ -496,10 +490,9 @@ namespace Autodesk.Revit.DB
 namespace Autodesk.Revit.DB.Architecture
 {
     public partial class Railing { public bool HasHost => HostId != ElementId.InvalidElementId; }
-    public partial class Stairs { public int ActualTreadsNumber { get; internal set; } public int ActualRisersNumber { get; internal set; } }
+    public partial class Stairs { public int ActualTreadsNumber { get; internal set; } }
     public partial class StairsRun : Element
     {
-        public double ActualRunWidth { get; internal set; }
         internal CurveLoop mFootprint = new CurveLoop(), mPath = new CurveLoop();
         public CurveLoop GetFootprintBoundary() => mFootprint;
         public CurveLoop GetStairsPath() => mPath;
@@ -550,7 +543,6 @@ namespace Autodesk.Revit.DB
             return f;
         }
         public static IList<ElementId> GetInstancePointElementRefIds(FamilyInstance instance) => instance.mPlacementPoints.ToList();
-        public static bool IsAdaptiveComponentInstance(FamilyInstance instance) => instance.mPlacementPoints.Count > 0;
     }
     public partial class FamilyInstance { internal readonly List<ElementId> mPlacementPoints = new List<ElementId>(); }
 }

@@ -17,7 +17,6 @@ namespace Autodesk.Revit.DB
         public double ApproximateLength => mCurve.Length;
         public XYZ Evaluate(double p) => mCurve.Evaluate(p, true);
         public IList<XYZ> Tessellate() => mCurve.Tessellate();
-        public Face GetFace(int i) => i == 0 ? mFace0 : mFace1;
         public Reference Reference => null;
     }
 
@@ -28,8 +27,6 @@ namespace Autodesk.Revit.DB
         internal XYZ mNormal = XYZ.BasisZ, mOrigin = XYZ.Zero, mXVec = XYZ.BasisX, mYVec = XYZ.BasisY;
         public ElementId MaterialElementId { get; internal set; } = ElementId.InvalidElementId;
         public Reference Reference { get; internal set; }
-        public bool IsTwoSided => false;
-        public bool OrientationMatchesSurfaceOrientation => true;
         internal void SetLoops(List<List<XYZ>> loops)
         {
             mLoops = loops;
@@ -65,7 +62,6 @@ namespace Autodesk.Revit.DB
                 return r;
             }
         }
-        public IList<CurveLoop> GetEdgesAsCurveLoops() => EdgeLoops.Select(ea => CurveLoop.Create(ea.Select(e => e.AsCurve()).ToList())).ToList();
         public XYZ Evaluate(UV p) => mOrigin + mXVec * p.U + mYVec * p.V;
         public XYZ ComputeNormal(UV p) => mNormal;
         public BoundingBoxUV GetBoundingBox()
@@ -137,7 +133,6 @@ namespace Autodesk.Revit.DB
     {
         internal readonly List<XYZ> mVertices = new List<XYZ>();
         internal readonly List<MeshTriangle> mTriangles = new List<MeshTriangle>();
-        public IList<XYZ> Vertices => mVertices;
         public int NumTriangles => mTriangles.Count;
         public MeshTriangle get_Triangle(int i) => mTriangles[i];
     }
@@ -165,11 +160,6 @@ namespace Autodesk.Revit.DB
                         for (int i = 1; i + 1 < l.Count; i++) v += l[0].DotProduct(l[i].CrossProduct(l[i + 1])) / 6;
                 return Math.Abs(v);
             }
-        }
-        public XYZ ComputeCentroid()
-        {
-            var pts = mFaces.SelectMany(f => f.mLoops[0]).ToList();
-            return pts.Count == 0 ? XYZ.Zero : new XYZ(pts.Average(p => p.X), pts.Average(p => p.Y), pts.Average(p => p.Z));
         }
         public BoundingBoxXYZ GetBoundingBox()
         {

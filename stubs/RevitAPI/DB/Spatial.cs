@@ -13,7 +13,6 @@ namespace Autodesk.Revit.DB
     {
         public void Dispose() { }
         public SpatialElementBoundaryLocation SpatialElementBoundaryLocation { get; set; } = SpatialElementBoundaryLocation.Finish;
-        public bool StoreFreeBoundaryFaces { get; set; }
     }
 
     public partial class BoundarySegment
@@ -68,13 +67,9 @@ namespace Autodesk.Revit.DB
         readonly Solid mSolid;
         internal SpatialElementGeometryResults(Solid s) { mSolid = s; }
         public Solid GetGeometry() => mSolid;
-        public IList<SpatialElementBoundarySubface> GetBoundaryFaceInfo(Face face) => new List<SpatialElementBoundarySubface>();
     }
     public partial class SpatialElementBoundarySubface
     {
-        public Face GetSubface() => null;
-        public Face GetSpatialElementFace() => null;
-        public LinkElementId SpatialBoundaryElement => null;
     }
 }
 
@@ -90,27 +85,14 @@ namespace Autodesk.Revit.DB.Architecture
         public double LimitOffset { get; set; }
         public double BaseOffset { get; set; }
         public GeometryElement ClosedShell => new GeometryElement(new SpatialElementGeometryCalculator(mDoc).CalculateSpatialElementGeometry(this).GetGeometry());
-        /// <summary>Point in the boundary loops (even-odd) and between the level and the room's height.</summary>
-        public bool IsPointInRoom(XYZ p)
-        {
-            double z = Level?.Elevation ?? 0;
-            if (p.Z < z - 1e-9 || p.Z > z + mHeight + 1e-9) return false;
-            bool inside = false;
-            foreach (var r in Rings())
-                for (int i = 0, j = r.Count - 1; i < r.Count; j = i++)
-                    if ((r[i].Y > p.Y) != (r[j].Y > p.Y) && p.X < (r[j].X - r[i].X) * (p.Y - r[i].Y) / (r[j].Y - r[i].Y) + r[i].X) inside = !inside;
-            return inside;
-        }
         public override GeometryElement get_Geometry(Options options) => ClosedShell;
     }
     public partial class RoomTagType : FamilySymbol { }
     public partial class RoomTag : Element
     {
         public Room Room { get; internal set; }
-        public ElementId TaggedLocalRoomId => Room?.Id ?? ElementId.InvalidElementId;
         public XYZ TagHeadPosition { get; set; } = XYZ.Zero;
         public RoomTagType RoomTagType { get => mDoc.GetElement(mTypeId) as RoomTagType; set => ChangeTypeId(value.Id); }
-        public bool HasLeader { get; set; }
     }
     public partial class Stairs : Element
     {

@@ -21,7 +21,6 @@ namespace Autodesk.Revit.DB
         public AddInId AddInId { get; }
         public Guid Guid { get; }
         public Guid GetGUID() => Guid;
-        public AddInId GetAddInId() => AddInId;
         public override bool Equals(object o) => o is UpdaterId u && u.Guid == Guid;
         public override int GetHashCode() => Guid.GetHashCode();
     }
@@ -31,14 +30,10 @@ namespace Autodesk.Revit.DB
     {
         internal enum Kind { Any, Addition, Deletion, Geometry, Parameter }
         internal Kind mKind; internal ElementId mParam;
-        public static ChangeType ConcatenateChangeTypes(ChangeType a, ChangeType b) => new ChangeType { mKind = Kind.Any };
     }
 
     public partial class Element
     {
-        public static ChangeType GetChangeTypeAny() => new ChangeType { mKind = ChangeType.Kind.Any };
-        public static ChangeType GetChangeTypeElementAddition() => new ChangeType { mKind = ChangeType.Kind.Addition };
-        public static ChangeType GetChangeTypeElementDeletion() => new ChangeType { mKind = ChangeType.Kind.Deletion };
         public static ChangeType GetChangeTypeGeometry() => new ChangeType { mKind = ChangeType.Kind.Geometry };
         public static ChangeType GetChangeTypeParameter(ElementId p) => new ChangeType { mKind = ChangeType.Kind.Parameter, mParam = p };
         public static ChangeType GetChangeTypeParameter(Parameter p) => new ChangeType { mKind = ChangeType.Kind.Parameter, mParam = p.Id };
@@ -53,7 +48,6 @@ namespace Autodesk.Revit.DB
         public ICollection<ElementId> GetAddedElementIds() => mAdded;
         public ICollection<ElementId> GetModifiedElementIds() => mModified;
         public ICollection<ElementId> GetDeletedElementIds() => mDeleted;
-        public bool IsChangeTriggered(ElementId id, ChangeType type) => mModified.Contains(id) || mAdded.Contains(id);
     }
 
     public static partial class UpdaterRegistry
@@ -81,15 +75,10 @@ namespace Autodesk.Revit.DB
         public static void UnregisterUpdater(UpdaterId id, Document doc) => UnregisterUpdater(id);
         public static bool IsUpdaterRegistered(UpdaterId id) => Find(id) != null;
         public static bool IsUpdaterRegistered(UpdaterId id, Document doc) => Find(id) != null;
-        public static bool IsUpdaterEnabled(UpdaterId id) => Find(id)?.Enabled ?? false;
-        public static void EnableUpdater(UpdaterId id) { var e = Find(id); if (e != null) e.Enabled = true; }
-        public static void DisableUpdater(UpdaterId id) { var e = Find(id); if (e != null) e.Enabled = false; }
         public static void AddTrigger(UpdaterId id, ElementFilter filter, ChangeType type) => Find(id)?.Triggers.Add((filter, type));
         public static void AddTrigger(UpdaterId id, Document doc, ElementFilter filter, ChangeType type) => Find(id)?.Triggers.Add((filter, type));
         public static void AddTrigger(UpdaterId id, Document doc, ICollection<ElementId> ids, ChangeType type)
         { var set = new HashSet<ElementId>(ids); Find(id)?.Triggers.Add((new ExclusionFilterInverse(set), type)); }
-        public static void RemoveAllTriggers(UpdaterId id) => Find(id)?.Triggers.Clear();
-        public static void RemoveDocumentTriggers(UpdaterId id, Document doc) => Find(id)?.Triggers.Clear();
 
         sealed class ExclusionFilterInverse : ElementFilter
         {

@@ -29,7 +29,6 @@ namespace Autodesk.Revit.UI
         public TaskDialogCommonButtons CommonButtons { get; set; } = TaskDialogCommonButtons.Ok;
         public TaskDialogResult DefaultButton { get; set; } = TaskDialogResult.None;
         bool mVerified;
-        public bool WasVerificationChecked() => mVerified;
         public void AddCommandLink(TaskDialogCommandLinkId id, string text) => mLinks.Add(new KeyValuePair<TaskDialogCommandLinkId, string>(id, text));
         public void AddCommandLink(TaskDialogCommandLinkId id, string text, string supportingText) => AddCommandLink(id, text + (string.IsNullOrEmpty(supportingText) ? "" : "\n" + supportingText));
         public void Dispose() { }

@@ -19,7 +19,6 @@ namespace Autodesk.Revit.UI
         public ExternalCommandData(UIApplication app) { Application = app; }
         public UIApplication Application { get; }
         public View View => Application.ActiveUIDocument?.Document.ActiveView;
-        public IDictionary<string, string> JournalData { get; } = new Dictionary<string, string>();
     }
 
     /// <summary>The ribbon as recorded: tabs and their panels (shared by UIApplication and UIControlledApplication).</summary>
@@ -56,7 +55,6 @@ namespace Autodesk.Revit.UI
         public List<string> Tabs => Ribbon.Tabs;
         public List<RibbonPanel> Panels => Ribbon.Panels;
         public AddInId ActiveAddInId { get; set; }
-        public bool IsLateAddinLoading => false;
         public void CreateRibbonTab(string tabName) => Ribbon.CreateRibbonTab(tabName);
         public RibbonPanel CreateRibbonPanel(string panelName) => Ribbon.CreateRibbonPanel(RibbonStore.AddInsTab, panelName);
         public RibbonPanel CreateRibbonPanel(string tabName, string panelName) => Ribbon.CreateRibbonPanel(tabName, panelName);
@@ -125,15 +123,11 @@ namespace Autodesk.Revit.UI
         public void RaiseIdling() => Idling?.Invoke(this, new Events.IdlingEventArgs());
         /// <summary>The host calls this before it shuts down.</summary>
         public void RaiseApplicationClosing() => ApplicationClosing?.Invoke(this, new Events.ApplicationClosingEventArgs());
-        public static bool IsViewerModeActive => false;
-        public void PostCommand(RevitCommandId id) { }
     }
 
     public partial class RevitCommandId
     {
         public string Name { get; private set; }
-        public static RevitCommandId LookupCommandId(string name) => new RevitCommandId { Name = name };
-        public static RevitCommandId LookupPostableCommandId(PostableCommand c) => new RevitCommandId { Name = c.ToString() };
     }
     public enum PostableCommand { Default }
 
@@ -145,20 +139,15 @@ namespace Autodesk.Revit.UI
         public Document Document { get; }
         public Selection.Selection Selection { get; }
         public View ActiveView { get => Document.ActiveView; set => Document.ActiveView = value; }
-        public View ActiveGraphicalView => Document.ActiveView;
         public void RefreshActiveView() { }
         public void ShowElements(ElementId id) { }
         public void ShowElements(ICollection<ElementId> ids) { }
         public void ShowElements(Element e) { }
-        public IList<UIView> GetOpenUIViews() => new List<UIView> { new UIView(Document.ActiveView?.Id ?? ElementId.InvalidElementId) };
     }
     public partial class UIView
     {
         internal UIView(ElementId id) { ViewId = id; }
         public ElementId ViewId { get; }
-        public void ZoomToFit() { }
-        public void ZoomAndCenterRectangle(XYZ a, XYZ b) { }
-        public IList<XYZ> GetZoomCorners() => new List<XYZ> { XYZ.Zero, new XYZ(100, 100, 0) };
     }
 
     // ---- ribbon items ----
@@ -192,7 +181,6 @@ namespace Autodesk.Revit.UI
         public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b) => new[] { AddItem(a), AddItem(b) };
         public IList<RibbonItem> AddStackedItems(RibbonItemData a, RibbonItemData b, RibbonItemData c) => new[] { AddItem(a), AddItem(b), AddItem(c) };
         public void AddSeparator() { }
-        public void AddSlideOut() { }
     }
 
     public abstract partial class RibbonItemData
@@ -244,8 +232,6 @@ namespace Autodesk.Revit.UI
         public bool Enabled { get; set; } = true;
         public bool Visible { get; set; } = true;
         public ContextualHelp ContextualHelp { get; private set; }
-        public void SetContextualHelp(ContextualHelp h) => ContextualHelp = h;
-        public ContextualHelp GetContextualHelp() => ContextualHelp;
     }
     public partial class RibbonButton : RibbonItem
     {
@@ -265,15 +251,12 @@ namespace Autodesk.Revit.UI
         internal PulldownButton(string name, RibbonItemType type) : base(name, type) { }
         /// <summary>The buttons in the pull-down, in order: read by the host.</summary>
         public List<PushButton> Buttons { get; } = new List<PushButton>();
-        public PushButton AddPushButton(PushButtonData data) { var b = (PushButton)data.Create(); Buttons.Add(b); return b; }
         public IList<PushButton> GetItems() => Buttons.ToList();
         public void AddSeparator() { }
     }
     public partial class SplitButton : PulldownButton
     {
         internal SplitButton(string name) : base(name, RibbonItemType.SplitButton) { }
-        public PushButton CurrentButton { get; set; }
-        public bool IsSynchronizedWithCurrentItem { get; set; } = true;
     }
 }
 
