@@ -175,7 +175,6 @@ namespace Autodesk.Revit.DB
 
     public partial class GeometryObject : IDisposable { public void Dispose() { } }
     public partial class Transform : IDisposable { public void Dispose() { } }
-    public partial class BoundingBoxUV : IDisposable { public void Dispose() { } }
     public partial class BoundingBoxXYZ : IDisposable { public void Dispose() { } }
 
     public partial class GeometryInstance
