@@ -66,6 +66,7 @@ namespace Autodesk.Revit.DB
                 doc.mElements.Remove(e.Id.IntegerValue);
                 e.Id = Id(x, "id");
                 doc.mElements[e.Id.IntegerValue] = e;
+                doc.mNextId = Math.Max(doc.mNextId, e.Id.IntegerValue + 1);
             }
             if (x.HasAttribute("level")) e.LevelId = Id(x, "level");
             if (x.HasAttribute("type")) e.mTypeId = Id(x, "type");

@@ -10,7 +10,7 @@ namespace Autodesk.Revit.DB
     public partial class Document : IDisposable
     {
         internal readonly SortedDictionary<int, Element> mElements = new SortedDictionary<int, Element>();
-        int mNextId = 100000;
+        internal int mNextId = 100000;
         internal readonly List<Action> mUndo = new List<Action>();
         internal Transaction mTransaction;
         internal readonly HashSet<ElementId> mAdded = new HashSet<ElementId>(), mModified = new HashSet<ElementId>(), mDeleted = new HashSet<ElementId>();
