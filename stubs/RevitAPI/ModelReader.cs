@@ -138,12 +138,12 @@ namespace Autodesk.Revit.DB
                 }
                 case "room":
                 {
-                    var r = Add(doc, x, new Room { Number = x.GetAttribute("number"), mHeight = D(x, "height", 10) }, BuiltInCategory.OST_Rooms);
+                    var r = Add(doc, x, new Room { mHeight = D(x, "height", 10) }, BuiltInCategory.OST_Rooms);
                     foreach (var l in Kids(x, "loop"))
                         r.mBoundary.Add(Kids(l, "segment").Select(s => new BoundarySegment(FirstCurve(s), Id(s, "element")) { mDoc = doc }).ToList());
                     r.InitParameters();
                     r.SetBuiltIn(BuiltInParameter.ROOM_NAME, x.GetAttribute("name"));
-                    r.SetBuiltIn(BuiltInParameter.ROOM_NUMBER, r.Number);
+                    r.SetBuiltIn(BuiltInParameter.ROOM_NUMBER, x.GetAttribute("number"));
                     r.SetBuiltIn(BuiltInParameter.ROOM_COMPUTATION_HEIGHT, 0.0);
                     r.SetBuiltIn(BuiltInParameter.LEVEL_PARAM, r.LevelId, true);
                     return r;

@@ -30,7 +30,9 @@ namespace Autodesk.Revit.DB
     public partial class SpatialElement : Element
     {
         internal readonly List<List<BoundarySegment>> mBoundary = new List<List<BoundarySegment>>();
-        public string Number { get; set; } = "";
+        /// <summary>Number and name are the ROOM_NUMBER and ROOM_NAME parameters.</summary>
+        public string Number { get => get_Parameter(BuiltInParameter.ROOM_NUMBER)?.AsString() ?? ""; set => (get_Parameter(BuiltInParameter.ROOM_NUMBER) ?? SetBuiltIn(BuiltInParameter.ROOM_NUMBER, "")).Set(value); }
+        public override string Name { get => get_Parameter(BuiltInParameter.ROOM_NAME)?.AsString() ?? mName; set => (get_Parameter(BuiltInParameter.ROOM_NAME) ?? SetBuiltIn(BuiltInParameter.ROOM_NAME, "")).Set(value); }
         public Level Level => mDoc.GetElement(LevelId) as Level;
         public double Area => get_Parameter(BuiltInParameter.ROOM_AREA)?.AsDouble() ?? 0;
         public double Perimeter => get_Parameter(BuiltInParameter.ROOM_PERIMETER)?.AsDouble() ?? 0;
