@@ -40,7 +40,7 @@ namespace Jalranix.RrxUi
             RrxUiLanguageSelectionDialog selectDialog = new RrxUiLanguageSelectionDialog(mDefaultData, helpFileName, helpPage);
             using (selectDialog)
             {
-                RrxPreferencesData currentProject = RrxResourceManagerProvider.getCurrentProject();
+                Projects currentProject = RrxResourceManagerProvider.getCurrentProject();
                 if (selectDialog.showDialog() == DialogResult.OK)
                 {
                     return selectDialog.getSelectedCulture();
