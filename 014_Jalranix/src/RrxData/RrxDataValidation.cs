@@ -89,13 +89,13 @@ namespace Jalranix.RrxData
 
 
         /// <summary>
-        /// Shared outcome of the three private range checks. krtCompareStringsEqual means the value
-        /// passed both bound checks, not that it equals a bound. krtCompareError means it failed
-        /// the lower check, and krtCompareStringsSecond means it failed the upper check.
+        /// Shared outcome of the three private range checks. kEquals means the value
+        /// passed both bound checks, not that it equals a bound. kSmaller means it failed
+        /// the lower check, and kBigger means it failed the upper check.
         /// </summary>
         private Jalranix.RrxEnums.CompareStatus validateRange(string value, string valueMin, string valueMax, ValidationRangeType rangeType)
         {
-            // Any null argument gives krtCompareStringsError, a status none of the bound checks
+            // Any null argument gives kInvalid, a status none of the bound checks
             // produce.
             if (value == null)
                 return CompareStatus.kInvalid;
@@ -108,7 +108,7 @@ namespace Jalranix.RrxData
             Jalranix.RrxEnums.CompareStatus retStatus2;
 
             retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMin);
-            if (Jalranix.RrxEnums.CompareStatus.kInvalid != retStatus3)
+            if (Jalranix.RrxEnums.CompareStatus.kSmaller != retStatus3)
             {
                 // A value equal to the minimum passes only when the lower end is closed, that is
                 // krtClosedClosed or krtClosedOpened.
@@ -117,11 +117,11 @@ namespace Jalranix.RrxData
                    )
                 {
                     retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMax);
-                    if (Jalranix.RrxEnums.CompareStatus.kSmaller != retStatus3)
+                    if (Jalranix.RrxEnums.CompareStatus.kBigger != retStatus3)
                     {
                         // A value equal to the maximum passes only when the upper end is closed.
                         // Example: for 0 to 100 with krtClosedOpened, 0 passes and 100 gives
-                        // krtCompareStringsSecond.
+                        // kBigger.
                         if ((Jalranix.RrxEnums.CompareStatus.kEquals != retStatus3) ||
                             ((Jalranix.RrxEnums.ValidationRangeType.kLeftClosedRightOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightOpened != rangeType))
                            )
@@ -131,23 +131,23 @@ namespace Jalranix.RrxData
                         }
                         else
                         {
-                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kBigger;
                         }
                     }
                     else
                     {
-                        retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
+                        retStatus2 = Jalranix.RrxEnums.CompareStatus.kBigger;
                     }
                 }
                 else
                 {
-                    retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
+                    retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
                 }
 
             }
             else
             {
-                retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
+                retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
             }
 
             return retStatus2;
@@ -164,14 +164,14 @@ namespace Jalranix.RrxData
             Jalranix.RrxEnums.CompareStatus retStatus2;
 
             retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMin);
-            if (Jalranix.RrxEnums.CompareStatus.kInvalid != retStatus3)
+            if (Jalranix.RrxEnums.CompareStatus.kSmaller != retStatus3)
             {
                 if ((Jalranix.RrxEnums.CompareStatus.kEquals != retStatus3) ||
                     ((Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightClosed != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightOpened != rangeType))
                    )
                 {
                     retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMax);
-                    if (Jalranix.RrxEnums.CompareStatus.kSmaller != retStatus3)
+                    if (Jalranix.RrxEnums.CompareStatus.kBigger != retStatus3)
                     {
                         if ((Jalranix.RrxEnums.CompareStatus.kEquals != retStatus3) ||
                             ((Jalranix.RrxEnums.ValidationRangeType.kLeftClosedRightOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightOpened != rangeType))
@@ -182,23 +182,23 @@ namespace Jalranix.RrxData
                         }
                         else
                         {
-                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kBigger;
                         }
                     }
                     else
                     {
-                        retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
+                        retStatus2 = Jalranix.RrxEnums.CompareStatus.kBigger;
                     }
                 }
                 else
                 {
-                    retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
+                    retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
                 }
 
             }
             else
             {
-                retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
+                retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
             }
 
             return retStatus2;
@@ -209,14 +209,14 @@ namespace Jalranix.RrxData
             Jalranix.RrxEnums.CompareStatus retStatus2;
 
             retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMin);
-            if (Jalranix.RrxEnums.CompareStatus.kInvalid != retStatus3)
+            if (Jalranix.RrxEnums.CompareStatus.kSmaller != retStatus3)
             {
                 if ((Jalranix.RrxEnums.CompareStatus.kEquals != retStatus3) ||
                     ((Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightClosed != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightOpened != rangeType))
                    )
                 {
                     retStatus3 = Jalranix.RrxUtils.RrxUtilDb.compare(value, valueMax);
-                    if (Jalranix.RrxEnums.CompareStatus.kSmaller != retStatus3)
+                    if (Jalranix.RrxEnums.CompareStatus.kBigger != retStatus3)
                     {
                         if ((Jalranix.RrxEnums.CompareStatus.kEquals != retStatus3) ||
                             ((Jalranix.RrxEnums.ValidationRangeType.kLeftClosedRightOpened != rangeType) && (Jalranix.RrxEnums.ValidationRangeType.kLeftOpenedRightOpened != rangeType))
@@ -227,28 +227,89 @@ namespace Jalranix.RrxData
                         }
                         else
                         {
-                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
+                            retStatus2 = Jalranix.RrxEnums.CompareStatus.kBigger;
                         }
                     }
                     else
                     {
-                        retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
+                        retStatus2 = Jalranix.RrxEnums.CompareStatus.kBigger;
                     }
                 }
                 else
                 {
-                    retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
+                    retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
                 }
 
             }
             else
             {
-                retStatus2 = Jalranix.RrxEnums.CompareStatus.kInvalid;
+                retStatus2 = Jalranix.RrxEnums.CompareStatus.kSmaller;
 
             }
             return retStatus2;
         }
 
+
+        /// <summary>
+        /// Checks value against the bounds. Text formats compare as text; every other format reads
+        /// value and bounds as numbers, whole numbers for kInteger and kPercentInt. A value that
+        /// cannot be read so gives kErrorNotInteger, kErrorNotPercent or kErrorNotNumber, a value
+        /// outside the bounds kError.
+        /// </summary>
+        private Jalranix.RrxEnums.ValidationStatus validateRange(object value, object valueMin, object valueMax, ValidationRangeType rangeType, Units format)
+        {
+            if (null == value || null == valueMin || null == valueMax)
+            {
+                return ValidationStatus.kInvalidEntry;
+            }
+
+            Jalranix.RrxEnums.CompareStatus compareStatus;
+            if (format == Units.kString)
+            {
+                compareStatus = validateRange(value.ToString(), valueMin.ToString(), valueMax.ToString(), rangeType);
+            }
+            else
+            {
+                bool bInteger = (format == Units.kInteger || format == Units.kPercentInt);
+                double dValue, dMin, dMax;
+                if (!toDouble(value, out dValue) || (bInteger && System.Math.Floor(dValue) != dValue))
+                {
+                    if (bInteger && format == Units.kInteger)
+                        return ValidationStatus.kErrorNotInteger;
+                    if (format == Units.kPercent || format == Units.kPercentInt)
+                        return ValidationStatus.kErrorNotPercent;
+                    return ValidationStatus.kErrorNotNumber;
+                }
+                if (!toDouble(valueMin, out dMin) || !toDouble(valueMax, out dMax))
+                {
+                    return ValidationStatus.kInvalidEntry;
+                }
+                compareStatus = validateRange(dValue, dMin, dMax, rangeType);
+            }
+            return (compareStatus == CompareStatus.kEquals) ? ValidationStatus.kNoError : ValidationStatus.kError;
+        }
+
+        /// <summary>
+        /// Numbers as they are; text in the current culture's number format.
+        /// </summary>
+        private static bool toDouble(object value, out double result)
+        {
+            result = 0.0;
+            string text = value as string;
+            if (text != null)
+            {
+                return double.TryParse(text.Trim(), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.CurrentCulture, out result);
+            }
+            try
+            {
+                result = System.Convert.ToDouble(value, System.Globalization.CultureInfo.InvariantCulture);
+                return true;
+            }
+            catch (System.Exception)
+            {
+                return false;
+            }
+        }
 
         /// <summary>
         /// A null value or bound returns kEmptyInput before any check and shows no dialog. On a
@@ -406,8 +467,8 @@ namespace Jalranix.RrxData
                 {
                     // Percent and angle both use the same test as a closed range from 0 to 100, so
                     // both bounds themselves are accepted.
-                    if (CompareStatus.kInvalid != Jalranix.RrxUtils.RrxUtilDb.compare(value, 0.0) &&
-                        CompareStatus.kSmaller != Jalranix.RrxUtils.RrxUtilDb.compare(value, 100.0))
+                    if (CompareStatus.kSmaller != Jalranix.RrxUtils.RrxUtilDb.compare(value, 0.0) &&
+                        CompareStatus.kBigger != Jalranix.RrxUtils.RrxUtilDb.compare(value, 100.0))
                     {
                         retStatus = ValidationStatus.kNoError;
                     }
@@ -447,8 +508,8 @@ namespace Jalranix.RrxData
             else
                 if (Jalranix.RrxEnums.Units.kPercent == format || Jalranix.RrxEnums.Units.kPercentInt == format || Jalranix.RrxEnums.Units.kPercentReduction == format)
                 {
-                    if (CompareStatus.kInvalid != Jalranix.RrxUtils.RrxUtilDb.compare(value, 0) &&
-                        CompareStatus.kSmaller != Jalranix.RrxUtils.RrxUtilDb.compare(value, 100))
+                    if (CompareStatus.kSmaller != Jalranix.RrxUtils.RrxUtilDb.compare(value, 0) &&
+                        CompareStatus.kBigger != Jalranix.RrxUtils.RrxUtilDb.compare(value, 100))
                     {
                         retStatus = ValidationStatus.kNoError;
                     }

@@ -157,7 +157,7 @@ namespace Jalranix.RrxData
             // check the rest of the map.
             for (int i = 0; i < size(); i++)
             {
-                memberUpdater = mValues[i] as RrxIUpdater;
+                memberUpdater = Values[i] as RrxIUpdater;
                 if (memberUpdater != null && memberUpdater.getUpdateStatus() != UpdateStatus.kUpdated)
                 {
                     return memberUpdater.update(updateContext);
@@ -195,7 +195,7 @@ namespace Jalranix.RrxData
         public override ResultStatus removeAt(int index)
         {
             // Array values have their elements deleted before the entry is removed from the map.
-            RrxArray dictionaries = mValues[index] as RrxArray;
+            RrxArray dictionaries = Values[index] as RrxArray;
             if (dictionaries != null)
             {
                 dictionaries.deleteAll();

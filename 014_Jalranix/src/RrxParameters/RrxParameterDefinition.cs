@@ -30,13 +30,13 @@ namespace Jalranix.RrxParameters
         {
             int retVal;
 	
-	        if (context == (int)RrxEnums.RrxIDataContextId.ctx_iid)
+	        if (context == (int)RrxEnums.CompareContext.kType)
 	        {
 		        retVal = CompareTo(obj);
 	        }
 	        else
 	        {
-		        retVal = (int)RrxEnums.RrxIDataCompResult.cmp_resultInvalidContext;
+		        retVal = (int)RrxEnums.CompareStatus.kInvalid;
 	        }
 
             return retVal;

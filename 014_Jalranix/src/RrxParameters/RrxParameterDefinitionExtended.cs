@@ -99,7 +99,7 @@ namespace Jalranix.RrxParameters
                     num = mnParameterDefinitionIndex;
                     // The slot exists but lacks a cached definition, so the element is searched by
                     // the numbered name to fill it in.
-                    if (num < mParameterDefinitionArray.Count && mParameterDefinitionArray[num].mDefinition == null)
+                    if (num < mParameterDefinitionArray.Count && mParameterDefinitionArray[num].Definition == null)
                     {
                         string str = mName.StringValue;
                         str = String.Concat(str, Convert.ToString(mnParameterDefinitionIndex + 1));
@@ -107,7 +107,7 @@ namespace Jalranix.RrxParameters
                         if (parameter1 != null)
                         {
                             var definition = parameter1.Definition;
-                            mParameterDefinitionArray[mnParameterDefinitionIndex].mDefinition = definition;
+                            mParameterDefinitionArray[mnParameterDefinitionIndex].Definition = definition;
                         }
                     }
                 }

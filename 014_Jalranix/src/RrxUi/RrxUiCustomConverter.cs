@@ -228,7 +228,7 @@ namespace Jalranix.RrxUi
 					RrxUiCustomProperty lProperty = lDescriptor.Property;
 					if (lProperty != null)
 					{
-						lsText = RrxUiManager.instance().convertObjectToString(value, lProperty.Format);
+						lsText = RrxUiManager.instance().convertObjectToStringNoScaling(value, lProperty.Format);
 					}
 				}
 				return lsText;
@@ -339,7 +339,7 @@ namespace Jalranix.RrxUi
 					RrxUiCustomProperty lProperty = lDescriptor.Property;
 					if (lProperty != null)
 					{
-						lsText = RrxUiManager.instance().convertObjectToString(value, lProperty.Format);
+						lsText = RrxUiManager.instance().convertObjectToStringNoScaling(value, lProperty.Format);
 					}
 				}
 				return lsText;

@@ -88,7 +88,7 @@ namespace Jalranix.RrxUi
 			{
 				return false;
 			}
-			string lsNewItemAsString = RrxUiManager.instance().convertObjectToString(item, mFormat);
+			string lsNewItemAsString = RrxUiManager.instance().convertObjectToStringNoScaling(item, mFormat);
 			if (null == mList)
 			{
 				mList = new List<object>();

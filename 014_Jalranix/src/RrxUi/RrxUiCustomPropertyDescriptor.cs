@@ -235,7 +235,7 @@ namespace Jalranix.RrxUi
                         using (RrxDataValidation validation = new RrxDataValidation(this.propertyGrid.ParentForm))
                         {
                             validation.ShowErrors = true;
-                            if (validation.validateRange(m_Property.TempValue, m_Property.ValueMin, m_Property.ValueMax, m_Property.RangeType, m_Property.Format, errorMessageTitle, errorMessageText) && "--VALIDATION-ERROR-RESET-" == str)
+                            if (validation.validateRange(m_Property.TempValue, m_Property.ValueMin, m_Property.ValueMax, m_Property.RangeType, m_Property.Format, errorMessageTitle, errorMessageText) == ValidationStatus.kNoError && "--VALIDATION-ERROR-RESET-" == str)
                             {
                                 return DialogResult.OK;
                             }

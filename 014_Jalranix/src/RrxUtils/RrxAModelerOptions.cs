@@ -10,6 +10,15 @@ namespace Jalranix.RrxUtils
         private double mdEpsAbs = 0;
         private double mdEpsNor = 0;
         #region Constructor/Destructor
+        /// <summary>
+        /// Keeps the tolerances in force now; they are written back by reset and on disposal.
+        /// </summary>
+        public RrxAModelerOptions()
+        {
+            mdEpsAbs = RrxUtilsApp.AbsoluteTolerance;
+            mdEpsNor = RrxUtilsApp.NormalTolerance;
+        }
+
         private void restoreTolerances()
         {
             reset();

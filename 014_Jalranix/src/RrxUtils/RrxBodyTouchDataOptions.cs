@@ -16,6 +16,26 @@ namespace Jalranix.RrxUtils
 
         #region Constructor/Destructor
         /// <summary>
+        /// Keeps the length and angle tolerances and the global length-tolerance flag in force now;
+        /// they are written back on disposal.
+        /// </summary>
+        public RrxBodyTouchDataOptions()
+        {
+            mdTolLen = RrxUtilsApp.LengthTolerance;
+            mdTolAng = RrxUtilsApp.AngleTolerance;
+            mbUseGlobalLengthTolerance = RrxGeRing.getUseGlobalLengthTolerance();
+        }
+
+        /// <summary>
+        /// Sets the length and angle tolerances for the scope of this object.
+        /// </summary>
+        public RrxBodyTouchDataOptions(double tolLen, double tolAng)
+            : this()
+        {
+            RrxUtilsApp.RevitSetTolerance(tolLen, tolAng);
+        }
+
+        /// <summary>
         /// Length and angle are written together, before the global length-tolerance flag.
         /// </summary>
         private void restoreTolerances()

@@ -66,6 +66,16 @@ namespace Jalranix.RrxUtils
         protected int mnBufferStringIndex;
 
         /// <summary>
+        /// Strings are written to msBufferString, the layout of coding version 102, so a buffer
+        /// reads back what was added to it.
+        /// </summary>
+        public RrxBufferData()
+        {
+            msBufferString = new StringBuilder();
+            mnStringCodingVersion = 102;
+        }
+
+        /// <summary>
         /// Queues one record as type byte, then bytearr, then bytearr2, and grows the predicted
         /// length by the same count so Length matches what buildBuffer emits.
         /// </summary>
@@ -362,6 +372,30 @@ namespace Jalranix.RrxUtils
             }
 
             return err;
+        }
+
+        /// <summary>
+        /// Reads an element record written by addParameter(Element): the type byte and the unique
+        /// id packed into 20 bytes; the element is looked up in the current document. The cursor
+        /// moves 21. The all-zero placeholder of a null element reads back as null.
+        /// </summary>
+        public virtual ResultStatus getParameter(ref Element value)
+        {
+            Byte[] bytearr;
+
+            value = null;
+            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
+
+            bytearr = mBuffer.Substring(mnDataIndex, 21);
+            if (bytearr == null) return ResultStatus.kOutOfRange;
+
+            if (bytearr[0] != mStorageTypeElementId) return ResultStatus.kNotCompatible;
+
+            Byte[] packedId = new Byte[20];
+            Array.Copy(bytearr, 1, packedId, 0, 20);
+            mnDataIndex += 21;
+
+            return RrxUtil.convert(RrxUtil.decompressUniqueIdFromBytes(packedId), RrxContext.currentContext().document(), ref value, true);
         }
 
         public virtual ResultStatus getParameter(ref ElementArray value)

@@ -107,7 +107,7 @@ namespace Jalranix.RrxUtils
             string text1 = null;
             if (text != null)
             {
-                value = round(value, c_dConvert);
+                value = RrxUtil.RoundNumber(value, c_dConvert, false);
                 text1 = null;
                 RrxUtilDb.unitConverter.toString(Jalranix.RrxEnums.Units.kArea, value, ref text1);
                 text += (string.Format("{0}(m2)", text1));

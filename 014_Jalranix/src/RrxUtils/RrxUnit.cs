@@ -153,7 +153,7 @@ namespace Jalranix.RrxUtils
             }
             else
             {
-                value = round(value, rounding);
+                value = RrxUtil.RoundNumber(value, rounding, false);
                 // if not integer, then add a "."
                 const string strPoint = ".";
                 if (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
@@ -214,7 +214,7 @@ namespace Jalranix.RrxUtils
         }
         else
         {
-          val = round(val, rounding);
+          val = RrxUtil.RoundNumber(val, rounding, false);
           // if not integer, then add a "."
           const string strPoint = ".";
           if (RrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)

@@ -45,6 +45,22 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
+		/// Inverse of convert(Element, ref string, bool): the element of the unique id in document;
+		/// the all-zero placeholder id gives null, which only passes with bAllowNullReferences.
+		/// </summary>
+		public static ResultStatus convert(string elemUniqueId, Document document, ref Element element, bool bAllowNullReferences)
+		{
+			element = null;
+			if (elemUniqueId == null || document == null)
+				return ResultStatus.kInvalidInput;
+			if (elemUniqueId != "00000000-0000-0000-0000-000000000000-00000000")
+				element = document.GetElement(elemUniqueId);
+			if (element == null && !bAllowNullReferences)
+				return ResultStatus.kFail;
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
 		/// The element's parameter of that name, or null with kNotFound.
 		/// </summary>
 		public static ResultStatus getParameterByName(Element element, string parameterName, ref Parameter parameter)
