@@ -441,6 +441,13 @@ namespace Jalranix.RrxData
 			return result;
 		}
 
+		/// <summary> Adds an element id number at its sorted place; a number already held is not
+		/// added again and gives kAlreadyInList.</summary>
+		public ResultStatus add(int item)
+		{
+			return (mIds.addSorted(item) < 0) ? ResultStatus.kAlreadyInList : ResultStatus.kOk;
+		}
+
 		/// <summary> Append an element id	to this class														<para>
 		/// The array is packed, no gaps appear within!</summary>
 		/// <param name="item">The element id to insert</param>

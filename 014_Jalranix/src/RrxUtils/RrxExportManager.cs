@@ -118,6 +118,24 @@ namespace Jalranix.RrxUtils
             return ResultStatus.kOk;
         }
 
+        /// <summary>
+        /// Sets the type's 3D visibility parameter to 1 or 0; types without it, or with it read-only,
+        /// are left as they are.
+        /// </summary>
+        private ResultStatus set3DViewParameterByType(ElementType type, Boolean visible)
+        {
+            Parameter param = null;
+            RrxResourceManager resProjectManager = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase_Project, RrxUtil.getCommonAssembly());
+            if (resProjectManager == null) return ResultStatus.kNullReference;
+            if (type == null) return ResultStatus.kInvalidInput;
+
+            RrxUtil.getParameterByName(type, resProjectManager.getString("ParamVisibility3DFinishAnchor"), ref param);
+            if (param == null) return ResultStatus.kNotFound;
+            if (param.IsReadOnly) return ResultStatus.kNotModified;
+            param.Set(visible ? 1 : 0);
+            return ResultStatus.kOk;
+        }
+
         private Boolean get3DViewParameterFromType(ElementType type)
         {
             Parameter param = null;

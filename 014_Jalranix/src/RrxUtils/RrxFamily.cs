@@ -24,6 +24,51 @@ namespace Jalranix.RrxUtils
         private  Family                         mFamily;
         private  bool                           isInternalFamily;
 
+        public RrxFamily()
+        {
+            mPath = string.Empty;
+            mType = Type.kAnnotationSymbolType;
+            mFamily = null;
+            isInternalFamily = false;
+        }
+
+        /// <summary>
+        /// familyName names the family file as a resource of the base module in the project
+        /// culture; an empty path becomes "//".
+        /// </summary>
+        public RrxFamily(String familyName, String path, Type type)
+        {
+            mFamilyName.SetSource(familyName, true, Modules.kRrxBase, Jalranix.RrxDataManagers.RrxResourceManagerProvider.getProjectCulture());
+            if (familyName != null)
+            {
+                mPath = path;
+                if (path.Length == 0)
+                    mPath = "//";
+            }
+            else
+            {
+                mPath = string.Empty;
+            }
+            mType = type;
+            mFlags.setAllFlags(false);
+            mFamily = null;
+            isInternalFamily = false;
+        }
+
+        /// <summary>
+        /// A family already in the project: its types come from it and it is never loaded from a
+        /// file.
+        /// </summary>
+        public RrxFamily(Family family, Type type)
+        {
+            mFamilyName.SetSource(family != null ? family.Name : string.Empty, false, Modules.kRrxBase, Culture.kInvalid);
+            mPath = string.Empty;
+            mType = type;
+            mFlags.setAllFlags(false);
+            mFamily = family;
+            isInternalFamily = true;
+        }
+
         /// <summary>
         /// Bit indices into mFlags; kSize is the count of flags.
         /// </summary>
@@ -80,7 +125,7 @@ namespace Jalranix.RrxUtils
             // A null or non-family argument sorts before this one.
             if (absfamily == null)
                 return 1;
-            return (RrxUtilDb.compare(mFamilyName.StringValue, absfamily.mFamilyName.StringValue));
+            return (int)RrxUtilDb.compare(mFamilyName.StringValue, absfamily.mFamilyName.StringValue);
         }
         /// <summary>
         /// The family is deleted from the project, then reset() drops cached types and flags that

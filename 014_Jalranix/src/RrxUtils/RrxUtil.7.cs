@@ -61,6 +61,48 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
+		/// A family of the current document named like familyName without its file extension.
+		/// </summary>
+		public static ResultStatus isFamilyLoaded(string familyName, ref Family family)
+		{
+			family = null;
+			if (familyName == null)
+				return ResultStatus.kInvalidInput;
+			Document document = RrxContext.currentContext().document();
+			if (document == null)
+				return ResultStatus.kNullReference;
+			string name = getFileNameWithoutExtension(System.IO.Path.GetFileName(familyName));
+			FilteredElementCollector collector = new FilteredElementCollector(document);
+			foreach (Element element in collector.OfClass(typeof(Family)))
+			{
+				if (element.Name == name)
+				{
+					family = element as Family;
+					return ResultStatus.kOk;
+				}
+			}
+			return ResultStatus.kFamilyNotFound;
+		}
+
+		/// <summary>
+		/// Loads the family file into the current document; a family of that name already there
+		/// is returned as it is.
+		/// </summary>
+		public static ResultStatus loadFamily(string filePath, ref Family family)
+		{
+			if (filePath == null)
+				return ResultStatus.kNullReference;
+			if (isFamilyLoaded(filePath, ref family) == ResultStatus.kOk)
+				return ResultStatus.kOk;
+			if (!System.IO.File.Exists(filePath))
+				return ResultStatus.kFileNotFound;
+			Document document = RrxContext.currentContext().document();
+			if (document.LoadFamily(filePath, out family) && family != null)
+				return ResultStatus.kOk;
+			return isFamilyLoaded(filePath, ref family);
+		}
+
+		/// <summary>
 		/// The element's parameter of that name, or null with kNotFound.
 		/// </summary>
 		public static ResultStatus getParameterByName(Element element, string parameterName, ref Parameter parameter)

@@ -175,7 +175,7 @@ namespace Jalranix.RrxData.RrxProperties
 
       // A property with no defined value is reported as an unmet update condition, not as a bad
       // argument.
-      if ( !propertyStringList.Value.get_Status( PropertyStatus.kModified ) )
+      if ( !propertyStringList.Value[ PropertyStatus.kModified ] )
         return ResultStatus.kNotModified;
       string path = propertyStringList.Value.ValueCurrent as string;
       if ( path == null )
