@@ -7,7 +7,6 @@ using Jalranix.DrxEnums;
 using Jalranix.DrxUi;
 using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
-using Jalranix.DrxCommon;
 using UIResult = Autodesk.Revit.UI.Result;
 
 namespace Jalranix.DrxApplication

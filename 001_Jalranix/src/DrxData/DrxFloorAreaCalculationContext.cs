@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
-using Jalranix.DrxGLogger;
 using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Xml.Serialization;
-using Jalranix.DrxGLogger;
 using Jalranix.DrxGeometry;
 using Jalranix.DrxData;
 using Jalranix.DrxUtils;
@@ -13,8 +12,6 @@ using Jalranix.DrxDataManagers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using SpatialElement = Autodesk.Revit.DB.SpatialElement;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Plumbing;
 
 namespace Jalranix.DrxData
 {

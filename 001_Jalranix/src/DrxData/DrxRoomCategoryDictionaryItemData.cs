@@ -4,7 +4,6 @@ namespace Jalranix.DrxData {
     using Jalranix.DrxData.DrxProperties;
     using Jalranix.DrxUi;
     using Jalranix.DrxUtils;
-    using Jalranix.DrxData.MaterialList;
     using Jalranix.DrxEnums;
     using System.Runtime.ExceptionServices;
     using System.Runtime.InteropServices;

@@ -13,7 +13,6 @@ using Jalranix.DrxEnums;
 using Jalranix.DrxUi;
 using Jalranix.DrxUtils;
 using Jalranix.DrxGeometry;
-using Jalranix.DrxElements;
 
 #pragma warning disable 1591
 

@@ -2,9 +2,7 @@ using System;
 
 using Autodesk.Revit.DB;
 
-using Jalranix.DrxConstants;
 using Jalranix.DrxEnums;
-using Jalranix.DrxDiagnosis;
 using Jalranix.DrxUtils;
 
 namespace Jalranix.DrxData

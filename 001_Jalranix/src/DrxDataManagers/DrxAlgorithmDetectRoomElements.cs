@@ -13,7 +13,6 @@ using Jalranix.DrxEnums;
 using Jalranix.DrxEnums.DrxDeu;
 using Jalranix.DrxUtils;
 using Jalranix.DrxDataManagers.DrxDeu;
-using Jalranix.DrxDiagnosis;
 using Jalranix.DrxUi;
 
 namespace Jalranix.DrxDataManagers

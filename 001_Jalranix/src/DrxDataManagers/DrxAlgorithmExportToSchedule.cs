@@ -1,5 +1,4 @@
 using Jalranix.DrxData;
-using Jalranix.DrxDiagnosis;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
 

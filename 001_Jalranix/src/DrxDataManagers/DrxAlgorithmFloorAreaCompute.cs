@@ -1,12 +1,9 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.DrxEnums;
-using Jalranix.DrxConstants;
 using Jalranix.DrxData;
-using Jalranix.DrxDiagnosis;
 using Jalranix.DrxUi;
 using Jalranix.DrxUtils;
-using Jalranix.DrxUiUtils;
 
 namespace Jalranix.DrxDataManagers
 {

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Jalranix.DrxData;
-using Jalranix.DrxDiagnosis;
 using Jalranix.DrxEnums;
 using Jalranix.DrxParameters;
 using Jalranix.DrxUtils;

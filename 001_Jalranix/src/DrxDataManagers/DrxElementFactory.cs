@@ -1,5 +1,4 @@
 using System;
-using DrxCommon.General;
 using Jalranix.DrxUtils;
 using Autodesk.Revit.DB;
 using Jalranix.DrxData;

@@ -3,10 +3,8 @@ using Autodesk.Revit.UI;
 
 using Jalranix.DrxData;
 using Jalranix.DrxUtils;
-using Jalranix.DrxExcelOutput;
 using Jalranix.DrxEnums;
 
-using ATL;
 
 
 namespace Jalranix.DrxDataManagers

@@ -2,13 +2,10 @@ using Autodesk.Revit.DB;
 using System;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB.Architecture;
-using Jalranix.DrxCommonDb;
 using Jalranix.DrxData;
 using Jalranix.DrxData.DrxDeu;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
-using Jalranix.DrxSpreadSheet;
-using Jalranix.DrxResource;
 
 namespace Jalranix.DrxDataManagers
 {

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
-using System.Windows.Media.Media3D;
 
 using Jalranix.DrxEnums;
 using Jalranix.DrxGeometry;
 using Jalranix.DrxUtils;
-using Jalranix.DrxUtils.Uis;
 using Jalranix.DrxData;
 using Jalranix.DrxData.DrxDeu;
 

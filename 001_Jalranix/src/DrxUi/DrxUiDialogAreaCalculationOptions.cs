@@ -4,13 +4,11 @@ using System.Drawing;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Microsoft.CSharp;
-using CodeGuru;
 
 using Autodesk.Revit.DB;
 
 using Jalranix.DrxData;
 using Jalranix.DrxData.DrxProperties;
-using Jalranix.DrxData.DrxUiProperties.Widgets;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;

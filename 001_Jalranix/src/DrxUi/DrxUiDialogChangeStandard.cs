@@ -8,7 +8,6 @@ using Jalranix.DrxEnums;
 using System.IO;
 using Jalranix.DrxUtils;
 using System.Reflection;
-using Jalranix.DrxApi;
 
 namespace Jalranix.DrxUi
 {

@@ -10,7 +10,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.DB.Mechanical;
 using Jalranix.DrxGeometry;
 using Jalranix.DrxUtils;
 using Jalranix.DrxEnums;

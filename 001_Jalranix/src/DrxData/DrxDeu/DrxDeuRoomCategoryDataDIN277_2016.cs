@@ -1,6 +1,5 @@
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
-using Jalranix.DrxLogger;
 using Jalranix.DrxUi;
 using System;
 using System.Runtime.InteropServices;

@@ -9,8 +9,6 @@ using Jalranix.DrxEnums.DrxDeu;
 using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxData.DrxDeu;
-using Jalranix.DrxDiagnosis;
-using Jalranix.DrxCommon;
 using Jalranix.DrxUi;
 
 namespace Jalranix.DrxDataManagers.DrxDeu
@@ -491,18 +489,18 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 				return ResultStatus.ErrorNullPointer;
 			}
 
-			if (DeuParameters.IncludeNichesGreater == param || DeuParameters.NichesHeightMin ==  param)
+			if (DeuParameters.kIgnoreNiches == param || DeuParameters.kNicheHeightMin ==  param)
 			{
                 DrxDeuAreaCalculationOptionsData data = getDeuAreaCalculationOptionsData(standardData);
 				if(null == data)
 				{
 					return ResultStatus.ErrorNullPointer;
 				}
-				if(DeuParameters.IncludeNichesGreater == param)
+				if(DeuParameters.kIgnoreNiches == param)
 				{
 					value = data.IncludeNichesGreater;
 				}
-				else if(DeuParameters.NichesHeightMin == param)
+				else if(DeuParameters.kNicheHeightMin == param)
 				{
 					value = data.NichesHeightMin;
 				}
