@@ -28,6 +28,46 @@ namespace Jalranix.DrxApplication
 		//
 		// Overloaded methods
 		//
+		/// <summary>
+		/// Revit calls this at its start: the module registers with the application manager, its
+		/// objects are registered, and its commands get their push buttons on the module's panel.
+		/// </summary>
+		public virtual Result OnStartup(UIControlledApplication application)
+		{
+			if (application == null)
+				return Result.Failed;
+
+			using (DrxContext context = new DrxContext(Projects.kNone, application, true))
+			{
+				mApplication = this;
+				DrxApplicationManager.instance().registerApplication(this);
+				// registerApplication does not run registerObjects, so it is run here.
+				registerObjects();
+
+				DrxResourceManager pModuleResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
+				DrxResourceManager pStartupResourceManager = DrxResourceManagerProvider.getStartupResourceManager(Modules.kAreaCalculation);
+				if (pModuleResourceManager == null || pStartupResourceManager == null)
+					return Result.Failed;
+
+				// UILanguageChanged finds the panel again by this name and tab.
+				ribbonName = pModuleResourceManager.getString("RibbonPannelAppName");
+				RibbonPanel rbnPanel = context.CreateRibbonPanel(pStartupResourceManager.getString("RibbonTabQuantification"), ribbonName);
+				if (rbnPanel == null)
+					return Result.Failed;
+
+				string[] commands = { "DrxAreaCalculationCmd", "DrxAreaCalculationOptionsCmd", "DrxRoomEditCmd", "DrxRoomAssignmentsEditCmd",
+									  "DrxRoomGroupAddCmd", "DrxRoomGroupEditCmd", "DrxFloorAreaAddCmd", "DrxAreaToggleIDsCmd", "DrxChangeUILanguageCmd" };
+				foreach (string command in commands)
+				{
+					PushButtonData buttonData = new PushButtonData(command, command, System.Reflection.Assembly.GetExecutingAssembly().Location, "Jalranix.DrxApplication." + command);
+					if (command == "DrxAreaCalculationCmd")
+						buttonData.AvailabilityClassName = typeof(DrxAreaCalculationCmdAvailability).FullName;
+					// The texts, tooltips and images come from the module's resources.
+					translateRibbonItem(rbnPanel.AddItem(buttonData));
+				}
+			}
+			return Result.Succeeded;
+		}
 		public virtual Result OnShutdown(UIControlledApplication application)
 		{
 			// unregister application 
@@ -53,18 +93,18 @@ namespace Jalranix.DrxApplication
 			// The obsolete room-group parameter is handled only when its definition resolves and
 			// was not created in the current project. Every other case goes straight on to the
 			// default data below.
-			if (DrxParametersManager.instance().getParameterDefinition(Parameters.kParamRoomGroupName, ref shParamRoomGroup) == ResultStatus.Succeeded)
+			if (DrxParametersManager.instance().getParameterDefinition(Parameters.kParamRoomGroupName, ref shParamRoomGroup) == ResultStatus.kOk)
 				if (shParamRoomGroup != null && shParamRoomGroup.isCreatedInCurrentProject(ref projectCategoryLanguage) == false)
 				{
 					DrxFamily roomFamily = DrxRoomManager.instance().RoomTagMap.RoomFamily;
 					// The tag family is deleted only when the loaded room family lacks the
 					// room-group parameter. A family that already carries it is kept.
-					if (DrxUtil.roomFamilyWithRoomGroupParamIsLoaded() != ResultStatus.Succeeded)
+					if (DrxUtil.roomFamilyWithRoomGroupParamIsLoaded() != ResultStatus.kOk)
 					{
 						// Returning here skips recreateDefaultData and initExport, so the command
 						// starts without the language-dependent default data.
 						if(roomFamily == null)
-							return ResultStatus.InSufficientData;
+							return ResultStatus.kInvalidData;
 
 						if (roomFamily.isFamilyLoaded() && roomFamily.DBFamily != null)
 						{
@@ -82,7 +122,7 @@ namespace Jalranix.DrxApplication
 			(DrxAreaTagManager.instance()).initExport();
 			// Reaching this line means the managers were initialised and the default data was
 			// rebuilt.
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 		/// <summary>
 		/// Each data manager is cleared after every command, so no cached rooms, floors or geometry
@@ -105,7 +145,7 @@ namespace Jalranix.DrxApplication
 			DrxAreaCalculationInternationalizationManager.instance().reset();
 			DrxOutputManager.instance().reset();
 			DrxScheduleParametersManager.instance().reset();
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 		/// <summary>
 		/// Returns the localised module name, or null when the area calculation resource manager is
@@ -184,14 +224,14 @@ namespace Jalranix.DrxApplication
 			// Without resources or a definition array, nothing below can be registered, so the
 			// method stops before any parameter is added.
 			if (pModuleResourceManager == null)
-				return ResultStatus.InSufficientData;
+				return ResultStatus.kInvalidData;
 			if (paramDefArray == null)
-				return ResultStatus.InSufficientData;
+				return ResultStatus.kInvalidData;
 
 			// DEFINITION GROUP
 			paramDefGroup = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroupByName("AreaCalculationInternational", true);
 			if (paramDefGroup == null)
-				return ResultStatus.InSufficientData;
+				return ResultStatus.kInvalidData;
 
 			// DEFINITION SHARED
 			// -------------
@@ -312,7 +352,7 @@ namespace Jalranix.DrxApplication
 			// to store the argument that are passed from the area tag to the text note representing this tag (atm. applied for the tags of AC modul rooms only)
 			DrxParameterDefinitionGroup paramDefGroupGenericAnnotation = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroupByName("JALRANIX_EXTENDED_DATA_ACI_GENERICANNOTATION", true);
 			if (paramDefGroupGenericAnnotation == null)
-				return ResultStatus.InSufficientData;
+				return ResultStatus.kInvalidData;
 			paramDefArray.addParameterDefinitionExtended("JALRANIX_EXTENDED_DATA_ACI_GENERICANNOTATION", Parameters.kParamGenericAnnotationExtendedData, paramDefGroupGenericAnnotation, BuiltInCategory.OST_GenericAnnotation, out  paramDefExtended);
 			// -------------
 			paramDefArray.addParameterDefinitionShared("ParamRoomRange", true, Parameters.kParamRoomRange, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
@@ -370,7 +410,7 @@ namespace Jalranix.DrxApplication
 			// *** room parameters that are only used for double checks after migration ***
 			paramDefGroup = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroupByName("Room", true);
 			if (paramDefGroup == null)
-				return ResultStatus.InSufficientData;
+				return ResultStatus.kInvalidData;
 
 			// -------------
 			paramDefArray.addParameterDefinitionShared("AreaCalculationOptions", Parameters.kParamAreaCalculationOptionsData, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
@@ -568,7 +608,7 @@ namespace Jalranix.DrxApplication
 			// ParamGroupAreabookSchedule
 			DrxParametersManager.instance().ParameterDefinitionGroupArray.createGroup(ParameterGroups.kParamGroupAreabookSchedule, "ParamGroupAreabookSchedule", out paramDefGroup);
 			if (paramDefGroup == null)
-				return ResultStatus.InSufficientData;
+				return ResultStatus.kInvalidData;
 
 			// Subcategory
 			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_Subcategory", true, Parameters.kParamAbSubcategory, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
@@ -1088,7 +1128,7 @@ namespace Jalranix.DrxApplication
 			// -------------
 			// -------------
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 		/// <summary>
 		/// Relabels this app's ribbon panel and buttons in the newly selected UI language. It can
@@ -1112,10 +1152,10 @@ namespace Jalranix.DrxApplication
 
 			DrxResourceManager pModuleResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
 			if (pModuleResourceManager == null)
-				return ResultStatus.InSufficientData;
+				return ResultStatus.kInvalidData;
 			DrxResourceManager pStartupResourceManager = DrxResourceManagerProvider.getStartupResourceManager(Modules.kAreaCalculation);
 			if (pStartupResourceManager == null)
-				return ResultStatus.InSufficientData;
+				return ResultStatus.kInvalidData;
 			// The tab name comes from the startup resources, so it must match the name the tab was
 			// created with, or GetRibbonPanels finds nothing.
 			String TabJalranix = pStartupResourceManager.getString("RibbonTabQuantification");
@@ -1151,7 +1191,7 @@ namespace Jalranix.DrxApplication
 				}
 			}
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public override DrxInternationalizationManager getInternationalizationManager()
@@ -1182,7 +1222,7 @@ namespace Jalranix.DrxApplication
 		{
 			// check the parameters
 			if (rbnItm == null)
-				return ResultStatus.InSufficientData;
+				return ResultStatus.kInvalidData;
 
 			// Most labels come from the kAreaCalculationInternational resources of this assembly.
 			// The change-language button uses the shared kAreaCalculation resources instead.
@@ -1192,16 +1232,16 @@ namespace Jalranix.DrxApplication
 			// Both managers are checked before any branch runs, even though only the
 			// change-language button needs resourceManager.
 			if (moduleResourceManager == null)
-				return ResultStatus.InSufficientData;
+				return ResultStatus.kInvalidData;
 			if (resourceManager == null)
-				return ResultStatus.InSufficientData;
+				return ResultStatus.kInvalidData;
 
 
 			if (rbnItm.ItemType == RibbonItemType.PushButton)
 			{
 				PushButton rbnItmBtn = rbnItm as PushButton;
 				if (rbnItmBtn == null)
-					return ResultStatus.InSufficientData;
+					return ResultStatus.kInvalidData;
 
 				// change the tooltips and icons
 
@@ -1283,7 +1323,7 @@ namespace Jalranix.DrxApplication
 				PulldownButton rbnItmBtn = rbnItm as PulldownButton;
 
 				if (rbnItmBtn == null)
-					return ResultStatus.InSufficientData;
+					return ResultStatus.kInvalidData;
 
 				// change the tooltips and icons
 				if (rbnItmBtn.Name == "MNU_ROOM_GROUP_Lvl1")
@@ -1300,7 +1340,7 @@ namespace Jalranix.DrxApplication
 				// A missing sub-item list returns InSufficientData after the button's own labels
 				// have already been changed.
 				if (rbnSubItms == null)
-					return ResultStatus.InSufficientData;
+					return ResultStatus.kInvalidData;
 				foreach (RibbonItem rbnSubItm in rbnSubItms)
 				{
 					if (rbnSubItm == null)
@@ -1315,7 +1355,7 @@ namespace Jalranix.DrxApplication
 			{
 				SplitButton rbnItmBtn = rbnItm as SplitButton;
 				if (rbnItmBtn == null)
-					return ResultStatus.InSufficientData;
+					return ResultStatus.kInvalidData;
 
 				// change the tooltips and icons
 				if (rbnItmBtn.Name == "MNU_AREA_CALCULATION_Lvl1")
@@ -1330,7 +1370,7 @@ namespace Jalranix.DrxApplication
 				// change the item Subs
 				IList<PushButton> rbnSubItms = rbnItmBtn.GetItems();
 				if (rbnSubItms == null)
-					return ResultStatus.InSufficientData;
+					return ResultStatus.kInvalidData;
 				foreach (RibbonItem rbnSubItm in rbnSubItms)
 				{
 					if (rbnSubItm == null)
@@ -1340,7 +1380,7 @@ namespace Jalranix.DrxApplication
 				}
 			}
 
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		//

@@ -79,8 +79,8 @@ namespace Jalranix.DrxApplication
          vParam = null;
          // Fails only when both the shared parameter file and the AreaCalculationProjectVars
          // project parameter are missing. If either one is present, the command continues.
-         if ((Jalranix.DrxParameters.DrxParametersManager.instance().getSharedParametersFile() == Jalranix.DrxEnums.ResultStatus.kSharedParameterFileNotFound) &&
-            (Jalranix.DrxUtils.DrxUtil.getParameterByName(Jalranix.DrxUtils.DrxContext.currentContext().document().ProjectInformation, "AreaCalculationProjectVars", ref vParam) == Jalranix.DrxEnums.ResultStatus.kParameterNotFound))
+         if ((Jalranix.DrxParameters.DrxParametersManager.instance().getSharedParametersFile() == Jalranix.DrxEnums.ResultStatus.kSharedParameterFileNotfound) &&
+            (Jalranix.DrxUtils.DrxUtil.getParameterByName(Jalranix.DrxUtils.DrxContext.currentContext().document().ProjectInformation, "AreaCalculationProjectVars", ref vParam) == Jalranix.DrxEnums.ResultStatus.kNotFound))
          {
             string lFile = Jalranix.DrxUtils.DrxUtilDb.getRevitExtendedApplicationPath();
             // The error dialog shows the expected file path, which is the application path joined

@@ -44,7 +44,7 @@ namespace Jalranix.DrxApplication
         /// </summary>
         private ResultStatus _updateGroupTag(Autodesk.Revit.DB.Element roomGroup, DrxRoomGroupData roomGroupData)
         {
-            ResultStatus returnStatus = ResultStatus.msSucceeded;
+            ResultStatus returnStatus = ResultStatus.kOk;
 
             using (ElementArray roomsToCompute = new ElementArray())
             {

@@ -48,16 +48,16 @@ namespace Jalranix.DrxData
                 double num3 = 0.0;
                 bool flag = true;
                 string pStandard = null;
-                ResultStatus status = ResultStatus.eOK;
+                ResultStatus status = ResultStatus.kOk;
                 if (context == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (context.Type == PersistencyType.PERSISTENCY_XML)
                 {
                     if (context.XMLParser == null)
                     {
-                        return ResultStatus.eInvalidInput;
+                        return ResultStatus.kInvalidInput;
                     }
                     // Status 0 is the outermost level. Every standard listed here is added to the
                     // name array, but only the current standard pushes kAreaCalculationStandard.
@@ -68,7 +68,7 @@ namespace Jalranix.DrxData
                         status = context.XMLParser.getAttributeValue("UID", ref num);
                         Jalranix.DrxUtils.DrxArray stringArray;
                         AreaCalculationStandard standard = (AreaCalculationStandard)num;
-                        if (status == ResultStatus.eOK)
+                        if (status == ResultStatus.kOk)
                         {
                             // This comparison uses the raw UID, so the current standard must
                             // already be set before parsing starts. Otherwise no standard's
@@ -93,14 +93,14 @@ namespace Jalranix.DrxData
                     {
                         // The attribute can be present but null, so both checks are needed before
                         // the language is converted to a culture.
-                        if ((context.XMLParser.getAttributeValue("ProjectLanguage", ref pStandard) == ResultStatus.eOK) && (pStandard != null))
+                        if ((context.XMLParser.getAttributeValue("ProjectLanguage", ref pStandard) == ResultStatus.kOk) && (pStandard != null))
                         {
                             this.mFirstProjectCulture = DrxUiConvert.stringToCulture(pStandard);
                         }
                     }
                     else if (context.XMLParser.isStatus((int)EXMLStatus.kAreaCalculationStandard) && (context.XMLParser.CurrentRecordName == "Item"))
                     {
-                        if (context.XMLParser.getAttributeValue("UID", ref num) == ResultStatus.eOK)
+                        if (context.XMLParser.getAttributeValue("UID", ref num) == ResultStatus.kOk)
                         {
                             // 0x25f is the same id that getWorkingFamiliesModuleXMLId returns. It
                             // pushes status 1 rather than one of the EXMLStatus values, so the
@@ -122,13 +122,13 @@ namespace Jalranix.DrxData
                     }
                     else if (context.XMLParser.isStatus((int)EXMLStatus.kHeightLines) && (context.XMLParser.CurrentRecordName == "Property"))
                     {
-                        if (context.XMLParser.getAttributeValue("UID", ref num) == ResultStatus.eOK)
+                        if (context.XMLParser.getAttributeValue("UID", ref num) == ResultStatus.kOk)
                         {
                             if (num == 0xbbd)
                             {
                                 // The file gives lengths in meters, but the fields hold feet. For
                                 // example, 2.5 in the file is stored as about 8.2.
-                                if (context.XMLParser.getAttributeValue("Value", ref num3) == ResultStatus.eOK)
+                                if (context.XMLParser.getAttributeValue("Value", ref num3) == ResultStatus.kOk)
                                 {
                                     this.mdHeightLine1 = DrxContext.currentContext().units().convertMeterToFeetLength(num3);
                                 }
@@ -137,12 +137,12 @@ namespace Jalranix.DrxData
                             {
                                 // If the attribute is missing, the field keeps its value, because
                                 // the flag is only copied when the read succeeds.
-                                if (context.XMLParser.getAttributeValue("Value", ref flag) == ResultStatus.eOK)
+                                if (context.XMLParser.getAttributeValue("Value", ref flag) == ResultStatus.kOk)
                                 {
                                     this.mbUseHeightLine2 = flag;
                                 }
                             }
-                            else if ((num == 0xbbe) && (context.XMLParser.getAttributeValue("Value", ref num3) == ResultStatus.eOK))
+                            else if ((num == 0xbbe) && (context.XMLParser.getAttributeValue("Value", ref num3) == ResultStatus.kOk))
                             {
                                 this.mdHeightLine2 = DrxContext.currentContext().units().convertMeterToFeetLength(num3);
                             }
@@ -150,25 +150,25 @@ namespace Jalranix.DrxData
                     }
                     else if (context.XMLParser.isStatus((int)EXMLStatus.kFactorsUnderRoof) && (context.XMLParser.CurrentRecordName == "Property"))
                     {
-                        if (context.XMLParser.getAttributeValue("UID", ref num) == ResultStatus.eOK)
+                        if (context.XMLParser.getAttributeValue("UID", ref num) == ResultStatus.kOk)
                         {
                             if (num == 0xbbf)
                             {
                                 // Percentages are taken as read, with no range check here. The 0
                                 // to 100 limit is enforced only in the dialog.
-                                if (context.XMLParser.getAttributeValue("Value", ref num2) == ResultStatus.eOK)
+                                if (context.XMLParser.getAttributeValue("Value", ref num2) == ResultStatus.kOk)
                                 {
                                     this.mnUnderH1 = num2;
                                 }
                             }
                             else if (num == 0xbc0)
                             {
-                                if (context.XMLParser.getAttributeValue("Value", ref num2) == ResultStatus.eOK)
+                                if (context.XMLParser.getAttributeValue("Value", ref num2) == ResultStatus.kOk)
                                 {
                                     this.mnBetweenH1andH2 = num2;
                                 }
                             }
-                            else if ((num == 0xbc1) && (context.XMLParser.getAttributeValue("Value", ref num2) == ResultStatus.eOK))
+                            else if ((num == 0xbc1) && (context.XMLParser.getAttributeValue("Value", ref num2) == ResultStatus.kOk))
                             {
                                 this.mnAboveH2 = num2;
                             }
@@ -230,12 +230,12 @@ namespace Jalranix.DrxData
         {
             if (context == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             DrxProperties.DrxPropertyArrayArray properties = context.Properties;
             if (properties == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             DrxProperties.DrxPropertyArray pPropArray = null;
             base.createProperties(context);
@@ -294,7 +294,7 @@ namespace Jalranix.DrxData
                     base6.ValidationArray.add(range5, base6);
                 }
             }
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus setDataToDialog(DrxPropertiesContext context)
@@ -304,13 +304,13 @@ namespace Jalranix.DrxData
                 DrxProperties.DrxPropertyArray array2 = null;
                 if (context == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 bool add = context.Add;
                 DrxProperties.DrxPropertyArrayArray properties = context.Properties;
                 if (properties == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 // Setting data is opened on this object before the base class fills its own rows,
                 // so that both writes go through the same session.
@@ -343,7 +343,7 @@ namespace Jalranix.DrxData
                     }
                 }
             }
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus getDataFromDialog(DrxPropertiesContext context)
@@ -352,23 +352,23 @@ namespace Jalranix.DrxData
             DrxProperties.DrxPropertyArray array3 = null;
             if (context == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // eOutTolerance counts as success here and in every read below. Only other statuses
             // stop the read.
             status = base.getDataFromDialog(context);
-            if ((status != ResultStatus.eOK) && (status != ResultStatus.eOutTolerance))
+            if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
             {
                 return status;
             }
             DrxProperties.DrxPropertyArrayArray properties = context.Properties;
             if (properties == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (properties.DataGridView == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             properties.getPropertyArray(ref array3, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupHeightLines));
             if (array3 != null)
@@ -376,17 +376,17 @@ namespace Jalranix.DrxData
                 // Each value is written straight into its field. If a later read fails, the
                 // earlier fields keep their new values, so a partial failure is not rolled back.
                 status = DrxProperties.DrxPropertyFloat.getPropertyValue(ref this.mdHeightLine1, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine1), array3, true);
-                if ((status != ResultStatus.eOK) && (status != ResultStatus.eOutTolerance))
+                if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
                 {
                     return status;
                 }
                 status = DrxProperties.DrxPropertyUtil.getPropertyValueStringListYesNo(ref this.mbUseHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUseHeightLine2), array3);
-                if ((status != ResultStatus.eOK) && (status != ResultStatus.eOutTolerance))
+                if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
                 {
                     return status;
                 }
                 status = DrxProperties.DrxPropertyFloat.getPropertyValue(ref this.mdHeightLine2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2), array3, true);
-                if ((status != ResultStatus.eOK) && (status != ResultStatus.eOutTolerance))
+                if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
                 {
                     return status;
                 }
@@ -397,23 +397,23 @@ namespace Jalranix.DrxData
                 if (array3 != null)
                 {
                     status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnUnderH1, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUnderH1), array3, true);
-                    if ((status != ResultStatus.eOK) && (status != ResultStatus.eOutTolerance))
+                    if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
                     {
                         return status;
                     }
                     status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnBetweenH1andH2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropBetweenH1andH2), array3, true);
-                    if ((status != ResultStatus.eOK) && (status != ResultStatus.eOutTolerance))
+                    if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
                     {
                         return status;
                     }
                     status = DrxProperties.DrxPropertyInteger.getPropertyValue(ref this.mnAboveH2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAboveH2), array3, true);
-                    if ((status != ResultStatus.eOK) && (status != ResultStatus.eOutTolerance))
+                    if ((status != ResultStatus.kOk) && (status != ResultStatus.kOutOfRange))
                     {
                         return status;
                     }
                 }
             }
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -424,17 +424,17 @@ namespace Jalranix.DrxData
         {
             if (propertyModified == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (propertyModified.Parent == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (propertyModified.Parent.Parent == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
-            return ((propertyModified.Parent.Parent.DataGridView != null) ? ResultStatus.eOK : ResultStatus.eInvalidInput);
+            return ((propertyModified.Parent.Parent.DataGridView != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput);
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -556,20 +556,20 @@ namespace Jalranix.DrxData
         {
             this.restoreDefaultsCalculation();
             this.restoreDefaultsGraphics();
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus restoreDefaultsCalculation()
         {
             this.initCalculation();
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus restoreDefaultsGraphics()
         {
             this.initGraphics();
             this.mLevelPlanViewData.reset();
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -588,7 +588,7 @@ namespace Jalranix.DrxData
                     parser.DataReader = this;
                     if (xMLStandardsFile == null)
                     {
-                        return ResultStatus.eInvalidInput;
+                        return ResultStatus.kInvalidInput;
                     }
                     parser.init(xMLStandardsFile);
                     parser.getData();
@@ -599,7 +599,7 @@ namespace Jalranix.DrxData
                     DrxUiManager.instance().showTaskDialog_Error(DrxUiManager.instance().getCurrentDialog(), manager.getString("Task_Dialog_Error_XML"), string.Format(manager.getString("Task_Dialog_Error_XML"), manager.getString("ModuleNameBase")), xMLStandardsFile + " " + manager.getString("Task_Dialog_Error_XML_Desc"));
                 }
             }
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -613,7 +613,7 @@ namespace Jalranix.DrxData
             {
                 data.IsLoaded = true;
             }
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

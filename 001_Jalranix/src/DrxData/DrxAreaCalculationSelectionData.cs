@@ -71,7 +71,7 @@ namespace Jalranix.DrxData
 				DrxUtil.copy(mRoomSelection, pElementArray);
 			}
 
-			return DrxEnums.ResultStatus.Succeeded;
+			return DrxEnums.ResultStatus.kOk;
 		}		
 		//
 		///////////////////////////////////////////////////////////////////
@@ -83,7 +83,7 @@ namespace Jalranix.DrxData
 			// RoomGroups afterwards does not alter it.
 			mRoomGroupIds.add(mRoomGroups);
 		
-			return DrxEnums.ResultStatus.Succeeded;
+			return DrxEnums.ResultStatus.kOk;
 		}
 
 		/////////////////////////////////////////////////////////////////////////////

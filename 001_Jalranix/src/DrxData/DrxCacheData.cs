@@ -124,7 +124,7 @@ namespace Jalranix.DrxData
         {
             if (roomGroup == null)
             {
-                return ResultStatus.ES_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (!roomGroup.mSubRooms.Contains(this))
             {
@@ -139,17 +139,17 @@ namespace Jalranix.DrxData
             {
                 this.mRoomData.RoomGroupIds.add(roomGroup.mRoomGroupData.ElementId);
             }
-            return ResultStatus.ES_Success;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus removeFromRoomGroup(DrxCacheTreeRoomGroupData roomGroup)
         {
             if (roomGroup == null)
             {
-                return ResultStatus.ES_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             this.mTopGroups.Remove(roomGroup);
-            return ResultStatus.ES_Success;
+            return ResultStatus.kOk;
         }
 
         public RoomState getRoomState(bool bComputeState)
@@ -339,145 +339,6 @@ namespace Jalranix.DrxData
         }
     }
 }
-namespace Jalranix.DrxUtils
-{
-    public class DrxMap : IDisposable
-    {
-        private bool mbUniqueNames;
-
-        protected virtual void Dispose(bool disposing)
-        {
-        }
-
-        public void Dispose()
-        {
-            this.Dispose(true);
-            GC.SuppressFinalize(this);
-        }
-
-        public ResultStatus getAt(int index, ref Autodesk.Revit.DB.Element str, ref object info)
-        {
-            if (index >= 0 && index < this.mKeys.Count)
-            {
-                str = this.mKeys[index];
-                info = this.mInfos[index];
-                return ResultStatus.ES_Success;
-            }
-            return ResultStatus.ES_OutOfBounds;
-        }
-
-        public int size()
-        {
-            return this.mKeys.Count;
-        }
-
-        private readonly List<Autodesk.Revit.DB.Element> mKeys = new List<Autodesk.Revit.DB.Element>();
-
-        private readonly List<object> mInfos = new List<object>();
-
-        public DrxMap()
-        {
-            this.mbUniqueNames = true;
-        }
-
-        public ResultStatus insertSorted(Autodesk.Revit.DB.Element insert, object info)
-        {
-            if (this.mKeys.Count == 0)
-            {
-                this.mKeys.Add(insert);
-                this.mInfos.Add(info);
-            }
-            else
-            {
-                int num = 0;
-                // With unique names on, which the constructor sets, a key that is already present
-                // is ignored: the first info stays, and the call still reports success.
-                if (!this.find(insert, ref num) || !this.mbUniqueNames)
-                {
-                    this.mKeys.Insert(num, insert);
-                    this.mInfos.Insert(num, info);
-                }
-            }
-            return ResultStatus.ES_Success;
-        }
-
-        public object getAt(Autodesk.Revit.DB.Element str)
-        {
-            int num = 0;
-            if (!this.find(str, ref num))
-            {
-                return null;
-            }
-            return this.mInfos[num];
-        }
-
-        public bool find(Autodesk.Revit.DB.Element value, ref int index)
-        {
-            int num = 0;
-            int num2 = this.mKeys.Count;
-            int num3 = num2 - 1;
-            if (num2 == 0)
-            {
-                return false;
-            }
-            if (0 <= num3)
-            {
-                CompareStatus compareStatus;
-                do
-                {
-                    int num4 = (num3 + num) / 2;
-                    index = num4;
-                    compareStatus = DrxUtil.compare(this.mKeys[num4], value);
-                    if (compareStatus == CompareStatus.CS_Equal)
-                    {
-                        return true;
-                    }
-                    if (compareStatus == CompareStatus.CS_Bigger)
-                    {
-                        num3 = index - 1;
-                    }
-                    else
-                    {
-                        num = index + 1;
-                    }
-                }
-                while (num <= num3);
-                if (compareStatus == CompareStatus.CS_Smaller)
-                {
-                    index++;
-                }
-            }
-            return false;
-        }
-
-        public void reset()
-        {
-            this.mInfos.Clear();
-            this.mKeys.Clear();
-        }
-
-        public ResultStatus removeAt(Autodesk.Revit.DB.Element str)
-        {
-            int num = 0;
-            if (!this.find(str, ref num))
-            {
-                return ResultStatus.ES_DataNotUpdated;
-            }
-            return this.removeAtIndex(num);
-        }
-
-        public ResultStatus removeAtIndex(int index)
-        {
-            if (index >= 0 && index < this.mKeys.Count)
-            {
-                this.mKeys.RemoveAt(index);
-                this.mInfos.RemoveAt(index);
-                return ResultStatus.ES_Success;
-            }
-            return ResultStatus.ES_OutOfBounds;
-        }
-    }
-}
 namespace Jalranix.DrxData
 {
     public class DrxCacheLevelData : IDisposable
@@ -608,10 +469,10 @@ namespace Jalranix.DrxData
             {
                 if (arr == null)
                 {
-                    return ResultStatus.ES_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 bodyRoomData = (arr.get(drxDoubleIntId) as DrxBodyRoomData);
-                return ResultStatus.ES_Success;
+                return ResultStatus.kOk;
             }
         }
 
@@ -623,22 +484,22 @@ namespace Jalranix.DrxData
             {
                 if (arr == null)
                 {
-                    return ResultStatus.ES_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 bodyRoomData = (arr.get(drxDoubleIntId) as DrxBodyRoomData);
                 if (bodyRoomData != null)
                 {
-                    return ResultStatus.ES_Success;
+                    return ResultStatus.kOk;
                 }
                 if (originalBody == null)
                 {
-                    return ResultStatus.ES_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 DrxBodyRoomData drxBodyRoomData;
                 bodyRoomData = (drxBodyRoomData = new DrxBodyRoomData());
                 if (drxBodyRoomData == null)
                 {
-                    return ResultStatus.ES_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 drxBodyRoomData.mdElevation = dRoomElevation;
                 bodyRoomData.mnIndex = nIndex;
@@ -648,7 +509,7 @@ namespace Jalranix.DrxData
                 xYZ = new XYZ(0.0, 0.0, dComputeElevation);
                 if (xYZ == null)
                 {
-                    return ResultStatus.ES_InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 // The cutting plane passes through (0, 0, dComputeElevation) with a downward
                 // normal, so the slice is a horizontal section at that height. The resulting
@@ -703,7 +564,7 @@ namespace Jalranix.DrxData
                 // The entry is added only after slicing, so a failed lookup never leaves a
                 // half-built entry in the array.
                 arr.add(bodyRoomData);
-                return ResultStatus.ES_Success;
+                return ResultStatus.kOk;
             }
         }
 
@@ -717,37 +578,37 @@ namespace Jalranix.DrxData
             bIsAttached = false;
             if (niche == null)
             {
-                return ResultStatus.ES_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (profileNiche == null)
             {
-                return ResultStatus.ES_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (profileNiche.RingCount <= 0)
             {
-                return ResultStatus.ES_InvalidCount;
+                return ResultStatus.kOutOfRange;
             }
             DrxCacheInsertData insertCacheData = DrxRoomManager.instance().getInsertCacheData(niche.Id);
             if (insertCacheData == null)
             {
-                return ResultStatus.ES_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             XYZ facingOrientation = insertCacheData.FacingOrientation;
             if (facingOrientation == null)
             {
-                return ResultStatus.ES_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // Normalizing makes the step length equal to num whatever the stored vector's length.
             facingOrientation = facingOrientation.Normalize();
             if (profileRoom == null)
             {
-                return ResultStatus.ES_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // Only ring 0 is tested, and any inner rings are ignored.
             DrxGeRing drxGeRing = profileNiche.get_Ring(0);
             if (drxGeRing == null)
             {
-                return ResultStatus.ES_InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             for (int i = 0; i < drxGeRing.SegmentCount; i++)
             {
@@ -780,7 +641,7 @@ namespace Jalranix.DrxData
                     break;
                 }
             }
-            return ResultStatus.ES_Success;
+            return ResultStatus.kOk;
         }
 
         public double Elevation

@@ -46,7 +46,7 @@ namespace Jalranix.DrxData
         public ResultStatus addToRoomGroup(DrxCacheTreeRoomGroupData roomGroup)
         {
             if (roomGroup == null)
-                return ResultStatus.EXECUTION_FAILED;
+                return ResultStatus.kFail;
 
             if (!roomGroup.mSubGroups.Contains(this))
                 roomGroup.mSubGroups.Add(this);
@@ -54,7 +54,7 @@ namespace Jalranix.DrxData
             if (!mTopGroups.Contains(roomGroup))
                 mTopGroups.Add(roomGroup);
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public void removeRoomGroup(DrxCacheTreeRoomGroupData roomGroup)
@@ -86,7 +86,7 @@ namespace Jalranix.DrxData
         public ResultStatus getElements(ElementArray elements)
         {
             if (elements == null)
-                return ResultStatus.EXECUTION_FAILED;
+                return ResultStatus.kFail;
 
             // sub-room groups
             foreach (var group in mSubGroups)
@@ -105,7 +105,7 @@ namespace Jalranix.DrxData
                 elements.Append(room.mRoom.getElementRoom());
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -114,10 +114,10 @@ namespace Jalranix.DrxData
         /// </summary>
         public ResultStatus getAllSubRoomGroups(ElementArray elements)
         {
-            var result = ResultStatus.SUCCEEDED;
+            var result = ResultStatus.kOk;
 
             if (elements == null)
-                return ResultStatus.EXECUTION_FAILED;
+                return ResultStatus.kFail;
 
             foreach (var group in mSubGroups)
             {

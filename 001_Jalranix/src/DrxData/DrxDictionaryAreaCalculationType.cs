@@ -69,9 +69,9 @@ namespace Jalranix.DrxData
         {
             base.createDefaultItem();
             if (mDictionaryItems.get(msDefaultItemName) as DrxAreaCalculationType != null)
-                return ResultStatus.Success;
+                return ResultStatus.kOk;
             else
-                return ResultStatus.UnInitializedValue;
+                return ResultStatus.kNotSet;
         }
         #endregion
     }

@@ -33,7 +33,7 @@ namespace Jalranix.DrxData
 
         public override ResultStatus createDefaultItem()
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -102,16 +102,16 @@ namespace Jalranix.DrxData
             using (ElementArray familyElements = new ElementArray())
             {
                 if (arr == null)
-                    return ResultStatus.UnInitializedValue;
+                    return ResultStatus.kNotSet;
                 int liSize = arr.size();
                 if (liSize == 0)
-                    return ResultStatus.Success;
+                    return ResultStatus.kOk;
                 if (mFamilyGroup == null)
-                    return ResultStatus.UnInitializedValue;
+                    return ResultStatus.kNotSet;
                 open();
                 DrxDictionaryBaseData dictionary = getActiveFamilyDictionary();
                 if(dictionary == null)
-                    return ResultStatus.UnInitializedValue;
+                    return ResultStatus.kNotSet;
 
                 // Walks from last to first; entries that are not room category data are skipped.
                 liSize--;
@@ -140,7 +140,7 @@ namespace Jalranix.DrxData
                 // Saved once after every entry is processed, not per item.
                 dictionary.save();
             }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         private void Dispose()

@@ -28,7 +28,7 @@ namespace Jalranix.DrxData
       /// </summary>
       public ResultStatus sort()
       {
-         return ResultStatus.kSuccess;
+         return ResultStatus.kOk;
       }
 
       public void onRelease()

@@ -76,34 +76,34 @@ namespace Jalranix.DrxData
         // Set method parameters.
         public override ResultStatus setParameters(DrxPersistencyContext context)
         {
-            ResultStatus resultStatus = ResultStatus.eSuccess;
+            ResultStatus resultStatus = ResultStatus.kOk;
 
             // Get the Resource Managers.
             DrxResourceManager internationalizationManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kCFCLCoreInternationalization);
             DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kCFCLCoreInternationalization);
             // Both managers are required: the project manager gives the floor area type value and
             // the other gives the sub-category value.
-            if (internationalizationManager is null) return ResultStatus.eFailed;
-            if (resourceManager is null) return ResultStatus.eFailed;
+            if (internationalizationManager is null) return ResultStatus.kFail;
+            if (resourceManager is null) return ResultStatus.kFail;
 
-            if (context is null) return ResultStatus.eFailed;
+            if (context is null) return ResultStatus.kFail;
             // Only the schedule persistency type does any work here. Every other type,
             // kPersistency included, returns success without changes.
             if (context.Type == PersistencyType.kPersistency || context.Type != PersistencyType.kPersistencySchedule)
             {
-                return ResultStatus.eSuccess;
+                return ResultStatus.kOk;
             }
 
             // Schedule export needs the surface context for its counter, element list, tag type
             // and algorithm.
             if (!(context is DrxSurfacePersistencyContext pDrxSurfaceContext))
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             if (pDrxSurfaceContext.AreaCalculationType is null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
             
             // In the counting pass the item number grows by one for every record, tagged or not.
@@ -151,7 +151,7 @@ namespace Jalranix.DrxData
                     DrxScheduleParametersManager pScheduleParamManager = DrxScheduleParametersManager.instance();
                     // Returning here leaves a tag that was just created or moved without its
                     // parameters.
-                    if (pScheduleParamManager == null) return ResultStatus.eFailed;
+                    if (pScheduleParamManager == null) return ResultStatus.kFail;
 
                     //Sub-Category is always FLOOR AREA
                     pScheduleParamManager.setParameter(tag, Parameters.kScheduleSubCategory, resourceManager.getString("ScheduleParamValue_AB_Subcategory_FloorArea"));
@@ -220,7 +220,7 @@ namespace Jalranix.DrxData
 
             if (context is null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             DrxElementIdArray mDrxElementIdArray = null;
@@ -247,7 +247,7 @@ namespace Jalranix.DrxData
                 DrxPropertyArrayArray pdata = context.Properties;
                 if (pdata is null)
                 {
-                    return ResultStatus.eFailed;
+                    return ResultStatus.kFail;
                 }
 
                 // The type is set before the properties are built, so custom data below sees the
@@ -272,7 +272,7 @@ namespace Jalranix.DrxData
                     }
                 }
             }
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         // Set dialog data.
@@ -284,14 +284,14 @@ namespace Jalranix.DrxData
 
             if (context is null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             bool add = context.Add;
             DrxPropertyArrayArray pdata = context.Properties;
             if (pdata is null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             parray = null;
@@ -332,7 +332,7 @@ namespace Jalranix.DrxData
                     }
                 }
             }
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         // Get dialog data.
@@ -346,12 +346,12 @@ namespace Jalranix.DrxData
 
             using (DrxPropertyParameters parameters = new DrxPropertyParameters())
             {
-                if (context is null) return ResultStatus.eFailed;
+                if (context is null) return ResultStatus.kFail;
                 DrxPropertyArrayArray pdata = context.Properties;
                 bool add = context.Add;
                 if (pdata is null)
                 {
-                    return ResultStatus.eFailed;
+                    return ResultStatus.kFail;
                 }
 
                 parray = null;
@@ -362,18 +362,18 @@ namespace Jalranix.DrxData
                 {
                     // The level is looked up by name. An unknown name yields null, and the setter
                     // ignores null, so the stored level stays as it was.
-                    if (DrxProperties.DrxPropertyStringList.getPropertyValue(ref value, getPropertyName(EProperty.kLevel), parray) == ResultStatus.eSuccess)
+                    if (DrxProperties.DrxPropertyStringList.getPropertyValue(ref value, getPropertyName(EProperty.kLevel), parray) == ResultStatus.kOk)
                     {
                         level = null;
 
                         DrxUtil.getLevelByName(value, ref level);
                         Level = level ?? null;
                     }
-                    if (DrxProperties.DrxPropertyString.getPropertyValue(ref value, getPropertyName(EProperty.kName), parray) == ResultStatus.eSuccess)
+                    if (DrxProperties.DrxPropertyString.getPropertyValue(ref value, getPropertyName(EProperty.kName), parray) == ResultStatus.kOk)
                     {
                         Name = value;
                     }
-                    if (DrxProperties.DrxPropertyString.getPropertyValue(ref value, getPropertyName(EProperty.kComment), parray) == ResultStatus.eSuccess)
+                    if (DrxProperties.DrxPropertyString.getPropertyValue(ref value, getPropertyName(EProperty.kComment), parray) == ResultStatus.kOk)
                     {
                         Comment = value;
                     }
@@ -386,14 +386,14 @@ namespace Jalranix.DrxData
                     }
                 }
             }
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         // Handle on property modified.
         public override ResultStatus onPropertyModified(DrxProperties.DrxPropertyBase propertyModified)
         {
             // Edits have no side effects here; values are read back in getDataFromDialog.
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
         #endregion
 

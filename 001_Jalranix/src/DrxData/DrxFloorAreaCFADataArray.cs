@@ -28,20 +28,20 @@ namespace Jalranix.DrxData
         public ResultStatus addData(DrxGeRing validatedContour, ElementArray elems)
         {
             DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kCFCLFloorAreaDialog);
-            if (resourceManager == null) return ResultStatus.eFailed;
+            if (resourceManager == null) return ResultStatus.kFail;
             // A null list fails, and an empty list is reported as invalid input.
             if (elems == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
             else if (elems.Size == 0)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxFloorAreaCFAData  pData = DrxFloorAreaCFAData.createInstance();
-            if (pData is null) return ResultStatus.eFailed;
-            if (elems[0] is null) return ResultStatus.eFailed;
+            if (pData is null) return ResultStatus.kFail;
+            if (elems[0] is null) return ResultStatus.kFail;
 
             string tempstr;
             // The first element's category decides the name prefix for the whole record.
@@ -97,9 +97,9 @@ namespace Jalranix.DrxData
         {
             DrxResourceManager mManager = DrxResourceManagerProvider.getResourceManager(Modules.kCFCLFloorAreaDialog);
 
-            if (mManager is null) return ResultStatus.eFailed;
+            if (mManager is null) return ResultStatus.kFail;
             DrxFloorAreaCFAData pData = DrxFloorAreaCFAData.createInstance();
-            if (pData is null) return ResultStatus.eFailed;
+            if (pData is null) return ResultStatus.kFail;
 
             //Only one Formula should exists. Remove All before.
             removeAll();
@@ -126,7 +126,7 @@ namespace Jalranix.DrxData
 
             pData.setDataId(size());
             add(pData);
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         // Update formula data.
@@ -147,7 +147,7 @@ namespace Jalranix.DrxData
                 }
                 removeAll();
                 ResultStatus resAdd = addFormulaData(area);
-                if (resAdd != ResultStatus.eSuccess)
+                if (resAdd != ResultStatus.kOk)
                 {
                     return resAdd;
                 }
@@ -155,7 +155,7 @@ namespace Jalranix.DrxData
                 {
                     if (!(getAt(0) is DrxFloorAreaCFAData newPdata))
                     {
-                        return ResultStatus.eFailed;
+                        return ResultStatus.kFail;
                     }
                     newPdata.Name = oldPdata.Name;
                     newPdata.Comment = oldPdata.Comment;
@@ -166,11 +166,11 @@ namespace Jalranix.DrxData
             // When exactly one record exists, only its area changes.
             if (!(getAt(0) is DrxFloorAreaCFAData rootData))
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             rootData.Area = area;
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         // Copy from array list.

@@ -65,23 +65,23 @@ namespace Jalranix.DrxData
 
             if (rm == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (englishRm == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (context == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             Element element = null;
             DrxSurfacePersistencyContext sc;
             DrxSurfacePersistencyContext childContext = null;
-            ResultStatus status = ResultStatus.SUCCESS;
+            ResultStatus status = ResultStatus.kOk;
 
             // Only kModel contexts do any work. Every other persistency type falls through and
             // returns SUCCESS without touching the schedule tag.
@@ -101,7 +101,7 @@ namespace Jalranix.DrxData
                             if (sc == null 
                                 || sc.AreaCalculationType == null)
                             {
-                                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                                return ResultStatus.kInvalidInput;
                             }
 
                             // In counting mode nothing is written. The item counter is incremented
@@ -192,7 +192,7 @@ namespace Jalranix.DrxData
 
                                     if (psm == null)
                                     {
-                                        return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                                        return ResultStatus.kInvalidInput;
                                     }
 
                                     // subcategory
@@ -347,7 +347,7 @@ namespace Jalranix.DrxData
 
             if (context == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxPropertyArrayArray paa = context.Properties;
@@ -355,7 +355,7 @@ namespace Jalranix.DrxData
 
             if (paa == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxPropertyArray pal = null;
@@ -465,7 +465,7 @@ namespace Jalranix.DrxData
                 }
             }
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -477,7 +477,7 @@ namespace Jalranix.DrxData
         /// <returns>Result status.</returns>
         public override ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
         {
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -553,7 +553,7 @@ namespace Jalranix.DrxData
         {
             // Validation rebuilds the contour from the first selected element and writes Area and
             // the validated contour only when it succeeds.
-            ResultStatus status = ResultStatus.SUCCESS;
+            ResultStatus status = ResultStatus.kOk;
             List<DrxGeRing> contourRingList;
             DrxGeRing validatedContour = null;
             ElementArray contourCurves = null;
@@ -562,12 +562,12 @@ namespace Jalranix.DrxData
             // without elements always fail here.
             if (mElements.Size == 0)
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
 
             if (mLevel.getElement() == null)
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
 
             ElementArray selElements = new ElementArray();
@@ -587,13 +587,13 @@ namespace Jalranix.DrxData
 
                 if (element == null)
                 {
-                    return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                    return ResultStatus.kNoSelection;
                 }
 
                 if (DrxContourDetectionManager.instance().detectWallCountour(element, selElements, ref validatedContour)
-                    != ResultStatus.SUCCESS)
+                    != ResultStatus.kOk)
                 {
-                    return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                    return ResultStatus.kNoSelection;
                 }
             }
             else if (mElements[0].GetType().IsSubclassOf(typeof(ModelCurve))
@@ -612,9 +612,9 @@ namespace Jalranix.DrxData
                         ref validatedContour,
                         DrxRoomManagerBase.instanceBase())
                             !=
-                        ResultStatus.SUCCESS)
+                        ResultStatus.kOk)
                     {
-                        return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                        return ResultStatus.kNoSelection;
                     }
                 }
                 else
@@ -633,9 +633,9 @@ namespace Jalranix.DrxData
                         if (DrxContourDetectionManager.instance().filterCurveCountours(
                             contourCurves,
                             contours,
-                            contourRingList) != ResultStatus.SUCCESS)
+                            contourRingList) != ResultStatus.kOk)
                         {
-                            return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                            return ResultStatus.kNoSelection;
                         }
 
                         // use filtered contour only if it is single, closed and a valid ring
@@ -657,7 +657,7 @@ namespace Jalranix.DrxData
 
             // status is set only by convertToElementArray; a conversion failure is reported even
             // if a contour was found.
-            if (status != ResultStatus.SUCCESS)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
@@ -666,7 +666,7 @@ namespace Jalranix.DrxData
             // and end up here.
             if (validatedContour == null)
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
 
             Area = validatedContour.Area;

@@ -64,22 +64,22 @@ namespace Jalranix.DrxData
 
             if (rm == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (elements == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (elements.Size == 0)
             {
-                return ResultStatus.ERR_EMPTY_ARRAY;
+                return ResultStatus.kEmptyArray;
             }
 
             if (newData == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             // Set name parameter
@@ -157,12 +157,12 @@ namespace Jalranix.DrxData
 
             if (rm == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (newData == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             // A formula entry replaces every existing entry, so the array holds exactly one item
@@ -197,7 +197,7 @@ namespace Jalranix.DrxData
 
             add(newData);
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -225,7 +225,7 @@ namespace Jalranix.DrxData
                 // add formula data
                 ResultStatus status = addFormulaData(area);
 
-                if (status != ResultStatus.SUCCESS)
+                if (status != ResultStatus.kOk)
                 {
                     return status;
                 }
@@ -236,7 +236,7 @@ namespace Jalranix.DrxData
 
                     if (data == null)
                     {
-                        return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     // copy name and comment from save data
@@ -251,14 +251,14 @@ namespace Jalranix.DrxData
 
             if (formula_data == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             // This area is applied on both paths, so it overwrites the value addFormulaData just
             // set.
             formula_data.Area = area;
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -76,12 +76,12 @@ namespace Jalranix.DrxData
 
             if (rm == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (newData == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             removeAll();
@@ -114,7 +114,7 @@ namespace Jalranix.DrxData
 
             add(newData);
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Jalranix.DrxData
                 // add formula data
                 ResultStatus status = addFormulaData(area);
 
-                if (status != ResultStatus.SUCCESS)
+                if (status != ResultStatus.kOk)
                 {
                     return status;
                 }
@@ -155,12 +155,12 @@ namespace Jalranix.DrxData
 
                     if (data == null)
                     {
-                        return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (data.CategoryData == null)
                     {
-                        return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     // copy name and comment from save data
@@ -175,14 +175,14 @@ namespace Jalranix.DrxData
 
             if (formula_data == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             formula_data.RealArea = area;
             // After the area update the entry is forced back to not following the selection.
             formula_data.UseSelection = YesNo.NO;
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -196,7 +196,7 @@ namespace Jalranix.DrxData
 
             if (rooms == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             removeAll();
@@ -219,7 +219,7 @@ namespace Jalranix.DrxData
 
                 // Rooms whose data cannot be read are skipped, and ids stay consecutive because
                 // they come from the current size.
-                if (DrxRoomManager.instance().getRoomData(room, ref data) == ResultStatus.SUCCESS)
+                if (DrxRoomManager.instance().getRoomData(room, ref data) == ResultStatus.kOk)
                 {
                     data.setDataId(size());
 
@@ -227,7 +227,7 @@ namespace Jalranix.DrxData
                 }
             }
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -241,18 +241,18 @@ namespace Jalranix.DrxData
             // rules out unplaced rooms.
             if (roomData.Element == null)
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
 
             Room room = roomData.Element as Room;
 
             if (room != null && room.Location != null)
             {
-                return ResultStatus.SUCCESS;
+                return ResultStatus.kOk;
             }
             else
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
         }
         /// <summary>

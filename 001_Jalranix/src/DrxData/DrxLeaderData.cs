@@ -44,15 +44,15 @@ public class DrxLeaderData : IComparable, IDisposable
 
 		AnnotationSymbol tag = elem as AnnotationSymbol;
 		if (tag == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		if (leaderDataArray == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 		leaderDataArray.removeAll();
 
 		System.Collections.Generic.IList<Autodesk.Revit.DB.Leader> leaders = tag.GetLeaders();
 		if (leaders == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		foreach (Leader leader in leaders)
 		{
@@ -68,7 +68,7 @@ public class DrxLeaderData : IComparable, IDisposable
 
 			leaderDataArray.add(data);
 		}
-		return DrxEnums.ResultStatus.ResultSucceeded;
+		return DrxEnums.ResultStatus.kOk;
 	}
 
 	/// <summary>
@@ -79,14 +79,14 @@ public class DrxLeaderData : IComparable, IDisposable
 	{
 		AnnotationSymbol tag = elem as AnnotationSymbol;
 		if(tag == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		if(leaderDataArray == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		System.Collections.Generic.IList<Autodesk.Revit.DB.Leader> leaders = tag.GetLeaders();
 		if(leaders == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		int arraySize = leaderDataArray.size();
 
@@ -115,7 +115,7 @@ public class DrxLeaderData : IComparable, IDisposable
 		// get the leaders again.
 		leaders = tag.GetLeaders();
 		if (leaders == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		// we can now copy the list.
 		int index = 0;
@@ -133,7 +133,7 @@ public class DrxLeaderData : IComparable, IDisposable
 			leader.End = leaderData.mPointEnd;
 		}
 
-		return DrxEnums.ResultStatus.ResultSucceeded;
+		return DrxEnums.ResultStatus.kOk;
 	}
 	#endregion
 	#region Acessors

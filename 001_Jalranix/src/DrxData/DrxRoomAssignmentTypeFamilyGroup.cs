@@ -127,13 +127,13 @@ namespace Jalranix.DrxData
             string paramNamePropertyDach = DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.RA_TYPE_DACH, culture);
 
             Parameter param = null;
-            if (DrxUtil.getParameterByName(familySymbol, paramNamePropertyDach, ref param) == ResultStatus.Success && param != null)
+            if (DrxUtil.getParameterByName(familySymbol, paramNamePropertyDach, ref param) == ResultStatus.kOk && param != null)
             {
                 string paramNamePropertyAussendach = DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.RA_TYPE_AUSSENDACH, culture);
-                if (DrxUtil.getParameterByName(familySymbol, paramNamePropertyAussendach, ref param) == ResultStatus.Success && param != null)
+                if (DrxUtil.getParameterByName(familySymbol, paramNamePropertyAussendach, ref param) == ResultStatus.kOk && param != null)
                 {
                     string paramNamePropertyWand = DrxRoomCategoryDictionaryItemData.getRoomAssignmentParameterName(RoomAssignmentType.RA_TYPE_WAND, culture);
-                    if (DrxUtil.getParameterByName(familySymbol, paramNamePropertyWand, ref param) == ResultStatus.Success && param != null)
+                    if (DrxUtil.getParameterByName(familySymbol, paramNamePropertyWand, ref param) == ResultStatus.kOk && param != null)
                         return true;
                     else
                         return false;

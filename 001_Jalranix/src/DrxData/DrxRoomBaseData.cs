@@ -26,12 +26,12 @@ namespace Jalranix.DrxData
         /// </summary>
         public override ResultStatus getParameters(DrxPersistencyContext context)
         {
-            return ResultStatus.kNoImplementation;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public override ResultStatus setParameters(DrxPersistencyContext context)
         {
-            return ResultStatus.kNoImplementation;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -60,7 +60,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public virtual ResultStatus computeArea(DrxAreaCalculationContext context)
         {
-            return ResultStatus.kNoImplementation;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>

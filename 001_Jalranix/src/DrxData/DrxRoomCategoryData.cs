@@ -163,10 +163,10 @@ namespace Jalranix.DrxData {
             DrxUtils.DrxArray roomtypes = new Jalranix.DrxUtils.DrxArray();
 
             if (null == context)
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             DrxPropertyArrayArray properties = context.Properties;
             if (null == properties)
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
 
             ParametersType qParametersType = (ParametersType)context.Type;
             // Comments only: reuses the existing comments group and adds a string list with one
@@ -182,7 +182,7 @@ namespace Jalranix.DrxData {
                 DrxPropertyArray pa = null;
                 DrxPropertyArrayArray mainPropertyArray = context.Properties;
                 if (null == mainPropertyArray)
-                    return ResultStatus.kInvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 mainPropertyArray.size();
                 mainPropertyArray.getPropertyArray(ref pa, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatComments));
                 if(null != pa)
@@ -202,13 +202,13 @@ namespace Jalranix.DrxData {
                 DrxPropertyArray pPropertyArray = null;
                 DrxResourceManager qResourceMgr = DrxResourceManagerProvider.getResourceManager(Modules.kToolbox);
                 if (null == qResourceMgr)
-                    return ResultStatus.kInvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 int nNumProperties = properties.size();
                 // The non functional group is appended after the existing groups, so its index
                 // equals the current group count.
                 properties.createPropertyArray(ref pPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup), nNumProperties);
                 if (null == pPropertyArray)
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAComment), pPropertyArray, pPropertyArray.size(), true);
             }
             else
@@ -219,7 +219,7 @@ namespace Jalranix.DrxData {
                 // look up by name.
                 properties.createPropertyArray(ref pPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup), 0);
                 if (null == pPropertyArray)
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentRoomType), pPropertyArray, 0, false);
                 DrxPropertyBase prop = DrxPropertyInteger.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentCalculationFactor), pPropertyArray, 1, false);
                 if(null != prop)
@@ -255,11 +255,11 @@ namespace Jalranix.DrxData {
         public override ResultStatus setDataToDialog(DrxPropertiesContext context){
             DrxPropertyParameters parameters = new DrxPropertyParameters();
             if ( null == context )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             DrxPropertyArrayArray properties = context.Properties;
             bool bAdd = context.Add;
             if ( null == properties )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             ParametersType qType = (ParametersType)context.Type;
             if(ParametersType.kCommentsEdit == qType)
             {
@@ -283,7 +283,7 @@ namespace Jalranix.DrxData {
                 // The standard dialog needs the owning data object in ExtraData; the dictionary
                 // item sets itself there before calling.
                 if (null == context.ExtraData)
-                    return ResultStatus.kInvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 properties.beginSetingData(context.ExtraData as DrxIData, bAdd);
                 DrxPropertyArray pPropertyArray = null;
                 properties.getPropertyArray(ref pPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup));
@@ -314,10 +314,10 @@ namespace Jalranix.DrxData {
             DrxPropertyArray pPropertyArray = null;
             string sPropertyValue = null;
             if (null == context)
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             DrxPropertyArrayArray properties = context.Properties;
             if (null == properties)
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             
             ParametersType qType = (ParametersType)context.Type;
             if(ParametersType.kCommentsEdit == qType)
@@ -352,7 +352,7 @@ namespace Jalranix.DrxData {
             {
                 int c = 0;
                 if (null == context.ExtraData)
-                    return ResultStatus.kInvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 // Starts reading against the owning data object passed through ExtraData.
                 properties.beginGettingData(context.ExtraData as DrxIData);
                 properties.getPropertyArray(ref pPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup));

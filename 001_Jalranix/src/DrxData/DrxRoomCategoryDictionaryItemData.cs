@@ -62,7 +62,7 @@ namespace Jalranix.DrxData {
         public override ResultStatus getParameters(DrxPersistencyContext context){
             DrxRoomCategoryData mdRoomCategoryData = this.RoomCategoryData;
             if ( mdRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             ResultStatus res = mdRoomCategoryData.getParameters(context);
             // update with newly retrieved name
             msName = mRoomCategoryData.Name;
@@ -74,14 +74,14 @@ namespace Jalranix.DrxData {
         public override ResultStatus setParameters(DrxPersistencyContext context){
             DrxRoomCategoryData mdRoomCategoryData = this.RoomCategoryData;
             if ( mdRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             return mdRoomCategoryData.setParameters(context);
         }
 
         public virtual ResultStatus createProperties(DrxPropertiesContext context){
             DrxRoomCategoryData mdRoomCategoryData = this.RoomCategoryData;
             if ( mdRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             return mdRoomCategoryData.createProperties(context);
         }
 
@@ -89,7 +89,7 @@ namespace Jalranix.DrxData {
             // Unlike the other methods this checks the field directly, so it fails until
             // RoomCategoryData has been read once.
             if ( mRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             // The standard room category dialog expects the owner in ExtraData and returns
             // kInvalidParameter without it.
             context.ExtraData = this;
@@ -98,7 +98,7 @@ namespace Jalranix.DrxData {
 
         public virtual ResultStatus getDataFromDialog(DrxPropertiesContext context){
             if ( mRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             context.ExtraData = this;
             return mRoomCategoryData.getDataFromDialog(context);
         }
@@ -106,7 +106,7 @@ namespace Jalranix.DrxData {
         public virtual ResultStatus onPropertyModified(DrxPropertyBase propertyModified){
             DrxRoomCategoryData mdRoomCategoryData = this.RoomCategoryData;
             if ( mdRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             return mdRoomCategoryData.onPropertyModified(propertyModified);
         }
 

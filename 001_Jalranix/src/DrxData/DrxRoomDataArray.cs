@@ -19,7 +19,7 @@ public class DrxRoomDataArray : Jalranix.DrxUtils.DrxArray
 	/// </summary>
 	public Jalranix.DrxEnums.ResultStatus sort()
 	{
-		Jalranix.DrxEnums.ResultStatus result = Jalranix.DrxEnums.ResultStatus.ResultFailed;
+		Jalranix.DrxEnums.ResultStatus result = Jalranix.DrxEnums.ResultStatus.kFail;
 
 		Jalranix.DrxUtils.DrxStringArray sortInfoArray = new Jalranix.DrxUtils.DrxStringArray();
 
@@ -57,7 +57,7 @@ public class DrxRoomDataArray : Jalranix.DrxUtils.DrxArray
 	public Jalranix.DrxEnums.ResultStatus getAllRooms(Autodesk.Revit.DB.ElementArray rooms)
 	{
 		if (rooms == null)
-			return Jalranix.DrxEnums.ResultStatus.Invalid;
+			return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
 
 		rooms.Clear();
 
@@ -68,7 +68,7 @@ public class DrxRoomDataArray : Jalranix.DrxUtils.DrxArray
 				rooms.Append(room.Element);
 		}
 
-		return Jalranix.DrxEnums.ResultStatus.ResultSucceeded;
+		return Jalranix.DrxEnums.ResultStatus.kOk;
 	}
 }
 

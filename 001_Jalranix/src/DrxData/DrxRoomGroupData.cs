@@ -36,13 +36,13 @@ namespace Jalranix.DrxData
 		public override DrxEnums.ResultStatus getParameters(DrxPersistencyContext context)
 		{
 			Autodesk.Revit.DB.ElementArray pElements = null;
-			DrxEnums.ResultStatus rStatus = DrxEnums.ResultStatus.Succeeded;
+			DrxEnums.ResultStatus rStatus = DrxEnums.ResultStatus.kOk;
 
 			//
 			// validate
 			//
 			if(context == null)
-				return DrxEnums.ResultStatus.InvalidParameter;
+				return DrxEnums.ResultStatus.kInvalidInput;
 
 			//
 			// get the data
@@ -205,10 +205,10 @@ namespace Jalranix.DrxData
 			// These checks run before the output string is touched, so on failure the caller's
 			// sGroupNames keeps its old value.
 			if(groupIdArray == null)
-				return DrxEnums.ResultStatus.InvalidParameter;
+				return DrxEnums.ResultStatus.kInvalidInput;
 
 			if(resMgr == null)
-				return DrxEnums.ResultStatus.InvalidParameter;
+				return DrxEnums.ResultStatus.kInvalidInput;
 
 			// get the TextAnnotationName - this is the Rooms TextAnnotation Group
 			// to use as the Legend TextAnnotation Group
@@ -217,7 +217,7 @@ namespace Jalranix.DrxData
 			// An empty or missing tag parameter name is treated as a configuration error, not as
 			// an empty result.
 			if(string.IsNullOrEmpty(sTextAnnotationName))
-				return DrxEnums.ResultStatus.InvalidDatabaseEntry;
+				return DrxEnums.ResultStatus.kInvalidData;
 
 			// the output parameter will end up something like:
 			//
@@ -248,7 +248,7 @@ namespace Jalranix.DrxData
 						// Only when the tag parameter gave no text does the room group's own name
 						// serve as a fallback; if that lookup fails the entry is skipped.
 						rStatus = DrxRoomGroupManager.instance().getRoomGroupData(pElement, ref groupData);
-						if(rStatus != DrxEnums.ResultStatus.Succeeded)
+						if(rStatus != DrxEnums.ResultStatus.kOk)
 							continue;
 
 						if(groupData != null)
@@ -257,7 +257,7 @@ namespace Jalranix.DrxData
 					else
 					{
 						// A value read along with a failed status is discarded.
-						if(rStatus != DrxEnums.ResultStatus.Succeeded)
+						if(rStatus != DrxEnums.ResultStatus.kOk)
 							continue;
 					}					
 
@@ -280,7 +280,7 @@ namespace Jalranix.DrxData
 
 			// done
 			// 
-			return DrxEnums.ResultStatus.Succeeded;
+			return DrxEnums.ResultStatus.kOk;
 		}
 		
 		#region public properties

@@ -86,13 +86,13 @@ namespace Jalranix.DrxData
     public virtual ResultStatus createProperties(DrxPropertiesContext context)
     {
       if (context == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       DrxPropertyArrayArray properties = context.Properties;
       if (properties == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.MODULES_DEFAULT);
       if (drxResourceManager == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       // The context menu is attached before the rows are built, so the highlight item exists even
       // if creating the property array fails.
       this.createContextMenu(properties);
@@ -117,14 +117,14 @@ namespace Jalranix.DrxData
       using (DrxPropertyParameters parameters = new DrxPropertyParameters())
       {
         if (context == null)
-          return ResultStatus.Failed;
+          return ResultStatus.kFail;
         DrxPropertyArrayArray properties = context.Properties;
         bool add = context.Add;
         if (properties == null || this.mRoomGroup == null)
-          return ResultStatus.Failed;
+          return ResultStatus.kFail;
         DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.MODULES_DEFAULT);
         if (resourceManager == null)
-          return ResultStatus.Failed;
+          return ResultStatus.kFail;
         // Setting must be opened on the grid before any value is written, passing this entry and
         // the add flag from the context.
         properties.beginSetingData((object) this, context.Add);
@@ -136,21 +136,21 @@ namespace Jalranix.DrxData
         // Missing strings count as failure even when the manager reports success, so this check
         // comes before the status check.
         if (str1 == null || str2 == null)
-          return ResultStatus.Failed;
-        if (resultStatus != ResultStatus.Success)
+          return ResultStatus.kFail;
+        if (resultStatus != ResultStatus.kOk)
           return resultStatus;
         Level level = null;
         resultStatus = DrxUtil.getLevel(this.mRoomGroup, true, ref level);
-        if (resultStatus != ResultStatus.Success)
+        if (resultStatus != ResultStatus.kOk)
           return resultStatus;
         if (level == null)
-          return ResultStatus.Failed;
+          return ResultStatus.kFail;
         DrxPropertyArray propertyArray = (DrxPropertyArray) null;
         properties.getPropertyArray(ref propertyArray, resourceManager.getString("RoomGroupSelectionData_PropGroup"));
         // A grid without this entry's group is not an error; nothing is written and Success is
         // returned.
         if (propertyArray == null)
-          return ResultStatus.Success;
+          return ResultStatus.kOk;
         // The tick box is written with its editable flag off, while the three text rows below pass
         // true, matching the read-only rows created in createProperties.
         parameters.setValue((object) this.mbSelected, add, false, false, (object) null);
@@ -161,32 +161,32 @@ namespace Jalranix.DrxData
         DrxPropertyBase.setPropertyValue(resourceManager.getString("RoomGroupSelectionData_PropDescription"), propertyArray, parameters);
         parameters.setStringValue(level.Name, add, true, false);
         DrxPropertyBase.setPropertyValue(resourceManager.getString("RoomGroupSelectionData_PropLevel"), propertyArray, parameters);
-        return ResultStatus.Success;
+        return ResultStatus.kOk;
       }
     }
 
     public virtual ResultStatus getDataFromDialog(DrxPropertiesContext context)
     {
       if (context == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       DrxPropertyArrayArray properties = context.Properties;
       if (properties == null || this.mRoomGroup == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.MODULES_DEFAULT);
       if (resourceManager == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       properties.beginGettingData((object) this);
       DrxPropertyArray propertyArray = (DrxPropertyArray) null;
       properties.getPropertyArray(ref propertyArray, resourceManager.getString("RoomGroupSelectionData_PropGroup"));
       // Only the selection flag is read back; the other rows are never copied into this entry.
       if (propertyArray != null)
         DrxPropertyCheckBox.getPropertyValue(ref this.mbSelected, resourceManager.getString("RoomGroupSelectionData_PropSelected"), propertyArray);
-      return ResultStatus.Success;
+      return ResultStatus.kOk;
     }
 
     public virtual ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
     {
-      return propertyModified != null ? ResultStatus.Success : ResultStatus.Failed;
+      return propertyModified != null ? ResultStatus.kOk : ResultStatus.kFail;
     }
 
     public static DrxPropertyCheckBox getPropertyRoomGroupSelected(
@@ -210,19 +210,19 @@ namespace Jalranix.DrxData
       // module.
       DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.MODULES_UI);
       if (propertyArrayArray == null || propertyArrayArray.DataGridView == null || resourceManager == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       // The grid must also implement DrxIUiContextMenu, because the menu item is bound to it to
       // handle the highlight command.
       DrxIUiContextMenu dataGridView = propertyArrayArray.DataGridView as DrxIUiContextMenu;
       if (dataGridView == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       ContextMenuStrip menu = new ContextMenuStrip();
       if (menu == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       DrxUiMenuItem.addMenuItem(menu, dataGridView, resourceManager.getString("MenuItem_Highlight"), MenuItems.Highlight);
       // Any menu already set on the grid is replaced.
       propertyArrayArray.DataGridView.ContextMenuStrip = menu;
-      return ResultStatus.Success;
+      return ResultStatus.kOk;
     }
 
     protected virtual void Dispose(

@@ -45,14 +45,14 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 		DrxProperties.DrxPropertyArray propertyArray = null;
 
 		if (context == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		DrxProperties.DrxPropertyArrayArray propertiesArray = context.Properties;
 		if (propertiesArray == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		if (propertiesArray.DataGridView == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		// Create the content of the property array.
 		propertyArray = null;
@@ -77,7 +77,7 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 			DrxPropertyString.createProperty(getPropertyName(EProperty.kLevel), propertyArray, (int)EProperty.kLevel);
 		}
 		
-		return DrxEnums.ResultStatus.ResultSucceeded;
+		return DrxEnums.ResultStatus.kOk;
 	}
 
 	/// <summary>
@@ -91,12 +91,12 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 		dataPointParameters = null;
 
 		if (context == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		bool add = context.Add;
 		DrxPropertyArrayArray propertiesArray = context.Properties;
 		if (propertiesArray == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		propertyArray = null;
 
@@ -104,11 +104,11 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 
 		Autodesk.Revit.DB.Element elem = Element;
 		if (elem == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		Autodesk.Revit.DB.Architecture.Room revitRoom = elem as Autodesk.Revit.DB.Architecture.Room;
 		if (revitRoom == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		DrxEnums.RoomState roomState;
 
@@ -150,7 +150,7 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 		{
 			((IDisposable)dataPointParameters).Dispose();
 		}
-		return DrxEnums.ResultStatus.ResultSucceeded;
+		return DrxEnums.ResultStatus.kOk;
 	}
 
 	public virtual DrxEnums.ResultStatus getDataFromDialog(DrxPropertiesContext context)
@@ -166,11 +166,11 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 		propertyArray = null;
 
 		if (context == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		DrxPropertyArrayArray propertiesArray = context.Properties;
 		if (propertiesArray == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		propertiesArray.beginGettingData(this);
 
@@ -180,12 +180,12 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 		{
 			// Number
 			if (!getPropertyReadOnly(EProperty.kNumber))
-				if (DrxPropertyString.getPropertyValue(ref sValue, getPropertyName(EProperty.kNumber), propertyArray) == DrxEnums.ResultStatus.ResultSucceeded)
+				if (DrxPropertyString.getPropertyValue(ref sValue, getPropertyName(EProperty.kNumber), propertyArray) == DrxEnums.ResultStatus.kOk)
 					Number = sValue;
 
 			// Name
 			if (!getPropertyReadOnly(EProperty.kName))
-				if (DrxPropertyString.getPropertyValue(ref sValue, getPropertyName(EProperty.kName), propertyArray) == DrxEnums.ResultStatus.ResultSucceeded)
+				if (DrxPropertyString.getPropertyValue(ref sValue, getPropertyName(EProperty.kName), propertyArray) == DrxEnums.ResultStatus.kOk)
 					Name = sValue;
 
 			// Living Area
@@ -197,15 +197,15 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 			}
 
 			if (!getPropertyReadOnly(EProperty.kLevel))
-				if (DrxPropertyString.getPropertyValue(ref sValue, getPropertyName(EProperty.kLevel), propertyArray) == DrxEnums.ResultStatus.ResultSucceeded)
+				if (DrxPropertyString.getPropertyValue(ref sValue, getPropertyName(EProperty.kLevel), propertyArray) == DrxEnums.ResultStatus.kOk)
 					Level = sValue;
 		}
-		return DrxEnums.ResultStatus.ResultSucceeded;
+		return DrxEnums.ResultStatus.kOk;
 	}
 
 	public virtual DrxEnums.ResultStatus onPropertyModified(DrxProperties.DrxPropertyBase propertyModified)
 	{
-		return DrxEnums.ResultStatus.ResultSucceeded;
+		return DrxEnums.ResultStatus.kOk;
 	}
 
 	#endregion
@@ -232,29 +232,29 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 		Jalranix.DrxDataManagers.DrxResourceManager resources = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(DrxEnums.Modules.kAreaCalculation);
 
 		if (propertyArrayArray == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		if (propertyArrayArray.DataGridView == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		if (resources == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		// create context menu
 		DrxUi.DrxIUiContextMenu uiContextMenu = propertyArrayArray.DataGridView as DrxUi.DrxIUiContextMenu;
 		if (uiContextMenu == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		menu = new SysWin.Forms.ContextMenuStrip();
 		if (menu == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 		DrxUi.DrxUiMenuItem.addMenuItem(menu, uiContextMenu, resources.getString("MenuItem_AddRow"), DrxEnums.MenuItems.kAddRow);
 		DrxUi.DrxUiMenuItem.addMenuItem(menu, uiContextMenu, resources.getString("MenuItem_DeleteRow"), DrxEnums.MenuItems.kDeleteRow);
 		DrxUi.DrxUiMenuItem.addMenuItem(menu, uiContextMenu, resources.getString("MenuItem_Highlight"), DrxEnums.MenuItems.kHighlight);
 
 		propertyArrayArray.DataGridView.ContextMenuStrip = menu;
 
-		return DrxEnums.ResultStatus.ResultSucceeded;
+		return DrxEnums.ResultStatus.kOk;
 	}
 
 	/// <summary>
@@ -262,7 +262,7 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 	/// </summary>
 	public Jalranix.DrxEnums.ResultStatus validateData(DrxAreaCalculationContext context)
 	{
-		return DrxEnums.ResultStatus.ResultSucceeded;
+		return DrxEnums.ResultStatus.kOk;
 	}
 
 	/// <summary>
@@ -289,19 +289,19 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 	public Jalranix.DrxEnums.ResultStatus updateGridRow(DrxPropertyArrayArray propertyArrayArray)
 	{
 		if (propertyArrayArray == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		DrxPropertyArray propertyArray = null;
 
 		Jalranix.DrxEnums.ResultStatus result = propertyArrayArray.getPropertyArray(ref propertyArray, getPropertyName(EProperty.kPropertyGroup));
 		if (propertyArray == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		// Read-only flags are set only for properties found under their resource names. Living
 		// area is looked up as a string property, so it is skipped when it is held as a float.
 		DrxUi.DrxUiPropertyGridView AreaCalculationGrid = propertyArrayArray.DataGridView as DrxUi.DrxUiPropertyGridView;
 		if (AreaCalculationGrid == null)
-			return DrxEnums.ResultStatus.Invalid;
+			return DrxEnums.ResultStatus.kInvalidInput;
 
 		DrxProperties.DrxPropertyString number = propertyArray.get(getPropertyName(EProperty.kNumber)) as DrxProperties.DrxPropertyString;
 		if (number != null)

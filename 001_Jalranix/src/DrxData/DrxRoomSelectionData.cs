@@ -123,14 +123,14 @@ namespace Jalranix.DrxData
         {
             if (context == null)
             {
-                return(ResultStatus.kInvalidArg);
+                return(ResultStatus.kInvalidInput);
             }
 
             DrxPropertyArrayArray drxPropertyArrayArray = context.Properties;
 
             if (drxPropertyArrayArray == null)
             {
-                return(ResultStatus.kInvalidArg);
+                return(ResultStatus.kInvalidInput);
             }
 
             // The resource manager supplies both the group name and the row labels, which
@@ -139,7 +139,7 @@ namespace Jalranix.DrxData
 
             if (drxResourceManager == null)
             {
-                return(ResultStatus.kInvalidArg);
+                return(ResultStatus.kInvalidInput);
             }
 
             // The menu result is not checked, so a grid that offers no context menu still gets its
@@ -173,7 +173,7 @@ namespace Jalranix.DrxData
             {
                 if (context == null)
                 {
-                    return(ResultStatus.kInvalidArg);
+                    return(ResultStatus.kInvalidInput);
                 }
 
                 DrxPropertyArrayArray drxPropertyArrayArray = context.Properties;
@@ -181,19 +181,19 @@ namespace Jalranix.DrxData
 
                 if (drxPropertyArrayArray == null)
                 {
-                    return(ResultStatus.kInvalidArg);
+                    return(ResultStatus.kInvalidInput);
                 }
 
                 if (mRoom == null)
                 {
-                    return(ResultStatus.kInvalidArg);
+                    return(ResultStatus.kInvalidInput);
                 }
 
                 DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxContentRevitData8);
 
                 if (drxResourceManager == null)
                 {
-                    return(ResultStatus.kInvalidArg);
+                    return(ResultStatus.kInvalidInput);
                 }
 
                 // Tell the arrayArray object that a new set of data is about to be entered
@@ -247,14 +247,14 @@ namespace Jalranix.DrxData
                 // returned.
                 if (drxPhaseParameter == null)
                 {
-                    return(ResultStatus.kInvalidArg);
+                    return(ResultStatus.kInvalidInput);
                 }
 
                 Element drxPhaseElement = DrxElementId.getElement(drxPhaseParameter.AsElementId());
 
                 if (drxPhaseElement == null)
                 {
-                    return(ResultStatus.kInvalidArg);
+                    return(ResultStatus.kInvalidInput);
                 }
 
                 drxPropertyParameters.setStringValue(drxPhaseElement.Name, addContext, true, false);
@@ -273,26 +273,26 @@ namespace Jalranix.DrxData
             {
                 if (context == null)
                 {
-                    return(ResultStatus.kInvalidArg);
+                    return(ResultStatus.kInvalidInput);
                 }
 
                 DrxPropertyArrayArray drxPropertyArrayArray = context.Properties;
 
                 if (drxPropertyArrayArray == null)
                 {
-                    return(ResultStatus.kInvalidArg);
+                    return(ResultStatus.kInvalidInput);
                 }
 
                 if (mRoom == null)
                 {
-                    return(ResultStatus.kInvalidArg);
+                    return(ResultStatus.kInvalidInput);
                 }
 
                 DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxContentRevitData8);
 
                 if (drxResourceManager == null)
                 {
-                    return(ResultStatus.kInvalidArg);
+                    return(ResultStatus.kInvalidInput);
                 }
 
                 // Tell the arrayArray object that a new set of data is about to be entered
@@ -318,7 +318,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public virtual ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
         {
-            ResultStatus resultStatus = (propertyModified != null) ? ResultStatus.kOk : ResultStatus.kInvalidArg;
+            ResultStatus resultStatus = (propertyModified != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
 
             return(resultStatus);
         }
@@ -370,17 +370,17 @@ namespace Jalranix.DrxData
 
             if (propertyArrayArray == null)
             {
-                return(ResultStatus.kInvalidArg);
+                return(ResultStatus.kInvalidInput);
             }
 
             if (propertyArrayArray.DataGridView == null)
             {
-                return(ResultStatus.kInvalidArg);
+                return(ResultStatus.kInvalidInput);
             }
 
             if (rsrcManager == null)
             {
-                return(ResultStatus.kInvalidArg);
+                return(ResultStatus.kInvalidInput);
             }
 
             // The grid itself must handle the menu commands; a plain grid that does not implement
@@ -389,7 +389,7 @@ namespace Jalranix.DrxData
 
             if (propArrIder == null)
             {
-                return(ResultStatus.kInvalidArg);
+                return(ResultStatus.kInvalidInput);
             }
 
             // Create a popup menu
@@ -397,7 +397,7 @@ namespace Jalranix.DrxData
 
             if (popupMenu == null)
             {
-                return(ResultStatus.kInvalidArg);
+                return(ResultStatus.kInvalidInput);
             }
 
             // Highlight

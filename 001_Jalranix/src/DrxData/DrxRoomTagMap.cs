@@ -40,12 +40,12 @@ namespace Jalranix.DrxData
 			// check input
 			//
 			if(roomTag == null)
-				return DrxEnums.ResultStatus.InvalidParameter;
+				return DrxEnums.ResultStatus.kInvalidInput;
 		
 			// check Room
 			//
 			if(roomTag.Room == null)
-				return DrxEnums.ResultStatus.InvalidParameter;
+				return DrxEnums.ResultStatus.kInvalidInput;
 		
 			// here we sort by Room id, assuming that we have one or more RommTags in the Array per Room
 			//

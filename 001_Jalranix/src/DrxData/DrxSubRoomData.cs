@@ -107,11 +107,11 @@ namespace Jalranix.DrxData
 
             ElementArray elements = null;
 
-            result = ResultStatus.kSucceeded;
+            result = ResultStatus.kOk;
 
             if (context == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if ((context.Type == PersistencyType.kSnoop) || (context.Type == PersistencyType.kIdentify))
@@ -197,7 +197,7 @@ namespace Jalranix.DrxData
 
         public virtual ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
         {
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Retrieves stored DataId related from stored info in DrxObjectFactories object 
@@ -281,17 +281,17 @@ namespace Jalranix.DrxData
 
             if (elements == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (subRoomName == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (room == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             mName = subRoomName;
@@ -304,7 +304,7 @@ namespace Jalranix.DrxData
 
             stat = mProfile.addRing(ring);
 
-            if (stat != ResultStatus.kSucceeded)
+            if (stat != ResultStatus.kOk)
             {
                 return stat;
             }
@@ -346,7 +346,7 @@ namespace Jalranix.DrxData
             DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalc);
             if (profile == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (resourceManager != null)
@@ -370,7 +370,7 @@ namespace Jalranix.DrxData
             ResultStatus stat;
             // Rings are appended, so mProfile should be empty before this call.
             stat = mProfile.addRingsFrom(profile);
-            if (stat != ResultStatus.kSucceeded)
+            if (stat != ResultStatus.kOk)
             {
                 return stat;
             }
@@ -385,7 +385,7 @@ namespace Jalranix.DrxData
             mLivingArea = mProfile.Area;
             mRealArea = mUnfinishedArea;
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -401,12 +401,12 @@ namespace Jalranix.DrxData
 
             if (subRoomTagType == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (level == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (isProfileGroupUsed() && mProfile.RingCount > 0)
@@ -429,7 +429,7 @@ namespace Jalranix.DrxData
 
             if (tag == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             base.Element = tag as Element;
@@ -442,7 +442,7 @@ namespace Jalranix.DrxData
                 leaders[0].End = pick;
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -456,19 +456,19 @@ namespace Jalranix.DrxData
             XYZ pick;
             if (planView == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             AnnotationSymbol tag = (AnnotationSymbol)Element;
             if (tag == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             LocationPoint loc = (LocationPoint)tag.Location;
             if (loc == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (isProfileGroupUsed() && mProfile.RingCount > 0)
@@ -493,7 +493,7 @@ namespace Jalranix.DrxData
                 leaders[0].End = pick;
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -543,7 +543,7 @@ namespace Jalranix.DrxData
                 using (ElementArray arrtmp = new ElementArray())
                 {
                     stat = mElements.convertToElementArray(arrtmp);
-                    if (DrxContourDetectionManager.instance().filterCurveCountours(arrtmp, arrout, ringsout) != ResultStatus.kSucceeded)
+                    if (DrxContourDetectionManager.instance().filterCurveCountours(arrtmp, arrout, ringsout) != ResultStatus.kOk)
                         return ResultStatus.kInvalidData;
 
                     // Take into account only CLOSED and valid profiles!!!!
@@ -552,7 +552,7 @@ namespace Jalranix.DrxData
                         ring = ringsout[0];
                     }
 
-                    if (stat != ResultStatus.kSucceeded)
+                    if (stat != ResultStatus.kOk)
                     {
                         return stat;
                     }
@@ -669,7 +669,7 @@ namespace Jalranix.DrxData
         {
             // Don't re-create the same reduced profile
 
-            ResultStatus resStatus = ResultStatus.kSucceeded;
+            ResultStatus resStatus = ResultStatus.kOk;
             // The result is cached by the last offset applied. The NaN start value never compares
             // equal, so the first call always builds the profile. An early return keeps the
             // previous rings, failure flag and area as they are.
@@ -758,7 +758,7 @@ namespace Jalranix.DrxData
 
                             // A ring whose offset fails adds nothing here. The group is still
                             // checked below.
-                            if (resStatus == ResultStatus.kSucceeded)
+                            if (resStatus == ResultStatus.kOk)
                             {
                                 foreach (DrxGeRing ring in offsetRings)
                                 {
@@ -797,7 +797,7 @@ namespace Jalranix.DrxData
                         List<DrxGeRing> offsetRings = null;
                         resStatus = mProfile.get_Ring(iRing).offset_Uniform(dOffset * -1.0, ref offsetRings);
 
-                        if (resStatus == ResultStatus.kSucceeded)
+                        if (resStatus == ResultStatus.kOk)
                         {
                             foreach (DrxGeRing ring in offsetRings)
                             {
@@ -848,7 +848,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public ResultStatus createProfileWithByEdgesReduction(List<double> dOffsets)
         {
-            ResultStatus resStatus = ResultStatus.kSucceeded;
+            ResultStatus resStatus = ResultStatus.kOk;
 
             // Don't re-create the same reduced profile
 
@@ -971,7 +971,7 @@ namespace Jalranix.DrxData
                                     lEdgesOffsets.RemoveRange(0, rangeToRemove);
                             }
 
-                            if (resStatus == ResultStatus.kSucceeded)
+                            if (resStatus == ResultStatus.kOk)
                             {
                                 foreach (DrxGeRing ring in offsetRings)
                                 {
@@ -1008,7 +1008,7 @@ namespace Jalranix.DrxData
                         resStatus = mProfile.get_Ring(iRing).offset_NonUniform(lClockwiseOffsets, ref offsetRings);
                         lClockwiseOffsets.RemoveRange(0, mProfile.get_Ring(iRing).SegmentCount);
 
-                        if (resStatus == ResultStatus.kSucceeded)
+                        if (resStatus == ResultStatus.kOk)
                         {
                             foreach (DrxGeRing ring in offsetRings)
                             {
@@ -1446,29 +1446,29 @@ namespace Jalranix.DrxData
 
             if (propertyArrayArray == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (propertyArrayArray.DataGridView == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (resMgr == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             DrxIUiContextMenu dataGridView = propertyArrayArray.DataGridView as DrxIUiContextMenu;
             if (dataGridView == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             System.Windows.Forms.ContextMenuStrip menu = new System.Windows.Forms.ContextMenuStrip();
             if (menu == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgr.getString("MenuItem_AddManualSubareas"), MenuItems.kAddManualSubareas, true);
@@ -1478,7 +1478,7 @@ namespace Jalranix.DrxData
             DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgrUi.getString("MenuItem_DeleteSubareaOverrides"), MenuItems.kDeleteSubareaOverrides, true);
 
             propertyArrayArray.DataGridView.ContextMenuStrip = menu;
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         #endregion
@@ -1500,7 +1500,7 @@ namespace Jalranix.DrxData
                         mByEdgesReduction.Add(mdFixedReduction);
                 }
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

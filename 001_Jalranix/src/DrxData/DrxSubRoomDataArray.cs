@@ -27,7 +27,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public ResultStatus getSubRoomElements(DrxElementIdArray elemIds)
         {
-            if (elemIds == null) return ResultStatus.eNullPointer;
+            if (elemIds == null) return ResultStatus.kNullReference;
 
             for (int i = 0; i < size(); i++)
             {
@@ -41,7 +41,7 @@ namespace Jalranix.DrxData
                 elemIds.add(crtSubRoomData.ElementId);
             }
 
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -123,7 +123,7 @@ namespace Jalranix.DrxData
         {
             // Merges this freshly computed array with the old one into result. map gets one Modify
             // value per result entry, at the same position.
-            if( oldSubRoomDatas == null) return  ResultStatus.eNullPointer;
+            if( oldSubRoomDatas == null) return  ResultStatus.kNullReference;
             // One flag per old entry marks the entries that were matched. The size is at least 1,
             // because flag 0 is always set for the main entry.
             using (DrxBitFlag bitFlag = new DrxBitFlag((uint)Math.Max(oldSubRoomDatas.size(), 1)))
@@ -256,7 +256,7 @@ namespace Jalranix.DrxData
                 }
                 #endregion
             }
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -294,7 +294,7 @@ namespace Jalranix.DrxData
             int value = 0; // Max
 
             if (name == null)
-                return ResultStatus.eNullPointer;
+                return ResultStatus.kNullReference;
 
             for (int i = 0; i < size(); i++)
             {
@@ -304,7 +304,7 @@ namespace Jalranix.DrxData
             }
             value += 1;
             name = name + " " + System.Convert.ToString(value);
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -380,7 +380,7 @@ namespace Jalranix.DrxData
                         this.add(drxData);
                 }
 
-                return ResultStatus.eOK;
+                return ResultStatus.kOk;
             }
         }
 
@@ -401,7 +401,7 @@ namespace Jalranix.DrxData
                 }
             }
 
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
     }
 }

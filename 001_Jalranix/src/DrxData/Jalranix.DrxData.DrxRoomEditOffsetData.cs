@@ -98,17 +98,17 @@ namespace Jalranix.DrxData
         {
             if (context == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
             Jalranix.DrxData.DrxProperties.DrxPropertyArrayArray properties = context.Properties;
             if (properties == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
             DrxResourceManager resourceManager = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.AREACALCULATIONDLL);
             if (resourceManager == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
             Jalranix.DrxData.DrxProperties.DrxPropertyArray propertyArray = null;
             // The group and field are found again by these same resource strings when filling and
@@ -139,18 +139,18 @@ namespace Jalranix.DrxData
             {
                 if (context == null)
                 {
-                    return Jalranix.DrxEnums.ResultStatus.Failed;
+                    return Jalranix.DrxEnums.ResultStatus.kFail;
                 }
                 Jalranix.DrxData.DrxProperties.DrxPropertyArrayArray properties = context.Properties;
                 bool isAdd = context.Add;
                 if (properties == null)
                 {
-                    return Jalranix.DrxEnums.ResultStatus.Failed;
+                    return Jalranix.DrxEnums.ResultStatus.kFail;
                 }
                 Jalranix.DrxDataManagers.DrxResourceManager resourceManager = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.AREACALCULATIONDLL);
                 if (resourceManager == null)
                 {
-                    return Jalranix.DrxEnums.ResultStatus.Failed;
+                    return Jalranix.DrxEnums.ResultStatus.kFail;
                 }
                 // Data setting is begun before the field is located, so the property set knows
                 // which object and mode it is filling even when the group is missing.
@@ -168,24 +168,24 @@ namespace Jalranix.DrxData
             }
             // Reaching this line means success even when the group was not found and nothing was
             // written.
-            return Jalranix.DrxEnums.ResultStatus.Succeeded;
+            return Jalranix.DrxEnums.ResultStatus.kOk;
         }
 
         public virtual Jalranix.DrxEnums.ResultStatus getDataFromDialog(DrxPropertiesContext context)
         {
             if (context == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
             Jalranix.DrxData.DrxProperties.DrxPropertyArrayArray properties = context.Properties;
             if (properties == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
             Jalranix.DrxDataManagers.DrxResourceManager resourceManager = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.AREACALCULATIONDLL);
             if (resourceManager == null)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
             properties.beginGettingData(this);
             Jalranix.DrxData.DrxProperties.DrxPropertyArray propertyArray = null;
@@ -196,25 +196,25 @@ namespace Jalranix.DrxData
                 Jalranix.DrxEnums.ResultStatus result = Jalranix.DrxData.DrxProperties.DrxPropertyFloat.getPropertyValue(ref offsetValue, resourceManager.getString("RoomEditOffsetData_PropOffset"), propertyArray);
                 // On a failed read the stored offset is left unchanged and the failure status goes
                 // back to the caller.
-                if (result != Jalranix.DrxEnums.ResultStatus.Succeeded)
+                if (result != Jalranix.DrxEnums.ResultStatus.kOk)
                 {
                     return result;
                 }
                 this.mdOffsetValue = offsetValue;
             }
             // A missing group also yields success with the offset untouched.
-            return Jalranix.DrxEnums.ResultStatus.Succeeded;
+            return Jalranix.DrxEnums.ResultStatus.kOk;
         }
 
         public virtual Jalranix.DrxEnums.ResultStatus onPropertyModified(Jalranix.DrxData.DrxProperties.DrxPropertyBase propertyModified)
         {
             if (propertyModified != null)
             {
-                return Jalranix.DrxEnums.ResultStatus.Succeeded;
+                return Jalranix.DrxEnums.ResultStatus.kOk;
             }
             else
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
         }
 

@@ -66,7 +66,7 @@ namespace Jalranix.DrxDataManagers
 
             if (mRoomManager == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             // The full geometry manager is only closed here when it was not already active before
@@ -79,7 +79,7 @@ namespace Jalranix.DrxDataManagers
             // Fails with kInvalidArguments when no room manager was set, and then the room manager
             // is never told the calculation is complete.
             mRoomManager.completeAreaCalculation();
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -115,7 +115,7 @@ namespace Jalranix.DrxDataManagers
                 }
                 else
                 {
-                    return DrxEnums.ResultStatus.kSuccess;
+                    return DrxEnums.ResultStatus.kOk;
                 }
 
                 DrxCacheRoomData dataCached = null;

@@ -59,7 +59,7 @@ namespace Jalranix.DrxDataManagers
             // set must be called with a non-null array before init.
             if (this.mRoomIdArray == null)
             {
-                return ResultStatus.kInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             //niches
             apoOptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
@@ -75,7 +75,7 @@ namespace Jalranix.DrxDataManagers
                     // in place.
                     if (laoData == null)
                     {
-                        return ResultStatus.kInvalidArguments;
+                        return ResultStatus.kInvalidInput;
                     }
                     mbIgnoreNichesByDepth = (bool)laoData;
                     // laoData still holds the previous value when passed by ref, so the null check
@@ -83,7 +83,7 @@ namespace Jalranix.DrxDataManagers
                     DrxManagerDeu.instance().getCustomDataParameter(apoOptions, DeuParameters.kNicheHeightMin, ref laoData);
                     if (laoData == null)
                     {
-                        return ResultStatus.kInvalidArguments;
+                        return ResultStatus.kInvalidInput;
                     }
                     mdNichesHeightMin = (double)laoData;
                 }
@@ -119,7 +119,7 @@ namespace Jalranix.DrxDataManagers
             leRes = base.run();
             // A cast failure in the base run is treated as success and skips niche detection
             // entirely.
-            if (leRes == Jalranix.DrxEnums.ResultStatus.kExceptionCast)
+            if (leRes == Jalranix.DrxEnums.ResultStatus.kNotCompatible)
             {
                 return Jalranix.DrxEnums.ResultStatus.kOk;
             }

@@ -30,7 +30,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == floorAreaData)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
 
             // Only the first custom entry of each total is used. If it is missing or of another
@@ -39,21 +39,21 @@ namespace Jalranix.DrxDataManagers
                 floorAreaData.GFAData.CustomDataArray.getAt(0) as Jalranix.DrxData.DrxDeu.DrxDeuFloorDataBase;
             if (null == gfaData)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
 
             Jalranix.DrxData.DrxDeu.DrxDeuFloorDataBase cfaData = 
                 floorAreaData.CFAData.CustomDataArray.getAt(0) as Jalranix.DrxData.DrxDeu.DrxDeuFloorDataBase;
             if (null == cfaData)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
 
             Jalranix.DrxData.DrxDeu.DrxDeuFloorDataBase nfaData = 
                 floorAreaData.NFAData.CustomDataArray.getAt(0) as Jalranix.DrxData.DrxDeu.DrxDeuFloorDataBase;
             if (null == nfaData)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
 
             // There is one step for each selected item in every set that is summed from its own
@@ -102,7 +102,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            return Jalranix.DrxEnums.ResultStatus.Ok;
+            return Jalranix.DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -110,21 +110,21 @@ namespace Jalranix.DrxDataManagers
         /// </summary>
         public override Jalranix.DrxEnums.ResultStatus run()
         {
-            if (Jalranix.DrxEnums.ResultStatus.NotAvailable == base.run())
+            if (Jalranix.DrxEnums.ResultStatus.kNotSet == base.run())
             {
-                return Jalranix.DrxEnums.ResultStatus.Ok;
+                return Jalranix.DrxEnums.ResultStatus.kOk;
             }
 
             // The status from computeAreas is discarded, so run() returns Ok even when the floor
             // data or custom data is missing.
             computeAreas();
-            return Jalranix.DrxEnums.ResultStatus.Ok;
+            return Jalranix.DrxEnums.ResultStatus.kOk;
         }
 
         public override Jalranix.DrxEnums.ResultStatus end()
         {
             base.end();
-            return Jalranix.DrxEnums.ResultStatus.Ok;
+            return Jalranix.DrxEnums.ResultStatus.kOk;
         }
 
         public void set(Jalranix.DrxData.DrxFloorAreaCalculationContext context)
@@ -139,33 +139,33 @@ namespace Jalranix.DrxDataManagers
         /// </summary>
         protected Jalranix.DrxEnums.ResultStatus computeAreas()
         {
-            Jalranix.DrxEnums.ResultStatus result = Jalranix.DrxEnums.ResultStatus.Ok;
+            Jalranix.DrxEnums.ResultStatus result = Jalranix.DrxEnums.ResultStatus.kOk;
             Jalranix.DrxData.DrxFloorData floorAreaData = Jalranix.DrxDataManagers.DrxFloorManager.instance().FloorAreaData;
 
             if (null == floorAreaData)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
 
             Jalranix.DrxData.DrxDeu.DrxDeuFloorDataBase gfaData =
                 floorAreaData.GFAData.CustomDataArray.getAt(0) as Jalranix.DrxData.DrxDeu.DrxDeuFloorDataBase;
             if (null == gfaData)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
 
             Jalranix.DrxData.DrxDeu.DrxDeuFloorDataBase cfaData =
                 floorAreaData.CFAData.CustomDataArray.getAt(0) as Jalranix.DrxData.DrxDeu.DrxDeuFloorDataBase;
             if (null == cfaData)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
 
             Jalranix.DrxData.DrxDeu.DrxDeuFloorDataBase nfaData =
                 floorAreaData.NFAData.CustomDataArray.getAt(0) as Jalranix.DrxData.DrxDeu.DrxDeuFloorDataBase;
             if (null == nfaData)
             {
-                return Jalranix.DrxEnums.ResultStatus.Failed;
+                return Jalranix.DrxEnums.ResultStatus.kFail;
             }
 
             // All three totals are cleared first, so running the computation again does not add
@@ -345,7 +345,7 @@ namespace Jalranix.DrxDataManagers
                 // and NFA range updates and the whole per-level grouping.
                 if (null == floorAreaData.CFASelectionData.getAt(0))
                 {
-                    return Jalranix.DrxEnums.ResultStatus.Ok;
+                    return Jalranix.DrxEnums.ResultStatus.kOk;
                 }
 
                 Jalranix.DrxData.DrxFloorAreaCFAData cfaItemData = 
@@ -374,7 +374,7 @@ namespace Jalranix.DrxDataManagers
                 // update and the per-level grouping.
                 if (null == floorAreaData.GFASelectionData.getAt(0))
                 {
-                    return Jalranix.DrxEnums.ResultStatus.Ok;
+                    return Jalranix.DrxEnums.ResultStatus.kOk;
                 }
 
                 // The first GFA entry is cast to the CFA data type here, and its custom data is
@@ -402,7 +402,7 @@ namespace Jalranix.DrxDataManagers
                 // A null first entry returns Ok and skips the per-level grouping.
                 if (null == floorAreaData.NFASelectionData.getAt(0))
                 {
-                    return Jalranix.DrxEnums.ResultStatus.Ok;
+                    return Jalranix.DrxEnums.ResultStatus.kOk;
                 }
 
                 Jalranix.DrxData.DrxRoomData roomItemData = 

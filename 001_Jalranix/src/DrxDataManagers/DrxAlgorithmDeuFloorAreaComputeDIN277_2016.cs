@@ -52,7 +52,7 @@ namespace Jalranix.DrxDataManagers
             base.init();
             if (floorAreaData == null)
             {
-                return ResultStatus.eFail;
+                return ResultStatus.kFail;
             }
 
             // Only the first custom-data entry is used. It must be the DIN 277:2016 type,
@@ -60,19 +60,19 @@ namespace Jalranix.DrxDataManagers
             DrxDeuFloorDataBaseDIN277_2016 gFACustomDataBase = floorAreaData.GFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
             if (gFACustomDataBase == null)
             {
-                return ResultStatus.eFail;
+                return ResultStatus.kFail;
             }
 
             DrxDeuFloorDataBaseDIN277_2016 cFACustomDataBase = floorAreaData.CFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
             if (cFACustomDataBase == null)
             {
-                return ResultStatus.eFail;
+                return ResultStatus.kFail;
             }
 
             DrxDeuFloorDataBaseDIN277_2016 nFACustomDataBase = floorAreaData.NFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
             if (nFACustomDataBase == null)
             {
-                return ResultStatus.eFail;
+                return ResultStatus.kFail;
             }
 
             if (gFACustomDataBase.UseSelection == YesNo.eYes)
@@ -110,26 +110,26 @@ namespace Jalranix.DrxDataManagers
                     mStepNumber += num;
                 }
             }
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus run()
         {
             // A user break during base.run() still returns eSuccess. In that case no areas are
             // computed.
-            if (base.run() == ResultStatus.eUserBreak)
+            if (base.run() == ResultStatus.kTransactionAborted)
             {
-                return ResultStatus.eSuccess;
+                return ResultStatus.kOk;
             }
 
             computeAreas();
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
             base.end();
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -150,29 +150,29 @@ namespace Jalranix.DrxDataManagers
         /// </summary>
         protected ResultStatus computeAreas()
         {
-            ResultStatus status = ResultStatus.eSuccess;
+            ResultStatus status = ResultStatus.kOk;
             DrxFloorData floorAreaData = DrxFloorManager.instance().FloorAreaData;
             if (floorAreaData == null)
             {
-                return ResultStatus.eFail;
+                return ResultStatus.kFail;
             }
 
             DrxDeuFloorDataBaseDIN277_2016 gFACustomDataBase = floorAreaData.GFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
             if (gFACustomDataBase == null)
             {
-                return ResultStatus.eFail;
+                return ResultStatus.kFail;
             }
 
             DrxDeuFloorDataBaseDIN277_2016 cFACustomDataBase = floorAreaData.CFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
             if (cFACustomDataBase == null)
             {
-                return ResultStatus.eFail;
+                return ResultStatus.kFail;
             }
 
             DrxDeuFloorDataBaseDIN277_2016 nFACustomDataBase = floorAreaData.NFAData.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
             if (nFACustomDataBase == null)
             {
-                return ResultStatus.eFail;
+                return ResultStatus.kFail;
             }
 
             // The three figures are reset before summing because the totals accumulate. Without
@@ -328,7 +328,7 @@ namespace Jalranix.DrxDataManagers
                 {
                     // A null first item ends the method early with success. Every step below,
                     // including the formula lists, is then skipped.
-                    return ResultStatus.eSuccess;
+                    return ResultStatus.kOk;
                 }
 
                 DrxFloorAreaCFAData drxFloorAreaCFAData3 = floorAreaData.CFASelectionData.getAt(0) as DrxFloorAreaCFAData;
@@ -347,7 +347,7 @@ namespace Jalranix.DrxDataManagers
                 gFACustomDataBase.updateEnclosureArea(RoomEnclosure.eRoomEnclosureUnknown);
                 if (floorAreaData.GFASelectionData.getAt(0) == null)
                 {
-                    return ResultStatus.eSuccess;
+                    return ResultStatus.kOk;
                 }
 
                 DrxFloorAreaGFAData drxFloorAreaGFAData3 = floorAreaData.GFASelectionData.getAt(0) as DrxFloorAreaGFAData;
@@ -366,7 +366,7 @@ namespace Jalranix.DrxDataManagers
                 nFACustomDataBase.updateEnclosureArea(RoomEnclosure.eRoomEnclosureUnknown);
                 if (floorAreaData.NFASelectionData.getAt(0) == null)
                 {
-                    return ResultStatus.eSuccess;
+                    return ResultStatus.kOk;
                 }
 
                 DrxRoomData drxRoomData3 = floorAreaData.NFASelectionData.getAt(0) as DrxRoomData;

@@ -43,17 +43,17 @@ namespace Jalranix.DrxDataManagers
 
         public override ResultStatus init()
         {
-            return ResultStatus.msSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus run()
         {
-            return ResultStatus.msSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
-            return ResultStatus.msSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -63,15 +63,15 @@ namespace Jalranix.DrxDataManagers
         public override ResultStatus process(ProcessType processType, object data)
         {
             if (data == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
-            ResultStatus returnStatus = ResultStatus.msFailed;
+            ResultStatus returnStatus = ResultStatus.kFail;
 
             DrxDeuAreaCalculationOptionsData deuAreaCalculationOptionsData =
                 DrxManagerDeu.instance().getDeuAreaCalculationOptionsData(null);
 
             if (deuAreaCalculationOptionsData == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (processType == ProcessType.msMainCriteria)
             {
@@ -86,7 +86,7 @@ namespace Jalranix.DrxDataManagers
                                                 DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.msLess ?
                                                 deuAreaCalculationOptionsData.IgnoreSubRoomAreaMin : false;
 
-                    returnStatus = ResultStatus.msSucceeded;
+                    returnStatus = ResultStatus.kOk;
                 }
             }
             else if (processType == ProcessType.msSecondaryCriteria)
@@ -104,7 +104,7 @@ namespace Jalranix.DrxDataManagers
                     // True when md is at or below the chosen height.
                     algorithmContextData.mb = cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess ? true : false;
 
-                    returnStatus = ResultStatus.msSucceeded;
+                    returnStatus = ResultStatus.kOk;
                 }
             }
             else if (processType == ProcessType.msHeightCorrection)
@@ -119,7 +119,7 @@ namespace Jalranix.DrxDataManagers
                     algorithmContextData.mb = cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess ?
                         deuAreaCalculationOptionsData.IgnoreStairRiserNumber : false;
 
-                    returnStatus = ResultStatus.msSucceeded;
+                    returnStatus = ResultStatus.kOk;
                 }
             }
             else if (processType == ProcessType.msHeightCorrectionUnderRoof)
@@ -133,7 +133,7 @@ namespace Jalranix.DrxDataManagers
                     algorithmContextData.mb = cpr == CompareStatus.msLess && deuAreaCalculationOptionsData.IgnoreStairRiserNumber ?
                         true : false;
 
-                    returnStatus = ResultStatus.msSucceeded;
+                    returnStatus = ResultStatus.kOk;
                 }
             }
             else if (processType == ProcessType.msNicheHeightCorrection)
@@ -148,7 +148,7 @@ namespace Jalranix.DrxDataManagers
                     algorithmContextData.mb = (cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess) && deuAreaCalculationOptionsData.IncludeNichesGreater ?
                         true : false;
 
-                    returnStatus = ResultStatus.msSucceeded;
+                    returnStatus = ResultStatus.kOk;
                 }
             }
 

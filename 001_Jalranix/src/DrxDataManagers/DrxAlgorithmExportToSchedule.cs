@@ -41,7 +41,7 @@ namespace Jalranix.DrxDataManagers
 
             if (areaCalculationType == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (areaCalculationType.ExportToSchedule.isSetFlag(
@@ -56,7 +56,7 @@ namespace Jalranix.DrxDataManagers
                 mStepNumber = 1;
             }
 
-            return (DrxEnums.ResultStatus.kSuccess);
+            return (DrxEnums.ResultStatus.kOk);
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace Jalranix.DrxDataManagers
 
             if (areaCalculationType == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             areaCalculationType.Selection.updateRoomSelection();
@@ -85,7 +85,7 @@ namespace Jalranix.DrxDataManagers
 
             if (resourceManager == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (areaCalculationType.ExportToSchedule.isSetFlag(
@@ -147,7 +147,7 @@ namespace Jalranix.DrxDataManagers
         override public DrxEnums.ResultStatus end()
         {
             base.end();
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
     }
 }

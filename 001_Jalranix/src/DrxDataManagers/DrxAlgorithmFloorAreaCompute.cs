@@ -135,7 +135,7 @@ namespace Jalranix.DrxDataManagers
 				}
 			}
 
-			return ResultStatus.ok;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -157,7 +157,7 @@ namespace Jalranix.DrxDataManagers
 						FloorAreaCalculationType.fact_CalculationFromSolidWalls)
 			  )
 			{
-				return ResultStatus.ok;
+				return ResultStatus.kOk;
 			}
 			else
 			{
@@ -177,7 +177,7 @@ namespace Jalranix.DrxDataManagers
 				completeProgressBar2();
 			}
 
-			return ResultStatus.ok;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -215,7 +215,7 @@ namespace Jalranix.DrxDataManagers
 				}
 			}
 
-			return ResultStatus.ok;
+			return ResultStatus.kOk;
 		}
 
         /// <summary>
@@ -258,12 +258,12 @@ namespace Jalranix.DrxDataManagers
 
 			// Returns failed without floor data; otherwise this holds the status of the last
 			// validateData or getLevel call.
-			ResultStatus computeStatus = ResultStatus.ok;
+			ResultStatus computeStatus = ResultStatus.kOk;
 
             DrxFloorData floorData = DrxFloorManager.instance().FloorAreaData;
             if (floorData == null)
             {
-                return ResultStatus.failed;
+                return ResultStatus.kFail;
             }
 
             // Totals are built with addArea below, so they are cleared first; otherwise a repeated

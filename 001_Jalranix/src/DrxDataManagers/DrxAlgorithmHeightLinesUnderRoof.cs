@@ -134,7 +134,7 @@ namespace Jalranix.DrxDataManagers
 		{
 			using (DrxElementIdArray placedInView = new DrxElementIdArray()) {
 				if (mRoomManager == null)
-					return ResultStatus.eNullData;
+					return ResultStatus.kNullReference;
 
 				//get roofs
 				DrxCacheManager.instance();
@@ -144,12 +144,12 @@ namespace Jalranix.DrxDataManagers
 
 				// The temporary 3D view is needed for the slab bounding boxes below.
 				ResultStatus rsSqmStatus = getView3D();
-				if (rsSqmStatus == ResultStatus.eFailed)
+				if (rsSqmStatus == ResultStatus.kFail)
 					return rsSqmStatus;
 
 				View3D view3D = mView3D.getElementView3D();
 				if (view3D == null)
-					return ResultStatus.eNullData;
+					return ResultStatus.kNullReference;
 
 				DrxCacheManager.instance();
 				DrxCacheManager.getElementsByCategory(BuiltInCategory.OST_Floors, true, false, placedInView);
@@ -192,7 +192,7 @@ namespace Jalranix.DrxDataManagers
 
 					mStepNumber = mRooms.Size;
 
-					return ResultStatus.eOK;
+					return ResultStatus.kOk;
 				}
 
 				//update room's heights under roof
@@ -201,7 +201,7 @@ namespace Jalranix.DrxDataManagers
 
 				DrxAreaCalculationType context = DrxAreaCalculationManager.instance().LastEditedAreaCalculationType;
 				if (context == null)
-					return ResultStatus.eNullData;
+					return ResultStatus.kNullReference;
 
 				if (context.DetectSubareasUnderRoofs || context.GenerateHeightLinesForRoofs) {
 					mRoomManager.setComputationHeights(mdComputationHeight, ref mHeightNumber);
@@ -211,20 +211,20 @@ namespace Jalranix.DrxDataManagers
 				// step.
 				if (mHeightNumber == 1) {
 					mStepNumber = 1;
-					return ResultStatus.eOK;
+					return ResultStatus.kOk;
 				}
 
 				mStepNumber = mRooms.Size;
 			}
 
-			return ResultStatus.eOK;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus end()
 		{
 			base.end();
 
-			return ResultStatus.eOK;
+			return ResultStatus.kOk;
 		}
 
 		public void set(DrxAreaCalculationContext context, DrxElementIdArray rooms)
@@ -320,17 +320,17 @@ namespace Jalranix.DrxDataManagers
 		/// </summary>
 		protected ResultStatus computeRoofProfilesByHeight(DrxFaceProfileArray lastRoofGeometry)
 		{
-			ResultStatus rc = ResultStatus.eOK;
+			ResultStatus rc = ResultStatus.kOk;
 
 			Object value = null;
 			IComparable key = null;
 
 
 			if (lastRoofGeometry == null)
-				return ResultStatus.eNullData;
+				return ResultStatus.kNullReference;
 
 			if (lastRoofGeometry.mProjectedProfile == null)
-				return ResultStatus.eNullData;
+				return ResultStatus.kNullReference;
 
 			int nSize = this.mOpeningProjectedFaces.size();
 			for (int a = 0; a < nSize; a++) {
@@ -341,10 +341,10 @@ namespace Jalranix.DrxDataManagers
 				if (profile != null) {
 					Autodesk.Revit.DB.Opening opening = profile.mElement.getElementOpening();
 					if (opening == null)
-						return ResultStatus.eNullData;
+						return ResultStatus.kNullReference;
 
 					if (opening.Host == null)
-						return ResultStatus.eNullData;
+						return ResultStatus.kNullReference;
 
 					// Openings hosted by this roof itself are skipped.
 					if (opening.Host.Id == lastRoofGeometry.Element.Id)
@@ -412,17 +412,17 @@ namespace Jalranix.DrxDataManagers
 			View temporary3DView = null;
 			// The view is set up only once; later calls reuse the stored id.
 			if (mView3D.ElementId != null)
-				return ResultStatus.eOK;
+				return ResultStatus.kOk;
 
-			if (DrxViewsManager.instance().getTemporary3DView(ref temporary3DView) == ResultStatus.eFailed)
-				return ResultStatus.eFailed;
+			if (DrxViewsManager.instance().getTemporary3DView(ref temporary3DView) == ResultStatus.kFail)
+				return ResultStatus.kFail;
 
 			this.mView3D.setElement(temporary3DView);
 
 			if (mView3D.ElementId == null)
-				return ResultStatus.eNullData;
+				return ResultStatus.kNullReference;
 			else
-				return ResultStatus.eOK;
+				return ResultStatus.kOk;
 		}
 	}
 }

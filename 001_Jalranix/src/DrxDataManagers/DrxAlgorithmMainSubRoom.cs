@@ -24,16 +24,16 @@ namespace Jalranix.DrxDataManagers
         {
             if(null == mRoomManager)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             mStepNumber = mRooms.Size;
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
             base.end();
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -54,11 +54,11 @@ namespace Jalranix.DrxDataManagers
 		public override ResultStatus init()
 		{
 			if (mRoomManager == null)
-				return ResultStatus.eNullData;
+				return ResultStatus.kNullReference;
 
 			mStepNumber = mRooms.Size;
 
-			ResultStatus result = ResultStatus.eOK;
+			ResultStatus result = ResultStatus.kOk;
 
 			return result;
 		}
@@ -67,7 +67,7 @@ namespace Jalranix.DrxDataManagers
 		{
 			base.end();
 
-			ResultStatus result = ResultStatus.eOK;
+			ResultStatus result = ResultStatus.kOk;
 			return result;
 		}
 		public void set(DrxElementIdArray rooms)

@@ -123,7 +123,7 @@ namespace Jalranix.DrxDataManagers
                 // Without a last edited calculation type there is nothing to compute, so the
                 // command stops here and options data is not synchronized.
                 if (lAreaCalculationType == null)
-                    return ResultStatus.kInvalidParameters;
+                    return ResultStatus.kInvalidInput;
 
                 lAreaCalculationType.Selection.updateRoomSelection();
 
@@ -138,12 +138,12 @@ namespace Jalranix.DrxDataManagers
             // reported as invalid.
             DrxAreaCalculationOptionsData      lOptionsData            = mOptionsData as DrxAreaCalculationOptionsData;
             if (lOptionsData == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             // update view plan data (via UI)
             lOptionsData.LevelPlanViewData.synchronizeToProject(); 
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         finally
         {
@@ -300,7 +300,7 @@ namespace Jalranix.DrxDataManagers
         // overwrite
         base.resetStandardByProject(standardNew);
 
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
     }
     
     /// <summary>
@@ -344,7 +344,7 @@ namespace Jalranix.DrxDataManagers
             lAreaCalculationType.Selection.RoomGroups.Clear();
 
         // Always reports kNotImplemented even though all handlers were reset.
-        return ResultStatus.kNotImplemented;
+        return ResultStatus.kNotImplementedYet;
     }
     
     /// <summary>
@@ -381,7 +381,7 @@ namespace Jalranix.DrxDataManagers
             lOptionsData.LevelPlanViewData.synchronizeToProject(); // update view plan data (via UI)
         }
 
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
     }
 
 
@@ -392,9 +392,9 @@ namespace Jalranix.DrxDataManagers
     /// </summary>
     public override ResultStatus detectPreviousVersion(ref Modules previousModuleVersion, ref Culture culture, ref int standard)
     {
-        if (DrxAreaCalculationManager.instance().getProjectCulture(Modules.kArea, ref culture) == ResultStatus.kSucceeded)
+        if (DrxAreaCalculationManager.instance().getProjectCulture(Modules.kArea, ref culture) == ResultStatus.kOk)
         {
-            ResultStatus eResultStatus = ResultStatus.kNotAvailable;
+            ResultStatus eResultStatus = ResultStatus.kNotSet;
 
             previousModuleVersion = Modules.kArea;
             switch((int)culture)
@@ -407,7 +407,7 @@ namespace Jalranix.DrxDataManagers
                     break;
                 default:
                     DrxUtil.dbgMessage("DrxAreaCalculationInternationalizationManager::detectPreviousVersion - Invalid project culture for previous module version!");
-                    return ResultStatus.kUndefined;
+                    return ResultStatus.kNotSet;
             }
 
             // On a recognized culture this returns kNotAvailable, not kSucceeded, while
@@ -416,7 +416,7 @@ namespace Jalranix.DrxDataManagers
         }
 
 
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
     }
 
 
@@ -439,7 +439,7 @@ namespace Jalranix.DrxDataManagers
     {
         try
         {
-            return ResultStatus.kNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
         finally
         {

@@ -85,12 +85,12 @@ namespace Jalranix.DrxDataManagers
             }
             else
             {
-                return DrxEnums.ResultStatus.kNotImplemented;
+                return DrxEnums.ResultStatus.kNotImplementedYet;
             }
 
             if (standardData == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             DrxICustomManager customManager = DrxAreaCalculationInternationalizationManager.instance().CustomManager;
@@ -101,7 +101,7 @@ namespace Jalranix.DrxDataManagers
                 customManager.createData(standardData, ref userCustomData, dataType);
             }
 
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -122,12 +122,12 @@ namespace Jalranix.DrxDataManagers
             }
             else
             {
-                return DrxEnums.ResultStatus.kNotImplemented;
+                return DrxEnums.ResultStatus.kNotImplementedYet;
             }
 
             if (standardAlgorithm == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             DrxICustomManager customManager = DrxAreaCalculationInternationalizationManager.instance().CustomManager;
@@ -138,7 +138,7 @@ namespace Jalranix.DrxDataManagers
                 customManager.createAlgorithm(standardAlgorithm, ref userCustomAlgorithm, algorithmType);
             }
 
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         public virtual DrxICustomManager getWorkingCustomManager()
@@ -160,7 +160,7 @@ namespace Jalranix.DrxDataManagers
         {
             if (projectResourceHandlerArray == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             projectResourceHandlerArray.add(DrxDissectionManager.instance().DissectionTagFamily);
@@ -247,7 +247,7 @@ namespace Jalranix.DrxDataManagers
 
             projectResourceHandlerArray.add(DrxAreaTagManager.instance().FinishMaterialFamily);
 
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         public virtual DrxEnums.ResultStatus registerDataManagers(
@@ -256,7 +256,7 @@ namespace Jalranix.DrxDataManagers
         {
             if (importDataInstance == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             // A full import registers all five room and area managers; a local import registers
@@ -275,7 +275,7 @@ namespace Jalranix.DrxDataManagers
                 importDataInstance.add(DrxFloorManager.instance());
             }
 
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -284,14 +284,14 @@ namespace Jalranix.DrxDataManagers
         /// </summary>
         public virtual DrxEnums.ResultStatus purgeProjectResourceData(DrxEnums.Modules module)
         {
-            DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kSuccess;
+            DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kOk;
 
             if (module == DrxEnums.Modules.kAreaCalculation)
             {
                 DrxElementIdArray groupArray = new DrxElementIdArray();
                 resultStatus = DrxCacheManager.getElementsByClass(typeof(Autodesk.Revit.DB.Group), true, false, groupArray);
 
-                if (resultStatus != DrxEnums.ResultStatus.kSuccess)
+                if (resultStatus != DrxEnums.ResultStatus.kOk)
                 {
                     return resultStatus;
                 }
@@ -602,7 +602,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>

@@ -19,17 +19,17 @@ namespace Jalranix.DrxDataManagers
 
         public virtual ResultStatus fixClonedElementData(DrxParametersData data)
         {
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getWorkingElementData(WorkingElementDataContext context, DrxElementHandlerManagerData elementHandlerManagerData)
         {
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getData(WorkingElementDataContext context, Element elem, ref object data)
         {
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// ***** singleton *****
@@ -68,19 +68,19 @@ namespace Jalranix.DrxDataManagers
         {
             if (null == owningElement)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             DrxResourceManager resManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation);
             if (null == resManager)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             FamilyInstance tag = null;
 
             ResultStatus status = mFinishMaterialFamily.getFamilyTypes();
-            if (ResultStatus.kSucceeded != status)
+            if (ResultStatus.kOk != status)
             {
                 return status;
             }
@@ -109,7 +109,7 @@ namespace Jalranix.DrxDataManagers
             type = element as FamilySymbol;
             if (null == type)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             // The location is computed before the new tag is recorded, so a floor-area tag is not
@@ -142,12 +142,12 @@ namespace Jalranix.DrxDataManagers
         {
             if (null == owningElement)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             if (null == exportToScheduleElement)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             XYZ schedTagLocation = XYZ.Zero;
@@ -181,7 +181,7 @@ namespace Jalranix.DrxDataManagers
         {
             if (null == owningElement)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             DrxAreaCalculationOptionsData areaCalculationData = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
@@ -194,7 +194,7 @@ namespace Jalranix.DrxDataManagers
             LocationPoint locationPoint = owningElement.Location as LocationPoint;
             if (null == locationPoint)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             // An owner sitting exactly at the origin is itself moved 0.001 along X, so the model
@@ -206,7 +206,7 @@ namespace Jalranix.DrxDataManagers
                 locationPoint = owningElement.Location as LocationPoint;
                 if (null == locationPoint)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
             }
 
@@ -323,7 +323,7 @@ namespace Jalranix.DrxDataManagers
                 } //floor area
             }//using ownerViewId dispose
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         } //getScheduleTagLocation
 
         public ResultStatus toggleHide()
@@ -336,7 +336,7 @@ namespace Jalranix.DrxDataManagers
         {
             mFinishMaterialFamily.reset();
             mTemporaryAnnotationTagFamily.reset();
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         private readonly DrxFamily mFinishMaterialFamily = null;
@@ -363,14 +363,14 @@ namespace Jalranix.DrxDataManagers
             mExportedRooms.removeAll();
             mFloorAreaTags.removeAll();
             mViewPlanElevations.removeAll();
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus markRoomExported(Element room)
         {
             if (null == room)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             // Rooms are keyed by their integer element id.
@@ -391,10 +391,10 @@ namespace Jalranix.DrxDataManagers
         {
             if (null == scheduleTag)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             mFloorAreaTags.add(scheduleTag.Id.IntegerValue);
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -43,16 +43,16 @@ namespace Jalranix.DrxDataManagers
         public ResultStatus newInstance(Curve geometryCurve, Level level, Colors color, ref DetailCurve detailCurve)
         {
             if (geometryCurve == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (level == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             ViewPlan vp = null;
 
             ResultStatus rs = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.LevelPlanViewData.getActiveViewPlanForLevel(level, ref vp);
             if (vp == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             try
             {
@@ -100,7 +100,7 @@ namespace Jalranix.DrxDataManagers
             // passes this check.
             DetailCurve detCurve = detailCurve;
             if (detCurve == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (color != Colors.msNone)
                 DrxUtil.setElementColor(detCurve, color, vp);
@@ -128,37 +128,37 @@ namespace Jalranix.DrxDataManagers
         ResultStatus newInstance(XYZ location, AnnotationSymbolType annotationSymbolType, Level level,
                                           Colors color, View view, ref AnnotationSymbol outAS)
         {
-            ResultStatus rs = ResultStatus.msSucceeded;
+            ResultStatus rs = ResultStatus.kOk;
 
             if (location == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (annotationSymbolType == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (level == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (view == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             try
             {
                 ElementId viewElementId = view.Id;
                 if (viewElementId == null)
-                    return ResultStatus.msFailed;
+                    return ResultStatus.kFail;
 
                 ElementId createdElementId = DrxContext.currentContext().document().Create.NewFamilyInstance(location, annotationSymbolType, view).Id;
 
                 if (createdElementId == null)
-                    return ResultStatus.msFailed;
+                    return ResultStatus.kFail;
 
                 Element createdElement = DrxContext.currentContext().document().GetElement(createdElementId);
 
                 AnnotationSymbol outAS2  = createdElement as AnnotationSymbol;
 
                 if (outAS2 == null)
-                    return ResultStatus.msFailed;
+                    return ResultStatus.kFail;
 
                 outAS = outAS2;
 
@@ -167,9 +167,9 @@ namespace Jalranix.DrxDataManagers
             }
             catch (Exception)
             {
-                return ResultStatus.msFailed;
+                return ResultStatus.kFail;
             }
-            return ResultStatus.msSucceeded;
+            return ResultStatus.kOk;
         }
         #endregion
 

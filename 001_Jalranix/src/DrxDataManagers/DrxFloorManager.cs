@@ -27,7 +27,7 @@ namespace Jalranix.DrxDataManagers {
         /// </summary>
         public virtual DrxEnums.ResultStatus getWorkingElementData(DrxEnums.WorkingElementDataContext context, DrxElementHandlerManagerData elementHandlerManagerData) {
             if (elementHandlerManagerData == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
             if (context == DrxEnums.WorkingElementDataContext.creationData) {
                 elementHandlerManagerData.add(mFloorAreaFamily, null);
@@ -37,7 +37,7 @@ namespace Jalranix.DrxDataManagers {
             } else if (context == DrxEnums.WorkingElementDataContext.legacyData) {
                 elementHandlerManagerData.add(mFloorAreaFamilyACL, mFloorAreaFamily);
             }
-            return DrxEnums.ResultStatus.ok;
+            return DrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Deletes the cloned element only when the data is exactly DrxFloorData, not a subclass.
@@ -45,16 +45,16 @@ namespace Jalranix.DrxDataManagers {
         /// </summary>
         public virtual DrxEnums.ResultStatus fixClonedElementData(DrxParametersData data) {
             if (data == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
             if (data.Element == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
             DrxEnums.ResultStatus LoFloorBase;
             if (data.GetType() == typeof(DrxFloorData)) {
                 LoFloorBase = DrxUtil.deleteElement(data.Element, true);
             } else {
-                LoFloorBase = DrxEnums.ResultStatus.invalidParameter;
+                LoFloorBase = DrxEnums.ResultStatus.kInvalidInput;
             }
             return LoFloorBase;
         }
@@ -73,18 +73,18 @@ namespace Jalranix.DrxDataManagers {
                 // than this. A missing array, resource manager, frame name or options all give
                 // invalidElement.
                 if (loArray == null) {
-                    return DrxEnums.ResultStatus.invalidElement;
+                    return DrxEnums.ResultStatus.kInvalidData;
                 }
                 if (prResourceManager == null) {
-                    return DrxEnums.ResultStatus.invalidElement;
+                    return DrxEnums.ResultStatus.kInvalidData;
                 }
 
                 string brFloorFrameStr = prResourceManager.getString("ParamFloorAreaTagTypeFrameHeight");
                 if (brFloorFrameStr == null) {
-                    return DrxEnums.ResultStatus.invalidElement;
+                    return DrxEnums.ResultStatus.kInvalidData;
                 }
                 if (acoptions == null) {
-                    return DrxEnums.ResultStatus.invalidElement;
+                    return DrxEnums.ResultStatus.kInvalidData;
                 }
 
                 //security because remove works on internal iterator and so index is incremented, on some collection it crashes (example element.AvailableDrxParameterName), we use at + removeAt (instead of remove) in this function.
@@ -113,7 +113,7 @@ namespace Jalranix.DrxDataManagers {
                     loIndex--;
                 }
             }
-            return DrxEnums.ResultStatus.ok;
+            return DrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Rebuilds a floor area tag from imported or cloned data at its stored location and owner
@@ -121,9 +121,9 @@ namespace Jalranix.DrxDataManagers {
         /// </summary>
         public virtual DrxEnums.ResultStatus setData(DrxEnums.WorkingElementDataContext context, DrxImportData data) {
             DrxPersistencyContext loPersistencyContext = null;
-            DrxEnums.ResultStatus lrStatus = DrxEnums.ResultStatus.ok;
+            DrxEnums.ResultStatus lrStatus = DrxEnums.ResultStatus.kOk;
             if (data == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
             if ((context == DrxEnums.WorkingElementDataContext.cloneData) || (context == DrxEnums.WorkingElementDataContext.legacyData)) {
                 //FILLS RESULT DATA
@@ -131,7 +131,7 @@ namespace Jalranix.DrxDataManagers {
                 DrxAreaCalculationOptionsData acoptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 
                 if (parameters == null) {
-                    return DrxEnums.ResultStatus.invalidElement;
+                    return DrxEnums.ResultStatus.kInvalidData;
                 }
 
                 if ((context != DrxEnums.WorkingElementDataContext.cloneData) || (acoptions == null) || (153 != acoptions.CurrentStandard)) {
@@ -156,7 +156,7 @@ namespace Jalranix.DrxDataManagers {
             return lrStatus;
         }
         public virtual DrxEnums.ResultStatus endSetData(DrxEnums.WorkingElementDataContext context) {
-            return DrxEnums.ResultStatus.ok;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace Jalranix.DrxDataManagers {
             AnnotationSymbol loFloorAreaTag = null;
 
             if (floorAreaData == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
 
             if (floorAreaTag != null) {
@@ -200,7 +200,7 @@ namespace Jalranix.DrxDataManagers {
                 loAnnotationSymbolType = mFloorAreaFamily.FirstAnnotationSymbolType;
             }
             if (loAnnotationSymbolType == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
             // With no existing tag and no tagLocation, the tag is placed at the origin.
             if (tagLocation != null) {
@@ -232,7 +232,7 @@ namespace Jalranix.DrxDataManagers {
                 lrStatus = DrxElementFactory.instance().newInstance(loPointXYZ, loAnnotationSymbolType, loLevel, DrxEnums.Colors.bluePurple, ref loFloorAreaTag);
             }
             if (loFloorAreaTag == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
 
             floorArea = loFloorAreaTag;
@@ -264,12 +264,12 @@ namespace Jalranix.DrxDataManagers {
         /// </summary>
         public unsafe DrxEnums.ResultStatus getElementConstructionArea(Element element, double* area) {
             if (element == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
 
             DrxGeProfile LoProfile = DrxFullGeometryManager.instance().getProjectedProfile(element, true);
             if (LoProfile == null) {
-                return DrxEnums.ResultStatus.invalidParameter;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             DrxGeProfile LoOuterContour;
@@ -282,12 +282,12 @@ namespace Jalranix.DrxDataManagers {
             }
 
             if (LoOuterContour == null) {
-                return DrxEnums.ResultStatus.invalidParameter;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             *area = LoOuterContour.Area;
 
-            return DrxEnums.ResultStatus.ok;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         public void reset() {

@@ -37,7 +37,7 @@ namespace Jalranix.DrxDataManagers
         public virtual ResultStatus computeOutputData(DrxFloorData floorData, DrxFlaGFADataArray datasGFA)
         {
             double factor = 0;
-            ResultStatus aRes = ResultStatus.kSucceeded;
+            ResultStatus aRes = ResultStatus.kOk;
             object aDataObj = null;
             string levelName = null;
             DrxFlaGFAData aData = null;
@@ -289,7 +289,7 @@ namespace Jalranix.DrxDataManagers
             // that a group that ends up containing itself cannot recurse forever.
             if (callLevel >= 50)
             {
-                return ResultStatus.kRecursiveGroup;
+                return ResultStatus.kError;
             }
             if (null == group)
             {
@@ -303,7 +303,7 @@ namespace Jalranix.DrxDataManagers
             // 1. get the room group data of the selected room group
             DrxRoomGroupData roomGroupData = null;
             ResultStatus aRes = DrxRoomGroupManager.instance().getRoomGroupData(group, ref roomGroupData);
-            if (ResultStatus.kSucceeded != aRes)
+            if (ResultStatus.kOk != aRes)
             {
                 return aRes;
             }
@@ -367,12 +367,12 @@ namespace Jalranix.DrxDataManagers
             // group nesting.
             if (callLevel >= 50)
             {
-                return ResultStatus.kRecursiveGroup;
+                return ResultStatus.kError;
             }
             DrxRoomDataForExport aRoomDataForLine2BV = null;
 
             // 1. get the room group data of the selected room group
-            ResultStatus aRes = ResultStatus.kSucceeded;
+            ResultStatus aRes = ResultStatus.kOk;
             if (null == outputGroupData)
             {
                 return ResultStatus.kInvalidData;
@@ -393,9 +393,9 @@ namespace Jalranix.DrxDataManagers
                         {
                             // Deleted or missing groups still have their elements walked. Only
                             // other failures abort the update and are passed back to the caller.
-                            case ResultStatus.kSucceeded:
-                            case ResultStatus.kElementIsDeleted:
-                            case ResultStatus.kElementNotFound:
+                            case ResultStatus.kOk:
+                            case ResultStatus.kElementReferencesLost:
+                            case ResultStatus.kNotFound:
                                 {
                                     DrxElementIdArray theElements = theRoomGroupData.Elements;
                                     _update2BVFormGroup(callLevel + 1, ref theElements, ref outputGroupData);
@@ -445,7 +445,7 @@ namespace Jalranix.DrxDataManagers
         protected virtual ResultStatus _computeGFA([MarshalAs(UnmanagedType.U1)]bool bFormulas, DrxFloorData floorData, DrxFlaGFAData GFAData, DrxFlaGFADataArray datasGFA)
         {
             Level aLevel = null;
-            ResultStatus aRes = ResultStatus.kSucceeded;
+            ResultStatus aRes = ResultStatus.kOk;
 
             // get resource manager
             DrxResourceManager aResMan = DrxResourceManagerProvider.getResourceManager(Modules.kFLA);
@@ -494,7 +494,7 @@ namespace Jalranix.DrxDataManagers
                 else
                 {
                     aRes = DrxUtil.getLevel(aRoomData.Element, ref aLevel);
-                    if (ResultStatus.kSucceeded == aRes && null != aLevel)
+                    if (ResultStatus.kOk == aRes && null != aLevel)
                     {
                         levelName = aLevel.Name;
                     }
@@ -903,7 +903,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
     }
 }

@@ -24,7 +24,7 @@ namespace Jalranix.DrxDataManagers
         /// </summary>
         public override ResultStatus computeOutputData(DrxFloorData floorData, DrxFlaGFADataArray datasGFA)
         {
-            ResultStatus eStatus = ResultStatus.kSuccess;
+            ResultStatus eStatus = ResultStatus.kOk;
             string sLevel = null;
             object oData = null;
             DrxFlaGFAData GFAData = null;
@@ -58,7 +58,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFAPerGFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (GFAData.mPerNFA.CustomDataArray.size() > 0)
@@ -68,7 +68,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFAPerNFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (GFAData.mPerCFA.CustomDataArray.size() > 0)
@@ -78,7 +78,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFAPerCFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (GFAData.mTotalGFA.CustomDataArray.size() > 0)
@@ -88,7 +88,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFATotalGFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (GFAData.mTotalNFA.CustomDataArray.size() > 0)
@@ -98,7 +98,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFATotalNFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (GFAData.mTotalCFA.CustomDataArray.size() > 0)
@@ -108,7 +108,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFATotalCFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     // The base for every share is this level's gross floor area read for kR_S.
@@ -169,7 +169,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFAPerGFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (datasGFA.mPerNFA.CustomDataArray.size() > 0)
@@ -179,7 +179,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFAPerNFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (datasGFA.mPerCFA.CustomDataArray.size() > 0)
@@ -189,7 +189,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFAPerCFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (datasGFA.mTotalGFA.CustomDataArray.size() > 0)
@@ -199,7 +199,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFATotalGFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (datasGFA.mTotalNFA.CustomDataArray.size() > 0)
@@ -209,7 +209,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFATotalNFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (datasGFA.mTotalCFA.CustomDataArray.size() > 0)
@@ -219,7 +219,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFATotalCFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             double totalGFATotal = datasGFATotalGFATotal.getAreaByEnclosure(RoomEnclosure.kR_S);
@@ -292,17 +292,17 @@ namespace Jalranix.DrxDataManagers
             // end.
             if (callLevel >= 50)
             {
-                return ResultStatus.kTooManyRecursions;
+                return ResultStatus.kError;
             }
 
             if (null == group)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (null == outputGroupData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxRoomDataForExport outputData = null;
@@ -310,7 +310,7 @@ namespace Jalranix.DrxDataManagers
 
             DrxRoomGroupData groupData = null;
             eStatus = DrxRoomGroupManager.instance().getRoomGroupData(group, ref groupData);
-            if (eStatus != ResultStatus.kSuccess)
+            if (eStatus != ResultStatus.kOk)
             {
                 return eStatus;
             }
@@ -324,7 +324,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == outputGroupData.mRoomGroupData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             foreach (Autodesk.Revit.DB.Element element in groupData.Elements)
@@ -376,16 +376,16 @@ namespace Jalranix.DrxDataManagers
         {
             if (callLevel >= 50)
             {
-                return ResultStatus.kTooManyRecursions;
+                return ResultStatus.kError;
             }
 
             DrxRoomGroupData groupData = null;
             DrxRoomDataForExport outputData = null;
-            ResultStatus eStatus = ResultStatus.kSuccess;
+            ResultStatus eStatus = ResultStatus.kOk;
 
             if (null == outputGroupData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             foreach (Autodesk.Revit.DB.Element element in elements)
@@ -401,8 +401,8 @@ namespace Jalranix.DrxDataManagers
                         // kSuccess. Any other status ends the whole update and is returned.
                         switch (eStatus)
                         {
-                            case ResultStatus.kSuccess:
-                            case ResultStatus.kDBOperationFailed:
+                            case ResultStatus.kOk:
+                            case ResultStatus.kFail:
                             case ResultStatus.kNone:
                                 DrxElementIdArray subGroupElements = groupData.Elements;
                                 _update2BVFormGroup(callLevel + 1,
@@ -423,7 +423,7 @@ namespace Jalranix.DrxDataManagers
                     // because rooms found at any depth are exported against it.
                     if (null == outputGroupData.mRoomGroupData)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
                     eStatus = DrxRoomManager.instance().getRoomDataForExport(room, outputGroupData.mRoomGroupData.Element, ref outputData);
 
@@ -448,13 +448,13 @@ namespace Jalranix.DrxDataManagers
             DrxFlaGFAData GFAData, 
             DrxFlaGFADataArray datasGFA)
         {
-            ResultStatus eStatus = ResultStatus.kSuccess;
+            ResultStatus eStatus = ResultStatus.kOk;
             Level level = null;
 
             DrxResourceManager resManager = DrxResourceManagerProvider.getResourceManager(Modules.kModuleAreaCalc);
             if (null == resManager)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             string sXLS_CFA_PREFIX = resManager.getString("XLS_CFA_PREFIX");
@@ -499,7 +499,7 @@ namespace Jalranix.DrxDataManagers
                 else
                 {
                     eStatus = DrxUtil.getLevel(roomData.Element, ref level);
-                    if ((ResultStatus.kSuccess == eStatus) && (null != level))
+                    if ((ResultStatus.kOk == eStatus) && (null != level))
                     {
                         sLevel = level.Name;
                     }
@@ -801,48 +801,48 @@ namespace Jalranix.DrxDataManagers
 
             if (null == categoryFactoryData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (null == roomData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (null == flaNFAData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (null == flaNFADataArray)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             //used for both Room
             DrxDeuFlaNFATotalsDataDIN277_2016 NFATotalGFACategoryInfo = DrxDeuFlaNFATotalsDataDIN277_2016.getFromStringArrayAsInfo(categoryFactoryData.AreaTypeDIN277_2016, flaNFAData.mTotalsByType);
             if (null == NFATotalGFACategoryInfo)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxDeuFlaNFATotalsDataDIN277_2016 NRASubdividionCategoryInfo = DrxDeuFlaNFATotalsDataDIN277_2016.getFromStringArrayAsInfo(categoryFactoryData.NRASubdivisionDIN277_2016, flaNFAData.mTotalsByNFADivision);
             if (null == NRASubdividionCategoryInfo)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             //used for the Floor
             DrxDeuFlaNFATotalsDataDIN277_2016 NFATotalsByTypeCategoryInfo = DrxDeuFlaNFATotalsDataDIN277_2016.getFromStringArrayAsInfo(categoryFactoryData.AreaTypeDIN277_2016, flaNFADataArray.mTotalsByType);
             if (null == NFATotalsByTypeCategoryInfo)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxDeuFlaNFATotalsDataDIN277_2016 NFATotalsByNFASubDivisionCategoryInfo = DrxDeuFlaNFATotalsDataDIN277_2016.getFromStringArrayAsInfo(categoryFactoryData.NRASubdivisionDIN277_2016, flaNFADataArray.mTotalsByNFADivision);
             if (null == NFATotalsByNFASubDivisionCategoryInfo)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             RoomState roomState = DrxRoomManager.instance().getRoomState(roomData.Element as Autodesk.Revit.DB.Architecture.Room);
@@ -912,7 +912,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -29,17 +29,17 @@ namespace Jalranix.DrxDataManagers
         public DrxOutputManagerInt() { }
         virtual public ResultStatus doIIBVFormOutput(DrxAreaCalculationType type, DrxFla2BVDataArray data)
         {
-            return ResultStatus.notImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         virtual public ResultStatus doWoflVFormOutput(DrxAreaCalculationType type, DrxFla2BVDataArray data)
         {
-            return ResultStatus.notImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         virtual public ResultStatus computeOutputData(DrxFloorData floorData, DrxFlaGFADataArray datasGFA)
         {
-            ResultStatus ret = ResultStatus.success;
+            ResultStatus ret = ResultStatus.kOk;
 
             DrxFlaGFAData       data = null;
             string str = null;
@@ -117,25 +117,25 @@ namespace Jalranix.DrxDataManagers
             // recursion.
             if (callLevel >= 50)
             {
-                return ResultStatus.circularReference;
+                return ResultStatus.kError;
             }
 
             if (group == null)
             {
-                return ResultStatus.invalidData;
+                return ResultStatus.kInvalidData;
             }
 
             if (outputGroupData == null)
             {
-                return ResultStatus.invalidData;
+                return ResultStatus.kInvalidData;
             }
             
-            ResultStatus ret = ResultStatus.success;
+            ResultStatus ret = ResultStatus.kOk;
             DrxRoomGroupData groupData = null;
             DrxRoomDataForExport roomDataForExport = null;
 
             ret = DrxRoomGroupManager.instance().getRoomGroupData(group, ref groupData);
-            if (ret != ResultStatus.success)
+            if (ret != ResultStatus.kOk)
             {
                 return ret;
             }
@@ -149,7 +149,7 @@ namespace Jalranix.DrxDataManagers
 
             if (outputGroupData.mRoomGroupData == null)
             {
-                return ResultStatus.invalidData;
+                return ResultStatus.kInvalidData;
             }
             
             foreach (Element e in groupData.Elements)
@@ -199,15 +199,15 @@ namespace Jalranix.DrxDataManagers
             // The same depth limit of 50 guards this recursion against circular group nesting.
             if (callLevel >= 50)
             {
-                return ResultStatus.circularReference;
+                return ResultStatus.kError;
             }
 
             DrxRoomDataForExport data = null;
-            ResultStatus ret = ResultStatus.success;
+            ResultStatus ret = ResultStatus.kOk;
 
             if (outputGroupData == null)
             {
-                return ResultStatus.invalidData;
+                return ResultStatus.kInvalidData;
             }
 
             DrxRoomGroupData roomGroupData = null;
@@ -230,9 +230,9 @@ namespace Jalranix.DrxDataManagers
                     {
                         // A group that differs from the model data or is missing from the lookup
                         // is still walked; any other status aborts.
-                        case ResultStatus.groupDiffersFromRevitData:
-                        case ResultStatus.groupNotInLookUpArray:
-                        case ResultStatus.success:
+                        case ResultStatus.kInvalidData:
+                        case ResultStatus.kNotFound:
+                        case ResultStatus.kOk:
                             DrxElementIdArray mb = roomGroupData.Elements;
                             _update2BVFormGroup(callLevel + 1, ref mb, ref outputGroupData);
                             break;
@@ -262,11 +262,11 @@ namespace Jalranix.DrxDataManagers
 
         protected ResultStatus _computeGFA ( [MarshalAs (UnmanagedType.U1)] bool bFormulas, DrxFloorData floorData, DrxFlaGFAData GFAData, DrxFlaGFADataArray datasGFA)
         {
-            ResultStatus ret = ResultStatus.success;
+            ResultStatus ret = ResultStatus.kOk;
             DrxResourceManager rmgr = DrxResourceManagerProvider.getResourceManager(Modules.flaGFA);
             if ((object)null == rmgr)
             {
-                return ResultStatus.invalidData;
+                return ResultStatus.kInvalidData;
             }
 
             string str5 = rmgr.getString("XLS_CFA_PREFIX");
@@ -294,7 +294,7 @@ namespace Jalranix.DrxDataManagers
                 else
                 {
                     ret = DrxUtil.getLevel(roomData.Element, ref pLevel);
-                    if ((ret == ResultStatus.success) && (pLevel != null))
+                    if ((ret == ResultStatus.kOk) && (pLevel != null))
                     {
                         str3 = pLevel.Name;
                     }
@@ -462,22 +462,22 @@ namespace Jalranix.DrxDataManagers
                                                         DrxFlaNFAData flaNFAData,
                                                         DrxFlaNFADataArray flaNFADataArray)
         {
-            ResultStatus ret = ResultStatus.success;
+            ResultStatus ret = ResultStatus.kOk;
 
 
             if (roomData == null)
             {
-                return ResultStatus.invalidData;
+                return ResultStatus.kInvalidData;
             }
 
             if (flaNFAData == null)
             {
-                return ResultStatus.invalidData;
+                return ResultStatus.kInvalidData;
             }
 
             if (flaNFADataArray == null)
             {
-                return ResultStatus.invalidData;
+                return ResultStatus.kInvalidData;
             }
 
             // Totals are grouped by category comments both for this data and for the whole array,
@@ -486,14 +486,14 @@ namespace Jalranix.DrxDataManagers
 
             if (totalsData == null)
             {
-                return ResultStatus.invalidData;
+                return ResultStatus.kInvalidData;
             }
 
             DrxFlaNFATotalsData totalsDataArr = DrxFlaNFATotalsData.getFromStringArrayAsInfo(roomData.CategoryData.Comments, flaNFADataArray.mTotalsByComments);
 
             if (totalsDataArr == null)
             {
-                return ResultStatus.invalidData;
+                return ResultStatus.kInvalidData;
             }
 
             // Sub-rooms of a room that is not placed add nothing, and neither does the room
@@ -546,7 +546,7 @@ namespace Jalranix.DrxDataManagers
                 flaNFADataArray.mTotals.addArea(roomData[AreaCalculationType.kNFA]);
             }
                         
-            ret = ResultStatus.success;
+            ret = ResultStatus.kOk;
 
             return ret;
         }        

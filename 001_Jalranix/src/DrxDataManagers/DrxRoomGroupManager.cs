@@ -38,7 +38,7 @@ namespace Jalranix.DrxDataManagers
       {
          if (elementHandlerManagerData == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          if (context == WorkingElementDataContext.wedcGetElement)
@@ -55,7 +55,7 @@ namespace Jalranix.DrxDataManagers
             elementHandlerManagerData.add(mRoomGroupFamilyACL, mRoomGroupFamily);
          }
 
-         return ResultStatus.success;
+         return ResultStatus.kOk;
       }
 
     public virtual ResultStatus getData(WorkingElementDataContext context, Autodesk.Revit.DB.Element elem, ref object data)
@@ -66,7 +66,7 @@ namespace Jalranix.DrxDataManagers
 
         if (elem == null)
         {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
         }
 
         switch (context)
@@ -87,7 +87,7 @@ namespace Jalranix.DrxDataManagers
                         // This check comes first for both the get and the clone paths.
                         if (grp != null)
                         {
-                            resultStatus = ResultStatus.add_to_room_group_annot_symbol_is_assigned_to_group;
+                            resultStatus = ResultStatus.kAlreadyInList;
                         }
                         else
                         {
@@ -105,7 +105,7 @@ namespace Jalranix.DrxDataManagers
 
                                 if (importData == null)
                                 {
-                                    return ResultStatus.getData_unknown_failure;
+                                    return ResultStatus.kFail;
                                 }
 
                                 importData.ParametersData = roomGroupData;
@@ -163,7 +163,7 @@ namespace Jalranix.DrxDataManagers
                     }
                     else
                     {
-                        resultStatus = ResultStatus.incompatible_dynamic_cast;
+                        resultStatus = ResultStatus.kNotCompatible;
                         data = null;
                     }
                 }
@@ -181,7 +181,7 @@ namespace Jalranix.DrxDataManagers
 
                             if (grp != null)
                             {
-                                resultStatus = ResultStatus.add_to_room_group_annot_symbol_is_assigned_to_group;
+                                resultStatus = ResultStatus.kAlreadyInList;
                             }
                             else
                             {
@@ -197,11 +197,11 @@ namespace Jalranix.DrxDataManagers
 
                                 // Only a missing element and a user cancel stop the clone; any
                                 // other failure status still goes on to build the import data.
-                                if (resultStatus == ResultStatus.elementNotFound)
+                                if (resultStatus == ResultStatus.kNotFound)
                                 {
                                     return resultStatus;
                                 }
-                                else if (resultStatus == ResultStatus.statusCancel)
+                                else if (resultStatus == ResultStatus.kTransactionAborted)
                                 {
                                     return resultStatus;
                                 }
@@ -209,7 +209,7 @@ namespace Jalranix.DrxDataManagers
                                 DrxImportData importData = new DrxImportData();
                                 if (importData == null)
                                 {
-                                    return ResultStatus.getData_unknown_failure;
+                                    return ResultStatus.kFail;
                                 }
 
                                 importData.ParametersData = roomGroupData;
@@ -258,13 +258,13 @@ namespace Jalranix.DrxDataManagers
                     }
                     else
                     {
-                        resultStatus = ResultStatus.incompatible_dynamic_cast;
+                        resultStatus = ResultStatus.kNotCompatible;
                         data = null;
                     }
                 }
                 break;
             default:
-                resultStatus = ResultStatus.undefined_mode;
+                resultStatus = ResultStatus.kNotSet;
                 break;
         }
 
@@ -279,15 +279,15 @@ namespace Jalranix.DrxDataManagers
       public virtual ResultStatus fixClonedElementData(DrxParametersData data)
       {
          AnnotationSymbol symbol = null;
-         ResultStatus status = ResultStatus.success;
+         ResultStatus status = ResultStatus.kOk;
 
          if (data == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
          if (data.Element == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          if (data.GetType() == typeof(DrxRoomGroupData))
@@ -303,14 +303,14 @@ namespace Jalranix.DrxDataManagers
 
             if (roomGroupData == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             AnnotationSymbol elementInstance = roomGroupData.Element as AnnotationSymbol;
 
             if (elementInstance == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             // A saved element that still resolves means the original group survives, so no new tag
@@ -321,14 +321,14 @@ namespace Jalranix.DrxDataManagers
                
                     if (annotationSymbolFMF == null)
                     {
-                        return ResultStatus.getData_unknown_failure;
+                        return ResultStatus.kFail;
                     }
 
                     DrxUtil.getLevel(elementInstance, true, ref newElementLevel);
 
                     if (newElementLevel == null)
                     {
-                        return ResultStatus.getData_unknown_failure;
+                        return ResultStatus.kFail;
                     }
 
                     // The status here is not checked; only a null symbol is treated as failure.
@@ -336,7 +336,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (symbol == null)
                     {
-                        return ResultStatus.getData_unknown_failure;
+                        return ResultStatus.kFail;
                     }
 
                if (mbFixClonedElementDataCompleteNew)
@@ -379,7 +379,7 @@ namespace Jalranix.DrxDataManagers
          }
          else
          {
-            status = ResultStatus.incompatible_dynamic_cast;
+            status = ResultStatus.kNotCompatible;
          }
 
          return status;
@@ -387,12 +387,12 @@ namespace Jalranix.DrxDataManagers
 
       public virtual ResultStatus validateData(WorkingElementDataContext context, object data)
       {
-         return ResultStatus.success;
+         return ResultStatus.kOk;
       }
 
       public virtual ResultStatus endSetData(WorkingElementDataContext context)
       {
-         return ResultStatus.success;
+         return ResultStatus.kOk;
       }
 
       /// <summary>
@@ -436,7 +436,7 @@ namespace Jalranix.DrxDataManagers
 
             if (annotationSymbolFMF == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             XYZ point = XYZ.Zero;
@@ -449,14 +449,14 @@ namespace Jalranix.DrxDataManagers
 
             if (symbol == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             DrxCacheTreeRoomGroupData pCachedRoomGroupData = new DrxCacheTreeRoomGroupData();
 
             if (pCachedRoomGroupData == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             pCachedRoomGroupData.mProcessed = false;
@@ -478,7 +478,7 @@ namespace Jalranix.DrxDataManagers
       {
          if (roomGroup == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          ResultStatus resultStatus;
@@ -486,19 +486,19 @@ namespace Jalranix.DrxDataManagers
 
          resultStatus = getRoomGroupFromCache(roomGroup, ref pCachedRoomGroupData);
 
-         if (resultStatus == ResultStatus.RoomGroupFound || resultStatus == ResultStatus.RoomGroupInserted)
+         if (resultStatus == ResultStatus.kFound || resultStatus == ResultStatus.kAdded)
          {
-            resultStatus = ResultStatus.success;
+            resultStatus = ResultStatus.kOk;
          }
 
          if (pCachedRoomGroupData == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          // The sub-room array is rebuilt only when the element exists, so callers can skip this
          // cost with bGetRoomGroupSubRoomDataArray=false.
-         if (resultStatus != ResultStatus.elementNotFound && bGetRoomGroupSubRoomDataArray)
+         if (resultStatus != ResultStatus.kNotFound && bGetRoomGroupSubRoomDataArray)
          {
             resultStatus = getRoomGroupSubRoomDataArray(pCachedRoomGroupData);
          }
@@ -523,18 +523,18 @@ namespace Jalranix.DrxDataManagers
          AnnotationSymbol symbol = roomGroup as AnnotationSymbol;
          if (symbol == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          if (roomGroupData == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          DrxCacheTreeRoomGroupData roomGroupCachedData = getCachedRoomGroupData(roomGroup);
          if (roomGroupCachedData == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          roomGroupData.Elements.Clear();
@@ -548,7 +548,7 @@ namespace Jalranix.DrxDataManagers
 
          if (leaderes == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          int leaderCount = leaderes.Count;
@@ -610,7 +610,7 @@ namespace Jalranix.DrxDataManagers
          leaderes = symbol.GetLeaders();
          if (leaderes == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          int leaderIndex = 0;
@@ -757,19 +757,19 @@ namespace Jalranix.DrxDataManagers
 
          if (elem == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          if (roomGroup == null)  //roomGroup deleted, so cache is invalid
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          resultStatus = getRoomGroupFromCache(roomGroup, ref pCachedRoomGroupData);
 
          if (pCachedRoomGroupData == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          //adds element into the cache (mpTopGroups, mpSubGroups, mpRooms)
@@ -781,14 +781,14 @@ namespace Jalranix.DrxDataManagers
 
             if (pCachedElemRoomGroupData == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             // Checks whether the element is already inside, so the group tree does not gain a
             // duplicate entry.
             if (pCachedRoomGroupData.isInsideRoomGroup(pCachedElemRoomGroupData))
             {
-               return ResultStatus.RoomGroupFound;
+               return ResultStatus.kFound;
             }
 
             // The link goes from child to parent, so the child records the group as its top group.
@@ -806,33 +806,33 @@ namespace Jalranix.DrxDataManagers
             Room pRoom = (Room)elem;
             if (pRoom == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             if (pRoom.Location == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             // Rooms that belong to a Revit group are refused, the same rule that applies to group
             // tags.
-            if (DrxUtil.getGroup(pRoom, ref group) == ResultStatus.success)
+            if (DrxUtil.getGroup(pRoom, ref group) == ResultStatus.kOk)
             {
                if (group != null)
                {
-                  return ResultStatus.addElem_change_where_cc;
+                  return ResultStatus.kRoomIsInRevitGroup;
                }
             }
 
             DrxRoomManager.instance().getRoomFromCache(elem, ref pCachedRoomData);
             if (pCachedRoomData == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             if (pCachedRoomData.isInsideRoomGroup(pCachedRoomGroupData))
             {
-               return ResultStatus.RoomGroupFound;
+               return ResultStatus.kFound;
             }
 
             // Room data is loaded before linking, because later area and leader steps read
@@ -858,19 +858,19 @@ namespace Jalranix.DrxDataManagers
 
          if (elem == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          if (roomGroup == null)  //item deleted, so cache is invalid
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          getRoomGroupFromCache(roomGroup, ref pCachedRoomGroupData);
 
          if (pCachedRoomGroupData == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          if (isRoomGroup(elem) == YesNo.enabled)
@@ -881,7 +881,7 @@ namespace Jalranix.DrxDataManagers
 
             if (pCachedRoomData == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             // The removal is applied on both sides, parent's subgroups and child's top groups, so
@@ -897,25 +897,25 @@ namespace Jalranix.DrxDataManagers
             DrxRoomManager.instance().getRoomFromCache(elem, ref pCachedElemRoomData);
             if (pCachedElemRoomData == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             pCachedRoomGroupData.removeRoom(pCachedElemRoomData);
          }
 
-         return ResultStatus.success;
+         return ResultStatus.kOk;
       }
 
       public ResultStatus getElementsInRoomGroup(Element roomGroup, ElementArray elements)
       {
          if (roomGroup == null)   //item deleted, so cache is invalid
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          if (elements == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          DrxCacheTreeRoomGroupData pCachedRoomGroupData = null;
@@ -924,7 +924,7 @@ namespace Jalranix.DrxDataManagers
 
          if (pCachedRoomGroupData == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          return pCachedRoomGroupData.getElements(elements);
@@ -934,12 +934,12 @@ namespace Jalranix.DrxDataManagers
       {
          if (roomGroup == null)   //item deleted, so cache is invalid
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          if (elements == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          DrxCacheTreeRoomGroupData pCachedRoomGroupData = null;
@@ -948,7 +948,7 @@ namespace Jalranix.DrxDataManagers
 
          if (pCachedRoomGroupData == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          return pCachedRoomGroupData.getAllSubRoomGroups(elements);
@@ -960,7 +960,7 @@ namespace Jalranix.DrxDataManagers
       /// </summary>
       public ResultStatus saveLastUsedRoomGroupNameAndNumber(DrxRoomGroupData roomGroupData, bool bSaveOnlyName)
       {
-         ResultStatus status = ResultStatus.success;
+         ResultStatus status = ResultStatus.kOk;
 
          if (!bSaveOnlyName)
          {
@@ -968,12 +968,12 @@ namespace Jalranix.DrxDataManagers
 
             if (roomGroupData == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             if (areaCalculationOptionsData == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             areaCalculationOptionsData.RoomGroupLastUsedNumber = roomGroupData.Number;
@@ -1008,19 +1008,19 @@ namespace Jalranix.DrxDataManagers
 
          if (mRoomGroupFamily.FirstAnnotationSymbolType == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          if (((FamilySymbol)(mRoomGroupFamily.FirstAnnotationSymbolType)).Family == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          // Deleting the family removes it from the document. Its result is ignored and success is
          // returned.
          DrxUtil.deleteElement(((FamilySymbol)(mRoomGroupFamily.FirstAnnotationSymbolType)).Family, false);
 
-         return ResultStatus.success;
+         return ResultStatus.kOk;
       }
 
       public void removeCachedRoomGroupData(Element roomGroup)
@@ -1054,7 +1054,7 @@ namespace Jalranix.DrxDataManagers
 
          if (elem == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          if (isRoomGroup(elem) == YesNo.enabled)
@@ -1063,7 +1063,7 @@ namespace Jalranix.DrxDataManagers
 
             if (roomGroupCachedData == null)
             {
-               return ResultStatus.getSRAData_has_no_processed_rooms;
+               return ResultStatus.kEmptyArray;
             }
 
             srgData.Name = roomGroupCachedData.mRoomGroupData.Name;
@@ -1081,7 +1081,7 @@ namespace Jalranix.DrxDataManagers
          {
             if (DrxRoomManager.instance().getCachedRoomData(elem) == null)
             {
-               return ResultStatus.getSRAData_has_no_processed_rooms;
+               return ResultStatus.kEmptyArray;
             }
 
             data = null;
@@ -1093,7 +1093,7 @@ namespace Jalranix.DrxDataManagers
 
             if (room == null)
             {
-               return ResultStatus.getData_unknown_failure;
+               return ResultStatus.kFail;
             }
 
             DrxRoomManager.instance().getRoomData(room, ref data);
@@ -1123,21 +1123,21 @@ namespace Jalranix.DrxDataManagers
             }
          }
 
-         return ResultStatus.success;
+         return ResultStatus.kOk;
       }
 
       public ResultStatus getRoomGroupParents(Element roomGroup, DrxArray roomGroupDatas)
       {
          if (roomGroupDatas == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
          
          DrxCacheTreeRoomGroupData pCachedRoomGroupData = getCachedRoomGroupData(roomGroup);
 
          if (pCachedRoomGroupData == null)
          {
-            return ResultStatus.getData_unknown_failure;
+            return ResultStatus.kFail;
          }
 
          // Cleared only after the group has been found, so a failed lookup leaves the caller's
@@ -1154,7 +1154,7 @@ namespace Jalranix.DrxDataManagers
             }
          }
 
-         return ResultStatus.success;
+         return ResultStatus.kOk;
       }
 
       /// <summary>

@@ -47,7 +47,7 @@ namespace Jalranix.DrxDataManagers
     public DrxEnums.ResultStatus setParameter(Element materialSpecialty, Parameters param, ElementId val)
     {
       if (materialSpecialty == null)
-        return DrxEnums.ResultStatus.Drx_InvalidArg;
+        return DrxEnums.ResultStatus.kInvalidInput;
       switch (param)
       {
         case Parameters.eDrxCalculationArea:
@@ -62,14 +62,14 @@ namespace Jalranix.DrxDataManagers
           DrxParameterDefinition pDefn = mParameterDefinitions.getAt((int)param - 92) as DrxParameterDefinition;
           //Check for valid definition
           if (pDefn == null)
-            return DrxEnums.ResultStatus.Drx_InvalidArg;
+            return DrxEnums.ResultStatus.kInvalidInput;
           //Set parameter
           return pDefn.setParameter(materialSpecialty, val);
 
       }
       // Any parameter not listed for this value type is rejected with Drx_NotApplicable rather
       // than written, so each setter overload only accepts ids of its own type.
-      return DrxEnums.ResultStatus.Drx_NotApplicable;
+      return DrxEnums.ResultStatus.kNotExecutable;
     }
 
     /// <summary>
@@ -79,7 +79,7 @@ namespace Jalranix.DrxDataManagers
     public DrxEnums.ResultStatus setParameter(Element materialSpecialty, Parameters param, double val)
     {
       if (materialSpecialty == null)
-        return DrxEnums.ResultStatus.Drx_InvalidArg;
+        return DrxEnums.ResultStatus.kInvalidInput;
       switch (param)
       {
         case Parameters.eDrxOffsetGrowth:
@@ -115,11 +115,11 @@ namespace Jalranix.DrxDataManagers
           DrxParameterDefinition pDefn = mParameterDefinitions.getAt((int)param - 92) as DrxParameterDefinition;
           //Check for valid definition
           if (pDefn == null)
-            return DrxEnums.ResultStatus.Drx_InvalidArg;
+            return DrxEnums.ResultStatus.kInvalidInput;
           //Set parameter
           return pDefn.setParameter(materialSpecialty, val);
       }
-      return DrxEnums.ResultStatus.Drx_NotApplicable;
+      return DrxEnums.ResultStatus.kNotExecutable;
     }
 
     /// <summary>
@@ -129,7 +129,7 @@ namespace Jalranix.DrxDataManagers
     public DrxEnums.ResultStatus setParameter(Element materialSpecialty, Parameters param, int val)
     {
       if (materialSpecialty == null)
-        return DrxEnums.ResultStatus.Drx_InvalidArg;
+        return DrxEnums.ResultStatus.kInvalidInput;
       switch (param)
       {
         case Parameters.eDrxRoomNumber:
@@ -144,11 +144,11 @@ namespace Jalranix.DrxDataManagers
           DrxParameterDefinition pDefn = mParameterDefinitions.getAt((int)param - 92) as DrxParameterDefinition;
           //Check for valid definition
           if (pDefn == null)
-            return DrxEnums.ResultStatus.Drx_InvalidArg;
+            return DrxEnums.ResultStatus.kInvalidInput;
           //Set parameter
           return pDefn.setParameter(materialSpecialty, val);
       }
-      return DrxEnums.ResultStatus.Drx_NotApplicable;
+      return DrxEnums.ResultStatus.kNotExecutable;
     }
 
     /// <summary>
@@ -157,7 +157,7 @@ namespace Jalranix.DrxDataManagers
     public DrxEnums.ResultStatus setParameter(Element materialSpecialty, Parameters param, String val)
     {
       if (materialSpecialty == null)
-        return DrxEnums.ResultStatus.Drx_InvalidArg;
+        return DrxEnums.ResultStatus.kInvalidInput;
       switch (param)
       {
         case Parameters.eDrxSectorId:
@@ -199,11 +199,11 @@ namespace Jalranix.DrxDataManagers
           DrxParameterDefinition pDefn = mParameterDefinitions.getAt((int)param - 92) as DrxParameterDefinition;
           //Check for valid definition
           if (pDefn == null)
-            return DrxEnums.ResultStatus.Drx_InvalidArg;
+            return DrxEnums.ResultStatus.kInvalidInput;
           //Set parameter
           return pDefn.setParameter(materialSpecialty, val);
       }
-      return DrxEnums.ResultStatus.Drx_NotApplicable;
+      return DrxEnums.ResultStatus.kNotExecutable;
     }
 
     //module functions
@@ -211,7 +211,7 @@ namespace Jalranix.DrxDataManagers
     {
       DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.eDrxElement);
       if (!(group != null))
-        return DrxEnums.ResultStatus.Drx_InvalidArg;
+        return DrxEnums.ResultStatus.kInvalidInput;
       // Walks every id from eDrxRoomNumber to eDrxSchemeName, which relies on the ids in that
       // range being consecutive. Ids that are not shared definitions are skipped.
       for (Parameters id = Parameters.eDrxRoomNumber; id <= Parameters.eDrxSchemeName; id = id + 1)
@@ -220,14 +220,14 @@ namespace Jalranix.DrxDataManagers
         if (pDefn != null)
           pDefn.resetProjectResource();
       }
-      return DrxEnums.ResultStatus.Drx_Succeded;
+      return DrxEnums.ResultStatus.kOk;
     }
 
     public DrxEnums.ResultStatus setCultureToProjectResource(DrxEnums.Culture culture)
     {
       DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.eDrxElement);
       if (!(group != null))
-        return DrxEnums.ResultStatus.Drx_InvalidArg;
+        return DrxEnums.ResultStatus.kInvalidInput;
       // The group's culture is set before that of each definition, following the order group
       // first, then members.
       group.setCultureToProjectResource(culture);
@@ -237,7 +237,7 @@ namespace Jalranix.DrxDataManagers
         if (pDefn != null)
           pDefn.setCultureToProjectResource(culture);
       }
-      return DrxEnums.ResultStatus.Drx_Succeded;
+      return DrxEnums.ResultStatus.kOk;
     }
 
     /// <summary>
@@ -427,7 +427,7 @@ namespace Jalranix.DrxDataManagers
       // Reports Drx_InvalidArg when the element group is absent, although the caller passed no
       // argument.
       if (!(group != null))
-        return DrxEnums.ResultStatus.Drx_InvalidArg;
+        return DrxEnums.ResultStatus.kInvalidInput;
       for (int i = 0, number = listParameters.Count; i < number; ++i)
       {
         DrxParameterDefinitionShared pDefn = group.get_ItemById(listParameters[i]) as DrxParameterDefinitionShared;
@@ -435,7 +435,7 @@ namespace Jalranix.DrxDataManagers
         if (pDefn != null)
           DrxParametersManager.instance().checkParameterDefinition(pDefn, true);
       }
-      return DrxEnums.ResultStatus.Drx_Succeded;
+      return DrxEnums.ResultStatus.kOk;
     }
 
     /// <summary>

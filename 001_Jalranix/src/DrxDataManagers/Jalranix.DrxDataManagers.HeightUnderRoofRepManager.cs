@@ -34,7 +34,7 @@ namespace Jalranix.DrxDataManagers
 		{
 			if (elementHandlerManagerData == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 			if (context == WorkingElementDataContext.Default)
 			{
@@ -47,7 +47,7 @@ namespace Jalranix.DrxDataManagers
 				// In the default context both entries have no counterpart.
 				elementHandlerManagerData.add(mHeightUnderRoofFamilyACL, mHeightUnderRoofFamily);
 			}
-			return ResultStatus.OK;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus getData(WorkingElementDataContext context, Autodesk.Revit.DB.Element elem, ref object data)
@@ -55,11 +55,11 @@ namespace Jalranix.DrxDataManagers
 			DrxHeightUnderRoofRepData metData_ = null;
 			DrxHeightUnderRoofLineData metData_2 = null;
 			DrxPersistencyContext drxPersistencyContext = null;
-			ResultStatus result = ResultStatus.OK;
+			ResultStatus result = ResultStatus.kOk;
 			Autodesk.Revit.DB.Group group = null;
 			if (elem == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 			if (context == WorkingElementDataContext.Default)
 			{
@@ -73,21 +73,21 @@ namespace Jalranix.DrxDataManagers
 					DrxUtil.getGroup(elem, ref group);
 					if (group != null)
 					{
-						result = ResultStatus.Excluded;
+						result = ResultStatus.kIgnoreElement;
 					}
 					else
 					{
 						result = getCachedHeightUnderRoofRepData(elem, ref metData_, true);
 						if (metData_ == null)
 						{
-							return ResultStatus.Failed;
+							return ResultStatus.kFail;
 						}
 						data = metData_;
 					}
 				}
 				else if (((object)elem).GetType() != typeof(DetailLine) && ((object)elem).GetType() != typeof(DetailArc))
 				{
-					result = ResultStatus.NotApplicable;
+					result = ResultStatus.kNotExecutable;
 					data = null;
 				}
 				else
@@ -98,21 +98,21 @@ namespace Jalranix.DrxDataManagers
 					elem = DrxContext.currentContext().document().GetElement(elem.Id);
 					if (elem == null)
 					{
-						return ResultStatus.Failed;
+						return ResultStatus.kFail;
 					}
 					DrxUtil.getGroup(elem, ref group);
 					if (group != null)
 					{
-						result = ResultStatus.Excluded;
+						result = ResultStatus.kIgnoreElement;
 					}
 					else
 					{
 						result = getCacheHeightUnderRoofLineData(elem, ref metData_2, true);
 						// ElementNotFound is passed through with null data. Any other status with
 						// no data counts as a failure.
-						if (result != ResultStatus.ElementNotFound && metData_2 == null)
+						if (result != ResultStatus.kNotFound && metData_2 == null)
 						{
-							return ResultStatus.Failed;
+							return ResultStatus.kFail;
 						}
 						data = metData_2;
 					}
@@ -129,7 +129,7 @@ namespace Jalranix.DrxDataManagers
 					{
 						if (((object)elem).GetType() != typeof(DetailLine) && ((object)elem).GetType() != typeof(DetailArc))
 						{
-							result = ResultStatus.NotApplicable;
+							result = ResultStatus.kNotExecutable;
 							data = null;
 						}
 						else
@@ -137,32 +137,32 @@ namespace Jalranix.DrxDataManagers
 							elem = DrxContext.currentContext().document().GetElement(elem.Id);
 							if (elem == null)
 							{
-								return ResultStatus.Failed;
+								return ResultStatus.kFail;
 							}
 							DrxUtil.getGroup(elem, ref group);
 							if (group != null)
 							{
-								result = ResultStatus.Excluded;
+								result = ResultStatus.kIgnoreElement;
 							}
 							else
 							{
 								DrxHeightUnderRoofLineData data3 = new DrxHeightUnderRoofLineData();
 								if (data3 == null)
 								{
-									return ResultStatus.Failed;
+									return ResultStatus.kFail;
 								}
 								drxPersistencyContext.Element = elem;
 								result = data3.getParameters(drxPersistencyContext);
 								// Outdated results stop the import here and are returned before
 								// any import data is built.
-								if (result == ResultStatus.OutdatedElement || result == ResultStatus.OutdatedSoftwareVersion)
+								if (result == ResultStatus.kNotCompatible || result == ResultStatus.kNotCompatible)
 								{
 									return result;
 								}
 								DrxImportData importData = new DrxImportData();
 								if (importData == null)
 								{
-									return ResultStatus.Failed;
+									return ResultStatus.kFail;
 								}
 								importData.ParametersData = data3;
 								// This cast requires a point location. A curve-based element has
@@ -179,21 +179,21 @@ namespace Jalranix.DrxDataManagers
 			}
 			else
 			{
-				result = ResultStatus.ContextNotAvailableYet;
+				result = ResultStatus.kNotSet;
 			}
 			return result;
 		}
 
 		public virtual ResultStatus fixClonedElementData(DrxParametersData data)
 		{
-			ResultStatus result = ResultStatus.OK;
+			ResultStatus result = ResultStatus.kOk;
 			if (data == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 			if (data.Element == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 			// Both this check and the one below use exact types. A cloned symbol is deleted only
 			// when it has lost its room. A cloned line is always deleted.
@@ -202,7 +202,7 @@ namespace Jalranix.DrxDataManagers
 				DrxHeightUnderRoofRepData drxHeightUnderRoofRepData = data as DrxHeightUnderRoofRepData;
 				if (drxHeightUnderRoofRepData == null)
 				{
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 				}
 				if (drxHeightUnderRoofRepData.Room == null)
 				{
@@ -216,19 +216,19 @@ namespace Jalranix.DrxDataManagers
 			else
 			{
 				// Any other data type is left alone and reported as NotApplicable.
-				result = ResultStatus.NotApplicable;
+				result = ResultStatus.kNotExecutable;
 			}
 			return result;
 		}
 
 		public virtual ResultStatus validateData(WorkingElementDataContext context, object data)
 		{
-			return ResultStatus.OK;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus endSetData(WorkingElementDataContext context)
 		{
-			return ResultStatus.OK;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -263,10 +263,10 @@ namespace Jalranix.DrxDataManagers
 		public ResultStatus getCachedHeightUnderRoofRepData(Autodesk.Revit.DB.Element element, ref DrxHeightUnderRoofRepData cacheData, bool bCreateIfNotExist)
 		{
 			DrxPersistencyContext drxPersistencyContext = null;
-			ResultStatus resultStatus = ResultStatus.OK;
+			ResultStatus resultStatus = ResultStatus.kOk;
 			if (element == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 			// The symbol cache is keyed by the element id's integer value. A hit returns the
 			// cached object without re-reading parameters. If the stored object is not rep data,
@@ -278,7 +278,7 @@ namespace Jalranix.DrxDataManagers
 				cacheData = drxHeightUnderRoofRepData;
 				if (drxHeightUnderRoofRepData == null)
 				{
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 				}
 			}
 			else if (bCreateIfNotExist)
@@ -291,7 +291,7 @@ namespace Jalranix.DrxDataManagers
 					cacheData = drxHeightUnderRoofRepData2;
 					if (drxHeightUnderRoofRepData2 == null)
 					{
-						return ResultStatus.Failed;
+						return ResultStatus.kFail;
 					}
 					resultStatus = drxHeightUnderRoofRepData2.getParameters(drxPersistencyContext);
 					// Outdated results are still cached, so the caller gets the data along with
@@ -300,12 +300,12 @@ namespace Jalranix.DrxDataManagers
 					// parameters again.
 					switch (resultStatus)
 					{
-					case ResultStatus.OK:
-					case ResultStatus.OutdatedElement:
-					case ResultStatus.OutdatedSoftwareVersion:
+					case ResultStatus.kOk:
+					case ResultStatus.kNotCompatible:
+					case ResultStatus.kNotCompatible:
 						mCacheHeightUnderRoofRepData.insertSorted(element.Id.IntegerValue, cacheData);
 						break;
-					case ResultStatus.ElementNotFound:
+					case ResultStatus.kNotFound:
 						cacheData = null;
 						break;
 					}
@@ -317,10 +317,10 @@ namespace Jalranix.DrxDataManagers
 		public ResultStatus getCacheHeightUnderRoofLineData(Autodesk.Revit.DB.Element element, ref DrxHeightUnderRoofLineData cacheData, bool bCreateIfNotExist)
 		{
 			DrxPersistencyContext drxPersistencyContext = null;
-			ResultStatus result = ResultStatus.OK;
+			ResultStatus result = ResultStatus.kOk;
 			if (element == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 			// The line cache is looked up by the element itself rather than by its integer id.
 			object obj = mCacheHeightUnderRoofLineData.get(element);
@@ -330,7 +330,7 @@ namespace Jalranix.DrxDataManagers
 				cacheData = drxHeightUnderRoofLineData;
 				if (drxHeightUnderRoofLineData == null)
 				{
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 				}
 			}
 			else if (bCreateIfNotExist)
@@ -338,7 +338,7 @@ namespace Jalranix.DrxDataManagers
 				cacheData = new DrxHeightUnderRoofLineData();
 				if (cacheData == null)
 				{
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 				}
 				using (DrxPersistencyContext drxPersistencyContext2 = new DrxPersistencyContext(PersistencyType.Cached))
 				{
@@ -350,8 +350,8 @@ namespace Jalranix.DrxDataManagers
 					// cache.
 					switch (result)
 					{
-					case ResultStatus.ElementNotFound:
-					case ResultStatus.NotDefinedYet:
+					case ResultStatus.kNotFound:
+					case ResultStatus.kNotSet:
 						break;
 					default:
 						mCacheHeightUnderRoofLineData.add(cacheData);

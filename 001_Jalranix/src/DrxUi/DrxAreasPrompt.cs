@@ -276,7 +276,7 @@ namespace Jalranix.DrxUi
     /// </summary>
     public static ResultStatus highlightContoursAndElements(ElementSet firstContourElements, List<DrxGeRing> contours, List<ElementId> elementIds)
     {
-      ResultStatus lResult = ResultStatus.Succeeded;
+      ResultStatus lResult = ResultStatus.kOk;
 
       // Change the active view to the floor plan foe the elements.
       ViewPlan lViewPlan = null;
@@ -301,7 +301,7 @@ namespace Jalranix.DrxUi
             lViewPlan = null;
 
             // Switch to the best view
-            if (ResultStatus.Succeeded == DrxUtil.getLevel(lElement, true, ref lLevel))
+            if (ResultStatus.kOk == DrxUtil.getLevel(lElement, true, ref lLevel))
             {
               // Get the optimal view.
               DrxAreaCalculationOptionsData lOptData = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
@@ -333,9 +333,9 @@ namespace Jalranix.DrxUi
           {
             // Returning here skips the deletion below, so temporary elements drawn so far remain
             // in the document.
-            if (lID == null) return ResultStatus.eError;
+            if (lID == null) return ResultStatus.kError;
             Element lElement = DrxContext.currentContext().document().GetElement(lID);
-            if (null == lElement) return ResultStatus.eError;
+            if (null == lElement) return ResultStatus.kError;
             lSetToDelete.Insert(lElement);
             lListIdsToHighlight.Add(lElement.Id);
           }
@@ -371,7 +371,7 @@ namespace Jalranix.DrxUi
     {
       //First of all, check for cloned IDs
       DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
-      ResultStatus lResult = ResultStatus.Succeeded;
+      ResultStatus lResult = ResultStatus.kOk;
 
       String lMainInstruction = String.Empty;
       String lContentText = String.Empty;
@@ -380,8 +380,8 @@ namespace Jalranix.DrxUi
       DrxClonedElementsInstance lInstance = DrxClonedElementsInstance.currentInstance();
       Boolean lClonesFixed = false;
       dialogResult = TaskDialogButtons.Undefined;
-      if (lResourceManager == null) return ResultStatus.eError;
-      if (null == lInstance) return ResultStatus.eError;
+      if (lResourceManager == null) return ResultStatus.kError;
+      if (null == lInstance) return ResultStatus.kError;
 
       // Add all instances that should be checked.
       lInstance.add(DrxRoomManager.instance());
@@ -535,7 +535,7 @@ namespace Jalranix.DrxUi
     {
       List<DrxFamily> lListFamilies = new List<DrxFamily>();
       String lMissingFamilies = String.Empty;
-      ResultStatus lResult = ResultStatus.Succeeded;
+      ResultStatus lResult = ResultStatus.kOk;
 
       // Get the DrxFamilyGroup for the Room Assignment Style and 
       // take the default family to show the user which family is used.
@@ -584,14 +584,14 @@ namespace Jalranix.DrxUi
           lMissingFamilies += lDrxFamily.Name;
           if (lDrxFamily.isFamilyLoaded() == false)
           {
-            lResult = lDrxFamily.familyFileExist() ? lResult :  ResultStatus.fileNotFound;
+            lResult = lDrxFamily.familyFileExist() ? lResult :  ResultStatus.kFileNotFound;
           }
           lFamilyCount++;
         }
       }
 
       // Check if any family is missing and show it to the user.
-      if(lResult == ResultStatus.fileNotFound)
+      if(lResult == ResultStatus.kFileNotFound)
       {
         DrxResourceManager lResourceManager_Drx = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
         DrxResourceManager lResourceManager_InterD = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxInterD);
@@ -599,7 +599,7 @@ namespace Jalranix.DrxUi
         IDictionary<string, string> pathsInfo = DrxContext.currentContext().application().GetLibraryPaths();
 
         if (null == lResourceManager_InterD || null == lResourceManager_Drx || null == pathsInfo)
-          return ResultStatus.eError;
+          return ResultStatus.kError;
 
         // The path under this library name goes into the message; without it a different message
         // asks for the library to be configured.
@@ -632,10 +632,10 @@ namespace Jalranix.DrxUi
         public static ResultStatus checkRoomsNotEnclosedAtLevelElevation()
         {
           DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
-          if (null == lResourceManager) return ResultStatus.eError;
+          if (null == lResourceManager) return ResultStatus.kError;
 
           String lTitle = lResourceManager.getString("TaskDialog_Warning_RoomsNotEclosedAtLevelElevation_Format");
-          if (null == lTitle) return ResultStatus.eError;
+          if (null == lTitle) return ResultStatus.kError;
 
           // iterate through the rooms and check for the room not enclosed at level elevation flag.
 
@@ -646,7 +646,7 @@ namespace Jalranix.DrxUi
           String lDetails = String.Empty;
           int count = 0;
 
-          ResultStatus result = ResultStatus.Succeeded;
+          ResultStatus result = ResultStatus.kOk;
           object cache = null;
           // Rooms are listed only when they have an element, cache data and room data and carry
           // the not-enclosed flag.
@@ -670,7 +670,7 @@ namespace Jalranix.DrxUi
             }
           }
           // Nothing is shown when no room is affected.
-          if (count == 0) return ResultStatus.Succeeded;
+          if (count == 0) return ResultStatus.kOk;
           // we have some issues, so generate a resulting message
           String lDialogTitle = lResourceManager.getString("TaskDialog_Warning_RoomsNotEclosedAtLevelElevation");
           String lInstruction = lResourceManager.getString("TaskDialog_Title_RoomsNotEclosedAtLevelElevation");
@@ -735,7 +735,7 @@ namespace Jalranix.DrxUi
                 ElementArray lElementToBeDeleted = new ElementArray();
                 DrxGeRing lContourRing = null;
                 if (DrxContourDetectionManager.instance().detectWallCountour(lElement,
-                  lElementToBeDeleted, ref lContourRing) == ResultStatus.Succeeded)
+                  lElementToBeDeleted, ref lContourRing) == ResultStatus.kOk)
                 {
                   mFloorData.GFASelectionData.addData(lContourRing, lElementToBeDeleted);
                   lStatusString = lResourceManager.getString("PROMPT_GFA_Contour");
@@ -750,7 +750,7 @@ namespace Jalranix.DrxUi
                 DrxGeRing lContourRing = null;
 
                 if (DrxContourDetectionManager.instance().detectCurveCountour(lElement,
-                  lElementToBeDeleted, ref lContourRing,DrxRoomManagerBase.instanceBase()) == ResultStatus.Succeeded)
+                  lElementToBeDeleted, ref lContourRing,DrxRoomManagerBase.instanceBase()) == ResultStatus.kOk)
                 {
                   mFloorData.GFASelectionData.addData(lContourRing, lElementToBeDeleted);
 

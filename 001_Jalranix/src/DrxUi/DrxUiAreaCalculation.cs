@@ -144,7 +144,7 @@ namespace Jalranix.DrxUi
                 mLengthSymbol = "";
                 mLastCalculatedType = "";
                 mTypeBeforeRename = "";
-                mLastOperationResultStatus = ResultStatus.kSuccess;
+                mLastOperationResultStatus = ResultStatus.kOk;
             }
         }
 
@@ -384,7 +384,7 @@ namespace Jalranix.DrxUi
             {
                 return dlgPropsData.getCurrentData(ref data);
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus startSubdialog(object value)
@@ -394,21 +394,21 @@ namespace Jalranix.DrxUi
             DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
             if (null == resMgr)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
-            ResultStatus res = ResultStatus.kSuccess;
+            ResultStatus res = ResultStatus.kOk;
             if (null != prop)
             {
                 // The property must sit at least two levels deep (a property inside a group inside
                 // the list); otherwise the request fails.
                 if (null == prop.Parent)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
                 if (null == prop.Parent.Parent)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
 
                 //*** if property is a button
@@ -423,7 +423,7 @@ namespace Jalranix.DrxUi
                     mDialogRoomSelection = new DrxUiDialogRoomSelection(DrxPrompt.mDefaultData);                    
                     if (null == mDialogRoomSelection)
                     {
-                        return ResultStatus.kFailed;
+                        return ResultStatus.kFail;
                     }
                     DrxAreaCalculationSelectionData selData = propButton.Value.ValueCurrent as DrxAreaCalculationSelectionData;
                     mDialogRoomSelection.Data = selData;
@@ -448,12 +448,12 @@ namespace Jalranix.DrxUi
 
         public virtual ResultStatus onPropertyEvent(System.Windows.Forms.Control ctrl, object obj, PropertyEvent propEvent, ref object result)
         {
-            ResultStatus res = ResultStatus.kSuccess;
+            ResultStatus res = ResultStatus.kOk;
 
             DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
             if (null == resMgr)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             bool bUpdateRangeValues = false;
@@ -463,7 +463,7 @@ namespace Jalranix.DrxUi
                 DrxPropertyBase propChanged = obj as DrxPropertyBase;
                 if (null == propChanged)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
 
                 // A change to any of the three range detection checkboxes in the grid refreshes
@@ -522,7 +522,7 @@ namespace Jalranix.DrxUi
                                                                                     null, /* Command links Icons*/
                                                                                     TaskDialogButtons.kCancel) /* Default Buttons. TaskDialog Return this for Commond Links*/ )
                             {
-                                res = ResultStatus.kCancelled;
+                                res = ResultStatus.kTransactionAborted;
                                 propChanged.Value.ValueCurrent = false;
                                 bConfirmed = false;
                             }
@@ -547,7 +547,7 @@ namespace Jalranix.DrxUi
                 res = DrxPropertyCheckBox.getPropertyValue(ref bAutoCheckAfterInit,resMgr.getString("AreaCalculationType_PropGenerateProjectData"), propArr);
                 // kCancelled also counts as a readable value here, so the flags are updated in
                 // that case too.
-                if (res == ResultStatus.kSuccess || res == ResultStatus.kCancelled)
+                if (res == ResultStatus.kOk || res == ResultStatus.kTransactionAborted)
                 {
                     updateExportToScheduleFlagsState(!bAutoCheckAfterInit);
                 }
@@ -582,7 +582,7 @@ namespace Jalranix.DrxUi
                 DrxPropertyCheckBox propCheckUnderStair = propArr.get(resMgr.getString("AreaCalculationType_PropDetectUnderStair")) as DrxPropertyCheckBox;
                 if (null == propCheckUnderStair)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
                 bool bDetectUnderStair = (bool)propCheckUnderStair.Value.ValueCurrent;
 
@@ -590,7 +590,7 @@ namespace Jalranix.DrxUi
                 DrxPropertyCheckBox propCheckUnderRoof = propArr.get(resMgr.getString("AreaCalculationType_PropDetectUnderRoof")) as DrxPropertyCheckBox;
                 if (null == propCheckUnderRoof)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
                 bool bDetectUnderRoof = (bool)propCheckUnderRoof.Value.ValueCurrent;
 
@@ -598,7 +598,7 @@ namespace Jalranix.DrxUi
                 DrxPropertyCheckBox propCheckUnderNiche = propArr.get(resMgr.getString("AreaCalculationType_PropDetectNiche")) as DrxPropertyCheckBox;
                 if (null == propCheckUnderNiche)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
                 bool bDetectUnderNiche = (bool)propCheckUnderNiche.Value.ValueCurrent;
 
@@ -615,7 +615,7 @@ namespace Jalranix.DrxUi
                 DrxPropertyBase propComputeContStair = propArr.get(resMgr.getString("AreaCalculationType_PropStairContours")) as DrxPropertyBase;
                 if (null == propComputeContStair)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
                 mDataGridView.setStatus(propComputeContStair, PropertyStatus.kDisabled, !bRes_ComputeContour_Stair);
 
@@ -623,7 +623,7 @@ namespace Jalranix.DrxUi
                 DrxPropertyBase propComputeContRoof = propArr.get(resMgr.getString("AreaCalculationType_PropRoofContours")) as DrxPropertyBase;
                 if (null == propComputeContRoof)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
                 mDataGridView.setStatus(propComputeContRoof, PropertyStatus.kDisabled, !bRes_ComputeContour_Roof);
 
@@ -631,7 +631,7 @@ namespace Jalranix.DrxUi
                 DrxPropertyBase propComputeContNiche = propArr.get(resMgr.getString("AreaCalculationType_PropNicheContours")) as DrxPropertyBase;
                 if (null == propComputeContNiche)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
                 mDataGridView.setStatus(propComputeContNiche, PropertyStatus.kDisabled, !bDetectUnderNiche);
 
@@ -654,7 +654,7 @@ namespace Jalranix.DrxUi
         {
             // This editor provides no sub data; the array is always null with success.
             dataArr = null;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         #endregion
@@ -664,13 +664,13 @@ namespace Jalranix.DrxUi
             DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
             if ((null == resMgr))
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             DrxAreaCalculationType areaCalcType = getCurrentCalculationType();
             if (null == areaCalcType)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             // Only rooms not deleted in the current selection count; zero of them blocks computing
@@ -683,10 +683,10 @@ namespace Jalranix.DrxUi
                     resMgr.getString("TaskDialog_Warning_NoRoomsInProject"),                        /* Instruction  */
                     null,                                                                           /* Text  */
                     TaskDialogButtons.kOK);                                                         /* Which buttons */
-                return ResultStatus.kAborted;
+                return ResultStatus.kTransactionAborted;
             }
             
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         private ResultStatus updateExportToScheduleFlagsState(bool bReadOnly)
@@ -694,13 +694,13 @@ namespace Jalranix.DrxUi
             DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
             if ((null == resMgr))
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             DrxPropertyArrayArray propArrArr = mDataGridView.PropertyArrayArray;
             if (null == propArrArr)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             string GroupGenerateProjectData = resMgr.getString("AreaCalculationType_PropGroupGenerateProjectData");
@@ -712,7 +712,7 @@ namespace Jalranix.DrxUi
             DrxPropertyCheckBox prop = propArr.get(resMgr.getString("AreaCalculationType_PropGenerateRoom")) as DrxPropertyCheckBox;
             if (null == prop)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             // bReadOnly is applied as the disabled status, so the four flags are disabled together
             // and re-enabled together.
@@ -721,21 +721,21 @@ namespace Jalranix.DrxUi
             prop = propArr.get(resMgr.getString("AreaCalculationType_PropGenerateSubroom")) as DrxPropertyCheckBox; 
             if (null == prop)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             mDataGridView.setStatus(prop, PropertyStatus.kDisabled, bReadOnly);
 
             prop = propArr.get(resMgr.getString("AreaCalculationType_PropGenerateRoomgroup")) as DrxPropertyCheckBox;
             if (null == prop)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             mDataGridView.setStatus(prop, PropertyStatus.kDisabled, bReadOnly);
 
             prop = propArr.get(resMgr.getString("AreaCalculationType_PropGenerateFloorArea")) as DrxPropertyCheckBox;
             if (null == prop)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             mDataGridView.setStatus(prop, PropertyStatus.kDisabled, bReadOnly);
 
@@ -747,7 +747,7 @@ namespace Jalranix.DrxUi
             DrxIDataProperties data = null;
             // Any status other than success from the editor gives null, as does data that is not
             // an area calculation type.
-            if (getCurrentData(ref data) != ResultStatus.kSuccess)
+            if (getCurrentData(ref data) != ResultStatus.kOk)
             {
                 return null;
             }
@@ -765,7 +765,7 @@ namespace Jalranix.DrxUi
             DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
             if (null == resMgr)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             DrxUiManager.instance().showTaskDialog_InstructionContent(
@@ -774,7 +774,7 @@ namespace Jalranix.DrxUi
                 resMgr.getString("TaskDialog_Instruction_QTOMoved"),    /* Instruction  */
                 resMgr.getString("TaskDialog_Content_QTOMoved"),        /* Text  */
                 TaskDialogButtons.kClose);                              /* Which buttons */
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         private ResultStatus doCSVOutput()
@@ -782,7 +782,7 @@ namespace Jalranix.DrxUi
             DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
             if (null == resMgr)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             ResultStatus res;
@@ -791,7 +791,7 @@ namespace Jalranix.DrxUi
             while (true)
             {
                 res = checkExport();
-                if (ResultStatus.kSuccess != res)
+                if (ResultStatus.kOk != res)
                 {
                     break;
                 }
@@ -825,7 +825,7 @@ namespace Jalranix.DrxUi
 
                 if (saveDlg.ShowDialog() != DialogResult.OK)
                 {
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
 
                 fileName = saveDlg.FileName;
@@ -840,9 +840,9 @@ namespace Jalranix.DrxUi
                 // CSV goes through the spreadsheet export path with the CSV switch set; a
                 // non-success status sends the user back to the check and file prompt.
                 res = doExcellOutput(true);
-                if (res == ResultStatus.kSuccess)
+                if (res == ResultStatus.kOk)
                 {
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
             }
 
@@ -854,21 +854,21 @@ namespace Jalranix.DrxUi
             DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
             if (null == resMgr)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             DrxAreaCalculationType areaCalcType = getCurrentCalculationType();
             if (null == areaCalcType)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             if (null == areaCalcType.OutputTemplate)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             if (null == areaCalcType.OutputTemplate.Path)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             // Room, subroom and room group outputs pass without further checks. Floor area output
@@ -906,7 +906,7 @@ namespace Jalranix.DrxUi
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         #endregion
@@ -1103,7 +1103,7 @@ namespace Jalranix.DrxUi
                 return;
 
             ResultStatus res = checkRoomNumber();
-            if ( res != ResultStatus.kSuccess)
+            if ( res != ResultStatus.kOk)
                 return;
 
             // Bit 0 of ExportToSchedule selects the strict family check below; with it clear only
@@ -1113,13 +1113,13 @@ namespace Jalranix.DrxUi
                 //*** Check if all required family types are inside the project
                 //*** We don't want only Warning if we want to export data to schedule because it will process the round markers incorrectly
                 res = DrxAreasPrompt.checkFamilyFiles(false, false, true);
-                if (res != ResultStatus.kSuccess)
+                if (res != ResultStatus.kOk)
                     return;
             }
 
             // This lenient check runs in both cases. If it fails, nothing is computed and the
             // Output button and mLastCalculatedType keep their previous state.
-            if (DrxAreasPrompt.checkFamilyFiles(false, false, false) == ResultStatus.kSuccess)
+            if (DrxAreasPrompt.checkFamilyFiles(false, false, false) == ResultStatus.kOk)
             {
                 //***  Compute Areas
                 DrxRoomManager.instance().forceRoomAssignmentsFileToBeChecked();

@@ -149,7 +149,7 @@ namespace Jalranix.DrxUi
             {
                 DrxAreaCalculationOptionsData areaCalculationOptions = mData as DrxAreaCalculationOptionsData;
                 if (areaCalculationOptions == null)
-                    return ResultStatus.eInvalidParam;
+                    return ResultStatus.kInvalidInput;
 
                 using(DrxPropertiesContext propCont = new DrxPropertiesContext(mGrdOptions.PropertyArrayArray))
                 {
@@ -184,7 +184,7 @@ namespace Jalranix.DrxUi
         ///	"DrxPropertyString data" as is into the argument "data".</summary>
         public virtual ResultStatus getCurrentData(ref DrxIDataProperties data)
         {
-            return ResultStatus.eNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
         /// <summary>This method is called when a subdialog must be started from a property list view
         ///	control.  The implementation of this interface should bring up
@@ -195,7 +195,7 @@ namespace Jalranix.DrxUi
         ///	this request to the equivalent method depending on the ctrl.</summary>
         public virtual ResultStatus startSubdialog(Object value)
         {
-            return ResultStatus.eNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
         /// <summary>This method is called when an item in the list view control
         ///	changes.  The implementation of this interface method should
@@ -210,7 +210,7 @@ namespace Jalranix.DrxUi
             {
                 DrxPropertyBase propB = obj as DrxPropertyBase;
                 if (propB == null)
-                    return ResultStatus.eInvalidParam;
+                    return ResultStatus.kInvalidInput;
 
                 // Only events from the calculation options grid are handled; events from other
                 // controls return eSuccess without changes.
@@ -231,7 +231,7 @@ namespace Jalranix.DrxUi
                                 arr);
                             DrxPropertyBase propHeightLine2 = arr.get(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2)) as DrxPropertyBase;
                             if (propHeightLine2 == null)
-                                return ResultStatus.eInvalidParam;
+                                return ResultStatus.kInvalidInput;
                             // The height line 2 values are editable only while "use height line 2"
                             // is set to yes; otherwise they are read-only.
                             byte bAreHeightLine2ValuesReadonly = bUseHeightLine2 ? (byte)0
@@ -258,13 +258,13 @@ namespace Jalranix.DrxUi
                         #region group area min
                         {
                             bool bIgnoreByArea = false;
-                            if (ResultStatus.eSuccess == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByArea,
+                            if (ResultStatus.kOk == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByArea,
                                 DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore),
                                 arr))
                             {
                                 DrxPropertyBase propIgnoreByAreaMin = arr.get(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAreaMin)) as DrxPropertyBase;
                                 if (propIgnoreByAreaMin == null)
-                                    return ResultStatus.eInvalidParam;
+                                    return ResultStatus.kInvalidInput;
                                 // When ignore is set to yes, the minimum can be edited; when it is
                                 // set to no, the minimum is read-only. The same rule applies to
                                 // the height, riser number and niche depth groups below.
@@ -281,13 +281,13 @@ namespace Jalranix.DrxUi
                         #region group height min
                         {
                             bool bIgnoreByHeight = false;
-                            if (ResultStatus.eSuccess == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByHeight,
+                            if (ResultStatus.kOk == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByHeight,
                                 DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore),
                                 arr))
                             {
                                 DrxPropertyBase propIgnoreByHeightMin = arr.get(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightMin)) as DrxPropertyBase;
                                 if (propIgnoreByHeightMin == null)
-                                    return ResultStatus.eInvalidParam;
+                                    return ResultStatus.kInvalidInput;
                                 byte bApproximateByHeightMin = bIgnoreByHeight ? (byte)0
                                                                                : (byte)1;
                                 mGrdOptions.setStatus(propIgnoreByHeightMin, PropertyStatus.kReadonly, bApproximateByHeightMin != 0 ? true : false);
@@ -301,13 +301,13 @@ namespace Jalranix.DrxUi
                         #region group riser number min
                         {
                             bool bIgnoreByRiserNumber = false;
-                            if (ResultStatus.eSuccess == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByRiserNumber,
+                            if (ResultStatus.kOk == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByRiserNumber,
                                 DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore),
                                 arr))
                             {
                                 DrxPropertyBase propIgnoreByRiserNumberMin = arr.get(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropRiserNumberMin)) as DrxPropertyBase;
                                 if (propIgnoreByRiserNumberMin == null)
-                                    return ResultStatus.eInvalidParam;
+                                    return ResultStatus.kInvalidInput;
                                 byte bApproximateByRiserNumberMin = bIgnoreByRiserNumber ? (byte)0
                                                                                          : (byte)1;
                                 mGrdOptions.setStatus(propIgnoreByRiserNumberMin, PropertyStatus.kReadonly, bApproximateByRiserNumberMin != 0 ? true : false);
@@ -321,13 +321,13 @@ namespace Jalranix.DrxUi
                         #region group niche depth min
                         {
                             bool bIgnoreByNicheDepth = false;
-                            if (ResultStatus.eSuccess == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByNicheDepth,
+                            if (ResultStatus.kOk == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByNicheDepth,
                                 DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore),
                                 arr))
                             {
                                 DrxPropertyBase propIgnoreByNicheDepthMin = arr.get(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropNicheDepthMin)) as DrxPropertyBase;
                                 if (propIgnoreByNicheDepthMin == null)
-                                    return ResultStatus.eInvalidParam;
+                                    return ResultStatus.kInvalidInput;
                                 byte bApproximateByNicheDepthMin = bIgnoreByNicheDepth ? (byte)0
                                                                                        : (byte)1;
                                 mGrdOptions.setStatus(propIgnoreByNicheDepthMin, PropertyStatus.kReadonly, bApproximateByNicheDepthMin != 0 ? true : false);
@@ -340,7 +340,7 @@ namespace Jalranix.DrxUi
                     #endregion
                 }
             }
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
         /// <summary>This method is called when an item in the list view control
         ///	must be editable.  The implementation of this interface should place
@@ -350,7 +350,7 @@ namespace Jalranix.DrxUi
         public virtual ResultStatus getSubDataArray(DrxIDataProperties data, ref DrxArray dataArr)
         {
             dataArr = null;
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>Called when the combo box changes its values and also when a list item is changed.</summary>
@@ -404,9 +404,9 @@ namespace Jalranix.DrxUi
         {
             DrxAreaCalculationOptionsData areaCalculationOptions = mData as DrxAreaCalculationOptionsData;
             if (areaCalculationOptions == null)
-                return ResultStatus.eInvalidParam;
+                return ResultStatus.kInvalidInput;
 
-            ResultStatus rs = ResultStatus.eSuccess;
+            ResultStatus rs = ResultStatus.kOk;
 
             Autodesk.Revit.DB.View v = null;
 
@@ -461,7 +461,7 @@ namespace Jalranix.DrxUi
         /// </summary>
         private ResultStatus checkDiscardManualSettings()
         {
-            ResultStatus rs = ResultStatus.eSuccess;
+            ResultStatus rs = ResultStatus.kOk;
             YesNo bPreserve = YesNo.kNo;
             int nCoverage = 0;
             EDIN277_2016Status checkMode = EDIN277_2016Status.kUndefined;
@@ -515,7 +515,7 @@ namespace Jalranix.DrxUi
                     {
                         DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
                         if (rm == null)
-                            return ResultStatus.eInvalidParam;
+                            return ResultStatus.kInvalidInput;
 
                         DrxUiManager um = DrxUiManager.instance();
                         TaskDialogButtons result =
@@ -533,7 +533,7 @@ namespace Jalranix.DrxUi
                         if(TaskDialogButtons.kNo == result)
                         {
                             chkPreserve.Checked = true;
-                            rs = ResultStatus.eNothingToDo;
+                            rs = ResultStatus.kNotModified;
                         }
                     }
                 }
@@ -785,14 +785,14 @@ namespace Jalranix.DrxUi
         private void OK_Click(object sender, System.EventArgs e)
         {
             ResultStatus rs = _getDataFromDialog();
-            if (rs == ResultStatus.eSuccess)
+            if (rs == ResultStatus.kOk)
             {
                 // A plain success closes with No and eConfirmed closes with Yes, so the caller can
                 // tell the two apart.
                 this.DialogResult = DialogResult.No;
                 Close();
             }
-            else if (rs == ResultStatus.eConfirmed)
+            else if (rs == ResultStatus.kOk)
             {
                 this.DialogResult = DialogResult.Yes;
                 Close();

@@ -329,7 +329,7 @@ namespace Jalranix.DrxUi
                                         xmlParser.WriterInit(vconfigFileName);
 
 
-                                        ResultStatus vresult = ResultStatus.None;
+                                        ResultStatus vresult = ResultStatus.kNotSet;
 
                                         var intValue = (int)mAreaCalculationStandard;
                                         xmlParser.setAttributeValue(vparentXpath, "DefaultStandard", intValue.ToString());

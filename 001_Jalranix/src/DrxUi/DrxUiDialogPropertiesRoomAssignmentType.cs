@@ -152,11 +152,11 @@ namespace Jalranix.DrxUi {
 				return mDialogProperties.getCurrentData(ref data);
 			}
 			// With no helper, SUCCEEDED is reported and data is left as passed in.
-			return ResultStatus.SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus startSubdialog(Object value) {
-			return ResultStatus.SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
         // Handles property events:
@@ -175,12 +175,12 @@ namespace Jalranix.DrxUi {
 				DrxResourceManager	resman;
 				using(DrxElementSortedArray		allRoomsArray= new DrxElementSortedArray()) {
 					if((resman= DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION)) == null) {
-						return ResultStatus.FAILED;
+						return ResultStatus.kFail;
 					}
 					
 					DrxAreaCalculationOptionsData areaCalculationOptionsData= DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 					if(areaCalculationOptionsData == null) {
-						return ResultStatus.FAILED;
+						return ResultStatus.kFail;
 					}
 					// The working family's display name is built as the localized prefix followed
 					// by the family name, which is the form the family combo box shows.
@@ -188,7 +188,7 @@ namespace Jalranix.DrxUi {
 					// Only the working family can be applied to rooms, so any other family loads
 					// without a scan.
 					if(!translatedWorkingFamily.Equals((String)mComboBoxFamily.Text)) {
-						return ResultStatus.SUCCEEDED;
+						return ResultStatus.kOk;
 					}
 					
 					// Browsing all rooms in the project to check the room assignment types actually applied
@@ -210,27 +210,27 @@ namespace Jalranix.DrxUi {
 						}
 					}
 					if(!isProjectRoomAssignmentTypeCurrentlyActivated) {
-						return ResultStatus.SUCCEEDED;
+						return ResultStatus.kOk;
 					}
 					DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION_UI);
 					if (rm == null) {
-						return ResultStatus.FAILED;
+						return ResultStatus.kFail;
 					}
 					DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), rm.getString("TaskDialog_Title_RoomAssignmentAlreadyApplied"), rm.getString("TaskDialog_Instr_RoomAssignmentAlreadyApplied"), TaskDialogButtons.OK);
 				}
 				// LOAD_BEGIN is cancelled only here, after the warning. The warning is reached
 				// only when the selected type is applied to at least one room in the working
 				// family.
-				return ResultStatus.CANCELLED;
+				return ResultStatus.kTransactionAborted;
 			}
 			else if(propEvent == PropertyEvent.LOAD_END) {
 			}
-			return ResultStatus.SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus getSubDataArray(DrxIDataProperties data, ref DrxArray dataArr) {
 			dataArr= null;
-			return ResultStatus.SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 		#endregion
 		#endregion
@@ -409,7 +409,7 @@ namespace Jalranix.DrxUi {
 					openFileDialog.Multiselect= false;
 					if(openFileDialog.ShowDialog() == DialogResult.OK) {
 						List<DrxRoomCategoryDictionaryItemData> importedRoomCategoryDictionaryItemDatas= new List<DrxRoomCategoryDictionaryItemData>();
-						if(DrxRoomManager.instance().loadRoomCategoriesFromFile(openFileDialog.FileName, importedRoomCategoryDictionaryItemDatas) == ResultStatus.SUCCEEDED) {
+						if(DrxRoomManager.instance().loadRoomCategoriesFromFile(openFileDialog.FileName, importedRoomCategoryDictionaryItemDatas) == ResultStatus.kOk) {
 							// A file that loads but yields no items gets the same message as a
 							// failed load.
 							if(importedRoomCategoryDictionaryItemDatas.Count > 0) {
@@ -501,7 +501,7 @@ namespace Jalranix.DrxUi {
 		}
 
 		private void OK_Click(object sender, EventArgs e) {
-			ResultStatus			status= ResultStatus.SUCCEEDED;
+			ResultStatus			status= ResultStatus.kOk;
 			object					data= mData;
 			DrxDictionaryBaseData	dictionaryData= data as DrxDictionaryBaseData;
 			DrxIPersistency			persistency= data as DrxIPersistency;
@@ -519,7 +519,7 @@ namespace Jalranix.DrxUi {
 				}
 			}
 			// On failure the dialog stays open for correction.
-			if(status == ResultStatus.SUCCEEDED) {
+			if(status == ResultStatus.kOk) {
 				DialogResult= DialogResult.OK;
 				Close();
 			}

@@ -304,8 +304,8 @@ namespace Jalranix.DrxUi
         // Implementation of the DrxIDataPropertiesEditor interface;
         // onPropertyEvent() is called when a value is changed interactively.
         //////////////////////////////////////////////////////////////
-        public virtual DrxEnums.ResultStatus getCurrentData(ref DrxIDataProperties data) { return DrxEnums.ResultStatus.ERRORS; }
-        public virtual DrxEnums.ResultStatus startSubdialog(object value) { return DrxEnums.ResultStatus.ERRORS; }
+        public virtual DrxEnums.ResultStatus getCurrentData(ref DrxIDataProperties data) { return DrxEnums.ResultStatus.kError; }
+        public virtual DrxEnums.ResultStatus startSubdialog(object value) { return DrxEnums.ResultStatus.kError; }
         public virtual DrxEnums.ResultStatus onPropertyEvent(System.Windows.Forms.Control ctrl, object obj, DrxEnums.PropertyEvent propEvent, ref object result)
         {
             // Only the highlight menu entry is handled. Every event returns OKAY, including those
@@ -322,9 +322,9 @@ namespace Jalranix.DrxUi
                 // go into highlight mode
                 startHighlight();
             }
-            return DrxEnums.ResultStatus.OKAY;
+            return DrxEnums.ResultStatus.kOk;
         }
-        public virtual DrxEnums.ResultStatus getSubDataArray(DrxIDataProperties data, ref DrxArray dataArr) { dataArr = null; return DrxEnums.ResultStatus.OKAY; }
+        public virtual DrxEnums.ResultStatus getSubDataArray(DrxIDataProperties data, ref DrxArray dataArr) { dataArr = null; return DrxEnums.ResultStatus.kOk; }
 
         // event handler for any event of the property-grid implementation
         public override void onPropertyGridViewEvent(DrxUiPropertyGridView propertyGridView, object data, DrxEnums.ControlEvent @event)

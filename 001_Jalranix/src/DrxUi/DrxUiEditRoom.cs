@@ -374,7 +374,7 @@ namespace Jalranix.DrxUi
 
       getDataFromDialog(bGetAccountabilityFromMainPage);
 
-      return ResultStatus.SUCCESS;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -664,7 +664,7 @@ namespace Jalranix.DrxUi
 
     public virtual ResultStatus getCurrentData(ref DrxIDataProperties data)
     {
-      return ResultStatus.SUCCESS;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -674,11 +674,11 @@ namespace Jalranix.DrxUi
     public virtual ResultStatus startSubdialog(object value)
     {
       DrxSubRoomData pSubRoomData = null;
-      ResultStatus rs = ResultStatus.SUCCESS;
+      ResultStatus rs = ResultStatus.kOk;
       DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.DrxAreasResource);
       if (pResMgr == null)
       {
-        return ResultStatus.FAIL;
+        return ResultStatus.kFail;
       }
       {
         DrxPropertyStringButton pValue = value as DrxPropertyStringButton;
@@ -688,7 +688,7 @@ namespace Jalranix.DrxUi
           {
             if (grdSubareas.CurrentCell == null)
             {
-              return ResultStatus.FAIL;
+              return ResultStatus.kFail;
             }
 
             if (grdSubareas.RowCount > grdSubareas.CurrentCell.RowIndex && grdSubareas.CurrentCell.RowIndex >= 0)
@@ -730,7 +730,7 @@ namespace Jalranix.DrxUi
       DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.DrxAreasResource);
       if (pResMgr == null)
       {
-        return ResultStatus.FAIL;
+        return ResultStatus.kFail;
       }
       if (propEvent == PropertyEvent.SELECTED_MENU)
       {
@@ -769,7 +769,7 @@ namespace Jalranix.DrxUi
             DrxAreaCalculationOptionsData pAreasOptionsData = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
             if (pAreasOptionsData == null)
             {
-              return ResultStatus.FAIL;
+              return ResultStatus.kFail;
             }
             {
               // Sub-area properties are looked up on the first property array; the factor property
@@ -859,7 +859,7 @@ namespace Jalranix.DrxUi
         DrxPropertyBase pProperty = obj as DrxPropertyBase;
         if (pProperty == null)
         {
-          return ResultStatus.FAIL;
+          return ResultStatus.kFail;
         }
 
         if (ctrl.Name == grdList.Name)
@@ -885,12 +885,12 @@ namespace Jalranix.DrxUi
             DrxPropertyBase pProp_Room_ReductionProportional = pRoomReductionArray.get(pResMgr.getString("PropGrid_Property_Room_ReductionProportional")) as DrxPropertyBase;
             if (pProp_Room_ReductionProportional == null)
             {
-              return ResultStatus.FAIL;
+              return ResultStatus.kFail;
             }
             DrxPropertyBase pProp_Room_ReductionFixed = pRoomReductionArray.get(pResMgr.getString("PropGrid_Property_Room_ReductionFixed")) as DrxPropertyBase;
             if (pProp_Room_ReductionFixed == null)
             {
-              return ResultStatus.FAIL;
+              return ResultStatus.kFail;
             }
             grdList.setStatus(pProp_Room_ReductionProportional, PropertyStatus.DISABLED, !bEnableProportional);
             grdList.setStatus(pProp_Room_ReductionFixed, PropertyStatus.DISABLED, !bEnableFixed);
@@ -939,13 +939,13 @@ namespace Jalranix.DrxUi
         }
       }
 
-      return ResultStatus.SUCCESS;
+      return ResultStatus.kOk;
     }
 
     public virtual ResultStatus getSubDataArray(DrxIDataProperties data, ref DrxArray dataArr)
     {
       dataArr = null;
-      return ResultStatus.SUCCESS;
+      return ResultStatus.kOk;
     }
 
     #region Properties
@@ -1003,12 +1003,12 @@ namespace Jalranix.DrxUi
 
     ResultStatus showDataInMainPage(bool recreateGrid)
     {
-      ResultStatus rs = ResultStatus.SUCCESS;
+      ResultStatus rs = ResultStatus.kOk;
 
       DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.DrxAreasResource);
       if (pResMgr == null)
       {
-        return ResultStatus.NOT_FOUND;
+        return ResultStatus.kNotFound;
       }
       edtNumber.Text = (mRoomData.Number);
       edtNumber.Select(0, 0);
@@ -1140,7 +1140,7 @@ namespace Jalranix.DrxUi
 
       if (pArray == null)
       {
-        return ResultStatus.NOT_INITIALISED;
+        return ResultStatus.kNotSet;
       }
 
       int nDummy = 0;
@@ -1279,7 +1279,7 @@ namespace Jalranix.DrxUi
       {
         mComments.add(mRoomData.CategoryData.Comments);
       }
-      return ResultStatus.SUCCESS;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -1400,7 +1400,7 @@ namespace Jalranix.DrxUi
       DrxPropertyArrayArray paa = grdList.PropertyArrayArray;
       if (paa == null)
       {
-        return ResultStatus.FAIL;
+        return ResultStatus.kFail;
       }
 
       getStringLists();
@@ -1726,7 +1726,7 @@ namespace Jalranix.DrxUi
               if (SubRoomType.CONTOUR != pSubRoomData.SubRoomType)
               {
                 // Only manual subareas may be deleted: drop the others from the deletion list
-                if (ResultStatus.SUCCESS != pRemovedSubAreasCategories.remove(pSubRoomData))
+                if (ResultStatus.kOk != pRemovedSubAreasCategories.remove(pSubRoomData))
                 {
                   pRemovedSubAreasCategories.removeAt(i);
                 }

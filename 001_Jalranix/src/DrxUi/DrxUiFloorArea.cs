@@ -366,7 +366,7 @@ namespace Jalranix.DrxUi
 				{
 					// Only views the room module supports are offered; mViews keeps the same order
 					// as the combo items so an index selects the matching view.
-					if (DrxViewsManager.instance().checkViewSupportByModule(view.viewType, Modules.kRoom) == ResultStatus.kSucceeded)
+					if (DrxViewsManager.instance().checkViewSupportByModule(view.viewType, Modules.kRoom) == ResultStatus.kOk)
 					{
 						cbGFAUseView.Items.Add(view.nameForUi);
 						cbCFAUseView.Items.Add(view.nameForUi);
@@ -504,19 +504,19 @@ namespace Jalranix.DrxUi
 
 		public virtual ResultStatus getCurrentData(ref DrxIDataProperties data)
 		{
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus startSubdialog(object value)
 		{
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
 		{
 			if (DrxResourceManagerProvider.getResourceManager(Modules.kRoom) == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kDoGrossFloorAreaCalculation);
 			// Which properties trigger a recompute depends on the active standard: sectors under
@@ -527,11 +527,11 @@ namespace Jalranix.DrxUi
 			// accepted without action.
 			if (propEvent != 0)
 			{
-				return ResultStatus.kSucceeded;
+				return ResultStatus.kOk;
 			}
 			if (!(obj is DrxPropertyBase drxPropertyBase))
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			if (DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSign) == drxPropertyBase.Name || (flag && DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSector) == drxPropertyBase.Name) || (flag2 && DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure) == drxPropertyBase.Name))
 			{
@@ -566,13 +566,13 @@ namespace Jalranix.DrxUi
 				applyDataGrid(FloorAreaType.kNetFloorArea, YesNo.kNo);
 				return result5;
 			}
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus getSubDataArray(DrxIDataProperties data, ref DrxArray dataArr)
 		{
 			dataArr = null;
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		private void InitializeComponent()

@@ -42,7 +42,7 @@ namespace Jalranix.DrxUtils
 					mInfos.Insert(index, info);
 				}
 			}
-			return ResultStatus.msSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public object getAt(DrxParametersData str)
@@ -62,9 +62,9 @@ namespace Jalranix.DrxUtils
 			{
 				str  = mKeys[index];
 				info = mInfos[index];
-				return(ResultStatus.msSucceeded);
+				return(ResultStatus.kOk);
 			}
-			return(ResultStatus.msFailed);
+			return(ResultStatus.kFail);
 		}
 
 		/// <summary>

@@ -50,7 +50,7 @@ namespace Jalranix.DrxUtils
 			if (mKeys.Count == 0) {
 				mKeys.Add(insert);
 				mInfos.Add(info);
-				return ResultStatus.eOK;
+				return ResultStatus.kOk;
 			}
 
 			int index = 0;
@@ -65,7 +65,7 @@ namespace Jalranix.DrxUtils
 				mInfos.Insert(index, info);
 			}
 
-			return ResultStatus.eOK;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -85,10 +85,10 @@ namespace Jalranix.DrxUtils
 			if (index >= 0 && index < mKeys.Count) {
 				str = mKeys[index];
 				info = mInfos[index];
-				return ResultStatus.eOK;
+				return ResultStatus.kOk;
 			}
 			else {
-				return ResultStatus.eIndexOutOfRange;
+				return ResultStatus.kOutOfRange;
 			}
 		}
 
@@ -146,7 +146,7 @@ namespace Jalranix.DrxUtils
 		public ResultStatus insertSorted_ElementArray(double insert, Autodesk.Revit.DB.Element info)
 		{
 			if (info == null)
-				return ResultStatus.eNullData;
+				return ResultStatus.kNullReference;
 
 			Autodesk.Revit.DB.ElementArray array;
 
@@ -155,7 +155,7 @@ namespace Jalranix.DrxUtils
 			if (value == null) {
 				array = new Autodesk.Revit.DB.ElementArray();
 				if (array == null)
-					return ResultStatus.eNullData;
+					return ResultStatus.kNullReference;
 
 				array.Append(info);
 
@@ -166,12 +166,12 @@ namespace Jalranix.DrxUtils
 				// eNullData.
 				array = value as Autodesk.Revit.DB.ElementArray;
 				if (array == null)
-					return ResultStatus.eNullData;
+					return ResultStatus.kNullReference;
 
 				DrxUtil.addUnique(array, info);
 			}
 
-			return ResultStatus.eOK;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>

@@ -60,7 +60,7 @@ namespace Jalranix.DrxUtils
             int maxIndex = 0;
             DrxFaceProfile faceProfile = null;
 
-            if(ResultStatus.kSucceeded == faces.getInterval(element.Id.IntegerValue, ref minIndex, ref maxIndex) && minIndex <= maxIndex)
+            if(ResultStatus.kOk == faces.getInterval(element.Id.IntegerValue, ref minIndex, ref maxIndex) && minIndex <= maxIndex)
             {
                 for(int i = minIndex; i <= maxIndex; i++)
                 {
@@ -254,58 +254,58 @@ namespace Jalranix.DrxUtils
 
             if(null == faceProfile)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             
             if(null == commonPoint)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             if(typeof(PlanarFace) == mFace.GetType())
             {
                 if(typeof(PlanarFace) != faceProfile.mFace.GetType())
                 {
-                    return ResultStatus.kNoMatch;
+                    return ResultStatus.kNotFound;
                 }
 
                 //Get face normals
                 XYZ newFNormal = mNormal ;
                 if(null == newFNormal)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
 
                 XYZ otherFNormal = faceProfile.mNormal;
                 if(null == otherFNormal)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
 
                 if(CompareStatus.kSucceeded != DrxUtil.compare(newFNormal, otherFNormal) && CompareStatus.kSucceeded != DrxUtil.compare(-mNormal, faceProfile.mNormal))
                 {
-                    return ResultStatus.kNoMatch;
+                    return ResultStatus.kNotFound;
                 }
 
                 double newProjected = DrxFaceProfile.getProjectedPoint(commonPoint, mOrigin, mNormal);
                 double otherProjected = DrxFaceProfile.getProjectedPoint(commonPoint, faceProfile.mOrigin, faceProfile.mNormal);
 
                 bIsOnTop = DrxUtilDb.isBigger(newProjected, otherProjected);
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }//same type is PlanarFace
 
             // For other face types, parallelism is tested first from this face's hit point under
             // commonPoint, then from the other face's hit point.
-            if(ResultStatus.kSucceeded == DrxAlgorithmHeightLinesUnderRoof.intersectFaceWithVerticalLine(mFace, commonPoint, ref firstIntersectResult) && null != firstIntersectResult)
+            if(ResultStatus.kOk == DrxAlgorithmHeightLinesUnderRoof.intersectFaceWithVerticalLine(mFace, commonPoint, ref firstIntersectResult) && null != firstIntersectResult)
             {
                 double zSecond = 0.0;
                 if(DrxAlgorithmHeightLinesUnderRoof.areFacesParalel(firstIntersectResult.XYZPoint, firstIntersectResult.UVPoint, mFace, faceProfile.mFace, ref bIsOnTop, ref zSecond))
                 {
-                    return ResultStatus.kSucceeded;
+                    return ResultStatus.kOk;
                 }
             }
 
-            if(ResultStatus.kSucceeded == DrxAlgorithmHeightLinesUnderRoof.intersectFaceWithVerticalLine(faceProfile.mFace, commonPoint, ref firstIntersectResult) && null != firstIntersectResult)
+            if(ResultStatus.kOk == DrxAlgorithmHeightLinesUnderRoof.intersectFaceWithVerticalLine(faceProfile.mFace, commonPoint, ref firstIntersectResult) && null != firstIntersectResult)
             {
                 double zSecond = 0.0;
                 if(DrxAlgorithmHeightLinesUnderRoof.areFacesParalel(firstIntersectResult.XYZPoint, firstIntersectResult.UVPoint, faceProfile.mFace, mFace, ref bIsOnTop, ref zSecond))
@@ -314,11 +314,11 @@ namespace Jalranix.DrxUtils
                     // inverted to still refer to this face.
                     bool bNotOnTop = !bIsOnTop;
                     bIsOnTop = bNotOnTop;
-                    return ResultStatus.kSucceeded;
+                    return ResultStatus.kOk;
                 }
             }
 
-            return ResultStatus.kFailedToProcessData;
+            return ResultStatus.kFail;
         }//isParallelTo
 
         /// <summary>
@@ -327,10 +327,10 @@ namespace Jalranix.DrxUtils
         /// </summary>
         public ResultStatus getAllCurvesInHorizontalPlan(double height, CurveArray curves)
         {
-            ResultStatus status = ResultStatus.kSucceeded;
+            ResultStatus status = ResultStatus.kOk;
             if(null == curves)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             
             foreach(CurveArray curveArray in mCurveArrArray)

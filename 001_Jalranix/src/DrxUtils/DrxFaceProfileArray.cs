@@ -62,12 +62,12 @@ namespace Jalranix.DrxUtils
 		public static ResultStatus findOverlapingRoof(DrxMap roofsAtHeight, int nIndexMin, CurveArray roofHeightLines)
 		{
 			if (roofsAtHeight == null)
-				return ResultStatus.eNullData;
+				return ResultStatus.kNullReference;
 
 			if (roofHeightLines == null)
-				return ResultStatus.eNullData;
+				return ResultStatus.kNullReference;
 
-			ResultStatus nResult = ResultStatus.eOK;
+			ResultStatus nResult = ResultStatus.kOk;
 			DrxSolid solid = null;
 
 			int nAtMin = roofsAtHeight.size() - 1;
@@ -93,21 +93,21 @@ namespace Jalranix.DrxUtils
 							nResult = solid.intersectWithCurve(cHL, ref computationHeightP1, ref computationHeightP2);
 
 							if (computationHeightP1 != null && computationHeightP2 != null) {
-								nResult = ResultStatus.eCanceled;
+								nResult = ResultStatus.kTransactionAborted;
 								break;
 							}
 						}
 						// eCanceled here means a hit was found, and it stops the outer loop too.
-						if (nResult == ResultStatus.eCanceled)
+						if (nResult == ResultStatus.kTransactionAborted)
 							break;
 					}
 				}
 			}
 
-			if (nResult == ResultStatus.eCanceled)
+			if (nResult == ResultStatus.kTransactionAborted)
 				return nResult;
 
-			return ResultStatus.eNotFound;
+			return ResultStatus.kNotFound;
 		}
 
 		#region get/set

@@ -69,7 +69,7 @@ namespace Jalranix.DrxUtils
             }
         }
         
-        return ResultStatus.success;
+        return ResultStatus.kOk;
     }
 
     /// <summary>

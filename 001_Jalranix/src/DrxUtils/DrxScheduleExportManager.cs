@@ -37,7 +37,7 @@ namespace Jalranix.DrxUtils
 		    {
 			    set3DViewParameterInMaterialFamily(false);
 		    }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         //!	\copydoc DrxIEvents::getEventHandlerId
@@ -70,7 +70,7 @@ namespace Jalranix.DrxUtils
 	            pTypeFamilies.getFamilyTypes();
                 ElementArray typeElems = pTypeFamilies.Types;
 	            if(typeElems == null)
-		            return ResultStatus.UnInitializedValue;
+		            return ResultStatus.kNotSet;
 
 	            int liNumTypeFamilies = typeElems.Size;
 	            for(int i=0;i<liNumTypeFamilies;i++)
@@ -101,7 +101,7 @@ namespace Jalranix.DrxUtils
                     }
                 }
             }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
 
         }
 

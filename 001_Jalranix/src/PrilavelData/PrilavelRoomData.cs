@@ -55,7 +55,7 @@ namespace Jalranix.PrilavelData
         /// <param name="propertyModified">Mirrored property changed.</param>
         public virtual ResultStatus onPropertyModified(PrilavelProperties.PrilavelPropertyBase propertyModified)
         {
-            return PrilavelEnums.ResultStatus.ResultStatus_SUCCESS;
+            return PrilavelEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -87,7 +87,7 @@ namespace Jalranix.PrilavelData
             // Rooms saved with a version below this number stored the proportional reduction as a
             // fraction instead of a percentage.
             const int bugVersion = 102;
-            ResultStatus eResult = ResultStatus.ResultStatus_SUCCESS;
+            ResultStatus eResult = ResultStatus.kOk;
             Autodesk.Revit.DB.Element elem;
             bool readerror = false;
             ElementArray subRoomDatas = null;
@@ -107,7 +107,7 @@ namespace Jalranix.PrilavelData
             int version = 0;
             int removeRoomLineUseSelection = -1;
 
-            eResult = ResultStatus.ResultStatus_SUCCESS;
+            eResult = ResultStatus.kOk;
             // Sentinel used both for an unread numeric reduction type id and for the final type
             // check.
             const int invalidRoomReductionType = -1;
@@ -116,7 +116,7 @@ namespace Jalranix.PrilavelData
             readerror = false;
 
             if (context == null)
-                return ResultStatus.ResultStatus_NULL_INPUT;
+                return ResultStatus.kNullReference;
 
             if (context.Type == PersistencyType.PersistencyType_SHARED_PARAMETERS)
             {
@@ -165,7 +165,7 @@ namespace Jalranix.PrilavelData
                 // This overwrites the status of the earlier reads; only an empty type name is
                 // remembered, through readerror.
                 eResult = mReductionData.getParameters(context);
-                if (eResult == ResultStatus.ResultStatus_EMPTY_STRING)
+                if (eResult == ResultStatus.kEmptyString)
                 {
                     readerror = true;
                 }
@@ -179,7 +179,7 @@ namespace Jalranix.PrilavelData
                 {
                     // With no sub-rooms there is nothing to attach the room, tag or dissection
                     // group to, so this is reported as EMPTY.
-                    eResult = ResultStatus.ResultStatus_EMPTY;
+                    eResult = ResultStatus.kEmptyString;
                 }
 
                 if (mainSubroom != null)
@@ -221,7 +221,7 @@ namespace Jalranix.PrilavelData
                     // apply the value just read.
                     reductionType = Accountability;
                     mReductionData.ReductionType = RoomReductionType.RoomReductionType_NONE;
-                    eResult = ResultStatus.ResultStatus_EMPTY_STRING;
+                    eResult = ResultStatus.kEmptyString;
                 }
 
                 // Runs after sub-room loading; with no sub-rooms this has no effect.
@@ -260,13 +260,13 @@ namespace Jalranix.PrilavelData
                 // An empty accountability counts as a read error and causes the reset to defaults
                 // below.
                 if (PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_ACCOUNTABILITY, ref nAccountability) ==
-                    ResultStatus.ResultStatus_EMPTY_STRING) readerror = true;
+                    ResultStatus.kEmptyString) readerror = true;
                 PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_REDUCTION_TYPE_PRILAVEL, ref name);
 
                 mCategoryData.getParameters(context);
 
                 eResult = mReductionData.getParameters(context);
-                if (eResult == ResultStatus.ResultStatus_EMPTY_STRING)
+                if (eResult == ResultStatus.kEmptyString)
                 {
                     readerror = true;
                 }
@@ -278,7 +278,7 @@ namespace Jalranix.PrilavelData
                 }
                 else
                 {
-                    eResult = ResultStatus.ResultStatus_EMPTY;
+                    eResult = ResultStatus.kEmptyString;
                 }
 
                 if (mainSubRoom != null)
@@ -320,7 +320,7 @@ namespace Jalranix.PrilavelData
                     mCategoryData.Name = name;
                     nAccountability = Accountability;
                     mReductionData.ReductionType = RoomReductionType.RoomReductionType_NONE;
-                    eResult = ResultStatus.ResultStatus_EMPTY_STRING;
+                    eResult = ResultStatus.kEmptyString;
                 }
 
                 Accountability = nAccountability;
@@ -443,13 +443,13 @@ namespace Jalranix.PrilavelData
             double dHeightLine, PrilavelHeightUnderRoofRepData.HeightUnderRoofRepTypes repType, CurveArray heightLines)
         {
             if (room == null)
-                return ResultStatus.ResultStatus_NULL_INPUT;
+                return ResultStatus.kNullReference;
             if (profile == null)
-                return ResultStatus.ResultStatus_NULL_INPUT;
+                return ResultStatus.kNullReference;
             if (mainSubroomProfile == null)
-                return ResultStatus.ResultStatus_NULL_INPUT;
+                return ResultStatus.kNullReference;
             if (heightLines == null)
-                return ResultStatus.ResultStatus_NULL_INPUT;
+                return ResultStatus.kNullReference;
 
             PrilavelHeightUnderRoofData data = new PrilavelHeightUnderRoofData();
 
@@ -464,16 +464,16 @@ namespace Jalranix.PrilavelData
             // The checks below run after the profile was already changed; if they fail, data is
             // dropped but the profile stays changed.
             if (mSubRoomDatas.size() == 0)
-                return ResultStatus.ResultStatus_EMPTY;
+                return ResultStatus.kEmptyString;
 
             PrilavelSubRoomData subRoom = mSubRoomDatas.getAt(0) as PrilavelSubRoomData;
             // Height-under-roof data is added only when the first sub-room is the main one.
             if (subRoom == null || subRoom.SubRoomType != SubRoomType.SubRoomType_MAIN)
-                return ResultStatus.ResultStatus_EMPTY;
+                return ResultStatus.kEmptyString;
 
             data.BottomProfile = mainSubroomProfile;
             if (data.BottomProfile == null)
-                return ResultStatus.ResultStatus_NULL_INPUT;
+                return ResultStatus.kNullReference;
             data.BottomProfile.makeAllExteriorRingsNonVoid();
 
             data.HeightLines = heightLines;
@@ -481,7 +481,7 @@ namespace Jalranix.PrilavelData
             // Appends without clearing, so repeated calls gather one entry per call.
             mHeightUnderRoofDataArray.Add(data);
 
-            return ResultStatus.ResultStatus_SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -579,7 +579,7 @@ namespace Jalranix.PrilavelData
                 }
             }
 
-            return PrilavelEnums.ResultStatus.ResultStatus_SUCCESS;
+            return PrilavelEnums.ResultStatus.kOk;
         }
 
         /// <summary>

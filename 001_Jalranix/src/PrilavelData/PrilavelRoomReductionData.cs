@@ -65,18 +65,18 @@ namespace Jalranix.PrilavelData
         {
             // Stays success when the context type is neither schema nor shared parameters; in that
             // case nothing is read and the fields keep their values.
-            ResultStatus result = ResultStatus.ResultStatus_SUCCESS;
+            ResultStatus result = ResultStatus.kOk;
             string name = null;
             string nameImport = null;
             if (context == null)
-                return ResultStatus.ResultStatus_NULL_INPUT;
+                return ResultStatus.kNullReference;
 
             if (context.Type == PersistencyType.PersistencyType_SCHEMA)
             {
                 name = null;
                 Element room = context.Element;
                 if (room == null)
-                    return ResultStatus.ResultStatus_NULL_INPUT;
+                    return ResultStatus.kNullReference;
 
                 // The base element is set before reading so that later writes on this data go to
                 // the same room.
@@ -93,7 +93,7 @@ namespace Jalranix.PrilavelData
                 else
                 {
                     mReductionType = RoomReductionType.RoomReductionType_NONE;
-                    result = ResultStatus.ResultStatus_EMPTY_STRING;
+                    result = ResultStatus.kEmptyString;
                 }
             }
             else if (context.Type == PersistencyType.PersistencyType_SHARED_PARAMETERS)
@@ -101,7 +101,7 @@ namespace Jalranix.PrilavelData
                 nameImport = null;
                 Element room = context.Element as Element;
                 if (room == null)
-                    return ResultStatus.ResultStatus_NULL_INPUT;
+                    return ResultStatus.kNullReference;
 
                 base.Element = room;
                 // Shared-parameter imports use their own parameter set and the import name lookup,
@@ -114,7 +114,7 @@ namespace Jalranix.PrilavelData
                 else
                 {
                     mReductionType = RoomReductionType.RoomReductionType_NONE;
-                    result = ResultStatus.ResultStatus_EMPTY_STRING;
+                    result = ResultStatus.kEmptyString;
                 }
             }
 
@@ -130,17 +130,17 @@ namespace Jalranix.PrilavelData
         {
             // Only the schema context is written; for any other context this returns success
             // without touching the room.
-            ResultStatus result = ResultStatus.ResultStatus_SUCCESS;
+            ResultStatus result = ResultStatus.kOk;
             string name;
 
             if (context == null)
-                return ResultStatus.ResultStatus_NULL_INPUT;
+                return ResultStatus.kNullReference;
 
             if (context.Type == PersistencyType.PersistencyType_SCHEMA)
             {
                 Element room = context.Element;
                 if (room == null)
-                    return ResultStatus.ResultStatus_NULL_INPUT;
+                    return ResultStatus.kNullReference;
 
                 PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_PROPORTIONAL_REDUCTION, mdProportionalReduction);
                 PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_FIXED_REDUCTION_GLOBAL, mdFixedReductionGlobal);
@@ -152,7 +152,7 @@ namespace Jalranix.PrilavelData
                 if (name != null)
                     result = PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_REDUCTION_TYPE, name);
                 else
-                    result = ResultStatus.ResultStatus_OUT_OF_INDEX;
+                    result = ResultStatus.kOutOfRange;
             }
 
             return result;

@@ -139,7 +139,7 @@ namespace Jalranix.PrilavelUi
             // applied to it.
             srData = mSubRoomData;
 
-            return ResultStatus.EOk;
+            return ResultStatus.kOk;
         }
         public override void getDataFromDialog()
         {
@@ -186,28 +186,28 @@ namespace Jalranix.PrilavelUi
         }
         public virtual ResultStatus getCurrentData(ref PrilavelIDataProperties data)
         {
-            return ResultStatus.EOk;
+            return ResultStatus.kOk;
         }
         public virtual ResultStatus startSubdialog(object value)
         {
-            return ResultStatus.EOk;
+            return ResultStatus.kOk;
         }
         public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
         {
             if (!mInitialised)
-                return ResultStatus.EOk;
+                return ResultStatus.kOk;
 
             if (propEvent == PropertyEvent.EPropertyItemChanged)
             {
                 if (mEdgesOffsetDataArray == null)
-                    return ResultStatus.ENullObject;
+                    return ResultStatus.kNullReference;
                 if (mSubRoomData == null)
-                    return ResultStatus.ENullObject;
+                    return ResultStatus.kNullReference;
                 if (mSubRoomData.ByEdgesReduction == null)
-                    return ResultStatus.ENullObject;
+                    return ResultStatus.kNullReference;
                 // With no edges there is nothing to copy, so this is not reported as an error.
                 if (mSubRoomData.ByEdgesReduction.Count == 0)
-                    return ResultStatus.EOk;
+                    return ResultStatus.kOk;
 
                 grdOffset.PropertyArrayArray.getDataFromDialog(mEdgesOffsetDataArray);
                 for (int i = 0; i < mEdgesOffsetDataArray.size(); i++)
@@ -222,12 +222,12 @@ namespace Jalranix.PrilavelUi
                 }
                 showDataInDialog(false);
             }
-            return ResultStatus.EOk;
+            return ResultStatus.kOk;
         }
         public virtual ResultStatus getSubDataArray(PrilavelIDataProperties data, ref PrilavelArray dataArr)
         {
             dataArr = null;
-            return ResultStatus.EOk;
+            return ResultStatus.kOk;
         }
 
         ResultStatus showDataInDialog(bool recreateGrid)
@@ -299,7 +299,7 @@ namespace Jalranix.PrilavelUi
                 double sign = 1;
                 List<double> iByEdgesReduction = new List<double>();
                 if (iByEdgesReduction == null)
-                    return ResultStatus.ENullObject;
+                    return ResultStatus.kNullReference;
 
                 if (mSubRoomData.SignPositive == YesNo.ENo)
                     sign = -1;
@@ -314,7 +314,7 @@ namespace Jalranix.PrilavelUi
             createOffsetTable();
             updatePreview();
             mInitialised = status;
-            return ResultStatus.EOk;
+            return ResultStatus.kOk;
         }
 
         void toglePreviewState()
@@ -928,7 +928,7 @@ namespace Jalranix.PrilavelUi
                         valRange = val as PrilavelDataValidationFloatRange;
                         valRange.ErrorProvider = new PrilavelErrorProvider();
 
-                        if (valRange.validateAndProvideError(wrkStr, true, ref resultValue) != ResultStatus.EOk)
+                        if (valRange.validateAndProvideError(wrkStr, true, ref resultValue) != ResultStatus.kOk)
                         {
                             e.Cancel = true;
                             break;

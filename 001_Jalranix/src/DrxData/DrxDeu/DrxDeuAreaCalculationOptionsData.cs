@@ -102,7 +102,7 @@ namespace Jalranix.DrxData.DrxDeu
 
             if (vCtxData == null)
             {
-               return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+               return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
             }
 
             // When the height rule is switched off, a minimum of 0.0 is passed on, so that no
@@ -118,7 +118,7 @@ namespace Jalranix.DrxData.DrxDeu
             }
 
          }
-         return Jalranix.DrxEnums.ResultStatus.DRX_OK;
+         return Jalranix.DrxEnums.ResultStatus.kOk;
       }
 
       public override Object createNew()
@@ -135,13 +135,13 @@ namespace Jalranix.DrxData.DrxDeu
       {
          if (context == null)
          {
-            return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+            return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
          }
          DrxPropertyArrayArray vProps = context.Properties;
          bool add = context.Add;
          if (vProps == null)
          {
-            return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+            return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
          }
          // Row index inside a group. It carries over from one group to the next, so groups after
          // the first get shifted positions.
@@ -216,7 +216,7 @@ namespace Jalranix.DrxData.DrxDeu
             p.ValidationArray.add(vNicheDepthRange, p);
          }
 
-         return Jalranix.DrxEnums.ResultStatus.DRX_OK;
+         return Jalranix.DrxEnums.ResultStatus.kOk;
       }
 
       /// <summary>
@@ -229,7 +229,7 @@ namespace Jalranix.DrxData.DrxDeu
          {
             if (context == null)
             {
-               return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+               return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
             }
 
             DrxPropertyArrayArray vProps = context.Properties;
@@ -237,7 +237,7 @@ namespace Jalranix.DrxData.DrxDeu
 
             if (vProps == null)
             {
-               return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+               return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
             }
 
             DrxPropertyArray vPropArray = null;
@@ -286,7 +286,7 @@ namespace Jalranix.DrxData.DrxDeu
             }
          }
 
-         return Jalranix.DrxEnums.ResultStatus.DRX_OK;
+         return Jalranix.DrxEnums.ResultStatus.kOk;
       }
 
       /// <summary>
@@ -298,21 +298,21 @@ namespace Jalranix.DrxData.DrxDeu
          DrxPropertyArray vPropArray = null;
          if (context == null)
          {
-            return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+            return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
          }
 
          DrxPropertyArrayArray vProps = context.Properties;
 
          if (vProps == null)
          {
-            return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+            return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
          }
 
          // A property array with no grid behind it cannot be read and is treated as an invalid
          // parameter.
          if (vProps.DataGridView == null)
          {
-            return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+            return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
          }
 
          vProps.getPropertyArray(ref vPropArray, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupIgnoreByArea));
@@ -322,8 +322,8 @@ namespace Jalranix.DrxData.DrxDeu
             ResultStatus vStatus = DrxPropertyUtil.getPropertyValueStringListYesNo(ref mbIgnoreSubRoomAreaMin, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore), vPropArray);
             switch (vStatus)
             {
-               case Jalranix.DrxEnums.ResultStatus.DRX_OK:
-               case Jalranix.DrxEnums.ResultStatus.DRX_GEOM_BIG:
+               case Jalranix.DrxEnums.ResultStatus.kOk:
+               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -333,8 +333,8 @@ namespace Jalranix.DrxData.DrxDeu
             vStatus = DrxPropertyFloat.getPropertyValue(ref mdSubRoomAreaMin, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAreaMin), vPropArray, true);
             switch (vStatus)
             {
-               case Jalranix.DrxEnums.ResultStatus.DRX_OK:
-               case Jalranix.DrxEnums.ResultStatus.DRX_GEOM_BIG:
+               case Jalranix.DrxEnums.ResultStatus.kOk:
+               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -350,8 +350,8 @@ namespace Jalranix.DrxData.DrxDeu
             ResultStatus vStatus = DrxPropertyUtil.getPropertyValueStringListYesNo(ref mbIgnoreSubRoomHeightMin, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore), vPropArray);
             switch (vStatus)
             {
-               case Jalranix.DrxEnums.ResultStatus.DRX_OK:
-               case Jalranix.DrxEnums.ResultStatus.DRX_GEOM_BIG:
+               case Jalranix.DrxEnums.ResultStatus.kOk:
+               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -361,8 +361,8 @@ namespace Jalranix.DrxData.DrxDeu
             vStatus = DrxPropertyFloat.getPropertyValue(ref mdSubRoomHeightMin, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightMin), vPropArray, true);
             switch (vStatus)
             {
-               case Jalranix.DrxEnums.ResultStatus.DRX_OK:
-               case Jalranix.DrxEnums.ResultStatus.DRX_GEOM_BIG:
+               case Jalranix.DrxEnums.ResultStatus.kOk:
+               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -378,8 +378,8 @@ namespace Jalranix.DrxData.DrxDeu
             ResultStatus vStatus = DrxPropertyUtil.getPropertyValueStringListYesNo(ref mbIgnoreStairRiserNumber, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore), vPropArray);
             switch (vStatus)
             {
-               case Jalranix.DrxEnums.ResultStatus.DRX_OK:
-               case Jalranix.DrxEnums.ResultStatus.DRX_GEOM_BIG:
+               case Jalranix.DrxEnums.ResultStatus.kOk:
+               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -389,8 +389,8 @@ namespace Jalranix.DrxData.DrxDeu
             vStatus = DrxPropertyInteger.getPropertyValue(ref mStairRiserNumber, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropRiserNumberMin), vPropArray, true);
             switch (vStatus)
             {
-               case Jalranix.DrxEnums.ResultStatus.DRX_OK:
-               case Jalranix.DrxEnums.ResultStatus.DRX_GEOM_BIG:
+               case Jalranix.DrxEnums.ResultStatus.kOk:
+               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -406,8 +406,8 @@ namespace Jalranix.DrxData.DrxDeu
             ResultStatus vStatus = DrxPropertyUtil.getPropertyValueStringListYesNo(ref mbIncludeNichesGreater, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore), vPropArray);
             switch (vStatus)
             {
-               case Jalranix.DrxEnums.ResultStatus.DRX_OK:
-               case Jalranix.DrxEnums.ResultStatus.DRX_GEOM_BIG:
+               case Jalranix.DrxEnums.ResultStatus.kOk:
+               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -417,8 +417,8 @@ namespace Jalranix.DrxData.DrxDeu
             vStatus = DrxPropertyFloat.getPropertyValue(ref mdNichesHeightMin, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropNicheDepthMin), vPropArray, true);
             switch (vStatus)
             {
-               case Jalranix.DrxEnums.ResultStatus.DRX_OK:
-               case Jalranix.DrxEnums.ResultStatus.DRX_GEOM_BIG:
+               case Jalranix.DrxEnums.ResultStatus.kOk:
+               case Jalranix.DrxEnums.ResultStatus.kOutOfRange:
                   //No Error
                   //No Warnings - no such indication
                   break;
@@ -427,7 +427,7 @@ namespace Jalranix.DrxData.DrxDeu
             }
          }
 
-         return Jalranix.DrxEnums.ResultStatus.DRX_OK;
+         return Jalranix.DrxEnums.ResultStatus.kOk;
       }
 
       /// <summary>
@@ -438,26 +438,26 @@ namespace Jalranix.DrxData.DrxDeu
       {
          if (propertyModified == null)
          {
-            return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+            return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
          }
 
          if (propertyModified.Parent == null)
          {
-            return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+            return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
          }
 
          if (propertyModified.Parent.Parent == null)
          {
-            return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+            return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
          }
 
          if (propertyModified.Parent.Parent.DataGridView != null)
          {
-            return Jalranix.DrxEnums.ResultStatus.DRX_OK;
+            return Jalranix.DrxEnums.ResultStatus.kOk;
          }
          else
          {
-            return Jalranix.DrxEnums.ResultStatus.kInvalidParameter;
+            return Jalranix.DrxEnums.ResultStatus.kInvalidInput;
          }
       }
 

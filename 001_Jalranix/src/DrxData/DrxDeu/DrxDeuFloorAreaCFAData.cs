@@ -108,7 +108,7 @@ namespace Jalranix.DrxData.DrxDeu
             DrxPropertyArray			lProperty = null;
 
             if (context == null)
-                return ResultStatus.UnInitializedValue;
+                return ResultStatus.kNotSet;
 		
 	        lProperties     = context.Properties;
 	        // Reads the size before the null check below, so a context with no properties throws
@@ -119,7 +119,7 @@ namespace Jalranix.DrxData.DrxDeu
             using (DrxArray lstrSectors = new DrxArray())
             {
 	            if(lProperties == null)
-                    return ResultStatus.UnInitializedValue;
+                    return ResultStatus.kNotSet;
 
 	            int liNumProperties = lProperties.size();
 	            ParametersType leType = (ParametersType)context.Type;
@@ -130,7 +130,7 @@ namespace Jalranix.DrxData.DrxDeu
 	            case ParametersType.kFileDeault:
 			            lProperties.createPropertyArray(ref lProperty, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup), liNumProperties);
 			            if (lProperty == null)
-				            return ResultStatus.Success;
+				            return ResultStatus.kOk;
 
 			            lstrSectors.add("a");
 			            lstrSectors.add("b");
@@ -142,7 +142,7 @@ namespace Jalranix.DrxData.DrxDeu
 	            }
             }
 
-	        return ResultStatus.Success;
+	        return ResultStatus.kOk;
         }
         
         /// <summary>
@@ -154,13 +154,13 @@ namespace Jalranix.DrxData.DrxDeu
 	        using (DrxPropertyParameters loParam = new DrxPropertyParameters())
             {
 	            if(context == null)
-                    return ResultStatus.UnInitializedValue;
+                    return ResultStatus.kNotSet;
 
                 DrxPropertyArrayArray  lProperties = context.Properties;
                 bool liAdd = context.Add;
 
                 if(lProperties == null)
-                    return ResultStatus.UnInitializedValue;
+                    return ResultStatus.kNotSet;
 
 	            // A temporary floor area instance is used only to ask whether the sector property
 	            // is read-only.
@@ -175,7 +175,7 @@ namespace Jalranix.DrxData.DrxDeu
 	                case ParametersType.kProjectAndFile:
 		                lProperties.getPropertyArray(ref lProperty, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 		                if(lProperty == null)
-                            return ResultStatus.Success;
+                            return ResultStatus.kOk;
 
 		                string lpcData = null;
                         DrxDeuRoomCategoryData.convertRangeToString(Range, ref lpcData);
@@ -186,7 +186,7 @@ namespace Jalranix.DrxData.DrxDeu
 	                case ParametersType.kFileDeault:
 		                lProperties.getPropertyArray(ref lProperty, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 		                if(lProperty == null)
-                            return ResultStatus.Success;
+                            return ResultStatus.kOk;
 
                         lpcData = null;
                         DrxDeuRoomCategoryData.convertRangeToString(Range, ref lpcData);
@@ -197,7 +197,7 @@ namespace Jalranix.DrxData.DrxDeu
                 }
             }
 
-	        return ResultStatus.Success;
+	        return ResultStatus.kOk;
         }
         
         /// <summary>
@@ -209,13 +209,13 @@ namespace Jalranix.DrxData.DrxDeu
 	        using (DrxPropertyParameters loParam = new DrxPropertyParameters())
             {
 	            if(context == null)
-                    return ResultStatus.UnInitializedValue;
+                    return ResultStatus.kNotSet;
 
 	            DrxPropertyArrayArray	lProperties = context.Properties;
 	            bool liAdd								= context.Add;
 
                 if (lProperties == null)
-                    return ResultStatus.UnInitializedValue;
+                    return ResultStatus.kNotSet;
 
 	            using (DrxFloorAreaCFAData loACFA = new DrxFloorAreaCFAData())
                 {
@@ -229,10 +229,10 @@ namespace Jalranix.DrxData.DrxDeu
 	                case ParametersType.kProjectAndFile:
                         lProperties.getPropertyArray(ref lProperty, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 		                if(lProperty == null)
-                            return ResultStatus.Success;
+                            return ResultStatus.kOk;
 
-                        if (DrxPropertyStringList.getPropertyValue(ref lpcData, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSector), lProperty) != ResultStatus.Success)
-			                return ResultStatus.Success;
+                        if (DrxPropertyStringList.getPropertyValue(ref lpcData, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSector), lProperty) != ResultStatus.kOk)
+			                return ResultStatus.kOk;
 
                         DrxDeuRoomCategoryData.convertRangeToRoomAreaRange(lpcData, ref mRange);
 		                break;
@@ -240,17 +240,17 @@ namespace Jalranix.DrxData.DrxDeu
 	                case ParametersType.kFileDeault:
                         lProperties.getPropertyArray(ref lProperty, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 		                if(lProperty == null)
-                            return ResultStatus.Success;
+                            return ResultStatus.kOk;
 
-                        if (DrxPropertyStringList.getPropertyValue(ref lpcData, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSector), lProperty) != ResultStatus.Success)
-			                return ResultStatus.Success;
+                        if (DrxPropertyStringList.getPropertyValue(ref lpcData, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSector), lProperty) != ResultStatus.kOk)
+			                return ResultStatus.kOk;
                         DrxDeuRoomCategoryData.convertRangeToRoomAreaRange(lpcData, ref mRange);
 		                break;
 	                }
                 }
             }
 
-	        return ResultStatus.Success;
+	        return ResultStatus.kOk;
         }
         
         /// <summary>
@@ -260,23 +260,23 @@ namespace Jalranix.DrxData.DrxDeu
         public override ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
         {
 	        if(propertyModified == null)
-                return ResultStatus.UnInitializedValue;
+                return ResultStatus.kNotSet;
 
 	        if (propertyModified.Parent == null)
-                return ResultStatus.UnInitializedValue;
+                return ResultStatus.kNotSet;
 	
 	        if(propertyModified.Parent.Parent == null)
-                return ResultStatus.UnInitializedValue;
+                return ResultStatus.kNotSet;
             if (propertyModified.Parent.Parent.DataGridView == null)
-                return ResultStatus.UnInitializedValue;
+                return ResultStatus.kNotSet;
 
 	        string lpcGroupName=getPropertyGroupName();
 	        if(propertyModified.Parent.Name== lpcGroupName)
 	        {
-		        return ResultStatus.Success;
+		        return ResultStatus.kOk;
 	        }
 
-	        return ResultStatus.Success;
+	        return ResultStatus.kOk;
         }
 
         //! AAMLGroup import without any intervention from the user
@@ -288,7 +288,7 @@ namespace Jalranix.DrxData.DrxDeu
 	        // the cast throws. Other parameter types are ignored and still succeed.
 	        if(parameterType == (int)Parameters.PARAM_AREA_RANGE_TGID)
 		        Range = (RoomAreaRange)parameterValue;
-	        return ResultStatus.Success;
+	        return ResultStatus.kOk;
         }
         #endregion
 

@@ -64,7 +64,7 @@ namespace Jalranix.DrxData.DrxDeu
 			{
 				// A missing context or property set fails, but a missing property group below
 				// yields success with nothing created.
-				return ResultStatus.ResultFailed;
+				return ResultStatus.kFail;
 			}
 			DrxPropertyArrayArray lProperties = context.Properties;
 			int lSize = (lProperties != null) ? lProperties.size() : 0;
@@ -78,7 +78,7 @@ namespace Jalranix.DrxData.DrxDeu
 				lList = list;
 				if (lProperties == null)
 				{
-					return ResultStatus.ResultFailed;
+					return ResultStatus.kFail;
 				}
 				switch (lParametersType)
 				{
@@ -88,12 +88,12 @@ namespace Jalranix.DrxData.DrxDeu
 							lProperties.createPropertyArray(out lDrxPropertyArray, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup), lSize);
 							if (lDrxPropertyArray == null)
 							{
-								return ResultStatus.ResultSuccess;
+								return ResultStatus.kOk;
 							}
 							DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.ModuleAreaPlanning);
 							if (resourceManager == null)
 							{
-								return ResultStatus.ResultFailed;
+								return ResultStatus.kFail;
 							}
 							// Order matters: regular first, then special, matching the two
 							// enclosure cases the dialog offers.
@@ -104,7 +104,7 @@ namespace Jalranix.DrxData.DrxDeu
 						}
 				}
 			}
-			return ResultStatus.ResultSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -115,7 +115,7 @@ namespace Jalranix.DrxData.DrxDeu
 		{
 			if (context == null)
 			{
-				return ResultStatus.ResultFailed;
+				return ResultStatus.kFail;
 			}
 			using (DrxPropertyParameters drxPropertyParameters = new DrxPropertyParameters())
 			{
@@ -123,7 +123,7 @@ namespace Jalranix.DrxData.DrxDeu
 				int add = context.Add;
 				if (properties == null)
 				{
-					return ResultStatus.ResultFailed;
+					return ResultStatus.kFail;
 				}
 				using (DrxFloorAreaCFAData lCFAData = new DrxFloorAreaCFAData())
 				{
@@ -134,12 +134,12 @@ namespace Jalranix.DrxData.DrxDeu
 						{
 							// Parameter types other than native and category are ignored and
 							// reported as success.
-							return ResultStatus.ResultSuccess;
+							return ResultStatus.kOk;
 						}
 						properties.getPropertyArray(out DrxPropertyArray lPropertyArray, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 						if (lPropertyArray == null)
 						{
-							return ResultStatus.ResultSuccess;
+							return ResultStatus.kOk;
 						}
 						DrxDeuRoomCategoryDataDIN277_2016.convertRoomEnclosureToString(Enclosure, out string myStr);
 						// Read-only state comes from a fresh default CFA data object, not from
@@ -152,7 +152,7 @@ namespace Jalranix.DrxData.DrxDeu
 						properties.getPropertyArray(out DrxPropertyArray lPropertyArray2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 						if (lPropertyArray2 == null)
 						{
-							return ResultStatus.ResultSuccess;
+							return ResultStatus.kOk;
 						}
 						DrxDeuRoomCategoryDataDIN277_2016.convertRoomEnclosureToString(Enclosure, out string myStr2);
 						drxPropertyParameters.setStringValue(myStr2, add, lCFAData.getPropertyReadOnly(DrxFloorAreaCFAData.EProperty.kEnclosure), doNotify: false);
@@ -160,7 +160,7 @@ namespace Jalranix.DrxData.DrxDeu
 					}
 				}
 			}
-			return ResultStatus.ResultSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -171,7 +171,7 @@ namespace Jalranix.DrxData.DrxDeu
 		{
 			if (context == null)
 			{
-				return ResultStatus.ResultFailed;
+				return ResultStatus.kFail;
 			}
 			using (DrxPropertyParameters drxPropertyParameters = new DrxPropertyParameters())
 			{
@@ -179,7 +179,7 @@ namespace Jalranix.DrxData.DrxDeu
 				int add = context.Add;
 				if (properties == null)
 				{
-					return ResultStatus.ResultFailed;
+					return ResultStatus.kFail;
 				}
 				using (DrxFloorAreaCFAData lCFAData = new DrxFloorAreaCFAData())
 				{
@@ -187,7 +187,7 @@ namespace Jalranix.DrxData.DrxDeu
 					if (type == ParametersType.ParametersTypeNative)
 					{
 						properties.getPropertyArray(out DrxPropertyArray result, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
-						if (result != null && DrxPropertyStringList.getPropertyValue(out string myStr, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result) == ResultStatus.ResultSuccess)
+						if (result != null && DrxPropertyStringList.getPropertyValue(out string myStr, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result) == ResultStatus.kOk)
 						{
 							// Writes the field directly, bypassing the property setter.
 							DrxDeuRoomCategoryDataDIN277_2016.convertStringToRoomEnclosure(myStr, out mEnclosure);
@@ -197,17 +197,17 @@ namespace Jalranix.DrxData.DrxDeu
 					{
 						if (type != ParametersType.ParametersTypeCategory)
 						{
-							return ResultStatus.ResultSuccess;
+							return ResultStatus.kOk;
 						}
 						properties.getPropertyArray(out DrxPropertyArray result2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
-						if (result2 != null && DrxPropertyStringList.getPropertyValue(out string myStr2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result2) == ResultStatus.ResultSuccess)
+						if (result2 != null && DrxPropertyStringList.getPropertyValue(out string myStr2, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result2) == ResultStatus.kOk)
 						{
 							DrxDeuRoomCategoryDataDIN277_2016.convertStringToRoomEnclosure(myStr2, out mEnclosure);
 						}
 					}
 				}
 			}
-			return ResultStatus.ResultSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -218,22 +218,22 @@ namespace Jalranix.DrxData.DrxDeu
 		{
 			if (propertyModified == null)
 			{
-				return ResultStatus.ResultFailed;
+				return ResultStatus.kFail;
 			}
 			if (propertyModified.Parent == null)
 			{
-				return ResultStatus.ResultFailed;
+				return ResultStatus.kFail;
 			}
 			if (propertyModified.Parent.Parent == null)
 			{
-				return ResultStatus.ResultFailed;
+				return ResultStatus.kFail;
 			}
 			if (propertyModified.Parent.Parent.DataGridView == null)
 			{
-				return ResultStatus.ResultFailed;
+				return ResultStatus.kFail;
 			}
 			getPropertyGroupName();
-			return ResultStatus.ResultSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -246,7 +246,7 @@ namespace Jalranix.DrxData.DrxDeu
 			{
 				Enclosure = (RoomEnclosure)parameterValue;
 			}
-			return ResultStatus.ResultSuccess;
+			return ResultStatus.kOk;
 		}
 
 		protected string getPropertyGroupName()

@@ -120,7 +120,7 @@ namespace Jalranix.DrxData.DrxDeu
     {
         {
             if (context == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             //
             // Persistency Context/Element - the result depends from  this setting!
@@ -135,7 +135,7 @@ namespace Jalranix.DrxData.DrxDeu
 
                 DrxResourceManager     DrxResMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation);
                 if (DrxResMgr == null)
-                    return ResultStatus.kInvalidParameters;
+                    return ResultStatus.kInvalidInput;
 
 
                 string strEnclosureParameter;
@@ -184,7 +184,7 @@ namespace Jalranix.DrxData.DrxDeu
             }
         }
 
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
     }
 
 
@@ -197,16 +197,16 @@ namespace Jalranix.DrxData.DrxDeu
     {
         {
             if (context == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
-            ResultStatus eResultStatus = ResultStatus.kSucceeded;
+            ResultStatus eResultStatus = ResultStatus.kOk;
 
             // Only kRevitElement is written, whereas reading also accepts kRevitIdElement.
             if (context.Type == PersistencyType.kRevitElement)
             {
                 DrxResourceManager     DrxResMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation);
                 if (DrxResMgr == null)
-                    return ResultStatus.kInvalidParameters;
+                    return ResultStatus.kInvalidInput;
 
 
                 string strEnclosureParameter;
@@ -453,7 +453,7 @@ namespace Jalranix.DrxData.DrxDeu
       if (parameterType == kFloorAreaEnclosureSDIN277_2016)
           mdAreaEnclosureS  = (double)parameterValue;
 
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
 
 

@@ -344,7 +344,7 @@ namespace Jalranix.DrxData.DrxDeu
           drxArray2.Dispose();
         }
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -378,7 +378,7 @@ namespace Jalranix.DrxData.DrxDeu
             // Only the room branch stops on a failed conversion; convertRangeToString always
             // returns kSuccess, so this return is never taken.
             ResultStatus resultStatus = DrxDeuRoomCategoryData.convertRangeToString(this.Range, ref defaultValue);
-            if (resultStatus != ResultStatus.kSuccess)
+            if (resultStatus != ResultStatus.kOk)
             {
               return resultStatus;
             }
@@ -450,7 +450,7 @@ namespace Jalranix.DrxData.DrxDeu
           drxPropertyParameters.Dispose();
         }
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -476,7 +476,7 @@ namespace Jalranix.DrxData.DrxDeu
       if (type == ParametersType.kRoom)
       {
         drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom));
-        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditPropRoomSector), drxPropertyArray) == ResultStatus.kSuccess)
+        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditPropRoomSector), drxPropertyArray) == ResultStatus.kOk)
         {
           // An unknown sector text sets sector a, because the conversion resets its target before
           // matching.
@@ -485,23 +485,23 @@ namespace Jalranix.DrxData.DrxDeu
           this.Range = roomAreaRange;
         }
         drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCat_DIN277_1));
-        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_1_Usage), drxPropertyArray) == ResultStatus.kSuccess)
+        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_1_Usage), drxPropertyArray) == ResultStatus.kOk)
         {
           this.mAreaTypeDIN277_1 = empty;
         }
         drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCat_DIN277_2));
         if (drxPropertyArray != null)
         {
-          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_Usage), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_Usage), drxPropertyArray) == ResultStatus.kOk)
           {
             this.mUseTypeDIN277_2 = empty;
           }
-          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_NFADiv), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_NFADiv), drxPropertyArray) == ResultStatus.kOk)
           {
             this.mNFADivisionDIN277_2 = empty;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
           }
-          return ResultStatus.kSuccess;
+          return ResultStatus.kOk;
         }
       }
       else if (type == ParametersType.kNFA)
@@ -509,10 +509,10 @@ namespace Jalranix.DrxData.DrxDeu
         // The NFA panel reads back only the sector; its three text rows are not read back into the
         // fields.
         drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup));
-        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFASector), drxPropertyArray) == ResultStatus.kSuccess)
+        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFASector), drxPropertyArray) == ResultStatus.kOk)
         {
           DrxDeuRoomCategoryData.convertRangeToRoomAreaRange(empty, ref this.mRange);
-          return ResultStatus.kSuccess;
+          return ResultStatus.kOk;
         }
       }
       else
@@ -520,25 +520,25 @@ namespace Jalranix.DrxData.DrxDeu
         drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup));
         if (drxPropertyArray != null)
         {
-          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentSector), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentSector), drxPropertyArray) == ResultStatus.kOk)
           {
             DrxDeuRoomCategoryData.convertRangeToRoomAreaRange(empty, ref this.mRange);
           }
-          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentAreaTypeDIN277_1), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentAreaTypeDIN277_1), drxPropertyArray) == ResultStatus.kOk)
           {
             this.mAreaTypeDIN277_1 = empty;
           }
-          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentUseTypeDIN277_2), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentUseTypeDIN277_2), drxPropertyArray) == ResultStatus.kOk)
           {
             this.mUseTypeDIN277_2 = empty;
           }
-          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNFADivisionDIN277_2), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNFADivisionDIN277_2), drxPropertyArray) == ResultStatus.kOk)
           {
             this.mNFADivisionDIN277_2 = empty;
           }
         }
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     public override ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
@@ -561,7 +561,7 @@ namespace Jalranix.DrxData.DrxDeu
       }
       string propertyGroupName = this.getPropertyGroupName();
       bool flag = propertyModified.Parent.Name == propertyGroupName;
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -586,7 +586,7 @@ namespace Jalranix.DrxData.DrxDeu
       {
         this.mNFADivisionDIN277_2 = (parameterValue as string);
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -604,7 +604,7 @@ namespace Jalranix.DrxData.DrxDeu
       {
         toStr = "c";
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -631,7 +631,7 @@ namespace Jalranix.DrxData.DrxDeu
       {
         toRoomRange = RoomAreaRange.kRoomAreaRange_3;
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>

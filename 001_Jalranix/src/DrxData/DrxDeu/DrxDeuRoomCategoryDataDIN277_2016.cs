@@ -98,13 +98,13 @@ namespace Jalranix.DrxData.DrxDeu
         {
             if (context == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxPropertyArrayArray props = context.Properties;
             if (props == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             // Implementation of Drx Resource String Properties
@@ -114,7 +114,7 @@ namespace Jalranix.DrxData.DrxDeu
                 DrxResourceManager drxProjectRM = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.DEU);
                 if (drxProjectRM == null)
                 {
-                    return ResultStatus.eInvalidArguments;
+                    return ResultStatus.kInvalidInput;
                 }
                 // The picklist entries come from the same resource keys that
                 // convertRoomEnclosureToString and convertStringToRoomEnclosure use, so the text
@@ -147,7 +147,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props = context.Properties;
                     if (props == null)
                     {
-                        return ResultStatus.eInvalidArguments;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     /* Add Enclosure as Property */
@@ -192,7 +192,7 @@ namespace Jalranix.DrxData.DrxDeu
                     {
                         // Returns eOk even though the group could not be created, so callers
                         // cannot tell that the DIN 277 fields are missing.
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
                     // Both properties are appended after anything already in the group. The area
                     // type goes at the first free index and the NRA subdivision at the next one;
@@ -212,7 +212,7 @@ namespace Jalranix.DrxData.DrxDeu
                     propAssignment = DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditNRASubdivisionDIN277_2016), createdPropertyArrayArray, index, nraSubdivisionList, false) as DrxPropertyStringList;
                     if (propAssignment == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
                     propAssignment.AddNewStringEntry = true;
                 }
@@ -225,7 +225,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props.createPropertyArray(ref createdPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup), size);
                     if (createdPropertyArray == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
 
                     // Subgroup
@@ -263,7 +263,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props.createPropertyArray(ref createdPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup), propertyIndex);
                     if (createdPropertyArray == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
 
                     // Subgroup
@@ -291,7 +291,7 @@ namespace Jalranix.DrxData.DrxDeu
                     DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNRASubdivisionDIN277_2016), createdPropertyArray, 4, false);
                 }
 
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
         }
 
@@ -306,7 +306,7 @@ namespace Jalranix.DrxData.DrxDeu
             {
                 if (context == null)
                 {
-                    return ResultStatus.eInvalidArguments;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 DrxPropertyArrayArray props = context.Properties;
@@ -314,7 +314,7 @@ namespace Jalranix.DrxData.DrxDeu
 
                 if (props == null)
                 {
-                    return ResultStatus.eInvalidArguments;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 ParametersType paramType = context.Type;
@@ -330,7 +330,7 @@ namespace Jalranix.DrxData.DrxDeu
                         // Only this branch stops on a conversion failure. The other branches
                         // ignore the result and pass a possibly null string on.
                         ResultStatus rslt = convertRoomEnclosureToString(mRoomEnclosure, ref NRAEnclosure);
-                        if (rslt != ResultStatus.eOk)
+                        if (rslt != ResultStatus.kOk)
                         {
                             return rslt;
                         }
@@ -344,7 +344,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props.getPropertyArray(ref roomProp, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCat_DIN277_2016));
                     if (roomProp == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
                     // Area Type
                     pString.setStringValue(mAreaTypeDIN277_2016, add, false, false);
@@ -361,7 +361,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props.getPropertyArray(ref NFAProp, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup));
                     if (NFAProp == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
 
                     // When ExtraData is set, it must be a bool; any other type throws at the cast.
@@ -393,7 +393,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props.getPropertyArray(ref assignmentsProp, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup));
                     if (assignmentsProp == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
 
                     string NRAEnclosure = null;
@@ -410,7 +410,7 @@ namespace Jalranix.DrxData.DrxDeu
                     DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNRASubdivisionDIN277_2016), assignmentsProp, pString);
                 }
 
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
         }
 
@@ -424,13 +424,13 @@ namespace Jalranix.DrxData.DrxDeu
             //Check null
             if (context == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxPropertyArrayArray props = context.Properties;
             if (props == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             // init data
@@ -446,7 +446,7 @@ namespace Jalranix.DrxData.DrxDeu
             {
                 props.getPropertyArray(ref propertyParameters, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom));
                 if ((propertyParameters != null)
-                     && (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditEnclosure), propertyParameters) == ResultStatus.eOk))
+                     && (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditEnclosure), propertyParameters) == ResultStatus.kOk))
                 {
                     // Converts into a local and then assigns, so mRoomEnclosure is always
                     // overwritten here, with the default if conversion fails.
@@ -460,12 +460,12 @@ namespace Jalranix.DrxData.DrxDeu
                 if (propertyParameters != null)
                 {
 
-                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditAreaTypeDIN277_2016), propertyParameters) == ResultStatus.eOk)
+                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditAreaTypeDIN277_2016), propertyParameters) == ResultStatus.kOk)
                     {
                         mAreaTypeDIN277_2016 = str;
                     }
 
-                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditNRASubdivisionDIN277_2016), propertyParameters) == ResultStatus.eOk)
+                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditNRASubdivisionDIN277_2016), propertyParameters) == ResultStatus.kOk)
                     {
                         mNRASubdivisionDIN277_2016 = str;
                     }
@@ -477,7 +477,7 @@ namespace Jalranix.DrxData.DrxDeu
                 // parameter editor are never copied back into this object.
                 props.getPropertyArray(ref propertyParameters, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup));
                 if ((propertyParameters != null)
-                     && (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAEnclosure), propertyParameters) == ResultStatus.eOk))
+                     && (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAEnclosure), propertyParameters) == ResultStatus.kOk))
                 {
                     // Converts straight into the field, so a null string or a missing resource
                     // manager still resets the enclosure to the default before the method returns.
@@ -489,24 +489,24 @@ namespace Jalranix.DrxData.DrxDeu
                 props.getPropertyArray(ref propertyParameters, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup));
                 if (propertyParameters != null)
                 {
-                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentEnclosure), propertyParameters) == ResultStatus.eOk)
+                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentEnclosure), propertyParameters) == ResultStatus.kOk)
                     {
                         convertStringToRoomEnclosure(str, ref mRoomEnclosure);
                     }
 
-                    if (DrxPropertyString.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentAreaTypeDIN277_2016), propertyParameters) == ResultStatus.eOk)
+                    if (DrxPropertyString.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentAreaTypeDIN277_2016), propertyParameters) == ResultStatus.kOk)
                     {
                         mAreaTypeDIN277_2016 = str;
                     }
 
-                    if (DrxPropertyString.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNRASubdivisionDIN277_2016), propertyParameters) == ResultStatus.eOk)
+                    if (DrxPropertyString.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNRASubdivisionDIN277_2016), propertyParameters) == ResultStatus.kOk)
                     {
                         mNRASubdivisionDIN277_2016 = str;
                     }
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -519,27 +519,27 @@ namespace Jalranix.DrxData.DrxDeu
         {
             if (propertyModified == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             if (propertyModified.Parent == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             if (propertyModified.Parent.Parent == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             if (propertyModified.Parent.Parent.DataGridView == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             // The group name is fetched but not used, and this method makes no changes to the
             // data.
             string CategoryRoomAssignmentGroup = getPropertyGroupName();
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -551,7 +551,7 @@ namespace Jalranix.DrxData.DrxDeu
         public override ResultStatus importParameter(int parameterType, object parameterValue)
         {
             // eNotDone signals that no parameter type is imported into this data.
-            return ResultStatus.eNotDone; // do nothing
+            return ResultStatus.kNotModified; // do nothing
         }
 
         public string AreaTypeDIN277_2016
@@ -581,7 +581,7 @@ namespace Jalranix.DrxData.DrxDeu
             DrxResourceManager resMn = DrxResourceManagerProvider.getResourceManager(Modules.DEU);
             if (resMn == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             // Any value other than Special, including Regular and any undefined enum value, is
             // written as the regular-case text.
@@ -594,7 +594,7 @@ namespace Jalranix.DrxData.DrxDeu
                 toStr = resMn.getString("ParamRoomAssignmentsEnclosureRegularCaseRDIN277-2016");
             }           
            
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
 
@@ -611,14 +611,14 @@ namespace Jalranix.DrxData.DrxDeu
                 DrxResourceManager resMn = DrxResourceManagerProvider.getProjectResourceManager(Modules.DEU, DrxUtil.getCommonAssembly(), cultureLang);
                 if (resMn == null)
                 {
-                    return ResultStatus.eInvalidArguments;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 // This check is inside the loop, but fromStr never changes, so a null string fails
                 // on the first pass, after the first resource manager has been fetched.
                 if (fromStr == null)
                 {
-                    return ResultStatus.eInvalidArguments;
+                    return ResultStatus.kInvalidInput;
                 }
                 // Comparison is culture-sensitive CompareTo against the resource text, so the
                 // dialog value must match the resource string exactly as the picklist produced it.
@@ -641,7 +641,7 @@ namespace Jalranix.DrxData.DrxDeu
             while (cultureLang < Culture.ENGLISH_INDIFFERENT);
 
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         protected string getPropertyGroupName()

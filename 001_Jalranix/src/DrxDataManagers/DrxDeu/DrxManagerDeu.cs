@@ -59,7 +59,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
         /// </summary>
         public virtual ResultStatus resetProjectResource()
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -68,7 +68,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
         public virtual ResultStatus purgeProjectResource()
         {
             // Purging always reports the resource as read-only; nothing is deleted.
-            return ResultStatus.ErrorCoreProjectResourceIsReadOnly;
+            return ResultStatus.kFail;
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
         /// <param name="culture">culture type</param>
         public virtual ResultStatus setCultureToProjectResource(Culture culture)
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -90,7 +90,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
         {
             if (null == standardData)
             {
-                return ResultStatus.ErrorNullPointer;
+                return ResultStatus.kNullReference;
             }
 
 			if (DrxDeuDataType.AreaCalcOptions == (DrxDeuDataType)dataType)
@@ -149,13 +149,13 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 			else
             {
                 // Unknown data types leave data untouched and are not added to the standard data.
-                return ResultStatus.ErrorInvalidParams;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxCustomData customData = data;
             if (null == customData)
             {
-                return ResultStatus.ErrorNullPointer;
+                return ResultStatus.kNullReference;
             }
 
             // Links the new data to its parent before adding it, so the array holds only data with
@@ -163,7 +163,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
             customData.ParentStandardData = standardData;
 			standardData.CustomDataArray.add(data);
 
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -188,13 +188,13 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 
                 if (null == standardAlgorithm)
                 {
-                    return ResultStatus.ErrorNullPointer;
+                    return ResultStatus.kNullReference;
                 }
 
                 DrxAlgorithmCustom algorithmCustom = algorithm;
                 if (null == algorithmCustom)
                 {
-                    return ResultStatus.ErrorNullPointer;
+                    return ResultStatus.kNullReference;
                 }
 
                 algorithmCustom.AlgorithmStandard = standardAlgorithm;
@@ -206,18 +206,18 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 
                 if (null == standardAlgorithm)
                 {
-                    return ResultStatus.ErrorNullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (null == algorithmMainSubroom)
                 {
-                    return ResultStatus.ErrorNullPointer;
+                    return ResultStatus.kNullReference;
                 }
 
                 algorithmMainSubroom.AlgorithmStandard = standardAlgorithm;
                 standardAlgorithm.AlgorithmCustomArray.addAlgorithm(algorithmMainSubroom);
             }
 
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -225,7 +225,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
         /// </summary>
         public virtual ResultStatus checkCustomDataDependencies()
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
 		/// <summary>
@@ -241,7 +241,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
         /// <param name="projectResourceHandlerArray">DrxArray of registered resource handlers</param>
         public virtual ResultStatus registerProjectResourceHandler(DrxArray projectResourceHandlerArray)
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -261,14 +261,14 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 
             if (null == loadedRoomCategories)
             {
-                return ResultStatus.ErrorNullPointer;
+                return ResultStatus.kNullReference;
             }
 
             loadedRoomCategories.Clear();
 
             if (!File.Exists(filePath))
             {
-                return ResultStatus.ErrorInitializationFailed;
+                return ResultStatus.kFail;
             }
 
             try
@@ -330,7 +330,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 
                         if (null == roomCategory)
                         {
-                            return ResultStatus.ErrorNullPointer;
+                            return ResultStatus.kNullReference;
                         }
 
                         data.Name = fields[0].Trim();
@@ -367,10 +367,10 @@ namespace Jalranix.DrxDataManagers.DrxDeu
             {
                 string message = e.Message;
                 // Any read error returns this status, and rows already added stay in the list.
-                return ResultStatus.ErrorOpenForReadFailure;
+                return ResultStatus.kFail;
             }
 
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         #endregion
@@ -486,7 +486,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 		{
 			if (null == standardData)
 			{
-				return ResultStatus.ErrorNullPointer;
+				return ResultStatus.kNullReference;
 			}
 
 			if (DeuParameters.kIgnoreNiches == param || DeuParameters.kNicheHeightMin ==  param)
@@ -494,7 +494,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
                 DrxDeuAreaCalculationOptionsData data = getDeuAreaCalculationOptionsData(standardData);
 				if(null == data)
 				{
-					return ResultStatus.ErrorNullPointer;
+					return ResultStatus.kNullReference;
 				}
 				if(DeuParameters.kIgnoreNiches == param)
 				{
@@ -507,7 +507,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 			}
 
 			//nothing to report
-			return ResultStatus.Success;
+			return ResultStatus.kOk;
 		}
 
         /// <summary>
