@@ -44,8 +44,8 @@ namespace Jalranix.DrxApplication
 				// registerApplication does not run registerObjects, so it is run here.
 				registerObjects();
 
-				DrxResourceManager pModuleResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
-				DrxResourceManager pStartupResourceManager = DrxResourceManagerProvider.getStartupResourceManager(Modules.kAreaCalculation);
+				DrxResourceManager pModuleResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational, System.Reflection.Assembly.GetExecutingAssembly());
+				DrxResourceManager pStartupResourceManager = DrxResourceManagerProvider.getStartupResourceManager(Modules.kAreaCalculationInternational);
 				if (pModuleResourceManager == null || pStartupResourceManager == null)
 					return Result.Failed;
 
