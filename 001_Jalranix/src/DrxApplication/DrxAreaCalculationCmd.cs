@@ -23,7 +23,7 @@ namespace Jalranix.DrxApplication
       {
          // The command id starts as DRX_Invalid_Command and is not set anywhere else in this
          // class.
-         mCommand = Jalranix.DrxEnums.Commands.DRX_Invalid_Command;
+         mCommand = Jalranix.DrxEnums.Commands.kNone;
       }
 
 
@@ -31,7 +31,7 @@ namespace Jalranix.DrxApplication
       {
          // Runs through the shared init path with the German project type. That path is expected
          // to call run.
-         return init(Jalranix.DrxEnums.Projects.kDrxDeu, commandData, ref message, elements);
+         return init(Jalranix.DrxEnums.Projects.kAreaCalculation, commandData, ref message, elements);
       }
 
       public override Result run()
@@ -65,9 +65,9 @@ namespace Jalranix.DrxApplication
       public static Result runCommand(ref string message, [MarshalAs(UnmanagedType.U1)] bool bCheckForClonedElements)
       {
          Autodesk.Revit.DB.Parameter vParam = null;
-         DrxResourceManager vAreaCalculationResMgr = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kAreaCalculationDeu);
-         DrxResourceManager vResMgr = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kDrxUi);
-         DrxResourceManager vCmnResMgr = DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.kDrxUiCmn, Jalranix.DrxUtils.DrxUtil.getCommonAssembly());
+         DrxResourceManager vAreaCalculationResMgr = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kAreaCalculationInternational);
+         DrxResourceManager vResMgr = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kDrxBase);
+         DrxResourceManager vCmnResMgr = DrxResourceManagerProvider.getProjectResourceManager(Jalranix.DrxEnums.Modules.kDrxBase, Jalranix.DrxUtils.DrxUtil.getCommonAssembly());
          if (vAreaCalculationResMgr == null)
             return Result.Failed;
          if (vResMgr == null)

@@ -15,7 +15,7 @@ namespace Jalranix.DrxApplication
 	    //!	Construction
 	    public DrxAreaCalculationOptionsCmd()
 	    {
-		    mCommand = Commands.CMD_OPTIONS;
+		    mCommand = Commands.kAreabook_AreaCalculationOptions;
 	    }
 
 	    #region Methods

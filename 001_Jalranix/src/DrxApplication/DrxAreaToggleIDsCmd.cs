@@ -20,12 +20,12 @@ namespace Jalranix.DrxApplication
     {
         public DrxAreaToggleIDsCmd()
         {
-            this.mCommand = Commands.msEditRoomAssignments;
+            this.mCommand = Commands.kAreabook_RoomAssignmentsEdit;
         }
 
         public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            return base.init(Projects.msBuildingArea, commandData, ref message, elements);
+            return base.init(Projects.kAreaCalculation, commandData, ref message, elements);
         }
 
         /// <summary>

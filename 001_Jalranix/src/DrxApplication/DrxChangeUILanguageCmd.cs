@@ -19,7 +19,7 @@ namespace Jalranix.DrxApplication
 
         public DrxChangeUILanguageCmd()
 		{
-			mCommand = Commands.ChangeUILanguage;
+			mCommand = Commands.kAreabook_ChangeUILanguage;
 		}
 
         /// <summary>
@@ -27,7 +27,7 @@ namespace Jalranix.DrxApplication
         /// </summary>
         public virtual UIResult Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            return init(Projects.AreaCalculation, commandData, ref message, elements);
+            return init(Projects.kAreaCalculation, commandData, ref message, elements);
         }
 
 		#endregion
@@ -38,8 +38,8 @@ namespace Jalranix.DrxApplication
 		/// </summary>
 		public override UIResult run()
 		{
-            DrxResourceManager deuResourceMgr = DrxResourceManagerProvider.getResourceManager(Modules.Deu);
-            DrxResourceManager dlgMgrCSVResourceMgr = DrxResourceManagerProvider.getResourceManager(Modules.SelectUILanguageDlgMgrCSV);
+            DrxResourceManager deuResourceMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
+            DrxResourceManager dlgMgrCSVResourceMgr = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
             if (null == dlgMgrCSVResourceMgr)
             {

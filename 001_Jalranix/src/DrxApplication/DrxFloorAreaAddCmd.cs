@@ -18,12 +18,12 @@ namespace Jalranix.DrxApplication
     {
         public DrxFloorAreaAddCmd()
         {
-            this.mCommand = Commands.msCreateFloorArea;
+            this.mCommand = Commands.kAreabook_FloorAreaAdd;
         }
 
         public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            return base.init(Projects.msBuildingArea, commandData, ref message, elements);
+            return base.init(Projects.kAreaCalculation, commandData, ref message, elements);
         }
 
         public override string name()

@@ -19,12 +19,12 @@ namespace Jalranix.DrxApplication
     {
         public DrxRoomAssignmentsEditCmd()
         {
-            this.mCommand = Commands.msEditRoomAssignments;
+            this.mCommand = Commands.kAreabook_RoomAssignmentsEdit;
         }
 
         public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            return base.init(Projects.msBuildingArea, commandData, ref message, elements);
+            return base.init(Projects.kAreaCalculation, commandData, ref message, elements);
         }
 
         public override string name()

@@ -20,12 +20,12 @@ namespace Jalranix.DrxApplication
     {
         public DrxRoomGroupEditCmd()
         {
-            this.mCommand = Commands.msEditRoomGroup;
+            this.mCommand = Commands.kAreabook_RoomGroupEdit;
         }
 
         public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            return base.init(Projects.msBuildingArea, commandData, ref message, elements);
+            return base.init(Projects.kAreaCalculation, commandData, ref message, elements);
         }
 
         public override string name()
@@ -77,10 +77,10 @@ namespace Jalranix.DrxApplication
 
                 // Runs even when roomsToCompute is empty. Heights under the roof are refreshed for
                 // the current usage.
-                using (DrxAreaCalculationContext drxC = new DrxAreaCalculationContext(AreaCalculationType.msRoomGroup))
+                using (DrxAreaCalculationContext drxC = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
                 {
-                    drxC.CalculationUsage = CalculationUsage.msCurrent;
-                    drxC.UpdateHeightUnderRoof = YesNo.msYes;
+                    drxC.CalculationUsage = CalculationUsage.kForAreaCalculation;
+                    drxC.UpdateHeightUnderRoof = YesNo.kYes;
 
                     returnStatus = DrxRoomManager.instance().computeRoomDatas(drxC, roomsToCompute);
                 }

@@ -9,7 +9,7 @@ namespace Jalranix.DrxData
     {
         public double md;
         public bool mb;
-        public SubRoomType mSubRoomType = SubRoomType.kInvalid;
+        public SubRoomType mSubRoomType = SubRoomType.kNone;
 
         public DrxAlgorithmContextData()
         {

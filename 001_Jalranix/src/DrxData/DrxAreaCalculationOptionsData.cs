@@ -245,8 +245,8 @@ namespace Jalranix.DrxData
             {
                 // Height line 1 is shown in meters. The validator checks 0 to 1,000,000 in feet,
                 // which is the unit the field is stored in.
-                DrxProperties.DrxPropertyBase base2 = DrxProperties.DrxPropertyFloat.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine1), pPropArray, 0, Units.kMeter, false);
-                DrxProperties.DrxDataValidationFloatRange range1 = new DrxProperties.DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kValidInterval, true, Units.kFeet);
+                DrxProperties.DrxPropertyBase base2 = DrxProperties.DrxPropertyFloat.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine1), pPropArray, 0, Units.kLength, false);
+                DrxProperties.DrxDataValidationFloatRange range1 = new DrxProperties.DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
                 DrxProperties.DrxErrorProvider provider = new DrxProperties.DrxErrorProvider();
                 range1.ErrorProvider = provider;
                 provider.Validator = range1;
@@ -255,8 +255,8 @@ namespace Jalranix.DrxData
                 // pos is the first row index for the factor group. It is 3 when the height-line
                 // group exists and 0 when it does not.
                 pos = 3;
-                DrxProperties.DrxPropertyBase base3 = DrxProperties.DrxPropertyFloat.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2), pPropArray, 2, Units.kMeter, false);
-                DrxProperties.DrxDataValidationFloatRange range2 = new DrxProperties.DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kValidInterval, true, Units.kFeet);
+                DrxProperties.DrxPropertyBase base3 = DrxProperties.DrxPropertyFloat.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2), pPropArray, 2, Units.kLength, false);
+                DrxProperties.DrxDataValidationFloatRange range2 = new DrxProperties.DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
                 DrxProperties.DrxErrorProvider provider2 = new DrxProperties.DrxErrorProvider();
                 range2.ErrorProvider = provider2;
                 provider2.Validator = range2;
@@ -264,7 +264,7 @@ namespace Jalranix.DrxData
             }
             // The factor group is only created for DIN277_87_05. For other standards,
             // setDataToDialog and getDataFromDialog find no array and skip the factors.
-            if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.DIN277_87_05)
+            if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeu)
             {
                 properties.createPropertyArray(ref pPropArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupFactors), 2);
                 if (pPropArray != null)
@@ -275,19 +275,19 @@ namespace Jalranix.DrxData
                     pos++;
                     DrxProperties.DrxPropertyBase base4 = DrxProperties.DrxPropertyInteger.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropUnderH1), pPropArray, num2, false);
                     // All three factors are limited to 0 to 100 percent in the dialog.
-                    DrxProperties.DrxDataValidationIntRange range3 = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kValidInterval, true, Units.kPercent);
+                    DrxProperties.DrxDataValidationIntRange range3 = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, Units.kPercent);
                     DrxProperties.DrxErrorProvider provider3 = new DrxProperties.DrxErrorProvider();
                     range3.ErrorProvider = provider3;
                     provider3.Validator = range3;
                     base4.ValidationArray.add(range3, base4);
                     DrxProperties.DrxPropertyBase base5 = DrxProperties.DrxPropertyInteger.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropBetweenH1andH2), pPropArray, pos, false);
-                    DrxProperties.DrxDataValidationIntRange range4 = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kValidInterval, true, Units.kPercent);
+                    DrxProperties.DrxDataValidationIntRange range4 = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, Units.kPercent);
                     DrxProperties.DrxErrorProvider provider4 = new DrxProperties.DrxErrorProvider();
                     range4.ErrorProvider = provider4;
                     provider4.Validator = range4;
                     base5.ValidationArray.add(range4, base5);
                     DrxProperties.DrxPropertyBase base6 = DrxProperties.DrxPropertyInteger.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAboveH2), pPropArray, pos + 1, false);
-                    DrxProperties.DrxDataValidationIntRange range5 = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kValidInterval, true, Units.kPercent);
+                    DrxProperties.DrxDataValidationIntRange range5 = new DrxProperties.DrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, Units.kPercent);
                     DrxProperties.DrxErrorProvider provider5 = new DrxProperties.DrxErrorProvider();
                     range5.ErrorProvider = provider5;
                     provider5.Validator = range5;
@@ -329,7 +329,7 @@ namespace Jalranix.DrxData
                 }
                 // This only reads the factor group if it exists. The null check below covers
                 // standards for which createProperties did not build it.
-                if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard != AreaCalculationStandard.DIN277_1973)
+                if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard != AreaCalculationStandard.kDeu)
                 {
                     properties.getPropertyArray(ref array2, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupFactors));
                     if (array2 != null)
@@ -391,7 +391,7 @@ namespace Jalranix.DrxData
                     return status;
                 }
             }
-            if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard != AreaCalculationStandard.DIN277_1973)
+            if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard != AreaCalculationStandard.kDeu)
             {
                 properties.getPropertyArray(ref array3, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropGroupFactors));
                 if (array3 != null)
@@ -595,7 +595,7 @@ namespace Jalranix.DrxData
                 }
                 catch (Exception)
                 {
-                    manager = DrxResourceManagerProvider.getResourceManager(Modules.kRoomCalculation);
+                    manager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
                     DrxUiManager.instance().showTaskDialog_Error(DrxUiManager.instance().getCurrentDialog(), manager.getString("Task_Dialog_Error_XML"), string.Format(manager.getString("Task_Dialog_Error_XML"), manager.getString("ModuleNameBase")), xMLStandardsFile + " " + manager.getString("Task_Dialog_Error_XML_Desc"));
                 }
             }

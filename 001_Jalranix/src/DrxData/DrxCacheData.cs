@@ -154,7 +154,7 @@ namespace Jalranix.DrxData
 
         public RoomState getRoomState(bool bComputeState)
         {
-            if (bComputeState && this.mRoomState == RoomState.RS_UnInit)
+            if (bComputeState && this.mRoomState == RoomState.kInvalid)
             {
                 Room elementRoom = this.mRoom.getElementRoom();
                 if (elementRoom == null)
@@ -180,11 +180,11 @@ namespace Jalranix.DrxData
             }
             set
             {
-                if (Jalranix.DrxUtils.DrxUtilDb.compare(this.mdMaxComputationHeight, 0.0) == CompareStatus.CS_Equal)
+                if (Jalranix.DrxUtils.DrxUtilDb.compare(this.mdMaxComputationHeight, 0.0) == CompareStatus.kEquals)
                 {
                     this.mdMaxComputationHeight = value;
                 }
-                else if (Jalranix.DrxUtils.DrxUtilDb.compare(this.mdMaxComputationHeight, value) == CompareStatus.CS_Bigger)
+                else if (Jalranix.DrxUtils.DrxUtilDb.compare(this.mdMaxComputationHeight, value) == CompareStatus.kBigger)
                 {
                     this.mdMaxComputationHeight = value;
                 }

@@ -136,9 +136,9 @@ namespace Jalranix.DrxData
         /// </summary>
         public ResultStatus computeArea()
         {
-            using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.DRX_AREA_CALC_AREA))
+            using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
             {
-                context.CalculationUsage = CalculationUsage.ALL;
+                context.CalculationUsage = CalculationUsage.kForAreaCalculation;
 
                 // Recursion goes depth-first, so the deepest groups finish before their parents.
                 foreach (var group in mSubGroups)

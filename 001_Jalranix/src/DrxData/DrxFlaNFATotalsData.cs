@@ -40,9 +40,9 @@ namespace Jalranix.DrxData
         /// <param name="heightComputable"></param>
         public void addAreaAndHeightComputable(double area, double areaWORed, int pieces, YesNo heightComputable)
         {
-            // Any value other than YesNo.yes counts as low, so an unset flag adds to mLow rather
+            // Any value other than YesNo.kYes counts as low, so an unset flag adds to mLow rather
             // than being dropped.
-            if (heightComputable == YesNo.yes)
+            if (heightComputable == YesNo.kYes)
                 mHigh.addArea(area, areaWORed, pieces);
             else
                 mLow.addArea(area, areaWORed, pieces);            
@@ -55,7 +55,7 @@ namespace Jalranix.DrxData
         /// <param name="heightComputable"></param>
         public void addAreaAndHeightComputable(double area, YesNo heightComputable)
         {
-            if (heightComputable == YesNo.yes)
+            if (heightComputable == YesNo.kYes)
                 mHigh.addArea(area);
             else
                 mLow.addArea(area);            
@@ -70,7 +70,7 @@ namespace Jalranix.DrxData
             // The ref outputs are always overwritten from the chosen bucket, so values the caller
             // passes in are discarded.
             double area;
-            if (heightComputable == YesNo.yes)
+            if (heightComputable == YesNo.kYes)
             {
                 areaWORed = mHigh.AreaWOReduction;
                 pieces = mHigh.Pieces;
@@ -91,7 +91,7 @@ namespace Jalranix.DrxData
         /// <param name="heightComputable"></param>
         public double getAreaAndHeightComputable(YesNo heightComputable)
         {
-            return heightComputable == YesNo.yes ? mHigh.getArea() : mLow.getArea();
+            return heightComputable == YesNo.kYes ? mHigh.getArea() : mLow.getArea();
         }
 
         /// <summary>
@@ -133,7 +133,7 @@ namespace Jalranix.DrxData
         [return: MarshalAs(UnmanagedType.U1)]
         public bool hasAreaByHeightComputable(YesNo heightComputable)
         {
-            bool retVal = heightComputable == YesNo.yes ? mHigh.hasArea() : mLow.hasArea();
+            bool retVal = heightComputable == YesNo.kYes ? mHigh.hasArea() : mLow.hasArea();
             return retVal;
         }
 

@@ -79,8 +79,8 @@ namespace Jalranix.DrxData
             ResultStatus resultStatus = ResultStatus.kOk;
 
             // Get the Resource Managers.
-            DrxResourceManager internationalizationManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kCFCLCoreInternationalization);
-            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kCFCLCoreInternationalization);
+            DrxResourceManager internationalizationManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase);
+            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             // Both managers are required: the project manager gives the floor area type value and
             // the other gives the sub-category value.
             if (internationalizationManager is null) return ResultStatus.kFail;
@@ -132,7 +132,7 @@ namespace Jalranix.DrxData
                     // mark it as exported.
                     if (tag is null)
                     {
-                        DrxAreaTagManager.instance().createScheduleTag(pDrxSurfaceContext.Element, AreaBookScheduleTagType.kAreaBookCFATag, ref tag);
+                        DrxAreaTagManager.instance().createScheduleTag(pDrxSurfaceContext.Element, AreaBookScheduleTagType.kFloorArea, ref tag);
                         mScheduleElementId.setElement(tag);
                     }
                     else
@@ -477,7 +477,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public static string getPropertyName(EProperty prop)
         {
-            DrxResourceManager mResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kCFCLAreaCalculation);
+            DrxResourceManager mResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (mResourceManager is null)
             {
                 return "";

@@ -27,7 +27,7 @@ namespace Jalranix.DrxData
         // Add data and elementarray.
         public ResultStatus addData(DrxGeRing validatedContour, ElementArray elems)
         {
-            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kCFCLFloorAreaDialog);
+            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             if (resourceManager == null) return ResultStatus.kFail;
             // A null list fails, and an empty list is reported as invalid input.
             if (elems == null)
@@ -95,7 +95,7 @@ namespace Jalranix.DrxData
         // Add formula data.
         public ResultStatus addFormulaData(double area)
         {
-            DrxResourceManager mManager = DrxResourceManagerProvider.getResourceManager(Modules.kCFCLFloorAreaDialog);
+            DrxResourceManager mManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
             if (mManager is null) return ResultStatus.kFail;
             DrxFloorAreaCFAData pData = DrxFloorAreaCFAData.createInstance();

@@ -32,7 +32,7 @@ namespace Jalranix.DrxData
         public DrxFloorAreaCalculationContext()
         {
             // The calculation type starts as unknown until a caller sets it.
-            mFloorAreaCalculationType = FloorAreaCalculationType.FLOOR_AREA_UNKNOWN;
+            mFloorAreaCalculationType = FloorAreaCalculationType.kInvalid;
         }
         #endregion
 

@@ -24,7 +24,7 @@ namespace Jalranix.DrxData
     {
         // Производить вычитание или добавление площади
         // к общей сумме
-        private YesNo mSign = YesNo.YES;
+        private YesNo mSign = YesNo.kYes;
 
         /// <summary>
         /// Default constructor of DrxFloorAreaGFAData.
@@ -60,8 +60,8 @@ namespace Jalranix.DrxData
         /// <returns>Result status.</returns>
         public override ResultStatus setParameters(DrxPersistencyContext context)
         {
-            DrxResourceManager rm = DrxResourceManagerProvider.getProjectResourceManager(Modules.NONE);
-            DrxResourceManager englishRm = DrxResourceManagerProvider.getResourceManager(Modules.NONE /* always English */);
+            DrxResourceManager rm = DrxResourceManagerProvider.getProjectResourceManager(Modules.kNone);
+            DrxResourceManager englishRm = DrxResourceManagerProvider.getResourceManager(Modules.kNone /* always English */);
 
             if (rm == null)
             {
@@ -157,7 +157,7 @@ namespace Jalranix.DrxData
                                     {
                                         DrxAreaTagManager.instance().createScheduleTag(
                                             sc.Element,
-                                            AreaBookScheduleTagType.FLOOR_AREA,
+                                            AreaBookScheduleTagType.kFloorArea,
                                             ref element);
 
                                         // save element id
@@ -247,7 +247,7 @@ namespace Jalranix.DrxData
                                     // The "-" sign text is shown only for entries with selected
                                     // elements; entries with no elements always display "+"
                                     // whatever Sign holds.
-                                    if (YesNo.YES != Sign && flag == 0 )
+                                    if (YesNo.kYes != Sign && flag == 0 )
                                     { 
                                         strSign = "-";
                                     }
@@ -265,7 +265,7 @@ namespace Jalranix.DrxData
                                     // The exported area is negated only when Sign is NO, and this
                                     // ignores flag. Example: Area 120 with Sign NO exports -120
                                     // even where the sign text above shows "+".
-                                    if (YesNo.NO == Sign)
+                                    if (YesNo.kNo == Sign)
                                     {
                                         fArea = -fArea;
                                     }
@@ -418,7 +418,7 @@ namespace Jalranix.DrxData
                     string strSign;
                     // This uses the same sign rule as the schedule export, so the dialog and the
                     // schedule show the same text.
-                    if (YesNo.YES != Sign && flag  == 0 )
+                    if (YesNo.kYes != Sign && flag  == 0 )
                     {
                         strSign = "-";
                     }

@@ -60,7 +60,7 @@ namespace Jalranix.DrxData
             DrxFloorAreaGFAData newData = DrxFloorAreaGFAData.createInstance();
             Level level = null;
 
-            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 
             if (rm == null)
             {
@@ -151,7 +151,7 @@ namespace Jalranix.DrxData
         {
             DrxFloorAreaGFAData newData = DrxFloorAreaGFAData.createInstance();
 
-            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 
             DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 
@@ -287,14 +287,14 @@ namespace Jalranix.DrxData
 
                     // With YES, entries whose elements have all gone are dropped. With NO, they
                     // are kept. Any other value drops every entry.
-                    if (useSelection == YesNo.YES)
+                    if (useSelection == YesNo.kYes)
                     {
                         if (item.Elements.Size <= 0)
                         {
                             continue; // skip data without selected elements
                         }
                     }
-                    else if (useSelection == YesNo.NO)
+                    else if (useSelection == YesNo.kNo)
                     {
                         // forget about selection
                     }

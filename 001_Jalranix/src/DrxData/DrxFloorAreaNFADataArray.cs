@@ -70,7 +70,7 @@ namespace Jalranix.DrxData
         {
             DrxRoomData newData = new DrxRoomData();
 
-            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 
             DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 
@@ -107,9 +107,9 @@ namespace Jalranix.DrxData
             // Set comment parameter
             newData.CategoryData.Comments = String.Empty;
             // Set reduction type
-            newData.ReductionData.ReductionType = RoomReductionType.ROOM_REDUCTION_TYPE_NONE;
+            newData.ReductionData.ReductionType = RoomReductionType.kNone;
             // Set use selection
-            newData.UseSelection = YesNo.NO;
+            newData.UseSelection = YesNo.kNo;
             newData.setDataId(size());
 
             add(newData);
@@ -180,7 +180,7 @@ namespace Jalranix.DrxData
 
             formula_data.RealArea = area;
             // After the area update the entry is forced back to not following the selection.
-            formula_data.UseSelection = YesNo.NO;
+            formula_data.UseSelection = YesNo.kNo;
 
             return ResultStatus.kOk;
         }

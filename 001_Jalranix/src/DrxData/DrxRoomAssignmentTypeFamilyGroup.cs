@@ -24,14 +24,14 @@ namespace Jalranix.DrxData
         /// say so. Without options the standard family is kept.
         /// </summary>
         public DrxRoomAssignmentTypeFamilyGroup()
-            : base("FileFamilyRoomAssignmentType", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignature", true, FamilyId.ROOM_ASSIGNEMENT_TYPES)
+            : base("FileFamilyRoomAssignmentType", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignature", true, FamilyId.kACIRoomAssignmentType)
         {
             DrxAreaCalculationOptionsData lpOptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
             if (lpOptions == null)
                 return;
             if (lpOptions.CurrentStandard != RoomAssignmentStandardDIN277_2016)
                 return;
-            init("FileFamilyRoomAssignmentTypeDIN277-2016", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignatureDIN277-2016", true, FamilyId.ROOM_ASSIGNEMENT_TYPES);
+            init("FileFamilyRoomAssignmentTypeDIN277-2016", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignatureDIN277-2016", true, FamilyId.kACIRoomAssignmentType);
         }
         private void Dispose()
         {
@@ -90,7 +90,7 @@ namespace Jalranix.DrxData
 
             // Tries every culture from CULTURE_EN_US to CULTURE_IT_IT in enum order, so the values
             // in that range must be contiguous.
-            for (Culture culture = Culture.CULTURE_EN_US; culture <= Culture.CULTURE_IT_IT; culture++)
+            for (Culture culture = Culture.kNeutral; culture <= Culture.kNeutral; culture++)
             {
                 if (isFamilyParamsCompatibleWithTheGroupInCulture(lFamilySymbol, culture))
                 {
@@ -111,11 +111,11 @@ namespace Jalranix.DrxData
             DrxAreaCalculationOptionsData lpOptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
             if (lpOptions != null && lpOptions.CurrentStandard == RoomAssignmentStandardDIN277_2016)
             {
-                init("FileFamilyRoomAssignmentTypeDIN277-2016", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignatureDIN277-2016", true, FamilyId.ROOM_ASSIGNEMENT_TYPES);
+                init("FileFamilyRoomAssignmentTypeDIN277-2016", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignatureDIN277-2016", true, FamilyId.kACIRoomAssignmentType);
             }
             else
             {
-                init("FileFamilyRoomAssignmentType", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignature", true, FamilyId.ROOM_ASSIGNEMENT_TYPES);
+                init("FileFamilyRoomAssignmentType", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignature", true, FamilyId.kACIRoomAssignmentType);
             }
 	    }
 

@@ -75,22 +75,22 @@ namespace Jalranix.DrxData
                 switch (type)
                 {
                     case AreaCalculationType.kLiving:
-                    case AreaCalculationType.kLivingNoReductions:
-                    case AreaCalculationType.kLivingUnfinished:
-                    case AreaCalculationType.kLivingUnfinishedRealArea:
+                    case AreaCalculationType.kLivingNoReduction:
+                    case AreaCalculationType.kLivingReal:
+                    case AreaCalculationType.kUnfinishedLivingReal:
                         mLivingArea = data.mLivingArea + mLivingArea;
                         break;
                 }
 
-                if (type == AreaCalculationType.kUnFinished || type == AreaCalculationType.kLivingUnfinishedRealArea)
+                if (type == AreaCalculationType.kUnfinished || type == AreaCalculationType.kUnfinishedLivingReal)
                 {
                     mUnfinishedArea = data.mUnfinishedArea + mUnfinishedArea;
                     mUnfinishedFixedReductionArea = data.mUnfinishedFixedReductionArea +
                                                     mUnfinishedFixedReductionArea;
                 }
 
-                if (type == AreaCalculationType.kRealArea || type == AreaCalculationType.kLivingUnfinishedRealArea ||
-                    type == AreaCalculationType.kLivingUnfinished)
+                if (type == AreaCalculationType.kReal || type == AreaCalculationType.kUnfinishedLivingReal ||
+                    type == AreaCalculationType.kLivingReal)
                     mRealArea = data.mRealArea + mRealArea;
             }
         }
@@ -119,21 +119,21 @@ namespace Jalranix.DrxData
             get
             {
                 if (type == AreaCalculationType.kLiving) return mLivingArea;
-                if (type == AreaCalculationType.kLivingNoReductions) return mLivingNoReductionArea;
-                if (type == AreaCalculationType.kUnFinished) return mUnfinishedArea;
+                if (type == AreaCalculationType.kLivingNoReduction) return mLivingNoReductionArea;
+                if (type == AreaCalculationType.kUnfinished) return mUnfinishedArea;
                 if (type == AreaCalculationType.kUnfinishedFixedReduction) return mUnfinishedFixedReductionArea;
-                return type == AreaCalculationType.kRealArea ? mRealArea : 0.0;
+                return type == AreaCalculationType.kReal ? mRealArea : 0.0;
             }
             set
             {
                 if (type == AreaCalculationType.kLiving) mLivingArea = value;
-                else if (type == AreaCalculationType.kLivingNoReductions) mLivingNoReductionArea = value;
-                else if (type == AreaCalculationType.kUnFinished) mUnfinishedArea = value;
+                else if (type == AreaCalculationType.kLivingNoReduction) mLivingNoReductionArea = value;
+                else if (type == AreaCalculationType.kUnfinished) mUnfinishedArea = value;
                 else if (type == AreaCalculationType.kUnfinishedFixedReduction) mUnfinishedFixedReductionArea = value;
-                else if (type == AreaCalculationType.kRealArea) mRealArea = value;
+                else if (type == AreaCalculationType.kReal) mRealArea = value;
                 else
                 {
-                    if (type != AreaCalculationType.kLivingUnfinishedRealArea) return;
+                    if (type != AreaCalculationType.kUnfinishedLivingReal) return;
                     mRealArea = value;
                     mUnfinishedArea = value;
                     mLivingArea = value;

@@ -56,7 +56,7 @@ namespace Jalranix.DrxData {
                 mAccountability = 100;
                 mComments = string.Empty;
                 msRoomGroupName = string.Empty;
-                DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kToolbox);
+                DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
                 // Without the toolbox resource manager the name and category stay empty strings
                 // instead of the localized placeholder.
                 if ( rm == null ) {
@@ -200,7 +200,7 @@ namespace Jalranix.DrxData {
             else if(ParametersType.kNonFunctionalAssignment == qParametersType)
             {
                 DrxPropertyArray pPropertyArray = null;
-                DrxResourceManager qResourceMgr = DrxResourceManagerProvider.getResourceManager(Modules.kToolbox);
+                DrxResourceManager qResourceMgr = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
                 if (null == qResourceMgr)
                     return ResultStatus.kInvalidInput;
                 int nNumProperties = properties.size();
@@ -226,7 +226,7 @@ namespace Jalranix.DrxData {
                 {
                     // Closed range 0 to 100 percent, so both 0 and 100 are accepted and 101 is
                     // rejected.
-                    DrxDataValidationIntRange range = new DrxDataValidationIntRange(0, 100, Jalranix.DrxEnums.ValidationRangeType.kClosed, true, Jalranix.DrxEnums.Units.kPercent);
+                    DrxDataValidationIntRange range = new DrxDataValidationIntRange(0, 100, Jalranix.DrxEnums.ValidationRangeType.kLeftClosedRightClosed, true, Jalranix.DrxEnums.Units.kPercent);
                     DrxErrorProvider errorProvider = new DrxErrorProvider();
                     if (null != range && null != errorProvider)
                     {

@@ -168,19 +168,19 @@ namespace Jalranix.DrxData {
         /// <param name="culture">culture, for which to request resource string</param>
         /// <returns>parameter name, or null if not available</returns>
         public static string getRoomAssignmentParameterName(RoomAssignmentType materialType, Culture culture) {
-            DrxResourceManager mResMngrProjectLan = DrxResourceManagerProvider.getProjectResourceManager(Modules.kReferencedFileSet, DrxUtil.getCommonAssembly(), culture);
+            DrxResourceManager mResMngrProjectLan = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase, DrxUtil.getCommonAssembly(), culture);
             
             if(mResMngrProjectLan == null)
                 return null;
 
             // Only these three types have a parameter name; any other type gives null.
-            if (materialType == RoomAssignmentType.kRoomAssignmentsRoomType) {
+            if (materialType == RoomAssignmentType.kRoomType) {
                 return mResMngrProjectLan.getString("ParamRoomAssignmentsRoomType");
         }
-            if (materialType == RoomAssignmentType.kRoomAssignmentsCalculationFactor) {
+            if (materialType == RoomAssignmentType.kCalculationFactor) {
                 return mResMngrProjectLan.getString("ParamRoomAssignmentsCalculationFactor");
             }
-            if (materialType == RoomAssignmentType.kRoomAssignmentsComments) {
+            if (materialType == RoomAssignmentType.kComments) {
                 return mResMngrProjectLan.getString("ParamRoomAssignmentsComments");
             }
 

@@ -129,8 +129,8 @@ namespace Jalranix.DrxData
 
 			// 'reset' values
 			//
-			mLeaders = DrxEnums.YesNo.Yes;		
-			mRecreateLeaders = DrxEnums.YesNo.No;				
+			mLeaders = DrxEnums.YesNo.kYes;		
+			mRecreateLeaders = DrxEnums.YesNo.kNo;				
 
 			// delete stuff
 			//
@@ -166,8 +166,8 @@ namespace Jalranix.DrxData
 				rgData.mRealArea = 0.0;
 				rgData.mCircumference = 0.0;
 
-				rgData.mLeaders = DrxEnums.YesNo.Yes;					
-				rgData.mRecreateLeaders = DrxEnums.YesNo.No;			
+				rgData.mLeaders = DrxEnums.YesNo.kYes;					
+				rgData.mRecreateLeaders = DrxEnums.YesNo.kNo;			
 			}
 
 			return rgData;
@@ -195,7 +195,7 @@ namespace Jalranix.DrxData
 			//
 			DrxResourceManager resMgr = DrxResourceManagerProvider.getProjectResourceManager
 																( 
-																	DrxEnums.Modules.AreaCalculation
+																	DrxEnums.Modules.kAreaCalculationInternational
 																);
 		
 			// make sure we have a RoomGroupId

@@ -90,7 +90,7 @@ namespace Jalranix.DrxData
       DrxPropertyArrayArray properties = context.Properties;
       if (properties == null)
         return ResultStatus.kFail;
-      DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.MODULES_DEFAULT);
+      DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (drxResourceManager == null)
         return ResultStatus.kFail;
       // The context menu is attached before the rows are built, so the highlight item exists even
@@ -122,7 +122,7 @@ namespace Jalranix.DrxData
         bool add = context.Add;
         if (properties == null || this.mRoomGroup == null)
           return ResultStatus.kFail;
-        DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.MODULES_DEFAULT);
+        DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
         if (resourceManager == null)
           return ResultStatus.kFail;
         // Setting must be opened on the grid before any value is written, passing this entry and
@@ -172,7 +172,7 @@ namespace Jalranix.DrxData
       DrxPropertyArrayArray properties = context.Properties;
       if (properties == null || this.mRoomGroup == null)
         return ResultStatus.kFail;
-      DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.MODULES_DEFAULT);
+      DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (resourceManager == null)
         return ResultStatus.kFail;
       properties.beginGettingData((object) this);
@@ -194,7 +194,7 @@ namespace Jalranix.DrxData
     {
       if (propertyArrayArray == null)
         return (DrxPropertyCheckBox) null;
-      DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.MODULES_DEFAULT);
+      DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (resourceManager == null || propertyArrayArray.size() == 0L)
         return (DrxPropertyCheckBox) null;
       DrxPropertyArray propertyArray = (DrxPropertyArray) null;
@@ -208,7 +208,7 @@ namespace Jalranix.DrxData
     {
       // Menu text comes from the UI module, unlike the grid labels, which come from the default
       // module.
-      DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.MODULES_UI);
+      DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (propertyArrayArray == null || propertyArrayArray.DataGridView == null || resourceManager == null)
         return ResultStatus.kFail;
       // The grid must also implement DrxIUiContextMenu, because the menu item is bound to it to
@@ -219,7 +219,7 @@ namespace Jalranix.DrxData
       ContextMenuStrip menu = new ContextMenuStrip();
       if (menu == null)
         return ResultStatus.kFail;
-      DrxUiMenuItem.addMenuItem(menu, dataGridView, resourceManager.getString("MenuItem_Highlight"), MenuItems.Highlight);
+      DrxUiMenuItem.addMenuItem(menu, dataGridView, resourceManager.getString("MenuItem_Highlight"), MenuItems.kHighlight);
       // Any menu already set on the grid is replaced.
       propertyArrayArray.DataGridView.ContextMenuStrip = menu;
       return ResultStatus.kOk;

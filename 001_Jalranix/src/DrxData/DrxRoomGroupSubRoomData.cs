@@ -134,7 +134,7 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 				DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kName), propertyArray, dataPointParameters);
 
 				string status;
-				if (roomState > DrxEnums.RoomState.kDataUndefined && roomState != DrxEnums.RoomState.kNormal)
+				if (roomState > DrxEnums.RoomState.kInvalid && roomState != DrxEnums.RoomState.kValid)
 					status = DrxRoomManager.getRoomStateName(roomState);
 				else
 					status = null;
@@ -248,8 +248,8 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 		menu = new SysWin.Forms.ContextMenuStrip();
 		if (menu == null)
 			return DrxEnums.ResultStatus.kInvalidInput;
-		DrxUi.DrxUiMenuItem.addMenuItem(menu, uiContextMenu, resources.getString("MenuItem_AddRow"), DrxEnums.MenuItems.kAddRow);
-		DrxUi.DrxUiMenuItem.addMenuItem(menu, uiContextMenu, resources.getString("MenuItem_DeleteRow"), DrxEnums.MenuItems.kDeleteRow);
+		DrxUi.DrxUiMenuItem.addMenuItem(menu, uiContextMenu, resources.getString("MenuItem_AddRow"), DrxEnums.MenuItems.kAdd);
+		DrxUi.DrxUiMenuItem.addMenuItem(menu, uiContextMenu, resources.getString("MenuItem_DeleteRow"), DrxEnums.MenuItems.kDelete);
 		DrxUi.DrxUiMenuItem.addMenuItem(menu, uiContextMenu, resources.getString("MenuItem_Highlight"), DrxEnums.MenuItems.kHighlight);
 
 		propertyArrayArray.DataGridView.ContextMenuStrip = menu;
@@ -305,19 +305,19 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 
 		DrxProperties.DrxPropertyString number = propertyArray.get(getPropertyName(EProperty.kNumber)) as DrxProperties.DrxPropertyString;
 		if (number != null)
-			AreaCalculationGrid.setStatus(number, DrxEnums.PropertyStatus.ReadOnly, getPropertyReadOnly(EProperty.kNumber));
+			AreaCalculationGrid.setStatus(number, DrxEnums.PropertyStatus.kUiReadOnly, getPropertyReadOnly(EProperty.kNumber));
 
 		DrxProperties.DrxPropertyString name = propertyArray.get(getPropertyName(EProperty.kName)) as DrxProperties.DrxPropertyString;
 		if (name != null)
-			AreaCalculationGrid.setStatus(name, DrxEnums.PropertyStatus.ReadOnly, getPropertyReadOnly(EProperty.kName));
+			AreaCalculationGrid.setStatus(name, DrxEnums.PropertyStatus.kUiReadOnly, getPropertyReadOnly(EProperty.kName));
 
 		DrxProperties.DrxPropertyString livingArea = propertyArray.get(getPropertyName(EProperty.kLArea)) as DrxProperties.DrxPropertyString;
 		if (livingArea != null)
-			AreaCalculationGrid.setStatus(livingArea, DrxEnums.PropertyStatus.ReadOnly, getPropertyReadOnly(EProperty.kLArea));
+			AreaCalculationGrid.setStatus(livingArea, DrxEnums.PropertyStatus.kUiReadOnly, getPropertyReadOnly(EProperty.kLArea));
 
 		DrxProperties.DrxPropertyString levelName = propertyArray.get(getPropertyName(EProperty.kLevel)) as DrxProperties.DrxPropertyString;
 		if (levelName != null)
-			AreaCalculationGrid.setStatus(levelName, DrxEnums.PropertyStatus.ReadOnly, getPropertyReadOnly(EProperty.kLevel));
+			AreaCalculationGrid.setStatus(levelName, DrxEnums.PropertyStatus.kUiReadOnly, getPropertyReadOnly(EProperty.kLevel));
 
 		return result;
 	}
@@ -351,7 +351,7 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 	/// </summary>
 	public static string getPropertyName(EProperty prop)
 	{
-		DrxResourceManager iDrxRoomManager = DrxResourceManagerProvider.getResourceManager(DrxEnums.Modules.kRoom);
+		DrxResourceManager iDrxRoomManager = DrxResourceManagerProvider.getResourceManager(DrxEnums.Modules.kAreaCalculationInternational);
 		if (iDrxRoomManager == null)
 			return ("");
 

@@ -135,7 +135,7 @@ namespace Jalranix.DrxData
 
             // The resource manager supplies both the group name and the row labels, which
             // setDataToDialog and getDataFromDialog later use to look the rows up again.
-            DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxContentRevitData8);
+            DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
             if (drxResourceManager == null)
             {
@@ -189,7 +189,7 @@ namespace Jalranix.DrxData
                     return(ResultStatus.kInvalidInput);
                 }
 
-                DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxContentRevitData8);
+                DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
                 if (drxResourceManager == null)
                 {
@@ -224,7 +224,7 @@ namespace Jalranix.DrxData
                 RoomState drxRoomState                = drxRoomManager.getRoomState(this.mRoom);
 
                 // Update Name for Fantasy or Redundant Rooms
-                if ((drxRoomState == RoomState.kRedundant) || (drxRoomState == RoomState.kFantasy))
+                if ((drxRoomState == RoomState.kRedundant) || (drxRoomState == RoomState.kNotPlaced))
                 {
                     DrxRoomManagerBase.instanceBase();
 
@@ -288,7 +288,7 @@ namespace Jalranix.DrxData
                     return(ResultStatus.kInvalidInput);
                 }
 
-                DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxContentRevitData8);
+                DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
                 if (drxResourceManager == null)
                 {
@@ -333,7 +333,7 @@ namespace Jalranix.DrxData
                 return(null);
             }
 
-            DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxContentRevitData8);
+            DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
             if (drxResourceManager == null)
             {
@@ -366,7 +366,7 @@ namespace Jalranix.DrxData
         public ResultStatus createContextMenu(DrxPropertyArrayArray propertyArrayArray)
         {
             // Check inputs
-            DrxResourceManager rsrcManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxContentTools2);
+            DrxResourceManager rsrcManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
             if (propertyArrayArray == null)
             {

@@ -108,10 +108,10 @@ namespace Jalranix.DrxData
 				//
 				mRoomFamily.init("FileFamilyRoomTagDIN277-2016", "", 
 								 DrxFamily.Type.Room,
-								 DrxEnums.FamilyId.Room_Tag);
+								 DrxEnums.FamilyId.kACIRoom);
 				mSubRoomFamily.init("FileFamilySubRoomTagDIN277-2016", "", 
 									DrxFamily.Type.SubRoom,
-									DrxEnums.FamilyId.SubRoom_Tag);
+									DrxEnums.FamilyId.kACISubRoom);
 			}
 			else
 			{
@@ -119,10 +119,10 @@ namespace Jalranix.DrxData
 				//
 				mRoomFamily.init("FileFamilyRoomTag", "", 
 								 DrxFamily.Type.Room,
-								 DrxEnums.FamilyId.Room_Tag);
+								 DrxEnums.FamilyId.kACIRoom);
 				mSubRoomFamily.init("FileFamilySubRoomTag", "", 
 									DrxFamily.Type.SubRoom,
-									DrxEnums.FamilyId.SubRoom_Tag);
+									DrxEnums.FamilyId.kACISubRoom);
 			}
 		}
 

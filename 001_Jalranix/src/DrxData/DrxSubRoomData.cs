@@ -59,20 +59,20 @@ namespace Jalranix.DrxData
             kSize
         }
 
-        private YesNo mSignPositive = YesNo.kInvalid;
+        private YesNo mSignPositive = YesNo.kNone;
         private int mAccountability = 100;
         private int mDim = 1;
         private int mnOtherData = (int)SubRoomUnderRoofType.kNone;
-        private YesNo mHeightComputable = YesNo.kInvalid;
+        private YesNo mHeightComputable = YesNo.kNone;
         private readonly DrxElementId mRoom = new DrxElementId();
         private readonly DrxGeProfile mProfile = new DrxGeProfile();
         private readonly DrxElementIdArray mElements = new DrxElementIdArray();
         private readonly DrxElementIdArray mElementTypes = new DrxElementIdArray();
         private readonly DrxElementId mProfileGroup = new DrxElementId();
-        private Modify mModify = Modify.kNoModify;
+        private Modify mModify = Modify.kNone;
         private readonly DrxDisectionDataArray mDisectionDatas = new DrxDisectionDataArray();
         private readonly DrxDisectionDataArray mDisectionDatasWithReduction = new DrxDisectionDataArray();
-        private SubRoomType mSubRoomType = SubRoomType.kNormal;
+        private SubRoomType mSubRoomType = SubRoomType.kSubArea;
         private YesNo mIgnore = YesNo.kNo;
         private readonly DrxGeProfile mProfileWithFixedReduction = new DrxGeProfile();
         private double mdFixedReduction = 0.0f;
@@ -313,7 +313,7 @@ namespace Jalranix.DrxData
 
             mCircumference = mProfile.Perimeter;
             mSignPositive = YesNo.kNo;
-            mSubRoomType = SubRoomType.kManualCreated;
+            mSubRoomType = SubRoomType.kManualArea;
 
             mRoom.setElement(room);
 
@@ -325,7 +325,7 @@ namespace Jalranix.DrxData
                 if (roomElem != null)
                 {
                     DrxRoomManager.instance().getRoomData(roomElem, ref roomdata);
-                    using (DrxAreaCalculationContext tmpContext = new DrxAreaCalculationContext(AreaCalculationType.kAreaCalcManualSubareas))
+                    using (DrxAreaCalculationContext tmpContext = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
                     {
                         tmpContext.Room = roomdata;
                         stat = validateData(tmpContext);
@@ -343,7 +343,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public ResultStatus initFromProfile(DrxGeProfile profile, SubRoomType type)
         {
-            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalc);
+            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (profile == null)
             {
                 return ResultStatus.kFail;
@@ -351,15 +351,15 @@ namespace Jalranix.DrxData
 
             if (resourceManager != null)
             {
-                if (type == SubRoomType.kManualHeighUnderRoofType)
+                if (type == SubRoomType.kHeightUnderRoofArea)
                 {
                     mName = resourceManager.getString("StrHeightUnderRoofSubArea");
                 }
-                else if (type == SubRoomType.kManualHeighUnderStairType)
+                else if (type == SubRoomType.kHeightUnderStairArea)
                 {
                     mName = resourceManager.getString("StrHeightUnderStairSubArea");
                 }
-                else if (type == SubRoomType.kManualNicheType)
+                else if (type == SubRoomType.kNicheArea)
                 {
                     mName = resourceManager.getString("StrNicheSubArea");
                 }
@@ -502,7 +502,7 @@ namespace Jalranix.DrxData
         public ResultStatus validateData(DrxAreaCalculationContext context)
         {
             ResultStatus stat;
-            if (mSubRoomType != SubRoomType.kManualCreated)
+            if (mSubRoomType != SubRoomType.kManualArea)
             {
                 if (mElements.Size > 0)
                 {
@@ -568,7 +568,7 @@ namespace Jalranix.DrxData
 
                         // If the area is unchanged, the stored profile and areas are kept as they
                         // are.
-                        if (DrxUtilDb.compare(ring.Area, mUnfinishedArea) != CompareStatus.kEqual)
+                        if (DrxUtilDb.compare(ring.Area, mUnfinishedArea) != CompareStatus.kEquals)
                         {
                             // The old total edge count decides whether the per-edge list can be
                             // kept. The values are kept when the count matches, even if the edges
@@ -589,9 +589,9 @@ namespace Jalranix.DrxData
                             mUnfinishedArea = mProfile.Area;
 
                             // The branches follow the room's reduction type:
-                            if (context.Room.ReductionData.ReductionType != RoomReductionType.kRoomReductionGlobal && (context.Room.ReductionData.ReductionType != RoomReductionType.kRoomReductionGlobalByEdges || mbIsReductionByEdges))
+                            if (context.Room.ReductionData.ReductionType != RoomReductionType.kFixedGlobal && (context.Room.ReductionData.ReductionType != RoomReductionType.kFixedBySubareas || mbIsReductionByEdges))
                             {
-                                if (context.Room.ReductionData.ReductionType == RoomReductionType.kRoomReductionGlobalByEdges && mbIsReductionByEdges)
+                                if (context.Room.ReductionData.ReductionType == RoomReductionType.kFixedBySubareas && mbIsReductionByEdges)
                                 {
                                     createProfileWithByEdgesReduction(mByEdgesReduction);
 
@@ -622,7 +622,7 @@ namespace Jalranix.DrxData
                             {
                                 double offset;
 
-                                if (context.Room.ReductionData.ReductionType == RoomReductionType.kRoomReductionGlobal)
+                                if (context.Room.ReductionData.ReductionType == RoomReductionType.kFixedGlobal)
                                     offset = context.Room.ReductionData.FixedReductionGlobal;
                                 else
                                     offset = mdFixedReduction;
@@ -673,14 +673,14 @@ namespace Jalranix.DrxData
             // The result is cached by the last offset applied. The NaN start value never compares
             // equal, so the first call always builds the profile. An early return keeps the
             // previous rings, failure flag and area as they are.
-            if (!double.IsNaN(mdLastFixedReductionApplied) && DrxUtilDb.compare(dOffset, mdLastFixedReductionApplied) == CompareStatus.kEqual)
+            if (!double.IsNaN(mdLastFixedReductionApplied) && DrxUtilDb.compare(dOffset, mdLastFixedReductionApplied) == CompareStatus.kEquals)
                 return resStatus;
 
             // Reset before building, so the failure flag describes only this offset.
             mProfileWithFixedReductionFailed = false;
             mProfileWithFixedReduction.removeAllRings();
 
-            if (DrxUtilDb.compare(dOffset, 0.0) != CompareStatus.kEqual && mProfile.RingCount > 0)
+            if (DrxUtilDb.compare(dOffset, 0.0) != CompareStatus.kEquals && mProfile.RingCount > 0)
             {
                 // Grouped profiles can hold several separate outlines, each with its own holes.
                 // The rings are first sorted into nesting groups so that each group's outer ring
@@ -872,7 +872,7 @@ namespace Jalranix.DrxData
             {
                 if (!allTheSame)
                     break;
-                allTheSame = DrxUtilDb.compare(dOffsets[idEdge], mLastByEdgesReductionApplied[idEdge]) == CompareStatus.kEqual;
+                allTheSame = DrxUtilDb.compare(dOffsets[idEdge], mLastByEdgesReductionApplied[idEdge]) == CompareStatus.kEquals;
             }
 
             if (allTheSame)
@@ -1232,7 +1232,7 @@ namespace Jalranix.DrxData
         {
             string reductionText = null;
 
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalcUI);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             if (resMgr == null)
             {
                 return reductionText;
@@ -1241,8 +1241,8 @@ namespace Jalranix.DrxData
             bool isGlobalReduction = true;
             if (roomData != null)
             {
-                bool isGlobalReductionByEdges = RoomReductionType.kRoomReductionGlobalByEdges == roomData.ReductionData.ReductionType;
-                isGlobalReduction = RoomReductionType.kRoomReductionGlobal == roomData.ReductionData.ReductionType;
+                bool isGlobalReductionByEdges = RoomReductionType.kFixedBySubareas == roomData.ReductionData.ReductionType;
+                isGlobalReduction = RoomReductionType.kFixedGlobal == roomData.ReductionData.ReductionType;
                 if (isGlobalReductionByEdges)
                 {
                     if (mbIsReductionByEdges)
@@ -1325,7 +1325,7 @@ namespace Jalranix.DrxData
             // and its ignore flag ends up read-only.
             if (prop == EProperty.kIgnore)
             {
-                if (mSubRoomType != SubRoomType.kNormal)
+                if (mSubRoomType != SubRoomType.kSubArea)
                 {
                     return false;
                 }
@@ -1339,7 +1339,7 @@ namespace Jalranix.DrxData
                 }
                 else if (prop == EProperty.kSign)
                 {
-                    if (mSubRoomType != SubRoomType.kNormal)
+                    if (mSubRoomType != SubRoomType.kSubArea)
                     {
                         return false;
                     }
@@ -1359,7 +1359,7 @@ namespace Jalranix.DrxData
             roomData = null;
             DrxRoomManager.instance().getRoomData(room, ref roomData);
             if (room != null && roomData != null)
-                is_global_reduction_by_edges = RoomReductionType.kRoomReductionGlobalByEdges == roomData.ReductionData.ReductionType;
+                is_global_reduction_by_edges = RoomReductionType.kFixedBySubareas == roomData.ReductionData.ReductionType;
 
             if (prop == EProperty.kReduction && is_global_reduction_by_edges)
             {
@@ -1378,7 +1378,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public static string getPropertyName(EProperty prop)
         {
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalcUI);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             if (resMgr == null)
             {
                 return "";
@@ -1441,8 +1441,8 @@ namespace Jalranix.DrxData
         /// </summary>
         public ResultStatus createContextMenu(DrxPropertyArrayArray propertyArrayArray)
         {
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalc);
-            DrxResourceManager resMgrUi = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalcUI);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
+            DrxResourceManager resMgrUi = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
             if (propertyArrayArray == null)
             {
@@ -1471,11 +1471,11 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
-            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgr.getString("MenuItem_AddManualSubareas"), MenuItems.kAddManualSubareas, true);
-            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgr.getString("MenuItem_DeleteManualSubareas"), MenuItems.kDeleteManualSubareas, true);
+            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgr.getString("MenuItem_AddManualSubareas"), MenuItems.kAdd, true);
+            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgr.getString("MenuItem_DeleteManualSubareas"), MenuItems.kDelete, true);
             DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgr.getString("MenuItem_Highlight"), MenuItems.kHighlight);
 
-            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgrUi.getString("MenuItem_DeleteSubareaOverrides"), MenuItems.kDeleteSubareaOverrides, true);
+            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgrUi.getString("MenuItem_DeleteSubareaOverrides"), MenuItems.kDeleteOverrides, true);
 
             propertyArrayArray.DataGridView.ContextMenuStrip = menu;
             return ResultStatus.kOk;

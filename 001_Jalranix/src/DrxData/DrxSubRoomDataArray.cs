@@ -110,7 +110,7 @@ namespace Jalranix.DrxData
                 {
                     DrxSubRoomData drxData = subRoomDataArray.getAt(k) as DrxSubRoomData;
                     if (drxData == null) continue;
-                    if (drxData.SubRoomType != SubRoomType.eMANUAL) continue; // Only manual subrooms
+                    if (drxData.SubRoomType != SubRoomType.kManualArea) continue; // Only manual subrooms
                     drxData.Element = null; 
                     add(drxData);
                 }
@@ -178,7 +178,7 @@ namespace Jalranix.DrxData
                         }
                         #endregion
 
-                        map.Add(Modify.eUPDATE);
+                        map.Add(Modify.kModify);
                         i = 0;
                         continue;
                     }
@@ -190,7 +190,7 @@ namespace Jalranix.DrxData
                     if (i < 0)
                     {
                         result.add(crtSRD);
-                        map.Add(Modify.eADD);
+                        map.Add(Modify.kCreate);
                     }
                     else
                     {
@@ -230,7 +230,7 @@ namespace Jalranix.DrxData
                         }
 
                         result.add(crtSRD);
-                        map.Add(Modify.eUPDATE);
+                        map.Add(Modify.kModify);
                     }
 
                     i = 0;
@@ -251,7 +251,7 @@ namespace Jalranix.DrxData
                     if (!bitFlag.isSetFlag((uint)i))
                     {
                         result.add(resultCrtOldData);
-                        map.Add(Modify.eREMOVE);
+                        map.Add(Modify.kErase);
                     }
                 }
                 #endregion
@@ -270,18 +270,18 @@ namespace Jalranix.DrxData
             for (int k = 0; k < this.size(); k++)
             {
                 drxData = this.getAt(k) as DrxSubRoomData;
-                if (drxData != null && drxData.SubRoomType == SubRoomType.eMAIN)
+                if (drxData != null && drxData.SubRoomType == SubRoomType.kMainArea)
                     return drxData;
             }
             if (!bCreateIfNotExist) return null;
-            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxMaps);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             drxData = new DrxSubRoomData();
             if (drxData == null) return null;
 
             if (rm != null)
                 drxData.Name = rm.getString("StrMainArea");
 
-            drxData.SubRoomType = SubRoomType.eMAIN;
+            drxData.SubRoomType = SubRoomType.kMainArea;
             add(drxData);
 
             return drxData;
@@ -355,7 +355,7 @@ namespace Jalranix.DrxData
                     drxData = this.getAt(j) as DrxSubRoomData;
                     if (drxData != null)
                     {
-                        if (drxData.SubRoomType == SubRoomType.eMAIN)
+                        if (drxData.SubRoomType == SubRoomType.kMainArea)
                             main = drxData;
 
                         else
@@ -396,7 +396,7 @@ namespace Jalranix.DrxData
                 {
                     DrxSubRoomData crtElem = this.getAt(j) as DrxSubRoomData;
 
-                    if (crtElem != null && crtElem.SubRoomType != SubRoomType.eMAIN)
+                    if (crtElem != null && crtElem.SubRoomType != SubRoomType.kMainArea)
                         removeAt(j);
                 }
             }

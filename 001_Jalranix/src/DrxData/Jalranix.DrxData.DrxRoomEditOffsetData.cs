@@ -105,7 +105,7 @@ namespace Jalranix.DrxData
             {
                 return Jalranix.DrxEnums.ResultStatus.kFail;
             }
-            DrxResourceManager resourceManager = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.AREACALCULATIONDLL);
+            DrxResourceManager resourceManager = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kAreaCalculationInternational);
             if (resourceManager == null)
             {
                 return Jalranix.DrxEnums.ResultStatus.kFail;
@@ -118,11 +118,11 @@ namespace Jalranix.DrxData
             // is added.
             if (propertyArray != null)
             {
-                Jalranix.DrxData.DrxProperties.DrxPropertyBase offsetProperty = Jalranix.DrxData.DrxProperties.DrxPropertyFloat.createProperty(resourceManager.getString("RoomEditOffsetData_PropOffset"), propertyArray, 0, Jalranix.DrxEnums.Units.Feet, true);
+                Jalranix.DrxData.DrxProperties.DrxPropertyBase offsetProperty = Jalranix.DrxData.DrxProperties.DrxPropertyFloat.createProperty(resourceManager.getString("RoomEditOffsetData_PropOffset"), propertyArray, 0, Jalranix.DrxEnums.Units.kLength, true);
                 offsetProperty.Sortable = false;
                 // Accepted range is -1,000,000 to 1,000,000 in feet, checked against both bounds;
                 // values outside are flagged through the error provider rather than stored.
-                Jalranix.DrxData.DrxProperties.DrxDataValidationFloatRange rangeValidation = new Jalranix.DrxData.DrxProperties.DrxDataValidationFloatRange(-1000000, 1000000, Jalranix.DrxEnums.ValidationRangeType.MinMax, true, Jalranix.DrxEnums.Units.Feet);
+                Jalranix.DrxData.DrxProperties.DrxDataValidationFloatRange rangeValidation = new Jalranix.DrxData.DrxProperties.DrxDataValidationFloatRange(-1000000, 1000000, Jalranix.DrxEnums.ValidationRangeType.kLeftClosedRightClosed, true, Jalranix.DrxEnums.Units.kLength);
                 Jalranix.DrxData.DrxProperties.DrxErrorProvider errorProvider = new Jalranix.DrxData.DrxProperties.DrxErrorProvider();
                 // The validator and the error provider point at each other, so both links must be
                 // set before the validator is attached to the property.
@@ -147,7 +147,7 @@ namespace Jalranix.DrxData
                 {
                     return Jalranix.DrxEnums.ResultStatus.kFail;
                 }
-                Jalranix.DrxDataManagers.DrxResourceManager resourceManager = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.AREACALCULATIONDLL);
+                Jalranix.DrxDataManagers.DrxResourceManager resourceManager = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kAreaCalculationInternational);
                 if (resourceManager == null)
                 {
                     return Jalranix.DrxEnums.ResultStatus.kFail;
@@ -182,7 +182,7 @@ namespace Jalranix.DrxData
             {
                 return Jalranix.DrxEnums.ResultStatus.kFail;
             }
-            Jalranix.DrxDataManagers.DrxResourceManager resourceManager = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.AREACALCULATIONDLL);
+            Jalranix.DrxDataManagers.DrxResourceManager resourceManager = Jalranix.DrxDataManagers.DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kAreaCalculationInternational);
             if (resourceManager == null)
             {
                 return Jalranix.DrxEnums.ResultStatus.kFail;

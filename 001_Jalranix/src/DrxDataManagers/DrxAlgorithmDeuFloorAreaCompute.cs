@@ -58,26 +58,26 @@ namespace Jalranix.DrxDataManagers
 
             // There is one step for each selected item in every set that is summed from its own
             // selection.
-            if (Jalranix.DrxEnums.YesNo.Yes == gfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kYes == gfaData.UseSelection)
             {            
                 mStepNumber += floorAreaData.GFASelectionData.size();
             }
 
-            if (Jalranix.DrxEnums.YesNo.Yes == cfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kYes == cfaData.UseSelection)
             {
                 mStepNumber += floorAreaData.CFASelectionData.size();
             }
 
-            if (Jalranix.DrxEnums.YesNo.Yes == nfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kYes == nfaData.UseSelection)
             {
                 mStepNumber +=floorAreaData.NFASelectionData.size();
             }
 
             // In Generate mode, a derived set is grouped by level from the other two selections,
             // which costs one step per item in both of them.
-            if (Jalranix.DrxEnums.FloorAreaCalculationType.Generate == mContext.FloorAreaCalculationType)
+            if (Jalranix.DrxEnums.FloorAreaCalculationType.kForOutput == mContext.FloorAreaCalculationType)
             {
-                if (Jalranix.DrxEnums.YesNo.No == gfaData.UseSelection)
+                if (Jalranix.DrxEnums.YesNo.kNo == gfaData.UseSelection)
                 {            
                     // These are the sizes of the CFA and NFA selections, matching the two loops
                     // that build the per-level GFA entries.
@@ -85,7 +85,7 @@ namespace Jalranix.DrxDataManagers
                     mStepNumber += nStep;
                 }
 
-                if (Jalranix.DrxEnums.YesNo.No == cfaData.UseSelection)
+                if (Jalranix.DrxEnums.YesNo.kNo == cfaData.UseSelection)
                 {
                     // These are the sizes of the GFA and NFA selections, matching the two loops
                     // that build the per-level CFA entries.
@@ -93,7 +93,7 @@ namespace Jalranix.DrxDataManagers
                     mStepNumber += nStep;
                 }
 
-                if (Jalranix.DrxEnums.YesNo.No == nfaData.UseSelection)
+                if (Jalranix.DrxEnums.YesNo.kNo == nfaData.UseSelection)
                 {
                     // These are the sizes of the GFA and CFA selections, matching the two loops
                     // that build the per-level NFA entries.
@@ -174,7 +174,7 @@ namespace Jalranix.DrxDataManagers
             cfaData.reset();
             nfaData.reset();
 
-            if (Jalranix.DrxEnums.YesNo.Yes == gfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kYes == gfaData.UseSelection)
             {
                 // Each selected item counts twice: once under INTERNAL, and again under its own
                 // range when it carries custom data.
@@ -195,7 +195,7 @@ namespace Jalranix.DrxDataManagers
                         // GFA items carry a sign. Yes adds the area and anything else subtracts
                         // it; for example 120 and a No item of 20 give 100.
                         double sign;
-                        if (Jalranix.DrxEnums.YesNo.Yes == gfaItemData.Sign)
+                        if (Jalranix.DrxEnums.YesNo.kYes == gfaItemData.Sign)
                         {
                             sign = 1.0f;
                         }
@@ -203,7 +203,7 @@ namespace Jalranix.DrxDataManagers
                         {
                             sign = -1.0f;
                         }
-                        gfaData.addAreaByRange(gfaItemData.Area * sign, Jalranix.DrxEnums.RoomAreaRange.INTERNAL);
+                        gfaData.addAreaByRange(gfaItemData.Area * sign, Jalranix.DrxEnums.RoomAreaRange.kNoRange);
 
                         // custom data
                         if (gfaItemData.CustomDataArray.size() > 0)
@@ -219,7 +219,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            if (Jalranix.DrxEnums.YesNo.Yes == cfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kYes == cfaData.UseSelection)
             {
                 for (int i = 0, nCount = floorAreaData.CFASelectionData.size(); i < nCount; ++i)
                 {
@@ -234,7 +234,7 @@ namespace Jalranix.DrxDataManagers
                     if (null != cfaItemData)
                     {
                         // CFA items carry no sign and always add their area.
-                        cfaData.addAreaByRange(cfaItemData.Area, Jalranix.DrxEnums.RoomAreaRange.INTERNAL);
+                        cfaData.addAreaByRange(cfaItemData.Area, Jalranix.DrxEnums.RoomAreaRange.kNoRange);
 
                         // custom data
                         if (cfaItemData.CustomDataArray.size() > 0)
@@ -250,7 +250,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            if (Jalranix.DrxEnums.YesNo.Yes == nfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kYes == nfaData.UseSelection)
             {
                 for (int i = 0, nCount = floorAreaData.NFASelectionData.size(); i < nCount; ++i)
                 {
@@ -266,8 +266,8 @@ namespace Jalranix.DrxDataManagers
                     {
                         // The real area of the room is used, read through the AreaCalculationType
                         // indexer.
-                        double roomRealArea = roomItemData[Jalranix.DrxEnums.AreaCalculationType.Real];
-                        nfaData.addAreaByRange(roomRealArea, Jalranix.DrxEnums.RoomAreaRange.INTERNAL);
+                        double roomRealArea = roomItemData[Jalranix.DrxEnums.AreaCalculationType.kReal];
+                        nfaData.addAreaByRange(roomRealArea, Jalranix.DrxEnums.RoomAreaRange.kNoRange);
 
                         // custom data
                         if (roomItemData.CategoryData.CustomDataArray.size() > 0)
@@ -287,19 +287,19 @@ namespace Jalranix.DrxDataManagers
             // Derived totals are computed in the order GFA, CFA, NFA. When GFA is derived, the
             // later CFA and NFA derivations read that derived GFA value, so this order must be
             // kept.
-            if (Jalranix.DrxEnums.YesNo.No == gfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kNo == gfaData.UseSelection)
             {
                 // The flags differ between the GFA derivation and the CFA and NFA ones; their
                 // meaning lies in addAreas.
                 gfaData.addAreas(cfaData, nfaData, true, false);
             }
 
-            if (Jalranix.DrxEnums.YesNo.No == cfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kNo == cfaData.UseSelection)
             {
                 cfaData.addAreas(gfaData, nfaData, false, true);
             }
 
-            if (Jalranix.DrxEnums.YesNo.No == nfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kNo == nfaData.UseSelection)
             {
                 nfaData.addAreas(gfaData, cfaData, false, true);
             }
@@ -319,27 +319,27 @@ namespace Jalranix.DrxDataManagers
 
             // The formula lists of derived sets are updated with the final totals, after all three
             // have been computed.
-            if (Jalranix.DrxEnums.YesNo.No == gfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kNo == gfaData.UseSelection)
             {
                 floorAreaData.GFASelectionData.updateFormulaData(gfaData.Area);
             }
 
-            if (Jalranix.DrxEnums.YesNo.No == cfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kNo == cfaData.UseSelection)
             {
                 floorAreaData.CFASelectionData.updateFormulaData(cfaData.Area);
             }
 
-            if (Jalranix.DrxEnums.YesNo.No == nfaData.UseSelection)
+            if (Jalranix.DrxEnums.YesNo.kNo == nfaData.UseSelection)
             {
                 floorAreaData.NFASelectionData.updateFormulaData(nfaData.Area);
             }
 
             // update by range
             // CFA
-            if (Jalranix.DrxEnums.YesNo.No == cfaData.UseSelection &&
+            if (Jalranix.DrxEnums.YesNo.kNo == cfaData.UseSelection &&
                 floorAreaData.CFASelectionData.size() > 0)
             {
-                cfaData.updateRangeArea(Jalranix.DrxEnums.RoomAreaRange.INTERNAL);
+                cfaData.updateRangeArea(Jalranix.DrxEnums.RoomAreaRange.kNoRange);
 
                 // When the first entry is null, the method returns Ok here, which skips the GFA
                 // and NFA range updates and the whole per-level grouping.
@@ -365,10 +365,10 @@ namespace Jalranix.DrxDataManagers
             }
 
             // GFA
-            if (Jalranix.DrxEnums.YesNo.No == gfaData.UseSelection &&
+            if (Jalranix.DrxEnums.YesNo.kNo == gfaData.UseSelection &&
                 floorAreaData.GFASelectionData.size() > 0)
             {
-                gfaData.updateRangeArea(Jalranix.DrxEnums.RoomAreaRange.INTERNAL);
+                gfaData.updateRangeArea(Jalranix.DrxEnums.RoomAreaRange.kNoRange);
 
                 // The same early return applies here: a null first entry skips the NFA range
                 // update and the per-level grouping.
@@ -394,10 +394,10 @@ namespace Jalranix.DrxDataManagers
             }
 
             // NFA
-            if (Jalranix.DrxEnums.YesNo.No == nfaData.UseSelection &&
+            if (Jalranix.DrxEnums.YesNo.kNo == nfaData.UseSelection &&
                 floorAreaData.NFASelectionData.size() > 0)
             {
-                nfaData.updateRangeArea(Jalranix.DrxEnums.RoomAreaRange.INTERNAL);
+                nfaData.updateRangeArea(Jalranix.DrxEnums.RoomAreaRange.kNoRange);
 
                 // A null first entry returns Ok and skips the per-level grouping.
                 if (null == floorAreaData.NFASelectionData.getAt(0))
@@ -409,11 +409,11 @@ namespace Jalranix.DrxDataManagers
                     floorAreaData.NFASelectionData.getAt(0) as Jalranix.DrxData.DrxRoomData;
                 if (null != roomItemData)
                 {
-                    double roomRealArea = roomItemData[Jalranix.DrxEnums.AreaCalculationType.Real];
+                    double roomRealArea = roomItemData[Jalranix.DrxEnums.AreaCalculationType.kReal];
                     // This branch adds the first room's real area to the NFA totals, under
                     // INTERNAL and under its category range, instead of calling updateRangeArea
                     // with that range.
-                    nfaData.addAreaByRange(roomRealArea, Jalranix.DrxEnums.RoomAreaRange.INTERNAL);
+                    nfaData.addAreaByRange(roomRealArea, Jalranix.DrxEnums.RoomAreaRange.kNoRange);
 
                     // custom data
                     if (roomItemData.CategoryData.CustomDataArray.size() > 0)
@@ -432,7 +432,7 @@ namespace Jalranix.DrxDataManagers
             // In Generate mode, each derived set's formula list is rebuilt as one entry per level.
             // A set that comes from its selection copies that selection into its formula list
             // instead.
-            if (Jalranix.DrxEnums.FloorAreaCalculationType.Generate == mContext.FloorAreaCalculationType)
+            if (Jalranix.DrxEnums.FloorAreaCalculationType.kForOutput == mContext.FloorAreaCalculationType)
             {
                 // This map is keyed by the level UniqueId and holds one entry per level. It is
                 // shared by the GFA, CFA and NFA blocks below, and each block reads its entries
@@ -448,7 +448,7 @@ namespace Jalranix.DrxDataManagers
                     Jalranix.DrxData.DrxRoomData nfaDataSample = null;
                     Autodesk.Revit.DB.Level tempLevel = null;
 
-                    if (Jalranix.DrxEnums.YesNo.No == gfaData.UseSelection)
+                    if (Jalranix.DrxEnums.YesNo.kNo == gfaData.UseSelection)
                     {
                         bool copySample = false;
 
@@ -641,7 +641,7 @@ namespace Jalranix.DrxDataManagers
                     Jalranix.DrxData.DrxRoomData nfaDataSample = null;
                     Autodesk.Revit.DB.Level tempLevel = null;
 
-                    if (Jalranix.DrxEnums.YesNo.No == cfaData.UseSelection)
+                    if (Jalranix.DrxEnums.YesNo.kNo == cfaData.UseSelection)
                     {
                         bool copySample = false;
 
@@ -707,7 +707,7 @@ namespace Jalranix.DrxDataManagers
                                     // A GFA item whose Sign is No is subtracted from its level's
                                     // CFA, and any other value adds it, which mirrors the signed
                                     // GFA sum above.
-                                    if (Jalranix.DrxEnums.YesNo.No == gfaDataSample.Sign)
+                                    if (Jalranix.DrxEnums.YesNo.kNo == gfaDataSample.Sign)
                                     {
                                         cfaDataSample.Area = cfaDataSample.Area - gfaDataSample.Area;
                                     }
@@ -828,7 +828,7 @@ namespace Jalranix.DrxDataManagers
                     Jalranix.DrxData.DrxFloorAreaCFAData cfaDataSample = null;
                     Jalranix.DrxData.DrxRoomData nfaDataSample = null;
 
-                    if (Jalranix.DrxEnums.YesNo.No == nfaData.UseSelection)
+                    if (Jalranix.DrxEnums.YesNo.kNo == nfaData.UseSelection)
                     {
                         if (floorAreaData.NFASelectionData.size() > 0)
                         {

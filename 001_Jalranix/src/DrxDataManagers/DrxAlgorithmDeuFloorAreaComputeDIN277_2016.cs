@@ -75,36 +75,36 @@ namespace Jalranix.DrxDataManagers
                 return ResultStatus.kFail;
             }
 
-            if (gFACustomDataBase.UseSelection == YesNo.eYes)
+            if (gFACustomDataBase.UseSelection == YesNo.kYes)
             {
                 // The step count must match the number of makeStep calls made in computeAreas.
                 // Each selected figure contributes one step per item in its selection.
                 mStepNumber += floorAreaData.GFASelectionData.size();
             }
-            if (cFACustomDataBase.UseSelection == YesNo.eYes)
+            if (cFACustomDataBase.UseSelection == YesNo.kYes)
             {
                 mStepNumber += floorAreaData.CFASelectionData.size();
             }
-            if (nFACustomDataBase.UseSelection == YesNo.eYes)
+            if (nFACustomDataBase.UseSelection == YesNo.kYes)
             {
                 mStepNumber += floorAreaData.NFASelectionData.size();
             }
             // In computed mode, each derived figure later walks the other two selections to build
             // per-level formula entries. It therefore adds the sizes of both of those selections,
             // matching the loops that follow.
-            if (mContext.FloorAreaCalculationType == FloorAreaCalculationType.eComputed)
+            if (mContext.FloorAreaCalculationType == FloorAreaCalculationType.kForOutput)
             {
-                if (gFACustomDataBase.UseSelection == YesNo.eNo)
+                if (gFACustomDataBase.UseSelection == YesNo.kNo)
                 {
                     int num = floorAreaData.CFASelectionData.size() + floorAreaData.NFASelectionData.size();
                     mStepNumber += num;
                 }
-                if (cFACustomDataBase.UseSelection == YesNo.eNo)
+                if (cFACustomDataBase.UseSelection == YesNo.kNo)
                 {
                     int num = floorAreaData.GFASelectionData.size() + floorAreaData.NFASelectionData.size();
                     mStepNumber += num;
                 }
-                if (nFACustomDataBase.UseSelection == YesNo.eNo)
+                if (nFACustomDataBase.UseSelection == YesNo.kNo)
                 {
                     int num = floorAreaData.GFASelectionData.size() + floorAreaData.CFASelectionData.size();
                     mStepNumber += num;
@@ -180,7 +180,7 @@ namespace Jalranix.DrxDataManagers
             gFACustomDataBase.reset();
             cFACustomDataBase.reset();
             nFACustomDataBase.reset();
-            if (gFACustomDataBase.UseSelection == YesNo.eYes)
+            if (gFACustomDataBase.UseSelection == YesNo.kYes)
             {
                 for (int i = 0; i < floorAreaData.GFASelectionData.size(); i++)
                 {
@@ -194,12 +194,12 @@ namespace Jalranix.DrxDataManagers
 
                     // A Sign of eNo marks an area to subtract. For example, a 40 m² item with Sign
                     // eNo adds -40 to both the total and its enclosure bucket.
-                    double num = ((drxFloorAreaGFAData.Sign == YesNo.eYes) ? 1.0 : (-1.0));
+                    double num = ((drxFloorAreaGFAData.Sign == YesNo.kYes) ? 1.0 : (-1.0));
                     // Every selected item is added twice: once under the unknown enclosure, which
                     // serves as the running total, and once more under its own enclosure type when
                     // it carries DIN 277 data. An item without custom data therefore counts only
                     // toward the total.
-                    gFACustomDataBase.addAreaByEnclosure(drxFloorAreaGFAData.Area * num, RoomEnclosure.eRoomEnclosureUnknown);
+                    gFACustomDataBase.addAreaByEnclosure(drxFloorAreaGFAData.Area * num, RoomEnclosure.kNoEnclosure);
                     if (drxFloorAreaGFAData.CustomDataArray.size() <= 0)
                     {
                         continue;
@@ -213,7 +213,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            if (cFACustomDataBase.UseSelection == YesNo.eYes)
+            if (cFACustomDataBase.UseSelection == YesNo.kYes)
             {
                 for (int j = 0; j < floorAreaData.CFASelectionData.size(); j++)
                 {
@@ -225,7 +225,7 @@ namespace Jalranix.DrxDataManagers
                         continue;
                     }
 
-                    cFACustomDataBase.addAreaByEnclosure(drxFloorAreaCFAData.Area, RoomEnclosure.eRoomEnclosureUnknown);
+                    cFACustomDataBase.addAreaByEnclosure(drxFloorAreaCFAData.Area, RoomEnclosure.kNoEnclosure);
                     if (drxFloorAreaCFAData.CustomDataArray.size() <= 0)
                     {
                         continue;
@@ -239,7 +239,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            if (nFACustomDataBase.UseSelection == YesNo.eYes)
+            if (nFACustomDataBase.UseSelection == YesNo.kYes)
             {
                 for (int k = 0; k < floorAreaData.NFASelectionData.size(); k++)
                 {
@@ -253,7 +253,7 @@ namespace Jalranix.DrxDataManagers
 
                     // Net area uses the room's real area. The enclosure type comes from the room's
                     // category custom data rather than from the room itself.
-                    nFACustomDataBase.addAreaByEnclosure(drxRoomData[AreaCalculationType.eAreaReal], RoomEnclosure.eRoomEnclosureUnknown);
+                    nFACustomDataBase.addAreaByEnclosure(drxRoomData[AreaCalculationType.kReal], RoomEnclosure.kNoEnclosure);
                     if (drxRoomData.CategoryData.CustomDataArray.size() <= 0)
                     {
                         continue;
@@ -262,28 +262,28 @@ namespace Jalranix.DrxDataManagers
                     DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_ = drxRoomData.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
                     if (drxDeuRoomCategoryDataDIN277_ != null)
                     {
-                        nFACustomDataBase.addAreaByEnclosure(drxRoomData[AreaCalculationType.eAreaReal], drxDeuRoomCategoryDataDIN277_.RoomEnclosure);
+                        nFACustomDataBase.addAreaByEnclosure(drxRoomData[AreaCalculationType.kReal], drxDeuRoomCategoryDataDIN277_.RoomEnclosure);
                     }
                 }
             }
             // Any figure not taken from a selection is derived from the other two after all
             // selected sums are complete. The two boolean flags passed to addAreas differ for the
             // gross figure compared with the other two.
-            if (gFACustomDataBase.UseSelection == YesNo.eNo)
+            if (gFACustomDataBase.UseSelection == YesNo.kNo)
             {
                 gFACustomDataBase.addAreas(cFACustomDataBase, nFACustomDataBase, true, false);
             }
 
             // The construction figure is derived after the gross figure. If both are unselected,
             // it is built from a gross value that was itself just derived.
-            if (cFACustomDataBase.UseSelection == YesNo.eNo)
+            if (cFACustomDataBase.UseSelection == YesNo.kNo)
             {
                 cFACustomDataBase.addAreas(gFACustomDataBase, nFACustomDataBase, false, true);
             }
 
             // The net figure is derived last. It can draw on gross and construction values derived
             // in the two steps above.
-            if (nFACustomDataBase.UseSelection == YesNo.eNo)
+            if (nFACustomDataBase.UseSelection == YesNo.kNo)
             {
                 nFACustomDataBase.addAreas(gFACustomDataBase, cFACustomDataBase, false, true);
             }
@@ -299,17 +299,17 @@ namespace Jalranix.DrxDataManagers
                 nFACustomDataBase.Percent = nFACustomDataBase.Area / gFACustomDataBase.Area;
             }
 
-            if (gFACustomDataBase.UseSelection == YesNo.eNo)
+            if (gFACustomDataBase.UseSelection == YesNo.kNo)
             {
                 floorAreaData.GFASelectionData.updateFormulaData(gFACustomDataBase.Area);
             }
 
-            if (cFACustomDataBase.UseSelection == YesNo.eNo)
+            if (cFACustomDataBase.UseSelection == YesNo.kNo)
             {
                 floorAreaData.CFASelectionData.updateFormulaData(cFACustomDataBase.Area);
             }
 
-            if (nFACustomDataBase.UseSelection == YesNo.eNo)
+            if (nFACustomDataBase.UseSelection == YesNo.kNo)
             {
                 floorAreaData.NFASelectionData.updateFormulaData(nFACustomDataBase.Area);
             }
@@ -321,9 +321,9 @@ namespace Jalranix.DrxDataManagers
             // For a derived figure, the enclosure area is recomputed for the unknown bucket and
             // for the enclosure of the first selection item only. The first item stands for the
             // whole selection.
-            if (cFACustomDataBase.UseSelection == YesNo.eNo && floorAreaData.CFASelectionData.size() > 0)
+            if (cFACustomDataBase.UseSelection == YesNo.kNo && floorAreaData.CFASelectionData.size() > 0)
             {
-                cFACustomDataBase.updateEnclosureArea(RoomEnclosure.eRoomEnclosureUnknown);
+                cFACustomDataBase.updateEnclosureArea(RoomEnclosure.kNoEnclosure);
                 if (floorAreaData.CFASelectionData.getAt(0) == null)
                 {
                     // A null first item ends the method early with success. Every step below,
@@ -342,9 +342,9 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            if (gFACustomDataBase.UseSelection == YesNo.eNo && floorAreaData.GFASelectionData.size() > 0)
+            if (gFACustomDataBase.UseSelection == YesNo.kNo && floorAreaData.GFASelectionData.size() > 0)
             {
-                gFACustomDataBase.updateEnclosureArea(RoomEnclosure.eRoomEnclosureUnknown);
+                gFACustomDataBase.updateEnclosureArea(RoomEnclosure.kNoEnclosure);
                 if (floorAreaData.GFASelectionData.getAt(0) == null)
                 {
                     return ResultStatus.kOk;
@@ -361,9 +361,9 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            if (nFACustomDataBase.UseSelection == YesNo.eNo && floorAreaData.NFASelectionData.size() > 0)
+            if (nFACustomDataBase.UseSelection == YesNo.kNo && floorAreaData.NFASelectionData.size() > 0)
             {
-                nFACustomDataBase.updateEnclosureArea(RoomEnclosure.eRoomEnclosureUnknown);
+                nFACustomDataBase.updateEnclosureArea(RoomEnclosure.kNoEnclosure);
                 if (floorAreaData.NFASelectionData.getAt(0) == null)
                 {
                     return ResultStatus.kOk;
@@ -375,19 +375,19 @@ namespace Jalranix.DrxDataManagers
                     // The net figure is handled differently from the other two. The first room's
                     // real area is added again to the totals here, instead of refreshing its
                     // enclosure area.
-                    nFACustomDataBase.addAreaByEnclosure(drxRoomData3[AreaCalculationType.eAreaReal], RoomEnclosure.eRoomEnclosureUnknown);
+                    nFACustomDataBase.addAreaByEnclosure(drxRoomData3[AreaCalculationType.kReal], RoomEnclosure.kNoEnclosure);
                     if (drxRoomData3.CategoryData.CustomDataArray.size() > 0)
                     {
                         DrxDeuRoomCategoryDataDIN277_2016 drxDeuRoomCategoryDataDIN277_2 = drxRoomData3.CategoryData.CustomDataArray.getAt(0) as DrxDeuRoomCategoryDataDIN277_2016;
                         if (drxDeuRoomCategoryDataDIN277_2 != null)
                         {
-                            nFACustomDataBase.addAreaByEnclosure(drxRoomData3[AreaCalculationType.eAreaReal], drxDeuRoomCategoryDataDIN277_2.RoomEnclosure);
+                            nFACustomDataBase.addAreaByEnclosure(drxRoomData3[AreaCalculationType.kReal], drxDeuRoomCategoryDataDIN277_2.RoomEnclosure);
                         }
                     }
                 }
             }
 
-            if (mContext.FloorAreaCalculationType == FloorAreaCalculationType.eComputed)
+            if (mContext.FloorAreaCalculationType == FloorAreaCalculationType.kForOutput)
             {
                 // A single dictionary keyed by Revit Level.UniqueId groups entries per level
                 // across all three formula builds. Keys added while building gross entries are
@@ -400,7 +400,7 @@ namespace Jalranix.DrxDataManagers
                 drxFloorAreaCFAData2 = null;
                 drxRoomData2 = null;
                 level = null;
-                if (gFACustomDataBase.UseSelection == YesNo.eNo)
+                if (gFACustomDataBase.UseSelection == YesNo.kNo)
                 {
                     bool flag = false;
                     if (floorAreaData.GFASelectionData.size() > 0)
@@ -558,7 +558,7 @@ namespace Jalranix.DrxDataManagers
                     }
                 }
 
-                if (cFACustomDataBase.UseSelection == YesNo.eNo)
+                if (cFACustomDataBase.UseSelection == YesNo.kNo)
                 {
                     bool flag2 = false;
                     if (floorAreaData.CFASelectionData.size() > 0)
@@ -615,7 +615,7 @@ namespace Jalranix.DrxDataManagers
                             // A derived construction entry per level is gross minus net. Gross
                             // items marked with Sign eNo are subtracted. For example, gross 1000
                             // minus rooms 880 on a level gives 120.
-                            if (YesNo.eNo == gFAFormulaItem.Sign)
+                            if (YesNo.kNo == gFAFormulaItem.Sign)
                                 cFAFormulaItem.Area = cFAFormulaItem.Area - gFAFormulaItem.Area;
                             else
                                 cFAFormulaItem.Area = cFAFormulaItem.Area + gFAFormulaItem.Area;
@@ -714,7 +714,7 @@ namespace Jalranix.DrxDataManagers
                     }
                 }
 
-                if (nFACustomDataBase.UseSelection == YesNo.eNo)
+                if (nFACustomDataBase.UseSelection == YesNo.kNo)
                 {
                     if (floorAreaData.NFASelectionData.size() > 0)
                     {

@@ -82,8 +82,8 @@ namespace Jalranix.DrxDataManagers
                     if (algorithmContextData.mSubRoomType == SubRoomType.msBalcony)
                         algorithmContextData.mb = false;
                     else
-                        algorithmContextData.mb = DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.msEqual ||
-                                                DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.msLess ?
+                        algorithmContextData.mb = DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.kEquals ||
+                                                DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.kSmaller ?
                                                 deuAreaCalculationOptionsData.IgnoreSubRoomAreaMin : false;
 
                     returnStatus = ResultStatus.kOk;
@@ -102,12 +102,12 @@ namespace Jalranix.DrxDataManagers
                         cpr = DrxUtilDb.compare(algorithmContextData.md, DrxContext.currentContext().units().convertMeterToFeetLength(1.5));
 
                     // True when md is at or below the chosen height.
-                    algorithmContextData.mb = cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess ? true : false;
+                    algorithmContextData.mb = cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller ? true : false;
 
                     returnStatus = ResultStatus.kOk;
                 }
             }
-            else if (processType == ProcessType.msHeightCorrection)
+            else if (processType == ProcessType.kRuledComputationHeightValue)
             {
                 DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
                 if (algorithmContextData != null)
@@ -116,13 +116,13 @@ namespace Jalranix.DrxDataManagers
                     // IgnoreStairRiserNumber.
                     CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, (Double)deuAreaCalculationOptionsData.StairRiserNumber);
 
-                    algorithmContextData.mb = cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess ?
+                    algorithmContextData.mb = cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller ?
                         deuAreaCalculationOptionsData.IgnoreStairRiserNumber : false;
 
                     returnStatus = ResultStatus.kOk;
                 }
             }
-            else if (processType == ProcessType.msHeightCorrectionUnderRoof)
+            else if (processType == ProcessType.kRuledComputationHeightValue)
             {
                 DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
                 if (algorithmContextData != null)
@@ -130,13 +130,13 @@ namespace Jalranix.DrxDataManagers
                     CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, (Double)deuAreaCalculationOptionsData.StairRiserNumber);
 
                     // Under a roof the comparison is strict: equal to the riser count gives false.
-                    algorithmContextData.mb = cpr == CompareStatus.msLess && deuAreaCalculationOptionsData.IgnoreStairRiserNumber ?
+                    algorithmContextData.mb = cpr == CompareStatus.kSmaller && deuAreaCalculationOptionsData.IgnoreStairRiserNumber ?
                         true : false;
 
                     returnStatus = ResultStatus.kOk;
                 }
             }
-            else if (processType == ProcessType.msNicheHeightCorrection)
+            else if (processType == ProcessType.kIncludeNichesGreater)
             {
                 DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
                 if (algorithmContextData != null)
@@ -145,7 +145,7 @@ namespace Jalranix.DrxDataManagers
 
                     // True only when the niche is at or below NichesHeightMin and
                     // IncludeNichesGreater is set.
-                    algorithmContextData.mb = (cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess) && deuAreaCalculationOptionsData.IncludeNichesGreater ?
+                    algorithmContextData.mb = (cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller) && deuAreaCalculationOptionsData.IncludeNichesGreater ?
                         true : false;
 
                     returnStatus = ResultStatus.kOk;

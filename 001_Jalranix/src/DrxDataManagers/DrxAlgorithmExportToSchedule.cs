@@ -81,7 +81,7 @@ namespace Jalranix.DrxDataManagers
 
             areaCalculationType.Selection.updateRoomSelection();
 
-            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(DrxEnums.Modules.kExportToSchedule);
+            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(DrxEnums.Modules.kAreaCalculationInternational);
 
             if (resourceManager == null)
             {

@@ -76,7 +76,7 @@ namespace Jalranix.DrxDataManagers
 				// per selection item, and NFA adds one. Example: GFA from 3 selected items with
 				// validation gives 4 steps; CFA and NFA derived on solid walls add 2 each, for 8
 				// in all.
-				if(floorData.GFAData.UseSelection == YesNo.yn_yes)
+				if(floorData.GFAData.UseSelection == YesNo.kYes)
 				{
 					if(mbValidateData)
 					{
@@ -84,7 +84,7 @@ namespace Jalranix.DrxDataManagers
 					}
 					++mStepNumber;
 				}
-				if(floorData.CFAData.UseSelection == YesNo.yn_yes)
+				if(floorData.CFAData.UseSelection == YesNo.kYes)
 				{
 					if(mbValidateData)
 					{
@@ -92,7 +92,7 @@ namespace Jalranix.DrxDataManagers
 					}
 					++mStepNumber;
 				}
-				if(floorData.NFAData.UseSelection == YesNo.yn_yes)
+				if(floorData.NFAData.UseSelection == YesNo.kYes)
 				{
 					if(mbValidateData)
 					{
@@ -117,17 +117,17 @@ namespace Jalranix.DrxDataManagers
 					// The two steps match the two makeStep calls made for each derived area while
 					// building the per-level formula lists.
 					if(mContext.FloorAreaCalculationType ==
-						FloorAreaCalculationType.fact_CalculationFromSolidWalls)
+						FloorAreaCalculationType.kForEdit)
 					{
-						if(floorData.GFAData.UseSelection == YesNo.yn_no)
+						if(floorData.GFAData.UseSelection == YesNo.kNo)
 						{
 							mStepNumber +=2;
 						}
-						if(floorData.CFAData.UseSelection == YesNo.yn_no)
+						if(floorData.CFAData.UseSelection == YesNo.kNo)
 						{
 							mStepNumber +=2;
 						}
-						if(floorData.NFAData.UseSelection == YesNo.yn_no)
+						if(floorData.NFAData.UseSelection == YesNo.kNo)
 						{
 							mStepNumber +=2;
 						}
@@ -154,7 +154,7 @@ namespace Jalranix.DrxDataManagers
 			if(
 				floorElement == null &&
 				(mContext.FloorAreaCalculationType ==
-						FloorAreaCalculationType.fact_CalculationFromSolidWalls)
+						FloorAreaCalculationType.kForEdit)
 			  )
 			{
 				return ResultStatus.kOk;
@@ -199,7 +199,7 @@ namespace Jalranix.DrxDataManagers
 			if(
 				(
 					mContext.FloorAreaCalculationType ==
-						FloorAreaCalculationType.fact_CalculationFromSolidWalls
+						FloorAreaCalculationType.kForEdit
 				) &&
 				(floorData != null) &&
 				(floorElement != null)
@@ -288,7 +288,7 @@ namespace Jalranix.DrxDataManagers
             //
             //Computes the values coming from the selection lists
             //
-            if (floorData.GFAData.UseSelection == YesNo.yn_yes)
+            if (floorData.GFAData.UseSelection == YesNo.kYes)
             {
                 for (int x = 0; x < floorData.GFASelectionData.size(); ++x)
                 {
@@ -299,7 +299,7 @@ namespace Jalranix.DrxDataManagers
                         // Sign yn_yes adds the item and anything else subtracts it. Example: items
                         // of 120 (yes) and 15 (no) give 105.
                         float Sign;
-                        if (itemNow.Sign == YesNo.yn_yes)
+                        if (itemNow.Sign == YesNo.kYes)
                         {
                             Sign = 1.0f;
                         }
@@ -315,7 +315,7 @@ namespace Jalranix.DrxDataManagers
                 makeStep2();
             }
 
-            if (floorData.CFAData.UseSelection == YesNo.yn_yes)
+            if (floorData.CFAData.UseSelection == YesNo.kYes)
             {
                 for (int x = 0; x < floorData.CFASelectionData.size(); ++x)
                 {
@@ -331,7 +331,7 @@ namespace Jalranix.DrxDataManagers
                 makeStep2();
             }
 
-            if (floorData.NFAData.UseSelection == YesNo.yn_yes)
+            if (floorData.NFAData.UseSelection == YesNo.kYes)
             {
                 for (int x = 0; x < floorData.NFASelectionData.size(); ++x)
                 {
@@ -340,7 +340,7 @@ namespace Jalranix.DrxDataManagers
                     if (itemNow != null)
                     {
                         // Rooms contribute their area under the standard calculation type.
-                        floorData.NFAData.addArea(itemNow[AreaCalculationType.act_Standard]);
+                        floorData.NFAData.addArea(itemNow[AreaCalculationType.kReal]);
                     }
                 }
                 makeStep();
@@ -350,18 +350,18 @@ namespace Jalranix.DrxDataManagers
             //
             //Compute the mutual exclusive values
             //
-            if (floorData.GFAData.UseSelection == YesNo.yn_no)
+            if (floorData.GFAData.UseSelection == YesNo.kNo)
             {
                 // Only areas not taken from a selection are derived from the other two. Because
                 // GFA is derived first, a derived GFA is already in place when CFA or NFA are
                 // derived from it.
                 floorData.GFAData.addAreas(floorData.CFAData, floorData.NFAData, true);
             }
-            if (floorData.CFAData.UseSelection == YesNo.yn_no)
+            if (floorData.CFAData.UseSelection == YesNo.kNo)
             {
                 floorData.CFAData.addAreas(floorData.GFAData, floorData.NFAData, false);
             }
-            if (floorData.NFAData.UseSelection == YesNo.yn_no)
+            if (floorData.NFAData.UseSelection == YesNo.kNo)
             {
                 floorData.NFAData.addAreas(floorData.GFAData, floorData.CFAData, false);
             }
@@ -369,7 +369,7 @@ namespace Jalranix.DrxDataManagers
             //
             //Computes the percentages
             //
-            if (DrxUtilDb.compare(floorData.GFAData.Area, 0.0) != CompareStatus.equal)
+            if (DrxUtilDb.compare(floorData.GFAData.Area, 0.0) != CompareStatus.kEquals)
             {
                 // Guarded against a zero GFA, compared through DrxUtilDb; otherwise the
                 // percentages keep their current values. Example: GFA 200 and CFA 30 give a CFA
@@ -382,17 +382,17 @@ namespace Jalranix.DrxDataManagers
             //
             //Computes the formula lists
             //
-            if (floorData.GFAData.UseSelection == YesNo.yn_no)
+            if (floorData.GFAData.UseSelection == YesNo.kNo)
             {
                 // Only derived areas get formula data from their total; selected areas keep their
                 // own items.
                 floorData.GFASelectionData.updateFormulaData(floorData.GFAData.Area);
             }
-            if (floorData.CFAData.UseSelection == YesNo.yn_no)
+            if (floorData.CFAData.UseSelection == YesNo.kNo)
             {
                 floorData.CFASelectionData.updateFormulaData(floorData.CFAData.Area);
             }
-            if (floorData.NFAData.UseSelection == YesNo.yn_no)
+            if (floorData.NFAData.UseSelection == YesNo.kNo)
             {
                 floorData.NFASelectionData.updateFormulaData(floorData.NFAData.Area);
             }
@@ -412,7 +412,7 @@ namespace Jalranix.DrxDataManagers
             )
             {
                 if (mContext.FloorAreaCalculationType ==
-                                    FloorAreaCalculationType.fact_CalculationFromSolidWalls)
+                                    FloorAreaCalculationType.kForEdit)
                 {
                     // One entry per level, keyed by Level.UniqueId. The dictionary is shared by
                     // the GFA, CFA and NFA sections below.
@@ -424,7 +424,7 @@ namespace Jalranix.DrxDataManagers
                     Level aLevel = null;
 
                     //GFA
-                    if (floorData.GFAData.UseSelection == YesNo.yn_no)
+                    if (floorData.GFAData.UseSelection == YesNo.kNo)
                     {
                         // The first item of this area's own selection list lends its name and
                         // comment to each new per-level entry.
@@ -554,7 +554,7 @@ namespace Jalranix.DrxDataManagers
                     }
 
                     //CFA
-                    if (floorData.CFAData.UseSelection == YesNo.yn_no)
+                    if (floorData.CFAData.UseSelection == YesNo.kNo)
                     {
                         bool bSample = false;
                         if (floorData.CFASelectionData.size() > 0)
@@ -596,7 +596,7 @@ namespace Jalranix.DrxDataManagers
                                 }
                                 if (gfaData != null)
                                 {
-                                    if (YesNo.yn_no == itemNow.Sign)
+                                    if (YesNo.kNo == itemNow.Sign)
                                     {
                                         gfaData.Area = gfaData.Area - itemNow.Area;
                                     }
@@ -682,7 +682,7 @@ namespace Jalranix.DrxDataManagers
                     }
 
                     //NFA
-                    if (floorData.NFAData.UseSelection == YesNo.yn_no)
+                    if (floorData.NFAData.UseSelection == YesNo.kNo)
                     {
                         if (floorData.NFASelectionData.size() > 0)
                         {
@@ -723,7 +723,7 @@ namespace Jalranix.DrxDataManagers
                                 if (nfaData != null)
                                 {
                                     float Sign;
-                                    if (itemNow.Sign == YesNo.yn_yes)
+                                    if (itemNow.Sign == YesNo.kYes)
                                     {
                                         Sign = 1.0f;
                                     }

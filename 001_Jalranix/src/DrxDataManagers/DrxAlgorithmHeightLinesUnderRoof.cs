@@ -296,7 +296,7 @@ namespace Jalranix.DrxDataManagers
 
 							XYZ normal = transform.BasisZ.Normalize();
 
-							if (DrxUtil.compare(normalToFace, normal) != CompareStatus.eEqual && DrxUtil.compare(normalToFace, -normal) != CompareStatus.eEqual) {
+							if (DrxUtil.compare(normalToFace, normal) != CompareStatus.kEquals && DrxUtil.compare(normalToFace, -normal) != CompareStatus.kEquals) {
 								return false;
 							}
 

@@ -392,17 +392,17 @@ namespace Jalranix.DrxDataManagers
     /// </summary>
     public override ResultStatus detectPreviousVersion(ref Modules previousModuleVersion, ref Culture culture, ref int standard)
     {
-        if (DrxAreaCalculationManager.instance().getProjectCulture(Modules.kArea, ref culture) == ResultStatus.kOk)
+        if (DrxAreaCalculationManager.instance().getProjectCulture(Modules.kAreaCalculationInternational, ref culture) == ResultStatus.kOk)
         {
             ResultStatus eResultStatus = ResultStatus.kNotSet;
 
-            previousModuleVersion = Modules.kArea;
+            previousModuleVersion = Modules.kAreaCalculationInternational;
             switch((int)culture)
             {
-                case (int)Culture.kEN:
+                case (int)Culture.kNeutral:
                     standard  = kStandardNRA;
                     break;
-                case (int)Culture.kDE:
+                case (int)Culture.kGerman:
                     standard  =  kStandardDIN;
                     break;
                 default:

@@ -261,7 +261,7 @@ namespace Jalranix.DrxDataManagers
 
             // A full import registers all five room and area managers; a local import registers
             // only room groups and floors; any other context adds nothing and still succeeds.
-            if (context == DrxEnums.WorkingElementDataContext.kAreaCalculationFullImport)
+            if (context == DrxEnums.WorkingElementDataContext.kImportData)
             {
                 importDataInstance.add(DrxRoomManager.instance());
                 importDataInstance.add(DrxRoomGroupManager.instance());
@@ -269,7 +269,7 @@ namespace Jalranix.DrxDataManagers
                 importDataInstance.add(DrxHeightUnderRoofRepManager.instance());
                 importDataInstance.add(DrxFloorManager.instance());
             }
-            else if (context == DrxEnums.WorkingElementDataContext.kAreaCalculationLocalImport)
+            else if (context == DrxEnums.WorkingElementDataContext.kImportData)
             {
                 importDataInstance.add(DrxRoomGroupManager.instance());
                 importDataInstance.add(DrxFloorManager.instance());

@@ -98,7 +98,7 @@ namespace Jalranix.DrxDataManagers
             {
                 mFinishMaterialFamily.getFamilyTypeByName(resManager.getString("FamilyType_AB_RoomGroup"), ref element);
             }
-            else if (AreaBookScheduleTagType.kSubRoom == tagType)
+            else if (AreaBookScheduleTagType.kSubArea == tagType)
             {
                 mFinishMaterialFamily.getFamilyTypeByName(resManager.getString("FamilyType_AB_SubRoom"), ref element);
             }
@@ -164,7 +164,7 @@ namespace Jalranix.DrxDataManagers
                 }
 
                 // No move is issued when the shift is zero within DrxUtil.compare tolerance.
-                if (CompareStatus.kSucceeded != DrxUtil.compare(movingVector, XYZ.Zero))
+                if (CompareStatus.kEquals != DrxUtil.compare(movingVector, XYZ.Zero))
                 {
                     bool bCanMove = exportToScheduleElement.Location.Move(movingVector);
                 }
@@ -199,7 +199,7 @@ namespace Jalranix.DrxDataManagers
 
             // An owner sitting exactly at the origin is itself moved 0.001 along X, so the model
             // changes as a side effect of asking for a location. Its location is then read again.
-            if (CompareStatus.kSucceeded == DrxUtil.compare(locationPoint.Point, XYZ.Zero))
+            if (CompareStatus.kEquals == DrxUtil.compare(locationPoint.Point, XYZ.Zero))
             {
                 XYZ tempOffset = new XYZ(0.001, 0, 0);
                 owningElement.Location.Move(tempOffset);
@@ -249,7 +249,7 @@ namespace Jalranix.DrxDataManagers
                         location = location + offset;
                     }
                 }
-                else if (AreaBookScheduleTagType.kSubRoom == tagType)
+                else if (AreaBookScheduleTagType.kSubArea == tagType)
                 {
                     // Sub-room offsets depend on both the area standard and whether this is the
                     // main area. Example: international main area gives Y -4.9, other standards

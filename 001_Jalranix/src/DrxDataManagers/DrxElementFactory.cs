@@ -102,7 +102,7 @@ namespace Jalranix.DrxDataManagers
             if (detCurve == null)
                 return ResultStatus.kInvalidInput;
 
-            if (color != Colors.msNone)
+            if (color != Colors.kNone)
                 DrxUtil.setElementColor(detCurve, color, vp);
 
             return rs;
@@ -162,7 +162,7 @@ namespace Jalranix.DrxDataManagers
 
                 outAS = outAS2;
 
-                if (color != Colors.msNone)
+                if (color != Colors.kNone)
                     DrxUtil.setElementColor(createdElement, color);
             }
             catch (Exception)

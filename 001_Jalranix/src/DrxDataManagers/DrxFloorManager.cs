@@ -31,7 +31,7 @@ namespace Jalranix.DrxDataManagers {
             }
             if (context == DrxEnums.WorkingElementDataContext.creationData) {
                 elementHandlerManagerData.add(mFloorAreaFamily, null);
-            } else if (context == DrxEnums.WorkingElementDataContext.cloneData) {
+            } else if (context == DrxEnums.WorkingElementDataContext.kClonedElements) {
                 DrxFamily RuleBase = mFloorAreaFamily;
                 elementHandlerManagerData.add(RuleBase, RuleBase);
             } else if (context == DrxEnums.WorkingElementDataContext.legacyData) {
@@ -65,7 +65,7 @@ namespace Jalranix.DrxDataManagers {
         public virtual DrxEnums.ResultStatus validateData(DrxEnums.WorkingElementDataContext context, object data) {
             if (context == DrxEnums.WorkingElementDataContext.legacyData) {
                 DrxArray loArray = data as DrxArray;
-                DrxResourceManager prResourceManager = DrxResourceManagerProvider.getProjectResourceManager(DrxEnums.Modules.areaCalculation);
+                DrxResourceManager prResourceManager = DrxResourceManagerProvider.getProjectResourceManager(DrxEnums.Modules.kAreaCalculationInternational);
 
                 DrxAreaCalculationOptionsData acoptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 
@@ -95,10 +95,10 @@ namespace Jalranix.DrxDataManagers {
                     DrxParameterDataArray loParameter = loArray.getAt(loIndex) as DrxParameterDataArray;
                     if (loParameter != null) {
                         // legacy
-                        if (loParameter.FamilyId == DrxEnums.FamilyId.floorAreaLegacy) {
+                        if (loParameter.FamilyId == DrxEnums.FamilyId.kACLFloorArea) {
                             if (acoptions.CurrentStandard == 151) {
-                                if ((DrxUtilDb.compare(loParameter.Name, "FloorArea_Left_m2_%") == DrxEnums.CompareStatus.equal)
-                                    || (DrxUtilDb.compare(loParameter.Name, "FloorArea_Left_Sectors_abc") == DrxEnums.CompareStatus.equal)
+                                if ((DrxUtilDb.compare(loParameter.Name, "FloorArea_Left_m2_%") == DrxEnums.CompareStatus.kEquals)
+                                    || (DrxUtilDb.compare(loParameter.Name, "FloorArea_Left_Sectors_abc") == DrxEnums.CompareStatus.kEquals)
                                     ) {
                                     loArray.removeAt(loIndex);
                                     // Decrements here as well because continue skips the decrement
@@ -125,7 +125,7 @@ namespace Jalranix.DrxDataManagers {
             if (data == null) {
                 return DrxEnums.ResultStatus.kInvalidData;
             }
-            if ((context == DrxEnums.WorkingElementDataContext.cloneData) || (context == DrxEnums.WorkingElementDataContext.legacyData)) {
+            if ((context == DrxEnums.WorkingElementDataContext.kClonedElements) || (context == DrxEnums.WorkingElementDataContext.legacyData)) {
                 //FILLS RESULT DATA
                 DrxFloorData parameters = data.ParametersData as DrxFloorData;
                 DrxAreaCalculationOptionsData acoptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
@@ -134,7 +134,7 @@ namespace Jalranix.DrxDataManagers {
                     return DrxEnums.ResultStatus.kInvalidData;
                 }
 
-                if ((context != DrxEnums.WorkingElementDataContext.cloneData) || (acoptions == null) || (153 != acoptions.CurrentStandard)) {
+                if ((context != DrxEnums.WorkingElementDataContext.kClonedElements) || (acoptions == null) || (153 != acoptions.CurrentStandard)) {
                     parameters.checkCustomData();
 
                     //reinit familly and elements
@@ -227,9 +227,9 @@ namespace Jalranix.DrxDataManagers {
             if (view != null) {
                 // An explicit view places the tag there. Otherwise the factory's default view is
                 // used.
-                lrStatus = DrxElementFactory.instance().newInstance(loPointXYZ, loAnnotationSymbolType, loLevel, DrxEnums.Colors.bluePurple, view, ref loFloorAreaTag);
+                lrStatus = DrxElementFactory.instance().newInstance(loPointXYZ, loAnnotationSymbolType, loLevel, DrxEnums.Colors.kMagenta, view, ref loFloorAreaTag);
             } else {
-                lrStatus = DrxElementFactory.instance().newInstance(loPointXYZ, loAnnotationSymbolType, loLevel, DrxEnums.Colors.bluePurple, ref loFloorAreaTag);
+                lrStatus = DrxElementFactory.instance().newInstance(loPointXYZ, loAnnotationSymbolType, loLevel, DrxEnums.Colors.kMagenta, ref loFloorAreaTag);
             }
             if (loFloorAreaTag == null) {
                 return DrxEnums.ResultStatus.kInvalidData;
@@ -310,9 +310,9 @@ namespace Jalranix.DrxDataManagers {
         public void init() {
             DrxAreaCalculationOptionsData acoptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
             if ((acoptions != null) && (153 == acoptions.CurrentStandard)) {
-                mFloorAreaFamily.init("FileFamilyFloorAreaTagDIN277-2016", "", DrxFamily.Type.legacy, FamilyId.floorArea);
+                mFloorAreaFamily.init("FileFamilyFloorAreaTagDIN277-2016", "", DrxFamily.Type.legacy, FamilyId.kACIFloorArea);
             } else {
-                mFloorAreaFamily.init("FileFamilyFloorAreaTag", "", DrxFamily.Type.legacy, FamilyId.floorArea);
+                mFloorAreaFamily.init("FileFamilyFloorAreaTag", "", DrxFamily.Type.legacy, FamilyId.kACIFloorArea);
             }
         }
 

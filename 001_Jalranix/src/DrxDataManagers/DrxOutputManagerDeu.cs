@@ -125,7 +125,7 @@ namespace Jalranix.DrxDataManagers
                         // all percentage fields are forced to 0 instead. The comparison goes
                         // through DrxUtilDb.compare, so a total that only differs from zero by
                         // rounding noise also counts as zero.
-                        if (DrxUtilDb.compare(factor, 0) == CompareStatus.kEQ)
+                        if (DrxUtilDb.compare(factor, 0) == CompareStatus.kEquals)
                         {
                             pedGFA.AreaRangeA = 0;
                             pedGFA.AreaRangeB = 0;
@@ -224,7 +224,7 @@ namespace Jalranix.DrxDataManagers
             // describe the whole building rather than any single level.
             factor = totalGFA1.getAreaByRange(RoomAreaRange.kTotal);
 
-            if (DrxUtilDb.compare(factor, 0) == CompareStatus.kEQ)
+            if (DrxUtilDb.compare(factor, 0) == CompareStatus.kEquals)
             {
                 pedGFA1.AreaRangeA = 0;
                 pedGFA1.AreaRangeB = 0;
@@ -448,7 +448,7 @@ namespace Jalranix.DrxDataManagers
             ResultStatus aRes = ResultStatus.kOk;
 
             // get resource manager
-            DrxResourceManager aResMan = DrxResourceManagerProvider.getResourceManager(Modules.kFLA);
+            DrxResourceManager aResMan = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null == aResMan)
             {
                 return ResultStatus.kInvalidData;
@@ -557,7 +557,7 @@ namespace Jalranix.DrxDataManagers
                     if (null != aDataArea)
                     {
                         aDataArea.addAreaByRange(
-                            aRoomData[AreaCalculationType.kArea],
+                            aRoomData[AreaCalculationType.kReal],
                             aCategory.Range);
                     }
                 }
@@ -572,7 +572,7 @@ namespace Jalranix.DrxDataManagers
                     if (null != aDataArea)
                     {
                         aDataArea.addAreaByRange(
-                            aRoomData[AreaCalculationType.kArea],
+                            aRoomData[AreaCalculationType.kReal],
                             aCategory.Range);
                     }
                 }
@@ -583,7 +583,7 @@ namespace Jalranix.DrxDataManagers
                     if (null != aDataArea)
                     {
                         aDataArea.addAreaByRange(
-                            aRoomData[AreaCalculationType.kArea],
+                            aRoomData[AreaCalculationType.kReal],
                             aCategory.Range);
                     }
                 }
@@ -850,7 +850,7 @@ namespace Jalranix.DrxDataManagers
                     continue;
                 }
                 // set area offset (it's used only when the subtotal is %)
-                areaResult = aSubRoomData[AreaCalculationType.kArea];
+                areaResult = aSubRoomData[AreaCalculationType.kReal];
                 if (YesNo.kNo == aSubRoomData.SignPositive)
                 {
                     areaResult = areaResult * -1;
@@ -862,7 +862,7 @@ namespace Jalranix.DrxDataManagers
                     // add data, room needs to be active
                     // do not consider ignored sub-areas
                     if (YesNo.kYes != aSubRoomData.Ignore &&
-                        roomState == RoomState.kPlacedInProject)
+                        roomState == RoomState.kValid)
                     {
                         flaNFATotalsLocalByType.addAreaByRangeAndHeightComputable((double)areaResult,
                             aCategory.Range, aSubRoomData.HeightComputable);
@@ -876,7 +876,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
             // add area to totals
-            if (roomState == RoomState.kPlacedInProject)
+            if (roomState == RoomState.kValid)
             {
                 if (flaNFAData.mTotals.CustomDataArray.size() > 0)
                 {
@@ -885,7 +885,7 @@ namespace Jalranix.DrxDataManagers
                     if (null != aDataArea)
                     {
                         aDataArea.addAreaByRange(
-                            roomData[AreaCalculationType.kArea],
+                            roomData[AreaCalculationType.kReal],
                             aCategory.Range);
                     }
                 }
@@ -897,7 +897,7 @@ namespace Jalranix.DrxDataManagers
                     if (null != aDataArea)
                     {
                         aDataArea.addAreaByRange(
-                            roomData[AreaCalculationType.kArea],
+                            roomData[AreaCalculationType.kReal],
                             aCategory.Range);
                     }
                 }

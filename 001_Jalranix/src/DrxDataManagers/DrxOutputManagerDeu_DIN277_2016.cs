@@ -112,10 +112,10 @@ namespace Jalranix.DrxDataManagers
                     }
 
                     // The base for every share is this level's gross floor area read for kR_S.
-                    double totalGFA = datasGFATotalGFA.getAreaByEnclosure(RoomEnclosure.kR_S);
+                    double totalGFA = datasGFATotalGFA.getAreaByEnclosure(RoomEnclosure.kTotal);
                     // Compared through DrxUtilDb.compare rather than ==, so a total that is only
                     // near zero also gets zero shares instead of a huge or infinite quotient.
-                    if (DrxUtilDb.compare(totalGFA, 0.0) == CompareStatus.kEqual)
+                    if (DrxUtilDb.compare(totalGFA, 0.0) == CompareStatus.kEquals)
                     {
                         datasGFAPerGFA.AreaEnclosureR = 0.0;
                         datasGFAPerGFA.AreaEnclosureS = 0.0;
@@ -222,8 +222,8 @@ namespace Jalranix.DrxDataManagers
                 return ResultStatus.kInvalidInput;
             }
 
-            double totalGFATotal = datasGFATotalGFATotal.getAreaByEnclosure(RoomEnclosure.kR_S);
-            if (DrxUtilDb.compare(totalGFATotal, 0.0) == CompareStatus.kEqual)
+            double totalGFATotal = datasGFATotalGFATotal.getAreaByEnclosure(RoomEnclosure.kTotal);
+            if (DrxUtilDb.compare(totalGFATotal, 0.0) == CompareStatus.kEquals)
             {
                 datasGFAPerGFATotal.AreaEnclosureR = 0.0;
                 datasGFAPerGFATotal.AreaEnclosureS = 0.0;
@@ -451,7 +451,7 @@ namespace Jalranix.DrxDataManagers
             ResultStatus eStatus = ResultStatus.kOk;
             Level level = null;
 
-            DrxResourceManager resManager = DrxResourceManagerProvider.getResourceManager(Modules.kModuleAreaCalc);
+            DrxResourceManager resManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null == resManager)
             {
                 return ResultStatus.kInvalidInput;
@@ -562,7 +562,7 @@ namespace Jalranix.DrxDataManagers
                     {
                         // The room's area is booked under its category's enclosure into this row,
                         // this level's NFA total and the overall NFA total.
-                        floorDataCFA.addAreaByEnclosure(roomData[AreaCalculationType.kAreaCalc_WD], categoryFactoryData.RoomEnclosure);
+                        floorDataCFA.addAreaByEnclosure(roomData[AreaCalculationType.kReal], categoryFactoryData.RoomEnclosure);
                     }
                 }
 
@@ -575,7 +575,7 @@ namespace Jalranix.DrxDataManagers
                     DrxDeuFloorDataBaseDIN277_2016 floorDataTotalNFA = GFAData.mTotalNFA.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
                     if (null != floorDataTotalNFA)
                     {
-                        floorDataTotalNFA.addAreaByEnclosure(roomData[AreaCalculationType.kAreaCalc_WD], categoryFactoryData.RoomEnclosure);
+                        floorDataTotalNFA.addAreaByEnclosure(roomData[AreaCalculationType.kReal], categoryFactoryData.RoomEnclosure);
                     }
                 }
 
@@ -584,7 +584,7 @@ namespace Jalranix.DrxDataManagers
                     DrxDeuFloorDataBaseDIN277_2016 floorDataTotalNFA = datasGFA.mTotalNFA.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
                     if (null != floorDataTotalNFA)
                     {
-                        floorDataTotalNFA.addAreaByEnclosure(roomData[AreaCalculationType.kAreaCalc_WD], categoryFactoryData.RoomEnclosure);
+                        floorDataTotalNFA.addAreaByEnclosure(roomData[AreaCalculationType.kReal], categoryFactoryData.RoomEnclosure);
                     }
                 }
             }
@@ -857,7 +857,7 @@ namespace Jalranix.DrxDataManagers
 
                 // A subroom with SignPositive kNo counts as a deduction, so its area is negated
                 // before it is added.
-                double dValue = subRoomData[AreaCalculationType.kAreaCalc_WD];
+                double dValue = subRoomData[AreaCalculationType.kReal];
                 if (YesNo.kNo == subRoomData.SignPositive)
                 {
                     dValue = dValue * (-1);
@@ -898,7 +898,7 @@ namespace Jalranix.DrxDataManagers
                     DrxDeuFloorDataBaseDIN277_2016 floorData = flaNFAData.mTotals.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
                     if(null != floorData)
                     {
-                        floorData.addAreaByEnclosure(roomData[AreaCalculationType.kAreaCalc_WD], categoryFactoryData.RoomEnclosure);
+                        floorData.addAreaByEnclosure(roomData[AreaCalculationType.kReal], categoryFactoryData.RoomEnclosure);
                     }
                 }
 
@@ -907,7 +907,7 @@ namespace Jalranix.DrxDataManagers
                     DrxDeuFloorDataBaseDIN277_2016 floorData = flaNFADataArray.mTotals.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
                     if(null != floorData)
                     {
-                        floorData.addAreaByEnclosure(roomData[AreaCalculationType.kAreaCalc_WD], categoryFactoryData.RoomEnclosure);
+                        floorData.addAreaByEnclosure(roomData[AreaCalculationType.kReal], categoryFactoryData.RoomEnclosure);
                     }
                 }
             }

@@ -60,7 +60,7 @@ namespace Jalranix.DrxDataManagers
                     totals = data.mTotalGFA.Area;
                     // A gross total of zero would divide by zero, so all shares are set to 0
                     // instead.
-                    if (DrxUtilDb.compare(totals, 0.0) == CompareStatus.equal)
+                    if (DrxUtilDb.compare(totals, 0.0) == CompareStatus.kEquals)
                     {
                         data.mPerGFA.Area = 0.0;
                         data.mPerCFA.Area = 0.0;
@@ -80,7 +80,7 @@ namespace Jalranix.DrxDataManagers
 
             // The same percentage rule is applied to the grand totals across all levels.
             totals = datasGFA.mTotalGFA.Area;
-            if (DrxUtilDb.compare(totals, 0.0) == CompareStatus.equal)
+            if (DrxUtilDb.compare(totals, 0.0) == CompareStatus.kEquals)
             {
                 datasGFA.mPerGFA.Area = 0.0;
                 datasGFA.mPerCFA.Area = 0.0;
@@ -263,7 +263,7 @@ namespace Jalranix.DrxDataManagers
         protected ResultStatus _computeGFA ( [MarshalAs (UnmanagedType.U1)] bool bFormulas, DrxFloorData floorData, DrxFlaGFAData GFAData, DrxFlaGFADataArray datasGFA)
         {
             ResultStatus ret = ResultStatus.kOk;
-            DrxResourceManager rmgr = DrxResourceManagerProvider.getResourceManager(Modules.flaGFA);
+            DrxResourceManager rmgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if ((object)null == rmgr)
             {
                 return ResultStatus.kInvalidData;
@@ -307,9 +307,9 @@ namespace Jalranix.DrxDataManagers
 
                 // With selection set to no, only the formula pass takes entries; with yes, only
                 // the non-formula pass; any other value lets both passes take them.
-                if (YesNo.no != floorData.NFAData.UseSelection || bFormulas)
+                if (YesNo.kNo != floorData.NFAData.UseSelection || bFormulas)
                 {
-                    if (YesNo.yes != floorData.NFAData.UseSelection || !bFormulas)
+                    if (YesNo.kYes != floorData.NFAData.UseSelection || !bFormulas)
                     {
                         GFAData = datasGFA.mData.getAt(str3) as DrxFlaGFAData;
 
@@ -347,12 +347,12 @@ namespace Jalranix.DrxDataManagers
                             }
                         }
 
-                        excelEntryData.mRangeData.addArea(roomData[AreaCalculationType.kNFA]);
+                        excelEntryData.mRangeData.addArea(roomData[AreaCalculationType.kReal]);
                         excelEntryData.mGFAType = DrxFlaGFAEntryData.GFAType.kNFA;
                         excelEntryData.mRoom.setElement(roomData.Element);
                         GFAData.mExcelData.Add(excelEntryData);
-                        GFAData.mTotalNFA.addArea(roomData[AreaCalculationType.kNFA]);
-                        datasGFA.mTotalNFA.addArea(roomData[AreaCalculationType.kNFA]);
+                        GFAData.mTotalNFA.addArea(roomData[AreaCalculationType.kReal]);
+                        datasGFA.mTotalNFA.addArea(roomData[AreaCalculationType.kReal]);
                     }
                 }
             }
@@ -366,9 +366,9 @@ namespace Jalranix.DrxDataManagers
                     continue;
                 }
 
-                if (YesNo.no != floorData.CFAData.UseSelection || bFormulas)
+                if (YesNo.kNo != floorData.CFAData.UseSelection || bFormulas)
                 {
-                    if (YesNo.yes != floorData.CFAData.UseSelection || !bFormulas)
+                    if (YesNo.kYes != floorData.CFAData.UseSelection || !bFormulas)
                     {
                         GFAData = datasGFA.mData.getAt(floorCFAData.Level.Name) as DrxFlaGFAData;
 
@@ -382,7 +382,7 @@ namespace Jalranix.DrxDataManagers
 
                         // Entries taken from a selection get the configured prefix so they can be
                         // told apart from formula entries in the export.
-                        if ((YesNo.no == floorData.CFAData.UseSelection))
+                        if ((YesNo.kNo == floorData.CFAData.UseSelection))
                         {
                             excelEntryData.mName = floorCFAData.Name;
                         }
@@ -408,9 +408,9 @@ namespace Jalranix.DrxDataManagers
                 {
                     continue;
                 }
-                if (YesNo.no != floorData.GFAData.UseSelection || bFormulas)
+                if (YesNo.kNo != floorData.GFAData.UseSelection || bFormulas)
                 {
-                    if (YesNo.yes != floorData.GFAData.UseSelection || !bFormulas)
+                    if (YesNo.kYes != floorData.GFAData.UseSelection || !bFormulas)
                     {
                         GFAData = datasGFA.mData.getAt(floorGFAData.Level.Name) as DrxFlaGFAData;
                         if (null == GFAData)
@@ -422,14 +422,14 @@ namespace Jalranix.DrxDataManagers
                         double area = floorGFAData.Area;
                         // A sign of no marks an opening, so its area is subtracted from the level
                         // and grand gross totals.
-                        if ((YesNo.no == floorGFAData.Sign)) //opening
+                        if ((YesNo.kNo == floorGFAData.Sign)) //opening
                         {
                             area *= -1.0;
                         }
 
                         DrxFlaGFAEntryData excelEntryData = new DrxFlaGFAEntryData();
                         
-                        if ((YesNo.no == floorData.GFAData.UseSelection))
+                        if ((YesNo.kNo == floorData.GFAData.UseSelection))
                         {
                             excelEntryData.mName = floorGFAData.Name;
                         }
@@ -509,26 +509,26 @@ namespace Jalranix.DrxDataManagers
                     continue;
                 }
 
-                double result = subRoomData[AreaCalculationType.kNFA];
+                double result = subRoomData[AreaCalculationType.kReal];
                 // Negative sub-rooms subtract their net area, but only when fully accountable;
                 // below 100 they are skipped entirely.
-                if (YesNo.no == subRoomData.SignPositive)
+                if (YesNo.kNo == subRoomData.SignPositive)
                 {
                     result *= -1.0;
                 }
 
-                if ((subRoomData.Accountability < 100) && (YesNo.no == subRoomData.SignPositive))
+                if ((subRoomData.Accountability < 100) && (YesNo.kNo == subRoomData.SignPositive))
                 {
                     //ignore
                     continue;
                 }
 
-                if (YesNo.yes == subRoomData.Ignore)
+                if (YesNo.kYes == subRoomData.Ignore)
                 {
                     continue;
                 }
 
-                if (roomState != RoomState.kPlaced)
+                if (roomState != RoomState.kValid)
                 {
                     continue;
                 }
@@ -537,13 +537,13 @@ namespace Jalranix.DrxDataManagers
                 totalsDataArr.addAreaAndHeightComputable(result, subRoomData.HeightComputable);
             }
 
-            if (roomState == RoomState.kPlaced)
+            if (roomState == RoomState.kValid)
             {
 
                 // Overall totals take the room's full net area, independent of the sub-room signs
                 // and ignore flags applied above.
-                flaNFAData.mTotals.addArea(roomData[AreaCalculationType.kNFA]);
-                flaNFADataArray.mTotals.addArea(roomData[AreaCalculationType.kNFA]);
+                flaNFAData.mTotals.addArea(roomData[AreaCalculationType.kReal]);
+                flaNFADataArray.mTotals.addArea(roomData[AreaCalculationType.kReal]);
             }
                         
             ret = ResultStatus.kOk;

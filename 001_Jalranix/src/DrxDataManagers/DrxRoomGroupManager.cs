@@ -50,7 +50,7 @@ namespace Jalranix.DrxDataManagers
             DrxFamily family = mRoomGroupFamily;
             elementHandlerManagerData.add(family, family);
          }
-         else if (context == WorkingElementDataContext.wedcCloneElement)
+         else if (context == WorkingElementDataContext.kClonedElements)
          {
             elementHandlerManagerData.add(mRoomGroupFamilyACL, mRoomGroupFamily);
          }
@@ -168,7 +168,7 @@ namespace Jalranix.DrxDataManagers
                     }
                 }
                 break;
-            case WorkingElementDataContext.wedcCloneElement:
+            case WorkingElementDataContext.kClonedElements:
                 {
                     if (elem.GetType() == typeof(AnnotationSymbol))
                     {
@@ -332,7 +332,7 @@ namespace Jalranix.DrxDataManagers
                     }
 
                     // The status here is not checked; only a null symbol is treated as failure.
-                    status = DrxElementFactory.instance().newInstance(point, annotationSymbolFMF, newElementLevel, Colors.color9, ref symbol);
+                    status = DrxElementFactory.instance().newInstance(point, annotationSymbolFMF, newElementLevel, Colors.kLightGray, ref symbol);
 
                     if (symbol == null)
                     {
@@ -441,7 +441,7 @@ namespace Jalranix.DrxDataManagers
 
             XYZ point = XYZ.Zero;
 
-            ResultStatus status = DrxElementFactory.instance().newInstance(point, annotationSymbolFMF, DrxContext.currentContext().view().GenLevel, Colors.color9, ref symbol);
+            ResultStatus status = DrxElementFactory.instance().newInstance(point, annotationSymbolFMF, DrxContext.currentContext().view().GenLevel, Colors.kLightGray, ref symbol);
 
             // roomGroup is assigned before the null check, so on failure the caller gets null back
             // through the ref.
@@ -567,7 +567,7 @@ namespace Jalranix.DrxDataManagers
          else
          {
             //no leaders, then just delete
-            if (roomGroupData.Leaders == YesNo.disabled)
+            if (roomGroupData.Leaders == YesNo.kNo)
             {
                for (int l = leaderCount; l > 0; l--)
                {
@@ -593,7 +593,7 @@ namespace Jalranix.DrxDataManagers
             {
                // When some leaders exist but fewer than the members, leaders are added only if
                // RecreateLeaders is enabled. Otherwise the extra members get no leader.
-               if (roomGroupData.RecreateLeaders == YesNo.enabled)
+               if (roomGroupData.RecreateLeaders == YesNo.kYes)
                {
                   if (leaderCount < subElementsCount)
                   {
@@ -773,7 +773,7 @@ namespace Jalranix.DrxDataManagers
          }
 
          //adds element into the cache (mpTopGroups, mpSubGroups, mpRooms)
-         if (isRoomGroup(elem) == YesNo.enabled)
+         if (isRoomGroup(elem) == YesNo.kYes)
          {
             pCachedElemRoomGroupData = null;
 
@@ -873,7 +873,7 @@ namespace Jalranix.DrxDataManagers
             return ResultStatus.kFail;
          }
 
-         if (isRoomGroup(elem) == YesNo.enabled)
+         if (isRoomGroup(elem) == YesNo.kYes)
          {
             pCachedRoomData = null;
 
@@ -1057,7 +1057,7 @@ namespace Jalranix.DrxDataManagers
             return ResultStatus.kFail;
          }
 
-         if (isRoomGroup(elem) == YesNo.enabled)
+         if (isRoomGroup(elem) == YesNo.kYes)
          {
             roomGroupCachedData = getCachedRoomGroupData(elem);
 
@@ -1101,7 +1101,7 @@ namespace Jalranix.DrxDataManagers
             srgData.Name = data.CategoryData.Name;
             srgData.Number = data.Number;
 
-            using (areaCalculationContext = new DrxAreaCalculationContext(AreaCalculationType.general))
+            using (areaCalculationContext = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
             {
                level = null;
                areaCalculationContext.RoomGroupData = roomGroupData;
@@ -1188,37 +1188,37 @@ namespace Jalranix.DrxDataManagers
 
       public YesNo isElemInsideRoomGroup(Element elem, Element roomGroup)
       {
-         YesNo result = YesNo.disabled;    //default = 0
+         YesNo result = YesNo.kNo;    //default = 0
 
          if (elem == null)
          {
-            return YesNo.disabled;
+            return YesNo.kNo;
          }
 
          if (roomGroup == null)
          {
-            return YesNo.disabled;
+            return YesNo.kNo;
          }
 
          DrxCacheTreeRoomGroupData pCachedRoomGroupData = getCachedRoomGroupData(roomGroup);
 
          if (pCachedRoomGroupData == null)
          {
-            return YesNo.disabled;
+            return YesNo.kNo;
          }
 
-         if (isRoomGroup(elem) == YesNo.enabled)
+         if (isRoomGroup(elem) == YesNo.kYes)
          {
             DrxCacheTreeRoomGroupData pCachedElemRoomGroupData = getCachedRoomGroupData(elem);
 
             if (pCachedElemRoomGroupData == null)
             {
-               return YesNo.disabled;
+               return YesNo.kNo;
             }
 
             if (pCachedElemRoomGroupData.isInsideRoomGroup(pCachedRoomGroupData))
             {
-               result = YesNo.enabled;
+               result = YesNo.kYes;
             }
          }
          else if (elem.GetType() == typeof(Room))
@@ -1227,12 +1227,12 @@ namespace Jalranix.DrxDataManagers
 
             if (pCachedElemRoomData == null)
             {
-               return YesNo.disabled;
+               return YesNo.kNo;
             }
 
             // A room counts as inside when the cached tree links it to this group, possibly
             // through nested groups.
-            result = pCachedElemRoomData.isInsideRoomGroup(pCachedRoomGroupData) == false ? YesNo.disabled : YesNo.enabled;
+            result = pCachedElemRoomData.isInsideRoomGroup(pCachedRoomGroupData) == false ? YesNo.kNo : YesNo.kYes;
          }
 
          return result;

@@ -209,7 +209,7 @@ namespace Jalranix.DrxDataManagers
     //module functions
     public DrxEnums.ResultStatus resetProjectResource()
     {
-      DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.eDrxElement);
+      DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.kAreaCalculation);
       if (!(group != null))
         return DrxEnums.ResultStatus.kInvalidInput;
       // Walks every id from eDrxRoomNumber to eDrxSchemeName, which relies on the ids in that
@@ -225,7 +225,7 @@ namespace Jalranix.DrxDataManagers
 
     public DrxEnums.ResultStatus setCultureToProjectResource(DrxEnums.Culture culture)
     {
-      DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.eDrxElement);
+      DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.kAreaCalculation);
       if (!(group != null))
         return DrxEnums.ResultStatus.kInvalidInput;
       // The group's culture is set before that of each definition, following the order group
@@ -423,7 +423,7 @@ namespace Jalranix.DrxDataManagers
         listParameters.Add(Parameters.eDrxAreaValueBelowDIN277_2016);
       }
 
-      DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.eDrxElement);
+      DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.kAreaCalculation);
       // Reports Drx_InvalidArg when the element group is absent, although the caller passed no
       // argument.
       if (!(group != null))
@@ -450,8 +450,8 @@ namespace Jalranix.DrxDataManagers
     void initParameterDefinitions()
     {
       // Called for its effect before the group is read; the returned manager is discarded.
-      DrxResourceManagerProvider.getProjectResourceManager(Modules.eDrxAreaCalculation);
-      DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.eDrxElement);
+      DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculationInternational);
+      DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.kAreaCalculation);
       if (group != null)
       {
         // Adds every id in range, null entries included, so a slot's position always equals id

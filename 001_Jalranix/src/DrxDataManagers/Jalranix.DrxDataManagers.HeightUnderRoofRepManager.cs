@@ -41,7 +41,7 @@ namespace Jalranix.DrxDataManagers
 				elementHandlerManagerData.add(mHeightUnderRoofFamily, null);
 				elementHandlerManagerData.add(mHeightUnderRoofLineHandle, null);
 			}
-			else if (context == WorkingElementDataContext.Import)
+			else if (context == WorkingElementDataContext.kImportData)
 			{
 				// On import, the ACL family is registered with the main family as its counterpart.
 				// In the default context both entries have no counterpart.
@@ -118,7 +118,7 @@ namespace Jalranix.DrxDataManagers
 					}
 				}
 			}
-			else if (context == WorkingElementDataContext.Import)
+			else if (context == WorkingElementDataContext.kImportData)
 			{
 				using (DrxPersistencyContext metContext_ = new DrxPersistencyContext(PersistencyType.Revit))
 				{
@@ -381,12 +381,12 @@ namespace Jalranix.DrxDataManagers
 		private void init()
 		{
 			// If the project resource manager is missing, init leaves hiddenLineStyleName null.
-			DrxResourceManagerProvider projectResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxProject, DrxUtil.getCommonAssembly());
+			DrxResourceManagerProvider projectResourceManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project, DrxUtil.getCommonAssembly());
 			if (projectResourceManager == null)
 			{
 				return;
 			}
-			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxAreaCalculationPlugin, DrxUtil.getCommonAssembly());
+			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational, DrxUtil.getCommonAssembly());
 			if (resourceManager != null)
 			{
 				// "<Hidden>" is written first, then overwritten by the resource string.

@@ -46,7 +46,7 @@ namespace Jalranix.DrxUi
     #region public
     public static String getTextForHeightLess(Boolean forOutput)
     {
-      DrxResourceManager lIDSManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+      DrxResourceManager lIDSManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (lIDSManager == null) return null;
 
       String lString = "";
@@ -67,12 +67,12 @@ namespace Jalranix.DrxUi
 
       Double lDoubleHeightForDisplay = DrxContext.currentContext().units().getScaleLength() * lDoubleHeight;
 
-      return String.Format(lString, lDoubleHeightForDisplay.ToString("0.00"), DrxUtilDb.unitConverter.getUnitSymbol(Jalranix.DrxEnums.Units.distance));
+      return String.Format(lString, lDoubleHeightForDisplay.ToString("0.00"), DrxUtilDb.unitConverter.getUnitSymbol(Jalranix.DrxEnums.Units.kLength));
     }
 
     public static String getTextForHeightMore(Boolean forOutput)
     {
-      DrxResourceManager lIDSManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+      DrxResourceManager lIDSManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (lIDSManager == null) return null;
 
       String lString = "";
@@ -91,7 +91,7 @@ namespace Jalranix.DrxUi
       }
       Double lDoubleHeightForDisplay = DrxContext.currentContext().units().getScaleLength() * lDoubleHeight;
 
-      return String.Format(lString, lDoubleHeightForDisplay.ToString("0.00"), DrxUtilDb.unitConverter.getUnitSymbol(Jalranix.DrxEnums.Units.distance));
+      return String.Format(lString, lDoubleHeightForDisplay.ToString("0.00"), DrxUtilDb.unitConverter.getUnitSymbol(Jalranix.DrxEnums.Units.kLength));
     }
 
     /// <summary>
@@ -102,12 +102,12 @@ namespace Jalranix.DrxUi
     public static Boolean checkIfAreaCalculated(ref Result uiResult)
     {
       DrxResourceManager lResourceManager;
-      YesNo lAreaCalculated = YesNo.No;
+      YesNo lAreaCalculated = YesNo.kNo;
       String lCommandName = null;
 
       Int32 lDummyI = 0;
 
-      EDIN277_2016Status lDummyDIN = EDIN277_2016Status.DIN277_2016_UNSPECIFED;
+      EDIN277_2016Status lDummyDIN = EDIN277_2016Status.kNotActivated;
 
       // Try to get the calculation parameters.
       uiResult = Result.Failed;
@@ -116,9 +116,9 @@ namespace Jalranix.DrxUi
         ref lDummyI,
         ref lDummyDIN);
 
-      if (lAreaCalculated == YesNo.No)
+      if (lAreaCalculated == YesNo.kNo)
       {
-        lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+        lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
         if (lResourceManager == null) return false;
 
         if (TaskDialogButtons.Yes == DrxUiManager.instance().showTaskDialog_InstructionContent(DrxUiManager.instance().getCurrentDialog(),
@@ -144,13 +144,13 @@ namespace Jalranix.DrxUi
     public static Boolean checkAreaCalculationOnDIN277_2016(ref Result uiResult)
     {
       DrxResourceManager lResourceManager;
-      YesNo lAreaCalculated = YesNo.No;
+      YesNo lAreaCalculated = YesNo.kNo;
 
       Boolean lReturnValue = true;
 
       int lCurrentStandard = 0;
 
-      EDIN277_2016Status lDIN277Status = EDIN277_2016Status.DIN277_2016_UNSPECIFED;
+      EDIN277_2016Status lDIN277Status = EDIN277_2016Status.kNotActivated;
 
       // Try to get the calculation parameters.
       DrxRoomManagerBase.instanceBase().getAreaCalculationParameters(
@@ -158,9 +158,9 @@ namespace Jalranix.DrxUi
         ref lCurrentStandard,
         ref lDIN277Status);
 
-      if (lAreaCalculated == YesNo.Yes && lDIN277Status == EDIN277_2016Status.DIN277_2016_UNSPECIFED)
+      if (lAreaCalculated == YesNo.kYes && lDIN277Status == EDIN277_2016Status.kNotActivated)
       {
-        lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+        lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
         // Create Persistency context
         using (DrxPersistencyContext lContext = new DrxPersistencyContext(PersistencyType.ProjectPersistency))
@@ -199,7 +199,7 @@ namespace Jalranix.DrxUi
               if (null != lDrxData)
               {
                 lDrxData.CurrentStandard = 153;
-                lDrxData.DIN277_2016Status = EDIN277_2016Status.DIN277_2016_YES_CALCULATED;
+                lDrxData.DIN277_2016Status = EDIN277_2016Status.kActivated;
               }
               uiResult = DrxAreaCalculationCmd.runCommand(ref lDummyString, true);
               lReturnValue = false;
@@ -214,7 +214,7 @@ namespace Jalranix.DrxUi
           // stops the prompt from returning.
           if (true == lReturnValue && null != lDrxData)
           {
-            lDrxData.DIN277_2016Status = EDIN277_2016Status.DIN277_2016_NO_CALCULATED;
+            lDrxData.DIN277_2016Status = EDIN277_2016Status.kNotActivated;
           }
           // commit parameters
           if (null != lDrxData)
@@ -237,9 +237,9 @@ namespace Jalranix.DrxUi
     {
       // When the file was found nothing is shown and the check passes. When it is missing, true
       // means the user agreed to continue.
-      if (DrxRoomManager.instance().RoomAssignmentsFileFound == YesNo.No)
+      if (DrxRoomManager.instance().RoomAssignmentsFileFound == YesNo.kNo)
       {
-        DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+        DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
         if (lResourceManager == null) return false;
 
         String lRooms = "", lItems = "";
@@ -327,7 +327,7 @@ namespace Jalranix.DrxUi
         {
           lListIdsToHighlightContour.Clear();
           // The id list is cleared for each ring so only that ring's new elements are collected.
-          ring.displayRing(Colors.red_l1, Colors.red_l1, 0, DrxContext.currentContext().document().ActiveView, lListIdsToHighlightContour);
+          ring.displayRing(Colors.kRed, Colors.kRed, 0, DrxContext.currentContext().document().ActiveView, lListIdsToHighlightContour);
 
           foreach (ElementId lID in lListIdsToHighlightContour)
           {
@@ -370,7 +370,7 @@ namespace Jalranix.DrxUi
     public static ResultStatus checkForClonedElements(Boolean bAddOptions, String strCmdName, ref TaskDialogButtons dialogResult)
     {
       //First of all, check for cloned IDs
-      DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+      DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       ResultStatus lResult = ResultStatus.kOk;
 
       String lMainInstruction = String.Empty;
@@ -593,8 +593,8 @@ namespace Jalranix.DrxUi
       // Check if any family is missing and show it to the user.
       if(lResult == ResultStatus.kFileNotFound)
       {
-        DrxResourceManager lResourceManager_Drx = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
-        DrxResourceManager lResourceManager_InterD = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxInterD);
+        DrxResourceManager lResourceManager_Drx = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
+        DrxResourceManager lResourceManager_InterD = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
         IDictionary<string, string> pathsInfo = DrxContext.currentContext().application().GetLibraryPaths();
 
@@ -631,7 +631,7 @@ namespace Jalranix.DrxUi
         /// <returns></returns>
         public static ResultStatus checkRoomsNotEnclosedAtLevelElevation()
         {
-          DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+          DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
           if (null == lResourceManager) return ResultStatus.kError;
 
           String lTitle = lResourceManager.getString("TaskDialog_Warning_RoomsNotEclosedAtLevelElevation_Format");
@@ -699,7 +699,7 @@ namespace Jalranix.DrxUi
     /// </summary>
     void GFA_AutomaticDetection(object sender, EventArgs e)
     {
-      DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+      DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (null != lResourceManager)
       {
         String lStatusString = lResourceManager.getString("PROMPT_GFA_Contour");

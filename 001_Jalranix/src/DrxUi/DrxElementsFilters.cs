@@ -17,7 +17,7 @@ namespace Jalranix.DrxUi {
             // Matching is on the exact runtime type, so subclasses of these types are refused.
             if ((type != typeof(Autodesk.Revit.DB.Architecture.Room))
                 && (type != typeof(Autodesk.Revit.DB.Architecture.RoomTag))
-                && ((type != typeof(AnnotationSymbol)) || (Jalranix.DrxDataManagers.DrxRoomGroupManager.instance().isRoomGroup(element) != Jalranix.DrxEnums.YesNo.yes))) {
+                && ((type != typeof(AnnotationSymbol)) || (Jalranix.DrxDataManagers.DrxRoomGroupManager.instance().isRoomGroup(element) != Jalranix.DrxEnums.YesNo.kYes))) {
                 return false;
             }
             return true;
@@ -51,7 +51,7 @@ namespace Jalranix.DrxUi {
             if (element == null) {
                 return false;
             }
-            if ((element.GetType() == typeof(AnnotationSymbol)) && (Jalranix.DrxDataManagers.DrxRoomGroupManager.instance().isRoomGroup(element) == Jalranix.DrxEnums.YesNo.yes)) {
+            if ((element.GetType() == typeof(AnnotationSymbol)) && (Jalranix.DrxDataManagers.DrxRoomGroupManager.instance().isRoomGroup(element) == Jalranix.DrxEnums.YesNo.kYes)) {
                 return true;
             }
             return false;

@@ -230,7 +230,7 @@ namespace Jalranix.DrxUi
 
                             // The selection button becomes read-only once the room selection
                             // subdialog returns OK.
-                            propSelection.Value.set_Status(PropertyStatus.kReadOnly, true);
+                            propSelection.Value.set_Status(PropertyStatus.kUiReadOnly, true);
 
                             DrxAreaCalculationSelectionData selData = mDialogRoomSelection.Data as DrxAreaCalculationSelectionData;
                             if (null == selData)
@@ -259,10 +259,10 @@ namespace Jalranix.DrxUi
                                     // mSelectedRooms and mSelectedRoomGroups hold the snapshot
                                     // taken in startSubdialog before the subdialog opened, so this
                                     // compares the old selection with the new one.
-                                    if (CompareStatus.kEqual == mSelectedRooms.compare(selRooms))
+                                    if (CompareStatus.kEquals == mSelectedRooms.compare(selRooms))
                                     {
                                         DrxUtil.copy(selRoomGroups, selData.RoomGroups);
-                                        bSelectionUnchanged = (CompareStatus.kEqual == mSelectedRoomGroups.compare(selRoomGroups));
+                                        bSelectionUnchanged = (CompareStatus.kEquals == mSelectedRoomGroups.compare(selRoomGroups));
                                     }
                                     if (!bSelectionUnchanged)
                                     {
@@ -307,14 +307,14 @@ namespace Jalranix.DrxUi
                 }
 
                 //*** if the project was just imported and the calculation is finished, enable the OutputButton and reset the JustImportedProject flag
-                YesNo bFinished = YesNo.eNo;
+                YesNo bFinished = YesNo.kNo;
                 int numberOfRooms = 0;
                 EDIN277_2016Status minimuUBF = default(EDIN277_2016Status);
                 DrxRoomManagerBase.instanceBase().getAreaCalculationParameters(ref bFinished, ref numberOfRooms, ref minimuUBF);
 
                 // Output is re-enabled on open only right after a project import whose calculation
                 // had already finished; the import flag is then cleared so this happens once.
-                if (DrxRoomManager.instance().JustImportedProject && bFinished == YesNo.eYes)
+                if (DrxRoomManager.instance().JustImportedProject && bFinished == YesNo.kYes)
                 {
                     mButtonOutput.Enabled = true;
                 }
@@ -617,7 +617,7 @@ namespace Jalranix.DrxUi
                 {
                     return ResultStatus.kFail;
                 }
-                mDataGridView.setStatus(propComputeContStair, PropertyStatus.kDisabled, !bRes_ComputeContour_Stair);
+                mDataGridView.setStatus(propComputeContStair, PropertyStatus.kUiReadOnly, !bRes_ComputeContour_Stair);
 
                 //*** roof
                 DrxPropertyBase propComputeContRoof = propArr.get(resMgr.getString("AreaCalculationType_PropRoofContours")) as DrxPropertyBase;
@@ -625,7 +625,7 @@ namespace Jalranix.DrxUi
                 {
                     return ResultStatus.kFail;
                 }
-                mDataGridView.setStatus(propComputeContRoof, PropertyStatus.kDisabled, !bRes_ComputeContour_Roof);
+                mDataGridView.setStatus(propComputeContRoof, PropertyStatus.kUiReadOnly, !bRes_ComputeContour_Roof);
 
                 //*** niche
                 DrxPropertyBase propComputeContNiche = propArr.get(resMgr.getString("AreaCalculationType_PropNicheContours")) as DrxPropertyBase;
@@ -633,7 +633,7 @@ namespace Jalranix.DrxUi
                 {
                     return ResultStatus.kFail;
                 }
-                mDataGridView.setStatus(propComputeContNiche, PropertyStatus.kDisabled, !bDetectUnderNiche);
+                mDataGridView.setStatus(propComputeContNiche, PropertyStatus.kUiReadOnly, !bDetectUnderNiche);
 
                 // Update output button state from the last calculated type
                 if (0 == String.Compare(mComboBoxType.Text, mLastCalculatedType))
@@ -716,28 +716,28 @@ namespace Jalranix.DrxUi
             }
             // bReadOnly is applied as the disabled status, so the four flags are disabled together
             // and re-enabled together.
-            mDataGridView.setStatus(prop, PropertyStatus.kDisabled, bReadOnly);
+            mDataGridView.setStatus(prop, PropertyStatus.kUiReadOnly, bReadOnly);
 
             prop = propArr.get(resMgr.getString("AreaCalculationType_PropGenerateSubroom")) as DrxPropertyCheckBox; 
             if (null == prop)
             {
                 return ResultStatus.kFail;
             }
-            mDataGridView.setStatus(prop, PropertyStatus.kDisabled, bReadOnly);
+            mDataGridView.setStatus(prop, PropertyStatus.kUiReadOnly, bReadOnly);
 
             prop = propArr.get(resMgr.getString("AreaCalculationType_PropGenerateRoomgroup")) as DrxPropertyCheckBox;
             if (null == prop)
             {
                 return ResultStatus.kFail;
             }
-            mDataGridView.setStatus(prop, PropertyStatus.kDisabled, bReadOnly);
+            mDataGridView.setStatus(prop, PropertyStatus.kUiReadOnly, bReadOnly);
 
             prop = propArr.get(resMgr.getString("AreaCalculationType_PropGenerateFloorArea")) as DrxPropertyCheckBox;
             if (null == prop)
             {
                 return ResultStatus.kFail;
             }
-            mDataGridView.setStatus(prop, PropertyStatus.kDisabled, bReadOnly);
+            mDataGridView.setStatus(prop, PropertyStatus.kUiReadOnly, bReadOnly);
 
             return res;
         }
@@ -1130,12 +1130,12 @@ namespace Jalranix.DrxUi
 
                 // Update osm button and getAreaCalculationParameters, since Jira Task DRXR-2926 enabled qto button after failed calc labels
                 // Now qto button depends on isCalcOK, that can be set on failed label/tag computation also
-                YesNo isCalcOK = YesNo.eNo;
+                YesNo isCalcOK = YesNo.kNo;
                 int numRooms = 0;
                 EDIN277_2016Status minUBF = default(EDIN277_2016Status);
                 DrxRoomManagerBase.instanceBase().getAreaCalculationParameters(ref isCalcOK, ref numRooms, ref minUBF);
 
-                bool bEnableOutput = (isCalcOK == YesNo.eYes);
+                bool bEnableOutput = (isCalcOK == YesNo.kYes);
                 mButtonOutput.Enabled = (bEnableOutput);
                 // Records which type the enabled Output button belongs to; other handlers compare
                 // mComboBoxType.Text against this to keep or drop Output. It is set even when the

@@ -23,7 +23,7 @@ namespace Jalranix.DrxUi
       string ret = string.Empty;
       // The manager is asked for on every call, and results are not cached in the string table. A
       // change in language shows up right away here.
-      DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxUi);
+      DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (resourceManager == null)
         return ret;
       switch (value)
@@ -70,7 +70,7 @@ namespace Jalranix.DrxUi
     {
       // Every value other than kYesNoYes, including any invalid one, is shown as the negative
       // text.
-      if (YesNo.kYesNoYes == value)
+      if (YesNo.kYes == value)
         return DrxUiStringResources.getString(DrxUiStringResources.EStrings.kPositive);
       else
         return DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNegative);
@@ -151,8 +151,8 @@ namespace Jalranix.DrxUi
     {
       // Both managers must be present, even though each branch below reads from only one. If
       // either is missing, every value gives null.
-      DrxResourceManager resourceManagerDrxUi = DrxResourceManagerProvider.getResourceManager(Modules.kDrxUi);
-      DrxResourceManager resourceManagerDrxData = DrxResourceManagerProvider.getResourceManager(Modules.kDrxData);
+      DrxResourceManager resourceManagerDrxUi = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
+      DrxResourceManager resourceManagerDrxData = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (resourceManagerDrxUi == null)
         return null;
 
@@ -161,10 +161,10 @@ namespace Jalranix.DrxUi
 
       // The automatic and manual labels come from different modules: automatic from DrxUi, manual
       // from DrxData.
-      if (value == SubRoomType.kRoomAutomatic)
+      if (value == SubRoomType.kSubArea)
         return resourceManagerDrxUi.getString("DLG_SubRoom_Automatic");
 
-      if (value == SubRoomType.kRoomManual)
+      if (value == SubRoomType.kManualArea)
         return resourceManagerDrxData.getString("StrManual");
 
       // This check has to come before the specific tests below. With completeSet false, the four
@@ -174,25 +174,25 @@ namespace Jalranix.DrxUi
       {
         switch (value)
         {
-          case SubRoomType.kComputation_HeightLine_Main:
-          case SubRoomType.kComputation_HeightLine_UnderRoof:
-          case SubRoomType.kComputation_HeightLine_UnderStair:
-          case SubRoomType.kNicheSubarea:
+          case SubRoomType.kMainArea:
+          case SubRoomType.kHeightUnderRoofArea:
+          case SubRoomType.kHeightUnderStairArea:
+          case SubRoomType.kNicheArea:
             return resourceManagerDrxUi.getString("DLG_SubRoom_Automatic");
         }
       }
       // This is reached only when completeSet is true, or when the value is not one of the four
       // computed kinds. The specific names are taken from the DrxData table.
-      if (value == SubRoomType.kComputation_HeightLine_Main)
+      if (value == SubRoomType.kMainArea)
         return resourceManagerDrxData.getString("StrMainArea");
 
-      if (value == SubRoomType.kComputation_HeightLine_UnderRoof)
+      if (value == SubRoomType.kHeightUnderRoofArea)
         return resourceManagerDrxData.getString("StrHeightUnderRoofSubArea");
 
-      if (value == SubRoomType.kComputation_HeightLine_UnderStair)
+      if (value == SubRoomType.kHeightUnderStairArea)
         return resourceManagerDrxData.getString("StrHeightUnderStairSubArea");
 
-      if (value == SubRoomType.kNicheSubarea)
+      if (value == SubRoomType.kNicheArea)
         return resourceManagerDrxData.getString("StrNicheSubArea");
 
       // Any sub-area kind not handled above gives null, whatever completeSet is.

@@ -236,7 +236,7 @@ namespace Jalranix.DrxUi
                             // is set to yes; otherwise they are read-only.
                             byte bAreHeightLine2ValuesReadonly = bUseHeightLine2 ? (byte)0
                                                                                  : (byte)1;
-                            mGrdOptions.setStatus(propHeightLine2, PropertyStatus.kReadonly, bAreHeightLine2ValuesReadonly != 0 ? true : false);
+                            mGrdOptions.setStatus(propHeightLine2, PropertyStatus.kUiReadOnly, bAreHeightLine2ValuesReadonly != 0 ? true : false);
                         }
                         #endregion
                         #endregion
@@ -270,7 +270,7 @@ namespace Jalranix.DrxUi
                                 // the height, riser number and niche depth groups below.
                                 byte bApproximateByAreaMin = bIgnoreByArea ? (byte)0
                                                                            : (byte)1;
-                                mGrdOptions.setStatus(propIgnoreByAreaMin, PropertyStatus.kReadonly, bApproximateByAreaMin != 0 ? true : false);
+                                mGrdOptions.setStatus(propIgnoreByAreaMin, PropertyStatus.kUiReadOnly, bApproximateByAreaMin != 0 ? true : false);
                             }
                         }
                         #endregion
@@ -290,7 +290,7 @@ namespace Jalranix.DrxUi
                                     return ResultStatus.kInvalidInput;
                                 byte bApproximateByHeightMin = bIgnoreByHeight ? (byte)0
                                                                                : (byte)1;
-                                mGrdOptions.setStatus(propIgnoreByHeightMin, PropertyStatus.kReadonly, bApproximateByHeightMin != 0 ? true : false);
+                                mGrdOptions.setStatus(propIgnoreByHeightMin, PropertyStatus.kUiReadOnly, bApproximateByHeightMin != 0 ? true : false);
                             }
                         }
                         #endregion
@@ -310,7 +310,7 @@ namespace Jalranix.DrxUi
                                     return ResultStatus.kInvalidInput;
                                 byte bApproximateByRiserNumberMin = bIgnoreByRiserNumber ? (byte)0
                                                                                          : (byte)1;
-                                mGrdOptions.setStatus(propIgnoreByRiserNumberMin, PropertyStatus.kReadonly, bApproximateByRiserNumberMin != 0 ? true : false);
+                                mGrdOptions.setStatus(propIgnoreByRiserNumberMin, PropertyStatus.kUiReadOnly, bApproximateByRiserNumberMin != 0 ? true : false);
                             }
                         }
                         #endregion
@@ -330,7 +330,7 @@ namespace Jalranix.DrxUi
                                     return ResultStatus.kInvalidInput;
                                 byte bApproximateByNicheDepthMin = bIgnoreByNicheDepth ? (byte)0
                                                                                        : (byte)1;
-                                mGrdOptions.setStatus(propIgnoreByNicheDepthMin, PropertyStatus.kReadonly, bApproximateByNicheDepthMin != 0 ? true : false);
+                                mGrdOptions.setStatus(propIgnoreByNicheDepthMin, PropertyStatus.kUiReadOnly, bApproximateByNicheDepthMin != 0 ? true : false);
                             }
                         }
                         #endregion
@@ -379,7 +379,7 @@ namespace Jalranix.DrxUi
                     using (DrxPropertiesContext propCont = new DrxPropertiesContext(mGrdOptions.PropertyArrayArray))
                     {
                         areaCalculationOptions.createProperties(propCont);
-                        mGrdOptions.PropertyArrayArray.EditMode = EditMode.kEdit;
+                        mGrdOptions.PropertyArrayArray.EditMode = EditMode.kListSingleEdit;
                         mGrdOptions.PropertyArrayArray.WorkWithData = areaCalculationOptions;
                         mGrdOptions.PropertyArrayArray.DataPropertyEditor = this;
                         // The level plan views are synchronized with the project before they are
@@ -464,7 +464,7 @@ namespace Jalranix.DrxUi
             ResultStatus rs = ResultStatus.kOk;
             YesNo bPreserve = YesNo.kNo;
             int nCoverage = 0;
-            EDIN277_2016Status checkMode = EDIN277_2016Status.kUndefined;
+            EDIN277_2016Status checkMode = EDIN277_2016Status.kNotActivated;
             // The warning appears at most once until chkPreserve changes again, because
             // chkPreserve_CheckedChanged clears mbWarningDialogShown before calling this method.
             if (chkPreserve.Checked == false && mbWarningDialogShown == false)

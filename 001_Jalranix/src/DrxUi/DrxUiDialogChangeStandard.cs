@@ -113,7 +113,7 @@ namespace Jalranix.DrxUi
         /// </summary>
         public override void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.AreaCalculation);
+            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 
             if (null != resourceManager)
             {
@@ -265,7 +265,7 @@ namespace Jalranix.DrxUi
         {
             bool bApplySettingToDefault = true;
 
-            DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.AreaCalculation);
+            DrxResourceManager drxResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             // Without the area calculation resource manager nothing happens on OK, so the dialog
             // neither saves nor closes.
             if (null != drxResourceManager)
@@ -321,7 +321,7 @@ namespace Jalranix.DrxUi
                                         // The default standard is stored under the MoreCadTools
                                         // module node, keyed by the integer value of the enum, not
                                         // its display name.
-                                        vparentXpath = String.Format("/Configuration/Module[@UID='{0}']", (int)Modules.MoreCadTools);
+                                        vparentXpath = String.Format("/Configuration/Module[@UID='{0}']", (int)Modules.kDrxBase);
                                         // The configuration file must be writable before the
                                         // parser saves it; this clears the read-only flag and
                                         // never restores it.
@@ -340,7 +340,7 @@ namespace Jalranix.DrxUi
                                     }
                                     catch (Exception)
                                     {
-                                        DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.MoreCadTools);
+                                        DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
                                         if (null != resourceManager)
                                         {
                                             DrxUiManager.instance().showTaskDialog_Error(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("Task_Dialog_Error_XML"), String.Format(resourceManager.getString("Task_Dialog_Error_XML"), resourceManager.getString("ModuleNameBase")), vconfigFileName + " " + resourceManager.getString("Task_Dialog_Error_XML_Desc"));

@@ -131,7 +131,7 @@ namespace Jalranix.DrxUi {
         /// Overrides <see cref="DrxUiDialog.getHelpPage"/>
         /// </summary>
 		public override void getHelpPage(ref string helpFileName, ref string helpPage) {
-			if(DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION_UI) is DrxResourceManager resman) {
+			if(DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase) is DrxResourceManager resman) {
 				// The help page is looked up only when a help file name exists. Otherwise helpPage
 				// is left as it came in.
 				if((helpFileName= resman.getString("HELP_FILENAME")) != null) {
@@ -174,7 +174,7 @@ namespace Jalranix.DrxUi {
 				String			translatedWorkingFamily;
 				DrxResourceManager	resman;
 				using(DrxElementSortedArray		allRoomsArray= new DrxElementSortedArray()) {
-					if((resman= DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION)) == null) {
+					if((resman= DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational)) == null) {
 						return ResultStatus.kFail;
 					}
 					
@@ -212,7 +212,7 @@ namespace Jalranix.DrxUi {
 					if(!isProjectRoomAssignmentTypeCurrentlyActivated) {
 						return ResultStatus.kOk;
 					}
-					DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION_UI);
+					DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 					if (rm == null) {
 						return ResultStatus.kFail;
 					}
@@ -400,7 +400,7 @@ namespace Jalranix.DrxUi {
 
 		#region Handlers
 		private void btnImportFromTxt_Click(object sender, EventArgs e) {
-			if(DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION_UI) is DrxResourceManager resman && mData is DrxDictionaryBaseData dictionaryBaseData) {
+			if(DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase) is DrxResourceManager resman && mData is DrxDictionaryBaseData dictionaryBaseData) {
 				OpenFileDialog openFileDialog= new OpenFileDialog();
 				if(openFileDialog != null)	{
 					openFileDialog.Filter= resman.getString("OpenFile_Dialog_RoomAssignmentFilter") + " (*.txt)|*.txt";
@@ -485,13 +485,13 @@ namespace Jalranix.DrxUi {
 								mComboBoxType.Text= sel;
 							}
 							else {
-								if(DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION_UI) is DrxResourceManager rm) {
+								if(DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase) is DrxResourceManager rm) {
 									DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), rm.getString("TaskDialog_Title_ImportRoomAssignments_InvalidFile"), rm.getString("TaskDialog_ImportRoomAssignments_InvalidFile"), TaskDialogButtons.OK);
 								}
 							}
 						}
 						else {
-							if(DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION_UI) is DrxResourceManager rm) {
+							if(DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase) is DrxResourceManager rm) {
 								DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), rm.getString("TaskDialog_Title_ImportRoomAssignments_InvalidFile"), rm.getString("TaskDialog_ImportRoomAssignments_InvalidFile"), TaskDialogButtons.OK);
 							}
 						}

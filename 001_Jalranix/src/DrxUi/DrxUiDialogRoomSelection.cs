@@ -212,7 +212,7 @@ namespace Jalranix.DrxUi
         public override void
         getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            DrxResourceManager resMan = DrxResourceManagerProvider.getResourceManager(Modules.MODULE_AREA);
+            DrxResourceManager resMan = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null != resMan)
             {
                 // test if the fetching was succesful
@@ -237,7 +237,7 @@ namespace Jalranix.DrxUi
         public override void doHighlight()
         {
             DrxResourceManager resMan = DrxResourceManagerProvider.getResourceManager(
-                Modules.MODULE_AREA);
+                Modules.kAreaCalculationInternational);
 
             List<ElementId> idsToHighlight = new List<ElementId>();
             // Exactly one grid is highlighted per call, either rooms or groups, as set by the
@@ -311,7 +311,7 @@ namespace Jalranix.DrxUi
             // Only the highlight menu entry is handled. Every event returns OKAY, including those
             // that are ignored.
             if (propEvent == DrxEnums.PropertyEvent.VALUE_CHANGING &&
-                (DrxEnums.MenuItems)obj == DrxEnums.MenuItems.MENU_HIGHLIGHT)
+                (DrxEnums.MenuItems)obj == DrxEnums.MenuItems.kHighlight)
             {
                 // which grid view is it ?
                 if (ctrl.Name == grdRooms.Name)
@@ -338,7 +338,7 @@ namespace Jalranix.DrxUi
                 {
                     // we are not in the middle of updating the UI and one of the checkboxes has really been changed by the user, so
 
-                    if (@event == DrxEnums.ControlEvent.CONTROL_DATA_CHANGED)
+                    if (@event == DrxEnums.ControlEvent.kPropertyGridViewCellEndEdit)
                     {
                         // The two grids are told apart by their control names, so each grid needs
                         // a distinct Name.
@@ -677,7 +677,7 @@ namespace Jalranix.DrxUi
             int selCount = getSelectedRoomCount();
             bool enabled, set = true, invert = true;
 
-            DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.MODULE_AREA);
+            DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             // Without the resource manager, no button states and no label are touched.
             if (pResMgr != null)
             {
@@ -712,7 +712,7 @@ namespace Jalranix.DrxUi
             int selCount = getSelectedRoomGroupCount();
             bool enabled = true, set = true, unset = true;
 
-            DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.MODULE_AREA);
+            DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (pResMgr != null)
             {
                 // enable/disable uncheck all button
@@ -864,7 +864,7 @@ namespace Jalranix.DrxUi
 
 
             DrxResourceManager resMan = DrxResourceManagerProvider.getResourceManager(
-                Modules.MODULE_LOG);
+                Modules.kDrxBase);
             if (resMan != null)
             {
                 // Highlighting works on the grid's selected rows. Without at least one selected
@@ -895,7 +895,7 @@ namespace Jalranix.DrxUi
         void btnGroupsHighlight_Click(object sender, EventArgs e)
         {
             DrxResourceManager resMan = DrxResourceManagerProvider.getResourceManager(
-                                     Modules.MODULE_LOG);
+                                     Modules.kDrxBase);
             if (resMan != null)
             {
                 if (grdGroups.SelectedRows.Count < 1)

@@ -335,7 +335,7 @@ namespace Jalranix.DrxUi
     /// </summary>
     public override void setDataToDialog()
     {
-      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.DrxAreasResource);
+      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
       if (pResMgr != null)
       {
         DrxPropertyArrayArray pArrayArray = grdList.PropertyArrayArray;
@@ -426,7 +426,7 @@ namespace Jalranix.DrxUi
 
     public override void getHelpPage(ref String helpFileName, ref String helpPage)
     {
-      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.DrxAreasResource);
+      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
       if (pResMgr != null)
       {
         String pStrHelpFile = pResMgr.getString("HELP_FILENAME");
@@ -475,7 +475,7 @@ namespace Jalranix.DrxUi
         if (nIndex < mRoomData.SubRoomDatas.size())
         {
           DrxSubRoomData pSubRoomData = pDrxSubRoomDataArray.getAt(nIndex) as DrxSubRoomData;
-          if (pSubRoomData.SubRoomType == SubRoomType.ROOM)
+          if (pSubRoomData.SubRoomType == SubRoomType.kMainArea)
           {
             pRoom = (Room)mRoomData.Element;
             if (pRoom == null)
@@ -524,8 +524,8 @@ namespace Jalranix.DrxUi
             }
             else
             {
-              // SubRoomType.CONTOUR
-              if (pSubRoomData.SubRoomType == SubRoomType.CONTOUR)
+              // SubRoomType.kMainArea
+              if (pSubRoomData.SubRoomType == SubRoomType.kMainArea)
               {
                 if (pSubRoomData.Element != null)
                 {
@@ -675,7 +675,7 @@ namespace Jalranix.DrxUi
     {
       DrxSubRoomData pSubRoomData = null;
       ResultStatus rs = ResultStatus.kOk;
-      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.DrxAreasResource);
+      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
       if (pResMgr == null)
       {
         return ResultStatus.kFail;
@@ -708,7 +708,7 @@ namespace Jalranix.DrxUi
                 pSubRoomData = (pDataArray.getAt(nDataIndex) as DrxSubRoomData);
                 // Ignored sub-areas get no dialog. Others are cloned, so the dialog edits a copy;
                 // subdialogClosed copies the result back only on OK.
-                if (YesNo.NO == pSubRoomData.Ignore)
+                if (YesNo.kNo == pSubRoomData.Ignore)
                 {
                   // Clone the object here : the dialog open this object itself
                   pSubRoomData = pSubRoomData.clone();
@@ -727,7 +727,7 @@ namespace Jalranix.DrxUi
 
     public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
     {
-      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.DrxAreasResource);
+      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
       if (pResMgr == null)
       {
         return ResultStatus.kFail;
@@ -735,11 +735,11 @@ namespace Jalranix.DrxUi
       if (propEvent == PropertyEvent.SELECTED_MENU)
       {
         MenuItems menuItem = (MenuItems)(obj);
-        if (MenuItems.ADD_ROW == menuItem)
+        if (MenuItems.kAdd == menuItem)
         {
           btnAddSubAreas_Click(obj, null);
         }
-        else if (MenuItems.DELETE_ROWS == menuItem)
+        else if (MenuItems.kDelete == menuItem)
         {
           // doDeleteRows removes from the list everything but contour sub-areas; whatever remains
           // is removed from the room, walking backwards.
@@ -758,11 +758,11 @@ namespace Jalranix.DrxUi
             }
           }
         }
-        else if (MenuItems.HIGHLIGHT == menuItem)
+        else if (MenuItems.kHighlight == menuItem)
         {
           startHighlight();
         }
-        else if (MenuItems.RESET_ACCOUNTABILITY == menuItem)
+        else if (MenuItems.kDeleteOverrides == menuItem)
         {
           using (DrxArray pAreasCategoriesArray = new DrxArray())
           {
@@ -837,9 +837,9 @@ namespace Jalranix.DrxUi
                 // Update all pArea calculations
                 if (mRoomData != null)
                 {
-                  using (DrxAreaCalculationContext pContext = new DrxAreaCalculationContext(AreaCalculationType.UPDATE_ALL))
+                  using (DrxAreaCalculationContext pContext = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
                   {
-                    pContext.CalculationUsage = CalculationUsage.NONE;
+                    pContext.CalculationUsage = CalculationUsage.kInvalid;
                     mRoomData.computeArea(pContext);
 
                     // Fill subareas grid from DrxSubRoomDataArray.
@@ -873,11 +873,11 @@ namespace Jalranix.DrxUi
             DrxPropertyArray pRoomReductionArray = null;
             grdList.PropertyArrayArray.getPropertyArray(ref pRoomReductionArray, pResMgr.getString("PropGrid_Category_Reduction"));
             RoomReductionType eTypState = DrxRoomReductionData.getReductionTypeFromName(pProperty.Value.ValueCurrent as String);
-            if (eTypState == RoomReductionType.PROPORTIONAL)
+            if (eTypState == RoomReductionType.kProportional)
             {
               bEnableProportional = true;
             }
-            else if (eTypState == RoomReductionType.FIXED)
+            else if (eTypState == RoomReductionType.kFixedGlobal)
             {
               bEnableFixed = true;
             }
@@ -892,8 +892,8 @@ namespace Jalranix.DrxUi
             {
               return ResultStatus.kFail;
             }
-            grdList.setStatus(pProp_Room_ReductionProportional, PropertyStatus.DISABLED, !bEnableProportional);
-            grdList.setStatus(pProp_Room_ReductionFixed, PropertyStatus.DISABLED, !bEnableFixed);
+            grdList.setStatus(pProp_Room_ReductionProportional, PropertyStatus.kUiReadOnly, !bEnableProportional);
+            grdList.setStatus(pProp_Room_ReductionFixed, PropertyStatus.kUiReadOnly, !bEnableFixed);
           }
 
           // Any of these room values changes the area, so the room is recalculated without
@@ -1005,7 +1005,7 @@ namespace Jalranix.DrxUi
     {
       ResultStatus rs = ResultStatus.kOk;
 
-      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.DrxAreasResource);
+      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
       if (pResMgr == null)
       {
         return ResultStatus.kNotFound;
@@ -1105,7 +1105,7 @@ namespace Jalranix.DrxUi
         mSector.add("b");
         mSector.add("c");
       }
-      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.DrxModNameResource);
+      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
       if (bStandard_DIN277_2016 && pResMgr != null)
       {
         //DIN277-2016 data
@@ -1115,8 +1115,8 @@ namespace Jalranix.DrxUi
 
       // Reductions
       mReductionTypes.add(DrxRoomReductionData.getReductionNameFromType(RoomReductionType.MIXED));
-      mReductionTypes.add(DrxRoomReductionData.getReductionNameFromType(RoomReductionType.PROPORTIONAL));
-      mReductionTypes.add(DrxRoomReductionData.getReductionNameFromType(RoomReductionType.FIXED));
+      mReductionTypes.add(DrxRoomReductionData.getReductionNameFromType(RoomReductionType.kProportional));
+      mReductionTypes.add(DrxRoomReductionData.getReductionNameFromType(RoomReductionType.kFixedGlobal));
       mReductionTypes.add(DrxRoomReductionData.getReductionNameFromType(RoomReductionType.INTERIOR_INNER_WALL));
 
       mReductionProp.add(0.0);
@@ -1127,13 +1127,13 @@ namespace Jalranix.DrxUi
       pStr = null;
       // Fixed reductions are stored as formatted length strings; the meter values are turned into
       // feet first, so 0.01 m becomes about 0.0328 ft before being formatted in the display unit.
-      DrxUtilDb.unitConverter.toString(Units.LENGTH, 0.0, ref pStr);
+      DrxUtilDb.unitConverter.toString(Units.kLength, 0.0, ref pStr);
       mReductionFixed.add(pStr);
-      DrxUtilDb.unitConverter.toString(Units.LENGTH, DrxContext.currentContext().units().convertMeterToFeetLength(0.01), ref pStr);
+      DrxUtilDb.unitConverter.toString(Units.kLength, DrxContext.currentContext().units().convertMeterToFeetLength(0.01), ref pStr);
       mReductionFixed.add(pStr);
-      DrxUtilDb.unitConverter.toString(Units.LENGTH, DrxContext.currentContext().units().convertMeterToFeetLength(0.02), ref pStr);
+      DrxUtilDb.unitConverter.toString(Units.kLength, DrxContext.currentContext().units().convertMeterToFeetLength(0.02), ref pStr);
       mReductionFixed.add(pStr);
-      DrxUtilDb.unitConverter.toString(Units.LENGTH, DrxContext.currentContext().units().convertMeterToFeetLength(0.03), ref pStr);
+      DrxUtilDb.unitConverter.toString(Units.kLength, DrxContext.currentContext().units().convertMeterToFeetLength(0.03), ref pStr);
       mReductionFixed.add(pStr);
  
       List<DrxRoomCategoryData> pArray = DrxRoomManager.instance().RoomCategories;
@@ -1232,7 +1232,7 @@ namespace Jalranix.DrxUi
       }
       // The room's own fixed reduction is formatted the same way as the preset values, so a match
       // by string finds it and does not add a duplicate.
-      DrxUtilDb.unitConverter.toString(Units.LENGTH, mRoomData.ReductionData.FixedReductionGlobal, ref pStr);
+      DrxUtilDb.unitConverter.toString(Units.kLength, mRoomData.ReductionData.FixedReductionGlobal, ref pStr);
       if (!String.IsNullOrEmpty(pStr) && !mReductionFixed.find(pStr, ref idx))
       {
         mReductionFixed.add(pStr);
@@ -1362,9 +1362,9 @@ namespace Jalranix.DrxUi
       // typed, including a unit change between feet and meters.
       getDataFromDialog(bGetAccountabilityFromMainPage, null); // goal : update surface for Feet/Meters updates
 
-      using (DrxAreaCalculationContext pContext = new DrxAreaCalculationContext(AreaCalculationType.UPDATE_ALL))
+      using (DrxAreaCalculationContext pContext = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
       {
-        pContext.CalculationUsage = CalculationUsage.NONE;
+        pContext.CalculationUsage = CalculationUsage.kInvalid;
         // make sure we have the correct data to compute
         mRoomData.createProfilesWithFixedReduction();
 
@@ -1596,7 +1596,7 @@ namespace Jalranix.DrxUi
 
     private void DrxUiEditRoom_HelpRequested(object sender, System.Windows.Forms.HelpEventArgs hlpevent)
     {
-      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.DrxAreasResource);
+      DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
       if (pResMgr != null)
       {
         string pHelpFile = pResMgr.getString("HELP_FILENAME");
@@ -1636,7 +1636,7 @@ namespace Jalranix.DrxUi
     {
       if (1 > grdSubareas.SelectedRows.Count)
       {
-        DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.DrxDialogsResource);
+        DrxResourceManager pResMgr = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
         if (pResMgr != null)
         {
           DrxUiManager.instance().showTaskDialog_Instruction(
@@ -1658,14 +1658,14 @@ namespace Jalranix.DrxUi
       RoomState rs = DrxRoomManager.instance().getRoomState(mRoomData.Element as Room);
       // Manual sub-areas cannot be added to redundant rooms or to rooms that are not enclosed; the
       // message names which of the two applies.
-      if ((rs == RoomState.RedundancyRoom) || (rs == RoomState.EnclosingRoom))
+      if ((rs == RoomState.kRedundant) || (rs == RoomState.kNotEnclosed))
       {
-        DrxResourceManager pResMarMan = DrxResourceManagerProvider.getResourceManager(Modules.DrxAreasResource);
+        DrxResourceManager pResMarMan = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
         if (pResMarMan != null)
         {
           string pMessage, pMessageDetails;
           string pTitle;
-          if (RoomState.RedundancyRoom == rs)
+          if (RoomState.kRedundant == rs)
           {
             pTitle = pResMarMan.getString("TaskDialog_Title_RedundantRoom");
             pMessage = pResMarMan.getString("ERROR_Reduntant_Room_Cannot_Add");
@@ -1708,8 +1708,8 @@ namespace Jalranix.DrxUi
     /// </summary>
     private void doDeleteRows(ref object result)
     {
-      DrxResourceManager pResMgrGrid = DrxResourceManagerProvider.getResourceManager(Modules.DrxAreasResource);
-      DrxResourceManager pResMgrDlg = DrxResourceManagerProvider.getResourceManager(Modules.DrxDialogsResource);
+      DrxResourceManager pResMgrGrid = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
+      DrxResourceManager pResMgrDlg = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
       if ((pResMgrGrid != null) && (pResMgrDlg != null))
       {
@@ -1723,7 +1723,7 @@ namespace Jalranix.DrxUi
             DrxSubRoomData pSubRoomData = pRemovedSubAreasCategories.getAt(i) as DrxSubRoomData;
             if (pSubRoomData != null)
             {
-              if (SubRoomType.CONTOUR != pSubRoomData.SubRoomType)
+              if (SubRoomType.kMainArea != pSubRoomData.SubRoomType)
               {
                 // Only manual subareas may be deleted: drop the others from the deletion list
                 if (ResultStatus.kOk != pRemovedSubAreasCategories.remove(pSubRoomData))
@@ -1756,7 +1756,7 @@ namespace Jalranix.DrxUi
     {
       DrxUiPropertyGridView pDrxUiGrid = grdSubareas;
       if (pDrxUiGrid != null)
-        pDrxUiGrid.OnMenuItemClick(MenuItems.DELETE_ROWS);
+        pDrxUiGrid.OnMenuItemClick(MenuItems.kDelete);
     }
   }
 

@@ -366,7 +366,7 @@ namespace Jalranix.DrxUi
 				{
 					// Only views the room module supports are offered; mViews keeps the same order
 					// as the combo items so an index selects the matching view.
-					if (DrxViewsManager.instance().checkViewSupportByModule(view.viewType, Modules.kRoom) == ResultStatus.kOk)
+					if (DrxViewsManager.instance().checkViewSupportByModule(view.viewType, Modules.kAreaCalculationInternational) == ResultStatus.kOk)
 					{
 						cbGFAUseView.Items.Add(view.nameForUi);
 						cbCFAUseView.Items.Add(view.nameForUi);
@@ -384,7 +384,7 @@ namespace Jalranix.DrxUi
 				mFirstContourElements = null;
 				// The a, b and c breakdown labels exist only for DIN 277 2005, the R and S labels
 				// only for DIN 277 2016.
-				if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard != AreaCalculationStandard.kDIN277_2005)
+				if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard != AreaCalculationStandard.kDeu)
 				{
 					labelGFA_Total_A.Visible = false;
 					labelGFA_Total_B.Visible = false;
@@ -396,7 +396,7 @@ namespace Jalranix.DrxUi
 					labelNFA_Total_B.Visible = false;
 					labelNFA_Total_C.Visible = false;
 				}
-				if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard != AreaCalculationStandard.kDIN277_2016)
+				if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard != AreaCalculationStandard.kDeuDIN277_2016)
 				{
 					labelGFA_Total_R.Visible = false;
 					labelGFA_Total_S.Visible = false;
@@ -407,7 +407,7 @@ namespace Jalranix.DrxUi
 				}
 				else
 				{
-					DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kRoom);
+					DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 					if (resourceManager == null)
 					{
 						// Without the room resources the 2016 captions stay at their designer text
@@ -472,7 +472,7 @@ namespace Jalranix.DrxUi
 
 		public override void getHelpPage(ref string helpFileName, ref string helpPage)
 		{
-			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kRoom);
+			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 			if (resourceManager != null)
 			{
 				helpFileName = resourceManager.getString("HELP_FILENAME");
@@ -514,15 +514,15 @@ namespace Jalranix.DrxUi
 
 		public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
 		{
-			if (DrxResourceManagerProvider.getResourceManager(Modules.kRoom) == null)
+			if (DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational) == null)
 			{
 				return ResultStatus.kInvalidInput;
 			}
-			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kDoGrossFloorAreaCalculation);
+			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kForEdit);
 			// Which properties trigger a recompute depends on the active standard: sectors under
 			// 2005, enclosures under 2016.
-			bool flag = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDIN277_2005;
-			bool flag2 = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDIN277_2016;
+			bool flag = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeu;
+			bool flag2 = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeuDIN277_2016;
 			// Only the first property event kind, value 0, leads to recalculation; all others are
 			// accepted without action.
 			if (propEvent != 0)
@@ -541,14 +541,14 @@ namespace Jalranix.DrxUi
 					// then refreshes totals without rebuilding the edited grid.
 					gridGFA.PropertyArrayArray?.getDataFromDialog(mFloorData.GFASelectionData);
 					ResultStatus result2 = mFloorData.computeAreas(drxFloorAreaCalculationContext);
-					applyDataGrid(FloorAreaType.kGrossFloorArea, YesNo.kNo);
+					applyDataGrid(FloorAreaType.kGFA, YesNo.kNo);
 					return result2;
 				}
 				if (ctrl.Name == gridCFA.Name)
 				{
 					gridCFA.PropertyArrayArray?.getDataFromDialog(mFloorData.CFASelectionData);
 					ResultStatus result3 = mFloorData.computeAreas(drxFloorAreaCalculationContext);
-					applyDataGrid(FloorAreaType.kConstructionFloorArea, YesNo.kNo);
+					applyDataGrid(FloorAreaType.kCFA, YesNo.kNo);
 					return result3;
 				}
 			}
@@ -556,14 +556,14 @@ namespace Jalranix.DrxUi
 			{
 				gridNFA.PropertyArrayArray?.getDataFromDialog(mFloorData.NFASelectionData);
 				ResultStatus result4 = mFloorData.computeAreas(drxFloorAreaCalculationContext);
-				applyDataGrid(FloorAreaType.kNetFloorArea, YesNo.kNo);
+				applyDataGrid(FloorAreaType.kNFA, YesNo.kNo);
 				return result4;
 			}
 			if (DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAEnclosure) == drxPropertyBase.Name && ctrl.Name == gridNFA.Name && flag2)
 			{
 				gridNFA.PropertyArrayArray?.getDataFromDialog(mFloorData.NFASelectionData);
 				ResultStatus result5 = mFloorData.computeAreas(drxFloorAreaCalculationContext);
-				applyDataGrid(FloorAreaType.kNetFloorArea, YesNo.kNo);
+				applyDataGrid(FloorAreaType.kNFA, YesNo.kNo);
 				return result5;
 			}
 			return ResultStatus.kOk;
@@ -1117,8 +1117,8 @@ namespace Jalranix.DrxUi
 
 		private void butGFASelAutomaticDetection_Click(object sender, EventArgs e)
 		{
-			mFloorAreaType = FloorAreaType.kGrossFloorArea;
-			mPromptType = PromptType.kWallAndCurveContourAutomaticDetection;
+			mFloorAreaType = FloorAreaType.kGFA;
+			mPromptType = PromptType.kSelectElements;
 			// The index is bounds-checked because the combo may have no selection; in that case
 			// the previously used view is kept.
 			if (cbGFAUseView.SelectedIndex >= 0 && cbGFAUseView.SelectedIndex < mViews.Count)
@@ -1133,8 +1133,8 @@ namespace Jalranix.DrxUi
 
 		private void butGFASelContours_Click(object sender, EventArgs e)
 		{
-			mFloorAreaType = FloorAreaType.kGrossFloorArea;
-			mPromptType = PromptType.kCurveContours;
+			mFloorAreaType = FloorAreaType.kGFA;
+			mPromptType = PromptType.kSelectElements;
 			if (cbGFAUseView.SelectedIndex >= 0 && cbGFAUseView.SelectedIndex < mViews.Count)
 			{
 				mUseView = mViews[cbGFAUseView.SelectedIndex];
@@ -1145,8 +1145,8 @@ namespace Jalranix.DrxUi
 
 		private void butCFASelClosedContours_Click(object sender, EventArgs e)
 		{
-			mFloorAreaType = FloorAreaType.kConstructionFloorArea;
-			mPromptType = PromptType.kCurveContours;
+			mFloorAreaType = FloorAreaType.kCFA;
+			mPromptType = PromptType.kSelectElements;
 			// The closed-contour and construction-element buttons share the contour prompt and
 			// differ only in this filter.
 			mCFAElementsFilterType = DrxAreasPrompt.SelectCFAElementsFilterType.kClosedContours;
@@ -1160,8 +1160,8 @@ namespace Jalranix.DrxUi
 
 		private void butCFASelConstructionElements_Click(object sender, EventArgs e)
 		{
-			mFloorAreaType = FloorAreaType.kConstructionFloorArea;
-			mPromptType = PromptType.kCurveContours;
+			mFloorAreaType = FloorAreaType.kCFA;
+			mPromptType = PromptType.kSelectElements;
 			mCFAElementsFilterType = DrxAreasPrompt.SelectCFAElementsFilterType.kConstructionElements;
 			if (cbCFAUseView.SelectedIndex >= 0 && cbCFAUseView.SelectedIndex < mViews.Count)
 			{
@@ -1173,8 +1173,8 @@ namespace Jalranix.DrxUi
 
 		private void butCFASelAutomaticDetection_Click(object sender, EventArgs e)
 		{
-			mFloorAreaType = FloorAreaType.kConstructionFloorArea;
-			mPromptType = PromptType.kWallAndCurveContourAutomaticDetection;
+			mFloorAreaType = FloorAreaType.kCFA;
+			mPromptType = PromptType.kSelectElements;
 			if (cbCFAUseView.SelectedIndex >= 0 && cbCFAUseView.SelectedIndex < mViews.Count)
 			{
 				mUseView = mViews[cbCFAUseView.SelectedIndex];
@@ -1185,20 +1185,20 @@ namespace Jalranix.DrxUi
 
 		private void butNFASel_Click(object sender, EventArgs e)
 		{
-			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kDoGrossFloorAreaCalculation);
+			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kForEdit);
 			// Reloads the rooms before recomputing, so the net area reflects the current model
 			// rather than the cached list.
 			mFloorData.NFASelectionData.refreshAllRooms();
 			mFloorData.computeAreas(drxFloorAreaCalculationContext);
-			applyDataGrid(FloorAreaType.kNetFloorArea, YesNo.kYes);
+			applyDataGrid(FloorAreaType.kNFA, YesNo.kYes);
 		}
 
 		private void cmsItemGFADeleteRow_Click(object sender, EventArgs e)
 		{
-			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kDoGrossFloorAreaCalculation);
+			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kForEdit);
 			if (gridGFA.SelectedRows.Count == 0)
 			{
-				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxAcaTag);
+				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 				if (resourceManager != null)
 				{
 					DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_NoRowsSelected"), resourceManager.getString("ERROR_Delete_SelectEntireRow"), TaskDialogButtons.kOk);
@@ -1248,16 +1248,16 @@ namespace Jalranix.DrxUi
 					return;
 				}
 				mFloorData.computeAreas(drxFloorAreaCalculationContext);
-				applyDataGrid(FloorAreaType.kGrossFloorArea, YesNo.kYes);
+				applyDataGrid(FloorAreaType.kGFA, YesNo.kYes);
 			}
 		}
 
 		private void cmsItemCFADeleteRow_Click(object sender, EventArgs e)
 		{
-			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kDoGrossFloorAreaCalculation);
+			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kForEdit);
 			if (gridCFA.SelectedRows.Count == 0)
 			{
-				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxAcaTag);
+				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 				if (resourceManager != null)
 				{
 					DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_NoRowsSelected"), resourceManager.getString("ERROR_Delete_SelectEntireRow"), TaskDialogButtons.kOk);
@@ -1302,16 +1302,16 @@ namespace Jalranix.DrxUi
 					return;
 				}
 				mFloorData.computeAreas(drxFloorAreaCalculationContext);
-				applyDataGrid(FloorAreaType.kConstructionFloorArea, YesNo.kYes);
+				applyDataGrid(FloorAreaType.kCFA, YesNo.kYes);
 			}
 		}
 
 		private void cmsItemNFADeleteRow_Click(object sender, EventArgs e)
 		{
-			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kDoGrossFloorAreaCalculation);
+			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kForEdit);
 			if (gridNFA.SelectedRows.Count == 0)
 			{
-				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxAcaTag);
+				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 				if (resourceManager != null)
 				{
 					DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_NoRowsSelected"), resourceManager.getString("ERROR_Delete_SelectEntireRow"), TaskDialogButtons.kOk);
@@ -1359,14 +1359,14 @@ namespace Jalranix.DrxUi
 					return;
 				}
 				mFloorData.computeAreas(drxFloorAreaCalculationContext);
-				applyDataGrid(FloorAreaType.kNetFloorArea, YesNo.kYes);
+				applyDataGrid(FloorAreaType.kNFA, YesNo.kYes);
 			}
 		}
 
 		private void rbGFASelect_CheckedChanged(object sender, EventArgs e)
 		{
-			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kDoGrossFloorAreaCalculation);
-			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kRoom);
+			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kForEdit);
+			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 			if (resourceManager == null)
 			{
 				return;
@@ -1405,7 +1405,7 @@ namespace Jalranix.DrxUi
 				// entries before recomputing.
 				mFloorData.GFASelectionData.removeAll();
 				mFloorData.computeAreas(drxFloorAreaCalculationContext);
-				applyDataGrid(FloorAreaType.kGrossFloorArea, YesNo.kYes);
+				applyDataGrid(FloorAreaType.kGFA, YesNo.kYes);
 				// The context menu offers add, delete and highlight rows, which only apply while
 				// the area comes from selection.
 				if (rbGFASelect.Checked)
@@ -1435,8 +1435,8 @@ namespace Jalranix.DrxUi
 
 		private void rbCFASelect_CheckedChanged(object sender, EventArgs e)
 		{
-			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kDoGrossFloorAreaCalculation);
-			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kRoom);
+			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kForEdit);
+			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 			if (resourceManager == null)
 			{
 				return;
@@ -1472,7 +1472,7 @@ namespace Jalranix.DrxUi
 				// Any method change clears the picked construction-area entries.
 				mFloorData.CFASelectionData.removeAll();
 				mFloorData.computeAreas(drxFloorAreaCalculationContext);
-				applyDataGrid(FloorAreaType.kConstructionFloorArea, YesNo.kYes);
+				applyDataGrid(FloorAreaType.kCFA, YesNo.kYes);
 				if (rbCFASelect.Checked)
 				{
 					gridCFA.ContextMenuStrip = cmsGridCFA;
@@ -1500,8 +1500,8 @@ namespace Jalranix.DrxUi
 
 		private void rbNFATotalRegisteredRooms_CheckedChanged(object sender, EventArgs e)
 		{
-			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kDoGrossFloorAreaCalculation);
-			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kRoom);
+			using DrxFloorAreaCalculationContext drxFloorAreaCalculationContext = new DrxFloorAreaCalculationContext(FloorAreaCalculationType.kForEdit);
+			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 			if (resourceManager == null)
 			{
 				return;
@@ -1536,7 +1536,7 @@ namespace Jalranix.DrxUi
 				// Any method change clears the registered rooms list.
 				mFloorData.NFASelectionData.removeAll();
 				mFloorData.computeAreas(drxFloorAreaCalculationContext);
-				applyDataGrid(FloorAreaType.kNetFloorArea, YesNo.kYes);
+				applyDataGrid(FloorAreaType.kNFA, YesNo.kYes);
 				if (rbNFATotalRegisteredRooms.Checked)
 				{
 					gridNFA.ContextMenuStrip = cmsGridNFA;
@@ -1573,7 +1573,7 @@ namespace Jalranix.DrxUi
 				gridGFA.clear();
 				gridGFA.init(mFloorData.GFASelectionData);
 			}
-			updateTotals(FloorAreaType.kGrossFloorArea);
+			updateTotals(FloorAreaType.kGFA);
 			butGFASelAutomaticDetection.Enabled = mFloorData.GFAData.UseSelection == YesNo.kYes;
 			butGFASelContours.Enabled = mFloorData.GFAData.UseSelection == YesNo.kYes;
 			// Highlight and delete need at least one row; in formula mode the buttons are disabled
@@ -1601,7 +1601,7 @@ namespace Jalranix.DrxUi
 				gridCFA.clear();
 				gridCFA.init(mFloorData.CFASelectionData);
 			}
-			updateTotals(FloorAreaType.kConstructionFloorArea);
+			updateTotals(FloorAreaType.kCFA);
 			butCFASelClosedContours.Enabled = mFloorData.CFAData.UseSelection == YesNo.kYes;
 			butCFASelConstructionElements.Enabled = mFloorData.CFAData.UseSelection == YesNo.kYes;
 			butCFASelAutomaticDetection.Enabled = mFloorData.CFAData.UseSelection == YesNo.kYes;
@@ -1628,7 +1628,7 @@ namespace Jalranix.DrxUi
 				gridNFA.clear();
 				gridNFA.init(mFloorData.NFASelectionData);
 			}
-			updateTotals(FloorAreaType.kNetFloorArea);
+			updateTotals(FloorAreaType.kNFA);
 			butNFASel.Enabled = mFloorData.NFAData.UseSelection == YesNo.kYes;
 			if (mFloorData.NFAData.UseSelection == YesNo.kYes)
 			{
@@ -1651,7 +1651,7 @@ namespace Jalranix.DrxUi
 		/// </summary>
 		private void applyDataGrid(FloorAreaType modifiedFloorAreaType, YesNo updateModifiedGrid)
 		{
-			if (modifiedFloorAreaType == FloorAreaType.kGrossFloorArea)
+			if (modifiedFloorAreaType == FloorAreaType.kGFA)
 			{
 				applyDataGFAGrid(updateModifiedGrid);
 				if (mFloorData.CFAData.UseSelection == YesNo.kNo)
@@ -1663,7 +1663,7 @@ namespace Jalranix.DrxUi
 					applyDataNFAGrid(YesNo.kYes);
 				}
 			}
-			else if (modifiedFloorAreaType == FloorAreaType.kConstructionFloorArea)
+			else if (modifiedFloorAreaType == FloorAreaType.kCFA)
 			{
 				applyDataCFAGrid(updateModifiedGrid);
 				if (mFloorData.GFAData.UseSelection == YesNo.kNo)
@@ -1675,7 +1675,7 @@ namespace Jalranix.DrxUi
 					applyDataNFAGrid(YesNo.kYes);
 				}
 			}
-			else if (modifiedFloorAreaType == FloorAreaType.kNetFloorArea)
+			else if (modifiedFloorAreaType == FloorAreaType.kNFA)
 			{
 				applyDataNFAGrid(updateModifiedGrid);
 				if (mFloorData.GFAData.UseSelection == YesNo.kNo)
@@ -1740,26 +1740,26 @@ namespace Jalranix.DrxUi
 		private void updateTotals(FloorAreaType modifiedFloorAreaType)
 		{
 			string text = null;
-			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxAcaTag);
+			DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 			if (resourceManager != null)
 			{
 				text = null;
 				switch (modifiedFloorAreaType)
 				{
-				case FloorAreaType.kGrossFloorArea:
+				case FloorAreaType.kGFA:
 					DrxUtilDb.unitConverter.toString(Units.kArea, mFloorData.GFAData.Area, ref text);
 					labelGFA_Total.Text = resourceManager.getString("StrFloorAreaTotal") + ": " + text;
 					break;
-				case FloorAreaType.kConstructionFloorArea:
+				case FloorAreaType.kCFA:
 					DrxUtilDb.unitConverter.toString(Units.kArea, mFloorData.CFAData.Area, ref text);
 					labelCFA_Total.Text = resourceManager.getString("StrFloorAreaTotal") + ": " + text;
 					break;
-				case FloorAreaType.kNetFloorArea:
+				case FloorAreaType.kNFA:
 					DrxUtilDb.unitConverter.toString(Units.kArea, mFloorData.NFAData.Area, ref text);
 					labelNFA_Total.Text = resourceManager.getString("StrFloorAreaTotal") + ": " + text;
 					break;
 				}
-				if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDIN277_2005)
+				if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeu)
 				{
 					// All three areas must carry the 2005 custom data in slot 0, otherwise the
 					// breakdown labels are left untouched.
@@ -1769,7 +1769,7 @@ namespace Jalranix.DrxUi
 					}
 					switch (modifiedFloorAreaType)
 					{
-					case FloorAreaType.kGrossFloorArea:
+					case FloorAreaType.kGFA:
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase.AreaRangeA, ref text);
 						labelGFA_Total_A.Text = "a: " + text;
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase.AreaRangeB, ref text);
@@ -1777,7 +1777,7 @@ namespace Jalranix.DrxUi
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase.AreaRangeC, ref text);
 						labelGFA_Total_C.Text = "c: " + text;
 						break;
-					case FloorAreaType.kConstructionFloorArea:
+					case FloorAreaType.kCFA:
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase2.AreaRangeA, ref text);
 						labelCFA_Total_A.Text = "a: " + text;
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase2.AreaRangeB, ref text);
@@ -1785,7 +1785,7 @@ namespace Jalranix.DrxUi
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase2.AreaRangeC, ref text);
 						labelCFA_Total_C.Text = "c: " + text;
 						break;
-					case FloorAreaType.kNetFloorArea:
+					case FloorAreaType.kNFA:
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase3.AreaRangeA, ref text);
 						labelNFA_Total_A.Text = "a: " + text;
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBase3.AreaRangeB, ref text);
@@ -1795,7 +1795,7 @@ namespace Jalranix.DrxUi
 						break;
 					}
 				}
-				if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDIN277_2016)
+				if (DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.AreaCalculationCurrentStandard == AreaCalculationStandard.kDeuDIN277_2016)
 				{
 					// All three areas must carry the 2016 custom data in slot 0, otherwise the R
 					// and S labels are left untouched.
@@ -1805,19 +1805,19 @@ namespace Jalranix.DrxUi
 					}
 					switch (modifiedFloorAreaType)
 					{
-					case FloorAreaType.kGrossFloorArea:
+					case FloorAreaType.kGFA:
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBaseDIN277_2016.AreaEnclosureR, ref text);
 						labelGFA_Total_R.Text = "(R): " + text;
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBaseDIN277_2016.AreaEnclosureS, ref text);
 						labelGFA_Total_S.Text = "(S): " + text;
 						break;
-					case FloorAreaType.kConstructionFloorArea:
+					case FloorAreaType.kCFA:
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBaseDIN277_2016prev.AreaEnclosureR, ref text);
 						labelCFA_Total_R.Text = "(R): " + text;
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBaseDIN277_2016prev.AreaEnclosureS, ref text);
 						labelCFA_Total_S.Text = "(S): " + text;
 						break;
-					case FloorAreaType.kNetFloorArea:
+					case FloorAreaType.kNFA:
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBaseDIN277_2016prev2.AreaEnclosureR, ref text);
 						labelNFA_Total_R.Text = "(R): " + text;
 						DrxUtilDb.unitConverter.toString(Units.kArea, drxDeuFloorDataBaseDIN277_2016prev2.AreaEnclosureS, ref text);
@@ -1846,10 +1846,10 @@ namespace Jalranix.DrxUi
 		{
 			// Records which grid is highlighted so the highlight step knows whose selected rows to
 			// use.
-			mActiveGrid = FloorAreaType.kGrossFloorArea;
+			mActiveGrid = FloorAreaType.kGFA;
 			if (gridGFA.SelectedRows.Count == 0)
 			{
-				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxAcaTag);
+				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 				if (resourceManager != null)
 				{
 					DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_NoRowsSelected"), resourceManager.getString("ERROR_Highlight_SelectEntireRow"), TaskDialogButtons.kOk);
@@ -1863,10 +1863,10 @@ namespace Jalranix.DrxUi
 
 		private void doHighlightCFA(object sender, EventArgs e)
 		{
-			mActiveGrid = FloorAreaType.kConstructionFloorArea;
+			mActiveGrid = FloorAreaType.kCFA;
 			if (gridCFA.SelectedRows.Count == 0)
 			{
-				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxAcaTag);
+				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 				if (resourceManager != null)
 				{
 					DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_NoRowsSelected"), resourceManager.getString("ERROR_Highlight_SelectEntireRow"), TaskDialogButtons.kOk);
@@ -1880,10 +1880,10 @@ namespace Jalranix.DrxUi
 
 		private void doHighlightNFA(object sender, EventArgs e)
 		{
-			mActiveGrid = FloorAreaType.kNetFloorArea;
+			mActiveGrid = FloorAreaType.kNFA;
 			if (gridNFA.SelectedRows.Count == 0)
 			{
-				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxAcaTag);
+				DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 				if (resourceManager != null)
 				{
 					DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_NoRowsSelected"), resourceManager.getString("ERROR_Highlight_SelectEntireRow"), TaskDialogButtons.kOk);

@@ -33,7 +33,7 @@ namespace Jalranix.DrxUi
       // The module's resource manager is fetched once here and kept until resetStrings replaces
       // it. Both arrays are sized by kSize, so every member from kStandard_PropInternational up to
       // the one before kSize has a slot, and the enum's ordinal is the array index.
-      mResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxUi);
+      mResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       // Each key must be stored at the index of its own enum member, not in declaration order. A
       // member left without a key keeps a null slot, and getString then returns null for it.
       mStringKeys = Array.CreateInstance(typeof(string), (int) EStrings.kSize);
@@ -178,7 +178,7 @@ namespace Jalranix.DrxUi
       // The manager is fetched again from the provider, so strings are looked up in whatever
       // language is active after the reload.
       mInstance.mResourceManager = null;
-      mInstance.mResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxUi);
+      mInstance.mResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       // A new, all-null array throws away every cached translation. The key array is kept, because
       // the keys do not depend on language.
       mInstance.mStringResources = null;

@@ -75,7 +75,7 @@ namespace Jalranix.DrxUtils
 		public bool find(DrxParametersData value, ref int index)
 		{
             int last, first;
-            CompareStatus returnStatus = CompareStatus.msEqual;
+            CompareStatus returnStatus = CompareStatus.kEquals;
             
             first = 0;
             last = size() - 1;
@@ -91,16 +91,16 @@ namespace Jalranix.DrxUtils
 
                 returnStatus = DrxUtil.compare(mKeys[middle], value);
 
-                if (returnStatus == CompareStatus.msEqual)
+                if (returnStatus == CompareStatus.kEquals)
                     return(true);
-                else if (returnStatus == CompareStatus.msGreater)
+                else if (returnStatus == CompareStatus.kBigger)
                     last = index - 1;
                 else
                     first = index + 1;
             }
 
             // A final key that is less than the value means the insert goes after it.
-            if (returnStatus < CompareStatus.msEqual)
+            if (returnStatus < CompareStatus.kEquals)
 				++index;
 
 			return false;

@@ -108,7 +108,7 @@ namespace Jalranix.DrxUtils
 			if (num == 0)
 				return false;
 
-			CompareStatus nComparison = CompareStatus.eEqual;
+			CompareStatus nComparison = CompareStatus.kEquals;
 
 			while (up <= down) {
 				int middle = (down + up) / 2;
@@ -117,10 +117,10 @@ namespace Jalranix.DrxUtils
 
 				nComparison = DrxUtilDb.compare(this.mKeys[middle], value);
 
-				if (nComparison == CompareStatus.eEqual)
+				if (nComparison == CompareStatus.kEquals)
 					return (true);
 
-				if (nComparison == CompareStatus.eBigger)
+				if (nComparison == CompareStatus.kBigger)
 					down = index - 1;
 				else
 					up = index + 1;
@@ -128,7 +128,7 @@ namespace Jalranix.DrxUtils
 			}
 
 			// The last middle held a smaller key, so the insertion point is just after it.
-			if (nComparison == CompareStatus.eSmaller)
+			if (nComparison == CompareStatus.kSmaller)
 				index += 1;
 
 			return false;

@@ -282,7 +282,7 @@ namespace Jalranix.DrxUtils
                     return ResultStatus.kFail;
                 }
 
-                if(CompareStatus.kSucceeded != DrxUtil.compare(newFNormal, otherFNormal) && CompareStatus.kSucceeded != DrxUtil.compare(-mNormal, faceProfile.mNormal))
+                if(CompareStatus.kEquals != DrxUtil.compare(newFNormal, otherFNormal) && CompareStatus.kEquals != DrxUtil.compare(-mNormal, faceProfile.mNormal))
                 {
                     return ResultStatus.kNotFound;
                 }
@@ -404,7 +404,7 @@ namespace Jalranix.DrxUtils
                 {
                     return false;
                 }
-                if (Jalranix.DrxEnums.CompareStatus.kSucceeded == DrxUtil.compare(mNormal, XYZ.BasisZ) || Jalranix.DrxEnums.CompareStatus.kSucceeded == DrxUtil.compare(mNormal, -XYZ.BasisZ))
+                if (Jalranix.DrxEnums.CompareStatus.kEquals == DrxUtil.compare(mNormal, XYZ.BasisZ) || Jalranix.DrxEnums.CompareStatus.kEquals == DrxUtil.compare(mNormal, -XYZ.BasisZ))
                 {
                     return true;
                 }

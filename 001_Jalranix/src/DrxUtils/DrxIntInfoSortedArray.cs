@@ -96,7 +96,7 @@ namespace Jalranix.DrxUtils
             return false;
         }
 
-        CompareStatus comp = CompareStatus.equal;
+        CompareStatus comp = CompareStatus.kEquals;
         while (left <= right)
         {
             // Midpoint of two non-negative list indices; left + right cannot overflow at any list
@@ -104,11 +104,11 @@ namespace Jalranix.DrxUtils
             index = ((left + right) / 2);
             comp = DrxUtilDb.compare(mKeys[index], value);
 
-            if (comp == CompareStatus.equal)
+            if (comp == CompareStatus.kEquals)
             {
                 return true;
             }
-            else if (comp == CompareStatus.greater)
+            else if (comp == CompareStatus.kBigger)
             {
                 right = index - 1;
             }
@@ -120,7 +120,7 @@ namespace Jalranix.DrxUtils
 
         // After a miss the last probe is either just below or just above the key; stepping past a
         // smaller probe gives the insertion point, e.g. keys 1,3 and value 4 give index 2.
-        if (comp == CompareStatus.less)
+        if (comp == CompareStatus.kSmaller)
         {
             index = index + 1;
         }

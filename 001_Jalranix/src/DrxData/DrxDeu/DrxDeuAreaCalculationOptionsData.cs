@@ -158,10 +158,10 @@ namespace Jalranix.DrxData.DrxDeu
             // niche group rows 6 and 7.
             lPos = 2;
             DrxPropertyBase p;
-            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAreaMin), pa, 1, Units.kUnitsFeetArea);
+            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAreaMin), pa, 1, Units.kArea);
             // Accepts values from 0 to 1000000 in square feet, with the end of the range included
             // as the range type and flag are set.
-            DrxDataValidationFloatRange vAreaRange = new DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kDataValidationRangeEnd, true, Units.kUnitsFeetArea);
+            DrxDataValidationFloatRange vAreaRange = new DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kArea);
             DrxErrorProvider lEp1 = new DrxErrorProvider();
             vAreaRange.ErrorProvider = lEp1;
             lEp1.Validator = vAreaRange;
@@ -175,8 +175,8 @@ namespace Jalranix.DrxData.DrxDeu
 
             int lPos1 = lPos++;
             DrxPropertyBase p;
-            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightMin), pa, lPos1, Units.kUnitsFeetLength);
-            DrxDataValidationFloatRange vHeightRange = new DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kDataValidationRangeEnd, true, Units.kUnitsFeetLength);
+            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightMin), pa, lPos1, Units.kLength);
+            DrxDataValidationFloatRange vHeightRange = new DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
             DrxErrorProvider lEp1 = new DrxErrorProvider();
             vHeightRange.ErrorProvider = lEp1;
             lEp1.Validator = vHeightRange;
@@ -192,7 +192,7 @@ namespace Jalranix.DrxData.DrxDeu
             DrxPropertyBase p;
             p = DrxPropertyInteger.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropRiserNumberMin), pa, (Int32)lPos1);
             // Integer range from 0 to 1000000, with no unit because the value is a count.
-            DrxDataValidationIntRange vRiserRange = new DrxDataValidationIntRange((Int32)0, (Int32)1000000, ValidationRangeType.kDataValidationRangeEnd, true, Units.kUnitsNone);
+            DrxDataValidationIntRange vRiserRange = new DrxDataValidationIntRange((Int32)0, (Int32)1000000, ValidationRangeType.kLeftClosedRightClosed, true, Units.kGeneric);
             DrxErrorProvider lEp1 = new DrxErrorProvider();
             vRiserRange.ErrorProvider = lEp1;
             lEp1.Validator = vRiserRange;
@@ -206,10 +206,10 @@ namespace Jalranix.DrxData.DrxDeu
             DrxPropertyUtil.createPropertyStringListYesNo(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore), pa, lPos, false);
 
             DrxPropertyBase p;
-            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropNicheDepthMin), pa, (Int32)lPos + 1, Units.kUnitsFeetLength);
+            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropNicheDepthMin), pa, (Int32)lPos + 1, Units.kLength);
             // The validator uses decimal-inch units while the property itself is created with feet
             // length.
-            DrxDataValidationFloatRange vNicheDepthRange = new DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kDataValidationRangeEnd, true, Units.kUnitsFeetDecimalInches);
+            DrxDataValidationFloatRange vNicheDepthRange = new DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
             DrxErrorProvider lEp1 = new DrxErrorProvider();
             vNicheDepthRange.ErrorProvider = lEp1;
             lEp1.Validator = vNicheDepthRange;

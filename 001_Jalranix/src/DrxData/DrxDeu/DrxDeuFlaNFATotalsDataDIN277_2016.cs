@@ -31,7 +31,7 @@ namespace Jalranix.DrxData.DrxDeu
     public void addAreaByEnclosureAndHeightComputable(double area, RoomEnclosure enclosure, YesNo heightComputable)
     {
       // Any value other than yes, including no, goes to the low totals.
-      if (heightComputable == YesNo.YesNoYes)
+      if (heightComputable == YesNo.kYes)
       {
         mHigh.addAreaByEnclosure(area, enclosure);
       }
@@ -44,7 +44,7 @@ namespace Jalranix.DrxData.DrxDeu
     //	Returns the total area corresponding to the given total height.
     public double getAreaByEnclosureAndHeightComputable(RoomEnclosure enclosure, YesNo heightComputable)
     {
-      if (heightComputable == YesNo.YesNoYes)
+      if (heightComputable == YesNo.kYes)
       {
         return mHigh.getAreaByEnclosure(enclosure);
       }
@@ -68,7 +68,7 @@ namespace Jalranix.DrxData.DrxDeu
           DrxDeuFlaNFATotalsDataDIN277_2016 lInfo = lObj as DrxDeuFlaNFATotalsDataDIN277_2016;
           if (lInfo != null)
           {
-            if ((heightComputable == YesNo.YesNoYes) ? lInfo.mHigh.hasArea() :
+            if ((heightComputable == YesNo.kYes) ? lInfo.mHigh.hasArea() :
                 lInfo.mLow.hasArea())
             {
               return true;
@@ -82,7 +82,7 @@ namespace Jalranix.DrxData.DrxDeu
     //	Check if the given total height contains values.
     public bool hasAreaByHeightComputable(YesNo heightComputable)
     {
-      return (heightComputable == YesNo.YesNoYes) ? mHigh.hasArea() : mLow.hasArea();
+      return (heightComputable == YesNo.kYes) ? mHigh.hasArea() : mLow.hasArea();
     }
 
     //	Static method which gets from given array directly.

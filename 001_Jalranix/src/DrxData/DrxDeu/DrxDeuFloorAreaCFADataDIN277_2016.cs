@@ -18,7 +18,7 @@ namespace Jalranix.DrxData.DrxDeu
 
 		public DrxDeuFloorAreaCFADataDIN277_2016()
 		{
-			Enclosure = RoomEnclosure.RoomEnclosureRegular;
+			Enclosure = RoomEnclosure.kRegularCaseR;
 		}
 
 		private void releaseResources()
@@ -90,7 +90,7 @@ namespace Jalranix.DrxData.DrxDeu
 							{
 								return ResultStatus.kOk;
 							}
-							DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.ModuleAreaPlanning);
+							DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 							if (resourceManager == null)
 							{
 								return ResultStatus.kFail;

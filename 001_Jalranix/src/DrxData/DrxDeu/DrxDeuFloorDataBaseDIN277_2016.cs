@@ -333,10 +333,10 @@ namespace Jalranix.DrxData.DrxDeu
         //
         // add area based by enclosure
         //
-        if (enclosure == RoomEnclosure.kEnclouseR)
+        if (enclosure == RoomEnclosure.kRegularCaseR)
             mdAreaEnclosureR += area;
         else
-        if (enclosure == RoomEnclosure.kEnclouseS)
+        if (enclosure == RoomEnclosure.kSpecialCaseS)
             mdAreaEnclosureS += area;
     }
 
@@ -407,10 +407,10 @@ namespace Jalranix.DrxData.DrxDeu
             mdAreaEnclosureR = 0.0;
             mdAreaEnclosureS = 0.0;
 
-            if (enclosure == RoomEnclosure.kEnclouseR)
+            if (enclosure == RoomEnclosure.kRegularCaseR)
                 mdAreaEnclosureR = lDEUData.Area;
             else
-            if (enclosure == RoomEnclosure.kEnclouseS)
+            if (enclosure == RoomEnclosure.kSpecialCaseS)
                 mdAreaEnclosureS = lDEUData.Area;
         }
     }
@@ -420,10 +420,10 @@ namespace Jalranix.DrxData.DrxDeu
     {
         switch (enclosure)
         {
-            case RoomEnclosure.kEnclouseR: return mdAreaEnclosureR;
-            case RoomEnclosure.kEnclouseS: return mdAreaEnclosureS;
+            case RoomEnclosure.kRegularCaseR: return mdAreaEnclosureR;
+            case RoomEnclosure.kSpecialCaseS: return mdAreaEnclosureS;
             // RS returns the sum of both sub areas; unknown values give 0.
-            case RoomEnclosure.kEnclouseRS: return mdAreaEnclosureS + mdAreaEnclosureR;
+            case RoomEnclosure.kTotal: return mdAreaEnclosureS + mdAreaEnclosureR;
             default: return 0.0;
         }
     }
@@ -484,7 +484,7 @@ namespace Jalranix.DrxData.DrxDeu
     }
     public YesNo UseSelection
     {
-        get { DrxFloorDataBase lDEUData = mParentStandardData as DrxFloorDataBase; return (lDEUData == null) ? YesNo.kUndefined : lDEUData.UseSelection; }      
+        get { DrxFloorDataBase lDEUData = mParentStandardData as DrxFloorDataBase; return (lDEUData == null) ? YesNo.kNone : lDEUData.UseSelection; }      
         set { DrxFloorDataBase lDEUData = mParentStandardData as DrxFloorDataBase; if (lDEUData != null) lDEUData.UseSelection = value; }      
     }
     public DrxFloorDataBase.EGFAType GFAType

@@ -36,10 +36,10 @@ namespace Jalranix.DrxData.DrxDeu
         this.mUseTypeDIN277_2 = string.Empty;
         this.mNFADivisionDIN277_2 = string.Empty;
         // Sector defaults to a; convertRangeToRoomAreaRange also falls back to this value.
-        this.mRange = RoomAreaRange.kRoomAreaRange_A;
+        this.mRange = RoomAreaRange.kRangeA;
         // When the core resource manager exists, all three categories take the same localized "not
         // defined" text instead of staying empty.
-        DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kModuleCoreDataManagers);
+        DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
         if (resourceManager != null)
         {
           this.mAreaTypeDIN277_1 = resourceManager.getString("DEFAULT_ASSIGNMENTS_NOT_DEFINED");
@@ -480,7 +480,7 @@ namespace Jalranix.DrxData.DrxDeu
         {
           // An unknown sector text sets sector a, because the conversion resets its target before
           // matching.
-          RoomAreaRange roomAreaRange = RoomAreaRange.kRoomAreaRange_A;
+          RoomAreaRange roomAreaRange = RoomAreaRange.kRangeA;
           DrxDeuRoomCategoryData.convertRangeToRoomAreaRange(empty, ref roomAreaRange);
           this.Range = roomAreaRange;
         }
@@ -596,11 +596,11 @@ namespace Jalranix.DrxData.DrxDeu
     public static ResultStatus convertRangeToString(RoomAreaRange fromRoomRange, ref string toStr)
     {
       toStr = "a";
-      if (fromRoomRange == RoomAreaRange.kRoomAreaRange_2)
+      if (fromRoomRange == RoomAreaRange.kRangeB)
       {
         toStr = "b";
       }
-      else if (fromRoomRange == RoomAreaRange.kRoomAreaRange_3)
+      else if (fromRoomRange == RoomAreaRange.kRangeC)
       {
         toStr = "c";
       }
@@ -614,22 +614,22 @@ namespace Jalranix.DrxData.DrxDeu
     /// </summary>
     public static ResultStatus convertRangeToRoomAreaRange(string fromStr, ref RoomAreaRange toRoomRange)
     {
-      toRoomRange = RoomAreaRange.kRoomAreaRange_A;
+      toRoomRange = RoomAreaRange.kRangeA;
       if (fromStr == null)
       {
         return ResultStatus.kInvalidInput;
       }
       if (fromStr.ToLower().CompareTo("a") == 0)
       {
-        toRoomRange = RoomAreaRange.kRoomAreaRange_A;
+        toRoomRange = RoomAreaRange.kRangeA;
       }
       else if (fromStr.ToLower().CompareTo("b") == 0)
       {
-        toRoomRange = RoomAreaRange.kRoomAreaRange_2;
+        toRoomRange = RoomAreaRange.kRangeB;
       }
       else if (fromStr.ToLower().CompareTo("c") == 0)
       {
-        toRoomRange = RoomAreaRange.kRoomAreaRange_3;
+        toRoomRange = RoomAreaRange.kRangeC;
       }
       return ResultStatus.kOk;
     }

@@ -24,11 +24,11 @@ namespace Jalranix.DrxData.DrxDeu
         {
             mAreaTypeDIN277_2016 = string.Empty;
             mNRASubdivisionDIN277_2016 = string.Empty;
-            mRoomEnclosure = RoomEnclosure.Regular;
+            mRoomEnclosure = RoomEnclosure.kRegularCaseR;
 
             // If the assignment resources cannot be loaded, both text fields stay empty instead of
             // holding the "not defined" placeholder text.
-            DrxResourceManager assignmentCople = DrxResourceManagerProvider.getResourceManager(Modules.DEU_ROOM_ASSIGNMENT_DIN277_2016);
+            DrxResourceManager assignmentCople = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (assignmentCople == null)
             {
                 return;
@@ -111,7 +111,7 @@ namespace Jalranix.DrxData.DrxDeu
             DrxPropertyArray createdPropertyArrayArray = null;
             using (DrxArray picklistDrxArray = new DrxArray()) 
             {
-                DrxResourceManager drxProjectRM = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.DEU);
+                DrxResourceManager drxProjectRM = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kAreaCalculationInternational);
                 if (drxProjectRM == null)
                 {
                     return ResultStatus.kInvalidInput;
@@ -578,14 +578,14 @@ namespace Jalranix.DrxData.DrxDeu
 
         public static ResultStatus convertRoomEnclosureToString(RoomEnclosure fromRoomEnclosure, ref string toStr)
         {
-            DrxResourceManager resMn = DrxResourceManagerProvider.getResourceManager(Modules.DEU);
+            DrxResourceManager resMn = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (resMn == null)
             {
                 return ResultStatus.kInvalidInput;
             }
             // Any value other than Special, including Regular and any undefined enum value, is
             // written as the regular-case text.
-            if (fromRoomEnclosure == RoomEnclosure.Special)
+            if (fromRoomEnclosure == RoomEnclosure.kSpecialCaseS)
             {
                  toStr = resMn.getString("ParamRoomAssignmentsEnclosureSpecialCaseSDIN277-2016");
             }
@@ -605,10 +605,10 @@ namespace Jalranix.DrxData.DrxDeu
             // Regular and still returns eOk; only a missing resource manager or a null string
             // gives eInvalidArguments.
             toRoomEnclosure = default(RoomEnclosure);
-            Culture cultureLang = Culture.DE; 
+            Culture cultureLang = Culture.kGerman; 
             do
             {
-                DrxResourceManager resMn = DrxResourceManagerProvider.getProjectResourceManager(Modules.DEU, DrxUtil.getCommonAssembly(), cultureLang);
+                DrxResourceManager resMn = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculationInternational, DrxUtil.getCommonAssembly(), cultureLang);
                 if (resMn == null)
                 {
                     return ResultStatus.kInvalidInput;
@@ -624,13 +624,13 @@ namespace Jalranix.DrxData.DrxDeu
                 // dialog value must match the resource string exactly as the picklist produced it.
                 if (fromStr.CompareTo(resMn.getString("ParamRoomAssignmentsEnclosureRegularCaseRDIN277-2016")) == 0)
                 {
-                    toRoomEnclosure = RoomEnclosure.Regular;
+                    toRoomEnclosure = RoomEnclosure.kRegularCaseR;
                     break;
                 }
                 
                 if (fromStr.CompareTo(resMn.getString("ParamRoomAssignmentsEnclosureSpecialCaseSDIN277-2016")) == 0)
                 {
-                    toRoomEnclosure = RoomEnclosure.Special;
+                    toRoomEnclosure = RoomEnclosure.kSpecialCaseS;
                     break;
                 }
                 // No match under this culture: try the next one. Values stored in any culture
@@ -638,7 +638,7 @@ namespace Jalranix.DrxData.DrxDeu
                 // language still converts under another.
                 cultureLang++;
             }
-            while (cultureLang < Culture.ENGLISH_INDIFFERENT);
+            while (cultureLang < Culture.kNeutral);
 
 
             return ResultStatus.kOk;
