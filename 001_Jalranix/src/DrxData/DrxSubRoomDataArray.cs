@@ -27,7 +27,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public ResultStatus getSubRoomElements(DrxElementIdArray elemIds)
         {
-            if (elemIds == null) return ResultStatus.eNullPointer;
+            if (elemIds == null) return ResultStatus.kNullReference;
 
             for (int i = 0; i < size(); i++)
             {
@@ -41,7 +41,7 @@ namespace Jalranix.DrxData
                 elemIds.add(crtSubRoomData.ElementId);
             }
 
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -110,7 +110,7 @@ namespace Jalranix.DrxData
                 {
                     DrxSubRoomData drxData = subRoomDataArray.getAt(k) as DrxSubRoomData;
                     if (drxData == null) continue;
-                    if (drxData.SubRoomType != SubRoomType.eMANUAL) continue; // Only manual subrooms
+                    if (drxData.SubRoomType != SubRoomType.kManualArea) continue; // Only manual subrooms
                     drxData.Element = null; 
                     add(drxData);
                 }
@@ -123,7 +123,7 @@ namespace Jalranix.DrxData
         {
             // Merges this freshly computed array with the old one into result. map gets one Modify
             // value per result entry, at the same position.
-            if( oldSubRoomDatas == null) return  ResultStatus.eNullPointer;
+            if( oldSubRoomDatas == null) return  ResultStatus.kNullReference;
             // One flag per old entry marks the entries that were matched. The size is at least 1,
             // because flag 0 is always set for the main entry.
             using (DrxBitFlag bitFlag = new DrxBitFlag((uint)Math.Max(oldSubRoomDatas.size(), 1)))
@@ -178,7 +178,7 @@ namespace Jalranix.DrxData
                         }
                         #endregion
 
-                        map.Add(Modify.eUPDATE);
+                        map.Add(Modify.kModify);
                         i = 0;
                         continue;
                     }
@@ -190,7 +190,7 @@ namespace Jalranix.DrxData
                     if (i < 0)
                     {
                         result.add(crtSRD);
-                        map.Add(Modify.eADD);
+                        map.Add(Modify.kCreate);
                     }
                     else
                     {
@@ -230,7 +230,7 @@ namespace Jalranix.DrxData
                         }
 
                         result.add(crtSRD);
-                        map.Add(Modify.eUPDATE);
+                        map.Add(Modify.kModify);
                     }
 
                     i = 0;
@@ -251,12 +251,12 @@ namespace Jalranix.DrxData
                     if (!bitFlag.isSetFlag((uint)i))
                     {
                         result.add(resultCrtOldData);
-                        map.Add(Modify.eREMOVE);
+                        map.Add(Modify.kErase);
                     }
                 }
                 #endregion
             }
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -270,18 +270,18 @@ namespace Jalranix.DrxData
             for (int k = 0; k < this.size(); k++)
             {
                 drxData = this.getAt(k) as DrxSubRoomData;
-                if (drxData != null && drxData.SubRoomType == SubRoomType.eMAIN)
+                if (drxData != null && drxData.SubRoomType == SubRoomType.kMainArea)
                     return drxData;
             }
             if (!bCreateIfNotExist) return null;
-            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxMaps);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             drxData = new DrxSubRoomData();
             if (drxData == null) return null;
 
             if (rm != null)
                 drxData.Name = rm.getString("StrMainArea");
 
-            drxData.SubRoomType = SubRoomType.eMAIN;
+            drxData.SubRoomType = SubRoomType.kMainArea;
             add(drxData);
 
             return drxData;
@@ -294,7 +294,7 @@ namespace Jalranix.DrxData
             int value = 0; // Max
 
             if (name == null)
-                return ResultStatus.eNullPointer;
+                return ResultStatus.kNullReference;
 
             for (int i = 0; i < size(); i++)
             {
@@ -304,7 +304,7 @@ namespace Jalranix.DrxData
             }
             value += 1;
             name = name + " " + System.Convert.ToString(value);
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -355,7 +355,7 @@ namespace Jalranix.DrxData
                     drxData = this.getAt(j) as DrxSubRoomData;
                     if (drxData != null)
                     {
-                        if (drxData.SubRoomType == SubRoomType.eMAIN)
+                        if (drxData.SubRoomType == SubRoomType.kMainArea)
                             main = drxData;
 
                         else
@@ -380,7 +380,7 @@ namespace Jalranix.DrxData
                         this.add(drxData);
                 }
 
-                return ResultStatus.eOK;
+                return ResultStatus.kOk;
             }
         }
 
@@ -396,12 +396,12 @@ namespace Jalranix.DrxData
                 {
                     DrxSubRoomData crtElem = this.getAt(j) as DrxSubRoomData;
 
-                    if (crtElem != null && crtElem.SubRoomType != SubRoomType.eMAIN)
+                    if (crtElem != null && crtElem.SubRoomType != SubRoomType.kMainArea)
                         removeAt(j);
                 }
             }
 
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
     }
 }
