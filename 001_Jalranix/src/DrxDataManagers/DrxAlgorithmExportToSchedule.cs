@@ -1,5 +1,4 @@
 using Jalranix.DrxData;
-using Jalranix.DrxDiagnosis;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
 
@@ -42,7 +41,7 @@ namespace Jalranix.DrxDataManagers
 
             if (areaCalculationType == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (areaCalculationType.ExportToSchedule.isSetFlag(
@@ -57,7 +56,7 @@ namespace Jalranix.DrxDataManagers
                 mStepNumber = 1;
             }
 
-            return (DrxEnums.ResultStatus.kSuccess);
+            return (DrxEnums.ResultStatus.kOk);
         }
 
         /// <summary>
@@ -77,16 +76,16 @@ namespace Jalranix.DrxDataManagers
 
             if (areaCalculationType == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             areaCalculationType.Selection.updateRoomSelection();
 
-            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(DrxEnums.Modules.kExportToSchedule);
+            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(DrxEnums.Modules.kAreaCalculationInternational);
 
             if (resourceManager == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (areaCalculationType.ExportToSchedule.isSetFlag(
@@ -148,7 +147,7 @@ namespace Jalranix.DrxDataManagers
         override public DrxEnums.ResultStatus end()
         {
             base.end();
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 
 using Jalranix.DrxData;
-using Jalranix.DrxDiagnosis;
 using Jalranix.DrxEnums;
 using Jalranix.DrxParameters;
 using Jalranix.DrxUtils;
@@ -86,12 +85,12 @@ namespace Jalranix.DrxDataManagers
             }
             else
             {
-                return DrxEnums.ResultStatus.kNotImplemented;
+                return DrxEnums.ResultStatus.kNotImplementedYet;
             }
 
             if (standardData == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             DrxICustomManager customManager = DrxAreaCalculationInternationalizationManager.instance().CustomManager;
@@ -102,7 +101,7 @@ namespace Jalranix.DrxDataManagers
                 customManager.createData(standardData, ref userCustomData, dataType);
             }
 
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -123,12 +122,12 @@ namespace Jalranix.DrxDataManagers
             }
             else
             {
-                return DrxEnums.ResultStatus.kNotImplemented;
+                return DrxEnums.ResultStatus.kNotImplementedYet;
             }
 
             if (standardAlgorithm == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             DrxICustomManager customManager = DrxAreaCalculationInternationalizationManager.instance().CustomManager;
@@ -139,7 +138,7 @@ namespace Jalranix.DrxDataManagers
                 customManager.createAlgorithm(standardAlgorithm, ref userCustomAlgorithm, algorithmType);
             }
 
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         public virtual DrxICustomManager getWorkingCustomManager()
@@ -161,7 +160,7 @@ namespace Jalranix.DrxDataManagers
         {
             if (projectResourceHandlerArray == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             projectResourceHandlerArray.add(DrxDissectionManager.instance().DissectionTagFamily);
@@ -248,7 +247,7 @@ namespace Jalranix.DrxDataManagers
 
             projectResourceHandlerArray.add(DrxAreaTagManager.instance().FinishMaterialFamily);
 
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         public virtual DrxEnums.ResultStatus registerDataManagers(
@@ -257,12 +256,12 @@ namespace Jalranix.DrxDataManagers
         {
             if (importDataInstance == null)
             {
-                return DrxEnums.ResultStatus.kInvalidArguments;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             // A full import registers all five room and area managers; a local import registers
             // only room groups and floors; any other context adds nothing and still succeeds.
-            if (context == DrxEnums.WorkingElementDataContext.kAreaCalculationFullImport)
+            if (context == DrxEnums.WorkingElementDataContext.kImportData)
             {
                 importDataInstance.add(DrxRoomManager.instance());
                 importDataInstance.add(DrxRoomGroupManager.instance());
@@ -270,13 +269,13 @@ namespace Jalranix.DrxDataManagers
                 importDataInstance.add(DrxHeightUnderRoofRepManager.instance());
                 importDataInstance.add(DrxFloorManager.instance());
             }
-            else if (context == DrxEnums.WorkingElementDataContext.kAreaCalculationLocalImport)
+            else if (context == DrxEnums.WorkingElementDataContext.kImportData)
             {
                 importDataInstance.add(DrxRoomGroupManager.instance());
                 importDataInstance.add(DrxFloorManager.instance());
             }
 
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -285,14 +284,14 @@ namespace Jalranix.DrxDataManagers
         /// </summary>
         public virtual DrxEnums.ResultStatus purgeProjectResourceData(DrxEnums.Modules module)
         {
-            DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kSuccess;
+            DrxEnums.ResultStatus resultStatus = DrxEnums.ResultStatus.kOk;
 
             if (module == DrxEnums.Modules.kAreaCalculation)
             {
                 DrxElementIdArray groupArray = new DrxElementIdArray();
                 resultStatus = DrxCacheManager.getElementsByClass(typeof(Autodesk.Revit.DB.Group), true, false, groupArray);
 
-                if (resultStatus != DrxEnums.ResultStatus.kSuccess)
+                if (resultStatus != DrxEnums.ResultStatus.kOk)
                 {
                     return resultStatus;
                 }
@@ -603,7 +602,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            return DrxEnums.ResultStatus.kSuccess;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>

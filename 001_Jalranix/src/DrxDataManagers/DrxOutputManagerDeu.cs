@@ -2,13 +2,10 @@ using Autodesk.Revit.DB;
 using System;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB.Architecture;
-using Jalranix.DrxCommonDb;
 using Jalranix.DrxData;
 using Jalranix.DrxData.DrxDeu;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
-using Jalranix.DrxSpreadSheet;
-using Jalranix.DrxResource;
 
 namespace Jalranix.DrxDataManagers
 {
@@ -40,7 +37,7 @@ namespace Jalranix.DrxDataManagers
         public virtual ResultStatus computeOutputData(DrxFloorData floorData, DrxFlaGFADataArray datasGFA)
         {
             double factor = 0;
-            ResultStatus aRes = ResultStatus.kSucceeded;
+            ResultStatus aRes = ResultStatus.kOk;
             object aDataObj = null;
             string levelName = null;
             DrxFlaGFAData aData = null;
@@ -128,7 +125,7 @@ namespace Jalranix.DrxDataManagers
                         // all percentage fields are forced to 0 instead. The comparison goes
                         // through DrxUtilDb.compare, so a total that only differs from zero by
                         // rounding noise also counts as zero.
-                        if (DrxUtilDb.compare(factor, 0) == CompareStatus.kEQ)
+                        if (DrxUtilDb.compare(factor, 0) == CompareStatus.kEquals)
                         {
                             pedGFA.AreaRangeA = 0;
                             pedGFA.AreaRangeB = 0;
@@ -227,7 +224,7 @@ namespace Jalranix.DrxDataManagers
             // describe the whole building rather than any single level.
             factor = totalGFA1.getAreaByRange(RoomAreaRange.kTotal);
 
-            if (DrxUtilDb.compare(factor, 0) == CompareStatus.kEQ)
+            if (DrxUtilDb.compare(factor, 0) == CompareStatus.kEquals)
             {
                 pedGFA1.AreaRangeA = 0;
                 pedGFA1.AreaRangeB = 0;
@@ -292,7 +289,7 @@ namespace Jalranix.DrxDataManagers
             // that a group that ends up containing itself cannot recurse forever.
             if (callLevel >= 50)
             {
-                return ResultStatus.kRecursiveGroup;
+                return ResultStatus.kError;
             }
             if (null == group)
             {
@@ -306,7 +303,7 @@ namespace Jalranix.DrxDataManagers
             // 1. get the room group data of the selected room group
             DrxRoomGroupData roomGroupData = null;
             ResultStatus aRes = DrxRoomGroupManager.instance().getRoomGroupData(group, ref roomGroupData);
-            if (ResultStatus.kSucceeded != aRes)
+            if (ResultStatus.kOk != aRes)
             {
                 return aRes;
             }
@@ -370,12 +367,12 @@ namespace Jalranix.DrxDataManagers
             // group nesting.
             if (callLevel >= 50)
             {
-                return ResultStatus.kRecursiveGroup;
+                return ResultStatus.kError;
             }
             DrxRoomDataForExport aRoomDataForLine2BV = null;
 
             // 1. get the room group data of the selected room group
-            ResultStatus aRes = ResultStatus.kSucceeded;
+            ResultStatus aRes = ResultStatus.kOk;
             if (null == outputGroupData)
             {
                 return ResultStatus.kInvalidData;
@@ -396,9 +393,9 @@ namespace Jalranix.DrxDataManagers
                         {
                             // Deleted or missing groups still have their elements walked. Only
                             // other failures abort the update and are passed back to the caller.
-                            case ResultStatus.kSucceeded:
-                            case ResultStatus.kElementIsDeleted:
-                            case ResultStatus.kElementNotFound:
+                            case ResultStatus.kOk:
+                            case ResultStatus.kElementReferencesLost:
+                            case ResultStatus.kNotFound:
                                 {
                                     DrxElementIdArray theElements = theRoomGroupData.Elements;
                                     _update2BVFormGroup(callLevel + 1, ref theElements, ref outputGroupData);
@@ -448,10 +445,10 @@ namespace Jalranix.DrxDataManagers
         protected virtual ResultStatus _computeGFA([MarshalAs(UnmanagedType.U1)]bool bFormulas, DrxFloorData floorData, DrxFlaGFAData GFAData, DrxFlaGFADataArray datasGFA)
         {
             Level aLevel = null;
-            ResultStatus aRes = ResultStatus.kSucceeded;
+            ResultStatus aRes = ResultStatus.kOk;
 
             // get resource manager
-            DrxResourceManager aResMan = DrxResourceManagerProvider.getResourceManager(Modules.kFLA);
+            DrxResourceManager aResMan = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null == aResMan)
             {
                 return ResultStatus.kInvalidData;
@@ -497,7 +494,7 @@ namespace Jalranix.DrxDataManagers
                 else
                 {
                     aRes = DrxUtil.getLevel(aRoomData.Element, ref aLevel);
-                    if (ResultStatus.kSucceeded == aRes && null != aLevel)
+                    if (ResultStatus.kOk == aRes && null != aLevel)
                     {
                         levelName = aLevel.Name;
                     }
@@ -560,7 +557,7 @@ namespace Jalranix.DrxDataManagers
                     if (null != aDataArea)
                     {
                         aDataArea.addAreaByRange(
-                            aRoomData[AreaCalculationType.kArea],
+                            aRoomData[AreaCalculationType.kReal],
                             aCategory.Range);
                     }
                 }
@@ -575,7 +572,7 @@ namespace Jalranix.DrxDataManagers
                     if (null != aDataArea)
                     {
                         aDataArea.addAreaByRange(
-                            aRoomData[AreaCalculationType.kArea],
+                            aRoomData[AreaCalculationType.kReal],
                             aCategory.Range);
                     }
                 }
@@ -586,7 +583,7 @@ namespace Jalranix.DrxDataManagers
                     if (null != aDataArea)
                     {
                         aDataArea.addAreaByRange(
-                            aRoomData[AreaCalculationType.kArea],
+                            aRoomData[AreaCalculationType.kReal],
                             aCategory.Range);
                     }
                 }
@@ -853,7 +850,7 @@ namespace Jalranix.DrxDataManagers
                     continue;
                 }
                 // set area offset (it's used only when the subtotal is %)
-                areaResult = aSubRoomData[AreaCalculationType.kArea];
+                areaResult = aSubRoomData[AreaCalculationType.kReal];
                 if (YesNo.kNo == aSubRoomData.SignPositive)
                 {
                     areaResult = areaResult * -1;
@@ -865,7 +862,7 @@ namespace Jalranix.DrxDataManagers
                     // add data, room needs to be active
                     // do not consider ignored sub-areas
                     if (YesNo.kYes != aSubRoomData.Ignore &&
-                        roomState == RoomState.kPlacedInProject)
+                        roomState == RoomState.kValid)
                     {
                         flaNFATotalsLocalByType.addAreaByRangeAndHeightComputable((double)areaResult,
                             aCategory.Range, aSubRoomData.HeightComputable);
@@ -879,7 +876,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
             // add area to totals
-            if (roomState == RoomState.kPlacedInProject)
+            if (roomState == RoomState.kValid)
             {
                 if (flaNFAData.mTotals.CustomDataArray.size() > 0)
                 {
@@ -888,7 +885,7 @@ namespace Jalranix.DrxDataManagers
                     if (null != aDataArea)
                     {
                         aDataArea.addAreaByRange(
-                            roomData[AreaCalculationType.kArea],
+                            roomData[AreaCalculationType.kReal],
                             aCategory.Range);
                     }
                 }
@@ -900,13 +897,13 @@ namespace Jalranix.DrxDataManagers
                     if (null != aDataArea)
                     {
                         aDataArea.addAreaByRange(
-                            roomData[AreaCalculationType.kArea],
+                            roomData[AreaCalculationType.kReal],
                             aCategory.Range);
                     }
                 }
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
     }
 }

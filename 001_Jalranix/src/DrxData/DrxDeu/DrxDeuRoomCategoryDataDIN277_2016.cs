@@ -1,6 +1,5 @@
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
-using Jalranix.DrxLogger;
 using Jalranix.DrxUi;
 using System;
 using System.Runtime.InteropServices;
@@ -25,11 +24,11 @@ namespace Jalranix.DrxData.DrxDeu
         {
             mAreaTypeDIN277_2016 = string.Empty;
             mNRASubdivisionDIN277_2016 = string.Empty;
-            mRoomEnclosure = RoomEnclosure.Regular;
+            mRoomEnclosure = RoomEnclosure.kRegularCaseR;
 
             // If the assignment resources cannot be loaded, both text fields stay empty instead of
             // holding the "not defined" placeholder text.
-            DrxResourceManager assignmentCople = DrxResourceManagerProvider.getResourceManager(Modules.DEU_ROOM_ASSIGNMENT_DIN277_2016);
+            DrxResourceManager assignmentCople = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (assignmentCople == null)
             {
                 return;
@@ -99,23 +98,23 @@ namespace Jalranix.DrxData.DrxDeu
         {
             if (context == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxPropertyArrayArray props = context.Properties;
             if (props == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             // Implementation of Drx Resource String Properties
             DrxPropertyArray createdPropertyArrayArray = null;
             using (DrxArray picklistDrxArray = new DrxArray()) 
             {
-                DrxResourceManager drxProjectRM = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.DEU);
+                DrxResourceManager drxProjectRM = DrxResourceManagerProvider.getResourceManager(Jalranix.DrxEnums.Modules.kAreaCalculationInternational);
                 if (drxProjectRM == null)
                 {
-                    return ResultStatus.eInvalidArguments;
+                    return ResultStatus.kInvalidInput;
                 }
                 // The picklist entries come from the same resource keys that
                 // convertRoomEnclosureToString and convertStringToRoomEnclosure use, so the text
@@ -148,7 +147,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props = context.Properties;
                     if (props == null)
                     {
-                        return ResultStatus.eInvalidArguments;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     /* Add Enclosure as Property */
@@ -193,7 +192,7 @@ namespace Jalranix.DrxData.DrxDeu
                     {
                         // Returns eOk even though the group could not be created, so callers
                         // cannot tell that the DIN 277 fields are missing.
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
                     // Both properties are appended after anything already in the group. The area
                     // type goes at the first free index and the NRA subdivision at the next one;
@@ -213,7 +212,7 @@ namespace Jalranix.DrxData.DrxDeu
                     propAssignment = DrxPropertyStringList.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditNRASubdivisionDIN277_2016), createdPropertyArrayArray, index, nraSubdivisionList, false) as DrxPropertyStringList;
                     if (propAssignment == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
                     propAssignment.AddNewStringEntry = true;
                 }
@@ -226,7 +225,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props.createPropertyArray(ref createdPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup), size);
                     if (createdPropertyArray == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
 
                     // Subgroup
@@ -264,7 +263,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props.createPropertyArray(ref createdPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup), propertyIndex);
                     if (createdPropertyArray == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
 
                     // Subgroup
@@ -292,7 +291,7 @@ namespace Jalranix.DrxData.DrxDeu
                     DrxPropertyString.createProperty(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNRASubdivisionDIN277_2016), createdPropertyArray, 4, false);
                 }
 
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
         }
 
@@ -307,7 +306,7 @@ namespace Jalranix.DrxData.DrxDeu
             {
                 if (context == null)
                 {
-                    return ResultStatus.eInvalidArguments;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 DrxPropertyArrayArray props = context.Properties;
@@ -315,7 +314,7 @@ namespace Jalranix.DrxData.DrxDeu
 
                 if (props == null)
                 {
-                    return ResultStatus.eInvalidArguments;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 ParametersType paramType = context.Type;
@@ -331,7 +330,7 @@ namespace Jalranix.DrxData.DrxDeu
                         // Only this branch stops on a conversion failure. The other branches
                         // ignore the result and pass a possibly null string on.
                         ResultStatus rslt = convertRoomEnclosureToString(mRoomEnclosure, ref NRAEnclosure);
-                        if (rslt != ResultStatus.eOk)
+                        if (rslt != ResultStatus.kOk)
                         {
                             return rslt;
                         }
@@ -345,7 +344,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props.getPropertyArray(ref roomProp, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCat_DIN277_2016));
                     if (roomProp == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
                     // Area Type
                     pString.setStringValue(mAreaTypeDIN277_2016, add, false, false);
@@ -362,7 +361,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props.getPropertyArray(ref NFAProp, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup));
                     if (NFAProp == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
 
                     // When ExtraData is set, it must be a bool; any other type throws at the cast.
@@ -394,7 +393,7 @@ namespace Jalranix.DrxData.DrxDeu
                     props.getPropertyArray(ref assignmentsProp, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup));
                     if (assignmentsProp == null)
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
 
                     string NRAEnclosure = null;
@@ -411,7 +410,7 @@ namespace Jalranix.DrxData.DrxDeu
                     DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNRASubdivisionDIN277_2016), assignmentsProp, pString);
                 }
 
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
         }
 
@@ -425,13 +424,13 @@ namespace Jalranix.DrxData.DrxDeu
             //Check null
             if (context == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxPropertyArrayArray props = context.Properties;
             if (props == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             // init data
@@ -447,7 +446,7 @@ namespace Jalranix.DrxData.DrxDeu
             {
                 props.getPropertyArray(ref propertyParameters, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom));
                 if ((propertyParameters != null)
-                     && (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditEnclosure), propertyParameters) == ResultStatus.eOk))
+                     && (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditEnclosure), propertyParameters) == ResultStatus.kOk))
                 {
                     // Converts into a local and then assigns, so mRoomEnclosure is always
                     // overwritten here, with the default if conversion fails.
@@ -461,12 +460,12 @@ namespace Jalranix.DrxData.DrxDeu
                 if (propertyParameters != null)
                 {
 
-                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditAreaTypeDIN277_2016), propertyParameters) == ResultStatus.eOk)
+                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditAreaTypeDIN277_2016), propertyParameters) == ResultStatus.kOk)
                     {
                         mAreaTypeDIN277_2016 = str;
                     }
 
-                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditNRASubdivisionDIN277_2016), propertyParameters) == ResultStatus.eOk)
+                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditNRASubdivisionDIN277_2016), propertyParameters) == ResultStatus.kOk)
                     {
                         mNRASubdivisionDIN277_2016 = str;
                     }
@@ -478,7 +477,7 @@ namespace Jalranix.DrxData.DrxDeu
                 // parameter editor are never copied back into this object.
                 props.getPropertyArray(ref propertyParameters, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup));
                 if ((propertyParameters != null)
-                     && (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAEnclosure), propertyParameters) == ResultStatus.eOk))
+                     && (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAEnclosure), propertyParameters) == ResultStatus.kOk))
                 {
                     // Converts straight into the field, so a null string or a missing resource
                     // manager still resets the enclosure to the default before the method returns.
@@ -490,24 +489,24 @@ namespace Jalranix.DrxData.DrxDeu
                 props.getPropertyArray(ref propertyParameters, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup));
                 if (propertyParameters != null)
                 {
-                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentEnclosure), propertyParameters) == ResultStatus.eOk)
+                    if (DrxPropertyStringList.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentEnclosure), propertyParameters) == ResultStatus.kOk)
                     {
                         convertStringToRoomEnclosure(str, ref mRoomEnclosure);
                     }
 
-                    if (DrxPropertyString.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentAreaTypeDIN277_2016), propertyParameters) == ResultStatus.eOk)
+                    if (DrxPropertyString.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentAreaTypeDIN277_2016), propertyParameters) == ResultStatus.kOk)
                     {
                         mAreaTypeDIN277_2016 = str;
                     }
 
-                    if (DrxPropertyString.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNRASubdivisionDIN277_2016), propertyParameters) == ResultStatus.eOk)
+                    if (DrxPropertyString.getPropertyValue(ref str, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNRASubdivisionDIN277_2016), propertyParameters) == ResultStatus.kOk)
                     {
                         mNRASubdivisionDIN277_2016 = str;
                     }
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -520,27 +519,27 @@ namespace Jalranix.DrxData.DrxDeu
         {
             if (propertyModified == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             if (propertyModified.Parent == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             if (propertyModified.Parent.Parent == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             if (propertyModified.Parent.Parent.DataGridView == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
 
             // The group name is fetched but not used, and this method makes no changes to the
             // data.
             string CategoryRoomAssignmentGroup = getPropertyGroupName();
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -552,7 +551,7 @@ namespace Jalranix.DrxData.DrxDeu
         public override ResultStatus importParameter(int parameterType, object parameterValue)
         {
             // eNotDone signals that no parameter type is imported into this data.
-            return ResultStatus.eNotDone; // do nothing
+            return ResultStatus.kNotModified; // do nothing
         }
 
         public string AreaTypeDIN277_2016
@@ -579,14 +578,14 @@ namespace Jalranix.DrxData.DrxDeu
 
         public static ResultStatus convertRoomEnclosureToString(RoomEnclosure fromRoomEnclosure, ref string toStr)
         {
-            DrxResourceManager resMn = DrxResourceManagerProvider.getResourceManager(Modules.DEU);
+            DrxResourceManager resMn = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (resMn == null)
             {
-                return ResultStatus.eInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             // Any value other than Special, including Regular and any undefined enum value, is
             // written as the regular-case text.
-            if (fromRoomEnclosure == RoomEnclosure.Special)
+            if (fromRoomEnclosure == RoomEnclosure.kSpecialCaseS)
             {
                  toStr = resMn.getString("ParamRoomAssignmentsEnclosureSpecialCaseSDIN277-2016");
             }
@@ -595,7 +594,7 @@ namespace Jalranix.DrxData.DrxDeu
                 toStr = resMn.getString("ParamRoomAssignmentsEnclosureRegularCaseRDIN277-2016");
             }           
            
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
 
@@ -606,32 +605,32 @@ namespace Jalranix.DrxData.DrxDeu
             // Regular and still returns eOk; only a missing resource manager or a null string
             // gives eInvalidArguments.
             toRoomEnclosure = default(RoomEnclosure);
-            Culture cultureLang = Culture.DE; 
+            Culture cultureLang = Culture.kGerman; 
             do
             {
-                DrxResourceManager resMn = DrxResourceManagerProvider.getProjectResourceManager(Modules.DEU, DrxUtil.getCommonAssembly(), cultureLang);
+                DrxResourceManager resMn = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculationInternational, DrxUtil.getCommonAssembly(), cultureLang);
                 if (resMn == null)
                 {
-                    return ResultStatus.eInvalidArguments;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 // This check is inside the loop, but fromStr never changes, so a null string fails
                 // on the first pass, after the first resource manager has been fetched.
                 if (fromStr == null)
                 {
-                    return ResultStatus.eInvalidArguments;
+                    return ResultStatus.kInvalidInput;
                 }
                 // Comparison is culture-sensitive CompareTo against the resource text, so the
                 // dialog value must match the resource string exactly as the picklist produced it.
                 if (fromStr.CompareTo(resMn.getString("ParamRoomAssignmentsEnclosureRegularCaseRDIN277-2016")) == 0)
                 {
-                    toRoomEnclosure = RoomEnclosure.Regular;
+                    toRoomEnclosure = RoomEnclosure.kRegularCaseR;
                     break;
                 }
                 
                 if (fromStr.CompareTo(resMn.getString("ParamRoomAssignmentsEnclosureSpecialCaseSDIN277-2016")) == 0)
                 {
-                    toRoomEnclosure = RoomEnclosure.Special;
+                    toRoomEnclosure = RoomEnclosure.kSpecialCaseS;
                     break;
                 }
                 // No match under this culture: try the next one. Values stored in any culture
@@ -639,10 +638,10 @@ namespace Jalranix.DrxData.DrxDeu
                 // language still converts under another.
                 cultureLang++;
             }
-            while (cultureLang < Culture.ENGLISH_INDIFFERENT);
+            while (cultureLang < Culture.kNeutral);
 
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         protected string getPropertyGroupName()
