@@ -26,6 +26,21 @@ namespace Jalranix.RrxDataManagers
 		{
 		}
 
+		/// <summary>
+		/// The workbook output runs through Excel automation, which is outside code; the format
+		/// strings start empty.
+		/// </summary>
+		public virtual void initData()
+		{
+			sFormatLength = string.Empty;
+			sFormatArea = string.Empty;
+		}
+
+		public virtual ResultStatus doRoomQntOutput(string xltFile, RrxRoomQuantityCalculationStyle style)
+		{
+			return ResultStatus.kNotImplementable;
+		}
+
 		public virtual string getOutputFullPath()
 		{
 			// The result is the export path, then Excel\VOB\, then a folder for the UI culture. No

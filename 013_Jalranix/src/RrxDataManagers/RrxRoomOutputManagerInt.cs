@@ -17,6 +17,21 @@ namespace Jalranix.RrxDataManagers
         public RrxRoomOutputManagerInt()
         {
         }
+        /// <summary>
+        /// The workbook output runs through Excel automation, which is outside code; the format
+        /// strings start empty.
+        /// </summary>
+        public virtual void initData()
+        {
+            sFormatLength = string.Empty;
+            sFormatArea = string.Empty;
+        }
+
+        public virtual ResultStatus doRoomQntOutput(string xltFile, RrxRoomQuantityCalculationStyle style)
+        {
+            return ResultStatus.kNotImplementable;
+        }
+
         public virtual string getOutputFullPath()
         {
             // Builds ExportPath + "Excel\International\" + a folder per UI culture, e.g.

@@ -196,6 +196,14 @@ namespace Jalranix.RrxUi
             return ResultStatus.kOk;
         }
 
+        /// <summary>Reconnects the properties to their cells in single-edit list mode.</summary>
+        public ResultStatus update()
+        {
+            if (mPropertyArrayArray.EditMode == EditMode.kListSingleEdit)
+                mPropertyArrayArray.connectToControl(this);
+            return ResultStatus.kOk;
+        }
+
         public void parentShown()
         {
             mbOnSelectionChanged = false;
