@@ -199,7 +199,7 @@ namespace Jalranix.RrxUi
         /// <summary>Reconnects the properties to their cells in single-edit list mode.</summary>
         public ResultStatus update()
         {
-            if (mPropertyArrayArray.EditMode == EditMode.kListSingleEdit)
+            if (mPropertyArrayArray.EditMode == Jalranix.RrxEnums.EditMode.kListSingleEdit)
                 mPropertyArrayArray.connectToControl(this);
             return ResultStatus.kOk;
         }
