@@ -22,7 +22,7 @@ namespace Jalranix.RrxApplication
         {
             // The command registers under the FoodAndPlacement project; the base init is expected
             // to call run().
-            return base.init(RrxEnums.Projects.kFoodAndPlacement, commandData, ref message, elements);
+            return base.init(RrxEnums.Projects.kRoomBook, commandData, ref message, elements);
         }
 
         /*****************************************************************************************/

@@ -19,7 +19,7 @@ namespace Jalranix.RrxApplication
     {
         public virtual Autodesk.Revit.UI.Result Execute(Autodesk.Revit.UI.ExternalCommandData commandData, ref string message, Autodesk.Revit.DB.ElementSet elements)
         {
-            return base.init(RrxEnums.Projects.kFoodAndPlacement, commandData, ref message, elements);
+            return base.init(RrxEnums.Projects.kRoomBook, commandData, ref message, elements);
         }
         public override Autodesk.Revit.UI.Result run()
         {

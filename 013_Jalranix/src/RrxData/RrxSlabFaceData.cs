@@ -55,7 +55,7 @@ namespace Jalranix.RrxData
             RxDbp.RrxPropertyArray pArray = null;
 
             if (properties == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             //context menu
             createContextMenu(properties);
@@ -70,7 +70,7 @@ namespace Jalranix.RrxData
     11,
     2, true);
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         // dialog data and elements interaction
@@ -79,7 +79,7 @@ namespace Jalranix.RrxData
             RxDbp.RrxPropertyArray pArray = null;
 
             if (properties == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             properties.beginSetingData(this, bAdd, 1);
             properties.getPropertyArray(ref pArray, RxCmnUi.RrxUiStringResources.getString(RxCmnUi.RrxUiStringResources.EStrings.kFloorSurface_PropGroup));
@@ -87,14 +87,14 @@ namespace Jalranix.RrxData
             if (pArray != null)
                 setDataToDialog(pArray, bAdd);
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         public override RxCmnEnums.ResultStatus getDataFromDialog(RxDbp.RrxPropertyArrayArray properties)
         {
             RxDbp.RrxPropertyArray pArray = null;
             if (properties == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             properties.beginGettingData(this);
             properties.getPropertyArray(ref pArray, RxCmnUi.RrxUiStringResources.getString(RxCmnUi.RrxUiStringResources.EStrings.kFloorSurface_PropGroup));
@@ -102,19 +102,19 @@ namespace Jalranix.RrxData
             if (pArray != null)
                 getDataFromDialog(pArray);
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         public override RxCmnEnums.ResultStatus onPropertyModified(RxDbp.RrxPropertyBase propertyModified)
         {
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         public override RxCmnEnums.ResultStatus highlight(Object obj)
         {
             base.highlight(obj);
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         //copyFrom
@@ -157,7 +157,7 @@ namespace Jalranix.RrxData
         /// </summary>
         public static RxCmnEnums.ResultStatus createManualSubareas(RxCmnUtils.RrxArray subAreas, Autodesk.Revit.DB.ElementArray elems, RxDbp.RrxPropertyString propertyName, RxCmnEnums.RoomSurfaceType roomSurfaceType, RxCmnUtils.RrxArray newDataArray, ref int itemCount)
         {
-            RxCmnEnums.ResultStatus status = RxCmnEnums.ResultStatus.kRrxSuccess;
+            RxCmnEnums.ResultStatus status = RxCmnEnums.ResultStatus.kOk;
 
             // The temporary element list is created before the argument checks, so the early
             // returns below still dispose it through the using block.
@@ -176,9 +176,9 @@ namespace Jalranix.RrxData
                 Autodesk.Revit.DB.Architecture.Room room = null;
 
                 if (elems == null)
-                    return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                    return RxCmnEnums.ResultStatus.kInvalidInput;
                 if (newDataArray == null)
-                    return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                    return RxCmnEnums.ResultStatus.kInvalidInput;
 
                 if (parentSubArray != null && parentSubArray.ParentData != null)
                 {
@@ -286,7 +286,7 @@ namespace Jalranix.RrxData
                     profileElements = new List<Autodesk.Revit.DB.ElementArray>();
                     rings = new List<RxCmnGe.RrxGeRing>();
                     //try to detect
-                    if (RxDm.RrxContourDetectionManager.instance().filterCurveCountours(addAsQuantityElements, profileElements, rings) == RxCmnEnums.ResultStatus.kRrxSuccess)
+                    if (RxDm.RrxContourDetectionManager.instance().filterCurveCountours(addAsQuantityElements, profileElements, rings) == RxCmnEnums.ResultStatus.kOk)
                     {
                         if (rings.Count > 0)
                         {
@@ -380,22 +380,22 @@ namespace Jalranix.RrxData
                     RxDbp.RrxPropertyString propertyName, RxCmnUtils.RrxArray newDataArray, RxCmnUtils.RrxArray touchingProfile,
                     bool bSetQuantityId, ref RrxFloorSlabSurfaceSubareaData floorSlabSurfaceSubareaData)
         {
-            RxCmnEnums.ResultStatus status = RxCmnEnums.ResultStatus.kRrxSuccess;
+            RxCmnEnums.ResultStatus status = RxCmnEnums.ResultStatus.kOk;
             RrxFloorSlabSurfaceSubareaData data;
             RrxRoomQuantityData parentOwnerQuantityData;
             RrxFloorSlabSurfaceSubareaData templateData;
             RrxStandardData standardData = null;
             var scheduleCalculationOptions = RrxDataManagers.RrxRoomQuantityCalculationManager.instance().CalculationOptions;
 
-            status = RxCmnEnums.ResultStatus.kRrxSuccess;
+            status = RxCmnEnums.ResultStatus.kOk;
             standardData = null;
 
             // pElem is null possible if surfaceType == RrxCmnEnums.SurfaceType.kSurfacegenericElement, make sure not to call it with null pElem
             if (eSurfaceType != RxCmnEnums.SurfaceType.kSurfacegenericElement && pElem == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             if (subAreas == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             // Without an explicit parent, the parent is taken from the first existing sub-area. An
             // empty list gives kRrxErrorCalculation, and a first entry of another type gives
@@ -403,15 +403,15 @@ namespace Jalranix.RrxData
             if (parentData == null)
             {
                 if (subAreas.size() == 0)
-                    return RxCmnEnums.ResultStatus.kRrxErrorCalculation;
+                    return RxCmnEnums.ResultStatus.kError;
                 templateData = subAreas.getAt(0) as RrxFloorSlabSurfaceSubareaData;
 
                 if (templateData == null)
-                    return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                    return RxCmnEnums.ResultStatus.kInvalidInput;
 
                 parentData = templateData.ParentData;
                 if (parentData == null)
-                    return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                    return RxCmnEnums.ResultStatus.kInvalidInput;
             }
 
             // The owner room quantity data supplies the next surface id, so a parent without an
@@ -419,7 +419,7 @@ namespace Jalranix.RrxData
             parentOwnerQuantityData = parentData.getOwnerRoomQuantityData();
 
             if (parentOwnerQuantityData == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             if (floorSlabSurfaceSubareaData == null)
             {
@@ -538,7 +538,7 @@ namespace Jalranix.RrxData
             // receives kRrxInvalidArg, even though the update has already been applied.
             RxCmnEnums.ResultStatus retStatus = base.update(surfaceData, bUpdateArea, bUpdateSubareas, surfaceMap);
 
-            return ((slabsurfaceData != null) ? retStatus : RxCmnEnums.ResultStatus.kRrxInvalidArg);
+            return ((slabsurfaceData != null) ? retStatus : RxCmnEnums.ResultStatus.kInvalidInput);
         }
 
 
@@ -550,7 +550,7 @@ namespace Jalranix.RrxData
             RxCmnEnums.ResultStatus status = base.validateData();
             RrxFloorSlabSurfaceSubareaData fsData;
 
-            if (status != RxCmnEnums.ResultStatus.kRrxSuccess)
+            if (status != RxCmnEnums.ResultStatus.kOk)
                 return status;
 
             if ((fsData = getSubAreaAutomaticMain() as RrxFloorSlabSurfaceSubareaData) != null)
@@ -558,7 +558,7 @@ namespace Jalranix.RrxData
                 mdArea = fsData.Area;
             }
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -572,13 +572,13 @@ namespace Jalranix.RrxData
             Autodesk.Revit.DB.UV insidePoint;
 
             if (location == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             if (direction == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             if (baseElement == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             // The exact type is compared, so classes derived from ModelLine or ModelArc take the
             // profile path.
@@ -591,11 +591,11 @@ namespace Jalranix.RrxData
                 double elevation = 0.0;
 
                 if (profile == null)
-                    return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                    return RxCmnEnums.ResultStatus.kInvalidInput;
 
                 insidePoint = profile.pointInsideProfile();
                 if (insidePoint == null)
-                    return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                    return RxCmnEnums.ResultStatus.kInvalidInput;
 
                 Autodesk.Revit.DB.Level level = null;
                 RxCmnUtils.RrxUtil.getLevel(baseElement, ref level);
@@ -610,7 +610,7 @@ namespace Jalranix.RrxData
                 // level and never from the profile.
                 location = new Autodesk.Revit.DB.XYZ(insidePoint.U, insidePoint.V, elevation);
 
-                return RxCmnEnums.ResultStatus.kRrxFinished;
+                return RxCmnEnums.ResultStatus.kOk;
             }
         }
 
@@ -619,7 +619,7 @@ namespace Jalranix.RrxData
 
             base.adjustQuantityParameters();
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         //export from structures
@@ -633,10 +633,10 @@ namespace Jalranix.RrxData
             double depth = 0.0, width = 0.0, diameter = 0.0;
 
             if (exportToScheduleElement == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             if (schedulerParameterManager == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             if (fsSData != null)
             {
@@ -650,7 +650,7 @@ namespace Jalranix.RrxData
             schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kWallDepth, depth);
             schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kWallDiameter, diameter);
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         //Dispose
@@ -755,7 +755,7 @@ namespace Jalranix.RrxData
             RxDbp.RrxPropertyArray pArray = null;
 
             if (properties == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             //context menu
             createContextMenu(properties);
@@ -776,7 +776,7 @@ namespace Jalranix.RrxData
                 RxDbp.RrxPropertyFloat.createProperty(RxCmnUi.RrxUiStringResources.getString(RxCmnUi.RrxUiStringResources.EStrings.kFloorSurface_PropThresholdArea), pArray, 5, RxCmnEnums.Units.kUnitM2, true);
             }
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         // dialog data and elements interaction
@@ -787,7 +787,7 @@ namespace Jalranix.RrxData
             using (RxDbp.RrxPropertyParameters pParam = new RxDbp.RrxPropertyParameters())
             {
                 if (properties == null)
-                    return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                    return RxCmnEnums.ResultStatus.kInvalidInput;
 
                 // The base call starts the data setting and fills the common fields. Only after
                 // that is the threshold value written into the group.
@@ -797,37 +797,37 @@ namespace Jalranix.RrxData
                 // A missing property group is not an error here. The base fields have already been
                 // set at this point.
                 if (pArray == null)
-                    return RxCmnEnums.ResultStatus.kRrxSuccess;
+                    return RxCmnEnums.ResultStatus.kOk;
 
                 pParam.setFloatValue(this.mdThresholdArea, bAdd, true, false, null);
                 RxDbp.RrxPropertyBase.setPropertyValue(RxCmnUi.RrxUiStringResources.getString(RxCmnUi.RrxUiStringResources.EStrings.kFloorSurface_PropThresholdArea), pArray, pParam);
 
             } // end using (pParam = new RxDbp.RrxPropertyParameters())
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         public override RxCmnEnums.ResultStatus getDataFromDialog(RxDbp.RrxPropertyArrayArray properties)
         {
 
             if (properties == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             base.getDataFromDialog(properties);
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         public override RxCmnEnums.ResultStatus onPropertyModified(RxDbp.RrxPropertyBase propertyModified)
         {
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         public override RxCmnEnums.ResultStatus highlight(Object obj)
         {
             base.highlight(obj);
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
         #endregion
 
@@ -847,7 +847,7 @@ namespace Jalranix.RrxData
             // The threshold area is adjusted as an m² quantity after the base parameters.
             RrxSurfaceBaseData.adjustQuantityParameters(ref this.mdThresholdArea, RxCmnEnums.Units.kUnitM2);
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         public double ThresholdArea
@@ -868,10 +868,10 @@ namespace Jalranix.RrxData
             double depth = 0.0, width = 0.0, diameter = 0.0;
             
             if (exportToScheduleElement == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             if (schedulerParameterManager == null)
-                return RxCmnEnums.ResultStatus.kRrxInvalidArg;
+                return RxCmnEnums.ResultStatus.kInvalidInput;
 
             if (fsSData != null)
             {
@@ -888,7 +888,7 @@ namespace Jalranix.RrxData
             // by the slab export.
             schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kWallThresholdArea, mdThresholdArea);
 
-            return RxCmnEnums.ResultStatus.kRrxSuccess;
+            return RxCmnEnums.ResultStatus.kOk;
         }
 
         //Dispose

@@ -549,7 +549,7 @@ namespace Jalranix.RrxData
         )
         {
             RrxResourceManager resourceManager =
-                RrxResourceManagerProvider.getResourceManager(Modules.kModuleA);
+                RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             bool bRowDeletable = true;
 
             if (propertyArrayArray == null)
@@ -656,7 +656,7 @@ namespace Jalranix.RrxData
             var roomQuantityData = getOwnerRoomQuantityData();
             var surfaceData = getOwnerSurfaceData();
 
-            RrxResourceManager roomBookStringResources = RrxResourceManagerProvider.getResourceManager(Modules.kModuleD);
+            RrxResourceManager roomBookStringResources = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             Level level = null;
             string roomName = null;
             RrxQuantityIdData quantityIdData = null;

@@ -854,7 +854,7 @@ namespace Jalranix.RrxData
         /// </summary>
         protected ResultStatus createContextMenu(RrxPropertyArrayArray propertyArrayArray)
         {
-          RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kControl);
+          RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
           bool flag = true;
           if (propertyArrayArray == null || propertyArrayArray.DataGridView == null || resourceManager == null)
             return ResultStatus.kInvalidInput;

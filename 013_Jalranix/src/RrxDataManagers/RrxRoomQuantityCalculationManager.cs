@@ -335,7 +335,7 @@ namespace Jalranix.RrxDataManagers
         {
             using (RrxAlgorithmRoomQuantityCalculation roomQuantityCalculationAlgorithm = new RrxAlgorithmRoomQuantityCalculation())
             {
-                RrxResourceManager projectResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kSceneGraph);
+                RrxResourceManager projectResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
                 RrxAlgorithmCustom algorithmCustom = null;
                 string roomGroup = null;
                 string roomSep = null;

@@ -167,7 +167,7 @@ namespace Jalranix.RrxDataManagers
         private void initParameterDefinitions()
         {
             // The return value is dropped, so the call only matters for its side effects.
-            RrxResourceManagerProvider.getProjectResourceManager(Jalranix.RrxEnums.Modules.kRoomPublic);
+            RrxResourceManagerProvider.getProjectResourceManager(Jalranix.RrxEnums.Modules.kRrxBase_Project);
             Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
             if (pGroup != null)
             {

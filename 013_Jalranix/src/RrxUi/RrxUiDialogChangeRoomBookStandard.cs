@@ -336,7 +336,7 @@ namespace Jalranix.RrxUi
 
                 // Only the second command link takes the new standard and the checkbox value. Any
                 // other result leaves the old standard in place.
-                if (localResult == TaskDialogButtons.kCommandLink2)
+                if (localResult == TaskDialogButtons.kOption2)
                 {
                     string sName = mComboBoxStandard.Text;
                     msStandardName = sName;

@@ -161,6 +161,34 @@ namespace Jalranix.RrxUi
 
         
 
+        #region Constructor
+
+        /// <summary>
+        /// The dialog edits the calculation style dictionary through its properties data editor; if setup
+        /// throws, the partly built form is disposed before the exception is rethrown. (Written
+        /// from the callers and the other families' properties dialogs: the decompiled class came
+        /// without a constructor.)
+        /// </summary>
+        public RrxUiDialogPropertiesCalculationStyle(RrxIFormatQuantityData prompt)
+            : base("PropertiesCalculationStyle", prompt)
+        {
+            try
+            {
+                InitializeComponent();
+                dlgPropsData = new RrxUiDialogPropertiesData(this, this);
+                dlgPropsData.setDialogControls(OK, Cancel, Help, mComboBoxFamily, mComboBoxType,
+                                               mButtonLoad, mButtonDuplicate, mButtonRename, mButtonDelete,
+                                               mDataGridView);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
+        #endregion
+
         #region RrxUiDialog region
 
         public override void doHighlight(Object obj)
@@ -319,7 +347,7 @@ namespace Jalranix.RrxUi
 
         public override void setDataToDialog()
         {
-            RrxResourceManager resourceManagerC = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kC);
+            RrxResourceManager resourceManagerC = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kRoomQuantities);
 
             if (resourceManagerC != null)
             {
@@ -390,7 +418,7 @@ namespace Jalranix.RrxUi
 
         public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kC);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kRoomQuantities);
 
             if (resourceManager != null)
             {
@@ -415,12 +443,12 @@ namespace Jalranix.RrxUi
             if (dlgPropsData != null)
                 return dlgPropsData.getCurrentData(ref data);
 
-            return RrxEnums.ResultStatus.kOK;
+            return RrxEnums.ResultStatus.kOk;
         }
 
         public virtual RrxEnums.ResultStatus startSubdialog(object value)
         {
-            RrxEnums.ResultStatus result = RrxEnums.ResultStatus.kOK;
+            RrxEnums.ResultStatus result = RrxEnums.ResultStatus.kOk;
 
             RrxPropertyBase propertyBase = value as RrxPropertyBase;
             if (propertyBase != null)
@@ -490,13 +518,13 @@ namespace Jalranix.RrxUi
 
         public virtual RrxEnums.ResultStatus onPropertyEvent(System.Windows.Forms.Control ctrl, object obj, RrxEnums.PropertyEvent propEvent, ref object result)
         {
-            RrxResourceManager resourceManagerC = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kC);
+            RrxResourceManager resourceManagerC = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kRoomQuantities);
             if (resourceManagerC == null)
                 return RrxEnums.ResultStatus.kInvalidData;
 
-            RrxEnums.ResultStatus res = RrxEnums.ResultStatus.kOK;
+            RrxEnums.ResultStatus res = RrxEnums.ResultStatus.kOk;
 
-            if (propEvent == RrxEnums.PropertyEvent.kValueChanged)
+            if (propEvent == RrxEnums.PropertyEvent.kPropertyModified)
             {
                 RrxPropertyBase propertyCheckBox = obj as RrxPropertyBase;
 
@@ -573,7 +601,7 @@ namespace Jalranix.RrxUi
                                                                                        resourceManagerC.getString("TaskDialog_Title_EnableGenerateProjectData"),
                                                                                        resourceManagerC.getString("WARNING_EnableGenerateProjectData"),
                                                                                        null,
-                                                                                       RrxEnums.TaskDialogButtons.kCommandLink2,
+                                                                                       RrxEnums.TaskDialogButtons.kOption2,
                                                                                        resourceManagerC.getString("Task_Dialog_ContinueAndEnableGenerateProjectData"),
                                                                                        resourceManagerC.getString("Task_Dialog_ContinueAndEnableGenerateProjectDataDetailed"),
                                                                                        resourceManagerC.getString("Task_Dialog_ReturnAndDisableGenerateProjectData"),
@@ -582,7 +610,7 @@ namespace Jalranix.RrxUi
                                                                                        null,
                                                                                        null,
                                                                                        null,
-                                                                                       RrxEnums.TaskDialogButtons.kCancel) == RrxEnums.TaskDialogButtons.kCommandLink1)
+                                                                                       RrxEnums.TaskDialogButtons.kCancel) == RrxEnums.TaskDialogButtons.kOption1)
                             {
                                 bReadOnly = false;
                             }
@@ -590,7 +618,7 @@ namespace Jalranix.RrxUi
                             {
                                 // When the user declines, kCanceledOperation is returned so the
                                 // caller can undo the check box change.
-                                res = RrxEnums.ResultStatus.kCanceledOperation;
+                                res = RrxEnums.ResultStatus.kTransactionAborted;
 
                                 bIncludeExportScheduleFlags = false;
                             }
@@ -624,7 +652,7 @@ namespace Jalranix.RrxUi
 
                 disableSkipCalculation();
             }
-            else if (propEvent == RrxEnums.PropertyEvent.kValueSet)
+            else if (propEvent == RrxEnums.PropertyEvent.kPropertyDialogComboBoxTypeChanged)
             {
                 // A newly set value reloads the style, clears the skip option and makes Compute
                 // available again; results and output are enabled only when the stored results are
@@ -678,7 +706,7 @@ namespace Jalranix.RrxUi
             // This editor exposes no sub-objects.
             dataArr = null;
 
-            return RrxEnums.ResultStatus.kOK;
+            return RrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -688,7 +716,7 @@ namespace Jalranix.RrxUi
         {
             RrxIDataProperties data = null;
 
-            if (getCurrentData(ref data) != RrxEnums.ResultStatus.kOK)
+            if (getCurrentData(ref data) != RrxEnums.ResultStatus.kOk)
                 return null;
 
             RrxRoomQuantityCalculationStyle roomQuant = data as RrxRoomQuantityCalculationStyle;
@@ -704,7 +732,7 @@ namespace Jalranix.RrxUi
 
         protected void updateTemplateState()
         {
-            RrxResourceManager resourceManagerC = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kC);
+            RrxResourceManager resourceManagerC = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kRoomQuantities);
 
             if (resourceManagerC != null)
             {
@@ -748,7 +776,7 @@ namespace Jalranix.RrxUi
                                 else if (roomQuantityStyle.OutputType == RrxRoomQuantityCalculationStyle.EOutputType.kQTO)
                                     propertyMultiple.setCurrentProperty("Template_QTO");
 
-                                mDataGridView.setStatus(propertyMultiple, RrxEnums.PropertyStatus.kEnabled, bReadOnly);
+                                mDataGridView.setStatus(propertyMultiple, RrxEnums.PropertyStatus.kUiReadOnly, bReadOnly);
 
                                 // sketch generation state follows the output type and the template
                                 RrxPropertyCheckBox propertyCheckBox = propertyArray2.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropOutputIncludeSketch)) as RrxPropertyCheckBox;
@@ -761,7 +789,7 @@ namespace Jalranix.RrxUi
                                     if (roomQuantityStyle.OutputType == RrxRoomQuantityCalculationStyle.EOutputType.kExcel)
                                         bReadOnly = (roomQuantityStyle.OutputTemplate == resourceManagerC.getString("EXCEL_NoTemplate")) ? false : bReadOnly;
 
-                                    mDataGridView.setStatus(propertyCheckBox, RrxEnums.PropertyStatus.kEnabled, bReadOnly);
+                                    mDataGridView.setStatus(propertyCheckBox, RrxEnums.PropertyStatus.kUiReadOnly, bReadOnly);
                                 }
                             }
                         }
@@ -776,7 +804,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         protected void updateExportToScheduleFlagsState(bool bReadOnly)
         {
-            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kC);
+            RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kRoomQuantities);
             if (resourceManager != null)
             {
                 if (dlgPropsData != null && string.IsNullOrEmpty(dlgPropsData.CurrentTypeName))
@@ -803,32 +831,32 @@ namespace Jalranix.RrxUi
                             RrxPropertyCheckBox propertyCheckBox = propertyArray3.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleWall)) as RrxPropertyCheckBox;
                             if (propertyCheckBox != null)
                             {
-                                mDataGridView.setStatus(propertyCheckBox, RrxEnums.PropertyStatus.kEnabled, bReadOnly);
+                                mDataGridView.setStatus(propertyCheckBox, RrxEnums.PropertyStatus.kUiReadOnly, bReadOnly);
 
                                 RrxPropertyCheckBox propertyCheckBoxFloor = propertyArray3.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleFloor)) as RrxPropertyCheckBox;
 
                                 if (propertyCheckBoxFloor != null)
                                 {
-                                    mDataGridView.setStatus(propertyCheckBoxFloor, RrxEnums.PropertyStatus.kEnabled, bReadOnly);
+                                    mDataGridView.setStatus(propertyCheckBoxFloor, RrxEnums.PropertyStatus.kUiReadOnly, bReadOnly);
                                     RrxPropertyCheckBox propertyCheckBoxCeiling = propertyArray3.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleCeiling)) as RrxPropertyCheckBox;
 
                                     if (propertyCheckBoxCeiling != null)
                                     {
-                                        mDataGridView.setStatus(propertyCheckBoxCeiling, RrxEnums.PropertyStatus.kEnabled, bReadOnly);
+                                        mDataGridView.setStatus(propertyCheckBoxCeiling, RrxEnums.PropertyStatus.kUiReadOnly, bReadOnly);
                                         RrxPropertyCheckBox propertyCheckBoxRoomCircumference = propertyArray3.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleRoomCircumference)) as RrxPropertyCheckBox;
 
                                         if (propertyCheckBoxRoomCircumference != null)
                                         {
-                                            mDataGridView.setStatus(propertyCheckBoxRoomCircumference, RrxEnums.PropertyStatus.kEnabled, bReadOnly);
+                                            mDataGridView.setStatus(propertyCheckBoxRoomCircumference, RrxEnums.PropertyStatus.kUiReadOnly, bReadOnly);
                                             RrxPropertyCheckBox propertyCheckBoxFurnitureObjects = propertyArray3.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleFurnitureObjects)) as RrxPropertyCheckBox;
 
                                             if (propertyCheckBoxFurnitureObjects != null)
                                             {
-                                                mDataGridView.setStatus(propertyCheckBoxFurnitureObjects, RrxEnums.PropertyStatus.kEnabled, bReadOnly);
+                                                mDataGridView.setStatus(propertyCheckBoxFurnitureObjects, RrxEnums.PropertyStatus.kUiReadOnly, bReadOnly);
                                                 RrxPropertyCheckBox rendering = propertyArray3.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToScheduleAllRoomQuantities)) as RrxPropertyCheckBox;
                                                 if (rendering != null)
                                                 {
-                                                    mDataGridView.setStatus(rendering, RrxEnums.PropertyStatus.kEnabled, bReadOnly);
+                                                    mDataGridView.setStatus(rendering, RrxEnums.PropertyStatus.kUiReadOnly, bReadOnly);
                                                 }
                                             }
                                         }
@@ -926,7 +954,7 @@ namespace Jalranix.RrxUi
 
                 if (propertyButton != null)
                 {
-                    mDataGridView.setStatus(propertyButton, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                    mDataGridView.setStatus(propertyButton, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                     propertyArray = null;
 
@@ -938,61 +966,61 @@ namespace Jalranix.RrxUi
 
                         if (propertyCheckBoxWall != null)
                         {
-                            mDataGridView.setStatus(propertyCheckBoxWall, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                            mDataGridView.setStatus(propertyCheckBoxWall, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                             RrxPropertyBase propertyCheckBoxFloor = propertyArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRangeType_PropCalculateFloor)) as RrxPropertyBase;
 
                             if (propertyCheckBoxFloor != null)
                             {
-                                mDataGridView.setStatus(propertyCheckBoxFloor, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                                mDataGridView.setStatus(propertyCheckBoxFloor, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                                 RrxPropertyBase propertyCheckBoxCeiling = propertyArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRangeType_PropCalculateCeiling)) as RrxPropertyBase;
 
                                 if (propertyCheckBoxCeiling != null)
                                 {
-                                    mDataGridView.setStatus(propertyCheckBoxCeiling, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                                    mDataGridView.setStatus(propertyCheckBoxCeiling, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                                     RrxPropertyBase propertyCheckBoxRoomCirc = propertyArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRangeType_PropCalculateRoomCircumference)) as RrxPropertyBase;
 
                                     if (propertyCheckBoxRoomCirc != null)
                                     {
-                                        mDataGridView.setStatus(propertyCheckBoxRoomCirc, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                                        mDataGridView.setStatus(propertyCheckBoxRoomCirc, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                                         RrxPropertyBase propertyCheckBoxFurniture = propertyArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRangeType_PropCalculateFurnitureObjects)) as RrxPropertyBase;
 
                                         if (propertyCheckBoxFurniture != null)
                                         {
-                                            mDataGridView.setStatus(propertyCheckBoxFurniture, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                                            mDataGridView.setStatus(propertyCheckBoxFurniture, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                                             RrxPropertyBase propertyDetailLevel = propertyArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropDetailLevel)) as RrxPropertyBase;
 
                                             if (propertyDetailLevel != null)
                                             {
-                                                mDataGridView.setStatus(propertyDetailLevel, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                                                mDataGridView.setStatus(propertyDetailLevel, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                                                 RrxPropertyBase propertyComputationHeight = propertyArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropComputationHeight)) as RrxPropertyBase;
 
                                                 if (propertyComputationHeight != null)
                                                 {
-                                                    mDataGridView.setStatus(propertyComputationHeight, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                                                    mDataGridView.setStatus(propertyComputationHeight, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                                                     RrxPropertyBase propertyTopCeilingFactor = propertyArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropTopCeilingFactor)) as RrxPropertyBase;
 
                                                     if (propertyTopCeilingFactor != null)
                                                     {
-                                                        mDataGridView.setStatus(propertyTopCeilingFactor, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                                                        mDataGridView.setStatus(propertyTopCeilingFactor, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                                                         RrxPropertyBase propertyConsideredHeightWidth = propertyArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropConsideredHeightWidth)) as RrxPropertyBase;
 
                                                         if (propertyConsideredHeightWidth != null)
                                                         {
-                                                            mDataGridView.setStatus(propertyConsideredHeightWidth, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                                                            mDataGridView.setStatus(propertyConsideredHeightWidth, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                                                             RrxPropertyBase propertyConsiderMaterials = propertyArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropConsiderMaterials)) as RrxPropertyBase;
 
                                                             if (propertyConsiderMaterials != null)
                                                             {
-                                                                mDataGridView.setStatus(propertyConsiderMaterials, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                                                                mDataGridView.setStatus(propertyConsiderMaterials, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                                                                 // special treatment for the overridden structural elements materials
                                                                 RrxStructuralElementsOverrideMaterialsTypeEnumHandleData enumHandleData = new RrxStructuralElementsOverrideMaterialsTypeEnumHandleData();
@@ -1000,7 +1028,7 @@ namespace Jalranix.RrxUi
                                                                 RrxPropertyBase base2 = propertyArray.get(enumHandleData.enumDescription()) as RrxPropertyBase;
                                                                 if (base2 != null)
                                                                 {
-                                                                    mDataGridView.setStatus(base2, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                                                                    mDataGridView.setStatus(base2, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                                                                     propertyArray = null;
 
@@ -1012,7 +1040,7 @@ namespace Jalranix.RrxUi
 
                                                                         if (propertyCheckBoxExportScheduleCheck != null)
                                                                         {
-                                                                            mDataGridView.setStatus(propertyCheckBoxExportScheduleCheck, RrxEnums.PropertyStatus.kEnabled, bGrid);
+                                                                            mDataGridView.setStatus(propertyCheckBoxExportScheduleCheck, RrxEnums.PropertyStatus.kUiReadOnly, bGrid);
 
                                                                             RrxPropertyCheckBox checkBoxExportSchedule = propertyArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropExportToSchedule)) as RrxPropertyCheckBox;
 
@@ -1073,7 +1101,7 @@ namespace Jalranix.RrxUi
         /// <param name="e">event args</param>
         protected virtual void mButtonResults_Click(object sender, EventArgs e)
         {
-            RrxResourceManager resourceManagerC = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kC);
+            RrxResourceManager resourceManagerC = RrxResourceManagerProvider.getResourceManager(RrxEnums.Modules.kRoomQuantities);
 
             // When skipping is possible, the user must confirm reuse of the stored results; the
             // second link or cancel aborts.
@@ -1084,7 +1112,7 @@ namespace Jalranix.RrxUi
                                                                                resourceManagerC.getString("TaskDialog_Title_SkipUpdate"),
                                                                                resourceManagerC.getString("WARNING_SkipUpdate"),
                                                                                null,
-                                                                               RrxEnums.TaskDialogButtons.kCommandLink2,
+                                                                               RrxEnums.TaskDialogButtons.kOption2,
                                                                                resourceManagerC.getString("Task_Dialog_Continue"),
                                                                                resourceManagerC.getString("Task_Dialog_ContinueDetailed"),
                                                                                resourceManagerC.getString("Task_Dialog_Return"),
@@ -1094,7 +1122,7 @@ namespace Jalranix.RrxUi
                                                                                null,
                                                                                null,
                                                                                RrxEnums.TaskDialogButtons.kCancel);
-                if (dialogResult == RrxEnums.TaskDialogButtons.kCommandLink2 || dialogResult == RrxEnums.TaskDialogButtons.kCancel)
+                if (dialogResult == RrxEnums.TaskDialogButtons.kOption2 || dialogResult == RrxEnums.TaskDialogButtons.kCancel)
                     return;
             }
 
@@ -1169,7 +1197,7 @@ namespace Jalranix.RrxUi
             geometryOptions.View.CropBoxActive = geometryOptions.View.CropBoxActive != true;
             geometryOptions.View.CropBoxActive = bCropState;
 
-            return RrxEnums.ResultStatus.kOK;
+            return RrxEnums.ResultStatus.kOk;
         }
 
         void InitializeComponent()

@@ -35,6 +35,16 @@ namespace Jalranix.RrxUi
                                                                 // Helper flags.
         protected bool mbGetCurrentDataFromDialog = true;		// If true, getCurrentData reads from dialog instead of old data. Default: true.
 
+        /// <summary>
+        /// dialog is the dialog whose Data (a dictionary or a persistent data) is edited, editor
+        /// the data properties editor that gets the dialog's property events.
+        /// </summary>
+        public RrxUiDialogPropertiesData(RrxUiDialog dialog, RrxIDataPropertiesEditor editor)
+        {
+            mDialog = dialog;
+            mDataPropertyEditor = editor;
+        }
+
         public virtual void setDataToDialog()
         {
             // Check the required controls.

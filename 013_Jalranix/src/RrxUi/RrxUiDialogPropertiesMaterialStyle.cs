@@ -14,6 +14,34 @@ namespace Jalranix.RrxUi
 {
     public partial class RrxUiDialogPropertiesMaterialStyle : RrxUiDialog, RrxIDataPropertiesEditor
     {
+        #region Constructor
+
+        /// <summary>
+        /// The dialog edits the material style dictionary through its properties data editor; if setup
+        /// throws, the partly built form is disposed before the exception is rethrown. (Written
+        /// from the callers and the other families' properties dialogs: the decompiled class came
+        /// without a constructor.)
+        /// </summary>
+        public RrxUiDialogPropertiesMaterialStyle(RrxIFormatQuantityData prompt)
+            : base("PropertiesMaterialStyle", prompt)
+        {
+            try
+            {
+                InitializeComponent();
+                dlgPropsData = new RrxUiDialogPropertiesData(this, this);
+                dlgPropsData.setDialogControls(OK, Cancel, Help, mComboBoxFamily, mComboBoxType,
+                                               mButtonLoad, mButtonDuplicate, mButtonRename, mButtonDelete,
+                                               mDataGridView);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
+        #endregion
+
         #region Implementation
 
         //===========================================================
@@ -200,7 +228,7 @@ namespace Jalranix.RrxUi
                                 ( mPropertyButton.Name == "_Custom_" ) )
                         {
                             RrxResourceManager resManMat = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
-                            RrxResourceManager resManCmd = RrxResourceManagerProvider.getResourceManager( Modules.kModuleCommands );
+                            RrxResourceManager resManCmd = RrxResourceManagerProvider.getResourceManager( Modules.kRrxBase );
                             if( resManMat == null )
                             {
                                 return ResultStatus.kNotSet;
@@ -260,7 +288,7 @@ namespace Jalranix.RrxUi
         {
             switch( propEvent )
             {
-                case PropertyEvent.kChildState:
+                case PropertyEvent.kPropertyModified:
                     {
                         RrxPropertyBase prop = obj as RrxPropertyBase;
                         if( prop == null )
@@ -277,16 +305,16 @@ namespace Jalranix.RrxUi
                     }
                     break;
 
-                case PropertyEvent.kVisible:
-                case PropertyEvent.kActive:
-                case PropertyEvent.kEnable:
-                case PropertyEvent.kExecute:
+                case PropertyEvent.kPropertyDialogComboBoxFamilyChanged:
+                case PropertyEvent.kPropertyDialogComboBoxTypeChanged:
+                case PropertyEvent.kPropertyDialogButtonDuplicateClick:
+                case PropertyEvent.kPropertyDialogButtonDeleteClick:
                     updateButtonStates();
                     break;
 
                 // Writes the new style name to the rooms collected by kDataChange. With an empty
                 // type name or no collected rooms, nothing is written.
-                case PropertyEvent.kAdd:
+                case PropertyEvent.kPropertyDialogButtonRenameClick:
                     {
                         string familyTypeName = result as string;
                         string family         = mComboBoxFamily.Text;
@@ -307,7 +335,7 @@ namespace Jalranix.RrxUi
                 // Renaming is done in two events: this one collects the rooms that use the old
                 // "family : type" name, and kAdd below writes the new name to them. The room list
                 // is cleared first so rooms from an earlier change are not renamed again.
-                case PropertyEvent.kDataChange:
+                case PropertyEvent.kPropertyDialogButtonClick_BeforeRename:
                     {
                         mRooms.Clear();
                         string familyTypeName = result as string;
@@ -321,7 +349,7 @@ namespace Jalranix.RrxUi
                     }
                     break;
 
-                case PropertyEvent.kRemove:
+                case PropertyEvent.kPropertyDialogButtonClick_BeforeDelete:
                     {
                         // Uses the type shown in the combo box, the one being removed, not the
                         // event result as the other branches do.
@@ -340,7 +368,7 @@ namespace Jalranix.RrxUi
                             string title        = resMan.getString( "TaskDialog_Title_MaterialAlreadyApplied" );
                             string instructions = resMan.getString( "TaskDialog_Instr_MaterialAlreadyApplied" );
                             // Display warning dialog on not allowed removing a Material Style which is already applied to rooms.
-                            RrxUiManager.instance().showTaskDialog_Instruction( RrxUiManager.instance().getCurrentDialog(), title, instructions, TaskDialogButtons.kButtonOK );
+                            RrxUiManager.instance().showTaskDialog_Instruction( RrxUiManager.instance().getCurrentDialog(), title, instructions, TaskDialogButtons.kOk );
                             return ResultStatus.kTransactionAborted;
                         }
                         else

@@ -494,7 +494,7 @@ namespace Jalranix.RrxUi
                         null,
                         null,
                         null,
-                        TaskDialogButtons.kCommandLink1 );
+                        TaskDialogButtons.kOption1 );
                 // Only kYes continues to the material picker. Any other choice, including the
                 // default command link, ends here without opening it.
                 if ( TaskDialogButtons.kYes != result)

@@ -273,7 +273,7 @@ namespace Jalranix.RrxUi
             ref Object result)
         {
 
-            if (Jalranix.RrxEnums.PropertyEvent.kValueChanged == propEvent)
+            if (Jalranix.RrxEnums.PropertyEvent.kPropertyModified == propEvent)
             {
                 // obj is cast straight to the menu enum, so for kValueChanged this editor expects
                 // a menu item value here.
