@@ -6,13 +6,11 @@ namespace Jalranix
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using Autodesk.Revit.DB;
-    using Jalranix.BrxCommon;
     using Jalranix.BrxDataManagers;
     using Jalranix.BrxEnums;
     using Jalranix.BrxData.BrxProperties;
     using Jalranix.BrxUi;
     using Jalranix.BrxUtils;
-    using Jalranix.BrxQuantities;
 
     [Guid("8F4D5729-01ED-467A-8530-B5FBD8EF8B67")]
     public class BrxCurtainWallData : BrxQuantityElementBaseData

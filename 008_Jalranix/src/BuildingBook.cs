@@ -1,7 +1,6 @@
 using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
-using Jalranix.BrxQuantities;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
 using Autodesk.Revit.DB;

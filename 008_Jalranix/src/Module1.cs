@@ -53,7 +53,7 @@ internal partial class Module1
 		(BuiltInParameter)(-1152163)
 	};
 
-	internal static void computeBeamSystemDimensions(BrxBuildingBookCalculationContextData calcContext, ref f.beamSystemCreationData_t beamSysInfo)
+	internal static void computeBeamSystemDimensions(BrxBuildingBookCalculationContextData calcContext, ref d.beamSystemCreationData_t beamSysInfo)
 	{
 		BrxGeometryUtils.getPlaneFromCurves(beamSysInfo.BeamSys.Profile, ref beamSysInfo.ProfilePlane);
 		if (beamSysInfo.ProfilePlane == null)
@@ -138,7 +138,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static void addBeamSystemSubcomponents(BrxBuildingBookCalculationContextData calcContext, ref f.beamSystemCreationData_t beamSysCreateData, BrxElementIdArray beamSystemsIds, BrxQuantityDataArray quantityArray, BrxBeamSystemData newBeamSysData)
+	internal static void addBeamSystemSubcomponents(BrxBuildingBookCalculationContextData calcContext, ref d.beamSystemCreationData_t beamSysCreateData, BrxElementIdArray beamSystemsIds, BrxQuantityDataArray quantityArray, BrxBeamSystemData newBeamSysData)
 	{
 		using (BrxElementIdArray componentIds = new BrxElementIdArray())
 		{
@@ -936,7 +936,7 @@ internal partial class Module1
 		return profile;
 	}
 
-	internal static void computeStairFootprint(h.BrxStairProcessData spd, BrxStairData stairData)
+	internal static void computeStairFootprint(BrxProcessUtils.BrxStairProcessData spd, BrxStairData stairData)
 	{
 		BrxGeProfile footprint = spd.FootprintProfile;
 		if (footprint == null)
@@ -967,7 +967,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static bool computeStairRunsAndLandings(h.BrxStairProcessData spd, ICollection<ElementId> stairRuns, ICollection<ElementId> stairLandings, BrxStairData stairData)
+	internal static bool computeStairRunsAndLandings(BrxProcessUtils.BrxStairProcessData spd, ICollection<ElementId> stairRuns, ICollection<ElementId> stairLandings, BrxStairData stairData)
 	{
 		Tuple<List<CurveLoop>, BrxGeProfile> runs = getStairRunsPathAndProfile(stairRuns);
 		if (runs == null)
@@ -1154,7 +1154,7 @@ internal partial class Module1
 		return true;
 	}
 
-	internal static BrxStairData createSketchedStairData(int index, h.BrxStairProcessData spd, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
+	internal static BrxStairData createSketchedStairData(int index, BrxProcessUtils.BrxStairProcessData spd, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
 	{
 		ICollection<ElementId> references = BrxUtil.getAllElementReferences(spd.StairElement);
 		if (references == null)
@@ -1186,7 +1186,7 @@ internal partial class Module1
 		return stairData;
 	}
 
-	internal static BrxStairData createComponentStairData(int index, h.BrxStairProcessData spd, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
+	internal static BrxStairData createComponentStairData(int index, BrxProcessUtils.BrxStairProcessData spd, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
 	{
 		BrxStairData stairData = bef(index, spd.Stair, calcContext.CurrentCalculationType);
 		if (stairData == null)
@@ -1211,9 +1211,9 @@ internal partial class Module1
 		return stairData;
 	}
 
-	internal static void prepareRegularStairs(ICollection<h.BrxStairProcessData> regularStairs)
+	internal static void prepareRegularStairs(ICollection<BrxProcessUtils.BrxStairProcessData> regularStairs)
 	{
-		foreach (h.BrxStairProcessData stair in regularStairs)
+		foreach (BrxProcessUtils.BrxStairProcessData stair in regularStairs)
 		{
 			BoundingBoxXYZ bounds = stair.StairElement.get_BoundingBox(null);
 			if (bounds != null)
@@ -1332,7 +1332,7 @@ internal partial class Module1
 		return count;
 	}
 
-	internal static void copyElementIdsIf(IEnumerable<ElementId> inputCollection, ICollection<ElementId> outputCollection, h.ParallelCurvesPredicate predicate__)
+	internal static void copyElementIdsIf(IEnumerable<ElementId> inputCollection, ICollection<ElementId> outputCollection, BrxProcessUtils.ParallelCurvesPredicate predicate__)
 	{
 		foreach (ElementId elementId in inputCollection)
 		{
@@ -1401,7 +1401,7 @@ internal partial class Module1
 		return groups;
 	}
 
-	internal static void computeTrussGeometry(Truss trussElement, Curve baseCurve, d.trussGeometryData_t trussGeomData)
+	internal static void computeTrussGeometry(Truss trussElement, Curve baseCurve, k.trussGeometryData_t trussGeomData)
 	{
 		BrxGeProfile trussProfile = BrxGeometryUtils.MakeProfileFromCurves(trussElement.Curves);
 		// Geometry from the truss curves is used only when a profile with non-zero area and

@@ -5,12 +5,12 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB.Events;
-using System.Windows.Controls;
 
 using System.Reflection;
 using System.Windows;
 
 using Jalranix.BrxApplication;
+using Jalranix.CyvivikApplication;
 using Jalranix.BrxEnums;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxParameters;
@@ -50,7 +50,50 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
         /// </summary>
         public Result OnShutdown(UIControlledApplication application)
         {
-            BrxApplicationManager.instance().unregisterApplication(this);
+            CyvivikApplicationManager.instance().unregisterApplication(this);
+            return Result.Succeeded;
+        }
+
+        /// <summary>
+        /// Registers this application with the application manager (which runs registerObjects when
+        /// the first command starts), hooks the application events and puts the building book
+        /// buttons on the module's ribbon panel; translateRibbonItem gives them their texts and
+        /// images from the module's resources.
+        /// </summary>
+        public Result OnStartup(UIControlledApplication application)
+        {
+            if (application == null)
+                return Result.Failed;
+
+            using (BrxContext startupContext = new BrxContext(Projects.kBuildingBook, application, false))
+            {
+                mApplication = this;
+                CyvivikApplicationManager.instance().registerApplication(this);
+                BrxApplicationEvents.instance().initApplicationEvents(application);
+                BrxApplicationEvents.instance().registerEventHandler(BrxUpdaterManager.instance());
+                BrxApplicationEvents.instance().registerEventHandler(BrxCacheManager.instance());
+
+                RibbonPanel panel = null;
+                if (BrxUiUtil.getApplicationRibbonPannel(ref panel) != ResultStatus.kOk || panel == null)
+                    return Result.Failed;
+                ribbonName = panel.Name;
+
+                string path = Assembly.GetExecutingAssembly().Location;
+                string ns = typeof(BrxBuildingBookApp).Namespace + ".";
+                foreach (string cmd in new[] { "BrxBuildingBookCalculationCmd", "BrxBuildingBookCalcOptCmd", "BrxBuildingBookSelectByQIDCmd", "BrxHideShowByCategoryCmd", "BrxChangeUILanguageCmd", "BrxPurgeBPQ2014Cmd" })
+                {
+                    PushButtonData data = new PushButtonData(cmd, cmd, path, ns + cmd);
+                    if (Type.GetType(ns + cmd + "Availability") != null)
+                        data.AvailabilityClassName = ns + cmd + "Availability";
+                    panel.AddItem(data);
+                }
+                PulldownButton qids = panel.AddItem(new PulldownButtonData("MNU_BB_QID_Lvl1", "MNU_BB_QID_Lvl1")) as PulldownButton;
+                foreach (string cmd in new[] { "BrxShowQIDsCmd", "BrxHideQIDsCmd", "BrxShowMaterialIDsCmd", "BrxHideMaterialIDsCmd" })
+                    qids.AddPushButton(new PushButtonData(cmd, cmd, path, ns + cmd));
+
+                foreach (RibbonItem item in panel.GetItems())
+                    translateRibbonItem(item);
+            }
             return Result.Succeeded;
         }
 

@@ -5,15 +5,10 @@ using Autodesk.Revit.Attributes;
 using Jalranix.BrxApplication;
 using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxDb;
 using Jalranix.BrxEnums;
-using Jalranix.BrxGeom;
-using Jalranix.BrxGraph;
-using Jalranix.BrxHost;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
 using Jalranix.BrxParameters;
-using Jalranix.BrxUtilsDb;
 
 namespace Jalranix.BrxApplication
 {
@@ -32,7 +27,7 @@ namespace Jalranix.BrxApplication
             bool completed = false;
             try
             {
-                this.mCommand = Commands.buildingbookCalculationOptions;
+                this.mCommand = Commands.kBuildingbook_CalculationOptions;
 
                 completed = true;
             }
@@ -49,7 +44,7 @@ namespace Jalranix.BrxApplication
         /// </summary>
         virtual public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            return this.init(Projects.BuildingBook, commandData, ref message, elements);
+            return this.init(Projects.kBuildingBook, commandData, ref message, elements);
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace Jalranix.BrxApplication
     {
       try
       {
-        mCommand = Commands.UNDEFINED;
+        mCommand = Commands.kNone;
       }
       catch
       {
@@ -51,7 +51,7 @@ namespace Jalranix.BrxApplication
       ElementSet elements
       )
     {
-      Autodesk.Revit.UI.Result result = init(Projects.BBI, commandData, ref message, elements);
+      Autodesk.Revit.UI.Result result = init(Projects.kBuildingBook, commandData, ref message, elements);
 
       return result;
     }

@@ -25,7 +25,7 @@ namespace Jalranix.BrxApplication
 			try
 			{
 				// The command id is what the base class dispatches on.
-				this.mCommand = Commands.CommandSelectCollection;
+				this.mCommand = Commands.kBuildingbook_SelectByQID;
 				flag = true;
 			}
 			finally
@@ -39,7 +39,7 @@ namespace Jalranix.BrxApplication
 
 		public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
 		{
-			return base.init(Projects.PROJECT_BUILDINGBOOK, commandData, ref message, elements);
+			return base.init(Projects.kBuildingBook, commandData, ref message, elements);
 		}
 
 		public override string name()

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 using RevitUtils =Autodesk.Revit.Utility;
 
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
    
@@ -27,7 +26,7 @@ namespace Jalranix.BrxApplication
     public BrxCategoryAssignmentCmd()
       : base()
     {
-      mCommand = Commands.eCategoryAssignment;
+      mCommand = Commands.kBuildingbook_CategoryAssignment;
     }
   
     public virtual Result Execute(
@@ -35,7 +34,7 @@ namespace Jalranix.BrxApplication
       ref string message,
       ElementSet elements)
     {
-      return init(Projects.eBBProject, commandData, ref message, elements);
+      return init(Projects.kBuildingBook, commandData, ref message, elements);
     }
 
     public override Result run()

@@ -1,5 +1,6 @@
 using Jalranix;
 using Jalranix.BrxApplication;
+using Jalranix.CyvivikApplication;
 using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
@@ -24,7 +25,7 @@ namespace Jalranix.BrxApplication
 			try
 			{
 				// The command id is assigned here and read by the base command.
-				this.mCommand = Commands.CommandClash;
+				this.mCommand = Commands.kBuildingbook_ChangeUILanguage;
 				flag = true;
 			}
 			finally
@@ -39,7 +40,7 @@ namespace Jalranix.BrxApplication
 		public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
 		{
 			// The base init prepares the building book context and then calls run.
-			return base.init(Projects.PROJECT_BUILDINGBOOK, commandData, ref message, elements);
+			return base.init(Projects.kBuildingBook, commandData, ref message, elements);
 		}
 
 		public override Result run()
@@ -56,7 +57,7 @@ namespace Jalranix.BrxApplication
 			{
 				return Result.Failed;
 			}
-			BrxApplicationManager.instance().changeUILanguage(resourceManager2.getString("Help_FileName"), resourceManager.getString("Help_UILanguageSelection"));
+			CyvivikApplicationManager.instance().changeUILanguage(resourceManager2.getString("Help_FileName"), resourceManager.getString("Help_UILanguageSelection"));
 			return Result.Succeeded;
 		}
 

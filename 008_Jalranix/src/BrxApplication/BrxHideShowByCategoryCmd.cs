@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using RevitUtils =Autodesk.Revit.Utility;
 
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
 
@@ -26,7 +25,7 @@ namespace Jalranix.BrxApplication
     public BrxHideShowByCategoryCmd()
       : base()
     {
-      mCommand = Commands.eHideShowByCategory;
+      mCommand = Commands.kBuildingbook_HideShowByCategory;
     }
 
     public virtual Result Execute(
@@ -34,7 +33,7 @@ namespace Jalranix.BrxApplication
       ref string message,
       ElementSet elements)
     {
-      return init(Projects.eBBProject, commandData, ref message, elements);
+      return init(Projects.kBuildingBook, commandData, ref message, elements);
     }
 
     public override Result run()

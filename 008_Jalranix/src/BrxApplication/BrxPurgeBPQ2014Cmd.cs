@@ -25,7 +25,7 @@ namespace Jalranix.BrxApplication
 			bool flag = false;
 			try
 			{
-				this.mCommand = Commands.CommandPurgeBPQ2014;
+				this.mCommand = Commands.kBuildingbook_PurgeBPQ2014;
 				flag = true;
 			}
 			finally
@@ -39,7 +39,7 @@ namespace Jalranix.BrxApplication
 
 		public virtual Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
 		{
-			return base.init(Projects.PROJECT_BUILDINGBOOK, commandData, ref message, elements);
+			return base.init(Projects.kBuildingBook, commandData, ref message, elements);
 		}
 
 		public override Result run()

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 using RevitUtils =Autodesk.Revit.Utility;
 
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
 
@@ -27,7 +26,7 @@ namespace Jalranix.BrxApplication
     public BrxShowQIDsCmd()
       : base()
     {
-      mCommand = Commands.eQuantityIdVisibility;
+      mCommand = Commands.kBuildingbook_QIDsShow;
     }
   
     public virtual Result Execute(
@@ -37,7 +36,7 @@ namespace Jalranix.BrxApplication
     {
       // Setup, and the call to run(), go through the base class init for the building-book
       // project.
-      return init(Projects.eBBProject, commandData, ref message, elements);
+      return init(Projects.kBuildingBook, commandData, ref message, elements);
     }
 
     public override Result run()
@@ -76,7 +75,7 @@ namespace Jalranix.BrxApplication
     public BrxHideQIDsCmd()
       : base()
     {
-      mCommand = Commands.eQuantityIdHidden;
+      mCommand = Commands.kBuildingbook_QIDsHide;
     }
 
     public virtual Result Execute(
@@ -84,7 +83,7 @@ namespace Jalranix.BrxApplication
       ref string message,
       ElementSet elements)
     {
-      return init(Projects.eBBProject, commandData, ref message, elements);
+      return init(Projects.kBuildingBook, commandData, ref message, elements);
     }
 
     public override Result run()

@@ -2,7 +2,6 @@ using System;
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
-using Jalranix.BrxExceptions;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;

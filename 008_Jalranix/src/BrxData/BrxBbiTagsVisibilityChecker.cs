@@ -1,40 +1,13 @@
 using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 
-using Jalranix.BrxAuto;
-using Jalranix.BrxAuto.BrxDatabase;
-using Jalranix.BrxAuto.BrxEditor;
-using Jalranix.BrxCm;
-using Jalranix.BrxCoreUi;
-using Jalranix.BrxCui;
-using Jalranix.BrxDb;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUi;
-using Jalranix.BrxUi.Bui;
-using Jalranix.BrxUi.Bui.Bps;
-using Jalranix.BrxUi.BuiBltv;
-using Jalranix.BrxUi.BuiCtl;
-using Jalranix.BrxUi.BuiCtl.BuiCtlColor;
-using Jalranix.BrxUi.BuiCtl.BuiCtlFile;
-using Jalranix.BrxUi.BuiCtl.BuiCtlGeom;
-using Jalranix.BrxUi.BuiCtl.BuiCtlLayerFilter;
-using Jalranix.BrxUi.BuiCtl.BuiCtlLayout;
-using Jalranix.BrxUi.BuiCtl.BuiCtlLnwt;
-using Jalranix.BrxUi.BuiCtl.BuiCtlLtyp;
-using Jalranix.BrxUi.BuiCtl.BuiCtlMisc;
-using Jalranix.BrxUi.BuiCtl.BuiCtlPlineStyle;
-using Jalranix.BrxUi.BuiCtl.BuiCtlScript;
-using Jalranix.BrxUi.BuiCtl.BuiCtlTable;
-using Jalranix.BrxUi.BuiDgn;
-using Jalranix.BrxUi.BuiPage;
-using Jalranix.BrxUi.BuiTab;
-using Jalranix.BrxUi.Extensions;
 using Jalranix.BrxUtils;
 
 namespace Jalranix.BrxData
@@ -69,7 +42,7 @@ namespace Jalranix.BrxData
             EFilterCategory filterCategory = BrxBuildingbookUtil.getElementFilterCategory(elem);
 
             // An element without a category (-1) is treated as kInWall.
-            EFilterCategory categoryInput = (-1 == (int)filterCategory) ? EFilterCategory.kInWall : filterCategory;
+            EFilterCategory categoryInput = (-1 == (int)filterCategory) ? EFilterCategory.kBasic_Walls : filterCategory;
 
             *isVisible = optionsData.get_QuantityIdVisibilityByCategory(categoryInput);
 

@@ -1,14 +1,10 @@
 using Jalranix.BrxUtils;
-using Jalranix.BrxUtils.BrxDataProperties;
-using Jalranix.BrxUtils.BrxDataRegistrationProperties;
 using Jalranix.BrxEnums;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxRendererDtM;
 using Jalranix.BrxData;
 using Jalranix.BrxData.BrxProperties;
 using System.Runtime.InteropServices;
 using System;
-using Jalranix.BrxUtils.BrxDataReports;
 
 namespace Jalranix.BrxData
 {

@@ -6,21 +6,10 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
 using Jalranix.BrxUi;
-using Jalranix.BrxCommon;
-using Jalranix.BrxCommon.BrxPath;
-using Jalranix.BrxCommon.BrxApplication;
-using Jalranix.BrxBuildingBook;
-using Jalranix.BrxConverters;
-using Jalranix.BrxExceptions;
 using Jalranix.BrxUtils;
-using Jalranix.BrxBinary;
 using Jalranix.BrxEnums;
-using Jalranix.BrxBMFileIO;
 using Jalranix.BrxData.BrxProperties;
-using Jalranix.BrxExtensions;
 using Jalranix.BrxParameters;
-using Jalranix.BrxParameterEnums;
-using Jalranix.BrxShared;
 using Jalranix.BrxDataManagers;
 
 namespace Jalranix.BrxData
@@ -624,10 +613,10 @@ namespace Jalranix.BrxData
 
 		public string getSelectedScheduleCategorieFilterAsString()
 		{
-			// The second argument is whether the bit at EFilterCategory.End is set in the same
+			// The second argument is whether the bit at EFilterCategory.kNbr is set in the same
 			// flag set. That bit is passed separately to the formatter rather than read as one of
 			// the categories.
-			return BrxBuildingbookUtil.getSelectedCategorieAsString( mExportToScheduleCategoryFilter, mExportToScheduleCategoryFilter.isSetFlag( ( uint )EFilterCategory.End ) );
+			return BrxBuildingbookUtil.getSelectedCategorieAsString( mExportToScheduleCategoryFilter, mExportToScheduleCategoryFilter.isSetFlag( ( uint )EFilterCategory.kNbr ) );
 		}
 
 		private ResultStatus updateOutputProperties( BrxPropertyArrayArray propertyArrayArray, [MarshalAs( UnmanagedType.U1 ) ]bool bFirstTime )

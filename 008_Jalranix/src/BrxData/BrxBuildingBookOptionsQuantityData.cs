@@ -1,4 +1,3 @@
-using Jalranix.BrxConstants;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;

@@ -7,8 +7,6 @@ using System.Runtime.InteropServices;
 using Jalranix.BrxData;
 using Jalranix.BrxUtils;
 using Jalranix.BrxEnums;
-using Jalranix.BrxCadDb;
-using Jalranix.Units;
 using Jalranix.BrxGeometry;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB;

@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using Jalranix.BrxEnums;
 using Jalranix.BrxData;
-using Jalranix.BrxMath;
 using Jalranix.BrxUtils;
-using Jalranix.BrxGeom;
 using Jalranix.BrxParameters;
 using Jalranix.BrxDataManagers;
 

@@ -1,6 +1,5 @@
 using System;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxCommonDb;
 using Jalranix.BrxGeometry;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;

@@ -92,7 +92,7 @@ namespace Jalranix.BrxData
 				list.Clear();
 			}
 			BrxIntArray intArray = null;
-			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kUnknown, ref intArray);
+			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref intArray);
 			if (intArray != null)
 			{
 				int count = intArray.Count;
@@ -134,7 +134,7 @@ namespace Jalranix.BrxData
 			}
 			mRootByProject.copyFrom(source.mRootByProject, -1);
 			BrxIntArray intArray = null;
-			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kUnknown, ref intArray);
+			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref intArray);
 			if (intArray == null)
 			{
 				return ResultStatus.kInvalidArg;
@@ -196,7 +196,7 @@ namespace Jalranix.BrxData
 			{
 				return null;
 			}
-			if (filterCategory == EFilterCategory.kProject)
+			if (filterCategory == EFilterCategory.kInvalid)
 			{
 				return summaryDataForLevel;
 			}
@@ -218,7 +218,7 @@ namespace Jalranix.BrxData
 
 		public BrxCalculationSummarySubData getSummaryDataForCategory(EFilterCategory filterCategory)
 		{
-			if (filterCategory == EFilterCategory.kProject)
+			if (filterCategory == EFilterCategory.kInvalid)
 			{
 				return mRootByProject;
 			}
@@ -246,7 +246,7 @@ namespace Jalranix.BrxData
 			}
 			if ((int)summarySubData.FilterCategory >= 0)
 			{
-				if (summarySubData.FilterCategory == EFilterCategory.kIgnored && summarySubData.GridLevel > 1)
+				if (summarySubData.FilterCategory == EFilterCategory.kNbr && summarySubData.GridLevel > 1)
 				{
 					return;
 				}

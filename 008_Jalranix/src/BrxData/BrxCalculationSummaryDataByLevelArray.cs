@@ -27,7 +27,7 @@ namespace Jalranix.BrxData
 				brxCalculationSummaryDataByLevel.SummaryDataPt = new List<BrxCalculationSummarySubData>();
 				add(brxCalculationSummaryDataByLevel);
 				BrxIntArray intArray = null;
-				BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kUnknown, ref intArray);
+				BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref intArray);
 				if (intArray == null)
 				{
 					return null;

@@ -57,7 +57,7 @@ namespace Jalranix.BrxData
             // Slot 22 of the project pointer list refers to the curtain wall node. It is cleared
             // again below if no wall is counted.
             summaryData.SummaryDataByProjectPt[22] = tempChild;
-            tempChild.FilterCategory = EFilterCategory.eFilter_CurtainWall;
+            tempChild.FilterCategory = EFilterCategory.kCurtain_Walls;
             for (int i = 0; i < typeData.BuildingData.CurtainWalls.size(); ++i)
             {
                 BrxCurtainWallData data = typeData.BuildingData.CurtainWalls.getAt(i) as BrxCurtainWallData;
@@ -108,7 +108,7 @@ namespace Jalranix.BrxData
                     // associate walls filter. The curtain wall family node beneath it takes slot
                     // 22.
                     summaryDataPtForLevel[0] = tempChild1;
-                    tempChild1.FilterCategory = EFilterCategory.eFilter_AssociateWalls;
+                    tempChild1.FilterCategory = EFilterCategory.kWalls;
                 }
                 if (tempChild1 == null)
                 {
@@ -124,7 +124,7 @@ namespace Jalranix.BrxData
                     tempChild1.Components.add(tempChild2);
                     tempChild2[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     summaryDataPtForLevel[22] = tempChild2;
-                    tempChild2.FilterCategory = EFilterCategory.eFilter_CurtainWall;
+                    tempChild2.FilterCategory = EFilterCategory.kCurtain_Walls;
                 }
                 if (tempChild2 == null)
                 {
@@ -230,7 +230,7 @@ namespace Jalranix.BrxData
             // Slot 1 of the project pointer list refers to the windows node. It is cleared again
             // below if no window is counted.
             summaryData.SummaryDataByProjectPt[1] = windowsNode;
-            windowsNode.FilterCategory = EFilterCategory.eFilter_Window;
+            windowsNode.FilterCategory = EFilterCategory.kWindows;
             // Add windows
             for (int i = 0; i < typeData.BuildingData.Windows.size(); ++i)
             {
@@ -276,7 +276,7 @@ namespace Jalranix.BrxData
                     levelNode.Components.add(levelWindowsNode);
                     levelWindowsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     summaryDataPtForLevel[1] = levelWindowsNode;
-                    levelWindowsNode.FilterCategory = EFilterCategory.eFilter_Window;
+                    levelWindowsNode.FilterCategory = EFilterCategory.kWindows;
                 }
                 if (levelWindowsNode == null)
                 {
@@ -455,7 +455,7 @@ namespace Jalranix.BrxData
             // Slot 2 of the project pointer list refers to the doors node. It is cleared again
             // below if no door is counted.
             summaryData.SummaryDataByProjectPt[2] = doorsNode;
-            doorsNode.FilterCategory = EFilterCategory.eFilter_Door;
+            doorsNode.FilterCategory = EFilterCategory.kDoors;
             // Add doors
             for (int i = 0; i < typeData.BuildingData.Doors.size(); ++i)
             {
@@ -498,7 +498,7 @@ namespace Jalranix.BrxData
                     levelNode.Components.add(levelDoorsNode);
                     levelDoorsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     summaryDataPtForLevel[2] = levelDoorsNode;
-                    levelDoorsNode.FilterCategory = EFilterCategory.eFilter_Door;
+                    levelDoorsNode.FilterCategory = EFilterCategory.kDoors;
                 }
                 if (levelDoorsNode == null)
                 {
@@ -675,7 +675,7 @@ namespace Jalranix.BrxData
             // Slot 3 of the project pointer list refers to the openings node. It is cleared again
             // below, together with the per-category slots, if no opening is counted.
             summaryData.SummaryDataByProjectPt[3] = openingsNode;
-            openingsNode.FilterCategory = EFilterCategory.eFilter_Opening;
+            openingsNode.FilterCategory = EFilterCategory.kOpenings;
 
             // Add openings
             for (int i = 0; i < typeData.BuildingData.Openings.size(); ++i)
@@ -723,7 +723,7 @@ namespace Jalranix.BrxData
                     levelNode.Components.add(levelOpeningsNode);
                     levelOpeningsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     summaryDataForLevelPt[3] = levelOpeningsNode;
-                    levelOpeningsNode.FilterCategory = EFilterCategory.eFilter_Opening;
+                    levelOpeningsNode.FilterCategory = EFilterCategory.kOpenings;
                 }
                 if (levelOpeningsNode == null)
                 {
@@ -745,7 +745,7 @@ namespace Jalranix.BrxData
                 // opening range. Otherwise the slots filled by _addOpeningData would still point
                 // at nodes that are no longer in the tree. If the range cannot be obtained, the
                 // method returns eInvalidInput and leaves openingsNode attached to parentNode.
-                Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.eFilter_Opening, ref filterCategoryPtRange);
+                Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kOpenings, ref filterCategoryPtRange);
                 if (filterCategoryPtRange == null)
                 {
                     return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
@@ -827,7 +827,7 @@ namespace Jalranix.BrxData
                     return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
                 }
                 // Create or find family-type node for curtain wall openings
-                if (openingData.OpeningCategory == EFilterCategory.eFilter_CurtinaWallOpening)
+                if (openingData.OpeningCategory == EFilterCategory.kNbr)
                 {
                     family = openingData.getFamily();
                     type = openingData.getType();

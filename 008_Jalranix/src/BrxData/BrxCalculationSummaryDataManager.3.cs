@@ -52,7 +52,7 @@ namespace Jalranix.BrxData
             // list; the same slot is set for each level at line 86 and cleared at line 98 when the
             // category ends up empty.
             summaryData.SummaryDataByProjectPt[14] = brxCalculationSummarySubData;
-            brxCalculationSummarySubData.FilterCategory = EFilterCategory.FCT_Curtain_Systems;
+            brxCalculationSummarySubData.FilterCategory = EFilterCategory.kCurtain_Systems;
             int ind = 0;
             bool val = false;
             for (int i = 0; i < typeData.BuildingData.CurtainSystems.size(); i++)
@@ -99,7 +99,7 @@ namespace Jalranix.BrxData
                         summaryDataForLevel.Components.add(brxCalculationSummarySubData2);
                         brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
                         summaryDataPtForLevel[14] = brxCalculationSummarySubData2;
-                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.FCT_Curtain_Systems;
+                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.kCurtain_Systems;
                     }
                     if (brxCalculationSummarySubData2 != null)
                     {
@@ -235,7 +235,7 @@ namespace Jalranix.BrxData
             // Slot 15 holds the project curtain panel node and is cleared at line 249 if nothing
             // is counted.
             summaryData.SummaryDataByProjectPt[15] = brxCalculationSummarySubData;
-            brxCalculationSummarySubData.FilterCategory = EFilterCategory.FCT_Curtain_Panels;
+            brxCalculationSummarySubData.FilterCategory = EFilterCategory.kPanels;
             int ind = 0;
             bool val = false;
             for (int i = 0; i < typeData.BuildingData.CurtainPanels.size(); i++)
@@ -273,7 +273,7 @@ namespace Jalranix.BrxData
                         summaryDataForLevel.Components.add(brxCalculationSummarySubData2);
                         brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
                         summaryDataPtForLevel[15] = brxCalculationSummarySubData2;
-                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.FCT_Curtain_Panels;
+                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.kPanels;
                     }
                     if (brxCalculationSummarySubData2 != null)
                     {
@@ -460,7 +460,7 @@ namespace Jalranix.BrxData
             parentNode.Components.add(brxCalculationSummarySubData);
             brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[16] = brxCalculationSummarySubData;
-            brxCalculationSummarySubData.FilterCategory = EFilterCategory.FCT_Mullions;
+            brxCalculationSummarySubData.FilterCategory = EFilterCategory.kMullions;
             int ind = 0;
             bool val = false;
             for (int i = 0; i < typeData.BuildingData.CurtainMullions.size(); i++)
@@ -498,7 +498,7 @@ namespace Jalranix.BrxData
                         summaryDataForLevel.Components.add(brxCalculationSummarySubData2);
                         brxCalculationSummarySubData2[BrxCalculationSummarySubData.EColumns.kCount] = true;
                         summaryDataPtForLevel[16] = brxCalculationSummarySubData2;
-                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.FCT_Mullions;
+                        brxCalculationSummarySubData2.FilterCategory = EFilterCategory.kMullions;
                     }
                     if (brxCalculationSummarySubData2 != null)
                     {
@@ -661,7 +661,7 @@ namespace Jalranix.BrxData
             parentNode.Components.add(brxCalculationSummarySubData);
             brxCalculationSummarySubData[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[20] = brxCalculationSummarySubData;
-            brxCalculationSummarySubData.FilterCategory = EFilterCategory.FCT_Multi_Element_Parts;
+            brxCalculationSummarySubData.FilterCategory = EFilterCategory.kMultiElments;
             // Family and type nodes carry the same label, so their lookups at lines 650 and 666
             // find the right node only because each search runs in a different parent.
             BrxCalculationSummarySubData brxCalculationSummarySubData2 = new BrxCalculationSummarySubData(resourceManager2.getString("ElementMultiElementPart"), 2);
@@ -713,7 +713,7 @@ namespace Jalranix.BrxData
                         summaryDataForLevel.Components.add(brxCalculationSummarySubData5);
                         brxCalculationSummarySubData5[BrxCalculationSummarySubData.EColumns.kCount] = true;
                         summaryDataPtForLevel[20] = brxCalculationSummarySubData5;
-                        brxCalculationSummarySubData5.FilterCategory = EFilterCategory.FCT_Multi_Element_Parts;
+                        brxCalculationSummarySubData5.FilterCategory = EFilterCategory.kMultiElments;
                     }
                     if (brxCalculationSummarySubData5 != null)
                     {
@@ -729,7 +729,7 @@ namespace Jalranix.BrxData
                             brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kCount] = true;
                             brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kArea] = true;
                             brxCalculationSummarySubData4[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                            brxCalculationSummarySubData4.FilterCategory = EFilterCategory.FCT_Multi_Element_Parts;
+                            brxCalculationSummarySubData4.FilterCategory = EFilterCategory.kMultiElments;
                         }
                         if (brxCalculationSummarySubData4 != null)
                         {
@@ -745,7 +745,7 @@ namespace Jalranix.BrxData
                                 brxCalculationSummarySubData6[BrxCalculationSummarySubData.EColumns.kCount] = true;
                                 brxCalculationSummarySubData6[BrxCalculationSummarySubData.EColumns.kArea] = true;
                                 brxCalculationSummarySubData6[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                                brxCalculationSummarySubData6.FilterCategory = EFilterCategory.FCT_Multi_Element_Parts;
+                                brxCalculationSummarySubData6.FilterCategory = EFilterCategory.kMultiElments;
                             }
                             if (brxCalculationSummarySubData6 != null)
                             {

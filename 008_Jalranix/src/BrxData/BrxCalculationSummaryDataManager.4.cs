@@ -78,7 +78,7 @@ namespace Jalranix.BrxData
             // was removed from the tree.
             summaryData.SummaryDataByProjectPt[4] = floorsNode;
 
-            floorsNode.FilterCategory = EFilterCategory.kFilterFloor;
+            floorsNode.FilterCategory = EFilterCategory.kFloors;
 
             // Create the family node.
             var floorsFamilyNode = new BrxCalculationSummarySubData(
@@ -173,7 +173,7 @@ namespace Jalranix.BrxData
                     // Only a newly created level node is stored in the level's slot 4. Later
                     // floors on the same level reuse the node found by name.
                     nodes[4] = currentLevelFloorsNode;
-                    currentLevelFloorsNode.FilterCategory = EFilterCategory.kFilterFloor;
+                    currentLevelFloorsNode.FilterCategory = EFilterCategory.kFloors;
                 }
 
                 BrxCalculationSummarySubData currentLevelFloorsFamilyNode;
@@ -731,7 +731,7 @@ namespace Jalranix.BrxData
 
             summaryData.SummaryDataByProjectPt[10] = structuralFramingsNode;
 
-            structuralFramingsNode.FilterCategory = EFilterCategory.kFilterStructuralFraming;
+            structuralFramingsNode.FilterCategory = EFilterCategory.kStructuralFramings;
 
             var sizeOfArray = typeData.BuildingData.StructuralFramings.size();
 
@@ -796,7 +796,7 @@ namespace Jalranix.BrxData
 
                     // Only a newly created level node is stored in the level's slot 10.
                     nodes[10] = currentLevelStructuralFramingssNode;
-                    currentLevelStructuralFramingssNode.FilterCategory = EFilterCategory.kFilterStructuralFraming;
+                    currentLevelStructuralFramingssNode.FilterCategory = EFilterCategory.kStructuralFramings;
                 }
 
                 if (currentLevelStructuralFramingssNode != null) {
@@ -975,7 +975,7 @@ namespace Jalranix.BrxData
 
             summaryData.SummaryDataByProjectPt[13] = beamSystemsNode;
 
-            beamSystemsNode.FilterCategory = EFilterCategory.kFilterBeamSystem;
+            beamSystemsNode.FilterCategory = EFilterCategory.kBeamSystems;
 
             var ind = 0;
             var sizeOfArray = beamSystems.size();
@@ -1037,7 +1037,7 @@ namespace Jalranix.BrxData
                     currentLevelBeamSystemsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
 
                     nodes[13] = currentLevelBeamSystemsNode;
-                    currentLevelBeamSystemsNode.FilterCategory = EFilterCategory.kFilterBeamSystem;
+                    currentLevelBeamSystemsNode.FilterCategory = EFilterCategory.kBeamSystems;
                 }
 
                 if (currentLevelBeamSystemsNode != null) {

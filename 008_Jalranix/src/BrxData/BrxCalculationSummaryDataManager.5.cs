@@ -9,7 +9,6 @@ using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxUi;
-using Jalranix.BrxLog;
 
 namespace Jalranix.BrxData
 {
@@ -469,22 +468,22 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData generalNode = new BrxCalculationSummarySubData(BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrCeilings),1);
             parentNode.Components.add(generalNode);
             generalNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings] = generalNode;
-            generalNode.FilterCategory = EFilterCategory.kCeilings;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings_Result] = generalNode;
+            generalNode.FilterCategory = EFilterCategory.kCeilings_Result;
 
             // Just to make sure
             bool bUnchanged = true;
             // The node's child list is marked unsorted before the children are added.
             generalNode.Components.IsSorted = false;
-            if (this.computeSummary(summaryData, generalNode, typeData, EFilterCategory.kCeilingBasic) == ResultStatus.kSucceeded)
+            if (this.computeSummary(summaryData, generalNode, typeData, EFilterCategory.kCeilings_Basic) == ResultStatus.kSucceeded)
                 bUnchanged = false;
-            if (this.computeSummary(summaryData, generalNode, typeData, EFilterCategory.kCeilingCompound) == ResultStatus.kSucceeded)
+            if (this.computeSummary(summaryData, generalNode, typeData, EFilterCategory.kCeilings_Compound) == ResultStatus.kSucceeded)
                 bUnchanged = false;
 
             // remove ceiling node if no ceiling basic or compound ceiling
             if (bUnchanged)
             {
-                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings] = null;
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings_Result] = null;
                 parentNode.Components.remove(generalNode);
 
                 return ResultStatus.kUnchanged;
@@ -669,8 +668,8 @@ namespace Jalranix.BrxData
             ceilingBasicsNode = new BrxCalculationSummarySubData(sSummaryBasicCeilings, 2);
             parentNode.Components.add(ceilingBasicsNode);
             ceilingBasicsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilingBasic] = ceilingBasicsNode;
-            ceilingBasicsNode.FilterCategory = EFilterCategory.kCeilingBasic;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings_Basic] = ceilingBasicsNode;
+            ceilingBasicsNode.FilterCategory = EFilterCategory.kCeilings_Basic;
 
             // The project All Types node is created once, before the loop. It collects every basic
             // ceiling's materials across levels.
@@ -719,8 +718,8 @@ namespace Jalranix.BrxData
                             // A level's Ceilings node registers under kCeilings in that level's
                             // table. This is the same slot the compound path would look up by the
                             // same display name.
-                            NodesByPt[(int)EFilterCategory.kCeilings] = categoryNode;
-                            categoryNode.FilterCategory = EFilterCategory.kCeilings;
+                            NodesByPt[(int)EFilterCategory.kCeilings_Result] = categoryNode;
+                            categoryNode.FilterCategory = EFilterCategory.kCeilings_Result;
                         }
 
                         if (categoryNode != null)
@@ -734,8 +733,8 @@ namespace Jalranix.BrxData
                                 levelTypeNode = new BrxCalculationSummarySubData(sSummaryBasicCeilings, 2);
                                 categoryNode.Components.add(levelTypeNode);
                                 levelTypeNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                                NodesByPt[(int)EFilterCategory.kCeilingBasic] = levelTypeNode;
-                                levelTypeNode.FilterCategory = EFilterCategory.kCeilingBasic;
+                                NodesByPt[(int)EFilterCategory.kCeilings_Basic] = levelTypeNode;
+                                levelTypeNode.FilterCategory = EFilterCategory.kCeilings_Basic;
                             }
 
                             if (levelTypeNode != null)
@@ -774,7 +773,7 @@ namespace Jalranix.BrxData
             // remove basic ceiling node if no basic ceiling
             if (ceilingBasicsNode.Count <= 0)
             {
-                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilingBasic] = null;
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings_Basic] = null;
                 parentNode.Components.remove(ceilingBasicsNode);
 
                 return ResultStatus.kUnchanged;

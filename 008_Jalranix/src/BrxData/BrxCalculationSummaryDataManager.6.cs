@@ -50,8 +50,8 @@ namespace Jalranix.BrxData
             ceilingCompoundsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             // SummaryDataByProjectPt is indexed by filter category. This slot points at the
             // project-level node until it is cleared because nothing was added.
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilingCompound] = ceilingCompoundsNode;
-            ceilingCompoundsNode.FilterCategory = EFilterCategory.kCeilingCompound;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings_Compound] = ceilingCompoundsNode;
+            ceilingCompoundsNode.FilterCategory = EFilterCategory.kCeilings_Compound;
 
             BrxCalculationSummarySubData allCeilingCompoundsNode = new BrxCalculationSummarySubData(catDialogResMgr.getString("Summary_CeilingCompound_AllTypes"), 3);
             ceilingCompoundsNode.Components.add(allCeilingCompoundsNode);
@@ -99,8 +99,8 @@ namespace Jalranix.BrxData
                                     // When a node is created, it is also registered in the level's
                                     // pointer list under its filter category, so filtering can
                                     // reach it directly.
-                                    levelDataPt[(int)EFilterCategory.kAll] = catNode;
-                                    catNode.FilterCategory = EFilterCategory.kAll;
+                                    levelDataPt[(int)EFilterCategory.categAll_Result] = catNode;
+                                    catNode.FilterCategory = EFilterCategory.categAll_Result;
                                 }
 
                                 if (catNode != null)
@@ -116,8 +116,8 @@ namespace Jalranix.BrxData
                                         parentCeilingCompoundsNode = new BrxCalculationSummarySubData(catFacesResMgr.getString("FamilyCeilingCompound"), 2);
                                         catNode.Components.add(parentCeilingCompoundsNode);
                                         parentCeilingCompoundsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                                        levelDataPt[(int)EFilterCategory.kCeilingCompound] = parentCeilingCompoundsNode;
-                                        parentCeilingCompoundsNode.FilterCategory = EFilterCategory.kCeilingCompound;
+                                        levelDataPt[(int)EFilterCategory.kCeilings_Compound] = parentCeilingCompoundsNode;
+                                        parentCeilingCompoundsNode.FilterCategory = EFilterCategory.kCeilings_Compound;
                                     }
 
                                     if (parentCeilingCompoundsNode != null)
@@ -154,7 +154,7 @@ namespace Jalranix.BrxData
             // up empty. kNoResult tells the caller that nothing was added.
             if (ceilingCompoundsNode.Count <= 0)
             {
-                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilingCompound] = null;
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings_Compound] = null;
                 ceilingCompoundsNode.Components.remove(allCeilingCompoundsNode);
                 parentNode.Components.remove(ceilingCompoundsNode);
                 return ResultStatus.kNoResult;
@@ -193,25 +193,25 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData roofsNode = new BrxCalculationSummarySubData(BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kBBTreeItemNameRoof), 1);
             parentNode.Components.add(roofsNode);
             roofsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoof] = roofsNode;
-            roofsNode.FilterCategory = EFilterCategory.kRoof;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofs_Result] = roofsNode;
+            roofsNode.FilterCategory = EFilterCategory.kRoofs_Result;
 
             bool hasData = true;
             // Sorting is turned off, so children stay in insertion order. The basic roofs node
             // therefore comes before the glazed roofs node.
             roofsNode.Components.IsSorted = false;
 
-            if (computeSummary(summaryData, roofsNode, typeData, EFilterCategory.kRoofBasic) != ResultStatus.kSuccess)
+            if (computeSummary(summaryData, roofsNode, typeData, EFilterCategory.kRoofs_Basic) != ResultStatus.kSuccess)
                 hasData = false;
 
             // Basic roofs are computed before glazed roofs. The roof node is dropped only when
             // both of them fail to produce entries. If either one succeeds, the node is kept and
             // kSuccess is returned.
-            if (computeSummary(summaryData, roofsNode, typeData, EFilterCategory.kRoofGlazing) != ResultStatus.kSuccess)
+            if (computeSummary(summaryData, roofsNode, typeData, EFilterCategory.kRoofs_Glazing) != ResultStatus.kSuccess)
             {
                 if (!hasData)
                 {
-                    summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoof] = null;
+                    summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofs_Result] = null;
                     parentNode.Components.remove(roofsNode);
                     return ResultStatus.kNoResult;
                 }
@@ -416,8 +416,8 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData roofsNode = new BrxCalculationSummarySubData(catFacesResMgr.getString("FamilyRoofBasic"), 2);
             parentNode.Components.add(roofsNode);
             roofsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofBasic] = roofsNode;
-            roofsNode.FilterCategory = EFilterCategory.kRoofBasic;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofs_Basic] = roofsNode;
+            roofsNode.FilterCategory = EFilterCategory.kRoofs_Basic;
 
             // The "all types" node receives every basic roof's lengths and layer totals, whatever
             // its type.
@@ -462,8 +462,8 @@ namespace Jalranix.BrxData
                                     roofLevelNode = new BrxCalculationSummarySubData(summaryText, 1);
                                     levelData.Components.add(roofLevelNode);
                                     roofLevelNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                                    levelDataPt[(int)EFilterCategory.kRoof] = roofLevelNode;
-                                    roofLevelNode.FilterCategory = EFilterCategory.kRoof;
+                                    levelDataPt[(int)EFilterCategory.kRoofs_Result] = roofLevelNode;
+                                    roofLevelNode.FilterCategory = EFilterCategory.kRoofs_Result;
                                 }
                                 if (roofLevelNode != null)
                                 {
@@ -475,8 +475,8 @@ namespace Jalranix.BrxData
                                         roofsParentNode = new BrxCalculationSummarySubData(catFacesResMgr.getString("FamilyRoofBasic"), 2);
                                         roofLevelNode.Components.add(roofsParentNode);
                                         roofsParentNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                                        levelDataPt[(int)EFilterCategory.kRoofBasic] = roofsParentNode;
-                                        roofsParentNode.FilterCategory = EFilterCategory.kRoofBasic;
+                                        levelDataPt[(int)EFilterCategory.kRoofs_Basic] = roofsParentNode;
+                                        roofsParentNode.FilterCategory = EFilterCategory.kRoofs_Basic;
                                     }
 
                                     if (roofsParentNode != null)
@@ -523,7 +523,7 @@ namespace Jalranix.BrxData
 
             if (roofsNode.Count <= 0)
             {
-                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofBasic] = null;
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofs_Basic] = null;
                 roofsNode.Components.remove(allRoofsBasicNode);
                 parentNode.Components.remove(roofsNode);
                 return ResultStatus.kNoResult;
@@ -568,8 +568,8 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData roofGlazingsNode = new BrxCalculationSummarySubData(catFamily, 2);
             parentNode.Components.add(roofGlazingsNode);
             roofGlazingsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofGlazing] = roofGlazingsNode;
-            roofGlazingsNode.FilterCategory = EFilterCategory.kRoofGlazing;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofs_Glazing] = roofGlazingsNode;
+            roofGlazingsNode.FilterCategory = EFilterCategory.kRoofs_Glazing;
 
             // fill tree with context  data
             for (int index = 0; index < ((BrxArray)typeData.BuildingData.RoofsGlazing).size(); index++)
@@ -603,8 +603,8 @@ namespace Jalranix.BrxData
                                     roofLevelNode = new BrxCalculationSummarySubData(summaryText, 1);
                                     levelData.Components.add(roofLevelNode);
                                     roofLevelNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                                    levelDataPt[(int)EFilterCategory.kRoof] = roofLevelNode;
-                                    roofLevelNode.FilterCategory = EFilterCategory.kRoof;
+                                    levelDataPt[(int)EFilterCategory.kRoofs_Result] = roofLevelNode;
+                                    roofLevelNode.FilterCategory = EFilterCategory.kRoofs_Result;
                                 }
 
                                 if (roofLevelNode != null)
@@ -617,8 +617,8 @@ namespace Jalranix.BrxData
                                         roofGlazingsParentNode = new BrxCalculationSummarySubData(catFamily, 2);
                                         roofLevelNode.Components.add(roofGlazingsParentNode);
                                         roofGlazingsParentNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                                        levelDataPt[(int)EFilterCategory.kRoofGlazing] = roofGlazingsParentNode;
-                                        roofGlazingsParentNode.FilterCategory = EFilterCategory.kRoofGlazing;
+                                        levelDataPt[(int)EFilterCategory.kRoofs_Glazing] = roofGlazingsParentNode;
+                                        roofGlazingsParentNode.FilterCategory = EFilterCategory.kRoofs_Glazing;
                                     }
                                     if (roofGlazingsParentNode != null)
                                     {
@@ -642,7 +642,7 @@ namespace Jalranix.BrxData
             // kNoResult is returned.
             if (roofGlazingsNode.Count <= 0)
             {
-                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofGlazing] = null;
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofs_Glazing] = null;
                 parentNode.Components.remove(roofGlazingsNode);
                 return ResultStatus.kNoResult;
             }

@@ -1,16 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Jalranix.BrxAnalytics;
-using Jalranix.BrxCommands;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
-using Jalranix.BrxFDRevit;
-using Jalranix.BrxFDNames;
-using Jalranix.BrxFilters;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxGeometrys;
-using Jalranix.BrxMath;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
 using Autodesk.Revit.DB;
@@ -63,7 +56,7 @@ namespace Jalranix.BrxData
             parentNode.Components.add(roofSoffitNode);
             roofSoffitNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[7] = roofSoffitNode;
-            roofSoffitNode.FilterCategory = EFilterCategory.eRoofSoffitFilter;
+            roofSoffitNode.FilterCategory = EFilterCategory.kRoofs_Soffit;
 
             BrxCalculationSummarySubData roofsSoffitNode = new BrxCalculationSummarySubData(resourceManager2.getString("FamilyRoofSoffit"), 2);
             roofSoffitNode.Components.add(roofsSoffitNode);
@@ -138,7 +131,7 @@ namespace Jalranix.BrxData
                     // The per-level slot list uses index 7 for roof soffits, the same index as
                     // SummaryDataByProjectPt. The slot is only set when the node is first created.
                     dlvlSummaryData[7] = levelRoofSoffitNode;
-                    levelRoofSoffitNode.FilterCategory = EFilterCategory.eRoofSoffitFilter;
+                    levelRoofSoffitNode.FilterCategory = EFilterCategory.kRoofs_Soffit;
                 }
 
                 if (levelRoofSoffitNode == null)
@@ -416,7 +409,7 @@ namespace Jalranix.BrxData
             parentNode.Components.add(rampNode);
             rampNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[18] = rampNode;
-            rampNode.FilterCategory = EFilterCategory.eRampFilter;
+            rampNode.FilterCategory = EFilterCategory.kRamps;
 
             int i = 0;
             List<BrxCalculationSummarySubData> dlvlSummaryData;
@@ -472,7 +465,7 @@ namespace Jalranix.BrxData
                     // Index 18 is the ramp slot, in both the per-level list and
                     // SummaryDataByProjectPt.
                     dlvlSummaryData[18] = levelRampNode;
-                    levelRampNode.FilterCategory = EFilterCategory.eRampFilter;
+                    levelRampNode.FilterCategory = EFilterCategory.kRamps;
                 }
 
                 if (levelRampNode == null)
@@ -709,7 +702,7 @@ namespace Jalranix.BrxData
             parentNode.Components.add(stairsRootNode);
             stairsRootNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[17] = stairsRootNode;
-            stairsRootNode.FilterCategory = EFilterCategory.eStairFilter;
+            stairsRootNode.FilterCategory = EFilterCategory.kStairs;
 
             int i = 0;
             List<BrxCalculationSummarySubData> dlvlSummaryData;
@@ -764,7 +757,7 @@ namespace Jalranix.BrxData
                     levelsStairNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     // Index 17 is the stair slot for both the per-level list and the project list.
                     dlvlSummaryData[17] = levelsStairNode;
-                    levelsStairNode.FilterCategory = EFilterCategory.eStairFilter;
+                    levelsStairNode.FilterCategory = EFilterCategory.kStairs;
                 }
 
                 if (levelsStairNode == null)
@@ -985,7 +978,7 @@ namespace Jalranix.BrxData
             parentNode.Components.add(railingNode);
             railingNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[19] = railingNode;
-            railingNode.FilterCategory = EFilterCategory.eRailingFilter;
+            railingNode.FilterCategory = EFilterCategory.kRailings;
 
             int i = 0;
             List<BrxCalculationSummarySubData> dlvlSummaryData;
@@ -1043,7 +1036,7 @@ namespace Jalranix.BrxData
                     // Index 19 is the railing slot for both the per-level list and the project
                     // list.
                     dlvlSummaryData[19] = levelsRailingNode;
-                    levelsRailingNode.FilterCategory = EFilterCategory.eRailingFilter;
+                    levelsRailingNode.FilterCategory = EFilterCategory.kRailings;
                 }
 
                 if (levelsRailingNode == null)

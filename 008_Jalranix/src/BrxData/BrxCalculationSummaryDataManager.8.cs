@@ -128,15 +128,15 @@ namespace Jalranix.BrxData
             // The category node is registered for project lookup before its children are built, so
             // the child summaries can attach to it. It is unregistered again below if both
             // summaries fail.
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.OST_Foundation] = foundationScheduleNode;
-            foundationScheduleNode.FilterCategory = EFilterCategory.OST_Foundation;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kStructural_Result] = foundationScheduleNode;
+            foundationScheduleNode.FilterCategory = EFilterCategory.kStructural_Result;
 
             // The foundation node is dropped only when both summaries fail.
             bool bSlabsFailed = true;
             // This is set before either child summary adds its nodes.
             foundationScheduleNode.Components.IsSorted = false;
             if (computeSummary(summaryData, foundationScheduleNode, typeData,
-                EFilterCategory.OST_StructuralFoundation_Slabs) == BrxEnums.ResultStatus.ksOk)
+                EFilterCategory.kFoundation_Slabs) == BrxEnums.ResultStatus.ksOk)
             {
                 bSlabsFailed = false;
             }
@@ -145,9 +145,9 @@ namespace Jalranix.BrxData
             // runs, even when slabs succeeded. Swapping the operands would skip it whenever slabs
             // failed.
             if (computeSummary(summaryData, foundationScheduleNode, typeData,
-                EFilterCategory.OST_Isolated_Foundations) != BrxEnums.ResultStatus.ksOk && bSlabsFailed)
+                EFilterCategory.kIsolated_Foundations) != BrxEnums.ResultStatus.ksOk && bSlabsFailed)
             {
-                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.OST_Foundation] = null;
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kStructural_Result] = null;
                 parentNode.Components.remove(foundationScheduleNode);
                 return BrxEnums.ResultStatus.ksNoData;
             }
@@ -195,8 +195,8 @@ namespace Jalranix.BrxData
             // Foundation Slab 1st level node
             BrxCalculationSummarySubData foundationSlabsNode = new BrxCalculationSummarySubData(strSlabFamily, (int)BrxCalculationSummarySubData.ECategoryLevels.kFamily);
             parentNode.Components.add(foundationSlabsNode);
-            foundationSlabsNode.FilterCategory = EFilterCategory.OST_StructuralFoundation_Slabs;
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.OST_StructuralFoundation_Slabs] = foundationSlabsNode;
+            foundationSlabsNode.FilterCategory = EFilterCategory.kFoundation_Slabs;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kFoundation_Slabs] = foundationSlabsNode;
             foundationSlabsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
 
             // First all types node, 2nd level node
@@ -256,8 +256,8 @@ namespace Jalranix.BrxData
                     levelFloorNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     // The per-level lookup list is indexed by filter category and points at the
                     // node created here. It is set only when the node is first created.
-                    levelSlabSummaryRootList[(int)EFilterCategory.OST_Foundation] = levelFloorNode;
-                    levelFloorNode.FilterCategory = EFilterCategory.OST_Foundation;
+                    levelSlabSummaryRootList[(int)EFilterCategory.kStructural_Result] = levelFloorNode;
+                    levelFloorNode.FilterCategory = EFilterCategory.kStructural_Result;
                 }
 
                 if (levelFloorNode == null)
@@ -273,8 +273,8 @@ namespace Jalranix.BrxData
                     levelSlabNode = new BrxCalculationSummarySubData(strSlabFamily, (int)BrxCalculationSummarySubData.ECategoryLevels.kFamily);
                     levelFloorNode.Components.add(levelSlabNode);
                     levelSlabNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                    levelSlabSummaryRootList[(int)EFilterCategory.OST_StructuralFoundation_Slabs] = levelSlabNode;
-                    levelSlabNode.FilterCategory = EFilterCategory.OST_StructuralFoundation_Slabs;
+                    levelSlabSummaryRootList[(int)EFilterCategory.kFoundation_Slabs] = levelSlabNode;
+                    levelSlabNode.FilterCategory = EFilterCategory.kFoundation_Slabs;
                 }
 
                 if (levelSlabNode == null)
@@ -311,7 +311,7 @@ namespace Jalranix.BrxData
 
             // Only the project-side nodes are removed here. Level nodes created during the loop
             // stay in place.
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.OST_StructuralFoundation_Slabs] = null;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kFoundation_Slabs] = null;
             foundationSlabsNode.Components.remove(allTypesNode);
             parentNode.Components.remove(foundationSlabsNode);
             return BrxEnums.ResultStatus.ksNoData;
@@ -539,8 +539,8 @@ namespace Jalranix.BrxData
                     levelFloorNode = new BrxCalculationSummarySubData(BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kFoundation), (int)BrxCalculationSummarySubData.ECategoryLevels.kCategory);
                     levelSummaryRoot.Components.add(levelFloorNode);
                     levelFloorNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                    levelFoundationSummaryRootList[(int)EFilterCategory.OST_Foundation] = levelFloorNode;
-                    levelFloorNode.FilterCategory = EFilterCategory.OST_Foundation;
+                    levelFoundationSummaryRootList[(int)EFilterCategory.kStructural_Result] = levelFloorNode;
+                    levelFloorNode.FilterCategory = EFilterCategory.kStructural_Result;
                 }
 
                 if (levelFloorNode == null)
@@ -558,10 +558,10 @@ namespace Jalranix.BrxData
                 {
                     projectIsolatedNode = new BrxCalculationSummarySubData(strFamily, (int)BrxCalculationSummarySubData.ECategoryLevels.kFamily);
                     parentNode.Components.add(projectIsolatedNode);
-                    projectIsolatedNode.FilterCategory = EFilterCategory.OST_Isolated_Foundations;
+                    projectIsolatedNode.FilterCategory = EFilterCategory.kIsolated_Foundations;
                     // The project lookup is overwritten for each new family, so it points at the
                     // most recently created family node.
-                    summaryData.SummaryDataByProjectPt[(int)EFilterCategory.OST_Isolated_Foundations] = projectIsolatedNode;
+                    summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kIsolated_Foundations] = projectIsolatedNode;
                     projectIsolatedNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                 }
 
@@ -574,8 +574,8 @@ namespace Jalranix.BrxData
                     levelSlabNode = new BrxCalculationSummarySubData(strFamily, (int)BrxCalculationSummarySubData.ECategoryLevels.kFamily);
                     levelFloorNode.Components.add(levelSlabNode);
                     levelSlabNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-                    levelFoundationSummaryRootList[(int)EFilterCategory.OST_Isolated_Foundations] = levelSlabNode;
-                    levelSlabNode.FilterCategory = EFilterCategory.OST_Isolated_Foundations;
+                    levelFoundationSummaryRootList[(int)EFilterCategory.kIsolated_Foundations] = levelSlabNode;
+                    levelSlabNode.FilterCategory = EFilterCategory.kIsolated_Foundations;
                 }
 
                 if (levelSlabNode == null)

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
-using Jalranix.BrxCommon;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
-using Jalranix.BrxSystemManagers;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
 
@@ -59,123 +57,123 @@ namespace Jalranix.BrxData
             ResultStatus retVal = ResultStatus.Ok;
             // Columns and separated columns share one builder and differ only by the boolean flag
             // passed at the call.
-            if (filterCategory == EFilterCategory.kWallsCategory)
+            if (filterCategory == EFilterCategory.kWalls)
             {
                 retVal = _computeWallSummary(summaryData, parentNode, typeData);
             }
-            else if(filterCategory == EFilterCategory.kBasicWallsCategory)
+            else if(filterCategory == EFilterCategory.kBasic_Walls)
             {
                 retVal = _computeBasicWallSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kCurtainWallsCategory)
+            else if (filterCategory == EFilterCategory.kCurtain_Walls)
             {
                 retVal = _computeCurtainWallSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kStackedWallsCategory)
+            else if (filterCategory == EFilterCategory.kStacked_Walls)
             {
                 retVal = _computeStackedWallSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kWindowsCategory)
+            else if (filterCategory == EFilterCategory.kWindows)
             {
                 retVal = _computeWindowsSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kDoorsCategory)
+            else if (filterCategory == EFilterCategory.kDoors)
             {
                 retVal = _computeDoorsSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kOpeningsCategory)
+            else if (filterCategory == EFilterCategory.kOpenings)
             {
                 retVal = _computeOpeningsSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kCurtainSystemsCategory)
+            else if (filterCategory == EFilterCategory.kCurtain_Systems)
             {
                 retVal = _computeCurtainSystemSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kCurtainPanelsCategory)
+            else if (filterCategory == EFilterCategory.kPanels)
             {
                 retVal = _computeCurtainPanelSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kCurtainMullionsCategory)
+            else if (filterCategory == EFilterCategory.kMullions)
             {
                 retVal = _computeCurtainMullionSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kMultiElemCategory)
+            else if (filterCategory == EFilterCategory.kMultiElments)
             {
                 retVal = _computeMultiElemSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kFloorsCategory)
+            else if (filterCategory == EFilterCategory.kFloors)
             {
                 retVal = _computeFloorSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kStructuralFramingsCategory)
+            else if (filterCategory == EFilterCategory.kStructuralFramings)
             {
                 retVal = _computeStructuralFramingsSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kBeamSystemsCategory)
+            else if (filterCategory == EFilterCategory.kBeamSystems)
             {
                 retVal = _computeBeamSystemsSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kTrussesCategory)
+            else if (filterCategory == EFilterCategory.kTrusses)
             {
                 retVal = _computeTrussesSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kColumnsCategory)
+            else if (filterCategory == EFilterCategory.kColumns)
             {
                 retVal = _computeColumnsSummary(summaryData, parentNode, typeData, false);
             }
-            else if (filterCategory == EFilterCategory.kSeparatedColumnsCategory)
+            else if (filterCategory == EFilterCategory.kStructuralColumns)
             {
                 retVal = _computeColumnsSummary(summaryData, parentNode, typeData, true);
             }
-            else if (filterCategory == EFilterCategory.kCeilingsCategory)
+            else if (filterCategory == EFilterCategory.kCeilings_Result)
             {
                 retVal = _computeCeilingSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kCeilingsBasicCategory)
+            else if (filterCategory == EFilterCategory.kCeilings_Basic)
             {
                 retVal = _computeCeilingBasicSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kCeilingsCompoundCategory)
+            else if (filterCategory == EFilterCategory.kCeilings_Compound)
             {
                 retVal = _computeCeilingCompoundSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kRoofsCategory)
+            else if (filterCategory == EFilterCategory.kRoofs_Result)
             {
                 retVal = _computeRoofSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kRoofsBasicCategory)
+            else if (filterCategory == EFilterCategory.kRoofs_Basic)
             {
                 retVal = _computeRoofBasicSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kRoofsGlazingCategory)
+            else if (filterCategory == EFilterCategory.kRoofs_Glazing)
             {
                 retVal = _computeRoofGlazingSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kRoofSoffitsCategory)
+            else if (filterCategory == EFilterCategory.kRoofs_Soffit)
             {
                 retVal = _computeRoofSoffitSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kStructFoundationCategory)
+            else if (filterCategory == EFilterCategory.kStructural_Result)
             {
                 retVal = _computeStructuralFoundationSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kStructFoundationSlabCategory)
+            else if (filterCategory == EFilterCategory.kFoundation_Slabs)
             {
                 retVal = _computeStructuralFoundationSlabSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kStructFoundationIsolatedCategory)
+            else if (filterCategory == EFilterCategory.kIsolated_Foundations)
             {
                 retVal = _computeStructuralFoundationIsolatedSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kStairsCategory)
+            else if (filterCategory == EFilterCategory.kStairs)
             {
                 retVal = _computeStairSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kRampsCategory)
+            else if (filterCategory == EFilterCategory.kRamps)
             {
                 retVal = _computeRampSummary(summaryData, parentNode, typeData);
             }
-            else if (filterCategory == EFilterCategory.kRailingsCategory)
+            else if (filterCategory == EFilterCategory.kRailings)
             {
                 retVal = _computeRailingSummary(summaryData, parentNode, typeData);
             }
@@ -210,7 +208,7 @@ namespace Jalranix.BrxData
             BrxIntArray? categoryFilter = null;
             // The category list is a set of enum indices for the all-category range; a null result
             // means the range could not be resolved, and nothing is computed.
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kAllCategory, ref categoryFilter);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref categoryFilter);
             if (categoryFilter == null)
             {
                 return ResultStatus.Failed;
@@ -264,28 +262,28 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData branchType = new BrxCalculationSummarySubData(BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kDetailedView), CalculationSummaryHierarcyLevel.kHierarchylevelCategory);
             parentNode.Components.add(branchType);
             branchType[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kWallsCategory] = branchType;
-            branchType.FilterCategory = EFilterCategory.kWallsCategory;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kWalls] = branchType;
+            branchType.FilterCategory = EFilterCategory.kWalls;
             bool allFailed = true;
             // Children keep insertion order: basic, then curtain, then stacked.
             branchType.Components.IsSorted = false;
 
             // compute summary of basic walls
-            if (ResultStatus.Ok == computeSummary(summaryData, branchType, typeData, EFilterCategory.kBasicWallsCategory))
+            if (ResultStatus.Ok == computeSummary(summaryData, branchType, typeData, EFilterCategory.kBasic_Walls))
             {
                 allFailed = false;
             }
             // compute the summary of curtain walls
-            if (ResultStatus.Ok == computeSummary(summaryData, branchType, typeData, EFilterCategory.kCurtainWallsCategory))
+            if (ResultStatus.Ok == computeSummary(summaryData, branchType, typeData, EFilterCategory.kCurtain_Walls))
             {
                 allFailed = false;
             }
 
             // compute the summary of stacked walls; if all are fatal, remove the branch
-            if (ResultStatus.Ok != computeSummary(summaryData, branchType, typeData, EFilterCategory.kStackedWallsCategory) &&
+            if (ResultStatus.Ok != computeSummary(summaryData, branchType, typeData, EFilterCategory.kStacked_Walls) &&
                 allFailed)
             {
-                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kWallsCategory] = null;
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kWalls] = null;
                 parentNode.Components.remove(branchType);
 
                 return ResultStatus.NoData;
@@ -330,8 +328,8 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData branchType = new BrxCalculationSummarySubData(resBM.getString("FamilyWallBasic"), CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
             parentNode.Components.add(branchType);
             branchType[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kBasicWallsCategory] = branchType;
-            branchType.FilterCategory = EFilterCategory.kBasicWallsCategory;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kBasic_Walls] = branchType;
+            branchType.FilterCategory = EFilterCategory.kBasic_Walls;
             BrxCalculationSummarySubData allTypes = new BrxCalculationSummarySubData(resBB.getString("Summary_BasicWall_AllTypes"), CalculationSummaryHierarcyLevel.kHierarchylevelSubSubCategory);
             branchType.Components.add(allTypes);
             allTypes[BrxCalculationSummarySubData.EColumns.kCount] = true; // turn on count
@@ -391,8 +389,8 @@ namespace Jalranix.BrxData
                     branchType1[BrxCalculationSummarySubData.EColumns.kOuterReveals] = true;
                     // Only a newly created node is registered in the level's lookup, keyed by
                     // filter category, which keeps one entry per category and level.
-                    summarySubDataPt[(int)EFilterCategory.kWallsCategory] = branchType1;
-                    branchType1.FilterCategory = EFilterCategory.kWallsCategory;
+                    summarySubDataPt[(int)EFilterCategory.kWalls] = branchType1;
+                    branchType1.FilterCategory = EFilterCategory.kWalls;
                 }
                 else
                 {
@@ -411,8 +409,8 @@ namespace Jalranix.BrxData
                     branchTypeSub[BrxCalculationSummarySubData.EColumns.kVolume] = true;
                     branchTypeSub[BrxCalculationSummarySubData.EColumns.kInnerReveals] = true;
                     branchTypeSub[BrxCalculationSummarySubData.EColumns.kOuterReveals] = true;
-                    summarySubDataPt[(int)EFilterCategory.kBasicWallsCategory] = branchTypeSub;
-                    branchTypeSub.FilterCategory = EFilterCategory.kBasicWallsCategory;
+                    summarySubDataPt[(int)EFilterCategory.kBasic_Walls] = branchTypeSub;
+                    branchTypeSub.FilterCategory = EFilterCategory.kBasic_Walls;
                 }
                 else
                 {
@@ -447,7 +445,7 @@ namespace Jalranix.BrxData
             // NoData is returned. Per-level nodes are left in place.
             if (allTypes.Count  <= 0)
             {
-                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kBasicWallsCategory] = null;
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kBasic_Walls] = null;
                 branchType.Components.remove(allTypes);
                 parentNode.Components.remove(branchType);
                 return ResultStatus.NoData;
@@ -638,8 +636,8 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData allTypesNode = new BrxCalculationSummarySubData(resBM.getString("FamilyWallStacked"), CalculationSummaryHierarcyLevel.kHierarchylevelSubCategory);
             parentNode.Components.add(allTypesNode);
             allTypesNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
-            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kStackedWallsCategory] = allTypesNode;
-            allTypesNode.FilterCategory = EFilterCategory.kStackedWallsCategory;
+            summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kStacked_Walls] = allTypesNode;
+            allTypesNode.FilterCategory = EFilterCategory.kStacked_Walls;
             bool notInBuildingModel = false;
             double area = 0, volume = 0;
             for (int i = 0; i < typeData.BuildingData.StackedWalls.size(); i++)
@@ -686,8 +684,8 @@ namespace Jalranix.BrxData
                     categoryNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     categoryNode[BrxCalculationSummarySubData.EColumns.kArea] = true;
                     categoryNode[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                    summarySubDataPt[(int)EFilterCategory.kWallsCategory] = categoryNode;
-                    categoryNode.FilterCategory = EFilterCategory.kWallsCategory;
+                    summarySubDataPt[(int)EFilterCategory.kWalls] = categoryNode;
+                    categoryNode.FilterCategory = EFilterCategory.kWalls;
                 }
                 else
                 {
@@ -705,8 +703,8 @@ namespace Jalranix.BrxData
                     branchTypeForSub[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     branchTypeForSub[BrxCalculationSummarySubData.EColumns.kArea] = true;
                     branchTypeForSub[BrxCalculationSummarySubData.EColumns.kVolume] = true;
-                    summarySubDataPt[(int)EFilterCategory.kStackedWallsCategory] = branchTypeForSub;
-                    branchTypeForSub.FilterCategory = EFilterCategory.kStackedWallsCategory;
+                    summarySubDataPt[(int)EFilterCategory.kStacked_Walls] = branchTypeForSub;
+                    branchTypeForSub.FilterCategory = EFilterCategory.kStacked_Walls;
                 }
                 else
                 {
@@ -770,7 +768,7 @@ namespace Jalranix.BrxData
             // NoData is returned.
             if (allTypesNode.Count  <= 0)
             {
-                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kStackedWallsCategory] = null;
+                summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kStacked_Walls] = null;
                 parentNode.Components.remove(allTypesNode);
                 return ResultStatus.NoData;
             }

@@ -4,12 +4,8 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
-using Jalranix.BrxMaterials;
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxNormPackage;
-using Jalranix.BrxData.BrxAppClasses;
-using Jalranix.BrxUISubEntities;
 
 namespace Jalranix.BrxData
 {
@@ -154,7 +150,7 @@ namespace Jalranix.BrxData
                 // When the other row's category falls in the range [kHoleCreatProfileFilter,
                 // kCalculationSummaryFilter), rows are ordered by category. Otherwise they are
                 // ordered by name.
-                if (iFilterCategoryOtherObj >= EFilterCategory.kHoleCreatProfileFilter && iFilterCategoryOtherObj < EFilterCategory.kCalculationSummaryFilter)
+                if (iFilterCategoryOtherObj >= EFilterCategory.kWalls && iFilterCategoryOtherObj < EFilterCategory.kNbr)
                 {
                     lf = iFilterCategoryOtherObj;
                     // Only the other row's category is range-checked; this row's own category is

@@ -1,7 +1,5 @@
-using Jalranix.BrxConstants;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
-using Jalranix.BrxQuantities;
 using Jalranix.BrxUi;
 
 namespace Jalranix.BrxData

@@ -1,7 +1,6 @@
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
-using Jalranix.BrxGraphicsData;
 using Jalranix.BrxUtils;
 using Autodesk.Revit.DB;
 using System;

@@ -9,13 +9,10 @@ using Autodesk.Revit.DB;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxQuantities;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
-using Jalranix.BrxUtils.Measurement;
 using Jalranix.BrxData.BrxProperties;
 
-using BrxDbCommon;
 
 namespace Jalranix.BrxData
 {

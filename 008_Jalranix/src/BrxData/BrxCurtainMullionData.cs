@@ -1,11 +1,9 @@
 namespace Jalranix.BrxData
 {
     using Jalranix;
-    using Jalranix.BrxConnection.TransactionService;
     using Jalranix.BrxData.BrxProperties;
     using Jalranix.BrxDataManagers;
     using Jalranix.BrxEnums;
-    using Jalranix.BrxQuantities;
     using Jalranix.BrxUi;
     using Jalranix.BrxUtils;
     using Autodesk.Revit.DB;

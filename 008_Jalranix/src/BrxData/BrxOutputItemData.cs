@@ -1,7 +1,6 @@
 using System;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
-using Jalranix.BrxQuantities;
 using Jalranix.BrxUtils;
 
 namespace Jalranix.BrxData

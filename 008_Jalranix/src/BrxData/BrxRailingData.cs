@@ -2,11 +2,7 @@ namespace Jalranix.BrxData
 {
 	using System;
 
-	using Jalranix.BrxAccess;
-	using Jalranix.BrxCommonDb;
-	using Jalranix.BrxCommonUi;
 	using Jalranix.BrxDataManagers;
-	using Jalranix.BrxDb;
 	using Jalranix.BrxEnums;
 	using Jalranix.BrxUtils;
 

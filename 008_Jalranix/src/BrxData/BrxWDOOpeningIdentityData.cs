@@ -3,7 +3,6 @@ using System.Runtime.InteropServices;
 
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxParameters;
-using Jalranix.BrxWrappers.Bbi;
 using Jalranix.BrxUtils;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUi;
@@ -178,7 +177,7 @@ namespace Jalranix.BrxData
         {
           // If the edited calculation type excludes door results, nothing is written but the call
           // still reports success.
-          if (!pCalculationType[EFilterCategory.kResultsDoors])
+          if (!pCalculationType[EFilterCategory.kDoors])
             return ResultStatus.kSuccess;
 
           BrxRuleSetData pRuleSets = BrxBuildingBookManager.instance().CurrentEditedCalculationType.BuildingData;

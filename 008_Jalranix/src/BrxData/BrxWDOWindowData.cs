@@ -49,7 +49,7 @@ namespace Jalranix.BrxData
                     {
                         // When the edited calculation type excludes windows, nothing is written
                         // and the call still reports success.
-                        if (!bContext[EFilterCategory.kWindow])
+                        if (!bContext[EFilterCategory.kWindows])
                             return Jalranix.BrxEnums.ResultStatus.kOk;
 
                         _ = Jalranix.BrxDataManagers.BrxBuildingBookManager.instance().CurrentEditedCalculationType.BuildingData;

@@ -2,7 +2,6 @@
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxQuantities;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
 using Autodesk.Revit.DB;

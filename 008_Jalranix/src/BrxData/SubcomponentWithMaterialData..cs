@@ -5,8 +5,6 @@ using Jalranix.BrxEnums;
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxUtils;
-using Jalranix.BrxDialogs;
-using Jalranix.BrxWrappers;
 using Jalranix.BrxUi;
 
 namespace Jalranix.BrxData

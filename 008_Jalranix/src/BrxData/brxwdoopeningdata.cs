@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
-using Jalranix.BrxEditors;
 
 namespace Jalranix.BrxData
 {
@@ -28,7 +27,7 @@ namespace Jalranix.BrxData
 
     public BrxWDOOpeningData() : base()
     {
-      mOpeningCategory = EFilterCategory.kFilterCategory_None;
+      mOpeningCategory = EFilterCategory.kNbr;
       mBodyCentroid    = null;
     }
 

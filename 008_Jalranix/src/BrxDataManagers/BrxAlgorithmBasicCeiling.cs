@@ -85,7 +85,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				return ResultStatus.kOk;
 			}
-			resetProgressBar2(ceilingCount, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputingBasicCeilings));
+			resetProgressBar2(ceilingCount, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeBasicCeilings));
 			// The previous calculation's ceilings are captured before the loop so that update can
 			// compare the new list against them at the end.
 			BrxQuantityDataArray oldCeilings = BrxBuildingBookManager.instance().CalculationContextData.OldCalculationType.BuildingData.CeilingsBasic;

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 
 using Autodesk.Revit.DB;
 
-using Jalranix.Brx;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
@@ -65,7 +64,7 @@ namespace Jalranix.BrxDataManagers {
 			if (beamSystemIds.Size <= 0) {
 				return ResultStatus.kSucceeded;
 			}
-			resetProgressBar2(beamSystemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kProgressOperationComputingBeamSystems));
+			resetProgressBar2(beamSystemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeStructuralFrames));
 			BrxQuantityDataArray oldBeamSystems = calcContext.OldCalculationType.BuildingData.BeamSystems;
 
 			int i;

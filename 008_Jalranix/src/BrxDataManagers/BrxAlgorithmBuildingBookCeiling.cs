@@ -1,7 +1,6 @@
 namespace Jalranix.BrxDataManagers
 {
     using Jalranix;
-    using Jalranix.BrxCommon;
     using Jalranix.BrxData;
     using Jalranix.BrxDiagnosis;
     using Jalranix.BrxEnums;
@@ -105,7 +104,7 @@ namespace Jalranix.BrxDataManagers
             {
                 // The secondary progress bar is sized to the id count, so makeStep2 must run once
                 // per index, including for ids that are skipped.
-                base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeCeilings));
+                base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeCompoundCeilings));
                 if (currentCalculationType.SelectionFilter == null)
                 {
                     return ResultStatus.kInvalidParameter;

@@ -87,7 +87,7 @@ namespace Jalranix.BrxDataManagers
 		if ( nCount <= 0 )
 			return ( Jalranix.BrxEnums.ResultStatus.kOk );
 
-		resetProgressBar2( nCount, BrxUi.BrxUiConvertBuildingBook.progressOperationString( Jalranix.BrxData.EProgressOperations.kFloor ) );
+		resetProgressBar2( nCount, BrxUi.BrxUiConvertBuildingBook.progressOperationString( Jalranix.BrxData.EProgressOperations.kComputeFloors ) );
 		if ( calcTypeData.SelectionFilter == null)
 			return ( Jalranix.BrxEnums.ResultStatus.kFail );
 

@@ -7,7 +7,6 @@ using System.Runtime.ExceptionServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
-using Jalranix.Brx;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
 using Jalranix.BrxGeometry;
@@ -139,7 +138,7 @@ namespace Jalranix.BrxDataManagers
             if (nIds <= 0)
                 return ResultStatus.kSucceeded;
 
-            resetProgressBar2(nIds, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kProgressOperationComputeRoofs));
+            resetProgressBar2(nIds, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeBasicRoofs));
 
 
             if (pCalculationTypeData.SelectionFilter == null)

@@ -83,7 +83,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				return ResultStatus.kOK;
 			}
-			resetProgressBar2(nCount, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kRoofSoffitOperations));
+			resetProgressBar2(nCount, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeRoofSoffits));
 			if (currentCalculationType.SelectionFilter == null)
 			{
 				return ResultStatus.kError;

@@ -7,7 +7,6 @@ using Autodesk.Revit.DB.Structure;
 using Jalranix.BrxData;
 using Jalranix.BrxDiagnosis;
 using Jalranix.BrxEnums;
-using Jalranix.BrxQuantities;
 using Jalranix.BrxUtils;
 using Jalranix.BrxUi;
 

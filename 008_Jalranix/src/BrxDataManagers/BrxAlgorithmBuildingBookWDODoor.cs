@@ -2,7 +2,6 @@ namespace Jalranix.BrxDataManagers
 {
     using Jalranix.BrxData;
     using Jalranix.BrxEnums;
-    using Jalranix.BrxInterop;
     using Jalranix.BrxUtils;
     using Autodesk.Revit.DB;
     using System;

@@ -371,7 +371,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				List<double> middleSectionAngles = new List<double>();
 				List<XYZ> middleSectionNormals = new List<XYZ>();
-				if (openingElemData.OpeningCategory == EFilterCategory.eCATEGORY_FLOOR_OPENING)
+				if (openingElemData.OpeningCategory == EFilterCategory.kFloor_Openings)
 				{
 					middleSectionAngles.Add(0.0);
 					middleSectionNormals.Add(XYZ.BasisZ);

@@ -96,7 +96,7 @@ namespace Jalranix.BrxDataManagers
 							{
 								// The progress bar is sized by the full id count, and makeStep2
 								// runs before any skip, so skipped walls still advance it.
-								base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kCollectingElementData));
+								base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeWalls));
 								bool flag6 = currentCalculationType.SelectionFilter == null;
 								if (flag6)
 								{

@@ -3,15 +3,10 @@ namespace Jalranix.BrxDataManagers
     using System;
     using System.Collections.Generic;
     using Autodesk.Revit.DB;
-    using Jalranix.BrxCommon;
     using Jalranix.BrxData;
-    using Jalranix.BrxDataSdk.Data;
     using Jalranix.BrxDiagnosis;
     using Jalranix.BrxEnums;
     using Jalranix.BrxGeometry;
-    using Jalranix.BrxInstance;
-    using Jalranix.BrxQuantities;
-    using Jalranix.BrxRevitDBHelpers;
     using Jalranix.BrxUi;
     using Jalranix.BrxUtils;
     using Autodesk.Revit.DB.Structure;
@@ -149,7 +144,7 @@ namespace Jalranix.BrxDataManagers
 
             resetProgressBar2(
                 nElementCount,
-                BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kAutoCalculationCurtainMullion)
+                BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeCurtainMullions)
             );
 
             // Captured before the loop so the update after it can merge the previous mullion data

@@ -4,23 +4,13 @@ namespace Jalranix.BrxDataManagers
     using System.Collections.Generic;
     using System.Linq;
     using Autodesk.Revit.DB;
-    using Jalranix.BrxCommon;
     using Jalranix.BrxData;
-    using Jalranix.BrxDataSdk;
-    using Jalranix.BrxDataSdk.Data;
     using Jalranix.BrxDiagnosis;
     using Jalranix.BrxEnums;
     using Jalranix.BrxGeometry;
-    using Jalranix.BrxInstance;
-    using Jalranix.BrxQuantities;
-    using Jalranix.BrxRevitDBi;
-    using Jalranix.BrxRevitDBHelpers;
     using Jalranix.BrxUi;
     using Jalranix.BrxUtils;
     using Autodesk.Revit.DB.Architecture;
-    using Autodesk.Revit.DB.Electrical;
-    using Autodesk.Revit.DB.Mechanical;
-    using Autodesk.Revit.DB.Plumbing;
     using Autodesk.Revit.DB.Structure;
     using BElement = Autodesk.Revit.DB.Element;
 

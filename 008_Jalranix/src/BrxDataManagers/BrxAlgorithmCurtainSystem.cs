@@ -3,17 +3,11 @@ namespace Jalranix.BrxDataManagers
     using System;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Structure;
-    using Jalranix.BrxCommon;
     using Jalranix.BrxData;
-    using Jalranix.BrxDataSdk;
-    using Jalranix.BrxDataSdk.Data;
 
     using Jalranix.BrxDiagnosis;
     using Jalranix.BrxEnums;
     using Jalranix.BrxGeometry;
-    using Jalranix.BrxInstance;
-    using Jalranix.BrxQuantities;
-    using Jalranix.BrxRevitDBHelpers;
     using Jalranix.BrxUi;
     using Jalranix.BrxUtils;
     using BElement = Autodesk.Revit.DB.Element;

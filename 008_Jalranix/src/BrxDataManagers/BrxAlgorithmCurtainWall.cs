@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 
 using Autodesk.Revit.DB;
 
-using Jalranix.Brx;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
@@ -115,7 +114,7 @@ namespace Jalranix.BrxDataManagers {
 				if (count <= 0) {
 					return ResultStatus.kSucceeded;
 				}
-				resetProgressBar2(count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kProgressOperationComputingCurtainWalls));
+				resetProgressBar2(count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeCurtainWalls));
 				oldCurtainWalls = BrxBuildingBookManager.instance().CalculationContextData.OldCalculationType.BuildingData.CurtainWalls;
 				for (j = 0; j < count; j = j + 1) {
 					makeStep2();

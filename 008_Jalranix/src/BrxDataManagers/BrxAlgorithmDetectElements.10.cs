@@ -7,7 +7,6 @@ using Jalranix.BrxUtils;
 using Jalranix.BrxData;
 using Jalranix.BrxUi;
 using Autodesk.Revit.DB;
-using Jalranix.BrxClasses;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxEnums;
 
@@ -27,7 +26,7 @@ namespace Jalranix.BrxDataManagers
         BrxCacheManager.instance();
         BrxCacheManager.getElementsByClass(typeof(FamilyInstance), true, false, elements);
 
-        resetProgressBar2(elements.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.DetectElementsCollectRefPlanesFromFamilies));
+        resetProgressBar2(elements.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetInsertRefPlanesFromFamilies));
 
         foreach (Element elem in elements)
         {
@@ -58,7 +57,7 @@ namespace Jalranix.BrxDataManagers
         BrxBuildingBookManager.instance().CalculationContextData;
 
       // The progress bar is sized from floors only, yet makeStep2 also runs for foundation slabs.
-      resetProgressBar2(calcCtxtData.FloorIds.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.DetectElementsCollectProfileCurvesFromFamilies));
+      resetProgressBar2(calcCtxtData.FloorIds.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetProfileCurvesFromFamilies));
 
       BrxCacheProfileFamilyData familyData = null;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Jalranix.BrxDiagnosis;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
-using Jalranix.BrxResults;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxUtils;
 

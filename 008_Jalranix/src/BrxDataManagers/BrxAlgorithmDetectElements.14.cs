@@ -61,7 +61,7 @@ namespace Jalranix.BrxDataManagers
             // Three progress steps per floor: one in the first pass, one in the collection pass
             // and one in the geometry pass. Floors skipped by a continue do not advance the bar,
             // so it may stop short before completeProgressBar2 fills it.
-            resetProgressBar2(calculationContextData.FloorIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.getFloorsGeometry));
+            resetProgressBar2(calculationContextData.FloorIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetFloorGeometry));
 
             // The progress bar is reset before argument checks, so an invalid argument still
             // leaves it reset with no steps taken.

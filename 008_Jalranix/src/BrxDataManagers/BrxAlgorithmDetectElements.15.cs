@@ -29,7 +29,7 @@ namespace Jalranix.BrxDataManagers
             // Three progress steps are reserved per foundation slab, one for each pass below
             // (collect, create and mark, read geometry). For example, 10 slabs give a bar of 30
             // steps.
-            resetProgressBar2(pdata.FoundationSlabIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kOpGeneratingRevitParts));
+            resetProgressBar2(pdata.FoundationSlabIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetFoundationSlabGeometry));
             if (pSubAreaIDs == null)
                 return ResultStatus.kNullPtr;
 

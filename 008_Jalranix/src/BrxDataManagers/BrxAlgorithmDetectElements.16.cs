@@ -38,7 +38,7 @@ namespace Jalranix.BrxDataManagers
             // The bar is sized at three steps per floor in FloorIds, but the first loop only steps
             // for floors that have parts, so the bar may not reach its end before
             // completeProgressBar2 closes it.
-            this.resetProgressBar2(bCcData.FloorIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kProcessFloors));
+            this.resetProgressBar2(bCcData.FloorIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetGeometryForExistingParts));
             if (pSubAreaIDs == null)
                 return ResultStatus.kInvalidParameters;
             if (floorList == null)

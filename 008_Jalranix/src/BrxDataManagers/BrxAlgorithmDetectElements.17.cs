@@ -9,10 +9,8 @@ using Autodesk.Revit.DB;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxData;
 using Jalranix.BrxDiagnosis;
-using Jalranix.BrxDatabase;
 using Jalranix.BrxUtils;
 using Jalranix.BrxEnums;
-using Jalranix.BrxData.DataManagers;
 using Jalranix.BrxUi;
 
 namespace Jalranix.BrxDataManagers
@@ -36,7 +34,7 @@ namespace Jalranix.BrxDataManagers
             List<Autodesk.Revit.DB.ElementId> referencesSource = null;
 
             // Three steps are reserved per slab, one for each pass that advances the progress bar.
-            base.resetProgressBar2(contextData.FoundationSlabIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kCalculatingFloorExistingGeometry));
+            base.resetProgressBar2(contextData.FoundationSlabIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetGeometryForExistingParts));
 
             // The inputs are checked only after the progress bar is reset, so an invalid call
             // still leaves the bar reset. Both lists are filled by this method, so neither may be
@@ -449,7 +447,7 @@ namespace Jalranix.BrxDataManagers
                 // The cache is filled once from the category filter and reused for every floor, so
                 // the collector runs a single time.
                 objCache.init(eidsList);
-                base.resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kCalculatingIntersectingElements));
+                base.resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetFloorsIntersectingElements));
                 BrxLogManager.instance().WriteLine("getFloorsIntersectingElements; iterate " + floorList.Count + " floors");
 
                 // iterate floor list to get intersecting elements

@@ -1,10 +1,8 @@
-using Jalranix.BrxAlgorithms;
 using Jalranix.BrxData;
 using Jalranix.BrxDiagnosis;
 using Jalranix.BrxEnums;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxUi;
-using Jalranix.BrxUis;
 using Jalranix.BrxUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
@@ -56,7 +54,7 @@ namespace Jalranix.BrxDataManagers
                 // The cache is built once from every collected id, so the per-slab loop below
                 // costs slabs times hosts bounding-box tests rather than repeated element lookups.
                 brxHostObjectCache.init(collection);
-                resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectIntersectingElementsHasTemporaryLayerMaterial));
+                resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetFoundationSlabsIntersectingElements));
                 BrxLogManager.instance().WriteLine("getFloorsIntersectingElements; iterate " + floorList.Count + " floors");
                 foreach (ElementId floor in floorList)
                 {

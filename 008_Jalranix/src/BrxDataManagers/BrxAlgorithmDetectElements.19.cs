@@ -35,7 +35,7 @@ namespace Jalranix.BrxDataManagers
             var cacheManager = BrxCacheManager.instance();
 
             ElementId floorId;
-            base.resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectInsertsPhase1));
+            base.resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetSubareaGeometry));
 
             using (BrxArray insertList = new BrxArray())
             {
@@ -273,7 +273,7 @@ namespace Jalranix.BrxDataManagers
                     }
                     if (numberOfExistences != 0)
                     {
-                        base.resetProgressBar2(numberOfExistences, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectInsertsPhase2));
+                        base.resetProgressBar2(numberOfExistences, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetSubareaGeometrySpecial));
 
                         // Pass number index deletes the index-th sharing insert of every shared
                         // opening at the same time. The number of passes is the largest sharing

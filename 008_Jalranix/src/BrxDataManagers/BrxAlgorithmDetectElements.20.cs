@@ -30,7 +30,7 @@ namespace Jalranix.BrxDataManagers
             Document doc = BrxContext.currentContext().document();
             BrxBuildingBookCalculationContextData calc_context = BrxBuildingBookManager.instance().CalculationContextData;
             BrxCacheManager cacheMan = BrxCacheManager.instance();
-            resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.ProgressOperationDetectInsertData));
+            resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetSubareaGeometry));
 
             using (BrxArray elementsInSameOpeningCaches = new()) // this array contains BrxElementsInSameOpeningData; it's needed to make a second pass on elements that share openings
             {
@@ -280,7 +280,7 @@ namespace Jalranix.BrxDataManagers
 
                     if (max != 0)
                     {
-                        resetProgressBar2(max, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.ProgressOperationSetDifferenceOnShare));
+                        resetProgressBar2(max, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetSubareaGeometrySpecial));
                         for (int i = 0; i < max; i++)
                         {
                             using (BrxSubTransaction tr = new())

@@ -11,7 +11,6 @@ namespace Jalranix.BrxDataManagers
   using Jalranix.BrxGeometry;
   using Jalranix.BrxUtils;
   using Jalranix.BrxUi;
-  using Jalranix.BrxQuantities;
   using Jalranix.BrxEnums;
   using Jalranix.BrxDiagnosis;
 
@@ -36,7 +35,7 @@ namespace Jalranix.BrxDataManagers
 
         using (BrxElementIntersectionData ied = new BrxElementIntersectionData())
         {
-          this.resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kProgress_ClearSolids));
+          this.resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetFloorGeometryWithoutSubstractions));
           // The intersection data is loaded once with the initial part ids and then shared by
           // every floor in the list.
           ied.getPartIds(mInitialPartIdList);
@@ -363,7 +362,7 @@ namespace Jalranix.BrxDataManagers
 
         using (BrxElementIntersectionData ied = new BrxElementIntersectionData())
         {
-          this.resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kProgress_ClearSlabSolids));
+          this.resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetFoundationSlabGeometryWithoutSubstractions));
           ied.getPartIds(mInitialPartIdList);
           foreach (ElementId elementId in floorList)
           {

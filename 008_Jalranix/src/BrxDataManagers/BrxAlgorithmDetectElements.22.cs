@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jalranix.BrxBuildingBook;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxUtils;
 using Jalranix.BrxData;
@@ -11,7 +10,6 @@ using Jalranix.BrxUi;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.BrxDiagnosis;
-using Jalranix.BrxApp;
 using System.Runtime.ExceptionServices;
 using System.Security;
 using Autodesk.Revit.UI.Selection;
@@ -652,7 +650,7 @@ namespace Jalranix.BrxDataManagers
             // example, 4 ceilings give 12 steps. The first pass steps once per ceiling, and the
             // others step only for ceilings that pass their checks, so the bar can end short of
             // full before completeProgressBar2 closes it.
-            resetProgressBar2(calcData.BasicCeilingIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kBasicCeiling_MERRY));
+            resetProgressBar2(calcData.BasicCeilingIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetBasicCeilingGeometry));
             if (pSubAreaIDs == null)
             {
                 return (ResultStatus.kInvalidInput);

@@ -69,7 +69,7 @@ namespace Jalranix.BrxDataManagers
                 mHostObjectIds.init(hostGeometryIds);
 
                 resetProgressBar2(ceilingList.Count,
-                                  BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kBasicCeilingsGeometryWithSubtractions));
+                                  BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetCeilingsIntersectingElements));
                 BrxLogManager.instance().WriteLine($"getBasicCeilingsIntersectingElements; iterate {ceilingList.Count} ceilings");
                 foreach (ElementId ceilingElementId in ceilingList)
                 {
@@ -218,7 +218,7 @@ namespace Jalranix.BrxDataManagers
             using (BrxElementIntersectionData elementIntersection = new BrxElementIntersectionData())
             {
                 resetProgressBar2(ceilingList.Count,
-                                  BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kBasicCeilingsGeometryWithoutSubstractions));
+                                  BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetBasicCeilingGeometryWithoutSubstractions));
                 elementIntersection.getPartIds(this.mInitialPartIdList);
 
                 Document document = BrxContext.currentContext().document();

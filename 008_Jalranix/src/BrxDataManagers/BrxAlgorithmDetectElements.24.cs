@@ -39,7 +39,7 @@ namespace Jalranix.BrxDataManagers
       BrxBuildingBookCalculationContextData ctxData = BrxBuildingBookManager.instance().CalculationContextData;
 
       //gestao do progress bar
-      resetProgressBar2(ctxData.CompoundCeilingIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kProgressCeilingGeometries));
+      resetProgressBar2(ctxData.CompoundCeilingIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetCompoundCeilingGeometry));
 
       if (pSubAreaIDs == null)
         return ResultStatus.eNullPtr;

@@ -30,7 +30,7 @@ namespace Jalranix.BrxDataManagers
             BrxBuildingBookCalculationContextData pData = BrxBuildingBookManager.instance().CalculationContextData;
             // The bar range is three steps per compound ceiling: one in the collection loop, one
             // in the parts loop and one in the geometry loop.
-            resetProgressBar2(pData.CompoundCeilingIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectElementsOfCeiling));
+            resetProgressBar2(pData.CompoundCeilingIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetGeometryForExistingParts));
             // Both output lists must be non-null. The checks run after the bar reset, so the bar
             // is reset even when kNullPtr is returned.
             if (pSubAreaIDs == null)
@@ -493,7 +493,7 @@ namespace Jalranix.BrxDataManagers
                 pCache.init(collectorIds);
                 // Host bounding boxes are taken in the context of this view.
                 View pView = mView;
-                resetProgressBar2(ceilingList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetIntersectingElements));
+                resetProgressBar2(ceilingList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetCeilingsIntersectingElements));
                 BrxLogManager.instance().WriteLine("getCeilingsIntersectingElements; iterate " + ceilingList.Count + " ceilings");
                 foreach (ElementId ceilingId in ceilingList)
                 {

@@ -189,7 +189,7 @@ namespace Jalranix.BrxDataManagers
 
             // The progress bar is reset again for the second pass, because that pass counts
             // rounds, not ceilings.
-            base.resetProgressBar2(ceilingList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectingCeilingGeometry));
+            base.resetProgressBar2(ceilingList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetSubareaGeometry));
 
 
             // bodies holds one BrxElementsInSameOpeningData entry for each body claimed by more
@@ -451,7 +451,7 @@ namespace Jalranix.BrxDataManagers
 
                     if (maxLength > 0)
                     {
-                        base.resetProgressBar2(maxLength, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectingCeilingAndInsertIntersectionGeometry));
+                        base.resetProgressBar2(maxLength, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetSubareaGeometrySpecial));
 
                         for (int i = 0; i < maxLength; i++)
                         {

@@ -33,7 +33,7 @@ namespace Jalranix.BrxDataManagers
             using (BrxElementIdArray brxElementIdArray = new BrxElementIdArray())
             using (BrxElementIntersectionData intersectionData = new BrxElementIntersectionData())
             {
-                resetProgressBar2(ceilingList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kSplitPartsWithSubstraction));
+                resetProgressBar2(ceilingList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetCompoundCeilingGeometryWithoutSubstractions));
                 intersectionData.getPartIds(mInitialPartIdList);
                 foreach (ElementId currentCeilingId in ceilingList)
                 {

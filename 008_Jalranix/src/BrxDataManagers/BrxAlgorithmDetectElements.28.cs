@@ -31,7 +31,7 @@ namespace Jalranix.BrxDataManagers
                 pContext.RoofSoffitIds.Size *
                 3,
                 BrxUiConvertBuildingBook.progressOperationString(
-                    EProgressOperations.kRoofSoffits2DProcessing));
+                    EProgressOperations.kGetRoofSoffitGeometry));
 
             // Both lists are checked only after the bar is reset, so an invalid call still leaves
             // the progress bar showing this operation.

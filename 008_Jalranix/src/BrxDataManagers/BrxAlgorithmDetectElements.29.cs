@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Jalranix.BrxEnums;
-using Jalranix.BrxResources;
 
 using PF = Jalranix.BrxData.BrxPostingFilterData;
 using PFT = Jalranix.BrxData.BrxPostingFilterData.EPostingFilterType;
@@ -11,13 +10,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Architecture;
 
-using Jalranix.BrxMath;
 using Jalranix.BrxUtils;
 using Jalranix.BrxData;
-using Jalranix.BrxBase;
 using Jalranix.BrxUi;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxBody;
 using Jalranix.BrxDiagnosis;
 
 namespace Jalranix.BrxDataManagers
@@ -38,7 +34,7 @@ namespace Jalranix.BrxDataManagers
 
 			// Progress runs three steps per soffit, one in each pass: selection, part collection
 			// and geometry.
-			resetProgressBar2(calcContextData.RoofSoffitIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kInitializesModel));
+			resetProgressBar2(calcContextData.RoofSoffitIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetGeometryForExistingParts));
 			if(pSubAreaIDs == null)
 				return ResultStatus.eInvalidInput;
 			if(roofSoffitList == null)

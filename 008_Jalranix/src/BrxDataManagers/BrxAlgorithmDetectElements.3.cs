@@ -54,7 +54,7 @@ namespace Jalranix.BrxDataManagers
                 using (pHostObjectCache)
                 {
                     pHostObjectCache.init(al);
-                    resetProgressBar2(wallList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDefValuesInCacheByNearElems));
+                    resetProgressBar2(wallList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetWallsIntersectingElements));
                     BrxLogManager.instance().WriteLine("getWallsIntersectingElements; iterate " + wallList.Count + " walls");
                     foreach (var ww in wallList)
                     {
@@ -271,7 +271,7 @@ namespace Jalranix.BrxDataManagers
             BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
 
             bool flag = false;
-            resetProgressBar2(wallList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kConfluenceWallsCheck));
+            resetProgressBar2(wallList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetCrossedWalls));
             // Each wall needs a location curve, because crossings are found from curve
             // intersections and not from solids.
             for (int j = 0, i = wallList.Count; j < i; j++)

@@ -64,7 +64,7 @@ namespace Jalranix.BrxDataManagers
                 cache2.init(elementIds);
 
                 // One progress step is taken per soffit, including soffits that are skipped.
-                resetProgressBar2(roofSoffitList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectElementsComputeRoofSoffits));
+                resetProgressBar2(roofSoffitList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetRoofSoffitIntersectingElements));
 
                 BrxLogManager.instance().WriteLine("getRoofSoffitIntersectingElements; iterate " + roofSoffitList.Count + " roof soffit");
 

@@ -35,7 +35,7 @@ namespace Jalranix.BrxDataManagers
             // The progress bar counts one step per roof or soffit id; makeStep2 runs once for each
             // element that reaches the end of the loop body, so skipped elements leave the bar
             // short until completeProgressBar2.
-            base.resetProgressBar2(roofSoffitList.Count, Jalranix.BrxUi.BrxUiConvertBuildingBook.progressOperationString(Jalranix.BrxData.EProgressOperations.kDetectElements));
+            base.resetProgressBar2(roofSoffitList.Count, Jalranix.BrxUi.BrxUiConvertBuildingBook.progressOperationString(Jalranix.BrxData.EProgressOperations.kGetSubareaGeometry));
 
             // build as much as posiible RoofSoffit parts
             using (BrxArray brxDeleteSubareasArray = new BrxArray()) // restart how many sub areas of same opening we have
@@ -288,7 +288,7 @@ namespace Jalranix.BrxDataManagers
 
                     if (maximum != 0)
                     {
-                        base.resetProgressBar2(maximum, Jalranix.BrxUi.BrxUiConvertBuildingBook.progressOperationString(Jalranix.BrxData.EProgressOperations.kRecalculationInsertsInSameOpening));
+                        base.resetProgressBar2(maximum, Jalranix.BrxUi.BrxUiConvertBuildingBook.progressOperationString(Jalranix.BrxData.EProgressOperations.kGetSubareaGeometrySpecial));
 
                         // Round j handles the j-th sharing insert of every group at once. With
                         // groups of 2 and 3 inserts, maximum is 3: rounds 0 and 1 touch both

@@ -36,7 +36,7 @@ namespace Jalranix.BrxDataManagers {
       // getVoidRoofSoffitGeometry.
       using (var initialPartIdList = voidRoofSoffitIdList)
       using (var intersectionData = new BrxElementIntersectionData()) {
-        resetProgressBar2(roofSoffitList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kRoofAndSoffit_Void));
+        resetProgressBar2(roofSoffitList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetRoofSoffitGeometryWithoutSubstractions));
 
         intersectionData.getPartIds(this.mInitialPartIdList);
         // iterate now roof and soffit getting volumes of their layers

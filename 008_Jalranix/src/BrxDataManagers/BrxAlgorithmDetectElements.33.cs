@@ -10,14 +10,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using Jalranix.BrxEnums;
-using Jalranix.BrxGui;
 using Jalranix.BrxData;
-using Jalranix.BrxGraphics;
 using Jalranix.BrxUtils;
-using Jalranix.BrxMethods;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxDiagnosis;
-using Jalranix.BrxConnectionProject;
 using Jalranix.BrxUi;
 
 namespace Jalranix.BrxDataManagers
@@ -43,7 +39,7 @@ namespace Jalranix.BrxDataManagers
 
             // Each roof can take two steps: one in the collection loop and one in the geometry
             // loop.
-            resetProgressBar2(basicRoofIds.Size * 2, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kRoofWithPartData));
+            resetProgressBar2(basicRoofIds.Size * 2, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetGeometryForExistingParts));
 
             using (BrxArray roofsWithPartsData = new BrxArray())
             {
@@ -363,7 +359,7 @@ namespace Jalranix.BrxDataManagers
                     // is looked up only once.
                     hostObjectCache.init(intersectingElementIdsToGet);
 
-                    resetProgressBar2(roofList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kIntersectingElements));
+                    resetProgressBar2(roofList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetRoofsIntersectingElements));
 
                     BrxLogManager.instance().WriteLine("getRoofsIntersectingElements; iterate " + roofList.Count
                         + " roofs");

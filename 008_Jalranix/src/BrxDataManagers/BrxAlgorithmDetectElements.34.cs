@@ -65,7 +65,7 @@ namespace Jalranix.BrxDataManagers
       {
         structuralConnectionsCache.init(elementIds);
 
-        resetProgressBar2(frameList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectElementsCache));
+        resetProgressBar2(frameList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetStructuralFramingIntersectingElements));
         BrxLogManager.instance().WriteLine("getStructuralFramingIntersectingElements; iterate " + frameList.Count + " structural framings");
         foreach (ElementId frameId in frameList)
         {
@@ -202,7 +202,7 @@ namespace Jalranix.BrxDataManagers
 
       if (itemIds.Size > 0)
       {
-        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectElements));
+        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectWallElements));
 
         int itemId = 0,
             itemsCount = 0;
@@ -227,7 +227,7 @@ namespace Jalranix.BrxDataManagers
           // Walls that sit inside a stacked wall are dropped unless the kDoNotUseStackedWalls flag
           // is set.
           if (BrxUtil.isWallInsideStackedWall(wall) &&
-            !selectionFilterData[EFilterCategory.kDoNotUseStackedWalls])
+            !selectionFilterData[EFilterCategory.kNbr])
           {
             itemIds.removeAt(itemId);
             makeStep2();
@@ -387,7 +387,7 @@ namespace Jalranix.BrxDataManagers
       }
       if (itemIds.Size > 0)
       {
-        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectCurtainMullions));
+        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectCurtainMullionElements));
 
         int itemId = itemIds.Size - 1;
         for (; itemId >= 0; --itemId)
@@ -477,7 +477,7 @@ namespace Jalranix.BrxDataManagers
 
       if (itemIds.Size > 0)
       {
-        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectWindows));
+        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectWindowElements));
 
         int itemId = 0,
             itemsCount = 0;
@@ -593,7 +593,7 @@ namespace Jalranix.BrxDataManagers
       }
       if (itemIds.Size > 0)
       {
-        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectDoors));
+        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectDoorElements));
 
         int i = itemIds.Size - 1;
         for (; i >= 0; --i)
@@ -688,34 +688,34 @@ namespace Jalranix.BrxDataManagers
 
       itemIds.clear();
 
-      if (selectionFilterData[EFilterCategory.kShaftOpenings])
+      if (selectionFilterData[EFilterCategory.kShaft_Openings])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_ShaftOpening, true, false, itemIds);
       }
-      if (selectionFilterData[EFilterCategory.kFloorOpenings])
+      if (selectionFilterData[EFilterCategory.kFloor_Openings])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_FloorOpening, true, false, itemIds);
       }
-      if (selectionFilterData[EFilterCategory.kFaceOpenings])
+      if (selectionFilterData[EFilterCategory.kNbr])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_FaceOpening, true, false, itemIds);
       }
-      if (selectionFilterData[EFilterCategory.kCeilingOpenings])
+      if (selectionFilterData[EFilterCategory.kRoofOpening_Openings])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_RoofOpening, true, false, itemIds);
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_CeilingOpening, true, false, itemIds);
       }
-      if (selectionFilterData[EFilterCategory.kElectricalHoles])
+      if (selectionFilterData[EFilterCategory.kNbr])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_ElectricalCircuitHole, true, false, itemIds);
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_ElectricalFixtureHole, true, false, itemIds);
       }
-      if (selectionFilterData[EFilterCategory.kMechanicalOpenings])
+      if (selectionFilterData[EFilterCategory.kNbr])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_MechanicalEquipmentHole, true, false, itemIds);
@@ -729,7 +729,7 @@ namespace Jalranix.BrxDataManagers
 
       if (itemIds.Size > 0)
       {
-        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectOpenings));
+        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectOpeningElements));
 
         int itemId = 0,
             itemsCount = 0;

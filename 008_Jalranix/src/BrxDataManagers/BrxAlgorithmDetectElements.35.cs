@@ -13,7 +13,7 @@ namespace Jalranix.BrxDataManagers
     /// from the end backwards, elements that are demolished, off the selected levels or of
     /// unselected types.
     /// </summary>
-    public class BrxAlgorithmDetectElements: BrxAlgorithmStandard
+    public partial class BrxAlgorithmDetectElements: BrxAlgorithmStandard
     {
         /// <summary>
         /// Fills contextData.CurtainSystemIds. Returns failure when the context, calculation type,
@@ -60,7 +60,7 @@ namespace Jalranix.BrxDataManagers
             //
             if (curtainSystemIds.Size > 0)
             {
-                resetProgressBar2(curtainSystemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.eProgressOpDetectCurtainSystems));
+                resetProgressBar2(curtainSystemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectCurtainSystemElements));
 
                 // The list is walked from the end so removeAt(ix) never shifts an entry that has
                 // not been visited yet.
@@ -164,7 +164,7 @@ namespace Jalranix.BrxDataManagers
             //
             if (curtainPanelIds.Size > 0)
             {
-                resetProgressBar2(curtainPanelIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.eProgressOpDetectCurtainPanels));
+                resetProgressBar2(curtainPanelIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectCurtainPanelElements));
 
                 Element host;
                 for (int ix = curtainPanelIds.Size - 1; ix >= 0; ix--)
@@ -270,7 +270,7 @@ namespace Jalranix.BrxDataManagers
             // Parts are gathered only when the part category is enabled in the filter and the
             // calculation type considers existing parts. Otherwise the list stays empty and the
             // whole filter pass is skipped.
-            if (selectionFilter[EFilterCategory.eFcMultiElemPart] && calculationType.ConsiderExistingParts)
+            if (selectionFilter[EFilterCategory.kMultiElments] && calculationType.ConsiderExistingParts)
             {
                 bGoodRange = true;
 
@@ -279,7 +279,7 @@ namespace Jalranix.BrxDataManagers
 
             if (multiElementPartIds.Size > 0)
             {
-                resetProgressBar2(multiElementPartIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.eProgressOpDetectMultiElementParts));
+                resetProgressBar2(multiElementPartIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectMultiPartElements));
 
                 Autodesk.Revit.DB.Part part;
                 int ixLevel = -1;
@@ -436,7 +436,7 @@ namespace Jalranix.BrxDataManagers
             //
             if (floorIds.Size > 0)
             {
-                resetProgressBar2(floorIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.eProgressOpDetectFloors));
+                resetProgressBar2(floorIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectFloorElements));
 
                 for (int ix = floorIds.Size - 1; ix >= 0; ix--)
                 {
@@ -535,7 +535,7 @@ namespace Jalranix.BrxDataManagers
             //
             if (foundationSlabIds.Size > 0)
             {
-                resetProgressBar2(foundationSlabIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.eProgressOpDetectFloors));
+                resetProgressBar2(foundationSlabIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectFloorElements));
 
                 for (int ix = foundationSlabIds.Size - 1; ix >= 0; ix--)
                 {
@@ -636,7 +636,7 @@ namespace Jalranix.BrxDataManagers
             //
             if (structuralFramingIds.Size > 0)
             {
-                resetProgressBar2(structuralFramingIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.eProgressStructuralFramings));
+                resetProgressBar2(structuralFramingIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectStructuralFrameElements));
 
                 Level level;
                 for (int ix = structuralFramingIds.Size - 1; ix >= 0; ix--)
@@ -723,7 +723,7 @@ namespace Jalranix.BrxDataManagers
             // array, type selection and progress label together, so the four values always stay
             // consistent.
             BuiltInCategory builtInCategory = BuiltInCategory.OST_Columns;
-            EProgressOperations progressOperation = EProgressOperations.eProgressOpDetectColumns;
+            EProgressOperations progressOperation = EProgressOperations.kDetectColumnElements;
 
             Level level = null;
 
@@ -732,7 +732,7 @@ namespace Jalranix.BrxDataManagers
                 columnIds = contextData.StructuralColumnIds;
                 builtInCategory = BuiltInCategory.OST_StructuralColumns;
                 familiesAndTypes = selectionFilter.SelectedStructuralColumnFamiliesAndTypes;
-                progressOperation = EProgressOperations.eProgressOpDetectStructuralColumns;
+                progressOperation = EProgressOperations.kDetectStructuralColumnElements;
             }
             else
             {
@@ -861,7 +861,7 @@ namespace Jalranix.BrxDataManagers
             //
             if (trussIds.Size > 0)
             {
-                resetProgressBar2(trussIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.eProgressOpDetectTrusses));
+                resetProgressBar2(trussIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectTrussElements));
 
                 int ixLevel = 0;
                 int ixFamType = 0;

@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using Autodesk.Revit.DB.Analysis;
 using Jalranix.BrxApplication;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
@@ -54,7 +53,7 @@ namespace Jalranix.BrxDataManagers
 
             if (beamSystemIds.Size > 0)
             {
-                resetProgressBar2(beamSystemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.BeamsystemDetection));
+                resetProgressBar2(beamSystemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectBeamSystemElements));
 
                 // Count is re-read on every pass because removals shrink the array while the loop
                 // is running.
@@ -155,7 +154,7 @@ namespace Jalranix.BrxDataManagers
                 if (stairEleIds.Size == 0)
                     return ResultStatus.Succeeded;
 
-                resetProgressBar2(stairEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.StairDetection));
+                resetProgressBar2(stairEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectStairElements));
 
                 List<ElementId> foundElements = new List<ElementId>();
 
@@ -235,7 +234,7 @@ namespace Jalranix.BrxDataManagers
                 if (eleIds.Size == 0)
                     return ResultStatus.Succeeded;
 
-                resetProgressBar2(eleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.RampDetection));
+                resetProgressBar2(eleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectRampElements));
 
                 List<ElementId> foundElements = new List<ElementId>();
 
@@ -331,7 +330,7 @@ namespace Jalranix.BrxDataManagers
                 if (railingEleIds.Size == 0)
                     return ResultStatus.Succeeded;
 
-                resetProgressBar2(railingEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.RailingDetection));
+                resetProgressBar2(railingEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectRailingElements));
 
                 List<ElementId> foundElements = new List<ElementId>();
 
@@ -528,7 +527,7 @@ namespace Jalranix.BrxDataManagers
                     return ResultStatus.Succeeded;
                 }
 
-                resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.PrognosisSelectiion));
+                resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectGraphicallySelectionElements));
 
                 for (int i = 0; i < size; i++)
                 {
@@ -778,7 +777,7 @@ namespace Jalranix.BrxDataManagers
             // Continuing the example, 2 + 16 = 18 and then 3 + 18 = 21, for a total of 5 + 3 * 3 +
             // 21 = 35 steps.
             int totalSteps = windowIds.Size + tmpNumReserved * 3 + tmpNumDoorWoDOpeningsAndCurWallPanel;
-            resetProgressBar2(totalSteps, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.OpeningPreprocessing));
+            resetProgressBar2(totalSteps, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectOpeningElements));
             // Runs before the sub-transaction starts. Elements it creates are recorded in
             // createdElementList so they can be deleted inside the transaction.
             getElementsGeometryAndAddToCache(createdElementList);

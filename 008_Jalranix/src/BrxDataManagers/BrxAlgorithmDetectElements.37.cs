@@ -1,25 +1,13 @@
 namespace Jalranix.BrxDataManagers
 {
-    using Jalranix.BrxCommon;
-    using Jalranix.BrxCommon.Utils;
-    using Jalranix.BrxCore;
     using Jalranix.BrxData;
-    using Jalranix.BrxDataSdk.Data;
     using Jalranix.BrxDiagnosis;
     using Jalranix.BrxEnums;
     using Jalranix.BrxGeometry;
-    using Jalranix.BrxInstance;
-    using Jalranix.BrxQuantities;
-    using Jalranix.BrxRevitDBi;
-    using Jalranix.BrxRevitDBHelpers;
-    using Jalranix.BrxSystems;
     using Jalranix.BrxUi;
     using Jalranix.BrxUtils;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Architecture;
-    using Autodesk.Revit.DB.Electrical;
-    using Autodesk.Revit.DB.Mechanical;
-    using Autodesk.Revit.DB.Plumbing;
     using Autodesk.Revit.DB.Structure;
     using Autodesk.Revit.DB.Structure.StructuralSections;
     using BElement = Autodesk.Revit.DB.Element;

@@ -32,7 +32,7 @@ namespace Jalranix.BrxDataManagers
                 {
                     // Progress is sized to the full wall list. Skipped walls do not advance it, so
                     // the bar may end early; completeProgressBar2 closes it.
-                    base.resetProgressBar2(wallList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kChecking));
+                    base.resetProgressBar2(wallList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetWallGeometryWithoutSubstractions));
                     // store in this data the list of initial parts that were present in all of the walls before current job
 
                     lBrxElementIntersectionData.getPartIds(mInitialPartIdList);

@@ -50,7 +50,7 @@ namespace Jalranix.BrxDataManagers
 		BrxCacheManager brxCacheManager = BrxCacheManager.instance();
 		if(bStartProgressBar2GetSubareaGeometry)
 		{
-			base.resetProgressBar2(wallList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kCalculatingSubareasGeometry));
+			base.resetProgressBar2(wallList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetSubareaGeometry));
 		}
 		// brxArray collects one BrxElementsInSameOpeningData per opening body that more than one
 		// insert claimed. It outlives the first wall loop because the sub-transaction pass and the
@@ -294,7 +294,7 @@ namespace Jalranix.BrxDataManagers
 				// at once, so num6 rounds visit every sharer.
 				if(num6 != 0)
 				{
-					base.resetProgressBar2(num6, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kPreparingElements));
+					base.resetProgressBar2(num6, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetSubareaGeometrySpecial));
 					for(int num8 = 0; num8 < num6; num8++)
 					{
 						// Each round runs in a sub-transaction that is always rolled back in

@@ -36,7 +36,7 @@ namespace Jalranix.BrxDataManagers
       BrxCacheManager brxCacheManager = BrxCacheManager.instance();
       // The progress bar is sized to the whole list and advanced once per wall, including walls
       // that are skipped.
-      resetProgressBar2(wallList.Count, BrxUiConvertBuildingBook.progressOperationString(Jalranix.BrxData.EProgressOperations.kDetectingInserts));
+      resetProgressBar2(wallList.Count, BrxUiConvertBuildingBook.progressOperationString(Jalranix.BrxData.EProgressOperations.kGetWallsWrappingGeometry));
       List<BrxCacheWallWrapData> brxCacheWallWrapData = new List<BrxCacheWallWrapData>();
       brxCacheWallWrapDatum = null;
 

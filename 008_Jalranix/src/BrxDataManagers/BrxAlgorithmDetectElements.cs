@@ -1,14 +1,11 @@
 using System;
 
 using Jalranix.BrxApplication;
-using Jalranix.BrxCommon;
-using Jalranix.BrxCommonUi;
 using Jalranix.BrxData;
 using Jalranix.BrxDiagnosis;
 using Jalranix.BrxEnums;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxUtils;
-using Jalranix.BrxMath;
 
 
 using Autodesk.Revit.DB;

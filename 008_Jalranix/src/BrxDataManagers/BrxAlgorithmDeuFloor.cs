@@ -1,9 +1,7 @@
 using System;
-using Jalranix.BrxConstants;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
-using Jalranix.BrxWindows;
 using Jalranix.BrxGeometry;
 using Autodesk.Revit.DB;
 

@@ -96,7 +96,7 @@ namespace Jalranix.BrxDataManagers
                 return ResultStatus.eOk;
             }
 
-            resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeInIsolatedFoundation));
+            resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeIsolatedFoundations));
             if (calculationType.SelectionFilter == null)
             {
                 return ResultStatus.eFailed;

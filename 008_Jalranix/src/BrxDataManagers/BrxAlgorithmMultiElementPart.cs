@@ -105,7 +105,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				return ResultStatus.kOk;
 			}
-			base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kMultiElementParts));
+			base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeMultiElementParts));
 			BrxBuildingBookCalculationTypeData currentCalculationType2 = BrxBuildingBookManager.instance().CalculationContextData.CurrentCalculationType;
 			if (currentCalculationType2 == null)
 			{

@@ -58,7 +58,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				return ResultStatus.kOk;
 			}
-			base.resetProgressBar2(railingIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kRailings));
+			base.resetProgressBar2(railingIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeRailings));
 			// The previous railing data is kept here for the merge after the loop.
 			BrxQuantityDataArray railings = calculationContextData.OldCalculationType.BuildingData.Railings;
 			for (int i = 0; i < railingIds.Size; i++)

@@ -57,7 +57,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				return ResultStatus.kOk;
 			}
-			base.resetProgressBar2(rampIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kRamps));
+			base.resetProgressBar2(rampIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeRamps));
 			BrxQuantityDataArray ramps = calculationContextData.OldCalculationType.BuildingData.Ramps;
 			Dictionary<ElementId, System.Collections.Generic.ICollection<ElementId>> dictionary = BrxAlgorithmUtils.collectRampComponents(rampIds);
 			Dictionary<ElementId, CurveArray> dictionary2 = BrxAlgorithmUtils.computeRampBoundaries(dictionary);

@@ -7,7 +7,6 @@ using Jalranix.BrxData;
 using Jalranix.BrxDiagnosis;
 using Jalranix.BrxEnums;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxQuantities;
 using Jalranix.BrxUtils;
 using Jalranix.BrxUi;
 

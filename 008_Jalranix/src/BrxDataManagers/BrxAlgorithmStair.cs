@@ -62,7 +62,7 @@ namespace Jalranix.BrxDataManagers
             }
 
             // The bar is sized to the stair count, and the loop below advances it once per stair.
-            resetProgressBar2(stairIds.Size, Jalranix.BrxUi.BrxUiConvertBuildingBook.progressOperationString(Jalranix.BrxData.EProgressOperations.kProcessStairs));
+            resetProgressBar2(stairIds.Size, Jalranix.BrxUi.BrxUiConvertBuildingBook.progressOperationString(Jalranix.BrxData.EProgressOperations.kComputeStairs));
             var oldStairData = calculationContextData.OldCalculationType.BuildingData.Stairs;
 
             mStairRunsToPostProcess.Clear();

@@ -5,7 +5,6 @@ using System.Runtime.InteropServices;
 
 using Autodesk.Revit.DB;
 
-using Jalranix.BrxAuto;
 using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxDataManagers.BrxDeu;

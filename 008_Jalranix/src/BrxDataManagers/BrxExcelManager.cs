@@ -1,18 +1,8 @@
 using System;
 using Jalranix.BrxUtils;
-using Jalranix.BrxProjInfoUtils;
-using Jalranix.BrxStyleUtils;
-using Jalranix.BrxQuantities;
-using Jalranix.BrxCommon;
-using Jalranix.BrxConversionUtils;
 using Jalranix.BrxDataManagers;
 using Jalranix;
-using Jalranix.BrxBuilding;
-using Jalranix.BrxItTools;
-using Jalranix.BrxArIfcParser;
-using Jalranix.Brx2Dview;
 using ATL;
-using Jalranix.BrxExcelOutput;
 
 namespace Jalranix.BrxDataManagers
 {

@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using Jalranix.BrxEnums;
 using Jalranix.BrxData;
 using Jalranix.BrxUtils;
-using Jalranix.BrxCalcEngines;
 using Autodesk.Revit.DB;
 
 namespace Jalranix.BrxDataManagers

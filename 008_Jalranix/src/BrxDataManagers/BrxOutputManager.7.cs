@@ -8,7 +8,6 @@ using Autodesk.Revit.DB;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
-using Jalranix.BrxSchemes;
 
 namespace Jalranix.BrxDataManagers
 {

@@ -1,5 +1,3 @@
-using Jalranix.BrxConstants;
-using Jalranix.BrxGeometry2d;
                  using Jalranix.BrxUtils;
 using Jalranix.BrxData;
 using Autodesk.Revit.DB.Architecture;

@@ -92,7 +92,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				return ResultStatus.kSuccess;
 			}
-			resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.ROOFS_COMPUTATION));
+			resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeFoundationSlabs));
 			if (currentCalculationType.SelectionFilter == null)
 			{
 				return ResultStatus.kInvalidInputData;

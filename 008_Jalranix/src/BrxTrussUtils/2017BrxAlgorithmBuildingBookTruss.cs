@@ -8,7 +8,6 @@ using Jalranix.BrxData;
 using Jalranix.BrxDiagnosis;
 using Jalranix.BrxEnums;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxQuantities;
 using Jalranix.BrxUtils;
 using Jalranix.BrxUi;
 
@@ -20,7 +19,6 @@ namespace BrxTrussUtils
 	using Jalranix.BrxDiagnosis;
 	using Jalranix.BrxEnums;
 	using Jalranix.BrxGeometry;
-	using Jalranix.BrxQuantities;
 	using Jalranix.BrxUtils;
 	using Jalranix.BrxUi;
 	using System;
@@ -175,7 +173,7 @@ namespace Jalranix.BrxDataManagers
 									brxOldTrussDataArray = brxBuildingBookCalculationContextData.OldCalculationType.BuildingData.Trusses;
 									// The progress bar is sized to every id, and makeStep2 runs
 									// before any skip, so skipped trusses still advance it.
-									base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kTrusses));
+									base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeStructuralFrames));
 									if (brxBuildingBookCalculationTypeData.SelectionFilter == null)
 									{
 										resultStatus = ResultStatus.kInvalidArgument;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-using Jalranix.BrxQuantities;
 
 namespace Jalranix.BrxUi
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jalranix.BrxCmnUi;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;

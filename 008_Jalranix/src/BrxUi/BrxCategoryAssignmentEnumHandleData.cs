@@ -5,7 +5,6 @@ using System.Windows.Forms;
 
 using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxQuantities;
 using Jalranix.BrxUtils;
 
 namespace Jalranix.BrxUi

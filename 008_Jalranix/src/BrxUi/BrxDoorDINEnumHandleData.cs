@@ -3,7 +3,6 @@ using System.Windows.Forms;
 
 
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxQuantities;
 using Jalranix.BrxEnums;
 
 namespace Jalranix.BrxUi

@@ -35,9 +35,9 @@ namespace Jalranix.BrxUi
 		protected System.Windows.Forms.Button mButtonDelete;
 		protected System.Windows.Forms.Button mButtonRename;
 		protected System.Windows.Forms.Button mButtonDuplicate;
-		protected BrxUiComboBoxExtended mComboBoxType;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended mComboBoxType;
 		protected System.Windows.Forms.Label mLblType;
-		protected BrxUiComboBoxExtended mComboBoxFamily;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended mComboBoxFamily;
 		protected System.Windows.Forms.Label mLblFamily;
 		protected System.Windows.Forms.ImageList bitBtnImgList;
 		protected System.Windows.Forms.ToolTip toolTip;
@@ -54,7 +54,7 @@ namespace Jalranix.BrxUi
 		private Jalranix.BrxUi.BrxUiDialogBbiScheduleEditFilter mDialogScheduleEditFilter = null;
 		private readonly Jalranix.BrxData.BrxElementIdArray mPreviousSelectedLevels = null;
 		private readonly Jalranix.BrxData.BrxElementIdArray mPreviousSelectedElementFamilyAndTypes = null;
-		private readonly Jalranix.BrxUtils.BrxBitFlag mPreviousElementCategoryChecked = null;
+		private readonly BrxBitFlag mPreviousElementCategoryChecked = null;
 		private readonly Jalranix.BrxData.BrxElementIdArray mPreviousSelectedElements = null;
 		private Jalranix.BrxData.BrxBuildingBookCalculationTypeData mTypeDataBackup = null;
 		private Jalranix.BrxUtils.BrxIntInfoSortedArray mBackupBackup = null;
@@ -116,11 +116,11 @@ namespace Jalranix.BrxUi
 					if( mPreviousSelectedElementFamilyAndTypes.CompareTo(selection) != 0
 						|| mPreviousElementCategoryChecked.isSetFlag( (uint) Jalranix.BrxData.EFilterCategory.kWalls) !=  mDialogEditFilter.SelectionFilter[Jalranix.BrxData.EFilterCategory.kWalls]
 						|| mPreviousElementCategoryChecked.isSetFlag( (uint) Jalranix.BrxData.EFilterCategory.kFloors) !=  mDialogEditFilter.SelectionFilter[Jalranix.BrxData.EFilterCategory.kFloors]
-						|| mPreviousElementCategoryChecked.isSetFlag( (uint) Jalranix.BrxData.EFilterCategory.kCeilings) !=  mDialogEditFilter.SelectionFilter[Jalranix.BrxData.EFilterCategory.kCeilings]
-						|| mPreviousElementCategoryChecked.isSetFlag( (uint) Jalranix.BrxData.EFilterCategory.kRoofs) !=  mDialogEditFilter.SelectionFilter[Jalranix.BrxData.EFilterCategory.kRoofs]
-						|| mPreviousElementCategoryChecked.isSetFlag( (uint) Jalranix.BrxData.EFilterCategory.kFoundation) !=  mDialogEditFilter.SelectionFilter[Jalranix.BrxData.EFilterCategory.kFoundation]
+						|| mPreviousElementCategoryChecked.isSetFlag( (uint) Jalranix.BrxData.EFilterCategory.kCeilings_Result) !=  mDialogEditFilter.SelectionFilter[Jalranix.BrxData.EFilterCategory.kCeilings_Result]
+						|| mPreviousElementCategoryChecked.isSetFlag( (uint) Jalranix.BrxData.EFilterCategory.kRoofs_Result) !=  mDialogEditFilter.SelectionFilter[Jalranix.BrxData.EFilterCategory.kRoofs_Result]
+						|| mPreviousElementCategoryChecked.isSetFlag( (uint) Jalranix.BrxData.EFilterCategory.kStructural_Result) !=  mDialogEditFilter.SelectionFilter[Jalranix.BrxData.EFilterCategory.kStructural_Result]
 						|| mPreviousElementCategoryChecked.isSetFlag( (uint) Jalranix.BrxData.EFilterCategory.kStairs) !=  mDialogEditFilter.SelectionFilter[Jalranix.BrxData.EFilterCategory.kStairs]
-						|| mPreviousElementCategoryChecked.isSetFlag( (uint) Jalranix.BrxData.EFilterCategory.kRailing) !=  mDialogEditFilter.SelectionFilter[Jalranix.BrxData.EFilterCategory.kRailing] )
+						|| mPreviousElementCategoryChecked.isSetFlag( (uint) Jalranix.BrxData.EFilterCategory.kRailings) !=  mDialogEditFilter.SelectionFilter[Jalranix.BrxData.EFilterCategory.kRailings] )
 						bNeedCompute = true;
 					
 					updateStringButtons(false, true, false, false);
@@ -1311,9 +1311,9 @@ namespace Jalranix.BrxUi
 			this.bitBtnImgList = new System.Windows.Forms.ImageList(this.components);
 			this.mButtonRename = new System.Windows.Forms.Button();
 			this.mButtonDuplicate = new System.Windows.Forms.Button();
-			this.mComboBoxType = new Jalranix.BrxUi.BrxUiComboBoxExtended();
+			this.mComboBoxType = new Jalranix.CyvivikUi.CyvivikUiComboBoxExtended();
 			this.mLblType = new System.Windows.Forms.Label();
-			this.mComboBoxFamily = new Jalranix.BrxUi.BrxUiComboBoxExtended();
+			this.mComboBoxFamily = new Jalranix.CyvivikUi.CyvivikUiComboBoxExtended();
 			this.mLblFamily = new System.Windows.Forms.Label();
 			this.mButtonLoad = new System.Windows.Forms.Button();
 			this.toolTip = new System.Windows.Forms.ToolTip(this.components);

@@ -167,7 +167,7 @@ namespace Jalranix.BrxUi
         {
            // read the current data from the dialog controls and place it in our data structure
             BrxIntArray checkedCatIndices = null;
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kModelCategory, ref checkedCatIndices);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categModel_Result, ref checkedCatIndices);
             if (checkedCatIndices != null)
             {
                 for(int i = 0; i < checkedCatIndices.Count; i++)
@@ -193,7 +193,7 @@ namespace Jalranix.BrxUi
                         getDataFromNode(catIndex, arrWallTypes);
                     }
 
-                    BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kCeilings, ref checkedCatIndices);
+                    BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kCeilings_Result, ref checkedCatIndices);
                     if (checkedCatIndices != null)
                     {
                         for(int i = 0; i < checkedCatIndices.Count; i++)
@@ -203,7 +203,7 @@ namespace Jalranix.BrxUi
                             getDataFromNode(catIndex, arrCeilingTypes);
                         }
 
-                        BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kRoofs, ref checkedCatIndices);
+                        BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kRoofs_Result, ref checkedCatIndices);
                         if (checkedCatIndices != null)
                         {
                             for(int i = 0; i < checkedCatIndices.Count; i++)
@@ -215,11 +215,11 @@ namespace Jalranix.BrxUi
 
                             // Slabs and isolated foundations are read separately because they
                             // share one node; the isolated foundation read skips the slab branch.
-                            BrxElementIdArray arrFoundationSlabTypes = getArrayForElementType(EFilterCategory.kFoundationSlab);
-                            getDataFromNode(EFilterCategory.kFoundationSlab, arrFoundationSlabTypes);
+                            BrxElementIdArray arrFoundationSlabTypes = getArrayForElementType(EFilterCategory.kFoundation_Slabs);
+                            getDataFromNode(EFilterCategory.kFoundation_Slabs, arrFoundationSlabTypes);
 
-                            BrxElementIdArray arrIsolatedFoundationTypes = getArrayForElementType(EFilterCategory.kIsolatedFoundation);
-                            getDataFromNode(EFilterCategory.kIsolatedFoundation, arrIsolatedFoundationTypes);
+                            BrxElementIdArray arrIsolatedFoundationTypes = getArrayForElementType(EFilterCategory.kIsolated_Foundations);
+                            getDataFromNode(EFilterCategory.kIsolated_Foundations, arrIsolatedFoundationTypes);
 
                             BrxElementIdArray arrOpeningGenericModelTypes = getArrayForElementType(EFilterCategory.kScheduled_OpeningGenericModel);
                             getDataFromNode(EFilterCategory.kScheduled_OpeningGenericModel, arrOpeningGenericModelTypes);
@@ -337,7 +337,7 @@ namespace Jalranix.BrxUi
             if (bCreateParent)
             {
                 mTreeView.Nodes.Clear();
-                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kModelCategory, ref catIndices);
+                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categModel_Result, ref catIndices);
                 // Returns early while the handler is still detached; the same applies to the other
                 // early returns here.
                 if (catIndices == null)
@@ -352,7 +352,7 @@ namespace Jalranix.BrxUi
                 }
             }
 
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kModelCategory, ref catIndices);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categModel_Result, ref catIndices);
             if (catIndices == null)
                 return;
 
@@ -366,7 +366,7 @@ namespace Jalranix.BrxUi
                     addNodesForType((EFilterCategory)catIndex, node, checkType);
             }
 
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kAllCategories, ref catIndices);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref catIndices);
             if (catIndices == null)
                 return;
 
@@ -382,7 +382,7 @@ namespace Jalranix.BrxUi
                 TreeNode node = getNode(index);
                 // Isolated foundations share the structural foundations node, so their flag must
                 // not check that node on its own.
-                if (node != null && index != EFilterCategory.kIsolatedFoundation)
+                if (node != null && index != EFilterCategory.kIsolated_Foundations)
                 {
                     bool bCheck;
                     // On the first fill the stored filter flag decides the check state; on later
@@ -414,16 +414,16 @@ namespace Jalranix.BrxUi
                 case EFilterCategory.kWalls:
                     addNodesForSubitems(EFilterCategory.kWalls, node, checkType);
                     break;
-                case EFilterCategory.kBasicWall:
-                    addNodesFromElementList(EFilterCategory.kBasicWall, basicWallTypes, node, mSelectionFilter.SelectedWallFamiliesAndTypes, checkType);
+                case EFilterCategory.kBasic_Walls:
+                    addNodesFromElementList(EFilterCategory.kBasic_Walls, basicWallTypes, node, mSelectionFilter.SelectedWallFamiliesAndTypes, checkType);
                     break;
-                case EFilterCategory.kStackedWall:
-                    addNodesFromElementList(EFilterCategory.kStackedWall, stackedWallTypes, node, mSelectionFilter.SelectedStackedWallFamiliesAndTypes, checkType);
+                case EFilterCategory.kStacked_Walls:
+                    addNodesFromElementList(EFilterCategory.kStacked_Walls, stackedWallTypes, node, mSelectionFilter.SelectedStackedWallFamiliesAndTypes, checkType);
                     break;
-                case EFilterCategory.kCurtainWall:
-                    addNodesFromElementList(EFilterCategory.kCurtainWall, curtainWallTypes, node, mSelectionFilter.SelectedCurtainWallFamiliesAndTypes, checkType);
+                case EFilterCategory.kCurtain_Walls:
+                    addNodesFromElementList(EFilterCategory.kCurtain_Walls, curtainWallTypes, node, mSelectionFilter.SelectedCurtainWallFamiliesAndTypes, checkType);
                     break;
-                case EFilterCategory.kCurtainSystems:
+                case EFilterCategory.kCurtain_Systems:
                     {
                         BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kCommon);
                         if (resourceManager == null)
@@ -436,25 +436,25 @@ namespace Jalranix.BrxUi
                         familyNode.Tag = -1;
                         node.Nodes.Clear();
                         node.Nodes.Add(familyNode);
-                        addNodesFromElementList(EFilterCategory.kCurtainSystems, curtainSystemTypes, familyNode, mSelectionFilter.SelectedCurtainSystemFamiliesAndTypes, checkType);
+                        addNodesFromElementList(EFilterCategory.kCurtain_Systems, curtainSystemTypes, familyNode, mSelectionFilter.SelectedCurtainSystemFamiliesAndTypes, checkType);
                         // The category follows the family node, which is checked when any curtain
                         // system type is checked.
                         node.Checked = familyNode.Checked;
                     }
                     break;
-                case EFilterCategory.kCurtainPanels:
-                    addNodesFromFamilySymbolList(EFilterCategory.kCurtainPanels, curtainPanelTypes, node, mSelectionFilter.SelectedCurtainPanelFamiliesAndTypes, checkType);
+                case EFilterCategory.kPanels:
+                    addNodesFromFamilySymbolList(EFilterCategory.kPanels, curtainPanelTypes, node, mSelectionFilter.SelectedCurtainPanelFamiliesAndTypes, checkType);
                     break;
-                case EFilterCategory.kCurtainMullions:
-                    addNodesFromFamilySymbolList(EFilterCategory.kCurtainMullions, curtainMullionTypes, node, mSelectionFilter.SelectedCurtainMullionFamiliesAndTypes, checkType);
+                case EFilterCategory.kMullions:
+                    addNodesFromFamilySymbolList(EFilterCategory.kMullions, curtainMullionTypes, node, mSelectionFilter.SelectedCurtainMullionFamiliesAndTypes, checkType);
                     break;
                 case EFilterCategory.kMiscellaneous:
-                case EFilterCategory.kWallOpenings:
-                case EFilterCategory.kFloorOpenings:
-                case EFilterCategory.kRoofOpenings:
+                case EFilterCategory.kWall_Openings:
+                case EFilterCategory.kFloor_Openings:
+                case EFilterCategory.kRoofOpening_Openings:
                 case EFilterCategory.kCeilingOpenings:
                 case EFilterCategory.kStructuralOpenings:
-                case EFilterCategory.kShaftOpenings:
+                case EFilterCategory.kShaft_Openings:
                     // Typeless categories show one item node whose checkbox only appears when
                     // elements of that kind were found in the model.
                     addNodeForTypelessItem(enumIndex, node, mElementsDetected.isSetFlag((uint)enumIndex), mSelectionFilter[enumIndex]);
@@ -480,8 +480,8 @@ namespace Jalranix.BrxUi
                 case EFilterCategory.kStructuralColumns:
                     addNodesFromFamilySymbolList(EFilterCategory.kStructuralColumns, structuralColumnTypes, node, mSelectionFilter.SelectedStructuralColumnFamiliesAndTypes, checkType);
                     break;
-                case EFilterCategory.kStructuralFraming:
-                    addNodesFromFamilySymbolList(EFilterCategory.kStructuralFraming, structuralFramingTypes, node, mSelectionFilter.SelectedStructuralFramingFamiliesAndTypes, checkType);
+                case EFilterCategory.kStructuralFramings:
+                    addNodesFromFamilySymbolList(EFilterCategory.kStructuralFramings, structuralFramingTypes, node, mSelectionFilter.SelectedStructuralFramingFamiliesAndTypes, checkType);
                     break;
                 case EFilterCategory.kTrusses:
                     addNodesFromFamilySymbolList(EFilterCategory.kTrusses, trussTypes, node, mSelectionFilter.SelectedTrussesFamiliesAndTypes, checkType);
@@ -489,36 +489,36 @@ namespace Jalranix.BrxUi
                 case EFilterCategory.kBeamSystems:
                     addNodesForSystemFamilyItems(EFilterCategory.kBeamSystems, beamTypes, node, mSelectionFilter.SelectedBeamSystemFamiliesAndTypes, checkType);
                     break;
-                case EFilterCategory.kCeilings:
-                    addNodesForSubitems(EFilterCategory.kCeilings, node, checkType);
+                case EFilterCategory.kCeilings_Result:
+                    addNodesForSubitems(EFilterCategory.kCeilings_Result, node, checkType);
                     break;
-                case EFilterCategory.kCeilingBasic:
-                    addNodesFromElementList(EFilterCategory.kCeilingBasic, ceilingBasicTypes, node, mSelectionFilter.SelectedCeilingBasicFamiliesAndTypes, checkType);
+                case EFilterCategory.kCeilings_Basic:
+                    addNodesFromElementList(EFilterCategory.kCeilings_Basic, ceilingBasicTypes, node, mSelectionFilter.SelectedCeilingBasicFamiliesAndTypes, checkType);
                     break;
-                case EFilterCategory.kCeilingCompound:
-                    addNodesFromElementList(EFilterCategory.kCeilingCompound, ceilingCompoundTypes, node, mSelectionFilter.SelectedCeilingCompoundFamiliesAndTypes, checkType);
+                case EFilterCategory.kCeilings_Compound:
+                    addNodesFromElementList(EFilterCategory.kCeilings_Compound, ceilingCompoundTypes, node, mSelectionFilter.SelectedCeilingCompoundFamiliesAndTypes, checkType);
                     break;
-                case EFilterCategory.kRoofs:
-                    addNodesForSubitems(EFilterCategory.kRoofs, node, checkType);
+                case EFilterCategory.kRoofs_Result:
+                    addNodesForSubitems(EFilterCategory.kRoofs_Result, node, checkType);
                     break;
-                case EFilterCategory.kRoofBasic:
-                    addNodesFromElementList(EFilterCategory.kRoofBasic, roofBasicTypes, node, mSelectionFilter.SelectedRoofBasicFamiliesAndTypes, checkType);
+                case EFilterCategory.kRoofs_Basic:
+                    addNodesFromElementList(EFilterCategory.kRoofs_Basic, roofBasicTypes, node, mSelectionFilter.SelectedRoofBasicFamiliesAndTypes, checkType);
                     break;
-                case EFilterCategory.kRoofGlazing:
-                    addNodesFromElementList(EFilterCategory.kRoofGlazing, roofGlazingTypes, node, mSelectionFilter.SelectedRoofGlazingFamiliesAndTypes, checkType);
+                case EFilterCategory.kRoofs_Glazing:
+                    addNodesFromElementList(EFilterCategory.kRoofs_Glazing, roofGlazingTypes, node, mSelectionFilter.SelectedRoofGlazingFamiliesAndTypes, checkType);
                     break;
-                case EFilterCategory.kRoofSoffits:
-                    addNodesFromElementList(EFilterCategory.kRoofSoffits, roofSoffitTypes, node, mSelectionFilter.SelectedRoofSoffitFamiliesAndTypes, checkType);
+                case EFilterCategory.kRoofs_Soffit:
+                    addNodesFromElementList(EFilterCategory.kRoofs_Soffit, roofSoffitTypes, node, mSelectionFilter.SelectedRoofSoffitFamiliesAndTypes, checkType);
                     break;
                 // Sub-category nodes (slabs) are added first, then isolated foundation families
                 // are appended to the same node; addNodesFromFamilySymbolList leaves the existing
                 // children in place for this category only.
-                case EFilterCategory.kStructuralFoundations:
-                    addNodesForSubitems(EFilterCategory.kStructuralFoundations, node, checkType);
-                    addNodesFromFamilySymbolList(EFilterCategory.kStructuralFoundations, structuralFoundationUserTypes, node, mSelectionFilter.SelectedIsolatedFoundationFamiliesAndTypes, checkType);
+                case EFilterCategory.kStructural_Result:
+                    addNodesForSubitems(EFilterCategory.kStructural_Result, node, checkType);
+                    addNodesFromFamilySymbolList(EFilterCategory.kStructural_Result, structuralFoundationUserTypes, node, mSelectionFilter.SelectedIsolatedFoundationFamiliesAndTypes, checkType);
                     break;
-                case EFilterCategory.kFoundationSlab:
-                    addNodesFromElementList(EFilterCategory.kFoundationSlab, structuralFoundationSlabTypes, node, mSelectionFilter.SelectedFoundationSlabFamiliesAndTypes, checkType);
+                case EFilterCategory.kFoundation_Slabs:
+                    addNodesFromElementList(EFilterCategory.kFoundation_Slabs, structuralFoundationSlabTypes, node, mSelectionFilter.SelectedFoundationSlabFamiliesAndTypes, checkType);
                     break;
                 case EFilterCategory.kStairs:
                     addNodesFromElementList(EFilterCategory.kStairs, stairTypes, node, mSelectionFilter.SelectedStairFamiliesAndTypes, checkType);
@@ -739,7 +739,7 @@ namespace Jalranix.BrxUi
             if (node == null || node.Nodes == null)
                 return;
 
-            string foundationSlabText = new BrxBuildingbookFilterCategoryEnumHandleData().convertEnumItemToString((int)EFilterCategory.kFoundationSlab);
+            string foundationSlabText = new BrxBuildingbookFilterCategoryEnumHandleData().convertEnumItemToString((int)EFilterCategory.kFoundation_Slabs);
             for (int i = 0; i < node.Nodes.Count; i++)
             {
                 TreeNode subNode = node.Nodes[i];
@@ -773,7 +773,7 @@ namespace Jalranix.BrxUi
             if (nodes == null)
                 return;
 
-            string foundationSlabText = new BrxBuildingbookFilterCategoryEnumHandleData().convertEnumItemToString((int)EFilterCategory.kFoundationSlab);
+            string foundationSlabText = new BrxBuildingbookFilterCategoryEnumHandleData().convertEnumItemToString((int)EFilterCategory.kFoundation_Slabs);
             for (int i = 0; i < nodes.Count; i++)
             {
                 TreeNode node = nodes[i];
@@ -814,7 +814,7 @@ namespace Jalranix.BrxUi
             if (resourceManager == null)
                 return;
 
-            if (enumIndex != EFilterCategory.kStructuralFoundations)
+            if (enumIndex != EFilterCategory.kStructural_Result)
                 mainNode.Nodes.Clear();
 
             foreach (FamilySymbol famSymbol in famSymbolList)
@@ -840,7 +840,7 @@ namespace Jalranix.BrxUi
                         familyNode.Checked = true;
 
                     string familyName = famSymbol.Family.Name;
-                    if (enumIndex == EFilterCategory.kStructuralFoundations)
+                    if (enumIndex == EFilterCategory.kStructural_Result)
                         familyName = String.Format(resourceManager.getString("IsolatedFoundationDialogFormat"), familyName);
 
                     familyNode = new BrxUiTreeNodeExtended(familyName);
@@ -906,7 +906,7 @@ namespace Jalranix.BrxUi
             if (resourceManager == null)
                 return;
 
-            bool bGroupedByCategory = enumIndex == EFilterCategory.kRamps || enumIndex == EFilterCategory.kRailings || enumIndex == EFilterCategory.kRoofSoffits;
+            bool bGroupedByCategory = enumIndex == EFilterCategory.kRamps || enumIndex == EFilterCategory.kRailings || enumIndex == EFilterCategory.kRoofs_Soffit;
 
             mainNode.Nodes.Clear();
             foreach (Element element in elemList)
@@ -1108,12 +1108,12 @@ namespace Jalranix.BrxUi
 
             switch (index)
             {
-                case EFilterCategory.kWallOpenings:
-                case EFilterCategory.kFloorOpenings:
-                case EFilterCategory.kRoofOpenings:
+                case EFilterCategory.kWall_Openings:
+                case EFilterCategory.kFloor_Openings:
+                case EFilterCategory.kRoofOpening_Openings:
                 case EFilterCategory.kCeilingOpenings:
                 case EFilterCategory.kStructuralOpenings:
-                case EFilterCategory.kShaftOpenings:
+                case EFilterCategory.kShaft_Openings:
                 case EFilterCategory.kMiscellaneous:
                     mSelectionFilter[index] = node.Checked;
                     break;
@@ -1126,9 +1126,9 @@ namespace Jalranix.BrxUi
                 return;
 
             // the isolated foundations share the node of the structural foundations with the foundation slabs
-            bool bSkipFoundationSlabs = index == EFilterCategory.kIsolatedFoundation;
+            bool bSkipFoundationSlabs = index == EFilterCategory.kIsolated_Foundations;
             if (bSkipFoundationSlabs)
-                index = EFilterCategory.kStructuralFoundations;
+                index = EFilterCategory.kStructural_Result;
 
             TreeNode node = getNode(index);
             if (node == null)
@@ -1155,12 +1155,12 @@ namespace Jalranix.BrxUi
 
             switch (index)
             {
-                case EFilterCategory.kWallOpenings:
-                case EFilterCategory.kFloorOpenings:
-                case EFilterCategory.kRoofOpenings:
+                case EFilterCategory.kWall_Openings:
+                case EFilterCategory.kFloor_Openings:
+                case EFilterCategory.kRoofOpening_Openings:
                 case EFilterCategory.kCeilingOpenings:
                 case EFilterCategory.kStructuralOpenings:
-                case EFilterCategory.kShaftOpenings:
+                case EFilterCategory.kShaft_Openings:
                 case EFilterCategory.kMiscellaneous:
                     node.Checked = mSelectionFilter[index];
                     break;
@@ -1203,7 +1203,7 @@ namespace Jalranix.BrxUi
 
             // Top-level categories index the root collection directly, so the tree must hold
             // exactly one root node per top-level category in enum order.
-            if (index >= EFilterCategory.kWalls && index < EFilterCategory.kBasicWall)
+            if (index >= EFilterCategory.kWalls && index < EFilterCategory.kBasic_Walls)
             {
                 if ((int)index >= mTreeView.Nodes.Count)
                     return null;
@@ -1213,30 +1213,30 @@ namespace Jalranix.BrxUi
 
             EFilterCategory parentIndex;
             EFilterCategory firstSubIndex;
-            if (index >= EFilterCategory.kBasicWall && index < EFilterCategory.kWallOpenings)
+            if (index >= EFilterCategory.kBasic_Walls && index < EFilterCategory.kWall_Openings)
             {
                 parentIndex = EFilterCategory.kWalls;
-                firstSubIndex = EFilterCategory.kBasicWall;
+                firstSubIndex = EFilterCategory.kBasic_Walls;
             }
-            else if (index >= EFilterCategory.kWallOpenings && index < EFilterCategory.kCeilingBasic)
+            else if (index >= EFilterCategory.kWall_Openings && index < EFilterCategory.kCeilings_Basic)
             {
                 parentIndex = EFilterCategory.kOpenings;
-                firstSubIndex = EFilterCategory.kWallOpenings;
+                firstSubIndex = EFilterCategory.kWall_Openings;
             }
-            else if (index >= EFilterCategory.kCeilingBasic && index < EFilterCategory.kRoofBasic)
+            else if (index >= EFilterCategory.kCeilings_Basic && index < EFilterCategory.kRoofs_Basic)
             {
-                parentIndex = EFilterCategory.kCeilings;
-                firstSubIndex = EFilterCategory.kCeilingBasic;
+                parentIndex = EFilterCategory.kCeilings_Result;
+                firstSubIndex = EFilterCategory.kCeilings_Basic;
             }
-            else if (index >= EFilterCategory.kRoofBasic && index < EFilterCategory.kFoundationSlab)
+            else if (index >= EFilterCategory.kRoofs_Basic && index < EFilterCategory.kFoundation_Slabs)
             {
-                parentIndex = EFilterCategory.kRoofs;
-                firstSubIndex = EFilterCategory.kRoofBasic;
+                parentIndex = EFilterCategory.kRoofs_Result;
+                firstSubIndex = EFilterCategory.kRoofs_Basic;
             }
-            else if (index >= EFilterCategory.kFoundationSlab && index <= EFilterCategory.kIsolatedFoundation)
+            else if (index >= EFilterCategory.kFoundation_Slabs && index <= EFilterCategory.kIsolated_Foundations)
             {
-                parentIndex = EFilterCategory.kStructuralFoundations;
-                firstSubIndex = EFilterCategory.kFoundationSlab;
+                parentIndex = EFilterCategory.kStructural_Result;
+                firstSubIndex = EFilterCategory.kFoundation_Slabs;
             }
             else
             {
@@ -1261,21 +1261,21 @@ namespace Jalranix.BrxUi
         {
             switch (index)
             {
-                case EFilterCategory.kBasicWall:
+                case EFilterCategory.kBasic_Walls:
                     return mSelectionFilter.SelectedWallFamiliesAndTypes;
-                case EFilterCategory.kCurtainWall:
+                case EFilterCategory.kCurtain_Walls:
                     return mSelectionFilter.SelectedCurtainWallFamiliesAndTypes;
-                case EFilterCategory.kStackedWall:
+                case EFilterCategory.kStacked_Walls:
                     return mSelectionFilter.SelectedStackedWallFamiliesAndTypes;
                 case EFilterCategory.kWindows:
                     return mSelectionFilter.SelectedWindowFamiliesAndTypes;
                 case EFilterCategory.kDoors:
                     return mSelectionFilter.SelectedDoorFamiliesAndTypes;
-                case EFilterCategory.kCurtainSystems:
+                case EFilterCategory.kCurtain_Systems:
                     return mSelectionFilter.SelectedCurtainSystemFamiliesAndTypes;
-                case EFilterCategory.kCurtainPanels:
+                case EFilterCategory.kPanels:
                     return mSelectionFilter.SelectedCurtainPanelFamiliesAndTypes;
-                case EFilterCategory.kCurtainMullions:
+                case EFilterCategory.kMullions:
                     return mSelectionFilter.SelectedCurtainMullionFamiliesAndTypes;
                 case EFilterCategory.kScheduled_OpeningGenericModel:
                     return mSelectionFilter.SelectedOpeningGenericModelFamiliesAndTypes;
@@ -1285,13 +1285,13 @@ namespace Jalranix.BrxUi
                     return mSelectionFilter.SelectedColumnFamiliesAndTypes;
                 case EFilterCategory.kStructuralColumns:
                     return mSelectionFilter.SelectedStructuralColumnFamiliesAndTypes;
-                case EFilterCategory.kStructuralFraming:
+                case EFilterCategory.kStructuralFramings:
                     return mSelectionFilter.SelectedStructuralFramingFamiliesAndTypes;
                 case EFilterCategory.kTrusses:
                     return mSelectionFilter.SelectedTrussesFamiliesAndTypes;
                 case EFilterCategory.kBeamSystems:
                     return mSelectionFilter.SelectedBeamSystemFamiliesAndTypes;
-                case EFilterCategory.kRoofSoffits:
+                case EFilterCategory.kRoofs_Soffit:
                     return mSelectionFilter.SelectedRoofSoffitFamiliesAndTypes;
                 case EFilterCategory.kStairs:
                     return mSelectionFilter.SelectedStairFamiliesAndTypes;
@@ -1299,17 +1299,17 @@ namespace Jalranix.BrxUi
                     return mSelectionFilter.SelectedRampFamiliesAndTypes;
                 case EFilterCategory.kRailings:
                     return mSelectionFilter.SelectedRailingFamiliesAndTypes;
-                case EFilterCategory.kCeilingBasic:
+                case EFilterCategory.kCeilings_Basic:
                     return mSelectionFilter.SelectedCeilingBasicFamiliesAndTypes;
-                case EFilterCategory.kCeilingCompound:
+                case EFilterCategory.kCeilings_Compound:
                     return mSelectionFilter.SelectedCeilingCompoundFamiliesAndTypes;
-                case EFilterCategory.kRoofBasic:
+                case EFilterCategory.kRoofs_Basic:
                     return mSelectionFilter.SelectedRoofBasicFamiliesAndTypes;
-                case EFilterCategory.kRoofGlazing:
+                case EFilterCategory.kRoofs_Glazing:
                     return mSelectionFilter.SelectedRoofGlazingFamiliesAndTypes;
-                case EFilterCategory.kFoundationSlab:
+                case EFilterCategory.kFoundation_Slabs:
                     return mSelectionFilter.SelectedFoundationSlabFamiliesAndTypes;
-                case EFilterCategory.kIsolatedFoundation:
+                case EFilterCategory.kIsolated_Foundations:
                     return mSelectionFilter.SelectedIsolatedFoundationFamiliesAndTypes;
                 default:
                     return null;
@@ -1330,23 +1330,23 @@ namespace Jalranix.BrxUi
                 BrxCacheManager.getElementsByCategory((BuiltInCategory)(-2000997), true, false, elementIds);
                 BrxCacheManager.getElementsByCategory((BuiltInCategory)(-2000999), true, false, elementIds);
                 if (elementIds.Size > 0)
-                    mElementsDetected.setFlag((uint)EFilterCategory.kWallOpenings, true);
+                    mElementsDetected.setFlag((uint)EFilterCategory.kWall_Openings, true);
                 elementIds.clear();
 
                 BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_FloorOpening, true, false, elementIds);
                 if (elementIds.Size > 0)
-                    mElementsDetected.setFlag((uint)EFilterCategory.kFloorOpenings, true);
+                    mElementsDetected.setFlag((uint)EFilterCategory.kFloor_Openings, true);
                 elementIds.clear();
 
                 BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_RoofOpening, true, false, elementIds);
                 if (elementIds.Size > 0)
-                    mElementsDetected.setFlag((uint)EFilterCategory.kRoofOpenings, true);
+                    mElementsDetected.setFlag((uint)EFilterCategory.kRoofOpening_Openings, true);
                 elementIds.clear();
 
                 // This second floor opening query sets the roof openings flag.
                 BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_FloorOpening, true, false, elementIds);
                 if (elementIds.Size > 0)
-                    mElementsDetected.setFlag((uint)EFilterCategory.kRoofOpenings, true);
+                    mElementsDetected.setFlag((uint)EFilterCategory.kRoofOpening_Openings, true);
                 elementIds.clear();
 
                 BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_CeilingOpening, true, false, elementIds);
@@ -1362,7 +1362,7 @@ namespace Jalranix.BrxUi
 
                 BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_ShaftOpening, true, false, elementIds);
                 if (elementIds.Size > 0)
-                    mElementsDetected.setFlag((uint)EFilterCategory.kShaftOpenings, true);
+                    mElementsDetected.setFlag((uint)EFilterCategory.kShaft_Openings, true);
                 elementIds.clear();
 
                 BrxCacheManager.getElementsByCategory((BuiltInCategory)(-2000269), true, false, elementIds);
@@ -1387,7 +1387,7 @@ namespace Jalranix.BrxUi
 
                 BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_StructuralFraming, true, false, elementIds);
                 if (elementIds.Size > 0)
-                    mElementsDetected.setFlag((uint)EFilterCategory.kStructuralFraming, true);
+                    mElementsDetected.setFlag((uint)EFilterCategory.kStructuralFramings, true);
                 elementIds.clear();
 
                 BrxCacheManager.getElementsByCategory((BuiltInCategory)(-2009600), true, false, elementIds);

@@ -279,7 +279,7 @@ namespace Jalranix.BrxUi
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(BrxUiDialogBbiGraphicalSelection));
             this.mGridCategory = new Jalranix.BrxUi.BrxUiPropertyTreeGridView();
             this.mLabelTotal = new System.Windows.Forms.Label();
-            this.mComboUseView = new Jalranix.BrxUi.BrxUiComboBoxExtended();
+            this.mComboUseView = new Jalranix.CyvivikUi.CyvivikUiComboBoxExtended();
             this.bitBtnImgList = new System.Windows.Forms.ImageList(this.components);
             this.toolTip = new System.Windows.Forms.ToolTip(this.components);
             this.label1 = new System.Windows.Forms.Label();
@@ -430,7 +430,7 @@ namespace Jalranix.BrxUi
         private System.Windows.Forms.Button btnOk;
         private System.Windows.Forms.Button mButtonCheckAll;
         private System.Windows.Forms.Label label2;
-        private BrxUiComboBoxExtended mComboUseView;
+        private Jalranix.CyvivikUi.CyvivikUiComboBoxExtended mComboUseView;
         private BrxUiPropertyTreeGridView mGridCategory;
         private System.Windows.Forms.Label mLabelTotal;
         private System.Windows.Forms.Button mButtonSelectItems;

@@ -7,7 +7,6 @@ using Jalranix.BrxData;
 using Jalranix.BrxUtils;
 using Jalranix.BrxEnums;
 using Jalranix.BrxData.BrxProperties;
-using Jalranix.BrxUi.Common.Controls;
 using Jalranix.BrxUi;
 using Jalranix.BrxDataManagers;
 

@@ -8,8 +8,6 @@ using System.Runtime.ExceptionServices;
 
 using Autodesk.Revit.DB;
 
-using Jalranix.BrxAlert;
-using Jalranix.BrxCommon;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
 using Jalranix.BrxDataManagers;

@@ -107,7 +107,7 @@ namespace Jalranix.BrxUi
         public override void getDataFromDialog()
         {
             BrxIntArray intArray = null;
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kCategoryAll, ref intArray);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref intArray);
             if (intArray != null)
             {
                 int i = 0;
@@ -234,7 +234,7 @@ namespace Jalranix.BrxUi
                     mTreeView.Nodes.Clear();
 
                     enumIndexMainNodes = null;
-                    BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kCategoryMainCategories, ref enumIndexMainNodes);
+                    BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categModel_Result, ref enumIndexMainNodes);
                     if (enumIndexMainNodes == null)
                     {
                         return;
@@ -331,7 +331,7 @@ namespace Jalranix.BrxUi
                 // With bCreateParent false, enumIndexMainNodes is still null here and is filled
                 // with the full category list. The check pass reaches nested nodes through
                 // mNodesForCategory.
-                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kCategoryAll, ref enumIndexMainNodes);
+                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref enumIndexMainNodes);
                 if (enumIndexMainNodes != null)
                 {
                     int index = 0;
@@ -672,7 +672,7 @@ namespace Jalranix.BrxUi
                 mbCheksFromSelection.UniqueItems = false;
 
                 BrxIntArray parentNodes = null;
-                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kCategoryAll, ref parentNodes);
+                BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref parentNodes);
                 if (parentNodes != null)
                 {
                     int count = parentNodes.Count;
@@ -691,7 +691,7 @@ namespace Jalranix.BrxUi
 
                     if (mCalculationTypeData.SelectionFilter.SelectionMethod == BuildingBookSelectionMethod.kSelectModelCategories)
                     {
-                        BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kCategoryAll, ref parentNodes);
+                        BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref parentNodes);
                         if (parentNodes == null)
                         {
                             return;
@@ -720,7 +720,7 @@ namespace Jalranix.BrxUi
                             }
 
                             EFilterCategory filterCategory = BrxBuildingbookUtil.getElementFilterCategory(element);
-                            if (filterCategory != EFilterCategory.kCategoryUnknown)
+                            if (filterCategory != EFilterCategory.kNbr)
                             {
                                 mbCheksFromSelection.setAt ((int)filterCategory, true);
                             }

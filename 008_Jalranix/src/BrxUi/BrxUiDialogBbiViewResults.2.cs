@@ -6,8 +6,6 @@ using Jalranix.BrxData;
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxUtils;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxDb;
-using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Architecture;
 using System.Linq;
 

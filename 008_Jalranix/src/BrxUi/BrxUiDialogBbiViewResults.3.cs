@@ -42,7 +42,7 @@ namespace Jalranix.BrxUi
 			treeData = mTreeCategory.SelectedNode.Tag as BrxUiBuildingBookCategoryTreeData;
 			if (mTreeCategory.SelectedNodes != null && mTreeCategory.SelectedNodes.size() > 1)
 			{
-				if (mCurrentFilterCategory == EFilterCategory.kAll)
+				if (mCurrentFilterCategory == EFilterCategory.categAll_Result)
 				{
 					mGridBbi.MessageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForMultiSelection");
 				}
@@ -51,7 +51,7 @@ namespace Jalranix.BrxUi
 			else if (treeData.FilterCategory == EFilterCategory.kProject)
 			{
 				BrxIntArray filterCategories = null;
-				BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kAll, ref filterCategories);
+				BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref filterCategories);
 				if (filterCategories == null)
 				{
 					return;
@@ -73,7 +73,7 @@ namespace Jalranix.BrxUi
 				}
 				mGridBbi.MessageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForProject");
 			}
-			else if (treeData.FilterCategory != EFilterCategory.kWalls && treeData.FilterCategory != EFilterCategory.kCeilings && treeData.FilterCategory != EFilterCategory.kRoofs && treeData.FilterCategory != EFilterCategory.kFoundationSlabs)
+			else if (treeData.FilterCategory != EFilterCategory.kWalls && treeData.FilterCategory != EFilterCategory.kCeilings_Result && treeData.FilterCategory != EFilterCategory.kRoofs_Result && treeData.FilterCategory != EFilterCategory.kFoundation_Slabs)
 			{
 				getDataArrayElementCount(dataArray, mCurrentFilterCategory, bUseLevel, levelNameFromTree, ref cntValid, ref cntInvalid, ref cntOverriden);
 			}
@@ -85,13 +85,13 @@ namespace Jalranix.BrxUi
 				case EFilterCategory.kWalls:
 					messageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForWalls");
 					break;
-				case EFilterCategory.kCeilings:
+				case EFilterCategory.kCeilings_Result:
 					messageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForCeilings");
 					break;
-				case EFilterCategory.kRoofs:
+				case EFilterCategory.kRoofs_Result:
 					messageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForRoofs");
 					break;
-				case EFilterCategory.kFoundationSlabs:
+				case EFilterCategory.kFoundation_Slabs:
 					messageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForStructuralFoundations");
 					break;
 				}
@@ -408,7 +408,7 @@ namespace Jalranix.BrxUi
 			BrxArray result = null;
 			EFilterCategory filterCategory = mCurrentFilterCategory;
 			// Foundation parent and invalid filters have no quantity array of their own.
-			if (filterCategory == EFilterCategory.kFoundationParent || filterCategory == EFilterCategory.kInvalidFilter)
+			if (filterCategory == EFilterCategory.kFoundationParent || filterCategory == EFilterCategory.kInvalid)
 			{
 				return null;
 			}
@@ -529,7 +529,7 @@ namespace Jalranix.BrxUi
 			// adds nothing.
 			if (treeData.DataArray == null)
 			{
-				if (treeData.FilterCategory == EFilterCategory.kWalls || treeData.FilterCategory == EFilterCategory.kCeilings || treeData.FilterCategory == EFilterCategory.kRoofs || treeData.FilterCategory == EFilterCategory.kFoundationSlabs || treeData.FilterCategory == EFilterCategory.kProject)
+				if (treeData.FilterCategory == EFilterCategory.kWalls || treeData.FilterCategory == EFilterCategory.kCeilings_Result || treeData.FilterCategory == EFilterCategory.kRoofs_Result || treeData.FilterCategory == EFilterCategory.kFoundation_Slabs || treeData.FilterCategory == EFilterCategory.kProject)
 				{
 					int num = 0;
 					int count = node.Nodes.Count;
@@ -616,7 +616,7 @@ namespace Jalranix.BrxUi
 				return summaryArray;
 			}
 			// Foundation layers are looked up under the foundation slab summary.
-			filterCategory = ((treeData.FilterCategory != EFilterCategory.kFoundationLayers) ? treeData.FilterCategory : EFilterCategory.kFoundationSlabs);
+			filterCategory = ((treeData.FilterCategory != EFilterCategory.kFoundationLayers) ? treeData.FilterCategory : EFilterCategory.kFoundation_Slabs);
 			BrxCalculationSummarySubData categorySummary;
 			if (!useLevel)
 			{

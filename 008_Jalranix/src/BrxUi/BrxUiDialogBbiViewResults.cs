@@ -35,7 +35,7 @@ namespace Jalranix.BrxUi
 
 		protected TabPage tabMatTotals;
 
-		protected BrxUiComboBoxExtended cmbHighlightIsolateType;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbHighlightIsolateType;
 
 		protected Label lblIsolate;
 
@@ -51,11 +51,11 @@ namespace Jalranix.BrxUi
 
 		protected Button mBtnRemoveOveride;
 
-		protected BrxUiComboBoxExtended cmbUseView;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbUseView;
 
 		protected Label lblUseView;
 
-		protected BrxUiComboBoxExtended cmbHighlightType;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbHighlightType;
 
 		protected Label lblHighlight;
 
@@ -87,7 +87,7 @@ namespace Jalranix.BrxUi
 
 		protected Label mLblTreeFilter;
 
-		protected BrxUiComboBoxExtended mCmbTreeFilter;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended mCmbTreeFilter;
 
 		protected Button mBtnHighlightTreeItem;
 
@@ -99,23 +99,23 @@ namespace Jalranix.BrxUi
 
 		protected Label lblFilter;
 
-		protected BrxUiComboBoxExtended cmbFilterField;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterField;
 
-		protected BrxUiComboBoxExtended cmbFilterValue;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterValue;
 
-		protected BrxUiComboBoxExtended cmbFilterOperator;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterOperator;
 
-		protected BrxUiComboBoxExtended cmbFilterLevel;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterLevel;
 
 		protected Label lblFilter2;
 
-		protected BrxUiComboBoxExtended cmbFilterField2;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterField2;
 
-		protected BrxUiComboBoxExtended cmbFilterValue2;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterValue2;
 
-		protected BrxUiComboBoxExtended cmbFilterOperator2;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterOperator2;
 
-		protected BrxUiComboBoxExtended cmbFilterLevel2;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterLevel2;
 
 		protected Button btnFilter;
 
@@ -131,7 +131,7 @@ namespace Jalranix.BrxUi
 
 		protected BrxUiExpandableGroupBox grpHighlight;
 
-		protected BrxUiComboBoxExtended mCmbViewDisplayStyle;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended mCmbViewDisplayStyle;
 
 		protected Label mLblOptionsDisplayStyle;
 
@@ -244,7 +244,7 @@ namespace Jalranix.BrxUi
 						cmbUseView.SelectedIndex = 0;
 					}
 					BrxBuildingbookElementCategoryEnumHandleData brxBuildingbookElementCategoryEnumHandleData = new BrxBuildingbookElementCategoryEnumHandleData();
-					mCurrentFilterCategory = EFilterCategory.kMulti;
+					mCurrentFilterCategory = EFilterCategory.kMultiElments;
 					BrxBuildingBookManager.instance().CalculationContextData.CurrentCalculationType = currentEditedCalculationType;
 					// Set before the tree filter index changes, so handlers triggered by that
 					// change see the dialog as initialized.
@@ -306,7 +306,7 @@ namespace Jalranix.BrxUi
 			BrxIntArray list = null;
 			// Fills list with every filter category index; each one gets its grid state and filter
 			// saved under a key built from the grid name and the category name.
-			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.eAllTypes, ref list);
+			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref list);
 			if (list != null)
 			{
 				for (int i = 0; i < list.Count; i++)
@@ -409,13 +409,13 @@ namespace Jalranix.BrxUi
 			// an element category, and kNone yields null.
 			switch (surfType)
 			{
-			case EFilterCategory.kOpening:
-			case EFilterCategory.kOpeningCanRefresh:
-			case EFilterCategory.kOpeningDoorAll:
-			case EFilterCategory.kOpeningWindowAll:
-			case EFilterCategory.kOpeningWindowCurtainAll:
-			case EFilterCategory.kOpeningOpeningAll:
-			case EFilterCategory.kOpeningCurtain:
+			case EFilterCategory.kOpenings:
+			case EFilterCategory.kFloor_Openings:
+			case EFilterCategory.kShaft_Openings:
+			case EFilterCategory.kWall_Openings:
+			case EFilterCategory.kCornice_Openings:
+			case EFilterCategory.kStringerCut_Openings:
+			case EFilterCategory.kRoofOpening_Openings:
 				brxArray = getOpeningsByCategory(surfType);
 				break;
 			default:

@@ -27,7 +27,7 @@ namespace Jalranix.BrxUi
 
         BrxUiDialogChangeStandard mDialogChangeStandard;
 		
-        public BrxUiDialogCalculationSettings(BrxIFormatQuantityData prompt, Jalranix.BrxUtils.BrxIHelpExecutor helpExecutor)
+        public BrxUiDialogCalculationSettings(BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor)
 			:base("CalculationOptions", prompt, helpExecutor)
 		{
 			try

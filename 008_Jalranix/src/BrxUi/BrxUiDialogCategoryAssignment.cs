@@ -564,7 +564,7 @@ namespace Jalranix.BrxUi
 
 		protected Button btnRestoreDefaults;
 
-		protected BrxUiComboBoxExtended cmbHighlightIsolateType;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbHighlightIsolateType;
 
 		protected ImageList bitBtnImgList;
 

@@ -19,7 +19,7 @@ namespace Jalranix.BrxUi
         protected Button OK;
         protected Button Cancel;
         protected Button Help;
-        protected BrxUiComboBoxExtended mComboBoxStandard;
+        protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended mComboBoxStandard;
         protected Label mLblStandard;
         protected CheckBox chkDefaultStandard;
         protected Button btnRestoreDefaults;
@@ -37,7 +37,7 @@ namespace Jalranix.BrxUi
         /// </summary>
         /// <param name="prompt">T3U_Prompt for formatting</param>
         /// <param name="helpExecutor">T3U_HelpHander for formatting</param>
-        public BrxUiDialogChangeStandard(BrxIFormatQuantityData prompt, Jalranix.BrxUtils.BrxIHelpExecutor helpExecutor) :
+        public BrxUiDialogChangeStandard(BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor) :
             base("ChangeRoomBookStandard", prompt, helpExecutor)
         {
             try
@@ -132,7 +132,7 @@ namespace Jalranix.BrxUi
             this.Cancel = new System.Windows.Forms.Button();
             this.OK = new System.Windows.Forms.Button();
             this.Help = new System.Windows.Forms.Button();
-            this.mComboBoxStandard = new Jalranix.BrxUi.BrxUiComboBoxExtended();
+            this.mComboBoxStandard = new Jalranix.CyvivikUi.CyvivikUiComboBoxExtended();
             this.mLblStandard = new System.Windows.Forms.Label();
             this.txtStandardDescription = new System.Windows.Forms.TextBox();
             this.chkDefaultStandard = new System.Windows.Forms.CheckBox();

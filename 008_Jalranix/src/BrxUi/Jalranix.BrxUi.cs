@@ -246,7 +246,7 @@ namespace Jalranix.BrxUi
         /// </summary>
         public BrxUiBuildingBookCategoryTreeData()
         {
-            mFilterCategory = EFilterCategory.kFilterCategoryNone;
+            mFilterCategory = EFilterCategory.kNbr;
             mDataArray = null;
             mTreeLevel = BuildingBookCategoryTreeLevel.kInvalid;
         }

@@ -414,7 +414,7 @@ namespace Jalranix.BrxUtils
                     ICollection<LinkElementId> sources = part.GetSourceElementIds();
 
                     if (sources != null && sources.Count > 1)
-                        return EFilterCategory.kPart;
+                        return EFilterCategory.kMultiElments;
                     else if (sources.Count == 1)
                     {
                         LinkElementId source = null;
@@ -437,113 +437,113 @@ namespace Jalranix.BrxUtils
             // classed as kWall. Keep this order when adding branches.
             if (BrxUtil.isElementCurtainWall(elem))
             {
-                category = EFilterCategory.kCurtainWall;
+                category = EFilterCategory.kCurtain_Walls;
             }
             else if (BrxUtil.isElementStackedWall(elem))
             {
-                category = EFilterCategory.kWallStacked;
+                category = EFilterCategory.kStacked_Walls;
             }
             else if (BrxUtil.isWall(elem))
             {
-                category = EFilterCategory.kWall;
+                category = EFilterCategory.kBasic_Walls;
             }
             else if (BrxUtil.isCurtainSystem(elem))
             {
-                category = EFilterCategory.kCurtainSystem;
+                category = EFilterCategory.kCurtain_Systems;
             }
             else if (BrxUtil.isCurtainWallPanel(elem))
             {
-                category = EFilterCategory.kCurtainPanel;
+                category = EFilterCategory.kPanels;
             }
             else if (BrxUtil.isCurtainWallMullion(elem))
             {
-                category = EFilterCategory.kCurtainMullion;
+                category = EFilterCategory.kMullions;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_ShaftOpening)
             {
-                category = EFilterCategory.kShaftOpening;
+                category = EFilterCategory.kShaft_Openings;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_RoofOpening)
             {
-                category = EFilterCategory.kRoofOpening;
+                category = EFilterCategory.kRoofOpening_Openings;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_CeilingOpening)
             {
-                category = EFilterCategory.kCeilingOpening;
+                category = EFilterCategory.kNbr;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_FloorOpening)
             {
-                category = EFilterCategory.kFloorOpening;
+                category = EFilterCategory.kFloor_Openings;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_StructuralFramingOpening ||
                      elem.Category.BuiltInCategory == BuiltInCategory.OST_ColumnOpening)
             {
-                category = EFilterCategory.kStructuralOpening;
+                category = EFilterCategory.kNbr;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_SWallRectOpening ||
                      elem.Category.BuiltInCategory == BuiltInCategory.OST_ArcWallRectOpening)
             {
-                category = EFilterCategory.kWallOpening;
+                category = EFilterCategory.kWall_Openings;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_GenericModel)
             {
-                category = EFilterCategory.kGenericModel;
+                category = EFilterCategory.kNbr;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_Doors)
             {
-                category = EFilterCategory.kDoor;
+                category = EFilterCategory.kDoors;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_Windows)
             {
-                category = EFilterCategory.kWindow;
+                category = EFilterCategory.kWindows;
             }
             // Floor, slab
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_Floors)
             {
-                category = EFilterCategory.kFloor;
+                category = EFilterCategory.kFloors;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_Columns)
             {
-                category = EFilterCategory.kColumn;
+                category = EFilterCategory.kColumns;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_StructuralColumns)
             {
-                category = EFilterCategory.kStructuralColumn;
+                category = EFilterCategory.kStructuralColumns;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_StructuralFraming)
             {
-                category = EFilterCategory.kStructuralFraming;
+                category = EFilterCategory.kStructuralFramings;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_StructuralTruss)
             {
-                category = EFilterCategory.kStructuralTruss;
+                category = EFilterCategory.kTrusses;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_StructuralFramingSystem)
             {
-                category = EFilterCategory.kStructuralFramingSystem;
+                category = EFilterCategory.kBeamSystems;
             }
             else if (elem.GetType() == typeof(SlabEdge))
             {
-                category = EFilterCategory.kFloor;
+                category = EFilterCategory.kFloors;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_Ceilings)
             {
                 // Ceilings and roofs are split into basic and other forms by BrxUtil.
-                category = BrxUtil.isBasicCeiling(elem) ? EFilterCategory.kCeilingBasic : EFilterCategory.kCeilingOther;
+                category = BrxUtil.isBasicCeiling(elem) ? EFilterCategory.kCeilings_Basic : EFilterCategory.kNbr;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_Roofs)
             {
-                category = BrxUtil.isBasicRoof(elem) ? EFilterCategory.kRoofBasic : EFilterCategory.kRoofOther;
+                category = BrxUtil.isBasicRoof(elem) ? EFilterCategory.kRoofs_Basic : EFilterCategory.kNbr;
             }
             else if (elem.Category.BuiltInCategory == (BuiltInCategory)(-2001393))
             {
-                category = EFilterCategory.kOther;
+                category = EFilterCategory.kNbr;
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_StructuralFoundation)
             {
                 // Only FamilyInstance foundations are isolated. Any other element in the
                 // foundation category counts as a foundation wall.
-                category = (elem.GetType() == typeof(FamilyInstance) ? EFilterCategory.kIsolatedFoundation : EFilterCategory.kFoundationWall);
+                category = (elem.GetType() == typeof(FamilyInstance) ? EFilterCategory.kIsolated_Foundations : EFilterCategory.kNbr);
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_Stairs)
             {
@@ -551,12 +551,12 @@ namespace Jalranix.BrxUtils
             }
             else if (elem.Category.BuiltInCategory == BuiltInCategory.OST_Ramps)
             {
-                category = EFilterCategory.kRamp;
+                category = EFilterCategory.kRamps;
             }
             else if (elem.Category.BuiltInCategory == (BuiltInCategory)(-2000175) ||
                      elem.Category.BuiltInCategory == BuiltInCategory.OST_StairsRailing)
             {
-                category = EFilterCategory.kRailing;
+                category = EFilterCategory.kRailings;
             }
 
             return category;
@@ -827,7 +827,7 @@ namespace Jalranix.BrxUtils
             BrxIntArray indexes = null;
             // The kNone group holds the stand-alone categories. Each group loop lists the selected
             // members and sets the group's own flag, so the group shows up in the final kAll pass.
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kNone, ref indexes);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kNbr, ref indexes);
             if (indexes == null)
                 return null;
             for (int i = 0; i < indexes.Count; ++i)
@@ -846,7 +846,7 @@ namespace Jalranix.BrxUtils
 					++onlyCategNumber;
 					// The group flag must be set before the kAll loop, or its members would never
 					// be written out.
-					mCategoriesFlag.setFlag((Int32)EFilterCategory.kNone, true);
+					mCategoriesFlag.setFlag((Int32)EFilterCategory.kNbr, true);
                 }
                 else
                 {
@@ -857,7 +857,7 @@ namespace Jalranix.BrxUtils
             }
 			
 
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kFamilyInstance, ref indexes);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kNbr, ref indexes);
             if (indexes == null)
                 return null;
             for (int i = 0; i < indexes.Count; ++i)
@@ -874,7 +874,7 @@ namespace Jalranix.BrxUtils
 					bNoCategIsSet = false;
 					++filterSelectedNumber;
 					++onlyCategNumberFamilyInstance;
-					mCategoriesFlag.setFlag((Int32)EFilterCategory.kFamilyInstance, true);
+					mCategoriesFlag.setFlag((Int32)EFilterCategory.kNbr, true);
                 }
                 else
                 {
@@ -883,7 +883,7 @@ namespace Jalranix.BrxUtils
                 }
             }
 
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kMass, ref indexes);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kNbr, ref indexes);
             if (indexes == null)
                 return null;
             for (int i = 0; i < indexes.Count; ++i)
@@ -900,7 +900,7 @@ namespace Jalranix.BrxUtils
                     bNoCategIsSet = false;
                     ++filterSelectedNumber;
                     ++nOnlyCategNumberGenericModel;
-                    mCategoriesFlag.setFlag((Int32)EFilterCategory.kMass, true);
+                    mCategoriesFlag.setFlag((Int32)EFilterCategory.kNbr, true);
                 }
                 else
                 {
@@ -909,7 +909,7 @@ namespace Jalranix.BrxUtils
                 }
             }
 
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kTopologyMassFloorOrTopologyRoofFloor, ref indexes);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kNbr, ref indexes);
             if (indexes == null)
                 return null;
             for (int i = 0; i < indexes.Count; ++i)
@@ -926,7 +926,7 @@ namespace Jalranix.BrxUtils
                     bNoCategIsSet = false;
                     ++filterSelectedNumber;
                     ++nOnlyCategNumberMassFloorOrRoofFloor;
-                    mCategoriesFlag.setFlag((Int32)EFilterCategory.kTopologyMassFloorOrTopologyRoofFloor, true);
+                    mCategoriesFlag.setFlag((Int32)EFilterCategory.kNbr, true);
                 }
                 else
                 {
@@ -936,18 +936,18 @@ namespace Jalranix.BrxUtils
             }
 
             // Foundation walls set the combined foundation flag, not a flag of their own.
-            if (mCategoriesFlag.isSetFlag(((Int32)EFilterCategory.kFoundationWall)))
+            if (mCategoriesFlag.isSetFlag(((Int32)EFilterCategory.kNbr)))
             {
                 if (String.IsNullOrEmpty(onlyStandardFoundationCategInStrCategs) == false)
                 {
                     onlyStandardFoundationCategInStrCategs += ", ";
                 }
 
-                onlyStandardFoundationCategInStrCategs += filterCategoryEnum.convertEnumItemToString(((Int32)EFilterCategory.kFoundationWall));
+                onlyStandardFoundationCategInStrCategs += filterCategoryEnum.convertEnumItemToString(((Int32)EFilterCategory.kNbr));
                 bNoCategIsSet = false;
                 ++filterSelectedNumber;
                 ++nOnlyCategNumberStandardFoundation;
-                mCategoriesFlag.setFlag((Int32)EFilterCategory.kStructuralFoundationOrFoundationWall, true);
+                mCategoriesFlag.setFlag((Int32)EFilterCategory.kNbr, true);
                 bStandardFoundationIsSelected = true;
             }
             else
@@ -957,18 +957,18 @@ namespace Jalranix.BrxUtils
 
             // Isolated foundations count only when the combined flag is already set and the caller
             // checked the option. This order lets a selected foundation wall enable it.
-            if (mCategoriesFlag.isSetFlag((Int32)(EFilterCategory.kStructuralFoundationOrFoundationWall)) && bIsolatedFoundationsChecked)
+            if (mCategoriesFlag.isSetFlag((Int32)(EFilterCategory.kNbr)) && bIsolatedFoundationsChecked)
             {
                 if (String.IsNullOrEmpty(onlyStandardFoundationCategInStrCategs) == false)
                 {
                     onlyStandardFoundationCategInStrCategs += ", ";
                 }
 
-                onlyStandardFoundationCategInStrCategs += filterCategoryEnum.convertEnumItemToString(((Int32)EFilterCategory.kIsolatedFoundation));
+                onlyStandardFoundationCategInStrCategs += filterCategoryEnum.convertEnumItemToString(((Int32)EFilterCategory.kIsolated_Foundations));
                 bNoCategIsSet = false;
                 ++filterSelectedNumber;
                 ++nOnlyCategNumberStandardFoundation;
-                mCategoriesFlag.setFlag((Int32)EFilterCategory.kStructuralFoundationOrFoundationWall, true);
+                mCategoriesFlag.setFlag((Int32)EFilterCategory.kNbr, true);
                 // The combined name is used only when both foundation kinds are selected.
                 // Otherwise the individual names are listed.
                 if (bStandardFoundationIsSelected==true)
@@ -988,7 +988,7 @@ namespace Jalranix.BrxUtils
             // Final pass in kAll order. A fully selected group is written under its group name and
             // counts as one. A partly selected group is replaced by its member list and member
             // count.
-            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kAll, ref indexes);
+            BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref indexes);
             if (indexes == null)
                 return null;
             for (int i = 0; i < indexes.Count; ++i)
@@ -1000,7 +1000,7 @@ namespace Jalranix.BrxUtils
                     {
                         strCategs += ", ";
                     }
-                    if (categ == (Int32)EFilterCategory.kNone)
+                    if (categ == (Int32)EFilterCategory.kNbr)
                     {
                         if (bAllOnlyCategIsSet == false)
                         {
@@ -1013,7 +1013,7 @@ namespace Jalranix.BrxUtils
                             ++categoryNumber;
                         }
                     }
-                    else if (categ == (Int32)EFilterCategory.kFamilyInstance)
+                    else if (categ == (Int32)EFilterCategory.kNbr)
                     {
                         if (bAllFamilyInstanceCategIsSet == false)
                         {
@@ -1026,7 +1026,7 @@ namespace Jalranix.BrxUtils
                             ++categoryNumber;
                         }
                     }
-                    else if (categ == (Int32)EFilterCategory.kMass)
+                    else if (categ == (Int32)EFilterCategory.kNbr)
                     {
                         if (bAllGenericModelCategIsSet == false)
                         {
@@ -1039,7 +1039,7 @@ namespace Jalranix.BrxUtils
                             ++categoryNumber;
                         }
                     }
-                    else if (categ == (Int32)EFilterCategory.kTopologyMassFloorOrTopologyRoofFloor)
+                    else if (categ == (Int32)EFilterCategory.kNbr)
                     {
                         if (bAllMassFloorOrRoofFloorCategIsSet == false)
                         {
@@ -1052,7 +1052,7 @@ namespace Jalranix.BrxUtils
                             ++categoryNumber;
                         }
                     }
-                    else if (categ == (Int32)EFilterCategory.kStructuralFoundationOrFoundationWall)
+                    else if (categ == (Int32)EFilterCategory.kNbr)
                     {
                         if (bIsolatedFoundationIsSelectedTmp == false)
                         {
@@ -1072,11 +1072,11 @@ namespace Jalranix.BrxUtils
                         // This condition always holds inside this branch. Only stand-alone entries
                         // add to filterSelectedNumber here, because group members were already
                         // counted in their own loops.
-                        if ((categ != (Int32)EFilterCategory.kNone)
-                            && (categ != (Int32)EFilterCategory.kFamilyInstance)
-                            && (categ != (Int32)EFilterCategory.kMass)
-                            && (categ != (Int32)EFilterCategory.kTopologyMassFloorOrTopologyRoofFloor)
-                            && (categ != (Int32)EFilterCategory.kStructuralFoundationOrFoundationWall)
+                        if ((categ != (Int32)EFilterCategory.kNbr)
+                            && (categ != (Int32)EFilterCategory.kNbr)
+                            && (categ != (Int32)EFilterCategory.kNbr)
+                            && (categ != (Int32)EFilterCategory.kNbr)
+                            && (categ != (Int32)EFilterCategory.kNbr)
                             )
                         {
                             ++filterSelectedNumber;

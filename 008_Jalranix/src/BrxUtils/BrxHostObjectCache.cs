@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Autodesk.Revit.DB;
 
-using Jalranix.Brx;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUi;
 using Jalranix.BrxGeometry;

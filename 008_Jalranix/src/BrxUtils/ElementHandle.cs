@@ -1,9 +1,10 @@
 using Autodesk.Revit.DB;
 using System;
+using BrxProcessUtils;
 
 namespace Jalranix.BrxUtils
 {
-    internal class ElementHandle : IDisposable
+    internal partial class ElementHandle : IDisposable
     {
         private ElementId pointer_;
 

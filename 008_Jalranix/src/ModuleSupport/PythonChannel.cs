@@ -231,52 +231,6 @@ namespace ModuleSupport
  }
 }
 [
- System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=8)
-,System.Runtime.CompilerServices.NativeCppClass
-]
-internal struct
- ICLRRuntimeHost
-{
- private
-  long data
-   ;
-}
-[
- System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)
-,System.Runtime.CompilerServices.NativeCppClass
-]
-internal struct _EXCEPTION_POINTERS
-{
- private
-  long data
-   ;
-}
-namespace ATL
-{
- [
-  System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=64)
- ,System.Runtime.CompilerServices.NativeCppClass
- ]
- internal struct
-  _ATL_OBJMAP_ENTRY110
- {
-  private
-   long data
-    ;
- }
-}
-[
- System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=16)
-,System.Runtime.CompilerServices.UnsafeValueType
-,System.Runtime.CompilerServices.NativeCppClass
-]
-internal struct _GUID
-{
- private
-  int data
-   ;
-}
-[
  System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential, Size=20)
 ,System.Runtime.CompilerServices.NativeCppClass
 ]

@@ -2,7 +2,7 @@ using Jalranix.BrxGeometry;
 using Jalranix.BrxUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using BrxGeometry;
+using Jalranix.BrxGeometry;
 
 namespace d {
     /// <summary>

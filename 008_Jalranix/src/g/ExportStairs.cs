@@ -1,8 +1,7 @@
 using System;
-using Jalranix.BrxCommon;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using BrxGeometry;
+using Jalranix.BrxGeometry;
 
 namespace g {
 

@@ -1,14 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using Jalranix.BrxCommon;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxInterops;
 using Jalranix.BrxUi;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using BrxGeometry;
-using Quantities;
+using Jalranix.BrxGeometry;
 
 namespace h {
     /// <summary>

@@ -1,11 +1,9 @@
-using Jalranix.BrxCommon;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxInterops;
 using Jalranix.BrxUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
-using BrxGeometry;
+using Jalranix.BrxGeometry;
 using Jalranix.BrxUi;
 
 namespace j {

@@ -1,15 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Windows;
-using System.Windows.Media.Media3D;
-using Jalranix.BrxCommon;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxInterops;
 using Jalranix.BrxUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Quantities;
-using BrxGeometry;
+using Jalranix.BrxGeometry;
 
 namespace j {
     /// <summary>

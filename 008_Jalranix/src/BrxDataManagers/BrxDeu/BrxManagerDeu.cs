@@ -2,7 +2,6 @@ using System;
 using System.Runtime.InteropServices;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
-using Jalranix.BrxEnums.BrxDeu;
 using Jalranix.BrxUtils;
 using Jalranix.BrxGeometry;
 
