@@ -2,7 +2,6 @@ using System.Windows.Forms;
 
 using System.Runtime.InteropServices;
 
-using RevitUtils =Autodesk.Revit.Utility;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;

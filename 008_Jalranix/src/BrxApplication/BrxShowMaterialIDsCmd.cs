@@ -1,7 +1,6 @@
 using System.Windows.Forms;
 
 
-using RevitUtils =Autodesk.Revit.Utility;
 
 using Autodesk.Revit.UI;
 using Autodesk.Revit.DB;

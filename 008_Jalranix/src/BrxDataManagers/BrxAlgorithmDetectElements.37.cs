@@ -9,7 +9,6 @@ namespace Jalranix.BrxDataManagers
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Architecture;
     using Autodesk.Revit.DB.Structure;
-    using Autodesk.Revit.DB.Structure.StructuralSections;
     using BElement = Autodesk.Revit.DB.Element;
 
     /// <summary>
