@@ -318,7 +318,7 @@ namespace Jalranix
           registerContextData.Priority = BrxRegisterContextData.EPriority.kElementPriority;
           return;
         }
-        BrxQuantityConfigurationData newQuantityConfigurationData = new BrxQuantityConfigurationData ();
+        Jalranix.CyvivikData.CyvivikQuantityConfigurationData newQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData ();
         if (newQuantityConfigurationData != null)
         {
           // The order of these fields follows the EFields slots: name/count first, then

@@ -147,7 +147,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             ////
             // Get all data model classes
             ////
-            BrxBrxQuantityConfigurationManager.instance().collectRegisterDataForModule(module(), Assembly.GetExecutingAssembly().GetTypes());
+            Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().collectRegisterDataForModule(module(), Assembly.GetExecutingAssembly().GetTypes());
 
             ////
             // Register dictionaries

@@ -505,7 +505,7 @@ namespace Jalranix.BrxData
       }
       else
       {
-        BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
+        Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (configurationData != null)
         {
           configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.ECeilingBasicElement);

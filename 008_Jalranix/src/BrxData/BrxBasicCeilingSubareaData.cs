@@ -434,7 +434,7 @@ namespace Jalranix.BrxData
          }
          else
          {
-            BrxQuantityConfigurationData memberData = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData memberData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (memberData != null)
             {
                // These fields belong to the 2013 standard; the VOB surface flag below exists only

@@ -269,7 +269,7 @@ namespace Jalranix.BrxData
         return;
       }
 
-      BrxQuantityConfigurationData config = new BrxQuantityConfigurationData();
+      Jalranix.CyvivikData.CyvivikQuantityConfigurationData config = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
       if (config != null)
       {
         // These fields are added in a different order from EFields (width comes before length);

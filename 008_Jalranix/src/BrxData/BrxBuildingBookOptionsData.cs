@@ -328,7 +328,7 @@ return 1;
             }
 
             // create data quantity configuration
-            BrxQuantityConfigurationData quantityConfigurationData = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
             // Caches a prototype built without fields, taken from the void path of createNew.
             BrxCacheManager.registerObject(DataType.kOptionsData, createNew(Jalranix.BrxEnums.NewDataType.kVoid));
@@ -340,7 +340,7 @@ return 1;
 
             // The configuration is registered before the fields are added. This relies on the
             // manager keeping the same instance, so the later addField calls still reach it.
-            BrxBrxQuantityConfigurationManager.instance().registerQuantityData(DataType.kOptionsData, quantityConfigurationData);
+            Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(DataType.kOptionsData, quantityConfigurationData);
 
             if (null != quantityConfigurationData)
             {

@@ -36,7 +36,7 @@ namespace Jalranix.BrxData
             // The data type is fetched once so the cache, internationalization and configuration
             // registrations all use the same key.
             DataType eDataType = getDataType();
-            BrxQuantityConfigurationData configuration = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData configuration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
             // The cache gets its own new instance, not this object.
             BrxCacheManager.registerObject(
@@ -51,7 +51,7 @@ namespace Jalranix.BrxData
             
             // Configuration is registered before fields are added, so the manager holds the same
             // object that later receives the fields.
-            BrxBrxQuantityConfigurationManager.instance().registerQuantityData(eDataType, configuration);
+            Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(eDataType, configuration);
 
             // Adds the quantity fields plus the inclusion switches and thresholds that the floor
             // algorithm reads; removing one makes its getFieldValue calls fail.

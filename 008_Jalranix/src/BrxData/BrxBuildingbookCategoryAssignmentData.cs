@@ -77,13 +77,13 @@ namespace Jalranix.BrxData
 
             DataType type = getDataType();
 
-            BrxQuantityConfigurationData configuration = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData configuration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
             BrxUtils.BrxCacheManager.registerObject(type, createNew(NewDataType.kDefault));
             if (registerContextData != null && registerContextData.InternationalizationManager != null)
                 registerContextData.InternationalizationManager.registerQuantityData(type);
 
-            BrxBrxQuantityConfigurationManager.instance().registerQuantityData(type, configuration);
+            Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(type, configuration);
 
             if (configuration != null)
             {

@@ -64,7 +64,7 @@ namespace Jalranix.BrxData
 
             DataType type = getDataType();
 
-            BrxQuantityConfigurationData configuration = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData configuration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
             // The cache gets a field-less prototype, so registration does not depend on field
             // creation.
@@ -72,7 +72,7 @@ namespace Jalranix.BrxData
             if (registerContextData != null && registerContextData.InternationalizationManager != null)
                 registerContextData.InternationalizationManager.registerQuantityData(type);
 
-            BrxBrxQuantityConfigurationManager.instance().registerQuantityData(type, configuration);
+            Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(type, configuration);
 
             if (configuration != null)
             {

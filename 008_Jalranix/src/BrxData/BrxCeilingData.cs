@@ -345,7 +345,7 @@ namespace Jalranix.BrxData
       }
       else
       {
-        BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
+        Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (configurationData != null)
         {
           configurationData.addField(BuildingBookStandard.Generic, Fields.CeilingData_Name);

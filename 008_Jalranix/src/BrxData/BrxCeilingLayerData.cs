@@ -857,7 +857,7 @@ namespace Jalranix.BrxData
 				registerContextData.Priority = BrxRegisterContextData.EPriority.eLow;
 			else
 			{
-				BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
+				Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (configurationData != null)
 				{
 					configurationData.addField(BuildingBookStandard.eAustria, Fields.eCeilingLayerMaterial);

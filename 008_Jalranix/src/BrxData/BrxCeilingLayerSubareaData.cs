@@ -336,7 +336,7 @@ namespace Jalranix.BrxData
                 registerContextData.Priority = BrxRegisterContextData.EPriority.kDefault;
             else
             {
-                BrxQuantityConfigurationData pConfiguration = new BrxQuantityConfigurationData();
+                Jalranix.CyvivikData.CyvivikQuantityConfigurationData pConfiguration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
                 if (pConfiguration != null)
                 {

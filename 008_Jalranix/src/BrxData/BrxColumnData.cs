@@ -535,7 +535,7 @@ namespace Jalranix.BrxData
 			}
 			else
 			{
-				BrxQuantityConfigurationData brxQuantityConfigurationData = new BrxQuantityConfigurationData();
+				Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (brxQuantityConfigurationData != null)
 				{
 					// Every field listed here is configured under building-book standard 201.

@@ -340,7 +340,7 @@ namespace Jalranix.BrxData
             {
                 // The field order here follows EFields: name, material, subareas, length, volume,
                 // quantity ID, ignore, host quantity ID.
-                BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
+                Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configurationData != null)
                 {
                     configurationData.addField(BuildingBookStandard.eBbiInternal, Fields.kFieldCurtainMullionName);

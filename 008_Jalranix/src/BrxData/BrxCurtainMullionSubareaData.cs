@@ -178,7 +178,7 @@ namespace Jalranix.BrxData
         return;
       }
 
-      BrxQuantityConfigurationData nConf = new BrxQuantityConfigurationData();
+      Jalranix.CyvivikData.CyvivikQuantityConfigurationData nConf = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
       if (nConf != null)
       {

@@ -583,8 +583,8 @@ namespace Jalranix.BrxData
             }
             else
             {
-                BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
-                if (configurationData != (BrxQuantityConfigurationData)null)
+                Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
+                if (configurationData != (Jalranix.CyvivikData.CyvivikQuantityConfigurationData)null)
                 {
                     configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelElement);
                     configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelSubareas);

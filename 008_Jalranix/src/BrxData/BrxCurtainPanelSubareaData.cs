@@ -423,7 +423,7 @@ namespace Jalranix.BrxData
 			}
 
 			// Fields are added in the order their columns should appear for the NCS standard.
-			BrxQuantityConfigurationData data = new BrxQuantityConfigurationData();
+			Jalranix.CyvivikData.CyvivikQuantityConfigurationData data = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (data != null)
 			{
 				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityCount);

@@ -359,7 +359,7 @@ namespace Jalranix.BrxData
             }
 
             // Field order here matches EFields from kName to kHostQuantityId.
-            BrxQuantityConfigurationData data = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData data = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
             if (data != null)
             {

@@ -419,7 +419,7 @@ namespace Jalranix.BrxData
 
       // These fields make up the floor columns under the architecture standard. Each one must also
       // be registered in registerFields to be shown.
-      BrxQuantityConfigurationData quantityDesign = new BrxQuantityConfigurationData();
+      Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityDesign = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
       if (null != quantityDesign)
       {
         quantityDesign.addField(BuildingBookStandard.kArchitecture_REB, Fields.kCommonElement);

@@ -900,7 +900,7 @@ namespace Jalranix.BrxData
                 return;
             }
 
-            BrxQuantityConfigurationData quantityConfigurationData = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (quantityConfigurationData != null)
             {
                 quantityConfigurationData.addField(BuildingBookStandard.kDeu2001, Fields.kBbiFloorLayerElement);

@@ -397,7 +397,7 @@ namespace Jalranix.BrxData
 			}
 			else
 			{
-				var pQuantityConfigurationData = new BrxQuantityConfigurationData();
+				var pQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (null != pQuantityConfigurationData)
 				{
 					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaCount);

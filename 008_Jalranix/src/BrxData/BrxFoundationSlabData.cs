@@ -442,7 +442,7 @@ namespace Jalranix.BrxData
                 registerContextData.Priority = BrxRegisterContextData.EPriority.kHigh;
             else
             {
-                BrxQuantityConfigurationData data = new BrxQuantityConfigurationData();
+                Jalranix.CyvivikData.CyvivikQuantityConfigurationData data = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (null != data)
                 {
                     data.addField(BuildingBookStandard.kBurgerish_2020, Fields.kFoundationSlabName);

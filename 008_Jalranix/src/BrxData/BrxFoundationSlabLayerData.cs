@@ -988,7 +988,7 @@ namespace Jalranix.BrxData
         return;
       }
 
-      BrxQuantityConfigurationData configData = new();
+      Jalranix.CyvivikData.CyvivikQuantityConfigurationData configData = new();
       if (configData != null)
       {
         configData.addField(BuildingBookStandard.kLambda, Fields.kBuildingSlabLayerMaterial);

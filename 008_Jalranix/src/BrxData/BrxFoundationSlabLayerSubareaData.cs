@@ -349,7 +349,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (configurationData != null)
             {
                 configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_350);

@@ -214,7 +214,7 @@ namespace Jalranix.BrxData
             }
             else
             {
-                BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
+                Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configurationData != null)
                 {
                     // The fields are added in EFields order, kName through kGableExtension.

@@ -462,7 +462,7 @@ namespace Jalranix.BrxData
 				return;
 			}
 			// Fields are added in the same order as the data indices 0 through 10 in EFields.
-			BrxQuantityConfigurationData brxQuantityConfigurationData = new BrxQuantityConfigurationData();
+			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationData != null)
 			{
 				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationElement);

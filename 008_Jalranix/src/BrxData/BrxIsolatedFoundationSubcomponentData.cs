@@ -512,7 +512,7 @@ namespace Jalranix.BrxData
                 return;
             }
 
-            var pConfigurationData = new BrxQuantityConfigurationData();
+            var pConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (pConfigurationData != null)
             {                
                 // These fields are added in the same set as EFields: material, count, thickness,

@@ -372,7 +372,7 @@ namespace Jalranix.BrxData
             }
 
             // create configuration
-            BrxQuantityConfigurationData configData = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData configData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (configData != null) {
                 // Only the IFC2x3 standard gets fields here; Size has an EFields entry but none is
                 // added.

@@ -216,13 +216,13 @@ namespace Jalranix.BrxData
         /// Internationalization and configuration registration follow. Only the cache result is
         /// returned, so failures of the later two registrations do not show in the result.
         /// </summary>
-        protected ResultStatus registerData(BrxRegisterContextData registerContextData, BrxQuantityConfigurationData quantityConfigurationData)
+        protected ResultStatus registerData(BrxRegisterContextData registerContextData, Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData)
         {
             DataType dataType = getDataType();
             ResultStatus ret = BrxCacheManager.registerObject(dataType, createNew(NewDataType.eEntireData));
             if (registerContextData != null && registerContextData.InternationalizationManager != null)
                 registerContextData.InternationalizationManager.registerQuantityData(dataType);
-            BrxBrxQuantityConfigurationManager.instance().registerQuantityData(dataType, quantityConfigurationData);
+            Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(dataType, quantityConfigurationData);
             return ret;
         }
 

@@ -293,7 +293,7 @@ namespace Jalranix.BrxData
 				return;
 			}
 
-			BrxQuantityConfigurationData dataConfiguration = new BrxQuantityConfigurationData();
+			Jalranix.CyvivikData.CyvivikQuantityConfigurationData dataConfiguration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (dataConfiguration != null) 
 			{
 				dataConfiguration.addField(BuildingBookStandard.kBBI_DIN277, Fields.kRailingsElementFamilyAndTypeName);
@@ -349,7 +349,7 @@ namespace Jalranix.BrxData
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue) 
 		{
-			if (nIndex == (int) BrxQuantityConfigurationData.EFields.kElementFamilyAndTypeName) 
+			if (nIndex == (int) Jalranix.CyvivikData.CyvivikQuantityConfigurationData.EFields.kElementFamilyAndTypeName) 
 			{
 				return getFieldValueExt((int) EFields.kIgnore, ref bValue);
 			}
@@ -364,11 +364,11 @@ namespace Jalranix.BrxData
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray) 
 		{
-			if (nIndex == (int) BrxQuantityConfigurationData.EFields.kQuantityId) 
+			if (nIndex == (int) Jalranix.CyvivikData.CyvivikQuantityConfigurationData.EFields.kQuantityId) 
 			{
 				return getFieldValueExt((int) EFields.kQuantityId, ref intArray);
 			} 
-			else if (nIndex == (int) BrxQuantityConfigurationData.EFields.kHostQuantityId) 
+			else if (nIndex == (int) Jalranix.CyvivikData.CyvivikQuantityConfigurationData.EFields.kHostQuantityId) 
 			{
 				return getFieldValueExt((int) EFields.kHostQuantityId, ref intArray);
 			}
@@ -378,7 +378,7 @@ namespace Jalranix.BrxData
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue) 
 		{
-			if (nIndex == (int) BrxQuantityConfigurationData.EFields.kAreaVerticalProjection) 
+			if (nIndex == (int) Jalranix.CyvivikData.CyvivikQuantityConfigurationData.EFields.kAreaVerticalProjection) 
 			{
 				return getFieldValueExt((int) EFields.kArea, ref dValue);
 			}

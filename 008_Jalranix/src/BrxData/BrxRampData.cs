@@ -381,7 +381,7 @@ namespace Jalranix.BrxData
         return;
       }
 
-      BrxQuantityConfigurationData config = new BrxQuantityConfigurationData();
+      Jalranix.CyvivikData.CyvivikQuantityConfigurationData config = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
       // All fields are added under the imperial standard. registerFields is called after
       // registerData so that the field definitions exist when this ramp is registered.
       config.addField(BuildingBookStandard.kImperial,

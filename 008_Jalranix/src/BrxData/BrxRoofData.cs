@@ -606,7 +606,7 @@ namespace Jalranix.BrxData
             }
             else
             {
-                BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
+                Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configurationData != null)
                 {
                     configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_NAME);

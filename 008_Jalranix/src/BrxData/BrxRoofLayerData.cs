@@ -946,7 +946,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             return;
         }
 
-        BrxQuantityConfigurationData brxQuantityConfigurationData = new BrxQuantityConfigurationData();
+        Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (brxQuantityConfigurationData != null)
         {
             brxQuantityConfigurationData.addField(BuildingBookStandard.kArchitectureDin277,

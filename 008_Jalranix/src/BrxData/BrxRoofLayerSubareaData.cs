@@ -452,7 +452,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       return;
     }
 
-    BrxQuantityConfigurationData pData = new BrxQuantityConfigurationData();
+    Jalranix.CyvivikData.CyvivikQuantityConfigurationData pData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
     if (pData != null)
     {
       pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaCount);

@@ -531,7 +531,7 @@ namespace Jalranix.BrxData
 				return;
 			}
 
-			BrxQuantityConfigurationData brxQuantityConfigurationData = new BrxQuantityConfigurationData();
+			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
 			if (brxQuantityConfigurationData != null)
 			{

@@ -899,7 +899,7 @@ namespace Jalranix.BrxData
 				registerContextData.Priority = BrxRegisterContextData.EPriority.eAfter;
 				return;
 			}
-			BrxQuantityConfigurationData brxQuantityConfigurationDatum = new BrxQuantityConfigurationData();
+			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationDatum = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationDatum != null)
 			{
 				brxQuantityConfigurationDatum.addField(BuildingBookStandard.StandardType_Germany, Fields.kMat_ElementName);

@@ -482,7 +482,7 @@ namespace Jalranix.BrxData
 				registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
 				return;
 			}
-			BrxQuantityConfigurationData brxQuantityConfigurationData = new BrxQuantityConfigurationData();
+			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationData != null)
 			{
 				// Only the Austrian ÖNORM B 2061 standard gets a field configuration here. kSize

@@ -517,7 +517,7 @@ namespace Jalranix.BrxData
                 registerContextData.Priority = BrxRegisterContextData.EPriority.EMedium;
                 return;
             }
-            BrxQuantityConfigurationData dataDesc = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData dataDesc = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (dataDesc != null)
             {
                 // These field registrations belong to the DIN 276 BIM standard. They map the

@@ -394,7 +394,7 @@ namespace Jalranix.BrxData
             else
             {
                 //Mark fields as included
-                BrxQuantityConfigurationData pQuantityConfiguration = new();
+                Jalranix.CyvivikData.CyvivikQuantityConfigurationData pQuantityConfiguration = new();
                 if (pQuantityConfiguration != null)
                 {
                     // Only these fields are included for the DIN 276 standard; kSize has no entry

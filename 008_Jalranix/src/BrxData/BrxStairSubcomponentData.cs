@@ -266,7 +266,7 @@ namespace Jalranix.BrxData
 			}
 			else
 			{
-				BrxQuantityConfigurationData pQuantityConfigurationData = new BrxQuantityConfigurationData();
+				Jalranix.CyvivikData.CyvivikQuantityConfigurationData pQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (pQuantityConfigurationData != null)
 				{
 					pQuantityConfigurationData.addField(BuildingBookStandard.eBuildingBook2013International, Fields.eFieldElementName);

@@ -599,7 +599,7 @@ namespace Jalranix.BrxData
 
         // Creates query element to create data context
 
-        BrxQuantityConfigurationData iConfigData = new BrxQuantityConfigurationData();
+        Jalranix.CyvivikData.CyvivikQuantityConfigurationData iConfigData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (null != iConfigData)
         {
           // This list of fields is what the query element asks for, so a field left out here never

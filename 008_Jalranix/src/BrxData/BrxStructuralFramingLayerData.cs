@@ -513,7 +513,7 @@ namespace Jalranix.BrxData
             }
             else
             {
-                BrxQuantityConfigurationData lpQuantityConfigurationData = new BrxQuantityConfigurationData();
+                Jalranix.CyvivikData.CyvivikQuantityConfigurationData lpQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (lpQuantityConfigurationData != null)
                 {
                     // These Fields values make up the Dormebex quantity configuration. The order

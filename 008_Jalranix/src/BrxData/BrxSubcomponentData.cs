@@ -482,8 +482,8 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			BrxQuantityConfigurationData qtyCfgData = null;
-			qtyCfgData = new BrxQuantityConfigurationData();
+			Jalranix.CyvivikData.CyvivikQuantityConfigurationData qtyCfgData = null;
+			qtyCfgData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
 			if (qtyCfgData != null)
 			{

@@ -356,7 +356,7 @@ namespace Jalranix.BrxData
                 return;
             }
 
-            BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (configurationData != null)
             {
                 configurationData.addField(BuildingBookStandard.kBNL, Fields.kFieldNameAreaGross);

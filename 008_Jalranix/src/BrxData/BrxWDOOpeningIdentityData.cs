@@ -427,7 +427,7 @@ namespace Jalranix.BrxData
         }
 
       }
-      BrxQuantityConfigurationData pQuantityConfiguration = new BrxQuantityConfigurationData();
+      Jalranix.CyvivikData.CyvivikQuantityConfigurationData pQuantityConfiguration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
       // create different fields
       if (pQuantityConfiguration != null)

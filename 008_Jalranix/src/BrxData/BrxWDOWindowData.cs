@@ -357,7 +357,7 @@ namespace Jalranix.BrxData
                 return;
             }
 
-            BrxQuantityConfigurationData bbConfData = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData bbConfData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
             if (bbConfData != null)
             {

@@ -456,7 +456,7 @@ namespace Jalranix.BrxData
 				registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
 				return;
 			}
-			BrxQuantityConfigurationData qcd = new BrxQuantityConfigurationData();
+			Jalranix.CyvivikData.CyvivikQuantityConfigurationData qcd = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			{
 				if (qcd != null)
 				{

@@ -534,7 +534,7 @@ namespace Jalranix.BrxData {
             if (registerContextData != null && registerContextData.Type == (BrxRegisterContextData.EType)0) {
                 registerContextData.Priority = (BrxRegisterContextData.EPriority)1;
             } else {
-                BrxQuantityConfigurationData configuration = new BrxQuantityConfigurationData();
+                Jalranix.CyvivikData.CyvivikQuantityConfigurationData configuration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configuration != null) {
                     configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.Fields_7);
                     configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.Fields_8);

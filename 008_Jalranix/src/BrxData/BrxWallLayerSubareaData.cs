@@ -294,7 +294,7 @@ namespace Jalranix.BrxData
       }
       // The kBbs1Lv1 list sets which fields the standard shows and in what order. The two VOB
       // flags belong only to kBbs1Lv1Mul.
-      BrxQuantityConfigurationData pContextCfgData = new BrxQuantityConfigurationData();
+      Jalranix.CyvivikData.CyvivikQuantityConfigurationData pContextCfgData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
       if (pContextCfgData != null)
       {
         //======================================================

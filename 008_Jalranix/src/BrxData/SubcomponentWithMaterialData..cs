@@ -341,7 +341,7 @@ namespace Jalranix.BrxData
 				registerContextData.Priority = BrxRegisterContextData.EPriority.kLower;
 				return;
 			}
-			BrxQuantityConfigurationData brxQuantityConfigurationData = new BrxQuantityConfigurationData();
+			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationData != null)
 			{
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kNone, Fields.kPartOfFieldSubcomponentWithMaterialElement);

@@ -185,7 +185,7 @@ namespace Jalranix.BrxData
             return;
         }
 
-        BrxQuantityConfigurationData quantityData = new BrxQuantityConfigurationData();
+        Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if(quantityData!=null)
         {
             // These are the quantity fields reported for openings under the EN 13370 function, in
