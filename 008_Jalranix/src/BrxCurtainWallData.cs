@@ -74,7 +74,7 @@ namespace Jalranix
         data.getFieldValue ( 2, ref areaOther);
         // Unequal areas return the base status, not a difference. A caller must not assume a
         // nonzero result for walls with different areas.
-        if (BrxUtilDb.compare ( areaSelf, areaOther ) != CompareStatus.kEQUAL)
+        if (BrxUtilDb.compare ( areaSelf, areaOther ) != CompareStatus.kEquals)
         {
           return status;
         }
@@ -107,7 +107,7 @@ namespace Jalranix
       /// </summary>
       public override object createNew ( NewDataType newDataType )
       {
-        if (newDataType == NewDataType.kFieldInit)
+        if (newDataType == NewDataType.kNewInstance)
         {
           return new BrxCurtainWallData ();
         }
@@ -139,15 +139,15 @@ namespace Jalranix
       {
         if (context == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
         if (context.Properties == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
         if (context.Properties.DataGridView == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
         // The context menu is built before the base properties, and any non-OK status stops the
         // rest of the dialog setup.
@@ -159,12 +159,12 @@ namespace Jalranix
                                                 , showContextMenuDimension: true
                                                 , showContextMenuProcess: true
                                                 , applyToAll: true );
-        if (status != ResultStatus.kOK)
+        if (status != ResultStatus.kOk)
         {
           return status;
         }
         status = base.createProperties ( context );
-        if (status != ResultStatus.kOK)
+        if (status != ResultStatus.kOk)
         {
           return status;
         }
@@ -179,7 +179,7 @@ namespace Jalranix
       {
         // The base status is discarded; the dialog is always reported as filled.
         ResultStatus status = base.setDataToDialog ( context );
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       public override ResultStatus onPropertyModified (
           BrxProperties.BrxPropertyBase propertyModified,
@@ -188,34 +188,34 @@ namespace Jalranix
         // The base handler runs first. Its failure stops processing before any null checks on the
         // modified property.
         ResultStatus status = base.onPropertyModified ( propertyModified, context );
-        if (status != ResultStatus.kOK)
+        if (status != ResultStatus.kOk)
         {
           return status;
         }
         if (propertyModified == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
         if (propertyModified.Parent == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
         BrxPropertyArrayArray properties = propertyModified.Parent.Parent;
         if (properties == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
         if (properties.DataGridView == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
         if (propertyModified.Value == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
         if (propertyModified.Value.ValueCurrent == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
         // Edits made while a component row is current are forwarded to that component; otherwise
         // nothing more is done here.
@@ -224,7 +224,7 @@ namespace Jalranix
         {
           return subComponentData.onPropertyModified(propertyModified, context);
         }
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
 
       /// <summary>
@@ -239,7 +239,7 @@ namespace Jalranix
 
         if (highlightContext == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
         if ( highlightContext.CountFacesForHighlightEnabled )
         {
@@ -249,7 +249,7 @@ namespace Jalranix
             highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
           }
 
-          return ResultStatus.kOK;
+          return ResultStatus.kOk;
         }
         if ( highlightContext.HighlightElements )
         {
@@ -307,7 +307,7 @@ namespace Jalranix
           }
         }
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       public override void registerData ( BrxRegisterContextData registerContextData )
       {
@@ -323,15 +323,15 @@ namespace Jalranix
         {
           // The order of these fields follows the EFields slots: name/count first, then
           // components, area, circumference, length, height, ignore and the two id arrays.
-          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallComponentCount );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallComponentsExt );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallArea );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallCircumference );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallLength );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallHeight );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kCurtainWallElementIgnore );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kQuantityIdExt );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.None, Fields.kHostQuantityIdExt );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallComponentCount );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallComponentsExt );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallArea );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallCircumference );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallLength );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallHeight );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallElementIgnore );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kQuantityIdExt );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kHostQuantityIdExt );
         }
         registerData ( registerContextData, newQuantityConfigurationData );
         registerFields ();
@@ -358,7 +358,7 @@ namespace Jalranix
           default:
             return base.process ( processType, context );
         }
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       public override DataType getDataType ()
       {
@@ -381,7 +381,7 @@ namespace Jalranix
               BrxUtil.convertSlabStructuralToString ( paramStructuralUsage.AsInteger (), ref sValue );
             }
           }
-          return ResultStatus.kOK;
+          return ResultStatus.kOk;
         }
 
         if (nIndex == (int)Fields.kElementStructuralUsage)
@@ -392,7 +392,7 @@ namespace Jalranix
           {
             BrxUtil.convertStructuralWallUsageToString ( revitWall.StructuralUsage, ref sValue );
           }
-          return ResultStatus.kOK;
+          return ResultStatus.kOk;
         }
         // This branch only prefills sValue and then still falls through to the base call, which
         // may overwrite it.
@@ -436,11 +436,11 @@ namespace Jalranix
               bValue = paramStructuralUsage.AsInteger () == 1;
             }
           }
-          return ResultStatus.kOK;
+          return ResultStatus.kOk;
         }
 
         // Any other boolean index is rejected here rather than delegated to the base class.
-        return ResultStatus.kInvalidArg;
+        return ResultStatus.kInvalidInput;
       }
       public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref BrxQuantityDataArray arr )
       {
@@ -448,7 +448,7 @@ namespace Jalranix
         {
           return getFieldValue ( (int)EFields.kComponents, ref arr );
         } 
-        return ResultStatus.kInvalidArg;
+        return ResultStatus.kInvalidInput;
       }
       public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref BrxIntArray intArray )
       {
@@ -460,7 +460,7 @@ namespace Jalranix
         {
           return getFieldValueExt ( (int)EFields.kHostQuantityId, ref intArray );
         }
-        return ResultStatus.kInvalidArg;
+        return ResultStatus.kInvalidInput;
       }
       public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref double dValue )
       {
@@ -468,7 +468,7 @@ namespace Jalranix
         {
           return getFieldValueExt ( (int)EFields.kArea, ref dValue );
         }         
-        return ResultStatus.kInvalidArg;
+        return ResultStatus.kInvalidInput;
       }
 
       public override ResultStatus update ( BrxQuantityData oldData, BrxPropertiesContext context )
@@ -476,13 +476,13 @@ namespace Jalranix
         BrxCurtainWallData oldCurtainWallData = oldData as BrxCurtainWallData;
         if (oldCurtainWallData == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
         // When the element type changed, the update is skipped entirely and still reports kOK, so
         // the old values are not merged.
         if (mElementTypeId.CompareTo ( oldCurtainWallData.mElementTypeId ) != 0)
         {
-          return ResultStatus.kOK;
+          return ResultStatus.kOk;
         }
         
         base.update ( oldData, context );
@@ -491,13 +491,13 @@ namespace Jalranix
         // without touching the context.
         process ( ProcessType.kUpdateGeometry, null );
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       public override ResultStatus setAdditionalDataToDialog ( BrxPropertiesContext context )
       {
         if (context == null)
         {
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
 
         BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, "FieldGroupBbiCurtainWall", 1, true, true);
@@ -529,7 +529,7 @@ namespace Jalranix
         {
           return null;
         }
-        BrxCurtainWallData n = e.createNew ( NewDataType.kFieldClone ) as BrxCurtainWallData;
+        BrxCurtainWallData n = e.createNew ( NewDataType.kNewCompleteData ) as BrxCurtainWallData;
         return n;
       }
 
@@ -542,9 +542,9 @@ namespace Jalranix
         BrxFieldsManager fieldsManager = BrxFieldsManager.instance();
         if (fieldsManager == null)
         {        
-          return ResultStatus.kNullPtr;
+          return ResultStatus.kNullReference;
         }
-        ResultStatus status = ResultStatus.kOK;
+        ResultStatus status = ResultStatus.kOk;
         BrxFieldDefinitionGroupData fieldDefinitionGroupData = new BrxFieldDefinitionGroupData ();
         if (fieldDefinitionGroupData != null)
         {
@@ -595,7 +595,7 @@ namespace Jalranix
             data3.DataIndex = 2;
             data3.UiEditable = true;
             data3.UiProcessReadOnly = true;
-            data3.UiUnits = Units.kAreaFoot;
+            data3.UiUnits = Units.kArea;
             data3.UiProcessNotAvailable = true;
             data3.UiProcessModified = true;
             data3.UiCanBeOverriden = true;
@@ -630,7 +630,7 @@ namespace Jalranix
             data5.UiIndex = 6;
             data5.DataIndex = 4;
             data5.UiEditable = true;
-            data5.UiUnits = Units.kLengthFoot;
+            data5.UiUnits = Units.kLength;
             data5.UiProcessNotAvailable = true;
             data5.UiProcessModified = true;
             data5.UiCanBeOverriden = true;
@@ -640,7 +640,7 @@ namespace Jalranix
             BrxStringResource strValueNotAvailable = new BrxStringResource ();
             if ( strValueNotAvailable == null )
             {
-              return ResultStatus.kNullPtr;
+              return ResultStatus.kNullReference;
             }
             strValueNotAvailable.set ( "StrValueNotAvailable");
             // When no length has been computed, the "StrValueNotAvailable" resource is shown
@@ -656,7 +656,7 @@ namespace Jalranix
             data6.UiIndex = 7;
             data6.DataIndex = 5;
             data6.UiEditable = true;
-            data6.UiUnits = Units.kLengthFoot;
+            data6.UiUnits = Units.kLength;
             data6.UiProcessNotAvailable = true;
             data6.UiProcessModified = true;
             data6.UiCanBeOverriden = true;
@@ -666,7 +666,7 @@ namespace Jalranix
             BrxStringResource strValueNotAvailable = new BrxStringResource ();
             if ( strValueNotAvailable == null )
             {
-              return ResultStatus.kNullPtr;
+              return ResultStatus.kNullReference;
             }
             strValueNotAvailable.set ( "StrValueNotAvailable");
             data6.UiShowWhenValueNotSet = strValueNotAvailable;
@@ -684,7 +684,7 @@ namespace Jalranix
             data7.UiCanBeOverriden = true;
             data7.UiReadOnly = true;
             data7.UiProcessReadOnly = true;
-            data7.UiUnits = Units.kLengthFoot;
+            data7.UiUnits = Units.kLength;
             data7.UiProcessNotAvailable = true;
             data7.UiValidationArray.add ( fieldsManager.ValidatorLength );
             status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallCircumference, data7 );
@@ -702,7 +702,7 @@ namespace Jalranix
             BrxStringResource strValueNotAvailable = new BrxStringResource ();
             if ( strValueNotAvailable == null )
             {
-              return ResultStatus.kNullPtr;
+              return ResultStatus.kNullReference;
             }
             strValueNotAvailable.set ( "StrValueNotAvailable");
             data8.UiShowWhenValueNotSet = strValueNotAvailable;
@@ -719,7 +719,7 @@ namespace Jalranix
             BrxStringResource strValueNotAvailable = new BrxStringResource ();
             if ( strValueNotAvailable == null )
             {
-              return ResultStatus.kNullPtr;
+              return ResultStatus.kNullReference;
             }
             strValueNotAvailable.set ( "StrValueNotAvailable");
             data9.UiShowWhenValueNotSet = strValueNotAvailable;

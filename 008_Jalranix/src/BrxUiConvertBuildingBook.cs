@@ -22,7 +22,7 @@ namespace Jalranix
       {
         Jalranix.BrxDataManagers.BrxResourceManager resman = null;
 
-        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBook );
+        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBookInternational );
 
         if ( resman == null )
         {
@@ -309,8 +309,8 @@ namespace Jalranix
         // The automatic text comes from the building-book resources and every other name from the
         // room-book resources. Both managers must be available: if either is missing the method
         // returns null, even for values that need only the other one.
-        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBook );
-        resman1 = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kRoomBook );
+        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBookInternational );
+        resman1 = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kRoomBookInternational );
         if ( resman == null )
         {
           return ( null );
@@ -625,7 +625,7 @@ namespace Jalranix
       {
         Jalranix.BrxDataManagers.BrxResourceManager resman = null;
 
-        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBook );
+        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBookInternational );
         if ( resman == null )
         {
           return ( null );
@@ -757,7 +757,7 @@ namespace Jalranix
       {
         Jalranix.BrxDataManagers.BrxResourceManager resman = null;
 
-        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBook );
+        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBookInternational );
         if ( value == null )
         {
           return ( BrxEnums.HighlightMethod.kInvalidMethod );
@@ -907,7 +907,7 @@ namespace Jalranix
       {
         Jalranix.BrxDataManagers.BrxResourceManager resman = null;
 
-        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBook );
+        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBookInternational );
         if ( resman == null )
         {
           return ( null );
@@ -934,7 +934,7 @@ namespace Jalranix
       {
         Jalranix.BrxDataManagers.BrxResourceManager resman = null;
 
-        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBook );
+        resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBookInternational );
         if ( value == null )
         {
           return ( BrxEnums.HighlightIsolateMethod.kInvalid );

@@ -158,19 +158,19 @@ internal partial class Module1
 	internal static ResultStatus projectOnPlane(CurveArrArray curveArrArray, Transform transform, BrxGeProfile profile)
 	{
 		if (transform == null || curveArrArray == null || profile == null)
-			return ResultStatus.InvalidInput;
+			return ResultStatus.kInvalidInput;
 
 		profile.removeAllRings();
 		BrxGeometryUtils.transformCurves(curveArrArray, transform);
 		BrxGeProfile projected = BrxGeProfile.createFromCurves(curveArrArray);
 		if (projected == null)
-			return ResultStatus.InvalidInput;
+			return ResultStatus.kInvalidInput;
 
 		projected.makeAllExteriorRingsNonVoid();
 		profile.transferRingsFrom(ref projected);
 		if (projected != null)
 			projected.Dispose();
-		return ResultStatus.Success;
+		return ResultStatus.kOk;
 	}
 
 	internal static List<BrxSolid> getOpeningBodies(Opening openingElement)
@@ -306,18 +306,18 @@ internal partial class Module1
 				}
 				else if (interference == BrxBodyInterferenceType.Overlapping)
 				{
-					BrxSolid common = hostBody.boolOper(cutBody, BrxBoolOperType.Intersect);
+					BrxSolid common = hostBody.boolOper(cutBody, BrxBoolOperType.kBoolOperIntersect);
 					// When the direct intersection fails, it is retried against the element's
 					// whole solid united with this body.
 					if (!BrxSolid.isValid(common))
 					{
 						BrxSolid hostSolid = BrxBodyManager.instance().getSolid(hostElement);
-						hostSolid = hostSolid.boolOper(hostBody, BrxBoolOperType.Unite);
-						common = hostSolid.boolOper(cutBody, BrxBoolOperType.Intersect);
+						hostSolid = hostSolid.boolOper(hostBody, BrxBoolOperType.kBoolOperUnite);
+						common = hostSolid.boolOper(cutBody, BrxBoolOperType.kBoolOperIntersect);
 					}
 					if (BrxSolid.isValid(common))
 						openingBodies.Add(common);
-					hostBody.boolOper2(cutBody, BrxBoolOperType.Subtract);
+					hostBody.boolOper2(cutBody, BrxBoolOperType.kBoolOperSubtract);
 				}
 			}
 		}
@@ -345,11 +345,11 @@ internal partial class Module1
 	internal static ResultStatus getOverlappedLayers(CompoundStructure structure, List<BrxIntArray> indexGroups)
 	{
 		if (structure == null || indexGroups == null)
-			return ResultStatus.InvalidInput;
+			return ResultStatus.kInvalidInput;
 
 		IList<int> segmentIds = structure.GetSegmentIds();
 		if (segmentIds == null)
-			return ResultStatus.InvalidInput;
+			return ResultStatus.kInvalidInput;
 
 		foreach (int segmentId in segmentIds)
 		{
@@ -366,7 +366,7 @@ internal partial class Module1
 				layers.Add(structure.GetLayerAssociatedToRegion(regionId));
 			indexGroups.Add(layers);
 		}
-		return ResultStatus.Success;
+		return ResultStatus.kOk;
 	}
 
 	internal static bool isInGroupButNotFirst(int index, List<BrxIntArray> indexGroups)
@@ -442,7 +442,7 @@ internal partial class Module1
 			{
 				double height = parameter.AsDouble();
 				// BrxUtilDb.compare is used so near-zero heights are rejected with tolerance.
-				if (BrxUtilDb.compare(height, 0d) == CompareStatus.Greater)
+				if (BrxUtilDb.compare(height, 0d) == CompareStatus.kBigger)
 					return height;
 			}
 		}
@@ -990,7 +990,7 @@ internal partial class Module1
 		else
 			footprint = runs.Item2;
 
-		if (footprint == null || BrxUtilDb.compare(footprint.Area, 0d) != CompareStatus.Greater)
+		if (footprint == null || BrxUtilDb.compare(footprint.Area, 0d) != CompareStatus.kBigger)
 			return false;
 
 		computeStairFootprint(spd, stairData);
@@ -1012,7 +1012,7 @@ internal partial class Module1
 				pathLength = pathGroup[index].GetExactLength() + pathLength;
 		}
 
-		if (BrxUtilDb.compare(pathLength, 0d) != CompareStatus.Greater)
+		if (BrxUtilDb.compare(pathLength, 0d) != CompareStatus.kBigger)
 			return false;
 
 		stairData.setFieldValue(5, pathLength);
@@ -1576,7 +1576,7 @@ internal partial class Module1
 				if (!BrxSolid.isValid(shaftBody))
 					shaftBody.setSolid(solids[index]);
 				else
-					shaftBody.boolOper2(new BrxSolid(solids[index]), BrxBoolOperType.Unite);
+					shaftBody.boolOper2(new BrxSolid(solids[index]), BrxBoolOperType.kBoolOperUnite);
 			}
 
 			using (BrxArray pieces = new BrxArray())
@@ -1588,7 +1588,7 @@ internal partial class Module1
 					for (int index = 0; index < pieces.size(); index++)
 					{
 						if (openingBody.bodyInterfere2((BrxSolid)pieces.getAt(index)) == BrxBodyInterferenceType.Overlapping)
-							shaftBody.boolOper2((BrxSolid)pieces.getAt(index), BrxBoolOperType.Unite);
+							shaftBody.boolOper2((BrxSolid)pieces.getAt(index), BrxBoolOperType.kBoolOperUnite);
 					}
 				}
 

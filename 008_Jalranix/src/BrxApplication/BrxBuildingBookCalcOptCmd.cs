@@ -73,9 +73,9 @@ namespace Jalranix.BrxApplication
         /// </summary>
         public static Result runCommand(ref string message, bool bCheckForClonedElements)
         {
-            BrxResourceManager resManagerUI = BrxResourceManagerProvider.getResourceManager(Modules.buildingbook);
-            BrxResourceManager resManager   = BrxResourceManagerProvider.getResourceManager(Modules.brxcmn);
-            BrxResourceManager resManagerBB = BrxResourceManagerProvider.getProjectResourceManager(Modules.buildingbookproject, BrxUtil.getCommonAssembly());
+            BrxResourceManager resManagerUI = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            BrxResourceManager resManager   = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
+            BrxResourceManager resManagerBB = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBrxBase_Project, BrxUtil.getCommonAssembly());
 
             if (null == resManagerUI)
                 return Result.Failed;
@@ -86,8 +86,8 @@ namespace Jalranix.BrxApplication
 
             Parameter paraCheck = null;
             //When requesting shared parameters, if we detect our rETs, but don't have a file, emit error
-            if (ResultStatus.Shared_Parameter_File_Does_Not_Exist == BrxParametersManager.instance().getSharedParametersFile() &&
-                ResultStatus.Success == BrxUtil.getParameterByName(BrxContext.currentContext().document().ProjectInformation,
+            if (ResultStatus.kSharedParameterFileNotfound == BrxParametersManager.instance().getSharedParametersFile() &&
+                ResultStatus.kOk == BrxUtil.getParameterByName(BrxContext.currentContext().document().ProjectInformation,
                                                                     "AreaCalculationProjectVars", ref paraCheck))
             {
                 // The message detail is the extended application path joined with the expected

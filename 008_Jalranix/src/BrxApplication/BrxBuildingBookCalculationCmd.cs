@@ -82,9 +82,9 @@ namespace Jalranix.BrxApplication
     /// </summary>
     public static Autodesk.Revit.UI.Result runCommand(ref string message, bool bCheckForClonedElements)
     {
-      BrxResourceManager uiCmnResMgr = BrxResourceManagerProvider.getResourceManager(Modules.CMN_UI);
-      BrxResourceManager projResMgr = BrxResourceManagerProvider.getResourceManager(Modules.PROJ);
-      BrxResourceManager resMgr = BrxResourceManagerProvider.getProjectResourceManager(Modules.BIM, BrxUtil.getCommonAssembly());
+      BrxResourceManager uiCmnResMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
+      BrxResourceManager projResMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase_Project);
+      BrxResourceManager resMgr = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBrxBase_Project, BrxUtil.getCommonAssembly());
 
       // Each missing resource manager ends the command as Failed without showing any message to
       // the user.
@@ -111,8 +111,8 @@ namespace Jalranix.BrxApplication
 
       //AreaCalculationProjectVars shared parameters file not loaded
       if (
-          BrxParametersManager.instance().getSharedParametersFile() == ResultStatus.ERR_SHARED_PARAMETERS_IS_NOT_INITIALIZED &&
-          BrxUtil.getParameterByName(BrxContext.currentContext().document().ProjectInformation, "AreaCalculationProjectVars", ref param) == ResultStatus.SUCCESS
+          BrxParametersManager.instance().getSharedParametersFile() == ResultStatus.kParameterNotInitialized &&
+          BrxUtil.getParameterByName(BrxContext.currentContext().document().ProjectInformation, "AreaCalculationProjectVars", ref param) == ResultStatus.kOk
           )
       {
 

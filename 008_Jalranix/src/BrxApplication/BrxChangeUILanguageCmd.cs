@@ -47,8 +47,8 @@ namespace Jalranix.BrxApplication
 		{
 			// Both resource managers are required; if either is missing the command fails before
 			// any language change.
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_BUILDINGBOOK);
-			BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_COMMON_UTILS_UI);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+			BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			if (resourceManager2 == null)
 			{
 				return Result.Failed;

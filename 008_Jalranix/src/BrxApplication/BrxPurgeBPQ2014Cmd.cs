@@ -44,7 +44,7 @@ namespace Jalranix.BrxApplication
 
 		public override Result run()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_COMMON_UTILS_UI);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			if (resourceManager == null)
 			{
 				return Result.Failed;
@@ -53,9 +53,9 @@ namespace Jalranix.BrxApplication
 			// exists.
 			BrxProjectResourceManager.instance().init();
 			// With no such data present, the command ends with success and no dialog is shown.
-			if (BrxProjectResourceManager.instance().areProjectResourceCreated(Modules.MODULE_QUANTITIES_IDIOMATIQUE) == ResultStatus.ResultStatusYes)
+			if (BrxProjectResourceManager.instance().areProjectResourceCreated(Modules.kBuildingBookInternational) == ResultStatus.kOk)
 			{
-				BrxBuildNumberData brxBuildNumberData = new BrxBuildNumberData(Modules.MODULE_QUANTITIES_IDIOMATIQUE);
+				BrxBuildNumberData brxBuildNumberData = new BrxBuildNumberData(Modules.kBuildingBookInternational);
 				try
 				{
 					// The build number is read from the project information element of the current
@@ -74,9 +74,9 @@ namespace Jalranix.BrxApplication
 						// The second command link returns the Cancel code, so the purge option
 						// maps to Cancel; the dialog's own default result is No, which leaves the
 						// data in place.
-						if (BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_PurgeBPQ2014_Title"), text2, null, TaskDialogButtons.BrxDialogButtonCancel, resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_Purge"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_Purge"), null, null, null, null, TaskDialogButtons.BrxDialogButtonNo) == TaskDialogButtons.BrxDialogButtonCancel)
+						if (BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_PurgeBPQ2014_Title"), text2, null, TaskDialogButtons.kCancel, resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_LeaveExisting"), resourceManager.getString("TaskDialog_PurgeBPQ2014_Option_Purge"), resourceManager.getString("TaskDialog_PurgeBPQ2014_OptionDetailed_Purge"), null, null, null, null, TaskDialogButtons.kNo) == TaskDialogButtons.kCancel)
 						{
-							BrxProjectResourceManager.instance().purgeProjectResourceData(Modules.MODULE_QUANTITIES_IDIOMATIQUE);
+							BrxProjectResourceManager.instance().purgeProjectResourceData(Modules.kBuildingBookInternational);
 							// After purging, the command is disabled because there is nothing left
 							// to purge.
 							BrxUiManager.instance().enableCommandPurgeBPQ2014(false);

@@ -188,26 +188,26 @@ namespace Jalranix.BrxData
     {
       if (context == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       if (context.Properties == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       if (context.Properties.DataGridView == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       // Every later step is skipped if building the menu fails.
       Enums.ResultStatus result = createContextMenu(context, false, false, true, true, true, true, true);
-      if (result != Enums.ResultStatus.ESucceeded)
+      if (result != Enums.ResultStatus.kOk)
         return result;
 
       result = base.createProperties(context);
-      if (result != Enums.ResultStatus.ESucceeded)
+      if (result != Enums.ResultStatus.kOk)
       {
         return result;
       }
@@ -216,7 +216,7 @@ namespace Jalranix.BrxData
       // dialog stops here.
       if (BrxResourceManagerProvider.getResourceManager(Enums.Modules.EBuildingBook, Enums.Culture.EDefault) == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       BrxBuildingbookUtil.levelParameterCreateProperty(context, "FieldGroupBbiBasicCeiling", 6);
@@ -239,42 +239,42 @@ namespace Jalranix.BrxData
     public override Enums.ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
     {
       Enums.ResultStatus result = base.onPropertyModified(propertyModified, context);
-      if (result != Enums.ResultStatus.ESucceeded)
+      if (result != Enums.ResultStatus.kOk)
         return result;
 
       if (propertyModified == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       if (propertyModified.Parent == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       BrxPropertyArrayArray parent = propertyModified.Parent.Parent;
       if (parent == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       if (parent.DataGridView == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       if (propertyModified.Value == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       if (propertyModified.Value.ValueCurrent == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       BrxQuantityDataArray quantityDataArray = parent.CurrentData;
-      return Enums.ResultStatus.ESucceeded;
+      return Enums.ResultStatus.kOk;
     }
 
     /// <summary>
@@ -487,10 +487,10 @@ namespace Jalranix.BrxData
       }
       else
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
-      return Enums.ResultStatus.ESucceeded;
+      return Enums.ResultStatus.kOk;
     }
 
     /// <summary>
@@ -533,19 +533,19 @@ namespace Jalranix.BrxData
       {
         calculateAllFieldValues(null, null);
 
-        return Enums.ResultStatus.ESucceeded;
+        return Enums.ResultStatus.kOk;
       }
 
       if (processType == Enums.ProcessType.EGetHighlightBits)
       {
         base.process(Enums.ProcessType.EGetHighlightBits, context);
-        return Enums.ResultStatus.ESucceeded;
+        return Enums.ResultStatus.kOk;
       }
 
       if (processType == Enums.ProcessType.EIsEditable)
       {
         context.IntValue = 1;
-        return Enums.ResultStatus.ESucceeded;
+        return Enums.ResultStatus.kOk;
       }
 
       if (processType == Enums.ProcessType.EGetFieldsForRule)
@@ -557,7 +557,7 @@ namespace Jalranix.BrxData
 
         context.ExtraData = fields;
 
-        return Enums.ResultStatus.ESucceeded;
+        return Enums.ResultStatus.kOk;
       }
 
       if (processType == Enums.ProcessType.EGetCeilingSubareaIds)
@@ -566,13 +566,13 @@ namespace Jalranix.BrxData
         // appended to it.
         if (context == null)
         {
-          return Enums.ResultStatus.EInvalidInput;
+          return Enums.ResultStatus.kInvalidInput;
         }
 
         BrxElementIdArray relatedIds = context.ExtraData as BrxElementIdArray;
         if (relatedIds == null)
         {
-          return Enums.ResultStatus.EInvalidInput;
+          return Enums.ResultStatus.kInvalidInput;
         }
 
         BrxQuantityDataArray quantitiesData = null;
@@ -588,7 +588,7 @@ namespace Jalranix.BrxData
           }
         }
 
-        return Enums.ResultStatus.ESucceeded;
+        return Enums.ResultStatus.kOk;
       }
       return base.process(processType, context);
     }
@@ -609,7 +609,7 @@ namespace Jalranix.BrxData
         case 485:
           return base.getFieldValueExt((int)EFields.kSubareas, ref arr);
         default:
-        return Enums.ResultStatus.ENotImplemented;
+        return Enums.ResultStatus.kNotImplementedYet;
       }
     }
 
@@ -622,7 +622,7 @@ namespace Jalranix.BrxData
         case 489:
           return base.getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
         default:
-        return Enums.ResultStatus.ENotImplemented;
+        return Enums.ResultStatus.kNotImplementedYet;
       }
     }
 
@@ -633,7 +633,7 @@ namespace Jalranix.BrxData
         case 474:
           return base.getFieldValueExt((int)EFields.kMaterial, ref elemId);
         default:
-        return Enums.ResultStatus.ENotImplemented;
+        return Enums.ResultStatus.kNotImplementedYet;
       }
     }
 
@@ -646,7 +646,7 @@ namespace Jalranix.BrxData
         case 507:
           return base.getFieldValueExt((int)EFields.kCircumference, ref dValue);
         default:
-        return Enums.ResultStatus.ENotImplemented;
+        return Enums.ResultStatus.kNotImplementedYet;
       }
     }
 
@@ -666,14 +666,14 @@ namespace Jalranix.BrxData
             getFieldValue((int)EFields.kSubareas, ref subareas);
 
             if (subareas == null)
-              return Enums.ResultStatus.EInvalidInput;
+              return Enums.ResultStatus.kInvalidInput;
 
             bValue = subareas.size() > 1;
 
-            return Enums.ResultStatus.ESucceeded;
+            return Enums.ResultStatus.kOk;
           }
         default:
-        return Enums.ResultStatus.ENotImplemented;
+        return Enums.ResultStatus.kNotImplementedYet;
       }
     }
 
@@ -696,19 +696,19 @@ namespace Jalranix.BrxData
 
       if (oldQuantityData == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       result = base.getFieldValue((int)EFields.kSubareas, ref subareaSrc);
       if (subareaSrc == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       oldQuantityData.getFieldValue((int)EFields.kSubareas, ref subareaDst);
       if (subareaDst == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       for (int i = 0, max = subareaDst.size(); i < max; i++)
@@ -762,7 +762,7 @@ namespace Jalranix.BrxData
       // All field values are recalculated once the subareas are merged.
       process(Enums.ProcessType.ECalculate, null);
 
-      return Enums.ResultStatus.ESucceeded;
+      return Enums.ResultStatus.kOk;
     }
 
     /// <summary>
@@ -773,7 +773,7 @@ namespace Jalranix.BrxData
     {
       if (context == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiBasicCeiling", mElementId.getElement(), true);
@@ -818,14 +818,14 @@ namespace Jalranix.BrxData
     /// </summary>
     public static Enums.ResultStatus registerFields()
     {
-      Enums.ResultStatus result = Enums.ResultStatus.ESucceeded;
+      Enums.ResultStatus result = Enums.ResultStatus.kOk;
 
       BrxFieldsManager fieldsManager = BrxFieldsManager.instance();
       BrxBuildingPartTypeEnumHandleData qtyEnumHandle = new BrxBuildingPartTypeEnumHandleData();
 
       if (fieldsManager == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       /*
@@ -846,7 +846,7 @@ namespace Jalranix.BrxData
       BrxStringResource strValueNotAvailable = new BrxStringResource();
       if (strValueNotAvailable == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
       strValueNotAvailable.set("StrValueNotAvailable", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
 
@@ -1030,7 +1030,7 @@ namespace Jalranix.BrxData
         BrxStringResource showOnEmpty = new BrxStringResource();
         if (showOnEmpty == null)
         {
-          return Enums.ResultStatus.EInvalidInput;
+          return Enums.ResultStatus.kInvalidInput;
         }
         showOnEmpty.set("StrValueNotAvailable", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
         field_kHostQuantityIds.UiShowWhenValueNotSet = showOnEmpty;
@@ -1054,14 +1054,14 @@ namespace Jalranix.BrxData
       Enums.ResultStatus result = getFieldValue((int)EFields.kSubareas, ref subareaArray);
       if (subareaArray == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       BrxBasicCeilingSubareaData newBasicCeilingSubareaData = BrxBasicCeilingSubareaData.createInstance();
       basicCeilingSubareaData = newBasicCeilingSubareaData;
       if (newBasicCeilingSubareaData == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
 
       // Ids come from the parent building's NextDataID, so the ceiling must already sit under a
@@ -1069,7 +1069,7 @@ namespace Jalranix.BrxData
       BrxBuildingData parentData = ParentData as BrxBuildingData;
       if (parentData == null)
       {
-        return Enums.ResultStatus.EInvalidInput;
+        return Enums.ResultStatus.kInvalidInput;
       }
       newBasicCeilingSubareaData.ParentData = this;
       newBasicCeilingSubareaData.Id = parentData.NextDataID;
@@ -1089,7 +1089,7 @@ namespace Jalranix.BrxData
 
       // If there is no element, result still holds the getFieldValue status, so the id created
       // earlier is kept only when that status was success.
-      if (result == Enums.ResultStatus.ESucceeded)
+      if (result == Enums.ResultStatus.kOk)
       {
         BrxBbiQuantityIdData tmpQuantityId = quantityIdData;
         if (tmpQuantityId != null)
@@ -1116,7 +1116,7 @@ namespace Jalranix.BrxData
       }
       subareaArray.add(newBasicCeilingSubareaData);
 
-      return Enums.ResultStatus.ESucceeded;
+      return Enums.ResultStatus.kOk;
     }
 
     /// <summary>

@@ -105,7 +105,7 @@ namespace Jalranix.BrxData
          // flag below.
          otherSubareaData.getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kSign, ref bOtherCountFieldCalculated);
          getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kSign, ref bOtherQuantityTypeSubareaCalculated);
-         if (BrxUtilDb.compare(bOtherQuantityTypeSubareaCalculated ? 1 : 0, bOtherCountFieldCalculated ? 1 : 0) != CompareStatus.kCompareEqual)
+         if (BrxUtilDb.compare(bOtherQuantityTypeSubareaCalculated ? 1 : 0, bOtherCountFieldCalculated ? 1 : 0) != CompareStatus.kEquals)
          {
             return bResult;
          }
@@ -113,7 +113,7 @@ namespace Jalranix.BrxData
          // Only reached when the signs are equal, so a match here means both flags agree.
          otherSubareaData.getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kIgnore, ref bOtherCountFieldCalculated);
          getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kIgnore, ref bOtherQuantityTypeSubareaCalculated);
-         return BrxUtilDb.compare(bOtherQuantityTypeSubareaCalculated ? 1 : 0, bOtherCountFieldCalculated ? 1 : 0) == CompareStatus.kCompareEqual ? 0 : bResult;
+         return BrxUtilDb.compare(bOtherQuantityTypeSubareaCalculated ? 1 : 0, bOtherCountFieldCalculated ? 1 : 0) == CompareStatus.kEquals ? 0 : bResult;
       }
 
       /// <summary>
@@ -129,7 +129,7 @@ namespace Jalranix.BrxData
       {
          // Only kNewUniqueId gives a plain instance of this class; every other mode asks the
          // standard manager, which may return a standard-specific subclass.
-         if (newDataType == NewDataType.kNewUniqueId)
+         if (newDataType == NewDataType.kNewInstance)
             return new BrxBasicCeilingSubareaData();
          else
          {
@@ -204,21 +204,21 @@ namespace Jalranix.BrxData
       public override ResultStatus createProperties(BrxPropertiesContext context)
       {
          if (context == null)
-            return ResultStatus.kInvalidParameter;
+            return ResultStatus.kInvalidInput;
 
          if (context.Properties == null)
-            return ResultStatus.kInvalidParameter;
+            return ResultStatus.kInvalidInput;
 
          if (context.Properties.DataGridView == null)
-            return ResultStatus.kInvalidParameter;
+            return ResultStatus.kInvalidInput;
 
          // The context menu must exist before the base builds the rows that use it.
          ResultStatus eResult = createContextMenu(context, true, true, true, false, false, false, true);
-         if (eResult != ResultStatus.kSucceeded)
+         if (eResult != ResultStatus.kOk)
             return eResult;
 
          eResult = base.createProperties(context);
-         if (eResult != ResultStatus.kSucceeded)
+         if (eResult != ResultStatus.kOk)
             return eResult;
 
          BrxInvisibleColumnsData invisibleColumns = new BrxInvisibleColumnsData();
@@ -236,28 +236,28 @@ namespace Jalranix.BrxData
       public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
       {
          ResultStatus eResult = base.onPropertyModified(propertyModified, context);
-         if (eResult != ResultStatus.kSucceeded)
+         if (eResult != ResultStatus.kOk)
             return eResult;
 
          if (propertyModified == null)
-            return ResultStatus.kInvalidParameter;
+            return ResultStatus.kInvalidInput;
 
          if (propertyModified.Parent == null)
-            return ResultStatus.kInvalidParameter;
+            return ResultStatus.kInvalidInput;
 
          BrxPropertyArrayArray parentData = propertyModified.Parent.Parent;
          if (parentData == null)
-            return ResultStatus.kInvalidParameter;
+            return ResultStatus.kInvalidInput;
 
          if (parentData.DataGridView == null)
-            return ResultStatus.kInvalidParameter;
+            return ResultStatus.kInvalidInput;
 
          if (propertyModified.Value == null)
-            return ResultStatus.kInvalidParameter;
+            return ResultStatus.kInvalidInput;
 
          if (propertyModified.Value.ValueCurrent == null)
-            return ResultStatus.kInvalidParameter;
-         return ResultStatus.kSucceeded;
+            return ResultStatus.kInvalidInput;
+         return ResultStatus.kOk;
       }
 
       /// <summary>
@@ -285,7 +285,7 @@ namespace Jalranix.BrxData
          BrxHighlightContext highlightContext = obj as BrxHighlightContext;
          if (highlightContext == null)
          {
-            return ResultStatus.kInvalidParameter;
+            return ResultStatus.kInvalidInput;
          }
 
          bool bUseBaseHighlight = true;
@@ -417,7 +417,7 @@ namespace Jalranix.BrxData
          {
             base.highlight(obj);
          }
-         return ResultStatus.kSucceeded;
+         return ResultStatus.kOk;
       }
       /// <summary>
       /// Registers this object to the building book manager.
@@ -439,16 +439,16 @@ namespace Jalranix.BrxData
             {
                // These fields belong to the 2013 standard; the VOB surface flag below exists only
                // in the 2016 standard.
-               memberData.addField(BuildingBookStandard.kGerAnlV_2013, Fields.kBbiBasicCeilingSubareaCount);
-               memberData.addField(BuildingBookStandard.kGerAnlV_2013, Fields.kBbiBasicCeilingSubareaName);
-               memberData.addField(BuildingBookStandard.kGerAnlV_2013, Fields.kBbiBasicCeilingSubareaQuantityId);
-               memberData.addField(BuildingBookStandard.kGerAnlV_2013, Fields.kBbiBasicCeilingSubareaArea);
-               memberData.addField(BuildingBookStandard.kGerAnlV_2013, Fields.kBbiBasicCeilingSubareaCircumference);
-               memberData.addField(BuildingBookStandard.kGerAnlV_2013, Fields.kBbiBasicCeilingSubareaIgnore);
-               memberData.addField(BuildingBookStandard.kGerAnlV_2013, Fields.kBbiBasicCeilingSubareaSign);
-               memberData.addField(BuildingBookStandard.kGerAnlV_2013, Fields.kBbiBasicCeilingSubareaQuantityType);
+               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaCount);
+               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaName);
+               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaQuantityId);
+               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaArea);
+               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaCircumference);
+               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaIgnore);
+               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaSign);
+               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaQuantityType);
 
-               memberData.addField(BuildingBookStandard.kGerAnlV_2016, Fields.kBbiBasicCeilingSubareaSurfaceVOB);
+               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaSurfaceVOB);
             }
             registerData(registerContextData, memberData);
 
@@ -484,7 +484,7 @@ namespace Jalranix.BrxData
                   // should not be available for this quantity type
                   if (nQuantityTypeValue == (int)QuantityType.kComponent)
                   {
-                     return ResultStatus.kNotAvailable;
+                     return ResultStatus.kNotSet;
                   }
 
                   if (eHighlightMethod == HighlightMethod.kHighlightElements)
@@ -493,10 +493,10 @@ namespace Jalranix.BrxData
                      // kElementNotFound tells the caller the method cannot be used.
                      BrxQuantityElementBaseData parentData = mParentData as BrxQuantityElementBaseData;
                      if (parentData == null)
-                        return ResultStatus.kInvalidParameter;
+                        return ResultStatus.kInvalidInput;
 
                      if (parentData.ElementId.getElement() == null)
-                        return ResultStatus.kElementNotFound;
+                        return ResultStatus.kNotFound;
                      break;
                   }
                   return base.process(processType, context);
@@ -506,17 +506,17 @@ namespace Jalranix.BrxData
                   // IntValue is the answer: 1 marks the field as valid or applicable, 0 as not.
                   if (context == null)
                   {
-                     return ResultStatus.kInvalidParameter;
+                     return ResultStatus.kInvalidInput;
                   }
                   if (context.FieldDefinitionData == null)
                   {
-                     return ResultStatus.kInvalidParameter;
+                     return ResultStatus.kInvalidInput;
                   }
 
                   int nQuantityTypeValue = -1;
                   {
                      ResultStatus eResult = getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kQuantityType, ref nQuantityTypeValue);
-                     if (eResult != ResultStatus.kSucceeded)
+                     if (eResult != ResultStatus.kOk)
                      {
                         return eResult;
                      }
@@ -569,7 +569,7 @@ namespace Jalranix.BrxData
                   int nQuantityTypeValue = -1;
                   {
                      ResultStatus eResult = getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kQuantityType, ref nQuantityTypeValue);
-                     if (eResult != ResultStatus.kSucceeded)
+                     if (eResult != ResultStatus.kOk)
                      {
                         return eResult;
                      }
@@ -583,11 +583,11 @@ namespace Jalranix.BrxData
                   else
                   {
                      if (context == null)
-                        return ResultStatus.kInvalidParameter;
+                        return ResultStatus.kInvalidInput;
 
                      BrxFieldDefinitionData fieldDefinitionData = context.FieldDefinitionData;
                      if (fieldDefinitionData == null)
-                        return ResultStatus.kInvalidParameter;
+                        return ResultStatus.kInvalidInput;
 
                      switch (fieldDefinitionData.DataField)
                      {
@@ -608,7 +608,7 @@ namespace Jalranix.BrxData
                }
 
          }
-         return ResultStatus.kSucceeded;
+         return ResultStatus.kOk;
       }
 
       /// <summary>
@@ -634,7 +634,7 @@ namespace Jalranix.BrxData
          // The base update runs first so that the update processing sees the new field values.
          base.update(oldData, context);
          process(ProcessType.kUpdate, null);
-         return ResultStatus.kSucceeded;
+         return ResultStatus.kOk;
       }
 
       public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -652,7 +652,7 @@ namespace Jalranix.BrxData
             return base.getFieldValueExt((int)BrxBasicCeilingSubareaData.EFields.kCircumference, ref dValue);
          }
 
-         return ResultStatus.kNotImplemented;
+         return ResultStatus.kNotImplementedYet;
       }
 
       public override ResultStatus getGeneralFieldValueExt(int nIndex, ref int dValue)
@@ -663,7 +663,7 @@ namespace Jalranix.BrxData
          {
             return base.getFieldValueExt((int)BrxBasicCeilingSubareaData.EFields.kQuantityType, ref dValue);
          }
-         return ResultStatus.kNotImplemented;
+         return ResultStatus.kNotImplementedYet;
       }
 
       public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -674,7 +674,7 @@ namespace Jalranix.BrxData
          {
             return base.getFieldValueExt((int)BrxBasicCeilingSubareaData.EFields.kIgnore, ref bValue);
          }
-         return ResultStatus.kNotImplemented;
+         return ResultStatus.kNotImplementedYet;
       }
 
       public override ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
@@ -697,7 +697,7 @@ namespace Jalranix.BrxData
             return null;
          }
 
-         return memberData.createNew(NewDataType.kNewUniqueIdOnlyObject) as BrxBasicCeilingSubareaData;
+         return memberData.createNew(NewDataType.kNewInstance) as BrxBasicCeilingSubareaData;
       }
 
       /// <summary>
@@ -706,11 +706,11 @@ namespace Jalranix.BrxData
       /// <returns>Has no documentation.<!DOCLINK REF="BrxBasicCeilingSubareaData.registerFields">registerFields</!DOCLINK>().</returns>
       public static ResultStatus registerFields()
       {
-         ResultStatus eResult = ResultStatus.kSucceeded;
+         ResultStatus eResult = ResultStatus.kOk;
          BrxFieldsManager memberFieldsManager = BrxFieldsManager.instance();
          if (memberFieldsManager == null)
          {
-            return ResultStatus.kInvalidParameter;
+            return ResultStatus.kInvalidInput;
          }
 
          // The group name string must match the one used in createProperties and
@@ -718,7 +718,7 @@ namespace Jalranix.BrxData
          BrxFieldDefinitionGroupData ceilingSubareaFieldGroup = new BrxFieldDefinitionGroupData();
          if (ceilingSubareaFieldGroup != null)
          {
-            ceilingSubareaFieldGroup.Name.@set("FieldGroupBbiBasicCeilingSubarea", false, Modules.kNone, Culture.kNone);
+            ceilingSubareaFieldGroup.Name.@set("FieldGroupBbiBasicCeilingSubarea", false, Modules.kNone, Culture.kInvalid);
             // eResult holds only the outcome of the last registration; earlier failures are
             // overwritten.
             ceilingSubareaFieldGroup.Index = 0;
@@ -729,14 +729,14 @@ namespace Jalranix.BrxData
             BrxStringResource strNotAvailable = new BrxStringResource();
             if (strNotAvailable == null)
             {
-               return ResultStatus.kInvalidParameter;
+               return ResultStatus.kInvalidInput;
             }
-            strNotAvailable.@set("StrValueNotAvailable", true, Modules.kQto, Culture.kLangEn);
+            strNotAvailable.@set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 
             BrxFieldDefinitionDataInteger fieldCount = new BrxFieldDefinitionDataInteger();
             if (fieldCount != null)
             {
-               fieldCount.Name.@set("FieldCount", true, Modules.kQto, Culture.kLangEn);
+               fieldCount.Name.@set("FieldCount", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                fieldCount.UiGroupData = ceilingSubareaFieldGroup;
                fieldCount.UiIndex = (int)EFields.kCount;
                fieldCount.DataIndex = (int)EFields.kCount;
@@ -748,7 +748,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataString fieldName = new BrxFieldDefinitionDataString();
             if (fieldName != null)
             {
-               fieldName.Name.@set("FieldElement", true, Modules.kQto, Culture.kLangEn);
+               fieldName.Name.@set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                fieldName.UiGroupData = ceilingSubareaFieldGroup;
                fieldName.UiIndex = (int)EFields.kName;
                fieldName.DataIndex = (int)EFields.kName;
@@ -765,7 +765,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataIntegerArray fieldQuantityIDs = new BrxFieldDefinitionDataIntegerArray();
             if (fieldQuantityIDs != null)
             {
-               fieldQuantityIDs.Name.@set("FieldQuantityId", true, Modules.kQto, Culture.kLangEn);
+               fieldQuantityIDs.Name.@set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                fieldQuantityIDs.UiGroupData = ceilingSubareaFieldGroup;
                // UiIndex sets the column order and differs from DataIndex, the storage slot; here
                // quantity id is column 6 while stored at EFields.kQuantityId.
@@ -780,7 +780,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataBoolean ignoreField = new BrxFieldDefinitionDataBoolean();
             if (ignoreField != null)
             {
-               ignoreField.Name.@set("FieldIgnore", true, Modules.kQto, Culture.kLangEn);
+               ignoreField.Name.@set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                ignoreField.UiGroupData = ceilingSubareaFieldGroup;
                ignoreField.UiIndex = 7;
                ignoreField.DataIndex = (int)EFields.kIgnore;
@@ -801,7 +801,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataBoolean signField = new BrxFieldDefinitionDataBoolean();
             if (signField != null)
             {
-               signField.Name.@set("FieldSign", true, Modules.kQto, Culture.kLangEn);
+               signField.Name.@set("FieldSign", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                signField.UiGroupData = ceilingSubareaFieldGroup;
                signField.UiIndex = 2;
                signField.DataIndex = (int)EFields.kSign;
@@ -816,7 +816,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataInteger quantityTypeField = new BrxFieldDefinitionDataInteger();
             if (quantityTypeField != null)
             {
-               quantityTypeField.Name.@set("FieldQuantityType", true, Modules.kQto, Culture.kLangEn);
+               quantityTypeField.Name.@set("FieldQuantityType", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                quantityTypeField.UiGroupData = ceilingSubareaFieldGroup;
                quantityTypeField.UiIndex = 8;
                quantityTypeField.DataIndex = (int)EFields.kQuantityType;
@@ -833,7 +833,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataBoolean surfaceVOBField = new BrxFieldDefinitionDataBoolean();
             if (surfaceVOBField != null)
             {
-               surfaceVOBField.Name.@set("FieldSurfaceVOB", true, Modules.kQto, Culture.kLangEn);
+               surfaceVOBField.Name.@set("FieldSurfaceVOB", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                surfaceVOBField.UiGroupData = ceilingSubareaFieldGroup;
                surfaceVOBField.UiIndex = 4;
                // Stored in the German slot, which equals the EFields.kSize index.
@@ -859,7 +859,7 @@ namespace Jalranix.BrxData
             }
             if (surfaceField != null)
             {
-               surfaceField.Name.@set("FieldSurface", true, Modules.kQto, Culture.kLangEn);
+               surfaceField.Name.@set("FieldSurface", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                surfaceField.UiGroupData = ceilingSubareaFieldGroup;
                surfaceField.UiIndex = (int)EFields.kSurface;
                surfaceField.DataIndex = (int)EFields.kSurface;
@@ -870,7 +870,7 @@ namespace Jalranix.BrxData
                surfaceField.UiProcessCanBeOverriden = true;
                // Calculated and read-only by default, but it can be overridden by the user.
                surfaceField.UiReadOnly = true;
-               surfaceField.UiUnits = Units.kSquareMeter;
+               surfaceField.UiUnits = Units.kArea;
                surfaceField.UiProcessNotAvailable = true;
                surfaceField.UiValidationArray.add(memberFieldsManager.ValidatorArea);
                surfaceField.FieldCalculationData = fieldCalculationDataForSurface;
@@ -890,7 +890,7 @@ namespace Jalranix.BrxData
             }
             if (circumferenceField != null)
             {
-               circumferenceField.Name.@set("FieldCircumference", true, Modules.kQto, Culture.kLangEn);
+               circumferenceField.Name.@set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                circumferenceField.UiGroupData = ceilingSubareaFieldGroup;
                circumferenceField.UiIndex = 5;
                circumferenceField.DataIndex = (int)EFields.kCircumference;
@@ -932,14 +932,14 @@ namespace Jalranix.BrxData
             BrxBbiQuantityIdData quantityIdData = null;
             BrxIntArray memberQuantityIds = null;
             if (elem == null)
-               return ResultStatus.kInvalidParameter;
+               return ResultStatus.kInvalidInput;
 
             memberQuantityIds = null;
             // The field value is the live id list, so adding to it changes the stored value; a
             // missing list fails the call.
             base.getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kQuantityId, ref memberQuantityIds);
             if (memberQuantityIds == null)
-               return ResultStatus.kInvalidParameter;
+               return ResultStatus.kInvalidInput;
 
             if (bCreateUniqueQuantityId)
             {
@@ -955,7 +955,7 @@ namespace Jalranix.BrxData
                   // cannot be found.
                   Autodesk.Revit.DB.Level level = null;
                   BrxUtil.getLevel(elem, ref level);
-                  if (BrxBbiQuantityIdManager.instance().createQuantityId(elem, bodyCentroid, level, ref quantityIdData) == ResultStatus.kSucceeded && quantityIdData != null)
+                  if (BrxBbiQuantityIdManager.instance().createQuantityId(elem, bodyCentroid, level, ref quantityIdData) == ResultStatus.kOk && quantityIdData != null)
                   {
                      quantityIds.add(quantityIdData);
                   }
@@ -973,13 +973,13 @@ namespace Jalranix.BrxData
             {
                quantityIdData = quantityIds.getAt(idx) as BrxBbiQuantityIdData;
                if (quantityIdData == null)
-                  return ResultStatus.kInvalidParameter;
+                  return ResultStatus.kInvalidInput;
 
                if (!memberQuantityIds.Contains(quantityIdData.Id))
                   memberQuantityIds.Add(quantityIdData.Id);
             }
          }
-         return ResultStatus.kSucceeded;
+         return ResultStatus.kOk;
       }
 
       /// <summary>
@@ -997,17 +997,17 @@ namespace Jalranix.BrxData
             BrxBbiQuantityIdData quantityIdData = null;
             BrxIntArray memberQuantityIds = null;
             if (elem == null)
-               return ResultStatus.kInvalidParameter;
+               return ResultStatus.kInvalidInput;
 
             memberQuantityIds = null;
             base.getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kQuantityId, ref memberQuantityIds);
             if (memberQuantityIds == null)
-               return ResultStatus.kInvalidParameter;
+               return ResultStatus.kInvalidInput;
 
             if (bCreateUniqueQuantityId)
             {
                // This overload finds an existing id by element id alone, with no centroid.
-               if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, ref quantityIdData) == ResultStatus.kSucceeded && quantityIdData != null)
+               if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, ref quantityIdData) == ResultStatus.kOk && quantityIdData != null)
                {
                   quantityIds.add(quantityIdData);
                }
@@ -1015,7 +1015,7 @@ namespace Jalranix.BrxData
                {
                   Autodesk.Revit.DB.Level level = null;
                   BrxUtil.getLevel(elem, ref level);
-                  if (BrxBbiQuantityIdManager.instance().createQuantityId(elem, level, ref quantityIdData) == ResultStatus.kSucceeded && quantityIdData != null)
+                  if (BrxBbiQuantityIdManager.instance().createQuantityId(elem, level, ref quantityIdData) == ResultStatus.kOk && quantityIdData != null)
                   {
                      quantityIds.add(quantityIdData);
                   }
@@ -1029,13 +1029,13 @@ namespace Jalranix.BrxData
             {
                quantityIdData = quantityIds.getAt(idx) as BrxBbiQuantityIdData;
                if (quantityIdData == null)
-                  return ResultStatus.kInvalidParameter;
+                  return ResultStatus.kInvalidInput;
 
                if (!memberQuantityIds.Contains(quantityIdData.Id))
                   memberQuantityIds.Add(quantityIdData.Id);
             }
          }
-         return ResultStatus.kSucceeded;
+         return ResultStatus.kOk;
       }
 
       /// <summary>

@@ -46,7 +46,7 @@ namespace Jalranix.BrxData
 
             *isVisible = optionsData.get_QuantityIdVisibilityByCategory(categoryInput);
 
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
     }
 }

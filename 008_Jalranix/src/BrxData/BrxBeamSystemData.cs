@@ -73,7 +73,7 @@ namespace Jalranix.BrxData
         double value = 0.0, valueData = 0.0;
         getFieldValue(i, ref value);
         data.getFieldValue(i, ref valueData);
-        if (BrxUtilDb.compare(value, valueData) != CompareStatus.kEqual)
+        if (BrxUtilDb.compare(value, valueData) != CompareStatus.kEquals)
           return retVal;
       }
       // Systems whose Revit types differ are kept apart even when their measurements match.
@@ -87,7 +87,7 @@ namespace Jalranix.BrxData
         {
           Autodesk.Revit.DB.Element type1Element = BrxElementId.getElement(bbiElement.GetTypeId());
           Autodesk.Revit.DB.Element type2Element = BrxElementId.getElement(otherElement.GetTypeId());
-          if (BrxUtil.compare(type1Element, type2Element) != CompareStatus.kEqual)
+          if (BrxUtil.compare(type1Element, type2Element) != CompareStatus.kEquals)
             return retVal;
         }
       }
@@ -102,7 +102,7 @@ namespace Jalranix.BrxData
         return -1;
       // Components are matched by position, so equal lists in a different order still count as
       // different.
-      if (BrxUtilDb.compare(l1.size(), l2.size()) != CompareStatus.kEqual)
+      if (BrxUtilDb.compare(l1.size(), l2.size()) != CompareStatus.kEquals)
         return retVal;
       BrxQuantityData c1, c2;
       for (int i = 0; i < l1.size(); i++)
@@ -124,7 +124,7 @@ namespace Jalranix.BrxData
     {
       // kEmpty gives a bare instance; every other kind goes through the standard manager, so it
       // depends on that manager being set.
-      if (newDataType == NewDataType.kEmpty)
+      if (newDataType == NewDataType.kNewInstance)
         return new BrxBeamSystemData();
       BrxIData idata = null;
       BrxIStandardManager standardManager = BrxBuildingBookInternationalizationManager.instance().StandardManager;
@@ -176,9 +176,9 @@ namespace Jalranix.BrxData
 
     public override ResultStatus createProperties(BrxPropertiesContext context)
     {
-      if (context == null) return ResultStatus.kNullPtr;
-      if (context.Properties == null) return ResultStatus.kNullPtr;
-      if (context.Properties.DataGridView == null) return ResultStatus.kNullPtr;
+      if (context == null) return ResultStatus.kNullReference;
+      if (context.Properties == null) return ResultStatus.kNullReference;
+      if (context.Properties.DataGridView == null) return ResultStatus.kNullReference;
 
       // The context menu comes first; if it fails, none of the base or field-group properties are
       // added.
@@ -213,13 +213,13 @@ namespace Jalranix.BrxData
       if (rs != ResultStatus.kOk)
         return rs;
 
-      if (propertyModified == null) return ResultStatus.kNullPtr;
-      if (propertyModified.Parent == null) return ResultStatus.kNullPtr;
-      if (propertyModified.Parent.Parent == null) return ResultStatus.kNullPtr;
+      if (propertyModified == null) return ResultStatus.kNullReference;
+      if (propertyModified.Parent == null) return ResultStatus.kNullReference;
+      if (propertyModified.Parent.Parent == null) return ResultStatus.kNullReference;
       if (propertyModified.Parent.Parent.DataGridView == null)
-        return ResultStatus.kNullPtr;
-      if (propertyModified.Value == null) return ResultStatus.kNullPtr;
-      if (propertyModified.Value.ValueCurrent == null) return ResultStatus.kNullPtr;
+        return ResultStatus.kNullReference;
+      if (propertyModified.Value == null) return ResultStatus.kNullReference;
+      if (propertyModified.Value.ValueCurrent == null) return ResultStatus.kNullReference;
 
       return ResultStatus.kOk;
     }
@@ -228,7 +228,7 @@ namespace Jalranix.BrxData
 
       BrxHighlightContext context = obj as BrxHighlightContext;
       if (context == null)
-        return ResultStatus.kNullPtr;
+        return ResultStatus.kNullReference;
       BrxElementIdArray resultElements = null;
       BrxElementIdArray resultElementsIsolate = null;
       // Highlighting and isolating each build their own set of related elements for the same
@@ -274,15 +274,15 @@ namespace Jalranix.BrxData
       {
         // These fields are added in a different order from EFields (width comes before length);
         // the configuration is keyed by field id, not by position.
-        config.addField(BuildingBookStandard.kBbi, Fields.kName);
-        config.addField(BuildingBookStandard.kBbi, Fields.kComponents);
-        config.addField(BuildingBookStandard.kBbi, Fields.kArea);
-        config.addField(BuildingBookStandard.kBbi, Fields.kCircumference);
-        config.addField(BuildingBookStandard.kBbi, Fields.kWidth);
-        config.addField(BuildingBookStandard.kBbi, Fields.kLength);
-        config.addField(BuildingBookStandard.kBbi, Fields.kQuantityId);
-        config.addField(BuildingBookStandard.kBbi, Fields.kHostQuantityId);
-        config.addField(BuildingBookStandard.kBbi, Fields.kIgnore);
+        config.addField(BuildingBookStandard.kInternational, Fields.kName);
+        config.addField(BuildingBookStandard.kInternational, Fields.kComponents);
+        config.addField(BuildingBookStandard.kInternational, Fields.kArea);
+        config.addField(BuildingBookStandard.kInternational, Fields.kCircumference);
+        config.addField(BuildingBookStandard.kInternational, Fields.kWidth);
+        config.addField(BuildingBookStandard.kInternational, Fields.kLength);
+        config.addField(BuildingBookStandard.kInternational, Fields.kQuantityId);
+        config.addField(BuildingBookStandard.kInternational, Fields.kHostQuantityId);
+        config.addField(BuildingBookStandard.kInternational, Fields.kIgnore);
       }
       registerData(registerContextData, config);
       registerFields();
@@ -325,13 +325,13 @@ namespace Jalranix.BrxData
     {
       if (nIndex == (int)BrxBuildingBookManager.EQueryId.kIgnoreField)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kIgnore, ref bValue);
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
     {
       if (nIndex == (int)BrxBuildingBookManager.EQueryId.kElementComponents)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kComponents, ref arr);
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
     {
@@ -339,20 +339,20 @@ namespace Jalranix.BrxData
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kQuantityId, ref intArray);
       if (nIndex == (int)BrxBuildingBookManager.EQueryId.kHostQuantityIdField)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kHostQuantityId, ref intArray);
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
       // The element quantity for a beam system is its area.
       if (nIndex == (int)BrxBuildingBookManager.EQueryId.kElementQuantityField)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kArea, ref dValue);
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
     public override ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)
     {
       BrxBeamSystemData bbiOldData = oldData as BrxBeamSystemData;
       if (bbiOldData == null)
-        return ResultStatus.kNullPtr;
+        return ResultStatus.kNullReference;
       // When the element type has changed, the update is skipped but still reports kOk, so callers
       // cannot tell it was skipped.
       if (mElementTypeId.CompareTo(bbiOldData.mElementTypeId) != 0)
@@ -366,7 +366,7 @@ namespace Jalranix.BrxData
     }
     public override ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
     {
-      if (context == null) return ResultStatus.kNullPtr;
+      if (context == null) return ResultStatus.kNullReference;
       BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, "FieldGroupBbiBeamSystem", (int)EFields.kComponents, true, true);
       BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiBeamSystem", mElementId.getElement(), true);
 
@@ -380,7 +380,7 @@ namespace Jalranix.BrxData
       // place.
       if (!string.IsNullOrWhiteSpace(family))
         return family;
-      BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook);
+      BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
       // If the resource manager is missing, an empty string is returned rather than null.
       if (resourceManager == null)
         return "";
@@ -393,7 +393,7 @@ namespace Jalranix.BrxData
       BrxBeamSystemData data = BrxCacheManager.getObject(DataType.kBeamSystem) as BrxBeamSystemData;
       if (data == null)
         return null;
-      BrxBeamSystemData newData = data.createNew(NewDataType.kNotInitialized) as BrxBeamSystemData;
+      BrxBeamSystemData newData = data.createNew(NewDataType.kNewInstance) as BrxBeamSystemData;
       return newData;
     }
     /// <summary>
@@ -403,10 +403,10 @@ namespace Jalranix.BrxData
     public static ResultStatus registerFields()
     {
       BrxFieldsManager fm = BrxFieldsManager.instance();
-      if (fm == null) return ResultStatus.kNullPtr;
+      if (fm == null) return ResultStatus.kNullReference;
       BrxFieldDefinitionData fieldDefinitionData;
       BrxFieldDefinitionGroupData fieldDefinitionGroup = new BrxFieldDefinitionGroupData();
-      fieldDefinitionGroup.Name.set("FieldGroupBbiBeamSystem", false, Modules.kNone, Culture.kNone);
+      fieldDefinitionGroup.Name.set("FieldGroupBbiBeamSystem", false, Modules.kNone, Culture.kInvalid);
       // Each DataIndex must match the EFields value that getFieldValue uses for the same field, or
       // the dialog would read and write the wrong slot.
       fieldDefinitionGroup.Index = 0;
@@ -414,7 +414,7 @@ namespace Jalranix.BrxData
       fm.addFieldDefinitionGroup(FieldGroups.kBbiBeamSystem, DataType.kBeamSystem, fieldDefinitionGroup);
 
       BrxFieldDefinitionData fName = new BrxFieldDefinitionDataString();
-      fName.Name.set("FieldElement", true, Modules.kBuildingBook, Culture.kSystem);
+      fName.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fName.UiGroupData = fieldDefinitionGroup;
       // The UiIndex values (2, 4, 5, 6, 7, 9, 11, 12) set the row order in the dialog, which
       // differs from the EFields order; for example, ignore at 11 comes after quantity id at 9.
@@ -431,7 +431,7 @@ namespace Jalranix.BrxData
 
       // The component field gets no UiIndex here, so it keeps the definition's default position.
       BrxFieldDefinitionQuantityDataArray compArr = new BrxFieldDefinitionQuantityDataArray();
-      compArr.Name.set("FieldComponents", true, Modules.kBuildingBook, Culture.kSystem);
+      compArr.Name.set("FieldComponents", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       compArr.UiGroupData = fieldDefinitionGroup;
       compArr.DataIndex = (int)EFields.kComponents;
       compArr.UiEditable = true;
@@ -441,7 +441,7 @@ namespace Jalranix.BrxData
       fm.addFieldDefinition(Fields.kComponents, compArr);
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-      fieldDefinitionData.Name.set("FieldArea", true, Modules.kBuildingBook, Culture.kSystem);
+      fieldDefinitionData.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiGroupData = fieldDefinitionGroup;
       fieldDefinitionData.UiIndex = 4;
       fieldDefinitionData.DataIndex = (int)EFields.kArea;
@@ -450,13 +450,13 @@ namespace Jalranix.BrxData
       fieldDefinitionData.UiCanBeOverriden = true;
       fieldDefinitionData.UiReadOnly = true;
       fieldDefinitionData.UiProcessReadOnly = true;
-      fieldDefinitionData.UiUnits = Units.kMeterSquared;
+      fieldDefinitionData.UiUnits = Units.kArea;
       fieldDefinitionData.UiValidationArray.add(fm.ValidatorArea);
       fieldDefinitionData.UiProcessNotAvailable = true;
       fm.addFieldDefinition(Fields.kArea, fieldDefinitionData);
 
       BrxFieldDefinitionDataBoolean fIgnore = new BrxFieldDefinitionDataBoolean();
-      fIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBook, Culture.kSystem);
+      fIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fIgnore.UiGroupData = fieldDefinitionGroup;
       fIgnore.UiIndex = 11;
       fIgnore.DataIndex = (int)EFields.kIgnore;
@@ -475,7 +475,7 @@ namespace Jalranix.BrxData
       fieldDefinitionGroup.IgnoreFieldDefinitionData = fIgnore;
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-      fieldDefinitionData.Name.set("FieldCircumference", true, Modules.kBuildingBook, Culture.kSystem);
+      fieldDefinitionData.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiGroupData = fieldDefinitionGroup;
       fieldDefinitionData.UiIndex = 5;
       fieldDefinitionData.DataIndex = (int)EFields.kCircumference;
@@ -484,18 +484,18 @@ namespace Jalranix.BrxData
       fieldDefinitionData.UiCanBeOverriden = true;
       fieldDefinitionData.UiReadOnly = true;
       fieldDefinitionData.UiProcessReadOnly = true;
-      fieldDefinitionData.UiUnits = Units.kMeter;
+      fieldDefinitionData.UiUnits = Units.kLength;
       fieldDefinitionData.UiValidationArray.add(fm.ValidatorLength);
       fieldDefinitionData.UiProcessNotAvailable = true;
       fm.addFieldDefinition(Fields.kCircumference, fieldDefinitionData);
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-      fieldDefinitionData.Name.set("FieldLength", true, Modules.kBuildingBook, Culture.kSystem);
+      fieldDefinitionData.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiGroupData = fieldDefinitionGroup;
       fieldDefinitionData.UiIndex = 6;
       fieldDefinitionData.DataIndex = (int)EFields.kLength;
       fieldDefinitionData.UiEditable = true;
-      fieldDefinitionData.UiUnits = Units.kMeter;
+      fieldDefinitionData.UiUnits = Units.kLength;
       fieldDefinitionData.UiProcessModified = true;
       fieldDefinitionData.UiCanBeOverriden = true;
       fieldDefinitionData.UiReadOnly = true;
@@ -505,12 +505,12 @@ namespace Jalranix.BrxData
       // Length, width and both id arrays show this text when no value is set; area and
       // circumference do not set it.
       BrxStringResource notAvailable = new BrxStringResource();
-      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBook, Culture.kSystem);
+      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiShowWhenValueNotSet = notAvailable;
       fm.addFieldDefinition(Fields.kLength, fieldDefinitionData);
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-      fieldDefinitionData.Name.set("FieldWidth", true, Modules.kBuildingBook, Culture.kSystem);
+      fieldDefinitionData.Name.set("FieldWidth", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiGroupData = fieldDefinitionGroup;
       fieldDefinitionData.UiIndex = 7;
       fieldDefinitionData.DataIndex = (int)EFields.kWidth;
@@ -519,16 +519,16 @@ namespace Jalranix.BrxData
       fieldDefinitionData.UiCanBeOverriden = true;
       fieldDefinitionData.UiReadOnly = true;
       fieldDefinitionData.UiProcessReadOnly = true;
-      fieldDefinitionData.UiUnits = Units.kMeter;
+      fieldDefinitionData.UiUnits = Units.kLength;
       fieldDefinitionData.UiProcessNotAvailable = true;
       fieldDefinitionData.UiValidationArray.add(fm.ValidatorLength);
       notAvailable = new BrxStringResource();
-      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBook, Culture.kSystem);
+      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiShowWhenValueNotSet = notAvailable;
       fm.addFieldDefinition(Fields.kWidth, fieldDefinitionData);
 
       BrxFieldDefinitionDataIntegerArray intData = new BrxFieldDefinitionDataIntegerArray();
-      intData.Name.set("FieldQuantityId", true, Modules.kBuildingBook, Culture.kSystem);
+      intData.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       intData.UiGroupData = fieldDefinitionGroup;
       intData.UiIndex = 9;
       intData.DataIndex = (int)EFields.kQuantityId;
@@ -536,19 +536,19 @@ namespace Jalranix.BrxData
       // Sorted is set for both id arrays.
       intData.Sorted = true;
       notAvailable = new BrxStringResource();
-      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBook, Culture.kSystem);
+      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       intData.UiShowWhenValueNotSet = notAvailable;
       fm.addFieldDefinition(Fields.kQuantityId, intData);
 
       intData = new BrxFieldDefinitionDataIntegerArray();
-      intData.Name.set("FieldHostQuantityId", true, Modules.kBuildingBook, Culture.kSystem);
+      intData.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       intData.UiGroupData = fieldDefinitionGroup;
       intData.UiIndex = 12;
       intData.DataIndex = (int)EFields.kHostQuantityId;
       intData.UiEditable = true;
       intData.Sorted = true;
       notAvailable = new BrxStringResource();
-      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBook, Culture.kSystem);
+      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       intData.UiShowWhenValueNotSet = notAvailable;
       // Only this last add's status is returned; failures of the earlier adds are not reported.
       return fm.addFieldDefinition(Fields.kHostQuantityId, intData);

@@ -85,10 +85,10 @@ namespace Jalranix.BrxData
         /// </summary>
         public ResultStatus addElementCacheData(BrxCacheElementData cacheElementData, ECacheDataType cacheDataType)
         {
-            ResultStatus res = ResultStatus.kOK;
+            ResultStatus res = ResultStatus.kOk;
 
             if (cacheElementData == null)
-                return ResultStatus.kNullObjectPointer;
+                return ResultStatus.kNullReference;
 
             if (cacheElementData.ElementId.isNull())
                 return ResultStatus.kInvalidInput;
@@ -363,7 +363,7 @@ namespace Jalranix.BrxData
         public ResultStatus addElementToCalculation(Autodesk.Revit.DB.ElementId elemId, EElementCategory elemCategory)
         {
             if (elemId == null)
-                return ResultStatus.kNullObjectPointer;
+                return ResultStatus.kNullReference;
 
             if (elemCategory == EElementCategory.kNone)
             {
@@ -471,7 +471,7 @@ namespace Jalranix.BrxData
                 mRailingIds.add(elemId);
             }
 
-            return ResultStatus.kOK;
+            return ResultStatus.kOk;
         }
 
         #region Category Assignment Helpers

@@ -125,10 +125,10 @@ namespace Jalranix.BrxData
 			if ( elementIdClonedArray != null )
 			{
 				// This type holds no element ids to remap, so any non-null array succeeds.
-				return ResultStatus.eOK;
+				return ResultStatus.kOk;
 			}
 
-			return ResultStatus.eInvalidInput;
+			return ResultStatus.kInvalidInput;
 		}
 
 		// Methods for creation of UI
@@ -141,15 +141,15 @@ namespace Jalranix.BrxData
 			BrxPropertyArray cGroup = null;
 
 			if ( context == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			BrxPropertyArrayArray propertyArrayArray = context.Properties;
 			if ( propertyArrayArray == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager( Modules.eBuildingBook );
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager( Modules.kBuildingBookInternational );
 			if ( resourceManager == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			// Standard
 			propertyArrayArray.createPropertyArray( ref cGroup, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropGroupStandard ), 0 );
@@ -289,11 +289,11 @@ namespace Jalranix.BrxData
 			bool bProperty = true;
 
 			if ( context == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			BrxPropertyArrayArray propertyArrayArray = context.Properties;
 			if ( propertyArrayArray == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			// beginGettingData is told about this object before any group is read.
 			propertyArrayArray.beginGettingData( this );
@@ -303,7 +303,7 @@ namespace Jalranix.BrxData
 			propertyArrayArray.getPropertyArray( ref propertyArray, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropGroupRange ) );
 			if ( propertyArray != null )
 			{
-				if ( BrxPropertyStringList.getPropertyValue( ref str, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropDetailLevel ), propertyArray ) == ResultStatus.eOK )
+				if ( BrxPropertyStringList.getPropertyValue( ref str, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropDetailLevel ), propertyArray ) == ResultStatus.kOk )
 				{
 					mDetailLevel = BrxUiConvertBuildingBook.stringToDetailLevel( str );
 				}
@@ -312,27 +312,27 @@ namespace Jalranix.BrxData
 				// which case it gets the value already held.
 				BrxBodyManager.instance().DetailLevel = mDetailLevel;
 
-				if ( BrxPropertyStringList.getPropertyValue( ref str, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsideredHeightWidth ), propertyArray ) == ResultStatus.eOK )
+				if ( BrxPropertyStringList.getPropertyValue( ref str, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsideredHeightWidth ), propertyArray ) == ResultStatus.kOk )
 				{
 					mConsideredHeightWidth = BrxUiConvertBuildingBook.stringToConsideredHeightWidth( str );
 				}
 
-				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderExistingParts ), propertyArray ) == ResultStatus.eOK )
+				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderExistingParts ), propertyArray ) == ResultStatus.kOk )
 				{
 					mbConsiderExistingParts = bProperty;
 				}
 
-				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropReverseDoorStop ), propertyArray ) == ResultStatus.eOK )
+				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropReverseDoorStop ), propertyArray ) == ResultStatus.kOk )
 				{
 					mbReverseDoorStop = bProperty;
 				}
 
-				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderWallWrap ), propertyArray ) == ResultStatus.eOK )
+				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderWallWrap ), propertyArray ) == ResultStatus.kOk )
 				{
 					mbConsiderWallWrap = bProperty;
 				}
 
-				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderStructuralDeck ), propertyArray ) == ResultStatus.eOK )
+				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderStructuralDeck ), propertyArray ) == ResultStatus.kOk )
 				{
 					mbConsiderStructuralDeck = bProperty;
 				}
@@ -341,7 +341,7 @@ namespace Jalranix.BrxData
 			propertyArrayArray.getPropertyArray( ref propertyArray, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropGroupOutput ) );
 			if ( propertyArray != null )
 			{
-				if ( BrxPropertyStringList.getPropertyValue( ref str, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropOutputFormat ), propertyArray ) == ResultStatus.eOK )
+				if ( BrxPropertyStringList.getPropertyValue( ref str, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropOutputFormat ), propertyArray ) == ResultStatus.kOk )
 				{
 					mOutputFormat = BrxUiConvertBuildingBook.stringToOutputFormat( str );
 				}
@@ -356,13 +356,13 @@ namespace Jalranix.BrxData
 					// An eStringToken result is accepted as well as eOK. Only the Excel template
 					// list is read back into the path.
 					if ( ( outputTemplateExport == ResultStatus.eStringToken ) ||
-						 ( outputTemplateExport == ResultStatus.eOK ) )
+						 ( outputTemplateExport == ResultStatus.kOk ) )
 					{
 						mOutputTemplate.Path = str;
 					}
 				}
 
-				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropOutputIncludeSketch ), propertyArray ) == ResultStatus.eOK )
+				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropOutputIncludeSketch ), propertyArray ) == ResultStatus.kOk )
 				{
 					mbIncludeSketch = bProperty;
 				}
@@ -371,44 +371,44 @@ namespace Jalranix.BrxData
 			propertyArrayArray.getPropertyArray( ref propertyArray, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropGroupExportToSchedule ) );
 			if ( propertyArray != null )
 			{
-				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropExportToSchedule ), propertyArray ) == ResultStatus.eOK )
+				if ( BrxPropertyCheckBox.getPropertyValue( ref bProperty, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropExportToSchedule ), propertyArray ) == ResultStatus.kOk )
 				{
 					mbExportToSchedule = bProperty;
 				}
 			}
 
-			return ResultStatus.eOK;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus onPropertyModified( BrxPropertyBase propertyModified, BrxPropertiesContext context )
 		{
 			if ( propertyModified == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			if ( propertyModified.Parent == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			if ( propertyModified.Parent.Parent == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			// The method only validates the chain from the property up to its grid. It returns eOK
 			// when a data grid view is attached and changes no data.
 			if ( propertyModified.Parent.Parent.DataGridView != null )
 			{
-				return ResultStatus.eOK;
+				return ResultStatus.kOk;
 			}
 
-			return ResultStatus.eInvalidInput;
+			return ResultStatus.kInvalidInput;
 		}
 
 		public virtual ResultStatus highlight( object obj )
 		{
-			return ResultStatus.eNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public virtual ResultStatus deleteExtensibleStorage()
 		{
-			ResultStatus resultStatus = ResultStatus.eOK;
+			ResultStatus resultStatus = ResultStatus.kOk;
 
 			Element cBuildingElement = mBuildingExtensibleStorageDataHandler.StorageElemId.getElement();
 			if ( cBuildingElement != null )
@@ -442,24 +442,24 @@ namespace Jalranix.BrxData
 		public static ResultStatus recreateDefaultData()
 		{
 			if ( mDefaultData == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			// The static default is replaced before the dictionary lookup. It stays replaced even
 			// when the dictionary is missing and eInvalidInput is returned.
-			BrxBuildingBookCalculationTypeData data = mDefaultData.createNew( NewDataType.eDefaultValues ) as BrxBuildingBookCalculationTypeData;
+			BrxBuildingBookCalculationTypeData data = mDefaultData.createNew( NewDataType.kNewInstance ) as BrxBuildingBookCalculationTypeData;
 			if ( data == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			mDefaultData = data;
 
 			BrxDictionaryBaseData buildingBookDictionary = BrxDictionaryManager.instance().getDictionary( "JALRANIX_DICTIONARY_BUILDINGBOOK_CALCULATION_TYPE" );
 			if ( buildingBookDictionary == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			// The dictionary is then pointed at the same new instance as mDefaultData.
 			buildingBookDictionary.setWorkWithData( data );
 
-			return ResultStatus.eOK;
+			return ResultStatus.kOk;
 		}
 
 		// Properties
@@ -622,22 +622,22 @@ namespace Jalranix.BrxData
 		private ResultStatus updateOutputProperties( BrxPropertyArrayArray propertyArrayArray, [MarshalAs( UnmanagedType.U1 ) ]bool bFirstTime )
 		{
 			if ( propertyArrayArray == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			BrxUiPropertyListView dataGrid = propertyArrayArray.DataGridView as BrxUiPropertyListView;
 
 			using ( BrxPropertyParameters reportProperty = new BrxPropertyParameters() )
 			{
 				if ( dataGrid == null )
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 			}
 
-			return ResultStatus.eOK;
+			return ResultStatus.kOk;
 		}
 
 		private ResultStatus fillOutputTemplateProperties( ref BrxArray stringList )
 		{
-			return ResultStatus.eOK;
+			return ResultStatus.kOk;
 		}
 
 		[HandleProcessCorruptedStateExceptions]

@@ -150,7 +150,7 @@ namespace Jalranix.BrxData
 
             // A void request returns the object without fields, as registerData needs for the
             // cache prototype.
-            if (Jalranix.BrxEnums.NewDataType.kVoid == newDataType)
+            if (Jalranix.BrxEnums.NewDataType.kNewInstance == newDataType)
             {
                 return bData;
             }
@@ -158,7 +158,7 @@ namespace Jalranix.BrxData
             // Fields are always created with the international standard here. createFields only
             // builds the German fields when given kBbiGerman, so a new object has no German fields
             // yet.
-            bData.createFields((int)Jalranix.BrxEnums.BuildingBookStandard.kBbiInternational);
+            bData.createFields((int)Jalranix.BrxEnums.BuildingBookStandard.kInternational);
 
             return bData;
         }
@@ -209,7 +209,7 @@ return 1;
             // base class calls
             base.createProperties(context);
 
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -225,7 +225,7 @@ return 1;
             // base class calls
             base.setDataToDialog(context);
 
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -240,7 +240,7 @@ return 1;
 
             base.getDataFromDialog(context);
 
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -267,7 +267,7 @@ return 1;
 
             // A base failure is returned as it stands, and the dependent fields are not touched.
             Jalranix.BrxEnums.ResultStatus eStatus = base.onPropertyModified(propertyModified, context);
-            if (Jalranix.BrxEnums.ResultStatus.kSuccess != eStatus)
+            if (Jalranix.BrxEnums.ResultStatus.kOk != eStatus)
                 return eStatus;
 
             // DataField, DataIndex and UiEditable are used for properties activation management
@@ -288,29 +288,29 @@ return 1;
                     Byte ucEnabled = (Byte)(bEnabled ? 0 : 1);
                     // The group and field names must match the names given in registerFields, or
                     // the status change finds no field.
-                    mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsWallIgnoreByArea", "FieldIgnoreByAreaMaxValue", Jalranix.BrxEnums.PropertyStatus.kReadOnly, Convert.ToBoolean(ucEnabled));
+                    mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsWallIgnoreByArea", "FieldIgnoreByAreaMaxValue", Jalranix.BrxEnums.PropertyStatus.kUiReadOnly, Convert.ToBoolean(ucEnabled));
                 }
 
                 else if (Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeEnabledDeu == propertyModified.DataField)
                 {
                     Byte ucEnabled = (Byte)(bEnabled ? 0 : 1);
-                    mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsWallIgnoreByVolume", "FieldIgnoreByVolumeMaxValue", Jalranix.BrxEnums.PropertyStatus.kReadOnly, Convert.ToBoolean(ucEnabled));
+                    mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsWallIgnoreByVolume", "FieldIgnoreByVolumeMaxValue", Jalranix.BrxEnums.PropertyStatus.kUiReadOnly, Convert.ToBoolean(ucEnabled));
                 }
 
                 else if (Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaEnabledDeu == propertyModified.DataField)
                 {
                     Byte ucEnabled = (Byte)(bEnabled ? 0 : 1);
-                    mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsFloorIgnoreByArea", "FieldIgnoreByAreaMaxValue", Jalranix.BrxEnums.PropertyStatus.kReadOnly, Convert.ToBoolean(ucEnabled));
+                    mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsFloorIgnoreByArea", "FieldIgnoreByAreaMaxValue", Jalranix.BrxEnums.PropertyStatus.kUiReadOnly, Convert.ToBoolean(ucEnabled));
                 }
 
                 else if (Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeEnabledDeu == propertyModified.DataField)
                 {
                     Byte ucEnabled = (Byte)(bEnabled ? 0 : 1);
-                    mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsFloorIgnoreByVolume", "FieldIgnoreByVolumeMaxValue", Jalranix.BrxEnums.PropertyStatus.kReadOnly, Convert.ToBoolean(ucEnabled));
+                    mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsFloorIgnoreByVolume", "FieldIgnoreByVolumeMaxValue", Jalranix.BrxEnums.PropertyStatus.kUiReadOnly, Convert.ToBoolean(ucEnabled));
                 }
             }
 
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -331,7 +331,7 @@ return 1;
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
             // Caches a prototype built without fields, taken from the void path of createNew.
-            BrxCacheManager.registerObject(DataType.kOptionsData, createNew(Jalranix.BrxEnums.NewDataType.kVoid));
+            BrxCacheManager.registerObject(DataType.kOptionsData, createNew(Jalranix.BrxEnums.NewDataType.kNewInstance));
 
             if ((null != registerContextData) && (null != registerContextData.InternationalizationManager))
             {
@@ -347,15 +347,15 @@ return 1;
 
                 // Only the German standard gets these eight fields; the international standard
                 // adds none here.
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kBbiGerman, Jalranix.BrxEnums.Fields.kWallIgnoreByAreaEnabledDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kBbiGerman, Jalranix.BrxEnums.Fields.kWallIgnoreByAreaMaxValueDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kBbiGerman, Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeEnabledDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kBbiGerman, Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeMaxValueDeu);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kWallIgnoreByAreaEnabledDeu);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kWallIgnoreByAreaMaxValueDeu);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeEnabledDeu);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeMaxValueDeu);
 
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kBbiGerman, Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaEnabledDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kBbiGerman, Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaMaxValueDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kBbiGerman, Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeEnabledDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kBbiGerman, Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeMaxValueDeu);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaEnabledDeu);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaMaxValueDeu);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeEnabledDeu);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeMaxValueDeu);
             }
 
             // Field definitions are registered on every non-destination call, not only once.
@@ -400,14 +400,14 @@ return 1;
                 mQuantityData = intIdQuantityData;
             }
 
-            if ((int)Jalranix.BrxEnums.BuildingBookStandard.kBbiGerman == context)
+            if ((int)Jalranix.BrxEnums.BuildingBookStandard.kDeu == context)
             {
 				// Calling this again with kBbiGerman depends on how mQuantityData.createFields
 				// handles fields that already exist.
-				mQuantityData.createFields((int)Jalranix.BrxEnums.BuildingBookStandard.kBbiGerman);
+				mQuantityData.createFields((int)Jalranix.BrxEnums.BuildingBookStandard.kDeu);
             }
 
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -416,7 +416,7 @@ return 1;
         /// </summary>
         public static Jalranix.BrxEnums.ResultStatus registerFields()
         {
-            Jalranix.BrxEnums.ResultStatus eStatus = Jalranix.BrxEnums.ResultStatus.kSuccess;
+            Jalranix.BrxEnums.ResultStatus eStatus = Jalranix.BrxEnums.ResultStatus.kOk;
 
             BrxFieldsManager pFieldsManager = BrxFieldsManager.instance();
             if (null == pFieldsManager)
@@ -465,7 +465,7 @@ return 1;
                     fieldDefinitionDouble.UiEditable = true;
                     fieldDefinitionDouble.UiReadOnly = false; // so the default value will be written to the database.
                     // The value is checked as an area, so it is entered in display area units.
-                    fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kUnitArea;
+                    fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kArea;
                     fieldDefinitionDouble.UiValidationArray.add(pFieldsManager.ValidatorArea);
                     eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kWallIgnoreByAreaMaxValueDeu, fieldDefinitionDouble);
                 }
@@ -509,7 +509,7 @@ return 1;
                     fieldDefinitionDouble.UiEditable = true;
                     fieldDefinitionDouble.UiReadOnly = false; // so the default value will be written to the database.
                     // The value is checked as a volume, in display volume units.
-                    fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kUnitVolume;
+                    fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kVolume;
                     fieldDefinitionDouble.UiValidationArray.add(pFieldsManager.ValidatorVolume);
                     eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeMaxValueDeu, fieldDefinitionDouble);
                 }
@@ -551,7 +551,7 @@ return 1;
                     fieldDefinitionDouble.DataIndex = (int)EFieldsDEU.kFloorIgnoreByAreaMaxValue;
                     fieldDefinitionDouble.UiEditable = true;
                     fieldDefinitionDouble.UiReadOnly = false; // so the default value will be written to the database.
-                    fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kUnitArea;
+                    fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kArea;
                     fieldDefinitionDouble.UiValidationArray.add(pFieldsManager.ValidatorArea);
                     eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaMaxValueDeu, fieldDefinitionDouble);
                 }
@@ -594,7 +594,7 @@ return 1;
                     fieldDefinitionDouble.DataIndex = (int)EFieldsDEU.kFloorIgnoreByVolumeMaxValue;
                     fieldDefinitionDouble.UiEditable = true;
                     fieldDefinitionDouble.UiReadOnly = false; // so the default value will be written to the database.
-                    fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kUnitVolume;
+                    fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kVolume;
                     fieldDefinitionDouble.UiValidationArray.add(pFieldsManager.ValidatorVolume);
                     eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeMaxValueDeu, fieldDefinitionDouble);
                 }
@@ -614,7 +614,7 @@ return 1;
 
             switch (eStandard)
             {
-                case BuildingBookStandard.kBbiGerman:
+                case BuildingBookStandard.kDeu:
                     quantityData = mQuantityData;
                     if (null == quantityData)
                         return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
@@ -633,7 +633,7 @@ return 1;
                     quantityData.setFieldValue((int)(EFieldsDEU.kFloorIgnoreByVolumeMaxValue), BrxContext.currentContext().units().convertMeterToFeetVolume(0.5));
                     break;
             }
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>

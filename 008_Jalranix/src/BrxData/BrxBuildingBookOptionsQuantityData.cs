@@ -41,7 +41,7 @@ namespace Jalranix.BrxData
             // The cache gets its own new instance, not this object.
             BrxCacheManager.registerObject(
                 eDataType,
-                this.createNew(NewDataType.eCache));
+                this.createNew(NewDataType.kNewCompleteData));
 
             if (registerContextData != null)
             {
@@ -57,14 +57,14 @@ namespace Jalranix.BrxData
             // algorithm reads; removing one makes its getFieldValue calls fail.
             if (configuration != null)
             {
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eSingleQuantity);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eGrossQuantity);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eNetQuantity);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eVolumeQuantity);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldIncRentalOat);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldVOBThresholdRentable);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldIncUsableOat);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldVOBThresholdUsable);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eSingleQuantity);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eGrossQuantity);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eNetQuantity);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eVolumeQuantity);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldIncRentalOat);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldVOBThresholdRentable);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldIncUsableOat);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldVOBThresholdUsable);
             }
         }
 

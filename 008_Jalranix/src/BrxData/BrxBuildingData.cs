@@ -78,7 +78,7 @@ namespace Jalranix.BrxData
 		{
 			if (oldData == null)
 			{
-				return ResultStatus.INVALID_INPUT;
+				return ResultStatus.kInvalidInput;
 			}
 
 			for (int iElement = 0; iElement < 31; iElement++)
@@ -99,7 +99,7 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
       /// <summary>
@@ -145,7 +145,7 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
       //!< Add a specific piece of quantity data to one of the arrays based on its element type, but ignoring whether
@@ -156,7 +156,7 @@ namespace Jalranix.BrxData
 
 			if (quantityData == null)
 			{
-				return ResultStatus.INVALID_INPUT;
+				return ResultStatus.kInvalidInput;
 			}
 
 			// Indexing with the category value throws when the list is shorter than that slot.
@@ -164,7 +164,7 @@ namespace Jalranix.BrxData
 			BrxQuantityDataArray quantityDataArray = (BrxQuantityDataArray)mQuantityDataArrayArray[(int)elementCategory];
 			if (quantityDataArray == null)
 			{
-				return ResultStatus.INVALID_INPUT;
+				return ResultStatus.kInvalidInput;
 			}
 
 			// The item goes into the category array before any lookup, so a later failure leaves
@@ -197,7 +197,7 @@ namespace Jalranix.BrxData
 				// getElementByElementID builds.
 				mQuantityDataArraySortByElementId.insertSorted(elemId.IntegerValue, quantityData);
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
       //!< Remove all data including sorted string data and reset settings to default
@@ -241,10 +241,10 @@ namespace Jalranix.BrxData
 			quantityData = element;
 			if (element == null)
 			{
-				return ResultStatus.KEY_NOT_FOUND;
+				return ResultStatus.kNotFound;
 			}
 
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -304,7 +304,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -340,7 +340,7 @@ namespace Jalranix.BrxData
                            if (foundElem != null)
                            {
                               element = foundElem;
-                              return ResultStatus.SUCCESS;
+                              return ResultStatus.kOk;
                            }
                         }
                      }
@@ -372,7 +372,7 @@ namespace Jalranix.BrxData
                            if (foundElem != null)
                            {
                               element = foundElem;
-                              return ResultStatus.SUCCESS;
+                              return ResultStatus.kOk;
                            }
                         }
                      }
@@ -404,7 +404,7 @@ namespace Jalranix.BrxData
                            if (foundElem != null)
                            {
                               element = foundElem;
-                              return ResultStatus.SUCCESS;
+                              return ResultStatus.kOk;
                            }
                         }
                      }
@@ -446,7 +446,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -491,7 +491,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -536,7 +536,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -581,7 +581,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -626,7 +626,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -638,7 +638,7 @@ namespace Jalranix.BrxData
             }
          }
 
-         return ResultStatus.KEY_NOT_FOUND;
+         return ResultStatus.kNotFound;
 		}
 
       //!< Get the quantity data with the given Id from the appropriate array
@@ -651,10 +651,10 @@ namespace Jalranix.BrxData
 			quantityData = element;
 			if (element == null)
 			{
-				return ResultStatus.KEY_NOT_FOUND;
+				return ResultStatus.kNotFound;
 			}
 
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
       //!< Get whether or not a specific quantity data object is stored for the given Revit element
@@ -666,7 +666,7 @@ namespace Jalranix.BrxData
 			// throw.
 			if (elemId == null)
 			{
-				return ResultStatus.INVALID_INPUT;
+				return ResultStatus.kInvalidInput;
 			}
 
 			BrxQuantityElementBaseData element = mQuantityDataArraySortByElementId.getAt(elemId.IntegerValue, ref insertIndex) as BrxQuantityElementBaseData;
@@ -674,10 +674,10 @@ namespace Jalranix.BrxData
 			quantityData = element;
 			if (element == null)
 			{
-				return ResultStatus.KEY_NOT_FOUND;
+				return ResultStatus.kNotFound;
 			}
 
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
       //!< Get the data array of wall types

@@ -61,7 +61,7 @@ namespace Jalranix.BrxData
 
         public override object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.kDefault)
+            if (newDataType == NewDataType.kNewInstance)
                 return new BrxBuildingbookCategoryAssignmentData();
             return createInstance();
         }
@@ -79,7 +79,7 @@ namespace Jalranix.BrxData
 
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData configuration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
-            BrxUtils.BrxCacheManager.registerObject(type, createNew(NewDataType.kDefault));
+            BrxUtils.BrxCacheManager.registerObject(type, createNew(NewDataType.kNewInstance));
             if (registerContextData != null && registerContextData.InternationalizationManager != null)
                 registerContextData.InternationalizationManager.registerQuantityData(type);
 
@@ -87,7 +87,7 @@ namespace Jalranix.BrxData
 
             if (configuration != null)
             {
-                configuration.addField(BuildingBookStandard.kDefault, Fields.kBbiFieldCategoryAssignmentArrayArray);
+                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiFieldCategoryAssignmentArrayArray);
             }
 
             registerFields();
@@ -102,19 +102,19 @@ namespace Jalranix.BrxData
 
         public static ResultStatus registerFields()
         {
-            ResultStatus res = ResultStatus.kSuccess;
+            ResultStatus res = ResultStatus.kOk;
 
             BrxFieldsManager fieldManager = BrxFieldsManager.instance();
             if (null == fieldManager)
             {
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
             }
 
             // create the group data
             BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
             if (groupData != null)
             {
-                groupData.Name.set("FieldGroupBbiCategoryAssignmentArray", true, Modules.kGlobal, Culture.kDefault);
+                groupData.Name.set("FieldGroupBbiCategoryAssignmentArray", true, Modules.kBrxBase, Culture.kInvalid);
                 groupData.Index = 0;
                 groupData.TreeLevels = 0; // don't show this group in the UI tree
 
@@ -144,7 +144,7 @@ namespace Jalranix.BrxData
             if (null == result)
                 return null;
 
-            result.createFields((int)BuildingBookStandard.kDefault);
+            result.createFields((int)BuildingBookStandard.kInternational);
 
             // Without the list field the instance is unusable, so null is returned instead of a
             // half-built object.
@@ -213,14 +213,14 @@ namespace Jalranix.BrxData
             pCategoryAssignmentArrayArray = null;
 
             if (contextData == null)
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
 
             BrxIntInfoSortedArray pBrxIntInfoSortedArray = contextData.CategoryAssignmentMap;
             if (null == pBrxIntInfoSortedArray)
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
 
             if (null == pBuildingBookCategoryAssignmentData)
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
 
             // get data from project
             ResultStatus sts = pBuildingBookCategoryAssignmentData.getDataFromProject();
@@ -257,7 +257,7 @@ namespace Jalranix.BrxData
 
             BrxElementIdArray pOpeningIds = contextData.OpeningIds;
             if (null == pOpeningIds)
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
             // Goes backwards so that removeAt(i) does not shift elements not yet visited.
             for (int i = pOpeningIds.Size - 1; i >= 0; --i)
             {

@@ -121,7 +121,7 @@ namespace Jalranix.BrxData
         public Jalranix.BrxEnums.ResultStatus addInsertCacheData(BrxCacheBasicCeilingInsertData insertData)
         {
             mInserts.Add(insertData);
-            return Jalranix.BrxEnums.ResultStatus.eSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         public BrxCacheBasicCeilingInsertData getInsertCacheData(Autodesk.Revit.DB.ElementId elemId)

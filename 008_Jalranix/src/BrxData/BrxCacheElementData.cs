@@ -88,7 +88,7 @@ namespace Jalranix.BrxData
       mSolid = pSolid;
       bBodyInitialized = true;
 
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     public BrxElementId ElementId

@@ -64,26 +64,26 @@ namespace Jalranix.BrxData
         {
             var calculationContext = BrxBuildingBookManager.instance().CalculationContextData;
             if (calculationContext == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (elemType != null)
                 elemTypeId = elemType.Id;
 
             if (elemTypeId == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             cacheElementTypeData = calculationContext.getElementCacheData(elemTypeId, 
                 BrxBuildingBookCalculationContextData.ECacheDataType.kElement) as BrxCacheElementTypeData;
 
             if (cacheElementTypeData != null)
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
 
             if (!bCreateIfNotExist)
-                return ResultStatus.NotFound;
+                return ResultStatus.kNotFound;
 
             cacheElementTypeData = new BrxCacheElementTypeData();
             if (cacheElementTypeData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             // The record is registered before the layers are read. If the type cannot be resolved
             // afterwards, an empty record stays cached even though Failed is returned.
@@ -95,7 +95,7 @@ namespace Jalranix.BrxData
             {
                 elemType = BrxElementId.getElement(elemTypeId) as HostObjAttributes;
                 if (elemType == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
             }
 
             // Types without a compound structure get a record with no layers, and the call still
@@ -128,7 +128,7 @@ namespace Jalranix.BrxData
                     }
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public BrxCacheTypeLayerDataArray TypeLayers => mTypeLayers;

@@ -125,13 +125,13 @@ namespace Jalranix.BrxData
         {
             if (elemId == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eBadParameter;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             var dataTM = mElementTypeData; // type
             if (dataTM == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eBadParameter;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             return dataTM.TypeLayers.findLayerByMaterial(elemId, ref index);
         }
@@ -143,7 +143,7 @@ namespace Jalranix.BrxData
         public Jalranix.BrxEnums.ResultStatus addInsertCacheData(BrxCacheInsertData insertData)
         {
             mInserts.Add(insertData);
-            return Jalranix.BrxEnums.ResultStatus.eSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         public BrxCacheInsertData getInsertCacheData(Autodesk.Revit.DB.ElementId elemId)

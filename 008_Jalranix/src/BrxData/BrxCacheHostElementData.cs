@@ -19,7 +19,7 @@ namespace Jalranix.BrxData
       // readonly and shared with callers of the property.
       mSolidWithoutSubtractions.op_Assign(pSolid);
 
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     public BrxSolid SolidWithoutSubtractions

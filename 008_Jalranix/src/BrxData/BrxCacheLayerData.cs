@@ -66,7 +66,7 @@ namespace Jalranix.BrxData
                     {
                         // A union that comes back invalid is dropped, and the solid built so far
                         // is kept. The result can then miss that part's volume.
-                        Jalranix.BrxGeometry.BrxSolid solid = mSolidWithoutSubstraction.boolOper(cachePartData.SolidWithoutSubstraction, Jalranix.BrxEnums.BrxBoolOperType.kBoolUnion);
+                        Jalranix.BrxGeometry.BrxSolid solid = mSolidWithoutSubstraction.boolOper(cachePartData.SolidWithoutSubstraction, Jalranix.BrxEnums.BrxBoolOperType.kBoolOperUnite);
                         if (Jalranix.BrxGeometry.BrxSolid.isValid(solid))
                             mSolidWithoutSubstraction = solid;
 
@@ -86,14 +86,14 @@ namespace Jalranix.BrxData
                     else if( cachePartData.Solid != null)
                     {
                         Jalranix.BrxGeometry.BrxSolid solid = mSolid.boolOper(cachePartData.Solid, 
-                            Jalranix.BrxEnums.BrxBoolOperType.kBoolUnion);
+                            Jalranix.BrxEnums.BrxBoolOperType.kBoolOperUnite);
                         if (Jalranix.BrxGeometry.BrxSolid.isValid(solid))
                             mSolid = solid;
                     }
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -104,10 +104,10 @@ namespace Jalranix.BrxData
         public ResultStatus addWallWrapGeometry(ref BrxSolid solidHalfLayer)
         {
             if (solidHalfLayer == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (mWallWrapDataArray.Count == 0)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             for (int i = 0; i < mWallWrapDataArray.Count; i++)
             {
@@ -116,9 +116,9 @@ namespace Jalranix.BrxData
                     continue;
 
                 if (BrxSolid.isValid(wrapData.mHalfCutSolid))
-                    solidHalfLayer = solidHalfLayer.boolOper(wrapData.mHalfCutSolid, BrxBoolOperType.kBoolIntersection);
+                    solidHalfLayer = solidHalfLayer.boolOper(wrapData.mHalfCutSolid, BrxBoolOperType.kBoolOperIntersect);
             }
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -132,16 +132,16 @@ namespace Jalranix.BrxData
             List<Autodesk.Revit.DB.FaceArray> faceArrArray)
         {
             if (solidHalfLayer == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (quantityElementBaseData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (faceArrArray == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (mWallWrapDataArray.Count == 0)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             for (int i = 0; i < mWallWrapDataArray.Count; i++)
             {
@@ -190,7 +190,7 @@ namespace Jalranix.BrxData
                     faceArrArray.Add(oFaceArray);
                 }
             }
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
 
@@ -205,29 +205,29 @@ namespace Jalranix.BrxData
             Autodesk.Revit.DB.CurveArrArray curveArrArray)
         {
             if (cacheWallData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (quantityElementBaseData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (cacheWallData.Layers.Count <= 0)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             // An index outside the layer list is not an error here: eOk is returned and nothing is
             // added.
             if (nLayerIndex < 0 || nLayerIndex >= cacheWallData.Layers.Count)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             // Every membrane query reads the current calculation type from the global
             // building-book manager. If it is missing, eNullPtr is returned before any geometry
             // work.
             BrxBuildingBookCalculationContextData oCalculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (oCalculationContextData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             BrxBuildingBookCalculationTypeData oCalculationTypeData = oCalculationContextData.CurrentCalculationType;
             if (oCalculationTypeData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             // Search outward for the nearest layer that is not a membrane and has parts. Membrane
             // layers between them are ignored, so stacked membranes share the same neighbours.
@@ -272,7 +272,7 @@ namespace Jalranix.BrxData
             }
 
             if (previousLayerWithWall == null && nextLayerWithWall == null)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             Jalranix.BrxGeometry.BrxSolid intersectionSolid;
             // The outer neighbour is the union of all its parts, without subtractions. With no
@@ -286,7 +286,7 @@ namespace Jalranix.BrxData
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
                     intersectionSolid = intersectionSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolUnion);
+                        BrxBoolOperType.kBoolOperUnite);
                 }
             }
             else
@@ -300,7 +300,7 @@ namespace Jalranix.BrxData
                 {
                     BrxCachePartDataArray parts = nextLayerWithWall.mParts;
                     innerSolid = innerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolUnion);
+                        BrxBoolOperType.kBoolOperUnite);
                 }
             }
             else
@@ -344,7 +344,7 @@ namespace Jalranix.BrxData
                     {
                         yCurve1 = oCurveArrArray.get_Item(0).get_Item(i);
                         if (yCurve1 != null &&
-                            BrxGeometryUtils.isCurvesCollinear(yCurve0, yCurve1, ref linesCollinear) == ResultStatus.eOk &&
+                            BrxGeometryUtils.isCurvesCollinear(yCurve0, yCurve1, ref linesCollinear) == ResultStatus.kOk &&
                             !linesCollinear)
                             break;
                     }
@@ -369,11 +369,11 @@ namespace Jalranix.BrxData
             // which face is more priority than the other one.
             Autodesk.Revit.DB.WallType oWallType = BrxElementId.getElement(cacheWallData.Element.GetTypeId()) as Autodesk.Revit.DB.WallType;
             if (oWallType == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             Autodesk.Revit.DB.CompoundStructure oCompoundStructure = oWallType.GetCompoundStructure();
             if (oCompoundStructure == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             Autodesk.Revit.DB.XYZ offsetPoint = null;
             BrxPlane inPlane = null;
@@ -404,18 +404,18 @@ namespace Jalranix.BrxData
                 // of the curve is used for the whole test.
                 Autodesk.Revit.DB.Transform transform = wallLocationCurve.ComputeDerivatives(0.5, true);
                 if (transform == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 Autodesk.Revit.DB.Wall wall = cacheWallData.Element as Autodesk.Revit.DB.Wall;
                 if (wall == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 // Tangent × Z gives a horizontal direction across the wall. The flip state picks
                 // which side counts as inward, so offsetPoint moves with the wall's orientation.
                 double dFlippedFactor = wall.Flipped ? 1.0 : -1.0;
                 Autodesk.Revit.DB.XYZ inwardNormal = dFlippedFactor * transform.BasisX.CrossProduct(Autodesk.Revit.DB.XYZ.BasisZ).Normalize();
                 if (inwardNormal == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 // offsetPoint lies on the plane of this layer's boundary. Below, a touching face
                 // whose plane contains this point counts as inside, and it is skipped.
@@ -477,8 +477,8 @@ namespace Jalranix.BrxData
                     // if the layer does not have previous layer or next layer, this is the end of the wall, need to check vertical plane
                     if( (previousLayerWithWall == null || nextLayerWithWall == null) &&
                         (
-                        (BrxUtil.compare(grossUpNormal, Autodesk.Revit.DB.XYZ.BasisZ) == CompareStatus.kEqual ||
-                        BrxUtil.compare(grossUpNormal, -Autodesk.Revit.DB.XYZ.BasisZ) == CompareStatus.kEqual) &&
+                        (BrxUtil.compare(grossUpNormal, Autodesk.Revit.DB.XYZ.BasisZ) == CompareStatus.kEquals ||
+                        BrxUtil.compare(grossUpNormal, -Autodesk.Revit.DB.XYZ.BasisZ) == CompareStatus.kEquals) &&
                         (yReferenceCurve.GetEndPoint(0).Z > wallBox.Max.Z - 1e-06 || 
                         yReferenceCurve.GetEndPoint(0).Z < wallBox.Min.Z + 1e-06))
                         )
@@ -490,7 +490,7 @@ namespace Jalranix.BrxData
                         // Projecting offsetPoint onto the face plane and getting the same point
                         // back means the face lies on the layer boundary seen from the core. Such
                         // a face is neither collected nor added to dArea.
-                        if (BrxUtil.compare(oInPlane.project(offsetPoint), offsetPoint) == CompareStatus.kEqual)
+                        if (BrxUtil.compare(oInPlane.project(offsetPoint), offsetPoint) == CompareStatus.kEquals)
                         {
                             bInside = true;
                         }
@@ -568,7 +568,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus getFloorFacesForMembrane(
@@ -579,27 +579,27 @@ namespace Jalranix.BrxData
             Autodesk.Revit.DB.CurveArrArray curveArrArray)
         {
             if (cacheFloorData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (quantityElementBaseData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (cacheFloorData.Layers.Count <= 0)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             if (nLayerIndex < 0 || nLayerIndex >= cacheFloorData.Layers.Count)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             BrxCacheLayerData previousLayerWithWall = null;
             BrxCacheLayerData nextLayerWithWall = null;
 
             BrxBuildingBookCalculationContextData oCalculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (oCalculationContextData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             BrxBuildingBookCalculationTypeData oCalculationTypeData = oCalculationContextData.CurrentCalculationType;
             if (oCalculationTypeData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             for (int i = nLayerIndex - 1; i >= 0; --i)
             {
@@ -643,14 +643,14 @@ namespace Jalranix.BrxData
             {
                 // If no previous and no next layer
                 if (nextLayerWithWall == null)
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
 
                 // No previous layer, first layer, enclosed by air
                 if (BrxSolid.isValid(cacheFloorData.SolidWithoutSubtractions))
                 {
                     Autodesk.Revit.DB.Floor floor = cacheFloorData.Element as Autodesk.Revit.DB.Floor;
                     if (floor == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     Autodesk.Revit.DB.XYZ pointInside = cacheFloorData.SolidWithoutSubtractions.getPointInsideSolid();
                     // The bottom face is found by projecting an interior point vertically onto the
@@ -659,11 +659,11 @@ namespace Jalranix.BrxData
                     // point.
                     Autodesk.Revit.DB.XYZ projectedPoint = floor.GetVerticalProjectionPoint(pointInside, Autodesk.Revit.DB.FloorFace.Bottom);
                     if (projectedPoint == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     Autodesk.Revit.DB.XYZ normalDir = floor.GetNormalAtVerticalProjectionPoint(pointInside, Autodesk.Revit.DB.FloorFace.Bottom);
                     if (normalDir == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     if (quantityElementBaseData.Faces == null)
                     {
@@ -674,7 +674,7 @@ namespace Jalranix.BrxData
 
                     Autodesk.Revit.DB.FaceArray faceArray = cacheFloorData.SolidWithoutSubtractions.getFaceArray();
                     if (faceArray == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     foreach (Autodesk.Revit.DB.Face face in faceArray)
                     {
@@ -693,7 +693,7 @@ namespace Jalranix.BrxData
                             // Zero projection distance means the face contains the projected
                             // point. This rejects other parallel faces of the solid, such as steps
                             // or the opposite side.
-                            if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEqual)
+                            if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEquals)
                                 continue;
 
                             BrxFaceData faceData = new BrxFaceData();
@@ -709,7 +709,7 @@ namespace Jalranix.BrxData
                     }
                     // The air-enclosed branches return once all matching faces are added. They
                     // never reach the touching-face computation below.
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
                 }
             } 
             // No next layer, last layer, enclosed by air
@@ -717,16 +717,16 @@ namespace Jalranix.BrxData
             {
                 Autodesk.Revit.DB.Floor floor = cacheFloorData.Element as Autodesk.Revit.DB.Floor;
                 if (floor == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 Autodesk.Revit.DB.XYZ pointInside = cacheFloorData.SolidWithoutSubtractions.getPointInsideSolid();
                 Autodesk.Revit.DB.XYZ projectedPoint = floor.GetVerticalProjectionPoint(pointInside, Autodesk.Revit.DB.FloorFace.Top);
                 if (projectedPoint == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 Autodesk.Revit.DB.XYZ normalDir = floor.GetNormalAtVerticalProjectionPoint(pointInside, Autodesk.Revit.DB.FloorFace.Top);
                 if (normalDir == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 if (quantityElementBaseData.Faces == null)
                 {
@@ -737,7 +737,7 @@ namespace Jalranix.BrxData
 
                 Autodesk.Revit.DB.FaceArray faceArray = cacheFloorData.SolidWithoutSubtractions.getFaceArray();
                 if (faceArray == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 foreach (Autodesk.Revit.DB.Face face in faceArray)
                 {
@@ -751,7 +751,7 @@ namespace Jalranix.BrxData
                         if (result == null)
                             continue;
 
-                        if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEqual)
+                        if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEquals)
                             continue;
 
                         BrxFaceData faceData = new BrxFaceData();
@@ -765,7 +765,7 @@ namespace Jalranix.BrxData
                         oStatus = BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref curveArrArray);
                     }
                 }
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             // Manage solids to take into account any area to substract. The substraction factor from other material doesn't
@@ -778,7 +778,7 @@ namespace Jalranix.BrxData
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
                     inverseInnerSolid = inverseInnerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolUnion);
+                        BrxBoolOperType.kBoolOperUnite);
                 }
             }
             else
@@ -792,7 +792,7 @@ namespace Jalranix.BrxData
                 {
                     BrxCachePartDataArray parts = nextLayerWithWall.mParts;
                     innerSolid = innerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolUnion);
+                        BrxBoolOperType.kBoolOperUnite);
                 }
             }
             else
@@ -803,7 +803,7 @@ namespace Jalranix.BrxData
             quantityElementBaseData.addTouchingFaces(inverseInnerSolid, innerSolid,
                 // In new system, the aera is now corrected with the visibility of the area
                 EFaceType.kElementSlice, ref dSurface, curveArrArray);
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -819,30 +819,30 @@ namespace Jalranix.BrxData
             Autodesk.Revit.DB.CurveArrArray curveArrArray)
         {
             if (cacheFloorData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (insertSolid == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (quantityElementBaseData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (cacheFloorData.Layers.Count <= 0)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             if (nLayerIndex < 0 || nLayerIndex >= cacheFloorData.Layers.Count)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             BrxCacheLayerData previousLayerWithWall = null;
             BrxCacheLayerData nextLayerWithWall = null;
 
             BrxBuildingBookCalculationContextData oCalculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (oCalculationContextData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             BrxBuildingBookCalculationTypeData oCalculationTypeData = oCalculationContextData.CurrentCalculationType;
             if (oCalculationTypeData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             for (int i = nLayerIndex - 1; i >= 0; --i)
             {
@@ -884,7 +884,7 @@ namespace Jalranix.BrxData
             {
                 // If no previous and no next layer
                 if (nextLayerWithWall == null)
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
 
                 // No previous layer, first layer, enclosed by air
                 if (BrxSolid.isValid(insertSolid))
@@ -896,27 +896,27 @@ namespace Jalranix.BrxData
                     for (int i = 1; i < nextLayerWithWall.mParts.Count; ++i)
                     {
                         solid = solid.boolOper(nextLayerWithWall.mParts[i].SolidWithoutSubstraction,
-                            BrxBoolOperType.kBoolUnion);
+                            BrxBoolOperType.kBoolOperUnite);
                     }
                     // The inner neighbour minus the insert gives the region around the sub-area.
                     // If the subtraction yields an invalid solid, the insert solid itself is
                     // searched for faces.
-                    solid = solid.boolOper(insertSolid, BrxBoolOperType.kBoolSubtraction);
+                    solid = solid.boolOper(insertSolid, BrxBoolOperType.kBoolOperSubtract);
                     if (!BrxSolid.isValid(solid))
                         solid = insertSolid;
 
                     Autodesk.Revit.DB.Floor floor = cacheFloorData.Element as Autodesk.Revit.DB.Floor;
                     if (floor == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     Autodesk.Revit.DB.XYZ pointInside = solid.getPointInsideSolid();
                     Autodesk.Revit.DB.XYZ projectedPoint = floor.GetVerticalProjectionPoint(pointInside, Autodesk.Revit.DB.FloorFace.Bottom);
                     if (projectedPoint == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     Autodesk.Revit.DB.XYZ normalDir = floor.GetNormalAtVerticalProjectionPoint(pointInside, Autodesk.Revit.DB.FloorFace.Bottom);
                     if (normalDir == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     if (quantityElementBaseData.Faces == null)
                     {
@@ -927,7 +927,7 @@ namespace Jalranix.BrxData
 
                     Autodesk.Revit.DB.FaceArray faceArray = solid.getFaceArray();
                     if (faceArray == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     foreach (Autodesk.Revit.DB.Face face in faceArray)
                     {
@@ -941,7 +941,7 @@ namespace Jalranix.BrxData
                             if (result == null)
                                 continue;
 
-                            if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEqual)
+                            if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEquals)
                                 continue;
 
                             BrxFaceData faceData = new BrxFaceData();
@@ -956,7 +956,7 @@ namespace Jalranix.BrxData
                             oStatus = BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref curveArrArray);
                         }
                     }
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
                 }
             }
             // No next layer, last layer, enclosed by air
@@ -968,24 +968,24 @@ namespace Jalranix.BrxData
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
                     solid = solid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolUnion);
+                        BrxBoolOperType.kBoolOperUnite);
                 }
-                solid = solid.boolOper(insertSolid, BrxBoolOperType.kBoolSubtraction);
+                solid = solid.boolOper(insertSolid, BrxBoolOperType.kBoolOperSubtract);
                 if (!BrxSolid.isValid(solid))
                     solid = insertSolid;
 
                 Autodesk.Revit.DB.Floor floor = cacheFloorData.Element as Autodesk.Revit.DB.Floor;
                 if (floor == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 Autodesk.Revit.DB.XYZ pointInside = solid.getPointInsideSolid();
                 Autodesk.Revit.DB.XYZ projectedPoint = floor.GetVerticalProjectionPoint(pointInside, Autodesk.Revit.DB.FloorFace.Top);
                 if (projectedPoint == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 Autodesk.Revit.DB.XYZ normalDir = floor.GetNormalAtVerticalProjectionPoint(pointInside, Autodesk.Revit.DB.FloorFace.Top);
                 if (normalDir == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 if (quantityElementBaseData.Faces == null)
                 {
@@ -996,7 +996,7 @@ namespace Jalranix.BrxData
 
                 Autodesk.Revit.DB.FaceArray faceArray = solid.getFaceArray();
                 if (faceArray == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 foreach (Autodesk.Revit.DB.Face face in faceArray)
                 {
@@ -1010,7 +1010,7 @@ namespace Jalranix.BrxData
                         if (result == null)
                             continue;
 
-                        if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEqual)
+                        if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEquals)
                             continue;
 
                         BrxFaceData faceData = new BrxFaceData();
@@ -1023,7 +1023,7 @@ namespace Jalranix.BrxData
                         oStatus = BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref curveArrArray);
                     }
                 }
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             // Manage solids to take into account any area to substract. The substraction factor from other material doesn't
@@ -1038,11 +1038,11 @@ namespace Jalranix.BrxData
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
                     inverseInnerSolid = 
                         inverseInnerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolUnion);
+                        BrxBoolOperType.kBoolOperUnite);
                 }
                 // The result of boolOper2 is not assigned, unlike boolOper. It is called on
                 // inverseInnerSolid itself.
-                inverseInnerSolid.boolOper2(insertSolid, BrxBoolOperType.kBoolSubtraction);
+                inverseInnerSolid.boolOper2(insertSolid, BrxBoolOperType.kBoolOperSubtract);
             }
             else
                 inverseInnerSolid = cacheFloorData.SolidWithoutSubtractions;
@@ -1057,9 +1057,9 @@ namespace Jalranix.BrxData
                     BrxCachePartDataArray parts = nextLayerWithWall.mParts;
                     innerSolid = 
                         innerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolUnion);
+                        BrxBoolOperType.kBoolOperUnite);
                 }
-                innerSolid.boolOper2(insertSolid, BrxBoolOperType.kBoolSubtraction);
+                innerSolid.boolOper2(insertSolid, BrxBoolOperType.kBoolOperSubtract);
             }
             else
                 innerSolid = cacheFloorData.SolidWithoutSubtractions;
@@ -1068,7 +1068,7 @@ namespace Jalranix.BrxData
             // kElementSlice.
             quantityElementBaseData.addTouchingFaces(inverseInnerSolid, innerSolid,
                 EFaceType.kNone, ref dSurface, curveArrArray);
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1087,27 +1087,27 @@ namespace Jalranix.BrxData
             Autodesk.Revit.DB.XYZ normalDir = null;
 
             if (cacheCeilingData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (quantityElementBaseData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (cacheCeilingData.Layers.Count <= 0)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             if (nLayerIndex < 0 || nLayerIndex >= cacheCeilingData.Layers.Count)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             BrxCacheLayerData previousLayerWithWall = null;
             BrxCacheLayerData nextLayerWithWall = null;
 
             BrxBuildingBookCalculationContextData oCalculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (oCalculationContextData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             BrxBuildingBookCalculationTypeData oCalculationTypeData = oCalculationContextData.CurrentCalculationType;
             if (oCalculationTypeData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             for (int i = nLayerIndex - 1; i >= 0; --i)
             {
@@ -1149,7 +1149,7 @@ namespace Jalranix.BrxData
             {
                 // If no previous and no next layer
                 if (nextLayerWithWall == null)
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
 
                 // No previous layer, first layer, enclosed by air
                 if (BrxSolid.isValid(cacheCeilingData.SolidWithoutSubtractions))
@@ -1157,7 +1157,7 @@ namespace Jalranix.BrxData
                     // The element must still be a Ceiling, although only the cached solid is used
                     // afterwards.
                     if (cacheCeilingData.Element as Autodesk.Revit.DB.Ceiling == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     Autodesk.Revit.DB.XYZ pointInside = cacheCeilingData.SolidWithoutSubtractions.getPointInsideSolid();
 
@@ -1168,9 +1168,9 @@ namespace Jalranix.BrxData
                     cacheCeilingData.SolidWithoutSubtractions.getVerticalProjection(true,
                         pointInside, ref projectedPoint, ref normalDir);
                     if (projectedPoint == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
                     if (normalDir == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     if (quantityElementBaseData.Faces == null)
                     {
@@ -1181,7 +1181,7 @@ namespace Jalranix.BrxData
 
                     Autodesk.Revit.DB.FaceArray faceArray = cacheCeilingData.SolidWithoutSubtractions.getFaceArray();
                     if (faceArray == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     foreach (Autodesk.Revit.DB.Face face in faceArray)
                     {
@@ -1195,7 +1195,7 @@ namespace Jalranix.BrxData
                             if (result == null)
                                 continue;
 
-                            if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEqual)
+                            if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEquals)
                                 continue;
 
                             BrxFaceData faceData = new BrxFaceData();
@@ -1209,14 +1209,14 @@ namespace Jalranix.BrxData
                             oStatus = BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref curveArrArray);
                         }
                     }
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
                 }
             }
             // No next layer, last layer, enclosed by air
             else if (nextLayerWithWall == null && BrxSolid.isValid(cacheCeilingData.SolidWithoutSubtractions))
             {
                 if (cacheCeilingData.Element as Autodesk.Revit.DB.Ceiling == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 Autodesk.Revit.DB.XYZ pointInside = cacheCeilingData.SolidWithoutSubtractions.getPointInsideSolid();
 
@@ -1225,9 +1225,9 @@ namespace Jalranix.BrxData
                 cacheCeilingData.SolidWithoutSubtractions.getVerticalProjection(false,
                     pointInside, ref projectedPoint, ref normalDir);
                 if (projectedPoint == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
                 if (normalDir == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 if (quantityElementBaseData.Faces == null)
                 {
@@ -1238,7 +1238,7 @@ namespace Jalranix.BrxData
 
                 Autodesk.Revit.DB.FaceArray faceArray = cacheCeilingData.SolidWithoutSubtractions.getFaceArray();
                 if (faceArray == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 foreach (Autodesk.Revit.DB.Face face in faceArray)
                 {
@@ -1252,7 +1252,7 @@ namespace Jalranix.BrxData
                         if (result == null)
                             continue;
 
-                        if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEqual)
+                        if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEquals)
                             continue;
 
                         BrxFaceData faceData = new BrxFaceData();
@@ -1266,7 +1266,7 @@ namespace Jalranix.BrxData
                         oStatus = BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref curveArrArray);
                     }
                 }
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             // Manage solids to take into account any area to substract. The substraction factor from other material doesn't
@@ -1279,7 +1279,7 @@ namespace Jalranix.BrxData
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
                     inverseInnerSolid = inverseInnerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolUnion);
+                        BrxBoolOperType.kBoolOperUnite);
                 }
             }
             else
@@ -1293,7 +1293,7 @@ namespace Jalranix.BrxData
                 {
                     BrxCachePartDataArray parts = nextLayerWithWall.mParts;
                     innerSolid = innerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolUnion);
+                        BrxBoolOperType.kBoolOperUnite);
                 }
             }
             else
@@ -1301,7 +1301,7 @@ namespace Jalranix.BrxData
 
             quantityElementBaseData.addTouchingFaces(inverseInnerSolid, innerSolid, 
                 EFaceType.kElementSlice, ref dSurface, curveArrArray);
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1320,27 +1320,27 @@ namespace Jalranix.BrxData
             BrxCacheLayerData nextLayerWithWall = null;
 
             if (cacheCeilingData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (insertSolid == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (quantityElementBaseData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             if (cacheCeilingData.Layers.Count <= 0)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             if (nLayerIndex < 0 || nLayerIndex >= cacheCeilingData.Layers.Count)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             BrxBuildingBookCalculationContextData oCalculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (oCalculationContextData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             BrxBuildingBookCalculationTypeData oCalculationTypeData = oCalculationContextData.CurrentCalculationType;
             if (oCalculationTypeData == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             for (int i = nLayerIndex - 1; i >= 0; --i)
             {
@@ -1382,7 +1382,7 @@ namespace Jalranix.BrxData
             {
                 // If no previous and no next layer
                 if (nextLayerWithWall == null)
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
 
                 // No previous layer, first layer, enclosed by air
                 if (BrxSolid.isValid(insertSolid))
@@ -1392,14 +1392,14 @@ namespace Jalranix.BrxData
                     for (int i = 1; i < nextLayerWithWall.mParts.Count; ++i)
                     {
                         solid = solid.boolOper(nextLayerWithWall.mParts[i].SolidWithoutSubstraction,
-                            BrxBoolOperType.kBoolUnion);
+                            BrxBoolOperType.kBoolOperUnite);
                     }
-                    solid = solid.boolOper(insertSolid, BrxBoolOperType.kBoolSubtraction);
+                    solid = solid.boolOper(insertSolid, BrxBoolOperType.kBoolOperSubtract);
                     if (!BrxSolid.isValid(solid))
                         solid = insertSolid;
 
                     if (cacheCeilingData.Element as Autodesk.Revit.DB.Ceiling == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     Autodesk.Revit.DB.XYZ pointInside = solid.getPointInsideSolid();
 
@@ -1409,9 +1409,9 @@ namespace Jalranix.BrxData
                     // ceiling solid, so the two must overlap vertically.
                     cacheCeilingData.SolidWithoutSubtractions.getVerticalProjection(true, pointInside, ref projectedPoint, ref normalDir);
                     if (projectedPoint == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
                     if (normalDir == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     if (quantityElementBaseData.Faces == null)
                     {
@@ -1422,7 +1422,7 @@ namespace Jalranix.BrxData
 
                     Autodesk.Revit.DB.FaceArray faceArray = solid.getFaceArray();
                     if (faceArray == null)
-                        return ResultStatus.eNullPtr;
+                        return ResultStatus.kNullReference;
 
                     foreach (Autodesk.Revit.DB.Face face in faceArray)
                     {
@@ -1436,7 +1436,7 @@ namespace Jalranix.BrxData
                             if (result == null)
                                 continue;
 
-                            if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEqual)
+                            if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEquals)
                                 continue;
                             BrxFaceData faceData = new BrxFaceData();
                             if (faceData == null)
@@ -1448,7 +1448,7 @@ namespace Jalranix.BrxData
                             oStatus = BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref curveArrArray);
                         }
                     }
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
                 }
             }
             // No next layer, last layer, enclosed by air
@@ -1460,14 +1460,14 @@ namespace Jalranix.BrxData
                 {
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
                     solid = solid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolUnion);
+                        BrxBoolOperType.kBoolOperUnite);
                 }
-                solid = solid.boolOper(insertSolid, BrxBoolOperType.kBoolSubtraction);
+                solid = solid.boolOper(insertSolid, BrxBoolOperType.kBoolOperSubtract);
                 if (!BrxSolid.isValid(solid))
                     solid = insertSolid;
 
                 if (cacheCeilingData.Element as Autodesk.Revit.DB.Ceiling == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 Autodesk.Revit.DB.XYZ pointInside = solid.getPointInsideSolid();
 
@@ -1475,9 +1475,9 @@ namespace Jalranix.BrxData
                 Autodesk.Revit.DB.XYZ normalDir = null;
                 cacheCeilingData.SolidWithoutSubtractions.getVerticalProjection(false, pointInside, ref projectedPoint, ref normalDir);
                 if (projectedPoint == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
                 if (normalDir == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 if (quantityElementBaseData.Faces == null)
                 {
@@ -1488,7 +1488,7 @@ namespace Jalranix.BrxData
 
                 Autodesk.Revit.DB.FaceArray faceArray = solid.getFaceArray();
                 if (faceArray == null)
-                    return ResultStatus.eNullPtr;
+                    return ResultStatus.kNullReference;
 
                 foreach (Autodesk.Revit.DB.Face face in faceArray)
                 {
@@ -1502,7 +1502,7 @@ namespace Jalranix.BrxData
                         if (result == null)
                             continue;
 
-                        if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEqual)
+                        if (BrxUtilDb.compare(result.Distance, 0.0) != CompareStatus.kEquals)
                             continue;
                         BrxFaceData faceData = new BrxFaceData();
                         if (faceData == null)
@@ -1514,7 +1514,7 @@ namespace Jalranix.BrxData
                         oStatus = BrxUtil.convertEdgeArrayArrayToCurveArrayArray(face.EdgeLoops, face, false, ref curveArrArray);
                     }
                 }
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             // Manage solids to take into account any area to substract. The substraction factor from other material doesn't
@@ -1529,9 +1529,9 @@ namespace Jalranix.BrxData
                     BrxCachePartDataArray parts = previousLayerWithWall.mParts;
                     inverseInnerSolid = 
                         inverseInnerSolid.boolOper(parts[i].SolidWithoutSubstraction,
-                        BrxBoolOperType.kBoolUnion);
+                        BrxBoolOperType.kBoolOperUnite);
                 }
-                inverseInnerSolid.boolOper2(insertSolid, BrxBoolOperType.kBoolSubtraction);
+                inverseInnerSolid.boolOper2(insertSolid, BrxBoolOperType.kBoolOperSubtract);
             }
             else
                 inverseInnerSolid = cacheCeilingData.SolidWithoutSubtractions;
@@ -1544,16 +1544,16 @@ namespace Jalranix.BrxData
                 for (int i = 1; i < nextLayerWithWall.mParts.Count; ++i)
                 {
                     BrxCachePartDataArray parts = nextLayerWithWall.mParts;
-                    innerSolid = innerSolid.boolOper(parts[i].SolidWithoutSubstraction, BrxBoolOperType.kBoolUnion);
+                    innerSolid = innerSolid.boolOper(parts[i].SolidWithoutSubstraction, BrxBoolOperType.kBoolOperUnite);
                 }
-                innerSolid.boolOper2(insertSolid, BrxBoolOperType.kBoolSubtraction);
+                innerSolid.boolOper2(insertSolid, BrxBoolOperType.kBoolOperSubtract);
             }
             else
                 innerSolid = cacheCeilingData.SolidWithoutSubtractions;
 
             quantityElementBaseData.addTouchingFaces(inverseInnerSolid, innerSolid,
                 EFaceType.kNone, ref dSurface, curveArrArray);
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

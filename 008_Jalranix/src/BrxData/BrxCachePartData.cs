@@ -68,7 +68,7 @@ namespace Jalranix.BrxData
       
       if (cacheWallData == null)
       {
-        return ResultStatus.Failed; 
+        return ResultStatus.kFail; 
       }
       
       int nCount = cacheWallData.Layers.Count;
@@ -126,7 +126,7 @@ namespace Jalranix.BrxData
       }
       if (solidLayer0 == (BrxSolid) null)
       {
-        return ResultStatus.Failed; 
+        return ResultStatus.kFail; 
       }
 
       if (structure != null)
@@ -165,7 +165,7 @@ namespace Jalranix.BrxData
 
         if (mSliceCurve == (Curve) null) 
         {
-          return ResultStatus.Failed; 
+          return ResultStatus.kFail; 
         }
 
         mSolidWithoutSubstractionSliced = null;
@@ -189,7 +189,7 @@ namespace Jalranix.BrxData
 
         if (mSolidWithoutSubstractionSliced == (BrxSolid) null)
         {
-          return ResultStatus.Failed; 
+          return ResultStatus.kFail; 
         }
 
         // The curve is computed again with no tolerance, giving the exact layer boundary used to
@@ -198,7 +198,7 @@ namespace Jalranix.BrxData
 
         if (mSliceCurve == (Curve) null) 
         {
-          return ResultStatus.Failed; 
+          return ResultStatus.kFail; 
         }
 
         XYZ vec = mSliceCurve.Evaluate(0.5, true);
@@ -210,7 +210,7 @@ namespace Jalranix.BrxData
 
         if (mSliceCurve == (Curve) null) 
         {
-          return ResultStatus.Failed; 
+          return ResultStatus.kFail; 
         }
 
         mSolidWithoutSubstractionSliced.getFacesOnTopOfCurve(mSliceCurve, XYZ.BasisZ, true, false, mFacesWithoutSubstractionSliced);
@@ -233,7 +233,7 @@ namespace Jalranix.BrxData
         mSolidWithoutSubstractionSliced = solidLayer0;
       }
 
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     public BrxElementIdArray PartIds

@@ -40,7 +40,7 @@ namespace Jalranix.BrxData
       int index1 = 0;
       int count1 = this.Count;
       if (cachePartDataArrayArray == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
 
       for (; index1 < count1; ++index1)
       {
@@ -74,7 +74,7 @@ namespace Jalranix.BrxData
           cachePartDataArray.Add(brxCachePartData1);
         }
       }
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     // must define it as virtual in order for the child class to decide to override it or not

@@ -165,13 +165,13 @@ namespace Jalranix.BrxData
         {
             if (elemId == null)
             {
-                return BrxEnums.ResultStatus.kInvalidArg;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
 
             BrxCacheElementTypeData typeData = mElementTypeData;
             if (typeData == null)
             {
-                return BrxEnums.ResultStatus.kInvalidArg;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
 
             return typeData.TypeLayers.findLayerByMaterial(elemId, ref index);
@@ -182,7 +182,7 @@ namespace Jalranix.BrxData
         public BrxEnums.ResultStatus addInsertCacheData(BrxCacheInsertData insertData)
         {
             mInserts.Add(insertData);
-            return BrxEnums.ResultStatus.kSuccess;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public BrxCacheInsertData getInsertCacheData(ElementId elemId)

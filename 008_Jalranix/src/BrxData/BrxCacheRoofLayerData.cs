@@ -28,7 +28,7 @@ public class BrxCacheRoofLayerData : BrxCacheLayerData
     /// </summary>
     public ResultStatus getExteriorInteriorFaces()
     {
-        return ResultStatus.Succeeded;
+        return ResultStatus.kOk;
     }
 
     public FaceArray ExteriorFacesWS => mExteriorFacesWS;

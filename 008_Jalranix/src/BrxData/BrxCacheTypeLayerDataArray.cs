@@ -39,13 +39,13 @@ namespace Jalranix.BrxData
                     if (pData != null && pData.NewMaterialId.CompareTo(materialId) == 0)
                     {
                         index = i;
-                        return ResultStatus.Found;
+                        return ResultStatus.kFound;
                     }
 
                     i++;
                 } while (i < nElementsCount);
             }
-            return ResultStatus.NotFound;
+            return ResultStatus.kNotFound;
         }
 
         protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)

@@ -24,12 +24,12 @@ namespace Jalranix.BrxData
         {
             if (null == elem)
             {
-                return ResultStatus.InvalidArgPtr;
+                return ResultStatus.kInvalidInput;
             }
 
             if (null == elem.Category)
             {
-                return ResultStatus.InvalidArgPtr;
+                return ResultStatus.kInvalidInput;
             }
             // Order matters: an element that would satisfy several checks is stored only in the
             // first matching list.
@@ -45,7 +45,7 @@ namespace Jalranix.BrxData
             {
                 mOpenings.add(elem);
             }
-            return ResultStatus.EveOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -56,15 +56,15 @@ namespace Jalranix.BrxData
         {
             if (mbOpeningBodyInitialised)
             {
-                return ResultStatus.EveOk;
+                return ResultStatus.kOk;
             }
             mbOpeningBodyInitialised = true;
 
-            ResultStatus status = ResultStatus.EveOk;
+            ResultStatus status = ResultStatus.kOk;
 
             // The intersection result is temporary and disposed here; only the split bodies kept
             // in mOpeningBodies survive.
-            using (Jalranix.BrxGeometry.BrxSolid tempSolid = mSolidWithoutWindowsDoorsOpenings.boolOper(mSolid, Jalranix.BrxEnums.BrxBoolOperType.BOOL_INTERSECT))
+            using (Jalranix.BrxGeometry.BrxSolid tempSolid = mSolidWithoutWindowsDoorsOpenings.boolOper(mSolid, Jalranix.BrxEnums.BrxBoolOperType.kBoolOperIntersect))
             {
                 // An invalid intersection leaves the body array empty and still returns EveOk.
                 if (Jalranix.BrxGeometry.BrxSolid.isValid(tempSolid))

@@ -122,11 +122,11 @@ namespace Jalranix.BrxData
         {
             BrxCacheElementTypeData typeData;
             if (materialId == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             typeData = this.mElementTypeData;
             if (typeData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             return typeData.TypeLayers.findLayerByMaterial(materialId, ref index);
         }
@@ -136,7 +136,7 @@ namespace Jalranix.BrxData
         public ResultStatus addInsertCacheData(BrxCacheInsertData insertData)
         {
             mInserts.Add(insertData);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Returns the first insert whose id matches elemId, or null.
@@ -206,7 +206,7 @@ namespace Jalranix.BrxData
         public ResultStatus setSolidWithCrossedWallsCuts(BrxSolid pSolid)
         {
             mSolidWithCrossedWallCuts.op_Assign(pSolid);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public BrxSolid SolidWithCrossedWallCuts => mSolidWithCrossedWallCuts;

@@ -130,14 +130,14 @@ namespace Jalranix.BrxData
 		{
 			if (source == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			mRootByProject.copyFrom(source.mRootByProject, -1);
 			BrxIntArray intArray = null;
 			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref intArray);
 			if (intArray == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			int num = 0;
 			int num2 = intArray.Count;
@@ -182,7 +182,7 @@ namespace Jalranix.BrxData
 				while (num < num2);
 			}
 			mbCalculated = source.mbCalculated;
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>

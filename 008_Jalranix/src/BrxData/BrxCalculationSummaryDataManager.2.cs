@@ -16,32 +16,32 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (typeData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // An empty list returns before any node is created, so there is nothing to undo.
             if (typeData.BuildingData.CurtainWalls.size() <= 0)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
             string curtainWalls = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Reboot_CurtainWalls);
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_QuantityBuilding);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             BrxCalculationSummarySubData tempChild;
             BrxCalculationSummarySubData tempChild1;
@@ -182,9 +182,9 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[22] = null;
                 parentNode.Components.remove(tempChild);
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
-            return Jalranix.BrxEnums.ResultStatus.ResultStatus_eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -196,32 +196,32 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (typeData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // An empty list returns before any node is created, so there is nothing to undo.
             if (typeData.BuildingData.Windows.size() <= 0)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
             string windows = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Update_UndoTitle_Windows);
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_QuantityBuilding);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create windows root
             BrxCalculationSummarySubData windowsNode = new BrxCalculationSummarySubData(windows, 1);
@@ -291,9 +291,9 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[1] = null;
                 parentNode.Components.remove(windowsNode);
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
-            return Jalranix.BrxEnums.ResultStatus.ResultStatus_eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -306,29 +306,29 @@ namespace Jalranix.BrxData
         {
             if (windowsNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (windowData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             string type = null;
             BrxCalculationSummarySubData molding = null;
             BrxCalculationSummarySubData family = null;
             BrxCalculationSummarySubData covering = null;
-            Jalranix.BrxDataManagers.BrxResourceManager localizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_QuantityBuilding);
+            Jalranix.BrxDataManagers.BrxResourceManager localizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (localizeResMgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find family node for this window
             int index = 0;
@@ -350,7 +350,7 @@ namespace Jalranix.BrxData
             }
             if (family == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find type node for this window
             if (!family.Components.find(type_Localize, ref index))
@@ -367,7 +367,7 @@ namespace Jalranix.BrxData
             }
             if (molding == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find inner node for special case of windows
             windowData.getFieldValue(12, ref type);
@@ -390,7 +390,7 @@ namespace Jalranix.BrxData
             }
             if (covering == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Get data from item for calculations
             double perimeter = 0;
@@ -421,32 +421,32 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (typeData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // An empty list returns before any node is created, so there is nothing to undo.
             if (typeData.BuildingData.Doors.size() <= 0)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
             string doors = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Update_UndoTitle_Doors);
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_QuantityBuilding);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create door root
             BrxCalculationSummarySubData doorsNode = new BrxCalculationSummarySubData(doors, 1);
@@ -514,9 +514,9 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[2] = null;
                 parentNode.Components.remove(doorsNode);
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
-            return Jalranix.BrxEnums.ResultStatus.ResultStatus_eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -528,24 +528,24 @@ namespace Jalranix.BrxData
         {
             if (doorsNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (doorData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             string type = null;
             BrxCalculationSummarySubData child = null;
             BrxCalculationSummarySubData child1 = null;
             BrxCalculationSummarySubData child2 = null;
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find family node for this door
             int index = 0;
@@ -565,7 +565,7 @@ namespace Jalranix.BrxData
             }
             if (child1 == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find type node for this door
             if (!child1.Components.find(type_Localize, ref index))
@@ -582,7 +582,7 @@ namespace Jalranix.BrxData
             }
             if (child == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find inner node for special case of doors
             doorData.getFieldValue(12, ref type);
@@ -605,7 +605,7 @@ namespace Jalranix.BrxData
             }
             if (child2 == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Get data from item for calculations
             double perimeter = 0;
@@ -636,39 +636,39 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (typeData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // An empty list returns before any node is created, so there is nothing to undo.
             if (typeData.BuildingData.Openings.size() <= 0)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
             string openings = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Update_UndoTitle_Openings);
             Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData LocalizeBuildingbookFilterCategoryEnumHandleData = new Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData();
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_QuantityBuilding);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create openings root
             BrxCalculationSummarySubData openingsNode = new BrxCalculationSummarySubData(openings, 1);
             if (openingsNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             parentNode.Components.add(openingsNode);
             openingsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
@@ -748,7 +748,7 @@ namespace Jalranix.BrxData
                 Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kOpenings, ref filterCategoryPtRange);
                 if (filterCategoryPtRange == null)
                 {
-                    return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
                 for (int i = 0; i < filterCategoryPtRange.Count; ++i)
                 {
@@ -756,9 +756,9 @@ namespace Jalranix.BrxData
                     summaryData.SummaryDataByProjectPt[categoryId] = null;
                 }
                 parentNode.Components.remove(openingsNode);
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
-            return Jalranix.BrxEnums.ResultStatus.ResultStatus_eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -775,19 +775,19 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData child1 = null;
             if (openingsNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (summaryDataPt == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (openingData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // The category node is named after the localized text of the opening's category.
             string _localize = new Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData().convertEnumItemToString((int)openingData.OpeningCategory);
@@ -824,7 +824,7 @@ namespace Jalranix.BrxData
                 }
                 if (child == null)
                 {
-                    return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
                 // Create or find family-type node for curtain wall openings
                 if (openingData.OpeningCategory == EFilterCategory.kNbr)
@@ -847,7 +847,7 @@ namespace Jalranix.BrxData
                     }
                     if (child1 == null)
                     {
-                        return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                     }
                 }
             }

@@ -31,16 +31,16 @@ namespace Jalranix.BrxData
             // An empty list returns before any node is added, so parentNode is left untouched.
             if(typeData.BuildingData.CurtainSystems.size() <= 0)
             {
-                return ResultStatus.kEmpty;
+                return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
             string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_CurtainSystems);
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kStructures);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager2 == null)
             {
                 return ResultStatus.kInvalidInput;
@@ -118,9 +118,9 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[14] = null;
                 parentNode.Components.remove(brxCalculationSummarySubData);
-                return ResultStatus.kEmpty;
+                return ResultStatus.kEmptyArray;
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -215,16 +215,16 @@ namespace Jalranix.BrxData
             }
             if(typeData.BuildingData.CurtainPanels.size() <= 0)
             {
-                return ResultStatus.kEmpty;
+                return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
             string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_CurtainPanels);
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kStructures);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager2 == null)
             {
                 return ResultStatus.kInvalidInput;
@@ -286,9 +286,9 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[15] = null;
                 parentNode.Components.remove(brxCalculationSummarySubData);
-                return ResultStatus.kEmpty;
+                return ResultStatus.kEmptyArray;
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -313,7 +313,7 @@ namespace Jalranix.BrxData
             double val2 = 0.0;
             double val3 = 0.0;
             double val4 = 0.0;
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
             {
                 return ResultStatus.kInvalidInput;
@@ -442,16 +442,16 @@ namespace Jalranix.BrxData
             }
             if(typeData.BuildingData.CurtainMullions.size() <= 0)
             {
-                return ResultStatus.kEmpty;
+                return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
             string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_Mullions);
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kStructures);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager2 == null)
             {
                 return ResultStatus.kInvalidInput;
@@ -511,9 +511,9 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[16] = null;
                 parentNode.Components.remove(brxCalculationSummarySubData);
-                return ResultStatus.kEmpty;
+                return ResultStatus.kEmptyArray;
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -537,7 +537,7 @@ namespace Jalranix.BrxData
             }
             double val2 = 0.0;
             double val3 = 0.0;
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
             {
                 return ResultStatus.kInvalidInput;
@@ -643,16 +643,16 @@ namespace Jalranix.BrxData
             }
             if (typeData.BuildingData.MultiElementParts.size() <= 0)
             {
-                return ResultStatus.kEmpty;
+                return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
             string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_MultiElements);
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
             {
                 return ResultStatus.kInvalidInput;
             }
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kStructures);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
             {
                 return ResultStatus.kInvalidInput;
@@ -762,9 +762,9 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[20] = null;
                 parentNode.Components.remove(brxCalculationSummarySubData);
-                return ResultStatus.kEmpty;
+                return ResultStatus.kEmptyArray;
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -796,7 +796,7 @@ namespace Jalranix.BrxData
             }
             double val2 = 0.0;
             double val3 = 0.0;
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kRevitUi);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
             {
                 return ResultStatus.kInvalidInput;

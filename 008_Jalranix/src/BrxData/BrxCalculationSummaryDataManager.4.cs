@@ -26,21 +26,21 @@ namespace Jalranix.BrxData
         )
         {
             if (summaryData == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (parentNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (typeData == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // An empty floor list returns before any node is created, so parentNode and slot 4 are
             // never touched.
             if (typeData.BuildingData.Floors.size() <= 0) {
-                return ResultStatus.kUnavailable;
+                return ResultStatus.kNotSet;
             }
 
             BrxUiCmnStringResources.instance();
@@ -50,19 +50,19 @@ namespace Jalranix.BrxData
             );
 
             var resourceManagerEnglish = BrxResourceManagerProvider.getResourceManager(
-                Modules.kBotDefinition
+                Modules.kBuildingBookInternational
             );
 
             if (resourceManagerEnglish == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var resourceManagerBB = BrxResourceManagerProvider.getResourceManager(
-                Modules.kBuildingBookDefinition
+                Modules.kBuildingBookInternational
             );
 
             if (resourceManagerBB == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var floorsNode = new BrxCalculationSummarySubData(
@@ -244,7 +244,7 @@ namespace Jalranix.BrxData
                 summaryData.SummaryDataByProjectPt[4] = null;
                 floorsNode.Components.remove(allTypesFloorsNode);
                 parentNode.Components.remove(floorsNode);
-                return ResultStatus.kUnavailable;
+                return ResultStatus.kNotSet;
             }
 
             return ResultStatus.kOk;
@@ -263,27 +263,27 @@ namespace Jalranix.BrxData
         )
         {
             if (floorsNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (parentNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (allTypesNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (floorData == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var resourceManagerBB = BrxResourceManagerProvider.getResourceManager(
-                Modules.kBuildingBookDefinition
+                Modules.kBuildingBookInternational
             );
 
             if (resourceManagerBB == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxQuantityDataArray layersData = null;
@@ -307,7 +307,7 @@ namespace Jalranix.BrxData
             }
 
             if (typeNodeCurrent == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Counts are raised before the layer data is read. A floor whose layer array is
@@ -320,7 +320,7 @@ namespace Jalranix.BrxData
             var status = floorData.getFieldValue(1, ref layersData);
 
             if (layersData == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var ind1 = 0;
@@ -445,33 +445,33 @@ namespace Jalranix.BrxData
         )
         {
             if (structuralFramingsNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (parentNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (structuralFramingData == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxQuantityDataArray layersData = null;
 
             var resourceManagerEnglish = BrxResourceManagerProvider.getResourceManager(
-                Modules.kBotDefinition
+                Modules.kBuildingBookInternational
             );
 
             if (resourceManagerEnglish == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var resourceManagerBB = BrxResourceManagerProvider.getResourceManager(
-                Modules.kBuildingBookDefinition
+                Modules.kBuildingBookInternational
             );
 
             if (resourceManagerBB == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var familyName = structuralFramingData.getFamily();
@@ -501,7 +501,7 @@ namespace Jalranix.BrxData
             }
 
             if (framingTypeNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxCalculationSummarySubData instanceNode;
@@ -525,7 +525,7 @@ namespace Jalranix.BrxData
             }
 
             if (instanceNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             structuralFramingData.getFieldValue(
@@ -534,7 +534,7 @@ namespace Jalranix.BrxData
             );
 
             if (layersData == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var sizeOfArray = layersData.size();
@@ -606,7 +606,7 @@ namespace Jalranix.BrxData
                 if (frameMaterialNode == null) {
                     // Returning here skips the element counts at the end, while area and volume
                     // from earlier layers have already been added.
-                    return ResultStatus.kInvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 double area = 0;
@@ -684,19 +684,19 @@ namespace Jalranix.BrxData
         )
         {
             if (summaryData == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (parentNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (typeData == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (typeData.BuildingData.StructuralFramings.size() <= 0) {
-                return ResultStatus.kUnavailable;
+                return ResultStatus.kNotSet;
             }
 
             BrxUiCmnStringResources.instance();
@@ -706,19 +706,19 @@ namespace Jalranix.BrxData
             );
 
             var resourceManagerEnglish = BrxResourceManagerProvider.getResourceManager(
-                Modules.kBotDefinition
+                Modules.kBuildingBookInternational
             );
 
             if (resourceManagerEnglish == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var resourceManagerBB = BrxResourceManagerProvider.getResourceManager(
-                Modules.kBuildingBookDefinition
+                Modules.kBuildingBookInternational
             );
 
             if (resourceManagerBB == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var structuralFramingsNode = new BrxCalculationSummarySubData(
@@ -821,7 +821,7 @@ namespace Jalranix.BrxData
             if (structuralFramingsNode.Count <= 0) {
                 summaryData.SummaryDataByProjectPt[10] = null;
                 parentNode.Components.remove(structuralFramingsNode);
-                return ResultStatus.kUnavailable;
+                return ResultStatus.kNotSet;
             }
 
             return ResultStatus.kOk;
@@ -839,15 +839,15 @@ namespace Jalranix.BrxData
         )
         {
             if (beamSystemsNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (parentNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (beamSystemData == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var familyName = beamSystemData.getFamily();
@@ -871,7 +871,7 @@ namespace Jalranix.BrxData
             }
 
             if (beamSystemFamilyNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxCalculationSummarySubData beamSystemTypeNode;
@@ -891,7 +891,7 @@ namespace Jalranix.BrxData
             }
 
             if (beamSystemTypeNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             double area = 0;
@@ -925,38 +925,38 @@ namespace Jalranix.BrxData
         )
         {
             if (summaryData == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (parentNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (typeData == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var beamSystems = typeData.BuildingData.BeamSystems;
 
             // No beam systems - skip
             if (beamSystems.size() <= 0) {
-                return ResultStatus.kUnavailable;
+                return ResultStatus.kNotSet;
             }
 
             var resourceManagerEnglish = BrxResourceManagerProvider.getResourceManager(
-                Modules.kBotDefinition
+                Modules.kBuildingBookInternational
             );
 
             if (resourceManagerEnglish == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var resourceManagerBB = BrxResourceManagerProvider.getResourceManager(
-                Modules.kBuildingBookDefinition
+                Modules.kBuildingBookInternational
             );
 
             if (resourceManagerBB == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxUiCmnStringResources.instance();
@@ -1054,7 +1054,7 @@ namespace Jalranix.BrxData
             if (beamSystemsNode.Count <= 0) {
                 summaryData.SummaryDataByProjectPt[13] = null;
                 parentNode.Components.remove(beamSystemsNode);
-                return ResultStatus.kUnavailable;
+                return ResultStatus.kNotSet;
             }
 
             return ResultStatus.kOk;
@@ -1072,15 +1072,15 @@ namespace Jalranix.BrxData
         )
         {
             if (beamSystemsNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (parentNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (data == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var famName = data.getFamily();
@@ -1104,7 +1104,7 @@ namespace Jalranix.BrxData
             }
 
             if (famNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxCalculationSummarySubData typeNode;
@@ -1120,7 +1120,7 @@ namespace Jalranix.BrxData
             }
 
             if (typeNode == null) {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             double area = 0;

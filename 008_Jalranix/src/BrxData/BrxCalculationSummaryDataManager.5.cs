@@ -30,28 +30,28 @@ namespace Jalranix.BrxData
             bool bIsHidden = false;
 
             if (summaryData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (parentNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (typeData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // An empty truss array returns before any node is created, so an empty project leaves
             // no trace in the summary.
             BrxQuantityDataArray trusses = typeData.BuildingData.Trusses;
             if (trusses.size() <= 0)
-                return ResultStatus.kUnchanged;
+                return ResultStatus.kNotModified;
 
             // Get resource manager
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kData);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (resourceManager == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
-            BrxResourceManager resourceManagerDataUi = BrxResourceManagerProvider.getResourceManager(Modules.kDataUi);
+            BrxResourceManager resourceManagerDataUi = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManagerDataUi == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             BrxUiCmnStringResources.instance();
             string sCategoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrTrusses);
@@ -124,10 +124,10 @@ namespace Jalranix.BrxData
                 summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kTrusses] = null;
                 parentNode.Components.remove(trussesNode);
 
-                return ResultStatus.kUnchanged;
+                return ResultStatus.kNotModified;
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -149,21 +149,21 @@ namespace Jalranix.BrxData
             ElementId layerRefMatId = null;
 
             if (columnsNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (parentNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (columnData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // Both resource managers must be available even though this method does not use them;
             // a missing one fails the whole add.
-            if (BrxResourceManagerProvider.getResourceManager(Modules.kData) == null)
-                return ResultStatus.kFailed;
+            if (BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase) == null)
+                return ResultStatus.kFail;
 
-            if (BrxResourceManagerProvider.getResourceManager(Modules.kDataUi) == null)
-                return ResultStatus.kFailed;
+            if (BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi) == null)
+                return ResultStatus.kFail;
 
             string sFamily = columnData.getFamily();
             string sType   = columnData.getType();
@@ -188,7 +188,7 @@ namespace Jalranix.BrxData
             }
 
             if (familyNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             BrxCalculationSummarySubData typeNode;
             if (!familyNode.Components.find(sType, out iFoundIndex))
@@ -210,7 +210,7 @@ namespace Jalranix.BrxData
             }
 
             if (typeNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // Add layers
             BrxQuantityDataArray layers = null;
@@ -218,7 +218,7 @@ namespace Jalranix.BrxData
             // A column without a layer array fails before any count is taken. Family and type
             // nodes created above may remain, with zero count.
             if (layers == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             int iLayersCount = layers.size();
             // With no layers there is no area or volume to show, so those columns are switched off
@@ -274,7 +274,7 @@ namespace Jalranix.BrxData
                 }
 
                 if (layerNode == null)
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
 
                 layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kArea, out dLayerArea);
                 layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kVolume, out dLayerVolume);
@@ -336,21 +336,21 @@ namespace Jalranix.BrxData
             EFilterCategory eFilterCategory;
 
             if (summaryData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (parentNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (typeData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // Get resource manager
-            if (BrxResourceManagerProvider.getResourceManager(Modules.kData) == null)
-                return ResultStatus.kFailed;
+            if (BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase) == null)
+                return ResultStatus.kFail;
 
-            BrxResourceManager resourceManagerUi = BrxResourceManagerProvider.getResourceManager(Modules.kDataUi);
+            BrxResourceManager resourceManagerUi = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManagerUi == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (bStructuralColumn)
             {
@@ -369,7 +369,7 @@ namespace Jalranix.BrxData
 
             // A null or empty column array returns kUnchanged without creating the category node.
             if (columns == null || columns.size() <= 0)
-                return ResultStatus.kUnchanged;
+                return ResultStatus.kNotModified;
             
             //Create new category
             columnsNode = new BrxCalculationSummarySubData(sCategoryName, 1);
@@ -431,9 +431,9 @@ namespace Jalranix.BrxData
                 summaryData.SummaryDataByProjectPt[(int)eFilterCategory] = null;
                 parentNode.Components.remove(columnsNode);
 
-                return ResultStatus.kUnchanged;
+                return ResultStatus.kNotModified;
             }
-            return ResultStatus.kSucceeded;           
+            return ResultStatus.kOk;           
         }
 
         /// <summary>
@@ -446,23 +446,23 @@ namespace Jalranix.BrxData
                                                       BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (parentNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (typeData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // The category is skipped only when both ceiling arrays are empty. One non-empty array
             // is enough to build the node.
             if (typeData.BuildingData.CeilingsBasic.size() <= 0 && typeData.BuildingData.CeilingsCompound.size() <= 0)
-                return ResultStatus.kUnchanged;
+                return ResultStatus.kNotModified;
 
             // Get resource manager
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kDataUi);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             BrxUiCmnStringResources.instance();
             BrxCalculationSummarySubData generalNode = new BrxCalculationSummarySubData(BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrCeilings),1);
@@ -475,9 +475,9 @@ namespace Jalranix.BrxData
             bool bUnchanged = true;
             // The node's child list is marked unsorted before the children are added.
             generalNode.Components.IsSorted = false;
-            if (this.computeSummary(summaryData, generalNode, typeData, EFilterCategory.kCeilings_Basic) == ResultStatus.kSucceeded)
+            if (this.computeSummary(summaryData, generalNode, typeData, EFilterCategory.kCeilings_Basic) == ResultStatus.kOk)
                 bUnchanged = false;
-            if (this.computeSummary(summaryData, generalNode, typeData, EFilterCategory.kCeilings_Compound) == ResultStatus.kSucceeded)
+            if (this.computeSummary(summaryData, generalNode, typeData, EFilterCategory.kCeilings_Compound) == ResultStatus.kOk)
                 bUnchanged = false;
 
             // remove ceiling node if no ceiling basic or compound ceiling
@@ -486,10 +486,10 @@ namespace Jalranix.BrxData
                 summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings_Result] = null;
                 parentNode.Components.remove(generalNode);
 
-                return ResultStatus.kUnchanged;
+                return ResultStatus.kNotModified;
             }
 
-            return ResultStatus.kSucceeded; 
+            return ResultStatus.kOk; 
         }
 
         /// <summary>
@@ -505,18 +505,18 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData typeNode, layerNode;
 
             if (ceilingBasicData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (ceilingBasicsNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (allTypesNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // Get resource manager
-            BrxResourceManager resourceManagerDataUi = BrxResourceManagerProvider.getResourceManager(Modules.kDataUi);
+            BrxResourceManager resourceManagerDataUi = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManagerDataUi == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // Get type and create or retreive node
             string sType = ceilingBasicData.getType();
@@ -579,7 +579,7 @@ namespace Jalranix.BrxData
             }
 
             if (layerNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // Add layer node count
             layerNode.Count = layerNode.Count + 1;
@@ -604,7 +604,7 @@ namespace Jalranix.BrxData
             }
 
             if (layerNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // Add type node count
             ceilingBasicsNode.Count = ceilingBasicsNode.Count + 1;
@@ -633,31 +633,31 @@ namespace Jalranix.BrxData
                                                            BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (parentNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (typeData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (typeData.BuildingData.CeilingsBasic.size() <= 0)
-                return ResultStatus.kUnchanged;
+                return ResultStatus.kNotModified;
 
             BrxCalculationSummarySubData ceilingBasicsNode;
 
             // Get resource manager
-            BrxResourceManager resourceManagerUi = BrxResourceManagerProvider.getResourceManager(Modules.kDataUi);
+            BrxResourceManager resourceManagerUi = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManagerUi == null)
-                return ResultStatus.kFailed;            
+                return ResultStatus.kFail;            
 
             BrxCalculationSummarySubData levelNode, categoryNode, levelTypeNode, allTypesNode, sTypeNode;
             BrxBasicCeilingData ceilingData;
 
             string sLevelName, sTypeName;
-            BrxResourceManager resourceManagerData = BrxResourceManagerProvider.getResourceManager(Modules.kData);
+            BrxResourceManager resourceManagerData = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (resourceManagerData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             string sSummaryBasicCeilings = resourceManagerData.getString("FamilyCeilingBasic");
             string sSummaryAllTypes = resourceManagerUi.getString("Summary_CeilingBasic_AllTypes");
@@ -776,10 +776,10 @@ namespace Jalranix.BrxData
                 summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings_Basic] = null;
                 parentNode.Components.remove(ceilingBasicsNode);
 
-                return ResultStatus.kUnchanged;
+                return ResultStatus.kNotModified;
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -794,20 +794,20 @@ namespace Jalranix.BrxData
                                                        BrxCeilingData ceilingData)
         {
             if (ceilingsNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (parentNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (allTypesNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (ceilingData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // Get resource manager
-            if (BrxResourceManagerProvider.getResourceManager(Modules.kDataUi) == null)
-                return ResultStatus.kFailed;
+            if (BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi) == null)
+                return ResultStatus.kFail;
 
             BrxCalculationSummarySubData typeNode, layerNode;
 
@@ -825,7 +825,7 @@ namespace Jalranix.BrxData
             }
 
             if (typeNode == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // Add type node count
             ceilingsNode.Count = ceilingsNode.Count + 1;
@@ -840,7 +840,7 @@ namespace Jalranix.BrxData
             // is non-null.
             ResultStatus rStatus = ceilingData.getFieldValue(BrxCeilingData.EDataIds.kLayers, out layers);
             if (layers == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             for (int i = 0; i < layers.size(); ++i)
             {

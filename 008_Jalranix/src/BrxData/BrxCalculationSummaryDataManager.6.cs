@@ -19,30 +19,30 @@ namespace Jalranix.BrxData
         protected ResultStatus _computeCeilingCompoundSummary(BrxCalculationSummaryData summaryData, BrxCalculationSummarySubData parentNode, BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (typeData == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             // An empty ceiling list returns kNoResult before any node is created, so there is
             // nothing to remove.
             if (((BrxArray)typeData.BuildingData.CeilingsCompound).size() <= 0)
-                return ResultStatus.kNoResult;
+                return ResultStatus.kNotFound;
 
             // The string resources are initialised before any getString call in this method.
             BrxUi.BrxUiCmnStringResources.instance();
 
             string summaryText = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kBBTreeItemNameAllItems);
-            Jalranix.BrxDataManagers.BrxResourceManager catFacesResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBbmCmdCatFaces);
+            Jalranix.BrxDataManagers.BrxResourceManager catFacesResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (catFacesResMgr == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
-            Jalranix.BrxDataManagers.BrxResourceManager catDialogResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBbmCalculationSummary);
+            Jalranix.BrxDataManagers.BrxResourceManager catDialogResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (catDialogResMgr == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             // create tree node per family type.
             BrxCalculationSummarySubData ceilingCompoundsNode = new BrxCalculationSummarySubData(catFacesResMgr.getString("FamilyCeilingCompound"), 2);
@@ -157,10 +157,10 @@ namespace Jalranix.BrxData
                 summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings_Compound] = null;
                 ceilingCompoundsNode.Components.remove(allCeilingCompoundsNode);
                 parentNode.Components.remove(ceilingCompoundsNode);
-                return ResultStatus.kNoResult;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -170,22 +170,22 @@ namespace Jalranix.BrxData
         protected ResultStatus _computeRoofSummary(BrxCalculationSummaryData summaryData, BrxCalculationSummarySubData parentNode, BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (typeData == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             // The roof summary is skipped only when both the basic and the glazed roof lists are
             // empty.
             if (((BrxArray)typeData.BuildingData.RoofsBasic).size() <= 0 && ((BrxArray)typeData.BuildingData.RoofsGlazing).size() <= 0)
-                return ResultStatus.kNoResult;
+                return ResultStatus.kNotFound;
 
-            Jalranix.BrxDataManagers.BrxResourceManager catDialogResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBbmCalculationSummary);
+            Jalranix.BrxDataManagers.BrxResourceManager catDialogResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (catDialogResMgr == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             // create tree node per family type. 
             BrxUi.BrxUiCmnStringResources.instance();
@@ -201,22 +201,22 @@ namespace Jalranix.BrxData
             // therefore comes before the glazed roofs node.
             roofsNode.Components.IsSorted = false;
 
-            if (computeSummary(summaryData, roofsNode, typeData, EFilterCategory.kRoofs_Basic) != ResultStatus.kSuccess)
+            if (computeSummary(summaryData, roofsNode, typeData, EFilterCategory.kRoofs_Basic) != ResultStatus.kOk)
                 hasData = false;
 
             // Basic roofs are computed before glazed roofs. The roof node is dropped only when
             // both of them fail to produce entries. If either one succeeds, the node is kept and
             // kSuccess is returned.
-            if (computeSummary(summaryData, roofsNode, typeData, EFilterCategory.kRoofs_Glazing) != ResultStatus.kSuccess)
+            if (computeSummary(summaryData, roofsNode, typeData, EFilterCategory.kRoofs_Glazing) != ResultStatus.kOk)
             {
                 if (!hasData)
                 {
                     summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofs_Result] = null;
                     parentNode.Components.remove(roofsNode);
-                    return ResultStatus.kNoResult;
+                    return ResultStatus.kNotFound;
                 }
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
 
         }
         /// <summary>
@@ -229,20 +229,20 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData allTypesNode, BrxRoofData roofData)
         {
             if (roofsNode == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (allTypesNode == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (roofData == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
-            Jalranix.BrxDataManagers.BrxResourceManager bbCalcResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBbmCalculationSummary);
+            Jalranix.BrxDataManagers.BrxResourceManager bbCalcResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (bbCalcResMgr == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             string strType = roofData.getType();
             int index = 0;
@@ -264,7 +264,7 @@ namespace Jalranix.BrxData
                 roofsFamilyNode = roofsNode.Components.getAt(index) as BrxCalculationSummarySubData;
 
             if (roofsFamilyNode == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             // One variable receives each field in turn. Each length is added to both nodes right
             // after it is read, before the next read replaces it.
@@ -293,7 +293,7 @@ namespace Jalranix.BrxData
             ResultStatus res = roofData.getFieldValue((int)BrxRoofData.EDataMembers.kLayersList, ref entryListArray);
             // By this point the lengths and all four counts have already been added for this roof.
             // A missing layer list returns kInputError, but that work is not undone.
-            if (entryListArray == null) return ResultStatus.kInputError;
+            if (entryListArray == null) return ResultStatus.kInvalidInput;
 
             Autodesk.Revit.DB.ElementId layerTypeId = null;
             double volume = 0;
@@ -389,28 +389,28 @@ namespace Jalranix.BrxData
         protected ResultStatus _computeRoofBasicSummary(BrxCalculationSummaryData summaryData, BrxCalculationSummarySubData parentNode, BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (typeData == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (((BrxArray)typeData.BuildingData.RoofsBasic).size() <= 0)
-                return ResultStatus.kNoResult;
+                return ResultStatus.kNotFound;
 
             BrxUi.BrxUiCmnStringResources.instance();
 
             string summaryText = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kBBTreeItemNameRoof);
 
-            Jalranix.BrxDataManagers.BrxResourceManager catFacesResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBbmCmdCatFaces);
+            Jalranix.BrxDataManagers.BrxResourceManager catFacesResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (catFacesResMgr == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
-            Jalranix.BrxDataManagers.BrxResourceManager catDialogResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBbmCalculationSummary);
+            Jalranix.BrxDataManagers.BrxResourceManager catDialogResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (catDialogResMgr == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             // create tree node per family type. 
             BrxCalculationSummarySubData roofsNode = new BrxCalculationSummarySubData(catFacesResMgr.getString("FamilyRoofBasic"), 2);
@@ -526,10 +526,10 @@ namespace Jalranix.BrxData
                 summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofs_Basic] = null;
                 roofsNode.Components.remove(allRoofsBasicNode);
                 parentNode.Components.remove(roofsNode);
-                return ResultStatus.kNoResult;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -539,24 +539,24 @@ namespace Jalranix.BrxData
         protected ResultStatus _computeRoofGlazingSummary(BrxCalculationSummaryData summaryData, BrxCalculationSummarySubData parentNode, BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (typeData == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (((BrxArray)typeData.BuildingData.RoofsGlazing).size() <= 0)
-                return ResultStatus.kNoResult;
+                return ResultStatus.kNotFound;
 
-            Jalranix.BrxDataManagers.BrxResourceManager catFacesResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBbmCmdCatFaces);
+            Jalranix.BrxDataManagers.BrxResourceManager catFacesResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (catFacesResMgr == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
-            Jalranix.BrxDataManagers.BrxResourceManager catDialogResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBbmCalculationSummary);
+            Jalranix.BrxDataManagers.BrxResourceManager catDialogResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (catDialogResMgr == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             bool isComponent = false;
             string catFamily = catFacesResMgr.getString("FamilyRoofGlazing");
@@ -644,9 +644,9 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kRoofs_Glazing] = null;
                 parentNode.Components.remove(roofGlazingsNode);
-                return ResultStatus.kNoResult;
+                return ResultStatus.kNotFound;
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -657,13 +657,13 @@ namespace Jalranix.BrxData
         protected ResultStatus _addRoofGlazingData(BrxCalculationSummarySubData roofGlazingsNode, BrxCalculationSummarySubData parentNode, BrxGlazingRoofData roofGlazingData)
         {
             if (roofGlazingsNode == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             if (roofGlazingData == null)
-                return ResultStatus.kInputError;
+                return ResultStatus.kInvalidInput;
 
             string strType = roofGlazingData.getType();
             int index = 0;

@@ -18,36 +18,36 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             // An empty soffit list returns before any node is added, so the tree is left
             // untouched.
             if (typeData.BuildingData.RoofsSoffit.size() <= 0)
             {
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
             BrxUiCmnStringResources.instance();
             string roofSoffitString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kRoofSoffit);
 
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleFloorFinish);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             // Level 1 node for the category. The numbers passed as the second argument (1 to 4)
@@ -195,10 +195,10 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[7] = null;
                 parentNode.Components.remove(roofSoffitNode);
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         //------------------------------------------------------------------------------               
@@ -207,25 +207,25 @@ namespace Jalranix.BrxData
         {
             if (roofsSoffitNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (roofSoffitData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (allTypesNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             string familyAndType = roofSoffitData.getType();
@@ -247,7 +247,7 @@ namespace Jalranix.BrxData
 
             if (roofSoffitTypeNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             // The counts are raised before the layers are read. A soffit whose layer array is
@@ -267,7 +267,7 @@ namespace Jalranix.BrxData
             ResultStatus status = roofSoffitData.getFieldValue(1, ref levQuantityDataArray);
             if (levQuantityDataArray == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             int i = 0;
             int size1 = levQuantityDataArray.size();
@@ -375,34 +375,34 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData.BuildingData.Ramps.size() <= 0)
             {
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
             BrxUiCmnStringResources.instance();
             string rampString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kRamp);
 
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleFloorFinish);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             BrxCalculationSummarySubData rampNode = new BrxCalculationSummarySubData(rampString, 1);
@@ -485,10 +485,10 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[18] = null;
                 parentNode.Components.remove(rampNode);
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
 
         }
         //------------------------------------------------------------------------------               
@@ -496,20 +496,20 @@ namespace Jalranix.BrxData
         {
             if (rampsNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (rampData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             string familyString = rampData.getFamily();
@@ -532,7 +532,7 @@ namespace Jalranix.BrxData
 
             if (rampsFamilyNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             BrxCalculationSummarySubData rampsTypeNode;
@@ -668,34 +668,34 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData.BuildingData.Stairs.size() <= 0)
             {
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
             BrxUiCmnStringResources.instance();
             string stairsString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStairs);
 
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleFloorFinish);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             BrxCalculationSummarySubData stairsRootNode = new BrxCalculationSummarySubData(stairsString, 1);
@@ -775,10 +775,10 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[17] = null;
                 parentNode.Components.remove(stairsRootNode);
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
 
         }
 
@@ -787,20 +787,20 @@ namespace Jalranix.BrxData
         {
             if (stairsNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (stairData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             string familyString = stairData.getFamily();
@@ -822,7 +822,7 @@ namespace Jalranix.BrxData
 
             if (stairsFamilyNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             BrxCalculationSummarySubData stairsTypeNode;
@@ -944,34 +944,34 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData.BuildingData.Railings.size() <= 0)
             {
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
             BrxUiCmnStringResources.instance();
             string railingsString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kRailings);
 
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleFloorFinish);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             BrxCalculationSummarySubData railingNode = new BrxCalculationSummarySubData(railingsString, 1);
@@ -1056,10 +1056,10 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[19] = null;
                 parentNode.Components.remove(railingNode);
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
 
         }
     }

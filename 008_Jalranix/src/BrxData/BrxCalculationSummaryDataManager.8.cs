@@ -17,13 +17,13 @@ namespace Jalranix.BrxData
         protected BrxEnums.ResultStatus _addRailingData(BrxCalculationSummarySubData railingsNode, BrxCalculationSummarySubData parentNode, BrxRailingData railingData)
         {
             if (railingsNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (railingData == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             // Update railings node data.
             string strRailingFamily = railingData.getFamily();
@@ -47,7 +47,7 @@ namespace Jalranix.BrxData
                 componentNodeByFamily = railingsNode.Components.getAt(nIndex) as BrxCalculationSummarySubData;
 
             if (componentNodeByFamily == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             BrxCalculationSummarySubData componentNodeByType;
             if (!componentNodeByFamily.Components.find(strRailingType, ref nIndex))
@@ -69,7 +69,7 @@ namespace Jalranix.BrxData
             // Only the count read decides the result. Failed length or area reads leave those
             // values at 0.0, so they add nothing.
             BrxEnums.ResultStatus stat = railingData.getFieldValue((int)BrxRailingData.EFieldName.kCount, ref nRailingCount);
-            if (stat == BrxEnums.ResultStatus.ksOk)
+            if (stat == BrxEnums.ResultStatus.kOk)
             {
                 railingsNode.Count += nRailingCount;
                 componentNodeByType.Count += nRailingCount;
@@ -103,22 +103,22 @@ namespace Jalranix.BrxData
         protected BrxEnums.ResultStatus _computeStructuralFoundationSummary(BrxCalculationSummaryData summaryData, BrxCalculationSummarySubData parentNode, BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (typeData == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             // ksNoData is returned only when both lists are empty. If either one has items, both
             // summaries are tried.
             if (typeData.BuildingData.FoundationSlabs.size() <= 0 &&
                 typeData.BuildingData.IsolatedFoundations.size() <= 0)
-                return BrxEnums.ResultStatus.ksNoData;
+                return BrxEnums.ResultStatus.kNotFound;
 
-            if (Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kStructFoundationRes) == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+            if (Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational) == null)
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             BrxUi.BrxUiCmnStringResources.instance();
             BrxCalculationSummarySubData foundationScheduleNode = new BrxCalculationSummarySubData(BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kFoundation), (int)BrxCalculationSummarySubData.ECategoryLevels.kCategory);
@@ -136,7 +136,7 @@ namespace Jalranix.BrxData
             // This is set before either child summary adds its nodes.
             foundationScheduleNode.Components.IsSorted = false;
             if (computeSummary(summaryData, foundationScheduleNode, typeData,
-                EFilterCategory.kFoundation_Slabs) == BrxEnums.ResultStatus.ksOk)
+                EFilterCategory.kFoundation_Slabs) == BrxEnums.ResultStatus.kOk)
             {
                 bSlabsFailed = false;
             }
@@ -145,14 +145,14 @@ namespace Jalranix.BrxData
             // runs, even when slabs succeeded. Swapping the operands would skip it whenever slabs
             // failed.
             if (computeSummary(summaryData, foundationScheduleNode, typeData,
-                EFilterCategory.kIsolated_Foundations) != BrxEnums.ResultStatus.ksOk && bSlabsFailed)
+                EFilterCategory.kIsolated_Foundations) != BrxEnums.ResultStatus.kOk && bSlabsFailed)
             {
                 summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kStructural_Result] = null;
                 parentNode.Components.remove(foundationScheduleNode);
-                return BrxEnums.ResultStatus.ksNoData;
+                return BrxEnums.ResultStatus.kNotFound;
             }
 
-            return BrxEnums.ResultStatus.ksOk;
+            return BrxEnums.ResultStatus.kOk;
         }
         #region Slabs
         /// <summary>
@@ -164,27 +164,27 @@ namespace Jalranix.BrxData
                                                                                     BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (typeData == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (typeData.BuildingData.FoundationSlabs.size() <= 0)
-                return BrxEnums.ResultStatus.ksNoData;
+                return BrxEnums.ResultStatus.kNotFound;
 
             BrxUi.BrxUiCmnStringResources.instance();
             string strSlabs = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kSlabs);
 
-            Jalranix.BrxDataManagers.BrxResourceManager arch_resourceMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kArchBldRes);
+            Jalranix.BrxDataManagers.BrxResourceManager arch_resourceMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
             if (arch_resourceMgr == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
-            Jalranix.BrxDataManagers.BrxResourceManager foundation_resourceMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kStructFoundationRes);
+            Jalranix.BrxDataManagers.BrxResourceManager foundation_resourceMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
             if (foundation_resourceMgr == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             BrxUi.BrxBuildingbookFilterCategoryEnumHandleData filterCategoryHandle = new BrxUi.BrxBuildingbookFilterCategoryEnumHandleData();
 
@@ -307,14 +307,14 @@ namespace Jalranix.BrxData
             // The all-types count grows once for each slab that reaches the add, so 0 means every
             // slab was filtered, out of range or without a level root.
             if (allTypesNode.Count > 0)
-                return BrxEnums.ResultStatus.ksOk;
+                return BrxEnums.ResultStatus.kOk;
 
             // Only the project-side nodes are removed here. Level nodes created during the loop
             // stay in place.
             summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kFoundation_Slabs] = null;
             foundationSlabsNode.Components.remove(allTypesNode);
             parentNode.Components.remove(foundationSlabsNode);
-            return BrxEnums.ResultStatus.ksNoData;
+            return BrxEnums.ResultStatus.kNotFound;
         }
         /// <summary>
         /// Counts one slab in its family node, parent, all-types node and type node. Each
@@ -325,20 +325,20 @@ namespace Jalranix.BrxData
                                                                                 BrxCalculationSummarySubData allTypesNode, BrxFoundationSlabData structuralFoundationSlabData)
         {
             if (structuralFoundationSlabsNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (allTypesNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (structuralFoundationSlabData == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
-            Jalranix.BrxDataManagers.BrxResourceManager arch_resourceMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kStructFoundationRes);
+            Jalranix.BrxDataManagers.BrxResourceManager arch_resourceMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
             if (arch_resourceMgr == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             // Update slab type node data.
             int nIndex = 0;
@@ -355,7 +355,7 @@ namespace Jalranix.BrxData
                 structuralFoundationSlabsTypeNode = structuralFoundationSlabsNode.Components.getAt(nIndex) as BrxCalculationSummarySubData;
 
             if (structuralFoundationSlabsTypeNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             // The counts go up before the layers are read, so a slab whose subcomponents are
             // missing is still counted even though the method then returns ksInvalid.
@@ -367,7 +367,7 @@ namespace Jalranix.BrxData
             BrxQuantityDataArray structuralFoundationData = null;
             BrxEnums.ResultStatus stat = structuralFoundationSlabData.getFieldValue((int)BrxFoundationSlabData.EFieldName.kSubcomponents, ref structuralFoundationData);
             if (structuralFoundationData == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             //Iterate layers of a slab
             for (int i = 0; i < structuralFoundationData.size(); i++)
@@ -474,23 +474,23 @@ namespace Jalranix.BrxData
         protected BrxEnums.ResultStatus _computeStructuralFoundationIsolatedSummary(BrxCalculationSummaryData summaryData, BrxCalculationSummarySubData parentNode, BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (typeData == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (typeData.BuildingData.IsolatedFoundations.size() <= 0)
-                return BrxEnums.ResultStatus.ksNoData;
+                return BrxEnums.ResultStatus.kNotFound;
 
-            if (Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kArchBldRes) == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+            if (Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational) == null)
+                return BrxEnums.ResultStatus.kInvalidInput;
 
-            Jalranix.BrxDataManagers.BrxResourceManager foundation_resourceMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kStructFoundationRes);
+            Jalranix.BrxDataManagers.BrxResourceManager foundation_resourceMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
             if (foundation_resourceMgr == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             BrxUi.BrxBuildingbookFilterCategoryEnumHandleData filterCategoryHandle = new BrxUi.BrxBuildingbookFilterCategoryEnumHandleData();
 
@@ -588,7 +588,7 @@ namespace Jalranix.BrxData
                 _addStructuralFoundationIsolatedData(projectIsolatedNode, parentNode, isolatedFoundationData);
             }
 
-            return BrxEnums.ResultStatus.ksOk;
+            return BrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Counts one isolated foundation in its family node, parent and type node. Each unfiltered
@@ -598,16 +598,16 @@ namespace Jalranix.BrxData
         protected BrxEnums.ResultStatus _addStructuralFoundationIsolatedData(BrxCalculationSummarySubData structuralFoundationSlabsNode, BrxCalculationSummarySubData parentNode, BrxIsolatedFoundationData structuralFoundationIsolatedData)
         {
             if (structuralFoundationSlabsNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (parentNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if (structuralFoundationIsolatedData == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
-            if (Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kStructFoundationRes) == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+            if (Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational) == null)
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             // Update isolated foundation type node data.
             string strIsolatedType = structuralFoundationIsolatedData.getType();
@@ -624,7 +624,7 @@ namespace Jalranix.BrxData
                 isolatedFoundationTypeNode = structuralFoundationSlabsNode.Components.getAt(nIndex) as BrxCalculationSummarySubData;
 
             if (isolatedFoundationTypeNode == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             // The counts go up before the subcomponents are read, so a foundation whose
             // subcomponents are missing is still counted while the method returns ksInvalid.
@@ -635,7 +635,7 @@ namespace Jalranix.BrxData
             BrxQuantityDataArray structuralFoundationData = null;
             BrxEnums.ResultStatus stat = structuralFoundationIsolatedData.getFieldValue((int)BrxIsolatedFoundationData.EFieldName.kSubcomponents, ref structuralFoundationData);
             if (structuralFoundationData == null)
-                return BrxEnums.ResultStatus.ksInvalid;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             for (int i = 0; i < structuralFoundationData.size(); i++)
             {

@@ -46,15 +46,15 @@ namespace Jalranix.BrxData
             EFilterCategory filterCategory)
         {
             if (summaryData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (typeData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if(parentNode == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
-            ResultStatus retVal = ResultStatus.Ok;
+            ResultStatus retVal = ResultStatus.kOk;
             // Columns and separated columns share one builder and differ only by the boolean flag
             // passed at the call.
             if (filterCategory == EFilterCategory.kWalls)
@@ -189,10 +189,10 @@ namespace Jalranix.BrxData
             // Rebuilds the whole project summary for one calculation type. The data is cleared
             // first, so results never accumulate across calls.
             if (typeData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (summaryData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             // set the calculation type current
             BrxBuildingBookCalculationContextData context = BrxBuildingBookManager.instance().CalculationContextData;
@@ -211,7 +211,7 @@ namespace Jalranix.BrxData
             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref categoryFilter);
             if (categoryFilter == null)
             {
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
             }
 
             // Each category is summed under the project root. Per-category results are ignored, so
@@ -224,7 +224,7 @@ namespace Jalranix.BrxData
             // Marked calculated even if every category returned NoData or Failed.
             summaryData.Calculated = true;
 
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -236,13 +236,13 @@ namespace Jalranix.BrxData
             BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (parentNode == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (typeData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             // NoData only when all three wall collections are empty; any single non-empty one
             // continues to the sub-summaries.
@@ -250,11 +250,11 @@ namespace Jalranix.BrxData
                 typeData.BuildingData.CurtainWalls.size() <= 0 &&
                 typeData.BuildingData.StackedWalls.size() <= 0)
             {
-                return ResultStatus.NoData;
+                return ResultStatus.kNotFound;
             }
 
-            if(BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook) == null)
-                return ResultStatus.Failed;
+            if(BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null)
+                return ResultStatus.kFail;
 
             var res = BrxUiCmnStringResources.instance();
             // The branch is attached and registered in the project lookup before the children are
@@ -269,27 +269,27 @@ namespace Jalranix.BrxData
             branchType.Components.IsSorted = false;
 
             // compute summary of basic walls
-            if (ResultStatus.Ok == computeSummary(summaryData, branchType, typeData, EFilterCategory.kBasic_Walls))
+            if (ResultStatus.kOk == computeSummary(summaryData, branchType, typeData, EFilterCategory.kBasic_Walls))
             {
                 allFailed = false;
             }
             // compute the summary of curtain walls
-            if (ResultStatus.Ok == computeSummary(summaryData, branchType, typeData, EFilterCategory.kCurtain_Walls))
+            if (ResultStatus.kOk == computeSummary(summaryData, branchType, typeData, EFilterCategory.kCurtain_Walls))
             {
                 allFailed = false;
             }
 
             // compute the summary of stacked walls; if all are fatal, remove the branch
-            if (ResultStatus.Ok != computeSummary(summaryData, branchType, typeData, EFilterCategory.kStacked_Walls) &&
+            if (ResultStatus.kOk != computeSummary(summaryData, branchType, typeData, EFilterCategory.kStacked_Walls) &&
                 allFailed)
             {
                 summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kWalls] = null;
                 parentNode.Components.remove(branchType);
 
-                return ResultStatus.NoData;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -300,28 +300,28 @@ namespace Jalranix.BrxData
             BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (parentNode == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (typeData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (typeData.BuildingData.Walls.size() <= 0)
             {
-                return ResultStatus.NoData;
+                return ResultStatus.kNotFound;
             }
 
             var res = BrxUiCmnStringResources.instance();
             string allTypesStr = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kDetailedView);
 
-            var resBM = BrxResourceManagerProvider.getResourceManager(Modules.Architecture);
+            var resBM = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resBM == null)
-                return ResultStatus.Failed;
-            var resBB = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+                return ResultStatus.kFail;
+            var resBB = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resBB == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             // The project-level nodes are created up front and removed at the end if no wall was
             // counted.
@@ -448,11 +448,11 @@ namespace Jalranix.BrxData
                 summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kBasic_Walls] = null;
                 branchType.Components.remove(allTypes);
                 parentNode.Components.remove(branchType);
-                return ResultStatus.NoData;
+                return ResultStatus.kNotFound;
 
             }
 
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -464,22 +464,22 @@ namespace Jalranix.BrxData
             BrxWallData wallData)
         {
             if (basicWallsNode == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (parentNode == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (allTypesNode == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (wallData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             BrxCalculationSummarySubData? branchWallType, branchItem, branchType;
 
-            var resBB = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+            var resBB = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resBB == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             // get wall type
             string wallType = wallData.getType();
@@ -497,7 +497,7 @@ namespace Jalranix.BrxData
                 branchWallType = basicWallsNode.Components.getAt(foundNodeIndexT) as BrxCalculationSummarySubData;
             }
             if(branchWallType == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
             
             // set count value
             basicWallsNode.Count++;
@@ -506,11 +506,11 @@ namespace Jalranix.BrxData
             branchWallType.Count++;
 
             // get layers' data of wall
-            ResultStatus resTmp = ResultStatus.Failed;
+            ResultStatus resTmp = ResultStatus.kFail;
             BrxQuantityDataArray? wallLayerArr = null;
             resTmp = wallData.getFieldValue((int)EWallDataFields.kWall_LayerArrayField, ref wallLayerArr);
             if (wallLayerArr == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             bool isCoreBoundary = false;
             Autodesk.Revit.DB.ElementId? layerMatId = null;
@@ -607,29 +607,29 @@ namespace Jalranix.BrxData
                 BrxBuildingBookCalculationTypeData typeData)
         {
             if (summaryData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (parentNode == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (typeData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (typeData.BuildingData.StackedWalls.size() <= 0)
             {
-                return ResultStatus.NoData;
+                return ResultStatus.kNotFound;
             }
 
             var res = BrxUiCmnStringResources.instance();
             string allTypesStr = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kDetailedView);
 
-            var resBM = BrxResourceManagerProvider.getResourceManager(Modules.Architecture);
+            var resBM = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resBM == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
             
-            var resBB = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+            var resBB = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resBB == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             // Unlike basic walls, the stacked-wall node is created directly under parentNode with
             // no separate all-types level; the type nodes hang off it.
@@ -770,10 +770,10 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kStacked_Walls] = null;
                 parentNode.Components.remove(allTypesNode);
-                return ResultStatus.NoData;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
     }
 }

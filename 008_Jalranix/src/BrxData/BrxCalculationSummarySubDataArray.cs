@@ -42,7 +42,7 @@ namespace Jalranix.BrxData
       {
          if (totalsSrc == null)
          {
-            return BrxEnums.ResultStatus.eInvalidPointer;
+            return BrxEnums.ResultStatus.kNullReference;
          }
 
          for (int i = 0, c = totalsSrc.size(); i < c; ++ i)
@@ -74,7 +74,7 @@ namespace Jalranix.BrxData
             }
          }
 
-         return BrxEnums.ResultStatus.eSuccess;
+         return BrxEnums.ResultStatus.kOk;
       }
 
       public void resetColumnVisibilityState()

@@ -48,7 +48,7 @@ namespace Jalranix.BrxData
         {
             // kDefault returns a bare object without fields, used as the cache prototype; any
             // other request builds the fields through createInstance.
-            if (newDataType == NewDataType.kDefault)
+            if (newDataType == NewDataType.kNewInstance)
                 return new BrxCategoryAssignmentData();
             return createInstance();
         }
@@ -68,7 +68,7 @@ namespace Jalranix.BrxData
 
             // The cache gets a field-less prototype, so registration does not depend on field
             // creation.
-            BrxUtils.BrxCacheManager.registerObject(type, createNew(NewDataType.kDefault));
+            BrxUtils.BrxCacheManager.registerObject(type, createNew(NewDataType.kNewInstance));
             if (registerContextData != null && registerContextData.InternationalizationManager != null)
                 registerContextData.InternationalizationManager.registerQuantityData(type);
 
@@ -78,8 +78,8 @@ namespace Jalranix.BrxData
             {
                 // Only family name and category are listed for the default standard;
                 // IsUsedInProject is not a stored field.
-                configuration.addField(BuildingBookStandard.kDefault, Fields.kBbiFieldCategoryAssignmentFamilyName);
-                configuration.addField(BuildingBookStandard.kDefault, Fields.kBbiFieldCategoryAssignmentJALRANIXCategory);
+                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiFieldCategoryAssignmentFamilyName);
+                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiFieldCategoryAssignmentJALRANIXCategory);
             }
 
             registerFields();
@@ -96,20 +96,20 @@ namespace Jalranix.BrxData
         {
             // Each addFieldDefinition overwrites res, so the returned status is that of the last
             // registration step only.
-            ResultStatus res = ResultStatus.kSuccess;
+            ResultStatus res = ResultStatus.kOk;
 
             BrxFieldsManager fieldManager = BrxFieldsManager.instance();
             BrxCategoryAssignmentEnumHandleData enumHandleData = new BrxCategoryAssignmentEnumHandleData();
             if (null == fieldManager)
             {
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
             }
 
             // create the group data
             BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
             if (groupData != null)
             {
-                groupData.Name.set("FieldGroupBbiCategoryAssignment", true, Modules.kGlobal, Culture.kDefault);
+                groupData.Name.set("FieldGroupBbiCategoryAssignment", true, Modules.kBrxBase, Culture.kInvalid);
                 groupData.Index = 0;
                 groupData.TreeLevels = 0; // don't show this group in the UI tree
 
@@ -119,7 +119,7 @@ namespace Jalranix.BrxData
 
                 if (pFamilyField != null)
                 {
-                    pFamilyField.Name.set("FieldFamily", true, Modules.kGlobal, Culture.kDefault);
+                    pFamilyField.Name.set("FieldFamily", true, Modules.kBrxBase, Culture.kInvalid);
                     pFamilyField.UiGroupData = groupData;
                     pFamilyField.UiIndex = 2;
                     pFamilyField.DataIndex = 0;
@@ -135,7 +135,7 @@ namespace Jalranix.BrxData
 
                 if (pEnumField != null)
                 {
-                    pEnumField.Name.set("FieldCategorizeAs", true, Modules.kGlobal, Culture.kDefault);
+                    pEnumField.Name.set("FieldCategorizeAs", true, Modules.kBrxBase, Culture.kInvalid);
                     pEnumField.UiGroupData = groupData;
                     pEnumField.UiIndex = 3;
                     pEnumField.DataIndex = 1;
@@ -162,7 +162,7 @@ namespace Jalranix.BrxData
                 return null;
 
             // Fields are built for the default building-book standard only.
-            result.createFields((int)BuildingBookStandard.kDefault);
+            result.createFields((int)BuildingBookStandard.kInternational);
 
             return result;
         }

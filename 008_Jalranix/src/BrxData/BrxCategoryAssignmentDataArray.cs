@@ -34,7 +34,7 @@ namespace Jalranix.BrxData
 
         public override object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.kDefault)
+            if (newDataType == NewDataType.kNewInstance)
                 return new BrxCategoryAssignmentDataArray();
             return createInstance();
         }
@@ -69,7 +69,7 @@ namespace Jalranix.BrxData
 
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData configuration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
-            BrxUtils.BrxCacheManager.registerObject(type, createNew(NewDataType.kDefault));
+            BrxUtils.BrxCacheManager.registerObject(type, createNew(NewDataType.kNewInstance));
             if (registerContextData != null && registerContextData.InternationalizationManager != null)
                 registerContextData.InternationalizationManager.registerQuantityData(type);
 
@@ -77,8 +77,8 @@ namespace Jalranix.BrxData
 
             if (configuration != null)
             {
-                configuration.addField(BuildingBookStandard.kDefault, Fields.kBbiFieldCategoryAssignmentArrayRevitCategory);
-                configuration.addField(BuildingBookStandard.kDefault, Fields.kBbiFieldCategoryAssignmentArraySubAreas);
+                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiFieldCategoryAssignmentArrayRevitCategory);
+                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiFieldCategoryAssignmentArraySubAreas);
             }
 
             registerFields();
@@ -93,20 +93,20 @@ namespace Jalranix.BrxData
 
         public static ResultStatus registerFields()
         {
-            ResultStatus res = ResultStatus.kSuccess;
+            ResultStatus res = ResultStatus.kOk;
 
             BrxFieldsManager fieldManager = BrxFieldsManager.instance();
             BrxCategoryAssignmentEnumHandleData enumHandleData = new BrxCategoryAssignmentEnumHandleData();
             if (null == fieldManager)
             {
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
             }
 
             // create the group data
             BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
             if (groupData != null)
             {
-                groupData.Name.set("FieldGroupBbiCategoryAssignmentArray", true, Modules.kGlobal, Culture.kDefault);
+                groupData.Name.set("FieldGroupBbiCategoryAssignmentArray", true, Modules.kBrxBase, Culture.kInvalid);
                 groupData.Index = 0;
                 groupData.TreeLevels = 0; // don't show this group in the UI tree
 
@@ -116,7 +116,7 @@ namespace Jalranix.BrxData
 
                 if (pRvtCategoryField != null)
                 {
-                    pRvtCategoryField.Name.set("FieldRevitCategory", true, Modules.kGlobal, Culture.kDefault);
+                    pRvtCategoryField.Name.set("FieldRevitCategory", true, Modules.kBrxBase, Culture.kInvalid);
                     pRvtCategoryField.UiGroupData = groupData;
                     pRvtCategoryField.UiIndex = 1;
                     pRvtCategoryField.DataIndex = 0;
@@ -135,7 +135,7 @@ namespace Jalranix.BrxData
 
                 if (pSubareasField != null)
                 {
-                    pSubareasField.Name.set("FieldSubareas", true, Modules.kGlobal, Culture.kDefault);
+                    pSubareasField.Name.set("FieldSubareas", true, Modules.kBrxBase, Culture.kInvalid);
                     pSubareasField.UiGroupData = groupData;
                     pSubareasField.DataIndex = 1;
                     pSubareasField.UiEditable = false;
@@ -158,7 +158,7 @@ namespace Jalranix.BrxData
                 return null;
 
             // The category key is left unset here; callers set it after creation.
-            result.createFields((int)BuildingBookStandard.kDefault);
+            result.createFields((int)BuildingBookStandard.kInternational);
 
             return result;
         }

@@ -95,19 +95,19 @@ namespace Jalranix.BrxData
     public override ResultStatus createProperties(BrxPropertiesContext context)
     {
       if (context == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       if (context.Properties == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       if (context.Properties.DataGridView == null)
-        return ResultStatus.Failed; // not enough information
+        return ResultStatus.kFail; // not enough information
       // The context menu is built before the base properties, and any failure stops the property
       // setup there.
       ResultStatus resultStatus = createContextMenu(context, false, false, true, true, true, true, true);
-      if (resultStatus != ResultStatus.Ok)
+      if (resultStatus != ResultStatus.kOk)
         return resultStatus;
 
       resultStatus = base.createProperties(context);
-      if (resultStatus != ResultStatus.Ok)
+      if (resultStatus != ResultStatus.kOk)
         return resultStatus;
 
       //-----------------------
@@ -132,23 +132,23 @@ namespace Jalranix.BrxData
     public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
     {
       ResultStatus resultStatus = base.onPropertyModified(propertyModified, context);
-      if (resultStatus != ResultStatus.Ok)
+      if (resultStatus != ResultStatus.kOk)
         return resultStatus;
       if (propertyModified == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       if (propertyModified.Parent == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
 
       // first thing: get a data grid. Fails if data doesn't know what a data grid is
       BrxPropertyArrayArray group = propertyModified.Parent.Parent;
       if (group == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       if (group.DataGridView == null)
-        return ResultStatus.Failed; // problem with data callback
+        return ResultStatus.kFail; // problem with data callback
       if (propertyModified.Value == null)
-        return ResultStatus.Failed; // problem with grid
+        return ResultStatus.kFail; // problem with grid
       if (propertyModified.Value.ValueCurrent == null)
-        return ResultStatus.Failed; // problem with grid
+        return ResultStatus.kFail; // problem with grid
 
       // Edits are passed to a layer only when the grid's current data is a ceiling layer. Any
       // other current data returns Ok without changes.
@@ -158,7 +158,7 @@ namespace Jalranix.BrxData
         return ceilingLayerData.onPropertyModified(propertyModified, context);
       }
 
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
 
@@ -181,7 +181,7 @@ namespace Jalranix.BrxData
       }
 
       ResultStatus resultStatus = base.setDataToDialog(context);
-      if (resultStatus != ResultStatus.Ok)
+      if (resultStatus != ResultStatus.kOk)
         return resultStatus;
 
       if (context != null)
@@ -189,16 +189,16 @@ namespace Jalranix.BrxData
         if (context.Type != PropertiesContextType.ElementParameterConnectToComponent)
         {
           if (context.Properties == null)
-            return ResultStatus.Failed; // problem with data callback
+            return ResultStatus.kFail; // problem with data callback
 
           // The English resource manager must exist as well as the one for the current culture, or
           // the call fails.
-          if (BrxResourceManagerProvider.getResourceManager(Modules.BasicModule, Culture.Culture_EN) == null)
-            return ResultStatus.Failed;
+          if (BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase, Culture.kNeutral) == null)
+            return ResultStatus.kFail;
 
-          BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BasicModule);
+          BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
           if (resourceManager == null)
-            return ResultStatus.Failed;
+            return ResultStatus.kFail;
 
           BrxPropertyArray layerProperty = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiCeiling");
           if (layerProperty != null)
@@ -211,7 +211,7 @@ namespace Jalranix.BrxData
               BrxQuantityDataArray layerArr = null;
               getFieldValue((int)EFields.kLayers, ref layerArr);
               if (layerArr == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
               // The empty string value is written to the level property once for each layer, so
               // with no layers it is not written at all.
@@ -238,7 +238,7 @@ namespace Jalranix.BrxData
     {
       BrxHighlightContext context = obj as BrxHighlightContext;
       if (context == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       BrxBbiQuantityIdData existing = null;
       BrxQuantityDataArray layersArray = null;
 
@@ -308,7 +308,7 @@ namespace Jalranix.BrxData
               existing = null;
               // The element and tag of a linked quantity id are isolated together with the
               // ceiling, when such a record exists.
-              if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref existing) == ResultStatus.Ok && existing != null)
+              if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref existing) == ResultStatus.kOk && existing != null)
               {
                 if (existing.ElementId != null)
                 {
@@ -328,7 +328,7 @@ namespace Jalranix.BrxData
           }
         }
       }
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -348,15 +348,15 @@ namespace Jalranix.BrxData
         Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (configurationData != null)
         {
-          configurationData.addField(BuildingBookStandard.Generic, Fields.CeilingData_Name);
-          configurationData.addField(BuildingBookStandard.Generic, Fields.CeilingData_ArrayLayers);
-          configurationData.addField(BuildingBookStandard.Generic, Fields.CeilingData_Surface);
-          configurationData.addField(BuildingBookStandard.Generic, Fields.CeilingData_Volume);
-          configurationData.addField(BuildingBookStandard.Generic, Fields.CeilingData_SideArea);
-          configurationData.addField(BuildingBookStandard.Generic, Fields.CeilingData_Circumference);
-          configurationData.addField(BuildingBookStandard.Generic, Fields.CeilingData_Ignore);
-          configurationData.addField(BuildingBookStandard.Generic, Fields.CeilingData_QuantityId);
-          configurationData.addField(BuildingBookStandard.Generic, Fields.CeilingData_HostQuantityId);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Name);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_ArrayLayers);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Surface);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Volume);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_SideArea);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Circumference);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Ignore);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_QuantityId);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_HostQuantityId);
         }
         // registerData receives the configuration before registerFields runs. This happens on
         // every call that is not a priority query.
@@ -443,22 +443,22 @@ namespace Jalranix.BrxData
       rhs.getFieldValue((int)EFields.kSurface, ref rhsValue);
       // Values are compared through BrxUtilDb.compare rather than with ==, so small floating-point
       // differences can still count as equal.
-      if (BrxUtilDb.compare(thisValue, rhsValue) != CompareStatus.Equal)
+      if (BrxUtilDb.compare(thisValue, rhsValue) != CompareStatus.kEquals)
         return nResult;
 
       getFieldValue((int)EFields.kVolume, ref thisValue);
       rhs.getFieldValue((int)EFields.kVolume, ref rhsValue);
-      if (BrxUtilDb.compare(thisValue, rhsValue) != CompareStatus.Equal)
+      if (BrxUtilDb.compare(thisValue, rhsValue) != CompareStatus.kEquals)
         return nResult;
 
       getFieldValue((int)EFields.kSideArea, ref thisValue);
       rhs.getFieldValue((int)EFields.kSideArea, ref rhsValue);
-      if (BrxUtilDb.compare(thisValue, rhsValue) != CompareStatus.Equal)
+      if (BrxUtilDb.compare(thisValue, rhsValue) != CompareStatus.kEquals)
         return nResult;
 
       getFieldValue((int)EFields.kCircumference, ref thisValue);
       rhs.getFieldValue((int)EFields.kCircumference, ref rhsValue);
-      if (BrxUtilDb.compare(thisValue, rhsValue) != CompareStatus.Equal)
+      if (BrxUtilDb.compare(thisValue, rhsValue) != CompareStatus.kEquals)
         return nResult;
 
       int nResultType = compareElementType(rhs, true);
@@ -474,7 +474,7 @@ namespace Jalranix.BrxData
         return -1;
       if (rhsArray == null)
         return -1;
-      if (BrxUtilDb.compare(thisArray.size(), rhsArray.size()) != CompareStatus.Equal)
+      if (BrxUtilDb.compare(thisArray.size(), rhsArray.size()) != CompareStatus.kEquals)
         return nResult;
 
       int i;
@@ -514,7 +514,7 @@ namespace Jalranix.BrxData
         return null;
       // A cached prototype is asked for an abstract instance. This returns null if the cache has
       // no ceiling object.
-      return pCeilingData.createNew(NewDataType.Abstract) as BrxCeilingData;
+      return pCeilingData.createNew(NewDataType.kNewInstance) as BrxCeilingData;
     }
 
     /// <summary>
@@ -526,7 +526,7 @@ namespace Jalranix.BrxData
     {
       // Only an empty request builds the object directly. Every other request goes through the
       // standard manager for the current standard.
-      if (newDataType == NewDataType.Empty)
+      if (newDataType == NewDataType.kNewInstance)
       {
         return new BrxCeilingData();
       }
@@ -640,7 +640,7 @@ namespace Jalranix.BrxData
       {
         return getFieldValueExt((int)EFields.kLayers, ref arr);
       }
-      return ResultStatus.NotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -660,7 +660,7 @@ namespace Jalranix.BrxData
       {
         return getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
       }
-      return ResultStatus.NotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -688,7 +688,7 @@ namespace Jalranix.BrxData
       {
         return getFieldValueExt((int)EFields.kCircumference, ref dValue);
       }
-      return ResultStatus.NotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -713,7 +713,7 @@ namespace Jalranix.BrxData
         getFieldValue((int)EFields.kLayers, ref pLayerArr);
         // A missing layer array fails, while an empty one returns Ok with false.
         if (pLayerArr == null)
-          return ResultStatus.Failed;
+          return ResultStatus.kFail;
         int i;
         int nSize = pLayerArr.size();
         for (i = 0; i < nSize; i++)
@@ -726,9 +726,9 @@ namespace Jalranix.BrxData
               break;
           }
         }
-        return ResultStatus.Ok;
+        return ResultStatus.kOk;
       }
-      return ResultStatus.NotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -741,13 +741,13 @@ namespace Jalranix.BrxData
     {
       BrxCeilingData oldWallData = oldData as BrxCeilingData;
       if (oldWallData == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
 
       // If the element type differs from the old data, the update is skipped and Ok is still
       // returned, so the caller sees success with the old values kept.
       if (mElementTypeId.CompareTo(oldWallData.mElementTypeId) != 0)
       {
-        return ResultStatus.Ok; // don't update ceiling data, the element type has changed
+        return ResultStatus.kOk; // don't update ceiling data, the element type has changed
       }
 
       // standard update (e.g. move data between cached data depending on the element data)
@@ -756,7 +756,7 @@ namespace Jalranix.BrxData
       // redo the quantity summation
       process(ProcessType.UpdateQuantitySummation, null);
 
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -765,7 +765,7 @@ namespace Jalranix.BrxData
     /// <returns>the family name</returns>
     public override string getFamily()
     {
-      BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BasicModule);
+      BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
       if (pResourceManager == null)
         return "";
       return pResourceManager.getString("FamilyCeilingCompound");
@@ -784,7 +784,7 @@ namespace Jalranix.BrxData
         BrxQuantityDataArray pLayerArray = null;
         getFieldValue((int)EFields.kLayers, ref pLayerArray);
         if (pLayerArray == null)
-          return ResultStatus.Failed;
+          return ResultStatus.kFail;
 
         double dSurface = 0, dResultSize = 0;
         double dVolume = 0;
@@ -862,7 +862,7 @@ namespace Jalranix.BrxData
       else if (processType == ProcessType.GetDefaultSortFieldValue)
       {
         context.IntValue = 0;
-        return ResultStatus.Ok;
+        return ResultStatus.kOk;
       }
       else if (processType == ProcessType.GetAllDataFields)
       {
@@ -882,10 +882,10 @@ namespace Jalranix.BrxData
         // Build the list of ElementIds that can be highlighted or isolated 
         // This list includes all Revit elements being created by Quantities
         if (context == null)
-          return ResultStatus.Failed;
+          return ResultStatus.kFail;
         BrxElementIdArray pResultElementIds = context.ExtraData as BrxElementIdArray;
         if (pResultElementIds == null)
-          return ResultStatus.Failed;
+          return ResultStatus.kFail;
         BrxQuantityDataArray pLayerArray = null;
         getFieldValue((int)EFields.kLayers, ref pLayerArray);
         if (pLayerArray != null)
@@ -921,7 +921,7 @@ namespace Jalranix.BrxData
         return base.process(processType, context);
       }
 
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -930,18 +930,18 @@ namespace Jalranix.BrxData
     /// <returns>success of failed</returns>
     public static ResultStatus registerFields()
     {
-      ResultStatus resultStatus = ResultStatus.Ok;
+      ResultStatus resultStatus = ResultStatus.kOk;
 
       BrxFieldsManager pFieldManager;
       pFieldManager = BrxFieldsManager.instance();
       BrxStringResource pStrNotAvailable = new BrxStringResource();
       if (pStrNotAvailable == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       // This "not available" text is shown for the quantity id fields while they have no value.
-      pStrNotAvailable.set("StrValueNotAvailable", true, Modules.BasicModule, Culture.Culture_EN);
+      pStrNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kNeutral);
 
       if (pFieldManager == null)
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
 
       BrxFieldDefinitionGroupData pFieldDefinitionGroupData = new BrxFieldDefinitionGroupData();
       if (pFieldDefinitionGroupData != null)
@@ -961,7 +961,7 @@ namespace Jalranix.BrxData
 
         if (pFieldDefinitionDataString != null)
         {
-          pFieldDefinitionDataString.Name.set("FieldElement", true, Modules.BasicModule, Culture.Culture_EN);
+          pFieldDefinitionDataString.Name.set("FieldElement", true, Modules.kBrxBase, Culture.kNeutral);
           pFieldDefinitionDataString.UiGroupData = pFieldDefinitionGroupData;
           pFieldDefinitionDataString.UiIndex = (int)BrxCeilingData.EFields.kName;
           pFieldDefinitionDataString.DataIndex = (int)BrxCeilingData.EFields.kName;
@@ -984,7 +984,7 @@ namespace Jalranix.BrxData
 
         if (pFieldDefinitionDataArrayQuantityItem != null)
         {
-          pFieldDefinitionDataArrayQuantityItem.Name.set("FieldLayers", true, Modules.BasicModule, Culture.Culture_EN);
+          pFieldDefinitionDataArrayQuantityItem.Name.set("FieldLayers", true, Modules.kBrxBase, Culture.kNeutral);
           pFieldDefinitionDataArrayQuantityItem.UiGroupData = pFieldDefinitionGroupData;
           pFieldDefinitionDataArrayQuantityItem.UiIndex = (int)BrxCeilingData.EFields.kLayers;
           pFieldDefinitionDataArrayQuantityItem.DataIndex = (int)BrxCeilingData.EFields.kLayers;
@@ -1003,7 +1003,7 @@ namespace Jalranix.BrxData
 
         if (pFieldDefinitionDataInteger != null)
         {
-          pFieldDefinitionDataInteger.Name.set("FieldQuantityId", true, Modules.BasicModule, Culture.Culture_EN);
+          pFieldDefinitionDataInteger.Name.set("FieldQuantityId", true, Modules.kBrxBase, Culture.kNeutral);
           pFieldDefinitionDataInteger.UiGroupData = pFieldDefinitionGroupData;
           // The UI index is given as a plain number, not an EFields value, so its dialog position
           // is separate from its data index.
@@ -1023,7 +1023,7 @@ namespace Jalranix.BrxData
 
         if (pFieldDefinitionDataInteger != null)
         {
-          pFieldDefinitionDataInteger.Name.set("FieldHostQuantityId", true, Modules.BasicModule, Culture.Culture_EN);
+          pFieldDefinitionDataInteger.Name.set("FieldHostQuantityId", true, Modules.kBrxBase, Culture.kNeutral);
           pFieldDefinitionDataInteger.UiGroupData = pFieldDefinitionGroupData;
           pFieldDefinitionDataInteger.UiIndex = 14;
           pFieldDefinitionDataInteger.DataIndex = (int)EFields.kHostQuantityId;

@@ -108,7 +108,7 @@ namespace Jalranix.BrxData
 		{
 			BrxPropertyParameters val = null;
 			ResultStatus status = base.setDataToDialog(context);
-			if (status != ResultStatus.eOk)
+			if (status != ResultStatus.kOk)
 				return status;
 			try
 			{
@@ -117,11 +117,11 @@ namespace Jalranix.BrxData
 				val = new BrxPropertyParameters();
 				if (val == null || context == null || context.Properties == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
-				if (BrxResourceManagerProvider.getResourceManager(Modules.UI)==null)
+				if (BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi)==null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 
 				BrxPropertyArray groupArray = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiCeiling");
@@ -130,7 +130,7 @@ namespace Jalranix.BrxData
 					string sValue = getLayerName(null,true);
 					val.setStringValue(sValue, false, true, false);
 
-					BrxPropertyBase colArrayBase = groupArray.get(BrxResourceManagerProvider.getResourceManager(Modules.UI).getString("FieldElement")) as BrxPropertyBase;
+					BrxPropertyBase colArrayBase = groupArray.get(BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi).getString("FieldElement")) as BrxPropertyBase;
 					if (colArrayBase != null)
 					{
 						// The current row is moved to the last value of the element column, so the
@@ -139,7 +139,7 @@ namespace Jalranix.BrxData
 					}
 
 					//set the value
-					status = BrxPropertyBase.setPropertyValue(BrxResourceManagerProvider.getResourceManager(Modules.UI).getString("FieldElement"), groupArray, val);
+					status = BrxPropertyBase.setPropertyValue(BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi).getString("FieldElement"), groupArray, val);
 				}
 
 				//add invisible columns
@@ -158,21 +158,21 @@ namespace Jalranix.BrxData
 		override public ResultStatus createProperties(BrxPropertiesContext context)
 		{
 			if (context == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			if (context.Properties == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			if (context.Properties.DataGridView == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			ResultStatus status = base.createProperties(context);
-			if (status != ResultStatus.eOk)
+			if (status != ResultStatus.kOk)
 				return status;
 
 			// create invisible data
 			BrxInvisibleColumnsData invisibleColumns = new BrxInvisibleColumnsData(true, false, false, true, true);
 			createInvisiblePropertiesToDialog("FieldGroupBbiCeiling", context, invisibleColumns);
 
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		override public int CompareTo(object obj, int context)
@@ -199,43 +199,43 @@ namespace Jalranix.BrxData
 			// 0 is returned only when every field matches.
 			getFieldValue((int)BrxCeilingLayerData.EFields.kSurface, ref dFieldValue);
 			otherCeilingLayerData.getFieldValue((int)BrxCeilingLayerData.EFields.kSurface, ref dOtherFieldValue);
-			if (Jalranix.BrxUtils.BrxUtilDb.compare(dFieldValue, dOtherFieldValue) != CompareStatus.eEqual)
+			if (Jalranix.BrxUtils.BrxUtilDb.compare(dFieldValue, dOtherFieldValue) != CompareStatus.kEquals)
 				return nCompareResult;
 
 			getFieldValue((int)BrxCeilingLayerData.EFields.kVolume, ref dFieldValue);
 			otherCeilingLayerData.getFieldValue((int)BrxCeilingLayerData.EFields.kVolume, ref dOtherFieldValue);
-			if (Jalranix.BrxUtils.BrxUtilDb.compare(dFieldValue, dOtherFieldValue) != CompareStatus.eEqual)
+			if (Jalranix.BrxUtils.BrxUtilDb.compare(dFieldValue, dOtherFieldValue) != CompareStatus.kEquals)
 				return nCompareResult;
 
 			getFieldValue((int)BrxCeilingLayerData.EFields.kSideArea, ref dFieldValue);
 			otherCeilingLayerData.getFieldValue((int)BrxCeilingLayerData.EFields.kSideArea, ref dOtherFieldValue);
-			if (Jalranix.BrxUtils.BrxUtilDb.compare(dFieldValue, dOtherFieldValue) != CompareStatus.eEqual)
+			if (Jalranix.BrxUtils.BrxUtilDb.compare(dFieldValue, dOtherFieldValue) != CompareStatus.kEquals)
 				return nCompareResult;
 
 			getFieldValue((int)BrxCeilingLayerData.EFields.kCircumference, ref dFieldValue);
 			otherCeilingLayerData.getFieldValue((int)BrxCeilingLayerData.EFields.kCircumference, ref dOtherFieldValue);
-			if (Jalranix.BrxUtils.BrxUtilDb.compare(dFieldValue, dOtherFieldValue) != CompareStatus.eEqual)
+			if (Jalranix.BrxUtils.BrxUtilDb.compare(dFieldValue, dOtherFieldValue) != CompareStatus.kEquals)
 				return nCompareResult;
 
 			bool bFieldValue = false, bOtherFieldValue = false;
 			getFieldValue((int)BrxCeilingLayerData.EFields.kIgnore, ref bFieldValue);
 			otherCeilingLayerData.getFieldValue((int)BrxCeilingLayerData.EFields.kIgnore, ref bOtherFieldValue);
-			if (Jalranix.BrxUtils.BrxUtilDb.compare(bFieldValue ? 1 : 0, bOtherFieldValue ? 1 : 0) != CompareStatus.eEqual)
+			if (Jalranix.BrxUtils.BrxUtilDb.compare(bFieldValue ? 1 : 0, bOtherFieldValue ? 1 : 0) != CompareStatus.kEquals)
 				return nCompareResult;
 
 			int nFieldValue = 0, nOtherFieldValue = 0;
 			getFieldValue((int)BrxCeilingLayerData.EFields.kQuantityType, ref nFieldValue);
 			otherCeilingLayerData.getFieldValue((int)BrxCeilingLayerData.EFields.kQuantityType, ref nOtherFieldValue);
-			if (Jalranix.BrxUtils.BrxUtilDb.compare(nFieldValue, nOtherFieldValue) != CompareStatus.eEqual)
+			if (Jalranix.BrxUtils.BrxUtilDb.compare(nFieldValue, nOtherFieldValue) != CompareStatus.kEquals)
 				return nCompareResult;			
 			
 			string sFieldValue, sOtherFieldValue;
 			sFieldValue = getLayerName(null, false);
 			sOtherFieldValue = otherCeilingLayerData.getLayerName(null, false);
-			if (Jalranix.BrxUtils.BrxUtilDb.compare(sFieldValue, sOtherFieldValue) != CompareStatus.eEqual)
+			if (Jalranix.BrxUtils.BrxUtilDb.compare(sFieldValue, sOtherFieldValue) != CompareStatus.kEquals)
 				return nCompareResult;
 
-			if (Jalranix.BrxUtils.BrxUtilDb.compare(mLayerFunction, otherCeilingLayerData.mLayerFunction) != CompareStatus.eEqual)
+			if (Jalranix.BrxUtils.BrxUtilDb.compare(mLayerFunction, otherCeilingLayerData.mLayerFunction) != CompareStatus.kEquals)
 				return nCompareResult;
 
 			// Materials are compared by the name of the model element. A missing element counts as
@@ -254,7 +254,7 @@ namespace Jalranix.BrxData
 				sOtherFieldValue = element.Name;
 			else
 				sOtherFieldValue = String.Empty;
-			if (Jalranix.BrxUtils.BrxUtilDb.compare(sFieldValue, sOtherFieldValue) != CompareStatus.eEqual)
+			if (Jalranix.BrxUtils.BrxUtilDb.compare(sFieldValue, sOtherFieldValue) != CompareStatus.kEquals)
 				return nCompareResult;
 			
 			getFieldValue((int)BrxCeilingLayerData.EFields.kSubareas, ref fieldValues);
@@ -265,7 +265,7 @@ namespace Jalranix.BrxData
 				return -1;
 			if (otherFieldValues == null)
 				return -1;
-			if (Jalranix.BrxUtils.BrxUtilDb.compare(fieldValues.size(), otherFieldValues.size()) != CompareStatus.eEqual)
+			if (Jalranix.BrxUtils.BrxUtilDb.compare(fieldValues.size(), otherFieldValues.size()) != CompareStatus.kEquals)
 				return nCompareResult;
 
 			// Subareas are compared in pairs by position. A pair where either side is not a
@@ -292,7 +292,7 @@ namespace Jalranix.BrxData
 			// Persistent data is a plain new instance. Every other kind is created by the standard
 			// manager, so the type that fits the active standard is used. null is returned if no
 			// manager is set or the result is not a ceiling layer.
-			if (newDataType == NewDataType.eNewPersistentData)
+			if (newDataType == NewDataType.kNewCompleteData)
 			{
 				return new BrxCeilingLayerData();
 			}
@@ -370,7 +370,7 @@ namespace Jalranix.BrxData
 		{
 			BrxHighlightContext highlightContext = obj as BrxHighlightContext;
 			if (highlightContext == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			
 			CurveArray tmpCurveArray = new CurveArray();
 			try
@@ -426,7 +426,7 @@ namespace Jalranix.BrxData
 						}
 					}
 					base.highlight(obj);
-					return ResultStatus.eOk;
+					return ResultStatus.kOk;
 				}
 
 				//show or not the elements
@@ -439,7 +439,7 @@ namespace Jalranix.BrxData
 						// The German standard uses additional per-subarea flags (hatch line,
 						// override). These flags decide whether a subarea is drawn; for other
 						// standards, highlight stays true.
-						shouldPutSolidsAsFaces = buildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.eDeu;
+						shouldPutSolidsAsFaces = buildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.kDeu;
 					}
 
 					if (highlightContext.HighlightMethod == HighlightMethod.eElements)
@@ -574,11 +574,11 @@ namespace Jalranix.BrxData
 															{
 																Arc circleSecondFace = face.Curve as Arc;
 																if (circleSecondFace == null
-																	|| BrxUtilDb.compare(circleFace.Radius, circleSecondFace.Radius) != Jalranix.BrxEnums.CompareStatus.eEqual
-																	|| BrxUtil.compare(circleFace.Normal, circleSecondFace.Normal) != Jalranix.BrxEnums.CompareStatus.eEqual &&
-																		BrxUtil.compare(circleFace.Normal, -circleSecondFace.Normal) != Jalranix.BrxEnums.CompareStatus.eEqual
-																	|| BrxUtil.compare((circleFace.Center - circleSecondFace.Center).Normalize(), circleFace.Normal) != Jalranix.BrxEnums.CompareStatus.eEqual &&
-																		BrxUtil.compare((circleFace.Center - circleSecondFace.Center).Normalize(), circleFace.Normal) != Jalranix.BrxEnums.CompareStatus.eEqual)
+																	|| BrxUtilDb.compare(circleFace.Radius, circleSecondFace.Radius) != Jalranix.BrxEnums.CompareStatus.kEquals
+																	|| BrxUtil.compare(circleFace.Normal, circleSecondFace.Normal) != Jalranix.BrxEnums.CompareStatus.kEquals &&
+																		BrxUtil.compare(circleFace.Normal, -circleSecondFace.Normal) != Jalranix.BrxEnums.CompareStatus.kEquals
+																	|| BrxUtil.compare((circleFace.Center - circleSecondFace.Center).Normalize(), circleFace.Normal) != Jalranix.BrxEnums.CompareStatus.kEquals &&
+																		BrxUtil.compare((circleFace.Center - circleSecondFace.Center).Normalize(), circleFace.Normal) != Jalranix.BrxEnums.CompareStatus.kEquals)
 																	continue;
 															}
 															
@@ -660,7 +660,7 @@ namespace Jalranix.BrxData
 										if (!bIgnoreSubarea && highlight)
 										{
 											foreach (BrxSolid brxOpeningSolid in wallLayerSubareaData.SolidSolids)
-												summarySolid.boolOper2(brxOpeningSolid, BrxBoolOperType.eDifference);
+												summarySolid.boolOper2(brxOpeningSolid, BrxBoolOperType.kBoolOperSubtract);
 										}
 									}
 									// The layer's solids are replaced by the single resulting
@@ -793,7 +793,7 @@ namespace Jalranix.BrxData
 				if (bCallBaseHighlight)
 					base.highlight(obj);
 
-				return ResultStatus.eOk;
+				return ResultStatus.kOk;
 			}
 			finally
 			{
@@ -806,7 +806,7 @@ namespace Jalranix.BrxData
 		override public ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
 		{
 			ResultStatus status = base.onPropertyModified(propertyModified, context);
-			if (status != ResultStatus.eOk)
+			if (status != ResultStatus.kOk)
 				return status;
 
 			if (context != null && propertyModified != null)
@@ -830,7 +830,7 @@ namespace Jalranix.BrxData
 
 							BrxPropertyArrayArray properties = context.Properties;
 							if (properties == null)
-								return ResultStatus.eInvalidInput;
+								return ResultStatus.kInvalidInput;
 
 							// save the current row
 							int nCurrentRow = properties.CurrentRow;
@@ -848,7 +848,7 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		override public void registerData(BrxRegisterContextData registerContextData)
@@ -860,14 +860,14 @@ namespace Jalranix.BrxData
 				Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (configurationData != null)
 				{
-					configurationData.addField(BuildingBookStandard.eAustria, Fields.eCeilingLayerMaterial);
-					configurationData.addField(BuildingBookStandard.eAustria, Fields.eCeilingLayerSubareas);
-					configurationData.addField(BuildingBookStandard.eAustria, Fields.eCeilingLayerSurface);
-					configurationData.addField(BuildingBookStandard.eAustria, Fields.eCeilingLayerVolume);
-					configurationData.addField(BuildingBookStandard.eAustria, Fields.eCeilingLayerSideArea);
-					configurationData.addField(BuildingBookStandard.eAustria, Fields.eCeilingLayerCircumference);
-					configurationData.addField(BuildingBookStandard.eAustria, Fields.eCeilingLayerIgnore);
-					configurationData.addField(BuildingBookStandard.eAustria, Fields.eCeilingLayerQuantityType);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerMaterial);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerSubareas);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerSurface);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerVolume);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerSideArea);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerCircumference);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerIgnore);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerQuantityType);
 				}
 				registerData(registerContextData, configurationData);
 
@@ -894,7 +894,7 @@ namespace Jalranix.BrxData
 			else if (processType == ProcessType.eIsPositionedElement)
 			{
 				context.IntValue = 1;
-				return ResultStatus.eOk;
+				return ResultStatus.kOk;
 			}
 			else if (processType == ProcessType.ePerformOperationOnGivenElementId)
 			{
@@ -911,7 +911,7 @@ namespace Jalranix.BrxData
 						)
 						)
 					{
-						return ResultStatus.eRevitElementDeleted;
+						return ResultStatus.kRemoved;
 					}
 				}
 				else
@@ -920,7 +920,7 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		override public Jalranix.BrxEnums.DataType getDataType()
@@ -954,7 +954,7 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			return (ResultStatus.eNotSet);
+			return (ResultStatus.kNotSet);
 		}
 
 		override public ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
@@ -964,7 +964,7 @@ namespace Jalranix.BrxData
 				return getFieldValueExt((int)BrxCeilingLayerData.EFields.kSubareas, ref arr);
 			}
 
-			return (ResultStatus.eNotSet);
+			return (ResultStatus.kNotSet);
 		}
 
 		override public ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -986,7 +986,7 @@ namespace Jalranix.BrxData
 				return getFieldValueExt((int)EFields.kCircumference, ref dValue);
 			}
 
-			return (ResultStatus.eNotSet);
+			return (ResultStatus.kNotSet);
 		}
 
 		override public ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -1001,14 +1001,14 @@ namespace Jalranix.BrxData
 				BrxQuantityDataArray fieldValues = null;
 				getFieldValue((int)BrxCeilingLayerData.EFields.kSubareas, ref fieldValues);
 				if (fieldValues == null)
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 
 				// Hall calculation is possible only when the layer has more than the base subarea.
 				bValue = fieldValues.size() > 1;
-				return ResultStatus.eOk;
+				return ResultStatus.kOk;
 			}
 
-			return (ResultStatus.eNotSet);
+			return (ResultStatus.kNotSet);
 		}
 
 		#region MEMBERS
@@ -1030,31 +1030,31 @@ namespace Jalranix.BrxData
 
 			BrxCeilingData ceilingData = mParentData as BrxCeilingData;
 			if (ceilingData == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			ceilingData.getFieldValue((int)BrxCeilingData.EFields.kElementIds, ref elementIds);
 			if (elementIds == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			BrxBuildingData buildingData = ceilingData.ParentData as BrxBuildingData;
 			if (buildingData == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			// get the subareas array
 			ResultStatus eStatus = getFieldValue((int)EFields.kSubareas, ref fieldValues);
 			if (fieldValues == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 
 			// set this as the parent to the new instance
 			BrxCeilingLayerSubareaData newWallLayerSubareaData = BrxCeilingLayerSubareaData.createInstance();
 			wallLayerSubareaData = newWallLayerSubareaData;
 			if (newWallLayerSubareaData == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			newWallLayerSubareaData.ParentData = this;
 
 			if (wallLayerSubareaData == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			// generate id for the new data
 			wallLayerSubareaData.Id = buildingData.NextDataID;
@@ -1080,7 +1080,7 @@ namespace Jalranix.BrxData
 			}
 
 			// get the quantity id
-			if (eStatus == ResultStatus.eOk)
+			if (eStatus == ResultStatus.kOk)
 			{
 				BrxBbiQuantityIdData bbiQuantityIdData = quantityIdData;
 				if (bbiQuantityIdData != null)
@@ -1105,7 +1105,7 @@ namespace Jalranix.BrxData
 			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kElementIds, elementIds);
 			// For the German standard, new subareas start with hatch line and override on, so they
 			// are drawn right away.
-			if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.eDeu)
+			if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.kDeu)
 			{
 				wallLayerSubareaData.setFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kHatchLine, true);
 				wallLayerSubareaData.setFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kOverride, true);
@@ -1113,7 +1113,7 @@ namespace Jalranix.BrxData
 			//add the value
 			fieldValues.add(wallLayerSubareaData);
 
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1122,7 +1122,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static ResultStatus registerFields()
 		{
-			ResultStatus eStatus = ResultStatus.eOk;
+			ResultStatus eStatus = ResultStatus.kOk;
 
 			BrxFieldsManager fm = BrxFieldsManager.instance();
 
@@ -1134,8 +1134,8 @@ namespace Jalranix.BrxData
 			BrxFieldDefinitionQuantityDataArray fieldDefinitionDataQuantityArray;
 			BrxStringResource stErrorNotAvailable = new BrxStringResource();
 			if(stErrorNotAvailable == null)
-				return ResultStatus.eInvalidInput;
-			stErrorNotAvailable.set("StrValueNotAvailable", true, Modules.UI, Culture.eSystemDefault);
+				return ResultStatus.kInvalidInput;
+			stErrorNotAvailable.set("StrValueNotAvailable", true, Modules.kBaseUi, Culture.kInvalid);
 
 
 			BrxFieldCalculationData cdArea;
@@ -1146,13 +1146,13 @@ namespace Jalranix.BrxData
 			BrxBuildingPartTypeEnumHandleData quantityTypeEnumHandleData = new BrxBuildingPartTypeEnumHandleData();
 
 			if (fm == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			// add the group data
 			groupFieldDefinitionData = new BrxFieldDefinitionGroupData();
 			if (groupFieldDefinitionData != null)
 			{
-				groupFieldDefinitionData.Name.set("FieldGroupBbiCeilingLayer", false,	Modules.NotSet, Culture.NotSet);
+				groupFieldDefinitionData.Name.set("FieldGroupBbiCeilingLayer", false,	Modules.kNone, Culture.kInvalid);
 				groupFieldDefinitionData.Index = 1;
 				groupFieldDefinitionData.TreeLevels = 1;
 
@@ -1165,7 +1165,7 @@ namespace Jalranix.BrxData
 				fieldDefinitionDataElementId = new BrxFieldDefinitionDataElementId();
 				if (fieldDefinitionDataElementId != null)
 				{
-					fieldDefinitionDataElementId.Name.set("FieldMaterial", true, Modules.UI, Culture.eSystemDefault);
+					fieldDefinitionDataElementId.Name.set("FieldMaterial", true, Modules.kBaseUi, Culture.kInvalid);
 					fieldDefinitionDataElementId.UiGroupData = groupFieldDefinitionData;
 					fieldDefinitionDataElementId.UiIndex = 4;
 					fieldDefinitionDataElementId.DataIndex = (int)EFields.kMaterial;
@@ -1181,7 +1181,7 @@ namespace Jalranix.BrxData
 				fieldDefinitionDataQuantityArray = new BrxFieldDefinitionQuantityDataArray();
 				if (fieldDefinitionDataQuantityArray != null)
 				{
-					fieldDefinitionDataQuantityArray.Name.set("FieldSubareas", true, Modules.UI, Culture.eSystemDefault);
+					fieldDefinitionDataQuantityArray.Name.set("FieldSubareas", true, Modules.kBaseUi, Culture.kInvalid);
 					fieldDefinitionDataQuantityArray.UiGroupData = groupFieldDefinitionData;
 					fieldDefinitionDataQuantityArray.UiIndex = 5;
 					fieldDefinitionDataQuantityArray.DataIndex = (int)EFields.kSubareas;
@@ -1191,7 +1191,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataQuantityArray.UiReadOnly = false;
 					fieldDefinitionDataQuantityArray.UiProcessReadOnly = true;
 					fieldDefinitionDataQuantityArray.UIColumnCanBeHidden = false;
-					fieldDefinitionDataQuantityArray.UiText.set("...", false, Modules.UI, Culture.eSystemDefault);
+					fieldDefinitionDataQuantityArray.UiText.set("...", false, Modules.kBaseUi, Culture.kInvalid);
 
 					eStatus = fm.addFieldDefinition(Fields.eCeilingLayerSubareas, fieldDefinitionDataQuantityArray);
 
@@ -1213,7 +1213,7 @@ namespace Jalranix.BrxData
 				}
 				if (fieldDefinitionData != null)
 				{
-					fieldDefinitionData.Name.set("FieldSurface", true, Modules.UI, Culture.eSystemDefault);
+					fieldDefinitionData.Name.set("FieldSurface", true, Modules.kBaseUi, Culture.kInvalid);
 					fieldDefinitionData.UiGroupData = groupFieldDefinitionData;
 					fieldDefinitionData.UiIndex = 6;
 					fieldDefinitionData.DataIndex = (int)EFields.kSurface;
@@ -1223,7 +1223,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiCanBeOverriden = true;
 					fieldDefinitionData.UiProcessCanBeOverriden = true;
 					fieldDefinitionData.UiReadOnly = true;
-					fieldDefinitionData.UiUnits = Units.eArea;
+					fieldDefinitionData.UiUnits = Units.kArea;
 					fieldDefinitionData.UiProcessNotAvailable = true;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorArea);
 					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
@@ -1243,7 +1243,7 @@ namespace Jalranix.BrxData
 				}
 				if (fieldDefinitionData != null)
 				{
-					fieldDefinitionData.Name.set("FieldVolume", true, Modules.UI, Culture.eSystemDefault);
+					fieldDefinitionData.Name.set("FieldVolume", true, Modules.kBaseUi, Culture.kInvalid);
 					fieldDefinitionData.UiGroupData = groupFieldDefinitionData;
 					fieldDefinitionData.UiIndex = 7;
 					fieldDefinitionData.DataIndex = (int)EFields.kVolume;
@@ -1253,7 +1253,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiProcessCanBeOverriden = true;
 					fieldDefinitionData.UiReadOnly = true;
 					fieldDefinitionData.UiProcessReadOnly = true;
-					fieldDefinitionData.UiUnits = Units.eVolume;
+					fieldDefinitionData.UiUnits = Units.kVolume;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorVolume);
 					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
 					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
@@ -1273,7 +1273,7 @@ namespace Jalranix.BrxData
 				}
 				if (fieldDefinitionData != null)
 				{
-					fieldDefinitionData.Name.set("FieldSideArea", true, Modules.UI, Culture.eSystemDefault);
+					fieldDefinitionData.Name.set("FieldSideArea", true, Modules.kBaseUi, Culture.kInvalid);
 					fieldDefinitionData.UiGroupData = groupFieldDefinitionData;
 					fieldDefinitionData.UiIndex = 8;
 					fieldDefinitionData.DataIndex = (int)EFields.kSideArea;
@@ -1283,7 +1283,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiProcessCanBeOverriden = true;
 					fieldDefinitionData.UiReadOnly = true;
 					fieldDefinitionData.UiProcessReadOnly = true;
-					fieldDefinitionData.UiUnits = Units.eArea;
+					fieldDefinitionData.UiUnits = Units.kArea;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorArea);
 					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
 					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
@@ -1303,7 +1303,7 @@ namespace Jalranix.BrxData
 				}
 				if (fieldDefinitionData != null)
 				{
-					fieldDefinitionData.Name.set("FieldCircumference", true, Modules.UI, Culture.eSystemDefault);
+					fieldDefinitionData.Name.set("FieldCircumference", true, Modules.kBaseUi, Culture.kInvalid);
 					fieldDefinitionData.UiGroupData = groupFieldDefinitionData;
 					fieldDefinitionData.UiIndex = 9;
 					fieldDefinitionData.DataIndex = (int)EFields.kCircumference;
@@ -1312,7 +1312,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiCanBeOverriden = true;
 					fieldDefinitionData.UiReadOnly = true;
 					fieldDefinitionData.UiProcessReadOnly = true;
-					fieldDefinitionData.UiUnits = Units.eLength;
+					fieldDefinitionData.UiUnits = Units.kLength;
 					fieldDefinitionData.UiProcessNotAvailable = true;
 					fieldDefinitionData.UiShowWhenValueNotSet = stErrorNotAvailable;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorLength);
@@ -1327,7 +1327,7 @@ namespace Jalranix.BrxData
 				fieldDefinitionDataBoolean = new BrxFieldDefinitionDataBoolean();
 				if (fieldDefinitionDataBoolean != null)
 				{
-					fieldDefinitionDataBoolean.Name.set("FieldIgnore", true, Modules.UI, Culture.eSystemDefault);
+					fieldDefinitionDataBoolean.Name.set("FieldIgnore", true, Modules.kBaseUi, Culture.kInvalid);
 					fieldDefinitionDataBoolean.UiGroupData = groupFieldDefinitionData;
 					fieldDefinitionDataBoolean.UiIndex = 12;
 					fieldDefinitionDataBoolean.DataIndex = (int)EFields.kIgnore;
@@ -1353,7 +1353,7 @@ namespace Jalranix.BrxData
 				fieldDefinitionDataInteger = new BrxFieldDefinitionDataInteger();
 				if (fieldDefinitionDataInteger != null)
 				{
-					fieldDefinitionDataInteger.Name.set("FieldQuantityType", true, Modules.UI, Culture.eSystemDefault);
+					fieldDefinitionDataInteger.Name.set("FieldQuantityType", true, Modules.kBaseUi, Culture.kInvalid);
 					fieldDefinitionDataInteger.UiGroupData = groupFieldDefinitionData;
 					fieldDefinitionDataInteger.UiIndex = 13;
 					fieldDefinitionDataInteger.DataIndex = (int)EFields.kQuantityType;
@@ -1375,7 +1375,7 @@ namespace Jalranix.BrxData
 			BrxCeilingLayerData cacheData = BrxCacheManager.getObject(DataType.eCeilingLayerData) as BrxCeilingLayerData;
 			if (cacheData == null)
 				return null;
-			return cacheData.createNew(NewDataType.eCreateNewOnly) as BrxCeilingLayerData;
+			return cacheData.createNew(NewDataType.kNewInstance) as BrxCeilingLayerData;
 		}
 
 		override public ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)
@@ -1393,15 +1393,15 @@ namespace Jalranix.BrxData
 			base.update(oldData, context);
 
 			if (otherCeilingLayerData == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			getFieldValue((int)EFields.kSubareas, ref allSubareasArray);
 			if (allSubareasArray == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			eStatus = otherCeilingLayerData.getFieldValue((int)EFields.kSubareas, ref thisSubareasArray);
 			if (thisSubareasArray == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			int nFoundIndex = 0;
 			// Only subareas with quantity type eUserDefined are carried over from the old data

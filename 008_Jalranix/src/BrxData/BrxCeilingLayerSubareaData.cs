@@ -128,7 +128,7 @@ namespace Jalranix.BrxData
             getFieldValue((int)EFields.kSurface, ref dValue1);
             pSubarea.getFieldValue((int)EFields.kSurface, ref dValue2);
 
-            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEquals)
                 return iRes;
             #endregion
 
@@ -136,7 +136,7 @@ namespace Jalranix.BrxData
             getFieldValue((int)EFields.kVolume, ref dValue1);
             pSubarea.getFieldValue((int)EFields.kVolume, ref dValue2);
 
-            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEquals)
                 return iRes;
             #endregion
 
@@ -144,7 +144,7 @@ namespace Jalranix.BrxData
             getFieldValue((int)EFields.kSideArea, ref dValue1);
             pSubarea.getFieldValue((int)EFields.kSideArea, ref dValue2);
 
-            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEquals)
                 return iRes;
             #endregion
 
@@ -152,7 +152,7 @@ namespace Jalranix.BrxData
             getFieldValue((int)EFields.kCircumference, ref dValue1);
             pSubarea.getFieldValue((int)EFields.kCircumference, ref dValue2);
 
-            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEquals)
                 return iRes;
             #endregion
 
@@ -163,7 +163,7 @@ namespace Jalranix.BrxData
             getFieldValue((int)EFields.kSign, ref bValue2);
             pSubarea.getFieldValue((int)EFields.kSign, ref bValue1);
 
-            if (BrxUtilDb.compare(bValue2 == true ? 1 : 0, bValue1 == true ? 1 : 0) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(bValue2 == true ? 1 : 0, bValue1 == true ? 1 : 0) != CompareStatus.kEquals)
                 return iRes;
             #endregion
 
@@ -171,7 +171,7 @@ namespace Jalranix.BrxData
             getFieldValue((int)EFields.kThickness, ref dValue1);
             pSubarea.getFieldValue((int)EFields.kThickness, ref dValue2);
 
-            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEquals)
                 return iRes;
             #endregion
 
@@ -180,7 +180,7 @@ namespace Jalranix.BrxData
             pSubarea.getFieldValue((int)EFields.kIgnore, ref bValue1);
             #endregion
 
-            return BrxUtilDb.compare(bValue2 ? 1 : 0, bValue1 ? 1 : 0) == CompareStatus.kEqual ? 0 : iRes;
+            return BrxUtilDb.compare(bValue2 ? 1 : 0, bValue1 ? 1 : 0) == CompareStatus.kEquals ? 0 : iRes;
         }
 
         /// <summary>
@@ -189,7 +189,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public override object? createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.kCreate)
+            if (newDataType == NewDataType.kNewInstance)
                 return new BrxCeilingLayerSubareaData();
 
             BrxIData? pData = null;
@@ -245,13 +245,13 @@ namespace Jalranix.BrxData
         public override ResultStatus createProperties(BrxPropertiesContext? context)
         {
             if (null == context)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (null == context.Properties)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (null == context.Properties.DataGridView)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             createContextMenu(context, true, true, true, false, false, false, true);
 
@@ -265,28 +265,28 @@ namespace Jalranix.BrxData
         public override ResultStatus onPropertyModified(BrxPropertyBase? propertyModified, BrxPropertiesContext? context)
         {
             if (null == propertyModified)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (null == propertyModified.Parent)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             var pRoot = propertyModified.Parent.Parent;
 
             if (null == pRoot)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (null == pRoot.DataGridView)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (pRoot.DataGridView is not BrxUiPropertyGridView brxDataGridView)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             // Field ids of this class are its enum value plus kFieldOffset; for example the ignore
             // field is 269 + 9 = 278.
             if (propertyModified.DataField == (Fields)(kFieldOffset + (int)EFields.kIgnore))
             {
                 if (pRoot.CurrentData is not BrxCeilingLayerSubareaData pSubareaData)
-                    return ResultStatus.kInvalidArg;
+                    return ResultStatus.kInvalidInput;
 
                 // In the validate pass the dialog answer is kept in the grid's Tag, so later rows
                 // of the same edit reuse it instead of asking again.
@@ -307,7 +307,7 @@ namespace Jalranix.BrxData
                     // Cancel in the dialog stops the property change before the base class applies
                     // it.
                     if (dlgRes == TaskDialogButtons.kCancel)
-                        return ResultStatus.kOperationCanceled;
+                        return ResultStatus.kTransactionAborted;
                 }
             }
 
@@ -318,7 +318,7 @@ namespace Jalranix.BrxData
         {
             ResultStatus eStatus = base.setDataToDialog(context);
 
-            if (eStatus != ResultStatus.kSucceeded)
+            if (eStatus != ResultStatus.kOk)
                 return eStatus;
 
             BrxInvisibleColumnsData pInvisibleData = new BrxInvisibleColumnsData();
@@ -340,23 +340,23 @@ namespace Jalranix.BrxData
 
                 if (pConfiguration != null)
                 {
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kCount));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kName));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kSign));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kThickness));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kSurface));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kVolume));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kSideArea));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kCircumference));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kQuantityId));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kIgnore));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kQuantityType));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayer, (Fields)(kFieldOffset + (int)EFields.kHostQuantityId));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kCount));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kName));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kSign));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kThickness));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kSurface));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kVolume));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kSideArea));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kCircumference));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kQuantityId));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kIgnore));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kQuantityType));
+                    pConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(kFieldOffset + (int)EFields.kHostQuantityId));
 
                     // The VOB flags are added only to the DEU standard, so they exist there and
                     // not in the base ceiling layer standard.
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayerDEU, (Fields)(kFieldOffset + (int)EFieldsDEU.kSurfaceVOB));
-                    pConfiguration.addField(BuildingBookStandard.kBbiCeilingLayerDEU, (Fields)(kFieldOffset + (int)EFieldsDEU.kVolumeVOB));
+                    pConfiguration.addField(BuildingBookStandard.kDeu, (Fields)(kFieldOffset + (int)EFieldsDEU.kSurfaceVOB));
+                    pConfiguration.addField(BuildingBookStandard.kDeu, (Fields)(kFieldOffset + (int)EFieldsDEU.kVolumeVOB));
                 }
 
                 registerData(registerContextData, pConfiguration);
@@ -373,7 +373,7 @@ namespace Jalranix.BrxData
             using CurveArray curve = new CurveArray();
 
             if (obj is not BrxHighlightContext highlightContext)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (highlightContext.CountFacesForHighlightEnabled)
             {
@@ -383,22 +383,22 @@ namespace Jalranix.BrxData
                         {
                             // In line mode every side area face counts as one face to draw.
                             highlightContext.TotalCountOfFacesForHighlight += mFacesSideArea.Count;
-                            return ResultStatus.kSucceeded;
+                            return ResultStatus.kOk;
                         }
                     case HighlightMethod.kFace:
                         {
                             // The circumference counts as at most one face, and only when it has
                             // grid lines.
                             if (null == mFaceCircumference.GridLines)
-                                return ResultStatus.kSucceeded;
+                                return ResultStatus.kOk;
                             if (mFaceCircumference.GridLines.Size <= 0)
-                                return ResultStatus.kSucceeded;
+                                return ResultStatus.kOk;
 
                             highlightContext.TotalCountOfFacesForHighlight += 1;
-                            return ResultStatus.kSucceeded;
+                            return ResultStatus.kOk;
                         }
                     default:
-                        return ResultStatus.kSucceeded;
+                        return ResultStatus.kOk;
                 }
             }
 
@@ -528,7 +528,7 @@ namespace Jalranix.BrxData
             if (bHighlightElements)
                 base.highlight(obj);
             
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override DataType getDataType()
@@ -554,7 +554,7 @@ namespace Jalranix.BrxData
                 
                 // Subareas of the second quantity type cannot be selected.
                 if (iQuantityType == kQuantityTypeVob)
-                    return ResultStatus.kNotApplicable;
+                    return ResultStatus.kNotExecutable;
 
                 // retrieve the corresponding parent element
                 if (eMethod == HighlightMethod.kRevitElementHighlight)
@@ -567,10 +567,10 @@ namespace Jalranix.BrxData
                         BrxQuantityElementBaseData? pLayerData = mParentData as BrxQuantityElementBaseData;
 
                         if (pLayerData == null)
-                            return ResultStatus.kInvalidArg;
+                            return ResultStatus.kInvalidInput;
 
                         if (pLayerData.ParentData == null)
-                            return ResultStatus.kInvalidArg;
+                            return ResultStatus.kInvalidInput;
 
                         pLayerData = pLayerData.ParentData as BrxQuantityElementBaseData;
 
@@ -594,7 +594,7 @@ namespace Jalranix.BrxData
             {
                 int iQuantityType = -1;
                 ResultStatus eTmpStatus = getFieldValue((int)EFields.kQuantityType, ref iQuantityType);
-                if (eTmpStatus != ResultStatus.kSucceeded)
+                if (eTmpStatus != ResultStatus.kOk)
                     return eTmpStatus;
 
                 // Cells of subareas of the second quantity type are never editable by expression;
@@ -606,11 +606,11 @@ namespace Jalranix.BrxData
                 else
                 {
                     if (null == context)
-                        return ResultStatus.kInvalidArg;
+                        return ResultStatus.kInvalidInput;
 
                     BrxFieldDefinitionData? pFieldDefinitionData = context.FieldDefinitionData;
                     if (null == pFieldDefinitionData)
-                        return ResultStatus.kInvalidArg;
+                        return ResultStatus.kInvalidInput;
 
                     var eField = pFieldDefinitionData.DataField;
                     switch (eField)
@@ -637,16 +637,16 @@ namespace Jalranix.BrxData
                 int iQuantityType = -1;
 
                 if (null == context)
-                    return ResultStatus.kInvalidArg;
+                    return ResultStatus.kInvalidInput;
 
                 BrxFieldDefinitionData? pFieldDefinitionData = context.FieldDefinitionData;
                 if (null == pFieldDefinitionData)
-                    return ResultStatus.kInvalidArg;
+                    return ResultStatus.kInvalidInput;
 
                 var eField = pFieldDefinitionData.DataField;
                 var eTmpStatus = getFieldValue((int)EFields.kQuantityType, ref iQuantityType);
 
-                if (eTmpStatus != ResultStatus.kSucceeded)
+                if (eTmpStatus != ResultStatus.kOk)
                     return eTmpStatus;
 
                 // In comparison, only the thickness cell is valid for the second quantity type and
@@ -678,13 +678,13 @@ namespace Jalranix.BrxData
 
                 double dValue = -1.0;
                 eTmpStatus = getFieldValue((int)EFields.kSurface, ref dValue);
-                if (eTmpStatus != ResultStatus.kSucceeded)
+                if (eTmpStatus != ResultStatus.kOk)
                     return eTmpStatus;
                 if (eField == (Fields)(kFieldOffset + (int)EFields.kSurface))
                 {
                     // A stored surface of -9999.0 makes the surface cell valid for comparison
                     // whatever the quantity type allows.
-                    if (BrxUtilDb.compare(dValue, -9999.0) == CompareStatus.kEqual)
+                    if (BrxUtilDb.compare(dValue, -9999.0) == CompareStatus.kEquals)
                         context.IntValue = 1;
                 }
             }
@@ -702,7 +702,7 @@ namespace Jalranix.BrxData
                 context.ExtraData = pExtraData;
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         
         /// <summary>
@@ -720,21 +720,21 @@ namespace Jalranix.BrxData
             else if (nIndex == 507)
                 return getFieldValueExt((int)EFields.kCircumference, ref dValue);
 
-            return ResultStatus.kNotHandled;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref int dValue)
         {
             if (nIndex == 490)
                 return getFieldValueExt((int)EFields.kQuantityType, ref dValue);
-            return ResultStatus.kNotHandled;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
         {
             if (nIndex == 484)
                 return getFieldValueExt((int)EFields.kIgnore, ref bValue);
-            return ResultStatus.kNotHandled;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -745,7 +745,7 @@ namespace Jalranix.BrxData
         public ResultStatus addFacesSideArea(CurveArrArray? faceArray, Curve curve, XYZ normal)
         {
             if (faceArray is null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             BrxGeometryUtils.convertCurveArrayToLinesAndArcs(faceArray);
             BrxGeometryUtils.getCurveLoops(faceArray, true);
@@ -770,7 +770,7 @@ namespace Jalranix.BrxData
             pFaceData.Normal = normal.Normalize();
             mFacesSideArea.Add(pFaceData);
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -799,13 +799,13 @@ namespace Jalranix.BrxData
             {
                 var pFaceData = new BrxFaceData();
                 if (null == pFaceData)
-                    return ResultStatus.kInvalidArg;
+                    return ResultStatus.kInvalidInput;
 
                 pFaceData.setGeometry(face);
                 mFacesSideArea.Add(pFaceData);
             }
             
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         
         /// <summary>
@@ -814,30 +814,30 @@ namespace Jalranix.BrxData
         /// </summary>
         public static ResultStatus registerFields()
         {
-            ResultStatus status = ResultStatus.kSucceeded;
+            ResultStatus status = ResultStatus.kOk;
             var pFieldsManager = BrxFieldsManager.instance();
             var pEnumHandleData = new BrxBuildingPartTypeEnumHandleData();
 
             var pResStr = new BrxStringResource();
             if (pResStr is null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
-            pResStr.set("StrValueNotAvailable", true, Modules.kUi, Culture.kCultureNeutral);
+            pResStr.set("StrValueNotAvailable", true, Modules.kBaseUi, Culture.kNeutral);
 
             if (null == pFieldsManager)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             var pGroupDefinitionData = new BrxFieldDefinitionGroupData();
             if (pGroupDefinitionData != null)
             {
-                pGroupDefinitionData.Name.set("FieldGroupBbiCeilingLayerSubarea", false, Modules.kModuleAll, Culture.kCultureAll);
+                pGroupDefinitionData.Name.set("FieldGroupBbiCeilingLayerSubarea", false, Modules.kNone, Culture.kLast);
                 pGroupDefinitionData.Index = 0;
                 status = pFieldsManager.addFieldDefinitionGroup(FieldGroups.FieldGroupBbiCeilingLayerSubarea, DataType.kBrxCeilingLayerSubareaData, pGroupDefinitionData);
 
                 var pFieldDefinitionData = new BrxFieldDefinitionDataInteger();
                 if (pFieldDefinitionData != null)
                 {
-                    pFieldDefinitionData.Name.set("FieldCount", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionData.Name.set("FieldCount", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionData.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionData.UiIndex = 1;
                     pFieldDefinitionData.DataIndex = 0;
@@ -849,7 +849,7 @@ namespace Jalranix.BrxData
                 var pFieldDefinitionDataString = new BrxFieldDefinitionDataString();
                 if (pFieldDefinitionDataString != null)
                 {
-                    pFieldDefinitionDataString.Name.set("FieldElement", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionDataString.Name.set("FieldElement", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionDataString.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionDataString.UiIndex = 2;
                     pFieldDefinitionDataString.DataIndex = 1;
@@ -865,7 +865,7 @@ namespace Jalranix.BrxData
                 var pFieldDefinitionDataBool = new BrxFieldDefinitionDataBoolean();
                 if (pFieldDefinitionDataBool != null)
                 {
-                    pFieldDefinitionDataBool.Name.set("FieldSign", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionDataBool.Name.set("FieldSign", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionDataBool.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionDataBool.UiIndex = 3;
                     pFieldDefinitionDataBool.DataIndex = 2;
@@ -881,7 +881,7 @@ namespace Jalranix.BrxData
 
                 if (pFieldDefinitionDataDouble != null)
                 {
-                    pFieldDefinitionDataDouble.Name.set("FieldThickness", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionDataDouble.Name.set("FieldThickness", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionDataDouble.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionDataDouble.UiIndex = 6;
                     pFieldDefinitionDataDouble.DataIndex = 3;
@@ -902,9 +902,9 @@ namespace Jalranix.BrxData
 
                     BrxStringResource? pResStr2 = new BrxStringResource();
                     if (pResStr2 is null)
-                        return ResultStatus.kInvalidArg;
+                        return ResultStatus.kInvalidInput;
 
-                    pResStr2.set("Variable", true, Modules.kTerms, Culture.kCultureNeutral);
+                    pResStr2.set("Variable", true, Modules.kBrxBase, Culture.kNeutral);
 
                     pFieldDefinitionDataDouble.UiShowWhenFilteredValue = pResStr2;
 
@@ -913,7 +913,7 @@ namespace Jalranix.BrxData
                 var pFieldDefinitionDataStringArray = new BrxFieldDefinitionDataIntegerArray();
                 if (pFieldDefinitionDataStringArray != null)
                 {
-                    pFieldDefinitionDataStringArray.Name.set("FieldQuantityId", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionDataStringArray.Name.set("FieldQuantityId", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionDataStringArray.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionDataStringArray.UiIndex = 14;
                     pFieldDefinitionDataStringArray.DataIndex = 8;
@@ -924,7 +924,7 @@ namespace Jalranix.BrxData
                 var pFieldDefinitionDataBool2 = new BrxFieldDefinitionDataBoolean();
                 if (pFieldDefinitionDataBool2 != null)
                 {
-                    pFieldDefinitionDataBool2.Name.set("FieldIgnore", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionDataBool2.Name.set("FieldIgnore", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionDataBool2.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionDataBool2.UiIndex = 15;
                     pFieldDefinitionDataBool2.DataIndex = 9;
@@ -945,7 +945,7 @@ namespace Jalranix.BrxData
                 var pFieldDefinitionDataInt = new BrxFieldDefinitionDataInteger();
                 if (pFieldDefinitionDataInt != null)
                 {
-                    pFieldDefinitionDataInt.Name.set("FieldQuantityType", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionDataInt.Name.set("FieldQuantityType", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionDataInt.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionDataInt.UiIndex = 16;
                     pFieldDefinitionDataInt.DataIndex = 10;
@@ -964,7 +964,7 @@ namespace Jalranix.BrxData
 
                 if (pFieldDefinitionDataHostQuantityId != null)
                 {
-                    pFieldDefinitionDataHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionDataHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionDataHostQuantityId.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionDataHostQuantityId.UiIndex = 17;
                     pFieldDefinitionDataHostQuantityId.DataIndex = 11;
@@ -976,7 +976,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataBoolean? pFieldDefinitionSurfaceVOB = new BrxFieldDefinitionDataBoolean();
                 if (pFieldDefinitionSurfaceVOB != null)
                 {
-                    pFieldDefinitionSurfaceVOB.Name.set("FieldSurfaceVOB", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionSurfaceVOB.Name.set("FieldSurfaceVOB", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionSurfaceVOB.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionSurfaceVOB.UiIndex = 8;
                     pFieldDefinitionSurfaceVOB.DataIndex = 12;
@@ -990,7 +990,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataBoolean? pFieldDefinitionVolumeVOB = new BrxFieldDefinitionDataBoolean();
                 if (pFieldDefinitionVolumeVOB != null)
                 {
-                    pFieldDefinitionVolumeVOB.Name.set("FieldVolumeVOB", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionVolumeVOB.Name.set("FieldVolumeVOB", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionVolumeVOB.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionVolumeVOB.UiIndex = 10;
                     pFieldDefinitionVolumeVOB.DataIndex = 13;
@@ -1016,7 +1016,7 @@ namespace Jalranix.BrxData
 
                 if (pFieldDefinitionDouble != null)
                 {
-                    pFieldDefinitionDouble.Name.set("FieldSurface", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionDouble.Name.set("FieldSurface", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionDouble.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionDouble.UiIndex = 7;
                     pFieldDefinitionDouble.DataIndex = 4;
@@ -1046,7 +1046,7 @@ namespace Jalranix.BrxData
 
                 if (pFieldDefinitionDataDouble2 != null)
                 {
-                    pFieldDefinitionDataDouble2.Name.set("FieldVolume", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionDataDouble2.Name.set("FieldVolume", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionDataDouble2.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionDataDouble2.UiIndex = 9;
                     pFieldDefinitionDataDouble2.DataIndex = 5;
@@ -1077,7 +1077,7 @@ namespace Jalranix.BrxData
 
                 if (pFieldDefinitionDataDouble3 != null)
                 {
-                    pFieldDefinitionDataDouble3.Name.set("FieldSideArea", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionDataDouble3.Name.set("FieldSideArea", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionDataDouble3.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionDataDouble3.UiIndex = 11;
                     pFieldDefinitionDataDouble3.DataIndex = 6;
@@ -1106,7 +1106,7 @@ namespace Jalranix.BrxData
 
                 if (pFieldDefinitionDataDouble4 != null)
                 {
-                    pFieldDefinitionDataDouble4.Name.set("FieldCircumference", true, Modules.kUi, Culture.kCultureNeutral);
+                    pFieldDefinitionDataDouble4.Name.set("FieldCircumference", true, Modules.kBaseUi, Culture.kNeutral);
                     pFieldDefinitionDataDouble4.UiGroupData = pGroupDefinitionData;
                     pFieldDefinitionDataDouble4.UiIndex = 12;
                     pFieldDefinitionDataDouble4.DataIndex = 7;
@@ -1136,7 +1136,7 @@ namespace Jalranix.BrxData
             if (BrxCacheManager.getObject(DataType.kBrxCeilingLayerSubareaData) is not BrxCeilingLayerSubareaData pCachedSubarea)
                 return null;
 
-            return pCachedSubarea.createNew(NewDataType.kCreateFromCache) as BrxCeilingLayerSubareaData;
+            return pCachedSubarea.createNew(NewDataType.kNewCompleteData) as BrxCeilingLayerSubareaData;
         }
         
         public BrxElementIdArray? ElementIds => mElementIds;
@@ -1151,22 +1151,22 @@ namespace Jalranix.BrxData
         /// </summary>
         protected ResultStatus handleIgnore([MarshalAs(UnmanagedType.U1)] bool bIgnore, ref TaskDialogButtons dlgRes)
         {
-            BrxResourceManager pRM = BrxResourceManagerProvider.getResourceManager(Modules.kTerms);
+            BrxResourceManager pRM = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 
             if (null == pRM)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             // Needs the chain subarea, then layer, then ceiling; without that chain there is
             // nothing to search and the call fails as an invalid argument.
             BrxCeilingLayerData? pBuildingPart = mParentData as BrxCeilingLayerData;
 
             if (null == pBuildingPart)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             BrxCeilingData? pCeiling = pBuildingPart.ParentData as BrxCeilingData;
 
             if (null == pCeiling)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             int iQuantityType = -1;
             getFieldValue((int)EFields.kQuantityType, ref iQuantityType);
@@ -1174,7 +1174,7 @@ namespace Jalranix.BrxData
             // Subareas of the second quantity type are never shared through this dialog, so the
             // ignore change applies only here.
             if (iQuantityType == kQuantityTypeVob)
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
 
             BrxQuantityDataArray? pParentDataArray = null;
             BrxQuantityDataArray? pParentInDataArray = null;
@@ -1190,7 +1190,7 @@ namespace Jalranix.BrxData
             BrxIntArray? pTmpSubuareaElementIds = null;
             eTmpStatus = getFieldValue((int)EFields.kQuantityId, ref pSubAreaElementIds);
             if (null == pSubAreaElementIds)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             int i, j, k, n, iSize, iSizeIn;
             for (i = 0, iSize = pParentDataArray!.size(); i < iSize; ++i)
@@ -1212,7 +1212,7 @@ namespace Jalranix.BrxData
                     eTmpStatus = pTmpSubareaData.getFieldValue((int)EFields.kQuantityId, ref pTmpSubuareaElementIds);
 
                     if (null == pTmpSubuareaElementIds)
-                        return ResultStatus.kInvalidArg; // as the array is not empty, it should have always some contents, an object has to be created to keep the right order
+                        return ResultStatus.kInvalidInput; // as the array is not empty, it should have always some contents, an object has to be created to keep the right order
 
                     // Subareas are matched across layers by the text form of their quantity id
                     // arrays, so two subareas count as the same only when those arrays print
@@ -1277,7 +1277,7 @@ namespace Jalranix.BrxData
                 {
                     eTmpStatus = getFieldValue((int)EFields.kQuantityId, ref pSubAreaElementIds);
                     if (null == pSubAreaElementIds)
-                        return ResultStatus.kInvalidArg;
+                        return ResultStatus.kInvalidInput;
 
                     for (i = 0, iSize = pParentDataArray.size(); i < iSize; ++i)
                     {
@@ -1298,7 +1298,7 @@ namespace Jalranix.BrxData
                             eTmpStatus = pTmpSubareaData.getFieldValue((int)EFields.kQuantityId, ref pTmpSubuareaElementIds);
 
                             if (null == pTmpSubuareaElementIds)
-                                return ResultStatus.kInvalidArg; // as the array is not empty, it should have always some contents, an object has to be created to keep the right order
+                                return ResultStatus.kInvalidInput; // as the array is not empty, it should have always some contents, an object has to be created to keep the right order
 
                             if (0 == string.Compare(pSubAreaElementIds.ToString(), pTmpSubuareaElementIds.ToString()))
                             {

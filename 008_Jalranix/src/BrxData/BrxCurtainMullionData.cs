@@ -54,14 +54,14 @@ namespace Jalranix.BrxData
             data.getFieldValue(fieldType, ref num4);
             // On the first differing field the base result is returned. 0 is returned only when
             // length, volume, ignore flag, material name and every subarea all match.
-            if (BrxUtilDb.compare(num3, num4) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(num3, num4) != CompareStatus.kEquals)
             {
                 return compareValue;
             }
             fieldType = 4;
             base.getFieldValue(fieldType, ref num3);
             data.getFieldValue(fieldType, ref num4);
-            if (BrxUtilDb.compare(num3, num4) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(num3, num4) != CompareStatus.kEquals)
             {
                 return compareValue;
             }
@@ -70,7 +70,7 @@ namespace Jalranix.BrxData
             fieldType = 6;
             base.getFieldValue(fieldType, ref flag);
             data.getFieldValue(fieldType, ref flag2);
-            if (BrxUtilDb.compare(flag ? ((int) 1) : ((int) 0), flag2 ? ((int) 1) : ((int) 0)) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(flag ? ((int) 1) : ((int) 0), flag2 ? ((int) 1) : ((int) 0)) != CompareStatus.kEquals)
             {
                 return compareValue;
             }
@@ -86,7 +86,7 @@ namespace Jalranix.BrxData
             id = new BrxElementId(id2);
             element = id.getElement();
             string str2 = (element != null) ? element.Name : string.Empty;
-            if (BrxUtilDb.compare(str, str2) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(str, str2) != CompareStatus.kEquals)
             {
                 return compareValue;
             }
@@ -102,7 +102,7 @@ namespace Jalranix.BrxData
             {
                 return -1;
             }
-            if (BrxUtilDb.compare(array.size(), array2.size()) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(array.size(), array2.size()) != CompareStatus.kEquals)
             {
                 return compareValue;
             }
@@ -130,7 +130,7 @@ namespace Jalranix.BrxData
         public override object createNew(NewDataType newDataType)
         {
             BrxCurtainMullionData data = null;
-            if (newDataType == NewDataType.kNewEmpty)
+            if (newDataType == NewDataType.kNewInstance)
             {
                 // An empty instance is built directly. Every other kind goes through the standard
                 // manager, so standard-specific setup applies, and the result is null when no
@@ -186,31 +186,31 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             if (context.Properties == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             if (context.Properties.DataGridView == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             // The context menu is built before the base properties. A failure at any step returns
             // that status and stops the rest.
             ResultStatus status = this.createContextMenu(context, false, false, true, true, true, true, true);
-            if (status != ResultStatus.kSucceeded)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
             status = base.createProperties(context);
-            if (status != ResultStatus.kSucceeded)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
-            if (BrxResourceManagerProvider.getResourceManager(Modules.kBbi, Culture.kNeutral) == null)
+            if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational, Culture.kNeutral) == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             // The level parameter row and the hidden columns both use the field group name
             // "FieldGroupBbiCurtainMullion". It must match the group name registered in
@@ -224,7 +224,7 @@ namespace Jalranix.BrxData
         {
             // The base result is ignored, so this always reports success.
             base.setDataToDialog(context);
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus highlight(object obj)
@@ -235,7 +235,7 @@ namespace Jalranix.BrxData
             {
                 if (context == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
                 // This path is skipped when face counting is on or the method is Count. In those
                 // cases only the base highlight runs for this block.
@@ -287,7 +287,7 @@ namespace Jalranix.BrxData
                     curveArray.Dispose();
                 }
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
@@ -295,37 +295,37 @@ namespace Jalranix.BrxData
             // The base handler runs first, and its failure ends processing here. The checks below
             // only reject a property that has no parent chain, grid or current value.
             ResultStatus status = base.onPropertyModified(propertyModified, context);
-            if (status != ResultStatus.kSucceeded)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
             if (propertyModified == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             if (propertyModified.Parent == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             BrxPropertyArrayArray parent = propertyModified.Parent.Parent;
             if (parent == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             if (parent.DataGridView == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             BrxPropertyArray currentData = parent.CurrentData;
             if (propertyModified.Value == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             if (propertyModified.Value.ValueCurrent == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override void registerData(BrxRegisterContextData registerContextData)
@@ -343,14 +343,14 @@ namespace Jalranix.BrxData
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configurationData != null)
                 {
-                    configurationData.addField(BuildingBookStandard.eBbiInternal, Fields.kFieldCurtainMullionName);
-                    configurationData.addField(BuildingBookStandard.eBbiInternal, Fields.kFieldCurtainMullionMaterial);
-                    configurationData.addField(BuildingBookStandard.eBbiInternal, Fields.kFieldCurtainMullionSubareaNumerical);
-                    configurationData.addField(BuildingBookStandard.eBbiInternal, Fields.kFieldCurtainMullionLength);
-                    configurationData.addField(BuildingBookStandard.eBbiInternal, Fields.kFieldCurtainMullionVolume);
-                    configurationData.addField(BuildingBookStandard.eBbiInternal, Fields.kFieldCurtainMullionQuantityId);
-                    configurationData.addField(BuildingBookStandard.eBbiInternal, Fields.kFieldCurtainMullionIgnore);
-                    configurationData.addField(BuildingBookStandard.eBbiInternal, Fields.kFieldCurtainMullionHostQuantityId);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionName);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionMaterial);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionSubareaNumerical);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionVolume);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionQuantityId);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionIgnore);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionHostQuantityId);
                 }
                 this.registerData(registerContextData, configurationData);
                 registerFields();
@@ -385,14 +385,14 @@ namespace Jalranix.BrxData
                 {
                     if (context == null)
                     {
-                        return ResultStatus.kNullPtr;
+                        return ResultStatus.kNullReference;
                     }
                     // The caller supplies the target array in ExtraData. The element Ids of every
                     // subarea are appended to it; nothing is cleared first.
                     BrxElementIdArray dataElementIds = context.ExtraData as BrxElementIdArray;
                     if (dataElementIds == null)
                     {
-                        return ResultStatus.kNullPtr;
+                        return ResultStatus.kNullReference;
                     }
                     BrxQuantityDataArray pArray = null;
                     base.getFieldValue(2, ref pArray);
@@ -413,7 +413,7 @@ namespace Jalranix.BrxData
                 default:
                     return base.process(processType, context);
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override Jalranix.BrxEnums.DataType getDataType()
@@ -432,7 +432,7 @@ namespace Jalranix.BrxData
             {
                 return base.getFieldValueExt(2, ref arr);
             }
-            return ResultStatus.kInvalidParam;
+            return ResultStatus.kInvalidInput;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -448,14 +448,14 @@ namespace Jalranix.BrxData
                 base.getFieldValue(2, ref pQuantityDataArray);
                 if (pQuantityDataArray == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
                 // Reports true only when there are two or more subareas. One or none gives false.
                 int num = (pQuantityDataArray.size() > 1) ? 1 : 0;
                 bValue = num != 0;
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
-            return ResultStatus.kInvalidParam;
+            return ResultStatus.kInvalidInput;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -471,7 +471,7 @@ namespace Jalranix.BrxData
             {
                 return base.getFieldValueExt(4, ref dValue);
             }
-            return ResultStatus.kInvalidParam;
+            return ResultStatus.kInvalidInput;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
@@ -484,7 +484,7 @@ namespace Jalranix.BrxData
             {
                 return base.getFieldValueExt(7, ref intArray);
             }
-            return ResultStatus.kInvalidParam;
+            return ResultStatus.kInvalidInput;
         }
 
         public ResultStatus addSubareaNumerical(ref BrxCurtainMullionSubareaData curtainMullionSubareaData, ref BrxBbiQuantityIdData quantityIdData)
@@ -500,18 +500,18 @@ namespace Jalranix.BrxData
             ResultStatus status = base.getFieldValue(fieldType, ref pArray);
             if (pArray == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             BrxCurtainMullionSubareaData data = BrxCurtainMullionSubareaData.createInstance();
             curtainMullionSubareaData = data;
             if (data == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             BrxBuildingData parentData = base.ParentData as BrxBuildingData;
             if (parentData == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             data.ParentData = this;
             // The subarea Id is taken from the building's counter, which is why the parent must be
@@ -531,7 +531,7 @@ namespace Jalranix.BrxData
             }
             // When there is no element, status still holds the result of reading the subarea
             // array.
-            if (status == ResultStatus.kSucceeded)
+            if (status == ResultStatus.kOk)
             {
                 BrxBbiQuantityIdData data3 = quantityIdData;
                 if (data3 != null)
@@ -553,39 +553,39 @@ namespace Jalranix.BrxData
             // the entry over.
             data.setFieldValue(7, 5);
             pArray.add(data);
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus registerFields()
         {
             BrxFieldDefinitionDataDouble double2;
             BrxFieldDefinitionDataDouble double3;
-            ResultStatus kSucceeded = ResultStatus.kSucceeded;
+            ResultStatus kSucceeded = ResultStatus.kOk;
             BrxFieldsManager manager = BrxFieldsManager.instance();
             new BrxBuildingPartTypeEnumHandleData();
             if (manager == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             BrxFieldDefinitionGroupData definition = new BrxFieldDefinitionGroupData();
             if (definition != null)
             {
                 // The group is registered before its fields, because every field definition below
                 // refers to it through UiGroupData.
-                definition.Name.set("FieldGroupBbiCurtainMullion", false, Modules.kUndefined, Culture.kUndefined);
+                definition.Name.set("FieldGroupBbiCurtainMullion", false, Modules.kNone, Culture.kInvalid);
                 definition.Index = 0;
                 definition.TreeLevels = 0;
                 kSucceeded = manager.addFieldDefinitionGroup(FieldGroups.kFieldGroupCurtainMullion, Jalranix.BrxEnums.DataType.DTId_BrxCurtainMullionData, definition);
                 BrxStringResource resource = new BrxStringResource();
                 if (resource == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
-                resource.set("StrValueNotAvailable", true, Modules.kBbi, Culture.kNeutral);
+                resource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                 BrxFieldDefinitionData definition2 = new BrxFieldDefinitionDataString();
                 if (definition2 != null)
                 {
-                    definition2.Name.set("FieldElement", true, Modules.kBbi, Culture.kNeutral);
+                    definition2.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     definition2.UiGroupData = definition;
                     definition2.UiIndex = 0;
                     definition2.DataIndex = 0;
@@ -602,7 +602,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData data2 = new BrxFieldDefinitionDataElementId();
                 if (data2 != null)
                 {
-                    data2.Name.set("FieldMaterial", true, Modules.kBbi, Culture.kNeutral);
+                    data2.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     data2.UiGroupData = definition;
                     data2.UiIndex = 1;
                     data2.DataIndex = 1;
@@ -615,7 +615,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData data3 = new BrxFieldDefinitionQuantityDataArray();
                 if (data3 != null)
                 {
-                    data3.Name.set("FieldSubareas", true, Modules.kBbi, Culture.kNeutral);
+                    data3.Name.set("FieldSubareas", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     data3.UiGroupData = definition;
                     data3.UiIndex = 2;
                     data3.DataIndex = 2;
@@ -625,7 +625,7 @@ namespace Jalranix.BrxData
                     data3.UiReadOnly = false;
                     data3.UiProcessReadOnly = true;
                     data3.UIColumnCanBeHidden = false;
-                    ((BrxFieldDefinitionQuantityDataArray) data3).UiText.set("...", false, Modules.kBbi, Culture.kNeutral);
+                    ((BrxFieldDefinitionQuantityDataArray) data3).UiText.set("...", false, Modules.kBuildingBookInternational, Culture.kNeutral);
                     kSucceeded = manager.addFieldDefinition(Fields.kFieldCurtainMullionSubareaNumerical, data3);
                     // The subarea array is the child data array of the group, so subarea records
                     // are edited through this field.
@@ -643,7 +643,7 @@ namespace Jalranix.BrxData
                 }
                 if (data4 != null)
                 {
-                    data4.Name.set("FieldLength", true, Modules.kBbi, Culture.kNeutral);
+                    data4.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     data4.UiGroupData = definition;
                     data4.UiIndex = 3;
                     data4.DataIndex = 3;
@@ -652,7 +652,7 @@ namespace Jalranix.BrxData
                     data4.UiCanBeOverriden = true;
                     data4.UiReadOnly = true;
                     data4.UiProcessReadOnly = true;
-                    ((BrxFieldDefinitionDataDouble) data4).UiUnits = Units.LENGTH;
+                    ((BrxFieldDefinitionDataDouble) data4).UiUnits = Units.kLength;
                     data4.UiProcessNotAvailable = true;
                     data4.UiValidationArray.add(manager.ValidatorLength);
                     data4.FieldCalculationData = fieldCalculationData;
@@ -669,7 +669,7 @@ namespace Jalranix.BrxData
                 }
                 if (pFieldDefinitionData != null)
                 {
-                    pFieldDefinitionData.Name.set("FieldVolume", true, Modules.kBbi, Culture.kNeutral);
+                    pFieldDefinitionData.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     pFieldDefinitionData.UiGroupData = definition;
                     pFieldDefinitionData.UiIndex = 4;
                     pFieldDefinitionData.DataIndex = 4;
@@ -678,7 +678,7 @@ namespace Jalranix.BrxData
                     pFieldDefinitionData.UiCanBeOverriden = true;
                     pFieldDefinitionData.UiReadOnly = true;
                     pFieldDefinitionData.UiProcessReadOnly = true;
-                    ((BrxFieldDefinitionDataDouble) pFieldDefinitionData).UiUnits = Units.VOLUME;
+                    ((BrxFieldDefinitionDataDouble) pFieldDefinitionData).UiUnits = Units.kVolume;
                     pFieldDefinitionData.UiValidationArray.add(manager.ValidatorVolume);
                     pFieldDefinitionData.FieldCalculationData = data8;
                     double3 = (BrxFieldDefinitionDataDouble) pFieldDefinitionData;
@@ -688,7 +688,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData pFieldDefinition = new BrxFieldDefinitionDataBoolean();
                 if (pFieldDefinition != null)
                 {
-                    pFieldDefinition.Name.set("FieldIgnore", true, Modules.kBbi, Culture.kNeutral);
+                    pFieldDefinition.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     pFieldDefinition.UiGroupData = definition;
                     // UiIndex and DataIndex differ here. The ignore flag is stored at data index 6
                     // but shown in column 7. Likewise the host quantity ID is stored at 7 but
@@ -711,7 +711,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData data9 = new BrxFieldDefinitionDataIntegerArray();
                 if (data9 != null)
                 {
-                    data9.Name.set("FieldQuantityId", true, Modules.kBbi, Culture.kNeutral);
+                    data9.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     data9.UiGroupData = definition;
                     data9.UiIndex = 5;
                     data9.DataIndex = 5;
@@ -720,9 +720,9 @@ namespace Jalranix.BrxData
                     BrxStringResource resource2 = new BrxStringResource();
                     if (resource2 == null)
                     {
-                        return ResultStatus.kNullPtr;
+                        return ResultStatus.kNullReference;
                     }
-                    resource2.set("StrValueNotAvailable", true, Modules.kBbi, Culture.kNeutral);
+                    resource2.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     data9.UiShowWhenValueNotSet = resource2;
                     kSucceeded = manager.addFieldDefinition(Fields.kFieldCurtainMullionQuantityId, data9);
                 }
@@ -730,7 +730,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData data10 = new BrxFieldDefinitionDataIntegerArray();
                 if (data10 != null)
                 {
-                    data10.Name.set("FieldHostQuantityId", true, Modules.kBbi, Culture.kNeutral);
+                    data10.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     data10.UiGroupData = definition;
                     data10.UiIndex = 8;
                     data10.DataIndex = 7;
@@ -738,9 +738,9 @@ namespace Jalranix.BrxData
                     BrxStringResource resource3 = new BrxStringResource();
                     if (resource3 == null)
                     {
-                        return ResultStatus.kNullPtr;
+                        return ResultStatus.kNullReference;
                     }
-                    resource3.set("StrValueNotAvailable", true, Modules.kBbi, Culture.kNeutral);
+                    resource3.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     data10.UiShowWhenValueNotSet = resource3;
                     kSucceeded = manager.addFieldDefinition(Fields.kFieldCurtainMullionHostQuantityId, data10);
                 }
@@ -754,7 +754,7 @@ namespace Jalranix.BrxData
         {
             // A copy is made from the cached prototype of this type. The result is null when no
             // prototype is cached.
-            return (BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.DTId_BrxCurtainMullionData) as BrxCurtainMullionData)?.createNew(NewDataType.kCopyConstructor) as BrxCurtainMullionData;
+            return (BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.DTId_BrxCurtainMullionData) as BrxCurtainMullionData)?.createNew(NewDataType.kNewCompleteData) as BrxCurtainMullionData;
         }
 
         public override ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)
@@ -770,17 +770,17 @@ namespace Jalranix.BrxData
             base.update(oldData, context);
             if (data3 == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             base.getFieldValue(2, ref pArray);
             if (pArray == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             ResultStatus status = data3.getFieldValue(2, ref oldArray);
             if (oldArray == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             int num2 = 0;
             int num3 = oldArray.size();

@@ -40,22 +40,22 @@ namespace Jalranix.BrxData
 
       getFieldValue((int)EFields.kLength, ref dValue);
       data.getFieldValue((int)EFields.kLength, ref dOtherValue);
-      if (BrxUtilDb.compare(dValue, dOtherValue) != CompareStatus.kEqual)
+      if (BrxUtilDb.compare(dValue, dOtherValue) != CompareStatus.kEquals)
         return sdsds;
 
       getFieldValue((int)EFields.kVolume, ref dValue);
       data.getFieldValue((int)EFields.kVolume, ref dOtherValue);
-      if (BrxUtilDb.compare(dValue, dOtherValue) != CompareStatus.kEqual)
+      if (BrxUtilDb.compare(dValue, dOtherValue) != CompareStatus.kEquals)
         return sdsds;
 
       getFieldValue((int)EFields.kSign, ref bValue);
       data.getFieldValue((int)EFields.kSign, ref bOtherValue);
-      if (BrxUtilDb.compare(bValue?1:0, bOtherValue?1:0) != CompareStatus.kEqual)
+      if (BrxUtilDb.compare(bValue?1:0, bOtherValue?1:0) != CompareStatus.kEquals)
         return sdsds;
 
       getFieldValue((int)EFields.kIgnore, ref bValue);
       data.getFieldValue((int)EFields.kIgnore, ref bOtherValue);
-      bool bRet = (BrxUtilDb.compare(bValue?1:0, bOtherValue?1:0) == CompareStatus.kEqual);
+      bool bRet = (BrxUtilDb.compare(bValue?1:0, bOtherValue?1:0) == CompareStatus.kEquals);
 
       // Only when all four fields match is 0 returned; any mismatch falls back to the base result.
       return bRet ? 0 : sdsds;
@@ -65,7 +65,7 @@ namespace Jalranix.BrxData
     {
       // A clone is a bare new instance. Every other request goes through the standard manager, so
       // it fails while no manager is set.
-      if (newDataType == NewDataType.kClone)
+      if (newDataType == NewDataType.kNewCompleteData)
         return new BrxCurtainMullionSubareaData();
 
       BrxIData realData = null;
@@ -123,13 +123,13 @@ namespace Jalranix.BrxData
     public override ResultStatus createProperties(BrxPropertiesContext context)
     {
       if(context == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
       
       if( context.Properties == null )
-        return ResultStatus.Error;
+        return ResultStatus.kError;
       
       if (context.Properties.DataGridView == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       createContextMenu(context, true, true, true, false, false, false, true);
       base.createProperties(context);
@@ -143,27 +143,27 @@ namespace Jalranix.BrxData
     {
       base.setDataToDialog(context);
 
-      return ResultStatus.Successful;
+      return ResultStatus.kOk;
     }
 
     public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
     {
       if (propertyModified == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       if (propertyModified.Parent == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       BrxPropertyArrayArray propertyArray = propertyModified.Parent.Parent;
       if (propertyArray == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
       if (propertyArray.DataGridView == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       // Modifications are forwarded only from the property grid view type, and edits from any
       // other view are rejected.
       if (!(propertyArray.DataGridView is BrxUiPropertyGridView))
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       return base.onPropertyModified(propertyModified, context);
     }
@@ -183,14 +183,14 @@ namespace Jalranix.BrxData
       if (nConf != null)
       {
         // The fields are added to the configuration in this order.
-        nConf.addField(BuildingBookStandard.BuildingBook, Fields.FieldCount);
-        nConf.addField(BuildingBookStandard.BuildingBook, Fields.FieldElement);
-        nConf.addField(BuildingBookStandard.BuildingBook, Fields.FieldSign);
-        nConf.addField(BuildingBookStandard.BuildingBook, Fields.FieldLength);
-        nConf.addField(BuildingBookStandard.BuildingBook, Fields.FieldVolume);
-        nConf.addField(BuildingBookStandard.BuildingBook, Fields.FieldQuantityId);
-        nConf.addField(BuildingBookStandard.BuildingBook, Fields.FieldIgnore);
-        nConf.addField(BuildingBookStandard.BuildingBook, Fields.FieldQuantityType);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldCount);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldElement);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldSign);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldLength);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldVolume);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldQuantityId);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldIgnore);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldQuantityType);
       }
 
       registerData(registerContextData, nConf);
@@ -206,7 +206,7 @@ namespace Jalranix.BrxData
     {
       BrxHighlightContext highlightContext = obj as BrxHighlightContext;
       if (highlightContext == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       using (DLib.CurveArray crv = new DLib.CurveArray())
       {
@@ -325,7 +325,7 @@ namespace Jalranix.BrxData
             {
               if (bReleaseHighlight)
                 base.highlight(obj);
-              return ResultStatus.Successful;
+              return ResultStatus.kOk;
             }
           }
 
@@ -336,7 +336,7 @@ namespace Jalranix.BrxData
         }
       }
 
-      return ResultStatus.Successful;
+      return ResultStatus.kOk;
     }
     #endregion
     //--------------------------------------------------------------------------------------------------
@@ -359,20 +359,20 @@ namespace Jalranix.BrxData
         getFieldValue(EFields.kQuantityType.ToInt(), ref curtainSubareaType);
         // Quantity type 5 refuses this step whatever the highlight method is.
         if (curtainSubareaType == 5)
-          return ResultStatus.NotAllowed;
+          return ResultStatus.kNotExecutable;
 
         if (highlightMethod == HighlightMethod.kElements)
         {
           BrxQuantityElementBaseData parent = mParentData as BrxQuantityElementBaseData;
           if (parent == null)
-            return ResultStatus.Error;
+            return ResultStatus.kError;
 
           // In element mode the answer depends only on whether the parent's model element still
           // exists.
           if (parent.ElementId.getElement() == null)
-            return ResultStatus.ElementNotFound;
+            return ResultStatus.kNotFound;
 
-          return ResultStatus.Successful;
+          return ResultStatus.kOk;
         }
         return base.process(ProcessType.kSetReadOnly, context);
       }
@@ -380,13 +380,13 @@ namespace Jalranix.BrxData
       {
         int curtainSubareaType = -1;  
         if (context == null)
-          return ResultStatus.Error;
+          return ResultStatus.kError;
 
         if (context.FieldDefinitionData == null)
-          return ResultStatus.Error;
+          return ResultStatus.kError;
 
         ResultStatus rs = getFieldValue(EFields.kQuantityType.ToInt(), ref curtainSubareaType);
-        if (rs != ResultStatus.Successful)
+        if (rs != ResultStatus.kOk)
           return rs;
 
         // Type 5 leaves only length editable, and type 3 leaves only the ignore flag editable. For
@@ -420,7 +420,7 @@ namespace Jalranix.BrxData
       {
         int sTipo = -1;
         ResultStatus rs = getFieldValue(EFields.kQuantityType.ToInt(), ref sTipo);
-        if (rs != ResultStatus.Successful)
+        if (rs != ResultStatus.kOk)
           return rs;
 
         // Type 5 is read-only for every field. For all other types only length and volume can be
@@ -432,11 +432,11 @@ namespace Jalranix.BrxData
         else
         {
           if (context == null)
-            return ResultStatus.Error;
+            return ResultStatus.kError;
 
           BrxFieldDefinitionData fieldDefinitionData = context.FieldDefinitionData;
           if (fieldDefinitionData == null)
-            return ResultStatus.Error;
+            return ResultStatus.kError;
 
           if (fieldDefinitionData.DataField == Fields.FieldLength || fieldDefinitionData.DataField == Fields.FieldVolume)
             context.IntValue = 1; // kEditableState_Editable
@@ -447,7 +447,7 @@ namespace Jalranix.BrxData
       else return base.process(processType, context);
       
 
-      return ResultStatus.Successful;
+      return ResultStatus.kOk;
     }
 
     //--------------------------------------------------------------------------------------------------
@@ -460,7 +460,7 @@ namespace Jalranix.BrxData
       if (nIndex == (int)GeneralFields.kType)
         return getFieldValueExt(EFields.kQuantityType.ToInt(), ref dValue);
       
-      return ResultStatus.NotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
     
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -468,7 +468,7 @@ namespace Jalranix.BrxData
       if (nIndex == (int)GeneralFields.kDim1)
         return getFieldValueExt(EFields.kVolume.ToInt(), ref dValue);
       
-      return ResultStatus.NotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
     
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -476,7 +476,7 @@ namespace Jalranix.BrxData
       if (nIndex == (int)GeneralFields.kWrapAxis)
         return getFieldValueExt(EFields.kIgnore.ToInt(), ref bValue);
       
-      return ResultStatus.NotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     //------------------------------------------------------------------------------
@@ -508,10 +508,10 @@ namespace Jalranix.BrxData
     {
       Jalranix.BrxDataManagers.BrxFieldsManager manager = Jalranix.BrxDataManagers.BrxFieldsManager.instance();
       if (manager == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       BrxBuildingPartTypeEnumHandleData bbptehd = new BrxBuildingPartTypeEnumHandleData();
-      ResultStatus result = ResultStatus.Successful;
+      ResultStatus result = ResultStatus.kOk;
 
       // new group
       BrxFieldDefinitionGroupData fieldsGroup = new BrxFieldDefinitionGroupData();
@@ -519,7 +519,7 @@ namespace Jalranix.BrxData
       {
         // The group name is the same key that createProperties and setAdditionalDataToDialog use
         // to find these columns.
-        fieldsGroup.Name.set("FieldGroupBbiCurtainMullionSubarea", false, Modules.None, Culture.None);
+        fieldsGroup.Name.set("FieldGroupBbiCurtainMullionSubarea", false, Modules.kNone, Culture.kInvalid);
         fieldsGroup.Index = 0;
 
         // The result is overwritten by each later addFieldDefinition, so only the last call's
@@ -530,7 +530,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataInteger fieldCount1 = new BrxFieldDefinitionDataInteger();
         if (fieldCount1 != null)
         {
-          fieldCount1.Name.set("FieldCount", true, Modules.BuildingBook, Culture.Default);
+          fieldCount1.Name.set("FieldCount", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldCount1.UiGroupData = fieldsGroup;
           // UiIndex sets the column order, which differs from DataIndex: length is column 4,
           // volume 5 and the ids column 6.
@@ -546,7 +546,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionData fieldElement = new BrxFieldDefinitionDataString();
         if (fieldElement != null)
         {
-          fieldElement.Name.set("FieldElement", true, Modules.BuildingBook, Culture.Default);
+          fieldElement.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldElement.UiGroupData = fieldsGroup;
           fieldElement.UiIndex = 2;
           fieldElement.DataIndex = (int)EFields.kName;
@@ -565,7 +565,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataBoolean fieldSign = new BrxFieldDefinitionDataBoolean();
         if (fieldSign != null)
         {
-          fieldSign.Name.set("FieldSign", true, Modules.BuildingBook, Culture.Default);
+          fieldSign.Name.set("FieldSign", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldSign.UiGroupData = fieldsGroup;
           fieldSign.UiIndex = 3;
           fieldSign.DataIndex = (int)EFields.kSign;
@@ -585,7 +585,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataIntegerArray fieldQuantityId = new BrxFieldDefinitionDataIntegerArray();
         if (fieldQuantityId != null)
         {
-          fieldQuantityId.Name.set("FieldQuantityId", true, Modules.BuildingBook, Culture.Default);
+          fieldQuantityId.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldQuantityId.UiGroupData = fieldsGroup;
           fieldQuantityId.UiIndex = 6;
           fieldQuantityId.DataIndex = (int)EFields.kQuantityId;
@@ -599,7 +599,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean();
         if (fieldIgnore != null)
         {
-          fieldIgnore.Name.set("FieldIgnore", true, Modules.BuildingBook, Culture.Default);
+          fieldIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldIgnore.UiGroupData = fieldsGroup;
           fieldIgnore.UiIndex = 7;
           fieldIgnore.DataIndex = (int)EFields.kIgnore;
@@ -627,7 +627,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataInteger fieldQuantityType = new BrxFieldDefinitionDataInteger();
         if (fieldQuantityType != null)
         {
-          fieldQuantityType.Name.set("FieldQuantityType", true, Modules.BuildingBook, Culture.Default);
+          fieldQuantityType.Name.set("FieldQuantityType", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldQuantityType.UiGroupData = fieldsGroup;
           fieldQuantityType.UiIndex = 9;
           fieldQuantityType.DataIndex = (int)EFields.kQuantityType;
@@ -655,7 +655,7 @@ namespace Jalranix.BrxData
         }
         if (fieldlength != null)
         {
-          fieldlength.Name.set("FieldLength", true, Modules.BuildingBook, Culture.Default);
+          fieldlength.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldlength.UiGroupData = fieldsGroup;
           fieldlength.UiIndex = 4;
           fieldlength.DataIndex = (int)EFields.kLength;
@@ -670,7 +670,7 @@ namespace Jalranix.BrxData
           fieldlength.UiProcessReadOnly = true;
 
           fieldlength.UiValidationArray.add(manager.ValidatorLength);
-          fieldlength.UiUnits = BrxEnums.Units.Length;
+          fieldlength.UiUnits = BrxEnums.Units.kLength;
 
           fieldlength.FieldCalculationData = fieldLengthCalculationData;
           result = manager.addFieldDefinition(Fields.FieldLength, fieldlength);
@@ -687,7 +687,7 @@ namespace Jalranix.BrxData
         }
         if (fieldVolume != null)
         {
-          fieldVolume.Name.set("FieldVolume", true, Modules.BuildingBook, Culture.Default);
+          fieldVolume.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldVolume.UiGroupData = fieldsGroup;
           fieldVolume.UiIndex = 5;
           fieldVolume.DataIndex = (int)EFields.kVolume;
@@ -699,7 +699,7 @@ namespace Jalranix.BrxData
           fieldVolume.UiReadOnly = true;
           fieldVolume.UiProcessReadOnly = true;
           fieldVolume.UiValidationArray.add(manager.ValidatorVolume);
-          fieldVolume.UiUnits = BrxEnums.Units.Surface;
+          fieldVolume.UiUnits = BrxEnums.Units.kArea;
 
           fieldVolume.UiMultiEdit = true;
           fieldVolume.FieldCalculationData = fieldVolumeCalculationData;
@@ -717,7 +717,7 @@ namespace Jalranix.BrxData
       if (prototype == null)
         return null;
 
-      return prototype.createNew(NewDataType.kNew) as BrxCurtainMullionSubareaData;
+      return prototype.createNew(NewDataType.kNewInstance) as BrxCurtainMullionSubareaData;
     }
 
     public BrxElementIdArray ElementIds

@@ -209,14 +209,14 @@ namespace Jalranix.BrxData
             // base result and never compares element type or subareas.
             base.getFieldValue(7, ref thisHostFloorArea);
             _obj.getFieldValue(7, ref objHostFloorArea);
-            if (BrxUtilDb.compare(thisHostFloorArea, objHostFloorArea) != Jalranix.BrxEnums.CompareStatus.eEqual)
+            if (BrxUtilDb.compare(thisHostFloorArea, objHostFloorArea) != Jalranix.BrxEnums.CompareStatus.kEquals)
             {
                 return result;
             }
 
             base.getFieldValue(8, ref thisHostFloorArea);
             _obj.getFieldValue(8, ref objHostFloorArea);
-            if (BrxUtilDb.compare(thisHostFloorArea, objHostFloorArea) != Jalranix.BrxEnums.CompareStatus.eEqual)
+            if (BrxUtilDb.compare(thisHostFloorArea, objHostFloorArea) != Jalranix.BrxEnums.CompareStatus.kEquals)
             {
                 return result;
             }
@@ -244,7 +244,7 @@ namespace Jalranix.BrxData
             // The CompareStatus value is cast directly to the int that is returned. This relies on
             // the enum's numeric values following the -1/0/1 convention that CompareTo uses.
             Jalranix.BrxEnums.CompareStatus thisCompareStatus = BrxUtilDb.compare(thisSubareas.size(), objSubareas.size());
-            if (thisCompareStatus != Jalranix.BrxEnums.CompareStatus.eEqual)
+            if (thisCompareStatus != Jalranix.BrxEnums.CompareStatus.kEquals)
             {
                 return (int)thisCompareStatus;
             }
@@ -290,7 +290,7 @@ namespace Jalranix.BrxData
             // standard manager, which takes ownership of the new object. That path returns null
             // when the manager is missing or when it produces something that is not a curtain
             // panel.
-            if (newDataType == Jalranix.BrxEnums.NewDataType.eStandard)
+            if (newDataType == Jalranix.BrxEnums.NewDataType.kNewInstance)
             {
                 //
                 // just create a new one.
@@ -379,23 +379,23 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (context.Properties == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (context.Properties.DataGridView == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             //
             // create context menu
             //
             Jalranix.BrxEnums.ResultStatus resultStatus = createContextMenu(context, false, false, true, true, true, true, true);
-            if (resultStatus != Jalranix.BrxEnums.ResultStatus.eOk)
+            if (resultStatus != Jalranix.BrxEnums.ResultStatus.kOk)
             {
                 return resultStatus;
             }
@@ -404,16 +404,16 @@ namespace Jalranix.BrxData
             //
             resultStatus = base.createProperties(context);
 
-            if (resultStatus != Jalranix.BrxEnums.ResultStatus.eOk)
+            if (resultStatus != Jalranix.BrxEnums.ResultStatus.kOk)
             {
                 return resultStatus;
             }
 
             BrxResourceManager resourceManager =
-                Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.eBrxCore, Jalranix.BrxEnums.Culture.eCultureNeutral);
+                Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBrxBase, Jalranix.BrxEnums.Culture.kNeutral);
             if (resourceManager == (BrxResourceManager)null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             //
             // set data from type
@@ -440,7 +440,7 @@ namespace Jalranix.BrxData
             // call own base
             //
             base.setDataToDialog(context);
-            return Jalranix.BrxEnums.ResultStatus.eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Handle property modification from the UI.
@@ -451,7 +451,7 @@ namespace Jalranix.BrxData
         public override Jalranix.BrxEnums.ResultStatus onPropertyModified(Jalranix.BrxData.BrxProperties.BrxPropertyBase propertyModified, BrxPropertiesContext context)
         {
             Jalranix.BrxEnums.ResultStatus resultStatus = base.onPropertyModified(propertyModified, context);
-            if (resultStatus != Jalranix.BrxEnums.ResultStatus.eOk)
+            if (resultStatus != Jalranix.BrxEnums.ResultStatus.kOk)
             {
                 return resultStatus;
             }
@@ -459,40 +459,40 @@ namespace Jalranix.BrxData
             // base class didn't handle the event. Handling in derived class
             if (propertyModified == (Jalranix.BrxData.BrxProperties.BrxPropertyBase)null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (propertyModified.Parent == (Jalranix.BrxData.BrxProperties.BrxPropertyArray)null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             Jalranix.BrxData.BrxProperties.BrxPropertyArrayArray parent = propertyModified.Parent.Parent;
 
             if (parent == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (parent.DataGridView == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (propertyModified.Value == (Jalranix.BrxData.BrxProperties.BrxPropertyValue)null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (propertyModified.Value.ValueCurrent == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // propertyData is read but never used. After the checks above, every modification that
             // the base class does not reject returns eOk.
             BrxPropertiesContextData propertyData = parent.CurrentData;
 
-            return Jalranix.BrxEnums.ResultStatus.eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Highlight the curtain panel and its subareas, and collect the elements
@@ -509,7 +509,7 @@ namespace Jalranix.BrxData
                 // disposed even when the method returns eInvalidInput.
                 if (highlightContext == (BrxHighlightContext)null)
                 {
-                    return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
 
                 if (!highlightContext.CountFacesForHighlightEnabled &&
@@ -566,7 +566,7 @@ namespace Jalranix.BrxData
                 // filled here.
                 base.highlight(obj);
             }
-            return Jalranix.BrxEnums.ResultStatus.eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Register the data object, its quantity configuration and its fields.
@@ -586,18 +586,18 @@ namespace Jalranix.BrxData
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configurationData != (Jalranix.CyvivikData.CyvivikQuantityConfigurationData)null)
                 {
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelElement);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelSubareas);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelMaterial);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelQuantityId);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelWidth);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelHeight);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelThickness);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelArea);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelVolume);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelCircumference);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelIgnore);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.eBbiStandard, Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostQuantityId);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelElement);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelSubareas);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelMaterial);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelQuantityId);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelWidth);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelHeight);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelThickness);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelArea);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelVolume);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelCircumference);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelIgnore);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostQuantityId);
                 }
                 // The field order in the configuration above follows the EFields order from kName
                 // through kHostQuantityId.
@@ -640,12 +640,12 @@ namespace Jalranix.BrxData
                 {
                     if (context == (BrxProcessContextData)null)
                     {
-                        return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                     }
                     BrxElementIdArray elementIds = context.ExtraData as BrxElementIdArray;
                     if (elementIds == (BrxElementIdArray)null)
                     {
-                        return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                     }
                     //
                     // collect the element ids of all subareas
@@ -675,7 +675,7 @@ namespace Jalranix.BrxData
                     return base.process(processType, context);
                 }
             }
-            return Jalranix.BrxEnums.ResultStatus.eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Return the type of the data object.
@@ -701,7 +701,7 @@ namespace Jalranix.BrxData
                 case 485:
                     return getFieldValueExt((int)EFields.kSubareas, ref arr);
             }
-            return Jalranix.BrxEnums.ResultStatus.eNotImplementedYet;
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
         }
         /// <summary>
         /// Get a data array field value from the object data array's ElementId.
@@ -719,7 +719,7 @@ namespace Jalranix.BrxData
                     return getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
             }
 
-            return Jalranix.BrxEnums.ResultStatus.eNotImplementedYet;
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
         }
         /// <summary>
         /// Get an ElementId field value from the object data array's ElementId.
@@ -735,7 +735,7 @@ namespace Jalranix.BrxData
                     return getFieldValueExt((int)EFields.kMaterial, ref elemId);
             }
 
-            return Jalranix.BrxEnums.ResultStatus.eNotImplementedYet;
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
         }
         /// <summary>
         /// Get a double field value from the object data array's ElementId.
@@ -753,7 +753,7 @@ namespace Jalranix.BrxData
                     return getFieldValueExt((int)EFields.kVolume, ref dValue);
             }
 
-            return Jalranix.BrxEnums.ResultStatus.eNotImplementedYet;
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
         }
         /// <summary>
         /// Get a bool value from the object data array's ElementId.
@@ -780,7 +780,7 @@ namespace Jalranix.BrxData
 
                     if (arr == (BrxQuantityDataArray)null)
                     {
-                        return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                     }
 
 
@@ -790,10 +790,10 @@ namespace Jalranix.BrxData
                     // example, 2 subareas give true, while 0 or 1 give false.
                     int numQuantities = (arr.size() > 1) ? 1 : 0;
                     bValue = (numQuantities != 0);
-                    return Jalranix.BrxEnums.ResultStatus.eOk;
+                    return Jalranix.BrxEnums.ResultStatus.kOk;
             }
 
-            return Jalranix.BrxEnums.ResultStatus.eNotImplementedYet;
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
         }
         /// <summary>
         /// update: Update the quantity.
@@ -817,7 +817,7 @@ namespace Jalranix.BrxData
 
             if (_oldData == (BrxCurtainPanelData)null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             //
             // get our own array
@@ -826,7 +826,7 @@ namespace Jalranix.BrxData
             base.getFieldValue((int)EFields.kSubareas, ref currentSubareas);
             if (currentSubareas == (BrxQuantityDataArray)null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             //
             // get the new arry
@@ -835,7 +835,7 @@ namespace Jalranix.BrxData
             _oldData.getFieldValue((int)EFields.kSubareas, ref otherSubareas);
             if (otherSubareas == (BrxQuantityDataArray)null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             int arrayIndex;
@@ -923,7 +923,7 @@ namespace Jalranix.BrxData
             //
             process(Jalranix.BrxEnums.ProcessType.eCalculateFieldValues, null);
 
-            return Jalranix.BrxEnums.ResultStatus.eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Set the level parameter and the invisible columns to the dialog.
@@ -934,7 +934,7 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiCurtainPanel", mElementId.getElement(), true);
@@ -960,7 +960,7 @@ namespace Jalranix.BrxData
                 return null;
             // The cached instance serves only as a prototype. The caller receives a new object
             // from createNew, and null if the cache holds no curtain panel.
-            return _obj.createNew(Jalranix.BrxEnums.NewDataType.eCached) as BrxCurtainPanelData;
+            return _obj.createNew(Jalranix.BrxEnums.NewDataType.kNewCompleteData) as BrxCurtainPanelData;
         }
 
         /// <summary>
@@ -977,17 +977,17 @@ namespace Jalranix.BrxData
             // is null, that handle and everything after it are skipped.
             if (fieldsManager == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            Jalranix.BrxEnums.ResultStatus resultStatus = Jalranix.BrxEnums.ResultStatus.eOk;
+            Jalranix.BrxEnums.ResultStatus resultStatus = Jalranix.BrxEnums.ResultStatus.kOk;
             BrxFieldDefinitionGroupData groupFieldDefinition = new BrxFieldDefinitionGroupData();
             if (groupFieldDefinition != null)
             {
                 groupFieldDefinition.Name.set(
                     "FieldGroupBbiCurtainPanel",
                     false,
-                    Jalranix.BrxEnums.Modules.eNoModule,
-                    Jalranix.BrxEnums.Culture.eCultureNone);
+                    Jalranix.BrxEnums.Modules.kNone,
+                    Jalranix.BrxEnums.Culture.kInvalid);
                 groupFieldDefinition.Index = 0;
                 groupFieldDefinition.TreeLevels = 0;
 
@@ -1002,13 +1002,13 @@ namespace Jalranix.BrxData
 
                 if (invalidValueResourceString == null)
                 {
-                    return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
                 invalidValueResourceString.set(
                     "StrValueNotAvailable",
                     true,
-                    Jalranix.BrxEnums.Modules.eBrxCore,
-                    Jalranix.BrxEnums.Culture.eCultureNeutral);
+                    Jalranix.BrxEnums.Modules.kBrxBase,
+                    Jalranix.BrxEnums.Culture.kNeutral);
 
                 //
                 // there are also some quantity data object fields that are specific to this class.
@@ -1022,8 +1022,8 @@ namespace Jalranix.BrxData
                     fieldDefinitionName.Name.set(
                         "FieldElement",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldDefinitionName.UiGroupData = groupFieldDefinition;
                     fieldDefinitionName.UiIndex = 2;
                     fieldDefinitionName.DataIndex = (int)BrxCurtainPanelData.EFields.kName;
@@ -1054,8 +1054,8 @@ namespace Jalranix.BrxData
                     fieldSubareas.Name.set(
                         "FieldSubareas",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldSubareas.UiGroupData = groupFieldDefinition;
                     fieldSubareas.UiIndex = 4;
                     fieldSubareas.DataIndex = (int)BrxCurtainPanelData.EFields.kSubareas;
@@ -1069,8 +1069,8 @@ namespace Jalranix.BrxData
                     fieldSubareas.UiText.set(
                         "...",
                         false,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     resultStatus = fieldsManager.addFieldDefinition
                         (Jalranix.BrxEnums.Fields.eBrxCurtainPanelSubareas,
                         fieldSubareas);
@@ -1088,8 +1088,8 @@ namespace Jalranix.BrxData
                     fieldMaterial.Name.set(
                         "FieldMaterial",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldMaterial.UiGroupData = groupFieldDefinition;
                     fieldMaterial.UiIndex = 3;
                     fieldMaterial.DataIndex = (int)BrxCurtainPanelData.EFields.kMaterial;
@@ -1110,8 +1110,8 @@ namespace Jalranix.BrxData
                     fieldDefinitionQuantityId.Name.set(
                         "FieldQuantityId",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldDefinitionQuantityId.UiGroupData = groupFieldDefinition;
                     fieldDefinitionQuantityId.UiIndex = 8;
                     fieldDefinitionQuantityId.DataIndex = (int)BrxCurtainPanelData.EFields.kQuantityId;
@@ -1135,14 +1135,14 @@ namespace Jalranix.BrxData
                     fieldWidth.Name.set(
                         "FieldWidth",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldWidth.UiGroupData = groupFieldDefinition;
                     fieldWidth.DataIndex = (int)BrxCurtainPanelData.EFields.kWidth;
                     // Width, height and thickness are not editable and are read-only in the UI.
                     // They can be overridden, and they are marked for processing when modified.
                     fieldWidth.UiEditable = false;
-                    fieldWidth.UiUnits = Jalranix.BrxEnums.Units.eUnitTypeDistance;
+                    fieldWidth.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     fieldWidth.UiProcessModified = true;
                     fieldWidth.UiCanBeOverriden = true;
                     fieldWidth.UiReadOnly = true;
@@ -1163,12 +1163,12 @@ namespace Jalranix.BrxData
                     fieldHeight.Name.set(
                         "FieldHeight",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldHeight.UiGroupData = groupFieldDefinition;
                     fieldHeight.DataIndex = (int)BrxCurtainPanelData.EFields.kHeight;
                     fieldHeight.UiEditable = false;
-                    fieldHeight.UiUnits = Jalranix.BrxEnums.Units.eUnitTypeDistance;
+                    fieldHeight.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     fieldHeight.UiProcessModified = true;
                     fieldHeight.UiCanBeOverriden = true;
                     fieldHeight.UiReadOnly = true;
@@ -1189,12 +1189,12 @@ namespace Jalranix.BrxData
                     fieldThickness.Name.set(
                         "FieldThickness",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldThickness.UiGroupData = groupFieldDefinition;
                     fieldThickness.DataIndex = (int)BrxCurtainPanelData.EFields.kThickness;
                     fieldThickness.UiEditable = false;
-                    fieldThickness.UiUnits = Jalranix.BrxEnums.Units.eUnitTypeDistance;
+                    fieldThickness.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     fieldThickness.UiProcessModified = true;
                     fieldThickness.UiCanBeOverriden = true;
                     fieldThickness.UiReadOnly = true;
@@ -1228,8 +1228,8 @@ namespace Jalranix.BrxData
                     fieldArea.Name.set(
                         "FieldArea",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldArea.UiGroupData = groupFieldDefinition;
                     fieldArea.UiIndex = 5;
                     fieldArea.DataIndex = (int)BrxCurtainPanelData.EFields.kArea;
@@ -1238,7 +1238,7 @@ namespace Jalranix.BrxData
                     fieldArea.UiCanBeOverriden = true;
                     fieldArea.UiReadOnly = true;
                     fieldArea.UiProcessReadOnly = true;
-                    fieldArea.UiUnits = Jalranix.BrxEnums.Units.eUnitTypeArea;
+                    fieldArea.UiUnits = Jalranix.BrxEnums.Units.kArea;
                     fieldArea.UiProcessNotAvailable = true;
                     fieldArea.UiShowWhenValueNotSet = invalidValueResourceString;
                     fieldArea.UiValidationArray.add(fieldsManager.ValidatorArea);
@@ -1268,8 +1268,8 @@ namespace Jalranix.BrxData
                     fieldVolume.Name.set(
                         "FieldVolume",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldVolume.UiGroupData = groupFieldDefinition;
                     fieldVolume.UiIndex = 6;
                     fieldVolume.DataIndex = (int)BrxCurtainPanelData.EFields.kVolume;
@@ -1278,7 +1278,7 @@ namespace Jalranix.BrxData
                     fieldVolume.UiCanBeOverriden = true;
                     fieldVolume.UiReadOnly = true;
                     fieldVolume.UiProcessReadOnly = true;
-                    fieldVolume.UiUnits = Jalranix.BrxEnums.Units.eUnitTypeVolume;
+                    fieldVolume.UiUnits = Jalranix.BrxEnums.Units.kVolume;
                     fieldVolume.UiProcessNotAvailable = true;
                     fieldVolume.UiShowWhenValueNotSet = invalidValueResourceString;
                     fieldVolume.UiValidationArray.add(fieldsManager.ValidatorVolume);
@@ -1308,8 +1308,8 @@ namespace Jalranix.BrxData
                     fieldCircumference.Name.set(
                         "FieldCircumference",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldCircumference.UiGroupData = groupFieldDefinition;
                     fieldCircumference.UiIndex = 7;
                     fieldCircumference.DataIndex = (int)BrxCurtainPanelData.EFields.kCircumference;
@@ -1318,7 +1318,7 @@ namespace Jalranix.BrxData
                     fieldCircumference.UiCanBeOverriden = true;
                     fieldCircumference.UiReadOnly = true;
                     fieldCircumference.UiProcessReadOnly = true;
-                    fieldCircumference.UiUnits = Jalranix.BrxEnums.Units.eUnitTypeDistance;
+                    fieldCircumference.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     fieldCircumference.UiProcessNotAvailable = true;
                     fieldCircumference.UiShowWhenValueNotSet = invalidValueResourceString;
                     fieldCircumference.UiValidationArray.add(fieldsManager.ValidatorLength);
@@ -1340,8 +1340,8 @@ namespace Jalranix.BrxData
                     fieldIgnore.Name.set(
                         "FieldIgnore",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldIgnore.UiGroupData = groupFieldDefinition;
                     // kIgnore and kHostQuantityId use their enum values (10 and 11) as UI
                     // position. The other fields use explicit positions 2 to 8, and width, height
@@ -1373,8 +1373,8 @@ namespace Jalranix.BrxData
                     fieldDefinitionHostQuantityId.Name.set(
                         "FieldHostQuantityId",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldDefinitionHostQuantityId.UiGroupData = groupFieldDefinition;
                     fieldDefinitionHostQuantityId.UiIndex = (int)BrxCurtainPanelData.EFields.kHostQuantityId;
                     fieldDefinitionHostQuantityId.DataIndex = (int)BrxCurtainPanelData.EFields.kHostQuantityId;
@@ -1384,13 +1384,13 @@ namespace Jalranix.BrxData
                     BrxStringResource showResource = new BrxStringResource();
                     if (showResource == null)
                     {
-                        return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                     }
                     showResource.set(
                         "StrValueNotAvailable",
                         true,
-                        Jalranix.BrxEnums.Modules.eBrxCore,
-                        Jalranix.BrxEnums.Culture.eCultureNeutral);
+                        Jalranix.BrxEnums.Modules.kBrxBase,
+                        Jalranix.BrxEnums.Culture.kNeutral);
                     fieldDefinitionHostQuantityId.UiShowWhenValueNotSet = showResource;
                     resultStatus = fieldsManager.addFieldDefinition(
                         Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostQuantityId,
@@ -1411,7 +1411,7 @@ namespace Jalranix.BrxData
                ref BrxCurtainPanelSubareaData curtainPanelSubareaData,
                ref BrxBbiQuantityIdData quantityIdData)
         {
-            Jalranix.BrxEnums.ResultStatus resultStatus = Jalranix.BrxEnums.ResultStatus.eOk;
+            Jalranix.BrxEnums.ResultStatus resultStatus = Jalranix.BrxEnums.ResultStatus.kOk;
             Autodesk.Revit.DB.Level level = null;
             BrxQuantityDataArray subareas = null;
             curtainPanelSubareaData = null;
@@ -1420,7 +1420,7 @@ namespace Jalranix.BrxData
             resultStatus = getFieldValue((int)BrxCurtainPanelData.EFields.kSubareas, ref subareas);
             if (subareas == (BrxQuantityDataArray)null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             //
@@ -1430,7 +1430,7 @@ namespace Jalranix.BrxData
             curtainPanelSubareaData = result;
             if (result == (BrxCurtainPanelSubareaData)null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             //
             // get building data for unique id setting
@@ -1438,7 +1438,7 @@ namespace Jalranix.BrxData
             BrxBuildingData buildingData = base.ParentData as BrxBuildingData;
             if (buildingData == (BrxBuildingData)null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             result.ParentData = this;
@@ -1470,7 +1470,7 @@ namespace Jalranix.BrxData
                     ref quantityIdData);
             }
 
-            if (resultStatus == Jalranix.BrxEnums.ResultStatus.eOk)
+            if (resultStatus == Jalranix.BrxEnums.ResultStatus.kOk)
             {
                 BrxBbiQuantityIdData quantityIdDataInstance = quantityIdData;
                 if (quantityIdDataInstance != (BrxBbiQuantityIdData)null)
@@ -1500,7 +1500,7 @@ namespace Jalranix.BrxData
             result.setFieldValue((int)BrxCurtainPanelSubareaData.EFields.kSize, 5);
             subareas.add(result);
 
-            return Jalranix.BrxEnums.ResultStatus.eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>

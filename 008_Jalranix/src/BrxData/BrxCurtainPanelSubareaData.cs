@@ -143,7 +143,7 @@ namespace Jalranix.BrxData
 			// A deep copy only needs an empty instance of this type, because the caller fills it
 			// afterwards. Every other request is built through the standard manager, so the
 			// instance matches the active building book standard.
-			if (newDataType == NewDataType.kDeepCopy)
+			if (newDataType == NewDataType.kNewCompleteData)
 				return new BrxCurtainPanelSubareaData();
 
             BrxIData dataNew = null;
@@ -222,11 +222,11 @@ namespace Jalranix.BrxData
 			// Every step below needs the grid, so a missing context, properties or grid stops the
 			// method before any menu is built.
 			if (context == null)
-				return ResultStatus.kArgument;
+				return ResultStatus.kInvalidInput;
 			if (context.Properties == null)
-				return ResultStatus.kArgument;
+				return ResultStatus.kInvalidInput;
 			if (context.Properties.DataGridView == null)
-				return ResultStatus.kArgument;
+				return ResultStatus.kInvalidInput;
 
 			// The context menu is built before the base properties. A failure in either step stops
 			// the method before the invisible properties are added.
@@ -261,17 +261,17 @@ namespace Jalranix.BrxData
 				return checkPropertyChangeResult;
 
 			if (propertyModified == null)
-				return ResultStatus.kArgument;
+				return ResultStatus.kInvalidInput;
 			if (propertyModified.Parent == null)
-				return ResultStatus.kArgument;
+				return ResultStatus.kInvalidInput;
 			if (propertyModified.Parent.Parent == null)
-				return ResultStatus.kArgument;
+				return ResultStatus.kInvalidInput;
 			if (propertyModified.Parent.Parent.DataGridView == null)
-				return ResultStatus.kArgument;
+				return ResultStatus.kInvalidInput;
 			if (propertyModified.Value == null)
-				return ResultStatus.kArgument;
+				return ResultStatus.kInvalidInput;
 			if (propertyModified.Value.ValueCurrent == null)
-				return ResultStatus.kArgument;
+				return ResultStatus.kInvalidInput;
 			return ResultStatus.kOk;
 		}
 
@@ -296,7 +296,7 @@ namespace Jalranix.BrxData
 			// Only a highlight context is accepted. Anything else returns kArgument without
 			// touching the model.
 			if (!(obj is BrxHighlightContext context))
-				return ResultStatus.kArgument;
+				return ResultStatus.kInvalidInput;
 
 			using (CurveArray clPtsForBBField = new CurveArray())
 			{
@@ -426,18 +426,18 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData data = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (data != null)
 			{
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityCount);
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityPanelSubareaName);
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityId);
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityPanelSubareaWidth);
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityPanelSubareaHeight);
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityPanelSubareaThickness);
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityArea);
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityVolume);
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityCircumference);
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityIgnore);
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityIsTypeSet);
-				data.addField(BrxEnums.BuildingBookStandard.kBBStandardNcs, BrxEnums.Fields.kBbiQuantityType);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityCount);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaName);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityId);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaWidth);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaHeight);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaThickness);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityArea);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityVolume);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityCircumference);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityIgnore);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityIsTypeSet);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityType);
 			}
 
 			//Register
@@ -475,7 +475,7 @@ namespace Jalranix.BrxData
 						getFieldValue((int)EFields.kQuantityType, ref nSubtype);
 						// Opening subareas are never shown as highlighted cells.
 						if (nSubtype == (int)BbiElementQuantityType.kPanelSubareaOpening)
-							return ResultStatus.kUnsuccessful;
+							return ResultStatus.kFail;
 
 						// In select mode the cell counts as highlighted when the parent's element
 						// still exists in the project. Otherwise kOkNotInProject is returned.
@@ -484,7 +484,7 @@ namespace Jalranix.BrxData
 						{
 							BrxQuantityElementBaseData parentData = mParentData as BrxQuantityElementBaseData;
 							if (parentData == null)
-								return ResultStatus.kArgument;
+								return ResultStatus.kInvalidInput;
 							if (parentData.ElementId.getElement() != null)
 								return ResultStatus.kOk;
 
@@ -496,9 +496,9 @@ namespace Jalranix.BrxData
 				case ProcessType.kCellEditableEqual:
 					{
 						if (context == null)
-							return ResultStatus.kArgument;
+							return ResultStatus.kInvalidInput;
 						if (context.FieldDefinitionData == null)
-							return ResultStatus.kArgument;
+							return ResultStatus.kInvalidInput;
 						int nSubtype = -1;
 						ResultStatus methodResultStatus = getFieldValue((int)EFields.kQuantityType, ref nSubtype);
 						if (methodResultStatus != ResultStatus.kOk)
@@ -587,10 +587,10 @@ namespace Jalranix.BrxData
 						else
 						{
 							if (context == null)
-								return ResultStatus.kArgument;
+								return ResultStatus.kInvalidInput;
 							BrxFieldDefinitionData definitionData = context.FieldDefinitionData;
 							if (definitionData == null)
-								return ResultStatus.kArgument;
+								return ResultStatus.kInvalidInput;
 							// For other subtypes, only the dimension and quantity fields are
 							// editable. Every other field is not editable.
 							switch (definitionData.DataField)
@@ -658,7 +658,7 @@ namespace Jalranix.BrxData
 				return base.getFieldValueExt((int)EFields.kArea, ref dValue);
 			else if (nIndex == (int)EBrxFields.kFieldVolume)
 				return base.getFieldValueExt((int)EFields.kVolume, ref dValue);
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		/// <summary>
@@ -668,7 +668,7 @@ namespace Jalranix.BrxData
 		{
 			if (nIndex == (int)EBrxFields.kFieldQuantityType)
 				return base.getFieldValueExt((int)EFields.kQuantityType, ref dValue);
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		/// <summary>
@@ -682,7 +682,7 @@ namespace Jalranix.BrxData
 			// The ignore flag is the only boolean exposed through the general ids.
 			if (nIndex == (int)EBrxFields.kFieldIgnore)
 				return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		/// <summary>
@@ -708,7 +708,7 @@ namespace Jalranix.BrxData
 			if (data == null)
 				return null;
 
-			return data.createNew(NewDataType.kNewPreferUiFormat) as BrxCurtainPanelSubareaData;
+			return data.createNew(NewDataType.kNewInstance) as BrxCurtainPanelSubareaData;
 		}
 
 		/// <summary>
@@ -722,11 +722,11 @@ namespace Jalranix.BrxData
 			ResultStatus methodResultStatus = ResultStatus.kOk;
 			BrxFieldsManager fieldsManager = BrxFieldsManager.instance();
 			if (fieldsManager == null)
-				return ResultStatus.kArgument;
+				return ResultStatus.kInvalidInput;
 			BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
 			if (groupData != null)
 			{
-				groupData.Name.set("FieldGroupBbiCurtainPanelSubarea", false, BrxEnums.Modules.kNone, BrxEnums.Culture.kCultureNone);
+				groupData.Name.set("FieldGroupBbiCurtainPanelSubarea", false, BrxEnums.Modules.kNone, BrxEnums.Culture.kInvalid);
 				groupData.Index = 0;
 				groupData.TreeLevels = 0;
 				methodResultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBrxCurtainPanelSubareaData, DataType.kBrxCurtainPanelSubareaData, groupData);
@@ -734,14 +734,14 @@ namespace Jalranix.BrxData
 				//Helper stuff
 				BrxStringResource resNA = new BrxStringResource();
 				if (resNA == null)
-					return ResultStatus.kArgument;
+					return ResultStatus.kInvalidInput;
 				// Shared "not available" text for every field that can be shown without a value.
-				resNA.set("StrValueNotAvailable", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+				resNA.set("StrValueNotAvailable", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 
 				BrxFieldDefinitionDataInteger dataCount = new BrxFieldDefinitionDataInteger();
 				if (dataCount != null)
 				{
-					dataCount.Name.set("FieldCount", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+					dataCount.Name.set("FieldCount", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 					dataCount.UiGroupData = groupData;
 					dataCount.UiIndex = 0;
 					dataCount.DataIndex = (int)EFields.kCount;
@@ -754,7 +754,7 @@ namespace Jalranix.BrxData
 					BrxFieldDefinitionDataString data = new BrxFieldDefinitionDataString();
 					if (data != null)
 					{
-						data.Name.set("FieldElement", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+						data.Name.set("FieldElement", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 						data.UiGroupData = groupData;
 						data.UiIndex = 1;
 						data.DataIndex = (int)EFields.kName;
@@ -774,7 +774,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataBoolean dataSign = new BrxFieldDefinitionDataBoolean();
 				if (dataSign != null)
 				{
-					dataSign.Name.set("FieldSign", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+					dataSign.Name.set("FieldSign", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 					dataSign.UiGroupData = groupData;
 					dataSign.UiIndex = 2;
 					dataSign.DataIndex = (int)EFields.kSign;
@@ -789,7 +789,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataDouble dataWidth = new BrxFieldDefinitionDataDouble();
 				if (dataWidth != null)
 				{
-					dataWidth.Name.set("FieldWidth", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+					dataWidth.Name.set("FieldWidth", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 					dataWidth.UiGroupData = groupData;
 					dataWidth.UiIndex = 3;
 					dataWidth.DataIndex = (int)EFields.kWidth;
@@ -810,7 +810,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataDouble dataHeight = new BrxFieldDefinitionDataDouble();
 				if (dataHeight != null)
 				{
-					dataHeight.Name.set("FieldHeight", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+					dataHeight.Name.set("FieldHeight", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 					dataHeight.UiGroupData = groupData;
 					dataHeight.UiIndex = 4;
 					dataHeight.DataIndex = (int)EFields.kHeight;
@@ -829,7 +829,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataDouble dataThickness = new BrxFieldDefinitionDataDouble();
 				if (dataThickness != null)
 				{
-					dataThickness.Name.set("FieldThickness", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+					dataThickness.Name.set("FieldThickness", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 					dataThickness.UiGroupData = groupData;
 					dataThickness.UiIndex = 5;
 					dataThickness.DataIndex = (int)EFields.kThickness;
@@ -857,7 +857,7 @@ namespace Jalranix.BrxData
 				}
 				if (dataArea != null)
 				{
-					dataArea.Name.set("FieldArea", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+					dataArea.Name.set("FieldArea", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 					dataArea.UiGroupData = groupData;
 					dataArea.UiIndex = 6;
 					dataArea.DataIndex = (int)EFields.kArea;
@@ -884,7 +884,7 @@ namespace Jalranix.BrxData
 				}
 				if (dataVolume != null)
 				{
-					dataVolume.Name.set("FieldVolume", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+					dataVolume.Name.set("FieldVolume", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 					dataVolume.UiGroupData = groupData;
 					dataVolume.UiIndex = 7;
 					dataVolume.DataIndex = (int)EFields.kVolume;
@@ -914,7 +914,7 @@ namespace Jalranix.BrxData
 				}
 				if (dataCircumference != null)
 				{
-					dataCircumference.Name.set("FieldCircumference", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+					dataCircumference.Name.set("FieldCircumference", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 					dataCircumference.UiGroupData = groupData;
 					dataCircumference.UiIndex = 8;
 					dataCircumference.DataIndex = (int)EFields.kCircumference;
@@ -935,7 +935,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataIntegerArray dataQuantityId = new BrxFieldDefinitionDataIntegerArray();
 				if (dataQuantityId != null)
 				{
-					dataQuantityId.Name.set("FieldQuantityId", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+					dataQuantityId.Name.set("FieldQuantityId", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 					dataQuantityId.UiGroupData = groupData;
 					dataQuantityId.UiIndex = 9;
 					dataQuantityId.DataIndex = (int)EFields.kQuantityId;
@@ -949,7 +949,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataBoolean dataIgnore = new BrxFieldDefinitionDataBoolean();
 				if (dataIgnore != null)
 				{
-					dataIgnore.Name.set("FieldIgnore", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+					dataIgnore.Name.set("FieldIgnore", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 					dataIgnore.UiGroupData = groupData;
 					dataIgnore.UiIndex = 10;
 					dataIgnore.DataIndex = (int)EFields.kIgnore;
@@ -972,7 +972,7 @@ namespace Jalranix.BrxData
 				BrxBuildingPartTypeEnumHandleData enumHandleData = new BrxBuildingPartTypeEnumHandleData();
 				if (dataQuantityType != null)
 				{
-					dataQuantityType.Name.set("FieldQuantityType", true, BrxEnums.Modules.kCore, BrxEnums.Culture.kCultureInvariant);
+					dataQuantityType.Name.set("FieldQuantityType", true, BrxEnums.Modules.kBrxBase, BrxEnums.Culture.kNeutral);
 					dataQuantityType.UiGroupData = groupData;
 					dataQuantityType.UiIndex = 12;
 					dataQuantityType.DataIndex = (int)EFields.kQuantityType;
@@ -1009,16 +1009,16 @@ namespace Jalranix.BrxData
                 BrxBbiQuantityIdData quantityIdData = null;
                 BrxIntArray intArrayQuantityId = null;
                 if (elem == null)
-                    return ResultStatus.kArgument;
+                    return ResultStatus.kInvalidInput;
                 getFieldValue((int)EFields.kQuantityId, ref intArrayQuantityId);
                 if (intArrayQuantityId == null)
-                    return ResultStatus.kArgument;
+                    return ResultStatus.kInvalidInput;
                 // With bCreateUniqueQuantityId false, nothing is added and kOk is returned.
                 if (bCreateUniqueQuantityId)
                 {
                     // An id that already exists for this element and centroid is reused. Otherwise
                     // a new one is created on the element's level.
-                    if (BrxBbiQuantityIdManager.instance().getQuantityId(elem, bodyCentroid, ref quantityIdData) == ResultStatus.kAlreadyExists &&
+                    if (BrxBbiQuantityIdManager.instance().getQuantityId(elem, bodyCentroid, ref quantityIdData) == ResultStatus.kAlreadyInList &&
                         quantityIdData != null)
                         clArrayQuantityIdData.add(quantityIdData);
                     else
@@ -1036,7 +1036,7 @@ namespace Jalranix.BrxData
                 {
                     quantityIdData = clArrayQuantityIdData.getAt(i) as BrxBbiQuantityIdData;
                     if (quantityIdData == null)
-                        return ResultStatus.kArgument;
+                        return ResultStatus.kInvalidInput;
                     if (!intArrayQuantityId.Contains(quantityIdData.Id))
                         intArrayQuantityId.Add(quantityIdData.Id);
                 }
@@ -1061,10 +1061,10 @@ namespace Jalranix.BrxData
                 BrxBbiQuantityIdData quantityIdData = null;
                 BrxIntArray intArrayQuantityId = null;
                 if (elem == null)
-                    return ResultStatus.kArgument;
+                    return ResultStatus.kInvalidInput;
                 getFieldValue((int)EFields.kQuantityId, ref intArrayQuantityId);
                 if (intArrayQuantityId == null)
-                    return ResultStatus.kArgument;
+                    return ResultStatus.kInvalidInput;
                 if (bCreateUniqueQuantityId)
                 {
                     // An existing quantity id for the element is reused. A new one is created only
@@ -1086,7 +1086,7 @@ namespace Jalranix.BrxData
                 {
                     quantityIdData = clArrayQuantityIdData.getAt(i) as BrxBbiQuantityIdData;
                     if (quantityIdData == null)
-                        return ResultStatus.kArgument;
+                        return ResultStatus.kInvalidInput;
                     // The Contains check keeps each id in the list only once.
                     if (!intArrayQuantityId.Contains(quantityIdData.Id))
                         intArrayQuantityId.Add(quantityIdData.Id);

@@ -68,25 +68,25 @@ namespace Jalranix.BrxData
             passedCurtainPanelData.getFieldValue((int)EFields.kArea, ref dPassed);
             // Doubles are compared through BrxUtilDb.compare, not with ==, so the equality rule
             // for measured values stays in one place.
-            if (BrxUtilDb.compare(thisValue, dPassed) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(thisValue, dPassed) != CompareStatus.kEquals)
                 return baseReturn;
 
             //dCircumference
             getFieldValue((int)EFields.kCircumference, ref thisValue);
             passedCurtainPanelData.getFieldValue((int)EFields.kCircumference, ref dPassed);
-            if (BrxUtilDb.compare(thisValue, dPassed) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(thisValue, dPassed) != CompareStatus.kEquals)
                 return baseReturn;
 
             //dHeight
             getFieldValue((int)EFields.kHeight, ref thisValue);
             passedCurtainPanelData.getFieldValue((int)EFields.kHeight, ref dPassed);
-            if (BrxUtilDb.compare(thisValue, dPassed) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(thisValue, dPassed) != CompareStatus.kEquals)
                 return baseReturn;
 
             //dLength
             this.getFieldValue((int)EFields.kLength, ref thisValue);
             passedCurtainPanelData.getFieldValue((int)EFields.kLength, ref dPassed);
-            if (BrxUtilDb.compare(thisValue, dPassed) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(thisValue, dPassed) != CompareStatus.kEquals)
                 return baseReturn;
 
 
@@ -99,7 +99,7 @@ namespace Jalranix.BrxData
                 {
                     Element eleType = BrxElementId.getElement(element.GetTypeId());
                     Element passedEleType = BrxElementId.getElement(passedElement.GetTypeId());
-                    if (BrxUtil.compare(eleType, passedEleType) != CompareStatus.kEqual)
+                    if (BrxUtil.compare(eleType, passedEleType) != CompareStatus.kEquals)
                         return baseReturn;
                 }
             }
@@ -115,7 +115,7 @@ namespace Jalranix.BrxData
             if (passedArray == null)
                 return -1;
 
-            if (BrxUtilDb.compare(thisArray.size(), passedArray.size()) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(thisArray.size(), passedArray.size()) != CompareStatus.kEquals)
                 return baseReturn;
 
             // Components are compared pairwise by position, so the same components in a different
@@ -145,7 +145,7 @@ namespace Jalranix.BrxData
         {
             // kEmpty gives a plain instance. Every other kind has to be created by the standard
             // manager and returns null when it is not set or creates no curtain system.
-            if (newDataType == NewDataType.kEmpty)
+            if (newDataType == NewDataType.kNewInstance)
                 return new BrxCurtainSystemData();
 
             BrxIData data = null;
@@ -198,13 +198,13 @@ namespace Jalranix.BrxData
         override public ResultStatus createProperties(BrxPropertiesContext context)
         {
             if (context == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (context.Properties == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (context.Properties.DataGridView == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             // The context menu is built before the base properties; a failure in either stops
             // before the group parameters are added.
@@ -240,23 +240,23 @@ namespace Jalranix.BrxData
             // These checks run only after the base handler has succeeded, and this method never
             // changes any value itself.
             if (propertyModified == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (propertyModified.Parent == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             BrxPropertyArrayArray parentGroup = propertyModified.Parent.Parent;
             if (parentGroup == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (parentGroup.DataGridView == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (propertyModified.Value == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (propertyModified.Value.ValueCurrent == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             return ResultStatus.kOk;
         }
@@ -266,7 +266,7 @@ namespace Jalranix.BrxData
             BrxHighlightContext context = obj as BrxHighlightContext;
 
             if (context == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             BrxQuantityDataArray quantityDataArray = null;
 
@@ -363,15 +363,15 @@ namespace Jalranix.BrxData
 
             if (data != null)
             {
-                data.addField(BuildingBookStandard.kBit, Fields.kBbiName);
-                data.addField(BuildingBookStandard.kBit, Fields.kBbiComponents);
-                data.addField(BuildingBookStandard.kBit, Fields.kBbiArea);
-                data.addField(BuildingBookStandard.kBit, Fields.kBbiCircumference);
-                data.addField(BuildingBookStandard.kBit, Fields.kBbiLength);
-                data.addField(BuildingBookStandard.kBit, Fields.kBbiHeight);
-                data.addField(BuildingBookStandard.kBit, Fields.kBbiIgnoreTotalling);
-                data.addField(BuildingBookStandard.kBit, Fields.kBbiQuantityId);
-                data.addField(BuildingBookStandard.kBit, Fields.kBbiHostQuantityId);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiName);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiComponents);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiArea);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiCircumference);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiLength);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiHeight);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiIgnoreTotalling);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiQuantityId);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiHostQuantityId);
             }
 
             base.registerData(registerContextData, data);
@@ -453,7 +453,7 @@ namespace Jalranix.BrxData
         {
             BrxCurtainSystemData oldCurtainPanelData = oldData as BrxCurtainSystemData;
             if (oldCurtainPanelData == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             // When the element type differs from the old entry, the update is skipped and kOk is
             // still returned, so callers cannot tell a skipped update from a done one.
@@ -471,7 +471,7 @@ namespace Jalranix.BrxData
         override public ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
         {
             if (context == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
             BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, "FieldGroupBbiCurtainSystem", (int)EFields.kComponents, true, true);
 
@@ -482,7 +482,7 @@ namespace Jalranix.BrxData
 
         override public String getFamily()
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kArea);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             // With no resource manager, an empty family name is returned instead of null.
             if (resourceManager == null)
                 return "";
@@ -498,7 +498,7 @@ namespace Jalranix.BrxData
             if (curtainPanelData == null)
                 return null;
 
-            return curtainPanelData.createNew(NewDataType.kNew) as BrxCurtainSystemData;
+            return curtainPanelData.createNew(NewDataType.kNewInstance) as BrxCurtainSystemData;
         }
 
         public static ResultStatus registerFields()
@@ -512,7 +512,7 @@ namespace Jalranix.BrxData
             BrxBuildingPartTypeEnumHandleData enumHandle = new BrxBuildingPartTypeEnumHandleData();
 
             if (fieldsManager == null)
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
 
 
             //The Group
@@ -521,7 +521,7 @@ namespace Jalranix.BrxData
             {
                 // The group name is stored as a plain key, not as a localized resource, unlike the
                 // field names below.
-                groupData.Name.set("FieldGroupBbiCurtainSystem", false, Modules.kNone, Culture.kNone);
+                groupData.Name.set("FieldGroupBbiCurtainSystem", false, Modules.kNone, Culture.kInvalid);
                 groupData.Index = 0;
                 groupData.TreeLevels = 0;
 
@@ -538,7 +538,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataString fieldDataElement = new BrxFieldDefinitionDataString();
                 if (fieldDataElement != null)
                 {
-                    fieldDataElement.Name.set("FieldElement", true, Modules.kArea, Culture.kDefault);
+                    fieldDataElement.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldDataElement.UiGroupData = groupData;
                     fieldDataElement.UiIndex = 2;
                     fieldDataElement.UiEditable = true;
@@ -564,7 +564,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionQuantityDataArray fieldComponents = new BrxFieldDefinitionQuantityDataArray();
                 if (fieldComponents != null)
                 {
-                    fieldComponents.Name.set("FieldComponents", true, Modules.kArea, Culture.kDefault);
+                    fieldComponents.Name.set("FieldComponents", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldComponents.UiGroupData = groupData;
                     fieldComponents.DataIndex = (int)EFields.kComponents;
                     fieldComponents.UiEditable = true;
@@ -581,7 +581,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble fieldArea = new BrxFieldDefinitionDataDouble();
                 if (fieldArea != null)
                 {
-                    fieldArea.Name.set("FieldArea", true, Modules.kArea, Culture.kDefault);
+                    fieldArea.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldArea.UiGroupData = groupData;
                     fieldArea.UiIndex = 4;
                     fieldArea.UiEditable = true;
@@ -603,7 +603,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean();
                 if (fieldIgnore != null)
                 {
-                    fieldIgnore.Name.set("FieldIgnore", true, Modules.kArea, Culture.kDefault);
+                    fieldIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldIgnore.UiGroupData = groupData;
                     fieldIgnore.UiIndex = 11;
                     fieldIgnore.UiEditable = true;
@@ -632,7 +632,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble fieldLength = new BrxFieldDefinitionDataDouble();
                 if (fieldLength != null)
                 {
-                    fieldLength.Name.set("FieldLength", true, Modules.kArea, Culture.kDefault);
+                    fieldLength.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldLength.UiGroupData = groupData;
                     fieldLength.UiIndex = 6;
                     fieldLength.UiEditable = true;
@@ -640,7 +640,7 @@ namespace Jalranix.BrxData
                     fieldLength.UiCanBeOverriden = true;
                     fieldLength.UiReadOnly = true;
                     fieldLength.UiProcessReadOnly = true;
-                    fieldLength.UiUnits = Units.kDistance;
+                    fieldLength.UiUnits = Units.kLength;
                     fieldLength.UiProcessNotAvailable = true;
 
                     fieldLength.DataIndex = (int)EFields.kLength;
@@ -649,8 +649,8 @@ namespace Jalranix.BrxData
 
                     BrxStringResource valueNotAvailable = new BrxStringResource();
                     if (valueNotAvailable == null)
-                        return ResultStatus.kInvalidArg;
-                    valueNotAvailable.set("StrValueNotAvailable", true, Modules.kArea, Culture.kDefault);
+                        return ResultStatus.kInvalidInput;
+                    valueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     // When length is unset, the localized not-available text is shown instead of a
                     // number. Height and the quantity id arrays do the same.
                     fieldLength.UiShowWhenValueNotSet = valueNotAvailable;
@@ -662,7 +662,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble fieldHeight = new BrxFieldDefinitionDataDouble();
                 if (fieldHeight != null)
                 {
-                    fieldHeight.Name.set("FieldHeight", true, Modules.kArea, Culture.kDefault);
+                    fieldHeight.Name.set("FieldHeight", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldHeight.UiGroupData = groupData;
                     fieldHeight.UiIndex = 7;
                     fieldHeight.UiEditable = true;
@@ -670,7 +670,7 @@ namespace Jalranix.BrxData
                     fieldHeight.UiCanBeOverriden = true;
                     fieldHeight.UiReadOnly = true;
                     fieldHeight.UiProcessReadOnly = true;
-                    fieldHeight.UiUnits = Units.kDistance;
+                    fieldHeight.UiUnits = Units.kLength;
                     fieldHeight.UiProcessNotAvailable = true;
 
                     fieldHeight.DataIndex = (int)EFields.kHeight;
@@ -679,8 +679,8 @@ namespace Jalranix.BrxData
 
                     BrxStringResource valueNotAvailable = new BrxStringResource();
                     if (valueNotAvailable == null)
-                        return ResultStatus.kInvalidArg;
-                    valueNotAvailable.set("StrValueNotAvailable", true, Modules.kArea, Culture.kDefault);
+                        return ResultStatus.kInvalidInput;
+                    valueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldHeight.UiShowWhenValueNotSet = valueNotAvailable;
 
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiHeight, fieldHeight);
@@ -691,7 +691,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble fieldCircumference = new BrxFieldDefinitionDataDouble();
                 if (fieldCircumference != null)
                 {
-                    fieldCircumference.Name.set("FieldCircumference", true, Modules.kArea, Culture.kDefault);
+                    fieldCircumference.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldCircumference.UiGroupData = groupData;
                     fieldCircumference.UiIndex = 5;
                     fieldCircumference.UiEditable = true;
@@ -699,7 +699,7 @@ namespace Jalranix.BrxData
                     fieldCircumference.UiCanBeOverriden = true;
                     fieldCircumference.UiReadOnly = true;
                     fieldCircumference.UiProcessReadOnly = true;
-                    fieldCircumference.UiUnits = Units.kDistance;
+                    fieldCircumference.UiUnits = Units.kLength;
 
                     fieldCircumference.DataIndex = (int)EFields.kCircumference;
 
@@ -714,7 +714,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataIntegerArray dataIntegerArray = new BrxFieldDefinitionDataIntegerArray();
                 if (dataIntegerArray != null)
                 {
-                    dataIntegerArray.Name.set("FieldQuantityId", true, Modules.kArea, Culture.kDefault);
+                    dataIntegerArray.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     dataIntegerArray.UiGroupData = groupData;
                     dataIntegerArray.UiIndex = 9;
                     dataIntegerArray.UiEditable = true;
@@ -725,8 +725,8 @@ namespace Jalranix.BrxData
 
                     BrxStringResource valueNotAvailable = new BrxStringResource();
                     if (valueNotAvailable == null)
-                        return ResultStatus.kInvalidArg;
-                    valueNotAvailable.set("StrValueNotAvailable", true, Modules.kArea, Culture.kDefault);
+                        return ResultStatus.kInvalidInput;
+                    valueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     dataIntegerArray.UiShowWhenValueNotSet = valueNotAvailable;
 
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiQuantityId, dataIntegerArray);
@@ -736,7 +736,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataIntegerArray dataIntegerHostArray = new BrxFieldDefinitionDataIntegerArray();
                 if (dataIntegerHostArray != null)
                 {
-                    dataIntegerHostArray.Name.set("FieldHostQuantityId", true, Modules.kArea, Culture.kDefault);
+                    dataIntegerHostArray.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     dataIntegerHostArray.UiGroupData = groupData;
                     dataIntegerHostArray.UiIndex = 12;
                     dataIntegerHostArray.UiEditable = true;
@@ -745,8 +745,8 @@ namespace Jalranix.BrxData
 
                     BrxStringResource valueNotAvailable = new BrxStringResource();
                     if (valueNotAvailable == null)
-                        return ResultStatus.kInvalidArg;
-                    valueNotAvailable.set("StrValueNotAvailable", true, Modules.kArea, Culture.kDefault);
+                        return ResultStatus.kInvalidInput;
+                    valueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     dataIntegerHostArray.UiShowWhenValueNotSet = valueNotAvailable;
 
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiHostQuantityId, dataIntegerHostArray);

@@ -59,7 +59,7 @@ namespace Jalranix.BrxData
 		public override BrxDictionaryItemData createNewItem()
 		{
 			// Returns null when the default data does not create an instance of this type.
-			BrxBuildingBookCalculationTypeData brxBuildingBookCalculationTypeData = BrxBuildingBookCalculationTypeData.mDefaultData.createNew(NewDataType.CreateNewDataTypeSave) as BrxBuildingBookCalculationTypeData;
+			BrxBuildingBookCalculationTypeData brxBuildingBookCalculationTypeData = BrxBuildingBookCalculationTypeData.mDefaultData.createNew(NewDataType.kNewInstance) as BrxBuildingBookCalculationTypeData;
 			if (brxBuildingBookCalculationTypeData == null)
 			{
 				return null;
@@ -77,11 +77,11 @@ namespace Jalranix.BrxData
 			ResultStatus result;
 			if (this.mDictionaryItems.get(this.msDefaultItemName, -2) as BrxBuildingBookCalculationTypeData != null)
 			{
-				result = ResultStatus.ResultStatusOK;
+				result = ResultStatus.kOk;
 			}
 			else
 			{
-				result = ResultStatus.ResultStatusInvalidArg;
+				result = ResultStatus.kInvalidInput;
 			}
 			return result;
 		}

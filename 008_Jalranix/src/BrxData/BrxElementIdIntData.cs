@@ -117,7 +117,7 @@ namespace Jalranix.BrxData
                                                     Jalranix.BrxGeometry.BrxSolidConst brxSolidConst = Jalranix.BrxDataManagers.BrxBodyManager.instance().getSolidConst(brxElementIdIntData2.ElementId, 0);
                                                     if (brxSolidConst != null)
                                                     {
-                                                        Jalranix.BrxGeometry.BrxSolid brxSolid = brxSolidConst.boolOper(solid, Jalranix.BrxEnums.BrxBoolOperType.kBrxBoolOperInt);
+                                                        Jalranix.BrxGeometry.BrxSolid brxSolid = brxSolidConst.boolOper(solid, Jalranix.BrxEnums.BrxBoolOperType.kBoolOperIntersect);
                                                         if (Jalranix.BrxGeometry.BrxSolid.isValid(brxSolid) && Jalranix.BrxUtils.BrxUtilDb.isBigger(brxSolid.Volume, maxVolume))
                                                         {
                                                             maxVolume = brxSolid.Volume;

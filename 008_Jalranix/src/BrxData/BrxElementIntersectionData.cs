@@ -19,7 +19,7 @@ namespace Jalranix.BrxData
             // Collects only once; later calls return at once even with a different exclusion list.
             if (mbInit)
             {
-                return Jalranix.BrxEnums.ResultStatus.kSuccess;
+                return Jalranix.BrxEnums.ResultStatus.kOk;
             }
             mbInit = true;
             BrxCacheManager.instance();
@@ -34,7 +34,7 @@ namespace Jalranix.BrxData
             {
                 mSolidList.Add(null);
             }
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         public void Parts_Close()
         {

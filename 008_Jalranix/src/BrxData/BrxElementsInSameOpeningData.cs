@@ -78,7 +78,7 @@ namespace Jalranix.BrxData
                 return Jalranix.BrxEnums.ResultStatus.kTooManyElementTypes;
             }
             array.SetValue(pSolid, iIndex);
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Only drops the reference; the solids in the array are not disposed here.

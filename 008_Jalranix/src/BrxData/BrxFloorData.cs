@@ -54,22 +54,22 @@ namespace Jalranix.BrxData
 
       base.getFieldValue((int)EFields.kSurface, ref thisValue);
       brxData.getFieldValue((int)EFields.kSurface, ref otherValue);
-      if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEqual)
+      if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
         return compare;
 
       base.getFieldValue((int)EFields.kVolume, ref thisValue);
       brxData.getFieldValue((int)EFields.kVolume, ref otherValue);
-      if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEqual)
+      if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
         return compare;
 
       base.getFieldValue((int)EFields.kSideArea, ref thisValue);
       brxData.getFieldValue((int)EFields.kSideArea, ref otherValue);
-      if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEqual)
+      if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
         return compare;
 
       base.getFieldValue((int)EFields.kCircumference, ref thisValue);
       brxData.getFieldValue((int)EFields.kCircumference, ref otherValue);
-      if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEqual)
+      if (BrxUtilDb.compare(thisValue, otherValue) != CompareStatus.kEquals)
         return compare;
 
       int resultType = compareElementType(brxData, true);
@@ -91,7 +91,7 @@ namespace Jalranix.BrxData
         parStructure = otherFloor.get_Parameter(BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL);
         if (null != parStructure)
           otherStructural = parStructure.AsInteger();
-        if (BrxUtilDb.compare(thisStructural, otherStructural) != CompareStatus.kEqual)
+        if (BrxUtilDb.compare(thisStructural, otherStructural) != CompareStatus.kEquals)
           return compare;
       }
 
@@ -107,7 +107,7 @@ namespace Jalranix.BrxData
       if (null == brxDataArrayOther)
         return -1;
 
-      if (BrxUtilDb.compare(brxDataArrayThis.size(), brxDataArrayOther.size()) != CompareStatus.kEqual)
+      if (BrxUtilDb.compare(brxDataArrayThis.size(), brxDataArrayOther.size()) != CompareStatus.kEquals)
         return compare;
 
       // Layers are compared by position, so the same layers in a different order are treated as
@@ -137,7 +137,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public override object createNew(NewDataType newDataType)
     {
-      if (NewDataType.kNew == newDataType)
+      if (NewDataType.kNewInstance == newDataType)
         return new BrxFloorData();
       else
       {
@@ -191,13 +191,13 @@ namespace Jalranix.BrxData
     public override ResultStatus createProperties(BrxPropertiesContext context)
     {
       if (null == context)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       if (null == context.Properties)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       if (null == context.Properties.DataGridView)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       bool dragEnabled = true;
       bool dropEnabled = true;
@@ -205,11 +205,11 @@ namespace Jalranix.BrxData
       bool showLocateElement = true;
 
       ResultStatus status = createContextMenu(context, false, false, dragEnabled, dropEnabled, showLocate, showLocateElement, true);
-      if (status != ResultStatus.kSuccess)
+      if (status != ResultStatus.kOk)
         return status;
 
       status = base.createProperties(context);
-      if (status != ResultStatus.kSuccess)
+      if (status != ResultStatus.kOk)
         return status;
 
       status = BrxBuildingbookUtil.levelParameterCreateProperty(context, "FieldGroupBbiFloor", 12);
@@ -232,27 +232,27 @@ namespace Jalranix.BrxData
     {
       ResultStatus status = base.onPropertyModified(propertyModified, context);
 
-      if (status != ResultStatus.kSuccess)
+      if (status != ResultStatus.kOk)
         return status;
 
       if (null == propertyModified)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       if (null == propertyModified.Parent)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       BrxPropertyArrayArray brxParentArray = propertyModified.Parent.Parent;
       if (null == brxParentArray)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       if (null == brxParentArray.DataGridView)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       if (null == propertyModified.Value)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       if (null == propertyModified.Value.ValueCurrent)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       // CurrentData is the row being edited. It is a floor layer only when the edit is inside the
       // layer grid.
@@ -261,7 +261,7 @@ namespace Jalranix.BrxData
       if (null != dataFloorLayer)
         return dataFloorLayer.onPropertyModified(propertyModified, context);
 
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     public override ResultStatus setDataToDialog(BrxPropertiesContext context)
@@ -274,20 +274,20 @@ namespace Jalranix.BrxData
       }
 
       ResultStatus status = base.setDataToDialog(context);
-      if (status != ResultStatus.kSuccess)
+      if (status != ResultStatus.kOk)
         return status;
 
       if (null != context && context.Type != PropertiesContextType.kRevitFamily)
       {
         if (null == context.Properties)
-          return ResultStatus.kErrorInvalidInput;
+          return ResultStatus.kInvalidInput;
 
-        if (null == BrxResourceManagerProvider.getResourceManager(Modules.kCore, Culture.kDefault))
-          return ResultStatus.kErrorInvalidInput;
+        if (null == BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase, Culture.kInvalid))
+          return ResultStatus.kInvalidInput;
 
-        BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Modules.kCore);
+        BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
         if (null == res)
-          return ResultStatus.kErrorInvalidInput;
+          return ResultStatus.kInvalidInput;
 
         BrxPropertyArray propertiesGroup = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiFloor");
 
@@ -302,7 +302,7 @@ namespace Jalranix.BrxData
             // A floor without a layer array cannot fill the dialog and is reported as invalid
             // input.
             if (null == brxDataArray)
-              return ResultStatus.kErrorInvalidInput;
+              return ResultStatus.kInvalidInput;
 
             status = propLayerNamesCollectionIncludingAlwaysMixed.setStringValue("", true /*dataRead*/, true /*dataWrite*/, true /*dataAnyway*/);
 
@@ -324,7 +324,7 @@ namespace Jalranix.BrxData
       BrxHighlightContext context = obj as BrxHighlightContext;
 
       if (null == context)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       if (context.CountFacesForHighlightEnabled)
       {
@@ -332,7 +332,7 @@ namespace Jalranix.BrxData
         this.getFieldValue((int)EFields.kLayers, ref arrayFloorLayer);
         context.highlightQuantityDataArray(arrayFloorLayer, false /*firstOnly*/, false /*isBaseElementDeleted*/);
 
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
       }
 
       if (context.HighlightElements)
@@ -383,7 +383,7 @@ namespace Jalranix.BrxData
         {
           context.ElementToIsolateIds.add(eId);
           BrxBbiQuantityIdData quantityIdData = null;
-          if (ResultStatus.kSuccess == BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref quantityIdData))
+          if (ResultStatus.kOk == BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref quantityIdData))
           {
             if (null != quantityIdData)
             {
@@ -402,7 +402,7 @@ namespace Jalranix.BrxData
         }
       }
 
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     // registers this data type for processing
@@ -422,15 +422,15 @@ namespace Jalranix.BrxData
       Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityDesign = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
       if (null != quantityDesign)
       {
-        quantityDesign.addField(BuildingBookStandard.kArchitecture_REB, Fields.kCommonElement);
-        quantityDesign.addField(BuildingBookStandard.kArchitecture_REB, Fields.kFloorLayers);
-        quantityDesign.addField(BuildingBookStandard.kArchitecture_REB, Fields.kFloorSurface);
-        quantityDesign.addField(BuildingBookStandard.kArchitecture_REB, Fields.kFloorSideArea);
-        quantityDesign.addField(BuildingBookStandard.kArchitecture_REB, Fields.kFloorCircumference);
-        quantityDesign.addField(BuildingBookStandard.kArchitecture_REB, Fields.kFloorVolume);
-        quantityDesign.addField(BuildingBookStandard.kArchitecture_REB, Fields.kFloorIgnore);
-        quantityDesign.addField(BuildingBookStandard.kArchitecture_REB, Fields.kFloorQuantityId);
-        quantityDesign.addField(BuildingBookStandard.kArchitecture_REB, Fields.kFloorHostQuantityId);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kCommonElement);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorLayers);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorSurface);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorSideArea);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorCircumference);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorVolume);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorIgnore);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorQuantityId);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorHostQuantityId);
       }
 
       base.registerData(registerContextData, quantityDesign);
@@ -452,7 +452,7 @@ namespace Jalranix.BrxData
         BrxQuantityDataArray brxDataArray = null;
         getFieldValue((int)EFields.kLayers, ref brxDataArray);
         if (null == brxDataArray)
-          return ResultStatus.kErrorInvalidInput;
+          return ResultStatus.kInvalidInput;
 
         // When Id is 3000000 or above and the floor has no layers, the stored surface is left as
         // it is instead of being reset to zero.
@@ -499,7 +499,7 @@ namespace Jalranix.BrxData
           setFieldValue((int)EFields.kCircumference, dPerimeter);
         }
 
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
       }
       else if (ProcessType.kCreateReport == processType)
       {
@@ -514,7 +514,7 @@ namespace Jalranix.BrxData
       else if (ProcessType.kGetReportTemplateDefaultProportionalColumn == processType)
       {
         context.IntValue = 0;
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
       }
       else if (ProcessType.kGetHighlightHorseAndPonyIdentifiers == processType)
       {
@@ -534,11 +534,11 @@ namespace Jalranix.BrxData
       else if (ProcessType.kGetQuantityRecursion == processType)
       {
         if (null == context)
-          return ResultStatus.kErrorInvalidInput;
+          return ResultStatus.kInvalidInput;
 
         BrxElementIdArray brxIds = context.ExtraData as BrxElementIdArray;
         if (null == brxIds)
-          return ResultStatus.kErrorInvalidInput;
+          return ResultStatus.kInvalidInput;
 
         BrxQuantityDataArray brxDataArrayLayers = null;
         getFieldValue((int)EFields.kLayers, ref brxDataArrayLayers);
@@ -570,7 +570,7 @@ namespace Jalranix.BrxData
       else
         return base.process(processType, context);
 
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     public override DataType getDataType()
@@ -598,7 +598,7 @@ namespace Jalranix.BrxData
             BrxUtil.convertSlabStructuralToString(par.AsInteger(), ref sValue);
         }
 
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
       }
       else if ((int)EFormat.kFunction_string == nIndex)
       {
@@ -631,7 +631,7 @@ namespace Jalranix.BrxData
       if ((int)EFormat.kLayer_quantityarray == nIndex)
         return getFieldValueExt((int)EFields.kLayers, ref arr);
 
-      return ResultStatus.kErrorFieldType;
+      return ResultStatus.kInvalidData;
     }
 
     /// <summary>
@@ -646,7 +646,7 @@ namespace Jalranix.BrxData
       else if ((int)EFormat.kHostQuantityId_intarray == nIndex)
         return getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
 
-      return ResultStatus.kErrorFieldType;
+      return ResultStatus.kInvalidData;
     }
 
     /// <summary>
@@ -665,7 +665,7 @@ namespace Jalranix.BrxData
       else if ((int)EFormat.kCircumference_double == nIndex)
         return getFieldValueExt((int)EFields.kCircumference, ref dValue);
 
-      return ResultStatus.kErrorFieldType;
+      return ResultStatus.kInvalidData;
     }
 
     /// <summary>
@@ -690,7 +690,7 @@ namespace Jalranix.BrxData
             bValue = (1 == par.AsInteger()) ? true : false;
         }
 
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
       }
       else if ((int)EFormat.kLayer_isstructural == nIndex)
       {
@@ -698,7 +698,7 @@ namespace Jalranix.BrxData
         BrxQuantityDataArray brxDataArrayLayer = null;
         getFieldValue((int)EFields.kLayers, ref brxDataArrayLayer);
         if (null == brxDataArrayLayer)
-          return ResultStatus.kErrorInvalidInput;
+          return ResultStatus.kInvalidInput;
 
         for (int ii = 0, nSize = brxDataArrayLayer.size(); ii < nSize; ++ii)
         {
@@ -711,10 +711,10 @@ namespace Jalranix.BrxData
           }
         }
 
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
       }
 
-      return ResultStatus.kErrorFieldType;
+      return ResultStatus.kInvalidData;
     }
 
     /// <summary>
@@ -726,21 +726,21 @@ namespace Jalranix.BrxData
     {
       BrxFloorData brxOld = oldData as BrxFloorData;
       if (null == brxOld)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       if (mElementTypeId.CompareTo(brxOld.mElementTypeId) != 0)
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
 
       base.update(oldData, context);
       // Recomputes surface, volume, side area and perimeter from the updated layers.
       process(ProcessType.kElement2Quantity, null);
 
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     public override string getFamily()
     {
-      BrxResourceManager brxResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kCore);
+      BrxResourceManager brxResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
       if (null == brxResourceManager)
         return "";
       else
@@ -757,7 +757,7 @@ namespace Jalranix.BrxData
       if (null == brxFloorData)
         return null;
 
-      return brxFloorData.createNew(NewDataType.kCopyNew) as BrxFloorData;
+      return brxFloorData.createNew(NewDataType.kNewCompleteData) as BrxFloorData;
     }
 
     /// <summary>
@@ -766,19 +766,19 @@ namespace Jalranix.BrxData
     /// </summary>
     public static ResultStatus registerFields()
     {
-      ResultStatus status = ResultStatus.kSuccess;
+      ResultStatus status = ResultStatus.kOk;
 
       BrxFieldsManager brxFieldsManager = BrxFieldsManager.instance();
 
       // if no element, do not show
       BrxStringResource resValueNotAvailable = new BrxStringResource();
       if (null == resValueNotAvailable)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
-      resValueNotAvailable.set("StrValueNotAvailable", true, Modules.kCore, Culture.kDefault);
+      resValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
 
       if (null == brxFieldsManager)
-        return ResultStatus.kErrorInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       BrxFieldDefinitionGroupData brxGroup = new BrxFieldDefinitionGroupData();
       if (null != brxGroup)
@@ -794,7 +794,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataString brxElementDefinition = new BrxFieldDefinitionDataString();
         if (null != brxElementDefinition)
         {
-          brxElementDefinition.Name.set("FieldElement", true, Modules.kCore, Culture.kDefault);
+          brxElementDefinition.Name.set("FieldElement", true, Modules.kBrxBase, Culture.kInvalid);
           brxElementDefinition.UiGroupData = brxGroup;
           brxElementDefinition.UiIndex = 0;
           brxElementDefinition.DataIndex = 0;
@@ -812,7 +812,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionQuantityDataArray brxLayerHeadersDefinition = new BrxFieldDefinitionQuantityDataArray();
         if (null != brxLayerHeadersDefinition)
         {
-          brxLayerHeadersDefinition.Name.set("FieldLayers", true, Modules.kCore, Culture.kDefault);
+          brxLayerHeadersDefinition.Name.set("FieldLayers", true, Modules.kBrxBase, Culture.kInvalid);
           brxLayerHeadersDefinition.UiGroupData = brxGroup;
           brxLayerHeadersDefinition.UiIndex = (int)EFields.kLayers;
           brxLayerHeadersDefinition.DataIndex = (int)EFields.kLayers;
@@ -826,7 +826,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataIntegerArray brxQuantityIdDefinition = new BrxFieldDefinitionDataIntegerArray();
         if (null != brxQuantityIdDefinition)
         {
-          brxQuantityIdDefinition.Name.set("FieldQuantityId", true, Modules.kCore, Culture.kDefault);
+          brxQuantityIdDefinition.Name.set("FieldQuantityId", true, Modules.kBrxBase, Culture.kInvalid);
           brxQuantityIdDefinition.UiGroupData = brxGroup;
           // UiIndex 11 places the quantity id after gross, net, volume and perimeter in the sort
           // order.
@@ -841,7 +841,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataIntegerArray brxHostQuantityIdDefinition = new BrxFieldDefinitionDataIntegerArray();
         if (null != brxHostQuantityIdDefinition)
         {
-          brxHostQuantityIdDefinition.Name.set("FieldHostQuantityId", true, Modules.kCore, Culture.kDefault);
+          brxHostQuantityIdDefinition.Name.set("FieldHostQuantityId", true, Modules.kBrxBase, Culture.kInvalid);
           brxHostQuantityIdDefinition.UiGroupData = brxGroup;
           // UiIndex 14 keeps the host quantity id apart from the other sorted fields.
           brxHostQuantityIdDefinition.UiIndex = 14; // independent sorted

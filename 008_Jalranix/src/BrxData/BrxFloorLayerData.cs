@@ -74,21 +74,21 @@ namespace Jalranix.BrxData
         public override ResultStatus setDataToDialog(BrxPropertiesContext context)
         {
             ResultStatus base_result = base.setDataToDialog(context);
-            if (base_result != ResultStatus.kSuccess)
+            if (base_result != ResultStatus.kOk)
                 return base_result;
 
             using (var parameters = new BrxPropertyParameters())
             {
                 if (context == null)
-                    return ResultStatus.kFatalError;
+                    return ResultStatus.kError;
 
                 if (context.Properties == null)
-                    return ResultStatus.kFatalError;
+                    return ResultStatus.kError;
 
                 var resourceManager =
-                    BrxResourceManagerProvider.getResourceManager(Modules.kBrxCommon);
+                    BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
                 if (resourceManager == null)
-                    return ResultStatus.kFatalError;
+                    return ResultStatus.kError;
 
                 BrxPropertyArray propertyArrayGroup =
                     BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiFloor");
@@ -121,14 +121,14 @@ namespace Jalranix.BrxData
         public override ResultStatus createProperties(BrxPropertiesContext context)
         {
             if (context == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
             if (context.Properties == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
             if (context.Properties.DataGridView == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             ResultStatus base_result = base.createProperties(context);
-            if (base_result != ResultStatus.kSuccess)
+            if (base_result != ResultStatus.kOk)
                 return base_result;
 
             var invisiblePropertyData =
@@ -136,7 +136,7 @@ namespace Jalranix.BrxData
 
             this.createInvisiblePropertiesToDialog("FieldGroupBbiFloor", context, invisiblePropertyData);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -169,25 +169,25 @@ namespace Jalranix.BrxData
 
             // Doubles are compared through BrxUtilDb.compare and not with ==, so rounding noise in
             // area or volume does not make two layers differ.
-            if (BrxUtilDb.compare(dValue, dValueOther) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(dValue, dValueOther) != CompareStatus.kEquals)
                 return retVal;
 
             getFieldValue((int)EFields.kVolume, ref dValue);
             other.getFieldValue((int)EFields.kVolume, ref dValueOther);
 
-            if (BrxUtilDb.compare(dValue, dValueOther) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(dValue, dValueOther) != CompareStatus.kEquals)
                 return retVal;
 
             getFieldValue((int)EFields.kSideArea, ref dValue);
             other.getFieldValue((int)EFields.kSideArea, ref dValueOther);
 
-            if (BrxUtilDb.compare(dValue, dValueOther) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(dValue, dValueOther) != CompareStatus.kEquals)
                 return retVal;
 
             getFieldValue((int)EFields.kCircumference, ref dValue);
             other.getFieldValue((int)EFields.kCircumference, ref dValueOther);
 
-            if (BrxUtilDb.compare(dValue, dValueOther) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(dValue, dValueOther) != CompareStatus.kEquals)
                 return retVal;
 
             bool bValue = false;
@@ -196,7 +196,7 @@ namespace Jalranix.BrxData
             getFieldValue((int)EFields.kIgnore, ref bValue);
             other.getFieldValue((int)EFields.kIgnore, ref bValueOther);
 
-            if (BrxUtilDb.compare(bValue ? 1 : 0, bValueOther ? 1 : 0) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(bValue ? 1 : 0, bValueOther ? 1 : 0) != CompareStatus.kEquals)
                 return retVal;
 
             int nValue = 0;
@@ -205,16 +205,16 @@ namespace Jalranix.BrxData
             getFieldValue((int)EFields.kQuantityType, ref nValue);
             other.getFieldValue((int)EFields.kQuantityType, ref nValueOther);
 
-            if (BrxUtilDb.compare(nValue, nValueOther) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(nValue, nValueOther) != CompareStatus.kEquals)
                 return retVal;
 
             String name = getLayerName(null, false);
             String nameOther = other.getLayerName(null, false);
 
-            if (BrxUtilDb.compare(name, nameOther) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(name, nameOther) != CompareStatus.kEquals)
                 return retVal;
 
-            if (BrxUtilDb.compare((int)mLayerFunction, (int)other.mLayerFunction) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare((int)mLayerFunction, (int)other.mLayerFunction) != CompareStatus.kEquals)
                 return retVal;
 
             // Materials are matched by element name and not by id. A missing element counts as an
@@ -240,7 +240,7 @@ namespace Jalranix.BrxData
             else
                 nameOther = string.Empty;
 
-            if (BrxUtilDb.compare(name, nameOther) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(name, nameOther) != CompareStatus.kEquals)
                 return retVal;
 
             getFieldValue((int)EFields.kSubareas, ref arrSubareas);
@@ -255,7 +255,7 @@ namespace Jalranix.BrxData
             if(arrSubareasOther == null )
                 return -1;
 
-            if (BrxUtilDb.compare(arrSubareas.size(), arrSubareasOther.size()) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(arrSubareas.size(), arrSubareasOther.size()) != CompareStatus.kEquals)
                 return retVal;
 
             // Subareas are compared by position, not by matching names. An entry that is not a
@@ -287,7 +287,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public override Object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.kInstance)
+            if (newDataType == NewDataType.kNewInstance)
                 return new BrxFloorLayerData();
 
             BrxIData obj = null;
@@ -384,7 +384,7 @@ namespace Jalranix.BrxData
             {
                 bool isValid = true;
                 if (context == null)
-                    return ResultStatus.kFatalError;
+                    return ResultStatus.kError;
 
                 // The counting pass adds each subarea's side faces, or one per subarea that has an
                 // outline, to the context total. It does not build any geometry.
@@ -429,7 +429,7 @@ namespace Jalranix.BrxData
 
                     base.highlight(obj);
 
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
 
                 if (context.HighlightElements == true)
@@ -444,7 +444,7 @@ namespace Jalranix.BrxData
                         // their flags 12 (surfaces and outlines) and 13 (solids). Under other
                         // standards every subarea that is not a user area counts.
                         bShowMaterialNetLiningArea =
-                            buildingBookOptionsData.CurrentStandard == (byte)BuildingBookStandard.kStandard2017 ? true : false;
+                            buildingBookOptionsData.CurrentStandard == (byte)BuildingBookStandard.kInternational ? true : false;
                     }
 
                     if (context.HighlightMethod == HighlightMethod.kOriginalPart)
@@ -682,7 +682,7 @@ namespace Jalranix.BrxData
                                             {
                                                 BrxSolid solid = quantitySubAreaData.SolidSolids[j];
 
-                                                solidClone.boolOper2(solid, BrxBoolOperType.kBoolUnion);
+                                                solidClone.boolOper2(solid, BrxBoolOperType.kBoolOperUnite);
                                             }
                                         }
                                     }
@@ -824,11 +824,11 @@ namespace Jalranix.BrxData
                 }
 
                 if (!isValid)
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
 
                 base.highlight(obj);
 
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
         }
 
@@ -840,7 +840,7 @@ namespace Jalranix.BrxData
             BrxPropertiesContext context)
         {
             ResultStatus base_result = base.onPropertyModified(propertyModified, context);
-            if (base_result != ResultStatus.kSuccess)
+            if (base_result != ResultStatus.kOk)
                 return base_result;
 
             if (context != null && propertyModified != null)
@@ -868,7 +868,7 @@ namespace Jalranix.BrxData
                             BrxPropertyArrayArray arr = context.Properties;
 
                             if (arr == null)
-                                return ResultStatus.kFatalError;
+                                return ResultStatus.kError;
 
                             int nCurrRow = arr.CurrentRow;
 
@@ -884,7 +884,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -903,14 +903,14 @@ namespace Jalranix.BrxData
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (quantityConfigurationData != null)
             {
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu2001, Fields.kBbiFloorLayerElement);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu2001, Fields.kBbiFloorLayerSubareas);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu2001, Fields.kBbiFloorLayerArea);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu2001, Fields.kBbiFloorLayerVolume);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu2001, Fields.kBbiFloorLayerAreaFromSides);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu2001, Fields.kBbiFloorLayerPerimeter);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu2001, Fields.kBbiFloorLayerStructIgnore);
-                quantityConfigurationData.addField(BuildingBookStandard.kDeu2001, Fields.kBrxQuantityType_ID);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerElement);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareas);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerArea);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerVolume);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerAreaFromSides);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerPerimeter);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerStructIgnore);
+                quantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBrxQuantityType_ID);
             }
 
             registerData(registerContextData, quantityConfigurationData);
@@ -929,14 +929,14 @@ namespace Jalranix.BrxData
             if (processType == ProcessType.kRecalculateFieldValue)
             {
                 this.calculateAllFieldValues((BrxQuantityDataArray)null, (BrxPropertiesContext)null);
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
             else if (processType == ProcessType.kFindData)
             {
                 // Any layer reached by the search counts as found, before the base search runs.
                 context.FoundData = true;
                 base.process(processType, context);
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
             else if (processType != ProcessType.kGetDataLevel)
             {
@@ -947,7 +947,7 @@ namespace Jalranix.BrxData
                         BrxFloorData parentData = this.ParentData as BrxFloorData;
                         if (parentData == null || (parentData.ElementId.getElement() != null &&
                                                    parentData.IsValid))
-                            return ResultStatus.kSuccess;
+                            return ResultStatus.kOk;
                         return ResultStatus.kElementInvalid;
                     }
                     return base.process(processType, context);
@@ -956,9 +956,9 @@ namespace Jalranix.BrxData
             else
             {
                 context.IntValue = 1;
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override DataType getDataType()
@@ -1005,7 +1005,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return ResultStatus.kNotLoaded;
+            return ResultStatus.kNotSet;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
@@ -1014,7 +1014,7 @@ namespace Jalranix.BrxData
             {
                 return getFieldValueExt((int)EFields.kSubareas, ref arr);
             }
-            return ResultStatus.kNotLoaded;
+            return ResultStatus.kNotSet;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref Double dValue)
@@ -1039,7 +1039,7 @@ namespace Jalranix.BrxData
                 return getFieldValueExt((int)EFields.kCircumference, ref dValue);
             }
 
-            return ResultStatus.kNotLoaded;
+            return ResultStatus.kNotSet;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -1058,7 +1058,7 @@ namespace Jalranix.BrxData
                 {
                     return floorData.getGeneralFieldValueExt(nIndex, ref bValue);
                 }
-                return ResultStatus.kNotLoaded;
+                return ResultStatus.kNotSet;
             }
 
             // True when the layer has more than one subarea. A missing array is reported as a
@@ -1070,15 +1070,15 @@ namespace Jalranix.BrxData
                 quantityDataArray = null;
                 this.getFieldValue((int)EFields.kSubareas, ref quantityDataArray);
                 if(quantityDataArray == null)
-                    return ResultStatus.kFatalError;
+                    return ResultStatus.kError;
 
                 int arraySize = quantityDataArray.size();
                 bValue = arraySize > 1;
 
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
 
-            return ResultStatus.kNotLoaded;
+            return ResultStatus.kNotSet;
         }
 
         /// <summary>
@@ -1097,7 +1097,7 @@ namespace Jalranix.BrxData
 
             BrxFloorData floorData = this.mParentData as BrxFloorData;
             if (floorData == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             BrxIntArray quantityIdArray = null;
             // Field 7 of the floor holds its quantity id list, which the new subarea copies into
@@ -1105,16 +1105,16 @@ namespace Jalranix.BrxData
             floorData.getFieldValue(7, ref quantityIdArray);
 
             if (quantityIdArray == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             BrxBuildingData buildingData = floorData.ParentData as BrxBuildingData;
 
             if (buildingData == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             ResultStatus result = this.getFieldValue((int)EFields.kSubareas, ref quantityDataArray);
             if (quantityDataArray == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             BrxFloorLayerSubareaData floorLayerSubareaData =
                 BrxFloorLayerSubareaData.createInstance();
@@ -1122,12 +1122,12 @@ namespace Jalranix.BrxData
             wallLayerSubareaData = floorLayerSubareaData;
 
             if (floorLayerSubareaData == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             ((BrxQuantityData)floorLayerSubareaData).ParentData = this;
 
             if (wallLayerSubareaData == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             wallLayerSubareaData.Id = buildingData.NextDataID;
 
@@ -1150,7 +1150,7 @@ namespace Jalranix.BrxData
                     BrxBbiQuantityIdManager.instance().createQuantityId(buildingPart, level, ref quantityIdData);
             }
 
-            if (result == ResultStatus.kSuccess)
+            if (result == ResultStatus.kOk)
             {
                 BrxBbiQuantityIdData data = quantityIdData;
                 if (data != null)
@@ -1178,7 +1178,7 @@ namespace Jalranix.BrxData
             // standard. They default to true here so the new area counts in both the outline and
             // surface results.
             if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard
-                == (byte)BuildingBookStandard.kStandard2017)
+                == (byte)BuildingBookStandard.kInternational)
             {
                 ((BrxQuantityData)floorLayerSubareaData).setFieldValue(12, true);
                 ((BrxQuantityData)floorLayerSubareaData).setFieldValue(13, true);
@@ -1187,7 +1187,7 @@ namespace Jalranix.BrxData
             // The subarea is added last, only after every field is set, so a failed id lookup
             // never leaves a half-filled entry in the array.
             quantityDataArray.add((IComparable)wallLayerSubareaData);
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1197,7 +1197,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public static ResultStatus registerFields()
         {
-            ResultStatus result = ResultStatus.kSuccess;
+            ResultStatus result = ResultStatus.kOk;
 
             BrxFieldsManager rxFieldsManager = BrxFieldsManager.instance();
             BrxFieldDefinitionData layerPerimeter;
@@ -1207,17 +1207,17 @@ namespace Jalranix.BrxData
             BrxStringResource brxStrValueNA = new BrxStringResource();
 
             if (brxStrValueNA == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
-            brxStrValueNA.set("StrValueNotAvailable", true, Modules.kBrxCommon, Culture.kDefault);
+            brxStrValueNA.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
 
             if (rxFieldsManager == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
             if (groupData != null)
             {
-                groupData.Name.set("FieldGroupBbiFloorLayer", false, Modules.kNone, Culture.kNone);
+                groupData.Name.set("FieldGroupBbiFloorLayer", false, Modules.kNone, Culture.kInvalid);
                 groupData.Index = 1;
                 groupData.TreeLevels = 1;
                 result = rxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiFloorLayer, DataType.kBbiFloorLayerQuantity, groupData);
@@ -1225,7 +1225,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId = new BrxFieldDefinitionDataElementId();
                 if (brxFieldDefinitionDataElementId != null)
                 {
-                    brxFieldDefinitionDataElementId.Name.set("FieldMaterial", true, Modules.kBrxCommon, Culture.kDefault);
+                    brxFieldDefinitionDataElementId.Name.set("FieldMaterial", true, Modules.kBrxBase, Culture.kInvalid);
                     brxFieldDefinitionDataElementId.UiGroupData = groupData;
                     brxFieldDefinitionDataElementId.UiIndex = 4;
                     brxFieldDefinitionDataElementId.DataIndex = 0;
@@ -1239,7 +1239,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionQuantityDataArray definitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
                 if (definitionQuantityDataArray != null)
                 {
-                    definitionQuantityDataArray.Name.set("FieldSubareas", true, Modules.kBrxCommon, Culture.kDefault);
+                    definitionQuantityDataArray.Name.set("FieldSubareas", true, Modules.kBrxBase, Culture.kInvalid);
                     definitionQuantityDataArray.UiGroupData = groupData;
                     definitionQuantityDataArray.UiIndex = 5;
                     definitionQuantityDataArray.DataIndex = 1;
@@ -1249,7 +1249,7 @@ namespace Jalranix.BrxData
                     definitionQuantityDataArray.UiReadOnly = false;
                     definitionQuantityDataArray.UiProcessReadOnly = true;
                     definitionQuantityDataArray.UIColumnCanBeHidden = false;
-                    definitionQuantityDataArray.UiText.set("...", false, Modules.kBrxCommon, Culture.kDefault);
+                    definitionQuantityDataArray.UiText.set("...", false, Modules.kBrxBase, Culture.kInvalid);
                     result = rxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareas, definitionQuantityDataArray);
                     // The subarea field is the group's child array, so the grid shows subareas as
                     // rows under the layer.
@@ -1264,7 +1264,7 @@ namespace Jalranix.BrxData
                 }
                 if (rxuiQuantityTypeArea != null)
                 {
-                    rxuiQuantityTypeArea.Name.set("FieldSurface", true, Modules.kBrxCommon, Culture.kDefault);
+                    rxuiQuantityTypeArea.Name.set("FieldSurface", true, Modules.kBrxBase, Culture.kInvalid);
                     rxuiQuantityTypeArea.UiGroupData = groupData;
                     rxuiQuantityTypeArea.UiIndex = 6;
                     rxuiQuantityTypeArea.DataIndex = 2;
@@ -1274,7 +1274,7 @@ namespace Jalranix.BrxData
                     rxuiQuantityTypeArea.UiCanBeOverriden = true;
                     rxuiQuantityTypeArea.UiProcessCanBeOverriden = true;
                     rxuiQuantityTypeArea.UiReadOnly = true;
-                    rxuiQuantityTypeArea.UiUnits = Units.kSquareMeter;
+                    rxuiQuantityTypeArea.UiUnits = Units.kArea;
                     rxuiQuantityTypeArea.UiProcessNotAvailable = true;
                     rxuiQuantityTypeArea.UiValidationArray.add(rxFieldsManager.ValidatorArea);
                     // Overriding the area, volume, side area or ignore value is applied to each
@@ -1293,7 +1293,7 @@ namespace Jalranix.BrxData
                 }
                 if (rxuiQuantityTypeVolume != null)
                 {
-                    rxuiQuantityTypeVolume.Name.set("FieldVolume", true, Modules.kBrxCommon, Culture.kDefault);
+                    rxuiQuantityTypeVolume.Name.set("FieldVolume", true, Modules.kBrxBase, Culture.kInvalid);
                     rxuiQuantityTypeVolume.UiGroupData = groupData;
                     rxuiQuantityTypeVolume.UiIndex = 7;
                     rxuiQuantityTypeVolume.DataIndex = 3;
@@ -1303,7 +1303,7 @@ namespace Jalranix.BrxData
                     rxuiQuantityTypeVolume.UiProcessCanBeOverriden = true;
                     rxuiQuantityTypeVolume.UiReadOnly = true;
                     rxuiQuantityTypeVolume.UiProcessReadOnly = true;
-                    rxuiQuantityTypeVolume.UiUnits = Units.kCubicMeter;
+                    rxuiQuantityTypeVolume.UiUnits = Units.kVolume;
                     rxuiQuantityTypeVolume.UiValidationArray.add(rxFieldsManager.ValidatorVolume);
                     rxuiQuantityTypeVolume.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
                     rxuiQuantityTypeVolume.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValue;
@@ -1320,7 +1320,7 @@ namespace Jalranix.BrxData
                 }
                 if (areaFromSides != null)
                 {
-                    areaFromSides.Name.set("FieldSideArea", true, Modules.kBrxCommon, Culture.kDefault);
+                    areaFromSides.Name.set("FieldSideArea", true, Modules.kBrxBase, Culture.kInvalid);
                     areaFromSides.UiGroupData = groupData;
                     areaFromSides.UiIndex = 8;
                     areaFromSides.DataIndex = 4;
@@ -1330,7 +1330,7 @@ namespace Jalranix.BrxData
                     areaFromSides.UiProcessCanBeOverriden = true;
                     areaFromSides.UiReadOnly = true;
                     areaFromSides.UiProcessReadOnly = true;
-                    areaFromSides.UiUnits = Units.kSquareMeter;
+                    areaFromSides.UiUnits = Units.kArea;
                     areaFromSides.UiValidationArray.add(rxFieldsManager.ValidatorArea);
                     areaFromSides.UiApplyToSubDataField = Fields.kBbiFloorSubareaUserArea;
                     areaFromSides.UiApplyToSubDataProcessType = ProcessType.kRecalculateFieldValue;
@@ -1347,7 +1347,7 @@ namespace Jalranix.BrxData
                 }
                 if (layerPerimeter != null)
                 {
-                    layerPerimeter.Name.set("FieldCircumference", true, Modules.kBrxCommon, Culture.kDefault);
+                    layerPerimeter.Name.set("FieldCircumference", true, Modules.kBrxBase, Culture.kInvalid);
                     layerPerimeter.UiGroupData = groupData;
                     layerPerimeter.UiIndex = 9;
                     layerPerimeter.DataIndex = 5;
@@ -1356,7 +1356,7 @@ namespace Jalranix.BrxData
                     layerPerimeter.UiCanBeOverriden = true;
                     layerPerimeter.UiReadOnly = true;
                     layerPerimeter.UiProcessReadOnly = true;
-                    layerPerimeter.UiUnits = Units.kMeter;
+                    layerPerimeter.UiUnits = Units.kLength;
                     layerPerimeter.UiProcessNotAvailable = true;
                     layerPerimeter.UiShowWhenValueNotSet = brxStrValueNA;
                     layerPerimeter.UiValidationArray.add(rxFieldsManager.ValidatorLength);
@@ -1367,7 +1367,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataBoolean boolean1 = new BrxFieldDefinitionDataBoolean();
                 if (boolean1 != null)
                 {
-                    boolean1.Name.set("FieldIgnore", true, Modules.kBrxCommon, Culture.kDefault);
+                    boolean1.Name.set("FieldIgnore", true, Modules.kBrxBase, Culture.kInvalid);
                     boolean1.UiGroupData = groupData;
                     boolean1.UiIndex = 12;
                     boolean1.DataIndex = 6;
@@ -1389,7 +1389,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataInteger fieldDefinitionDataInteger = new BrxFieldDefinitionDataInteger();
                 if (fieldDefinitionDataInteger != null)
                 {
-                    fieldDefinitionDataInteger.Name.set("FieldQuantityType", true, Modules.kBrxCommon, Culture.kDefault);
+                    fieldDefinitionDataInteger.Name.set("FieldQuantityType", true, Modules.kBrxBase, Culture.kInvalid);
                     fieldDefinitionDataInteger.UiGroupData = groupData;
                     fieldDefinitionDataInteger.UiIndex = 13;
                     fieldDefinitionDataInteger.DataIndex = 7;
@@ -1411,7 +1411,7 @@ namespace Jalranix.BrxData
             BrxFloorLayerData floorLayerData = BrxCacheManager.getObject(DataType.kBbiFloorLayerQuantity) as BrxFloorLayerData;
             if (floorLayerData == null)
                 return null;
-            return floorLayerData.createNew(NewDataType.kCachedObject) as BrxFloorLayerData;
+            return floorLayerData.createNew(NewDataType.kNewCompleteData) as BrxFloorLayerData;
         }
 
         /// <summary>
@@ -1432,19 +1432,19 @@ namespace Jalranix.BrxData
 
             result = base.update(oldData, context);
             if (floorLayerData == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             BrxQuantityDataArray arrSubareas = null;
             this.getFieldValue((int)EFields.kSubareas, ref arrSubareas);
 
             if (arrSubareas == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             BrxQuantityDataArray arrOldSubareas = null;
             result = floorLayerData.getFieldValue((int)EFields.kSubareas, ref arrOldSubareas);
 
             if (arrOldSubareas == null)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             int i = 0;
 

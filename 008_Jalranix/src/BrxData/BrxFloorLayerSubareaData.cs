@@ -109,7 +109,7 @@ namespace Jalranix.BrxData
 		{
 			// A plain new instance skips the standard manager; every other request lets the active
 			// standard build the concrete data type.
-			if (NewDataType.kNew == newDataType)
+			if (NewDataType.kNewInstance == newDataType)
 			{
 				return new BrxFloorLayerSubareaData();
 			}
@@ -199,7 +199,7 @@ namespace Jalranix.BrxData
 			// The fields work as an equality check rather than as sort keys: the first difference
 			// returns the base result, and 0 is returned only when surface, volume, side area,
 			// circumference, sign, thickness and ignore all match.
-			if (BrxUtilDb.compare(x, y) != CompareStatus.kEqual)
+			if (BrxUtilDb.compare(x, y) != CompareStatus.kEquals)
 			{
 				return nCompare;
 			}
@@ -209,7 +209,7 @@ namespace Jalranix.BrxData
 
 			this.getFieldValue((int)EFields.kVolume, ref x);
 			pBrxFloorLayerSubareaData.getFieldValue((int)EFields.kVolume, ref y);
-			if (BrxUtilDb.compare(x, y) != CompareStatus.kEqual)
+			if (BrxUtilDb.compare(x, y) != CompareStatus.kEquals)
 			{
 				return nCompare;
 			}
@@ -219,7 +219,7 @@ namespace Jalranix.BrxData
 
 			this.getFieldValue((int)EFields.kSideArea, ref x);
 			pBrxFloorLayerSubareaData.getFieldValue((int)EFields.kSideArea, ref y);
-			if (BrxUtilDb.compare(x, y) != CompareStatus.kEqual)
+			if (BrxUtilDb.compare(x, y) != CompareStatus.kEquals)
 			{
 				return nCompare;
 			}
@@ -229,7 +229,7 @@ namespace Jalranix.BrxData
 
 			this.getFieldValue((int)EFields.kCircumference, ref x);
 			pBrxFloorLayerSubareaData.getFieldValue((int)EFields.kCircumference, ref y);
-			if (BrxUtilDb.compare(x, y) != CompareStatus.kEqual)
+			if (BrxUtilDb.compare(x, y) != CompareStatus.kEquals)
 			{
 				return nCompare;
 			}
@@ -239,7 +239,7 @@ namespace Jalranix.BrxData
 
 			this.getFieldValue((int)EFields.kSign, ref bx);
 			pBrxFloorLayerSubareaData.getFieldValue((int)EFields.kSign, ref by);
-			if (BrxUtilDb.compare(bx ? 1 : 0, by ? 1 : 0) != CompareStatus.kEqual)
+			if (BrxUtilDb.compare(bx ? 1 : 0, by ? 1 : 0) != CompareStatus.kEquals)
 			{
 				return nCompare;
 			}
@@ -249,7 +249,7 @@ namespace Jalranix.BrxData
 
 			this.getFieldValue((int)EFields.kThickness, ref x);
 			pBrxFloorLayerSubareaData.getFieldValue((int)EFields.kThickness, ref y);
-			if (BrxUtilDb.compare(x, y) != CompareStatus.kEqual)
+			if (BrxUtilDb.compare(x, y) != CompareStatus.kEquals)
 			{
 				return nCompare;
 			}
@@ -261,7 +261,7 @@ namespace Jalranix.BrxData
 			pBrxFloorLayerSubareaData.getFieldValue((int)EFields.kIgnore, ref by);
 			// All fields equal means the two subareas are treated as identical, even if the base
 			// comparison said otherwise.
-			return (BrxUtilDb.compare(bx ? 1 : 0, by ? 1 : 0) == CompareStatus.kEqual ? 0 : nCompare);
+			return (BrxUtilDb.compare(bx ? 1 : 0, by ? 1 : 0) == CompareStatus.kEquals ? 0 : nCompare);
 		}
 
 
@@ -269,15 +269,15 @@ namespace Jalranix.BrxData
 		{
 			if (null == context)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 			if (null == context.Properties)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 			if (null == context.Properties.DataGridView)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			///////////////////////////////////////////////////////////////////
@@ -298,28 +298,28 @@ namespace Jalranix.BrxData
 		{
 			if (null == propertyModified)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			if (null == propertyModified.Parent)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			var pPropertyArrayArray = propertyModified.Parent.Parent;
 			if (null == pPropertyArrayArray)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 			if (null == pPropertyArrayArray.DataGridView)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			var pDataGridView = pPropertyArrayArray.DataGridView as BrxUiPropertyGridView;
 			if (null == pDataGridView)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			if (Fields.kFloorLayerSubareaIgnore == propertyModified.DataField)
@@ -330,7 +330,7 @@ namespace Jalranix.BrxData
 				BrxFloorLayerSubareaData pBrxFloorLayerSubareaData = pPropertyArrayArray.CurrentData as BrxFloorLayerSubareaData;
 				if (null == pBrxFloorLayerSubareaData)
 				{
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 				}
 
 				// The ignore toggle is handled here only for task-dialog contexts; other contexts
@@ -361,9 +361,9 @@ namespace Jalranix.BrxData
 					pBrxFloorLayerSubareaData.handleIgnore(bIgnore, ref eDlgRes);
 					pDataGridView.Tag = eDlgRes;
 					// Cancel stops the edit before the base class applies the value.
-					if (TaskDialogButtons.kCancelButton == eDlgRes)
+					if (TaskDialogButtons.kCancel == eDlgRes)
 					{
-						return ResultStatus.kCancel;
+						return ResultStatus.kTransactionAborted;
 					}
 				}
 			}
@@ -400,21 +400,21 @@ namespace Jalranix.BrxData
 				var pQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (null != pQuantityConfigurationData)
 				{
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaCount);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaName);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaSign);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaThickness);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaSurface);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaVolume);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaSideArea);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaCircumference);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaQuantityId);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaIgnore);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaQuantityType);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bks1999, Fields.kFloorLayerSubareaHostQuantityId);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaCount);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaName);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaSign);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaThickness);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaSurface);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaVolume);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaSideArea);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaCircumference);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaQuantityId);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaIgnore);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaQuantityType);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaHostQuantityId);
 					// DEU
-					pQuantityConfigurationData.addField(BuildingBookStandard.bksDEU, Fields.kFloorLayerSubareaSurfaceVOB);
-					pQuantityConfigurationData.addField(BuildingBookStandard.bksDEU, Fields.kFloorLayerSubareaVolumeVOB);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaSurfaceVOB);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaVolumeVOB);
 				}
 
 				registerData(registerContextData, pQuantityConfigurationData);
@@ -433,7 +433,7 @@ namespace Jalranix.BrxData
 			{
 				if (null == pHighlightContext)
 				{
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 				}
 
 				///////////////////////////////////////////////////////////////////////
@@ -452,7 +452,7 @@ namespace Jalranix.BrxData
 						pHighlightContext.TotalCountOfFacesForHighlight += 1;
 					}
 
-					return ResultStatus.kSuccess;
+					return ResultStatus.kOk;
 				}
 
 
@@ -605,7 +605,7 @@ namespace Jalranix.BrxData
 					base.highlight(obj);
 				}
 
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -648,11 +648,11 @@ namespace Jalranix.BrxData
 						var pParentFloorLayer = mParentData as BrxQuantityElementBaseData;
 						if (null == pParentFloorLayer)
 						{
-							return ResultStatus.kFailed;
+							return ResultStatus.kFail;
 						}
 						if (null == pParentFloorLayer.ParentData)
 						{
-							return ResultStatus.kFailed;
+							return ResultStatus.kFail;
 						}
 						var pFloorData = pParentFloorLayer.ParentData as BrxQuantityElementBaseData;
 						pElement = pFloorData.ElementId.getElement();
@@ -697,12 +697,12 @@ namespace Jalranix.BrxData
 				{
 					if (null == context)
 					{
-						return ResultStatus.kFailed;
+						return ResultStatus.kFail;
 					}
 					var p_pFieldDefinition = context.FieldDefinitionData;
 					if (null == p_pFieldDefinition)
 					{
-						return ResultStatus.kFailed;
+						return ResultStatus.kFail;
 					}
 
 					Fields eItemModifiedField = p_pFieldDefinition.DataField;
@@ -729,12 +729,12 @@ namespace Jalranix.BrxData
 				int nTopParentId = -1;
 				if (null == context)
 				{
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 				}
 				var pFieldDefinition = context.FieldDefinitionData;
 				if (null == pFieldDefinition)
 				{
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 				}
 				Fields eField = pFieldDefinition.DataField;
 
@@ -777,7 +777,7 @@ namespace Jalranix.BrxData
 				// A surface stored as the -9999 marker makes the surface field read-only, whatever
 				// the type check above decided.
 				if (Fields.kFloorLayerSubareaSurface == eField &&
-					BrxUtilDb.compare(dSurface, -9999.0) == CompareStatus.kEqual)
+					BrxUtilDb.compare(dSurface, -9999.0) == CompareStatus.kEquals)
 				{
 					context.IntValue = 1;
 				}
@@ -800,7 +800,7 @@ namespace Jalranix.BrxData
 				context.ExtraData = vIntArray;
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -824,7 +824,7 @@ namespace Jalranix.BrxData
 						return base.getFieldValueExt((int)EFields.kCircumference, ref dValue);
 					}
 			}
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref int dValue)
@@ -833,7 +833,7 @@ namespace Jalranix.BrxData
 			{
 				return base.getFieldValueExt((int)EFields.kQuantityType, ref dValue);
 			}
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -842,7 +842,7 @@ namespace Jalranix.BrxData
 			{
 				return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
 			}
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public ResultStatus addFacesSideArea(CurveArrArray faceArray, Curve curve, XYZ normal)
@@ -850,7 +850,7 @@ namespace Jalranix.BrxData
 			// check input
 			Curve curveOriginal = curve;
 			if (null == faceArray)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 
 			// first convert all to lines
 			BrxGeometryUtils.convertCurveArrayToLinesAndArcs(faceArray);
@@ -882,7 +882,7 @@ namespace Jalranix.BrxData
 			pData.Normal = normal.Normalize();
 			// add to container
 			mFacesSideArea.Add(pData);
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus addFacesSideAreaExtra(CurveArrArray curves, Face face)
@@ -906,12 +906,12 @@ namespace Jalranix.BrxData
 			{
 				var data = new BrxFaceData();
 				if (null == data)
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 				// process this face
 				data.setGeometry(face);
 				mFacesSideArea.Add(data);
 			}
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public static ResultStatus registerFields()
@@ -925,15 +925,15 @@ namespace Jalranix.BrxData
 			var strValueNotAvailable = new BrxStringResource();
 			if (null == strValueNotAvailable)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
-			strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kModuleBase, Culture.kDefault);
+			strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
 
 			///////////////////////////////////////////////////////////////////
 			// create common fields for floor subareas
 			if (null == pFieldsManager)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			///////////////////////////////////////////////////////////////////
@@ -941,7 +941,7 @@ namespace Jalranix.BrxData
 			var pGroupDefinition = new BrxFieldDefinitionGroupData();
 			if (null != pGroupDefinition)
 			{
-				pGroupDefinition.Name.set("FieldGroupBbiFloorLayerSubarea", false, Modules.kModuleNone, Culture.kNone);
+				pGroupDefinition.Name.set("FieldGroupBbiFloorLayerSubarea", false, Modules.kNone, Culture.kInvalid);
 				pGroupDefinition.Index = 0;
 
 				// add connection fieldgroup with this data
@@ -951,7 +951,7 @@ namespace Jalranix.BrxData
 				var pDefinitionDataCount = new BrxFieldDefinitionDataInteger();
 				if (null != pDefinitionDataCount)
 				{
-					pDefinitionDataCount.Name.set("FieldCount", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataCount.Name.set("FieldCount", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataCount.UiGroupData = pGroupDefinition;
 					pDefinitionDataCount.UiIndex = 1;
 					pDefinitionDataCount.DataIndex = (int)BrxFloorLayerSubareaData.EFields.kCount;
@@ -963,7 +963,7 @@ namespace Jalranix.BrxData
 				var pDefinitionDataString = new BrxFieldDefinitionDataString();
 				if (null != pDefinitionDataString)
 				{
-					pDefinitionDataString.Name.set("FieldElement", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataString.Name.set("FieldElement", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataString.UiGroupData = pGroupDefinition;
 					pDefinitionDataString.UiIndex = 2;
 					pDefinitionDataString.DataIndex = (int)BrxFloorLayerSubareaData.EFields.kName;
@@ -980,7 +980,7 @@ namespace Jalranix.BrxData
 				var pDefinitionDataBoolean = new BrxFieldDefinitionDataBoolean();
 				if (null != pDefinitionDataBoolean)
 				{
-					pDefinitionDataBoolean.Name.set("FieldSign", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataBoolean.Name.set("FieldSign", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataBoolean.UiGroupData = pGroupDefinition;
 					pDefinitionDataBoolean.UiIndex = 3;
 					pDefinitionDataBoolean.DataIndex = (int)BrxFloorLayerSubareaData.EFields.kSign;
@@ -995,7 +995,7 @@ namespace Jalranix.BrxData
 				var pDefinitionDataThickness = new BrxFieldDefinitionDataDouble();
 				if (null != pDefinitionDataThickness)
 				{
-					pDefinitionDataThickness.Name.set("FieldThickness", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataThickness.Name.set("FieldThickness", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataThickness.UiGroupData = pGroupDefinition;
 					pDefinitionDataThickness.UiIndex = 6;
 					pDefinitionDataThickness.DataIndex = (int)EFields.kThickness;
@@ -1017,9 +1017,9 @@ namespace Jalranix.BrxData
 					BrxStringResource strVariableFilterValue = new BrxStringResource();
 					if (null == strVariableFilterValue)
 					{
-						return ResultStatus.kFailed;
+						return ResultStatus.kFail;
 					}
-					strVariableFilterValue.set("Variable", true, Modules.kModuleIntegrationRvt, Culture.kDefault);
+					strVariableFilterValue.set("Variable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					pDefinitionDataThickness.UiShowWhenFilteredValue = strVariableFilterValue;
 
 					// add to manager
@@ -1029,7 +1029,7 @@ namespace Jalranix.BrxData
 				var pDefinitionDataQuantityId = new BrxFieldDefinitionDataIntegerArray();
 				if (null != pDefinitionDataQuantityId)
 				{
-					pDefinitionDataQuantityId.Name.set("FieldQuantityId", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataQuantityId.Name.set("FieldQuantityId", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataQuantityId.UiGroupData = pGroupDefinition;
 					pDefinitionDataQuantityId.UiIndex = 14;
 					pDefinitionDataQuantityId.DataIndex = (int)BrxFloorLayerSubareaData.EFields.kQuantityId;
@@ -1043,7 +1043,7 @@ namespace Jalranix.BrxData
 				var pDefinitionDataIgnore = new BrxFieldDefinitionDataBoolean();
 				if (null != pDefinitionDataIgnore)
 				{
-					pDefinitionDataIgnore.Name.set("FieldIgnore", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataIgnore.Name.set("FieldIgnore", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataIgnore.UiGroupData = pGroupDefinition;
 					pDefinitionDataIgnore.UiIndex = 15;
 					pDefinitionDataIgnore.DataIndex = (int)BrxFloorLayerSubareaData.EFields.kIgnore;
@@ -1065,7 +1065,7 @@ namespace Jalranix.BrxData
 				var pDefinitionDataQuantityType = new BrxFieldDefinitionDataInteger();
 				if (null != pDefinitionDataQuantityType)
 				{
-					pDefinitionDataQuantityType.Name.set("FieldQuantityType", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataQuantityType.Name.set("FieldQuantityType", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataQuantityType.UiGroupData = pGroupDefinition;
 					pDefinitionDataQuantityType.UiIndex = 16;
 					pDefinitionDataQuantityType.DataIndex = (int)BrxFloorLayerSubareaData.EFields.kQuantityType;
@@ -1082,7 +1082,7 @@ namespace Jalranix.BrxData
 				var pDefinitionDataHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
 				if (null != pDefinitionDataHostQuantityId)
 				{
-					pDefinitionDataHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataHostQuantityId.UiGroupData = pGroupDefinition;
 					pDefinitionDataHostQuantityId.UiIndex = 17;
 					pDefinitionDataHostQuantityId.DataIndex = (int)BrxFloorLayerSubareaData.EFields.kHostQuantityId;
@@ -1095,7 +1095,7 @@ namespace Jalranix.BrxData
 				var pDefinitionDataSurfaceVOB = new BrxFieldDefinitionDataBoolean();
 				if (null != pDefinitionDataSurfaceVOB)
 				{
-					pDefinitionDataSurfaceVOB.Name.set("FieldSurfaceVOB", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataSurfaceVOB.Name.set("FieldSurfaceVOB", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataSurfaceVOB.UiGroupData = pGroupDefinition;
 					pDefinitionDataSurfaceVOB.UiIndex = 8;
 					pDefinitionDataSurfaceVOB.DataIndex = (int)EFieldsDEU.kSurfaceVOB;
@@ -1109,7 +1109,7 @@ namespace Jalranix.BrxData
 				var pDefinitionDataVolumeVOB = new BrxFieldDefinitionDataBoolean();
 				if (null != pDefinitionDataVolumeVOB)
 				{
-					pDefinitionDataVolumeVOB.Name.set("FieldVolumeVOB", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataVolumeVOB.Name.set("FieldVolumeVOB", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataVolumeVOB.UiGroupData = pGroupDefinition;
 					pDefinitionDataVolumeVOB.UiIndex = 10;
 					pDefinitionDataVolumeVOB.DataIndex = (int)EFieldsDEU.kVolumeVOB;
@@ -1137,7 +1137,7 @@ namespace Jalranix.BrxData
 				}
 				if (null != pDefinitionDataFieldSurface)
 				{
-					pDefinitionDataFieldSurface.Name.set("FieldSurface", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataFieldSurface.Name.set("FieldSurface", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataFieldSurface.UiGroupData = pGroupDefinition;
 					pDefinitionDataFieldSurface.UiIndex = 7;
 					pDefinitionDataFieldSurface.DataIndex = (int)EFields.kSurface;
@@ -1167,7 +1167,7 @@ namespace Jalranix.BrxData
 				}
 				if (null != pDefinitionDataFieldVolume)
 				{
-					pDefinitionDataFieldVolume.Name.set("FieldVolume", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataFieldVolume.Name.set("FieldVolume", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataFieldVolume.UiGroupData = pGroupDefinition;
 					pDefinitionDataFieldVolume.UiIndex = 9;
 					pDefinitionDataFieldVolume.DataIndex = (int)EFields.kVolume;
@@ -1196,7 +1196,7 @@ namespace Jalranix.BrxData
 				}
 				if (null != pDefinitionDataFieldSideArea)
 				{
-					pDefinitionDataFieldSideArea.Name.set("FieldSideArea", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataFieldSideArea.Name.set("FieldSideArea", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataFieldSideArea.UiGroupData = pGroupDefinition;
 					pDefinitionDataFieldSideArea.UiIndex = 11;
 					pDefinitionDataFieldSideArea.DataIndex = (int)EFields.kSideArea;
@@ -1225,7 +1225,7 @@ namespace Jalranix.BrxData
 				}
 				if (null != pDefinitionDataFieldCircumference)
 				{
-					pDefinitionDataFieldCircumference.Name.set("FieldCircumference", true, Modules.kModuleBase, Culture.kDefault);
+					pDefinitionDataFieldCircumference.Name.set("FieldCircumference", true, Modules.kBrxBase, Culture.kInvalid);
 					pDefinitionDataFieldCircumference.UiGroupData = pGroupDefinition;
 					pDefinitionDataFieldCircumference.UiIndex = 12;
 					pDefinitionDataFieldCircumference.DataIndex = (int)EFields.kCircumference;
@@ -1259,7 +1259,7 @@ namespace Jalranix.BrxData
 
 			// The cached object serves only as a template; the caller gets a new cache-type
 			// instance.
-			return pThis.createNew(NewDataType.kNewCache) as BrxFloorLayerSubareaData;
+			return pThis.createNew(NewDataType.kNewCompleteData) as BrxFloorLayerSubareaData;
 		}
 
 		public BrxElementIdArray ElementIds { get { return mElementIds; } }
@@ -1277,23 +1277,23 @@ namespace Jalranix.BrxData
 			// allSubareas && !all selected == BrxUiManager::showTaskDialog
 			// !allSubareas && !all selected == "simple" celledit etc
 
-			var pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleIntegrationRvt);
+			var pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 			if (null == pResourceManager)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			var pFloorLayerData = mParentData as BrxFloorLayerData;
 			if (null == pFloorLayerData)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			// check all floorlayers
 			var pFloorData = pFloorLayerData.ParentData as BrxFloorData;
 			if (null == pFloorData)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			int nQuantityType = -1;
@@ -1306,7 +1306,7 @@ namespace Jalranix.BrxData
 			// add #2134 do not process if occurence
 			if (nQuantityType == kQuantityTypeOccurence)
 			{
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 
 			// get sign of slabs for specific floor
@@ -1321,7 +1321,7 @@ namespace Jalranix.BrxData
 			eStatus = this.getFieldValue((int)EFields.kQuantityId, ref pElementIds);
 			if (null == pElementIds)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 			for (int i = 0, size = pFloorLayersForFloor.size(); i < size; ++i)
 			{
@@ -1339,7 +1339,7 @@ namespace Jalranix.BrxData
 								eStatus = pFloorLayerSubareaData.getFieldValue((int)BrxFloorLayerSubareaData.EFields.kQuantityId, ref qId);
 								if (null == qId)
 								{
-									return ResultStatus.kFailed;
+									return ResultStatus.kFail;
 								}
 								// Two subareas count as the same component when the string forms
 								// of their quantity-id arrays are equal; the inner loop breaks on
@@ -1377,7 +1377,7 @@ namespace Jalranix.BrxData
 					break;
 				case TaskDialogButtons.kNo:
 					break;
-				case TaskDialogButtons.kCancelButton:
+				case TaskDialogButtons.kCancel:
 					break;
 				default:
 					{
@@ -1399,7 +1399,7 @@ namespace Jalranix.BrxData
 									null,
 									null,
 									null,
-								TaskDialogButtons.kCancelButton
+								TaskDialogButtons.kCancel
 								);
 						}
 						else
@@ -1417,7 +1417,7 @@ namespace Jalranix.BrxData
 									null,
 									null,
 									null,
-								TaskDialogButtons.kCancelButton
+								TaskDialogButtons.kCancel
 								);
 						}
 					}
@@ -1432,7 +1432,7 @@ namespace Jalranix.BrxData
 				eStatus = this.getFieldValue((int)EFields.kQuantityId, ref pElementIds);
 				if (null == pElementIds)
 				{
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 				}
 
 				for (int i = 0, size = pFloorLayersForFloor.size(); i < size; ++i)
@@ -1451,7 +1451,7 @@ namespace Jalranix.BrxData
 									eStatus = pFloorLayerSubareaData.getFieldValue((int)BrxFloorLayerSubareaData.EFields.kQuantityId, ref qId);
 									if (null == qId)
 									{
-										return ResultStatus.kFailed;
+										return ResultStatus.kFail;
 									}
 									if (string.Compare(pElementIds.ToString(), qId.ToString()) == 0)
 									{

@@ -84,16 +84,16 @@ namespace Jalranix.BrxData
             // Surface, volume, side area and circumference must all match within BrxUtilDb
             // tolerance. The first mismatch falls back to the base result instead of returning its
             // own ordering.
-            if (!BrxUtilDb.compare(inValue, inOtherValue).Equals(CompareStatus.kSame)) return base_result;
+            if (!BrxUtilDb.compare(inValue, inOtherValue).Equals(CompareStatus.kEquals)) return base_result;
             getFieldValue((int) EFields.kVolume, ref inValue);
             slabData.getFieldValue((int) EFields.kVolume, ref inOtherValue);
-            if (!BrxUtilDb.compare(inValue, inOtherValue).Equals(CompareStatus.kSame)) return base_result;
+            if (!BrxUtilDb.compare(inValue, inOtherValue).Equals(CompareStatus.kEquals)) return base_result;
             getFieldValue((int)EFields.kSideArea, ref inValue);
             slabData.getFieldValue((int)EFields.kSideArea, ref inOtherValue);
-            if (!BrxUtilDb.compare(inValue, inOtherValue).Equals(CompareStatus.kSame)) return base_result;
+            if (!BrxUtilDb.compare(inValue, inOtherValue).Equals(CompareStatus.kEquals)) return base_result;
             getFieldValue((int)EFields.kCircumference, ref inValue);
             slabData.getFieldValue((int)EFields.kCircumference, ref inOtherValue);
-            if (!BrxUtilDb.compare(inValue, inOtherValue).Equals(CompareStatus.kSame)) return base_result;
+            if (!BrxUtilDb.compare(inValue, inOtherValue).Equals(CompareStatus.kEquals)) return base_result;
             
             // A difference in element type is returned directly, so it ranks ahead of the
             // structural flag and the layers.
@@ -119,7 +119,7 @@ namespace Jalranix.BrxData
                 if (callerStructure != null)
                     nCompare = callerStructure.AsInteger();
 
-                if (!BrxUtilDb.compare(nCaller, nCompare).Equals(CompareStatus.kSame)) return base_result;
+                if (!BrxUtilDb.compare(nCaller, nCompare).Equals(CompareStatus.kEquals)) return base_result;
             }
 
             getFieldValue((int)EFields.kLayers, ref info);
@@ -132,7 +132,7 @@ namespace Jalranix.BrxData
 
             // Slabs with different layer counts are never equal. Layers are then compared pairwise
             // by position, so the order of the layers matters.
-            if (!BrxUtilDb.compare(info.size(), infoOther.size()).Equals(CompareStatus.kSame)) return base_result;
+            if (!BrxUtilDb.compare(info.size(), infoOther.size()).Equals(CompareStatus.kEquals)) return base_result;
 
             for (int i = 0, nSize = info.size(); i < nSize; ++i)
             {
@@ -160,7 +160,7 @@ namespace Jalranix.BrxData
         {
             // Destruction only needs a bare instance. Every other request goes through the
             // standard manager so that the configured standard supplies the concrete data type.
-            if (newDataType == NewDataType.kDestruct)
+            if (newDataType == NewDataType.kNewInstance)
                 return new BrxFoundationSlabData();
 
             BrxIData data = null;
@@ -221,11 +221,11 @@ namespace Jalranix.BrxData
         public override ResultStatus createProperties(BrxPropertiesContext context)
         {
             if (null == context) 
-                return ResultStatus.kFatalError; 
+                return ResultStatus.kError; 
             if (null == context.Properties) 
-                return ResultStatus.kFatalError; 
+                return ResultStatus.kError; 
             if (null == context.Properties.DataGridView) 
-                return ResultStatus.kFatalError; 
+                return ResultStatus.kError; 
 
 			ResultStatus retValProp = createContextMenu(
 				context,
@@ -237,13 +237,13 @@ namespace Jalranix.BrxData
 				true,
 				true);
 
-			if (retValProp != ResultStatus.kSuccess)
+			if (retValProp != ResultStatus.kOk)
 				return retValProp;
             
             // The context menu is created first, then the base properties, then the level
             // parameter row. A failure in either of the first two steps stops the rest.
             retValProp = base.createProperties(context);
-            if (retValProp != ResultStatus.kSuccess)
+            if (retValProp != ResultStatus.kOk)
                 return retValProp;
             // Any failure from the level parameter row is not checked here. It is still shown to
             // the caller because it is the value returned.
@@ -263,32 +263,32 @@ namespace Jalranix.BrxData
         public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
         {
             ResultStatus retVal = base.onPropertyModified(propertyModified, context);
-            if (retVal != ResultStatus.kSuccess)
+            if (retVal != ResultStatus.kOk)
                 return retVal;
 
             if (null == propertyModified)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
             if (null == propertyModified.Parent)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
             // The grid is reached through the property's parent and that parent's parent. Either
             // link missing is reported as a fatal error.
             BrxPropertyArrayArray arrayArray = propertyModified.Parent.Parent;
             if (null ==arrayArray)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
             if (null == arrayArray.DataGridView)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             if (null == propertyModified.Value)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
             if (null == propertyModified.Value.ValueCurrent)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             // are we beeing called by one of our field groups?
             BrxFoundationSlabLayerData currentData = arrayArray.CurrentData as BrxFoundationSlabLayerData;
             if (null != currentData)
                 return currentData.onPropertyModified(propertyModified, context);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus setDataToDialog(BrxPropertiesContext context)
@@ -305,7 +305,7 @@ namespace Jalranix.BrxData
             }
 
             ResultStatus retVal = base.setDataToDialog(context);
-            if (retVal != ResultStatus.kSuccess)
+            if (retVal != ResultStatus.kOk)
                 return retVal;
 
             if (null != context)
@@ -313,15 +313,15 @@ namespace Jalranix.BrxData
                 if (context.Type != PropertiesContextType.kObjectInfo)
                 {
                     if (null == context.Properties)
-                        return ResultStatus.kFatalError;
+                        return ResultStatus.kError;
                     // The culture-specific resource manager is only checked for presence. Strings
                     // are read from the default one fetched below.
-                    if (null == BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook, Culture.kCurrentCulture))
-                        return ResultStatus.kFatalError;
+                    if (null == BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational, Culture.kInvalid))
+                        return ResultStatus.kError;
 
-                    BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook);
+                    BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
                     if (null == resourceManager)
-                        return ResultStatus.kFatalError;
+                        return ResultStatus.kError;
 
                     BrxPropertyArray propGroupOverride = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiSlab");
                     if (null != propGroupOverride)
@@ -334,7 +334,7 @@ namespace Jalranix.BrxData
                             // Index 1 is EFields.kLayers.
                             getFieldValue(1, ref layers);
                             if (null == layers)
-                                return ResultStatus.kFatalError;
+                                return ResultStatus.kError;
 
                             // One empty string is set up once and written into the level row once
                             // for each layer. With no layers, nothing is written and retVal keeps
@@ -356,7 +356,7 @@ namespace Jalranix.BrxData
         {
             BrxHighlightContext context = obj as BrxHighlightContext;
             if (null == context) 
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             BrxQuantityDataArray quantitiesArray = null; 
 
@@ -366,7 +366,7 @@ namespace Jalranix.BrxData
             {
                 getFieldValue((int)EFields.kLayers, ref quantitiesArray);
                 context.highlightQuantityDataArray(quantitiesArray, false, false);
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
             else
             {
@@ -416,7 +416,7 @@ namespace Jalranix.BrxData
                     {
                         context.ElementToIsolateIds.add(id);
                         BrxBbiQuantityIdData data = null;
-                        if ((ResultStatus.kSuccess == BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref data)) && (null != data))
+                        if ((ResultStatus.kOk == BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref data)) && (null != data))
                         {
                             if (null != data.ElementId)
                                 context.ElementToIsolateIds.add(data.ElementId.ElementId);
@@ -431,7 +431,7 @@ namespace Jalranix.BrxData
                     }
                 }
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override void registerData(BrxRegisterContextData registerContextData)
@@ -445,15 +445,15 @@ namespace Jalranix.BrxData
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData data = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (null != data)
                 {
-                    data.addField(BuildingBookStandard.kBurgerish_2020, Fields.kFoundationSlabName);
-                    data.addField(BuildingBookStandard.kBurgerish_2020, Fields.kFoundationSlabLayers);
-                    data.addField(BuildingBookStandard.kBurgerish_2020, Fields.kFoundationSlabLayerIgnore);
-                    data.addField(BuildingBookStandard.kBurgerish_2020, Fields.kFoundationSlabLayerSurface);
-                    data.addField(BuildingBookStandard.kBurgerish_2020, Fields.kFoundationSlabLayerVolume);
-                    data.addField(BuildingBookStandard.kBurgerish_2020, Fields.kFoundationSlabLayerQuantityId);
-                    data.addField(BuildingBookStandard.kBurgerish_2020, Fields.kFoundationSlabLayerHostQuantityId);
-                    data.addField(BuildingBookStandard.kBurgerish_2020, Fields.kFoundationSlabQuantityId);
-                    data.addField(BuildingBookStandard.kBurgerish_2020, Fields.kFoundationSlabHostQuantityId);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabName);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayers);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerIgnore);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerSurface);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerVolume);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerQuantityId);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabLayerHostQuantityId);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabQuantityId);
+                    data.addField(BuildingBookStandard.kInternational, Fields.kFoundationSlabHostQuantityId);
                 }
                 registerData(registerContextData, data);
                 registerFields();
@@ -474,7 +474,7 @@ namespace Jalranix.BrxData
                     BrxQuantityDataArray info = null;
                     getFieldValue((int)EFields.kLayers, ref info);
                     if (null == info)
-                        return ResultStatus.kFatalError;
+                        return ResultStatus.kError;
                     bool isUnstruckedSlab = false;
 
                     // Slabs whose Id is 3000000 or above are handled as unstructured slabs, so
@@ -539,7 +539,7 @@ namespace Jalranix.BrxData
                 case ProcessType.kSetElementFieldGroupLocked:
                     // Returns at once, so this slab never locks the field group as a whole.
                     context.IntValue = 0;
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 case ProcessType.kFlipHostOrientation:
                     // The field indices listed here are reported to the caller through ExtraData.
                     // Side area, index 4, is included only when FoundData is set.
@@ -557,9 +557,9 @@ namespace Jalranix.BrxData
                     {
                         // This check covers only this case. The flip case above reads context
                         // without checking it first.
-                        if (null == context) return ResultStatus.kFatalError;
+                        if (null == context) return ResultStatus.kError;
                         BrxElementIdArray idsArray = context.ExtraData as BrxElementIdArray;
-                        if (null == idsArray) return ResultStatus.kFatalError;
+                        if (null == idsArray) return ResultStatus.kError;
 
                         BrxQuantityDataArray layers = null;
                         getFieldValue((int)EFields.kLayers, ref layers);
@@ -590,7 +590,7 @@ namespace Jalranix.BrxData
                 default:
                     return base.process(processType, context);
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         #endregion
         public override DataType getDataType()
@@ -614,7 +614,7 @@ namespace Jalranix.BrxData
                         BrxUtil.convertSlabStructuralToString(structure.AsInteger(), ref sValue);
                 }
 
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
 
 
@@ -647,7 +647,7 @@ namespace Jalranix.BrxData
             if (nIndex == (int)Fields.kElementGetFieldLayersMultiValues)
                 return base.getFieldValueExt((int)EFields.kLayers, ref arr);
 
-            return ResultStatus.kNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
@@ -657,7 +657,7 @@ namespace Jalranix.BrxData
             else if (nIndex == (int)Fields.kElementHostQuantityIdScheme)
                 return base.getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
 
-            return ResultStatus.kNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -670,7 +670,7 @@ namespace Jalranix.BrxData
                 return base.getFieldValueExt((int)EFields.kSideArea, ref dValue);
             else if (nIndex == (int)Fields.kElementGetFieldCircumferenceSingleValue)
                 return base.getFieldValueExt((int)EFields.kCircumference, ref dValue);
-            return ResultStatus.kNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -687,7 +687,7 @@ namespace Jalranix.BrxData
                     bValue = false;
                     getFieldValue((int)EFields.kLayers, ref layers);
                     if (null == layers)
-                        return ResultStatus.kFatalError;
+                        return ResultStatus.kError;
                     for (int i = 0, nSize = layers.size(); i < nSize; ++i)
                     {
                         BrxFoundationSlabLayerData layerData = layers.getAt(i) as BrxFoundationSlabLayerData;
@@ -698,7 +698,7 @@ namespace Jalranix.BrxData
                                 break;
                         }
                     }
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
             }
             else if (nIndex == (int)Fields.kElementGetFieldStructuralSlabBool)
@@ -715,30 +715,30 @@ namespace Jalranix.BrxData
                         bValue = nValue == 0 ? false : true;
                     }
                 }
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
-            return ResultStatus.kNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public override ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)
         {
             BrxFoundationSlabData updateData = oldData as BrxFoundationSlabData;
             if (null == updateData)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
             // The update is skipped, though still reported as success, when the element type has
             // changed. Otherwise the base update runs and the totals are worked out again.
             if (0 != mElementTypeId.CompareTo(updateData.mElementTypeId))
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
            
             base.update(oldData, context);
             process(ProcessType.kUpdateProcessingOfFields, null);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override string getFamily()
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (null == resourceManager)
                 return string.Empty;
             return resourceManager.getString("FamilySlab");
@@ -754,11 +754,11 @@ namespace Jalranix.BrxData
             if (null == dataManager)
                 return null;
 
-            return dataManager.createNew(NewDataType.kConstruction) as BrxFoundationSlabData;
+            return dataManager.createNew(NewDataType.kNewInstance) as BrxFoundationSlabData;
         }
         public static ResultStatus registerFields()
         {
-            ResultStatus result = ResultStatus.kSuccess;
+            ResultStatus result = ResultStatus.kOk;
 
             BrxFieldsManager fieldManager = BrxFieldsManager.instance();
 
@@ -766,11 +766,11 @@ namespace Jalranix.BrxData
             // have no value.
             BrxStringResource value_not_available = new BrxStringResource();
             if (null == value_not_available)
-                return ResultStatus.kFatalError;
-            value_not_available.set("StrValueNotAvailable", true, Modules.kBuildingBook, Culture.kCurrentCulture);
+                return ResultStatus.kError;
+            value_not_available.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
             if (null == fieldManager)
-                return ResultStatus.kFatalError;
+                return ResultStatus.kError;
 
             BrxFieldDefinitionGroupData fieldGroup = new BrxFieldDefinitionGroupData();
             if (null != fieldGroup)
@@ -784,7 +784,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataString nameField = new BrxFieldDefinitionDataString();
                 if (null != nameField)
                 {
-                    nameField.Name.set("FieldElement", true, Modules.kBuildingBook, Culture.kCurrentCulture);
+                    nameField.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     nameField.UiGroupData = fieldGroup;
                     nameField.UiIndex = 0;
                     nameField.DataIndex = 0;
@@ -801,7 +801,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionQuantityDataArray layerFieldContainer = new BrxFieldDefinitionQuantityDataArray();
                 if (null != layerFieldContainer)
                 {
-                    layerFieldContainer.Name.set("FieldLayers", true, Modules.kBuildingBook, Culture.kCurrentCulture);
+                    layerFieldContainer.Name.set("FieldLayers", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     layerFieldContainer.UiGroupData = fieldGroup;
                     layerFieldContainer.UiIndex = 1;
                     layerFieldContainer.DataIndex = 1;
@@ -816,7 +816,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataIntegerArray quantityIdField = new BrxFieldDefinitionDataIntegerArray();
                 if (null != quantityIdField)
                 {
-                    quantityIdField.Name.set("FieldQuantityId", true, Modules.kBuildingBook, Culture.kCurrentCulture);
+                    quantityIdField.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     quantityIdField.UiGroupData = fieldGroup;
                     // UI indices 11 and 14 leave gaps between the slab's own columns for fields
                     // added elsewhere in the same group, such as the level row at 12.
@@ -832,7 +832,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataIntegerArray hostQuantityIdField = new BrxFieldDefinitionDataIntegerArray();
                 if (null != hostQuantityIdField)
                 {
-                    hostQuantityIdField.Name.set("FieldHostQuantityId", true, Modules.kBuildingBook, Culture.kCurrentCulture);
+                    hostQuantityIdField.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     hostQuantityIdField.UiGroupData = fieldGroup;
                     hostQuantityIdField.UiIndex = 14;
                     hostQuantityIdField.DataIndex = (int)EFields.kHostQuantityId;

@@ -140,7 +140,7 @@ namespace Jalranix.BrxData
     public override ResultStatus setDataToDialog(BrxPropertiesContext context)
     {
       ResultStatus er = base.setDataToDialog(context);
-      if (er != ResultStatus.eOk)
+      if (er != ResultStatus.kOk)
       {
         return er;
       }
@@ -149,19 +149,19 @@ namespace Jalranix.BrxData
       {
         if (context == null)
         {
-          return ResultStatus.eBAD;
+          return ResultStatus.kError;
         }
 
         if (context.Properties == null)
         {
-          return ResultStatus.eBAD;
+          return ResultStatus.kError;
         }
 
         // resource access
-        BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kMajorBuildingData);
+        BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
         if (rm == null)
         {
-          return ResultStatus.eBAD;
+          return ResultStatus.kError;
         }
 
         // property group of the slab
@@ -205,21 +205,21 @@ namespace Jalranix.BrxData
     {
       if (context == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       if (context.Properties == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       if (context.Properties.DataGridView == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       ResultStatus er = base.createProperties(context);
-      if (er != ResultStatus.eOk)
+      if (er != ResultStatus.kOk)
       {
         return er;
       }
@@ -227,7 +227,7 @@ namespace Jalranix.BrxData
       var visibleColumns = new BrxInvisibleColumnsData(true, true, false, true, true);
       createInvisiblePropertiesToDialog("FieldGroupBbiSlab", context, visibleColumns);
 
-      return ResultStatus.eOk;
+      return ResultStatus.kOk;
     } // createProperties(BrxPropertiesContext)
 
     /// <summary>
@@ -256,30 +256,30 @@ namespace Jalranix.BrxData
       // The database part comparison reports 0 (identical) only if every quantity, flag, name,
       // function, material name and subarea matches. At the first difference it falls back to the
       // base result.
-      if (BrxUtilDb.compare(d0, d1) != CompareStatus.eEqual) return ret;
+      if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kVolume, ref d0);
       obj1.getFieldValue((int)EFields.kVolume, ref d1);
-      if (BrxUtilDb.compare(d0, d1) != CompareStatus.eEqual) return ret;
+      if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kSideArea, ref d0);
       obj1.getFieldValue((int)EFields.kSideArea, ref d1);
-      if (BrxUtilDb.compare(d0, d1) != CompareStatus.eEqual) return ret;
+      if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kCircumference, ref d0);
       obj1.getFieldValue((int)EFields.kCircumference, ref d1);
-      if (BrxUtilDb.compare(d0, d1) != CompareStatus.eEqual) return ret;
+      if (BrxUtilDb.compare(d0, d1) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kIgnore, ref b0);
       obj1.getFieldValue((int)EFields.kIgnore, ref b1);
-      if (BrxUtilDb.compare(b0 ? 1 : 0, b1 ? 1 : 0) != CompareStatus.eEqual) return ret;
+      if (BrxUtilDb.compare(b0 ? 1 : 0, b1 ? 1 : 0) != CompareStatus.kEquals) return ret;
       getFieldValue((int)EFields.kQuantityType, ref n0);
       obj1.getFieldValue((int)EFields.kQuantityType, ref n1);
-      if (BrxUtilDb.compare(n0, n1) != CompareStatus.eEqual) return ret;
+      if (BrxUtilDb.compare(n0, n1) != CompareStatus.kEquals) return ret;
 
       // name
       string buf = getLayerName(null, false);
       string buf1 = obj1.getLayerName(null, false);
-      if (BrxUtilDb.compare(buf, buf1) != CompareStatus.eEqual) return ret;
+      if (BrxUtilDb.compare(buf, buf1) != CompareStatus.kEquals) return ret;
 
       // function
-      if (BrxUtilDb.compare(mLayerFunction, obj1.mLayerFunction) != CompareStatus.eEqual) return ret;
+      if (BrxUtilDb.compare(mLayerFunction, obj1.mLayerFunction) != CompareStatus.kEquals) return ret;
 
       // material
       getFieldValue((int)EFields.kMaterial, ref eid);
@@ -296,7 +296,7 @@ namespace Jalranix.BrxData
       if (elem1 != null) buf1 = elem1.Name;
       else buf1 = "";
 
-      if (BrxUtilDb.compare(buf, buf1) != CompareStatus.eEqual) return ret;
+      if (BrxUtilDb.compare(buf, buf1) != CompareStatus.kEquals) return ret;
 
       // subareas
       getFieldValue((int)EFields.kSubareas, ref ar);
@@ -304,7 +304,7 @@ namespace Jalranix.BrxData
       // A missing subarea array on either side returns -1 instead of the base result.
       if (ar == null) return -1;
       if (ar1 == null) return -1;
-      if (BrxUtilDb.compare(ar.size(), ar1.size()) != CompareStatus.eEqual) return ret;
+      if (BrxUtilDb.compare(ar.size(), ar1.size()) != CompareStatus.kEquals) return ret;
       int i = 0;
       int il = ar.size();
 
@@ -334,7 +334,7 @@ namespace Jalranix.BrxData
       // Only eStandard builds a plain instance directly. Every other kind goes through the
       // standard manager, which decides the concrete type created for eBuildingSlabLayer. The
       // result is null if there is no manager or the result is not a slab layer.
-      if (newDataType == NewDataType.eStandard)
+      if (newDataType == NewDataType.kNewInstance)
       {
         return new BrxFoundationSlabLayerData();
       }
@@ -431,7 +431,7 @@ namespace Jalranix.BrxData
       var context = obj as BrxHighlightContext;
       if (context == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       // get curve data
@@ -497,7 +497,7 @@ namespace Jalranix.BrxData
 
         // curveArray holds native geometry, so every return path after it is created disposes it.
         curveArray.Dispose();
-        return ResultStatus.eOk;
+        return ResultStatus.kOk;
       }
 
       if (context.HighlightElements == true)
@@ -506,7 +506,7 @@ namespace Jalranix.BrxData
         var buildOptData = BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData;
         if (buildOptData != null)
         {
-          islambda = (buildOptData.CurrentStandard == (byte)BuildingBookStandard.LAMBDA) ? true : false;
+          islambda = (buildOptData.CurrentStandard == (byte)BuildingBookStandard.kInternational) ? true : false;
         }
         // highlight elements
         if (context.HighlightMethod == HighlightMethod.eObjectTolerance)
@@ -652,11 +652,11 @@ namespace Jalranix.BrxData
                               if (sameFace && isArc && df0.Curve != null)
                               {
                                 var arc1 = df0.Curve as Arc;
-                                if (BrxUtilDb.compare(arc0.Radius, arc1.Radius) != CompareStatus.eEqual ||
-                                    (BrxUtil.compare(arc0.Normal, arc1.Normal) != CompareStatus.eEqual &&
-                                     BrxUtil.compare(arc0.Normal, -arc1.Normal) != CompareStatus.eEqual) ||
-                                    (BrxUtil.compare((arc0.Center - arc1.Center).Normalize(), arc0.Normal) != CompareStatus.eEqual &&
-                                     BrxUtil.compare((arc0.Center - arc1.Center).Normalize(), arc0.Normal) != CompareStatus.eEqual))
+                                if (BrxUtilDb.compare(arc0.Radius, arc1.Radius) != CompareStatus.kEquals ||
+                                    (BrxUtil.compare(arc0.Normal, arc1.Normal) != CompareStatus.kEquals &&
+                                     BrxUtil.compare(arc0.Normal, -arc1.Normal) != CompareStatus.kEquals) ||
+                                    (BrxUtil.compare((arc0.Center - arc1.Center).Normalize(), arc0.Normal) != CompareStatus.kEquals &&
+                                     BrxUtil.compare((arc0.Center - arc1.Center).Normalize(), arc0.Normal) != CompareStatus.kEquals))
                                   sameFace = false;
                               }
 
@@ -753,7 +753,7 @@ namespace Jalranix.BrxData
                   {
                     foreach (var bss in subareaData1.SolidSolids)
                     {
-                      bs.boolOper2(bss, BrxBoolOperType.kBoolUnion);
+                      bs.boolOper2(bss, BrxBoolOperType.kBoolOperUnite);
                     }
                   }
                 }
@@ -914,14 +914,14 @@ namespace Jalranix.BrxData
       if (highlightHeader == false)
       {
         curveArray.Dispose();
-        return ResultStatus.eOk;
+        return ResultStatus.kOk;
       }
 
       // highlight header
       base.highlight(obj);
 
       curveArray.Dispose();
-      return ResultStatus.eOk;
+      return ResultStatus.kOk;
     }// highlight(object)
 
     /// <summary>
@@ -930,7 +930,7 @@ namespace Jalranix.BrxData
     public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
     {
       ResultStatus er = base.onPropertyModified(propertyModified, context);
-      if (er != ResultStatus.eOk)
+      if (er != ResultStatus.kOk)
         return er;
 
       if (context != null && propertyModified != null)
@@ -956,7 +956,7 @@ namespace Jalranix.BrxData
               BrxPropertyArrayArray pap = context.Properties;
               if (pap == null)
               {
-                return ResultStatus.eBAD;
+                return ResultStatus.kError;
               }
 
               // save row id
@@ -973,7 +973,7 @@ namespace Jalranix.BrxData
           }
         }
       }
-      return ResultStatus.eOk;
+      return ResultStatus.kOk;
     }// onPropertyModified(BrxPropertyBase, BrxPropertiesContext)
 
     /// <summary>
@@ -991,14 +991,14 @@ namespace Jalranix.BrxData
       Jalranix.CyvivikData.CyvivikQuantityConfigurationData configData = new();
       if (configData != null)
       {
-        configData.addField(BuildingBookStandard.kLambda, Fields.kBuildingSlabLayerMaterial);
-        configData.addField(BuildingBookStandard.kLambda, Fields.kBuildingSlabLayerSubareas); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kLambda, Fields.kBuildingSlabLayerMass); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kLambda, Fields.kBuildingSlabLayerMaterialVolume); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kLambda, Fields.kBuildingSlabLayerLateralSurface); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kLambda, Fields.kBuildingSlabLayerPerimeterCircumference); // point to LAMBDA also
-        configData.addField(BuildingBookStandard.kLambda, Fields.kBuildingSlabLayerIgnore);
-        configData.addField(BuildingBookStandard.kLambda, Fields.kBuildingSlabLayerQuantityType);
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerMaterial);
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerSubareas); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerMass); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerMaterialVolume); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerLateralSurface); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerPerimeterCircumference); // point to LAMBDA also
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerIgnore);
+        configData.addField(BuildingBookStandard.kInternational, Fields.kBuildingSlabLayerQuantityType);
       }
       registerData(registerContextData, configData);
 
@@ -1056,12 +1056,12 @@ namespace Jalranix.BrxData
               return ResultStatus.eNotEditableByTolerance;
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
           }
           return base.process(processType, context);
         }
       }
-      return ResultStatus.eOk;
+      return ResultStatus.kOk;
     }// process(ProcessType, IContextData)
 
     /// <summary>
@@ -1114,7 +1114,7 @@ namespace Jalranix.BrxData
       }
 
       // The opening branches also fall through here when there is no parent.
-      return ResultStatus.eNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1127,7 +1127,7 @@ namespace Jalranix.BrxData
       if (nIndex == BrxQuantityData.EGeneralFieldValue.eContainsQuantityDataArray)
         return base.getFieldValueExt((int)EFields.kSubareas, ref arr);
 
-      return ResultStatus.eNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1152,7 +1152,7 @@ namespace Jalranix.BrxData
       if (nIndex == BrxQuantityData.EGeneralFieldValue.eLengthSortValue)
         return base.getFieldValueExt((int)EFields.kCircumference, ref dValue);
 
-      return ResultStatus.eNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1183,16 +1183,16 @@ namespace Jalranix.BrxData
         bValue = false;
         getFieldValue((int)EFields.kSubareas, ref ar);
         if (ar == null)
-          return ResultStatus.eBAD;
+          return ResultStatus.kError;
 
         // A layer counts as multi-layer when it has two or more subareas, for example a computed
         // area plus one user area.
         bValue = (ar.size() > 1 ? true : false);
 
-        return ResultStatus.eOk;
+        return ResultStatus.kOk;
       }
 
-      return ResultStatus.eNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1208,7 +1208,7 @@ namespace Jalranix.BrxData
       BrxFoundationSlabData wallData = mParentData as BrxFoundationSlabData;
       if (wallData == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       BrxIntArray ar0 = null;
@@ -1218,7 +1218,7 @@ namespace Jalranix.BrxData
 
       if (ar0 == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       // The building (grandparent) supplies the next free data id, so it must exist before
@@ -1228,7 +1228,7 @@ namespace Jalranix.BrxData
       // return if no parent data defined
       if (parentData == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       // modify subareas
@@ -1236,14 +1236,14 @@ namespace Jalranix.BrxData
       ResultStatus er = getFieldValue((int)EFields.kSubareas, ref subs);
       if (subs == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       // create default slab layer subarea numerical data IData memory management
       wallLayerSubareaData = BrxFoundationSlabLayerSubareaData.createInstance();
       if (wallLayerSubareaData == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       // set parent data
@@ -1251,7 +1251,7 @@ namespace Jalranix.BrxData
 
       if (wallLayerSubareaData == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       // set id
@@ -1274,7 +1274,7 @@ namespace Jalranix.BrxData
         er = BrxBbiQuantityIdManager.instance().createQuantityId(elem, level, ref quantityIdData);
       }
 
-      if (er == ResultStatus.eOk && quantityIdData != null)
+      if (er == ResultStatus.kOk && quantityIdData != null)
       {
         quantityId = quantityIdData.Id;
       }
@@ -1296,7 +1296,7 @@ namespace Jalranix.BrxData
       wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kWallCategory, ar0);  // category
       // Under the LAMBDA standard a new user area is included in both the include and include-base
       // sums from the start. Other standards never set these flags here.
-      if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (byte)BuildingBookStandard.LAMBDA)
+      if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (byte)BuildingBookStandard.kInternational)
       {
         wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kInclude, true);
         wallLayerSubareaData.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kIncludeBase, true);
@@ -1306,7 +1306,7 @@ namespace Jalranix.BrxData
       // left in the array on an early return.
       subs.add(wallLayerSubareaData);
 
-      return ResultStatus.eOk;
+      return ResultStatus.kOk;
     }// addSubareaNumerical(ref BrxFoundationSlabLayerSubareaData, ref BrxBbiQuantityIdData)
 
     /// <summary>
@@ -1316,21 +1316,21 @@ namespace Jalranix.BrxData
     {
       BrxFieldDefinitionDataDouble fieldDefinitionDataDouble;
 
-      ResultStatus er = ResultStatus.eOk;
+      ResultStatus er = ResultStatus.kOk;
       BrxFieldsManager fm = BrxFieldsManager.instance();
 
       // text shown when value is not set
       BrxStringResource valueNotAvailable = new();
       if (valueNotAvailable == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
-      valueNotAvailable.set("StrValueNotAvailable", true, Modules.kMajorBuildingData);
+      valueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational);
 
       if (fm == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       // group data
@@ -1348,7 +1348,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataElementId fieldDefinitionDataElementId = new();
         if (fieldDefinitionDataElementId != null)
         {
-          fieldDefinitionDataElementId.Name.set("FieldMaterial", true, Modules.kMajorBuildingData);
+          fieldDefinitionDataElementId.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational);
           fieldDefinitionDataElementId.UiGroupData = groupData;
           fieldDefinitionDataElementId.UiIndex = 4;
           fieldDefinitionDataElementId.DataIndex = (int)EFields.kMaterial;
@@ -1362,7 +1362,7 @@ namespace Jalranix.BrxData
         var fieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
         if (fieldDefinitionQuantityDataArray != null)
         {
-          fieldDefinitionQuantityDataArray.Name.set("FieldSubareas", true, Modules.kMajorBuildingData);
+          fieldDefinitionQuantityDataArray.Name.set("FieldSubareas", true, Modules.kBuildingBookInternational);
           fieldDefinitionQuantityDataArray.UiGroupData = groupData;
           fieldDefinitionQuantityDataArray.UiIndex = 5;
           fieldDefinitionQuantityDataArray.DataIndex = (int)EFields.kSubareas;
@@ -1372,7 +1372,7 @@ namespace Jalranix.BrxData
           fieldDefinitionQuantityDataArray.UiReadOnly = false;
           fieldDefinitionQuantityDataArray.UiProcessReadOnly = true;
           fieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
-          fieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kMajorBuildingData);
+          fieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kBuildingBookInternational);
 
           er = fm.addFieldDefinition(Fields.kBuildingSlabLayerSubareas, fieldDefinitionQuantityDataArray);
           // Linking the subarea field as the group's child array lets the grid expand a layer into
@@ -1389,7 +1389,7 @@ namespace Jalranix.BrxData
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
 
-          fieldDefinitionDataDouble.Name.set("FieldSurface", true, Modules.kMajorBuildingData);
+          fieldDefinitionDataDouble.Name.set("FieldSurface", true, Modules.kBuildingBookInternational);
           fieldDefinitionDataDouble.UiGroupData = groupData;
           fieldDefinitionDataDouble.UiIndex = 6;
           fieldDefinitionDataDouble.DataIndex = (int)EFields.kSurface;
@@ -1417,7 +1417,7 @@ namespace Jalranix.BrxData
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
 
-          fieldDefinitionDataDouble.Name.set("FieldVolume", true, Modules.kMajorBuildingData);
+          fieldDefinitionDataDouble.Name.set("FieldVolume", true, Modules.kBuildingBookInternational);
           fieldDefinitionDataDouble.UiGroupData = groupData;
           fieldDefinitionDataDouble.UiIndex = 7;
           fieldDefinitionDataDouble.DataIndex = (int)EFields.kVolume;
@@ -1443,7 +1443,7 @@ namespace Jalranix.BrxData
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
 
-          fieldDefinitionDataDouble.Name.set("FieldSideArea", true, Modules.kMajorBuildingData);
+          fieldDefinitionDataDouble.Name.set("FieldSideArea", true, Modules.kBuildingBookInternational);
           fieldDefinitionDataDouble.UiGroupData = groupData;
           fieldDefinitionDataDouble.UiIndex = 8;
           fieldDefinitionDataDouble.DataIndex = (int)EFields.kSideArea;
@@ -1469,7 +1469,7 @@ namespace Jalranix.BrxData
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
 
-          fieldDefinitionDataDouble.Name.set("FieldCircumference", true, Modules.kMajorBuildingData);
+          fieldDefinitionDataDouble.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational);
           fieldDefinitionDataDouble.UiGroupData = groupData;
           fieldDefinitionDataDouble.UiIndex = 9;
           fieldDefinitionDataDouble.DataIndex = (int)EFields.kCircumference;
@@ -1491,7 +1491,7 @@ namespace Jalranix.BrxData
         var fieldDefinitionDataIgnore = new BrxFieldDefinitionDataBoolean();
         if (fieldDefinitionDataIgnore != null)
         {
-          fieldDefinitionDataIgnore.Name.set("FieldIgnore", true, Modules.kMajorBuildingData);
+          fieldDefinitionDataIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational);
           fieldDefinitionDataIgnore.UiGroupData = groupData;
           fieldDefinitionDataIgnore.UiIndex = 12;
           fieldDefinitionDataIgnore.DataIndex = (int)EFields.kIgnore;
@@ -1514,7 +1514,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataInteger fieldDefinitionDataInt = new();
         if (fieldDefinitionDataInt != null)
         {
-          fieldDefinitionDataInt.Name.set("FieldQuantityType", true, Modules.kMajorBuildingData);
+          fieldDefinitionDataInt.Name.set("FieldQuantityType", true, Modules.kBuildingBookInternational);
           fieldDefinitionDataInt.UiGroupData = groupData;
           fieldDefinitionDataInt.UiIndex = 13;
           fieldDefinitionDataInt.DataIndex = (int)EFields.kQuantityType;
@@ -1540,7 +1540,7 @@ namespace Jalranix.BrxData
       // Takes the cached prototype for eBuildingSlabLayer and asks it for a dynamic copy, so the
       // instance comes from the standard manager. Returns null when the cache holds no prototype
       // of this type or the copy fails.
-      return BrxCacheManager.getObject(DataType.eBuildingSlabLayer) is not BrxFoundationSlabLayerData wallLayerData ? null : (wallLayerData.createNew(NewDataType.eDynamic) as BrxFoundationSlabLayerData);
+      return BrxCacheManager.getObject(DataType.eBuildingSlabLayer) is not BrxFoundationSlabLayerData wallLayerData ? null : (wallLayerData.createNew(NewDataType.kNewInstance) as BrxFoundationSlabLayerData);
     } // createInstance()
 
     /// <summary>
@@ -1568,20 +1568,20 @@ namespace Jalranix.BrxData
       // modified sub
       if (old == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       getFieldValue((int)EFields.kSubareas, ref ar);
       if (ar == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       // old data
       er = old.getFieldValue((int)EFields.kSubareas, ref arOld);
       if (arOld == null)
       {
-        return ResultStatus.eBAD;
+        return ResultStatus.kError;
       }
 
       il = arOld.size();

@@ -137,22 +137,22 @@ namespace Jalranix.BrxData
             double obj1 = 0, obj2 = 0;
             getFieldValue((int)EFields.kSurface, ref obj1);
             dat.getFieldValue((int)EFields.kSurface, ref obj2);
-            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.COMPARE_STATUS_EQUAL)
+            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.kEquals)
                 return ret;
 
             getFieldValue((int)EFields.kVolume, ref obj1);
             dat.getFieldValue((int)EFields.kVolume, ref obj2);
-            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.COMPARE_STATUS_EQUAL)
+            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.kEquals)
                 return ret;
 
             getFieldValue((int)EFields.kSideArea, ref obj1);
             dat.getFieldValue((int)EFields.kSideArea, ref obj2);
-            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.COMPARE_STATUS_EQUAL)
+            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.kEquals)
                 return ret;
 
             getFieldValue((int)EFields.kCircumference, ref obj1);
             dat.getFieldValue((int)EFields.kCircumference, ref obj2);
-            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.COMPARE_STATUS_EQUAL)
+            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.kEquals)
                 return ret;
 
             bool b1 = false, b2 = false;
@@ -160,19 +160,19 @@ namespace Jalranix.BrxData
             dat.getFieldValue((int)EFields.kSign, ref b2);
             // Booleans are mapped to 1 or 0 so they go through the same compare helper as the
             // numeric fields.
-            if (BrxUtilDb.compare(b1 ? 1 : 0, b2 ? 1 : 0) != CompareStatus.COMPARE_STATUS_EQUAL)
+            if (BrxUtilDb.compare(b1 ? 1 : 0, b2 ? 1 : 0) != CompareStatus.kEquals)
                 return ret;
 
             getFieldValue((int)EFields.kThickness, ref obj1);
             dat.getFieldValue((int)EFields.kThickness, ref obj2);
-            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.COMPARE_STATUS_EQUAL)
+            if (BrxUtilDb.compare(obj1, obj2) != CompareStatus.kEquals)
                 return ret;
 
             getFieldValue((int)EFields.kIgnore, ref b1);
             dat.getFieldValue((int)EFields.kIgnore, ref b2);
             // This is the last field checked, so equality here means the whole listed set is
             // equal.
-            return BrxUtilDb.compare(b1 ? 1 : 0, b2 ? 1 : 0) == CompareStatus.COMPARE_STATUS_EQUAL ? 0 : ret;
+            return BrxUtilDb.compare(b1 ? 1 : 0, b2 ? 1 : 0) == CompareStatus.kEquals ? 0 : ret;
         }
 
         /// <summary>
@@ -182,7 +182,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public override object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.NEW_DATA_TYPE_STACK)
+            if (newDataType == NewDataType.kNewInstance)
                 return new BrxFoundationSlabLayerSubareaData();
 
             BrxIData idat = null;
@@ -244,13 +244,13 @@ namespace Jalranix.BrxData
         public override ResultStatus createProperties(BrxPropertiesContext context)
         {
             if (context == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             if (context.Properties == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             if (context.Properties.DataGridView == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             // The context menu is created before the base properties and the hidden columns of the
             // subarea field group are added.
@@ -271,35 +271,35 @@ namespace Jalranix.BrxData
         public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
         {
             if (propertyModified == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             if (propertyModified.Parent == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             BrxPropertyArrayArray propertyArrayArray = propertyModified.Parent.Parent;
             if (propertyArrayArray == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             if (propertyArrayArray.DataGridView == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             BrxUiPropertyGridView propertyGridView = propertyArrayArray.DataGridView as BrxUiPropertyGridView;
             if (propertyGridView == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             if (propertyModified.DataField == Fields.FIELD_359)
             {
                 /*modify the same data field ignore for the other components*/
                 BrxFoundationSlabLayerSubareaData currentPropertyData = propertyArrayArray.CurrentData as BrxFoundationSlabLayerSubareaData;
                 if (currentPropertyData == null)
-                    return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                    return ResultStatus.kInvalidInput;
 
                 if (context.Type == PropertiesContextType.PROPERTIES_CONTEXT_TYPE_DIALOG)
                 {
                     // The grid view's Tag keeps the last task dialog answer. During one multi-row
                     // edit the user is asked once and the stored answer is reused for the
                     // following rows.
-                    TaskDialogButtons dlgRes = TaskDialogButtons.NONE;
+                    TaskDialogButtons dlgRes = TaskDialogButtons.kNone;
                     if (propertyGridView.Tag != null)
                         dlgRes = (TaskDialogButtons)propertyGridView.Tag;
 
@@ -312,8 +312,8 @@ namespace Jalranix.BrxData
 
                     propertyGridView.Tag = dlgRes;
                     // Cancel stops the edit before the base class processes the modified property.
-                    if (dlgRes == TaskDialogButtons.BUTTON_CANCEL)
-                        return ResultStatus.RESULT_STATUS_CANCEL;
+                    if (dlgRes == TaskDialogButtons.kCancel)
+                        return ResultStatus.kTransactionAborted;
                 }
             }
 
@@ -323,7 +323,7 @@ namespace Jalranix.BrxData
         public override ResultStatus setDataToDialog(BrxPropertiesContext context)
         {
             ResultStatus res = base.setDataToDialog(context);
-            if (res != ResultStatus.RESULT_STATUS_SUCCEEDED)
+            if (res != ResultStatus.kOk)
                 return res;
 
             BrxInvisibleColumnsData invisibleColumnsData = new BrxInvisibleColumnsData();
@@ -352,20 +352,20 @@ namespace Jalranix.BrxData
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (configurationData != null)
             {
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_350);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_351);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_352);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_353);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_354);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_355);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_356);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_357);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_358);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_359);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_360);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_DIN276, Fields.FIELD_361);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_OTHER, Fields.FIELD_362);
-                configurationData.addField(BuildingBookStandard.BUILDING_BOOK_STANDARD_OTHER, Fields.FIELD_363);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_350);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_351);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_352);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_353);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_354);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_355);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_356);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_357);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_358);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_359);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_360);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_361);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.FIELD_362);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.FIELD_363);
             }
 
             registerData(registerContextData, configurationData);
@@ -383,7 +383,7 @@ namespace Jalranix.BrxData
         {
             BrxHighlightContext context = obj as BrxHighlightContext;
             if (context == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             bool bRet = true;
             using (Autodesk.Revit.DB.CurveArray arrCurve = new Autodesk.Revit.DB.CurveArray())
@@ -395,7 +395,7 @@ namespace Jalranix.BrxData
                         // Side-area highlighting draws one hatch per side face, so each face adds
                         // one to the total.
                         context.TotalCountOfFacesForHighlight += mFacesSideArea.Count;
-                        return ResultStatus.RESULT_STATUS_SUCCEEDED;
+                        return ResultStatus.kOk;
                     }
 
                     // The area method draws the single circumference outline, so it adds at most
@@ -404,14 +404,14 @@ namespace Jalranix.BrxData
                     {
                         if (mFaceCircumference.GridLines == null ||
                            mFaceCircumference.GridLines.Size <= 0)
-                            return ResultStatus.RESULT_STATUS_SUCCEEDED;
+                            return ResultStatus.kOk;
 
                         int nThisCount = context.TotalCountOfFacesForHighlight;
                         nThisCount++;
 
                         context.TotalCountOfFacesForHighlight = nThisCount;
                     }
-                    return ResultStatus.RESULT_STATUS_SUCCEEDED;
+                    return ResultStatus.kOk;
                 }
 
                 if (context.HighlightElements == true)
@@ -567,7 +567,7 @@ namespace Jalranix.BrxData
                     base.highlight(obj);
             }
 
-            return ResultStatus.RESULT_STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         public override DataType getDataType()
@@ -607,11 +607,11 @@ namespace Jalranix.BrxData
                     {
                         BrxQuantityElementBaseData dat = mParentData as BrxQuantityElementBaseData;
                         if (dat == null)
-                            return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                            return ResultStatus.kInvalidInput;
 
                         dat = dat.ParentData as BrxQuantityElementBaseData;
                         if (dat == null)
-                            return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                            return ResultStatus.kInvalidInput;
 
                         element = dat.ElementId.getElement();
                     }
@@ -644,7 +644,7 @@ namespace Jalranix.BrxData
                 // FIELD_357).
                 int nFieldIgnore = -1;
                 ResultStatus ret = getFieldValue((int)EFields.kQuantityType, ref nFieldIgnore);
-                if (ret != ResultStatus.RESULT_STATUS_SUCCEEDED)
+                if (ret != ResultStatus.kOk)
                     return ret;
 
                 if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolume) //kVolume
@@ -652,11 +652,11 @@ namespace Jalranix.BrxData
                 else
                 {
                     if (context == null)
-                        return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                        return ResultStatus.kInvalidInput;
 
                     BrxFieldDefinitionData fieldDefinition = context.FieldDefinitionData;
                     if (fieldDefinition == null)
-                        return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                        return ResultStatus.kInvalidInput;
 
                     Fields field = fieldDefinition.DataField;
                     switch (field)
@@ -680,11 +680,11 @@ namespace Jalranix.BrxData
             {
                 int nFieldIgnore = -1;
                 if (context == null)
-                    return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                    return ResultStatus.kInvalidInput;
 
                 BrxFieldDefinitionData fieldDefinition = context.FieldDefinitionData;
                 if (fieldDefinition == null)
-                    return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                    return ResultStatus.kInvalidInput;
 
                 Fields field = fieldDefinition.DataField;
 
@@ -692,7 +692,7 @@ namespace Jalranix.BrxData
                 // volume-filter entries mark ignore. Other types leave IntValue as it was
                 // received.
                 ResultStatus ret = getFieldValue((int)EFields.kQuantityType, ref nFieldIgnore);
-                if (ret != ResultStatus.RESULT_STATUS_SUCCEEDED)
+                if (ret != ResultStatus.kOk)
                     return ret;
 
                 if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolume) //kVolume
@@ -712,14 +712,14 @@ namespace Jalranix.BrxData
 
                 double dNominalSize = -1;
                 ret = getFieldValue((int)EFields.kSurface, ref dNominalSize);
-                if (ret != ResultStatus.RESULT_STATUS_SUCCEEDED)
+                if (ret != ResultStatus.kOk)
                     return ret;
 
                 // For the surface field, the stored surface marker overrides the answer above and
                 // sets it to 1. Any other surface value keeps the earlier result.
                 if (field == Fields.FIELD_354)//FIELD_SURFACE - 354
                 {
-                    if (BrxUtilDb.compare(dNominalSize, -9999) == CompareStatus.COMPARE_STATUS_EQUAL) //-9999 missing max
+                    if (BrxUtilDb.compare(dNominalSize, -9999) == CompareStatus.kEquals) //-9999 missing max
                     {
                         context.IntValue = (int)1;
                     }
@@ -738,7 +738,7 @@ namespace Jalranix.BrxData
                 intArray.Add((int)HighlightMethod.HIGHLIGHT_METHOD_AREA);
                 context.ExtraData = intArray;
             }
-            return ResultStatus.RESULT_STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -763,7 +763,7 @@ namespace Jalranix.BrxData
             {
                 return getFieldValueExt((int)EFields.kCircumference, ref dValue);
             }
-            return ResultStatus.RESULT_STATUS_NOT_AVAILABLE;
+            return ResultStatus.kNotSet;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref int dValue)
@@ -772,7 +772,7 @@ namespace Jalranix.BrxData
             {
                 return getFieldValueExt((int)EFields.kQuantityType, ref dValue);
             }
-            return ResultStatus.RESULT_STATUS_NOT_AVAILABLE;
+            return ResultStatus.kNotSet;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -781,7 +781,7 @@ namespace Jalranix.BrxData
             {
                 return getFieldValueExt((int)EFields.kIgnore, ref bValue);
             }
-            return ResultStatus.RESULT_STATUS_NOT_AVAILABLE;
+            return ResultStatus.kNotSet;
         }
 
         /// <summary>
@@ -791,22 +791,22 @@ namespace Jalranix.BrxData
         /// </summary>
         protected ResultStatus handleIgnore(bool bIgnore, ref TaskDialogButtons dlgRes)
         {
-            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resMgr == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             BrxFoundationSlabLayerData parent = mParentData as BrxFoundationSlabLayerData;
             if (parent == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             BrxFoundationSlabData foundationData = parent.ParentData as BrxFoundationSlabData;
             if (foundationData == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             int nFieldIgnore = -1;
             getFieldValue((int)EFields.kQuantityType, ref nFieldIgnore);
             if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolume) //kVolume
-                return ResultStatus.RESULT_STATUS_SUCCEEDED;
+                return ResultStatus.kOk;
 
             ResultStatus ret;
 
@@ -823,7 +823,7 @@ namespace Jalranix.BrxData
             BrxIntArray quantityid = null;
             ret = getFieldValue((int)EFields.kQuantityId, ref quantityid);
             if (quantityid == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             BrxIntArray qid = null;
             int nLoopComp;
@@ -852,7 +852,7 @@ namespace Jalranix.BrxData
                             {
                                 ret = sub.getFieldValue((int)EFields.kQuantityId, ref qid);
                                 if (qid == null)
-                                    return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                                    return ResultStatus.kInvalidInput;
 
                                 // Quantity id arrays are matched by their string form, so two
                                 // arrays are the same id when they print identically.
@@ -876,13 +876,13 @@ namespace Jalranix.BrxData
             //displaying TaskDialog
             switch (dlgRes)
             {
-                case TaskDialogButtons.BUTTON_YES: //TDCBF_YES_BUTTON
+                case TaskDialogButtons.kYes: //TDCBF_YES_BUTTON
                 case TaskDialogButtons.BUTTON_ALL:
-                case TaskDialogButtons.BUTTON_CANCEL:
+                case TaskDialogButtons.kCancel:
                     break;
                 default:
                     {
-                        dlgRes = TaskDialogButtons.NONE;
+                        dlgRes = TaskDialogButtons.kNone;
                         if (bIgnore == true)
                         {
                             dlgRes = BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(),
@@ -895,7 +895,7 @@ namespace Jalranix.BrxData
                             resMgr.getString("TaskDialog_IgnoreSubareaThisComponent"),
                             resMgr.getString("TaskDialog_IgnoreSubareaThisComponentDetailed"),
                             null, null, null, null,
-                            TaskDialogButtons.BUTTON_CANCEL);
+                            TaskDialogButtons.kCancel);
                         }
                         else
                         {
@@ -909,7 +909,7 @@ namespace Jalranix.BrxData
                             resMgr.getString("TaskDialog_ConsiderSubareaThisComponent"),
                             resMgr.getString("TaskDialog_ConsiderSubareaThisComponentDetailed"),
                             null, null, null, null,
-                            TaskDialogButtons.BUTTON_CANCEL);
+                            TaskDialogButtons.kCancel);
                         }
                     } break;
             }
@@ -917,11 +917,11 @@ namespace Jalranix.BrxData
             // Only BUTTON_YES writes the flag to the matching subareas, including this one. Each
             // updated subarea records FIELD_359 as modified so the change is picked up like a user
             // edit. Other answers leave every entry unchanged here.
-            if (TaskDialogButtons.BUTTON_YES == dlgRes)
+            if (TaskDialogButtons.kYes == dlgRes)
             {
                 ret = getFieldValue((int)EFields.kQuantityId, ref quantityid);
                 if (quantityid == null)
-                    return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                    return ResultStatus.kInvalidInput;
 
                 nLoopArray = 0;
                 nCountArray = arrSubarea.size();
@@ -942,7 +942,7 @@ namespace Jalranix.BrxData
                                 {
                                     ret = sub.getFieldValue((int)EFields.kQuantityId, ref qid);
                                     if (qid == null)
-                                        return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                                        return ResultStatus.kInvalidInput;
 
                                     if ((quantityid.ToString()).CompareTo(qid.ToString()) == 0)
                                     {
@@ -973,7 +973,7 @@ namespace Jalranix.BrxData
         public ResultStatus addFacesSideArea(CurveArrArray faceArray, Curve curve, XYZ normal)
         {
             if (faceArray == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                return ResultStatus.kInvalidInput;
 
             BrxGeometryUtils.convertCurveArrayToLinesAndArcs(faceArray);
             BrxGeometryUtils.getCurveLoops(faceArray, true);
@@ -999,7 +999,7 @@ namespace Jalranix.BrxData
 
             mFacesSideArea.Add(faceData);
 
-            return ResultStatus.RESULT_STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1029,14 +1029,14 @@ namespace Jalranix.BrxData
             {
                 BrxFaceData faceData = new BrxFaceData();
                 if (faceData == null)
-                    return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                    return ResultStatus.kInvalidInput;
 
                 faceData.setGeometry(face);
 
                 mFacesSideArea.Add(faceData);
             }
 
-            return ResultStatus.RESULT_STATUS_SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1050,30 +1050,30 @@ namespace Jalranix.BrxData
         {
             BrxFieldsManager fieldManager = BrxFieldsManager.instance();
 
-            ResultStatus retStat = ResultStatus.RESULT_STATUS_SUCCEEDED;
+            ResultStatus retStat = ResultStatus.kOk;
 
             BrxBuildingPartTypeEnumHandleData enumHandle = new BrxBuildingPartTypeEnumHandleData();
 
             BrxStringResource strNotAvailableResource = new BrxStringResource();
             if (strNotAvailableResource == null)
-                return ResultStatus.RESULT_STATUS_INVALID_VALUE;
-            strNotAvailableResource.set("StrValueNotAvailable", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                return ResultStatus.kInvalidInput;
+            strNotAvailableResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 
             {
                 if (fieldManager == null)
-                    return ResultStatus.RESULT_STATUS_INVALID_VALUE;
+                    return ResultStatus.kInvalidInput;
 
                 BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
                 if (groupData != null)
                 {
-                    groupData.Name.set("FieldGroupBbiSlabLayerSubarea", false, Modules.MODULE_NONE, Culture.CULTURE_NONE);
+                    groupData.Name.set("FieldGroupBbiSlabLayerSubarea", false, Modules.kNone, Culture.kInvalid);
                     groupData.Index = 0;
                     retStat = fieldManager.addFieldDefinitionGroup(FieldGroups.FIELD_GROUP_SLAB_LAYER_SUBAREA, DataType.DATA_TYPE_QUANTITY_FOUNDATION_SLAB_LAYER_SUBAREA, groupData);
 
                     BrxFieldDefinitionDataInteger fieldCount = new BrxFieldDefinitionDataInteger();
                     if (fieldCount != null)
                     {
-                        fieldCount.Name.set("FieldCount", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldCount.Name.set("FieldCount", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldCount.UiGroupData = groupData;
                         fieldCount.UiIndex = (int)1;
                         fieldCount.DataIndex = (int)EFields.kCount;
@@ -1085,7 +1085,7 @@ namespace Jalranix.BrxData
                     BrxFieldDefinitionDataString fieldName = new BrxFieldDefinitionDataString();
                     if (fieldName != null)
                     {
-                        fieldName.Name.set("FieldElement", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldName.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldName.UiGroupData = groupData;
                         fieldName.UiIndex = (int)2;
                         fieldName.DataIndex = (int)EFields.kName;
@@ -1101,7 +1101,7 @@ namespace Jalranix.BrxData
                     BrxFieldDefinitionDataBoolean fieldSign = new BrxFieldDefinitionDataBoolean();
                     if (fieldSign != null)
                     {
-                        fieldSign.Name.set("FieldSign", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldSign.Name.set("FieldSign", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldSign.UiGroupData = groupData;
                         fieldSign.UiIndex = (int)3;
                         fieldSign.DataIndex = (int)EFields.kSign;
@@ -1116,13 +1116,13 @@ namespace Jalranix.BrxData
                     BrxFieldDefinitionDataDouble fieldThickness = new BrxFieldDefinitionDataDouble();
                     if (fieldThickness != null)
                     {
-                        fieldThickness.Name.set("FieldThickness", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldThickness.Name.set("FieldThickness", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldThickness.UiGroupData = groupData;
                         fieldThickness.UiIndex = (int)6;
                         fieldThickness.DataIndex = (int)EFields.kThickness;
                         fieldThickness.UiEditable = true;
                         fieldThickness.UiProcessNotAvailable = true;
-                        fieldThickness.UiUnits = BrxEnums.Units.UNIT_CENTIMETER;
+                        fieldThickness.UiUnits = BrxEnums.Units.kLength;
                         fieldThickness.UiFilterValue = true;
                         fieldThickness.UiProcessModified = true;
                         fieldThickness.UiCanBeOverriden = true;
@@ -1135,8 +1135,8 @@ namespace Jalranix.BrxData
                         fieldThickness.UiValidationArray.add(fieldManager.ValidatorLength);
                         BrxStringResource filteredResource = new BrxStringResource();
                         if (filteredResource == null)
-                            return ResultStatus.RESULT_STATUS_INVALID_VALUE;
-                        filteredResource.set("Variable", true, Modules.MODULE_UI, Culture.CULTURE_GENERAL);
+                            return ResultStatus.kInvalidInput;
+                        filteredResource.set("Variable", true, Modules.kBaseUi, Culture.kNeutral);
                         fieldThickness.UiShowWhenFilteredValue = filteredResource;
                         retStat = fieldManager.addFieldDefinition(Fields.FIELD_353, fieldThickness);
                     }
@@ -1144,7 +1144,7 @@ namespace Jalranix.BrxData
                     BrxFieldDefinitionDataIntegerArray fieldQuantityId = new BrxFieldDefinitionDataIntegerArray();
                     if (fieldQuantityId != null)
                     {
-                        fieldQuantityId.Name.set("FieldQuantityId", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldQuantityId.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldQuantityId.UiGroupData = groupData;
                         fieldQuantityId.UiIndex = (int)14;
                         fieldQuantityId.DataIndex = (int)EFields.kQuantityId;
@@ -1157,7 +1157,7 @@ namespace Jalranix.BrxData
                     BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean();
                     if (fieldIgnore != null)
                     {
-                        fieldIgnore.Name.set("FieldIgnore", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldIgnore.UiGroupData = groupData;
                         fieldIgnore.UiIndex = (int)15;
                         fieldIgnore.DataIndex = (int)EFields.kIgnore;
@@ -1180,7 +1180,7 @@ namespace Jalranix.BrxData
                     BrxFieldDefinitionDataInteger fieldQuantityType = new BrxFieldDefinitionDataInteger();
                     if (fieldQuantityType != null)
                     {
-                        fieldQuantityType.Name.set("FieldQuantityType", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldQuantityType.Name.set("FieldQuantityType", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldQuantityType.UiGroupData = groupData;
                         fieldQuantityType.UiIndex = (int)16;
                         fieldQuantityType.DataIndex = (int)EFields.kQuantityType;
@@ -1198,7 +1198,7 @@ namespace Jalranix.BrxData
                     BrxFieldDefinitionDataIntegerArray fieldHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
                     if (fieldHostQuantityId != null)
                     {
-                        fieldHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldHostQuantityId.UiGroupData = groupData;
                         fieldHostQuantityId.UiIndex = (int)17;
                         fieldHostQuantityId.DataIndex = (int)EFields.kHostQuantityId;
@@ -1211,7 +1211,7 @@ namespace Jalranix.BrxData
                     BrxFieldDefinitionDataBoolean fieldSurfaceVOB = new BrxFieldDefinitionDataBoolean();
                     if (fieldSurfaceVOB != null)
                     {
-                        fieldSurfaceVOB.Name.set("FieldSurfaceVOB", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldSurfaceVOB.Name.set("FieldSurfaceVOB", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldSurfaceVOB.UiGroupData = groupData;
                         fieldSurfaceVOB.UiIndex = 8;
                         fieldSurfaceVOB.DataIndex = (int)EFieldsDEU.kSurfaceVOB;
@@ -1226,7 +1226,7 @@ namespace Jalranix.BrxData
                     BrxFieldDefinitionDataBoolean fieldVolumeVOB = new BrxFieldDefinitionDataBoolean();
                     if (fieldVolumeVOB != null)
                     {
-                        fieldVolumeVOB.Name.set("FieldVolumeVOB", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldVolumeVOB.Name.set("FieldVolumeVOB", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldVolumeVOB.UiGroupData = groupData;
                         fieldVolumeVOB.UiIndex = 10;
                         fieldVolumeVOB.DataIndex = (int)EFieldsDEU.kVolumeVOB;
@@ -1255,7 +1255,7 @@ namespace Jalranix.BrxData
                     }
                     if (fieldSurface != null)
                     {
-                        fieldSurface.Name.set("FieldSurface", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldSurface.Name.set("FieldSurface", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldSurface.UiGroupData = groupData;
                         fieldSurface.UiIndex = 7;
                         fieldSurface.DataIndex = (int)EFields.kSurface;
@@ -1267,7 +1267,7 @@ namespace Jalranix.BrxData
                         fieldSurface.UiProcessReadOnly = true;
                         fieldSurface.UiProcessNotAvailable = true;
                         fieldSurface.UiValidationArray.add(fieldManager.ValidatorArea);
-                        fieldSurface.UiUnits = BrxEnums.Units.UNIT_SQUARE_METER;
+                        fieldSurface.UiUnits = BrxEnums.Units.kArea;
                         fieldSurface.UiMultiEdit = true;
                         fieldSurface.FieldCalculationData = fieldCalculationDataSurface;
                         retStat = fieldManager.addFieldDefinition(Fields.FIELD_354, fieldSurface);
@@ -1284,7 +1284,7 @@ namespace Jalranix.BrxData
                     }
                     if (fieldVolume != null)
                     {
-                        fieldVolume.Name.set("FieldVolume", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldVolume.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldVolume.UiGroupData = groupData;
                         fieldVolume.UiIndex = 9;
                         fieldVolume.DataIndex = (int)EFields.kVolume;
@@ -1295,7 +1295,7 @@ namespace Jalranix.BrxData
                         fieldVolume.UiReadOnly = true;
                         fieldVolume.UiProcessReadOnly = true;
                         fieldVolume.UiValidationArray.add(fieldManager.ValidatorVolume);
-                        fieldVolume.UiUnits = BrxEnums.Units.UNIT_CUBIC_METER;
+                        fieldVolume.UiUnits = BrxEnums.Units.kVolume;
                         fieldVolume.UiMultiEdit = true;
                         fieldVolume.FieldCalculationData = fieldCalculationDataVolume;
                         retStat = fieldManager.addFieldDefinition(Fields.FIELD_355, fieldVolume);
@@ -1312,7 +1312,7 @@ namespace Jalranix.BrxData
                     }
                     if (fieldArea != null)
                     {
-                        fieldArea.Name.set("FieldSideArea", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldArea.Name.set("FieldSideArea", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldArea.UiGroupData = groupData;
                         fieldArea.UiIndex = 11;
                         fieldArea.DataIndex = (int)EFields.kSideArea;
@@ -1323,7 +1323,7 @@ namespace Jalranix.BrxData
                         fieldArea.UiReadOnly = true;
                         fieldArea.UiProcessReadOnly = true;
                         fieldArea.UiValidationArray.add(fieldManager.ValidatorArea);
-                        fieldArea.UiUnits = BrxEnums.Units.UNIT_SQUARE_METER;
+                        fieldArea.UiUnits = BrxEnums.Units.kArea;
                         fieldArea.UiMultiEdit = true;
                         fieldArea.FieldCalculationData = fieldCalculationDataArea;
                         retStat = fieldManager.addFieldDefinition(Fields.FIELD_356, fieldArea);
@@ -1340,12 +1340,12 @@ namespace Jalranix.BrxData
                     }
                     if (fieldCircumferenc != null)
                     {
-                        fieldCircumferenc.Name.set("FieldCircumference", true, Modules.MODULE_QUANTITY, Culture.CULTURE_GENERAL);
+                        fieldCircumferenc.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                         fieldCircumferenc.UiGroupData = groupData;
                         fieldCircumferenc.UiIndex = 12;
                         fieldCircumferenc.DataIndex = (int)EFields.kCircumference;
                         fieldCircumferenc.UiEditable = true;
-                        fieldCircumferenc.UiUnits = BrxEnums.Units.UNIT_CENTIMETER;
+                        fieldCircumferenc.UiUnits = BrxEnums.Units.kLength;
                         fieldCircumferenc.UiProcessModified = true;
                         fieldCircumferenc.UiCanBeOverriden = true;
                         fieldCircumferenc.UiProcessCanBeOverriden = true;
@@ -1378,7 +1378,7 @@ namespace Jalranix.BrxData
             if (dat == null)
                 return null;
 
-            return dat.createNew(NewDataType.NEW_DATA_TYPE_HEAP) as BrxFoundationSlabLayerSubareaData;
+            return dat.createNew(NewDataType.kNewInstance) as BrxFoundationSlabLayerSubareaData;
         }
     }
 }

@@ -138,7 +138,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public override object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.newCXX)
+            if (newDataType == NewDataType.kNewInstance)
             {
                 return new BrxGlazingRoofData();
             }
@@ -218,21 +218,21 @@ namespace Jalranix.BrxData
                 if (configurationData != null)
                 {
                     // The fields are added in EFields order, kName through kGableExtension.
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofName);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofComponents);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofSurface);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofIgnore);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofQuantityId);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofHostQuantityId);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofRidgeHeight);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofGableLength);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofEaveLength);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofRidgeLength);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofHipRafterLength);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofValleyLength);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofSlope);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofExtension);
-                    configurationData.addField(BuildingBookStandard.kGlazingRoof, Fields.kBbiGlazingRoofGableExtension);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofName);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofComponents);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofSurface);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofIgnore);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofQuantityId);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofHostQuantityId);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofRidgeHeight);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofGableLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofEaveLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofRidgeLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofHipRafterLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofValleyLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofSlope);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofExtension);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiGlazingRoofGableExtension);
                 }
 
                 registerData(registerContextData, configurationData);
@@ -249,17 +249,17 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             if (context.Properties == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             if (context.Properties.DataGridView == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             ResultStatus resultStatus = createContextMenu(context, includeGenerate: false, includeDelete: false, includeOpen: true, includeDuplicate: true, includeFindInRootView: true, includeHighlight: true, includeHighlightOptions: true);
@@ -285,7 +285,7 @@ namespace Jalranix.BrxData
         public override ResultStatus setDataToDialog(BrxPropertiesContext context)
         {
             base.setDataToDialog(context);
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus onPropertyModified(BrxProperties.BrxPropertyBase propertyModified, BrxPropertiesContext context)
@@ -298,37 +298,37 @@ namespace Jalranix.BrxData
 
             if (propertyModified == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             if (propertyModified.Parent == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             BrxProperties.BrxPropertyArrayArray parent = propertyModified.Parent.Parent;
             if (parent == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             if (parent.DataGridView == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             if (propertyModified.Value == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             if (propertyModified.Value.ValueCurrent == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             _ = parent.CurrentData;
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -341,7 +341,7 @@ namespace Jalranix.BrxData
             BrxHighlightContext brxHighlightContext = obj as BrxHighlightContext;
             if (brxHighlightContext == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             BrxQuantityDataArray components = null;
@@ -484,11 +484,11 @@ namespace Jalranix.BrxData
             // through its components.
             if (!highlightBase)
             {
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             base.highlight(obj);
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -498,12 +498,12 @@ namespace Jalranix.BrxData
         /// </summary>
         public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
         {
-            ResultStatus result = ResultStatus.eOk;
+            ResultStatus result = ResultStatus.kOk;
             switch (processType)
             {
                 case ProcessType.ptRegenerate:
                 case ProcessType.ptUpdateParameter:
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
                 case ProcessType.ptHighlightOptions:
                     {
                         // These are the highlight methods offered for a glazing roof, handed back
@@ -517,7 +517,7 @@ namespace Jalranix.BrxData
                         highlightMethods.Add(19);
                         highlightMethods.Add(20);
                         context.ExtraData = highlightMethods;
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
             }
 
@@ -555,7 +555,7 @@ namespace Jalranix.BrxData
                 return base.getFieldValueExt(3, ref bValue);
             }
 
-            return ResultStatus.kUnsupported;
+            return ResultStatus.kNotExecutable;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
@@ -566,7 +566,7 @@ namespace Jalranix.BrxData
                 return base.getFieldValueExt(1, ref arr);
             }
 
-            return ResultStatus.kUnsupported;
+            return ResultStatus.kNotExecutable;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
@@ -582,7 +582,7 @@ namespace Jalranix.BrxData
                 return base.getFieldValueExt(5, ref intArray);
             }
 
-            return ResultStatus.kUnsupported;
+            return ResultStatus.kNotExecutable;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -620,7 +620,7 @@ namespace Jalranix.BrxData
                 return base.getFieldValueExt(11, ref dValue);
             }
 
-            return ResultStatus.kUnsupported;
+            return ResultStatus.kNotExecutable;
         }
 
         /// <summary>
@@ -631,19 +631,19 @@ namespace Jalranix.BrxData
         {
             if (oldData as BrxGlazingRoofData == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             if (mElementTypeId.CompareTo(((BrxGlazingRoofData)oldData).mElementTypeId) != 0)
             {
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             // Regeneration comes after the base update, so it works on the merged values.
             // ptRegenerate is a no-op in this class's process, so only overrides add work here.
             base.update(oldData, context);
             process(ProcessType.ptRegenerate, null);
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -654,7 +654,7 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, "FieldGroupBbiGlazingRoof", 1, visible: true, onlySetupReadData: true);
@@ -667,7 +667,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public override string getFamily()
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.bxMixedStrings);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (resourceManager == null)
             {
                 return "";
@@ -688,7 +688,7 @@ namespace Jalranix.BrxData
                 return null;
             }
 
-            return brxGlazingRoofData.createNew(NewDataType.newFromCacheWithProperties) as BrxGlazingRoofData;
+            return brxGlazingRoofData.createNew(NewDataType.kNewCompleteData) as BrxGlazingRoofData;
         }
 
         /// <summary>
@@ -698,35 +698,35 @@ namespace Jalranix.BrxData
         /// </summary>
         public static ResultStatus registerFields()
         {
-            ResultStatus resultStatus = ResultStatus.eOk;
+            ResultStatus resultStatus = ResultStatus.kOk;
             BrxFieldsManager fieldsManager = BrxFieldsManager.instance();
             new BrxBuildingPartTypeEnumHandleData();
             BrxStringResource valueNotAvailable = new BrxStringResource();
             if (valueNotAvailable == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             // This single not-available text is shared by the slope and overhang fields below. The
             // other fields each build their own copy.
-            valueNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+            valueNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
             if (fieldsManager == null)
             {
-                return ResultStatus.eNotApplicable;
+                return ResultStatus.kNotExecutable;
             }
 
             // Index and TreeLevels 0 place this group at the top level of the field tree.
             BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
             if (groupData != null)
             {
-                groupData.Name.set("FieldGroupBbiGlazingRoof", addToLocalCache: false, Modules.bxNone, Culture.eCultureNone);
+                groupData.Name.set("FieldGroupBbiGlazingRoof", addToLocalCache: false, Modules.kNone, Culture.kInvalid);
                 groupData.Index = 0;
                 groupData.TreeLevels = 0;
                 resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiGlazingRoof, DataType.dtBbiGlazingRoof, groupData);
                 BrxFieldDefinitionDataString nameField = new BrxFieldDefinitionDataString();
                 if (nameField != null)
                 {
-                    nameField.Name.set("FieldElement", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    nameField.Name.set("FieldElement", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     nameField.UiGroupData = groupData;
                     nameField.UiIndex = 2;
                     nameField.DataIndex = 0;
@@ -743,7 +743,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionQuantityDataArray componentsField = new BrxFieldDefinitionQuantityDataArray();
                 if (componentsField != null)
                 {
-                    componentsField.Name.set("FieldComponents", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    componentsField.Name.set("FieldComponents", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     componentsField.UiGroupData = groupData;
                     componentsField.DataIndex = 1;
                     componentsField.UiEditable = true;
@@ -759,7 +759,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData surfaceField = new BrxFieldDefinitionDataDouble();
                 if (surfaceField != null)
                 {
-                    surfaceField.Name.set("FieldSurface", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    surfaceField.Name.set("FieldSurface", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     surfaceField.UiGroupData = groupData;
                     surfaceField.UiIndex = 4;
                     surfaceField.DataIndex = 2;
@@ -768,7 +768,7 @@ namespace Jalranix.BrxData
                     surfaceField.UiCanBeOverriden = true;
                     surfaceField.UiReadOnly = true;
                     surfaceField.UiProcessReadOnly = true;
-                    surfaceField.UiUnits = Units.eArea;
+                    surfaceField.UiUnits = Units.kArea;
                     surfaceField.UiProcessNotAvailable = true;
                     surfaceField.UiValidationArray.add(fieldsManager.ValidatorArea);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofSurface, surfaceField);
@@ -777,7 +777,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataBoolean ignoreField = new BrxFieldDefinitionDataBoolean();
                 if (ignoreField != null)
                 {
-                    ignoreField.Name.set("FieldIgnore", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    ignoreField.Name.set("FieldIgnore", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     ignoreField.UiGroupData = groupData;
                     ignoreField.UiIndex = 13;
                     ignoreField.DataIndex = 3;
@@ -799,7 +799,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataIntegerArray quantityIdField = new BrxFieldDefinitionDataIntegerArray();
                 if (quantityIdField != null)
                 {
-                    quantityIdField.Name.set("FieldQuantityId", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    quantityIdField.Name.set("FieldQuantityId", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     quantityIdField.UiGroupData = groupData;
                     quantityIdField.UiIndex = 11;
                     quantityIdField.DataIndex = 4;
@@ -808,10 +808,10 @@ namespace Jalranix.BrxData
                     BrxStringResource quantityIdNotAvailable = new BrxStringResource();
                     if (quantityIdNotAvailable == null)
                     {
-                        return ResultStatus.eNotApplicable;
+                        return ResultStatus.kNotExecutable;
                     }
 
-                    quantityIdNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    quantityIdNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     quantityIdField.UiShowWhenValueNotSet = quantityIdNotAvailable;
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofQuantityId, quantityIdField);
                 }
@@ -819,7 +819,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataIntegerArray hostQuantityIdField = new BrxFieldDefinitionDataIntegerArray();
                 if (hostQuantityIdField != null)
                 {
-                    hostQuantityIdField.Name.set("FieldHostQuantityId", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    hostQuantityIdField.Name.set("FieldHostQuantityId", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     hostQuantityIdField.UiGroupData = groupData;
                     hostQuantityIdField.UiIndex = 14;
                     hostQuantityIdField.DataIndex = 5;
@@ -827,10 +827,10 @@ namespace Jalranix.BrxData
                     BrxStringResource hostQuantityIdNotAvailable = new BrxStringResource();
                     if (hostQuantityIdNotAvailable == null)
                     {
-                        return ResultStatus.eNotApplicable;
+                        return ResultStatus.kNotExecutable;
                     }
 
-                    hostQuantityIdNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    hostQuantityIdNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     hostQuantityIdField.UiShowWhenValueNotSet = hostQuantityIdNotAvailable;
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofHostQuantityId, hostQuantityIdField);
                 }
@@ -838,7 +838,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData ridgeHeightField = new BrxFieldDefinitionDataDouble();
                 if (ridgeHeightField != null)
                 {
-                    ridgeHeightField.Name.set("FieldRidgeHeight", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    ridgeHeightField.Name.set("FieldRidgeHeight", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     ridgeHeightField.UiGroupData = groupData;
                     ridgeHeightField.UiIndex = 5;
                     ridgeHeightField.DataIndex = 6;
@@ -847,15 +847,15 @@ namespace Jalranix.BrxData
                     ridgeHeightField.UiCanBeOverriden = true;
                     ridgeHeightField.UiReadOnly = true;
                     ridgeHeightField.UiProcessReadOnly = true;
-                    ridgeHeightField.UiUnits = Units.eLength;
+                    ridgeHeightField.UiUnits = Units.kLength;
                     ridgeHeightField.UiProcessNotAvailable = true;
                     BrxStringResource ridgeHeightNotAvailable = new BrxStringResource();
                     if (ridgeHeightNotAvailable == null)
                     {
-                        return ResultStatus.eNotApplicable;
+                        return ResultStatus.kNotExecutable;
                     }
 
-                    ridgeHeightNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    ridgeHeightNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     ridgeHeightField.UiShowWhenValueNotSet = ridgeHeightNotAvailable;
                     ridgeHeightField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofRidgeHeight, ridgeHeightField);
@@ -864,7 +864,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData gableLengthField = new BrxFieldDefinitionDataDouble();
                 if (gableLengthField != null)
                 {
-                    gableLengthField.Name.set("FieldGableLength", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    gableLengthField.Name.set("FieldGableLength", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     gableLengthField.UiGroupData = groupData;
                     gableLengthField.UiIndex = 6;
                     gableLengthField.DataIndex = 7;
@@ -873,15 +873,15 @@ namespace Jalranix.BrxData
                     gableLengthField.UiCanBeOverriden = true;
                     gableLengthField.UiReadOnly = true;
                     gableLengthField.UiProcessReadOnly = true;
-                    gableLengthField.UiUnits = Units.eLength;
+                    gableLengthField.UiUnits = Units.kLength;
                     gableLengthField.UiProcessNotAvailable = true;
                     BrxStringResource gableLengthNotAvailable = new BrxStringResource();
                     if (gableLengthNotAvailable == null)
                     {
-                        return ResultStatus.eNotApplicable;
+                        return ResultStatus.kNotExecutable;
                     }
 
-                    gableLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    gableLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     gableLengthField.UiShowWhenValueNotSet = gableLengthNotAvailable;
                     gableLengthField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofGableLength, gableLengthField);
@@ -890,7 +890,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData eaveLengthField = new BrxFieldDefinitionDataDouble();
                 if (eaveLengthField != null)
                 {
-                    eaveLengthField.Name.set("FieldEaveLength", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    eaveLengthField.Name.set("FieldEaveLength", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     eaveLengthField.UiGroupData = groupData;
                     eaveLengthField.UiIndex = 7;
                     eaveLengthField.DataIndex = 8;
@@ -899,15 +899,15 @@ namespace Jalranix.BrxData
                     eaveLengthField.UiCanBeOverriden = true;
                     eaveLengthField.UiReadOnly = true;
                     eaveLengthField.UiProcessReadOnly = true;
-                    eaveLengthField.UiUnits = Units.eLength;
+                    eaveLengthField.UiUnits = Units.kLength;
                     eaveLengthField.UiProcessNotAvailable = true;
                     BrxStringResource eaveLengthNotAvailable = new BrxStringResource();
                     if (eaveLengthNotAvailable == null)
                     {
-                        return ResultStatus.eNotApplicable;
+                        return ResultStatus.kNotExecutable;
                     }
 
-                    eaveLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    eaveLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     eaveLengthField.UiShowWhenValueNotSet = eaveLengthNotAvailable;
                     eaveLengthField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofEaveLength, eaveLengthField);
@@ -916,7 +916,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData ridgeLengthField = new BrxFieldDefinitionDataDouble();
                 if (ridgeLengthField != null)
                 {
-                    ridgeLengthField.Name.set("FieldRidgeLength", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    ridgeLengthField.Name.set("FieldRidgeLength", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     ridgeLengthField.UiGroupData = groupData;
                     ridgeLengthField.UiIndex = 8;
                     ridgeLengthField.DataIndex = 9;
@@ -925,15 +925,15 @@ namespace Jalranix.BrxData
                     ridgeLengthField.UiCanBeOverriden = true;
                     ridgeLengthField.UiReadOnly = true;
                     ridgeLengthField.UiProcessReadOnly = true;
-                    ridgeLengthField.UiUnits = Units.eLength;
+                    ridgeLengthField.UiUnits = Units.kLength;
                     ridgeLengthField.UiProcessNotAvailable = true;
                     BrxStringResource ridgeLengthNotAvailable = new BrxStringResource();
                     if (ridgeLengthNotAvailable == null)
                     {
-                        return ResultStatus.eNotApplicable;
+                        return ResultStatus.kNotExecutable;
                     }
 
-                    ridgeLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    ridgeLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     ridgeLengthField.UiShowWhenValueNotSet = ridgeLengthNotAvailable;
                     ridgeLengthField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofRidgeLength, ridgeLengthField);
@@ -942,7 +942,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData hipRafterLengthField = new BrxFieldDefinitionDataDouble();
                 if (hipRafterLengthField != null)
                 {
-                    hipRafterLengthField.Name.set("FieldHipRafterLength", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    hipRafterLengthField.Name.set("FieldHipRafterLength", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     hipRafterLengthField.UiGroupData = groupData;
                     hipRafterLengthField.UiIndex = 9;
                     hipRafterLengthField.DataIndex = 10;
@@ -951,15 +951,15 @@ namespace Jalranix.BrxData
                     hipRafterLengthField.UiCanBeOverriden = true;
                     hipRafterLengthField.UiReadOnly = true;
                     hipRafterLengthField.UiProcessReadOnly = true;
-                    hipRafterLengthField.UiUnits = Units.eLength;
+                    hipRafterLengthField.UiUnits = Units.kLength;
                     hipRafterLengthField.UiProcessNotAvailable = true;
                     BrxStringResource hipRafterLengthNotAvailable = new BrxStringResource();
                     if (hipRafterLengthNotAvailable == null)
                     {
-                        return ResultStatus.eNotApplicable;
+                        return ResultStatus.kNotExecutable;
                     }
 
-                    hipRafterLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    hipRafterLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     hipRafterLengthField.UiShowWhenValueNotSet = hipRafterLengthNotAvailable;
                     hipRafterLengthField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofHipRafterLength, hipRafterLengthField);
@@ -968,7 +968,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData valleyLengthField = new BrxFieldDefinitionDataDouble();
                 if (valleyLengthField != null)
                 {
-                    valleyLengthField.Name.set("FieldValleyLength", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    valleyLengthField.Name.set("FieldValleyLength", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     valleyLengthField.UiGroupData = groupData;
                     valleyLengthField.UiIndex = 10;
                     valleyLengthField.DataIndex = 11;
@@ -977,15 +977,15 @@ namespace Jalranix.BrxData
                     valleyLengthField.UiCanBeOverriden = true;
                     valleyLengthField.UiReadOnly = true;
                     valleyLengthField.UiProcessReadOnly = true;
-                    valleyLengthField.UiUnits = Units.eLength;
+                    valleyLengthField.UiUnits = Units.kLength;
                     valleyLengthField.UiProcessNotAvailable = true;
                     BrxStringResource valleyLengthNotAvailable = new BrxStringResource();
                     if (valleyLengthNotAvailable == null)
                     {
-                        return ResultStatus.eNotApplicable;
+                        return ResultStatus.kNotExecutable;
                     }
 
-                    valleyLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    valleyLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     valleyLengthField.UiShowWhenValueNotSet = valleyLengthNotAvailable;
                     valleyLengthField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofValleyLength, valleyLengthField);
@@ -996,9 +996,9 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDoubleArray slopeField = new BrxFieldDefinitionDataDoubleArray();
                 if (slopeField != null)
                 {
-                    slopeField.Name.set("FieldSlope", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    slopeField.Name.set("FieldSlope", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     slopeField.DataIndex = 12;
-                    slopeField.UiUnits = Units.eUnitLess;
+                    slopeField.UiUnits = Units.kGeneric;
                     slopeField.Sorted = true;
                     slopeField.UiIndex = 50;
                     slopeField.UiEditable = true;
@@ -1015,9 +1015,9 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDoubleArray overhangField = new BrxFieldDefinitionDataDoubleArray();
                 if (overhangField != null)
                 {
-                    overhangField.Name.set("FieldOverhang", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    overhangField.Name.set("FieldOverhang", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     overhangField.DataIndex = 13;
-                    overhangField.UiUnits = Units.eLength;
+                    overhangField.UiUnits = Units.kLength;
                     overhangField.Sorted = true;
                     overhangField.UiIndex = 51;
                     overhangField.UiEditable = true;
@@ -1034,9 +1034,9 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDoubleArray gableOverhangField = new BrxFieldDefinitionDataDoubleArray();
                 if (gableOverhangField != null)
                 {
-                    gableOverhangField.Name.set("FieldGableOverhang", addToLocalCache: true, Modules.bxMixedStrings, Culture.eCultureCurrent);
+                    gableOverhangField.Name.set("FieldGableOverhang", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
                     gableOverhangField.DataIndex = 14;
-                    gableOverhangField.UiUnits = Units.eLength;
+                    gableOverhangField.UiUnits = Units.kLength;
                     gableOverhangField.Sorted = true;
                     gableOverhangField.UiIndex = 52;
                     gableOverhangField.UiEditable = true;

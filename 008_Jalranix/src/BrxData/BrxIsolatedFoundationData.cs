@@ -144,7 +144,7 @@ namespace Jalranix.BrxData
 		{
 			// The default request returns a bare instance. Any other request goes through the
 			// standard manager, so the record gets what that manager sets up.
-			if (newDataType == NewDataType.kDefaultNewDataType)
+			if (newDataType == NewDataType.kNewInstance)
 			{
 				return new BrxIsolatedFoundationData();
 			}
@@ -204,15 +204,15 @@ namespace Jalranix.BrxData
 		{
 			if (context == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			if (context.Properties == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			if (context.Properties.DataGridView == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			// The context menu is built before the base properties. A failure in either stops the
 			// rest of the setup.
@@ -245,28 +245,28 @@ namespace Jalranix.BrxData
 			}
 			if (propertyModified == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			if (propertyModified.Parent == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxPropertyArrayArray parent = propertyModified.Parent.Parent;
 			if (parent == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			if (parent.DataGridView == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			if (propertyModified.Value == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			if (propertyModified.Value.ValueCurrent == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			// Edits made on a component row are forwarded to that component. Edits on the record's
 			// own rows end with the base handling.
@@ -275,7 +275,7 @@ namespace Jalranix.BrxData
 			{
 				return brxIsolatedFoundationSubcomponentData.onPropertyModified(propertyModified, context);
 			}
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus setDataToDialog(BrxPropertiesContext context)
@@ -295,18 +295,18 @@ namespace Jalranix.BrxData
 			{
 				if (context.Properties == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				// A resource manager for the default culture has to exist before the
 				// culture-specific one is used.
-				if (BrxResourceManagerProvider.getResourceManager(Modules.kBbiModule, Culture.kDefaultCulture) == null)
+				if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational, Culture.kInvalid) == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
-				BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBbiModule);
+				BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 				if (resourceManager == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxPropertyArray brxPropertyArray = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiIsolatedFoundation");
 				if (brxPropertyArray != null)
@@ -318,7 +318,7 @@ namespace Jalranix.BrxData
 						base.getFieldValue(8, ref p);
 						if (p == null)
 						{
-							return ResultStatus.eInvalidInput;
+							return ResultStatus.kInvalidInput;
 						}
 						resultStatus = brxPropertyParameters.setStringValue("", true, true, true);
 						int num = p.size();
@@ -343,7 +343,7 @@ namespace Jalranix.BrxData
 			{
 				if (context == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				// The count is shown as not available. The invisible properties are added only
 				// when the parent record has a field definition group.
@@ -369,14 +369,14 @@ namespace Jalranix.BrxData
 			BrxQuantityDataArray p = null;
 			if (brxHighlightContext == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			// Face-counting highlight only uses the components and skips the isolation step below.
 			if (brxHighlightContext.CountFacesForHighlightEnabled)
 			{
 				base.getFieldValue(8, ref p);
 				brxHighlightContext.highlightQuantityDataArray(p, false, false);
-				return ResultStatus.eOk;
+				return ResultStatus.kOk;
 			}
 			if (brxHighlightContext.HighlightElements)
 			{
@@ -432,7 +432,7 @@ namespace Jalranix.BrxData
 				{
 					brxHighlightContext.ElementToIsolateIds.add(elementId2);
 					BrxBbiQuantityIdData quantityIdData = null;
-					if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref quantityIdData) == ResultStatus.eOk && quantityIdData != null)
+					if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref quantityIdData) == ResultStatus.kOk && quantityIdData != null)
 					{
 						if (quantityIdData.ElementId != null)
 						{
@@ -450,7 +450,7 @@ namespace Jalranix.BrxData
 					}
 				}
 			}
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		public override void registerData(BrxRegisterContextData registerContextData)
@@ -465,17 +465,17 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationData != null)
 			{
-				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationElement);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationComponentCount);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationThickness);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationLength);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationWidth);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationVolume);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationArea);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationIgnore);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationComponents);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationQuantityId);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.bbiIsolatedFoundation, Fields.bbiIsolatedFoundationHostQuantityId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationElement);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationComponentCount);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationThickness);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationLength);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationWidth);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationVolume);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationArea);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationIgnore);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationComponents);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationQuantityId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationHostQuantityId);
 			}
 			registerData(registerContextData, brxQuantityConfigurationData);
 			registerFields();
@@ -500,7 +500,7 @@ namespace Jalranix.BrxData
 				base.getFieldValue(8, ref p2);
 				if (p2 == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				int num6 = 0;
 				int num7 = p2.size();
@@ -566,7 +566,7 @@ namespace Jalranix.BrxData
 			{
 				// Returns at once, so no property row of this record is visible.
 				context.IntValue = 0;
-				return ResultStatus.eOk;
+				return ResultStatus.kOk;
 			}
 			else if (processType == ProcessType.PT_GET_MODIFIED_FIELDS)
 			{
@@ -585,13 +585,13 @@ namespace Jalranix.BrxData
 			{
 				if (context == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				// The caller has to supply the array that receives the component element ids.
 				// Without it, nothing is collected.
 				if (!(context.ExtraData is BrxElementIdArray brxElementIdArray))
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxQuantityDataArray brxQuantityDataArray = null;
 				base.getFieldValue(8, ref brxQuantityDataArray);
@@ -620,7 +620,7 @@ namespace Jalranix.BrxData
 				// unless they fail early.
 				return base.process(processType, context);
 			}
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		public override DataType getDataType()
@@ -641,7 +641,7 @@ namespace Jalranix.BrxData
 			{
 				return base.getFieldValueExt(8, ref arr);
 			}
-			return ResultStatus.eInvalidFieldId;
+			return ResultStatus.kInvalidData;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
@@ -654,7 +654,7 @@ namespace Jalranix.BrxData
 			{
 				return base.getFieldValueExt(10, ref intArray);
 			}
-			return ResultStatus.eInvalidFieldId;
+			return ResultStatus.kInvalidData;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -667,7 +667,7 @@ namespace Jalranix.BrxData
 			{
 				return base.getFieldValueExt(5, ref dValue);
 			}
-			return ResultStatus.eInvalidFieldId;
+			return ResultStatus.kInvalidData;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -685,7 +685,7 @@ namespace Jalranix.BrxData
 				base.getFieldValue(8, ref p);
 				if (p == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				int num = 0;
 				int num2 = p.size();
@@ -704,28 +704,28 @@ namespace Jalranix.BrxData
 					}
 					while (++num < num2);
 				}
-				return ResultStatus.eOk;
+				return ResultStatus.kOk;
 			}
-			return ResultStatus.eInvalidFieldId;
+			return ResultStatus.kInvalidData;
 		}
 
 		public override ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)
 		{
 			if (!(oldData is BrxIsolatedFoundationData brxIsolatedFoundationData))
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			// When the element type has changed, the old data is not merged and the totals are not
 			// resynchronised.
 			if (mElementTypeId.CompareTo(brxIsolatedFoundationData.mElementTypeId) != 0)
 			{
-				return ResultStatus.eOk;
+				return ResultStatus.kOk;
 			}
 			base.update(oldData, context);
 			// Totals are rebuilt from the components after the base update, so component changes
 			// it brings in reach the summed fields.
 			process(ProcessType.PT_SYNC_QUANTITY_DATA_WITH_COMPONENT_DATA, null);
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		public override string getFamily()
@@ -749,7 +749,7 @@ namespace Jalranix.BrxData
 			{
 				return null;
 			}
-			return brxIsolatedFoundationData.createNew(NewDataType.kTempNewData) as BrxIsolatedFoundationData;
+			return brxIsolatedFoundationData.createNew(NewDataType.kNewInstance) as BrxIsolatedFoundationData;
 		}
 
 		/// <summary>
@@ -758,22 +758,22 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static ResultStatus registerFields()
 		{
-			ResultStatus result = ResultStatus.eOk;
+			ResultStatus result = ResultStatus.kOk;
 			BrxFieldsManager brxFieldsManager = BrxFieldsManager.instance();
 			BrxStringResource brxStringResource = new BrxStringResource();
 			if (brxStringResource == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
-			brxStringResource.set("StrValueNotAvailable", true, Modules.kBbiModule, Culture.kDefaultCulture);
+			brxStringResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			if (brxFieldsManager == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxFieldDefinitionGroupData brxFieldDefinitionGroupData = new BrxFieldDefinitionGroupData();
 			if (brxFieldDefinitionGroupData != null)
 			{
-				brxFieldDefinitionGroupData.Name.set("FieldGroupBbiIsolatedFoundation", false, Modules.kNone, Culture.kNone);
+				brxFieldDefinitionGroupData.Name.set("FieldGroupBbiIsolatedFoundation", false, Modules.kNone, Culture.kInvalid);
 				brxFieldDefinitionGroupData.Index = 0;
 				brxFieldDefinitionGroupData.TreeLevels = 0;
 				// Each addition overwrites the result, so only the status of the last registration
@@ -782,7 +782,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 				if (brxFieldDefinitionDataString != null)
 				{
-					brxFieldDefinitionDataString.Name.set("FieldElement", true, Modules.kBbiModule, Culture.kDefaultCulture);
+					brxFieldDefinitionDataString.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionDataString.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionDataString.UiIndex = 0;
 					brxFieldDefinitionDataString.DataIndex = 0;
@@ -798,7 +798,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionQuantityDataArray brxFieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
 				if (brxFieldDefinitionQuantityDataArray != null)
 				{
-					brxFieldDefinitionQuantityDataArray.Name.set("FieldComponents", true, Modules.kBbiModule, Culture.kDefaultCulture);
+					brxFieldDefinitionQuantityDataArray.Name.set("FieldComponents", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionQuantityDataArray.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionQuantityDataArray.UiIndex = 12;
 					brxFieldDefinitionQuantityDataArray.DataIndex = 8;
@@ -816,7 +816,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray = new BrxFieldDefinitionDataIntegerArray();
 				if (brxFieldDefinitionDataIntegerArray != null)
 				{
-					brxFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId", true, Modules.kBbiModule, Culture.kDefaultCulture);
+					brxFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionDataIntegerArray.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionDataIntegerArray.UiIndex = 8;
 					brxFieldDefinitionDataIntegerArray.DataIndex = 9;
@@ -829,7 +829,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray2 = new BrxFieldDefinitionDataIntegerArray();
 				if (brxFieldDefinitionDataIntegerArray2 != null)
 				{
-					brxFieldDefinitionDataIntegerArray2.Name.set("FieldHostQuantityId", true, Modules.kBbiModule, Culture.kDefaultCulture);
+					brxFieldDefinitionDataIntegerArray2.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionDataIntegerArray2.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionDataIntegerArray2.UiIndex = 11;
 					brxFieldDefinitionDataIntegerArray2.DataIndex = 10;

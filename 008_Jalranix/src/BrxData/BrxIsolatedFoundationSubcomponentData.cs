@@ -77,31 +77,31 @@ namespace Jalranix.BrxData
             // BrxUtilDb.compare rather than ==, and a mismatch returns at once.
             getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kWidth, ref dValue1);
             pData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kWidth, ref dValue2);
-            if(BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kIsEqual)
+            if(BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEquals)
             {
                 return nResult; 
             }
             getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kLength, ref dValue1);
             pData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kLength, ref dValue2);
-            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kIsEqual)
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEquals)
             {
                 return nResult;
             }
             getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kThickness, ref dValue1);
             pData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kThickness, ref dValue2);
-            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kIsEqual)
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEquals)
             {
                 return nResult;
             }
             getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kVolume, ref dValue1);
             pData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kVolume, ref dValue2);
-            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kIsEqual)
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEquals)
             {
                 return nResult;
             }
             getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kArea, ref dValue1);
             pData.getFieldValue((int)BrxIsolatedFoundationSubcomponentData.EFields.kArea, ref dValue2);
-            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kIsEqual)
+            if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEquals)
             {
                 return nResult;
             }
@@ -121,7 +121,7 @@ namespace Jalranix.BrxData
                             if (pE2.GetTypeId() != null)
                             {
                                 Element pET2 = BrxElementId.getElement(pE2.GetTypeId());
-                                if (BrxUtil.compare(pET1, pET2) != CompareStatus.kIsEqual)
+                                if (BrxUtil.compare(pET1, pET2) != CompareStatus.kEquals)
                                 {
                                     return nResult;
                                 }
@@ -147,7 +147,7 @@ namespace Jalranix.BrxData
                             if (pE2.GetTypeId() != null)
                             {
                                 Element pET2 = BrxElementId.getElement(pE2.GetTypeId());
-                                if (BrxUtil.compare(pET1, pET2) != CompareStatus.kIsEqual)
+                                if (BrxUtil.compare(pET1, pET2) != CompareStatus.kEquals)
                                 {
                                     return nResult;
                                 }
@@ -176,7 +176,7 @@ namespace Jalranix.BrxData
             }
             // Reaching this line means every earlier check matched, so equal material names give 0
             // and make the two objects one group.
-            return BrxUtilDb.compare(s1, s2) == CompareStatus.kIsEqual ? 0 : nResult;
+            return BrxUtilDb.compare(s1, s2) == CompareStatus.kEquals ? 0 : nResult;
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public override object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.kShallowCopy)
+            if (newDataType == NewDataType.kNewCompleteData)
             {
                 return new BrxIsolatedFoundationSubcomponentData();
             }
@@ -271,7 +271,7 @@ namespace Jalranix.BrxData
         {
             ResultStatus nResult;
             nResult = base.onPropertyModified(propertyModified, context);
-            if (nResult != ResultStatus.kSuccess)
+            if (nResult != ResultStatus.kOk)
             {
                 return nResult;
             }
@@ -317,7 +317,7 @@ namespace Jalranix.BrxData
             }
             if (propertyModified.Parent != null)
             {
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
             return ResultStatus.kInvalidData;
         }
@@ -356,14 +356,14 @@ namespace Jalranix.BrxData
         public override ResultStatus setDataToDialog(BrxPropertiesContext context)
         {
             ResultStatus nResult = base.setDataToDialog(context);
-            if (nResult != ResultStatus.kSuccess)
+            if (nResult != ResultStatus.kOk)
             {
                 return nResult;
             }
             using BrxPropertyParameters pGroupParameters = new BrxPropertyParameters();
             if (context == null) return ResultStatus.kInvalidData;
             if (context.Properties == null) return ResultStatus.kInvalidData;
-            BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+            BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (pResourceManager == null) return ResultStatus.kInvalidData;
             
             BrxProperties.BrxPropertyArray pParts = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiIsolatedFoundation");
@@ -423,7 +423,7 @@ namespace Jalranix.BrxData
                                 pHighlightContext.ElementIds.add(pTempCollector);
                             }
 
-                            return ResultStatus.kSuccess;
+                            return ResultStatus.kOk;
                         }
                     }
                 }               
@@ -466,7 +466,7 @@ namespace Jalranix.BrxData
                 BrxBuildingBookManager.instance().getElementsForIsolate(pTempIdCollector,
                     pHighlightContext.ElementToIsolateIds); 
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -474,11 +474,11 @@ namespace Jalranix.BrxData
         /// </summary>
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
         {
-            return ResultStatus.kNotSupported;
+            return ResultStatus.kNotExecutable;
         }
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
         {
-            return ResultStatus.kNotSupported;
+            return ResultStatus.kNotExecutable;
         }
         /// <summary>
         /// Double general fields come from the parent quantity element. Without a parent this is
@@ -492,7 +492,7 @@ namespace Jalranix.BrxData
             {
                 return pData.getGeneralFieldValueExt(nIndex, ref dValue);
             }
-            return ResultStatus.kNotSupported;
+            return ResultStatus.kNotExecutable;
         }
 
         /// <summary>
@@ -519,42 +519,42 @@ namespace Jalranix.BrxData
                 // length, width, volume, area, ignore.
                 pConfigurationData.addField
                 (
-                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.BuildingBookStandard.kInternational,
                     Jalranix.BrxEnums.Fields.kElementTypeMaterial
                 );
                 pConfigurationData.addField
                 (
-                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.BuildingBookStandard.kInternational,
                     Jalranix.BrxEnums.Fields.kSubComponentCount
                 );
                 pConfigurationData.addField
                 (
-                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.BuildingBookStandard.kInternational,
                     Jalranix.BrxEnums.Fields.kDataThickness
                 );
                 pConfigurationData.addField
                 (
-                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.BuildingBookStandard.kInternational,
                     Jalranix.BrxEnums.Fields.kDataLength
                 );
                 pConfigurationData.addField
                 (
-                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.BuildingBookStandard.kInternational,
                     Jalranix.BrxEnums.Fields.kDataWidth
                 );
                 pConfigurationData.addField
                 (
-                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.BuildingBookStandard.kInternational,
                     Jalranix.BrxEnums.Fields.kDataVolume
                 );
                 pConfigurationData.addField
                 (
-                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.BuildingBookStandard.kInternational,
                     Jalranix.BrxEnums.Fields.kDataArea
                 );
                 pConfigurationData.addField
                 (
-                    Jalranix.BrxEnums.BuildingBookStandard.kBuilding,
+                    Jalranix.BrxEnums.BuildingBookStandard.kInternational,
                     Jalranix.BrxEnums.Fields.kIgnore
                 );
 
@@ -606,14 +606,14 @@ namespace Jalranix.BrxData
             {
                 context.FoundData = true;
                 base.process(processType, context);
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
 
             }
             else if (processType == ProcessType.kAskEntitiesCount)
             {
                 // A subcomponent always counts as one entity, however many element ids it holds.
                 context.IntValue = 1;
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
             else if (processType == ProcessType.kAskDependsOn)
             {
@@ -624,7 +624,7 @@ namespace Jalranix.BrxData
                     for (int i = 0; i < mElementIds.Count; i++)
                     {
                         if (mElementIds.getElementIdAt(i) != null)
-                            return ResultStatus.kSuccess;
+                            return ResultStatus.kOk;
                     }
                     return ResultStatus.kNotDependent;
                 }
@@ -678,7 +678,7 @@ namespace Jalranix.BrxData
             {
                 return null;
             }
-            var cache = pCacheData.createNew(NewDataType.kShallow);
+            var cache = pCacheData.createNew(NewDataType.kNewInstance);
             return cache as BrxIsolatedFoundationSubcomponentData;
         }
 
@@ -751,7 +751,7 @@ namespace Jalranix.BrxData
             pField1.UiProcessCanBeOverriden = true;
             pField1.UiReadOnly = true;
             pField1.UiProcessReadOnly = true;
-            pField1.UiUnits = Units.kExponent3;
+            pField1.UiUnits = Units.kVolume;
             pField1.FieldCalculationData = pCalcDataNew;
             
             // ComponentCountIndex 1 ties the volume to the count field registered above, which
@@ -785,7 +785,7 @@ namespace Jalranix.BrxData
             pFieldArea.UiCanBeOverriden = true;
             pFieldArea.UiReadOnly = true;
             pFieldArea.UiProcessReadOnly = true;
-            pFieldArea.UiUnits = Units.kExponent2;
+            pFieldArea.UiUnits = Units.kArea;
             pFieldArea.UiProcessNotAvailable = true;
             pFieldArea.UiValidationArray.add(pFieldsManager.ValidatorArea);
             pFieldArea.UiShowWhenValueNotSet = pStrValueNotAvailable;
@@ -799,7 +799,7 @@ namespace Jalranix.BrxData
             pField5.DataIndex = (int)EFields.kThickness;
             pField5.UiEditable = true;
             pField5.UiProcessNotAvailable = true;
-            pField5.UiUnits = Units.kDistance;
+            pField5.UiUnits = Units.kLength;
             pField5.UiFilterValue = true;
             pField5.UiProcessModified = true;
             pField5.UiCanBeOverriden = true;
@@ -819,7 +819,7 @@ namespace Jalranix.BrxData
             pField2.UiIndex = 6;
             pField2.DataIndex = (int)EFields.kWidth;
             pField2.UiEditable = true;
-            pField2.UiUnits = Units.kDistance;
+            pField2.UiUnits = Units.kLength;
             pField2.UiProcessModified = true;
             pField2.UiCanBeOverriden = true;
             pField2.UiReadOnly = true;
@@ -837,7 +837,7 @@ namespace Jalranix.BrxData
             pField3.UiIndex = 7;
             pField3.DataIndex = (int)EFields.kLength;
             pField3.UiEditable = true;
-            pField3.UiUnits = Units.kDistance;
+            pField3.UiUnits = Units.kLength;
             pField3.UiProcessModified = true;
             pField3.UiCanBeOverriden = true;
             pField3.UiReadOnly = true;

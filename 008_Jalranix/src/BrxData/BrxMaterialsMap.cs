@@ -122,7 +122,7 @@ namespace Jalranix.BrxData
                     return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
             }
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 #endregion
 #region Public interface
@@ -189,7 +189,7 @@ namespace Jalranix.BrxData
             // Incremented on every path that reaches here, including the first use, so Count
             // equals the number of successful calls since reset.
             brxMaterialData.Count++;
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         public bool LayerMaterialCloneUsed
         {

@@ -197,7 +197,7 @@ namespace Jalranix.BrxData
         public override object createNew(NewDataType newDataType) {
             // A default instance is built directly, while any other kind is created through the
             // standard manager.
-            if (newDataType == NewDataType.kNewDataDefault)
+            if (newDataType == NewDataType.kNewInstance)
                 return new BrxMultiElementPartData();
 
             BrxIData dataInstance = null;
@@ -242,26 +242,26 @@ namespace Jalranix.BrxData
             // Returns early without creating anything when the context, its properties or its grid
             // are missing.
             if (context == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             if (context.Properties == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             // is only for grid properties
             if (context.Properties.DataGridView == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             // The context menu is built before the base properties, and any failure stops the rest
             // of the setup.
             ResultStatus result = createContextMenu(context, false, false, true, true,
                 true, true, true);
 
-            if (result != ResultStatus.kNoErrors)
+            if (result != ResultStatus.kOk)
                 return result;
 
             result = base.createProperties(context);
 
-            if (result != ResultStatus.kNoErrors)
+            if (result != ResultStatus.kOk)
                 return result;
 
             // The group name must match the one registered in registerFields, or the fields are
@@ -295,31 +295,31 @@ namespace Jalranix.BrxData
             // below.
             ResultStatus eResStatus = base.onPropertyModified(propertyModified, context);
 
-            if (eResStatus != ResultStatus.kNoErrors)
+            if (eResStatus != ResultStatus.kOk)
                 return eResStatus;
 
             if (propertyModified == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
             if (propertyModified.Parent == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             // get grid that has changed field
             BrxPropertyArrayArray array = propertyModified.Parent.Parent;
             if (array == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
            if (array.DataGridView == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             if (propertyModified.Value == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
             if (propertyModified.Value.ValueCurrent == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             // The current data is read and discarded; this method changes no field values.
             _ = array.CurrentData;
 
-            return ResultStatus.kNoErrors;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -336,7 +336,7 @@ namespace Jalranix.BrxData
                 // element id.
                 List<ElementId> elementsFound = new List<ElementId>();
                 if (context == null)
-                    return ResultStatus.kInvalidParameters;
+                    return ResultStatus.kInvalidInput;
                 // Transparency ids are collected only when highlighting is on, face counting is
                 // off and the method changes the display.
                 if (!context.CountFacesForHighlightEnabled && context.HighlightElements && context.HighlightMethod != HighlightMethod.kDontChange) {
@@ -354,7 +354,7 @@ namespace Jalranix.BrxData
                 base.highlight(obj);
             }
             // Always reports success once the context is valid; the base result is ignored.
-            return ResultStatus.kNoErrors;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -376,20 +376,20 @@ namespace Jalranix.BrxData
             if (configData != null) {
                 // Only the IFC2x3 standard gets fields here; Size has an EFields entry but none is
                 // added.
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_Element);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_Material);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_Area);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_Volume);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_Length);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_Height);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_Thickness);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_QuantityId);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_Ignore);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_OriginalCategory);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_OriginalFamily);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_OriginalType);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_Level);
-                configData.addField(BuildingBookStandard.kBbiIfc2x3, Fields.kBrxMultiElementPartData_Construction);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Element);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Material);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Area);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Volume);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Length);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Height);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Thickness);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_QuantityId);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Ignore);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_OriginalCategory);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_OriginalFamily);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_OriginalType);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Level);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Construction);
             }
 
             // The configuration is registered before the field definitions it refers to are added.
@@ -413,7 +413,7 @@ namespace Jalranix.BrxData
                 if (context.FoundData)
                     fieldIds.Add((int)EFields.kLength);
                 context.ExtraData = fieldIds;
-                return ResultStatus.kNoErrors;
+                return ResultStatus.kOk;
             }
 
             return base.process(processType, context);
@@ -442,7 +442,7 @@ namespace Jalranix.BrxData
             if (nIndex == 484)
                 return getFieldValueExt((int)EFields.kIgnore, ref bValue);
 
-            return ResultStatus.kFieldNotFound;
+            return ResultStatus.kNotFound;
         }
 
         /// <summary>
@@ -457,7 +457,7 @@ namespace Jalranix.BrxData
             if (nIndex == 475)
                 return getFieldValueExt((int)EFields.kQuantityId, ref intArray);
 
-            return ResultStatus.kFieldNotFound;
+            return ResultStatus.kNotFound;
         }
 
         /// <summary>
@@ -476,7 +476,7 @@ namespace Jalranix.BrxData
             if (nIndex == 480)
                 return getFieldValueExt((int)EFields.kVolume, ref dValue);
 
-            return ResultStatus.kFieldNotFound;
+            return ResultStatus.kNotFound;
         }
 
         /// <summary>
@@ -488,7 +488,7 @@ namespace Jalranix.BrxData
         public override ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context) {
             // The base status is ignored, so this always reports success.
             base.update(oldData, context);
-            return ResultStatus.kNoErrors;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -496,7 +496,7 @@ namespace Jalranix.BrxData
         /// </summary>
         /// <returns>The name for the data class family.</returns>
         public override string getFamily() {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBbeData);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             // An empty family name is returned when the resource manager for this module is
             // missing.
             if (resourceManager == null)
@@ -518,7 +518,7 @@ namespace Jalranix.BrxData
             BrxMultiElementPartData data = BrxCacheManager.getObject(DataType.kBrx_MultiElementPart) as BrxMultiElementPartData;
             if (data == null)
                 return null;
-            return data.createNew(NewDataType.kNewDataStatic) as BrxMultiElementPartData;
+            return data.createNew(NewDataType.kNewInstance) as BrxMultiElementPartData;
         }
 
         /// <summary>
@@ -527,7 +527,7 @@ namespace Jalranix.BrxData
         /// the last call that sets eResult is returned, so earlier failures are not reported.
         /// </summary>
         public static ResultStatus registerFields() {
-            ResultStatus eResult = ResultStatus.kNoErrors;
+            ResultStatus eResult = ResultStatus.kOk;
 
             BrxFieldsManager fieldsManager = BrxFieldsManager.instance();
 
@@ -535,20 +535,20 @@ namespace Jalranix.BrxData
 
             BrxStringResource strDoesntApply = new BrxStringResource();
             if (strDoesntApply == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
             // A single resource object is shared as the display text for every numeric field with
             // no value.
-            strDoesntApply.set("StrValueNotAvailable", true, Modules.kBbeData, Culture.kCultureInvariant);
+            strDoesntApply.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 
             // The manager is checked only after the string resource is built, so a null manager
             // still returns kInvalidParameters.
             if (fieldsManager == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             BrxFieldDefinitionGroupData group = new BrxFieldDefinitionGroupData();
             if (group != null) {
                 // This group name is the one used by createProperties and setDataToDialog.
-                group.Name.set("FieldGroupBbiMultiElementPart", false, Modules.kNone, Culture.kNone);
+                group.Name.set("FieldGroupBbiMultiElementPart", false, Modules.kNone, Culture.kInvalid);
                 group.Index = 0;
                 group.TreeLevels = 0;
                 // This result is overwritten by each field below.
@@ -556,7 +556,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataString beFieldElementData = new BrxFieldDefinitionDataString();
                 if (beFieldElementData != null) {
-                    beFieldElementData.Name.set("FieldElement", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    beFieldElementData.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     beFieldElementData.UiGroupData = group;
                     beFieldElementData.UiIndex = 0;
                     beFieldElementData.DataIndex = (int)EFields.kName;
@@ -572,7 +572,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataString rowFieldConstructionData = new BrxFieldDefinitionDataString();
                 if (rowFieldConstructionData != null) {
-                    rowFieldConstructionData.Name.set("FieldConstruction", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    rowFieldConstructionData.Name.set("FieldConstruction", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     rowFieldConstructionData.UiGroupData = group;
                     rowFieldConstructionData.UiIndex = 1;
                     rowFieldConstructionData.DataIndex = (int)EFields.kConstruction;
@@ -586,7 +586,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataElementId beFieldMaterialData = new BrxFieldDefinitionDataElementId();
                 if (beFieldMaterialData != null) {
-                    beFieldMaterialData.Name.set("FieldMaterial", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    beFieldMaterialData.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     beFieldMaterialData.UiGroupData = group;
                     beFieldMaterialData.UiIndex = 2;
                     beFieldMaterialData.DataIndex = (int)EFields.kMaterial;
@@ -597,7 +597,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataDouble beFieldLengthData = new BrxFieldDefinitionDataDouble();
                 if (beFieldLengthData != null) {
-                    beFieldLengthData.Name.set("FieldLength", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    beFieldLengthData.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     beFieldLengthData.UiGroupData = group;
                     beFieldLengthData.UiIndex = 3;
                     beFieldLengthData.DataIndex = (int)EFields.kLength;
@@ -607,7 +607,7 @@ namespace Jalranix.BrxData
                     beFieldLengthData.UiReadOnly = true;
                     beFieldLengthData.UiProcessReadOnly = true;
                     beFieldLengthData.UiProcessNotAvailable = true;
-                    beFieldLengthData.UiUnits = Units.kUnitInternazionalSistemLength;
+                    beFieldLengthData.UiUnits = Units.kLength;
                     beFieldLengthData.UiValidationArray.add(fieldsManager.ValidatorLength);
                     beFieldLengthData.UiShowWhenValueNotSet = strDoesntApply;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Length, beFieldLengthData);
@@ -615,7 +615,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataDouble beFieldHeightData = new BrxFieldDefinitionDataDouble();
                 if (beFieldHeightData != null) {
-                    beFieldHeightData.Name.set("FieldHeight", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    beFieldHeightData.Name.set("FieldHeight", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     beFieldHeightData.UiGroupData = group;
                     beFieldHeightData.UiIndex = 4;
                     beFieldHeightData.DataIndex = (int)EFields.kHeight;
@@ -625,7 +625,7 @@ namespace Jalranix.BrxData
                     beFieldHeightData.UiReadOnly = true;
                     beFieldHeightData.UiProcessReadOnly = true;
                     beFieldHeightData.UiProcessNotAvailable = true;
-                    beFieldHeightData.UiUnits = Units.kUnitInternazionalSistemLength;
+                    beFieldHeightData.UiUnits = Units.kLength;
                     beFieldHeightData.UiValidationArray.add(fieldsManager.ValidatorLength);
                     beFieldHeightData.UiShowWhenValueNotSet = strDoesntApply;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Height, beFieldHeightData);
@@ -633,7 +633,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataDouble beFieldThicknessData = new BrxFieldDefinitionDataDouble();
                 if (beFieldThicknessData != null) {
-                    beFieldThicknessData.Name.set("FieldThickness", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    beFieldThicknessData.Name.set("FieldThickness", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     beFieldThicknessData.UiGroupData = group;
                     beFieldThicknessData.UiIndex = 5;
                     beFieldThicknessData.DataIndex = (int)EFields.kThickness;
@@ -643,7 +643,7 @@ namespace Jalranix.BrxData
                     beFieldThicknessData.UiReadOnly = true;
                     beFieldThicknessData.UiProcessReadOnly = true;
                     beFieldThicknessData.UiProcessNotAvailable = true;
-                    beFieldThicknessData.UiUnits = Units.kUnitInternazionalSistemLength;
+                    beFieldThicknessData.UiUnits = Units.kLength;
                     beFieldThicknessData.UiValidationArray.add(fieldsManager.ValidatorLength);
                     beFieldThicknessData.UiShowWhenValueNotSet = strDoesntApply;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Thickness, beFieldThicknessData);
@@ -651,7 +651,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataDouble beFieldAreaData = new BrxFieldDefinitionDataDouble();
                 if (beFieldAreaData != null) {
-                    beFieldAreaData.Name.set("FieldArea", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    beFieldAreaData.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     beFieldAreaData.UiGroupData = group;
                     beFieldAreaData.UiIndex = 6;
                     beFieldAreaData.DataIndex = (int)EFields.kArea;
@@ -661,7 +661,7 @@ namespace Jalranix.BrxData
                     beFieldAreaData.UiReadOnly = true;
                     beFieldAreaData.UiProcessReadOnly = true;
                     beFieldAreaData.UiValidationArray.add(fieldsManager.ValidatorArea);
-                    beFieldAreaData.UiUnits = Units.kUnitInternazionalSistemArea;
+                    beFieldAreaData.UiUnits = Units.kArea;
                     beFieldAreaData.UiShowWhenValueNotSet = strDoesntApply;
                     beFieldAreaData.UiMultiEdit = true;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Area, beFieldAreaData);
@@ -669,7 +669,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataDouble beFieldVolumeData = new BrxFieldDefinitionDataDouble();
                 if (beFieldVolumeData != null) {
-                    beFieldVolumeData.Name.set("FieldVolume", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    beFieldVolumeData.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     beFieldVolumeData.UiGroupData = group;
                     beFieldVolumeData.UiIndex = 7;
                     beFieldVolumeData.DataIndex = (int)EFields.kVolume;
@@ -679,7 +679,7 @@ namespace Jalranix.BrxData
                     beFieldVolumeData.UiReadOnly = true;
                     beFieldVolumeData.UiProcessReadOnly = true;
                     beFieldVolumeData.UiValidationArray.add(fieldsManager.ValidatorVolume);
-                    beFieldVolumeData.UiUnits = Units.kUnitInternazionalSistemVolume;
+                    beFieldVolumeData.UiUnits = Units.kVolume;
                     beFieldVolumeData.UiShowWhenValueNotSet = strDoesntApply;
                     beFieldVolumeData.UiMultiEdit = true;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Volume, beFieldVolumeData);
@@ -687,7 +687,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataIntegerArray rowFieldQuantityIdData = new BrxFieldDefinitionDataIntegerArray();
                 if (rowFieldQuantityIdData != null) {
-                    rowFieldQuantityIdData.Name.set("FieldQuantityId", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    rowFieldQuantityIdData.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     rowFieldQuantityIdData.UiGroupData = group;
                     // UI index 8 is not used by any field in this group.
                     rowFieldQuantityIdData.UiIndex = 9;
@@ -700,7 +700,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataString rowFieldLevelData = new BrxFieldDefinitionDataString();
                 if (rowFieldLevelData != null) {
-                    rowFieldLevelData.Name.set("FieldLevel", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    rowFieldLevelData.Name.set("FieldLevel", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     rowFieldLevelData.UiGroupData = group;
                     rowFieldLevelData.UiIndex = 10;
                     rowFieldLevelData.DataIndex = (int)EFields.kLevel;
@@ -713,7 +713,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataBoolean beFieldIgnoreData = new BrxFieldDefinitionDataBoolean();
                 if (beFieldIgnoreData != null) {
-                    beFieldIgnoreData.Name.set("FieldIgnore", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    beFieldIgnoreData.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     beFieldIgnoreData.UiGroupData = group;
                     beFieldIgnoreData.UiIndex = 11;
                     beFieldIgnoreData.DataIndex = (int)EFields.kIgnore;
@@ -734,7 +734,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataString beFieldOriginalCategoryData = new BrxFieldDefinitionDataString();
                 if (beFieldOriginalCategoryData != null) {
-                    beFieldOriginalCategoryData.Name.set("FieldOriginalCategory", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    beFieldOriginalCategoryData.Name.set("FieldOriginalCategory", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     beFieldOriginalCategoryData.UiGroupData = group;
                     beFieldOriginalCategoryData.UiIndex = 12;
                     beFieldOriginalCategoryData.DataIndex = (int)EFields.kOriginalCategory;
@@ -747,7 +747,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataString beFieldOriginalFamilyData = new BrxFieldDefinitionDataString();
                 if (beFieldOriginalFamilyData != null) {
-                    beFieldOriginalFamilyData.Name.set("FieldOriginalFamily", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    beFieldOriginalFamilyData.Name.set("FieldOriginalFamily", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     beFieldOriginalFamilyData.UiGroupData = group;
                     beFieldOriginalFamilyData.UiIndex = 13;
                     beFieldOriginalFamilyData.DataIndex = (int)EFields.kOriginalFamily;
@@ -760,7 +760,7 @@ namespace Jalranix.BrxData
 
                 BrxFieldDefinitionDataString beFieldOriginalTypeData = new BrxFieldDefinitionDataString();
                 if (beFieldOriginalTypeData != null) {
-                    beFieldOriginalTypeData.Name.set("FieldOriginalType", true, Modules.kBbeData, Culture.kCultureInvariant);
+                    beFieldOriginalTypeData.Name.set("FieldOriginalType", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     beFieldOriginalTypeData.UiGroupData = group;
                     beFieldOriginalTypeData.UiIndex = 14;
                     beFieldOriginalTypeData.DataIndex = (int)EFields.kOriginalType;

@@ -182,7 +182,7 @@ namespace Jalranix.BrxData
 			{
 				do
 				{
-					if (strArr.getAt(index, ref text, ref oId) == ResultStatus.kSucceeded)
+					if (strArr.getAt(index, ref text, ref oId) == ResultStatus.kOk)
 					{
 						// Null, empty and single-space entries are skipped.
 						if (!string.IsNullOrEmpty(text) && text != " ")
@@ -386,7 +386,7 @@ namespace Jalranix.BrxData
 			if (index >= 0 && index < mStringsList.Count)
 			{
 				strVal = mStringsList[index];
-				return ResultStatus.kSucceeded;
+				return ResultStatus.kOk;
 			}
 			else
 			{

@@ -57,7 +57,7 @@ namespace Jalranix.BrxData
                 partElem = mPartId.getElement() as Autodesk.Revit.DB.Part;
             }
 
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Orders by element id; an instance without an id sorts first, and a null or foreign

@@ -106,7 +106,7 @@ namespace Jalranix.BrxData
         public override ResultStatus highlight(object obj)
         {
             BrxHighlightContext pContext = obj as BrxHighlightContext;
-            if (pContext == null) return ResultStatus.eInvalidInput;
+            if (pContext == null) return ResultStatus.kInvalidInput;
 
             BrxFaceDataArray faceDataArr;
             BrxFaceDataArray solidsArr;
@@ -121,36 +121,36 @@ namespace Jalranix.BrxData
                         pContext.HighlightMethod == HighlightMethod.eHighlightByElevationSectionFace)
                     {
                         faceDataArr = mFaces;
-                        if (faceDataArr == null) return ResultStatus.eOk;
+                        if (faceDataArr == null) return ResultStatus.kOk;
 
                         // The total accumulates across all objects sharing the context. For
                         // example, 3 faces here added to a running 10 gives 13.
                         pContext.TotalCountOfFacesForHighlight = faceDataArr.Count + pContext.TotalCountOfFacesForHighlight;
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
                     else if (pContext.HighlightMethod == HighlightMethod.eHighlightBySection)
                     {
                         solidsArr = mSolids;
-                        if (solidsArr == null) return ResultStatus.eOk;
+                        if (solidsArr == null) return ResultStatus.kOk;
 
                         pContext.TotalCountOfFacesForHighlight = solidsArr.Count + pContext.TotalCountOfFacesForHighlight;
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
                     else
                     {
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                     }
                 }
 
                 // Geometry and element ids are contributed only when the context asks for element
                 // highlighting. Otherwise the call is a no-op.
                 if (pContext.HighlightElements == false)
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
 
                 if (pContext.HighlightMethod == HighlightMethod.eHighlightElements)
                 {
                     pContext.ElementIds.add(mElementId.ElementId);
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
                 }
 
                 // Plan and elevation section faces both draw from mFaces. The section method draws
@@ -159,33 +159,33 @@ namespace Jalranix.BrxData
                     pContext.HighlightMethod == HighlightMethod.eHighlightByElevationSectionFace)
                 {
                     faceDataArr = mFaces;
-                    if (faceDataArr == null) return ResultStatus.eOk;
+                    if (faceDataArr == null) return ResultStatus.kOk;
 
                     // Hash lines are generated into the CurveArray owned by this call, which is
                     // disposed when the using block ends. addCurves is given the face count so the
                     // context can track progress against the total gathered in the counting pass.
                     faceDataArr.generateHashLines(pContext, curveArray);
                     pContext.addCurves(curveArray, mFaces.Count);
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
                 }
 
                 if (pContext.HighlightMethod == HighlightMethod.eHighlightBySection)
                 {
                     solidsArr = mSolids;
-                    if (solidsArr == null) return ResultStatus.eOk;
+                    if (solidsArr == null) return ResultStatus.kOk;
 
                     solidsArr.generateHashLines(pContext, curveArray);
                     pContext.addCurves(curveArray, mSolids.Count);
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
                 }
 
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
         }
 
         public override ResultStatus createProperties(BrxPropertiesContext context)
         {
-            if (context == null) return ResultStatus.eInvalidInput;
+            if (context == null) return ResultStatus.kInvalidInput;
 
             BrxBuildingBookCalculationTypeData editedCalculationType = BrxBuildingBookManager.instance().CurrentEditedCalculationType;
             // Calculation is skipped while an edited calculation type exists whose UI has not been
@@ -194,14 +194,14 @@ namespace Jalranix.BrxData
 
             // Hidden contexts still get the SkipCalculation flag but create no properties.
             if (context.Type == PropertiesContextType.eHidden)
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
 
             return base.createProperties(context);
         }
 
         public override ResultStatus setDataToDialog(BrxPropertiesContext context)
         {
-            if (context == null) return ResultStatus.eInvalidInput;
+            if (context == null) return ResultStatus.kInvalidInput;
 
             bool ignoreData = false;
             // If the field cannot be read, ignoreData keeps its default of false.
@@ -219,7 +219,7 @@ namespace Jalranix.BrxData
         protected ResultStatus registerData(BrxRegisterContextData registerContextData, Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData)
         {
             DataType dataType = getDataType();
-            ResultStatus ret = BrxCacheManager.registerObject(dataType, createNew(NewDataType.eEntireData));
+            ResultStatus ret = BrxCacheManager.registerObject(dataType, createNew(NewDataType.kNewCompleteData));
             if (registerContextData != null && registerContextData.InternationalizationManager != null)
                 registerContextData.InternationalizationManager.registerQuantityData(dataType);
             Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(dataType, quantityConfigurationData);
@@ -272,7 +272,7 @@ namespace Jalranix.BrxData
             // untouched, so a previous match from another object is kept.
             if (processType == ProcessType.eProcessTypeIdApplicationCallback_9)
             {
-                if (context == null) return ResultStatus.eInvalidInput;
+                if (context == null) return ResultStatus.kInvalidInput;
 
                 if (mElementId.CompareTo(context.IntValue) == 0)
                 {
@@ -280,7 +280,7 @@ namespace Jalranix.BrxData
                     context.FoundData = true;
                 }
 
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             // context is used here without a null check. Callers of the configuration load must
@@ -290,7 +290,7 @@ namespace Jalranix.BrxData
                 // The integer in the context carries the highlight method for the configuration
                 // load.
                 HighlightMethod eHiglightMethod = (HighlightMethod)context.IntValue;
-                ResultStatus rsRet = ResultStatus.eOk;
+                ResultStatus rsRet = ResultStatus.kOk;
 
                 switch (eHiglightMethod)
                 {
@@ -314,7 +314,7 @@ namespace Jalranix.BrxData
                             // gives each hosted quantity object a chance to satisfy the
                             // configuration load, so a host is not reported as failing when its
                             // hosted data can be highlighted.
-                            if (getGeneralFieldValueExt(kFieldHostedDataPtrs, ref pHostedQuantityDataArr) == ResultStatus.eOk &&
+                            if (getGeneralFieldValueExt(kFieldHostedDataPtrs, ref pHostedQuantityDataArr) == ResultStatus.kOk &&
                                 pHostedQuantityDataArr != null && pHostedQuantityDataArr.size() > 0)
                             {
                                 bool bFoundData = false;
@@ -335,12 +335,12 @@ namespace Jalranix.BrxData
                                     // one hosted object returned OK.
                                     switch (nFind)
                                     {
-                                        case ResultStatus.eAborted:
+                                        case ResultStatus.kTransactionAborted:
                                             return nFind;
-                                        case ResultStatus.eStdPartsParamIsNotValid:
-                                        case ResultStatus.eStdPartsParamIsNotSet:
+                                        case ResultStatus.kInvalidData:
+                                        case ResultStatus.kParameterHasNoValue:
                                             break;
-                                        case ResultStatus.eOk:
+                                        case ResultStatus.kOk:
                                             bFoundData = true;
                                             break;
                                         default:
@@ -353,7 +353,7 @@ namespace Jalranix.BrxData
                                 // collected from the others. The order of the hosted objects
                                 // therefore does not change the outcome.
                                 if (bFoundData == true)
-                                    rsRet = ResultStatus.eOk;
+                                    rsRet = ResultStatus.kOk;
                             }
                             break;
                         }
@@ -362,78 +362,78 @@ namespace Jalranix.BrxData
                 // The parameter check below runs independently of the hosted result. A failed
                 // check wins over an OK result from hosted data, because it is returned before
                 // rsRet.
-                ResultStatus rsCheck = ResultStatus.eOk;
+                ResultStatus rsCheck = ResultStatus.kOk;
                 switch (eHiglightMethod)
                 {
                     case HighlightMethod.eHighlightBySection:
-                        rsCheck = checkHighlightParam(kFieldHighlightSectionParam, ResultStatus.eStdSectionParamIsNotValid, ResultStatus.eStdSectionParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightSectionParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByElevationSectionFace:
-                        rsCheck = checkHighlightParam(kFieldHighlightElevationSectionFaceParam, ResultStatus.eStdElevationSectionFaceParamIsNotValid, ResultStatus.eStdElevationSectionFaceParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightElevationSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByMiddleSectionFace:
-                        rsCheck = checkHighlightParam(kFieldHighlightMiddleSectionFaceParam, ResultStatus.eStdMiddleSectionFaceParamIsNotValid, ResultStatus.eStdMiddleSectionFaceParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightMiddleSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightBySectionFace:
-                        rsCheck = checkHighlightParam(kFieldHighlightSectionFaceParam, ResultStatus.eStdSectionFaceParamIsNotValid, ResultStatus.eStdSectionFaceParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByPlanSectionFace:
-                        rsCheck = checkHighlightParam(kFieldHighlightPlanSectionFaceParam, ResultStatus.eStdPlanSectionFaceParamIsNotValid, ResultStatus.eStdPlanSectionFaceParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightPlanSectionFaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByLevel:
-                        rsCheck = checkHighlightParam(kFieldHighlightLevelParam, ResultStatus.eStdElevationSectionFaceParamIsNotValid, ResultStatus.eStdLevelParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightLevelParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByRoom:
-                        rsCheck = checkHighlightParam(kFieldHighlightRoomParam, ResultStatus.eStdRoomParamIsNotValid, ResultStatus.eStdRoomParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightRoomParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightBySpace:
-                        rsCheck = checkHighlightParam(kFieldHighlightSpaceParam, ResultStatus.eStdSpaceParamIsNotValid, ResultStatus.eStdSpaceParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightSpaceParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByMaterial:
-                        rsCheck = checkHighlightParam(kFieldHighlightMaterialParam, ResultStatus.eStdMaterialParamIsNotValid, ResultStatus.eStdMaterialParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightMaterialParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByCategory:
-                        rsCheck = checkHighlightParam(kFieldHighlightCategoryParam, ResultStatus.eStdCategoryParamIsNotValid, ResultStatus.eStdCategoryParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightCategoryParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByLayers:
-                        rsCheck = checkHighlightParam(kFieldHighlightLayersParam, ResultStatus.eStdLayersParamIsNotValid, ResultStatus.eStdLayersParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightLayersParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByCuts:
-                        rsCheck = checkHighlightParam(kFieldHighlightCutsParam, ResultStatus.eStdCutsParamIsNotValid, ResultStatus.eStdCutsParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightCutsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByFinishes:
-                        rsCheck = checkHighlightParam(kFieldHighlightFinishesParam, ResultStatus.eStdFinishesParamIsNotValid, ResultStatus.eStdFinishesParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightFinishesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByZones:
-                        rsCheck = checkHighlightParam(kFieldHighlightZonesParam, ResultStatus.eStdZonesParamIsNotValid, ResultStatus.eStdZonesParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightZonesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByPhases:
-                        rsCheck = checkHighlightParam(kFieldHighlightPhasesParam, ResultStatus.eStdPhasesParamIsNotValid, ResultStatus.eStdPhasesParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightPhasesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByWorksets:
-                        rsCheck = checkHighlightParam(kFieldHighlightWorksetsParam, ResultStatus.eStdWorksetsParamIsNotValid, ResultStatus.eStdWorksetsParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightWorksetsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByGroups:
-                        rsCheck = checkHighlightParam(kFieldHighlightGroupsParam, ResultStatus.eStdGroupsParamIsNotValid, ResultStatus.eStdGroupsParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightGroupsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByAssemblies:
-                        rsCheck = checkHighlightParam(kFieldHighlightAssembliesParam, ResultStatus.eStdAssembliesParamIsNotValid, ResultStatus.eStdAssembliesParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightAssembliesParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByOpenings:
-                        rsCheck = checkHighlightParam(kFieldHighlightOpeningsParam, ResultStatus.eStdOpeningsParamIsNotValid, ResultStatus.eStdOpeningsParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightOpeningsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     case HighlightMethod.eHighlightByParts:
-                        rsCheck = checkHighlightParam(kFieldHighlightPartsParam, ResultStatus.eStdPartsParamIsNotValid, ResultStatus.eStdPartsParamIsNotSet);
+                        rsCheck = checkHighlightParam(kFieldHighlightPartsParam, ResultStatus.kInvalidData, ResultStatus.kParameterHasNoValue);
                         break;
                     // Element highlighting needs no parameter check. It only needs the model
                     // element to still resolve, so the Id and IsValid checks below are skipped for
                     // this method.
                     case HighlightMethod.eHighlightElements:
-                        if (ElementId.getElement() == null) return ResultStatus.eObjectExludedFromCache;
+                        if (ElementId.getElement() == null) return ResultStatus.kFilterOut;
                         return rsRet;
                 }
 
-                if (rsCheck != ResultStatus.eOk)
+                if (rsCheck != ResultStatus.kOk)
                     return rsCheck;
 
                 // Objects whose quantity id reaches 3000000 or more, or that are flagged invalid,
@@ -441,14 +441,14 @@ namespace Jalranix.BrxData
                 // parameter check passed. For example, id 2999999 stays and id 3000000 is
                 // excluded.
                 if (Id >= kQuantityIdBoundaryMax || !IsValid)
-                    return ResultStatus.eObjectExludedFromCache;
+                    return ResultStatus.kFilterOut;
 
                 return rsRet;
             }
 
             // The base result is discarded, and every other process type reports OK.
             base.process(processType, context);
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -461,18 +461,18 @@ namespace Jalranix.BrxData
             double dValue = 0;
             ResultStatus eRetCode = getGeneralFieldValueExt(nFieldIndex, ref dValue);
 
-            if (eRetCode == ResultStatus.eFieldIsNotValid)
+            if (eRetCode == ResultStatus.kInvalidData)
                 return rsNotValid;
 
-            if (eRetCode == ResultStatus.eCanceled)
-                return ResultStatus.eAborted;
+            if (eRetCode == ResultStatus.kTransactionAborted)
+                return ResultStatus.kTransactionAborted;
 
             // eNoData is excluded so that a field this object does not carry is not reported as an
             // unset parameter. Only a field that returned a value of zero is reported.
-            if (eRetCode != ResultStatus.eNoData && BrxUtilDb.compare(dValue, 0d) == CompareStatus.eEqual)
+            if (eRetCode != ResultStatus.kNotFound && BrxUtilDb.compare(dValue, 0d) == CompareStatus.kEquals)
                 return rsNotSet;
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -484,7 +484,7 @@ namespace Jalranix.BrxData
             if (nIndex == kFieldLevel)
                 sValue = BrxUtil.getLevelAsString(mElementId.getElement());
 
-            return ResultStatus.eNoData;
+            return ResultStatus.kNotFound;
         }
 
         /// <summary>
@@ -494,16 +494,16 @@ namespace Jalranix.BrxData
         /// </summary>
         public ResultStatus setQuantityId(Element elem, bool bCreateUniqueQuantityId)
         {
-            if (elem == null) return ResultStatus.eInvalidInput;
+            if (elem == null) return ResultStatus.kInvalidInput;
 
             BrxIntArray quantityIdArr = null;
             getGeneralFieldValue(kFieldQuantityIdDataPtrs, ref quantityIdArr);
-            if (quantityIdArr == null) return ResultStatus.eInvalidInput;
+            if (quantityIdArr == null) return ResultStatus.kInvalidInput;
 
             BrxBbiQuantityIdData pQuantityIdData = null;
             if (bCreateUniqueQuantityId == true)
             {
-                if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, ref pQuantityIdData) != ResultStatus.eOk || pQuantityIdData == null)
+                if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, ref pQuantityIdData) != ResultStatus.kOk || pQuantityIdData == null)
                 {
                     Level pLevel = null;
                     BrxUtil.getLevel(elem, ref pLevel);
@@ -519,7 +519,7 @@ namespace Jalranix.BrxData
                     quantityIdArr.Add(pQuantityIdData.Id);
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -569,7 +569,7 @@ namespace Jalranix.BrxData
             if (calculationContextData == null) return "";
             BrxBuildingBookCalculationTypeData calculationTypeData = calculationContextData.CurrentCalculationType;
             if (calculationTypeData == null) return "";
-            BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.eBuildingBookManager);
+            BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (pResourceManager == null) return "";
 
             sValue = null;
@@ -590,20 +590,20 @@ namespace Jalranix.BrxData
         /// </summary>
         public ResultStatus createContextMenu(BrxPropertiesContext context, bool bAdd, bool bRemove, bool bHighlight, bool bExpandCollapse, bool bGotoElement, bool bGotoHostElement, bool bSetRemoveOverride)
         {
-            BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.eUniBase);
+            BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             bool bMenuItemPresented = false;
             bool bEditable = true;
 
             // context is dereferenced here without a null check, so callers must pass a non-null
             // context.
             if (context.Properties.DataGridView == null)
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             if (pResourceManager == null)
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             BrxIUiContextMenu uiContextMenu = context.Properties.DataGridView as BrxIUiContextMenu;
-            if (uiContextMenu == null) return ResultStatus.eInvalidInput;
+            if (uiContextMenu == null) return ResultStatus.kInvalidInput;
 
             System.Windows.Forms.ContextMenuStrip menu = new System.Windows.Forms.ContextMenuStrip();
 
@@ -667,7 +667,7 @@ namespace Jalranix.BrxData
             }
 
             context.Properties.DataGridView.ContextMenuStrip = menu;
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -677,7 +677,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public ResultStatus createInvisiblePropertiesToDialog(string groupName, BrxPropertiesContext context, BrxInvisibleColumnsData invisibleColumns)
         {
-            if (invisibleColumns == null) return ResultStatus.eInvalidInput;
+            if (invisibleColumns == null) return ResultStatus.kInvalidInput;
 
             if (invisibleColumns.AddFamilyAndType == true)
             {
@@ -708,7 +708,7 @@ namespace Jalranix.BrxData
                 BrxBuildingbookUtil.boolParameterCreateProperty(context, "FieldHaveSubElements", groupName, kSortIndexHaveSubElements, Fields.eHaveSubelements, false, true);
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -733,7 +733,7 @@ namespace Jalranix.BrxData
             string sValue = null;
             string sFamily, sType, sFamilyAndType;
 
-            if (invisibleColumns == null) return ResultStatus.eInvalidInput;
+            if (invisibleColumns == null) return ResultStatus.kInvalidInput;
 
             if (invisibleColumns.AddFamilyAndType == true)
             {
@@ -751,23 +751,23 @@ namespace Jalranix.BrxData
                 // the grid.
                 bool bIsReadOnly = string.IsNullOrWhiteSpace(sFamily);
                 rsResult = BrxBuildingbookUtil.stringParameterSetDataToDialog(context, sFamily, "FieldFamily", groupName, false, true, bIsReadOnly);
-                if (rsResult != ResultStatus.eOk)
+                if (rsResult != ResultStatus.kOk)
                     return rsResult;
 
                 bIsReadOnly = string.IsNullOrWhiteSpace(sType);
                 rsResult = BrxBuildingbookUtil.stringParameterSetDataToDialog(context, sType, "FieldType", groupName, false, true, bIsReadOnly);
-                if (rsResult != ResultStatus.eOk)
+                if (rsResult != ResultStatus.kOk)
                     return rsResult;
 
                 bIsReadOnly = string.IsNullOrWhiteSpace(sFamilyAndType);
                 rsResult = BrxBuildingbookUtil.stringParameterSetDataToDialog(context, sFamilyAndType, "FieldFamilyAndType", groupName, false, true, bIsReadOnly);
-                if (rsResult != ResultStatus.eOk)
+                if (rsResult != ResultStatus.kOk)
                     return rsResult;
             }
 
             bool bIsVisible = isOverriden(true);
             rsResult = BrxBuildingbookUtil.boolParameterSetDataToDialog(context, bIsVisible, "FieldHaveOverride", groupName, true, false);
-            if (rsResult != ResultStatus.eOk)
+            if (rsResult != ResultStatus.kOk)
                 return rsResult;
 
             if (invisibleColumns.AddStructural == true)
@@ -775,7 +775,7 @@ namespace Jalranix.BrxData
                 bool bStructural = false;
                 getGeneralFieldValue(kFieldStructural, ref bStructural);
                 rsResult = BrxBuildingbookUtil.boolParameterSetDataToDialog(context, bStructural, "FieldStructural", groupName, true, false);
-                if (rsResult != ResultStatus.eOk)
+                if (rsResult != ResultStatus.kOk)
                     return rsResult;
             }
 
@@ -785,7 +785,7 @@ namespace Jalranix.BrxData
                 getGeneralFieldValue(kFieldStructuralUsage, ref sValue);
                 bool bIsReadOnly = string.IsNullOrWhiteSpace(sValue);
                 rsResult = BrxBuildingbookUtil.stringParameterSetDataToDialog(context, sValue, "FieldStructuralUsage", groupName, false, true, bIsReadOnly);
-                if (rsResult != ResultStatus.eOk)
+                if (rsResult != ResultStatus.kOk)
                     return rsResult;
             }
 
@@ -795,7 +795,7 @@ namespace Jalranix.BrxData
                 getGeneralFieldValue(kFieldFunction, ref sValue);
                 bool bIsReadOnly = string.IsNullOrWhiteSpace(sValue);
                 rsResult = BrxBuildingbookUtil.stringParameterSetDataToDialog(context, sValue, "FieldFunction", groupName, false, true, bIsReadOnly);
-                if (rsResult != ResultStatus.eOk)
+                if (rsResult != ResultStatus.kOk)
                     return rsResult;
             }
 
@@ -804,11 +804,11 @@ namespace Jalranix.BrxData
                 bool bHaveSubElements = false;
                 getGeneralFieldValue(kFieldHaveSubelements, ref bHaveSubElements);
                 rsResult = BrxBuildingbookUtil.boolParameterSetDataToDialog(context, bHaveSubElements, "FieldHaveSubElements", groupName, true, false);
-                if (rsResult != ResultStatus.eOk)
+                if (rsResult != ResultStatus.kOk)
                     return rsResult;
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus addInvisiblePropertiesToDialog(string groupName, BrxPropertiesContext context)
@@ -827,12 +827,12 @@ namespace Jalranix.BrxData
         public ResultStatus addFaces(CurveArrArray curveArrArray, EFaceType faceType)
         {
             BrxFaceData faceData = new BrxFaceData();
-            if (curveArrArray == null) return ResultStatus.eInvalidInput;
+            if (curveArrArray == null) return ResultStatus.kInvalidInput;
 
             if (mFaces == null) mFaces = new BrxFaceDataArray();
 
             BrxFaceDataArray faces = mFaces;
-            if (faces == null) return ResultStatus.eInvalidInput;
+            if (faces == null) return ResultStatus.kInvalidInput;
 
             faces.Add(faceData);
             faceData.Info = (byte)faceType;
@@ -844,7 +844,7 @@ namespace Jalranix.BrxData
                 faceData.addLoop(curveArray);
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -858,12 +858,12 @@ namespace Jalranix.BrxData
 
             Curve noTransformCurve = curve;
 
-            if (curveArrArray == null) return ResultStatus.eInvalidInput;
+            if (curveArrArray == null) return ResultStatus.kInvalidInput;
 
             if (mFaces == null) mFaces = new BrxFaceDataArray();
 
             BrxFaceDataArray faces = mFaces;
-            if (faces == null) return ResultStatus.eInvalidInput;
+            if (faces == null) return ResultStatus.kInvalidInput;
             faces.Add(faceData);
 
             BrxGeometryUtils.convertCurveArrayToLinesAndArcs(curveArrArray);
@@ -890,7 +890,7 @@ namespace Jalranix.BrxData
             faceData.Normal = normal;
             faceData.Info = (byte)faceType;
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -902,7 +902,7 @@ namespace Jalranix.BrxData
         {
             using (CurveArrArray curveArrArray = new CurveArrArray())
             {
-                if (faceArray == null) return ResultStatus.eInvalidInput;
+                if (faceArray == null) return ResultStatus.kInvalidInput;
 
                 foreach (Face curFace in faceArray)
                 {
@@ -927,7 +927,7 @@ namespace Jalranix.BrxData
         {
             BrxFaceData faceData;
 
-            if (solid == null) return ResultStatus.eInvalidInput;
+            if (solid == null) return ResultStatus.kInvalidInput;
 
             // get list of disjoint solids for the source solid
             using (BrxArray solidArray = new BrxArray())
@@ -945,7 +945,7 @@ namespace Jalranix.BrxData
                     if (mFaces == null) mFaces = new BrxFaceDataArray();
 
                     BrxFaceDataArray faces = mFaces;
-                    if (faces == null) return ResultStatus.eInvalidInput;
+                    if (faces == null) return ResultStatus.kInvalidInput;
 
                     faces.Add(faceData);
 
@@ -963,7 +963,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus addMiddleSectionFace(BrxSolid solid)
@@ -1001,14 +1001,14 @@ namespace Jalranix.BrxData
         /// </summary>
         public ResultStatus setGeometry(BrxSolid solid, bool bSetFaceGeometry)
         {
-            if (solid == null) return ResultStatus.eInvalidInput;
+            if (solid == null) return ResultStatus.kInvalidInput;
 
             if (bSetFaceGeometry == true)
             {
                 if (mFaces == null) mFaces = new BrxFaceDataArray();
 
                 BrxFaceDataArray faces = mFaces;
-                if (faces == null) return ResultStatus.eInvalidInput;
+                if (faces == null) return ResultStatus.kInvalidInput;
 
                 return faces.setGeometry(solid);
             }
@@ -1017,7 +1017,7 @@ namespace Jalranix.BrxData
                 if (mSolids == null) mSolids = new BrxFaceDataArray();
 
                 BrxFaceDataArray solids = mSolids;
-                if (solids == null) return ResultStatus.eInvalidInput;
+                if (solids == null) return ResultStatus.kInvalidInput;
 
                 return solids.setGeometry(solid);
             }
@@ -1065,7 +1065,7 @@ namespace Jalranix.BrxData
             Element pHostElement;
             BrxBbiQuantityIdData pHostQuantityIdData = null;
 
-            if (hostId == null) return ResultStatus.eInvalidInput;
+            if (hostId == null) return ResultStatus.kInvalidInput;
 
             if (BrxBuildingBookManager.instance().CurrentEditedCalculationType != null)
             {
@@ -1085,11 +1085,11 @@ namespace Jalranix.BrxData
 
             pHostQuantityIdData = null;
             BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(hostId, ref pHostQuantityIdData);
-            if (pHostQuantityIdData == null) return ResultStatus.eInvalidInput;
+            if (pHostQuantityIdData == null) return ResultStatus.kInvalidInput;
 
             sHostQIDs = pHostQuantityIdData.Id.ToString();
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1102,7 +1102,7 @@ namespace Jalranix.BrxData
             Element pHostElement;
             BrxBbiQuantityIdData pHostQuantityIdData = null;
 
-            if (hostIDs == null) return ResultStatus.eInvalidInput;
+            if (hostIDs == null) return ResultStatus.kInvalidInput;
 
             if (BrxBuildingBookManager.instance().CurrentEditedCalculationType != null)
             {
@@ -1155,7 +1155,7 @@ namespace Jalranix.BrxData
             }
 
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1167,7 +1167,7 @@ namespace Jalranix.BrxData
 
             if (material == null) material = BrxBuildingBookManager.instance().NoMaterialElement as Material;
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public BrxElementId ElementId { get { return mElementId; } }

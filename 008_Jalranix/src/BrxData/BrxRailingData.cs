@@ -76,7 +76,7 @@ namespace Jalranix.BrxData
 				double dValueToCompareTo = 0.0;
 				data.getFieldValue(fieldIndex, ref dValueToCompareTo);
 
-				if (BrxUtilDb.compare(dValue, dValueToCompareTo) != CompareStatus.kFieldsAreEqual)
+				if (BrxUtilDb.compare(dValue, dValueToCompareTo) != CompareStatus.kEquals)
 				{
 					return baseCompareValue;
 				}
@@ -90,7 +90,7 @@ namespace Jalranix.BrxData
 
 		public override object createNew(NewDataType newDataType) 
 		{
-			if (newDataType == NewDataType.kNDT_Copy) 
+			if (newDataType == NewDataType.kNewCompleteData) 
 			{
 				return new BrxRailingData();
 			} 
@@ -137,29 +137,29 @@ namespace Jalranix.BrxData
 		{
 			if (context == null) 
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			if (context.Properties == null) 
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			if (context.Properties.DataGridView == null) 
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			// The context menu must be built before the base properties. Any failing step stops
 			// creation and its status is returned.
 			ResultStatus resultStatus = createContextMenu(context, false, false, true, true, true, true, true);
-			if (resultStatus != ResultStatus.kSucceeded)
+			if (resultStatus != ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			resultStatus = base.createProperties(context);
-			if (resultStatus != ResultStatus.kSucceeded)
+			if (resultStatus != ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
@@ -175,13 +175,13 @@ namespace Jalranix.BrxData
 		{
 			base.setDataToDialog(context);
 			
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus onPropertyModified(BrxProperties.BrxPropertyBase propertyModified, BrxPropertiesContext context)
 		{
 			ResultStatus resultStatus = base.onPropertyModified(propertyModified, context);
-			if (resultStatus != ResultStatus.kSucceeded)
+			if (resultStatus != ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
@@ -190,38 +190,38 @@ namespace Jalranix.BrxData
 			// status.
 			if (propertyModified == null) 
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			if (propertyModified.Parent == null) 
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			BrxProperties.BrxPropertyArrayArray propertyArrayArray = propertyModified.Parent.Parent;
 			if (propertyArrayArray == null) 
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			if (propertyArrayArray.DataGridView == null) 
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			if (propertyModified.Value == null) 
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			if (propertyModified.Value.ValueCurrent == null) 
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			BrxRailingData data = propertyArrayArray.CurrentData as BrxRailingData;			
 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus highlight(object obj)
@@ -229,7 +229,7 @@ namespace Jalranix.BrxData
 			BrxHighlightContext context = obj as BrxHighlightContext;
 			if (context == null) 
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			BrxElementIdArray soildElements = null;
@@ -280,7 +280,7 @@ namespace Jalranix.BrxData
 				context.HighlightMethod = HighlightMethod.kOnlySolidVoids;
 			}
 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override void registerData(BrxRegisterContextData registerContextData) 
@@ -296,14 +296,14 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData dataConfiguration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (dataConfiguration != null) 
 			{
-				dataConfiguration.addField(BuildingBookStandard.kBBI_DIN277, Fields.kRailingsElementFamilyAndTypeName);
-				dataConfiguration.addField(BuildingBookStandard.kBBI_DIN277, Fields.kRailingsAreaVerticalProjection);
-				dataConfiguration.addField(BuildingBookStandard.kBBI_DIN277, Fields.kRailingsHeight);
-				dataConfiguration.addField(BuildingBookStandard.kBBI_DIN277, Fields.kRailingsHostQuantityId);
-				dataConfiguration.addField(BuildingBookStandard.kBBI_DIN277, Fields.kRailingsElementIgnored);
-				dataConfiguration.addField(BuildingBookStandard.kBBI_DIN277, Fields.kRailingsLength);
-				dataConfiguration.addField(BuildingBookStandard.kBBI_DIN277, Fields.kRailingsQuantityId);
-				dataConfiguration.addField(BuildingBookStandard.kBBI_DIN277, Fields.kRailingsNumberOfInstances);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsElementFamilyAndTypeName);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsAreaVerticalProjection);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsHeight);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsHostQuantityId);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsElementIgnored);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsLength);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsQuantityId);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsNumberOfInstances);
 			}
 
 			registerData(registerContextData, dataConfiguration);
@@ -321,7 +321,7 @@ namespace Jalranix.BrxData
 
 				context.ExtraData = highlightMethods;
 
-				return ResultStatus.kSucceeded;
+				return ResultStatus.kOk;
 			}
 			else if (processType == ProcessType.kPT_GetQuantityType)
 			{
@@ -336,7 +336,7 @@ namespace Jalranix.BrxData
 					context.IntValue = (int) Quantities.EQuantities.kInPlaceWalls;
 				}
 
-				return ResultStatus.kSucceeded;
+				return ResultStatus.kOk;
 			}
 
 			return base.process(processType, context);
@@ -354,12 +354,12 @@ namespace Jalranix.BrxData
 				return getFieldValueExt((int) EFields.kIgnore, ref bValue);
 			}
 
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr) 
 		{
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray) 
@@ -373,7 +373,7 @@ namespace Jalranix.BrxData
 				return getFieldValueExt((int) EFields.kHostQuantityId, ref intArray);
 			}
 
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue) 
@@ -383,7 +383,7 @@ namespace Jalranix.BrxData
 				return getFieldValueExt((int) EFields.kArea, ref dValue);
 			}
 
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public override BrxEnums.ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context) 
@@ -391,7 +391,7 @@ namespace Jalranix.BrxData
 			BrxRailingData railingData = oldData as BrxRailingData;
 			if (railingData == null)
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 
 			// A changed element type keeps this object's data instead of merging the old values.
@@ -399,19 +399,19 @@ namespace Jalranix.BrxData
 			if (this.mElementTypeId.CompareTo(railingData.mElementTypeId) != 0)
 			{
 				// keep old data
-				return ResultStatus.kSucceeded;
+				return ResultStatus.kOk;
 			}
 
 			base.update(oldData, context);
 	
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context) 
 		{
 			if (context == null) 
 			{
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
         
 			BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiRails", this.mElementId.getElement(), true);
@@ -429,7 +429,7 @@ namespace Jalranix.BrxData
 				return family;
 			}
 
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBBWall);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 			if (resourceManager == null)
 			{
 				return "";
@@ -448,7 +448,7 @@ namespace Jalranix.BrxData
 				return null;
 			}
 
-			return data.createNew(NewDataType.kNDT_Default) as BrxRailingData;
+			return data.createNew(NewDataType.kNewInstance) as BrxRailingData;
 		}
 
 		/// <summary>
@@ -461,7 +461,7 @@ namespace Jalranix.BrxData
 
 			BrxFieldDefinitionGroupData fieldGroupDefinition = new BrxFieldDefinitionGroupData();
 			{
-				fieldGroupDefinition.Name.set("FieldGroupBbiRails", false, Modules.kNone, Culture.kNone);
+				fieldGroupDefinition.Name.set("FieldGroupBbiRails", false, Modules.kNone, Culture.kInvalid);
 			}
 			fieldGroupDefinition.Index = 0;
 			fieldGroupDefinition.TreeLevels = 0;
@@ -469,10 +469,10 @@ namespace Jalranix.BrxData
 			fieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldGroupBbiRailings, DataType.kDT_Railings, fieldGroupDefinition);
 			        
 			BrxStringResource strResourceValueNotAvailable = new BrxStringResource();
-			strResourceValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBBWall, Culture.kDefault);
+			strResourceValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			
 			BrxFieldDefinitionDataString fieldElement = new BrxFieldDefinitionDataString();
-			fieldElement.Name.set("FieldElement", true, Modules.kBBWall, Culture.kDefault);
+			fieldElement.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldElement.UiGroupData = fieldGroupDefinition;
 			// UiIndex sets the column order in the grid. The values are 2, 3, 7, 8, 10, 11, 13 and
 			// 14, so they are independent of DataIndex.
@@ -488,7 +488,7 @@ namespace Jalranix.BrxData
 			fieldsManager.addFieldDefinition(Fields.kRailingsElementFamilyAndTypeName, fieldElement);
 
 			BrxFieldDefinitionDataDouble fieldArea = new BrxFieldDefinitionDataDouble();
-			fieldArea.Name.set("FieldVerticalArea", true, Modules.kBBWall, Culture.kDefault);
+			fieldArea.Name.set("FieldVerticalArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldArea.UiGroupData = fieldGroupDefinition;
 			fieldArea.UiIndex = 7;
 			fieldArea.DataIndex = (int) EFields.kArea;
@@ -500,14 +500,14 @@ namespace Jalranix.BrxData
 			// but can be overridden.
 			fieldArea.UiReadOnly = true;			
 			fieldArea.UiProcessReadOnly = true;
-			fieldArea.UiUnits = Units.kSquareMeters;
+			fieldArea.UiUnits = Units.kArea;
 			fieldArea.UiProcessNotAvailable = true;
 			fieldArea.UiValidationArray.add(fieldsManager.ValidatorArea);			
 			fieldArea.UiShowWhenValueNotSet = strResourceValueNotAvailable;
 			fieldsManager.addFieldDefinition(Fields.kRailingsAreaVerticalProjection, fieldArea);
 
 			BrxFieldDefinitionDataDouble fieldHeight = new BrxFieldDefinitionDataDouble();
-			fieldHeight.Name.set("FieldHeight", true, Modules.kBBWall, Culture.kDefault);
+			fieldHeight.Name.set("FieldHeight", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldHeight.UiGroupData = fieldGroupDefinition;
 			fieldHeight.UiIndex = 8;
 			fieldHeight.DataIndex = (int) EFields.kHeight;
@@ -517,19 +517,19 @@ namespace Jalranix.BrxData
 			fieldHeight.UiProcessCanBeOverriden = true;
 			fieldHeight.UiReadOnly = true;
 			fieldHeight.UiProcessReadOnly = true;
-			fieldHeight.UiUnits = Units.kMeters;
+			fieldHeight.UiUnits = Units.kLength;
 			fieldHeight.UiProcessNotAvailable = true;
 			fieldHeight.UiValidationArray.add(fieldsManager.ValidatorLength);
 			fieldHeight.UiShowWhenValueNotSet = strResourceValueNotAvailable;
 			fieldsManager.addFieldDefinition(Fields.kRailingsHeight, fieldHeight);
 			
 			BrxFieldDefinitionDataDouble fieldLength = new BrxFieldDefinitionDataDouble();
-			fieldLength.Name.set("FieldLength", true, Modules.kBBWall, Culture.kDefault);
+			fieldLength.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldLength.UiGroupData = fieldGroupDefinition;
 			fieldLength.UiIndex = 10;
 			fieldLength.DataIndex = (int) EFields.kLength;
 			fieldLength.UiEditable = true;
-			fieldLength.UiUnits = Units.kMeters;
+			fieldLength.UiUnits = Units.kLength;
 			fieldLength.UiProcessModified = true;
 			fieldLength.UiCanBeOverriden = true;
 			fieldLength.UiProcessCanBeOverriden = true;
@@ -541,7 +541,7 @@ namespace Jalranix.BrxData
 			fieldsManager.addFieldDefinition(Fields.kRailingsLength, fieldLength);
             
 			BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean();
-			fieldIgnore.Name.set("FieldIgnore", true, Modules.kBBWall, Culture.kDefault);
+			fieldIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldIgnore.UiGroupData = fieldGroupDefinition;
 			fieldIgnore.UiIndex = 13;
 			fieldIgnore.DataIndex = (int) EFields.kIgnore;
@@ -562,31 +562,31 @@ namespace Jalranix.BrxData
 			fieldGroupDefinition.IgnoreFieldDefinitionData = fieldIgnore;
 
 			BrxFieldDefinitionDataIntegerArray fieldQuantityId = new BrxFieldDefinitionDataIntegerArray();
-			fieldQuantityId.Name.set("FieldQuantityId", true, Modules.kBBWall, Culture.kDefault);
+			fieldQuantityId.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldQuantityId.UiGroupData = fieldGroupDefinition;
 			fieldQuantityId.UiIndex = 11;
 			fieldQuantityId.DataIndex = (int) EFields.kQuantityId;
 			fieldQuantityId.UiEditable = true;
 			fieldQuantityId.Sorted = true;
 			BrxStringResource strResourceValueNotAvailableQIDs = new BrxStringResource();
-			strResourceValueNotAvailableQIDs.set("StrValueNotAvailable", true, Modules.kBBWall, Culture.kDefault);
+			strResourceValueNotAvailableQIDs.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldQuantityId.UiShowWhenValueNotSet = strResourceValueNotAvailableQIDs;
 			fieldsManager.addFieldDefinition(Fields.kRailingsQuantityId, fieldQuantityId);
 			            
 			BrxFieldDefinitionDataIntegerArray fieldHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
-			fieldHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBBWall, Culture.kDefault);
+			fieldHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldHostQuantityId.UiGroupData = fieldGroupDefinition;
 			fieldHostQuantityId.UiIndex = 14;
 			fieldHostQuantityId.DataIndex = (int) EFields.kHostQuantityId;
 			fieldHostQuantityId.UiEditable = true;
 			fieldHostQuantityId.Sorted = true;
 			BrxStringResource strResourceValueNotAvailableHQIDs = new BrxStringResource();
-			strResourceValueNotAvailableHQIDs.set("StrValueNotAvailable", true, Modules.kBBWall, Culture.kDefault);
+			strResourceValueNotAvailableHQIDs.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldHostQuantityId.UiShowWhenValueNotSet = strResourceValueNotAvailableHQIDs;
 			fieldsManager.addFieldDefinition(Fields.kRailingsHostQuantityId, fieldHostQuantityId);
 
 			BrxFieldDefinitionDataInteger fieldElementCount = new BrxFieldDefinitionDataInteger();
-			fieldElementCount.Name.set("FieldElementCount", true, Modules.kBBWall, Culture.kDefault);
+			fieldElementCount.Name.set("FieldElementCount", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldElementCount.UiGroupData = fieldGroupDefinition;
 			fieldElementCount.UiIndex = 3;
 			fieldElementCount.DataIndex = (int) EFields.kElementCount;

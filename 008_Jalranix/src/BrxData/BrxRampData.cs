@@ -96,7 +96,7 @@ namespace Jalranix.BrxData
       // When the component counts differ, the base result is returned as is, so two ramps with
       // equal base fields but different counts can still compare as 0.
       if (BrxUtilDb.compare(comps.size(), otherComponents.size()) !=
-          CompareStatus.kEqualTo)
+          CompareStatus.kEquals)
         return res;
 
 
@@ -126,7 +126,7 @@ namespace Jalranix.BrxData
     {
       BrxRampData ramp;
 
-      if (NewDataType.kFactoryNew == newDataType)
+      if (NewDataType.kNewInstance == newDataType)
       {
         // Create a new object.
         return new BrxRampData();
@@ -205,11 +205,11 @@ namespace Jalranix.BrxData
     public override ResultStatus createProperties(BrxPropertiesContext context)
     {
       if (context == null)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
       if (context.Properties == null)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
       if (context.Properties.DataGridView == null)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       ResultStatus res = createContextMenu(context,
                                            false, // createDataDisplayOverrideMenu
@@ -219,11 +219,11 @@ namespace Jalranix.BrxData
                                            true,  // createIsolateMenu
                                            true,  // createOpenMenu
                                            true); // createSelectMenu
-      if (res != ResultStatus.kSucceeded)
+      if (res != ResultStatus.kOk)
         return res;
 
       res = base.createProperties(context);
-      if (res != ResultStatus.kSucceeded)
+      if (res != ResultStatus.kOk)
         return res;
 
       // Component Count
@@ -262,28 +262,28 @@ namespace Jalranix.BrxData
     {
       ResultStatus res = base.onPropertyModified(propertyModified, context);
 
-      if (res != ResultStatus.kSucceeded)
+      if (res != ResultStatus.kOk)
         return res;
 
       if (null == propertyModified)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
       if (null == propertyModified.Parent)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       BrxPropertyArrayArray parent = propertyModified.Parent.Parent;
       if (parent == null)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       if (parent.DataGridView == null)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
       if (propertyModified.Value == null)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
       if (propertyModified.Value.ValueCurrent == null)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       _ = parent.CurrentData;
 
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Footprint mode draws hash lines for each stored face. Component modes highlight the
@@ -295,7 +295,7 @@ namespace Jalranix.BrxData
       BrxHighlightContext brxHighlightContext = obj as BrxHighlightContext;
 
       if (null == brxHighlightContext)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       if (brxHighlightContext.HighlightElements)
       {
@@ -364,7 +364,7 @@ namespace Jalranix.BrxData
       // Base Class.
       base.highlight(obj);
 
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     #endregion
 
@@ -384,27 +384,27 @@ namespace Jalranix.BrxData
       Jalranix.CyvivikData.CyvivikQuantityConfigurationData config = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
       // All fields are added under the imperial standard. registerFields is called after
       // registerData so that the field definitions exist when this ramp is registered.
-      config.addField(BuildingBookStandard.kImperial,
+      config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampSlope);
-      config.addField(BuildingBookStandard.kImperial,
+      config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampComponents);
-      config.addField(BuildingBookStandard.kImperial,
+      config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampHeight);
-      config.addField(BuildingBookStandard.kImperial,
+      config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampLength);
-      config.addField(BuildingBookStandard.kImperial,
+      config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampWidth);
-      config.addField(BuildingBookStandard.kImperial,
+      config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampIgnore);
-      config.addField(BuildingBookStandard.kImperial,
+      config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampMark);
-      config.addField(BuildingBookStandard.kImperial,
+      config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampHostQuantityId);
-      config.addField(BuildingBookStandard.kImperial,
+      config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampFootprintArea);
-      config.addField(BuildingBookStandard.kImperial,
+      config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampThickness);
-      config.addField(BuildingBookStandard.kImperial,
+      config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampMultistoryTopLevel);
 
       // This call registers the listed fields with the base data, using the configuration built
@@ -420,7 +420,7 @@ namespace Jalranix.BrxData
     {
       BrxFieldsManager stdManager = BrxFieldsManager.instance();
       BrxStringResource StrValueNotAvailable = new BrxStringResource();
-      StrValueNotAvailable.set("StrValueNotAvailable", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      StrValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 
       // Field group definition.
       BrxFieldDefinitionGroupData fieldGroupDefRamp = new BrxFieldDefinitionGroupData();
@@ -431,7 +431,7 @@ namespace Jalranix.BrxData
 
       // Element
       BrxFieldDefinitionDataString fieldDefAssemblyName = new BrxFieldDefinitionDataString();
-      fieldDefAssemblyName.Name.set("FieldElement", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      fieldDefAssemblyName.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kNeutral);
       fieldDefAssemblyName.UiGroupData = fieldGroupDefRamp;
       fieldDefAssemblyName.UiIndex = 2;
       fieldDefAssemblyName.DataIndex = (int)EFields.kName;
@@ -446,7 +446,7 @@ namespace Jalranix.BrxData
 
       // Subcomponent array
       BrxFieldDefinitionQuantityDataArray fieldDefRampEdges = new BrxFieldDefinitionQuantityDataArray();
-      fieldDefRampEdges.Name.set("FieldComponents", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      fieldDefRampEdges.Name.set("FieldComponents", true, Modules.kBuildingBookInternational, Culture.kNeutral);
       fieldDefRampEdges.UiGroupData = fieldGroupDefRamp;
       fieldDefRampEdges.DataIndex = (int)EFields.kComponents;
       fieldDefRampEdges.UiEditable = true;
@@ -457,7 +457,7 @@ namespace Jalranix.BrxData
 
       // Footprint area.
       BrxFieldDefinitionDataDouble fieldDefFootprintArea = new BrxFieldDefinitionDataDouble();
-      fieldDefFootprintArea.Name.set("FieldFootprintArea", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      fieldDefFootprintArea.Name.set("FieldFootprintArea", true, Modules.kBuildingBookInternational, Culture.kNeutral);
       fieldDefFootprintArea.UiGroupData = fieldGroupDefRamp;
       fieldDefFootprintArea.UiIndex = 7;
       fieldDefFootprintArea.DataIndex = (int)EFields.kFootprintArea;
@@ -473,7 +473,7 @@ namespace Jalranix.BrxData
 
       // Height.
       BrxFieldDefinitionDataDouble fieldDefRampHeight = new BrxFieldDefinitionDataDouble();
-      fieldDefRampHeight.Name.set("FieldHeight", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      fieldDefRampHeight.Name.set("FieldHeight", true, Modules.kBuildingBookInternational, Culture.kNeutral);
       fieldDefRampHeight.UiGroupData = fieldGroupDefRamp;
       fieldDefRampHeight.UiIndex = 8;
       fieldDefRampHeight.DataIndex = (int)EFields.kHeight;
@@ -489,7 +489,7 @@ namespace Jalranix.BrxData
 
       // Width
       BrxFieldDefinitionDataDouble fieldDefWidth = new BrxFieldDefinitionDataDouble();
-      fieldDefWidth.Name.set("FieldWidth", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      fieldDefWidth.Name.set("FieldWidth", true, Modules.kBuildingBookInternational, Culture.kNeutral);
       fieldDefWidth.UiGroupData = fieldGroupDefRamp;
       fieldDefWidth.UiIndex = 9;
       fieldDefWidth.DataIndex = (int)EFields.kWidth;
@@ -505,7 +505,7 @@ namespace Jalranix.BrxData
 
       // Length.
       BrxFieldDefinitionDataDouble fieldDefLength = new BrxFieldDefinitionDataDouble();
-      fieldDefLength.Name.set("FieldLength", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      fieldDefLength.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kNeutral);
       fieldDefLength.UiGroupData = fieldGroupDefRamp;
       fieldDefLength.UiIndex = 10;
       fieldDefLength.DataIndex = (int)EFields.kLength;
@@ -524,7 +524,7 @@ namespace Jalranix.BrxData
 
       // Thickness
       BrxFieldDefinitionDataDouble fieldDefThickness = new BrxFieldDefinitionDataDouble();
-      fieldDefThickness.Name.set("FieldThickness", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      fieldDefThickness.Name.set("FieldThickness", true, Modules.kBuildingBookInternational, Culture.kNeutral);
       fieldDefThickness.UiGroupData = fieldGroupDefRamp;
       fieldDefThickness.UiIndex = 11;
       fieldDefThickness.DataIndex = (int)EFields.kThickness;
@@ -541,7 +541,7 @@ namespace Jalranix.BrxData
 
       // Ignore field
       BrxFieldDefinitionDataBoolean fieldDefIgnore = new BrxFieldDefinitionDataBoolean();
-      fieldDefIgnore.Name.set("FieldIgnore", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      fieldDefIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kNeutral);
       fieldDefIgnore.UiGroupData = fieldGroupDefRamp;
       fieldDefIgnore.UiIndex = 15;
       fieldDefIgnore.DataIndex = (int)EFields.kIgnore;
@@ -560,7 +560,7 @@ namespace Jalranix.BrxData
 
       // Quantity Id
       BrxFieldDefinitionDataIntegerArray fieldDefIdsEdgesSketch = new BrxFieldDefinitionDataIntegerArray();
-      fieldDefIdsEdgesSketch.Name.set("FieldQuantityId", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      fieldDefIdsEdgesSketch.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
       fieldDefIdsEdgesSketch.UiGroupData = fieldGroupDefRamp;
       fieldDefIdsEdgesSketch.UiIndex = 12;
       fieldDefIdsEdgesSketch.DataIndex = (int)EFields.kQuantityId;
@@ -571,14 +571,14 @@ namespace Jalranix.BrxData
       var strValueNotAvailable = new BrxStringResource();
       strValueNotAvailable.set("StrValueNotAvailable",
                                         true,
-                                        Modules.kModulesInt,
-                                        Culture.kCultureEnglish);
+                                        Modules.kBuildingBookInternational,
+                                        Culture.kNeutral);
       fieldDefIdsEdgesSketch.UiShowWhenValueNotSet = strValueNotAvailable;
       stdManager.addFieldDefinition(Fields.kRampQuantityId, fieldDefIdsEdgesSketch);
 
       // Host Quantity Id
       BrxFieldDefinitionDataIntegerArray fieldDefIdsRampHost = new BrxFieldDefinitionDataIntegerArray();
-      fieldDefIdsRampHost.Name.set("FieldHostQuantityId", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      fieldDefIdsRampHost.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kNeutral);
       fieldDefIdsRampHost.UiGroupData = fieldGroupDefRamp;
       fieldDefIdsRampHost.UiIndex = 16;
       fieldDefIdsRampHost.DataIndex = (int)EFields.kHostQuantityId;
@@ -588,19 +588,19 @@ namespace Jalranix.BrxData
       var strValueNotAvailableHostQuantity = new BrxStringResource();
       strValueNotAvailableHostQuantity.set("StrValueNotAvailable",
                                         true,
-                                        Modules.kModulesInt,
-                                        Culture.kCultureEnglish);
+                                        Modules.kBuildingBookInternational,
+                                        Culture.kNeutral);
       fieldDefIdsRampHost.UiShowWhenValueNotSet = strValueNotAvailableHostQuantity;
       stdManager.addFieldDefinition(Fields.kRampHostQuantityId, fieldDefIdsRampHost);
 
       var strValueNone = new BrxStringResource();
       strValueNone.set("StrValueNone",
                                         true,
-                                        Modules.kModulesInt,
-                                        Culture.kCultureEnglish);
+                                        Modules.kBuildingBookInternational,
+                                        Culture.kNeutral);
       // Multistory Top Level
       BrxFieldDefinitionDataElementId fieldDefMultistoryTopLevel = new BrxFieldDefinitionDataElementId();
-      fieldDefMultistoryTopLevel.Name.set("FieldMultistoryTopLevel", true, Modules.kModulesInt, Culture.kCultureEnglish);
+      fieldDefMultistoryTopLevel.Name.set("FieldMultistoryTopLevel", true, Modules.kBuildingBookInternational, Culture.kNeutral);
       fieldDefMultistoryTopLevel.UiGroupData = fieldGroupDefRamp;
       fieldDefMultistoryTopLevel.UiIndex = 14;
       fieldDefMultistoryTopLevel.DataIndex = (int)EFields.kMultistoryTopLevel;
@@ -635,7 +635,7 @@ namespace Jalranix.BrxData
         }
 
         context.ExtraData = mcAttributesHandle;
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
       }
 
       return base.process(processType, context);
@@ -681,7 +681,7 @@ namespace Jalranix.BrxData
         return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
       }
 
-      return ResultStatus.kFieldNotFound;
+      return ResultStatus.kNotFound;
     }
     /// <summary>
     /// Only the quantity array index maps to the ramp components; any other index gives
@@ -695,7 +695,7 @@ namespace Jalranix.BrxData
         return base.getFieldValueExt((int)EFields.kComponents, ref arr);
       }
 
-      return ResultStatus.kFieldNotFound;
+      return ResultStatus.kNotFound;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex,
       ref BrxIntArray intArray)
@@ -711,7 +711,7 @@ namespace Jalranix.BrxData
         return base.getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
       }
 
-      return ResultStatus.kFieldNotFound;
+      return ResultStatus.kNotFound;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex,
       ref double dValue)
@@ -721,7 +721,7 @@ namespace Jalranix.BrxData
       {
         return base.getFieldValueExt((int)EFields.kFootprintArea, ref dValue);
       }
-      return ResultStatus.kFieldNotFound;
+      return ResultStatus.kNotFound;
     }
     /// <summary>
     /// When the element type changed, success is returned without updating or recalculating, so old
@@ -733,24 +733,24 @@ namespace Jalranix.BrxData
       BrxRampData oldRamp = oldData as BrxRampData;
 
       if (oldRamp == null)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       if (mElementTypeId.CompareTo(oldRamp.mElementTypeId) != 0)
       {
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
       }
 
       // The base update runs before the multi-edit recalculation, so the recalculation works on
       // the updated fields. The result of the base update is ignored.
       base.update(oldData, context);
       process(ProcessType.kMultiEditRecalculate, null);
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public override ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
     {
       if (context == null)
       {
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
       }
       // FieldComponentCount.
       BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context,
@@ -787,7 +787,7 @@ namespace Jalranix.BrxData
       if (!string.IsNullOrWhiteSpace(family))
         return family;
 
-      BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModulesInt);
+      BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
       if (resourceManager == null)
         return "";
 
@@ -807,7 +807,7 @@ namespace Jalranix.BrxData
       if (ramp == null)
         return null;
 
-      return ramp.createNew(NewDataType.kFromDataBase) as BrxRampData;
+      return ramp.createNew(NewDataType.kNewCompleteData) as BrxRampData;
     }
     /// <summary>
     /// The name is taken from the first element of the subcomponent. A null subcomponent, a missing

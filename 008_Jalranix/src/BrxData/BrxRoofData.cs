@@ -59,55 +59,55 @@ namespace Jalranix.BrxData
             // returns the base result.
             base.getFieldValue(2, ref value);
             roofData.getFieldValue(2, ref otherValue);
-            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.kEquals)
             {
                 return result;
             }
             base.getFieldValue(3, ref value);
             roofData.getFieldValue(3, ref otherValue);
-            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.kEquals)
             {
                 return result;
             }
             base.getFieldValue(4, ref value);
             roofData.getFieldValue(4, ref otherValue);
-            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.kEquals)
             {
                 return result;
             }
             base.getFieldValue(8, ref value);
             roofData.getFieldValue(8, ref otherValue);
-            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.kEquals)
             {
                 return result;
             }
             base.getFieldValue(9, ref value);
             roofData.getFieldValue(9, ref otherValue);
-            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.kEquals)
             {
                 return result;
             }
             base.getFieldValue(10, ref value);
             roofData.getFieldValue(10, ref otherValue);
-            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.kEquals)
             {
                 return result;
             }
             base.getFieldValue(11, ref value);
             roofData.getFieldValue(11, ref otherValue);
-            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.kEquals)
             {
                 return result;
             }
             base.getFieldValue(12, ref value);
             roofData.getFieldValue(12, ref otherValue);
-            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.kEquals)
             {
                 return result;
             }
             base.getFieldValue(13, ref value);
             roofData.getFieldValue(13, ref otherValue);
-            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(value, otherValue) != CompareStatus.kEquals)
             {
                 return result;
             }
@@ -129,7 +129,7 @@ namespace Jalranix.BrxData
             }
             // Layers are compared by position, so two roofs with the same layers in a different
             // order count as different.
-            if (BrxUtilDb.compare(layers.size(), otherLayers.size()) != CompareStatus.Equal)
+            if (BrxUtilDb.compare(layers.size(), otherLayers.size()) != CompareStatus.kEquals)
             {
                 return result;
             }
@@ -168,7 +168,7 @@ namespace Jalranix.BrxData
         {
             BrxRoofData data;
             BrxIData dataObj = null;
-            if (newDataType == NewDataType.Default)
+            if (newDataType == NewDataType.kNewInstance)
             {
                 return new BrxRoofData();
             }
@@ -239,23 +239,23 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             if (context.Properties == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             if (context.Properties.DataGridView == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             ResultStatus status = this.createContextMenu(context, false, false, true, true, true, true, true);
-            if (status != ResultStatus.Succeeded)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
             status = base.createProperties(context);
-            if (status != ResultStatus.Succeeded)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
@@ -276,41 +276,41 @@ namespace Jalranix.BrxData
             BrxPropertyArrayArray parent;
             BrxRoofLayerData currentData;
             ResultStatus status = base.onPropertyModified(propertyModified, context);
-            if (status != ResultStatus.Succeeded)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
             if (propertyModified == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             if (propertyModified.Parent == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             // The edited property must sit two levels deep (property, then array, then array of
             // arrays); otherwise the edit is rejected.
             if ((parent = propertyModified.Parent.Parent) == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             if (parent.DataGridView == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             if (propertyModified.Value == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             if (propertyModified.Value.ValueCurrent == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             if ((currentData = parent.CurrentData as BrxRoofLayerData) != null)
             {
                 return currentData.onPropertyModified(propertyModified, context);
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus setDataToDialog(BrxPropertiesContext context)
@@ -324,7 +324,7 @@ namespace Jalranix.BrxData
                 this.addInvisiblePropertiesToDialog("FieldGroupBbiRoof", context, data);
             }
             ResultStatus status = base.setDataToDialog(context);
-            if (status != ResultStatus.Succeeded)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
@@ -332,17 +332,17 @@ namespace Jalranix.BrxData
             {
                 if (context.Properties == null)
                 {
-                    return ResultStatus.InvalidData;
+                    return ResultStatus.kInvalidData;
                 }
                 // The user-culture and default resource managers must both be available before the
                 // grid is filled.
-                if (BrxResourceManagerProvider.getResourceManager(Modules.BIW, Culture.User) == null)
+                if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational, Culture.kInvalid) == null)
                 {
-                    return ResultStatus.InvalidData;
+                    return ResultStatus.kInvalidData;
                 }
-                if ((resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BIW)) == null)
+                if ((resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational)) == null)
                 {
-                    return ResultStatus.InvalidData;
+                    return ResultStatus.kInvalidData;
                 }
                 if ((group = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiRoof")) != null)
                 {
@@ -353,7 +353,7 @@ namespace Jalranix.BrxData
                         base.getFieldValue(1, ref array);
                         if (array == null)
                         {
-                            return ResultStatus.InvalidData;
+                            return ResultStatus.kInvalidData;
                         }
                         status = parameters.setStringValue("", true, true, true);
                         int count = array.size();
@@ -385,7 +385,7 @@ namespace Jalranix.BrxData
             data = null;
             if ((context = obj as BrxHighlightContext) == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             // In counting mode a roof adds at most one to the total, and only when the chosen edge
             // has grid lines. Layer-based methods delegate to the layers instead.
@@ -431,7 +431,7 @@ namespace Jalranix.BrxData
                     base.getFieldValue(1, ref array);
                     context.highlightQuantityDataArray(array, false, false);
                 }
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
             if (context.HighlightElements)
             {
@@ -515,7 +515,7 @@ namespace Jalranix.BrxData
                     {
                         context.ElementToIsolateIds.add(mainId);
                         data = null;
-                        if ((BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(this.mElementId.ElementId, ref data) == ResultStatus.Succeeded) && (data != null))
+                        if ((BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(this.mElementId.ElementId, ref data) == ResultStatus.kOk) && (data != null))
                         {
                             if (data.ElementId != null)
                             {
@@ -534,7 +534,7 @@ namespace Jalranix.BrxData
                     }
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -609,23 +609,23 @@ namespace Jalranix.BrxData
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configurationData != null)
                 {
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_NAME);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_LAYERS);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_FILTER_VALUE_1);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_FILTER_VALUE_2);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_FILTER_VALUE_3);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_FILTER_VALUE_4);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_QUANTITY_ID);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_HOST_QUANTITY_ID);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_RIDGE_HEIGHT);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_GABLE_LENGTH);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_EAVE_LENGTH);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_RIDGE_LENGTH);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_HIP_RAFTER_LENGTH);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_VALLEY_LENGTH);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_SLOPE);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_OVERHANG);
-                    configurationData.addField(BuildingBookStandard.US_EN, Fields.ROOF_GABLE_OVERHANG);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_NAME);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_LAYERS);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_1);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_2);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_3);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_4);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_QUANTITY_ID);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_HOST_QUANTITY_ID);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_RIDGE_HEIGHT);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_GABLE_LENGTH);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_EAVE_LENGTH);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_RIDGE_LENGTH);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_HIP_RAFTER_LENGTH);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_VALLEY_LENGTH);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_SLOPE);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_OVERHANG);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_GABLE_OVERHANG);
                 }
                 this.registerData(registerContextData, configurationData);
                 registerFields();
@@ -642,7 +642,7 @@ namespace Jalranix.BrxData
             {
                 return null;
             }
-            return (data.createNew(NewDataType.ForCopyFrom) as BrxRoofData);
+            return (data.createNew(NewDataType.kNewCompleteData) as BrxRoofData);
         }
 
         public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
@@ -663,7 +663,7 @@ namespace Jalranix.BrxData
                 base.getFieldValue(1, ref array);
                 if (array == null)
                 {
-                    return ResultStatus.InvalidData;
+                    return ResultStatus.kInvalidData;
                 }
                 // Ids at or above this threshold count as high Ids; for them an empty layer list
                 // must not reset the stored surfaces to zero.
@@ -730,10 +730,10 @@ namespace Jalranix.BrxData
                     if (BrxUtil.isElementInPlaceVoid(ElementId.getElement()))
                     {
                         context.IntValue = 0;
-                        return ResultStatus.Succeeded;
+                        return ResultStatus.kOk;
                     }
                     context.IntValue = 1;
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
                 }
                 if (processType == ProcessType.GetFormatExData)
                 {
@@ -759,14 +759,14 @@ namespace Jalranix.BrxData
                 {
                     if (context == null)
                     {
-                        return ResultStatus.InvalidData;
+                        return ResultStatus.kInvalidData;
                     }
                     // The caller supplies the array that collects the element ids of every layer
                     // subarea.
                     BrxElementIdArray extraData = context.ExtraData as BrxElementIdArray;
                     if (extraData == null)
                     {
-                        return ResultStatus.InvalidData;
+                        return ResultStatus.kInvalidData;
                     }
                     array = null;
                     base.getFieldValue(1, ref array);
@@ -802,7 +802,7 @@ namespace Jalranix.BrxData
                     return base.process(processType, context);
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -812,29 +812,29 @@ namespace Jalranix.BrxData
         public static ResultStatus registerFields()
         {
             BrxFieldDefinitionGroupData definition;
-            ResultStatus status = ResultStatus.Succeeded;
+            ResultStatus status = ResultStatus.kOk;
             BrxFieldsManager manager = BrxFieldsManager.instance();
             BrxStringResource resource = new BrxStringResource();
             if (resource == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             // Shown in place of an unset value for every field that uses this resource.
-            resource.set("StrValueNotAvailable", true, Modules.BIW, Culture.User);
+            resource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             if (manager == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             if ((definition = new BrxFieldDefinitionGroupData()) != null)
             {
-                definition.Name.set("FieldGroupBbiRoof", false, Modules.None, Culture.Neutral);
+                definition.Name.set("FieldGroupBbiRoof", false, Modules.kNone, Culture.kNeutral);
                 definition.Index = 0;
                 definition.TreeLevels = 0;
                 status = manager.addFieldDefinitionGroup(FieldGroups.GROUP_ROOF, DataType.BuildingBook_Roof, definition);
                 BrxFieldDefinitionDataString dataDef = new BrxFieldDefinitionDataString();
                 if (dataDef != null)
                 {
-                    dataDef.Name.set("FieldElement", true, Modules.BIW, Culture.User);
+                    dataDef.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     dataDef.UiGroupData = definition;
                     dataDef.UiIndex = 0;
                     dataDef.DataIndex = 0;
@@ -850,7 +850,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionQuantityDataArray layersDefinition = new BrxFieldDefinitionQuantityDataArray();
                 if (layersDefinition != null)
                 {
-                    layersDefinition.Name.set("FieldLayers", true, Modules.BIW, Culture.User);
+                    layersDefinition.Name.set("FieldLayers", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     layersDefinition.UiGroupData = definition;
                     layersDefinition.UiIndex = 1;
                     layersDefinition.DataIndex = 1;
@@ -863,7 +863,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble ridgeHeightDefinition = new BrxFieldDefinitionDataDouble();
                 if (ridgeHeightDefinition != null)
                 {
-                    ridgeHeightDefinition.Name.set("FieldRidgeHeight", true, Modules.BIW, Culture.User);
+                    ridgeHeightDefinition.Name.set("FieldRidgeHeight", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     ridgeHeightDefinition.UiGroupData = definition;
                     ridgeHeightDefinition.UiIndex = 9;
                     // UiIndex and DataIndex differ: DataIndex addresses the stored field
@@ -877,7 +877,7 @@ namespace Jalranix.BrxData
                     ridgeHeightDefinition.UiProcessCanBeOverriden = true;
                     ridgeHeightDefinition.UiReadOnly = true;
                     ridgeHeightDefinition.UiProcessReadOnly = true;
-                    ridgeHeightDefinition.UiUnits = Units.Length;
+                    ridgeHeightDefinition.UiUnits = Units.kLength;
                     ridgeHeightDefinition.UiProcessNotAvailable = true;
                     ridgeHeightDefinition.UiShowWhenValueNotSet = resource;
                     ridgeHeightDefinition.UiValidationArray.add(manager.ValidatorLength);
@@ -886,7 +886,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble gableLengthDefinition = new BrxFieldDefinitionDataDouble();
                 if (gableLengthDefinition != null)
                 {
-                    gableLengthDefinition.Name.set("FieldGableLength", true, Modules.BIW, Culture.User);
+                    gableLengthDefinition.Name.set("FieldGableLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     gableLengthDefinition.UiGroupData = definition;
                     gableLengthDefinition.UiIndex = 10;
                     gableLengthDefinition.DataIndex = 9;
@@ -896,7 +896,7 @@ namespace Jalranix.BrxData
                     gableLengthDefinition.UiProcessCanBeOverriden = true;
                     gableLengthDefinition.UiReadOnly = true;
                     gableLengthDefinition.UiProcessReadOnly = true;
-                    gableLengthDefinition.UiUnits = Units.Length;
+                    gableLengthDefinition.UiUnits = Units.kLength;
                     gableLengthDefinition.UiProcessNotAvailable = true;
                     gableLengthDefinition.UiShowWhenValueNotSet = resource;
                     gableLengthDefinition.UiValidationArray.add(manager.ValidatorLength);
@@ -905,7 +905,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble eaveLengthDefinition = new BrxFieldDefinitionDataDouble();
                 if (eaveLengthDefinition != null)
                 {
-                    eaveLengthDefinition.Name.set("FieldEaveLength", true, Modules.BIW, Culture.User);
+                    eaveLengthDefinition.Name.set("FieldEaveLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     eaveLengthDefinition.UiGroupData = definition;
                     eaveLengthDefinition.UiIndex = 11;
                     eaveLengthDefinition.DataIndex = 10;
@@ -915,7 +915,7 @@ namespace Jalranix.BrxData
                     eaveLengthDefinition.UiProcessCanBeOverriden = true;
                     eaveLengthDefinition.UiReadOnly = true;
                     eaveLengthDefinition.UiProcessReadOnly = true;
-                    eaveLengthDefinition.UiUnits = Units.Length;
+                    eaveLengthDefinition.UiUnits = Units.kLength;
                     eaveLengthDefinition.UiProcessNotAvailable = true;
                     eaveLengthDefinition.UiShowWhenValueNotSet = resource;
                     eaveLengthDefinition.UiValidationArray.add(manager.ValidatorLength);
@@ -924,7 +924,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble ridgeLengthDefinition = new BrxFieldDefinitionDataDouble();
                 if (ridgeLengthDefinition != null)
                 {
-                    ridgeLengthDefinition.Name.set("FieldRidgeLength", true, Modules.BIW, Culture.User);
+                    ridgeLengthDefinition.Name.set("FieldRidgeLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     ridgeLengthDefinition.UiGroupData = definition;
                     ridgeLengthDefinition.UiIndex = 12;
                     ridgeLengthDefinition.DataIndex = 11;
@@ -934,7 +934,7 @@ namespace Jalranix.BrxData
                     ridgeLengthDefinition.UiProcessCanBeOverriden = true;
                     ridgeLengthDefinition.UiReadOnly = true;
                     ridgeLengthDefinition.UiProcessReadOnly = true;
-                    ridgeLengthDefinition.UiUnits = Units.Length;
+                    ridgeLengthDefinition.UiUnits = Units.kLength;
                     ridgeLengthDefinition.UiProcessNotAvailable = true;
                     ridgeLengthDefinition.UiShowWhenValueNotSet = resource;
                     ridgeLengthDefinition.UiValidationArray.add(manager.ValidatorLength);
@@ -943,7 +943,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble hipRafterLengthDefinition = new BrxFieldDefinitionDataDouble();
                 if (hipRafterLengthDefinition != null)
                 {
-                    hipRafterLengthDefinition.Name.set("FieldHipRafterLength", true, Modules.BIW, Culture.User);
+                    hipRafterLengthDefinition.Name.set("FieldHipRafterLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     hipRafterLengthDefinition.UiGroupData = definition;
                     hipRafterLengthDefinition.UiIndex = 13;
                     hipRafterLengthDefinition.DataIndex = 12;
@@ -953,7 +953,7 @@ namespace Jalranix.BrxData
                     hipRafterLengthDefinition.UiProcessCanBeOverriden = true;
                     hipRafterLengthDefinition.UiReadOnly = true;
                     hipRafterLengthDefinition.UiProcessReadOnly = true;
-                    hipRafterLengthDefinition.UiUnits = Units.Length;
+                    hipRafterLengthDefinition.UiUnits = Units.kLength;
                     hipRafterLengthDefinition.UiProcessNotAvailable = true;
                     hipRafterLengthDefinition.UiShowWhenValueNotSet = resource;
                     hipRafterLengthDefinition.UiValidationArray.add(manager.ValidatorLength);
@@ -962,7 +962,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble valleyLengthDefinition = new BrxFieldDefinitionDataDouble();
                 if (valleyLengthDefinition != null)
                 {
-                    valleyLengthDefinition.Name.set("FieldValleyLength", true, Modules.BIW, Culture.User);
+                    valleyLengthDefinition.Name.set("FieldValleyLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     valleyLengthDefinition.UiGroupData = definition;
                     valleyLengthDefinition.UiIndex = 14;
                     valleyLengthDefinition.DataIndex = 13;
@@ -972,7 +972,7 @@ namespace Jalranix.BrxData
                     valleyLengthDefinition.UiProcessCanBeOverriden = true;
                     valleyLengthDefinition.UiReadOnly = true;
                     valleyLengthDefinition.UiProcessReadOnly = true;
-                    valleyLengthDefinition.UiUnits = Units.Length;
+                    valleyLengthDefinition.UiUnits = Units.kLength;
                     valleyLengthDefinition.UiProcessNotAvailable = true;
                     valleyLengthDefinition.UiShowWhenValueNotSet = resource;
                     valleyLengthDefinition.UiValidationArray.add(manager.ValidatorLength);
@@ -981,7 +981,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataIntegerArray quantityIdDefinition = new BrxFieldDefinitionDataIntegerArray();
                 if (quantityIdDefinition != null)
                 {
-                    quantityIdDefinition.Name.set("FieldQuantityId", true, Modules.BIW, Culture.User);
+                    quantityIdDefinition.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     quantityIdDefinition.UiGroupData = definition;
                     quantityIdDefinition.UiIndex = 15;
                     // DataIndex 6 and 7 are the quantity-id and host quantity-id fields. UiIndex
@@ -995,7 +995,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataIntegerArray hostQuantityIdDefinition = new BrxFieldDefinitionDataIntegerArray();
                 if (hostQuantityIdDefinition != null)
                 {
-                    hostQuantityIdDefinition.Name.set("FieldHostQuantityId", true, Modules.BIW, Culture.User);
+                    hostQuantityIdDefinition.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     hostQuantityIdDefinition.UiGroupData = definition;
                     hostQuantityIdDefinition.UiIndex = 0x12;
                     hostQuantityIdDefinition.DataIndex = 7;
@@ -1006,11 +1006,11 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDoubleArray slopeDefinition = new BrxFieldDefinitionDataDoubleArray();
                 if (slopeDefinition != null)
                 {
-                    slopeDefinition.Name.set("FieldSlope", true, Modules.BIW, Culture.User);
+                    slopeDefinition.Name.set("FieldSlope", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     // Slope and the two overhang arrays sit at UiIndex 50 to 52, after the other
                     // columns, and are hidden until shown.
                     slopeDefinition.DataIndex = 14;
-                    slopeDefinition.UiUnits = Units.Angle;
+                    slopeDefinition.UiUnits = Units.kAngle;
                     slopeDefinition.Sorted = true;
                     slopeDefinition.UiIndex = 50;
                     slopeDefinition.UiEditable = true;
@@ -1027,9 +1027,9 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDoubleArray overhangDefinition = new BrxFieldDefinitionDataDoubleArray();
                 if (overhangDefinition != null)
                 {
-                    overhangDefinition.Name.set("FieldOverhang", true, Modules.BIW, Culture.User);
+                    overhangDefinition.Name.set("FieldOverhang", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     overhangDefinition.DataIndex = 15;
-                    overhangDefinition.UiUnits = Units.Length;
+                    overhangDefinition.UiUnits = Units.kLength;
                     overhangDefinition.UiIndex = 0x33;
                     overhangDefinition.UiEditable = true;
                     overhangDefinition.UIVisibleByDefault = false;
@@ -1046,9 +1046,9 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDoubleArray gableOverhangDefinition = new BrxFieldDefinitionDataDoubleArray();
                 if (gableOverhangDefinition != null)
                 {
-                    gableOverhangDefinition.Name.set("FieldGableOverhang", true, Modules.BIW, Culture.User);
+                    gableOverhangDefinition.Name.set("FieldGableOverhang", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     gableOverhangDefinition.DataIndex = 0x10;
-                    gableOverhangDefinition.UiUnits = Units.Length;
+                    gableOverhangDefinition.UiUnits = Units.kLength;
                     gableOverhangDefinition.UiIndex = 0x34;
                     gableOverhangDefinition.UiEditable = true;
                     gableOverhangDefinition.UIVisibleByDefault = false;
@@ -1119,7 +1119,7 @@ namespace Jalranix.BrxData
             {
                 if (nIndex != 0x1ee)
                 {
-                    return ResultStatus.NotMeetCondition;
+                    return ResultStatus.kFail;
                 }
                 // Index 0x1ee is true when any layer reports true for the same index; the search
                 // stops at the first such layer.
@@ -1128,7 +1128,7 @@ namespace Jalranix.BrxData
                 base.getFieldValue(1, ref array);
                 if (array == null)
                 {
-                    return ResultStatus.InvalidData;
+                    return ResultStatus.kInvalidData;
                 }
                 int index = 0;
                 int count = array.size();
@@ -1145,7 +1145,7 @@ namespace Jalranix.BrxData
                     }
                     index++;
                 }
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
             // Index 0x1e4 maps to field 5, the ignore flag.
             return base.getFieldValueExt(5, ref bValue);
@@ -1157,7 +1157,7 @@ namespace Jalranix.BrxData
             {
                 return base.getFieldValueExt(1, ref arr);
             }
-            return ResultStatus.NotMeetCondition;
+            return ResultStatus.kFail;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
@@ -1170,7 +1170,7 @@ namespace Jalranix.BrxData
             {
                 return base.getFieldValueExt(7, ref intArray);
             }
-            return ResultStatus.NotMeetCondition;
+            return ResultStatus.kFail;
         }
 
         /// <summary>
@@ -1209,7 +1209,7 @@ namespace Jalranix.BrxData
             }
             if (nIndex != 0x1fa)
             {
-                return ResultStatus.NotMeetCondition;
+                return ResultStatus.kFail;
             }
             return base.getFieldValueExt(13, ref dValue);
         }
@@ -1219,23 +1219,23 @@ namespace Jalranix.BrxData
             BrxRoofData data;
             if ((data = oldData as BrxRoofData) == null)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
             // A roof whose type changed keeps its new data and skips the merge with the old one,
             // yet still reports success.
             if (this.mElementTypeId.CompareTo(data.mElementTypeId) != 0)
             {
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
             base.update(oldData, context);
             // After merging, the surfaces and volume are recomputed from the layers.
             this.process(ProcessType.CheckForChanges, null);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public override string getFamily()
         {
-            BrxResourceManager manager = BrxResourceManagerProvider.getResourceManager(Modules.BIW);
+            BrxResourceManager manager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (manager == null)
             {
                 // Without the resource manager the family name is an empty string.

@@ -83,7 +83,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             return ResultStatus.kInvalidInput;
         }
 
-        BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kArchitecture);
+        BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
         if (resourceManager == null)
         {
             return ResultStatus.kInvalidInput;
@@ -287,7 +287,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
     /// </summary>
     public override object createNew(NewDataType newDataType)
     {
-        if (newDataType == NewDataType.kNewDataBasic)
+        if (newDataType == NewDataType.kNewInstance)
         {
             return new BrxRoofLayerData();
         }
@@ -568,13 +568,13 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                                         // lies along the axis. In other words, both arcs lie on
                                         // the same cylinder.
                                         if (
-                                            BrxUtilDb.compare(itemArc.Radius, faceArc.Radius) != CompareStatus.kEqual ||
-                                            (BrxUtil.compare(itemArc.Normal, faceArc.Normal) != CompareStatus.kEqual &&
-                                             BrxUtil.compare(itemArc.Normal, -faceArc.Normal) != CompareStatus.kEqual) ||
+                                            BrxUtilDb.compare(itemArc.Radius, faceArc.Radius) != CompareStatus.kEquals ||
+                                            (BrxUtil.compare(itemArc.Normal, faceArc.Normal) != CompareStatus.kEquals &&
+                                             BrxUtil.compare(itemArc.Normal, -faceArc.Normal) != CompareStatus.kEquals) ||
                                             (BrxUtil.compare((itemArc.Center - faceArc.Center).Normalize(), itemArc.Normal) !=
-                                             CompareStatus.kEqual &&
+                                             CompareStatus.kEquals &&
                                              BrxUtil.compare((itemArc.Center - faceArc.Center).Normalize(), -itemArc.Normal) !=
-                                             CompareStatus.kEqual))
+                                             CompareStatus.kEquals))
                                         {
                                             continue;
                                         }
@@ -723,13 +723,13 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                                     {
                                         Arc faceArc = face.Curve as Arc;
                                         if (
-                                            BrxUtilDb.compare(itemArc.Radius, faceArc.Radius) != CompareStatus.kEqual ||
-                                            (BrxUtil.compare(itemArc.Normal, faceArc.Normal) != CompareStatus.kEqual &&
-                                             BrxUtil.compare(itemArc.Normal, -faceArc.Normal) != CompareStatus.kEqual) ||
+                                            BrxUtilDb.compare(itemArc.Radius, faceArc.Radius) != CompareStatus.kEquals ||
+                                            (BrxUtil.compare(itemArc.Normal, faceArc.Normal) != CompareStatus.kEquals &&
+                                             BrxUtil.compare(itemArc.Normal, -faceArc.Normal) != CompareStatus.kEquals) ||
                                             (BrxUtil.compare((itemArc.Center - faceArc.Center).Normalize(), itemArc.Normal) !=
-                                             CompareStatus.kEqual &&
+                                             CompareStatus.kEquals &&
                                              BrxUtil.compare((itemArc.Center - faceArc.Center).Normalize(), -itemArc.Normal) !=
-                                             CompareStatus.kEqual))
+                                             CompareStatus.kEquals))
                                         {
                                             continue;
                                         }
@@ -807,7 +807,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
 
                                 foreach (BrxSolid item3 in brxRoofLayerSubareaData2.SolidSolids)
                                 {
-                                    brxSolid.boolOper2(item3, BrxBoolOperType.kBoolOperUnion);
+                                    brxSolid.boolOper2(item3, BrxBoolOperType.kBoolOperUnite);
                                 }
                             }
                         }
@@ -949,19 +949,19 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
         Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (brxQuantityConfigurationData != null)
         {
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kArchitectureDin277,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
                 Fields.kRoofLayers_Material);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kArchitectureDin277,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
                 Fields.kRoofLayers_Subareas);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kArchitectureDin277,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
                 Fields.kRoofLayers_ExteriorSurface);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kArchitectureDin277,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
                 Fields.kRoofLayers_InteriorSurface);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kArchitectureDin277,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
                 Fields.kRoofLayers_Volume);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kArchitectureDin277,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
                 Fields.kRoofLayers_Ignore);
-            brxQuantityConfigurationData.addField(BuildingBookStandard.kArchitectureDin277,
+            brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
                 Fields.kRoofLayers_QuantityType);
         }
 
@@ -1050,7 +1050,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             }
         }
 
-        return ResultStatus.kValueNotAvailable;
+        return ResultStatus.kNotSet;
     }
 
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
@@ -1060,7 +1060,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             return base.getFieldValueExt(1, ref arr);
         }
 
-        return ResultStatus.kValueNotAvailable;
+        return ResultStatus.kNotSet;
     }
 
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -1090,7 +1090,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             case 506:
                 return ResultStatus.kValueCalculateOnDemand;
             default:
-                return ResultStatus.kValueNotAvailable;
+                return ResultStatus.kNotSet;
         }
     }
 
@@ -1118,7 +1118,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             return ResultStatus.kOk;
         }
 
-        return ResultStatus.kValueNotAvailable;
+        return ResultStatus.kNotSet;
     }
 
     /// <summary>
@@ -1236,7 +1236,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             return ResultStatus.kInvalidInput;
         }
 
-        brxStringResource.set("StrValueNotAvailable", true, Modules.kArchitecture, Culture.kNeutral);
+        brxStringResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
         if (brxFieldsManager == null)
         {
             return ResultStatus.kInvalidInput;
@@ -1245,7 +1245,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
         BrxFieldDefinitionGroupData brxFieldDefinitionGroupData = new BrxFieldDefinitionGroupData();
         if (brxFieldDefinitionGroupData != null)
         {
-            brxFieldDefinitionGroupData.Name.set("FieldGroupBbiRoofLayer", false, Modules.kNone, Culture.kNone);
+            brxFieldDefinitionGroupData.Name.set("FieldGroupBbiRoofLayer", false, Modules.kNone, Culture.kInvalid);
             brxFieldDefinitionGroupData.Index = 1;
             brxFieldDefinitionGroupData.TreeLevels = 1;
             resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kRoofLayerGroup,
@@ -1254,7 +1254,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 new BrxFieldDefinitionDataElementId();
             if (brxFieldDefinitionDataElementId != null)
             {
-                brxFieldDefinitionDataElementId.Name.set("FieldMaterial", true, Modules.kArchitecture, Culture.kNeutral);
+                brxFieldDefinitionDataElementId.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                 brxFieldDefinitionDataElementId.UiGroupData = brxFieldDefinitionGroupData;
                 brxFieldDefinitionDataElementId.UiIndex = 4;
                 brxFieldDefinitionDataElementId.DataIndex = 0;
@@ -1270,7 +1270,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
             if (brxFieldDefinitionQuantityDataArray != null)
             {
-                brxFieldDefinitionQuantityDataArray.Name.set("FieldSubareas", true, Modules.kArchitecture, Culture.kNeutral);
+                brxFieldDefinitionQuantityDataArray.Name.set("FieldSubareas", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                 brxFieldDefinitionQuantityDataArray.UiGroupData = brxFieldDefinitionGroupData;
                 brxFieldDefinitionQuantityDataArray.UiIndex = 5;
                 brxFieldDefinitionQuantityDataArray.DataIndex = 1;
@@ -1281,7 +1281,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionQuantityDataArray.UiReadOnly = false;
                 brxFieldDefinitionQuantityDataArray.UiProcessReadOnly = true;
                 brxFieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
-                brxFieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kArchitecture, Culture.kNeutral);
+                brxFieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kBuildingBookInternational, Culture.kNeutral);
                 resultStatus = brxFieldsManager.addFieldDefinition(Fields.kRoofLayers_Subareas,
                     brxFieldDefinitionQuantityDataArray);
                 // Making the subarea field the group's child array gives the layers their subarea
@@ -1302,7 +1302,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
 
             if (brxFieldDefinitionDataDouble1 != null)
             {
-                brxFieldDefinitionDataDouble1.Name.set("FieldExteriorSurface", true, Modules.kArchitecture, Culture.kNeutral);
+                brxFieldDefinitionDataDouble1.Name.set("FieldExteriorSurface", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                 brxFieldDefinitionDataDouble1.UiGroupData = brxFieldDefinitionGroupData;
                 brxFieldDefinitionDataDouble1.UiIndex = 6;
                 brxFieldDefinitionDataDouble1.DataIndex = 2;
@@ -1312,7 +1312,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataDouble1.UiCanBeOverriden = true;
                 brxFieldDefinitionDataDouble1.UiProcessCanBeOverriden = true;
                 brxFieldDefinitionDataDouble1.UiReadOnly = true;
-                brxFieldDefinitionDataDouble1.UiUnits = Units.kUnitArea;
+                brxFieldDefinitionDataDouble1.UiUnits = Units.kArea;
                 brxFieldDefinitionDataDouble1.UiProcessNotAvailable = true;
                 brxFieldDefinitionDataDouble1.UiValidationArray.add(brxFieldsManager.ValidatorArea);
                 brxFieldDefinitionDataDouble1.UiApplyToSubDataField = Fields.kWallLayers_Subareas;
@@ -1335,7 +1335,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
 
             if (brxFieldDefinitionDataDouble2 != null)
             {
-                brxFieldDefinitionDataDouble2.Name.set("FieldInteriorSurface", true, Modules.kArchitecture, Culture.kNeutral);
+                brxFieldDefinitionDataDouble2.Name.set("FieldInteriorSurface", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                 brxFieldDefinitionDataDouble2.UiGroupData = brxFieldDefinitionGroupData;
                 brxFieldDefinitionDataDouble2.UiIndex = 7;
                 brxFieldDefinitionDataDouble2.DataIndex = 3;
@@ -1345,7 +1345,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataDouble2.UiCanBeOverriden = true;
                 brxFieldDefinitionDataDouble2.UiProcessCanBeOverriden = true;
                 brxFieldDefinitionDataDouble2.UiReadOnly = true;
-                brxFieldDefinitionDataDouble2.UiUnits = Units.kUnitArea;
+                brxFieldDefinitionDataDouble2.UiUnits = Units.kArea;
                 brxFieldDefinitionDataDouble2.UiProcessNotAvailable = true;
                 brxFieldDefinitionDataDouble2.UiValidationArray.add(brxFieldsManager.ValidatorArea);
                 brxFieldDefinitionDataDouble2.UiApplyToSubDataField = Fields.kWallLayers_Subareas;
@@ -1368,7 +1368,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
 
             if (brxFieldDefinitionDataDouble3 != null)
             {
-                brxFieldDefinitionDataDouble3.Name.set("FieldVolume", true, Modules.kArchitecture, Culture.kNeutral);
+                brxFieldDefinitionDataDouble3.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                 brxFieldDefinitionDataDouble3.UiGroupData = brxFieldDefinitionGroupData;
                 brxFieldDefinitionDataDouble3.UiIndex = 8;
                 brxFieldDefinitionDataDouble3.DataIndex = 4;
@@ -1378,7 +1378,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataDouble3.UiProcessCanBeOverriden = true;
                 brxFieldDefinitionDataDouble3.UiReadOnly = true;
                 brxFieldDefinitionDataDouble3.UiProcessReadOnly = true;
-                brxFieldDefinitionDataDouble3.UiUnits = Units.kUnitVolume;
+                brxFieldDefinitionDataDouble3.UiUnits = Units.kVolume;
                 brxFieldDefinitionDataDouble3.UiValidationArray.add(brxFieldsManager.ValidatorVolume);
                 brxFieldDefinitionDataDouble3.UiApplyToSubDataField = Fields.kWallLayers_Subareas;
                 brxFieldDefinitionDataDouble3.UiApplyToSubDataProcessType =
@@ -1394,7 +1394,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 new BrxFieldDefinitionDataBoolean();
             if (brxFieldDefinitionDataBoolean != null)
             {
-                brxFieldDefinitionDataBoolean.Name.set("FieldIgnore", true, Modules.kArchitecture, Culture.kNeutral);
+                brxFieldDefinitionDataBoolean.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                 brxFieldDefinitionDataBoolean.UiGroupData = brxFieldDefinitionGroupData;
                 brxFieldDefinitionDataBoolean.UiIndex = 17;
                 brxFieldDefinitionDataBoolean.DataIndex = 5;
@@ -1419,7 +1419,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 new BrxFieldDefinitionDataInteger();
             if (brxFieldDefinitionDataInteger != null)
             {
-                brxFieldDefinitionDataInteger.Name.set("FieldQuantityType", true, Modules.kArchitecture, Culture.kNeutral);
+                brxFieldDefinitionDataInteger.Name.set("FieldQuantityType", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                 brxFieldDefinitionDataInteger.UiGroupData = brxFieldDefinitionGroupData;
                 brxFieldDefinitionDataInteger.UiIndex = 18;
                 brxFieldDefinitionDataInteger.DataIndex = 6;
@@ -1446,7 +1446,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             return null;
         }
 
-        return brxRoofLayerData.createNew(NewDataType.kNew) as BrxRoofLayerData;
+        return brxRoofLayerData.createNew(NewDataType.kNewInstance) as BrxRoofLayerData;
     }
 
     /// <summary>

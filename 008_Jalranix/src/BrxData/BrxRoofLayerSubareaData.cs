@@ -162,17 +162,17 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     // surfaces and volume
     getFieldValue((int)EFields.kExteriorSurface, ref dFirst);
     pContextData.getFieldValue((int)EFields.kExteriorSurface, ref dSecond);
-    if (BrxUtilDb.compare(dFirst, dSecond) != BrxEnums.CompareStatus.kEqual)
+    if (BrxUtilDb.compare(dFirst, dSecond) != BrxEnums.CompareStatus.kEquals)
       return returnValue;
 
     getFieldValue((int)EFields.kInteriorSurface, ref dFirst);
     pContextData.getFieldValue((int)EFields.kInteriorSurface, ref dSecond);
-    if (BrxUtilDb.compare(dFirst, dSecond) != BrxEnums.CompareStatus.kEqual)
+    if (BrxUtilDb.compare(dFirst, dSecond) != BrxEnums.CompareStatus.kEquals)
       return returnValue;
 
     getFieldValue((int)EFields.kVolume, ref dFirst);
     pContextData.getFieldValue((int)EFields.kVolume, ref dSecond);
-    if (BrxUtilDb.compare(dFirst, dSecond) != BrxEnums.CompareStatus.kEqual)
+    if (BrxUtilDb.compare(dFirst, dSecond) != BrxEnums.CompareStatus.kEquals)
       return returnValue;
 
     bool bFirst = false; bool bSecond = false;
@@ -180,17 +180,17 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     getFieldValue((int)EFields.kSign, ref bFirst);
     pContextData.getFieldValue((int)EFields.kSign, ref bSecond);
     // The booleans are mapped to 1 and 0 so that the shared numeric compare helper can be used.
-    if (BrxUtilDb.compare(bFirst ? 1 : 0, bSecond ? 1 : 0) != BrxEnums.CompareStatus.kEqual)
+    if (BrxUtilDb.compare(bFirst ? 1 : 0, bSecond ? 1 : 0) != BrxEnums.CompareStatus.kEquals)
       return returnValue;
 
     getFieldValue((int)EFields.kThickness, ref dFirst);
     pContextData.getFieldValue((int)EFields.kThickness, ref dSecond);
-    if (BrxUtilDb.compare(dFirst, dSecond) != BrxEnums.CompareStatus.kEqual)
+    if (BrxUtilDb.compare(dFirst, dSecond) != BrxEnums.CompareStatus.kEquals)
       return returnValue;
 
     getFieldValue((int)EFields.kIgnore, ref bFirst);
     pContextData.getFieldValue((int)EFields.kIgnore, ref bSecond);
-    if (BrxUtilDb.compare(bFirst ? 1 : 0, bSecond ? 1 : 0) != BrxEnums.CompareStatus.kEqual)
+    if (BrxUtilDb.compare(bFirst ? 1 : 0, bSecond ? 1 : 0) != BrxEnums.CompareStatus.kEquals)
       return returnValue;
 
     return 0;
@@ -212,7 +212,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     // A copy needs only an empty instance of this exact class, and copyFrom fills it afterwards.
     // Every other request goes through the standard manager, so the concrete type it registers for
     // kRoofLayerSubareaData is the one created.
-    if (newDataType == BrxEnums.NewDataType.kForCopy) {
+    if (newDataType == BrxEnums.NewDataType.kNewCompleteData) {
       return new BrxRoofLayerSubareaData();
     }
 
@@ -330,13 +330,13 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
   public override BrxEnums.ResultStatus createProperties(BrxPropertiesContext context)
   {
     if (context == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     if (context.Properties == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     if (context.Properties.DataGridView == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     // The context menu is built before the base columns and the invisible columns are added.
     createContextMenu(context, true, true, true, false, false, false, true);
@@ -365,21 +365,21 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     BrxPropertiesContext context)
   {
     if (propertyModified == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     if (propertyModified.Parent == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     BrxProperties.BrxPropertyArrayArray pPropertyEntries = propertyModified.Parent.Parent;
     if (pPropertyEntries == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     if (pPropertyEntries.DataGridView == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     BrxUi.BrxUiPropertyGridView pPropertyGridView = pPropertyEntries.DataGridView as BrxUi.BrxUiPropertyGridView;
     if (pPropertyGridView == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     // Changes to the Ignore field go through handleIgnore first, so matching subareas on other
     // layers can follow the same choice. Every other field goes straight to the base handling.
@@ -387,7 +387,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     {
       BrxRoofLayerSubareaData pContextData = pPropertyEntries.CurrentData as BrxRoofLayerSubareaData;
       if (pContextData == null)
-        return BrxEnums.ResultStatus.kFailed;
+        return BrxEnums.ResultStatus.kFail;
 
       if (context.Type == BrxEnums.PropertiesContextType.kChangeModified)
       {
@@ -411,9 +411,9 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pPropertyGridView.Tag = dlgRes; // For multiple editing to not show the message again
         // kButton4 is the dialog's cancel result. The modification stops here with kUserCancel,
         // and the base handling is skipped.
-        if (BrxEnums.TaskDialogButtons.kButton4 == dlgRes)
+        if (BrxEnums.TaskDialogButtons.kOption4 == dlgRes)
         {
-          return BrxEnums.ResultStatus.kUserCancel;
+          return BrxEnums.ResultStatus.kTransactionAborted;
         }
       } // if (BrxEnums.PropertiesContextType.kChangeModified == context.Type)
     } // if (BrxEnums.Fields.kQuantitySubareaIgnore == propertyModified.DataField)
@@ -455,17 +455,17 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     Jalranix.CyvivikData.CyvivikQuantityConfigurationData pData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
     if (pData != null)
     {
-      pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaCount);
-      pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaName);
-      pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaSign);
-      pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaThickness);
-      pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaExteriorSurface);
-      pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaInteriorSurface);
-      pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaVolume);
-      pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaQuantityId);
-      pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaIgnore);
-      pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaQuantityType);
-      pData.addField(BrxEnums.BuildingBookStandard.kNational, BrxEnums.Fields.kQuantitySubareaHostId);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaCount);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaName);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaSign);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaThickness);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaExteriorSurface);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaInteriorSurface);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaVolume);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaQuantityId);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaIgnore);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaQuantityType);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaHostId);
 
     }
     // Fields are added to the national standard before the base registers the configuration.
@@ -488,7 +488,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     {
       bool bHighlightBase = true;
       if (pContext == null)
-        return BrxEnums.ResultStatus.kFailed;
+        return BrxEnums.ResultStatus.kFail;
 
       // In the counting pass, faces are only counted and nothing is highlighted. Only the surface
       // that matches the current method is added. Example: the kExteriorFaces method with 3
@@ -645,7 +645,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       int iQuantityType = -1;
       getFieldValue((int)EFields.kQuantityType, ref iQuantityType);
       if ((int)BrxEnums.BuildingPartType.kVoid == iQuantityType)
-        return BrxEnums.ResultStatus.kNotSupported;
+        return BrxEnums.ResultStatus.kNotExecutable;
 
       if (eMethod != BrxEnums.HighlightMethod.kElements)
         return base.process(BrxEnums.ProcessType.kCheckHighlight, context);
@@ -657,9 +657,9 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       {
         BrxQuantityElementBaseData pData = mParentData as BrxQuantityElementBaseData;
         if (pData == null)
-          return BrxEnums.ResultStatus.kFailed;
+          return BrxEnums.ResultStatus.kFail;
         if (pData.ParentData == null)
-          return BrxEnums.ResultStatus.kFailed;
+          return BrxEnums.ResultStatus.kFail;
 
         pData = pData.ParentData as BrxQuantityElementBaseData;
         pElement = pData.ElementId.getElement();
@@ -674,7 +674,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       }
 
       if (pElement == null)
-        return BrxEnums.ResultStatus.kElementNotFound;
+        return BrxEnums.ResultStatus.kNotFound;
       return BrxEnums.ResultStatus.kOk;
     }
 
@@ -695,10 +695,10 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       else
       {
         if (context == null)
-          return BrxEnums.ResultStatus.kFailed;
+          return BrxEnums.ResultStatus.kFail;
         BrxFieldDefinitionData pFieldDefinitionData = context.FieldDefinitionData;
         if (pFieldDefinitionData == null)
-          return BrxEnums.ResultStatus.kFailed;
+          return BrxEnums.ResultStatus.kFail;
 
         switch (pFieldDefinitionData.DataField)
         {
@@ -718,10 +718,10 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     {
       int iQuantityType = -1;
       if (context == null)
-        return BrxEnums.ResultStatus.kFailed;
+        return BrxEnums.ResultStatus.kFail;
       BrxFieldDefinitionData pFieldDefinitionData = context.FieldDefinitionData;
       if (pFieldDefinitionData == null)
-        return BrxEnums.ResultStatus.kFailed;
+        return BrxEnums.ResultStatus.kFail;
 
       BrxEnums.Fields eField = pFieldDefinitionData.DataField;
       BrxEnums.ResultStatus eRes = getFieldValue((int)EFields.kQuantityType, ref iQuantityType);
@@ -742,7 +742,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       // A stored surface of -9999.0 also marks that surface field as not available. This is
       // checked after the type rule above and can override it.
       if ((eField == BrxEnums.Fields.kQuantitySubareaExteriorSurface) &&
-          (BrxUtilDb.compare(dValue, -9999.0) == BrxEnums.CompareStatus.kEqual))
+          (BrxUtilDb.compare(dValue, -9999.0) == BrxEnums.CompareStatus.kEquals))
         context.IntValue = 1;
 
       dValue = -1.0;
@@ -750,7 +750,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (eRes != BrxEnums.ResultStatus.kOk)
         return eRes;
       if ((eField == BrxEnums.Fields.kQuantitySubareaInteriorSurface) &&
-          (BrxUtilDb.compare(dValue, -9999.0) == BrxEnums.CompareStatus.kEqual))
+          (BrxUtilDb.compare(dValue, -9999.0) == BrxEnums.CompareStatus.kEquals))
         context.IntValue = 1;
     }
     else if (processType == BrxEnums.ProcessType.kGetHighlightMethods)
@@ -780,21 +780,21 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       return getFieldValueExt((int)EFields.kInteriorSurface, ref dValue);
     if ((int)BrxEnums.Fields.kGeneralVolume == nIndex)
       return getFieldValueExt((int)EFields.kVolume, ref dValue);
-    return BrxEnums.ResultStatus.kInvalidIndex;
+    return BrxEnums.ResultStatus.kOutOfRange;
   } // getGeneralFieldValueExt()
 
   public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref int dValue)
   {
     if ((int)BrxEnums.Fields.kGeneralQuantityType == nIndex)
       return getFieldValueExt((int)EFields.kQuantityType, ref dValue);
-    return BrxEnums.ResultStatus.kInvalidIndex;
+    return BrxEnums.ResultStatus.kOutOfRange;
   } // getGeneralFieldValueExt()
 
   public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
   {
     if ((int)BrxEnums.Fields.kGeneralIgnore == nIndex)
       return getFieldValueExt((int)EFields.kIgnore, ref bValue);
-    return BrxEnums.ResultStatus.kInvalidIndex;
+    return BrxEnums.ResultStatus.kOutOfRange;
   } // getGeneralFieldValueExt()
 
   /// <summary>
@@ -804,7 +804,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     Autodesk.Revit.DB.XYZ normal, EFaceType faceType, bool bExterior)
   {
     if (faceArray == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     // The loops are made into lines and arcs, closed, oriented, and collinear segments are joined
     // before the face is built.
@@ -884,10 +884,10 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     BrxStringResource pNotAvailable = new BrxStringResource();
     // The check can never fail, because the object was just created.
     if (pNotAvailable == null)
-      return BrxEnums.ResultStatus.kFailed;
-    pNotAvailable.set("StrValueNotAvailable", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+      return BrxEnums.ResultStatus.kFail;
+    pNotAvailable.set("StrValueNotAvailable", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
     if (pFieldManager == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
     // name
     BrxFieldDefinitionGroupData pUiPropertyGroupData = new BrxFieldDefinitionGroupData();
     if (pUiPropertyGroupData != null)
@@ -905,7 +905,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (pUiPropertyCount != null)
       {
         pUiPropertyCount.Name.set(
-          "FieldCount", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+          "FieldCount", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pUiPropertyCount.UiGroupData = pUiPropertyGroupData;
         pUiPropertyCount.UiIndex = 1;
         pUiPropertyCount.DataIndex = (int)EFields.kCount;
@@ -920,7 +920,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (pFieldName != null)
       {
         pFieldName.Name.set(
-          "FieldElement", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+          "FieldElement", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pFieldName.UiGroupData = pUiPropertyGroupData;
         pFieldName.UiIndex = 2;
         pFieldName.DataIndex = (int)EFields.kName;
@@ -939,7 +939,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (pSign != null)
       {
         pSign.Name.set(
-          "FieldSign", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+          "FieldSign", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pSign.UiGroupData = pUiPropertyGroupData;
         pSign.UiIndex = 3;
         pSign.DataIndex = (int)EFields.kSign;
@@ -957,7 +957,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (pUiPropertyThickness != null)
       {
         pUiPropertyThickness.Name.set(
-          "FieldThickness", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+          "FieldThickness", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pUiPropertyThickness.UiGroupData = pUiPropertyGroupData;
         pUiPropertyThickness.UiIndex = 6;
         pUiPropertyThickness.DataIndex = (int)EFields.kThickness;
@@ -977,8 +977,8 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pUiPropertyThickness.UiValidationArray.add(pFieldManager.ValidatorLength);
         BrxStringResource pFiltered = new BrxStringResource();
         if (pFiltered == null)
-          return BrxEnums.ResultStatus.kFailed;
-        pFiltered.set("Variable", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kNeutral);
+          return BrxEnums.ResultStatus.kFail;
+        pFiltered.set("Variable", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pUiPropertyThickness.UiShowWhenFilteredValue = pFiltered;
         eRetVal = pFieldManager.addFieldDefinition(
           BrxEnums.Fields.kQuantitySubareaThickness,
@@ -989,7 +989,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (pUiPropertyQuantityId != null)
       {
         pUiPropertyQuantityId.Name.set(
-          "FieldQuantityId", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+          "FieldQuantityId", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pUiPropertyQuantityId.UiGroupData = pUiPropertyGroupData;
         pUiPropertyQuantityId.UiIndex = 14;
         pUiPropertyQuantityId.DataIndex = (int)EFields.kQuantityId;
@@ -1004,7 +1004,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (pUiPropertyIgnore != null)
       {
         pUiPropertyIgnore.Name.set(
-          "FieldIgnore", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+          "FieldIgnore", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pUiPropertyIgnore.UiGroupData = pUiPropertyGroupData;
         pUiPropertyIgnore.UiIndex = 15;
         pUiPropertyIgnore.DataIndex = (int)EFields.kIgnore;
@@ -1030,7 +1030,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (pUiPropertyQuantityType != null)
       {
         pUiPropertyQuantityType.Name.set(
-          "FieldQuantityType", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+          "FieldQuantityType", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pUiPropertyQuantityType.UiGroupData = pUiPropertyGroupData;
         pUiPropertyQuantityType.UiIndex = 16;
         pUiPropertyQuantityType.DataIndex = (int)EFields.kQuantityType;
@@ -1051,7 +1051,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (pUiPropertyHostQuantityId != null)
       {
         pUiPropertyHostQuantityId.Name.set(
-          "FieldHostQuantityId", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+          "FieldHostQuantityId", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pUiPropertyHostQuantityId.UiGroupData = pUiPropertyGroupData;
         pUiPropertyHostQuantityId.UiIndex = 17;
         pUiPropertyHostQuantityId.DataIndex = (int)EFields.kHostQuantityId;
@@ -1078,7 +1078,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (pUiPropertyExteriorSurface != null)
       {
         pUiPropertyExteriorSurface.Name.set(
-          "FieldExteriorSurface", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+          "FieldExteriorSurface", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pUiPropertyExteriorSurface.UiGroupData = pUiPropertyGroupData;
         pUiPropertyExteriorSurface.UiIndex = 7;
         pUiPropertyExteriorSurface.DataIndex = (int)EFields.kExteriorSurface;
@@ -1111,7 +1111,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (pUiPropertyInteriorSurface != null)
       {
         pUiPropertyInteriorSurface.Name.set(
-          "FieldInteriorSurface", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+          "FieldInteriorSurface", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pUiPropertyInteriorSurface.UiGroupData = pUiPropertyGroupData;
         pUiPropertyInteriorSurface.UiIndex = 8;
         pUiPropertyInteriorSurface.DataIndex = (int)EFields.kInteriorSurface;
@@ -1145,7 +1145,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if (pUiPropertyVolume != null)
       {
         pUiPropertyVolume.Name.set(
-          "FieldVolume", true, BrxEnums.Modules.kQuote, BrxEnums.Culture.kNeutral);
+          "FieldVolume", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pUiPropertyVolume.UiGroupData = pUiPropertyGroupData;
         pUiPropertyVolume.UiIndex = 9;
         pUiPropertyVolume.DataIndex = (int)EFields.kVolume;
@@ -1183,7 +1183,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     if (pObject == null)
       return null;
 
-    return pObject.createNew(BrxEnums.NewDataType.kForEmpty) as BrxRoofLayerSubareaData;
+    return pObject.createNew(BrxEnums.NewDataType.kNewInstance) as BrxRoofLayerSubareaData;
   } // createInstance()
 
   /// <summary>
@@ -1195,17 +1195,17 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
   /// </summary>
   protected BrxEnums.ResultStatus handleIgnore(bool bIgnore, ref BrxEnums.TaskDialogButtons dlgRes)
   {
-    var pLocalizationManager = BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBook);
+    var pLocalizationManager = BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
     if (null == pLocalizationManager)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     BrxRoofLayerData pParentData = mParentData as BrxRoofLayerData;
     if (pParentData == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     BrxRoofData pRoof = pParentData.ParentData as BrxRoofData;
     if (pRoof == null)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
 
     int iQuantityType = -1;
     BrxIntArray pIdIgnore = null;
@@ -1226,7 +1226,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     int iCheckIdsToIgnore = 0;
     eRetVal = getFieldValue((int)EFields.kQuantityId, ref pIdIgnore);
     if (null == pIdIgnore)
-      return BrxEnums.ResultStatus.kFailed;
+      return BrxEnums.ResultStatus.kFail;
     // Counts at most one match per layer, because of the break below, and stops early once two
     // layers match. The own layer also matches, since this subarea carries the same id. So two or
     // more matches mean at least one other layer holds the same quantity.
@@ -1249,7 +1249,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
           // gives the same text for both, so element order counts.
           eRetVal = pSubareaData.getFieldValue((int)EFields.kQuantityId, ref pIdCompare);
           if (null == pIdCompare)
-            return BrxEnums.ResultStatus.kFailed;
+            return BrxEnums.ResultStatus.kFail;
 
           // compare    
           if (string.Compare(pIdIgnore.ToString(), pIdCompare.ToString()) != 0)
@@ -1275,9 +1275,9 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     // other value, including kNone, shows the dialog again.
     switch (dlgRes)
     {
-      case BrxEnums.TaskDialogButtons.kButton1:
-      case BrxEnums.TaskDialogButtons.kButton3:
-      case BrxEnums.TaskDialogButtons.kButton4:
+      case BrxEnums.TaskDialogButtons.kOption1:
+      case BrxEnums.TaskDialogButtons.kOption3:
+      case BrxEnums.TaskDialogButtons.kOption4:
         break;
       default:
         dlgRes = BrxEnums.TaskDialogButtons.kNone;
@@ -1285,19 +1285,19 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         // as the default and button 4 as the cancel or close result. The caller turns kButton4
         // into kUserCancel.
         if (bIgnore)
-          dlgRes = BrxUi.BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUi.BrxUiManager.instance().getCurrentDialog(), pLocalizationManager.getString("TaskDialog_Title_IgnoreSubarea"), pLocalizationManager.getString("TaskDialog_IgnoreSubarea_MainInstructions"), null, BrxEnums.TaskDialogButtons.kButton3, pLocalizationManager.getString("TaskDialog_IgnoreSubareaAllComponents"), pLocalizationManager.getString("TaskDialog_IgnoreSubareaAllComponentsDetailed"), pLocalizationManager.getString("TaskDialog_IgnoreSubareaThisComponent"), pLocalizationManager.getString("TaskDialog_IgnoreSubareaThisComponentDetailed"), null, null, null, null, BrxEnums.TaskDialogButtons.kButton4);
+          dlgRes = BrxUi.BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUi.BrxUiManager.instance().getCurrentDialog(), pLocalizationManager.getString("TaskDialog_Title_IgnoreSubarea"), pLocalizationManager.getString("TaskDialog_IgnoreSubarea_MainInstructions"), null, BrxEnums.TaskDialogButtons.kOption3, pLocalizationManager.getString("TaskDialog_IgnoreSubareaAllComponents"), pLocalizationManager.getString("TaskDialog_IgnoreSubareaAllComponentsDetailed"), pLocalizationManager.getString("TaskDialog_IgnoreSubareaThisComponent"), pLocalizationManager.getString("TaskDialog_IgnoreSubareaThisComponentDetailed"), null, null, null, null, BrxEnums.TaskDialogButtons.kOption4);
         else
-          dlgRes = BrxUi.BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUi.BrxUiManager.instance().getCurrentDialog(), pLocalizationManager.getString("TaskDialog_Title_ConsiderSubarea"), pLocalizationManager.getString("TaskDialog_ConsiderSubarea_MainInstructions"), null, BrxEnums.TaskDialogButtons.kButton3, pLocalizationManager.getString("TaskDialog_ConsiderSubareaAllComponents"), pLocalizationManager.getString("TaskDialog_ConsiderSubareaAllComponentsDetailed"), pLocalizationManager.getString("TaskDialog_ConsiderSubareaThisComponent"), pLocalizationManager.getString("TaskDialog_ConsiderSubareaThisComponentDetailed"), null, null, null, null, BrxEnums.TaskDialogButtons.kButton4);
+          dlgRes = BrxUi.BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUi.BrxUiManager.instance().getCurrentDialog(), pLocalizationManager.getString("TaskDialog_Title_ConsiderSubarea"), pLocalizationManager.getString("TaskDialog_ConsiderSubarea_MainInstructions"), null, BrxEnums.TaskDialogButtons.kOption3, pLocalizationManager.getString("TaskDialog_ConsiderSubareaAllComponents"), pLocalizationManager.getString("TaskDialog_ConsiderSubareaAllComponentsDetailed"), pLocalizationManager.getString("TaskDialog_ConsiderSubareaThisComponent"), pLocalizationManager.getString("TaskDialog_ConsiderSubareaThisComponentDetailed"), null, null, null, null, BrxEnums.TaskDialogButtons.kOption4);
         break;
     }
 
     // Only kButton1 ("all components") spreads the value. Button 3 leaves the other subareas
     // alone, and the caller's base handling then updates this subarea.
-    if (BrxEnums.TaskDialogButtons.kButton1 == dlgRes)
+    if (BrxEnums.TaskDialogButtons.kOption1 == dlgRes)
     {
       eRetVal = getFieldValue((int)EFields.kQuantityId, ref pIdIgnore);
       if (null == pIdIgnore)
-        return BrxEnums.ResultStatus.kFailed;
+        return BrxEnums.ResultStatus.kFail;
       for (int roof = 0; roof < pRoofLayers.size(); ++roof)
       {
         pParentData = pRoofLayers.getAt(roof) as BrxRoofLayerData;
@@ -1315,7 +1315,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
 
             eRetVal = pSubareaData.getFieldValue((int)EFields.kQuantityId, ref pIdCompare);
             if (null == pIdCompare)
-              return BrxEnums.ResultStatus.kFailed;
+              return BrxEnums.ResultStatus.kFail;
 
             // compare    
             if (string.Compare(pIdIgnore.ToString(), pIdCompare.ToString()) != 0)

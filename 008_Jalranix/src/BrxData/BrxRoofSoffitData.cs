@@ -93,7 +93,7 @@ namespace Jalranix.BrxData
 			base.getFieldValue(2, ref value);
 			BrxRoofSoffitData.getFieldValue(2, ref value2);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEqual)
+			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
@@ -101,7 +101,7 @@ namespace Jalranix.BrxData
 			base.getFieldValue(3, ref value);
 			BrxRoofSoffitData.getFieldValue(3, ref value2);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEqual)
+			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
@@ -109,7 +109,7 @@ namespace Jalranix.BrxData
 			base.getFieldValue(4, ref value);
 			BrxRoofSoffitData.getFieldValue(4, ref value2);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEqual)
+			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
@@ -117,7 +117,7 @@ namespace Jalranix.BrxData
 			base.getFieldValue(5, ref value);
 			BrxRoofSoffitData.getFieldValue(5, ref value2);
 
-			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEqual)
+			if (BrxUtilDb.compare(value, value2) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
@@ -148,7 +148,7 @@ namespace Jalranix.BrxData
 
 			// Layer lists of different lengths fall back to the base result instead of comparing
 			// item by item.
-			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray2.size()) != BrxEnums.CompareStatus.kEqual)
+			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray2.size()) != BrxEnums.CompareStatus.kEquals)
 			{
 				return num;
 			}
@@ -180,7 +180,7 @@ namespace Jalranix.BrxData
 			// A deep copy starts from an empty instance, and the caller fills it through copyFrom;
 			// any other kind is built by the standard manager so that standard-specific data is
 			// used.
-			if (newDataType == BrxEnums.NewDataType.kDeepCopy)
+			if (newDataType == BrxEnums.NewDataType.kNewCompleteData)
 			{
 				return (object)new BrxRoofSoffitData();
 			}
@@ -241,31 +241,31 @@ namespace Jalranix.BrxData
 		{
 			if (context == null)
 			{
-				return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+				return BrxEnums.ResultStatus.kError;
 			}
 
 			if (context.Properties == null)
 			{
-				return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+				return BrxEnums.ResultStatus.kError;
 			}
 
 			if (context.Properties.DataGridView == null)
 			{
-				return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+				return BrxEnums.ResultStatus.kError;
 			}
 
 			// The context menu is built before the base properties so that it exists when the base
 			// fills the grid.
 			BrxEnums.ResultStatus resultStatus = createContextMenu(context, false, false, true, true, true, true, true);
 
-			if (resultStatus != BrxEnums.ResultStatus.Succeeded)
+			if (resultStatus != BrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			resultStatus = base.createProperties(context);
 
-			if (resultStatus != BrxEnums.ResultStatus.Succeeded)
+			if (resultStatus != BrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
@@ -289,19 +289,19 @@ namespace Jalranix.BrxData
 			// succeeds.
 			BrxEnums.ResultStatus resultStatus = base.onPropertyModified(propertyModified, context);
 
-			if (resultStatus != BrxEnums.ResultStatus.Succeeded)
+			if (resultStatus != BrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
 
 			if (propertyModified == null)
 			{
-				return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+				return BrxEnums.ResultStatus.kError;
 			}
 
 			if (propertyModified.Parent == null)
 			{
-				return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+				return BrxEnums.ResultStatus.kError;
 			}
 
 			// An edited layer property sits two levels below the grid, and the grid's current row
@@ -310,22 +310,22 @@ namespace Jalranix.BrxData
 
 			if (parent == null)
 			{
-				return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+				return BrxEnums.ResultStatus.kError;
 			}
 
 			if (parent.DataGridView == null)
 			{
-				return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+				return BrxEnums.ResultStatus.kError;
 			}
 
 			if (propertyModified.Value == null)
 			{
-				return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+				return BrxEnums.ResultStatus.kError;
 			}
 
 			if (propertyModified.Value.ValueCurrent == null)
 			{
-				return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+				return BrxEnums.ResultStatus.kError;
 			}
 
 			BrxRoofSoffitLayerData brxRoofSoffitLayerData = parent.CurrentData as BrxRoofSoffitLayerData;
@@ -335,7 +335,7 @@ namespace Jalranix.BrxData
 				return brxRoofSoffitLayerData.onPropertyModified(propertyModified, context);
 			}
 
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		public override ResultStatus setDataToDialog(BrxPropertiesContext context)
@@ -353,7 +353,7 @@ namespace Jalranix.BrxData
 
 			ResultStatus resultStatus = base.setDataToDialog(context);
 
-			if (resultStatus != BrxEnums.ResultStatus.Succeeded)
+			if (resultStatus != BrxEnums.ResultStatus.kOk)
 			{
 				return resultStatus;
 			}
@@ -364,21 +364,21 @@ namespace Jalranix.BrxData
                 {
                     if (context.Properties == null)
                     {
-                        return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+                        return BrxEnums.ResultStatus.kError;
                     }
 
                     // The default-culture resource manager is checked first, and the
                     // current-culture manager below supplies the strings.
-                    if (BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.BuildingBook, BrxEnums.Culture.Default) == null)
+                    if (BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid) == null)
                     {
-                        return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+                        return BrxEnums.ResultStatus.kError;
                     }
 
-                    BrxResourceManager brxResourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.BuildingBook);
+                    BrxResourceManager brxResourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 
                     if (brxResourceManager == null)
                     {
-                        return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+                        return BrxEnums.ResultStatus.kError;
                     }
 
                     BrxPropertyArray properties = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiRoofSoffit");
@@ -395,7 +395,7 @@ namespace Jalranix.BrxData
 
                             if (brxQuantity == null)
                             {
-                                return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+                                return BrxEnums.ResultStatus.kError;
                             }
 
                             resultStatus = brxPropertyParameters.setStringValue("", true, true, true);
@@ -424,7 +424,7 @@ namespace Jalranix.BrxData
 
 			if (brxHighlightContext == null)
 			{
-				return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+				return BrxEnums.ResultStatus.kError;
 			}
 
 			// Face counting needs only the layer faces, so it returns before any element
@@ -435,7 +435,7 @@ namespace Jalranix.BrxData
 
 				brxHighlightContext.highlightQuantityDataArray(brxQuantity, false, false);
 
-				return BrxEnums.ResultStatus.Succeeded;
+				return BrxEnums.ResultStatus.kOk;
 			}
 
 			if (brxHighlightContext.HighlightElements)
@@ -495,7 +495,7 @@ namespace Jalranix.BrxData
 
                     // Quantity id data, when present, adds its own element and its tag so that
                     // they stay visible with the isolated soffit.
-                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref quantityIdData) == BrxEnums.ResultStatus.Succeeded && quantityIdData != null)
+                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref quantityIdData) == BrxEnums.ResultStatus.kOk && quantityIdData != null)
                     {
                         if (quantityIdData.ElementId != null)
                         {
@@ -517,7 +517,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		public override void registerData(BrxRegisterContextData registerContextData)
@@ -535,15 +535,15 @@ namespace Jalranix.BrxData
 
 			if (brxQuantityConfigurationData != null)
 			{
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kROOF_SOFFIT, BrxEnums.Fields.kNAME);
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kROOF_SOFFIT, BrxEnums.Fields.kCONSIST_OF_LAYERS);
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kROOF_SOFFIT, BrxEnums.Fields.kSURFACE);
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kROOF_SOFFIT, BrxEnums.Fields.kVOLUME);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kROOF_SOFFIT, BrxEnums.Fields.kSIDE_AREA_FRAMING);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kROOF_SOFFIT, BrxEnums.Fields.kSIDE_AREA);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kROOF_SOFFIT, BrxEnums.Fields.kCIRCUMFERENCE);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kROOF_SOFFIT, BrxEnums.Fields.kQUANTITY_ID);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kROOF_SOFFIT, BrxEnums.Fields.kHOST_QUANTITY_ID);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kNAME);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCONSIST_OF_LAYERS);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSURFACE);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kVOLUME);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSIDE_AREA_FRAMING);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSIDE_AREA);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCIRCUMFERENCE);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQUANTITY_ID);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kHOST_QUANTITY_ID);
             }
 
 			// The configuration is registered before the field definitions are added.
@@ -569,7 +569,7 @@ namespace Jalranix.BrxData
 
                 if (brxQuantity == null)
                 {
-                    return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+                    return BrxEnums.ResultStatus.kError;
                 }
 
 				bool flag = false;
@@ -662,7 +662,7 @@ namespace Jalranix.BrxData
 				// Roof soffits are never recalculated on start.
 				context.IntValue = 0;
 
-				return BrxEnums.ResultStatus.Succeeded;
+				return BrxEnums.ResultStatus.kOk;
 			}
 			else if (processType == BrxEnums.ProcessType.kGetValidViews)
 			{
@@ -694,14 +694,14 @@ namespace Jalranix.BrxData
 
                 if (context == null)
 				{
-					return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+					return BrxEnums.ResultStatus.kError;
 				}
 
 				BrxElementIdArray brxElementIdArray = context.ExtraData as BrxElementIdArray;
 
 				if (brxElementIdArray == null)
 				{
-					return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+					return BrxEnums.ResultStatus.kError;
 				}
 
 				brxQuantity = null;
@@ -740,7 +740,7 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		public override BrxEnums.DataType getDataType()
@@ -785,7 +785,7 @@ namespace Jalranix.BrxData
 				return base.getFieldValueExt((int)EFields.kLayers, ref arr);
 			}
 
-			return BrxEnums.ResultStatus.ValueNotSet;
+			return BrxEnums.ResultStatus.kNotSet;
 		}
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
@@ -800,7 +800,7 @@ namespace Jalranix.BrxData
 				return base.getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
 			}
 
-			return BrxEnums.ResultStatus.ValueNotSet;
+			return BrxEnums.ResultStatus.kNotSet;
 		}
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -827,7 +827,7 @@ namespace Jalranix.BrxData
 				return base.getFieldValueExt((int)EFields.kCircumference, ref dValue);
 			}
 
-			return BrxEnums.ResultStatus.ValueNotSet;
+			return BrxEnums.ResultStatus.kNotSet;
 		}
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -849,7 +849,7 @@ namespace Jalranix.BrxData
 
 				if (brxQuantityDataArray == null)
 				{
-					return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+					return BrxEnums.ResultStatus.kError;
 				}
 
 				int i = 0;
@@ -869,10 +869,10 @@ namespace Jalranix.BrxData
 					}
 				}
 
-				return BrxEnums.ResultStatus.Succeeded;
+				return BrxEnums.ResultStatus.kOk;
 			}
 
-			return BrxEnums.ResultStatus.ValueNotSet;
+			return BrxEnums.ResultStatus.kNotSet;
 		}
 
 		public override BrxEnums.ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)
@@ -881,14 +881,14 @@ namespace Jalranix.BrxData
 
 			if(BrxRoofSoffitData == null)
 			{
-				return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+				return BrxEnums.ResultStatus.kError;
 			}
 
 			// When the element type has changed, the old data is not merged and the call still
 			// reports success.
 			if (mElementTypeId.CompareTo(BrxRoofSoffitData.mElementTypeId) != 0)
 			{
-				return BrxEnums.ResultStatus.Succeeded;
+				return BrxEnums.ResultStatus.kOk;
 			}
 
 			base.update(oldData, context);
@@ -897,14 +897,14 @@ namespace Jalranix.BrxData
             // merged layer values.
             process(BrxEnums.ProcessType.kSetCalculationsFromQuantity, null);
 
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		public override string getFamily()
 		{
 			BrxResourceManager brxResourceManager;
 
-			brxResourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.BuildingBook);
+			brxResourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 
 			if (brxResourceManager == null)
 			{
@@ -927,12 +927,12 @@ namespace Jalranix.BrxData
 				return null;
 			}
 
-			return brxRoofSoffitData.createNew(BrxEnums.NewDataType.kShallowCopy) as BrxRoofSoffitData;
+			return brxRoofSoffitData.createNew(BrxEnums.NewDataType.kNewCompleteData) as BrxRoofSoffitData;
 		}
 
 		public static ResultStatus registerFields()
 		{
-            ResultStatus resultStatus = ResultStatus.Succeeded;
+            ResultStatus resultStatus = ResultStatus.kOk;
 
             BrxFieldsManager brxFieldsManager = BrxFieldsManager.instance();
 
@@ -941,7 +941,7 @@ namespace Jalranix.BrxData
             brxStringResource = new BrxStringResource();
             if (brxStringResource == null)
             {
-                return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+                return BrxEnums.ResultStatus.kError;
             }
 
             // The marker string is shown in place of quantity id values that are not set.
@@ -949,14 +949,14 @@ namespace Jalranix.BrxData
 
             if (brxFieldsManager == null)
             {
-                return BrxEnums.ResultStatus.ReservedErrorRangeStart;
+                return BrxEnums.ResultStatus.kError;
             }
 
 			BrxFieldDefinitionGroupData brxFieldDefinitionGroupData = new BrxFieldDefinitionGroupData();
 
 			if (brxFieldDefinitionGroupData != null)
 			{
-				brxFieldDefinitionGroupData.Name.set("FieldGroupBbiRoofSoffit", false, BrxEnums.Modules.None, BrxEnums.Culture.None);
+				brxFieldDefinitionGroupData.Name.set("FieldGroupBbiRoofSoffit", false, BrxEnums.Modules.kNone, BrxEnums.Culture.kInvalid);
 				// UiIndex sets the column order in the grid, while DataIndex must match the
 				// EFields value of the field it stores.
 				brxFieldDefinitionGroupData.Index = 0;

@@ -126,7 +126,7 @@ namespace Jalranix.BrxData
 		public override ResultStatus setDataToDialog(BrxPropertiesContext context)
 		{
 			ResultStatus flag = base.setDataToDialog(context);
-			if (flag != ResultStatus.eOk)
+			if (flag != ResultStatus.kOk)
 			{
 				return flag;
 			}
@@ -136,7 +136,7 @@ namespace Jalranix.BrxData
 				{
 					if (context.Properties != null)
 					{
-						BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBuildingbookModule);
+						BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 						if (resourceManager != null)
 						{
 							BrxPropertyArray group = BrxBuildingbookUtil.getPropertyGroup(context, "FieldGroupBbiRoofSoffit");
@@ -161,17 +161,17 @@ namespace Jalranix.BrxData
 						}
 						else
 						{
-							return ResultStatus.eInvalidInput;
+							return ResultStatus.kInvalidInput;
 						}
 					}
 					else
 					{
-						return ResultStatus.eInvalidInput;
+						return ResultStatus.kInvalidInput;
 					}
 				}
 				else
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 			}
 		}
@@ -180,24 +180,24 @@ namespace Jalranix.BrxData
 		{
 			if (context == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			if (context.Properties == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			if (context.Properties.DataGridView == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			ResultStatus resultStatu = base.createProperties(context);
-			if (resultStatu != ResultStatus.eOk)
+			if (resultStatu != ResultStatus.kOk)
 			{
 				return resultStatu;
 			}
 			BrxInvisibleColumnsData brxInvisibleColumnsDatum = new BrxInvisibleColumnsData(true, false, false, true, true);
 			this.createInvisiblePropertiesToDialog("FieldGroupBbiRoofSoffit", context, brxInvisibleColumnsDatum);
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -225,25 +225,25 @@ namespace Jalranix.BrxData
 			BrxQuantityDataArray brxQuantityDataArray1 = null;
 			base.getFieldValue(2, ref num1);
 			brxRoofSoffitLayerDatum.getFieldValue(2, ref num2);
-			if (BrxUtilDb.compare(num1, num2) != CompareStatus.eEqual)
+			if (BrxUtilDb.compare(num1, num2) != CompareStatus.kEquals)
 			{
 				return num;
 			}
 			base.getFieldValue(3, ref num1);
 			brxRoofSoffitLayerDatum.getFieldValue(3, ref num2);
-			if (BrxUtilDb.compare(num1, num2) != CompareStatus.eEqual)
+			if (BrxUtilDb.compare(num1, num2) != CompareStatus.kEquals)
 			{
 				return num;
 			}
 			base.getFieldValue(4, ref num1);
 			brxRoofSoffitLayerDatum.getFieldValue(4, ref num2);
-			if (BrxUtilDb.compare(num1, num2) != CompareStatus.eEqual)
+			if (BrxUtilDb.compare(num1, num2) != CompareStatus.kEquals)
 			{
 				return num;
 			}
 			base.getFieldValue(5, ref num1);
 			brxRoofSoffitLayerDatum.getFieldValue(5, ref num2);
-			if (BrxUtilDb.compare(num1, num2) != CompareStatus.eEqual)
+			if (BrxUtilDb.compare(num1, num2) != CompareStatus.kEquals)
 			{
 				return num;
 			}
@@ -251,7 +251,7 @@ namespace Jalranix.BrxData
 			bool flag1 = false;
 			base.getFieldValue(6, ref flag);
 			brxRoofSoffitLayerDatum.getFieldValue(6, ref flag1);
-			if (BrxUtilDb.compare((flag ? 1 : 0), (flag1 ? 1 : 0)) != CompareStatus.eEqual)
+			if (BrxUtilDb.compare((flag ? 1 : 0), (flag1 ? 1 : 0)) != CompareStatus.kEquals)
 			{
 				return num;
 			}
@@ -259,7 +259,7 @@ namespace Jalranix.BrxData
 			int num4 = 0;
 			base.getFieldValue(7, ref num3);
 			brxRoofSoffitLayerDatum.getFieldValue(7, ref num4);
-			if (BrxUtilDb.compare(num3, num4) != CompareStatus.eEqual)
+			if (BrxUtilDb.compare(num3, num4) != CompareStatus.kEquals)
 			{
 				return num;
 			}
@@ -268,11 +268,11 @@ namespace Jalranix.BrxData
 			// on its own just below.
 			string str = this.getLayerName(null, false);
 			string str1 = brxRoofSoffitLayerDatum.getLayerName(null, false);
-			if (BrxUtilDb.compare(str, str1) != CompareStatus.eEqual)
+			if (BrxUtilDb.compare(str, str1) != CompareStatus.kEquals)
 			{
 				return num;
 			}
-			if (BrxUtilDb.compare(this.mLayerFunction, brxRoofSoffitLayerDatum.mLayerFunction) != CompareStatus.eEqual)
+			if (BrxUtilDb.compare(this.mLayerFunction, brxRoofSoffitLayerDatum.mLayerFunction) != CompareStatus.kEquals)
 			{
 				return num;
 			}
@@ -300,7 +300,7 @@ namespace Jalranix.BrxData
 			{
 				str1 = element.Name;
 			}
-			if (BrxUtilDb.compare(str, str1) != CompareStatus.eEqual)
+			if (BrxUtilDb.compare(str, str1) != CompareStatus.kEquals)
 			{
 				return num;
 			}
@@ -316,7 +316,7 @@ namespace Jalranix.BrxData
 			{
 				return -1;
 			}
-			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray1.size()) != CompareStatus.eEqual)
+			if (BrxUtilDb.compare(brxQuantityDataArray.size(), brxQuantityDataArray1.size()) != CompareStatus.kEquals)
 			{
 				return num;
 			}
@@ -351,7 +351,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override object createNew(NewDataType newDataType)
 		{
-			if (newDataType == NewDataType.eMemoryMove)
+			if (newDataType == NewDataType.kNewCompleteData)
 			{
 				return new BrxRoofSoffitLayerData();
 			}
@@ -444,7 +444,7 @@ namespace Jalranix.BrxData
 				brxHighlightContext = obj as BrxHighlightContext;
 				if (brxHighlightContext == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				else
 				{
@@ -487,7 +487,7 @@ namespace Jalranix.BrxData
 							}
 						}
 						base.highlight(obj);
-						return ResultStatus.eOk;
+						return ResultStatus.kOk;
 					}
 					else
 					{
@@ -501,7 +501,7 @@ namespace Jalranix.BrxData
 								// whether a subarea takes part (12 for curve loops and
 								// circumference, 13 for solids and side area). Under other
 								// standards both default to true.
-								flag1 = buildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.StandardType_India;
+								flag1 = buildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.kInternational;
 							}
 							if (brxHighlightContext.HighlightMethod == HighlightMethod.eMatPerElement)
 							{
@@ -626,7 +626,7 @@ namespace Jalranix.BrxData
 																		if (flag6 && item1.Curve != null)
 																		{
 																			Arc curve = item1.Curve as Arc;
-																			if (BrxUtilDb.compare(info.Radius, curve.Radius) != CompareStatus.eEqual || BrxUtil.compare(info.Normal, curve.Normal) != CompareStatus.eEqual && BrxUtil.compare(info.Normal, -curve.Normal) != CompareStatus.eEqual || BrxUtil.compare((info.Center - curve.Center).Normalize(), info.Normal) != CompareStatus.eEqual && BrxUtil.compare((info.Center - curve.Center).Normalize(), -info.Normal) != CompareStatus.eEqual)
+																			if (BrxUtilDb.compare(info.Radius, curve.Radius) != CompareStatus.kEquals || BrxUtil.compare(info.Normal, curve.Normal) != CompareStatus.kEquals && BrxUtil.compare(info.Normal, -curve.Normal) != CompareStatus.kEquals || BrxUtil.compare((info.Center - curve.Center).Normalize(), info.Normal) != CompareStatus.kEquals && BrxUtil.compare((info.Center - curve.Center).Normalize(), -info.Normal) != CompareStatus.kEquals)
 																			{
 																				continue;
 																			}
@@ -718,7 +718,7 @@ namespace Jalranix.BrxData
 												{
 													foreach (BrxSolid solidSolid in item1.SolidSolids)
 													{
-														brxSolid.boolOper2(solidSolid, BrxBoolOperType.eDifference);
+														brxSolid.boolOper2(solidSolid, BrxBoolOperType.kBoolOperSubtract);
 													}
 												}
 											}
@@ -833,10 +833,10 @@ namespace Jalranix.BrxData
 						}
 						if (!flag)
 						{
-							return ResultStatus.eOk;
+							return ResultStatus.kOk;
 						}
 						base.highlight(obj);
-						return ResultStatus.eOk;
+						return ResultStatus.kOk;
 					}
 				}
 			}
@@ -854,7 +854,7 @@ namespace Jalranix.BrxData
 		public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
 		{
 			ResultStatus resultStatu = base.onPropertyModified(propertyModified, context);
-			if (resultStatu != ResultStatus.eOk)
+			if (resultStatu != ResultStatus.kOk)
 			{
 				return resultStatu;
 			}
@@ -873,7 +873,7 @@ namespace Jalranix.BrxData
 					BrxPropertyArrayArray properties = context.Properties;
 					if (properties == null)
 					{
-						return ResultStatus.eInvalidInput;
+						return ResultStatus.kInvalidInput;
 					}
 					else
 					{
@@ -885,7 +885,7 @@ namespace Jalranix.BrxData
 					}
 				}
 			}
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -902,14 +902,14 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationDatum = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationDatum != null)
 			{
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.StandardType_Germany, Fields.kMat_ElementName);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.StandardType_Germany, Fields.kMatSubArea);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.StandardType_Germany, Fields.kMat_Surface);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.StandardType_Germany, Fields.kMat_Volume);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.StandardType_Germany, Fields.kMat_SideArea);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.StandardType_Germany, Fields.kMat_Circumference);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.StandardType_Germany, Fields.kMat_Exclude);
-				brxQuantityConfigurationDatum.addField(BuildingBookStandard.StandardType_Germany, Fields.kMat_QuantityType);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_ElementName);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMatSubArea);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_Surface);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_Volume);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_SideArea);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_Circumference);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_Exclude);
+				brxQuantityConfigurationDatum.addField(BuildingBookStandard.kDeu, Fields.kMat_QuantityType);
 			}
 			this.registerData(registerContextData, brxQuantityConfigurationDatum);
 			BrxRoofSoffitLayerData.registerFields();
@@ -925,7 +925,7 @@ namespace Jalranix.BrxData
 			{
 				context.FoundData = true;
 				base.process(ProcessType.eGetSubProcessedData, context);
-				return ResultStatus.eOk;
+				return ResultStatus.kOk;
 			}
 			else
 			{
@@ -933,7 +933,7 @@ namespace Jalranix.BrxData
 				{
 					// Location 1 is returned for this data type.
 					context.IntValue = 1;
-					return ResultStatus.eOk;
+					return ResultStatus.kOk;
 				}
 				else
 				{
@@ -951,17 +951,17 @@ namespace Jalranix.BrxData
 							BrxRoofSoffitData brxRoofSoffitDatum = base.ParentData as BrxRoofSoffitData;
 							if (brxRoofSoffitDatum == null || (brxRoofSoffitDatum.ElementId.getElement() != null && brxRoofSoffitDatum.IsValid))
 							{
-								return ResultStatus.eOk;
+								return ResultStatus.kOk;
 							}
 							else
 							{
-								return ResultStatus.eFailed;
+								return ResultStatus.kFail;
 							}
 						}
 					}
 				}
 			}
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		public override DataType getDataType()
@@ -994,7 +994,7 @@ namespace Jalranix.BrxData
 					}
 				}
 			}
-			return ResultStatus.eNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
@@ -1003,7 +1003,7 @@ namespace Jalranix.BrxData
 			{
 				return base.getFieldValueExt(1, ref arr);
 			}
-			return ResultStatus.eNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -1024,7 +1024,7 @@ namespace Jalranix.BrxData
 			{
 				return base.getFieldValueExt(5, ref dValue);
 			}
-			return ResultStatus.eNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -1043,15 +1043,15 @@ namespace Jalranix.BrxData
 				base.getFieldValue(1, ref brxQuantityDataArray);
 				if (brxQuantityDataArray == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				else
 				{
 					bValue = brxQuantityDataArray.size() > 1;
-					return ResultStatus.eOk;
+					return ResultStatus.kOk;
 				}
 			}
-			return ResultStatus.eNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		/// <summary>
@@ -1069,29 +1069,29 @@ namespace Jalranix.BrxData
 			brxRoofSoffitDatum = this.mParentData as BrxRoofSoffitData;
 			if (brxRoofSoffitDatum == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			// Field 7 of the parent soffit is copied into the new subarea's field 11 and must
 			// exist.
 			brxRoofSoffitDatum.getFieldValue(7, ref brxIntArray);
 			if (brxIntArray == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxBuildingData parentData = brxRoofSoffitDatum.ParentData as BrxBuildingData;
 			if (parentData == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			ResultStatus fieldValue = base.getFieldValue(1, ref brxQuantityDataArray);
 			if (brxQuantityDataArray == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			wallLayerSubareaData = BrxRoofSoffitLayerSubareaData.createInstance();
 			if (wallLayerSubareaData == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			wallLayerSubareaData.ParentData = this;
 			// Ids come from the building, so they are unique across the whole building.
@@ -1106,7 +1106,7 @@ namespace Jalranix.BrxData
 				BrxUtil.getLevel(element, ref levelData);
 				fieldValue = BrxBbiQuantityIdManager.instance().createQuantityId(element, levelData, ref quantityIdData);
 			}
-			if (fieldValue == ResultStatus.eOk)
+			if (fieldValue == ResultStatus.kOk)
 			{
 				BrxBbiQuantityIdData brxBbiQuantityIdDatum = quantityIdData;
 				if (brxBbiQuantityIdDatum != null)
@@ -1129,13 +1129,13 @@ namespace Jalranix.BrxData
 			// after a recalculation.
 			wallLayerSubareaData.setFieldValue(10, 5);
 			wallLayerSubareaData.setFieldValue(11, brxIntArray);
-			if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.StandardType_India)
+			if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.kInternational)
 			{
 				wallLayerSubareaData.setFieldValue(12, true);
 				wallLayerSubareaData.setFieldValue(13, true);
 			}
 			brxQuantityDataArray.add(wallLayerSubareaData);
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1168,32 +1168,32 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static ResultStatus registerFields()
 		{
-			ResultStatus resultStatu = ResultStatus.eOk;
+			ResultStatus resultStatu = ResultStatus.kOk;
 			BrxFieldsManager brxFieldsManager = BrxFieldsManager.instance();
 			BrxUi.BrxBuildingPartTypeEnumHandleData brxBuildingPartTypeEnumHandleDatum = new BrxUi.BrxBuildingPartTypeEnumHandleData();
 			BrxStringResource brxStringResource = new BrxStringResource();
 			if (brxStringResource == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			else
 			{
-				brxStringResource.set("StrValueNotAvailable", true, Modules.kBrxBuildingbookModule, Culture.eNeutral);
+				brxStringResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 				if (brxFieldsManager == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxFieldDefinitionGroupData brxFieldDefinitionGroupDatum = new BrxFieldDefinitionGroupData();
 				if (brxFieldDefinitionGroupDatum != null)
 				{
-					brxFieldDefinitionGroupDatum.Name.set("FieldGroupBbiRoofSoffitLayer", false, Modules.kNone, Culture.eNone);
+					brxFieldDefinitionGroupDatum.Name.set("FieldGroupBbiRoofSoffitLayer", false, Modules.kNone, Culture.kInvalid);
 					brxFieldDefinitionGroupDatum.Index = 1;
 					brxFieldDefinitionGroupDatum.TreeLevels = 1;
 					resultStatu = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.eRoofSoffitLayer, DataType.eRoofSoffitLayerData, brxFieldDefinitionGroupDatum);
 					BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId1 = new BrxFieldDefinitionDataElementId();
 					if (brxFieldDefinitionDataElementId1 != null)
 					{
-						brxFieldDefinitionDataElementId1.Name.set("FieldMaterial", true, Modules.kBrxBuildingbookModule, Culture.eNeutral);
+						brxFieldDefinitionDataElementId1.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 						brxFieldDefinitionDataElementId1.UiGroupData = brxFieldDefinitionGroupDatum;
 						brxFieldDefinitionDataElementId1.UiIndex = 4;
 						brxFieldDefinitionDataElementId1.DataIndex = 0;
@@ -1205,7 +1205,7 @@ namespace Jalranix.BrxData
 					BrxFieldDefinitionQuantityDataArray brxFieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
 					if (brxFieldDefinitionQuantityDataArray != null)
 					{
-						brxFieldDefinitionQuantityDataArray.Name.set("FieldSubareas", true, Modules.kBrxBuildingbookModule, Culture.eNeutral);
+						brxFieldDefinitionQuantityDataArray.Name.set("FieldSubareas", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 						brxFieldDefinitionQuantityDataArray.UiGroupData = brxFieldDefinitionGroupDatum;
 						brxFieldDefinitionQuantityDataArray.UiIndex = 5;
 						brxFieldDefinitionQuantityDataArray.DataIndex = 1;
@@ -1215,7 +1215,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionQuantityDataArray.UiReadOnly = false;
 						brxFieldDefinitionQuantityDataArray.UiProcessReadOnly = true;
 						brxFieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
-						brxFieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kBrxBuildingbookModule, Culture.eNeutral);
+						brxFieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kBuildingBookInternational, Culture.kNeutral);
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMatSubArea, brxFieldDefinitionQuantityDataArray);
 						// Links the subarea array to the group, which gives the group its child
 						// rows.
@@ -1229,7 +1229,7 @@ namespace Jalranix.BrxData
 					}
 					if (brxFieldDefinitionDataDouble != null)
 					{
-						brxFieldDefinitionDataDouble.Name.set("FieldSurface", true, Modules.kBrxBuildingbookModule, Culture.eNeutral);
+						brxFieldDefinitionDataDouble.Name.set("FieldSurface", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 						brxFieldDefinitionDataDouble.UiGroupData = brxFieldDefinitionGroupDatum;
 						brxFieldDefinitionDataDouble.UiIndex = 6;
 						brxFieldDefinitionDataDouble.DataIndex = 2;
@@ -1239,7 +1239,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble.UiCanBeOverriden = true;
 						brxFieldDefinitionDataDouble.UiProcessCanBeOverriden = true;
 						brxFieldDefinitionDataDouble.UiReadOnly = true;
-						brxFieldDefinitionDataDouble.UiUnits = Units.Square_Meters;
+						brxFieldDefinitionDataDouble.UiUnits = Units.kArea;
 						brxFieldDefinitionDataDouble.UiProcessNotAvailable = true;
 						brxFieldDefinitionDataDouble.UiValidationArray.add(brxFieldsManager.ValidatorArea);
 						brxFieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
@@ -1255,7 +1255,7 @@ namespace Jalranix.BrxData
 					}
 					if (brxFieldDefinitionDataDouble1 != null)
 					{
-						brxFieldDefinitionDataDouble1.Name.set("FieldVolume", true, Modules.kBrxBuildingbookModule, Culture.eNeutral);
+						brxFieldDefinitionDataDouble1.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 						brxFieldDefinitionDataDouble1.UiGroupData = brxFieldDefinitionGroupDatum;
 						brxFieldDefinitionDataDouble1.UiIndex = 7;
 						brxFieldDefinitionDataDouble1.DataIndex = 3;
@@ -1265,7 +1265,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble1.UiProcessCanBeOverriden = true;
 						brxFieldDefinitionDataDouble1.UiReadOnly = true;
 						brxFieldDefinitionDataDouble1.UiProcessReadOnly = true;
-						brxFieldDefinitionDataDouble1.UiUnits = Units.Cubic_Meters;
+						brxFieldDefinitionDataDouble1.UiUnits = Units.kVolume;
 						brxFieldDefinitionDataDouble1.UiValidationArray.add(brxFieldsManager.ValidatorVolume);
 						brxFieldDefinitionDataDouble1.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
 						brxFieldDefinitionDataDouble1.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
@@ -1281,7 +1281,7 @@ namespace Jalranix.BrxData
 					}
 					if (brxFieldDefinitionDataDouble2 != null)
 					{
-						brxFieldDefinitionDataDouble2.Name.set("FieldSideArea", true, Modules.kBrxBuildingbookModule, Culture.eNeutral);
+						brxFieldDefinitionDataDouble2.Name.set("FieldSideArea", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 						brxFieldDefinitionDataDouble2.UiGroupData = brxFieldDefinitionGroupDatum;
 						brxFieldDefinitionDataDouble2.UiIndex = 8;
 						brxFieldDefinitionDataDouble2.DataIndex = 4;
@@ -1291,7 +1291,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble2.UiProcessCanBeOverriden = true;
 						brxFieldDefinitionDataDouble2.UiReadOnly = true;
 						brxFieldDefinitionDataDouble2.UiProcessReadOnly = true;
-						brxFieldDefinitionDataDouble2.UiUnits = Units.Square_Meters;
+						brxFieldDefinitionDataDouble2.UiUnits = Units.kArea;
 						brxFieldDefinitionDataDouble2.UiValidationArray.add(brxFieldsManager.ValidatorArea);
 						brxFieldDefinitionDataDouble2.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
 						brxFieldDefinitionDataDouble2.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
@@ -1307,7 +1307,7 @@ namespace Jalranix.BrxData
 					}
 					if (brxFieldDefinitionDataDouble3 != null)
 					{
-						brxFieldDefinitionDataDouble3.Name.set("FieldCircumference", true, Modules.kBrxBuildingbookModule, Culture.eNeutral);
+						brxFieldDefinitionDataDouble3.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 						brxFieldDefinitionDataDouble3.UiGroupData = brxFieldDefinitionGroupDatum;
 						brxFieldDefinitionDataDouble3.UiIndex = 9;
 						brxFieldDefinitionDataDouble3.DataIndex = 5;
@@ -1316,7 +1316,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble3.UiCanBeOverriden = true;
 						brxFieldDefinitionDataDouble3.UiReadOnly = true;
 						brxFieldDefinitionDataDouble3.UiProcessReadOnly = true;
-						brxFieldDefinitionDataDouble3.UiUnits = Units.Meters;
+						brxFieldDefinitionDataDouble3.UiUnits = Units.kLength;
 						brxFieldDefinitionDataDouble3.UiProcessNotAvailable = true;
 						brxFieldDefinitionDataDouble3.UiShowWhenValueNotSet = brxStringResource;
 						brxFieldDefinitionDataDouble3.UiValidationArray.add(brxFieldsManager.ValidatorLength);
@@ -1326,7 +1326,7 @@ namespace Jalranix.BrxData
 					BrxFieldDefinitionDataBoolean brxFieldDefinitionDataBoolean1 = new BrxFieldDefinitionDataBoolean();
 					if (brxFieldDefinitionDataBoolean1 != null)
 					{
-						brxFieldDefinitionDataBoolean1.Name.set("FieldIgnore", true, Modules.kBrxBuildingbookModule, Culture.eNeutral);
+						brxFieldDefinitionDataBoolean1.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 						brxFieldDefinitionDataBoolean1.UiGroupData = brxFieldDefinitionGroupDatum;
 						brxFieldDefinitionDataBoolean1.UiIndex = 12;
 						brxFieldDefinitionDataBoolean1.DataIndex = 6;
@@ -1347,7 +1347,7 @@ namespace Jalranix.BrxData
 					BrxFieldDefinitionDataInteger brxFieldDefinitionDataInteger = new BrxFieldDefinitionDataInteger();
 					if (brxFieldDefinitionDataInteger != null)
 					{
-						brxFieldDefinitionDataInteger.Name.set("FieldQuantityType", true, Modules.kBrxBuildingbookModule, Culture.eNeutral);
+						brxFieldDefinitionDataInteger.Name.set("FieldQuantityType", true, Modules.kBuildingBookInternational, Culture.kNeutral);
 						brxFieldDefinitionDataInteger.UiGroupData = brxFieldDefinitionGroupDatum;
 						brxFieldDefinitionDataInteger.UiIndex = 13;
 						brxFieldDefinitionDataInteger.DataIndex = 7;
@@ -1374,7 +1374,7 @@ namespace Jalranix.BrxData
 			}
 			else
 			{
-				return brxRoofSoffitLayerDatum.createNew(NewDataType.ePersistent) as BrxRoofSoffitLayerData;
+				return brxRoofSoffitLayerDatum.createNew(NewDataType.kNewCompleteData) as BrxRoofSoffitLayerData;
 			}
 		}
 
@@ -1391,17 +1391,17 @@ namespace Jalranix.BrxData
 			base.update(oldData, context);
 			if (brxRoofSoffitLayerDatum == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			base.getFieldValue(1, ref brxQuantityDataArray);
 			if (brxQuantityDataArray == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			ResultStatus fieldValue = brxRoofSoffitLayerDatum.getFieldValue(1, ref brxQuantityDataArray1);
 			if (brxQuantityDataArray1 == null)
 			{
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			}
 			// Carries over only the subareas of the old layer whose field 10 is 5, which is the
 			// value addSubareaNumerical stores in new user subareas. All other subareas come from

@@ -167,7 +167,7 @@ namespace Jalranix.BrxData
 			// Only a variable request builds the object directly. Every other kind goes through
 			// the standard manager, so the subclass registered for the active standard is the one
 			// created.
-			if (newDataType == NewDataType.kVariable)
+			if (newDataType == NewDataType.kNewInstance)
 			{
 				return new BrxRoofSoffitLayerSubareaData();
 			}
@@ -227,7 +227,7 @@ namespace Jalranix.BrxData
 			// Without a grid view there is nowhere to put the properties, so nothing is created.
 			if (context == null || context.Properties == null || context.Properties.DataGridView == null)
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			createContextMenu(context, true, true, true, false, false, false, true);
 			base.createProperties(context);
@@ -239,30 +239,30 @@ namespace Jalranix.BrxData
 		{
 			if (propertyModified == null)
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			if (propertyModified.Parent == null)
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			BrxPropertyArrayArray brxPropertyArrayArray = propertyModified.Parent.Parent;
 			if (brxPropertyArrayArray == null)
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			if (brxPropertyArrayArray.DataGridView == null)
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			if (!(brxPropertyArrayArray.DataGridView is BrxUiPropertyGridView brxUiPropertyGridView))
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			if (propertyModified.DataField == Fields.kIgnore)
 			{
 				if (!(brxPropertyArrayArray.CurrentData is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaData))
 				{
-					return ResultStatus.FalseReturned;
+					return ResultStatus.kFail;
 				}
 				// The all-components prompt is only used while components are being deleted. In
 				// other contexts an ignore edit goes straight to the base handling.
@@ -286,7 +286,7 @@ namespace Jalranix.BrxData
 					// was.
 					if (buttonPressed == TaskDialogButtons.kCancel)
 					{
-						return ResultStatus.CancelPressed;
+						return ResultStatus.kTransactionAborted;
 					}
 				}
 			}
@@ -301,18 +301,18 @@ namespace Jalranix.BrxData
 		/// </summary>
 		protected ResultStatus handleIgnore(bool bIgnore, ref TaskDialogButtons dlgRes)
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookUiString);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 			if (resourceManager == null)
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			if (!(mParentData is BrxRoofSoffitLayerData brxRoofSoffitLayerData))
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			if (!(brxRoofSoffitLayerData.ParentData is BrxRoofSoffitData brxRoofSoffitData))
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			int quantityType = -1;
 			BrxIntArray otherQuantityIds = null;
@@ -321,7 +321,7 @@ namespace Jalranix.BrxData
 			// Quantity type 5 never spreads to other components.
 			if (quantityType == 5)
 			{
-				return ResultStatus.Ok;
+				return ResultStatus.kOk;
 			}
 			BrxQuantityDataArray layers = null;
 			BrxQuantityDataArray subareas = null;
@@ -338,7 +338,7 @@ namespace Jalranix.BrxData
 			fieldValue = base.getFieldValue(8, ref quantityIds);
 			if (quantityIds == null)
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			int i = 0;
 			for (int size = layers.size(); i < size; i++)
@@ -367,7 +367,7 @@ namespace Jalranix.BrxData
 					{
 						// One subarea without quantity ids ends the whole search with a failure,
 						// and no ignore state is changed.
-						return ResultStatus.FalseReturned;
+						return ResultStatus.kFail;
 					}
 					if (string.Compare(quantityIds.ToString(), otherQuantityIds.ToString()) == 0)
 					{
@@ -411,7 +411,7 @@ namespace Jalranix.BrxData
 					fieldValue = base.getFieldValue(8, ref quantityIds);
 					if (quantityIds == null)
 					{
-						return ResultStatus.FalseReturned;
+						return ResultStatus.kFail;
 					}
 					i = 0;
 					for (int size2 = layers.size(); i < size2; i++)
@@ -438,7 +438,7 @@ namespace Jalranix.BrxData
 							fieldValue = subareaData.getFieldValue(8, ref otherQuantityIds);
 							if (otherQuantityIds == null)
 							{
-								return ResultStatus.FalseReturned;
+								return ResultStatus.kFail;
 							}
 							if (string.Compare(quantityIds.ToString(), otherQuantityIds.ToString()) == 0)
 							{
@@ -487,18 +487,18 @@ namespace Jalranix.BrxData
 			{
 				// Only the Austrian ÖNORM B 2061 standard gets a field configuration here. kSize
 				// and the DEU fields are not added.
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kCount);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kName);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kSign);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kThickness);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kSurface);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kVolume);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kSideArea);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kCircumference);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kQuantityId);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kIgnore);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kQuantityType);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kAustria_ONORM_B_2061_2004, Fields.kHostQuantityId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kCount);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kName);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kSign);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kThickness);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kSurface);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kVolume);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kSideArea);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kCircumference);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kQuantityId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kIgnore);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kQuantityType);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kHostQuantityId);
 			}
 			registerData(registerContextData, brxQuantityConfigurationData);
 			registerFields();
@@ -512,7 +512,7 @@ namespace Jalranix.BrxData
 				bool callBaseHighlight = true;
 				if (brxHighlightContext == null)
 				{
-					return ResultStatus.FalseReturned;
+					return ResultStatus.kFail;
 				}
 				// In the counting pass only the number of faces to highlight is added up, and
 				// nothing is drawn. Area hatch counts every side-area face. Material counts the
@@ -527,7 +527,7 @@ namespace Jalranix.BrxData
 					{
 						brxHighlightContext.TotalCountOfFacesForHighlight = brxHighlightContext.TotalCountOfFacesForHighlight + 1;
 					}
-					return ResultStatus.Ok;
+					return ResultStatus.kOk;
 				}
 				if (brxHighlightContext.HighlightElements)
 				{
@@ -643,7 +643,7 @@ namespace Jalranix.BrxData
 				{
 					base.highlight(obj);
 				}
-				return ResultStatus.Ok;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -667,7 +667,7 @@ namespace Jalranix.BrxData
 				if (quantityType == 5)
 				{
 					// Quantity type 5 is reported with the NOargumentS status for every method.
-					return ResultStatus.NOargumentS;
+					return ResultStatus.kInvalidInput;
 				}
 				if (highlightMethod == HighlightMethod.kTransparency)
 				{
@@ -676,11 +676,11 @@ namespace Jalranix.BrxData
 					{
 						if (!(mParentData is BrxQuantityElementBaseData brxQuantityElementBaseData))
 						{
-							return ResultStatus.FalseReturned;
+							return ResultStatus.kFail;
 						}
 						if (brxQuantityElementBaseData.ParentData == null)
 						{
-							return ResultStatus.FalseReturned;
+							return ResultStatus.kFail;
 						}
 						// For quantity type 3 the element comes from the grandparent, two levels
 						// up, and not from the subarea's own ids.
@@ -699,7 +699,7 @@ namespace Jalranix.BrxData
 					}
 					if (element == null)
 					{
-						return ResultStatus.ElementNotFound;
+						return ResultStatus.kNotFound;
 					}
 				}
 				else
@@ -731,12 +731,12 @@ namespace Jalranix.BrxData
 					// already writes to it.
 					if (context == null)
 					{
-						return ResultStatus.FalseReturned;
+						return ResultStatus.kFail;
 					}
 					BrxFieldDefinitionData fieldDefinitionData = context.FieldDefinitionData;
 					if (fieldDefinitionData == null)
 					{
-						return ResultStatus.FalseReturned;
+						return ResultStatus.kFail;
 					}
 					switch (fieldDefinitionData.DataField)
 					{
@@ -758,12 +758,12 @@ namespace Jalranix.BrxData
 				int quantityType = -1;
 				if (context == null)
 				{
-					return ResultStatus.FalseReturned;
+					return ResultStatus.kFail;
 				}
 				BrxFieldDefinitionData fieldDefinitionData2 = context.FieldDefinitionData;
 				if (fieldDefinitionData2 == null)
 				{
-					return ResultStatus.FalseReturned;
+					return ResultStatus.kFail;
 				}
 				Fields dataField = fieldDefinitionData2.DataField;
 				ResultStatus fieldValue = base.getFieldValue(10, ref quantityType);
@@ -803,7 +803,7 @@ namespace Jalranix.BrxData
 				}
 				// A surface equal to the sentinel -9999.0 always flags the surface field, whatever
 				// the quantity type.
-				if (dataField == Fields.kSurface && BrxUtilDb.compare(surface, -9999.0) == CompareStatus.kEqual)
+				if (dataField == Fields.kSurface && BrxUtilDb.compare(surface, -9999.0) == CompareStatus.kEquals)
 				{
 					context.IntValue = 1;
 				}
@@ -823,7 +823,7 @@ namespace Jalranix.BrxData
 				brxIntArray.Add(15);
 				context.ExtraData = brxIntArray;
 			}
-			return ResultStatus.Ok;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -842,7 +842,7 @@ namespace Jalranix.BrxData
 			case 507:
 				return getFieldValueExt(7, ref dValue);
 			default:
-				return ResultStatus.NotHandledYet;
+				return ResultStatus.kNotImplementedYet;
 			}
 		}
 
@@ -852,7 +852,7 @@ namespace Jalranix.BrxData
 			{
 				return getFieldValueExt(10, ref dValue);
 			}
-			return ResultStatus.NotHandledYet;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -861,7 +861,7 @@ namespace Jalranix.BrxData
 			{
 				return getFieldValueExt(9, ref bValue);
 			}
-			return ResultStatus.NotHandledYet;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public ResultStatus addFacesSideArea(CurveArrArray faceArray, Curve curve, XYZ normal)
@@ -870,7 +870,7 @@ namespace Jalranix.BrxData
 			Curve originalCurve = curve;
 			if (faceArray == null)
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			// The normalization steps change faceArray in place, so their order matters: first
 			// lines and arcs, then loops, then orientation, then joining collinear pieces.
@@ -893,7 +893,7 @@ namespace Jalranix.BrxData
 			// The normal is stored as a unit vector, whatever length was passed in.
 			brxFaceData.Normal = normal.Normalize();
 			mFacesSideArea.Add(brxFaceData);
-			return ResultStatus.Ok;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus addFacesSideAreaExtra(CurveArrArray curves, Face face)
@@ -921,42 +921,42 @@ namespace Jalranix.BrxData
 				BrxFaceData brxFaceData = new BrxFaceData();
 				if (brxFaceData == null)
 				{
-					return ResultStatus.FalseReturned;
+					return ResultStatus.kFail;
 				}
 				brxFaceData.setGeometry(face);
 				mFacesSideArea.Add(brxFaceData);
 			}
-			return ResultStatus.Ok;
+			return ResultStatus.kOk;
 		}
 
 		public static ResultStatus registerFields()
 		{
-			ResultStatus resultStatus = ResultStatus.Ok;
+			ResultStatus resultStatus = ResultStatus.kOk;
 			BrxFieldsManager brxFieldsManager = BrxFieldsManager.instance();
 			BrxStringResource brxStringResource = new BrxStringResource();
 			// brxStringResource is shared as the "not available" text for thickness, host quantity
 			// id and circumference.
 			if (brxStringResource == null)
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			// The field manager is checked only after the resource is built. A missing manager
 			// ends registration with no fields added.
-			brxStringResource.set("StrValueNotAvailable", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+			brxStringResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			if (brxFieldsManager == null)
 			{
-				return ResultStatus.FalseReturned;
+				return ResultStatus.kFail;
 			}
 			BrxFieldDefinitionGroupData brxFieldDefinitionGroupData = new BrxFieldDefinitionGroupData();
 			if (brxFieldDefinitionGroupData != null)
 			{
-				brxFieldDefinitionGroupData.Name.set("FieldGroupBbiRoofSoffitLayerSubarea", false, Modules.kNone, Culture.kNone);
+				brxFieldDefinitionGroupData.Name.set("FieldGroupBbiRoofSoffitLayerSubarea", false, Modules.kNone, Culture.kInvalid);
 				brxFieldDefinitionGroupData.Index = 0;
 				resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldsBbiRoofSoffitLayerSubarea, DataType.kBuildingBookRoofSoffitLayerSubareaData, brxFieldDefinitionGroupData);
 				BrxFieldDefinitionDataInteger countField = new BrxFieldDefinitionDataInteger();
 				if (countField != null)
 				{
-					countField.Name.set("FieldCount", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					countField.Name.set("FieldCount", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					countField.UiGroupData = brxFieldDefinitionGroupData;
 					countField.UiIndex = 1;
 					countField.DataIndex = 0;
@@ -967,7 +967,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataString nameField = new BrxFieldDefinitionDataString();
 				if (nameField != null)
 				{
-					nameField.Name.set("FieldElement", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					nameField.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					nameField.UiGroupData = brxFieldDefinitionGroupData;
 					nameField.UiIndex = 2;
 					nameField.DataIndex = 1;
@@ -982,7 +982,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataBoolean signField = new BrxFieldDefinitionDataBoolean();
 				if (signField != null)
 				{
-					signField.Name.set("FieldSign", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					signField.Name.set("FieldSign", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					signField.UiGroupData = brxFieldDefinitionGroupData;
 					signField.UiIndex = 3;
 					signField.DataIndex = 2;
@@ -996,13 +996,13 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionData thicknessField = new BrxFieldDefinitionDataDouble();
 				if (thicknessField != null)
 				{
-					thicknessField.Name.set("FieldThickness", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					thicknessField.Name.set("FieldThickness", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					thicknessField.UiGroupData = brxFieldDefinitionGroupData;
 					thicknessField.UiIndex = 6;
 					thicknessField.DataIndex = 3;
 					thicknessField.UiEditable = true;
 					thicknessField.UiProcessNotAvailable = true;
-					thicknessField.UiUnits = global::Jalranix.BrxEnums.Units.kMillimeters;
+					thicknessField.UiUnits = global::Jalranix.BrxEnums.Units.kLength;
 					thicknessField.UiFilterValue = true;
 					thicknessField.UiProcessModified = true;
 					thicknessField.UiCanBeOverriden = true;
@@ -1016,16 +1016,16 @@ namespace Jalranix.BrxData
 					BrxStringResource variableResource = new BrxStringResource();
 					if (variableResource == null)
 					{
-						return ResultStatus.FalseReturned;
+						return ResultStatus.kFail;
 					}
-					variableResource.set("Variable", true, Modules.kBuildingBookUiString, Culture.kBuildingBookUiString);
+					variableResource.set("Variable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					thicknessField.UiShowWhenFilteredValue = variableResource;
 					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kThickness, thicknessField);
 				}
 				BrxFieldDefinitionDataIntegerArray quantityIdField = new BrxFieldDefinitionDataIntegerArray();
 				if (quantityIdField != null)
 				{
-					quantityIdField.Name.set("FieldQuantityId", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					quantityIdField.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					quantityIdField.UiGroupData = brxFieldDefinitionGroupData;
 					quantityIdField.UiIndex = 14;
 					quantityIdField.DataIndex = 8;
@@ -1038,7 +1038,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataBoolean ignoreField = new BrxFieldDefinitionDataBoolean();
 				if (ignoreField != null)
 				{
-					ignoreField.Name.set("FieldIgnore", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					ignoreField.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					ignoreField.UiGroupData = brxFieldDefinitionGroupData;
 					ignoreField.UiIndex = 15;
 					ignoreField.DataIndex = 9;
@@ -1059,7 +1059,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataInteger quantityTypeField = new BrxFieldDefinitionDataInteger();
 				if (quantityTypeField != null)
 				{
-					quantityTypeField.Name.set("FieldQuantityType", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					quantityTypeField.Name.set("FieldQuantityType", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					quantityTypeField.UiGroupData = brxFieldDefinitionGroupData;
 					quantityTypeField.UiIndex = 16;
 					quantityTypeField.DataIndex = 10;
@@ -1075,7 +1075,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataIntegerArray hostQuantityIdField = new BrxFieldDefinitionDataIntegerArray();
 				if (hostQuantityIdField != null)
 				{
-					hostQuantityIdField.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					hostQuantityIdField.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					hostQuantityIdField.UiGroupData = brxFieldDefinitionGroupData;
 					hostQuantityIdField.UiIndex = 17;
 					hostQuantityIdField.DataIndex = 11;
@@ -1097,7 +1097,7 @@ namespace Jalranix.BrxData
 				}
 				if (surfaceField != null)
 				{
-					surfaceField.Name.set("FieldSurface", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					surfaceField.Name.set("FieldSurface", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					surfaceField.UiGroupData = brxFieldDefinitionGroupData;
 					surfaceField.UiIndex = 7;
 					surfaceField.DataIndex = 4;
@@ -1109,7 +1109,7 @@ namespace Jalranix.BrxData
 					surfaceField.UiProcessReadOnly = true;
 					surfaceField.UiProcessNotAvailable = true;
 					surfaceField.UiValidationArray.add(brxFieldsManager.ValidatorArea);
-					surfaceField.UiUnits = global::Jalranix.BrxEnums.Units.kSquareMeters;
+					surfaceField.UiUnits = global::Jalranix.BrxEnums.Units.kArea;
 					surfaceField.UiMultiEdit = true;
 					surfaceField.FieldCalculationData = surfaceCalculation;
 					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kSurface, surfaceField);
@@ -1124,7 +1124,7 @@ namespace Jalranix.BrxData
 				}
 				if (volumeField != null)
 				{
-					volumeField.Name.set("FieldVolume", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					volumeField.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					volumeField.UiGroupData = brxFieldDefinitionGroupData;
 					volumeField.UiIndex = 9;
 					volumeField.DataIndex = 5;
@@ -1135,7 +1135,7 @@ namespace Jalranix.BrxData
 					volumeField.UiReadOnly = true;
 					volumeField.UiProcessReadOnly = true;
 					volumeField.UiValidationArray.add(brxFieldsManager.ValidatorVolume);
-					volumeField.UiUnits = global::Jalranix.BrxEnums.Units.kCubicMeters;
+					volumeField.UiUnits = global::Jalranix.BrxEnums.Units.kVolume;
 					volumeField.UiMultiEdit = true;
 					volumeField.FieldCalculationData = volumeCalculation;
 					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kVolume, volumeField);
@@ -1150,7 +1150,7 @@ namespace Jalranix.BrxData
 				}
 				if (sideAreaField != null)
 				{
-					sideAreaField.Name.set("FieldSideArea", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					sideAreaField.Name.set("FieldSideArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					sideAreaField.UiGroupData = brxFieldDefinitionGroupData;
 					sideAreaField.UiIndex = 11;
 					sideAreaField.DataIndex = 6;
@@ -1161,7 +1161,7 @@ namespace Jalranix.BrxData
 					sideAreaField.UiReadOnly = true;
 					sideAreaField.UiProcessReadOnly = true;
 					sideAreaField.UiValidationArray.add(brxFieldsManager.ValidatorArea);
-					sideAreaField.UiUnits = global::Jalranix.BrxEnums.Units.kSquareMeters;
+					sideAreaField.UiUnits = global::Jalranix.BrxEnums.Units.kArea;
 					sideAreaField.UiMultiEdit = true;
 					sideAreaField.FieldCalculationData = sideAreaCalculation;
 					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kSideArea, sideAreaField);
@@ -1176,13 +1176,13 @@ namespace Jalranix.BrxData
 				}
 				if (circumferenceField != null)
 				{
-					circumferenceField.Name.set("FieldCircumference", true, Modules.kBuildingBookRcFields, Culture.kBuildingBookUiString);
+					circumferenceField.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					circumferenceField.UiGroupData = brxFieldDefinitionGroupData;
 					circumferenceField.UiIndex = 12;
 					circumferenceField.DataIndex = 7;
 					circumferenceField.UiEditable = true;
 					// Circumference is shown in millimeters, like thickness.
-					circumferenceField.UiUnits = global::Jalranix.BrxEnums.Units.kMillimeters;
+					circumferenceField.UiUnits = global::Jalranix.BrxEnums.Units.kLength;
 					circumferenceField.UiProcessModified = true;
 					circumferenceField.UiCanBeOverriden = true;
 					circumferenceField.UiProcessCanBeOverriden = true;
@@ -1208,7 +1208,7 @@ namespace Jalranix.BrxData
 			{
 				return null;
 			}
-			return brxRoofSoffitLayerSubareaData.createNew(NewDataType.kTemporary) as BrxRoofSoffitLayerSubareaData;
+			return brxRoofSoffitLayerSubareaData.createNew(NewDataType.kNewInstance) as BrxRoofSoffitLayerSubareaData;
 		}
 
 		[HandleProcessCorruptedStateExceptions]

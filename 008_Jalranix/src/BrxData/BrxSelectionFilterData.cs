@@ -145,7 +145,7 @@ namespace Jalranix.BrxData
             if (propertyArrayArray == null)
             {
                 // A null container is rejected before anything is created.
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // Passing size() as the position appends this group after any groups already in the
@@ -170,7 +170,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -187,7 +187,7 @@ namespace Jalranix.BrxData
                 {
                     // The return happens inside the using block, so the parameter object is still
                     // disposed.
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 BrxPropertyArray propGroupCalculationType = null;
@@ -289,7 +289,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -301,7 +301,7 @@ namespace Jalranix.BrxData
             // Check input parameters
             if (propertyArrayArray == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxPropertyArray propGroupCalculationType = null;
@@ -311,12 +311,12 @@ namespace Jalranix.BrxData
             // If the group or the value cannot be read, the current method is left as it is and
             // success is still returned.
             if ((propGroupCalculationType != null) &&
-                (BrxPropertyStringList.getPropertyValue(ref value, BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookSelection_PropSelectionMethod), propGroupCalculationType) == ResultStatus.eSucceeded))
+                (BrxPropertyStringList.getPropertyValue(ref value, BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookSelection_PropSelectionMethod), propGroupCalculationType) == ResultStatus.kOk))
             {
                 mSelectionMethod = BrxUiConvertBuildingBook.stringToSelectionMethod(value);
             }
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -343,7 +343,7 @@ namespace Jalranix.BrxData
                 mbNoIsolatedFoundation = true;
             }
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -458,7 +458,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public string getGraphicalSelectionAsString()
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.eBuildingBook);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
                 // Without the module's resource manager, the row shows an empty text instead of
@@ -483,7 +483,7 @@ namespace Jalranix.BrxData
         {
             if (arr == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             int index = 0;
@@ -505,7 +505,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

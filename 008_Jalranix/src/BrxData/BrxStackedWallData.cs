@@ -84,7 +84,7 @@ namespace Jalranix.BrxData
         /// <returns>created data</returns>
         public override object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.kEmpty)
+            if (newDataType == NewDataType.kNewInstance)
             {
                 return new BrxStackedWallData();
             }
@@ -164,22 +164,22 @@ namespace Jalranix.BrxData
             // As soon as area, volume, height or length differ by BrxUtilDb.compare, the base
             // result is returned. Only entries that agree on all four measures go on to the
             // element-type and subelement checks.
-            if (BrxUtilDb.compare(valueThis, valueThat) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(valueThis, valueThat) != CompareStatus.kEquals)
                 return result;
 
             getFieldValue((int)EFields.kVolume, ref valueThis);
             other.getFieldValue((int)EFields.kVolume, ref valueThat);
-            if (BrxUtilDb.compare(valueThis, valueThat) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(valueThis, valueThat) != CompareStatus.kEquals)
                 return result;
 
             getFieldValue((int)EFields.kHeight, ref valueThis);
             other.getFieldValue((int)EFields.kHeight, ref valueThat);
-            if (BrxUtilDb.compare(valueThis, valueThat) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(valueThis, valueThat) != CompareStatus.kEquals)
                 return result;
 
             getFieldValue((int)EFields.kLength, ref valueThis);
             other.getFieldValue((int)EFields.kLength, ref valueThat);
-            if (BrxUtilDb.compare(valueThis, valueThat) != CompareStatus.kEqual)
+            if (BrxUtilDb.compare(valueThis, valueThat) != CompareStatus.kEquals)
                 return result;
 
             // The element type decides the order from here on. A non-zero result ends the
@@ -210,22 +210,22 @@ namespace Jalranix.BrxData
         public override ResultStatus createProperties(BrxPropertiesContext context)
         {
             if (context == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (context.Properties == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
                 
             if (context.Properties.DataGridView == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             // The context menu is built before the base properties are created. Any failure stops
             // the creation of properties.
             ResultStatus result = createContextMenu(context, false, false, true, true, true, true, true);
-            if (result != ResultStatus.kSuccess)
+            if (result != ResultStatus.kOk)
                 return result;
 
             result = base.createProperties(context);
-            if (result != ResultStatus.kSuccess)
+            if (result != ResultStatus.kOk)
                 return result;
 
             // The component-count and level parameters go into the stacked-wall group. The numbers
@@ -244,7 +244,7 @@ namespace Jalranix.BrxData
         public override ResultStatus setDataToDialog(BrxPropertiesContext context)
         {
             base.setDataToDialog(context);
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -258,29 +258,29 @@ namespace Jalranix.BrxData
             // The base handler runs first. A failure there ends the handling before any argument
             // checks.
             ResultStatus result = base.onPropertyModified(propertyModified, context);
-            if (result != ResultStatus.kSuccess)
+            if (result != ResultStatus.kOk)
                 return result;
 
             if (propertyModified == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (propertyModified.Parent == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             // The grandparent of the modified property holds the grid and the data currently being
             // edited.
             BrxPropertyArrayArray aux = propertyModified.Parent.Parent;
             if (aux == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (aux.DataGridView == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (propertyModified.Value == null )
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (propertyModified.Value.ValueCurrent == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             // An edit made on a wall layer row is forwarded to that layer. Other edits only go
             // through the base handling.
@@ -288,7 +288,7 @@ namespace Jalranix.BrxData
             if (wallLayerData != null)
                 return wallLayerData.onPropertyModified(propertyModified, context);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -300,7 +300,7 @@ namespace Jalranix.BrxData
         {
             BrxHighlightContext context = obj as BrxHighlightContext;
             if (context == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             BrxElementIdArray elementIdArrayAll = null;
             BrxQuantityElementBaseData wallData = null;
@@ -419,7 +419,7 @@ namespace Jalranix.BrxData
                 // When only faces are being counted, the work ends after the switch. No
                 // transparency or isolate ids are collected in that case.
                 if (context.CountFacesForHighlightEnabled)
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
 
                 // Outside element isolation, the wall, its associated parts and its stacked-wall
                 // host are added to the transparency set. In kIsolateElement the wall id has
@@ -471,7 +471,7 @@ namespace Jalranix.BrxData
                     // so they stay visible with the isolated wall. A failed lookup only skips
                     // these extras.
                     ResultStatus result = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, ref quantityIdData);
-                    if ((result == ResultStatus.kSuccess) && (quantityIdData != null))
+                    if ((result == ResultStatus.kOk) && (quantityIdData != null))
                     {
                         if (quantityIdData.ElementId != null)
                         {
@@ -502,7 +502,7 @@ namespace Jalranix.BrxData
             }
             #endregion
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -522,17 +522,17 @@ namespace Jalranix.BrxData
             {
                 // These field registrations belong to the DIN 276 BIM standard. They map the
                 // standard's stacked-wall fields onto this data type.
-                dataDesc.addField(BuildingBookStandard.kDin276Bim, Fields.kStackedWallElement);
-                dataDesc.addField(BuildingBookStandard.kDin276Bim, Fields.kStackedWallArea);
-                dataDesc.addField(BuildingBookStandard.kDin276Bim, Fields.kStackedWallVolume);
-                dataDesc.addField(BuildingBookStandard.kDin276Bim, Fields.kStackedWallHeight);
-                dataDesc.addField(BuildingBookStandard.kDin276Bim, Fields.kStackedWallLength);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallElement);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallArea);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallVolume);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallHeight);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallLength);
 
-                dataDesc.addField(BuildingBookStandard.kDin276Bim, Fields.kStackedWallIgnore);
-                dataDesc.addField(BuildingBookStandard.kDin276Bim, Fields.kStackedWallQuantityId);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallIgnore);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallQuantityId);
 
-                dataDesc.addField(BuildingBookStandard.kDin276Bim, Fields.kStackedWallSubElements);
-                dataDesc.addField(BuildingBookStandard.kDin276Bim, Fields.kStackedWallHostQuantityId);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallSubElements);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallHostQuantityId);
             }
 
             registerData(registerContextData, dataDesc);
@@ -565,7 +565,7 @@ namespace Jalranix.BrxData
                 }
                 
                 context.ExtraData = subelementTypes;
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
 
             return base.process(processType, context);
@@ -592,7 +592,7 @@ namespace Jalranix.BrxData
             if (nIndex == 484)
                 return getFieldValueExt((int)EFields.kIgnore, ref bValue);
 
-            return ResultStatus.kNotAvailable;
+            return ResultStatus.kNotSet;
         }
 
         /// <summary>
@@ -606,7 +606,7 @@ namespace Jalranix.BrxData
             if (nIndex == 485)
                 return getFieldValueExt((int)EFields.kSubElements, ref arr);
 
-            return ResultStatus.kNotAvailable;
+            return ResultStatus.kNotSet;
         }
 
         /// <summary>
@@ -622,7 +622,7 @@ namespace Jalranix.BrxData
             else if (nIndex == 489)
                 return getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
 
-            return ResultStatus.kNotAvailable;
+            return ResultStatus.kNotSet;
         }
 
         /// <summary>
@@ -639,7 +639,7 @@ namespace Jalranix.BrxData
             else if (nIndex == 480)
                 return getFieldValueExt((int)EFields.kVolume, ref dValue);
 
-            return ResultStatus.kNotAvailable;
+            return ResultStatus.kNotSet;
         }
 
         /// <summary>
@@ -650,7 +650,7 @@ namespace Jalranix.BrxData
         public override ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
         {
             if (context == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, "FieldGroupBbiStackedWall", 1, true, true);
             // The level parameter is read from the Revit element behind this entry.
@@ -666,7 +666,7 @@ namespace Jalranix.BrxData
         public override string getFamily()
         {
             // An empty family name is returned when the resource manager cannot be found.
-            Jalranix.BrxDataManagers.BrxResourceManager man = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBrxArchBuildingBook);
+            Jalranix.BrxDataManagers.BrxResourceManager man = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (man == null)
                 return "";
 
@@ -685,7 +685,7 @@ namespace Jalranix.BrxData
             if (stackedData == null)
                 return null;
 
-            return stackedData.createNew(NewDataType.kDefault) as BrxStackedWallData;
+            return stackedData.createNew(NewDataType.kNewInstance) as BrxStackedWallData;
         }
 
         /// <summary>
@@ -696,15 +696,15 @@ namespace Jalranix.BrxData
         {
             BrxFieldsManager fieldManager = BrxFieldsManager.instance();
             if (fieldManager == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             // result keeps only the status of the last definition added. Earlier failures are
             // overwritten.
-            ResultStatus result = ResultStatus.kSuccess;
+            ResultStatus result = ResultStatus.kOk;
             BrxFieldDefinitionGroupData uiGroup = new BrxFieldDefinitionGroupData();
             if (uiGroup != null)
             {
-                uiGroup.Name.set("FieldGroupBbiStackedWall", false, Modules.kNone, Culture.kNone);
+                uiGroup.Name.set("FieldGroupBbiStackedWall", false, Modules.kNone, Culture.kInvalid);
                 uiGroup.Index = 0;
                 uiGroup.TreeLevels = 0;
                 // The group name is registered without localization, under
@@ -715,7 +715,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataString fieldDefString = new BrxFieldDefinitionDataString();
             if (fieldDefString != null)
             {
-                fieldDefString.Name.set("FieldElement", true, Modules.kBrxArchBuildingBook, Culture.kDefault);
+                fieldDefString.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 fieldDefString.UiGroupData = uiGroup;
                 fieldDefString.UiIndex = 2;
                 // DataIndex 0 is kName. The element name is shown as an external link.
@@ -733,7 +733,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataDouble areaProp = new BrxFieldDefinitionDataDouble();
             if (areaProp != null)
             {
-                areaProp.Name.set("FieldArea", true, Modules.kBrxArchBuildingBook, Culture.kDefault);
+                areaProp.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 areaProp.UiGroupData = uiGroup;
                 areaProp.UiIndex = 4;
                 areaProp.DataIndex = (int)EFields.kArea;
@@ -744,7 +744,7 @@ namespace Jalranix.BrxData
                 // Each is checked by the validator for its unit.
                 areaProp.UiReadOnly = true;
                 areaProp.UiProcessReadOnly = true;
-                areaProp.UiUnits = Jalranix.BrxEnums.Units.kAreas;
+                areaProp.UiUnits = Jalranix.BrxEnums.Units.kArea;
                 areaProp.UiProcessNotAvailable = true;
 
                 areaProp.UiValidationArray.add(fieldManager.ValidatorArea);
@@ -753,7 +753,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataDouble volumeProp = new BrxFieldDefinitionDataDouble();
             if (volumeProp != null)
             {
-                volumeProp.Name.set("FieldVolume", true, Modules.kBrxArchBuildingBook, Culture.kDefault);
+                volumeProp.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 volumeProp.UiGroupData = uiGroup;
                 volumeProp.UiIndex = 5;
                 volumeProp.DataIndex = (int)EFields.kVolume;
@@ -762,7 +762,7 @@ namespace Jalranix.BrxData
                 volumeProp.UiCanBeOverriden = true;
                 volumeProp.UiReadOnly = true;
                 volumeProp.UiProcessReadOnly = true;
-                volumeProp.UiUnits = Jalranix.BrxEnums.Units.kVolumes;
+                volumeProp.UiUnits = Jalranix.BrxEnums.Units.kVolume;
                 volumeProp.UiProcessNotAvailable = true;
 
                 volumeProp.UiValidationArray.add(fieldManager.ValidatorVolume);
@@ -771,7 +771,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataDouble heightProp = new BrxFieldDefinitionDataDouble();
             if (heightProp != null)
             {
-                heightProp.Name.set("FieldHeight", true, Modules.kBrxArchBuildingBook, Culture.kDefault);
+                heightProp.Name.set("FieldHeight", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 heightProp.UiGroupData = uiGroup;
                 heightProp.UiIndex = 7;
                 heightProp.DataIndex = (int)EFields.kHeight;
@@ -788,7 +788,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataDouble lengthProp = new BrxFieldDefinitionDataDouble();
             if (lengthProp != null)
             {
-                lengthProp.Name.set("FieldLength", true, Modules.kBrxArchBuildingBook, Culture.kDefault);
+                lengthProp.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 lengthProp.UiGroupData = uiGroup;
                 lengthProp.UiIndex = 6;
                 lengthProp.DataIndex = (int)EFields.kLength;
@@ -806,7 +806,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataBoolean gpIgnore = new BrxFieldDefinitionDataBoolean();
             if (gpIgnore != null)
             {
-                gpIgnore.Name.set("FieldIgnore", true, Modules.kBrxArchBuildingBook, Culture.kDefault);
+                gpIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 gpIgnore.UiGroupData = uiGroup;
                 gpIgnore.UiIndex = 10;
                 gpIgnore.DataIndex = (int)EFields.kIgnore;
@@ -828,7 +828,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataIntegerArray gpQuantityId = new BrxFieldDefinitionDataIntegerArray();
             if (gpQuantityId != null)
             {
-                gpQuantityId.Name.set("FieldQuantityId", true, Modules.kBrxArchBuildingBook, Culture.kDefault);
+                gpQuantityId.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 gpQuantityId.UiGroupData = uiGroup;
                 gpQuantityId.UiIndex = 8;
                 gpQuantityId.DataIndex = (int)EFields.kQuantityId;
@@ -838,9 +838,9 @@ namespace Jalranix.BrxData
                 gpQuantityId.Sorted = true;
                 BrxStringResource strResource = new BrxStringResource(); 
                 if(strResource == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
-                strResource.set("StrValueNotAvailable", true, Modules.kBrxArchBuildingBook, Culture.kDefault);
+                strResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 gpQuantityId.UiShowWhenValueNotSet = strResource;
 
                 result = fieldManager.addFieldDefinition(Fields.kStackedWallQuantityId, gpQuantityId);
@@ -849,7 +849,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataIntegerArray gpHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
             if (gpHostQuantityId != null)
             {
-                gpHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBrxArchBuildingBook, Culture.kDefault);
+                gpHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 gpHostQuantityId.UiGroupData = uiGroup;
                 gpHostQuantityId.UiIndex = 11;
                 gpHostQuantityId.DataIndex = (int)EFields.kHostQuantityId;
@@ -857,9 +857,9 @@ namespace Jalranix.BrxData
 
                 BrxStringResource strResource = new BrxStringResource();
                 if (strResource == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
-                strResource.set("StrValueNotAvailable", true, Modules.kBrxArchBuildingBook, Culture.kDefault);
+                strResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 gpHostQuantityId.UiShowWhenValueNotSet = strResource;
                 result = fieldManager.addFieldDefinition(Fields.kStackedWallHostQuantityId, gpHostQuantityId);
             }
@@ -867,7 +867,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionQuantityDataArray arr = new BrxFieldDefinitionQuantityDataArray();
             if (arr != null)
             {
-                arr.Name.set("FieldSubElements", true, Modules.kBrxArchBuildingBook, Culture.kDefault);
+                arr.Name.set("FieldSubElements", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 arr.UiGroupData = uiGroup;
                 // The subelement list shares UI index 8 with the quantity id field. New entries
                 // default to the subcomponent data type.

@@ -126,7 +126,7 @@ namespace Jalranix.BrxData
         {
             // kEmpty returns a bare instance; every other type goes through the standard manager
             // so the data is built with the defaults of the active standard.
-            if (newDataType == NewDataType.kEmpty)
+            if (newDataType == NewDataType.kNewInstance)
             {
                 return new BrxStairData();
             }
@@ -199,28 +199,28 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (context.Properties == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (context.Properties.DataGridView == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Create default properties
             ResultStatus status = createContextMenu(context, false, false, true, true, true, true, true);
-            if (status != ResultStatus.kSucceeded)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
 
             status = base.createProperties(context);
-            if (status != ResultStatus.kSucceeded)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
@@ -240,7 +240,7 @@ namespace Jalranix.BrxData
         public override ResultStatus setDataToDialog(BrxPropertiesContext context)
         {
             base.setDataToDialog(context);
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
@@ -248,47 +248,47 @@ namespace Jalranix.BrxData
             // The base handler runs first and its failure is passed on; the checks that follow
             // only validate the grid context and change nothing.
             ResultStatus resultBase = base.onPropertyModified(propertyModified, context);
-            if (resultBase != ResultStatus.kSucceeded)
+            if (resultBase != ResultStatus.kOk)
             {
                 return resultBase;
             }
 
             if (propertyModified == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (propertyModified.Parent == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxPropertyArrayArray pProperties = propertyModified.Parent.Parent;
             if (pProperties == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var pGrid = pProperties.DataGridView;
             if (pGrid == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var pValue = propertyModified.Value;
             if (pValue == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (pValue.ValueCurrent == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             _ = pProperties.CurrentData;
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus highlight(object obj)
@@ -296,7 +296,7 @@ namespace Jalranix.BrxData
             BrxHighlightContext pContext = obj as BrxHighlightContext;
             if (pContext == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             Autodesk.Revit.DB.CurveArray pCurveArray = null;
@@ -380,7 +380,7 @@ namespace Jalranix.BrxData
 
             base.highlight(obj);
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override void registerData(BrxRegisterContextData registerContextData)
@@ -399,19 +399,19 @@ namespace Jalranix.BrxData
                 {
                     // Only these fields are included for the DIN 276 standard; kSize has no entry
                     // here and no field definition below.
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.Name);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.Components);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.Height);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.Length);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.Width);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.Ignore);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.QuantityId);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.HostQuantityId);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.FootprintArea);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.StairsRiserHeight);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.StairsTreadDepth);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.StairsStepsCount);
-                    pQuantityConfiguration.addField(BuildingBookStandard.BbiDin276, Fields.QuantityMultiStageTopFloor);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Name);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Components);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Height);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Length);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Width);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Ignore);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.QuantityId);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.HostQuantityId);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.FootprintArea);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.StairsRiserHeight);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.StairsTreadDepth);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.StairsStepsCount);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.QuantityMultiStageTopFloor);
                 }
 
                 registerData(registerContextData, pQuantityConfiguration);
@@ -441,7 +441,7 @@ namespace Jalranix.BrxData
                 // Returning here skips base.process for kPrepareForSave, so the base class does no
                 // save preparation of its own for a stair.
                 context.ExtraData = typeExtra;
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
 
             if (processType == ProcessType.kPrepareSubComponents)
@@ -456,7 +456,7 @@ namespace Jalranix.BrxData
                 // path with components, which falls through to it.
                 if (pComps == null)
                 {
-                    return ResultStatus.kSucceeded;
+                    return ResultStatus.kOk;
                 }
 
                 int count = pComps.size();
@@ -565,14 +565,14 @@ namespace Jalranix.BrxData
             BrxStairData old = oldData as BrxStairData;
             if (old == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // When the element type differs from the old data, the update stops early and still
             // reports success; base update and geometry refresh only run for an unchanged type.
             if (mElementTypeId.CompareTo(old.mElementTypeId) != 0)
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
 
             base.update(oldData, context);
@@ -580,14 +580,14 @@ namespace Jalranix.BrxData
             // Update geometry
             process(ProcessType.kUpdateWithGeometry, null);
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
         {
             if (context == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxBuildingbookUtil.componentCountParameterSetDataToDialog(
@@ -635,7 +635,7 @@ namespace Jalranix.BrxData
                 return null;
             }
 
-            return pOriginal.createNew(NewDataType.kClone) as BrxStairData;
+            return pOriginal.createNew(NewDataType.kNewCompleteData) as BrxStairData;
         }
 
         #endregion
@@ -650,7 +650,7 @@ namespace Jalranix.BrxData
             BrxFieldsManager pFieldsManager = BrxFieldsManager.instance();
 
             BrxFieldDefinitionGroupData pStairGroup = new BrxFieldDefinitionGroupData();
-            pStairGroup.Name.set("FieldGroupBbiStair", false, Modules.kNone, Culture.kNone);
+            pStairGroup.Name.set("FieldGroupBbiStair", false, Modules.kNone, Culture.kInvalid);
             pStairGroup.Index = 0;
             pStairGroup.TreeLevels = 0;
 
@@ -661,11 +661,11 @@ namespace Jalranix.BrxData
             // String Value not available
 
             BrxStringResource strValueNotAvailable = new BrxStringResource();
-            strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBook, Culture.kDefault);
+            strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
             // Quantity data
             var pField3 = new BrxFieldDefinitionQuantityDataArray();
-            pField3.Name.set("FieldComponents", true, Modules.kBuildingBook, Culture.kDefault);
+            pField3.Name.set("FieldComponents", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField3.UiGroupData = pStairGroup;
             pField3.DataIndex = (int)EFields.kComponents;
             pField3.UiEditable = true;
@@ -676,7 +676,7 @@ namespace Jalranix.BrxData
 
             // Footprint area
             var pField4 = new BrxFieldDefinitionDataDouble();
-            pField4.Name.set("FieldFootprintArea", true, Modules.kBuildingBook, Culture.kDefault);
+            pField4.Name.set("FieldFootprintArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField4.UiGroupData = pStairGroup;
             // UiIndex sets the column order in the grid: footprint area, height, width, length,
             // steps, riser, tread, then top level, ignore and host id.
@@ -687,14 +687,14 @@ namespace Jalranix.BrxData
             pField4.UiCanBeOverriden = true;
             pField4.UiReadOnly = true;
             pField4.UiProcessReadOnly = true;
-            pField4.UiUnits = Units.Area;
+            pField4.UiUnits = Units.kArea;
             pField4.UiProcessNotAvailable = true;
             pField4.UiValidationArray.add(pFieldsManager.ValidatorArea);
             pFieldsManager.addFieldDefinition(Fields.FootprintArea, pField4);
 
             // Height
             var pField5 = new BrxFieldDefinitionDataDouble();
-            pField5.Name.set("FieldHeight", true, Modules.kBuildingBook, Culture.kDefault);
+            pField5.Name.set("FieldHeight", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField5.UiGroupData = pStairGroup;
             pField5.UiIndex = 8;
             pField5.DataIndex = (int)EFields.kHeight;
@@ -703,19 +703,19 @@ namespace Jalranix.BrxData
             pField5.UiCanBeOverriden = true;
             pField5.UiReadOnly = true;
             pField5.UiProcessReadOnly = true;
-            pField5.UiUnits = Units.Length;
+            pField5.UiUnits = Units.kLength;
             pField5.UiProcessNotAvailable = true;
             pField5.UiValidationArray.add(pFieldsManager.ValidatorLength);
             pFieldsManager.addFieldDefinition(Fields.Height, pField5);
 
             // Width
             var pField6 = new BrxFieldDefinitionDataDouble();
-            pField6.Name.set("FieldWidth", true, Modules.kBuildingBook, Culture.kDefault);
+            pField6.Name.set("FieldWidth", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField6.UiGroupData = pStairGroup;
             pField6.UiIndex = 9;
             pField6.DataIndex = (int)EFields.kWidth;
             pField6.UiEditable = true;
-            pField6.UiUnits = Units.Length;
+            pField6.UiUnits = Units.kLength;
             pField6.UiProcessModified = true;
             pField6.UiCanBeOverriden = true;
             pField6.UiReadOnly = true;
@@ -727,12 +727,12 @@ namespace Jalranix.BrxData
 
             // Length
             var pField7 = new BrxFieldDefinitionDataDouble();
-            pField7.Name.set("FieldLength", true, Modules.kBuildingBook, Culture.kDefault);
+            pField7.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField7.UiGroupData = pStairGroup;
             pField7.UiIndex = 10;
             pField7.DataIndex = (int)EFields.kLength;
             pField7.UiEditable = true;
-            pField7.UiUnits = Units.Length;
+            pField7.UiUnits = Units.kLength;
             pField7.UiProcessModified = true;
             pField7.UiCanBeOverriden = true;
             pField7.UiReadOnly = true;
@@ -744,7 +744,7 @@ namespace Jalranix.BrxData
 
             // Component is ignored in quantity take-off
             var pField8 = new BrxFieldDefinitionDataBoolean();
-            pField8.Name.set("FieldIgnore", true, Modules.kBuildingBook, Culture.kDefault);
+            pField8.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField8.UiGroupData = pStairGroup;
             pField8.UiIndex = 17;
             pField8.DataIndex = (int)EFields.kIgnore;
@@ -764,7 +764,7 @@ namespace Jalranix.BrxData
 
             // Host quantity id list
             var pField9 = new BrxFieldDefinitionDataIntegerArray();
-            pField9.Name.set("FieldHostQuantityId", true, Modules.kBuildingBook, Culture.kDefault);
+            pField9.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField9.UiGroupData = pStairGroup;
             pField9.UiIndex = 18;
             pField9.DataIndex = (int)EFields.kHostQuantityId;
@@ -772,13 +772,13 @@ namespace Jalranix.BrxData
             // Host quantity ids are kept sorted.
             pField9.Sorted = true;
             BrxStringResource strHostValueNotAvailable = new BrxStringResource();
-            strHostValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBook, Culture.kDefault);
+            strHostValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField9.UiShowWhenValueNotSet = strHostValueNotAvailable;
             pFieldsManager.addFieldDefinition(Fields.HostQuantityId, pField9);
 
             // Count of risers
             var pField10 = new BrxFieldDefinitionDataInteger();
-            pField10.Name.set("FieldStepsCount", true, Modules.kBuildingBook, Culture.kDefault);
+            pField10.Name.set("FieldStepsCount", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField10.UiGroupData = pStairGroup;
             pField10.UiIndex = 11;
             pField10.DataIndex = (int)EFields.kStepsCount;
@@ -788,12 +788,12 @@ namespace Jalranix.BrxData
 
             // Height of a riser
             var pField11 = new BrxFieldDefinitionDataDouble();
-            pField11.Name.set("FieldRiserHeight", true, Modules.kBuildingBook, Culture.kDefault);
+            pField11.Name.set("FieldRiserHeight", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField11.UiGroupData = pStairGroup;
             pField11.UiIndex = 12;
             pField11.DataIndex = (int)EFields.kRiserHeight;
             pField11.UiEditable = true;
-            pField11.UiUnits = Units.Length;
+            pField11.UiUnits = Units.kLength;
             pField11.UiProcessModified = true;
             pField11.UiCanBeOverriden = true;
             pField11.UiReadOnly = true;
@@ -805,12 +805,12 @@ namespace Jalranix.BrxData
 
             // Depth of a tread
             var pField12 = new BrxFieldDefinitionDataDouble();
-            pField12.Name.set("FieldTreadDepth", true, Modules.kBuildingBook, Culture.kDefault);
+            pField12.Name.set("FieldTreadDepth", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField12.UiGroupData = pStairGroup;
             pField12.UiIndex = 13;
             pField12.DataIndex = (int)EFields.kTreadDepth;
             pField12.UiEditable = true;
-            pField12.UiUnits = Units.Length;
+            pField12.UiUnits = Units.kLength;
             pField12.UiProcessModified = true;
             pField12.UiCanBeOverriden = true;
             pField12.UiReadOnly = true;
@@ -822,10 +822,10 @@ namespace Jalranix.BrxData
 
             // Multistory top level
             BrxStringResource sNoTopLevel = new BrxStringResource();
-            sNoTopLevel.set("StrValueNone", true, Modules.kBuildingBook, Culture.kDefault);
+            sNoTopLevel.set("StrValueNone", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
             var pField13 = new BrxFieldDefinitionDataElementId();
-            pField13.Name.set("FieldMultistoryTopLevel", true, Modules.kBuildingBook, Culture.kDefault);
+            pField13.Name.set("FieldMultistoryTopLevel", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField13.UiGroupData = pStairGroup;
             pField13.UiIndex = 16;
             pField13.DataIndex = (int)EFields.kMultistoryTopLevel;

@@ -75,14 +75,14 @@ namespace Jalranix.BrxData
 					getFieldValueExt((int)EFields.kVolume, ref myValue);
 					double hisValue = 0;
 					data.getFieldValueExt((int)EFields.kVolume, ref hisValue);
-					if (BrxUtilDb.compare(myValue, hisValue) != CompareStatus.kEqual)
+					if (BrxUtilDb.compare(myValue, hisValue) != CompareStatus.kEquals)
 						return nRetVal;
 
 					double myAreaValue = 0;
 					getFieldValueExt((int)EFields.kArea, ref myAreaValue);
 					double hisAreaValue = 0;
 					data.getFieldValueExt((int)EFields.kArea, ref hisAreaValue);
-					if (BrxUtilDb.compare(myAreaValue, hisAreaValue) != CompareStatus.kEqual)
+					if (BrxUtilDb.compare(myAreaValue, hisAreaValue) != CompareStatus.kEquals)
 						return nRetVal;
 
 					ElementId myMaterialId = null;
@@ -92,7 +92,7 @@ namespace Jalranix.BrxData
 					// The material check runs only when both ids are present, so a missing
 					// material on either side does not stop a match.
 					if (myMaterialId != null && hisMaterialId != null &&
-						BrxUtil.compare(BrxContext.currentContext().document().GetElement(myMaterialId), BrxContext.currentContext().document().GetElement(hisMaterialId)) != CompareStatus.kEqual)
+						BrxUtil.compare(BrxContext.currentContext().document().GetElement(myMaterialId), BrxContext.currentContext().document().GetElement(hisMaterialId)) != CompareStatus.kEquals)
 						return nRetVal;
 
 					return 0;
@@ -108,7 +108,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override object createNew(NewDataType newDataType)
 		{
-			if (newDataType == NewDataType.ePublic)
+			if (newDataType == NewDataType.kNewInstance)
 				return new BrxStairSubcomponentData();
 
 			BrxIData pData = null;
@@ -165,24 +165,24 @@ namespace Jalranix.BrxData
 		public override ResultStatus createProperties(BrxPropertiesContext context)
 		{
 			if (context == null || context.Properties == null || context.Properties.DataGridView == null)
-				return ResultStatus.eFailed;
+				return ResultStatus.kFail;
 
 			base.createProperties(context);
 
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus setDataToDialog(BrxPropertiesContext context)
 		{
 			base.setDataToDialog(context);
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus highlight(object obj)
 		{
 			BrxHighlightContext pContext = obj as BrxHighlightContext;
 			if (pContext == null)
-				return ResultStatus.eFailed;
+				return ResultStatus.kFail;
 
 			bool bCallBaseHighlight = true;
 			// When face counting for highlight is on, the base handles everything and the element
@@ -235,7 +235,7 @@ namespace Jalranix.BrxData
 			if (bCallBaseHighlight)
 				return base.highlight(obj);
 
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray	intArray)
@@ -243,7 +243,7 @@ namespace Jalranix.BrxData
 			// General index 475 maps to the quantity id array; any other index is not supported.
 			if (nIndex == 475)
 				return base.getFieldValueExt((int)EFields.kQuantityId, ref intArray);
-			return ResultStatus.eNotSupported;
+			return ResultStatus.kNotExecutable;
 		}
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
 		{
@@ -253,7 +253,7 @@ namespace Jalranix.BrxData
 			else if (nIndex == 480)
 				return base.getFieldValueExt((int)EFields.kVolume, ref dValue);
 
-			return ResultStatus.eNotSupported;
+			return ResultStatus.kNotExecutable;
 		}
 
 		public override void registerData(BrxRegisterContextData registerContextData)
@@ -269,11 +269,11 @@ namespace Jalranix.BrxData
 				Jalranix.CyvivikData.CyvivikQuantityConfigurationData pQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (pQuantityConfigurationData != null)
 				{
-					pQuantityConfigurationData.addField(BuildingBookStandard.eBuildingBook2013International, Fields.eFieldElementName);
-					pQuantityConfigurationData.addField(BuildingBookStandard.eBuildingBook2013International, Fields.eFieldQuantityId);
-					pQuantityConfigurationData.addField(BuildingBookStandard.eBuildingBook2013International, Fields.eFieldQuantityVolume);
-					pQuantityConfigurationData.addField(BuildingBookStandard.eBuildingBook2013International, Fields.eFieldMaterial);
-					pQuantityConfigurationData.addField(BuildingBookStandard.eBuildingBook2013International, Fields.eFieldQuantityArea);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldElementName);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldQuantityId);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldQuantityVolume);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldMaterial);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldQuantityArea);
 				}
 
 				registerData(registerContextData, pQuantityConfigurationData);
@@ -297,10 +297,10 @@ namespace Jalranix.BrxData
 					for (int i = 0; i < mElementIds.Count; ++i)
 					{
 						if (mElementIds.getElementIdAt(i) != null)
-							return ResultStatus.eSucceeded;
+							return ResultStatus.kOk;
 					}
 
-					return ResultStatus.eFilteredOut;
+					return ResultStatus.kFilterOut;
 				}
 
 				return base.process(ProcessType.eFilterTest, context);
@@ -328,7 +328,7 @@ namespace Jalranix.BrxData
 				return base.process(processType, context);
 			}
 
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
@@ -339,7 +339,7 @@ namespace Jalranix.BrxData
 				// elements with factor 2 show 6.
 				int iNoOfObjects = mElementIds.Size * this.ComponentMultiplyFactor;
 				if (context == null)
-					return ResultStatus.eFailed;
+					return ResultStatus.kFail;
 
 				BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, iNoOfObjects, false, false);
 				if (iNoOfObjects > 0)
@@ -372,7 +372,7 @@ namespace Jalranix.BrxData
 			if (pData == null)
 				return null;
 
-			return pData.createNew(NewDataType.eProtected) as BrxStairSubcomponentData;
+			return pData.createNew(NewDataType.kNewInstance) as BrxStairSubcomponentData;
 		}
 
 		/// <summary>
@@ -383,22 +383,22 @@ namespace Jalranix.BrxData
 		{
 			BrxFieldsManager pManager = BrxFieldsManager.instance();
 			if (pManager == null)
-				return ResultStatus.eFailed;
+				return ResultStatus.kFail;
 
 			BrxFieldDefinitionGroupData pFieldGroup = new BrxFieldDefinitionGroupData();
-			pFieldGroup.Name.set("FieldGroupBbiSubcomponent", false, Modules.eModuleUndefined, Culture.eCultureUndefined);
+			pFieldGroup.Name.set("FieldGroupBbiSubcomponent", false, Modules.kNone, Culture.kInvalid);
 			pFieldGroup.Index = 1;
 			pFieldGroup.TreeLevels = 1;
 			pManager.addFieldDefinitionGroup(FieldGroups.eFieldGroupBbiSubcomponent, DataType.eStair, pFieldGroup);
 
 			BrxStringResource pStrValueNotAvailable = new BrxStringResource();
 			if (pStrValueNotAvailable == null)
-				return ResultStatus.eFailed;
-			pStrValueNotAvailable.set("StrValueNotAvailable", true, Modules.eBuildingbookCore, Culture.eGebUndefined);
+				return ResultStatus.kFail;
+			pStrValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
 			{
 				BrxFieldDefinitionDataString pFieldDefinitionData = new BrxFieldDefinitionDataString();
-				pFieldDefinitionData.Name.set("FieldElement", true, Modules.eBuildingbookCore, Culture.eGebUndefined);
+				pFieldDefinitionData.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 				pFieldDefinitionData.UiGroupData = pFieldGroup;
 				pFieldDefinitionData.UiIndex = 2;
 				pFieldDefinitionData.DataIndex = (int)EFields.kName;
@@ -414,7 +414,7 @@ namespace Jalranix.BrxData
 
 			{
 				BrxFieldDefinitionDataIntegerArray pFieldDefinitionData = new BrxFieldDefinitionDataIntegerArray();
-				pFieldDefinitionData.Name.set("FieldQuantityId", true, Modules.eBuildingbookCore, Culture.eGebUndefined);
+				pFieldDefinitionData.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 				pFieldDefinitionData.UiGroupData = pFieldGroup;
 				pFieldDefinitionData.UiIndex = 14;
 				pFieldDefinitionData.DataIndex = (int)EFields.kQuantityId;
@@ -422,15 +422,15 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.Sorted = true;
 				BrxStringResource pStrValueInvalid = new BrxStringResource();
 				if (pStrValueInvalid == null)
-					return ResultStatus.eFailed;
-				pStrValueInvalid.set("StrValueNotAvailable", true, Modules.eBuildingbookCore, Culture.eGebUndefined);
+					return ResultStatus.kFail;
+				pStrValueInvalid.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 				pFieldDefinitionData.UiShowWhenValueNotSet = pStrValueInvalid;
 				pManager.addFieldDefinition(Fields.eFieldQuantityId, pFieldDefinitionData);
 			}
 
 			{
 				BrxFieldDefinitionDataDouble pFieldDefinitionData = new BrxFieldDefinitionDataDouble();
-				pFieldDefinitionData.Name.set("FieldVolume", true, Modules.eBuildingbookCore, Culture.eGebUndefined);
+				pFieldDefinitionData.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 				pFieldDefinitionData.UiGroupData = pFieldGroup;
 				pFieldDefinitionData.UiIndex = 6;
 				pFieldDefinitionData.DataIndex = (int)EFields.kVolume;
@@ -441,7 +441,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.UiReadOnly = true;
 				pFieldDefinitionData.UiProcessReadOnly = true;
 				pFieldDefinitionData.UiProcessNotAvailable = true;
-				pFieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.eVolume;
+				pFieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kVolume;
 				pFieldDefinitionData.UiValidationArray.add(pManager.ValidatorVolume);
 				pFieldDefinitionData.UiShowWhenValueNotSet = pStrValueNotAvailable;
 				pManager.addFieldDefinition(Fields.eFieldQuantityVolume, pFieldDefinitionData);
@@ -449,10 +449,10 @@ namespace Jalranix.BrxData
 
 			{
 				BrxStringResource pStrValueNone = new BrxStringResource();
-				pStrValueNone.set("Str_None_String", true, Modules.eBuildingbookUi, Culture.eGebUndefined);
+				pStrValueNone.set("Str_None_String", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
 				BrxFieldDefinitionDataElementId pFieldDefinitionData = new BrxFieldDefinitionDataElementId();
-				pFieldDefinitionData.Name.set("FieldMaterial", true, Modules.eBuildingbookCore, Culture.eGebUndefined);
+				pFieldDefinitionData.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 				pFieldDefinitionData.UiGroupData = pFieldGroup;
 				pFieldDefinitionData.UiIndex = 4;
 				pFieldDefinitionData.DataIndex = (int)EFields.kMaterial;
@@ -466,7 +466,7 @@ namespace Jalranix.BrxData
 
 			{
 				BrxFieldDefinitionDataDouble pFieldDefinitionData = new BrxFieldDefinitionDataDouble();
-				pFieldDefinitionData.Name.set("FieldArea", true, Modules.eBuildingbookCore, Culture.eGebUndefined);
+				pFieldDefinitionData.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 				pFieldDefinitionData.UiGroupData = pFieldGroup;
 				pFieldDefinitionData.UiIndex = 5;
 				pFieldDefinitionData.DataIndex = (int)EFields.kArea;
@@ -475,7 +475,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.UiCanBeOverriden = true;
 				pFieldDefinitionData.UiReadOnly = true;
 				pFieldDefinitionData.UiProcessReadOnly = true;
-				pFieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.eArea;
+				pFieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kArea;
 				pFieldDefinitionData.UiProcessNotAvailable = true;
 				pFieldDefinitionData.UiValidationArray.add(pManager.ValidatorArea);
 				// The result of the last field registration is what this method returns.
@@ -539,10 +539,10 @@ namespace Jalranix.BrxData
 
 				if (BrxUtil.isElementRamp(subcomponentElement))
 				{
-					if (BrxUtilDb.compare(myMaterialTotalVolume, 0.0) != CompareStatus.kGreater)
+					if (BrxUtilDb.compare(myMaterialTotalVolume, 0.0) != CompareStatus.kBigger)
 						getVolumeFromAllSolids = true;
 
-					if (BrxUtilDb.compare(myMaterialTotalArea, 0.0) != CompareStatus.kGreater)
+					if (BrxUtilDb.compare(myMaterialTotalArea, 0.0) != CompareStatus.kBigger)
 						getAreaFromAllSolids = true;
 				}
 			}

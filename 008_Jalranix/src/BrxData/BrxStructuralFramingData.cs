@@ -244,7 +244,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public override object createNew(NewDataType newDataType)
     {
-      if (newDataType == NewDataType.kRead)
+      if (newDataType == NewDataType.kNewCompleteData)
       {
         return new BrxStructuralFramingData();
       }
@@ -332,17 +332,17 @@ namespace Jalranix.BrxData
 
       if (null == context)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == context.Properties)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == context.Properties.DataGridView)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // The context menu is built before the base properties, and a failure there stops property
@@ -381,34 +381,34 @@ namespace Jalranix.BrxData
 
       if (null == propertyModified)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == propertyModified.Parent)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       BrxPropertyArrayArray brxPropertyArrayArray = propertyModified.Parent.Parent;
 
       if (null == brxPropertyArrayArray)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == brxPropertyArrayArray.DataGridView)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == propertyModified.Value)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == propertyModified.Value.ValueCurrent)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // After the base check passes, an edit made in a layer table row is passed on to that layer.
@@ -437,7 +437,7 @@ namespace Jalranix.BrxData
       {
         if (null == hlContext)
         {
-          return ResultStatus.kBadParameter;
+          return ResultStatus.kInvalidInput;
         }
 
         // Counting mode only tallies faces and draws nothing: the circumference counts as one face
@@ -604,20 +604,20 @@ namespace Jalranix.BrxData
         {
           // This list of fields is what the query element asks for, so a field left out here never
           // reaches the data.
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kFieldName);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kIgnoreStructFraming);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kLevelOrViewName);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kLayers);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kLength);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kWidth);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kDepth);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kFreeFacesArea);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kUpperFacesArea);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kFacesGirthedArea);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kFrontFacesArea);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kCircumference);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kQuantityId);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kElementQuantityIds);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFieldName);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kIgnoreStructFraming);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kLevelOrViewName);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kLayers);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kLength);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kWidth);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kDepth);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFreeFacesArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kUpperFacesArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFacesGirthedArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFrontFacesArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kCircumference);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kQuantityId);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kElementQuantityIds);
         }
 
         // General method to add context data
@@ -647,7 +647,7 @@ namespace Jalranix.BrxData
         // volume unchanged.
         if (null == arrBrxData)
         {
-          return ResultStatus.kBadParameter;
+          return ResultStatus.kInvalidInput;
         }
 
         for (int i = 0; i < arrBrxData.size(); ++i)
@@ -778,7 +778,7 @@ namespace Jalranix.BrxData
         return getFieldValueExt((int)EFields.kLayers, ref arr);
       }
 
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
@@ -793,7 +793,7 @@ namespace Jalranix.BrxData
         return getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
       }
 
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -836,7 +836,7 @@ namespace Jalranix.BrxData
         return getFieldValueExt((int)EFields.kCircumference, ref dValue);
       }
 
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -847,7 +847,7 @@ namespace Jalranix.BrxData
         return getFieldValueExt((int)EFields.kIgnore, ref bValue);
       }
 
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     public override ResultStatus update(BrxQuantityData oldData,
@@ -857,7 +857,7 @@ namespace Jalranix.BrxData
       BrxStructuralFramingData iItem = oldData as BrxStructuralFramingData;
       if (null == iItem)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // An update from a different element type is skipped and reports success, so the old values
@@ -898,7 +898,7 @@ namespace Jalranix.BrxData
         return null;
       }
 
-      return structuralFloorData.createNew(NewDataType.kCreateNew) as BrxStructuralFramingData;
+      return structuralFloorData.createNew(NewDataType.kNewInstance) as BrxStructuralFramingData;
     }
 
     /// <summary>
@@ -936,14 +936,14 @@ namespace Jalranix.BrxData
       // returned.
       if (strNA == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
       // Fields showing this resource display a not-available text in place of an unset value.
       strNA.set("StrValueNotAvailable", true);
 
       if (null == fieldsManager)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
@@ -1185,13 +1185,13 @@ namespace Jalranix.BrxData
     {
       if (face == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       BrxFaceData iFaceData = new BrxFaceData();
       if (iFaceData == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       ResultStatus status = iFaceData.setGeometry(face);
@@ -1213,12 +1213,12 @@ namespace Jalranix.BrxData
       BrxFaceData iFaceData = new BrxFaceData();
       if (cvArr == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (iFaceData == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // The face is listed before its loops are built, so it stays in the list even if the
@@ -1255,12 +1255,12 @@ namespace Jalranix.BrxData
       BrxFaceData iFaceData = new BrxFaceData();
       if (cvArr == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (iFaceData == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // The face is listed before its loops are built, so it stays in the list even if the
@@ -1296,12 +1296,12 @@ namespace Jalranix.BrxData
       BrxFaceData iFaceData = new BrxFaceData();
       if (cvArr == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (iFaceData == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // The face is listed before its loops are built, so it stays in the list even if the

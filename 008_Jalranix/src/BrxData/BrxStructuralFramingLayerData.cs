@@ -143,21 +143,21 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return ResultStatus.ePointerIsNull;
+                return ResultStatus.kNullReference;
             }
 
             if (context.Properties == null)
             {
-                return ResultStatus.ePointerIsNull;
+                return ResultStatus.kNullReference;
             }
 
             if (context.Properties.DataGridView == null)
             {
-                return ResultStatus.ePointerIsNull;
+                return ResultStatus.kNullReference;
             }
 
             ResultStatus lStatus = base.createProperties(context);
-            if (lStatus != ResultStatus.eOK)
+            if (lStatus != ResultStatus.kOk)
             {
                 return lStatus;
             }
@@ -173,7 +173,7 @@ namespace Jalranix.BrxData
 
             BrxInvisibleColumnsData lInvisibleColumnsData = new BrxInvisibleColumnsData(true, false, lbParentIsStructuralFrame, false, false);
             createInvisiblePropertiesToDialog("FieldGroupBbiStructuralFrame", context, lInvisibleColumnsData);
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -204,7 +204,7 @@ namespace Jalranix.BrxData
                     double ldValueCompare = 0;
                     getFieldValue((int)EFields.kVolume, ref ldValue);
                     lpDataCompare.getFieldValue((int)EFields.kVolume, ref ldValueCompare);
-                    if (BrxUtilDb.compare(ldValue, ldValueCompare) != CompareStatus.IsEqual)
+                    if (BrxUtilDb.compare(ldValue, ldValueCompare) != CompareStatus.kEquals)
                     {
                         return lnValue;
                     }
@@ -215,7 +215,7 @@ namespace Jalranix.BrxData
                     lpDataCompare.getFieldValue((int)EFields.kIgnore, ref lbValueCompare);
                     // The flags are compared as 0 and 1 so the same int comparison can be used for
                     // them.
-                    if (BrxUtilDb.compare(lbValue ? 1 : 0, lbValueCompare ? 1 : 0) != CompareStatus.IsEqual)
+                    if (BrxUtilDb.compare(lbValue ? 1 : 0, lbValueCompare ? 1 : 0) != CompareStatus.kEquals)
                     {
                         return lnValue;
                     }
@@ -224,7 +224,7 @@ namespace Jalranix.BrxData
                     int lnValueCompare = 0;
                     getFieldValue((int)EFields.kQuantityType, ref lnValue1);
                     lpDataCompare.getFieldValue((int)EFields.kQuantityType, ref lnValueCompare);
-                    if (BrxUtilDb.compare(lnValue1, lnValueCompare) != CompareStatus.IsEqual)
+                    if (BrxUtilDb.compare(lnValue1, lnValueCompare) != CompareStatus.kEquals)
                     {
                         return lnValue;
                     }
@@ -234,12 +234,12 @@ namespace Jalranix.BrxData
                     // therefore never group.
                     string lsValue = getComponentName();
                     string lsValueCompare = lpDataCompare.getComponentName();
-                    if (BrxUtilDb.compare(lsValue, lsValueCompare) != CompareStatus.IsEqual)
+                    if (BrxUtilDb.compare(lsValue, lsValueCompare) != CompareStatus.kEquals)
                     {
                         return lnValue;
                     }
 
-                    if (BrxUtilDb.compare((int)this.mLayerFunction, (int)lpDataCompare.mLayerFunction) != CompareStatus.IsEqual)
+                    if (BrxUtilDb.compare((int)this.mLayerFunction, (int)lpDataCompare.mLayerFunction) != CompareStatus.kEquals)
                     {
                         return lnValue;
                     }
@@ -274,7 +274,7 @@ namespace Jalranix.BrxData
                         lsValueCompare = string.Empty;
                     }
 
-                    if (BrxUtilDb.compare(lsValue, lsValueCompare) == CompareStatus.IsEqual)
+                    if (BrxUtilDb.compare(lsValue, lsValueCompare) == CompareStatus.kEquals)
                     {
                         // Every compared field matched, so the layers are treated as equal
                         // whatever the base comparison returned.
@@ -294,7 +294,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public override object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.eNew)
+            if (newDataType == NewDataType.kNewInstance)
             {
                 return new BrxStructuralFramingLayerData();
             }
@@ -360,7 +360,7 @@ namespace Jalranix.BrxData
             BrxHighlightContext lpContextData = obj as BrxHighlightContext;
             if (lpContextData == null)
             {
-                return ResultStatus.ePointerIsNull;
+                return ResultStatus.kNullReference;
             }
 
             bool lbCallBase = true;
@@ -375,7 +375,7 @@ namespace Jalranix.BrxData
                 }
                 base.highlight(obj);
                 Faces = null;
-                return ResultStatus.eOK;
+                return ResultStatus.kOk;
             }
 
             if (lpContextData.HighlightElements)
@@ -454,13 +454,13 @@ namespace Jalranix.BrxData
             }
             // Always reset, because Faces may have been set from Solids just for this call.
             Faces = null;
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
         {
             ResultStatus lStatus = base.onPropertyModified(propertyModified, context);
-            if (lStatus != ResultStatus.eOK)
+            if (lStatus != ResultStatus.kOk)
             {
                 return lStatus;
             }
@@ -483,7 +483,7 @@ namespace Jalranix.BrxData
                                 BrxPropertyArrayArray lGridViewData = context.Properties;
                                 if (lGridViewData == null)
                                 {
-                                    return ResultStatus.ePointerIsNull;
+                                    return ResultStatus.kNullReference;
                                 }
 
                                 // The current row is saved because the parent row must be made
@@ -500,7 +500,7 @@ namespace Jalranix.BrxData
                     }
                 }
             }
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         public override void registerData(BrxRegisterContextData registerContextData)
@@ -519,12 +519,12 @@ namespace Jalranix.BrxData
                     // These Fields values make up the Dormebex quantity configuration. The order
                     // matches EFields, with the material stored as an element id and the area as a
                     // geometric area.
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.eDormebex, Fields.eElementId);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.eDormebex, Fields.eVolume);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.eDormebex, Fields.eIgnore);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.eDormebex, Fields.eQuantityType);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.eDormebex, Fields.eGeometricArea);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.eDormebex, Fields.eComponentCount);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eElementId);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eVolume);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eIgnore);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eQuantityType);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eGeometricArea);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eComponentCount);
                 }
                 registerData(registerContextData, lpQuantityConfigurationData);
 
@@ -549,7 +549,7 @@ namespace Jalranix.BrxData
             {
                 // A value of 1 tells the caller a properties dialog is needed.
                 context.IntValue = 1;
-                return ResultStatus.eOK;
+                return ResultStatus.kOk;
             }
             else if (processType == ProcessType.eGetPropertyVisibilityMask)
             {
@@ -560,14 +560,14 @@ namespace Jalranix.BrxData
                     BrxQuantityElementBaseData lpParentData = ParentData as BrxQuantityElementBaseData;
                     if (lpParentData != null && lpParentData.ElementId.getElement() == null)
                     {
-                        return ResultStatus.eFalse;
+                        return ResultStatus.kFail;
                     }
 
-                    return ResultStatus.eOK;
+                    return ResultStatus.kOk;
                 }
                 else return base.process(processType, context);
             }
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         public override DataType getDataType()
@@ -587,7 +587,7 @@ namespace Jalranix.BrxData
                     return lpData.getGeneralFieldValueExt(nIndex, ref sValue);
                 }
             }
-            return ResultStatus.eInvalidInput;
+            return ResultStatus.kInvalidInput;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -604,7 +604,7 @@ namespace Jalranix.BrxData
             {
                 // The double overload answers only area and volume. Unlisted indices return
                 // eNotImplementedYet, while the string and bool overloads return eInvalidInput.
-                return ResultStatus.eNotImplementedYet;
+                return ResultStatus.kNotImplementedYet;
             }
         }
 
@@ -622,7 +622,7 @@ namespace Jalranix.BrxData
                     return lpData.getGeneralFieldValueExt((int)GeneralFields.eMassType, ref bValue);
                 }
             }
-            return ResultStatus.eInvalidInput;
+            return ResultStatus.kInvalidInput;
         }
 
         public override ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
@@ -654,19 +654,19 @@ namespace Jalranix.BrxData
         {
             // Each addFieldDefinition overwrites the status, so the result reports only the last
             // definition registered. Earlier failures are lost.
-            ResultStatus lStatus = ResultStatus.eOK;
+            ResultStatus lStatus = ResultStatus.kOk;
 
             BrxFieldsManager lpDefaultFields = BrxFieldsManager.instance();
 
             BrxStringResource lpStrNotAvailable = new BrxStringResource();
             if (lpStrNotAvailable == null)
             {
-                return ResultStatus.ePointerIsNull;
+                return ResultStatus.kNullReference;
             }
-            lpStrNotAvailable.set("StrValueNotAvailable", true, Modules.eUi);
+            lpStrNotAvailable.set("StrValueNotAvailable", true, Modules.kBaseUi);
             if (lpDefaultFields == null)
             {
-                return ResultStatus.ePointerIsNull;
+                return ResultStatus.kNullReference;
             }
             BrxFieldCalculationData lpFieldCalculationData;
             BrxFieldDefinitionGroupData lpGroup = new BrxFieldDefinitionGroupData();
@@ -682,7 +682,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataElementId lpNewElementIdField = new BrxFieldDefinitionDataElementId();
                 if (lpNewElementIdField != null)
                 {
-                    lpNewElementIdField.Name.set("FieldMaterial", true, Modules.eUi);
+                    lpNewElementIdField.Name.set("FieldMaterial", true, Modules.kBaseUi);
                     lpNewElementIdField.UiGroupData = lpGroup;
                     // UiIndex sets the column order in the grid: component count 1, material 2,
                     // area 3, volume 4, ignore 16, quantity type 17. DataIndex maps each column to
@@ -700,7 +700,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble lpNewField = new BrxFieldDefinitionDataDouble();
                 if (lpNewField != null)
                 {
-                    lpNewField.Name.set("FieldArea", true, Modules.eUi);
+                    lpNewField.Name.set("FieldArea", true, Modules.kBaseUi);
                     lpNewField.UiGroupData = lpGroup;
                     lpNewField.UiIndex = 3;
                     lpNewField.DataIndex = (int)EFields.kArea;
@@ -709,7 +709,7 @@ namespace Jalranix.BrxData
                     lpNewField.UiProcessModified = true;
                     lpNewField.UiCanBeOverriden = true;
                     lpNewField.UiProcessCanBeOverriden = true;
-                    lpNewField.UiUnits = Units.eArea;
+                    lpNewField.UiUnits = Units.kArea;
                     lpNewField.UiProcessNotAvailable = true;
                     lpNewField.UiReadOnly = true;
                     lpNewField.UiValidationArray.add(lpDefaultFields.ValidatorArea);
@@ -730,7 +730,7 @@ namespace Jalranix.BrxData
                 }
                 if (lpNewFieldVolume != null)
                 {
-                    lpNewFieldVolume.Name.set("FieldVolume", true, Modules.eUi);
+                    lpNewFieldVolume.Name.set("FieldVolume", true, Modules.kBaseUi);
                     lpNewFieldVolume.UiGroupData = lpGroup;
                     lpNewFieldVolume.UiIndex = 4;
                     lpNewFieldVolume.DataIndex = (int)EFields.kVolume;
@@ -740,7 +740,7 @@ namespace Jalranix.BrxData
                     lpNewFieldVolume.UiProcessCanBeOverriden = true;
                     lpNewFieldVolume.UiReadOnly = true;
                     lpNewFieldVolume.UiProcessReadOnly = true;
-                    lpNewFieldVolume.UiUnits = Units.eVolume;
+                    lpNewFieldVolume.UiUnits = Units.kVolume;
                     lpNewFieldVolume.UiValidationArray.add(lpDefaultFields.ValidatorVolume);
                     lpNewFieldVolume.FieldCalculationData = lpFieldCalculationData;
 
@@ -752,7 +752,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataBoolean lpNewFieldBoolean = new BrxFieldDefinitionDataBoolean();
                 if (lpNewFieldBoolean != null)
                 {
-                    lpNewFieldBoolean.Name.set("FieldIgnore", true, Modules.eUi);
+                    lpNewFieldBoolean.Name.set("FieldIgnore", true, Modules.kBaseUi);
                     lpNewFieldBoolean.UiGroupData = lpGroup;
                     lpNewFieldBoolean.UiIndex = 16;
                     lpNewFieldBoolean.DataIndex = (int)EFields.kIgnore;
@@ -778,7 +778,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataInteger lpNewFieldQuantityGrossCount = new BrxFieldDefinitionDataInteger();
                 if (lpNewFieldQuantityGrossCount != null)
                 {
-                    lpNewFieldQuantityGrossCount.Name.set("FieldQuantityType", true, Modules.eUi);
+                    lpNewFieldQuantityGrossCount.Name.set("FieldQuantityType", true, Modules.kBaseUi);
                     lpNewFieldQuantityGrossCount.UiGroupData = lpGroup;
                     lpNewFieldQuantityGrossCount.UiIndex = 17;
                     lpNewFieldQuantityGrossCount.DataIndex = (int)EFields.kQuantityType;
@@ -796,7 +796,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataInteger lpNewFieldInteger = new BrxFieldDefinitionDataInteger();
                 if (lpNewFieldInteger != null)
                 {
-                    lpNewFieldInteger.Name.set("FieldComponentCount", true, Modules.eUi);
+                    lpNewFieldInteger.Name.set("FieldComponentCount", true, Modules.kBaseUi);
                     lpNewFieldInteger.UiGroupData = lpGroup;
                     lpNewFieldInteger.UiIndex = 1;
                     lpNewFieldInteger.DataIndex = (int)EFields.kComponentCount;
@@ -822,7 +822,7 @@ namespace Jalranix.BrxData
             }
             else
             {
-                return lpData.createNew(NewDataType.eInstance) as BrxStructuralFramingLayerData;
+                return lpData.createNew(NewDataType.kNewInstance) as BrxStructuralFramingLayerData;
             }
         }
 
@@ -835,11 +835,11 @@ namespace Jalranix.BrxData
             {
                 if (lpStructuralFramingLayerData != null)
                 {
-                    return ResultStatus.eOK;
+                    return ResultStatus.kOk;
                 }
                 else
                 {
-                    return ResultStatus.ePointerIsNull;
+                    return ResultStatus.kNullReference;
                 }
             }
         }

@@ -90,7 +90,7 @@ namespace Jalranix.BrxData
 			// manager, so the active standard decides which concrete class is created.
 			switch (newDataType)
 			{
-				case NewDataType.kDirectNew:
+				case NewDataType.kNewInstance:
 					return new BrxSubcomponentData();
 				default:
 					createdData = null;
@@ -128,7 +128,7 @@ namespace Jalranix.BrxData
 				return null;
 
 			//return new instance from the cache object
-			return data.createNew(NewDataType.kFromCache) as BrxSubcomponentData;
+			return data.createNew(NewDataType.kNewCompleteData) as BrxSubcomponentData;
 		}
 
 		/// <summary>
@@ -218,11 +218,11 @@ namespace Jalranix.BrxData
 		public override ResultStatus createProperties(BrxPropertiesContext context)
 		{
 			if (context == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			if (context.Properties == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			if (context.Properties.DataGridView == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 
 			bool invisibleProp = false;
 			if(context.ParentDataProperties != null)
@@ -236,7 +236,7 @@ namespace Jalranix.BrxData
 			BrxInvisibleColumnsData columnVisible = new BrxInvisibleColumnsData(true, invisibleProp, invisibleProp, invisibleProp, false);
 			createInvisiblePropertiesToDialog("FieldGroupBbiCurtainWall", context, columnVisible);
 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -248,15 +248,15 @@ namespace Jalranix.BrxData
 		public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
 		{
 			var result = base.onPropertyModified(propertyModified, context);
-			if (result != ResultStatus.kSucceeded)
+			if (result != ResultStatus.kOk)
 				return result;
 
 			if (propertyModified == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 
 			// The base handler must succeed first. After that, a property with no Parent is
 			// reported as kFailed.
-			return propertyModified.Parent != null ? ResultStatus.kSucceeded : ResultStatus.kFailed;
+			return propertyModified.Parent != null ? ResultStatus.kOk : ResultStatus.kFail;
 		}
 
 		/// <summary>
@@ -268,7 +268,7 @@ namespace Jalranix.BrxData
 		{
 			base.setDataToDialog(context);
 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -280,7 +280,7 @@ namespace Jalranix.BrxData
 		{
 			var highlightParameters = obj as BrxHighlightContext;
 			if (highlightParameters == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 
 			var currentType = BrxBuildingBookManager.instance().CurrentEditedCalculationType;
 			BrxBuildingData buildingData = null;
@@ -299,7 +299,7 @@ namespace Jalranix.BrxData
 				{
 					for (int ii=0; ii<quantityIds.Count; ii++)
 					{
-						if (buildingData.getElementByQuantityID(quantityIds[ii], ref dataToRegister) == ResultStatus.kSucceeded)
+						if (buildingData.getElementByQuantityID(quantityIds[ii], ref dataToRegister) == ResultStatus.kOk)
 						{
 							if(dataToRegister != null)
 							{
@@ -377,7 +377,7 @@ namespace Jalranix.BrxData
 				}
 			}
 			
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -401,7 +401,7 @@ namespace Jalranix.BrxData
 					return parentQuantityElement.getGeneralFieldValueExt((int)EGenericFields.kConditionalFormula, ref sValue);
 				}
 			}
-			return ResultStatus.kIsNull;
+			return ResultStatus.kNullReference;
 		}
 
 
@@ -426,7 +426,7 @@ namespace Jalranix.BrxData
 				}
 			}
 						
-			return ResultStatus.kIsNull;
+			return ResultStatus.kNullReference;
 		}
 
 		/// <summary>
@@ -462,7 +462,7 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			return ResultStatus.kIsNull;
+			return ResultStatus.kNullReference;
 		}
 
 		/// <summary>
@@ -488,8 +488,8 @@ namespace Jalranix.BrxData
 			if (qtyCfgData != null)
 			{
 				// Both fields are added only for the kNcs2015tchtarif standard.
-				qtyCfgData.addField(BuildingBookStandard.kNcs2015tchtarif, Fields.kContextSubcomponent);
-				qtyCfgData.addField(BuildingBookStandard.kNcs2015tchtarif, Fields.kContextQuantityId);
+				qtyCfgData.addField(BuildingBookStandard.kInternational, Fields.kContextSubcomponent);
+				qtyCfgData.addField(BuildingBookStandard.kInternational, Fields.kContextQuantityId);
 			}
 
 			registerData(registerContextData, qtyCfgData);
@@ -502,11 +502,11 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static ResultStatus registerFields()
 		{
-			ResultStatus res = ResultStatus.kSucceeded;
+			ResultStatus res = ResultStatus.kOk;
 
 			var pFieldsManager = BrxFieldsManager.instance();
 			if (pFieldsManager == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 
 			//register field category
 			var pFieldDefinitionGroupData = new BrxFieldDefinitionGroupData();
@@ -554,7 +554,7 @@ namespace Jalranix.BrxData
 					
 					var strValueNotAvailable = new BrxStringResource();
 					if (strValueNotAvailable == null)
-						return ResultStatus.kFailed;
+						return ResultStatus.kFail;
 					strValueNotAvailable.set("StrValueNotAvailable");
 
 
@@ -599,7 +599,7 @@ namespace Jalranix.BrxData
 					{
 						if (mElementIds.getElementIdAt(nIndex) != null)
 						{
-							return ResultStatus.kSucceeded;
+							return ResultStatus.kOk;
 						}
 					}
 
@@ -624,7 +624,7 @@ namespace Jalranix.BrxData
 			{
 				var componentCount = mElementIds.Size;
 				if (context == null)
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 
 				// The component count is written before the parent group is checked, so it appears
 				// even when the method returns early below.

@@ -79,7 +79,7 @@ namespace Jalranix.BrxData
                         base.getFieldValue(i, ref dValue1);
                         other.getFieldValue(i, ref dValue2);
 
-                        if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEqual)
+                        if (BrxUtilDb.compare(dValue1, dValue2) != CompareStatus.kEquals)
                         {
                             return iRetVal;
                         }
@@ -99,7 +99,7 @@ namespace Jalranix.BrxData
                             Autodesk.Revit.DB.Element typeElement = BrxElementId.getElement(Element.GetTypeId());
                             Autodesk.Revit.DB.Element otherTypeElement = BrxElementId.getElement(otherElement.GetTypeId());
 
-                            if (BrxUtil.compare(typeElement, otherTypeElement) != CompareStatus.kEqual)
+                            if (BrxUtil.compare(typeElement, otherTypeElement) != CompareStatus.kEquals)
                             {
                                 return iRetVal;
                             }
@@ -124,7 +124,7 @@ namespace Jalranix.BrxData
                         return -1;
                     }
 
-                    if (BrxUtilDb.compare(arrQuantityData1.size(), arrQuantityData2.size()) != CompareStatus.kEqual)
+                    if (BrxUtilDb.compare(arrQuantityData1.size(), arrQuantityData2.size()) != CompareStatus.kEquals)
                     {
                         return iRetVal;
                     }
@@ -231,15 +231,15 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
             if (context.Properties == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
             if (context.Properties.DataGridView == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
 
             // Context Menu
@@ -279,28 +279,28 @@ namespace Jalranix.BrxData
 
             if (propertyModified == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
             if (propertyModified.Parent == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
             BrxPropertyArrayArray grid = propertyModified.Parent.Parent;
             if (grid == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
             if (grid.DataGridView == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
             if (propertyModified.Value == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
             if (propertyModified.Value.ValueCurrent == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
 
             _ = grid.CurrentData;
@@ -313,7 +313,7 @@ namespace Jalranix.BrxData
             BrxHighlightContext highlightContext = obj as BrxHighlightContext;
             if (highlightContext == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
 
             // Related elements are added to the transparency set only when highlighting is on and
@@ -359,17 +359,17 @@ namespace Jalranix.BrxData
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (configurationData != null)
             {
-                configurationData.addField(BuildingBookStandard.kBNL, Fields.kFieldNameAreaGross);
-                configurationData.addField(BuildingBookStandard.kBNL, Fields.kFieldNameCircumference);
-                configurationData.addField(BuildingBookStandard.kBNL, Fields.kFieldNameLength);
-                configurationData.addField(BuildingBookStandard.kBNL, Fields.kFieldNameBeamSystemComponentInfo);
-                configurationData.addField(BuildingBookStandard.kBNL, Fields.kFieldNameWorkset);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameAreaGross);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameCircumference);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameLength);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameBeamSystemComponentInfo);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameWorkset);
                 // Height is one of the BNL-standard fields. Its definition comes from
                 // registerFields, which is called after the configuration is registered.
-                configurationData.addField(BuildingBookStandard.kBNL, Fields.kFieldNameHeight);
-                configurationData.addField(BuildingBookStandard.kBNL, Fields.kFieldNameRoofFlagImage);
-                configurationData.addField(BuildingBookStandard.kBNL, Fields.kFieldNameRoofFlag);
-                configurationData.addField(BuildingBookStandard.kBNL, Fields.kFieldNameRoofSlope);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameHeight);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameRoofFlagImage);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameRoofFlag);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameRoofSlope);
             }
 
             registerData(registerContextData, configurationData);
@@ -421,7 +421,7 @@ namespace Jalranix.BrxData
                 return base.getFieldValueExt((int)EFields.kIgnore, ref bValue);
             }
 
-            return ResultStatus.kNotApplicable;
+            return ResultStatus.kNotExecutable;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
@@ -431,7 +431,7 @@ namespace Jalranix.BrxData
                 return base.getFieldValueExt((int)EFields.kComponents, ref arr);
             }
 
-            return ResultStatus.kNotApplicable;
+            return ResultStatus.kNotExecutable;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
@@ -445,7 +445,7 @@ namespace Jalranix.BrxData
                 return base.getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
             }
 
-            return ResultStatus.kNotApplicable;
+            return ResultStatus.kNotExecutable;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -455,7 +455,7 @@ namespace Jalranix.BrxData
                 return base.getFieldValueExt((int)EFields.kArea, ref dValue);
             }
 
-            return ResultStatus.kNotApplicable;
+            return ResultStatus.kNotExecutable;
         }
 
         public override ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)
@@ -463,7 +463,7 @@ namespace Jalranix.BrxData
             BrxTrussData oldTrussData = oldData as BrxTrussData;
             if (oldTrussData == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
 
             // Old data from a different element type is not merged. Success is still returned, so
@@ -485,7 +485,7 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
 
             BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, "FieldGroupBbiBeamSystem", (int)EFields.kComponents, true, true);
@@ -504,7 +504,7 @@ namespace Jalranix.BrxData
                 return sFamily;
             }
 
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBrxBuildingbook);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
                 return "";
@@ -523,7 +523,7 @@ namespace Jalranix.BrxData
                 return null;
             }
 
-            return scheduleBeamData.createNew(NewDataType.kNewInstanceDeep) as BrxTrussData;
+            return scheduleBeamData.createNew(NewDataType.kNewCompleteData) as BrxTrussData;
         }
 
         public static ResultStatus registerFields()
@@ -531,13 +531,13 @@ namespace Jalranix.BrxData
             BrxFieldsManager fieldsManager = BrxFieldsManager.instance();
             if (fieldsManager == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
 
             BrxFieldDefinitionGroupData fieldDefinitionGroupFootprintRoof = fieldsManager.getFieldDefinitionGroup(FieldGroups.kFieldGroupFootprintRoof);
             if (fieldDefinitionGroupFootprintRoof == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
 
             // The truss group is built from the footprint-roof group, and the height field is
@@ -546,7 +546,7 @@ namespace Jalranix.BrxData
 
             // kFieldNameHeight
             BrxFieldDefinitionData fieldDefinitionDataHeight = new BrxFieldDefinitionDataDouble();
-            fieldDefinitionDataHeight.Name.set("FieldHeight", true, Modules.kModuleBrxBuildingbook);
+            fieldDefinitionDataHeight.Name.set("FieldHeight", true, Modules.kBuildingBookInternational);
             fieldDefinitionDataHeight.UiGroupData = fieldDefinitionGroupFootprintRoof;
             // The height field is placed at position 7 in the footprint-roof group.
             fieldDefinitionDataHeight.UiIndex = 7;
@@ -564,7 +564,7 @@ namespace Jalranix.BrxData
             fieldDefinitionDataHeight.UiProcessNotAvailable = true;
             fieldDefinitionDataHeight.UiValidationArray.add(fieldsManager.ValidatorLength);
             BrxStringResource strValueNotAvailable = new BrxStringResource();
-            strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kModuleBrxBuildingbook);
+            strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational);
             fieldDefinitionDataHeight.UiShowWhenValueNotSet = strValueNotAvailable;
 
             ResultStatus resultStatus;

@@ -20,7 +20,7 @@ namespace Jalranix.BrxData
         {
             if (null == elem)
             {
-                return Jalranix.BrxEnums.ResultStatus.InvalidArgPtr;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             FamilyInstance famInst = elem as FamilyInstance;
@@ -126,7 +126,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return  Jalranix.BrxEnums.ResultStatus.EveOk;
+            return  Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         // Here all BrxWDOGroupDataFamilyType are stored.

@@ -27,12 +27,12 @@ namespace Jalranix.BrxData
         {
             if (null == elem)
             {
-                return Jalranix.BrxEnums.ResultStatus.InvalidArgPtr;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (null == groupDataFamily)
             {
-                return Jalranix.BrxEnums.ResultStatus.InvalidArgPtr;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
 
             FamilyInstance famInst = elem as FamilyInstance;
@@ -44,7 +44,7 @@ namespace Jalranix.BrxData
             BrxParameterArray elemParams = new BrxParameterArray(false);
             if (null == elemParams)
             {
-                return Jalranix.BrxEnums.ResultStatus.InvalidArgPtr;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Parameters are read using the family's definition ids and manager names, so
             // groupInstances must have filled those names first.

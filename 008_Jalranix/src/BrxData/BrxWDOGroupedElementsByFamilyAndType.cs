@@ -26,9 +26,9 @@ namespace Jalranix.BrxData
         /// </summary>
         public Jalranix.BrxEnums.ResultStatus add(Autodesk.Revit.DB.Element elem, Autodesk.Revit.DB.FamilyManager famManager)
         {
-            if (elem == null) return Jalranix.BrxEnums.ResultStatus.eBadParameter;
+            if (elem == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             var fi = elem as Autodesk.Revit.DB.FamilyInstance;
-            if (fi == null) return Jalranix.BrxEnums.ResultStatus.eNotImplementedYet;
+            if (fi == null) return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
 
             foreach (var fam in mFamilies)
             {

@@ -76,7 +76,7 @@ namespace Jalranix.BrxData
         // Both DIN values start at 0, so a missing DIN on either side reads as 0.
         base.getFieldValue((int)EFields.kDIN, ref nDin);
         brxWDODoorData.getFieldValue((int)EFields.kDIN, ref nThis);
-        if (BrxUtilDb.compare(nDin, nThis) != CompareStatus.kEqual)
+        if (BrxUtilDb.compare(nDin, nThis) != CompareStatus.kEquals)
           return nRetVal;
         // Reset both strings before reading them, so a value left from a previous read is never
         // compared.
@@ -105,7 +105,7 @@ namespace Jalranix.BrxData
     {
       // An empty instance needs no standard manager. Every other creation goal goes through the
       // manager so that it builds the data for the current standard.
-      if (newDataType == NewDataType.kEmpty)
+      if (newDataType == NewDataType.kNewInstance)
         return new BrxWDODoorData();
 
       BrxIData clone = null;
@@ -138,12 +138,12 @@ namespace Jalranix.BrxData
     public override ResultStatus setParameters(BrxPersistencyContext context)
     {
       bool bClear = false;
-      ResultStatus eRetVal = ResultStatus.kSuccess;
+      ResultStatus eRetVal = ResultStatus.kOk;
       Autodesk.Revit.DB.Element pTargetElt = null;
       using (var stParamBuffer = new BrxParameterBufferData())
       {
         if (context == null)
-          return ResultStatus.kWrongArgument;
+          return ResultStatus.kInvalidInput;
         // The base parameters are written for every persistency type. Only schedule contexts go on
         // to the door-specific schedule parameters.
         base.setParameters(context);
@@ -152,8 +152,8 @@ namespace Jalranix.BrxData
           return eRetVal;
 
         BrxBuildingBookScheduleParametersManager stStdMgr = BrxBuildingBookScheduleParametersManager.instance();
-        BrxResourceManager brxRootResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kRootModule);
-        BrxResourceManager brxBbiResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBbiModule);
+        BrxResourceManager brxRootResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
+        BrxResourceManager brxBbiResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
         BrxBuildingBookPersistencyContext pBbiContext = context as BrxBuildingBookPersistencyContext;
         pTargetElt = null;
 
@@ -168,7 +168,7 @@ namespace Jalranix.BrxData
         string sVal = null;
 
         if (pBbiContext == null || stStdMgr == null)
-          return ResultStatus.kWrongArgument;
+          return ResultStatus.kInvalidInput;
 
         BrxBuildingBookCalculationTypeData pCalculationType = BrxBuildingBookManager.instance().CurrentEditedCalculationType;
         // With no calculation type being edited, the doors filter is not checked and the
@@ -178,14 +178,14 @@ namespace Jalranix.BrxData
           // If the edited calculation type excludes door results, nothing is written but the call
           // still reports success.
           if (!pCalculationType[EFilterCategory.kDoors])
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
 
           BrxRuleSetData pRuleSets = BrxBuildingBookManager.instance().CurrentEditedCalculationType.BuildingData;
         }
 
         Autodesk.Revit.DB.Element pElt = mElementId.getElement();
         if (pElt == null)
-          return ResultStatus.kWrongArgument;
+          return ResultStatus.kInvalidInput;
 
         // Field 2 holds the quantity ids, and the first one identifies the quantity line. An empty
         // array leaves the id at 0.
@@ -205,15 +205,15 @@ namespace Jalranix.BrxData
 
         BrxDataManagers.BrxBbiQuantityIdManager.instance().getQuantityIdFromId(idQID, ref pTargetElt);
         if (pTargetElt == null)
-          return ResultStatus.kWrongArgument;
+          return ResultStatus.kInvalidInput;
 
         BrxBbiQuantityIdData pIntIdData = null;
         BrxDataManagers.BrxBbiQuantityIdManager.instance().getQuantityIdDataFromId(idQID, ref pIntIdData);
         if (pIntIdData == null)
-          return ResultStatus.kWrongArgument;
+          return ResultStatus.kInvalidInput;
 
         if (pIntIdData.MaterialTags == null)
-          return ResultStatus.kWrongArgument;
+          return ResultStatus.kInvalidInput;
 
         int nNbMaterials = pIntIdData.MaterialTags.size();
 
@@ -223,7 +223,7 @@ namespace Jalranix.BrxData
         BrxDataManagers.BrxBbiQuantityIdManager.instance().createMaterialTag((BrxQuantityIntIdData)this, idQID,
         BuildingBookExportToSchedule.kExportToAll, BrxBbiFinishMaterialData.EOwnerType.kQuantityLine, ref pMat, false);
         if (pMat == null)
-          return ResultStatus.kWrongArgument;
+          return ResultStatus.kInvalidInput;
 
         base.getFieldValue(9, ref bClear);
         // When the clear flag is set, the tag and its data are removed and nothing else is written
@@ -233,16 +233,16 @@ namespace Jalranix.BrxData
           BrxBbiQuantityIdData pIdData = null;
           Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance().getQuantityIdDataFromId(idQID, ref pIdData);
           if (pIdData == null)
-            return ResultStatus.kWrongArgument;
+            return ResultStatus.kInvalidInput;
           BrxDataManagers.BrxBbiQuantityIdManager.instance().deleteMaterialTagAndData(pIdData, pMat);
-          return ResultStatus.kSuccess;
+          return ResultStatus.kOk;
         }
 
         // From here on, every parameter goes to the element behind the material tag, not to the
         // door itself.
         pTargetElt = pMat.ElementId.getElement();
         if (pTargetElt == null)
-          return ResultStatus.kWrongArgument;
+          return ResultStatus.kInvalidInput;
 
         string sOverridenFields = null;
         base.getOverridenFieldsAsString(ref sOverridenFields);
@@ -292,13 +292,13 @@ namespace Jalranix.BrxData
           ResultStatus eStatus = base.getFieldValueExt(4, ref dVal);
           // A computed value is written only when it is positive. An overridden value is written
           // whatever its sign, so a user override of 0 still reaches the schedule.
-          if ((eStatus == ResultStatus.kSuccess && dVal > 0) || eStatus == ResultStatus.kOverridden)
+          if ((eStatus == ResultStatus.kOk && dVal > 0) || eStatus == ResultStatus.kValueOverridden)
           {
             stStdMgr.setParameter(pTargetElt, Parameters.kWindowWidth, dVal);
           }
 
           eRetVal = base.getFieldValueExt(3, ref dVal);
-          if ((eRetVal == ResultStatus.kSuccess && dVal > 0) || eRetVal == ResultStatus.kOverridden)
+          if ((eRetVal == ResultStatus.kOk && dVal > 0) || eRetVal == ResultStatus.kValueOverridden)
           {
             stStdMgr.setParameter(pTargetElt, Parameters.kManufacturerReference, dVal);
           }
@@ -432,25 +432,25 @@ namespace Jalranix.BrxData
       // create different fields
       if (pQuantityConfiguration != null)
       {
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, Jalranix.BrxEnums.Fields.kType);
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, Jalranix.BrxEnums.Fields.kSubType);
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, Jalranix.BrxEnums.Fields.kSubTypeComputed);
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, Jalranix.BrxEnums.Fields.kLevelId);
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, Jalranix.BrxEnums.Fields.kPhaseId);
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, Jalranix.BrxEnums.Fields.kPhaseId1);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kType);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kSubType);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kSubTypeComputed);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kLevelId);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kPhaseId);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kPhaseId1);
 
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, (Fields)(int)BrxAr.EFieldsQty.kObjectCategory);
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, (Fields)(int)BrxAr.EFieldsQty.kBuildingPartType);
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, (Fields)(int)BrxAr.EFieldsQty.kEmbeddedEltLinkedCnt);
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, (Fields)(int)BrxAr.EFieldsQty.kNotExportToScheduleRegexp);
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, (Fields)(int)BrxAr.EFieldsQty.kMaterialDescription);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(int)BrxAr.EFieldsQty.kObjectCategory);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(int)BrxAr.EFieldsQty.kBuildingPartType);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(int)BrxAr.EFieldsQty.kEmbeddedEltLinkedCnt);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(int)BrxAr.EFieldsQty.kNotExportToScheduleRegexp);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)(int)BrxAr.EFieldsQty.kMaterialDescription);
 
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, Fields.kBbiHostOrMatrixParentIdArray);
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, Fields.kBbiMaterialTags);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiHostOrMatrixParentIdArray);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiMaterialTags);
         // The description key is cast to a field, like the comments field definition that uses the
         // same key in registerFields.
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, (Fields)BrxBbiKeys.kBbiDescriptionKey);
-        pQuantityConfiguration.addField(BuildingBookStandard.kTypeBBI, Fields.kBbiObjectCategory);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, (Fields)BrxBbiKeys.kBbiDescriptionKey);
+        pQuantityConfiguration.addField(BuildingBookStandard.kInternational, Fields.kBbiObjectCategory);
       }
 
       // register through base
@@ -471,7 +471,7 @@ namespace Jalranix.BrxData
         arr.Add(5);
         arr.Add(0);
         context.ExtraData = arr;
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
       }
 
       // do default process
@@ -486,21 +486,21 @@ namespace Jalranix.BrxData
     public static ResultStatus registerFields()
     {
       // register standard field
-      ResultStatus eRetVal = ResultStatus.kSuccess;
+      ResultStatus eRetVal = ResultStatus.kOk;
       BrxFieldsManager pMgr = BrxFieldsManager.instance();
       BrxDoorDINEnumHandleData pEnum = new BrxDoorDINEnumHandleData();
 
       BrxStringResource strDefaultNotAvailable = new BrxStringResource();
       if (strDefaultNotAvailable == null)
-        return ResultStatus.kWrongArgument;
+        return ResultStatus.kInvalidInput;
 
       // The "value not available" text is shown by the materials field when it holds no value.
-      strDefaultNotAvailable.@set("StrValueNotAvailable", true, Modules.kUiModule, Culture.kDefault);
+      strDefaultNotAvailable.@set("StrValueNotAvailable", true, Modules.kBaseUi, Culture.kInvalid);
 
       BrxFieldDefinitionGroupData ficheBbiWDODoorData = new BrxFieldDefinitionGroupData();
       if (ficheBbiWDODoorData != null)
       {
-        ficheBbiWDODoorData.Name.@set("FieldGroupBbiWDODoor", false, Modules.kNone, Culture.kNone);
+        ficheBbiWDODoorData.Name.@set("FieldGroupBbiWDODoor", false, Modules.kNone, Culture.kInvalid);
         // The group is shown flat, with no tree levels, under the source data group for doors.
         ficheBbiWDODoorData.Index = 1;
         ficheBbiWDODoorData.TreeLevels = 0; // flat
@@ -511,7 +511,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataElementIdArray pFieldElementId = new BrxFieldDefinitionDataElementIdArray();
         if (pFieldElementId != null)
         {
-          pFieldElementId.Name.@set("FieldHost", true, Modules.kUiModule, Culture.kDefault);
+          pFieldElementId.Name.@set("FieldHost", true, Modules.kBaseUi, Culture.kInvalid);
           pFieldElementId.UiGroupData = ficheBbiWDODoorData;
           // The UI indexes set the display order: materials 1, DIN 8, host 15. The comments field
           // sets none.
@@ -527,7 +527,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataString pField = new BrxFieldDefinitionDataString();
         if (pField != null)
         {
-          pField.Name.@set("FieldMaterials", true, Modules.kUiModule, Culture.kDefault);
+          pField.Name.@set("FieldMaterials", true, Modules.kBaseUi, Culture.kInvalid);
           pField.UiGroupData = ficheBbiWDODoorData;
           pField.UiIndex = 1;
           pField.DataIndex = (int)EFields.kMaterials;
@@ -543,7 +543,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataString prtDesc = new BrxFieldDefinitionDataString();
         if (prtDesc != null)
         {
-          prtDesc.Name.@set("FieldComments", true, Modules.kUiModule, Culture.kDefault);
+          prtDesc.Name.@set("FieldComments", true, Modules.kBaseUi, Culture.kInvalid);
           prtDesc.UiGroupData = ficheBbiWDODoorData;
           prtDesc.DataIndex = (int)EFields.kComments;
           // The comments field cannot be edited in the UI and is set read-only while processing.
@@ -560,7 +560,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataInteger prtCateg = new BrxFieldDefinitionDataInteger();
         if (prtCateg != null)
         {
-          prtCateg.Name.@set("FieldDIN", true, Modules.kUiModule, Culture.kDefault);
+          prtCateg.Name.@set("FieldDIN", true, Modules.kBaseUi, Culture.kInvalid);
           prtCateg.UiGroupData = ficheBbiWDODoorData;
           prtCateg.UiIndex = 8;
           prtCateg.DataIndex = (int)EFields.kDIN;
@@ -591,7 +591,7 @@ namespace Jalranix.BrxData
       if (pData == null)
         return null;
 
-      return pData.createNew(NewDataType.kFromCache) as BrxWDODoorData;
+      return pData.createNew(NewDataType.kNewCompleteData) as BrxWDODoorData;
     }
 
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)

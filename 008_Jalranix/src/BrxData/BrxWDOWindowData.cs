@@ -20,7 +20,7 @@ namespace Jalranix.BrxData
             {
                 // A null context is rejected before the base class sees it.
                 if (null == context)
-                    return Jalranix.BrxEnums.ResultStatus.kInvalidArgument;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
                 // Read base parameters
                 base.setParameters(context);
@@ -29,8 +29,8 @@ namespace Jalranix.BrxData
                 {
                     var mgr = Jalranix.BrxDataManagers.BrxBuildingBookScheduleParametersManager.instance();
 
-                    var resourceManagerMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBook);
-                    var resourceManager = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBbi);
+                    var resourceManagerMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
+                    var resourceManager = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
 
                     var bbContext = context as BrxBuildingBookPersistencyContext;
 
@@ -42,7 +42,7 @@ namespace Jalranix.BrxData
                     string str = null;
 
                     if (bbContext == null || mgr == null)
-                        return Jalranix.BrxEnums.ResultStatus.kInvalidArgument;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
                     var bContext = Jalranix.BrxDataManagers.BrxBuildingBookManager.instance().CurrentEditedCalculationType;
                     if (bContext != null)
@@ -57,7 +57,7 @@ namespace Jalranix.BrxData
 
                     var host = mElementId.getElement();
                     if (host == null)
-                        return Jalranix.BrxEnums.ResultStatus.kInvalidArgument;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
                     getFieldValue((int)BrxWDOBaseData.EFields.kQuantityIds, ref data);
 
@@ -78,16 +78,16 @@ namespace Jalranix.BrxData
                     Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance().getQuantityIdFromId(bbQId, ref qId);
 
                     if (qId == null)
-                        return Jalranix.BrxEnums.ResultStatus.kInvalidArgument;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
                     var updateSchedule = bbContext.UpdateSchedule;
                     BrxBbiQuantityIdData bbQIdData = null;
                     Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance().getQuantityIdDataFromId(bbQId, ref bbQIdData);
                     if (bbQIdData == null)
-                        return Jalranix.BrxEnums.ResultStatus.kInvalidArgument;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
                     if (bbQIdData.MaterialTags == null)
-                        return Jalranix.BrxEnums.ResultStatus.kInvalidArgument;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
                     int bbQIdCnt = bbQIdData.MaterialTags.size();
 
@@ -96,7 +96,7 @@ namespace Jalranix.BrxData
                     // delete it to leave no orphan tag behind.
                     Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance().createMaterialTag(this, bbQId, Jalranix.BrxEnums.BuildingBookExportToSchedule.kBbiSchedule, BrxBbiFinishMaterialData.EOwnerType.OWNER_REGULAR_MATERIAL, ref material, false);
                     if (material == null)
-                        return Jalranix.BrxEnums.ResultStatus.kInvalidArgument;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
                     bool markAsOriented = false;
                     base.getFieldValue((int)BrxWDOBaseData.EFields.kOriented, ref markAsOriented);
@@ -108,7 +108,7 @@ namespace Jalranix.BrxData
                         Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance().getQuantityIdDataFromId(bbQId, ref qData);
 
                         if (qData == null)
-                            return Jalranix.BrxEnums.ResultStatus.kInvalidArgument;
+                            return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
                         Jalranix.BrxDataManagers.BrxBbiQuantityIdManager.instance().deleteMaterialTagAndData(qData, material);
                         return Jalranix.BrxEnums.ResultStatus.kOk;
@@ -117,7 +117,7 @@ namespace Jalranix.BrxData
                     // to the window itself.
                     qId = material.ElementId.getElement();
                     if (qId == null)
-                        return Jalranix.BrxEnums.ResultStatus.kInvalidArgument;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
                     string strLogicInfo = null;
                     base.getOverridenFieldsAsString(ref strLogicInfo);
@@ -322,7 +322,7 @@ namespace Jalranix.BrxData
         {
             // A clone is a plain new object; all other kinds are created through the standard
             // manager so the standard's own window type is used.
-            if (Jalranix.BrxEnums.NewDataType.kNewClone == newDataType)
+            if (Jalranix.BrxEnums.NewDataType.kNewCompleteData == newDataType)
                 return new BrxWDOWindowData();
 
             BrxIData data = null;
@@ -361,20 +361,20 @@ namespace Jalranix.BrxData
 
             if (bbConfData != null)
             {
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kType);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kQuantity);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kSubtype);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kUnits);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kOrientationChecked);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kAdjustOrientation);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kHighlight);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kCreatedTime);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kLevel);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kPriceForCalculation);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kCost);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kWDOWindowHost);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kWDOWindowMaterials);
-                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kWindow, Jalranix.BrxEnums.Fields.kWDOWindowComments);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kType);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kQuantity);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kSubtype);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kUnits);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kOrientationChecked);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kAdjustOrientation);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kHighlight);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kCreatedTime);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kLevel);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kPriceForCalculation);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kCost);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kWDOWindowHost);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kWDOWindowMaterials);
+                bbConfData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kWDOWindowComments);
             }
 
             // The configured field list is handed to the base registration before the window's own
@@ -421,7 +421,7 @@ namespace Jalranix.BrxData
             groupDefinition = new BrxFieldDefinitionGroupData();
             if (groupDefinition != null)
             {
-                groupDefinition.Name.set("FieldGroupBbiWDOWindow", false, Jalranix.BrxEnums.Modules.kNone, Jalranix.BrxEnums.Culture.kNone);
+                groupDefinition.Name.set("FieldGroupBbiWDOWindow", false, Jalranix.BrxEnums.Modules.kNone, Jalranix.BrxEnums.Culture.kInvalid);
                 groupDefinition.Index = (int)Jalranix.BrxEnums.EOptionsGroupsIndex.kGeneral;
                 groupDefinition.TreeLevels = 0;
                 ret = mgr.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiCommon, Jalranix.BrxEnums.DataType.kWDOWindow, groupDefinition);
@@ -429,7 +429,7 @@ namespace Jalranix.BrxData
                 hostDef = new BrxFieldDefinitionDataElementIdArray();
                 if (hostDef != null)
                 {
-                    hostDef.Name.set("FieldHost", true, Jalranix.BrxEnums.Modules.kUi, Jalranix.BrxEnums.Culture.kDefault);
+                    hostDef.Name.set("FieldHost", true, Jalranix.BrxEnums.Modules.kBaseUi, Jalranix.BrxEnums.Culture.kInvalid);
                     hostDef.UiGroupData = groupDefinition;
                     hostDef.UiIndex = (int)EUserOptionsInfobubbleSequence.kHost;
                     hostDef.DataIndex = (int)EFields.kHost;
@@ -441,7 +441,7 @@ namespace Jalranix.BrxData
                 strDef = new BrxFieldDefinitionDataString();
                 if (strDef != null)
                 {
-                    strDef.Name.set("FieldMaterials", true, Jalranix.BrxEnums.Modules.kUi, Jalranix.BrxEnums.Culture.kDefault);
+                    strDef.Name.set("FieldMaterials", true, Jalranix.BrxEnums.Modules.kBaseUi, Jalranix.BrxEnums.Culture.kInvalid);
                     strDef.UiGroupData = groupDefinition;
                     strDef.UiIndex = (int)EUserOptionsInfobubbleSequence.kMaterials;
                     strDef.DataIndex = (int)EFields.kMaterials;
@@ -454,7 +454,7 @@ namespace Jalranix.BrxData
                 strDef = new BrxFieldDefinitionDataString();
                 if (strDef != null)
                 {
-                    strDef.Name.set("FieldComments", true, Jalranix.BrxEnums.Modules.kUi, Jalranix.BrxEnums.Culture.kDefault);
+                    strDef.Name.set("FieldComments", true, Jalranix.BrxEnums.Modules.kBaseUi, Jalranix.BrxEnums.Culture.kInvalid);
                     strDef.UiGroupData = groupDefinition;
                     strDef.DataIndex = (int)EFields.kComments;
                     strDef.UiEditable = false;
@@ -479,7 +479,7 @@ namespace Jalranix.BrxData
             if (wData == null)
                 return null;
 
-            return wData.createNew(Jalranix.BrxEnums.NewDataType.kNewDataValue) as BrxWDOWindowData;
+            return wData.createNew(Jalranix.BrxEnums.NewDataType.kNewInstance) as BrxWDOWindowData;
         }
 
         /// @brief Gets a general field value as string.

@@ -123,28 +123,28 @@ namespace Jalranix.BrxData
 
 						getFieldValue((int)EFields.kArea, ref compDouble);
 						d.getFieldValue((int)EFields.kArea, ref compDoubleObj);
-						if (BrxUtilDb.compare(compDouble, compDoubleObj) != CompareStatus.kEqual)
+						if (BrxUtilDb.compare(compDouble, compDoubleObj) != CompareStatus.kEquals)
 						{
 							return result;
 						}
 
 						getFieldValue((int)EFields.kVolume, ref compDouble);
 						d.getFieldValue((int)EFields.kVolume, ref compDoubleObj);
-						if (BrxUtilDb.compare(compDouble, compDoubleObj) != CompareStatus.kEqual)
+						if (BrxUtilDb.compare(compDouble, compDoubleObj) != CompareStatus.kEquals)
 						{
 							return result;
 						}
 
 						getFieldValue((int)EFields.kInnerReveals, ref compDouble);
 						d.getFieldValue((int)EFields.kInnerReveals, ref compDoubleObj);
-						if (BrxUtilDb.compare(compDouble, compDoubleObj) != CompareStatus.kEqual)
+						if (BrxUtilDb.compare(compDouble, compDoubleObj) != CompareStatus.kEquals)
 						{
 							return result;
 						}
 
 						getFieldValue((int)EFields.kOuterReveals, ref compDouble);
 						d.getFieldValue((int)EFields.kOuterReveals, ref compDoubleObj);
-						if (BrxUtilDb.compare(compDouble, compDoubleObj) != CompareStatus.kEqual)
+						if (BrxUtilDb.compare(compDouble, compDoubleObj) != CompareStatus.kEquals)
 						{
 							return result;
 						}
@@ -169,7 +169,7 @@ namespace Jalranix.BrxData
 						{
 							return -1;
 						}
-						if (BrxUtilDb.compare(layerareas.size(), layerareasObj.size()) != CompareStatus.kEqual)
+						if (BrxUtilDb.compare(layerareas.size(), layerareasObj.size()) != CompareStatus.kEquals)
 						{
 							return result;
 						}
@@ -209,7 +209,7 @@ namespace Jalranix.BrxData
 			{
 				// A copy is a plain new instance that gets its field values through copyFrom.
 				// Every other request is built by the standard manager so that its defaults apply.
-				case NewDataType.kCopy:
+				case NewDataType.kNewCompleteData:
 					return new BrxWallData();
 				default:
 					{
@@ -280,10 +280,10 @@ namespace Jalranix.BrxData
 			ResultStatus result = createContextMenu(context, false, false,
 				showExcludeFromListMenu: true, showEditingEnabledInPropertiesMenu: true,
 				showMultiEdit: true, showCopyListValues: true, showSelectInModel: true);
-			if (result != ResultStatus.kSuccess) { return result; }
+			if (result != ResultStatus.kOk) { return result; }
 
 			result = base.createProperties(context);
-			if (result != ResultStatus.kSuccess)
+			if (result != ResultStatus.kOk)
 			{
 				return result;
 			}
@@ -302,7 +302,7 @@ namespace Jalranix.BrxData
 		public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
 		{
 			ResultStatus result = base.onPropertyModified(propertyModified, context);
-			if (result != ResultStatus.kSuccess) { return result; }
+			if (result != ResultStatus.kOk) { return result; }
 
 			if (propertyModified == null)
 				return ResultStatus.kFail;
@@ -325,7 +325,7 @@ namespace Jalranix.BrxData
 			if (pay.CurrentData is BrxWallLayerData layerData)
 				return layerData.onPropertyModified(propertyModified, context);
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus setDataToDialog(BrxPropertiesContext context)
@@ -351,7 +351,7 @@ namespace Jalranix.BrxData
 				BrxQuantityDataArray da = null;
 				getFieldValue((int)EFields.kLayers, ref da);
 				highlightContext.highlightQuantityDataArray(da, false, false);
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 
 			if (highlightContext.HighlightElements)
@@ -413,7 +413,7 @@ namespace Jalranix.BrxData
 					highlightContext.ElementToIsolateIds.add(eltId);
 					BrxBbiQuantityIdData quantityIdData = null;
 					if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(mElementId.ElementId, 
-						ref quantityIdData) == ResultStatus.kSuccess && quantityIdData != null)
+						ref quantityIdData) == ResultStatus.kOk && quantityIdData != null)
 					{
 						if (quantityIdData.ElementId != null)
 						{
@@ -439,7 +439,7 @@ namespace Jalranix.BrxData
 				BrxAlgorithmBuildingBookWall.highlightIsolateHost(ParentData as BrxBuildingData, this, true, highlightContext);
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		#endregion
@@ -460,15 +460,15 @@ namespace Jalranix.BrxData
 			{
 				if (qcd != null)
 				{
-					qcd.addField(BuildingBookStandard.kTrimmos, Fields.kName);
-					qcd.addField(BuildingBookStandard.kTrimmos, Fields.kLayers);
-					qcd.addField(BuildingBookStandard.kTrimmos, Fields.kCode);
-					qcd.addField(BuildingBookStandard.kTrimmos, Fields.kClass);
-					qcd.addField(BuildingBookStandard.kTrimmos, Fields.kSubClass);
-					qcd.addField(BuildingBookStandard.kTrimmos, Fields.kSubGroupClass);
-					qcd.addField(BuildingBookStandard.kTrimmos, Fields.kKeynote);
-					qcd.addField(BuildingBookStandard.kTrimmos, Fields.kBbQuantityId);
-					qcd.addField(BuildingBookStandard.kTrimmos, Fields.kBbHostId);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kName);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kLayers);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kCode);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kClass);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kSubClass);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kSubGroupClass);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kKeynote);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbQuantityId);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbHostId);
 				}
 			}
 			registerData(registerContextData, qcd);
@@ -558,7 +558,7 @@ namespace Jalranix.BrxData
 					break;
 				case ProcessType.kSetDefaultTotalsUi:
 					context.IntValue = (int)BrxBuildingbookGlobals.ETotalsInWorksheetMode.kTotalsInWorksheetModeNone;
-					return ResultStatus.kSuccess;
+					return ResultStatus.kOk;
 				case ProcessType.kGetModeForTotalsUi:
 					{
 						BrxIntArray modifierArray = new BrxIntArray();
@@ -614,21 +614,21 @@ namespace Jalranix.BrxData
 							}
 						}
 					}
-					return ResultStatus.kSuccess;
+					return ResultStatus.kOk;
 				case ProcessType.kProcessValidity:
 					// An invalid wall is reported invalid in every totals mode except all. In the
 					// all mode the base check decides.
 					if (context.IntValue != (int)BrxBuildingbookGlobals.ETotalsInWorksheetMode.kTotalsInWorksheetModeAll &&
 						mbIsValid == false)
 					{
-						return ResultStatus.kInvalid;
+						return ResultStatus.kInvalidInput;
 					}
 					return base.process(processType, context);
 				default:
 					return base.process(processType, context);
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public override DataType getDataType()
@@ -654,7 +654,7 @@ namespace Jalranix.BrxData
 						BrxUtil.convertSlabStructuralToString(para.AsInteger(), ref sValue);
 					}
 				}
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 			else if (nIndex == GeneralFieldStructuralUsage)
 			{
@@ -664,7 +664,7 @@ namespace Jalranix.BrxData
 				{
 					BrxUtil.convertStructuralWallUsageToString(wall.StructuralUsage, ref sValue);
 				}
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 			else if (nIndex == GeneralFieldWallFunction)
 			{
@@ -754,7 +754,7 @@ namespace Jalranix.BrxData
 						bValue = iA != 0;
 					}
 				}
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 			else if (nIndex == GeneralFieldCalculateAsTotalField)
 			{
@@ -779,7 +779,7 @@ namespace Jalranix.BrxData
 						}
 					}
 				}
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 			return ResultStatus.kInvalidData;
 		}
@@ -797,7 +797,7 @@ namespace Jalranix.BrxData
 			if (mElementTypeId.CompareTo(d.mElementTypeId) != 0)
 			{
 				// type was changed, so data will be created again
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 
 			base.update(oldData, context);
@@ -805,7 +805,7 @@ namespace Jalranix.BrxData
 			// the merge brought in.
 			process(ProcessType.kProcessQuantity, null);
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		#endregion
@@ -828,7 +828,7 @@ namespace Jalranix.BrxData
 
 		public override string getFamily()
 		{
-			BrxResourceManager manager = BrxResourceManagerProvider.getResourceManager(Modules.kFields);
+			BrxResourceManager manager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 			if (manager == null)
 			{
 				return "";
@@ -848,14 +848,14 @@ namespace Jalranix.BrxData
 				return null;
 			}
 
-			return prototype.createNew(NewDataType.kInstance) as BrxWallData;
+			return prototype.createNew(NewDataType.kNewInstance) as BrxWallData;
 		}
 
 		#region Fields registration
 
 		public static ResultStatus registerFields()
 		{
-			ResultStatus status = ResultStatus.kSuccess;
+			ResultStatus status = ResultStatus.kOk;
 
 			BrxFieldsManager f = BrxFieldsManager.instance();
 			if (f == null)
@@ -875,7 +875,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataString ws = new BrxFieldDefinitionDataString();
 				if (ws != null)
 				{
-					ws.Name.set("FieldElement", true, Modules.kFields, Culture.kCurrentCulture);
+					ws.Name.set("FieldElement", true, Modules.kBrxBase, Culture.kInvalid);
 					ws.UiGroupData = dg;
 					ws.UiIndex = 0;
 					ws.DataIndex = (int)EFields.kName;
@@ -894,7 +894,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionQuantityDataArray layers = new BrxFieldDefinitionQuantityDataArray();
 				if (layers != null)
 				{
-					layers.Name.set("FieldLayers", true, Modules.kFields, Culture.kCurrentCulture);
+					layers.Name.set("FieldLayers", true, Modules.kBrxBase, Culture.kInvalid);
 					layers.UiGroupData = dg;
 					layers.UiIndex = 1;
 					layers.DataIndex = (int)EFields.kLayers;
@@ -909,7 +909,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataIntegerArray quantityId = new BrxFieldDefinitionDataIntegerArray();
 				if (quantityId != null)
 				{
-					quantityId.Name.set("FieldQuantityId", true, Modules.kFields, Culture.kCurrentCulture);
+					quantityId.Name.set("FieldQuantityId", true, Modules.kBrxBase, Culture.kInvalid);
 					quantityId.UiGroupData = dg;
 					quantityId.UiIndex = 11;
 					quantityId.DataIndex = (int)EFields.kQuantityId;
@@ -922,7 +922,7 @@ namespace Jalranix.BrxData
 					{
 						return ResultStatus.kFail;
 					}
-					str.set("StrValueNotAvailable", true, Modules.kFields, Culture.kCurrentCulture);
+					str.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
 					quantityId.UiShowWhenValueNotSet = str;
 
 					status = f.addFieldDefinition(Fields.kBbQuantityId, quantityId);
@@ -931,7 +931,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataIntegerArray hostQuantityId = new BrxFieldDefinitionDataIntegerArray();
 				if (hostQuantityId != null)
 				{
-					hostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kFields, Culture.kCurrentCulture);
+					hostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBrxBase, Culture.kInvalid);
 					hostQuantityId.UiGroupData = dg;
 					hostQuantityId.UiIndex = 14;
 					hostQuantityId.DataIndex = (int)EFields.kHostQuantityId;
@@ -941,7 +941,7 @@ namespace Jalranix.BrxData
 					{
 						return ResultStatus.kFail;
 					}
-					str.set("StrValueNotAvailable", true, Modules.kFields, Culture.kCurrentCulture);
+					str.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
 					hostQuantityId.UiShowWhenValueNotSet = str;
 
 					status = f.addFieldDefinition(Fields.kBbHostId, hostQuantityId);

@@ -49,30 +49,30 @@ namespace Jalranix.BrxData {
 
                 base.getFieldValue(2, ref v1);
                 e.getFieldValue(2, ref v2);
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(v1, v2) != Jalranix.BrxEnums.CompareStatus.kEqual) return num;
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(v1, v2) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
                 base.getFieldValue(3, ref v1);
                 e.getFieldValue(3, ref v2);
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(v1, v2) != Jalranix.BrxEnums.CompareStatus.kEqual) return num;
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(v1, v2) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
                 base.getFieldValue(4, ref v1);
                 e.getFieldValue(4, ref v2);
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(v1, v2) != Jalranix.BrxEnums.CompareStatus.kEqual) return num;
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(v1, v2) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
                 base.getFieldValue(5, ref v1);
                 e.getFieldValue(5, ref v2);
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(v1, v2) != Jalranix.BrxEnums.CompareStatus.kEqual) return num;
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(v1, v2) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
                 bool b1 = false, b2 = false;
                 base.getFieldValue(6, ref b1);
                 e.getFieldValue(6, ref b2);
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(b1 ? 1 : 0, b2 ? 1 : 0) != Jalranix.BrxEnums.CompareStatus.kEqual) return num;
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(b1 ? 1 : 0, b2 ? 1 : 0) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
                 int i1 = 0, i2 = 0;
                 base.getFieldValue(7, ref i1);
                 e.getFieldValue(7, ref i2);
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(i1, i2) != Jalranix.BrxEnums.CompareStatus.kEqual) return num;
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(i1, i2) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
                 // The name is taken without the function part. The function is compared separately
                 // in the next line.
                 string n1 = getLayerName(null, false);
                 string n2 = e.getLayerName(null, false);
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(n1, n2) != Jalranix.BrxEnums.CompareStatus.kEqual) return num;
-                if (Jalranix.BrxUtils.BrxUtilDb.compare((int)mLayerFunction, (int)e.mLayerFunction) != Jalranix.BrxEnums.CompareStatus.kEqual) return num;
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(n1, n2) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
+                if (Jalranix.BrxUtils.BrxUtilDb.compare((int)mLayerFunction, (int)e.mLayerFunction) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
                 // Materials are compared by element name, not by id, so two layers whose materials
                 // are distinct elements with equal names count as equal. A missing element
                 // compares as an empty name.
@@ -85,7 +85,7 @@ namespace Jalranix.BrxData {
                 BrxElementId ei2 = new BrxElementId(elementId);
                 Autodesk.Revit.DB.Element el2 = ei2.getElement();
                 string elName2 = el2 != null ? el2.Name : string.Empty;
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(elName1, elName2) != Jalranix.BrxEnums.CompareStatus.kEqual) return num;
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(elName1, elName2) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
                 BrxQuantityDataArray arr1 = null;
                 BrxQuantityDataArray arr2 = null;
                 base.getFieldValue(1, ref arr1);
@@ -93,7 +93,7 @@ namespace Jalranix.BrxData {
                 // A missing subarea array on either side is reported as -1, not as the base
                 // result.
                 if (arr1 == null || arr2 == null) return -1;
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(arr1.size(), arr2.size()) != Jalranix.BrxEnums.CompareStatus.kEqual) return num;
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(arr1.size(), arr2.size()) != Jalranix.BrxEnums.CompareStatus.kEquals) return num;
                 int size = arr1.size();
                 for (int j = 0; j < size; j++) {
                     BrxWallLayerSubareaData s1 = arr1.getAt(j) as BrxWallLayerSubareaData;
@@ -314,11 +314,11 @@ namespace Jalranix.BrxData {
                                                                     }
                                                                     if (isArc && cand.Curve != null) {
                                                                         Autodesk.Revit.DB.Arc cur2 = cand.Curve as Autodesk.Revit.DB.Arc;
-                                                                        if (Jalranix.BrxUtils.BrxUtilDb.compare(cur1.Radius, cur2.Radius) != Jalranix.BrxEnums.CompareStatus.kEqual ||
-                                                                            (Jalranix.BrxUtils.BrxUtil.compare(cur1.Normal, cur2.Normal) != Jalranix.BrxEnums.CompareStatus.kEqual) &&
-                                                                            (Jalranix.BrxUtils.BrxUtil.compare(cur1.Normal, -cur2.Normal) != Jalranix.BrxEnums.CompareStatus.kEqual) ||
-                                                                            (Jalranix.BrxUtils.BrxUtil.compare((cur1.Center - cur2.Center).Normalize(), cur1.Normal) != Jalranix.BrxEnums.CompareStatus.kEqual &&
-                                                                             Jalranix.BrxUtils.BrxUtil.compare((cur1.Center - cur2.Center).Normalize(), -cur1.Normal) != Jalranix.BrxEnums.CompareStatus.kEqual))
+                                                                        if (Jalranix.BrxUtils.BrxUtilDb.compare(cur1.Radius, cur2.Radius) != Jalranix.BrxEnums.CompareStatus.kEquals ||
+                                                                            (Jalranix.BrxUtils.BrxUtil.compare(cur1.Normal, cur2.Normal) != Jalranix.BrxEnums.CompareStatus.kEquals) &&
+                                                                            (Jalranix.BrxUtils.BrxUtil.compare(cur1.Normal, -cur2.Normal) != Jalranix.BrxEnums.CompareStatus.kEquals) ||
+                                                                            (Jalranix.BrxUtils.BrxUtil.compare((cur1.Center - cur2.Center).Normalize(), cur1.Normal) != Jalranix.BrxEnums.CompareStatus.kEquals &&
+                                                                             Jalranix.BrxUtils.BrxUtil.compare((cur1.Center - cur2.Center).Normalize(), -cur1.Normal) != Jalranix.BrxEnums.CompareStatus.kEquals))
                                                                             continue;
                                                                     }
                                                                     sames.Add(k);
@@ -754,7 +754,7 @@ namespace Jalranix.BrxData {
             Jalranix.BrxDataManagers.BrxFieldsManager fieldsManager = Jalranix.BrxDataManagers.BrxFieldsManager.instance();
             Jalranix.BrxUtils.BrxStringResource stringResource = new Jalranix.BrxUtils.BrxStringResource();
             if (stringResource == null) return (Jalranix.BrxEnums.ResultStatus)3;
-            stringResource.set("StrValueNotAvailable", true, Jalranix.BrxEnums.Modules.Building_Book, Jalranix.BrxEnums.Culture.NotSet);
+            stringResource.set("StrValueNotAvailable", true, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
             if (fieldsManager == null) return (Jalranix.BrxEnums.ResultStatus)3;
             BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
             if (groupData == null) return result;
@@ -764,7 +764,7 @@ namespace Jalranix.BrxData {
             result = fieldsManager.addFieldDefinitionGroup((Jalranix.BrxEnums.FieldGroups)5, (Jalranix.BrxEnums.DataType)2, groupData);
 
             BrxFieldDefinitionDataElementId matData = new BrxFieldDefinitionDataElementId();
-            matData.Name.set("FieldMaterial", true, Jalranix.BrxEnums.Modules.Building_Book, Jalranix.BrxEnums.Culture.NotSet);
+            matData.Name.set("FieldMaterial", true, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
             matData.UiGroupData = groupData;
             matData.UiIndex = 4;
             matData.DataIndex = 0;
@@ -774,7 +774,7 @@ namespace Jalranix.BrxData {
             result = fieldsManager.addFieldDefinition((Jalranix.BrxEnums.Fields)7, matData);
 
             BrxFieldDefinitionQuantityDataArray arrData = new BrxFieldDefinitionQuantityDataArray();
-            arrData.Name.set("FieldSubareas", true, Jalranix.BrxEnums.Modules.Building_Book, Jalranix.BrxEnums.Culture.NotSet);
+            arrData.Name.set("FieldSubareas", true, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
             arrData.UiGroupData = groupData;
             arrData.UiIndex = 5;
             arrData.DataIndex = 1;
@@ -784,7 +784,7 @@ namespace Jalranix.BrxData {
             arrData.UiReadOnly = false;
             arrData.UiProcessReadOnly = true;
             arrData.UIColumnCanBeHidden = false;
-            arrData.UiText.set("...", false, Jalranix.BrxEnums.Modules.Building_Book, Jalranix.BrxEnums.Culture.NotSet);
+            arrData.UiText.set("...", false, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
             result = fieldsManager.addFieldDefinition((Jalranix.BrxEnums.Fields)8, arrData);
             // The subarea array is the group's child array, so subareas appear below the layer in
             // the tree.
@@ -797,7 +797,7 @@ namespace Jalranix.BrxData {
             BrxFieldCalculationData calcArea = BrxFieldCalculationData.getFieldCalculationData((Jalranix.BrxEnums.Fields)20, (BrxFieldCalculationData.EType)0);
             if (calcArea != null) calcArea.ParentFieldDefinitionData = areaData;
             if (areaData != null) {
-                areaData.Name.set("FieldArea", true, Jalranix.BrxEnums.Modules.Building_Book, Jalranix.BrxEnums.Culture.NotSet);
+                areaData.Name.set("FieldArea", true, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
                 areaData.UiGroupData = groupData;
                 areaData.UiIndex = 6;
                 areaData.DataIndex = 2;
@@ -821,7 +821,7 @@ namespace Jalranix.BrxData {
             BrxFieldCalculationData calcVol = BrxFieldCalculationData.getFieldCalculationData((Jalranix.BrxEnums.Fields)21, (BrxFieldCalculationData.EType)0);
             if (calcVol != null) calcVol.ParentFieldDefinitionData = volData;
             if (volData != null) {
-                volData.Name.set("FieldVolume", true, Jalranix.BrxEnums.Modules.Building_Book, Jalranix.BrxEnums.Culture.NotSet);
+                volData.Name.set("FieldVolume", true, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
                 volData.UiGroupData = groupData;
                 volData.UiIndex = 7;
                 volData.DataIndex = 3;
@@ -845,7 +845,7 @@ namespace Jalranix.BrxData {
             BrxFieldCalculationData calcInner = BrxFieldCalculationData.getFieldCalculationData((Jalranix.BrxEnums.Fields)96, (BrxFieldCalculationData.EType)1);
             if (calcInner != null) calcInner.ParentFieldDefinitionData = innerData;
             if (innerData != null) {
-                innerData.Name.set("FieldInnerReveals", true, Jalranix.BrxEnums.Modules.Building_Book, Jalranix.BrxEnums.Culture.NotSet);
+                innerData.Name.set("FieldInnerReveals", true, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
                 innerData.UiGroupData = groupData;
                 innerData.UiIndex = 8;
                 innerData.DataIndex = 4;
@@ -869,7 +869,7 @@ namespace Jalranix.BrxData {
             BrxFieldCalculationData calcOuter = BrxFieldCalculationData.getFieldCalculationData((Jalranix.BrxEnums.Fields)97, (BrxFieldCalculationData.EType)1);
             if (calcOuter != null) calcOuter.ParentFieldDefinitionData = outerData;
             if (outerData != null) {
-                outerData.Name.set("FieldOuterReveals", true, Jalranix.BrxEnums.Modules.Building_Book, Jalranix.BrxEnums.Culture.NotSet);
+                outerData.Name.set("FieldOuterReveals", true, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
                 outerData.UiGroupData = groupData;
                 outerData.UiIndex = 9;
                 outerData.DataIndex = 5;
@@ -891,7 +891,7 @@ namespace Jalranix.BrxData {
             // Ignore
             BrxFieldDefinitionDataBoolean ignoreData = new BrxFieldDefinitionDataBoolean();
             if (ignoreData != null) {
-                ignoreData.Name.set("FieldIgnore", true, Jalranix.BrxEnums.Modules.Building_Book, Jalranix.BrxEnums.Culture.NotSet);
+                ignoreData.Name.set("FieldIgnore", true, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
                 ignoreData.UiGroupData = groupData;
                 ignoreData.UiIndex = 12;
                 ignoreData.DataIndex = 6;
@@ -913,7 +913,7 @@ namespace Jalranix.BrxData {
             // QuantityType
             BrxFieldDefinitionDataInteger qtypeData = new BrxFieldDefinitionDataInteger();
             if (qtypeData != null) {
-                qtypeData.Name.set("FieldQuantityType", true, Jalranix.BrxEnums.Modules.Building_Book, Jalranix.BrxEnums.Culture.NotSet);
+                qtypeData.Name.set("FieldQuantityType", true, Jalranix.BrxEnums.Modules.kBuildingBookInternational, Jalranix.BrxEnums.Culture.kInvalid);
                 qtypeData.UiGroupData = groupData;
                 qtypeData.UiIndex = 13;
                 qtypeData.DataIndex = 7;

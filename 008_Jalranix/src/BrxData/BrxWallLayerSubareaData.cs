@@ -84,42 +84,42 @@ namespace Jalranix.BrxData
       double dValue = 0.0, dValueOther = 0.0;
       getFieldValue((int)BrxWallLayerSubareaData.EFields.kArea, ref dValue);
       otherSubareaData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kArea, ref dValueOther);
-      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kIdentical)
+      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kEquals)
         return nRes;
       getFieldValue((int)BrxWallLayerSubareaData.EFields.kVolume, ref dValue);
       otherSubareaData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kVolume, ref dValueOther);
-      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kIdentical)
+      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kEquals)
         return nRes;
       getFieldValue((int)BrxWallLayerSubareaData.EFields.kInnerReveals, ref dValue);
       otherSubareaData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kInnerReveals, ref dValueOther);
-      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kIdentical)
+      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kEquals)
         return nRes;
       getFieldValue((int)BrxWallLayerSubareaData.EFields.kOuterReveals, ref dValue);
       otherSubareaData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kOuterReveals, ref dValueOther);
-      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kIdentical)
+      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kEquals)
         return nRes;
       // The boolean fields are compared as 0 or 1 so that they can go through the same compare
       // helper as the doubles.
       bool bRes = false, bResOther = false;
       getFieldValue((int)BrxWallLayerSubareaData.EFields.kSign, ref bRes);
       otherSubareaData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kSign, ref bResOther);
-      if (BrxUtilDb.compare(bRes ? 1 : 0, bResOther ? 1 : 0) != BrxEnums.CompareStatus.kIdentical)
+      if (BrxUtilDb.compare(bRes ? 1 : 0, bResOther ? 1 : 0) != BrxEnums.CompareStatus.kEquals)
         return nRes;
       getFieldValue((int)BrxWallLayerSubareaData.EFields.kHeight, ref dValue);
       otherSubareaData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kHeight, ref dValueOther);
-      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kIdentical)
+      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kEquals)
         return nRes;
       getFieldValue((int)BrxWallLayerSubareaData.EFields.kLength, ref dValue);
       otherSubareaData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kLength, ref dValueOther);
-      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kIdentical)
+      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kEquals)
         return nRes;
       getFieldValue((int)BrxWallLayerSubareaData.EFields.kThickness, ref dValue);
       otherSubareaData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kThickness, ref dValueOther);
-      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kIdentical)
+      if (BrxUtilDb.compare(dValue, dValueOther) != BrxEnums.CompareStatus.kEquals)
         return nRes;
       getFieldValue((int)BrxWallLayerSubareaData.EFields.kIgnore, ref bRes);
       otherSubareaData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kIgnore, ref bResOther);
-      return BrxUtilDb.compare(bRes ? 1 : 0, bResOther ? 1 : 0) == BrxEnums.CompareStatus.kIdentical ? 0 : nRes;
+      return BrxUtilDb.compare(bRes ? 1 : 0, bResOther ? 1 : 0) == BrxEnums.CompareStatus.kEquals ? 0 : nRes;
     }
 
     /// <summary>
@@ -129,7 +129,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public override object createNew(BrxEnums.NewDataType newDataType)
     {
-      if (newDataType == BrxEnums.NewDataType.kTemp)
+      if (newDataType == BrxEnums.NewDataType.kNewInstance)
         return new BrxWallLayerSubareaData();
 
       BrxIData pData = null;
@@ -192,11 +192,11 @@ namespace Jalranix.BrxData
     public override BrxEnums.ResultStatus createProperties(BrxPropertiesContext context)
     {
       if (context == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
       if (context.Properties == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
       if (context.Properties.DataGridView == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
 
       // Base properties are created after the context menu and before the hidden columns of the
       // subarea field group.
@@ -217,23 +217,23 @@ namespace Jalranix.BrxData
     public override BrxEnums.ResultStatus onPropertyModified(BrxProperties.BrxPropertyBase propertyModified, BrxPropertiesContext context)
     {
       if (propertyModified == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
 
       if (propertyModified.Parent == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
 
       BrxProperties.BrxPropertyArrayArray pParentArray = propertyModified.Parent.Parent;
 
       if (pParentArray == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
 
       if (pParentArray.DataGridView == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
 
       BrxUiPropertyGridView pPropertyGridView = pParentArray.DataGridView as BrxUiPropertyGridView;
 
       if (pPropertyGridView == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
 
       // Only the ignore field of a part construction gets the extra handling. All other edits go
       // straight to the base.
@@ -241,7 +241,7 @@ namespace Jalranix.BrxData
       {
         BrxWallLayerSubareaData wallLayerSubareaData = pParentArray.CurrentData as BrxWallLayerSubareaData;
         if (wallLayerSubareaData == null)
-          return BrxEnums.ResultStatus.kInvalidArgs;
+          return BrxEnums.ResultStatus.kInvalidInput;
 
         if (context.Type == BrxEnums.PropertiesContextType.kPartConstruction)
         {
@@ -259,7 +259,7 @@ namespace Jalranix.BrxData
           pPropertyGridView.Tag = dlgRes;
           // A cancelled dialog stops the edit before the base can store the value.
           if (dlgRes == BrxEnums.TaskDialogButtons.kCancel)
-            return BrxEnums.ResultStatus.kOperationCanceled;
+            return BrxEnums.ResultStatus.kTransactionAborted;
         }
       }
       return base.onPropertyModified(propertyModified, context);
@@ -299,23 +299,23 @@ namespace Jalranix.BrxData
       {
         //======================================================
         // Standard lv1_sum
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kCount);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kName);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kSign);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kThickness);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kLengthWidth);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kHeight);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kArea);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kVolume);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kInnerReveals);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kOuterReveals);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kQuantityId);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kIgnore);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kQuantityType);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1, BrxEnums.Fields.kHostQuantityId);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCount);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kName);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSign);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kThickness);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kLengthWidth);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kHeight);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kArea);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kVolume);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kInnerReveals);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kOuterReveals);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantityId);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kIgnore);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantityType);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kHostQuantityId);
         // Standard lv1_mul
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1Mul, BrxEnums.Fields.kAreaVOB);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kBbs1Lv1Mul, BrxEnums.Fields.kVolumeVOB);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kAreaVOB);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kVolumeVOB);
         //======================================================
       }
 
@@ -338,7 +338,7 @@ namespace Jalranix.BrxData
         #region Check the highlight context.
 
         if (pHighlightContext == null)
-          return BrxEnums.ResultStatus.kInvalidArgs;
+          return BrxEnums.ResultStatus.kInvalidInput;
 
         #endregion Check the highlight context.
 
@@ -569,11 +569,11 @@ namespace Jalranix.BrxData
         else
         {
           if (context == null)
-            return BrxEnums.ResultStatus.kInvalidArgs;
+            return BrxEnums.ResultStatus.kInvalidInput;
 
           BrxFieldDefinitionData pFieldDefinitionData = context.FieldDefinitionData;
           if (pFieldDefinitionData == null)
-            return BrxEnums.ResultStatus.kInvalidArgs;
+            return BrxEnums.ResultStatus.kInvalidInput;
 
           BrxEnums.Fields eField = pFieldDefinitionData.DataField;
           switch (eField)
@@ -598,11 +598,11 @@ namespace Jalranix.BrxData
       else if (processType == BrxEnums.ProcessType.kShouldCalculateWithoutCanBeOverridenProcessing)
       {
         if (context == null)
-          return BrxEnums.ResultStatus.kInvalidArgs;
+          return BrxEnums.ResultStatus.kInvalidInput;
 
         BrxFieldDefinitionData pFieldDefinitionData = context.FieldDefinitionData;
         if (pFieldDefinitionData == null)
-          return BrxEnums.ResultStatus.kInvalidArgs;
+          return BrxEnums.ResultStatus.kInvalidInput;
 
         BrxEnums.Fields eField = pFieldDefinitionData.DataField;
 
@@ -649,7 +649,7 @@ namespace Jalranix.BrxData
         BrxEnums.ResultStatus retVal5 = getFieldValue((int)BrxWallLayerSubareaData.EFields.kArea, ref dValue);
         if (retVal5 != BrxEnums.ResultStatus.kOk)
           return retVal5;
-        if (eField == BrxEnums.Fields.kArea && BrxUtilDb.compare(dValue, -9999.0) == BrxEnums.CompareStatus.kIdentical)
+        if (eField == BrxEnums.Fields.kArea && BrxUtilDb.compare(dValue, -9999.0) == BrxEnums.CompareStatus.kEquals)
           context.IntValue = 1;
         return BrxEnums.ResultStatus.kOk;
       }
@@ -690,12 +690,12 @@ namespace Jalranix.BrxData
           {
             BrxQuantityElementBaseData pParentData = mParentData as BrxQuantityElementBaseData;
             if (pParentData == null)
-              return BrxEnums.ResultStatus.kInvalidArgs;
+              return BrxEnums.ResultStatus.kInvalidInput;
             if (pParentData.ParentData == null)
-              return BrxEnums.ResultStatus.kInvalidArgs;
+              return BrxEnums.ResultStatus.kInvalidInput;
             pParentData = pParentData.ParentData as BrxQuantityElementBaseData;
             if (pParentData == null)
-              return BrxEnums.ResultStatus.kInvalidArgs;
+              return BrxEnums.ResultStatus.kInvalidInput;
             pElement = pParentData.ElementId.getElement();
           }
           else
@@ -717,12 +717,12 @@ namespace Jalranix.BrxData
           {
             BrxQuantityElementBaseData pParentData = mParentData as BrxQuantityElementBaseData;
             if (pParentData == null)
-              return BrxEnums.ResultStatus.kInvalidArgs;
+              return BrxEnums.ResultStatus.kInvalidInput;
             if (pParentData.ParentData == null)
-              return BrxEnums.ResultStatus.kInvalidArgs;
+              return BrxEnums.ResultStatus.kInvalidInput;
             pParentData = pParentData.ParentData as BrxQuantityElementBaseData;
             if (pParentData == null)
-              return BrxEnums.ResultStatus.kInvalidArgs;
+              return BrxEnums.ResultStatus.kInvalidInput;
             if (pParentData.IsValid == false)
               return BrxEnums.ResultStatus.kOwningElementChanged;
           }
@@ -751,7 +751,7 @@ namespace Jalranix.BrxData
       else if (nIndex == 482)
         return base.getFieldValueExt((int)BrxWallLayerSubareaData.EFields.kOuterReveals, ref dValue);
       else
-        return BrxEnums.ResultStatus.kNotApplicable;
+        return BrxEnums.ResultStatus.kNotExecutable;
     }
 
     /// <summary>
@@ -762,7 +762,7 @@ namespace Jalranix.BrxData
       if (nIndex == 490)
         return base.getFieldValueExt((int)BrxWallLayerSubareaData.EFields.kQuantityType, ref dValue);
 
-      return BrxEnums.ResultStatus.kNotApplicable;
+      return BrxEnums.ResultStatus.kNotExecutable;
     }
 
     /// <summary>
@@ -773,7 +773,7 @@ namespace Jalranix.BrxData
       if (nIndex == 484)
         return base.getFieldValueExt((int)BrxWallLayerSubareaData.EFields.kIgnore, ref bValue);
 
-      return BrxEnums.ResultStatus.kNotApplicable;
+      return BrxEnums.ResultStatus.kNotExecutable;
     }
 
     #endregion Overrides
@@ -790,7 +790,7 @@ namespace Jalranix.BrxData
       Autodesk.Revit.DB.Curve orientCurve = curve;
 
       if (faceArray == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
 
       // Curves defining the boundary are lines or arcs.
       BrxGeometryUtils.convertCurveArrayToLinesAndArcs(faceArray);
@@ -852,7 +852,7 @@ namespace Jalranix.BrxData
       {
         BrxFaceData faceData = new BrxFaceData();
         if (faceData == null)
-          return BrxEnums.ResultStatus.kInvalidArgs;
+          return BrxEnums.ResultStatus.kInvalidInput;
         faceData.setGeometry(face);
         if (!bOuter)
           mFacesInnerReveals.Add(faceData);
@@ -873,7 +873,7 @@ namespace Jalranix.BrxData
     {
       BrxFieldsManager pFieldsManager = BrxFieldsManager.instance();
       if (pFieldsManager == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
 
       BrxEnums.ResultStatus retVal = BrxEnums.ResultStatus.kOk;
 
@@ -882,7 +882,7 @@ namespace Jalranix.BrxData
       {
         // Layer Subarea
 
-        pFdgUiWallLayerSubarea.Name.set("FieldGroupBbiWallLayerSubarea", false, BrxEnums.Modules.kNone, BrxEnums.Culture.kNone);
+        pFdgUiWallLayerSubarea.Name.set("FieldGroupBbiWallLayerSubarea", false, BrxEnums.Modules.kNone, BrxEnums.Culture.kInvalid);
         pFdgUiWallLayerSubarea.Index = 0;
         retVal = pFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.kUiGroup, BrxEnums.DataType.kWallLayerSubarea, pFdgUiWallLayerSubarea);
 
@@ -891,7 +891,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataInteger pFddCount = new BrxFieldDefinitionDataInteger();
         if (pFddCount != null)
         {
-          pFddCount.Name.set("FieldCount", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddCount.Name.set("FieldCount", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddCount.UiGroupData = pFdgUiWallLayerSubarea;
           pFddCount.UiIndex = 1;
           pFddCount.DataIndex = (int)BrxWallLayerSubareaData.EFields.kCount;
@@ -904,7 +904,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataString pFddName = new BrxFieldDefinitionDataString();
         if (pFddName != null)
         {
-          pFddName.Name.set("FieldElement", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddName.Name.set("FieldElement", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddName.UiGroupData = pFdgUiWallLayerSubarea;
           pFddName.UiIndex = 2;
           pFddName.DataIndex = (int)BrxWallLayerSubareaData.EFields.kName;
@@ -921,7 +921,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataBoolean pFddSign = new BrxFieldDefinitionDataBoolean();
         if (pFddSign != null)
         {
-          pFddSign.Name.set("FieldSign", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddSign.Name.set("FieldSign", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddSign.UiGroupData = pFdgUiWallLayerSubarea;
           pFddSign.UiIndex = 3;
           pFddSign.DataIndex = (int)BrxWallLayerSubareaData.EFields.kSign;
@@ -937,7 +937,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble pFddThickness = new BrxFieldDefinitionDataDouble();
         if (pFddThickness != null)
         {
-          pFddThickness.Name.set("FieldThickness", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddThickness.Name.set("FieldThickness", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddThickness.UiGroupData = pFdgUiWallLayerSubarea;
           pFddThickness.UiIndex = 6;
           pFddThickness.DataIndex = (int)BrxWallLayerSubareaData.EFields.kThickness;
@@ -956,8 +956,8 @@ namespace Jalranix.BrxData
 
           BrxStringResource pStrShowWhenIgnored = new BrxStringResource();
           if (pStrShowWhenIgnored == null)
-            return BrxEnums.ResultStatus.kInvalidArgs;
-          pStrShowWhenIgnored.set("Variable", true, BrxEnums.Modules.kQuantBase, BrxEnums.Culture.kDefault);
+            return BrxEnums.ResultStatus.kInvalidInput;
+          pStrShowWhenIgnored.set("Variable", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddThickness.UiShowWhenFilteredValue = pStrShowWhenIgnored;
 
           retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kThickness, pFddThickness);
@@ -967,7 +967,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble pFddLength = new BrxFieldDefinitionDataDouble();
         if (pFddLength != null)
         {
-          pFddLength.Name.set("FieldLengthWidth", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddLength.Name.set("FieldLengthWidth", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddLength.UiGroupData = pFdgUiWallLayerSubarea;
           pFddLength.UiIndex = 4;
           pFddLength.DataIndex = (int)BrxWallLayerSubareaData.EFields.kLength;
@@ -986,7 +986,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble pFddHeight = new BrxFieldDefinitionDataDouble();
         if (pFddHeight != null)
         {
-          pFddHeight.Name.set("FieldHeight", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddHeight.Name.set("FieldHeight", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddHeight.UiGroupData = pFdgUiWallLayerSubarea;
           pFddHeight.UiIndex = 5;
           pFddHeight.DataIndex = (int)BrxWallLayerSubareaData.EFields.kHeight;
@@ -1005,7 +1005,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataIntegerArray pFddQuantityId = new BrxFieldDefinitionDataIntegerArray();
         if (pFddQuantityId != null)
         {
-          pFddQuantityId.Name.set("FieldQuantityId", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddQuantityId.Name.set("FieldQuantityId", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddQuantityId.UiGroupData = pFdgUiWallLayerSubarea;
           pFddQuantityId.UiIndex = 14;
           pFddQuantityId.DataIndex = (int)BrxWallLayerSubareaData.EFields.kQuantityId;
@@ -1020,7 +1020,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataBoolean pFddIgnore = new BrxFieldDefinitionDataBoolean();
         if (pFddIgnore != null)
         {
-          pFddIgnore.Name.set("FieldIgnore", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddIgnore.Name.set("FieldIgnore", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddIgnore.UiGroupData = pFdgUiWallLayerSubarea;
           pFddIgnore.UiIndex = 15;
           pFddIgnore.DataIndex = (int)BrxWallLayerSubareaData.EFields.kIgnore;
@@ -1043,7 +1043,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataInteger pFddQuantityType = new BrxFieldDefinitionDataInteger();
         if (pFddQuantityType != null)
         {
-          pFddQuantityType.Name.set("FieldQuantityType", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddQuantityType.Name.set("FieldQuantityType", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddQuantityType.UiGroupData = pFdgUiWallLayerSubarea;
           pFddQuantityType.UiIndex = 16;
           pFddQuantityType.DataIndex = (int)BrxWallLayerSubareaData.EFields.kQuantityType;
@@ -1061,7 +1061,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataIntegerArray pFddHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
         if (pFddHostQuantityId != null)
         {
-          pFddHostQuantityId.Name.set("FieldHostQuantityId", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddHostQuantityId.Name.set("FieldHostQuantityId", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddHostQuantityId.UiGroupData = pFdgUiWallLayerSubarea;
           pFddHostQuantityId.UiIndex = 17;
           pFddHostQuantityId.DataIndex = (int)BrxWallLayerSubareaData.EFields.kHostQuantityId;
@@ -1069,8 +1069,8 @@ namespace Jalranix.BrxData
 
           BrxStringResource pStrValueNotAvailable = new BrxStringResource();
           if (pStrValueNotAvailable == null)
-            return BrxEnums.ResultStatus.kInvalidArgs;
-          pStrValueNotAvailable.set("StrValueNotAvailable", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+            return BrxEnums.ResultStatus.kInvalidInput;
+          pStrValueNotAvailable.set("StrValueNotAvailable", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddHostQuantityId.UiShowWhenValueNotSet = pStrValueNotAvailable;
 
           retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kHostQuantityId, pFddHostQuantityId);
@@ -1081,7 +1081,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataBoolean pFddAreaVOB = new BrxFieldDefinitionDataBoolean();
         if (pFddAreaVOB != null)
         {
-          pFddAreaVOB.Name.set("FieldAreaVOB", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddAreaVOB.Name.set("FieldAreaVOB", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddAreaVOB.UiGroupData = pFdgUiWallLayerSubarea;
           pFddAreaVOB.UiIndex = 8;
           pFddAreaVOB.DataIndex = (int)BrxWallLayerSubareaData.EFieldsDEU.kAreaVOB;
@@ -1096,7 +1096,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataBoolean pFddVolumeVOB = new BrxFieldDefinitionDataBoolean();
         if (pFddVolumeVOB != null)
         {
-          pFddVolumeVOB.Name.set("FieldVolumeVOB", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddVolumeVOB.Name.set("FieldVolumeVOB", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddVolumeVOB.UiGroupData = pFdgUiWallLayerSubarea;
           pFddVolumeVOB.UiIndex = 10;
           pFddVolumeVOB.DataIndex = (int)BrxWallLayerSubareaData.EFieldsDEU.kVolumeVOB;
@@ -1122,7 +1122,7 @@ namespace Jalranix.BrxData
         }
         if (pFddArea != null)
         {
-          pFddArea.Name.set("FieldArea", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddArea.Name.set("FieldArea", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddArea.UiGroupData = pFdgUiWallLayerSubarea;
           pFddArea.UiIndex = 7;
           pFddArea.DataIndex = (int)BrxWallLayerSubareaData.EFields.kArea;
@@ -1153,7 +1153,7 @@ namespace Jalranix.BrxData
         }
         if (pFddVolume != null)
         {
-          pFddVolume.Name.set("FieldVolume", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddVolume.Name.set("FieldVolume", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddVolume.UiGroupData = pFdgUiWallLayerSubarea;
           pFddVolume.UiIndex = 9;
           pFddVolume.DataIndex = (int)BrxWallLayerSubareaData.EFields.kVolume;
@@ -1184,7 +1184,7 @@ namespace Jalranix.BrxData
         }
         if (pFddInnerReveals != null)
         {
-          pFddInnerReveals.Name.set("FieldInnerReveals", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddInnerReveals.Name.set("FieldInnerReveals", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddInnerReveals.UiGroupData = pFdgUiWallLayerSubarea;
           pFddInnerReveals.UiIndex = 11;
           pFddInnerReveals.DataIndex = (int)BrxWallLayerSubareaData.EFields.kInnerReveals;
@@ -1213,7 +1213,7 @@ namespace Jalranix.BrxData
         }
         if (pFddOuterReveals != null)
         {
-          pFddOuterReveals.Name.set("FieldOuterReveals", true, BrxEnums.Modules.kBuildingBook, BrxEnums.Culture.kDefault);
+          pFddOuterReveals.Name.set("FieldOuterReveals", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddOuterReveals.UiGroupData = pFdgUiWallLayerSubarea;
           pFddOuterReveals.UiIndex = 12;
           pFddOuterReveals.DataIndex = (int)BrxWallLayerSubareaData.EFields.kOuterReveals;
@@ -1247,7 +1247,7 @@ namespace Jalranix.BrxData
       BrxWallLayerSubareaData wallLayerSubareaData = BrxCacheManager.getObject(BrxEnums.DataType.kWallLayerSubarea) as BrxWallLayerSubareaData;
       if (wallLayerSubareaData == null)
         return null;
-      return wallLayerSubareaData.createNew(BrxEnums.NewDataType.kList) as BrxWallLayerSubareaData;
+      return wallLayerSubareaData.createNew(BrxEnums.NewDataType.kNewInstance) as BrxWallLayerSubareaData;
     }
 
     #endregion Operations
@@ -1301,19 +1301,19 @@ namespace Jalranix.BrxData
     protected BrxEnums.ResultStatus handleIgnore(bool bIgnore, ref BrxEnums.TaskDialogButtons dlgRes)
     {
       // Get the resource manager.
-      BrxResourceManager pResMgr = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kQuantBase);
+      BrxResourceManager pResMgr = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
       if (pResMgr == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
 
       // Check the reference structure element.
 
       BrxWallLayerData wallLayerData = mParentData as BrxWallLayerData;
       if (wallLayerData == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
 
       BrxWallData wallData = wallLayerData.ParentData as BrxWallData;
       if (wallData == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
 
       // The subarea must hang under a layer, and the layer under a wall. Otherwise kInvalidArgs is
       // returned and nothing is asked.
@@ -1337,7 +1337,7 @@ namespace Jalranix.BrxData
       int iSameThicknessCount = 0;
       retVal = getFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ref pIdArray);
       if (pIdArray == null)
-        return BrxEnums.ResultStatus.kInvalidArgs;
+        return BrxEnums.ResultStatus.kInvalidInput;
       for (int i = 0; i < pSubareas.size(); i++)
       {
         wallLayerData = pSubareas.getAt(i) as BrxWallLayerData;
@@ -1353,7 +1353,7 @@ namespace Jalranix.BrxData
             continue;
           retVal = wallLayerSubareaData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ref pIdArrayOther);
           if (pIdArrayOther == null)
-            return BrxEnums.ResultStatus.kInvalidArgs;
+            return BrxEnums.ResultStatus.kInvalidInput;
           if (string.Compare(pIdArray.ToString(), pIdArrayOther.ToString()) == 0)
           {
             iSameThicknessCount++;
@@ -1397,7 +1397,7 @@ namespace Jalranix.BrxData
         {
           retVal = getFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ref pIdArray);
           if (pIdArray == null)
-            return BrxEnums.ResultStatus.kInvalidArgs;
+            return BrxEnums.ResultStatus.kInvalidInput;
           for (int i = 0; i < pSubareas.size(); i++)
           {
             wallLayerData = pSubareas.getAt(i) as BrxWallLayerData;
@@ -1413,7 +1413,7 @@ namespace Jalranix.BrxData
                 continue;
               retVal = wallLayerSubareaData.getFieldValue((int)BrxWallLayerSubareaData.EFields.kQuantityId, ref pIdArrayOther);
               if (pIdArrayOther == null)
-                return BrxEnums.ResultStatus.kInvalidArgs;
+                return BrxEnums.ResultStatus.kInvalidInput;
               if (string.Compare(pIdArray.ToString(), pIdArrayOther.ToString()) == 0)
               {
                 wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kIgnore, bIgnore);

@@ -84,7 +84,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override object createNew(NewDataType newDataType)
 		{
-			if (newDataType == NewDataType.kDuplicate)
+			if (newDataType == NewDataType.kNewCompleteData)
 			{
 				return new BrxSubcomponentWithMaterialData();
 			}
@@ -183,13 +183,13 @@ namespace Jalranix.BrxData
 		{
 			if (context == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			if ((object)context.Properties == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
-			return (context.Properties.DataGridView != null) ? ResultStatus.kSucceeded : ResultStatus.kInvalidArg;
+			return (context.Properties.DataGridView != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
 		}
 
 		public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
@@ -201,15 +201,15 @@ namespace Jalranix.BrxData
 			}
 			if (propertyModified == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
-			return (propertyModified.Parent != null) ? ResultStatus.kSucceeded : ResultStatus.kInvalidArg;
+			return (propertyModified.Parent != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
 		}
 
 		public override ResultStatus setDataToDialog(BrxPropertiesContext context)
 		{
 			base.setDataToDialog(context);
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -223,7 +223,7 @@ namespace Jalranix.BrxData
 			BrxIntArray array = null;
 			if (brxHighlightContext == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxBuildingData brxBuildingData = BrxBuildingBookManager.instance().CurrentEditedCalculationType?.BuildingData;
 			if (brxBuildingData != null)
@@ -236,7 +236,7 @@ namespace Jalranix.BrxData
 				{
 					for (int j = 0; j < array.Count; j = checked(j + 1))
 					{
-						if (brxBuildingData.getElementByQuantityID(array[j], ref element) == ResultStatus.kSucceeded && element != null)
+						if (brxBuildingData.getElementByQuantityID(array[j], ref element) == ResultStatus.kOk && element != null)
 						{
 							element.highlight(obj);
 						}
@@ -281,7 +281,7 @@ namespace Jalranix.BrxData
 					BrxBuildingBookManager.instance().getElementsForIsolate(brxElementIdArray, brxHighlightContext.ElementToIsolateIds);
 				}
 			}
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -344,9 +344,9 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationData != null)
 			{
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kNone, Fields.kPartOfFieldSubcomponentWithMaterialElement);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kNone, Fields.kPartOfFieldSubcomponentWithMaterialQuantityIds);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kNone, Fields.kPartOfFieldSubcomponentWithMaterialType);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kPartOfFieldSubcomponentWithMaterialElement);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kPartOfFieldSubcomponentWithMaterialQuantityIds);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kPartOfFieldSubcomponentWithMaterialType);
 			}
 			// The configuration must be registered before the field definitions are added.
 			registerData(registerContextData, brxQuantityConfigurationData);
@@ -372,10 +372,10 @@ namespace Jalranix.BrxData
 					{
 						if (mElementIds.getElementIdAt(i) != null)
 						{
-							return ResultStatus.kSucceeded;
+							return ResultStatus.kOk;
 						}
 					}
-					return ResultStatus.kDataEmpty;
+					return ResultStatus.kEmptyArray;
 				}
 				return base.process(processType, context);
 			}
@@ -388,7 +388,7 @@ namespace Jalranix.BrxData
 			{
 				if (context == null)
 				{
-					return ResultStatus.kInvalidArg;
+					return ResultStatus.kInvalidInput;
 				}
 				// The component count shown is the number of element ids; zero is shown as is.
 				int size = mElementIds.Size;
@@ -424,7 +424,7 @@ namespace Jalranix.BrxData
 			{
 				return null;
 			}
-			return brxSubcomponentWithMaterialData.createNew(NewDataType.kNew) as BrxSubcomponentWithMaterialData;
+			return brxSubcomponentWithMaterialData.createNew(NewDataType.kNewInstance) as BrxSubcomponentWithMaterialData;
 		}
 
 		/// <summary>
@@ -434,11 +434,11 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static ResultStatus registerFields()
 		{
-			ResultStatus resultStatus = ResultStatus.kSucceeded;
+			ResultStatus resultStatus = ResultStatus.kOk;
 			BrxFieldsManager brxFieldsManager = BrxFieldsManager.instance();
 			if (brxFieldsManager == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxFieldDefinitionGroupData obj = new BrxFieldDefinitionGroupData
 			{
@@ -474,7 +474,7 @@ namespace Jalranix.BrxData
 			BrxStringResource brxStringResource = new BrxStringResource();
 			if (brxStringResource == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			brxStringResource.set("StrValueNotAvailable");
 			brxFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = brxStringResource;
@@ -491,7 +491,7 @@ namespace Jalranix.BrxData
 			BrxStringResource brxStringResource2 = new BrxStringResource();
 			if (brxStringResource2 == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			brxStringResource2.set("StrValueNotAvailable");
 			brxFieldDefinitionDataElementId.UiShowWhenValueNotSet = brxStringResource2;

@@ -77,22 +77,22 @@ namespace Jalranix.BrxData
 
       // From here on, each mismatch in category, X offset, Z offset or volume returns 0. The steps
       // run in a fixed order, and the first difference ends the check.
-      if(BrxUtilDb.compare((int)this.mOpeningCategory,(int)other.mOpeningCategory)!=CompareStatus.kCompareEqual)
+      if(BrxUtilDb.compare((int)this.mOpeningCategory,(int)other.mOpeningCategory)!=CompareStatus.kEquals)
           return 0;
 
       getFieldValue((int)BrxDataFields.kFieldOfsX, ref doublevalue);
       other.getFieldValue((int)BrxDataFields.kFieldOfsX, ref doublevalOther);
-      if(BrxUtilDb.compare(doublevalue, doublevalOther) != CompareStatus.kCompareEqual)
+      if(BrxUtilDb.compare(doublevalue, doublevalOther) != CompareStatus.kEquals)
           return 0;
 
       getFieldValue((int)BrxDataFields.kFieldOfsZ, ref doublevalue);
       other.getFieldValue((int)BrxDataFields.kFieldOfsZ, ref doublevalOther);
-      if(BrxUtilDb.compare(doublevalue, doublevalOther) != CompareStatus.kCompareEqual)
+      if(BrxUtilDb.compare(doublevalue, doublevalOther) != CompareStatus.kEquals)
           return 0;
 
       getFieldValue((int)EFields.kVolume, ref doublevalue);
       other.getFieldValue((int)EFields.kVolume, ref doublevalOther);
-      if(BrxUtilDb.compare(doublevalue, doublevalOther) != CompareStatus.kCompareEqual)
+      if(BrxUtilDb.compare(doublevalue, doublevalOther) != CompareStatus.kEquals)
           return 0;
 
       // Only when category, both offsets and volume all match does the element type decide the
@@ -108,7 +108,7 @@ namespace Jalranix.BrxData
     {
       BrxWDOOpeningData newOpening;
 
-      if(newDataType == NewDataType.kInitializeNew)
+      if(newDataType == NewDataType.kNewInstance)
           return new BrxWDOOpeningData();
       else
       {
@@ -190,20 +190,20 @@ namespace Jalranix.BrxData
         {
             // These are the quantity fields reported for openings under the EN 13370 function, in
             // the order they are added.
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningZOffset);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningHost);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningType);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningXOffset);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningElementLength);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningElementWidth);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningElementHeight);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningPerimeter);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningArea);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningWidth);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningHeight);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningElementCut);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningDepth);
-            quantityData.addField(BuildingBookStandard.kFunctionEN13370, Fields.kOpeningVolume);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningZOffset);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningHost);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningType);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningXOffset);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementLength);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementWidth);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementHeight);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningPerimeter);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningArea);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningWidth);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningHeight);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementCut);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningDepth);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningVolume);
         }
         registerData(registerContextData, quantityData);
         // The field definitions are registered every time registration passes this point, not just
@@ -268,7 +268,7 @@ namespace Jalranix.BrxData
         if(definedGroup != null)
         {
             // The group name is passed with false, where the field names below pass true.
-            definedGroup.Name.set("FieldGroupBbiWDOOpening", false, Modules.kModuleNone, Culture.kCultureNone);
+            definedGroup.Name.set("FieldGroupBbiWDOOpening", false, Modules.kNone, Culture.kInvalid);
             definedGroup.Index = 1;
             definedGroup.TreeLevels = 0;
             status = fieldsManager.addFieldDefinitionGroup(FieldGroups.kGroupGeometria, DataType.kOpening, definedGroup);
@@ -276,7 +276,7 @@ namespace Jalranix.BrxData
             definedData             = new BrxFieldDefinitionDataDouble();
             if(definedData!=null)
             {
-                definedData.Name.set("FieldDepth", true, Modules.kModuleGeometryModule, Culture.kCultureDefault);
+                definedData.Name.set("FieldDepth", true, Modules.kBrxBase, Culture.kInvalid);
                 definedData.UiGroupData = definedGroup;
                 definedData.UiIndex = 4;
                 definedData.DataIndex = (int)EFields.kDepth;
@@ -296,7 +296,7 @@ namespace Jalranix.BrxData
             definedData             = new BrxFieldDefinitionDataDouble();
             if (definedData != null)
             {
-                definedData.Name.set("FieldVolume", true, Modules.kModuleGeometryModule, Culture.kCultureDefault);
+                definedData.Name.set("FieldVolume", true, Modules.kBrxBase, Culture.kInvalid);
                 definedData.UiGroupData = definedGroup;
                 definedData.UiIndex = 6;
                 definedData.DataIndex = (int)EFields.kVolume;
@@ -314,7 +314,7 @@ namespace Jalranix.BrxData
             definedFieldData = new BrxFieldDefinitionDataElementId();
             if(definedFieldData!=null)
             {
-                definedFieldData.Name.set("FieldElementCut", true, Modules.kModuleGeometryModule, Culture.kCultureDefault);
+                definedFieldData.Name.set("FieldElementCut", true, Modules.kBrxBase, Culture.kInvalid);
                 definedFieldData.UiGroupData = definedGroup;
                 definedFieldData.UiIndex = 16;
                 // DataIndex links the UI field to the EFields value used by getFieldValue.
@@ -337,7 +337,7 @@ namespace Jalranix.BrxData
         if (opening == null)
             return null;
 
-        return opening.createNew(NewDataType.kCopyToNew) as BrxWDOOpeningData;
+        return opening.createNew(NewDataType.kNewCompleteData) as BrxWDOOpeningData;
     }
 
     public BrxElementId ElementCut

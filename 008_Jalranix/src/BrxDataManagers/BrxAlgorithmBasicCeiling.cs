@@ -30,7 +30,7 @@ namespace Jalranix.BrxDataManagers
 			BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 			if (cacheAlgorithmData != null)
 			{
-				cacheAlgorithmData.registerAlgorithm(AlgorithmType.kCeilingsBasic, new BrxAlgorithmBasicCeiling());
+				cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiBasicCeiling, new BrxAlgorithmBasicCeiling());
 			}
 		}
 
@@ -53,8 +53,8 @@ namespace Jalranix.BrxDataManagers
 			int inPlaceIndex = 0;
 			string name = null;
 			BrxIntArray quantityIds = null;
-			BrxResourceManager dataResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kData);
-			BrxResourceManager uiResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kUi);
+			BrxResourceManager dataResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
+			BrxResourceManager uiResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			if (dataResourceManager == null)
 			{
 				return ResultStatus.kError;
@@ -399,7 +399,7 @@ namespace Jalranix.BrxDataManagers
 						{
 							if (BrxSolid.isValid(insertData.OpeningBodies[k]))
 							{
-								openingBody = openingBody.boolOper(insertData.OpeningBodies[k], BrxBoolOperType.kUnion);
+								openingBody = openingBody.boolOper(insertData.OpeningBodies[k], BrxBoolOperType.kBoolOperUnite);
 							}
 						}
 						computeSubarea(++insertNumber, insertData, cacheBasicCeilingData, openingBody, quantityDataArray, basicCeilingData, curveLoops, calculationType);
@@ -506,7 +506,7 @@ namespace Jalranix.BrxDataManagers
 				int subareaCount = 0;
 				existingSubarea.getFieldValue(0, ref subareaCount);
 				existingSubarea.setFieldValue(0, ++subareaCount);
-				return ResultStatus.kJoinedSuccess;
+				return ResultStatus.kOk;
 			}
 			addSubarea(basicCeilingSubareaData, quantityDataArray);
 			return ResultStatus.kNotJoined;

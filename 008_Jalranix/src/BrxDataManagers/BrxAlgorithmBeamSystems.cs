@@ -39,7 +39,7 @@ namespace Jalranix.BrxDataManagers {
 				BrxCacheAlgorithmData cacheAlgorithmData;
 				cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 				if (cacheAlgorithmData != null) {
-					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kAlgorithmBeamSystems, new BrxAlgorithmBeamSystems());
+					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiBeamSystem, new BrxAlgorithmBeamSystems());
 				}
 			}
 		}
@@ -47,7 +47,7 @@ namespace Jalranix.BrxDataManagers {
 		public override ResultStatus init() {
 			base.init();
 			mStepNumber = 1;
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override Jalranix.BrxEnums.ResultStatus end() {
@@ -62,7 +62,7 @@ namespace Jalranix.BrxDataManagers {
 			beamSystemIds = calcContext.BeamSystemIds;
 			// With no beam systems, nothing is added and the old results are not merged.
 			if (beamSystemIds.Size <= 0) {
-				return ResultStatus.kSucceeded;
+				return ResultStatus.kOk;
 			}
 			resetProgressBar2(beamSystemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeStructuralFrames));
 			BrxQuantityDataArray oldBeamSystems = calcContext.OldCalculationType.BuildingData.BeamSystems;
@@ -104,7 +104,7 @@ namespace Jalranix.BrxDataManagers {
 				if (propertiesContext != null) 
 					((IDisposable)propertiesContext).Dispose();
 			}
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		/**

@@ -46,7 +46,7 @@ namespace Jalranix.BrxDataManagers
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData != null)
                 {
-                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.BuildingBookCalculation, new BrxAlgorithmBuildingBookCalculation());
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiBuildingBookCalculation, new BrxAlgorithmBuildingBookCalculation());
                 }
             }
             else
@@ -163,12 +163,12 @@ namespace Jalranix.BrxDataManagers
             }
             // These steps are added only when creation reports Success, not merely when subOp is
             // non-null.
-            if (BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeColumnFireProtection) == ResultStatus.Success)
+            if (BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeColumnFireProtection) == ResultStatus.kOk)
             {
                 addAlgorithm(subOp);
             }
 
-            if (BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeCeiling) == ResultStatus.Success)
+            if (BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeCeiling) == ResultStatus.kOk)
             {
                 addAlgorithm(subOp);
             }
@@ -225,7 +225,7 @@ namespace Jalranix.BrxDataManagers
 
             // Resets the progress dialog to zero, with mStepNumber as its step count.
             BrxUiManager.instance().UpdateProgressDialog(false, null, 0, mStepNumber, 0);
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
 
@@ -236,15 +236,15 @@ namespace Jalranix.BrxDataManagers
         public override ResultStatus run()
         {
             BrxLogManager.instance().WriteLine("BrxAlgorithmBuildingBookCalculation::run");
-            if (base.run() == ResultStatus.Cancel)
+            if (base.run() == ResultStatus.kTransactionAborted)
             {
-                return ResultStatus.Success;
+                return ResultStatus.kOk;
             }
             // Definition parameters are checked between the two chain runs.
             BrxBuildingBookScheduleParametersManager.instance().checkDefinitionParameter();
-            if (base.run() == ResultStatus.FalseR)
+            if (base.run() == ResultStatus.kFail)
             {
-                return ResultStatus.FalseR;
+                return ResultStatus.kFail;
             }
             return BrxBuildingBookManager.instance().computeHostQuantityIdParameter();
         }
@@ -253,7 +253,7 @@ namespace Jalranix.BrxDataManagers
         {
             base.end();
             base.end();
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
         #endregion
     }

@@ -46,7 +46,7 @@ namespace Jalranix.BrxDataManagers
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData != null)
                 {
-                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBuildingBookCeiling, new BrxAlgorithmBuildingBookCeiling());
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiCeiling, new BrxAlgorithmBuildingBookCeiling());
                 }
             }
         }
@@ -54,13 +54,13 @@ namespace Jalranix.BrxDataManagers
         public override ResultStatus init()
         {
             this.mStepNumber = 1;
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
             base.end();
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -81,23 +81,23 @@ namespace Jalranix.BrxDataManagers
             CompoundStructure structure = null;
             int ceilingIndex = 0;
             int inPlaceIndex = 0;
-            if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook) == null)
+            if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (calculationContextData == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             BrxBuildingBookCalculationTypeData currentCalculationType = calculationContextData.CurrentCalculationType;
             if (currentCalculationType == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             BrxElementIdArray compoundCeilingIds = calculationContextData.CompoundCeilingIds;
             if (compoundCeilingIds == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             int size = compoundCeilingIds.Size;
             if (size > 0)
@@ -107,7 +107,7 @@ namespace Jalranix.BrxDataManagers
                 base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeCompoundCeilings));
                 if (currentCalculationType.SelectionFilter == null)
                 {
-                    return ResultStatus.kInvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
                 // Previous calculation's ceiling list; it is passed to update after the loop so
                 // the new entries can be reconciled with it.
@@ -316,7 +316,7 @@ namespace Jalranix.BrxDataManagers
                 }
                 return benchmarkResult;
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -329,11 +329,11 @@ namespace Jalranix.BrxDataManagers
         {
             if (subareaData == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (quantityDataArray == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             ResultStatus status = quantityDataArray.add(subareaData);
             for (int i = this.mAlgorithmCustomArray.Size - 1; i >= 0; i--)
@@ -363,7 +363,7 @@ namespace Jalranix.BrxDataManagers
             Element e = ceilingLayerSubareaData.ElementIds.getElementAt(0);
             if (e == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             string familyName = null;
             BrxUiUtil.getElementFamilyName(e, ref familyName);
@@ -505,27 +505,27 @@ namespace Jalranix.BrxDataManagers
             BrxQuantityDataArray args = null;
             if (cacheCeilingData == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (typeData == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             BrxCacheLayerData cacheLayerData = cacheCeilingData.Layers[nLayerIndex];
             if (cacheLayerData == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (ceilingQIds == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (((cacheLayerData.TypeLayerData != null) && cacheLayerData.TypeLayerData.isMembraneLayer()) && !bMembraneLayerSet)
             {
                 cachePartData = new BrxCachePartData();
                 if (cachePartData == null)
                 {
-                    return ResultStatus.kInvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
                 cachePartData.IsMembraneLayer = true;
                 cacheLayerData.Parts.Add(cachePartData);
@@ -614,7 +614,7 @@ namespace Jalranix.BrxDataManagers
                 }
                 index++;
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -634,26 +634,26 @@ namespace Jalranix.BrxDataManagers
             BrxSolid solid = null;
             if (cacheCeilingData == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (cachePartData == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (cacheLayerData == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (cacheCeilingData.Element == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             Ceiling element = cacheCeilingData.Element as Ceiling;
             if ((!cachePartData.IsMembraneLayer && !cacheCeilingData.IsInPlace) && !cacheCeilingData.Computed)
             {
                 if (cachePartData.SolidWithoutSubstraction == null)
                 {
-                    return ResultStatus.kInvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (bIsSinglePartModified)
                 {
@@ -681,7 +681,7 @@ namespace Jalranix.BrxDataManagers
                 {
                     if (first == null)
                     {
-                        return ResultStatus.kInvalidParameter;
+                        return ResultStatus.kInvalidInput;
                     }
                     // For type-layered ceilings, the plane offset is this layer's half thickness
                     // plus the full thickness of every layer before it. For example, layers of 0.1
@@ -727,14 +727,14 @@ namespace Jalranix.BrxDataManagers
                     Plane slicePlane = Plane.CreateByNormalAndOrigin(normal, origin);
                     if (slicePlane == null)
                     {
-                        return ResultStatus.kInvalidParameter;
+                        return ResultStatus.kInvalidInput;
                     }
                     Line line = null;
                     double halfLength = first.BoundingBox.MinMaxDistance * 0.5;
                     BrxGeometryUtils.createNewLine(origin + (slicePlane.XVec * halfLength), origin - (slicePlane.XVec * halfLength), ref line);
                     if (line == null)
                     {
-                        return ResultStatus.kInvalidParameter;
+                        return ResultStatus.kInvalidInput;
                     }
                     cachePartData.SliceCurve = line;
                     cachePartData.SliceNormal = slicePlane.YVec;
@@ -745,7 +745,7 @@ namespace Jalranix.BrxDataManagers
                         cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref solidWithoutSubstraction, ref solidOut);
                         if (solidWithoutSubstraction == null)
                         {
-                            return ResultStatus.kInvalidParameter;
+                            return ResultStatus.kInvalidInput;
                         }
                         cachePartData.SolidWithoutSubstractionSliced = solidWithoutSubstraction;
                     }
@@ -757,14 +757,14 @@ namespace Jalranix.BrxDataManagers
                         // one side, the cut is rebuilt instead. The unsubtracted solid is sliced,
                         // and the openings (unsubtracted minus actual) are removed from both
                         // halves.
-                        if ((cachePartData.Solid.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref solidSliced, ref solid) == ResultStatus.kNotApplicable) && (solidSliced != null) && (solid == null))
+                        if ((cachePartData.Solid.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref solidSliced, ref solid) == ResultStatus.kNotExecutable) && (solidSliced != null) && (solid == null))
                         {
-                            BrxSolid openings = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kDifference);
+                            BrxSolid openings = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperSubtract);
                             if (openings != null)
                             {
                                 BrxSolid left = null;
                                 BrxSolid right = null;
-                                if (((cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref left, ref right) == ResultStatus.kSucceeded) && (left != null)) && (right != null) && (left.boolOper2(openings, BrxBoolOperType.kDifference) == ResultStatus.kSucceeded) && (right.boolOper2(openings, BrxBoolOperType.kDifference) == ResultStatus.kSucceeded))
+                                if (((cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref left, ref right) == ResultStatus.kOk) && (left != null)) && (right != null) && (left.boolOper2(openings, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk) && (right.boolOper2(openings, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk))
                                 {
                                     solidSliced = left;
                                     solid = right;
@@ -796,7 +796,7 @@ namespace Jalranix.BrxDataManagers
                     cachePartData.SolidWithoutSubstractionSliced.getFacesWithSurfaceOnTopOfCurve(cachePartData.SliceCurve, cachePartData.SliceNormal, cachePartData.FacesWithoutSubstractionSliced);
                 }
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -841,11 +841,11 @@ namespace Jalranix.BrxDataManagers
         {
             if (cacheCeilingData == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (buildingData == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             BrxQuantityDataArray args = null;
             Element element = cacheCeilingData.Element;
@@ -855,7 +855,7 @@ namespace Jalranix.BrxDataManagers
             BrxCeilingData ceilingData = BrxCeilingData.createInstance();
             if (ceilingData == null)
             {
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             ceilingData.ElementId.setElement(cacheCeilingData.ElementId);
             ceilingData.ElementTypeId.setElement(element.GetTypeId());

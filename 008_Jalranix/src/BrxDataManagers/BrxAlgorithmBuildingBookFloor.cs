@@ -41,7 +41,7 @@ namespace Jalranix.BrxDataManagers
 		{
 			   BrxCacheAlgorithmData cacheAlgorithmData = BrxUtils.BrxCacheManager.instance().getCacheAlgorithmData();
 			   if ( cacheAlgorithmData != null )
-			      cacheAlgorithmData.registerAlgorithm(Jalranix.BrxEnums.AlgorithmType.kBuildingBookFloor,
+			      cacheAlgorithmData.registerAlgorithm(Jalranix.BrxEnums.AlgorithmType.kBbiFloor,
 						new Jalranix.BrxDataManagers.BrxAlgorithmBuildingBookFloor());
 		}
            }
@@ -69,7 +69,7 @@ namespace Jalranix.BrxDataManagers
 		int count = 0;
 		int countInPlace = 0;
       
-		if (BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kElement) == null)
+		if (BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBrxBase) == null)
 		    return ( Jalranix.BrxEnums.ResultStatus.kFail );
 
 		if ( bcalcContextData == null )
@@ -413,7 +413,7 @@ namespace Jalranix.BrxDataManagers
 				subArea.getFieldValue( (int)EFloorLayerSubareaElements.kFieldAreaId, ref nCount );
 				nCount++;
 				subArea.setFieldValue( (int)EFloorLayerSubareaElements.kFieldAreaId, nCount );
-				return ( Jalranix.BrxEnums.ResultStatus.kDataGroup );
+				return ( Jalranix.BrxEnums.ResultStatus.kDataGrouped );
 			}
 		}
 
@@ -430,7 +430,7 @@ namespace Jalranix.BrxDataManagers
 			floorLayerSubareaData.setFieldValue( (int)EFloorLayerSubareaElements.kFieldName, areaName );
 		}
 		addSubarea( floorLayerSubareaData, quantityDataArray );
-		return ( Jalranix.BrxEnums.ResultStatus.kNewData );
+		return ( Jalranix.BrxEnums.ResultStatus.kAdded );
 	}
 
         // -------------------------
@@ -721,14 +721,14 @@ namespace Jalranix.BrxDataManagers
                    //   in this case, we should tried slice by the bounding solid( boolopt of solid  with  solidwithoutsubstract.)
                    if ( excessSolid == null )
                    {
-                        BrxGeo.BrxSolid boundbefore = cachePartData.SolidWithoutSubstraction.boolOper( cachePartData.Solid, Jalranix.BrxEnums.BrxBoolOperType.kBoolIntersect );
+                        BrxGeo.BrxSolid boundbefore = cachePartData.SolidWithoutSubstraction.boolOper( cachePartData.Solid, Jalranix.BrxEnums.BrxBoolOperType.kBoolOperIntersect );
                         if ( boundbefore != null )
                         {
                         	BrxGeo.BrxSolid sliceSolid2 = null, excessSolid2 = null;
                             if ( (cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref sliceSolid2, ref excessSolid2) == Jalranix.BrxEnums.ResultStatus.kOk)
                             && (sliceSolid2!=null && excessSolid2!=null)
-                            && (sliceSolid2.boolOper2(boundbefore, Jalranix.BrxEnums.BrxBoolOperType.kBoolIntersect) == Jalranix.BrxEnums.ResultStatus.kOk)
-                            && (excessSolid2.boolOper2(boundbefore, Jalranix.BrxEnums.BrxBoolOperType.kBoolIntersect) == Jalranix.BrxEnums.ResultStatus.kOk) )
+                            && (sliceSolid2.boolOper2(boundbefore, Jalranix.BrxEnums.BrxBoolOperType.kBoolOperIntersect) == Jalranix.BrxEnums.ResultStatus.kOk)
+                            && (excessSolid2.boolOper2(boundbefore, Jalranix.BrxEnums.BrxBoolOperType.kBoolOperIntersect) == Jalranix.BrxEnums.ResultStatus.kOk) )
                             {
                                 sliceSolid = sliceSolid2;
                                 excessSolid = excessSolid2;

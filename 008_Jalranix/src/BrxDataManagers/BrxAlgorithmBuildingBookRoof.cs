@@ -36,7 +36,7 @@ namespace Jalranix.BrxDataManagers
 
                 if (pCacheAlgorithmData != null)
                 {
-                    pCacheAlgorithmData.registerAlgorithm(Jalranix.BrxEnums.AlgorithmType.kAlgorithmBuildingBookRoof, new BrxAlgorithmBuildingBookRoof());
+                    pCacheAlgorithmData.registerAlgorithm(Jalranix.BrxEnums.AlgorithmType.kBbiRoof, new BrxAlgorithmBuildingBookRoof());
                 }
             }
         }
@@ -45,14 +45,14 @@ namespace Jalranix.BrxDataManagers
         {
             mStepNumber = 1;
 
-            return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         public override Jalranix.BrxEnums.ResultStatus end()
         {
             base.end();
 
-            return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         [HandleProcessCorruptedStateExceptions]
@@ -116,33 +116,33 @@ namespace Jalranix.BrxDataManagers
             nInPlaceRoofIndex = 0;
 
 
-            if (BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook) == null)
-                return ResultStatus.kFailed;
+            if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null)
+                return ResultStatus.kFail;
 
             if (pBuildingBookCalculationContextData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
 
             pCalculationTypeData = pBuildingBookCalculationContextData.CurrentCalculationType;
 
             if (pCalculationTypeData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
 
             pRoofIds = pBuildingBookCalculationContextData.BasicRoofIds;
             if (pRoofIds == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             nIds = pRoofIds.Size;
 
             if (nIds <= 0)
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
 
             resetProgressBar2(nIds, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeBasicRoofs));
 
 
             if (pCalculationTypeData.SelectionFilter == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             pQuantityDataArray = BrxBuildingBookManager.instance().CalculationContextData.OldCalculationType.BuildingData.RoofsBasic;
 
@@ -352,10 +352,10 @@ namespace Jalranix.BrxDataManagers
         public ResultStatus addSubarea(Jalranix.BrxData.BrxRoofLayerSubareaData subareaData, Jalranix.BrxData.BrxQuantityDataArray quantityDataArray)
         {
             if (subareaData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (quantityDataArray == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             return quantityDataArray.add(subareaData);
         }
@@ -388,7 +388,7 @@ namespace Jalranix.BrxDataManagers
             pRoofElement = roofLayerSubareaData.ElementIds.getElementAt(0);
 
             if (pRoofElement == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             strFamilyType = null;
             BrxUiUtil.getElementFamilyName(pRoofElement, ref strFamilyType);
@@ -577,18 +577,18 @@ namespace Jalranix.BrxDataManagers
             ElementId materialId;
 
             if (cacheRoofData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (typeData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             pCacheRoofLayerData = cacheRoofData.Layers[nLayerIndex];
 
             if (pCacheRoofLayerData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (roofQIds == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             {   // add a membrane layer
                 // A membrane layer gets one synthetic part, and only when no membrane part was set
@@ -598,7 +598,7 @@ namespace Jalranix.BrxDataManagers
                     cacheMembraneLayerData = new BrxCachePartData();
 
                     if (cacheMembraneLayerData == null)
-                        return ResultStatus.kFailed;
+                        return ResultStatus.kFail;
 
                     cacheMembraneLayerData.IsMembraneLayer  = true;
 
@@ -618,7 +618,7 @@ namespace Jalranix.BrxDataManagers
                             cachePartData = pCacheRoofLayerData.Parts[nIndex];
 
                             if (cachePartData != null && cachePartData.SolidWithoutSubstraction != null && pCacheRoofLayerData.SolidWithoutSubstraction != null)
-                                pCacheRoofLayerData.SolidWithoutSubstraction = cachePartData.SolidWithoutSubstraction.boolOper(pCacheRoofLayerData.SolidWithoutSubstraction, BrxEnums.BrxBoolOperType.kUnite);
+                                pCacheRoofLayerData.SolidWithoutSubstraction = cachePartData.SolidWithoutSubstraction.boolOper(pCacheRoofLayerData.SolidWithoutSubstraction, BrxEnums.BrxBoolOperType.kBoolOperUnite);
                         }
                     }
 
@@ -737,23 +737,23 @@ namespace Jalranix.BrxDataManagers
                 }
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus computeRoofLayerGeometry(BrxCacheRoofData cacheRoofData, BrxCacheRoofLayerData cacheLayerData, BrxCachePartData cachePartData, [MarshalAs(UnmanagedType.U1)] bool bIsSinglePartModified)
         {
 
             if (cacheRoofData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (cachePartData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (cacheLayerData == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (cacheRoofData.Element == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             Element element = cacheRoofData.Element;
 
@@ -762,9 +762,9 @@ namespace Jalranix.BrxDataManagers
             // Geometry can be missing only for membrane parts, in-place roofs or roofs already
             // computed; anything else without an unsubtracted solid fails.
             if (!cachePartData.IsMembraneLayer && !cacheRoofData.IsInPlace && !cacheRoofData.Computed && cachePartData.SolidWithoutSubstraction == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -806,19 +806,19 @@ namespace Jalranix.BrxDataManagers
         public ResultStatus getTouchingFacesSurface(BrxSolid solid1, FaceArray faces2, ref double dArea, IList<CurveArrArray> faceCurvesTouching, IList<Curve> faceCurves, IList<XYZ> faceNormals, FaceArray extraFaces)
         {
             if (solid1 == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (faces2 == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (faceCurvesTouching == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (faceCurves == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (faceNormals == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
 
             // The output lists are cleared, but dArea is not, so the caller must set it to zero

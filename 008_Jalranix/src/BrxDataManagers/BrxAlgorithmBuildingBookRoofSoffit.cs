@@ -34,20 +34,20 @@ namespace Jalranix.BrxDataManagers
 			BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 			if (cacheAlgorithmData != null)
 			{
-				cacheAlgorithmData.registerAlgorithm(AlgorithmType.kAlgorithmRoofSoffit, new BrxAlgorithmBuildingBookRoofSoffit());
+				cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiRoofSoffit, new BrxAlgorithmBuildingBookRoofSoffit());
 			}
 		}
 
 		public override ResultStatus init()
 		{
 			mStepNumber = 1;
-			return ResultStatus.kOK;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus end()
 		{
 			base.end();
-			return ResultStatus.kOK;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus runAlgorithmStandard()
@@ -60,7 +60,7 @@ namespace Jalranix.BrxDataManagers
 			Level level = null;
 			int nNbrEmbeddedInPlace = 0;
 			int nNbrInPlace = 0;
-			if (BrxResourceManagerProvider.getResourceManager(Modules.kModuleDataManagers) == null)
+			if (BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase) == null)
 			{
 				return ResultStatus.kError;
 			}
@@ -81,7 +81,7 @@ namespace Jalranix.BrxDataManagers
 			int nCount = roofSoffitIds.Size;
 			if (nCount <= 0)
 			{
-				return ResultStatus.kOK;
+				return ResultStatus.kOk;
 			}
 			resetProgressBar2(nCount, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeRoofSoffits));
 			if (currentCalculationType.SelectionFilter == null)
@@ -438,7 +438,7 @@ namespace Jalranix.BrxDataManagers
 				roofSoffitLayerSubareaData.setFieldValue(1, elementName);
 			}
 			addSubarea(roofSoffitLayerSubareaData, quantityDataArray);
-			return ResultStatus.kElementAdded;
+			return ResultStatus.kAdded;
 		}
 
 		/// <summary>
@@ -563,7 +563,7 @@ namespace Jalranix.BrxDataManagers
 					}
 				}
 			}
-			return ResultStatus.kOK;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -592,7 +592,7 @@ namespace Jalranix.BrxDataManagers
 			Ceiling ceiling = cacheRoofSoffitData.Element as Ceiling;
 			if (cachePartData.IsMembraneLayer || cacheRoofSoffitData.IsInPlace || cacheRoofSoffitData.Computed)
 			{
-				return ResultStatus.kOK;
+				return ResultStatus.kOk;
 			}
 			if (cachePartData.SolidWithoutSubstraction == null)
 			{
@@ -679,12 +679,12 @@ namespace Jalranix.BrxDataManagers
 					// actual solid.
 					if (cachePartData.Solid.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, bMustBeCompleteSlice: false, ref solidSliced, ref solidOther) == ResultStatus.kDegenerate && solidSliced != null && solidOther == null)
 					{
-						BrxSolid solidBoolOperation = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kIntersection);
+						BrxSolid solidBoolOperation = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperIntersect);
 						if (solidBoolOperation != null)
 						{
 							BrxSolid solidPart1 = null;
 							BrxSolid solidPart2 = null;
-							if (cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, bMustBeCompleteSlice: false, ref solidPart1, ref solidPart2) == ResultStatus.kOK && solidPart1 != null && solidPart2 != null && solidPart1.boolOper2(solidBoolOperation, BrxBoolOperType.kIntersection) == ResultStatus.kOK && solidPart2.boolOper2(solidBoolOperation, BrxBoolOperType.kIntersection) == ResultStatus.kOK)
+							if (cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, bMustBeCompleteSlice: false, ref solidPart1, ref solidPart2) == ResultStatus.kOk && solidPart1 != null && solidPart2 != null && solidPart1.boolOper2(solidBoolOperation, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk && solidPart2.boolOper2(solidBoolOperation, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk)
 							{
 								solidSliced = solidPart1;
 								solidOther = solidPart2;
@@ -716,7 +716,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				cachePartData.SolidWithoutSubstractionSliced.getFacesWithSurfaceOnTopOfCurve(cachePartData.SliceCurve, cachePartData.SliceNormal, cachePartData.FacesWithoutSubstractionSliced);
 			}
-			return ResultStatus.kOK;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>

@@ -74,7 +74,7 @@ namespace Jalranix.BrxDataManagers
 			BrxCacheAlgorithmData brxCacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 			if (brxCacheAlgorithmData != null)
 			{
-				brxCacheAlgorithmData.registerAlgorithm(AlgorithmType.kAlgorithmTypeStructuralFraming, new BrxAlgorithmBuildingBookStructuralFraming());
+				brxCacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiStructuralFraming, new BrxAlgorithmBuildingBookStructuralFraming());
 			}
 		}
 		//*****************************************************
@@ -86,7 +86,7 @@ namespace Jalranix.BrxDataManagers
 			// Resetting here lets an instance be reused across runs without carrying over the
 			// layer index.
 			this.mLayerIndexParts = 0; 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 		//*****************************************************
 		// End. 
@@ -94,7 +94,7 @@ namespace Jalranix.BrxDataManagers
 		public override ResultStatus end()
 		{
 			base.end();
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 		//*****************************************************
 		// Dispose. 

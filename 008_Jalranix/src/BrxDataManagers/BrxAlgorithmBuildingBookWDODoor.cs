@@ -45,7 +45,7 @@ namespace Jalranix.BrxDataManagers
                 // skipped.
                 if (cacheAlgorithmData != null)
                 {
-                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.ALG_BLDG_BOOK_WDO_DOOR, new BrxAlgorithmBuildingBookWDODoor());
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiWDODoor, new BrxAlgorithmBuildingBookWDODoor());
                 }
             }
         }
@@ -55,13 +55,13 @@ namespace Jalranix.BrxDataManagers
             // The step counter restarts at 1 on every init, so a reused instance begins from the
             // first step.
             mStepNumber = 1;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
             base.end();
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         protected WDODoorDIN computeDoorDINLeftRight(FamilyInstance door)
@@ -69,9 +69,9 @@ namespace Jalranix.BrxDataManagers
             // A null door yields LEFTRIGHT_UNKNOWN rather than throwing.
             if (door == null)
             {
-                return WDODoorDIN.LEFTRIGHT_UNKNOWN;
+                return WDODoorDIN.kInvalid;
             }
-            WDODoorDIN none = WDODoorDIN.NONE;
+            WDODoorDIN none = WDODoorDIN.kInvalid;
             // Only X and Y are kept, so the angle is measured in plan and any vertical component
             // is ignored.
             UV facing = new UV(door.FacingOrientation.X, door.FacingOrientation.Y);
@@ -79,7 +79,7 @@ namespace Jalranix.BrxDataManagers
             double angle = facing.AngleTo(hand);
             // A facing of (0,1) and a hand of (0,-1) give an angle of pi, which returns NONE; any
             // other angle returns RIGHT.
-            return ((BrxUtilDb.compare(angle, 3.1415926535897931) == CompareStatus.EQUAL) ? none : WDODoorDIN.RIGHT);
+            return ((BrxUtilDb.compare(angle, 3.1415926535897931) == CompareStatus.kEquals) ? none : WDODoorDIN.kRight);
         }
 
         [HandleProcessCorruptedStateExceptions]

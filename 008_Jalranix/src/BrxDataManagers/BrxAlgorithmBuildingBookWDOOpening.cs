@@ -63,20 +63,20 @@ namespace Jalranix.BrxDataManagers
 			BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 			if (cacheAlgorithmData != null)
 			{
-				cacheAlgorithmData.registerAlgorithm(AlgorithmType.eBuildingBook_WDO_Opening_Parameter_Mapping, new BrxAlgorithmBuildingBookWDOOpening());
+				cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiWDOOpening, new BrxAlgorithmBuildingBookWDOOpening());
 			}
 		}
 
 		public override ResultStatus init()
 		{
 			mStepNumber = 1;
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus end()
 		{
 			base.end();
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus ComputeOpeningDimensions(
@@ -88,13 +88,13 @@ namespace Jalranix.BrxDataManagers
 		  ref double dDepth)
 		{
 			if (cacheData == null)
-				return ResultStatus.eInvalidParam;
+				return ResultStatus.kInvalidInput;
 			Autodesk.Revit.DB.Element element1 = cacheData.Element;
 			if (element1 == null)
-				return ResultStatus.eInvalidParam;
+				return ResultStatus.kInvalidInput;
 			Autodesk.Revit.DB.Element element2 = cacheData.Host.getElement();
 			if (element2 == null)
-				return ResultStatus.eInvalidParam;
+				return ResultStatus.kInvalidInput;
 			if (!BrxSolid.isValid(pBody))
 				return ComputeOpeningDimensionsNoBody(cacheData, Centroid, ref dHeight, ref dWidth, ref dDepth);
 			Curve curve = (Curve)null;
@@ -104,7 +104,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				BrxCurveVectorBox obb = pBody.OrientedBoundingBox;
 				if (obb == null)
-					return ResultStatus.eInvalidParam;
+					return ResultStatus.kInvalidInput;
 				dWidth = obb.Width;
 				dHeight = obb.Height;
 				dDepth = obb.Depth;
@@ -121,21 +121,21 @@ namespace Jalranix.BrxDataManagers
 					dHeight = obb.Height;
 					dDepth = obb.Depth;
 				}
-				return ResultStatus.eSucceeded;
+				return ResultStatus.kOk;
 			}
 			if (BrxUtil.isWallOpening(element1) || BrxUtil.isWall(element2))
 			{
 				if (element2.Location == null)
-					return ResultStatus.eInvalidParam;
+					return ResultStatus.kInvalidInput;
 				LocationCurve location = element2.Location as LocationCurve;
 				if (location == null)
-					return ResultStatus.eInvalidParam;
+					return ResultStatus.kInvalidInput;
 				Autodesk.Revit.DB.Curve curve1 = location.Curve;
 				if (curve1 == (Autodesk.Revit.DB.GeometryObject)null)
-					return ResultStatus.eInvalidParam;
+					return ResultStatus.kInvalidInput;
 				BrxGeometryUtils.getLocationCurveOffset(curve1, pBody, Jalranix.BrxEnums.Location.eLocationLine, 0.0, false, ref curve);
 				if (curve == (Autodesk.Revit.DB.GeometryObject)null)
-					return ResultStatus.eInvalidParam;
+					return ResultStatus.kInvalidInput;
 				XYZ basisZ = XYZ.BasisZ;
 				using (BrxCurveVectorBox curveVectorBox = new BrxCurveVectorBox())
 				{
@@ -182,13 +182,13 @@ namespace Jalranix.BrxDataManagers
 			if (BrxUtil.isColumnOpening(element1) || BrxUtil.isColumnOrStructuralColumn(element2) || (BrxUtil.isStructuralFramingOpening(element1) || BrxUtil.isStructuralFraming(element2)))
 			{
 				if (element2.Location == null)
-					return ResultStatus.eInvalidParam;
+					return ResultStatus.kInvalidInput;
 				XYZ basisZ = XYZ.BasisZ;
 				if (element2.Location is LocationPoint location1)
 				{
 					XYZ point = location1.Point;
 					if (point == null)
-						return ResultStatus.eInvalidParam;
+						return ResultStatus.kInvalidInput;
 					Autodesk.Revit.DB.CurveArray openingCurves = null;
 					XYZ openingNormal = null;
 					ResultStatus openingBoundaryCurves = BrxUtil.getOpeningBoundaryCurves(element1, element2, (Transform)null, ref openingCurves, ref openingNormal);
@@ -201,20 +201,20 @@ namespace Jalranix.BrxDataManagers
 					Autodesk.Revit.DB.Line line = (Autodesk.Revit.DB.Line)null;
 					BrxGeometryUtils.createNewLine(point - xyz2 * 10.0, point + xyz2 * 10.0, ref line);
 					if (line == (Autodesk.Revit.DB.GeometryObject)null)
-						return ResultStatus.eInvalidParam;
+						return ResultStatus.kInvalidInput;
 					curve = (Autodesk.Revit.DB.Curve)line;
 				}
 				else
 				{
 					LocationCurve location2 = element2.Location as LocationCurve;
 					if (location2 == null)
-						return ResultStatus.eInvalidParam;
+						return ResultStatus.kInvalidInput;
 					if (location2.Curve == (Autodesk.Revit.DB.GeometryObject)null)
-						return ResultStatus.eInvalidParam;
+						return ResultStatus.kInvalidInput;
 					curve = location2.Curve;
 				}
 				if (curve == (Autodesk.Revit.DB.GeometryObject)null)
-					return ResultStatus.eInvalidParam;
+					return ResultStatus.kInvalidInput;
 				using (BrxCurveVectorBox curveVectorBox = new BrxCurveVectorBox())
 				{
 					BrxCurveVectorBox curveVectorBox1 = curveVectorBox;
@@ -227,7 +227,7 @@ namespace Jalranix.BrxDataManagers
 			}
 			// Hosts that are not floor, foundation, ceiling or roof keep the sizes computed above.
 			if (!BrxUtil.isFloorOpening(element1) && !BrxUtil.isFloor(element2) && (!BrxUtil.isStructuralFoundation(element2) && !BrxUtil.isCeilingOpening(element1)) && (!BrxUtil.isCeiling(element2) && !BrxUtil.isRoofOpening(element1) && !BrxUtil.isRoof(element2)))
-				return ResultStatus.eSucceeded;
+				return ResultStatus.kOk;
 			BrxCurveVectorBox curveVectorBox2 = Module1.ModuleFunc(element1 as Autodesk.Revit.DB.Opening, pBody);
 			// If the floor-type box cannot be built, this returns eIncomplete even though earlier
 			// branches may already have written sizes.
@@ -236,7 +236,7 @@ namespace Jalranix.BrxDataManagers
 			dWidth = curveVectorBox2.Width;
 			dHeight = curveVectorBox2.Height;
 			dDepth = curveVectorBox2.Depth;
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -252,20 +252,20 @@ namespace Jalranix.BrxDataManagers
 		  ref double dDepth)
 		{
 			if (cacheData == null)
-				return ResultStatus.eInvalidParam;
+				return ResultStatus.kInvalidInput;
 			Autodesk.Revit.DB.Element element = cacheData.Element;
 			if (element == null)
-				return ResultStatus.eInvalidParam;
+				return ResultStatus.kInvalidInput;
 			Autodesk.Revit.DB.Element host = cacheData.Host.getElement();
 			if (host == null)
-				return ResultStatus.eInvalidParam;
+				return ResultStatus.kInvalidInput;
 			Autodesk.Revit.DB.CurveArray openingCurves = null;
 			XYZ openingNormal = null;
 			ResultStatus openingBoundaryCurves = BrxUtil.getOpeningBoundaryCurves(element, host, (Transform)null, ref openingCurves, ref openingNormal);
 			if (openingBoundaryCurves != 0)
 				return openingBoundaryCurves;
 			if (BrxUtil.isRoofOpening(element) || BrxUtil.isRoof(host))
-				return ResultStatus.eSucceeded;
+				return ResultStatus.kOk;
 			if (!BrxUtil.isFloorOpening(element) && !BrxUtil.isFloor(host) && !BrxUtil.isStructuralFoundation(host))
 			{
 				if (!BrxUtil.isWallOpening(element) && !BrxUtil.isWall(host))
@@ -273,14 +273,14 @@ namespace Jalranix.BrxDataManagers
 					if (!BrxUtil.isColumnOpening(element) && !BrxUtil.isColumnOrStructuralColumn(host) && (!BrxUtil.isStructuralFramingOpening(element) && !BrxUtil.isStructuralFraming(host)))
 					{
 						if (!BrxUtil.isCeilingOpening(element) && !BrxUtil.isCeiling(host))
-							return ResultStatus.eRequiredDataNotFound;
-						return ResultStatus.eSucceeded;
+							return ResultStatus.kNotFound;
+						return ResultStatus.kOk;
 					}
-					return ResultStatus.eSucceeded;
+					return ResultStatus.kOk;
 				}
-				return ResultStatus.eSucceeded;
+				return ResultStatus.kOk;
 			}
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus ComputeOpeningVolume(BrxSolid body, ref double dVolume)
@@ -288,7 +288,7 @@ namespace Jalranix.BrxDataManagers
 			dVolume = 0.0;
 			if (body != null)
 				dVolume = body.Volume;
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus ComputeOpeningCentroid(
@@ -301,10 +301,10 @@ namespace Jalranix.BrxDataManagers
 			XYZ centroid = body.Centroid;
 			Centroid = centroid;
 			if (centroid != null && Centroid.DistanceTo(XYZ.Zero) > 1E-06)
-				return ResultStatus.eSucceeded;
+				return ResultStatus.kOk;
 			Autodesk.Revit.DB.Opening opening = elem as Autodesk.Revit.DB.Opening;
 			if (opening == null)
-				return ResultStatus.eRequiredDataNotFound;
+				return ResultStatus.kNotFound;
 			if (opening.IsRectBoundary)
 			{
 				IList<XYZ> boundaryRect = opening.BoundaryRect;
@@ -313,7 +313,7 @@ namespace Jalranix.BrxDataManagers
 					// For a rectangular boundary the midpoint of the two corners is used. For
 					// example, (0,0,0) and (4,2,0) give (2,1,0).
 					Centroid = (boundaryRect[1] + boundaryRect[0]) / 2.0;
-					return ResultStatus.eSucceeded;
+					return ResultStatus.kOk;
 				}
 			}
 			int num = 0;
@@ -336,7 +336,7 @@ namespace Jalranix.BrxDataManagers
 					{
 						xyz = arc.Center;
 						Centroid = xyz;
-						return ResultStatus.eSucceeded;
+						return ResultStatus.kOk;
 					}
 					++index;
 				}
@@ -347,10 +347,10 @@ namespace Jalranix.BrxDataManagers
 				{
 					xyz /= (double)num;
 					Centroid = xyz;
-					return ResultStatus.eSucceeded;
+					return ResultStatus.kOk;
 				}
 			}
-			return ResultStatus.eRequiredDataNotFound;
+			return ResultStatus.kNotFound;
 		}
 
 		public ResultStatus AddHighlightFaces(
@@ -362,9 +362,9 @@ namespace Jalranix.BrxDataManagers
 			Autodesk.Revit.DB.CurveArrArray curveArrArray = null;
 			Autodesk.Revit.DB.Plane plane = null;
 			if (openingElemData == null)
-				return ResultStatus.eInvalidParam;
+				return ResultStatus.kInvalidInput;
 			if (!BrxSolid.isValid(pOpeningBody))
-				return ResultStatus.eRequiredDataNotFound;
+				return ResultStatus.kNotFound;
 			// With no touching faces, a middle section is cut from the body instead. The angles
 			// and normals are paired by index, so both lists must always grow together.
 			if (pTouchingFaces == null)
@@ -427,14 +427,14 @@ namespace Jalranix.BrxDataManagers
 					}
 				}
 				openingElemData.addMiddleSectionFace(pOpeningBody, middleSectionAngles, middleSectionNormals);
-				return ResultStatus.eSucceeded;
+				return ResultStatus.kOk;
 			}
 			Autodesk.Revit.DB.Element element = cacheData.Element;
 			if (element == null)
-				return ResultStatus.eInvalidParam;
+				return ResultStatus.kInvalidInput;
 			Autodesk.Revit.DB.Element host = cacheData.Host.getElement();
 			if (host == null)
-				return ResultStatus.eInvalidParam;
+				return ResultStatus.kInvalidInput;
 			Autodesk.Revit.DB.CurveArray openingCurves = null;
 			XYZ openingNormal = null;
 			BrxUtil.getOpeningBoundaryCurves(element, host, (Transform)null, ref openingCurves, ref openingNormal);
@@ -504,7 +504,7 @@ namespace Jalranix.BrxDataManagers
 					}
 				}
 			}
-			return ResultStatus.eSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		[HandleProcessCorruptedStateExceptions]

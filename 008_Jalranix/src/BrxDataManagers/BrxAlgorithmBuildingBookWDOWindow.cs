@@ -42,7 +42,7 @@ namespace Jalranix.BrxDataManagers
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData != null)
                 {
-                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.ALG_BLDG_BOOK_WDO_WINDOW, new BrxAlgorithmBuildingBookWDOWindow());
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiWDOWindow, new BrxAlgorithmBuildingBookWDOWindow());
                 }
             }
         }
@@ -51,13 +51,13 @@ namespace Jalranix.BrxDataManagers
         {
             // The step counter restarts at 1 on every init.
             mStepNumber = 1;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
             base.end();
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         [HandleProcessCorruptedStateExceptions]

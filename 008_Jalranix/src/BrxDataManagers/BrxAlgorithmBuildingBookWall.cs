@@ -29,7 +29,7 @@ namespace Jalranix.BrxDataManagers
 			BrxCacheAlgorithmData brxCacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 			if (brxCacheAlgorithmData != null)
 			{
-				brxCacheAlgorithmData.registerAlgorithm(AlgorithmType.kCustom, new BrxAlgorithmBuildingBookWall());
+				brxCacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiWall, new BrxAlgorithmBuildingBookWall());
 			}
 		}
 
@@ -55,7 +55,7 @@ namespace Jalranix.BrxDataManagers
 			CompoundStructure structure = null;
 			int num = 0;
 			int num2 = 0;
-			bool flag = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook) == null;
+			bool flag = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null;
 			ResultStatus result;
 			if (flag)
 			{
@@ -469,7 +469,7 @@ namespace Jalranix.BrxDataManagers
 					brxWallLayerSubareaData.getFieldValue(0, ref num5);
 					num5++;
 					brxWallLayerSubareaData.setFieldValue(0, num5);
-					return ResultStatus.kDeleted;
+					return ResultStatus.kRemoved;
 				}
 				// A new subarea is named from a per-category running total stored in
 				// mSubareaNames, so names count up 1, 2, 3 within each category.
@@ -485,7 +485,7 @@ namespace Jalranix.BrxDataManagers
 					wallLayerSubareaData.setFieldValue(1, value3);
 				}
 				this.addSubarea(wallLayerSubareaData, quantityDataArray);
-				result = ResultStatus.kExists;
+				result = ResultStatus.kFound;
 			}
 			return result;
 		}
@@ -586,7 +586,7 @@ namespace Jalranix.BrxDataManagers
 										{
 											XYZ xyz2 = null;
 											BrxGeometryUtils.getPlaneNormalFromCurves(list3[i], ref xyz2);
-											bool flag15 = !flag9 || xyz2 == null || (BrxUtil.compare(xyz, xyz2) != CompareStatus.kEqual && BrxUtil.compare(xyz, -xyz2) != CompareStatus.kEqual);
+											bool flag15 = !flag9 || xyz2 == null || (BrxUtil.compare(xyz, xyz2) != CompareStatus.kEquals && BrxUtil.compare(xyz, -xyz2) != CompareStatus.kEquals);
 											bool flag16 = flag15;
 											if (flag16)
 											{
@@ -736,7 +736,7 @@ namespace Jalranix.BrxDataManagers
 									bool flag14 = flag13;
 									if (flag14)
 									{
-										brxSolid = brxSolid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kSubstraction);
+										brxSolid = brxSolid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
 									}
 									bool flag15 = cacheInsertData.SolidIntReveal != null;
 									bool flag16 = flag15;
@@ -746,7 +746,7 @@ namespace Jalranix.BrxDataManagers
 										// Where the reveal also reaches into other layers, their
 										// touching area is added as well; sweeps and the current
 										// layer are skipped.
-										BrxSolid brxSolid2 = cacheInsertData.SolidIntReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kIntersection);
+										BrxSolid brxSolid2 = cacheInsertData.SolidIntReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
 										bool flag17 = BrxSolid.isValid(brxSolid2);
 										bool flag18 = flag17;
 										if (flag18)
@@ -770,7 +770,7 @@ namespace Jalranix.BrxDataManagers
 																bool flag22 = flag21;
 																if (flag22)
 																{
-																	BrxSolid solid = current2.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kSubstraction);
+																	BrxSolid solid = current2.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
 																	this.getTouchingFacesReveals(wallLayerSubareaData, solid, brxSolid2, element, insert, false, false, ref num2);
 																	dArea += num2;
 																}
@@ -786,7 +786,7 @@ namespace Jalranix.BrxDataManagers
 									if (flag24)
 									{
 										this.getTouchingFacesReveals(wallLayerSubareaData, brxSolid, cacheInsertData.SolidExtReveal, element, insert, false, true, ref dArea2);
-										BrxSolid brxSolid3 = cacheInsertData.SolidExtReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kIntersection);
+										BrxSolid brxSolid3 = cacheInsertData.SolidExtReveal.boolOper(cachePartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperIntersect);
 										bool flag25 = BrxSolid.isValid(brxSolid3);
 										bool flag26 = flag25;
 										if (flag26)
@@ -810,7 +810,7 @@ namespace Jalranix.BrxDataManagers
 																bool flag30 = flag29;
 																if (flag30)
 																{
-																	BrxSolid solid2 = current4.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kSubstraction);
+																	BrxSolid solid2 = current4.Solid.boolOper(cacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
 																	this.getTouchingFacesReveals(wallLayerSubareaData, solid2, brxSolid3, element, insert, false, true, ref num3);
 																	dArea2 += num3;
 																}
@@ -1217,20 +1217,20 @@ namespace Jalranix.BrxDataManagers
 								{
 									brxSolid2 = null;
 									ResultStatus resultStatus2 = cachePartData.Solid.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref brxSolid, ref brxSolid2);
-									bool flag15 = resultStatus2 == ResultStatus.kAborted;
+									bool flag15 = resultStatus2 == ResultStatus.kTransactionAborted;
 									// Slicing the substracted solid can abort with only one half;
 									// the fallback slices the unsubtracted solid instead and
 									// removes the difference between the two solids from both
 									// halves.
 									if (flag15 && brxSolid != null && brxSolid2 == null)
 									{
-										BrxSolid brxSolid6 = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kSubstraction);
+										BrxSolid brxSolid6 = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperSubtract);
 										bool flag18 = brxSolid6 != null;
 										if (flag18)
 										{
 											brxSolid3 = null;
 											brxSolid4 = null;
-											bool flag19 = cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref brxSolid3, ref brxSolid4) == ResultStatus.kOk && brxSolid3 != null && brxSolid4 != null && brxSolid3.boolOper2(brxSolid6, BrxBoolOperType.kSubstraction) == ResultStatus.kOk && brxSolid4.boolOper2(brxSolid6, BrxBoolOperType.kSubstraction) == ResultStatus.kOk;
+											bool flag19 = cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, XYZ.BasisZ, true, ref brxSolid3, ref brxSolid4) == ResultStatus.kOk && brxSolid3 != null && brxSolid4 != null && brxSolid3.boolOper2(brxSolid6, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk && brxSolid4.boolOper2(brxSolid6, BrxBoolOperType.kBoolOperSubtract) == ResultStatus.kOk;
 											bool flag20 = flag19;
 											if (flag20)
 											{

@@ -39,7 +39,7 @@ namespace Jalranix.BrxDataManagers
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData != null)
                 {
-                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.Column, new BrxAlgorithmColumn());
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiColumn, new BrxAlgorithmColumn());
                 }
             }
             else
@@ -54,13 +54,13 @@ namespace Jalranix.BrxDataManagers
         public override ResultStatus init()
         {
             mStepNumber = 1;
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
             base.end();
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public bool ComputeColumns
@@ -85,12 +85,12 @@ namespace Jalranix.BrxDataManagers
         {
             if (faces == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (filterDirection == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             double areaCount = 0;

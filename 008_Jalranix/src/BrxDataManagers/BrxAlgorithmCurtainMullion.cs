@@ -76,7 +76,7 @@ namespace Jalranix.BrxDataManagers
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData is not null)
                 {
-                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kCurtainMullionAlgorithm, new BrxAlgorithmCurtainMullion());
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiCurtainMullion, new BrxAlgorithmCurtainMullion());
                 }
             }
         }
@@ -89,7 +89,7 @@ namespace Jalranix.BrxDataManagers
             // This algorithm reports a single step, matched by the one makeStep call at the end of
             // runAlgorithmStandard.
             mStepNumber = 1;
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// End Algorithm
@@ -99,7 +99,7 @@ namespace Jalranix.BrxDataManagers
         {
             base.end();
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// run Algorithm
@@ -110,7 +110,7 @@ namespace Jalranix.BrxDataManagers
         {
             BrxLogManager.instance().WriteLine("BrxAlgorithmCurtainMullion::runAlgorithmStandard");
 
-            var resultStatus = ResultStatus.eSucceeded;
+            var resultStatus = ResultStatus.kOk;
             Level curLevel = null;
             Material material = null;
             int nFamily = 0;
@@ -122,24 +122,24 @@ namespace Jalranix.BrxDataManagers
             var calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (calculationContextData is null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
             var pType = calculationContextData.CurrentCalculationType;
             if (pType is null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
             var curtainMullionIds = calculationContextData.CurtainMullionIds;
             if (curtainMullionIds is null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
             int nElementCount = curtainMullionIds.Size;
             // An empty id list counts as success, so no progress bar is shown and the old mullion
             // data is not merged.
             if (0 >= nElementCount)
             {
-                return ResultStatus.eSucceeded;
+                return ResultStatus.kOk;
             }
 
             resetProgressBar2(
@@ -311,7 +311,7 @@ namespace Jalranix.BrxDataManagers
             var subareaInfo = curtainMullionSubareaData.ElementIds.getElementAt(0);
             if (null == subareaInfo)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             name = null;
@@ -398,14 +398,14 @@ namespace Jalranix.BrxDataManagers
                 pSubarea.setFieldValue(0, repeatElementCount);
 
                 // Tells the caller the incoming subarea was absorbed and can be deleted.
-                return ResultStatus.eNeedToDeleteMe;
+                return ResultStatus.kRemoved;
             }
 
             // add new subarea data to array
             quantityDataArray.add(curtainMullionSubareaData);
 
             // No match, so the incoming subarea was appended and the caller must keep it.
-            return ResultStatus.eNeedToKeepMe;
+            return ResultStatus.kNotModified;
         }
     }
 }

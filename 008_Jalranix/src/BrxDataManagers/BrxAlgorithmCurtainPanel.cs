@@ -90,7 +90,7 @@ namespace Jalranix.BrxDataManagers
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData is not null)
                 {
-                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kCurtainPanel, new BrxAlgorithmCurtainPanel());
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiCurtainPanel, new BrxAlgorithmCurtainPanel());
                 }
             }
         }
@@ -103,7 +103,7 @@ namespace Jalranix.BrxDataManagers
             mStepNumber = 1;
 
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// End current algorithm
@@ -113,7 +113,7 @@ namespace Jalranix.BrxDataManagers
         {
             base.end();
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// group Subarea
@@ -134,7 +134,7 @@ namespace Jalranix.BrxDataManagers
             var subareaInfo = wallLayerSubareaData.ElementIds.getElementAt(0);
             if (subareaInfo is null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             name = null;
@@ -239,14 +239,14 @@ namespace Jalranix.BrxDataManagers
 
                 // The caller must delete the merged input; eNeedToKeepMe below means it was
                 // appended.
-                return ResultStatus.eNeedToDeleteMe;
+                return ResultStatus.kRemoved;
             }
 
 
             // add new subarea data to array
             quantityDataArray.add(wallLayerSubareaData);
 
-            return ResultStatus.eNeedToKeepMe;
+            return ResultStatus.kNotModified;
         }
         /// <summary>
         /// get Panel Curve From Host
@@ -256,15 +256,15 @@ namespace Jalranix.BrxDataManagers
         /// <returns></returns>
         public ResultStatus getPanelCurveFromHost(Autodesk.Revit.DB.Panel Panel, ref CurveArrArray curveArray)
         {
-            var resultStatus = ResultStatus.eNotFound;
+            var resultStatus = ResultStatus.kNotFound;
             if (Panel is null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             var pHostElement = Panel.Host;
             if (pHostElement is null)
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
 
             CurtainGridSet curtainGrids = null;
             // The host is tried as footprint roof, extrusion roof, then curtain system; any other
@@ -286,7 +286,7 @@ namespace Jalranix.BrxDataManagers
 
             if (curtainGrids is null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             var pSystemIter = curtainGrids.GetEnumerator();
@@ -331,7 +331,7 @@ namespace Jalranix.BrxDataManagers
 
                         // The outline is the cell's planarized curve loops, one array per loop.
                         curveArray = curtainCell.PlanarizedCurveLoops;
-                        resultStatus = ResultStatus.eSucceeded;
+                        resultStatus = ResultStatus.kOk;
                         return resultStatus;
                     }
                 }

@@ -71,7 +71,7 @@ namespace Jalranix.BrxDataManagers
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData is not null)
                 {
-                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kCurtainSystemAlgorithm, new BrxAlgorithmCurtainSystem());
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiCurtainSystem, new BrxAlgorithmCurtainSystem());
                 }
             }
         }
@@ -83,7 +83,7 @@ namespace Jalranix.BrxDataManagers
         {
             // One progress step for this algorithm.
             mStepNumber = 1;
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// End Algorithm
@@ -93,7 +93,7 @@ namespace Jalranix.BrxDataManagers
         {
             base.end();
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
     }
 }

@@ -40,7 +40,7 @@ namespace Jalranix.BrxDataManagers {
 				BrxCacheAlgorithmData cacheAlgorithmData;
 				cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 				if (cacheAlgorithmData != null) {
-					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kAlgorithmCurtainWall, new BrxAlgorithmCurtainWall());
+					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiCurtainWall, new BrxAlgorithmCurtainWall());
 				}
 				return;
 			}
@@ -49,12 +49,12 @@ namespace Jalranix.BrxDataManagers {
 		public override ResultStatus init() {
 			// Unlike BrxAlgorithmBeamSystems.init, base.init() is not called here.
 			mStepNumber = 1;
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus end() {
 			base.end();
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus runAlgorithmStandard() {
@@ -90,29 +90,29 @@ namespace Jalranix.BrxDataManagers {
 				profile = null;
 				curveArrays = null;
 				BrxResourceManager resourceManager;
-				resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook);
+				resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 				new BrxBuildingbookElementCategoryEnumHandleData();
 				if (resourceManager == null) {
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 				}
 				if (calcContext == null) {
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 				}
 				calcPageType = calcContext.CurrentCalculationType;
 				if (calcPageType == null) {
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 				}
 				curtainWallIds = calcContext.CurtainWallIds;
 				if (curtainWallIds == null) {
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 				}
 				if (calcPageType.SelectionFilter == null) {
-					return ResultStatus.kFailed;
+					return ResultStatus.kFail;
 				}
 				count = curtainWallIds.Size;
 				// No curtain walls means success without merging old results.
 				if (count <= 0) {
-					return ResultStatus.kSucceeded;
+					return ResultStatus.kOk;
 				}
 				resetProgressBar2(count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeCurtainWalls));
 				oldCurtainWalls = BrxBuildingBookManager.instance().CalculationContextData.OldCalculationType.BuildingData.CurtainWalls;
@@ -263,7 +263,7 @@ namespace Jalranix.BrxDataManagers {
 		/// </summary>
 		public static ResultStatus addSubcomponentData(BrxQuantityData parentQuantityData, BrxElementIdArray elementIds, BrxElementIdArray componentElementIds, BrxQuantityDataArray quantityDataArray, BrxBuildingBookCalculationTypeData typeData) {
 			BrxResourceManager resourceManager;
-			resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook);
+			resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 			new BrxBuildingbookElementCategoryEnumHandleData();
 			string name;
 			name = null;
@@ -274,18 +274,18 @@ namespace Jalranix.BrxDataManagers {
 			// componentElementIds is not checked here. It is used later only when an element has
 			// no quantity id yet.
 			if (parentQuantityData == null || quantityDataArray == null || elementIds == null || typeData == null || resourceManager == null) {
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 			Element element;
 			element = elementIds.getElementAt(0);
 			if (element == null) {
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 			BrxUtil.getElementType(element);
 			BrxSubcomponentData subcomponentData;
 			subcomponentData = BrxSubcomponentData.createInstance();
 			if (subcomponentData == null) {
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			}
 			subcomponentData.ElementIds.add(elementIds);
 			subcomponentData.Id = typeData.BuildingData.NextDataID;
@@ -304,7 +304,7 @@ namespace Jalranix.BrxDataManagers {
 					if (subElement == null) {
 						// A null element ends the method with kFailed, and no sub-component is
 						// added even for the elements already collected.
-						return ResultStatus.kFailed;
+						return ResultStatus.kFail;
 					}
 					BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(subElement.Id, ref quantityIdData);
 					if (quantityIdData == null) {

@@ -43,7 +43,7 @@ namespace Jalranix.BrxDataManagers
         completeProgressBar2();
       }
 
-      return ResultStatus.OK;
+      return ResultStatus.kOk;
     }
 
 
@@ -121,21 +121,21 @@ namespace Jalranix.BrxDataManagers
 
       completeProgressBar2();
 
-      return ResultStatus.OK;
+      return ResultStatus.kOk;
     }
 
 
     protected ResultStatus getSignedDistanceFromCurve(Autodesk.Revit.DB.Curve curve, Autodesk.Revit.DB.XYZ point, ref double dist)
     {
       if (curve == null)
-        return ResultStatus.InvalidParameter;
+        return ResultStatus.kInvalidInput;
 
       if (point == null)
-        return ResultStatus.InvalidParameter;
+        return ResultStatus.kInvalidInput;
 
       IntersectionResult proj = curve.Project(point);
       if (proj == null)
-        return ResultStatus.InvalidParameter;
+        return ResultStatus.kInvalidInput;
 
       dist = proj.Distance;
       // The sign depends only on Y: a point with greater Y than its projection is positive. This
@@ -143,7 +143,7 @@ namespace Jalranix.BrxDataManagers
       if (proj.XYZPoint.Y > point.Y)
         dist = -dist;
 
-      return ResultStatus.OK;
+      return ResultStatus.kOk;
     }
 
 
@@ -158,8 +158,8 @@ namespace Jalranix.BrxDataManagers
                                                          List<ElementId> elIds,
                                                          ref BrxCacheRefPlaneWrapData refPlaneData)
     {
-      if (el == null) return ResultStatus.InvalidParameter;
-      if (famDoc == null) return ResultStatus.InvalidParameter;
+      if (el == null) return ResultStatus.kInvalidInput;
+      if (famDoc == null) return ResultStatus.kInvalidInput;
       if (refPlaneData == null)
         refPlaneData = new BrxCacheRefPlaneWrapData();
 
@@ -172,7 +172,7 @@ namespace Jalranix.BrxDataManagers
       else
       {
         Location loc = el.Location;
-        if (loc == null) return ResultStatus.InvalidParameter;
+        if (loc == null) return ResultStatus.kInvalidInput;
 
         if (loc.GetType() == typeof(Autodesk.Revit.DB.LocationPoint))
         {
@@ -181,14 +181,14 @@ namespace Jalranix.BrxDataManagers
         else
         {
           Autodesk.Revit.DB.LocationCurve locCurve = loc as Autodesk.Revit.DB.LocationCurve;
-          if (locCurve == null) return ResultStatus.InvalidParameter;
+          if (locCurve == null) return ResultStatus.kInvalidInput;
 
           // Normalized parameter 0.5 is the midpoint of the location curve.
           pointEl = locCurve.Curve.Evaluate(0.5, true);
         }
       }
 
-      ResultStatus retval = ResultStatus.OK;
+      ResultStatus retval = ResultStatus.kOk;
 
       // Check walls first and set the DistFrom parameter
       var wallclassfilter = new Autodesk.Revit.DB.ElementClassFilter(typeof(Autodesk.Revit.DB.Wall));
@@ -203,7 +203,7 @@ namespace Jalranix.BrxDataManagers
 
         // The distance is written straight into mDistFrom, so a wall that fails partway can still
         // leave a value behind before the loop moves on.
-        if (getSignedDistanceFromCurve(locWallCurve.Curve, pointEl, ref refPlaneData.mDistFrom) != ResultStatus.OK) continue;
+        if (getSignedDistanceFromCurve(locWallCurve.Curve, pointEl, ref refPlaneData.mDistFrom) != ResultStatus.kOk) continue;
 
         break;
       }
@@ -225,7 +225,7 @@ namespace Jalranix.BrxDataManagers
         Autodesk.Revit.DB.FamilyParameter fp = null;
         Autodesk.Revit.DB.Reference thereferEnc = null;
 
-        if (parseDimension(dim, el.Id, elIds, ref dist, ref fp, ref thereferEnc) != ResultStatus.OK) continue;
+        if (parseDimension(dim, el.Id, elIds, ref dist, ref fp, ref thereferEnc) != ResultStatus.kOk) continue;
 
         if (thereferEnc == null) continue;
 
@@ -314,7 +314,7 @@ namespace Jalranix.BrxDataManagers
           // For wall references that are not planar faces, the sign comes from the point's side of
           // the wall location curve.
           double dist1 = 0;
-          if (getSignedDistanceFromCurve(curve, pointEl, ref dist1) == ResultStatus.OK)
+          if (getSignedDistanceFromCurve(curve, pointEl, ref dist1) == ResultStatus.kOk)
           {
             if (dist1 < 0)
             {
@@ -343,7 +343,7 @@ namespace Jalranix.BrxDataManagers
           elIds.Add(el.Id);
           // Only a referenced plane that is itself locked to a wall gives a usable distance;
           // unlocked ones are skipped and the next dimension is tried.
-          if (getElementDistToWallComponent(famDoc, elNext, elIds, ref encRefPlaneData) != ResultStatus.OK || encRefPlaneData.locked != true)
+          if (getElementDistToWallComponent(famDoc, elNext, elIds, ref encRefPlaneData) != ResultStatus.kOk || encRefPlaneData.locked != true)
             continue;
 
           Autodesk.Revit.DB.XYZ pointfrom = null;
@@ -354,7 +354,7 @@ namespace Jalranix.BrxDataManagers
           else
           {
             Location loc = elNext.Location;
-            if (loc == null) return ResultStatus.InvalidParameter;
+            if (loc == null) return ResultStatus.kInvalidInput;
 
             if (loc.GetType() == typeof(Autodesk.Revit.DB.LocationPoint))
             {
@@ -363,7 +363,7 @@ namespace Jalranix.BrxDataManagers
             else
             {
               Autodesk.Revit.DB.LocationCurve locCurve = loc as Autodesk.Revit.DB.LocationCurve;
-              if (locCurve == null) return ResultStatus.InvalidParameter;
+              if (locCurve == null) return ResultStatus.kInvalidInput;
 
               pointfrom = locCurve.Curve.Evaluate(0.5, true);
             }
@@ -419,7 +419,7 @@ namespace Jalranix.BrxDataManagers
                                                   List<BrxSolid> solidBodies,
                                                   bool substractFromHostBody)
     {
-      if (openingBodies == null) { return ResultStatus.InvalidParameter; }
+      if (openingBodies == null) { return ResultStatus.kInvalidInput; }
 
       if (solidBodies != null) { solidBodies.Clear(); }
 
@@ -433,7 +433,7 @@ namespace Jalranix.BrxDataManagers
         if (wdoHostData.OpeningBodies.size() == 1)
         {
           BrxSolid openningBody = wdoHostData.OpeningBodies.getAt(0) as BrxSolid;
-          if (BrxUtilDb.compare(openningBody.Volume, wdoHostData.SolidWithoutWindowsDoorsOpenings.Volume) != CompareStatus.Equal)
+          if (BrxUtilDb.compare(openningBody.Volume, wdoHostData.SolidWithoutWindowsDoorsOpenings.Volume) != CompareStatus.kEquals)
           {
             useOpeningBodiesAsCutter = true;
           }
@@ -461,10 +461,10 @@ namespace Jalranix.BrxDataManagers
                 // For an overlap only the shared part is kept. With substractFromHostBody set, the
                 // element body is also cut out of the opening body in place, which changes
                 // openingBodies for later callers.
-                BrxSolid overlaping = currOpeningBody.boolOper(elemBody, BrxBoolOperType.Intersection);
+                BrxSolid overlaping = currOpeningBody.boolOper(elemBody, BrxBoolOperType.kBoolOperIntersect);
                 if (!useOpeningBodiesAsCutter)
                 {
-                  overlaping = overlaping.boolOper(hostCacheData.Solid, BrxBoolOperType.Difference);
+                  overlaping = overlaping.boolOper(hostCacheData.Solid, BrxBoolOperType.kBoolOperSubtract);
                 }
                 if (overlaping != null)
                 {
@@ -472,7 +472,7 @@ namespace Jalranix.BrxDataManagers
                 }
                 if (substractFromHostBody)
                 {
-                  currOpeningBody.boolOper2(elemBody, BrxBoolOperType.Difference);
+                  currOpeningBody.boolOper2(elemBody, BrxBoolOperType.kBoolOperSubtract);
                 }
               }
               else
@@ -492,10 +492,10 @@ namespace Jalranix.BrxDataManagers
       }
       // The line test runs only when the body test found nothing.
       if (solidIndices != null && solidIndices.Count > 0)
-        return ResultStatus.Yes;
+        return ResultStatus.kOk;
       if (elemLine == null)
       {
-        return ResultStatus.Error;
+        return ResultStatus.kError;
       }
       for (int i = 0; i < openingBodies.size(); i++)
       {
@@ -516,8 +516,8 @@ namespace Jalranix.BrxDataManagers
         }
       }
       if (solidIndices != null && solidIndices.Count > 0)
-        return ResultStatus.Yes;
-      return ResultStatus.Error;
+        return ResultStatus.kOk;
+      return ResultStatus.kError;
     }
 
   } // class BrxAlgorithmDetectElements

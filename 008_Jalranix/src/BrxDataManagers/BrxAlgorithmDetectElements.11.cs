@@ -98,10 +98,10 @@ namespace Jalranix.BrxDataManagers
                                             }
                                             if (bbox.intersect(solid.BoundingBox))
                                             {
-                                                bodyI = solid.boolOper(pCachePartData.Solid, BrxBoolOperType.kIntersect);
+                                                bodyI = solid.boolOper(pCachePartData.Solid, BrxBoolOperType.kBoolOperIntersect);
                                                 if (bodyI != null)
                                                 {
-                                                    if (BrxUtilDb.compare(pCachePartData.Solid.Volume, bodyI.Volume) == CompareStatus.kEqual)               
+                                                    if (BrxUtilDb.compare(pCachePartData.Solid.Volume, bodyI.Volume) == CompareStatus.kEquals)               
                                                     {
                                                         el = newElem;
                                                         // Only the first element that fully contains the
@@ -140,7 +140,7 @@ namespace Jalranix.BrxDataManagers
                 // element with no layer solids is not reported as invalid input.
                 if (layerSolids.Count == 0) {
                     // No solids, probably an independent sweep, so we can quit
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
 
                 // Slice the solids with the different elements.
@@ -181,7 +181,7 @@ namespace Jalranix.BrxDataManagers
                             // loop, the appended pieces are not sliced again by the same curve.
                             // The index i only moves forward when a solid is kept, because
                             // RemoveAt shifts the next solid into slot i.
-                            if (solid004.slice(curve, XYZ.BasisZ, true, ref solidCutPositive00, ref solidCutNegative00) == ResultStatus.kSuccess) {
+                            if (solid004.slice(curve, XYZ.BasisZ, true, ref solidCutPositive00, ref solidCutNegative00) == ResultStatus.kOk) {
                                 if (BrxSolid.isValid(solidCutPositive00) || BrxSolid.isValid(solidCutNegative00)) {
                                     layerSolids.RemoveAt(i);
                                     if (BrxSolid.isValid(solidCutPositive00)) {
@@ -224,7 +224,7 @@ namespace Jalranix.BrxDataManagers
                         if (BrxSolid.isValid(cacheWallData.SolidWithoutSubtractions)) {
                             BrxSolidConst newSolid = BrxBodyManager.instance().getSolidConst(elem006, 0);
                             if (BrxSolidConst.isValid(newSolid)) {
-                                BrxSolid bodyI = newSolid.boolOper(cacheWallData.SolidWithoutSubtractions, BrxBoolOperType.kIntersect);
+                                BrxSolid bodyI = newSolid.boolOper(cacheWallData.SolidWithoutSubtractions, BrxBoolOperType.kBoolOperIntersect);
 
                                 // If the new element has an intersection, perform the cut
                                 if (BrxSolid.isValid(bodyI)) {
@@ -260,7 +260,7 @@ namespace Jalranix.BrxDataManagers
                     }
                 }
 
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
         }
 
@@ -335,7 +335,7 @@ namespace Jalranix.BrxDataManagers
                     // This uses the same replace-and-append pattern as the slicing-curve loop.
                     // Pieces are appended after solidCount, so a solid is split at most once per
                     // call, and i advances only for solids that stay in place.
-                    if (solid004.slice(cutPlaneCurve, XYZ.BasisZ, true, ref solidCutPositive00, ref solidCutNegative00) == ResultStatus.kSuccess)
+                    if (solid004.slice(cutPlaneCurve, XYZ.BasisZ, true, ref solidCutPositive00, ref solidCutNegative00) == ResultStatus.kOk)
                     {
                         if (BrxSolid.isValid(solidCutPositive00) || BrxSolid.isValid(solidCutNegative00))
                         {
@@ -354,7 +354,7 @@ namespace Jalranix.BrxDataManagers
                     }
                     i++;
                 }
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
         }
 
@@ -448,7 +448,7 @@ namespace Jalranix.BrxDataManagers
                     } // foreach
                 }
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
     }
 }

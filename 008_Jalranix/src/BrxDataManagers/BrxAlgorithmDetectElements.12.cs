@@ -27,7 +27,7 @@ namespace Jalranix.BrxDataManagers
                 calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
                 if (calculationContextData == null)
                 {
-                    resultStatus = BrxEnums.ResultStatus.ARXRESULT_BAD_DATA;
+                    resultStatus = BrxEnums.ResultStatus.kInvalidData;
                 }
                 else
                 {
@@ -182,7 +182,7 @@ namespace Jalranix.BrxDataManagers
                                                 BrxGeometry.BrxSolid solid = BrxBodyManager.instance().getSolid(element1);
                                                 if (BrxGeometry.BrxSolid.isValid(solid))
                                                 {
-                                                    BrxGeometry.BrxSolid brxSolid = brxCacheWDOHostDatum.Solid.boolOper(solid, BrxEnums.BrxBoolOperType.BRXBOOL_INTERSECT);
+                                                    BrxGeometry.BrxSolid brxSolid = brxCacheWDOHostDatum.Solid.boolOper(solid, BrxEnums.BrxBoolOperType.kBoolOperIntersect);
                                                     // An intersection volume at or below 1E-07 means the
                                                     // cut joins two solids that do not actually overlap,
                                                     // so the cut is removed. A null intersection result
@@ -210,7 +210,7 @@ namespace Jalranix.BrxDataManagers
                             BrxUtils.BrxUtil.documentRegenerate(document);
                         }
                         BrxDiagnosis.BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::deleteWindowsDoorsOpenings done");
-                        resultStatus = BrxEnums.ResultStatus.ARXRESULT_OK;
+                        resultStatus = BrxEnums.ResultStatus.kOk;
                     }
                     else
                     {
@@ -218,7 +218,7 @@ namespace Jalranix.BrxDataManagers
                         {
                             BrxUtils.BrxUtil.documentRegenerate(document);
                         }
-                        resultStatus = BrxEnums.ResultStatus.ARXRESULT_OK;
+                        resultStatus = BrxEnums.ResultStatus.kOk;
                     }
                 }
             }
@@ -252,12 +252,12 @@ namespace Jalranix.BrxDataManagers
             BrxData.BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (calculationContextData == null)
             {
-                return BrxEnums.ResultStatus.ARXRESULT_BAD_DATA;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             BrxData.BrxElementIdArray brxElementIdArray = calculationContextData.WDOHosts;
             if (brxElementIdArray == null)
             {
-                return BrxEnums.ResultStatus.ARXRESULT_BAD_DATA;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             double num3 = 0;
             double num4 = 0;
@@ -333,7 +333,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
             BrxDiagnosis.BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getHostSolidsWithoutWindowDoorOpening done");
-            return BrxEnums.ResultStatus.ARXRESULT_OK;
+            return BrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// For each host that qualifies, with the same test as
@@ -348,12 +348,12 @@ namespace Jalranix.BrxDataManagers
             BrxData.BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (calculationContextData == null)
             {
-                return BrxEnums.ResultStatus.ARXRESULT_BAD_DATA;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             BrxData.BrxElementIdArray brxElementIdArray = calculationContextData.WDOHosts;
             if (brxElementIdArray == null)
             {
-                return BrxEnums.ResultStatus.ARXRESULT_BAD_DATA;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             double num5 = 0;
             double num6 = 0;
@@ -451,7 +451,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
             BrxDiagnosis.BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getWindowDoorOpeningBodies done");
-            return BrxEnums.ResultStatus.ARXRESULT_OK;
+            return BrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Finds the curtain panels whose bounding boxes intersect the solid of pElem and adds them
@@ -467,7 +467,7 @@ namespace Jalranix.BrxDataManagers
             CurveArray curveArray = null;
             if (pElem == null)
             {
-                resultStatus = BrxEnums.ResultStatus.ARXRESULT_BAD_DATA;
+                resultStatus = BrxEnums.ResultStatus.kInvalidData;
             }
             else
             {
@@ -480,10 +480,10 @@ namespace Jalranix.BrxDataManagers
                 curveArray = null;
                 // Without boundary curves and an origin point, no panel search is possible, so the
                 // given host is used as the result.
-                if (BrxUtils.BrxUtil.getOpeningBoundaryCurves(pElem, pHost, (Transform)null, ref curveArray, ref xYZ) != BrxEnums.ResultStatus.ARXRESULT_OK || curveArray == null || xYZ == null)
+                if (BrxUtils.BrxUtil.getOpeningBoundaryCurves(pElem, pHost, (Transform)null, ref curveArray, ref xYZ) != BrxEnums.ResultStatus.kOk || curveArray == null || xYZ == null)
                 {
                     pHosts.add(pHost);
-                    resultStatus = BrxEnums.ResultStatus.ARXRESULT_OK;
+                    resultStatus = BrxEnums.ResultStatus.kOk;
                 }
                 else
                 {
@@ -491,7 +491,7 @@ namespace Jalranix.BrxDataManagers
                     brxSolid.getSolid(pElem);
                     if (!BrxGeometry.BrxSolid.isValid(brxSolid))
                     {
-                        resultStatus = BrxEnums.ResultStatus.ARXRESULT_BAD_DATA;
+                        resultStatus = BrxEnums.ResultStatus.kInvalidData;
                     }
                     else
                     {
@@ -499,7 +499,7 @@ namespace Jalranix.BrxDataManagers
                         if (boundingBox == null)
                         {
                             pHosts.add(pHost);
-                            resultStatus = BrxEnums.ResultStatus.ARXRESULT_OK;
+                            resultStatus = BrxEnums.ResultStatus.kOk;
                         }
                         else
                         {
@@ -507,7 +507,7 @@ namespace Jalranix.BrxDataManagers
                             if (outline == null)
                             {
                                 pHosts.add(pHost);
-                                resultStatus = BrxEnums.ResultStatus.ARXRESULT_OK;
+                                resultStatus = BrxEnums.ResultStatus.kOk;
                             }
                             else
                             {
@@ -517,7 +517,7 @@ namespace Jalranix.BrxDataManagers
                                 IList<Autodesk.Revit.DB.Element> elements = filteredElementCollector.ToElements();
                                 if (elements == null || elements.Count == 0)
                                 {
-                                    resultStatus = BrxEnums.ResultStatus.ARXRESULT_OK;
+                                    resultStatus = BrxEnums.ResultStatus.kOk;
                                 }
                                 else
                                 {
@@ -549,7 +549,7 @@ namespace Jalranix.BrxDataManagers
                                     {
                                         pHosts.add(pHost);
                                     }
-                                    resultStatus = BrxEnums.ResultStatus.ARXRESULT_OK;
+                                    resultStatus = BrxEnums.ResultStatus.kOk;
                                 }
                             }
                         }

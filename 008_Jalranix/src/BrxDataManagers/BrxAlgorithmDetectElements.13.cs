@@ -18,7 +18,7 @@ namespace Jalranix.BrxDataManagers
 	 */
 		protected ResultStatus getElementsGeometryAndAddToCache(List<ElementId> insertsList)
 		{
-			ResultStatus status = ResultStatus.kSucceeded;
+			ResultStatus status = ResultStatus.kOk;
 			Autodesk.Revit.DB.Element host = null, host2 = null;
 			Element element = null;
 			BrxElementIdArray hostedElementsByHost;
@@ -30,9 +30,9 @@ namespace Jalranix.BrxDataManagers
 			// Returns before any logging of element counts if the context or its calculation type
 			// is missing.
 			if (data == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			if (data.CurrentCalculationType == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 
 			BrxElementIdArray curtainPanelIds = data.CurtainPanelIds;
 			BrxElementIdArray windowIds = data.WindowIds;
@@ -41,13 +41,13 @@ namespace Jalranix.BrxDataManagers
 			// All four id arrays must exist. A missing one fails the whole pass, even when the
 			// others are empty.
 			if (curtainPanelIds == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			if (windowIds == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			if (doorIds == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 			if (openingIds == null)
-				return ResultStatus.kFailed;
+				return ResultStatus.kFail;
 
 			// cache curtain panels
 			if (curtainPanelIds.Size > 0)

@@ -67,12 +67,12 @@ namespace Jalranix.BrxDataManagers
             // leaves it reset with no steps taken.
             if (pSubAreaIDs == null)
             {
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (floorList == null)
             {
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             List<ElementId> lsFloorsIds = new List<ElementId>();
@@ -413,7 +413,7 @@ namespace Jalranix.BrxDataManagers
                                                         // resolved material. A part whose material matches
                                                         // no layer is dropped.
                                                         r = floorData.findLayerByMaterial(layerMaterial.Id, ref indexForLayer);
-                                                        if (r != ResultStatus.Found)
+                                                        if (r != ResultStatus.kFound)
                                                         {
                                                             continue;
                                                         }
@@ -491,7 +491,7 @@ namespace Jalranix.BrxDataManagers
                                                                 // A union that gives an invalid solid is discarded,
                                                                 // and the accumulated solid keeps its previous
                                                                 // shape.
-                                                                tmpSolidExcludedTemp = partData2.SolidOfExcludedPart.boolOper(tmpSolidTemp, BrxBoolOperType.eUnion);
+                                                                tmpSolidExcludedTemp = partData2.SolidOfExcludedPart.boolOper(tmpSolidTemp, BrxBoolOperType.kBoolOperUnite);
                                                                 if (BrxSolid.isValid(tmpSolidExcludedTemp))
                                                                 {
                                                                     partData2.SolidOfExcludedPart.setSolid(tmpSolidExcludedTemp.getSolid());
@@ -506,7 +506,7 @@ namespace Jalranix.BrxDataManagers
                                                         }
                                                         else if (tmpSolidTemp != null)
                                                         {
-                                                            tmpSolidUnionTemp = partData2.Solid.boolOper(tmpSolidTemp, BrxBoolOperType.eUnion);
+                                                            tmpSolidUnionTemp = partData2.Solid.boolOper(tmpSolidTemp, BrxBoolOperType.kBoolOperUnite);
                                                             if (BrxSolid.isValid(tmpSolidUnionTemp))
                                                             {
                                                                 partData2.Solid.setSolid(tmpSolidUnionTemp.getSolid());
@@ -560,7 +560,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
 
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
     }

@@ -31,10 +31,10 @@ namespace Jalranix.BrxDataManagers
             // steps.
             resetProgressBar2(pdata.FoundationSlabIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetFoundationSlabGeometry));
             if (pSubAreaIDs == null)
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
 
             if (floorList == null)
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             List<ElementId> tmpFloorList = new List<ElementId>();
 
             using (elementIDSlabsList = new BrxElementIdArray())
@@ -369,7 +369,7 @@ namespace Jalranix.BrxDataManagers
                         {
                             // If the union is not valid, the previously accumulated solid is kept
                             // unchanged and the new part's shape is not added.
-                            BrxSolid boolResult = partDataCache.Solid.boolOper(solid, BrxBoolOperType.kBoolUnite);
+                            BrxSolid boolResult = partDataCache.Solid.boolOper(solid, BrxBoolOperType.kBoolOperUnite);
                             if (BrxSolid.isValid(boolResult) == true)
                             {
                                 partDataCache.Solid.setSolid(boolResult.getSolid());
@@ -399,7 +399,7 @@ namespace Jalranix.BrxDataManagers
                             partDataCache.SolidOfExcludedPart = solid;
                         else if (solid != null)
                         {
-                            BrxSolid boolResult = partDataCache.SolidOfExcludedPart.boolOper(solid, BrxBoolOperType.kBoolUnite);
+                            BrxSolid boolResult = partDataCache.SolidOfExcludedPart.boolOper(solid, BrxBoolOperType.kBoolOperUnite);
                             if (BrxSolid.isValid(boolResult) == true)
                             {
                                 partDataCache.SolidOfExcludedPart.setSolid(boolResult.getSolid());
@@ -415,7 +415,7 @@ namespace Jalranix.BrxDataManagers
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getFloorsGeometry done");
             }
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
     }
 }

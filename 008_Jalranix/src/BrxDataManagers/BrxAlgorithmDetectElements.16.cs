@@ -40,9 +40,9 @@ namespace Jalranix.BrxDataManagers
             // completeProgressBar2 closes it.
             this.resetProgressBar2(bCcData.FloorIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetGeometryForExistingParts));
             if (pSubAreaIDs == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
             if (floorList == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             List<ElementId> floorList2 = new List<ElementId>();
 
@@ -132,7 +132,7 @@ namespace Jalranix.BrxDataManagers
                             if (!bIsMerged)
                             {
                                 allParts.clear();
-                                if (BrxUtil.getPartMergedSubPartIds(part, allParts) == ResultStatus.kSuccess && allParts.Size > 0)
+                                if (BrxUtil.getPartMergedSubPartIds(part, allParts) == ResultStatus.kOk && allParts.Size > 0)
                                     bIsMerged = true;
                             }
 
@@ -278,7 +278,7 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     // A subtraction result is kept only when it is valid.
                                     // Otherwise the earlier solid stays as it is.
-                                    BrxSolid optSolid = pCachePartData.Solid.boolOper(partSolid, BrxBoolOperType.kDifference);
+                                    BrxSolid optSolid = pCachePartData.Solid.boolOper(partSolid, BrxBoolOperType.kBoolOperSubtract);
                                     if (BrxSolid.isValid(optSolid))
                                         pCachePartData.Solid.setSolid(optSolid.getSolid());
                                 }
@@ -301,7 +301,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 if (partSolid != null)
                                 {
-                                    BrxSolid optSolid = pCachePartData.SolidOfExcludedPart.boolOper(partSolid, BrxBoolOperType.kDifference);
+                                    BrxSolid optSolid = pCachePartData.SolidOfExcludedPart.boolOper(partSolid, BrxBoolOperType.kBoolOperSubtract);
                                     if (BrxSolid.isValid(optSolid))
                                         pCachePartData.SolidOfExcludedPart.setSolid(optSolid.getSolid());
                                 }
@@ -374,7 +374,7 @@ namespace Jalranix.BrxDataManagers
                                         pCachePartData.SolidOfExcludedPart = pSolid;
                                     else
                                     {
-                                        BrxSolid optSolid = pCachePartData.SolidOfExcludedPart.boolOper(pSolid, BrxBoolOperType.kDifference);
+                                        BrxSolid optSolid = pCachePartData.SolidOfExcludedPart.boolOper(pSolid, BrxBoolOperType.kBoolOperSubtract);
                                         if (BrxSolid.isValid(optSolid))
                                             pCachePartData.SolidOfExcludedPart.setSolid(optSolid.getSolid());
                                     }
@@ -391,7 +391,7 @@ namespace Jalranix.BrxDataManagers
                 BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getFloorsWithExistingPartsGeometry done");
 
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
     }
 }

@@ -41,11 +41,11 @@ namespace Jalranix.BrxDataManagers
             // null.
             if (pSubAreaIDs == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (floorList == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // Collect floors from the all from all type of floors and put them in floorList
@@ -138,7 +138,7 @@ namespace Jalranix.BrxDataManagers
                                 // A part that is not merged itself still counts as merged when it
                                 // has merged sub-parts. The buffer is cleared first because it is
                                 // reused across parts.
-                                isMerged = BrxUtil.getPartMergedSubPartIds(part, mergedPartDescendants) == ResultStatus.eOK && mergedPartDescendants.Size > 0;
+                                isMerged = BrxUtil.getPartMergedSubPartIds(part, mergedPartDescendants) == ResultStatus.kOk && mergedPartDescendants.Size > 0;
                             }
 
                             // merged parts are only kept when they come from a single original element
@@ -282,7 +282,7 @@ namespace Jalranix.BrxDataManagers
                                 // Joining accumulates the solid when more than one part feeds the
                                 // same cache entry. If the joined result is invalid, the earlier
                                 // solid is kept unchanged rather than being cleared.
-                                BrxSolid tempSolid = eachPartCacheData.SolidOfExcludedPart.boolOper(solidPart, BrxBoolOperType.kJoin);
+                                BrxSolid tempSolid = eachPartCacheData.SolidOfExcludedPart.boolOper(solidPart, BrxBoolOperType.kBoolOperUnite);
                                 if (BrxSolid.isValid(tempSolid))
                                 {
                                     eachPartCacheData.SolidOfExcludedPart.setSolid(tempSolid.getSolid());
@@ -299,7 +299,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 // Same accumulation as for excluded parts. A failed join keeps the
                                 // previous solid.
-                                BrxSolid tempSolid = eachPartCacheData.Solid.boolOper(solidPart, BrxBoolOperType.kJoin);
+                                BrxSolid tempSolid = eachPartCacheData.Solid.boolOper(solidPart, BrxBoolOperType.kBoolOperUnite);
                                 if (BrxSolid.isValid(tempSolid))
                                 {
                                     eachPartCacheData.Solid.setSolid(tempSolid.getSolid());
@@ -380,7 +380,7 @@ namespace Jalranix.BrxDataManagers
                                     }
                                     else
                                     {
-                                        BrxSolid tempSolid = eachPartData.SolidOfExcludedPart.boolOper(solidPart, BrxBoolOperType.kJoin);
+                                        BrxSolid tempSolid = eachPartData.SolidOfExcludedPart.boolOper(solidPart, BrxBoolOperType.kBoolOperUnite);
                                         if (BrxSolid.isValid(tempSolid))
                                         {
                                             eachPartData.SolidOfExcludedPart.setSolid(tempSolid.getSolid());
@@ -401,7 +401,7 @@ namespace Jalranix.BrxDataManagers
                 base.completeProgressBar2();
                 BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getFloorsWithExistingPartsGeometry done");
             }
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -410,7 +410,7 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus getFloorsIntersectingElements(List<ElementId> floorList)
         {
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getFloorsIntersectingElements");
-            ResultStatus resultStatus = ResultStatus.eOK;
+            ResultStatus resultStatus = ResultStatus.kOk;
             Autodesk.Revit.DB.Document cADHostDocument = BrxContext.currentContext().document();
             BrxBuildingBookCalculationContextData buildingBookContextData = BrxBuildingBookManager.instance().CalculationContextData;
             // Collect all elements which will calculate intersection with floor
@@ -439,7 +439,7 @@ namespace Jalranix.BrxDataManagers
 
             if (eidsList == null || eidsList.Count == 0)
             {
-                return ResultStatus.eOK;
+                return ResultStatus.kOk;
             }
 
             using (BrxHostObjectCache objCache = new BrxHostObjectCache())
@@ -584,7 +584,7 @@ namespace Jalranix.BrxDataManagers
                         BrxSolidConst hostSolidConst = BrxBodyManager.instance().getSolidConst(hostElement, false);
                         if (Jalranix.BrxGeometry.BrxSolidConst.isValid(hostSolidConst))
                         {
-                            BrxSolid solidIntersection = hostSolidConst.boolOper(floorCacheData.Solid, BrxBoolOperType.kIntersect);
+                            BrxSolid solidIntersection = hostSolidConst.boolOper(floorCacheData.Solid, BrxBoolOperType.kBoolOperIntersect);
                             if (solidIntersection != null && !(solidIntersection.Volume > 1e-07))
                             {
                                 // The host is recorded for the floor here. Its joins and cuts with

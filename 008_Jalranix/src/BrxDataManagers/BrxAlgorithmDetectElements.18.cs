@@ -25,7 +25,7 @@ namespace Jalranix.BrxDataManagers
             Document document = BrxContext.currentContext().document();
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getFloorsIntersectingElements");
             BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
-            ResultStatus resultStatus = ResultStatus.kSucceeded;
+            ResultStatus resultStatus = ResultStatus.kOk;
             bool foundIntersection = false;
             List<ElementFilter> categoryFilters = new();
             categoryFilters.Add(new ElementCategoryFilter(BuiltInCategory.OST_Walls));
@@ -174,7 +174,7 @@ namespace Jalranix.BrxDataManagers
                                             BrxSolidConst solidConst = BrxBodyManager.instance().getSolidConst(hostElement, 0);
                                             if (BrxSolidConst.isValid(solidConst))
                                             {
-                                                BrxSolid brxSolid = solidConst.boolOper(brxCacheFloorData.Solid, BrxBoolOperType.kIntersect);
+                                                BrxSolid brxSolid = solidConst.boolOper(brxCacheFloorData.Solid, BrxBoolOperType.kBoolOperIntersect);
                                                 // Note the negation: the host is recorded only when
                                                 // its overlap with the slab solid is at most 1E-07
                                                 // in volume, i.e. effectively touching rather than
@@ -284,15 +284,15 @@ namespace Jalranix.BrxDataManagers
             Document document = BrxContext.currentContext().document();
             if (cacheFloorData == null)
             {
-                return ResultStatus.kNullObjectPointer;
+                return ResultStatus.kNullReference;
             }
             if (layerSolids == null)
             {
-                return ResultStatus.kNullObjectPointer;
+                return ResultStatus.kNullReference;
             }
             if (elementIntersectionData == null)
             {
-                return ResultStatus.kNullObjectPointer;
+                return ResultStatus.kNullReference;
             }
             layerSolids.Clear();
             // Each box is padded by 0.003 on every axis so parts that only touch an intersecting
@@ -301,7 +301,7 @@ namespace Jalranix.BrxDataManagers
             XYZ xyzTol = new(0.003, 0.003, 0.003);
             if (xyzTol == null)
             {
-                return ResultStatus.kNullObjectPointer;
+                return ResultStatus.kNullReference;
             }
             for (int i = 0; i < cacheFloorData.Layers.Count; i++)
             {
@@ -351,11 +351,11 @@ namespace Jalranix.BrxDataManagers
                                     }
                                     if (brxBoundingBoxXYZ.intersect(brxSolidConst.BoundingBox))
                                     {
-                                        BrxSolid brxSolid = brxSolidConst.boolOper(brxCachePartData.Solid, BrxBoolOperType.kIntersect);
+                                        BrxSolid brxSolid = brxSolidConst.boolOper(brxCachePartData.Solid, BrxBoolOperType.kBoolOperIntersect);
                                         // A match needs the intersection volume to equal the whole
                                         // part volume under BrxUtilDb.compare, meaning the part
                                         // lies inside the intersecting element.
-                                        if (brxSolid != null && BrxUtilDb.compare(brxCachePartData.Solid.Volume, brxSolid.Volume) == CompareStatus.kEqual)
+                                        if (brxSolid != null && BrxUtilDb.compare(brxCachePartData.Solid.Volume, brxSolid.Volume) == CompareStatus.kEquals)
                                         {
                                             partElement = intersectingElement;
                                             break;
@@ -381,7 +381,7 @@ namespace Jalranix.BrxDataManagers
                     }
                 }
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -394,22 +394,22 @@ namespace Jalranix.BrxDataManagers
             Document document = BrxContext.currentContext().document();
             if (cacheFloorData == null)
             {
-                return ResultStatus.kNullObjectPointer;
+                return ResultStatus.kNullReference;
             }
             if (layerSolids == null)
             {
-                return ResultStatus.kNullObjectPointer;
+                return ResultStatus.kNullReference;
             }
             if (elementIntersectionData == null)
             {
-                return ResultStatus.kNullObjectPointer;
+                return ResultStatus.kNullReference;
             }
             layerSolids.Clear();
             // Same 0.003 padding on every axis as in the floor variant.
             XYZ xyzTol = new(0.003, 0.003, 0.003);
             if (xyzTol == null)
             {
-                return ResultStatus.kNullObjectPointer;
+                return ResultStatus.kNullReference;
             }
             for (int i = 0; i < cacheFloorData.Layers.Count; i++)
             {
@@ -455,10 +455,10 @@ namespace Jalranix.BrxDataManagers
                                     }
                                     if (brxBoundingBoxXYZ.intersect(brxSolidConst.BoundingBox))
                                     {
-                                        BrxSolid brxSolid = brxSolidConst.boolOper(brxCachePartData.Solid, BrxBoolOperType.kIntersect);
+                                        BrxSolid brxSolid = brxSolidConst.boolOper(brxCachePartData.Solid, BrxBoolOperType.kBoolOperIntersect);
                                         // Same full-containment volume test as in the floor
                                         // variant.
-                                        if (brxSolid != null && BrxUtilDb.compare(brxCachePartData.Solid.Volume, brxSolid.Volume) == CompareStatus.kEqual)
+                                        if (brxSolid != null && BrxUtilDb.compare(brxCachePartData.Solid.Volume, brxSolid.Volume) == CompareStatus.kEquals)
                                         {
                                             partElement = intersectingElement;
                                             break;
@@ -479,7 +479,7 @@ namespace Jalranix.BrxDataManagers
                     }
                 }
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
     }
 }

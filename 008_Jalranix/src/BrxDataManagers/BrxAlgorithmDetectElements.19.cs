@@ -17,16 +17,16 @@ namespace Jalranix.BrxDataManagers
     {
         protected BrxEnums.ResultStatus getFloorsSubareaGeometry(List<ElementId> floorList)
         {
-            BrxEnums.ResultStatus _result = BrxEnums.ResultStatus.Ok;
+            BrxEnums.ResultStatus _result = BrxEnums.ResultStatus.kOk;
             BrxCacheFloorData cachedFloorData;
             BrxGeometry.BrxSolid elementSolid;
 
             if (floorList == null)
-                return BrxEnums.ResultStatus.BadArgument;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             BrxDiagnosis.BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getFloorsSubareaGeometry");
 
-            _result = BrxEnums.ResultStatus.Ok;
+            _result = BrxEnums.ResultStatus.kOk;
 
             Document document = BrxContext.currentContext().document();
 
@@ -73,7 +73,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 if (part != null && part.Solid != null)
                                 {
-                                    cachedFloorData.SolidFromModifiedParts.boolOper2(part.Solid, BrxEnums.BrxBoolOperType.kBoolUnite);
+                                    cachedFloorData.SolidFromModifiedParts.boolOper2(part.Solid, BrxEnums.BrxBoolOperType.kBoolOperUnite);
                                 }
                             }
                         }
@@ -92,20 +92,20 @@ namespace Jalranix.BrxDataManagers
                     // removed by openings. Each distinct body of that difference is treated as one
                     // opening.
                     var tempCopy = new BrxGeometry.BrxSolid(cachedFloorData.SolidWithoutSubtractions.getSolid());
-                    _result = tempCopy.boolOper2(elementSolid, BrxEnums.BrxBoolOperType.kBoolSubtract);
+                    _result = tempCopy.boolOper2(elementSolid, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
                     // The result is rejected when it is invalid or when its volume equals the
                     // uncut volume within 0.0001, meaning the subtraction had no effect. The base
                     // configuration solid is then tried as the uncut reference.
                     if (!BrxSolid.isValid(tempCopy) || Math.Abs(tempCopy.Volume - cachedFloorData.SolidWithoutSubtractions.Volume) < 0.0001)
                     {
                         tempCopy = new BrxGeometry.BrxSolid(cachedFloorData.SolidBaseConfiguration.getSolid());
-                        _result = tempCopy.boolOper2(elementSolid, BrxEnums.BrxBoolOperType.kBoolSubtract);
+                        _result = tempCopy.boolOper2(elementSolid, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
                     }
 
                     // When the subtraction fails, the uncut solids of the floor, its layers and
                     // its parts are reset to their actual solids. No opening volume is then found
                     // for this floor on later runs, and the floor is skipped here.
-                    if (_result != ResultStatus.Ok)
+                    if (_result != ResultStatus.kOk)
                     {
                         cachedFloorData.SolidWithoutSubtractions.setSolid(BrxGeometry.BrxSolid.copySolid(cachedFloorData.Solid));
                         foreach (var cacheLayer in cachedFloorData.Layers)
@@ -159,7 +159,7 @@ namespace Jalranix.BrxDataManagers
 
                         List<int> intersectingBodiesIndexList = null;
                         _result = findBodyForElement(ref distinctBodyBetweenSubareas, element, floor, cachedFloorData, ref intersectingBodiesIndexList);
-                        if (_result != ResultStatus.OkSign)
+                        if (_result != ResultStatus.kOk)
                             continue;
 
                         BrxGeometry.BrxSolid unitedBody = null;
@@ -218,7 +218,7 @@ namespace Jalranix.BrxDataManagers
                             }
                             else
                             {
-                                var unitedBody1 = unitedBody.boolOper(body, BrxEnums.BrxBoolOperType.kBoolUnite);
+                                var unitedBody1 = unitedBody.boolOper(body, BrxEnums.BrxBoolOperType.kBoolOperUnite);
                                 if (BrxSolid.isValid(unitedBody1))
                                     unitedBody.setSolid(unitedBody1.getSolid());
                             }
@@ -240,7 +240,7 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     continue;
                                 }
-                                _result = otherElementSolidConst1.boolOperModifyingParameterSolid(unitedBody, BrxEnums.BrxBoolOperType.kBoolSubtract);
+                                _result = otherElementSolidConst1.boolOperModifyingParameterSolid(unitedBody, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
                             }
 
                             BrxCacheInsertData brxInsertData = new BrxCacheInsertData();
@@ -250,7 +250,7 @@ namespace Jalranix.BrxDataManagers
                             // replaced in the passes further down.
                             cachedFloorData.addInsertCacheData(brxInsertData);
 
-                            _result = ResultStatus.Ok;
+                            _result = ResultStatus.kOk;
                         }
                     }
                     makeStep2();
@@ -352,13 +352,13 @@ namespace Jalranix.BrxDataManagers
                                         // The host solid with the insert deleted, minus the host
                                         // solid as cached before deletion, leaves the volume that
                                         // the deleted insert was cutting.
-                                        var newSolidBody = modifiedElementSolid.boolOper(initialModifiedElementSolid, BrxEnums.BrxBoolOperType.kBoolSubtract);
+                                        var newSolidBody = modifiedElementSolid.boolOper(initialModifiedElementSolid, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
                                         if (!BrxSolid.isValid(newSolidBody))
                                         {
                                             // If the difference is not valid, the base
                                             // configuration solid is used as the reference for the
                                             // subtraction instead.
-                                            newSolidBody = modifiedElementSolid.boolOper(cachedFloorData.SolidBaseConfiguration, BrxEnums.BrxBoolOperType.kBoolSubtract);
+                                            newSolidBody = modifiedElementSolid.boolOper(cachedFloorData.SolidBaseConfiguration, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
                                         }
 
                                         // An insert whose cut volume cannot be derived loses its
@@ -401,7 +401,7 @@ namespace Jalranix.BrxDataManagers
                                             {
                                                 if (!BrxSolid.isValid(insertsShareOpeningData.HostBodiesWithoutAnElement[indexOfBody]))
                                                     continue;
-                                                newSolidBody.boolOper2(insertsShareOpeningData.HostBodiesWithoutAnElement[indexOfBody], BrxEnums.BrxBoolOperType.kBoolSubtract);
+                                                newSolidBody.boolOper2(insertsShareOpeningData.HostBodiesWithoutAnElement[indexOfBody], BrxEnums.BrxBoolOperType.kBoolOperSubtract);
 
                                                 if (!BrxSolid.isValid(newSolidBody))
                                                     break;
@@ -417,7 +417,7 @@ namespace Jalranix.BrxDataManagers
                                         // The cut volume is clipped to the shared opening body, so
                                         // other openings of the same host cannot leak into this
                                         // insert's volume.
-                                        _result = newSolidBody.boolOper2(insertsShareOpeningData.SharedSolid, BrxEnums.BrxBoolOperType.kBoolIntersect);
+                                        _result = newSolidBody.boolOper2(insertsShareOpeningData.SharedSolid, BrxEnums.BrxBoolOperType.kBoolOperIntersect);
                                         if (!BrxSolid.isValid(newSolidBody))
                                         {
                                             cachedFloorData.removeInsertCacheData(eId1);
@@ -505,7 +505,7 @@ namespace Jalranix.BrxDataManagers
                             if (!foundElementId)
                                 continue;
 
-                            var newInsertBody = floorInsertData.Solid.boolOper(insertsShareOpeningData.SharedSolid, BrxEnums.BrxBoolOperType.kBoolUnite);
+                            var newInsertBody = floorInsertData.Solid.boolOper(insertsShareOpeningData.SharedSolid, BrxEnums.BrxBoolOperType.kBoolOperUnite);
                             // The other sharers are collected in shareInsertList, and the loop
                             // over shared records stops once this insert is found among them.
                             foreach (ElementId eId in insertsShareOpeningData.SharingElements)
@@ -517,7 +517,7 @@ namespace Jalranix.BrxDataManagers
                                 var floorInsertDataValue = cachedFloorData.getInsertCacheData(eId);
                                 if (floorInsertDataValue == null)
                                     continue;
-                                _result = newInsertBody.boolOper2(floorInsertDataValue.Solid, BrxEnums.BrxBoolOperType.kBoolSubtract);
+                                _result = newInsertBody.boolOper2(floorInsertDataValue.Solid, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
                             }
                             if (newInsertBody != null)
                                 floorInsertData.setSolid(newInsertBody);

@@ -32,12 +32,12 @@ namespace Jalranix.BrxDataManagers
                 nonLayredWallsList = new List<ElementId>();
 
                 if( contextData == null )
-                    return BrxEnums.ResultStatus.kInvalidParameter;
+                    return BrxEnums.ResultStatus.kInvalidInput;
 
                 BrxData.BrxBuildingBookCalculationTypeData calcType = contextData.CurrentCalculationType;
 
                 if( calcType == null )
-                    return BrxEnums.ResultStatus.kInvalidParameter;
+                    return BrxEnums.ResultStatus.kInvalidInput;
 
                 BrxUtils.BrxCacheManager.instance();
                 // Parts are collected once, before any pass. Both the decision to run a second
@@ -261,7 +261,7 @@ namespace Jalranix.BrxDataManagers
                                         // is deleted.
                                         resultStatus = BrxUtils.BrxCacheManager.instance().getWallStackedWall( wall, ref stackedParent );
 
-                                        if( resultStatus == BrxEnums.ResultStatus.kSuccess && stackedParent != null )
+                                        if( resultStatus == BrxEnums.ResultStatus.kOk && stackedParent != null )
                                         {
                                             BrxUtils.BrxUtil.deleteElement( stackedParent );
                                         }
@@ -351,7 +351,7 @@ namespace Jalranix.BrxDataManagers
         protected BrxEnums.ResultStatus detectIsolatedFoundationElements( BrxData.BrxBuildingBookCalculationContextData contextData )
         {
             //get the solids for all the isolated foundations that dont have any generating element like dwg imports and directly placed family instances
-            BrxEnums.ResultStatus resultStatus = BrxEnums.ResultStatus.kSuccess;
+            BrxEnums.ResultStatus resultStatus = BrxEnums.ResultStatus.kOk;
             
             foreach( Element e in contextData.IsolatedFoundationIds )
             {
@@ -364,10 +364,10 @@ namespace Jalranix.BrxDataManagers
         protected BrxEnums.ResultStatus detectBasicCeilingElements( BrxData.BrxBuildingBookCalculationContextData contextData )
         {
             if( contextData == null )
-                return BrxEnums.ResultStatus.kInvalidParameter;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             if( contextData.CurrentCalculationType == null )
-                return BrxEnums.ResultStatus.kInvalidParameter;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             // Ceiling solids are cached before the sub transaction starts, so they come from the
             // unchanged model.
@@ -456,14 +456,14 @@ namespace Jalranix.BrxDataManagers
 
                 BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
                 if( contextData == null )
-                    return BrxEnums.ResultStatus.kInvalidParameter;
+                    return BrxEnums.ResultStatus.kInvalidInput;
 
                 // It uses the walls from the calculation context, not the walls passed to the
                 // detection step.
                 wallArray = contextData.WallIds;
 
                 if( wallArray == null )
-                    return BrxEnums.ResultStatus.kInvalidParameter;
+                    return BrxEnums.ResultStatus.kInvalidInput;
 
                 // The do-while loops need this size check, because their body runs once before the
                 // condition is tested.
@@ -517,7 +517,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
 
-            return BrxEnums.ResultStatus.kSuccess;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -532,12 +532,12 @@ namespace Jalranix.BrxDataManagers
 
             BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
             if( contextData == null )
-                return BrxEnums.ResultStatus.kInvalidParameter;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             BrxData.BrxCacheWallData cacheWallData = contextData.getElementCacheData( wallId, BrxData.BrxBuildingBookCalculationContextData.ECacheDataType.kElement ) as BrxData.BrxCacheWallData;
 
             if( cacheWallData == null )
-                return BrxEnums.ResultStatus.kInvalidParameter;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             for( int ix = 0; ix < cacheWallData.Layers.Count; ix++ )
             {
@@ -553,9 +553,9 @@ namespace Jalranix.BrxDataManagers
                         // The solid without subtractions is preferred. The subtracted solid is
                         // used only when the first one is invalid.
                         if( Jalranix.BrxGeometry.BrxSolid.isValid( cacheLayerData.SolidWithoutSubstraction ) )
-                            solidRemove.boolOper2( cacheLayerData.SolidWithoutSubstraction, Jalranix.BrxEnums.BrxBoolOperType.kUnite );
+                            solidRemove.boolOper2( cacheLayerData.SolidWithoutSubstraction, Jalranix.BrxEnums.BrxBoolOperType.kBoolOperUnite );
                         else
-                            solidRemove.boolOper2( cacheLayerData.Solid, Jalranix.BrxEnums.BrxBoolOperType.kUnite );
+                            solidRemove.boolOper2( cacheLayerData.Solid, Jalranix.BrxEnums.BrxBoolOperType.kBoolOperUnite );
                     }
                 }
             }
@@ -569,7 +569,7 @@ namespace Jalranix.BrxDataManagers
                 pSolidAdd.setSolid( solidRemove.getSolid() );
             }
 
-            return BrxEnums.ResultStatus.kSuccess;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -583,7 +583,7 @@ namespace Jalranix.BrxDataManagers
 
             BrxData.BrxBuildingBookCalculationContextData contextData = BrxBuildingBookManager.instance().CalculationContextData;
             if( contextData == null )
-                return BrxEnums.ResultStatus.kInvalidParameter;
+                return BrxEnums.ResultStatus.kInvalidInput;
 
             foreach( ElementId wallId in wallList )
             {
@@ -607,13 +607,13 @@ namespace Jalranix.BrxDataManagers
                         cacheLayerData.computeSolids();
                         // The wall solid is changed in place. Calling this twice for the same wall
                         // subtracts the sweeps again from an already reduced solid.
-                        cacheWallData.Solid.boolOper2( cacheLayerData.Solid, Jalranix.BrxEnums.BrxBoolOperType.kSubtract );
+                        cacheWallData.Solid.boolOper2( cacheLayerData.Solid, Jalranix.BrxEnums.BrxBoolOperType.kBoolOperSubtract );
                     }
                 }
             }
 
             BrxDiagnosis.BrxLogManager.instance().WriteLine( "BrxAlgorithmDetectElements::removeWallSweepGeometryFromSolidWithSubtractions done" );
-            return BrxEnums.ResultStatus.kSuccess;
+            return BrxEnums.ResultStatus.kOk;
         }
     }
 }

@@ -17,16 +17,16 @@ namespace Jalranix.BrxDataManagers
     {
         protected ResultStatus getSlabsSubareaGeometry(List<ElementId> floorList)
         {
-            ResultStatus rc = ResultStatus.kOK;
+            ResultStatus rc = ResultStatus.kOk;
             // A null list returns kMissingData before any progress bar or context is touched.
             if (floorList == null)
             {
                 System.Diagnostics.Debug.WriteLine("BuildingBook", "BrxAlgorithmDetectElements::getFloorsSubareaGeometry -input parameter is null!");
-                return ResultStatus.kMissingData;
+                return ResultStatus.kInvalidData;
             }
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getFloorsSubareaGeometry");
-            rc = ResultStatus.kOK;
+            rc = ResultStatus.kOk;
             Document doc = BrxContext.currentContext().document();
             BrxBuildingBookCalculationContextData calc_context = BrxBuildingBookManager.instance().CalculationContextData;
             BrxCacheManager cacheMan = BrxCacheManager.instance();
@@ -69,7 +69,7 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     continue;
                                 }
-                                floorData.SolidFromModifiedParts.boolOper2(part.Solid, BrxBoolOperType.kBoolUnite);
+                                floorData.SolidFromModifiedParts.boolOper2(part.Solid, BrxBoolOperType.kBoolOperUnite);
                             }
                         }
                     }
@@ -78,7 +78,7 @@ namespace Jalranix.BrxDataManagers
 
                     BrxArray bodies = new BrxArray(false, false, 0);
                     BrxSolid mySolid = new BrxSolid(floorData.SolidWithoutSubtractions.getSolid());
-                    rc = mySolid.boolOper2(floorBase, BrxBoolOperType.kBoolSubtract);
+                    rc = mySolid.boolOper2(floorBase, BrxBoolOperType.kBoolOperSubtract);
 
                     // If subtracting the floor from its uncut solid removes almost nothing (volume
                     // change below 1e-4) or fails, the opening bodies are taken from the base
@@ -86,12 +86,12 @@ namespace Jalranix.BrxDataManagers
                     if (!BrxSolid.isValid(mySolid) || Math.Abs(mySolid.Volume - floorData.SolidWithoutSubtractions.Volume) < 1e-4)
                     {
                         mySolid = new BrxSolid(floorData.SolidBaseConfiguration.getSolid());
-                        rc = mySolid.boolOper2(floorBase, BrxBoolOperType.kBoolSubtract);
+                        rc = mySolid.boolOper2(floorBase, BrxBoolOperType.kBoolOperSubtract);
                     }
                     // When the subtraction fails, the floor, its layers and its parts get their
                     // current solids copied as their "without subtraction" solids, and no inserts
                     // are recorded for this floor.
-                    if (rc != ResultStatus.kOK)
+                    if (rc != ResultStatus.kOk)
                     {
                         floorData.SolidWithoutSubtractions.setSolid(BrxSolid.copySolid(floorData.Solid));
 
@@ -217,7 +217,7 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     // A failed union leaves solid unchanged, so that body is
                                     // silently left out of the insert's volume.
-                                    BrxSolid unionSolid = solid.boolOper(bodySolid, BrxBoolOperType.kBoolUnite);
+                                    BrxSolid unionSolid = solid.boolOper(bodySolid, BrxBoolOperType.kBoolOperUnite);
                                     if (BrxSolid.isValid(unionSolid))
                                     {
                                         solid.setSolid(unionSolid.getSolid());
@@ -243,7 +243,7 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     continue;
                                 }
-                                rc = ovelappedSolidConst.boolOperModifyingParameterSolid(solid, BrxBoolOperType.kBoolSubtract);
+                                rc = ovelappedSolidConst.boolOperModifyingParameterSolid(solid, BrxBoolOperType.kBoolOperSubtract);
                             }
 
                             // The insert's volume is stored per floor, and the shared-opening
@@ -252,7 +252,7 @@ namespace Jalranix.BrxDataManagers
                             insert_data.ElementId.setElement(elementRef);
                             insert_data.setSolid(solid);
                             floorData.addInsertCacheData(insert_data);
-                            rc = ResultStatus.kOK;
+                            rc = ResultStatus.kOk;
                         }
                     }
                     makeStep2();
@@ -361,12 +361,12 @@ namespace Jalranix.BrxDataManagers
                                         BrxSolid floorBase = floorData.SolidFromModifiedParts != null ? floorData.SolidFromModifiedParts : floorData.Solid;
 
                                         // try difference with floor
-                                        BrxSolid final = solidTemp.boolOper(floorBase, BrxBoolOperType.kBoolSubtract);
+                                        BrxSolid final = solidTemp.boolOper(floorBase, BrxBoolOperType.kBoolOperSubtract);
                                         if (!BrxSolid.isValid(final))
                                         {
                                             // if it didn't work may be because the optimization in the standard case that use base floor
                                             // in speccial case always try with base floor configuration and if it doesnt work remove it
-                                            final = solidTemp.boolOper(floorData.SolidBaseConfiguration, BrxBoolOperType.kBoolSubtract);
+                                            final = solidTemp.boolOper(floorData.SolidBaseConfiguration, BrxBoolOperType.kBoolOperSubtract);
                                         }
 
                                         // Outside the special case, an insert whose opening cannot
@@ -407,7 +407,7 @@ namespace Jalranix.BrxDataManagers
                                                     continue;
                                                 }
 
-                                                final.boolOper2(sameOpeningData.HostBodiesWithoutAnElement[k], BrxBoolOperType.kBoolSubtract);
+                                                final.boolOper2(sameOpeningData.HostBodiesWithoutAnElement[k], BrxBoolOperType.kBoolOperSubtract);
                                                 if (!BrxSolid.isValid(final))
                                                 {
                                                     break;
@@ -425,7 +425,7 @@ namespace Jalranix.BrxDataManagers
                                         // of the difference that lies inside this opening, so cuts
                                         // the same insert makes in other openings of the host are
                                         // not counted.
-                                        rc = final.boolOper2(sameOpeningData.SharedSolid, BrxBoolOperType.kBoolIntersect);
+                                        rc = final.boolOper2(sameOpeningData.SharedSolid, BrxBoolOperType.kBoolOperIntersect);
                                         if (!BrxSolid.isValid(final))
                                         {
                                             floorData.removeInsertCacheData(elementId);
@@ -523,7 +523,7 @@ namespace Jalranix.BrxDataManagers
                         // The first-pass volume and the shared opening are united, and then the
                         // volumes of every other insert on the opening are subtracted, so the
                         // inserts do not count the overlap twice.
-                        BrxSolid solOpening = insertData.Solid.boolOper(foundCache.SharedSolid, BrxBoolOperType.kBoolUnite);
+                        BrxSolid solOpening = insertData.Solid.boolOper(foundCache.SharedSolid, BrxBoolOperType.kBoolOperUnite);
                         foreach (ElementId compareID in foundCache.SharingElements)
                         {
                             if (ID == compareID.IntegerValue)
@@ -536,7 +536,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 continue;
                             }
-                            rc = solOpening.boolOper2(otherCache.Solid, BrxBoolOperType.kBoolSubtract);
+                            rc = solOpening.boolOper2(otherCache.Solid, BrxBoolOperType.kBoolOperSubtract);
                         }
 
                         if (solOpening != null)

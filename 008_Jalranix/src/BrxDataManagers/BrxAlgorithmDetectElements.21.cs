@@ -102,7 +102,7 @@ namespace Jalranix.BrxDataManagers
                               BrxSolid intersection = intersectingGeometry[l];
                               if (intersection != null)
                               {
-                                intersection = intersection.boolOper(cPart.Solid, BrxBoolOperType.kIntersection);
+                                intersection = intersection.boolOper(cPart.Solid, BrxBoolOperType.kBoolOperIntersect);
                                 if (BrxSolid.isValid(intersection))
                                 {
                                   if (pos < 0 || currBest < intersection.Volume)
@@ -144,7 +144,7 @@ namespace Jalranix.BrxDataManagers
                             }
                             else
                             {
-                              BrxSolid tmp = cPart.SolidWithoutSubstraction.boolOper(tsolid, BrxBoolOperType.kUnion);
+                              BrxSolid tmp = cPart.SolidWithoutSubstraction.boolOper(tsolid, BrxBoolOperType.kBoolOperUnite);
                               if (BrxSolid.isValid(tmp))
                               {
                                 // The union result is copied into the existing object instead of
@@ -170,7 +170,7 @@ namespace Jalranix.BrxDataManagers
                         // solid unchanged.
                         if (BrxSolid.isValid(cPart.SolidOfExcludedPart) && BrxSolid.isValid(cPart.SolidWithoutSubstraction))
                         {
-                          BrxSolid tmp = cPart.SolidWithoutSubstraction.boolOper(cPart.SolidOfExcludedPart, BrxBoolOperType.kSubstraction);
+                          BrxSolid tmp = cPart.SolidWithoutSubstraction.boolOper(cPart.SolidOfExcludedPart, BrxBoolOperType.kBoolOperSubtract);
                           if (BrxSolid.isValid(tmp))
                           {
                             cPart.SolidWithoutSubstraction.setSolid(tmp.getSolid());
@@ -213,11 +213,11 @@ namespace Jalranix.BrxDataManagers
                                   {
                                     if (cpd2.Solid != null)
                                     {
-                                      cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.Solid, BrxBoolOperType.kSubstraction);
+                                      cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.Solid, BrxBoolOperType.kBoolOperSubtract);
                                     }
                                     else if (cpd2.SolidOfExcludedPart != null)
                                     {
-                                      cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.SolidOfExcludedPart, BrxBoolOperType.kSubstraction);
+                                      cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.SolidOfExcludedPart, BrxBoolOperType.kBoolOperSubtract);
                                     }
                                   }
                                 }
@@ -233,7 +233,7 @@ namespace Jalranix.BrxDataManagers
                         BrxCachePartData cpd = bcl.Parts[j];
                         if (cpd != null && cpd.SolidWithoutSubstraction != null && cpd.Solid != null)
                         {
-                          cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd.Solid, BrxBoolOperType.kUnion);
+                          cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd.Solid, BrxBoolOperType.kBoolOperUnite);
                         }
                       }
                     }
@@ -267,9 +267,9 @@ namespace Jalranix.BrxDataManagers
                               // A body counts as belonging to the part only if its intersection
                               // with the cut solid is valid. Disconnected fragments left by the
                               // subtractions are dropped here.
-                              if (!BrxSolid.isValid(cpd.Solid.boolOper(bs, BrxBoolOperType.kIntersection)))
+                              if (!BrxSolid.isValid(cpd.Solid.boolOper(bs, BrxBoolOperType.kBoolOperIntersect)))
                               {
-                                cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(bs, BrxBoolOperType.kSubstraction);
+                                cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(bs, BrxBoolOperType.kBoolOperSubtract);
                               }
                             }
                           }
@@ -303,7 +303,7 @@ namespace Jalranix.BrxDataManagers
                                 BrxCachePartData cpd2 = bcl2.Parts[l];
                                 if (cpd2 != null && cpd2.SolidWithoutSubstraction != null)
                                 {
-                                  cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.SolidWithoutSubstraction, BrxBoolOperType.kSubstraction);
+                                  cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperSubtract);
                                 }
                               }
                             }
@@ -415,7 +415,7 @@ namespace Jalranix.BrxDataManagers
                               BrxSolid intersection = intersectingGeometry[l];
                               if (intersection != null)
                               {
-                                intersection = intersection.boolOper(cPart.Solid, BrxBoolOperType.kIntersection);
+                                intersection = intersection.boolOper(cPart.Solid, BrxBoolOperType.kBoolOperIntersect);
                                 if (BrxSolid.isValid(intersection))
                                 {
                                   if (pos < 0 || currBest < intersection.Volume)
@@ -455,7 +455,7 @@ namespace Jalranix.BrxDataManagers
                             }
                             else
                             {
-                              BrxSolid tmp = cPart.SolidWithoutSubstraction.boolOper(tsolid, BrxBoolOperType.kUnion);
+                              BrxSolid tmp = cPart.SolidWithoutSubstraction.boolOper(tsolid, BrxBoolOperType.kBoolOperUnite);
                               if (BrxSolid.isValid(tmp))
                               {
                                 cPart.SolidWithoutSubstraction.setSolid(tmp.getSolid());
@@ -474,7 +474,7 @@ namespace Jalranix.BrxDataManagers
 
                         if (BrxSolid.isValid(cPart.SolidOfExcludedPart) && BrxSolid.isValid(cPart.SolidWithoutSubstraction))
                         {
-                          BrxSolid tmp = cPart.SolidWithoutSubstraction.boolOper(cPart.SolidOfExcludedPart, BrxBoolOperType.kSubstraction);
+                          BrxSolid tmp = cPart.SolidWithoutSubstraction.boolOper(cPart.SolidOfExcludedPart, BrxBoolOperType.kBoolOperSubtract);
                           if (BrxSolid.isValid(tmp))
                           {
                             cPart.SolidWithoutSubstraction.setSolid(tmp.getSolid());
@@ -513,11 +513,11 @@ namespace Jalranix.BrxDataManagers
                                   {
                                     if (cpd2.Solid != null)
                                     {
-                                      cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.Solid, BrxBoolOperType.kSubstraction);
+                                      cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.Solid, BrxBoolOperType.kBoolOperSubtract);
                                     }
                                     else if (cpd2.SolidOfExcludedPart != null)
                                     {
-                                      cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.SolidOfExcludedPart, BrxBoolOperType.kSubstraction);
+                                      cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.SolidOfExcludedPart, BrxBoolOperType.kBoolOperSubtract);
                                     }
                                   }
                                 }
@@ -533,7 +533,7 @@ namespace Jalranix.BrxDataManagers
                         BrxCachePartData cpd = bcl.Parts[j];
                         if (cpd != null && cpd.SolidWithoutSubstraction != null && cpd.Solid != null)
                         {
-                          cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd.Solid, BrxBoolOperType.kUnion);
+                          cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd.Solid, BrxBoolOperType.kBoolOperUnite);
                         }
                       }
                     }
@@ -563,9 +563,9 @@ namespace Jalranix.BrxDataManagers
                             for (int j2 = 0; j2 < ba.size(); ++j2)
                             {
                               BrxSolid bs = ba.getAt(j2) as BrxSolid;
-                              if (!BrxSolid.isValid(cpd.Solid.boolOper(bs, BrxBoolOperType.kIntersection)))
+                              if (!BrxSolid.isValid(cpd.Solid.boolOper(bs, BrxBoolOperType.kBoolOperIntersect)))
                               {
-                                cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(bs, BrxBoolOperType.kSubstraction);
+                                cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(bs, BrxBoolOperType.kBoolOperSubtract);
                               }
                             }
                           }
@@ -596,7 +596,7 @@ namespace Jalranix.BrxDataManagers
                                 BrxCachePartData cpd2 = bcl2.Parts[l];
                                 if (cpd2 != null && cpd2.SolidWithoutSubstraction != null)
                                 {
-                                  cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.SolidWithoutSubstraction, BrxBoolOperType.kSubstraction);
+                                  cpd.SolidWithoutSubstraction = cpd.SolidWithoutSubstraction.boolOper(cpd2.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperSubtract);
                                 }
                               }
                             }

@@ -52,10 +52,10 @@ namespace Jalranix.BrxDataManagers
             // subtracted and the call counts as success.
             if (!calcType.ConsiderStructuralDeck)
             {
-                return (ResultStatus.kSucceeded);
+                return (ResultStatus.kOk);
             }
 
-            ResultStatus rcRes = ResultStatus.kSucceeded;
+            ResultStatus rcRes = ResultStatus.kOk;
 
             foreach (ElementId id in floorList)
             {
@@ -113,10 +113,10 @@ namespace Jalranix.BrxDataManagers
             // subtracted and the call counts as success.
             if (!calcType.ConsiderStructuralDeck)
             {
-                return (ResultStatus.kSucceeded);
+                return (ResultStatus.kOk);
             }
 
-            ResultStatus rcRes = ResultStatus.kSucceeded;
+            ResultStatus rcRes = ResultStatus.kOk;
 
             foreach (ElementId id in floorList)
             {
@@ -171,13 +171,13 @@ namespace Jalranix.BrxDataManagers
 
             if (floorList.Count == 0)
             {
-                return (ResultStatus.kNullResult);
+                return (ResultStatus.kNullReference);
             }
 
             //some elements cause exceptions, trap around it
             if (!PartUtils.AreElementsValidForCreateParts(doc, floorList))
             {
-                return (ResultStatus.kSucceeded);
+                return (ResultStatus.kOk);
             }
 
             BrxLogManager.instance().WriteLine("create parts for " + floorList.Count + " floors;");
@@ -249,11 +249,11 @@ namespace Jalranix.BrxDataManagers
                                 if (floorData1.Layers.Count == 1)
                                 {
                                     indexLayer = 0;
-                                    commonStatus = ResultStatus.kTrue;
+                                    commonStatus = ResultStatus.kOk;
                                 }
                                 else
                                 {
-                                    commonStatus = ResultStatus.kFalse;
+                                    commonStatus = ResultStatus.kFail;
                                     continue;
                                 }
                             }
@@ -262,7 +262,7 @@ namespace Jalranix.BrxDataManagers
                                 // Non-in-place floors pick the layer by the part's material. Parts
                                 // whose material matches no layer are skipped.
                                 commonStatus = floorData1.findLayerByMaterial(materialAttachedByPart.Id, out indexLayer);
-                                if (commonStatus != ResultStatus.kTrue)
+                                if (commonStatus != ResultStatus.kOk)
                                 {
                                     continue;
                                 }
@@ -317,7 +317,7 @@ namespace Jalranix.BrxDataManagers
                                         BrxSolid partSolid = BrxBodyManager.instance().getSolid(part);
                                         if (BrxSolid.isValid(partSolid))
                                         {
-                                            BrxSolid unionSolid = partData.SolidWithoutSubstraction.boolOper(partSolid, BrxBoolOperType.BrxBoolUnion);
+                                            BrxSolid unionSolid = partData.SolidWithoutSubstraction.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
                                             if (BrxSolid.isValid(unionSolid))
                                             {
                                                 partData.SolidWithoutSubstraction = unionSolid;
@@ -393,7 +393,7 @@ namespace Jalranix.BrxDataManagers
             }
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getVoidFloorsGeometry done");
-            return (ResultStatus.kSucceeded);
+            return (ResultStatus.kOk);
         }
 
         /// <summary>
@@ -424,13 +424,13 @@ namespace Jalranix.BrxDataManagers
 
             if (floorList.Count == 0)
             {
-                return (ResultStatus.kNullResult);
+                return (ResultStatus.kNullReference);
             }
 
             //some elements cause exceptions, trap around it
             if (!PartUtils.AreElementsValidForCreateParts(doc, floorList))
             {
-                return (ResultStatus.kSucceeded);
+                return (ResultStatus.kOk);
             }
 
             BrxLogManager.instance().WriteLine("create parts for " + floorList.Count + " floors;");
@@ -499,18 +499,18 @@ namespace Jalranix.BrxDataManagers
                                 if (floorData1.Layers.Count == 1)
                                 {
                                     indexLayer = 0;
-                                    commonStatus = ResultStatus.kTrue;
+                                    commonStatus = ResultStatus.kOk;
                                 }
                                 else
                                 {
-                                    commonStatus = ResultStatus.kFalse;
+                                    commonStatus = ResultStatus.kFail;
                                     continue;
                                 }
                             }
                             else
                             {
                                 commonStatus = floorData1.findLayerByMaterial(materialAttachedByPart.Id, out indexLayer);
-                                if (commonStatus != ResultStatus.kTrue)
+                                if (commonStatus != ResultStatus.kOk)
                                 {
                                     continue;
                                 }
@@ -560,7 +560,7 @@ namespace Jalranix.BrxDataManagers
                                         BrxSolid partSolid = BrxBodyManager.instance().getSolid(part);
                                         if (BrxSolid.isValid(partSolid))
                                         {
-                                            BrxSolid unionSolid = partData.SolidWithoutSubstraction.boolOper(partSolid, BrxBoolOperType.BrxBoolUnion);
+                                            BrxSolid unionSolid = partData.SolidWithoutSubstraction.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
                                             if (BrxSolid.isValid(unionSolid))
                                             {
                                                 partData.SolidWithoutSubstraction = unionSolid;
@@ -627,7 +627,7 @@ namespace Jalranix.BrxDataManagers
             }
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getVoidFloorsGeometry done");
-            return (ResultStatus.kSucceeded);
+            return (ResultStatus.kOk);
         }
 
         /// <summary>
@@ -765,7 +765,7 @@ namespace Jalranix.BrxDataManagers
                 BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getBasicCeilingsGeometry done");
             }
             
-            return (ResultStatus.kSucceeded);
+            return (ResultStatus.kOk);
         }
     } // class BrxAlgorithmDetectElements : BrxAlgorithmStandard
 } // namespace Jalranix.BrxDataManagers

@@ -163,7 +163,7 @@ namespace Jalranix.BrxDataManagers
                                 BrxSolidConst thiselem_body = BrxBodyManager.instance().getSolidConst(elem, 0);
                                 if (thiselem_body != null)
                                 {
-                                    BrxSolid commonSolid = thiselem_body.boolOper(cachedData.Solid, BrxBoolOperType.kIntersect);
+                                    BrxSolid commonSolid = thiselem_body.boolOper(cachedData.Solid, BrxBoolOperType.kBoolOperIntersect);
                                     if (commonSolid != null)
                                     {
                                         double volume = commonSolid.Volume;
@@ -280,17 +280,17 @@ namespace Jalranix.BrxDataManagers
             BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (calculationContextData == null)
             {
-                return ResultStatus.kError_InvalidState;
+                return ResultStatus.kError;
             }
             if (calculationContextData.CurrentCalculationType == null)
             {
-                return ResultStatus.kError_InvalidState;
+                return ResultStatus.kError;
             }
 
             BrxElementIdArray basicCeilingIds = calculationContextData.BasicCeilingIds;
             if( basicCeilingIds == null)
             {
-                return ResultStatus.kError_InvalidState;
+                return ResultStatus.kError;
             }
 
             if (basicCeilingIds.Size>0)
@@ -312,7 +312,7 @@ namespace Jalranix.BrxDataManagers
                         {
                             // The difference leaves only the volume present in the
                             // without-subtractions solid and absent from Solid.
-                            BrxSolid diff = cachedData.SolidWithoutSubtractions.boolOper(cachedData.Solid, BrxBoolOperType.kDifference);
+                            BrxSolid diff = cachedData.SolidWithoutSubtractions.boolOper(cachedData.Solid, BrxBoolOperType.kBoolOperSubtract);
                             if (BrxSolid.isValid(diff))
                             {
                                 BrxArray subAreaBody;
@@ -339,7 +339,7 @@ namespace Jalranix.BrxDataManagers
                                                 // kOkTwo. result is overwritten for each insert, so
                                                 // the method returns the status of the last lookup,
                                                 // or kOk when none ran.
-                                                if (result == ResultStatus.kOkTwo && bodyIndexFound != null)
+                                                if (result == ResultStatus.kOk && bodyIndexFound != null)
                                                 {
                                                     foreach (int bodyIndex in bodyIndexFound)
                                                     {

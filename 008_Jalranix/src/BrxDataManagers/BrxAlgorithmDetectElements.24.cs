@@ -42,10 +42,10 @@ namespace Jalranix.BrxDataManagers
       resetProgressBar2(ctxData.CompoundCeilingIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetCompoundCeilingGeometry));
 
       if (pSubAreaIDs == null)
-        return ResultStatus.eNullPtr;
+        return ResultStatus.kNullReference;
 
       if (ceilingList == null)
-        return ResultStatus.eNullPtr;
+        return ResultStatus.kNullReference;
 
       //for each ceilings, discover computed ceilings list
       //constant, because list must not be modified
@@ -350,7 +350,7 @@ namespace Jalranix.BrxDataManagers
                 // Other ceilings place the part in the layer whose material matches. A part with
                 // no matching layer is dropped.
                 ResultStatus status = cacheItem.findLayerByMaterial(elementMaterial.Id, ref layerId);
-                if (status != ResultStatus.eFound)
+                if (status != ResultStatus.kFound)
                   continue;
               }
 
@@ -417,7 +417,7 @@ namespace Jalranix.BrxDataManagers
                 {
                   // The solids are joined. If the join result is invalid, the previously
                   // accumulated solid is kept unchanged.
-                  BrxSolid retSolid = partData.Solid.boolOper(solid, BrxBoolOperType.Join);
+                  BrxSolid retSolid = partData.Solid.boolOper(solid, BrxBoolOperType.kBoolOperUnite);
                   if (BrxSolid.isValid(retSolid))
                   {
                     partData.Solid.setSolid(retSolid.getSolid());
@@ -453,7 +453,7 @@ namespace Jalranix.BrxDataManagers
                 }
                 else if (solid != null)
                 {
-                  BrxSolid retSolid = partData.SolidOfExcludedPart.boolOper(solid, BrxBoolOperType.Join);
+                  BrxSolid retSolid = partData.SolidOfExcludedPart.boolOper(solid, BrxBoolOperType.kBoolOperUnite);
                   if (BrxSolid.isValid(retSolid))
                   {
                     partData.SolidOfExcludedPart.setSolid(retSolid.getSolid());
@@ -470,7 +470,7 @@ namespace Jalranix.BrxDataManagers
         }
       }
 
-      return ResultStatus.eOk;
+      return ResultStatus.kOk;
 
     }//getCeilingsGeometry ()
 

@@ -35,12 +35,12 @@ namespace Jalranix.BrxDataManagers
             // is reset even when kNullPtr is returned.
             if (pSubAreaIDs == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             if (ceilingList == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             List<ElementId> pSubArea2IDs = new List<ElementId>();
@@ -144,7 +144,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 pArray.clear();
                                 ResultStatus status = BrxUtil.getPartMergedSubPartIds(pPart, pArray);
-                                if (status == ResultStatus.kSucceeded && pArray.Size > 0)
+                                if (status == ResultStatus.kOk && pArray.Size > 0)
                                 {
                                     is_merged_part = true;
                                 }
@@ -305,7 +305,7 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     // A union that gives an invalid solid is dropped, and the
                                     // previous solid is kept unchanged.
-                                    BrxSolid pNewFloorSolid = pCachePart.Solid.boolOper(solid_part, BrxBoolOperType.kBrxUnion);
+                                    BrxSolid pNewFloorSolid = pCachePart.Solid.boolOper(solid_part, BrxBoolOperType.kBoolOperUnite);
                                     if (BrxSolid.isValid(pNewFloorSolid))
                                     {
                                         pCachePart.Solid.setSolid(pNewFloorSolid.getSolid());
@@ -331,7 +331,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 if (solid_part != null)
                                 {
-                                    BrxSolid pNewFloorSolid = pCachePart.SolidOfExcludedPart.boolOper(solid_part, BrxBoolOperType.kBrxUnion);
+                                    BrxSolid pNewFloorSolid = pCachePart.SolidOfExcludedPart.boolOper(solid_part, BrxBoolOperType.kBoolOperUnite);
                                     if (BrxSolid.isValid(pNewFloorSolid))
                                     {
                                         pCachePart.SolidOfExcludedPart.setSolid(pNewFloorSolid.getSolid());
@@ -411,7 +411,7 @@ namespace Jalranix.BrxDataManagers
                                     }
                                     else
                                     {
-                                        BrxSolid pNewFloorSolid = pPart.SolidOfExcludedPart.boolOper(pPart2Solid, BrxBoolOperType.kBrxUnion);
+                                        BrxSolid pNewFloorSolid = pPart.SolidOfExcludedPart.boolOper(pPart2Solid, BrxBoolOperType.kBoolOperUnite);
                                         if (BrxSolid.isValid(pNewFloorSolid))
                                         {
                                             pPart.SolidOfExcludedPart.setSolid(pNewFloorSolid.getSolid());
@@ -436,7 +436,7 @@ namespace Jalranix.BrxDataManagers
                 updateFloors.Dispose();
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         //--------------------------------------
@@ -450,7 +450,7 @@ namespace Jalranix.BrxDataManagers
             // cuts between the ceilings and the recorded elements are removed and the model is
             // regenerated.
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getCeilingsIntersectingElements");
-            ResultStatus status = ResultStatus.kSucceeded;
+            ResultStatus status = ResultStatus.kOk;
 
             Document pDocument = BrxContext.currentContext().document();
 
@@ -638,7 +638,7 @@ namespace Jalranix.BrxDataManagers
                         BrxSolidConst pHostSolid = BrxBodyManager.instance().getSolidConst(host_elem, 0);
                         if (BrxSolidConst.isValid(pHostSolid))
                         {
-                            BrxSolid csg = pHostSolid.boolOper(pFloorCache.Solid, BrxBoolOperType.kBrxInter);
+                            BrxSolid csg = pHostSolid.boolOper(pFloorCache.Solid, BrxBoolOperType.kBoolOperIntersect);
                             // Hosts are recorded only when the boolean result exists and its
                             // volume is at most 1e-07. The flag then enables the cleanup passes
                             // below.

@@ -36,17 +36,17 @@ namespace Jalranix.BrxDataManagers
             // caller's list as it was.
             if ( cacheCeilingData == null)
             {
-                return ResultStatus.kInvalidInputData;
+                return ResultStatus.kInvalidData;
             }
 
             if ( layerSolids == null)
             {
-                return ResultStatus.kInvalidInputData;
+                return ResultStatus.kInvalidData;
             }
 
             if ( elementIntersectionData == null)
             {
-                return ResultStatus.kInvalidInputData;
+                return ResultStatus.kInvalidData;
             }
 
 
@@ -63,7 +63,7 @@ namespace Jalranix.BrxDataManagers
                 XYZ offset = new XYZ(0.003, 0.003, 0.003);
 
                 if (offset == null)
-                    return ResultStatus.kInvalidInputData;
+                    return ResultStatus.kInvalidData;
 
                 foreach (BrxCacheLayerData layerData in cacheCeilingData.Layers)
                 {
@@ -129,9 +129,9 @@ namespace Jalranix.BrxDataManagers
                                                 // volume the same as the part's volume, the element
                                                 // is taken as the one that now holds this part's
                                                 // geometry.
-                                                BrxSolid  solidResult = solidConst.boolOper(partData.Solid, BrxBoolOperType.BOOL_DIFF);
+                                                BrxSolid  solidResult = solidConst.boolOper(partData.Solid, BrxBoolOperType.kBoolOperSubtract);
                                                 if ((solidResult != null) &&
-                                                    (BrxUtilDb.compare(partData.Solid.Volume, solidResult.Volume) == CompareStatus.EQUAL))
+                                                    (BrxUtilDb.compare(partData.Solid.Volume, solidResult.Volume) == CompareStatus.kEquals))
                                                 {
                                                     elementToBreak = element;
                                                     break;
@@ -161,7 +161,7 @@ namespace Jalranix.BrxDataManagers
                 } // for each layer
             } 
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -176,10 +176,10 @@ namespace Jalranix.BrxDataManagers
         {
             if (ceilingList == null)
             {
-                return ResultStatus.kInvalidInputData;
+                return ResultStatus.kInvalidData;
             }
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getCeilingsSubareaGeometry");
-            ResultStatus status = ResultStatus.kSucceeded;
+            ResultStatus status = ResultStatus.kOk;
 
             // Revit document
             Document doc = BrxContext.currentContext().document();
@@ -224,7 +224,7 @@ namespace Jalranix.BrxDataManagers
                                             if (partData != null && partData.Solid != null)
                                             {
                                                 cacheCeilingData.SolidFromModifiedParts.boolOper2(partData.Solid,
-                                                                                                  BrxBoolOperType.BOOL_UNION);
+                                                                                                  BrxBoolOperType.kBoolOperUnite);
                                             }
                                         }
                                     }
@@ -244,7 +244,7 @@ namespace Jalranix.BrxDataManagers
                             // check if solid without substraction is Valid
                             // use it to split instead
                             BrxSolid solidClone = new BrxSolid(cacheCeilingData.SolidWithoutSubtractions.getSolid());
-                            status = solidClone.boolOper2(ceilingSolid, BrxBoolOperType.BOOL_INTER);
+                            status = solidClone.boolOper2(ceilingSolid, BrxBoolOperType.kBoolOperIntersect);
 
                             // If that cut leaves the volume almost unchanged (within 0.0001),
                             // nothing was removed and there is nothing to split. In that case the
@@ -253,14 +253,14 @@ namespace Jalranix.BrxDataManagers
                                 Math.Abs(solidClone.Volume - cacheCeilingData.SolidWithoutSubtractions.Volume)  < 0.0001)
                             {
                                 solidClone = new BrxSolid(cacheCeilingData.SolidBaseConfiguration.getSolid());
-                                status = solidClone.boolOper2(ceilingSolid, BrxBoolOperType.BOOL_INTER);
+                                status = solidClone.boolOper2(ceilingSolid, BrxBoolOperType.kBoolOperIntersect);
                             }
 
                             if (BrxSolid.isValid(solidClone))
                             {
                                 // Splitting only happens when the last boolean operation
                                 // succeeded. A valid solid from a failed operation is not split.
-                                if ( status == ResultStatus.kSucceeded)
+                                if ( status == ResultStatus.kOk)
                                 {
                                     solidClone.splitInDistinctBodyArray(ceilingBodies);
                                     solidClone.Dispose();
@@ -270,7 +270,7 @@ namespace Jalranix.BrxDataManagers
                             // When the cut fails, each "without subtraction" solid at ceiling,
                             // layer and part level is replaced by a copy of the plain solid. The
                             // ceiling then gets no insert pieces in this pass.
-                            if ( status != ResultStatus.kSucceeded)
+                            if ( status != ResultStatus.kOk)
                             {
                                 cacheCeilingData.SolidWithoutSubtractions.setSolid(BrxSolid.copySolid(cacheCeilingData.Solid));
 
@@ -384,7 +384,7 @@ namespace Jalranix.BrxDataManagers
                                                     }
                                                     else
                                                     {
-                                                        BrxSolid intersectionSolid = sharedSolid.boolOper(auxSolid, BrxBoolOperType.BOOL_UNION);
+                                                        BrxSolid intersectionSolid = sharedSolid.boolOper(auxSolid, BrxBoolOperType.kBoolOperUnite);
                                                         if ((BrxSolid.isValid(intersectionSolid)))
                                                             sharedSolid.setSolid(intersectionSolid.getSolid());
                                                     }
@@ -409,7 +409,7 @@ namespace Jalranix.BrxDataManagers
                                                     // This call changes sharedSolid in place. Each
                                                     // overlapping element that intersects the ceiling
                                                     // narrows the insert's piece in turn.
-                                                    status = solidElement.boolOperModifyingParameterSolid(sharedSolid, BrxBoolOperType.BOOL_INTER);
+                                                    status = solidElement.boolOperModifyingParameterSolid(sharedSolid, BrxBoolOperType.kBoolOperIntersect);
                                                 }
 
                                                 BrxCacheInsertData insertCacheData = new BrxCacheInsertData();
@@ -417,7 +417,7 @@ namespace Jalranix.BrxDataManagers
                                                 insertCacheData.setSolid(sharedSolid);
                                                 cacheCeilingData.addInsertCacheData(insertCacheData);
 
-                                                status = ResultStatus.kSucceeded;
+                                                status = ResultStatus.kOk;
                                             }
                                             // End of sharing openings
                                         } // insert found
@@ -538,11 +538,11 @@ namespace Jalranix.BrxDataManagers
 
                                         // If intersecting with the part-based or cached solid
                                         // gives nothing, the base configuration is tried next.
-                                        BrxSolid result = solidHost.boolOper(hostSolid, BrxBoolOperType.BOOL_INTER);
+                                        BrxSolid result = solidHost.boolOper(hostSolid, BrxBoolOperType.kBoolOperIntersect);
 
                                         if (BrxSolid.isValid(result) == false)
                                         {
-                                            result = solidHost.boolOper(elemHostCeilingData.SolidBaseConfiguration, BrxBoolOperType.BOOL_INTER);
+                                            result = solidHost.boolOper(elemHostCeilingData.SolidBaseConfiguration, BrxBoolOperType.kBoolOperIntersect);
                                         }
 
                                         // A failed intersection drops the insert's cache entry,
@@ -584,7 +584,7 @@ namespace Jalranix.BrxDataManagers
                                                     // SolidWithoutSubtractions here, and boolOper2
                                                     // changes it in place.
                                                     result.boolOper2(elementsInSameOpening.HostBodiesWithoutAnElement[k], 
-                                                                     BrxBoolOperType.BOOL_INTER);
+                                                                     BrxBoolOperType.kBoolOperIntersect);
 
                                                     if (BrxSolid.isValid(result) == false)
                                                         break;
@@ -599,7 +599,7 @@ namespace Jalranix.BrxDataManagers
                                             }
 
                                             // substract
-                                            status = result.boolOper2(elementsInSameOpening.SharedSolid, BrxBoolOperType.BOOL_DIFF); 
+                                            status = result.boolOper2(elementsInSameOpening.SharedSolid, BrxBoolOperType.kBoolOperSubtract); 
 
                                             if (BrxSolid.isValid(result) == false)
                                             {
@@ -692,7 +692,7 @@ namespace Jalranix.BrxDataManagers
                                             if (bFound == false)
                                                 continue;
 
-                                            BrxSolid firstRes = insertCacheData.Solid.boolOper(elementsInSameOpening.SharedSolid, BrxBoolOperType.BOOL_UNION);
+                                            BrxSolid firstRes = insertCacheData.Solid.boolOper(elementsInSameOpening.SharedSolid, BrxBoolOperType.kBoolOperUnite);
                                             foreach (ElementId eId in elementsInSameOpening.SharingElements)
                                             {
                                                 if (myId != eId.IntegerValue)
@@ -701,7 +701,7 @@ namespace Jalranix.BrxDataManagers
                                                     BrxCacheInsertData cacheInsertDataAux = cacheCeilingData.getInsertCacheData(eId);
                                                     if (cacheInsertDataAux != null)
                                                     {
-                                                        status = firstRes.boolOper2(cacheInsertDataAux.Solid, BrxBoolOperType.BOOL_INTER);
+                                                        status = firstRes.boolOper2(cacheInsertDataAux.Solid, BrxBoolOperType.kBoolOperIntersect);
                                                     }
                                                 }
                                             }

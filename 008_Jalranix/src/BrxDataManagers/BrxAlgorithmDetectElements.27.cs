@@ -90,7 +90,7 @@ namespace Jalranix.BrxDataManagers
                                         BrxSolid currentAdditionalSolid = wallSolids[l];
                                         if (null == currentAdditionalSolid)
                                             continue;
-                                        BrxSolid intersectionSolid = currentAdditionalSolid.boolOper(currentPartData.Solid, BrxBoolOperType.kIntersection);
+                                        BrxSolid intersectionSolid = currentAdditionalSolid.boolOper(currentPartData.Solid, BrxBoolOperType.kBoolOperIntersect);
                                         if (BrxSolid.isValid(intersectionSolid))
                                         {
                                             // The index check accepts the first valid intersection
@@ -138,7 +138,7 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     // Later solids are united into the first one. If the union
                                     // fails, the previous merged solid is kept unchanged.
-                                    BrxSolid resultSolid = currentPartData.SolidWithoutSubstraction.boolOper(solidOfPart, BrxBoolOperType.kUnion);
+                                    BrxSolid resultSolid = currentPartData.SolidWithoutSubstraction.boolOper(solidOfPart, BrxBoolOperType.kBoolOperUnite);
                                     if (BrxSolid.isValid(resultSolid))
                                     {
                                         // setSolid replaces the geometry inside the existing
@@ -157,7 +157,7 @@ namespace Jalranix.BrxDataManagers
                                 // Geometry that belongs to an excluded part is cut away so it does
                                 // not count toward the volume. A failed subtraction leaves the
                                 // solid as it was.
-                                BrxSolid resultSolid = currentPartData.SolidWithoutSubstraction.boolOper(currentPartData.SolidOfExcludedPart, BrxBoolOperType.kSubtraction);
+                                BrxSolid resultSolid = currentPartData.SolidWithoutSubstraction.boolOper(currentPartData.SolidOfExcludedPart, BrxBoolOperType.kBoolOperSubtract);
                                 if (BrxSolid.isValid(resultSolid))
                                 {
                                     currentPartData.SolidWithoutSubstraction.setSolid(resultSolid.getSolid());
@@ -201,9 +201,9 @@ namespace Jalranix.BrxDataManagers
                                         // excluded part. The excluded solid is used only when
                                         // there is no Solid. Parts with neither are skipped.
                                         if( null != currentPartJ.Solid )
-                                            currentPartI.SolidWithoutSubstraction = currentPartI.SolidWithoutSubstraction.boolOper(currentPartJ.Solid, BrxBoolOperType.kSubtraction);
+                                            currentPartI.SolidWithoutSubstraction = currentPartI.SolidWithoutSubstraction.boolOper(currentPartJ.Solid, BrxBoolOperType.kBoolOperSubtract);
                                         else if (null != currentPartJ.SolidOfExcludedPart)
-                                            currentPartI.SolidWithoutSubstraction = currentPartI.SolidWithoutSubstraction.boolOper(currentPartJ.SolidOfExcludedPart, BrxBoolOperType.kSubtraction);
+                                            currentPartI.SolidWithoutSubstraction = currentPartI.SolidWithoutSubstraction.boolOper(currentPartJ.SolidOfExcludedPart, BrxBoolOperType.kBoolOperSubtract);
                                     }
                                 }
                             }
@@ -216,7 +216,7 @@ namespace Jalranix.BrxDataManagers
                                 // The union has to come after all subtractions for layer i.
                                 // Reversing the order would let other layers cut into the part's
                                 // own geometry.
-                                currentPartI.SolidWithoutSubstraction = currentPartI.SolidWithoutSubstraction.boolOper(currentPartI.Solid, BrxBoolOperType.kUnion);
+                                currentPartI.SolidWithoutSubstraction = currentPartI.SolidWithoutSubstraction.boolOper(currentPartI.Solid, BrxBoolOperType.kBoolOperUnite);
                             }
                         }
 
@@ -247,13 +247,13 @@ namespace Jalranix.BrxDataManagers
 
                                         //if the subtraction of the parts ForWithoutSubtraction and the original part is valid, we need to substract this part from
                                         //the part SolidWithoutSubtraction as this part is one of the unceceseary geometries to the final volume
-                                        var subtractionSolid = currentPartI.Solid.boolOper(currentSplit, BrxBoolOperType.kIntersection);
+                                        var subtractionSolid = currentPartI.Solid.boolOper(currentSplit, BrxBoolOperType.kBoolOperIntersect);
 
                                         // A body that does not intersect the part's original Solid
                                         // is stray geometry left over from the merge, so it is
                                         // removed. Bodies that touch the original are kept.
                                         if (!BrxSolid.isValid(subtractionSolid))
-                                            currentPartI.SolidWithoutSubstraction = currentPartI.SolidWithoutSubstraction.boolOper(currentSplit, BrxBoolOperType.kSubtraction);
+                                            currentPartI.SolidWithoutSubstraction = currentPartI.SolidWithoutSubstraction.boolOper(currentSplit, BrxBoolOperType.kBoolOperSubtract);
                                     }
                                 }
                             }
@@ -283,7 +283,7 @@ namespace Jalranix.BrxDataManagers
                                         BrxCachePartData currentPartJ = currentLayerDataJ.Parts[jPart];
                                         if (null == currentPartJ || null == currentPartJ.SolidWithoutSubstraction)
                                             continue;
-                                        currentPartI.SolidWithoutSubstraction = currentPartI.SolidWithoutSubstraction.boolOper(currentPartJ.SolidWithoutSubstraction, BrxBoolOperType.kSubtraction);
+                                        currentPartI.SolidWithoutSubstraction = currentPartI.SolidWithoutSubstraction.boolOper(currentPartJ.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperSubtract);
                                     }
 
                                 }
@@ -330,10 +330,10 @@ namespace Jalranix.BrxDataManagers
 
             Document clDoc = BrxContext.currentContext().document();
             if (null == clDoc)
-                return ResultStatus.kNullPointer;
+                return ResultStatus.kNullReference;
 
             if (null == ceilingList)
-                return ResultStatus.kNullPointer;
+                return ResultStatus.kNullReference;
             if (0 == ceilingList.Count)
                 return ResultStatus.kInvalidInput;
 
@@ -401,11 +401,11 @@ namespace Jalranix.BrxDataManagers
                             if (currentCacheFloorData.Layers.Count == 1)
                             {
                                 indexOfLayerDataWithDesiredMaterial = 0;
-                                resultOfGetCeilingLayerMaterial = ResultStatus.kSuccess;
+                                resultOfGetCeilingLayerMaterial = ResultStatus.kOk;
                             }
                             else
                             {
-                                resultOfGetCeilingLayerMaterial = ResultStatus.kFailed;
+                                resultOfGetCeilingLayerMaterial = ResultStatus.kFail;
                             }
                         }
                         else
@@ -414,7 +414,7 @@ namespace Jalranix.BrxDataManagers
                             resultOfGetCeilingLayerMaterial = currentCacheFloorData.findLayerByMaterial(desiredMatPart.Id, ref indexOfLayerDataWithDesiredMaterial);
                         }
 
-                        if (resultOfGetCeilingLayerMaterial != ResultStatus.kSuccess)
+                        if (resultOfGetCeilingLayerMaterial != ResultStatus.kOk)
                             continue;
 
                         BrxCacheLayerData currentCacheLayer = currentCacheFloorData.Layers[indexOfLayerDataWithDesiredMaterial];
@@ -451,7 +451,7 @@ namespace Jalranix.BrxDataManagers
                                 BrxSolid solidPartToAdd = BrxBodyManager.instance().getSolid(currentPart);
                                 if (BrxSolid.isValid(solidPartToAdd))
                                 {
-                                    BrxSolid resultingUnionSolid = partDataWithDesiredMaterialDataMaterial.SolidWithoutSubstraction.boolOper(solidPartToAdd, BrxBoolOperType.kUnion);
+                                    BrxSolid resultingUnionSolid = partDataWithDesiredMaterialDataMaterial.SolidWithoutSubstraction.boolOper(solidPartToAdd, BrxBoolOperType.kBoolOperUnite);
                                     if (BrxSolid.isValid(resultingUnionSolid))
                                         partDataWithDesiredMaterialDataMaterial.SolidWithoutSubstraction = resultingUnionSolid;
                                 }

@@ -444,7 +444,7 @@ namespace Jalranix.BrxDataManagers
                                         material.Id,
                                         ref layerIndex_Nuevo);
 
-                                if (result != ResultStatus.kSuccess)
+                                if (result != ResultStatus.kOk)
                                 {
                                     partsIndex++;
                                     continue;
@@ -539,7 +539,7 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     BrxSolid result = incompletePart.Solid.boolOper(
                                             solid,
-                                            BrxEnums.BrxBoolOperType.kUnion);
+                                            BrxEnums.BrxBoolOperType.kBoolOperUnite);
 
                                     // If a union result is invalid, the solid built so far is kept
                                     // and the new part's shape is left out of it.
@@ -586,7 +586,7 @@ namespace Jalranix.BrxDataManagers
                                         BrxSolid result =
                                             incompletePart.SolidOfExcludedPart.boolOper(
                                                 solid,
-                                                BrxEnums.BrxBoolOperType.kUnion);
+                                                BrxEnums.BrxBoolOperType.kBoolOperUnite);
                                         if (BrxSolid.isValid(result))
                                         {
                                             incompletePart.SolidOfExcludedPart.setSolid(result.getSolid());
@@ -605,7 +605,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
             // Success is returned even when no element yielded parts or data.
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
     }
 }

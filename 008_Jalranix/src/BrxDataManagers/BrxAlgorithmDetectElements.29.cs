@@ -36,9 +36,9 @@ namespace Jalranix.BrxDataManagers
 			// and geometry.
 			resetProgressBar2(calcContextData.RoofSoffitIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetGeometryForExistingParts));
 			if(pSubAreaIDs == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			if(roofSoffitList == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			Document document = BrxContext.currentContext().document();
 			List<ElementId> subAreaIDs = null;
 
@@ -116,7 +116,7 @@ namespace Jalranix.BrxDataManagers
 								// The array is shared by all parts of this soffit, so it must be
 								// cleared before each query.
 								partIds.clear();
-								if (BrxUtil.getPartMergedSubPartIds(partElemnet, partIds) == ResultStatus.eOk && partIds.Size > 0)
+								if (BrxUtil.getPartMergedSubPartIds(partElemnet, partIds) == ResultStatus.kOk && partIds.Size > 0)
 									isMergedPart = true;
 							}
 							if (isMergedPart)
@@ -232,7 +232,7 @@ namespace Jalranix.BrxDataManagers
 								if (partSolid != null)
 								{
 									BrxSolid unionSolid = partCachedData.Solid.boolOper(partSolid,
-										BrxEnums.BrxBoolOperType.BOOL_UNION);
+										BrxEnums.BrxBoolOperType.kBoolOperUnite);
 									if (BrxSolid.isValid(unionSolid))
 									{
 										partCachedData.Solid.setSolid(unionSolid.getSolid());
@@ -260,7 +260,7 @@ namespace Jalranix.BrxDataManagers
 								if (partSolid != null)
 								{
 									BrxSolid unionSolid = partCachedData.SolidOfExcludedPart.boolOper(partSolid,
-										BrxEnums.BrxBoolOperType.BOOL_UNION);
+										BrxEnums.BrxBoolOperType.kBoolOperUnite);
 									if (BrxSolid.isValid(unionSolid))
 									{
 										partCachedData.SolidOfExcludedPart.setSolid(unionSolid.getSolid());
@@ -330,7 +330,7 @@ namespace Jalranix.BrxDataManagers
 										if (partSolid != null)
 										{
 											BrxSolid unionSolid = partCachedData.SolidOfExcludedPart.boolOper(partSolid,
-												BrxEnums.BrxBoolOperType.BOOL_UNION);
+												BrxEnums.BrxBoolOperType.kBoolOperUnite);
 											if (BrxSolid.isValid(unionSolid))
 											{
 												partCachedData.SolidOfExcludedPart.setSolid(unionSolid.getSolid());
@@ -354,7 +354,7 @@ namespace Jalranix.BrxDataManagers
 
 				BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getRoofSoffitWithExistingPartsGeometry done");
 			}
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 	}
 }

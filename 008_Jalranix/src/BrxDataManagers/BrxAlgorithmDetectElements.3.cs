@@ -18,7 +18,7 @@ namespace Jalranix.BrxDataManagers
         {
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getWallsIntersectingElements");
 
-            ResultStatus wres = ResultStatus.kOK;
+            ResultStatus wres = ResultStatus.kOk;
             BrxHostObjectCache pHostObjectCache = null;
             Document doc = BrxContext.currentContext().document();
             BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
@@ -178,10 +178,10 @@ namespace Jalranix.BrxDataManagers
                                                 if (BrxSolidConst.isValid(solidConst1))
                                                 {
                                                     solidConst2 = BrxBodyManager.instance().getSolidConst(e3, 11);
-                                                    BrxSolid solid = solidConst1.boolOper(pWallCacheData.Solid, BrxEnums.BrxBoolOperType.kBrxBoolSubtraction);
+                                                    BrxSolid solid = solidConst1.boolOper(pWallCacheData.Solid, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
                                                     if (BrxSolidConst.isValid(solidConst2))
                                                     {
-                                                        solid = solidConst1.boolOper(solidConst2, BrxEnums.BrxBoolOperType.kBrxBoolSubtraction);
+                                                        solid = solidConst1.boolOper(solidConst2, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
                                                     }
 
                                                     // The candidate is recorded as intersecting when the
@@ -260,7 +260,7 @@ namespace Jalranix.BrxDataManagers
                 return wres;
             }
 
-            return ResultStatus.kOK;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus removeCrossedWallCuts(List<ElementId> wallList, ref List<KeyValuePair<ElementId, ElementId>> intersectingWalls)
@@ -393,7 +393,7 @@ namespace Jalranix.BrxDataManagers
             completeProgressBar2();
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::removeCrossedWallCuts done");
 
-            return ResultStatus.kOK;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus removeCrossedWallCutsEmbededWalls(List<ElementId> embededWallList, List<ElementId> wallList, ref List<KeyValuePair<ElementId, ElementId>> intersectingWalls)
@@ -506,7 +506,7 @@ namespace Jalranix.BrxDataManagers
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::removeCrossedWallCutsEmbededWalls done");
 
-            return ResultStatus.kOK;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus getCrossedWalls(ref List<KeyValuePair<ElementId, ElementId>> intersectingWalls)
@@ -516,14 +516,14 @@ namespace Jalranix.BrxDataManagers
             // rather than kOK.
             if (intersectingWalls == null)
             {
-                return ResultStatus.kNull;
+                return ResultStatus.kNullReference;
             }
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getCrossedWalls");
 
             Document doc = BrxContext.currentContext().document();
             BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
-            ResultStatus resultStatus = ResultStatus.kOK;
+            ResultStatus resultStatus = ResultStatus.kOk;
 
             // Pairs whose elements or cache entries no longer exist are skipped silently, so the
             // result covers only the pairs that still resolve.
@@ -549,7 +549,7 @@ namespace Jalranix.BrxDataManagers
                     continue;
                 }
 
-                BrxSolid mSolid = brxSolidConst.boolOper(brxSolidConst2, BrxEnums.BrxBoolOperType.kBrxBoolSubtraction);
+                BrxSolid mSolid = brxSolidConst.boolOper(brxSolidConst2, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
                 if (!BrxSolid.isValid(mSolid))
                 {
                     continue;
@@ -560,8 +560,8 @@ namespace Jalranix.BrxDataManagers
                 // wall's data is then stored on the first wall.
                 if (BrxSolid.isValid(pWallCacheData.SolidWithCrossedWallCuts) && Math.Abs(brxSolidConst.Volume - pWallCacheData.SolidWithCrossedWallCuts.Volume) > 1E-07)
                 {
-                    BrxSolid mSolid2 = brxSolidConst.boolOper(pWallCacheData.SolidWithCrossedWallCuts, BrxEnums.BrxBoolOperType.kBrxBoolIntersection);
-                    resultStatus = brxSolidConst2.boolOperModifyingParameterSolid(mSolid2, BrxEnums.BrxBoolOperType.kBrxBoolSubtraction);
+                    BrxSolid mSolid2 = brxSolidConst.boolOper(pWallCacheData.SolidWithCrossedWallCuts, BrxEnums.BrxBoolOperType.kBoolOperIntersect);
+                    resultStatus = brxSolidConst2.boolOperModifyingParameterSolid(mSolid2, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
 
                     if (BrxSolid.isValid(mSolid2))
                     {
@@ -580,8 +580,8 @@ namespace Jalranix.BrxDataManagers
                 // opposite direction: whether the second wall was cut by the first.
                 if (BrxSolid.isValid(pWallCacheData2.SolidWithCrossedWallCuts) && Math.Abs(brxSolidConst2.Volume - pWallCacheData2.SolidWithCrossedWallCuts.Volume) > 1E-07)
                 {
-                    BrxSolid mCrossedWalls = brxSolidConst2.boolOper(pWallCacheData2.SolidWithCrossedWallCuts, BrxEnums.BrxBoolOperType.kBrxBoolIntersection);
-                    resultStatus = brxSolidConst.boolOperModifyingParameterSolid(mCrossedWalls, BrxEnums.BrxBoolOperType.kBrxBoolSubtraction);
+                    BrxSolid mCrossedWalls = brxSolidConst2.boolOper(pWallCacheData2.SolidWithCrossedWallCuts, BrxEnums.BrxBoolOperType.kBoolOperIntersect);
+                    resultStatus = brxSolidConst.boolOperModifyingParameterSolid(mCrossedWalls, BrxEnums.BrxBoolOperType.kBoolOperSubtract);
 
                     if (BrxSolid.isValid(mCrossedWalls))
                     {

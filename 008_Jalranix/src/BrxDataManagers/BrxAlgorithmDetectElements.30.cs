@@ -23,7 +23,7 @@ namespace Jalranix.BrxDataManagers
         /// <param name="roofSoffitList">Ids of the roof soffits</param>
         protected ResultStatus getRoofSoffitIntersectingElements(List<ElementId> roofSoffitList)
         {
-            var resultStatus = ResultStatus.kSucceeded;
+            var resultStatus = ResultStatus.kOk;
             var document = BrxContext.currentContext().document();
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getRoofSoffitIntersectingElements");
@@ -55,7 +55,7 @@ namespace Jalranix.BrxDataManagers
             // No candidate elements means nothing can intersect, so this counts as success rather
             // than an error.
             if (elementIds == null || elementIds.Count == 0)
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
 
             // The cache is disposed when the block ends, so element lookups by index are valid
             // only inside it.
@@ -206,7 +206,7 @@ namespace Jalranix.BrxDataManagers
                                         if (BrxSolidConst.isValid(hostSolidConst))
                                         {
                                             var solid2 = hostSolidConst.boolOper(cacheRoofSoffitData.Solid,
-                                                BrxBoolOperType.kBoolIntersection);
+                                                BrxBoolOperType.kBoolOperIntersect);
                                             if (solid2 != null)
                                             {
                                                 // only volume check not enough
@@ -351,13 +351,13 @@ namespace Jalranix.BrxDataManagers
             // Each missing input returns kInvalidArgument before layerSolids is cleared, so the
             // caller's list stays unchanged on that path.
             if (cacheRoofSoffitData == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (layerSolids == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             if (elementIntersectionData == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             // The caller's list is refilled from scratch. Its order follows layer, then part, then
             // part id.
@@ -371,7 +371,7 @@ namespace Jalranix.BrxDataManagers
                 // candidate within tolerance still pass the box test.
                 var pointEps = new XYZ(0.003, 0.003, 0.003);
                 if (pointEps == null)
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
 
                 for (; iterLayers < countLayers; ++iterLayers)
                 {
@@ -427,10 +427,10 @@ namespace Jalranix.BrxDataManagers
                                             if (box.intersect(solidConst.BoundingBox) == true)
                                             {
                                                 BrxSolid solid = solidConst.boolOper(brxComponentCachedataPart.Solid,
-                                                    BrxBoolOperType.kBoolIntersection);
+                                                    BrxBoolOperType.kBoolOperIntersect);
                                                 if (solid != null)
                                                 {
-                                                    if (BrxUtilDb.compare(brxComponentCachedataPart.Solid.Volume, solid.Volume) == CompareStatus.kSimilar)
+                                                    if (BrxUtilDb.compare(brxComponentCachedataPart.Solid.Volume, solid.Volume) == CompareStatus.kEquals)
                                                     {
                                                         partId = elementId;
                                                         // The first matching candidate wins, so a later
@@ -459,7 +459,7 @@ namespace Jalranix.BrxDataManagers
                     }
                 }
 
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
         }
     };

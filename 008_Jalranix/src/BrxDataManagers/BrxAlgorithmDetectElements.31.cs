@@ -22,11 +22,11 @@ namespace Jalranix.BrxDataManagers
             // A null list is rejected up front; an empty list passes through both loops and
             // returns kSucceeded.
             if (roofSoffitList == null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getRoofSoffitSubareaGeometry");
 
-            ResultStatus result = ResultStatus.kSucceeded;
+            ResultStatus result = ResultStatus.kOk;
 
             Document doc = Jalranix.BrxUtils.BrxContext.currentContext().document();
             BrxBuildingBookCalculationContextData brxBuildingBookCalculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
@@ -79,7 +79,7 @@ namespace Jalranix.BrxDataManagers
                                 if (brxCachePartData.Solid == null)
                                     continue;
 
-                                brxCacheFloorData.SolidFromModifiedParts.boolOper2(brxCachePartData.Solid, BrxBoolOperType.kUnion);
+                                brxCacheFloorData.SolidFromModifiedParts.boolOper2(brxCachePartData.Solid, BrxBoolOperType.kBoolOperUnite);
                             }
                         }
                     }
@@ -98,21 +98,21 @@ namespace Jalranix.BrxDataManagers
                     // removed volume, i.e. the sub-area bodies. Work happens on a copy so the
                     // cached solid stays unchanged.
                     BrxSolid brxSolidFloorClone = new BrxSolid(brxCacheFloorData.SolidWithoutSubtractions.getSolid());
-                    result = brxSolidFloorClone.boolOper2(brxSolidFloor, BrxBoolOperType.kCut);
+                    result = brxSolidFloorClone.boolOper2(brxSolidFloor, BrxBoolOperType.kBoolOperSubtract);
                     // A volume change below 0.0001 counts as nothing removed; the retry then cuts
                     // from the base configuration instead.
                     if (!BrxSolid.isValid(brxSolidFloorClone) || Math.Abs(brxSolidFloorClone.Volume - brxCacheFloorData.SolidWithoutSubtractions.Volume) < 0.0001)
                     {
                         brxSolidFloorClone = new BrxSolid(brxCacheFloorData.SolidBaseConfiguration.getSolid());
-                        result = brxSolidFloorClone.boolOper2(brxSolidFloor, BrxBoolOperType.kCut);
+                        result = brxSolidFloorClone.boolOper2(brxSolidFloor, BrxBoolOperType.kBoolOperSubtract);
                     }
 
-                    if (BrxSolid.isValid(brxSolidFloorClone) && ResultStatus.kSucceeded == result)
+                    if (BrxSolid.isValid(brxSolidFloorClone) && ResultStatus.kOk == result)
                     {
                         brxSolidFloorClone.splitInDistinctBodyArray(brxArrayBodies);
                         brxSolidFloorClone.Dispose();
                     }
-                    else if (ResultStatus.kSucceeded != result)
+                    else if (ResultStatus.kOk != result)
                     {
                         brxCacheFloorData.SolidWithoutSubtractions.setSolid(BrxSolid.copySolid(brxCacheFloorData.Solid));
                         foreach (BrxCacheLayerData brxCacheLayerData in brxCacheFloorData.Layers)
@@ -223,7 +223,7 @@ namespace Jalranix.BrxDataManagers
                                                 // The union of all bodies the insert touches becomes
                                                 // that insert's body. If a union fails, the bodies
                                                 // gathered so far are kept.
-                                                BrxSolid tempsolid2 = brxSolidOfAllSubareaParts.boolOper(solidOfComponent, BrxBoolOperType.kUnion);
+                                                BrxSolid tempsolid2 = brxSolidOfAllSubareaParts.boolOper(solidOfComponent, BrxBoolOperType.kBoolOperUnite);
                                                 if (BrxSolid.isValid(tempsolid2))
                                                 {
                                                     brxSolidOfAllSubareaParts.setSolid(tempsolid2.getSolid());
@@ -246,7 +246,7 @@ namespace Jalranix.BrxDataManagers
                                             if (!brxSolidOfAllSubareaParts.BoundingBox.intersect(brxSolidConstIntersectElement.BoundingBox))
                                                 continue;
 
-                                            result = brxSolidConstIntersectElement.boolOperModifyingParameterSolid(brxSolidOfAllSubareaParts, BrxBoolOperType.kCut);
+                                            result = brxSolidConstIntersectElement.boolOperModifyingParameterSolid(brxSolidOfAllSubareaParts, BrxBoolOperType.kBoolOperSubtract);
                                         }
 
                                         BrxCacheInsertData brxCacheInsertData = new BrxCacheInsertData();
@@ -255,7 +255,7 @@ namespace Jalranix.BrxDataManagers
 
                                         brxCacheFloorData.addInsertCacheData(brxCacheInsertData);
 
-                                        result = ResultStatus.kSucceeded;
+                                        result = ResultStatus.kOk;
                                     }
                                 }
                             }
@@ -375,10 +375,10 @@ namespace Jalranix.BrxDataManagers
                                         // First try the body built from modified parts or the
                                         // plain solid, then fall back to the base configuration if
                                         // the cut gives no valid solid.
-                                        BrxSolid tempsolid = solidHost.boolOper(brxSolidFloorOrigClone, BrxBoolOperType.kCut);
+                                        BrxSolid tempsolid = solidHost.boolOper(brxSolidFloorOrigClone, BrxBoolOperType.kBoolOperSubtract);
                                         if (!BrxSolid.isValid(tempsolid))
                                         {
-                                            tempsolid = solidHost.boolOper(brxCachingFloorData.SolidBaseConfiguration, BrxBoolOperType.kCut);
+                                            tempsolid = solidHost.boolOper(brxCachingFloorData.SolidBaseConfiguration, BrxBoolOperType.kBoolOperSubtract);
                                         }
 
                                         // Without a valid difference a non-special group has
@@ -419,7 +419,7 @@ namespace Jalranix.BrxDataManagers
                                                         k++;
                                                         continue;
                                                     }
-                                                    tempsolid.boolOper2(item1.HostBodiesWithoutAnElement[k], BrxBoolOperType.kCut);
+                                                    tempsolid.boolOper2(item1.HostBodiesWithoutAnElement[k], BrxBoolOperType.kBoolOperSubtract);
                                                     if (!BrxSolid.isValid(tempsolid))
                                                         break;
 
@@ -437,7 +437,7 @@ namespace Jalranix.BrxDataManagers
                                         // Restricting to the shared sub-area body keeps the result
                                         // inside the opening region recorded when the group was
                                         // formed.
-                                        result = tempsolid.boolOper2(item1.SharedSolid, BrxBoolOperType.kIntersect);
+                                        result = tempsolid.boolOper2(item1.SharedSolid, BrxBoolOperType.kBoolOperIntersect);
                                         if (!BrxSolid.isValid(tempsolid))
                                         {
                                             brxCachingFloorData.removeInsertCacheData(firstElementId);
@@ -552,7 +552,7 @@ namespace Jalranix.BrxDataManagers
                             // Example: a shared body S and inserts A and B give A = (A ∪ S) − B,
                             // so the common region goes to the insert being processed and is taken
                             // away from its partners.
-                            BrxSolid tempsolid = brxCacheInsertData1.Solid.boolOper(brxElementsInSameOpeningData.SharedSolid, BrxBoolOperType.kUnion);
+                            BrxSolid tempsolid = brxCacheInsertData1.Solid.boolOper(brxElementsInSameOpeningData.SharedSolid, BrxBoolOperType.kBoolOperUnite);
 
                             foreach (Autodesk.Revit.DB.ElementId otherElementId in brxElementsInSameOpeningData.SharingElements)
                             {
@@ -565,7 +565,7 @@ namespace Jalranix.BrxDataManagers
                                 if (brxCacheInsertData2 == null)
                                     continue;
 
-                                result = tempsolid.boolOper2(brxCacheInsertData2.Solid, BrxBoolOperType.kCut);
+                                result = tempsolid.boolOper2(brxCacheInsertData2.Solid, BrxBoolOperType.kBoolOperSubtract);
                             }
 
                             if (tempsolid != null)

@@ -27,7 +27,7 @@ namespace Jalranix.BrxDataManagers {
       var dbgLog = BrxLogManager.instance();
       dbgLog.WriteLine("BrxAlgorithmDetectElements::getRoofSoffitGeometryWithoutSubtractions");
 
-      var result = ResultStatus.kSucceeded;
+      var result = ResultStatus.kOk;
       var doc = BrxContext.currentContext().document();
       var calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
       var voidRoofSoffitIdList = new BrxElementIdArray();
@@ -103,7 +103,7 @@ namespace Jalranix.BrxDataManagers {
                       var cutSolid = floorWithJoin[c];
                       if (cutSolid == null)
                         continue;
-                      cutSolid = cutSolid.boolOper(partCacheData.Solid, BrxBoolOperType.kIntersection);
+                      cutSolid = cutSolid.boolOper(partCacheData.Solid, BrxBoolOperType.kBoolOperIntersect);
                       if (!BrxSolid.isValid(cutSolid))
                         continue;
                       // removeIdx < 0 accepts the first valid overlap even when its volume is not
@@ -134,7 +134,7 @@ namespace Jalranix.BrxDataManagers {
                     ++joinAsVoidCount;
                   }
                   else {
-                    var clonedSolid = partCacheData.SolidWithoutSubstraction.boolOper(solid, BrxBoolOperType.kUnion);
+                    var clonedSolid = partCacheData.SolidWithoutSubstraction.boolOper(solid, BrxBoolOperType.kBoolOperUnite);
                     if (BrxSolid.isValid(clonedSolid)) {
                       partCacheData.SolidWithoutSubstraction.setSolid(clonedSolid.getSolid());
                     }
@@ -152,7 +152,7 @@ namespace Jalranix.BrxDataManagers {
               // counted in the uncut layer volume.
               if (BrxSolid.isValid(partCacheData.SolidOfExcludedPart)
                 && BrxSolid.isValid(partCacheData.SolidWithoutSubstraction)) {
-                var cuttedSolid = partCacheData.SolidWithoutSubstraction.boolOper(partCacheData.SolidOfExcludedPart, BrxBoolOperType.kSubtraction);
+                var cuttedSolid = partCacheData.SolidWithoutSubstraction.boolOper(partCacheData.SolidOfExcludedPart, BrxBoolOperType.kBoolOperSubtract);
                 if (BrxSolid.isValid(cuttedSolid)) {
                   partCacheData.SolidWithoutSubstraction.setSolid(cuttedSolid.getSolid());
                 }
@@ -192,10 +192,10 @@ namespace Jalranix.BrxDataManagers {
                       continue;
                     }
                     else if (checkPartData.Solid != null) {
-                      actualPartData.SolidWithoutSubstraction = actualPartData.SolidWithoutSubstraction.boolOper(checkPartData.Solid, BrxBoolOperType.kSubtraction);
+                      actualPartData.SolidWithoutSubstraction = actualPartData.SolidWithoutSubstraction.boolOper(checkPartData.Solid, BrxBoolOperType.kBoolOperSubtract);
                     }
                     else if (checkPartData.SolidOfExcludedPart != null) {
-                      actualPartData.SolidWithoutSubstraction = actualPartData.SolidWithoutSubstraction.boolOper(checkPartData.SolidOfExcludedPart, BrxBoolOperType.kSubtraction);
+                      actualPartData.SolidWithoutSubstraction = actualPartData.SolidWithoutSubstraction.boolOper(checkPartData.SolidOfExcludedPart, BrxBoolOperType.kBoolOperSubtract);
                     }
                   }
                 }
@@ -207,7 +207,7 @@ namespace Jalranix.BrxDataManagers {
                 }
                 // Uniting with the part's own cut solid afterwards restores material that the
                 // subtractions above removed from the part itself.
-                actualPartData.SolidWithoutSubstraction = actualPartData.SolidWithoutSubstraction.boolOper(actualPartData.Solid, BrxBoolOperType.kUnion);
+                actualPartData.SolidWithoutSubstraction = actualPartData.SolidWithoutSubstraction.boolOper(actualPartData.Solid, BrxBoolOperType.kBoolOperUnite);
               }
             }
 
@@ -232,8 +232,8 @@ namespace Jalranix.BrxDataManagers {
                     // keep only the solid pieces attached to the solid
                     for (int count = 0, m = array.size(); count < m; ++count) {
                       var bodyList = array.getAt(count) as BrxSolid;
-                      if (!BrxSolid.isValid(partData.Solid.boolOper(bodyList, BrxBoolOperType.kIntersection))) {
-                        partData.SolidWithoutSubstraction = partData.SolidWithoutSubstraction.boolOper(bodyList, BrxBoolOperType.kSubtraction);
+                      if (!BrxSolid.isValid(partData.Solid.boolOper(bodyList, BrxBoolOperType.kBoolOperIntersect))) {
+                        partData.SolidWithoutSubstraction = partData.SolidWithoutSubstraction.boolOper(bodyList, BrxBoolOperType.kBoolOperSubtract);
                       }
                     }
                   }
@@ -262,7 +262,7 @@ namespace Jalranix.BrxDataManagers {
                     if (checkPartData == null
                       || checkPartData.SolidWithoutSubstraction == null)
                       continue;
-                    partData.SolidWithoutSubstraction = partData.SolidWithoutSubstraction.boolOper(checkPartData.SolidWithoutSubstraction, BrxBoolOperType.kSubtraction);
+                    partData.SolidWithoutSubstraction = partData.SolidWithoutSubstraction.boolOper(checkPartData.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperSubtract);
                   }
                 }
               }
@@ -314,15 +314,15 @@ namespace Jalranix.BrxDataManagers {
       Material voidMaterial = null;
       Material requestedMaterial = null;
       if (doc == null)
-        return ResultStatus.kFailedNullArgument;
+        return ResultStatus.kNullReference;
       if (roofSoffitList == null)
-        return ResultStatus.kFailedNullArgument;
+        return ResultStatus.kNullReference;
       else if (roofSoffitList.Count == 0)
-        return ResultStatus.kFailedNoMapping;
+        return ResultStatus.kNotFound;
 
       // If any element cannot take parts, nothing is created and the method still reports success.
       if (!Autodesk.Revit.DB.PartUtils.AreElementsValidForCreateParts(doc, roofSoffitList))
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
 
       dbgLog.WriteLine("create parts for " + roofSoffitList.Count + " roof soffit;");
       Autodesk.Revit.DB.PartUtils.CreateParts(doc, roofSoffitList);
@@ -378,16 +378,16 @@ namespace Jalranix.BrxDataManagers {
             if (roofSoffitData.IsInPlace) {
               if (roofSoffitData.Layers.Count == 1) {
                 storageLayerIndex = 0;
-                checkHasMaterial = ResultStatus.kSucceedFound;
+                checkHasMaterial = ResultStatus.kFound;
               }
               else {
-                checkHasMaterial = ResultStatus.kSucceedNotFound;
+                checkHasMaterial = ResultStatus.kNotFound;
               }
             }
             else {
               checkHasMaterial = roofSoffitData.findLayerByMaterial(requestedMaterial.Id, ref storageLayerIndex);
             }
-            if (checkHasMaterial != ResultStatus.kSucceedFound)
+            if (checkHasMaterial != ResultStatus.kFound)
               continue;
 
             layerCache = roofSoffitData.Layers[storageLayerIndex];
@@ -419,7 +419,7 @@ namespace Jalranix.BrxDataManagers {
                 else {
                   subsolid = BrxBodyManager.instance().getSolid(part);
                   if (BrxSolid.isValid(subsolid)) {
-                    var csolid = partCache.SolidWithoutSubstraction.boolOper(subsolid, BrxBoolOperType.kUnion);
+                    var csolid = partCache.SolidWithoutSubstraction.boolOper(subsolid, BrxBoolOperType.kBoolOperUnite);
                     if (BrxSolid.isValid(csolid)) {
                       partCache.SolidWithoutSubstraction = csolid;
                     }
@@ -470,7 +470,7 @@ namespace Jalranix.BrxDataManagers {
       }
 
       dbgLog.WriteLine("BrxAlgorithmDetectElements::getVoidRoofSoffitGeometry done");
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
   }
 }

@@ -29,7 +29,7 @@ namespace Jalranix.BrxDataManagers
 
             // A null list is rejected. An empty list goes through and returns success.
             if ((basicRoofIds == null))
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getRoofsWithExistingPartsGeometry");
 
@@ -78,7 +78,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 mergedPartIdArray.clear();
                                 ResultStatus mergedStatus = BrxUtil.getPartMergedSubPartIds(partIt, mergedPartIdArray);
-                                if (mergedStatus == ResultStatus.kSuccess && mergedPartIdArray.Size > 0)
+                                if (mergedStatus == ResultStatus.kOk && mergedPartIdArray.Size > 0)
                                     partIsMerged = true;
                             }
 
@@ -218,7 +218,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 if (partSolid != null)
                                 {
-                                    BrxSolid tmpSolid = partDataCache.SolidOfExcludedPart.boolOper(partSolid, BrxBoolOperType.kBoolUnion);
+                                    BrxSolid tmpSolid = partDataCache.SolidOfExcludedPart.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
                                     // A failed union leaves the solid that was stored before
                                     // unchanged.
                                     if (BrxSolid.isValid(tmpSolid))
@@ -280,7 +280,7 @@ namespace Jalranix.BrxDataManagers
                                         part.SolidOfExcludedPart = partSolid;
                                     else
                                     {
-                                        BrxSolid tmpSolid = part.SolidOfExcludedPart.boolOper(partSolid, BrxBoolOperType.kBoolUnion);
+                                        BrxSolid tmpSolid = part.SolidOfExcludedPart.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
                                         if (BrxSolid.isValid(tmpSolid))
                                             part.SolidOfExcludedPart.setSolid(tmpSolid.getSolid());
                                     }
@@ -300,7 +300,7 @@ namespace Jalranix.BrxDataManagers
             }
 
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus getRoofsIntersectingElements(BrxElementIdArray roofList)
@@ -320,7 +320,7 @@ namespace Jalranix.BrxDataManagers
 
             BrxBodyManager solidsManager = BrxBodyManager.instance();
             if (solidsManager is null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
 
             // These are the categories checked against each roof. Anything in other categories is
@@ -490,7 +490,7 @@ namespace Jalranix.BrxDataManagers
                             if (!BrxSolidConst.isValid(tmpSolid))
                                 continue;
 
-                            BrxSolid intersectionSolid = tmpSolid.boolOper(roofData.Solid, BrxBoolOperType.kBoolIntersection);
+                            BrxSolid intersectionSolid = tmpSolid.boolOper(roofData.Solid, BrxBoolOperType.kBoolOperIntersect);
 
                             if (intersectionSolid == null)
                                 continue;
@@ -595,7 +595,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
     }
 }

@@ -56,7 +56,7 @@ namespace Jalranix.BrxDataManagers
       // beams' IntersectingElements lists are left as they are.
       ICollection<ElementId> elementIds = collector.ToElementIds();
       if (elementIds == null || elementIds.Count == 0)
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
 
       // The cache is disposed in the finally block, so it is released even if the geometry calls
       // throw part way through.
@@ -128,7 +128,7 @@ namespace Jalranix.BrxDataManagers
                 structuralFramingData.Solid.bodyInterfere(securedStructuralConnectionDataSolid) == BrxBodyInterferenceType.kNoneType)
               continue;
 
-            BrxSolid securedStructuralConnectionDataIntersectingSolid = securedStructuralConnectionDataSolid.boolOper(structuralFramingData.Solid, BrxBoolOperType.kBoolIntersect);
+            BrxSolid securedStructuralConnectionDataIntersectingSolid = securedStructuralConnectionDataSolid.boolOper(structuralFramingData.Solid, BrxBoolOperType.kBoolOperIntersect);
             // Overlaps smaller than 1e-7 in volume count as touching, not intersecting. A null
             // result from the boolean intersection is not skipped, so the element is still
             // recorded.
@@ -145,7 +145,7 @@ namespace Jalranix.BrxDataManagers
       {
         structuralConnectionsCache.Dispose();
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Fills WallIds, StackedWallIds and CurtainWallIds from the selection filter. bGoodRange,
@@ -158,21 +158,21 @@ namespace Jalranix.BrxDataManagers
       ref bool bGoodSelection,
       ref bool bGoodLevels)
     {
-      ResultStatus eResultStatus = ResultStatus.kSuccess;
+      ResultStatus eResultStatus = ResultStatus.kOk;
       if (contextData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
       if (calculationTypeData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxSelectionFilterData selectionFilterData = calculationTypeData.SelectionFilter;
       if (selectionFilterData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxElementIdArray itemIds = contextData.WallIds;
       if (itemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       // All three output lists are cleared up front, so results from an earlier run never leak in,
       // even when no wall types are selected.
@@ -180,13 +180,13 @@ namespace Jalranix.BrxDataManagers
 
       BrxElementIdArray stackedWallItemIds = contextData.StackedWallIds;
       if (stackedWallItemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       stackedWallItemIds.clear();
 
       BrxElementIdArray curtainWallIds = contextData.CurtainWallIds;
       if (curtainWallIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       curtainWallIds.clear();
 
@@ -361,21 +361,21 @@ namespace Jalranix.BrxDataManagers
       ref bool bGoodSelection,
       ref bool bGoodLevels)
     {
-      ResultStatus eResultStatus = ResultStatus.kSuccess;
+      ResultStatus eResultStatus = ResultStatus.kOk;
       if (contextData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
       if (calculationTypeData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxSelectionFilterData selectionFilterData = calculationTypeData.SelectionFilter;
       if (selectionFilterData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxElementIdArray itemIds = contextData.CurtainMullionIds;
       if (itemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       itemIds.clear();
 
@@ -445,19 +445,19 @@ namespace Jalranix.BrxDataManagers
       ref bool bGoodLevels)
     {
       if (contextData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
       if (calculationTypeData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxSelectionFilterData selectionFilterData = calculationTypeData.SelectionFilter;
       if (selectionFilterData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxElementIdArray itemIds = contextData.WindowIds;
       if (itemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       itemIds.clear();
 
@@ -466,7 +466,7 @@ namespace Jalranix.BrxDataManagers
       View temporary3DView = null;
       ResultStatus eResultStatus = BrxViewsManager.instance().getTemporary3DView(out temporary3DView);
       if (temporary3DView == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       if (selectionFilterData.SelectedWindowFamiliesAndTypes != null &&
         selectionFilterData.SelectedWindowFamiliesAndTypes.Size > 0)
@@ -564,26 +564,26 @@ namespace Jalranix.BrxDataManagers
       ref bool bGoodLevels)
     {
       if (contextData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
       if (calculationTypeData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxSelectionFilterData selectionFilterData = calculationTypeData.SelectionFilter;
       if (selectionFilterData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxElementIdArray itemIds = contextData.DoorIds;
       if (itemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       itemIds.clear();
 
       View temporary3DView = null;
       ResultStatus eResultStatus = BrxViewsManager.instance().getTemporary3DView(out temporary3DView);
       if (temporary3DView == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       if (selectionFilterData.SelectedDoorFamiliesAndTypes != null &&
         selectionFilterData.SelectedDoorFamiliesAndTypes.Size > 0)
@@ -670,21 +670,21 @@ namespace Jalranix.BrxDataManagers
       ref bool bGoodSelection,
       ref bool bGoodLevels)
     {
-      ResultStatus eResultStatus = ResultStatus.kSuccess;
+      ResultStatus eResultStatus = ResultStatus.kOk;
       if (contextData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
       if (calculationTypeData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxSelectionFilterData selectionFilterData = calculationTypeData.SelectionFilter;
       if (selectionFilterData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxElementIdArray itemIds = contextData.OpeningIds;
       if (itemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       itemIds.clear();
 

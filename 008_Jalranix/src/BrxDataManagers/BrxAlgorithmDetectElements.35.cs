@@ -24,24 +24,24 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus detectCurtainSystems(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
         {
             if (contextData == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxBuildingBookCalculationTypeData calculationType = contextData.CurrentCalculationType;
             if (calculationType == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData selectionFilter = calculationType.SelectionFilter;
             if (selectionFilter == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxElementIdArray curtainSystemIds = contextData.CurtainSystemIds;
             if (curtainSystemIds == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             curtainSystemIds.clear();
 
             int ixType = -1;
-            ResultStatus rs = ResultStatus.eRsSucceeded;
+            ResultStatus rs = ResultStatus.kOk;
 
             if (selectionFilter.SelectedCurtainSystemFamiliesAndTypes != null && selectionFilter.SelectedCurtainSystemFamiliesAndTypes.Size > 0)
             {
@@ -134,24 +134,24 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus detectCurtainPanels(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
         {
             if (contextData == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxBuildingBookCalculationTypeData calculationType = contextData.CurrentCalculationType;
             if (calculationType == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData selectionFilter = calculationType.SelectionFilter;
             if (selectionFilter == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxElementIdArray curtainPanelIds = contextData.CurtainPanelIds;
             if (curtainPanelIds == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             curtainPanelIds.clear();
 
             int ixType = -1;
-            ResultStatus rs = ResultStatus.eRsSucceeded;
+            ResultStatus rs = ResultStatus.kOk;
 
             if (selectionFilter.SelectedCurtainPanelFamiliesAndTypes != null && selectionFilter.SelectedCurtainPanelFamiliesAndTypes.Size > 0)
             {
@@ -249,23 +249,23 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus detectMultiElementParts(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
         {
             if (contextData == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxBuildingBookCalculationTypeData calculationType = contextData.CurrentCalculationType;
             if (calculationType == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData selectionFilter = calculationType.SelectionFilter;
             if (selectionFilter == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxElementIdArray multiElementPartIds = contextData.MultiElementPartIds;
             if (multiElementPartIds == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             multiElementPartIds.clear();
 
-            ResultStatus rs = ResultStatus.eRsSucceeded;
+            ResultStatus rs = ResultStatus.kOk;
 
             // Parts are gathered only when the part category is enabled in the filter and the
             // calculation type considers existing parts. Otherwise the list stays empty and the
@@ -328,7 +328,7 @@ namespace Jalranix.BrxDataManagers
                         // The && binds tighter than ||, so a part is kept either when it has
                         // merged subparts, or when it is a merged part that is not excluded and
                         // has no associated parts. Every other part is removed in the else branch.
-                        if (rs == ResultStatus.eRsSucceeded && partSubPartIds.Size > 0 || ((part != null) && !part.Excluded && PartUtils.IsMergedPart(part) && !PartUtils.HasAssociatedParts(BrxContext.currentContext().document(), part.Id)))
+                        if (rs == ResultStatus.kOk && partSubPartIds.Size > 0 || ((part != null) && !part.Excluded && PartUtils.IsMergedPart(part) && !PartUtils.HasAssociatedParts(BrxContext.currentContext().document(), part.Id)))
                         {
                             // Omit merged part that has only one original element.
                             //
@@ -365,7 +365,7 @@ namespace Jalranix.BrxDataManagers
                         partSubPartIds.clear();
                         rs = BrxUtil.getPartMergedSubPartIds(partCurrent, partSubPartIds);
 
-                        if (rs == ResultStatus.eRsSucceeded && partSubPartIds.Size > 0)
+                        if (rs == ResultStatus.kOk && partSubPartIds.Size > 0)
                         {
                             // The inner scan also runs from the end, so removing at iy never moves
                             // an entry it has yet to visit. The entry at ix itself is skipped so a
@@ -406,24 +406,24 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus detectFloors(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
         {
             if (contextData == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxBuildingBookCalculationTypeData calculationType = contextData.CurrentCalculationType;
             if (calculationType == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData selectionFilter = calculationType.SelectionFilter;
             if (selectionFilter == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxElementIdArray floorIds = contextData.FloorIds;
             if (floorIds == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             floorIds.clear();
 
             int ixType = -1;
-            ResultStatus rs = ResultStatus.eRsSucceeded;
+            ResultStatus rs = ResultStatus.kOk;
 
             if (selectionFilter.SelectedFloorFamiliesAndTypes != null && selectionFilter.SelectedFloorFamiliesAndTypes.Size > 0)
             {
@@ -505,24 +505,24 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus detectFoundationSlabs(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
         {
             if (contextData == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxBuildingBookCalculationTypeData calculationType = contextData.CurrentCalculationType;
             if (calculationType == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData selectionFilter = calculationType.SelectionFilter;
             if (selectionFilter == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxElementIdArray foundationSlabIds = contextData.FoundationSlabIds;
             if (foundationSlabIds == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             foundationSlabIds.clear();
 
             int ixType = -1;
-            ResultStatus rs = ResultStatus.eRsSucceeded;
+            ResultStatus rs = ResultStatus.kOk;
 
             if (selectionFilter.SelectedFoundationSlabFamiliesAndTypes != null && selectionFilter.SelectedFoundationSlabFamiliesAndTypes.Size > 0)
             {
@@ -606,24 +606,24 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus detectStructuralFramings(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
         {
             if (contextData == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxBuildingBookCalculationTypeData calculationType = contextData.CurrentCalculationType;
             if (calculationType == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData selectionFilter = calculationType.SelectionFilter;
             if (selectionFilter == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxElementIdArray structuralFramingIds = contextData.StructuralFramingIds;
             if (structuralFramingIds == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             structuralFramingIds.clear();
 
             int ixType = -1;
-            ResultStatus rs = ResultStatus.eRsSucceeded;
+            ResultStatus rs = ResultStatus.kOk;
 
             if (selectionFilter.SelectedStructuralFramingFamiliesAndTypes != null && selectionFilter.SelectedStructuralFramingFamiliesAndTypes.Size > 0)
             {
@@ -707,15 +707,15 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus detectColumnElements(bool bDetectStructuralColumn, BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
         {
             if (contextData == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxBuildingBookCalculationTypeData calculationType = contextData.CurrentCalculationType;
             if (calculationType == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData selectionFilter = calculationType.SelectionFilter;
             if (selectionFilter == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxElementIdArray columnIds;
             BrxElementIdArray familiesAndTypes;
@@ -743,7 +743,7 @@ namespace Jalranix.BrxDataManagers
             // Checked only after the branch, because the target array depends on which column kind
             // is requested.
             if (columnIds == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             columnIds.clear();
 
@@ -824,7 +824,7 @@ namespace Jalranix.BrxDataManagers
                 completeProgressBar2();
             }
 
-            return ResultStatus.eRsSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -834,19 +834,19 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus detectTrusses(BrxBuildingBookCalculationContextData contextData, ref bool bGoodRange, ref bool bGoodSelection, ref bool bGoodLevels)
         {
             if (contextData == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxBuildingBookCalculationTypeData calculationType = contextData.CurrentCalculationType;
             if (calculationType == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData selectionFilter = calculationType.SelectionFilter;
             if (selectionFilter == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             BrxElementIdArray trussIds = contextData.TrussIds;
             if (trussIds == null)
-                return ResultStatus.eRsFailed;
+                return ResultStatus.kFail;
 
             trussIds.clear();
 
@@ -917,7 +917,7 @@ namespace Jalranix.BrxDataManagers
             if(trussIds.Size > 0)
                 bGoodSelection = true;
 
-            return ResultStatus.eRsSucceeded;
+            return ResultStatus.kOk;
         }
     }
 }

@@ -25,20 +25,20 @@ namespace Jalranix.BrxDataManagers
             int selFamTypePos = 0;
 
             if (contextData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             var calcType = contextData.CurrentCalculationType;
 
             if (calcType == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData filter = calcType.SelectionFilter;
             if (filter == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             BrxElementIdArray beamSystemIds = contextData.BeamSystemIds;
             if (beamSystemIds == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
             // Cleared first so that nothing from an earlier calculation type survives, even when
             // no beam system types are selected.
             beamSystemIds.clear();
@@ -123,7 +123,7 @@ namespace Jalranix.BrxDataManagers
                 bGoodSelection = true;
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -152,7 +152,7 @@ namespace Jalranix.BrxDataManagers
                 // Without selected stair types nothing is collected, and the method returns before
                 // the progress bar is reset.
                 if (stairEleIds.Size == 0)
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
 
                 resetProgressBar2(stairEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectStairElements));
 
@@ -206,7 +206,7 @@ namespace Jalranix.BrxDataManagers
                 contextData.StairIds.add(foundElements);
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -232,7 +232,7 @@ namespace Jalranix.BrxDataManagers
                 }
 
                 if (eleIds.Size == 0)
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
 
                 resetProgressBar2(eleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectRampElements));
 
@@ -280,7 +280,7 @@ namespace Jalranix.BrxDataManagers
                 contextData.RampIds.add(foundElements);
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -328,7 +328,7 @@ namespace Jalranix.BrxDataManagers
                 }
 
                 if (railingEleIds.Size == 0)
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
 
                 resetProgressBar2(railingEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectRailingElements));
 
@@ -376,7 +376,7 @@ namespace Jalranix.BrxDataManagers
                 contextData.RailingIds.add(foundElements);
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -386,80 +386,80 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus detectGraphicallySelection(BrxBuildingBookCalculationContextData contextData, ref bool bGoodGraphSel)
         {
             if (contextData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             var calcType = contextData.CurrentCalculationType;
             if (calcType == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData filter = calcType.SelectionFilter;
             if (filter == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             {
                 BrxElementIdArray tmpWallIds = contextData.WallIds;
                 if (tmpWallIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpWallIds.clear();
 
                 BrxElementIdArray tmpStackedWallIds = contextData.StackedWallIds;
                 if (tmpStackedWallIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpStackedWallIds.clear();
 
                 BrxElementIdArray tmpCurtainWallIds = contextData.CurtainWallIds;
                 if (tmpCurtainWallIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpCurtainWallIds.clear();
 
                 BrxElementIdArray tmpCurtainSystemIds = contextData.CurtainSystemIds;
                 if (tmpCurtainSystemIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpCurtainSystemIds.clear();
 
                 BrxElementIdArray tmpCurtainMullionIds = contextData.CurtainMullionIds;
                 if (tmpCurtainMullionIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpCurtainMullionIds.clear();
 
                 BrxElementIdArray tmpCurtainPanelIds = contextData.CurtainPanelIds;
                 if (tmpCurtainPanelIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpCurtainPanelIds.clear();
 
                 BrxElementIdArray tmpMultiElementPartIds = contextData.MultiElementPartIds;
                 if (tmpMultiElementPartIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpMultiElementPartIds.clear();
 
                 BrxElementIdArray tmpWindowIds = contextData.WindowIds;
                 if (tmpWindowIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpWindowIds.clear();
 
                 BrxElementIdArray tmpDoorIds = contextData.DoorIds;
                 if (tmpDoorIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpDoorIds.clear();
 
                 BrxElementIdArray tmpOpeningIds = contextData.OpeningIds;
                 if (tmpOpeningIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpOpeningIds.clear();
 
                 BrxElementIdArray tmpFloorIds = contextData.FloorIds;
                 if (tmpFloorIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpFloorIds.clear();
 
                 BrxElementIdArray tmpFoundationSlabIds = contextData.FoundationSlabIds;
                 if (tmpFoundationSlabIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpFoundationSlabIds.clear();
 
                 BrxElementIdArray tmpIsolatedFoundationIds = contextData.IsolatedFoundationIds;
                 if (tmpIsolatedFoundationIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpIsolatedFoundationIds.clear();
 
                 BrxElementIdArray tmpBeamSystemIds = contextData.BeamSystemIds;
@@ -467,48 +467,48 @@ namespace Jalranix.BrxDataManagers
 
                 BrxElementIdArray tmpTrussIds = contextData.TrussIds;
                 if (tmpTrussIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpTrussIds.clear();
 
                 BrxElementIdArray tmpStructuralFramingIds = contextData.StructuralFramingIds;
                 if (tmpStructuralFramingIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpStructuralFramingIds.clear();
 
                 BrxElementIdArray tmpColumnIds = contextData.ColumnIds;
                 if (tmpColumnIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpColumnIds.clear();
 
                 BrxElementIdArray tmpStructuralColumnIds = contextData.StructuralColumnIds;
                 if (tmpStructuralColumnIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpStructuralColumnIds.clear();
 
                 BrxElementIdArray tmpRoofIds = contextData.BasicCeilingIds;
                 if (tmpRoofIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpRoofIds.clear();
 
                 BrxElementIdArray tmpCompoundCeilingIds = contextData.CompoundCeilingIds;
                 if (tmpCompoundCeilingIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpCompoundCeilingIds.clear();
 
 
                 BrxElementIdArray tmpBasicRoofIds = contextData.BasicRoofIds;
                 if (tmpBasicRoofIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpBasicRoofIds.clear();
 
                 BrxElementIdArray tmpGlazingIds = contextData.GlazingRoofIds;
                 if (tmpGlazingIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpGlazingIds.clear();
 
                 BrxElementIdArray tmpRoofSoffitIds = contextData.RoofSoffitIds;
                 if (tmpRoofSoffitIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpRoofSoffitIds.clear();
 
                 BrxElementIdArray tmpStairs = contextData.StairIds;
@@ -524,7 +524,7 @@ namespace Jalranix.BrxDataManagers
 
                 if (size == 0)
                 {
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
                 }
 
                 resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectGraphicallySelectionElements));
@@ -726,7 +726,7 @@ namespace Jalranix.BrxDataManagers
 
             completeProgressBar2();
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -742,7 +742,7 @@ namespace Jalranix.BrxDataManagers
             List<ElementId> createdElementList = new List<ElementId>();
 
             if (contextData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             var curtainWallPanelIds = contextData.CurtainPanelIds;
             var windowIds = contextData.WindowIds;
@@ -750,16 +750,16 @@ namespace Jalranix.BrxDataManagers
             var openingIds = contextData.OpeningIds;
 
             if (curtainWallPanelIds == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (windowIds == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (doorIds == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (openingIds == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             makeStep();
 

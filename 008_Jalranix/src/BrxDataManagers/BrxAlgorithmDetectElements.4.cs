@@ -19,7 +19,7 @@ namespace Jalranix.BrxDataManagers
         /// <returns></returns>
         protected ResultStatus getWallsGeometryWithoutSubtractions(List<ElementId> wallList)
         {
-            ResultStatus lRes = ResultStatus.Succeeded;
+            ResultStatus lRes = ResultStatus.kOk;
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getWallsGeometryWithoutSubtractions");
 
@@ -135,7 +135,7 @@ namespace Jalranix.BrxDataManagers
                                             {
                                                 BrxSolid lSplittedLayerSolid = lSplittedSolids[lSplittedLayerIDX];
                                                 if (lSplittedLayerSolid == null) { continue; }
-                                                BrxSolid lIntersectSolid = lSplittedLayerSolid.boolOper(lPartCachedData.Solid, BrxBoolOperType.kIntersect);
+                                                BrxSolid lIntersectSolid = lSplittedLayerSolid.boolOper(lPartCachedData.Solid, BrxBoolOperType.kBoolOperIntersect);
                                                 if (BrxSolid.isValid(lIntersectSolid))
                                                 {
                                                     if (lGeometryMatchingIndex < 0 || lGeometryMatchingSurface < lIntersectSolid.Volume)
@@ -170,7 +170,7 @@ namespace Jalranix.BrxDataManagers
                                             else
                                             {
                                                 // several geometries found for this part
-                                                BrxSolid lFinalSolid = lPartCachedData.SolidWithoutSubstraction.boolOper(lSolid, BrxBoolOperType.kUnion);
+                                                BrxSolid lFinalSolid = lPartCachedData.SolidWithoutSubstraction.boolOper(lSolid, BrxBoolOperType.kBoolOperUnite);
                                                 // If the union fails, the solid already assigned is
                                                 // kept as it is.
                                                 if (BrxSolid.isValid(lFinalSolid))
@@ -192,7 +192,7 @@ namespace Jalranix.BrxDataManagers
                                         // The result replaces the solid only when it is valid.
                                         // Degenerate input therefore leaves the unsubtracted solid
                                         // in place rather than an empty one.
-                                        BrxSolid lFinalSolid = lPartCachedData.SolidWithoutSubstraction.boolOper(lPartCachedData.SolidOfExcludedPart, BrxBoolOperType.kSubtract);
+                                        BrxSolid lFinalSolid = lPartCachedData.SolidWithoutSubstraction.boolOper(lPartCachedData.SolidOfExcludedPart, BrxBoolOperType.kBoolOperSubtract);
                                         //this is to follow the exact V7 algorithm, if some completely weird data would have come we would have lost everything - so we keep input solid, not the valid check.
                                         if (BrxSolid.isValid(lFinalSolid))
                                             lPartCachedData.SolidWithoutSubstraction.setSolid(lFinalSolid.getSolid());
@@ -241,12 +241,12 @@ namespace Jalranix.BrxDataManagers
                                                                     // Here the other layer's cut solid is subtracted.
                                                                     // When that layer has no cut solid, its
                                                                     // excluded-element solid is subtracted instead.
-                                                                    lPart.SolidWithoutSubstraction = lPart.SolidWithoutSubstraction.boolOper(lOtherLayerPart.Solid, BrxBoolOperType.kSubtract);
+                                                                    lPart.SolidWithoutSubstraction = lPart.SolidWithoutSubstraction.boolOper(lOtherLayerPart.Solid, BrxBoolOperType.kBoolOperSubtract);
                                                                 }
                                                                 else if (lOtherLayerPart.SolidOfExcludedPart != null)
                                                                 {
                                                                     //special case of 'excluded elements' eg. rebars
-                                                                    lPart.SolidWithoutSubstraction = lPart.SolidWithoutSubstraction.boolOper(lOtherLayerPart.SolidOfExcludedPart, BrxBoolOperType.kSubtract);
+                                                                    lPart.SolidWithoutSubstraction = lPart.SolidWithoutSubstraction.boolOper(lOtherLayerPart.SolidOfExcludedPart, BrxBoolOperType.kBoolOperSubtract);
                                                                 }
                                                             }
                                                         }
@@ -262,7 +262,7 @@ namespace Jalranix.BrxDataManagers
                                                 // part's own cut geometry. Adding the part's own
                                                 // solid back afterwards restores any volume removed
                                                 // that way.
-                                                lPart.SolidWithoutSubstraction = lPart.SolidWithoutSubstraction.boolOper(lPart.Solid, BrxBoolOperType.kUnion);
+                                                lPart.SolidWithoutSubstraction = lPart.SolidWithoutSubstraction.boolOper(lPart.Solid, BrxBoolOperType.kBoolOperUnite);
                                             }
                                         }
                                     }
@@ -296,13 +296,13 @@ namespace Jalranix.BrxDataManagers
                                                 {
                                                     BrxSolid lSplittedBrxRes = lSplittedRes.getAt(i) as BrxSolid;
                                                     //
-                                                    BrxSolid lIntersectSolid = lPart.Solid.boolOper(lSplittedBrxRes, BrxBoolOperType.kIntersect);
+                                                    BrxSolid lIntersectSolid = lPart.Solid.boolOper(lSplittedBrxRes, BrxBoolOperType.kBoolOperIntersect);
                                                     var lRes2 = BrxSolid.isValid(lIntersectSolid);
                                                     if (lRes2 == false)
                                                     {
                                                         // This fragment does not intersect the part's real
                                                         // geometry. It is removed from the result.
-                                                        lPart.SolidWithoutSubstraction = lPart.SolidWithoutSubstraction.boolOper(lSplittedBrxRes, BrxBoolOperType.kSubtract);
+                                                        lPart.SolidWithoutSubstraction = lPart.SolidWithoutSubstraction.boolOper(lSplittedBrxRes, BrxBoolOperType.kBoolOperSubtract);
                                                     }
                                                 }
                                             }
@@ -340,7 +340,7 @@ namespace Jalranix.BrxDataManagers
                                                             // Here the later layer's unsubtracted solid is
                                                             // subtracted, not its cut solid. This means the
                                                             // whole overlap goes to one side.
-                                                            lPart.SolidWithoutSubstraction = lPart.SolidWithoutSubstraction.boolOper(lSourcePart.SolidWithoutSubstraction, BrxBoolOperType.kSubtract);
+                                                            lPart.SolidWithoutSubstraction = lPart.SolidWithoutSubstraction.boolOper(lSourcePart.SolidWithoutSubstraction, BrxBoolOperType.kBoolOperSubtract);
                                                         }
                                                     }
 
@@ -390,29 +390,29 @@ namespace Jalranix.BrxDataManagers
         /// <returns></returns>
         protected ResultStatus getVoidWallsGeometry(List<ElementId> wallList)
         {
-            ResultStatus lRes = ResultStatus.Succeeded;
+            ResultStatus lRes = ResultStatus.kOk;
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getVoidWallsGeometry");
 
             Document lDocument = BrxContext.currentContext().document();
             if (lDocument == null)
-            { return ResultStatus.Fatal; }
+            { return ResultStatus.kError; }
 
             if (wallList == null)
             {
-                return ResultStatus.Fatal;
+                return ResultStatus.kError;
             }
 
             if (wallList.Count == 0)
             {
                 // An empty list returns Cancelled, not Succeeded. The caller's result reflects
                 // this.
-                return ResultStatus.Cancelled;
+                return ResultStatus.kTransactionAborted;
             }
 
             // create parts for the walls
             if (!PartUtils.AreElementsValidForCreateParts(lDocument, wallList))
-            { return ResultStatus.Succeeded; }
+            { return ResultStatus.kOk; }
 
             BrxLogManager.instance().WriteLine("create parts for " + wallList.Count + " walls;");
 
@@ -491,11 +491,11 @@ namespace Jalranix.BrxDataManagers
                                 if (lwallData.Layers.Count == 1)
                                 {
                                     lLayerIndex = 0;
-                                    lResult = ResultStatus.Found;
+                                    lResult = ResultStatus.kFound;
                                 }
                                 else
                                 {
-                                    lResult = ResultStatus.NotFound;
+                                    lResult = ResultStatus.kNotFound;
                                 }
                             }
                             else
@@ -504,7 +504,7 @@ namespace Jalranix.BrxDataManagers
                                 // counted.
                                 lResult = lwallData.findLayerByMaterial(lMaterial.Id, ref lLayerIndex);
                             }
-                            if (lResult != ResultStatus.Found)
+                            if (lResult != ResultStatus.kFound)
                             {
                                 continue;
                             }
@@ -548,7 +548,7 @@ namespace Jalranix.BrxDataManagers
                                         //
                                         if (BrxSolid.isValid(lSolid2))
                                         {
-                                            BrxSolid lUnion = lBrxCachePartData.SolidWithoutSubstraction.boolOper(lSolid2, BrxBoolOperType.kUnion);
+                                            BrxSolid lUnion = lBrxCachePartData.SolidWithoutSubstraction.boolOper(lSolid2, BrxBoolOperType.kBoolOperUnite);
                                             if (BrxSolid.isValid(lUnion))
                                                 lBrxCachePartData.SolidWithoutSubstraction = lUnion;
                                         }

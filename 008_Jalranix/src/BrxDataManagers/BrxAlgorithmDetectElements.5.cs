@@ -41,10 +41,10 @@ namespace Jalranix.BrxDataManagers
 		List<DB.ElementId> list = null;
 		if(wallList == null)
 		{
-			return ResultStatus.kIOError;
+			return ResultStatus.kError;
 		}
 		BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getWallsSubareaGeometry");
-		resultStatus = ResultStatus.kNoError;
+		resultStatus = ResultStatus.kOk;
 		document = BrxContext.currentContext().document();
 		BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
 		BrxCacheManager brxCacheManager = BrxCacheManager.instance();
@@ -70,12 +70,12 @@ namespace Jalranix.BrxDataManagers
 						BrxArray brxArray2 = new BrxArray(false, false, 0);
 						// The wall without subtractions minus the wall as built leaves exactly the
 						// material the inserts cut away, i.e. the opening bodies.
-						BrxSolid brxSolid4 = elementCacheData.SolidWithoutSubtractions.boolOper(elementCacheData.SolidBaseConfiguration, BrxBoolOperType.kSubtraction);
+						BrxSolid brxSolid4 = elementCacheData.SolidWithoutSubtractions.boolOper(elementCacheData.SolidBaseConfiguration, BrxBoolOperType.kBoolOperSubtract);
 						// Equal volumes mean the subtraction removed nothing, so the wall carries
 						// no visible opening geometry. Bodies are then produced by removing
 						// fillings one at a time instead. Curtain walls are excluded from that
 						// path.
-						if(brxSolid4 != null && BrxUtilDb.compare(elementCacheData.SolidWithoutSubtractions.Volume, brxSolid4.Volume) == CompareStatus.kEqual && !BrxUtil.isElementCurtainWall(byId))
+						if(brxSolid4 != null && BrxUtilDb.compare(elementCacheData.SolidWithoutSubtractions.Volume, brxSolid4.Volume) == CompareStatus.kEquals && !BrxUtil.isElementCurtainWall(byId))
 						{
 							this.getWallOpeningBodies_RemoveAllFillingsButOneAtATime(byId, brxSolid4);
 						}
@@ -83,7 +83,7 @@ namespace Jalranix.BrxDataManagers
 						// failed subtraction keeps the previous body rather than dropping it.
 						foreach(BrxCacheCuttingWallData brxCacheCuttingWallData in elementCacheData.IntersectingWalls)
 						{
-							BrxSolid brxSolid5 = brxSolid4.boolOper(brxCacheCuttingWallData.Solid, BrxBoolOperType.kSubtraction);
+							BrxSolid brxSolid5 = brxSolid4.boolOper(brxCacheCuttingWallData.Solid, BrxBoolOperType.kBoolOperSubtract);
 							if(BrxSolid.isValid(brxSolid5))
 							{
 								brxSolid4.setSolid(brxSolid5.getSolid());
@@ -207,7 +207,7 @@ namespace Jalranix.BrxDataManagers
 														{
 															// Several pieces of one insert are unioned into one
 															// body; a failed union leaves the body as it was.
-															brxSolid3 = brxSolid6.boolOper(brxSolid2, BrxBoolOperType.kUnion);
+															brxSolid3 = brxSolid6.boolOper(brxSolid2, BrxBoolOperType.kBoolOperUnite);
 															if(BrxSolid.isValid(brxSolid3))
 															{
 																brxSolid6.setSolid(brxSolid3.getSolid());
@@ -230,7 +230,7 @@ namespace Jalranix.BrxDataManagers
 															// boolean for elements that cannot touch it.
 															if (BrxSolidConst.isValid(solidConst) && brxSolid6.BoundingBox.intersect(solidConst.BoundingBox))
 															{
-																solidConst.boolOperModifyingParameterSolid(brxSolid6, BrxBoolOperType.kSubtraction);
+																solidConst.boolOperModifyingParameterSolid(brxSolid6, BrxBoolOperType.kBoolOperSubtract);
 															}
 														}
 													}
@@ -239,7 +239,7 @@ namespace Jalranix.BrxDataManagers
 													ccwd.ElementId.setElement(key);
 													ccwd.setSolid(brxSolid6);
 													elementCacheData.addInsertCacheData(ccwd);
-													resultStatus = ResultStatus.kNoError;
+													resultStatus = ResultStatus.kOk;
 												}
 											}
 										}
@@ -384,10 +384,10 @@ namespace Jalranix.BrxDataManagers
 																// deleted sharer occupied. If subtracting the full
 																// solid fails, the base configuration is subtracted
 																// instead.
-																brxSolid = brxSolid8.boolOper(brxCacheWallData3.Solid, BrxBoolOperType.kSubtraction);
+																brxSolid = brxSolid8.boolOper(brxCacheWallData3.Solid, BrxBoolOperType.kBoolOperSubtract);
 																if(!BrxSolid.isValid(brxSolid))
 																{
-																	brxSolid = brxSolid8.boolOper(brxCacheWallData3.SolidBaseConfiguration, BrxBoolOperType.kSubtraction);
+																	brxSolid = brxSolid8.boolOper(brxCacheWallData3.SolidBaseConfiguration, BrxBoolOperType.kBoolOperSubtract);
 																}
 																dictionary.Add(element2.Id, brxSolid.clone());
 															}
@@ -412,7 +412,7 @@ namespace Jalranix.BrxDataManagers
 																	{
 																		if(BrxSolid.isValid(brxElementsInSameOpeningData.HostBodiesWithoutAnElement[m]))
 																		{
-																			brxSolid.boolOper2(brxElementsInSameOpeningData.HostBodiesWithoutAnElement[m], BrxBoolOperType.kSubtraction);
+																			brxSolid.boolOper2(brxElementsInSameOpeningData.HostBodiesWithoutAnElement[m], BrxBoolOperType.kBoolOperSubtract);
 																			if(!BrxSolid.isValid(brxSolid))
 																			{
 																				break;
@@ -429,7 +429,7 @@ namespace Jalranix.BrxDataManagers
 																	// The result is clipped to the shared piece so only
 																	// this opening's volume is kept. An empty result
 																	// drops the insert body entirely.
-																	resultStatus = brxSolid.boolOper2(brxElementsInSameOpeningData.SharedSolid, BrxBoolOperType.kIntersection);
+																	resultStatus = brxSolid.boolOper2(brxElementsInSameOpeningData.SharedSolid, BrxBoolOperType.kBoolOperIntersect);
 																	if(!BrxSolid.isValid(brxSolid))
 																	{
 																		brxCacheWallData3.removeInsertCacheData(elementId5);
@@ -538,7 +538,7 @@ namespace Jalranix.BrxDataManagers
 													// bodies of the other sharers are subtracted. For
 													// example, a 2 m³ shared piece minus a 0.5 m³ door
 													// body leaves 1.5 m³.
-													brxSolid11 = insertCacheData.Solid.boolOper(brxElementsInSameOpeningData4.SharedSolid, BrxBoolOperType.kUnion);
+													brxSolid11 = insertCacheData.Solid.boolOper(brxElementsInSameOpeningData4.SharedSolid, BrxBoolOperType.kBoolOperUnite);
 													foreach(DB.ElementId elementId10 in brxElementsInSameOpeningData4.SharingElements)
 													{
 														if(integerValue != elementId10.IntegerValue)
@@ -556,7 +556,7 @@ namespace Jalranix.BrxDataManagers
 																	brxSolid11 = null;
 																	break;
 																}
-																resultStatus = brxSolid11.boolOper2(brxCacheInsertData.Solid, BrxBoolOperType.kSubtraction);
+																resultStatus = brxSolid11.boolOper2(brxCacheInsertData.Solid, BrxBoolOperType.kBoolOperSubtract);
 															}
 														}
 													}

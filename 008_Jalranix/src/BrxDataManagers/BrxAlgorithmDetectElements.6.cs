@@ -27,26 +27,26 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         protected ResultStatus getWallOpeningBodies_RemoveAllFillingsButOneAtATime(Element wall , BrxSolid openingsSubtractionBody )
         {
-            if (wall == null) return ResultStatus.BRX_RET_INVALID_ARGS;
-            if (openingsSubtractionBody == null) return ResultStatus.BRX_RET_INVALID_ARGS;
+            if (wall == null) return ResultStatus.kInvalidInput;
+            if (openingsSubtractionBody == null) return ResultStatus.kInvalidInput;
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getWallOpeningBodies_RemoveAllFillingsButOneAtATime");
             
             Document document = BrxContext.currentContext().document();
-            if (document == null) return ResultStatus.BRX_RET_INVALID_ARGS;
+            if (document == null) return ResultStatus.kInvalidInput;
             
             BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
-            if (calculationContextData == null) return ResultStatus.BRX_RET_INVALID_ARGS;
+            if (calculationContextData == null) return ResultStatus.kInvalidInput;
 
             BrxCacheManager cacheManager = BrxCacheManager.instance();
-            if (cacheManager == null) return ResultStatus.BRX_RET_INVALID_ARGS;
+            if (cacheManager == null) return ResultStatus.kInvalidInput;
 
             BrxCacheWallData cacheWallData = calculationContextData.getElementCacheData(wall.Id, ECacheDataType.kElement) as BrxCacheWallData;
 
-            if (cacheWallData == null) return ResultStatus.BRX_RET_INVALID_ARGS;
+            if (cacheWallData == null) return ResultStatus.kInvalidInput;
             
             // A wall already computed keeps its cached data and the output body is left untouched.
-            if (cacheWallData.Computed) return ResultStatus.BRX_RET_OK;
+            if (cacheWallData.Computed) return ResultStatus.kOk;
 
             BrxLogManager.instance().WriteLine("get wall opening bodies" );
 
@@ -54,7 +54,7 @@ namespace Jalranix.BrxDataManagers
 
             cacheManager.getElementReferences(wall , ref referencesList );
 
-            if (referencesList == null) return ResultStatus.BRX_RET_INVALID_ARGS;  
+            if (referencesList == null) return ResultStatus.kInvalidInput;  
             
             for ( int t = 0, ts = referencesList.Count; t < ts; t++ )
             {       
@@ -107,7 +107,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 // Subtracting the stored base solid from the wall's current solid
                                 // leaves only the opening cut by the one filling still present.
-                                openingsSubtractionBody.op_Assign(brxSolid.boolOper(cacheWallData.SolidBaseConfiguration, BrxBoolOperType.BOt_SUBTRACTION));
+                                openingsSubtractionBody.op_Assign(brxSolid.boolOper(cacheWallData.SolidBaseConfiguration, BrxBoolOperType.kBoolOperSubtract));
 
                                 // If the subtraction leaves the volume unchanged, this filling cut
                                 // nothing, so the body is cleared and the next filling is tried.
@@ -137,7 +137,7 @@ namespace Jalranix.BrxDataManagers
                 if ( BrxSolid.isValid(openingsSubtractionBody)) break;
             }
 
-            return ResultStatus.BRX_RET_OK;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -151,7 +151,7 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         protected ResultStatus getEndsJoiningWalls(List<ElementId> wallList)
         {
-            if (wallList == null) return ResultStatus.BRX_RET_INVALID_ARGS;
+            if (wallList == null) return ResultStatus.kInvalidInput;
             
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getEndsJoiningWalls" );
 
@@ -247,7 +247,7 @@ namespace Jalranix.BrxDataManagers
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getEndsJoiningWalls end");
 
-            return ResultStatus.BRX_RET_OK;
+            return ResultStatus.kOk;
         }
 
         #endregion

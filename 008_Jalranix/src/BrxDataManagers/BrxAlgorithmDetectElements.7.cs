@@ -29,7 +29,7 @@ namespace Jalranix.BrxDataManagers
 
       BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getWallsWrappingGeometry");
 
-      ResultStatus resultStatu = ResultStatus.kSucceeded;
+      ResultStatus resultStatu = ResultStatus.kOk;
       UV uV = null;
       Document doc = BrxContext.currentContext().document();
       BrxBuildingBookCalculationContextData brxBuildingBookCalculationContextDatum = BrxBuildingBookManager.instance().CalculationContextData;
@@ -705,7 +705,7 @@ namespace Jalranix.BrxDataManagers
                     depSolid.extrude(curveArray4, normalize * num10, 0, false, false);
                     if (BrxSolid.isValid(depSolid))
                     {
-                      item4.mSolid = item4.mSolid.boolOper(depSolid, BrxBoolOperType.kDifference);
+                      item4.mSolid = item4.mSolid.boolOper(depSolid, BrxBoolOperType.kBoolOperSubtract);
                     }
 
                     depSolid.reset();
@@ -714,7 +714,7 @@ namespace Jalranix.BrxDataManagers
                     depSolid.extrude(curveArray4, normalize * num11, 0, false, false);
                     if (BrxSolid.isValid(depSolid))
                     {
-                      item4.mHalfCutSolid = item4.mHalfCutSolid.boolOper(depSolid, BrxBoolOperType.kDifference);
+                      item4.mHalfCutSolid = item4.mHalfCutSolid.boolOper(depSolid, BrxBoolOperType.kBoolOperSubtract);
                     }
 
                     IntersectionResult intersectionResult3 = geometryCurve.Project(xYZ12);
@@ -743,7 +743,7 @@ namespace Jalranix.BrxDataManagers
               brxCacheLayerDatum1.WallWrapDataArray.Add(brxCacheLayerWrapDatum2);
               // The status is that of intersecting the half solid with the wall solid, and the
               // next step overwrites it.
-              resultStatu = item4.mHalfSolid.boolOper2(elementCacheData.Solid, BrxBoolOperType.kIntersect);
+              resultStatu = item4.mHalfSolid.boolOper2(elementCacheData.Solid, BrxBoolOperType.kBoolOperIntersect);
             }
           }
 

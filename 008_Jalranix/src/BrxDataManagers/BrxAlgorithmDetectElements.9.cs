@@ -374,15 +374,15 @@ namespace Jalranix.BrxDataManagers
     {
         if (cacheWallData == null)
         {
-            return ResultStatus.eGeneralFailure;
+            return ResultStatus.kError;
         }
         if (cacheWallData.Element == null)
         {
-            return ResultStatus.eGeneralFailure;
+            return ResultStatus.kError;
         }
         if (pWrapper == null)
         {
-            return ResultStatus.eGeneralFailure;
+            return ResultStatus.kError;
         }
         Autodesk.Revit.DB.Document document = BrxContext.currentContext().document();
         _ = BrxBuildingBookManager.instance().CalculationContextData;
@@ -391,12 +391,12 @@ namespace Jalranix.BrxDataManagers
         Autodesk.Revit.DB.WallType wallType = document.GetElement(cacheWallData.Element.GetTypeId()) as Autodesk.Revit.DB.WallType;
         if (wallType == null)
         {
-            return ResultStatus.eGeneralFailure;
+            return ResultStatus.kError;
         }
         Autodesk.Revit.DB.CompoundStructure compoundStructure = wallType.GetCompoundStructure();
         if (compoundStructure == null)
         {
-            return ResultStatus.eGeneralFailure;
+            return ResultStatus.kError;
         }
         List<Jalranix.BrxUtils.BrxIntArray> arrComp = new List<Jalranix.BrxUtils.BrxIntArray>();
         Module1.getOverlappedLayers(compoundStructure, arrComp);
@@ -433,7 +433,7 @@ namespace Jalranix.BrxDataManagers
             }
             // Intersecting with the wall solid removes everything of the wrap that lies outside
             // the wall.
-            Jalranix.BrxGeometry.BrxSolid brxSolid = brxCacheLayerWrapData2.mSolid.boolOper(cacheWallData.Solid, BrxBoolOperType.eIntersection);
+            Jalranix.BrxGeometry.BrxSolid brxSolid = brxCacheLayerWrapData2.mSolid.boolOper(cacheWallData.Solid, BrxBoolOperType.kBoolOperIntersect);
             brxCacheLayerWrapData2.mSolid = brxSolid;
             // With bCheckResults, one invalid intersection marks the whole wall invalid, resets
             // its solid and stops. It still returns eSuccess, so callers must check IsValid rather
@@ -442,7 +442,7 @@ namespace Jalranix.BrxDataManagers
             {
                 cacheWallData.IsValid = false;
                 cacheWallData.Solid.reset();
-                return ResultStatus.eSuccess;
+                return ResultStatus.kOk;
             }
         }
         count = pWrapper.LayerWrapData.Count;
@@ -480,10 +480,10 @@ namespace Jalranix.BrxDataManagers
                             }
                             // The wrap is removed from each part's pre-subtraction solid, and then
                             // from the layer's own one at 416.
-                            current.SolidWithoutSubstraction = current.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData3.mSolid, BrxBoolOperType.eSubtraction);
+                            current.SolidWithoutSubstraction = current.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData3.mSolid, BrxBoolOperType.kBoolOperSubtract);
                         }
                     }
-                    brxCacheLayerData2.SolidWithoutSubstraction = brxCacheLayerData2.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData3.mSolid, BrxBoolOperType.eSubtraction);
+                    brxCacheLayerData2.SolidWithoutSubstraction = brxCacheLayerData2.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData3.mSolid, BrxBoolOperType.kBoolOperSubtract);
                 }
             }
         }
@@ -502,7 +502,7 @@ namespace Jalranix.BrxDataManagers
                         {
                             // Every non-null insert is united into the wrap solid, so the later
                             // steps carry the insert volumes with the wrap.
-                            brxCacheLayerWrapData4.mSolid = brxCacheLayerWrapData4.mSolid.boolOper(current2.Solid, BrxBoolOperType.eUnion);
+                            brxCacheLayerWrapData4.mSolid = brxCacheLayerWrapData4.mSolid.boolOper(current2.Solid, BrxBoolOperType.kBoolOperUnite);
                         }
                     }
                 }
@@ -546,19 +546,19 @@ namespace Jalranix.BrxDataManagers
                         {
                             // The wrap is united into both the finished solid and the
                             // pre-subtraction solid of the layer and of each of its parts.
-                            brxCacheLayerData3.Solid = brxCacheLayerData3.Solid.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.eUnion);
-                            brxCacheLayerData3.SolidWithoutSubstraction = brxCacheLayerData3.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.eUnion);
+                            brxCacheLayerData3.Solid = brxCacheLayerData3.Solid.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.kBoolOperUnite);
+                            brxCacheLayerData3.SolidWithoutSubstraction = brxCacheLayerData3.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.kBoolOperUnite);
                             foreach (Jalranix.BrxData.BrxCachePartData current3 in brxCacheLayerData3.Parts)
                             {
                                 if (current3 != null)
                                 {
                                     if (current3.Solid != null)
                                     {
-                                        current3.Solid = current3.Solid.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.eUnion);
+                                        current3.Solid = current3.Solid.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.kBoolOperUnite);
                                     }
                                     if (current3.SolidWithoutSubstraction != null)
                                     {
-                                        current3.SolidWithoutSubstraction = current3.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.eUnion);
+                                        current3.SolidWithoutSubstraction = current3.SolidWithoutSubstraction.boolOper(brxCacheLayerWrapData5.mSolid, BrxBoolOperType.kBoolOperUnite);
                                     }
                                 }
                             }
@@ -578,18 +578,18 @@ namespace Jalranix.BrxDataManagers
                 {
                     // Last step: the wrap is taken out of its own layer's finished solid and its
                     // parts' solids, after it has been merged into the other layers.
-                    brxCacheLayerData4.Solid = brxCacheLayerData4.Solid.boolOper(brxCacheLayerWrapData7.mSolid, BrxBoolOperType.eSubtraction);
+                    brxCacheLayerData4.Solid = brxCacheLayerData4.Solid.boolOper(brxCacheLayerWrapData7.mSolid, BrxBoolOperType.kBoolOperSubtract);
                     foreach (Jalranix.BrxData.BrxCachePartData current4 in brxCacheLayerData4.Parts)
                     {
                         if (current4 != null && current4.Solid != null)
                         {
-                            current4.Solid = current4.Solid.boolOper(brxCacheLayerWrapData7.mSolid, BrxBoolOperType.eSubtraction);
+                            current4.Solid = current4.Solid.boolOper(brxCacheLayerWrapData7.mSolid, BrxBoolOperType.kBoolOperSubtract);
                         }
                     }
                 }
             }
         }
-        return ResultStatus.eSuccess;
+        return ResultStatus.kOk;
     }
 
   }

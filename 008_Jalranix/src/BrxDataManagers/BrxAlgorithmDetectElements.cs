@@ -57,7 +57,7 @@ namespace Jalranix.BrxDataManagers
                 if (cacheAlgorithmData != null)
                 {
                     cacheAlgorithmData.registerAlgorithm( 
-                                              AlgorithmType.kCollectData,
+                                              AlgorithmType.kBbiDetectElements,
                                               new BrxAlgorithmDetectElements());
                 }
             }
@@ -73,7 +73,7 @@ namespace Jalranix.BrxDataManagers
                     BrxBuildingBookManager.instance().CalculationContextData.CurrentCalculationType;
                 if (buildingBookCalculationTypeData == null)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
                 if (buildingBookCalculationTypeData.ConsiderExistingParts == bConsiderExitingParts)
                 {
@@ -172,7 +172,7 @@ namespace Jalranix.BrxDataManagers
                 {
                     BrxFullGeometryManager.instance().init();
                 }
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
         }
 
@@ -185,7 +185,7 @@ namespace Jalranix.BrxDataManagers
             {
                 BrxFullGeometryManager.instance().done();
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus runAlgorithmStandard()
@@ -194,21 +194,21 @@ namespace Jalranix.BrxDataManagers
             var contextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (contextData == null) // significant error
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
             
             if (calculationTypeData == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             BrxViewsManager.instance().getTemporary3DView(ref mView);
 
             if (mView == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             var nomaterialElem = BrxBuildingBookManager.instance().NoMaterialElement;
@@ -225,7 +225,7 @@ namespace Jalranix.BrxDataManagers
 
                 if (mView == null)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
             }
 
@@ -345,7 +345,7 @@ namespace Jalranix.BrxDataManagers
 
             if (calculationContextData == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             // The four flags start false here, and the result flags are discarded, so callers get
@@ -357,14 +357,14 @@ namespace Jalranix.BrxDataManagers
         {
             if (contextData == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
 
             if (calculationTypeData == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             BrxSelectionFilterData selectionFilter = 
@@ -372,7 +372,7 @@ namespace Jalranix.BrxDataManagers
 
             if (selectionFilter == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::detectElements");
@@ -433,7 +433,7 @@ namespace Jalranix.BrxDataManagers
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::detectElements done");
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         // for FloorStructuralDeckBug
@@ -448,18 +448,18 @@ namespace Jalranix.BrxDataManagers
 
             if (hostId == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             if (openingElem == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             var contextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (contextData == null) // significant error
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             var cacheFloorData = contextData.getElementCacheData(
@@ -470,7 +470,7 @@ namespace Jalranix.BrxDataManagers
             // success and leaves the opening untouched.
             if (cacheFloorData == null)
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
 
             bool structuralDeckIsExist = false;
@@ -498,7 +498,7 @@ namespace Jalranix.BrxDataManagers
                 var windowDoorCacheData = contextData.getWDOWindowDoorOpeningCacheData(openingElem);
                 if (windowDoorCacheData == null)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
 
                 // reset opening bodies without cuts
@@ -509,7 +509,7 @@ namespace Jalranix.BrxDataManagers
                 {
                     // subtract floor structural deck original geometry
                     var openinSolidSubtractedBody = openingSolid.boolOper(cacheFloorData.SolidWithoutSubtractions,
-                                                                BrxEnums.BrxBoolOperType.kBrxBoolIntersection);
+                                                                BrxEnums.BrxBoolOperType.kBoolOperIntersect);
                     if (openinSolidSubtractedBody == null)
                     {
                         continue;
@@ -518,7 +518,7 @@ namespace Jalranix.BrxDataManagers
                     // This keeps only the part of the opening outside the floor's uncut solid. The
                     // non-deck part slices are then added back onto this body.
                     var openinSolidRestoreBody = openingSolid.boolOper(openinSolidSubtractedBody,
-                                  BrxEnums.BrxBoolOperType.kBrxBoolSubtraction);
+                                  BrxEnums.BrxBoolOperType.kBoolOperSubtract);
 
                     if (openinSolidRestoreBody == null)
                     {
@@ -552,7 +552,7 @@ namespace Jalranix.BrxDataManagers
 
                             // restore
                             var partRestoreBody = openinSolidSubtractedBody.boolOper(cachePartData.SolidWithoutSubstraction,
-                                  BrxEnums.BrxBoolOperType.kBrxBoolIntersection);
+                                  BrxEnums.BrxBoolOperType.kBoolOperIntersect);
 
                             if (partRestoreBody == null)
                             {
@@ -563,7 +563,7 @@ namespace Jalranix.BrxDataManagers
                             // returns a new solid. The union therefore builds up across all parts
                             // and layers.
                             openinSolidRestoreBody.boolOper2(partRestoreBody,
-                                  BrxEnums.BrxBoolOperType.kBrxBoolUnion);
+                                  BrxEnums.BrxBoolOperType.kBoolOperUnite);
                         }
 
                     }
@@ -578,11 +578,11 @@ namespace Jalranix.BrxDataManagers
 
                 BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::subtractFloorStructuralDeckLayersGeometryFromOpeningSolids end");
 
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
             else
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
         }
 
@@ -599,18 +599,18 @@ namespace Jalranix.BrxDataManagers
 
             if (hostId == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             if (openingElem == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             var contextData = BrxBuildingBookManager.instance().CalculationContextData;
             if (contextData == null) // significant error
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             var cacheFloorData = contextData.getElementCacheData(
@@ -619,7 +619,7 @@ namespace Jalranix.BrxDataManagers
 
             if (cacheFloorData == null)
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
 
             bool structuralDeckIsExist = false;
@@ -645,7 +645,7 @@ namespace Jalranix.BrxDataManagers
                 var windowDoorCacheData = contextData.getWDOWindowDoorOpeningCacheData(openingElem);
                 if (windowDoorCacheData == null)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
 
                 // reset opening bodies without cuts
@@ -656,14 +656,14 @@ namespace Jalranix.BrxDataManagers
                 {
                     // subtract floor structural deck original geometry
                     var openinSolidSubtractedBody = openingSolid.boolOper(cacheFloorData.SolidWithoutSubtractions,
-                                                                BrxEnums.BrxBoolOperType.kBrxBoolIntersection);
+                                                                BrxEnums.BrxBoolOperType.kBoolOperIntersect);
                     if (openinSolidSubtractedBody == null)
                     {
                         continue;
                     }
 
                     var openinSolidRestoreBody = openingSolid.boolOper(openinSolidSubtractedBody,
-                                  BrxEnums.BrxBoolOperType.kBrxBoolSubtraction);
+                                  BrxEnums.BrxBoolOperType.kBoolOperSubtract);
 
                     if (openinSolidRestoreBody == null)
                     {
@@ -697,7 +697,7 @@ namespace Jalranix.BrxDataManagers
 
                             // restore
                             var partRestoreBody = openinSolidSubtractedBody.boolOper(cachePartData.SolidWithoutSubstraction,
-                                  BrxEnums.BrxBoolOperType.kBrxBoolIntersection);
+                                  BrxEnums.BrxBoolOperType.kBoolOperIntersect);
 
                             if (partRestoreBody == null)
                             {
@@ -706,7 +706,7 @@ namespace Jalranix.BrxDataManagers
 
                             // The union builds up in place on the restore body.
                             openinSolidRestoreBody.boolOper2(partRestoreBody,
-                                  BrxEnums.BrxBoolOperType.kBrxBoolUnion);
+                                  BrxEnums.BrxBoolOperType.kBoolOperUnite);
                         }
 
                     }
@@ -720,11 +720,11 @@ namespace Jalranix.BrxDataManagers
 
                 BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::subtractFloorStructuralDeckLayersGeometryFromOpeningSolids end");
 
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
             else
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
         }
     }

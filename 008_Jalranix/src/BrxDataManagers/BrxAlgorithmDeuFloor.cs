@@ -33,22 +33,22 @@ namespace Jalranix.BrxDataManagers
       // missing cache silently skips registration.
       BrxCacheAlgorithmData cache = BrxCacheManager.instance().getCacheAlgorithmData();
       if (cache != null)
-        cache.registerAlgorithm(AlgorithmType.RU_EFMG_AU_RENTAL, new BrxAlgorithmDeuFloor());
+        cache.registerAlgorithm(AlgorithmType.kBbiDeuFloor, new BrxAlgorithmDeuFloor());
     }
 
     public override ResultStatus init()
     {
-      return ResultStatus.eOk;
+      return ResultStatus.kOk;
     }
 
     public override ResultStatus run()
     {
-      return ResultStatus.eOk;
+      return ResultStatus.kOk;
     }
 
     public override ResultStatus end()
     {
-      return ResultStatus.eOk;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -58,9 +58,9 @@ namespace Jalranix.BrxDataManagers
     public override ResultStatus process(ProcessType processType, object data)
     {
       if (data == null)
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
 
-      ResultStatus returnResult = ResultStatus.eFailed;
+      ResultStatus returnResult = ResultStatus.kFail;
       // Both flags start true, so a subarea counts unless a threshold comparison proves it too
       // small.
       Boolean bIncAll = true, isVOB = true;
@@ -69,21 +69,21 @@ namespace Jalranix.BrxDataManagers
 
       BrxBuildingBookOptionsData options = BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData;
       if (options == null)
-        return ResultStatus.eInvalidInput;
+        return ResultStatus.kInvalidInput;
 
       // Rental branch returns right after writing the flag for the first matching data type, so
       // only one type is ever handled per call.
       if (processType == ProcessType.eGetRentalOat)
       {
         returnResult = options.QuantityData.getFieldValue((int)Fields.eBuildingBook_FieldIncRentalOat, ref bIncAll);
-        if (returnResult != ResultStatus.eOk)
+        if (returnResult != ResultStatus.kOk)
           return returnResult;
 
         BrxFloorLayerSubareaData pQData = data as BrxFloorLayerSubareaData;
         if (pQData != null)
         {
           returnResult = pQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
-          if (returnResult != ResultStatus.eOk)
+          if (returnResult != ResultStatus.kOk)
             return returnResult;
 
           // Shafts and options with inclusion switched off keep isVOB true and skip the threshold
@@ -91,7 +91,7 @@ namespace Jalranix.BrxDataManagers
           if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.eBuildingBook_FieldVOBThresholdRentable, ref dProportion);
-            if (returnResult == ResultStatus.eOk)
+            if (returnResult == ResultStatus.kOk)
             {
               // Only the first element of the subarea decides whether the threshold applies; with
               // no elements the check returns false and the subarea keeps counting.
@@ -106,11 +106,11 @@ namespace Jalranix.BrxDataManagers
                 // Rental floors compare gross area, while the usable branch below uses net area
                 // for the same type.
                 returnResult = pQData.getFieldValue((int)Fields.eQuantity_Area, ref dArea);
-                if (returnResult == ResultStatus.eOk)
+                if (returnResult == ResultStatus.kOk)
                 {
                   // Strictly greater counts: with a threshold of 1.0, an area of 1.0 is excluded
                   // and 1.01 is included.
-                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.eGreaterThan)
+                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
                     isVOB = true;
                   else
                     isVOB = false;
@@ -129,13 +129,13 @@ namespace Jalranix.BrxDataManagers
         if (pCQData != null)
         {
           returnResult = pCQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
-          if (returnResult != ResultStatus.eOk)
+          if (returnResult != ResultStatus.kOk)
             return returnResult;
 
           if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.eBuildingBook_FieldVOBThresholdRentable, ref dProportion);
-            if (returnResult == ResultStatus.eOk)
+            if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;
               if (pCQData.ElementIds.Count > 0)
@@ -146,9 +146,9 @@ namespace Jalranix.BrxDataManagers
               if (bCalcualteVOB == true)
               {
                 returnResult = pCQData.getFieldValue((int)Fields.eQuantity_Area, ref dArea);
-                if (returnResult == ResultStatus.eOk)
+                if (returnResult == ResultStatus.kOk)
                 {
-                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.eGreaterThan)
+                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
                     isVOB = true;
                   else
                     isVOB = false;
@@ -169,13 +169,13 @@ namespace Jalranix.BrxDataManagers
           // Basic ceilings carry their kind in the principal finish type field, which is then
           // compared against the shaft kind like the others.
           returnResult = pBCQData.getFieldValue((int)Fields.eQuantity_PrincipalFinishType, ref nKind);
-          if (returnResult != ResultStatus.eOk)
+          if (returnResult != ResultStatus.kOk)
             return returnResult;
 
           if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.eBuildingBook_FieldVOBThresholdRentable, ref dProportion);
-            if (returnResult == ResultStatus.eOk)
+            if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;
               if (pBCQData.ElementIds.Count > 0)
@@ -187,9 +187,9 @@ namespace Jalranix.BrxDataManagers
               {
                 // Basic ceilings use net area even for rental.
                 returnResult = pBCQData.getFieldValue((int)Fields.eQuantity_NetArea, ref dArea);
-                if (returnResult == ResultStatus.eOk)
+                if (returnResult == ResultStatus.kOk)
                 {
-                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.eGreaterThan)
+                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
                     isVOB = true;
                   else
                     isVOB = false;
@@ -208,13 +208,13 @@ namespace Jalranix.BrxDataManagers
         if (pFQData != null)
         {
           returnResult = pFQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
-          if (returnResult != ResultStatus.eOk)
+          if (returnResult != ResultStatus.kOk)
             return returnResult;
 
           if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.eBuildingBook_FieldVOBThresholdRentable, ref dProportion);
-            if (returnResult == ResultStatus.eOk)
+            if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;
               if (pFQData.ElementIds.Count > 0)
@@ -225,9 +225,9 @@ namespace Jalranix.BrxDataManagers
               if (bCalcualteVOB == true)
               {
                 returnResult = pFQData.getFieldValue((int)Fields.eQuantity_Area, ref dArea);
-                if (returnResult == ResultStatus.eOk)
+                if (returnResult == ResultStatus.kOk)
                 {
-                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.eGreaterThan)
+                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
                     isVOB = true;
                   else
                     isVOB = false;
@@ -250,21 +250,21 @@ namespace Jalranix.BrxDataManagers
       if (processType == ProcessType.eGetUsableOat)
       {
         returnResult = options.QuantityData.getFieldValue((int)Fields.eBuildingBook_FieldIncUsableOat, ref bIncAll);
-        if (returnResult != ResultStatus.eOk)
+        if (returnResult != ResultStatus.kOk)
           return returnResult;
 
         BrxFloorLayerSubareaData pQData = data as BrxFloorLayerSubareaData;
         if (pQData != null)
         {
           returnResult = pQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
-          if (returnResult != ResultStatus.eOk)
+          if (returnResult != ResultStatus.kOk)
             return returnResult;
 
           if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
           {
             // Usable area uses its own threshold and compares net area for every handled type.
             returnResult = options.QuantityData.getFieldValue((int)Fields.eBuildingBook_FieldVOBThresholdUsable, ref dProportion);
-            if (returnResult == ResultStatus.eOk)
+            if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;
               if (pQData.ElementIds.Count > 0)
@@ -275,9 +275,9 @@ namespace Jalranix.BrxDataManagers
               if (bCalcualteVOB == true)
               {
                 returnResult = pQData.getFieldValue((int)Fields.eQuantity_NetArea, ref dArea);
-                if (returnResult == ResultStatus.eOk)
+                if (returnResult == ResultStatus.kOk)
                 {
-                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.eGreaterThan)
+                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
                     isVOB = true;
                   else
                     isVOB = false;
@@ -295,13 +295,13 @@ namespace Jalranix.BrxDataManagers
         if (pCQData != null)
         {
           returnResult = pCQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
-          if (returnResult != ResultStatus.eOk)
+          if (returnResult != ResultStatus.kOk)
             return returnResult;
 
           if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.eBuildingBook_FieldVOBThresholdUsable, ref dProportion);
-            if (returnResult == ResultStatus.eOk)
+            if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;
               if (pCQData.ElementIds.Count > 0)
@@ -312,9 +312,9 @@ namespace Jalranix.BrxDataManagers
               if (bCalcualteVOB == true)
               {
                 returnResult = pCQData.getFieldValue((int)Fields.eQuantity_NetArea, ref dArea);
-                if (returnResult == ResultStatus.eOk)
+                if (returnResult == ResultStatus.kOk)
                 {
-                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.eGreaterThan)
+                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
                     isVOB = true;
                   else
                     isVOB = false;
@@ -332,13 +332,13 @@ namespace Jalranix.BrxDataManagers
         if (pFSQData != null)
         {
           returnResult = pFSQData.getFieldValue((int)Fields.eQuantity_Kind, ref nKind);
-          if (returnResult != ResultStatus.eOk)
+          if (returnResult != ResultStatus.kOk)
             return returnResult;
 
           if (bIncAll == true && nKind != (int)BrxBuildingBookElementByKind.eShaft)
           {
             returnResult = options.QuantityData.getFieldValue((int)Fields.eBuildingBook_FieldVOBThresholdUsable, ref dProportion);
-            if (returnResult == ResultStatus.eOk)
+            if (returnResult == ResultStatus.kOk)
             {
               Element pElem = null;
               if (pFSQData.ElementIds.Count > 0)
@@ -349,9 +349,9 @@ namespace Jalranix.BrxDataManagers
               if (bCalcualteVOB == true)
               {
                 returnResult = pFSQData.getFieldValue((int)Fields.eQuantity_NetArea, ref dArea);
-                if (returnResult == ResultStatus.eOk)
+                if (returnResult == ResultStatus.kOk)
                 {
-                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.eGreaterThan)
+                  if (BrxUtilDb.compare(dArea, dProportion) == CompareStatus.kBigger)
                     isVOB = true;
                   else
                     isVOB = false;

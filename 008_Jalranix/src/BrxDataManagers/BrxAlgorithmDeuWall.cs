@@ -49,7 +49,7 @@ namespace Jalranix.BrxDataManagers
         {
             if ((data) == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             ResultStatus resultStatus = ResultStatus.Default;
@@ -65,7 +65,7 @@ namespace Jalranix.BrxDataManagers
 
             if ((buildingBookOptionsData) == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             if ((processType) == ProcessType.fillBuildingBookWallLayerSubareaData)
@@ -73,7 +73,7 @@ namespace Jalranix.BrxDataManagers
                 // Options field 0 switches the threshold rule on for the building book. Field 1
                 // holds its threshold.
                 resultStatus = buildingBookOptionsData.QuantityData.getFieldValue(0, ref isOptionActive);
-                if ((resultStatus) != ResultStatus.Success)
+                if ((resultStatus) != ResultStatus.kOk)
                 {
                     return resultStatus;
                 }
@@ -81,20 +81,20 @@ namespace Jalranix.BrxDataManagers
                 wallLayerData = data as Jalranix.BrxData.BrxWallLayerSubareaData;
                 if ((object)wallLayerData == null)
                 {
-                    return ResultStatus.InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 // Field 12 of the layer is read before anything is written. A failed read returns
                 // early, and field 14 is then left unchanged.
                 resultStatus = ((BrxQuantityData)wallLayerData).getFieldValue(12, ref fieldValue);
-                if ((resultStatus) != ResultStatus.Success)
+                if ((resultStatus) != ResultStatus.kOk)
                 {
                     return resultStatus;
                 }
 
                 // A layer whose field 12 equals 3 skips the threshold test and stays active. A
                 // threshold that cannot be read does the same.
-                if (isOptionActive && (fieldValue) != 3 && (buildingBookOptionsData.QuantityData.getFieldValue(1, ref quantityValue)) == ResultStatus.Success)
+                if (isOptionActive && (fieldValue) != 3 && (buildingBookOptionsData.QuantityData.getFieldValue(1, ref quantityValue)) == ResultStatus.kOk)
                 {
                     Element wallLayerElement = null;
                     // Only the first element id is tested. With no ids the element stays null,
@@ -103,12 +103,12 @@ namespace Jalranix.BrxDataManagers
                     {
                         wallLayerElement = wallLayerData.ElementIds.getElementAt(0);
                     }
-                    if (canCalculateVOBForElement(wallLayerElement) && (((BrxQuantityData)wallLayerData).getFieldValue(6, ref calcVOB)) == ResultStatus.Success)
+                    if (canCalculateVOBForElement(wallLayerElement) && (((BrxQuantityData)wallLayerData).getFieldValue(6, ref calcVOB)) == ResultStatus.kOk)
                     {
                         // The comparison must be strictly greater, so a value equal to the
                         // threshold makes the layer inactive. For example, with a threshold of
                         // 2.5, a value of 2.5 gives false and 2.6 gives true.
-                        isActive = BrxUtilDb.compare(calcVOB, quantityValue) == CompareStatus.Greater;
+                        isActive = BrxUtilDb.compare(calcVOB, quantityValue) == CompareStatus.kBigger;
                     }
                 }
                 // The result of this write is the method's return value.
@@ -119,7 +119,7 @@ namespace Jalranix.BrxDataManagers
                 // This branch mirrors the building book branch with the guidebook fields: option
                 // 2, threshold 3, layer value 7, result 15.
                 resultStatus = buildingBookOptionsData.QuantityData.getFieldValue(2, ref isOptionActive);
-                if ((resultStatus) != ResultStatus.Success)
+                if ((resultStatus) != ResultStatus.kOk)
                 {
                     return resultStatus;
                 }
@@ -127,25 +127,25 @@ namespace Jalranix.BrxDataManagers
                 wallLayerData = data as Jalranix.BrxData.BrxWallLayerSubareaData;
                 if ((object)wallLayerData == null)
                 {
-                    return ResultStatus.InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 resultStatus = ((BrxQuantityData)wallLayerData).getFieldValue(12, ref fieldValue);
-                if ((resultStatus) != ResultStatus.Success)
+                if ((resultStatus) != ResultStatus.kOk)
                 {
                     return resultStatus;
                 }
 
-                if (isOptionActive && (fieldValue) != 3 && (buildingBookOptionsData.QuantityData.getFieldValue(3, ref quantityValue)) == ResultStatus.Success)
+                if (isOptionActive && (fieldValue) != 3 && (buildingBookOptionsData.QuantityData.getFieldValue(3, ref quantityValue)) == ResultStatus.kOk)
                 {
                     Element wallLayerElement = null;
                     if ((wallLayerData.ElementIds.Count) > 0)
                     {
                         wallLayerElement = wallLayerData.ElementIds.getElementAt(0);
                     }
-                    if (canCalculateVOBForElement(wallLayerElement) && (((BrxQuantityData)wallLayerData).getFieldValue(7, ref calcVOB)) == ResultStatus.Success)
+                    if (canCalculateVOBForElement(wallLayerElement) && (((BrxQuantityData)wallLayerData).getFieldValue(7, ref calcVOB)) == ResultStatus.kOk)
                     {
-                        isActive = BrxUtilDb.compare(calcVOB, quantityValue) == CompareStatus.Greater;
+                        isActive = BrxUtilDb.compare(calcVOB, quantityValue) == CompareStatus.kBigger;
                     }
                 }
                 resultStatus = ((BrxQuantityData)wallLayerData).setFieldValue(15, isActive);
@@ -209,24 +209,24 @@ namespace Jalranix.BrxDataManagers
                 BrxCacheAlgorithmData cacheData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if ((object)cacheData != null)
                 {
-                    cacheData.registerAlgorithm(AlgorithmType.wallDeuAlgo, (BrxAlgorithm)(new BrxAlgorithmDeuWall()));
+                    cacheData.registerAlgorithm(AlgorithmType.kBbiDeuWall, (BrxAlgorithm)(new BrxAlgorithmDeuWall()));
                 }
             }
         }
 
         public override ResultStatus init()
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus run()
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace Jalranix.BrxDataManagers
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData != null)
                 {
-                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.ExportSchedule, new BrxAlgorithmExportToSchedule());
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiScheduleExport, new BrxAlgorithmExportToSchedule());
                 }
             }
             else
@@ -43,25 +43,25 @@ namespace Jalranix.BrxDataManagers
         public override ResultStatus init()
         {
             mStepNumber = 1;
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus run()
         {
             BrxLogManager.instance().WriteLine("Suboperation: exportToSchedule");
-            ResultStatus ret = ResultStatus.Success;
+            ResultStatus ret = ResultStatus.kOk;
 
             BrxBuildingBookCalculationTypeData type = BrxBuildingBookManager.instance().CalculationContextData.CurrentCalculationType;
             if (type == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             // When export is disabled, the step succeeds without touching the model.
             if (!type.ExportToSchedule)
             {
-                return ResultStatus.Success;
+                return ResultStatus.kOk;
             }
-            using (BrxBuildingBookPersistencyContext context = new BrxBuildingBookPersistencyContext(PersistencyType.Schedule))
+            using (BrxBuildingBookPersistencyContext context = new BrxBuildingBookPersistencyContext(PersistencyType.kSchedule))
             {
                 //Clean previuos marks
                 BrxBbiQuantityIdManager.instance().checkIdsCache();
@@ -80,7 +80,7 @@ namespace Jalranix.BrxDataManagers
 
                     FamilyInstance fi = null;
 
-                    BrxResourceManager rsc = BrxResourceManagerProvider.getProjectResourceManager(Jalranix.BrxEnums.Modules.BuildingBook, BrxUtil.getCommonAssembly());
+                    BrxResourceManager rsc = BrxResourceManagerProvider.getProjectResourceManager(Jalranix.BrxEnums.Modules.kBrxBase_Project, BrxUtil.getCommonAssembly());
                     String addin = String.Empty;
 
                     Parameter param = null;
@@ -109,7 +109,7 @@ namespace Jalranix.BrxDataManagers
                                 continue;
                             }
                             ret = BrxUtil.getParameterByName(element, addin, ref param);
-                            if (ret == ResultStatus.Success && param != null && param.AsInteger() == (int)Jalranix.BrxEnums.Modules.Table)
+                            if (ret == ResultStatus.kOk && param != null && param.AsInteger() == (int)Jalranix.BrxEnums.Modules.kBrxBase)
                             {
                                 BrxUtil.deleteElement(fi.Id);
                             }
@@ -156,7 +156,7 @@ namespace Jalranix.BrxDataManagers
         public override ResultStatus end()
         {
             base.end();
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -175,7 +175,7 @@ namespace Jalranix.BrxDataManagers
             {
                 if (!typeData.UiUpdated)
                 {
-                    return ResultStatus.Success;
+                    return ResultStatus.kOk;
                 }
             }
 
@@ -183,10 +183,10 @@ namespace Jalranix.BrxDataManagers
             {
                 BrxBbiQuantityIdManager.instance().checkIdsCache();
                 BrxBbiQuantityIdManager.instance().deleteMaterialTags();
-                return ResultStatus.Success;
+                return ResultStatus.kOk;
             }
 
-            using (BrxBuildingBookPersistencyContext context = new BrxBuildingBookPersistencyContext(PersistencyType.Schedule))
+            using (BrxBuildingBookPersistencyContext context = new BrxBuildingBookPersistencyContext(PersistencyType.kSchedule))
             {
                 // Marks this write as an update of existing schedules.
                 context.UpdateSchedule = true;

@@ -45,14 +45,14 @@ namespace Jalranix.BrxDataManagers
             BrxCacheAlgorithmData cacheAlgorithmDatum = BrxCacheManager.instance().getCacheAlgorithmData();
             if (cacheAlgorithmDatum != null)
             {
-                cacheAlgorithmDatum.registerAlgorithm(AlgorithmType.kGenerateQuantityAlgorithm, new BrxAlgorithmGenerateQuantityIds());
+                cacheAlgorithmDatum.registerAlgorithm(AlgorithmType.kBbiQuantityIDs, new BrxAlgorithmGenerateQuantityIds());
             }
         }
 
         public override ResultStatus init()
         {
             this.mStepNumber = 1;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus run()
@@ -125,7 +125,7 @@ namespace Jalranix.BrxDataManagers
         public override ResultStatus end()
         {
             base.end();
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         [HandleProcessCorruptedStateExceptions]

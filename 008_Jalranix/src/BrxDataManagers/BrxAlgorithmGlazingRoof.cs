@@ -35,20 +35,20 @@ namespace Jalranix.BrxDataManagers
             BrxCacheAlgorithmData cacheAlgorithmDatum = BrxCacheManager.instance().getCacheAlgorithmData();
             if (cacheAlgorithmDatum != null)
             {
-                cacheAlgorithmDatum.registerAlgorithm(AlgorithmType.kGlazingRoofAlgorithm, new BrxAlgorithmGlazingRoof());
+                cacheAlgorithmDatum.registerAlgorithm(AlgorithmType.kBbiGlazingRoof, new BrxAlgorithmGlazingRoof());
             }
         }
         
         public override ResultStatus init()
         {
             this.mStepNumber = 1;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         
         public override ResultStatus end()
         {
             base.end();
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         
         /// <summary>
@@ -103,9 +103,9 @@ namespace Jalranix.BrxDataManagers
                 return false;
             }
             // An edge whose ends and midpoint share one height is level and counts as no gable.
-            if (BrxUtilDb.compare(curve.GetEndPoint(0).Z, curve.Evaluate(0.5, true).Z) == CompareStatus.CS_Equal)
+            if (BrxUtilDb.compare(curve.GetEndPoint(0).Z, curve.Evaluate(0.5, true).Z) == CompareStatus.kEquals)
             {
-                if (BrxUtilDb.compare(curve.GetEndPoint(1).Z, curve.Evaluate(0.5, true).Z) == CompareStatus.CS_Equal)
+                if (BrxUtilDb.compare(curve.GetEndPoint(1).Z, curve.Evaluate(0.5, true).Z) == CompareStatus.kEquals)
                 {
                     return false;
                 }

@@ -36,7 +36,7 @@ namespace Jalranix.BrxDataManagers
             BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
             if (cacheAlgorithmData != null)
             {
-                cacheAlgorithmData.registerAlgorithm(AlgorithmType.kIsolatedFoundationAlgorithm, new BrxAlgorithmIsolatedFoundation());
+                cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiIsolatedFoundation, new BrxAlgorithmIsolatedFoundation());
             }
         }
 
@@ -44,13 +44,13 @@ namespace Jalranix.BrxDataManagers
         {
             // Step numbering restarts at 1 for every run of this algorithm.
             mStepNumber = 1;
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
             base.end();
-            return (ResultStatus.eOk);
+            return (ResultStatus.kOk);
         }
 
         public override ResultStatus runAlgorithmStandard()
@@ -70,36 +70,36 @@ namespace Jalranix.BrxDataManagers
                 pOldBuildingData = calculationType2.BuildingData;
             }
 
-            if (BrxResourceManagerProvider.getResourceManager(Modules.BUILDING_BOOK) == null)
+            if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
             if (calculationContext == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
             BrxBuildingBookCalculationTypeData calculationType = calculationContext.CurrentCalculationType;
             if (calculationType == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
             BrxElementIdArray ids = calculationContext.IsolatedFoundationIds;
             if (ids == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
             int size = ids.Size;
             // An empty selection counts as success. It returns before the progress bar is reset
             // and before the stored results are updated.
             if (size <= 0)
             {
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeIsolatedFoundations));
             if (calculationType.SelectionFilter == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             ResultStatus resultStatus;
@@ -134,7 +134,7 @@ namespace Jalranix.BrxDataManagers
                                 // eCancel means the element produced no subcomponents, so it is
                                 // not added to the building data. eFailed results are still added.
                                 resultStatus = computeIsolatedFoundation(isolatedFoundationData, calculationType, foundationIndex);
-                                if (resultStatus != ResultStatus.eCancel)
+                                if (resultStatus != ResultStatus.kTransactionAborted)
                                 {
                                     pOldBuildingData.addQuantityData(EElementCategory.kIsolatedFoundations, isolatedFoundationData);
                                     foundationIndex++;
@@ -244,7 +244,7 @@ namespace Jalranix.BrxDataManagers
                 isolatedFoundationSubcomponentData.getFieldValue(1, ref nData);
                 nData++;
                 isolatedFoundationSubcomponentData.setFieldValue(1, nData);
-                return ResultStatus.eDuplicated;
+                return ResultStatus.kAlreadyInList;
             }
             // No entry matched, so the subcomponent is appended and the array's add result decides
             // whether the caller counts it.
@@ -261,7 +261,7 @@ namespace Jalranix.BrxDataManagers
             BrxLogManager.instance().WriteLine("BrxAlgorithmIsolatedFoundation::computeIsolatedFoundation");
             if (isolatedFoundationData == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             String elemNameBuffer = String.Empty;
@@ -274,7 +274,7 @@ namespace Jalranix.BrxDataManagers
             Element element = isolatedFoundationData.ElementId.getElement();
             if (element == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             // The name number is 1-based, so foundationIndex 0 is formatted as element 1.
@@ -304,9 +304,9 @@ namespace Jalranix.BrxDataManagers
             }
             else
             {
-                if (computeIsolatedFoundationFields(element, ref componentCount, isolatedFoundationData, ref materialId, ref dArea, ref dVolume, ref dThickness, ref dWidth, ref dLength) == ResultStatus.eCancel)
+                if (computeIsolatedFoundationFields(element, ref componentCount, isolatedFoundationData, ref materialId, ref dArea, ref dVolume, ref dThickness, ref dWidth, ref dLength) == ResultStatus.kTransactionAborted)
                 {
-                    return ResultStatus.eCancel;
+                    return ResultStatus.kTransactionAborted;
                 }
             }
 
@@ -347,7 +347,7 @@ namespace Jalranix.BrxDataManagers
 
             if (elemFamInstance == null)
             {
-                return ResultStatus.eFailed;
+                return ResultStatus.kFail;
             }
 
             BrxQuantityDataArray subcomponentArray = null;
@@ -442,7 +442,7 @@ namespace Jalranix.BrxDataManagers
                             }
                             // The part's solids are unioned into one body, which becomes the
                             // subcomponent geometry.
-                            brxSolid.boolOper2(new BrxSolid(solid), BrxBoolOperType.kUnion);
+                            brxSolid.boolOper2(new BrxSolid(solid), BrxBoolOperType.kBoolOperUnite);
                         }
                         BrxIsolatedFoundationSubcomponentData foundationSubcomponentData = BrxIsolatedFoundationSubcomponentData.createInstance();
                         if (bIsPart)
@@ -475,7 +475,7 @@ namespace Jalranix.BrxDataManagers
                         resultStatus = addSubcomponent(foundationSubcomponentData, subcomponentArray);
                         // Only a newly appended subcomponent raises the count. eDuplicated leaves
                         // it unchanged.
-                        if (resultStatus == ResultStatus.eOk)
+                        if (resultStatus == ResultStatus.kOk)
                         {
                             componentCount++;
                         }
@@ -495,7 +495,7 @@ namespace Jalranix.BrxDataManagers
             // is not stored.
             if (subcomponentArray.size() == 0)
             {
-                return ResultStatus.eCancel;
+                return ResultStatus.kTransactionAborted;
             }
 
             return resultStatus;

@@ -39,7 +39,7 @@ namespace Jalranix.BrxDataManagers
 				BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 				if (cacheAlgorithmData != null)
 				{
-					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kMultiElementParts, (BrxAlgorithm)new BrxAlgorithmMultiElementPart());
+					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiMultiElementParts, (BrxAlgorithm)new BrxAlgorithmMultiElementPart());
 				}
 			}
 			else
@@ -75,30 +75,30 @@ namespace Jalranix.BrxDataManagers
 		{
 			BrxLogManager.instance().WriteLine("BrxAlgorithmMultiElementPart::runAlgorithmStandard");
 			using BrxElementIdArray localElementIds = new BrxElementIdArray();
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBrxUi);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			if (resourceManager == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
-			BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kApp);
+			BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 			if (resourceManager2 == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			BrxBuildingBookCalculationContextData calculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
 			if (calculationContextData == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			BrxBuildingBookCalculationTypeData currentCalculationType = calculationContextData.CurrentCalculationType;
 			if (currentCalculationType == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			BrxElementIdArray multiElementPartIds = calculationContextData.MultiElementPartIds;
 			if (multiElementPartIds == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			int size = multiElementPartIds.Size;
 			if (size <= 0)
@@ -109,11 +109,11 @@ namespace Jalranix.BrxDataManagers
 			BrxBuildingBookCalculationTypeData currentCalculationType2 = BrxBuildingBookManager.instance().CalculationContextData.CurrentCalculationType;
 			if (currentCalculationType2 == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			if (currentCalculationType2.SelectionFilter == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			// The previous calculation's list is read before the loop so that the merge below
 			// compares old results against the newly added ones.

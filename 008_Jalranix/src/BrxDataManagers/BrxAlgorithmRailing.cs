@@ -24,7 +24,7 @@ namespace Jalranix.BrxDataManagers
 				BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 				if (cacheAlgorithmData != null)
 				{
-					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kRailings, (BrxAlgorithm)new BrxAlgorithmRailing());
+					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiRailings, (BrxAlgorithm)new BrxAlgorithmRailing());
 				}
 			}
 			else

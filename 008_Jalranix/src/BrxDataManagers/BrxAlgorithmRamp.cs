@@ -23,7 +23,7 @@ namespace Jalranix.BrxDataManagers
 				BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 				if (cacheAlgorithmData != null)
 				{
-					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kRamps, (BrxAlgorithm)new BrxAlgorithmRamp());
+					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiRamp, (BrxAlgorithm)new BrxAlgorithmRamp());
 				}
 			}
 			else

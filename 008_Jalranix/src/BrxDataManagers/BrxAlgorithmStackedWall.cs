@@ -61,7 +61,7 @@ namespace Jalranix.BrxDataManagers
 			if (brxCacheAlgorithmData != null)
 			{
 				// A null algorithm cache skips registration silently rather than failing.
-				brxCacheAlgorithmData.registerAlgorithm(AlgorithmType.kAlgorithmTypeStackedWall, new BrxAlgorithmStackedWall());
+				brxCacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiStackedWall, new BrxAlgorithmStackedWall());
 			}
 		}
 		//*****************************************************
@@ -72,7 +72,7 @@ namespace Jalranix.BrxDataManagers
 			// The step counter starts at 1 on every init, so a reused instance begins counting
 			// anew.
 			this.mStepNumber = 1; 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 		//*****************************************************
 		// End. 
@@ -80,7 +80,7 @@ namespace Jalranix.BrxDataManagers
 		public override ResultStatus end()
 		{
 			base.end();
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 		//*****************************************************
 		// Dispose. 

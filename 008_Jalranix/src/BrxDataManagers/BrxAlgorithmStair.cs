@@ -38,7 +38,7 @@ namespace Jalranix.BrxDataManagers
             Jalranix.BrxData.BrxCacheAlgorithmData cacheAlgorithmData = Jalranix.BrxUtils.BrxCacheManager.instance().getCacheAlgorithmData();
             if (cacheAlgorithmData != null)
             {
-                cacheAlgorithmData.registerAlgorithm(Jalranix.BrxEnums.AlgorithmType.kStair, new BrxAlgorithmStair());
+                cacheAlgorithmData.registerAlgorithm(Jalranix.BrxEnums.AlgorithmType.kBbiStair, new BrxAlgorithmStair());
             }
         }
 

@@ -65,7 +65,7 @@ namespace Jalranix.BrxDataManagers
         {
             base.onCommandStarted();
 
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -76,7 +76,7 @@ namespace Jalranix.BrxDataManagers
         public override Jalranix.BrxEnums.ResultStatus setStandardAndCustomManager(int value)
         {
             // Install specific standard manager according value
-            if ((int)BuildingBookStandard.kBbiInternational == value)
+            if ((int)BuildingBookStandard.kInternational == value)
             {
                 mStandardManager = Jalranix.BrxDataManagers.BrxBuildingBookManager.instance();
 
@@ -85,7 +85,7 @@ namespace Jalranix.BrxDataManagers
                 mCustomManager = null;
             }
 
-            else if ((int)BuildingBookStandard.kBbiGerman == value)
+            else if ((int)BuildingBookStandard.kDeu == value)
             {
                 mStandardManager = Jalranix.BrxDataManagers.BrxBuildingBookManager.instance();
 
@@ -109,10 +109,10 @@ namespace Jalranix.BrxDataManagers
         /// <returns></returns>
         public override string convertStandardToPrefixString(int value)
         {
-            if ((int)BuildingBookStandard.kBbiInternational == value)
+            if ((int)BuildingBookStandard.kInternational == value)
                 return "international";
 
-            if ((int)BuildingBookStandard.kBbiGerman == value)
+            if ((int)BuildingBookStandard.kDeu == value)
                 return "vob";
 
             // An unknown standard gives null, so callers must check for it.
@@ -126,10 +126,10 @@ namespace Jalranix.BrxDataManagers
         /// <returns></returns>
         public override string convertStandardToString(int value)
         {
-            if ((int)BuildingBookStandard.kBbiInternational == value)
+            if ((int)BuildingBookStandard.kInternational == value)
                 return BrxUiStringResources.getString(BrxUiStringResources.EStrings.kStandard_PropInternational);
 
-            if ((int)BuildingBookStandard.kBbiGerman == value)
+            if ((int)BuildingBookStandard.kDeu == value)
                 return BrxUiStringResources.getString(BrxUiStringResources.EStrings.kStandard_PropDeu);
 
             return null;
@@ -142,10 +142,10 @@ namespace Jalranix.BrxDataManagers
         /// <returns></returns>
         public override string convertStandardToDetailedString(int value)
         {
-            if ((int)BuildingBookStandard.kBbiInternational == value)
+            if ((int)BuildingBookStandard.kInternational == value)
                 return BrxUiStringResources.getString(BrxUiStringResources.EStrings.kStandard_PropInternationalDetailed);
 
-            if ((int)BuildingBookStandard.kBbiGerman == value)
+            if ((int)BuildingBookStandard.kDeu == value)
                 return BrxUiStringResources.getString(BrxUiStringResources.EStrings.kStandard_PropDeuDetailed);
 
             return null;
@@ -164,10 +164,10 @@ namespace Jalranix.BrxDataManagers
             // The match is against the localized display string, so a name saved under another UI
             // language will not be found.
             if (value == BrxUiStringResources.getString(BrxUiStringResources.EStrings.kStandard_PropInternational))
-                return (int)BuildingBookStandard.kBbiInternational;
+                return (int)BuildingBookStandard.kInternational;
 
             if (value == BrxUiStringResources.getString(BrxUiStringResources.EStrings.kStandard_PropDeu))
-                return (int)BuildingBookStandard.kBbiGerman;
+                return (int)BuildingBookStandard.kDeu;
 
             return -1;
         }
@@ -187,7 +187,7 @@ namespace Jalranix.BrxDataManagers
             // reset schedule params
             BrxBuildingBookScheduleParametersManager.instance().resetStandardByProject(standardNew);
 
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         public override Jalranix.BrxEnums.ResultStatus createOptionsData()
@@ -217,7 +217,7 @@ namespace Jalranix.BrxDataManagers
                 oldOptionsData.Dispose();
             }
 
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -252,7 +252,7 @@ namespace Jalranix.BrxDataManagers
         protected override Jalranix.BrxEnums.ResultStatus init()
         {
             // Always kNotApplicable, so standard and culture are not set here.
-            return Jalranix.BrxEnums.ResultStatus.kNotApplicable;
+            return Jalranix.BrxEnums.ResultStatus.kNotExecutable;
         }
 
         /// <summary>
@@ -261,7 +261,7 @@ namespace Jalranix.BrxDataManagers
         ///  <returns></returns>
         public override Jalranix.BrxEnums.ResultStatus importData(Jalranix.BrxEnums.Modules previousModuleVersion)
         {
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         public BrxBuildingBookOptionsData BuildingBookOptionsData

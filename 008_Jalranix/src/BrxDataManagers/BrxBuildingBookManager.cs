@@ -45,7 +45,7 @@ namespace Jalranix.BrxDataManagers
     {
       if (projectResourceHandlerArray == null)
       {
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
       }
       // Patterns and Types
       projectResourceHandlerArray.add(BrxBbiQuantityIdManager.instance().QuantityIdFamily);
@@ -65,7 +65,7 @@ namespace Jalranix.BrxDataManagers
 
       // Parameters
       BrxParameterDefinitionShared parameterDefinition = null;
-      BrxParameterDefinitionGroup pParameterDefinitionGroup = BrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.kBuildingBook);
+      BrxParameterDefinitionGroup pParameterDefinitionGroup = BrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.kBuildingBookSchedule);
       if (pParameterDefinitionGroup != null)
       {
         projectResourceHandlerArray.add(pParameterDefinitionGroup);
@@ -88,7 +88,7 @@ namespace Jalranix.BrxDataManagers
     {
       ResultStatus retValue = ResultStatus.kOk;
 
-      if (module == Modules.kBuildingBook)
+      if (module == Modules.kBuildingBookInternational)
       {
         BrxBbiQuantityIdManager.instance().QuantityIdFamily.purgeProjectResource();
 
@@ -126,19 +126,19 @@ namespace Jalranix.BrxDataManagers
 			</para>
 		</remarks>
 		<returns>
-		The ResultStatus.kOK if the Data was properly created.
+		The ResultStatus.kOk if the Data was properly created.
 		</returns> */
     public virtual ResultStatus createData(ref BrxIData data, DataType dataType)
     {
       BrxIData sourceData = BrxCacheManager.getObject(dataType) as BrxIData;
       if (sourceData == null)
       {
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
       }
       data = sourceData.createNew() as BrxIData; // create new object as source creation type
       if (data == null)
       {
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
       }
 
       if (dataType == DataType.kBuildingBookOptions)
@@ -146,7 +146,7 @@ namespace Jalranix.BrxDataManagers
         BrxBuildingBookOptionsData options = data as BrxBuildingBookOptionsData;
         if (options == null)
         {
-          return ResultStatus.kBadInput;
+          return ResultStatus.kInvalidInput;
         }
         options.createFields((int)(FieldIncludeCreationFlag.kClass1Settings | FieldIncludeCreationFlag.kClass2Settings | FieldIncludeCreationFlag.kValuesSettings));
       }
@@ -155,7 +155,7 @@ namespace Jalranix.BrxDataManagers
         BrxQuantityData qty = data as BrxQuantityData;
         if (qty == null)
         {
-          return ResultStatus.kBadInput;
+          return ResultStatus.kInvalidInput;
         }
         qty.createFields(((int)(FieldIncludeCreationFlag.kClass1Settings | FieldIncludeCreationFlag.kClass2Settings | FieldIncludeCreationFlag.kValuesSettings)));
         qty.FieldDefinitionGroupData = BrxFieldsManager.instance().getFieldDefinitionGroupByDataType(dataType);
@@ -176,7 +176,7 @@ namespace Jalranix.BrxDataManagers
       standardAlgorithm = null;
       BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
       if (cacheAlgorithmData == null) //Security Check
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
 
       BrxAlgorithm whAlgo = cacheAlgorithmData.getAlgorithm((AlgorithmType)algorithmType);
       if (whAlgo != null)
@@ -220,7 +220,7 @@ namespace Jalranix.BrxDataManagers
       if (importDataInstance != null)
         retValue = ResultStatus.kOk;
       else
-        retValue = ResultStatus.kBadInput;
+        retValue = ResultStatus.kInvalidInput;
 
       return (retValue);
     }
@@ -270,7 +270,7 @@ namespace Jalranix.BrxDataManagers
 			</para>
 		</remarks>
 		<returns>
-		The ResultStatus.kOK if the template files were properly retrieved.
+		The ResultStatus.kOk if the template files were properly retrieved.
 		</returns> */
     public ResultStatus getOutputTemplateFiles(BrxArray arr)
     {
@@ -278,12 +278,12 @@ namespace Jalranix.BrxDataManagers
       BrxArray templateFilesList = null;
 
       if (arr == null)
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
       arr.removeAll();
       string excelTemplatePath = BrxOutputManager.instance().getOutputFullPath();
 
       if (excelTemplatePath == null)
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
 
       templateFilesList = new BrxArray();
       ResultStatus status = BrxUiManagerBase.instanceBase().getExcelTemplates(excelTemplatePath, ref templateFilesList);
@@ -310,10 +310,10 @@ namespace Jalranix.BrxDataManagers
       // Keep track of the old calculation type data in the calculation context
       using (BrxBuildingBookCalculationTypeData oldTypeData = new BrxBuildingBookCalculationTypeData())
       {
-        BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook);
+        BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
         if (null == pResourceManager)
         {
-          return (ResultStatus.kBadInput);
+          return (ResultStatus.kInvalidInput);
         }
 
 
@@ -330,7 +330,7 @@ namespace Jalranix.BrxDataManagers
         BuildingBookStandard standard = (BuildingBookStandard)BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard;
         BrxLogManager.instance().WriteLine("<Standard: " + BrxBuildingBookInternationalizationManager.instance().convertStandardToString((int)standard));
 
-        if (standard == BuildingBookStandard.kUK)
+        if (standard == BuildingBookStandard.kInternational)
         {
           BrxBuildingBookOptionsData bbeData = BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData;
           retValue = bbeData.QuantityData.getFieldValue((int)WallOpeningFilter.IgnoreWallOpeningArea, ref bIgnoreWallOpeningArea);
@@ -435,10 +435,10 @@ namespace Jalranix.BrxDataManagers
 
         // Create the algorithm to use during the calculation
         BrxAlgorithmStandard standardAlgorithm = null;
-        retValue = createAlgorithm(ref standardAlgorithm, (int)AlgorithmType.kCalculation);
+        retValue = createAlgorithm(ref standardAlgorithm, (int)AlgorithmType.kBbiBuildingBookCalculation);
         if (standardAlgorithm == null)
         {
-          return ResultStatus.kBadInput;
+          return ResultStatus.kInvalidInput;
         }
 
         // Keep a copy of the calculation type for the next calculation
@@ -451,7 +451,7 @@ namespace Jalranix.BrxDataManagers
                pResourceManager.getString("TaskDialog_Progress_Calculation"), "", standardAlgorithm);
         if (progressDialog == null)
         {
-          return ResultStatus.kBadInput;
+          return ResultStatus.kInvalidInput;
         }
         // Launch the calculation
         progressDialog.ShowDialog(null);
@@ -502,22 +502,22 @@ namespace Jalranix.BrxDataManagers
         BrxBuildingBookCalculationContextData currentContext = instance().mCalculationContextData;
         if (currentContext == null)
         {
-          return ResultStatus.kBadInput;
+          return ResultStatus.kInvalidInput;
         }
         BrxBuildingBookCalculationTypeData currentCalculationType = currentContext.CurrentCalculationType;
         if (currentCalculationType == null)
         {
-          return ResultStatus.kBadInput;
+          return ResultStatus.kInvalidInput;
         }
         BrxElementIdToElementIdArrayMap elementHostIdToSubComponentIdsMap = currentContext.ElementHostIdToSubComponentIdsMap;
         if (elementHostIdToSubComponentIdsMap == null)
         {
-          return ResultStatus.kBadInput;
+          return ResultStatus.kInvalidInput;
         }
         buildingData = currentCalculationType.BuildingData;
         if (buildingData == null)
         {
-          return ResultStatus.kBadInput;
+          return ResultStatus.kInvalidInput;
         }
         Element hostElement = null;
         // Hosts whose quantity is missing or whose id list is empty are skipped; the returned
@@ -609,9 +609,9 @@ namespace Jalranix.BrxDataManagers
     public ResultStatus getAssociatedPartsForIsolate(ElementId elemId, BrxElementIdArray ids)
     {
       if (elemId == null)
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
       if (ids == null)
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
 
       if (PartUtils.HasAssociatedParts(BrxContext.currentContext().document(), elemId))
       {
@@ -655,9 +655,9 @@ namespace Jalranix.BrxDataManagers
     public ResultStatus getElementsForIsolate(BrxElementIdArray elements, BrxElementIdArray ids)
     {
       if (elements == null)
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
       if (ids == null)
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
 
       // Calculate element ids
       BrxBbiQuantityIdData qData = null;
@@ -693,14 +693,14 @@ namespace Jalranix.BrxDataManagers
     {
       if (elem == null)
       {
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
       }
 
       // Retrieve the element category name of the base component
       string strCategoryName = (useCategoryName == null) ? BrxUiCmnStringResources.instance().getElementNameByCategory(elem) : useCategoryName;
       if (strCategoryName == null)
       {
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
       }
       string strFamilyName = string.Empty;
       BrxUiUtil.getElementFamilyName(elem, ref strFamilyName);
@@ -812,20 +812,20 @@ namespace Jalranix.BrxDataManagers
     {
       if (elem == null)
       {
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
       }
       string strTypeName = string.Empty;
       // Retrieve the element category name of the base component
       string strCategoryName = BrxUiCmnStringResources.instance().getElementNameByCategory(elem);
       if (strCategoryName == null)
       {
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
       }
       string strFamilyName = string.Empty;
       ResultStatus familyRetValue = BrxUiUtil.getElementFamilyName(elem, ref strFamilyName);
       if (strFamilyName == null)
       {
-        return ResultStatus.kBadInput;
+        return ResultStatus.kInvalidInput;
       }
       Element elementType = null;
       if (elem.GetTypeId() != null)
@@ -1016,7 +1016,7 @@ namespace Jalranix.BrxDataManagers
           // The fallback name is used only when no resource manager is found; otherwise the
           // localized name from resources decides which material matches.
           string noMaterialStr = "Roombook Result";
-          BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook);
+          BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
           if (null != pResourceManager)
           {
             noMaterialStr = pResourceManager.getString("Str_Material_NotAvailable");

@@ -22,7 +22,7 @@ namespace Jalranix.BrxDataManagers
 			if (elemDataArr == null)
 				return ResultStatus.kInvalidInput;
 
-			ResultStatus status = ResultStatus.kSucceeded;
+			ResultStatus status = ResultStatus.kOk;
 			BrxOutputExtraData extraData;
 			int arrIndex = 0;
 			string dataQuantityName = null;
@@ -40,7 +40,7 @@ namespace Jalranix.BrxDataManagers
 			BrxBbiQuantityIdData quantityIdData = null;
 			BrxResourceManager resMng;
 
-			resMng = BrxResourceManagerProvider.getResourceManager(Modules.BBI_CORE);
+			resMng = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 			if (resMng == null)
 				return ResultStatus.kInvalidInput;
 
@@ -124,7 +124,7 @@ namespace Jalranix.BrxDataManagers
 
 				// Find/add the railing data
 				status = outputItemData.QuantityDataArray.add(baseData, ref arrIndex);
-				if (status != ResultStatus.kSucceeded)
+				if (status != ResultStatus.kOk)
 				{
 					newRailingData = outputItemData.QuantityDataArray.getAt(arrIndex) as BrxRailingData;
 					isNewItem = false;
@@ -157,7 +157,7 @@ namespace Jalranix.BrxDataManagers
 				int count = 0;
 				// Without a count field each railing counts as one; with it, two railings of 3 and
 				// 2 give 5.
-				if (baseData.getFieldValue((int)EnumRailingDataFields.kCount, ref count) == ResultStatus.kSucceeded)
+				if (baseData.getFieldValue((int)EnumRailingDataFields.kCount, ref count) == ResultStatus.kOk)
 				{
 					extraData.Count += count;
 				}
@@ -215,7 +215,7 @@ namespace Jalranix.BrxDataManagers
 
 				baseData.getFieldValue((int)EnumQuantityDataFields.kName, ref quantityText);
 				status = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(baseData.ElementId.ElementId, ref quantityIdData);
-				if (status == ResultStatus.kSucceeded && quantityIdData != null)
+				if (status == ResultStatus.kOk && quantityIdData != null)
 					extraData.Strings.insertSorted(quantityText, quantityIdData.Id, BrxStringArray.getStringComparer());
 				else
 					extraData.Strings.insertSorted(quantityText, null, BrxStringArray.getStringComparer());
@@ -230,7 +230,7 @@ namespace Jalranix.BrxDataManagers
 				}
 				// Comments are only recorded when the element has a quantity id, so ExtraStrings
 				// can hold fewer entries than Strings.
-				if (status == ResultStatus.kSucceeded && quantityIdData != null)
+				if (status == ResultStatus.kOk && quantityIdData != null)
 					extraData.ExtraStrings.insertSorted(quantityText, quantityIdData.Id, BrxStringArray.getStringComparer());
 			}
 
@@ -248,9 +248,9 @@ namespace Jalranix.BrxDataManagers
 				return ResultStatus.kInvalidInput;
 
 			if (elementIds.Size <= 0)
-				return ResultStatus.kDataNotFound;
+				return ResultStatus.kNotFound;
 
-			BrxResourceManager resMng = BrxResourceManagerProvider.getResourceManager(Modules.BUILDINGBOOK);
+			BrxResourceManager resMng = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 			if (resMng == null)
 				return ResultStatus.kInvalidInput;
 
@@ -261,7 +261,7 @@ namespace Jalranix.BrxDataManagers
 			string format = resMng.getString("Excel_Details_Listed_At");
 			strFormated = string.Format(format, BrxUiCmnStringResources.instance().getElementNameByCategory(oneBbiElement));
 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public BrxArray ExcelTemplates

@@ -24,7 +24,7 @@ namespace Jalranix.BrxDataManagers
         /// @param curtainWallDataArr The output array to add computed data.
         /// Client owns this array, the application does not copy it.
         /// 
-        /// @return BrxEnums.ResultStatus.eSuccess if successful, or an error value if unsuccessful.
+        /// @return BrxEnums.ResultStatus.kOk if successful, or an error value if unsuccessful.
         public Jalranix.BrxEnums.ResultStatus computeCurtainWallOutputData(Jalranix.BrxData.BrxBuildingBookCalculationTypeData typeData, Jalranix.BrxData.BrxOutputLevelDataArray curtainWallDataArr)
         {
             Jalranix.BrxData.BrxCurtainWallData cw;
@@ -76,29 +76,29 @@ namespace Jalranix.BrxDataManagers
             sub_description = null;
             if (typeData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
 
             if (typeData.BuildingData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
 
             if (typeData.BuildingData.CurtainWalls == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
 
             if (curtainWallDataArr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
 
             // The output array is emptied before filling, so each call rebuilds the report from
             // scratch rather than adding to an earlier result.
             curtainWallDataArr.removeAll();
 
-            Jalranix.BrxEnums.ResultStatus retVal = Jalranix.BrxEnums.ResultStatus.eSuccess;
+            Jalranix.BrxEnums.ResultStatus retVal = Jalranix.BrxEnums.ResultStatus.kOk;
 
             curtainwall_name = null;
             typename_text = null;
@@ -118,16 +118,16 @@ namespace Jalranix.BrxDataManagers
             
             // Both resource managers must be present even though only mgr is read below. If either
             // is missing the method returns before it touches the output.
-            mgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.cwOutput);
-            radcomp_mgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.BuildingBookCalculationStandardsManagerDN);
+            mgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational_Excel);
+            radcomp_mgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
 
             if (mgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
             if (radcomp_mgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
             
             // Each curtain wall is filed under three nested groups: level, then type name, then
@@ -256,7 +256,7 @@ namespace Jalranix.BrxDataManagers
                     // exists, and found_index then points to that entry. Merging into the existing
                     // entry depends on this return convention.
                     retVal = output_const_mat.QuantityDataArray.add(cw, ref found_index);
-                    if (retVal != Jalranix.BrxEnums.ResultStatus.eSuccess)
+                    if (retVal != Jalranix.BrxEnums.ResultStatus.kOk)
                     {
                         // For a merge, totals are kept on the stored entry's extra data. For a new
                         // entry they are kept on cw itself, which is now stored in the output.
@@ -349,7 +349,7 @@ namespace Jalranix.BrxDataManagers
                     // The description is stored together with the quantity id when one exists, and
                     // with null otherwise. insertSorted keeps Strings ordered by the shared
                     // comparer.
-                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(cw.ElementId.ElementId, ref qid_data) != Jalranix.BrxEnums.ResultStatus.eSuccess
+                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(cw.ElementId.ElementId, ref qid_data) != Jalranix.BrxEnums.ResultStatus.kOk
                         || qid_data == null)
                     {
                         output_extra_data.Strings.insertSorted(text, null, Jalranix.BrxUtils.BrxStringArray.getStringComparer());
@@ -381,7 +381,7 @@ namespace Jalranix.BrxDataManagers
                             // is still kept next to its quantity id.
                             text = " ";
                         }
-                        if (retVal == Jalranix.BrxEnums.ResultStatus.eSuccess && qid_data != null)
+                        if (retVal == Jalranix.BrxEnums.ResultStatus.kOk && qid_data != null)
                         {
                             output_extra_data.ExtraStrings.insertSorted(text, qid_data.Id, Jalranix.BrxUtils.BrxStringArray.getStringComparer());
                         }
@@ -506,7 +506,7 @@ namespace Jalranix.BrxDataManagers
                                         }
                                         // The single space from the fallback above is not empty,
                                         // so it passes this test and is stored.
-                                        if (retVal == Jalranix.BrxEnums.ResultStatus.eSuccess && qid_data != null && !string.IsNullOrEmpty(text))
+                                        if (retVal == Jalranix.BrxEnums.ResultStatus.kOk && qid_data != null && !string.IsNullOrEmpty(text))
                                         {
                                             sub_output_extra_data.ExtraStrings.insertSorted(text, qid_data.Id, Jalranix.BrxUtils.BrxStringArray.getStringComparer());
                                         }
@@ -529,7 +529,7 @@ namespace Jalranix.BrxDataManagers
         /// @param curtainSystemDataArr The output array to add computed data.
         /// Client owns this array, the application does not copy it.
         /// 
-        /// @return BrxEnums.ResultStatus.eSuccess if successful, or an error value if unsuccessful.
+        /// @return BrxEnums.ResultStatus.kOk if successful, or an error value if unsuccessful.
         public Jalranix.BrxEnums.ResultStatus computeCurtainSystemOutputData(Jalranix.BrxData.BrxBuildingBookCalculationTypeData typeData, Jalranix.BrxData.BrxOutputLevelDataArray curtainSystemDataArr)
         {
             Jalranix.BrxData.BrxCurtainSystemData cw;
@@ -578,27 +578,27 @@ namespace Jalranix.BrxDataManagers
             sub_description = null;
             if (typeData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
 
             if (typeData.BuildingData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
 
             if (typeData.BuildingData.CurtainSystems == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
 
             if (curtainSystemDataArr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
 
             curtainSystemDataArr.removeAll();
 
-            Jalranix.BrxEnums.ResultStatus retVal = Jalranix.BrxEnums.ResultStatus.eSuccess;
+            Jalranix.BrxEnums.ResultStatus retVal = Jalranix.BrxEnums.ResultStatus.kOk;
 
             text = null;
             typename_text = null;
@@ -615,16 +615,16 @@ namespace Jalranix.BrxDataManagers
             qid_data = null;
             cw_aborted = false;
             
-            mgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.cwOutput);
-            radcomp_mgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.BuildingBookCalculationStandardsManagerDN);
+            mgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational_Excel);
+            radcomp_mgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
 
             if (mgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
             if (radcomp_mgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eMissingInData;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidData;
             }
             
             for (cw_index = 0; cw_index < typeData.BuildingData.CurtainSystems.size(); cw_index++)
@@ -720,7 +720,7 @@ namespace Jalranix.BrxDataManagers
                     // found_index. In that case the system is merged into it instead of being
                     // added.
                     retVal = output_cw_ct.QuantityDataArray.add(cw, ref found_index);
-                    if (retVal != Jalranix.BrxEnums.ResultStatus.eSuccess)
+                    if (retVal != Jalranix.BrxEnums.ResultStatus.kOk)
                     {
                         output_cw = output_cw_ct.QuantityDataArray.getAt(found_index) as Jalranix.BrxData.BrxCurtainSystemData;
                         new_sc_ct = false;
@@ -803,7 +803,7 @@ namespace Jalranix.BrxDataManagers
 
                     // The description is paired with the quantity id when one can be found, and
                     // with null otherwise.
-                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(cw.ElementId.ElementId, ref qid_data) != Jalranix.BrxEnums.ResultStatus.eSuccess
+                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(cw.ElementId.ElementId, ref qid_data) != Jalranix.BrxEnums.ResultStatus.kOk
                         || qid_data == null)
                     {
                         output_extra_data.Strings.insertSorted(text, null, Jalranix.BrxUtils.BrxStringArray.getStringComparer());
@@ -828,7 +828,7 @@ namespace Jalranix.BrxDataManagers
                         {
                             text = " ";
                         }
-                        if (retVal == Jalranix.BrxEnums.ResultStatus.eSuccess && qid_data != null)
+                        if (retVal == Jalranix.BrxEnums.ResultStatus.kOk && qid_data != null)
                         {
                             output_extra_data.ExtraStrings.insertSorted(text, qid_data.Id, Jalranix.BrxUtils.BrxStringArray.getStringComparer());
                         }
@@ -943,7 +943,7 @@ namespace Jalranix.BrxDataManagers
                                         {
                                             text = " ";
                                         }
-                                        if (retVal == Jalranix.BrxEnums.ResultStatus.eSuccess && qid_data != null && !string.IsNullOrEmpty(text))
+                                        if (retVal == Jalranix.BrxEnums.ResultStatus.kOk && qid_data != null && !string.IsNullOrEmpty(text))
                                         {
                                             sub_output_extra_data.ExtraStrings.insertSorted(text, qid_data.Id, Jalranix.BrxUtils.BrxStringArray.getStringComparer());
                                         }

@@ -22,19 +22,19 @@ namespace Jalranix.BrxDataManagers
             // Every input must be present. Otherwise the method returns invalid before touching
             // the output array, so the caller's previous contents stay.
             if (typeData == null || typeData.BuildingData == null || (typeData.BuildingData.CurtainPanels == null || curtainPanelDataArr == null))
-                return ResultStatus.invalid;
+                return ResultStatus.kInvalidInput;
             // The output is rebuilt from scratch on every call. Groups from an earlier run are
             // never merged with this one.
             curtainPanelDataArr.removeAll();
-            ResultStatus resultStatus = ResultStatus.ok;
+            ResultStatus resultStatus = ResultStatus.kOk;
             int pos1 = 0;
             string stringValue1 = (string)null;
             // Neither resource manager is used further down, but both must be available or the
             // method stops as invalid. This happens after the output has already been cleared.
-            BrxResourceManager resourceManager1 = BrxResourceManagerProvider.getResourceManager(Modules.BBManaged);
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.BBNative);
+            BrxResourceManager resourceManager1 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager1 == null || resourceManager2 == null)
-                return ResultStatus.invalid;
+                return ResultStatus.kInvalidInput;
             // Panels are grouped three levels deep: level, then family, then type. Inside each
             // type, equal panels collapse into one entry that carries the totals in its ExtraData.
             int size = typeData.BuildingData.CurtainPanels.size();
@@ -109,7 +109,7 @@ namespace Jalranix.BrxDataManagers
                                 // then start from zero on the panel's own ExtraData. When flag2 is
                                 // false, they accumulate on the earlier equal panel,
                                 // curtainPanelData1.
-                                if (resultStatus != ResultStatus.ok)
+                                if (resultStatus != ResultStatus.kOk)
                                 {
                                     // The cast result is used without a null check. The entry at
                                     // pos1 must therefore be a BrxCurtainPanelData whenever add
@@ -161,7 +161,7 @@ namespace Jalranix.BrxDataManagers
                                 // otherwise.
                                 curtainPanelData.getFieldValue(0, ref stringValue1);
                                 BrxBbiQuantityIdData quantityIdData = (BrxBbiQuantityIdData)null;
-                                if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(curtainPanelData.ElementId.ElementId, ref quantityIdData) == ResultStatus.ok && quantityIdData != null)
+                                if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(curtainPanelData.ElementId.ElementId, ref quantityIdData) == ResultStatus.kOk && quantityIdData != null)
                                     brxOutputExtraData.Strings.insertSorted(stringValue1, (object)quantityIdData.Id, BrxStringArray.getStringComparer());
                                 else
                                     brxOutputExtraData.Strings.insertSorted(stringValue1, (object)null, BrxStringArray.getStringComparer());
@@ -260,7 +260,7 @@ namespace Jalranix.BrxDataManagers
                                                             stringValue1 = parameter.AsString();
                                                         else
                                                             stringValue1 = " ";
-                                                        if (resultStatus == ResultStatus.ok && quantityIdData != null && !string.IsNullOrEmpty(stringValue1))
+                                                        if (resultStatus == ResultStatus.kOk && quantityIdData != null && !string.IsNullOrEmpty(stringValue1))
                                                             brxOutputExtraData1.ExtraStrings.insertSorted(stringValue1, (object)quantityIdData.Id, BrxStringArray.getStringComparer());
                                                     }
                                                 }
@@ -289,17 +289,17 @@ namespace Jalranix.BrxDataManagers
             // Every input must be present. Otherwise the method returns invalid and leaves the
             // caller's array as it was.
             if (typeData == null || typeData.BuildingData == null || (typeData.BuildingData.CurtainMullions == null || curtainMullionDataArr == null))
-                return ResultStatus.invalid;
+                return ResultStatus.kInvalidInput;
             // The output is rebuilt from scratch on each call.
             curtainMullionDataArr.removeAll();
-            ResultStatus resultStatus = ResultStatus.ok;
+            ResultStatus resultStatus = ResultStatus.kOk;
             string stringValue1 = (string)null;
             int pos1 = 0;
             int intValue1 = -1;
             // The resource manager is only checked for availability, and that check comes after
             // the output has been cleared.
-            if (BrxResourceManagerProvider.getResourceManager(Modules.BBNative) == null)
-                return ResultStatus.invalid;
+            if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null)
+                return ResultStatus.kInvalidInput;
             // Mullions are grouped by level, then family, then type. The levels are
             // BrxOutputItemData nodes here rather than BrxOutputLevelData.
             int size = typeData.BuildingData.CurtainMullions.size();
@@ -361,7 +361,7 @@ namespace Jalranix.BrxDataManagers
                                     BrxCurtainMullionData curtainMullionData1;
                                     bool flag2;
                                     BrxOutputExtraData brxOutputExtraData;
-                                    if (resultStatus != ResultStatus.ok)
+                                    if (resultStatus != ResultStatus.kOk)
                                     {
                                         // The cast is not null-checked. A duplicate at pos1 must
                                         // be a BrxCurtainMullionData.
@@ -431,7 +431,7 @@ namespace Jalranix.BrxDataManagers
                                     // resolves, and with null otherwise.
                                     curtainMullionData.getFieldValue(0, ref stringValue1);
                                     BrxBbiQuantityIdData quantityIdData1 = (BrxBbiQuantityIdData)null;
-                                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(curtainMullionData.ElementId.ElementId, ref quantityIdData1) == ResultStatus.ok && quantityIdData1 != null)
+                                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(curtainMullionData.ElementId.ElementId, ref quantityIdData1) == ResultStatus.kOk && quantityIdData1 != null)
                                         brxOutputExtraData.Strings.insertSorted(stringValue1, (object)quantityIdData1.Id, BrxStringArray.getStringComparer());
                                     else
                                         brxOutputExtraData.Strings.insertSorted(stringValue1, (object)null, BrxStringArray.getStringComparer());
@@ -535,7 +535,7 @@ namespace Jalranix.BrxDataManagers
                                                         // with the quantity Id when it resolves and with
                                                         // null otherwise.
                                                         resultStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elementAt.Id, ref quantityIdData1);
-                                                        if (resultStatus == ResultStatus.ok && quantityIdData1 != null)
+                                                        if (resultStatus == ResultStatus.kOk && quantityIdData1 != null)
                                                             brxOutputExtraData.ExtraStrings.insertSorted(stringValue1, (object)quantityIdData1.Id, BrxStringArray.getStringComparer());
                                                         else
                                                             brxOutputExtraData.ExtraStrings.insertSorted(stringValue1, (object)null, BrxStringArray.getStringComparer());
@@ -571,10 +571,10 @@ namespace Jalranix.BrxDataManagers
             // Every input must be present. Otherwise the method returns invalid and leaves the
             // output untouched.
             if (typeData == null || typeData.BuildingData == null || (typeData.BuildingData.MultiElementParts == null || multielemDataArr == null))
-                return ResultStatus.invalid;
+                return ResultStatus.kInvalidInput;
             // The output is rebuilt on each call.
             multielemDataArr.removeAll();
-            ResultStatus resultStatus = ResultStatus.ok;
+            ResultStatus resultStatus = ResultStatus.kOk;
             int pos1 = 0;
             string stringValue1 = (string)null;
             string stringValue2 = (string)null;
@@ -652,7 +652,7 @@ namespace Jalranix.BrxDataManagers
                                         BrxMultiElementPartData elementPartData;
                                         bool flag2;
                                         BrxOutputExtraData brxOutputExtraData;
-                                        if (resultStatus != ResultStatus.ok)
+                                        if (resultStatus != ResultStatus.kOk)
                                         {
                                             // The cast is not null-checked. A duplicate must be a
                                             // BrxMultiElementPartData.
@@ -714,7 +714,7 @@ namespace Jalranix.BrxDataManagers
                                         // This status is also used to pair the comment below, so
                                         // both strings get the same quantity Id or both get null.
                                         resultStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(multiElementPartData.ElementId.ElementId, ref quantityIdData);
-                                        if (resultStatus == ResultStatus.ok && quantityIdData != null)
+                                        if (resultStatus == ResultStatus.kOk && quantityIdData != null)
                                             brxOutputExtraData.Strings.insertSorted(text, (object)quantityIdData.Id, BrxStringArray.getStringComparer());
                                         else
                                             brxOutputExtraData.Strings.insertSorted(text, (object)null, BrxStringArray.getStringComparer());
@@ -727,7 +727,7 @@ namespace Jalranix.BrxDataManagers
                                             if (parameter != null && parameter.HasValue)
                                                 text = parameter.AsString();
                                         }
-                                        if (resultStatus == ResultStatus.ok && quantityIdData != null)
+                                        if (resultStatus == ResultStatus.kOk && quantityIdData != null)
                                             brxOutputExtraData.ExtraStrings.insertSorted(text, (object)quantityIdData.Id, BrxStringArray.getStringComparer());
                                         else
                                             brxOutputExtraData.ExtraStrings.insertSorted(text, (object)null, BrxStringArray.getStringComparer());

@@ -19,16 +19,16 @@ namespace Jalranix.BrxDataManagers
             Jalranix.BrxData.BrxBbiQuantityIdData quantityIdData = null;
             bool isExcluded = false;
             int foundIndex = 0;
-            Jalranix.BrxEnums.ResultStatus status = Jalranix.BrxEnums.ResultStatus.Ok;
+            Jalranix.BrxEnums.ResultStatus status = Jalranix.BrxEnums.ResultStatus.kOk;
             if (((typeData == null) || (typeData.BuildingData == null)) || ((typeData.BuildingData.Windows == null) || (windowDataArr == null)))
             {
-                return Jalranix.BrxEnums.ResultStatus.InvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             windowDataArr.removeAll();
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.BuildingBook);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.InvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             int count = typeData.BuildingData.Windows.size();
             for (int index = 0; index < count; index++)
@@ -104,7 +104,7 @@ namespace Jalranix.BrxDataManagers
                 // type group, and foundIndex points at it. That entry then absorbs this one's
                 // count and lists instead of a second entry being stored.
                 status = typeData2.QuantityDataArray.add(window, ref foundIndex);
-                if (status != Jalranix.BrxEnums.ResultStatus.Ok)
+                if (status != Jalranix.BrxEnums.ResultStatus.kOk)
                 {
                     existingWindow = typeData2.QuantityDataArray.getAt(foundIndex) as Jalranix.BrxData.BrxWDOWindowData;
                     isNew = false;
@@ -180,7 +180,7 @@ namespace Jalranix.BrxDataManagers
                 BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(window.ElementId.ElementId, ref quantityIdData);
                 // The mark text is paired with the quantity id only when both the field read
                 // succeeds and an id was found; otherwise it is still inserted, paired with null.
-                if ((window.getFieldValue(0, ref fieldText) == Jalranix.BrxEnums.ResultStatus.Ok) && (quantityIdData != null))
+                if ((window.getFieldValue(0, ref fieldText) == Jalranix.BrxEnums.ResultStatus.kOk) && (quantityIdData != null))
                 {
                     // Insertion keeps the strings ordered by the shared string comparer, so the
                     // output order does not depend on the order in which elements were visited.
@@ -192,7 +192,7 @@ namespace Jalranix.BrxDataManagers
                 }
                 // fieldText still holds the previous value if this read fails, and that stale text
                 // is what gets inserted on the null branch.
-                if ((window.getFieldValue(13, ref fieldText) == Jalranix.BrxEnums.ResultStatus.Ok) && (quantityIdData != null))
+                if ((window.getFieldValue(13, ref fieldText) == Jalranix.BrxEnums.ResultStatus.kOk) && (quantityIdData != null))
                 {
                     extraData.ExtraStrings.insertSorted(fieldText, quantityIdData.Id, Jalranix.BrxUtils.BrxStringArray.getStringComparer());
                 }
@@ -231,16 +231,16 @@ namespace Jalranix.BrxDataManagers
             Jalranix.BrxData.BrxBbiQuantityIdData quantityIdData = null;
             bool isExcluded = false;
             int foundIndex = 0;
-            Jalranix.BrxEnums.ResultStatus status = Jalranix.BrxEnums.ResultStatus.Ok;
+            Jalranix.BrxEnums.ResultStatus status = Jalranix.BrxEnums.ResultStatus.kOk;
             if (((typeData == null) || (typeData.BuildingData == null)) || ((typeData.BuildingData.Doors == null) || (doorDataArr == null)))
             {
-                return Jalranix.BrxEnums.ResultStatus.InvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             doorDataArr.removeAll();
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.BuildingBook);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.InvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             int count = typeData.BuildingData.Doors.size();
             for (int index = 0; index < count; index++)
@@ -315,7 +315,7 @@ namespace Jalranix.BrxDataManagers
                 // A non-Ok add means a matching door is already in this type group at foundIndex,
                 // and that stored door collects the counts.
                 status = typeData2.QuantityDataArray.add(door, ref foundIndex);
-                if (status != Jalranix.BrxEnums.ResultStatus.Ok)
+                if (status != Jalranix.BrxEnums.ResultStatus.kOk)
                 {
                     existingDoor = typeData2.QuantityDataArray.getAt(foundIndex) as Jalranix.BrxData.BrxWDODoorData;
                     isNew = false;
@@ -385,7 +385,7 @@ namespace Jalranix.BrxDataManagers
                 // quantityIdData persists across iterations because it is only assigned by this
                 // ref call.
                 BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(door.ElementId.ElementId, ref quantityIdData);
-                if ((door.getFieldValue(0, ref fieldText) == Jalranix.BrxEnums.ResultStatus.Ok) && (quantityIdData != null))
+                if ((door.getFieldValue(0, ref fieldText) == Jalranix.BrxEnums.ResultStatus.kOk) && (quantityIdData != null))
                 {
                     extraData.Strings.insertSorted(fieldText, quantityIdData.Id, Jalranix.BrxUtils.BrxStringArray.getStringComparer());
                 }
@@ -394,7 +394,7 @@ namespace Jalranix.BrxDataManagers
                     extraData.Strings.insertSorted(fieldText, null, Jalranix.BrxUtils.BrxStringArray.getStringComparer());
                 }
                 // After a failed read, fieldText keeps the text of the previous field or door.
-                if ((door.getFieldValue(13, ref fieldText) == Jalranix.BrxEnums.ResultStatus.Ok) && (quantityIdData != null))
+                if ((door.getFieldValue(13, ref fieldText) == Jalranix.BrxEnums.ResultStatus.kOk) && (quantityIdData != null))
                 {
                     extraData.ExtraStrings.insertSorted(fieldText, quantityIdData.Id, Jalranix.BrxUtils.BrxStringArray.getStringComparer());
                 }
@@ -430,20 +430,20 @@ namespace Jalranix.BrxDataManagers
             Jalranix.BrxData.BrxBbiQuantityIdData quantityIdData = null;
             bool isExcluded = false;
             int foundIndex = 0;
-            Jalranix.BrxEnums.ResultStatus status = Jalranix.BrxEnums.ResultStatus.Ok;
+            Jalranix.BrxEnums.ResultStatus status = Jalranix.BrxEnums.ResultStatus.kOk;
             // Returns InvalidInput before the output array is touched, so a bad call leaves the
             // caller's previous contents in place.
             if (((typeData == null) || (typeData.BuildingData == null)) || ((typeData.BuildingData.Openings == null) || (openingDataArr == null)))
             {
-                return Jalranix.BrxEnums.ResultStatus.InvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Clearing happens only after the inputs pass the null checks; a missing resource
             // manager returns with the array already empty.
             openingDataArr.removeAll();
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.BuildingBook);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.InvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             int count = typeData.BuildingData.Openings.size();
             for (int index = 0; index < count; index++)
@@ -516,7 +516,7 @@ namespace Jalranix.BrxDataManagers
                 // Openings are merged directly in the category group; a non-Ok add means an equal
                 // opening already sits at foundIndex.
                 status = categoryData.QuantityDataArray.add(opening, ref foundIndex);
-                if (status != Jalranix.BrxEnums.ResultStatus.Ok)
+                if (status != Jalranix.BrxEnums.ResultStatus.kOk)
                 {
                     existingOpening = categoryData.QuantityDataArray.getAt(foundIndex) as Jalranix.BrxData.BrxWDOOpeningData;
                     isNew = false;
@@ -581,7 +581,7 @@ namespace Jalranix.BrxDataManagers
                     }
                 }
                 BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(opening.ElementId.ElementId, ref quantityIdData);
-                if ((opening.getFieldValue(0, ref fieldText) == Jalranix.BrxEnums.ResultStatus.Ok) && (quantityIdData != null))
+                if ((opening.getFieldValue(0, ref fieldText) == Jalranix.BrxEnums.ResultStatus.kOk) && (quantityIdData != null))
                 {
                     extraData.Strings.insertSorted(fieldText, quantityIdData.Id, Jalranix.BrxUtils.BrxStringArray.getStringComparer());
                 }

@@ -24,34 +24,34 @@ namespace Jalranix.BrxDataManagers
       // Every input is checked before any output is touched, so an invalid call returns
       // eInvalidData and leaves floorDataArr as it was.
       if (typeData == null)
-        return BrxEnums.ResultStatus.eInvalidData;
+        return BrxEnums.ResultStatus.kInvalidData;
 
       if (typeData.BuildingData == null)
-        return BrxEnums.ResultStatus.eInvalidData;
+        return BrxEnums.ResultStatus.kInvalidData;
 
       if (typeData.BuildingData.Floors == null)
-        return BrxEnums.ResultStatus.eInvalidData;
+        return BrxEnums.ResultStatus.kInvalidData;
 
       if (floorDataArr == null)
-        return BrxEnums.ResultStatus.eInvalidData;
+        return BrxEnums.ResultStatus.kInvalidData;
 
       // This status is overwritten by later calls, so the value returned is the status of the last
       // call made, not a summary of the whole run.
-      BrxEnums.ResultStatus lStatus = BrxEnums.ResultStatus.eSucceeded;
+      BrxEnums.ResultStatus lStatus = BrxEnums.ResultStatus.kOk;
 
       // Resource manager
-      BrxResourceManager lResourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.eModuleBUBClientArxD);
+      BrxResourceManager lResourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
       // Both resource managers must exist before the output is cleared, so a missing module leaves
       // the previous output in place.
       if (lResourceManager == null)
       {
-        return BrxEnums.ResultStatus.eInvalidData;
+        return BrxEnums.ResultStatus.kInvalidData;
       }
       // Resource manager for Revit strings
-      BrxResourceManager lResMgrRevit = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.eModuleBUBClientRevitD);
+      BrxResourceManager lResMgrRevit = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
       if (lResMgrRevit == null)
       {
-        return BrxEnums.ResultStatus.eInvalidData;
+        return BrxEnums.ResultStatus.kInvalidData;
       }
       //Clear Output data.
       floorDataArr.removeAll();
@@ -207,7 +207,7 @@ namespace Jalranix.BrxDataManagers
                     // item is the clone that accumulates counts, and lFloorData itself is not
                     // stored.
                     lStatus = lFloorTypeData.QuantityDataArray.add(lFloorData, ref index);
-                    if (lStatus != BrxEnums.ResultStatus.eSucceeded)
+                    if (lStatus != BrxEnums.ResultStatus.kOk)
                     {
                       lFloorClone = lFloorTypeData.QuantityDataArray.getAt(index) as BrxFloorData;
                       lExtraData = lFloorClone.ExtraData as Jalranix.BrxData.BrxOutputExtraData;
@@ -301,7 +301,7 @@ namespace Jalranix.BrxDataManagers
                     // nomenclature is still recorded, with a null id.
                     lStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lFloorData.ElementId.ElementId, ref lBrxBbiQuantityIdData);
 
-                    if (lStatus == BrxEnums.ResultStatus.eSucceeded && lBrxBbiQuantityIdData != null)
+                    if (lStatus == BrxEnums.ResultStatus.kOk && lBrxBbiQuantityIdData != null)
                     {
                       lExtraData.Strings.insertSorted(LNomenclature, lBrxBbiQuantityIdData.Id, BrxStringArray.getStringComparer());
                     }
@@ -322,7 +322,7 @@ namespace Jalranix.BrxDataManagers
                       }
                     }
                     // Comments are recorded only for elements that have a quantity id.
-                    if (lStatus == BrxEnums.ResultStatus.eSucceeded && lBrxBbiQuantityIdData != null)
+                    if (lStatus == BrxEnums.ResultStatus.kOk && lBrxBbiQuantityIdData != null)
                     {
                       lExtraData.ExtraStrings.insertSorted(LNomenclature, lBrxBbiQuantityIdData.Id, BrxStringArray.getStringComparer());
                     }
@@ -474,7 +474,7 @@ namespace Jalranix.BrxDataManagers
                                         LNomenclature = " ";
                                       }
                                       lStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lElement1.Id, ref lBrxBbiQuantityIdData);
-                                      if (lStatus == BrxEnums.ResultStatus.eSucceeded && lBrxBbiQuantityIdData != null)
+                                      if (lStatus == BrxEnums.ResultStatus.kOk && lBrxBbiQuantityIdData != null)
                                       {
                                         lExtraData.Strings.insertSorted(LNomenclature, lBrxBbiQuantityIdData.Id, BrxStringArray.getStringComparer());
                                       }
@@ -518,31 +518,31 @@ namespace Jalranix.BrxDataManagers
       // typeData and BuildingData are dereferenced here without a null check of their own.
       if (bStructuralColumn){
         if (typeData.BuildingData.StructuralColumns == null){
-          return BrxEnums.ResultStatus.eInvalidData;
+          return BrxEnums.ResultStatus.kInvalidData;
         }
       }
       else{
         if (typeData.BuildingData.Columns == null){
-          return BrxEnums.ResultStatus.eInvalidData;
+          return BrxEnums.ResultStatus.kInvalidData;
         }
       }
 
       if (columnDataArr == null)
-        return BrxEnums.ResultStatus.eInvalidData;
+        return BrxEnums.ResultStatus.kInvalidData;
 
-      BrxEnums.ResultStatus lStatus = BrxEnums.ResultStatus.eSucceeded;
+      BrxEnums.ResultStatus lStatus = BrxEnums.ResultStatus.kOk;
 
       // Resource manager
-      BrxResourceManager lResourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.eModuleBUBClientArxD);
+      BrxResourceManager lResourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
       if (lResourceManager == null)
       {
-        return BrxEnums.ResultStatus.eInvalidData;
+        return BrxEnums.ResultStatus.kInvalidData;
       }
       // Resource manager for Revit strings
-      BrxResourceManager lResMgrRevit = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.eModuleBUBClientRevitD);
+      BrxResourceManager lResMgrRevit = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
       if (lResMgrRevit == null)
       {
-        return BrxEnums.ResultStatus.eInvalidData;
+        return BrxEnums.ResultStatus.kInvalidData;
       }
       //Clear Output data.
       columnDataArr.removeAll();
@@ -666,7 +666,7 @@ namespace Jalranix.BrxDataManagers
                     // As for floors, a failed add means an equal column is already stored at
                     // index, and the counts accumulate on that clone.
                     lStatus = lColumnFamilyData.QuantityDataArray.add(lColumnData, ref index);
-                    if (lStatus != BrxEnums.ResultStatus.eSucceeded)
+                    if (lStatus != BrxEnums.ResultStatus.kOk)
                     {
                       lColumnClone = lColumnFamilyData.QuantityDataArray.getAt(index) as BrxColumnData;
                       lExtraData = lColumnClone.ExtraData as Jalranix.BrxData.BrxOutputExtraData;
@@ -749,7 +749,7 @@ namespace Jalranix.BrxDataManagers
                     lColumnData.getFieldValue(0, ref LNomenclature);
                     lStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lColumnData.ElementId.ElementId, ref lBrxBbiQuantityIdData);
 
-                    if (lStatus == BrxEnums.ResultStatus.eSucceeded && lBrxBbiQuantityIdData != null){
+                    if (lStatus == BrxEnums.ResultStatus.kOk && lBrxBbiQuantityIdData != null){
                       lExtraData.Strings.insertSorted(LNomenclature, lBrxBbiQuantityIdData.Id, BrxStringArray.getStringComparer());
                     }
                     else{
@@ -763,7 +763,7 @@ namespace Jalranix.BrxDataManagers
                         LNomenclature = lMarkParameter.AsString();
                       }
                     }
-                    if (lStatus == BrxEnums.ResultStatus.eSucceeded && lBrxBbiQuantityIdData != null){
+                    if (lStatus == BrxEnums.ResultStatus.kOk && lBrxBbiQuantityIdData != null){
                       lExtraData.ExtraStrings.insertSorted(LNomenclature, lBrxBbiQuantityIdData.Id, BrxStringArray.getStringComparer());
                     }
 

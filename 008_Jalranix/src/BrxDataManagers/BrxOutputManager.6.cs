@@ -17,22 +17,22 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         public ResultStatus computeStructuralFramingOutputData(BrxBuildingBookCalculationTypeData typeData, BrxOutputLevelDataArray structuralFramingDataArr)
         {
-            ResultStatus status = ResultStatus.Success;
+            ResultStatus status = ResultStatus.kOk;
 
             if ((typeData.BuildingData.StructuralFramings == null))
-                return ResultStatus.Undefined;
+                return ResultStatus.kNotSet;
 
             if ((structuralFramingDataArr == null))
-                return ResultStatus.Undefined;
+                return ResultStatus.kNotSet;
 
-            BrxResourceManager mgr = BrxResourceManagerProvider.getResourceManager(Modules.Calculation);
-            BrxResourceManager cmgr = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+            BrxResourceManager mgr = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            BrxResourceManager cmgr = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 
             if ((mgr == null))
-                return ResultStatus.Undefined;
+                return ResultStatus.kNotSet;
 
             if ((cmgr == null))
-                return ResultStatus.Undefined;
+                return ResultStatus.kNotSet;
 
             BrxOutputLevelData outputLevelData;
             BrxOutputItemData familyItemData, typeItemData;
@@ -148,7 +148,7 @@ namespace Jalranix.BrxDataManagers
 
                 // aData is the earlier representative that this beam is merged into. It stays null
                 // for a new item, and later steps use that null to tell the two cases apart.
-                if (status != ResultStatus.Success)
+                if (status != ResultStatus.kOk)
                 {
                     aData = typeItemData.QuantityDataArray.getAt(index2) as BrxStructuralFramingData;
 
@@ -242,7 +242,7 @@ namespace Jalranix.BrxDataManagers
                 // under null, but the comment is skipped.
                 status = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(aBeamData.ElementId.ElementId, out BrxBbiQuantityIdData QintityIdData);
                 // for assembly
-                if (status == ResultStatus.Success && QintityIdData != null)
+                if (status == ResultStatus.kOk && QintityIdData != null)
                     extraData.Strings.insertSorted(mark, QintityIdData.Id, BrxStringArray.getStringComparer());
                 else
                     extraData.Strings.insertSorted(mark, null, BrxStringArray.getStringComparer());
@@ -258,7 +258,7 @@ namespace Jalranix.BrxDataManagers
                     }
                 }
                 // for assembly
-                if (status == ResultStatus.Success && QintityIdData != null)
+                if (status == ResultStatus.kOk && QintityIdData != null)
                     extraData.ExtraStrings.insertSorted(phaseName, QintityIdData.Id, BrxStringArray.getStringComparer());
 
 
@@ -364,29 +364,29 @@ namespace Jalranix.BrxDataManagers
         public ResultStatus computeBeamSystemOutputData(BrxBuildingBookCalculationTypeData typeData, BrxOutputLevelDataArray beamSystemDataArr)
         {
             if ((typeData == null))
-                return ResultStatus.Undefined;
+                return ResultStatus.kNotSet;
             
             if ((typeData.BuildingData == null))
-                return ResultStatus.Undefined;
+                return ResultStatus.kNotSet;
 
             if ((typeData.BuildingData.BeamSystems == null))
-                return ResultStatus.Undefined;
+                return ResultStatus.kNotSet;
 
             if ((beamSystemDataArr == null))
-                return ResultStatus.Undefined;
+                return ResultStatus.kNotSet;
 
             beamSystemDataArr.removeAll();
 
-            ResultStatus status = ResultStatus.Success;
+            ResultStatus status = ResultStatus.kOk;
 
-            BrxResourceManager mgr = BrxResourceManagerProvider.getResourceManager(Modules.Calculation);
-            BrxResourceManager cmgr = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+            BrxResourceManager mgr = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            BrxResourceManager cmgr = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 
             if ((mgr == null))
-                return ResultStatus.Undefined;
+                return ResultStatus.kNotSet;
 
             if ((cmgr == null))
-                return ResultStatus.Undefined;
+                return ResultStatus.kNotSet;
 
 
             int index = 0, index2 = 0;
@@ -477,7 +477,7 @@ namespace Jalranix.BrxDataManagers
                     bool isNewItem = false;
                     BrxOutputExtraData extraData;
 
-                    if (status != ResultStatus.Success)
+                    if (status != ResultStatus.kOk)
                     {
                         aData = outputItemData.QuantityDataArray.getAt(index) as BrxBeamSystemData;
 
@@ -566,7 +566,7 @@ namespace Jalranix.BrxDataManagers
                     aBeamSystemData.getFieldValue(0, out mark);
                     status = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(aBeamSystemData.ElementId.ElementId, out BrxBbiQuantityIdData QintityIdData);
                     // for assembly
-                    if (status == ResultStatus.Success && QintityIdData != null)
+                    if (status == ResultStatus.kOk && QintityIdData != null)
                         extraData.Strings.insertSorted(mark, QintityIdData.Id, BrxStringArray.getStringComparer());
                     else
                         extraData.Strings.insertSorted(mark, null, BrxStringArray.getStringComparer());
@@ -580,7 +580,7 @@ namespace Jalranix.BrxDataManagers
                         }
                     }
                     // for assembly
-                    if (status == ResultStatus.Success && QintityIdData != null)
+                    if (status == ResultStatus.kOk && QintityIdData != null)
                         extraData.ExtraStrings.insertSorted(phaseName, QintityIdData.Id, BrxStringArray.getStringComparer());
 
 

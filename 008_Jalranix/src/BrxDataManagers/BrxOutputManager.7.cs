@@ -20,7 +20,7 @@ namespace Jalranix.BrxDataManagers
             // counts, ids, host ids, quantity ids and image references for each type and its
             // sub-parts. Returns kBadInput when an argument, the truss list or a resource manager
             // is missing. Otherwise it returns the status of the last call made inside the loop.
-            ResultStatus status = ResultStatus.kNoErr;
+            ResultStatus status = ResultStatus.kOk;
 
             BrxTrussData trussData;
             BrxQuantityDataArray elemDataArray1 = null;
@@ -37,22 +37,22 @@ namespace Jalranix.BrxDataManagers
             BrxBbiQuantityIdData qdata = null;
 
             if (typeData == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (typeData.BuildingData == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (typeData.BuildingData.Trusses == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (trussDataArr == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             // Clears the output first, so each call rebuilds the tree from scratch and nothing
             // from an earlier run is counted twice.
             trussDataArr.removeAll();
 
-            status = ResultStatus.kNoErr;
+            status = ResultStatus.kOk;
 
             int j = 0;
 
@@ -71,14 +71,14 @@ namespace Jalranix.BrxDataManagers
             hostIDs = null;
             qdata = null;
 
-            BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kMainModule);
-            BrxResourceManager rm2 = BrxResourceManagerProvider.getResourceManager(Modules.kApplicationUiModule);
+            BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
+            BrxResourceManager rm2 = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 
             if (rm == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (rm2 == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             BrxQuantityDataArray array = typeData.BuildingData.Trusses;
 
@@ -174,7 +174,7 @@ namespace Jalranix.BrxDataManagers
                                     // true means "first of its kind" and false means "merged into
                                     // the existing entry".
                                     status = spaceData.QuantityDataArray.add(trussData, ref j);
-                                    if (status != ResultStatus.kNoErr)
+                                    if (status != ResultStatus.kOk)
                                     {
                                         spaceData1 = spaceData.QuantityDataArray.getAt(j) as BrxTrussData;
                                         isFound = false;
@@ -271,7 +271,7 @@ namespace Jalranix.BrxDataManagers
                                     // Field 0 is stored sorted and keyed by the quantity id.
                                     // Without a quantity id it is still listed, with a null key.
                                     status = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(trussData.ElementId.ElementId, ref qdata);
-                                    if (status == ResultStatus.kNoErr && qdata != null)
+                                    if (status == ResultStatus.kOk && qdata != null)
                                         extraData1.Strings.insertSorted(val, qdata.Id, BrxStringArray.getStringComparer());
                                     else
                                         extraData1.Strings.insertSorted(val, null, BrxStringArray.getStringComparer());
@@ -288,7 +288,7 @@ namespace Jalranix.BrxDataManagers
                                             val = param.AsString();
                                     }
 
-                                    if (status == ResultStatus.kNoErr && qdata != null)
+                                    if (status == ResultStatus.kOk && qdata != null)
                                         extraData1.ExtraStrings.insertSorted(val, qdata.Id, BrxStringArray.getStringComparer());
 
 
@@ -401,7 +401,7 @@ namespace Jalranix.BrxDataManagers
             // Same grouping as for trusses, for basic ceilings. Level, type and family come from
             // the ceiling data rather than the model element, so deleted elements get no fallback
             // text. Sub-areas also record their own text and per-element image references.
-            ResultStatus status = ResultStatus.kNoErr;
+            ResultStatus status = ResultStatus.kOk;
 
             BrxBasicCeilingData elemData;
             BrxBasicCeilingData elemData2;
@@ -423,21 +423,21 @@ namespace Jalranix.BrxDataManagers
             Autodesk.Revit.DB.Parameter param;
 
             if (typeData == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (typeData.BuildingData == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (typeData.BuildingData.CeilingsBasic == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (elemDataArr == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             // Clears the output first, so the tree is rebuilt on every call.
             elemDataArr.removeAll();
 
-            status = ResultStatus.kNoErr;
+            status = ResultStatus.kOk;
 
             int j = 0;
 
@@ -455,14 +455,14 @@ namespace Jalranix.BrxDataManagers
             hostIDs = null;
             qdata = null;
 
-            BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kMainModule);
-            BrxResourceManager rm2 = BrxResourceManagerProvider.getResourceManager(Modules.kApplicationUiModule);
+            BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
+            BrxResourceManager rm2 = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 
             if (rm == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (rm2 == null)
-                return ResultStatus.kBadInput;
+                return ResultStatus.kInvalidInput;
 
             int size = typeData.BuildingData.CeilingsBasic.size();
 
@@ -518,7 +518,7 @@ namespace Jalranix.BrxDataManagers
                                 // new entry, with isFound set true. An error means an equal entry
                                 // exists at index j, and the ceiling merges into it.
                                 status = spaceData.QuantityDataArray.add(elemData, ref j);
-                                if (status != ResultStatus.kNoErr)
+                                if (status != ResultStatus.kOk)
                                 {
                                     elemData2 = spaceData.QuantityDataArray.getAt(j) as BrxBasicCeilingData;
                                     isFound = false;
@@ -575,7 +575,7 @@ namespace Jalranix.BrxDataManagers
 
                                 // This quantity-id lookup does not change status, so the method's
                                 // result comes from the field reads around it.
-                                if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elemData.ElementId.ElementId, ref qdata) == ResultStatus.kNoErr && qdata != null)
+                                if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elemData.ElementId.ElementId, ref qdata) == ResultStatus.kOk && qdata != null)
                                     extraData1.Strings.insertSorted(val, qdata.Id, BrxStringArray.getStringComparer());
                                 else
                                     extraData1.Strings.insertSorted(val, null, BrxStringArray.getStringComparer());
@@ -685,7 +685,7 @@ namespace Jalranix.BrxDataManagers
                                                         else
                                                             val = " ";
 
-                                                        if (status == ResultStatus.kNoErr && qdata != null && !string.IsNullOrEmpty(val))
+                                                        if (status == ResultStatus.kOk && qdata != null && !string.IsNullOrEmpty(val))
                                                             extraData2.ExtraStrings.insertSorted(val, qdata.Id, BrxStringArray.getStringComparer());
                                                     }
                                                 }

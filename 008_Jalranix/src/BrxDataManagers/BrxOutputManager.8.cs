@@ -17,15 +17,15 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         public ResultStatus computeCeilingCompoundOutputData(BrxBuildingBookCalculationTypeData typeData, BrxOutputLevelDataArray elemDataArr)
         {
-            if (typeData == null)                           { return ResultStatus.InvalidArgument; }
-            if (typeData.BuildingData == null)              { return ResultStatus.InvalidArgument; }
-            if (typeData.BuildingData.CeilingsCompound == null) { return ResultStatus.InvalidArgument; }
-            if (elemDataArr == null)                        { return ResultStatus.InvalidArgument; }
+            if (typeData == null)                           { return ResultStatus.kInvalidInput; }
+            if (typeData.BuildingData == null)              { return ResultStatus.kInvalidInput; }
+            if (typeData.BuildingData.CeilingsCompound == null) { return ResultStatus.kInvalidInput; }
+            if (elemDataArr == null)                        { return ResultStatus.kInvalidInput; }
 
             // The output array is always emptied first, so each call rebuilds the grouping from
             // scratch and never appends to a previous run.
             elemDataArr.removeAll();
-            ResultStatus result = ResultStatus.Succeeded;
+            ResultStatus result = ResultStatus.kOk;
 
             Parameter            param           = null;
 
@@ -82,10 +82,10 @@ namespace Jalranix.BrxDataManagers
 
             // Both resource managers must be present even though only resManager is read below; a
             // missing uiManager still aborts with InvalidArgument.
-            BrxResourceManager resManager = BrxResourceManagerProvider.getResourceManager(Modules.Uibase);
-            BrxResourceManager uiManager  = BrxResourceManagerProvider.getResourceManager(Modules.BbiUi);
-            if (resManager == null)        { return ResultStatus.InvalidArgument; }
-            if (uiManager  == null)        { return ResultStatus.InvalidArgument; }
+            BrxResourceManager resManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
+            BrxResourceManager uiManager  = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            if (resManager == null)        { return ResultStatus.kInvalidInput; }
+            if (uiManager  == null)        { return ResultStatus.kInvalidInput; }
 
             int idx = 0;
             BrxCeilingArray brxCeilingArrayTemp = typeData.BuildingData.CeilingsCompound;
@@ -169,7 +169,7 @@ namespace Jalranix.BrxDataManagers
                     // existing entry becomes the cap record, and this ceiling's data is merged
                     // into it (additive = 0) instead of being stored as a new entry (additive =
                     // 1).
-                    if ((result = item.QuantityDataArray.add(ceilingData, ref itemIdx)) != ResultStatus.Succeeded)
+                    if ((result = item.QuantityDataArray.add(ceilingData, ref itemIdx)) != ResultStatus.kOk)
                     {
                         // The merge branch relies on the existing entry being a BrxCeilingData;
                         // any other type would leave capCeilingData null and the next line would
@@ -250,7 +250,7 @@ namespace Jalranix.BrxDataManagers
 
                     // The level is inserted even without a quantity id, in which case the entry is
                     // keyed by null.
-                    if (result == ResultStatus.Succeeded && quantityIdData != null) { extraData.Strings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
+                    if (result == ResultStatus.kOk && quantityIdData != null) { extraData.Strings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
                     else { extraData.Strings.insertSorted(levelStr, null, BrxStringArray.getStringComparer()); }
 
                     // The instance comment defaults to a single space so an element without a
@@ -262,7 +262,7 @@ namespace Jalranix.BrxDataManagers
                         if (param != null && param.HasValue) { levelStr = param.AsString(); }
                     }
                     // Unlike the level, the comment is only recorded when a quantity id was found.
-                    if (result == ResultStatus.Succeeded && quantityIdData != null) { extraData.ExtraStrings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
+                    if (result == ResultStatus.kOk && quantityIdData != null) { extraData.ExtraStrings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
 
                     // Layers are walked in parallel with the cap's layers by position. If the cap
                     // has no layer list, the rest of this ceiling is skipped so that unaligned
@@ -390,7 +390,7 @@ namespace Jalranix.BrxDataManagers
                                                         else { levelStr = " "; }
 
                                                         result = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(element.Id, ref quantityIdData);
-                                                        if (result == ResultStatus.Succeeded && quantityIdData != null) { extraData.Strings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
+                                                        if (result == ResultStatus.kOk && quantityIdData != null) { extraData.Strings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
                                                     }
                                                 }
                                             }
@@ -415,13 +415,13 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         public ResultStatus computeRoofBasicOutputData(BrxBuildingBookCalculationTypeData typeData, BrxOutputLevelDataArray elemDataArr)
         {
-            if (typeData == null)                           { return ResultStatus.InvalidArgument; }
-            if (typeData.BuildingData == null)              { return ResultStatus.InvalidArgument; }
-            if (typeData.BuildingData.RoofsBasic == null)   { return ResultStatus.InvalidArgument; }
-            if (elemDataArr == null)                        { return ResultStatus.InvalidArgument; }
+            if (typeData == null)                           { return ResultStatus.kInvalidInput; }
+            if (typeData.BuildingData == null)              { return ResultStatus.kInvalidInput; }
+            if (typeData.BuildingData.RoofsBasic == null)   { return ResultStatus.kInvalidInput; }
+            if (elemDataArr == null)                        { return ResultStatus.kInvalidInput; }
 
             elemDataArr.removeAll();
-            ResultStatus result = ResultStatus.Succeeded;
+            ResultStatus result = ResultStatus.kOk;
 
             Parameter            param           = null;
 
@@ -470,10 +470,10 @@ namespace Jalranix.BrxDataManagers
             hostElemIdsPtr = null;
             quantityIdData = null;
 
-            BrxResourceManager resManager = BrxResourceManagerProvider.getResourceManager(Modules.Uibase);
-            BrxResourceManager uiManager  = BrxResourceManagerProvider.getResourceManager(Modules.BbiUi);
-            if (resManager == null)        { return ResultStatus.InvalidArgument; }
-            if (uiManager  == null)        { return ResultStatus.InvalidArgument; }
+            BrxResourceManager resManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
+            BrxResourceManager uiManager  = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            if (resManager == null)        { return ResultStatus.kInvalidInput; }
+            if (uiManager  == null)        { return ResultStatus.kInvalidInput; }
 
             int idx = 0;
             BrxRoofArray brxRoofArrayTemp = typeData.BuildingData.RoofsBasic;
@@ -542,7 +542,7 @@ namespace Jalranix.BrxDataManagers
 
                     // A failed add means a matching roof is already stored at itemIdx; that roof
                     // becomes the cap record and this roof is merged into it.
-                    if ((result = item.QuantityDataArray.add(roofData, ref itemIdx)) != ResultStatus.Succeeded)
+                    if ((result = item.QuantityDataArray.add(roofData, ref itemIdx)) != ResultStatus.kOk)
                     {
                         capRoofData = item.QuantityDataArray.getAt(itemIdx) as BrxRoofData;
                         additive  = 0;
@@ -606,7 +606,7 @@ namespace Jalranix.BrxDataManagers
                     roofData.getFieldValue((uint)RoofDataFieldType.Level, ref levelStr);
                     result = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(roofData.ElementId.ElementId, ref quantityIdData);
 
-                    if (result == ResultStatus.Succeeded && quantityIdData != null) { extraData.Strings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
+                    if (result == ResultStatus.kOk && quantityIdData != null) { extraData.Strings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
                     else { extraData.Strings.insertSorted(levelStr, null, BrxStringArray.getStringComparer()); }
 
                     levelStr = " ";
@@ -615,7 +615,7 @@ namespace Jalranix.BrxDataManagers
                         param = element.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
                         if (param != null && param.HasValue) { levelStr = param.AsString(); }
                     }
-                    if (result == ResultStatus.Succeeded && quantityIdData != null) { extraData.ExtraStrings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
+                    if (result == ResultStatus.kOk && quantityIdData != null) { extraData.ExtraStrings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
 
                     // Roof layers and subareas are paired with the cap roof's by index. A missing
                     // cap list skips the rest of this roof.
@@ -724,7 +724,7 @@ namespace Jalranix.BrxDataManagers
                                                         else { levelStr = " "; }
 
                                                         result = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(element.Id, ref quantityIdData);
-                                                        if (result == ResultStatus.Succeeded && quantityIdData != null) { extraData.Strings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
+                                                        if (result == ResultStatus.kOk && quantityIdData != null) { extraData.Strings.insertSorted(levelStr, quantityIdData.Id, BrxStringArray.getStringComparer()); }
                                                     }
                                                 }
                                             }

@@ -16,21 +16,21 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         public ResultStatus computeStructuralFoundationSlabOutputData(BrxBuildingBookCalculationTypeData typeData, BrxOutputLevelDataArray elemDataArr)
         {
-            ResultStatus retStatus = ResultStatus.NULL;
+            ResultStatus retStatus = ResultStatus.kNullReference;
 
             if (typeData == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             if (typeData.BuildingData == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             if (typeData.BuildingData.FoundationSlabs == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             if (elemDataArr == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
 
             // From here the status only reflects the last call that set it, so a failed lookup on
             // the final slab can decide what the method returns even though earlier slabs were
             // processed.
-            retStatus = ResultStatus.SUCCESS;
+            retStatus = ResultStatus.kOk;
             BrxFoundationSlabLayerSubareaData layersubareadata_r = null;
             BrxFoundationSlabLayerSubareaData layersubareadata = null;
             BrxFoundationSlabLayerData layerData = null;
@@ -55,13 +55,13 @@ namespace Jalranix.BrxDataManagers
             string structureUsage = null;
             string layerFunction = null;
 
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.R2);
-            BrxResourceManager resourceManagerWpf = BrxResourceManagerProvider.getResourceManager(Modules.R2WPF);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
+            BrxResourceManager resourceManagerWpf = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 
             if (resourceManager == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             if (resourceManagerWpf == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
 
             // Clear the array
             elemDataArr.removeAll();
@@ -186,7 +186,7 @@ namespace Jalranix.BrxDataManagers
                     retStatus = outputItemData_t.QuantityDataArray.add(foundationSlab, out tempInt);
 
                     // Update the extra item data
-                    if (retStatus != ResultStatus.SUCCESS)
+                    if (retStatus != ResultStatus.kOk)
                     {
                         // On a merge, totals are kept on the existing entry's ExtraData, and the
                         // incoming slab only supplies ids and names.
@@ -266,7 +266,7 @@ namespace Jalranix.BrxDataManagers
                     // Get quantity id
                     BrxBbiQuantityIdData pQuantityIdData = null;
                     retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(foundationSlab.ElementId.ElementId, out pQuantityIdData);
-                    if (retStatus == ResultStatus.SUCCESS && pQuantityIdData != null)
+                    if (retStatus == ResultStatus.kOk && pQuantityIdData != null)
                         extraData.Strings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
                     else
                         extraData.Strings.insertSorted(sValue, null, BrxStringArray.getStringComparer());
@@ -284,7 +284,7 @@ namespace Jalranix.BrxDataManagers
 
                     // This depends on retStatus and pQuantityIdData from the quantity-id lookup
                     // above. The comment is added only when that lookup succeeded.
-                    if (retStatus == ResultStatus.SUCCESS && pQuantityIdData != null)
+                    if (retStatus == ResultStatus.kOk && pQuantityIdData != null)
                         extraData.ExtraStrings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
 
                     // A slab without layer data ends its iteration here, and its counts and names
@@ -441,7 +441,7 @@ namespace Jalranix.BrxDataManagers
                                             sValue = " ";
 
                                         retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, out pQuantityIdData);
-                                        if (retStatus == ResultStatus.SUCCESS && pQuantityIdData != null)
+                                        if (retStatus == ResultStatus.kOk && pQuantityIdData != null)
                                             pExtraData.Strings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
                                     }
                                 }
@@ -460,19 +460,19 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         public ResultStatus computeStructuralFoundationIsolatedOutputData(BrxBuildingBookCalculationTypeData typeData, BrxOutputLevelDataArray elemDataArr)
         {
-            ResultStatus retStatus = ResultStatus.NULL;
+            ResultStatus retStatus = ResultStatus.kNullReference;
 
             if (typeData == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             if (typeData.BuildingData == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             if (typeData.BuildingData.IsolatedFoundations == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             if (elemDataArr == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
 
             elemDataArr.removeAll();
-            retStatus = ResultStatus.SUCCESS;
+            retStatus = ResultStatus.kOk;
             BrxQuantityDataArray pFoundationBaseArray = null;
             BrxQuantityDataArray pFoundationBase_rArray = null;
             BrxIntArray pIDsArray = null;
@@ -492,12 +492,12 @@ namespace Jalranix.BrxDataManagers
             Element elem = null;
             Element elementtype = null;
 
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.R2);
-            BrxResourceManager resourceManagerWpf = BrxResourceManagerProvider.getResourceManager(Modules.R2WPF);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
+            BrxResourceManager resourceManagerWpf = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
             if (resourceManagerWpf == null)
-                return ResultStatus.INVALID_PARAMETER;
+                return ResultStatus.kInvalidInput;
 
             bool boolValue = false;
             // Traverse the isolated foundation elements
@@ -586,7 +586,7 @@ namespace Jalranix.BrxDataManagers
                     retStatus = outputItemData_t.QuantityDataArray.add(isolatedFoundation, out tValue);
 
                     // Update the extra item data
-                    if (retStatus != ResultStatus.SUCCESS)
+                    if (retStatus != ResultStatus.kOk)
                     {
                         isolatedFoundation_r = outputItemData_t.QuantityDataArray.getAt(tValue) as BrxIsolatedFoundationData;
                         boolValue = false;
@@ -652,7 +652,7 @@ namespace Jalranix.BrxDataManagers
                     isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eName, out sValue);
                     // Get quantity id
                     BrxBbiQuantityIdData pQuantityIdData = null;
-                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(isolatedFoundation.ElementId.ElementId, out pQuantityIdData) == ResultStatus.SUCCESS && pQuantityIdData != null)
+                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(isolatedFoundation.ElementId.ElementId, out pQuantityIdData) == ResultStatus.kOk && pQuantityIdData != null)
                         extraData.Strings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
                     else
                         extraData.Strings.insertSorted(sValue, null, BrxStringArray.getStringComparer());
@@ -674,7 +674,7 @@ namespace Jalranix.BrxDataManagers
                         else
                             sValue = " ";
 
-                        if (retStatus == ResultStatus.SUCCESS && pQuantityIdData != null)
+                        if (retStatus == ResultStatus.kOk && pQuantityIdData != null)
                             extraData.ExtraStrings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
                     }
 
@@ -772,7 +772,7 @@ namespace Jalranix.BrxDataManagers
 
                                     // A comment is listed only when there is a quantity id. The
                                     // default single space passes the empty-string check.
-                                    if (retStatus == ResultStatus.SUCCESS && pQuantityIdData != null && !string.IsNullOrEmpty(sValue))
+                                    if (retStatus == ResultStatus.kOk && pQuantityIdData != null && !string.IsNullOrEmpty(sValue))
                                         extraData_t.ExtraStrings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
                                 }
                             }

@@ -43,7 +43,7 @@ namespace Jalranix.BrxDataManagers {
             BrxIBuildingBookOutputManager lOutputManagerForStandard = getOutputManagerForStandard();
             // No manager for the current standard is reported as an invalid argument.
             if (null == lOutputManagerForStandard)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
 
             return lOutputManagerForStandard.doOutput(fileName, typeData, summaryData);
         }
@@ -84,7 +84,7 @@ namespace Jalranix.BrxDataManagers {
 
             lExcelTemplates = new BrxArray();
 
-            if (ResultStatus._OK == BrxUiManagerBase.instanceBase().getExcelTemplates(lOutputPath, ref lExcelTemplates)) {
+            if (ResultStatus.kOk == BrxUiManagerBase.instanceBase().getExcelTemplates(lOutputPath, ref lExcelTemplates)) {
                 for (int index = 0, lster = lExcelTemplates.size(); index < lster; ++index)
                 {
                     lTemplateToUse = lExcelTemplates.getAt(index) as BrxFileInfo;
@@ -131,7 +131,7 @@ namespace Jalranix.BrxDataManagers {
             BrxOutputLevelDataArray            wallDataArr
         ) {
             BrxOutputExtraData lExtraData2;
-            ResultStatus lResultStatus = ResultStatus._OK;
+            ResultStatus lResultStatus = ResultStatus.kOk;
 
             BrxOutputLevelData lTempLevelData = null;
             BrxOutputItemData lTempData = null;
@@ -170,31 +170,31 @@ namespace Jalranix.BrxDataManagers {
             int lCalculationLevel = -1;
 
             if (null == typeData)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (null == typeData.BuildingData)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (null == typeData.BuildingData.Walls)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (null == wallDataArr)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
 
-            lResultStatus = ResultStatus._OK;
+            lResultStatus = ResultStatus.kOk;
             lLayerSubareaData = null;
             int lIndex2 = 0;
 
             bool lAreaTypeDataExists = false;
             bool lIsNewData;
 
-            BrxResourceManager lResourceManagerBrxOutputV3 = BrxResourceManagerProvider.getResourceManager(Modules._BrxOutputV3);
-            BrxResourceManager lResourceManagerBrxCommon   = BrxResourceManagerProvider.getResourceManager(Modules._BrxCommon);
+            BrxResourceManager lResourceManagerBrxOutputV3 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational_Excel);
+            BrxResourceManager lResourceManagerBrxCommon   = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 
             if(null == lResourceManagerBrxOutputV3)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
             if (null == lResourceManagerBrxCommon)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
 
             for (int lIndex = 0, lster = typeData.BuildingData.Walls.size(); lIndex < lster; ++lIndex)
             {
@@ -290,7 +290,7 @@ namespace Jalranix.BrxDataManagers {
                             // entry. The wall is then merged into the existing record instead of
                             // starting a new one.
                             lResultStatus = lOutputItemData.QuantityDataArray.add(lWallAreaTypeData, ref lIndex2);
-                            if (ResultStatus._OK != lResultStatus)
+                            if (ResultStatus.kOk != lResultStatus)
                             {
                                 // Merge case: counts and ids go into the ExtraData of the record
                                 // already held in the array, not into the ExtraData of the wall
@@ -375,7 +375,7 @@ namespace Jalranix.BrxDataManagers {
                             // The status from this lookup also gates the ExtraStrings insert
                             // below. No other call changes lResultStatus between the two.
                             lResultStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lWallAreaTypeData.ElementId.ElementId, ref lBbiQuantityIdData);
-                            if(lResultStatus == ResultStatus._OK && null != lBbiQuantityIdData)
+                            if(lResultStatus == ResultStatus.kOk && null != lBbiQuantityIdData)
                                 lExtraData2.Strings.insertSorted(lSurfaceName, lBbiQuantityIdData.Id, BrxStringArray.getStringComparer());
                             else
                                 lExtraData2.Strings.insertSorted(lSurfaceName, null, BrxStringArray.getStringComparer());
@@ -389,7 +389,7 @@ namespace Jalranix.BrxDataManagers {
                                     lSurfaceType = lElemWallTypeParam.AsString();
                             }
 
-                            if(ResultStatus._OK == lResultStatus && null != lBbiQuantityIdData)
+                            if(ResultStatus.kOk == lResultStatus && null != lBbiQuantityIdData)
                                 lExtraData2.ExtraStrings.insertSorted(lSurfaceType, lBbiQuantityIdData.Id, BrxStringArray.getStringComparer());
 
                             lResultStatus = lWallAreaTypeData.getFieldValue(1, ref lLayerDataArr);
@@ -526,7 +526,7 @@ namespace Jalranix.BrxDataManagers {
                                                     lSurfaceName = " ";
                                                 
                                                 lResultStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lCurrentElement.Id, ref lBbiQuantityIdData);
-                                                if(lResultStatus == ResultStatus._OK && null != lBbiQuantityIdData)
+                                                if(lResultStatus == ResultStatus.kOk && null != lBbiQuantityIdData)
                                                     lExtraData2.Strings.insertSorted(lSurfaceName, lBbiQuantityIdData.Id, BrxStringArray.getStringComparer());
                                             }
                                         }
@@ -562,7 +562,7 @@ namespace Jalranix.BrxDataManagers {
             BrxSubcomponentData    lLayerSubareaDataNext     = null;
             BrxIntArray            lTempArray2               = null;
             BrxIntArray            lTempArray                = null;
-            ResultStatus           lResultStatus             = ResultStatus._OK;
+            ResultStatus           lResultStatus             = ResultStatus.kOk;
             Element                lElement;
             bool                   lAreaTypeDataExists       = false;
             bool                   lIsNewData;
@@ -573,31 +573,31 @@ namespace Jalranix.BrxDataManagers {
             BrxBbiQuantityIdData   lBbiQuantityIdData        = null;
 
             if (null == typeData)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (null == typeData.BuildingData)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (null == typeData.BuildingData.StackedWalls)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
 
             if (null == stackedWallDataArr)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
 
             // Unlike the wall method, this starts from an empty array, so each call rebuilds the
             // stacked-wall levels.
             stackedWallDataArr.removeAll();
 
-            lResultStatus = ResultStatus._OK;
+            lResultStatus = ResultStatus.kOk;
             int index = 0;
 
-            BrxResourceManager lResourceManagerBrxOutputV3 = BrxResourceManagerProvider.getResourceManager(Modules._BrxOutputV3);
-            BrxResourceManager lResourceManagerBrxCommon   = BrxResourceManagerProvider.getResourceManager(Modules._BrxCommon);
+            BrxResourceManager lResourceManagerBrxOutputV3 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational_Excel);
+            BrxResourceManager lResourceManagerBrxCommon   = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 
             if(null == lResourceManagerBrxOutputV3)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
             if (null == lResourceManagerBrxCommon)
-                return ResultStatus._InvalidArg;
+                return ResultStatus.kInvalidInput;
 
             for (int lIndex = 0, lster = typeData.BuildingData.StackedWalls.size(); lIndex < lster; ++lIndex)
             {
@@ -653,7 +653,7 @@ namespace Jalranix.BrxDataManagers {
                             // As for walls, a status other than _OK means an equal entry exists at
                             // index and this wall merges into it.
                             lResultStatus = lTempOutputItemData.QuantityDataArray.add(lStackedWallAreaTypeData, ref index);
-                            if (ResultStatus._OK != lResultStatus)
+                            if (ResultStatus.kOk != lResultStatus)
                             {
                                 lStackedWallAreaTypeData2 = lTempOutputItemData.QuantityDataArray.getAt(index) as BrxStackedWallData;
                                 lIsNewData = false;
@@ -732,7 +732,7 @@ namespace Jalranix.BrxDataManagers {
 
                             lResultStatus = lStackedWallAreaTypeData.getFieldValue(0, ref lSubAreaName);
 
-                            if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lStackedWallAreaTypeData.ElementId.ElementId, ref lBbiQuantityIdData) == ResultStatus._OK && null != lBbiQuantityIdData)
+                            if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lStackedWallAreaTypeData.ElementId.ElementId, ref lBbiQuantityIdData) == ResultStatus.kOk && null != lBbiQuantityIdData)
                                 lOutputExtraData.Strings.insertSorted(lSubAreaName, lBbiQuantityIdData.Id, BrxStringArray.getStringComparer());
                             else
                                 lOutputExtraData.Strings.insertSorted(lSubAreaName, null, BrxStringArray.getStringComparer());

@@ -41,20 +41,20 @@ namespace Jalranix.BrxDataManagers
 			lQuantityIdData = null;
 
 			if (typeData == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
 			if (typeData.BuildingData == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
 			if (typeData.BuildingData.RoofsGlazing == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
 			if (elemDataArr == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
 			elemDataArr.removeAll();
 
-			lRes = BrxEnums.ResultStatus.Succeeded;
+			lRes = BrxEnums.ResultStatus.kOk;
 			lTypeElement = null;
 			lCategoryName = null;
 			lLevelHostName = null;
@@ -66,15 +66,15 @@ namespace Jalranix.BrxDataManagers
 			lIDs = null;
 			lQuantityIdData = null;
 
-			lResources = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.BbiManager);
+			lResources = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 
 			if (lResources == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
-			lResourcesGeneric = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.BbiResources);
+			lResourcesGeneric = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 
 			if (lResourcesGeneric == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
 			for (int lIx = 0; lIx < typeData.BuildingData.RoofsGlazing.size(); ++lIx)
 			{
@@ -177,7 +177,7 @@ namespace Jalranix.BrxDataManagers
 							BrxOutputExtraData lGlazingRoofData2 = null;
 							bool lMod = false;
 
-							if (lRes != BrxEnums.ResultStatus.Succeeded)
+							if (lRes != BrxEnums.ResultStatus.kOk)
 							{
 								lMod = false;
 								lStoredGlazingRoofData = lRoofTypeItem.QuantityDataArray.getAt(lDeleteMe) as BrxData.BrxGlazingRoofData;
@@ -256,7 +256,7 @@ namespace Jalranix.BrxDataManagers
 
 							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofModelMark, out lString);
 
-							if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lGlazingRoofData.ElementId.ElementId, out lQuantityIdData) == BrxEnums.ResultStatus.Succeeded &&
+							if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lGlazingRoofData.ElementId.ElementId, out lQuantityIdData) == BrxEnums.ResultStatus.kOk &&
 								lQuantityIdData != null)
 							{
 								// The model mark is kept sorted together with its quantity id, or
@@ -290,7 +290,7 @@ namespace Jalranix.BrxDataManagers
 
 								// lRes comes from the lookup just above and lQuantityIdData is
 								// already known to be non-null here.
-								if (lRes == BrxEnums.ResultStatus.Succeeded && lQuantityIdData != null)
+								if (lRes == BrxEnums.ResultStatus.kOk && lQuantityIdData != null)
 									lStoredExtraData.ExtraStrings.insertSorted(lString, lQuantityIdData.Id, BrxUtils.BrxStringArray.getStringComparer());
 							}
 
@@ -403,7 +403,7 @@ namespace Jalranix.BrxDataManagers
 												// Unlike the roof level, a subcomponent element with
 												// no comment stores a single space, while an empty
 												// comment string is left out.
-												if (lRes == BrxEnums.ResultStatus.Succeeded && lQuantityIdData != null && !string.IsNullOrEmpty(lString))
+												if (lRes == BrxEnums.ResultStatus.kOk && lQuantityIdData != null && !string.IsNullOrEmpty(lString))
 													lGlazingRoofData2.ExtraStrings.insertSorted(lString, lQuantityIdData.Id, BrxUtils.BrxStringArray.getStringComparer());
 											}
 										}

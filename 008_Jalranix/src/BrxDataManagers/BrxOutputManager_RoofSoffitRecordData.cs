@@ -48,32 +48,32 @@ namespace Jalranix.BrxDataManagers
 			lQuantityIdData = null;
 
 			if (typeData == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
 			if (typeData.BuildingData == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
 			if (typeData.BuildingData.RoofsSoffit == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
 			if (elemDataArr == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
 			elemDataArr.removeAll();
 
-			lRes = BrxEnums.ResultStatus.Succeeded;
+			lRes = BrxEnums.ResultStatus.kOk;
 			lTypeElement = null;
 			lStoredSoffitLayerSubareaData = null;
 
-			lResources = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.BbiManager);
+			lResources = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 
 			if (lResources == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
-			lResourcesGeneric = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.BbiResources);
+			lResourcesGeneric = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 
 			if (lResourcesGeneric == null)
-				return BrxEnums.ResultStatus.InvalidArgument;
+				return BrxEnums.ResultStatus.kInvalidInput;
 
 			int lBottomFaceFinish = -1;
 			lCategoryName = "";
@@ -191,7 +191,7 @@ namespace Jalranix.BrxDataManagers
 
 							BrxData.BrxRoofSoffitData lStoredRoofSoffitData;
 							bool lMod;
-							if (lRes != BrxEnums.ResultStatus.Succeeded)
+							if (lRes != BrxEnums.ResultStatus.kOk)
 							{
 								lMod = false;
 								lStoredRoofSoffitData = lSoffitTypeItem.QuantityDataArray.getAt(lPos) as BrxData.BrxRoofSoffitData;
@@ -280,7 +280,7 @@ namespace Jalranix.BrxDataManagers
 							// lRes and lQuantityIdData from this lookup are reused below for the
 							// comment string, so nothing may run between them that changes either.
 							lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lRoofSoffitData.ElementId.ElementId, out lQuantityIdData);
-							if (lRes == BrxEnums.ResultStatus.Succeeded && lQuantityIdData != null)
+							if (lRes == BrxEnums.ResultStatus.kOk && lQuantityIdData != null)
 							{
 								lStoredExtraData.Strings.insertSorted(lString, lQuantityIdData.Id, BrxUtils.BrxStringArray.getStringComparer());
 							}
@@ -300,7 +300,7 @@ namespace Jalranix.BrxDataManagers
 								if (lTagParameter != null && lTagParameter.HasValue == true)
 									lString = lTagParameter.AsString();
 							}
-							if (lRes == BrxEnums.ResultStatus.Succeeded && lQuantityIdData != null)
+							if (lRes == BrxEnums.ResultStatus.kOk && lQuantityIdData != null)
 								lStoredExtraData.ExtraStrings.insertSorted(lString, lQuantityIdData.Id, BrxUtils.BrxStringArray.getStringComparer());
 
 							lRes = lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitSubValues, out lValues4);
@@ -458,7 +458,7 @@ namespace Jalranix.BrxDataManagers
 																// Subarea comments go into Strings, not
 																// ExtraStrings, and elements without quantity id
 																// data add nothing.
-																if (lRes == BrxEnums.ResultStatus.Succeeded && lQuantityIdData != null)
+																if (lRes == BrxEnums.ResultStatus.kOk && lQuantityIdData != null)
 																	lStoredExtraData.Strings.insertSorted(lString, lQuantityIdData.Id, BrxUtils.BrxStringArray.getStringComparer());
 															}
 														}

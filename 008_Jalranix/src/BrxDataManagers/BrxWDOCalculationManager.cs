@@ -104,7 +104,7 @@ namespace Jalranix.BrxDataManagers
                                             // equal within BrxUtilDb tolerance and they have the
                                             // same number of segments; position is ignored, so two
                                             // equal rings at different places are kept once.
-                                            if (Jalranix.BrxEnums.CompareStatus.kEqual == Jalranix.BrxUtils.BrxUtilDb.compare(ringIt.Area, rings[j].Area) &&
+                                            if (Jalranix.BrxEnums.CompareStatus.kEquals == Jalranix.BrxUtils.BrxUtilDb.compare(ringIt.Area, rings[j].Area) &&
                                                 ringIt.SegmentCount == rings[j].SegmentCount)
                                             {
                                                 break;
@@ -126,7 +126,7 @@ namespace Jalranix.BrxDataManagers
                             }
                             else
                             {
-                                openingSolidToTest.boolOper2(computedOpeningBodyIt, Jalranix.BrxEnums.BrxBoolOperType.kUnion);
+                                openingSolidToTest.boolOper2(computedOpeningBodyIt, Jalranix.BrxEnums.BrxBoolOperType.kBoolOperUnite);
                             }
 
                             // Each body is disposed right after use; the union keeps its own copy,
@@ -152,7 +152,7 @@ namespace Jalranix.BrxDataManagers
                                 int j = 0;
                                 for (; j < rings.Count; ++j)
                                 {
-                                    if (Jalranix.BrxEnums.CompareStatus.kEqual == Jalranix.BrxUtils.BrxUtilDb.compare(ringIt.Area, rings[j].Area) &&
+                                    if (Jalranix.BrxEnums.CompareStatus.kEquals == Jalranix.BrxUtils.BrxUtilDb.compare(ringIt.Area, rings[j].Area) &&
                                         ringIt.SegmentCount == rings[j].SegmentCount)
                                     {
                                         break;
@@ -232,7 +232,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
 
-            return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         // static methods
@@ -242,9 +242,9 @@ namespace Jalranix.BrxDataManagers
         {
             switch (elemType)
             {
-                case Jalranix.BrxEnums.WDOElementType.kElemTypeWindow:
-                case Jalranix.BrxEnums.WDOElementType.kElemTypeDoor:
-                case Jalranix.BrxEnums.WDOElementType.kElemTypeGenericModel:
+                case Jalranix.BrxEnums.WDOElementType.kWindow:
+                case Jalranix.BrxEnums.WDOElementType.kDoor:
+                case Jalranix.BrxEnums.WDOElementType.kOpeningGenericModel:
                 case Jalranix.BrxEnums.WDOElementType.kElemTypeCurtainWallPanel:
                 case Jalranix.BrxEnums.WDOElementType.kElemTypeCasework:
                 case Jalranix.BrxEnums.WDOElementType.kElemTypeMechanicalEquipment:
@@ -335,7 +335,7 @@ namespace Jalranix.BrxDataManagers
 
                 // A body as deep as the whole wall passes through it and so counts as an opening,
                 // not a niche.
-                if (Jalranix.BrxEnums.CompareStatus.kEqual == Jalranix.BrxUtils.BrxUtilDb.compare(curveVectorBox.Depth, wall.Width))
+                if (Jalranix.BrxEnums.CompareStatus.kEquals == Jalranix.BrxUtils.BrxUtilDb.compare(curveVectorBox.Depth, wall.Width))
                 {
                     return false;
                 }
@@ -358,7 +358,7 @@ namespace Jalranix.BrxDataManagers
 
                 // The niche is on the exterior side when its solid meets the first layer of the
                 // wall, taken without the openings subtracted.
-                atExterior = Jalranix.BrxGeometry.BrxSolid.isValid(cacheWallLayerData.SolidWithoutSubstraction.boolOper(cacheInsertData.Solid, Jalranix.BrxEnums.BrxBoolOperType.kJoin));
+                atExterior = Jalranix.BrxGeometry.BrxSolid.isValid(cacheWallLayerData.SolidWithoutSubstraction.boolOper(cacheInsertData.Solid, Jalranix.BrxEnums.BrxBoolOperType.kBoolOperUnite));
 
                 return true;
             }
@@ -381,7 +381,7 @@ namespace Jalranix.BrxDataManagers
             if (levelPtr != null)
             {
                 level = levelPtr;
-                return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+                return Jalranix.BrxEnums.ResultStatus.kOk;
             }
 
             Autodesk.Revit.DB.FamilyInstance familyInstance = elem as Autodesk.Revit.DB.FamilyInstance;
@@ -394,13 +394,13 @@ namespace Jalranix.BrxDataManagers
                 {
                     level = Jalranix.BrxData.BrxElementId.getElement(familyInstance.Host.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.FAMILY_LEVEL_PARAM).AsElementId()) as Autodesk.Revit.DB.Level;
 
-                    return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+                    return Jalranix.BrxEnums.ResultStatus.kOk;
                 }
                 else if (familyInstance.Host != null && familyInstance.Host.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.FAMILY_BASE_LEVEL_PARAM)!=null)
                 {
                     level = Jalranix.BrxData.BrxElementId.getElement(familyInstance.Host.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.FAMILY_BASE_LEVEL_PARAM).AsElementId()) as Autodesk.Revit.DB.Level;
 
-                    return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+                    return Jalranix.BrxEnums.ResultStatus.kOk;
                 }
             }
 
@@ -411,7 +411,7 @@ namespace Jalranix.BrxDataManagers
                 {
                     level = Jalranix.BrxUtils.BrxUtil.getLevelAtHeight(locationPoint.Point.Z);
 
-                    return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+                    return Jalranix.BrxEnums.ResultStatus.kOk;
                 }
                 else
                 {
@@ -421,7 +421,7 @@ namespace Jalranix.BrxDataManagers
                         // The height is read at raw curve parameter 0, not at a normalised start.
                         level = Jalranix.BrxUtils.BrxUtil.getLevelAtHeight(locationCurve.Curve.Evaluate(0, false).Z);
 
-                        return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+                        return Jalranix.BrxEnums.ResultStatus.kOk;
                     }
                 }
             }
@@ -434,7 +434,7 @@ namespace Jalranix.BrxDataManagers
         Jalranix.BrxEnums.ResultStatus boundingBoxProfile(Jalranix.BrxGeometry.BrxGeProfile profile, ref Jalranix.BrxGeometry.BrxGeProfile boundingBox)
         {
             Jalranix.BrxGeometry.BrxBoundingBoxUV aBoundingBox = null;
-            Jalranix.BrxEnums.ResultStatus eStatus = Jalranix.BrxEnums.ResultStatus.kSucceeded;
+            Jalranix.BrxEnums.ResultStatus eStatus = Jalranix.BrxEnums.ResultStatus.kOk;
             using (aBoundingBox = new Jalranix.BrxGeometry.BrxBoundingBoxUV())
             {
                 profile.getBox(aBoundingBox);
@@ -462,7 +462,7 @@ namespace Jalranix.BrxDataManagers
                     // A failed curve or profile creation gives kRuntimeError with a null result
                     // instead of passing the exception on.
                     boundingBox = null;
-                    eStatus = Jalranix.BrxEnums.ResultStatus.kRuntimeError;
+                    eStatus = Jalranix.BrxEnums.ResultStatus.kError;
                 }
             }
             return eStatus;
@@ -562,7 +562,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
 
-            return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
     }
 }

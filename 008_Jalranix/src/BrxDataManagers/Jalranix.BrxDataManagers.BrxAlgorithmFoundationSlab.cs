@@ -40,20 +40,20 @@ namespace Jalranix.BrxDataManagers
 			BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 			if (cacheAlgorithmData != null)
 			{
-				cacheAlgorithmData.registerAlgorithm(AlgorithmType.kSlab, new BrxAlgorithmFoundationSlab());
+				cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiFoundationSlab, new BrxAlgorithmFoundationSlab());
 			}
 		}
 
 		public override ResultStatus init()
 		{
 			mStepNumber = 1;
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus end()
 		{
 			base.end();
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus runAlgorithmStandard()
@@ -69,33 +69,33 @@ namespace Jalranix.BrxDataManagers
 			cs = null;
 			int num = 0;
 			int num2 = 0;
-			if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook) == null)
+			if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			if (calculationContextData == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			BrxBuildingBookCalculationTypeData currentCalculationType = calculationContextData.CurrentCalculationType;
 			if (currentCalculationType == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			BrxElementIdArray foundationSlabIds = calculationContextData.FoundationSlabIds;
 			if (foundationSlabIds == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			int size = foundationSlabIds.Size;
 			if (size <= 0)
 			{
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 			resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeFoundationSlabs));
 			if (currentCalculationType.SelectionFilter == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			// The previous results are kept so update() below can merge the new records with them,
 			// using the property backup values as extra data.
@@ -274,11 +274,11 @@ namespace Jalranix.BrxDataManagers
 		{
 			if (subareaData == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			if (quantityDataArray == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			ResultStatus result = quantityDataArray.add(subareaData);
 			// Custom algorithms are notified from last to first; each gets an add event and then
@@ -319,7 +319,7 @@ namespace Jalranix.BrxDataManagers
 			Element element = slabLayerSubareaData.ElementIds.getElementAt(0);
 			if (element == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			text = null;
 			BrxUiUtil.getElementFamilyName(element, ref text);
@@ -445,7 +445,7 @@ namespace Jalranix.BrxDataManagers
 				slabLayerSubareaData.setFieldValue(1, text2);
 			}
 			addSubarea(slabLayerSubareaData, quantityDataArray);
-			return ResultStatus.kSubareaNotGrouped;
+			return ResultStatus.kDataNotGrouped;
 		}
 
 		protected ResultStatus computeSlabLayer(Element elemSlab, BrxFoundationSlabData slabData, BrxCacheFloorData cacheSlabData, BrxIntArray slabQIds, CompoundStructure structure, [MarshalAs(UnmanagedType.U1)] bool bMembraneLayerSet, int nLayerIndex, BrxBuildingBookCalculationTypeData typeData)
@@ -454,20 +454,20 @@ namespace Jalranix.BrxDataManagers
 			Level levelP = null;
 			if (cacheSlabData == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			if (typeData == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			BrxCacheLayerData brxCacheLayerData = cacheSlabData.Layers[nLayerIndex];
 			if (brxCacheLayerData == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			if (slabQIds == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			// A membrane layer, or a merged structural deck when decks are not considered
 			// separately, gets one synthetic part flagged IsMembraneLayer so it still yields a
@@ -478,7 +478,7 @@ namespace Jalranix.BrxDataManagers
 				BrxCachePartData brxCachePartData = new BrxCachePartData();
 				if (brxCachePartData == null)
 				{
-					return ResultStatus.kInvalidInputData;
+					return ResultStatus.kInvalidData;
 				}
 				brxCachePartData.IsMembraneLayer = true;
 				brxCacheLayerData.Parts.Add(brxCachePartData);
@@ -562,7 +562,7 @@ namespace Jalranix.BrxDataManagers
 					}
 				}
 			}
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -581,26 +581,26 @@ namespace Jalranix.BrxDataManagers
 			BrxSolid brxSolid6 = null;
 			if (cacheSlabData == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			if (cachePartData == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			if (cacheLayerData == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			if (cacheSlabData.Element == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			Floor floor = cacheSlabData.Element as Floor;
 			if (!cachePartData.IsMembraneLayer && !cacheSlabData.IsInPlace && !cacheSlabData.Computed)
 			{
 				if (cachePartData.SolidWithoutSubstraction == null)
 				{
-					return ResultStatus.kInvalidInputData;
+					return ResultStatus.kInvalidData;
 				}
 				if (bIsSinglePartModified)
 				{
@@ -630,7 +630,7 @@ namespace Jalranix.BrxDataManagers
 				{
 					if (brxSolid2 == null)
 					{
-						return ResultStatus.kInvalidInputData;
+						return ResultStatus.kInvalidData;
 					}
 					double num;
 					BrxPlane brxPlane;
@@ -727,7 +727,7 @@ namespace Jalranix.BrxDataManagers
 					Plane plane = Plane.CreateByNormalAndOrigin(val2, val);
 					if (plane == null)
 					{
-						return ResultStatus.kInvalidInputData;
+						return ResultStatus.kInvalidData;
 					}
 					Line line = null;
 					// The slice line spans half the bounding box MinMaxDistance on each side of
@@ -736,7 +736,7 @@ namespace Jalranix.BrxDataManagers
 					BrxGeometryUtils.createNewLine(val + plane.XVec * num2, val - plane.XVec * num2, ref line);
 					if (line == null)
 					{
-						return ResultStatus.kInvalidInputData;
+						return ResultStatus.kInvalidData;
 					}
 					cachePartData.SliceCurve = line;
 					cachePartData.SliceNormal = plane.YVec;
@@ -747,7 +747,7 @@ namespace Jalranix.BrxDataManagers
 						cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref brxSolid3, ref brxSolid6);
 						if (brxSolid3 == null)
 						{
-							return ResultStatus.kInvalidInputData;
+							return ResultStatus.kInvalidData;
 						}
 						cachePartData.SolidWithoutSubstractionSliced = brxSolid3;
 					}
@@ -760,12 +760,12 @@ namespace Jalranix.BrxDataManagers
 						// pieces.
 						if (cachePartData.Solid.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref brxSolid3, ref brxSolid2) == ResultStatus.kNotUniqueResults && brxSolid3 != null && brxSolid2 == null)
 						{
-							brxSolid5 = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kIntersection);
+							brxSolid5 = cachePartData.SolidWithoutSubstraction.boolOper(cachePartData.Solid, BrxBoolOperType.kBoolOperIntersect);
 							if (brxSolid5 != null)
 							{
 								brxSolid = null;
 								brxSolid4 = null;
-								if (cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref brxSolid, ref brxSolid4) == ResultStatus.kSuccess && brxSolid != null && brxSolid4 != null && brxSolid.boolOper2(brxSolid5, BrxBoolOperType.kIntersection) == ResultStatus.kSuccess && brxSolid4.boolOper2(brxSolid5, BrxBoolOperType.kIntersection) == ResultStatus.kSuccess)
+								if (cachePartData.SolidWithoutSubstraction.slice(cachePartData.SliceCurve, cachePartData.SliceNormal, false, ref brxSolid, ref brxSolid4) == ResultStatus.kOk && brxSolid != null && brxSolid4 != null && brxSolid.boolOper2(brxSolid5, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk && brxSolid4.boolOper2(brxSolid5, BrxBoolOperType.kBoolOperIntersect) == ResultStatus.kOk)
 								{
 									brxSolid3 = brxSolid;
 									brxSolid2 = brxSolid4;
@@ -796,7 +796,7 @@ namespace Jalranix.BrxDataManagers
 					cachePartData.SolidWithoutSubstractionSliced.getFacesWithSurfaceOnTopOfCurve(cachePartData.SliceCurve, cachePartData.SliceNormal, cachePartData.FacesWithoutSubstractionSliced);
 				}
 			}
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -841,11 +841,11 @@ namespace Jalranix.BrxDataManagers
 		{
 			if (cacheSlabData == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			if (buildingData == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			BrxQuantityDataArray for2 = null;
 			Element element = cacheSlabData.Element;
@@ -855,7 +855,7 @@ namespace Jalranix.BrxDataManagers
 			BrxFoundationSlabData brxFoundationSlabData = BrxFoundationSlabData.createInstance();
 			if (brxFoundationSlabData == null)
 			{
-				return ResultStatus.kInvalidInputData;
+				return ResultStatus.kInvalidData;
 			}
 			brxFoundationSlabData.ElementId.setElement(cacheSlabData.ElementId);
 			brxFoundationSlabData.ElementTypeId.setElement(element.GetTypeId());

@@ -32,16 +32,16 @@ namespace Jalranix.BrxDataManagers
                                                     BrxOutputLevelDataArray elemDataArr)
         {
             if (typeData == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (typeData.BuildingData == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (typeData.BuildingData.Stairs == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (elemDataArr == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             elemDataArr.removeAll();
 
-            ResultStatus retVal = ResultStatus.Succeeded;
+            ResultStatus retVal = ResultStatus.kOk;
             string strDeletedElement = null, strCompoundStructureFunction = null;
             string strFamily = null;
             string strType = null;
@@ -64,15 +64,15 @@ namespace Jalranix.BrxDataManagers
             //
             // ---------------
             //
-            BrxResourceManager rmRes = BrxResourceManagerProvider.getResourceManager(Modules.CdaBldgBook);
-            BrxResourceManager rmBld = BrxResourceManagerProvider.getResourceManager(Modules.BldgBuildingBook);
+            BrxResourceManager rmRes = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            BrxResourceManager rmBld = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             //
             // ---------------
             //
             if (rmRes == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (rmBld == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             //
             // ---------------
@@ -213,7 +213,7 @@ namespace Jalranix.BrxDataManagers
 
                             // When merging, totals go on the existing entry's extra data, not on
                             // stairData.
-                            if (retVal != ResultStatus.Succeeded)
+                            if (retVal != ResultStatus.kOk)
                             {
                                 rightStairData = (itemType.QuantityDataArray.getAt(count) as BrxStairData);
                                 adding = false;
@@ -296,7 +296,7 @@ namespace Jalranix.BrxDataManagers
                                                     out strCode);
                             // The group id is stored sorted with the element's quantity id, or
                             // with null when no quantity id is found.
-                            if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(stairData.ElementId.ElementId, out idData) == ResultStatus.Succeeded &&
+                            if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(stairData.ElementId.ElementId, out idData) == ResultStatus.kOk &&
                                 idData != null)
                                 goData.Strings.insertSorted(strCode, idData.Id, BrxStringArray.getStringComparer());
                             else
@@ -322,7 +322,7 @@ namespace Jalranix.BrxDataManagers
                                     strCode = modelElemCode.AsString();
                                 else
                                     strCode = " ";
-                                if (retVal == ResultStatus.Succeeded && idData != null)
+                                if (retVal == ResultStatus.kOk && idData != null)
                                     goData.ExtraStrings.insertSorted(strCode, idData.Id,
                                                                      BrxStringArray.getStringComparer());
                             }
@@ -419,7 +419,7 @@ namespace Jalranix.BrxDataManagers
                                                     strCode = modelElemCode.AsString();
                                                 else
                                                     strCode = " ";
-                                                if (retVal == ResultStatus.Succeeded && idData != null &&
+                                                if (retVal == ResultStatus.kOk && idData != null &&
                                                     !String.IsNullOrEmpty(strCode))
                                                     goData.ExtraStrings.insertSorted(strCode, idData.Id,
                                                                                      BrxStringArray.getStringComparer());
@@ -444,16 +444,16 @@ namespace Jalranix.BrxDataManagers
                                                     BrxOutputLevelDataArray elemDataArr)
         {
             if (typeData == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (typeData.BuildingData == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (typeData.BuildingData.Ramps == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (elemDataArr == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             elemDataArr.removeAll();
 
-            ResultStatus retVal = ResultStatus.Succeeded;
+            ResultStatus retVal = ResultStatus.kOk;
             string strDeletedElement = null, strCompoundStructureFunction = null;
             string strFamily = null;
             string strType = null;
@@ -476,15 +476,15 @@ namespace Jalranix.BrxDataManagers
             //
             // ---------------
             //
-            BrxResourceManager rmRes = BrxResourceManagerProvider.getResourceManager(Modules.CdaBldgBook);
-            BrxResourceManager rmBld = BrxResourceManagerProvider.getResourceManager(Modules.BldgBuildingBook);
+            BrxResourceManager rmRes = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            BrxResourceManager rmBld = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             //
             // ---------------
             //
             if (rmRes == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             if (rmBld == null)
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             //
             // ---------------
@@ -594,7 +594,7 @@ namespace Jalranix.BrxDataManagers
                             // false    -> rampData NOT new, just added Ramps element count
                             bool adding;
 
-                            if (retVal != ResultStatus.Succeeded)
+                            if (retVal != ResultStatus.kOk)
                             {
                                 rightRampData = (itemType.QuantityDataArray.getAt(count) as BrxRampData);
                                 adding = false;
@@ -670,7 +670,7 @@ namespace Jalranix.BrxDataManagers
 
                             rampData.getFieldValue(RampGroupIdField,
                                                     out strCode);
-                            if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(rampData.ElementId.ElementId, out idData) == ResultStatus.Succeeded &&
+                            if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(rampData.ElementId.ElementId, out idData) == ResultStatus.kOk &&
                                 idData != null)
                                 goData.Strings.insertSorted(strCode, idData.Id, BrxStringArray.getStringComparer());
                             else
@@ -694,7 +694,7 @@ namespace Jalranix.BrxDataManagers
                                     strCode = modelElemCode.AsString();
                                 else
                                     strCode = " ";
-                                if (retVal == ResultStatus.Succeeded && idData != null)
+                                if (retVal == ResultStatus.kOk && idData != null)
                                     goData.ExtraStrings.insertSorted(strCode, idData.Id,
                                                                      BrxStringArray.getStringComparer());
                             }
@@ -788,7 +788,7 @@ namespace Jalranix.BrxDataManagers
                                                         strCode = modelElemCode.AsString();
                                                     else
                                                         strCode = " ";
-                                                    if (retVal == ResultStatus.Succeeded && idData != null &&
+                                                    if (retVal == ResultStatus.kOk && idData != null &&
                                                         !String.IsNullOrEmpty(strCode))
                                                         goData.ExtraStrings.insertSorted(strCode, idData.Id,
                                                                                          BrxStringArray.getStringComparer());

@@ -82,7 +82,7 @@ namespace Jalranix.BrxDataManagers
 			BrxCacheAlgorithmData brxCacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 			if (brxCacheAlgorithmData != null)
 			{
-				brxCacheAlgorithmData.registerAlgorithm(AlgorithmType.kAlgorithmTypeTruss, new BrxAlgorithmTruss());
+				brxCacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiTruss, new BrxAlgorithmTruss());
 			}
 		}
 		//*****************************************************
@@ -94,7 +94,7 @@ namespace Jalranix.BrxDataManagers
 			// then sets the step number to 1.
 			base.init();
 			this.mStepNumber = 1; 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 		//*****************************************************
 		// End. 
@@ -130,34 +130,34 @@ namespace Jalranix.BrxDataManagers
 			string str = null;
 			int num = 0;
 			brxElementIdArray = new BrxElementIdArray();
-			ResultStatus resultStatus = ResultStatus.kSucceeded;
+			ResultStatus resultStatus = ResultStatus.kOk;
 
 			try
 			{
-				if (BrxResourceManagerProvider.getResourceManager(Modules.kForMetricsAlgorithms) == null)
+				if (BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) == null)
 				{
-					resultStatus = ResultStatus.kInvalidArgument;
+					resultStatus = ResultStatus.kInvalidInput;
 				}
 				else
 				{
 					brxBuildingBookCalculationContextData = BrxBuildingBookManager.instance().CalculationContextData;
 					if (brxBuildingBookCalculationContextData == null)
 					{
-						resultStatus = ResultStatus.kInvalidArgument;
+						resultStatus = ResultStatus.kInvalidInput;
 					}
 					else
 					{
 						brxBuildingBookCalculationTypeData = brxBuildingBookCalculationContextData.CurrentCalculationType;
 						if (brxBuildingBookCalculationTypeData == null)
 						{
-							resultStatus = ResultStatus.kInvalidArgument;
+							resultStatus = ResultStatus.kInvalidInput;
 						}
 						else
 						{
 							trussIds = brxBuildingBookCalculationContextData.TrussIds;
 							if (trussIds == null)
 							{
-								resultStatus = ResultStatus.kInvalidArgument;
+								resultStatus = ResultStatus.kInvalidInput;
 							}
 							else
 							{
@@ -166,7 +166,7 @@ namespace Jalranix.BrxDataManagers
 								// of the truss array.
 								if (size <= 0)
 								{
-									resultStatus = ResultStatus.kSucceeded;
+									resultStatus = ResultStatus.kOk;
 								}
 								else
 								{
@@ -176,7 +176,7 @@ namespace Jalranix.BrxDataManagers
 									base.resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeStructuralFrames));
 									if (brxBuildingBookCalculationTypeData.SelectionFilter == null)
 									{
-										resultStatus = ResultStatus.kInvalidArgument;
+										resultStatus = ResultStatus.kInvalidInput;
 									}
 									else
 									{

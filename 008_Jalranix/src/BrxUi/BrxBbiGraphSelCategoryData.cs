@@ -144,10 +144,10 @@ namespace Jalranix.BrxUi {
         public virtual Jalranix.BrxEnums.ResultStatus createProperties(Jalranix.BrxData.BrxPropertiesContext context) {
             Jalranix.BrxData.BrxProperties.BrxPropertyArray pArray = null;
             if ((context == null)) {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidArgs;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if ((context.Properties == null)) {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidArgs;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // The group name "GraphicalSelectionGroup" must match the lookups in setDataToDialog
             // and getDataFromDialog, or both skip their work.
@@ -169,10 +169,10 @@ namespace Jalranix.BrxUi {
         public virtual Jalranix.BrxEnums.ResultStatus setDataToDialog(Jalranix.BrxData.BrxPropertiesContext context) {
             using (Jalranix.BrxData.BrxProperties.BrxPropertyParameters prop = new Jalranix.BrxData.BrxProperties.BrxPropertyParameters()) {
                 if ((context == null)) {
-                    return Jalranix.BrxEnums.ResultStatus.eInvalidArgs;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
                 if ((context.Properties == null)) {
-                    return Jalranix.BrxEnums.ResultStatus.eInvalidArgs;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
                 int nLevel = this.mnLevel;
                 // This must come before the values are written, because it opens the row that the
@@ -187,10 +187,10 @@ namespace Jalranix.BrxUi {
                     prop.setValue(((object)(this.mbSelected)), context.Add, false, false, null);
                     Jalranix.BrxData.BrxProperties.BrxPropertyBase.setPropertyValue(Jalranix.BrxUi.BrxUiStringResources.getString(Jalranix.BrxUi.BrxUiStringResources.EStrings.kBuildingBookGraphicalSelection_Selected), pArray, prop);
                     prop.setStringValue(this.msSelectionCategory, context.Add, true, false);
-                    prop.set_Status(Jalranix.BrxEnums.PropertyParametersStatus.eReadOnly, true);
+                    prop.set_Status(Jalranix.BrxEnums.PropertyParametersStatus.kReadOnly, true);
                     Jalranix.BrxData.BrxProperties.BrxPropertyBase.setPropertyValue(Jalranix.BrxUi.BrxUiStringResources.getString(Jalranix.BrxUi.BrxUiStringResources.EStrings.kBuildingBookGraphicalSelection_Category), pArray, prop);
                     prop.setIntValue(this.mnCount, context.Add, true, false, null);
-                    prop.set_Status(Jalranix.BrxEnums.PropertyParametersStatus.eReadOnly, true);
+                    prop.set_Status(Jalranix.BrxEnums.PropertyParametersStatus.kReadOnly, true);
                     Jalranix.BrxData.BrxProperties.BrxPropertyBase.setPropertyValue(Jalranix.BrxUi.BrxUiStringResources.getString(Jalranix.BrxUi.BrxUiStringResources.EStrings.kBuildingBookGraphicalSelection_Count), pArray, prop);
                     if (((this.mSubelements == null) 
                                 == false)) {
@@ -215,7 +215,7 @@ namespace Jalranix.BrxUi {
                         }
                     }
                 }
-                return Jalranix.BrxEnums.ResultStatus.eOk;
+                return Jalranix.BrxEnums.ResultStatus.kOk;
             }
         }
         
@@ -227,7 +227,7 @@ namespace Jalranix.BrxUi {
             using (Jalranix.BrxData.BrxHandle handle = new Jalranix.BrxData.BrxHandle(true)) {
                 Jalranix.BrxData.BrxProperties.BrxPropertyArray pArray = null;
                 if ((context.Properties == null)) {
-                    return Jalranix.BrxEnums.ResultStatus.eInvalidArgs;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
                 context.Properties.beginGettingData(this);
                 context.Properties.getPropertyArray(ref pArray, "GraphicalSelectionGroup");
@@ -236,7 +236,7 @@ namespace Jalranix.BrxUi {
                     // the old value stays.
                     Jalranix.BrxData.BrxProperties.BrxPropertyCheckBox.getPropertyValue(ref this.mbSelected, Jalranix.BrxUi.BrxUiStringResources.getString(Jalranix.BrxUi.BrxUiStringResources.EStrings.kBuildingBookGraphicalSelection_Selected), pArray);
                 }
-                return Jalranix.BrxEnums.ResultStatus.eOk;
+                return Jalranix.BrxEnums.ResultStatus.kOk;
             }
         }
         
@@ -245,9 +245,9 @@ namespace Jalranix.BrxUi {
         /// </summary>
         public virtual Jalranix.BrxEnums.ResultStatus onPropertyModified(Jalranix.BrxData.BrxProperties.BrxPropertyBase propertyModified, Jalranix.BrxData.BrxPropertiesContext context) {
             if ((propertyModified != null)) {
-                return Jalranix.BrxEnums.ResultStatus.eOk;
+                return Jalranix.BrxEnums.ResultStatus.kOk;
             }
-            return Jalranix.BrxEnums.ResultStatus.eInvalidArgs;
+            return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
         }
 
         public virtual Jalranix.BrxEnums.ResultStatus highlight(object obj) {

@@ -178,11 +178,11 @@ namespace Jalranix.BrxUi
 			BrxPropertyArray brxPropertyArray = null;
 			if (context == null)
 			{
-				return ResultStatus.ResultStatusInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			if (context.Properties == null)
 			{
-				return ResultStatus.ResultStatusInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			// The column order is fixed: category tree at 0, QID checkbox at 1, material-ID
 			// checkbox at 2; no column is sortable.
@@ -209,11 +209,11 @@ namespace Jalranix.BrxUi
 			{
 				if (context == null)
 				{
-					return ResultStatus.ResultStatusInvalidArg;
+					return ResultStatus.kInvalidInput;
 				}
 				if (context.Properties == null)
 				{
-					return ResultStatus.ResultStatusInvalidArg;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxPropertyArray brxPropertyArray = null;
 				// The tree level sets how far this row is indented in the grid.
@@ -225,9 +225,9 @@ namespace Jalranix.BrxUi
 					brxPropertyParameters.setStringValue(this.msSelectionCategory, context.Add, true, false);
 					// Only the category cell adds a new grid row; the flag is cleared so the
 					// checkbox values fill that same row.
-					brxPropertyParameters.set_Status(PropertyParametersStatus.PropertyParametersStatusAddValueToGrid, true);
+					brxPropertyParameters.set_Status(PropertyParametersStatus.kAdd, true);
 					BrxPropertyBase.setPropertyValue(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookHideShowByCategory_Category), brxPropertyArray, brxPropertyParameters);
-					brxPropertyParameters.set_Status(PropertyParametersStatus.PropertyParametersStatusAddValueToGrid, false);
+					brxPropertyParameters.set_Status(PropertyParametersStatus.kAdd, false);
 					brxPropertyParameters.setValue(this.mbShowQuantityID, context.Add, false, false, null);
 					BrxPropertyBase.setPropertyValue(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookHideShowByCategory_ShowQID), brxPropertyArray, brxPropertyParameters);
 					brxPropertyParameters.setValue(this.mbShowMaterialID, context.Add, false, false, null);
@@ -259,7 +259,7 @@ namespace Jalranix.BrxUi
 			{
 				brxPropertyParameters.Dispose();
 			}
-			return ResultStatus.ResultStatusOK;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus getDataFromDialog(BrxPropertiesContext context)
@@ -270,7 +270,7 @@ namespace Jalranix.BrxUi
 				// Unlike setDataToDialog, a null context is not checked here and would throw.
 				if (context.Properties == null)
 				{
-					return ResultStatus.ResultStatusInvalidArg;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxPropertyArray brxPropertyArray = null;
 				context.Properties.beginGettingData(this);
@@ -287,7 +287,7 @@ namespace Jalranix.BrxUi
 			{
 				brxHandle.Dispose();
 			}
-			return ResultStatus.ResultStatusOK;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
@@ -295,11 +295,11 @@ namespace Jalranix.BrxUi
 			ResultStatus result;
 			if (propertyModified == null)
 			{
-				result = ResultStatus.ResultStatusInvalidArg;
+				result = ResultStatus.kInvalidInput;
 			}
 			else
 			{
-				result = ResultStatus.ResultStatusOK;
+				result = ResultStatus.kOk;
 			}
 			return result;
 		}

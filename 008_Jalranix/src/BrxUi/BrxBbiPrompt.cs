@@ -24,11 +24,11 @@ namespace Jalranix.BrxUi
 		public static ResultStatus selectElements(
 			ref IList<Reference> references)
 		{
-			ResultStatus stat = ResultStatus.Cancelled;
-			BrxResourceManager r = BrxResourceManagerProvider.getResourceManager(Modules.BBU);
+			ResultStatus stat = ResultStatus.kTransactionAborted;
+			BrxResourceManager r = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 			if (r == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 
 			string p = r.getString("PROMPT_Elements");
@@ -45,13 +45,13 @@ namespace Jalranix.BrxUi
 				// Always Succeeded here, because PickObjects throws when cancelled and
 				// filterElements never sets references to null.
 				stat = references == null ? 
-					ResultStatus.Cancelled : ResultStatus.Succeeded;
+					ResultStatus.kTransactionAborted : ResultStatus.kOk;
 			}
 			catch (Exception)
 			{
 				// PickObjects reports a cancelled pick by throwing, so any exception is treated as
 				// a user cancel.
-				stat = ResultStatus.UserCancelled;
+				stat = ResultStatus.kTransactionAborted;
 			}
 
 			return stat;
@@ -70,11 +70,11 @@ namespace Jalranix.BrxUi
 			BrxElementIdArray original = null;
 			if (references == null)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 
 			List<Reference> l = new List<Reference>();
-			ResultStatus stat = ResultStatus.Succeeded;
+			ResultStatus stat = ResultStatus.kOk;
 			foreach (Reference r in references)
 			{
 				// References whose element cannot be resolved are dropped from the result.
@@ -115,7 +115,7 @@ namespace Jalranix.BrxUi
 		// check if the family files exist - otherwise quantification is broken
 		public static ResultStatus checkFamilyFiles(bool bExportSchedule)
 		{
-			ResultStatus stat = ResultStatus.Succeeded;
+			ResultStatus stat = ResultStatus.kOk;
 			List<BrxFamily> l = new List<BrxFamily>();
 
 			string familys = string.Empty;
@@ -137,7 +137,7 @@ namespace Jalranix.BrxUi
 				// and on its own line.
 				if (fam != null && !fam.familyFileExist())
 				{
-					stat = ResultStatus.FileNotFound;
+					stat = ResultStatus.kFileNotFound;
 
 					if (i > 0)
 					{
@@ -149,23 +149,23 @@ namespace Jalranix.BrxUi
 				}
 			}
 
-			if (stat == ResultStatus.FileNotFound)
+			if (stat == ResultStatus.kFileNotFound)
 			{
 				BrxResourceManager rrm =
-						BrxResourceManagerProvider.getResourceManager(Modules.BBU);
+						BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 
 				BrxResourceManager rm =
-						BrxResourceManagerProvider.getResourceManager(Modules.UTILS);
+						BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 
 				if (rrm == null || rm == null)
 				{
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 				}
 
 				IDictionary<string, string> ht = BrxContext.currentContext().application().GetLibraryPaths();
 				if (ht == null)
 				{
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 				}
 
 				// Without the "Buildingbook Library" entry in the library paths the missing names
@@ -182,7 +182,7 @@ namespace Jalranix.BrxUi
 						rrm.getString("TaskDialog_Title_MissingFamily_BBI"),
 						rrm.getString("ERROR_MissingFamily_BBI_Calculation"),
 						d,
-						TaskDialogButtons.Ok);
+						TaskDialogButtons.kOk);
 				}
 				else
 				{
@@ -191,7 +191,7 @@ namespace Jalranix.BrxUi
 						rm.getString("TaskDialog_Title_MissingBuildingbookLibraryName"),
 						rm.getString("ERROR_MissingBuildingbookLibraryName"),
 						rm.getString("ERROR_MissingBuildingbookLibraryName_Details"),
-						TaskDialogButtons.Ok);
+						TaskDialogButtons.kOk);
 				}
 			}
 

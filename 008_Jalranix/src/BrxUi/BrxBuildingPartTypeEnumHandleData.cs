@@ -17,7 +17,7 @@ namespace Jalranix.BrxUi
         {
             // Use special string resource manager for building book
             Jalranix.BrxDataManagers.BrxResourceManager stringResourcesManager =
-                Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.BUILDING_BOOK);
+                Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
 
             // The building book resource manager is required here. Without it, debug builds stop
             // on the assert and release builds return null, the same result as an unknown part

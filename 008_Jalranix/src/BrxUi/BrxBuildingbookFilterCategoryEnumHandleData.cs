@@ -77,7 +77,7 @@ namespace Jalranix.BrxUi
         {
             // Grid widths come from the building book module resources rather than the common UI
             // strings used for names.
-            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.BrxModuleBuildingBook);
+            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             // Without a resource manager there is no width to give, so the caller gets an empty
             // string, the same as for an unlisted category.
             if (resMgr == null)
@@ -380,11 +380,11 @@ namespace Jalranix.BrxUi
                 // In C# a "new" expression never yields null, so this check and the similar ones
                 // below never return eOutOfMemory.
                 if (mCategoryIndex == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
 
                 BrxIntArray eAll = new BrxIntArray();
                 if (eAll == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 // The "all" group is the models group followed by the sub-category group, in that
                 // same order.
                 eAll.Add((int)EFilterCategory.kWalls); eAll.Add((int)EFilterCategory.kWindows); eAll.Add((int)EFilterCategory.kDoors);
@@ -407,7 +407,7 @@ namespace Jalranix.BrxUi
 
                 BrxIntArray eModels = new BrxIntArray();
                 if (eModels == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 // The models group holds group and top-level entries such as kWalls,
                 // kCeilings_Result and kStructural_Result, not the leaf categories under them.
                 eModels.Add((int)EFilterCategory.kWalls); eModels.Add((int)EFilterCategory.kWindows); eModels.Add((int)EFilterCategory.kDoors);
@@ -421,7 +421,7 @@ namespace Jalranix.BrxUi
 
                 BrxIntArray eSubCategories = new BrxIntArray();
                 if (eSubCategories == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 // The sub-category group is the concatenation of the walls, openings, ceilings,
                 // roofs and structural groups, 3 + 7 + 2 + 2 + 2 = 16 entries. It must be kept in
                 // step with those groups.
@@ -445,7 +445,7 @@ namespace Jalranix.BrxUi
 
                 BrxIntArray eWalls = new BrxIntArray();
                 if (eWalls == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 eWalls.Add((int)EFilterCategory.kBasic_Walls);
                 eWalls.Add((int)EFilterCategory.kCurtain_Walls);
                 eWalls.Add((int)EFilterCategory.kStacked_Walls);
@@ -453,7 +453,7 @@ namespace Jalranix.BrxUi
 
                 BrxIntArray eOpenings = new BrxIntArray();
                 if (eOpenings == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 eOpenings.Add((int)EFilterCategory.kFloor_Openings);
                 eOpenings.Add((int)EFilterCategory.kShaft_Openings);
                 eOpenings.Add((int)EFilterCategory.kWall_Openings);
@@ -465,21 +465,21 @@ namespace Jalranix.BrxUi
 
                 BrxIntArray eCeilings = new BrxIntArray();
                 if (eCeilings == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 eCeilings.Add((int)EFilterCategory.kCeilings_Basic);
                 eCeilings.Add((int)EFilterCategory.kCeilings_Compound);
                 mCategoryIndex.Add(eCeilings);
 
                 BrxIntArray eRoofs = new BrxIntArray();
                 if (eRoofs == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 eRoofs.Add((int)EFilterCategory.kRoofs_Basic);
                 eRoofs.Add((int)EFilterCategory.kRoofs_Glazing);
                 mCategoryIndex.Add(eRoofs);
 
                 BrxIntArray eStructurals = new BrxIntArray();
                 if (eStructurals == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 eStructurals.Add((int)EFilterCategory.kFoundation_Slabs);
                 eStructurals.Add((int)EFilterCategory.kIsolated_Foundations);
                 mCategoryIndex.Add(eStructurals);
@@ -504,10 +504,10 @@ namespace Jalranix.BrxUi
             else if (elementCateg == EFilterCategory.kStructural_Result)
                 categoryIndexArray = mCategoryIndex[7];
             else
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             // On success categoryIndexArray refers to the cached group itself, not to a copy.
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -20,7 +20,7 @@ namespace Jalranix.BrxUi
 
         public override String convertEnumItemToString(int item)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BUILDING_BOOK);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             // Without the building book resource manager no name can be produced, so null is
             // returned.
             if (resourceManager == null)

@@ -204,7 +204,7 @@ namespace Jalranix.BrxUi
 		// ***********************************************************
 		public override void setDataToDialog()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 			if (resourceManager == null)
 				return;
 
@@ -256,7 +256,7 @@ namespace Jalranix.BrxUi
 
 		public override string getHelpContextId()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 			if (resourceManager == null)
 				return null;
 			return resourceManager.getString("Help_CalculationType");
@@ -288,14 +288,14 @@ namespace Jalranix.BrxUi
 			BrxPropertyBase propBase =value as BrxPropertyBase;
 			data = getCurrentCalculationType();
 			if (data == null)
-				return BrxEnums.ResultStatus.kFailed;
+				return BrxEnums.ResultStatus.kFail;
 
 			if( propBase!=null )
 			{
 				// Only properties with a parent and a grandparent in the grid are handled; any
 				// other property fails.
-				if( propBase.Parent == null ) return BrxEnums.ResultStatus.kFailed;
-				if( propBase.Parent.Parent == null ) return BrxEnums.ResultStatus.kFailed;
+				if( propBase.Parent == null ) return BrxEnums.ResultStatus.kFail;
+				if( propBase.Parent.Parent == null ) return BrxEnums.ResultStatus.kFail;
 
 				Jalranix.BrxData.BrxProperties.BrxPropertyStringButton propertyStringButton = propBase as Jalranix.BrxData.BrxProperties.BrxPropertyStringButton;
 				if( propertyStringButton != null )
@@ -372,15 +372,15 @@ namespace Jalranix.BrxUi
 		{
 			BrxEnums.ResultStatus ret = BrxEnums.ResultStatus.kOk;
 
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 			if (resourceManager == null)
-				return BrxEnums.ResultStatus.kFailed;
+				return BrxEnums.ResultStatus.kFail;
 
 			if (propEvent == BrxEnums.PropertyEvent.kPropertyEditEnd)
 			{
 				Jalranix.BrxData.BrxProperties.BrxPropertyBase propertyBase = obj as Jalranix.BrxData.BrxProperties.BrxPropertyBase;
 				if (propertyBase == null)
-					return BrxEnums.ResultStatus.kFailed;
+					return BrxEnums.ResultStatus.kFail;
 
 				// Selection filter changed
 				if( BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookCalculationType_PropGroupSelection) == propertyBase.Parent.Name &&
@@ -398,7 +398,7 @@ namespace Jalranix.BrxUi
 
 					BrxBuildingBookCalculationTypeData curTypeData = getCurrentCalculationType();
 					if (curTypeData == null)
-						return BrxEnums.ResultStatus.kFailed;
+						return BrxEnums.ResultStatus.kFail;
 					curTypeData.CalculationUpdated = false;
 					curTypeData.UiUpdated = false;
 				}
@@ -417,7 +417,7 @@ namespace Jalranix.BrxUi
 
 					BrxBuildingBookCalculationTypeData curTypeData = getCurrentCalculationType();
 					if (curTypeData == null)
-						return BrxEnums.ResultStatus.kFailed;
+						return BrxEnums.ResultStatus.kFail;
 					curTypeData.CalculationUpdated = false;
 					curTypeData.UiUpdated = false;
 				}
@@ -437,22 +437,22 @@ namespace Jalranix.BrxUi
 						if (newValue)
 						{
 							// Warn the user before enabling the export
-							if( TaskDialogButtons.kTaskDialogButtonCommandLink1 == BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(),
+							if( TaskDialogButtons.kOption1 == BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(),
 								resourceManager.getString("TaskDialog_Title_EnableGenerateProjectData"),
 								resourceManager.getString("WARNING_EnableGenerateProjectData"),
-								null, TaskDialogButtons.kTaskDialogButtonCommandLink2,
+								null, TaskDialogButtons.kOption2,
 								resourceManager.getString("Task_Dialog_ContinueAndEnableGenerateProjectData"),
 								resourceManager.getString("Task_Dialog_ContinueAndEnableGenerateProjectDataDetailed"),
 								resourceManager.getString("Task_Dialog_ReturnAndDisableGenerateProjectData"),
 								resourceManager.getString("Task_Dialog_ReturnAndDisableGenerateProjectDataDetailed"),
-								null, null, null, null, TaskDialogButtons.kTaskDialogButtonCancel ) )
+								null, null, null, null, TaskDialogButtons.kCancel ) )
 							{
 								ret = BrxEnums.ResultStatus.kOk;
 								bReadOnly = false;
 							}
 							else
 							{
-								ret = BrxEnums.ResultStatus.kCancelled;
+								ret = BrxEnums.ResultStatus.kTransactionAborted;
 								bRet = false;
 							}
 						}
@@ -472,7 +472,7 @@ namespace Jalranix.BrxUi
 
 					BrxBuildingBookCalculationTypeData curTypeData = getCurrentCalculationType();
 					if (curTypeData == null)
-						return BrxEnums.ResultStatus.kFailed;
+						return BrxEnums.ResultStatus.kFail;
 					curTypeData.CalculationUpdated = false;
 					curTypeData.UiUpdated = false;
 				}
@@ -545,7 +545,7 @@ namespace Jalranix.BrxUi
 			BrxPropertyCheckBox propertyIncludeSketch;
 			bool bIsXLTMissing = false;
 
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 			if (resourceManager == null) return;
 
 			BrxUiDialogPropertiesData propData = mDialogPropertiesData;
@@ -577,17 +577,17 @@ namespace Jalranix.BrxUi
 								else if (data.OutputFormat == BrxBuildingBookCalculationTypeData.EOutputFormat.kCSV)
 									propertyOutputFormat.setCurrentProperty("Template_CSV");
 
-								mDataGridView.setStatus(propertyOutputFormat, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bIsXLTMissing);
+								mDataGridView.setStatus(propertyOutputFormat, BrxEnums.PropertyStatus.kUiReadOnly, bIsXLTMissing);
 
 								if (data.OutputFormat == BrxBuildingBookCalculationTypeData.EOutputFormat.kCSV)
 								{
 									// The sketch option is locked for CSV and editable for any
 									// other format.
-									mDataGridView.setStatus(propertyIncludeSketch, BrxEnums.PropertyStatus.kEditingDisabledHighlight, true);
+									mDataGridView.setStatus(propertyIncludeSketch, BrxEnums.PropertyStatus.kUiReadOnly, true);
 								}
 								else
 								{
-									mDataGridView.setStatus(propertyIncludeSketch, BrxEnums.PropertyStatus.kEditingDisabledHighlight, false);
+									mDataGridView.setStatus(propertyIncludeSketch, BrxEnums.PropertyStatus.kUiReadOnly, false);
 								}
 							}
 						}
@@ -602,7 +602,7 @@ namespace Jalranix.BrxUi
 			bool bEnable = false;
 			bool bEnableGraphicalSelection = false;
 
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 			if (resourceManager == null) return;
 
 			BrxUiDialogPropertiesData propData = mDialogPropertiesData;
@@ -642,9 +642,9 @@ namespace Jalranix.BrxUi
 										// Enable graphical selection
 										bEnableGraphicalSelection = false;
 									}
-									mDataGridView.setStatus(propertySelecLevels, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bEnable);
-									mDataGridView.setStatus(propertySelecFamilyType, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bEnable);
-									mDataGridView.setStatus(propertySelecGraphically, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bEnableGraphicalSelection);
+									mDataGridView.setStatus(propertySelecLevels, BrxEnums.PropertyStatus.kUiReadOnly, bEnable);
+									mDataGridView.setStatus(propertySelecFamilyType, BrxEnums.PropertyStatus.kUiReadOnly, bEnable);
+									mDataGridView.setStatus(propertySelecGraphically, BrxEnums.PropertyStatus.kUiReadOnly, bEnableGraphicalSelection);
 								}
 							}
 						}
@@ -656,7 +656,7 @@ namespace Jalranix.BrxUi
 		protected void updateExportToScheduleFlagsState([MarshalAs(UnmanagedType.U1)] bool bReadOnly)
 		{
 			BrxPropertyArray array = null;
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 			if (resourceManager == null) return;
 
 			BrxUiDialogPropertiesData propData = mDialogPropertiesData;
@@ -680,7 +680,7 @@ namespace Jalranix.BrxUi
 						BrxPropertyBase propertyScheduleFilter = array.get(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookType_PropExportToSchedule_CategoryFilter)) as BrxPropertyBase;
 						if (propertyScheduleFilter != null)
 						{
-							mDataGridView.setStatus(propertyScheduleFilter, BrxEnums.PropertyStatus.kEditingDisabledHighlight, readOnlyStatus != 0);
+							mDataGridView.setStatus(propertyScheduleFilter, BrxEnums.PropertyStatus.kUiReadOnly, readOnlyStatus != 0);
 						}
 					}
 				}
@@ -691,7 +691,7 @@ namespace Jalranix.BrxUi
 		{
 			BrxPropertyArray array = null;
 
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 			if (resourceManager == null) return;
 
 			BrxUiDialogPropertiesData propData = mDialogPropertiesData;
@@ -760,7 +760,7 @@ namespace Jalranix.BrxUi
 			if (propSelMethod == null)
 				return;
 
-			mDataGridView.setStatus(propSelMethod, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bDisableSel);
+			mDataGridView.setStatus(propSelMethod, BrxEnums.PropertyStatus.kUiReadOnly, bDisableSel);
 			// When unlocking, the per-row state comes from updateSelectionState, so the selection
 			// method still decides which rows open.
 			if (bDisableSel == false)
@@ -772,17 +772,17 @@ namespace Jalranix.BrxUi
 				// it are left unchanged.
 				if (propElementFamilyTypeFilter == null)
 					return;
-				mDataGridView.setStatus(propElementFamilyTypeFilter, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bDisableSel);
+				mDataGridView.setStatus(propElementFamilyTypeFilter, BrxEnums.PropertyStatus.kUiReadOnly, bDisableSel);
 
 				BrxPropertyBase propFilter = array.get(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookSelection_PropLevelFilter)) as BrxPropertyBase;
 				if (propFilter == null)
 					return;
-				mDataGridView.setStatus(propFilter, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bDisableSel);
+				mDataGridView.setStatus(propFilter, BrxEnums.PropertyStatus.kUiReadOnly, bDisableSel);
 
 				BrxPropertyBase propSelGraph = array.get(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookSelection_PropGraphicallySelectedItems)) as BrxPropertyBase;
 				if (propSelGraph == null)
 					return;
-				mDataGridView.setStatus(propSelGraph, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bDisableSel);
+				mDataGridView.setStatus(propSelGraph, BrxEnums.PropertyStatus.kUiReadOnly, bDisableSel);
 			}
 
 			// Range  group
@@ -794,32 +794,32 @@ namespace Jalranix.BrxUi
 			BrxPropertyBase propDetailLevel = array.get(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookType_PropDetailLevel)) as BrxPropertyBase;
 			if (propDetailLevel == null)
 				return;
-			mDataGridView.setStatus(propDetailLevel, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bDisableSel);
+			mDataGridView.setStatus(propDetailLevel, BrxEnums.PropertyStatus.kUiReadOnly, bDisableSel);
 
 			BrxPropertyBase propSelConsideredHeightWidth = array.get(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookType_PropConsideredHeightWidth)) as BrxPropertyBase;
 			if (propSelConsideredHeightWidth == null)
 				return;
-			mDataGridView.setStatus(propSelConsideredHeightWidth, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bDisableSel);
+			mDataGridView.setStatus(propSelConsideredHeightWidth, BrxEnums.PropertyStatus.kUiReadOnly, bDisableSel);
 
 			BrxPropertyBase propSelConsiderExistParts = array.get(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderExistingParts)) as BrxPropertyBase;
 			if (propSelConsiderExistParts == null)
 				return;
-			mDataGridView.setStatus(propSelConsiderExistParts, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bDisableSel);
+			mDataGridView.setStatus(propSelConsiderExistParts, BrxEnums.PropertyStatus.kUiReadOnly, bDisableSel);
 
 			BrxPropertyBase propReverseDoorStop = array.get(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookType_PropReverseDoorStop)) as BrxPropertyBase;
 			if (propReverseDoorStop == null)
 				return;
-			mDataGridView.setStatus(propReverseDoorStop, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bDisableSel);
+			mDataGridView.setStatus(propReverseDoorStop, BrxEnums.PropertyStatus.kUiReadOnly, bDisableSel);
 
 			BrxPropertyBase propConsiderWallWrap = array.get(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderWallWrap)) as BrxPropertyBase;
 			if (propConsiderWallWrap == null)
 				return;
-			mDataGridView.setStatus(propConsiderWallWrap, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bDisableSel);
+			mDataGridView.setStatus(propConsiderWallWrap, BrxEnums.PropertyStatus.kUiReadOnly, bDisableSel);
 
 			BrxPropertyBase propConsiderDeck = array.get(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderStructuralDeck)) as BrxPropertyBase;
 			if (propConsiderDeck == null)
 				return;
-			mDataGridView.setStatus(propConsiderDeck, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bDisableSel);
+			mDataGridView.setStatus(propConsiderDeck, BrxEnums.PropertyStatus.kUiReadOnly, bDisableSel);
 
 			// Export to schedule
 			array = null;
@@ -831,7 +831,7 @@ namespace Jalranix.BrxUi
 			if (propExportToSchedule == null)
 				return;
 
-			mDataGridView.setStatus(propExportToSchedule, BrxEnums.PropertyStatus.kEditingDisabledHighlight, bDisableSel);
+			mDataGridView.setStatus(propExportToSchedule, BrxEnums.PropertyStatus.kUiReadOnly, bDisableSel);
 			bool currentValue = false;
 			if (propExportToSchedule.Value != null && propExportToSchedule.Value.ValueCurrent != null && propExportToSchedule.Value.ValueCurrent.GetType() == typeof(bool))
 				currentValue = (bool)propExportToSchedule.Value.ValueCurrent;
@@ -848,7 +848,7 @@ namespace Jalranix.BrxUi
 			BrxPropertyBase propSelScheduleFilter = array.get(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookType_PropExportToSchedule_CategoryFilter)) as BrxPropertyBase;
 			if (propSelScheduleFilter != null)
 			{
-				mDataGridView.setStatus(propSelScheduleFilter, BrxEnums.PropertyStatus.kEditingDisabledHighlight, enableExportToSchedule != 0);
+				mDataGridView.setStatus(propSelScheduleFilter, BrxEnums.PropertyStatus.kUiReadOnly, enableExportToSchedule != 0);
 			}
 		}
 
@@ -897,7 +897,7 @@ namespace Jalranix.BrxUi
 				BrxBuildingBookManager.instance().CurrentEditedCalculationType = data;
 				if (BrxBbiPrompt.checkFamilyFiles(data.ExportToSchedule) == BrxEnums.ResultStatus.kOk)
 				{
-					BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBook);
+					BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 					if (resourceManager != null)
 					{
 						int returnElem;
@@ -934,7 +934,7 @@ namespace Jalranix.BrxUi
 
 								if (data.BuildingData.TotalCalculatedElements <= 0)
 								{
-									BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_NoElementsCalculated_Title"), resourceManager.getString("TaskDialog_NoElementsCalculated"), BrxEnums.TaskDialogButtons.kTaskDialogButtonOk);
+									BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_NoElementsCalculated_Title"), resourceManager.getString("TaskDialog_NoElementsCalculated"), BrxEnums.TaskDialogButtons.kOk);
 									mButtonResults.Enabled = false;
 									mButtonOutput.Enabled = false;
 									mCheckBoxSkipCalculation.Checked = false;
@@ -970,8 +970,8 @@ namespace Jalranix.BrxUi
 										}
 									}
 
-									button = BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_InvalidElements"), resourceManager.getString("TaskDialog_InvalidElements_MainInstructions"), instruction, BrxEnums.TaskDialogButtons.kTaskDialogButtonCommandLink1, resourceManager.getString("TaskDialog_InvalidElements_OpenViewEdit"), resourceManager.getString("TaskDialog_InvalidElements_OpenViewEditDetailed"), null, null, null, null, null, null, BrxEnums.TaskDialogButtons.kTaskDialogButtonOk);
-									if (button == BrxEnums.TaskDialogButtons.kTaskDialogButtonCommandLink1)
+									button = BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_InvalidElements"), resourceManager.getString("TaskDialog_InvalidElements_MainInstructions"), instruction, BrxEnums.TaskDialogButtons.kOption1, resourceManager.getString("TaskDialog_InvalidElements_OpenViewEdit"), resourceManager.getString("TaskDialog_InvalidElements_OpenViewEditDetailed"), null, null, null, null, null, null, BrxEnums.TaskDialogButtons.kOk);
+									if (button == BrxEnums.TaskDialogButtons.kOption1)
 									{
 										// Opens the results dialog through the same handler,
 										// including its backup and skip warning.
@@ -1006,7 +1006,7 @@ namespace Jalranix.BrxUi
 
 								// Shows the message for the first failing check. Results and
 								// output stay disabled after a failed detection.
-								BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog(), instruction, mainInstruction, BrxEnums.TaskDialogButtons.kTaskDialogButtonOk);
+								BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog(), instruction, mainInstruction, BrxEnums.TaskDialogButtons.kOk);
 								mButtonResults.Enabled = false;
 								mButtonOutput.Enabled = false;
 							}
@@ -1021,16 +1021,16 @@ namespace Jalranix.BrxUi
 		// ************************************************************
 		protected virtual void mButtonResults_Click(System.Object sender, System.EventArgs e)
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 			BrxBuildingBookCalculationTypeData curTypeData;
-			BrxResourceManager rmEngine = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kEngine);
+			BrxResourceManager rmEngine = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBrxBase);
 
 			// The skip warning is shown only while skip is checked. Return or cancel aborts before
 			// any backup is taken.
 			if (mCheckBoxSkipCalculation.Checked && resourceManager != null && rmEngine != null)
 			{
-				TaskDialogButtons tempTD = BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_SkipUpdate"), resourceManager.getString("WARNING_SkipUpdate"), null, TaskDialogButtons.kTaskDialogButtonCommandLink2, rmEngine.getString("TaskDialog_Continue"), resourceManager.getString("Task_Dialog_SkipUpdate_ContinueDetailed"), rmEngine.getString("TaskDialog_Return"), resourceManager.getString("Task_Dialog_SkipUpdate_ReturnDetailed"), null, null, null, null, TaskDialogButtons.kTaskDialogButtonCancel);
-				if (tempTD == TaskDialogButtons.kTaskDialogButtonCommandLink2 || tempTD == TaskDialogButtons.kTaskDialogButtonCancel)
+				TaskDialogButtons tempTD = BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_SkipUpdate"), resourceManager.getString("WARNING_SkipUpdate"), null, TaskDialogButtons.kOption2, rmEngine.getString("TaskDialog_Continue"), resourceManager.getString("Task_Dialog_SkipUpdate_ContinueDetailed"), rmEngine.getString("TaskDialog_Return"), resourceManager.getString("Task_Dialog_SkipUpdate_ReturnDetailed"), null, null, null, null, TaskDialogButtons.kCancel);
+				if (tempTD == TaskDialogButtons.kOption2 || tempTD == TaskDialogButtons.kCancel)
 				{
 					return;
 				}
@@ -1069,14 +1069,14 @@ namespace Jalranix.BrxUi
 		protected virtual void mButtonOutput_Click(System.Object sender, System.EventArgs e)
 		{
 			string filename;
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
 			BrxBuildingBookCalculationTypeData data;
 			string path;
 			ResultStatus returnCode;
 			string currentFolderPath = "";
 			bool accreditedFileName = true;
 
-			BrxResourceManager rmEngine = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kEngine);
+			BrxResourceManager rmEngine = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBrxBase);
 
 			if (resourceManager == null || rmEngine == null)
 				return;
@@ -1085,8 +1085,8 @@ namespace Jalranix.BrxUi
 			// appears whenever skipping the update is currently offered.
 			if (mCheckBoxSkipCalculation.Enabled)
 			{
-				TaskDialogButtons tempTD = BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_SkipUpdate"), resourceManager.getString("WARNING_SkipUpdate"), null, TaskDialogButtons.kTaskDialogButtonCommandLink2, rmEngine.getString("TaskDialog_Continue"), resourceManager.getString("Task_Dialog_SkipUpdate_ContinueDetailed"), rmEngine.getString("TaskDialog_Return"), resourceManager.getString("Task_Dialog_SkipUpdate_ReturnDetailed"), null, null, null, null, TaskDialogButtons.kTaskDialogButtonCancel);
-				if (tempTD == TaskDialogButtons.kTaskDialogButtonCommandLink2 || tempTD == TaskDialogButtons.kTaskDialogButtonCancel)
+				TaskDialogButtons tempTD = BrxUiManager.instance().showTaskDialog_OptionsCommandLinks(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_SkipUpdate"), resourceManager.getString("WARNING_SkipUpdate"), null, TaskDialogButtons.kOption2, rmEngine.getString("TaskDialog_Continue"), resourceManager.getString("Task_Dialog_SkipUpdate_ContinueDetailed"), rmEngine.getString("TaskDialog_Return"), resourceManager.getString("Task_Dialog_SkipUpdate_ReturnDetailed"), null, null, null, null, TaskDialogButtons.kCancel);
+				if (tempTD == TaskDialogButtons.kOption2 || tempTD == TaskDialogButtons.kCancel)
 				{
 					return;
 				}
@@ -1113,7 +1113,7 @@ namespace Jalranix.BrxUi
 					string instruction, mainInstruction;
 					instruction = resourceManager.getString("TaskDialog_NoElementsToOutput_Title");
 					mainInstruction = resourceManager.getString("TaskDialog_NoElementsToOutput");
-					BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog(), instruction, mainInstruction, BrxEnums.TaskDialogButtons.kTaskDialogButtonOk);
+					BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog(), instruction, mainInstruction, BrxEnums.TaskDialogButtons.kOk);
 					// Compute stays disabled while skip is checked, matching
 					// mCheckBoxSkipCalculation_CheckedChanged.
 					this.mButtonResults.Enabled = true;
@@ -1136,7 +1136,7 @@ namespace Jalranix.BrxUi
 				{
 					TaskDialogButtons button;
 					string instruction;
-					button = TaskDialogButtons.kTaskDialogButtonYes;
+					button = TaskDialogButtons.kYes;
 					// The template path is used only when it is set and is not the "no template"
 					// placeholder. It becomes the output folder joined with the template name.
 					if( data.OutputTemplate.Path != resourceManager.getString("EXCEL_NoTemplate") && string.IsNullOrEmpty(data.OutputTemplate.Path) == false )
@@ -1146,10 +1146,10 @@ namespace Jalranix.BrxUi
 						// Without a template the user is asked whether to continue. On Yes, output
 						// runs with an empty path; on No, nothing is written.
 						instruction = string.Format(resourceManager.getString("ERROR_XLT_Missing_Content"), Environment.NewLine, BrxOutputManager.instance().getOutputFullPath());
-						button = BrxUiManager.instance().showTaskDialog_InstructionContent(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_XLTMissing"), resourceManager.getString("ERROR_XLT_Missing_Instructions"), instruction, BrxEnums.TaskDialogButtons.kTaskDialogButtonYes | BrxEnums.TaskDialogButtons.kTaskDialogButtonNo);
+						button = BrxUiManager.instance().showTaskDialog_InstructionContent(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_XLTMissing"), resourceManager.getString("ERROR_XLT_Missing_Instructions"), instruction, BrxEnums.TaskDialogButtons.kYes | BrxEnums.TaskDialogButtons.kNo);
 					}
 
-					if (button == TaskDialogButtons.kTaskDialogButtonYes)
+					if (button == TaskDialogButtons.kYes)
 					{
 						this.fix3dView();
 						returnCode = BrxOutputManager.instance().doOutput(path, data, mCalculationSummary);
@@ -1254,10 +1254,10 @@ namespace Jalranix.BrxUi
 			// touching anything if there are no options or no view.
 			Autodesk.Revit.DB.Options options = BrxBodyManager.instance().getGeometryOptions();
 			if (options == null)
-				return BrxEnums.ResultStatus.kFailed;
+				return BrxEnums.ResultStatus.kFail;
 
 			if (options.View == null)
-				return BrxEnums.ResultStatus.kFailed;
+				return BrxEnums.ResultStatus.kFail;
 
 			// Reads the current crop box state, flips it, then writes the original value back. The
 			// view ends as it started; the only effect is the two property writes, which happen

@@ -248,7 +248,7 @@ namespace Jalranix.BrxUi
 
         public override String getHelpContextId()
         {
-            BrxResourceManager dlgResourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kUi);
+            BrxResourceManager dlgResourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             return dlgResourceManager.getString("Help_CategoriesFilter");
         }
 
@@ -296,7 +296,7 @@ namespace Jalranix.BrxUi
 
         public virtual ResultStatus getCurrentData(ref Jalranix.BrxData.BrxProperties.BrxIDataProperties data)
         {
-            return ResultStatus.kCallbackReturnedEmptyData;
+            return ResultStatus.kEmptyArray;
         }
 
         public virtual ResultStatus startSubdialog(Object value)
@@ -311,7 +311,7 @@ namespace Jalranix.BrxUi
 
         public virtual ResultStatus getSubDataArray(Jalranix.BrxData.BrxProperties.BrxIDataProperties data, ref BrxArray dataArr)
         {
-            return ResultStatus.kCallbackNotHandle;
+            return ResultStatus.kNotExecutable;
         }
 
         ///<summary> Returns the array with the initial values of the properties </summary>
@@ -425,9 +425,9 @@ namespace Jalranix.BrxUi
                     break;
                 case EFilterCategory.kCurtain_Systems:
                     {
-                        BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+                        BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
                         if (resourceManager == null)
-                            return ResultStatus.kNullPointer;
+                            return ResultStatus.kNullReference;
 
                         BrxUiTreeNodeExtended familyNode = new BrxUiTreeNodeExtended(resourceManager.getString("FamilyCurtainSystem"));
                         // The curtain system family node is tagged -1, so it is treated as a
@@ -810,7 +810,7 @@ namespace Jalranix.BrxUi
             int foundIndex = 0;
             ElementId lastFamilyId = ElementId.InvalidElementId;
 
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kUi);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
                 return;
 
@@ -902,7 +902,7 @@ namespace Jalranix.BrxUi
             BrxBuildingbookElementCategoryEnumHandleData categoryEnumHandleData = new BrxBuildingbookElementCategoryEnumHandleData();
             categoryEnumHandleData.UsePlural = false;
 
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kUi);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
                 return;
 
@@ -1022,7 +1022,7 @@ namespace Jalranix.BrxUi
 
             mainNode.Nodes.Clear();
 
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kUi);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
                 return;
 
@@ -1633,7 +1633,7 @@ namespace Jalranix.BrxUi
             // an empty filter is not accepted
             if (DialogResult == DialogResult.OK && !mButtonCheckNone.Enabled)
             {
-                BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kUi);
+                BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
                 if (resourceManager != null)
                 {
                     BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog(),

@@ -76,7 +76,7 @@ namespace Jalranix.BrxUi
             var result = BrxBbiPrompt.selectElements(ref refs);
             // Counts are refreshed only on a successful pick; a cancelled or failed prompt leaves
             // the current selection and counts as they are.
-            if(result == ResultStatus.Succeeded && refs != null)
+            if(result == ResultStatus.kOk && refs != null)
             {
                 foreach(var reference in refs)
                 {
@@ -325,7 +325,7 @@ namespace Jalranix.BrxUi
 
         public override string getHelpContextId()
         {
-            var resource = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.BuildingbookWPF);
+            var resource = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             
             // With no resource manager for the module no help id can be given, and null is
             // returned.
@@ -347,19 +347,19 @@ namespace Jalranix.BrxUi
 
         public virtual Jalranix.BrxEnums.ResultStatus getCurrentData(ref BrxIDataProperties data)
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public virtual Jalranix.BrxEnums.ResultStatus startSubdialog(object value)
         {
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public virtual Jalranix.BrxEnums.ResultStatus getSubDataArray(BrxIDataProperties data, ref BrxArray dataArr)
         {
             // This editor has no sub-data; callers get a null array with a success status.
             dataArr = null;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public virtual BrxIntInfoSortedArray getPropertyValueBackupArray()

@@ -305,7 +305,7 @@ namespace Jalranix.BrxUi
 
         public override string getHelpContextId()
         {
-            BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.buildingbook);
+            BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (null == res)
                 return null;
 
@@ -319,18 +319,18 @@ namespace Jalranix.BrxUi
 
         virtual public ResultStatus getCurrentData(ref BrxIDataProperties data)
         {
-            return ResultStatus.EMPTY;
+            return ResultStatus.kEmptyArray;
         }
 
         virtual public ResultStatus startSubdialog(object value)
         {
-            return ResultStatus.EMPTY;
+            return ResultStatus.kEmptyArray;
         }
 
         virtual public ResultStatus getSubDataArray(BrxIDataProperties data, ref BrxArray dataArr)
         {
             dataArr = null;
-            return ResultStatus.EMPTY;
+            return ResultStatus.kEmptyArray;
         }
 
         virtual public BrxIntInfoSortedArray getPropertyValueBackupArray()

@@ -115,7 +115,7 @@ namespace Jalranix.BrxUi
 
         public override void setDataToDialog()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 
 			if (resourceManager == null)
 				return;
@@ -199,7 +199,7 @@ namespace Jalranix.BrxUi
 
         public override string getHelpContextId()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 
 			if (resourceManager == null)
 				return null;
@@ -466,7 +466,7 @@ namespace Jalranix.BrxUi
 			if (DialogResult == DialogResult.OK &&
 				!mButtonCheckNone.Enabled)
 			{
-				BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+				BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 				
 				if (resourceManager != null)
 				{

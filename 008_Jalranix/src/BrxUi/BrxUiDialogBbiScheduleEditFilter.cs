@@ -140,7 +140,7 @@ namespace Jalranix.BrxUi
 
         public override string getHelpContextId()
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
                 return null;
@@ -178,22 +178,22 @@ namespace Jalranix.BrxUi
 
         public virtual Jalranix.BrxEnums.ResultStatus getCurrentData(ref Jalranix.BrxData.BrxProperties.BrxIDataProperties data)
         {
-            return Jalranix.BrxEnums.ResultStatus.kNotImplemented;
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
         }
 
         public virtual Jalranix.BrxEnums.ResultStatus startSubdialog(object value)
         {
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         public virtual ResultStatus onPropertyEvent(System.Windows.Forms.Control ctrl, object obj, Jalranix.BrxEnums.PropertyEvent propEvent, ref object result)
         {
-            return Jalranix.BrxEnums.ResultStatus.kSuccess;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         public virtual Jalranix.BrxEnums.ResultStatus getSubDataArray(Jalranix.BrxData.BrxProperties.BrxIDataProperties data, ref Jalranix.BrxUtils.BrxArray dataArr)
         {
-            return Jalranix.BrxEnums.ResultStatus.kNotSupported;
+            return Jalranix.BrxEnums.ResultStatus.kNotExecutable;
         }
 
         public virtual BrxIntInfoSortedArray getPropertyValueBackupArray()
@@ -224,7 +224,7 @@ namespace Jalranix.BrxUi
             bool bHideCategsNotAtSelection = checkBoxHideCategsNotAtSelection.Checked;
             bool bHideUncheckedCategories = checkBoxHideUncheckedCategories.Checked;
 
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager != null)
             {
                 bool bHasEntries = false;
@@ -296,7 +296,7 @@ namespace Jalranix.BrxUi
                                     // A group that ends up with no visible children is removed
                                     // again, so empty parents never appear. Categories that have
                                     // no sub items always return kSuccess.
-                                    if (addNodesForType((EFilterCategory)index, node, checkType) == ResultStatus.kSuccess)
+                                    if (addNodesForType((EFilterCategory)index, node, checkType) == ResultStatus.kOk)
                                     {
                                         bHasEntries = true;
                                     }
@@ -371,7 +371,7 @@ namespace Jalranix.BrxUi
                     return addNodesForSubitems(enumIndex, node, checkType);
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         private void setButtonsEnableFlag()
@@ -432,7 +432,7 @@ namespace Jalranix.BrxUi
                 }
                 while (index < nodeCnt);
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -557,7 +557,7 @@ namespace Jalranix.BrxUi
         {
             if (node == null)
             {
-                return ResultStatus.kNullPar;
+                return ResultStatus.kNullReference;
             }
 
             bool bHideCategsNotAtSelection = checkBoxHideCategsNotAtSelection.Checked;
@@ -571,7 +571,7 @@ namespace Jalranix.BrxUi
             BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(parentEnumIndex, ref children);
             if (children == null)
             {
-                return ResultStatus.kNullPar;
+                return ResultStatus.kNullReference;
             }
 
             int index = 0;
@@ -605,7 +605,7 @@ namespace Jalranix.BrxUi
                                 node.Nodes.Add(node1);
                                 mNodesForCategory[enumIndex] = node1;
 
-                                if (addNodesForType((EFilterCategory)enumIndex, node1, checkType) == ResultStatus.kSuccess)
+                                if (addNodesForType((EFilterCategory)enumIndex, node1, checkType) == ResultStatus.kOk)
                                 {
                                     bChildAvailable = true;
                                     if (node1.Checked)
@@ -632,10 +632,10 @@ namespace Jalranix.BrxUi
                     // not an "any child" result.
                     node.Checked = bChildChecked;
                     node.Expand();
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
             }
-            return ResultStatus.kInvalidValue;
+            return ResultStatus.kInvalidInput;
         }
 
         /// <summary>
@@ -789,7 +789,7 @@ namespace Jalranix.BrxUi
         {
             BrxArray data = new BrxArray(false, false, -1);
             ((IDisposable)data).Dispose();
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         private void InitializeComponent()
@@ -1041,12 +1041,12 @@ namespace Jalranix.BrxUi
             // with a message. If the resource manager is null, the close goes ahead.
             if ((this.DialogResult == System.Windows.Forms.DialogResult.OK)  &&  !mButtonCheckNone.Enabled)
             {
-                BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+                BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
                 if (resourceManager != null)
                 {
                     string taskDialogTitle = resourceManager.getString("TaskDialog_Title_Empty_ScheduleCategory");
                     string taskDialogMainInstruction = resourceManager.getString("TaskDialog_MainInstr_Empty_ScheduleCategory");
-                    BrxUiManager.instance().showTaskDialog_Instruction((BrxUiManager.instance().getCurrentDialog()), taskDialogTitle, taskDialogMainInstruction, TaskDialogButtons.kButtonOK);
+                    BrxUiManager.instance().showTaskDialog_Instruction((BrxUiManager.instance().getCurrentDialog()), taskDialogTitle, taskDialogMainInstruction, TaskDialogButtons.kOk);
                     e.Cancel = true;
                 }
             }

@@ -20,9 +20,9 @@ namespace Jalranix.BrxUi
 
         public virtual BrxEnums.ResultStatus onPropertyEvent( Control ctrl, object obj, PropertyEvent propEvent, ref object result )
         {
-            var resourceManager = BrxResourceManagerProvider.getResourceManager( BrxEnums.Modules.COMMON_MODULE);
+            var resourceManager = BrxResourceManagerProvider.getResourceManager( BrxEnums.Modules.kBrxBase);
             if (resourceManager == null)
-                return BrxEnums.ResultStatus.FAILED;
+                return BrxEnums.ResultStatus.kFail;
 
             // Reselecting another tab and then the results tab forces the tab control to redo a
             // change that failed while the dialog loaded. The flag is raised during the switch so
@@ -69,7 +69,7 @@ namespace Jalranix.BrxUi
                     BrxPropertyArrayArray propertyArrayArray = mGridBbi.getPropertyArrayArray();
 
                     if ( propertyArrayArray == null )
-                        return BrxEnums.ResultStatus.FAILED;
+                        return BrxEnums.ResultStatus.kFail;
 
                     using ( BrxPropertiesContext propertiesContext = new BrxPropertiesContext(propertyArrayArray) )
                     {
@@ -180,7 +180,7 @@ namespace Jalranix.BrxUi
                 // events from re-entering the handler.
                 if ( mbUpdatingData == true )
                 {
-                    return BrxEnums.ResultStatus.SUCCEEDED;
+                    return BrxEnums.ResultStatus.kOk;
                 }
 
                 BrxPropertyBase genericFilterParam = obj as BrxPropertyBase;
@@ -191,7 +191,7 @@ namespace Jalranix.BrxUi
                     // cause no recount or filter refresh.
                     if ( genericFilterParam.GetType() == typeof(BrxPropertyButton) )
                     {
-                        return BrxEnums.ResultStatus.SUCCEEDED;
+                        return BrxEnums.ResultStatus.kOk;
                     }
 
                     // Only a change to the Ignore field alters which elements are counted, so only
@@ -215,7 +215,7 @@ namespace Jalranix.BrxUi
                 updateFilterCombobox( genericFilterParam, cmbFilterField2, cmbFilterValue2 );
 
             }
-            return BrxEnums.ResultStatus.SUCCEEDED;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -234,11 +234,11 @@ namespace Jalranix.BrxUi
                 // not expand the row.
                 intIdData.getGeneralFieldValue( 485, ref subDataArr );
                 if ( subDataArr == null )
-                    return BrxEnums.ResultStatus.FAILED;
+                    return BrxEnums.ResultStatus.kFail;
 
                 dataArr = subDataArr;
             }
-            return BrxEnums.ResultStatus.SUCCEEDED;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public virtual BrxIntInfoSortedArray getPropertyValueBackupArray()
@@ -365,7 +365,7 @@ namespace Jalranix.BrxUi
                 return false;
                 
             //need to do the following checks, because CalcAttribute might mark a parameter invalid due to modification done by the user
-            BrxResourceManager resManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.BBI_MODULE);
+            BrxResourceManager resManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
             if (resManager == null)
                 return false;
 
@@ -379,7 +379,7 @@ namespace Jalranix.BrxUi
 
             // When the check fails, both errTitle and errMsg are always assigned before the method
             // returns false. When it succeeds, both are left as they were passed in.
-            if ( status != BrxEnums.ResultStatus.SUCCEEDED )
+            if ( status != BrxEnums.ResultStatus.kOk )
             {
                 strMsg = resManager.getString("ERROR_Highlight_ValueBad");
                 strTitle = resManager.getString("TaskDialog_Title_CannotHighlight_ValueBad");
@@ -484,7 +484,7 @@ namespace Jalranix.BrxUi
 
         protected void updateData(bool updateGrid, bool getDlgData)
         {
-            var bbiResourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.BBI_MODULE);
+            var bbiResourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
             if (bbiResourceManager == null)
                 return;
         }

@@ -19,7 +19,7 @@ namespace Jalranix.BrxUi
 			int cntInvalid = 0;
 			int cntOverriden = 0;
 			BrxArray dataArray = getCurrentQuantityDataArrayFromTree(bMultiSelect: true);
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 			if (resourceManager == null)
 			{
 				return;
@@ -179,7 +179,7 @@ namespace Jalranix.BrxUi
 			updateContextMenuItems();
 			((BrxUiPropertyGridView)mGridBbi).setTopLeftHeaderCellButtonEnabled(hasData);
 			BrxPropertyArrayArray propertyArrayArray = ((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray();
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxProps);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 			if (resourceManager != null)
 			{
 				using (BrxArray propertyNames = new BrxArray())
@@ -278,11 +278,11 @@ namespace Jalranix.BrxUi
 			BrxPropertyArrayArray propertyArrayArray = ((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray();
 			if (propertyArrayArray == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			if (propertyArrayArray.CurrentData == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			// The previous edit target is cleared first, so a failed backup leaves no stale
 			// reference.
@@ -296,25 +296,25 @@ namespace Jalranix.BrxUi
 				BrxQuantityData layerData = (object)propertyArrayArray.CurrentData as BrxQuantityData;
 				if (layerData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
-				BrxQuantityData editedData = layerData.createNew(NewDataType.kNewDataCopy) as BrxQuantityData;
+				BrxQuantityData editedData = layerData.createNew(NewDataType.kNewCompleteData) as BrxQuantityData;
 				// The copy is stored before the null check, so on failure the field holds null.
 				mQntCurrentEditedData = editedData;
 				if (editedData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				editedData.copyFrom(layerData, -1);
 				BrxQuantityData parentData = layerData.ParentData as BrxQuantityData;
 				if (parentData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
-				brxQuantityData = parentData.createNew(NewDataType.kNewDataFromScratch) as BrxQuantityData;
+				brxQuantityData = parentData.createNew(NewDataType.kNewInstance) as BrxQuantityData;
 				if (brxQuantityData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				// Fields are created before copying because a from-scratch instance starts without
 				// them.
@@ -326,13 +326,13 @@ namespace Jalranix.BrxUi
 				BrxQuantityData currentData = (object)propertyArrayArray.CurrentData as BrxQuantityData;
 				if (currentData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				mQntCurrentEditedData = currentData;
-				brxQuantityData = currentData.createNew(NewDataType.kNewDataFromScratch) as BrxQuantityData;
+				brxQuantityData = currentData.createNew(NewDataType.kNewInstance) as BrxQuantityData;
 				if (brxQuantityData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				brxQuantityData.createFields(201);
 				brxQuantityData.copyFrom(currentData, -1);
@@ -340,7 +340,7 @@ namespace Jalranix.BrxUi
 			// Any other data type stores a null backup and still reports success, so a later
 			// restore returns an error.
 			mQntDataBackup = brxQuantityData;
-			return ResultStatus.kNoError;
+			return ResultStatus.kOk;
 		}
 
 		protected ResultStatus restoreBackupQntData()
@@ -348,15 +348,15 @@ namespace Jalranix.BrxUi
 			BrxPropertyArrayArray propertyArrayArray = ((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray();
 			if (propertyArrayArray == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			if (propertyArrayArray.CurrentData == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			if (mQntDataBackup == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			// The backup type decides the restore path. A parent backup is copied back onto the
 			// edited layer's parent, and a direct backup onto the edited item.
@@ -371,12 +371,12 @@ namespace Jalranix.BrxUi
 					BrxQuantityData editedData = mQntCurrentEditedData;
 					if (editedData == null)
 					{
-						return ResultStatus.kResultInvalidArgument;
+						return ResultStatus.kInvalidInput;
 					}
 					BrxQuantityData parentData = editedData.ParentData as BrxQuantityData;
 					if (parentData == null)
 					{
-						return ResultStatus.kResultInvalidArgument;
+						return ResultStatus.kInvalidInput;
 					}
 					parentData.copyFrom(mQntDataBackup, -1);
 				}
@@ -386,7 +386,7 @@ namespace Jalranix.BrxUi
 				BrxQuantityData editedData = mQntCurrentEditedData;
 				if (editedData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				editedData.copyFrom(mQntDataBackup, -1);
 			}
@@ -396,11 +396,11 @@ namespace Jalranix.BrxUi
 			BrxArray dataArray = getCurrentQuantityDataArrayFromTree(bMultiSelect: false);
 			if (dataArray == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			updateGridCtrl(dataArray);
 			updateContextMenuItems();
-			return ResultStatus.kNoError;
+			return ResultStatus.kOk;
 		}
 
 		protected BrxArray getCurrentQuantityDataArray()

@@ -97,7 +97,7 @@ namespace Jalranix.BrxUi
                     getFilterSetFromDlg(ref pFilterSet);
                 }
 
-                var resMgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.EBrxPropertiesDb) as BrxResourceManager;
+                var resMgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBrxBase) as BrxResourceManager;
                 if (resMgr != null)
                 {
                     var calcContext = BrxBuildingBookManager.instance().CalculationContextData;
@@ -110,7 +110,7 @@ namespace Jalranix.BrxUi
 
                         BrxDataGridViewState state = null;
                         BrxBuildingbookElementCategoryEnumHandleData handle = new BrxBuildingbookElementCategoryEnumHandleData();
-                        var convMgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.EBrxBuildingBook);
+                        var convMgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
                         if (convMgr != null)
                         {
                             // save state of the grid if filter is applied.
@@ -464,8 +464,8 @@ namespace Jalranix.BrxUi
                     // InvalidParameters and TooFewSegments are handled like success here: the
                     // filter counts as applied and the button shows the applied image. Only other
                     // statuses move focus to the failing condition.
-                    if (res == ResultStatus.BrxStatusSuccess
-                        || res == ResultStatus.BrxStatusInvalidParameters
+                    if (res == ResultStatus.kOk
+                        || res == ResultStatus.kInvalidInput
                         || res == ResultStatus.BrxStatusTooFewSegments)
                     {
                         var pCat = mCurrentFilterCategory;
@@ -567,7 +567,7 @@ namespace Jalranix.BrxUi
             if (mbTreeStateSaved)
                 mTreeCategory.restoreState();
 
-            var resMgr = BrxResourceManagerProvider.getResourceManager(Modules.EBrxBuildingBook) as BrxResourceManager;
+            var resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) as BrxResourceManager;
 
             if (resMgr != null)
             {
@@ -640,7 +640,7 @@ namespace Jalranix.BrxUi
 
         private void mBtnExpandCollapse_Click(object sender, EventArgs e)
         {
-            var resMgr = BrxResourceManagerProvider.getResourceManager(Modules.EBrxBuildingBook) as BrxResourceManager;
+            var resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational) as BrxResourceManager;
 
             if (resMgr != null)
             {

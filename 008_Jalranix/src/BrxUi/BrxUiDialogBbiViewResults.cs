@@ -189,7 +189,7 @@ namespace Jalranix.BrxUi
 
 		public override void setDataToDialog()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBB);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
 
 			if (resourceManager != null)
 			{
@@ -221,7 +221,7 @@ namespace Jalranix.BrxUi
 					// the combo items, so index i in one matches index i in the other.
 					foreach (BrxViewData view in BrxViewsManager.instance().Views)
 					{
-						if (BrxViewsManager.instance().checkViewSupportByModule(view.viewType, Jalranix.BrxEnums.Modules.kBB) == ResultStatus.eOk)
+						if (BrxViewsManager.instance().checkViewSupportByModule(view.viewType, Jalranix.BrxEnums.Modules.kBuildingBookInternational) == ResultStatus.kOk)
 						{
 							cmbUseView.Items.Add(view.nameForUi);
 							mViews.Add(view);
@@ -333,7 +333,7 @@ namespace Jalranix.BrxUi
 
 		public override string getHelpContextId()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBB);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
 			if (resourceManager == null)
 			{
 				return null;
@@ -442,7 +442,7 @@ namespace Jalranix.BrxUi
 
 		public virtual ResultStatus getCurrentData(ref BrxIDataProperties data)
 		{
-			return ResultStatus.eNotApplicable;
+			return ResultStatus.kNotExecutable;
 		}
 
 		public virtual ResultStatus startSubdialog(object value)
@@ -453,22 +453,22 @@ namespace Jalranix.BrxUi
 				// otherwise the input is rejected.
 				if (brxPropertyBase.Parent == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxPropertyArrayArray parent = brxPropertyBase.Parent.Parent;
 				if (parent == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				if (!(brxPropertyBase is BrxPropertyButton brxPropertyButton))
 				{
-					return ResultStatus.eOk;
+					return ResultStatus.kOk;
 				}
 				// Only quantity summary buttons open the subareas dialog; any other button click
 				// is accepted without action.
 				if (((BrxPropertyBase)brxPropertyButton).DataField != Fields.AreaQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.SlopedLengthQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.VolumeQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrElemsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrInvalidPartsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.DimensionsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrHaveOverridesQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrComputedQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrLayersQTO)
 				{
-					return ResultStatus.eOk;
+					return ResultStatus.kOk;
 				}
 				DataType dataType = DataType.kNONE;
 				// Flushes the current grid state and filters to the registry first, so the detail
@@ -477,7 +477,7 @@ namespace Jalranix.BrxUi
 				mDialogSubareas = new BrxUiDialogSubareas(BrxPrompt.mDefaultData, BrxUtil.getHelpExecutor());
 				if (mDialogSubareas == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				mDialogSubareas.DialogParent = this;
 				mDialogSubareas.ShowGridOverrideDifferentColor = chkShowGridOverrideDifferentColor.Checked;
@@ -552,7 +552,7 @@ namespace Jalranix.BrxUi
 					{
 						if (brxQuantityData == null)
 						{
-							return ResultStatus.eInvalidInput;
+							return ResultStatus.kInvalidInput;
 						}
 						brxQuantityData.calculateAllFieldValues((BrxQuantityDataArray)null, context);
 					}
@@ -560,14 +560,14 @@ namespace Jalranix.BrxUi
 				mBackupBackup = new BrxIntInfoSortedArray();
 				if (mBackupBackup == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				// Takes a copy of the current property value backups so they survive changes made
 				// while the subdialog is open.
 				mBackupBackup.copyFrom(getPropertyValueBackupArray());
 				mDialogSubareas.showDialog();
 			}
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 	}
 }

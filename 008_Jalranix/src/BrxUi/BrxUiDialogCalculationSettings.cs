@@ -55,7 +55,7 @@ namespace Jalranix.BrxUi
         /// </summary>
         public override void setDataToDialog()
         {
-            BrxResourceManager resMngr = BrxResourceManagerProvider.getResourceManager(Modules.ROOM_BOOK);
+            BrxResourceManager resMngr = BrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             if (resMngr == null)
             {
                 return;
@@ -110,7 +110,7 @@ namespace Jalranix.BrxUi
 
         public override string getHelpContextId()
         {
-            BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Modules.ROOM_BOOK);
+            BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             if (res == null)
             {
                 return null;
@@ -139,24 +139,24 @@ namespace Jalranix.BrxUi
 
 		public virtual ResultStatus getCurrentData(ref BrxIDataProperties data)
 		{
-			return ResultStatus.eNotSupported;
+			return ResultStatus.kNotExecutable;
 		}
 
 		public virtual ResultStatus startSubdialog(object value)
 		{
-			return ResultStatus.eNotSupported;
+			return ResultStatus.kNotExecutable;
 		}
 
 		public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
 		{
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 
 		public virtual ResultStatus getSubDataArray(BrxIDataProperties data, ref BrxArray dataArr)
 		{
 			dataArr = null;
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		public virtual BrxIntInfoSortedArray getPropertyValueBackupArray()
@@ -250,7 +250,7 @@ namespace Jalranix.BrxUi
                 if (optionsData != null)
                 {
                     // If the grid values are not accepted, the dialog stays open for correction.
-                    if (optionsData.getDataFromDialog(optionsContext) != ResultStatus.eOk)
+                    if (optionsData.getDataFromDialog(optionsContext) != ResultStatus.kOk)
                     {
                         return;
                     }

@@ -117,7 +117,7 @@ namespace Jalranix.BrxUi
 
 		public override string getHelpContextId()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BBU);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 			if (resourceManager == null)
 			{
 				return null;
@@ -138,22 +138,22 @@ namespace Jalranix.BrxUi
 
 		public virtual ResultStatus getCurrentData(ref BrxIDataProperties data)
 		{
-			return ResultStatus.NotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public virtual ResultStatus startSubdialog(object value)
 		{
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
 		{
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus getSubDataArray(BrxIDataProperties data, ref BrxArray dataArr)
 		{
-			return ResultStatus.NotSupported;
+			return ResultStatus.kNotExecutable;
 		}
 
 		public virtual BrxIntInfoSortedArray getPropertyValueBackupArray()
@@ -476,7 +476,7 @@ namespace Jalranix.BrxUi
 		{
 			using (BrxPropertyFilterSet brxPropertyFilterSet = new BrxPropertyFilterSet())
 			{
-				BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.UTILS);
+				BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 				if (resourceManager != null)
 				{
 					// Applied reflects whether a filter was already active before this click.

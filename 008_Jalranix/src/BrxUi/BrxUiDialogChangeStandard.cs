@@ -111,7 +111,7 @@ namespace Jalranix.BrxUi
         public override string getHelpContextId()
         {
             BrxResourceManager res =
-                BrxResourceManagerProvider.getResourceManager(Modules.ROOM_BOOK);
+                BrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             return res.getString("Help_ChangeStandard");
         }
 
@@ -267,7 +267,7 @@ namespace Jalranix.BrxUi
         private void OK_Click(object sender, EventArgs e)
         {
             bool doIt = true;
-            BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Modules.ROOM_BOOK);
+            BrxResourceManager res = BrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
 
             if (res != null)
             {
@@ -280,7 +280,7 @@ namespace Jalranix.BrxUi
                         res.getString("TaskDialog_Title_ChangeProjectStandard"),
                         res.getString("WARNING_ChangeProjectStandard"),
                         null,
-                        TaskDialogButtons.TDCBF_CLOSE_BUTTON,
+                        TaskDialogButtons.kClose,
                         res.getString("Task_Dialog_ContinueAndChange"),
                         res.getString("Task_Dialog_ContinueAndChangeDetailed"),
                         res.getString("Task_Dialog_ContinueAndKeep"),
@@ -289,11 +289,11 @@ namespace Jalranix.BrxUi
                         null,
                         null,
                         null,
-                        TaskDialogButtons.TDCBF_CANCEL_BUTTON);
+                        TaskDialogButtons.kCancel);
 
                     // Only this result adopts the selected standard. Any other result keeps the
                     // original value in mBuildingBookStandard.
-                    if (TaskDialogButtons.TDCBF_OK_BUTTON == resultChangeProjectStd)
+                    if (TaskDialogButtons.kOk == resultChangeProjectStd)
                     {
                         String strActiveStandard = this.mComboBoxStandard.Text;
                         msStandardName = strActiveStandard;
@@ -306,7 +306,7 @@ namespace Jalranix.BrxUi
                 if (doIt == this.chkDefaultStandard.Checked)
                 {
                     // Cancel in the task dialog aborts without saving and keeps the dialog open.
-                    if (resultChangeProjectStd == TaskDialogButtons.TDCBF_CANCEL_BUTTON)
+                    if (resultChangeProjectStd == TaskDialogButtons.kCancel)
                     {
                         return;
                     }
@@ -344,7 +344,7 @@ namespace Jalranix.BrxUi
                                     // Any failure while writing is reported in an error task
                                     // dialog. The dialog still closes afterwards unless the user
                                     // cancelled.
-                                    BrxResourceManager xmlRes = BrxResourceManagerProvider.getResourceManager(Modules.BLOCKCHECKER);
+                                    BrxResourceManager xmlRes = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
                                     if (xmlRes != null)
                                     {
                                         BrxUiManager.instance().showTaskDialog_Error(BrxUiManager.instance().getCurrentDialog(),
@@ -361,7 +361,7 @@ namespace Jalranix.BrxUi
 
                 // Closes with OK unless the task dialog was cancelled. Without the resource
                 // manager, OK does nothing.
-                if (TaskDialogButtons.TDCBF_CANCEL_BUTTON != resultChangeProjectStd)
+                if (TaskDialogButtons.kCancel != resultChangeProjectStd)
                 {
                     this.DialogResult = DialogResult.OK;
                     Close();

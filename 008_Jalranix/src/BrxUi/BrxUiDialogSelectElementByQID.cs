@@ -77,7 +77,7 @@ namespace Jalranix.BrxUi
 
 		public override string getHelpContextId()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_COMMON_UTILS_UI);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			if (resourceManager == null)
 			{
 				return null;
@@ -99,23 +99,23 @@ namespace Jalranix.BrxUi
 
 		public virtual ResultStatus getCurrentData(ref BrxIDataProperties data)
 		{
-			return ResultStatus.ResultStatusOK;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus startSubdialog(object value)
 		{
-			return ResultStatus.ResultStatusOK;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
 		{
-			return ResultStatus.ResultStatusOK;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus getSubDataArray(BrxIDataProperties data, ref BrxArray dataArr)
 		{
 			dataArr = null;
-			return ResultStatus.ResultStatusOK;
+			return ResultStatus.kOk;
 		}
 
 		public virtual BrxIntInfoSortedArray getPropertyValueBackupArray()

@@ -97,7 +97,7 @@ namespace Jalranix.BrxUi
         {
             // The manager is taken from the provider for the eBuildingBook module, so every key
             // below is resolved against that module's resources.
-            mResourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.eBuildingBook);
+            mResourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
 
             // Both arrays are sized by kSize, so kSize must stay the last enum member, and every
             // new member needs a matching key set below it, or it is looked up with a null key.
@@ -234,7 +234,7 @@ namespace Jalranix.BrxUi
             // The manager is fetched again from the provider before the cache is replaced, so
             // strings loaded after the reset come from the newly returned manager.
             mInstance.mResourceManager = null;
-            mInstance.mResourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.eBuildingBook);
+            mInstance.mResourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             mInstance.mStringResources = null;
             // A fresh array of kSize slots drops every cached string, and each one is loaded again
             // on its next request. The key array is not rebuilt and keeps its mapping.

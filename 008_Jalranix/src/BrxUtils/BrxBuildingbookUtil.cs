@@ -50,29 +50,29 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public static ResultStatus notAvailableSetDataToDialog(BrxPropertiesContext context, string sPropertyName, string sPropertyGroupName, bool bChangeCurrentRow)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
-            var localizeResources = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook, Culture.Locale);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            var localizeResources = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational, Culture.kInvalid);
             // Both resource managers are checked even though only resourceManager is used below. A
             // missing localized manager also fails the call.
             if (context == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             if (context.Properties == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             if (localizeResources == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             if (resourceManager == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
             // A null group name selects the first group, as getPropertyGroup does.
             BrxPropertyArray propertyGroup = getPropertyGroup(context, sPropertyGroupName);
             if (propertyGroup == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
 
             //1. Focus the corresponding properties for the current Revit element
             var parameterProperty = propertyGroup[resourceManager.getString(sPropertyName)] as BrxPropertyBase;
             if (parameterProperty == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
             // Moves the current row to the last value row of this property. If the property has no
             // values yet, the index passed is -1.
@@ -139,7 +139,7 @@ namespace Jalranix.BrxUtils
             {
                 // If the resource manager is missing, the value stays null and is still written as
                 // not available.
-                BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+                BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
                 if (resourceManager != null)
                 {
                     sfunctionValue = resourceManager.getString("FieldValue_DeletedElement");
@@ -178,7 +178,7 @@ namespace Jalranix.BrxUtils
             }
             else
             {
-                BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+                BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
                 if (resourceManager != null)
                 {
                     ssturcturalUsageValue = resourceManager.getString("FieldValue_DeletedElement");
@@ -584,8 +584,8 @@ namespace Jalranix.BrxUtils
             }
 
             propertyGroup = null;
-            var localizeResources = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook, Culture.Locale);
-            var resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+            var localizeResources = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational, Culture.kInvalid);
+            var resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (localizeResources == null)
                 return null;
             if (resourceManager == null)
@@ -609,22 +609,22 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public static ResultStatus stringParameterCreateProperty(BrxPropertiesContext context, string sPropertyName, string sPropertyGroupName, Int32 nPropertyIndex, bool bVisible, bool bCanBeHidden)
         {
-            var resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+            var resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 
             if (sPropertyName == null)
             {
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             }
             if (sPropertyGroupName == null)
             {
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             }
             if (context == null)
             {
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             }
             if (resourceManager == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
             BrxPropertyArray propertyGroup = getPropertyGroup(context, sPropertyGroupName);
             
@@ -634,7 +634,7 @@ namespace Jalranix.BrxUtils
                 var newProperty = BrxPropertyString.createProperty(resourceManager.getString(sPropertyName), propertyGroup, nPropertyIndex);
                 if (newProperty == null)
                 {
-                    return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                    return ResultStatus.kInvalidInput;
                 }
 
                 // A property can be made unhideable only when it is visible. For example, with
@@ -642,7 +642,7 @@ namespace Jalranix.BrxUtils
                 newProperty.CanBeHidden = !(bVisible && !bCanBeHidden);
                 newProperty.VisibleByDefault = bVisible;
             }
-            return ResultStatus.fromInternalError(StatusCode.kSuccess);
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -667,28 +667,28 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public static ResultStatus stringParameterSetDataToDialog(BrxPropertiesContext context, string sValue, string sPropertyName, string sPropertyGroupName, bool bChangeCurrentRow, bool bAdd, bool bNotAvailable)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
-            var localizeResources = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook, Culture.Locale);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            var localizeResources = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational, Culture.kInvalid);
             if (bNotAvailable == false && sValue == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             if (context == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             if (context.Properties == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             if (localizeResources == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             if (resourceManager == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
             BrxPropertyArray propertyGroup = getPropertyGroup(context, sPropertyGroupName);
 
             if (propertyGroup == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
             //1. Focus the corresponding properties for the current Revit element
             var parameterProperty = propertyGroup[resourceManager.getString(sPropertyName)] as BrxPropertyBase;
             if (parameterProperty == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
             if (bChangeCurrentRow)
             {
@@ -711,22 +711,22 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public static ResultStatus boolParameterCreateProperty(BrxPropertiesContext context, string sPropertyName, string sPropertyGroupName, Int32 nPropertyIndex, Fields field, bool bVisible, bool bCanBeHidden)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             
             if (sPropertyName == null)
             {
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             }
             if (sPropertyGroupName == null)
             {
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             }
             if (context == null)
             {
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             }
             if (resourceManager == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
             BrxPropertyArray propertyGroup = getPropertyGroup(context, sPropertyGroupName);
 
@@ -735,7 +735,7 @@ namespace Jalranix.BrxUtils
                 var prop = BrxPropertyCheckBox.createProperty(resourceManager.getString(sPropertyName), propertyGroup, nPropertyIndex);
                 if (prop == null)
                 {
-                    return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                    return ResultStatus.kInvalidInput;
                 }
                 prop.DataField = field;
                 prop.ValidationArray.add(BrxFieldsManager.instance().ValidatorBool);
@@ -743,7 +743,7 @@ namespace Jalranix.BrxUtils
                 prop.CanBeHidden = !(bVisible && !bCanBeHidden);
                 prop.VisibleByDefault = bVisible;
             }
-            return ResultStatus.fromInternalError(StatusCode.kSuccess);
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -752,27 +752,27 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public static ResultStatus boolParameterSetDataToDialog(BrxPropertiesContext context, bool bValue, string sPropertyName, string sPropertyGroupName, bool bAdd,bool bChangeCurrentRow)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook);
-            var localizeResources = BrxResourceManagerProvider.getResourceManager(Modules.BuildingBook, Culture.Locale);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            var localizeResources = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational, Culture.kInvalid);
             if (localizeResources == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
             if (context == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             if (context.Properties == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
             if (resourceManager == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
             BrxPropertyArray propertyGroup = getPropertyGroup(context, sPropertyGroupName);
 
             if (propertyGroup == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
             //1. Focus the corresponding properties for the current Revit element
             var parameterProperty = propertyGroup[resourceManager.getString(sPropertyName)] as BrxPropertyBase;
             if (parameterProperty == null)
-                return ResultStatus.fromInternalError(StatusCode.kInvalidArgs);
+                return ResultStatus.kInvalidInput;
 
             if (bChangeCurrentRow)
             {

@@ -19,17 +19,17 @@ namespace Jalranix.BrxDataManagers.BrxDeu
 
         public virtual ResultStatus registerProjectResourceHandler(BrxProjectResourceHandlerArray projectResourceHandlerArray)
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus purgeProjectResourceData(Modules module)
         {
-            return ResultStatus.ErrorInput;
+            return ResultStatus.kInvalidInput;
         }
 
         public virtual ResultStatus areProjectResourceCreated([MarshalAs(UnmanagedType.U1)] bool bCheckForCurrentCulture, Culture culture)
         {
-            return ResultStatus.ErrorInput;
+            return ResultStatus.kInvalidInput;
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
                 BrxBuildingBookOptionsData buildingBookOptionsData = (object)data as BrxBuildingBookOptionsData;
                 if ((object)buildingBookOptionsData == null)
                 {
-                    return ResultStatus.InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 else
                 {
@@ -61,7 +61,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
                     BrxQuantityData quantityData = (object)data as BrxQuantityData;
                     if ((object)quantityData == null)
                     {
-                        return ResultStatus.InvalidInput;
+                        return ResultStatus.kInvalidInput;
                     }
                     else
                     {
@@ -69,7 +69,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
                     }
                 }
             }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus createAlgorithm(BrxAlgorithmStandard standardAlgorithm, ref BrxAlgorithmCustom algorithm, int algorithmType)
@@ -77,7 +77,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
             if ((object)cacheAlgorithmData == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             AlgorithmType innerAlgorithmType;
@@ -86,15 +86,15 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             // caller passed it.
             if ((algorithmType) == 1)
             {
-                innerAlgorithmType = AlgorithmType.wallDeuAlgo;
+                innerAlgorithmType = AlgorithmType.kBbiDeuWall;
             }
             else if ((algorithmType) == 14 || (algorithmType) == 15 || (algorithmType) == 21 || (algorithmType) == 22)
             {
-                innerAlgorithmType = AlgorithmType.deuBuildingBookStandardAlgo;
+                innerAlgorithmType = AlgorithmType.kBbiDeuFloor;
             }
             else
             {
-                return ResultStatus.Success;
+                return ResultStatus.kOk;
             }
 
             // From here, algorithm is cleared first, so every failure below leaves it null.
@@ -102,29 +102,29 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             BrxAlgorithm algoDeu = cacheAlgorithmData.getAlgorithm(innerAlgorithmType);
             if ((object)algoDeu != null)
             {
-                algorithm = algoDeu.createNew(NewDataType.nonMandatoryData) as BrxAlgorithmCustom;
+                algorithm = algoDeu.createNew(NewDataType.kNewInstance) as BrxAlgorithmCustom;
             }
             // The null check on standardAlgorithm comes after the clone is made. Success therefore
             // needs both a registered prototype and a standard algorithm.
             if ((object)standardAlgorithm == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if ((object)algorithm == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // The link goes both ways. The custom algorithm points at its standard, and the
             // standard lists the custom algorithm in its array.
             algorithm.AlgorithmStandard = standardAlgorithm;
             standardAlgorithm.AlgorithmCustomArray.addAlgorithm((BrxAlgorithm)algorithm);
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus checkCustomDataDependencies()
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public virtual void reset()
@@ -133,7 +133,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
 
         public virtual ResultStatus readOptionsDataFromPreviousVersion(ref Modules previousModuleVersion)
         {
-            return ResultStatus.ErrorInput;
+            return ResultStatus.kInvalidInput;
         }
 
         public BrxCustomData getOptionData(DeuComponents type)
@@ -163,7 +163,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
 
         public ResultStatus getCustomDataParameter(BrxStandardData standardData, DeuParameters param, ref object value)
         {
-            return (object)standardData != null ? ResultStatus.Success : ResultStatus.InvalidInput;
+            return (object)standardData != null ? ResultStatus.kOk : ResultStatus.kInvalidInput;
         }
 
         /// <summary>
