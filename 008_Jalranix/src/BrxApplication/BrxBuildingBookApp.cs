@@ -201,9 +201,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 // identical in both set_Guid calls.
                 Guid paramGuid = new Guid("82B5F21E-865A-4B48-AD60-A36265943CA2");
 
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("82B5F21E-865A-4B48-AD60-A36265943CA2");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             paraArray.addParameterDefinitionShared("BuildingbookQIDExtendedData", Parameters.BuildingbookQIDExtendedData, groupLumpInt, BuiltInCategory.OST_GenericModel, ref para);
@@ -211,9 +211,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 Guid paramGuid = new Guid("e76de7cf-77c8-4d76-bce0-cffa9d46eca7");
 
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("e76de7cf-77c8-4d76-bce0-cffa9d46eca7");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             paraArray.addParameterDefinitionShared("BuildingbookInternationalBuildNumber", Parameters.BuildingbookInternationalBuildNumber, groupLumpInt, BuiltInCategory.OST_ProjectInformation, ref para);
@@ -221,9 +221,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 Guid paramGuid = new Guid("FE4A46A9-9E4C-4E65-9E95-BB5657682045");
 
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("FE4A46A9-9E4C-4E65-9E95-BB5657682045");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleQuantityID
@@ -238,9 +238,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 // Revit matches shared parameters by GUID, so changing any of these values stops
                 // existing projects from finding their stored values for that culture.
                 Guid paramGuid = new Guid("a5462065-bd2f-49c1-90ff-3d9848de5511");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("0D8C8344-03B4-4CD0-AB17-7264CFEA3E0F");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleAddin
@@ -251,9 +251,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("a2dab938-a932-431d-b64b-3f44f3078a69");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("80154421-899A-4B38-BE7C-2B45AF3A0B7B");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleAddinID
@@ -264,9 +264,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("7285046a-2614-4a3f-9e50-f956f2bd658a");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("007D7BCF-EEAD-42D0-B646-96F31AB135BA");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleMaterialID
@@ -277,9 +277,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("2e3ef6ef-cc80-4115-bbff-b0df9cd7ecd6");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("61CCD0BB-9E56-43F8-AE65-B38049C80F58");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleMaterial
@@ -290,9 +290,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("D8C1D899-BA81-4525-95C9-D82FAB512D36");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("A6FDECC0-1849-4791-9BBA-777DB6E69FE5");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleMaterialText
@@ -303,9 +303,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("EFB19CF0-7872-4DA4-988C-DA3310A38FF0");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("1FCDB907-6534-4F77-B522-9F2431C061A9");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleAreaNet
@@ -316,9 +316,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("94E3FC73-CA0C-41FD-91F5-6F4A23758CDA");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("D2D8CF73-46FC-4BF2-98DB-F7E78545F8E2");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleAreaGross
@@ -329,9 +329,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("261D25DD-C9F2-45C1-B995-399A98A72BDA");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("5AD5E7B5-8477-4822-A5C2-98953CB4BEB6");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleVolumeNet
@@ -342,9 +342,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("27EAA68B-8C67-451E-9ABA-54C840F29AA1");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("86CD7A50-3B81-4F17-95DA-BB37B2B52372");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleVolumeGross
@@ -355,9 +355,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("32618466-4046-4542-BF90-8250DEB204D1");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("AFE5D9CC-8CB2-46C0-9B7B-07FC9A0D1CE0");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleMeasurements
@@ -368,9 +368,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("C54909D6-8A10-426F-993B-28F5F4100C09");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("E5F8A728-CE28-4BB0-9BF1-CC73ECA9E5BE");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleLength
@@ -381,9 +381,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("A7629546-48F4-4A5C-B902-CCECE6E76A68");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("347A4571-0794-483C-A8EC-6635E7E23CCD");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleHeight
@@ -394,9 +394,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("59D55646-77D6-4A7C-A595-37E7965D48CC");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("536AE0BB-9F27-4126-AA9F-BDD732B8BC8E");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleThickness
@@ -407,9 +407,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("44626C4D-1229-4DF9-A6DE-CF9D2FAD0078");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("58963A93-42B8-44FC-8B21-0F7B5E909356");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleFunction
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleFunction", true, Parameters.BbiParam_ScheduleFunction, 0, group111, true
@@ -419,9 +419,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("14D6556B-98FC-4F69-AE17-310E7A2708B2");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("51672F9F-985A-4507-A8C4-16EE8E0E46C0");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleStructuralUsage
@@ -432,9 +432,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("D3846CE3-0630-4240-B8B4-B09B60631EB0");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("DA7852E3-C8D0-4308-AF7C-E635DFC79AE8");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleHostElementName
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleHostElementName", true, Parameters.BbiParam_ScheduleHostElementName, 0, group111, true
@@ -444,9 +444,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("40D3F37A-AB78-474C-93ED-08AC60FF4040");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("13440F73-ED6F-4D79-9735-7D1EA274C02D");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleHostElementID
@@ -457,9 +457,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("C952F897-20B4-4D65-8C26-CF38294CE7A6");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("3EDB3745-AE57-4346-80F4-E80A7E94C47C");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleHostQuantityID
@@ -470,9 +470,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
 
                 Guid paramGuid = new Guid("CC2EBDB4-F9D8-4B56-8773-60B44404205A");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("BB051747-8614-45A1-9CA2-1157EDDBB72B");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleCircumference
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleCircumference", true, Parameters.BbiParam_ScheduleCircumference, 0, group111
@@ -481,9 +481,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("E022C7D5-16DC-4276-B466-0FFAF4F9A3FC");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("620A1411-46AA-4E48-AEE7-321B215D577C");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleComponentName
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentName", true, Parameters.BbiParam_ScheduleComponentName, 0, group111
@@ -492,9 +492,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("AF5F784A-AA61-4614-BD6F-933ABB6606A6");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("BF9C1157-AF33-4DDB-AD2B-786142702035");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleComponentFunction
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentFunction", true, Parameters.BbiParam_ScheduleComponentFunction, 0, group111
@@ -503,9 +503,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("07BD4EA9-B868-4415-B589-DEB6B692269F");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("DB451BFE-B674-4D02-854C-454901D90B80");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleFamily
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleFamily", true, Parameters.BbiParam_ScheduleFamily, 0, group111
@@ -514,9 +514,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("9450B006-0B96-433E-8B99-AFF10B02219F");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("F904FF1A-370A-44A3-9F12-71DB7D2F778F");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleType
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleType", true, Parameters.BbiParam_ScheduleType, 0, group111
@@ -525,9 +525,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("C1E91794-B5F4-4379-9082-D4FD6469CEE3");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("B3FC6FB9-0CF3-41CC-A82C-B2FB9CAA7206");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleSubelementFamily
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementFamily", true, Parameters.BbiParam_ScheduleSubelementFamily, 0, group111
@@ -536,9 +536,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("B3552724-A0E5-460E-8691-FED18E5B6484");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("35317D9B-E4E3-4C84-A84A-F65BDE8E21DB");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleSubelementType
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementType", true, Parameters.BbiParam_ScheduleSubelementType, 0, group111
@@ -547,9 +547,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("b8913b55-ffc8-4e48-803a-9c55b6eaa1fb");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("6AC981FE-58A3-4004-978F-0DDDCA92DAD1");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleSubelementName
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementName", true, Parameters.BbiParam_ScheduleSubelementName, 0, group111
@@ -558,9 +558,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("7B2AC70C-0EFB-4584-BE8A-5FB392DC499A");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("9D119530-4075-43AB-AF31-9FE1164B41FA");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleSubelementID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementID", true, Parameters.BbiParam_ScheduleSubelementID, 0, group111
@@ -569,9 +569,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("279c3055-1de1-40ea-89dc-fe56ca48c3c0");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("506A4396-21A7-469B-B003-CC2A04850702");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleCategory
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleCategory", true, Parameters.BbiParam_ScheduleCategory, 0, group111
@@ -580,9 +580,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("C10885AF-B6A1-48C6-8EDE-8AB172C87B16");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("AA0A5727-8CD2-46E4-8F17-6DFEB71C6594");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleCategoryID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleCategoryID", true, Parameters.BbiParam_ScheduleCategoryID, 0, group111
@@ -591,9 +591,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("ADEB21D9-D1FF-4E89-B7EF-EC9351B40669");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("B821125D-92E8-4154-9C77-C02E78370748");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleSubcategory
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubcategory", true, Parameters.BbiParam_ScheduleSubcategory, 0, group111
@@ -602,9 +602,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("3604C786-3C1A-42E3-8C0C-61CF53932D88");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("4FA6E2D3-5E10-4EF9-907F-C731407EF1A4");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleSubcategoryID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubcategoryID", true, Parameters.BbiParam_ScheduleSubcategoryID, 0, group111
@@ -613,9 +613,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("BF7FA543-413A-4327-9C5E-5B92B66B1E5C");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("1D27F1FB-0A5E-4409-98C8-0E3073B51B7C");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleQuantityType
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityType", true, Parameters.BbiParam_ScheduleQuantityType, 0, group111
@@ -624,9 +624,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("C4E2DEA9-9347-4A87-816D-FC686C977ACB");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("A451149F-1BEA-4C8F-B5BF-5E1E80B89FBE");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleQuantityTypeID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityTypeID", true, Parameters.BbiParam_ScheduleQuantityTypeID, 0, group111
@@ -635,9 +635,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("06F4E9A7-36C5-4A07-8289-A645E0F91823");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("85381A00-10C7-4606-BD71-3B2C5FF890BF");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityDetectionType", true, Parameters.BbiParam_ScheduleQuantityDetectionType, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
@@ -645,9 +645,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("CC403C39-58CB-4334-B25A-6BC027902AF5");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("A018EA2F-D221-4572-B8A9-495D1ED6E263");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleComments
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleComments", true, Parameters.BbiParam_ScheduleComments, 0, group111
@@ -656,9 +656,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("2FBCDCD8-A93A-4A82-A044-EBD112FD206F");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("D4C0DB59-53F2-46A1-8E7E-EDD094C18364");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleDescription
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleDescription", true, Parameters.BbiParam_ScheduleDescription, 0, group111
@@ -667,9 +667,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("4297DB9A-08D5-48B4-8491-CEB8C18416AD");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("A3C45D24-35E1-4128-82FE-C3CE3F324E53");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleProject
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleProject", true, Parameters.BbiParam_ScheduleProject, 0, group111
@@ -678,9 +678,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("4653A91D-BEB4-41D1-8384-E3D0298A7FD9");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("C7FD545B-C8B5-4624-A675-6F88F64A6E8F");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleLevel
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleLevel", true, Parameters.BbiParam_ScheduleLevel, 0, group111
@@ -689,9 +689,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("17BA8667-31B4-4EBC-B01C-91059155D287");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("B52BD02C-F404-4A28-A431-5CD331B87672");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleConstruction
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleConstruction", true, Parameters.BbiParam_ScheduleConstruction, 0, group111
@@ -700,9 +700,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("48F065BF-9C1A-48D8-A398-CC8F74550B9D");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("B5081B17-F943-4022-831D-D2BED987C65A");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleElementName
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleElementName", true, Parameters.BbiParam_ScheduleElementName, 0, group111
@@ -711,9 +711,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("4E6E1259-F203-48BD-AE26-CABE63991770");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("5581AB1F-D4F3-49C6-BCC3-CEE6825496DC");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleOriginalCategory
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalCategory", true, Parameters.BbiParam_ScheduleOriginalCategory, 0, group111
@@ -722,9 +722,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("31BAD0CF-2629-4BF7-9A44-563322CC88D5");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("CD365E9C-2F3F-45F7-A32A-435BB80CB692");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleOriginalFamily
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalFamily", true, Parameters.BbiParam_ScheduleOriginalFamily, 0, group111
@@ -733,9 +733,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("41C8770E-1DCC-452C-95BA-082926E53F1B");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("819CDCBE-3752-486D-81B7-DD7D3F13CC14");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleOriginalType
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalType", true, Parameters.BbiParam_ScheduleOriginalType, 0, group111
@@ -744,9 +744,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("D702A7EF-F11D-4210-BC3F-6B746BBAD0EA");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("D77B1607-5C5F-488F-805F-6562D296F701");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleOriginalElementRevitIDs
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalElementRevitIDs", true, Parameters.BbiParam_ScheduleOriginalElementRevitIDs, 0, group111
@@ -755,9 +755,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("081CA7FD-A6C7-4264-B7B8-6735CBF989D8");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("EF6766E0-EFFF-41D3-A4E9-42ABFEB20507");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleInnerReveal
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleInnerReveal", true, Parameters.BbiParam_ScheduleInnerReveal, 0, group111
@@ -766,9 +766,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("4D800BB1-807F-44D0-BB55-DDC22F0FBA98");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("C038603C-290F-43C2-B71F-E7BAA816D107");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleOuterReveal
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleOuterReveal", true, Parameters.BbiParam_ScheduleOuterReveal, 0, group111
@@ -777,9 +777,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("70AA2AED-5156-4A56-8A20-D35522930BCB");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("26B4E3B3-8D50-4335-9B75-567D6B370524");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleLocationFunction", true, Parameters.BbiParam_ScheduleLocationFunction, 0, group111
@@ -788,9 +788,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("572A3492-504F-4BAB-9018-4BDF88AD9103");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("9C2F4D85-5D36-4437-B745-217C0767675E");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleElementID
@@ -800,9 +800,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("78476814-7D73-4CFC-B66B-ED7ECA6AB163");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("B54BAE6D-2AB2-4219-B3A7-070CC71C7949");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleWidth
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleWidth", true, Parameters.BbiParam_ScheduleWidth, 0, group111
@@ -811,9 +811,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("2A505CEB-B07E-4865-AF61-4F0449BAA189");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("8FE23777-1325-40B9-A22D-3FB7274D1E92");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleStop
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleStop", true, Parameters.BbiParam_ScheduleStop, 0, group111
@@ -822,9 +822,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("8C326985-A4B9-44BD-BC50-9B5E9C6BF708");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("7953CCAE-DF31-4066-97A2-C476B718B6E2");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleDepth
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleDepth", true, Parameters.BbiParam_ScheduleDepth, 0, group111
@@ -833,9 +833,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("256890A3-00DF-4DD9-9C59-476C3A96CA37");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("FE9E0CB4-DFB0-4D24-962C-10DE82CB1B09");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_SchedulePhaseCreated
             paraArray.addParameterDefinitionShared("BbiParam_SchedulePhaseCreated", true, Parameters.BbiParam_SchedulePhaseCreated, 0, group111
@@ -844,9 +844,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("AE7D9CD8-57E1-4B25-AC49-6E73EB59F59C");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("9B21DC79-FDBF-4A7F-B46A-35A680855FA2");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_SchedulePhaseDemolished
             paraArray.addParameterDefinitionShared("BbiParam_SchedulePhaseDemolished", true, Parameters.BbiParam_SchedulePhaseDemolished, 0, group111
@@ -855,9 +855,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("4A4A617B-1FC9-4B42-A354-CE87F83BFF6D");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("4165351B-8C33-4B2D-B300-5459E93FAB00");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleHaveOverrides
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleHaveOverrides", true, Parameters.BbiParam_ScheduleHaveOverrides, 0, group111
@@ -866,9 +866,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("B073632C-458A-4192-97FB-8A90AE3488E2");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("CB118406-657C-4B8C-9E8A-A4DBD3675FB2");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleColumnStyle
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleColumnStyle", true, Parameters.BbiParam_ScheduleColumnStyle, 0, group111
@@ -877,9 +877,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("6A99B2C3-4A43-4FFC-89B3-0C15D2D2B91F");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("01CDEBB5-A533-468D-9C6F-765B3BC20F23");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleSideArea
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSideArea", true, Parameters.BbiParam_ScheduleSideArea, 0, group111
@@ -888,9 +888,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("5F7EA258-F737-4106-8811-807DA664D030");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("C324F54E-EAAD-4EDC-B502-53327BE828B8");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleIsStructure
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleIsStructure", true, Parameters.BbiParam_ScheduleIsStructure, 0, group111
@@ -899,9 +899,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("22D01956-7AB9-47FD-9846-2D1D55FF637B");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("190D1787-9A1E-45CE-8CBF-395C64129562");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleDEUAreaVOB
@@ -912,7 +912,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 // This parameter gets only a German identifier; no English one is set here.
                 Guid paramGuid = new Guid("DC001A01-7579-4059-AE85-CBDD3261F088");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleDEUVolumeVOB
@@ -924,7 +924,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 // This parameter also gets only a German identifier, like the area parameter
                 // above.
                 Guid paramGuid = new Guid("AE2DE55B-B589-4686-A60C-608DA90A1757");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
 
             //Parameters.BbiParam_ScheduleElementCount
@@ -934,9 +934,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("E81C858C-57FA-4B30-ABA0-71BA41F98F11");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("C5DC4FC8-6B68-460D-8FC9-9E12BEF9237A");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_ScheduleComponentCount
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentCount", true, Parameters.BbiParam_ScheduleComponentCount, 0, group111
@@ -945,9 +945,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("CAF30D72-D65F-4637-9AD8-FA96043AD657");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("B245DAF8-AABA-4BEF-AD22-259788CBF21C");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_EaveLength
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_EaveLength", true, Parameters.BbiParam_Schedule_EaveLength, 0, group111
@@ -956,9 +956,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("9c9485b9-c270-44ae-926f-1bfb52fe8e55");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("e10a408f-0b10-443c-805c-3f1976c1b4ea");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_Overhang
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_Overhang", true, Parameters.BbiParam_Schedule_Overhang, 0, group111
@@ -967,9 +967,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("891df531-b9fd-4b2b-96e0-51da86ce43ef");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("18871ead-7c84-43c6-aa52-6800e746aae5");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_ExteriorSurfaceGross
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_ExteriorSurfaceGross", true, Parameters.BbiParam_Schedule_ExteriorSurfaceGross, 0, group111
@@ -978,9 +978,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("70c79198-0298-4d9d-969d-7f8be949c5c1");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("9303123e-21b6-4e39-8ff6-43afc2cfd6fa");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_ExteriorSurfaceNet
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_ExteriorSurfaceNet", true, Parameters.BbiParam_Schedule_ExteriorSurfaceNet, 0, group111
@@ -989,9 +989,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("83af427a-6493-4af3-a128-6f64799092b4");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("d327005c-7867-4261-a2fa-f8beb26dba65");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_FootingArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_FootingArea", true, Parameters.BbiParam_Schedule_FootingArea, 0, group111
@@ -1000,9 +1000,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("389e636d-836d-4e1b-9747-ac8c033c7278");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("702cfe5f-e01f-43f5-b8b2-991c76988809");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_FootprintArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_FootprintArea", true, Parameters.BbiParam_Schedule_FootprintArea, 0, group111
@@ -1011,9 +1011,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("35064f7e-17b0-4986-b8b6-bd63a8243c66");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("734d7cbd-3c4e-41f0-a92a-58b0935ca43c");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_FreeSurface
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_FreeSurface", true, Parameters.BbiParam_Schedule_FreeSurface, 0, group111
@@ -1022,9 +1022,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("fecde891-8a99-4d20-9080-b030efe95b6c");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("fc89bd2c-b8d8-41a5-8d9a-8c4819161aae");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_FrontFacesArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_FrontFacesArea", true, Parameters.BbiParam_Schedule_FrontFacesArea, 0, group111
@@ -1033,9 +1033,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("27b4842d-a2f8-4930-92b3-917e6d05734c");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("0549ce0b-e6f5-433a-b35f-8b842298e01f");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_GableOverhang
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_GableOverhang", true, Parameters.BbiParam_Schedule_GableOverhang, 0, group111
@@ -1044,9 +1044,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("293c6573-d7ad-48e9-984a-466c45abb212");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("3e76bf4e-aa2a-4e75-b0ca-080edfd22859");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_GableLength
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_GableLength", true, Parameters.BbiParam_Schedule_GableLength, 0, group111
@@ -1055,9 +1055,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("90c1e978-f1c0-4ca1-8ab0-f6dc1d413ab2");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("110ae120-3bef-4322-9766-0e68476fa864");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_GirthedArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_GirthedArea", true, Parameters.BbiParam_Schedule_GirthedArea, 0, group111
@@ -1066,9 +1066,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("12f1eaf4-82a3-4fda-9b8c-8e71ec75a5e9");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("a7dc5421-1082-4cc0-8965-75ea7eaac771");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_HipRafterLength
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_HipRafterLength", true, Parameters.BbiParam_Schedule_HipRafterLength, 0, group111
@@ -1077,9 +1077,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("6d54705b-20cf-439c-ac8e-1623b6bf63c7");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("c3cac38b-a5de-426c-aa29-f5a08159ef0f");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_InteriorSurfaceGross
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_InteriorSurfaceGross", true, Parameters.BbiParam_Schedule_InteriorSurfaceGross, 0, group111
@@ -1088,9 +1088,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("cba31df1-26b4-4692-8b8a-ccfa1ac7abc5");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("05b73903-c4fb-421f-956a-8fd502cb1150");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_InteriorSurfaceNet
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_InteriorSurfaceNet", true, Parameters.BbiParam_Schedule_InteriorSurfaceNet, 0, group111
@@ -1099,9 +1099,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("582dc8c6-7f94-490d-bef0-027444b7669f");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("fd187998-b359-4e57-91a4-41cf9f27989b");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_RidgeHeight
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_RidgeHeight", true, Parameters.BbiParam_Schedule_RidgeHeight, 0, group111
@@ -1110,9 +1110,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("9643f95b-97b0-4896-95ac-025d1fb9a5ed");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("991edda9-d503-40b0-9eb3-c39522bbe96b");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_RidgeLength
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_RidgeLength", true, Parameters.BbiParam_Schedule_RidgeLength, 0, group111
@@ -1121,9 +1121,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("e4339da0-ea27-4b56-a809-01a54a860d6f");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("ce6063d1-bd34-4f9e-8f5a-df75f3e06655");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_RiserHeight
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_RiserHeight", true, Parameters.BbiParam_Schedule_RiserHeight, 0, group111
@@ -1132,9 +1132,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("9e5c42c3-4144-46e0-a70a-587ed46c9031");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("58d3afab-d4be-4bfd-be0e-e1e69034fed8");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_Slope
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_Slope", true, Parameters.BbiParam_Schedule_Slope, 0, group111
@@ -1143,9 +1143,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("9bab12c0-78da-4bc4-9590-5b99c780e127");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("1d01a3a0-e405-465c-a605-0eab94231448");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_Steps
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_Steps", true, Parameters.BbiParam_Schedule_Steps, 0, group111
@@ -1154,9 +1154,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("c0ba78a6-c44a-4718-aa62-589c709d0fcd");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("8da1fddb-28bd-41c0-a7da-55e61368eaac");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_TreadDepth
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_TreadDepth", true, Parameters.BbiParam_Schedule_TreadDepth, 0, group111
@@ -1165,9 +1165,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("9815c12f-0f6b-4698-93be-8c397ecdc6c4");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("7531563a-3ea5-4e2c-a819-8742a49a56f6");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_TouchingFaceArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_TouchingFaceArea", true, Parameters.BbiParam_Schedule_TouchingFaceArea, 0, group111
@@ -1176,9 +1176,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("6f35bd59-af6d-4c7c-a2c7-757cefc0a335");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("2f3c071d-4d96-4ad3-899b-c002a87c8d25");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_ValleyLength
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_ValleyLength", true, Parameters.BbiParam_Schedule_ValleyLength, 0, group111
@@ -1187,9 +1187,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("d9e61b89-8ef0-4da0-aceb-71f962f1052c");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("bbd39bea-1170-4ca0-9a4f-8f16fa740e14");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_VerticalArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_VerticalArea", true, Parameters.BbiParam_Schedule_VerticalArea, 0, group111
@@ -1198,9 +1198,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("40cf456f-f32f-4e68-96b2-e2e9bbc1c77e");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("dd89ee5d-2c8c-40fb-9622-46823227d88f");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             //Parameters.BbiParam_Schedule_MultistoryTopLevel
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_MultistoryTopLevel", true, Parameters.BbiParam_Schedule_MultistoryTopLevel, 0, group111
@@ -1209,9 +1209,9 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 Guid paramGuid = new Guid("c42ff042-fcc8-4076-a818-e7e23f67a400");
-                para.set_Guid(Culture.kNeutral, paramGuid);
+                para[Culture.kNeutral] = paramGuid;
                 paramGuid = new Guid("f7bb1496-8d71-463e-a8a8-556fb04fe1f1");
-                para.set_Guid(Culture.kGerman, paramGuid);
+                para[Culture.kGerman] = paramGuid;
             }
             // Returns success even if some parameter registrations yielded null.
             return ResultStatus.kOk;

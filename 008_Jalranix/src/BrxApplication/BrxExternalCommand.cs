@@ -1,4 +1,3 @@
-using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.BrxEnums;
@@ -8,32 +7,10 @@ using Jalranix.CyvivikApplication;
 namespace Jalranix.BrxApplication
 {
     /// <summary>
-    /// This base class provides basic member variables and access methods for external commands
+    /// The command driver of the module commands (the rest of the class stands in 002).
     /// </summary>
-    public class BrxExternalCommand : IDisposable
+    public partial class BrxExternalCommand
     {
-        protected static BrxExternalCommand mActiveCommand = null;
-        protected static bool mDisableWarnings = false;
-
-        protected ExternalCommandData mCommandData;
-        protected string msMessage;
-        protected ElementSet mElements;
-        protected BrxExternalApplication mApplication;
-        protected Transaction mTransaction;
-        protected Result mResult;
-        protected Commands mCommand;
-
-        public BrxExternalCommand()
-        {
-            mCommandData = null;
-            msMessage = null;
-            mElements = null;
-            mApplication = null;
-            mTransaction = null;
-            mResult = Result.Succeeded;
-            mCommand = Commands.kNone;
-        }
-
         /// <summary>
         /// Runs the command as the host calls it: sets up the context of the project, tells the
         /// applications that a command starts, runs run() and tells them that it ended.
@@ -63,61 +40,6 @@ namespace Jalranix.BrxApplication
 
             message = msMessage;
             return mResult;
-        }
-
-        /// <summary>
-        /// The base run reports failure, so a command that does not override it never counts as
-        /// succeeded.
-        /// </summary>
-        public virtual Result run()
-        {
-            return Result.Failed;
-        }
-
-        public virtual string name()
-        {
-            return string.Empty;
-        }
-
-        public virtual BrxExternalApplication externalApplication()
-        {
-            return null;
-        }
-
-        public static BrxExternalCommand getActiveCommand()
-        {
-            return mActiveCommand;
-        }
-
-        public static bool isWarningsDisabled()
-        {
-            return mDisableWarnings;
-        }
-
-        public Transaction Transaction
-        {
-            get { return mTransaction; }
-            set { mTransaction = value; }
-        }
-
-        public Result Result
-        {
-            get { return mResult; }
-        }
-
-        public Commands Command
-        {
-            get { return mCommand; }
-        }
-
-        protected virtual void Dispose(bool disposing)
-        {
-        }
-
-        public void Dispose()
-        {
-            Dispose(true);
-            GC.SuppressFinalize(this);
         }
     }
 }

@@ -535,7 +535,7 @@ namespace Jalranix.BrxData
                     return ResultStatus.kInvalidInput;
 
                 iLineDisplayPropertyParameters.setStringValue(msName, context.Add, true, false);
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldName"), lipa, iLineDisplayPropertyParameters);
 
                 // Each column follows the same pattern: if its flag is unset, the cell gets the
@@ -545,12 +545,12 @@ namespace Jalranix.BrxData
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kCount))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setIntValue(mnCount, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kCount)
                     {
@@ -564,18 +564,18 @@ namespace Jalranix.BrxData
                 // ePP_DONT_PROCESS is set again before every setPropertyValue, since the branches
                 // above only touch ePP_DONT_SHOW. The same parameters object is reused for every
                 // column, so whatever earlier columns set carries over unless it is overwritten.
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldCount"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kArea))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdArea, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kArea)
                     {
@@ -583,18 +583,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kArea] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldAreaSurface"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kVolume))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdVolume, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kVolume)
                     {
@@ -602,18 +602,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kVolume] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldVolume"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kLength))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdLength, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kLength)
                     {
@@ -621,18 +621,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kLength] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldLength"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kCircumference))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdCircumference, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kCircumference)
                     {
@@ -640,18 +640,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kCircumference] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldCircumference"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kInnerReveals))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdInnerReveals, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kInnerReveals)
                     {
@@ -659,18 +659,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kInnerReveals] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldInnerReveals"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kOuterReveals))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdOuterReveals, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kOuterReveals)
                     {
@@ -678,18 +678,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kOuterReveals] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldOuterReveals"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kSideArea))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdSideArea, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kSideArea)
                     {
@@ -697,18 +697,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kSideArea] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldSideArea"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kGirthedArea))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdGirthedArea, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kGirthedArea)
                     {
@@ -716,18 +716,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kGirthedArea] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldGirthedArea"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kFootingArea))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdFootingArea, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kFootingArea)
                     {
@@ -735,18 +735,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kFootingArea] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldFootingArea"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kFreeSurface))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdFreeSurface, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kFreeSurface)
                     {
@@ -754,18 +754,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kFreeSurface] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldFreeSurface"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kTouchingFace))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdTouchingFace, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kTouchingFace)
                     {
@@ -773,18 +773,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kTouchingFace] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldTouchingFace"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kFrontFaces))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdFrontFaces, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kFrontFaces)
                     {
@@ -792,18 +792,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kFrontFaces] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldFrontFaces"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kExteriorSurface))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdExteriorSurfaces, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kExteriorSurface)
                     {
@@ -811,19 +811,19 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kExteriorSurface] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldExteriorSurface"), lipa, iLineDisplayPropertyParameters);
 
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kInteriorSurface))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdInteriorSurfaces, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kInteriorSurface)
                     {
@@ -831,19 +831,19 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kInteriorSurface] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldInteriorSurface"), lipa, iLineDisplayPropertyParameters);
 
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kGableLength))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdGableLength, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kGableLength)
                     {
@@ -851,18 +851,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kGableLength] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldGableLength"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kEaveLength))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdEaveLength, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kEaveLength)
                     {
@@ -870,18 +870,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kEaveLength] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldEaveLength"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kRidgeLength))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdRidgeLength, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kRidgeLength)
                     {
@@ -889,18 +889,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kRidgeLength] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldRidgeLength"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kHipRafterLength))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdHipRafterLength, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kHipRafterLength)
                     {
@@ -908,18 +908,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kHipRafterLength] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldHipRafterLength"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kValleyLength))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdValleyLength, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kValleyLength)
                     {
@@ -927,18 +927,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kValleyLength] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldValleyLength"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kFootprintArea))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdFootprintArea, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kFootprintArea)
                     {
@@ -946,18 +946,18 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kFootprintArea] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldFootprintArea"), lipa, iLineDisplayPropertyParameters);
 
                 if (!mFilledColumns.isSetFlag((uint)EColumns.kVerticalArea))
                 {
                     iLineDisplayPropertyParameters.setStringValue("-", context.Add, true, false);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, true);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = true;
                 }
                 else
                 {
                     iLineDisplayPropertyParameters.setFloatValue(mdVerticalArea, context.Add, true, false, null);
-                    iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kUiReadOnlyNotShown, false);
+                    iLineDisplayPropertyParameters[PropertyParametersStatus.kUiReadOnlyNotShown] = false;
                     //collect statistics
                     if (liBrxCalculationSummarySubDataArray != null && liBrxCalculationSummarySubDataArray.ColumnContainsData.Count > (uint)EColumns.kVerticalArea)
                     {
@@ -965,7 +965,7 @@ namespace Jalranix.BrxData
                         liBrxCalculationSummarySubDataArray.ColumnContainsData[(int)EColumns.kVerticalArea] = iColumnCount;
                     }
                 }
-                iLineDisplayPropertyParameters.set_Status(PropertyParametersStatus.kIgnoreValidation, true);
+                iLineDisplayPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                 BrxPropertyBase.setPropertyValue(iResourceManager.getString("FieldVerticalArea"), lipa, iLineDisplayPropertyParameters);
 
                 // Sub-rows are written after all of this row's columns, depth first, each with the

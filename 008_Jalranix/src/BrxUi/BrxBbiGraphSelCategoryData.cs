@@ -187,10 +187,10 @@ namespace Jalranix.BrxUi {
                     prop.setValue(((object)(this.mbSelected)), context.Add, false, false, null);
                     Jalranix.BrxData.BrxProperties.BrxPropertyBase.setPropertyValue(Jalranix.BrxUi.BrxUiStringResources.getString(Jalranix.BrxUi.BrxUiStringResources.EStrings.kBuildingBookGraphicalSelection_Selected), pArray, prop);
                     prop.setStringValue(this.msSelectionCategory, context.Add, true, false);
-                    prop.set_Status(Jalranix.BrxEnums.PropertyParametersStatus.kReadOnly, true);
+                    prop[Jalranix.BrxEnums.PropertyParametersStatus.kReadOnly] = true;
                     Jalranix.BrxData.BrxProperties.BrxPropertyBase.setPropertyValue(Jalranix.BrxUi.BrxUiStringResources.getString(Jalranix.BrxUi.BrxUiStringResources.EStrings.kBuildingBookGraphicalSelection_Category), pArray, prop);
                     prop.setIntValue(this.mnCount, context.Add, true, false, null);
-                    prop.set_Status(Jalranix.BrxEnums.PropertyParametersStatus.kReadOnly, true);
+                    prop[Jalranix.BrxEnums.PropertyParametersStatus.kReadOnly] = true;
                     Jalranix.BrxData.BrxProperties.BrxPropertyBase.setPropertyValue(Jalranix.BrxUi.BrxUiStringResources.getString(Jalranix.BrxUi.BrxUiStringResources.EStrings.kBuildingBookGraphicalSelection_Count), pArray, prop);
                     if (((this.mSubelements == null) 
                                 == false)) {

@@ -225,9 +225,9 @@ namespace Jalranix.BrxUi
 					brxPropertyParameters.setStringValue(this.msSelectionCategory, context.Add, true, false);
 					// Only the category cell adds a new grid row; the flag is cleared so the
 					// checkbox values fill that same row.
-					brxPropertyParameters.set_Status(PropertyParametersStatus.kAdd, true);
+					brxPropertyParameters[PropertyParametersStatus.kAdd] = true;
 					BrxPropertyBase.setPropertyValue(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookHideShowByCategory_Category), brxPropertyArray, brxPropertyParameters);
-					brxPropertyParameters.set_Status(PropertyParametersStatus.kAdd, false);
+					brxPropertyParameters[PropertyParametersStatus.kAdd] = false;
 					brxPropertyParameters.setValue(this.mbShowQuantityID, context.Add, false, false, null);
 					BrxPropertyBase.setPropertyValue(BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookHideShowByCategory_ShowQID), brxPropertyArray, brxPropertyParameters);
 					brxPropertyParameters.setValue(this.mbShowMaterialID, context.Add, false, false, null);
