@@ -1,7 +1,6 @@
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
-using Jalranix.BrxGraphicsData;
 using Jalranix.BrxUtils;
 using Autodesk.Revit.DB;
 using System;
@@ -346,7 +345,7 @@ namespace Jalranix.BrxData
       }
       else
       {
-        BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
+        Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (configurationData != null)
         {
           configurationData.addField(BuildingBookStandard.Generic, Fields.CeilingData_Name);
