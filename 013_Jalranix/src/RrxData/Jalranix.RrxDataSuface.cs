@@ -7,8 +7,6 @@ using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxData;
 using Autodesk.Revit.DB;
-using RrxCommonDb;
-using Jalranix.RrxDirectXRendererRevitWrapper;
 
 namespace Jalranix.RrxData
 {
@@ -121,7 +119,7 @@ namespace Jalranix.RrxData
 
             if (properties == null)
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
             // set general prpperties
@@ -148,7 +146,7 @@ namespace Jalranix.RrxData
 
             base.createProperties(properties);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
 
         }
 
@@ -169,10 +167,10 @@ namespace Jalranix.RrxData
             // recalculation here.
             if (propertyModified == null)
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
 
         }
 
@@ -190,7 +188,7 @@ namespace Jalranix.RrxData
         public override ResultStatus highlight(object obj)
         {
             base.highlight(obj);
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -246,7 +244,7 @@ namespace Jalranix.RrxData
             // Only floor slab subareas are passed on to the base update.
             if (!(surfaceSubareaData is RrxFloorSlabSurfaceSubareaData))
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
             return base.update(surfaceSubareaData, surfaceMap);
@@ -264,7 +262,7 @@ namespace Jalranix.RrxData
             RrxSurfaceBaseData.adjustQuantityParameters(ref mdDepth, Units.LEN_DECIMETER);
             RrxSurfaceBaseData.adjustQuantityParameters(ref mdDiameter, Units.LEN_DECIMETER);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary> 
@@ -367,12 +365,12 @@ namespace Jalranix.RrxData
             RrxScheduleParametersManager schedule = RrxScheduleParametersManager.instance();
             if (exportToScheduleElement == null)
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
             if (schedule == null)
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
             // Depth is written to the Length parameter, and width to Width.
@@ -380,7 +378,7 @@ namespace Jalranix.RrxData
             schedule.setParameter(exportToScheduleElement, Jalranix.RrxEnums.Parameters.kParameterWidth, mdWidth);
             schedule.setParameter(exportToScheduleElement, Jalranix.RrxEnums.Parameters.kParameterDiameter, mdDiameter);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
     }
 }
