@@ -10,7 +10,7 @@
 //     <room id name number level [height]> <loop> <segment [element]> curve </segment>* </loop>+ </room>
 //     <family id name category="OST_Doors"> <symbol id name/>* </family>
 //     <instance id symbol [host] [level] point="x,y,z" [fromRoom] [toRoom] [rotation]/>
-//     <view id name [type="FloorPlan"] [level] [active="true"]/>
+//     <view id name [viewType="FloorPlan"] [level] [active="true"]/>
 //   curve: <line from="x,y,z" to="x,y,z"/> or <arc from to through/>
 //   any element may hold <param builtin="BUILT_IN_NAME"|name="Name" type="double|int|string|id" value=""/>.
 using System;
@@ -66,6 +66,7 @@ namespace Autodesk.Revit.DB
                 doc.mElements.Remove(e.Id.IntegerValue);
                 e.Id = Id(x, "id");
                 doc.mElements[e.Id.IntegerValue] = e;
+                doc.mNextId = Math.Max(doc.mNextId, e.Id.IntegerValue + 1);
             }
             if (x.HasAttribute("level")) e.LevelId = Id(x, "level");
             if (x.HasAttribute("type")) e.mTypeId = Id(x, "type");
@@ -137,12 +138,12 @@ namespace Autodesk.Revit.DB
                 }
                 case "room":
                 {
-                    var r = Add(doc, x, new Room { Number = x.GetAttribute("number"), mHeight = D(x, "height", 10) }, BuiltInCategory.OST_Rooms);
+                    var r = Add(doc, x, new Room { mHeight = D(x, "height", 10) }, BuiltInCategory.OST_Rooms);
                     foreach (var l in Kids(x, "loop"))
                         r.mBoundary.Add(Kids(l, "segment").Select(s => new BoundarySegment(FirstCurve(s), Id(s, "element")) { mDoc = doc }).ToList());
                     r.InitParameters();
                     r.SetBuiltIn(BuiltInParameter.ROOM_NAME, x.GetAttribute("name"));
-                    r.SetBuiltIn(BuiltInParameter.ROOM_NUMBER, r.Number);
+                    r.SetBuiltIn(BuiltInParameter.ROOM_NUMBER, x.GetAttribute("number"));
                     r.SetBuiltIn(BuiltInParameter.ROOM_COMPUTATION_HEIGHT, 0.0);
                     r.SetBuiltIn(BuiltInParameter.LEVEL_PARAM, r.LevelId, true);
                     return r;
@@ -150,8 +151,8 @@ namespace Autodesk.Revit.DB
                 case "family":
                 {
                     var bic = x.HasAttribute("category") ? (BuiltInCategory)Enum.Parse(typeof(BuiltInCategory), x.GetAttribute("category")) : BuiltInCategory.OST_GenericModel;
-                    var f = Add(doc, x, new Family(), bic);
-                    f.mName = x.GetAttribute("name");
+                    var f = Add(doc, x, new Family(), BuiltInCategory.INVALID);
+                    f.mName = x.GetAttribute("name"); f.mFamilyCategory = doc.Settings.Categories.get_Item(bic);
                     foreach (var s in Kids(x, "symbol"))
                     {
                         var sym = Add(doc, s, new FamilySymbol { FamilyName = f.mName, mFamilyId = f.Id }, bic);
@@ -177,7 +178,7 @@ namespace Autodesk.Revit.DB
                 }
                 case "view":
                 {
-                    var vt = x.HasAttribute("type") ? (ViewType)Enum.Parse(typeof(ViewType), x.GetAttribute("type")) : ViewType.FloorPlan;
+                    var vt = x.HasAttribute("viewType") ? (ViewType)Enum.Parse(typeof(ViewType), x.GetAttribute("viewType")) : ViewType.FloorPlan;
                     View v = vt == ViewType.ThreeD ? new View3D() : vt == ViewType.FloorPlan || vt == ViewType.CeilingPlan ? new ViewPlan() : new View();
                     v.ViewType = vt;
                     Add(doc, x, v, BuiltInCategory.OST_Views);

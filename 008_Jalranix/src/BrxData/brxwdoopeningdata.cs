@@ -5,7 +5,6 @@ using Autodesk.Revit.DB;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
-using Jalranix.BrxEditors;
 
 namespace Jalranix.BrxData
 {
@@ -28,7 +27,7 @@ namespace Jalranix.BrxData
 
     public BrxWDOOpeningData() : base()
     {
-      mOpeningCategory = EFilterCategory.kFilterCategory_None;
+      mOpeningCategory = EFilterCategory.kNbr;
       mBodyCentroid    = null;
     }
 
@@ -186,7 +185,7 @@ namespace Jalranix.BrxData
             return;
         }
 
-        BrxQuantityConfigurationData quantityData = new BrxQuantityConfigurationData();
+        Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if(quantityData!=null)
         {
             // These are the quantity fields reported for openings under the EN 13370 function, in

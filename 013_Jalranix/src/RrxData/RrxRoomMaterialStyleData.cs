@@ -3,8 +3,6 @@ using System.Runtime.ExceptionServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using System.Windows.Forms;
-using Jalranix.RrxImages;
-using Jalranix.RrxRoomQuantities;
 using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxParameters;
@@ -504,7 +502,7 @@ namespace Jalranix.RrxData
         public ResultStatus             createContextMenu(
                 RrxPropertyArrayArray           propertyArrayArray)
         {
-            RrxResourceManager  resourceManger = RrxResourceManagerProvider.getResourceManager(Modules.E_DATA);
+            RrxResourceManager  resourceManger = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
             if (propertyArrayArray == null ||
                 propertyArrayArray.DataGridView == null ||
                 resourceManger == null) return(ResultStatus.eInvalidInput);
@@ -520,7 +518,7 @@ namespace Jalranix.RrxData
 
             RrxUiMenuItem.addMenuItem(contextMenuStrip, contextMenuProvider,
                                       resourceManger.getString("MenuItem_Highlight"),
-                                      MenuItems.E_MENUITEM_HIGHLIGHT,
+                                      MenuItems.kHighlight,
                                       propertyArrayArray.getImageForIndex(0));
 
             propertyArrayArray.DataGridView.ContextMenuStrip = contextMenuStrip;
