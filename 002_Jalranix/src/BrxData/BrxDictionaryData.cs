@@ -1,12 +1,9 @@
 using System;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Jalranix.BrxIo;
-using Jalranix.BrxIo.Storage;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
 using Jalranix.BrxParameters;
-using Jalranix.BrxError;
 
 namespace Jalranix.BrxData
 {

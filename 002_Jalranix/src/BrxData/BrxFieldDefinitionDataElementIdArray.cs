@@ -1,7 +1,6 @@
 using System;
 
 using Jalranix.BrxUtils;
-using Jalranix.BrxDb;
 using Jalranix.BrxParameters;
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxEnums;

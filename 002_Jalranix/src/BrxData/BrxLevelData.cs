@@ -1,6 +1,5 @@
 using Autodesk.Revit.DB;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxMath;
 using Jalranix.BrxEnums;
 
 namespace Jalranix.BrxData

@@ -3,10 +3,8 @@ using System;
 using System.Runtime.ExceptionServices;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
-using Jalranix.BrxUtils.Reflection;
 
 using Jalranix.BrxParameters;
-using Jalranix.BrxData.BrxParametersData;
 using Jalranix.BrxData.BrxProperties;
 
 using Jalranix.BrxDataManagers;

@@ -4,7 +4,6 @@ using System.Windows.Forms;
 
 using Autodesk.Revit.DB;
 
-using Jalranix.BrxContracts.Core;
 using Jalranix.BrxUtils;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUi;

@@ -2,10 +2,8 @@ using System;
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.BrxEnums;
-using Jalranix.BrxMath;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxFeatures;
 using Jalranix.BrxUtils;
 
 namespace Jalranix.BrxData

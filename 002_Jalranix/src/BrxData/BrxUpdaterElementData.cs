@@ -1,7 +1,6 @@
 using System;
 using Autodesk.Revit.DB;
 using Jalranix.BrxEnums;
-using Jalranix.BrxMath;
 using Jalranix.BrxGeometry;
 
 namespace Jalranix.BrxData

@@ -6,7 +6,6 @@ using Autodesk.Revit.DB.Structure;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxMath;
 using Jalranix.BrxUtils;
 
 namespace Jalranix.BrxDataManagers

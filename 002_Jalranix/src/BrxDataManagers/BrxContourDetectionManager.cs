@@ -7,18 +7,11 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit;
 
 using Jalranix.BrxData;
-using Jalranix.BrxDbEntities;
-using Jalranix.BrxDbObjects;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
-using Jalranix.BrxRuntime;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxExceptions;
-using Jalranix.BrxInterfaces;
-using Jalranix.BrxJrnl;
-using Jalranix.BrxSymbols;
 
 namespace Jalranix.BrxDataManagers
 {

@@ -2,7 +2,6 @@ using System;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
-using Jalranix.BrxError;
 
 namespace Jalranix.BrxDataManagers
 {

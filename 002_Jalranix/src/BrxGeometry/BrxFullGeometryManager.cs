@@ -6,7 +6,6 @@ using System.Linq;
 
 using IStream = System.Runtime.InteropServices.ComTypes.IStream;
 
-using Jalranix.BrxDatabase;
 using Jalranix.BrxData;
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxDataManagers;

@@ -4,8 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
 using Jalranix.BrxUtils;
-using Jalranix.BrxDb;
-using Jalranix.BrxGe2d;
 using Jalranix.BrxEnums;
 
 

@@ -1,12 +1,10 @@
 using System;
 using Autodesk.Revit.DB;
-using Jalranix.BrxCommon;
 using Jalranix.BrxUtils;
 using Jalranix.BrxUi;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxConstants;
 
 namespace Jalranix.BrxParameters
 {

@@ -1,12 +1,10 @@
 using System;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
-using Jalranix.BrxCommon;
 using Jalranix.BrxUtils;
 using Jalranix.BrxUi;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
-using Jalranix.BrxConstants;
 using Jalranix.BrxDataManagers;
 
 namespace Jalranix.BrxParameters

@@ -40,7 +40,7 @@ namespace Jalranix.BrxParameters
     public partial class BrxParameterData : IComparable, BrxIPersistency, IDisposable
     {
         private string msName;
-        private StorageType mStorageType;
+        private Autodesk.Revit.DB.StorageType mStorageType;
         private object mValue;
         private int mnId;
 
@@ -93,7 +93,7 @@ namespace Jalranix.BrxParameters
             }
         }
 
-        public StorageType StorageType
+        public Autodesk.Revit.DB.StorageType StorageType
         {
             get
             {

@@ -4,8 +4,6 @@ using System.Drawing;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
-using System.Windows.Media.Media3D;
-using System.Windows.Media.Animation;
 
 using Jalranix.BrxEnums;
 using Jalranix.BrxData;

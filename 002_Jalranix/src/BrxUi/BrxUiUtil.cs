@@ -11,9 +11,7 @@ using System.Windows;
 using System.Windows.Forms;
 using Jalranix.BrxEnums;
 using Jalranix.BrxData;
-using Jalranix.BrxInterop;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxTaskDialog;
 using Jalranix.BrxUtils;
 
 

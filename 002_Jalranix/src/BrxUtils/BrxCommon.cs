@@ -7,11 +7,7 @@ using System.Collections;
 using System.Windows;
 using Jalranix.BrxApplication;
 using Jalranix.BrxEnums;
-using Jalranix.BrxDatabaseDocument;
-using Jalranix.BrxRevitApi;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Electrical;
-using BrxCommonDb;
 using System.Runtime.InteropServices;
 
 namespace Jalranix.BrxUtils

@@ -6,14 +6,9 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Jalranix.BrxCollectionsEx;
 using Jalranix.BrxData;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxEnums;
-using Jalranix.BrxIO;
-using Jalranix.BrxLogicalDataType;
-using Jalranix.BrxMath;
-using Jalranix.BrxMetaData;
 using Jalranix.BrxUtils;
 
 namespace Jalranix.BrxUtils

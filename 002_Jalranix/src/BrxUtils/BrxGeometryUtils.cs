@@ -4,32 +4,15 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
-using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.UI;
 
 
 
 using Jalranix.BrxUtils;
-using Jalranix.BrxControlUtils;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxDataSystem;
-using Jalranix.BrxDataDb;
-using Jalranix.BrxControlEditors;
-using Jalranix.BrxEditorInput;
-using Jalranix.BrxDbApEntities;
-using Jalranix.BrxGraphics;
-using Jalranix.BrxDbEntities;
-using Jalranix.BrxDatabase;
-using Jalranix.BrxDynamicBlocks;
-using Jalranix.BrxRuntime;
-using Jalranix.BrxApplicationServices;
 using Jalranix.BrxEnums;
-using Jalranix.BrxUtilDb;
-using Jalranix.BrxUtilData;
-using Jalranix.BrxCommonDb;
-using Jalranix.BrxCommonData;
 
 namespace Jalranix.BrxUtils
 {

@@ -8,7 +8,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using Jalranix.BrxEnums;
-using Autodesk.Revit.DB.Electrical;
 using Units = Jalranix.BrxEnums.Units;
 #endregion
 

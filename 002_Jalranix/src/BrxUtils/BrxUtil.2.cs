@@ -19,11 +19,8 @@ using WinForms = System.Windows.Forms;
 using System.Runtime.Remoting.Messaging;
 using System.IO;
 using System.Drawing.Drawing2D;
-using Autodesk.Revit.DB.Mechanical;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.UI.Selection;
-using System.Windows.Threading;
-using Jalranix.BrxInterop;
 
 
 namespace Jalranix.BrxUtils

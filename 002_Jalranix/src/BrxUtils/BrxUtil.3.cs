@@ -10,7 +10,6 @@ using System.Collections.Generic;
 using Jalranix;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
-using Jalranix.BrxUI;
 using Jalranix.BrxDataManagers;
 
 namespace Jalranix.BrxUtils

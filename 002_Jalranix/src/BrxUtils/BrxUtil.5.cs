@@ -13,19 +13,8 @@ using Autodesk.Revit.UI;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.Structure;
 using System.Windows.Forms;
-using Jalranix.BrxCoreClasses;
 using Jalranix.BrxData;
-using Jalranix.BrxData.Extension;
-using Jalranix.BrxDbExtensions;
-using Jalranix.BrxDialogs;
 using Jalranix.BrxEnums;
-using Jalranix.BrxFactory;
-using Jalranix.BrxHelium;
-using Jalranix.BrxHelium.Core;
-using Jalranix.BrxHelium.Data;
-using Jalranix.BrxHelium.Utility;
-using Jalranix.BrxInput;
-using Jalranix.BrxRuntime;
 using Jalranix.BrxUtils;
 
 namespace Jalranix.BrxUtils

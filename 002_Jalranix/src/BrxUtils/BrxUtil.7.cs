@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 
 namespace Jalranix.BrxUtils
 {
-    public partial class BrxUtil : Jalranix.BrxUtilDb.BrxUtilDb
+    public partial class BrxUtil : Jalranix.BrxUtils.BrxUtilDb
     {
         #region ElementsMaterial
         /// <summary>
@@ -359,7 +359,7 @@ namespace Jalranix.BrxUtils
             }
         }
 
-        public static Jalranix.BrxEnums.ResultStatus getMultiPartConstructionList(Autodesk.Revit.DB.Part part, Jalranix.BrxData.BrxArray constructionList)
+        public static Jalranix.BrxEnums.ResultStatus getMultiPartConstructionList(Autodesk.Revit.DB.Part part, Jalranix.BrxUtils.BrxArray constructionList)
         {
             if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
             if (constructionList == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
@@ -429,7 +429,7 @@ namespace Jalranix.BrxUtils
                             {
                                 // Doubles are compared through isEqual rather than by ==, so
                                 // values within its tolerance count as equal.
-                                if (!Jalranix.BrxUtilDb.BrxUtilDb.isEqual(param1.AsDouble(), param2.AsDouble()))
+                                if (!Jalranix.BrxUtils.BrxUtilDb.isEqual(param1.AsDouble(), param2.AsDouble()))
                                     return false;
                             }
                             break;

@@ -17,7 +17,7 @@ namespace Jalranix.BrxUtils
     /// Static helpers over Revit elements; each returns a ResultStatus or null rather than throwing
     /// for missing input, so callers must check the result before using any ref output.
     /// </summary>
-    public class BrxUtil : BrxUtilDb
+    public partial class BrxUtil : BrxUtilDb
     {
         #region Methods : Element Utilities
 

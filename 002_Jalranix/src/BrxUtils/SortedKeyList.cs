@@ -10,7 +10,6 @@ using Autodesk.Revit.UI;
 
 using Jalranix.BrxEnums;
 using System.Runtime.InteropServices;
-using Autodesk.Revit.DB.Electrical;
 #endregion
 
 namespace Jalranix.BrxUtils

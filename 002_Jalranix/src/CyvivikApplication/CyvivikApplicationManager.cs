@@ -1,6 +1,9 @@
+using Jalranix.BrxApplication;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxUi;
 using Jalranix.CyvivikDataManagers;
 using Jalranix.CyvivikUi;
-using Jalranix.CyvivikEnums;
+using Jalranix.BrxEnums;
 using System;
 
 namespace Jalranix.CyvivikApplication
@@ -13,7 +16,7 @@ namespace Jalranix.CyvivikApplication
     {
         private static CyvivikApplicationManager mpManager = null;
         private bool mbFirstJALRANIXCommandStarted;
-        private readonly System.Collections.Generic.List<CyvivikExternalApplication> mApplications = new System.Collections.Generic.List<CyvivikExternalApplication>();
+        private readonly System.Collections.Generic.List<BrxExternalApplication> mApplications = new System.Collections.Generic.List<BrxExternalApplication>();
         public CyvivikApplicationManager() { mbFirstJALRANIXCommandStarted = false; }
 
         public static CyvivikApplicationManager instance()
@@ -28,7 +31,7 @@ namespace Jalranix.CyvivikApplication
         /// <summary>
         /// Adding the same application twice has no effect; null gives eInvalidInput.
         /// </summary>
-        public ResultStatus registerApplication(CyvivikExternalApplication application)
+        public ResultStatus registerApplication(BrxExternalApplication application)
         {
             if (null == application)
             {
@@ -43,7 +46,7 @@ namespace Jalranix.CyvivikApplication
             return ResultStatus.eOk;
         }
 
-        public ResultStatus unregisterApplication(CyvivikExternalApplication application)
+        public ResultStatus unregisterApplication(BrxExternalApplication application)
         {
             if (null == application)
             {
@@ -62,7 +65,7 @@ namespace Jalranix.CyvivikApplication
         /// The passed application is only checked for null; every registered application gets the
         /// start step.
         /// </summary>
-        public ResultStatus commandStarted(CyvivikExternalApplication application)
+        public ResultStatus commandStarted(BrxExternalApplication application)
         {
             if (null == application)
             {
@@ -75,13 +78,13 @@ namespace Jalranix.CyvivikApplication
 
             // Notifications stay suppressed for the whole command and are switched back on only in
             // commandEnded.
-            CyvivikApplicationEvents.instance().SuppressNotification = true;
+            BrxApplicationEvents.instance().SuppressNotification = true;
 
-            foreach (CyvivikExternalApplication considerApplication in mApplications)
+            foreach (BrxExternalApplication considerApplication in mApplications)
             {
                 if (null != considerApplication)
                 {
-                    CyvivikInternationalizationManager internationalization = considerApplication.getInternationalizationManager();
+                    BrxInternationalizationManager internationalization = considerApplication.getInternationalizationManager();
 
                     if (null != internationalization)
                     {
@@ -94,19 +97,19 @@ namespace Jalranix.CyvivikApplication
 
             // Views are reset after the modules have started, so each command begins without view
             // state from an earlier one.
-            CyvivikViewsManager.instance().reset();
+            BrxViewsManager.instance().reset();
 
             return ResultStatus.eOk;
         }
 
-        public ResultStatus commandEnded(CyvivikExternalApplication application)
+        public ResultStatus commandEnded(BrxExternalApplication application)
         {
             if (null == application)
             {
                 return ResultStatus.eInvalidInput;
             }
 
-            foreach (CyvivikExternalApplication considerApplication in mApplications)
+            foreach (BrxExternalApplication considerApplication in mApplications)
             {
                 if (null != considerApplication)
                 {
@@ -116,13 +119,13 @@ namespace Jalranix.CyvivikApplication
 
             // Caches, parameters, views and bodies are reset after every module has ended, so
             // nothing carries over into the next command.
-            Jalranix.CyvivikUtils.CyvivikCacheManager.instance().reset();
-            Jalranix.CyvivikParameters.CyvivikParametersManager.instance().reset(true);
-            CyvivikViewsManager.instance().reset();
-            CyvivikBodyManager.instance().reset();
+            Jalranix.BrxUtils.BrxCacheManager.instance().reset();
+            Jalranix.BrxParameters.BrxParametersManager.instance().reset(true);
+            BrxViewsManager.instance().reset();
+            BrxBodyManager.instance().reset();
 
             // IMPORTANT - This is set in commandStarted
-            CyvivikApplicationEvents.instance().SuppressNotification = false;
+            BrxApplicationEvents.instance().SuppressNotification = false;
 
             return ResultStatus.eOk;
         }
@@ -131,20 +134,20 @@ namespace Jalranix.CyvivikApplication
         /// Switches suppression on again and lets each module's internationalization handle the
         /// ending step; commandEnded switches it back off.
         /// </summary>
-        public ResultStatus commandEnding(CyvivikExternalApplication application, bool bSetPersistencyData)
+        public ResultStatus commandEnding(BrxExternalApplication application, bool bSetPersistencyData)
         {
             if (null == application)
             {
                 return ResultStatus.eInvalidInput;
             }
 
-            CyvivikApplicationEvents.instance().SuppressNotification = true;
+            BrxApplicationEvents.instance().SuppressNotification = true;
 
-            foreach (CyvivikExternalApplication considerApplication in mApplications)
+            foreach (BrxExternalApplication considerApplication in mApplications)
             {
                 if (null != considerApplication)
                 {
-                    CyvivikInternationalizationManager internationalization = considerApplication.getInternationalizationManager();
+                    BrxInternationalizationManager internationalization = considerApplication.getInternationalizationManager();
 
                     if (null != internationalization)
                     {
@@ -166,7 +169,7 @@ namespace Jalranix.CyvivikApplication
             {
                 mbFirstJALRANIXCommandStarted = true;
 
-                foreach (CyvivikExternalApplication considerApplication in mApplications)
+                foreach (BrxExternalApplication considerApplication in mApplications)
                 {
                     if (null != considerApplication)
                     {
@@ -176,9 +179,9 @@ namespace Jalranix.CyvivikApplication
 
                 // Fields are reset before quantity data is registered, so the registration works
                 // against fresh field definitions.
-                CyvivikUiFactory.instanceUi();
+                BrxUiFactory.instanceUi();
 
-                CyvivikFieldsManager.instance().reset();
+                BrxFieldsManager.instance().reset();
 
                 CyvivikCyvivikQuantityConfigurationManager.instance().registerData();
             }
@@ -186,16 +189,16 @@ namespace Jalranix.CyvivikApplication
             return ResultStatus.eOk;
         }
 
-        public System.Collections.Generic.List<CyvivikExternalApplication> Applications { get { return mApplications; } }
+        public System.Collections.Generic.List<BrxExternalApplication> Applications { get { return mApplications; } }
         /// <summary>
         /// Returns the first registered application whose module matches, or null when none does.
         /// </summary>
         [System.Runtime.CompilerServices.IndexerName("Application")]
-        public CyvivikExternalApplication this[Modules eModule]
+        public BrxExternalApplication this[Modules eModule]
         {
             get
             {
-                foreach (CyvivikExternalApplication application in mApplications)
+                foreach (BrxExternalApplication application in mApplications)
                 {
                     if (null != application && eModule == application.module())
                     {
@@ -214,15 +217,15 @@ namespace Jalranix.CyvivikApplication
         /// </summary>
         public ResultStatus changeUILanguage(string helpFileName, string helpPage)
         {
-            Culture targetUiCulture = CyvivikUi.CyvivikPrompt.showChangeUiCultureDialog(helpFileName, helpPage);
+            Culture targetUiCulture = BrxUi.BrxPrompt.showChangeUiCultureDialog(helpFileName, helpPage);
 
-            if (Culture.eInvalid == targetUiCulture || targetUiCulture == CyvivikDataManagers.CyvivikLocalisation.getUiCulture())
+            if (Culture.eInvalid == targetUiCulture || targetUiCulture == BrxDataManagers.BrxLocalisation.getUiCulture())
             {
                 return ResultStatus.eOk;
             }
 
-            CyvivikDataManagers.CyvivikLocalisation.setUiCulture(targetUiCulture);
-            CyvivikDataManagers.CyvivikResourceManagerProvider.reset();
+            BrxDataManagers.BrxLocalisation.setUiCulture(targetUiCulture);
+            BrxDataManagers.BrxResourceManagerProvider.reset();
 
             // The project culture is kept in the range eEnglish to eGermanGermany; any culture
             // outside it falls back to eEnglish.
@@ -233,13 +236,13 @@ namespace Jalranix.CyvivikApplication
                 projectCulture = Culture.eEnglish;
             }
 
-            CyvivikDataManagers.CyvivikResourceManagerProvider.setProjectCulture(projectCulture);
+            BrxDataManagers.BrxResourceManagerProvider.setProjectCulture(projectCulture);
 
-            CyvivikUiCmnStringResources.instance().setUiCulture(targetUiCulture);
+            BrxUiCmnStringResources.instance().setUiCulture(targetUiCulture);
 
             // Modules are told of the change only after the resource providers and shared strings
             // already use the new culture.
-            foreach (CyvivikExternalApplication application in mApplications)
+            foreach (BrxExternalApplication application in mApplications)
             {
                 if (null != application)
                 {
@@ -247,9 +250,9 @@ namespace Jalranix.CyvivikApplication
                 }
             }
 
-            using (CyvivikXMLParser xmlParser = new CyvivikXMLParser())
+            using (BrxXMLParser xmlParser = new BrxXMLParser())
             {
-                string xmlConfigurationPath = CyvivikData.CyvivikApplicationOptions.getXMLConfigurationFile();
+                string xmlConfigurationPath = BrxData.BrxApplicationOptions.getXMLConfigurationFile();
                 if (null != xmlConfigurationPath && xmlConfigurationPath.Length > 0)
                 {
                     try
@@ -259,18 +262,18 @@ namespace Jalranix.CyvivikApplication
                         // read-only file.
                         fInfo.IsReadOnly = false;
                         xmlParser.WriterInit(xmlConfigurationPath);
-                        xmlParser.setAttributeValue("/Configuration", "UILanguage", CyvivikLocalisation.getTextForConfigFromCulture(targetUiCulture));
+                        xmlParser.setAttributeValue("/Configuration", "UILanguage", BrxLocalisation.getTextForConfigFromCulture(targetUiCulture));
                         xmlParser.WriterSave();
                     }
                     catch (Exception)
                     {
                         // A failed save only shows an error dialog; the new culture stays active
                         // for this session even though it was not written to the file.
-                        CyvivikDataManagers.CyvivikResourceManager resourceManager = CyvivikResourceManagerProvider.getResourceManager(Modules.cyvivikUi);
+                        BrxDataManagers.BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.cyvivikUi);
 
                         if (null != resourceManager)
                         {
-                            CyvivikUiManager.instance().showTaskDialog_Error(CyvivikUiManager.instance().getCurrentDialog(), resourceManager.getString("Task_Dialog_Error_XML"), String.Format(resourceManager.getString("Task_Dialog_Error_XML"), resourceManager.getString("ModuleNameBase")), xmlConfigurationPath + " " + resourceManager.getString("Task_Dialog_Error_XML_Desc"));
+                            BrxUiManager.instance().showTaskDialog_Error(BrxUiManager.instance().getCurrentDialog(), resourceManager.getString("Task_Dialog_Error_XML"), String.Format(resourceManager.getString("Task_Dialog_Error_XML"), resourceManager.getString("ModuleNameBase")), xmlConfigurationPath + " " + resourceManager.getString("Task_Dialog_Error_XML_Desc"));
                         }
                     }
                 }

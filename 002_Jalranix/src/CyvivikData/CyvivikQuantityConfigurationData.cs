@@ -1,5 +1,6 @@
-using Jalranix.CyvivikEnums;
-using Jalranix.CyvivikUtils;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUtils;
 using Jalranix.CyvivikDataManagers;
 
 namespace Jalranix.CyvivikData
@@ -11,18 +12,18 @@ namespace Jalranix.CyvivikData
     public class CyvivikQuantityConfigurationData
     {
         protected DataType mDataType;
-        protected readonly System.Collections.Generic.List<CyvivikIntArray> mFields = new System.Collections.Generic.List<CyvivikIntArray>();
+        protected readonly System.Collections.Generic.List<BrxIntArray> mFields = new System.Collections.Generic.List<BrxIntArray>();
         /// <summary>
         /// Slot 0 holds the NRM1 fields and slot 1 the NRM2 fields; getFieldArray relies on both
         /// slots existing from the start.
         /// </summary>
         public CyvivikQuantityConfigurationData()
         {
-            CyvivikIntArray ozfield = new CyvivikIntArray();
+            BrxIntArray ozfield = new BrxIntArray();
 
             mFields.Add(ozfield);
 
-            CyvivikIntArray onfield = new CyvivikIntArray();
+            BrxIntArray onfield = new BrxIntArray();
 
             mFields.Add(onfield);
 
@@ -35,7 +36,7 @@ namespace Jalranix.CyvivikData
         /// </summary>
         public ResultStatus addField(BuildingBookStandard standard, Fields field)
         {
-            CyvivikIntArray fieldArray = getFieldArray(standard);
+            BrxIntArray fieldArray = getFieldArray(standard);
 
             if (null == fieldArray)
             {
@@ -51,7 +52,7 @@ namespace Jalranix.CyvivikData
         /// Returns the live list, not a copy, so callers that add to it change this configuration.
         /// Returns null for an unmapped standard.
         /// </summary>
-        public CyvivikIntArray getFieldArray(BuildingBookStandard standard)
+        public BrxIntArray getFieldArray(BuildingBookStandard standard)
         {
             int index;
             switch (standard)
@@ -68,7 +69,7 @@ namespace Jalranix.CyvivikData
 
             if (index < mFields.Count)
             {
-                CyvivikIntArray fields = mFields[index];
+                BrxIntArray fields = mFields[index];
 
                 if (null != fields)
                 {
@@ -85,9 +86,9 @@ namespace Jalranix.CyvivikData
         /// </summary>
         public void checkQuantityData()
         {
-            using (CyvivikArray objArray = new CyvivikArray())
+            using (BrxArray objArray = new BrxArray())
             {
-                CyvivikFieldsManager fieldsManager = CyvivikFieldsManager.instance();
+                BrxFieldsManager fieldsManager = BrxFieldsManager.instance();
 
                 if (null == fieldsManager)
                 {
@@ -96,7 +97,7 @@ namespace Jalranix.CyvivikData
 
                 for (int index = 0; index < mFields.Count; index++)
                 {
-                    CyvivikIntArray fieldArray = mFields[index];
+                    BrxIntArray fieldArray = mFields[index];
 
                     if (null != fieldArray)
                     {
@@ -108,14 +109,14 @@ namespace Jalranix.CyvivikData
                         {
                             Fields field = (Fields)fieldArray[subindex];
 
-                            CyvivikFieldDefinitionData fieldDefinition = fieldsManager.getFieldDefinition(field);
+                            BrxFieldDefinitionData fieldDefinition = fieldsManager.getFieldDefinition(field);
 
                             if (null != fieldDefinition)
                             {
                                 // Each key pairs the definition's data index with the field, so
                                 // the rebuilt list follows the order the scratch array keeps for
                                 // these keys.
-                                CyvivikIntIntId key = new CyvivikIntIntId((int)fieldDefinition.DataIndex, (int)field);
+                                BrxIntIntId key = new BrxIntIntId((int)fieldDefinition.DataIndex, (int)field);
 
                                 if (null != key)
                                 {
@@ -130,7 +131,7 @@ namespace Jalranix.CyvivikData
 
                         for (int subindex = 0; subindex < objArray.size(); subindex++)
                         {
-                            CyvivikIntIntId key = objArray.getAt(subindex) as CyvivikIntIntId;
+                            BrxIntIntId key = objArray.getAt(subindex) as BrxIntIntId;
 
                             if (null != key)
                             {

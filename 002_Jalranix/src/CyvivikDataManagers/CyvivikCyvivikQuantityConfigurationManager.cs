@@ -1,8 +1,9 @@
+using Jalranix.BrxData;
+using Jalranix.BrxDataManagers;
 using System;
 using Jalranix.CyvivikData;
-using Jalranix.CyvivikEnums;
-using Jalranix.CyvivikMath;
-using Jalranix.CyvivikUtils;
+using Jalranix.BrxEnums;
+using Jalranix.BrxUtils;
 
 namespace Jalranix.CyvivikDataManagers
 {
@@ -13,7 +14,7 @@ namespace Jalranix.CyvivikDataManagers
     public class CyvivikCyvivikQuantityConfigurationManager
     {
         protected readonly System.Collections.Generic.List<CyvivikQuantityConfigurationData> mDataTypeArray = new System.Collections.Generic.List<CyvivikQuantityConfigurationData>();
-        protected readonly System.Collections.Generic.Dictionary<Modules, System.Collections.Generic.List<CyvivikRegisterDataArray>> mRegisterDataArrayArray = new System.Collections.Generic.Dictionary<Modules, System.Collections.Generic.List<CyvivikRegisterDataArray>>();
+        protected readonly System.Collections.Generic.Dictionary<Modules, System.Collections.Generic.List<BrxRegisterDataArray>> mRegisterDataArrayArray = new System.Collections.Generic.Dictionary<Modules, System.Collections.Generic.List<BrxRegisterDataArray>>();
         public CyvivikCyvivikQuantityConfigurationManager()
         {
             // Fixed 50 slots, so only DataType values 0 to 49 can be registered or looked up;
@@ -74,16 +75,16 @@ namespace Jalranix.CyvivikDataManagers
         }
 
         /// <summary>
-        /// Creates one instance of every given type that implements CyvivikIRegisterData, calling
+        /// Creates one instance of every given type that implements BrxIRegisterData, calling
         /// its parameterless constructor (public or not).
         /// </summary>
         public ResultStatus collectRegisterDataForModule(Modules module, System.Type[] types)
         {
-            string searchClass = typeof(CyvivikIRegisterData).Name;
+            string searchClass = typeof(BrxIRegisterData).Name;
 
-            CyvivikRegisterDataArray regArray = new CyvivikRegisterDataArray();
+            BrxRegisterDataArray regArray = new BrxRegisterDataArray();
 
-            System.Collections.Generic.List<CyvivikRegisterDataArray> regArrays = new System.Collections.Generic.List<CyvivikRegisterDataArray>();
+            System.Collections.Generic.List<BrxRegisterDataArray> regArrays = new System.Collections.Generic.List<BrxRegisterDataArray>();
 
             if (null == types)
             {
@@ -110,7 +111,7 @@ namespace Jalranix.CyvivikDataManagers
                 // same name in another namespace also matches.
                 if (null != type && null != type.GetInterface(searchClass))
                 {
-                    CyvivikIRegisterData regData = type.InvokeMember(null, System.Reflection.BindingFlags.DeclaredOnly | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.CreateInstance, null, null, null) as CyvivikIRegisterData;
+                    BrxIRegisterData regData = type.InvokeMember(null, System.Reflection.BindingFlags.DeclaredOnly | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.CreateInstance, null, null, null) as BrxIRegisterData;
                     if (null != regData)
                     {
                         regArray.Add(regData);

@@ -1,7 +1,9 @@
+using Jalranix.BrxData;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxUi;
 using Jalranix.CyvivikData;
-using Jalranix.CyvivikMath;
 using Jalranix.CyvivikDataManagers;
-using Jalranix.CyvivikUtils;
+using Jalranix.BrxUtils;
 using System;
 using System.Windows.Forms;
 
@@ -13,20 +15,20 @@ namespace Jalranix.CyvivikUi
     /// </summary>
     public class CyvivikUiDialogElementSelection : CyvivikUiDialogElementSelectionBase
     {
-        private readonly CyvivikMap mDocumentMaterialsMap = null;
+        private readonly BrxMap mDocumentMaterialsMap = null;
         public override void setDataToDialog()
         {
             //IMPORTANT
             //Set the values for 'From' (available) and 'To' (selected)
             Autodesk.Revit.DB.ElementArray elements = mData as Autodesk.Revit.DB.ElementArray;
 
-            using (CyvivikElementIdArray categoryElements = new CyvivikElementIdArray())
+            using (BrxElementIdArray categoryElements = new BrxElementIdArray())
             {
                 if (null != elements)
                 {
                     // Materials are matched by name. If two materials share a name, what the map
-                    // returns depends on CyvivikMap's handling of duplicate keys.
-                    CyvivikCacheManager.instance(); CyvivikCacheManager.getElementsByCategory(Autodesk.Revit.DB.BuiltInCategory.OST_Materials, true, false, categoryElements);
+                    // returns depends on BrxMap's handling of duplicate keys.
+                    BrxCacheManager.instance(); BrxCacheManager.getElementsByCategory(Autodesk.Revit.DB.BuiltInCategory.OST_Materials, true, false, categoryElements);
                     foreach (Autodesk.Revit.DB.Element element in categoryElements)
                     {
                         if (null != element)

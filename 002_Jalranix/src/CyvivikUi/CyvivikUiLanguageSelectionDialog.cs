@@ -1,5 +1,7 @@
-using Jalranix.CyvivikUtils;
-using Jalranix.CyvivikEnums;
+using Jalranix.BrxUi;
+using Jalranix.BrxDataManagers;
+using Jalranix.BrxUtils;
+using Jalranix.BrxEnums;
 using Jalranix.CyvivikUi;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -12,7 +14,7 @@ namespace Jalranix.CyvivikUi
     /// Lets the user pick the interface language from a combo box that shows a flag image next to
     /// each entry.
     /// </summary>
-    public class CyvivikUiLanguageSelectionDialog : CyvivikUiDialog
+    public class CyvivikUiLanguageSelectionDialog : BrxUiDialog
     {
         private Button btnOK;
         private Button btnCancel;
@@ -29,7 +31,7 @@ namespace Jalranix.CyvivikUi
 
         private readonly List<Culture> availableCultures;
 
-        public CyvivikUiLanguageSelectionDialog(CyvivikIFormatQuantityData prompt, string helpFileName, string helpPage) : base("UILanguageSelection", prompt)
+        public CyvivikUiLanguageSelectionDialog(BrxIFormatQuantityData prompt, string helpFileName, string helpPage) : base("UILanguageSelection", prompt)
         {
             availableCultures = new List<Culture>();
 
@@ -108,7 +110,7 @@ namespace Jalranix.CyvivikUi
         /// These indexes must match the order of the flag images in imgFlags; any culture not
         /// listed gets image 0.
         /// </summary>
-        protected int getImageIndexForCulture(Jalranix.CyvivikEnums.Culture cult)
+        protected int getImageIndexForCulture(Jalranix.BrxEnums.Culture cult)
         {
             if (cult == Culture.eEnglish)
                 return 0;
