@@ -9,6 +9,16 @@ namespace Jalranix.BrxData
     /// </summary>
     public class BrxCustomData : BrxIPersistency, BrxIDataProperties, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         /// <summary>
         /// The custom data type
         /// </summary>

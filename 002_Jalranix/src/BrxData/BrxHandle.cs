@@ -5,6 +5,16 @@ namespace Jalranix.BrxData
 {
    public partial class BrxHandle : BrxIData, BrxIPersistency, IDisposable
    {
+       public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+       {
+           return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+       }
+
+       public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+       {
+           return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+       }
+
       //
       // Constructor
       //
@@ -26,6 +36,23 @@ namespace Jalranix.BrxData
       public virtual int CompareTo(object obj, int context)
       {
          return CompareTo(obj);
+      }
+
+      /// <summary>
+      /// Orders handles by their Guid; a bare Guid is compared with this handle's id.
+      /// </summary>
+      public virtual int CompareTo(object obj)
+      {
+         BrxHandle other = obj as BrxHandle;
+         if (other != null)
+         {
+            return mId.CompareTo(other.mId);
+         }
+         if (obj is Guid)
+         {
+            return mId.CompareTo((Guid)obj);
+         }
+         return 1;
       }
       public virtual object getDataId(int context)
       {

@@ -10,6 +10,29 @@ namespace Jalranix.BrxData
     /// </summary>
     public abstract partial class BrxObjectData : BrxIData, BrxIPersistency, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        /// <summary>
+        /// Orders object data by their handles.
+        /// </summary>
+        public virtual int CompareTo(object obj)
+        {
+            BrxObjectData other = obj as BrxObjectData;
+            if (other != null)
+            {
+                return mHandle.CompareTo(other.mHandle);
+            }
+            return mHandle.CompareTo(obj);
+        }
+
         /// <summary>
         /// Constructor
         /// </summary>

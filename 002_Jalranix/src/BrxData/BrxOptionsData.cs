@@ -20,6 +20,16 @@ namespace Jalranix.BrxData
 	/// </summary>
 	public partial class BrxOptionsData : BrxIPersistency, BrxIDataProperties, BrxIRegisterData, IDisposable
     {
+		public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+		{
+		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+		}
+
+		public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+		{
+		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+		}
+
         #region enums
         /// <summary>
         /// kSize follows the last real state and counts the states.

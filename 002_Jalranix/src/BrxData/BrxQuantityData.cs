@@ -20,6 +20,16 @@ namespace Jalranix.BrxData
 [System.Runtime.InteropServices.Guid("CAB0BDB3-B907-48FA-AD64-95439273F5C2")]
 public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegisterData, IDisposable
 {
+    public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+    {
+        return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+    }
+
+    public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+    {
+        return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+    }
+
     #region Private Members
     /// <summary>
     /// Field array

@@ -16,6 +16,16 @@ namespace Jalranix.BrxData
   [Guid("8D565872-03E4-45B1-BDB6-E0E368FC1CD1")]
   public class BrxQuantityDataArray : BrxArray, BrxIPersistency
   {
+      public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+      {
+          return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+      }
+
+      public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+      {
+          return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+      }
+
     /// <summary>
     /// Constructor.
     /// </summary>

@@ -10,6 +10,16 @@ namespace Jalranix.BrxData
 	/// </summary>
 	public class BrxWorkingFamilyData : BrxIData, BrxIPersistency, IDisposable
     {
+		public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+		{
+		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+		}
+
+		public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+		{
+		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+		}
+
         #region Constructors
         // Default constructor
         public BrxWorkingFamilyData()

@@ -17,6 +17,16 @@ namespace Jalranix.BrxGeometry
   [Guid("B3F56F58-12C1-48B6-A290-F6A3C9789375")]
   public class BrxCurve : IComparable, BrxIPersistency, IDisposable
   {
+      public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+      {
+          return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+      }
+
+      public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+      {
+          return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+      }
+
     private int mnInfo;
     private Autodesk.Revit.DB.Curve mCurve;
 

@@ -12,6 +12,16 @@ namespace Jalranix.BrxGeometry
     [Guid("85E21399-D77B-42A9-91D8-FF7873682373")]
     public partial class BrxFaceData : BrxIPersistency, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         public BrxFaceData()
         {
             mCurve = null;
@@ -770,6 +780,16 @@ namespace Jalranix.BrxGeometry
     [Guid("A37AAA9B-7FB5-4FF0-9F97-718D3D1B6BE0"), DefaultMember("Item")]
     public class BrxFaceDataArray : List<BrxFaceData>, BrxIPersistency, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         public BrxFaceDataArray()
         {
         }

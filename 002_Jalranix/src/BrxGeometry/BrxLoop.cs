@@ -14,6 +14,16 @@ namespace Jalranix.BrxGeometry
     [Guid("A0DD85C2-96F6-49C2-B9B1-96BEAAA99389")]
     public partial class BrxLoop : IComparable, BrxIPersistency, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         private CurveArray mCurveArray;
         private XYZ mMidPoint;
         private double mdPerimeter;

@@ -29,6 +29,16 @@ namespace Jalranix.BrxParameters
     /// <seealso cref="BrxIPersistency" />
     public partial class BrxExtensibleStorageDataHandler : BrxIPersistency, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         /// <summary/>
         readonly BrxElementId mStorageElemId;
         /// <summary/>

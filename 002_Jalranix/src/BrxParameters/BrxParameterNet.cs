@@ -39,6 +39,16 @@ namespace Jalranix.BrxParameters
 
     public partial class BrxParameterData : IComparable, BrxIPersistency, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         private string msName;
         private Autodesk.Revit.DB.StorageType mStorageType;
         private object mValue;

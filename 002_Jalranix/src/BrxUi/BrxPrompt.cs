@@ -42,6 +42,16 @@ namespace Jalranix.BrxUi
     /// Shared default instance passed to dialogs that need a BrxIFormatQuantityData.
     /// </summary>
     public static BrxPrompt mDefaultData = new BrxPrompt();
+
+    /// <summary>
+    /// Shows the build (assembly version) of the running modules; called from a dialog's system
+    /// menu.
+    /// </summary>
+    public ResultStatus showBuildNumber()
+    {
+        System.Windows.Forms.MessageBox.Show(typeof(BrxPrompt).Assembly.GetName().Version.ToString());
+        return ResultStatus.kOk;
+    }
     public static BrxHighlightViewData mPreviousViewData = null;
     #endregion
 

@@ -1,0 +1,119 @@
+using System;
+using System.Windows.Forms;
+using Jalranix.BrxEnums;
+
+namespace Jalranix.BrxUi
+{
+	/// <summary>
+	/// The members of the UI manager base that the derived BrxUiManager overrides: the task
+	/// dialogs, the common strings and disposal.
+	/// </summary>
+	public partial class BrxUiManagerBase : IDisposable
+	{
+		public virtual TaskDialogButtons showTaskDialog_InstructionContent(Form parentWnd, string sTitle,
+																	   string sMainInstruction,
+																	   string sContentText,
+																	   TaskDialogButtons dButtons)
+		{
+			// NYI - to be implemented in the managed derived classes
+			return (TaskDialogButtons)(-10);
+		}
+
+		public virtual TaskDialogButtons showTaskDialog_InstructionContentDetails(Form parentWnd, string sTitle,
+																			 string sMainInstruction,
+																			 string sContentText,
+																			 string sDetailsText,
+																			 TaskDialogButtons dButtons)
+		{
+			// NYI - to be implemented in the managed derived classes
+			return (TaskDialogButtons)(-10);
+		}
+
+		public virtual TaskDialogButtons showTaskDialog_Error(Form parentWnd, string sTitle,
+																	 string sMainInstruction,
+																	 string sContentText)
+		{
+			// NYI - to be implemented in the managed derived classes
+			return (TaskDialogButtons)(-10);
+		}
+
+		public virtual TaskDialogButtons showTaskDialog_Instruction(Form parentWnd, string sTitle,
+																   string sMainInstruction,
+																   TaskDialogButtons dButtons)
+		{
+			// NYI - to be implemented in the managed derived classes
+			return (TaskDialogButtons)(-10);
+		}
+
+		public virtual TaskDialogButtons showTaskDialog_OptionsCommandLinks(Form parentWnd, string sTitle,
+																			   string sMainInstruction,
+																			   string sContentText,
+																			   TaskDialogButtons defaultOption,
+																			   string sOption1Text,
+																			   string sOption1ContentText,
+																			   string sOption2Text,
+																			   string sOption2ContentText,
+																			   string sOption3Text,
+																			   string sOption3ContentText,
+																			   string sOption4Text,
+																			   string sOption4ContentText,
+																			   TaskDialogButtons dButtons)
+		{
+			// NYI - to be implemented in the managed derived classes
+			return (TaskDialogButtons)(-10);
+		}
+
+		public virtual TaskDialogButtons showTaskDialog_OptionsCommandLinks(Form parentWnd, string sTitle,
+																			   string sMainInstruction,
+																			   string sContentText,
+																			   TaskDialogButtons defaultOption,
+																			   string sOption1Text,
+																			   string sOption2Text,
+																			   string sOption3Text,
+																			   string sOption4Text,
+																			   TaskDialogButtons dButtons)
+		{
+			// NYI - to be implemented in the managed derived classes
+			return (TaskDialogButtons)(-10);
+		}
+
+		public virtual TaskDialogButtons showTaskDialog_Validate(Form parentWnd, string sTitle,
+																		string sMainInstruction,
+																		object rangeStart, object rangeEnd,
+																		ValidationRangeType rangeType,
+																		Units unit,
+																		TaskDialogButtons dButtons)
+		{
+			// NYI - to be implemented in the managed derived classes
+			return (TaskDialogButtons)(-10);
+		}
+
+		public virtual TaskDialogButtons showTaskDialog_Validate(Form parentWnd, string sTitle,
+																		string sMainInstruction,
+																		TaskDialogButtons dButtons)
+		{
+			// NYI - to be implemented in the managed derived classes
+			return (TaskDialogButtons)(-10);
+		}
+
+		// protected implementation
+		// localization support
+		public virtual string getCommonString(string strName)
+		{
+			// empty string
+			string ret = "";
+			return ret;
+		}
+
+		protected virtual void Dispose(bool disposing)
+		{
+		}
+
+		public void Dispose()
+		{
+			Dispose(true);
+			GC.SuppressFinalize(this);
+		}
+
+	}
+}
