@@ -192,7 +192,7 @@ namespace Jalranix
                     case BrxFieldCalculationData.EType.kIgnore:
                         return this.calculate_Ignore(quantityData, childDataArray, context);
                 }
-                return ResultStatus.kWrongDataType;
+                return ResultStatus.kNotCompatible;
             }
 
             /// <summary>
@@ -215,7 +215,7 @@ namespace Jalranix
             {
                 BrxFieldCalculationData result;
                 BrxFieldDefinitionData brxFieldDefinitionData = null;
-                if (BrxFieldsManager.instance().checkFieldDefinition(dataField, ref brxFieldDefinitionData) == ResultStatus.kSucceeded && brxFieldDefinitionData != null && brxFieldDefinitionData.FieldCalculationData != null)
+                if (BrxFieldsManager.instance().checkFieldDefinition(dataField, ref brxFieldDefinitionData) == ResultStatus.kOk && brxFieldDefinitionData != null && brxFieldDefinitionData.FieldCalculationData != null)
                 {
                     result = brxFieldDefinitionData.FieldCalculationData;
                 }
@@ -239,7 +239,7 @@ namespace Jalranix
                 ResultStatus result;
                 if (this.mParentFieldDefinitionData == null || this.mChildFieldDefinitionData == null || this.mChildSignFieldDefinitionData == null || this.mChildCountFieldDefinitionData == null || this.mChildCalculationFilterFieldDefinitionData == null)
                 {
-                    result = ResultStatus.kWrongDataType;
+                    result = ResultStatus.kNotCompatible;
                 }
                 else
                 {
@@ -249,7 +249,7 @@ namespace Jalranix
                     // childDataArray is passed by ref, so a null array is replaced by the parent's
                     // own children before the loop reads its size.
                     result = this.getIgnoreAndDataType(quantityData, ref childDataArray, ref childIgnoreFieldDefinitionData, ref childDataTypeFieldDefinitionData, ref nMainChildDataIdValue);
-                    if (result == ResultStatus.kSucceeded)
+                    if (result == ResultStatus.kOk)
                     {
                         this.mdValue = 0.0;
                         int nModifiedIndex = 0;
@@ -289,7 +289,7 @@ namespace Jalranix
                                     bool bUseValue = true;
                                     // A child whose filter field cannot be read still counts; only
                                     // a successful read of false excludes it.
-                                    if (childData.getFieldValue(this.mChildCalculationFilterFieldDefinitionData.DataIndex, ref bFilter) == ResultStatus.kSucceeded)
+                                    if (childData.getFieldValue(this.mChildCalculationFilterFieldDefinitionData.DataIndex, ref bFilter) == ResultStatus.kOk)
                                     {
                                         bUseValue = bFilter;
                                     }
@@ -322,7 +322,7 @@ namespace Jalranix
                 ResultStatus result;
                 if (this.mParentFieldDefinitionData == null || this.mChildFieldDefinitionData == null || this.mChildCountFieldDefinitionData == null || this.mChildCalculationFilterFieldDefinitionData == null)
                 {
-                    result = ResultStatus.kWrongDataType;
+                    result = ResultStatus.kNotCompatible;
                 }
                 else
                 {
@@ -330,7 +330,7 @@ namespace Jalranix
                     BrxFieldDefinitionData childDataTypeFieldDefinitionData = null;
                     int nMainChildDataIdValue = -1;
                     result = this.getIgnoreAndDataType(quantityData, ref childDataArray, ref childIgnoreFieldDefinitionData, ref childDataTypeFieldDefinitionData, ref nMainChildDataIdValue);
-                    if (result == ResultStatus.kSucceeded)
+                    if (result == ResultStatus.kOk)
                     {
                         this.mdValue = 0.0;
                         int nModifiedIndex = 0;
@@ -363,7 +363,7 @@ namespace Jalranix
                                     // no data is left out of the sum, and the result is flagged as
                                     // not set; under an override, the child still counts with
                                     // whatever value was read.
-                                    if (childData.getFieldValueExt(this.mChildFieldDefinitionData.DataIndex, ref dChildValue) == ResultStatus.kFieldHasNoData && !bIsFieldOverride)
+                                    if (childData.getFieldValueExt(this.mChildFieldDefinitionData.DataIndex, ref dChildValue) == ResultStatus.kParameterHasNoValue && !bIsFieldOverride)
                                     {
                                         this.mbValueNotSet = true;
                                         bUseValue = false;
@@ -372,7 +372,7 @@ namespace Jalranix
                                     // If the filter read fails, bUseValue keeps its earlier state,
                                     // so a missing filter does not exclude the child.
                                     result = childData.getFieldValue(this.mChildCalculationFilterFieldDefinitionData.DataIndex, ref bFilter);
-                                    if (result == ResultStatus.kSucceeded)
+                                    if (result == ResultStatus.kOk)
                                     {
                                         bUseValue = bUseValue && bFilter;
                                     }
@@ -409,7 +409,7 @@ namespace Jalranix
                 ResultStatus result;
                 if (this.mParentFieldDefinitionData == null || this.mChildFieldDefinitionData == null || this.mChildSignFieldDefinitionData == null || this.mChildCountFieldDefinitionData == null)
                 {
-                    result = ResultStatus.kWrongDataType;
+                    result = ResultStatus.kNotCompatible;
                 }
                 else
                 {
@@ -417,7 +417,7 @@ namespace Jalranix
                     BrxFieldDefinitionData childDataTypeFieldDefinitionData = null;
                     int nMainChildDataIdValue = -1;
                     result = this.getIgnoreAndDataType(quantityData, ref childDataArray, ref childIgnoreFieldDefinitionData, ref childDataTypeFieldDefinitionData, ref nMainChildDataIdValue);
-                    if (result == ResultStatus.kSucceeded)
+                    if (result == ResultStatus.kOk)
                     {
                         this.mdValue = 0.0;
                         int nModifiedIndex = 0;
@@ -470,7 +470,7 @@ namespace Jalranix
                 ResultStatus result;
                 if (this.mParentFieldDefinitionData == null || this.mChildFieldDefinitionData == null || this.mChildSignFieldDefinitionData == null)
                 {
-                    result = ResultStatus.kWrongDataType;
+                    result = ResultStatus.kNotCompatible;
                 }
                 else
                 {
@@ -478,7 +478,7 @@ namespace Jalranix
                     BrxFieldDefinitionData childDataTypeFieldDefinitionData = null;
                     int nMainChildDataIdValue = -1;
                     result = this.getIgnoreAndDataType(quantityData, ref childDataArray, ref childIgnoreFieldDefinitionData, ref childDataTypeFieldDefinitionData, ref nMainChildDataIdValue);
-                    if (result == ResultStatus.kSucceeded)
+                    if (result == ResultStatus.kOk)
                     {
                         this.mdValue = 0.0;
                         this.mbValueNotSet = false;
@@ -503,7 +503,7 @@ namespace Jalranix
                                         mainChildData = childData;
                                     }
                                     bool bUseValue = true;
-                                    if (childData.getFieldValueExt(this.mChildFieldDefinitionData.DataIndex, ref dChildValue) == ResultStatus.kFieldHasNoData && !bIsFieldOverride)
+                                    if (childData.getFieldValueExt(this.mChildFieldDefinitionData.DataIndex, ref dChildValue) == ResultStatus.kParameterHasNoValue && !bIsFieldOverride)
                                     {
                                         this.mbValueNotSet = true;
                                         bUseValue = false;
@@ -543,7 +543,7 @@ namespace Jalranix
                 ResultStatus result;
                 if (this.mParentFieldDefinitionData == null || this.mChildFieldDefinitionData == null || this.mChildCountFieldDefinitionData == null)
                 {
-                    result = ResultStatus.kWrongDataType;
+                    result = ResultStatus.kNotCompatible;
                 }
                 else
                 {
@@ -551,7 +551,7 @@ namespace Jalranix
                     BrxFieldDefinitionData childDataTypeFieldDefinitionData = null;
                     int nMainChildDataIdValue = -1;
                     result = this.getIgnoreAndDataType(quantityData, ref childDataArray, ref childIgnoreFieldDefinitionData, ref childDataTypeFieldDefinitionData, ref nMainChildDataIdValue);
-                    if (result == ResultStatus.kSucceeded)
+                    if (result == ResultStatus.kOk)
                     {
                         this.mdValue = 0.0;
                         int nModifiedIndex = 0;
@@ -601,13 +601,13 @@ namespace Jalranix
                 ResultStatus result;
                 if (this.mParentFieldDefinitionData == null)
                 {
-                    result = ResultStatus.kWrongDataType;
+                    result = ResultStatus.kNotCompatible;
                 }
                 else
                 {
                     BrxFieldDefinitionData brxFieldDefinitionData = null;
                     ResultStatus ignore = this.getIgnore(quantityData, ref childDataArray, ref brxFieldDefinitionData);
-                    if (ignore != ResultStatus.kSucceeded)
+                    if (ignore != ResultStatus.kOk)
                     {
                         result = ignore;
                     }
@@ -655,7 +655,7 @@ namespace Jalranix
                 ResultStatus result;
                 if (quantityData == null)
                 {
-                    result = ResultStatus.kNullObject;
+                    result = ResultStatus.kNullReference;
                 }
                 else
                 {
@@ -665,18 +665,18 @@ namespace Jalranix
                     }
                     if (childDataArray == null)
                     {
-                        result = ResultStatus.kNullObject;
+                        result = ResultStatus.kNullReference;
                     }
                     else if (childDataArray.size() == 0)
                     {
-                        result = ResultStatus.kArrayWithoutElements;
+                        result = ResultStatus.kEmptyArray;
                     }
                     else
                     {
                         BrxQuantityData brxQuantityData = childDataArray.getAt(0) as BrxQuantityData;
                         if (brxQuantityData == null)
                         {
-                            result = ResultStatus.kNullObject;
+                            result = ResultStatus.kNullReference;
                         }
                         else
                         {
@@ -684,7 +684,7 @@ namespace Jalranix
                             if (fieldDefinitionGroupData == null)
                             {
                                 BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldCalculationData::calculate, child data childFieldDefinitionGroupData not set!");
-                                result = ResultStatus.kWrongDataType;
+                                result = ResultStatus.kNotCompatible;
                             }
                             else
                             {
@@ -692,7 +692,7 @@ namespace Jalranix
                                 if (childIgnoreFieldDefinitionData == null)
                                 {
                                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldCalculationData::calculate, child data IgnoreFieldDefinitionData not set!");
-                                    result = ResultStatus.kFieldNotFound;
+                                    result = ResultStatus.kNotFound;
                                 }
                                 else
                                 {
@@ -700,12 +700,12 @@ namespace Jalranix
                                     if (childDataTypeFieldDefinitionData == null)
                                     {
                                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldCalculationData::calculate, child data ChildDataTypeFieldDefinitionData not set!");
-                                        result = ResultStatus.kWrongDataType;
+                                        result = ResultStatus.kNotCompatible;
                                     }
                                     else if (childDataTypeFieldDefinitionData.MainDataIdValue == null)
                                     {
                                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldCalculationData::calculate, child data MainDataIdValue not set!");
-                                        result = ResultStatus.kWrongDataType;
+                                        result = ResultStatus.kNotCompatible;
                                     }
                                     else
                                     {
@@ -715,11 +715,11 @@ namespace Jalranix
                                         if (childDataTypeFieldDefinitionData.MainDataIdValue.GetType() == typeof(int))
                                         {
                                             nMainChildDataIdValue = (int)childDataTypeFieldDefinitionData.MainDataIdValue;
-                                            result = ResultStatus.kSucceeded;
+                                            result = ResultStatus.kOk;
                                         }
                                         else
                                         {
-                                            result = ResultStatus.kWrongDataType;
+                                            result = ResultStatus.kNotCompatible;
                                         }
                                     }
                                 }
@@ -740,7 +740,7 @@ namespace Jalranix
                 ResultStatus result;
                 if (quantityData == null)
                 {
-                    result = ResultStatus.kNullObject;
+                    result = ResultStatus.kNullReference;
                 }
                 else
                 {
@@ -750,11 +750,11 @@ namespace Jalranix
                     }
                     if (childDataArray == null)
                     {
-                        result = ResultStatus.kNullObject;
+                        result = ResultStatus.kNullReference;
                     }
                     else if (childDataArray.size() == 0)
                     {
-                        result = ResultStatus.kArrayWithoutElements;
+                        result = ResultStatus.kEmptyArray;
                     }
                     else
                     {
@@ -762,7 +762,7 @@ namespace Jalranix
                         if (uiGroupData == null)
                         {
                             BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldCalculationData::calculate, data fieldDefinitionGroupData not set!");
-                            result = ResultStatus.kWrongDataType;
+                            result = ResultStatus.kNotCompatible;
                         }
                         else
                         {
@@ -770,11 +770,11 @@ namespace Jalranix
                             if (ignoreFieldDefinitionData == null)
                             {
                                 BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldCalculationData::calculate, data IgnoreFieldDefinitionData not set!");
-                                result = ResultStatus.kFieldNotFound;
+                                result = ResultStatus.kNotFound;
                             }
                             else
                             {
-                                result = ResultStatus.kSucceeded;
+                                result = ResultStatus.kOk;
                             }
                         }
                     }

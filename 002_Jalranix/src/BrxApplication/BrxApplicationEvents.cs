@@ -137,7 +137,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">Document creating event info.</param>
         public static void documentCreating(object obj, DocumentCreatingEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentCreating);
+            instance().notifyEventHandlers(obj, args, EventType.kDocumentCreating);
         }
 
         /// <summary>
@@ -157,7 +157,7 @@ namespace Jalranix.BrxApplication
                     // for created, opened, saving, saved and save-as events.
                     if (!doc.IsFamilyDocument)
                     {
-                        instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentCreated);
+                        instance().notifyEventHandlers(obj, args, EventType.kDocumentCreated);
                     }
                 }
             }
@@ -172,7 +172,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">Document about to open event info.</param>
         public static void documentOpening(object obj, DocumentOpeningEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentOpening);
+            instance().notifyEventHandlers(obj, args, EventType.kDocumentOpening);
         }
 
         /// <summary>
@@ -192,7 +192,7 @@ namespace Jalranix.BrxApplication
                     {
                         using (BrxContext tmpCurDocScope = new BrxContext(doc))
                         {
-                            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentOpened);
+                            instance().notifyEventHandlers(obj, args, EventType.kDocumentOpened);
                         }
                     }
                 }
@@ -222,7 +222,7 @@ namespace Jalranix.BrxApplication
                         {
                             using (BrxContext tmpCurDocScope = new BrxContext(doc))
                             {
-                                instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentSaving);
+                                instance().notifyEventHandlers(obj, args, EventType.kDocumentSaving);
                             }
                         }
                     }
@@ -246,7 +246,7 @@ namespace Jalranix.BrxApplication
                 {
                     if (!doc.IsFamilyDocument)
                     {
-                        instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentSaved);
+                        instance().notifyEventHandlers(obj, args, EventType.kDocumentSaved);
                     }
                 }
             }
@@ -273,7 +273,7 @@ namespace Jalranix.BrxApplication
                         {
                             using (BrxContext tmpCurDocScope = new BrxContext(doc))
                             {
-                                instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentSavingAs);
+                                instance().notifyEventHandlers(obj, args, EventType.kDocumentSavingAs);
                             }
                         }
                     }
@@ -297,7 +297,7 @@ namespace Jalranix.BrxApplication
                 {
                     if (!doc.IsFamilyDocument)
                     {
-                        instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentSavedAs);
+                        instance().notifyEventHandlers(obj, args, EventType.kDocumentSavedAs);
                     }
                 }
             }
@@ -314,7 +314,7 @@ namespace Jalranix.BrxApplication
         /// event info.</param>
         public static void documentSynchronizedWithCentral(object obj, DocumentSynchronizedWithCentralEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentSynchronizedWithCentral);
+            instance().notifyEventHandlers(obj, args, EventType.kDocumentSynchronizedWithCentral);
         }
 
         /// <summary>
@@ -326,7 +326,7 @@ namespace Jalranix.BrxApplication
         /// event info.</param>
         public static void documentSynchronizingWithCentral(object obj, DocumentSynchronizingWithCentralEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentSynchronizingWithCentral);
+            instance().notifyEventHandlers(obj, args, EventType.kDocumentSynchronizingWithCentral);
         }
 
         /// <summary>
@@ -337,7 +337,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">Document printing event info.</param>
         public static void documentPrinting(object obj, DocumentPrintingEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentPrinting);
+            instance().notifyEventHandlers(obj, args, EventType.kDocumentPrinting);
         }
 
         /// <summary>
@@ -348,7 +348,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">Document printed event info.</param>
         public static void documentPrinted(object obj, DocumentPrintedEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentPrinted);
+            instance().notifyEventHandlers(obj, args, EventType.kDocumentPrinted);
         }
 
         /// <summary>
@@ -359,7 +359,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">Document closing event info.</param>
         public static void documentClosing(Object obj, DocumentClosingEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentClosing);
+            instance().notifyEventHandlers(obj, args, EventType.kDocumentClosing);
         }
 
         /// <summary>
@@ -370,7 +370,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">Document closed event info.</param>
         public static void documentClosed(Object obj, DocumentClosedEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentClosed);
+            instance().notifyEventHandlers(obj, args, EventType.kDocumentClosed);
         }
 
         /// <summary>
@@ -387,7 +387,7 @@ namespace Jalranix.BrxApplication
                 // GetDocument(); the context is disposed when the handlers return.
                 using (BrxContext tmpCurDocScope = new BrxContext(args.GetDocument()))
                 {
-                    instance().notifyEventHandlers(obj, args, EventType.ApplicationOnDocumentChanged);
+                    instance().notifyEventHandlers(obj, args, EventType.kDocumentChanged);
                 }
             }
         }
@@ -424,7 +424,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">Importer loading event info.</param>
         public static void fileImporting(Object obj, FileImportingEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnFileImporting);
+            instance().notifyEventHandlers(obj, args, EventType.kFileImporting);
         }
 
         /// <summary>
@@ -435,7 +435,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">Importer loaded event info.</param>
         public static void fileImported(Object obj, FileImportedEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnFileImported);
+            instance().notifyEventHandlers(obj, args, EventType.kFileImported);
         }
 
         /// <summary>
@@ -450,7 +450,7 @@ namespace Jalranix.BrxApplication
             // activated view is used for the context instead.
             using (BrxContext tmpCurDocScope = new BrxContext(instance().mActiveDocument))
             {
-                instance().notifyEventHandlers(obj, args, EventType.ApplicationOnFileExporting);
+                instance().notifyEventHandlers(obj, args, EventType.kFileExporting);
             }
         }
 
@@ -464,7 +464,7 @@ namespace Jalranix.BrxApplication
         {
             using (BrxContext tmpCurDocScope = new BrxContext(instance().mActiveDocument))
             {
-                instance().notifyEventHandlers(obj, args, EventType.ApplicationOnFileExported);
+                instance().notifyEventHandlers(obj, args, EventType.kFileExported);
             }
         }
 
@@ -476,7 +476,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">Application closing event info.</param>
         public static void applicationClosing(object obj, ApplicationClosingEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnApplicationClosing);
+            instance().notifyEventHandlers(obj, args, EventType.kApplicationClosing);
         }
 
         /// <summary>
@@ -487,7 +487,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">View activating event info.</param>
         public static void viewActivating(Object obj, ViewActivatingEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnViewActivating);
+            instance().notifyEventHandlers(obj, args, EventType.kViewActivating);
         }
 
         /// <summary>
@@ -504,7 +504,7 @@ namespace Jalranix.BrxApplication
                 // idling events use it as their document scope, so until a view is activated
                 // idling sends nothing and export handlers get a null document scope.
                 instance().mActiveDocument = args.Document;
-                instance().notifyEventHandlers(obj, args, EventType.ApplicationOnViewActivated);
+                instance().notifyEventHandlers(obj, args, EventType.kViewActivated);
             }
         }
 
@@ -516,7 +516,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">View printing event info.</param>
         public static void viewPrinting(Object obj, ViewPrintingEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnViewPrinting);
+            instance().notifyEventHandlers(obj, args, EventType.kViewPrinting);
         }
 
         /// <summary>
@@ -527,7 +527,7 @@ namespace Jalranix.BrxApplication
         /// <param name="args">View printed event info.</param>
         public static void viewPrinted(Object obj, ViewPrintedEventArgs args)
         {
-            instance().notifyEventHandlers(obj, args, EventType.ApplicationOnViewPrinted);
+            instance().notifyEventHandlers(obj, args, EventType.kViewPrinted);
         }
         public static void idling(object obj, IdlingEventArgs args)
         {
@@ -535,7 +535,7 @@ namespace Jalranix.BrxApplication
             {
                 using (BrxContext tmpCurDocScope = new BrxContext(instance().mActiveDocument))
                 {
-                    instance().notifyEventHandlers(obj, args, EventType.ApplicationOnIdling);
+                    instance().notifyEventHandlers(obj, args, EventType.kIdling);
                 }
             }
         }
@@ -570,7 +570,7 @@ namespace Jalranix.BrxApplication
             // The application is stored only after every handler is attached; calling this twice
             // attaches each handler twice, so each event then notifies listeners twice.
             mUiApp = pApp;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -584,7 +584,7 @@ namespace Jalranix.BrxApplication
             // Nothing stops the same listener being added twice, and it would then get every event
             // twice; there is no way to remove one.
             mEventHandlers.Add(obj);
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -592,11 +592,11 @@ namespace Jalranix.BrxApplication
         /// </summary>
         public ResultStatus registerIdlingEventHandler()
         {
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         public ResultStatus unregisterIdlingEventHandler()
         {
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// This function is used to notify the registered event handlers
@@ -611,7 +611,7 @@ namespace Jalranix.BrxApplication
         public ResultStatus notifyEventHandlers(Object obj, EventArgs args, EventType eventType)
         {
             // If the SuppressNotification flag is set, just return.
-            if (mbSuppressNotification) return ResultStatus.kSuccess;
+            if (mbSuppressNotification) return ResultStatus.kOk;
 
             // With a null sender or null args no listener is called, even when suppression is off.
             if (obj == null) return ResultStatus.kInvalidInput;
@@ -632,7 +632,7 @@ namespace Jalranix.BrxApplication
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         #endregion Public methods
 

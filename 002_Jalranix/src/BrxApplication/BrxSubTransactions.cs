@@ -50,7 +50,7 @@ namespace Jalranix.BrxApplication
             if( msName == null )
             {
                 dbgMessage( "Start failed, invalid name" );
-                return ResultStatus.MainError;
+                return ResultStatus.kError;
             }
 
             // Commits whatever transaction is currently active before opening this one, so calling
@@ -66,14 +66,14 @@ namespace Jalranix.BrxApplication
                 if (Document == null)
                 {
                     dbgMessage("Start failed, invalid document");
-                    return ResultStatus.MainError;
+                    return ResultStatus.kError;
                 }
             }
 
             Transaction transaction = new Transaction(Document, msName);
 
             mTransaction = transaction;
-            if( transaction == null ) { return ResultStatus.MainError; }
+            if( transaction == null ) { return ResultStatus.kError; }
 
             mTransactionStatus = transaction.Start();
             dbgMessage( "Started" );
@@ -97,12 +97,12 @@ namespace Jalranix.BrxApplication
             {
                 // A transaction that failed to start is not recorded as active, so
                 // transactionComit will not try to commit it.
-                return ResultStatus.IncompatibleObject;
+                return ResultStatus.kNotCompatible;
             }
             mActiveTransaction = this;
             // Suppression runs here for every started transaction, whatever SupressWarnings holds.
             BrxWarningSuppresser.supressWarnings( mTransaction );
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -119,7 +119,7 @@ namespace Jalranix.BrxApplication
             if(brxTransaction == null)
             {
                 BrxUtil.dbgMessage("JALRANIX invalid transaction");
-                return ResultStatus.MainError;
+                return ResultStatus.kError;
             }
             brxTransaction.mbSupressWarnings = bSupressWarnings;
 
@@ -129,7 +129,7 @@ namespace Jalranix.BrxApplication
         public static ResultStatus transactionComit()
         {
             if( mActiveTransaction != null ) { return mActiveTransaction.commit(); }
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         public static BrxTransaction getActiveTransaction()

@@ -16,12 +16,12 @@ namespace Jalranix.BrxData
         {
             mnStandard = -1;
             mnModuleUID = -1;
-            mUiCulture = Jalranix.BrxEnums.Culture.Invalid;
+            mUiCulture = Jalranix.BrxEnums.Culture.kInvalid;
         }
 
         public virtual ResultStatus getParameters(BrxPersistencyContext context)
         {
-            ResultStatus ret = ResultStatus.Succeed;
+            ResultStatus ret = ResultStatus.kOk;
 
             string strValue = null;
             int nValue = 0;
@@ -33,7 +33,7 @@ namespace Jalranix.BrxData
                 if (context.XMLParser.isStatus(0) && context.XMLParser.CurrentRecordName == "Configuration")
                 {
                     ret = context.XMLParser.getAttributeValue("UILanguage", ref strValue);
-                    if (ret == ResultStatus.Succeed && strValue != null)
+                    if (ret == ResultStatus.kOk && strValue != null)
                     {
                         mUiCulture = BrxLocalisation.getCultureFromText(strValue);
                     }
@@ -45,12 +45,12 @@ namespace Jalranix.BrxData
                     ret = context.XMLParser.getAttributeValue("UID", ref nValue);
                     // If UID is missing, nValue stays 0, which can match a module UID of 0 only
                     // when the lookup succeeds, because the status is checked as well.
-                    if (ret == ResultStatus.Succeed && nValue == mnModuleUID)
+                    if (ret == ResultStatus.kOk && nValue == mnModuleUID)
                     {
                         // nValue is reused; if DefaultStandard is missing the previous standard is
                         // kept.
                         ret = context.XMLParser.getAttributeValue("DefaultStandard", ref nValue);
-                        if (ret == ResultStatus.Succeed)
+                        if (ret == ResultStatus.kOk)
                         {
                             mnStandard = nValue;
                         }
@@ -63,7 +63,7 @@ namespace Jalranix.BrxData
 
         public virtual ResultStatus setParameters(BrxPersistencyContext context)
         {
-            return ResultStatus.Succeed;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus initFromXMLfile()
@@ -83,7 +83,7 @@ namespace Jalranix.BrxData
                     parser.DataReader = this;
                     if (fileName == null)
                     {
-                        return ResultStatus.InvalidParameter;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     parser.init(fileName);
@@ -97,7 +97,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return ResultStatus.Succeed;
+            return ResultStatus.kOk;
         }
 
         public static string getXMLConfigurationFile()

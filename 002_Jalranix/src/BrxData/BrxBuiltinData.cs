@@ -116,7 +116,7 @@ namespace Jalranix.BrxDataManagers
 
             public virtual ResultStatus init()
             {
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
 
             public virtual ResultStatus run()
@@ -125,14 +125,14 @@ namespace Jalranix.BrxDataManagers
                 // mStepNumber before calling the base run.
                 if (mStepNumber == 0)
                 {
-                    return ResultStatus.UserBreak;
+                    return ResultStatus.kTransactionAborted;
                 }
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
 
             public virtual ResultStatus end()
             {
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
 
             public int getStepNumber()
@@ -352,7 +352,7 @@ namespace Jalranix.BrxDataManagers
                         mStepNumber += algorithm.getStepNumber();
                     }
                 }
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
             public override ResultStatus run()
             {
@@ -362,16 +362,16 @@ namespace Jalranix.BrxDataManagers
                     {
                         // Only IncompatibleObject stops the chain; any other child failure
                         // continues with the next child.
-                        if (algorithm.run() == ResultStatus.IncompatibleObject)
+                        if (algorithm.run() == ResultStatus.kNotCompatible)
                         {
-                            return ResultStatus.IncompatibleObject;
+                            return ResultStatus.kNotCompatible;
                         }
                         // The child's actual steps are added to the counter that makeStep also
                         // updates, so mixing the two counts steps twice.
                         mnActualStepNumber += algorithm.ActualStepNumber;
                     }
                 }
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
             public override ResultStatus end()
             {
@@ -382,7 +382,7 @@ namespace Jalranix.BrxDataManagers
                         algorithm.end();
                     }
                 }
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
 
             public void addAlgorithm(BrxAlgorithm algorithm)

@@ -24,7 +24,7 @@ namespace Jalranix.BrxData
         public ResultStatus getPanelInsertIds(BrxElementIdToElementIdArrayMap curtainPanelMap)
         {
 			if (curtainPanelMap == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 			for (int i = 0, iEnd = mPanelDataArray.Count; i < iEnd; i++)
             {
 				BrxCurtainGridPanelData panelData = mPanelDataArray[i];
@@ -33,7 +33,7 @@ namespace Jalranix.BrxData
 					curtainPanelMap.add(panelData.PanelId.ElementId, panelData.InsertIds);
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Jalranix.BrxData
 			WallType wallType = null;
 			using (brxElementIdArray = new BrxElementIdArray())
 			{
-				ResultStatus resultStatus = ResultStatus.kSuccess;
+				ResultStatus resultStatus = ResultStatus.kOk;
 				BrxCacheManager.instance();
 				resultStatus = BrxCacheManager.getElementsByClass(typeof(WallType), false, true, brxElementIdArray);
 				// If no Basic wall type is found, wallType keeps the last element cast, which can
@@ -166,7 +166,7 @@ namespace Jalranix.BrxData
 					return resultStatus;
 
 				elemWallTypeCloned = wallType.Duplicate(sWallType);
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 		}
         public void destroy()

@@ -122,23 +122,23 @@ namespace Jalranix.BrxData
         /// </summary>
         /// <param name="context">The properties context</param>
         /// <returns>
-        /// ResultStatus.rsNotImplemented: Not implemented
+        /// ResultStatus.kNotImplementedYet: Not implemented
         /// </returns>
         public virtual ResultStatus createProperties(BrxPropertiesContext context)
         {
             // These dialog hooks are no-ops by default; a subclass overrides only the ones it
             // takes part in.
-            return ResultStatus.rsNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus setDataToDialog(BrxPropertiesContext context)
         {
-            return ResultStatus.rsNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus getDataFromDialog(BrxPropertiesContext context)
         {
-            return ResultStatus.rsNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -147,7 +147,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public virtual ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
         {
-            return ResultStatus.rsNotSupported;
+            return ResultStatus.kNotImplementable;
         }
 
         /// <summary>
@@ -159,12 +159,12 @@ namespace Jalranix.BrxData
         /// </returns>
         public virtual ResultStatus highlight(object obj)
         {
-            return ResultStatus.rsNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus afterSetDataToDialog(BrxPropertyArrayArray properties)
         {
-            return ResultStatus.rsNotSupported;
+            return ResultStatus.kNotImplementable;
         }
 
         /// <summary>
@@ -173,7 +173,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public virtual object clone()
         {
-            BrxCustomData iterator = this.createNew(NewDataType.ndtDefault) as BrxCustomData;
+            BrxCustomData iterator = this.createNew(NewDataType.kNewInstance) as BrxCustomData;
             if (null == iterator)
             {
                 return null;
@@ -191,7 +191,7 @@ namespace Jalranix.BrxData
         public virtual ResultStatus resetToDefault()
         {
             // There is nothing to reset in the base class, so this reports success.
-            return ResultStatus.rsOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -200,17 +200,17 @@ namespace Jalranix.BrxData
         /// </summary>
         public virtual ResultStatus process(ProcessType processType, object data)
         {
-            return ResultStatus.rsNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus update(BrxCustomData customDataFrom)
         {
-            return ResultStatus.rsNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus importParameter(int parameterType, object parameterValue)
         {
-            return ResultStatus.rsNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>

@@ -79,23 +79,23 @@ namespace Jalranix.BrxData
       }
       public virtual ResultStatus getParameters(BrxPersistencyContext context)
       {
-         return ResultStatus.kInvalidObject;
+         return ResultStatus.kInvalidInput;
       }
       public virtual ResultStatus setParameters(BrxPersistencyContext context)
       {
-         return ResultStatus.kInvalidObject;
+         return ResultStatus.kInvalidInput;
       }
       public virtual ResultStatus resetProjectResource()
       {
-         return ResultStatus.kInvalidObject;
+         return ResultStatus.kInvalidInput;
       }
       public virtual ResultStatus purgeProjectResource()
       {
-         return ResultStatus.kInvalidObject;
+         return ResultStatus.kInvalidInput;
       }
       public virtual ResultStatus setCultureToProjectResource(Culture culture)
       {
-         return ResultStatus.kInvalidObject;
+         return ResultStatus.kInvalidInput;
       }
       [return: MarshalAs(UnmanagedType.U1)]
       public virtual bool isCreated([MarshalAs(UnmanagedType.U1)]bool bCheckForOneCulture, ref Culture culture)
@@ -121,7 +121,7 @@ namespace Jalranix.BrxData
          BrxDictionaryItemData data = mWorkWithData;
          if (data == null)
             return null;
-         item = data.createNew(NewDataType.kDictionaryItem) as BrxDictionaryItemData;
+         item = data.createNew(NewDataType.kNewInstance) as BrxDictionaryItemData;
          if (item == null)
             return null;
          
@@ -142,7 +142,7 @@ namespace Jalranix.BrxData
             return ResultStatus.kNotFound;
          item.Name = msDefaultItemName;
          mDictionaryItems.add(item);
-         return ResultStatus.kSuccess;
+         return ResultStatus.kOk;
       }
       /// <summary>
       /// Reads the dictionary from the current document's project information. The default item is
@@ -153,7 +153,7 @@ namespace Jalranix.BrxData
       {
          BrxPersistencyContext context = null;
          ResultStatus resultStatus;
-         BrxPersistencyContext persistencyContext1 = new BrxPersistencyContext(PersistencyType.kProject);
+         BrxPersistencyContext persistencyContext1 = new BrxPersistencyContext(PersistencyType.kElementParameters);
          try
          {
             context = persistencyContext1;
@@ -161,7 +161,7 @@ namespace Jalranix.BrxData
             // that was already assigned.
             context.Element = BrxContext.currentContext().document().ProjectInformation;
             resultStatus = getParameters(context);
-            if (resultStatus == ResultStatus.kSuccess)
+            if (resultStatus == ResultStatus.kOk)
             {
                if (mbHasDefaultDictionaryItem && mDictionaryItems.size() == 0)
                {
@@ -184,14 +184,14 @@ namespace Jalranix.BrxData
       {
          BrxPersistencyContext context = null;
          ResultStatus resultStatus;
-         BrxPersistencyContext persistencyContext1 = new BrxPersistencyContext(PersistencyType.kProject);
+         BrxPersistencyContext persistencyContext1 = new BrxPersistencyContext(PersistencyType.kElementParameters);
          try
          {
             context = persistencyContext1;
             context.Element = BrxContext.currentContext().document().ProjectInformation;
             resultStatus = setParameters(context);
-            if (resultStatus == ResultStatus.kSuccess)
-               return ResultStatus.kSuccess;
+            if (resultStatus == ResultStatus.kOk)
+               return ResultStatus.kOk;
          }
          finally
          {
@@ -207,7 +207,7 @@ namespace Jalranix.BrxData
       public virtual ResultStatus addItem(string dictionaryItemName, BrxDictionaryItemData dictionaryItemData)
       {
          if (mDictionaryItems.get(dictionaryItemName, -2) is BrxDictionaryItemData)
-            return ResultStatus.kDuplicateEntry;
+            return ResultStatus.kAlreadyInList;
          BrxDictionaryItemData item = createNewItem();
          if (item == null)
             return ResultStatus.kNotFound;
@@ -227,7 +227,7 @@ namespace Jalranix.BrxData
          if (itemOrg == null)
             return ResultStatus.kNotFound;
          if (mDictionaryItems.get(dictionaryItemNewName, -2) is BrxDictionaryItemData)
-            return ResultStatus.kDuplicateEntry;
+            return ResultStatus.kAlreadyInList;
          BrxDictionaryItemData item = createNewItem();
          if (item == null)
             return ResultStatus.kNotFound;
@@ -242,7 +242,7 @@ namespace Jalranix.BrxData
          // A dictionary with a default item must keep at least one item: deleting when 0 or 1
          // items remain returns kNotAllowed.
          if (mbHasDefaultDictionaryItem && mDictionaryItems.size() < 2)
-            return ResultStatus.kNotAllowed;
+            return ResultStatus.kNotExecutable;
          BrxDictionaryItemData item = mDictionaryItems.get(dictionaryItemName, -2) as BrxDictionaryItemData;
          if (item == null)
             return ResultStatus.kNotFound;
@@ -263,7 +263,7 @@ namespace Jalranix.BrxData
          mDictionaryItems.remove(item);
          item.Name = dictionaryItemNewName;
          mDictionaryItems.add(item);
-         return ResultStatus.kSuccess;
+         return ResultStatus.kOk;
       }
       public virtual BrxArray getItemNames([MarshalAs(UnmanagedType.U1)]bool bForEditing)
       {
@@ -334,7 +334,7 @@ namespace Jalranix.BrxData
       }
       public virtual ResultStatus loadFamilyInFamilyGroup(string familyPath)
       {
-         return ResultStatus.kInvalidState;
+         return ResultStatus.kError;
       }
       public virtual BrxArrayContext getDictionaryItems()
       {

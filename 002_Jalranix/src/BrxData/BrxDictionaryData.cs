@@ -20,7 +20,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override ResultStatus resetProjectResource()
 		{
-			ResultStatus resultStatus = ResultStatus.Success;
+			ResultStatus resultStatus = ResultStatus.kOk;
 
 			// get extensible storages
 			open();
@@ -47,7 +47,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override ResultStatus purgeProjectResource()
 		{
-			ResultStatus resultStatus = ResultStatus.Success;
+			ResultStatus resultStatus = ResultStatus.kOk;
 
 			// if write protected get project information ExtensibleStorage
 			if (mbIsReadOnly)
@@ -86,7 +86,7 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus setCultureToProjectResource(Culture culture)
 		{
-			return ResultStatus.NotOverridden;
+			return ResultStatus.kNotModified;
 		}
 
 		/// <summary>
@@ -150,15 +150,15 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus open()
 		{
-			ResultStatus resultStatus = ResultStatus.Success;
+			ResultStatus resultStatus = ResultStatus.kOk;
 
-			using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kDocument))
+			using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kElementParameters))
 			{
 				// Items are read from the parameters of the current document's project
 				// information.
 				persistencyContext.Element = BrxContext.currentContext().document().ProjectInformation;
 				resultStatus = getParameters(persistencyContext);
-				if (resultStatus != ResultStatus.Success)
+				if (resultStatus != ResultStatus.kOk)
 				{
 					return resultStatus;
 				}
@@ -192,28 +192,28 @@ namespace Jalranix.BrxData
 		{
 			if (dictionaryItemName == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 			if (dictionaryItemNewName == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 
 			BrxDictionaryItemData itemToBeDuplicated = mDictionaryItems.get(dictionaryItemName, -2) as BrxDictionaryItemData;
 			if (itemToBeDuplicated == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 			// The new name must not already be in use, or nothing is created.
 			if (mDictionaryItems.get(dictionaryItemNewName, -2) is BrxDictionaryItemData)
 			{
-				return ResultStatus.DuplicateRecord;
+				return ResultStatus.kAlreadyInList;
 			}
 
 			BrxDictionaryItemData itemDuplicated = createNewItem();
 			if (itemDuplicated == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 			// The copy comes first so that the copied name is then replaced by the new one.
 			itemDuplicated.copyFrom(itemToBeDuplicated, -1);
@@ -229,21 +229,21 @@ namespace Jalranix.BrxData
 		{
 			if (dictionaryItemName == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 			// A dictionary that requires a default item always keeps at least one item.
 			if (mbHasDefaultDictionaryItem)
 			{
 				if (mDictionaryItems.size() < 2)
 				{
-					return ResultStatus.ForbiddenOperation;
+					return ResultStatus.kNotExecutable;
 				}
 			}
 
 			BrxDictionaryItemData item = mDictionaryItems.get(dictionaryItemName, -2) as BrxDictionaryItemData;
 			if (item == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 
 			// delete extensible storage
@@ -265,17 +265,17 @@ namespace Jalranix.BrxData
 		{
 			if (dictionaryItemName == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 			if (dictionaryItemNewName == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 
 			BrxDictionaryItemData itemToBeRenamed = mDictionaryItems.get(dictionaryItemName, -2) as BrxDictionaryItemData;
 			if (itemToBeRenamed == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 
 			// Removing and re-adding lets the collection file the item under its new name. The new
@@ -284,7 +284,7 @@ namespace Jalranix.BrxData
 			itemToBeRenamed.Name = dictionaryItemNewName;
 			mDictionaryItems.add(itemToBeRenamed);
 
-			return ResultStatus.Success;
+			return ResultStatus.kOk;
 		}
 
 		public override void reset()
@@ -302,9 +302,9 @@ namespace Jalranix.BrxData
 			// it returns success and not NotOverridden when elementIdClonedArray is not null.
 			if (elementIdClonedArray != null)
 			{
-				return ResultStatus.Success;
+				return ResultStatus.kOk;
 			}
-			return ResultStatus.BadParms;
+			return ResultStatus.kInvalidInput;
 		}
 		#endregion
 
@@ -330,18 +330,18 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public ResultStatus checkParameterDefinition(bool bCreateIfNotExist)
 		{
-			ResultStatus resultStatus = ResultStatus.Success;
+			ResultStatus resultStatus = ResultStatus.kOk;
 			if (mParameterDefinition == null)
 			{
 				if (msDictionaryName == null)
 				{
-					return ResultStatus.BadParms;
+					return ResultStatus.kInvalidInput;
 				}
 
 				BrxParameterDefinitionGroupArray parameterDefinitionGroupArray = mParameterDefinitionGroupArray;
 				if (parameterDefinitionGroupArray == null)
 				{
-					return ResultStatus.BadParms;
+					return ResultStatus.kInvalidInput;
 				}
 
 				BrxParameterDefinitionGroup group = parameterDefinitionGroupArray.getGroupByName(
@@ -349,7 +349,7 @@ namespace Jalranix.BrxData
 					true);
 				if (group == null)
 				{
-					return ResultStatus.BadParms;
+					return ResultStatus.kInvalidInput;
 				}
 
 				BrxParameterDefinition parameterDefinition = mParameterDefinitionGroupArray.ParameterDefinitionArray.getParameterDefinitionByName(msDictionaryName);
@@ -371,7 +371,7 @@ namespace Jalranix.BrxData
 			}
 			if (mParameterDefinition == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 			return resultStatus;
 		}

@@ -25,7 +25,7 @@ namespace Jalranix.BrxData
         public override ResultStatus resetProjectResource()
         {
             // Not supported at the group level, so the caller is told the action does not apply.
-            return ResultStatus.RsNotApplicable;
+            return ResultStatus.kNotThatKindOfElement;
         }
 
         /// <summary>
@@ -35,7 +35,7 @@ namespace Jalranix.BrxData
         /// <returns>Success if passed; otherwise, error code</returns>
         public override ResultStatus purgeProjectResource()
         {
-            return ResultStatus.RsNotApplicable;
+            return ResultStatus.kNotThatKindOfElement;
         }
 
         /// <summary>
@@ -49,7 +49,7 @@ namespace Jalranix.BrxData
         {
             reset();
             mFamilyGroup.DefaultFamily.setCultureToProjectResource(culture);
-            return ResultStatus.RsSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -90,20 +90,20 @@ namespace Jalranix.BrxData
         {
             if (mWorkWithData == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxFamilyGroup fGroup = mFamilyGroup;
             if (fGroup == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Member families are loaded first so the per-family dictionaries have types to read.
             ResultStatus status = fGroup.getFamilies();
             if (mFamilyGroup.DefaultFamily == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // The default family becomes the active one, and its items are mirrored into this
@@ -122,7 +122,7 @@ namespace Jalranix.BrxData
         /// <returns>Success if passed; otherwise, error code</returns>
         public override ResultStatus save()
         {
-            ResultStatus result = ResultStatus.RsSuccess;
+            ResultStatus result = ResultStatus.kOk;
             int i;
             for (i = 0; i < mFamilyDictionaries.size(); i++)
             {
@@ -363,17 +363,17 @@ namespace Jalranix.BrxData
             BrxFamilyGroup fGroup = mFamilyGroup;
             if (fGroup == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (fGroup.DefaultFamily == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             Autodesk.Revit.DB.Family loadedElement = null;
             ResultStatus status = mFamilyGroup.loadFamily(familyPath, ref loadedElement);
-            if (status == ResultStatus.RsSuccess)
+            if (status == ResultStatus.kOk)
             {
                 // Pending edits are saved before the dictionaries are rebuilt and reopened, which
                 // drops unsaved values.
@@ -415,7 +415,7 @@ namespace Jalranix.BrxData
         {
             if (!(getActiveFamilyDictionary() is BrxDictionaryBaseData activeFamDict))
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Adds and deletes act only on the active family's dictionary.
@@ -433,7 +433,7 @@ namespace Jalranix.BrxData
         {
             if (!(getActiveFamilyDictionary() is BrxDictionaryBaseData activeFamDict))
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             return activeFamDict.deleteItem(dictionaryItemName);

@@ -31,7 +31,7 @@ namespace Jalranix.BrxData
                 // return.
                 if (mWorkWithData == null)
                 {
-                    return ResultStatus.RsBadParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 // Refreshes the family's type list before reading it; this status is overwritten
@@ -40,7 +40,7 @@ namespace Jalranix.BrxData
                 BrxElementSortedArray types = mFamily.Types;
                 if (types == null)
                 {
-                    return ResultStatus.RsBadParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 int i;
@@ -83,10 +83,10 @@ namespace Jalranix.BrxData
                 // held.
                 if (mFamily.Types == null)
                 {
-                    return ResultStatus.RsBadParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
-                ResultStatus result = ResultStatus.RsSuccess;
+                ResultStatus result = ResultStatus.kOk;
                 int i;
                 // Every item is written, but each result overwrites the previous one, so only the
                 // last item's failure is reported.
@@ -105,7 +105,7 @@ namespace Jalranix.BrxData
                     return result;
                 }
             }
-            return ResultStatus.RsSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -120,12 +120,12 @@ namespace Jalranix.BrxData
         {
             if (dictionaryItemName == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (dictionaryItemData == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // The first item is the template that is duplicated; an empty dictionary cannot take a
@@ -133,20 +133,20 @@ namespace Jalranix.BrxData
             BrxDictionaryItemData item = mDictionaryItems.getAt(0) as BrxDictionaryItemData;
             if (item == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Name lookup with -2 is used the same way in every method here; a hit means the name
             // is already taken.
             if (mDictionaryItems.get(dictionaryItemName, -2) is BrxDictionaryItemData)
             {
-                return ResultStatus.RsDuplicateName;
+                return ResultStatus.kAlreadyInList;
             }
 
             ElementType et = item.Element as ElementType;
             if (et == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Creates the new element type in the model by duplicating the template type under the
@@ -154,13 +154,13 @@ namespace Jalranix.BrxData
             ElementType newEt = et.Duplicate(dictionaryItemName);
             if (newEt == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxDictionaryItemData newDictItem = createNewItem();
             if (newDictItem == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Values come from the passed data, while the element and name are set afterwards so
@@ -169,7 +169,7 @@ namespace Jalranix.BrxData
             newDictItem.Element = newEt;
             newDictItem.Name = dictionaryItemName;
             mDictionaryItems.add(newDictItem);
-            return ResultStatus.RsSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -184,29 +184,29 @@ namespace Jalranix.BrxData
         {
             if (dictionaryItemName == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (dictionaryItemNewName == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxDictionaryItemData dictionaryItem = mDictionaryItems.get(dictionaryItemName, -2) as BrxDictionaryItemData;
             if (dictionaryItem == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (mDictionaryItems.get(dictionaryItemNewName, -2) is BrxDictionaryItemData)
             {
-                return ResultStatus.RsDuplicateName;
+                return ResultStatus.kAlreadyInList;
             }
 
             ElementType fromType = dictionaryItem.Element as ElementType;
             if (fromType == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // The model element is duplicated before the item is built, so a failure from here on
@@ -214,13 +214,13 @@ namespace Jalranix.BrxData
             ElementType toType = fromType.Duplicate(dictionaryItemNewName);
             if (toType == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxDictionaryItemData newDictItem = createNewItem();
             if (newDictItem == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             newDictItem.copyFrom(dictionaryItem, -1);
@@ -230,7 +230,7 @@ namespace Jalranix.BrxData
             // the old name.
             newDictItem.renameDictData(dictionaryItemNewName);
             mDictionaryItems.add(newDictItem);
-            return ResultStatus.RsSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -244,19 +244,19 @@ namespace Jalranix.BrxData
         {
             if (dictionaryItemName == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // When a default item is required, at least one item must remain, so a dictionary
             // holding one item refuses deletion.
             if (mbHasDefaultDictionaryItem && mDictionaryItems.size() < 2)
             {
-                return ResultStatus.RsBadDictionaryItemDeletion;
+                return ResultStatus.kFail;
             }
 
             if (!(mDictionaryItems.get(dictionaryItemName, -2) is BrxDictionaryItemData dictionaryItem))
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // The model element is deleted first; the method's result is only that of removing the
@@ -277,17 +277,17 @@ namespace Jalranix.BrxData
         {
             if (dictionaryItemName == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (dictionaryItemNewName == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (!(mDictionaryItems.get(dictionaryItemName, -2) is BrxDictionaryItemData dictionaryItem))
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Removed and re-added around the rename, presumably so a name-keyed list files it
@@ -296,7 +296,7 @@ namespace Jalranix.BrxData
             // Returning here leaves the item out of the list, since it was removed above.
             if (dictionaryItem.Element == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Renames the model element first, then the item and its data, keeping all three names
@@ -305,7 +305,7 @@ namespace Jalranix.BrxData
             dictionaryItem.Name = dictionaryItemNewName;
             dictionaryItem.renameDictData(dictionaryItemNewName);
             mDictionaryItems.add(dictionaryItem);
-            return ResultStatus.RsSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -132,20 +132,20 @@ namespace Jalranix.BrxData
         /// </returns>
         public override ResultStatus getData(ref Guid guid, ref BrxObjectData data)
         {
-            ResultStatus resultStatus = ResultStatus.rsOk;
+            ResultStatus resultStatus = ResultStatus.kOk;
             // The dictionary is looked up by the name from dictionaryName(), which is null unless
             // a subclass overrides it.
             BrxDictionaryBaseData dictionaryData = BrxDictionaryManager.instance().getDictionary(dictionaryName());
             if (null == dictionaryData)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             BrxObjectData objectData = dictionaryData.getDictionaryItems().get(guid) as BrxObjectData;
             // The out value is always assigned, and it is null when the GUID is not found.
             data = objectData;
             if (null == objectData)
             {
-                resultStatus = ResultStatus.rsFailedToOpenDictionary;
+                resultStatus = ResultStatus.kFail;
             }
             return resultStatus;
         }
@@ -168,7 +168,7 @@ namespace Jalranix.BrxData
 
         public virtual ResultStatus updateElementReferences(BrxElementIdClonedArray elementIdClonedArray)
         {
-            return ResultStatus.rsNotSupported;
+            return ResultStatus.kNotImplementable;
         }
 
         /// <summary>

@@ -14,7 +14,7 @@ namespace Jalranix.BrxData
 		{
 			mbAreProjectResourcesChecked = false;
 			mbAreProjectResourcesCreated = false;
-			mAreProjectResourcesCreatedOnDocumentOpen = YesNo.NotUsed;
+			mAreProjectResourcesCreatedOnDocumentOpen = YesNo.kNone;
 		}
 		#endregion
 
@@ -49,7 +49,7 @@ namespace Jalranix.BrxData
 		{
 			if (data == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 
 			// Keeps at most one entry per module. A duplicate is refused with AlreadyExists and
@@ -61,14 +61,14 @@ namespace Jalranix.BrxData
 				{
 					if (existingData.Module == data.Module)
 					{
-						return ResultStatus.AlreadyExists;
+						return ResultStatus.kAlreadyInList;
 					}
 				}
 			}
 
 			mArray.Add(data);
 
-			return ResultStatus.Success;
+			return ResultStatus.kOk;
 		}
 
 		public BrxModuleData get(Modules module, bool bCreateIfNotExist)
@@ -273,11 +273,11 @@ namespace Jalranix.BrxData
 		/// <returns>Success if the event was correctly handled. Anything else otherwise</returns>
 		public virtual ResultStatus onEvent(object obj, EventArgs args, EventType eventType)
 		{
-			ResultStatus resultStatus = ResultStatus.Success;
-			if (eventType == EventType.onDocumentOpened
-				|| eventType == EventType.onDocumentImportCompleted
+			ResultStatus resultStatus = ResultStatus.kOk;
+			if (eventType == EventType.kDocumentOpened
+				|| eventType == EventType.kFileImported
 				|| eventType == EventType.onFamilyLoaded
-				|| eventType == EventType.toDocumentCreate)
+				|| eventType == EventType.kDocumentCreated)
 			{
 				Autodesk.Revit.DB.Events.DocumentOpenedEventArgs eventArgs = args as Autodesk.Revit.DB.Events.DocumentOpenedEventArgs;
 				Document document = null;
@@ -285,46 +285,46 @@ namespace Jalranix.BrxData
 				{
 					document = eventArgs.Document;
 				}
-				else if (eventType == EventType.toDocumentCreate)
+				else if (eventType == EventType.kDocumentCreated)
 				{
 					document = obj as Document;
 				}
 
 				if (document == null)
 				{
-					return ResultStatus.BadParms;
+					return ResultStatus.kInvalidInput;
 				}
 
 				// Without default data there is nothing to clone, so no entry is added.
 				if (mDefaultData != null)
 				{
 					// create a new data
-					object data = mDefaultData.createNew(NewDataType.Normal);
+					object data = mDefaultData.createNew(NewDataType.kNewInstance);
 					BrxDocumentId documentId = new BrxDocumentId(document);
 					if (data == null)
 					{
-						return ResultStatus.BadParms;
+						return ResultStatus.kInvalidInput;
 					}
 					if (documentId == null)
 					{
-						return ResultStatus.BadParms;
+						return ResultStatus.kInvalidInput;
 					}
 					resultStatus = add(documentId, data);
 				}
 			}
-			else if (eventType == EventType.onDocumentClosing)
+			else if (eventType == EventType.kDocumentClosing)
 			{
 				Autodesk.Revit.DB.Events.DocumentClosingEventArgs eventArgs = args as Autodesk.Revit.DB.Events.DocumentClosingEventArgs;
 				int index = -1;
 				if (eventArgs == null)
 				{
-					return ResultStatus.BadParms;
+					return ResultStatus.kInvalidInput;
 				}
 
 				Document document = eventArgs.Document;
 				if (document == null)
 				{
-					return ResultStatus.BadParms;
+					return ResultStatus.kInvalidInput;
 				}
 
 				// this document is being closed. Check if temporary information is referencing it.
@@ -339,22 +339,22 @@ namespace Jalranix.BrxData
 				if (find(document, ref index))
 				{
 					resultStatus = removeAt(index);
-					if (resultStatus != ResultStatus.Success)
+					if (resultStatus != ResultStatus.kOk)
 					{
 						return resultStatus;
 					}
 				}
 			}
-			else if (eventType == EventType.onViewActivated)
+			else if (eventType == EventType.kViewActivated)
 			{
 				Autodesk.Revit.UI.Events.ViewActivatedEventArgs eventArgs = args as Autodesk.Revit.UI.Events.ViewActivatedEventArgs;
 				if (eventArgs == null)
 				{
-					return ResultStatus.BadParms;
+					return ResultStatus.kInvalidInput;
 				}
 				resultStatus = setActiveDocument(eventArgs.Document);
 			}
-			else if (eventType == EventType.onDocumentChanged)
+			else if (eventType == EventType.kDocumentChanged)
 			{
 				Autodesk.Revit.DB.Events.DocumentChangedEventArgs eventArgs = args as Autodesk.Revit.DB.Events.DocumentChangedEventArgs;
 				// Cleared on every change and set only when the change undid a transaction, so the
@@ -392,9 +392,9 @@ namespace Jalranix.BrxData
 			BrxIUpdater parent = mUpdateParent;
 			// Needed is passed upward only when the parent is not already Needed, which stops
 			// repeated propagation up the chain.
-			if (parent != null && status == UpdateStatus.Needed && parent.getUpdateStatus() != UpdateStatus.Needed)
+			if (parent != null && status == UpdateStatus.kNotUpdated && parent.getUpdateStatus() != UpdateStatus.kNotUpdated)
 			{
-				mUpdateParent.setUpdateStatus(UpdateStatus.Needed);
+				mUpdateParent.setUpdateStatus(UpdateStatus.kNotUpdated);
 			}
 		}
 
@@ -407,7 +407,7 @@ namespace Jalranix.BrxData
 		{
 			// check current active data first
 			BrxIUpdater updater = mActiveData as BrxIUpdater;
-			if (updater != null && updater.getUpdateStatus() != UpdateStatus.Current)
+			if (updater != null && updater.getUpdateStatus() != UpdateStatus.kUpdated)
 			{
 				return updater.update(updateContext);
 			}
@@ -416,16 +416,16 @@ namespace Jalranix.BrxData
 			for (int i = 0, size = base.size(); i < size; i++)
 			{
 				updater = Values[i] as BrxIUpdater;
-				if (updater != null && updater.getUpdateStatus() != UpdateStatus.Current)
+				if (updater != null && updater.getUpdateStatus() != UpdateStatus.kUpdated)
 				{
 					return updater.update(updateContext);
 				}
 			}
 
 			// update the entire collection
-			mUpdateStatus = UpdateStatus.Current;
+			mUpdateStatus = UpdateStatus.kUpdated;
 
-			return ResultStatus.Success;
+			return ResultStatus.kOk;
 		}
 
 		public virtual BrxIUpdater getUpdateParent()
@@ -456,7 +456,7 @@ namespace Jalranix.BrxData
 		{
 			removeAll();
 			// Marks the emptied map as needing an update.
-			mUpdateStatus = UpdateStatus.Needed;
+			mUpdateStatus = UpdateStatus.kNotUpdated;
 		}
 
 		/// <summary>
@@ -483,22 +483,22 @@ namespace Jalranix.BrxData
 			int index = 0;
 			if (document == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 			if (obj == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 			// search a value - fail if one is already there.
 			if (find(document, ref index))
 			{
 				// Each document may be registered only once.
-				return ResultStatus.DuplicateRecord;
+				return ResultStatus.kAlreadyInList;
 			}
 			BrxDocumentId documentId = new BrxDocumentId(document);
 			if (documentId == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 			return add(documentId, obj);
 		}
@@ -512,7 +512,7 @@ namespace Jalranix.BrxData
 		{
 			if (document == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 			// is this document going to be removed the current active one?
 			if (mActiveDocumentId.CompareTo(document) == 0)
@@ -540,7 +540,7 @@ namespace Jalranix.BrxData
 		{
 			if (document == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 
 			// update last document id
@@ -560,7 +560,7 @@ namespace Jalranix.BrxData
 					mActiveData = obj;
 				}
 			}
-			return ResultStatus.Success;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>

@@ -118,17 +118,17 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             var pViewData = context.BufferData;
             if (pViewData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             Autodesk.Revit.DB.Element pElement = null;
             // If the context yields no element, the reference becomes empty, yet the method still
             // returns eOk.
-            if (pViewData.getParameter(ref pElement) == Jalranix.BrxEnums.ResultStatus.eOk)
+            if (pViewData.getParameter(ref pElement) == Jalranix.BrxEnums.ResultStatus.kOk)
             {
             	// setElement ignores an element whose Id is null and keeps the previous value in
             	// that case.
@@ -138,7 +138,7 @@ namespace Jalranix.BrxData
             {
                 mElementId = null;
             }
-            return Jalranix.BrxEnums.ResultStatus.eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
     		///<summary>
@@ -148,12 +148,12 @@ namespace Jalranix.BrxData
         {
             if (context == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             var pViewData = context.BufferData;
             if (pViewData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             Autodesk.Revit.DB.Element pElement;
             // Empty references, meaning null, zero or negative ids, are written as a null element

@@ -25,7 +25,7 @@ namespace Jalranix.BrxData
         {
             if (elemIdInitial == null)
             {
-                return ResultStatus.FailInvalidData;
+                return ResultStatus.kInvalidData;
             }
             BrxElementIdCloned cloned = new BrxElementIdCloned();
             cloned.InitialId.setElement(elemIdInitial);
@@ -44,11 +44,11 @@ namespace Jalranix.BrxData
         {
             if (elemIdInitial == null)
             {
-                return ResultStatus.FailInvalidData;
+                return ResultStatus.kInvalidData;
             }
             if (elemIdNew == null)
             {
-                return ResultStatus.FailInvalidData;
+                return ResultStatus.kInvalidData;
             }
             BrxElementIdCloned cloned = new BrxElementIdCloned();
             cloned.InitialId.setElement(elemIdInitial);
@@ -67,9 +67,9 @@ namespace Jalranix.BrxData
             {
                 if (elementArray == null)
                 {
-                    return ResultStatus.FailInvalidData;
+                    return ResultStatus.kInvalidData;
                 }
-                ResultStatus status = ResultStatus.Succeeded;
+                ResultStatus status = ResultStatus.kOk;
                 bool bChanged = false;
                 int count = elementArray.Size;
                 for (int i = 0; i < count; i++)
@@ -99,7 +99,7 @@ namespace Jalranix.BrxData
                 }
                 elementArray.clear();
                 elementArray.add(newArray);
-                return ResultStatus.SucceededModified;
+                return ResultStatus.kOk;
             }
         }
 
@@ -113,7 +113,7 @@ namespace Jalranix.BrxData
             {
                 if (elementArray == null)
                 {
-                    return ResultStatus.FailInvalidData;
+                    return ResultStatus.kInvalidData;
                 }
                 elemIdArray.add(elementArray);
                 ResultStatus status = this.getElementNew(elemIdArray);
@@ -132,7 +132,7 @@ namespace Jalranix.BrxData
         {
             if (elemIdNewReferences == null)
             {
-                return ResultStatus.FailInvalidData;
+                return ResultStatus.kInvalidData;
             }
             BrxElementIdCloned cloned = null;
             if (elemIdInitial != null)
@@ -155,7 +155,7 @@ namespace Jalranix.BrxData
             }
             if (cloned == null)
             {
-                return ResultStatus.FailInvalidData;
+                return ResultStatus.kInvalidData;
             }
             for (int i = cloned.InitialIdReferences.Size - 1; i >= 0; i--)
             {
@@ -167,7 +167,7 @@ namespace Jalranix.BrxData
                     elemIdNewReferences.add(reference.NewId.ElementId);
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -206,15 +206,15 @@ namespace Jalranix.BrxData
         {
             if (elemIdInitial == null)
             {
-                return ResultStatus.FailInvalidData;
+                return ResultStatus.kInvalidData;
             }
             BrxElementIdCloned cloned = this.get(elemIdInitial) as BrxElementIdCloned;
             if (cloned == null)
             {
-                return ResultStatus.FailInvalidData;
+                return ResultStatus.kInvalidData;
             }
             cloned.NewId.setElement(elemIdNew);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
     }
 }

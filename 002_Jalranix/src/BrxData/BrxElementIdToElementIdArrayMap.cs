@@ -87,14 +87,14 @@ namespace Jalranix.BrxData
     		///<returns>An enumerated constant that identifies adding status.</returns>
         public Jalranix.BrxEnums.ResultStatus add(Autodesk.Revit.DB.ElementId elemIdKey, ICollection<Autodesk.Revit.DB.ElementId> elemIdValues)
         {
-            Jalranix.BrxEnums.ResultStatus pResult = Jalranix.BrxEnums.ResultStatus.eOk;
+            Jalranix.BrxEnums.ResultStatus pResult = Jalranix.BrxEnums.ResultStatus.kOk;
             if (elemIdKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (elemIdValues == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Null values are skipped. The result is the status of the last add only, so earlier
             // failures are hidden, and an empty collection returns eOk without creating the key.
@@ -121,14 +121,14 @@ namespace Jalranix.BrxData
     		///<returns>An enumerated constant that identifies adding status.</returns>
         public Jalranix.BrxEnums.ResultStatus add(Autodesk.Revit.DB.ElementId elemIdKey, BrxElementIdArray elemIdValues)
         {
-            Jalranix.BrxEnums.ResultStatus pResult = Jalranix.BrxEnums.ResultStatus.eOk;
+            Jalranix.BrxEnums.ResultStatus pResult = Jalranix.BrxEnums.ResultStatus.kOk;
             if (elemIdKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (elemIdValues == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Same rule as the collection overload: the last status wins, and no values means no
             // key is added.
@@ -154,7 +154,7 @@ namespace Jalranix.BrxData
         {
             if (elemKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             return this.add(elemKey.Id, elemValues);
         }
@@ -167,14 +167,14 @@ namespace Jalranix.BrxData
         /// <returns>An enumerated constant that identifies adding status.</returns>
         public Jalranix.BrxEnums.ResultStatus add(Autodesk.Revit.DB.Element elemKey, Autodesk.Revit.DB.ElementArray elemValues)
         {
-            Jalranix.BrxEnums.ResultStatus pResult = Jalranix.BrxEnums.ResultStatus.eOk;
+            Jalranix.BrxEnums.ResultStatus pResult = Jalranix.BrxEnums.ResultStatus.kOk;
             if (elemKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (elemValues == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Non-Element entries are skipped, and only the status of the last add is returned.
             foreach (var elem in elemValues)
@@ -201,11 +201,11 @@ namespace Jalranix.BrxData
             int nKeyIndex = 0;
             if (elemIdKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (elemIdValue == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // find reports the sorted insertion index when the key is missing. Keys and value
             // arrays must share indexes, so both lists are updated at that same position.
@@ -214,7 +214,7 @@ namespace Jalranix.BrxData
                 // A key with no matching value array means the two parallel lists are out of step.
                 if (nKeyIndex >= mElementIdArrayArray.Count)
                 {
-                    return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                    return Jalranix.BrxEnums.ResultStatus.kError;
                 }
                 pElementIdArrayTemp = mElementIdArrayArray[nKeyIndex];
             }
@@ -226,7 +226,7 @@ namespace Jalranix.BrxData
                 pElementIdArrayTemp = new BrxElementIdArray();
                 if (pElementIdArrayTemp == null)
                 {
-                    return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
                 // Insert at index 0 on an empty list would also work; both paths keep the two
                 // lists parallel.
@@ -256,18 +256,18 @@ namespace Jalranix.BrxData
             int nKeyIndex = 0;
             if (elemKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (elemValue == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Same steps as the ElementId overload, keyed by the element so find can use its Id.
             if (mElementIdArray.find(elemKey, ref nKeyIndex))
             {
                 if (nKeyIndex >= mElementIdArrayArray.Count)
                 {
-                    return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                    return Jalranix.BrxEnums.ResultStatus.kError;
                 }
                 pElementIdArrayTemp = mElementIdArrayArray[nKeyIndex];
             }
@@ -277,7 +277,7 @@ namespace Jalranix.BrxData
                 pElementIdArrayTemp = new BrxElementIdArray();
                 if (pElementIdArrayTemp == null)
                 {
-                    return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
                 if (mElementIdArrayArray.Count == 0)
                 {
@@ -302,18 +302,18 @@ namespace Jalranix.BrxData
         {
             if (arr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (index < 0 || index >= mElementIdArray.Count || index >= mElementIdArrayArray.Count)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                return Jalranix.BrxEnums.ResultStatus.kError;
             }
             // The values are appended to arr, not copied over it, so callers must clear arr first
             // if they need only these values.
             elemKey = mElementIdArray.getElementIdAt(index);
             if (mElementIdArrayArray[index] == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             return arr.add(mElementIdArrayArray[index]);
         }
@@ -327,10 +327,10 @@ namespace Jalranix.BrxData
     		///<returns>Status of the execution.</returns>
         public Jalranix.BrxEnums.ResultStatus getAt(int index, ref Autodesk.Revit.DB.Element elemKey, BrxElementIdArray arr)
         {
-            var status = Jalranix.BrxEnums.ResultStatus.eOk;
+            var status = Jalranix.BrxEnums.ResultStatus.kOk;
             Autodesk.Revit.DB.ElementId pElementIdKey = null;
             status = this.getAt(index, ref pElementIdKey, arr);
-            if (status == Jalranix.BrxEnums.ResultStatus.eOk && pElementIdKey != null)
+            if (status == Jalranix.BrxEnums.ResultStatus.kOk && pElementIdKey != null)
             {
                 elemKey = BrxElementId.getElement(pElementIdKey);
             }
@@ -348,11 +348,11 @@ namespace Jalranix.BrxData
         {
             if (arr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (index < 0 || index >= mElementIdArray.Count || index >= mElementIdArrayArray.Count)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                return Jalranix.BrxEnums.ResultStatus.kError;
             }
             var id = mElementIdArray.op_Subscript(index);
             // A negative key id is returned as a null element instead of being looked up in the
@@ -360,7 +360,7 @@ namespace Jalranix.BrxData
             elemKey = (id < 0) ? null : BrxElementId.getElement(id);
             if (mElementIdArrayArray[index] == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             return mElementIdArrayArray[index].convertToElementIdList(arr);
         }
@@ -376,17 +376,17 @@ namespace Jalranix.BrxData
         {
             if (arr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (index < 0 || index >= mElementIdArray.Count || index >= mElementIdArrayArray.Count)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                return Jalranix.BrxEnums.ResultStatus.kError;
             }
             var id = mElementIdArray.op_Subscript(index);
             elemKey = (id < 0) ? null : BrxElementId.getElement(id);
             if (mElementIdArrayArray[index] == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             return mElementIdArrayArray[index].convertToElementArray(arr);
         }
@@ -402,24 +402,24 @@ namespace Jalranix.BrxData
             var nKeyIndex = 0;
             if (elemKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (arr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // A key that is not present is reported as eKeyNotFound and leaves arr unchanged.
             if (!mElementIdArray.find(elemKey, ref nKeyIndex))
             {
-                return Jalranix.BrxEnums.ResultStatus.eKeyNotFound;
+                return Jalranix.BrxEnums.ResultStatus.kNotFound;
             }
             if (nKeyIndex >= mElementIdArrayArray.Count)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                return Jalranix.BrxEnums.ResultStatus.kError;
             }
             if (mElementIdArrayArray[nKeyIndex] == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             return arr.add(mElementIdArrayArray[nKeyIndex]);
         }
@@ -434,7 +434,7 @@ namespace Jalranix.BrxData
         {
             if (elemKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             return this.getAt(elemKey.Id, arr);
         }
@@ -450,23 +450,23 @@ namespace Jalranix.BrxData
             var nKeyIndex = 0;
             if (elemKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (arr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (!mElementIdArray.find(elemKey, ref nKeyIndex))
             {
-                return Jalranix.BrxEnums.ResultStatus.eKeyNotFound;
+                return Jalranix.BrxEnums.ResultStatus.kNotFound;
             }
             if (nKeyIndex >= mElementIdArrayArray.Count)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                return Jalranix.BrxEnums.ResultStatus.kError;
             }
             if (mElementIdArrayArray[nKeyIndex] == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             return mElementIdArrayArray[nKeyIndex].convertToElementArray(arr);
         }
@@ -512,15 +512,15 @@ namespace Jalranix.BrxData
             var nKeyIndex = 0;
             if (elemKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (!mElementIdArray.find(elemKey, ref nKeyIndex))
             {
-                return Jalranix.BrxEnums.ResultStatus.eKeyNotFound;
+                return Jalranix.BrxEnums.ResultStatus.kNotFound;
             }
             if (nKeyIndex >= mElementIdArrayArray.Count)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                return Jalranix.BrxEnums.ResultStatus.kError;
             }
             // elemValue is not checked for null here; handling is left to
             // BrxElementIdArray.remove.
@@ -545,11 +545,11 @@ namespace Jalranix.BrxData
         {
             if (elemKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (elemValue == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             return this.remove(elemKey.Id, elemValue.Id, bRemoveElemKeyIfIdArrayIsEmpty);
         }
@@ -564,19 +564,19 @@ namespace Jalranix.BrxData
             int nKeyIndex = 0;
             if (elemKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (!mElementIdArray.find(elemKey, ref nKeyIndex))
             {
-                return Jalranix.BrxEnums.ResultStatus.eKeyNotFound;
+                return Jalranix.BrxEnums.ResultStatus.kNotFound;
             }
             if (nKeyIndex >= mElementIdArrayArray.Count)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                return Jalranix.BrxEnums.ResultStatus.kError;
             }
             mElementIdArray.removeAt(nKeyIndex);
             mElementIdArrayArray.RemoveAt(nKeyIndex);
-            return Jalranix.BrxEnums.ResultStatus.eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         
     		///<summary>
@@ -590,18 +590,18 @@ namespace Jalranix.BrxData
         {
             if (nKeyIndex < 0 || nKeyIndex >= mElementIdArrayArray.Count)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                return Jalranix.BrxEnums.ResultStatus.kError;
             }
             var pElementIdArrayTemp = mElementIdArrayArray[nKeyIndex];
             if (pElementIdArrayTemp == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Range is checked against Count while emptiness uses Size; both are properties of
             // BrxElementIdArray.
             if (nValueIndex < 0 || nValueIndex >= pElementIdArrayTemp.Count)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                return Jalranix.BrxEnums.ResultStatus.kError;
             }
             pElementIdArrayTemp.removeAt(nValueIndex);
             if (bRemoveElemKeyIfIdArrayIsEmpty && pElementIdArrayTemp.Size == 0)
@@ -609,7 +609,7 @@ namespace Jalranix.BrxData
                 mElementIdArray.removeAt(nKeyIndex);
                 mElementIdArrayArray.RemoveAt(nKeyIndex);
             }
-            return Jalranix.BrxEnums.ResultStatus.eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         
     		///<summary>
@@ -624,9 +624,9 @@ namespace Jalranix.BrxData
             {
                 mElementIdArray.removeAt(index);
                 mElementIdArrayArray.RemoveAt(index);
-                return Jalranix.BrxEnums.ResultStatus.eOk;
+                return Jalranix.BrxEnums.ResultStatus.kOk;
             }
-            return Jalranix.BrxEnums.ResultStatus.eInternalError;
+            return Jalranix.BrxEnums.ResultStatus.kError;
         }
 
     		///<summary>

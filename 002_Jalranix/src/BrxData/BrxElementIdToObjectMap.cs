@@ -66,17 +66,17 @@ namespace Jalranix.BrxData
             int nKeyIndex = 0;
             if (elemIdKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (objValue == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Unlike the id-array map, a key may hold only one object, and adding an existing key
             // fails with eDuplicateKey without changing its value.
             if (mElementIdArray.find(elemIdKey, ref nKeyIndex))
             {
-                return Jalranix.BrxEnums.ResultStatus.eDuplicateKey;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             // Keys stay sorted, and the object is inserted at the same index to keep both lists
             // parallel.
@@ -103,14 +103,14 @@ namespace Jalranix.BrxData
         {
             if (index < 0 || index >= mElementIdArray.Count || index >= mObjectArray.Count)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                return Jalranix.BrxEnums.ResultStatus.kError;
             }
             elemIdKey = mElementIdArray.getElementIdAt(index);
             object pObject = mObjectArray[index];
             objValue = pObject;
             // A null stored object, which setAt allows, is reported as eInvalidInput, but the key
             // is still returned.
-            var status = pObject != null ? Jalranix.BrxEnums.ResultStatus.eOk : Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+            var status = pObject != null ? Jalranix.BrxEnums.ResultStatus.kOk : Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             return status;
         }
         
@@ -159,20 +159,20 @@ namespace Jalranix.BrxData
             int nKeyIndex = 0;
             if (elemIdKey == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (!mElementIdArray.find(elemIdKey, ref nKeyIndex))
             {
-                return Jalranix.BrxEnums.ResultStatus.eKeyNotFound;
+                return Jalranix.BrxEnums.ResultStatus.kNotFound;
             }
             if (nKeyIndex >= mObjectArray.Count)
             {
-                return Jalranix.BrxEnums.ResultStatus.eInternalError;
+                return Jalranix.BrxEnums.ResultStatus.kError;
             }
             // The key and its object are removed together to keep the indexes aligned.
             mElementIdArray.removeAt(nKeyIndex);
             mObjectArray.RemoveAt(nKeyIndex);
-            return Jalranix.BrxEnums.ResultStatus.eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
     		///<summary>

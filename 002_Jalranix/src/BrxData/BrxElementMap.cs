@@ -22,13 +22,13 @@ namespace Jalranix.BrxData
             mMap.getAt(index, ref elemKey, ref o);
 
             if (o == null)
-                return ResultStatus.Fail;
+                return ResultStatus.kFail;
 
             Element info = o as Element;
             elemInfo = info;
 
             // A stored info that is not an Element also gives Fail.
-            return (info != null) ? ResultStatus.Success : ResultStatus.Fail;
+            return (info != null) ? ResultStatus.kOk : ResultStatus.kFail;
         }
 
         public Element getElementAt(Element elemKey)
@@ -68,12 +68,12 @@ namespace Jalranix.BrxData
             BrxSortedArray map = mMap;
             int index = 0;
             if (false == map.find(elemKey, ref index))
-                retVal = ResultStatus.ElementNotFound;
+                retVal = ResultStatus.kNotFound;
             else
             {
                 retVal = map.setAtIndex(index, elemInfo);
                 // setAtIndex never returns ElementNotFound, so a found key always returns here.
-                if (retVal != ResultStatus.ElementNotFound)
+                if (retVal != ResultStatus.kNotFound)
                     return retVal;
             }
 

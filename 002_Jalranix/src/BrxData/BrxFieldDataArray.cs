@@ -51,7 +51,7 @@ namespace Jalranix.BrxData
 
       // A missing field gives NotApplicable rather than Failed, so callers can tell "not present"
       // from bad input.
-      return index >= 0 ? ResultStatus.Succeeded : ResultStatus.NotApplicable;
+      return index >= 0 ? ResultStatus.kOk : ResultStatus.kNotThatKindOfElement;
     }
 
     /// <summary>
@@ -67,11 +67,11 @@ namespace Jalranix.BrxData
       // as they were.
       if (fieldData == null)
       {
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       }
       if (fieldData.FieldDefinitionData == null)
       {
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       }
 
       return find((int)fieldData.FieldDefinitionData.DataField, ref index, ref dataIndex);

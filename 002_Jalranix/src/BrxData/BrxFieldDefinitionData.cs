@@ -93,37 +93,37 @@ namespace Jalranix.BrxData
 
 		public virtual ResultStatus createProperties(BrxPropertiesContext context)
 		{
-			return ResultStatus.eNotImplementedYet;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public virtual ResultStatus setDataToDialog(BrxPropertiesContext context)
 		{
-			return ResultStatus.eNotImplementedYet;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public virtual ResultStatus getDataFromDialog(BrxPropertiesContext context)
 		{
-			return ResultStatus.eNotImplementedYet;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public virtual ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
 		{
-			return ResultStatus.eNotImplementedYet;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public virtual ResultStatus highlight(object obj)
 		{
-			return ResultStatus.eNotImplementedYet;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public virtual ResultStatus getParameters(BrxPersistencyContext context)
 		{
-			return ResultStatus.eNotImplementedYet;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		public virtual ResultStatus setParameters(BrxPersistencyContext context)
 		{
-			return ResultStatus.eNotImplementedYet;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		/// <summary>
@@ -535,7 +535,7 @@ namespace Jalranix.BrxData
 				}
 				// The data answers through IntValue, where non-zero means read-only. Any status
 				// other than eOK falls back to the static flag.
-				if (quantityData.process(ProcessType.eIsFieldDefinitionUiReadOnly, brxProcessContextData) == ResultStatus.eOK)
+				if (quantityData.process(ProcessType.kUiReadOnly, brxProcessContextData) == ResultStatus.kOk)
 				{
 					return brxProcessContextData.IntValue != 0;
 				}
@@ -562,7 +562,7 @@ namespace Jalranix.BrxData
 				{
 					return true;
 				}
-				if (quantityData.process(ProcessType.eIsFieldDefinitionUiNotAvailable, brxProcessContextData) == ResultStatus.eOK)
+				if (quantityData.process(ProcessType.kUiNotAvailable, brxProcessContextData) == ResultStatus.kOk)
 				{
 					return brxProcessContextData.IntValue != 0;
 				}
@@ -599,7 +599,7 @@ namespace Jalranix.BrxData
 				}
 				// Unlike the read-only check, a failed process call yields false, not the static
 				// flag.
-				if (quantityData.process(ProcessType.eIsFieldDefinitionUiOverridable, brxProcessContextData) == ResultStatus.eOK)
+				if (quantityData.process(ProcessType.kUiCanBeOverriden, brxProcessContextData) == ResultStatus.kOk)
 				{
 					return brxProcessContextData.IntValue != 0;
 				}
@@ -618,7 +618,7 @@ namespace Jalranix.BrxData
 
 		public virtual ResultStatus applyToSubDataField(BrxPropertyBase propertyModified, BrxPropertiesContext context)
 		{
-			return ResultStatus.eNotImplementedYet;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		/// <summary>

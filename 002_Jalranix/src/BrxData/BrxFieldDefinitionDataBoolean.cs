@@ -77,18 +77,18 @@ namespace Jalranix.BrxData
             // kSuccess even when it is given a null context and adds no property.
             if (mbUiEditable == false)
             {
-                return BrxEnums.ResultStatus.kSuccess;
+                return BrxEnums.ResultStatus.kOk;
             }
 
             if (context == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             BrxPropertyArrayArray propArrayArray = context.Properties;
             if (propArrayArray == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // retrieve the group data property (like a folder)
@@ -97,7 +97,7 @@ namespace Jalranix.BrxData
 
             if (fieldDefinitionGroupData == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // The group's property array is looked up by the group name. The first field of a
@@ -112,7 +112,7 @@ namespace Jalranix.BrxData
 
                 if (groupNameArray == null)
                 {
-                    return BrxEnums.ResultStatus.kNullPtr;
+                    return BrxEnums.ResultStatus.kNullReference;
                 }
             }
 
@@ -140,7 +140,7 @@ namespace Jalranix.BrxData
 
             if (property == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // associate the Jalranix.BrxEnums.Fields defined by field-name definition
@@ -163,7 +163,7 @@ namespace Jalranix.BrxData
             property.CanBeHidden = mbUIColumnCanBeHidden;
             property.VisibleByDefault = mbUIVisibleByDefault;
 
-            return BrxEnums.ResultStatus.kSuccess;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -179,24 +179,24 @@ namespace Jalranix.BrxData
                 // without doing anything else.
                 if (mbUiEditable == false)
                 {
-                    return BrxEnums.ResultStatus.kSuccess;
+                    return BrxEnums.ResultStatus.kOk;
                 }
 
                 if (context == null)
                 {
-                    return BrxEnums.ResultStatus.kNullPtr;
+                    return BrxEnums.ResultStatus.kNullReference;
                 }
 
                 BrxPropertyArrayArray propArrayArray = context.Properties;
                 if (propArrayArray == null)
                 {
-                    return BrxEnums.ResultStatus.kNullPtr;
+                    return BrxEnums.ResultStatus.kNullReference;
                 }
 
                 BrxFieldDefinitionGroupData fieldDefinitionGroupData = mUiGroupData;
                 if (fieldDefinitionGroupData == null)
                 {
-                    return BrxEnums.ResultStatus.kNullPtr;
+                    return BrxEnums.ResultStatus.kNullReference;
                 }
 
                 BrxPropertyArray groupNameArray = null;
@@ -207,7 +207,7 @@ namespace Jalranix.BrxData
 
                 if (groupNameArray == null)
                 {
-                    return BrxEnums.ResultStatus.kNullPtr;
+                    return BrxEnums.ResultStatus.kNullReference;
                 }
 
                 // For default data or unavailable data, the default value is shown using the
@@ -228,7 +228,7 @@ namespace Jalranix.BrxData
                         BrxUtil.dbgMessage(
                                     "Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, context extra data must be BrxQuantityData!");
 
-                        return BrxEnums.ResultStatus.kInvalidValue;
+                        return BrxEnums.ResultStatus.kInvalidInput;
                     }
 
                     int nDataIndex = mnDataIndex;
@@ -238,7 +238,7 @@ namespace Jalranix.BrxData
                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, " +
                                 "You're trying to access a field that's not defined!. Field name : " +
                                 mName + " ; ID : " + nDataIndex);
-                        return BrxEnums.ResultStatus.kInvalidValue;
+                        return BrxEnums.ResultStatus.kInvalidInput;
                     }
 
                     BrxFieldData fieldData = qtyData.FieldArray[nDataIndex];
@@ -248,14 +248,14 @@ namespace Jalranix.BrxData
                     {
                         BrxUtil.dbgMessage(
                                     "Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, invalid field data type!");
-                        return BrxEnums.ResultStatus.kInvalidValue;
+                        return BrxEnums.ResultStatus.kInvalidInput;
                     }
 
                     BrxFieldDataBoolean fieldDataBoolean = qtyData.FieldArray[mnDataIndex];
 
                     if (fieldDataBoolean == null)
                     {
-                        return BrxEnums.ResultStatus.kNullPtr;
+                        return BrxEnums.ResultStatus.kNullReference;
                     }
 
                     if (mUiFormatType == EFormatType.kYesNo)
@@ -288,7 +288,7 @@ namespace Jalranix.BrxData
                     }
                 }
 
-                return BrxEnums.ResultStatus.kSuccess;
+                return BrxEnums.ResultStatus.kOk;
             }
         }
 
@@ -306,25 +306,25 @@ namespace Jalranix.BrxData
 
             if (mbUiEditable == false)
             {
-                return BrxEnums.ResultStatus.kSuccess;
+                return BrxEnums.ResultStatus.kOk;
             }
 
             if (context == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // retrieve all the properties
             BrxPropertyArrayArray propArrayArray = context.Properties;
             if (propArrayArray == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // retrieve the group data for this specific column
             if (mUiGroupData == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // retrieve the extra data - for fields, extradata is the quantitydata
@@ -333,7 +333,7 @@ namespace Jalranix.BrxData
             {
                 BrxUtil.dbgMessage(
                     "Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, context extra data must be BrxQuantityData!");
-                return BrxEnums.ResultStatus.kInvalidValue;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
 
             bool bValue = false; // store the result
@@ -346,7 +346,7 @@ namespace Jalranix.BrxData
                     "Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}",
                     mName.ToString(), nDataIndex.ToString()));
 
-                return BrxEnums.ResultStatus.kInvalidValue;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
 
             fieldData = qtyData.FieldArray[nDataIndex];
@@ -354,20 +354,20 @@ namespace Jalranix.BrxData
             if (fieldData == null || fieldData.GetType() != typeof(BrxFieldDataBoolean))
             {
                 BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, invalid field data type!");
-                return BrxEnums.ResultStatus.kInvalidValue;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
 
             BrxFieldDataBoolean fieldDataBoolean = qtyData.FieldArray[mnDataIndex];
             if (fieldDataBoolean == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // The status returned here is overwritten by whichever format-specific read runs next.
             status = propArrayArray.getPropertyArray(ref groupNameArray, mUiGroupData.Name.StringValue);
             if (groupNameArray == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // read the value according to the display format
@@ -387,7 +387,7 @@ namespace Jalranix.BrxData
             }
 
             // no error
-            if (status == BrxEnums.ResultStatus.kSuccess)
+            if (status == BrxEnums.ResultStatus.kOk)
             {
                 fieldDataBoolean.Value = bValue;
                 // A value taken from the dialog counts as set, even if it equals the default.
@@ -397,7 +397,7 @@ namespace Jalranix.BrxData
                 qtyData.ModifiedFields.addSorted((int)mDataField);
             }
 
-            return BrxEnums.ResultStatus.kSuccess;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -407,23 +407,23 @@ namespace Jalranix.BrxData
         /// <returns></returns>
         public override BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
         {
-            BrxEnums.ResultStatus status = BrxEnums.ResultStatus.kSuccess;
+            BrxEnums.ResultStatus status = BrxEnums.ResultStatus.kOk;
 
             if (context == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // For XML persistence only the parser is checked; no value is read, and the field is
             // left unchanged.
-            if (context.Type == BrxEnums.PersistencyType.kPersistencyXML)
+            if (context.Type == BrxEnums.PersistencyType.kXML)
             {
                 if (context.XMLParser == null)
                 {
-                    return BrxEnums.ResultStatus.kNullPtr;
+                    return BrxEnums.ResultStatus.kNullReference;
                 }
             }
-            else if (context.Type == BrxEnums.PersistencyType.kPersistencyParameters)
+            else if (context.Type == BrxEnums.PersistencyType.kElementParameters)
             {
                 BrxParameterBufferData parameterBufferData;
 
@@ -435,12 +435,12 @@ namespace Jalranix.BrxData
                 if (qtyData == null)
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataBoolean::getParameters, context additional data must be BrxQuantityData!");
-                    return BrxEnums.ResultStatus.kInvalidValue;
+                    return BrxEnums.ResultStatus.kInvalidInput;
                 }
 
                 if (parameterBufferData == null)
                 {
-                    return BrxEnums.ResultStatus.kNullPtr;
+                    return BrxEnums.ResultStatus.kNullReference;
                 }
 
                 // The index is not bounds-checked here, unlike in the dialog methods, so an
@@ -452,7 +452,7 @@ namespace Jalranix.BrxData
 
                     if (fieldDataBoolean == null)
                     {
-                        return BrxEnums.ResultStatus.kNullPtr;
+                        return BrxEnums.ResultStatus.kNullReference;
                     }
 
                     // One boolean is read from the buffer's current position. The value is stored
@@ -465,7 +465,7 @@ namespace Jalranix.BrxData
                 else
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataBoolean::getParameters, invalid field data type!");
-                    return BrxEnums.ResultStatus.kInvalidValue;
+                    return BrxEnums.ResultStatus.kInvalidInput;
                 }
             }
 
@@ -479,17 +479,17 @@ namespace Jalranix.BrxData
         /// <returns></returns>
         public override BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
         {
-            BrxEnums.ResultStatus status = BrxEnums.ResultStatus.kSuccess;
+            BrxEnums.ResultStatus status = BrxEnums.ResultStatus.kOk;
 
             if (context == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // XML persistence writes nothing here and returns kSuccess.
-            if (context.Type != BrxEnums.PersistencyType.kPersistencyXML)
+            if (context.Type != BrxEnums.PersistencyType.kXML)
             {
-                if (context.Type == BrxEnums.PersistencyType.kPersistencyParameters)
+                if (context.Type == BrxEnums.PersistencyType.kElementParameters)
                 {
                     BrxParameterBufferData parameterBufferData;
 
@@ -499,12 +499,12 @@ namespace Jalranix.BrxData
                     if (qtyData == null)
                     {
                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setParameters, context additional data must be BrxQuantityData!");
-                        return BrxEnums.ResultStatus.kInvalidValue;
+                        return BrxEnums.ResultStatus.kInvalidInput;
                     }
 
                     if (parameterBufferData == null)
                     {
-                        return BrxEnums.ResultStatus.kNullPtr;
+                        return BrxEnums.ResultStatus.kNullReference;
                     }
                     BrxFieldData fieldData = qtyData.FieldArray[mnDataIndex];
 
@@ -514,7 +514,7 @@ namespace Jalranix.BrxData
 
                         if (fieldDataBoolean == null)
                         {
-                            return BrxEnums.ResultStatus.kNullPtr;
+                            return BrxEnums.ResultStatus.kNullReference;
                         }
 
                         // The field id is written first, then the value. Readers depend on this
@@ -526,7 +526,7 @@ namespace Jalranix.BrxData
                     else
                     {
                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setParameters, invalid field data type!");
-                        return BrxEnums.ResultStatus.kInvalidValue;
+                        return BrxEnums.ResultStatus.kInvalidInput;
                     }
                 }
             }

@@ -28,7 +28,7 @@ namespace Jalranix.BrxData
             // half-built object holds no base resources.
             try
             {
-                this.mFieldType = FieldTypes.Double;
+                this.mFieldType = FieldTypes.kDouble;
                 this.mdDefaultValue = 0.0;
             }
             catch
@@ -52,21 +52,21 @@ namespace Jalranix.BrxData
             BrxPropertyArray brxPropertyArray = null;
             if (!this.mbUiEditable)
             {
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
             if (context == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             BrxPropertyArrayArray properties = context.Properties;
             if (properties == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             BrxFieldDefinitionGroupData brxFieldDefinitionGroupData = this.mUiGroupData;
             if (brxFieldDefinitionGroupData == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             // The group array is found by name here but by index in setDataToDialog, so both must
             // identify the same group.
@@ -77,7 +77,7 @@ namespace Jalranix.BrxData
                 properties.createPropertyArray(ref brxPropertyArray, this.mUiGroupData.Name.StringValue, this.mUiGroupData.Index);
                 if (brxPropertyArray == null)
                 {
-                    return ResultStatus.NotApplicable;
+                    return ResultStatus.kNotThatKindOfElement;
                 }
             }
             // The property is keyed by the field name; setDataToDialog looks it up by that same
@@ -86,7 +86,7 @@ namespace Jalranix.BrxData
                 this.mnUiIndex, this.mUiUnits, this.mbUiMultiEdit);
             if (brxPropertyBase == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             // Links the grid property back to the field identifier it edits.
             brxPropertyBase.DataField = this.mDataField;
@@ -109,7 +109,7 @@ namespace Jalranix.BrxData
             }
             brxPropertyBase.CanBeHidden = this.mbUIColumnCanBeHidden;
             brxPropertyBase.VisibleByDefault = this.mbUIVisibleByDefault;
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -126,27 +126,27 @@ namespace Jalranix.BrxData
             {
                 if (!this.mbUiEditable)
                 {
-                    return ResultStatus.Ok;
+                    return ResultStatus.kOk;
                 }
                 if (context == null)
                 {
-                    return ResultStatus.NotApplicable;
+                    return ResultStatus.kNotThatKindOfElement;
                 }
                 BrxPropertyArrayArray properties = context.Properties;
                 if (properties == null)
                 {
-                    return ResultStatus.NotApplicable;
+                    return ResultStatus.kNotThatKindOfElement;
                 }
                 BrxFieldDefinitionGroupData brxFieldDefinitionGroupData = this.mUiGroupData;
                 if (brxFieldDefinitionGroupData == null)
                 {
-                    return ResultStatus.NotApplicable;
+                    return ResultStatus.kNotThatKindOfElement;
                 }
                 BrxPropertyArray brxPropertyArray = null;
                 properties.getPropertyArray(ref brxPropertyArray, brxFieldDefinitionGroupData.Index);
                 if (brxPropertyArray == null)
                 {
-                    return ResultStatus.NotApplicable;
+                    return ResultStatus.kNotThatKindOfElement;
                 }
                 BrxQuantityData brxQuantityData = null;
                 // Default and not-available contexts never touch field data: the default value is
@@ -164,7 +164,7 @@ namespace Jalranix.BrxData
                     if (brxQuantityData == null)
                     {
                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDouble::setDataToDialog, context extra data must be BrxQuantityData!");
-                        return ResultStatus.Fatal;
+                        return ResultStatus.kFail;
                     }
                     int num = this.mnDataIndex;
                     // The data index must fall inside the quantity's field array, otherwise the
@@ -172,7 +172,7 @@ namespace Jalranix.BrxData
                     if (num >= brxQuantityData.FieldArray.Count)
                     {
                         BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataDouble::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", this.mName.ToString(), num.ToString()));
-                        return ResultStatus.Fatal;
+                        return ResultStatus.kFail;
                     }
                     BrxFieldData brxFieldData = brxQuantityData.FieldArray[num];
                     // Requires the exact BrxFieldDataDouble type; subclasses are rejected as an
@@ -180,12 +180,12 @@ namespace Jalranix.BrxData
                     if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataDouble))
                     {
                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDouble::setDataToDialog, invalid field data type!");
-                        return ResultStatus.Fatal;
+                        return ResultStatus.kFail;
                     }
                     BrxFieldDataDouble brxFieldDataDouble = brxQuantityData.FieldArray[this.mnDataIndex] as BrxFieldDataDouble;
                     if (brxFieldDataDouble == null)
                     {
-                        return ResultStatus.NotApplicable;
+                        return ResultStatus.kNotThatKindOfElement;
                     }
                     bool flag2 = false;
                     // When filtering is on and the field value equals the double filter mask, the
@@ -196,7 +196,7 @@ namespace Jalranix.BrxData
                         if (this.mUIFilterMask != null && this.mUIFilterMask.GetType() == typeof(double))
                         {
                             double dB = (double)this.mUIFilterMask;
-                            if (BrxUtilDb.compare(dB, brxFieldDataDouble.Value) == CompareStatus.Equal)
+                            if (BrxUtilDb.compare(dB, brxFieldDataDouble.Value) == CompareStatus.kEquals)
                             {
                                 brxPropertyParameters.setValue(this.mUiShowWhenFilteredValue, context.Add, this.isUiReadOnly(brxQuantityData, context), this.isUiNotAvailable(brxQuantityData), null);
                                 if (this.mUiShowWhenFilteredValue != null)
@@ -249,7 +249,7 @@ namespace Jalranix.BrxData
                             // Empty text, read-only, not available and not overridable, plus the
                             // explicit NotAvailable status.
                             brxPropertyParameters.setValue("", context.Add, true, true, false, null);
-                            brxPropertyParameters.set_Status(PropertyParametersStatus.NotAvailable, true);
+                            brxPropertyParameters.set_Status(PropertyParametersStatus.kNotAvailable, true);
                         }
                         // ValueNotSet is flagged whenever the field is unset, whichever display
                         // branch ran above.
@@ -276,7 +276,7 @@ namespace Jalranix.BrxData
                             brxPropertyParameters.set_Status(PropertyParametersStatus.Modified, true);
                             if (this.mbUiCanBeOverriden && !context.SkipCalculation && !this.mbUiProcessReadOnly)
                             {
-                                brxPropertyParameters.set_Status(PropertyParametersStatus.ReadOnly, false);
+                                brxPropertyParameters.set_Status(PropertyParametersStatus.kReadOnly, false);
                             }
                         }
                     }
@@ -300,7 +300,7 @@ namespace Jalranix.BrxData
                         }
                     }
                 }
-                return ResultStatus.Ok;
+                return ResultStatus.kOk;
             }
             finally
             {
@@ -314,20 +314,20 @@ namespace Jalranix.BrxData
         /// </summary>
         public override ResultStatus getParameters(BrxPersistencyContext context)
         {
-            ResultStatus result = ResultStatus.Ok;
+            ResultStatus result = ResultStatus.kOk;
             if (context == null)
             {
-                result = ResultStatus.NotApplicable;
+                result = ResultStatus.kNotThatKindOfElement;
             }
-            else if (context.Type == PersistencyType.Xml)
+            else if (context.Type == PersistencyType.kXML)
             {
                 if (context.XMLParser == null)
                 {
-                    result = ResultStatus.NotApplicable;
+                    result = ResultStatus.kNotThatKindOfElement;
                     return result;
                 }
             }
-            else if (context.Type == PersistencyType.Buffer)
+            else if (context.Type == PersistencyType.kElementParameters)
             {
                 BrxParameterBufferData bufferData = context.BufferData;
                 double value = 0.0;
@@ -337,12 +337,12 @@ namespace Jalranix.BrxData
                 if (brxQuantityData == null)
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDouble::getParameters, context additional data must be BrxQuantityData!");
-                    result = ResultStatus.Fatal;
+                    result = ResultStatus.kFail;
                     return result;
                 }
                 if (bufferData == null)
                 {
-                    result = ResultStatus.NotApplicable;
+                    result = ResultStatus.kNotThatKindOfElement;
                     return result;
                 }
                 BrxFieldData brxFieldData = brxQuantityData.FieldArray[this.mnDataIndex];
@@ -353,7 +353,7 @@ namespace Jalranix.BrxData
                         BrxFieldDataDouble brxFieldDataDouble = brxQuantityData.FieldArray[this.mnDataIndex] as BrxFieldDataDouble;
                         if (brxFieldDataDouble == null)
                         {
-                            result = ResultStatus.NotApplicable;
+                            result = ResultStatus.kNotThatKindOfElement;
                         }
                         else
                         {
@@ -362,7 +362,7 @@ namespace Jalranix.BrxData
                             // for example 2.5, is stored and marks the value as set. The status
                             // from getParameter is returned even when the value is applied.
                             result = bufferData.getParameter(ref value);
-                            if (BrxUtilDb.compare(-9999.0, value) != CompareStatus.Equal)
+                            if (BrxUtilDb.compare(-9999.0, value) != CompareStatus.kEquals)
                             {
                                 brxFieldDataDouble.Value = value;
                                 brxFieldDataDouble.ValueNotSet = false;
@@ -376,7 +376,7 @@ namespace Jalranix.BrxData
                     }
                 }
                 BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDouble::getParameters, invalid field data type!");
-                result = ResultStatus.Fatal;
+                result = ResultStatus.kFail;
             }
             return result;
         }
@@ -390,28 +390,28 @@ namespace Jalranix.BrxData
         {
             // A Buffer context writes the field identifier as a short, then the value. Readers
             // must consume the two in that order. An Xml context writes nothing.
-            ResultStatus result = ResultStatus.Ok;
+            ResultStatus result = ResultStatus.kOk;
             if (context == null)
             {
-                result = ResultStatus.NotApplicable;
+                result = ResultStatus.kNotThatKindOfElement;
             }
             else
             {
-                if (context.Type != PersistencyType.Xml)
+                if (context.Type != PersistencyType.kXML)
                 {
-                    if (context.Type == PersistencyType.Buffer)
+                    if (context.Type == PersistencyType.kElementParameters)
                     {
                         BrxParameterBufferData bufferData = context.BufferData;
                         BrxQuantityData brxQuantityData = (BrxQuantityData)context.AdditionalData;
                         if (brxQuantityData == null)
                         {
                             BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDouble::setParameters, context additional data must be BrxQuantityData!");
-                            result = ResultStatus.Fatal;
+                            result = ResultStatus.kFail;
                             return result;
                         }
                         if (bufferData == null)
                         {
-                            result = ResultStatus.NotApplicable;
+                            result = ResultStatus.kNotThatKindOfElement;
                             return result;
                         }
                         BrxFieldData brxFieldData = brxQuantityData.FieldArray[this.mnDataIndex];
@@ -422,7 +422,7 @@ namespace Jalranix.BrxData
                                 BrxFieldDataDouble brxFieldDataDouble = brxQuantityData.FieldArray[this.mnDataIndex] as BrxFieldDataDouble;
                                 if (brxFieldDataDouble == null)
                                 {
-                                    result = ResultStatus.NotApplicable;
+                                    result = ResultStatus.kNotThatKindOfElement;
                                 }
                                 else
                                 {
@@ -444,7 +444,7 @@ namespace Jalranix.BrxData
                             }
                         }
                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDouble::setParameters, invalid field data type!");
-                        result = ResultStatus.Fatal;
+                        result = ResultStatus.kFail;
                     }
                 }
             }

@@ -72,7 +72,7 @@ namespace Jalranix.BrxData
 			bool flag = false;
 			try
 			{
-				mFieldType = FieldTypes.kFieldDoubleArray;
+				mFieldType = FieldTypes.kDoubleArray;
 				mUiFormatType = EFormatType.kDoubleArray;
 				msDefaultValue = "";
 				mbSorted = false;
@@ -93,22 +93,22 @@ namespace Jalranix.BrxData
 			// Fields that are not UI editable get no property and still report Success.
 			if (!mbUiEditable)
 			{
-				return ResultStatus.Success;
+				return ResultStatus.kOk;
 			}
 			if (context == null)
 			{
-				return ResultStatus.InvalidContext;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxPropertyArrayArray properties = context.Properties;
 			if (properties == null)
 			{
-				return ResultStatus.InvalidContext;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxPropertyArray ppProperty = null;
 			BrxFieldDefinitionGroupData mUiGroupData = this.mUiGroupData;
 			if (mUiGroupData == null)
 			{
-				return ResultStatus.InvalidContext;
+				return ResultStatus.kInvalidInput;
 			}
 			// Properties are grouped by the UI group name; the group array is created on first use
 			// with the group's index.
@@ -118,7 +118,7 @@ namespace Jalranix.BrxData
 				properties.createPropertyArray(ref ppProperty, mUiGroupData.Name.StringValue, mUiGroupData.Index);
 				if (ppProperty == null)
 				{
-					return ResultStatus.InvalidContext;
+					return ResultStatus.kInvalidInput;
 				}
 			}
 			if (mUiFormatType == EFormatType.kDoubleArray)
@@ -129,7 +129,7 @@ namespace Jalranix.BrxData
 			}
 			if (brxPropertyBase == null)
 			{
-				return ResultStatus.InvalidContext;
+				return ResultStatus.kInvalidInput;
 			}
 			brxPropertyBase.DataField = mDataField;
 			int i = 0;
@@ -145,26 +145,26 @@ namespace Jalranix.BrxData
 			}
 			brxPropertyBase.CanBeHidden = mbUIColumnCanBeHidden;
 			brxPropertyBase.VisibleByDefault = mbUIVisibleByDefault;
-			return ResultStatus.Success;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus getParameters(BrxPersistencyContext context)
 		{
-			ResultStatus result = ResultStatus.Success;
+			ResultStatus result = ResultStatus.kOk;
 			if (context == null)
 			{
-				return ResultStatus.InvalidContext;
+				return ResultStatus.kInvalidInput;
 			}
 			// The XML tree type only checks that a parser exists and reads nothing, returning
 			// Success.
-			if (context.Type == PersistencyType.kXMLTree)
+			if (context.Type == PersistencyType.kXML)
 			{
 				if (context.XMLParser == null)
 				{
-					return ResultStatus.InvalidContext;
+					return ResultStatus.kInvalidInput;
 				}
 			}
-			else if (context.Type == PersistencyType.kBuffer)
+			else if (context.Type == PersistencyType.kElementParameters)
 			{
 				BrxParameterBufferData bufferData = context.BufferData;
 				bool flag = true;
@@ -172,11 +172,11 @@ namespace Jalranix.BrxData
 				if (brxQuantityData == null)
 				{
 					BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDoubleArray::getParameters, context additional data must be BrxQuantityData!");
-					return ResultStatus.DataError;
+					return ResultStatus.kInvalidData;
 				}
 				if (bufferData == null)
 				{
-					return ResultStatus.InvalidContext;
+					return ResultStatus.kInvalidInput;
 				}
 				// mnDataIndex must point at this field's slot in FieldArray; an exact type match
 				// is required, so subclasses of BrxFieldDataDoubleArray are rejected as DataError.
@@ -186,7 +186,7 @@ namespace Jalranix.BrxData
 					BrxFieldDataDoubleArray brxFieldDataDoubleArray = (BrxFieldDataDoubleArray)brxQuantityData.FieldArray[mnDataIndex];
 					if (brxFieldDataDoubleArray == null)
 					{
-						return ResultStatus.InvalidContext;
+						return ResultStatus.kInvalidInput;
 					}
 					// Reads the presence flag written by setParameters; when it is false the
 					// stored value and ValueNotSet are left untouched.
@@ -196,7 +196,7 @@ namespace Jalranix.BrxData
 						BrxDoubleArray brxDoubleArray = new BrxDoubleArray();
 						if (brxDoubleArray == null)
 						{
-							return ResultStatus.InvalidContext;
+							return ResultStatus.kInvalidInput;
 						}
 						// A fresh BrxDoubleArray is filled from the buffer even when the field was
 						// created sorted, so a loaded value replaces a BrxDoubleSortedArray with a
@@ -211,7 +211,7 @@ namespace Jalranix.BrxData
 				else
 				{
 					BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDoubleArray::getParameters, invalid field data type!");
-					result = ResultStatus.DataError;
+					result = ResultStatus.kInvalidData;
 				}
 			}
 			return result;
@@ -219,25 +219,25 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus setParameters(BrxPersistencyContext context)
 		{
-			ResultStatus result = ResultStatus.Success;
+			ResultStatus result = ResultStatus.kOk;
 			if (context == null)
 			{
-				return ResultStatus.InvalidContext;
+				return ResultStatus.kInvalidInput;
 			}
 			// Only the buffer format writes anything; the XML tree type and any other type return
 			// Success without output.
-			if (context.Type != PersistencyType.kXMLTree && context.Type == PersistencyType.kBuffer)
+			if (context.Type != PersistencyType.kXML && context.Type == PersistencyType.kElementParameters)
 			{
 				BrxParameterBufferData bufferData = context.BufferData;
 				BrxQuantityData brxQuantityData = (BrxQuantityData)context.AdditionalData;
 				if (brxQuantityData == null)
 				{
 					BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDoubleArray::setParameters, context additional data must be BrxQuantityData!");
-					return ResultStatus.DataError;
+					return ResultStatus.kInvalidData;
 				}
 				if (bufferData == null)
 				{
-					return ResultStatus.InvalidContext;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxFieldData brxFieldData = brxQuantityData.FieldArray[mnDataIndex];
 				if (brxFieldData != null && brxFieldData.GetType() == typeof(BrxFieldDataDoubleArray))
@@ -245,7 +245,7 @@ namespace Jalranix.BrxData
 					BrxFieldDataDoubleArray brxFieldDataDoubleArray = (BrxFieldDataDoubleArray)brxQuantityData.FieldArray[mnDataIndex];
 					if (brxFieldDataDoubleArray == null)
 					{
-						return ResultStatus.InvalidContext;
+						return ResultStatus.kInvalidInput;
 					}
 					((BrxBufferData)bufferData).addParameter((short)mDataField);
 					// A presence flag is written before the values so a reader can tell a null
@@ -260,7 +260,7 @@ namespace Jalranix.BrxData
 				else
 				{
 					BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataDoubleArray::setParameters, invalid field data type!");
-					result = ResultStatus.DataError;
+					result = ResultStatus.kInvalidData;
 				}
 			}
 			return result;

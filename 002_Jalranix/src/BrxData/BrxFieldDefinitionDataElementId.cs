@@ -38,19 +38,19 @@ namespace Jalranix.BrxData
             // property grid.
             if (!mbUiEditable)
             {
-                return BrxEnums.ResultStatus.kSuccess;
+                return BrxEnums.ResultStatus.kOk;
             }
             else if (context == null)
             {
-                return BrxEnums.ResultStatus.kInvalidArg;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
             else if ((pPropertyArrayArray = context.Properties) == null)
             {
-                return BrxEnums.ResultStatus.kInvalidArg;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
             else if (mUiGroupData == null)
             {
-                return BrxEnums.ResultStatus.kInvalidArg;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
 
             // Groups are looked up by name here but by index in setDataToDialog; both must
@@ -66,7 +66,7 @@ namespace Jalranix.BrxData
 		            mUiGroupData.Index);
 	            if (pPropertyArray == null)
 	            {
-		            return (BrxEnums.ResultStatus.kInvalidArg);
+		            return (BrxEnums.ResultStatus.kInvalidInput);
 	            }
             }
 
@@ -74,7 +74,7 @@ namespace Jalranix.BrxData
 	            mbUiMultiEdit);
             if (pProp == null)
             {
-	            return (BrxEnums.ResultStatus.kInvalidArg);
+	            return (BrxEnums.ResultStatus.kInvalidInput);
             }
 
             pProp.DataField = mDataField;
@@ -94,7 +94,7 @@ namespace Jalranix.BrxData
             pProp.CanBeHidden = mbUIColumnCanBeHidden;
             pProp.VisibleByDefault = mbUIVisibleByDefault;
 
-            return (BrxEnums.ResultStatus.kSuccess);
+            return (BrxEnums.ResultStatus.kOk);
         }
 
         /// <summary>
@@ -116,25 +116,25 @@ namespace Jalranix.BrxData
             {
                 if (!mbUiEditable)
                 {
-                    return BrxEnums.ResultStatus.kSuccess;
+                    return BrxEnums.ResultStatus.kOk;
                 }
                 else if (context == null)
                 {
-                    return BrxEnums.ResultStatus.kInvalidArg;
+                    return BrxEnums.ResultStatus.kInvalidInput;
                 }
                 else if ((pPropertyArrayArray = context.Properties) == null)
                 {
-                    return BrxEnums.ResultStatus.kInvalidArg;
+                    return BrxEnums.ResultStatus.kInvalidInput;
                 }
                 else if (mUiGroupData == null)
                 {
-                    return BrxEnums.ResultStatus.kInvalidArg;
+                    return BrxEnums.ResultStatus.kInvalidInput;
                 }
 
                 pPropertyArrayArray.getPropertyArray(ref pPropertyArray, mUiGroupData.Index);
                 if (pPropertyArray == null)
                 {
-                    return BrxEnums.ResultStatus.kInvalidArg;
+                    return BrxEnums.ResultStatus.kInvalidInput;
                 }
 
                 // Default or unavailable data shows the definition's default element, and
@@ -149,7 +149,7 @@ namespace Jalranix.BrxData
                     if (uiQuantity == null)
                     {
                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementId::setDataToDialog, context extra data must be BrxQuantityData!");
-                        return BrxEnums.ResultStatus.kInvalidQuantificationData;
+                        return BrxEnums.ResultStatus.kInvalidData;
                     }
 
                     int idx = mnDataIndex;
@@ -159,7 +159,7 @@ namespace Jalranix.BrxData
                     {
                         int errorIdx = idx;
                         BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", mName.ToString(), errorIdx.ToString()));
-                        return BrxEnums.ResultStatus.kInvalidQuantificationData;
+                        return BrxEnums.ResultStatus.kInvalidData;
                     }
 
                     BrxFieldData fieldData = uiQuantity.FieldArray[idx];
@@ -170,7 +170,7 @@ namespace Jalranix.BrxData
                         field = uiQuantity.FieldArray[mnDataIndex] as BrxFieldDataElementId;
                         if (field == null)
                         {
-                            return BrxEnums.ResultStatus.kInvalidArg;
+                            return BrxEnums.ResultStatus.kInvalidInput;
                         }
 
                         pElem = field.Value.getElement();
@@ -178,7 +178,7 @@ namespace Jalranix.BrxData
                     else
                     {
                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementId::setDataToDialog, invalid field data type!");
-                        return BrxEnums.ResultStatus.kInvalidQuantificationData;
+                        return BrxEnums.ResultStatus.kInvalidData;
                     }
                 }
 
@@ -207,7 +207,7 @@ namespace Jalranix.BrxData
                 field = uiQuantity.FieldArray[mnDataIndex] as BrxFieldDataElementId;
                 if (field == null)
                 {
-                    return BrxEnums.ResultStatus.kInvalidArg;
+                    return BrxEnums.ResultStatus.kInvalidInput;
                 }
 
                 // A field never assigned shows the configured placeholder and is flagged
@@ -246,7 +246,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxPropertyBase.setPropertyValue(mName.StringValue, pPropertyArray, prop);
-                return BrxEnums.ResultStatus.kSuccess;
+                return BrxEnums.ResultStatus.kOk;
             }
         }
 
@@ -266,27 +266,27 @@ namespace Jalranix.BrxData
 
             if (!mbUiEditable)
             {
-                return BrxEnums.ResultStatus.kSuccess;
+                return BrxEnums.ResultStatus.kOk;
             }
             else if (context == null)
             {
-                return BrxEnums.ResultStatus.kInvalidArg;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
             else if ((pPropertyArrayArray = context.Properties) == null)
             {
-                return BrxEnums.ResultStatus.kInvalidArg;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (mUiGroupData == null)
             {
-                return BrxEnums.ResultStatus.kInvalidArg;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
 
             uiQuantity = (BrxQuantityData)context.ExtraData;
             if (uiQuantity == null)
             {
                 BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementId::setDataToDialog, context extra data must be BrxQuantityData!");
-                return BrxEnums.ResultStatus.kInvalidQuantificationData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
 
             idx = (int)mnDataIndex;
@@ -294,7 +294,7 @@ namespace Jalranix.BrxData
             {
                 int errorIdx = (int)idx;
                 BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", mName.ToString(), errorIdx.ToString()));
-                return BrxEnums.ResultStatus.kInvalidQuantificationData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
 
             fieldData = uiQuantity.FieldArray[(int)idx];
@@ -305,23 +305,23 @@ namespace Jalranix.BrxData
                 BrxFieldDataElementId pField = uiQuantity.FieldArray[(int)mnDataIndex] as BrxFieldDataElementId;
                 if (pField == null)
                 {
-                    return BrxEnums.ResultStatus.kInvalidArg;
+                    return BrxEnums.ResultStatus.kInvalidInput;
                 }
                  
                 pPropertyArrayArray.getPropertyArray(ref pPropertyArray,
                                                   mUiGroupData.Name.StringValue);
                 if (pPropertyArray == null)
                 {
-                    return BrxEnums.ResultStatus.kInvalidArg;
+                    return BrxEnums.ResultStatus.kInvalidInput;
                 }
 
                 BrxPropertyString.getPropertyValue(ref val, mName.StringValue, pPropertyArray);
-                return BrxEnums.ResultStatus.kSuccess;
+                return BrxEnums.ResultStatus.kOk;
             }
             else
             {
                 BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementId::setDataToDialog, invalid field data type!");
-                return BrxEnums.ResultStatus.kInvalidQuantificationData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
         }
 
@@ -334,32 +334,32 @@ namespace Jalranix.BrxData
             BrxQuantityData pQuantityData;
             BrxFieldData pFieldData;
 
-            BrxEnums.ResultStatus result = BrxEnums.ResultStatus.kSuccess;
+            BrxEnums.ResultStatus result = BrxEnums.ResultStatus.kOk;
 
             if (context == null)
             {
-                return BrxEnums.ResultStatus.kInvalidArg;
+                return BrxEnums.ResultStatus.kInvalidInput;
             }
 
             if (context.Type == PersistencyType.kXML)
             {
                 if (context.XMLParser == null)
                 {
-                    return BrxEnums.ResultStatus.kInvalidArg;
+                    return BrxEnums.ResultStatus.kInvalidInput;
                 }
             }
-            else if (context.Type == PersistencyType.kBuffer)
+            else if (context.Type == PersistencyType.kElementParameters)
             {
                 BrxParameterBufferData pBufferData = context.BufferData;
                 pQuantityData = (BrxQuantityData)context.AdditionalData;
                 if (pQuantityData == null)
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementId::getParameters, context additional data must be BrxQuantityData!");
-                    return BrxEnums.ResultStatus.kInvalidQuantificationData;
+                    return BrxEnums.ResultStatus.kInvalidData;
                 }
                 else if (pBufferData == null)
                 {
-                    return BrxEnums.ResultStatus.kInvalidArg;
+                    return BrxEnums.ResultStatus.kInvalidInput;
                 }
 
                 pFieldData = pQuantityData.FieldArray[(int)mnDataIndex];
@@ -368,7 +368,7 @@ namespace Jalranix.BrxData
                     field = pQuantityData.FieldArray[(int)mnDataIndex] as BrxFieldDataElementId;
                     if (field == null)
                     {
-                        return BrxEnums.ResultStatus.kInvalidArg;
+                        return BrxEnums.ResultStatus.kInvalidInput;
                     }
 
                     // ValueNotSet is cleared only when a non-null id was read, so an invalid
@@ -382,7 +382,7 @@ namespace Jalranix.BrxData
                 else
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementId::getParameters, invalid field data type!");
-                    return BrxEnums.ResultStatus.kInvalidQuantificationData;
+                    return BrxEnums.ResultStatus.kInvalidData;
                 }
             }
 
@@ -395,27 +395,27 @@ namespace Jalranix.BrxData
         /// </summary>
         public override BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
         {
-            BrxEnums.ResultStatus result = BrxEnums.ResultStatus.kSuccess;
+            BrxEnums.ResultStatus result = BrxEnums.ResultStatus.kOk;
             BrxFieldDataElementId field;
             BrxQuantityData pQuantityData;
 
             if (context == null)
             {
-                return (result = BrxEnums.ResultStatus.kInvalidArg);
+                return (result = BrxEnums.ResultStatus.kInvalidInput);
             }
 
-            if (context.Type == PersistencyType.kBuffer)
+            if (context.Type == PersistencyType.kElementParameters)
             {
                 BrxParameterBufferData pBufferData = context.BufferData;
                 pQuantityData = (BrxQuantityData)context.AdditionalData;
                 if (pQuantityData == null)
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementId::setParameters, context additional data must be BrxQuantityData!");
-                    return BrxEnums.ResultStatus.kInvalidQuantificationData;
+                    return BrxEnums.ResultStatus.kInvalidData;
                 }
                 else if (pBufferData == null)
                 {
-                    return (result = BrxEnums.ResultStatus.kInvalidArg);
+                    return (result = BrxEnums.ResultStatus.kInvalidInput);
                 }
 
                 BrxFieldData fieldData = pQuantityData.FieldArray[(int)mnDataIndex];
@@ -424,7 +424,7 @@ namespace Jalranix.BrxData
                     field = pQuantityData.FieldArray[(int)mnDataIndex] as BrxFieldDataElementId;
                     if (field == null)
                     {
-                        return (result = BrxEnums.ResultStatus.kInvalidArg);
+                        return (result = BrxEnums.ResultStatus.kInvalidInput);
                     }
                     ((BrxBufferData)pBufferData).addParameter((short)mDataField);
                     if (field.ValueNotSet)
@@ -444,7 +444,7 @@ namespace Jalranix.BrxData
                 else
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementId::setParameters, invalid field data type!");
-                    return BrxEnums.ResultStatus.kInvalidQuantificationData;
+                    return BrxEnums.ResultStatus.kInvalidData;
                 }
 
             }
@@ -563,19 +563,19 @@ namespace Jalranix.BrxData
 
             if (elem == null)
             {
-                return (ResultStatus.kInvalidArg);
+                return (ResultStatus.kInvalidInput);
             }
 
             categoryName = BrxUiCmnStringResources.instance().getElementNameByCategory(elem);
             if (categoryName == null)
             {
-                return (ResultStatus.kInvalidArg);
+                return (ResultStatus.kInvalidInput);
             }
 
             es = BrxUiUtil.getElementFamilyName(elem, ref familyName);
             if (familyName == null)
             {
-                return (ResultStatus.kInvalidArg);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (elem.GetTypeId() != null)

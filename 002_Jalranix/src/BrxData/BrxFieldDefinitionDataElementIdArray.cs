@@ -73,20 +73,20 @@ namespace Jalranix.BrxData
 			// setDataToDialog follows the same rule.
 			if (!this.mbUiEditable)
 			{
-				result = ResultStatus.Succeeded;
+				result = ResultStatus.kOk;
 			}
 			else
 			{
 				if (context == null)
 				{
-					result = ResultStatus.InvalidInput;
+					result = ResultStatus.kInvalidInput;
 				}
 				else
 				{
 					BrxPropertyArrayArray properties = context.Properties;
 					if (properties == null)
 					{
-						result = ResultStatus.InvalidInput;
+						result = ResultStatus.kInvalidInput;
 					}
 					else
 					{
@@ -94,7 +94,7 @@ namespace Jalranix.BrxData
 						BrxFieldDefinitionGroupData uiGroupData = this.mUiGroupData;
 						if (uiGroupData == null)
 						{
-							result = ResultStatus.InvalidInput;
+							result = ResultStatus.kInvalidInput;
 						}
 						else
 						{
@@ -108,14 +108,14 @@ namespace Jalranix.BrxData
 								properties.createPropertyArray(ref brxPropertyArray, this.mUiGroupData.Name.StringValue, this.mUiGroupData.Index);
 								if (brxPropertyArray == null)
 								{
-									result = ResultStatus.InvalidInput;
+									result = ResultStatus.kInvalidInput;
 									return result;
 								}
 							}
 							BrxPropertyString brxPropertyString = BrxPropertyString.createProperty(this.mName.StringValue, ref brxPropertyArray, this.mnUiIndex, this.mbUiMultiEdit) as BrxPropertyString;
 							if (brxPropertyString == null)
 							{
-								result = ResultStatus.InvalidInput;
+								result = ResultStatus.kInvalidInput;
 							}
 							else
 							{
@@ -135,7 +135,7 @@ namespace Jalranix.BrxData
 								}
 								brxPropertyString.CanBeHidden = this.mbUIColumnCanBeHidden;
 								brxPropertyString.VisibleByDefault = this.mbUIVisibleByDefault;
-								result = ResultStatus.Succeeded;
+								result = ResultStatus.kOk;
 							}
 						}
 					}
@@ -151,20 +151,20 @@ namespace Jalranix.BrxData
 			{
 				if (!this.mbUiEditable)
 				{
-					result = ResultStatus.Succeeded;
+					result = ResultStatus.kOk;
 				}
 				else
 				{
 					if (context == null)
 					{
-						result = ResultStatus.InvalidInput;
+						result = ResultStatus.kInvalidInput;
 					}
 					else
 					{
 						BrxPropertyArrayArray properties = context.Properties;
 						if (properties == null)
 						{
-							result = ResultStatus.InvalidInput;
+							result = ResultStatus.kInvalidInput;
 						}
 						else
 						{
@@ -172,14 +172,14 @@ namespace Jalranix.BrxData
 							BrxFieldDefinitionGroupData uiGroupData = this.mUiGroupData;
 							if (uiGroupData == null)
 							{
-								result = ResultStatus.InvalidInput;
+								result = ResultStatus.kInvalidInput;
 							}
 							else
 							{
 								properties.getPropertyArray(ref brxPropertyArray, uiGroupData.Index);
 								if (brxPropertyArray == null)
 								{
-									result = ResultStatus.InvalidInput;
+									result = ResultStatus.kInvalidInput;
 								}
 								else
 								{
@@ -199,7 +199,7 @@ namespace Jalranix.BrxData
 										if (brxQuantityData == null)
 										{
 											BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementIdArray::setDataToDialog, context extra data must be BrxQuantityData!");
-											result = ResultStatus.InvalidPersistencyData;
+											result = ResultStatus.kInvalidData;
 											return result;
 										}
 										int num = this.mnDataIndex;
@@ -208,7 +208,7 @@ namespace Jalranix.BrxData
 										if (num >= brxQuantityData.FieldArray.Count)
 										{
 											BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", this.mName.ToString(), num.ToString()));
-											result = ResultStatus.InvalidPersistencyData;
+											result = ResultStatus.kInvalidData;
 											return result;
 										}
 										BrxFieldData brxFieldData = brxQuantityData.FieldArray[num];
@@ -217,20 +217,20 @@ namespace Jalranix.BrxData
 										if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataElementIdArray))
 										{
 											BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementIdArray::setDataToDialog, invalid field data type!");
-											result = ResultStatus.InvalidPersistencyData;
+											result = ResultStatus.kInvalidData;
 											return result;
 										}
 										brxFieldDataElementIdArray = brxQuantityData.FieldArray[this.mnDataIndex] as BrxFieldDataElementIdArray;
 										if (brxFieldDataElementIdArray == null)
 										{
-											result = ResultStatus.InvalidInput;
+											result = ResultStatus.kInvalidInput;
 											return result;
 										}
 										brxElementIdArray = brxFieldDataElementIdArray.Value;
 									}
 									if (brxElementIdArray == null)
 									{
-										result = ResultStatus.InvalidInput;
+										result = ResultStatus.kInvalidInput;
 										return result;
 									}
 									string strData = BrxUtil.convertElementIdArrayToFormatedString(brxElementIdArray);
@@ -242,7 +242,7 @@ namespace Jalranix.BrxData
 									brxFieldDataElementIdArray = brxQuantityData.FieldArray[this.mnDataIndex] as BrxFieldDataElementIdArray;
 									if (brxFieldDataElementIdArray == null)
 									{
-										result = ResultStatus.InvalidInput;
+										result = ResultStatus.kInvalidInput;
 										return result;
 									}
 									object defaultValue;
@@ -272,7 +272,7 @@ namespace Jalranix.BrxData
 										brxPropertyParameters.setStringValue(strData, context.Add, isUiReadOnly(brxQuantityData, context), isNull);
 									}
 									BrxPropertyBase.setPropertyValue(this.mName.StringValue, ref brxPropertyArray, brxPropertyParameters);
-									result = ResultStatus.Succeeded;
+									result = ResultStatus.kOk;
 								}
 							}
 						}
@@ -287,25 +287,25 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override ResultStatus getDataFromDialog(BrxPropertiesContext context)
 		{
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus getParameters(BrxPersistencyContext context)
 		{
-			ResultStatus result = ResultStatus.Succeeded;
+			ResultStatus result = ResultStatus.kOk;
 			if (context == null)
 			{
-				result = ResultStatus.InvalidInput;
+				result = ResultStatus.kInvalidInput;
 			}
 			else
 			{
 				// For XML persistence only the parser's presence is checked, and no value is read.
 				// Any other persistency type also returns success without doing anything.
-				if (context.Type == PersistencyType.XMLFile)
+				if (context.Type == PersistencyType.kXML)
 				{
 					if (context.XMLParser == null)
 					{
-						result = ResultStatus.InvalidInput;
+						result = ResultStatus.kInvalidInput;
 						return result;
 					}
 				}
@@ -318,12 +318,12 @@ namespace Jalranix.BrxData
 					if (brxQuantityData == null)
 					{
 						BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementIdArray::getParameters, context additional data must be BrxQuantityData!");
-						result = ResultStatus.InvalidPersistencyData;
+						result = ResultStatus.kInvalidData;
 						return result;
 					}
 					if (bufferData == null)
 					{
-						result = ResultStatus.InvalidInput;
+						result = ResultStatus.kInvalidInput;
 						return result;
 					}
 					// The index is not range-checked here, unlike in setDataToDialog. An index
@@ -332,13 +332,13 @@ namespace Jalranix.BrxData
 					if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataElementIdArray))
 					{
 						BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementIdArray::getParameters, invalid field data type!");
-						result = ResultStatus.InvalidPersistencyData;
+						result = ResultStatus.kInvalidData;
 						return result;
 					}
 					BrxFieldDataElementIdArray brxFieldDataElementIdArray = brxQuantityData.FieldArray[this.mnDataIndex] as BrxFieldDataElementIdArray;
 					if (brxFieldDataElementIdArray == null)
 					{
-						result = ResultStatus.InvalidInput;
+						result = ResultStatus.kInvalidInput;
 						return result;
 					}
 					// A field that was never marked as set becomes set as soon as the buffer
@@ -356,14 +356,14 @@ namespace Jalranix.BrxData
 
 		public override ResultStatus setParameters(BrxPersistencyContext context)
 		{
-			ResultStatus result = ResultStatus.Succeeded;
+			ResultStatus result = ResultStatus.kOk;
 			if (context == null)
 			{
-				result = ResultStatus.InvalidInput;
+				result = ResultStatus.kInvalidInput;
 			}
 			else
 			{
-				if (context.Type != PersistencyType.XMLFile)
+				if (context.Type != PersistencyType.kXML)
 				{
 					if (context.Type == PersistencyType.CBBOutput)
 					{
@@ -372,25 +372,25 @@ namespace Jalranix.BrxData
 						if (brxQuantityData == null)
 						{
 							BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementIdArray::setParameters, context additional data must be BrxQuantityData!");
-							result = ResultStatus.InvalidPersistencyData;
+							result = ResultStatus.kInvalidData;
 							return result;
 						}
 						if (bufferData == null)
 						{
-							result = ResultStatus.InvalidInput;
+							result = ResultStatus.kInvalidInput;
 							return result;
 						}
 						BrxFieldData brxFieldData = brxQuantityData.FieldArray[this.mnDataIndex];
 						if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataElementIdArray))
 						{
 							BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataElementIdArray::setParameters, invalid field data type!");
-							result = ResultStatus.InvalidPersistencyData;
+							result = ResultStatus.kInvalidData;
 							return result;
 						}
 						BrxFieldDataElementIdArray brxFieldDataElementIdArray = brxQuantityData.FieldArray[this.mnDataIndex] as BrxFieldDataElementIdArray;
 						if (brxFieldDataElementIdArray == null)
 						{
-							result = ResultStatus.InvalidInput;
+							result = ResultStatus.kInvalidInput;
 							return result;
 						}
 						((BrxBufferData)bufferData).addParameter((short)this.mDataField);

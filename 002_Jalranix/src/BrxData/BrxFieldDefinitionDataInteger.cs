@@ -33,7 +33,7 @@ namespace Jalranix.BrxData
 
         public BrxFieldDefinitionDataInteger()
         {
-            mFieldType = FieldTypes.kInteger;
+            mFieldType = FieldTypes.kInt;
             mnDefaultValue = 0;
             mUiFormatType = EFormatType.kNumber;
             mEnumHandleData = null;
@@ -53,7 +53,7 @@ namespace Jalranix.BrxData
             // doing anything. setDataToDialog and getDataFromDialog return early in the same way.
             if (mbUiEditable == false)
             {
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
             else if (context == null ||
                      context.Properties == null ||
@@ -147,7 +147,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus setDataToDialog(BrxPropertiesContext context)
@@ -161,7 +161,7 @@ namespace Jalranix.BrxData
 
                 if (mbUiEditable == false)
                 {
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
                 else if (context == null)
                 {
@@ -296,7 +296,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus getDataFromDialog(BrxPropertiesContext context)
@@ -310,7 +310,7 @@ namespace Jalranix.BrxData
 
             if (mbUiEditable == false)
             {
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
             else if (context == null)
             {
@@ -381,7 +381,7 @@ namespace Jalranix.BrxData
                                     // The field is changed and marked modified only when the
                                     // dialog gives back a value. On failure the stored value and
                                     // ValueNotSet are left untouched.
-                                    if (BrxPropertyInteger.getPropertyValue(ref nValue, mName.StringValue, oProperties, true) == ResultStatus.kSuccess)
+                                    if (BrxPropertyInteger.getPropertyValue(ref nValue, mName.StringValue, oProperties, true) == ResultStatus.kOk)
                                     {
                                         oData.Value = nValue;
                                         oData.ValueNotSet = false;
@@ -397,7 +397,7 @@ namespace Jalranix.BrxData
                                 {
                                     sValue = null;
 
-                                    if (BrxPropertyString.getPropertyValue(ref sValue, mName.StringValue, oProperties) == ResultStatus.kSuccess)
+                                    if (BrxPropertyString.getPropertyValue(ref sValue, mName.StringValue, oProperties) == ResultStatus.kOk)
                                     {
                                         // Without an enum handle the text cannot be mapped back to
                                         // a number, so the edit is dropped quietly and the method
@@ -416,7 +416,7 @@ namespace Jalranix.BrxData
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus getParameters(BrxPersistencyContext context)
@@ -426,7 +426,7 @@ namespace Jalranix.BrxData
             BrxFieldData        oFieldData  = null;
             int                 nValue      = 0;
             BrxParameterBufferData oBufferData = null;
-            ResultStatus          eResultStatus = ResultStatus.kSuccess;
+            ResultStatus          eResultStatus = ResultStatus.kOk;
 
             if (context == null)
             {
@@ -441,7 +441,7 @@ namespace Jalranix.BrxData
                     return ResultStatus.kInvalidInput;
                 }
             }
-            else if (context.Type == PersistencyType.kBuffer)
+            else if (context.Type == PersistencyType.kElementParameters)
             {
                 oBufferData = context.BufferData;
                 nValue      = 0;
@@ -491,7 +491,7 @@ namespace Jalranix.BrxData
                             // 0 and ValueNotSet is left as it was, so a field that was unset stays
                             // unset. A real stored value of -9999 cannot be told apart from the
                             // marker and comes back as unset.
-                            if (BrxUtilDb.compare(-9999, nValue) != CompareStatus.kEqual)
+                            if (BrxUtilDb.compare(-9999, nValue) != CompareStatus.kEquals)
                             {
                                 oField.Value      = nValue;
                                 oField.ValueNotSet = false;
@@ -513,7 +513,7 @@ namespace Jalranix.BrxData
             BrxFieldDataInteger oField         = null;
             BrxQuantityData     oQuantities    = null;
             BrxParameterBufferData oBufferData    = null;
-            ResultStatus        eResultStatus = ResultStatus.kSuccess;
+            ResultStatus        eResultStatus = ResultStatus.kOk;
 
             if (context == null)
             {
@@ -523,7 +523,7 @@ namespace Jalranix.BrxData
             {
                 // do nothing here
             }
-            else if (context.Type == PersistencyType.kBuffer)
+            else if (context.Type == PersistencyType.kElementParameters)
             {
                 oBufferData = context.BufferData;
                 oQuantities = (BrxQuantityData)context.AdditionalData;

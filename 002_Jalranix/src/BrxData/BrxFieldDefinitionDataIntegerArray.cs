@@ -71,22 +71,22 @@ namespace Jalranix.BrxData
 			BrxPropertyBase brxPropertyBase = null;
 			if (!mbUiEditable)
 			{
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 			if (context == null)
 			{
-				return ResultStatus.kBadParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxPropertyArrayArray properties = context.Properties;
 			if (properties == null)
 			{
-				return ResultStatus.kBadParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxPropertyArray brxPropertyArray = null;
 			BrxFieldDefinitionGroupData brxFieldDefinitionGroupData = mUiGroupData;
 			if (brxFieldDefinitionGroupData == null)
 			{
-				return ResultStatus.kBadParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			// The group is looked up by name here, and if missing it is created with both name and
 			// index. setDataToDialog looks it up by index only, so this method must run first for
@@ -97,7 +97,7 @@ namespace Jalranix.BrxData
 				properties.createPropertyArray(ref brxPropertyArray, mUiGroupData.Name.StringValue, mUiGroupData.Index);
 				if (brxPropertyArray == null)
 				{
-					return ResultStatus.kBadParameter;
+					return ResultStatus.kInvalidInput;
 				}
 			}
 			if (mUiFormatType == EFormatType.kIntArray)
@@ -108,7 +108,7 @@ namespace Jalranix.BrxData
 			{
 				if (brxPropertyBase == null)
 				{
-					return ResultStatus.kBadParameter;
+					return ResultStatus.kInvalidInput;
 				}
 				brxPropertyBase.DataField = mDataField;
 				int num = 0;
@@ -129,7 +129,7 @@ namespace Jalranix.BrxData
 				}
 				brxPropertyBase.CanBeHidden = mbUIColumnCanBeHidden;
 				brxPropertyBase.VisibleByDefault = mbUIVisibleByDefault;
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -144,27 +144,27 @@ namespace Jalranix.BrxData
 			{
 				if (!mbUiEditable)
 				{
-					return ResultStatus.kSuccess;
+					return ResultStatus.kOk;
 				}
 				if (context == null)
 				{
-					return ResultStatus.kBadParameter;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxPropertyArrayArray properties = context.Properties;
 				if (properties == null)
 				{
-					return ResultStatus.kBadParameter;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxFieldDefinitionGroupData brxFieldDefinitionGroupData = mUiGroupData;
 				if (brxFieldDefinitionGroupData == null)
 				{
-					return ResultStatus.kBadParameter;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxPropertyArray brxPropertyArray = null;
 				properties.getPropertyArray(ref brxPropertyArray, brxFieldDefinitionGroupData.Index);
 				if (brxPropertyArray == null)
 				{
-					return ResultStatus.kBadParameter;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxQuantityData brxQuantityData = null;
 				if (context.DefaultData || context.DataNotAvailable)
@@ -179,7 +179,7 @@ namespace Jalranix.BrxData
 					if (brxQuantityData == null)
 					{
 						BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataIntegerArray::setDataToDialog, context extra data must be BrxQuantityData!");
-						return ResultStatus.kInvalid;
+						return ResultStatus.kInvalidInput;
 					}
 					int num = mnDataIndex;
 					// The data index must be below the record's field count; a larger index is
@@ -188,7 +188,7 @@ namespace Jalranix.BrxData
 					{
 						string message = string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", mName.ToString(), num.ToString());
 						BrxUtil.dbgMessage(message);
-						return ResultStatus.kInvalid;
+						return ResultStatus.kInvalidInput;
 					}
 					BrxFieldData brxFieldData = brxQuantityData.FieldArray[num];
 					// This is an exact type match, so a subclass of BrxFieldDataIntegerArray is
@@ -196,12 +196,12 @@ namespace Jalranix.BrxData
 					if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataIntegerArray))
 					{
 						BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataIntegerArray::setDataToDialog, invalid field data type!");
-						return ResultStatus.kInvalid;
+						return ResultStatus.kInvalidInput;
 					}
 					BrxFieldDataIntegerArray brxFieldDataIntegerArray = (BrxFieldDataIntegerArray)brxQuantityData.FieldArray[mnDataIndex];
 					if (brxFieldDataIntegerArray == null)
 					{
-						return ResultStatus.kBadParameter;
+						return ResultStatus.kInvalidInput;
 					}
 					if (mUiFormatType == EFormatType.kIntArray)
 					{
@@ -228,7 +228,7 @@ namespace Jalranix.BrxData
 					}
 				}
 				BrxPropertyBase.setPropertyValue(mName.StringValue, brxPropertyArray, brxPropertyParameters);
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 		}
 
@@ -241,21 +241,21 @@ namespace Jalranix.BrxData
 		{
 			if (!mbUiEditable)
 			{
-				return ResultStatus.kSuccess;
+				return ResultStatus.kOk;
 			}
 			if (context == null)
 			{
-				return ResultStatus.kBadParameter;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxPropertyArrayArray properties = context.Properties;
 			ResultStatus result;
 			if (properties == null)
 			{
-				result = ResultStatus.kBadParameter;
+				result = ResultStatus.kInvalidInput;
 			}
 			else if (mUiGroupData == null)
 			{
-				result = ResultStatus.kBadParameter;
+				result = ResultStatus.kInvalidInput;
 			}
 			else
 			{
@@ -263,7 +263,7 @@ namespace Jalranix.BrxData
 				if (brxQuantityData == null)
 				{
 					BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataIntegerArray::setDataToDialog, context extra data must be BrxQuantityData!");
-					result = ResultStatus.kInvalid;
+					result = ResultStatus.kInvalidInput;
 				}
 				else
 				{
@@ -274,7 +274,7 @@ namespace Jalranix.BrxData
 						{
 							string message = string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", mName.ToString(), num.ToString());
 							BrxUtil.dbgMessage(message);
-							result = ResultStatus.kInvalid;
+							result = ResultStatus.kInvalidInput;
 						}
 						else
 						{
@@ -282,13 +282,13 @@ namespace Jalranix.BrxData
 							if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataIntegerArray))
 							{
 								BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataIntegerArray::setDataToDialog, invalid field data type!");
-								result = ResultStatus.kInvalid;
+								result = ResultStatus.kInvalidInput;
 							}
 							else
 							{
 								if (brxQuantityData.FieldArray[mnDataIndex] == null)
 								{
-									result = ResultStatus.kBadParameter;
+									result = ResultStatus.kInvalidInput;
 								}
 								else
 								{
@@ -296,11 +296,11 @@ namespace Jalranix.BrxData
 									properties.getPropertyArray(ref brxPropertyArray, mUiGroupData.Name.StringValue);
 									if (brxPropertyArray != null)
 									{
-										result = ResultStatus.kSuccess;
+										result = ResultStatus.kOk;
 									}
 									else
 									{
-										result = ResultStatus.kBadParameter;
+										result = ResultStatus.kInvalidInput;
 									}
 								}
 							}
@@ -318,16 +318,16 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override ResultStatus getParameters(BrxPersistencyContext context)
 		{
-			ResultStatus result = ResultStatus.kSuccess;
+			ResultStatus result = ResultStatus.kOk;
 			if (context == null)
 			{
-				return ResultStatus.kBadParameter;
+				return ResultStatus.kInvalidInput;
 			}
-			if (context.Type == PersistencyType.kXMLPersistency)
+			if (context.Type == PersistencyType.kXML)
 			{
 				if (context.XMLParser == null)
 				{
-					return ResultStatus.kBadParameter;
+					return ResultStatus.kInvalidInput;
 				}
 			}
 			else if (context.Type == PersistencyType.kOwnerData)
@@ -339,22 +339,22 @@ namespace Jalranix.BrxData
 					if (brxQuantityData == null)
 					{
 						BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataIntegerArray::getParameters, context additional data must be BrxQuantityData!");
-						return ResultStatus.kInvalid;
+						return ResultStatus.kInvalidInput;
 					}
 					if (bufferData == null)
 					{
-						return ResultStatus.kBadParameter;
+						return ResultStatus.kInvalidInput;
 					}
 					BrxFieldData brxFieldData = brxQuantityData.FieldArray[mnDataIndex];
 					if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataIntegerArray))
 					{
 						BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataIntegerArray::getParameters, invalid field data type!");
-						return ResultStatus.kInvalid;
+						return ResultStatus.kInvalidInput;
 					}
 					BrxFieldDataIntegerArray brxFieldDataIntegerArray = (BrxFieldDataIntegerArray)brxQuantityData.FieldArray[mnDataIndex];
 					if (brxFieldDataIntegerArray == null)
 					{
-						return ResultStatus.kBadParameter;
+						return ResultStatus.kInvalidInput;
 					}
 					// The presence flag is read first. When it is false, the stored list and its
 					// ValueNotSet state are left as they were.
@@ -381,12 +381,12 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override ResultStatus setParameters(BrxPersistencyContext context)
 		{
-		ResultStatus resultStatus = ResultStatus.kSuccess;
+		ResultStatus resultStatus = ResultStatus.kOk;
 			if (context == null)
 			{
-				return ResultStatus.kBadParameter;
+				return ResultStatus.kInvalidInput;
 			}
-			if (context.Type != PersistencyType.kXMLPersistency)
+			if (context.Type != PersistencyType.kXML)
 			{
 				if (context.Type == PersistencyType.kOwnerData)
 				{
@@ -395,22 +395,22 @@ namespace Jalranix.BrxData
 					if (brxQuantityData == null)
 					{
 						BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataIntegerArray::setParameters, context additional data must be BrxQuantityData!");
-						return ResultStatus.kInvalid;
+						return ResultStatus.kInvalidInput;
 					}
 					if (bufferData == null)
 					{
-						return ResultStatus.kBadParameter;
+						return ResultStatus.kInvalidInput;
 					}
 					BrxFieldData brxFieldData = brxQuantityData.FieldArray[mnDataIndex];
 					if (brxFieldData == null || brxFieldData.GetType() != typeof(BrxFieldDataIntegerArray))
 					{
 						BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataIntegerArray::setParameters, invalid field data type!");
-						return ResultStatus.kInvalid;
+						return ResultStatus.kInvalidInput;
 					}
 					BrxFieldDataIntegerArray brxFieldDataIntegerArray = (BrxFieldDataIntegerArray)brxQuantityData.FieldArray[mnDataIndex];
 					if (brxFieldDataIntegerArray == null)
 					{
-						return ResultStatus.kBadParameter;
+						return ResultStatus.kInvalidInput;
 					}
 					// Buffer layout: the data field id as a short, then a presence flag, then the
 					// list only when the flag is true. getParameters reads the flag and list in

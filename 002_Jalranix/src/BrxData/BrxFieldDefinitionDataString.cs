@@ -54,7 +54,7 @@ namespace Jalranix.BrxData
             // A field that is not editable makes no property and still reports success, so every
             // other UI method skips it the same way.
             if (!mbUiEditable)
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
 
             if ( null == context )
                 return ResultStatus.kFail;
@@ -107,7 +107,7 @@ namespace Jalranix.BrxData
             prop.CanBeHidden = mbUIColumnCanBeHidden;
             prop.VisibleByDefault = mbUIVisibleByDefault;
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         //--------------------------------------------------------------------------
         /// <summary>
@@ -124,7 +124,7 @@ namespace Jalranix.BrxData
                 // This check sits inside the using block so the parameters object is disposed on
                 // every return.
                 if (!mbUiEditable)
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
 
                 if ( null == context )
                     return ResultStatus.kFail;
@@ -157,7 +157,7 @@ namespace Jalranix.BrxData
                     if( null == quantityData)
                     {
                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataString::setDataToDialog, context extra data must be BrxQuantityData!");
-                        return ResultStatus.kEInvalidArgs;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     // A data index at or beyond the field count means the item has no slot for
@@ -167,7 +167,7 @@ namespace Jalranix.BrxData
                         int id = mnDataIndex;
                         BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}",
                             mName.ToString(), id.ToString()));
-                        return ResultStatus.kEInvalidArgs;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     BrxFieldData fieldData2 = quantityData.FieldArray[mnDataIndex];
@@ -253,7 +253,7 @@ namespace Jalranix.BrxData
                     else
                     {
                         BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataString::setDataToDialog, invalid field data type!");
-                        return ResultStatus.kEInvalidArgs;
+                        return ResultStatus.kInvalidInput;
                     }
 
                 }
@@ -279,7 +279,7 @@ namespace Jalranix.BrxData
 
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         //--------------------------------------------------------------------------
         /// <summary>
@@ -290,7 +290,7 @@ namespace Jalranix.BrxData
         public override ResultStatus getDataFromDialog(BrxPropertiesContext context)
         {
             if (!mbUiEditable)
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
 
             if ( null == context )
                 return ResultStatus.kFail;
@@ -309,7 +309,7 @@ namespace Jalranix.BrxData
             {
 
                 BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataString::setDataToDialog, context extra data must be BrxQuantityData!");
-                return ResultStatus.kEInvalidArgs;
+                return ResultStatus.kInvalidInput;
 
             }
 
@@ -318,7 +318,7 @@ namespace Jalranix.BrxData
                 int id = mnDataIndex;
                 BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}",
                     mName.ToString(), id.ToString()));
-                return ResultStatus.kEInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxFieldData fieldData2 = quantityData.FieldArray[mnDataIndex];
@@ -348,9 +348,9 @@ namespace Jalranix.BrxData
                 // change but the cell is available and the field can be overridden; in that second
                 // case the cell's current value is used instead, so an override is kept even if
                 // the user did not retype it.
-                if( ResultStatus.kSuccess == status || (!prop.Value.get_Status( PropertyStatus.kNotAvailable) && mbUiCanBeOverriden))
+                if( ResultStatus.kOk == status || (!prop.Value.get_Status( PropertyStatus.kNotAvailable) && mbUiCanBeOverriden))
                 {
-                    if( ResultStatus.kSuccessNoDataChange == status )
+                    if( ResultStatus.kNotModified == status )
                     {
                         sValue = prop.Value.ValueCurrent as string;
                     }
@@ -365,10 +365,10 @@ namespace Jalranix.BrxData
             else
             {
                 BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataString::setDataToDialog, invalid field data type!");
-                return ResultStatus.kEInvalidArgs;
+                return ResultStatus.kInvalidInput;
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         //--------------------------------------------------------------------------
         /// <summary>
@@ -378,7 +378,7 @@ namespace Jalranix.BrxData
         /// <returns></returns>
         public override ResultStatus getParameters(BrxPersistencyContext context)
         {
-            ResultStatus resStatus = ResultStatus.kSuccess;
+            ResultStatus resStatus = ResultStatus.kOk;
 
             if( null == context )
                 return ResultStatus.kFail;
@@ -399,7 +399,7 @@ namespace Jalranix.BrxData
                 if (null == quantityData)
                 {
                    BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataString::getParameters, context additional data must be BrxQuantityData!");
-                    return ResultStatus.kEInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 if( null == bufferData )
@@ -427,7 +427,7 @@ namespace Jalranix.BrxData
                 else
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataString::getParameters, invalid field data type!");
-                    return ResultStatus.kEInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
             }
 
@@ -441,7 +441,7 @@ namespace Jalranix.BrxData
         /// <returns></returns>
         public override ResultStatus setParameters(BrxPersistencyContext context)
         {
-            ResultStatus resStatus = ResultStatus.kSuccess;
+            ResultStatus resStatus = ResultStatus.kOk;
 
             if( null == context )
                 return ResultStatus.kFail;
@@ -457,7 +457,7 @@ namespace Jalranix.BrxData
                 if (null == quantityData)
                 {
                    BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataString::setParameters, context additional data must be BrxQuantityData!");
-                    return ResultStatus.kEInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 if( null == bufferData )
@@ -481,7 +481,7 @@ namespace Jalranix.BrxData
                 else
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionDataString::setParameters, invalid field data type!");
-                    return ResultStatus.kEInvalidArgs;
+                    return ResultStatus.kInvalidInput;
                 }
             }
 

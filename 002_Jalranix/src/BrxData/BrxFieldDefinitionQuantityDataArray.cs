@@ -66,22 +66,22 @@ namespace Jalranix.BrxData
 
             if (!mbUiEditable)
             {
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             if (context == null)
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             if (context.Properties == null)
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             if (mUiGroupData == null)
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             BrxPropertyArray props = null;
             context.Properties.getPropertyArray(ref props, mUiGroupData.Index);
             if (props == null)
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             BrxQuantityData qd = null;
             // Default or not-available contexts have no record to read, so they take the else
@@ -94,19 +94,19 @@ namespace Jalranix.BrxData
                 if (qd == null)
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionQuantityDataArray::setDataToDialog, context extra data must be BrxQuantityData!");
-                    return ResultStatus.eInvalidData;
+                    return ResultStatus.kInvalidData;
                 }
                 int i = mnDataIndex;
                 if (i >= qd.FieldArray.Count)
                 {
                     BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", mName.ToString(), i.ToString()));
-                    return ResultStatus.eInvalidData;
+                    return ResultStatus.kInvalidData;
                 }
                 BrxFieldQuantityDataArray fd = qd.FieldArray[i] as BrxFieldQuantityDataArray;
                 if (fd == null)
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionQuantityDataArray::setDataToDialog, invalid field data type!");
-                    return ResultStatus.eInvalidData;
+                    return ResultStatus.kInvalidData;
                 }
 
                 switch (mFormatType)
@@ -142,10 +142,10 @@ namespace Jalranix.BrxData
 
                             // Returns here so the array itself is never written as a single
                             // property in this mode.
-                            return ResultStatus.eOk;
+                            return ResultStatus.kOk;
                         }
                     default:
-                        return ResultStatus.eOk;
+                        return ResultStatus.kOk;
                 }
             }
             else
@@ -154,14 +154,14 @@ namespace Jalranix.BrxData
                 // empty value flagged with DataDataNotAvailable.
                 if (mFormatType != EFormatType.kButton)
                 {
-                    return ResultStatus.eOk;
+                    return ResultStatus.kOk;
                 }
                 param.setValue(null, context.Add, isUiReadOnly(qd, context), context.DataNotAvailable, null);
             }
 
             BrxPropertyBase.setPropertyValue(mName.StringValue, props, param);
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -172,29 +172,29 @@ namespace Jalranix.BrxData
         {
             if (!mbUiEditable)
             {
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             if (context == null)
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             if (context.Properties == null)
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             if (mUiGroupData == null)
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             BrxQuantityData qd = (BrxQuantityData)context.ExtraData;
             if (qd == null)
             {
                 BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionQuantityDataArray::setDataToDialog, context extra data must be BrxQuantityData!");
-                return ResultStatus.eInvalidData;
+                return ResultStatus.kInvalidData;
             }
             int i = mnDataIndex;
             if (i >= qd.FieldArray.Count)
             {
                 BrxUtil.dbgMessage(string.Format("Jalranix ERROR, BrxFieldDefinitionDataBoolean::setDataToDialog, You're trying to access a field that's not defined!. Field name : {0} ; ID : {1}", mName.ToString(), i.ToString()));
-                return ResultStatus.eInvalidData;
+                return ResultStatus.kInvalidData;
             }
             BrxFieldData fd = qd.FieldArray[i];
             // Exact type match, so a subclass of BrxFieldQuantityDataArray is rejected here
@@ -202,10 +202,10 @@ namespace Jalranix.BrxData
             if ((fd == null) || (fd.GetType() != typeof(BrxFieldQuantityDataArray)))
             {
                 BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionQuantityDataArray::setDataToDialog, invalid field data type!");
-                return ResultStatus.eInvalidData;
+                return ResultStatus.kInvalidData;
             }
 
-            return (qd.FieldArray[mnDataIndex] != null) ? ResultStatus.eOk : ResultStatus.eInvalidInput;
+            return (qd.FieldArray[mnDataIndex] != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
         }
 
         /// <summary>
@@ -214,14 +214,14 @@ namespace Jalranix.BrxData
         /// </summary>
         public override ResultStatus getParameters(BrxPersistencyContext context)
         {
-            ResultStatus res = ResultStatus.eOk;
+            ResultStatus res = ResultStatus.kOk;
             if (context == null)
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             if (context.Type == PersistencyType.kPreview)
             {
                 if (context.XMLParser == null)
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
             }
             else if (context.Type == PersistencyType.kAuditing)
             {
@@ -231,23 +231,23 @@ namespace Jalranix.BrxData
                 if (qd == null)
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionQuantityDataArray::getParameters, context additional data must be BrxQuantityData!");
-                    return ResultStatus.eInvalidData;
+                    return ResultStatus.kInvalidData;
                 }
 
                 if (bu == null)
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
 
                 // No bounds check against FieldArray.Count here, unlike the dialog methods.
                 BrxFieldData fd = qd.FieldArray[mnDataIndex];
                 if ((fd == null) || (fd.GetType() != typeof(BrxFieldQuantityDataArray)))
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionQuantityDataArray::getParameters, invalid field data type!");
-                    return ResultStatus.eInvalidData;
+                    return ResultStatus.kInvalidData;
                 }
 
                 BrxFieldQuantityDataArray fdef = qd.FieldArray[mnDataIndex] as BrxFieldQuantityDataArray;
                 if (fdef == null)
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 res = fdef.Value.getParameters(context);
             }
 
@@ -259,9 +259,9 @@ namespace Jalranix.BrxData
         /// </summary>
         public override ResultStatus setParameters(BrxPersistencyContext context)
         {
-            ResultStatus res = ResultStatus.eOk;
+            ResultStatus res = ResultStatus.kOk;
             if (context == null)
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             if (context.Type == PersistencyType.kPreview)
             {
@@ -275,22 +275,22 @@ namespace Jalranix.BrxData
                 if (qd == null)
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionQuantityDataArray::setParameters, context additional data must be BrxQuantityData!");
-                    return ResultStatus.eInvalidData;
+                    return ResultStatus.kInvalidData;
                 }
 
                 if (bu == null)
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
 
                 BrxFieldData fd = qd.FieldArray[mnDataIndex];
                 if ((fd == null) || (fd.GetType() != typeof(BrxFieldQuantityDataArray)))
                 {
                     BrxUtil.dbgMessage("Jalranix ERROR, BrxFieldDefinitionQuantityDataArray::setParameters, invalid field data type!");
-                    return ResultStatus.eInvalidData;
+                    return ResultStatus.kInvalidData;
                 }
 
                 BrxFieldQuantityDataArray fdef = qd.FieldArray[mnDataIndex] as BrxFieldQuantityDataArray;
                 if (fdef == null)
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 // The field id goes into the buffer before the array's own parameters, and loading
                 // expects that order.
                 bu.addParameter((short)mDataField);

@@ -27,7 +27,7 @@ namespace Jalranix.BrxData
         [MarshalAs(UnmanagedType.U1)] protected bool mbHighlightForGrid          = true;
         protected readonly  BrxElementId             mViewId                     = new BrxElementId();
         protected           BrxUiDialog              mDialog                     = null;
-        protected           YesNo                    mCancel                     = YesNo.kInvalid;
+        protected           YesNo                    mCancel                     = YesNo.kNone;
         [MarshalAs(UnmanagedType.U1)] protected bool mbCountFacesForHighlightEnabled = false;
         protected           int                      mnTotalCountOfFacesForHighlight = 0;
         protected           DisplayStyle             mDisplayStyle = DisplayStyle.Undefined;
@@ -59,7 +59,7 @@ namespace Jalranix.BrxData
         public ResultStatus addCurves(CurveArray curves, [MarshalAs(UnmanagedType.U1)] bool wideLine, int numSteps)
         {
           if (curves == null)
-            return ResultStatus.kInvalidArgument;
+            return ResultStatus.kInvalidInput;
 
           List<ElementId> ids = new List<ElementId>();
           CurveArray curveArray = mHighlightLines;
@@ -101,7 +101,7 @@ namespace Jalranix.BrxData
             [MarshalAs(UnmanagedType.U1)] bool bHighlightElements)
         {
           if (quantityDataArray == null)
-            return ResultStatus.kInvalidArgument;
+            return ResultStatus.kInvalidInput;
 
           bool bPrevHighlighElements = mbHighlightElements;
           if (bSetHighlightElements)
@@ -126,7 +126,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public void checkElementLimit()
         {
-          if (mCancel == YesNo.kInvalid && mHighlightLines.Size + mElementIds.Size > 10000)
+          if (mCancel == YesNo.kNone && mHighlightLines.Size + mElementIds.Size > 10000)
           {
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kData);
             // The resource manager is used here before the null check below, so a null manager
@@ -174,7 +174,7 @@ namespace Jalranix.BrxData
           mHighlightIsolateMethod         = HighlightIsolateMethod.kInvalid;
           mHatchDetailLevel               = HatchDetailLevel.kInvalid;
           mDialog                         = null;
-          mCancel                         = YesNo.kInvalid;
+          mCancel                         = YesNo.kNone;
           mbCountFacesForHighlightEnabled = false;
           mnTotalCountOfFacesForHighlight = 0;
           mDisplayStyle                   = DisplayStyle.Undefined;

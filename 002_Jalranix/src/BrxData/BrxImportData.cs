@@ -46,13 +46,13 @@ namespace Jalranix.BrxData
 
             if (context == null)
             {
-                return ResultStatus.NotValid;
+                return ResultStatus.kInvalidData;
             }
 
             elem = context.Element;
             if (null == elem)
             {
-                return ResultStatus.NotValid;
+                return ResultStatus.kInvalidData;
             }
 
             if (elem.GetTypeId() != null)
@@ -70,12 +70,12 @@ namespace Jalranix.BrxData
             }
             else
             {
-                BrxUtil.getView(elem, Modules.Revit, ref view);
+                BrxUtil.getView(elem, Modules.kBrxBase_Project, ref view);
             }
 
             if (null == view)
             {
-                return ResultStatus.NotValid;
+                return ResultStatus.kInvalidData;
             }
 
             OverrideGraphicSettings tempOverrideGraph = view.GetElementOverrides(elem.Id);
@@ -104,7 +104,7 @@ namespace Jalranix.BrxData
                 mnProjLineWeight = tempOverrideGraph.ProjectionLineWeight;
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -118,14 +118,14 @@ namespace Jalranix.BrxData
 
             if (null == context)
             {
-                return ResultStatus.NotValid;
+                return ResultStatus.kInvalidData;
             }
 
             Element elem = null;
             elem = context.Element;
             if (null == elem)
             {
-                return ResultStatus.NotValid;
+                return ResultStatus.kInvalidData;
             }
 
             if (!String.IsNullOrEmpty(this.mTypeName))
@@ -138,7 +138,7 @@ namespace Jalranix.BrxData
 
                     typeElem = null;
                     res = family.getFamilyTypeByName(this.mTypeName, ref typeElem);
-	                if (ResultStatus.Succeeded == res && null != typeElem)
+	                if (ResultStatus.kOk == res && null != typeElem)
 	                {
                         elem.ChangeTypeId(typeElem.Id);
 	                }
@@ -152,12 +152,12 @@ namespace Jalranix.BrxData
             }
             else
             {
-                BrxUtil.getView(elem, Jalranix.BrxEnums.Modules.Revit, ref view);
+                BrxUtil.getView(elem, Jalranix.BrxEnums.Modules.kBrxBase_Project, ref view);
             }
 
             if (null == view)
             {
-                return ResultStatus.NotValid;
+                return ResultStatus.kInvalidData;
             }
 
 
@@ -203,11 +203,11 @@ namespace Jalranix.BrxData
                 }
                 else if (!isModified)
                 {
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
                 }
             
                 view.SetElementOverrides(elem.Id, tempOverrideGraph);
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
         }
 

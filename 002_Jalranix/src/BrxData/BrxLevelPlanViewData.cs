@@ -97,12 +97,12 @@ namespace Jalranix.BrxData
             int index = 0;
             if (level == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             // Only an exact Level passes this check; a subclass instance is rejected.
             if (level.GetType() != typeof(Level))
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             // This search only confirms the level is present; the view is then read by key.
             if (!this.mLevels.find(level, ref index))
@@ -112,9 +112,9 @@ namespace Jalranix.BrxData
             view = this.mLevels.getAt(level) as ViewPlan;
             if (view != null)
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
-            return ResultStatus.kFailed;
+            return ResultStatus.kFail;
         }
         /// <summary>
         /// Clears levels before filling it, and only levels with a view are appended. The status
@@ -122,7 +122,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public ResultStatus getLevels(ElementArray levels)
         {
-            ResultStatus status = ResultStatus.kSucceeded;
+            ResultStatus status = ResultStatus.kOk;
             Element element = null;
             Object oLevel = null;
             levels.Clear();
@@ -140,7 +140,7 @@ namespace Jalranix.BrxData
         public ResultStatus reset()
         {
             mLevels.reset();
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -196,7 +196,7 @@ namespace Jalranix.BrxData
                 }
                 this.mLevels.insertSorted(plan.GenLevel, plan);
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
 

@@ -70,7 +70,7 @@ namespace Jalranix.BrxData
             if ((int)algorithmType >= 0 && (int)algorithmType < mAlgorithmArray.Count)
                 mAlgorithmArray[(int)algorithmType] = algorithm;
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -107,7 +107,7 @@ namespace Jalranix.BrxData
         {
             // The base class holds no GUID-keyed data, so callers must check for rsNotSupported
             // rather than rsOk.
-            return ResultStatus.rsNotSupported;
+            return ResultStatus.kNotImplementable;
         }
 
         /// <summary>
@@ -126,17 +126,17 @@ namespace Jalranix.BrxData
             // reference failure.
             if (null == ownedHandle)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (null == objectData)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // An object may not reference itself, either by passing its own handle or its own
             // data.
             if (object.ReferenceEquals(mHandle, ownedHandle) || object.ReferenceEquals(this, objectData))
             {
-                return ResultStatus.rsFailedToUpdateReference;
+                return ResultStatus.kFail;
             }
             // A non-null handle means this object already referenced something; its back-reference
             // to us is dropped first so that it does not keep a stale entry.
@@ -146,12 +146,12 @@ namespace Jalranix.BrxData
                 // update is refused before anything is changed.
                 if (null == ownedHandle.ObjectData)
                 {
-                    return ResultStatus.rsInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 BrxHandleArray array = ownedHandle.ObjectData.mReferencesToMe;
                 if (null == array)
                 {
-                    return ResultStatus.rsInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 array.remove(mHandle);
             }
@@ -160,13 +160,13 @@ namespace Jalranix.BrxData
             BrxHandleArray handleArray = objectData.mReferencesToMe;
             if (null == handleArray)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // The handle is added through its IComparable form, which is the element type the
             // handle array stores.
             IComparable comparable = mHandle;
             handleArray.add(comparable);
-            return ResultStatus.rsOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

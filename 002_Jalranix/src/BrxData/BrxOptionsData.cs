@@ -30,6 +30,31 @@ namespace Jalranix.BrxData
 		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
 		}
 
+		/// <summary>
+		/// Options data stand once per module, so the base has no id; derived options give one.
+		/// </summary>
+		public virtual object getDataId(int context)
+		{
+		    return null;
+		}
+
+		// The dialog hooks are no-ops by default; derived options override the ones they take
+		// part in.
+		public virtual Jalranix.BrxEnums.ResultStatus createProperties(BrxPropertiesContext context)
+		{
+		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+		}
+
+		public virtual Jalranix.BrxEnums.ResultStatus setDataToDialog(BrxPropertiesContext context)
+		{
+		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+		}
+
+		public virtual Jalranix.BrxEnums.ResultStatus getDataFromDialog(BrxPropertiesContext context)
+		{
+		    return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+		}
+
         #region enums
         /// <summary>
         /// kSize follows the last real state and counts the states.
@@ -110,11 +135,11 @@ namespace Jalranix.BrxData
             {
                 return mQuantityData.onPropertyModified(propertyModified, context);
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         public virtual ResultStatus highlight(Object obj)
         {
-            return ResultStatus.kOperationIsNotSupported;
+            return ResultStatus.kNotImplementable;
         }
 
         public virtual void registerData(BrxRegisterContextData registerContextData)
@@ -136,11 +161,11 @@ namespace Jalranix.BrxData
         public virtual void reset()
         {
             mnCurrentStandard = -1;
-            mFirstProjectCulture = Culture.kNone;
+            mFirstProjectCulture = Culture.kInvalid;
         }
         public virtual ResultStatus resetToDefault()
         {
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -198,7 +223,7 @@ namespace Jalranix.BrxData
             // start and can gain duplicate slots.
             bool bAddToWorkingFamilies = (mWorkingFamilies.size() < getWorkingFamiliesCount());
             
-            BrxResourceManager projectResourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kRevit);
+            BrxResourceManager projectResourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBrxBase_Project);
             int i;
             for (i = 0; i < getWorkingFamiliesCount(); i++)
             {
@@ -222,7 +247,7 @@ namespace Jalranix.BrxData
                         {
                             if (dictionaryFamilyGroupData != null)
                             {
-                                dictionaryFamilyGroupData.FamilyGroup.DefaultFamily.FamilyName.set(defaultFamilyName, true, Modules.kRevit, BrxResourceManagerProvider.getProjectCulture());
+                                dictionaryFamilyGroupData.FamilyGroup.DefaultFamily.FamilyName.set(defaultFamilyName, true, Modules.kBrxBase_Project, BrxResourceManagerProvider.getProjectCulture());
                             }
 
                             workingFamilyData.Id = i;
@@ -235,7 +260,7 @@ namespace Jalranix.BrxData
                     }
                 }
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// For each working family, sets the group's default family to the stored family name plus
@@ -247,15 +272,15 @@ namespace Jalranix.BrxData
         {
             if (isWorkingFamiliesEnabled() == false)
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
 
             bool bDefaultFamilyModified = false;
 
-            BrxResourceManager projectResourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kRevit);
+            BrxResourceManager projectResourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBrxBase_Project);
             if(projectResourceManager == null)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             
             bool bWorkingFamilyLoaded = false;
@@ -299,7 +324,7 @@ namespace Jalranix.BrxData
 
                             // A fresh options object is filled from the XML, so this object's own
                             // list is not overwritten while it is being read.
-                            BrxOptionsData optionsData = createNew(NewDataType.kNewData) as BrxOptionsData;
+                            BrxOptionsData optionsData = createNew(NewDataType.kNewInstance) as BrxOptionsData;
 
                             if (optionsData != null && internationalizationManager != null)
                             {
@@ -310,7 +335,7 @@ namespace Jalranix.BrxData
                                 if (dataTemp != null && dataTemp.FamilyName != null)
                                 {
                                     workingFamilyData.FamilyName = dataTemp.FamilyName;
-                                    using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kXml))
+                                    using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kXML))
                                     {
                                         setParameters(persistencyContext);
                                         string familyFile = workingFamilyData.FamilyName + ".rfa";
@@ -340,15 +365,15 @@ namespace Jalranix.BrxData
 
             if (bRevitProjectHasWorkedWithJALRANIXModuleBefore == true && bWorkingFamilyLoaded == true)
             {
-                BrxResourceManager resourceManagerCommon = BrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+                BrxResourceManager resourceManagerCommon = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
                 if (resourceManagerCommon == null)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
 
                 BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog(), resourceManagerCommon.getString("TaskDialog_Title_WorkingFamilyMissing"),
                                                                     resourceManagerCommon.getString("TaskDialog_WorkingFamilyMissing"),
-                                                                    TaskDialogButtons.TaskDialogButton_Ok);
+                                                                    TaskDialogButtons.kOk);
             }
 
             if (bDefaultFamilyModified == true)
@@ -356,12 +381,12 @@ namespace Jalranix.BrxData
                 BrxExternalApplication externalApplication = BrxApplicationManager.instance()[mModule];
                 if (externalApplication == null)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
                 externalApplication.checkFamilyFiles();
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         #endregion
 

@@ -20,17 +20,17 @@ namespace Jalranix.BrxData
 		public void setValidName([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bIsValid, BrxEnums.Culture culture)
 		{
 			// Cultures other than First and Second are ignored.
-			if ( culture == BrxEnums.Culture.First )
+			if ( culture == BrxEnums.Culture.kNeutral )
 				this.mbValidNameENU = bIsValid;
-			else if ( culture == BrxEnums.Culture.Second )
+			else if ( culture == BrxEnums.Culture.kGerman )
 				this.mbValidNameDEU = bIsValid;
 		}
 
 		public void setValidGuid([System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bIsValid, BrxEnums.Culture culture)
 		{
-			if ( culture == BrxEnums.Culture.First )
+			if ( culture == BrxEnums.Culture.kNeutral )
 				this.mbValidGuidENU = bIsValid;
-			else if ( culture == BrxEnums.Culture.Second )
+			else if ( culture == BrxEnums.Culture.kGerman )
 				this.mbValidGuidDEU = bIsValid;
 		}
 

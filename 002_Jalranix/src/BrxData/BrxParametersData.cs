@@ -79,12 +79,12 @@ namespace Jalranix.BrxData
         /// </summary>
         public virtual BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
         {
-            return BrxEnums.ResultStatus.NotImplemented;
+            return BrxEnums.ResultStatus.kNotImplementedYet;
         }
 
         public virtual BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
         {
-            return BrxEnums.ResultStatus.NotImplemented;
+            return BrxEnums.ResultStatus.kNotImplementedYet;
         }
 
         public Element Element

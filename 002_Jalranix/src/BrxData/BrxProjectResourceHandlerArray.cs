@@ -82,7 +82,7 @@ namespace Jalranix.BrxData
                 }
             }
             BrxEnums.Culture projectCulture = BrxParametersManager.instance().ProjectCulture;
-            BrxEnums.Culture culture2 = BrxEnums.Culture.ENU;
+            BrxEnums.Culture culture2 = BrxEnums.Culture.kNeutral;
             do
             {
                 // The culture is set on the handlers and on the resource provider, and the manager
@@ -105,13 +105,13 @@ namespace Jalranix.BrxData
             }
             while (culture2 <= BrxEnums.Culture.JPN);
             // An Invalid starting culture is not restored, so the manager is left on JPN.
-            if (projectCulture != BrxEnums.Culture.Invalid)
+            if (projectCulture != BrxEnums.Culture.kInvalid)
             {
                 BrxParametersManager.instance().reset(true);
                 BrxParametersManager.instance().ProjectCulture = projectCulture;
                 BrxDataManagers.BrxResourceManagerProvider.setProjectCulture(projectCulture);
             }
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public virtual BrxEnums.ResultStatus resetProjectResource()
@@ -124,7 +124,7 @@ namespace Jalranix.BrxData
                     item.resetProjectResource();
                 }
             }
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public virtual BrxEnums.ResultStatus setCultureToProjectResource(BrxEnums.Culture culture)
@@ -137,7 +137,7 @@ namespace Jalranix.BrxData
                     item.setCultureToProjectResource(culture);
                 }
             }
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public virtual void setIsReadOnly([MarshalAs(UnmanagedType.U1)] bool value)

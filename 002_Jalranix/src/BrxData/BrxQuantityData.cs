@@ -213,12 +213,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       int iFieldArraySize = mFieldArray.Count;
 
       if (context == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       properties = context.Properties;
 
       if (properties == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       context.ExtraData = this;
 
@@ -250,7 +250,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
           properties.add(propertyField, propertyField.Index);
       }
 
-      return ResultStatus.kOK;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -265,30 +265,30 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       BrxPropertyArrayArray dataInfoArray;
 
       if (context == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       dataInfoArray = context.Properties;
 
       if (dataInfoArray == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       iFieldArraySize = mFieldArray.Count;
       if (iFieldArraySize == 0)
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
 
       // Get field definition
       BrxFieldData fieldData = mFieldArray[0];
 
       if (fieldData == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       BrxFieldDefinitionData fieldDefinitionData = fieldData.FieldDefinitionData;
       if (fieldDefinitionData == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       BrxFieldDefinitionGroupData uiGroupData = fieldDefinitionData.UiGroupData;
       if (uiGroupData == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       // Begin setting data
       if (context.DataProperties != null)
@@ -409,7 +409,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       // calls above.
       context.ExtraData = extraData;
 
-      return ResultStatus.kOK;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -422,10 +422,10 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       int iFieldArraySize = mFieldArray.Count;
 
       if (context == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (context.Properties == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       object contextExtraData = context.ExtraData;
       context.ExtraData = this;
@@ -478,7 +478,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
       context.ExtraData = contextExtraData;
 
-      return ResultStatus.kOK;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -492,21 +492,21 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       // Property always exists as this class is dynamic and constructs 
       // its properties from specs and sets it to BrxPropertyArrayArray
 
-      ResultStatus result = ResultStatus.kOK;
+      ResultStatus result = ResultStatus.kOk;
 
       if (propertyModified == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       BrxFieldDefinitionData fieldDefinitionData = BrxFieldsManager.instance().getFieldDefinition(propertyModified.DataField);
       if (fieldDefinitionData == null)
       {
-        result = ResultStatus.kInvalidArguments;
+        result = ResultStatus.kInvalidInput;
       }
       else if (!fieldDefinitionData.UiProcessModified)
       {
         // Fields that are not processed on modification return kInterrupted, so callers stop
         // further handling.
-        result = ResultStatus.kInterrupted;
+        result = ResultStatus.kTransactionAborted;
       }
       else
       {
@@ -516,7 +516,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         BrxFieldCalculationData fieldCalculationData = fieldDefinitionData.FieldCalculationData;
 
         if (context == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         // Override handling is staged by context.Type. kCmnChangeStatus detects a conflict,
         // kCmnOverrideConfirmDialog asks the user, and kCmnOverrideConfirmApply records the
@@ -542,7 +542,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             result = resolveCalculatedFieldOverrideConflict(fieldDefinitionData, context);
 
             // do not continue updating field
-            if (result != ResultStatus.kOK)
+            if (result != ResultStatus.kOk)
             {
               context.IgnoreData = true;
               updateField = false;
@@ -574,7 +574,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
     public virtual ResultStatus highlight(object obj)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     public virtual void registerData(BrxRegisterContextData registerContextData)
@@ -608,10 +608,10 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       fieldManager = BrxFieldsManager.instance();
 
       if (fieldManager == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (intArray == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       intArraySize = intArray.Count;
       for (; i < intArraySize; i++)
@@ -632,7 +632,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         }
       }
 
-      return ResultStatus.kOK;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -641,7 +641,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>DataType</returns>
     public virtual DataType getDataType()
     {
-      return DataType.kUndefined;
+      return DataType.kInvalid;
     }
 
     /// <summary>
@@ -655,12 +655,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       if (processType == ProcessType.kUiPropertyModifiable)
       {
         if (context == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         BrxPropertiesContext dataPropertiesContext = context.PropertiesContext;
 
         if (dataPropertiesContext == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         // With SkipCalculation set, only non-ignored CalculationField entries are editable. The
         // result convention here is IntValue 0 for editable and 1 for read-only.
@@ -678,7 +678,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
           BrxFieldDefinitionData groupedFieldDefinitionData = null;
 
           if (fieldDefinitionData == null)
-            return ResultStatus.kInvalidArguments;
+            return ResultStatus.kInvalidInput;
 
           if (!dataPropertiesContext.IgnoreData && !context.PropertiesContext.SkipCalculation)
           {
@@ -709,13 +709,13 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
                   BrxPropertyBase propertyField = fieldDefinitionData.getProperty(context.PropertiesContext);
 
                   if (propertyField == null)
-                    return ResultStatus.kInvalidArguments;
+                    return ResultStatus.kInvalidInput;
 
                   BrxPropertyValue propertyValue = propertyField.Value;
 
                   if (propertyValue != null)
                   {
-                    if (!propertyValue.get_Status(PropertyStatus.kUiModified) && !propertyValue.get_Status(PropertyStatus.kCadModified))
+                    if (!propertyValue.get_Status(PropertyStatus.kModified) && !propertyValue.get_Status(PropertyStatus.kModified))
                       context.IntValue = 1;
                   }
                 }
@@ -785,7 +785,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         }
       }
 
-      return ResultStatus.kOK;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -797,20 +797,20 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     public virtual ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)
     {
       if (oldData == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (context == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       // The id is needed only as the key for backed-up values. Those values are recorded only for
       // integer ids.
       object curId = getDataId((int)NewDataAdditionalContext.kUpdateDataChange);
       if (curId == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
         
       BrxIntInfoSortedArray additionalPropertyInfo = context.ExtraData as BrxIntInfoSortedArray;
       if (additionalPropertyInfo == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       for (int i = 0, iSize = oldData.mFieldArray.Count; i < iSize; i++)
       {
@@ -893,11 +893,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
                   if (mainChildData != null && childFieldData != null)
                   {
                     double dataChildOverride = 0.0;
-                    if (mainChildData.getFieldValue(childFieldData.DataIndex, ref dataChildOverride) == ResultStatus.kOK)
+                    if (mainChildData.getFieldValue(childFieldData.DataIndex, ref dataChildOverride) == ResultStatus.kOk)
                       additionalPropertyInfo.insertSorted_IntInfoSortedArray(mainChildData.Id, (int)childFieldData.DataField, dataChildOverride);
 
                     int dataChildOverrideInt = 0;
-                    if (mainChildData.getFieldValue(childFieldData.DataIndex, ref dataChildOverrideInt) == ResultStatus.kOK)
+                    if (mainChildData.getFieldValue(childFieldData.DataIndex, ref dataChildOverrideInt) == ResultStatus.kOk)
                       additionalPropertyInfo.insertSorted_IntInfoSortedArray(mainChildData.Id, (int)childFieldData.DataField, dataChildOverrideInt);
                   }
                 }
@@ -919,7 +919,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       if (oldData.mModifiedFields.Count > 0)
         mModifiedFields.copyFrom(oldData.mModifiedFields);
 
-      return ResultStatus.kOK;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -929,7 +929,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
     {
-      return ResultStatus.kOK;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -939,7 +939,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus getAdditionalDataFromDialog(BrxPropertiesContext context)
     {
-      return ResultStatus.kOK;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -954,11 +954,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldQuantityDataArray fieldData = mFieldArray[nIndex] as BrxFieldQuantityDataArray;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         arr = fieldData.Value;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -976,11 +976,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataElementId fieldData = mFieldArray[nIndex] as BrxFieldDataElementId;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         elemId = fieldData.Value.ElementId;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -998,11 +998,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataString fieldData = mFieldArray[nIndex] as BrxFieldDataString;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         sValue = fieldData.Value;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1020,11 +1020,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataDoubleArray fieldData = mFieldArray[nIndex] as BrxFieldDataDoubleArray;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         doubleArray = fieldData.Value;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1042,11 +1042,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataIntegerArray fieldData = mFieldArray[nIndex] as BrxFieldDataIntegerArray;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         intArray = fieldData.Value;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1064,11 +1064,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataInteger fieldData = mFieldArray[nIndex] as BrxFieldDataInteger;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         nValue = fieldData.Value;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1086,11 +1086,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataDouble fieldData = mFieldArray[nIndex] as BrxFieldDataDouble;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         dValue = fieldData.Value;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1108,11 +1108,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataBoolean fieldData = mFieldArray[nIndex] as BrxFieldDataBoolean;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         bValue = fieldData.Value;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1130,12 +1130,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataElementIdArray fieldData = mFieldArray[nIndex] as BrxFieldDataElementIdArray;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         elemIdArray = fieldData.Value;
 
         // This overload reports not-set but never kOverriden.
-        return (fieldData.ValueNotSet) ? ResultStatus.kValueNotSet : ResultStatus.kOK;
+        return (fieldData.ValueNotSet) ? ResultStatus.kNotSet : ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1153,12 +1153,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldQuantityDataArray fieldData = mFieldArray[nIndex] as BrxFieldQuantityDataArray;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         // The quantity array variant never reports not-set or overridden.
         arr = fieldData.Value;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1176,11 +1176,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataElementId fieldData = mFieldArray[nIndex] as BrxFieldDataElementId;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         elemId = fieldData.Value.ElementId;
 
-        return (fieldData.ValueNotSet) ? ResultStatus.kValueNotSet : ResultStatus.kOK;
+        return (fieldData.ValueNotSet) ? ResultStatus.kNotSet : ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1198,20 +1198,20 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataString fieldData = mFieldArray[nIndex] as BrxFieldDataString;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         // The out value is set before the status is chosen, so callers get the value even for
         // kValueNotSet. Not-set takes precedence over overridden.
         sValue = fieldData.Value;
 
         if (fieldData.ValueNotSet)
-          return ResultStatus.kValueNotSet;
+          return ResultStatus.kNotSet;
 
         int modifiedFieldsPos = 0;
         if (fieldData.FieldDefinitionData != null && mModifiedFields.find((int)fieldData.FieldDefinitionData.DataField, 0, ref modifiedFieldsPos))
-          return ResultStatus.kOverriden;
+          return ResultStatus.kValueOverridden;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1229,11 +1229,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataDoubleArray fieldData = mFieldArray[nIndex] as BrxFieldDataDoubleArray;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         doubleArray = fieldData.Value;
 
-        return (fieldData.ValueNotSet) ? ResultStatus.kValueNotSet : ResultStatus.kOK;
+        return (fieldData.ValueNotSet) ? ResultStatus.kNotSet : ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1251,11 +1251,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataIntegerArray fieldData = mFieldArray[nIndex] as BrxFieldDataIntegerArray;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         intArray = fieldData.Value;
 
-        return (fieldData.ValueNotSet) ? ResultStatus.kValueNotSet : ResultStatus.kOK;
+        return (fieldData.ValueNotSet) ? ResultStatus.kNotSet : ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1273,18 +1273,18 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataInteger fieldData = mFieldArray[nIndex] as BrxFieldDataInteger;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         nValue = fieldData.Value;
 
         if (fieldData.ValueNotSet)
-          return ResultStatus.kValueNotSet;
+          return ResultStatus.kNotSet;
 
         int modifiedFieldsPos = 0;
         if (fieldData.FieldDefinitionData != null && mModifiedFields.find((int)fieldData.FieldDefinitionData.DataField, 0, ref modifiedFieldsPos))
-          return ResultStatus.kOverriden;
+          return ResultStatus.kValueOverridden;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1302,18 +1302,18 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataDouble fieldData = mFieldArray[nIndex] as BrxFieldDataDouble;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         dValue = fieldData.Value;
 
         if (fieldData.ValueNotSet)
-          return ResultStatus.kValueNotSet;
+          return ResultStatus.kNotSet;
 
         int modifiedFieldsPos = 0;
         if (fieldData.FieldDefinitionData != null && mModifiedFields.find((int)fieldData.FieldDefinitionData.DataField, 0, ref modifiedFieldsPos))
-          return ResultStatus.kOverriden;
+          return ResultStatus.kValueOverridden;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1331,18 +1331,18 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataBoolean fieldData = mFieldArray[nIndex] as BrxFieldDataBoolean;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         bValue = fieldData.Value;
 
         if (fieldData.ValueNotSet)
-          return ResultStatus.kValueNotSet;
+          return ResultStatus.kNotSet;
 
         int modifiedFieldsPos = 0;
         if (fieldData.FieldDefinitionData != null && mModifiedFields.find((int)fieldData.FieldDefinitionData.DataField, 0, ref modifiedFieldsPos))
-          return ResultStatus.kOverriden;
+          return ResultStatus.kValueOverridden;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1360,14 +1360,14 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataElementId fieldData = mFieldArray[nIndex] as BrxFieldDataElementId;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         fieldData.Value.setElement(elemId);
         // Every setter clears ValueNotSet, but none of them touches mModifiedFields. Overrides are
         // tracked separately from writes.
         fieldData.ValueNotSet = false;  // Set inproper value - Value is set now
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1385,12 +1385,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataString fieldData = mFieldArray[nIndex] as BrxFieldDataString;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         fieldData.Value = sValue;
         fieldData.ValueNotSet = false;  // Set inproper value - Value is set now
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1408,12 +1408,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataDoubleArray fieldData = mFieldArray[nIndex] as BrxFieldDataDoubleArray;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         fieldData.Value = doubleArray;
         fieldData.ValueNotSet = false;  // Set inproper value - Value is set now
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1431,12 +1431,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataIntegerArray fieldData = mFieldArray[nIndex] as BrxFieldDataIntegerArray;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         fieldData.Value = intArray;
         fieldData.ValueNotSet = false;  // Set inproper value - Value is set now
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1454,12 +1454,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataInteger fieldData = mFieldArray[nIndex] as BrxFieldDataInteger;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         fieldData.Value = nValue;
         fieldData.ValueNotSet = false;  // Set inproper value - Value is set now
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1477,12 +1477,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataDouble fieldData = mFieldArray[nIndex] as BrxFieldDataDouble;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         fieldData.Value = dValue;
         fieldData.ValueNotSet = false;  // Set inproper value - Value is set now
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1500,12 +1500,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDataBoolean fieldData = mFieldArray[nIndex] as BrxFieldDataBoolean;
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         fieldData.Value = bValue;
         fieldData.ValueNotSet = false;  // Set inproper value - Value is set now
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1522,12 +1522,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldData fieldData = mFieldArray[nIndex];
         if (fieldData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         // The value is not cleared. The flag alone makes the Ext getters return kValueNotSet.
         fieldData.ValueNotSet = true;
 
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
       }
       else
         return ResultStatus.kInvalidData;
@@ -1545,7 +1545,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       var res = getGeneralFieldValueExt(nIndex, ref arr);
       // kValueNotSet is reported as kOK, so callers of the non-Ext getters cannot tell an unset
       // field from a set one.
-      return ((res == ResultStatus.kValueNotSet) ? ResultStatus.kOK : res);
+      return ((res == ResultStatus.kNotSet) ? ResultStatus.kOk : res);
     }
 
     /// <summary>
@@ -1558,7 +1558,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     public virtual ResultStatus getGeneralFieldValue(int nIndex, ref ElementId elemId)
     {
       var res = getGeneralFieldValueExt(nIndex, ref elemId);
-      return ((res == ResultStatus.kValueNotSet) ? ResultStatus.kOK : res);
+      return ((res == ResultStatus.kNotSet) ? ResultStatus.kOk : res);
     }
 
     /// <summary>
@@ -1571,7 +1571,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     public virtual ResultStatus getGeneralFieldValue(int nIndex, ref string sValue)
     {
       var res = getGeneralFieldValueExt(nIndex, ref sValue);
-      return ((res == ResultStatus.kValueNotSet) ? ResultStatus.kOK : res);
+      return ((res == ResultStatus.kNotSet) ? ResultStatus.kOk : res);
     }
 
     /// <summary>
@@ -1584,7 +1584,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     public virtual ResultStatus getGeneralFieldValue(int nIndex, ref BrxDoubleArray doubleArray)
     {
       var res = getGeneralFieldValueExt(nIndex, ref doubleArray);
-      return ((res == ResultStatus.kValueNotSet) ? ResultStatus.kOK : res);
+      return ((res == ResultStatus.kNotSet) ? ResultStatus.kOk : res);
     }
 
     /// <summary>
@@ -1597,7 +1597,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     public virtual ResultStatus getGeneralFieldValue(int nIndex, ref BrxIntArray intArray)
     {
       var res = getGeneralFieldValueExt(nIndex, ref intArray);
-      return ((res == ResultStatus.kValueNotSet) ? ResultStatus.kOK : res);
+      return ((res == ResultStatus.kNotSet) ? ResultStatus.kOk : res);
     }
 
     /// <summary>
@@ -1610,7 +1610,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     public virtual ResultStatus getGeneralFieldValue(int nIndex, ref int nValue)
     {
       var res = getGeneralFieldValueExt(nIndex, ref nValue);
-      return ((res == ResultStatus.kValueNotSet) ? ResultStatus.kOK : res);
+      return ((res == ResultStatus.kNotSet) ? ResultStatus.kOk : res);
     }
 
     /// <summary>
@@ -1623,7 +1623,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     public virtual ResultStatus getGeneralFieldValue(int nIndex, ref double dValue)
     {
       var res = getGeneralFieldValueExt(nIndex, ref dValue);
-      return ((res == ResultStatus.kValueNotSet) ? ResultStatus.kOK : res);
+      return ((res == ResultStatus.kNotSet) ? ResultStatus.kOk : res);
     }
 
     /// <summary>
@@ -1636,7 +1636,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     public virtual ResultStatus getGeneralFieldValue(int nIndex, ref bool bValue)
     {
       var res = getGeneralFieldValueExt(nIndex, ref bValue);
-      return ((res == ResultStatus.kValueNotSet) ? ResultStatus.kOK : res);
+      return ((res == ResultStatus.kNotSet) ? ResultStatus.kOk : res);
     }
 
     /// <summary>
@@ -1648,7 +1648,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1660,7 +1660,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus getGeneralFieldValueExt(int nIndex, ref ElementId elemId)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1672,7 +1672,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1684,7 +1684,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxDoubleArray doubleArray)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1696,7 +1696,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1708,7 +1708,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus getGeneralFieldValueExt(int nIndex, ref int nValue)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1720,7 +1720,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1732,7 +1732,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1744,7 +1744,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus setGeneralFieldValue(int nIndex, ElementId elemId)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1756,7 +1756,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus setGeneralFieldValue(int nIndex, string sValue)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1768,7 +1768,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus setGeneralFieldValue(int nIndex, BrxDoubleArray doubleArray)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1780,7 +1780,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus setGeneralFieldValue(int nIndex, BrxIntArray intArray)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1792,7 +1792,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus setGeneralFieldValue(int nIndex, int nValue)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1804,7 +1804,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus setGeneralFieldValue(int nIndex, double dValue)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1816,7 +1816,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus setGeneralFieldValue(int nIndex, [System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] bool bValue)
     {
-      return ResultStatus.kNotSupportedYet;
+      return ResultStatus.kNotImplementedYet;
     }
 
     /// <summary>
@@ -1831,13 +1831,13 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       BrxPropertyBase property;
       int i, j;
       BrxPropertyArrayArray dataInfoArray;
-      ResultStatus result = ResultStatus.kOK;
+      ResultStatus result = ResultStatus.kOk;
 
       if (propertyModified == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (propertyModified.Parent == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       BrxFieldDefinitionData fieldDefinitionData;
       BrxPropertyArray propertyArray;
@@ -1851,25 +1851,25 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       consultContext = new BrxProcessContextData();
 
       if (propertyValue == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (propertyValue.ValueCurrent == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (context == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (fieldManager == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       dataInfoArray = context.Properties;
 
       if (dataInfoArray == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       uiPropertyGridView = dataInfoArray.DataGridView as BrxUiPropertyGridView;
       if (uiPropertyGridView == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       consultContext.PropertiesContext = context;
 
@@ -1900,7 +1900,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
               consultContext.FieldDefinitionData = fieldDefinitionData;
 
               result = process(ProcessType.kUiPropertyModifiable, consultContext);
-              if (result == ResultStatus.kOK)
+              if (result == ResultStatus.kOk)
               {
                 // The read-only mark follows the modifiable query. The overridden mark is set only
                 // when the edited boolean value is false and the field is resettable. ValueCurrent
@@ -1945,7 +1945,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       string levelName = null;
 
       if (dataArray == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (context != null)
         dataInfoArray = context.Properties;
@@ -1995,9 +1995,9 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             result = quantityData.getGeneralFieldValueExt((int)Fields.Hide, ref hide);
             switch (result)
             {
-              case ResultStatus.kOK:
-              case ResultStatus.kOverriden:
-              case ResultStatus.kValueNotSet:
+              case ResultStatus.kOk:
+              case ResultStatus.kValueOverridden:
+              case ResultStatus.kNotSet:
                 // A hidden record is skipped entirely, so it adds to none of the three counters.
                 // kValueNotSet is treated like kOK here because hide keeps whatever it held before
                 // the call.
@@ -2043,7 +2043,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       if (dataInfoArray != null && bGetDataFromDialog)
         dataInfoArray.setCurrentRowByIndex(retRow);
 
-      return ResultStatus.kOK;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -2070,12 +2070,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       object uiNodeValue = null;
 
       if (mModifiedFields == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       result = getGeneralFieldValueExt((int)Fields.Overriden, ref genericOverride);
 
       // InstanceId-level overrides report an empty list, matching isOverriden returning false.
-      if(result == ResultStatus.kOK || result == ResultStatus.kOverriden)
+      if(result == ResultStatus.kOk || result == ResultStatus.kValueOverridden)
         if (genericOverride == (int)Fields.InstanceId)
         {
           overridenFields = "";
@@ -2143,7 +2143,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
       result = getGeneralFieldValueExt((int)Fields.Overriden, ref genericOverride);
 
-      if (result == ResultStatus.kOK || result == ResultStatus.kOverriden)
+      if (result == ResultStatus.kOk || result == ResultStatus.kValueOverridden)
         if (genericOverride == (int)Fields.InstanceId)
         {
           overrideList.Clear();
@@ -2237,7 +2237,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       // A non-null argument is returned unchanged, so callers pass null to fetch the array. The
       // debug texts name getMainChildData.
       if (childDataArray != null)
-        return ResultStatus.kOK;
+        return ResultStatus.kOk;
 
       BrxFieldDefinitionData childDataFieldDefinitionData;
 
@@ -2245,7 +2245,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       if (fieldDefinitionGroupData == null)
       {
         BrxUtil.dbgMessage("Jalranix ERROR, BrxQuantityData::getMainChildData, mFieldDefinitionGroupData not set!");
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
       }
 
       childDataFieldDefinitionData = fieldDefinitionGroupData.ChildDataArrayFieldDefinitionData;
@@ -2253,12 +2253,12 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       if (childDataFieldDefinitionData == null)
       {
         BrxUtil.dbgMessage("Jalranix ERROR, BrxQuantityData::getMainChildData, ChildDataArrayFieldDefinitionData not set!");
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
       }
 
       getFieldValue(childDataFieldDefinitionData.DataIndex, ref childDataArray);
 
-      return (childDataArray != null) ? ResultStatus.kOK : ResultStatus.kInvalidArguments;
+      return (childDataArray != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
     }
 
     /// <summary>
@@ -2352,7 +2352,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         getChildDataArray(ref childDataArray);
         if (childDataArray == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
       }
 
       for (int iSize = mFieldArray.Count; i < iSize; i++)
@@ -2372,7 +2372,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         fieldCalculationData.calculate(this, childDataArray, context);
       }
 
-      return ResultStatus.kOK;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -2383,22 +2383,22 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <param name="context">Properties context</param>
     public ResultStatus updateAllFieldPropertyValues(BrxQuantityData backupQuantityData, BrxQuantityDataArray childDataArray, BrxPropertiesContext context)
     {
-      ResultStatus result = ResultStatus.kOK;
+      ResultStatus result = ResultStatus.kOk;
 
       using (BrxPropertiesContext propertiesContext = new BrxPropertiesContext())
       {
         // The check sits inside the using block so that the temporary context is disposed on every
         // early return.
         if (context == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         BrxPropertyArrayArray properties = context.Properties;
         if (properties == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         BrxUiPropertyGridView uiPropertyGridView = properties.DataGridView as BrxUiPropertyGridView;
         if (uiPropertyGridView == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         propertiesContext.Type = PropertiesContextType.kCmnUpdateAllFields;
 
@@ -2406,7 +2406,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           result = getChildDataArray(ref childDataArray);
           if (childDataArray == null)
-            return ResultStatus.kInvalidArguments;
+            return ResultStatus.kInvalidInput;
         }
 
         BrxPropertyBase fieldProperty;
@@ -2513,43 +2513,43 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       BrxFieldCalculationData fieldCalculationData;
       ResultStatus result;
 
-      result = ResultStatus.kOK;
+      result = ResultStatus.kOk;
 
       if (propertyModified == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       fieldDefinitionData = BrxFieldsManager.instance().getFieldDefinition(propertyModified.DataField);
       if (fieldDefinitionData == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       fieldCalculationData = fieldDefinitionData.FieldCalculationData;
       if (fieldCalculationData != null)
       {
         BrxFieldDefinitionData parentFieldDefinitionData = fieldCalculationData.ParentFieldDefinitionData;
         if (parentFieldDefinitionData == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         // True when the edited field is the parent side of its calculation pair, and false when it
         // is the child or dependent side.
         bool modifiedFieldParent = (fieldDefinitionData.CompareTo(parentFieldDefinitionData) == 0);
 
         if (context == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         properties = context.Properties;
         if (properties == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         // Net properties calculated from child data (entire net volume) are automatically syncronized
         if (fieldCalculationData.isChildMainToParentNetSyncronized() == false)
         {
           BrxQuantityData localQuantityData = properties.CurrentData as BrxQuantityData;
           if (localQuantityData == null)
-            return ResultStatus.kInvalidArguments;
+            return ResultStatus.kInvalidInput;
 
           BrxQuantityData currQuantityData = localQuantityData.mParentData as BrxQuantityData;
           if (currQuantityData == null)
-            return ResultStatus.kInvalidArguments;
+            return ResultStatus.kInvalidInput;
 
           using (propertiesContext = new BrxPropertiesContext())
           {
@@ -2579,15 +2579,15 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
             BrxFieldDefinitionData childFieldDefinitionData = fieldCalculationData.ChildFieldDefinitionData;
             if (childFieldDefinitionData == null)
-              return ResultStatus.kInvalidArguments;
+              return ResultStatus.kInvalidInput;
 
             BrxQuantityData localQuantityData = properties.CurrentData as BrxQuantityData;
             if (localQuantityData == null)
-              return ResultStatus.kInvalidArguments;
+              return ResultStatus.kInvalidInput;
 
             BrxQuantityData currQuantityData = localQuantityData.mParentData as BrxQuantityData;
             if (currQuantityData == null)
-              return ResultStatus.kInvalidArguments;
+              return ResultStatus.kInvalidInput;
 
             // A dependent (child) field of a synchronized pair is refreshed only when the parent
             // field is overridden in the parent record. In that case the second dialog's data is
@@ -2601,11 +2601,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
                 BrxUiDialog dialog2 = (properties.DataPropertyEditor as BrxUiDialog);
                 if (dialog2 == null)
-                  return ResultStatus.kInvalidArguments;
+                  return ResultStatus.kInvalidInput;
 
                 BrxQuantityDataArray dataCollection = dialog2.Data as BrxQuantityDataArray;
                 if (dataCollection == null)
-                  return ResultStatus.kInvalidArguments;
+                  return ResultStatus.kInvalidInput;
 
                 additonalPropertiesContext.Type = PropertiesContextType.kCmnUpdateAllFields;
 
@@ -2619,7 +2619,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
                 // get child data
                 BrxQuantityData mainChildData = currQuantityData.getMainChildData(dataCollection);
                 if (mainChildData == null)
-                  return ResultStatus.kInvalidArguments;
+                  return ResultStatus.kInvalidInput;
 
                 // get value and assign it to dialog one
                 int saveRow1 = properties.CurrentRow;
@@ -2638,7 +2638,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             // record, with no child array passed in.
             BrxQuantityData localQuantityData = properties.CurrentData as BrxQuantityData;
             if (localQuantityData == null)
-              return ResultStatus.kInvalidArguments;
+              return ResultStatus.kInvalidInput;
 
             localQuantityData.getDataFromDialog(context);
             fieldCalculationData.calculate(localQuantityData, null, context);
@@ -2668,19 +2668,19 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
               result = updateReadOnlyStatus(propertyModified, context);
             }
             else
-              return ResultStatus.kFlagNotSet;
+              return ResultStatus.kNotSet;
           }
         }
 
         // If data is not available, several other properties depend
         // on the one that got the data
-        if (fieldDefinitionData.UiApplyToSubDataField != FieldTypes.kNotAssigned && context.DataNotAvailable == false)
+        if (fieldDefinitionData.UiApplyToSubDataField != FieldTypes.kInvalid && context.DataNotAvailable == false)
           result = fieldDefinitionData.applyToSubDataField(propertyModified, context);
 
         properties = context.Properties;
 
         if (properties == null)
-          return ResultStatus.kOK;
+          return ResultStatus.kOk;
 
         // Get internal field values (when display value changed it is inprecise and slightly off value
         // But when fields depend on this private value we need to get precise internal value
@@ -2690,11 +2690,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         // When the value came from the model (kCadModified), the record is re-read from the
         // dialog. Dependent fields then use the precise internal value rather than the rounded
         // display value.
-        if (propertyValue2 != null && propertyValue2.get_Status(PropertyStatus.kCadModified))
+        if (propertyValue2 != null && propertyValue2.get_Status(PropertyStatus.kModified))
         {
           BrxQuantityData currQuantityData = properties.CurrentData as BrxQuantityData;
           if (currQuantityData == null)
-            return ResultStatus.kInvalidArguments;
+            return ResultStatus.kInvalidInput;
 
           // The temporary context is created only for its using scope and is not passed to the
           // read.
@@ -2726,7 +2726,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
       BrxFieldCalculationData fieldCalculationData = null;
       BrxPropertyArrayArray properties = null;
-      ResultStatus result = ResultStatus.kOK;
+      ResultStatus result = ResultStatus.kOk;
       BrxFieldDefinitionGroupData fieldDefinitionGroupData;
 
       BrxIntInfoSortedArray propertyValueColBackup = null;
@@ -2738,26 +2738,26 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       value = null;
 
       if (context == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       properties = context.Properties;
       if (properties == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (fieldDefinitionData == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       fieldCalculationData = fieldDefinitionData.FieldCalculationData;
       if (fieldCalculationData == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       fieldDataDefPar = fieldCalculationData.ParentFieldDefinitionData;
       if (fieldDataDefPar == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       fieldDataDefChild = fieldCalculationData.ChildFieldDefinitionData;
       if (fieldDataDefChild == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       // The edited field is the parent when it compares equal to the calculation's parent
       // definition. The parent path needs this record's main child. The child path needs this
@@ -2769,7 +2769,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         quantityDataChild = getMainChildData(null) as BrxQuantityIntIdData;
         if (quantityDataChild == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
       }
       else
       {
@@ -2778,20 +2778,20 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         if (fieldDefinitionGroupData == null)
         {
           BrxUtil.dbgMessage("Jalranix ERROR, BrxQuantityData::resolveCalculatedFieldOverrideConflict, child data mFieldDefinitionGroupData not set!");
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
         }
 
         BrxFieldDefinitionData childDataTypeFieldDefinitionData = fieldDefinitionGroupData.ChildDataTypeFieldDefinitionData;
         if (childDataTypeFieldDefinitionData == null)
         {
           BrxUtil.dbgMessage("Jalranix ERROR, BrxQuantityData::resolveCalculatedFieldOverrideConflict, child data ChildDataTypeFieldDefinitionData not set!");
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
         }
 
         if (childDataTypeFieldDefinitionData.MainDataIdValue == null)
         {
           BrxUtil.dbgMessage("Jalranix ERROR, BrxQuantityData::resolveCalculatedFieldOverrideConflict, child data MainDataIdValue not set!");
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
         }
 
         // Non Detail id is always of integer type
@@ -2801,16 +2801,16 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
           result = getFieldValue(childDataTypeFieldDefinitionData.DataIndex, ref dataId);
           // A child record that is not the main child returns here with kOK, so only the main
           // child's edit clears the parent's override.
-          if (result != ResultStatus.kOK || dataId != mainIdValue)
+          if (result != ResultStatus.kOk || dataId != mainIdValue)
             return result;
 
           quantityDataPar = mParentData as BrxQuantityIntIdData;
           if (quantityDataPar == null)
-            return ResultStatus.kInvalidArguments;
+            return ResultStatus.kInvalidInput;
         }
         else
         {
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
         }
       }
 
@@ -2861,16 +2861,16 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       string details, leaveExistingDetails, overrideString, mainString;
       string detailsString = null;
 
-      BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxCommon);
+      BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 
       if (resourceManager == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (context == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (fieldManager == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       variableString = resourceManager.getString("TaskDialog_OverrideParameter_MainInstructions");
 
@@ -2906,11 +2906,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             {
               calcData = fieldDef.FieldCalculationData;
               if (calcData == null)
-                return ResultStatus.kInvalidArguments;
+                return ResultStatus.kInvalidInput;
 
               parentField = calcData.ParentFieldDefinitionData;
               if (parentField == null)
-                return ResultStatus.kInvalidArguments;
+                return ResultStatus.kInvalidInput;
 
               // True when the first conflicting field is the parent. {OVERRIDEN} then names the
               // main value and {OVERRIDE} names the net value. A child field swaps the two.
@@ -2952,7 +2952,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         BrxUiManager.instance().getCurrentDialog(),
         resourceManager.getString("TaskDialog_OverrideParameter_Title"),
         variableString, null,
-        TaskDialogButtons.kCommandLink1,
+        TaskDialogButtons.kOption1,
         resourceManager.getString("TaskDialog_OverrideParameterProceed"),
         resourceManager.getString(details),
         resourceManager.getString("TaskDialog_OverrideParameterLeaveExisting"),
@@ -2962,11 +2962,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         // Only the Proceed command link returns kOK. Leave Existing, Cancel and closing the dialog
         // all return kInterrupted.
-        case TaskDialogButtons.kCommandLink1:
-          return ResultStatus.kOK;
+        case TaskDialogButtons.kOption1:
+          return ResultStatus.kOk;
       }
 
-      return ResultStatus.kInterrupted;
+      return ResultStatus.kTransactionAborted;
     }
 
     /// <summary>
@@ -2986,7 +2986,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       BrxQuantityIntIdData quantityDataChild = null;
 
       BrxFieldCalculationData fieldCalculationData = null;
-      ResultStatus result = ResultStatus.kOK;
+      ResultStatus result = ResultStatus.kOk;
       BrxFieldDefinitionGroupData fieldDefinitionGroupData;
 
       bool modifiedFieldParent = false;
@@ -2994,25 +2994,25 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       int modifiedFieldsPos = 0;
 
       if (context == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (context.Properties == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (fieldDefinitionData == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       fieldCalculationData = fieldDefinitionData.FieldCalculationData;
       if (fieldCalculationData == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       fieldDataDefPar = fieldCalculationData.ParentFieldDefinitionData;
       if (fieldDataDefPar == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       fieldDataDefChild = fieldCalculationData.ChildFieldDefinitionData;
       if (fieldDataDefChild == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       modifiedFieldParent = (fieldDefinitionData.CompareTo(fieldDataDefPar) == 0);
 
@@ -3021,7 +3021,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         quantityDataChild = getMainChildData(null) as BrxQuantityIntIdData;
         if (quantityDataChild == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         modifiedFieldParent = quantityDataChild.mModifiedFields.find((int)fieldDataDefChild.DataField, 0, ref modifiedFieldsPos);
       }
@@ -3032,20 +3032,20 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         if (fieldDefinitionGroupData == null)
         {
           BrxUtil.dbgMessage("Jalranix ERROR, BrxQuantityData::resolveCalculatedFieldOverrideConflict, child data mFieldDefinitionGroupData not set!");
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
         }
 
         BrxFieldDefinitionData childDataTypeFieldDefinitionData = fieldDefinitionGroupData.ChildDataTypeFieldDefinitionData;
         if (childDataTypeFieldDefinitionData == null)
         {
           BrxUtil.dbgMessage("Jalranix ERROR, BrxQuantityData::resolveCalculatedFieldOverrideConflict, child data ChildDataTypeFieldDefinitionData not set!");
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
         }
 
         if (childDataTypeFieldDefinitionData.MainDataIdValue == null)
         {
           BrxUtil.dbgMessage("Jalranix ERROR, BrxQuantityData::resolveCalculatedFieldOverrideConflict, child data MainDataIdValue not set!");
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
         }
 
         // Non Detail id is always of integer type
@@ -3053,19 +3053,19 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           mainIdValue = (int)childDataTypeFieldDefinitionData.MainDataIdValue;
           result = getFieldValue(childDataTypeFieldDefinitionData.DataIndex, ref dataId);
-          if (result != ResultStatus.kOK || dataId != mainIdValue)
+          if (result != ResultStatus.kOk || dataId != mainIdValue)
             return result;
 
           quantityDataPar = mParentData as BrxQuantityIntIdData;
 
           if (quantityDataPar == null)
-            return ResultStatus.kInvalidArguments;
+            return ResultStatus.kInvalidInput;
 
           modifiedFieldParent = quantityDataPar.mModifiedFields.find((int)fieldDataDefPar.DataField, 0, ref modifiedFieldsPos);
         }
         else
         {
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
         }
       }
 
@@ -3074,7 +3074,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       if (modifiedFieldParent)
       {
         context.IsFieldOverrideConflict = true;
-        result = ResultStatus.kInterrupted;
+        result = ResultStatus.kTransactionAborted;
       }
 
       return result;
@@ -3093,17 +3093,17 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       BrxQuantityIntIdData quantityData;
 
       object value;
-      ResultStatus result = ResultStatus.kOK;
+      ResultStatus result = ResultStatus.kOk;
 
       if (context == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       properties = context.Properties;
       if (properties == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       if (fieldDefinitionData == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       BrxFieldCalculationData fieldCalculationData = fieldDefinitionData.FieldCalculationData;
       // Net properties calculated from child (entire net volume) are automatically calculated
@@ -3111,7 +3111,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxFieldDefinitionData fieldDataDefPar = fieldCalculationData.ParentFieldDefinitionData;
         if (fieldDataDefPar == null)
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
 
         if (fieldCalculationData.isChildMainToParentNetSyncronized() == false)
         {
@@ -3121,7 +3121,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           BrxFieldDefinitionData fieldDefinitionDataChild = fieldCalculationData.ChildFieldDefinitionData;
           if (fieldDefinitionDataChild == null)
-            return ResultStatus.kInvalidArguments;
+            return ResultStatus.kInvalidInput;
 
           // Resetting the parent field of a synchronized pair also restores the main child's
           // backed-up child value and drops its override. This record is then queued in
@@ -3134,7 +3134,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
             quantityData = getMainChildData(null) as BrxQuantityIntIdData;
             if (quantityData == null)
-              return ResultStatus.kInvalidArguments;
+              return ResultStatus.kInvalidInput;
 
             if (properties.DataPropertyEditor != null)
               propertyValueColBackup = properties.DataPropertyEditor.getPropertyValueBackupArray();
@@ -3207,25 +3207,25 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       BrxPropertyArray uiGroup = null;
 
       if (sourceProperty == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
       if (sourceProperty.Parent == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
       if (sourceProperty.Parent.Parent == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
       if (sourceProperty.Parent.Parent.DataGridView == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
       if(strPropGroupName == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
       if(strPropName == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
-      BrxResourceManager brxResManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxCommon);
+      BrxResourceManager brxResManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
       if(brxResManager == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
       BrxResourceManager resourceManagerEng;
-      resourceManagerEng = BrxResourceManagerProvider.getResourceManager(Modules.kBrxCommon, Culture.kEng);
+      resourceManagerEng = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase, Culture.kNeutral);
       if (resourceManagerEng == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
 
       uiGroup = null;
       BrxUiPropertyGridView pGdview = sourceProperty.Parent.Parent.DataGridView as BrxUiPropertyGridView;
@@ -3242,14 +3242,14 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         }
       }
       if (uiGroup == null)
-        return ResultStatus.kInvalidArguments;
+        return ResultStatus.kInvalidInput;
       uiProperty = uiGroup.get(brxResManager.getString(strPropName)) as BrxPropertyBase;
       if (uiProperty == null)
       {
         uiProperty = uiGroup.get(resourceManagerEng.getString(strPropName)) as BrxPropertyBase;
         if (uiProperty == null)
         {
-          return ResultStatus.kInvalidArguments;
+          return ResultStatus.kInvalidInput;
         }
       }
       // Only the read-only status is ever applied, whatever status is passed in.
@@ -3257,7 +3257,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         pGdview.setStatus(uiProperty, PropertyStatus.kUiReadOnly, flag);
       else if (listView != null)
         listView.setStatus(uiProperty, PropertyStatus.kUiReadOnly, flag);
-      return ResultStatus.kOK;
+      return ResultStatus.kOk;
     }
     #endregion
 

@@ -87,7 +87,7 @@ namespace Jalranix.BrxData
             // Each child is cloned through its own createNew so the copy has the child's own type;
             // children that are null, of another type or fail to clone are skipped, so this array
             // can end up shorter than the source.
-            BrxQuantityData theData = childData.createNew(NewDataType.AsClone) as BrxQuantityData;
+            BrxQuantityData theData = childData.createNew(NewDataType.kNewCompleteData) as BrxQuantityData;
             if (theData != null)
             {
               theData.copyFrom(childData, context);
@@ -108,7 +108,7 @@ namespace Jalranix.BrxData
     {
       if (oldData == null)
       {
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       }
 
       // Children are matched on their GUID data id, not by position, so the two arrays may differ
@@ -141,7 +141,7 @@ namespace Jalranix.BrxData
         }
       }
 
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -171,7 +171,7 @@ namespace Jalranix.BrxData
         }
       }
 
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -192,7 +192,7 @@ namespace Jalranix.BrxData
           itemProperty.highlight(obj);
         }
       }
-      return ResultStatus.Succeeded;
+      return ResultStatus.kOk;
     }
   }
 }

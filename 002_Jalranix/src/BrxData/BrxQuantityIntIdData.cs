@@ -189,16 +189,16 @@ namespace Jalranix.BrxData
                     BrxFieldData ourField = null;
                     // Only a find result of BufInsufficient leads to a value comparison.
                     if (mFieldArray.find(nOverrideIndex, ref nPosition, ref nIndex) ==
-                        ResultStatus.BufInsufficient)
+                        ResultStatus.kOutOfRange)
                     {
                         if (ourField != null && ourField.FieldDefinitionData != null)
                         {
                             fields.Add((Int32)ourField.FieldDefinitionData.DataField);
                             // A field whose value cannot be read on either side is treated as
                             // equal.
-                            if (getFieldValue(nIndex, ref dOurValue) == ResultStatus.Ok &&
-                                other.getFieldValue(nIndex, ref dTheirValue) == ResultStatus.Ok &&
-                                BrxUtilDb.compare(dOurValue, dTheirValue) != CompareStatus.Equal)
+                            if (getFieldValue(nIndex, ref dOurValue) == ResultStatus.kOk &&
+                                other.getFieldValue(nIndex, ref dTheirValue) == ResultStatus.kOk &&
+                                BrxUtilDb.compare(dOurValue, dTheirValue) != CompareStatus.kEquals)
                             {
                                return 1;
                             }
@@ -221,9 +221,9 @@ namespace Jalranix.BrxData
                             if (bFoundDefinition &&
                                  !fields.Contains((Int32)otherField.FieldDefinitionData.DataField))
                             {
-                                if (getFieldValue(nPosition, ref dOurValue) == ResultStatus.Ok &&
-                                    other.getFieldValue(nPosition, ref dTheirValue) == ResultStatus.Ok &&
-                                    BrxUtilDb.compare(dOurValue, dTheirValue) != CompareStatus.Equal)
+                                if (getFieldValue(nPosition, ref dOurValue) == ResultStatus.kOk &&
+                                    other.getFieldValue(nPosition, ref dTheirValue) == ResultStatus.kOk &&
+                                    BrxUtilDb.compare(dOurValue, dTheirValue) != CompareStatus.kEquals)
                                 {
                                    return 1;
                                 }

@@ -65,7 +65,7 @@ namespace Jalranix.BrxData
                 if (null != customData)
                     customData.createProperties(context);
             }
-            return ResultStatus.rsOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -83,7 +83,7 @@ namespace Jalranix.BrxData
                 if (null != customData)
                     customData.setDataToDialog(context);
             }
-            return ResultStatus.rsOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -98,14 +98,14 @@ namespace Jalranix.BrxData
         {
             // Failures do not stop the loop. The last non-OK status wins: for example, results OK,
             // A, OK, B give B.
-            ResultStatus resultStatus = ResultStatus.rsOk;
+            ResultStatus resultStatus = ResultStatus.kOk;
             for (int i = 0; i < mCustomDataArray.size(); i++)
             {
                 BrxCustomData customData = mCustomDataArray.getAt(i) as BrxCustomData;
                 if (null != customData)
                 {
                     ResultStatus resultStatus1 = customData.getDataFromDialog(context);
-                    resultStatus = resultStatus1 == ResultStatus.rsOk ? resultStatus : resultStatus1;
+                    resultStatus = resultStatus1 == ResultStatus.kOk ? resultStatus : resultStatus1;
                 }
             }
             return resultStatus;
@@ -127,7 +127,7 @@ namespace Jalranix.BrxData
                 if (null != customData)
                     customData.onPropertyModified(propertyModified, context);
             }
-            return ResultStatus.rsOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -140,7 +140,7 @@ namespace Jalranix.BrxData
         public override ResultStatus highlight(object obj)
         {
             // Standard data does not forward highlight to its custom data.
-            return ResultStatus.rsNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public override ResultStatus afterSetDataToDialog(BrxPropertyArrayArray properties)
@@ -151,7 +151,7 @@ namespace Jalranix.BrxData
                 if (null != customData)
                     customData.afterSetDataToDialog(properties);
             }
-            return ResultStatus.rsOk;
+            return ResultStatus.kOk;
         }
 
 
@@ -196,17 +196,17 @@ namespace Jalranix.BrxData
             for (int i = 0; i < mCustomDataArray.size(); i++)
             {
                 BrxCustomData customData = mCustomDataArray.getAt(i) as BrxCustomData;
-                if (null != customData && customData.resetToDefault() != ResultStatus.rsOk)
+                if (null != customData && customData.resetToDefault() != ResultStatus.kOk)
                 {
                     break;
                 }
             }
-            return ResultStatus.rsOk;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus process(ProcessType processType, object data)
         {
-            ResultStatus resultStatus = ResultStatus.rsOk;
+            ResultStatus resultStatus = ResultStatus.kOk;
             for (int i = 0; i < mCustomDataArray.size(); i++)
             {
                 BrxCustomData customData = mCustomDataArray.getAt(i) as BrxCustomData;
@@ -215,7 +215,7 @@ namespace Jalranix.BrxData
                     ResultStatus resultStatus1 = customData.process(processType, data);
                     // The same rule as getDataFromDialog applies: every entry runs and the last
                     // failure is returned.
-                    resultStatus = resultStatus1 == ResultStatus.rsOk ? resultStatus : resultStatus1;
+                    resultStatus = resultStatus1 == ResultStatus.kOk ? resultStatus : resultStatus1;
                 }
             }
             return resultStatus;
@@ -253,7 +253,7 @@ namespace Jalranix.BrxData
         {
             // Each entry overwrites the status, so only the last entry's result is returned, even
             // if an earlier one failed.
-            ResultStatus resultStatus = ResultStatus.rsOk;
+            ResultStatus resultStatus = ResultStatus.kOk;
             for (int i = 0; i < mCustomDataArray.size(); i++)
             {
                 BrxCustomData customData = mCustomDataArray.getAt(i) as BrxCustomData;

@@ -69,7 +69,7 @@ namespace Jalranix.BrxData
             using (var context = new BrxContext(data.GetDocument()))
             {
                 appEvents.notifyEventHandlers(data, new EventArgs(), 
-                    EventType.TriggerUpdate);
+                    EventType.kElementsChanged);
             }
         }
 

@@ -99,7 +99,7 @@ namespace Jalranix.BrxData
             }
             if (mBody == null)
             {
-                return(BrxEnums.ResultStatus.ERROR);
+                return(BrxEnums.ResultStatus.kError);
             }
 
             // The shared context is pointed at this element before the body computes from it,
@@ -112,11 +112,11 @@ namespace Jalranix.BrxData
             BrxEnums.UpdateStatus status = mBody.getUpdateStatus();
             // Status becomes CURRENT only when the body is current; otherwise it keeps its old
             // value while SUCCESS is still returned.
-            if (status == BrxEnums.UpdateStatus.CURRENT)
+            if (status == BrxEnums.UpdateStatus.kUpdated)
             {
-                mUpdateStatus = BrxEnums.UpdateStatus.CURRENT;
+                mUpdateStatus = BrxEnums.UpdateStatus.kUpdated;
             }
-            return (BrxEnums.ResultStatus.SUCCESS);;
+            return (BrxEnums.ResultStatus.kOk);;
         }
 
         /// <summary>
@@ -127,11 +127,11 @@ namespace Jalranix.BrxData
         {
             if (addedElems == null) 
             {
-                return (BrxEnums.ResultStatus.ERROR);
+                return (BrxEnums.ResultStatus.kError);
             }
             if (elems == null) 
             {
-                return (BrxEnums.ResultStatus.ERROR);
+                return (BrxEnums.ResultStatus.kError);
             }
 
             // Only elements of the listed categories are appended; null entries and elements
@@ -177,7 +177,7 @@ namespace Jalranix.BrxData
                     elems.Append(node); 
                 }
             }
-            return(BrxEnums.ResultStatus.SUCCESS);
+            return(BrxEnums.ResultStatus.kOk);
         }
 
         /// <summary>
@@ -187,9 +187,9 @@ namespace Jalranix.BrxData
         public override BrxEnums.ResultStatus getWorkingElements(
             Autodesk.Revit.DB.Document document, ElementArray elems)
         {
-            BrxEnums.ResultStatus status = BrxEnums.ResultStatus.SUCCESS;
-            if (document == null) { return (BrxEnums.ResultStatus.ERROR); }
-            if (elems == null) { return (BrxEnums.ResultStatus.ERROR); }
+            BrxEnums.ResultStatus status = BrxEnums.ResultStatus.kOk;
+            if (document == null) { return (BrxEnums.ResultStatus.kError); }
+            if (elems == null) { return (BrxEnums.ResultStatus.kError); }
 
             // Collects every instance in any of the listed categories, Rooms among them.
             var collector = new 
@@ -228,13 +228,13 @@ namespace Jalranix.BrxData
                 OST_CurtainWallMullions));
 
             var orFilter = new LogicalOrFilter(filters);
-            if (orFilter == null) {return (BrxEnums.ResultStatus.ERROR); }
+            if (orFilter == null) {return (BrxEnums.ResultStatus.kError); }
 
             collector.WherePasses(orFilter);
             // Element types are left out, so only placed instances are appended.
             var allElements = 
               collector.WhereElementIsNotElementType().ToElements();
-            if (allElements == null) {return (BrxEnums.ResultStatus.ERROR); }
+            if (allElements == null) {return (BrxEnums.ResultStatus.kError); }
 
             foreach (Element el in allElements)
             {
@@ -277,7 +277,7 @@ namespace Jalranix.BrxData
       
             // return as valid if we can get a temporary 3D view
             if (BrxViewsManager.instance().findTemporary3DView(ref view) ==
-                BrxEnums.ResultStatus.SUCCESS)
+                BrxEnums.ResultStatus.kOk)
             {
                 return(true);
             }

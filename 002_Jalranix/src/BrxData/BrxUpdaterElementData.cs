@@ -39,7 +39,7 @@ namespace Jalranix.BrxData
         {
             mElementId = null;
             // New objects start as NEEDS_CLEANUP so the first update pass always processes them.
-            mUpdateStatus = BrxEnums.UpdateStatus.NEEDS_CLEANUP;
+            mUpdateStatus = BrxEnums.UpdateStatus.kNotUpdated;
             mUpdateParent = null;
         }
 
@@ -227,15 +227,15 @@ namespace Jalranix.BrxData
             if (updateParent != null)
             {
                 // Only NEEDS_CLEANUP goes up to the parent; other statuses stay local.
-                if (status == BrxEnums.UpdateStatus.NEEDS_CLEANUP)
+                if (status == BrxEnums.UpdateStatus.kNotUpdated)
                 {
                     // The parent is called only if not already NEEDS_CLEANUP, which stops the
                     // climb at the first marked ancestor and avoids repeated calls up the chain.
                     if (updateParent.getUpdateStatus() 
-                        != BrxEnums.UpdateStatus.NEEDS_CLEANUP)
+                        != BrxEnums.UpdateStatus.kNotUpdated)
                     {
                         mUpdateParent.setUpdateStatus(BrxEnums.UpdateStatus.
-                            NEEDS_CLEANUP);
+                            kNotUpdated);
                     }
                 }
             }
@@ -248,8 +248,8 @@ namespace Jalranix.BrxData
             updateContext) 
         {
             // The base update has no work to do and always succeeds.
-            mUpdateStatus = BrxEnums.UpdateStatus.CURRENT;
-            return(BrxEnums.ResultStatus.SUCCESS);
+            mUpdateStatus = BrxEnums.UpdateStatus.kUpdated;
+            return(BrxEnums.ResultStatus.kOk);
         }
         
         /// <summary>
@@ -278,7 +278,7 @@ namespace Jalranix.BrxData
         public virtual void reset()
         {
             // Goes through setUpdateStatus so the parent is also marked for cleanup.
-            setUpdateStatus(BrxEnums.UpdateStatus.NEEDS_CLEANUP);
+            setUpdateStatus(BrxEnums.UpdateStatus.kNotUpdated);
         }
         #endregion
 
@@ -293,7 +293,7 @@ namespace Jalranix.BrxData
         { 
             // These overloads return INVALID_CALL here; subclasses that take part in element
             // collection override them.
-            return(BrxEnums.ResultStatus.INVALID_CALL); 
+            return(BrxEnums.ResultStatus.kNotExecutable); 
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace Jalranix.BrxData
         public virtual BrxEnums.ResultStatus getWorkingElements(
             Autodesk.Revit.DB.Document document, ElementArray elems) 
         { 
-            return(BrxEnums.ResultStatus.INVALID_CALL);         
+            return(BrxEnums.ResultStatus.kNotExecutable);         
         }
         #endregion
 

@@ -32,7 +32,7 @@ namespace Jalranix.BrxData
         try
         {
             this.mnElementUpdateIndex = 0;
-            this.mUpdateStatus = UpdateStatus.kUpdateStatus_NotStarted;
+            this.mUpdateStatus = UpdateStatus.kNotUpdated;
             this.mUpdateParent = null;
             constructed = true;
         }
@@ -61,21 +61,21 @@ namespace Jalranix.BrxData
             {
                 // Only the NotStarted transition goes upward, and only when the parent is not
                 // already NotStarted. Other statuses stay local.
-                if (status == UpdateStatus.kUpdateStatus_NotStarted && brxIUpdater.getUpdateStatus() != UpdateStatus.kUpdateStatus_NotStarted)
+                if (status == UpdateStatus.kNotUpdated && brxIUpdater.getUpdateStatus() != UpdateStatus.kNotUpdated)
                 {
-                    this.mUpdateParent.setUpdateStatus(UpdateStatus.kUpdateStatus_NotStarted);
+                    this.mUpdateParent.setUpdateStatus(UpdateStatus.kNotUpdated);
                     return;
                 }
             }
         }
       public virtual ResultStatus update(BrxUpdateContextData updateContext) {
-         ResultStatus resultStatus =  ResultStatus.kResultStatus_Ok ;
+         ResultStatus resultStatus =  ResultStatus.kOk ;
          int index = 0;
          // Finished is a cached result: nothing is re-run until reset, elementsChanged or
          // setUpdateStatus clears it.
-         if (this.mUpdateStatus == UpdateStatus.kUpdateStatus_Finished)
+         if (this.mUpdateStatus == UpdateStatus.kUpdated)
          {
-             return ResultStatus.kResultStatus_Ok;
+             return ResultStatus.kOk;
          }
          int count = this.size();
          if (0 < count)
@@ -85,13 +85,13 @@ namespace Jalranix.BrxData
                // Entries that are not updaters, or that are already Finished, are skipped, so a
                // later call picks up where the time budget stopped this one.
                BrxIUpdater brxIUpdater = this.getAt(index) as BrxIUpdater;
-               if (brxIUpdater != null && brxIUpdater.getUpdateStatus() != UpdateStatus.kUpdateStatus_Finished)
+               if (brxIUpdater != null && brxIUpdater.getUpdateStatus() != UpdateStatus.kUpdated)
                {
                  resultStatus = brxIUpdater.update(updateContext);
                  // Returning here leaves mUpdateStatus unchanged, so the next call resumes. The
                  // result is Ok even if the child reported a failure.
                  if (updateContext.isUpdateMaxTimeOver()) {
-                    return ResultStatus.kResultStatus_Ok ;
+                    return ResultStatus.kOk ;
                  }
                }
                index++;
@@ -100,7 +100,7 @@ namespace Jalranix.BrxData
          }
          // Reached only after every entry was visited within the budget. An empty array becomes
          // Finished at once, and the last child's status is returned.
-         this.mUpdateStatus = UpdateStatus.kUpdateStatus_Finished;
+         this.mUpdateStatus = UpdateStatus.kUpdated;
          return resultStatus;
       }
 
@@ -130,7 +130,7 @@ namespace Jalranix.BrxData
              while (i < count);
          }
          this.mnElementUpdateIndex = 0;
-         this.mUpdateStatus = UpdateStatus.kUpdateStatus_NotStarted;
+         this.mUpdateStatus = UpdateStatus.kNotUpdated;
       }
 
       public void elementsChanged() {
@@ -168,7 +168,7 @@ namespace Jalranix.BrxData
              // The array restarts only when at least one entry was actually reset.
              if (changed)
              {
-                this.mUpdateStatus = UpdateStatus.kUpdateStatus_NotStarted;
+                this.mUpdateStatus = UpdateStatus.kNotUpdated;
                 this.mnElementUpdateIndex = 0;
              }
          }
@@ -185,7 +185,7 @@ namespace Jalranix.BrxData
          // A null entry is rejected with BadArg and is not added.
          if (data == null)
          {
-            return ResultStatus.kResultStatus_BadArg;
+            return ResultStatus.kInvalidInput;
          }
          return this.add(data);
       }

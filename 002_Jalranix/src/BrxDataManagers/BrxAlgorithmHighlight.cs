@@ -53,7 +53,7 @@ namespace Jalranix.BrxDataManagers
     public override ResultStatus  init()
     {
       if (mDataArray == null)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       base.init();
       mStepNumber = 500;
@@ -64,7 +64,7 @@ namespace Jalranix.BrxDataManagers
     public override ResultStatus  end()
     {
       if (mDataArray == null)
-        return ResultStatus.kInvalidArgument;
+        return ResultStatus.kInvalidInput;
 
       base.end();
       return ResultStatus.kOk;

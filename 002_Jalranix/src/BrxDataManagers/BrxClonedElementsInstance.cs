@@ -56,7 +56,7 @@ namespace Jalranix.BrxDataManagers
     /// </summary>
     public ResultStatus checkForClonedElements(ref bool bExistClonedElements, ref bool bExistOrphanElements)
     {
-      ResultStatus resultStatus = ResultStatus.eSucceeded;
+      ResultStatus resultStatus = ResultStatus.kOk;
 
       using (ElementArray elementArray = new ElementArray())
       {
@@ -78,7 +78,7 @@ namespace Jalranix.BrxDataManagers
             BrxIClonedElements loElementsManager = loElementHandlerManager.ClonedElements as BrxIClonedElements;
             if (loElementsManager != null)
             {
-              resultStatus = loElementsManager.getWorkingElementData(WorkingElementDataContext.eFamilyTypes, loElementHandlerManager);
+              resultStatus = loElementsManager.getWorkingElementData(WorkingElementDataContext.kClonedElements, loElementHandlerManager);
 
               int liElementHandler;
               int liCountElementHandler = loElementHandlerManager.ElementHandlerArray.size();
@@ -102,10 +102,10 @@ namespace Jalranix.BrxDataManagers
                       // Each getData result is checked against the statuses below: family-symbol
                       // failures are skipped, and only the cloned and orphan statuses keep the
                       // data.
-                      resultStatus = loElementsManager.getData(WorkingElementDataContext.eFamilyTypes, loElement, ref loObject);
+                      resultStatus = loElementsManager.getData(WorkingElementDataContext.kClonedElements, loElement, ref loObject);
 
                       // Test if element doesnt accept getData
-                      if (resultStatus == ResultStatus.eFamilySymbolNotFound || resultStatus == ResultStatus.eInvalidFamilyType)
+                      if (resultStatus == ResultStatus.kFamilyNotFound || resultStatus == ResultStatus.kNotThatKindOfElement)
                         continue;
                       else if (loObject == null)
                         continue;
@@ -117,14 +117,14 @@ namespace Jalranix.BrxDataManagers
                         continue;
 
                       // Test if data gotten respond to a clone element, if it success add to the ElementHandler list
-                      if (resultStatus == ResultStatus.eElementClonedOrCopied)
+                      if (resultStatus == ResultStatus.kElementCloned)
                       {
                         // Cloned and orphan data go into the same ElementDataArray, so
                         // fixClonedElements cannot tell them apart.
                         bExistClonedElements = true;
                         loElementHandler.ElementDataArray.add(loElementData);
                       }
-                      else if (resultStatus == ResultStatus.eOrphanCopiedElement)
+                      else if (resultStatus == ResultStatus.kElementReferencesLost)
                       {
                         bExistOrphanElements = true;
                         loElementHandler.ElementDataArray.add(loElementData);
@@ -164,7 +164,7 @@ namespace Jalranix.BrxDataManagers
     /// </summary>
     public ResultStatus fixClonedElements()
     {
-      ResultStatus resultStatus = ResultStatus.eSucceeded;
+      ResultStatus resultStatus = ResultStatus.kOk;
 
       int liElementHandlerManager, liElementHandler, liElement;
       int liCountElementHandlerManager = mElementHandlerManagerDataArray.size();

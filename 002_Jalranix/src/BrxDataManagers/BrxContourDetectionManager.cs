@@ -50,7 +50,7 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public ResultStatus detectElementsCountoursOnLevel( Level level, ref double levelBottom, ref double levelTop, BrxAlgorithm algorithm, BrxElementIdArray detectedElements, List<BrxGeProfile> detectedElementsProfiles, BrxGeProfile detectedContours )
 		{
-			ResultStatus rs = ResultStatus.eFailed;
+			ResultStatus rs = ResultStatus.kFail;
 			BrxGeProfile profile = null;
 			BrxGeProfile profileConsolidated = new BrxGeProfile( );
 			BrxGeProfile profileOfUniteContours = null;
@@ -60,15 +60,15 @@ namespace Jalranix.BrxDataManagers
 			Document doc = BrxContext.currentContext().document();
 			
 			if( detectedElements == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			detectedElements.clear( );
 			if( detectedContours == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			detectedContours.removeAllRings();
 			if( level == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			
 			ElementClassFilter filterWalls = new ElementClassFilter(typeof(Wall));
 			ElementClassFilter filterNotParts = new ElementClassFilter(typeof(Part), true);
@@ -87,7 +87,7 @@ namespace Jalranix.BrxDataManagers
 			FilteredElementIterator iterator = fec.WherePasses(unitedFilter4).GetElementIterator();
 			if( iterator == null )
 			{
-				rs = ResultStatus.eFailed;
+				rs = ResultStatus.kFail;
 				return rs;
 			}
 			iterator.Reset();
@@ -367,14 +367,14 @@ namespace Jalranix.BrxDataManagers
 					double dist = contourTest.distanceFromPointToRing(pntStart);
 					// compare is used for both checks, so the 0.2 limit and the running minimum
 					// follow BrxUtilDb's tolerance rather than an exact comparison.
-					if( BrxUtilDb.compare(System.Math.Abs(dist), 0.2) == CompareStatus.eLess && BrxUtilDb.compare(dist, min1Start) == CompareStatus.eLess )
+					if( BrxUtilDb.compare(System.Math.Abs(dist), 0.2) == CompareStatus.kSmaller && BrxUtilDb.compare(dist, min1Start) == CompareStatus.kSmaller )
 					{
 						closestRingStart = contourTest;
 						min1Start = dist;
 					}
 
 					dist = contourTest.distanceFromPointToRing(pntEnd);
-					if( BrxUtilDb.compare(System.Math.Abs(dist), 0.2) == CompareStatus.eLess && BrxUtilDb.compare(dist, min1) == CompareStatus.eLess )
+					if( BrxUtilDb.compare(System.Math.Abs(dist), 0.2) == CompareStatus.kSmaller && BrxUtilDb.compare(dist, min1) == CompareStatus.kSmaller )
 					{
 						closestRing = contourTest;
 						min1 = dist;
@@ -452,15 +452,15 @@ namespace Jalranix.BrxDataManagers
 		public ResultStatus detectWallCountour( Element initialWall, ElementArray detectedWalls, BrxElementIdArray detectedElements )
 		{
 			if( initialWall == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			BrxSolidConst initialSolid = BrxBodyManager.instance().getSolidConst(initialWall, 0);
 			if( initialSolid == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			BrxBoundingBoxXYZ initialWallBBox = initialSolid.BoundingBox;
 			if( initialWallBBox == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			Level foundLevel = null;
 			using( BrxElementIdArray levels = new BrxElementIdArray( ) )
@@ -518,7 +518,7 @@ namespace Jalranix.BrxDataManagers
 				}
 			}
 
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -529,12 +529,12 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public ResultStatus detectWallCountour( Element initialWall, Level level, [MarshalAs( UnmanagedType.U1 )]bool bAddDetectedElements, ElementArray detectedWalls, BrxElementIdArray detectedElements, ref BrxGeRing detectedContour )
 		{
-			ResultStatus result = ResultStatus.eFailed;
+			ResultStatus result = ResultStatus.kFail;
 			if( initialWall == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			if( level == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			BrxGeProfile profile = null;
 
@@ -564,13 +564,13 @@ namespace Jalranix.BrxDataManagers
 					hasOpenCurtainSystemCountours |= profile != null && profile.ringCount() > 1;
 
 				if( profile == null )
-					return ResultStatus.eFailed;
+					return ResultStatus.kFail;
 
 				// The wall's profile can't contain voids
 
 				BrxGeProfile tmpProfile = profile.getOuterContour();
 				if( tmpProfile == null )
-					return ResultStatus.eFailed;
+					return ResultStatus.kFail;
 
 				if( tmpProfile[0].IsVoid )
 					tmpProfile[0].IsVoid = false;
@@ -608,7 +608,7 @@ namespace Jalranix.BrxDataManagers
 				FilteredElementIterator iterator = fec.WherePasses(unitedFilter4).GetElementIterator();
 				if( iterator == null )
 				{
-					result = ResultStatus.eFailed;
+					result = ResultStatus.kFail;
 					return result;
 				}
 				// The initial element goes first, so processedProfiles[0] is its profile and later
@@ -737,14 +737,14 @@ namespace Jalranix.BrxDataManagers
 							continue;
 
 						double dist = contourTest.distanceFromPointToRing(pntStart);
-						if (BrxUtilDb.compare(System.Math.Abs(dist), 0.2) == CompareStatus.eLess && BrxUtilDb.compare(dist, min1Start) == CompareStatus.eLess)
+						if (BrxUtilDb.compare(System.Math.Abs(dist), 0.2) == CompareStatus.kSmaller && BrxUtilDb.compare(dist, min1Start) == CompareStatus.kSmaller)
 						{
 							closestRingStart = contourTest;
 							min1Start = dist;
 						}
 
 						dist = contourTest.distanceFromPointToRing(pntEnd);
-						if (BrxUtilDb.compare(System.Math.Abs(dist), 0.2) == CompareStatus.eLess && BrxUtilDb.compare(dist, min1) == CompareStatus.eLess)
+						if (BrxUtilDb.compare(System.Math.Abs(dist), 0.2) == CompareStatus.kSmaller && BrxUtilDb.compare(dist, min1) == CompareStatus.kSmaller)
 						{
 							closestRing = contourTest;
 							min1 = dist;
@@ -838,7 +838,7 @@ namespace Jalranix.BrxDataManagers
 								getElementsTouchingProfile(filteredElements, processedProfiles, tmpProfile, detectedElements);
 							}
 
-							result = ResultStatus.eOk;
+							result = ResultStatus.kOk;
 							break;
 						}
 					}
@@ -859,7 +859,7 @@ namespace Jalranix.BrxDataManagers
 						getElementsTouchingProfile(filteredElements, processedProfiles, tmpProfile, detectedElements);
 					}
 
-					result = ResultStatus.eOk;
+					result = ResultStatus.kOk;
 				}
 
 				// The cache is dropped so the next call reloads level elevations.
@@ -874,10 +874,10 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public ResultStatus detectCurtainSystemCountour( CurtainSystem curtainSystem, ref BrxGeRing detectedContour )
 		{
-			ResultStatus rs = ResultStatus.eFailed;
+			ResultStatus rs = ResultStatus.kFail;
 			BrxGeProfile profile = BrxFullGeometryManager.instance().getProjectedProfile( curtainSystem, true );
 			if( profile == null )
-				return ResultStatus.eFailed;
+				return ResultStatus.kFail;
 
 			for( int i = 0; i < profile.RingCount; i++ )
 			{
@@ -928,7 +928,7 @@ namespace Jalranix.BrxDataManagers
 			if( profileOut != null && profileOut.RingCount > 0 )
 			{
 				detectedContour = profileOut[0];
-				rs = ResultStatus.eOk;
+				rs = ResultStatus.kOk;
 			}
 			return rs;
 		}
@@ -939,7 +939,7 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public ResultStatus detectCurveCountour( Element initialCurve, ElementArray detectedCurves, ref BrxGeRing detectedContour, BrxIContourDetection iContourDetection )
 		{
-			ResultStatus rs = ResultStatus.eFailed;
+			ResultStatus rs = ResultStatus.kFail;
 
 			List<System.Type> allowedTypes = new List<System.Type>( );
 			if( initialCurve.GetType().IsSubclassOf( typeof( ModelCurve ) ) )
@@ -953,7 +953,7 @@ namespace Jalranix.BrxDataManagers
 				allowedTypes.Add( typeof( DetailArc ) );
 			}
 			if( allowedTypes.Count == 0 )
-				return ResultStatus.eNotSupported;
+				return ResultStatus.kNotImplementable;
 
 			List<Element> elements = new List<Element>();
 
@@ -975,7 +975,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				detectedContour = tmpPr[0];
 				detectedCurves.Append( initialCurve );
-				rs = ResultStatus.eOk;
+				rs = ResultStatus.kOk;
 			}
 			return rs;
 		}
@@ -986,7 +986,7 @@ namespace Jalranix.BrxDataManagers
 		/// </summary>
 		public ResultStatus filterCurveCountours( ElementArray allCurves, List<ElementArray> detectedCurves, List<BrxGeRing> detectedContours )
 		{
-			ResultStatus status = ResultStatus.eOverlappingCurves;
+			ResultStatus status = ResultStatus.kInvalidData;
 
 			CurveArray curves = new CurveArray();
 			foreach(Element element in allCurves)
@@ -1003,7 +1003,7 @@ namespace Jalranix.BrxDataManagers
 
 			BrxGeProfile tmpPr = BrxGeProfile.createFromCurves( curves, false );
 			if( tmpPr == null )
-				return ResultStatus.eFailed;
+				return ResultStatus.kFail;
 
 			for( int i = 0; i < tmpPr.RingCount; i++ )
 			{
@@ -1011,7 +1011,7 @@ namespace Jalranix.BrxDataManagers
 				{
 					detectedContours.Add( tmpPr[i] );
 
-					status = ResultStatus.eOk;
+					status = ResultStatus.kOk;
 
 					ElementArray tmpArr = new ElementArray(  );
 					foreach( Element el in allCurves )
@@ -1039,7 +1039,7 @@ namespace Jalranix.BrxDataManagers
 			joinedElements.Add( element );
 			recursiveFindJoinedElements(allowedTypes, element, joinedElements, iContourDetection);
 
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1050,14 +1050,14 @@ namespace Jalranix.BrxDataManagers
 		private ResultStatus recursiveFindJoinedElements(List<System.Type> allowedTypes, Element checkedElement, List<Element> elements, BrxIContourDetection iContourDetection)
 		{
 			if( checkedElement.Location.GetType() != typeof(LocationCurve) )
-				return ResultStatus.eInvalidLocationType;
+				return ResultStatus.kNotThatKindOfElement;
 
 			LocationCurve lc = checkedElement.Location as LocationCurve;
 			if( lc == null )
-				return ResultStatus.eInvalidLocationType;
+				return ResultStatus.kNotThatKindOfElement;
 
 			if( iContourDetection == null )
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 
 			foreach( Element element in lc.get_ElementsAtJoin(0) )
 			{
@@ -1107,7 +1107,7 @@ namespace Jalranix.BrxDataManagers
 					recursiveFindJoinedElements(allowedTypes, element, elements, iContourDetection);
 				}
 			}
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -1124,7 +1124,7 @@ namespace Jalranix.BrxDataManagers
 			View view = null;
 
 			view = null;
-			if( BrxViewsManager.instance().getTemporary3DView( ref view ) == ResultStatus.eOk && view != null )
+			if( BrxViewsManager.instance().getTemporary3DView( ref view ) == ResultStatus.kOk && view != null )
 			{
 				BoundingBoxXYZ bbox = elem.get_BoundingBox(view);
 				if( bbox == null )
@@ -1208,7 +1208,7 @@ namespace Jalranix.BrxDataManagers
 				return returnCurve;
 
 			double angle = XYZ.BasisZ.AngleTo( plane.Normal );
-			if( BrxUtilDb.compare(angle, 0.0) == CompareStatus.eEqual )
+			if( BrxUtilDb.compare(angle, 0.0) == CompareStatus.kEquals )
 			{
 				return returnCurve;
 			}

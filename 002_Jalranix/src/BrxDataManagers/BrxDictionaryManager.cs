@@ -81,7 +81,7 @@ namespace Jalranix.BrxDataManagers
 			BrxDictionaryBaseData dictionary = mDictionaries.get(dictionaryName) as BrxDictionaryBaseData;
 			if (dictionary != null)
 			{
-				Culture culture = Culture.Undefined;
+				Culture culture = Culture.kInvalid;
 				// Asks about a single culture, starting from Undefined.
 				return dictionary.isCreated(true, ref culture);
 			}
@@ -110,7 +110,7 @@ namespace Jalranix.BrxDataManagers
 		{
 			if (dictionary == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
 			// For extensible-storage dictionaries the parameter definition is resolved, and
 			// created if absent, at registration. Its status replaces the status of the add.

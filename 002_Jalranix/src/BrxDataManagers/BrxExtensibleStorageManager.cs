@@ -68,7 +68,7 @@ namespace Jalranix.BrxDataManagers
             // The schema is cached, so it is looked up or built only once per manager.
             if (mSchema != null)
             {
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
             // Find existing schema in case it was already created
             Guid schemaGuid = new Guid("F1FBE36F-6A8D-4A78-858C-72919DA0A0EC");
@@ -77,7 +77,7 @@ namespace Jalranix.BrxDataManagers
             mSchema = Schema.Lookup(schemaGuid);
             if (mSchema != null)
             {
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
 
             // Create a new schema for this extensible storage
@@ -85,7 +85,7 @@ namespace Jalranix.BrxDataManagers
             var newSchema = new SchemaBuilder(newSchemaGuid);
             if (newSchema == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Set default schema. Allow Read access to all clients, and Write access to clients from the same vendor
@@ -106,7 +106,7 @@ namespace Jalranix.BrxDataManagers
             FieldBuilder parentElemIdField = newSchema.AddSimpleField("ParentElementId", typeof(Autodesk.Revit.DB.ElementId));
             if (parentElemIdField == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             parentElemIdField.SetDocumentation("Revit ElementId to the logical scheme hierarchy parent data.");
 
@@ -115,7 +115,7 @@ namespace Jalranix.BrxDataManagers
             FieldBuilder nextStorageDataField = newSchema.AddSimpleField("NextDataStorage", typeof(Autodesk.Revit.DB.ElementId));
             if (nextStorageDataField == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             nextStorageDataField.SetDocumentation("Revit ElementId to the next data storage element.");
 
@@ -124,13 +124,13 @@ namespace Jalranix.BrxDataManagers
             FieldBuilder dataField = newSchema.AddArrayField("Data", typeof(Byte));
             if (dataField == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             dataField.SetDocumentation("Byte array data");
 
             mSchema = newSchema.Finish();
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -150,7 +150,7 @@ namespace Jalranix.BrxDataManagers
 
             if (bytes == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (mSchema == null)
@@ -161,7 +161,7 @@ namespace Jalranix.BrxDataManagers
             Schema schema = mSchema;
             if (schema == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             bool bNewEntity = false;
@@ -184,7 +184,7 @@ namespace Jalranix.BrxDataManagers
                 bNewEntity = true;
                 if (entity == null)
                 {
-                    return ResultStatus.InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
             }
 
@@ -256,14 +256,14 @@ namespace Jalranix.BrxDataManagers
                 storageElem = elem;
                 if (elem == null)
                 {
-                    return ResultStatus.InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
             }
 
             // Write to the storage element
             storageElem.SetEntity(entity);
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
 
         }
 
@@ -278,7 +278,7 @@ namespace Jalranix.BrxDataManagers
         {
             if (storageElem == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
 
             }
 
@@ -290,7 +290,7 @@ namespace Jalranix.BrxDataManagers
             Schema schema = mSchema;
             if (schema == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // If the element has no entity for this schema, InvalidParameter is returned and bytes
@@ -298,7 +298,7 @@ namespace Jalranix.BrxDataManagers
             Entity entity = storageElem.GetEntity(schema);
             if (entity == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             nextStorageElement = null;
@@ -327,7 +327,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
 
@@ -346,13 +346,13 @@ namespace Jalranix.BrxDataManagers
             Schema schema = mSchema;
             if (schema == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             var nextStorageDataField = mSchema.GetField("NextDataStorage");
             if (nextStorageDataField == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (storageElem != null)
@@ -391,7 +391,7 @@ namespace Jalranix.BrxDataManagers
                 }
                 while (storageElem != null);
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary/>

@@ -85,7 +85,7 @@ namespace Jalranix.BrxDataManagers
             mValidatorForArrayLength = new BrxDataValidationForArray();
             // The two array validators are the same type and differ only in their unit: length
             // here, minutes for slope below.
-            mValidatorForArrayLength.Unit = BrxEnums.Units.kuLength;
+            mValidatorForArrayLength.Unit = BrxEnums.Units.kLength;
             mValidatorForArrayLength.ErrorProvider = new BrxErrorProvider();
             mValidatorForArrayLength.ErrorProvider.Validator = mValidatorForArrayLength;
 
@@ -107,7 +107,7 @@ namespace Jalranix.BrxDataManagers
             // check input data
             if (data == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // check if the given field is within our definition
@@ -117,7 +117,7 @@ namespace Jalranix.BrxDataManagers
                 if (mFieldDefinitionArray[(int)field] != null
                     && !object.ReferenceEquals(mFieldDefinitionArray[(int)field], BrxFieldDefinitionData.mDefaultData))
                 {
-                    return BrxEnums.ResultStatus.kAlreadyExist;
+                    return BrxEnums.ResultStatus.kAlreadyInList;
                 }
 
                 // The definition learns its own field id only once it is stored, so a rejected
@@ -125,10 +125,10 @@ namespace Jalranix.BrxDataManagers
                 mFieldDefinitionArray[(int)field] = data;
                 data.DataField = field;
 
-                return BrxEnums.ResultStatus.kSuccess;
+                return BrxEnums.ResultStatus.kOk;
             }
 
-            return BrxEnums.ResultStatus.kInvalidIndex;
+            return BrxEnums.ResultStatus.kOutOfRange;
         }
 
         /// <summary>
@@ -144,7 +144,7 @@ namespace Jalranix.BrxDataManagers
             // check input data
             if (data == null)
             {
-                return BrxEnums.ResultStatus.kNullPtr;
+                return BrxEnums.ResultStatus.kNullReference;
             }
 
             // check if the given field group is within our definition
@@ -163,10 +163,10 @@ namespace Jalranix.BrxDataManagers
                     mFieldDefinitionGroupArrayByDataType[(int)dataType] = data;
                 }
 
-                return BrxEnums.ResultStatus.kSuccess;
+                return BrxEnums.ResultStatus.kOk;
             }
 
-            return BrxEnums.ResultStatus.kInvalidIndex;
+            return BrxEnums.ResultStatus.kOutOfRange;
         }
 
         /// <summary>
@@ -201,18 +201,18 @@ namespace Jalranix.BrxDataManagers
                 // even when kKeyNotFound is returned.
                 if ((fieldDefinitionData = mFieldDefinitionArray[(int)field]) == null)
                 {
-                    return BrxEnums.ResultStatus.kKeyNotFound;
+                    return BrxEnums.ResultStatus.kNotFound;
                 }
 
                 // A slot that still holds the shared default counts as not defined.
                 return object.ReferenceEquals(fieldDefinitionData, BrxFieldDefinitionData.mDefaultData) ?
-                    BrxEnums.ResultStatus.kKeyNotFound :
-                    BrxEnums.ResultStatus.kSuccess;
+                    BrxEnums.ResultStatus.kNotFound :
+                    BrxEnums.ResultStatus.kOk;
             }
 
             // An out-of-range field gives kInvalidValue here, while addFieldDefinition reports the
             // same case as kInvalidIndex.
-            return BrxEnums.ResultStatus.kInvalidValue;
+            return BrxEnums.ResultStatus.kInvalidInput;
         }
 
         /// <summary>

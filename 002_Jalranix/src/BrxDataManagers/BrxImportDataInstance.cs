@@ -22,7 +22,7 @@ namespace Jalranix.BrxDataManagers
     /// This is the last context passed to getElementData, and setElementData reuses it for its
     /// second pass.
     /// </summary>
-    WorkingElementDataContext mContext = WorkingElementDataContext.eFamilyTypes;
+    WorkingElementDataContext mContext = WorkingElementDataContext.kClonedElements;
     readonly BrxElementIdClonedArray mElementIdClonedArray;
 
     // Disposable class implementation - Start
@@ -60,7 +60,7 @@ namespace Jalranix.BrxDataManagers
 
     public ResultStatus getElementData(WorkingElementDataContext context)
     {
-      ResultStatus resultStatus = ResultStatus.eSucceeded;
+      ResultStatus resultStatus = ResultStatus.kOk;
       using (ElementArray elementArray = new ElementArray())
       {
         object loObject = null;
@@ -115,10 +115,10 @@ namespace Jalranix.BrxDataManagers
                       resultStatus = loImportData.getData(context, loElement, ref loObject);
 
                       // Test if element doesnt accept getData
-                      if (resultStatus == ResultStatus.eFamilySymbolNotFound || resultStatus == ResultStatus.eInvalidFamilyType)
+                      if (resultStatus == ResultStatus.kFamilyNotFound || resultStatus == ResultStatus.kNotThatKindOfElement)
                         continue;
                       // Test if element is a clone element
-                      else if (resultStatus == ResultStatus.eElementClonedOrCopied || resultStatus == ResultStatus.eOrphanCopiedElement)
+                      else if (resultStatus == ResultStatus.kElementCloned || resultStatus == ResultStatus.kElementReferencesLost)
                         continue;
                       else if (loObject == null)
                         continue;
@@ -183,7 +183,7 @@ namespace Jalranix.BrxDataManagers
     /// </summary>
     public ResultStatus setElementData()
     {
-      ResultStatus resultStatus = ResultStatus.eSucceeded;
+      ResultStatus resultStatus = ResultStatus.kOk;
 
       // First iteration
       // Set the parameters of the family types

@@ -122,7 +122,7 @@ namespace Jalranix.BrxDataManagers
                 return ResultStatus.kOk;
             }
 
-            Modules previousModuleVersion = Modules.kInvalid;
+            Modules previousModuleVersion = Modules.kNone;
             Culture culture = BrxResourceManagerProvider.getProjectCulture();
             int standard = -1;
             bool bPreviousVersion = (detectPreviousVersion(ref previousModuleVersion, ref culture, ref standard) == ResultStatus.kOk);
@@ -168,7 +168,7 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         public ResultStatus onCommandEnding([MarshalAs(UnmanagedType.U1)] bool bSetPersistencyData)
         {
-            using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kIfModified))
+            using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 if (mOptionsData == null)
                 {
@@ -219,9 +219,9 @@ namespace Jalranix.BrxDataManagers
 
             // The data managers must be registered before getElementData, which reads element
             // data through them; it is written back only after the new standard is in place.
-            mStandardManager.registerDataManagers(WorkingElementDataContext.kReset, importInstance);
+            mStandardManager.registerDataManagers(WorkingElementDataContext.kChangeStandard, importInstance);
 
-            importInstance.getElementData(WorkingElementDataContext.kReset);
+            importInstance.getElementData(WorkingElementDataContext.kChangeStandard);
 
             resetProjectResource();
 
@@ -310,7 +310,7 @@ namespace Jalranix.BrxDataManagers
         {
             using (BrxXMLParser pReader = new BrxXMLParser())
             {
-                BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kApplication);
+                BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 
                 string sFileName = BrxUtilDb.getRevitExtendedApplicationPath();
                 BrxOptionsData optionsData = mOptionsData;
@@ -320,7 +320,7 @@ namespace Jalranix.BrxDataManagers
                     return ResultStatus.kNotSet;
                 }
 
-                using (BrxOptionsData data = optionsData.createNew(NewDataType.kDefault) as BrxOptionsData)
+                using (BrxOptionsData data = optionsData.createNew(NewDataType.kNewInstance) as BrxOptionsData)
                 {
                     if (data == null || sFileName == null)
                     {
@@ -404,7 +404,7 @@ namespace Jalranix.BrxDataManagers
         {
             using (BrxXMLParser pReader = new BrxXMLParser())
             {
-                BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kApplication);
+                BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 
                 string sFileName = BrxUtilDb.getRevitExtendedApplicationPath();
                 if (sFileName == null || optionsData == null)
@@ -463,9 +463,9 @@ namespace Jalranix.BrxDataManagers
                 return ResultStatus.kInvalidInput;
             }
 
-            mStandardManager.registerDataManagers(WorkingElementDataContext.kImport, importInstance);
+            mStandardManager.registerDataManagers(WorkingElementDataContext.kImportData, importInstance);
 
-            importInstance.getElementData(WorkingElementDataContext.kImport);
+            importInstance.getElementData(WorkingElementDataContext.kImportData);
 
             mStandardManager.purgeProjectResourceData(previousModuleVersion);
 

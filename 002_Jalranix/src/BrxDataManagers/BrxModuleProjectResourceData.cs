@@ -13,8 +13,8 @@ namespace Jalranix.BrxDataManagers
         /// <summary>
         /// The module stays invalid until Module is set; lookups use this value.
         /// </summary>
-        public BrxModuleProjectResourceData() { mModule = Modules.Modules_Invalid; }
-        public virtual ResultStatus registerProjectResourceHandler(BrxProjectResourceHandlerArray projectResourceHandlerArray) { return ResultStatus.eNotImplementedYet; }
+        public BrxModuleProjectResourceData() { mModule = Modules.kNone; }
+        public virtual ResultStatus registerProjectResourceHandler(BrxProjectResourceHandlerArray projectResourceHandlerArray) { return ResultStatus.kNotImplementedYet; }
         public virtual ResultStatus purgeProjectResourceData(Modules module)
         {
             ResultStatus result = mProjectResourceHandlerArray.purgeProjectResource();
@@ -33,14 +33,14 @@ namespace Jalranix.BrxDataManagers
             // A cached answer is used only after a check has run; without document data the
             // handlers are asked on every call.
             if (moduleData != null && moduleData.AreProjectResourcesChecked)
-                return moduleData.AreProjectResourcesCreated ? ResultStatus.eTrue : ResultStatus.eFalse;
+                return moduleData.AreProjectResourcesCreated ? ResultStatus.kFound : ResultStatus.kFail;
         
             // The result is cached per module and document, so later calls return it without
             // asking the handlers again until the cache is reset.
             bool success = mProjectResourceHandlerArray.isCreated(bCheckForCurrentCulture, ref culture);
             moduleData?.setProjectResources(true, success);
 
-            return success ? ResultStatus.eTrue : ResultStatus.eFalse;
+            return success ? ResultStatus.kFound : ResultStatus.kFail;
         }
 
         public void add(BrxIProjectResourceHandler data)
@@ -59,10 +59,10 @@ namespace Jalranix.BrxDataManagers
             BrxModuleData moduleData = docData?.ModuleDataArray.get(mModule, true);
             // The cache is cleared only when resources existed on document open, so an undo may
             // have removed them and they must be checked again.
-            if (moduleData != null && moduleData.AreProjectResourcesCreatedOnDocumentOpen == YesNo.eYes)
+            if (moduleData != null && moduleData.AreProjectResourcesCreatedOnDocumentOpen == YesNo.kYes)
                 moduleData.setProjectResources(false, false);
 
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         public Modules Module

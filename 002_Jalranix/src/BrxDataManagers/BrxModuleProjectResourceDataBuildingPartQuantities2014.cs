@@ -28,7 +28,7 @@ namespace Jalranix.BrxDataManagers
             try
             {
                 this.mModule =
-                    Modules.kModuleBrxCommon;
+                    Modules.kBrxBase;
                 // Set only after every step above completes, so that the finally block can tell a
                 // normal exit from an exception.
                 success =
@@ -103,7 +103,7 @@ namespace Jalranix.BrxDataManagers
             BrxResourceManager lResourceManager;
             // The resources come from the building-part quantities module, even though this
             // object's own mModule is the common module.
-            lResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBrxBuildingPartQuantities);
+            lResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingPartQuantities);
             Culture lUiCulture;
             lUiCulture = BrxLocalisation.getUiCulture();
             // Any of these three null checks returns kError before the group is created, so no
@@ -129,7 +129,7 @@ namespace Jalranix.BrxDataManagers
             // receives it. If createGroup leaves it null, the parameters are still added, with a
             // null group.
             lParametersManager.ParameterDefinitionGroupArray.createGroup(
-                ParameterGroups.kParameterGroupBPQParamGroup,
+                ParameterGroups.kBuildingPartsSchedule,
                 "BpqParamGroup",
                 ref lParameterDefinitionGroup);
             // The group is added to the handler array before it is made read-only. The parameters
@@ -169,9 +169,9 @@ namespace Jalranix.BrxDataManagers
                 // appears. Every schedule parameter in this method uses it.
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("D3523C73-26FA-4074-91BE-EF1D0CA91FFF");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("5F96657A-0D9B-4e45-A5FB-552D02EBB0B4");
             }
 
@@ -195,9 +195,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("5136900F-F951-48d8-9175-ABD8854D1CBB");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("8B9D43E5-50EA-4749-955A-057A0FC0E670");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -223,9 +223,9 @@ namespace Jalranix.BrxDataManagers
                 // Only QuantityID, Element and Materials set SetAsProjectParameter; the other
                 // schedule parameters leave it unset.
                 lParameterDefinitionShared.SetAsProjectParameter = true;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("968D211D-44B8-4126-A5D8-8F87E1D4CC46");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("310be0bd-6647-4446-935f-9a6e913cd56c");
             }
             // Element is stored as an Integer, as are Count, HostElementID, ElementCutID and
@@ -251,9 +251,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
                 lParameterDefinitionShared.SetAsProjectParameter = true;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("8bccfcf1-156f-4396-9fcd-265634467ac8");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("5717659f-1c59-4d45-b2fa-127858cf95c4");
                 // Only this parameter sets flag 1u on AlteredDefinition; no other definition here
                 // touches it.
@@ -279,9 +279,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("732FAAB9-502E-48bf-B108-E4899FAB9281");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("4F3FCE54-ED32-48b1-A3F4-F6C7C06592F0");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -304,9 +304,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("A77719AE-EA29-47c1-9601-E17281F865C9");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("775DFB04-2E30-4862-8E68-8481C2AA431D");
 
             }
@@ -331,9 +331,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
                 lParameterDefinitionShared.SetAsProjectParameter = true;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("A7A82DDD-8DE7-41C5-9B3F-5D40CA27F0CC");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("713A1E40-D93D-40f6-88D3-198BAADD9F8E");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -356,9 +356,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("DBF863F1-1228-4C00-8DAA-572C3462BE82");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("D124F79D-B410-4FBA-BD50-E7625BF48F02");
             }
             // Height, Width, Circumference and Depth use ParameterType.Length, Area uses
@@ -384,9 +384,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("745FE3E5-68F6-496e-9D8F-4128106089BF");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("916D6ED7-4EA5-4090-B5F0-A5B3B5940767");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -409,9 +409,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("A5C75C9B-ECB1-425f-B29C-2A7A81CF9830");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("4C400128-8864-4def-A418-A1B4E1508AC0");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -434,9 +434,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("1D04386C-2D04-4ebc-84E8-890BB1E4AC17");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("EED6E750-E508-42ea-909B-D205CF81A282");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -459,9 +459,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("4EE86A11-5490-45af-862B-F94231BA4D6B");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("34CE378B-7DA5-410b-82E5-02975A029C4F");
             }
             // The name reads StopLeftRight, but the id is kParamBpqLeftRight. Both must stay
@@ -486,9 +486,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("337D4A10-85E5-459c-8654-802E371455F7");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("0781C5A1-7684-4bf7-A8B4-0DCF1B949B73");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -511,9 +511,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("FA239741-97E4-4757-86A3-D9832481F24A");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("125DAFF9-0C1C-48ec-91F3-CAF2463BCCEE");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -536,9 +536,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("27084DFD-503C-4265-8F9B-057EB6345AD6");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("0A8BEB6E-AE54-41ce-A973-97B3CA571774");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -561,9 +561,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("F49E691C-114A-4709-AC6C-06F17ABD71AF");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("AA8997EB-B0C3-432d-AD8C-44F3BBAB46B4");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -586,9 +586,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("3b920fcd-2835-4fff-872f-a639eb35dfe4");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("9fa594d4-5f1b-45de-97b0-53b6cd70d179");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -611,9 +611,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("6f50d091-71ac-4400-a965-d442c0d956b1");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("5c43f946-d1b8-45b6-9737-4486160779e1");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -636,9 +636,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("98b17ca7-c488-4351-ae2f-abf83f7a304b");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("1248309e-1086-4d20-8634-3851b16f35f8");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -661,9 +661,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("ebed21c0-03dc-4e1a-acd4-c30f796ebd41");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("3244a4ce-07df-4f8a-9f11-2c1fabbb863f");
             }
 
@@ -687,9 +687,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("c84d4232-cf78-4703-95d4-4413c6b73b15");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("aa083a11-0dbf-4c4a-a462-6b178aa3ee20");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -712,9 +712,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("70ffe7cd-d73c-4caf-b69b-009445d5a0d6");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("e2663b75-ff32-4209-98ff-9a002b76c142");
             }
             lParameterDefinitionArray.addParameterDefinitionShared(
@@ -737,9 +737,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 lParameterDefinitionShared.RevitParameterGroup =
                     BuiltInParameterGroup.PG_GBXML_PARAMETERS;
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("d1def9df-e945-4e68-867f-0faeb3af07b9");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("c06f03e3-92ed-4e02-96c1-e6bb6e5da114");
             }
             // Unlike the schedule parameters, this call passes false for both flags and sets no
@@ -764,9 +764,9 @@ namespace Jalranix.BrxDataManagers
                 lParameterDefinitionShared.setIsReadOnly(true);
                 // German and English share one GUID here, so both cultures resolve to the same
                 // parameter.
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("5939a5a4-74e8-45b1-a453-c53851a89910");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("5939a5a4-74e8-45b1-a453-c53851a89910");
             }
 
@@ -788,9 +788,9 @@ namespace Jalranix.BrxDataManagers
                 this.mProjectResourceHandlerArray.add(
                     lParameterDefinitionShared);
                 lParameterDefinitionShared.setIsReadOnly(true);
-                lParameterDefinitionShared[Culture.kCultureGerman] =
+                lParameterDefinitionShared[Culture.kGerman] =
                     new Guid("2545cae3-be8c-4e3b-bd81-0cd13c5c27fb");
-                lParameterDefinitionShared[Culture.kCultureEnglish] =
+                lParameterDefinitionShared[Culture.kNeutral] =
                     new Guid("2545cae3-be8c-4e3b-bd81-0cd13c5c27fb");
             }
             

@@ -34,7 +34,7 @@ namespace Jalranix.BrxDataManagers
          // manager.
          if (mbInitialized == true)
          {
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
          }
          mbInitialized = true;
 
@@ -46,7 +46,7 @@ namespace Jalranix.BrxDataManagers
             mModuleDataArray.Add(moduleDataBuildingPartQuantities2014);
          }
 
-         return ResultStatus.kSuccess;
+         return ResultStatus.kOk;
       }
 
       public ResultStatus areProjectResourceCreated(Modules module)
@@ -68,7 +68,7 @@ namespace Jalranix.BrxDataManagers
             return ResultStatus.kNotFound;
 
          // Checks all cultures rather than one, so the culture argument is left undefined.
-         return moduleData.areProjectResourceCreated(false, Culture.kUndefined);
+         return moduleData.areProjectResourceCreated(false, Culture.kInvalid);
       }
 
       public ResultStatus purgeProjectResourceData(Modules module)
@@ -105,7 +105,7 @@ namespace Jalranix.BrxDataManagers
                moduleData.onUndoOperation();
             }
          }
-         return ResultStatus.kSuccess;
+         return ResultStatus.kOk;
       }
 
       /// <summary>

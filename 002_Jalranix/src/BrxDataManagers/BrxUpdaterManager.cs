@@ -25,20 +25,20 @@ namespace Jalranix.BrxDataManagers
     public virtual ResultStatus onEvent(object obj, EventArgs args, EventType eventType)
     {
       if (!mbOn)
-        return ResultStatus.BXK_SUCCESS;
+        return ResultStatus.kOk;
       // An idle-time tick with nothing pending does no work, so the idle handler's repeated calls
       // stay cheap.
-      if (eventType == EventType.kUpdateMaxTime && mUpdateStatus == UpdateStatus.ENotRequired)
-        return ResultStatus.BXK_SUCCESS;
+      if (eventType == EventType.kUpdateMaxTime && mUpdateStatus == UpdateStatus.kUpdated)
+        return ResultStatus.kOk;
       Document Doc3 = null;
-      var resultStatus = ResultStatus.BXK_SUCCESS;
+      var resultStatus = ResultStatus.kOk;
       switch      (eventType)
       {
-        case EventType.kDocCreated:   
-        case EventType.kDocOpened: 
+        case EventType.kDocumentCreated:   
+        case EventType.kDocumentOpened: 
         case EventType.kViewActivated:   
-        case EventType.kDocSwitched:
-        case EventType.kElementDeleted:
+        case EventType.kViewActivated:
+        case EventType.kElementsChanged:
         {
           var postDocEventArgs = args as PostDocEventArgs;
           var revitApipDocEventArgs = args as RevitAPIPostDocEventArgs;
@@ -46,15 +46,15 @@ namespace Jalranix.BrxDataManagers
             Doc3 = postDocEventArgs.Document;
           else if (revitApipDocEventArgs != null)
             Doc3 = revitApipDocEventArgs.Document;
-          else if (eventType == EventType.kElementDeleted)
+          else if (eventType == EventType.kElementsChanged)
             Doc3 = obj as Document;
           // Opening, switching and deleting always re-arm idle updates; view activation does so
           // only when the new view allows it. A null document on these paths returns before any
           // map is touched.
-          if (eventType == EventType.kDocOpened || eventType == EventType.kDocSwitched || eventType == EventType.kElementDeleted || (eventType == EventType.kViewActivated && canRegisterIdlingEventHandler(Doc3, args)))
+          if (eventType == EventType.kDocumentOpened || eventType == EventType.kViewActivated || eventType == EventType.kElementsChanged || (eventType == EventType.kViewActivated && canRegisterIdlingEventHandler(Doc3, args)))
           {
             if (Doc3 == null)
-              return ResultStatus.BXK_NULL_INPUT;
+              return ResultStatus.kNullReference;
             resultStatus = BrxApplicationEvents.instance().registerIdlingEventHandler();
             BrxViewsManager.instance().reset();
           }
@@ -64,19 +64,19 @@ namespace Jalranix.BrxDataManagers
             var data = mUpdaterElementDataArray.getAt(index1) as BrxDocumentMap;
             // A newly created document is forwarded even to maps whose default element data is not
             // yet available; every other event needs isAvailable.
-            if (data != null && (eventType == EventType.kDocCreated || isAvailable(data)))
+            if (data != null && (eventType == EventType.kDocumentCreated || isAvailable(data)))
             {
               resultStatus = data.onEvent(obj, args, eventType);
               // After the map has handled the event, its per-document records are rebuilt from
               // scratch for these three event types.
-              if (eventType == EventType.kDocOpened || eventType == EventType.kDocSwitched || eventType == EventType.kElementDeleted)
+              if (eventType == EventType.kDocumentOpened || eventType == EventType.kViewActivated || eventType == EventType.kElementsChanged)
                 resultStatus = onDocumentOpened(Doc3, data);
             }
           }
           break;
         }
         case EventType.kElementsChanged:
-        case EventType.kElementAdded:
+        case EventType.kElementsChanged:
         {
           var updaterData = obj as UpdaterData;
           var documentChangedEventArgs = args as DocumentChangedEventArgs;
@@ -90,7 +90,7 @@ namespace Jalranix.BrxDataManagers
             {
               Doc3 = updaterData.GetDocument();
               if (Doc3 == null)
-                return ResultStatus.BXK_NULL_INPUT;
+                return ResultStatus.kNullReference;
               resultStatus = BrxUtil.convertElementIdsToElementArray(updaterData.GetAddedElementIds(), elementArray);
               int index1 = 0;
               for (var num = mUpdaterElementDataArray.size(); index1 < num; ++index1)
@@ -103,10 +103,10 @@ namespace Jalranix.BrxDataManagers
             else
             {
               if (documentChangedEventArgs == null)
-                return ResultStatus.BXK_NULL_INPUT;
+                return ResultStatus.kNullReference;
               Doc3 = documentChangedEventArgs.GetDocument();
               if (Doc3 == null)
-                return ResultStatus.BXK_NULL_INPUT;
+                return ResultStatus.kNullReference;
               resultStatus = BrxUtil.convertElementIdsToElementArray(documentChangedEventArgs.GetAddedElementIds(), elementArray);
               int index1 = 0;
               for (var num = mUpdaterElementDataArray.size(); index1 < num; ++index1)
@@ -148,9 +148,9 @@ namespace Jalranix.BrxDataManagers
       // A needed update is pushed up the parent chain, but only when the parent is not already
       // marked, so the walk stops at the first marked ancestor. Other statuses are never
       // propagated.
-      if (mUpdateParent == null || status != UpdateStatus.EApplicationUpdateNeeded || mUpdateParent.getUpdateStatus() == UpdateStatus.EApplicationUpdateNeeded)
+      if (mUpdateParent == null || status != UpdateStatus.kNotUpdated || mUpdateParent.getUpdateStatus() == UpdateStatus.kNotUpdated)
         return;
-      this.mUpdateParent.setUpdateStatus(UpdateStatus.EApplicationUpdateNeeded);
+      this.mUpdateParent.setUpdateStatus(UpdateStatus.kNotUpdated);
     }
 
     /// <summary>
@@ -160,12 +160,12 @@ namespace Jalranix.BrxDataManagers
     public virtual ResultStatus update(BrxUpdateContextData updateContext)
     {
       if (!mbOn)
-        return ResultStatus.BXK_SUCCESS;
+        return ResultStatus.kOk;
       int index = 0;
       for (int size = mUpdaterElementDataArray.size(); index < size; ++index)
       {
         var data1 = mUpdaterElementDataArray.getAt(index) as BrxIUpdater;
-        if (data1 != null && data1.getUpdateStatus() != UpdateStatus.ENotRequired)
+        if (data1 != null && data1.getUpdateStatus() != UpdateStatus.kUpdated)
         {
           var data2 = data1 as BrxDocumentMap;
           if (data2 != null && isAvailable(data2))
@@ -205,9 +205,9 @@ namespace Jalranix.BrxDataManagers
       BrxDocumentMap data1 = null;
       BrxUpdaterElementDataArray updaterElementDataArray = new BrxUpdaterElementDataArray();
       if (updaterElementData == null)
-        return ResultStatus.BXK_NULL_INPUT;
+        return ResultStatus.kNullReference;
       if (updaterElementDataArray == null)
-        return ResultStatus.BXK_NULL_INPUT;
+        return ResultStatus.kNullReference;
       switch (dataType)
       {
         case EDataType.kElementBodyData:
@@ -215,21 +215,21 @@ namespace Jalranix.BrxDataManagers
           break;
       }
       if (data1 == null)
-        return ResultStatus.BXK_NULL_INPUT;
+        return ResultStatus.kNullReference;
       // The chain map -> element-data array -> prototype element data is what isAvailable and
       // onDocumentOpened walk, so both links must be set.
       data1.DefaultData = updaterElementDataArray;
       updaterElementDataArray.DefaultData = updaterElementData;
       data1.setUpdateParent(this);
-      return ResultStatus.BXK_SUCCESS;
+      return ResultStatus.kOk;
     }
 
     public ResultStatus getElementData(Element elem, EDataType dataType, ref BrxUpdaterElementData elementData)
     {
       if (!mbOn)
-        return ResultStatus.BXK_SUCCESS;
+        return ResultStatus.kOk;
       if (elem == null)
-        return ResultStatus.BXK_NULL_INPUT;
+        return ResultStatus.kNullReference;
       switch (dataType)
       {
         case EDataType.kElementBodyData:
@@ -237,11 +237,11 @@ namespace Jalranix.BrxDataManagers
           // open documents.
           var elementDataArray = (mUpdaterElementDataArray.getAt((int) dataType) as BrxDocumentMap)?.getDocumentValue(elem.Document) as BrxUpdaterElementDataArray;
           if (elementDataArray == null)
-            return ResultStatus.BXK_NULL_INPUT;
+            return ResultStatus.kNullReference;
           elementData = elementDataArray.getElementData(elem);
-          return ResultStatus.BXK_SUCCESS;
+          return ResultStatus.kOk;
         default:
-          return ResultStatus.BXK_INVLD_ARG;
+          return ResultStatus.kInvalidInput;
       }
     }
 
@@ -282,25 +282,25 @@ namespace Jalranix.BrxDataManagers
     protected ResultStatus onDocumentOpened(Document document, BrxDocumentMap map)
     {
       if (!mbOn)
-        return ResultStatus.BXK_SUCCESS;
+        return ResultStatus.kOk;
       using (var elementArray = new ElementArray())
       {
         if (document == null)
-          return ResultStatus.BXK_NULL_INPUT;
+          return ResultStatus.kNullReference;
         if (map == null)
-          return ResultStatus.BXK_NULL_INPUT;
+          return ResultStatus.kNullReference;
         var elementDataArray1 = map.DefaultData as BrxUpdaterElementDataArray;
         if (elementDataArray1 == null)
-          return ResultStatus.BXK_NULL_INPUT;
+          return ResultStatus.kNullReference;
         var defaultData = elementDataArray1.DefaultData as BrxUpdaterElementData;
         if (defaultData == null)
-          return ResultStatus.BXK_NULL_INPUT;
+          return ResultStatus.kNullReference;
         elementDataArray1 = map.getDocumentValue(document) as BrxUpdaterElementDataArray;
         if (elementDataArray1 == null)
-          return ResultStatus.BXK_NULL_INPUT;
+          return ResultStatus.kNullReference;
         elementDataArray1.DefaultData = defaultData;
         elementDataArray1.setUpdateParent(map);
-        elementDataArray1.setUpdateStatus(UpdateStatus.EApplicationUpdateNeeded);
+        elementDataArray1.setUpdateStatus(UpdateStatus.kNotUpdated);
         // The status of getWorkingElements is kept only if there are no elements, since each
         // setElementData call overwrites it.
         var resultStatus = defaultData.getWorkingElements(document, elementArray);
@@ -311,10 +311,10 @@ namespace Jalranix.BrxDataManagers
           // A null element or failed createNew stops the rebuild midway and leaves the records
           // built so far in place.
           if (element == null)
-            return ResultStatus.BXK_NULL_INPUT;
-          var elementData = defaultData.createNew(NewDataType.kFull) as BrxUpdaterElementData;
+            return ResultStatus.kNullReference;
+          var elementData = defaultData.createNew(NewDataType.kNewCompleteData) as BrxUpdaterElementData;
           if (elementData == null)
-            return ResultStatus.BXK_NULL_INPUT;
+            return ResultStatus.kNullReference;
           elementData.ElementId = element.Id;
           elementData.setUpdateParent(elementDataArray1);
           resultStatus = elementDataArray1.setElementData(elementData);

@@ -42,15 +42,15 @@ namespace Jalranix.BrxDataManagers
 
         /// <summary>Reads XML data.</summary>
         /// <returns>
-        /// <c>ResultStatus.Succeed</c> when success. otherwise returns <c>ResultStatus.InvalidParameter</c>
+        /// <c>ResultStatus.kOk</c> when success. otherwise returns <c>ResultStatus.kInvalidInput</c>
         /// </returns>
         public virtual ResultStatus getData()
         {
             if (null == mXMLReader)
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
 
             if (null == mDataReader)
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
 
             // The data reader reaches this parser through the context, so it must be set before
             // the first record is read.
@@ -64,7 +64,7 @@ namespace Jalranix.BrxDataManagers
             // The reader is closed after a full pass, so getData can run only once per init.
             mXMLReader.Close();
 
-            return ResultStatus.Succeed;
+            return ResultStatus.kOk;
         }
 
         /// <summary>Initialize Brx XML parsing.</summary>
@@ -101,7 +101,7 @@ namespace Jalranix.BrxDataManagers
             // because tempValue stays null.
             ResultStatus retVal = getAttributeValue(attributeName, ref tempValue);
             if (tempValue == null)
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
 
             // value changes only when the attribute exists; otherwise the caller's value is left
             // as it was.
@@ -118,14 +118,14 @@ namespace Jalranix.BrxDataManagers
         public ResultStatus getAttributeValue(string attributeName, ref string value)
         {
             if (null == attributeName)
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
 
             // A non-string value in the map is treated the same as a missing attribute.
             string str = mAttributes.getValue(attributeName) as string;
 
             value = str;
 
-            return str == null ? ResultStatus.InvalidParameter : ResultStatus.Succeed;
+            return str == null ? ResultStatus.kInvalidInput : ResultStatus.kOk;
         }
 
         /// <summary>Keep track of each opened node by pushing them in a stack.
@@ -298,7 +298,7 @@ namespace Jalranix.BrxDataManagers
 
         public ResultStatus setAttributeValue(string strNode, string attrName, string attrVal)
         {
-            ResultStatus ret = ResultStatus.Succeed;
+            ResultStatus ret = ResultStatus.kOk;
             // The path is evaluated relative to the root element, and only the first match is
             // changed.
             XmlElement elementRoot = mXMLDocument.DocumentElement.SelectSingleNode(strNode) as XmlElement;
@@ -308,7 +308,7 @@ namespace Jalranix.BrxDataManagers
             }
             else
             {
-                ret = ResultStatus.Fail;
+                ret = ResultStatus.kFail;
             }
             
             return ret;
@@ -316,7 +316,7 @@ namespace Jalranix.BrxDataManagers
 
         public ResultStatus WriterSave()
         {
-            ResultStatus ret = ResultStatus.Succeed;
+            ResultStatus ret = ResultStatus.kOk;
             if (mXMLDocument != null && mXMLReader != null)
             {
                 // The reader is closed first so the file is no longer held open when it is
@@ -327,7 +327,7 @@ namespace Jalranix.BrxDataManagers
             }
             else
             {
-                ret = ResultStatus.Fail;
+                ret = ResultStatus.kFail;
             }
 
             return ret;

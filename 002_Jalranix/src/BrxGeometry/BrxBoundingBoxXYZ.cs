@@ -46,7 +46,7 @@ namespace Jalranix.BrxGeometry
             }
         }
 
-        public void add(Location location)
+        public void add(Autodesk.Revit.DB.Location location)
         {
             if (location != null)
             {
@@ -102,41 +102,6 @@ namespace Jalranix.BrxGeometry
                         }
                     }
                 }
-            }
-            return ResultStatus.kOk;
-        }
-
-        public ResultStatus add(BrxBodyTouchData bodyTouchData)
-        {
-            // The curve array is disposed on every path, including the null return, because the
-            // check sits inside the using block.
-            using (var curves = new CurveArrArray())
-            {
-                if (bodyTouchData == null)
-                {
-                    return ResultStatus.kNullReference;
-                }
-                bodyTouchData.get3DCurves(curves);
-                add(curves);
-                object curvesObject = curves;
-                BrxUtil.clearObject(ref curvesObject);
-            }
-            return ResultStatus.kOk;
-        }
-
-        public ResultStatus add(BrxBody body)
-        {
-            var list = new List<XYZ>();
-            if (body == null)
-            {
-                return ResultStatus.kNullReference;
-            }
-            body.getVertices(list);
-            int item;
-            // Visiting order does not change the result, since each vertex only widens the ranges.
-            for (item = list.Count - 1; item >= 0; item -= 1)
-            {
-                add(list[item]);
             }
             return ResultStatus.kOk;
         }

@@ -124,7 +124,7 @@ namespace Jalranix.BrxGeometry
       if (this.mCurve == null)
         return null;
 
-      if (BrxUtil.compare(point, this.mCurve.GetEndPoint(0 /* kStart */)) == CompareStatus.kEqual)
+      if (BrxUtil.compare(point, this.mCurve.GetEndPoint(0 /* kStart */)) == CompareStatus.kEquals)
         return this.mCurve.GetEndPoint(1 /* kEnd */);
       else
         return this.mCurve.GetEndPoint(0 /* kStart */);

@@ -92,7 +92,7 @@ namespace Jalranix.BrxGeometry
 		{
 			if (curves == null)
 			{
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 			}
 			if (this.mbCollectGeometry)
 			{
@@ -107,7 +107,7 @@ namespace Jalranix.BrxGeometry
 					BrxLoop brxLoop = new BrxLoop(this.mCurveArray);
 					if (brxLoop != null)
 					{
-						if (this.mFaceGeometry.add(brxLoop) == ResultStatus.kSuccess)
+						if (this.mFaceGeometry.add(brxLoop) == ResultStatus.kOk)
 						{
 							this.mCurveArrArray.Append(this.mCurveArray);
 						}
@@ -121,7 +121,7 @@ namespace Jalranix.BrxGeometry
 				}
 				this.mCurveArray = null;
 			}
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -131,25 +131,25 @@ namespace Jalranix.BrxGeometry
 		public override ResultStatus add(Autodesk.Revit.DB.XYZ point)
 		{
 			if (point == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 
 			if (mCurve == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 
 			if (mVector == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 
 			IntersectionResult intersectResult = null;
 
 			intersectResult = mCurve.Project(point);
 
 			if (intersectResult == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 
 			XYZ linePoint = intersectResult.XYZPoint;
 
 			if (linePoint == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 
 			double curveParam = mCurve.ComputeNormalizedParameter(intersectResult.Parameter);
 
@@ -183,7 +183,7 @@ namespace Jalranix.BrxGeometry
 					Transform deriv = mCurve.ComputeDerivatives(curveParam, true);
 					if (deriv == null)
 					{
-						return ResultStatus.kInvalidArgVal;
+						return ResultStatus.kInvalidInput;
 					}
 					lineDirection = deriv.BasisY.Normalize();
 				}
@@ -191,7 +191,7 @@ namespace Jalranix.BrxGeometry
 				{
 					vectorDir = (mCurve.GetEndPoint(1) - mCurve.GetEndPoint(0)).Normalize();
 					if (vectorDir == null)
-						return ResultStatus.kInvalidArgVal;
+						return ResultStatus.kInvalidInput;
 
 					// The side direction of a line is mVector crossed with the line direction, so
 					// it is perpendicular to both.
@@ -200,29 +200,29 @@ namespace Jalranix.BrxGeometry
 			}
 
 			if (lineDirection == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 
 			lineInOppDir = Autodesk.Revit.DB.Line.CreateUnbound(linePoint, mVector);
 			if (lineInOppDir == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 
 			intersectResult = lineInOppDir.Project(point);
 
 
 			if (intersectResult == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 
 			XYZ p = intersectResult.XYZPoint;
 
 			double x, y;
 
 			if (p == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 
 			x = p.DistanceTo(point);
 			vectorDir = (point - p).Normalize();
 			if (vectorDir == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 			// The side offset is negative when the point lies against lineDirection.
 			if (vectorDir.DotProduct(lineDirection) < 0.0)
 				x = -x;
@@ -231,7 +231,7 @@ namespace Jalranix.BrxGeometry
 			vectorDir = (p - linePoint).Normalize();
 
 			if (vectorDir == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 			// The height is negative when the point lies below the foot point along mVector.
 			if (vectorDir.DotProduct(mVector) < 0.0)
 				y = -y;
@@ -248,7 +248,7 @@ namespace Jalranix.BrxGeometry
 					mPoints.Add(pp);
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
         /// <summary>
@@ -260,36 +260,36 @@ namespace Jalranix.BrxGeometry
             Autodesk.Revit.DB.Line line = null;
 
             if (linePoint == null)
-                return ResultStatus.kInvalidArgVal;
+                return ResultStatus.kInvalidInput;
 
             if (lineDirection == null)
-                return ResultStatus.kInvalidArgVal;
+                return ResultStatus.kInvalidInput;
 
             if (vector == null)
-                return ResultStatus.kInvalidArgVal;
+                return ResultStatus.kInvalidInput;
             {
 				BrxGeometryUtils.createNewLine(linePoint - lineDirection * 1e10, linePoint + lineDirection * 1e10, ref line);
             }
             mCurve = line;
             mVector = vector;
             reset();
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus init(Autodesk.Revit.DB.Curve curve, XYZ vector)
         {
             if (curve == null)
-                return ResultStatus.kInvalidArgVal;
+                return ResultStatus.kInvalidInput;
 
             if (vector == null)
-                return ResultStatus.kInvalidArgVal;
+                return ResultStatus.kInvalidInput;
 
             // Clones the curve and copies the vector, so later changes to the caller's objects do
             // not move the box.
             mCurve = curve.Clone();
             mVector = new XYZ(vector.X, vector.Y, vector.Z);
             reset();
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         public ResultStatus init(Element element)
         {
@@ -309,10 +309,10 @@ namespace Jalranix.BrxGeometry
             aline = null;
 
             if (element == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 
             if (element.Category == null)
-				return ResultStatus.kInvalidArgVal;
+				return ResultStatus.kInvalidInput;
 
             mCurve = null;
 
@@ -327,7 +327,7 @@ namespace Jalranix.BrxGeometry
 				if (locCurve != null)
 				{
 					init(locCurve.Curve, XYZ.BasisZ);
-					return ResultStatus.kSuccess;
+					return ResultStatus.kOk;
 				}
 			}
 
@@ -385,7 +385,7 @@ namespace Jalranix.BrxGeometry
 
                 // Instances return kSuccess even if no curve could be set; any other element
                 // returns kNotImplementedYet.
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
 
             return ResultStatus.kNotImplementedYet;

@@ -125,7 +125,7 @@ namespace Jalranix.BrxGeometry
             int i = 0;
             if (pointArray == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             Curve curve;
@@ -179,7 +179,7 @@ namespace Jalranix.BrxGeometry
                     }
                 }
             }
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -200,13 +200,13 @@ namespace Jalranix.BrxGeometry
                 // to the other overload unchecked.
                 if (solid == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 FaceArray faceArray = solid.getFaceArray();
                 if (faceArray == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 foreach (Face face in faceArray)
@@ -236,7 +236,7 @@ namespace Jalranix.BrxGeometry
                 }
                 if (maxAreaFace1 == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 // The second pass repeats the same filter and excludes the first winner by
@@ -267,7 +267,7 @@ namespace Jalranix.BrxGeometry
                 }
                 if (maxAreaFace2 == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 return setGeometryMiddle(solid, maxAreaFace1, maxAreaFace2);
@@ -394,7 +394,7 @@ namespace Jalranix.BrxGeometry
                     {
                         projectedMedPoint = projectPointOnPlane(curve.Evaluate(0.5, true), mCurve, baseDirection);
                         if (projectedMedPoint != null
-                            && BrxGeometryUtils.createNewArc(projectedP1, projectedP0, projectedMedPoint, ref arc) == ResultStatus.eOk
+                            && BrxGeometryUtils.createNewArc(projectedP1, projectedP0, projectedMedPoint, ref arc) == ResultStatus.kOk
                             && arc != null)
                         {
                             loop.CurveArray[i] = arc;
@@ -582,7 +582,7 @@ namespace Jalranix.BrxGeometry
                 return null;
             }
 
-            if (BrxGeometryUtils.createNewArc(bottomPoint + shiftVector, upPoint + shiftVector, centerPoint + shiftVector, ref baseCurve) != ResultStatus.eOk)
+            if (BrxGeometryUtils.createNewArc(bottomPoint + shiftVector, upPoint + shiftVector, centerPoint + shiftVector, ref baseCurve) != ResultStatus.kOk)
             {
                 baseCurve = null;
             }
@@ -708,7 +708,7 @@ namespace Jalranix.BrxGeometry
             CurveArrArray curveArrPtr3;
             XYZ eulerAnglesXYZ;
             BrxLoop cur;
-            ResultStatus result = ResultStatus.eOk;
+            ResultStatus result = ResultStatus.kOk;
 
             faceProfile = null;
             profileTransform = null;
@@ -831,7 +831,7 @@ namespace Jalranix.BrxGeometry
             short i = 0;
             if (curveArray == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxFaceData thisValue;
@@ -848,7 +848,7 @@ namespace Jalranix.BrxGeometry
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -858,7 +858,7 @@ namespace Jalranix.BrxGeometry
         {
             if (solid == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxFaceData facedata;
@@ -867,7 +867,7 @@ namespace Jalranix.BrxGeometry
             FaceArray faceArr = solid.getFaceArray();
             if (faceArr == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             foreach (var face1 in faceArr)
@@ -885,7 +885,7 @@ namespace Jalranix.BrxGeometry
                 Add(facedata);
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         private void releaseResources()

@@ -204,9 +204,9 @@ namespace Jalranix.BrxGeometry
                         {
                             tmpSolid.extrude(curveArr, extrusionDir, extrusionStart);
                             if (!ring.IsVoid)
-                                resSolid.boolOper2(tmpSolid, BrxBoolOperType.UNITE);
+                                resSolid.boolOper2(tmpSolid, BrxBoolOperType.kBoolOperUnite);
                             else
-                                resSolid.boolOper2(tmpSolid, BrxBoolOperType.SUBTRACT);
+                                resSolid.boolOper2(tmpSolid, BrxBoolOperType.kBoolOperSubtract);
                         }
                     }
                 }
@@ -214,7 +214,7 @@ namespace Jalranix.BrxGeometry
 
             // Removing the core splits the slab into the part above and the part below the core,
             // so each side can be kept or dropped on its own.
-            resSolid.boolOper2(bodyCore1Solid, BrxBoolOperType.SUBTRACT);
+            resSolid.boolOper2(bodyCore1Solid, BrxBoolOperType.kBoolOperSubtract);
             using (BrxArray solidsArr = new BrxArray())
             {
                 resSolid.splitInDistinctBodyArray(solidsArr);
@@ -236,7 +236,7 @@ namespace Jalranix.BrxGeometry
                             // body's mid height as the extrusion vector points: above mid height
                             // for positive Z, below for zero or negative Z.
                             if ((((tmpBb.Min.Z + tmpBb.Max.Z) * 0.5) > bodyMidZ) == (extrusionVec.Z > 0.0))
-                                resSolid.boolOper2(tmpSolid, BrxBoolOperType.UNITE);
+                                resSolid.boolOper2(tmpSolid, BrxBoolOperType.kBoolOperUnite);
                         }
                     }
                 }
@@ -248,7 +248,7 @@ namespace Jalranix.BrxGeometry
 
                 // The full body is united last, so the result is the whole element plus the
                 // extension on one side of its core.
-                resSolid.boolOper2(bodyFullSolid, BrxBoolOperType.UNITE);
+                resSolid.boolOper2(bodyFullSolid, BrxBoolOperType.kBoolOperUnite);
             }
 
             return resSolid;
@@ -265,10 +265,10 @@ namespace Jalranix.BrxGeometry
             double prmt = 0.0;
             Autodesk.Revit.DB.IntersectionResultArray irArray = null;
 
-            PlaneSectionType res = PlaneSectionType.NONE;
+            PlaneSectionType res = PlaneSectionType.kError;
 
             if (!curve.IsBound)
-                return PlaneSectionType.NONE;
+                return PlaneSectionType.kError;
 
             if (null == result)
                 result = new CurveArray();
@@ -293,13 +293,13 @@ namespace Jalranix.BrxGeometry
                 {
                     if (((endPt0 + endPt1) / 2.0).Z > zHeight)
                     {
-                        res = PlaneSectionType.ABOVE;
+                        res = PlaneSectionType.kAbove;
                         if (keepUpper)
                             result.Append(curve);
                     }
                     else
                     {
-                        res = PlaneSectionType.BELOW;
+                        res = PlaneSectionType.kBelow;
                         if (!keepUpper)
                             result.Append(curve);
                     }
@@ -318,7 +318,7 @@ namespace Jalranix.BrxGeometry
                     Line ln = Line.CreateBound(p0, prmPt);
                     result.Append(ln);
 
-                    res = PlaneSectionType.CROSSED;
+                    res = PlaneSectionType.kIntersect;
                 }
             }
             else if (curve.GetType() == typeof(Arc))
@@ -350,13 +350,13 @@ namespace Jalranix.BrxGeometry
                     {
                         if (cArc.Z > zHeight)
                         {
-                            res = PlaneSectionType.ABOVE;
+                            res = PlaneSectionType.kAbove;
                             if (keepUpper)
                                 result.Append(curve);
                         }
                         else
                         {
-                            res = PlaneSectionType.BELOW;
+                            res = PlaneSectionType.kBelow;
                             if (!keepUpper)
                                 result.Append(curve);
                         }
@@ -365,7 +365,7 @@ namespace Jalranix.BrxGeometry
                     }
 
                     if (null == irArray)
-                        return PlaneSectionType.NONE;
+                        return PlaneSectionType.kError;
 
                     if (
                         irArray.Size == 1
@@ -416,10 +416,10 @@ namespace Jalranix.BrxGeometry
                             Arc arcRes = Arc.Create(pPt, p0, endPProj);
                             result.Append(arcRes);
 
-                            res = PlaneSectionType.CROSSED;
+                            res = PlaneSectionType.kIntersect;
                         }
                         else
-                            return PlaneSectionType.NONE;
+                            return PlaneSectionType.kError;
                     }
                     else if (irArray.Size == 2)
                     {
@@ -472,7 +472,7 @@ namespace Jalranix.BrxGeometry
                             result.Append(arcRes0);
                             result.Append(arcRes1);
 
-                            res = PlaneSectionType.CROSSED;
+                            res = PlaneSectionType.kIntersect;
                         }
                         else
                         {
@@ -488,7 +488,7 @@ namespace Jalranix.BrxGeometry
                             Arc arcRes = Arc.Create(p0, p1, endP);
                             result.Append(arcRes);
 
-                            res = PlaneSectionType.CROSSED;
+                            res = PlaneSectionType.kIntersect;
                         }
                     }
                 }
@@ -496,13 +496,13 @@ namespace Jalranix.BrxGeometry
                 {
                     if (cArc.Z > zHeight)
                     {
-                        res = PlaneSectionType.ABOVE;
+                        res = PlaneSectionType.kAbove;
                         if (keepUpper)
                             result.Append(curve);
                     }
                     else
                     {
-                        res = PlaneSectionType.BELOW;
+                        res = PlaneSectionType.kBelow;
                         if (!keepUpper)
                             result.Append(curve);
                     }
@@ -541,7 +541,7 @@ namespace Jalranix.BrxGeometry
                         // Reset per curve so that each call starts a new CurveArray and no earlier
                         // pieces are appended twice.
                         curveArrRes = null;
-                        if (PlaneSectionType.NONE != sectionCurveAtZ(crvTst, zHeight, keepUpper, ref curveArrRes))
+                        if (PlaneSectionType.kError != sectionCurveAtZ(crvTst, zHeight, keepUpper, ref curveArrRes))
                         {
                             foreach (Curve crv in curveArrRes)
                                 loopArr.Append(crv);
@@ -663,7 +663,7 @@ namespace Jalranix.BrxGeometry
                         if (null != facesValidation)
                         {
                             validationData = null;
-                            if (ResultStatus.SUCCEEDED != facesValidation.validate(cFace, null, propertiesContext, ref validationData))
+                            if (ResultStatus.kOk != facesValidation.validate(cFace, null, propertiesContext, ref validationData))
                                 continue;
                         }
 
@@ -793,7 +793,7 @@ namespace Jalranix.BrxGeometry
                     foreach (EdgeArray ea in eaArr)
                     {
                         curveArray = new CurveArray();
-                        if (BrxUtil.convertEdgeArrayToCurveArray(ea, face, ref curveArray) == ResultStatus.SUCCEEDED)
+                        if (BrxUtil.convertEdgeArrayToCurveArray(ea, face, ref curveArray) == ResultStatus.kOk)
                         {
                             if (null != transf)
                             {
@@ -820,20 +820,20 @@ namespace Jalranix.BrxGeometry
         public ResultStatus getElementProfile(Element elem, Level level, ref BrxGeProfile profile)
         {
             if (null == elem)
-                return ResultStatus.FAILURE;
+                return ResultStatus.kFail;
 
             if (null == level)
-                return ResultStatus.FAILURE;
+                return ResultStatus.kFail;
 
             BrxIntIntId elemLevelK = new BrxIntIntId(elem.Id.IntegerValue, level.Id.IntegerValue);
             if (null == elemLevelK)
-                return ResultStatus.FAILURE;
+                return ResultStatus.kFail;
 
             BrxGeProfile brxGeP = (mRoomElementsProfilesMap.getValue(elemLevelK) as BrxGeProfile);
 
             profile = brxGeP;
 
-            return (null != brxGeP) ? ResultStatus.SUCCEEDED : ResultStatus.FAILED;
+            return (null != brxGeP) ? ResultStatus.kOk : ResultStatus.kFail;
         }
 
         /// <summary>
@@ -843,14 +843,14 @@ namespace Jalranix.BrxGeometry
         public ResultStatus addElementProfile(Element elem, Level level, BrxGeProfile profile)
         {
             if (null == elem)
-                return ResultStatus.FAILURE;
+                return ResultStatus.kFail;
 
             if (null == level)
-                return ResultStatus.FAILURE;
+                return ResultStatus.kFail;
 
             BrxIntIntId elemLevelK = new BrxIntIntId(elem.Id.IntegerValue, level.Id.IntegerValue);
             if (null == elemLevelK)
-                return ResultStatus.FAILURE;
+                return ResultStatus.kFail;
 
             return mRoomElementsProfilesMap.add(elemLevelK, profile);
         }
@@ -994,13 +994,13 @@ namespace Jalranix.BrxGeometry
 
             if (point.Z > zHeight)
             {
-                res = PlaneSectionType.ABOVE;
+                res = PlaneSectionType.kAbove;
                 if (keepUpper)
                     result.Append(curve);
             }
             else
             {
-                res = PlaneSectionType.BELOW;
+                res = PlaneSectionType.kBelow;
                 if (!keepUpper)
                     result.Append(curve);
             }
@@ -1021,11 +1021,11 @@ namespace Jalranix.BrxGeometry
             {
                 arrTo = new List<CurveArrArray>();
                 if (null == arrTo)
-                    return ResultStatus.FAILURE;
+                    return ResultStatus.kFail;
             }
 
             if (null == arrFrom)
-                return ResultStatus.FAILURE;
+                return ResultStatus.kFail;
 
             {
                 List<CurveArrArray>.Enumerator _enum = arrFrom.GetEnumerator();
@@ -1046,7 +1046,7 @@ namespace Jalranix.BrxGeometry
                 }
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
         #endregion Private_auxiliary
 

@@ -158,22 +158,22 @@ namespace Jalranix.BrxGeometry
         public ResultStatus addRing(BrxGeRing ring)
         {
             if (ring == null)
-                return ResultStatus.eBadArgument;
+                return ResultStatus.kInvalidInput;
             // Rings with absolute area under 0.0001 (in the model's squared length units) are
             // rejected. Callers that ignore the return value silently drop degenerate rings.
             const double E = 0.0001;
             if (System.Math.Abs(ring.Area) < E)
-                return ResultStatus.eTooSmall;
+                return ResultStatus.kASmallerThanB;
             mRings.Add(ring);
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus addRingsFrom(IList<IList<BoundarySegment>> boundary)
         {
-            ResultStatus res = ResultStatus.eOk;
+            ResultStatus res = ResultStatus.kOk;
 
             if (boundary == null)
-                return ResultStatus.eBadArgument;
+                return ResultStatus.kInvalidInput;
 
             foreach (var arr in boundary)
             {
@@ -183,7 +183,7 @@ namespace Jalranix.BrxGeometry
                 res = addRingFrom(arr);
                 // The first loop that fails stops processing. Rings already added stay in the
                 // profile.
-                if (res != ResultStatus.eOk)
+                if (res != ResultStatus.kOk)
                     return res;
             }
 
@@ -200,7 +200,7 @@ namespace Jalranix.BrxGeometry
         {
             if (curves == null)
             {
-                return ResultStatus.eBadArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             foreach (CurveArray curve in curves)
@@ -210,7 +210,7 @@ namespace Jalranix.BrxGeometry
                 mRings.Add(BrxGeRing.createFromCurves(curve));
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus addRingsFrom(BrxGeProfile profile)
@@ -225,7 +225,7 @@ namespace Jalranix.BrxGeometry
                 newRing.addSegmentsFrom(ref sourceRing);
                 addRing(newRing);
             }
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus addRingFrom(IList<BoundarySegment> arr)
@@ -241,13 +241,13 @@ namespace Jalranix.BrxGeometry
                 Document doc = BrxContext.currentContext().document();
 
                 if (doc == null)
-                    return ResultStatus.eBadArgument;
+                    return ResultStatus.kInvalidInput;
 
                 if (arr == null)
-                    return ResultStatus.eBadArgument;
+                    return ResultStatus.kInvalidInput;
 
                 if (BrxIntArray == null)
-                    return ResultStatus.eBadArgument;
+                    return ResultStatus.kInvalidInput;
 
                 foreach (BoundarySegment seg in arr)
                 {
@@ -271,7 +271,7 @@ namespace Jalranix.BrxGeometry
                     BrxIntArray.Add(iElemId);
                 }
 
-                if ((retEnt = BGRing.addSegmentsFrom(curves, BrxIntArray)) != ResultStatus.eOk)
+                if ((retEnt = BGRing.addSegmentsFrom(curves, BrxIntArray)) != ResultStatus.kOk)
                     return retEnt;
 
                 // The ring is closed before being stored, so gaps between boundary segment ends do
@@ -281,7 +281,7 @@ namespace Jalranix.BrxGeometry
 
                 object curvesObj = curves;
                 BrxUtil.clearObject(ref curvesObj);
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
         }
 
@@ -301,7 +301,7 @@ namespace Jalranix.BrxGeometry
             // Add rings of the profile
             BrxGeProfile profilePtr = profile;
             if (profilePtr == null)
-                return ResultStatus.eBadArgument;
+                return ResultStatus.kInvalidInput;
             int i = 0;
             int count = profilePtr.mRings.Count;
             for (; i < count; ++i)
@@ -311,13 +311,13 @@ namespace Jalranix.BrxGeometry
             }
             // Clear rings of the profile
             profile.mRings.Clear();
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus getBox(BrxBoundingBoxUV box)
         {
             if (box == null)
-                return ResultStatus.eBadArgument;
+                return ResultStatus.kInvalidInput;
             foreach (BrxGeRing ring in mRings)
             {
                 // Each ring widens the same box. The caller's box is not reset, so existing
@@ -325,7 +325,7 @@ namespace Jalranix.BrxGeometry
                 ring.getBox(box);
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -655,7 +655,7 @@ namespace Jalranix.BrxGeometry
                     mRings[0].IsVoid = false;
                 }
 
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             i = 0;
@@ -699,7 +699,7 @@ namespace Jalranix.BrxGeometry
                     mRings[i].IsVoid = true;
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus removeInteriorRings()
@@ -741,7 +741,7 @@ namespace Jalranix.BrxGeometry
                     }
                 }
             }
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public void fixNearbyRings()
@@ -772,10 +772,10 @@ namespace Jalranix.BrxGeometry
             BrxGeRing offsetRing = null;
             // A zero offset, compared with the library tolerance, is reported as eTooSmall, as is
             // an empty profile. In both cases the ref profile is left untouched.
-            if (BrxUtilDb.compare(dOffset, 0.0) == CompareStatus.eEqual)
-                return ResultStatus.eTooSmall;
+            if (BrxUtilDb.compare(dOffset, 0.0) == CompareStatus.kEquals)
+                return ResultStatus.kASmallerThanB;
             if (mRings.Count == 0)
-                return ResultStatus.eTooSmall;
+                return ResultStatus.kASmallerThanB;
             profile = new BrxGeProfile();
             int i = 0;
             int count = mRings.Count;
@@ -790,15 +790,15 @@ namespace Jalranix.BrxGeometry
                 // A failed ring offset, or an offset ring rejected by addRing (for example, one
                 // that collapsed below the area threshold), clears the whole result and makes the
                 // call fail. The caller never gets a partial profile.
-                if (mRings[i].offset(dOffset, ref offsetRing) != ResultStatus.eOk ||
-                    profile.addRing(offsetRing) != ResultStatus.eOk)
+                if (mRings[i].offset(dOffset, ref offsetRing) != ResultStatus.kOk ||
+                    profile.addRing(offsetRing) != ResultStatus.kOk)
                 {
                     profile.mRings.Clear();
-                    return ResultStatus.eFail;
+                    return ResultStatus.kFail;
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus offset(double dOffset, ref BrxGeProfile profile)
@@ -857,7 +857,7 @@ namespace Jalranix.BrxGeometry
         {
             int i;
             if (arr == null)
-                return ResultStatus.eBadArgument;
+                return ResultStatus.kInvalidInput;
 
             i = 0;
             int count = mRings.Count;
@@ -875,23 +875,23 @@ namespace Jalranix.BrxGeometry
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus getHeightAndWidth(XYZ verticalAxis, ref double dHeight, ref double dWidth)
         {
             BrxBoundingBoxUV box = new BrxBoundingBoxUV();
             if (verticalAxis == null)
-                return ResultStatus.eBadArgument;
+                return ResultStatus.kInvalidInput;
             if (box == null)
-                return ResultStatus.eBadArgument;
+                return ResultStatus.kInvalidInput;
             // The box is rotated so that verticalAxis maps onto the Y direction. V extents then
             // give the height and U extents give the width.
             box.Transform = Transform.CreateRotationAtPoint(XYZ.BasisZ, verticalAxis.AngleOnPlaneTo(XYZ.BasisY, XYZ.BasisZ), XYZ.Zero);
             getBox(box);
             dHeight = box.LengthV;
             dWidth = box.LengthU;
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus getDepthWidthDiameter(XYZ orientation, ref double dDepth, ref double dWidth, ref double dDiameter)

@@ -123,14 +123,14 @@ public partial class BrxGeRing : IDisposable
     {
         mSegments = ring.mSegments;
         ring.mSegments = null;
-        return ResultStatus.eOk;
+        return ResultStatus.kOk;
     }
 
     public unsafe ResultStatus rearangeContour()
     {
         NativeMethods.setStartEqualToEndOfCurvesOnContour(this.mSegments);
 
-        return ResultStatus.eOk;
+        return ResultStatus.kOk;
     }
 
     public void stretchToRing(BrxGeRing ring)
@@ -161,11 +161,11 @@ public partial class BrxGeRing : IDisposable
         ref double dDiameter)
     {
         if (orientation == null)
-            return ResultStatus.eInvalidInput;
+            return ResultStatus.kInvalidInput;
 
         BrxBoundingBoxUV box = new BrxBoundingBoxUV();
         if (box == null)
-            return ResultStatus.eInvalidInput;
+            return ResultStatus.kInvalidInput;
 
         // Compute bounding box
         box.Transform =

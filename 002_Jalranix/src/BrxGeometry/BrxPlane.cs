@@ -90,9 +90,9 @@ namespace Jalranix.BrxGeometry
       if (plane == null)
         return false;
 
-      if (BrxUtilDb.compare(Math.Abs(md), Math.Abs(plane.md)) == CompareStatus.kEqual &&
-         (BrxUtil.compare(mNormal, plane.mNormal)    == CompareStatus.kEqual ||
-          BrxUtil.compare(mNormal, -1 * plane.mNormal) == CompareStatus.kEqual))
+      if (BrxUtilDb.compare(Math.Abs(md), Math.Abs(plane.md)) == CompareStatus.kEquals &&
+         (BrxUtil.compare(mNormal, plane.mNormal)    == CompareStatus.kEquals ||
+          BrxUtil.compare(mNormal, -1 * plane.mNormal) == CompareStatus.kEquals))
       {
         return true;
       }

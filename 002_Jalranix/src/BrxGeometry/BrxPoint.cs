@@ -63,7 +63,7 @@ namespace Jalranix.BrxGeometry
             return 1;
 
           CompareStatus cmp = BrxUtilDb.compare(this.mdDistance, data.mdDistance);
-          if (cmp != CompareStatus.kEqual)
+          if (cmp != CompareStatus.kEquals)
             return (int)cmp;
           cmp = BrxUtil.compare(this.mPoint, data.mPoint);
           return (int)cmp;

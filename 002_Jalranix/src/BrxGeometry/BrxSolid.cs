@@ -59,11 +59,11 @@ namespace Jalranix.BrxGeometry
       mUpdateStatus = status;
 
       BrxIUpdater oUpdater = mUpdateParent;
-      if ((null != oUpdater) && (status == UpdateStatus.BRX_OUT_OF_DATE))
+      if ((null != oUpdater) && (status == UpdateStatus.kNotUpdated))
       {
-        if (oUpdater.getUpdateStatus() != UpdateStatus.BRX_OUT_OF_DATE)
+        if (oUpdater.getUpdateStatus() != UpdateStatus.kNotUpdated)
         {
-          mUpdateParent.setUpdateStatus(UpdateStatus.BRX_OUT_OF_DATE);
+          mUpdateParent.setUpdateStatus(UpdateStatus.kNotUpdated);
         }
       }
     }
@@ -71,7 +71,7 @@ namespace Jalranix.BrxGeometry
     virtual public ResultStatus update(BrxUpdateContextData updateContext)
     {
       if (updateContext.ElementId == null)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       var oElem = BrxElementId.getElement(updateContext.ElementId);
 
@@ -110,15 +110,15 @@ namespace Jalranix.BrxGeometry
     public ResultStatus op_Assign(BrxSolid solid)
     {
       if (null == solid)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       if (null == solid.mSolid)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       // Assigning a solid that is already held is a no-op. This also prevents the dispose below
       // from destroying the source solid.
       if (0 == CompareTo(solid))
-        return ResultStatus.BRX_STATUS_OK;
+        return ResultStatus.kOk;
 
       if (null != mSolid)
       {
@@ -132,7 +132,7 @@ namespace Jalranix.BrxGeometry
       var oSolid = copySolid(solid.mSolid, solid.BoundingBox);
       setSolid(oSolid);
 
-      return (null != mSolid) ? ResultStatus.BRX_STATUS_OK : ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+      return (null != mSolid) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
     }
 
     public BrxSolid clone()
@@ -158,29 +158,29 @@ namespace Jalranix.BrxGeometry
     public ResultStatus applyTransform(Element elem, Transform transform)
     {
       if (null == mSolid)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       if (null == transform)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       if (null == elem)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       Options oGeoOptions = BrxBodyManager.instance().getGeometryOptions();
       if (null == oGeoOptions)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       GeometryElement oGeometryElement = elem.get_Geometry(oGeoOptions);
       if (null == oGeometryElement)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       IEnumerator<GeometryObject> oIt = oGeometryElement.GetEnumerator();
       if (null == oIt)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       Type oType = oIt.GetType();
       if (null == oType)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       // Reaches into a non-public "list" field of the enumerator's runtime type and swaps the
       // element's geometry for this solid. GetTransformed is then applied to a GeometryElement
@@ -188,18 +188,18 @@ namespace Jalranix.BrxGeometry
       // a List<GeometryObject>.
       var oList = oType.InvokeMember("list", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.GetField, null, oIt, null) as List<GeometryObject>;
       if (null == oList)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       oList.Clear();
       oList.Add(mSolid);
       oGeometryElement = oGeometryElement.GetTransformed(transform);
 
       if (null == oGeometryElement)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       oIt = oGeometryElement.GetEnumerator();
       if (null == oIt)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       oIt.Reset();
       while (oIt.MoveNext())
@@ -219,7 +219,7 @@ namespace Jalranix.BrxGeometry
         break;
       }
 
-      return ResultStatus.BRX_STATUS_OK;
+      return ResultStatus.kOk;
     }
 
     public ResultStatus slice(Curve curve, XYZ normal, ref BrxSolid solid)
@@ -261,7 +261,7 @@ namespace Jalranix.BrxGeometry
       }
       catch (Exception)
       {
-        return ResultStatus.BRX_STATUS_BAD_OPERATION;
+        return ResultStatus.kNotExecutable;
       }
 
       // A null intersection result, including a failed or skipped boolean, falls through to NONE
@@ -271,8 +271,8 @@ namespace Jalranix.BrxGeometry
       {
         if (oSolid.Volume > 1e-9)
         {
-          intType = BrxBodyInterferenceType.INSIDE;
-          return ResultStatus.BRX_STATUS_OK;
+          intType = BrxBodyInterferenceType.kBodiesInterfere;
+          return ResultStatus.kOk;
         }
 
         var oVertices = new List<XYZ>();
@@ -281,13 +281,13 @@ namespace Jalranix.BrxGeometry
         getMinimumDistance(body, ref dist, oVertices);
         if (dist < 1e-06)
         {
-          intType = BrxBodyInterferenceType.TOUCHING;
-          return ResultStatus.BRX_STATUS_OK;
+          intType = BrxBodyInterferenceType.kBodiesTouch;
+          return ResultStatus.kOk;
         }
       }
 
-      intType = BrxBodyInterferenceType.NONE;
-      return ResultStatus.BRX_STATUS_OK;
+      intType = BrxBodyInterferenceType.kBodiesDoNotInterfere;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -315,7 +315,7 @@ namespace Jalranix.BrxGeometry
       {
         if (os.Volume > 1e-09)
         {
-          return BrxBodyInterferenceType.INSIDE;
+          return BrxBodyInterferenceType.kBodiesInterfere;
         }
 
         var list = new List<XYZ>();
@@ -326,11 +326,11 @@ namespace Jalranix.BrxGeometry
 
         if (distance < 1e-06)
         {
-          return BrxBodyInterferenceType.TOUCHING;
+          return BrxBodyInterferenceType.kBodiesTouch;
         }
       }
 
-      return BrxBodyInterferenceType.NONE;
+      return BrxBodyInterferenceType.kBodiesDoNotInterfere;
     }
 
     /// <summary>
@@ -343,7 +343,7 @@ namespace Jalranix.BrxGeometry
     {
       BrxBodyInterferenceType oRes = bodyInterfere(body);
 
-      if (oRes == BrxBodyInterferenceType.NONE)
+      if (oRes == BrxBodyInterferenceType.kBodiesDoNotInterfere)
       {
         if ((null != this) && BrxUtilDb.isBigger(Volume, 1e-06) && (null != body) && BrxUtilDb.isBigger(body.Volume, 1e-06))
         {
@@ -395,7 +395,7 @@ namespace Jalranix.BrxGeometry
                   {
                     if (BrxUtilDb.isBigger(oRemSolid.Volume, 1e-06) && (oRemSolid.Centroid.DistanceTo(oSolid2.Centroid) < 1e-02) && (Math.Abs(oRemSolid.Volume - oSolid2.Volume) < 1e-01) && (Math.Abs(oRemSolid.SurfaceArea - oSolid2.SurfaceArea) < 1e-01))
                     {
-                      return BrxBodyInterferenceType.INSIDE;
+                      return BrxBodyInterferenceType.kBodiesInterfere;
                     }
                   }
                 }
@@ -416,16 +416,16 @@ namespace Jalranix.BrxGeometry
     {
       BrxBodyInterferenceType oRes = bodyInterfere2(body);
 
-      if (oRes == BrxBodyInterferenceType.NONE)
+      if (oRes == BrxBodyInterferenceType.kBodiesDoNotInterfere)
       {
         if ((null != this) && BrxUtilDb.isBigger(Volume, 1e-06) && (null != body) && BrxUtilDb.isBigger(body.Volume, 1e-06))
         {
           if (isPointInsideSolid(body.Centroid) || body.isPointInsideSolid(Centroid))
           {
-            return BrxBodyInterferenceType.INSIDE;
+            return BrxBodyInterferenceType.kBodiesInterfere;
           }
 
-          return BrxBodyInterferenceType.NONE;
+          return BrxBodyInterferenceType.kBodiesDoNotInterfere;
         }
       }
 
@@ -469,10 +469,10 @@ namespace Jalranix.BrxGeometry
       var dist = 0.00;
 
       if (null == curve)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       if (null == oFaceArray)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       point1 = null;
       point2 = null;
@@ -533,7 +533,7 @@ namespace Jalranix.BrxGeometry
         }
       }
 
-      return ResultStatus.BRX_STATUS_OK;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -544,7 +544,7 @@ namespace Jalranix.BrxGeometry
     public ResultStatus closestPointsToPlane(Plane plane, ref double dDist, ref List<XYZ> verticesAtMinDistance)
     {
       if (null == plane)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       XYZ pt;
 
@@ -584,7 +584,7 @@ namespace Jalranix.BrxGeometry
         }
       }
 
-      return ResultStatus.BRX_STATUS_OK;
+      return ResultStatus.kOk;
     }
 
     public void getVerticalProjection(bool bTop, XYZ pt, ref XYZ projPt, ref XYZ projNorm)
@@ -665,7 +665,7 @@ namespace Jalranix.BrxGeometry
     public ResultStatus boolOper2(BrxSolid solid, BrxBoolOperType boolOper)
     {
       if (null == solid)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       try
       {
@@ -683,7 +683,7 @@ namespace Jalranix.BrxGeometry
       {
         // A failed union leaves the caches untouched and falls through. Other operations clear the
         // caches and report BAD_OPERATION.
-        if (boolOper != BrxBoolOperType.UNITE)
+        if (boolOper != BrxBoolOperType.kBoolOperUnite)
         {
           var oFaceArray = mFaceArray;
 
@@ -704,13 +704,13 @@ namespace Jalranix.BrxGeometry
 
           mSolidCurves.Clear();
 
-          return ResultStatus.BRX_STATUS_BAD_OPERATION;
+          return ResultStatus.kNotExecutable;
         }
       }
 
       // Uniting into an empty body copies the other solid. Every other path clears the caches,
       // because the solid was modified in place.
-      if ((null == mSolid) && (boolOper == BrxBoolOperType.UNITE) && (null != solid.mSolid))
+      if ((null == mSolid) && (boolOper == BrxBoolOperType.kBoolOperUnite) && (null != solid.mSolid))
       {
         setSolid(null != solid ? copySolid(solid.mSolid, solid.BoundingBox) : null);
       }
@@ -735,7 +735,7 @@ namespace Jalranix.BrxGeometry
         mSolidCurves.Clear();
       }
 
-      return ResultStatus.BRX_STATUS_OK;
+      return ResultStatus.kOk;
     }
 
     public ResultStatus extrude(BrxGeRing ring, XYZ extrusionVector, double elevation)
@@ -743,13 +743,13 @@ namespace Jalranix.BrxGeometry
       var oArr = new CurveArray();
 
       if (null == ring)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       if (null == oArr)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       var oRes = ring.getCurves(oArr);
-      if (oRes != ResultStatus.BRX_STATUS_OK)
+      if (oRes != ResultStatus.kOk)
         return oRes;
 
       return extrude(oArr, extrusionVector, elevation);
@@ -760,13 +760,13 @@ namespace Jalranix.BrxGeometry
       var oArrArr = new CurveArrArray();
 
       if (null == profile)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       if (null == oArrArr)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       var oRes = profile.getCurves(oArrArr);
-      if (oRes != ResultStatus.BRX_STATUS_OK)
+      if (oRes != ResultStatus.kOk)
         return oRes;
 
       return extrude(oArrArr, extrusionVector, elevation);
@@ -789,7 +789,7 @@ namespace Jalranix.BrxGeometry
 
     public ResultStatus extrude(IList<IList<BoundarySegment>> bsaa, XYZ extrusionVector, double zOffset)
     {
-      var oRes = ResultStatus.BRX_STATUS_OK;
+      var oRes = ResultStatus.kOk;
 
       foreach (IList<BoundarySegment> item in bsaa)
       {
@@ -805,8 +805,8 @@ namespace Jalranix.BrxGeometry
 
         // Each loop is extruded separately and then united. The returned status is that of the
         // last loop, so an earlier failure can be hidden by a later success.
-        if (oRes == ResultStatus.BRX_STATUS_OK)
-          oRes = boolOper2(oSolid, BrxBoolOperType.UNITE);
+        if (oRes == ResultStatus.kOk)
+          oRes = boolOper2(oSolid, BrxBoolOperType.kBoolOperUnite);
 
         oSolid.Dispose();
       }
@@ -864,10 +864,10 @@ namespace Jalranix.BrxGeometry
     /// </summary>
     public ResultStatus extrudeUnite(BrxGeProfile profile, XYZ extrusionVector, XYZ originalPosition, double elevation, List<Solid> individualSolids)
     {
-      var oRes = ResultStatus.BRX_STATUS_OK;
+      var oRes = ResultStatus.kOk;
 
       if (null == profile)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       Transform oTransform2 = null;
 
@@ -1019,7 +1019,7 @@ namespace Jalranix.BrxGeometry
       {
         BrxUtil.dbgMessage(ex.ToString());
 
-        return ResultStatus.BRX_STATUS_BAD_OPERATION;
+        return ResultStatus.kNotExecutable;
       }
 
       return oRes;
@@ -1131,7 +1131,7 @@ namespace Jalranix.BrxGeometry
 
       profile.makeAllExteriorRingsNonVoid();
 
-      return ResultStatus.BRX_STATUS_OK;
+      return ResultStatus.kOk;
     }
 
     public ResultStatus getTouchingArea(BrxSolid solid, HatchDetailLevel hatchDetails, ref double dArea, IList<CurveArrArray> faceCurvesTouching, IList<Curve> faceCurves, IList<XYZ> faceNormals, IList<CurveArrArray> extraCurves, FaceArray extraFaces)
@@ -1139,19 +1139,19 @@ namespace Jalranix.BrxGeometry
       dArea = 0;
 
       if (null == solid)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       if (null == faceCurvesTouching)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       if (null == faceCurves)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       if (null == faceNormals)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       if (null == extraCurves)
-        return ResultStatus.BRX_STATUS_BAD_ARGUMENT;
+        return ResultStatus.kInvalidInput;
 
       faceCurvesTouching.Clear();
       faceCurves.Clear();
@@ -1764,7 +1764,7 @@ namespace Jalranix.BrxGeometry
             if (null == oBody)
               oBody = oTempBody;
             else
-              oBody.boolOper2(oTempBody, BrxBoolOperType.UNITE);
+              oBody.boolOper2(oTempBody, BrxBoolOperType.kBoolOperUnite);
           }
 
           // If no planar face produced a usable body, mSolid is left unchanged, yet mIsMembrane
@@ -1885,7 +1885,7 @@ namespace Jalranix.BrxGeometry
 
       mSolidCurves.Clear();
 
-      return ResultStatus.BRX_STATUS_OK;
+      return ResultStatus.kOk;
     }
 
     public static void setSetMembraneSolid(bool val)

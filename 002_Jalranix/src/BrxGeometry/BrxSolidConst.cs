@@ -66,10 +66,10 @@ namespace Jalranix.BrxGeometry
         {
             BrxSolid output = mSolid;
             if (output == null)
-                return ResultStatus.Fail;
+                return ResultStatus.kFail;
 
             if (solid == null)
-                return ResultStatus.Fail;
+                return ResultStatus.kFail;
 
             return solid.boolOper2(output, boolOper);
         }
@@ -101,11 +101,11 @@ namespace Jalranix.BrxGeometry
         {
             BrxSolid solid = mSolid;
             if (solid == null)
-                return ResultStatus.Fail;
+                return ResultStatus.kFail;
 
             // if box is NULL no changes
             if (box == null)
-                return ResultStatus.Fail;
+                return ResultStatus.kFail;
 
             return box.add(solid);
         }

@@ -42,7 +42,7 @@ namespace Jalranix.BrxParameters
     /// BrxExtensibleStorageBufferData data = (BrxExtensibleStorageBufferData) BrxUtilDataManager.instance().getBufferData((short)BufferDataType.BufferDataTypeExtensibleStorage);
     /// bool bData = false;
     /// var retVal= data.beginGetParameters();
-    /// if (retVal == ResultStatus.Succeeded)
+    /// if (retVal == ResultStatus.kOk)
     /// {
     /// data.getParameter(bData);
     /// }
@@ -133,7 +133,7 @@ namespace Jalranix.BrxParameters
 
                 if (mBuffer == null)
                 {
-                    return ResultStatus.InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 mnBufferLength = 65536;
@@ -160,7 +160,7 @@ namespace Jalranix.BrxParameters
                 mnDataIndex += bytearr2.Length;
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -172,12 +172,12 @@ namespace Jalranix.BrxParameters
         {
             if (value == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // The layout is a 4-byte character count followed by UTF-16 bytes, 2 per character.
             // For example "ab" becomes tag, 2, then 4 bytes, which is 9 bytes in all.
-            return addParameter(StorageType.String, BitConverter.GetBytes(value.Length), Encoding.Unicode.GetBytes(value));
+            return addParameter(StorageType.kString, BitConverter.GetBytes(value.Length), Encoding.Unicode.GetBytes(value));
         }
 
         /// <summary>
@@ -227,7 +227,7 @@ namespace Jalranix.BrxParameters
 
             if (mBuffer == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Despite its name, this holds the current read offset. The 5 added below is the tag
@@ -236,12 +236,12 @@ namespace Jalranix.BrxParameters
 
             if ((nRemainingSize + 5) > mBuffer.Length)
             {
-                return ResultStatus.OutOfRange;
+                return ResultStatus.kOutOfRange;
             }
 
             if (mBuffer[mnDataIndex] != mStorageTypeString)
             {
-                return ResultStatus.InvalidData;
+                return ResultStatus.kInvalidData;
             }
 
             int nStringLength = BitConverter.ToInt32(mBuffer, mnDataIndex + 1);
@@ -253,7 +253,7 @@ namespace Jalranix.BrxParameters
 
             if ((nRemainingSize + 5) > mBuffer.Length)
             {
-                return ResultStatus.OutOfRange;
+                return ResultStatus.kOutOfRange;
             }
 
             var val = new string(Encoding.Unicode.GetChars(mBuffer, mnDataIndex + 5, nStringLength * 2));
@@ -262,14 +262,14 @@ namespace Jalranix.BrxParameters
 
             if (val == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // The offset moves past the tag, the length and the character bytes, ready for the
             // next entry.
             mnDataIndex += (nStringLength * 2) + 5;
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -376,7 +376,7 @@ namespace Jalranix.BrxParameters
                 mStorageElem = elem2;
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -388,7 +388,7 @@ namespace Jalranix.BrxParameters
         {
             if (elem == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Only the starting element is stored here. The buffer is loaded lazily by checkBuffer
@@ -397,7 +397,7 @@ namespace Jalranix.BrxParameters
             // Extensible storage data is always read as a block.
             mbBlocksEnabled = true;
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -442,14 +442,14 @@ namespace Jalranix.BrxParameters
                 var elem = mStorageElem;
                 if (elem == null)
                 {
-                    return ResultStatus.InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 BrxExtensibleStorageManager.instance().getEntity(elem, ref mBuffer, ref mStorageElemLast);
 
                 if (mBuffer == null)
                 {
-                    return ResultStatus.InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 mnDataIndex = 0;
@@ -463,14 +463,14 @@ namespace Jalranix.BrxParameters
 
                 if (mBuffer == null)
                 {
-                    return ResultStatus.InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 mnDataIndex = 0;
                 mnBufferLength = mBuffer.Length;
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -35,7 +35,7 @@ namespace Jalranix.BrxParameters
     /// BrxParameterBufferData data = (BrxParameterBufferData) BrxUtilDataManager.instance().getBufferData((short)BufferDataType.BufferDataTypeParameter);
     /// bool bData = false;
     /// var retVal= data.beginGetParameters();
-    /// if (retVal == ResultStatus.Succeeded)
+    /// if (retVal == ResultStatus.kOk)
     /// {
     /// data.getParameter(bData);
     /// }
@@ -94,14 +94,14 @@ namespace Jalranix.BrxParameters
             // stays consistent.
             if (value == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // A null context is rejected before the count is written; checking it later would
             // leave a count with no items behind it.
             if (context == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             int i;
@@ -126,7 +126,7 @@ namespace Jalranix.BrxParameters
                 }
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace Jalranix.BrxParameters
         {
             // The temporary context exists only for this one call and is disposed as soon as it
             // returns.
-            using (var persistencyValue = new BrxPersistencyContext(PersistencyType.String))
+            using (var persistencyValue = new BrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 return addParameter(value, persistencyValue);
             }
@@ -156,19 +156,19 @@ namespace Jalranix.BrxParameters
 
             if (value == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Each element read back is built from DefaultData, so without it nothing can be
             // rebuilt.
             if (value.DefaultData == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (context == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Read the number of parameters from the buffer
@@ -188,12 +188,12 @@ namespace Jalranix.BrxParameters
             {
                 // Each item gets a fresh object from the prototype, so the stored entries never
                 // share one instance.
-                var newValue = value.DefaultData.createNew(NewDataType.DeepCopyToolConstruction);
+                var newValue = value.DefaultData.createNew(NewDataType.kNewCompleteData);
 
                 // An item whose read fails is skipped and not added. Reading still goes on to the
                 // next one, so the array may come back shorter than the count.
                 if (newValue is BrxIPersistency persistencyData &&
-                    persistencyData.getParameters(context) == ResultStatus.Succeeded)
+                    persistencyData.getParameters(context) == ResultStatus.kOk)
                 {
                     if (newValue is BrxIData brxIData)
                     {
@@ -202,7 +202,7 @@ namespace Jalranix.BrxParameters
                 }
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -212,7 +212,7 @@ namespace Jalranix.BrxParameters
         /// <returns>A <see cref="ResultStatus"/>.Succeeded or error code.</returns>
         public ResultStatus getParameter(BrxArray value)
         {
-            using (var persistencyValue = new BrxPersistencyContext(PersistencyType.String))
+            using (var persistencyValue = new BrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 return getParameter(value, persistencyValue);
             }
@@ -280,7 +280,7 @@ namespace Jalranix.BrxParameters
             BrxParametersManager.instance().getParameterDefinition(param, ref bpds);
             if (bpds == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             addBlockEnd();
@@ -327,7 +327,7 @@ namespace Jalranix.BrxParameters
 
             if (parameterDefinition == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Check if the parameter exists. If not no block
@@ -345,9 +345,9 @@ namespace Jalranix.BrxParameters
 
             // A missing parameter reports ObjectNotApplicable rather than an error, so callers can
             // tell that nothing was stored from a read that failed.
-            if (retVal != ResultStatus.Succeeded || param == null)
+            if (retVal != ResultStatus.kOk || param == null)
             {
-                return ResultStatus.ObjectNotApplicable;
+                return ResultStatus.kNotFound;
             }
 
             // Get parameters from the given element into this buffer
@@ -355,19 +355,19 @@ namespace Jalranix.BrxParameters
 
             // Empty buffer, that is a valid condition when no blocks are used for this parameter
             // In this case exit, no more calls are required.
-            if (retVal == ResultStatus.Succeeded && mnBufferLength == 0)
+            if (retVal == ResultStatus.kOk && mnBufferLength == 0)
             {
                 // An empty stored value counts as success. Blocks stay enabled, so a later
                 // endGetParameters will still look for a block end.
                 mbBlocksEnabled = true;
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
 
             // Get the block start
             retVal = getBlockStart();
 
             // No blocks -> no more calls needed
-            if (retVal == ResultStatus.NotFound)
+            if (retVal == ResultStatus.kNotFound)
             {
                 // NotFound means the data was written without blocks. The flag is cleared so
                 // endGetParameters does not look for a block end.
@@ -376,7 +376,7 @@ namespace Jalranix.BrxParameters
             }
 
             // We should be stuck with no remaining cases now
-            if (retVal != ResultStatus.Succeeded)
+            if (retVal != ResultStatus.kOk)
             {
                 return retVal;
             }
@@ -403,7 +403,7 @@ namespace Jalranix.BrxParameters
             BrxParametersManager.instance().getParameterDefinition(param, ref bpds);
             if (bpds == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             return beginGetParameters(elem, bpds, ref version);
@@ -417,7 +417,7 @@ namespace Jalranix.BrxParameters
         public ResultStatus endGetParameters()
         {
             // Without blocks there is no end marker, so the call succeeds and reads nothing.
-            ResultStatus retVal = ResultStatus.Succeeded;
+            ResultStatus retVal = ResultStatus.kOk;
 
             // Get the block end
             if (mbBlocksEnabled)
@@ -442,7 +442,7 @@ namespace Jalranix.BrxParameters
             const int maxCounts = 1000;
             string longStr;
 
-            var retVal = ResultStatus.Succeeded;
+            var retVal = ResultStatus.kOk;
             var rightMost = string.Empty;
             Parameter param = null;
 
@@ -455,12 +455,12 @@ namespace Jalranix.BrxParameters
 
             if (elem == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             if (parameterDefinition == null)
             {
-                return ResultStatus.InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // The last character of each part is a marker. "0" ends the chain; any other value
@@ -479,7 +479,7 @@ namespace Jalranix.BrxParameters
                 }
                 if (param == null)
                 {
-                    return ResultStatus.InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 var paramValue = param.AsString();

@@ -119,56 +119,56 @@ namespace Jalranix.BrxParameters
         {
             if (elem == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             Parameter parameter = null;
             this.getParameter(elem, false, ref parameter);
             if (parameter == null)
             {
-                return BrxEnums.ResultStatus.FailObjectDoesNotExist;
+                return BrxEnums.ResultStatus.kNotFound;
             }
             // Only the double getter checks HasValue; the int and bool getters read whatever
             // AsInteger returns.
             if (!parameter.HasValue)
             {
-                return BrxEnums.ResultStatus.FailNoValue;
+                return BrxEnums.ResultStatus.kParameterHasNoValue;
             }
             parameter.AsString();
             value = parameter.AsDouble();
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public BrxEnums.ResultStatus getParameter(Element elem, ref bool value)
         {
             if (elem == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             Parameter parameter = null;
             this.getParameter(elem, false, ref parameter);
             if (parameter == null)
             {
-                return BrxEnums.ResultStatus.FailObjectDoesNotExist;
+                return BrxEnums.ResultStatus.kNotFound;
             }
             // A bool is stored as an integer parameter: any non-zero value is true.
             value = parameter.AsInteger() != 0;
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public BrxEnums.ResultStatus getParameter(Element elem, ref int value)
         {
             if (elem == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             Parameter parameter = null;
             this.getParameter(elem, false, ref parameter);
             if (parameter == null)
             {
-                return BrxEnums.ResultStatus.FailObjectDoesNotExist;
+                return BrxEnums.ResultStatus.kNotFound;
             }
             value = parameter.AsInteger();
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -180,10 +180,10 @@ namespace Jalranix.BrxParameters
             string sValue = null;
             if (value == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             status = this.getParameter(elem, ref sValue);
-            if (status != BrxEnums.ResultStatus.Succeeded)
+            if (status != BrxEnums.ResultStatus.kOk)
             {
                 return status;
             }
@@ -192,20 +192,20 @@ namespace Jalranix.BrxParameters
 
         public virtual BrxEnums.ResultStatus getParameter(Element elem, [MarshalAs(UnmanagedType.U1)] bool bCreateIfNotExist, ref Parameter parameter)
         {
-            return BrxEnums.ResultStatus.NotImplemented;
+            return BrxEnums.ResultStatus.kNotImplementedYet;
         }
 
         public BrxEnums.ResultStatus getParameter(Element elem, ref string value)
         {
             if (elem == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             Parameter parameter = null;
             this.getParameter(elem, false, ref parameter);
             if (parameter == null)
             {
-                return BrxEnums.ResultStatus.FailObjectDoesNotExist;
+                return BrxEnums.ResultStatus.kNotFound;
             }
             // A missing string value is given as an empty string, so callers never receive null
             // from this getter on success.
@@ -215,12 +215,12 @@ namespace Jalranix.BrxParameters
             {
                 value = string.Empty;
             }
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public virtual BrxEnums.ResultStatus remove()
         {
-            return BrxEnums.ResultStatus.NotImplemented;
+            return BrxEnums.ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -236,11 +236,11 @@ namespace Jalranix.BrxParameters
         {
             if (elem == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             if (value == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             Parameter parameter = null;
             // Setters ask for the parameter to be created if it is missing. The result of Set is
@@ -248,42 +248,42 @@ namespace Jalranix.BrxParameters
             this.getParameter(elem, true, ref parameter);
             if (parameter == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             parameter.Set(value);
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public BrxEnums.ResultStatus setParameter(Element elem, double value)
         {
             if (elem == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             Parameter parameter = null;
             this.getParameter(elem, true, ref parameter);
             if (parameter == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             parameter.Set(value);
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public BrxEnums.ResultStatus setParameter(Element elem, int value)
         {
             if (elem == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             Parameter parameter = null;
             this.getParameter(elem, true, ref parameter);
             if (parameter == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             parameter.Set(value);
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -296,14 +296,14 @@ namespace Jalranix.BrxParameters
             str = string.Empty;
             if (elem == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             if (value == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             status = BrxUtil.convertIntListToString(value, ref str);
-            if (status != BrxEnums.ResultStatus.Succeeded)
+            if (status != BrxEnums.ResultStatus.kOk)
             {
                 return status;
             }
@@ -314,20 +314,20 @@ namespace Jalranix.BrxParameters
         {
             if (elem == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             if (value == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             Parameter parameter = null;
             this.getParameter(elem, true, ref parameter);
             if (parameter == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             parameter.Set(value);
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public Definition Definition

@@ -26,22 +26,22 @@ namespace Jalranix.BrxParameters
         {
             if (parameterDefinition == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterDefinition.Name == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterDefinition.Name.Length <= 0)
             {
-                return (ResultStatus.statusInvalidParameterValue);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterDefinition.ParameterGroup == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterDefinition.GetType() == typeof(BrxParameterDefinitionShared))
@@ -52,12 +52,12 @@ namespace Jalranix.BrxParameters
                 {
                     if (pDefShared.Type == Autodesk.Revit.DB.ParameterType.Invalid)
                     {
-                        return (ResultStatus.statusInvalidParameterValue);
+                        return (ResultStatus.kInvalidInput);
                     }
 
                     if (pDefShared.BuiltInCategory == BuiltInCategory.INVALID)
                     {
-                        return (ResultStatus.statusInvalidParameterValue);
+                        return (ResultStatus.kInvalidInput);
                     }
                 }
             }
@@ -69,7 +69,7 @@ namespace Jalranix.BrxParameters
                 {
                     BrxUtil.dbgMessage("BrxParameterDefinitionArray::addParameterDefinition; " + 
                         "parameter definition id invalid!");
-                    return (ResultStatus.statusInvalidParameterValue);
+                    return (ResultStatus.kInvalidInput);
                 }
 
                 // A slot that does not hold the default marker is already taken. This is only
@@ -104,28 +104,28 @@ namespace Jalranix.BrxParameters
         {
             if (newParameterDefinitionShared == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (paramName == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterGroup == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             newParameterDefinitionShared.ResourceName.set (paramName,
-                bParamNameIsResourceName, Modules.BrxMod_Common_Lib, 
+                bParamNameIsResourceName, Modules.kBrxBase, 
                 BrxResourceManagerProvider.getProjectCulture());
 
             if (paramId < Parameters.ParamSymbol ||
                 paramId > Parameters.ParamSheetName)
             {
                 BrxUtil.dbgMessage("BrxParameterDefinitionArray::addParameterDefinitionShared(); invalid parameter id!");
-                return (ResultStatus.statusInvalidParameterValue);
+                return (ResultStatus.kInvalidInput);
             }
 
             newParameterDefinitionShared.Id.Id1 = (Int32)paramId;
@@ -150,15 +150,15 @@ namespace Jalranix.BrxParameters
             String[] strArray,
             BrxParameterDefinitionGroupArray parameterDefinitionGroupArray)
         {
-            ResultStatus retValue = ResultStatus.statusOk;
+            ResultStatus retValue = ResultStatus.kOk;
             if (parameterDefinitionGroupArray == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (strArray == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (strArray.Length == 7 &&
@@ -191,8 +191,8 @@ namespace Jalranix.BrxParameters
                 // record is skipped with statusOk.
                 switch (culture)
                 {
-                case Culture.cultureEnglish:
-                case Culture.cultureGerman:
+                case Culture.kNeutral:
+                case Culture.kGerman:
                     {
                         pGrp = parameterDefinitionGroupArray.getGroupById (parameterGroupId);
                     }
@@ -207,11 +207,11 @@ namespace Jalranix.BrxParameters
 
                     if (pDefShared == null)
                     {
-                        return (ResultStatus.statusInvalidArgument);
+                        return (ResultStatus.kInvalidInput);
                     }
 
                     pDefShared.ResourceName.set (strArray[2],
-                        false /* bResourceName */, Modules.BrxMod_Common_Lib,
+                        false /* bResourceName */, Modules.kBrxBase,
                         BrxResourceManagerProvider.getProjectCulture());
                     pDefShared.ParameterGroup = pGrp;
                     pDefShared.Visible = bVisible;
@@ -220,8 +220,8 @@ namespace Jalranix.BrxParameters
 
                     switch (culture)
                     {
-                    case Culture.cultureEnglish:
-                    case Culture.cultureGerman:
+                    case Culture.kNeutral:
+                    case Culture.kGerman:
                         {
                             // An ill-formed Guid string throws a FormatException here.
                             guid = new System.Guid ((String)strArray[1]);
@@ -239,7 +239,7 @@ namespace Jalranix.BrxParameters
             }
             else
             {
-                retValue = ResultStatus.statusNotYetImplemented;
+                retValue = ResultStatus.kNotImplementedYet;
             }
 
             return (retValue);
@@ -258,12 +258,12 @@ namespace Jalranix.BrxParameters
         {
             if (paramName == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterGroup == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             BrxParameterDefinitionShared pDefShared;
@@ -273,7 +273,7 @@ namespace Jalranix.BrxParameters
             parameterDefinitionShared = pDefShared;
             if (pDefShared == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             return (addParameterDefinitionShared(pDefShared, paramName,
@@ -291,12 +291,12 @@ namespace Jalranix.BrxParameters
         {
             if (paramName == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterGroup == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             BrxParameterDefinitionExtended pDefExt;
@@ -304,7 +304,7 @@ namespace Jalranix.BrxParameters
             parameterDefinitionExtended = pDefExt;
             if (pDefExt == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             // Extended definitions are always hidden Text parameters with index 0.
@@ -321,12 +321,12 @@ namespace Jalranix.BrxParameters
         {
             if (paramName == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             if (parameterGroup == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             BrxParameterDefinitionFamily pDefFam;
@@ -334,12 +334,12 @@ namespace Jalranix.BrxParameters
 
             if (pDefFam == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             // Family names are literal and bound to no module or culture.
-            pDefFam.ResourceName.set(paramName, false, Modules.BrxMod_None,
-                Culture.cultureNone);
+            pDefFam.ResourceName.set(paramName, false, Modules.kNone,
+                Culture.kInvalid);
 
             pDefFam.Id.Id1 = (Int32)paramId;
             pDefFam.Id.Id2 = 0;
@@ -437,7 +437,7 @@ namespace Jalranix.BrxParameters
                 while (i < count);
             }
 
-            return (ResultStatus.statusOk);
+            return (ResultStatus.kOk);
         }
 
         public Int32 Count

@@ -75,14 +75,14 @@ namespace Jalranix.BrxParameters
 					}
 					else
 					{
-						return BrxEnums.ResultStatus.NoSuchParameter;
+						return BrxEnums.ResultStatus.kNotFound;
 					}  
 				}
 			}
 
 			if (parameter == null)
 			{
-				return BrxEnums.ResultStatus.Failed;
+				return BrxEnums.ResultStatus.kFail;
 			}			
     
 			// Resets the sibling cursor so the next getNextParameter call starts at the first
@@ -90,7 +90,7 @@ namespace Jalranix.BrxParameters
 			mElement = elem;
 			mnParameterDefinitionIndex = 0;
 
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		public override void reset()
@@ -104,7 +104,7 @@ namespace Jalranix.BrxParameters
 		{
 			Autodesk.Revit.DB.Parameter parameter = null;
 			string strParameterName;
-			BrxEnums.ResultStatus resultStatus = BrxEnums.ResultStatus.Succeeded;
+			BrxEnums.ResultStatus resultStatus = BrxEnums.ResultStatus.kOk;
 			Autodesk.Revit.DB.BindingMap bindingMap = Jalranix.BrxUtils.BrxContext.currentContext().document().ParameterBindings;
 
   	  	// Tries to resolve the definition first, so the direct binding removal below can be used
@@ -163,12 +163,12 @@ namespace Jalranix.BrxParameters
 			  mDefinition = null;
           }
           else
-              resultStatus = BrxEnums.ResultStatus.NotFound;
+              resultStatus = BrxEnums.ResultStatus.kNotFound;
   	  	}
 
 		// The array entries are removed only when the binding removal succeeded; otherwise that
 		// status is returned unchanged.
-		return resultStatus == BrxEnums.ResultStatus.Succeeded ? mParameterDefinitionArray.remove() : resultStatus;
+		return resultStatus == BrxEnums.ResultStatus.kOk ? mParameterDefinitionArray.remove() : resultStatus;
 	}
 
 		/// <summary>

@@ -28,13 +28,13 @@ namespace Jalranix.BrxParameters
             {
                 if (elem == null)
                 {
-                    return (ResultStatus.statusInvalidArgument);
+                    return (ResultStatus.kInvalidInput);
                 }
 
                 if (BrxUtil.getParameterByName(elem, mName.StringValue, 
-                    ref parameter) != ResultStatus.statusOk || parameter == null)
+                    ref parameter) != ResultStatus.kOk || parameter == null)
                 {
-                    return (ResultStatus.statusNotFound);
+                    return (ResultStatus.kNotFound);
                 }
 
                 Autodesk.Revit.DB.Definition parameterDefinition = parameter.Definition;
@@ -43,19 +43,19 @@ namespace Jalranix.BrxParameters
                 mDefinition = parameterDefinition;
                 if (parameterDefinition == null)
                 {
-                    return (ResultStatus.statusInvalidArgument);
+                    return (ResultStatus.kInvalidInput);
                 }
             }
 
             if (elem == null)
             {
-                return (ResultStatus.statusInvalidArgument);
+                return (ResultStatus.kInvalidInput);
             }
 
             // get_Parameter may return null when the element lacks the parameter, yet the result
             // is still statusOk. bCreateIfNotExist is not used.
             parameter = elem.get_Parameter(mDefinition);
-            return (ResultStatus.statusOk);
+            return (ResultStatus.kOk);
         }
 
     }

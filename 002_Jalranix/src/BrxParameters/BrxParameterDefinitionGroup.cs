@@ -110,12 +110,12 @@ namespace Jalranix.BrxParameters
 		public virtual BrxEnums.ResultStatus resetProjectResource()
 		{
 			reset();
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		public virtual BrxEnums.ResultStatus purgeProjectResource()
 		{
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -125,7 +125,7 @@ namespace Jalranix.BrxParameters
 		public virtual BrxEnums.ResultStatus setCultureToProjectResource(BrxEnums.Culture culture)
 		{
 			mName.reset(culture);
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]

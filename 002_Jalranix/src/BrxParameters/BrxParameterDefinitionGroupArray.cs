@@ -16,7 +16,7 @@ namespace Jalranix.BrxParameters
 		public BrxEnums.ResultStatus getDefinition(BrxEnums.Parameters paramId, ref BrxParameterDefinition definition)
 		{
 			definition = mParameterDefinitionArray.get_ItemById(paramId);
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 
@@ -56,7 +56,7 @@ namespace Jalranix.BrxParameters
 				BrxParameterDefinitionGroup newParameterDefinitionGroup = new BrxParameterDefinitionGroup();
 				// A group created on demand gets a plain name that is not tied to a module or
 				// culture.
-				newParameterDefinitionGroup.ResourceName.set(groupName, false, BrxEnums.Modules.Undefined, BrxEnums.Culture.Undefined);
+				newParameterDefinitionGroup.ResourceName.set(groupName, false, BrxEnums.Modules.kNone, BrxEnums.Culture.kInvalid);
 				Add(newParameterDefinitionGroup);
 				return newParameterDefinitionGroup;
 			}
@@ -92,7 +92,7 @@ namespace Jalranix.BrxParameters
 		/// </summary>
 		public BrxEnums.ResultStatus createGroup(string[] strArray) // expects: GROUP, id, name
 		{
-			BrxEnums.ResultStatus resultStatus = BrxEnums.ResultStatus.Succeeded;
+			BrxEnums.ResultStatus resultStatus = BrxEnums.ResultStatus.kOk;
 
 			if ( strArray != null && strArray.Length == 3 && String.Compare(strArray[0], "GROUP", false) == 0 )
 			{
@@ -102,15 +102,15 @@ namespace Jalranix.BrxParameters
 				if ( getGroupByName(strArray[2], false) == null )
 				{
 					BrxParameterDefinitionGroup parameterDefinitionGroup = new BrxParameterDefinitionGroup(-2);
-					parameterDefinitionGroup.ResourceName.set(strArray[2], false, BrxEnums.Modules.Undefined, BrxEnums.Culture.Undefined);
+					parameterDefinitionGroup.ResourceName.set(strArray[2], false, BrxEnums.Modules.kNone, BrxEnums.Culture.kInvalid);
 					parameterDefinitionGroup.Id = nId;
 					Add(parameterDefinitionGroup);
 				}
 				else
-					resultStatus = BrxEnums.ResultStatus.AlreadyExists;
+					resultStatus = BrxEnums.ResultStatus.kAlreadyInList;
 			}
 			else
-				resultStatus = BrxEnums.ResultStatus.InvalidArgument;
+				resultStatus = BrxEnums.ResultStatus.kInvalidInput;
 
 			return resultStatus;
 		}
@@ -118,13 +118,13 @@ namespace Jalranix.BrxParameters
 		public BrxEnums.ResultStatus createGroup(BrxEnums.ParameterGroups group, string groupName, ref BrxParameterDefinitionGroup parameterDefinitionGroup)
 		{
 			if ( groupName == null )
-				return BrxEnums.ResultStatus.Failed;
+				return BrxEnums.ResultStatus.kFail;
 
 			// Here duplicates are detected by group enum, not by name; on AlreadyExists the
 			// existing group is returned through the ref argument.
 			parameterDefinitionGroup = getGroup(group);
 			if ( parameterDefinitionGroup != null )
-				return BrxEnums.ResultStatus.AlreadyExists;
+				return BrxEnums.ResultStatus.kAlreadyInList;
 
 			parameterDefinitionGroup = new BrxParameterDefinitionGroup();
 			// This name is a localised resource in the parameters module, using the current
@@ -133,7 +133,7 @@ namespace Jalranix.BrxParameters
 			parameterDefinitionGroup.ParameterGroup = group;
 			Add(parameterDefinitionGroup);
 
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		public void releaseMembers()

@@ -109,8 +109,8 @@ namespace Jalranix.BrxParameters
 
                 switch (culture)
                 {
-                case Culture.cultureEnglish:
-                case Culture.cultureGerman:
+                case Culture.kNeutral:
+                case Culture.kGerman:
                     {
                         Guid cmprGuid;
                         Guid mGuid;
@@ -180,14 +180,14 @@ namespace Jalranix.BrxParameters
             Autodesk.Revit.DB.Definition parameterDefinition = null;
             Autodesk.Revit.DB.Category r_category = null;
 
-            retValue = ResultStatus.statusOk;
+            retValue = ResultStatus.kOk;
             if (mDefinition == null)
             {
                 Culture projectCulture = BrxParametersManager.instance().ProjectCulture;
                 // For a definition altered in the project culture, the Revit definition is found
                 // from the binding map rather than from the manager.
-                if ((projectCulture == Culture.cultureEnglish ||
-                    projectCulture == Culture.cultureGerman) &&
+                if ((projectCulture == Culture.kNeutral ||
+                    projectCulture == Culture.kGerman) &&
                     mAlteredDefinition.isSetFlag ((UInt32)projectCulture))
                 {
                     Autodesk.Revit.DB.BindingMap pBindings =
@@ -202,18 +202,18 @@ namespace Jalranix.BrxParameters
                         BuiltInCategory.OST_SpecialityEquipment, ref r_category);
                     if (r_category == null)
                     {
-                        return ResultStatus.statusInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (pBindings == null)
                     {
-                        return ResultStatus.statusInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     bindingMapIterator = pBindings.ForwardIterator();
                     if (bindingMapIterator == null)
                     {
-                        return ResultStatus.statusInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     bindingMapIterator.Reset();
@@ -271,12 +271,12 @@ namespace Jalranix.BrxParameters
                 }
                 else
                 {
-                    retValue = ResultStatus.statusAlreadyExist;
+                    retValue = ResultStatus.kAlreadyInList;
                 }
             }
             else
             {
-                retValue = ResultStatus.statusAlreadyExist;
+                retValue = ResultStatus.kAlreadyInList;
             }
 
             return (retValue);
@@ -301,7 +301,7 @@ namespace Jalranix.BrxParameters
             else
             {
                 /// We have to delete for each culture
-                cul = Culture.cultureEnglish;
+                cul = Culture.kNeutral;
                 // reset comes before the name switch in each pass so that the definition is
                 // resolved again for that culture.
                 do
@@ -312,14 +312,14 @@ namespace Jalranix.BrxParameters
 
                     cul++;
                 }
-                while (cul <= Culture.cultureGerman);
+                while (cul <= Culture.kGerman);
 
                 // The final reset leaves no culture-specific definition cached. The name stays set
                 // to German.
                 reset();
             }
 
-            return (ResultStatus.statusOk);
+            return (ResultStatus.kOk);
         }
 
         /// <summary>
@@ -347,7 +347,7 @@ namespace Jalranix.BrxParameters
             // can be restored after the loop.
             Culture projectCulture = mName.Culture;
 
-            cul = Culture.cultureEnglish;
+            cul = Culture.kNeutral;
             Autodesk.Revit.DB.Document pDoc;
             bool bIsCreated = false;
 
@@ -360,7 +360,7 @@ namespace Jalranix.BrxParameters
             if (bCheckForOneCulture)
             {
                 if (BrxParametersManager.instance().
-                    checkParameterDefinition(this, false) == ResultStatus.statusOk)
+                    checkParameterDefinition(this, false) == ResultStatus.kOk)
                 {
                     if (mDefinition != null)
                     {
@@ -396,7 +396,7 @@ namespace Jalranix.BrxParameters
                 BrxResourceManagerProvider.setProjectCulture (cul);
 
                 if (BrxParametersManager.instance().checkParameterDefinition(
-                    this, false) == ResultStatus.statusOk)
+                    this, false) == ResultStatus.kOk)
                 {
                     if (mDefinition != null)
                     {
@@ -414,7 +414,7 @@ namespace Jalranix.BrxParameters
 
                 cul++;
             }
-            while (cul <= Culture.cultureGerman);
+            while (cul <= Culture.kGerman);
 
             // Restoration runs even after the break. cultureNone means no project culture, so the
             // provider is reset rather than set.
@@ -422,7 +422,7 @@ namespace Jalranix.BrxParameters
             BrxParametersManager.instance().ProjectCulture = projectCulture;
             reset();
             mName.reset(projectCulture);
-            if (projectCulture == Culture.cultureNone)
+            if (projectCulture == Culture.kInvalid)
             {
                 BrxResourceManagerProvider.reset();
             }
@@ -614,7 +614,7 @@ namespace Jalranix.BrxParameters
             }
             set
             {
-                if (culture < Culture.cultureEnglish || 
+                if (culture < Culture.kNeutral || 
                     (Int32)culture >= mGuids.Count)
                 {
                     BrxUtil.dbgMessage ("Invalid project culture!");
@@ -635,7 +635,7 @@ namespace Jalranix.BrxParameters
             [MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)] 
             bool bShowErrorMessage)
         {
-            if (culture < Culture.cultureEnglish ||
+            if (culture < Culture.kNeutral ||
                 (Int32)culture >= mGuids.Count)
             {
                 if (bShowErrorMessage)

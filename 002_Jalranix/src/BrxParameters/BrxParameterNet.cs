@@ -204,24 +204,24 @@ namespace Jalranix.BrxParameters
         }
 
         /// <summary>
-        /// This acts only for PersistencyType.ParameterData. Any other type returns Succeeded and
+        /// This acts only for PersistencyType.kElementParameters. Any other type returns Succeeded and
         /// leaves the list untouched. Otherwise the list is cleared first, so a failure partway
         /// through leaves a partial snapshot.
         /// </summary>
         public virtual ResultStatus getParameters(BrxPersistencyContext context)
         {
-            ResultStatus status = ResultStatus.Succeeded;
+            ResultStatus status = ResultStatus.kOk;
 
             if (context == null)
             {
-                return ResultStatus.NotValid;
+                return ResultStatus.kInvalidData;
             }
 
-            if (context.Type == PersistencyType.ParameterData)
+            if (context.Type == PersistencyType.kElementParameters)
             {
                 if (context.Element == null)
                 {
-                    return ResultStatus.NotValid;
+                    return ResultStatus.kInvalidData;
                 }
                 this.removeAll();
 
@@ -280,17 +280,17 @@ namespace Jalranix.BrxParameters
         /// </summary>
         public virtual ResultStatus setParameters(BrxPersistencyContext context)
         {
-            ResultStatus status = ResultStatus.Succeeded;
+            ResultStatus status = ResultStatus.kOk;
             if (context == null)
             {
-                return ResultStatus.NotValid;
+                return ResultStatus.kInvalidData;
             }
 
-            if (context.Type == PersistencyType.ParameterData)
+            if (context.Type == PersistencyType.kElementParameters)
             {
                 if (context.Element == null)
                 {
-                    return ResultStatus.NotValid;
+                    return ResultStatus.kInvalidData;
                 }
 
                 foreach (Parameter p in context.Element.Parameters)

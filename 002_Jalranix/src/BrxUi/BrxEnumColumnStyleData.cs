@@ -14,7 +14,7 @@ namespace Jalranix.BrxUi
     {
         public override string convertEnumItemToString(int item)
         {
-            BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kAppBrxCommonUi);
+            BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (pResourceManager == null)
             {
                 return null;

@@ -18,7 +18,7 @@ namespace Jalranix.BrxUi
         /// </summary>
         public override string convertEnumItemToString(int item)
         {
-            BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kAppBrxCommonUi);
+            BrxResourceManager pResourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (pResourceManager == null)
             {
                 return null;

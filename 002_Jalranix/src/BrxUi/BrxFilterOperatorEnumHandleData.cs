@@ -12,7 +12,7 @@ namespace Jalranix.BrxUi
         /// </summary>
         public override string convertEnumItemToString(int item)
         {
-            Jalranix.BrxDataManagers.BrxResourceManager resourceManager = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kAppBrxCommonUi);
+            Jalranix.BrxDataManagers.BrxResourceManager resourceManager = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (resourceManager == null)
             {
 	            return null;
@@ -59,7 +59,7 @@ namespace Jalranix.BrxUi
         /// </summary>
         public override int convertStringToEnumItem(string str)
         {
-            Jalranix.BrxDataManagers.BrxResourceManager resourceManager = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kAppBrxCommonUi);
+            Jalranix.BrxDataManagers.BrxResourceManager resourceManager = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             // -1 is the "no match" result here and below, so it must never be used as an operator
             // value.
             if (resourceManager == null)

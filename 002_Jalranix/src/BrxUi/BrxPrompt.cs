@@ -70,7 +70,7 @@ namespace Jalranix.BrxUi
         // Cancelling the dialog returns English, not -1 as the summary says.
         if (languageDialog.showDialog() != DialogResult.OK)
         {
-          return Culture.CulEnglish;
+          return Culture.kNeutral;
         }
 
         return languageDialog.getSelectedCulture();
@@ -91,12 +91,12 @@ namespace Jalranix.BrxUi
       // A null prompt fails at once; no default prompt is put in its place.
       if (statusPrompt == null)
       {
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       }
 
       Element element = null;
       ResultStatus status = selectModelLine(statusPrompt, ref element);
-      if (status != ResultStatus.Succeeded)
+      if (status != ResultStatus.kOk)
       {
         return status;
       }
@@ -104,11 +104,11 @@ namespace Jalranix.BrxUi
       // The exact type is compared, so a subclass of ModelLine is reported as Wrong.
       if (element.GetType() != typeof(ModelLine))
       {
-        return ResultStatus.Wrong;
+        return ResultStatus.kError;
       }
 
       line = (ModelLine)element;
-      return (line != null) ? ResultStatus.Succeeded : ResultStatus.Failed;
+      return (line != null) ? ResultStatus.kOk : ResultStatus.kFail;
     }
 
     /// <summary>
@@ -176,7 +176,7 @@ namespace Jalranix.BrxUi
       Element element = BrxElementId.getElement(elementId);
       if (element == null)
       {
-        return ResultStatus.Failed;
+        return ResultStatus.kFail;
       }
 
       // elementSet will be deleted in Dispose()
@@ -213,7 +213,7 @@ namespace Jalranix.BrxUi
     /// <returns>Upon success, bStatus::eOk is returned.  Otherwise, an error status is returned.</returns>
     public static ResultStatus showElements(ElementArray elements)
     {
-      ResultStatus status = ResultStatus.Succeeded;
+      ResultStatus status = ResultStatus.kOk;
 
       using (ElementSet set = new ElementSet())
       {
@@ -233,7 +233,7 @@ namespace Jalranix.BrxUi
         }
         else
         {
-          status = ResultStatus.NoSolution;
+          status = ResultStatus.kFail;
         }
       }
 
@@ -284,11 +284,11 @@ namespace Jalranix.BrxUi
           // from its start becomes the 7 ft piece from the intersection point to its end.
           CompareStatus comparison = BrxUtilDb.compare(length, leftLength);
           Autodesk.Revit.DB.Line leftCurve;
-          if (CompareStatus.Less == comparison)
+          if (CompareStatus.kSmaller == comparison)
           {
             leftCurve = Autodesk.Revit.DB.Line.CreateBound(intersect.XYZPoint, baseLine.GetEndPoint(1));
           }
-          else if (CompareStatus.Greater == comparison)
+          else if (CompareStatus.kBigger == comparison)
           {
             leftCurve = Autodesk.Revit.DB.Line.CreateBound(baseLine.GetEndPoint(0), intersect.XYZPoint);
           }
@@ -306,11 +306,11 @@ namespace Jalranix.BrxUi
           // point.
           comparison = BrxUtilDb.compare(length, leftLength);
           Autodesk.Revit.DB.Line rightCurve;
-          if (CompareStatus.Less == comparison)
+          if (CompareStatus.kSmaller == comparison)
           {
             rightCurve = Autodesk.Revit.DB.Line.CreateBound(intersect.XYZPoint, curve.GetEndPoint(1));
           }
-          else if (CompareStatus.Greater == comparison)
+          else if (CompareStatus.kBigger == comparison)
           {
             rightCurve = Autodesk.Revit.DB.Line.CreateBound(curve.GetEndPoint(0), intersect.XYZPoint);
           }

@@ -260,7 +260,7 @@ namespace Jalranix.BrxUi {
 			if (string.IsNullOrEmpty(ret)) {
 				// Nothing is cached when the resource manager is missing, so a later call can
 				// still succeed.
-				BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+				BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 				if(rm == null)
 				{
 					return null;
@@ -463,7 +463,7 @@ namespace Jalranix.BrxUi {
 				if ((tempFam != null) && (tempFam.Symbol != null) && (tempFam.Symbol.Family != null) && (tempFam.Symbol.Family.IsInPlace == true)) {
 					// get a solid to understand whether that is a void family or not
 					BrxSolid solid = BrxBodyManager.instance().getSolid(elem);
-					BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+					BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 					if (rm != null) {
 						// A known solid with zero or negative volume counts as a void. When no
 						// solid is found, the element gets the ordinary in-place text.
@@ -492,7 +492,7 @@ namespace Jalranix.BrxUi {
 			// The English fallback covers only the keys listed below. For any other key whose
 			// lookup fails, the result is whatever getString left in retVal.
 			string retVal = null;
-			BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			retVal = null;
 			if (rm == null) {
 				return null;
@@ -504,7 +504,7 @@ namespace Jalranix.BrxUi {
 			}
 
 			// acquire the value for transaction string
-			if (rm.getString(resKey, ref retVal) != ResultStatus.SUCCEEDED) {
+			if (rm.getString(resKey, ref retVal) != ResultStatus.kOk) {
 				// default values
 				if (resKey == "TransactionBuildingbookCalculation") {
 					retVal = ("Buildingbook Calculation");
@@ -545,12 +545,12 @@ namespace Jalranix.BrxUi {
 			// valid.
 			Array arr = mStringResources;
 			if (arr == null){
-				return ResultStatus.BAD_PARAM;
+				return ResultStatus.kInvalidInput;
 			}
 
 			// Clearing sets every slot to null, which getString treats as unresolved.
 			Array.Clear(mStringResources, 0, arr.Length);
-			return ResultStatus.SUCCEEDED;
+			return ResultStatus.kOk;
 		}
 	}
 }

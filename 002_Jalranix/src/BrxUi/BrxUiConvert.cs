@@ -31,7 +31,7 @@ namespace Jalranix.BrxUi {
 		/// <param name="value">An input boolean.</param>
 		/// <returns>A string representation of localized Yes/No.</returns>
 		public static string boolToYesNo(bool value){
-			BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			if(rm == null){
 				return null;
 			}
@@ -50,8 +50,8 @@ namespace Jalranix.BrxUi {
 		public static bool yesNoToBool(string value) {
 			// Input is accepted in either the current language or English, so text typed as
 			// English "Yes" still counts under another UI language.
-			BrxResourceManager rm1 = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
-			BrxResourceManager rm2 = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI, Culture.CULTURE_ENGLISH);
+			BrxResourceManager rm1 = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
+			BrxResourceManager rm2 = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi, Culture.kNeutral);
 			if (rm1 == null) {
 				return false;
 			}
@@ -100,7 +100,7 @@ namespace Jalranix.BrxUi {
 		/// <returns>The sign.</returns>
 		public static string signYesNoToString(YesNo value) {
 			// Any value other than YES, including unknown enum values, becomes "-".
-			return (YesNo.YES == value) ? "+" : "-";
+			return (YesNo.kYes == value) ? "+" : "-";
 		}
 
 		/// <summary>
@@ -111,10 +111,10 @@ namespace Jalranix.BrxUi {
 
 		public static YesNo stringToSignYesNo(string value) {
 			if (value == null) {
-				return YesNo.NO;
+				return YesNo.kNo;
 			}
 			// As with stringToSign, anything except exactly "+" gives NO.
-			return value == "+" ? YesNo.YES : YesNo.NO;
+			return value == "+" ? YesNo.kYes : YesNo.kNo;
 		}
 
 		/// <summary>
@@ -124,11 +124,11 @@ namespace Jalranix.BrxUi {
 		/// <returns>A string representation of localized Yes/No.</returns>
 
 		public static string yesNoToString(YesNo value) {
-			BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			if (rm == null) {
 				return null;
 			}
-			return YesNo.YES == value ? rm.getString("TaskDialog_Yes") : rm.getString("TaskDialog_No"); 
+			return YesNo.kYes == value ? rm.getString("TaskDialog_Yes") : rm.getString("TaskDialog_No"); 
 		}
 
 		/// <summary>
@@ -140,15 +140,15 @@ namespace Jalranix.BrxUi {
 		public static YesNo stringToYesNo(string value) {
 			// Unlike yesNoToBool, this matches only the current language, so an English "Yes"
 			// under another UI language gives NO.
-			BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.MODULE_UI);
+			BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 			if (value == null) {
-				return YesNo.NO;
+				return YesNo.kNo;
 			}
 			if (rm == null) {
-				return YesNo.NO;
+				return YesNo.kNo;
 			}
 			// Exact case-sensitive match. All other text, including the localized "No", gives NO.
-			return value == rm.getString("TaskDialog_Yes") ? YesNo.YES : YesNo.NO;
+			return value == rm.getString("TaskDialog_Yes") ? YesNo.kYes : YesNo.kNo;
 
 
 		}

@@ -334,7 +334,7 @@ namespace Jalranix.BrxUi
         // Returns the data properties current data pointer.
         public virtual ResultStatus getCurrentData(ref BrxIDataProperties data)
         {
-            ResultStatus status = ResultStatus.eOk;
+            ResultStatus status = ResultStatus.kOk;
             // True reads the current type's values out of the dialog into its item first; false
             // returns the stored item as it is, without dialog edits.
             if(mbGetCurrentDataFromDialog)
@@ -376,7 +376,7 @@ namespace Jalranix.BrxUi
                 mDataPropertyEditor.startSubdialog(value);
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
@@ -388,7 +388,7 @@ namespace Jalranix.BrxUi
             }
             else
             {
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
         }
 
@@ -398,7 +398,7 @@ namespace Jalranix.BrxUi
         public virtual ResultStatus getSubDataArray(BrxIDataProperties data, ref BrxArray dataArr)
         {
             dataArr = null;
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public virtual BrxIntInfoSortedArray getPropertyValueBackupArray()
@@ -650,7 +650,7 @@ namespace Jalranix.BrxUi
                 }
             }
             
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -687,7 +687,7 @@ namespace Jalranix.BrxUi
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -720,7 +720,7 @@ namespace Jalranix.BrxUi
 
             mDlgProp_ComboBoxFamily.addItem(sFamily);
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus setFamilyCurrentItem(string familyName)
@@ -746,7 +746,7 @@ namespace Jalranix.BrxUi
                 return ResultStatus.eNoDialog;
 
             cbFam.Text = sFamily;
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         protected string getFamilyCurrentItem()
@@ -871,7 +871,7 @@ namespace Jalranix.BrxUi
                             getDictionaryDataFromDialog(msCurrentTypeName, ref data);
 
                             ResultStatus rSt = mDictionary.loadFamilyInFamilyGroup(openFileDlg.FileName);
-                            if (rSt == ResultStatus.eOk)
+                            if (rSt == ResultStatus.kOk)
                             {
                                 // Update the dialog.
                                 setDataToDialog();
@@ -888,7 +888,7 @@ namespace Jalranix.BrxUi
                                                                                  , resMgr.getString("TaskDialog_Title_InvalidFamily")
                                                                                  , resMgr.getString("TaskDialog_InvalidFamily")
                                                                                  #pragma warning disable 618
-                                                                                 , TaskDialogButtons.eOk);
+                                                                                 , TaskDialogButtons.kOk);
                                                                                  #pragma warning restore 618
                             }
                         }
@@ -944,7 +944,7 @@ namespace Jalranix.BrxUi
                             rSt = mDictionary.duplicateItem(msCurrentTypeName, dlgDupl.NewName);
                         }
 
-                        if (rSt == ResultStatus.eOk)
+                        if (rSt == ResultStatus.kOk)
                         {
                             // Update the dialog.
                             setDictionaryDataToDialog(dlgDupl.NewName); // Set the new values to the dialog (the dialog retains the previous values for all not available settings in the current dictionary).
@@ -967,7 +967,7 @@ namespace Jalranix.BrxUi
                                                                              , resMgr.getString("TaskDialog_Title_SameName")
                                                                              , resMgr.getString("TaskDialog_SameName")
                                                                              #pragma warning disable 618
-                                                                             , TaskDialogButtons.eOk);
+                                                                             , TaskDialogButtons.kOk);
                                                                              #pragma warning restore 618
                         }
                     }
@@ -989,7 +989,7 @@ namespace Jalranix.BrxUi
                     mbEventsSuspended = true;
 
                     BrxArray arrNames = null;
-                    ResultStatus rSt = ResultStatus.eOk;
+                    ResultStatus rSt = ResultStatus.kOk;
 
                     using (BrxUiDialogRename dlgRenm = new BrxUiDialogRename(mDlgProp_ComboBoxType.Text, BrxUiManager.instance().convertFromComboListToArray(mDlgProp_ComboBoxType.Items), false, dlg.Prompt))
                     {
@@ -1016,7 +1016,7 @@ namespace Jalranix.BrxUi
                             // the editor sees the type as it still exists; a result other than eOk
                             // cancels the rename before anything is written back or renamed.
                             rSt = mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.eRename, ref oldNameValue);    // This .onPropertyEvent must not redraw the dialog, so if you do editor related actions, do them before the getting of the old data, otherwise these actions will be overwritten by getting of the old data.
-                            if (rSt != ResultStatus.eOk)
+                            if (rSt != ResultStatus.kOk)
                             {
                                 mbEventsSuspended = false;
                                 return;
@@ -1039,7 +1039,7 @@ namespace Jalranix.BrxUi
                             rSt = mDictionary.renameItem(oldName, dlgRenm.NewName);
                         }
 
-                        if (rSt != ResultStatus.eOk)
+                        if (rSt != ResultStatus.kOk)
                         {
                             mbEventsSuspended = false;
                             return;
@@ -1110,14 +1110,14 @@ namespace Jalranix.BrxUi
                 // exists after the current one is removed, so the list always has a type to show.
                 if (mDlgProp_ComboBoxType.Items.Count > 1)
                 {
-                    ResultStatus rSt = ResultStatus.eOk;
+                    ResultStatus rSt = ResultStatus.kOk;
                     if (mDataPropertyEditor != null)
                     {
                         object result = e;
                         // The editor can veto the deletion by returning anything other than eOk;
                         // nothing has been removed at that point.
                         rSt = mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.eDelete, ref result);
-                        if (rSt != ResultStatus.eOk)
+                        if (rSt != ResultStatus.kOk)
                         {
                             mbEventsSuspended = false;
                             return;
@@ -1140,7 +1140,7 @@ namespace Jalranix.BrxUi
                         rSt = mDictionary.deleteItem(msCurrentTypeName);
                     }
 
-                    if (rSt == ResultStatus.eOk)
+                    if (rSt == ResultStatus.kOk)
                     {
                         // Update the dialog.
                         mDlgProp_ComboBoxType.removeItem(msCurrentTypeName);
@@ -1170,7 +1170,7 @@ namespace Jalranix.BrxUi
                                                                      , resMgr.getString("TaskDialog_ErrorDelete")
                                                                      , resMgr.getString("TaskDialog_CannotDeleteLastType")
                                                                      #pragma warning disable 618
-                                                                     , TaskDialogButtons.eOk);                             
+                                                                     , TaskDialogButtons.kOk);                             
                                                                      #pragma warning restore 618
                 }
 

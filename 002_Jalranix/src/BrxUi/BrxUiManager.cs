@@ -44,7 +44,7 @@ namespace Jalranix.BrxUi
                 // After a command ends, the purge availability is checked again only when the
                 // document map reports a change. With no document map the check always runs,
                 // because the changed flag stays true.
-                case EventType.EventIdlingCommandFinish:
+                case EventType.kIdling:
                     bool bHasDocumentChanged = true;
 
                     if(pDataArray != null)
@@ -56,7 +56,7 @@ namespace Jalranix.BrxUi
                     break;
                 // Only an undo reaches the project resource manager, which then resyncs before
                 // purge availability is checked again. An ordinary edit does nothing here.
-                case EventType.EventDocumentChanged:
+                case EventType.kDocumentChanged:
                     {
                         DocumentChangedEventArgs documentChangedEventArgs = args as DocumentChangedEventArgs;
                         Document document = null;
@@ -91,7 +91,7 @@ namespace Jalranix.BrxUi
             }
             // Always reports success, even when the purge check returns false, so a caller cannot
             // tell if the ribbon was updated.
-            return  ResultStatus.Succeeded;
+            return  ResultStatus.kOk;
         }
 
         public virtual System.Guid getEventHandlerId() 
@@ -453,45 +453,45 @@ namespace Jalranix.BrxUi
         {
             if (Autodesk.Revit.UI.TaskDialogResult.CommandLink1 == dDlgRes)
             {
-                return TaskDialogButtons.CommandLink1;
+                return TaskDialogButtons.kOption1;
             }
             else if (Autodesk.Revit.UI.TaskDialogResult.CommandLink2 == dDlgRes)
             {
-                return TaskDialogButtons.CommandLink2;
+                return TaskDialogButtons.kOption2;
             }
             else if (Autodesk.Revit.UI.TaskDialogResult.CommandLink3 == dDlgRes)
             {
-                return TaskDialogButtons.CommandLink3;
+                return TaskDialogButtons.kOption3;
             }
             else if (Autodesk.Revit.UI.TaskDialogResult.CommandLink4 == dDlgRes)
             {
-                return TaskDialogButtons.CommandLink4;
+                return TaskDialogButtons.kOption4;
             }
             else if (Autodesk.Revit.UI.TaskDialogResult.Ok == dDlgRes)
             {
-                return TaskDialogButtons.Ok;
+                return TaskDialogButtons.kOk;
             }
             else if (Autodesk.Revit.UI.TaskDialogResult.Cancel == dDlgRes)
             {
-                return TaskDialogButtons.Cancel;
+                return TaskDialogButtons.kCancel;
             }
             else if (Autodesk.Revit.UI.TaskDialogResult.No == dDlgRes)
             {
-                return TaskDialogButtons.No;
+                return TaskDialogButtons.kNo;
             }
             else if (Autodesk.Revit.UI.TaskDialogResult.Yes == dDlgRes)
             {
-                return TaskDialogButtons.Yes;
+                return TaskDialogButtons.kYes;
             }
             else if (Autodesk.Revit.UI.TaskDialogResult.Retry == dDlgRes)
             {
-                return TaskDialogButtons.Retry;
+                return TaskDialogButtons.kRetry;
             }
             else if (Autodesk.Revit.UI.TaskDialogResult.Close == dDlgRes)
             {
-                return TaskDialogButtons.Close;
+                return TaskDialogButtons.kClose;
             }
-            return TaskDialogButtons.Invalid;
+            return TaskDialogButtons.kInvalid;
         }
 
         /// <summary>
@@ -499,43 +499,43 @@ namespace Jalranix.BrxUi
         /// </summary>
         public virtual Autodesk.Revit.UI.TaskDialogResult convertTaskDlgRes2DlgRes(TaskDialogButtons taskRes)
         {
-            if (TaskDialogButtons.CommandLink1 == taskRes)
+            if (TaskDialogButtons.kOption1 == taskRes)
             {
                 return Autodesk.Revit.UI.TaskDialogResult.CommandLink1;
             }
-            else if (TaskDialogButtons.CommandLink2 == taskRes)
+            else if (TaskDialogButtons.kOption2 == taskRes)
             {
                 return Autodesk.Revit.UI.TaskDialogResult.CommandLink2;
             }
-            else if (TaskDialogButtons.CommandLink3 == taskRes)
+            else if (TaskDialogButtons.kOption3 == taskRes)
             {
                 return Autodesk.Revit.UI.TaskDialogResult.CommandLink3;
             }
-            else if (TaskDialogButtons.CommandLink4 == taskRes)
+            else if (TaskDialogButtons.kOption4 == taskRes)
             {
                 return Autodesk.Revit.UI.TaskDialogResult.CommandLink4;
             }
-            else if (TaskDialogButtons.Ok == taskRes)
+            else if (TaskDialogButtons.kOk == taskRes)
             {
                 return Autodesk.Revit.UI.TaskDialogResult.Ok;
             }
-            else if (TaskDialogButtons.Cancel == taskRes)
+            else if (TaskDialogButtons.kCancel == taskRes)
             {
                 return Autodesk.Revit.UI.TaskDialogResult.Cancel;
             }
-            else if (TaskDialogButtons.No == taskRes)
+            else if (TaskDialogButtons.kNo == taskRes)
             {
                 return Autodesk.Revit.UI.TaskDialogResult.No;
             }
-            else if (TaskDialogButtons.Yes == taskRes)
+            else if (TaskDialogButtons.kYes == taskRes)
             {
                 return Autodesk.Revit.UI.TaskDialogResult.Yes;
             }
-            else if (TaskDialogButtons.Retry == taskRes)
+            else if (TaskDialogButtons.kRetry == taskRes)
             {
                 return Autodesk.Revit.UI.TaskDialogResult.Retry;
             }
-            else if (TaskDialogButtons.Close == taskRes)
+            else if (TaskDialogButtons.kClose == taskRes)
             {
                 return Autodesk.Revit.UI.TaskDialogResult.Close;
             }
@@ -546,7 +546,7 @@ namespace Jalranix.BrxUi
         {
             // Returns null when the common module has no resource manager, so callers must handle
             // a null string.
-            BrxResourceManager pResManager = BrxResourceManagerProvider.getResourceManager(Modules.eCommon);
+            BrxResourceManager pResManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (pResManager == null)
                 return null;
 
@@ -566,7 +566,7 @@ namespace Jalranix.BrxUi
                 mpValidatorLength = new BrxDataValidationFloatRange(
                     -1000000.0, 1000000.0,
                     ValidationRangeType.eOpenLeft,
-                    true, Units.eDistance);
+                    true, Units.kLength);
                 if (pErrorProvider == null)
                     return null;
 
@@ -592,7 +592,7 @@ namespace Jalranix.BrxUi
                 mpValidatorArea = new BrxDataValidationFloatRange(
                     -1000000.0, 1000000.0,
                     ValidationRangeType.eOpenLeft,
-                    true, Units.eArea);
+                    true, Units.kArea);
 
                 if (mpErrorProvider == null)
                     return null;
@@ -617,7 +617,7 @@ namespace Jalranix.BrxUi
                 mpValidatorVolume = new BrxDataValidationFloatRange(
                     -1000000.0, 1000000.0,
                     ValidationRangeType.eOpenLeft,
-                    true, Units.eVolume);
+                    true, Units.kVolume);
 
                 if (pErrorProvider == null)
                     return null;
@@ -636,12 +636,12 @@ namespace Jalranix.BrxUi
             List<Culture> availableCultures)
         {
             if (availableCultures == null)
-                return ResultStatus.eNullPtr;
+                return ResultStatus.kNullReference;
 
             // English is always listed first. Each other language is added only if its satellite
             // BrxCommon.resources.dll exists under the matching culture folder of the application
             // path.
-            availableCultures.Add(Culture.eEN);
+            availableCultures.Add(Culture.kNeutral);
 
             String appPath = BrxUtilDb.getRevitExtendedApplicationPath();
             String testPath = null;
@@ -656,7 +656,7 @@ namespace Jalranix.BrxUi
 
             if (fileinfo != null && fileinfo.Exists)
             {
-                availableCultures.Add(Culture.eGER);
+                availableCultures.Add(Culture.kGerman);
             }
             testPath = appPath + "ru-ru" + @"/" + "BrxCommon.resources.dll";
 
@@ -664,7 +664,7 @@ namespace Jalranix.BrxUi
 
             if (fileinfo != null && fileinfo.Exists)
             {
-                availableCultures.Add(Culture.eRUS);
+                availableCultures.Add(Culture.kRussian);
             }
             testPath = appPath + "pl-pl" + @"/" + "BrxCommon.resources.dll";
 
@@ -672,7 +672,7 @@ namespace Jalranix.BrxUi
 
             if (fileinfo != null && fileinfo.Exists)
             {
-                availableCultures.Add(Culture.ePOL);
+                availableCultures.Add(Culture.kPolish);
             }
             testPath = appPath + "pt-br" + @"/" + "BrxCommon.resources.dll";
 
@@ -680,7 +680,7 @@ namespace Jalranix.BrxUi
 
             if (fileinfo != null && fileinfo.Exists)
             {
-                availableCultures.Add(Culture.ePOR_BR);
+                availableCultures.Add(Culture.kBrazil);
             }
             testPath = appPath + "fr-fr" + @"/" + "BrxCommon.resources.dll";
 
@@ -688,10 +688,10 @@ namespace Jalranix.BrxUi
 
             if (fileinfo != null && fileinfo.Exists)
             {
-                availableCultures.Add(Culture.eFRA);
+                availableCultures.Add(Culture.kFrench);
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         // BrxUiManager::isCommandPurgeBPQ2014Available 
@@ -712,9 +712,9 @@ namespace Jalranix.BrxUi
             {
                 // The project culture is forced to English before the project resource manager is
                 // fetched, so the check runs on English resources whatever the UI language is.
-                BrxResourceManagerProvider.setProjectCulture(Culture.eEN);
+                BrxResourceManagerProvider.setProjectCulture(Culture.kNeutral);
 
-                BrxResourceManagerProvider.getProjectResourceManager(Modules.eCommonProject,
+                BrxResourceManagerProvider.getProjectResourceManager(Modules.kBrxBase_Project,
                     BrxUtil.getCommonAssembly());
 
                 //cache current parameter path
@@ -726,7 +726,7 @@ namespace Jalranix.BrxUi
                 
                 // Purge is offered only when the project resources for the assembly module report
                 // an error, read here as not created; any other status disables the ribbon item.
-                bool bShow = eRes == ResultStatus.eError ? true : false;
+                bool bShow = eRes == ResultStatus.kError ? true : false;
                 enableCommandPurgeBPQ2014(bShow);
 
                 //for safety ..check if parameter file has invelidaly changed..and reset as possible
@@ -742,7 +742,7 @@ namespace Jalranix.BrxUi
                 if (string.IsNullOrEmpty(sAfterParamPath))
                     return bShow;
 
-                if (BrxUtilDb.compare(sBeforeParamPath, sAfterParamPath) == CompareStatus.eSuccess)
+                if (BrxUtilDb.compare(sBeforeParamPath, sAfterParamPath) == CompareStatus.kEquals)
                     return bShow;
 
                 //reset/or set what was there before

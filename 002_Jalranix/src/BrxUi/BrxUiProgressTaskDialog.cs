@@ -150,7 +150,7 @@ namespace Jalranix.BrxUi
         
         public virtual bool refreshSecondaryData(string msg, int minVal, int maxVal, int position)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.MODULE_BRX_UI);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBaseUi);
             // Without the UI resource manager nothing is changed and false is returned, so the
             // caller's range and position are not applied.
             if (resourceManager == null)
@@ -279,7 +279,7 @@ namespace Jalranix.BrxUi
         {
             InitializeComponent();
 
-            BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.MODULE_BRX_UI);
+            BrxResourceManager rm = BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBaseUi);
             // Fonts, colours, texts and the off-screen temporary form are set up only when the UI
             // resource manager is available.
             if (rm != null)
@@ -386,7 +386,7 @@ namespace Jalranix.BrxUi
         {
             if (mAlgorithm == null)
             {
-                return BrxEnums.ResultStatus.DataNull;
+                return BrxEnums.ResultStatus.kNullReference;
             }
             mAlgorithm.init();
             // The primary bar gets one step per algorithm step, so each performStep call advances
@@ -395,9 +395,9 @@ namespace Jalranix.BrxUi
             prgBar.Step = 1;
 
             // On cancellation end() is skipped and the cancel status is returned instead.
-            if (mAlgorithm.run() == BrxEnums.ResultStatus.UserCancelledEvaluation)
+            if (mAlgorithm.run() == BrxEnums.ResultStatus.kTransactionAborted)
             {
-                return BrxEnums.ResultStatus.UserCancelledEvaluation;
+                return BrxEnums.ResultStatus.kTransactionAborted;
             }
 
             return mAlgorithm.end();

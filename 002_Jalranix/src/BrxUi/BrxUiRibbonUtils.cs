@@ -26,20 +26,20 @@ namespace Jalranix.BrxUi
         /// </summary>
         public ResultStatus init()
         {
-            BrxResourceManager pResourcesMngr = BrxResourceManagerProvider.getResourceManager(Modules.kAppBrxCommonUi);
+            BrxResourceManager pResourcesMngr = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (pResourcesMngr == null)
             {
-                return  ResultStatus.kInvalidArg;
+                return  ResultStatus.kInvalidInput;
             }
 
             string sAppName = pResourcesMngr.getString("RibbonPannelAppName");
 
             // The tab name comes from the startup resources, which the panel-name lookup does not
             // use.
-            BrxResourceManager pStartupResourcesMngr = BrxResourceManagerProvider.getStartupResourceManager(Modules.kAppBrxCommonUi);
+            BrxResourceManager pStartupResourcesMngr = BrxResourceManagerProvider.getStartupResourceManager(Modules.kBaseUi);
             if (pStartupResourcesMngr == null)
             {
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
             }
 
             String sTabName = pStartupResourcesMngr.getString("RibbonTabQuantification");
@@ -70,7 +70,7 @@ namespace Jalranix.BrxUi
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -81,24 +81,24 @@ namespace Jalranix.BrxUi
         {
             if (ribbonName == null)
             {
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
             }
             
             ribbonItem = mMap.getValue(ribbonName) as RibbonItem;
             
-            return  (ResultStatus.kSuccess);
+            return  (ResultStatus.kOk);
         }
 
         private ResultStatus collectItems(RibbonItem ribbonItem)
         {
             if (ribbonItem == null)
             {
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
             }
 
-            if (BrxResourceManagerProvider.getResourceManager(Modules.kAppBrxCommonUi) == null)
+            if (BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi) == null)
             {
-                return ResultStatus.kInvalidArg;
+                return ResultStatus.kInvalidInput;
             }
 
             // Push buttons are keyed by their command class name, while pulldown and split buttons
@@ -108,7 +108,7 @@ namespace Jalranix.BrxUi
                 PushButton pPushButton = ribbonItem as PushButton;
                 if (pPushButton == null)
                 {
-        			return ResultStatus.kInvalidArg;
+        			return ResultStatus.kInvalidInput;
                 }
                 else
                 {
@@ -121,7 +121,7 @@ namespace Jalranix.BrxUi
 
                 if (pPulldownButton == null)
                 {
-                	return ResultStatus.kInvalidArg;
+                	return ResultStatus.kInvalidInput;
                 }
                 else
                 {
@@ -133,7 +133,7 @@ namespace Jalranix.BrxUi
                 IList<PushButton> tmpGetItems = pPulldownButton.GetItems();
                 if (tmpGetItems == null)
                 {
-                	return ResultStatus.kInvalidArg;
+                	return ResultStatus.kInvalidInput;
                 }
 
             	foreach (RibbonItem ribbonItem1 in tmpGetItems)
@@ -144,7 +144,7 @@ namespace Jalranix.BrxUi
             	}
               }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         [HandleProcessCorruptedStateExceptions] protected virtual void Dispose(bool disposing) {

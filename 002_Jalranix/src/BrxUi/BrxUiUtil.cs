@@ -49,7 +49,7 @@ namespace Jalranix.BrxUi
 		/// </summary>
 		public static Autodesk.Revit.DB.SpatialElementBoundaryLocation String2SpatialElementBoundaryLocation(ref String str)
 		{
-			BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.Common);
+			BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 			if (str == resMgr.getString("IDS_WALL_FINISH_WALL_CORE_CENTER"))
 			{
 				return Autodesk.Revit.DB.SpatialElementBoundaryLocation.CoreCenter;
@@ -113,7 +113,7 @@ namespace Jalranix.BrxUi
 
 		public static String SpatialElementBoundaryLocation2String(Autodesk.Revit.DB.SpatialElementBoundaryLocation blt)
 		{
-			BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.Common);
+			BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 			if (Autodesk.Revit.DB.SpatialElementBoundaryLocation.CoreCenter == blt)
 			{
 				return resMgr.getString("IDS_WALL_FINISH_WALL_CORE_CENTER");
@@ -138,19 +138,19 @@ namespace Jalranix.BrxUi
 		public static Jalranix.BrxEnums.ResultStatus fixDataGridView(ref DataGridView grid)
 		{
 			grid.RowHeadersWidthSizeMode = DataGridViewRowHeadersWidthSizeMode.DisableResizing;
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public static Jalranix.BrxEnums.ResultStatus enableModuleRibbonPanel(String  moduleName, bool enabled)
 		{
 			if (null == moduleName)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
-			BrxResourceManager startupResMgr = BrxResourceManagerProvider.getStartupResourceManager(Modules.Common);
+			BrxResourceManager startupResMgr = BrxResourceManagerProvider.getStartupResourceManager(Modules.kBrxBase);
 			if (null == startupResMgr)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 			String tabName = startupResMgr.getString("RibbonTabQuantification");
 			// Every panel on the tab whose name equals moduleName is switched, not just the first,
@@ -175,26 +175,26 @@ namespace Jalranix.BrxUi
 					item.Enabled = enabled;
 				}
 			}
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public static Jalranix.BrxEnums.ResultStatus getApplicationRibbonPannel(ref RibbonPanel ribbonPanel)
 		{
-			BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.Common);
+			BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 			if (null == resMgr)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
-			BrxResourceManager startupResMgr = BrxResourceManagerProvider.getStartupResourceManager(Modules.Common);
+			BrxResourceManager startupResMgr = BrxResourceManagerProvider.getStartupResourceManager(Modules.kBrxBase);
 			if (null == startupResMgr)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 			String panelName = resMgr.getString("RibbonPannelAppName");
 			String tabName = startupResMgr.getString("RibbonTabQuantification");
 			if (null == panelName)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 			foreach (RibbonPanel panel in Jalranix.BrxUtils.BrxContext.currentContext().GetRibbonPanels(tabName))
 			{
@@ -205,7 +205,7 @@ namespace Jalranix.BrxUi
 				// only in case is not reused, and a new one is created.
 				if (null != panel && panel.Name.CompareTo(panelName) == 0)
 				{
-					return ResultStatus.Succeeded;
+					return ResultStatus.kOk;
 				}
 			}
 			// No panel with this name exists on the tab, so one is created there; a null result is
@@ -213,9 +213,9 @@ namespace Jalranix.BrxUi
 			ribbonPanel = Jalranix.BrxUtils.BrxContext.currentContext().CreateRibbonPanel(tabName, panelName);
 			if (null != ribbonPanel)
 			{
-				return ResultStatus.Succeeded;
+				return ResultStatus.kOk;
 			}
-			return ResultStatus.Failed;
+			return ResultStatus.kFail;
 		}
 
 		public static BrxUiUtil getInstance()
@@ -242,14 +242,14 @@ namespace Jalranix.BrxUi
 		/// </summary>
 		public static ResultStatus getElementFamilyName(Element elem, ref String familyName )
 		{
-			BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.Common);
+			BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 			if (null == resMgr)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 			if (null == elem)
 			{
-				return ResultStatus.Failed;
+				return ResultStatus.kFail;
 			}
 
 			FamilyInstance instance = elem as FamilyInstance;
@@ -257,14 +257,14 @@ namespace Jalranix.BrxUi
 			{
 				if (null == instance.Symbol)
 				{
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 				}
 				if (null == instance.Symbol.Family)
 				{
-					return ResultStatus.Failed;
+					return ResultStatus.kFail;
 				}
 				familyName = instance.Symbol.Family.Name;
-				return ResultStatus.Succeeded;
+				return ResultStatus.kOk;
 			}
 
 			if (null != elem.Category)
@@ -285,7 +285,7 @@ namespace Jalranix.BrxUi
 						WallType wallType = elemType as WallType;
 						if (null == wallType)
 						{
-							return ResultStatus.Failed;
+							return ResultStatus.kFail;
 						}
 						// A wall kind other than Basic, Curtain or Stacked leaves familyName as it
 						// was passed in.
@@ -314,7 +314,7 @@ namespace Jalranix.BrxUi
 						RoofType roofType = elemType as RoofType;
 						if (null == roofType)
 						{
-							return ResultStatus.Failed;
+							return ResultStatus.kFail;
 						}
 						// A roof type with a compound structure is named basic, one without is
 						// named glazing.
@@ -333,7 +333,7 @@ namespace Jalranix.BrxUi
 						HostObjAttributes ceilingType = elemType as HostObjAttributes;
 						if (null == ceilingType)
 						{
-							return ResultStatus.Failed;
+							return ResultStatus.kFail;
 						}
 						// Here the test is reversed from roofs: no compound structure gives the
 						// basic ceiling name.
@@ -488,9 +488,9 @@ namespace Jalranix.BrxUi
 
 			if (null != familyName)
 			{
-				return ResultStatus.Succeeded;
+				return ResultStatus.kOk;
 			}
-			return ResultStatus.Failed;
+			return ResultStatus.kFail;
 		}
 
 
@@ -532,7 +532,7 @@ namespace Jalranix.BrxUi
 				}
 
 			}
-			return ResultStatus.Succeeded;
+			return ResultStatus.kOk;
 		}
 
 		public static void gridHandler_OnRowPostPaint(DataGridView gridCtrl, object sender, DataGridViewRowPostPaintEventArgs e, bool autosize)

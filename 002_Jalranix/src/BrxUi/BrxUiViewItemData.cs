@@ -145,20 +145,20 @@ namespace Jalranix.BrxUi
 
             // The three columns must be created at indices 0, 1 and 2 (checkbox, icon, name).
             // setDataToDialog and getDataFromDialog find them by the same resource strings.
-            resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kMdlRes);
+            resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 
             if (null == context)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             BrxPropertyArrayArray properties = context.Properties;
             if (null == properties)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (null == resMgr)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // The status of the group creation is returned even when the columns were added.
             ResultStatus resultStatus = properties.createPropertyArray(ref propertyList, "ViewProperty_Group", 0);
@@ -186,24 +186,24 @@ namespace Jalranix.BrxUi
             // path.
             using (BrxPropertyParameters propertyParameters = new BrxPropertyParameters())
             {
-                BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kMdlRes);
+                BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
                 if (null == context)
                 {
-                    return ResultStatus.rsInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 BrxPropertyArrayArray properties = context.Properties;
                 Boolean bAdd = context.Add;
                 if (null == properties)
                 {
-                    return ResultStatus.rsInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (null == mView)
                 {
-                    return ResultStatus.rsInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (null == resMgr)
                 {
-                    return ResultStatus.rsInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 // beginSetingData must run before any values are set; bAdd tells whether a new row
                 // is being added or an existing one updated.
@@ -227,7 +227,7 @@ namespace Jalranix.BrxUi
                     propertyParameters.setStringValue(valueAsString, bAdd, true, false);
                     BrxPropertyBase.setPropertyValue(resMgr.getString("ViewSelection_Name"), propertyList, propertyParameters);
                 }
-                return ResultStatus.rsOk;
+                return ResultStatus.kOk;
             }
         }
 
@@ -243,23 +243,23 @@ namespace Jalranix.BrxUi
         {
             BrxPropertyArrayArray properties;
             BrxPropertyArray propertyList = null;
-            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kMdlRes);
+            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (null == context)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             properties = context.Properties;
             if (null == properties)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (null == mView)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (null == resMgr)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // Only the checkbox state is read back, since the other columns are read-only.
             properties.beginGettingData(this);
@@ -268,7 +268,7 @@ namespace Jalranix.BrxUi
             {
                 BrxPropertyCheckBox.getPropertyValue(ref mbSelected, resMgr.getString("ViewSelection_Select"), propertyList);
             }
-            return ResultStatus.rsOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -282,7 +282,7 @@ namespace Jalranix.BrxUi
         /// </returns>
         public virtual ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
         {
-            return (null != propertyModified) ? ResultStatus.rsOk : ResultStatus.rsInvalidInput;
+            return (null != propertyModified) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
         }
 
         /// <summary>
@@ -294,7 +294,7 @@ namespace Jalranix.BrxUi
         /// </returns>
         public virtual ResultStatus highlight(object obj)
         {
-            return ResultStatus.rsNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -312,7 +312,7 @@ namespace Jalranix.BrxUi
         {
             // A missing resource manager gives no image at all. An unlisted view type gives the
             // generic unknown icon.
-            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kMdlRes);
+            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (null == resMgr)
             {
                 return null;

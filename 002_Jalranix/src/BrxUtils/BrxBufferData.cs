@@ -1,258 +1,201 @@
-using Autodesk.Revit.DB;
-
 using System;
-using System.Text;
-using System.Runtime.ExceptionServices;
-using System.Runtime.InteropServices;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
+using System.Text;
+using Autodesk.Revit.DB;
 
 using Jalranix.BrxEnums;
 using StorageType = Jalranix.BrxEnums.StorageType;
 
 namespace Jalranix.BrxUtils
 {
+    /// <summary>
+    /// Byte buffer of typed entries: each entry is a one-byte StorageType tag followed by its
+    /// value (strings and byte arrays with a 4-byte length first). Entries are written at
+    /// mnDataIndex and read back in the same order; blocks (start and end tags) let a reader skip
+    /// what a later version added. The buffer travels as a base-64 string.
+    /// </summary>
     public partial class BrxBufferData : IDisposable
     {
-        /// <summary>
-        /// Type codes cached as bytes so a record's leading byte can be compared directly. Every
-        /// record is one of these bytes followed by its payload.
-        /// </summary>
-        protected static Byte mStorageTypeBool = System.Convert.ToByte(StorageType.kBool);
-        protected static Byte mStorageTypeInt32 = System.Convert.ToByte(StorageType.kInt32);
-        protected static Byte mStorageTypeDouble = System.Convert.ToByte(StorageType.kDouble);
-        protected static Byte mStorageTypeElementId = System.Convert.ToByte(StorageType.kElementId);
-        protected static Byte mStorageTypeString = System.Convert.ToByte(StorageType.kString);
-        protected static Byte mStorageTypeByteArray = System.Convert.ToByte(StorageType.kByteArray);
-        protected static Byte mStorageTypeBlockEnd = System.Convert.ToByte(StorageType.kBlockEnd);
-        protected static Byte mStorageTypeBlockStart = System.Convert.ToByte(StorageType.kBlockStart);
-        protected static Byte mStorageTypeGuid = System.Convert.ToByte(StorageType.kGuid);
+        protected static byte mStorageTypeBool = (byte)StorageType.kBool;
+        protected static byte mStorageTypeInt32 = (byte)StorageType.kInt32;
+        protected static byte mStorageTypeDouble = (byte)StorageType.kDouble;
+        protected static byte mStorageTypeElementId = (byte)StorageType.kElementId;
+        protected static byte mStorageTypeString = (byte)StorageType.kString;
+        protected static byte mStorageTypeByteArray = (byte)StorageType.kByteArray;
+        protected static byte mStorageTypeBlockStart = (byte)StorageType.kBlockStart;
+        protected static byte mStorageTypeBlockEnd = (byte)StorageType.kBlockEnd;
+        protected static byte mStorageTypeGuid = (byte)StorageType.kGuid;
+        protected static byte mStorageTypeInt8 = (byte)StorageType.kInt8;
+        protected static byte mStorageTypeFloat = (byte)StorageType.kFloat;
+        protected static byte mStorageTypeInt16 = (byte)StorageType.kInt16;
+        protected static byte mStorageTypeInt64 = (byte)StorageType.kInt64;
 
-        /// <summary>
-        /// Built bytes that the get methods read from, filled by buildBuffer.
-        /// </summary>
-        protected readonly BrxHugeBufferData mBuffer = new BrxHugeBufferData();
-        /// <summary>
-        /// Byte size the buffer will have once built: one type byte plus the payload of each
-        /// record. A Double adds 9.
-        /// </summary>
+        /// <summary>The bytes; its length can exceed the data held (mnBufferLength).</summary>
+        protected byte[] mBuffer;
+
+        /// <summary>Number of valid bytes in mBuffer.</summary>
         protected int mnBufferLength;
 
-        protected int mnDataIndex;          // index of next byte to be read from buffer
+        /// <summary>Index of the next byte to write or read.</summary>
+        protected int mnDataIndex;
 
-        /// <summary>
-        /// Nesting depth of blocks entered while reading. getToBlock compares it with its value on
-        /// entry to find the end marker that closes the current block.
-        /// </summary>
-        protected int mnBlockStartCount;
-
-        /// <summary>
-        /// Records queued by the add methods in call order. They are written to mBuffer by
-        /// buildBuffer.
-        /// </summary>
-        protected readonly List<BrxBufferStackData> mStack = new List<BrxBufferStackData>();
-        /// <summary>
-        /// Selects the string layout when reading. At 101 and below the characters sit inline in
-        /// the buffer; above 101 they sit in msBufferString.
-        /// </summary>
-        protected int mnStringCodingVersion;
-        /// <summary>
-        /// All written string values, concatenated. A string record holds only an Int32 position in
-        /// this text, not the characters.
-        /// </summary>
-        protected StringBuilder msBufferString;
-        /// <summary>
-        /// Position in msBufferString where the next string read starts.
-        /// </summary>
-        protected int mnBufferStringIndex;
-
-        /// <summary>
-        /// Queues one record as type byte, then bytearr, then bytearr2, and grows the predicted
-        /// length by the same count so Length matches what buildBuffer emits.
-        /// </summary>
-        protected virtual ResultStatus addParameter(StorageType type, Byte[] bytearr, Byte[] bytearr2)
+        public BrxBufferData()
         {
-            BrxBufferStackData bufstackdata = new BrxBufferStackData();
-
-            if (bufstackdata == null) return ResultStatus.kInvalidInput;
-
-            bufstackdata.mByteArray1 = bytearr;
-            bufstackdata.mByteArray2 = bytearr2;
-            bufstackdata.mType = type;
-
-            mStack.Add(bufstackdata);
-
-            ++mnBufferLength;
-            if (bytearr != null) mnBufferLength += bytearr.Length;
-            if (bytearr2 != null) mnBufferLength += bytearr2.Length;
-
-            return ResultStatus.kOk;
+            mBuffer = null;
+            mnBufferLength = 0;
+            mnDataIndex = 0;
         }
 
-        /// <summary>
-        /// Origin, then normal. getParameter(ref Plane) reads them back in this order.
-        /// </summary>
-        public virtual ResultStatus addParameter(Plane value)
-        {
-            if (value == null) return ResultStatus.kInvalidInput;
-            addParameter(value.Origin);
-            addParameter(value.Normal);
-            return ResultStatus.kOk;
-        }
+        #region writing
 
         /// <summary>
-        /// Origin, BasisX, BasisY, BasisZ: 12 Double records, 108 bytes.
+        /// Writes one entry: the tag, then bytearr, then bytearr2.
         /// </summary>
-        public virtual ResultStatus addParameter(Transform value)
+        public virtual ResultStatus addParameter(StorageType type, byte[] bytearr, byte[] bytearr2)
         {
-            if (value == null) return ResultStatus.kInvalidInput;
-            addParameter(value.Origin);
-            addParameter(value.BasisX);
-            addParameter(value.BasisY);
-            addParameter(value.BasisZ);
-            return ResultStatus.kOk;
-        }
-
-        /// <summary>
-        /// Three Double records, 27 bytes in all.
-        /// </summary>
-        public virtual ResultStatus addParameter(XYZ value)
-        {
-            if (value == null) return ResultStatus.kInvalidInput;
-            addParameter(value.X);
-            addParameter(value.Y);
-            addParameter(value.Z);
-            return ResultStatus.kOk;
-        }
-
-        public virtual ResultStatus addParameter(UV value)
-        {
-            if (value == null) return ResultStatus.kInvalidInput;
-            addParameter(value.U);
-            addParameter(value.V);
-            return ResultStatus.kOk;
-        }
-
-        /// <summary>
-        /// The count comes first so the reader knows how many values follow. An empty list writes
-        /// only the count.
-        /// </summary>
-        public virtual ResultStatus addParameter(List<Int32> value)
-        {
-            if (value == null) return ResultStatus.kInvalidInput;
-            addParameter(value.Count);
-            for (int i = 0; i < value.Count; ++i)
-                addParameter(value[i]);
-            return ResultStatus.kOk;
-        }
-
-        /// <summary>
-        /// Same count-then-items layout as the Int32 list.
-        /// </summary>
-        public virtual ResultStatus addParameter(ElementArray value)
-        {
-            if (value == null) return ResultStatus.kInvalidInput;
-            addParameter(value.Size);
-            for (int i = 0; i < value.Size; ++i)
-                addParameter(value[i]);
-            return ResultStatus.kOk;
-        }
-
-        public virtual ResultStatus addParameter(Element value)
-        {
-            String sUniqueId = String.Empty;
-            Byte[] bytearr;
-            if (value != null)
+            int nSize = 1 + (bytearr != null ? bytearr.Length : 0) + (bytearr2 != null ? bytearr2.Length : 0);
+            int nNeeded = mnDataIndex + nSize;
+            if (mBuffer == null || mBuffer.Length < nNeeded)
             {
-                bytearr = BrxUtil.compressUniqueIdToBytes(value.UniqueId);
-            }
-            else
-            {
-                sUniqueId = "00000000-0000-0000-0000-000000000000-00000000";
-                bytearr = BrxUtil.compressUniqueIdToBytes(sUniqueId);
+                Array.Resize(ref mBuffer, Math.Max(nNeeded, (mBuffer == null ? 256 : mBuffer.Length * 2)));
             }
 
-            if (bytearr == null) return ResultStatus.kInvalidInput;
-            return addParameter(StorageType.kElementId, bytearr, null);
+            mBuffer[mnDataIndex++] = (byte)type;
+            if (bytearr != null)
+            {
+                Array.Copy(bytearr, 0, mBuffer, mnDataIndex, bytearr.Length);
+                mnDataIndex += bytearr.Length;
+            }
+            if (bytearr2 != null)
+            {
+                Array.Copy(bytearr2, 0, mBuffer, mnDataIndex, bytearr2.Length);
+                mnDataIndex += bytearr2.Length;
+            }
+            if (mnDataIndex > mnBufferLength)
+            {
+                mnBufferLength = mnDataIndex;
+            }
+            return ResultStatus.kOk;
         }
 
-        public virtual ResultStatus addParameter(Byte[] value)
+        public virtual ResultStatus addParameter([MarshalAs(UnmanagedType.U1)] bool value)
         {
-            if (value == null) return ResultStatus.kInvalidInput;
-            // The Int32 length goes ahead of the bytes: a 3-byte array becomes 1 + 4 + 3 = 8
-            // bytes.
-            return addParameter(StorageType.kByteArray, BitConverter.GetBytes(value.Length), value);
+            return addParameter(StorageType.kBool, new byte[] { (byte)(value ? 1 : 0) }, null);
         }
 
-        public virtual ResultStatus addParameter(ref Guid value)
+        public virtual ResultStatus addParameter(byte value)
         {
-            // The 16 Guid bytes follow the type byte, 17 in all, which is the size getToBlock
-            // skips.
-            Byte[] bytearr = value.ToByteArray();
-            if (bytearr == null) return ResultStatus.kInvalidInput;
-            return addParameter(StorageType.kGuid, bytearr, null);
+            return addParameter(StorageType.kInt8, new byte[] { value }, null);
         }
 
-        public virtual ResultStatus addParameter(String value)
+        public virtual ResultStatus addParameter(short value)
         {
-            if (value == null) return ResultStatus.kInvalidInput;
-            // The text goes to msBufferString and the record stores the total length after
-            // appending. Writing "ab" then "xyz" stores 2, then 5. An empty string stores the same
-            // total as the string before it.
-            msBufferString.Append(value);
-            return addParameter(StorageType.kString, BitConverter.GetBytes(msBufferString.Length), null);
+            return addParameter(StorageType.kInt16, BitConverter.GetBytes(value), null);
         }
 
-        public virtual ResultStatus addParameter(Double value)
-        {
-            return addParameter(StorageType.kDouble, BitConverter.GetBytes(value), null);
-        }
-
-        public virtual ResultStatus addParameter(Int32 value)
+        public virtual ResultStatus addParameter(int value)
         {
             return addParameter(StorageType.kInt32, BitConverter.GetBytes(value), null);
         }
 
-        public virtual ResultStatus addParameter([MarshalAs(UnmanagedType.U1)] Boolean value)
+        public virtual ResultStatus addParameter(long value)
         {
-            // BitConverter gives one byte for a Boolean, so the record is 2 bytes.
-            return addParameter(StorageType.kBool, BitConverter.GetBytes(value), null);
+            return addParameter(StorageType.kInt64, BitConverter.GetBytes(value), null);
         }
 
-        public virtual ResultStatus addParameterNullable(Plane value)
+        public virtual ResultStatus addParameter(float value)
         {
-            // The leading flag is true when the value is null. The value follows only when the
-            // flag is false.
-            Boolean bVal = (value == null ? true : false);
-            addParameter(bVal);
-            if (bVal == true) return ResultStatus.kOk;
-            addParameter(value);
+            return addParameter(StorageType.kFloat, BitConverter.GetBytes(value), null);
+        }
 
+        public virtual ResultStatus addParameter(double value)
+        {
+            return addParameter(StorageType.kDouble, BitConverter.GetBytes(value), null);
+        }
+
+        public virtual ResultStatus addParameter(string value)
+        {
+            if (value == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            return addParameter(StorageType.kString, BitConverter.GetBytes(value.Length), Encoding.Unicode.GetBytes(value));
+        }
+
+        public virtual ResultStatus addParameter(Guid value)
+        {
+            return addParameter(StorageType.kGuid, value.ToByteArray(), null);
+        }
+
+        public virtual ResultStatus addParameter(byte[] value)
+        {
+            if (value == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            return addParameter(StorageType.kByteArray, BitConverter.GetBytes(value.Length), value);
+        }
+
+        /// <summary>
+        /// An element is stored by its id; null stores the invalid id.
+        /// </summary>
+        public virtual ResultStatus addParameter(Element value)
+        {
+            int id = (value != null) ? value.Id.IntegerValue : ElementId.InvalidElementId.IntegerValue;
+            return addParameter(StorageType.kElementId, BitConverter.GetBytes(id), null);
+        }
+
+        public virtual ResultStatus addParameter(ElementId value)
+        {
+            int id = (value != null) ? value.IntegerValue : ElementId.InvalidElementId.IntegerValue;
+            return addParameter(StorageType.kElementId, BitConverter.GetBytes(id), null);
+        }
+
+        public virtual ResultStatus addParameter(XYZ value)
+        {
+            if (value == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            addParameter(value.X);
+            addParameter(value.Y);
+            return addParameter(value.Z);
+        }
+
+        /// <summary>
+        /// The count, then each value.
+        /// </summary>
+        public virtual ResultStatus addParameter(List<int> value)
+        {
+            if (value == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            addParameter(value.Count);
+            foreach (int i in value)
+            {
+                addParameter(i);
+            }
             return ResultStatus.kOk;
         }
 
-        public virtual ResultStatus addParameterNullable(Transform value)
+        public virtual ResultStatus addParameter(List<double> value)
         {
-            Boolean bVal = (value == null ? true : false);
-            addParameter(bVal);
-            if (bVal == true) return ResultStatus.kOk;
-            addParameter(value);
-
-            return ResultStatus.kOk;
-        }
-
-        public virtual ResultStatus addParameterNullable(XYZ value)
-        {
-            Boolean bVal = (value == null ? true : false);
-            addParameter(bVal);
-            if (bVal == true) return ResultStatus.kOk;
-            addParameter(value);
-
+            if (value == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            addParameter(value.Count);
+            foreach (double d in value)
+            {
+                addParameter(d);
+            }
             return ResultStatus.kOk;
         }
 
         public virtual ResultStatus addBlockStart()
         {
-            // Block markers have no payload, one byte each.
             return addParameter(StorageType.kBlockStart, null, null);
         }
 
@@ -261,361 +204,238 @@ namespace Jalranix.BrxUtils
             return addParameter(StorageType.kBlockEnd, null, null);
         }
 
-        public virtual ResultStatus getParameter(ref Plane value)
+        #endregion
+
+        #region reading
+
+        /// <summary>
+        /// Checks that the next entry has the tag and nSize value bytes; returns the index of its
+        /// first value byte, or -1.
+        /// </summary>
+        protected int checkEntry(byte tag, int nSize, ref ResultStatus status)
         {
-            Plane planeval;
-            ResultStatus err;
-            XYZ normal = null;
-            XYZ origin = null;
-
-            // Order must match addParameter(Plane). Only the status of the normal read is
-            // returned.
-            getParameter(ref origin);
-            err = getParameter(ref normal);
-
-            planeval = Plane.CreateByNormalAndOrigin(normal, origin);
-            value = planeval;
-            if (value == null) return ResultStatus.kInvalidInput;
-
-            return err;
+            if (mBuffer == null)
+            {
+                status = ResultStatus.kInvalidInput;
+                return -1;
+            }
+            if (mnDataIndex + 1 + nSize > mnBufferLength)
+            {
+                status = ResultStatus.kOutOfRange;
+                return -1;
+            }
+            if (mBuffer[mnDataIndex] != tag)
+            {
+                status = ResultStatus.kNotCompatible;
+                return -1;
+            }
+            status = ResultStatus.kOk;
+            int index = mnDataIndex + 1;
+            mnDataIndex += 1 + nSize;
+            return index;
         }
 
-        public virtual ResultStatus getParameter(ref Transform value)
+        public virtual ResultStatus getParameter(ref bool value)
         {
-            ResultStatus err;
-            XYZ origin = null;
-            XYZ basisX = null;
-            XYZ basisY = null;
-            XYZ basisZ = null;
+            ResultStatus status = ResultStatus.kOk;
+            int i = checkEntry(mStorageTypeBool, 1, ref status);
+            if (i >= 0) value = mBuffer[i] != 0;
+            return status;
+        }
 
-            getParameter(ref origin);
-            getParameter(ref basisX);
-            getParameter(ref basisY);
-            err = getParameter(ref basisZ);
+        public virtual ResultStatus getParameter(ref byte value)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            int i = checkEntry(mStorageTypeInt8, 1, ref status);
+            if (i >= 0) value = mBuffer[i];
+            return status;
+        }
 
-            // Start from identity, then overwrite the origin and all three bases with the values
-            // read.
-            value = Transform.Identity;
-            if (value == null) return ResultStatus.kInvalidInput;
-            value.Origin = origin;
-            value.BasisX = basisX;
-            value.BasisY = basisY;
-            value.BasisZ = basisZ;
+        public virtual ResultStatus getParameter(ref short value)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            int i = checkEntry(mStorageTypeInt16, 2, ref status);
+            if (i >= 0) value = BitConverter.ToInt16(mBuffer, i);
+            return status;
+        }
 
-            return err;
+        public virtual ResultStatus getParameter(ref int value)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            int i = checkEntry(mStorageTypeInt32, 4, ref status);
+            if (i >= 0) value = BitConverter.ToInt32(mBuffer, i);
+            return status;
+        }
+
+        public virtual ResultStatus getParameter(ref long value)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            int i = checkEntry(mStorageTypeInt64, 8, ref status);
+            if (i >= 0) value = BitConverter.ToInt64(mBuffer, i);
+            return status;
+        }
+
+        public virtual ResultStatus getParameter(ref float value)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            int i = checkEntry(mStorageTypeFloat, 4, ref status);
+            if (i >= 0) value = BitConverter.ToSingle(mBuffer, i);
+            return status;
+        }
+
+        public virtual ResultStatus getParameter(ref double value)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            int i = checkEntry(mStorageTypeDouble, 8, ref status);
+            if (i >= 0) value = BitConverter.ToDouble(mBuffer, i);
+            return status;
+        }
+
+        public virtual ResultStatus getParameter(ref Guid value)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            int i = checkEntry(mStorageTypeGuid, 16, ref status);
+            if (i >= 0)
+            {
+                byte[] bytes = new byte[16];
+                Array.Copy(mBuffer, i, bytes, 0, 16);
+                value = new Guid(bytes);
+            }
+            return status;
+        }
+
+        public virtual ResultStatus getParameter(ref string value)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            int nStart = mnDataIndex;
+            int i = checkEntry(mStorageTypeString, 4, ref status);
+            if (i < 0) return status;
+            int nLength = BitConverter.ToInt32(mBuffer, i);
+            if (nLength < 0 || mnDataIndex + nLength * 2 > mnBufferLength)
+            {
+                mnDataIndex = nStart;
+                return ResultStatus.kOutOfRange;
+            }
+            value = Encoding.Unicode.GetString(mBuffer, mnDataIndex, nLength * 2);
+            mnDataIndex += nLength * 2;
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Reads a byte-array entry into value; value must have the stored length.
+        /// </summary>
+        public virtual ResultStatus getParameter(byte[] value)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            int nStart = mnDataIndex;
+            int i = checkEntry(mStorageTypeByteArray, 4, ref status);
+            if (i < 0) return status;
+            int nLength = BitConverter.ToInt32(mBuffer, i);
+            if (value == null || value.Length != nLength || mnDataIndex + nLength > mnBufferLength)
+            {
+                mnDataIndex = nStart;
+                return ResultStatus.kInvalidInput;
+            }
+            Array.Copy(mBuffer, mnDataIndex, value, 0, nLength);
+            mnDataIndex += nLength;
+            return ResultStatus.kOk;
+        }
+
+        public virtual ResultStatus getParameter(ref byte[] value)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            int nStart = mnDataIndex;
+            int i = checkEntry(mStorageTypeByteArray, 4, ref status);
+            if (i < 0) return status;
+            int nLength = BitConverter.ToInt32(mBuffer, i);
+            if (nLength < 0 || mnDataIndex + nLength > mnBufferLength)
+            {
+                mnDataIndex = nStart;
+                return ResultStatus.kOutOfRange;
+            }
+            value = new byte[nLength];
+            Array.Copy(mBuffer, mnDataIndex, value, 0, nLength);
+            mnDataIndex += nLength;
+            return ResultStatus.kOk;
+        }
+
+        public virtual ResultStatus getParameter(ref ElementId value)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            int i = checkEntry(mStorageTypeElementId, 4, ref status);
+            if (i >= 0) value = new ElementId(BitConverter.ToInt32(mBuffer, i));
+            return status;
+        }
+
+        /// <summary>
+        /// The element is looked up by its stored id in the active document; an id that no
+        /// element has gives null.
+        /// </summary>
+        public virtual ResultStatus getParameter(ref Element value)
+        {
+            ElementId id = null;
+            ResultStatus status = getParameter(ref id);
+            if (status != ResultStatus.kOk) return status;
+            BrxContext context = BrxContext.currentContext();
+            Document doc = (context != null) ? context.document() : null;
+            value = (doc != null && id.IntegerValue != ElementId.InvalidElementId.IntegerValue) ? doc.GetElement(id) : null;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getParameter(ref XYZ value)
         {
-            ResultStatus err;
-            Double x = 0;
-            Double y = 0;
-            Double z = 0;
-
-            getParameter(ref x);
-            getParameter(ref y);
-            err = getParameter(ref z);
-
-            value = new XYZ(x, y, z);
-            if (value == null) return ResultStatus.kInvalidInput;
-
-            return err;
+            double x = 0, y = 0, z = 0;
+            ResultStatus status = getParameter(ref x);
+            if (status == ResultStatus.kOk) status = getParameter(ref y);
+            if (status == ResultStatus.kOk) status = getParameter(ref z);
+            if (status == ResultStatus.kOk) value = new XYZ(x, y, z);
+            return status;
         }
 
-        public virtual ResultStatus getParameter(ref UV value)
+        public virtual ResultStatus getParameter(List<int> value)
         {
-            ResultStatus err;
-            Double u = 0;
-            Double v = 0;
-
-            getParameter(ref u);
-            err = getParameter(ref v);
-
-            value = new UV(u, v);
+            int count = 0;
             if (value == null) return ResultStatus.kInvalidInput;
-
-            return err;
-        }
-
-        /// <summary>
-        /// Reads the count written by addParameter(List&lt;Int32&gt;). The list is cleared only
-        /// after the count read succeeds. The status returned is that of the last value read, or of
-        /// the count when it is zero.
-        /// </summary>
-        public virtual ResultStatus getParameter(List<Int32> value)
-        {
-            if (value == null) return ResultStatus.kInvalidInput;
-
-            Int32 i = 0;
-            Int32 sz = 0;
-            Int32 val = 0;
-            ResultStatus err;
-
-            err = getParameter(ref sz);
-            if (err != ResultStatus.kOk) return err;
-
+            ResultStatus status = getParameter(ref count);
+            if (status != ResultStatus.kOk) return status;
             value.Clear();
-            for (i = 0; i < sz; ++i)
+            for (int n = 0; n < count; n++)
             {
-                err = getParameter(ref val);
-                value.Add(val);
+                int v = 0;
+                status = getParameter(ref v);
+                if (status != ResultStatus.kOk) return status;
+                value.Add(v);
             }
-
-            return err;
+            return ResultStatus.kOk;
         }
 
-        public virtual ResultStatus getParameter(ref ElementArray value)
+        public virtual ResultStatus getParameter(List<double> value)
         {
-            int size = 0;
-            ResultStatus err2;
-            Element elem = null;
-
+            int count = 0;
             if (value == null) return ResultStatus.kInvalidInput;
-
-            size = 0;
-
-            err2 = getParameter(ref size);
-            if (err2 != ResultStatus.kOk) return err2;
-
+            ResultStatus status = getParameter(ref count);
+            if (status != ResultStatus.kOk) return status;
             value.Clear();
-
-            // Counts size down to zero. A null element is not appended and sets ElementIdInvalid,
-            // but reading goes on so the cursor passes all size records.
-            for (int i = 0; 0 < size; ++i)
+            for (int n = 0; n < count; n++)
             {
-                {
-                    getParameter(ref elem);
-                    if (elem != null)
-                        value.Append(elem);
-                    else
-                        err2 = ResultStatus.kInvalidInput;
-                }
-                --size;
+                double v = 0;
+                status = getParameter(ref v);
+                if (status != ResultStatus.kOk) return status;
+                value.Add(v);
             }
-
-            return err2;
-        }
-
-        /// <summary>
-        /// Layout is type byte, Int32 length, then the bytes. The caller's array is resized to the
-        /// stored length and the cursor moves 5 + length.
-        /// </summary>
-        public virtual ResultStatus getParameter(ref Byte[] value)
-        {
-            Byte[] bytearr;
-            Int32 valLen = 0;
-
-            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
-
-            bytearr = mBuffer.Substring(mnDataIndex, 5);
-            if (bytearr == null) return ResultStatus.kOutOfRange;
-
-            if (bytearr[0] != mStorageTypeByteArray) return ResultStatus.kNotCompatible;
-
-            valLen = BitConverter.ToInt32(bytearr, 1);
-            bytearr = mBuffer.Substring(mnDataIndex + 5, valLen);
-            if (bytearr == null) return ResultStatus.kOutOfRange;
-
-            Array.Resize<Byte>(ref value, valLen);
-            Byte[] valPtr = value;
-            if (valPtr == null) return ResultStatus.kInvalidInput;
-
-            Array.Copy(bytearr, 0, valPtr, 0, valLen);
-
-            mnDataIndex += (valLen + 5);
-
-            return ResultStatus.kOk;
-        }
-
-        public virtual ResultStatus getParameter(ref String value)
-        {
-            // Above 101 the characters are in msBufferString, not inline.
-            if (mnStringCodingVersion > 101) return getParameterString2(ref value);
-            
-            Byte[] bytearr;
-            Int32 strlen = 0;
-
-            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
-
-            bytearr = mBuffer.Substring(mnDataIndex, 3);	// should have 1, 2 bytes for the string length
-            if (bytearr == null) return ResultStatus.kOutOfRange;
-
-            if (bytearr[0] != mStorageTypeString) return ResultStatus.kNotCompatible;
-
-            // The Int16 holds a UTF-16 character count, so bytes = count * 2: 5 characters give 10
-            // bytes after the 3-byte header, 13 in all.
-            strlen = BitConverter.ToInt16(bytearr, 1) * 2;
-            bytearr = mBuffer.Substring(mnDataIndex + 3, strlen);  // get string only
-            if (bytearr == null) return ResultStatus.kOutOfRange;
-
-            String strval = new String(System.Text.Encoding.Unicode.GetChars(bytearr, 0, strlen));
-            value = strval;
-            if (strval == null) return ResultStatus.kInvalidInput;
-
-            mnDataIndex += (strlen + 3);
-
-            return ResultStatus.kOk;
-        }
-
-        public virtual ResultStatus getParameter(ref Double value)
-        {
-            Byte[] bytearr;
-
-            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
-
-            // should have 1, 8 bytes for the double value
-            bytearr = mBuffer.Substring(mnDataIndex, 9);
-            if (bytearr == null) return ResultStatus.kOutOfRange;
-
-            if (bytearr[0] != mStorageTypeDouble) return ResultStatus.kNotCompatible;
-
-            value = BitConverter.ToDouble(bytearr, 1);
-            mnDataIndex += 9;
-
-            return ResultStatus.kOk;
-        }
-
-        public virtual ResultStatus getParameter(ref Int32 value)
-        {
-            Byte[] bytearr;
-
-            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
-
-            bytearr = mBuffer.Substring(mnDataIndex, 5);	// should have 1, 4 bytes for the integer value
-            if (bytearr == null) return ResultStatus.kOutOfRange;
-
-            if (bytearr[0] != mStorageTypeInt32) return ResultStatus.kNotCompatible;
-
-            value = BitConverter.ToInt32(bytearr, 1);
-            mnDataIndex += 5;
-
-            return ResultStatus.kOk;
-        }
-
-        public virtual ResultStatus getParameter(ref Boolean value)
-        {
-            Byte[] bytearr;
-
-            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
-
-            bytearr = mBuffer.Substring(mnDataIndex, 2);	// should have 1, 1 byte for the boolean value
-            if (bytearr == null) return ResultStatus.kOutOfRange;
-
-            if (bytearr[0] != mStorageTypeBool) return ResultStatus.kNotCompatible;
-
-            value = BitConverter.ToBoolean(bytearr, 1);
-            mnDataIndex += 2;
-
             return ResultStatus.kOk;
         }
 
         /// <summary>
-        /// The record is a type byte plus an Int32. Only the string cursor moves by the text
-        /// length; the data cursor always moves 5.
-        /// </summary>
-        private ResultStatus getParameterString2(ref String value)
-        {
-            Byte[] bytearr;
-            Int32 strlen = 0;
-            Int32 end;
-
-            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
-
-            bytearr = mBuffer.Substring(mnDataIndex, 5);
-            if (bytearr == null) return ResultStatus.kOutOfRange;
-
-            if (bytearr[0] != mStorageTypeString) return ResultStatus.kNotCompatible;
-
-            strlen = BitConverter.ToInt32(bytearr, 1);
-            
-            // In version 102 the stored number is the end offset of the string in msBufferString,
-            // as addParameter(String) writes it. The text runs from the current string index up to
-            // that offset: stored 2, then 5, yield "ab", then "xyz".
-            if (mnStringCodingVersion == 102)
-            {
-                if (msBufferString.Length < strlen) return ResultStatus.kNotCompatible;
-
-                end = mnBufferStringIndex;
-                String strval = msBufferString.ToString(end, strlen - end);
-                value = strval;
-                if (strval == null) return ResultStatus.kInvalidInput;
-
-                mnDataIndex += 5;
-                mnBufferStringIndex = strlen;
-            }
-            else
-            {
-                // Above 102 the stored number is taken as a character count starting at the
-                // current string index.
-                end = mnBufferStringIndex;
-                if (msBufferString.Length < (end + strlen)) return ResultStatus.kNotCompatible;
-                String strval = msBufferString.ToString(end, strlen);
-                value = strval;
-                if (strval == null) return ResultStatus.kInvalidInput;
-
-                mnDataIndex += 5;
-                mnBufferStringIndex += strlen;
-            }
-
-            return ResultStatus.kOk;
-        }
-
-        public virtual ResultStatus getParameterNullable(ref Plane value)
-        {
-            // Reads the flag written by addParameterNullable. Any value passed in is disposed and
-            // set to null first, so a true flag returns null.
-            Boolean bVal = true;
-            getParameter(ref bVal);
-            if (value != null)
-            {
-                value.Dispose();
-                value = null;
-            }
-            if (bVal == true) return ResultStatus.kOk;
-            return getParameter(ref value);
-        }
-
-        public virtual ResultStatus getParameterNullable(ref Transform value)
-        {
-            Boolean bVal = true;
-            getParameter(ref bVal);
-            if (value != null)
-            {
-                value.Dispose();
-                value = null;
-            }
-            if (bVal == true) return ResultStatus.kOk;
-            return getParameter(ref value);
-        }
-
-        public virtual ResultStatus getParameterNullable(ref XYZ value)
-        {
-            Boolean bVal = true;
-            getParameter(ref bVal);
-            if (value != null)
-            {
-                // Disposed only when the runtime type implements IDisposable.
-                if (value is IDisposable)
-                    ((IDisposable)value).Dispose();
-                value = null;
-            }
-            if (bVal == true) return ResultStatus.kOk;
-            return getParameter(ref value);
-        }
-
-        /// <summary>
-        /// The next byte must be a block start; otherwise UnknowError is returned and the cursor
-        /// does not move. On success the cursor moves past it and the depth grows by one.
+        /// kNotFound, reading nothing, when the next entry is no block start.
         /// </summary>
         public virtual ResultStatus getBlockStart()
         {
             return getToBlock(true);
         }
 
-
         /// <summary>
-        /// Skips forward over records, including whole nested blocks, to the end marker of the
-        /// block currently open, and leaves the cursor after it.
+        /// Skips what is left of the current block, nested blocks included, and reads its end.
         /// </summary>
         public virtual ResultStatus getBlockEnd()
         {
@@ -623,52 +443,134 @@ namespace Jalranix.BrxUtils
         }
 
         /// <summary>
-        /// Writes each queued record as type byte plus its arrays into mBuffer. On return
-        /// mnDataIndex holds the number of bytes written, not zero. With no records nothing
-        /// changes.
+        /// Block start: reads it when it is the next entry, else kNotFound. Block end: skips
+        /// entries (and nested blocks) up to the end of the current block and reads it.
         /// </summary>
-        public virtual void buildBuffer()
+        public virtual ResultStatus getToBlock([MarshalAs(UnmanagedType.U1)] bool bBlockStart)
         {
-            BrxBufferStackData bufstackdata;
-            int ndx1 = 0;
-            Byte[] bytearr = null;
-
-            if (mStack.Count <= 0) return;
-            mnDataIndex = 0;
-
-            foreach (BrxBufferStackData item in mStack)
+            if (mBuffer == null || mnDataIndex >= mnBufferLength)
             {
-                bufstackdata = item;
-                bytearr = null;
-                if (bufstackdata == null) continue;
-
-                int newsize = 1;
-                if (bufstackdata.mByteArray1 != null) newsize += (int)bufstackdata.mByteArray1.Length;
-                if (bufstackdata.mByteArray2 != null) newsize += (int)bufstackdata.mByteArray2.Length;
-
-                Array.Resize<Byte>(ref bytearr, newsize);
-                if (bytearr == null) break;
-
-                bytearr[0] = System.Convert.ToByte(bufstackdata.mType);
-
-                ndx1 = 1;
-                if (bufstackdata.mByteArray1 != null)
-                {
-                    Array.Copy(bufstackdata.mByteArray1, 0, bytearr, ndx1, bufstackdata.mByteArray1.Length);
-                    // The second array goes after the type byte and the first array.
-                    ndx1 = bufstackdata.mByteArray1.Length + 1;
-                }
-
-                if (bufstackdata.mByteArray2 != null)
-                {
-                    Array.Copy(bufstackdata.mByteArray2, 0, bytearr, ndx1, bufstackdata.mByteArray2.Length);
-                    ndx1 += bufstackdata.mByteArray2.Length;
-                }
-
-                mBuffer.Append(bytearr);
-                mnDataIndex += ndx1;
+                return ResultStatus.kNotFound;
             }
+            if (bBlockStart)
+            {
+                if (mBuffer[mnDataIndex] != mStorageTypeBlockStart)
+                {
+                    return ResultStatus.kNotFound;
+                }
+                mnDataIndex++;
+                return ResultStatus.kOk;
+            }
+
+            int depth = 0;
+            int index = mnDataIndex;
+            while (index < mnBufferLength)
+            {
+                byte tag = mBuffer[index++];
+                if (tag == mStorageTypeBlockEnd)
+                {
+                    if (depth == 0)
+                    {
+                        mnDataIndex = index;
+                        return ResultStatus.kOk;
+                    }
+                    depth--;
+                    continue;
+                }
+                if (tag == mStorageTypeBlockStart)
+                {
+                    depth++;
+                    continue;
+                }
+                int size = entrySize(tag, index);
+                if (size < 0)
+                {
+                    return ResultStatus.kInvalidData;
+                }
+                index += size;
+            }
+            return ResultStatus.kNotFound;
         }
+
+        /// <summary>
+        /// Number of value bytes of an entry with the tag whose value starts at index; -1 for an
+        /// unknown tag.
+        /// </summary>
+        protected int entrySize(byte tag, int index)
+        {
+            switch ((StorageType)tag)
+            {
+                case StorageType.kBool:
+                case StorageType.kInt8:
+                    return 1;
+                case StorageType.kInt16:
+                    return 2;
+                case StorageType.kInt32:
+                case StorageType.kFloat:
+                case StorageType.kElementId:
+                    return 4;
+                case StorageType.kDouble:
+                case StorageType.kInt64:
+                    return 8;
+                case StorageType.kGuid:
+                    return 16;
+                case StorageType.kString:
+                    return (index + 4 <= mnBufferLength) ? 4 + BitConverter.ToInt32(mBuffer, index) * 2 : -1;
+                case StorageType.kByteArray:
+                    return (index + 4 <= mnBufferLength) ? 4 + BitConverter.ToInt32(mBuffer, index) : -1;
+            }
+            return -1;
+        }
+
+        #endregion
+
+        #region string form
+
+        /// <summary>
+        /// The written bytes as a base-64 string.
+        /// </summary>
+        public virtual string encodeBufferToString()
+        {
+            if (mBuffer == null || mnBufferLength == 0)
+            {
+                return string.Empty;
+            }
+            return Convert.ToBase64String(mBuffer, 0, mnBufferLength);
+        }
+
+        /// <summary>
+        /// Takes the bytes from a base-64 string and starts reading at the first of them.
+        /// </summary>
+        public virtual ResultStatus decodeBufferFromString(string value)
+        {
+            if (value == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            try
+            {
+                mBuffer = Convert.FromBase64String(value);
+            }
+            catch (FormatException)
+            {
+                return ResultStatus.kInvalidData;
+            }
+            mnBufferLength = mBuffer.Length;
+            mnDataIndex = 0;
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Empties the buffer for a new write or read.
+        /// </summary>
+        public virtual void reset()
+        {
+            mBuffer = null;
+            mnBufferLength = 0;
+            mnDataIndex = 0;
+        }
+
+        #endregion
 
         public int DataIndex
         {
@@ -680,120 +582,11 @@ namespace Jalranix.BrxUtils
             get { return mnBufferLength; }
         }
 
-        protected virtual ResultStatus getToBlock([MarshalAs(UnmanagedType.U1)] Boolean bBlockStart)
-        {
-            Byte[] bytearr;
-            ResultStatus err = ResultStatus.kError;
-            Int32 idx1;
-            Byte bystorage;
-            if (bBlockStart) bystorage = mStorageTypeBlockStart;
-            else bystorage = mStorageTypeBlockEnd;
-            // Depth on entry. In end mode a block end that drops the depth below it stops the
-            // scan. From depth 1: a nested start gives 2, its end gives 1, and the closing end
-            // gives 0 < 1, which stops.
-            Int32 count = mnBlockStartCount;
-            Int32 len;
-            Int32 i;
-            Int32 strlen;
-
-            if (mBuffer.IsEmpty()) return ResultStatus.kInvalidInput;
-
-            if (bBlockStart)
-            {
-                bytearr = mBuffer.Substring(mnDataIndex, 1);
-                if (bytearr == null) return ResultStatus.kOutOfRange;
-
-                if (bytearr[0] != bystorage) return ResultStatus.kError;
-            }
-        
-            len = mBuffer.Length();
-            // Each branch moves mnDataIndex by its record size, so the loop resumes from there.
-            for (idx1 = mnDataIndex; idx1 < len; idx1 = mnDataIndex)
-            {
-                bytearr = mBuffer.Substring(idx1, 1);
-                if (bytearr == null) return ResultStatus.kOutOfRange;
-
-                if (bytearr[0] == bystorage)
-                {
-                    ++mnDataIndex;
-                    if (bBlockStart)
-                    {
-                        ++mnBlockStartCount;
-                        err = ResultStatus.kOk;
-                        break;
-                    }
-                    if (count > --mnBlockStartCount)
-                    {
-                        err = ResultStatus.kOk;
-                        break;
-                    }
-                }
-                else if (bytearr[0] == mStorageTypeBool) mnDataIndex += 2;
-                else if (bytearr[0] == mStorageTypeInt32) mnDataIndex += 5;
-                else if (bytearr[0] == mStorageTypeDouble) mnDataIndex += 9;
-                else if (bytearr[0] == mStorageTypeElementId) mnDataIndex += 21;
-                else if (bytearr[0] == mStorageTypeGuid) mnDataIndex += 17;
-                else if (bytearr[0] == mStorageTypeString)
-                {
-                    bytearr = mBuffer.Substring(mnDataIndex, 3);
-                    if (bytearr == null) { err = ResultStatus.kOutOfRange; break; }
-                    // Version 101 keeps characters inline after an Int16 count. Otherwise the
-                    // stored offset becomes mnBufferStringIndex, so a later string read starts
-                    // after the skipped text.
-                    if (mnStringCodingVersion == 101)
-                    {
-                        strlen = BitConverter.ToInt16(bytearr, 1) * 2;   // bytes are half, so need to double it
-                        if (mBuffer.Substring(mnDataIndex + 3, strlen) == null) { err = ResultStatus.kOutOfRange; break; }
-
-                        mnDataIndex += (strlen + 3);
-                    }
-                    else
-                    {
-                        bytearr = mBuffer.Substring(mnDataIndex, 5);
-                        if (bytearr == null) { err = ResultStatus.kOutOfRange; break; }
-                        mnBufferStringIndex = BitConverter.ToInt32(bytearr, 1);
-
-                        mnDataIndex += 5;
-                    }
-                }
-                else if (bytearr[0] == mStorageTypeByteArray)
-                {
-                    bytearr = mBuffer.Substring(mnDataIndex, 5);   // this contains length of bytearray as integer
-                    if (bytearr == null) { err = ResultStatus.kOutOfRange; break; }
-                    i = BitConverter.ToInt32(bytearr, 1);
-
-                    if (mBuffer.Substring(mnDataIndex + 5, i) == null) { err = ResultStatus.kOutOfRange; break; }
-                    mnDataIndex += (i + 5);
-                }
-                else if (bytearr[0] == mStorageTypeBlockEnd)
-                {
-                    ++mnDataIndex;
-                    --mnBlockStartCount;
-                }
-                else if (bytearr[0] == mStorageTypeBlockStart)
-                {
-                    // A nested block start raises the depth, so its own end does not end the
-                    // search.
-                    ++mnDataIndex;
-                    ++mnBlockStartCount;
-                }
-                else if (mnDataIndex > 0)
-                {
-                    err = ResultStatus.kOk;
-                    break;
-                }
-            }
-
-            // Reaching the end of the buffer without a match returns UnknowError.
-            return err;
-        }
-
-        [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] Boolean disposing)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
             if (disposing)
             {
-                ((IDisposable)mBuffer).Dispose();
+                mBuffer = null;
             }
         }
 

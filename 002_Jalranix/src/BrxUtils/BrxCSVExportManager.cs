@@ -93,7 +93,7 @@ namespace Jalranix.BrxUtils
 
             if (col == null)
             {
-                return ResultStatus.eRxInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // Only the first letter is used, "A" gives 0 and "C" gives 2; "AA" also gives 0, and
@@ -106,7 +106,7 @@ namespace Jalranix.BrxUtils
         public ResultStatus insertStr(int row, int col, string s)
         {
             BrxCsvFiler oFiler;
-            ResultStatus rc = ResultStatus.eOk;
+            ResultStatus rc = ResultStatus.kOk;
 
             // Insertion only works while CSV output is enabled and a filer exists; otherwise
             // eBrxInvalidArgument is returned and nothing is stored.
@@ -120,7 +120,7 @@ namespace Jalranix.BrxUtils
                 }
             }
 
-            rc = ResultStatus.eBrxInvalidArgument;
+            rc = ResultStatus.kInvalidInput;
 
             return rc;
         }
@@ -133,7 +133,7 @@ namespace Jalranix.BrxUtils
         {
             mCSVFiler = new BrxCsvFiler();
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
 
@@ -146,7 +146,7 @@ namespace Jalranix.BrxUtils
         {
             mCSVFiler = new BrxCsvFiler();
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus close()
@@ -157,7 +157,7 @@ namespace Jalranix.BrxUtils
                 mStringWriter.Close();
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus setOutputFilename(string fileName)
@@ -165,7 +165,7 @@ namespace Jalranix.BrxUtils
 
             if (fileName == null)
             {
-                return ResultStatus.eRxInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // A name with no slash or backslash is taken as relative and prefixed with CSVPath by
@@ -181,7 +181,7 @@ namespace Jalranix.BrxUtils
                 mCSVFileName = fileName;
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
 
         }
 
@@ -189,7 +189,7 @@ namespace Jalranix.BrxUtils
         {
             if (col == null)
             {
-                return ResultStatus.eRxInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // Column letter maps as in insertStr: "B" gives 1.
@@ -201,7 +201,7 @@ namespace Jalranix.BrxUtils
         public ResultStatus removeColumn(int col)
         {
             BrxCsvFiler oFiler;
-            ResultStatus rc = ResultStatus.eOk;
+            ResultStatus rc = ResultStatus.kOk;
 
             if (mIsCSVOutput)
             {
@@ -213,14 +213,14 @@ namespace Jalranix.BrxUtils
                 }
             }
 
-            rc = ResultStatus.eBrxInvalidArgument;
+            rc = ResultStatus.kInvalidInput;
 
             return rc;
         }
 
         private ResultStatus write(string str)
         {
-            ResultStatus rc = ResultStatus.eOk;
+            ResultStatus rc = ResultStatus.kOk;
 
             // Writing needs both output enabled and an open writer; either missing gives
             // eBrxFailure.
@@ -233,7 +233,7 @@ namespace Jalranix.BrxUtils
                 }
             }
 
-            rc = ResultStatus.eBrxFailure;
+            rc = ResultStatus.kFail;
 
             return rc;
         }

@@ -49,7 +49,7 @@ namespace Jalranix.BrxUtils
         {
             // A document data change empties every cache before the event is passed on to the
             // document data. The cache is then built again on the next query.
-            if (eventType == EventType.kOnAppDocDataChanged)
+            if (eventType == EventType.kDocumentChanged)
             {
                 reset();
             }
@@ -59,7 +59,7 @@ namespace Jalranix.BrxUtils
                 mDocumentDataArray.onEvent(obj, args, eventType);
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public virtual Guid getEventHandlerId()
@@ -160,16 +160,16 @@ namespace Jalranix.BrxUtils
         {
             Element element;
 
-            ResultStatus eStatus = ResultStatus.kSucceeded;
+            ResultStatus eStatus = ResultStatus.kOk;
 
             if (ids == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             if (elements == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             foreach (ElementId id in ids)
@@ -204,17 +204,17 @@ namespace Jalranix.BrxUtils
     
         public static ResultStatus getElementsByCategory(BuiltInCategory category, [MarshalAs(UnmanagedType.U1)]bool bIncludeElements, [MarshalAs(UnmanagedType.U1)]bool bIncludeTypes, BrxElementIdArray elements)
         {
-            var eStatus = ResultStatus.kSucceeded;
+            var eStatus = ResultStatus.kOk;
 
             if (elements == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             FilteredElementCollector collector = new FilteredElementCollector(BrxContext.currentContext().document());
             if (collector == null) 
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             if (bIncludeElements)
@@ -223,14 +223,14 @@ namespace Jalranix.BrxUtils
                 FilteredElementCollector collector1 = new FilteredElementCollector(BrxContext.currentContext().document());
                 if (collector1 == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
 
                 collector1.WhereElementIsNotElementType().OfCategory(category);
                 ICollection<ElementId> ids = collector1.ToElementIds();
                 if (ids == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
 
                 // When both flags are set, eStatus ends up holding the status of the type add. A
@@ -265,14 +265,14 @@ namespace Jalranix.BrxUtils
                 FilteredElementCollector collector2 = new FilteredElementCollector(BrxContext.currentContext().document());
                 if (collector2 == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
 
                 collector2.WhereElementIsElementType().OfCategory(category);
                 ICollection<ElementId> types = collector2.ToElementIds();
                 if (types == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
 
                 eStatus = elements.add(types);
@@ -284,23 +284,23 @@ namespace Jalranix.BrxUtils
     
         public static ResultStatus getElementsByClass(Type type, [MarshalAs(UnmanagedType.U1)]bool bIncludeElements, [MarshalAs(UnmanagedType.U1)]bool bIncludeTypes, BrxElementIdArray elements)
         {
-            var eStatus = ResultStatus.kSucceeded;
+            var eStatus = ResultStatus.kOk;
             Type parentType = null;
 
             if (elements == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             if (type == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             FilteredElementCollector collector = new FilteredElementCollector(BrxContext.currentContext().document());
             if (collector == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             if (bIncludeElements)
@@ -309,7 +309,7 @@ namespace Jalranix.BrxUtils
                 FilteredElementCollector collector1 = new FilteredElementCollector(BrxContext.currentContext().document());
                 if (collector1 == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
                 // OfClass cannot filter on DetailLine or DetailArc directly. The query is
                 // therefore run on CurveElement and narrowed below by an exact GetType()
@@ -333,7 +333,7 @@ namespace Jalranix.BrxUtils
                 ICollection<ElementId> ids = collector1.ToElementIds();
                 if (ids == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
                 if (parentType != null)
                 {
@@ -370,14 +370,14 @@ namespace Jalranix.BrxUtils
                 FilteredElementCollector collector2 = new FilteredElementCollector(BrxContext.currentContext().document());
                 if (collector2 == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
 
                 collector2.WhereElementIsElementType().OfClass(type);
                 ICollection<ElementId> types = collector2.ToElementIds();
                 if (types == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
 
                 eStatus = elements.add(types);
@@ -397,7 +397,7 @@ namespace Jalranix.BrxUtils
             {
                 if (elements == null)
                 {
-                    return ResultStatus.kNullPtr;  
+                    return ResultStatus.kNullReference;  
                 }
 
                 // A null level returns the elements that have no level. Rooms are skipped during
@@ -407,7 +407,7 @@ namespace Jalranix.BrxUtils
             
             if (mLevelElementsMap == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             return mLevelElementsMap.getAt(level, elements);
@@ -424,12 +424,12 @@ namespace Jalranix.BrxUtils
         {
             Element element = null;
             Level level = null;
-            ResultStatus resultStatus = ResultStatus.kSucceeded;
+            ResultStatus resultStatus = ResultStatus.kOk;
 
             // Have we done this already?
             if (mbIsCacheInitialized)
             {
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
 
             // The flag is set before any work, so an early return or an exception further down
@@ -444,26 +444,26 @@ namespace Jalranix.BrxUtils
             FilteredElementCollector collector = new FilteredElementCollector(BrxContext.currentContext().document());
             if (collector == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             elements = collector.WhereElementIsNotElementType().ToElements();
             if (elements == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             // then get the types
             collector = new FilteredElementCollector(BrxContext.currentContext().document());
             if (collector == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             IList<Element> types = collector.WhereElementIsElementType().ToElements();
             if (types == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             for (int index = 0; index < types.Count; index++)
@@ -477,13 +477,13 @@ namespace Jalranix.BrxUtils
             mLevelElementsMap = new BrxElementIdToElementIdArrayMap();
             if (mLevelElementsMap == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             mNoLevelElements = new BrxElementIdArray();
             if (mNoLevelElements == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             // The collector returns every element in the document that is not a type. The types
@@ -573,7 +573,7 @@ namespace Jalranix.BrxUtils
 
                 if (revitCategory == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
 
                 // Categories are cached only after a successful lookup, so a category that is not
@@ -581,7 +581,7 @@ namespace Jalranix.BrxUtils
                 mCategoryIds.add((int)categoryID, revitCategory);
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
      
         public ResultStatus removeElementFromElementArray(Element element)
@@ -595,7 +595,7 @@ namespace Jalranix.BrxUtils
 
             if (element == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             // This takes the element out of the by-id map and out of the type, level, family and
@@ -632,7 +632,7 @@ namespace Jalranix.BrxUtils
 
                 if (annotationSymbol == null)
                 {
-                    return ResultStatus.kNullPtr;  
+                    return ResultStatus.kNullReference;  
                 }
 
                 // Annotation symbols are also filed by their family id, so removal has to clear
@@ -676,7 +676,7 @@ namespace Jalranix.BrxUtils
         {
             if (element == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             // If the element already has an entry in the by-id map, this call goes through
@@ -702,17 +702,17 @@ namespace Jalranix.BrxUtils
 
                 if (annotationSymbol == null)
                 {
-                    return ResultStatus.kNullPtr;  
+                    return ResultStatus.kNullReference;  
                 }
 
                 if (annotationSymbol.AnnotationSymbolType == null)
                 {
-                    return ResultStatus.kNullPtr;  
+                    return ResultStatus.kNullReference;  
                 }
 
                 if (annotationSymbol.AnnotationSymbolType.Family == null)
                 {
-                    return ResultStatus.kNullPtr;  
+                    return ResultStatus.kNullReference;  
                 }
 
                 eStatus = BrxElementSortedArray.addElementInMap(element, annotationSymbol.AnnotationSymbolType.Family.Id.IntegerValue, mElementArrayMaps[(int)EType.kByFamily]);
@@ -740,7 +740,7 @@ namespace Jalranix.BrxUtils
             Element element;
             Level level = null;
 
-            ResultStatus eStatus = ResultStatus.kSucceeded;
+            ResultStatus eStatus = ResultStatus.kOk;
 
             // get the elements from the document
             ElementId categoryID = new ElementId(category);
@@ -749,7 +749,7 @@ namespace Jalranix.BrxUtils
             FilteredElementCollector collector1 = new FilteredElementCollector(BrxContext.currentContext().document());
             if (collector1 == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             // No filter on element versus type is applied, so both instances and types of the
@@ -757,7 +757,7 @@ namespace Jalranix.BrxUtils
             IList<Element> elements = collector1.OfCategoryId(categoryID).ToElements();
             if (elements == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
             
             int nCount = elements.Count;
@@ -785,7 +785,7 @@ namespace Jalranix.BrxUtils
         {
             if (obj == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             // First-time use of this function
@@ -799,7 +799,7 @@ namespace Jalranix.BrxUtils
                     BrxDataInfo pDataInfo = new BrxDataInfo();
                     if (pDataInfo == null)
                     {
-                        return ResultStatus.kNullPtr;  
+                        return ResultStatus.kNullReference;  
                     }
 
                     mDataInfoArray.Add(pDataInfo);
@@ -815,7 +815,7 @@ namespace Jalranix.BrxUtils
                 BrxDataInfo pDataInfo = mDataInfoArray[(int)dataType];
                 if (pDataInfo == null)
                 {
-                    return ResultStatus.kNullPtr;  
+                    return ResultStatus.kNullReference;  
                 }
 
                 // The default data is stored before the map add. It stays set even if indexing by
@@ -824,7 +824,7 @@ namespace Jalranix.BrxUtils
 
                 if (mObjectTypes == null)
                 {
-                    return ResultStatus.kNullPtr;  
+                    return ResultStatus.kNullReference;  
                 }
 
                 Guid typeGuid = obj.GetType().GUID;
@@ -832,7 +832,7 @@ namespace Jalranix.BrxUtils
                 // objects of the same class share one guid key.
                 return mObjectTypes.add(typeGuid, pDataInfo);
             }
-            return ResultStatus.kIndexOutOfRange;  
+            return ResultStatus.kOutOfRange;  
         }
     
         // This funtion allows you to get information about a specific data type
@@ -842,9 +842,9 @@ namespace Jalranix.BrxUtils
             {
                 var dataInfo = mDataInfoArray[(int)dataType];
                 data = dataInfo;
-                return dataInfo == null ? ResultStatus.kNullPtr : ResultStatus.kSucceeded;
+                return dataInfo == null ? ResultStatus.kNullReference : ResultStatus.kOk;
             }
-            return ResultStatus.kIndexOutOfRange;  
+            return ResultStatus.kOutOfRange;  
         }
 
         public static object getObject(DataType dataType)
@@ -864,16 +864,16 @@ namespace Jalranix.BrxUtils
         {
             if (mObjectTypes == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
             BrxDataInfo foundDataInfo = mObjectTypes.getValue(guid) as BrxDataInfo;
         
             if (foundDataInfo == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
             obj = foundDataInfo.DefaultData;
-            return obj == null ? ResultStatus.kNullPtr : ResultStatus.kSucceeded;
+            return obj == null ? ResultStatus.kNullReference : ResultStatus.kOk;
         }
 
         // This function allows you to retieve the type stored in an BrxObject based
@@ -890,12 +890,12 @@ namespace Jalranix.BrxUtils
 
             if (bytes == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             if (mObjectTypes == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             // This is a linear scan over the registered types, in map order, and the first equal
@@ -914,7 +914,7 @@ namespace Jalranix.BrxUtils
                     if (bytes.SequenceEqual(byteComp))
                     {
                         guid = guidType;
-                        return ResultStatus.kSucceeded;
+                        return ResultStatus.kOk;
                     }
                 }
             }
@@ -932,12 +932,12 @@ namespace Jalranix.BrxUtils
 
             if (elem == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             if (ids == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             // The sweep and reveal map is built once and reused until force is set or reset()
@@ -949,7 +949,7 @@ namespace Jalranix.BrxUtils
 
                 if (mWallToSweepRevealMap == null)
                 {
-                    return ResultStatus.kNullPtr;  
+                    return ResultStatus.kNullReference;  
                 }
 
                 using (sweeps = new BrxElementIdArray())
@@ -984,7 +984,7 @@ namespace Jalranix.BrxUtils
 
             if (mWallToSweepRevealMap == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             // If elem hosts no sweep or reveal, this lookup decides the result, and ids gets
@@ -1004,12 +1004,12 @@ namespace Jalranix.BrxUtils
             BrxElementIdArray array;
             if (elem == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             if (ids == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             array = new BrxElementIdArray();
@@ -1023,7 +1023,7 @@ namespace Jalranix.BrxUtils
             var viewMangerResult = BrxViewsManager.instance().getTemporary3DView(ref view);
             if (view == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             // The bounding box is taken in the temporary 3D view given by BrxViewsManager. When
@@ -1031,7 +1031,7 @@ namespace Jalranix.BrxUtils
             BoundingBoxXYZ boundingBox = elem.get_BoundingBox(view);
             if (boundingBox == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             for (int index = array.Size - 1; index >= 0; index--)
@@ -1061,17 +1061,17 @@ namespace Jalranix.BrxUtils
     
         public ResultStatus setElementReferences(Element elem, ICollection<ElementId> refs)
         {
-            ResultStatus eStatus = ResultStatus.kSucceeded;
+            ResultStatus eStatus = ResultStatus.kOk;
             int nIndex = 0;
 
             if (elem == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             if (refs == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             // see if there is already element references in the map for this element
@@ -1093,31 +1093,31 @@ namespace Jalranix.BrxUtils
         {
             if (elem == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             // An element with no stored references still gets kSucceeded, with refs set to null.
             // Callers must check refs as well as the status.
             refs = mElementReferencesMap.getValue(elem.Id.IntegerValue) as List<ElementId>;
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus getStackedWallWalls(Element stackedWall, ElementArray walls)
         {
             if (stackedWall == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             if (walls == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             initStackedWallToWallsMap();
             if (mStackedWallToWallsMap == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             return mStackedWallToWallsMap.getAt(stackedWall, walls);
@@ -1129,13 +1129,13 @@ namespace Jalranix.BrxUtils
             {
                 if (wall == null)
                 {
-                    return ResultStatus.kNullPtr;  
+                    return ResultStatus.kNullReference;  
                 }
 
                 initStackedWallToWallsMap();
                 if (mWallToStackedWallMap == null)
                 {
-                    return ResultStatus.kNullPtr;
+                    return ResultStatus.kNullReference;
                 }
 
                 mWallToStackedWallMap.getAt(wall, ids);
@@ -1151,46 +1151,46 @@ namespace Jalranix.BrxUtils
                 stackedWall = ids.getElementAt(0);
                 if (stackedWall == null)
                 {
-                    return ResultStatus.kNullPtr;  
+                    return ResultStatus.kNullReference;  
                 }
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
    
         public ResultStatus getCurtainWallCurtainPanels(ElementId wallId, [MarshalAs(UnmanagedType.U1)]bool bIncludeCurtainPanelInsertElementIds, [MarshalAs(UnmanagedType.U1)]bool bExcludeInvalidCurtainPanelIds, BrxElementIdArray curtainPanelIds)
         {
             if (wallId == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             if (curtainPanelIds == null)
             {
-                return ResultStatus.kNullPtr;
+                return ResultStatus.kNullReference;
             }
 
             // Retrieve all the curtain matries for each wall
             ResultStatus resultStatus = initCurtainPanelsMap();
             if (mCurtainPanelMap == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             if (mInvalidCurtainPanelIds == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             Wall wall = BrxElementId.getElement(wallId) as Wall;
             if (wall == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
             CurtainGrid curtainGrid = BrxUtil.getWallCurtainGrid(wall);
 
             if (curtainGrid == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
             ICollection<ElementId> panelIds = BrxUtil.getCurtainGridPanelIds(curtainGrid);
 
@@ -1233,7 +1233,7 @@ namespace Jalranix.BrxUtils
                     curtainPanelIds.remove(mInvalidCurtainPanelIds);
                 }
 
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
 
             // This is reached only when the grid has no panels. It returns the status of
@@ -1245,18 +1245,18 @@ namespace Jalranix.BrxUtils
         {
             if (curtainPanelId == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             if (insertPanelIds == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             initCurtainPanelsMap();
             if (mCurtainPanelMap == null)
             {
-                return ResultStatus.kNullPtr;  
+                return ResultStatus.kNullReference;  
             }
 
             return mCurtainPanelMap.getAt(curtainPanelId, insertPanelIds);

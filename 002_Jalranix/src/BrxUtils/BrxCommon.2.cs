@@ -29,14 +29,14 @@ namespace Jalranix.BrxUtils
         public static Jalranix.BrxEnums.ResultStatus createFamilyInstance(Autodesk.Revit.DB.XYZ location, Autodesk.Revit.DB.FamilySymbol famSym, Autodesk.Revit.DB.Level level, Autodesk.Revit.DB.Structure.StructuralType structuralType, ref Autodesk.Revit.DB.FamilyInstance familyInstance) { 
         
         
-        Jalranix.BrxEnums.ResultStatus ret = Jalranix.BrxEnums.ResultStatus.Succeeded;
+        Jalranix.BrxEnums.ResultStatus ret = Jalranix.BrxEnums.ResultStatus.kOk;
         
         // Missing inputs return Invalid before the output is touched, so the caller's reference
         // keeps its old value.
-        if (famSym == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
-        if (location == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (famSym == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+        if (location == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
-        if (level == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (level == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
         // Past the checks the output starts as null, so a failure in activation or creation leaves
         // it null.
@@ -50,7 +50,7 @@ namespace Jalranix.BrxUtils
             // output for null, as the header notes.
             if (famSym.IsActive) 
                 familyInstance = BrxContext.currentContext().document().Create.NewFamilyInstance(location, famSym, level, structuralType);
-            else ret = Jalranix.BrxEnums.ResultStatus.Error;
+            else ret = Jalranix.BrxEnums.ResultStatus.kError;
         }
         catch(System.Exception) {}
 
@@ -92,7 +92,7 @@ namespace Jalranix.BrxData
         public Jalranix.BrxEnums.ResultStatus setParameters(Jalranix.BrxUtils.BrxArray arr) { 
         
         
-        if (arr == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (arr == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
         
         
         
@@ -106,7 +106,7 @@ namespace Jalranix.BrxData
         } 
         
         // Succeeded is returned even when some items were skipped or returned an error.
-        return Jalranix.BrxEnums.ResultStatus.Succeeded; 
+        return Jalranix.BrxEnums.ResultStatus.kOk; 
         }
         /// @brief Property for BufferData.
         public Jalranix.BrxParameters.BrxParameterBufferData BufferData { get { return mBufferData; } set { mBufferData = value; } }
@@ -257,9 +257,9 @@ namespace Jalranix.BrxData
  { 
         
         
-        if (context == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (context == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
         Jalranix.BrxParameters.BrxParameterBufferData storeData = context.BufferData;
-        if (storeData == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (storeData == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
         
         Autodesk.Revit.DB.ElementArray paramArr = arr;
@@ -276,9 +276,9 @@ namespace Jalranix.BrxData
  { 
         
         
-        if (context == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (context == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
         Jalranix.BrxParameters.BrxParameterBufferData storeData = context.BufferData;
-        if (storeData == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (storeData == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
         
 
@@ -311,9 +311,9 @@ namespace Jalranix.BrxData
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus add(Autodesk.Revit.DB.ElementSet elemSet) { 
         
-        Jalranix.BrxEnums.ResultStatus ret = Jalranix.BrxEnums.ResultStatus.Succeeded;
+        Jalranix.BrxEnums.ResultStatus ret = Jalranix.BrxEnums.ResultStatus.kOk;
         
-        if (elemSet == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (elemSet == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
         
         System.Collections.IEnumerator it = elemSet.GetEnumerator();
 
@@ -332,7 +332,7 @@ namespace Jalranix.BrxData
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus add(BrxElementId item) { 
         
-        if (item == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
         return this.add(item.ElementId); 
         }
@@ -341,9 +341,9 @@ namespace Jalranix.BrxData
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus add(System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> item) { 
         
-        Jalranix.BrxEnums.ResultStatus ret = Jalranix.BrxEnums.ResultStatus.Succeeded;
+        Jalranix.BrxEnums.ResultStatus ret = Jalranix.BrxEnums.ResultStatus.kOk;
 
-        if (item == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
         // Null entries are skipped; the result reflects only the last id added.
         foreach(Autodesk.Revit.DB.ElementId el in item) { if (el == null) continue; ret = this.add(el.IntegerValue); }
@@ -355,9 +355,9 @@ namespace Jalranix.BrxData
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus add(Autodesk.Revit.DB.ElementArray item) { 
         
-        Jalranix.BrxEnums.ResultStatus ret = Jalranix.BrxEnums.ResultStatus.Succeeded;
+        Jalranix.BrxEnums.ResultStatus ret = Jalranix.BrxEnums.ResultStatus.kOk;
 
-        if (item == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
         System.Collections.IEnumerator it = item.GetEnumerator();
         
@@ -385,11 +385,11 @@ namespace Jalranix.BrxData
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus addAt(Autodesk.Revit.DB.ElementId item, int index) { 
         
-        if (item == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
         // Index equal to Count appends at the end; anything outside 0..Count returns Outside and
         // leaves the array unchanged.
-        if (index >= 0 && index <= this.mIds.Count) { if (this.mIds.Count == 0) this.mIds.Add(item.IntegerValue); else this.mIds.Insert(index, item.IntegerValue); return Jalranix.BrxEnums.ResultStatus.Succeeded; } return Jalranix.BrxEnums.ResultStatus.Outside; 
+        if (index >= 0 && index <= this.mIds.Count) { if (this.mIds.Count == 0) this.mIds.Add(item.IntegerValue); else this.mIds.Insert(index, item.IntegerValue); return Jalranix.BrxEnums.ResultStatus.kOk; } return Jalranix.BrxEnums.ResultStatus.kOutOfRange; 
         }
         /// @brief Add element at index.
         /// @param item Item to be added.
@@ -397,10 +397,10 @@ namespace Jalranix.BrxData
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus addAt(Autodesk.Revit.DB.Element item, int index) { 
         
-        if (item == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
-        if (item.Id == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+        if (item.Id == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
-        if (index >= 0 && index <= this.mIds.Count) { if (this.mIds.Count == 0) this.mIds.Add(item.Id.IntegerValue); else this.mIds.Insert(index, item.Id.IntegerValue); return Jalranix.BrxEnums.ResultStatus.Succeeded; } return Jalranix.BrxEnums.ResultStatus.Outside; 
+        if (index >= 0 && index <= this.mIds.Count) { if (this.mIds.Count == 0) this.mIds.Add(item.Id.IntegerValue); else this.mIds.Insert(index, item.Id.IntegerValue); return Jalranix.BrxEnums.ResultStatus.kOk; } return Jalranix.BrxEnums.ResultStatus.kOutOfRange; 
         }
         /// @brief Add element in map.
         /// @param elem Element.
@@ -411,9 +411,9 @@ namespace Jalranix.BrxData
         
         
         
-        if (elem == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
-        if (key == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
-        if (map == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (elem == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+        if (key == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+        if (map == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
         BrxElementIdArray arr = null;
         object obj = map.getValue(key);
@@ -421,17 +421,17 @@ namespace Jalranix.BrxData
         // same key join it.
         if (obj == null) { 
             arr = new BrxElementIdArray(); 
-            if (arr == null) return Jalranix.BrxEnums.ResultStatus.Invalid; 
+            if (arr == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput; 
             map.add(key,arr); 
         } else { 
             // A value stored under the key that is not an id array makes the call fail without
             // altering the map.
             arr = obj as BrxElementIdArray; 
-            if (arr == null) return Jalranix.BrxEnums.ResultStatus.Invalid; 
+            if (arr == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput; 
         }
         arr.add(elem);
 
-        return Jalranix.BrxEnums.ResultStatus.Succeeded; 
+        return Jalranix.BrxEnums.ResultStatus.kOk; 
         }
         /// @brief Get element.
         /// @param item Index.
@@ -462,7 +462,7 @@ namespace Jalranix.BrxData
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus remove(BrxElementIdArray item) { 
         
-        if (item == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
         System.Int32 index = -1;
         // Each stored id is looked up in the other array; the index found there is not used.
@@ -473,16 +473,16 @@ namespace Jalranix.BrxData
             // items down.
             if (item.mIds.find(id, 0, ref index)) this.mIds.RemoveAt(i);
         }
-        return Jalranix.BrxEnums.ResultStatus.Succeeded; 
+        return Jalranix.BrxEnums.ResultStatus.kOk; 
         }
         /// @brief Remove items.
         /// @param item Array of items to be removed.
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus remove(Autodesk.Revit.DB.ElementArray item) { 
         
-        Jalranix.BrxEnums.ResultStatus ret = Jalranix.BrxEnums.ResultStatus.Succeeded;
+        Jalranix.BrxEnums.ResultStatus ret = Jalranix.BrxEnums.ResultStatus.kOk;
 
-        if (item == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
         System.Collections.IEnumerator it = item.GetEnumerator();
 
@@ -504,7 +504,7 @@ namespace Jalranix.BrxData
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus removeAt(int index) { 
         
-        if (index >= 0 && index < this.mIds.Count) { this.mIds.RemoveAt(index); return Jalranix.BrxEnums.ResultStatus.Succeeded; } return Jalranix.BrxEnums.ResultStatus.Outside; 
+        if (index >= 0 && index < this.mIds.Count) { this.mIds.RemoveAt(index); return Jalranix.BrxEnums.ResultStatus.kOk; } return Jalranix.BrxEnums.ResultStatus.kOutOfRange; 
         }
         /// @brief Clear.
 
@@ -543,7 +543,7 @@ namespace Jalranix.BrxData
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus convertToElementArray(Autodesk.Revit.DB.ElementArray item) { 
         
-        if (item == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
         // The target is cleared first, so its previous contents are replaced rather than merged.
         item.Clear();
 
@@ -555,7 +555,7 @@ namespace Jalranix.BrxData
             if (elem != null) { item.Append(elem); }
         }
 
-        return Jalranix.BrxEnums.ResultStatus.Succeeded; 
+        return Jalranix.BrxEnums.ResultStatus.kOk; 
         }
         /// @brief Convert to ElementId list.
         /// @param item List to hold result.
@@ -563,7 +563,7 @@ namespace Jalranix.BrxData
 
         public Jalranix.BrxEnums.ResultStatus convertToElementIdList(System.Collections.Generic.ICollection<Autodesk.Revit.DB.ElementId> item) { 
         
-        if (item == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
         item.Clear();
 
         for (int ix = 0; ix < this.mIds.Count; ++ix)
@@ -574,14 +574,14 @@ namespace Jalranix.BrxData
             if (elementId != null) item.Add(elementId);
         }
 
-        return Jalranix.BrxEnums.ResultStatus.Succeeded; 
+        return Jalranix.BrxEnums.ResultStatus.kOk; 
         }
         /// @brief Convert to element set.
         /// @param item Set to hold result.
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus convertToElementSet(Autodesk.Revit.DB.ElementSet item) { 
         
-        if (item == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
         item.Clear();
         for (int ix = 0; ix < this.mIds.Count; ++ix)
         {
@@ -590,7 +590,7 @@ namespace Jalranix.BrxData
                 item.Insert(elem);
         }
 
-        return Jalranix.BrxEnums.ResultStatus.Succeeded; 
+        return Jalranix.BrxEnums.ResultStatus.kOk; 
         }
         /// @brief Check elements.
         /// @return Error code.
@@ -606,15 +606,15 @@ namespace Jalranix.BrxData
             Autodesk.Revit.DB.Element el = id < 0 ? null : BrxElementId.getElement(id);
             if (el == null) this.mIds.RemoveAt(ix);
         }
-        return Jalranix.BrxEnums.ResultStatus.Succeeded; 
+        return Jalranix.BrxEnums.ResultStatus.kOk; 
         }
         /// @brief Intersect.
         /// @param idArray Array.
         /// @param result Result.
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus intersect(Jalranix.BrxData.BrxElementIdArray idArray, Jalranix.BrxData.BrxElementIdArray result) { 
-        if (idArray == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
-        if (result == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (idArray == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+        if (result == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
         return mIds.intersect(idArray.mIds, result.mIds); 
         }
         /// @brief Difference.
@@ -622,8 +622,8 @@ namespace Jalranix.BrxData
         /// @param result Result.
         /// @return Error code.
         public Jalranix.BrxEnums.ResultStatus difference(Jalranix.BrxData.BrxElementIdArray idArray, Jalranix.BrxData.BrxElementIdArray result) { 
-        if (idArray == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
-        if (result == null) return Jalranix.BrxEnums.ResultStatus.Invalid;
+        if (idArray == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+        if (result == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
 
         return mIds.difference(idArray.mIds, result.mIds); 
         }

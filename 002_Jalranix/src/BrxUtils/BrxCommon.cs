@@ -51,7 +51,7 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public static ResultStatus supressWarnings(Transaction t)
         {
-            ResultStatus res = ResultStatus.eOk;
+            ResultStatus res = ResultStatus.kOk;
             try
             {
                 FailureHandlingOptions failOptions = t.GetFailureHandlingOptions();
@@ -62,7 +62,7 @@ namespace Jalranix.BrxUtils
             }
             catch (Exception)
             {
-                res = ResultStatus.eFailed;
+                res = ResultStatus.kFail;
             }
             return res;
         }

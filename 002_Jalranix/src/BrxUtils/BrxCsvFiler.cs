@@ -65,7 +65,7 @@ namespace Jalranix.BrxUtils
 
         public ResultStatus insertStr(int row, int col, string s)
         {
-            ResultStatus rc = ResultStatus.eOk;
+            ResultStatus rc = ResultStatus.kOk;
             List<string> oRow = null;
 
             int numTmp;
@@ -119,7 +119,7 @@ namespace Jalranix.BrxUtils
         public ResultStatus writeToStringBuilder()
         {
             string outStr;
-            ResultStatus rc = ResultStatus.eOk;
+            ResultStatus rc = ResultStatus.kOk;
 
             // Each call appends every row again; repeated calls without a fresh builder duplicate
             // the output.
@@ -146,7 +146,7 @@ namespace Jalranix.BrxUtils
         /// <returns>The result status.</returns>
         public ResultStatus removeColumn(int col)
         {
-            ResultStatus rc = ResultStatus.eOk;
+            ResultStatus rc = ResultStatus.kOk;
 
             foreach (KeyValuePair<int, List<string>> kv in mContent)
             {

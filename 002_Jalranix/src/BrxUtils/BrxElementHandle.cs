@@ -39,7 +39,7 @@ namespace Jalranix.BrxUtils
         public virtual ResultStatus getAllElementsInProject(ElementArray elements)
         {
             BrxElementIdArray elementIds = null;
-            ResultStatus rStatus = ResultStatus.RsSuccess;
+            ResultStatus rStatus = ResultStatus.kOk;
             // Elements of both types are gathered into one array; results from an earlier call are
             // cleared first.
             elements.Clear();

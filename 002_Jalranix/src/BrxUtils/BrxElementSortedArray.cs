@@ -74,7 +74,7 @@ namespace Jalranix.BrxUtils
         public ResultStatus addSorted(ElementArray arr) // return false if it failes
         {
             if (arr == null)
-                return ResultStatus.Fail;
+                return ResultStatus.kFail;
 
             // The enumerator is disposed in finally when it supports IDisposable, even if an add
             // throws.
@@ -94,7 +94,7 @@ namespace Jalranix.BrxUtils
                     disp.Dispose();
             }
 
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -182,13 +182,13 @@ namespace Jalranix.BrxUtils
           BrxMap map)
         {
             if (elem == null)
-                return ResultStatus.Fail;
+                return ResultStatus.kFail;
 
             if (key == null)
-                return ResultStatus.Fail;
+                return ResultStatus.kFail;
 
             if (map == null)
-                return ResultStatus.Fail;
+                return ResultStatus.kFail;
 
             BrxElementSortedArray arr;
             object objOld = map.getValue(key);
@@ -198,7 +198,7 @@ namespace Jalranix.BrxUtils
             {
                 arr = new BrxElementSortedArray();
                 if (arr == null)
-                    return ResultStatus.Fail;
+                    return ResultStatus.kFail;
 
                 map.add(key, arr);
             }
@@ -206,12 +206,12 @@ namespace Jalranix.BrxUtils
             {
                 arr = objOld as BrxElementSortedArray;
                 if (arr == null)
-                    return ResultStatus.Fail;
+                    return ResultStatus.kFail;
             }
 
             arr.Append(elem);
 
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -221,7 +221,7 @@ namespace Jalranix.BrxUtils
         public CompareStatus compare(BrxElementSortedArray arr)
         {
             if (arr == null)
-                return CompareStatus.GreaterThan;
+                return CompareStatus.kBigger;
 
             if (Size != arr.Size)
             {
@@ -231,11 +231,11 @@ namespace Jalranix.BrxUtils
             for (int i = 0; i < Size; ++i)
             {
                 CompareStatus cs = BrxUtil.compare(this[i], arr[i]);
-                if (cs != CompareStatus.Equal)
+                if (cs != CompareStatus.kEquals)
                     return cs;
             }
 
-            return CompareStatus.Equal;
+            return CompareStatus.kEquals;
         }
 
         [HandleProcessCorruptedStateExceptions]

@@ -81,7 +81,7 @@ namespace Jalranix.BrxUtils
             {
               // kRoomTagType and the annotation-like kinds are the only handled values; any other
               // Type yields this status.
-              return BrxEnums.ResultStatus.kBadEnumerationValue;
+              return BrxEnums.ResultStatus.kInvalidInput;
             }
         }
       }
@@ -110,14 +110,14 @@ namespace Jalranix.BrxUtils
       var culture = unchecked((Culture) (-1));
       if (!isCreated(true, ref culture)) 
       { 
-        return BrxEnums.ResultStatus.kInvalidKey;
+        return BrxEnums.ResultStatus.kInvalidInput;
       }
       Autodesk.Revit.DB.Family pFamily = this.mFamily;
       if (null == pFamily)
       {
         // isCreated can report the family as loaded while mFamily stays null if another family
         // object was already cached, so this is checked separately.
-        return BrxEnums.ResultStatus.kNullPtr;
+        return BrxEnums.ResultStatus.kNullReference;
       }
       string str1 = pFamily.Name;
       // The delete result only goes into the text below; the method reports kOk whenever the
@@ -281,7 +281,7 @@ namespace Jalranix.BrxUtils
       {
         resultStatus = BrxUtil.loadFamily(this.mPath, this.mFamilyName.StringValue, ref this.mFamily);
         if (resultStatus != BrxEnums.ResultStatus.kOk)
-          return BrxEnums.ResultStatus.kOpenedButIncompatible;
+          return BrxEnums.ResultStatus.kNotCompatible;
       }
       Autodesk.Revit.DB.Family mfamily = this.mFamily;
       if (mfamily != null)
@@ -315,7 +315,7 @@ namespace Jalranix.BrxUtils
       }
       // An empty result is kNothingToDone rather than an error, so callers can tell "no types"
       // from a failed load.
-      return this.mTypes.Size != 0 ? BrxEnums.ResultStatus.kOk : BrxEnums.ResultStatus.kNothingToDone;
+      return this.mTypes.Size != 0 ? BrxEnums.ResultStatus.kOk : BrxEnums.ResultStatus.kEmptyArray;
     }
 
     /// <summary>
@@ -335,7 +335,7 @@ namespace Jalranix.BrxUtils
       // through CompareTo.
       if (string.IsNullOrEmpty(typeName))
       {
-        return BrxEnums.ResultStatus.kNullPtr;
+        return BrxEnums.ResultStatus.kNullReference;
       }
       Autodesk.Revit.DB.Element pObj;
       // Searches only the cached types; it does not fill them, so an unfilled container always
@@ -366,7 +366,7 @@ namespace Jalranix.BrxUtils
       {
         (enumerator as IDisposable)?.Dispose();
       }
-      return BrxEnums.ResultStatus.kInvalidKey;
+      return BrxEnums.ResultStatus.kInvalidInput;
     }
 
     /// <summary>
@@ -423,10 +423,10 @@ namespace Jalranix.BrxUtils
       // Unlike getFamilyType, this reads the family's current symbols directly and ignores the
       // cached container.
       if (sTypeName == null)
-        return BrxEnums.ResultStatus.kNullPtr;
+        return BrxEnums.ResultStatus.kNullReference;
       Autodesk.Revit.DB.Family pFamily = this.mFamily;
       if (pFamily == null)
-        return BrxEnums.ResultStatus.kNullPtr;
+        return BrxEnums.ResultStatus.kNullReference;
       ISet<ElementId> elementIdSet = pFamily.GetFamilySymbolIds();
       if (elementIdSet != null)
       {
@@ -439,7 +439,7 @@ namespace Jalranix.BrxUtils
           }
         }
       }
-      return BrxEnums.ResultStatus.kInvalidKey;
+      return BrxEnums.ResultStatus.kInvalidInput;
     }
 
     /// <summary>
@@ -534,16 +534,16 @@ namespace Jalranix.BrxUtils
       IEnumerator<ElementId> enumerator1 = (IEnumerator<ElementId>) null;
       string sName = BrxUtil.getFileNameWithoutExtension(this.mFamilyName.StringValue);
       if (sName == null)
-        return BrxEnums.ResultStatus.kNullPtr;
+        return BrxEnums.ResultStatus.kNullReference;
       // Without an active document there is nothing to search, which is reported as a missing key.
       if (BrxContext.currentContext().application() != null && BrxContext.currentContext().document() != null)
       {
         Autodesk.Revit.DB.FilteredElementCollector pCollector = new Autodesk.Revit.DB.FilteredElementCollector(BrxContext.currentContext().document());
         if (pCollector == null)
-          return BrxEnums.ResultStatus.kNullPtr;
+          return BrxEnums.ResultStatus.kNullReference;
         var ids = pCollector.OfClass(typeof (FamilySymbol)).ToElementIds();
         if (ids == null)
-          return BrxEnums.ResultStatus.kNullPtr;
+          return BrxEnums.ResultStatus.kNullReference;
         // Cleared here because this is also reached after the family-symbol path found nothing.
         this.mTypes.Clear();
         using (enumerator1 = ids.GetEnumerator())
@@ -565,9 +565,9 @@ namespace Jalranix.BrxUtils
             }
           }
         }
-        return this.mTypes.Size != 0 ? BrxEnums.ResultStatus.kOk : BrxEnums.ResultStatus.kInvalidKey;
+        return this.mTypes.Size != 0 ? BrxEnums.ResultStatus.kOk : BrxEnums.ResultStatus.kInvalidInput;
       }
-      return BrxEnums.ResultStatus.kInvalidKey;
+      return BrxEnums.ResultStatus.kInvalidInput;
     }
 
     public Autodesk.Revit.DB.Family DBFamily

@@ -74,7 +74,7 @@ namespace Jalranix.BrxUtils
             mDefaultFamily.resetProjectResource();
             // Clears the list and the initialized flag so the next access rebuilds the members.
             reset();
-            return ResultStatus.RsSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -86,7 +86,7 @@ namespace Jalranix.BrxUtils
         {
             // Only the default family is purged; the other members are left alone.
             mDefaultFamily.purgeProjectResource();
-            return ResultStatus.RsSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -103,7 +103,7 @@ namespace Jalranix.BrxUtils
             reset();
             mDefaultFamily.setCultureToProjectResource(culture);
             wellaRiaSignature.reset(culture);
-            return ResultStatus.RsSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -211,7 +211,7 @@ namespace Jalranix.BrxUtils
                 family?.getFamilyTypes();
             }
 
-            return ResultStatus.RsSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -238,14 +238,14 @@ namespace Jalranix.BrxUtils
         {
             if (familyName == null)
             {
-                return ResultStatus.RsBadParameter;
+                return ResultStatus.kInvalidInput;
             }
 
             // Any members found under the previous default family are dropped before the name
             // changes.
             reset();
-            mDefaultFamily.FamilyName.set(familyName, bIsStringResource, Modules.MdNone, Culture.RcNone);
-            return ResultStatus.RsSuccess;
+            mDefaultFamily.FamilyName.set(familyName, bIsStringResource, Modules.kNone, Culture.kInvalid);
+            return ResultStatus.kOk;
         }
 
         /// <summary>

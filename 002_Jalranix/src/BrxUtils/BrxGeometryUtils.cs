@@ -884,11 +884,11 @@ namespace Jalranix.BrxUtils
         {
             Document brxDocument = BrxContext.currentContext().document();
             if (brxDocument == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (boundary == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (references == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             foreach (IList<BoundarySegment> segments in boundary)
             {
                 if (segments == null)
@@ -904,16 +904,16 @@ namespace Jalranix.BrxUtils
                         references.add(element);
                 }
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus getReferences(GeometryObject pGeoObj, Type referenceType, BrxElementIdArray references)
         {
             Solid geometryAsSolid = geometrySolid(pGeoObj);
             if (geometryAsSolid == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (references == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             foreach (Face face in geometryAsSolid.Faces)
             {
                 if (face == null)
@@ -926,51 +926,51 @@ namespace Jalranix.BrxUtils
                 if (referenceType == null || element.GetType().IsSubclassOf(referenceType))
                     references.add(element);
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus convert(IList<BoundarySegment> boundary, CurveArray curves)
         {
             if (boundary == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             curves.Clear();
             foreach (BoundarySegment seg in boundary)
             {
                 if (seg == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 Curve curve = seg.GetCurve();
                 if (curve == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 curves.Append(curve);
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus convert(IList<IList<BoundarySegment>> boundary, CurveArrArray curves)
         {
             if (boundary == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             curves.Clear();
             foreach (IList<BoundarySegment> segments in boundary)
             {
                 if (segments == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 CurveArray curveArray = new CurveArray();
                 // The status returned by the inner convert is ignored, so a loop can be appended
                 // partly filled.
                 convert(segments, curveArray);
                 curves.Append(curveArray);
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus joinCollinearCurves(CurveArray curves)
         {
-            ResultStatus result = ResultStatus.brxOk;
+            ResultStatus result = ResultStatus.kOk;
             Line joinedLine = null;
             XYZ cachePoint = null;
             object cacheEntry = null;
@@ -978,9 +978,9 @@ namespace Jalranix.BrxUtils
             BrxIntArray fromIdxs = null;
             BrxIntArray toIdxs = null;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curves.Size == 0)
-                return ResultStatus.brxErrorEmptyInput;
+                return ResultStatus.kEmptyArray;
             int curveCount = curves.Size;
             using (p sortedPoints = new p())
             using (CurveArray otherCurves = new CurveArray())
@@ -1105,30 +1105,30 @@ namespace Jalranix.BrxUtils
         {
             isCollinear = false;
             if (curve1 == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curve2 == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curve1 is Line curve1Line && curve2 is Line curve2Line)
             {
                 Transform line1Tf = curve1Line.ComputeDerivatives(0.0, false);
                 if (line1Tf == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 Transform line2Tf = curve2Line.ComputeDerivatives(0.0, false);
                 if (line2Tf == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 // A line is parallel when its direction matches the other's or its negation. It is
                 // on the same line when the origins coincide or the offset between them follows
                 // line1's direction.
-                bool isParallel = BrxUtil.compare(line1Tf.BasisX.Normalize(), line2Tf.BasisX.Normalize()) == CompareStatus.areEqual
-                    || BrxUtil.compare(line1Tf.BasisX.Normalize(), -line2Tf.BasisX.Normalize()) == CompareStatus.areEqual;
-                bool isOnSameLine = BrxUtil.compare((line1Tf.Origin - line2Tf.Origin).Normalize(), line1Tf.BasisX.Normalize()) == CompareStatus.areEqual
-                    || BrxUtil.compare((line2Tf.Origin - line1Tf.Origin).Normalize(), line1Tf.BasisX.Normalize()) == CompareStatus.areEqual
-                    || BrxUtil.compare(line1Tf.Origin, line2Tf.Origin) == CompareStatus.areEqual;
+                bool isParallel = BrxUtil.compare(line1Tf.BasisX.Normalize(), line2Tf.BasisX.Normalize()) == CompareStatus.kEquals
+                    || BrxUtil.compare(line1Tf.BasisX.Normalize(), -line2Tf.BasisX.Normalize()) == CompareStatus.kEquals;
+                bool isOnSameLine = BrxUtil.compare((line1Tf.Origin - line2Tf.Origin).Normalize(), line1Tf.BasisX.Normalize()) == CompareStatus.kEquals
+                    || BrxUtil.compare((line2Tf.Origin - line1Tf.Origin).Normalize(), line1Tf.BasisX.Normalize()) == CompareStatus.kEquals
+                    || BrxUtil.compare(line1Tf.Origin, line2Tf.Origin) == CompareStatus.kEquals;
                 isCollinear = isParallel && isOnSameLine;
             }
             else if (curve1 is Arc arc1 && curve2 is Arc arc2)
-                isCollinear = BrxUtil.compare(arc1.Center, arc2.Center) == CompareStatus.areEqual && BrxUtilDb.isEqual(arc1.Radius, arc2.Radius);
-            return ResultStatus.brxOk;
+                isCollinear = BrxUtil.compare(arc1.Center, arc2.Center) == CompareStatus.kEquals && BrxUtilDb.isEqual(arc1.Radius, arc2.Radius);
+            return ResultStatus.kOk;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -1142,16 +1142,16 @@ namespace Jalranix.BrxUtils
             {
                 // The curves are first compared at their middle points, which tells apart two arcs
                 // that share their ends. Then the end points must match, in either order.
-                if (BrxUtil.compare(curve1.Evaluate(0.5, true), curve2.Evaluate(0.5, true)) != CompareStatus.areEqual)
+                if (BrxUtil.compare(curve1.Evaluate(0.5, true), curve2.Evaluate(0.5, true)) != CompareStatus.kEquals)
                     return false;
                 XYZ curve1P0 = curve1.GetEndPoint(0);
                 XYZ curve1P1 = curve1.GetEndPoint(1);
                 XYZ curve2P0 = curve2.GetEndPoint(0);
                 XYZ curve2P1 = curve2.GetEndPoint(1);
-                return BrxUtil.compare(curve1P0, curve2P0) == CompareStatus.areEqual
-                    && BrxUtil.compare(curve1P1, curve2P1) == CompareStatus.areEqual
-                    || BrxUtil.compare(curve1P0, curve2P1) == CompareStatus.areEqual
-                    && BrxUtil.compare(curve1P1, curve2P0) == CompareStatus.areEqual;
+                return BrxUtil.compare(curve1P0, curve2P0) == CompareStatus.kEquals
+                    && BrxUtil.compare(curve1P1, curve2P1) == CompareStatus.kEquals
+                    || BrxUtil.compare(curve1P0, curve2P1) == CompareStatus.kEquals
+                    && BrxUtil.compare(curve1P1, curve2P0) == CompareStatus.kEquals;
             }
             return false;
         }
@@ -1165,25 +1165,25 @@ namespace Jalranix.BrxUtils
                 return false;
             if (curve1.IsBound && curve2.IsBound)
             {
-                if (BrxUtilDb.compare(curve1.Evaluate(0.5, true).DistanceTo(curve2.Evaluate(0.5, true)), dTolerance) != CompareStatus.IsSmaller)
+                if (BrxUtilDb.compare(curve1.Evaluate(0.5, true).DistanceTo(curve2.Evaluate(0.5, true)), dTolerance) != CompareStatus.kSmaller)
                     return false;
                 XYZ curve1P0 = curve1.GetEndPoint(0);
                 XYZ curve1P1 = curve1.GetEndPoint(1);
                 XYZ curve2P0 = curve2.GetEndPoint(0);
                 XYZ curve2P1 = curve2.GetEndPoint(1);
-                return BrxUtilDb.compare(curve1P0.DistanceTo(curve2P0), dTolerance) == CompareStatus.IsSmaller
-                    && BrxUtilDb.compare(curve1P1.DistanceTo(curve2P1), dTolerance) == CompareStatus.IsSmaller
-                    || BrxUtilDb.compare(curve1P0.DistanceTo(curve2P1), dTolerance) == CompareStatus.IsSmaller
-                    && BrxUtilDb.compare(curve1P1.DistanceTo(curve2P0), dTolerance) == CompareStatus.IsSmaller;
+                return BrxUtilDb.compare(curve1P0.DistanceTo(curve2P0), dTolerance) == CompareStatus.kSmaller
+                    && BrxUtilDb.compare(curve1P1.DistanceTo(curve2P1), dTolerance) == CompareStatus.kSmaller
+                    || BrxUtilDb.compare(curve1P0.DistanceTo(curve2P1), dTolerance) == CompareStatus.kSmaller
+                    && BrxUtilDb.compare(curve1P1.DistanceTo(curve2P0), dTolerance) == CompareStatus.kSmaller;
             }
             return false;
         }
 
         public static ResultStatus cutOverlapingSegmentsFromCurves(CurveArrArray curves)
         {
-            ResultStatus rslt = ResultStatus.brxOk;
+            ResultStatus rslt = ResultStatus.kOk;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             foreach (CurveArray curveArr in curves)
             {
                 if (curveArr == null)
@@ -1198,9 +1198,9 @@ namespace Jalranix.BrxUtils
             List<Curve> curveVector = new List<Curve>();
             Line newLine = null;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curves.Size < 2)
-                return ResultStatus.brxOk;
+                return ResultStatus.kOk;
             foreach (Curve curve in curves)
             {
                 if (curve == null)
@@ -1236,11 +1236,11 @@ namespace Jalranix.BrxUtils
                 // ePt1 and ePt2 pick the two far ends of the pair. In the first branch, curve1's
                 // start meets curve2's end, so curve1's end (1) and curve2's start (0) are kept.
                 // When no end points meet, both stay 0.
-                if (BrxUtil.compare(curve1.GetEndPoint(0), curve2.GetEndPoint(1)) == CompareStatus.areEqual)
+                if (BrxUtil.compare(curve1.GetEndPoint(0), curve2.GetEndPoint(1)) == CompareStatus.kEquals)
                     ePt1 = 1;
-                else if (BrxUtil.compare(curve1.GetEndPoint(1), curve2.GetEndPoint(0)) == CompareStatus.areEqual)
+                else if (BrxUtil.compare(curve1.GetEndPoint(1), curve2.GetEndPoint(0)) == CompareStatus.kEquals)
                     ePt2 = 1;
-                else if (BrxUtil.compare(curve1.GetEndPoint(0), curve2.GetEndPoint(0)) == CompareStatus.areEqual)
+                else if (BrxUtil.compare(curve1.GetEndPoint(0), curve2.GetEndPoint(0)) == CompareStatus.kEquals)
                 {
                     ePt2 = 1;
                     ePt1 = 1;
@@ -1270,7 +1270,7 @@ namespace Jalranix.BrxUtils
                     // Either case is replaced by one line spanning the two far ends.
                     if (isOverlapping || BrxUtilDb.isEqual(sum, length2 + length1))
                     {
-                        if (createNewLine(curve2.GetEndPoint(ePt2), curve1.GetEndPoint(ePt1), ref newLine) == ResultStatus.brxOk)
+                        if (createNewLine(curve2.GetEndPoint(ePt2), curve1.GetEndPoint(ePt1), ref newLine) == ResultStatus.kOk)
                         {
                             curveVector[idx] = newLine;
                             curveVector.RemoveAt(nextIdx);
@@ -1290,16 +1290,16 @@ namespace Jalranix.BrxUtils
                 if (curve != null)
                     curves.Append(curve);
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus cutOverlapingSegmentsFromCurvesOfLoops(CurveArrArray curves)
         {
-            ResultStatus result = ResultStatus.brxOk;
+            ResultStatus result = ResultStatus.kOk;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curves.Size <= 1)
-                return ResultStatus.brxOk;
+                return ResultStatus.kOk;
 
             // Split the arcs of the first loop that are longer than a half circle
             CurveArray firstLoop = curves[0];
@@ -1364,13 +1364,13 @@ namespace Jalranix.BrxUtils
                                 // the vector between the origins is parallel to the direction.
                                 if (line1 != null && line2 != null
                                     && !(isVectorsParallel(line1.Direction, line2.Direction)
-                                        && (BrxUtil.compare(line1.Origin, line2.Origin) == CompareStatus.areEqual
+                                        && (BrxUtil.compare(line1.Origin, line2.Origin) == CompareStatus.kEquals
                                             || isVectorsParallel(line1.Origin - line2.Origin, line1.Direction))))
                                     continue;
                                 // Two arcs are only compared when they share a centre and a
                                 // radius.
                                 if (arc1 != null && arc2 != null
-                                    && !(BrxUtil.compare(arc1.Center, arc2.Center) == CompareStatus.areEqual && BrxUtilDb.isEqual(arc1.Radius, arc2.Radius)))
+                                    && !(BrxUtil.compare(arc1.Center, arc2.Center) == CompareStatus.kEquals && BrxUtilDb.isEqual(arc1.Radius, arc2.Radius)))
                                     continue;
 
                                 IntersectionResult prjStart1 = curve2.Project(curve1.GetEndPoint(0));
@@ -1382,8 +1382,8 @@ namespace Jalranix.BrxUtils
                                 // case happens when the curves are perpendicular or only touch at
                                 // one point.
                                 if (prjStart1 == null || prjEnd1 == null || prjStart2 == null || prjEnd2 == null
-                                    || BrxUtil.compare(prjStart1.XYZPoint, prjEnd1.XYZPoint) == CompareStatus.areEqual
-                                    || BrxUtil.compare(prjStart2.XYZPoint, prjEnd2.XYZPoint) == CompareStatus.areEqual)
+                                    || BrxUtil.compare(prjStart1.XYZPoint, prjEnd1.XYZPoint) == CompareStatus.kEquals
+                                    || BrxUtil.compare(prjStart2.XYZPoint, prjEnd2.XYZPoint) == CompareStatus.kEquals)
                                     continue;
 
                                 // An end point counts as lying on the other curve when its
@@ -1471,9 +1471,9 @@ namespace Jalranix.BrxUtils
         public static ResultStatus cutEqualSegmentsFromCurvesOfLoops(CurveArrArray curves)
         {
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curves.Size <= 1)
-                return ResultStatus.brxOk;
+                return ResultStatus.kOk;
             int curve1Idx = 0;
             int numCrvsInPaths = curves.Size;
             while (curve1Idx < numCrvsInPaths)
@@ -1516,23 +1516,23 @@ namespace Jalranix.BrxUtils
                 }
                 ++curve1Idx;
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus keepFirstFacesThatAreOnSecondFacesTouching(BrxSolid solid1, FaceArray faces2, IList<double> touchingAreas, IList<CurveArrArray> touchingProfiles, FaceArray extraFaces)
         {
             if (solid1 == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (solid1.getFaceArray() == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (faces2 == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (touchingAreas == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (touchingProfiles == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (extraFaces == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             foreach (Face face1 in solid1.getFaceArray())
             {
                 if (face1 == null)
@@ -1566,7 +1566,7 @@ namespace Jalranix.BrxUtils
                             for (int idx = 0; idx < 3 && isOnOtherFace; ++idx)
                             {
                                 IntersectionResult rsPrjTP = otherFace.Project(edge_1.Evaluate(idx * 0.5));
-                                if (rsPrjTP != null && BrxUtilDb.compare(rsPrjTP.Distance, 0.0) == CompareStatus.areEqual)
+                                if (rsPrjTP != null && BrxUtilDb.compare(rsPrjTP.Distance, 0.0) == CompareStatus.kEquals)
                                     continue;
                                 bool isPointOnOtherFace = false;
                                 // On a non-planar face, a point that misses gets a second test.
@@ -1594,7 +1594,7 @@ namespace Jalranix.BrxUtils
                                                 {
                                                     if (otherEdge == null)
                                                         continue;
-                                                    if (BrxUtil.compare(edgeMidPoint, otherEdge.Evaluate(0.5)) == CompareStatus.areEqual)
+                                                    if (BrxUtil.compare(edgeMidPoint, otherEdge.Evaluate(0.5)) == CompareStatus.kEquals)
                                                     {
                                                         isPointOnOtherFace = true;
                                                         break;
@@ -1631,14 +1631,14 @@ namespace Jalranix.BrxUtils
                     getTouchingAreaOfTwoFaces(face1, otherFace, true, touchingAreas, touchingProfiles);
                 }
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus setConsecutiveLinesPointsEqual(CurveArrArray curves, double tol)
         {
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
-            ResultStatus rslt = ResultStatus.brxOk;
+                return ResultStatus.kInvalidInput;
+            ResultStatus rslt = ResultStatus.kOk;
             foreach (CurveArray curveArr in curves)
             {
                 if (curveArr == null)
@@ -1654,20 +1654,20 @@ namespace Jalranix.BrxUtils
             List<Curve> curveVector = new List<Curve>();
             Line newLine = null;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curves.Size < 2)
-                return ResultStatus.brxOk;
+                return ResultStatus.kOk;
             curve2 = curves[curves.Size - 1];
             if (curve2 == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curve2.GetType() != typeof(Line))
-                return ResultStatus.brxInvalidResults;
+                return ResultStatus.kInvalidData;
             foreach (Curve crv in curves)
             {
                 if (crv == null)
                     continue;
                 if (crv.GetType() != typeof(Line))
-                    return ResultStatus.brxInvalidResults;
+                    return ResultStatus.kInvalidData;
                 // When the gap to the previous curve's end is larger than tol, the line is rebuilt
                 // from the previous end to its own end, so consecutive lines share points exactly.
                 // The check starts from the last curve, which closes the loop.
@@ -1688,7 +1688,7 @@ namespace Jalranix.BrxUtils
                 if (curve != null)
                     curves.Append(curve);
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus isPointsCollinear(List<XYZ> points, ref bool isCollinear)
@@ -1697,7 +1697,7 @@ namespace Jalranix.BrxUtils
             XYZ prevPoint2 = null;
             double length = 0.0;
             if (points == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             isCollinear = false;
             for (int index = 0; index < points.Count; ++index)
             {
@@ -1733,9 +1733,9 @@ namespace Jalranix.BrxUtils
                         isCollinear = true;
                 }
                 else if (isCollinear)
-                    return ResultStatus.brxNotCollinear;
+                    return ResultStatus.kFail;
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
@@ -1757,7 +1757,7 @@ namespace Jalranix.BrxUtils
                 return false;
             CurveArray hostBoundaryCurve = null;
             ResultStatus retOpbSt = getOpeningBoundary(elem, ref hostBoundaryCurve);
-            if ((retOpbSt == ResultStatus.brxOk) && (hostBoundaryCurve != null)
+            if ((retOpbSt == ResultStatus.kOk) && (hostBoundaryCurve != null)
                 && (hostBoundaryCurve.Size > 0))
             {
                 BrxGeProfile geoProfile = MakeProfileFromCurves(hostBoundaryCurve);
@@ -1771,17 +1771,17 @@ namespace Jalranix.BrxUtils
         public static ResultStatus getPointsFromCurves(CurveArray curves, List<XYZ> points)
         {
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (points == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             points.Clear();
             foreach (Curve curve in curves)
             {
                 if (curve == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 IList<XYZ> trPoints = curve.Tessellate();
                 if (trPoints == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 foreach (XYZ item in trPoints)
                 {
                     if (item == null)
@@ -1789,13 +1789,13 @@ namespace Jalranix.BrxUtils
                     BrxUtil.appendUnique(item, points, 1e-06);
                 }
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus getPlaneFromCurves(CurveArray curves, ref Plane plane)
         {
             if (curves == null)
-                return ResultStatus.brxNotFound;
+                return ResultStatus.kNotFound;
             List<XYZ> points = new List<XYZ>();
             Curve curve0;
             for (int index = 0; index < curves.Size; ++index)
@@ -1818,12 +1818,12 @@ namespace Jalranix.BrxUtils
                 if (curve0 is Arc arc)
                 {
                     plane = Plane.CreateByNormalAndOrigin(arc.Normal, arc.Center);
-                    return ResultStatus.brxOk;
+                    return ResultStatus.kOk;
                 }
                 if (curve0 is Ellipse ellipse)
                 {
                     plane = Plane.CreateByNormalAndOrigin(ellipse.Normal, ellipse.Center);
-                    return ResultStatus.brxOk;
+                    return ResultStatus.kOk;
                 }
                 // Every other curve contributes its start point and its middle point. A line on
                 // its own gives only two points, so the plane needs at least two lines that are
@@ -1849,11 +1849,11 @@ namespace Jalranix.BrxUtils
                     if (curve is Line outLine && outLine.Direction.IsAlmostEqualTo(direction))
                     {
                         line = outLine;
-                        return ResultStatus.brxOk;
+                        return ResultStatus.kOk;
                     }
                 }
             }
-            return ResultStatus.brxNotFound;
+            return ResultStatus.kNotFound;
         }
 
         public static ResultStatus getPlaneNormalFromPoints(IList<XYZ> points, ref XYZ normal, ref XYZ point)
@@ -1862,14 +1862,14 @@ namespace Jalranix.BrxUtils
             XYZ p1 = null;
             XYZ firstDirection = null;
             if (points == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             foreach (XYZ current in points)
             {
                 // point is set to every point that is read, so on success it holds the point that
                 // gave the normal. getPlaneFromPoints uses that point as the plane origin.
                 point = current;
                 if (point == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 if (p0 == null)
                     p0 = point;
                 else if (p1 == null)
@@ -1893,12 +1893,12 @@ namespace Jalranix.BrxUtils
                     if (!BrxUtil.isZero(n.GetLength()))
                     {
                         normal = n;
-                        return ResultStatus.brxOk;
+                        return ResultStatus.kOk;
                     }
                 }
             }
 
-            return ResultStatus.brxNotFound;
+            return ResultStatus.kNotFound;
         }
 
         public static ResultStatus getPlaneFromPoints(IList<XYZ> points, ref Plane plane)
@@ -1906,23 +1906,23 @@ namespace Jalranix.BrxUtils
             XYZ normal = null;
             XYZ point = null;
             var rslt = getPlaneNormalFromPoints(points, ref normal, ref point);
-            if (rslt != ResultStatus.brxOk)
+            if (rslt != ResultStatus.kOk)
                 return rslt;
             if (normal == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (point == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             plane = Plane.CreateByNormalAndOrigin(normal, point);
-            return plane != null ? ResultStatus.brxOk : ResultStatus.brxErrorInvalidInput;
+            return plane != null ? ResultStatus.kOk : ResultStatus.kInvalidInput;
         }
 
         public static ResultStatus getPlaneNormalFromCurves(CurveArray curves, ref XYZ normal)
         {
             normal = null;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curves.Size == 0)
-                return ResultStatus.brxNotFound;
+                return ResultStatus.kNotFound;
             Curve curve1 = curves[0];
             Curve curve_1 = null;
             bool collinear = false;
@@ -1931,7 +1931,7 @@ namespace Jalranix.BrxUtils
             while (index < size)
             {
                 curve_1 = curves[index];
-                if (curve_1 != null && isCurvesCollinear(curve1, curve_1, ref collinear) == ResultStatus.brxOk && !collinear)
+                if (curve_1 != null && isCurvesCollinear(curve1, curve_1, ref collinear) == ResultStatus.kOk && !collinear)
                 {
                     XYZ v1 = (curve1.GetEndPoint(1) - curve1.GetEndPoint(0)).Normalize();
                     XYZ v2 = (curve_1.GetEndPoint(1) - curve_1.GetEndPoint(0)).Normalize();
@@ -1943,20 +1943,20 @@ namespace Jalranix.BrxUtils
             // When no curve is found that is both non-collinear and non-parallel, curve_1 is the
             // last one that was tried. The resulting normal can then have zero length.
             if (curve_1 == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             XYZ lv1 = (curve1.GetEndPoint(1) - curve1.GetEndPoint(0)).Normalize();
             XYZ lv2 = (curve_1.GetEndPoint(1) - curve_1.GetEndPoint(0)).Normalize();
             normal = lv1.CrossProduct(lv2).Normalize();
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus getPlaneNormalFromCurves(CurveArrArray curves, ref XYZ normal)
         {
             normal = null;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curves.Size == 0 || curves[0].Size == 0)
-                return ResultStatus.brxNotFound;
+                return ResultStatus.kNotFound;
             Curve curve1 = curves[0][0];
             Curve curveIter = null;
             bool collinear = false;
@@ -1965,12 +1965,12 @@ namespace Jalranix.BrxUtils
             while (index < size)
             {
                 curveIter = curves[0][index];
-                if (curveIter != null && isCurvesCollinear(curve1, curveIter, ref collinear) == ResultStatus.brxOk && !collinear)
+                if (curveIter != null && isCurvesCollinear(curve1, curveIter, ref collinear) == ResultStatus.kOk && !collinear)
                     break;
                 ++index;
             }
             if (curveIter == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             XYZ lv1 = (curve1.GetEndPoint(1) - curve1.GetEndPoint(0)).Normalize();
             XYZ lv2 = (curveIter.GetEndPoint(1) - curveIter.GetEndPoint(0)).Normalize();
             XYZ lvec = lv1.CrossProduct(lv2).Normalize();
@@ -1983,7 +1983,7 @@ namespace Jalranix.BrxUtils
                 lv2 = (curveIter.GetEndPoint(1) - curveIter.Evaluate(0.5, true)).Normalize();
                 normal = lv1.CrossProduct(lv2).Normalize();
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus getPlanesIntersectionVector(Plane pPlane1,
@@ -1992,13 +1992,13 @@ namespace Jalranix.BrxUtils
             pDir = null;
             pPoint = null;
             if (pPlane1 == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (pPlane2 == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             XYZ vec2 = pPlane1.Normal.CrossProduct(pPlane2.Normal);
             pDir = vec2;
             if (pDir == null || pDir.GetLength() < 1E-07)
-                return ResultStatus.brxErrorNullObject;
+                return ResultStatus.kNullReference;
             pDir = pDir.Normalize();
             XYZ point1 = pPlane1.Origin;
             // point2 lies one unit from the origin of plane 1, inside plane 1 and perpendicular to
@@ -2007,7 +2007,7 @@ namespace Jalranix.BrxUtils
             double lambda = pPlane2.Normal.DotProduct(pPlane2.Origin - pPlane1.Origin)
                               / pPlane2.Normal.DotProduct(point2 - point1);
             pPoint = point1 + lambda * (point2 - point1);
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus transformCurves(CurveArrArray curves, Transform trans)
@@ -2027,15 +2027,15 @@ namespace Jalranix.BrxUtils
                         curveArr[index] = newCurve;
                 }
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus cloneCurves(CurveArray curves, CurveArray curvesClones)
         {
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curvesClones == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             foreach (Curve curve in curves)
             {
                 if (curve == null)
@@ -2043,15 +2043,15 @@ namespace Jalranix.BrxUtils
                 var cpCurve = curve.Clone();
                 curvesClones.Append(cpCurve);
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus cloneCurves(CurveArrArray curves, CurveArrArray curvesClones)
         {
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curvesClones == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             foreach (CurveArray caIter in curves)
             {
                 if (caIter == null)
@@ -2064,26 +2064,26 @@ namespace Jalranix.BrxUtils
                 }
                 curvesClones.Append(newCurveArray);
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus getLoop(BrxPoint point, BrxMap curveMap, CurveArray ca, [MarshalAs(UnmanagedType.U1)] bool bConsiderBridges)
         {
             if (point == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (ca == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curveMap == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             int index = 0;
             // The info value 1 marks the point as visited. The recursion only follows points whose
             // info is still 0.
             point.setInfo(1);
             if (!((BrxArray)curveMap).find(point, ref index))
-                return ResultStatus.brxNotFound;
+                return ResultStatus.kNotFound;
             BrxArray brxArray = curveMap.Values[index] as BrxArray;
             if (brxArray == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             int prvSz = brxArray.size();
             for (int curveIdx = 0; curveIdx < prvSz; ++curveIdx)
             {
@@ -2111,9 +2111,9 @@ namespace Jalranix.BrxUtils
             // The point is looked up again before removal, because the recursion has removed other
             // entries and shifted its index.
             if (!((BrxArray)curveMap).find(point, ref index))
-                return ResultStatus.brxNotFound;
+                return ResultStatus.kNotFound;
             curveMap.removeAt(index);
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus getCurveLoops(CurveArrArray curves, [MarshalAs(UnmanagedType.U1)] bool bConsiderBridges)
@@ -2124,13 +2124,13 @@ namespace Jalranix.BrxUtils
         public static ResultStatus orderCurves(CurveArray curveArray)
         {
             if (curveArray == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             using (CurveArray unorderedCurveArray = new CurveArray())
             {
                 foreach (Curve crvIter in curveArray)
                     unorderedCurveArray.Append(crvIter);
                 if (unorderedCurveArray.Size == 0)
-                    return ResultStatus.brxOk;
+                    return ResultStatus.kOk;
                 // The first curve stays in place as the anchor. Its slot in the copy is set to
                 // null so that it is never picked again.
                 unorderedCurveArray[0] = null;
@@ -2147,7 +2147,7 @@ namespace Jalranix.BrxUtils
                         // Only a candidate whose start matches the previous end is picked.
                         // Reversed curves are never matched, and a slot with no match keeps its
                         // original curve.
-                        if (candidate != null && BrxUtil.compare(lookPoint, candidate.GetEndPoint(0)) == CompareStatus.areEqual)
+                        if (candidate != null && BrxUtil.compare(lookPoint, candidate.GetEndPoint(0)) == CompareStatus.kEquals)
                         {
                             curveArray[curvePos] = candidate;
                             unorderedCurveArray[candidateInd] = null;
@@ -2156,13 +2156,13 @@ namespace Jalranix.BrxUtils
                     }
                 }
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus removeEqualCurvesAndOrderCurves(CurveArrArray curveArrArray)
         {
             if (curveArrArray == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             int prvSz = curveArrArray.Size;
             for (int idx = 0; idx < prvSz; ++idx)
             {
@@ -2214,14 +2214,14 @@ namespace Jalranix.BrxUtils
                     orderCurves(reorderedCA);
                 }
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus getProfileElevation(CurveArrArray curves, ref XYZ elevation)
         {
-            ResultStatus rslt = ResultStatus.brxOk;
+            ResultStatus rslt = ResultStatus.kOk;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curves.Size > 0 && curves[0].Size > 0)
             {
                 XYZ highestPoint = curves[0][0].GetEndPoint(0);
@@ -2238,7 +2238,7 @@ namespace Jalranix.BrxUtils
                 elevation = highestPoint;
             }
             else
-                rslt = ResultStatus.brxInvalidResults;
+                rslt = ResultStatus.kInvalidData;
             return rslt;
         }
 
@@ -2270,14 +2270,14 @@ namespace Jalranix.BrxUtils
 
         public static ResultStatus createNewLine(XYZ pt1, XYZ pt2, ref Autodesk.Revit.DB.Line line)
         {
-            ResultStatus rslt = ResultStatus.brxOk;
+            ResultStatus rslt = ResultStatus.kOk;
             if (pt1 == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (pt2 == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             // Points closer than 0.0012 give brxInvalidResults, and line is left untouched.
             if (BrxUtilDb.isSmaller(pt1.DistanceTo(pt2), 0.0012))
-                return ResultStatus.brxInvalidResults;
+                return ResultStatus.kInvalidData;
             try
             {
                 line = Autodesk.Revit.DB.Line.CreateBound(pt1, pt2);
@@ -2285,7 +2285,7 @@ namespace Jalranix.BrxUtils
             catch (Autodesk.Revit.Exceptions.ApplicationException)
             {
                 line = null;
-                rslt = ResultStatus.brxErrorNullObject;
+                rslt = ResultStatus.kNullReference;
             }
             return rslt;
         }
@@ -2300,17 +2300,17 @@ namespace Jalranix.BrxUtils
             XYZ pointOnCurve, XYZ normal, [MarshalAs(UnmanagedType.U1)] bool bPointOnCurveIsInTheMiddleOfCurve,
             Autodesk.Revit.DB.Arc arcOriginal, ref Autodesk.Revit.DB.Arc arc)
         {
-            ResultStatus rslt = ResultStatus.brxOk;
+            ResultStatus rslt = ResultStatus.kOk;
             if (pointStart == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (pointEnd == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (pointOnCurve == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             try
             {
                 arc = null;
-                if (BrxUtil.compare(pointStart, pointEnd) == CompareStatus.areEqual)
+                if (BrxUtil.compare(pointStart, pointEnd) == CompareStatus.kEquals)
                 {
                     // When the start and end coincide, a full circle is built. pointOnCurve is
                     // taken as the point opposite the start, so the radius is half the
@@ -2319,7 +2319,7 @@ namespace Jalranix.BrxUtils
                     if (bPointOnCurveIsInTheMiddleOfCurve && !BrxUtilDb.isSmaller(dogRadius, 0.0012))
                     {
                         if (normal == null)
-                            return ResultStatus.brxErrorInvalidInput;
+                            return ResultStatus.kInvalidInput;
                         XYZ point = (pointStart + pointOnCurve) / 2.0;
                         XYZ vecXdog = (pointStart - pointOnCurve).Normalize();
                         XYZ vecYdog = vecXdog.CrossProduct(normal);
@@ -2327,17 +2327,17 @@ namespace Jalranix.BrxUtils
                             vecXdog, vecYdog);
                     }
                     else
-                        return ResultStatus.brxInvalidResults;
+                        return ResultStatus.kInvalidData;
                 }
                 else if (arcOriginal != null && BrxUtilDb.isSmaller(arcOriginal.Length, BrxContext.currentContext().application().ShortCurveTolerance))
-                    rslt = ResultStatus.brxErrorNullObject;
+                    rslt = ResultStatus.kNullReference;
                 else
                 {
                     double cDist = 0.0;
                     double distTo = 0.0;
                     double distFrom = 0.0;
                     double normDiffSumCurve = 0.0;
-                    rslt = ResultStatus.brxErrorNullObject;
+                    rslt = ResultStatus.kNullReference;
                     cDist = pointStart.DistanceTo(pointEnd);
                     if (cDist > BrxContext.currentContext().application().ShortCurveTolerance)
                     {
@@ -2353,7 +2353,7 @@ namespace Jalranix.BrxUtils
                                 normDiffSumCurve = Math.Abs((cDist - distTo - distFrom) / cDist);
                                 if (normDiffSumCurve > 0.0001)
                                 {
-                                    rslt = ResultStatus.brxOk;
+                                    rslt = ResultStatus.kOk;
                                     arc = Autodesk.Revit.DB.Arc.Create(pointStart, pointEnd, pointOnCurve);
                                 }
                             }
@@ -2365,7 +2365,7 @@ namespace Jalranix.BrxUtils
             {
                 BrxUtil.dbgMessage(ex.ToString());
                 arc = null;
-                rslt = ResultStatus.brxErrorNullObject;
+                rslt = ResultStatus.kNullReference;
             }
             return rslt;
         }
@@ -2374,13 +2374,13 @@ namespace Jalranix.BrxUtils
             XYZ center, double radius, double startAngle, double endAngle,
             XYZ xAxis, XYZ yAxis, ref Autodesk.Revit.DB.Arc arc)
         {
-            ResultStatus rslt = ResultStatus.brxOk;
+            ResultStatus rslt = ResultStatus.kOk;
             if (center == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             // Angles must increase and differ by at least 1e-5, and the radius must be at least
             // 1e-5.
             if (radius < 1E-05 || startAngle > endAngle || Math.Abs(startAngle - endAngle) < 1E-05)
-                return ResultStatus.brxInvalidResults;
+                return ResultStatus.kInvalidData;
             if (xAxis == null)
                 xAxis = XYZ.BasisX;
             if (yAxis == null)
@@ -2394,7 +2394,7 @@ namespace Jalranix.BrxUtils
             {
                 BrxUtil.dbgMessage(ex.ToString());
                 arc = null;
-                rslt = ResultStatus.brxErrorNullObject;
+                rslt = ResultStatus.kNullReference;
             }
             return rslt;
         }
@@ -2415,31 +2415,31 @@ namespace Jalranix.BrxUtils
         public static CompareStatus compare(CurveArray curves1, CurveArray curves2)
         {
             if (curves1 == null)
-                return CompareStatus.IsSmaller;
+                return CompareStatus.kSmaller;
             if (curves2 == null)
-                return CompareStatus.IsBigger;
+                return CompareStatus.kBigger;
             // The order is set first by curve count, then by total length, and only then by
             // curve-by-curve matching. This relies on CompareStatus mapping -1, 0 and 1 the way
             // CompareTo does.
             CompareStatus result = (CompareStatus)curves1.Size.CompareTo(curves2.Size);
-            if (result != CompareStatus.areEqual)
+            if (result != CompareStatus.kEquals)
                 return result;
             double length1 = getLength(curves1);
             double length2 = getLength(curves2);
             result = BrxUtilDb.compare(length1, length2);
-            if (result != CompareStatus.areEqual)
+            if (result != CompareStatus.kEquals)
                 return result;
             foreach (Curve curve1 in curves1)
             {
                 if (curve1 == null)
-                    return CompareStatus.IsSmaller;
+                    return CompareStatus.kSmaller;
                 bool candidateFound = false;
                 foreach (Curve curve2 in curves2)
                 {
                     if (curve2 == null)
-                        return CompareStatus.IsBigger;
+                        return CompareStatus.kBigger;
                     result = BrxUtil.compare(curve1, curve2);
-                    if (result == CompareStatus.areEqual)
+                    if (result == CompareStatus.kEquals)
                     {
                         candidateFound = true;
                         break;
@@ -2447,9 +2447,9 @@ namespace Jalranix.BrxUtils
                 }
 
                 if (!candidateFound)
-                    return CompareStatus.IsSmaller;
+                    return CompareStatus.kSmaller;
             }
-            return CompareStatus.areEqual;
+            return CompareStatus.kEquals;
         }
 
         public static double getLength(CurveArrArray curvesArr)
@@ -2542,7 +2542,7 @@ namespace Jalranix.BrxUtils
                     return false;
                 if (arc2 == null)
                     return false;
-                isParallel = BrxUtil.compare(arc1.Center, arc2.Center) == CompareStatus.areEqual;
+                isParallel = BrxUtil.compare(arc1.Center, arc2.Center) == CompareStatus.kEquals;
             }
             return isParallel;
         }
@@ -2550,17 +2550,17 @@ namespace Jalranix.BrxUtils
         public static ResultStatus sortCurves(ref Autodesk.Revit.DB.CurveArray curves, ref double tolerance, BrxIntArray infoArray)
         {
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             int nonLineCount = 0;
             foreach (Curve curve in curves)
             {
                 if (curve == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 if (curve.GetType() != typeof(Line))
                     ++nonLineCount;
             }
             if (curves.Size < 2 || (curves.Size < 3 && nonLineCount == 0))
-                return ResultStatus.brxInvalidResults;
+                return ResultStatus.kInvalidData;
 
             double maxDistance = double.MinValue;
             foreach (Curve c1 in curves)
@@ -2609,12 +2609,12 @@ namespace Jalranix.BrxUtils
                     else
                     {
                         double distTestP0P1 = Math.Min(cCandidate1.GetEndPoint(0).DistanceTo(vecCP), cCandidate1.GetEndPoint(1).DistanceTo(vecCP));
-                        if (BrxUtilDb.compare(distTestP0P1, tolerance) != CompareStatus.IsBigger)
+                        if (BrxUtilDb.compare(distTestP0P1, tolerance) != CompareStatus.kBigger)
                         {
                             curveArray.Append(cCandidate1);
                             if (newInfo != null)
                                 newInfo.Add(infoArray[idx]);
-                            if (BrxUtilDb.compare(cCandidate1.GetEndPoint(0).DistanceTo(vecCP), tolerance) != CompareStatus.IsBigger)
+                            if (BrxUtilDb.compare(cCandidate1.GetEndPoint(0).DistanceTo(vecCP), tolerance) != CompareStatus.kBigger)
                                 vecCP = cCandidate1.GetEndPoint(1);
                             else
                                 vecCP = cCandidate1.GetEndPoint(0);
@@ -2634,11 +2634,11 @@ namespace Jalranix.BrxUtils
             int prvSz = curveArray.Size;
             // The chain must close: some end of the first curve must lie within the tolerance of
             // some end of the last. Otherwise the input is left unchanged.
-            if (BrxUtilDb.compare(curveArray[0].GetEndPoint(0).DistanceTo(curveArray[prvSz - 1].GetEndPoint(0)), tolerance) == CompareStatus.IsBigger
-                && BrxUtilDb.compare(curveArray[0].GetEndPoint(1).DistanceTo(curveArray[prvSz - 1].GetEndPoint(0)), tolerance) == CompareStatus.IsBigger
-                && BrxUtilDb.compare(curveArray[0].GetEndPoint(0).DistanceTo(curveArray[prvSz - 1].GetEndPoint(1)), tolerance) == CompareStatus.IsBigger
-                && BrxUtilDb.compare(curveArray[0].GetEndPoint(1).DistanceTo(curveArray[prvSz - 1].GetEndPoint(1)), tolerance) == CompareStatus.IsBigger)
-                return ResultStatus.brxInvalidResults;
+            if (BrxUtilDb.compare(curveArray[0].GetEndPoint(0).DistanceTo(curveArray[prvSz - 1].GetEndPoint(0)), tolerance) == CompareStatus.kBigger
+                && BrxUtilDb.compare(curveArray[0].GetEndPoint(1).DistanceTo(curveArray[prvSz - 1].GetEndPoint(0)), tolerance) == CompareStatus.kBigger
+                && BrxUtilDb.compare(curveArray[0].GetEndPoint(0).DistanceTo(curveArray[prvSz - 1].GetEndPoint(1)), tolerance) == CompareStatus.kBigger
+                && BrxUtilDb.compare(curveArray[0].GetEndPoint(1).DistanceTo(curveArray[prvSz - 1].GetEndPoint(1)), tolerance) == CompareStatus.kBigger)
+                return ResultStatus.kInvalidData;
             curves.Clear();
             if (infoArray != null)
                 infoArray.Clear();
@@ -2651,7 +2651,7 @@ namespace Jalranix.BrxUtils
                 if (newInfo != null)
                     infoArray.Add(newInfo[index]);
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus sortCurves(ref Autodesk.Revit.DB.CurveArray curves, ref double tolerance)
@@ -2688,9 +2688,9 @@ namespace Jalranix.BrxUtils
             if (refArc != null)
                 refArcAngle = refArc.Length / refArc.Radius;
             if (curve == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             point1 = null;
             point2 = null;
             foreach (Curve crvIter in curves)
@@ -2776,16 +2776,16 @@ namespace Jalranix.BrxUtils
                     break;
                 }
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus convertCurveArrayToLinesAndArcs(CurveArray curves)
         {
-            ResultStatus rslt = ResultStatus.brxOk;
+            ResultStatus rslt = ResultStatus.kOk;
             Autodesk.Revit.DB.Line line = null;
             Autodesk.Revit.DB.Arc arc = null;
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             int prvSz = curves.Size;
             for (int idx = 0; idx < prvSz; ++idx)
             {
@@ -2850,7 +2850,7 @@ namespace Jalranix.BrxUtils
                             // When the projected mid-point is off the chord, the segment is curved
                             // and gets an arc through three points. Otherwise, or when the arc
                             // fails, it gets a line.
-                            if (prjMidPoint != null && prjMidPoint.XYZPoint != null && BrxUtil.compare((vecTes[index] - prjMidPoint.XYZPoint).Normalize(), (vecTes[index] - vecTes[candidate]).Normalize()) != CompareStatus.areEqual)
+                            if (prjMidPoint != null && prjMidPoint.XYZPoint != null && BrxUtil.compare((vecTes[index] - prjMidPoint.XYZPoint).Normalize(), (vecTes[index] - vecTes[candidate]).Normalize()) != CompareStatus.kEquals)
                             {
                                 arc = null;
                                 XYZ pMiddlePoint = prjMidPoint.XYZPoint;
@@ -2865,7 +2865,7 @@ namespace Jalranix.BrxUtils
                                 rslt = createNewLine(vecTes[index], vecTes[candidate], ref line);
                                 resultCurve = line;
                             }
-                            if (rslt == ResultStatus.brxOk && resultCurve != null)
+                            if (rslt == ResultStatus.kOk && resultCurve != null)
                             {
                                 if (index == 0)
                                 {
@@ -2889,20 +2889,20 @@ namespace Jalranix.BrxUtils
                 }
             }
 
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus convertCurveArrayToLinesAndArcs(CurveArrArray curves)
         {
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             foreach (CurveArray caIter in curves)
             {
                 if (caIter == null)
                     continue;
                 convertCurveArrayToLinesAndArcs(caIter);
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus projectOnPlane(
@@ -2911,9 +2911,9 @@ namespace Jalranix.BrxUtils
         {
             Jalranix.BrxGeometry.BrxGeProfile newBrxProfile = null;
             if (solid == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (plane == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             XYZ cPlnN = plane.Normal;
             Transform tr = Transform.Identity;
             if (!isVectorsParallel(cPlnN, XYZ.BasisZ))
@@ -2962,7 +2962,7 @@ namespace Jalranix.BrxUtils
                         pLops.Append(lopIter);
                         newBrxProfile = Jalranix.BrxGeometry.BrxGeProfile.createFromCurves(pLops);
                         if (newBrxProfile == null)
-                            return ResultStatus.brxErrorInvalidInput;
+                            return ResultStatus.kInvalidInput;
                         if (BrxUtilDb.isEqual(newBrxProfile.Area, 0.0))
                             continue;
                         newBrxProfile.makeAllExteriorRingsNonVoid();
@@ -2987,10 +2987,10 @@ namespace Jalranix.BrxUtils
 
             Jalranix.BrxGeometry.BrxGeProfile brxGeProfile = profile;
             if (brxGeProfile == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (bUniteAllRings)
                 brxGeProfile.uniteAllRings(true);
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus projectOnPlane(Solid solid, Plane plane, [MarshalAs(UnmanagedType.U1)] bool bUniteAllRings,
@@ -2998,9 +2998,9 @@ namespace Jalranix.BrxUtils
         {
             Jalranix.BrxGeometry.BrxGeProfile newBrxProfile = null;
             if (solid == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (plane == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             Transform trMatxPrj = Transform.Identity;
             if (!isVectorsParallel(plane.Normal, XYZ.BasisZ))
                 trMatxPrj = Transform.CreateRotationAtPoint(plane.Normal.CrossProduct(XYZ.BasisZ),
@@ -3033,7 +3033,7 @@ namespace Jalranix.BrxUtils
                     pathLoops.Append(curveArrTemp);
                 }
                 ResultStatus rslt = projectOnPlane(pathLoops, trMatxPrj, bUniteAllRings, ref newBrxProfile);
-                if (rslt != ResultStatus.brxOk || newBrxProfile == null)
+                if (rslt != ResultStatus.kOk || newBrxProfile == null)
                     continue;
                 if (profile == null)
                 {
@@ -3051,10 +3051,10 @@ namespace Jalranix.BrxUtils
             }
             Jalranix.BrxGeometry.BrxGeProfile brxGeProfile = profile;
             if (brxGeProfile == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (bUniteAllRings)
                 brxGeProfile.uniteAllRings(true);
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus projectOnPlane(Solid solid, Plane plane,
@@ -3068,9 +3068,9 @@ namespace Jalranix.BrxUtils
         {
             Jalranix.BrxGeometry.BrxGeProfile newBrxProfile = null;
             if (crvs == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (plane == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             XYZ cPlanVecN = plane.Normal;
             Transform trMatxPrj = transf;
             // The rotation is applied after transf, and only when the normal is not already +Z. A
@@ -3083,7 +3083,7 @@ namespace Jalranix.BrxUtils
                 if (loopsIter == null)
                     continue;
                 ResultStatus rslt = projectOnPlane(loopsIter, trMatxPrj, true, ref newBrxProfile);
-                if (rslt == ResultStatus.brxOk && newBrxProfile != null)
+                if (rslt == ResultStatus.kOk && newBrxProfile != null)
                 {
                     if (profile == null)
                     {
@@ -3102,9 +3102,9 @@ namespace Jalranix.BrxUtils
             }
             Jalranix.BrxGeometry.BrxGeProfile brxGeProfile = profile;
             if (brxGeProfile == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             brxGeProfile.uniteAllRings(true);
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus projectOnPlane(CurveArrArray curveArrArray,
@@ -3113,14 +3113,14 @@ namespace Jalranix.BrxUtils
         {
             Jalranix.BrxGeometry.BrxGeProfile newBrxProfile = null;
             if (curveArrArray == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             profile = null;
             foreach (CurveArray caTemp in curveArrArray)
             {
                 if (caTemp == null)
                     continue;
                 ResultStatus rslt = projectOnPlane(caTemp, transform, ref newBrxProfile);
-                if (rslt != ResultStatus.brxOk || newBrxProfile == null)
+                if (rslt != ResultStatus.kOk || newBrxProfile == null)
                     continue;
                 if (profile == null)
                 {
@@ -3137,11 +3137,11 @@ namespace Jalranix.BrxUtils
                 }
             }
             if (profile == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (!bUniteAllRings)
-                return ResultStatus.brxOk;
+                return ResultStatus.kOk;
             profile.uniteAllRings(true);
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus projectOnPlane(CurveArrArray curveArrArray,
@@ -3155,7 +3155,7 @@ namespace Jalranix.BrxUtils
             ref Jalranix.BrxGeometry.BrxGeProfile profile)
         {
             if (curveArray == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curveArray.Size > 0 && curveArray[0] != null
                 && curveArray[0].GetEndPoint(0) != null)
             {
@@ -3172,21 +3172,21 @@ namespace Jalranix.BrxUtils
                     newProfile = Jalranix.BrxGeometry.BrxGeProfile.createFromCurves(caToProject);
                     profile = newProfile;
                     if (newProfile == null)
-                        return ResultStatus.brxErrorInvalidInput;
+                        return ResultStatus.kInvalidInput;
                     if (BrxUtilDb.isEqual(newProfile.Area, 0.0))
-                        return ResultStatus.brxEmptyResult;
+                        return ResultStatus.kEmptyArray;
                     profile.makeAllExteriorRingsNonVoid();
-                    return ResultStatus.brxOk;
+                    return ResultStatus.kOk;
                 }
             }
             else
-                return ResultStatus.brxEmptyResult;
+                return ResultStatus.kEmptyArray;
         }
 
         public static ResultStatus projectOnPlaneOuterContour(CurveArray curveArray, Transform transform, ref Jalranix.BrxGeometry.BrxGeProfile profile)
         {
             if (curveArray == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (curveArray.Size > 0 && curveArray[0] != null && curveArray[0].GetEndPoint(0) != null)
             {
                 Jalranix.BrxGeometry.BrxGeProfile newProfile;
@@ -3203,15 +3203,15 @@ namespace Jalranix.BrxUtils
                     newProfile = Jalranix.BrxGeometry.BrxGeProfile.createFromCurves(curveArray, true);
                     profile = newProfile;
                     if (newProfile == null)
-                        return ResultStatus.brxErrorInvalidInput;
+                        return ResultStatus.kInvalidInput;
                     if (BrxUtilDb.isEqual(newProfile.Area, 0.0))
-                        return ResultStatus.brxEmptyResult;
+                        return ResultStatus.kEmptyArray;
                     profile.makeAllExteriorRingsNonVoid();
-                    return ResultStatus.brxOk;
+                    return ResultStatus.kOk;
                 }
             }
             else
-                return ResultStatus.brxEmptyResult;
+                return ResultStatus.kEmptyArray;
         }
 
         public static Jalranix.BrxGeometry.BrxGeProfile getElementFootprintProfile(Element elem)
@@ -3291,9 +3291,9 @@ namespace Jalranix.BrxUtils
             using (BrxTolerance cTolerance = new BrxTolerance(0.003))
             {
                 if (curves == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 if (curvesPlane == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 transform = Transform.Identity;
                 double dAngleToProf = XYZ.BasisZ.AngleTo(curvesPlane.Normal);
                 // For a vertical plane, the rotation axis is its line of intersection with the XY
@@ -3303,7 +3303,7 @@ namespace Jalranix.BrxUtils
                 {
                     Plane xyPlaneFace = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
                     if (xyPlaneFace == null)
-                        return ResultStatus.brxErrorInvalidInput;
+                        return ResultStatus.kInvalidInput;
                     getPlanesIntersectionVector(curvesPlane, xyPlaneFace, ref dv1, ref callPnt);
                 }
                 else if (BrxUtilDb.isEqual(Math.Abs(curvesPlane.Normal.Z), 1.0))
@@ -3314,7 +3314,7 @@ namespace Jalranix.BrxUtils
                     dv1 = dv1.Normalize();
                     dv1 = dv1.CrossProduct(XYZ.BasisZ);
                 }
-                if (!BrxUtilDb.isEqual(dAngleToProf, 0.0) && !BrxUtilDb.isEqual(dAngleToProf, Math.PI) && BrxUtil.compare(dv1, XYZ.Zero) != CompareStatus.areEqual)
+                if (!BrxUtilDb.isEqual(dAngleToProf, 0.0) && !BrxUtilDb.isEqual(dAngleToProf, Math.PI) && BrxUtil.compare(dv1, XYZ.Zero) != CompareStatus.kEquals)
                 {
                     XYZ vecNewZ = dv1.CrossProduct(curvesPlane.Normal);
                     Transform tfMatxDummy = Transform.CreateRotationAtPoint(dv1, dAngleToProf, XYZ.Zero);
@@ -3331,17 +3331,17 @@ namespace Jalranix.BrxUtils
                 }
                 getProfileElevation(curves, ref projectionElevation);
                 if (projectionElevation == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 transformCurves(curves, transform);
                 cutOverlapingSegmentsFromCurves(curves);
                 Jalranix.BrxGeometry.BrxGeProfile brxResultProfile = Jalranix.BrxGeometry.BrxGeProfile.createFromCurves(curves);
                 profile = brxResultProfile;
                 if (brxResultProfile == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 if (curves.Size > 0 && curves[0].Size > 0 && curves[0][0] != null)
                     dProjectedElevation = curves[0][0].GetEndPoint(0).Z;
                 profile.makeAllExteriorRingsNonVoid();
-                return ResultStatus.brxOk;
+                return ResultStatus.kOk;
             }
         }
 
@@ -3350,14 +3350,14 @@ namespace Jalranix.BrxUtils
             Transform transform, CurveArrArray curves)
         {
             if (curves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (profile == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (transform == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             profile.getCurves(curves);
             if (curves.Size == 0)
-                return ResultStatus.brxErrorNullObject;
+                return ResultStatus.kNullReference;
             // The curves are translated to the stored elevation first, and then the inverse of the
             // flattening transform is applied.
             Transform tfMatXD1 = Transform.CreateTranslation(new XYZ(0.0, 0.0, dProjectedElevation));
@@ -3419,19 +3419,19 @@ namespace Jalranix.BrxUtils
             // there. A new entry is inserted in sorted position.
             p sortedCurves = objSortedCurves as p;
             if (sortedCurves == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             if (line == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             XYZ endPnt = line.GetEndPoint(endPoint);
             if (endPnt == null)
-                return ResultStatus.brxErrorInvalidInput;
+                return ResultStatus.kInvalidInput;
             object cachedEntry = sortedCurves.getAt(endPnt);
             if (cachedEntry == null)
             {
                 BrxIntArray newEntry = new BrxIntArray();
                 curveIndexes = newEntry;
                 if (newEntry == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 sortedCurves.insertSorted(endPnt, newEntry);
             }
             else
@@ -3439,9 +3439,9 @@ namespace Jalranix.BrxUtils
                 BrxIntArray existingEntry = cachedEntry as BrxIntArray;
                 curveIndexes = existingEntry;
                 if (existingEntry == null)
-                    return ResultStatus.brxErrorInvalidInput;
+                    return ResultStatus.kInvalidInput;
             }
-            return ResultStatus.brxOk;
+            return ResultStatus.kOk;
         }
 
         private static int mPaintResultIndex = -1;

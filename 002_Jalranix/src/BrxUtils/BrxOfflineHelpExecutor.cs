@@ -45,7 +45,7 @@ namespace Jalranix.BrxUtils
          // calls.
          if ( helpFile == null )
          {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager( Modules.BrxQualifierCommon );
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager( Modules.kBrxBase );
             helpFile = (resourceManager.getString( "Help_FileName" ));
          }
          

@@ -166,12 +166,12 @@ namespace Jalranix.BrxUtils
         {
             if (value == null)
             {
-                return ResultStatus.Invalid;
+                return ResultStatus.kInvalidInput;
             }
             // Only the two ends are merged, even when the other range was never initialised.
             add(value.mdMin);
             add(value.mdMax);
-            return (ResultStatus.Ok);
+            return (ResultStatus.kOk);
         }
 
         /// <summary>

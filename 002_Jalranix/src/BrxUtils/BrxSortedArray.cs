@@ -56,7 +56,7 @@ namespace Jalranix.BrxUtils
                 }
             }
 
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -80,10 +80,10 @@ namespace Jalranix.BrxUtils
             {
                 str = mKeys[index];
                 info = mInfos[index];
-                return ResultStatus.Success;
+                return ResultStatus.kOk;
             }
 
-            return ResultStatus.RangeError;
+            return ResultStatus.kOutOfRange;
         }
 
         /// <summary>
@@ -93,7 +93,7 @@ namespace Jalranix.BrxUtils
         {
             int k = 0;
             if (find(str, ref k) == false)
-                return ResultStatus.ElementNotFound;
+                return ResultStatus.kNotFound;
 
             return setAtIndex(k, info);
         }
@@ -103,17 +103,17 @@ namespace Jalranix.BrxUtils
             if (index >= 0 && index < mKeys.Count)
             {
                 mInfos[index] = info;
-                return ResultStatus.Success;
+                return ResultStatus.kOk;
             }
 
-            return ResultStatus.RangeError;
+            return ResultStatus.kOutOfRange;
         }
 
         public ResultStatus removeAt(Element str)
         {
             int k = 0;
             if (find(str, ref k) == false)
-                return ResultStatus.ElementNotFound;
+                return ResultStatus.kNotFound;
 
             return removeAtIndex(k);
         }
@@ -124,10 +124,10 @@ namespace Jalranix.BrxUtils
             {
                 mKeys.RemoveAt(index);
                 mInfos.RemoveAt(index);
-                return ResultStatus.Success;
+                return ResultStatus.kOk;
             }
 
-            return ResultStatus.RangeError;
+            return ResultStatus.kOutOfRange;
         }
 
         /// <summary>
@@ -142,7 +142,7 @@ namespace Jalranix.BrxUtils
             if (mKeys.Count == 0)
                 return false; // and index is already zero
 
-            CompareStatus cs = CompareStatus.Equal;
+            CompareStatus cs = CompareStatus.kEquals;
 
             // we use STL's binary search style here for string comparison
             for (; lo <= hi;)
@@ -152,16 +152,16 @@ namespace Jalranix.BrxUtils
 
                 cs = BrxUtil.compare(mKeys[mid], value);
 
-                if (cs == CompareStatus.Equal)
+                if (cs == CompareStatus.kEquals)
                     return true; // return the found index
 
-                if (cs == CompareStatus.GreaterThan)
+                if (cs == CompareStatus.kBigger)
                     hi = index - 1; // it is not hi but hi-1
                 else
                     lo = index + 1;
             }
 
-            if (cs == CompareStatus.LessThan) ++index; // insert at a greater position
+            if (cs == CompareStatus.kSmaller) ++index; // insert at a greater position
 
             return false; // return the index to insert at
         }

@@ -41,9 +41,9 @@ namespace Jalranix.BrxUtils
                 }
                 this.mModule = module;
                 this.reset(culture);
-                return BrxEnums.ResultStatus.Succeeded;
+                return BrxEnums.ResultStatus.kOk;
             }
-            return BrxEnums.ResultStatus.FailInvalidData;
+            return BrxEnums.ResultStatus.kInvalidData;
         }
 
         /// <summary>
@@ -54,12 +54,12 @@ namespace Jalranix.BrxUtils
         {
             if (sCodedStrByCultureEnu == null)
             {
-                return BrxEnums.ResultStatus.FailInvalidData;
+                return BrxEnums.ResultStatus.kInvalidData;
             }
             this.mType = EType.kCodedStringByCulture;
             this.mStringValueByCultureArray.setAt(0, sCodedStrByCultureEnu);
             this.msStringValue = sCodedStrByCultureEnu;
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public void addCodedStringByCulture(string sCodedStrByCulture, BrxEnums.Culture culture)
@@ -110,20 +110,20 @@ namespace Jalranix.BrxUtils
                     if (string.IsNullOrEmpty(this.msStringName))
                     {
                         BrxUtil.dbgMessage("BrxStringResource::reset() string resource name not defined!");
-                        return BrxEnums.ResultStatus.FailInvalidResource;
+                        return BrxEnums.ResultStatus.kInvalidData;
                     }
                     BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(this.mModule, culture);
                     if (resourceManager == null)
                     {
                         BrxUtil.dbgMessage("BrxStringResource::reset() could not find resource manager");
-                        return BrxEnums.ResultStatus.FailInvalidResource;
+                        return BrxEnums.ResultStatus.kInvalidData;
                     }
                     string sValue = resourceManager.getString(this.msStringName);
                     this.msStringValue = sValue;
                     if (sValue == null)
                     {
                         BrxUtil.dbgMessage("BrxStringResource::reset() could not find string resource");
-                        return BrxEnums.ResultStatus.FailInvalidResource;
+                        return BrxEnums.ResultStatus.kInvalidData;
                     }
                     this.mCulture = culture;
                     break;
@@ -134,7 +134,7 @@ namespace Jalranix.BrxUtils
                     this.mCulture = culture;
                     break;
             }
-            return BrxEnums.ResultStatus.Succeeded;
+            return BrxEnums.ResultStatus.kOk;
         }
 
         public void op_Assign(BrxStringResource data)

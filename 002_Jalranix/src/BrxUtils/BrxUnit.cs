@@ -31,69 +31,69 @@ namespace Jalranix.BrxUtils
         override public ResultStatus toString(Units unitType, double value, ref string str)
         {
             Autodesk.Revit.DB.Units units = BrxContext.currentContext().document().GetUnits();
-            if (Units.NoUnit != unitType && Units.NONE != unitType)
+            if (Units.kGeneric != unitType && Units.kGeneric != unitType)
             {
-                if (Units.INT == unitType)
+                if (Units.kInteger == unitType)
                 {
                     // The cast truncates toward zero before formatting, and the length accuracy
                     // can still add decimals, so 3.7 with accuracy 0.01 gives "3.00".
                     str = formatDoubleForUI((int)value, BrxContext.currentContext().document().GetUnits().GetFormatOptions(Autodesk.Revit.DB.UnitType.UT_Length).Accuracy);
                 }
-                else if (Units.LEN == unitType)
+                else if (Units.kLength == unitType)
                 {
                     value = BrxContext.currentContext().units().getScaleLength() * value;
                     str = formatDoubleForUI(value, BrxContext.currentContext().document().GetUnits().GetFormatOptions(Autodesk.Revit.DB.UnitType.UT_Length).Accuracy);
                 }
-                else if (Units.PER == unitType)
+                else if (Units.kPercent == unitType)
                 {
                     // The percentage is held as a fraction, so 0.25 shows as 25 and is formatted
                     // with the area accuracy. fromDouble divides by 100 to go back.
                     str = formatDoubleForUI(value * 100.0, BrxContext.currentContext().document().GetUnits().GetFormatOptions(Autodesk.Revit.DB.UnitType.UT_Area).Accuracy);
                 }
-                else if (Units.INTSTRING == unitType)
+                else if (Units.kInteger == unitType)
                 {
                     Int32 intValue = (Int32)value;
                     // "0." has no digits after the point, so the output has none. 12.9 gives "12".
                     str = intValue.ToString("0.");
                 }
-                else if (Units.DOUBLESTRING == unitType)
+                else if (Units.kDouble == unitType)
                 {
                     double doubleValue = value;
                     // Three decimals are fixed regardless of document accuracy, and the separator
                     // follows the current culture.
                     str = doubleValue.ToString("0.000");
                 }
-                else if (Units.LENSTRING == unitType)
+                else if (Units.kLength == unitType)
                 {
                     double doubleValue = BrxContext.currentContext().units().getScaleLength() * value;
                     str = doubleValue.ToString("0.000");
                 }
-                else if (Units.LENGTH == unitType)
+                else if (Units.kLength == unitType)
                 {
                     double round = units.GetFormatOptions(Autodesk.Revit.DB.UnitType.UT_Length).Accuracy;
                     value = BrxContext.currentContext().units().getScaleLength() * value;
-                    str = _toString(value, Units.LENGTH, round);
+                    str = _toString(value, Units.kLength, round);
                 }
-                else if (Units.AREA == unitType)
+                else if (Units.kArea == unitType)
                 {
                     double round = units.GetFormatOptions(Autodesk.Revit.DB.UnitType.UT_Area).Accuracy;
                     value = BrxContext.currentContext().units().getScaleArea() * value;
-                    str = _toString(value, Units.AREA, round);
+                    str = _toString(value, Units.kArea, round);
                 }
-                else if (Units.VOLUME == unitType)
+                else if (Units.kVolume == unitType)
                 {
                     double round = units.GetFormatOptions(Autodesk.Revit.DB.UnitType.UT_Volume).Accuracy;
                     value = BrxContext.currentContext().units().getScaleVolume() * value;
-                    str = _toString(value, Units.VOLUME, round);
+                    str = _toString(value, Units.kVolume, round);
                 }
-                else if (Units.STRING == unitType)
+                else if (Units.kString == unitType)
                 {
                     // The value is not scaled here. Revit's number format options decide the text.
                     str = Autodesk.Revit.DB.UnitFormatUtils.Format(units, Autodesk.Revit.DB.UnitType.UT_Number, value, false, false);
                 }
 
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -103,25 +103,25 @@ namespace Jalranix.BrxUtils
         /// </summary>
         override public ResultStatus fromDouble(Units unitType, double val, ref double newVal)
         {
-            if (Units.LENGTH == unitType || Units.LENSTRING == unitType)
+            if (Units.kLength == unitType || Units.kLength == unitType)
             {
                 val = val / BrxContext.currentContext().units().getScaleLength();
             }
-            else if (Units.AREA == unitType)
+            else if (Units.kArea == unitType)
             {
                 val = val / BrxContext.currentContext().units().getScaleArea();
             }
-            else if (Units.VOLUME == unitType)
+            else if (Units.kVolume == unitType)
             {
                 val = val / BrxContext.currentContext().units().getScaleVolume();
             }
-            else if (Units.PER == unitType)
+            else if (Units.kPercent == unitType)
             {
                 val = val / 100.0;
             }
 
             newVal = val;
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
 
         }
 
@@ -131,23 +131,23 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public Autodesk.Revit.DB.UnitType BrxUnit2UnitType(Units unit)
         {
-            if (unit == Units.LENGTH)
+            if (unit == Units.kLength)
             {
                 return Autodesk.Revit.DB.UnitType.UT_Length;
             }
-            else if (unit == Units.AREA)
+            else if (unit == Units.kArea)
             {
                 return Autodesk.Revit.DB.UnitType.UT_Area;
             }
-            else if (unit == Units.VOLUME)
+            else if (unit == Units.kVolume)
             {
                 return Autodesk.Revit.DB.UnitType.UT_Volume;
             }
-            else if (unit == Units.STRING)
+            else if (unit == Units.kString)
             {
                 return Autodesk.Revit.DB.UnitType.UT_Number;
             }
-            else if (unit == Units.DEG)
+            else if (unit == Units.kAngle)
             {
                 return Autodesk.Revit.DB.UnitType.UT_Angle;
             }
@@ -167,19 +167,19 @@ namespace Jalranix.BrxUtils
             string format = "0";
             using (BrxTolerance tolerance = new BrxTolerance(1E-12))
             {
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 0.0) == CompareStatus.Equal)
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 0.0) == CompareStatus.kEquals)
                 {
                     double tmpValue = value;
                     return tmpValue.ToString(format);
                 }
 
                 value = round(value, rounding);
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 1.0) == CompareStatus.SmallerThan)
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
                 {
                     format = format + ".";
                 }
 
-                if (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 1.0) == CompareStatus.SmallerThan)
+                if (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
                 {
                     // The step is expected to be zero or positive. This loop ends only once the
                     // step reaches 1.
@@ -188,7 +188,7 @@ namespace Jalranix.BrxUtils
                         format = format + "0";
                         rounding = rounding * 10.0;
                     }
-                    while (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 1.0) == CompareStatus.SmallerThan);
+                    while (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller);
                 }
                 double tmpValue2 = value;
                 return tmpValue2.ToString(format);
@@ -224,18 +224,18 @@ namespace Jalranix.BrxUtils
 
             using (BrxTolerance tolerance = new BrxTolerance(1E-12))
             {
-                if (BrxUtilDb.compare(rounding, 0.0) == CompareStatus.Equal)
+                if (BrxUtilDb.compare(rounding, 0.0) == CompareStatus.kEquals)
                 {
                     double tmpValue = val;
                     return tmpValue.ToString(format);
                 }
                 val = round(val, rounding);
-                if (BrxUtilDb.compare(rounding, 1.0) == CompareStatus.SmallerThan)
+                if (BrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
                 {
                     format = format + name;
                 }
 
-                while (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 1.0) == CompareStatus.SmallerThan)
+                while (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
                 {
                     format = format + "0";
                     rounding = rounding * 10;

@@ -41,10 +41,10 @@ namespace Jalranix.BrxUtils
 			CurveArrArray curveArrArray = null;
 			Face f;
 
-			ResultStatus resultStatus = ResultStatus.kSuccess;
+			ResultStatus resultStatus = ResultStatus.kOk;
 
 			if (pGeoObj == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			// Type checks are exact, so only objects whose runtime type is exactly
 			// GeometryElement, GeometryInstance or Solid are handled; any other geometry falls
@@ -73,7 +73,7 @@ namespace Jalranix.BrxUtils
 				Solid solid = (Solid)pGeoObj;
 
 				if (solid == null)
-					return ResultStatus.kNullPtr;
+					return ResultStatus.kNullReference;
 
 				foreach (Face f1 in solid.Faces)
 				{
@@ -94,7 +94,7 @@ namespace Jalranix.BrxUtils
 				}
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////
@@ -105,16 +105,16 @@ namespace Jalranix.BrxUtils
 		static public ResultStatus addCurvesToProject(CurveArray curves, Plane plane, List<ElementId> elemIdList)
 		{
 			if (curves == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (elemIdList == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (plane == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (curves.Size < 1)
-				return ResultStatus.kEmptyInput;
+				return ResultStatus.kEmptyArray;
 
 			Curve curve;
 			Element elem;
@@ -124,7 +124,7 @@ namespace Jalranix.BrxUtils
 			// fallback below.
 			SketchPlane skPlane = SketchPlane.Create(BrxContext.currentContext().document(), plane);
 			if (skPlane == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			foreach (Curve c in curves)
 			{
@@ -191,7 +191,7 @@ namespace Jalranix.BrxUtils
 				}
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////
@@ -202,10 +202,10 @@ namespace Jalranix.BrxUtils
 		static public ResultStatus addCurvesToProject(CurveArrArray curves, Colors color)
 		{
 			if (curves == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (curves.Size < 1)
-				return ResultStatus.kEmptyInput;
+				return ResultStatus.kEmptyArray;
 
 			List<ElementId> elemIlIdSet = new List<ElementId>();
 
@@ -224,7 +224,7 @@ namespace Jalranix.BrxUtils
 			// NewGroup is called even when no model curve was created and the list is empty.
 			BrxContext.currentContext().document().Create.NewGroup(elemIlIdSet);
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 		static public ResultStatus addCurvesToProject(CurveArrArray curves)
 		{
@@ -241,7 +241,7 @@ namespace Jalranix.BrxUtils
 			List<ElementId> entitySet = new List<ElementId>();
 
 			if (elem == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			entitySet.Add(elem.Id);
 			return setElementsColor(entitySet, color, view);
@@ -251,12 +251,12 @@ namespace Jalranix.BrxUtils
 			List<ElementId> entitySet = new List<ElementId>();
 
 			if (elem == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			entitySet.Add(elem.Id);
 			setElementsColor(entitySet, color, BrxContext.currentContext().view());
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////
@@ -302,7 +302,7 @@ namespace Jalranix.BrxUtils
 						view.SetElementOverrides(id, graphicSetting);
 					}
 
-					return ResultStatus.kSuccess;
+					return ResultStatus.kOk;
 				}
 			}
 
@@ -325,7 +325,7 @@ namespace Jalranix.BrxUtils
 			// for an empty array.
 			setElementsColor(ids, color, BrxContext.currentContext().view());
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////
@@ -337,10 +337,10 @@ namespace Jalranix.BrxUtils
 		static public unsafe ResultStatus closestPoint(IntersectionResultArray intersectionResult, XYZ point, int* indexClosestPoint)
 		{
 			if (intersectionResult == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (point == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			double minimumDistance = 0;
 			double distance;
@@ -349,7 +349,7 @@ namespace Jalranix.BrxUtils
 			bool bFirst = true;
 			
 			if (intersectionResult.Size < 1)
-				return ResultStatus.kEmptyInput;
+				return ResultStatus.kEmptyArray;
 			
 			foreach (IntersectionResult element in intersectionResult)
 			{
@@ -365,7 +365,7 @@ namespace Jalranix.BrxUtils
 				}
 				else
 				{
-					if (compare(distance, minimumDistance) == CompareStatus.kLess)
+					if (compare(distance, minimumDistance) == CompareStatus.kSmaller)
 					{
 						*indexClosestPoint = count;
 						minimumDistance = distance;
@@ -375,7 +375,7 @@ namespace Jalranix.BrxUtils
                 count++;
 			}
 			
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////
@@ -414,7 +414,7 @@ namespace Jalranix.BrxUtils
 			// A vector along Z is rotated a quarter turn about X instead, because rotating about Z
 			// would leave it unchanged. Example: (0,0,1) becomes (0,-1,0); (1,0,0) becomes (0,1,0)
 			// about Z.
-			if (compare(direction.X, 0) == CompareStatus.kEqual && compare(direction.Y, 0) == CompareStatus.kEqual)
+			if (compare(direction.X, 0) == CompareStatus.kEquals && compare(direction.Y, 0) == CompareStatus.kEquals)
 				return rotate(direction, Math.PI / 2, XYZ.BasisX);
 			else
 				return rotate(direction, Math.PI / 2, XYZ.BasisZ);
@@ -429,14 +429,14 @@ namespace Jalranix.BrxUtils
 		static public ResultStatus getPoint(IntersectionResultArray intResArray, ref XYZ point)
 		{
 			if (intResArray == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (intResArray.Size <= 0)
-				return ResultStatus.kEmptyInput;
+				return ResultStatus.kEmptyArray;
 
 			point = intResArray[0].XYZPoint;
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////
@@ -448,15 +448,15 @@ namespace Jalranix.BrxUtils
 		static public unsafe ResultStatus getClosestPoint(XYZ point, List<XYZ> points, int* index)
 		{
 			if (points == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (point == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			int count = points.Count;
 
 			if (count <= 0)
-				return ResultStatus.kEmptyCollection;
+				return ResultStatus.kEmptyArray;
 
 			*index = 0;
 			double minimumDistance = point.DistanceTo(points[0]);
@@ -468,14 +468,14 @@ namespace Jalranix.BrxUtils
 
 				// Strict comparison: a later point at an equal distance does not replace the
 				// current one, so the lowest index is kept on ties.
-				if (compare(minimumDistance, distance) == CompareStatus.kGreater)
+				if (compare(minimumDistance, distance) == CompareStatus.kBigger)
 				{
 					*index = i;
 					minimumDistance = distance;
 				}
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////
@@ -530,14 +530,14 @@ namespace Jalranix.BrxUtils
 			// vector (0,1,0), axis (1,0,0) gives 3π/2, so kRight.
 			angle = vector.AngleOnPlaneTo(axis, XYZ.BasisZ);
 
-			if (compare(angle, 0) == CompareStatus.kEqual)
+			if (compare(angle, 0) == CompareStatus.kEquals)
 				return Location.kExternal;
 
 			status = compare(angle, Math.PI);
 
-			if (status == CompareStatus.kEqual)
+			if (status == CompareStatus.kEquals)
 				return Location.kExternal;
-			else if (status == CompareStatus.kGreater)
+			else if (status == CompareStatus.kBigger)
 				return Location.kRight;
 			else
 				return Location.kLeft;
@@ -551,13 +551,13 @@ namespace Jalranix.BrxUtils
 		static public unsafe ResultStatus IsArcClockwise(XYZ center, XYZ start, XYZ end, bool* isClockWise)
 		{
 			if (center == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (start == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (end == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			// endVec runs from start to end, while startVec is the radius at the start; the sign
 			// of the Z part of the cross product below decides the direction.
@@ -571,11 +571,11 @@ namespace Jalranix.BrxUtils
 
 			// A zero cross product, where the chord is parallel to the start tangent, is reported
 			// as counterclockwise rather than as an error.
-			if (compare(crossVec, XYZ.Zero) == CompareStatus.kEqual)
+			if (compare(crossVec, XYZ.Zero) == CompareStatus.kEquals)
 				*isClockWise = false;
 			else
-				*isClockWise = (compare(crossVec.Z, 0) == CompareStatus.kGreater) ? true : false;
-			return ResultStatus.kSuccess;
+				*isClockWise = (compare(crossVec.Z, 0) == CompareStatus.kBigger) ? true : false;
+			return ResultStatus.kOk;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////
@@ -589,7 +589,7 @@ namespace Jalranix.BrxUtils
 		static public ResultStatus getCurveFromElement(Element element, ref Curve curve)
 		{
 			if (element == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			Curve c1;
 			LocationCurve c2;
@@ -602,51 +602,51 @@ namespace Jalranix.BrxUtils
 				ModelCurve modelCurve = (ModelCurve)element;
 
 				if (modelCurve == null)
-					return ResultStatus.kNullPtr;
+					return ResultStatus.kNullReference;
 
 				c1 = modelCurve.GeometryCurve;
 
 				curve = c1;
 
 				if (c1 == null)
-					return ResultStatus.kNullPtr;
+					return ResultStatus.kNullReference;
 			}
 			else if (element.GetType().IsSubclassOf(typeof(DetailCurve)))
 			{
 				DetailCurve detailCurve = (DetailCurve)element;
 
 				if (detailCurve == null)
-					return ResultStatus.kNullPtr;
+					return ResultStatus.kNullReference;
 
 				Curve c3 = detailCurve.GeometryCurve;
 
 				curve = c3;
 
 				if (c3 == null)
-					return ResultStatus.kNullPtr;
+					return ResultStatus.kNullReference;
 			}
 			else if (element.GetType() == typeof(Wall))
 			{
 				Wall wall = (Wall)element;
 
 				if (wall == null)
-					return ResultStatus.kNullPtr;
+					return ResultStatus.kNullReference;
 
 				// The cast throws if the wall's location is not a LocationCurve.
 				c2 = (LocationCurve)wall.Location;
 
 				if (c2 == null)
-					return ResultStatus.kNullPtr;
+					return ResultStatus.kNullReference;
 
 				c1 = c2.Curve;
 
 				curve = c1;
 
 				if (c1 == null)
-					return ResultStatus.kNullPtr;
+					return ResultStatus.kNullReference;
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////
@@ -658,7 +658,7 @@ namespace Jalranix.BrxUtils
 		static public ResultStatus getCurveFromGeometryObject(GeometryObject obj, ref Curve curve)
 		{
 			if (obj == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			Line line = null;
 			Edge edge;
@@ -669,7 +669,7 @@ namespace Jalranix.BrxUtils
 				edge = (Edge)obj;
 
 				if (edge == null)
-					return ResultStatus.kNullPtr;
+					return ResultStatus.kNullReference;
 
 				// Evaluate takes a normalized parameter, so 0 and 1 are the edge's two end points;
 				// a curved edge is replaced by its straight chord.
@@ -677,10 +677,10 @@ namespace Jalranix.BrxUtils
 				curve = line;
 
 				if (line == null)
-					return ResultStatus.kNullPtr;
+					return ResultStatus.kNullReference;
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////
@@ -691,13 +691,13 @@ namespace Jalranix.BrxUtils
 		static public ResultStatus getCurvesFromPlanarFace(PlanarFace face, CurveArray curves)
 		{
 			if (face == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (face.EdgeLoops == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (curves == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			foreach (EdgeArray edges in face.EdgeLoops)
 			{
@@ -720,7 +720,7 @@ namespace Jalranix.BrxUtils
 				}
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		////////////////////////////////////////////////////////////////////////////////
@@ -887,7 +887,7 @@ namespace Jalranix.BrxUtils
 				return null;
 			
 			// get the interval containing the limit height to avoid conflict as levels ar so close
-			if (ResultStatus.kSuccess == levelElevationArray.getInterval(limitHeight, ref lb_index, ref ub_index))
+			if (ResultStatus.kOk == levelElevationArray.getInterval(limitHeight, ref lb_index, ref ub_index))
 			{
 				// A negative lower bound means the height lies below every level, so there is no
 				// level to return.
@@ -913,10 +913,10 @@ namespace Jalranix.BrxUtils
 		static public unsafe ResultStatus getElementFromArrayByName(ElementArray elements, string name, int* index)
 		{
 			if (elements == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			if (name == null)
-				return ResultStatus.kNullPtr;
+				return ResultStatus.kNullReference;
 
 			// On kNoEntry *index is left equal to size; it is only a valid index on kSuccess.
 			int size = elements.Size;
@@ -929,13 +929,13 @@ namespace Jalranix.BrxUtils
 					// String.CompareTo uses the current culture, so the match is case-sensitive
 					// and culture-dependent.
 					if (elements[*index].Name.CompareTo(name) == 0)
-						return ResultStatus.kSuccess;
+						return ResultStatus.kOk;
 				}
 
 				(*index)++;
 			}
 
-			return ResultStatus.kNoEntry;
+			return ResultStatus.kNotFound;
 		}
 
         static public string getExportPath()

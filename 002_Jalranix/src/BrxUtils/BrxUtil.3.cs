@@ -35,16 +35,16 @@ namespace Jalranix.BrxUtils
         {
             if (elements == null) 
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             // The caller must pass a non-null string even though it is overwritten. An empty array
             // gives an empty string.
             if (str == null) 
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
 
-            ResultStatus eStatus = ResultStatus.Succeeded;
+            ResultStatus eStatus = ResultStatus.kOk;
             bool bFirst = true;
             str = string.Empty;
 
@@ -72,11 +72,11 @@ namespace Jalranix.BrxUtils
         {
             if ( str == null ) 
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             if (elements == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
 
             int iEqual;
@@ -118,7 +118,7 @@ namespace Jalranix.BrxUtils
                 } while (iStart < length);
             }
             
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         
         //+ converts an BrxIntArray containing integer objects 
@@ -130,11 +130,11 @@ namespace Jalranix.BrxUtils
         {
             if (elements == null) 
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             if (str == null) 
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
 
             bool bFirst = true;
@@ -151,7 +151,7 @@ namespace Jalranix.BrxUtils
                 bFirst = false;
             }
              
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         //+ converts a string containing the int objects  
@@ -164,11 +164,11 @@ namespace Jalranix.BrxUtils
  
             if ( str == null ) 
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             if (elements == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
 
             int iComma;
@@ -208,7 +208,7 @@ namespace Jalranix.BrxUtils
                 } while (iStart < length);
             }
             
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         //+ find all views that are of type objecType. the ast of views is returned in the view variable.
@@ -230,7 +230,7 @@ namespace Jalranix.BrxUtils
 
             if (iterator == null)
             {
-                return ResultStatus.NotFound;
+                return ResultStatus.kNotFound;
             }
 
             iterator.Reset();
@@ -250,7 +250,7 @@ namespace Jalranix.BrxUtils
                 } while (iterator.MoveNext());
             }
             
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         
         //+ find first floorplan view with given elevation height 
@@ -263,12 +263,12 @@ namespace Jalranix.BrxUtils
 
             if (viewElevationArray == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
 
             if (viewElevationArray.size() == 0)
             {
-                return ResultStatus.NotFound;
+                return ResultStatus.kNotFound;
             }
 
             double devHeight = 0.0;
@@ -291,7 +291,7 @@ namespace Jalranix.BrxUtils
                     // A view at exactly the requested height wins. Among several such views, the
                     // one with the lower Id1 is kept, unless the kept view is a floor plan with no
                     // level, in which case it is replaced.
-                    if(compare(tempViewHeight.Id2, height) == CompareStatus.Equal)
+                    if(compare(tempViewHeight.Id2, height) == CompareStatus.kEquals)
                     {
                         if ((firstFloor < 0) || ((firstFloor > 0) && (tempViewHeight.Id1 < firstFloor)) ||
                             isEqual(devHeight, height) == false || bSuspectViewExists == true)
@@ -311,8 +311,8 @@ namespace Jalranix.BrxUtils
                     if(bIsEqual == false)
                     {
                         if ((firstFloor < 0) ||
-                            ((compare(devHeight ,height) == CompareStatus.Bigger) && (compare(tempViewHeight.Id2, devHeight) == CompareStatus.Smaller)) ||
-                            ((compare(devHeight, height) == CompareStatus.Smaller) && (compare(tempViewHeight.Id2, height) == CompareStatus.Smaller) && (compare(tempViewHeight.Id2, devHeight) == CompareStatus.Bigger)) ||
+                            ((compare(devHeight ,height) == CompareStatus.kBigger) && (compare(tempViewHeight.Id2, devHeight) == CompareStatus.kSmaller)) ||
+                            ((compare(devHeight, height) == CompareStatus.kSmaller) && (compare(tempViewHeight.Id2, height) == CompareStatus.kSmaller) && (compare(tempViewHeight.Id2, devHeight) == CompareStatus.kBigger)) ||
                             (isEqual(devHeight, tempViewHeight.Id2) == true && (bSuspectViewExists == true || tempViewHeight.Id1 < firstFloor)))
                         {
                             firstFloor = tempViewHeight.Id1;
@@ -327,7 +327,7 @@ namespace Jalranix.BrxUtils
             // comes from looking up id -1.
             view = BrxElementId.getElement(firstFloor) as Autodesk.Revit.DB.View;
             
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
                 
         /// <summary>
@@ -368,7 +368,7 @@ namespace Jalranix.BrxUtils
         {
             if (edge == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             
             // With a face, the curve is oriented along that face's edge loop. Without one, the
@@ -382,7 +382,7 @@ namespace Jalranix.BrxUtils
                 curve = edge.AsCurve();
             }
             
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         //+ Converts a Revit edgeArray in a Revit curveArray
@@ -394,7 +394,7 @@ namespace Jalranix.BrxUtils
         {
             if (edges == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             
             // Unlike the array-of-arrays version, an existing target is always cleared here.
@@ -409,7 +409,7 @@ namespace Jalranix.BrxUtils
             
             if(curves == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
 
             Geom.Curve curve = null;
@@ -418,13 +418,13 @@ namespace Jalranix.BrxUtils
             {
                 // Edges that yield no curve are skipped, so the curve count can be less than the
                 // edge count.
-                if(convertEdgeToCurve(edge, face, ref curve) == ResultStatus.Succeeded && curve != null)
+                if(convertEdgeToCurve(edge, face, ref curve) == ResultStatus.kOk && curve != null)
                 {
                     curves.Append(curve);
                 }
             }
                         
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
                 
         //+ Converts a Revit EdgeArrayArray in a Revit CurveArrayArray
@@ -437,7 +437,7 @@ namespace Jalranix.BrxUtils
         {
             if (edges == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
 
             // A null target is created. An existing one keeps its contents unless bClearCurveArray
@@ -453,7 +453,7 @@ namespace Jalranix.BrxUtils
 
             if (curves == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
                        
             CurveArray curveArray = null;
@@ -464,13 +464,13 @@ namespace Jalranix.BrxUtils
                 // CurveArray. Reusing the one already appended would clear it and refill it with
                 // the next loop's curves.
                 curveArray = null;
-                if(convertEdgeArrayToCurveArray(edgeArray, face, ref curveArray) == ResultStatus.Succeeded && curveArray != null)
+                if(convertEdgeArrayToCurveArray(edgeArray, face, ref curveArray) == ResultStatus.kOk && curveArray != null)
                 {
                     curves.Append(curveArray);
                 }
             }
                 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         //+ Converts a Revit wallFunction variable in a string value
@@ -479,10 +479,10 @@ namespace Jalranix.BrxUtils
         //+ \returns ResultStatus::Success if successful, otherwise an appropriate error status
         public static ResultStatus convertWallFunctionToString(Geom.WallFunction wallFunc, ref string str)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.Common);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (resourceManager == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
 
             // Values not listed fall through to a fixed English marker, not a resource string.
@@ -515,15 +515,15 @@ namespace Jalranix.BrxUtils
                 str = "UnKnOwN WaLlFuNcTiOn";
             }
                         
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus convertFloorFunctionToString(int floorFunc, ref string str)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.Common);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (resourceManager == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             
             // 0 stands for interior and 1 for exterior. Any other value gets the fixed unknown
@@ -540,7 +540,7 @@ namespace Jalranix.BrxUtils
             {
                 str = "UnKnOwN FlOoRfUnCtIoN";
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
        //+ Converts a Revit Autodesk.Revit.DB.MaterialFunctionAssignment variable in a string value 
@@ -550,11 +550,11 @@ namespace Jalranix.BrxUtils
        //+ \returns ResultStatus::Success if successful, otherwise an appropriate error status
         public static ResultStatus convertMaterialFunctionToString(Autodesk.Revit.DB.Element elem, MaterialFunctionAssignment layerFunc, ref string str)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.Common);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             
             if (resourceManager == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             
             // Elements whose type is not a host-object type (walls, floors and similar with
@@ -562,7 +562,7 @@ namespace Jalranix.BrxUtils
             if (elem != null && getElementType(elem) as HostObjAttributes == null)
             {
                 str = "";
-                return ResultStatus.Succeeded;
+                return ResultStatus.kOk;
             }
             
             if(layerFunc == MaterialFunctionAssignment.None)
@@ -602,7 +602,7 @@ namespace Jalranix.BrxUtils
                 str = "UnKnOwN MaTeRiAlAsSiGnMeNt FuNcTiOn";
             }
             
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         //+ Converts a Revit StuctuarlWalluzsage variable in a string value 
@@ -611,10 +611,10 @@ namespace Jalranix.BrxUtils
         //+ \returns ResultStatus::Success if successful, otherwise an appropriate error status
         public static ResultStatus convertStructuralWallUsageToString(StructuralWallUsage usage, ref string str)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.Common);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (resourceManager == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             if (usage == StructuralWallUsage.NonBearing)
             {
@@ -637,15 +637,15 @@ namespace Jalranix.BrxUtils
                 str = "UnKnOwN StRuCtUrAl WaLl UsAgE";
             }
             
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus convertSlabStructuralToString(int structural, ref string str)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.Common);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (resourceManager == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             // Only 0 means non-structural. Every other value reads as structural.
             if (structural == 0)
@@ -656,7 +656,7 @@ namespace Jalranix.BrxUtils
             {
                 str = resourceManager.getString("SlabStructural_Yes");
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         //+ Searches in ElementArray given as parameter for a given Element  
@@ -695,11 +695,11 @@ namespace Jalranix.BrxUtils
         {
             if(elems == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             if (elems2 == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             
             foreach (Element current in elems2)
@@ -714,7 +714,7 @@ namespace Jalranix.BrxUtils
                 ResultStatus status = addUnique(elems, current);
             }
             
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         //+ if input element is not already in elements it will be added 
@@ -725,20 +725,20 @@ namespace Jalranix.BrxUtils
         {
             if (elems == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             if (elem == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             // Returns Duplicated instead of appending when an element with the same Id is present.
             if (contains(elems, elem) >= 0)
             {
-                return ResultStatus.Duplicated;
+                return ResultStatus.kAlreadyInList;
             }
 
             elems.Append(elem);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
         
         //+ copies every element (clone)  of the second array to the first one. 
@@ -756,12 +756,12 @@ namespace Jalranix.BrxUtils
                 arrTo = new CurveArrArray();
                 if (arrTo == null)
                 {
-                    return ResultStatus.InvalidParams;
+                    return ResultStatus.kInvalidInput;
                 }
             }
             if (arrFrom == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
         
             foreach(CurveArray tempArray in arrFrom)
@@ -776,7 +776,7 @@ namespace Jalranix.BrxUtils
 
                 arrTo.Append(tempCurveArray);
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         //+ copies every element (clone)  of the second array to the first one. 
@@ -793,12 +793,12 @@ namespace Jalranix.BrxUtils
                 arrTo = new CurveArray();
                 if (arrTo == null)
                 {
-                    return ResultStatus.InvalidParams;
+                    return ResultStatus.kInvalidInput;
                 }
             }
             if (arrFrom == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             
             foreach(Geom.Curve tempArray in arrFrom)
@@ -812,7 +812,7 @@ namespace Jalranix.BrxUtils
                 arrTo.Append(curve);
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         //+ Removes a given element from given elements (input)  
@@ -823,11 +823,11 @@ namespace Jalranix.BrxUtils
         {
             if (elems == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             if (elem == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             ElementArray elems3 = null;
             ElementArray tempElems = new ElementArray();
@@ -872,7 +872,7 @@ namespace Jalranix.BrxUtils
         public static bool isFamilyLoaded(string familyName)
         {
             Family family = null; 
-            return (byte)(isFamilyLoaded(familyName, ref family) == ResultStatus.Succeeded ? 1 : 0) != 0;
+            return (byte)(isFamilyLoaded(familyName, ref family) == ResultStatus.kOk ? 1 : 0) != 0;
         }
     
         //+ loads a given family
@@ -886,11 +886,11 @@ namespace Jalranix.BrxUtils
         {
             if (libraryPath == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             if (fileName == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             
             string file;
@@ -898,18 +898,18 @@ namespace Jalranix.BrxUtils
             
             // A family that is already in the project is returned as is and no file is read.
             status = isFamilyLoaded(fileName, ref family);
-            if(status != ResultStatus.Succeeded)
+            if(status != ResultStatus.kOk)
             {
                 IDictionary<string, string> pathDictionary = BrxContext.currentContext().application().GetLibraryPaths();
                 if (pathDictionary == null)
                 {
-                    return ResultStatus.InvalidParams;
+                    return ResultStatus.kInvalidInput;
                 }
                 // Without this named library entry the family cannot be located, and NotFound is
                 // returned.
                 if (!pathDictionary.ContainsKey("Buildingbook Library"))
                 {
-                    return ResultStatus.NotFound;
+                    return ResultStatus.kNotFound;
                 }
 
                 // The path is built by plain concatenation, so libraryPath must carry its own
@@ -929,14 +929,14 @@ namespace Jalranix.BrxUtils
         public static bool loadFamily(string libraryPath, string fileName)
         {
             Family family = null;
-            return (byte)(loadFamily(libraryPath, fileName, ref family) == ResultStatus.Succeeded ? 1 : 0) != 0;
+            return (byte)(loadFamily(libraryPath, fileName, ref family) == ResultStatus.kOk ? 1 : 0) != 0;
         }
 
         [return: MarshalAs(UnmanagedType.U1)]
         public static bool loadFamily(string fileName)
         {
             Family family = null;
-            return (byte)(loadFamily(fileName, ref family) == ResultStatus.Succeeded ? 1 : 0) != 0;
+            return (byte)(loadFamily(fileName, ref family) == ResultStatus.kOk ? 1 : 0) != 0;
         }
 
         //+ gets the annotation types of an other type that are stored in the project
@@ -947,11 +947,11 @@ namespace Jalranix.BrxUtils
         {
             if(familyName == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
             if (types == null)
             {
-                return ResultStatus.InvalidParams;
+                return ResultStatus.kInvalidInput;
             }
              
             if ((BrxContext.currentContext().application() != null) && (BrxContext.currentContext().document() != null))
@@ -964,14 +964,14 @@ namespace Jalranix.BrxUtils
                 
                 if (filteredElementCollector == null)
                 {
-                    return ResultStatus.InvalidParams;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 ICollection<ElementId> alltypes = filteredElementCollector.OfClass(typeof(FamilySymbol)).ToElementIds();
                 
                 if (alltypes == null)
                 {
-                    return ResultStatus.InvalidParams;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 foreach(ElementId it in alltypes)
@@ -995,12 +995,12 @@ namespace Jalranix.BrxUtils
                 // An empty result is reported as NotFound, not as success.
                 if(types.Size != 0)
                 {
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
                 }
 
-                return ResultStatus.NotFound;
+                return ResultStatus.kNotFound;
             }
-            return ResultStatus.NotFound;
+            return ResultStatus.kNotFound;
         }
         
         //+ Transforms a Revit degree (double) value to a radian value (double)

@@ -185,7 +185,7 @@ namespace Jalranix.BrxUtils
 				}
 				return text;
 			}
-			BrxDataManagers.BrxResourceManager resourceManager = BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.Common);
+			BrxDataManagers.BrxResourceManager resourceManager = BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBrxBase);
 			if (resourceManager != null)
 			{
 				text = resourceManager.getString("Str_Non_Associated_Level");
@@ -251,7 +251,7 @@ namespace Jalranix.BrxUtils
 		{
 			if (elem == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			// pLevel is reset only after the null check, so an invalid input leaves the caller's
 			// value untouched.
@@ -262,7 +262,7 @@ namespace Jalranix.BrxUtils
 				pLevel = (BrxElementId.getElement(levelId) as Level);
 				if (pLevel != null)
 				{
-					return BrxEnums.ResultStatus.Succeeded;
+					return BrxEnums.ResultStatus.kOk;
 				}
 			}
 			// The fallbacks are tried in order: the element's own LevelId, then type-specific
@@ -273,7 +273,7 @@ namespace Jalranix.BrxUtils
 				pLevel = getLevelStructures(elem);
 				if (pLevel != null)
 				{
-					return BrxEnums.ResultStatus.Succeeded;
+					return BrxEnums.ResultStatus.kOk;
 				}
 			}
 			if (isElementGlazingRoof(elem))
@@ -281,7 +281,7 @@ namespace Jalranix.BrxUtils
 				pLevel = getLevelGlazingRoof(elem);
 				if (pLevel != null)
 				{
-					return BrxEnums.ResultStatus.Succeeded;
+					return BrxEnums.ResultStatus.kOk;
 				}
 			}
 			Element element = null;
@@ -297,17 +297,17 @@ namespace Jalranix.BrxUtils
 				if (level != null)
 				{
 					pLevel = level;
-					return BrxEnums.ResultStatus.Succeeded;
+					return BrxEnums.ResultStatus.kOk;
 				}
 				if (element.get_Parameter((BuiltInParameter)(-1001383)) != null)
 				{
 					pLevel = (BrxElementId.getElement(element.get_Parameter((BuiltInParameter)(-1001383)).AsElementId()) as Level);
-					return BrxEnums.ResultStatus.Succeeded;
+					return BrxEnums.ResultStatus.kOk;
 				}
 				if (element.get_Parameter((BuiltInParameter)(-1001651)) != null)
 				{
 					pLevel = (BrxElementId.getElement(element.get_Parameter((BuiltInParameter)(-1001651)).AsElementId()) as Level);
-					return BrxEnums.ResultStatus.Succeeded;
+					return BrxEnums.ResultStatus.kOk;
 				}
 			}
 			if (elem.Location != null)
@@ -318,7 +318,7 @@ namespace Jalranix.BrxUtils
 					pLevel = getLevelAtHeight(locationPoint.Point.Z);
 					if (pLevel != null)
 					{
-						return BrxEnums.ResultStatus.Succeeded;
+						return BrxEnums.ResultStatus.kOk;
 					}
 				}
 				else
@@ -331,7 +331,7 @@ namespace Jalranix.BrxUtils
 						pLevel = getLevelAtHeight(locationCurve.Curve.Evaluate(0.0, false).Z);
 						if (pLevel != null)
 						{
-							return BrxEnums.ResultStatus.Succeeded;
+							return BrxEnums.ResultStatus.kOk;
 						}
 					}
 				}
@@ -344,7 +344,7 @@ namespace Jalranix.BrxUtils
 					pLevel = getLevelAtHeight(locationPoint2.Point.Z);
 					if (pLevel != null)
 					{
-						return BrxEnums.ResultStatus.Succeeded;
+						return BrxEnums.ResultStatus.kOk;
 					}
 				}
 				else
@@ -355,12 +355,12 @@ namespace Jalranix.BrxUtils
 						pLevel = getLevelAtHeight(locationCurve2.Curve.Evaluate(0.0, false).Z);
 						if (pLevel != null)
 						{
-							return BrxEnums.ResultStatus.Succeeded;
+							return BrxEnums.ResultStatus.kOk;
 						}
 					}
 				}
 			}
-			return BrxEnums.ResultStatus.Unsuccessful;
+			return BrxEnums.ResultStatus.kFail;
 		}
 		public static Level getLevelForElement(Element inputElement)
 		{
@@ -490,7 +490,7 @@ namespace Jalranix.BrxUtils
 		{
 			if (elem == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			// Host sources are tried in order: family instance, opening, then panel. The first
 			// non-null host wins.
@@ -529,7 +529,7 @@ namespace Jalranix.BrxUtils
 			}
 			// The status is always Unsuccessful here. Callers in this file go by pHost and ignore
 			// the status.
-			return BrxEnums.ResultStatus.Unsuccessful;
+			return BrxEnums.ResultStatus.kFail;
 		}
 		public static BrxEnums.ResultStatus getIntValuesFromString(string str, BrxIntArray intArray)
 		{
@@ -537,11 +537,11 @@ namespace Jalranix.BrxUtils
 			// cleared.
 			if (str == null)
 			{
-				return BrxEnums.ResultStatus.Succeeded;
+				return BrxEnums.ResultStatus.kOk;
 			}
 			if (intArray == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			((List<int>)intArray).Clear();
 			// Both spaces and commas separate values, and the empty pieces from repeated
@@ -558,13 +558,13 @@ namespace Jalranix.BrxUtils
 					((List<int>)intArray).Add(value);
 				}
 			}
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 		public static BrxEnums.ResultStatus setIntValuesToString(ref string str, BrxIntArray intArray)
 		{
 			if (intArray == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			str = string.Empty;
 			int i = 0;
@@ -585,13 +585,13 @@ namespace Jalranix.BrxUtils
 				}
 				while (i < count);
 			}
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 		public static BrxEnums.ResultStatus deleteElements(List<ElementId> elems)
 		{
 			if (elems == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
       }
 			if (elems.Count > 0)
 			{
@@ -654,31 +654,31 @@ namespace Jalranix.BrxUtils
 					while (i < num);
 				}
 			}
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 		public static BrxEnums.ResultStatus deleteElements(BrxElementIdArray elems)
 		{
 			List<ElementId> list = new List<ElementId>();
 			if (elems == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			elems.convertToElementIdList(list);
 			BrxUtil.deleteElements(list);
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 		public static BrxEnums.ResultStatus deleteElements(ElementArray elems)
 		{
 			if (elems == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			foreach (object obj in elems)
 			{
 				Element elem = (Element)obj;
 				BrxUtil.deleteElement(elem);
 			}
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
     }
 		public static BrxEnums.ResultStatus convert(Element elem, ref string elemUniqueId, [MarshalAs(UnmanagedType.U1)] bool bAllowNullReferences)
 		{
@@ -686,7 +686,7 @@ namespace Jalranix.BrxUtils
 			{
 				if (elem == null)
 				{
-					return BrxEnums.ResultStatus.InvalidInput;
+					return BrxEnums.ResultStatus.kInvalidInput;
 				}
 				elemUniqueId = elem.UniqueId;
       }
@@ -700,21 +700,21 @@ namespace Jalranix.BrxUtils
 			{
 				elemUniqueId = elem.UniqueId;
 			}
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 		public static BrxEnums.ResultStatus convert(ArrayList elemUniqueIds, Document document, ElementArray elems, [MarshalAs(UnmanagedType.U1)] bool bAllowNullReferences)
 		{
 			if (elems == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			if (elemUniqueIds == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			if (document == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
       }
 			elems.Clear();
 			Element element = null;
@@ -731,7 +731,7 @@ namespace Jalranix.BrxUtils
 					}
 				}
 			}
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
     }
 		public static BrxEnums.ResultStatus convert(ElementArray elems, ref string str, [MarshalAs(UnmanagedType.U1)] bool bSortNames)
 		{
@@ -742,7 +742,7 @@ namespace Jalranix.BrxUtils
 				int i = 0;
 				if (elems == null)
 				{
-					return BrxEnums.ResultStatus.InvalidInput;
+					return BrxEnums.ResultStatus.kInvalidInput;
 				}
 				str = string.Empty;
 				IEnumerator enumerator = elems.GetEnumerator();
@@ -768,7 +768,7 @@ namespace Jalranix.BrxUtils
 				int count = brxArray.size();
 				if (i >= count)
 				{
-					return BrxEnums.ResultStatus.Succeeded;
+					return BrxEnums.ResultStatus.kOk;
 				}
 				int num = count - 1;
 				do
@@ -782,17 +782,17 @@ namespace Jalranix.BrxUtils
 				}
 				while (i < count);
 			}
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 		public static BrxEnums.ResultStatus convert(ElementArray elems, ArrayList elemUniqueIds, [MarshalAs(UnmanagedType.U1)] bool bAllowNullReferences)
 		{
 			if (elems == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			if (elemUniqueIds == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			elemUniqueIds.Clear();
 			IEnumerator enumerator = elems.GetEnumerator();
@@ -822,7 +822,7 @@ namespace Jalranix.BrxUtils
 					disposable.Dispose();
 				}
 			}
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 		public static BrxEnums.ResultStatus checkElements(ElementArray elems)
 		{
@@ -830,7 +830,7 @@ namespace Jalranix.BrxUtils
 			{
 				if (elems == null)
 				{
-					return BrxEnums.ResultStatus.InvalidInput;
+					return BrxEnums.ResultStatus.kInvalidInput;
         }
 				int i = 0;
 				int size = elems.Size;
@@ -853,33 +853,33 @@ namespace Jalranix.BrxUtils
 					elems.Clear();
 					if (elementArray.Size <= 0)
 					{
-						return BrxEnums.ResultStatus.Succeeded;
+						return BrxEnums.ResultStatus.kOk;
 					}
 					return BrxUtil.copy(elems, elementArray);
 				}
 			}
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 		public static BrxEnums.ResultStatus makeTransparentBitmapButton(System.Windows.Forms.Button button, int usePixelColorFromX, int usePixelColorFromY)
 		{
 			if (button == null)
 			{
-        return BrxEnums.ResultStatus.InvalidInput;
+        return BrxEnums.ResultStatus.kInvalidInput;
       }
 			System.Drawing.Bitmap bitmap = null;
 			BrxUtil.makeTransparentBitmap(button.Image, usePixelColorFromX, usePixelColorFromY, ref bitmap);
 			if (bitmap == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			button.Image = bitmap;
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
     }
 		public static BrxEnums.ResultStatus makeTransparentBitmap(System.Drawing.Image img, int usePixelColorFromX, int usePixelColorFromY, ref System.Drawing.Bitmap bitmap)
 		{
 			if (img == null)
 			{
-        return BrxEnums.ResultStatus.InvalidInput;
+        return BrxEnums.ResultStatus.kInvalidInput;
       }
 			// The cast assumes the image is a Bitmap. The same object is made transparent in place
 			// and returned through bitmap, not copied.
@@ -887,13 +887,13 @@ namespace Jalranix.BrxUtils
 			bitmap = bitmap2;
 			if (bitmap2 == null)
 			{
-				return BrxEnums.ResultStatus.InvalidInput;
+				return BrxEnums.ResultStatus.kInvalidInput;
 			}
 			// The colour at the given pixel becomes the transparent colour. The coordinates must
 			// lie inside the image.
 			System.Drawing.Color pixel = bitmap2.GetPixel(usePixelColorFromX, usePixelColorFromY);
 			bitmap.MakeTransparent(pixel);
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
     }
       public static Assembly getCommonAssembly()
 		{

@@ -33,11 +33,11 @@ namespace Jalranix.BrxUtils
         {
             if (elementIds == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
             if (elementTypeIds == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
             // Indices are walked from the last to the first, so type ids are added in reverse
             // order. Duplicate type ids are added again, once for each element.
@@ -54,7 +54,7 @@ namespace Jalranix.BrxUtils
                     }
                 }
             }
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
         public static void dbgShowElementParameters(Autodesk.Revit.DB.Element elem)
         {
@@ -328,16 +328,16 @@ namespace Jalranix.BrxUtils
 
             if(room == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
             if (element == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
             Room roomBrx = room as Room;
             if (roomBrx == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
 
             // Matching segments are appended, so a list passed in keeps its earlier entries.
@@ -346,12 +346,12 @@ namespace Jalranix.BrxUtils
                 boundaryArray = new List<Autodesk.Revit.DB.BoundarySegment>();
             }
 
-            status = ResultStatus.eOk;
+            status = ResultStatus.kOk;
             matchElement = null;
             SpatialElementBoundaryOptions options = Jalranix.BrxGeometry.BrxGeometryUtils.getSpatialElementBoundaryOptions();
             if (options == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
             foreach (IList<BoundarySegment> boundary in roomBrx.GetBoundarySegments(options))
             {
@@ -359,7 +359,7 @@ namespace Jalranix.BrxUtils
                 // boundaryArray stay there.
                 if (boundary == null)
                 {
-                    return ResultStatus.eUnexpected;
+                    return ResultStatus.kError;
                 }
                 foreach (BoundarySegment segment in boundary)
                 {
@@ -369,7 +369,7 @@ namespace Jalranix.BrxUtils
                     }
                     // The status is reset for every segment, so the value returned reflects the
                     // last segment processed, not the worst one.
-                    status = ResultStatus.eOk;
+                    status = ResultStatus.kOk;
                     // An element found directly by the segment's ElementId is used first; only
                     // segments with no element go through the neighbour search.
                     matchElement = BrxContext.currentContext().document().GetElement(segment.ElementId);
@@ -378,7 +378,7 @@ namespace Jalranix.BrxUtils
                         // Any status other than eOk from the neighbour search leads to the segment
                         // being skipped.
                         status = getBoundarySegmentElement(segment, boundary, ref matchElement);
-                        if (status != ResultStatus.eOk || matchElement == null)
+                        if (status != ResultStatus.kOk || matchElement == null)
                         {
                             continue;
                         }
@@ -407,22 +407,22 @@ namespace Jalranix.BrxUtils
 
             if (brxDwgPtr == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
 
             if (elemIdArray == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
 
             if (roomBrx == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
 
             if (options == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
             
             var boundarySegments = roomBrx.GetBoundarySegments(options);
@@ -446,7 +446,7 @@ namespace Jalranix.BrxUtils
                     {
                         // When the cache maps a boundary element to a stacked wall, that stacked
                         // wall is added in place of the element itself.
-                        if (BrxCacheManager.instance().getWallStackedWall(segmentElementId, ref segmentElement) == ResultStatus.eOk && segmentElement != null)
+                        if (BrxCacheManager.instance().getWallStackedWall(segmentElementId, ref segmentElement) == ResultStatus.kOk && segmentElement != null)
                         {
                             elemIdArray.add(segmentElement);
                         }
@@ -457,7 +457,7 @@ namespace Jalranix.BrxUtils
                     }
                 }
             }
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Get matching segment element
@@ -481,11 +481,11 @@ namespace Jalranix.BrxUtils
 
             if (brxDwgPtr == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
             if (segment == null)
             {
-                return ResultStatus.eUnexpected;
+                return ResultStatus.kError;
             }
             // segmentElement is always overwritten here, so a value passed in by the caller never
             // survives.
@@ -495,18 +495,18 @@ namespace Jalranix.BrxUtils
             {
                 if (segment.GetCurve() == null)
                 {
-                    return ResultStatus.eUnexpected;
+                    return ResultStatus.kError;
                 }
 
                 if (boundary == null)
                 {
-                    return ResultStatus.eUnexpected;
+                    return ResultStatus.kError;
                 }
                 var initCrv = segment.GetCurve();
                 // Unbound curves have no endpoints from which to build the chord used below.
                 if (!initCrv.IsBound)
                 {
-                    return ResultStatus.eNotImplemented;
+                    return ResultStatus.kNotImplementedYet;
                 }
                 // The chord from start to end gives the segment's direction for the angle test.
                 var initVec = initCrv.GetEndPoint(1) - initCrv.GetEndPoint(0);
@@ -516,7 +516,7 @@ namespace Jalranix.BrxUtils
                 for (pos = 0, boundarySize = boundary.Count; pos < boundarySize; ++pos)
                 {
                     pSeg = boundary[pos];
-                    if (pSeg != null && compare(pSeg.GetCurve(), segment.GetCurve()) == CompareStatus.eOk)
+                    if (pSeg != null && compare(pSeg.GetCurve(), segment.GetCurve()) == CompareStatus.kEquals)
                         break;
                 }
                 if (pSeg != null && pos != boundarySize)
@@ -593,7 +593,7 @@ namespace Jalranix.BrxUtils
                                                         {
                                                             segmentElement = brxDwgPtr.GetElement(segNext.ElementId);
                                                         }
-                                                        return ResultStatus.eFound;
+                                                        return ResultStatus.kFound;
                                                     }
 
                                                 }
@@ -624,13 +624,13 @@ namespace Jalranix.BrxUtils
                     }
                     // Reached when the backward pass found no qualifying wall, even if the forward
                     // pass already set segmentElement.
-                    return ResultStatus.eNotImplemented;
+                    return ResultStatus.kNotImplementedYet;
                 }
                 // No segment in the loop matched the given segment's curve.
-                return ResultStatus.eNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
             // The segment already names an element, so it is returned as is in segmentElement.
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Check to see if element is a stair element

@@ -510,11 +510,11 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public static ResultStatus convertElementIdsToElementArray(ICollection<ElementId> elementIds, ElementArray elements)
         {
-            ResultStatus returnStatus = ResultStatus.Succeeded;
+            ResultStatus returnStatus = ResultStatus.kOk;
 
             if (elementIds == null ||
                elements == null)
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
 
             foreach (ElementId elementId in elementIds)
             {
@@ -645,7 +645,7 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public static ResultStatus getShaftTopAndBotttomElevation(Element opening, ref double dShaftOpeningTopElevation, ref double dShaftOpeningBottomElevation)
         {
-            ResultStatus returnStatus = ResultStatus.Succeeded;
+            ResultStatus returnStatus = ResultStatus.kOk;
 
             dShaftOpeningTopElevation = 0.0;
             dShaftOpeningBottomElevation = 0.0;
@@ -724,7 +724,7 @@ namespace Jalranix.BrxUtils
             string viewTypeString = string.Empty;
             // The strings come from the BrxUtilities module's resource table, so each key used
             // below must exist there.
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BrxUtilities);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 
             if (ViewType.FloorPlan == view.ViewType)
                 viewTypeString = resourceManager.getString("ViewType_Floor");
@@ -864,7 +864,7 @@ namespace Jalranix.BrxUtils
                 }
 
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
     }

@@ -12,7 +12,7 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public static Jalranix.BrxEnums.ResultStatus getElementMaterial(Autodesk.Revit.DB.Element elem, [MarshalAs(UnmanagedType.U1)] bool bGetMaterialFromType, [MarshalAs(UnmanagedType.U1)] bool bGetMaterialFromCategory, ref Autodesk.Revit.DB.Material material)
         {
-            if (elem == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (elem == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
             var elementMaterialIds = elem.GetMaterialIds(false);
             // The output is reset here, so on kSucceeded a null material means every source
             // failed. getPanelMaterial does not reset it, and on failure it keeps the caller's or
@@ -51,12 +51,12 @@ namespace Jalranix.BrxUtils
             {
                 material = elem.Category.Material;
             }
-            return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         public static Jalranix.BrxEnums.ResultStatus getPanelMaterial(Autodesk.Revit.DB.Element elem, ref Autodesk.Revit.DB.Material material)
         {
-            if (elem == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (elem == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
             var elementMaterialIds = elem.GetMaterialIds(false);
             if ((elementMaterialIds != null) && (elementMaterialIds.Count > 0))
             {
@@ -64,21 +64,21 @@ namespace Jalranix.BrxUtils
                 {
                     if (materialId == null) continue;
                     material = Jalranix.BrxData.BrxElementId.getElement(materialId) as Autodesk.Revit.DB.Material;
-                    if (material != null) return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+                    if (material != null) return Jalranix.BrxEnums.ResultStatus.kOk;
                 }
             }
-            return Jalranix.BrxEnums.ResultStatus.kGeneralModelingError;
+            return Jalranix.BrxEnums.ResultStatus.kError;
         }
         #endregion
 
         #region Multipart
         public static Jalranix.BrxEnums.ResultStatus getPartOriginalElementIds(Autodesk.Revit.DB.Part part, Jalranix.BrxData.BrxElementIdArray originalElementIds)
         {
-            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
-            if (originalElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
+            if (originalElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
 
             var theSourceElementIds = part.GetSourceElementIds();
-            if (theSourceElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (theSourceElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
             foreach (var elementId in theSourceElementIds)
             {
                 // Sources without a host element carry InvalidElementId and are skipped.
@@ -95,13 +95,13 @@ namespace Jalranix.BrxUtils
                         originalElementIds.add(elementId.HostElementId);
                 }
             }
-            return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         public static Jalranix.BrxEnums.ResultStatus getPartOriginalPartIds(Autodesk.Revit.DB.Part part, ref bool bIsPartConstructedOnlyFromMergedParts, Jalranix.BrxData.BrxElementIdArray originalElementIds)
         {
-            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
-            if (originalElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
+            if (originalElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
 
             var theSourceElementIds = part.GetSourceElementIds();
             // This is computed before the null check on the source ids because it depends only on
@@ -109,7 +109,7 @@ namespace Jalranix.BrxUtils
             bool bPartIsMadeOfMergedParts =
                 Autodesk.Revit.DB.PartUtils.IsMergedPart(part) ||
                 Autodesk.Revit.DB.PartUtils.HasAssociatedParts(BrxContext.currentContext().document(), part.Id);
-            if (theSourceElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (theSourceElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
             // The flag starts true at each call and is cleared only when a merged source is met
             // under a part that is neither merged nor has associated parts. A nested call can
             // clear it for the whole trace.
@@ -138,21 +138,21 @@ namespace Jalranix.BrxUtils
                         originalElementIds.add(elementId.HostElementId);
                 }
             }
-            return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         public static Jalranix.BrxEnums.ResultStatus getPartMergedSubPartIds(Autodesk.Revit.DB.Part part, Jalranix.BrxData.BrxElementIdArray mergedSubPartIds)
         {
-            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
-            if (mergedSubPartIds == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
+            if (mergedSubPartIds == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
 
             var theSourceElementIds = part.GetSourceElementIds();
-            if (theSourceElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (theSourceElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
             foreach (var elementId in theSourceElementIds)
             {
                 // Unlike the other walks, a null source id aborts with kNullObject. Ids added
                 // before that point remain in mergedSubPartIds.
-                if (elementId == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+                if (elementId == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
                 if (elementId.HostElementId.Compare(Autodesk.Revit.DB.ElementId.InvalidElementId) != 0)
                 {
                     var elem = Jalranix.BrxData.BrxElementId.getElement(elementId.HostElementId);
@@ -160,21 +160,21 @@ namespace Jalranix.BrxUtils
                         mergedSubPartIds.add(elementId.HostElementId);
                 }
             }
-            return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         public static Jalranix.BrxEnums.ResultStatus getMultiPartRevitIDsForExport(Autodesk.Revit.DB.Part part, ref string strForExport)
         {
-            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
             // strForExport must be non-null on entry, even though it is overwritten.
-            if (strForExport == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (strForExport == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
 
             using (var originalElementIds = new Jalranix.BrxData.BrxElementIdArray())
             {
                 var rv = getPartOriginalElementIds(part, originalElementIds);
                 // An empty trace returns kAlreadyExists and leaves strForExport exactly as the
                 // caller passed it, so callers must check the status before using the text.
-                if (originalElementIds.Size <= 0) return Jalranix.BrxEnums.ResultStatus.kAlreadyExists;
+                if (originalElementIds.Size <= 0) return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
 
                 var elements = originalElementIds;
                 var Size = elements.Size;
@@ -199,11 +199,11 @@ namespace Jalranix.BrxUtils
         public static Jalranix.BrxEnums.ResultStatus getMultiPartStrings(Autodesk.Revit.DB.Part part,
           ref string strCategory, ref string strFamily, ref string strType, ref string strConstruction)
         {
-            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
             using (var originalElementIds = new Jalranix.BrxData.BrxElementIdArray())
             {
                 var rv = getPartOriginalElementIds(part, originalElementIds);
-                if (originalElementIds.Size <= 0) return Jalranix.BrxEnums.ResultStatus.kAlreadyExists;
+                if (originalElementIds.Size <= 0) return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
 
                 var Size = originalElementIds.Size;
                 string strName = null;
@@ -361,8 +361,8 @@ namespace Jalranix.BrxUtils
 
         public static Jalranix.BrxEnums.ResultStatus getMultiPartConstructionList(Autodesk.Revit.DB.Part part, Jalranix.BrxUtils.BrxArray constructionList)
         {
-            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
-            if (constructionList == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (part == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
+            if (constructionList == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
 
             // A part that is not merged reports only its own construction-type string. Merged
             // parts recurse into their part sources and collect each leaf's string in source
@@ -371,11 +371,11 @@ namespace Jalranix.BrxUtils
             {
                 var param = part.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.UNIFIED_CONSTRUCTION_TYPE_PARAM);
                 if (param != null) constructionList.add(param.AsString());
-                return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+                return Jalranix.BrxEnums.ResultStatus.kOk;
             }
 
             var theSourceElementIds = part.GetSourceElementIds();
-            if (theSourceElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullObject;
+            if (theSourceElementIds == null) return Jalranix.BrxEnums.ResultStatus.kNullReference;
             foreach (var elementId in theSourceElementIds)
             {
                 if (elementId.HostElementId.Compare(Autodesk.Revit.DB.ElementId.InvalidElementId) != 0)
@@ -385,7 +385,7 @@ namespace Jalranix.BrxUtils
                         getMultiPartConstructionList(elem as Autodesk.Revit.DB.Part, constructionList);
                 }
             }
-            return Jalranix.BrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
         #endregion
 

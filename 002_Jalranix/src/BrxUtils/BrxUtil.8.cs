@@ -33,7 +33,7 @@ namespace Jalranix.BrxUtils
             ref CurveArray pCurves, ref XYZ pNormal)
         {
             if (pOpeningElem == null) return ResultStatus.kInvalidInput;
-            if (isGenericModelOpening(pOpeningElem)) return ResultStatus.kNotImplemented;
+            if (isGenericModelOpening(pOpeningElem)) return ResultStatus.kNotImplementedYet;
 
             Opening openingElem = pOpeningElem as Opening;
             if (openingElem == null) return ResultStatus.kInvalidInput;
@@ -612,8 +612,8 @@ namespace Jalranix.BrxUtils
                 return false;
             if (null == fi2_height)
                 return false;
-            if (BrxUtilDb.compare(fi1_width.AsDouble(), fi2_width.AsDouble()) == CompareStatus.kEqualTo &&
-                BrxUtilDb.compare(fi1_height.AsDouble(), fi2_height.AsDouble()) == CompareStatus.kEqualTo)
+            if (BrxUtilDb.compare(fi1_width.AsDouble(), fi2_width.AsDouble()) == CompareStatus.kEquals &&
+                BrxUtilDb.compare(fi1_height.AsDouble(), fi2_height.AsDouble()) == CompareStatus.kEquals)
                 return true;
             return false;
         }

@@ -89,28 +89,28 @@ namespace Jalranix.BrxUtils
             }
             if (arr2 == null)
             {
-                return CompareStatus.GreaterThan;
+                return CompareStatus.kBigger;
             }
             if (arr1.Count > arr2.Count)
             {
-                return CompareStatus.GreaterThan;
+                return CompareStatus.kBigger;
             }
             if (arr2.Count > arr1.Count)
             {
-                return CompareStatus.LessThan;
+                return CompareStatus.kSmaller;
             }
             int index = 0;
             int count = arr1.Count;
             while (index < count)
             {
                 CompareStatus status = compare(arr1[index], arr2[index]);
-                if (status != CompareStatus.Equal)
+                if (status != CompareStatus.kEquals)
                 {
                     return status;
                 }
                 index++;
             }
-            return CompareStatus.Equal;
+            return CompareStatus.kEquals;
         }
 
         /// <summary>
@@ -120,7 +120,7 @@ namespace Jalranix.BrxUtils
         {
             if (x != null)
             {
-                return ((y != null) ? compare(x.ElementId.IntegerValue, y.ElementId.IntegerValue) : CompareStatus.GreaterThan);
+                return ((y != null) ? compare(x.ElementId.IntegerValue, y.ElementId.IntegerValue) : CompareStatus.kBigger);
             }
             int result = 0;
             if (y != null)
@@ -157,7 +157,7 @@ namespace Jalranix.BrxUtils
                 CompareStatus status;
                 if (y == null)
                 {
-                    return CompareStatus.GreaterThan;
+                    return CompareStatus.kBigger;
                 }
                 // The temporary document id is disposed as soon as the comparison is done.
                 using (BrxDocumentId id = new BrxDocumentId(x))
@@ -180,7 +180,7 @@ namespace Jalranix.BrxUtils
         {
             if (x != null)
             {
-                return ((y != null) ? compare(x.Id.IntegerValue, y.Id.IntegerValue) : CompareStatus.GreaterThan);
+                return ((y != null) ? compare(x.Id.IntegerValue, y.Id.IntegerValue) : CompareStatus.kBigger);
             }
             int result = 0;
             if (y != null)
@@ -209,10 +209,10 @@ namespace Jalranix.BrxUtils
             }
             if (c2 == null)
             {
-                return CompareStatus.GreaterThan;
+                return CompareStatus.kBigger;
             }
             CompareStatus status = compare(c1.Length, c2.Length);
-            if (status != CompareStatus.Equal)
+            if (status != CompareStatus.kEquals)
             {
                 return status;
             }
@@ -222,21 +222,21 @@ namespace Jalranix.BrxUtils
             int end2 = 1;
             // Each curve's endpoints are swapped into ascending order so that direction does not
             // affect the result.
-            if (compare(c1.GetEndPoint(0), c1.GetEndPoint(1)) == CompareStatus.GreaterThan)
+            if (compare(c1.GetEndPoint(0), c1.GetEndPoint(1)) == CompareStatus.kBigger)
             {
                 start1 = 1;
                 end1 = 0;
             }
-            if (compare(c2.GetEndPoint(0), c2.GetEndPoint(1)) == CompareStatus.GreaterThan)
+            if (compare(c2.GetEndPoint(0), c2.GetEndPoint(1)) == CompareStatus.kBigger)
             {
                 start2 = 1;
                 end2 = 0;
             }
-            if ((status = compare(c1.GetEndPoint(start1), c2.GetEndPoint(start2))) != CompareStatus.Equal)
+            if ((status = compare(c1.GetEndPoint(start1), c2.GetEndPoint(start2))) != CompareStatus.kEquals)
             {
                 return status;
             }
-            if ((status = compare(c1.GetEndPoint(end1), c2.GetEndPoint(end2))) != CompareStatus.Equal)
+            if ((status = compare(c1.GetEndPoint(end1), c2.GetEndPoint(end2))) != CompareStatus.kEquals)
             {
                 return status;
             }
@@ -250,13 +250,13 @@ namespace Jalranix.BrxUtils
             }
             if (c1.GetType() == typeof(Line))
             {
-                return CompareStatus.Equal;
+                return CompareStatus.kEquals;
             }
             // Only lines and arcs have a full comparison; any other curve type whose length and
             // endpoints match reports ErrorComparisonNotImplemented.
             if (c1.GetType() != typeof(Arc))
             {
-                return CompareStatus.ErrorComparisonNotImplemented;
+                return CompareStatus.kInvalid;
             }
             Arc arc = c1 as Arc;
             Arc arc2 = c2 as Arc;
@@ -271,19 +271,19 @@ namespace Jalranix.BrxUtils
             }
             if (arc2 == null)
             {
-                return CompareStatus.GreaterThan;
+                return CompareStatus.kBigger;
             }
-            if ((status = compare(arc.Radius, arc2.Radius)) != CompareStatus.Equal)
+            if ((status = compare(arc.Radius, arc2.Radius)) != CompareStatus.kEquals)
             {
                 return status;
             }
-            if ((status = compare(arc.Center, arc2.Center)) != CompareStatus.Equal)
+            if ((status = compare(arc.Center, arc2.Center)) != CompareStatus.kEquals)
             {
                 return status;
             }
             // Normals that are exact opposites count as equal, because an arc with a flipped
             // normal can cover the same points.
-            if (((status = compare(arc.Normal, arc2.Normal)) != CompareStatus.Equal) && (compare(arc.Normal, arc2.Normal.Negate()) != CompareStatus.Equal))
+            if (((status = compare(arc.Normal, arc2.Normal)) != CompareStatus.kEquals) && (compare(arc.Normal, arc2.Normal.Negate()) != CompareStatus.kEquals))
             {
                 return status;
             }
@@ -302,7 +302,7 @@ namespace Jalranix.BrxUtils
             }
             if (xyz3 == null)
             {
-                return CompareStatus.GreaterThan;
+                return CompareStatus.kBigger;
             }
             return compare(end, xyz3);
         }
@@ -317,13 +317,13 @@ namespace Jalranix.BrxUtils
             while (index < 2)
             {
                 CompareStatus status = compare(p1[index], p2[index]);
-                if (status != CompareStatus.Equal)
+                if (status != CompareStatus.kEquals)
                 {
                     return status;
                 }
                 index++;
             }
-            return CompareStatus.Equal;
+            return CompareStatus.kEquals;
         }
 
         public static CompareStatus compare(XYZ p1, XYZ p2)
@@ -332,13 +332,13 @@ namespace Jalranix.BrxUtils
             while (index < 3)
             {
                 CompareStatus status = compare(p1[index], p2[index]);
-                if (status != CompareStatus.Equal)
+                if (status != CompareStatus.kEquals)
                 {
                     return status;
                 }
                 index++;
             }
-            return CompareStatus.Equal;
+            return CompareStatus.kEquals;
         }
 
         /// <summary>
@@ -388,7 +388,7 @@ namespace Jalranix.BrxUtils
             List<ElementId> elementIds = new List<ElementId>();
             if (point == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             // Draws an X from two diagonals, each reaching one unit along X and one along Y from
             // the point, plus a unit circle, and groups the pieces into one marker.
@@ -418,14 +418,14 @@ namespace Jalranix.BrxUtils
             {
                 BrxContext.currentContext().document().Create.NewGroup(elementIds);
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus addArcToProject(Arc arc, Colors color, bool bDetailCurve, ref Element curve)
         {
             if (arc == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             Plane geomPlane = Plane.CreateByNormalAndOrigin(arc.Normal, arc.Center);
             SketchPlane plane2 = SketchPlane.Create(BrxContext.currentContext().document(), geomPlane);
@@ -435,7 +435,7 @@ namespace Jalranix.BrxUtils
             // colour is applied in.
             if (view == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             // A detail curve goes into the current view; a model curve is placed on a new sketch
             // plane through the arc centre, normal to the arc.
@@ -443,11 +443,11 @@ namespace Jalranix.BrxUtils
             Element element = curve;
             if (element == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             elementIds.Add(element.Id);
             setElementsColor(elementIds, color, BrxContext.currentContext().view());
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus addArcToProject(Arc arc, Colors color, ref Element curve) => 
@@ -457,15 +457,15 @@ namespace Jalranix.BrxUtils
         {
             if (start == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             if (end == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             if (center == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             // The sketch plane normal is the cross product of the centre-to-end and
             // centre-to-start directions, so the three points must not be collinear.
@@ -486,14 +486,14 @@ namespace Jalranix.BrxUtils
             // coloured in the current view.
             View view = (detail && planView != null) ? planView : BrxContext.currentContext().view();
             setElementColor(curve, color, view);
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus addEllipseToProject(Ellipse ellipse, Colors color, bool bDetailCurve, ref Element curve)
         {
             if (ellipse == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             Plane geomPlane = Plane.CreateByNormalAndOrigin(ellipse.Normal, ellipse.Center);
             SketchPlane plane2 = SketchPlane.Create(BrxContext.currentContext().document(), geomPlane);
@@ -501,7 +501,7 @@ namespace Jalranix.BrxUtils
             List<ElementId> elementIds = new List<ElementId>();
             if (view == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             if (bDetailCurve)
             {
@@ -514,11 +514,11 @@ namespace Jalranix.BrxUtils
             Element element = curve;
             if (element == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             elementIds.Add(element.Id);
             setElementsColor(elementIds, color, BrxContext.currentContext().view());
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -533,11 +533,11 @@ namespace Jalranix.BrxUtils
             Element element = null;
             if (face == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             if (face.EdgeLoops == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             // Every edge loop is drawn, inner holes included, as separate ungrouped model curves.
             foreach (EdgeArray loop in face.EdgeLoops)
@@ -570,14 +570,14 @@ namespace Jalranix.BrxUtils
                     }
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus addBoundaryToProject(IList<IList<BoundarySegment>> boundary, Colors color)
         {
             if (boundary == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             Element curve = null;
             foreach (IList<BoundarySegment> list in boundary)
@@ -601,7 +601,7 @@ namespace Jalranix.BrxUtils
                     }
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -612,11 +612,11 @@ namespace Jalranix.BrxUtils
         {
             if (curves == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             if (plane == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             // The sketch plane is created before ids is checked, so a null ids list still leaves
             // that plane in the document.
@@ -624,7 +624,7 @@ namespace Jalranix.BrxUtils
             List<ElementId> elementIds = new List<ElementId>();
             if (ids == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             ModelCurveArray array = BrxContext.currentContext().document().Create.NewModelCurveArray(curves, plane2);
             if (array != null)
@@ -641,32 +641,32 @@ namespace Jalranix.BrxUtils
                 }
             }
             setElementsColor(elementIds, color, BrxContext.currentContext().view());
-            return (BrxContext.currentContext().document().Create.NewGroup(elementIds) != null) ? ResultStatus.Succeeded : ResultStatus.Error_InputNull;
+            return (BrxContext.currentContext().document().Create.NewGroup(elementIds) != null) ? ResultStatus.kOk : ResultStatus.kNullReference;
         }
 
         public static ResultStatus addPlanarFaceToProject(PlanarFace face, Colors color)
         {
             if (face == null)
             {
-                return ResultStatus.Error_InputNull;
+                return ResultStatus.kNullReference;
             }
             using (CurveArray geomCurves = new CurveArray())
             {
                 List<ElementId> ids = new List<ElementId>();
                 ResultStatus status;
-                if ((status = getCurvesFromPlanarFace(face, geomCurves)) != ResultStatus.Succeeded)
+                if ((status = getCurvesFromPlanarFace(face, geomCurves)) != ResultStatus.kOk)
                 {
                     return status;
                 }
                 // The plane takes the face normal and origin so that every outline curve lies in
                 // the sketch plane.
                 Plane plane = Plane.CreateByNormalAndOrigin(face.FaceNormal, face.Origin);
-                if ((status = addPlanarFaceToProject(geomCurves, plane, color, ids)) != ResultStatus.Succeeded)
+                if ((status = addPlanarFaceToProject(geomCurves, plane, color, ids)) != ResultStatus.kOk)
                 {
                     return status;
                 }
             }
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
     }
 }

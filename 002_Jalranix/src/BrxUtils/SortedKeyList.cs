@@ -51,7 +51,7 @@ namespace Jalranix.BrxUtils
 		        }
 	        }
 
-	        return ResultStatus.Succeeded;
+	        return ResultStatus.kOk;
         }
 
         public object getAt(XYZ str)
@@ -72,9 +72,9 @@ namespace Jalranix.BrxUtils
 	        {
                 str = mKeys[index];
                 info = mInfos[index];
-		        return ResultStatus.Succeeded;
+		        return ResultStatus.kOk;
 	        }
-	        return ResultStatus.OutOfRange;
+	        return ResultStatus.kOutOfRange;
         }
 
         /// <summary>
@@ -105,11 +105,11 @@ namespace Jalranix.BrxUtils
                     mid = (high + low) / 2;
                     index = mid;
                     tz = BrxUtil.compare(mKeys[mid], value);
-                    if (tz == CompareStatus.Equal)
+                    if (tz == CompareStatus.kEquals)
                     {
                         return true;
                     }
-                    if (tz == CompareStatus.LargerThan)
+                    if (tz == CompareStatus.kBigger)
                     {
                         high = index - 1;
                     }
@@ -122,7 +122,7 @@ namespace Jalranix.BrxUtils
                 // If the last probe was LargerThan, mid is already the insertion slot. If it was
                 // SmallerThan, the slot is one further. For example, with keys k0 < k1 and a value
                 // after k1, the search ends at mid 1 and index becomes 2.
-                if (tz == CompareStatus.SmallerThan)
+                if (tz == CompareStatus.kSmaller)
                 {
                     index = index + 1;
                 }

@@ -35,7 +35,7 @@ namespace Jalranix.CyvivikApplication
         {
             if (null == application)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             if (!mApplications.Contains(application))
@@ -43,14 +43,14 @@ namespace Jalranix.CyvivikApplication
                 mApplications.Add(application);
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus unregisterApplication(BrxExternalApplication application)
         {
             if (null == application)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             if (mApplications.Contains(application))
@@ -58,7 +58,7 @@ namespace Jalranix.CyvivikApplication
                 mApplications.Remove(application);
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -69,7 +69,7 @@ namespace Jalranix.CyvivikApplication
         {
             if (null == application)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // Must run first: the first command of the session registers objects and builds the
@@ -99,14 +99,14 @@ namespace Jalranix.CyvivikApplication
             // state from an earlier one.
             BrxViewsManager.instance().reset();
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus commandEnded(BrxExternalApplication application)
         {
             if (null == application)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             foreach (BrxExternalApplication considerApplication in mApplications)
@@ -127,7 +127,7 @@ namespace Jalranix.CyvivikApplication
             // IMPORTANT - This is set in commandStarted
             BrxApplicationEvents.instance().SuppressNotification = false;
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -138,7 +138,7 @@ namespace Jalranix.CyvivikApplication
         {
             if (null == application)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxApplicationEvents.instance().SuppressNotification = true;
@@ -156,7 +156,7 @@ namespace Jalranix.CyvivikApplication
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace Jalranix.CyvivikApplication
                 CyvivikCyvivikQuantityConfigurationManager.instance().registerData();
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         public System.Collections.Generic.List<BrxExternalApplication> Applications { get { return mApplications; } }
@@ -219,9 +219,9 @@ namespace Jalranix.CyvivikApplication
         {
             Culture targetUiCulture = BrxUi.BrxPrompt.showChangeUiCultureDialog(helpFileName, helpPage);
 
-            if (Culture.eInvalid == targetUiCulture || targetUiCulture == BrxDataManagers.BrxLocalisation.getUiCulture())
+            if (Culture.kInvalid == targetUiCulture || targetUiCulture == BrxDataManagers.BrxLocalisation.getUiCulture())
             {
-                return ResultStatus.eOk;
+                return ResultStatus.kOk;
             }
 
             BrxDataManagers.BrxLocalisation.setUiCulture(targetUiCulture);
@@ -231,9 +231,9 @@ namespace Jalranix.CyvivikApplication
             // outside it falls back to eEnglish.
             Culture projectCulture = targetUiCulture;
 
-            if (projectCulture < Culture.eEnglish || projectCulture > Culture.eGermanGermany)
+            if (projectCulture < Culture.kNeutral || projectCulture > Culture.kGerman)
             {
-                projectCulture = Culture.eEnglish;
+                projectCulture = Culture.kNeutral;
             }
 
             BrxDataManagers.BrxResourceManagerProvider.setProjectCulture(projectCulture);
@@ -269,7 +269,7 @@ namespace Jalranix.CyvivikApplication
                     {
                         // A failed save only shows an error dialog; the new culture stays active
                         // for this session even though it was not written to the file.
-                        BrxDataManagers.BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.cyvivikUi);
+                        BrxDataManagers.BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
 
                         if (null != resourceManager)
                         {
@@ -279,7 +279,7 @@ namespace Jalranix.CyvivikApplication
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         protected virtual void Dispose(bool disposing)

@@ -40,12 +40,12 @@ namespace Jalranix.CyvivikData
 
             if (null == fieldArray)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             fieldArray.Add((int)field);
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -88,19 +88,19 @@ namespace Jalranix.CyvivikDataManagers
 
             if (null == types)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (null == regArray)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (null == regArrays)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (null == searchClass)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             for (int j = 0; j < types.Length; j++)
@@ -125,7 +125,7 @@ namespace Jalranix.CyvivikDataManagers
             // collected only once.
             mRegisterDataArrayArray.Add(module, regArrays);
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
     }
 }

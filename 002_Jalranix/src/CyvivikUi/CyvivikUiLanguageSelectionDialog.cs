@@ -100,7 +100,7 @@ namespace Jalranix.CyvivikUi
         {
             if (cmbLanguages.SelectedIndex < 0)
             {
-                return Culture.eInvalid;
+                return Culture.kInvalid;
             }
 
             return availableCultures[cmbLanguages.SelectedIndex];
@@ -112,9 +112,9 @@ namespace Jalranix.CyvivikUi
         /// </summary>
         protected int getImageIndexForCulture(Jalranix.BrxEnums.Culture cult)
         {
-            if (cult == Culture.eEnglish)
+            if (cult == Culture.kNeutral)
                 return 0;
-            if (cult == Culture.eGermanGermany)
+            if (cult == Culture.kGerman)
                 return 1;
             if (cult == Culture.eRussian)
                 return 2;

@@ -15,24 +15,24 @@ namespace Jalranix.BrxData.BrxProperties
         /// </summary>
         public override ResultStatus showError(BrxPropertyBase _property, ResultStatus res, BrxPropertiesContext context)
         {
-            if(_property == null) return ResultStatus.eInvalidInput;
-            if (context == null) return ResultStatus.eInvalidInput;
-            if (res != ResultStatus.eOk)
+            if(_property == null) return ResultStatus.kInvalidInput;
+            if (context == null) return ResultStatus.kInvalidInput;
+            if (res != ResultStatus.kOk)
             {
                 BrxTaskDlgResult result = new BrxTaskDlgResult();
 
-                Jalranix.BrxEnums.Units unitType = Units.eUnknown;
+                Jalranix.BrxEnums.Units unitType = Units.kInvalid;
 
                 double min = 0;
                 double max = 0;
 
-                ValidationRangeType validationType = ValidationRangeType.eNoValidation;
+                ValidationRangeType validationType = ValidationRangeType.kDontCare;
                 string minString = null;
                 string maxString = null;
 
                 // Without a validator the unit type is eInvalidUnitType and min and max stay 0.
                 if (mValidator == null)
-                    unitType = Units.eInvalidUnitType;
+                    unitType = Units.kInvalid;
                 else
                     getValidatorData(mValidator, ref unitType, ref min, ref max, ref validationType);
 
@@ -71,8 +71,8 @@ namespace Jalranix.BrxData.BrxProperties
                 //	just keep this simple stupid
                 string instruction;
 
-                BrxResourceManager? rmo = BrxResourceManagerProvider.getResourceManager(Modules.eCommon);
-                if (rmo == null) return ResultStatus.eInvalidInput;
+                BrxResourceManager? rmo = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
+                if (rmo == null) return ResultStatus.kInvalidInput;
 
                 // The grid form of the message needs a grid parent, a row index in IntData of 0 or
                 // more, and IgnoreData false.
@@ -105,9 +105,9 @@ namespace Jalranix.BrxData.BrxProperties
                                                                        result.Title,
                                                                        result.MainInstruction,
                                                                        result.ContentText,
-                                                                       TaskDialogButtons.eOk);
+                                                                       TaskDialogButtons.kOk);
             }
-            return ResultStatus.eDataValid;
+            return ResultStatus.kOk;
         }
     }
 }

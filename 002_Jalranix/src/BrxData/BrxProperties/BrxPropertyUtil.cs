@@ -91,9 +91,9 @@ namespace Jalranix.BrxData.BrxProperties
         /// </summary>
         /// <param name="value">The property value of the property to be get.By reference, [out] parameter.</param>
         /// <param name="name">The name of the property to be get.</param>
-        /// <param name="properties">The property array,this parameter cannot be null,otherwise it returns BrxEnums.ResultStatus.NotFound.</param>
-        /// <returns>A BrxEnums.ResultStatus enum.If the property col_value type is not BrxPropertyParameters,then returns BrxEnums.ResultStatus.NotFound.
-        /// If it's successful,then returns BrxEnums.ResultStatus.Ok.</returns>
+        /// <param name="properties">The property array,this parameter cannot be null,otherwise it returns BrxEnums.ResultStatus.kNotFound.</param>
+        /// <returns>A BrxEnums.ResultStatus enum.If the property col_value type is not BrxPropertyParameters,then returns BrxEnums.ResultStatus.kNotFound.
+        /// If it's successful,then returns BrxEnums.ResultStatus.kOk.</returns>
         public static ResultStatus getPropertyValueStringListYesNo(ref Boolean value, string name, BrxPropertyArray properties)
         {
             string str = null;
@@ -101,7 +101,7 @@ namespace Jalranix.BrxData.BrxProperties
             // in.
             ResultStatus propertyValue = BrxPropertyStringList.getPropertyValue(ref str, name, properties);
             ResultStatus result;
-            if (propertyValue != ResultStatus.Ok)
+            if (propertyValue != ResultStatus.kOk)
             {
                 result = propertyValue;
             }
@@ -110,7 +110,7 @@ namespace Jalranix.BrxData.BrxProperties
                 // The stored text is mapped back through yesNoToBool, so it must be a string
                 // produced by boolToYesNo when the list was built.
                 value = BrxUiConvert.yesNoToBool(str);
-                result = ResultStatus.Ok;
+                result = ResultStatus.kOk;
             }
             return result;
         }
@@ -120,14 +120,14 @@ namespace Jalranix.BrxData.BrxProperties
         /// </summary>
         /// <param name="value">The property value to be set.</param>
         /// <param name="name">The name of the property to be set.</param>
-        /// <param name="properties">The property array,this parameter cannot be null,otherwise it returns BrxEnums.ResultStatus.NotFound.</param>
+        /// <param name="properties">The property array,this parameter cannot be null,otherwise it returns BrxEnums.ResultStatus.kNotFound.</param>
         /// <param name="bAdd">A boolean member,to determine whether it's an internal setting or external setting.
         /// Set adding to the persistent value list if true,it means this function is a user operation,
         /// if false,it means this is an internal value.</param>
         /// <param name="bReadOnly">A boolean member indicates whether the property is readonly or not.</param>
         /// <param name="bNotAvailable">A boolean member indicates whether the property is available or not.</param>
-        /// <returns>A BrxEnums.ResultStatus enum.If the property col_value type is not BrxPropertyParameters,then returns BrxEnums.ResultStatus.NotFound.
-        /// If it's successful,then returns BrxEnums.ResultStatus.Ok.</returns>
+        /// <returns>A BrxEnums.ResultStatus enum.If the property col_value type is not BrxPropertyParameters,then returns BrxEnums.ResultStatus.kNotFound.
+        /// If it's successful,then returns BrxEnums.ResultStatus.kOk.</returns>
         public static ResultStatus setPropertyValueStringListYesNo([MarshalAs(UnmanagedType.U1)] Boolean value,
             string name, BrxPropertyArray properties, [MarshalAs(UnmanagedType.U1)] Boolean bAdd,
             [MarshalAs(UnmanagedType.U1)] Boolean bReadOnly, [MarshalAs(UnmanagedType.U1)] Boolean bNotAvailable)
@@ -188,16 +188,16 @@ namespace Jalranix.BrxData.BrxProperties
         /// </summary>
         /// <param name="value">The property value of the property to be get.By reference, [out] parameter.</param>
         /// <param name="name">The name of the property to be get.</param>
-        /// <param name="properties">The property array,this parameter cannot be null,otherwise it returns BrxEnums.ResultStatus.NotFound.</param>
-        /// <returns>A BrxEnums.ResultStatus enum.If the property col_value type is not BrxPropertyParameters,then returns BrxEnums.ResultStatus.NotFound.
-        /// If it's successful,then returns BrxEnums.ResultStatus.Ok.</returns>
+        /// <param name="properties">The property array,this parameter cannot be null,otherwise it returns BrxEnums.ResultStatus.kNotFound.</param>
+        /// <returns>A BrxEnums.ResultStatus enum.If the property col_value type is not BrxPropertyParameters,then returns BrxEnums.ResultStatus.kNotFound.
+        /// If it's successful,then returns BrxEnums.ResultStatus.kOk.</returns>
         public static ResultStatus getPropertyValueStringListSign(ref Boolean value, string name, BrxPropertyArray properties)
         {
             string str = null;
             // On any status other than Ok, the ref value is left untouched.
             ResultStatus propertyValue = BrxPropertyStringList.getPropertyValue(ref str, name, properties);
             ResultStatus result;
-            if (propertyValue != ResultStatus.Ok)
+            if (propertyValue != ResultStatus.kOk)
             {
                 result = propertyValue;
             }
@@ -206,7 +206,7 @@ namespace Jalranix.BrxData.BrxProperties
                 // The text is converted with stringToSign, the inverse of the signToString used to
                 // build the list entries.
                 value = BrxUiConvert.stringToSign(str);
-                result = ResultStatus.Ok;
+                result = ResultStatus.kOk;
             }
             return result;
         }
@@ -216,14 +216,14 @@ namespace Jalranix.BrxData.BrxProperties
         /// </summary>
         /// <param name="value">The property value to be set.</param>
         /// <param name="name">The name of the property to be set.</param>
-        /// <param name="properties">The property array,this parameter cannot be null,otherwise it returns BrxEnums.ResultStatus.NotFound.</param>
+        /// <param name="properties">The property array,this parameter cannot be null,otherwise it returns BrxEnums.ResultStatus.kNotFound.</param>
         /// <param name="bAdd">A boolean member,to determine whether it's an internal setting or external setting.
         /// Set adding to the persistent value list if true,it means this function is a user operation,
         /// if false,it means this is an internal value.</param>
         /// <param name="bReadOnly">A boolean member indicates whether the property is readonly or not.</param>
         /// <param name="bNotAvailable">A boolean member indicates whether the property is available or not.</param>
-        /// <returns>A BrxEnums.ResultStatus enum.If the property col_value type is not BrxPropertyParameters,then returns BrxEnums.ResultStatus.NotFound.
-        /// If it's successful,then returns BrxEnums.ResultStatus.Ok.</returns>
+        /// <returns>A BrxEnums.ResultStatus enum.If the property col_value type is not BrxPropertyParameters,then returns BrxEnums.ResultStatus.kNotFound.
+        /// If it's successful,then returns BrxEnums.ResultStatus.kOk.</returns>
         public static ResultStatus setPropertyValueStringListSign([MarshalAs(UnmanagedType.U1)] Boolean value,
             string name, BrxPropertyArray properties, [MarshalAs(UnmanagedType.U1)] Boolean bAdd,
             [MarshalAs(UnmanagedType.U1)] Boolean bReadOnly, [MarshalAs(UnmanagedType.U1)] Boolean bNotAvailable)
@@ -321,41 +321,41 @@ namespace Jalranix.BrxData.BrxProperties
         {
             if (name == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             if (properties == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             BrxPropertyStringList brxPropertyStringList = properties.get(name) as BrxPropertyStringList;
             if (brxPropertyStringList == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             // An invalid current value reports InvalidValue. Every other failure here reports
             // NotApplicable.
             if (!brxPropertyStringList.Value.get_Status(PropertyStatus.Valid))
             {
-                return ResultStatus.InvalidValue;
+                return ResultStatus.kInvalidInput;
             }
             string text = brxPropertyStringList.Value.ValueCurrent as string;
             if (text == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             if (value == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             BrxDictionaryItemData brxDictionaryItemData = value.ObjectData as BrxDictionaryItemData;
             if (brxDictionaryItemData == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             BrxDictionaryBaseData dictionary = BrxDictionaryManager.instance().getDictionary(brxDictionaryItemData.dictionaryName());
             if (dictionary == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             // For family groups the setter writes the text as "Owner : Name", and the item is
             // found through getDictionaryItemByName. For other dictionaries the bare name is
@@ -370,12 +370,12 @@ namespace Jalranix.BrxData.BrxProperties
             }
             if (brxDictionaryItemData == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             // Only the handle is copied into the caller's object. The item data itself is not
             // shared.
             value.setHandle(brxDictionaryItemData.getHandle());
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -387,36 +387,36 @@ namespace Jalranix.BrxData.BrxProperties
             BrxPropertyParameters brxPropertyParameters = null;
             if (name == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             if (properties == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             if (value == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             BrxDictionaryItemData brxDictionaryItemData = value.ObjectData as BrxDictionaryItemData;
             if (brxDictionaryItemData == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             BrxDictionaryBaseData dictionary = BrxDictionaryManager.instance().getDictionary(brxDictionaryItemData.dictionaryName());
             if (dictionary == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             // The dictionary must provide a name list even though the list itself is not used
             // below; without it nothing is written.
             if (dictionary.getItemNames(false) == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             BrxPropertyStringList brxPropertyStringList = properties.get(name) as BrxPropertyStringList;
             if (brxPropertyStringList == null)
             {
-                return ResultStatus.NotApplicable;
+                return ResultStatus.kNotThatKindOfElement;
             }
             brxPropertyParameters = new BrxPropertyParameters();
             ResultStatus resultStatus;

@@ -1,0 +1,12 @@
+// Revit API stand-in: members part 002 calls.
+namespace Autodesk.Revit.DB
+{
+    // Revit's ElementArray has virtual Append/Insert and the disposing pattern; part 002's
+    // BrxElementSortedArray overrides them to keep the elements sorted.
+    public partial class ElementArray
+    {
+        public new virtual void Append(Element item) => base.Append(item);
+        public new virtual void Insert(Element item, int index) => base.Insert(item, index);
+        protected virtual void Dispose(bool disposing) { }
+    }
+}
