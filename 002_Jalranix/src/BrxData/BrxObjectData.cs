@@ -40,7 +40,7 @@ namespace Jalranix.BrxData
         {
             // Every object data owns a fresh handle and an empty list of handles that refer to it;
             // both are readonly and are released together in Dispose.
-            mHandle = new BrxHandle();
+            mHandle = new BrxHandle(false);
             mReferencesToMe = new BrxHandleArray();
         }
 

@@ -3,6 +3,7 @@
 using System;
 using System.Runtime.InteropServices;
 
+using Jalranix.BrxApplication;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
 using Jalranix.BrxParameters;

@@ -5,11 +5,39 @@ using Jalranix.BrxEnums;
 namespace Jalranix.BrxUi
 {
 	/// <summary>
-	/// The members of the UI manager base that the derived BrxUiManager overrides: the task
-	/// dialogs, the common strings and disposal.
+	/// The members of the UI manager base that the derived BrxUiManager uses and overrides: the
+	/// progress dialog, the task dialogs, the common strings and disposal.
 	/// </summary>
 	public partial class BrxUiManagerBase : IDisposable
 	{
+		protected System.Windows.Forms.Form mpDialogProgress;
+		protected bool mbUpdateProgressFromUIOnly;
+
+		/// <summary>
+		/// The progress dialog while one is open, else the current dialog.
+		/// </summary>
+		public System.Windows.Forms.Form getCurrentDialog()
+		{
+			System.Windows.Forms.Form theDialog = mpDialogProgress;
+			if (null == theDialog)
+			{
+				theDialog = mpDialog;
+			}
+			return theDialog;
+		}
+
+		// progress dialogs
+		public virtual System.Windows.Forms.Form getCurrentProgressDialog()
+		{
+			return mpDialogProgress;
+		}
+
+		public virtual void setCurrentProgressDialog(System.Windows.Forms.Form prgDlg, bool bUIOnly)
+		{
+			mpDialogProgress = prgDlg;
+			mbUpdateProgressFromUIOnly = bUIOnly;
+		}
+
 		public virtual TaskDialogButtons showTaskDialog_InstructionContent(Form parentWnd, string sTitle,
 																	   string sMainInstruction,
 																	   string sContentText,

@@ -348,7 +348,7 @@ namespace Jalranix.BrxUtils
 
             status = ResultStatus.kOk;
             matchElement = null;
-            SpatialElementBoundaryOptions options = Jalranix.BrxGeometry.BrxGeometryUtils.getSpatialElementBoundaryOptions();
+            SpatialElementBoundaryOptions options = Jalranix.BrxUtils.BrxGeometryUtils.getSpatialElementBoundaryOptions();
             if (options == null)
             {
                 return ResultStatus.kError;
@@ -402,7 +402,7 @@ namespace Jalranix.BrxUtils
         {
             Room roomBrx = room as Room;
             Autodesk.Revit.DB.Element segmentElement = null;
-            Autodesk.Revit.DB.SpatialElementBoundaryOptions options = Jalranix.BrxGeometry.BrxGeometryUtils.getSpatialElementBoundaryOptions();
+            Autodesk.Revit.DB.SpatialElementBoundaryOptions options = Jalranix.BrxUtils.BrxGeometryUtils.getSpatialElementBoundaryOptions();
             Autodesk.Revit.DB.Document brxDwgPtr = BrxContext.currentContext().document();
 
             if (brxDwgPtr == null)

@@ -56,7 +56,7 @@ namespace Jalranix.BrxUtils
                     // curve sets the plane the rectangle lies in.
                     if (null == pHost)
                         return ResultStatus.kInvalidInput;
-                    Location location = pHost.Location;
+                    Autodesk.Revit.DB.Location location = pHost.Location;
                     if (null == location)
                         return ResultStatus.kInvalidInput;
                     LocationCurve locCurve = location as LocationCurve;
@@ -207,27 +207,27 @@ namespace Jalranix.BrxUtils
                 // The width is stored in paramH and the height in paramW; the final assignment
                 // maps them back to dWidth and dHeight.
                 paramH = elem.get_Parameter(BuiltInParameter.FAMILY_ROUGH_WIDTH_PARAM);
-                if (null == paramH || paramH.AsDouble().isEqual(0) == true || null == paramH)
+                if (null == paramH || BrxUtilDb.isEqual(paramH.AsDouble(), 0) == true || null == paramH)
                 {
                     if (null != elemType)
                         paramH = elemType.get_Parameter(BuiltInParameter.FAMILY_ROUGH_WIDTH_PARAM);
                 }
-                if (null == paramH || paramH.AsDouble().isEqual(0) == true || null == paramH)
+                if (null == paramH || BrxUtilDb.isEqual(paramH.AsDouble(), 0) == true || null == paramH)
                 {
                     paramH = elem.get_Parameter(BuiltInParameter.DOOR_WIDTH);
-                    if (null == paramH || paramH.AsDouble().isEqual(0) == true || null == paramH)
+                    if (null == paramH || BrxUtilDb.isEqual(paramH.AsDouble(), 0) == true || null == paramH)
                     {
                         if (null != elemType)
                             paramH = elemType.get_Parameter(BuiltInParameter.DOOR_WIDTH);
                     }
-                    if (null == paramH || paramH.AsDouble().isEqual(0) == true || null == paramH)
+                    if (null == paramH || BrxUtilDb.isEqual(paramH.AsDouble(), 0) == true || null == paramH)
                     {
                         // These names are looked up as plain strings on the type, so they only
                         // match families whose parameters carry exactly these names.
                         if (null != elemType)
                             getParameterByName(elemType, "Largeur brute", ref paramH);
                     }
-                    if (null == paramH || paramH.AsDouble().isEqual(0) == true || null == paramH)
+                    if (null == paramH || BrxUtilDb.isEqual(paramH.AsDouble(), 0) == true || null == paramH)
                     {
                         if (null != elemType)
                             getParameterByName(elemType, "Largeur", ref paramH);
@@ -235,30 +235,30 @@ namespace Jalranix.BrxUtils
                 }
 
                 paramW = elem.get_Parameter(BuiltInParameter.FAMILY_ROUGH_HEIGHT_PARAM);
-                if (null == paramW || paramW.AsDouble().isEqual(0) == true || null == paramW)
+                if (null == paramW || BrxUtilDb.isEqual(paramW.AsDouble(), 0) == true || null == paramW)
                 {
                     if (null != elemType)
                         paramW = elemType.get_Parameter(BuiltInParameter.FAMILY_ROUGH_HEIGHT_PARAM);
                 }
-                if (null == paramW || paramW.AsDouble().isEqual(0) == true || null == paramW)
+                if (null == paramW || BrxUtilDb.isEqual(paramW.AsDouble(), 0) == true || null == paramW)
                 {
                     paramW = elem.get_Parameter(BuiltInParameter.DOOR_HEIGHT);
-                    if (null == paramW || paramW.AsDouble().isEqual(0) == true || null == paramW)
+                    if (null == paramW || BrxUtilDb.isEqual(paramW.AsDouble(), 0) == true || null == paramW)
                     {
                         if (null != elemType)
                             paramW = elemType.get_Parameter(BuiltInParameter.DOOR_HEIGHT);
                     }
-                    if (null == paramW || paramW.AsDouble().isEqual(0) == true || null == paramW)
+                    if (null == paramW || BrxUtilDb.isEqual(paramW.AsDouble(), 0) == true || null == paramW)
                     {
                         if (null != elemType)
                             paramW = elemType.get_Parameter(BuiltInParameter.DOOR_HEIGHT);
                     }
-                    if (null == paramW || paramW.AsDouble().isEqual(0) == true || null == paramW)
+                    if (null == paramW || BrxUtilDb.isEqual(paramW.AsDouble(), 0) == true || null == paramW)
                     {
                         if (null != elemType)
                             getParameterByName(elemType, "Hauteur brute", ref paramW);
                     }
-                    if (null == paramW || paramW.AsDouble().isEqual(0) == true || null == paramW)
+                    if (null == paramW || BrxUtilDb.isEqual(paramW.AsDouble(), 0) == true || null == paramW)
                     {
                         if (null != elemType)
                             getParameterByName(elemType, "Hauteur", ref paramW);
@@ -268,25 +268,25 @@ namespace Jalranix.BrxUtils
             else
             {
                 paramH = elem.get_Parameter(BuiltInParameter.DOOR_WIDTH);
-                if (null == paramH || paramH.AsDouble().isEqual(0) == true || null == paramH)
+                if (null == paramH || BrxUtilDb.isEqual(paramH.AsDouble(), 0) == true || null == paramH)
                 {
                     if (null != elemType)
                         paramH = elemType.get_Parameter(BuiltInParameter.DOOR_WIDTH);
                 }
-                if (null == paramH || paramH.AsDouble().isEqual(0) == true || null == paramH)
+                if (null == paramH || BrxUtilDb.isEqual(paramH.AsDouble(), 0) == true || null == paramH)
                 {
                     paramH = elem.get_Parameter(BuiltInParameter.FAMILY_ROUGH_WIDTH_PARAM);
-                    if (null == paramH || paramH.AsDouble().isEqual(0) == true || null == paramH)
+                    if (null == paramH || BrxUtilDb.isEqual(paramH.AsDouble(), 0) == true || null == paramH)
                     {
                         if (null != elemType)
                             paramH = elemType.get_Parameter(BuiltInParameter.FAMILY_ROUGH_WIDTH_PARAM);
                     }
-                    if (null == paramH || paramH.AsDouble().isEqual(0) == true || null == paramH)
+                    if (null == paramH || BrxUtilDb.isEqual(paramH.AsDouble(), 0) == true || null == paramH)
                     {
                         if (null != elemType)
                             getParameterByName(elemType, "Largeur", ref paramH);
                     }
-                    if (null == paramH || paramH.AsDouble().isEqual(0) == true || null == paramH)
+                    if (null == paramH || BrxUtilDb.isEqual(paramH.AsDouble(), 0) == true || null == paramH)
                     {
                         if (null != elemType)
                             getParameterByName(elemType, "Largeur brute", ref paramH);
@@ -294,25 +294,25 @@ namespace Jalranix.BrxUtils
                 }
 
                 paramW = elem.get_Parameter(BuiltInParameter.DOOR_HEIGHT);
-                if (null == paramW || paramW.AsDouble().isEqual(0) == true || null == paramW)
+                if (null == paramW || BrxUtilDb.isEqual(paramW.AsDouble(), 0) == true || null == paramW)
                 {
                     if (null != elemType)
                         paramW = elemType.get_Parameter(BuiltInParameter.DOOR_HEIGHT);
                 }
-                if (null == paramW || paramW.AsDouble().isEqual(0) == true || null == paramW)
+                if (null == paramW || BrxUtilDb.isEqual(paramW.AsDouble(), 0) == true || null == paramW)
                 {
                     paramW = elem.get_Parameter(BuiltInParameter.FAMILY_ROUGH_HEIGHT_PARAM);
-                    if (null == paramW || paramW.AsDouble().isEqual(0) == true || null == paramW)
+                    if (null == paramW || BrxUtilDb.isEqual(paramW.AsDouble(), 0) == true || null == paramW)
                     {
                         if (null != elemType)
                             paramW = elemType.get_Parameter(BuiltInParameter.FAMILY_ROUGH_HEIGHT_PARAM);
                     }
-                    if (null == paramW || paramW.AsDouble().isEqual(0) == true || null == paramW)
+                    if (null == paramW || BrxUtilDb.isEqual(paramW.AsDouble(), 0) == true || null == paramW)
                     {
                         if (null != elemType)
                             getParameterByName(elemType, "Hauteur", ref paramW);
                     }
-                    if (null == paramW || paramW.AsDouble().isEqual(0) == true || null == paramW)
+                    if (null == paramW || BrxUtilDb.isEqual(paramW.AsDouble(), 0) == true || null == paramW)
                     {
                         if (null != elemType)
                             getParameterByName(elemType, "Hauteur brute", ref paramW);

@@ -10,3 +10,14 @@ namespace Autodesk.Revit.DB
         protected virtual void Dispose(bool disposing) { }
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    public enum ViewFamily { Invalid, ThreeDimensional, FloorPlan, CeilingPlan, Elevation, Section, Schedule, Legend, Drafting }
+
+    // The view types of a document; part 002's views manager looks for the 3D one.
+    public partial class ViewFamilyType : ElementType
+    {
+        public ViewFamily ViewFamily { get; internal set; }
+    }
+}
