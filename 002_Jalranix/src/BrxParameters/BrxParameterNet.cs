@@ -39,8 +39,18 @@ namespace Jalranix.BrxParameters
 
     public partial class BrxParameterData : IComparable, BrxIPersistency, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         private string msName;
-        private StorageType mStorageType;
+        private Autodesk.Revit.DB.StorageType mStorageType;
         private object mValue;
         private int mnId;
 
@@ -93,7 +103,7 @@ namespace Jalranix.BrxParameters
             }
         }
 
-        public StorageType StorageType
+        public Autodesk.Revit.DB.StorageType StorageType
         {
             get
             {
@@ -194,24 +204,24 @@ namespace Jalranix.BrxParameters
         }
 
         /// <summary>
-        /// This acts only for PersistencyType.ParameterData. Any other type returns Succeeded and
+        /// This acts only for PersistencyType.kElementParameters. Any other type returns Succeeded and
         /// leaves the list untouched. Otherwise the list is cleared first, so a failure partway
         /// through leaves a partial snapshot.
         /// </summary>
         public virtual ResultStatus getParameters(BrxPersistencyContext context)
         {
-            ResultStatus status = ResultStatus.Succeeded;
+            ResultStatus status = ResultStatus.kOk;
 
             if (context == null)
             {
-                return ResultStatus.NotValid;
+                return ResultStatus.kInvalidData;
             }
 
-            if (context.Type == PersistencyType.ParameterData)
+            if (context.Type == PersistencyType.kElementParameters)
             {
                 if (context.Element == null)
                 {
-                    return ResultStatus.NotValid;
+                    return ResultStatus.kInvalidData;
                 }
                 this.removeAll();
 
@@ -270,17 +280,17 @@ namespace Jalranix.BrxParameters
         /// </summary>
         public virtual ResultStatus setParameters(BrxPersistencyContext context)
         {
-            ResultStatus status = ResultStatus.Succeeded;
+            ResultStatus status = ResultStatus.kOk;
             if (context == null)
             {
-                return ResultStatus.NotValid;
+                return ResultStatus.kInvalidData;
             }
 
-            if (context.Type == PersistencyType.ParameterData)
+            if (context.Type == PersistencyType.kElementParameters)
             {
                 if (context.Element == null)
                 {
-                    return ResultStatus.NotValid;
+                    return ResultStatus.kInvalidData;
                 }
 
                 foreach (Parameter p in context.Element.Parameters)
