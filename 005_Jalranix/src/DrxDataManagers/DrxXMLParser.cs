@@ -18,12 +18,12 @@ namespace Jalranix.DrxDataManagers
 		protected string mFileName;
 		protected XmlDocument mXMLDocument;
 		protected XmlTextReader mXMLReader;
-		protected readonly Stack mStatus;
+		protected readonly Stack mStatus = new Stack();
 		protected DrxIPersistency mDataReader;
-		protected readonly DrxPersistencyContext mContext;
+		protected readonly DrxPersistencyContext mContext = new DrxPersistencyContext(PersistencyType.kXML);
 		protected string msCurrentRecordName;
 		protected string msCurrentRecordValue;
-		protected readonly DrxMap mAttributes;
+		protected readonly DrxMap mAttributes = new DrxMap();
 		#endregion
 		
 		private void cleanup() {
@@ -68,6 +68,37 @@ namespace Jalranix.DrxDataManagers
 			}
 			value = DrxUiConvert.yesNoToBool(stringValue);
 			return output;
+		}
+		/// <summary>
+		/// value is left unchanged when the attribute is missing or not an integer (after the Rrx
+		/// family's RrxXMLParser).
+		/// </summary>
+		public ResultStatus getAttributeValue(string attributeName, ref int value) {
+			string stringValue = null;
+			ResultStatus status = getAttributeValue(attributeName, ref stringValue);
+			if (status != ResultStatus.kOk) {
+				return status;
+			}
+			int intValue;
+			if (!int.TryParse(stringValue, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out intValue)) {
+				return ResultStatus.kNotInteger;
+			}
+			value = intValue;
+			return ResultStatus.kOk;
+		}
+		/// <summary>
+		/// Opens the file and loads it whole for editing; setAttributeValue changes it in memory and
+		/// WriterSave closes the reader and writes it back.
+		/// </summary>
+		public int WriterInit(string fileName) {
+			if (init(fileName) != 0) {
+				return -1;
+			}
+			mFileName = fileName;
+			mXMLDocument = new XmlDocument();
+			mXMLDocument.XmlResolver = null;
+			mXMLDocument.Load(mXMLReader);
+			return 0;
 		}
 		public ResultStatus getAttributeValue(string attributeName,
 											ref string value) {

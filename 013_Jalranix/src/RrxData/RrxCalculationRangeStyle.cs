@@ -5,14 +5,10 @@ using System.Runtime.ExceptionServices;
 using System.Security;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using Jalranix.Rrx.DirectXRendererRevitWrapper;
-using Jalranix.RrxData.Db;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
 using Jalranix.RrxUi;
 using Jalranix.RrxData.RrxProperties;
-using Jalranix.RrxWrap.Db;
-using Jalranix.RrxWrap;
 
 namespace Jalranix.RrxData {
 	[Guid("4BEDF9D7-A771-4324-85E2-3BCB70B04D87")]
@@ -170,7 +166,7 @@ namespace Jalranix.RrxData {
 				}
 			}
 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -190,11 +186,11 @@ namespace Jalranix.RrxData {
 			if (propertyModified == null)
 				return ResultStatus.kInvalidData;
 
-		    return ResultStatus.kSucceeded;
+		    return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus highlight(object obj) {
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		// Utilities

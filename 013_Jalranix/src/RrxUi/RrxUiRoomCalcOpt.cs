@@ -12,7 +12,7 @@ namespace Jalranix.RrxUi
     /// Dialog that edits the room calculation options shown in a property grid and lets the user
     /// switch the active calculation standard; it also acts as the grid's property editor.
     /// </summary>
-    public class RrxUiRoomCalcOpt : RrxUiDialog, RrxProperties.RrxIDataPropertiesEditor
+    public class RrxUiRoomCalcOpt : RrxUiDialog, RrxData.RrxProperties.RrxIDataPropertiesEditor
     {
         #region Constructors
         public RrxUiRoomCalcOpt(RrxIFormatQuantityData prompt) : base("CalculationOptions", prompt)
@@ -42,14 +42,14 @@ namespace Jalranix.RrxUi
                 // grid is initialised from them.
                 calculationOptions.createProperties(mGrdOptions.PropertyArrayArray);
                 calculationOptions.setDataToDialog(mGrdOptions.PropertyArrayArray, true);
-                mGrdOptions.PropertyArrayArray.EditMode = EditMode.kNone;
+                mGrdOptions.PropertyArrayArray.EditMode = EditMode.kInvalid;
                 mGrdOptions.PropertyArrayArray.WorkWithData = calculationOptions;
                 mGrdOptions.PropertyArrayArray.DataPropertyEditor = this;
                 mGrdOptions.init();
                 // Allow the rule to change the dialog behavior
                 calculationOptions.afterSetDataToDialog(mGrdOptions.PropertyArrayArray);
                 // Special messages when there are no options for a standard
-                if (calculationOptions.CalculationStandard == Jalranix.RrxEnums.RoomBookStandard.kSelectedLanguage)
+                if (calculationOptions.CalculationStandard == Jalranix.RrxEnums.RoomBookStandard.kInternational)
                 {
                     // This standard has no options, so the empty grid shows an explanatory message
                     // instead of a blank list.
@@ -88,7 +88,7 @@ namespace Jalranix.RrxUi
         /// The help page is only looked up when a help file name was found; otherwise helpPage is
         /// left unchanged.
         /// </summary>
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
             RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             if (resourceManager != null)
@@ -122,26 +122,26 @@ namespace Jalranix.RrxUi
         {
         }
 
-        public virtual ResultStatus getCurrentData(ref RrxProperties.RrxIDataProperties data)
+        public virtual ResultStatus getCurrentData(ref RrxData.RrxProperties.RrxIDataProperties data)
         {
-            return ResultStatus.kNotImplementedError;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus startSubdialog(object value)
         {
-            return ResultStatus.kNotImplementedError;
+            return ResultStatus.kNotImplementedYet;
         }
 
         public virtual ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
         {
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         // Compute the array of data info which serves as input to the property grid
-        public virtual ResultStatus getSubDataArray(RrxProperties.RrxIDataProperties data, ref RrxArray dataArr)
+        public virtual ResultStatus getSubDataArray(RrxData.RrxProperties.RrxIDataProperties data, ref RrxArray dataArr)
         {
             dataArr = null;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -206,7 +206,7 @@ namespace Jalranix.RrxUi
         {
             RrxCalculationOptions calculationOptions = mData as RrxCalculationOptions;
             if (calculationOptions != null && 
-                calculationOptions.getDataFromDialog(mGrdOptions.PropertyArrayArray) == ResultStatus.kSuccess)
+                calculationOptions.getDataFromDialog(mGrdOptions.PropertyArrayArray) == ResultStatus.kOk)
             {
                 DialogResult = DialogResult.OK;
                 Close();

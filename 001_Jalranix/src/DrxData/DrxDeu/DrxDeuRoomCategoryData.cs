@@ -36,10 +36,10 @@ namespace Jalranix.DrxData.DrxDeu
         this.mUseTypeDIN277_2 = string.Empty;
         this.mNFADivisionDIN277_2 = string.Empty;
         // Sector defaults to a; convertRangeToRoomAreaRange also falls back to this value.
-        this.mRange = RoomAreaRange.kRoomAreaRange_A;
+        this.mRange = RoomAreaRange.kRangeA;
         // When the core resource manager exists, all three categories take the same localized "not
         // defined" text instead of staying empty.
-        DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kModuleCoreDataManagers);
+        DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
         if (resourceManager != null)
         {
           this.mAreaTypeDIN277_1 = resourceManager.getString("DEFAULT_ASSIGNMENTS_NOT_DEFINED");
@@ -344,7 +344,7 @@ namespace Jalranix.DrxData.DrxDeu
           drxArray2.Dispose();
         }
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -378,7 +378,7 @@ namespace Jalranix.DrxData.DrxDeu
             // Only the room branch stops on a failed conversion; convertRangeToString always
             // returns kSuccess, so this return is never taken.
             ResultStatus resultStatus = DrxDeuRoomCategoryData.convertRangeToString(this.Range, ref defaultValue);
-            if (resultStatus != ResultStatus.kSuccess)
+            if (resultStatus != ResultStatus.kOk)
             {
               return resultStatus;
             }
@@ -450,7 +450,7 @@ namespace Jalranix.DrxData.DrxDeu
           drxPropertyParameters.Dispose();
         }
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -476,32 +476,32 @@ namespace Jalranix.DrxData.DrxDeu
       if (type == ParametersType.kRoom)
       {
         drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom));
-        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditPropRoomSector), drxPropertyArray) == ResultStatus.kSuccess)
+        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditPropRoomSector), drxPropertyArray) == ResultStatus.kOk)
         {
           // An unknown sector text sets sector a, because the conversion resets its target before
           // matching.
-          RoomAreaRange roomAreaRange = RoomAreaRange.kRoomAreaRange_A;
+          RoomAreaRange roomAreaRange = RoomAreaRange.kRangeA;
           DrxDeuRoomCategoryData.convertRangeToRoomAreaRange(empty, ref roomAreaRange);
           this.Range = roomAreaRange;
         }
         drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCat_DIN277_1));
-        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_1_Usage), drxPropertyArray) == ResultStatus.kSuccess)
+        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_1_Usage), drxPropertyArray) == ResultStatus.kOk)
         {
           this.mAreaTypeDIN277_1 = empty;
         }
         drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCat_DIN277_2));
         if (drxPropertyArray != null)
         {
-          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_Usage), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_Usage), drxPropertyArray) == ResultStatus.kOk)
           {
             this.mUseTypeDIN277_2 = empty;
           }
-          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_NFADiv), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_NFADiv), drxPropertyArray) == ResultStatus.kOk)
           {
             this.mNFADivisionDIN277_2 = empty;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
           }
-          return ResultStatus.kSuccess;
+          return ResultStatus.kOk;
         }
       }
       else if (type == ParametersType.kNFA)
@@ -509,10 +509,10 @@ namespace Jalranix.DrxData.DrxDeu
         // The NFA panel reads back only the sector; its three text rows are not read back into the
         // fields.
         drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup));
-        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFASector), drxPropertyArray) == ResultStatus.kSuccess)
+        if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFASector), drxPropertyArray) == ResultStatus.kOk)
         {
           DrxDeuRoomCategoryData.convertRangeToRoomAreaRange(empty, ref this.mRange);
-          return ResultStatus.kSuccess;
+          return ResultStatus.kOk;
         }
       }
       else
@@ -520,25 +520,25 @@ namespace Jalranix.DrxData.DrxDeu
         drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentGroup));
         if (drxPropertyArray != null)
         {
-          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentSector), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentSector), drxPropertyArray) == ResultStatus.kOk)
           {
             DrxDeuRoomCategoryData.convertRangeToRoomAreaRange(empty, ref this.mRange);
           }
-          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentAreaTypeDIN277_1), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentAreaTypeDIN277_1), drxPropertyArray) == ResultStatus.kOk)
           {
             this.mAreaTypeDIN277_1 = empty;
           }
-          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentUseTypeDIN277_2), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentUseTypeDIN277_2), drxPropertyArray) == ResultStatus.kOk)
           {
             this.mUseTypeDIN277_2 = empty;
           }
-          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNFADivisionDIN277_2), drxPropertyArray) == ResultStatus.kSuccess)
+          if (DrxPropertyString.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomAssignmentNFADivisionDIN277_2), drxPropertyArray) == ResultStatus.kOk)
           {
             this.mNFADivisionDIN277_2 = empty;
           }
         }
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     public override ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
@@ -561,7 +561,7 @@ namespace Jalranix.DrxData.DrxDeu
       }
       string propertyGroupName = this.getPropertyGroupName();
       bool flag = propertyModified.Parent.Name == propertyGroupName;
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -586,7 +586,7 @@ namespace Jalranix.DrxData.DrxDeu
       {
         this.mNFADivisionDIN277_2 = (parameterValue as string);
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -596,15 +596,15 @@ namespace Jalranix.DrxData.DrxDeu
     public static ResultStatus convertRangeToString(RoomAreaRange fromRoomRange, ref string toStr)
     {
       toStr = "a";
-      if (fromRoomRange == RoomAreaRange.kRoomAreaRange_2)
+      if (fromRoomRange == RoomAreaRange.kRangeB)
       {
         toStr = "b";
       }
-      else if (fromRoomRange == RoomAreaRange.kRoomAreaRange_3)
+      else if (fromRoomRange == RoomAreaRange.kRangeC)
       {
         toStr = "c";
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -614,24 +614,24 @@ namespace Jalranix.DrxData.DrxDeu
     /// </summary>
     public static ResultStatus convertRangeToRoomAreaRange(string fromStr, ref RoomAreaRange toRoomRange)
     {
-      toRoomRange = RoomAreaRange.kRoomAreaRange_A;
+      toRoomRange = RoomAreaRange.kRangeA;
       if (fromStr == null)
       {
         return ResultStatus.kInvalidInput;
       }
       if (fromStr.ToLower().CompareTo("a") == 0)
       {
-        toRoomRange = RoomAreaRange.kRoomAreaRange_A;
+        toRoomRange = RoomAreaRange.kRangeA;
       }
       else if (fromStr.ToLower().CompareTo("b") == 0)
       {
-        toRoomRange = RoomAreaRange.kRoomAreaRange_2;
+        toRoomRange = RoomAreaRange.kRangeB;
       }
       else if (fromStr.ToLower().CompareTo("c") == 0)
       {
-        toRoomRange = RoomAreaRange.kRoomAreaRange_3;
+        toRoomRange = RoomAreaRange.kRangeC;
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
