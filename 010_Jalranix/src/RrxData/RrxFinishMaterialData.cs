@@ -114,6 +114,16 @@ namespace Jalranix.RrxData
             return new RrxFinishMaterialData();
         }
 
+        public virtual ResultStatus getParameters(RrxPersistencyContext context)
+        {
+            return ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            return ResultStatus.kNotImplementedYet;
+        }
+
         /// <summary>
         /// Does nothing when obj is not this type; otherwise the tag list is replaced by the
         /// other's tags rather than merged with them.
@@ -250,7 +260,7 @@ namespace Jalranix.RrxData
         /// <summary>
         /// Builds a temporary key from the owner fields and looks it up in arr, using CompareTo. A
         /// match is written to data; a miss leaves data untouched and returns
-        /// SsnSuccessAlreadyLoaded.
+        /// kNotFound.
         /// </summary>
         public static ResultStatus getMaterialTagData(RrxArray arr, EOwnerType type, Element element, Element elementRoom, int owningUniqueId, int owningFillingFaceId, ref RrxFinishMaterialData data)
         {
@@ -262,7 +272,7 @@ namespace Jalranix.RrxData
                 value = -1;
                 // Returns before anything is assigned, but the using block still disposes the key.
                 if (arr == null)
-                    return ResultStatus.SsnSuccessNotLink;
+                    return ResultStatus.kInvalidInput;
                 d.mOwnerType = type;
                 d.mElementId.setElement(element);
                 d.mRoomId.setElement(elementRoom);
@@ -271,10 +281,10 @@ namespace Jalranix.RrxData
                 if (arr.find(d, ref value))
                 {
                     data = arr.getAt(value) as RrxFinishMaterialData;
-                    resultStatus = ResultStatus.SsnSuccessFound;
+                    resultStatus = ResultStatus.kFound;
                 }
                 else
-                    resultStatus = ResultStatus.SsnSuccessAlreadyLoaded;
+                    resultStatus = ResultStatus.kNotFound;
             }
             return resultStatus;
         }
@@ -285,9 +295,9 @@ namespace Jalranix.RrxData
         /// </summary>
         public static ResultStatus deleteElements(RrxArray arr)
         {
-            ResultStatus resultStatus = ResultStatus.SsnSuccess;
+            ResultStatus resultStatus = ResultStatus.kOk;
             if (arr == null)
-                return ResultStatus.SsnSuccessNotLink;
+                return ResultStatus.kInvalidInput;
             for (int i = arr.size() - 1; i >= 0; i--)
             {
                 if (arr.getAt(i) is RrxFinishMaterialData rrxFinishMaterialData)
@@ -384,15 +394,15 @@ namespace Jalranix.RrxData
         public static ResultStatus getElements(RrxArray arr, RrxElementIdArray elementIdArray)
         {
             if (arr == null)
-                return ResultStatus.SsnSuccessNotLink;
+                return ResultStatus.kInvalidInput;
             if (elementIdArray == null)
-                return ResultStatus.SsnSuccessNotLink;
+                return ResultStatus.kInvalidInput;
             for (int i = arr.size() - 1; i >= 0; --i)
             {
                 if (arr.getAt(i) is RrxFinishMaterialData rrxFinishMaterialData)
                     elementIdArray.add(rrxFinishMaterialData.mMaterialTags);
             }
-            return ResultStatus.SsnSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

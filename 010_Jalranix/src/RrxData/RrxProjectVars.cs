@@ -52,6 +52,41 @@ namespace Jalranix.RrxData
                 this.mAreaCalculationFirstTimeExecuted = value;
             }
         }
+        /// <summary>
+        /// Reads the values stored in the project-vars parameter of the element (the project
+        /// information). The defaults stay when the parameter holds nothing.
+        /// </summary>
+        public override ResultStatus getParameters(Autodesk.Revit.DB.Element elem)
+        {
+            this.Element = elem;
+            int version = 0;
+            int firstTimeExecuted = 0;
+            string lastUsedNumber = null;
+            using (Jalranix.RrxParameters.RrxParameterBufferData buffer = new Jalranix.RrxParameters.RrxParameterBufferData())
+            {
+                ResultStatus status = buffer.beginGetParameters(elem, Parameters.kParProjProjectVars, Parameters.kParProjProjectVars, ref version);
+                if (status == ResultStatus.kOk && buffer.getParameter(ref lastUsedNumber) == ResultStatus.kOk && buffer.getParameter(ref firstTimeExecuted) == ResultStatus.kOk)
+                {
+                    this.mRoomGroupLastUsedNumber = lastUsedNumber;
+                    this.mAreaCalculationFirstTimeExecuted = (YesNo)firstTimeExecuted;
+                    status = buffer.endGetParameters();
+                }
+                return status;
+            }
+        }
+
+        public override ResultStatus setParameters(Autodesk.Revit.DB.Element elem)
+        {
+            this.Element = elem;
+            using (Jalranix.RrxParameters.RrxParameterBufferData buffer = new Jalranix.RrxParameters.RrxParameterBufferData())
+            {
+                buffer.beginSetParameters(0);
+                buffer.addParameter(this.mRoomGroupLastUsedNumber);
+                buffer.addParameter((int)this.mAreaCalculationFirstTimeExecuted);
+                return buffer.endSetParameters(elem, Parameters.kParProjProjectVars, Parameters.kParProjProjectVars);
+            }
+        }
+
         private void releaseResources()
         {
         }

@@ -41,11 +41,11 @@ namespace Jalranix.RrxData
 
         /// <summary>
         /// Writes this object's data onto the element as an extensible-storage entity. Writing
-        /// needs the schema's vendor write access, so without it nothing is stored and kNoGranted
+        /// needs the schema's vendor write access, so without it nothing is stored and kNotExecutable
         /// is returned. The element is remembered before the try, so it is set even when writing
         /// fails.
         /// </summary>
-        public virtual ResultStatus setParametersSchema(Element elem)
+        public override ResultStatus setParameters(Element elem)
         {
             this.Element = elem;
             try
@@ -55,7 +55,7 @@ namespace Jalranix.RrxData
                 Schema schema = RrxQuantityIdData.getPersistencySchema();
                 if (schema == null || !schema.WriteAccessGranted())
                 {
-                    return ResultStatus.kNoGranted;
+                    return ResultStatus.kNotExecutable;
                 }
                 Entity entity = null;
                 // fillOutSchema always replaces the entity with a new one, so passing null in is
@@ -69,18 +69,18 @@ namespace Jalranix.RrxData
             catch (Exception)
             {
             }
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
         /// Reads the stored entity back from the element, then derives the runtime-only fields:
-        /// leader position, plan view and finish surface type. Returns kItemNotFound when the
+        /// leader position, plan view and finish surface type. Returns kNotFound when the
         /// element has no valid entity for this schema. In that case the derived fields are left
         /// untouched.
         /// </summary>
-        public virtual ResultStatus getParametersSchema(Element elem)
+        public override ResultStatus getParameters(Element elem)
         {
-            ResultStatus result = ResultStatus.kSuccess;
+            ResultStatus result = ResultStatus.kOk;
             this.Element = elem;
             try
             {
@@ -92,7 +92,7 @@ namespace Jalranix.RrxData
                 }
                 else
                 {
-                    return ResultStatus.kItemNotFound;
+                    return ResultStatus.kNotFound;
                 }
             }
             catch (Exception)
@@ -123,7 +123,7 @@ namespace Jalranix.RrxData
             // The element's own type becomes the finish surface symbol type.
             this.mFinishSurfaceSymbolType.setElement(RrxContext.currentContext().document().GetElement(elem.GetTypeId()));
             // Freshly loaded data starts in state 0. flushData treats 0 as "nothing pending": when
-            // IsValid holds it returns kSuccess, and otherwise it deletes the tag element.
+            // IsValid holds it returns kOk, and otherwise it deletes the tag element.
             this.mState = 0;
             return result;
         }
@@ -291,7 +291,7 @@ namespace Jalranix.RrxData
             SchemaBuilder schemaBuilder = new SchemaBuilder(guid);
             schemaBuilder.SetSchemaName("RrxQuantityIdData");
             // Anyone may read the data, but writes are limited to the vendor id and application
-            // GUID set below. setParametersSchema checks this through WriteAccessGranted.
+            // GUID set below. setParameters checks this through WriteAccessGranted.
             schemaBuilder.SetReadAccessLevel(AccessLevel.Public);
             schemaBuilder.SetWriteAccessLevel(AccessLevel.Vendor);
             schemaBuilder.SetVendorId("JALRANIX");
@@ -402,7 +402,7 @@ namespace Jalranix.RrxData
         /// existing tag. State 2: create a new tag instance. State 3: recompute and write back,
         /// then go to state 1. A state-1 object without an element is promoted to state 2, so it
         /// gets created instead of being moved. Invalid data, or state 0, deletes the element and
-        /// its material tags and returns kObjectIsDeleted.
+        /// its material tags and returns kRemoved.
         /// </summary>
         public ResultStatus flushData(ref ElementId createdInst, ref ElementId inView)
         {
@@ -416,7 +416,7 @@ namespace Jalranix.RrxData
                 int state = this.mState;
                 if (state == -1)
                 {
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
                 if (state == 1)
                 {
@@ -430,17 +430,17 @@ namespace Jalranix.RrxData
                 {
                     return this.createNewInstForTag(ref createdInst, ref inView);
                 }
-                return ResultStatus.kSuccess;
+                return ResultStatus.kOk;
             }
             else
             {
                 if (element == null)
                 {
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 }
                 RrxUtil.deleteElement(element, false);
                 RrxFinishMaterialData.deleteElements(this.mMaterialTags);
-                return ResultStatus.kObjectIsDeleted;
+                return ResultStatus.kRemoved;
             }
         }
 
@@ -454,7 +454,7 @@ namespace Jalranix.RrxData
             Transform transform;
             if (curve == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             if (curve.IsBound)
             {
@@ -468,12 +468,12 @@ namespace Jalranix.RrxData
             }
             if (transform == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             // BasisX of the derivative transform is the tangent, so the perpendicular of it points
             // off the curve.
             direction = RrxUtil.perpendicular(transform.BasisX).Normalize();
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -552,7 +552,7 @@ namespace Jalranix.RrxData
                         // The manager receives the direction along the wall, the perpendicular of
                         // the normal, to resolve clashes with other tags.
                         RrxQuantityIdManager.instance().resolveTagLocation(ref location, RrxUtil.perpendicular(direction), this);
-                        return ResultStatus.kSuccess;
+                        return ResultStatus.kOk;
                     }
                     LocationCurve locationCurve = owningElement.Location as LocationCurve;
                     if (locationCurve != null && !flag)
@@ -573,14 +573,14 @@ namespace Jalranix.RrxData
                             direction = -direction;
                         }
                         RrxQuantityIdManager.instance().resolveTagLocation(ref location, RrxUtil.perpendicular(direction), this);
-                        return ResultStatus.kSuccess;
+                        return ResultStatus.kOk;
                     }
                 }
                 View view = null;
                 RrxViewsManager.instance().getTemporary3DView(ref view);
                 if (view == null)
                 {
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 }
                 BoundingBoxXYZ boundingBoxXYZ = owningElement.get_BoundingBox(view);
                 if (boundingBoxXYZ != null)
@@ -609,10 +609,10 @@ namespace Jalranix.RrxData
                         direction = xyz2;
                     }
                     RrxQuantityIdManager.instance().resolveTagLocation(ref location, RrxUtil.perpendicular(direction), this);
-                    return ResultStatus.kSuccess;
+                    return ResultStatus.kOk;
                 }
             }
-            return ResultStatus.kNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
 
         /// <summary>
@@ -873,13 +873,13 @@ namespace Jalranix.RrxData
 
         /// <summary>
         /// Creates the finish surface instance at the leader position, dropped onto the plan view's
-        /// level, and reports it with the view. Every input must be set, or kNoGranted is returned
+        /// level, and reports it with the view. Every input must be set, or kNotExecutable is returned
         /// and nothing is created. The tag type is required here even though only the finish
         /// surface symbol is instantiated.
         /// </summary>
         private ResultStatus createNewInstForTag(ref ElementId createdInst, ref ElementId inView)
         {
-            ResultStatus result = ResultStatus.kSuccess;
+            ResultStatus result = ResultStatus.kOk;
             FamilyInstance familyInstance = null;
             FamilySymbol elementFamilySymbol = this.mTagType.getElementFamilySymbol();
             FamilySymbol elementFamilySymbol2 = this.mFinishSurfaceSymbolType.getElementFamilySymbol();
@@ -898,7 +898,7 @@ namespace Jalranix.RrxData
                         XYZ xyz = new XYZ(this.mLeaderPosition.X, this.mLeaderPosition.Y, genLevel.Elevation);
                         this.mLeaderPosition = xyz;
                         result = RrxUtil.createFamilyInstanceForView(xyz, elementFamilySymbol2, genLevel, StructuralType.NonStructural, elementView, ref familyInstance);
-                        if (result != ResultStatus.kSuccess)
+                        if (result != ResultStatus.kOk)
                         {
                             return ResultStatus.kFail;
                         }
@@ -908,7 +908,7 @@ namespace Jalranix.RrxData
                 inView = elementView.Id;
                 return result;
             }
-            result = ResultStatus.kNoGranted;
+            result = ResultStatus.kNotExecutable;
             return result;
         }
 
@@ -922,7 +922,7 @@ namespace Jalranix.RrxData
         {
             XYZ xyz = null;
             Level level = null;
-            ResultStatus resultStatus = ResultStatus.kSuccess;
+            ResultStatus resultStatus = ResultStatus.kOk;
             xyz = XYZ.BasisX;
             double num = RrxContext.currentContext().units().convertMeterToFeetLength(0.4);
             Element element = this.Element;
@@ -1014,7 +1014,7 @@ namespace Jalranix.RrxData
             RrxQuantityIdManager.instance().setQuantityIdPosition(element, elementView, this.mTagPosition, this.mLeaderPosition);
             this.setParameters(this.Element);
             this.State = 1;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -1035,7 +1035,7 @@ namespace Jalranix.RrxData
             }
             bool result = false;
             RrxGeRoomProfile rrxGeRoomProfile = new RrxGeRoomProfile();
-            if (rrxGeRoomProfile.createFromRoom(room) == ResultStatus.kSuccess)
+            if (rrxGeRoomProfile.createFromRoom(room) == ResultStatus.kOk)
             {
                 bool flag = result;
 

@@ -105,6 +105,16 @@ namespace Jalranix.RrxData {
         {
         }
 
+        public virtual Jalranix.RrxEnums.ResultStatus getParameters(RrxPersistencyContext context)
+        {
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.RrxEnums.ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool disposing)
         {

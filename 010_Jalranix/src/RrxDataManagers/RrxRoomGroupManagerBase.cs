@@ -51,23 +51,23 @@ namespace Jalranix.RrxDataManagers
       RrxResourceManagerProvider.setProjectCulture(this.ProjectCulture);
 
       ResultStatus res;
-      RrxResourceManager resMgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.SubRoom, RrxUtil.getCommonAssembly());
+      RrxResourceManager resMgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation, RrxUtil.getCommonAssembly());
      
       RrxResourceManagerProvider.setProjectCulture(prevProjectCulture);
 
       // The null checks come after the culture is restored, so an early return never leaves the
       // project culture switched.
       if (group == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       if (resMgr == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       string resName = resMgr.getString("ParamRoomGroupTagName");
 
       // Falls back to the built-in "Name" parameter when the localized tag parameter is missing;
       // the fallback result is not checked.
-      if (RrxParametersManager.instance().getParameter(group, resName, ref name) != ResultStatus.Ok)
+      if (RrxParametersManager.instance().getParameter(group, resName, ref name) != ResultStatus.kOk)
       {
         RrxParametersManager.instance().getParameter(group, "Name", ref name);
       }        
@@ -76,7 +76,7 @@ namespace Jalranix.RrxDataManagers
 
       // Only the number lookup decides the result, so a missing name never makes this call fail.
       res = RrxParametersManager.instance().getParameter(group, resNumber, ref number);
-      if (res != ResultStatus.Ok)
+      if (res != ResultStatus.kOk)
       {
         res = RrxParametersManager.instance().getParameter(group, "Nummer", ref number);
       }
@@ -104,7 +104,7 @@ namespace Jalranix.RrxDataManagers
         // The first read after a reset fixes the culture to German and stores it.
         if (mProjectCulture == (Culture)(-1))
         {
-          mProjectCulture = Culture.German;
+          mProjectCulture = Culture.kGerman;
         }
         return mProjectCulture;
       }

@@ -87,7 +87,7 @@ namespace Jalranix.RrxDataManagers
       // A null array is an error; otherwise the array is always cleared before it is filled.
       if (elements == null)
       {
-        return ResultStatus.Error;
+        return ResultStatus.kError;
       }
 
       int nGroupCount = 0;
@@ -108,7 +108,7 @@ namespace Jalranix.RrxDataManagers
         if ((room != null) && (room.Location != null))
         {
           // check for each room if it is part of a group
-          if (RrxUtil.getGroup(room, ref pGroup) == ResultStatus.Ok && pGroup != null)
+          if (RrxUtil.getGroup(room, ref pGroup) == ResultStatus.kOk && pGroup != null)
           {
              // Grouped rooms are counted but never returned, so callers can tell "no rooms" from
              // "only grouped rooms".
@@ -127,12 +127,12 @@ namespace Jalranix.RrxDataManagers
       {
         if (nGroupCount != 0)
         {
-          return ResultStatus.WarningNoRoomsFoundIfSubRoomGroupsExist;
+          return ResultStatus.kAllRoomsInProjectAreGrouped;
         }
-        return ResultStatus.WarningNoRoomsFound;
+        return ResultStatus.kNoRoomsInProject;
       }
 
-      return (nGroupCount > 0) ? ResultStatus.WarningGroupRoomElementsFound : ResultStatus.Ok;
+      return (nGroupCount > 0) ? ResultStatus.kSomeRoomsInProjectAreGrouped : ResultStatus.kOk;
     }
 
     /**
@@ -272,7 +272,7 @@ namespace Jalranix.RrxDataManagers
       // addToRepresentationCacheOfLinesAndGroups.
       mbRepresentationCacheOfLinesAndGroupsIsDirty = false;
 
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
 
     /*
@@ -312,9 +312,9 @@ namespace Jalranix.RrxDataManagers
       ref double                dUnfinishedFixedReductionArea
     )
     {
-      RrxResourceManager resMgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.SubRoom, RrxUtil.getCommonAssembly());
+      RrxResourceManager resMgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation, RrxUtil.getCommonAssembly());
       if (resMgr == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       // Results of these reads are ignored; a missing parameter leaves the caller's value
       // unchanged.
@@ -358,15 +358,15 @@ namespace Jalranix.RrxDataManagers
     {
       // This writer looks the tag name up in the Rrx module resources, while the readers use the
       // SubRoom resources.
-      RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(Modules.Rrx);
+      RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
       if (elem == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       if (resMgr == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       if (sName == null)
-        return ResultStatus.Error;
+        return ResultStatus.kError;
 
       ResultStatus res = RrxParametersManager.instance().setParameter(elem, resMgr.getString("ParamSubRoomTagName"), sName);
       return res;
@@ -444,32 +444,32 @@ namespace Jalranix.RrxDataManagers
       if (room == null)
       {
         // A null room is Undefined, which is distinct from Deleted.
-        return RoomState.Undefined;
+        return RoomState.kInvalid;
       }
 
       RoomState res;
       // Only a room without a location counts as deleted.
       if (room.Location == null)
       {
-        res = RoomState.Deleted;
+        res = RoomState.kNotPlaced;
       }
       else
       {
-        res = RoomState.Valid;
+        res = RoomState.kValid;
 
         Parameter parameter = room.get_Parameter(BuiltInParameter.ROOM_AREA);
         if (parameter == null)
-          return RoomState.Undefined;
+          return RoomState.kInvalid;
 
         // Area and enclosed area are compared to zero through RrxUtilDb.compare instead of exact
         // equality.
-        if (RrxUtilDb.compare(parameter.AsDouble(), 0.0d) == CompareStatus.Equal_00)
+        if (RrxUtilDb.compare(parameter.AsDouble(), 0.0d) == CompareStatus.kEquals)
         {
           Parameter param = room.get_Parameter(BuiltInParameter.ROOM_ENCLOSED_AREA);
           if (param == null)
-            return RoomState.Undefined;
+            return RoomState.kInvalid;
 
-          if (RrxUtilDb.compare(param.AsDouble(), 0.0d) == CompareStatus.Equal_00)
+          if (RrxUtilDb.compare(param.AsDouble(), 0.0d) == CompareStatus.kEquals)
           {
 
             using (SpatialElementBoundaryOptions opt = new SpatialElementBoundaryOptions())
@@ -479,11 +479,11 @@ namespace Jalranix.RrxDataManagers
 
               if (loops != null && loops.Count > 0)
               {
-                res = RoomState.Redundant;
+                res = RoomState.kRedundant;
               }
               else
               {
-                res = RoomState.NotEnclosed;
+                res = RoomState.kNotEnclosed;
               }
             }
           }
@@ -501,7 +501,7 @@ namespace Jalranix.RrxDataManagers
      */
     public static string getRoomStateName(RoomState state)
     {
-      RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(Modules.Rrx);
+      RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
       string res = null;
 
@@ -512,15 +512,15 @@ namespace Jalranix.RrxDataManagers
 
       // Deleted and Undefined have no name, so null is returned for them as well as on error;
       // Valid maps to an empty string.
-      if (state == RoomState.NotEnclosed)
+      if (state == RoomState.kNotEnclosed)
       {
         res = resMgr.getString("StrRoomNotEnclosed");
       }
-      else if (state == RoomState.Redundant)
+      else if (state == RoomState.kRedundant)
       {
         res = resMgr.getString("StrRedundant");
       }
-      else if (state == RoomState.Valid)
+      else if (state == RoomState.kValid)
       {
         res = string.Empty;
       }
@@ -536,9 +536,9 @@ namespace Jalranix.RrxDataManagers
     public YesNo areaCalculationFirstTimeExecuted()
     {
       RrxProjectVars prjVars;
-      YesNo ret = YesNo.Default;
+      YesNo ret = YesNo.kNone;
 
-      using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.Revit))
+      using (RrxPersistencyContext context = new RrxPersistencyContext(PersistencyType.kElementParameters))
       {
         int dummy;
         double dDummy = 0.0d;
@@ -550,7 +550,7 @@ namespace Jalranix.RrxDataManagers
         
           // FirstTime changes through out release. getAreaCalculationOptionsDataParameters tries to detect wich parameters exist
           mbReadFromAreaCalculationInternational = true;
-          if (getAreaCalculationOptionsDataParameters(context, ref dDummy, ref dDummy, ref bDummy, data, ref dummy, ref dummy, ref dummy, ref sDummy, ref ret) != ResultStatus.Ok)
+          if (getAreaCalculationOptionsDataParameters(context, ref dDummy, ref dDummy, ref bDummy, data, ref dummy, ref dummy, ref dummy, ref sDummy, ref ret) != ResultStatus.kOk)
           {
             using (prjVars = new RrxProjectVars())
             {

@@ -9,7 +9,7 @@ namespace Jalranix.RrxUtils
     public class RrxFinishMaterialFurnitureElementsFamily : RrxFamily
     {
         public RrxFinishMaterialFurnitureElementsFamily()
-            : base("FileFamilyMatFurniture", "", Type.kTypeFamilyIn)
+            : base("FileFamilyMatFurniture", "", Type.kSpecialtyEquipmentType)
         {
         }
         private void releaseResources()

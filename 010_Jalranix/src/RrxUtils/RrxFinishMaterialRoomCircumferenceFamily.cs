@@ -9,7 +9,7 @@ namespace Jalranix.RrxUtils
     public class RrxFinishMaterialRoomCircumferenceFamily : RrxFamily
     {
         public RrxFinishMaterialRoomCircumferenceFamily()
-            : base("FileFamilyMatRoomCircumference", "", Type.kTypeFamilyIn)
+            : base("FileFamilyMatRoomCircumference", "", Type.kSpecialtyEquipmentType)
         {
         }
         private void releaseResources()

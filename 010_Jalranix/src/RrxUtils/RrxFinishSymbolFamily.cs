@@ -9,7 +9,7 @@ namespace Jalranix.RrxUtils
     public class RrxFinishSymbolFamily : RrxFamily
     {
         public RrxFinishSymbolFamily()
-            : base("FileFamilyFinishSurfaceSymbol", "", Type.kTypeFamilyIn)
+            : base("FileFamilyFinishSurfaceSymbol", "", Type.kSpecialtyEquipmentType)
         {
         }
         private void releaseResources()

@@ -17,14 +17,14 @@ namespace Jalranix.RrxUtils
     {
       // Check for the first time load
       if (Module1.s_booFirstTimeLoad)
-        return ResultStatus.Ok;
+        return ResultStatus.kOk;
       // The flag is set before setup, so a later call returns Ok without initializing again.
       Module1.s_booFirstTimeLoad = true;
 
       // Get and initialize the resource manager of this module
-      RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(Modules.RrxQuantities, Assembly.GetExecutingAssembly());
+      RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities, Assembly.GetExecutingAssembly());
 
-      return ResultStatus.Ok;
+      return ResultStatus.kOk;
     }
   }
 }
