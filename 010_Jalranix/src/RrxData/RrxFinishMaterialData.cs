@@ -29,13 +29,13 @@ namespace Jalranix.RrxData
 
         public static RrxFinishMaterialData mDefaultData = new RrxFinishMaterialData();
 
-        private readonly RrxElementIdArray mMaterialTags;
+        private readonly RrxElementIdArray mMaterialTags = new RrxElementIdArray();
 
         private EOwnerType mOwnerType;
 
-        private readonly RrxElementId mElementId;
+        private readonly RrxElementId mElementId = new RrxElementId();
 
-        private readonly RrxElementId mRoomId;
+        private readonly RrxElementId mRoomId = new RrxElementId();
 
         private int mnOwningUniqueId;
 

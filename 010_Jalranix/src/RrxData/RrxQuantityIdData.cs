@@ -18,20 +18,20 @@ namespace Jalranix.RrxData
         #region Variable
 
         private int mId;
-        private readonly RrxElementId mOwningElement;
-        private readonly RrxElementId mOwningRoom;
+        private readonly RrxElementId mOwningElement = new RrxElementId();
+        private readonly RrxElementId mOwningRoom = new RrxElementId();
         private RrxCurveCore mOwningSegment;
         private int mnOwningUniqueId;
         private XYZ mTagPosition;
         private XYZ mLeaderPosition;
         private Transform mTrans;
-        private readonly RrxElementId mTagElement;
-        private readonly RrxElementId mTagType;
-        private readonly RrxElementId mFinishSurfaceSymbolType;
-        private readonly RrxElementId mFinishMaterialSymbolType;
-        private readonly RrxElementId mPlanView;
+        private readonly RrxElementId mTagElement = new RrxElementId();
+        private readonly RrxElementId mTagType = new RrxElementId();
+        private readonly RrxElementId mFinishSurfaceSymbolType = new RrxElementId();
+        private readonly RrxElementId mFinishMaterialSymbolType = new RrxElementId();
+        private readonly RrxElementId mPlanView = new RrxElementId();
         private int mState;
-        private readonly Jalranix.RrxUtils.RrxArray mMaterialTags;
+        private readonly Jalranix.RrxUtils.RrxArray mMaterialTags = new Jalranix.RrxUtils.RrxArray();
         private bool mbIsImported;
         private int mnRequestCount;
 

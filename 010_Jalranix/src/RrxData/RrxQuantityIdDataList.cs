@@ -20,9 +20,9 @@ namespace Jalranix.RrxData {
         //
         //--------------------------------------------------------------------------------------------
 
-        private readonly List<RrxQuantityIdData> mIdsCache;
+        private readonly List<RrxQuantityIdData> mIdsCache = new List<RrxQuantityIdData>();
 
-        private readonly Jalranix.RrxUtils.RrxIntInfoSortedArray mIdsByOwningElementId;
+        private readonly Jalranix.RrxUtils.RrxIntInfoSortedArray mIdsByOwningElementId = new Jalranix.RrxUtils.RrxIntInfoSortedArray();
 
         //--------------------------------------------------------------------------------------------
         //

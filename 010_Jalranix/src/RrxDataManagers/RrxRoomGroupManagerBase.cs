@@ -117,7 +117,7 @@ namespace Jalranix.RrxDataManagers
     /// <summary>
     /// The RoomGroup family name..
     /// </summary>
-    protected readonly RrxFamily mRoomGroupFamily;
+    protected readonly RrxFamily mRoomGroupFamily = new RrxFamily();
 
     protected Culture mProjectCulture;
     protected bool mbReadFromAreaCalculationInternational;

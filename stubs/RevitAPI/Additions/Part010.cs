@@ -8,6 +8,18 @@ namespace Autodesk.Revit.DB
         public void Dispose() { }
     }
 
+    public abstract partial class Location
+    {
+        /// <summary>Shifts the location by translation.</summary>
+        public bool Move(XYZ translation)
+        {
+            if (this is LocationPoint lp) lp.Point = lp.Point + translation;
+            else if (this is LocationCurve lc) lc.Curve = lc.Curve.CreateTransformed(Transform.CreateTranslation(translation));
+            else return false;
+            return true;
+        }
+    }
+
     public static partial class ElementTransformUtils
     {
         /// <summary>Turns the element's location about the (bound) line by angle radians.</summary>
