@@ -64,7 +64,8 @@ namespace Jalranix.RrxData
             string lastUsedNumber = null;
             using (Jalranix.RrxParameters.RrxParameterBufferData buffer = new Jalranix.RrxParameters.RrxParameterBufferData())
             {
-                ResultStatus status = buffer.beginGetParameters(elem, Parameters.kParProjProjectVars, Parameters.kParProjProjectVars, ref version);
+                // The number is a string, so the write takes two slots: the string chunk and the coded one.
+                ResultStatus status = buffer.beginGetParameters(elem, Parameters.kParProjProjectVars, Parameters.kParProjProjectVars + 1, ref version);
                 if (status == ResultStatus.kOk && buffer.getParameter(ref lastUsedNumber) == ResultStatus.kOk && buffer.getParameter(ref firstTimeExecuted) == ResultStatus.kOk)
                 {
                     this.mRoomGroupLastUsedNumber = lastUsedNumber;
@@ -83,7 +84,7 @@ namespace Jalranix.RrxData
                 buffer.beginSetParameters(0);
                 buffer.addParameter(this.mRoomGroupLastUsedNumber);
                 buffer.addParameter((int)this.mAreaCalculationFirstTimeExecuted);
-                return buffer.endSetParameters(elem, Parameters.kParProjProjectVars, Parameters.kParProjProjectVars);
+                return buffer.endSetParameters(elem, Parameters.kParProjProjectVars, Parameters.kParProjProjectVars + 1);
             }
         }
 

@@ -897,7 +897,7 @@ namespace Jalranix.RrxData
                         // placement uses the same Z.
                         XYZ xyz = new XYZ(this.mLeaderPosition.X, this.mLeaderPosition.Y, genLevel.Elevation);
                         this.mLeaderPosition = xyz;
-                        result = RrxUtil.createFamilyInstanceForView(xyz, elementFamilySymbol2, genLevel, StructuralType.NonStructural, elementView, ref familyInstance);
+                        result = RrxUtil.createFamilyInstance(xyz, elementFamilySymbol2, genLevel, StructuralType.NonStructural, ref familyInstance);
                         if (result != ResultStatus.kOk)
                         {
                             return ResultStatus.kFail;
