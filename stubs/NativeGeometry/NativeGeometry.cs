@@ -1,14 +1,9 @@
 // Stand-in for the native 2D contour kernel (contour2d) behind the Drx family's rings
-// (part 005 calls it): a contour is a list of 2D segments kept by handle; only the members the
+// (part 005 calls it): a contour is a list of 2D segments kept by its address; only the members the
 // callers use.
 using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
-
-public unsafe struct contour2d
-{
-    public int mHandle;
-}
 
 public static unsafe class NativeGeometry
 {
@@ -19,30 +14,28 @@ public static unsafe class NativeGeometry
         public bool Void;
     }
 
-    static readonly Dictionary<int, Contour> sContours = new Dictionary<int, Contour>();
-    static int sNextHandle = 1;
+    static readonly Dictionary<IntPtr, Contour> sContours = new Dictionary<IntPtr, Contour>();
     static double sTolLen = 1e-08;
     static double sTolAng = 1e-08;
 
     public static contour2d* newContour()
     {
         contour2d* c = (contour2d*)Marshal.AllocHGlobal(sizeof(contour2d));
-        c->mHandle = sNextHandle++;
-        sContours[c->mHandle] = new Contour();
+        sContours[(IntPtr)c] = new Contour();
         return c;
     }
 
     public static void deleteContour(contour2d* c)
     {
         if (c == null) return;
-        sContours.Remove(c->mHandle);
+        sContours.Remove((IntPtr)c);
         Marshal.FreeHGlobal((IntPtr)c);
     }
 
     static Contour get(contour2d* c)
     {
         Contour contour;
-        return (c != null && sContours.TryGetValue(c->mHandle, out contour)) ? contour : null;
+        return (c != null && sContours.TryGetValue((IntPtr)c, out contour)) ? contour : null;
     }
 
     public static void addSegment(contour2d* c, int index, double x0, double y0, double x1, double y1)

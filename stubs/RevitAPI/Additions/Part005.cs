@@ -3,18 +3,6 @@ using System;
 
 namespace Autodesk.Revit.DB
 {
-    // The Drx family's PrilavelBoundingBoxUV derives from BoundingBoxUV and overrides its
-    // Dispose(bool), as Revit's API objects have.
-    public partial class BoundingBoxUV
-    {
-        protected virtual void Dispose(bool disposing)
-        {
-        }
-    }
-}
-
-namespace Autodesk.Revit.DB
-{
     public partial class Document
     {
         /// <summary>

@@ -9,7 +9,8 @@ namespace Autodesk.Revit.DB
     public abstract class APIObject : IDisposable
     {
         public virtual bool IsReadOnly => false;
-        public void Dispose() { }
+        public void Dispose() { Dispose(true); }
+        protected virtual void Dispose(bool disposing) { }
     }
 
     /// <summary>Common base of the Revit arrays and sets: a list with Revit's members.</summary>

@@ -166,7 +166,7 @@ namespace Autodesk.Revit.DB
         public bool Enabled { get; set; } = true;
     }
 
-    public partial class BoundingBoxUV
+    public partial class BoundingBoxUV : APIObject
     {
         public UV Min { get; set; } = UV.Zero;
         public UV Max { get; set; } = UV.Zero;
