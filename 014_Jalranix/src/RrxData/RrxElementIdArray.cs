@@ -441,6 +441,18 @@ namespace Jalranix.RrxData
 			return result;
 		}
 
+		/// <summary> Removes an element id number; kNotFound when it is not held.</summary>
+		public ResultStatus remove(int item)
+		{
+			int index = 0;
+			if (!mIds.find(item, ref index))
+			{
+				return ResultStatus.kNotFound;
+			}
+			mIds.RemoveAt(index);
+			return ResultStatus.kOk;
+		}
+
 		/// <summary> Adds an element id number at its sorted place; a number already held is not
 		/// added again and gives kAlreadyInList.</summary>
 		public ResultStatus add(int item)

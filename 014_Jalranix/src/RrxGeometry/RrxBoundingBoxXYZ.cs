@@ -46,7 +46,7 @@ namespace Jalranix.RrxGeometry
             }
         }
 
-        public void add(Location location)
+        public void add(Autodesk.Revit.DB.Location location)
         {
             if (location != null)
             {

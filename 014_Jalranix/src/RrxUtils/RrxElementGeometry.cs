@@ -224,16 +224,4 @@ namespace Jalranix.RrxUtils
             GC.SuppressFinalize(this);
         }
     }
-
-    public class RrxBufferStackData
-    {
-        public RrxEnums.StorageType mType;
-        public Byte[] mByteArray1;
-        public Byte[] mByteArray2;
-
-        public RrxBufferStackData()
-        {
-
-        }
-    }
 }
