@@ -6,13 +6,11 @@ namespace Jalranix
     using System.Runtime.CompilerServices;
     using System.Runtime.InteropServices;
     using Autodesk.Revit.DB;
-    using Jalranix.BrxCommon;
     using Jalranix.BrxDataManagers;
     using Jalranix.BrxEnums;
     using Jalranix.BrxData.BrxProperties;
     using Jalranix.BrxUi;
     using Jalranix.BrxUtils;
-    using Jalranix.BrxQuantities;
 
     [Guid("8F4D5729-01ED-467A-8530-B5FBD8EF8B67")]
     public class BrxCurtainWallData : BrxQuantityElementBaseData
@@ -320,7 +318,7 @@ namespace Jalranix
           registerContextData.Priority = BrxRegisterContextData.EPriority.kElementPriority;
           return;
         }
-        BrxQuantityConfigurationData newQuantityConfigurationData = new BrxQuantityConfigurationData ();
+        Jalranix.CyvivikData.CyvivikQuantityConfigurationData newQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData ();
         if (newQuantityConfigurationData != null)
         {
           // The order of these fields follows the EFields slots: name/count first, then

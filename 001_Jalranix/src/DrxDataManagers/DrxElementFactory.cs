@@ -1,5 +1,4 @@
 using System;
-using DrxCommon.General;
 using Jalranix.DrxUtils;
 using Autodesk.Revit.DB;
 using Jalranix.DrxData;
@@ -44,16 +43,16 @@ namespace Jalranix.DrxDataManagers
         public ResultStatus newInstance(Curve geometryCurve, Level level, Colors color, ref DetailCurve detailCurve)
         {
             if (geometryCurve == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (level == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             ViewPlan vp = null;
 
             ResultStatus rs = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData.LevelPlanViewData.getActiveViewPlanForLevel(level, ref vp);
             if (vp == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             try
             {
@@ -101,9 +100,9 @@ namespace Jalranix.DrxDataManagers
             // passes this check.
             DetailCurve detCurve = detailCurve;
             if (detCurve == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
-            if (color != Colors.msNone)
+            if (color != Colors.kNone)
                 DrxUtil.setElementColor(detCurve, color, vp);
 
             return rs;
@@ -129,48 +128,48 @@ namespace Jalranix.DrxDataManagers
         ResultStatus newInstance(XYZ location, AnnotationSymbolType annotationSymbolType, Level level,
                                           Colors color, View view, ref AnnotationSymbol outAS)
         {
-            ResultStatus rs = ResultStatus.msSucceeded;
+            ResultStatus rs = ResultStatus.kOk;
 
             if (location == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (annotationSymbolType == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (level == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (view == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             try
             {
                 ElementId viewElementId = view.Id;
                 if (viewElementId == null)
-                    return ResultStatus.msFailed;
+                    return ResultStatus.kFail;
 
                 ElementId createdElementId = DrxContext.currentContext().document().Create.NewFamilyInstance(location, annotationSymbolType, view).Id;
 
                 if (createdElementId == null)
-                    return ResultStatus.msFailed;
+                    return ResultStatus.kFail;
 
                 Element createdElement = DrxContext.currentContext().document().GetElement(createdElementId);
 
                 AnnotationSymbol outAS2  = createdElement as AnnotationSymbol;
 
                 if (outAS2 == null)
-                    return ResultStatus.msFailed;
+                    return ResultStatus.kFail;
 
                 outAS = outAS2;
 
-                if (color != Colors.msNone)
+                if (color != Colors.kNone)
                     DrxUtil.setElementColor(createdElement, color);
             }
             catch (Exception)
             {
-                return ResultStatus.msFailed;
+                return ResultStatus.kFail;
             }
-            return ResultStatus.msSucceeded;
+            return ResultStatus.kOk;
         }
         #endregion
 

@@ -1,14 +1,10 @@
 using Jalranix.BrxUtils;
-using Jalranix.BrxUtils.BrxDataProperties;
-using Jalranix.BrxUtils.BrxDataRegistrationProperties;
 using Jalranix.BrxEnums;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxRendererDtM;
 using Jalranix.BrxData;
 using Jalranix.BrxData.BrxProperties;
 using System.Runtime.InteropServices;
 using System;
-using Jalranix.BrxUtils.BrxDataReports;
 
 namespace Jalranix.BrxData
 {
@@ -273,7 +269,7 @@ namespace Jalranix.BrxData
         return;
       }
 
-      BrxQuantityConfigurationData config = new BrxQuantityConfigurationData();
+      Jalranix.CyvivikData.CyvivikQuantityConfigurationData config = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
       if (config != null)
       {
         // These fields are added in a different order from EFields (width comes before length);

@@ -7,41 +7,14 @@ using System.Runtime.InteropServices;
 using Autodesk.Revit;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Autodesk.Revit.DB.Analysis;
 using Autodesk.Revit.ApplicationServices;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.UI;
 using Autodesk.Revit.UI.Selection;
 
-using Jalranix.BrxAuto;
-using Jalranix.BrxAuto.BrxDatabase;
-using Jalranix.BrxAuto.BrxEditor;
-using Jalranix.BrxCm;
-using Jalranix.BrxCoreUi;
-using Jalranix.BrxCui;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxDb;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUi;
-using Jalranix.BrxUi.Bui;
-using Jalranix.BrxUi.Bui.Bps;
-using Jalranix.BrxUi.BuiBltv;
-using Jalranix.BrxUi.BuiCtl;
-using Jalranix.BrxUi.BuiCtl.BuiCtlColor;
-using Jalranix.BrxUi.BuiCtl.BuiCtlFile;
-using Jalranix.BrxUi.BuiCtl.BuiCtlGeom;
-using Jalranix.BrxUi.BuiCtl.BuiCtlLayerFilter;
-using Jalranix.BrxUi.BuiCtl.BuiCtlLayout;
-using Jalranix.BrxUi.BuiCtl.BuiCtlLnwt;
-using Jalranix.BrxUi.BuiCtl.BuiCtlLtyp;
-using Jalranix.BrxUi.BuiCtl.BuiCtlMisc;
-using Jalranix.BrxUi.BuiCtl.BuiCtlPlineStyle;
-using Jalranix.BrxUi.BuiCtl.BuiCtlScript;
-using Jalranix.BrxUi.BuiCtl.BuiCtlTable;
-using Jalranix.BrxUi.BuiDgn;
-using Jalranix.BrxUi.BuiPage;
-using Jalranix.BrxUi.BuiTab;
-using Jalranix.BrxUi.Extensions;
 using Jalranix.BrxUtils;
 
 namespace Jalranix.BrxData
@@ -355,7 +328,7 @@ return 1;
             }
 
             // create data quantity configuration
-            BrxQuantityConfigurationData quantityConfigurationData = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
             // Caches a prototype built without fields, taken from the void path of createNew.
             BrxCacheManager.registerObject(DataType.kOptionsData, createNew(Jalranix.BrxEnums.NewDataType.kVoid));
@@ -367,7 +340,7 @@ return 1;
 
             // The configuration is registered before the fields are added. This relies on the
             // manager keeping the same instance, so the later addField calls still reach it.
-            BrxBrxQuantityConfigurationManager.instance().registerQuantityData(DataType.kOptionsData, quantityConfigurationData);
+            Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(DataType.kOptionsData, quantityConfigurationData);
 
             if (null != quantityConfigurationData)
             {

@@ -9,13 +9,10 @@ using Autodesk.Revit.DB;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxQuantities;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
-using Jalranix.BrxUtils.Measurement;
 using Jalranix.BrxData.BrxProperties;
 
-using BrxDbCommon;
 
 namespace Jalranix.BrxData
 {
@@ -860,7 +857,7 @@ namespace Jalranix.BrxData
 				registerContextData.Priority = BrxRegisterContextData.EPriority.eLow;
 			else
 			{
-				BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
+				Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (configurationData != null)
 				{
 					configurationData.addField(BuildingBookStandard.eAustria, Fields.eCeilingLayerMaterial);

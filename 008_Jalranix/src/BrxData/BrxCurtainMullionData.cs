@@ -1,11 +1,9 @@
 namespace Jalranix.BrxData
 {
     using Jalranix;
-    using Jalranix.BrxConnection.TransactionService;
     using Jalranix.BrxData.BrxProperties;
     using Jalranix.BrxDataManagers;
     using Jalranix.BrxEnums;
-    using Jalranix.BrxQuantities;
     using Jalranix.BrxUi;
     using Jalranix.BrxUtils;
     using Autodesk.Revit.DB;
@@ -342,7 +340,7 @@ namespace Jalranix.BrxData
             {
                 // The field order here follows EFields: name, material, subareas, length, volume,
                 // quantity ID, ignore, host quantity ID.
-                BrxQuantityConfigurationData configurationData = new BrxQuantityConfigurationData();
+                Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configurationData != null)
                 {
                     configurationData.addField(BuildingBookStandard.eBbiInternal, Fields.kFieldCurtainMullionName);

@@ -5,8 +5,6 @@ using Jalranix.BrxEnums;
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxUtils;
-using Jalranix.BrxDialogs;
-using Jalranix.BrxWrappers;
 using Jalranix.BrxUi;
 
 namespace Jalranix.BrxData
@@ -343,7 +341,7 @@ namespace Jalranix.BrxData
 				registerContextData.Priority = BrxRegisterContextData.EPriority.kLower;
 				return;
 			}
-			BrxQuantityConfigurationData brxQuantityConfigurationData = new BrxQuantityConfigurationData();
+			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationData != null)
 			{
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kNone, Fields.kPartOfFieldSubcomponentWithMaterialElement);

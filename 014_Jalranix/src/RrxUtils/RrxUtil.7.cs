@@ -45,6 +45,64 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
+		/// Inverse of convert(Element, ref string, bool): the element of the unique id in document;
+		/// the all-zero placeholder id gives null, which only passes with bAllowNullReferences.
+		/// </summary>
+		public static ResultStatus convert(string elemUniqueId, Document document, ref Element element, bool bAllowNullReferences)
+		{
+			element = null;
+			if (elemUniqueId == null || document == null)
+				return ResultStatus.kInvalidInput;
+			if (elemUniqueId != "00000000-0000-0000-0000-000000000000-00000000")
+				element = document.GetElement(elemUniqueId);
+			if (element == null && !bAllowNullReferences)
+				return ResultStatus.kFail;
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
+		/// A family of the current document named like familyName without its file extension.
+		/// </summary>
+		public static ResultStatus isFamilyLoaded(string familyName, ref Family family)
+		{
+			family = null;
+			if (familyName == null)
+				return ResultStatus.kInvalidInput;
+			Document document = RrxContext.currentContext().document();
+			if (document == null)
+				return ResultStatus.kNullReference;
+			string name = getFileNameWithoutExtension(System.IO.Path.GetFileName(familyName));
+			FilteredElementCollector collector = new FilteredElementCollector(document);
+			foreach (Element element in collector.OfClass(typeof(Family)))
+			{
+				if (element.Name == name)
+				{
+					family = element as Family;
+					return ResultStatus.kOk;
+				}
+			}
+			return ResultStatus.kFamilyNotFound;
+		}
+
+		/// <summary>
+		/// Loads the family file into the current document; a family of that name already there
+		/// is returned as it is.
+		/// </summary>
+		public static ResultStatus loadFamily(string filePath, ref Family family)
+		{
+			if (filePath == null)
+				return ResultStatus.kNullReference;
+			if (isFamilyLoaded(filePath, ref family) == ResultStatus.kOk)
+				return ResultStatus.kOk;
+			if (!System.IO.File.Exists(filePath))
+				return ResultStatus.kFileNotFound;
+			Document document = RrxContext.currentContext().document();
+			if (document.LoadFamily(filePath, out family) && family != null)
+				return ResultStatus.kOk;
+			return isFamilyLoaded(filePath, ref family);
+		}
+
+		/// <summary>
 		/// The element's parameter of that name, or null with kNotFound.
 		/// </summary>
 		public static ResultStatus getParameterByName(Element element, string parameterName, ref Parameter parameter)
