@@ -16,32 +16,32 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (typeData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // An empty list returns before any node is created, so there is nothing to undo.
             if (typeData.BuildingData.CurtainWalls.size() <= 0)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
             string curtainWalls = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Reboot_CurtainWalls);
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_QuantityBuilding);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             BrxCalculationSummarySubData tempChild;
             BrxCalculationSummarySubData tempChild1;
@@ -57,7 +57,7 @@ namespace Jalranix.BrxData
             // Slot 22 of the project pointer list refers to the curtain wall node. It is cleared
             // again below if no wall is counted.
             summaryData.SummaryDataByProjectPt[22] = tempChild;
-            tempChild.FilterCategory = EFilterCategory.eFilter_CurtainWall;
+            tempChild.FilterCategory = EFilterCategory.kCurtain_Walls;
             for (int i = 0; i < typeData.BuildingData.CurtainWalls.size(); ++i)
             {
                 BrxCurtainWallData data = typeData.BuildingData.CurtainWalls.getAt(i) as BrxCurtainWallData;
@@ -108,7 +108,7 @@ namespace Jalranix.BrxData
                     // associate walls filter. The curtain wall family node beneath it takes slot
                     // 22.
                     summaryDataPtForLevel[0] = tempChild1;
-                    tempChild1.FilterCategory = EFilterCategory.eFilter_AssociateWalls;
+                    tempChild1.FilterCategory = EFilterCategory.kWalls;
                 }
                 if (tempChild1 == null)
                 {
@@ -124,7 +124,7 @@ namespace Jalranix.BrxData
                     tempChild1.Components.add(tempChild2);
                     tempChild2[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     summaryDataPtForLevel[22] = tempChild2;
-                    tempChild2.FilterCategory = EFilterCategory.eFilter_CurtainWall;
+                    tempChild2.FilterCategory = EFilterCategory.kCurtain_Walls;
                 }
                 if (tempChild2 == null)
                 {
@@ -182,9 +182,9 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[22] = null;
                 parentNode.Components.remove(tempChild);
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
-            return Jalranix.BrxEnums.ResultStatus.ResultStatus_eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -196,32 +196,32 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (typeData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // An empty list returns before any node is created, so there is nothing to undo.
             if (typeData.BuildingData.Windows.size() <= 0)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
             string windows = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Update_UndoTitle_Windows);
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_QuantityBuilding);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create windows root
             BrxCalculationSummarySubData windowsNode = new BrxCalculationSummarySubData(windows, 1);
@@ -230,7 +230,7 @@ namespace Jalranix.BrxData
             // Slot 1 of the project pointer list refers to the windows node. It is cleared again
             // below if no window is counted.
             summaryData.SummaryDataByProjectPt[1] = windowsNode;
-            windowsNode.FilterCategory = EFilterCategory.eFilter_Window;
+            windowsNode.FilterCategory = EFilterCategory.kWindows;
             // Add windows
             for (int i = 0; i < typeData.BuildingData.Windows.size(); ++i)
             {
@@ -276,7 +276,7 @@ namespace Jalranix.BrxData
                     levelNode.Components.add(levelWindowsNode);
                     levelWindowsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     summaryDataPtForLevel[1] = levelWindowsNode;
-                    levelWindowsNode.FilterCategory = EFilterCategory.eFilter_Window;
+                    levelWindowsNode.FilterCategory = EFilterCategory.kWindows;
                 }
                 if (levelWindowsNode == null)
                 {
@@ -291,9 +291,9 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[1] = null;
                 parentNode.Components.remove(windowsNode);
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
-            return Jalranix.BrxEnums.ResultStatus.ResultStatus_eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -306,29 +306,29 @@ namespace Jalranix.BrxData
         {
             if (windowsNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (windowData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             string type = null;
             BrxCalculationSummarySubData molding = null;
             BrxCalculationSummarySubData family = null;
             BrxCalculationSummarySubData covering = null;
-            Jalranix.BrxDataManagers.BrxResourceManager localizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_QuantityBuilding);
+            Jalranix.BrxDataManagers.BrxResourceManager localizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (localizeResMgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find family node for this window
             int index = 0;
@@ -350,7 +350,7 @@ namespace Jalranix.BrxData
             }
             if (family == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find type node for this window
             if (!family.Components.find(type_Localize, ref index))
@@ -367,7 +367,7 @@ namespace Jalranix.BrxData
             }
             if (molding == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find inner node for special case of windows
             windowData.getFieldValue(12, ref type);
@@ -390,7 +390,7 @@ namespace Jalranix.BrxData
             }
             if (covering == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Get data from item for calculations
             double perimeter = 0;
@@ -421,32 +421,32 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (typeData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // An empty list returns before any node is created, so there is nothing to undo.
             if (typeData.BuildingData.Doors.size() <= 0)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
             string doors = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Update_UndoTitle_Doors);
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_QuantityBuilding);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create door root
             BrxCalculationSummarySubData doorsNode = new BrxCalculationSummarySubData(doors, 1);
@@ -455,7 +455,7 @@ namespace Jalranix.BrxData
             // Slot 2 of the project pointer list refers to the doors node. It is cleared again
             // below if no door is counted.
             summaryData.SummaryDataByProjectPt[2] = doorsNode;
-            doorsNode.FilterCategory = EFilterCategory.eFilter_Door;
+            doorsNode.FilterCategory = EFilterCategory.kDoors;
             // Add doors
             for (int i = 0; i < typeData.BuildingData.Doors.size(); ++i)
             {
@@ -498,7 +498,7 @@ namespace Jalranix.BrxData
                     levelNode.Components.add(levelDoorsNode);
                     levelDoorsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     summaryDataPtForLevel[2] = levelDoorsNode;
-                    levelDoorsNode.FilterCategory = EFilterCategory.eFilter_Door;
+                    levelDoorsNode.FilterCategory = EFilterCategory.kDoors;
                 }
                 if (levelDoorsNode == null)
                 {
@@ -514,9 +514,9 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[2] = null;
                 parentNode.Components.remove(doorsNode);
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
-            return Jalranix.BrxEnums.ResultStatus.ResultStatus_eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -528,24 +528,24 @@ namespace Jalranix.BrxData
         {
             if (doorsNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (doorData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             string type = null;
             BrxCalculationSummarySubData child = null;
             BrxCalculationSummarySubData child1 = null;
             BrxCalculationSummarySubData child2 = null;
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find family node for this door
             int index = 0;
@@ -565,7 +565,7 @@ namespace Jalranix.BrxData
             }
             if (child1 == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find type node for this door
             if (!child1.Components.find(type_Localize, ref index))
@@ -582,7 +582,7 @@ namespace Jalranix.BrxData
             }
             if (child == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create or find inner node for special case of doors
             doorData.getFieldValue(12, ref type);
@@ -605,7 +605,7 @@ namespace Jalranix.BrxData
             }
             if (child2 == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Get data from item for calculations
             double perimeter = 0;
@@ -636,46 +636,46 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (typeData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // An empty list returns before any node is created, so there is nothing to undo.
             if (typeData.BuildingData.Openings.size() <= 0)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
             Jalranix.BrxUi.BrxUiCmnStringResources.instance();
             string openings = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.SSS_Str_Update_UndoTitle_Openings);
             Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData LocalizeBuildingbookFilterCategoryEnumHandleData = new Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData();
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_QuantityBuilding);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             if (LocalizeResMgr == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
-            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.Module_OdBrxUi);
+            Jalranix.BrxDataManagers.BrxResourceManager LocalizeResMgrOdBrxUiRes = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBaseUi);
             if (LocalizeResMgrOdBrxUiRes == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // Create openings root
             BrxCalculationSummarySubData openingsNode = new BrxCalculationSummarySubData(openings, 1);
             if (openingsNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             parentNode.Components.add(openingsNode);
             openingsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             // Slot 3 of the project pointer list refers to the openings node. It is cleared again
             // below, together with the per-category slots, if no opening is counted.
             summaryData.SummaryDataByProjectPt[3] = openingsNode;
-            openingsNode.FilterCategory = EFilterCategory.eFilter_Opening;
+            openingsNode.FilterCategory = EFilterCategory.kOpenings;
 
             // Add openings
             for (int i = 0; i < typeData.BuildingData.Openings.size(); ++i)
@@ -723,7 +723,7 @@ namespace Jalranix.BrxData
                     levelNode.Components.add(levelOpeningsNode);
                     levelOpeningsNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     summaryDataForLevelPt[3] = levelOpeningsNode;
-                    levelOpeningsNode.FilterCategory = EFilterCategory.eFilter_Opening;
+                    levelOpeningsNode.FilterCategory = EFilterCategory.kOpenings;
                 }
                 if (levelOpeningsNode == null)
                 {
@@ -745,10 +745,10 @@ namespace Jalranix.BrxData
                 // opening range. Otherwise the slots filled by _addOpeningData would still point
                 // at nodes that are no longer in the tree. If the range cannot be obtained, the
                 // method returns eInvalidInput and leaves openingsNode attached to parentNode.
-                Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.eFilter_Opening, ref filterCategoryPtRange);
+                Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kOpenings, ref filterCategoryPtRange);
                 if (filterCategoryPtRange == null)
                 {
-                    return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
                 for (int i = 0; i < filterCategoryPtRange.Count; ++i)
                 {
@@ -756,9 +756,9 @@ namespace Jalranix.BrxData
                     summaryData.SummaryDataByProjectPt[categoryId] = null;
                 }
                 parentNode.Components.remove(openingsNode);
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eAlreadyExisted;
+                return Jalranix.BrxEnums.ResultStatus.kAlreadyInList;
             }
-            return Jalranix.BrxEnums.ResultStatus.ResultStatus_eOk;
+            return Jalranix.BrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -775,19 +775,19 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData child1 = null;
             if (openingsNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (parentNode == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (summaryDataPt == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             if (openingData == null)
             {
-                return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             // The category node is named after the localized text of the opening's category.
             string _localize = new Jalranix.BrxUi.BrxBuildingbookFilterCategoryEnumHandleData().convertEnumItemToString((int)openingData.OpeningCategory);
@@ -824,10 +824,10 @@ namespace Jalranix.BrxData
                 }
                 if (child == null)
                 {
-                    return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                    return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                 }
                 // Create or find family-type node for curtain wall openings
-                if (openingData.OpeningCategory == EFilterCategory.eFilter_CurtinaWallOpening)
+                if (openingData.OpeningCategory == EFilterCategory.kNbr)
                 {
                     family = openingData.getFamily();
                     type = openingData.getType();
@@ -847,7 +847,7 @@ namespace Jalranix.BrxData
                     }
                     if (child1 == null)
                     {
-                        return Jalranix.BrxEnums.ResultStatus.ResultStatus_eInvalidInput;
+                        return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
                     }
                 }
             }

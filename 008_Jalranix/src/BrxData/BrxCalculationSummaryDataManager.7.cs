@@ -1,16 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
-using Jalranix.BrxAnalytics;
-using Jalranix.BrxCommands;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
-using Jalranix.BrxFDRevit;
-using Jalranix.BrxFDNames;
-using Jalranix.BrxFilters;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxGeometrys;
-using Jalranix.BrxMath;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
 using Autodesk.Revit.DB;
@@ -25,36 +18,36 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             // An empty soffit list returns before any node is added, so the tree is left
             // untouched.
             if (typeData.BuildingData.RoofsSoffit.size() <= 0)
             {
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
             BrxUiCmnStringResources.instance();
             string roofSoffitString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kRoofSoffit);
 
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleFloorFinish);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             // Level 1 node for the category. The numbers passed as the second argument (1 to 4)
@@ -63,7 +56,7 @@ namespace Jalranix.BrxData
             parentNode.Components.add(roofSoffitNode);
             roofSoffitNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[7] = roofSoffitNode;
-            roofSoffitNode.FilterCategory = EFilterCategory.eRoofSoffitFilter;
+            roofSoffitNode.FilterCategory = EFilterCategory.kRoofs_Soffit;
 
             BrxCalculationSummarySubData roofsSoffitNode = new BrxCalculationSummarySubData(resourceManager2.getString("FamilyRoofSoffit"), 2);
             roofSoffitNode.Components.add(roofsSoffitNode);
@@ -138,7 +131,7 @@ namespace Jalranix.BrxData
                     // The per-level slot list uses index 7 for roof soffits, the same index as
                     // SummaryDataByProjectPt. The slot is only set when the node is first created.
                     dlvlSummaryData[7] = levelRoofSoffitNode;
-                    levelRoofSoffitNode.FilterCategory = EFilterCategory.eRoofSoffitFilter;
+                    levelRoofSoffitNode.FilterCategory = EFilterCategory.kRoofs_Soffit;
                 }
 
                 if (levelRoofSoffitNode == null)
@@ -202,10 +195,10 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[7] = null;
                 parentNode.Components.remove(roofSoffitNode);
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         //------------------------------------------------------------------------------               
@@ -214,25 +207,25 @@ namespace Jalranix.BrxData
         {
             if (roofsSoffitNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (roofSoffitData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (allTypesNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             string familyAndType = roofSoffitData.getType();
@@ -254,7 +247,7 @@ namespace Jalranix.BrxData
 
             if (roofSoffitTypeNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             // The counts are raised before the layers are read. A soffit whose layer array is
@@ -274,7 +267,7 @@ namespace Jalranix.BrxData
             ResultStatus status = roofSoffitData.getFieldValue(1, ref levQuantityDataArray);
             if (levQuantityDataArray == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             int i = 0;
             int size1 = levQuantityDataArray.size();
@@ -382,41 +375,41 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData.BuildingData.Ramps.size() <= 0)
             {
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
             BrxUiCmnStringResources.instance();
             string rampString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kRamp);
 
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleFloorFinish);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             BrxCalculationSummarySubData rampNode = new BrxCalculationSummarySubData(rampString, 1);
             parentNode.Components.add(rampNode);
             rampNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[18] = rampNode;
-            rampNode.FilterCategory = EFilterCategory.eRampFilter;
+            rampNode.FilterCategory = EFilterCategory.kRamps;
 
             int i = 0;
             List<BrxCalculationSummarySubData> dlvlSummaryData;
@@ -472,7 +465,7 @@ namespace Jalranix.BrxData
                     // Index 18 is the ramp slot, in both the per-level list and
                     // SummaryDataByProjectPt.
                     dlvlSummaryData[18] = levelRampNode;
-                    levelRampNode.FilterCategory = EFilterCategory.eRampFilter;
+                    levelRampNode.FilterCategory = EFilterCategory.kRamps;
                 }
 
                 if (levelRampNode == null)
@@ -492,10 +485,10 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[18] = null;
                 parentNode.Components.remove(rampNode);
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
 
         }
         //------------------------------------------------------------------------------               
@@ -503,20 +496,20 @@ namespace Jalranix.BrxData
         {
             if (rampsNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (rampData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             string familyString = rampData.getFamily();
@@ -539,7 +532,7 @@ namespace Jalranix.BrxData
 
             if (rampsFamilyNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             BrxCalculationSummarySubData rampsTypeNode;
@@ -675,41 +668,41 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData.BuildingData.Stairs.size() <= 0)
             {
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
             BrxUiCmnStringResources.instance();
             string stairsString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStairs);
 
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleFloorFinish);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             BrxCalculationSummarySubData stairsRootNode = new BrxCalculationSummarySubData(stairsString, 1);
             parentNode.Components.add(stairsRootNode);
             stairsRootNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[17] = stairsRootNode;
-            stairsRootNode.FilterCategory = EFilterCategory.eStairFilter;
+            stairsRootNode.FilterCategory = EFilterCategory.kStairs;
 
             int i = 0;
             List<BrxCalculationSummarySubData> dlvlSummaryData;
@@ -764,7 +757,7 @@ namespace Jalranix.BrxData
                     levelsStairNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
                     // Index 17 is the stair slot for both the per-level list and the project list.
                     dlvlSummaryData[17] = levelsStairNode;
-                    levelsStairNode.FilterCategory = EFilterCategory.eStairFilter;
+                    levelsStairNode.FilterCategory = EFilterCategory.kStairs;
                 }
 
                 if (levelsStairNode == null)
@@ -782,10 +775,10 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[17] = null;
                 parentNode.Components.remove(stairsRootNode);
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
 
         }
 
@@ -794,20 +787,20 @@ namespace Jalranix.BrxData
         {
             if (stairsNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (stairData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             string familyString = stairData.getFamily();
@@ -829,7 +822,7 @@ namespace Jalranix.BrxData
 
             if (stairsFamilyNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             BrxCalculationSummarySubData stairsTypeNode;
@@ -951,41 +944,41 @@ namespace Jalranix.BrxData
         {
             if (summaryData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (parentNode == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
             if (typeData.BuildingData.Railings.size() <= 0)
             {
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
             BrxUiCmnStringResources.instance();
             string railingsString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kRailings);
 
-            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleFloorFinish);
+            BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
-            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+            BrxResourceManager resourceManager10 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager10 == null)
             {
-                return ResultStatus.NULL_POINTER;
+                return ResultStatus.kNullReference;
             }
 
             BrxCalculationSummarySubData railingNode = new BrxCalculationSummarySubData(railingsString, 1);
             parentNode.Components.add(railingNode);
             railingNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[19] = railingNode;
-            railingNode.FilterCategory = EFilterCategory.eRailingFilter;
+            railingNode.FilterCategory = EFilterCategory.kRailings;
 
             int i = 0;
             List<BrxCalculationSummarySubData> dlvlSummaryData;
@@ -1043,7 +1036,7 @@ namespace Jalranix.BrxData
                     // Index 19 is the railing slot for both the per-level list and the project
                     // list.
                     dlvlSummaryData[19] = levelsRailingNode;
-                    levelsRailingNode.FilterCategory = EFilterCategory.eRailingFilter;
+                    levelsRailingNode.FilterCategory = EFilterCategory.kRailings;
                 }
 
                 if (levelsRailingNode == null)
@@ -1063,10 +1056,10 @@ namespace Jalranix.BrxData
             {
                 summaryData.SummaryDataByProjectPt[19] = null;
                 parentNode.Components.remove(railingNode);
-                return ResultStatus.NO_DATA;
+                return ResultStatus.kNotFound;
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
 
         }
     }

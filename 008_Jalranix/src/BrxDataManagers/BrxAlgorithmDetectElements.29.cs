@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 
 using Jalranix.BrxEnums;
-using Jalranix.BrxResources;
 
 using PF = Jalranix.BrxData.BrxPostingFilterData;
 using PFT = Jalranix.BrxData.BrxPostingFilterData.EPostingFilterType;
@@ -11,13 +10,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Architecture;
 
-using Jalranix.BrxMath;
 using Jalranix.BrxUtils;
 using Jalranix.BrxData;
-using Jalranix.BrxBase;
 using Jalranix.BrxUi;
 using Jalranix.BrxGeometry;
-using Jalranix.BrxBody;
 using Jalranix.BrxDiagnosis;
 
 namespace Jalranix.BrxDataManagers
@@ -38,11 +34,11 @@ namespace Jalranix.BrxDataManagers
 
 			// Progress runs three steps per soffit, one in each pass: selection, part collection
 			// and geometry.
-			resetProgressBar2(calcContextData.RoofSoffitIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kInitializesModel));
+			resetProgressBar2(calcContextData.RoofSoffitIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetGeometryForExistingParts));
 			if(pSubAreaIDs == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			if(roofSoffitList == null)
-				return ResultStatus.eInvalidInput;
+				return ResultStatus.kInvalidInput;
 			Document document = BrxContext.currentContext().document();
 			List<ElementId> subAreaIDs = null;
 
@@ -120,7 +116,7 @@ namespace Jalranix.BrxDataManagers
 								// The array is shared by all parts of this soffit, so it must be
 								// cleared before each query.
 								partIds.clear();
-								if (BrxUtil.getPartMergedSubPartIds(partElemnet, partIds) == ResultStatus.eOk && partIds.Size > 0)
+								if (BrxUtil.getPartMergedSubPartIds(partElemnet, partIds) == ResultStatus.kOk && partIds.Size > 0)
 									isMergedPart = true;
 							}
 							if (isMergedPart)
@@ -236,7 +232,7 @@ namespace Jalranix.BrxDataManagers
 								if (partSolid != null)
 								{
 									BrxSolid unionSolid = partCachedData.Solid.boolOper(partSolid,
-										BrxEnums.BrxBoolOperType.BOOL_UNION);
+										BrxEnums.BrxBoolOperType.kBoolOperUnite);
 									if (BrxSolid.isValid(unionSolid))
 									{
 										partCachedData.Solid.setSolid(unionSolid.getSolid());
@@ -264,7 +260,7 @@ namespace Jalranix.BrxDataManagers
 								if (partSolid != null)
 								{
 									BrxSolid unionSolid = partCachedData.SolidOfExcludedPart.boolOper(partSolid,
-										BrxEnums.BrxBoolOperType.BOOL_UNION);
+										BrxEnums.BrxBoolOperType.kBoolOperUnite);
 									if (BrxSolid.isValid(unionSolid))
 									{
 										partCachedData.SolidOfExcludedPart.setSolid(unionSolid.getSolid());
@@ -334,7 +330,7 @@ namespace Jalranix.BrxDataManagers
 										if (partSolid != null)
 										{
 											BrxSolid unionSolid = partCachedData.SolidOfExcludedPart.boolOper(partSolid,
-												BrxEnums.BrxBoolOperType.BOOL_UNION);
+												BrxEnums.BrxBoolOperType.kBoolOperUnite);
 											if (BrxSolid.isValid(unionSolid))
 											{
 												partCachedData.SolidOfExcludedPart.setSolid(unionSolid.getSolid());
@@ -358,7 +354,7 @@ namespace Jalranix.BrxDataManagers
 
 				BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getRoofSoffitWithExistingPartsGeometry done");
 			}
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 	}
 }

@@ -20,9 +20,9 @@ namespace Jalranix.RrxData {
         //
         //--------------------------------------------------------------------------------------------
 
-        private readonly List<RrxQuantityIdData> mIdsCache;
+        private readonly List<RrxQuantityIdData> mIdsCache = new List<RrxQuantityIdData>();
 
-        private readonly Jalranix.RrxUtils.RrxIntInfoSortedArray mIdsByOwningElementId;
+        private readonly Jalranix.RrxUtils.RrxIntInfoSortedArray mIdsByOwningElementId = new Jalranix.RrxUtils.RrxIntInfoSortedArray();
 
         //--------------------------------------------------------------------------------------------
         //
@@ -103,6 +103,16 @@ namespace Jalranix.RrxData {
 
         public void cleanUp()
         {
+        }
+
+        public virtual Jalranix.RrxEnums.ResultStatus getParameters(RrxPersistencyContext context)
+        {
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.RrxEnums.ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            return Jalranix.RrxEnums.ResultStatus.kNotImplementedYet;
         }
 
         [HandleProcessCorruptedStateExceptions]
