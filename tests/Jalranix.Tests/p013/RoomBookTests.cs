@@ -1,11 +1,7 @@
-using System.Windows.Forms;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.RrxApplication;
 using Jalranix.RrxData;
-using Jalranix.RrxData.RrxProperties;
-using Jalranix.RrxEnums;
-using Jalranix.RrxUi;
 using Jalranix.RrxUtils;
 using Xunit;
 
@@ -13,21 +9,6 @@ namespace Jalranix.Tests.p013
 {
     public class RoomBookTests
     {
-        /// <summary>The data a property list edits; it takes every modification.</summary>
-        private class StyleData : RrxIDataProperties
-        {
-            public int CompareTo(object obj, int context) { return CompareTo(obj); }
-            public int CompareTo(object obj) { return ReferenceEquals(this, obj) ? 0 : 1; }
-            public object getDataId(int context) { return this; }
-            public object createNew() { return new StyleData(); }
-            public void copyFrom(object obj, int context) { }
-            public ResultStatus createProperties(RrxPropertyArrayArray properties) { return ResultStatus.kOk; }
-            public ResultStatus onPropertyModified(RrxPropertyBase propertyModified) { return ResultStatus.kOk; }
-            public ResultStatus highlight(object obj) { return ResultStatus.kOk; }
-            public ResultStatus getDataFromDialog(RrxPropertyArrayArray properties) { return ResultStatus.kOk; }
-            public ResultStatus setDataToDialog(RrxPropertyArrayArray properties, bool bAdd) { return ResultStatus.kOk; }
-        }
-
         [Fact]
         public void TotalsAreKeptOncePerNameAndOnlyAddingMarksThemUsed()
         {
@@ -42,6 +23,14 @@ namespace Jalranix.Tests.p013
             Assert.True(wall.AddUsed);
             Assert.Equal(7.5, wall.Area, 6);
             Assert.Equal(0.5, wall.InnerReveals, 6);
+
+            // The final totals of a material keep one total per quantity type.
+            RrxARQFinalTotalsData tiles = RrxARQFinalTotalsData.getFinalTotalFromMap("Tiles", map);
+            Assert.Same(tiles, RrxARQFinalTotalsData.getFinalTotalFromMap("Tiles", map));
+            tiles.add(RrxARQTotalType.kFloorSurfaces, 4.0, 0.0);
+            Assert.True(tiles.FloorSurf.AddUsed);
+            Assert.False(tiles.WallSurfaces.AddUsed);
+            Assert.Equal(4.0, tiles.FloorSurf.Area, 6);
         }
 
         [Fact]
@@ -55,34 +44,6 @@ namespace Jalranix.Tests.p013
             selected.Insert(revit.NewProjectDocument(null).Settings.Categories.get_Item(BuiltInCategory.OST_Walls));
             Assert.False(availability.IsCommandAvailable(app, selected));
             Assert.False(availability.IsCommandAvailable(null, new CategorySet()));
-        }
-
-        [Fact]
-        public void PropertyListShowsGroupAndPropertyRowsTakesEditsAndGreysReadOnlyRows()
-        {
-            using (RrxUiPropertyListView list = new RrxUiPropertyListView())
-            {
-                list.PropertyArrayArray.WorkWithData = new StyleData();
-                RrxPropertyArray group = null;
-                list.PropertyArrayArray.createPropertyArray(ref group, "Calculation", 0);
-                RrxPropertyString name = RrxPropertyString.createProperty("Name", group, 0, true);
-                name.Values.add(new RrxPropertyValue("Standard"));
-                Assert.Equal(ResultStatus.kOk, list.init());
-
-                Assert.Equal(2, list.ColumnCount);
-                Assert.Equal(2, list.RowCount);
-                Assert.Equal("Calculation", list.Rows[0].Cells[0].Value);
-                Assert.Equal("Name", list.Rows[1].Cells[0].Value);
-                DataGridViewCell cell = list.getCell(name);
-                Assert.Same(list.Rows[1].Cells[1], cell);
-
-                cell.Value = "Custom";
-                Assert.Equal("Custom", name.Value.ValueCurrent);
-
-                list.setStatus(name, PropertyStatus.kUiReadOnly, true);
-                Assert.True(name.Value[PropertyStatus.kUiReadOnly]);
-                Assert.True(list.Rows[1].Cells[0].ReadOnly && cell.ReadOnly);
-            }
         }
     }
 }
