@@ -1,0 +1,60 @@
+using Autodesk.Revit.DB;
+using Jalranix.RrxGeometry;
+using Jalranix.RrxUtils;
+using Xunit;
+
+namespace Jalranix.Tests.p014
+{
+    public class RrxGeometryTests
+    {
+        [Fact]
+        public void BoundingBoxUVGrowsFromTheFirstPointAndTouchingBoxesIntersect()
+        {
+            RrxBoundingBoxUV box = new RrxBoundingBoxUV();
+            box.Include(new UV(3, -1));
+            box.Include(Line.CreateBound(new XYZ(1, 2, 5), new XYZ(4, 0, 5)));
+            Assert.Equal(1.0, box.Min.U, 9);
+            Assert.Equal(-1.0, box.Min.V, 9);
+            Assert.Equal(4.0, box.Max.U, 9);
+            Assert.Equal(2.0, box.Max.V, 9);
+            Assert.Equal(3.0, box.LengthU, 9);
+
+            RrxBoundingBoxUV touching = new RrxBoundingBoxUV();
+            touching.Include(4, 2);
+            touching.Include(6, 5);
+            RrxBoundingBoxUV apart = new RrxBoundingBoxUV();
+            apart.Include(4.5, 2.5);
+            apart.Include(6, 5);
+            Assert.True(box.intersect(touching));
+            Assert.False(box.intersect(apart));
+            Assert.False(box.intersect(null));
+        }
+
+        [Fact]
+        public void RangeIncludesValuesAndGivesTheOverlap()
+        {
+            using (RrxRange range = new RrxRange())
+            {
+                range.Include(4.0);
+                range.Include(0.0);
+                range.Include(2.0);
+                Assert.Equal(0.0, range.Min);
+                Assert.Equal(4.0, range.Max);
+                Assert.True(range.contains(4.0));
+                Assert.False(range.contains(4.5));
+
+                using (RrxRange other = new RrxRange())
+                {
+                    other.Include(2.0);
+                    other.Include(9.0);
+                    RrxRange overlap = null;
+                    Assert.True(range.intersect(other, ref overlap));
+                    Assert.Equal(2.0, overlap.Min);
+                    Assert.Equal(4.0, overlap.Max);
+                }
+                Assert.False(range.intersect(5.0, 6.0));
+                Assert.True(range.intersect(4.0, 6.0));
+            }
+        }
+    }
+}
