@@ -93,7 +93,7 @@ namespace Jalranix.DrxApplication
 			// The obsolete room-group parameter is handled only when its definition resolves and
 			// was not created in the current project. Every other case goes straight on to the
 			// default data below.
-			if (DrxParametersManager.instance().getParameterDefinition(Parameters.kParamRoomGroupName, ref shParamRoomGroup) == ResultStatus.kOk)
+			if (DrxParametersManager.instance().getParameterDefinition(Parameters.kParACIRoomGroupName, ref shParamRoomGroup) == ResultStatus.kOk)
 				if (shParamRoomGroup != null && shParamRoomGroup.isCreatedInCurrentProject(ref projectCategoryLanguage) == false)
 				{
 					DrxFamily roomFamily = DrxRoomManager.instance().RoomTagMap.RoomFamily;
@@ -235,7 +235,7 @@ namespace Jalranix.DrxApplication
 
 			// DEFINITION SHARED
 			// -------------
-			paramDefArray.addParameterDefinitionShared("AreaCalculationInternationalOptions", Parameters.kParamAreaCalculationInternationalOptions, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("AreaCalculationInternationalOptions", Parameters.kParACIAreaCalculationOptions, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				// The same GUID is used for both cultures, so one project-information parameter
@@ -245,42 +245,42 @@ namespace Jalranix.DrxApplication
 			}
 
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomCategory", true, Parameters.kParamRoomCategory, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomCategory", true, Parameters.kParACIRoomCategory, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("E6795820-D9E7-45ac-B67F-0EFAA49F92C6"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("5ab48909-18f6-4699-968b-4128dace7d4a"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomAccountability", true, Parameters.kParamRoomAccountability, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomAccountability", true, Parameters.kParACIRoomAccountability, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("CB9445B4-0D9B-42b2-BC5F-497976501A40"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("c6caef8a-7d92-4e04-876a-4822c0628e51"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomLivingArea", true, Parameters.kParamRoomLivingArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomLivingArea", true, Parameters.kParACIRoomLivingArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("FF56CE2F-5358-424b-BF2E-DA6D5D31252B"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("66f53fdf-e56a-4137-a4e7-53b2647fa8d0"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomUnfinishedArea", true, Parameters.kParamRoomUnfinishedArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomUnfinishedArea", true, Parameters.kParACIRoomUnfinishedArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("30A8A5F6-2A85-4e3c-9386-8B273194588E"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("f9935e1e-bae0-4037-8f61-65b6a43ea6b5"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomNetArea", true, Parameters.kParamRoomNetArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomNetArea", true, Parameters.kParACIRoomNetAreaDIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("4D97DECC-14E6-11E1-AEA5-C7DF4724019B"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("83799cd7-c071-447b-be50-380eb1ec84d8"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomNetAreaDIN277-2016", true, Parameters.kParamRoomNetAreaDIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomNetAreaDIN277-2016", true, Parameters.kParACIRoomNetAreaDIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				// Only a German GUID is registered for the DIN 277-2016 parameters, so they have
@@ -288,42 +288,42 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("F0C11F2E-D8F3-47EF-BC40-739327E4E0DF"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomFixedReductionGlobal", true, Parameters.kParamRoomFixedReductionGlobal, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomFixedReductionGlobal", true, Parameters.kParACIRoomFixedReductionGlobal, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("33C11173-2C6F-4b75-B105-CD16A9C8004F"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("ae0a5399-78a1-4614-a455-6145bfe22a86"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomCircumference", true, Parameters.kParamRoomCircumference, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomCircumference", true, Parameters.kParACIRoomCircumference, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("2A112D5F-E9E1-42e3-ABBE-22AED7A46CAB"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("c19f5e69-a065-4892-8e4e-b52cc84b4c18"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared(pModuleResourceManager.getString("ParamRoomRedundant"), false, Parameters.kParamRoomRedundant, 0, paramDefGroup, false, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared(pModuleResourceManager.getString("ParamRoomRedundant"), false, Parameters.kParACIRoomRedundant, 0, paramDefGroup, false, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("218446BD-560B-4b58-9A36-BE3480AFF8FB"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("8a8c5b99-93de-41a7-be14-73c4fd1d7db8"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomProportionalReduction", true, Parameters.kParamRoomProportionalReduction, 0, paramDefGroup, true, ParameterType.Number, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomProportionalReduction", true, Parameters.kParACIRoomProportionalReduction, 0, paramDefGroup, true, ParameterType.Number, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("A2AB051D-48A1-4c24-B03E-BA7156B597E9"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("ba2d1666-b65b-4b64-9652-c28f09b74fa1"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomReductionType", true, Parameters.kParamRoomReductionType, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomReductionType", true, Parameters.kParACIRoomReductionType, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("FA2F24DB-10A3-480e-9A79-78CA6B05174B"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("09537c24-bfa5-47b6-bde1-b5176c00201b"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("HeightUnderRoofLineIds", Parameters.kParamHeightUnderRoofLineIds, paramDefGroup, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("HeightUnderRoofLineIds", Parameters.kParACIRoomHeightUnderRoofLineIds, paramDefGroup, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("437ACCAA-3724-4684-8546-54903249F298"));
@@ -333,16 +333,16 @@ namespace Jalranix.DrxApplication
 			// -------------
 
 			// -------------
-			paramDefArray.addParameterDefinitionExtended("RoomExtendedData", Parameters.kParamRoomExtendedData, paramDefGroup, BuiltInCategory.OST_Rooms, out  paramDefExtended);
+			paramDefArray.addParameterDefinitionExtended("RoomExtendedData", Parameters.kParACIRoomExtendedData, paramDefGroup, BuiltInCategory.OST_Rooms, out  paramDefExtended);
 			// -------------
-			paramDefArray.addParameterDefinitionShared("AreaCalculationInternationalBuildNumber", Parameters.kParamAreaCalculationInternationalBuildNumber, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("AreaCalculationInternationalBuildNumber", Parameters.kParACIBuildNumber, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("8CA3442A-9C02-424a-8231-6B07FA5D21AC"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("8CA3442A-9C02-424a-8231-6B07FA5D21AC"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("HeightUnderRoofStairData", Parameters.kParamHeightUnderRoofStairData, paramDefGroup, BuiltInCategory.OST_Lines, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("HeightUnderRoofStairData", Parameters.kParACIHeightUnderRoofStairData, paramDefGroup, BuiltInCategory.OST_Lines, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("663D09B0-648C-4f1e-A4BE-98135285F475"));
@@ -353,53 +353,53 @@ namespace Jalranix.DrxApplication
 			DrxParameterDefinitionGroup paramDefGroupGenericAnnotation = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroupByName("JALRANIX_EXTENDED_DATA_ACI_GENERICANNOTATION", true);
 			if (paramDefGroupGenericAnnotation == null)
 				return ResultStatus.kInvalidData;
-			paramDefArray.addParameterDefinitionExtended("JALRANIX_EXTENDED_DATA_ACI_GENERICANNOTATION", Parameters.kParamGenericAnnotationExtendedData, paramDefGroupGenericAnnotation, BuiltInCategory.OST_GenericAnnotation, out  paramDefExtended);
+			paramDefArray.addParameterDefinitionExtended("JALRANIX_EXTENDED_DATA_ACI_GENERICANNOTATION", Parameters.kParACIGenericAnnotationExtendedData, paramDefGroupGenericAnnotation, BuiltInCategory.OST_GenericAnnotation, out  paramDefExtended);
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomRange", true, Parameters.kParamRoomRange, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomRange", true, Parameters.kParACIRoomRange, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("3B6CD317-7F47-4b35-8EC7-8B4B6FE9CB19"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("fa58ad0a-4cae-4f36-8eda-7754c1799b3a"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomGroupName", true, Parameters.kParamRoomGroupName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomGroupName", true, Parameters.kParACIRoomGroupName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kNeutral, new Guid("b3e1e165-db4b-4cff-9a74-8ea53c5392ba"));
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("d7a13ce9-24f4-4ff4-bf35-8e75faff1547"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomNFADivisionDIN277_2", true, Parameters.kParamRoomNFADivisionDIN277_2, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomNFADivisionDIN277_2", true, Parameters.kParACIRoomNFADivisionDIN277_2, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("4fb7ce35-7793-4e7f-9b99-2483dc2ddbae"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomUseTypeDIN277_2", true, Parameters.kParamRoomUseTypeDIN277_2, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomUseTypeDIN277_2", true, Parameters.kParACIRoomUseTypeDIN277_2, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("713a4481-40ab-4603-a455-7669ba8ecbac"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomAreaTypeDIN277_1", true, Parameters.kParamRoomAreaTypeDIN277_1, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomAreaTypeDIN277_1", true, Parameters.kParACIRoomAreaTypeDIN277_1, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("984aa82b-b538-4b95-95f8-6be3a9c7782b"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomEnclosureDIN277-2016", true, Parameters.kParamRoomEnclosureDIN277_2016, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomEnclosureDIN277-2016", true, Parameters.kParACIRoomEnclosureDIN277_2016, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("F9D8BAE6-D5D7-4FA7-9EAB-6C9D9F7BB404"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomNRASubdivisionDIN277-2016", true, Parameters.kParamRoomNRASubdivisionDIN277_2016, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomNRASubdivisionDIN277-2016", true, Parameters.kParACIRoomNRASubdivisionDIN277_2016, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("B55827DD-B27D-49F6-9061-6BD0944C405D"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomAreaTypeDIN277-2016", true, Parameters.kParamRoomAreaTypeDIN277_2016, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomAreaTypeDIN277-2016", true, Parameters.kParACIRoomAreaTypeDIN277_2016, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("F3AEA4C6-578D-4699-9F3A-15000BD495B6"));
@@ -413,7 +413,7 @@ namespace Jalranix.DrxApplication
 				return ResultStatus.kInvalidData;
 
 			// -------------
-			paramDefArray.addParameterDefinitionShared("AreaCalculationOptions", Parameters.kParamAreaCalculationOptionsData, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("AreaCalculationOptions", Parameters.kParACLAreaCalculationOptions, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				// Setting CanCreateSharedParameterDefinition to false marks these older
@@ -424,7 +424,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("636e3c68-7a59-4dcc-87b4-4208d0b81f70"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomRealArea", true, Parameters.kParamRoomRealArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomRealArea", true, Parameters.kParACIRoomRealArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -432,7 +432,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("6c9f5e17-8c7c-4dcc-8bee-bd54f8221d8a"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomAccountability", true, Parameters.kParamRoomAccountabilityOld, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomAccountability", true, Parameters.kParACLRoomAccountability, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -440,7 +440,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("45d82510-3043-4c3c-9742-d758b8b8453f"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomCategory", true, Parameters.kParamRoomCategoryOld, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomCategory", true, Parameters.kParACLRoomCategory, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -448,7 +448,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("700c0326-2531-4f02-933c-709ef841b6f6"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomUseTypeDIN277_2", true, Parameters.kParamRoomUseTypeDIN277_2Old, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomUseTypeDIN277_2", true, Parameters.kParACLRoomUseTypeDIN277_2, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -456,7 +456,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("eb592aa8-fb03-4bb5-acd2-8c3c05ce0a19"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomNFADivisionDIN277_2", true, Parameters.kParamRoomNFADivisionDIN277_2Old, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomNFADivisionDIN277_2", true, Parameters.kParACLRoomNFADivisionDIN277_2, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -464,7 +464,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("c08b297f-7b28-4be3-8d6f-41c7842f8e7c"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomAreaTypeDIN277_1", true, Parameters.kParamRoomAreaTypeDIN277_1Old, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomAreaTypeDIN277_1", true, Parameters.kParACLRoomAreaTypeDIN277_1, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -472,7 +472,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("c501c37f-bd78-4ed8-ae4a-91affb83b38d"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared(pModuleResourceManager.getString("ParamRoomVersion"), false, Parameters.kParamRoomRedundantOld, 0, paramDefGroup, false, ParameterType.Integer, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared(pModuleResourceManager.getString("ParamRoomVersion"), false, Parameters.kParACLRoomRedundant, 0, paramDefGroup, false, ParameterType.Integer, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -480,7 +480,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("d287c1fb-7466-44bf-b12d-5f0ef230cfd8"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomCircumference", true, Parameters.kParamRoomCircumferenceOld, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomCircumference", true, Parameters.kParACLRoomCircumference, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -488,7 +488,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("29475950-231d-43fd-b75c-16ef98df8983"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomRange", true, Parameters.kParamRoomRangeOld, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomRange", true, Parameters.kParACLRoomRange, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -496,7 +496,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("766d4168-f356-4f13-abc8-af6029bd0b43"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomUnfinishedArea", true, Parameters.kParamRoomUnfinishedAreaOld, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomUnfinishedArea", true, Parameters.kParACLRoomUnfinishedArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -504,7 +504,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("61ba0f9a-c249-422b-839d-706084f68bd5"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomLivingArea", true, Parameters.kParamRoomLivingAreaOld, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomLivingArea", true, Parameters.kParACLRoomLivingArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -514,7 +514,7 @@ namespace Jalranix.DrxApplication
 			// -------------
 
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomReductionType", true, Parameters.kParamRoomReductionTypeOld, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomReductionType", true, Parameters.kParACLRoomReductionType, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -522,7 +522,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("922cade0-5061-4d24-9ea6-8daae740051d"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomProportionalReduction", true, Parameters.kParamRoomProportionalReductionOld, 0, paramDefGroup, true, ParameterType.Number, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomProportionalReduction", true, Parameters.kParACLRoomProportionalReduction, 0, paramDefGroup, true, ParameterType.Number, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -530,7 +530,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("210213af-98a4-4876-80e1-78898c00b355"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ParamRoomFixedReductionGlobal", true, Parameters.kParamRoomFixedReductionGlobalOld, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ParamRoomFixedReductionGlobal", true, Parameters.kParACLRoomFixedReductionGlobal, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -538,7 +538,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("3cb8d73d-bcf6-419b-80ce-c604a6d74fac"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("AreaCalculationBuildNumber", Parameters.kParamAreaCalculationBuildNumberOld, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("AreaCalculationBuildNumber", Parameters.kParACLAreaCalculationBuildNumber, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -546,7 +546,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("a7f99267-364c-46a0-9bb4-1809866789f6"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("HeightUnderRoofLineIds", Parameters.kParamRoomHeightUnderRoofLineIdsOld, paramDefGroup, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("HeightUnderRoofLineIds", Parameters.kParACLRoomHeightUnderRoofLineIds, paramDefGroup, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -554,7 +554,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("006ff4f0-3bbc-435d-bdf1-9d234d2baec7"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("RoomExtendedData", Parameters.kParamRoomRoomExtendedDataOld, paramDefGroup, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("RoomExtendedData", Parameters.kParACLRoomExtendedData, paramDefGroup, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -562,7 +562,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("fa04de3f-1233-476e-8c90-6ed92ca1de18"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("AreaCalculationProjectVars", Parameters.kParamAreaCalculationProjectVarsOld, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("AreaCalculationProjectVars", Parameters.kParACLProjProjectVars, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -570,7 +570,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("2d11a549-faa1-41fc-a42b-0af46d9ab512"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("AreaOutputSelectionData", Parameters.kParamAreaOutputSelectionDataOld, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("AreaOutputSelectionData", Parameters.kParACLProjAreaOutputSelectionData, paramDefGroup, BuiltInCategory.OST_ProjectInformation, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -578,7 +578,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("baf9ce34-654f-486d-b7aa-3950982db6cc"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("HeightUnderRoofStairData", Parameters.kParamHeightUnderRoofStairDataOld, paramDefGroup, BuiltInCategory.OST_Lines, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("HeightUnderRoofStairData", Parameters.kParACLHeightUnderRoofStairData, paramDefGroup, BuiltInCategory.OST_Lines, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -586,7 +586,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("32bcc0d8-07e6-4156-9228-55dc5eab4d9a"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared(pModuleResourceManager.getString("ParamRoomRedundant"), false, Parameters.kParamRoomRedundantOld2, 0, paramDefGroup, false, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared(pModuleResourceManager.getString("ParamRoomRedundant"), false, Parameters.kParACLRoomRedundant, 0, paramDefGroup, false, ParameterType.Text, BuiltInCategory.OST_Rooms, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.CanCreateSharedParameterDefinition = false;
@@ -595,7 +595,7 @@ namespace Jalranix.DrxApplication
 			}
 			// -------------
 			// to store the argument that are passed from the area tag to the text note representing this tag (atm. applied for the tags of AC modul rooms only)
-			paramDefArray.addParameterDefinitionExtended("GenericAnnotationExtendedData", Parameters.kParamGenericAnnotationExtendedDataOld, paramDefGroup, BuiltInCategory.OST_GenericAnnotation, out paramDefExtended);
+			paramDefArray.addParameterDefinitionExtended("GenericAnnotationExtendedData", Parameters.kParACLGenericAnnotation, paramDefGroup, BuiltInCategory.OST_GenericAnnotation, out paramDefExtended);
 			if (paramDefExtended != null)
 			{
 				paramDefExtended.CanCreateSharedParameterDefinition = false;
@@ -611,7 +611,7 @@ namespace Jalranix.DrxApplication
 				return ResultStatus.kInvalidData;
 
 			// Subcategory
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_Subcategory", true, Parameters.kParamAbSubcategory, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_Subcategory", true, Parameters.kABSubcategory, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -621,7 +621,7 @@ namespace Jalranix.DrxApplication
 
 			// Area group
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomID", true, Parameters.kParamAbRoomId, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomID", true, Parameters.kABRoomID, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -629,7 +629,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("a24567d7-e2b5-472a-b6dc-6a87519da1f8"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_Comments", true, Parameters.kParamAbComments, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_Comments", true, Parameters.kABComments, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -637,7 +637,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("dc1a5e3f-af95-4615-b48b-81cd93e991dd"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomName", true, Parameters.kParamAbRoomName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomName", true, Parameters.kABRoomName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -645,7 +645,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("9b40d3b4-c677-4477-ab69-634a590657a2"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomNumber", true, Parameters.kParamAbRoomNumber, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomNumber", true, Parameters.kABRoomNumber, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -653,7 +653,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("61128d25-73d8-4016-aaa1-a3ecb3ba3e29"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomLevel", true, Parameters.kParamAbRoomLevel, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out  paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomLevel", true, Parameters.kABRoomLevel, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out  paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -661,7 +661,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("17435235-8f65-4cac-8e97-c7253711ae10"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomGroupID", true, Parameters.kParamAbRoomGroupId, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomGroupID", true, Parameters.kABRoomGroupID, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -669,7 +669,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("de83e821-d03e-4c7b-bc55-f9badff4aa6f"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomGroupName", true, Parameters.kParamAbRoomGroupName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomGroupName", true, Parameters.kABRoomGroupName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -677,7 +677,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("b717d83d-bd5f-4c67-976b-45505abe7294"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomGroupNumber", true, Parameters.kParamAbRoomGroupNumber, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomGroupNumber", true, Parameters.kABRoomGroupNumber, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -685,7 +685,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("8daf251d-55fe-4c34-ac6a-bb4eaa0b5f64"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomGroupLevel", true, Parameters.kParamAbRoomGroupLevel, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomGroupLevel", true, Parameters.kABRoomGroupLevel, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -693,7 +693,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("0ab1a098-b4f5-45b9-aa51-23be0738a7c4"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_HostRoomGroupID", true, Parameters.kParamAbHostRoomGroupId, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_HostRoomGroupID", true, Parameters.kABHostRoomGroupID, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -701,7 +701,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("34adaa79-990d-4655-bc94-cec6cb6321ed"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_HostRoomGroupName", true, Parameters.kParamAbHostRoomGroupName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_HostRoomGroupName", true, Parameters.kABHostRoomGroupName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -709,7 +709,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("e456563c-596f-420e-8f8e-58ff942ccc40"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_HostRoomGroupNumber", true, Parameters.kParamAbHostRoomGroupNumber, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_HostRoomGroupNumber", true, Parameters.kABHostRoomGroupNumber, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -717,7 +717,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("1e9391ab-da16-4200-be1e-cb6f9b37d06e"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_HostRoomGroupLevel", true, Parameters.kParamAbHostRoomGroupLevel, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_HostRoomGroupLevel", true, Parameters.kABHostRoomGroupLevel, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -725,7 +725,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("1559c221-26e0-4e3d-88c7-0e7e3d873a00"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaID", true, Parameters.kParamAbSubareaId, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaID", true, Parameters.kABSubareaID, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -733,7 +733,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("da601a5d-c04c-4bef-ab1f-f1a50086fbb4"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaElementID", true, Parameters.kParamAbSubareaElementId, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaElementID", true, Parameters.kABSubareaElementID, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -741,7 +741,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("03af9da0-7dc8-4501-8fef-f537c12cb0da"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaName", true, Parameters.kParamAbSubareaName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaName", true, Parameters.kABSubareaName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -749,7 +749,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("a95a719f-9eb8-40af-9313-730ab2d3802b"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaElement", true, Parameters.kParamAbSubareaElement, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaElement", true, Parameters.kABSubareaElement, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -757,7 +757,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("0826d18b-f243-4b3f-9ea3-44ff689dbd0b"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaType", true, Parameters.kParamAbSubareaType, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaType", true, Parameters.kABSubareaType, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -765,7 +765,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("32174b4d-30b5-4e6a-95cb-057e657bf435"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_Attached", true, Parameters.kParamAbAttached, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_Attached", true, Parameters.kABAttached, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -773,7 +773,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("c71da4bc-fc41-4aeb-a116-fbd8bb2ed098"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_LivingArea", true, Parameters.kParamAbLivingArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_LivingArea", true, Parameters.kABLivingArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -781,7 +781,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("fbc28dbd-4ada-4a2d-8f2d-458a5a8822b4"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RealArea", true, Parameters.kParamAbRealArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RealArea", true, Parameters.kABRealArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -789,7 +789,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("01bcfd43-1c21-485e-b2b7-2891f85ff8d3"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_UnfinishedArea", true, Parameters.kParamAbUnfinishedArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_UnfinishedArea", true, Parameters.kABUnfinishedArea, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -797,7 +797,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("04688f4b-6dc2-4479-afc7-69a1ed81b9cd"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_Label", true, Parameters.kParamAbLabel, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_Label", true, Parameters.kABLabel, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -805,7 +805,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("041270bd-8991-40f7-8008-998534ac862c"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomType", true, Parameters.kParamAbRoomType, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomType", true, Parameters.kABRoomType, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -813,7 +813,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("5a4f53fe-3a25-4c3c-b58f-a2ebaf8d2fef"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomCalculationFactor", true, Parameters.kParamAbRoomCalculationFactor, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomCalculationFactor", true, Parameters.kABRoomCalculationFactor, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -821,7 +821,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("02f7d0c9-8458-41d3-8fae-3b3fffaf3a2a"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomReductionType", true, Parameters.kParamAbRoomReductionType, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomReductionType", true, Parameters.kABRoomReductionType, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -829,7 +829,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("d50b6f32-4a07-48df-8e52-09fab7418af7"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomReductionProportional", true, Parameters.kParamAbRoomReductionProportional, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomReductionProportional", true, Parameters.kABRoomReductionProportional, 0, paramDefGroup, true, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -837,7 +837,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("b157e8e6-c4cf-461b-9be3-97096f0da8f0"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomReductionFixed", true, Parameters.kParamAbRoomReductionFixed, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomReductionFixed", true, Parameters.kABRoomReductionFixed, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -845,7 +845,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("88e9e6c1-7c5d-40c7-bb39-5884851c3138"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaSign", true, Parameters.kParamAbSubareaSign, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaSign", true, Parameters.kABSubareaSign, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -853,7 +853,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("86e5dd93-7c11-4dd5-a153-6c6b88da5a19"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaSignID", true, Parameters.kParamAbSubareaSignId, 0, paramDefGroup, false, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaSignID", true, Parameters.kABSubareaSignID, 0, paramDefGroup, false, ParameterType.Integer, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -861,7 +861,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("fef407a0-247e-463b-9033-bc58ca42ce0f"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaFactor", true, Parameters.kParamAbSubareaFactor, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaFactor", true, Parameters.kABSubareaFactor, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -869,7 +869,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("d36791ea-5274-462e-b437-ea00782bbb47"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaFixedReduction", true, Parameters.kParamAbSubareaFixedReduction, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaFixedReduction", true, Parameters.kABSubareaFixedReduction, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -877,7 +877,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("39369432-cc9f-404c-8474-7f3c93518f19"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaDissection", true, Parameters.kParamAbSubareaDissection, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaDissection", true, Parameters.kABSubareaDissection, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -885,7 +885,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("b7199e11-ca7e-4934-8c82-3efb44e5afe6"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_Circumference", true, Parameters.kParamAbCircumference, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_Circumference", true, Parameters.kABCircumference, 0, paramDefGroup, true, ParameterType.Length, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -893,7 +893,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("6d194028-d572-4f97-911d-d13e00007f4a"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaName", true, Parameters.kParamAbFloorAreaName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaName", true, Parameters.kABFloorAreaName, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -901,7 +901,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("57aa03cb-af26-4c93-9c3b-1bf886690a95"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaType", true, Parameters.kParamAbFloorAreaType, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaType", true, Parameters.kABFloorAreaType, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -909,7 +909,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("23f73621-8023-4a57-967a-f4c2ee67817a"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaLevel", true, Parameters.kParamAbFloorAreaLevel, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaLevel", true, Parameters.kABFloorAreaLevel, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -917,7 +917,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("dadc43c7-09bb-4c9a-be14-0d1912a084f3"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaSign", true, Parameters.kParamAbFloorAreaSign, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaSign", true, Parameters.kABFloorAreaSign, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -925,7 +925,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("031f7ec0-1ead-433b-89fd-adbb4be4f8ca"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFA", true, Parameters.kParamAbFloorAreaGFA, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFA", true, Parameters.kABFloorAreaGFA, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -933,7 +933,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("73bc74b5-b416-4cec-965b-4f61ed5395dd"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFA", true, Parameters.kParamAbFloorAreaCFA, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFA", true, Parameters.kABFloorAreaCFA, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -941,7 +941,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("8a9392c7-4847-4f8c-adfb-2232d88dbc76"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNFA", true, Parameters.kParamAbFloorAreaNFA, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNFA", true, Parameters.kABFloorAreaNFA, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -949,7 +949,7 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("d33736ed-6970-4297-ad83-163263f88682"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomSector", true, Parameters.kParamAbRoomSector, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomSector", true, Parameters.kABRoomSector, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
@@ -958,168 +958,168 @@ namespace Jalranix.DrxApplication
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("7b02232b-2b55-4443-be9d-a504a7095bb1"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomUsageTypeDIN277-1", true, Parameters.kParamAbRoomUsageTypeDIN277_1, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomUsageTypeDIN277-1", true, Parameters.kABRoomUsageTypeDIN2771, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("1382ef9d-2740-4515-82c7-a9f50a1e60d7"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomUsageGroupDIN277-2", true, Parameters.kParamAbRoomUsageGroupDIN277_2, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomUsageGroupDIN277-2", true, Parameters.kABRoomUsageGroupDIN2772, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("39c2c3c5-c43b-4337-b9d7-300a5dc4b05d"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomNFADivisionDIN277-2", true, Parameters.kParamAbNFADivisionDIN277_2, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomNFADivisionDIN277-2", true, Parameters.kABRoomNFADivisionDIN2772, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("c0b1bae0-9ad8-4fdc-8f4c-da5c42869d57"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaHeight", true, Parameters.kParamAbSubareaHeight, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_SubareaHeight", true, Parameters.kABSubareaHeight, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("1430c416-6aa8-4cab-9bd9-f2d73073b340"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFASectorA", true, Parameters.kParamAbFloorAreaGFASectorA, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFASectorA", true, Parameters.kABFloorAreaGFAa, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("6c1466f2-9240-48e7-b8e4-b1381cf51ab0"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFASectorB", true, Parameters.kParamAbFloorAreaGFASectorB, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFASectorB", true, Parameters.kABFloorAreaGFAb, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("99e99972-e970-4498-8857-1778ff2e96bb"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFASectorC", true, Parameters.kParamAbFloorAreaGFASectorC, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFASectorC", true, Parameters.kABFloorAreaGFAc, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("bc28df95-72c3-40d1-a5cb-1961095d43e1"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFASectorA", true, Parameters.kParamAbFloorAreaCFASectorA, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFASectorA", true, Parameters.kABFloorAreaCFAa, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("774caaf2-91de-4d41-bb1b-4b8b244996b0"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFASectorB", true, Parameters.kParamAbFloorAreaCFASectorB, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFASectorB", true, Parameters.kABFloorAreaCFAb, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("ffc053d6-6ba9-4ffb-9b3c-1a90bfdd2126"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFASectorC", true, Parameters.kParamAbFloorAreaCFASectorC, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFASectorC", true, Parameters.kABFloorAreaCFAc, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("f03fa739-5f34-438b-9790-c451fb452305"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNFASectorA", true, Parameters.kParamAbFloorAreaNFASectorA, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNFASectorA", true, Parameters.kABFloorAreaNFAa, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("fa6f5cb4-8b08-4db6-bae9-8534f8e93b09"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNFASectorB", true, Parameters.kParamAbFloorAreaNFASectorB, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNFASectorB", true, Parameters.kABFloorAreaNFAb, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("277cc365-503e-4214-a972-0dd7a66d2c83"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNFASectorC", true, Parameters.kParamAbFloorAreaNFASectorC, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNFASectorC", true, Parameters.kABFloorAreaNFAc, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("4c94451f-c2fc-4b80-be12-03024e8ab67d"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_NetAreaDIN277_2016", true, Parameters.kParamAbNetAreaDIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_NetAreaDIN277_2016", true, Parameters.kABNetAreaDIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("66D284F5-DB5B-4FA4-B0FD-29B70101E67B"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomNRASubdivisionDIN277_2016", true, Parameters.kParamAbNRASubdivisionDIN277_2016, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomNRASubdivisionDIN277_2016", true, Parameters.kABRoomNRASubdivisionDIN277_2016, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("027A33EC-B669-4E71-A849-C65F46EAC4BB"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomAreaTypeDIN277_2016", true, Parameters.kParamAbAreaTypeDIN277_2016, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomAreaTypeDIN277_2016", true, Parameters.kABRoomAreaTypeDIN277_2016, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("6C55B9AE-C924-41F2-AACC-F3C9A9DC204E"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomEnclosureDIN277_2016", true, Parameters.kParamAbEnclosureDIN277_2016, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_RoomEnclosureDIN277_2016", true, Parameters.kABRoomEnclosure, 0, paramDefGroup, true, ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("42A97A61-10DB-4F7F-9B26-32ED7D7EF6B8"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFARegularCaseRDIN277-2016", true, Parameters.kParamAbFloorAreaGFARegularCaseRDIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFARegularCaseRDIN277-2016", true, Parameters.kABFloorAreaGFARegularCaseR, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("9E6927A8-8CD6-4457-917E-5B43E1825BAA"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFASpecialCaseSDIN277-2016", true, Parameters.kParamAbFloorAreaGFASpecialCaseSDIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaGFASpecialCaseSDIN277-2016", true, Parameters.kABFloorAreaGFASpecialCaseS, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("413F7E10-DC3D-4DD6-B0A4-4714E25D3B79"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFARegularCaseRDIN277-2016", true, Parameters.kParamAbFloorAreaCFARegularCaseRDIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFARegularCaseRDIN277-2016", true, Parameters.kABFloorAreaCFARegularCaseR, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("38EC3A96-1B95-4F57-B322-A00035F442AE"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFASpecialCaseSDIN277-2016", true, Parameters.kParamAbFloorAreaCFASpecialCaseSDIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaCFASpecialCaseSDIN277-2016", true, Parameters.kABFloorAreaCFASpecialCaseS, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("354BFB0E-4DC9-4A2A-9F5F-410C79610ADB"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNRADIN277-2016", true, Parameters.kParamAbFloorAreaNRADIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNRADIN277-2016", true, Parameters.kABFloorAreaNRA, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("973BBD30-0A44-4919-AB50-EEBCEB284C14"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNRARegularCaseRDIN277-2016", true, Parameters.kParamAbFloorAreaNRARegularCaseRDIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNRARegularCaseRDIN277-2016", true, Parameters.kABFloorAreaNRARegularCaseR, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements
 				paramDefShared.set_Guid(Culture.kGerman, new Guid("9ED74EFC-F13D-4E39-BE82-0F41F1BDF91A"));
 			}
 			// -------------
-			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNRASpecialCaseSDIN277-2016", true, Parameters.kParamAbFloorAreaNRASpecialCaseSDIN277_2016, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
+			paramDefArray.addParameterDefinitionShared("ScheduleParam_AB_FloorAreaNRASpecialCaseSDIN277-2016", true, Parameters.kABFloorAreaNRASpecialCaseS, 0, paramDefGroup, true, ParameterType.Area, BuiltInCategory.OST_SpecialityEquipment, out paramDefShared);
 			if (paramDefShared != null)
 			{
 				paramDefShared.RevitParameterGroup = BuiltInParameterGroup.PG_DATA; //-5000166;  // this param will be add to the PG_Data group && is applyed to all elements

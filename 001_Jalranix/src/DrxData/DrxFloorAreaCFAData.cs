@@ -154,18 +154,18 @@ namespace Jalranix.DrxData
                     if (pScheduleParamManager == null) return ResultStatus.kFail;
 
                     //Sub-Category is always FLOOR AREA
-                    pScheduleParamManager.setParameter(tag, Parameters.kScheduleSubCategory, resourceManager.getString("ScheduleParamValue_AB_Subcategory_FloorArea"));
+                    pScheduleParamManager.setParameter(tag, Parameters.kABSubcategory, resourceManager.getString("ScheduleParamValue_AB_Subcategory_FloorArea"));
                     // An empty name writes nothing, so a reused tag keeps its previous name
                     // values.
                     if (!string.IsNullOrEmpty(Name))
                     {
-                        pScheduleParamManager.setParameter(tag, Parameters.kScheduleSubCategoryName, Name);
+                        pScheduleParamManager.setParameter(tag, Parameters.kABFloorAreaName, Name);
                     }
 
-                    pScheduleParamManager.setParameter(tag, Parameters.kScheduleFloorAreaType, internationalizationManager.getString("ScheduleParamValue_AB_FloorAreaType_CFA"));
+                    pScheduleParamManager.setParameter(tag, Parameters.kABFloorAreaType, internationalizationManager.getString("ScheduleParamValue_AB_FloorAreaType_CFA"));
                     if (!string.IsNullOrEmpty(Name))
                     {
-                        pScheduleParamManager.setParameter(tag, Parameters.kScheduleFloorAreaTypeText, Name);
+                        pScheduleParamManager.setParameter(tag, Parameters.kABLabel, Name);
                     }
 
                     string levelName = "";
@@ -175,14 +175,14 @@ namespace Jalranix.DrxData
                     {
                         levelName = Level.Name;
                     }
-                    pScheduleParamManager.setParameter(tag, Parameters.kScheduleLevel, levelName);
+                    pScheduleParamManager.setParameter(tag, Parameters.kABFloorAreaLevel, levelName);
 
                     // resultStatus ends up holding the area write, or the comment write when a
                     // comment is present. Results of the earlier parameter writes are not kept.
-                    resultStatus = pScheduleParamManager.setParameter(tag, Parameters.kScheduleFloorArea, Area);
+                    resultStatus = pScheduleParamManager.setParameter(tag, Parameters.kABFloorAreaCFA, Area);
                     if (!string.IsNullOrEmpty(Comment))
                     {
-                        resultStatus = pScheduleParamManager.setParameter(tag, Parameters.kScheduleComments, Comment);
+                        resultStatus = pScheduleParamManager.setParameter(tag, Parameters.kABComments, Comment);
                     }
 
                     // Export custom data.

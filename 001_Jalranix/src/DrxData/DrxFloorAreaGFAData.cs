@@ -198,7 +198,7 @@ namespace Jalranix.DrxData
                                     // subcategory
                                     psm.setParameter(
                                         element,
-                                        Parameters.ELEMENT_TAG,
+                                        Parameters.kABLabel,
                                         englishRm.getString("ScheduleParamValue_AB_Subcategory_FloorArea"));
 
                                     if (!String.IsNullOrEmpty(Name))
@@ -206,14 +206,14 @@ namespace Jalranix.DrxData
                                         // set tag value
                                         psm.setParameter(
                                             element,
-                                            Parameters.NAME,
+                                            Parameters.kABFloorAreaName,
                                             Name);
                                     }
 
                                     //type 
                                     psm.setParameter(
                                              element,
-                                             Parameters.FLOOR_AREA_TYPE,
+                                             Parameters.kABFloorAreaType,
                                              rm.getString("ScheduleParamValue_AB_FloorAreaType_GFA"));
 
                                     if (!String.IsNullOrEmpty(Name))
@@ -221,7 +221,7 @@ namespace Jalranix.DrxData
                                         // set comment value
                                         psm.setParameter(
                                             element,
-                                            Parameters.FLOOR_AREA_NAME,
+                                            Parameters.kABFloorAreaName,
                                             Name);
                                     }
 
@@ -239,7 +239,7 @@ namespace Jalranix.DrxData
 
                                  psm.setParameter(
                                         element,
-                                        Parameters.FLOOR_AREA_LEVEL_NAME,
+                                        Parameters.kABFloorAreaLevel,
                                         str);
 
                                     // sign
@@ -258,7 +258,7 @@ namespace Jalranix.DrxData
                                     // set comment value
                                     psm.setParameter(
                                         element,
-                                        Parameters.FLOOR_AREA_SIGN,
+                                        Parameters.kABFloorAreaSign,
                                         strSign);
 
                                     double fArea = Area;
@@ -273,7 +273,7 @@ namespace Jalranix.DrxData
                                     // set wall area, revit area
                                     status = psm.setParameter(
                                         element,
-                                        Parameters.FLOOR_AREA,
+                                        Parameters.kABFloorAreaGFA,
                                         fArea);
 
                                     // Only the area write and the comment write assign status, so
@@ -284,7 +284,7 @@ namespace Jalranix.DrxData
                                         // set comment value
                                         status = psm.setParameter(
                                             element,
-                                            Parameters.FLOOR_AREA_COMMENT,
+                                            Parameters.kABComments,
                                             Comment);
                                     }
 

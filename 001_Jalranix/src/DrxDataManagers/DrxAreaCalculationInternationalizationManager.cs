@@ -56,7 +56,7 @@ namespace Jalranix.DrxDataManagers
             //
             mnModuleUID                    = 2; // area calculation module
             msModuleXMLStandardFileName    = "AreabookStandards.xml";
-            mOptionsParameter              = Parameters.kNRAAreaCalculationStandard;
+            mOptionsParameter              = Parameters.kParACIAreaCalculationOptions;
 
             bConstructed = true;
         }

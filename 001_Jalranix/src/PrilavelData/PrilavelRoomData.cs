@@ -127,7 +127,7 @@ namespace Jalranix.PrilavelData
 
                 // The version is read first because the scaling of the proportional reduction
                 // depends on it.
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_VERSION, ref version);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomVersion, ref version);
 
                 base.Element = elem;
                 // Sub-room data needs a main area entry before getAt(0) below can give the main
@@ -142,9 +142,9 @@ namespace Jalranix.PrilavelData
 
                 // A failed read leaves the previous area value, so data from another room can
                 // remain if this object is reused.
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_FINISHED_AREA_IMPORT, ref mLivingArea);
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_UNFINISHED_AREA_IMPORT, ref mUnfinishedArea);
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_REAL_AREA_IMPORT, ref mRealArea);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomLivingArea, ref mLivingArea);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomUnfinishedArea, ref mUnfinishedArea);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomRealArea, ref mRealArea);
                 // This scaling runs before mReductionData.getParameters reads the import value, so
                 // it scales the value held before the read, and that read overwrites it. Example:
                 // 0.15 becomes 15.
@@ -154,11 +154,11 @@ namespace Jalranix.PrilavelData
                     // old DB used number in [0,1]; the new DB should use percents ([0,100])
                     mReductionData.ProportionalReduction = mReductionData.ProportionalReduction * 100;
                 }
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_PERIMETER_IMPORT, ref mCircumference);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomCircumference, ref mCircumference);
                 // The accountability is read into reductionType and applied only at the end, after
                 // the sub-rooms are loaded, because the Accountability setter writes to the first
                 // sub-room.
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_ACCOUNTABILITY_IMPORT, ref reductionType);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomAccountability, ref reductionType);
 
                 mCategoryData.getParameters(context);
 
@@ -242,26 +242,26 @@ namespace Jalranix.PrilavelData
                     mNumber = param.AsString();
                 }
 
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_LIVING_AREA, ref mLivingArea);
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_UNFINISHED_AREA, ref mUnfinishedArea);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACIRoomLivingArea, ref mLivingArea);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACIRoomUnfinishedArea, ref mUnfinishedArea);
                 // Under the MF_AR standard the real area comes from the calculated parameter
                 // rather than the stored one.
                 PrilavelAreaCalculationOptionsData options = PrilavelAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
-                Parameters areaType = Parameters.Parameters_ROOM_REAL_AREA;
+                Parameters areaType = Parameters.kParACIRoomRealArea;
                 if (options != null)
                 {
                     if (options.CurrentStandard == PrilavelEnums.AreaCalculationStandard.AreaCalculationStandard_MF_AR)
                     {
-                        areaType = Parameters.Parameters_ROOM_REAL_AREA_CALCULATED;
+                        areaType = Parameters.kParACIRoomRealArea;
                     }
                 }
                 PrilavelParametersManager.instance().getParameter(elem, areaType, ref mRealArea);
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_PERIMETER, ref mCircumference);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACIRoomCircumference, ref mCircumference);
                 // An empty accountability counts as a read error and causes the reset to defaults
                 // below.
-                if (PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_ACCOUNTABILITY, ref nAccountability) ==
+                if (PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACIRoomAccountability, ref nAccountability) ==
                     ResultStatus.kEmptyString) readerror = true;
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.Parameters_ROOM_REDUCTION_TYPE_PRILAVEL, ref name);
+                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomReductionType, ref name);
 
                 mCategoryData.getParameters(context);
 

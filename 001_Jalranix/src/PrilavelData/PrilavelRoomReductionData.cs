@@ -83,9 +83,9 @@ namespace Jalranix.PrilavelData
                 base.Element = room;
                 // The return status of the two numeric reads is ignored; a missing value leaves
                 // the current field unchanged, and only the type read decides the result.
-                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_PROPORTIONAL_REDUCTION, ref mdProportionalReduction);
-                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_FIXED_REDUCTION_GLOBAL, ref mdFixedReductionGlobal);
-                result = PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_REDUCTION_TYPE, ref name);
+                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACIRoomProportionalReduction, ref mdProportionalReduction);
+                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACIRoomFixedReductionGlobal, ref mdFixedReductionGlobal);
+                result = PrilavelParametersManager.instance().getParameter(room, Parameters.kParACIRoomReductionType, ref name);
                 // An empty or null type name is reported as EMPTY_STRING so the caller can treat
                 // the room as unreadable and reset it to defaults.
                 if (string.IsNullOrEmpty(name) == false)
@@ -106,9 +106,9 @@ namespace Jalranix.PrilavelData
                 base.Element = room;
                 // Shared-parameter imports use their own parameter set and the import name lookup,
                 // which also accepts fixed English and German labels.
-                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_PROPORTIONAL_REDUCTION_IMPORT, ref mdProportionalReduction);
-                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_FIXED_REDUCTION_GLOBAL_IMPORT, ref mdFixedReductionGlobal);
-                result = PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_REDUCTION_TYPE_IMPORT, ref nameImport);
+                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACLRoomProportionalReduction, ref mdProportionalReduction);
+                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACLRoomFixedReductionGlobal, ref mdFixedReductionGlobal);
+                result = PrilavelParametersManager.instance().getParameter(room, Parameters.kParACLRoomReductionType, ref nameImport);
                 if (string.IsNullOrEmpty(nameImport) == false)
                     mReductionType = getReductionTypeFromNameImport(nameImport);
                 else
@@ -142,15 +142,15 @@ namespace Jalranix.PrilavelData
                 if (room == null)
                     return ResultStatus.kNullReference;
 
-                PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_PROPORTIONAL_REDUCTION, mdProportionalReduction);
-                PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_FIXED_REDUCTION_GLOBAL, mdFixedReductionGlobal);
+                PrilavelParametersManager.instance().setParameter(room, Parameters.kParACIRoomProportionalReduction, mdProportionalReduction);
+                PrilavelParametersManager.instance().setParameter(room, Parameters.kParACIRoomFixedReductionGlobal, mdFixedReductionGlobal);
                 // The type is stored as a localised name in the current UI culture, so reading it
                 // back has to search every culture.
                 name = getReductionNameFromType(mReductionType);
                 // A null name means no resource manager or an unmapped type; the type parameter is
                 // then left unwritten and OUT_OF_INDEX is returned.
                 if (name != null)
-                    result = PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_REDUCTION_TYPE, name);
+                    result = PrilavelParametersManager.instance().setParameter(room, Parameters.kParACIRoomReductionType, name);
                 else
                     result = ResultStatus.kOutOfRange;
             }
