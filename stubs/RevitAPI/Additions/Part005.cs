@@ -50,33 +50,3 @@ namespace Autodesk.Revit.DB
     }
 }
 
-namespace Autodesk.Revit.DB
-{
-    public enum ViewFamily
-    {
-        Invalid = 0,
-        ThreeDimensional,
-        Walkthrough,
-        ImageView,
-        Schedule,
-        CostReport,
-        Section,
-        Detail,
-        Elevation,
-        FloorPlan,
-        CeilingPlan,
-        AreaPlan,
-        Drafting,
-        Sheet,
-        Legend,
-        StructuralPlan
-    }
-
-    /// <summary>
-    /// The type of a view family (part 005's views manager looks for the 3D one).
-    /// </summary>
-    public partial class ViewFamilyType : ElementType
-    {
-        public ViewFamily ViewFamily { get; set; }
-    }
-}
