@@ -8,6 +8,25 @@ namespace Jalranix.RrxUi
 
     public partial class RrxUiRoomSelection : RrxUiDialog, Jalranix.RrxData.RrxProperties.RrxIDataPropertiesEditor
     {
+        /// <summary>
+        /// Rooms and room groups to select, each in its own property grid. (Written from
+        /// the callers: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxUiRoomSelection(RrxIFormatQuantityData prompt)
+            : base("RoomSelection", prompt)
+        {
+            try
+            {
+                InitializeComponent();
+                initValidation(OK, Cancel, Help);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
         public override void setDataToDialog()
         {
             Jalranix.RrxData.RrxRoomQuantitySelectionData data = mData as Jalranix.RrxData.RrxRoomQuantitySelectionData;
