@@ -152,6 +152,23 @@ namespace Jalranix.BrxUtils
             return addParameter(StorageType.kElementId, BitConverter.GetBytes(id), null);
         }
 
+        /// <summary>
+        /// The count, then each element's id.
+        /// </summary>
+        public virtual ResultStatus addParameter(ElementArray value)
+        {
+            if (value == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            addParameter(value.Size);
+            foreach (Element element in value)
+            {
+                addParameter(element);
+            }
+            return ResultStatus.kOk;
+        }
+
         public virtual ResultStatus addParameter(XYZ value)
         {
             if (value == null)
@@ -379,6 +396,25 @@ namespace Jalranix.BrxUtils
             BrxContext context = BrxContext.currentContext();
             Document doc = (context != null) ? context.document() : null;
             value = (doc != null && id.IntegerValue != ElementId.InvalidElementId.IntegerValue) ? doc.GetElement(id) : null;
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Appends the stored elements that still stand in the document to value.
+        /// </summary>
+        public virtual ResultStatus getParameter(ref ElementArray value)
+        {
+            int count = 0;
+            ResultStatus status = getParameter(ref count);
+            if (status != ResultStatus.kOk) return status;
+            if (value == null) value = new ElementArray();
+            for (int n = 0; n < count; n++)
+            {
+                Element element = null;
+                status = getParameter(ref element);
+                if (status != ResultStatus.kOk) return status;
+                if (element != null) value.Append(element);
+            }
             return ResultStatus.kOk;
         }
 

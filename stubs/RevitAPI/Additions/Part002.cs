@@ -21,3 +21,11 @@ namespace Autodesk.Revit.DB
         public ViewFamily ViewFamily { get; internal set; }
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    public static partial class SolidUtils
+    {
+        public static Solid Clone(Solid solid) => solid.CreateTransformed(Transform.Identity);
+    }
+}
