@@ -90,7 +90,7 @@ namespace Jalranix
                 // the colour override is applied per view.
                 if (context.FurnitureElementIds != null && context.FurnitureElementIds.Count > 0 && context.ViewId != null)
                 {
-                    View v = context.ViewId.getElement() as View;
+                    Autodesk.Revit.DB.View v = context.ViewId.getElement() as Autodesk.Revit.DB.View;
                     RrxUtil.setElementsColor(context.FurnitureElementIds, Colors.kBlack, v);
                 }
 
@@ -173,10 +173,10 @@ namespace Jalranix
                 {
                     ctrl.Enabled = enabled;
                     if (enabled)
-                        ctrl.ForeColor = Color.Empty;
+                        ctrl.ForeColor = System.Drawing.Color.Empty;
                     else
                     {
-                        Color clr = System.Drawing.SystemColors.GrayText;
+                        System.Drawing.Color clr = System.Drawing.SystemColors.GrayText;
                         // A disabled grid shows its text in the system gray colour; Color.Empty
                         // restores the inherited colour when it is enabled again.
                         ctrl.ForeColor = clr; 

@@ -56,7 +56,7 @@ namespace Jalranix.RrxUi
                     // Formats other than Units.kString get a validating converter. A drop-down flag
                     // selects the editable variant. The flag must equal kDropDown exactly, so a
                     // combination of flags falls through to the non-editable converter.
-                    if (m_Property.Format != Units.kString)
+                    if (m_Property.Format != Jalranix.RrxEnums.Units.kString)
                     {
                         if (m_Property.Flags == RrxUiCustomPropertyFlags.kDropDown)
                         {

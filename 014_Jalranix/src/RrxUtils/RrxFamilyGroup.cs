@@ -51,7 +51,7 @@ namespace Jalranix.RrxUtils
             RrxFamilyGroup other = (obj as RrxFamilyGroup);
             if (other == null)
                 return 1;
-            return RrxUtilDb.compare(mDefaultFamily.Name, other.mDefaultFamily.Name);
+            return (int)RrxUtilDb.compare(mDefaultFamily.Name, other.mDefaultFamily.Name);
         }
 
         ///   
