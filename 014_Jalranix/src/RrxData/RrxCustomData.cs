@@ -29,9 +29,9 @@ namespace Jalranix.RrxData
 			set{mParentStandardData = value;}
 		}
 
-		protected int mnType;
+		protected internal int mnType;
 
-		protected RrxStandardData mParentStandardData;
+		protected internal RrxStandardData mParentStandardData;
 
 		/// <summary>
 		/// Constructor

@@ -11,13 +11,13 @@ namespace Jalranix.RrxData {
     /// </summary>
     public class RrxDictionaryBaseData : RrxIPersistency, RrxIData, System.IDisposable {
         
-        protected string msDictionaryName;
+        protected internal string msDictionaryName;
         
         protected Jalranix.RrxEnums.Parameters mParameterId;
         
         protected RrxDictionaryItemData mWorkWithData;
         
-        protected readonly Jalranix.RrxUtils.RrxArrayContext mDictionaryItems;
+        protected internal readonly Jalranix.RrxUtils.RrxArrayContext mDictionaryItems;
         
         [MarshalAs(UnmanagedType.U1)] 
         protected bool mbHasDefaultDictionaryItem;
@@ -25,9 +25,22 @@ namespace Jalranix.RrxData {
         [MarshalAs(UnmanagedType.U1)] 
         protected bool mbOpened;
         
-        protected string msDefaultItemName;
+        protected internal string msDefaultItemName;
         
         protected string msActiveFamilyDictionary;
+        
+        /// <summary>
+        /// The items are kept unique under two contexts: -1, the item's own comparison, and -2, its
+        /// name. New items are cloned from workWithData.
+        /// </summary>
+        public RrxDictionaryBaseData(string dictionaryName, RrxDictionaryItemData workWithData) {
+            this.msDictionaryName = dictionaryName;
+            this.mWorkWithData = workWithData;
+            this.mParameterId = Jalranix.RrxEnums.Parameters.kParInvalid;
+            this.mDictionaryItems = new Jalranix.RrxUtils.RrxArrayContext(true, -1, true, -2);
+            this.mbHasDefaultDictionaryItem = false;
+            this.mbOpened = false;
+        }
         
         private void destroy() {
         }

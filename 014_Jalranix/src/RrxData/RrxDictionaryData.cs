@@ -155,7 +155,7 @@ namespace Jalranix.RrxData
 			if (duplicateItemData == null)
 				return (ResultStatus.kFail);
 
-			duplicateItemData.copyFrom(idata);
+			duplicateItemData.copyFrom(idata, -1);
 
 			duplicateItemData.Name = dictionaryItemNewName;
 

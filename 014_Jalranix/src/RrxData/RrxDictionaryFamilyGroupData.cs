@@ -22,6 +22,15 @@ namespace Jalranix.RrxData
         protected readonly RrxArray mFamilyDictionaries = new RrxArray();     
         protected RrxFamilyGroup    mFamilyGroup;           //族组
 
+        /// <summary>
+        /// One family-type dictionary is kept per family of familyGroup.
+        /// </summary>
+        public RrxDictionaryFamilyGroupData(string dictionaryName, RrxDictionaryItemData workWithData, RrxFamilyGroup familyGroup)
+            : base(dictionaryName, workWithData)
+        {
+            mFamilyGroup = familyGroup;
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
@@ -92,7 +101,7 @@ namespace Jalranix.RrxData
          
             for (int i = 0; i < mFamilyDictionaries.size(); i++)
             {
-                RrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i);
+                RrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i) as RrxDictionaryFamilyTypeData;
                 if (familyTypeDict != null)
                 {
                     // Every dictionary is saved, but only the status of the last one is returned,
@@ -149,7 +158,7 @@ namespace Jalranix.RrxData
 
 			for (int i = 0; i < mFamilyDictionaries.size(); i++)
 			{
-				RrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i);
+				RrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i) as RrxDictionaryFamilyTypeData;
 				if (familyTypeDict != null)
 				{
 					// Names are listed in group order, which puts the default family first.
@@ -177,7 +186,7 @@ namespace Jalranix.RrxData
 
 			for (int i = 0; i < mFamilyDictionaries.size(); i++)
 			{
-				RrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i);
+				RrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i) as RrxDictionaryFamilyTypeData;
 				if (familyTypeDict != null)
 				{
 					dictName = familyTypeDict.msDictionaryName;
@@ -215,7 +224,7 @@ namespace Jalranix.RrxData
 
 			for (int i = 0; i < mFamilyDictionaries.size(); i++)
 			{
-				RrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i);
+				RrxDictionaryFamilyTypeData familyTypeDict = mFamilyDictionaries.getAt(i) as RrxDictionaryFamilyTypeData;
 				if (familyTypeDict != null && familyTypeDict.msDictionaryName.CompareTo(familyDictionaryName) == 0)
 				{
 					msActiveFamilyDictionary = familyDictionaryName;
@@ -247,7 +256,7 @@ namespace Jalranix.RrxData
 		{
 			for (int i = 0; i < mFamilyDictionaries.size(); i++)
 			{
-				RrxDictionaryBaseData familyDict = mFamilyDictionaries.getAt(i);
+				RrxDictionaryBaseData familyDict = mFamilyDictionaries.getAt(i) as RrxDictionaryBaseData;
 				if (familyDict != null && familyDict.msDictionaryName.CompareTo(msActiveFamilyDictionary) == 0)
 				{
 					return familyDict;
@@ -409,7 +418,7 @@ namespace Jalranix.RrxData
             {
                 for (int i = 0; i < group.size(); i++)
                 {
-                    RrxFamily fam = mFamilyGroup.getAt(i);
+                    RrxFamily fam = mFamilyGroup.getAt(i) as RrxFamily;
                     RrxDictionaryFamilyTypeData familyTypeDict = new RrxDictionaryFamilyTypeData(fam.NameWithoutExtension, mWorkWithData, fam);
                     // A dictionary whose open fails is dropped, so mFamilyDictionaries can be
                     // shorter than the group.
@@ -426,7 +435,7 @@ namespace Jalranix.RrxData
 
             for (int i = 0; i < mFamilyDictionaries.size(); i++)
             {
-                familyTypeDict = mFamilyDictionaries.getAt(i);
+                familyTypeDict = mFamilyDictionaries.getAt(i) as RrxDictionaryFamilyTypeData;
                 // If no name matches, the loop ends on the last dictionary, whose items are then
                 // copied in.
                 if (familyTypeDict != null && familyTypeDict.msDictionaryName.CompareTo(msActiveFamilyDictionary) == 0)

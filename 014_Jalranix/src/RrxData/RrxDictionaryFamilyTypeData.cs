@@ -17,6 +17,16 @@ namespace Jalranix.RrxData
 	{
 		protected readonly RrxFamily mFamily = new RrxFamily();
 
+		/// <summary>
+		/// A dictionary of the types of one family.
+		/// </summary>
+		public RrxDictionaryFamilyTypeData(string dictionaryName, RrxDictionaryItemData workWithData, RrxFamily family)
+			: base(dictionaryName, workWithData)
+		{
+			if (family != null)
+				mFamily = family;
+		}
+
 
         /// <summary>
         /// 
@@ -186,7 +196,7 @@ namespace Jalranix.RrxData
 
 			// Settings come from the passed item while the element comes from the new type, so the
 			// item and its type begin in step.
-			duplicateItemData.copyFrom(dictionaryItemData);
+			duplicateItemData.copyFrom(dictionaryItemData, -1);
 			duplicateItemData.Element = newElementType;
 
 			duplicateItemData.Name = dictionaryItemName;
@@ -245,7 +255,7 @@ namespace Jalranix.RrxData
 			if (duplicateItemData == null)
 				return (ResultStatus.kFail);
 
-			duplicateItemData.copyFrom(idata);
+			duplicateItemData.copyFrom(idata, -1);
 			duplicateItemData.Element = newElementType;
 
 			duplicateItemData.Name = dictionaryItemNewName;

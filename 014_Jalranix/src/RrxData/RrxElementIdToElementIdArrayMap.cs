@@ -168,7 +168,7 @@ namespace Jalranix.RrxData
             // an exception.
             if (index >= 0 && index < mElementIdArray.Count && index < mElementIdArrayArray.Count)
             {
-                int nIdKey = mElementIdArray[index];
+                int nIdKey = mElementIdArray.op_Subscript(index);
                 // A negative stored id gives a null key element while the values are still
                 // returned.
                 elemKey = nIdKey >= 0
@@ -192,7 +192,7 @@ namespace Jalranix.RrxData
 
             if (index >= 0 && index < mElementIdArray.Count && index < mElementIdArrayArray.Count)
             {
-                int nIdKey = mElementIdArray[index];
+                int nIdKey = mElementIdArray.op_Subscript(index);
                 elemKey = nIdKey >= 0
                     ? RrxElementId.getElement(nIdKey)
                     : null;
@@ -213,7 +213,7 @@ namespace Jalranix.RrxData
 
             if (index >= 0 && index < mElementIdArray.Count && index < mElementIdArrayArray.Count)
             {
-                int nIdKey = mElementIdArray[index];
+                int nIdKey = mElementIdArray.op_Subscript(index);
                 elemKey = nIdKey >= 0
                     ? RrxElementId.getElement(nIdKey)
                     : null;
@@ -315,7 +315,7 @@ namespace Jalranix.RrxData
         {
             if (index >= 0 && index < mElementIdArray.Count)
             {
-                int nIdKey = mElementIdArray[index];
+                int nIdKey = mElementIdArray.op_Subscript(index);
                 return nIdKey >= 0
                     ? RrxElementId.getElement(nIdKey)
                     : null;

@@ -192,10 +192,24 @@ namespace Jalranix.RrxData
           {
             RrxSelectionData selData = new RrxSelectionData(this);
             if (selData != null)
+            {
               selData.op_Assign(selectionData);
+              mSelectionData.Add(selData);
+            }
           }
         }
       }
+    }
+
+    /// <summary>
+    /// True in the modes that build a section box, around the room or the selection.
+    /// </summary>
+    public bool isSectionBoxEnabled()
+    {
+      return mIsolateAndSectionBox == IsolateAndSectionBox.kRoomIsolateAndSectionBox
+        || mIsolateAndSectionBox == IsolateAndSectionBox.kRoomSectionBoxOnly
+        || mIsolateAndSectionBox == IsolateAndSectionBox.kSelectedIsolateAndSectionBox
+        || mIsolateAndSectionBox == IsolateAndSectionBox.kSelectedSectionBoxOnly;
     }
 
     /// <summary>

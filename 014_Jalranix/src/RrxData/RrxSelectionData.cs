@@ -22,6 +22,17 @@ namespace Jalranix.RrxData
   {
 #region Public Functions
     /// <summary>
+    /// A selection of the given highlight context; the caller adds it to the context's selection
+    /// data.
+    /// </summary>
+    public RrxSelectionData(RrxHighlightContext highlightContext)
+    {
+      mHighlightContext = highlightContext;
+      mColor = Colors.kNone;
+      mbIsRoom = false;
+    }
+
+    /// <summary>
     /// Copies the held items, element ids, colour, material and room flag from another selection. A
     /// null argument leaves this instance unchanged.
     /// </summary>

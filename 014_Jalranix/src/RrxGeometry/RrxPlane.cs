@@ -107,6 +107,23 @@ namespace Jalranix.RrxGeometry
         }
 
         /// <summary>
+        /// Define a plane by its normal and a point on it. The normal is kept at unit length, and d
+        /// follows from the point: d = -n·origin. A null argument leaves the plane unchanged.
+        /// </summary>
+        public void set(XYZ normal, XYZ origin)
+        {
+            if (normal == null || origin == null)
+            {
+                return;
+            }
+            XYZ unitNormal = normal.Normalize();
+            mNormal = unitNormal;
+            mOrigin = origin;
+            mD = -unitNormal.DotProduct(origin);
+            mPlane = Plane.CreateByNormalAndOrigin(unitNormal, origin);
+        }
+
+        /// <summary>
         /// Negate mNormal and mD.
         /// </summary>
         public void negate()

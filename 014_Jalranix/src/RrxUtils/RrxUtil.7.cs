@@ -103,6 +103,27 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
+		/// Files curve under the plane it lies in (through its start point, with the given normal);
+		/// each plane key of map holds a CurveArray. Without a normal the curve is not filed.
+		/// </summary>
+		public static ResultStatus addCurveToPlanesMap(Curve curve, XYZ normal, RrxMap map)
+		{
+			if (curve == null || map == null)
+				return ResultStatus.kInvalidInput;
+			if (normal == null)
+				return ResultStatus.kNullReference;
+			Jalranix.RrxGeometry.RrxPlane plane = new Jalranix.RrxGeometry.RrxPlane(normal, curve.GetEndPoint(0));
+			CurveArray curves = map.getValue(plane) as CurveArray;
+			if (curves == null)
+			{
+				curves = new CurveArray();
+				map.add(plane, curves);
+			}
+			curves.Append(curve);
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
 		/// The element's parameter of that name, or null with kNotFound.
 		/// </summary>
 		public static ResultStatus getParameterByName(Element element, string parameterName, ref Parameter parameter)
