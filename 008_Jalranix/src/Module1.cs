@@ -53,7 +53,7 @@ internal partial class Module1
 		(BuiltInParameter)(-1152163)
 	};
 
-	internal static void computeBeamSystemDimensions(BrxBuildingBookCalculationContextData calcContext, ref f.beamSystemCreationData_t beamSysInfo)
+	internal static void computeBeamSystemDimensions(BrxBuildingBookCalculationContextData calcContext, ref d.beamSystemCreationData_t beamSysInfo)
 	{
 		BrxGeometryUtils.getPlaneFromCurves(beamSysInfo.BeamSys.Profile, ref beamSysInfo.ProfilePlane);
 		if (beamSysInfo.ProfilePlane == null)
@@ -138,7 +138,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static void addBeamSystemSubcomponents(BrxBuildingBookCalculationContextData calcContext, ref f.beamSystemCreationData_t beamSysCreateData, BrxElementIdArray beamSystemsIds, BrxQuantityDataArray quantityArray, BrxBeamSystemData newBeamSysData)
+	internal static void addBeamSystemSubcomponents(BrxBuildingBookCalculationContextData calcContext, ref d.beamSystemCreationData_t beamSysCreateData, BrxElementIdArray beamSystemsIds, BrxQuantityDataArray quantityArray, BrxBeamSystemData newBeamSysData)
 	{
 		using (BrxElementIdArray componentIds = new BrxElementIdArray())
 		{
@@ -158,19 +158,19 @@ internal partial class Module1
 	internal static ResultStatus projectOnPlane(CurveArrArray curveArrArray, Transform transform, BrxGeProfile profile)
 	{
 		if (transform == null || curveArrArray == null || profile == null)
-			return ResultStatus.InvalidInput;
+			return ResultStatus.kInvalidInput;
 
 		profile.removeAllRings();
 		BrxGeometryUtils.transformCurves(curveArrArray, transform);
 		BrxGeProfile projected = BrxGeProfile.createFromCurves(curveArrArray);
 		if (projected == null)
-			return ResultStatus.InvalidInput;
+			return ResultStatus.kInvalidInput;
 
 		projected.makeAllExteriorRingsNonVoid();
 		profile.transferRingsFrom(ref projected);
 		if (projected != null)
 			projected.Dispose();
-		return ResultStatus.Success;
+		return ResultStatus.kOk;
 	}
 
 	internal static List<BrxSolid> getOpeningBodies(Opening openingElement)
@@ -306,18 +306,18 @@ internal partial class Module1
 				}
 				else if (interference == BrxBodyInterferenceType.Overlapping)
 				{
-					BrxSolid common = hostBody.boolOper(cutBody, BrxBoolOperType.Intersect);
+					BrxSolid common = hostBody.boolOper(cutBody, BrxBoolOperType.kBoolOperIntersect);
 					// When the direct intersection fails, it is retried against the element's
 					// whole solid united with this body.
 					if (!BrxSolid.isValid(common))
 					{
 						BrxSolid hostSolid = BrxBodyManager.instance().getSolid(hostElement);
-						hostSolid = hostSolid.boolOper(hostBody, BrxBoolOperType.Unite);
-						common = hostSolid.boolOper(cutBody, BrxBoolOperType.Intersect);
+						hostSolid = hostSolid.boolOper(hostBody, BrxBoolOperType.kBoolOperUnite);
+						common = hostSolid.boolOper(cutBody, BrxBoolOperType.kBoolOperIntersect);
 					}
 					if (BrxSolid.isValid(common))
 						openingBodies.Add(common);
-					hostBody.boolOper2(cutBody, BrxBoolOperType.Subtract);
+					hostBody.boolOper2(cutBody, BrxBoolOperType.kBoolOperSubtract);
 				}
 			}
 		}
@@ -345,11 +345,11 @@ internal partial class Module1
 	internal static ResultStatus getOverlappedLayers(CompoundStructure structure, List<BrxIntArray> indexGroups)
 	{
 		if (structure == null || indexGroups == null)
-			return ResultStatus.InvalidInput;
+			return ResultStatus.kInvalidInput;
 
 		IList<int> segmentIds = structure.GetSegmentIds();
 		if (segmentIds == null)
-			return ResultStatus.InvalidInput;
+			return ResultStatus.kInvalidInput;
 
 		foreach (int segmentId in segmentIds)
 		{
@@ -366,7 +366,7 @@ internal partial class Module1
 				layers.Add(structure.GetLayerAssociatedToRegion(regionId));
 			indexGroups.Add(layers);
 		}
-		return ResultStatus.Success;
+		return ResultStatus.kOk;
 	}
 
 	internal static bool isInGroupButNotFirst(int index, List<BrxIntArray> indexGroups)
@@ -442,7 +442,7 @@ internal partial class Module1
 			{
 				double height = parameter.AsDouble();
 				// BrxUtilDb.compare is used so near-zero heights are rejected with tolerance.
-				if (BrxUtilDb.compare(height, 0d) == CompareStatus.Greater)
+				if (BrxUtilDb.compare(height, 0d) == CompareStatus.kBigger)
 					return height;
 			}
 		}
@@ -936,7 +936,7 @@ internal partial class Module1
 		return profile;
 	}
 
-	internal static void computeStairFootprint(h.BrxStairProcessData spd, BrxStairData stairData)
+	internal static void computeStairFootprint(BrxProcessUtils.BrxStairProcessData spd, BrxStairData stairData)
 	{
 		BrxGeProfile footprint = spd.FootprintProfile;
 		if (footprint == null)
@@ -967,7 +967,7 @@ internal partial class Module1
 		}
 	}
 
-	internal static bool computeStairRunsAndLandings(h.BrxStairProcessData spd, ICollection<ElementId> stairRuns, ICollection<ElementId> stairLandings, BrxStairData stairData)
+	internal static bool computeStairRunsAndLandings(BrxProcessUtils.BrxStairProcessData spd, ICollection<ElementId> stairRuns, ICollection<ElementId> stairLandings, BrxStairData stairData)
 	{
 		Tuple<List<CurveLoop>, BrxGeProfile> runs = getStairRunsPathAndProfile(stairRuns);
 		if (runs == null)
@@ -990,7 +990,7 @@ internal partial class Module1
 		else
 			footprint = runs.Item2;
 
-		if (footprint == null || BrxUtilDb.compare(footprint.Area, 0d) != CompareStatus.Greater)
+		if (footprint == null || BrxUtilDb.compare(footprint.Area, 0d) != CompareStatus.kBigger)
 			return false;
 
 		computeStairFootprint(spd, stairData);
@@ -1012,7 +1012,7 @@ internal partial class Module1
 				pathLength = pathGroup[index].GetExactLength() + pathLength;
 		}
 
-		if (BrxUtilDb.compare(pathLength, 0d) != CompareStatus.Greater)
+		if (BrxUtilDb.compare(pathLength, 0d) != CompareStatus.kBigger)
 			return false;
 
 		stairData.setFieldValue(5, pathLength);
@@ -1154,7 +1154,7 @@ internal partial class Module1
 		return true;
 	}
 
-	internal static BrxStairData createSketchedStairData(int index, h.BrxStairProcessData spd, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
+	internal static BrxStairData createSketchedStairData(int index, BrxProcessUtils.BrxStairProcessData spd, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
 	{
 		ICollection<ElementId> references = BrxUtil.getAllElementReferences(spd.StairElement);
 		if (references == null)
@@ -1186,7 +1186,7 @@ internal partial class Module1
 		return stairData;
 	}
 
-	internal static BrxStairData createComponentStairData(int index, h.BrxStairProcessData spd, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
+	internal static BrxStairData createComponentStairData(int index, BrxProcessUtils.BrxStairProcessData spd, BrxBuildingBookCalculationContextData calcContext, List<BrxStairSubcomponentPostProcessData> runsPostProcessData)
 	{
 		BrxStairData stairData = bef(index, spd.Stair, calcContext.CurrentCalculationType);
 		if (stairData == null)
@@ -1211,9 +1211,9 @@ internal partial class Module1
 		return stairData;
 	}
 
-	internal static void prepareRegularStairs(ICollection<h.BrxStairProcessData> regularStairs)
+	internal static void prepareRegularStairs(ICollection<BrxProcessUtils.BrxStairProcessData> regularStairs)
 	{
-		foreach (h.BrxStairProcessData stair in regularStairs)
+		foreach (BrxProcessUtils.BrxStairProcessData stair in regularStairs)
 		{
 			BoundingBoxXYZ bounds = stair.StairElement.get_BoundingBox(null);
 			if (bounds != null)
@@ -1332,7 +1332,7 @@ internal partial class Module1
 		return count;
 	}
 
-	internal static void copyElementIdsIf(IEnumerable<ElementId> inputCollection, ICollection<ElementId> outputCollection, h.ParallelCurvesPredicate predicate__)
+	internal static void copyElementIdsIf(IEnumerable<ElementId> inputCollection, ICollection<ElementId> outputCollection, BrxProcessUtils.ParallelCurvesPredicate predicate__)
 	{
 		foreach (ElementId elementId in inputCollection)
 		{
@@ -1401,7 +1401,7 @@ internal partial class Module1
 		return groups;
 	}
 
-	internal static void computeTrussGeometry(Truss trussElement, Curve baseCurve, d.trussGeometryData_t trussGeomData)
+	internal static void computeTrussGeometry(Truss trussElement, Curve baseCurve, k.trussGeometryData_t trussGeomData)
 	{
 		BrxGeProfile trussProfile = BrxGeometryUtils.MakeProfileFromCurves(trussElement.Curves);
 		// Geometry from the truss curves is used only when a profile with non-zero area and
@@ -1576,7 +1576,7 @@ internal partial class Module1
 				if (!BrxSolid.isValid(shaftBody))
 					shaftBody.setSolid(solids[index]);
 				else
-					shaftBody.boolOper2(new BrxSolid(solids[index]), BrxBoolOperType.Unite);
+					shaftBody.boolOper2(new BrxSolid(solids[index]), BrxBoolOperType.kBoolOperUnite);
 			}
 
 			using (BrxArray pieces = new BrxArray())
@@ -1588,7 +1588,7 @@ internal partial class Module1
 					for (int index = 0; index < pieces.size(); index++)
 					{
 						if (openingBody.bodyInterfere2((BrxSolid)pieces.getAt(index)) == BrxBodyInterferenceType.Overlapping)
-							shaftBody.boolOper2((BrxSolid)pieces.getAt(index), BrxBoolOperType.Unite);
+							shaftBody.boolOper2((BrxSolid)pieces.getAt(index), BrxBoolOperType.kBoolOperUnite);
 					}
 				}
 

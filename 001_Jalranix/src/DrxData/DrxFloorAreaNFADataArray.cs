@@ -2,19 +2,15 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Xml.Serialization;
-using Jalranix.DrxGLogger;
 using Jalranix.DrxGeometry;
 using Jalranix.DrxData;
 using Jalranix.DrxUtils;
 using Jalranix.DrxEnums;
-using Jalranix.DrxDataSerialization;
 using Jalranix.DrxDataManagers;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using SpatialElement = Autodesk.Revit.DB.SpatialElement;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Plumbing;
 
 namespace Jalranix.DrxData
 {
@@ -74,18 +70,18 @@ namespace Jalranix.DrxData
         {
             DrxRoomData newData = new DrxRoomData();
 
-            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 
             DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 
             if (rm == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (newData == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             removeAll();
@@ -111,14 +107,14 @@ namespace Jalranix.DrxData
             // Set comment parameter
             newData.CategoryData.Comments = String.Empty;
             // Set reduction type
-            newData.ReductionData.ReductionType = RoomReductionType.ROOM_REDUCTION_TYPE_NONE;
+            newData.ReductionData.ReductionType = RoomReductionType.kNone;
             // Set use selection
-            newData.UseSelection = YesNo.NO;
+            newData.UseSelection = YesNo.kNo;
             newData.setDataId(size());
 
             add(newData);
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -146,7 +142,7 @@ namespace Jalranix.DrxData
                 // add formula data
                 ResultStatus status = addFormulaData(area);
 
-                if (status != ResultStatus.SUCCESS)
+                if (status != ResultStatus.kOk)
                 {
                     return status;
                 }
@@ -159,12 +155,12 @@ namespace Jalranix.DrxData
 
                     if (data == null)
                     {
-                        return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (data.CategoryData == null)
                     {
-                        return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     // copy name and comment from save data
@@ -179,14 +175,14 @@ namespace Jalranix.DrxData
 
             if (formula_data == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             formula_data.RealArea = area;
             // After the area update the entry is forced back to not following the selection.
-            formula_data.UseSelection = YesNo.NO;
+            formula_data.UseSelection = YesNo.kNo;
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -200,7 +196,7 @@ namespace Jalranix.DrxData
 
             if (rooms == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             removeAll();
@@ -223,7 +219,7 @@ namespace Jalranix.DrxData
 
                 // Rooms whose data cannot be read are skipped, and ids stay consecutive because
                 // they come from the current size.
-                if (DrxRoomManager.instance().getRoomData(room, ref data) == ResultStatus.SUCCESS)
+                if (DrxRoomManager.instance().getRoomData(room, ref data) == ResultStatus.kOk)
                 {
                     data.setDataId(size());
 
@@ -231,7 +227,7 @@ namespace Jalranix.DrxData
                 }
             }
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -245,18 +241,18 @@ namespace Jalranix.DrxData
             // rules out unplaced rooms.
             if (roomData.Element == null)
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
 
             Room room = roomData.Element as Room;
 
             if (room != null && room.Location != null)
             {
-                return ResultStatus.SUCCESS;
+                return ResultStatus.kOk;
             }
             else
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
         }
         /// <summary>

@@ -50,7 +50,7 @@ namespace Jalranix.DrxUtils
 			if (mKeys.Count == 0) {
 				mKeys.Add(insert);
 				mInfos.Add(info);
-				return ResultStatus.eOK;
+				return ResultStatus.kOk;
 			}
 
 			int index = 0;
@@ -65,7 +65,7 @@ namespace Jalranix.DrxUtils
 				mInfos.Insert(index, info);
 			}
 
-			return ResultStatus.eOK;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -85,10 +85,10 @@ namespace Jalranix.DrxUtils
 			if (index >= 0 && index < mKeys.Count) {
 				str = mKeys[index];
 				info = mInfos[index];
-				return ResultStatus.eOK;
+				return ResultStatus.kOk;
 			}
 			else {
-				return ResultStatus.eIndexOutOfRange;
+				return ResultStatus.kOutOfRange;
 			}
 		}
 
@@ -108,7 +108,7 @@ namespace Jalranix.DrxUtils
 			if (num == 0)
 				return false;
 
-			CompareStatus nComparison = CompareStatus.eEqual;
+			CompareStatus nComparison = CompareStatus.kEquals;
 
 			while (up <= down) {
 				int middle = (down + up) / 2;
@@ -117,10 +117,10 @@ namespace Jalranix.DrxUtils
 
 				nComparison = DrxUtilDb.compare(this.mKeys[middle], value);
 
-				if (nComparison == CompareStatus.eEqual)
+				if (nComparison == CompareStatus.kEquals)
 					return (true);
 
-				if (nComparison == CompareStatus.eBigger)
+				if (nComparison == CompareStatus.kBigger)
 					down = index - 1;
 				else
 					up = index + 1;
@@ -128,7 +128,7 @@ namespace Jalranix.DrxUtils
 			}
 
 			// The last middle held a smaller key, so the insertion point is just after it.
-			if (nComparison == CompareStatus.eSmaller)
+			if (nComparison == CompareStatus.kSmaller)
 				index += 1;
 
 			return false;
@@ -146,7 +146,7 @@ namespace Jalranix.DrxUtils
 		public ResultStatus insertSorted_ElementArray(double insert, Autodesk.Revit.DB.Element info)
 		{
 			if (info == null)
-				return ResultStatus.eNullData;
+				return ResultStatus.kNullReference;
 
 			Autodesk.Revit.DB.ElementArray array;
 
@@ -155,7 +155,7 @@ namespace Jalranix.DrxUtils
 			if (value == null) {
 				array = new Autodesk.Revit.DB.ElementArray();
 				if (array == null)
-					return ResultStatus.eNullData;
+					return ResultStatus.kNullReference;
 
 				array.Append(info);
 
@@ -166,12 +166,12 @@ namespace Jalranix.DrxUtils
 				// eNullData.
 				array = value as Autodesk.Revit.DB.ElementArray;
 				if (array == null)
-					return ResultStatus.eNullData;
+					return ResultStatus.kNullReference;
 
 				DrxUtil.addUnique(array, info);
 			}
 
-			return ResultStatus.eOK;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>

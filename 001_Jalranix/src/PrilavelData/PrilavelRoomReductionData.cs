@@ -65,27 +65,27 @@ namespace Jalranix.PrilavelData
         {
             // Stays success when the context type is neither schema nor shared parameters; in that
             // case nothing is read and the fields keep their values.
-            ResultStatus result = ResultStatus.ResultStatus_SUCCESS;
+            ResultStatus result = ResultStatus.kOk;
             string name = null;
             string nameImport = null;
             if (context == null)
-                return ResultStatus.ResultStatus_NULL_INPUT;
+                return ResultStatus.kNullReference;
 
             if (context.Type == PersistencyType.PersistencyType_SCHEMA)
             {
                 name = null;
                 Element room = context.Element;
                 if (room == null)
-                    return ResultStatus.ResultStatus_NULL_INPUT;
+                    return ResultStatus.kNullReference;
 
                 // The base element is set before reading so that later writes on this data go to
                 // the same room.
                 base.Element = room;
                 // The return status of the two numeric reads is ignored; a missing value leaves
                 // the current field unchanged, and only the type read decides the result.
-                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_PROPORTIONAL_REDUCTION, ref mdProportionalReduction);
-                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_FIXED_REDUCTION_GLOBAL, ref mdFixedReductionGlobal);
-                result = PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_REDUCTION_TYPE, ref name);
+                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACIRoomProportionalReduction, ref mdProportionalReduction);
+                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACIRoomFixedReductionGlobal, ref mdFixedReductionGlobal);
+                result = PrilavelParametersManager.instance().getParameter(room, Parameters.kParACIRoomReductionType, ref name);
                 // An empty or null type name is reported as EMPTY_STRING so the caller can treat
                 // the room as unreadable and reset it to defaults.
                 if (string.IsNullOrEmpty(name) == false)
@@ -93,7 +93,7 @@ namespace Jalranix.PrilavelData
                 else
                 {
                     mReductionType = RoomReductionType.RoomReductionType_NONE;
-                    result = ResultStatus.ResultStatus_EMPTY_STRING;
+                    result = ResultStatus.kEmptyString;
                 }
             }
             else if (context.Type == PersistencyType.PersistencyType_SHARED_PARAMETERS)
@@ -101,20 +101,20 @@ namespace Jalranix.PrilavelData
                 nameImport = null;
                 Element room = context.Element as Element;
                 if (room == null)
-                    return ResultStatus.ResultStatus_NULL_INPUT;
+                    return ResultStatus.kNullReference;
 
                 base.Element = room;
                 // Shared-parameter imports use their own parameter set and the import name lookup,
                 // which also accepts fixed English and German labels.
-                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_PROPORTIONAL_REDUCTION_IMPORT, ref mdProportionalReduction);
-                PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_FIXED_REDUCTION_GLOBAL_IMPORT, ref mdFixedReductionGlobal);
-                result = PrilavelParametersManager.instance().getParameter(room, Parameters.Parameters_ROOM_REDUCTION_TYPE_IMPORT, ref nameImport);
+                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACLRoomProportionalReduction, ref mdProportionalReduction);
+                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACLRoomFixedReductionGlobal, ref mdFixedReductionGlobal);
+                result = PrilavelParametersManager.instance().getParameter(room, Parameters.kParACLRoomReductionType, ref nameImport);
                 if (string.IsNullOrEmpty(nameImport) == false)
                     mReductionType = getReductionTypeFromNameImport(nameImport);
                 else
                 {
                     mReductionType = RoomReductionType.RoomReductionType_NONE;
-                    result = ResultStatus.ResultStatus_EMPTY_STRING;
+                    result = ResultStatus.kEmptyString;
                 }
             }
 
@@ -130,29 +130,29 @@ namespace Jalranix.PrilavelData
         {
             // Only the schema context is written; for any other context this returns success
             // without touching the room.
-            ResultStatus result = ResultStatus.ResultStatus_SUCCESS;
+            ResultStatus result = ResultStatus.kOk;
             string name;
 
             if (context == null)
-                return ResultStatus.ResultStatus_NULL_INPUT;
+                return ResultStatus.kNullReference;
 
             if (context.Type == PersistencyType.PersistencyType_SCHEMA)
             {
                 Element room = context.Element;
                 if (room == null)
-                    return ResultStatus.ResultStatus_NULL_INPUT;
+                    return ResultStatus.kNullReference;
 
-                PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_PROPORTIONAL_REDUCTION, mdProportionalReduction);
-                PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_FIXED_REDUCTION_GLOBAL, mdFixedReductionGlobal);
+                PrilavelParametersManager.instance().setParameter(room, Parameters.kParACIRoomProportionalReduction, mdProportionalReduction);
+                PrilavelParametersManager.instance().setParameter(room, Parameters.kParACIRoomFixedReductionGlobal, mdFixedReductionGlobal);
                 // The type is stored as a localised name in the current UI culture, so reading it
                 // back has to search every culture.
                 name = getReductionNameFromType(mReductionType);
                 // A null name means no resource manager or an unmapped type; the type parameter is
                 // then left unwritten and OUT_OF_INDEX is returned.
                 if (name != null)
-                    result = PrilavelParametersManager.instance().setParameter(room, Parameters.Parameters_ROOM_REDUCTION_TYPE, name);
+                    result = PrilavelParametersManager.instance().setParameter(room, Parameters.kParACIRoomReductionType, name);
                 else
-                    result = ResultStatus.ResultStatus_OUT_OF_INDEX;
+                    result = ResultStatus.kOutOfRange;
             }
 
             return result;

@@ -12,6 +12,16 @@ namespace Jalranix.BrxGeometry
     [Guid("85E21399-D77B-42A9-91D8-FF7873682373")]
     public partial class BrxFaceData : BrxIPersistency, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         public BrxFaceData()
         {
             mCurve = null;
@@ -115,7 +125,7 @@ namespace Jalranix.BrxGeometry
             int i = 0;
             if (pointArray == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             Curve curve;
@@ -169,7 +179,7 @@ namespace Jalranix.BrxGeometry
                     }
                 }
             }
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -190,13 +200,13 @@ namespace Jalranix.BrxGeometry
                 // to the other overload unchecked.
                 if (solid == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 FaceArray faceArray = solid.getFaceArray();
                 if (faceArray == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 foreach (Face face in faceArray)
@@ -226,7 +236,7 @@ namespace Jalranix.BrxGeometry
                 }
                 if (maxAreaFace1 == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 // The second pass repeats the same filter and excludes the first winner by
@@ -257,7 +267,7 @@ namespace Jalranix.BrxGeometry
                 }
                 if (maxAreaFace2 == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 return setGeometryMiddle(solid, maxAreaFace1, maxAreaFace2);
@@ -384,7 +394,7 @@ namespace Jalranix.BrxGeometry
                     {
                         projectedMedPoint = projectPointOnPlane(curve.Evaluate(0.5, true), mCurve, baseDirection);
                         if (projectedMedPoint != null
-                            && BrxGeometryUtils.createNewArc(projectedP1, projectedP0, projectedMedPoint, ref arc) == ResultStatus.eOk
+                            && BrxGeometryUtils.createNewArc(projectedP1, projectedP0, projectedMedPoint, ref arc) == ResultStatus.kOk
                             && arc != null)
                         {
                             loop.CurveArray[i] = arc;
@@ -572,7 +582,7 @@ namespace Jalranix.BrxGeometry
                 return null;
             }
 
-            if (BrxGeometryUtils.createNewArc(bottomPoint + shiftVector, upPoint + shiftVector, centerPoint + shiftVector, ref baseCurve) != ResultStatus.eOk)
+            if (BrxGeometryUtils.createNewArc(bottomPoint + shiftVector, upPoint + shiftVector, centerPoint + shiftVector, ref baseCurve) != ResultStatus.kOk)
             {
                 baseCurve = null;
             }
@@ -698,7 +708,7 @@ namespace Jalranix.BrxGeometry
             CurveArrArray curveArrPtr3;
             XYZ eulerAnglesXYZ;
             BrxLoop cur;
-            ResultStatus result = ResultStatus.eOk;
+            ResultStatus result = ResultStatus.kOk;
 
             faceProfile = null;
             profileTransform = null;
@@ -770,6 +780,16 @@ namespace Jalranix.BrxGeometry
     [Guid("A37AAA9B-7FB5-4FF0-9F97-718D3D1B6BE0"), DefaultMember("Item")]
     public class BrxFaceDataArray : List<BrxFaceData>, BrxIPersistency, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         public BrxFaceDataArray()
         {
         }
@@ -811,7 +831,7 @@ namespace Jalranix.BrxGeometry
             short i = 0;
             if (curveArray == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxFaceData thisValue;
@@ -828,7 +848,7 @@ namespace Jalranix.BrxGeometry
                 }
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -838,7 +858,7 @@ namespace Jalranix.BrxGeometry
         {
             if (solid == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             BrxFaceData facedata;
@@ -847,7 +867,7 @@ namespace Jalranix.BrxGeometry
             FaceArray faceArr = solid.getFaceArray();
             if (faceArr == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             foreach (var face1 in faceArr)
@@ -865,7 +885,7 @@ namespace Jalranix.BrxGeometry
                 Add(facedata);
             }
 
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         private void releaseResources()

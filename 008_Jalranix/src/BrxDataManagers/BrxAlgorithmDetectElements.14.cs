@@ -61,18 +61,18 @@ namespace Jalranix.BrxDataManagers
             // Three progress steps per floor: one in the first pass, one in the collection pass
             // and one in the geometry pass. Floors skipped by a continue do not advance the bar,
             // so it may stop short before completeProgressBar2 fills it.
-            resetProgressBar2(calculationContextData.FloorIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.getFloorsGeometry));
+            resetProgressBar2(calculationContextData.FloorIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetFloorGeometry));
 
             // The progress bar is reset before argument checks, so an invalid argument still
             // leaves it reset with no steps taken.
             if (pSubAreaIDs == null)
             {
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (floorList == null)
             {
-                return ResultStatus.InvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             List<ElementId> lsFloorsIds = new List<ElementId>();
@@ -413,7 +413,7 @@ namespace Jalranix.BrxDataManagers
                                                         // resolved material. A part whose material matches
                                                         // no layer is dropped.
                                                         r = floorData.findLayerByMaterial(layerMaterial.Id, ref indexForLayer);
-                                                        if (r != ResultStatus.Found)
+                                                        if (r != ResultStatus.kFound)
                                                         {
                                                             continue;
                                                         }
@@ -491,7 +491,7 @@ namespace Jalranix.BrxDataManagers
                                                                 // A union that gives an invalid solid is discarded,
                                                                 // and the accumulated solid keeps its previous
                                                                 // shape.
-                                                                tmpSolidExcludedTemp = partData2.SolidOfExcludedPart.boolOper(tmpSolidTemp, BrxBoolOperType.eUnion);
+                                                                tmpSolidExcludedTemp = partData2.SolidOfExcludedPart.boolOper(tmpSolidTemp, BrxBoolOperType.kBoolOperUnite);
                                                                 if (BrxSolid.isValid(tmpSolidExcludedTemp))
                                                                 {
                                                                     partData2.SolidOfExcludedPart.setSolid(tmpSolidExcludedTemp.getSolid());
@@ -506,7 +506,7 @@ namespace Jalranix.BrxDataManagers
                                                         }
                                                         else if (tmpSolidTemp != null)
                                                         {
-                                                            tmpSolidUnionTemp = partData2.Solid.boolOper(tmpSolidTemp, BrxBoolOperType.eUnion);
+                                                            tmpSolidUnionTemp = partData2.Solid.boolOper(tmpSolidTemp, BrxBoolOperType.kBoolOperUnite);
                                                             if (BrxSolid.isValid(tmpSolidUnionTemp))
                                                             {
                                                                 partData2.Solid.setSolid(tmpSolidUnionTemp.getSolid());
@@ -560,7 +560,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
 
-            return ResultStatus.Ok;
+            return ResultStatus.kOk;
         }
 
     }

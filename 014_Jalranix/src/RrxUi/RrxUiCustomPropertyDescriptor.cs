@@ -56,7 +56,7 @@ namespace Jalranix.RrxUi
                     // Formats other than Units.kString get a validating converter. A drop-down flag
                     // selects the editable variant. The flag must equal kDropDown exactly, so a
                     // combination of flags falls through to the non-editable converter.
-                    if (m_Property.Format != Units.kString)
+                    if (m_Property.Format != Jalranix.RrxEnums.Units.kString)
                     {
                         if (m_Property.Flags == RrxUiCustomPropertyFlags.kDropDown)
                         {
@@ -235,7 +235,7 @@ namespace Jalranix.RrxUi
                         using (RrxDataValidation validation = new RrxDataValidation(this.propertyGrid.ParentForm))
                         {
                             validation.ShowErrors = true;
-                            if (validation.validateRange(m_Property.TempValue, m_Property.ValueMin, m_Property.ValueMax, m_Property.RangeType, m_Property.Format, errorMessageTitle, errorMessageText) && "--VALIDATION-ERROR-RESET-" == str)
+                            if (validation.validateRange(m_Property.TempValue, m_Property.ValueMin, m_Property.ValueMax, m_Property.RangeType, m_Property.Format, errorMessageTitle, errorMessageText) == ValidationStatus.kNoError && "--VALIDATION-ERROR-RESET-" == str)
                             {
                                 return DialogResult.OK;
                             }

@@ -3,18 +3,6 @@ using System;
 
 namespace Autodesk.Revit.DB
 {
-    // The Drx family's PrilavelBoundingBoxUV derives from BoundingBoxUV and overrides its
-    // Dispose(bool), as Revit's API objects have.
-    public partial class BoundingBoxUV
-    {
-        protected virtual void Dispose(bool disposing)
-        {
-        }
-    }
-}
-
-namespace Autodesk.Revit.DB
-{
     public partial class Document
     {
         /// <summary>
@@ -62,47 +50,3 @@ namespace Autodesk.Revit.DB
     }
 }
 
-namespace Autodesk.Revit.DB
-{
-    public enum ViewFamily
-    {
-        Invalid = 0,
-        ThreeDimensional,
-        Walkthrough,
-        ImageView,
-        Schedule,
-        CostReport,
-        Section,
-        Detail,
-        Elevation,
-        FloorPlan,
-        CeilingPlan,
-        AreaPlan,
-        Drafting,
-        Sheet,
-        Legend,
-        StructuralPlan
-    }
-
-    /// <summary>
-    /// The type of a view family (part 005's views manager looks for the 3D one).
-    /// </summary>
-    public partial class ViewFamilyType : ElementType
-    {
-        public ViewFamily ViewFamily { get; set; }
-    }
-}
-
-namespace Autodesk.Revit.UI
-{
-    public partial class UIDocument
-    {
-        public void ShowElements(Autodesk.Revit.DB.ElementSet elements)
-        {
-            System.Collections.Generic.List<Autodesk.Revit.DB.ElementId> ids = new System.Collections.Generic.List<Autodesk.Revit.DB.ElementId>();
-            foreach (Autodesk.Revit.DB.Element element in elements)
-                ids.Add(element.Id);
-            ShowElements(ids);
-        }
-    }
-}
