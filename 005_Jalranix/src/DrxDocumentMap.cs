@@ -8,7 +8,6 @@ using DrxUIApp = Autodesk.Revit.UI.UIApplication;
 using DrxCmdData = Autodesk.Revit.UI.ExternalCommandData;
 using ElemArray = Autodesk.Revit.DB.ElementArray;
 using ElementId = Autodesk.Revit.DB.ElementId;
-using DBResults = Autodesk.Revit.DB.Result;
 using DBEvents = Autodesk.Revit.DB.Events;
 using DBCurveElem = Autodesk.Revit.DB.CurveElement;
 using DBEntityFilter = Autodesk.Revit.DB.ElementIntersectsElementFilter;
@@ -50,7 +49,7 @@ namespace Jalranix
             {
                 EnumDefs.ResultStatus nResult = EnumDefs.ResultStatus.kOk;
 
-                if (eventType == EnumDefs.EventType.DocumentClosed)
+                if (eventType == EnumDefs.EventType.kDocumentClosing)
                 {
                     // Closing arrives as DocumentClosingEventArgs; other argument types are
                     // rejected as invalid input.
@@ -79,9 +78,9 @@ namespace Jalranix
                 }
                 else
                     if ( 	
-                            (eventType == EnumDefs.EventType.DocumentOpened) ||
-                            (eventType == EnumDefs.EventType.DocumentOpenWithData) ||
-                            (eventType == EnumDefs.EventType.ApplicationInitialized)
+                            (eventType == EnumDefs.EventType.kDocumentOpened) ||
+                            (eventType == EnumDefs.EventType.kDocumentCreated) ||
+                            (eventType == EnumDefs.EventType.kJALRANIXCommandExecutedFirstTime)
                         )
                     {
                         // On application initialization there are no post-document event args, so
@@ -91,7 +90,7 @@ namespace Jalranix
                         if (eventArgs != null)
                             document = eventArgs.Document;
                         else
-                            if (eventType == EnumDefs.EventType.ApplicationInitialized)
+                            if (eventType == EnumDefs.EventType.kJALRANIXCommandExecutedFirstTime)
                                 document = obj as Document;
                         if (document == null)
                             return EnumDefs.ResultStatus.kInvalidInput;

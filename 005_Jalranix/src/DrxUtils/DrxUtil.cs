@@ -1091,6 +1091,26 @@ namespace Jalranix.DrxUtils
                 return empty;
             }
 
+        public static bool isElementEmbededCurtainWall( Element elem )
+            {
+                if ( null == elem )
+                    return false;
+                if ( null == elem.Category )
+                    return false;
+    
+                if ( elem.Category.Id.IntegerValue != ( int ) BuiltInCategory.OST_Walls )
+                    return false;
+    
+                WallType type = DrxElementId.getElement( elem.GetTypeId() ) as WallType;
+                if ( ( null != type ) && ( type.Kind == WallKind.Curtain ) )
+                {
+                    Element hostElem = null;
+                    if ( ResultStatus.kOk == DrxCacheManager.instance().isEmbeddedCurtainWall( elem, ref hostElem ) )
+                        return true;
+                }
+                return false;
+            }
+
         /// <summary>
         /// Empties a collection handed over as object and drops the reference.
         /// </summary>

@@ -7,31 +7,11 @@ using Jalranix.DrxEnums;
 namespace Jalranix.DrxUtils
 {
     /// <summary>
-    /// DrxUtil's members that work through the cache manager and the active command (kept apart
+    /// DrxUtil's member that works through the active command (kept apart
     /// from the plain helpers in DrxUtil.cs, which the data classes need on their own).
     /// </summary>
     public partial class DrxUtil
     {
-        public static bool isElementEmbededCurtainWall( Element elem )
-            {
-                if ( null == elem )
-                    return false;
-                if ( null == elem.Category )
-                    return false;
-    
-                if ( elem.Category.Id.IntegerValue != ( int ) BuiltInCategory.OST_Walls )
-                    return false;
-    
-                WallType type = DrxElementId.getElement( elem.GetTypeId() ) as WallType;
-                if ( ( null != type ) && ( type.Kind == WallKind.Curtain ) )
-                {
-                    Element hostElem = null;
-                    if ( ResultStatus.kOk == DrxCacheManager.instance().isEmbeddedCurtainWall( elem, ref hostElem ) )
-                        return true;
-                }
-                return false;
-            }
-
         public static ResultStatus transactionComitAndNew( string name )
             {
                 DrxExternalCommand command = DrxExternalCommand.getActiveCommand();
