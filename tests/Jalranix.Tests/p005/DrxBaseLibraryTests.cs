@@ -174,3 +174,82 @@ namespace Jalranix.Tests.p005
         }
     }
 }
+
+namespace Jalranix.Tests.p005
+{
+    using Autodesk.Revit.DB.Architecture;
+    using Jalranix.DrxParameters;
+
+    public class DrxParameterTests
+    {
+        private static Document Open(out string path)
+        {
+            path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p005_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, "<model title=\"p005\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/>"
+                + "<room id=\"20\" level=\"10\" name=\"Office\" number=\"1\"><param name=\"Comments\" value=\"north side\"/><param name=\"Seats\" type=\"int\" value=\"4\"/></room></model>");
+            return new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+        }
+
+        // Parameters are read and written by name through the parameters manager.
+        [Fact]
+        public void ParametersManagerReadsAndWritesByName()
+        {
+            string path;
+            Document document = Open(out path);
+            try
+            {
+                using (new DrxContext(document))
+                using (Transaction transaction = new Transaction(document, "p005"))
+                {
+                    transaction.Start();
+                    Element room = document.GetElement(new ElementId(20));
+                    string comments = null;
+                    Assert.Equal(ResultStatus.kOk, DrxParametersManager.instance().getParameter(room, "Comments", ref comments));
+                    Assert.Equal("north side", comments);
+                    Assert.Equal(ResultStatus.kOk, DrxParametersManager.instance().setParameter(room, "Comments", "south side"));
+                    DrxParametersManager.instance().getParameter(room, "Comments", ref comments);
+                    Assert.Equal("south side", comments);
+                    Assert.Equal(ResultStatus.kNotFound, DrxParametersManager.instance().getParameter(room, "Missing", ref comments));
+                    transaction.RollBack();
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
+
+        // An element's parameters are captured before an import and written back after it.
+        [Fact]
+        public void ParameterDataArrayRestoresCapturedValues()
+        {
+            string path;
+            Document document = Open(out path);
+            try
+            {
+                using (new DrxContext(document))
+                using (Transaction transaction = new Transaction(document, "p005"))
+                using (DrxParameterDataArray captured = new DrxParameterDataArray())
+                using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kElementParametersImport))
+                {
+                    transaction.Start();
+                    Element room = document.GetElement(new ElementId(20));
+                    context.Element = room;
+                    captured.getParameters(context);
+                    Assert.NotNull(captured.get("Comments"));
+
+                    room.LookupParameter("Comments").Set("changed");
+                    room.LookupParameter("Seats").Set(9);
+                    captured.setParameters(context);
+                    Assert.Equal("north side", room.LookupParameter("Comments").AsString());
+                    Assert.Equal(4, room.LookupParameter("Seats").AsInteger());
+                    transaction.RollBack();
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
+    }
+}
