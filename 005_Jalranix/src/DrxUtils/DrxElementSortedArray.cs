@@ -224,12 +224,13 @@ namespace Jalranix.DrxUtils
       return CompareStatus.kEquals;
     }
 
-    protected virtual void Dispose(bool disposing)
+    protected override void Dispose(bool disposing)
     {
       if (disposing)
       {
         cleanup();
       }
+      base.Dispose(disposing);
     }
   }
 }
