@@ -296,6 +296,20 @@ namespace Jalranix.BrxDataManagers
             return true;
         }
 
+        /// <summary>
+        /// Loads the file through a reader for setAttributeValue; WriterSave closes the reader
+        /// and writes the document back to the file.
+        /// </summary>
+        public int WriterInit(string fileName)
+        {
+            mFileName = fileName;
+            mXMLReader = new XmlTextReader(fileName);
+            mXMLDocument = new XmlDocument();
+            mXMLDocument.XmlResolver = null;
+            mXMLDocument.Load(mXMLReader);
+            return 0;
+        }
+
         public ResultStatus setAttributeValue(string strNode, string attrName, string attrVal)
         {
             ResultStatus ret = ResultStatus.kOk;

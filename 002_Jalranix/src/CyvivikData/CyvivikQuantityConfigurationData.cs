@@ -1,3 +1,4 @@
+using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
@@ -27,11 +28,11 @@ namespace Jalranix.CyvivikData
 
             mFields.Add(onfield);
 
-            mDataType = DataType.kPGType_Unknown;
+            mDataType = DataType.kInvalid;
         }
 
         /// <summary>
-        /// Returns eInvalidInput for any standard other than NRM1 or NRM2. Duplicates are not
+        /// Returns eInvalidInput for any standard other than the two mapped ones. Duplicates are not
         /// rejected here.
         /// </summary>
         public ResultStatus addField(BuildingBookStandard standard, Fields field)
@@ -57,10 +58,10 @@ namespace Jalranix.CyvivikData
             int index;
             switch (standard)
             {
-                case BuildingBookStandard.kStandardNRM1:
+                case BuildingBookStandard.kInternational:
                     index = 0;
                     break;
-                case BuildingBookStandard.kStandardNRM2:
+                case BuildingBookStandard.kDeu:
                     index = 1;
                     break;
                 default:

@@ -1,3 +1,4 @@
+using Jalranix.BrxApplication;
 using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
 using System;
@@ -60,6 +61,44 @@ namespace Jalranix.CyvivikDataManagers
                 return mDataTypeArray[(int)dataType];
             }
             return null;
+        }
+
+        /// <summary>
+        /// Registers the collected data of every module, in priority order: each object is first
+        /// asked its registration priority, then registered in the round of that priority. The
+        /// quantity data is checked afterwards.
+        /// </summary>
+        public ResultStatus registerData()
+        {
+            for (BrxRegisterContextData.EPriority priority = BrxRegisterContextData.EPriority.kSubelementData; priority < BrxRegisterContextData.EPriority.kSize; priority++)
+            {
+                foreach (System.Collections.Generic.KeyValuePair<Modules, System.Collections.Generic.List<BrxRegisterDataArray>> moduleData in mRegisterDataArrayArray)
+                {
+                    BrxExternalApplication application = Jalranix.CyvivikApplication.CyvivikApplicationManager.instance()[moduleData.Key];
+                    BrxInternationalizationManager internationalization = (null != application) ? application.getInternationalizationManager() : null;
+
+                    foreach (BrxRegisterDataArray regArray in moduleData.Value)
+                    {
+                        foreach (BrxIRegisterData regData in regArray)
+                        {
+                            BrxRegisterContextData context = new BrxRegisterContextData();
+                            context.InternationalizationManager = internationalization;
+                            context.Type = BrxRegisterContextData.EType.kGetRegistrationPriority;
+                            regData.registerData(context);
+                            if (context.Priority != priority)
+                            {
+                                continue;
+                            }
+                            context.Type = BrxRegisterContextData.EType.kRegisterData;
+                            regData.registerData(context);
+                        }
+                    }
+                }
+            }
+
+            checkQuantityData();
+
+            return ResultStatus.kOk;
         }
 
         public void checkQuantityData()
