@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.Xml.Serialization;
-using Jalranix.DrxGLogger;
 using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
@@ -33,7 +32,7 @@ namespace Jalranix.DrxData
         public DrxFloorAreaCalculationContext()
         {
             // The calculation type starts as unknown until a caller sets it.
-            mFloorAreaCalculationType = FloorAreaCalculationType.FLOOR_AREA_UNKNOWN;
+            mFloorAreaCalculationType = FloorAreaCalculationType.kInvalid;
         }
         #endregion
 

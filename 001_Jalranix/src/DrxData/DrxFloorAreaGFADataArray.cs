@@ -3,7 +3,6 @@ using System.Collections;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Xml.Serialization;
-using Jalranix.DrxGLogger;
 using Jalranix.DrxGeometry;
 using Jalranix.DrxData;
 using Jalranix.DrxUtils;
@@ -13,8 +12,6 @@ using Jalranix.DrxDataManagers;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using SpatialElement = Autodesk.Revit.DB.SpatialElement;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Plumbing;
 
 namespace Jalranix.DrxData
 {
@@ -63,26 +60,26 @@ namespace Jalranix.DrxData
             DrxFloorAreaGFAData newData = DrxFloorAreaGFAData.createInstance();
             Level level = null;
 
-            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 
             if (rm == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (elements == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (elements.Size == 0)
             {
-                return ResultStatus.ERR_EMPTY_ARRAY;
+                return ResultStatus.kEmptyArray;
             }
 
             if (newData == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             // Set name parameter
@@ -154,18 +151,18 @@ namespace Jalranix.DrxData
         {
             DrxFloorAreaGFAData newData = DrxFloorAreaGFAData.createInstance();
 
-            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 
             DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 
             if (rm == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (newData == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             // A formula entry replaces every existing entry, so the array holds exactly one item
@@ -200,7 +197,7 @@ namespace Jalranix.DrxData
 
             add(newData);
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -228,7 +225,7 @@ namespace Jalranix.DrxData
                 // add formula data
                 ResultStatus status = addFormulaData(area);
 
-                if (status != ResultStatus.SUCCESS)
+                if (status != ResultStatus.kOk)
                 {
                     return status;
                 }
@@ -239,7 +236,7 @@ namespace Jalranix.DrxData
 
                     if (data == null)
                     {
-                        return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     // copy name and comment from save data
@@ -254,14 +251,14 @@ namespace Jalranix.DrxData
 
             if (formula_data == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             // This area is applied on both paths, so it overwrites the value addFormulaData just
             // set.
             formula_data.Area = area;
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -290,14 +287,14 @@ namespace Jalranix.DrxData
 
                     // With YES, entries whose elements have all gone are dropped. With NO, they
                     // are kept. Any other value drops every entry.
-                    if (useSelection == YesNo.YES)
+                    if (useSelection == YesNo.kYes)
                     {
                         if (item.Elements.Size <= 0)
                         {
                             continue; // skip data without selected elements
                         }
                     }
-                    else if (useSelection == YesNo.NO)
+                    else if (useSelection == YesNo.kNo)
                     {
                         // forget about selection
                     }

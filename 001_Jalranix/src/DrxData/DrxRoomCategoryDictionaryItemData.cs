@@ -4,7 +4,6 @@ namespace Jalranix.DrxData {
     using Jalranix.DrxData.DrxProperties;
     using Jalranix.DrxUi;
     using Jalranix.DrxUtils;
-    using Jalranix.DrxData.MaterialList;
     using Jalranix.DrxEnums;
     using System.Runtime.ExceptionServices;
     using System.Runtime.InteropServices;
@@ -63,7 +62,7 @@ namespace Jalranix.DrxData {
         public override ResultStatus getParameters(DrxPersistencyContext context){
             DrxRoomCategoryData mdRoomCategoryData = this.RoomCategoryData;
             if ( mdRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             ResultStatus res = mdRoomCategoryData.getParameters(context);
             // update with newly retrieved name
             msName = mRoomCategoryData.Name;
@@ -75,14 +74,14 @@ namespace Jalranix.DrxData {
         public override ResultStatus setParameters(DrxPersistencyContext context){
             DrxRoomCategoryData mdRoomCategoryData = this.RoomCategoryData;
             if ( mdRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             return mdRoomCategoryData.setParameters(context);
         }
 
         public virtual ResultStatus createProperties(DrxPropertiesContext context){
             DrxRoomCategoryData mdRoomCategoryData = this.RoomCategoryData;
             if ( mdRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             return mdRoomCategoryData.createProperties(context);
         }
 
@@ -90,7 +89,7 @@ namespace Jalranix.DrxData {
             // Unlike the other methods this checks the field directly, so it fails until
             // RoomCategoryData has been read once.
             if ( mRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             // The standard room category dialog expects the owner in ExtraData and returns
             // kInvalidParameter without it.
             context.ExtraData = this;
@@ -99,7 +98,7 @@ namespace Jalranix.DrxData {
 
         public virtual ResultStatus getDataFromDialog(DrxPropertiesContext context){
             if ( mRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             context.ExtraData = this;
             return mRoomCategoryData.getDataFromDialog(context);
         }
@@ -107,7 +106,7 @@ namespace Jalranix.DrxData {
         public virtual ResultStatus onPropertyModified(DrxPropertyBase propertyModified){
             DrxRoomCategoryData mdRoomCategoryData = this.RoomCategoryData;
             if ( mdRoomCategoryData == null )
-                return ResultStatus.kInvalidParameter;
+                return ResultStatus.kInvalidInput;
             return mdRoomCategoryData.onPropertyModified(propertyModified);
         }
 
@@ -169,19 +168,19 @@ namespace Jalranix.DrxData {
         /// <param name="culture">culture, for which to request resource string</param>
         /// <returns>parameter name, or null if not available</returns>
         public static string getRoomAssignmentParameterName(RoomAssignmentType materialType, Culture culture) {
-            DrxResourceManager mResMngrProjectLan = DrxResourceManagerProvider.getProjectResourceManager(Modules.kReferencedFileSet, DrxUtil.getCommonAssembly(), culture);
+            DrxResourceManager mResMngrProjectLan = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase, DrxUtil.getCommonAssembly(), culture);
             
             if(mResMngrProjectLan == null)
                 return null;
 
             // Only these three types have a parameter name; any other type gives null.
-            if (materialType == RoomAssignmentType.kRoomAssignmentsRoomType) {
+            if (materialType == RoomAssignmentType.kRoomType) {
                 return mResMngrProjectLan.getString("ParamRoomAssignmentsRoomType");
         }
-            if (materialType == RoomAssignmentType.kRoomAssignmentsCalculationFactor) {
+            if (materialType == RoomAssignmentType.kCalculationFactor) {
                 return mResMngrProjectLan.getString("ParamRoomAssignmentsCalculationFactor");
             }
-            if (materialType == RoomAssignmentType.kRoomAssignmentsComments) {
+            if (materialType == RoomAssignmentType.kComments) {
                 return mResMngrProjectLan.getString("ParamRoomAssignmentsComments");
             }
 

@@ -24,7 +24,7 @@ namespace Jalranix.DrxDataManagers
         /// </summary>
         public override ResultStatus computeOutputData(DrxFloorData floorData, DrxFlaGFADataArray datasGFA)
         {
-            ResultStatus eStatus = ResultStatus.kSuccess;
+            ResultStatus eStatus = ResultStatus.kOk;
             string sLevel = null;
             object oData = null;
             DrxFlaGFAData GFAData = null;
@@ -58,7 +58,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFAPerGFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (GFAData.mPerNFA.CustomDataArray.size() > 0)
@@ -68,7 +68,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFAPerNFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (GFAData.mPerCFA.CustomDataArray.size() > 0)
@@ -78,7 +78,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFAPerCFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (GFAData.mTotalGFA.CustomDataArray.size() > 0)
@@ -88,7 +88,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFATotalGFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (GFAData.mTotalNFA.CustomDataArray.size() > 0)
@@ -98,7 +98,7 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFATotalNFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (GFAData.mTotalCFA.CustomDataArray.size() > 0)
@@ -108,14 +108,14 @@ namespace Jalranix.DrxDataManagers
 
                     if (null == datasGFATotalCFA)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     // The base for every share is this level's gross floor area read for kR_S.
-                    double totalGFA = datasGFATotalGFA.getAreaByEnclosure(RoomEnclosure.kR_S);
+                    double totalGFA = datasGFATotalGFA.getAreaByEnclosure(RoomEnclosure.kTotal);
                     // Compared through DrxUtilDb.compare rather than ==, so a total that is only
                     // near zero also gets zero shares instead of a huge or infinite quotient.
-                    if (DrxUtilDb.compare(totalGFA, 0.0) == CompareStatus.kEqual)
+                    if (DrxUtilDb.compare(totalGFA, 0.0) == CompareStatus.kEquals)
                     {
                         datasGFAPerGFA.AreaEnclosureR = 0.0;
                         datasGFAPerGFA.AreaEnclosureS = 0.0;
@@ -169,7 +169,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFAPerGFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (datasGFA.mPerNFA.CustomDataArray.size() > 0)
@@ -179,7 +179,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFAPerNFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (datasGFA.mPerCFA.CustomDataArray.size() > 0)
@@ -189,7 +189,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFAPerCFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (datasGFA.mTotalGFA.CustomDataArray.size() > 0)
@@ -199,7 +199,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFATotalGFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (datasGFA.mTotalNFA.CustomDataArray.size() > 0)
@@ -209,7 +209,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFATotalNFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (datasGFA.mTotalCFA.CustomDataArray.size() > 0)
@@ -219,11 +219,11 @@ namespace Jalranix.DrxDataManagers
 
             if (null == datasGFATotalCFATotal)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
-            double totalGFATotal = datasGFATotalGFATotal.getAreaByEnclosure(RoomEnclosure.kR_S);
-            if (DrxUtilDb.compare(totalGFATotal, 0.0) == CompareStatus.kEqual)
+            double totalGFATotal = datasGFATotalGFATotal.getAreaByEnclosure(RoomEnclosure.kTotal);
+            if (DrxUtilDb.compare(totalGFATotal, 0.0) == CompareStatus.kEquals)
             {
                 datasGFAPerGFATotal.AreaEnclosureR = 0.0;
                 datasGFAPerGFATotal.AreaEnclosureS = 0.0;
@@ -292,17 +292,17 @@ namespace Jalranix.DrxDataManagers
             // end.
             if (callLevel >= 50)
             {
-                return ResultStatus.kTooManyRecursions;
+                return ResultStatus.kError;
             }
 
             if (null == group)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (null == outputGroupData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxRoomDataForExport outputData = null;
@@ -310,7 +310,7 @@ namespace Jalranix.DrxDataManagers
 
             DrxRoomGroupData groupData = null;
             eStatus = DrxRoomGroupManager.instance().getRoomGroupData(group, ref groupData);
-            if (eStatus != ResultStatus.kSuccess)
+            if (eStatus != ResultStatus.kOk)
             {
                 return eStatus;
             }
@@ -324,7 +324,7 @@ namespace Jalranix.DrxDataManagers
 
             if (null == outputGroupData.mRoomGroupData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             foreach (Autodesk.Revit.DB.Element element in groupData.Elements)
@@ -376,16 +376,16 @@ namespace Jalranix.DrxDataManagers
         {
             if (callLevel >= 50)
             {
-                return ResultStatus.kTooManyRecursions;
+                return ResultStatus.kError;
             }
 
             DrxRoomGroupData groupData = null;
             DrxRoomDataForExport outputData = null;
-            ResultStatus eStatus = ResultStatus.kSuccess;
+            ResultStatus eStatus = ResultStatus.kOk;
 
             if (null == outputGroupData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             foreach (Autodesk.Revit.DB.Element element in elements)
@@ -401,8 +401,8 @@ namespace Jalranix.DrxDataManagers
                         // kSuccess. Any other status ends the whole update and is returned.
                         switch (eStatus)
                         {
-                            case ResultStatus.kSuccess:
-                            case ResultStatus.kDBOperationFailed:
+                            case ResultStatus.kOk:
+                            case ResultStatus.kFail:
                             case ResultStatus.kNone:
                                 DrxElementIdArray subGroupElements = groupData.Elements;
                                 _update2BVFormGroup(callLevel + 1,
@@ -423,7 +423,7 @@ namespace Jalranix.DrxDataManagers
                     // because rooms found at any depth are exported against it.
                     if (null == outputGroupData.mRoomGroupData)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
                     eStatus = DrxRoomManager.instance().getRoomDataForExport(room, outputGroupData.mRoomGroupData.Element, ref outputData);
 
@@ -448,13 +448,13 @@ namespace Jalranix.DrxDataManagers
             DrxFlaGFAData GFAData, 
             DrxFlaGFADataArray datasGFA)
         {
-            ResultStatus eStatus = ResultStatus.kSuccess;
+            ResultStatus eStatus = ResultStatus.kOk;
             Level level = null;
 
-            DrxResourceManager resManager = DrxResourceManagerProvider.getResourceManager(Modules.kModuleAreaCalc);
+            DrxResourceManager resManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (null == resManager)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             string sXLS_CFA_PREFIX = resManager.getString("XLS_CFA_PREFIX");
@@ -499,7 +499,7 @@ namespace Jalranix.DrxDataManagers
                 else
                 {
                     eStatus = DrxUtil.getLevel(roomData.Element, ref level);
-                    if ((ResultStatus.kSuccess == eStatus) && (null != level))
+                    if ((ResultStatus.kOk == eStatus) && (null != level))
                     {
                         sLevel = level.Name;
                     }
@@ -562,7 +562,7 @@ namespace Jalranix.DrxDataManagers
                     {
                         // The room's area is booked under its category's enclosure into this row,
                         // this level's NFA total and the overall NFA total.
-                        floorDataCFA.addAreaByEnclosure(roomData[AreaCalculationType.kAreaCalc_WD], categoryFactoryData.RoomEnclosure);
+                        floorDataCFA.addAreaByEnclosure(roomData[AreaCalculationType.kReal], categoryFactoryData.RoomEnclosure);
                     }
                 }
 
@@ -575,7 +575,7 @@ namespace Jalranix.DrxDataManagers
                     DrxDeuFloorDataBaseDIN277_2016 floorDataTotalNFA = GFAData.mTotalNFA.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
                     if (null != floorDataTotalNFA)
                     {
-                        floorDataTotalNFA.addAreaByEnclosure(roomData[AreaCalculationType.kAreaCalc_WD], categoryFactoryData.RoomEnclosure);
+                        floorDataTotalNFA.addAreaByEnclosure(roomData[AreaCalculationType.kReal], categoryFactoryData.RoomEnclosure);
                     }
                 }
 
@@ -584,7 +584,7 @@ namespace Jalranix.DrxDataManagers
                     DrxDeuFloorDataBaseDIN277_2016 floorDataTotalNFA = datasGFA.mTotalNFA.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
                     if (null != floorDataTotalNFA)
                     {
-                        floorDataTotalNFA.addAreaByEnclosure(roomData[AreaCalculationType.kAreaCalc_WD], categoryFactoryData.RoomEnclosure);
+                        floorDataTotalNFA.addAreaByEnclosure(roomData[AreaCalculationType.kReal], categoryFactoryData.RoomEnclosure);
                     }
                 }
             }
@@ -801,48 +801,48 @@ namespace Jalranix.DrxDataManagers
 
             if (null == categoryFactoryData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (null == roomData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (null == flaNFAData)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (null == flaNFADataArray)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             //used for both Room
             DrxDeuFlaNFATotalsDataDIN277_2016 NFATotalGFACategoryInfo = DrxDeuFlaNFATotalsDataDIN277_2016.getFromStringArrayAsInfo(categoryFactoryData.AreaTypeDIN277_2016, flaNFAData.mTotalsByType);
             if (null == NFATotalGFACategoryInfo)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxDeuFlaNFATotalsDataDIN277_2016 NRASubdividionCategoryInfo = DrxDeuFlaNFATotalsDataDIN277_2016.getFromStringArrayAsInfo(categoryFactoryData.NRASubdivisionDIN277_2016, flaNFAData.mTotalsByNFADivision);
             if (null == NRASubdividionCategoryInfo)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             //used for the Floor
             DrxDeuFlaNFATotalsDataDIN277_2016 NFATotalsByTypeCategoryInfo = DrxDeuFlaNFATotalsDataDIN277_2016.getFromStringArrayAsInfo(categoryFactoryData.AreaTypeDIN277_2016, flaNFADataArray.mTotalsByType);
             if (null == NFATotalsByTypeCategoryInfo)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxDeuFlaNFATotalsDataDIN277_2016 NFATotalsByNFASubDivisionCategoryInfo = DrxDeuFlaNFATotalsDataDIN277_2016.getFromStringArrayAsInfo(categoryFactoryData.NRASubdivisionDIN277_2016, flaNFADataArray.mTotalsByNFADivision);
             if (null == NFATotalsByNFASubDivisionCategoryInfo)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             RoomState roomState = DrxRoomManager.instance().getRoomState(roomData.Element as Autodesk.Revit.DB.Architecture.Room);
@@ -857,7 +857,7 @@ namespace Jalranix.DrxDataManagers
 
                 // A subroom with SignPositive kNo counts as a deduction, so its area is negated
                 // before it is added.
-                double dValue = subRoomData[AreaCalculationType.kAreaCalc_WD];
+                double dValue = subRoomData[AreaCalculationType.kReal];
                 if (YesNo.kNo == subRoomData.SignPositive)
                 {
                     dValue = dValue * (-1);
@@ -898,7 +898,7 @@ namespace Jalranix.DrxDataManagers
                     DrxDeuFloorDataBaseDIN277_2016 floorData = flaNFAData.mTotals.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
                     if(null != floorData)
                     {
-                        floorData.addAreaByEnclosure(roomData[AreaCalculationType.kAreaCalc_WD], categoryFactoryData.RoomEnclosure);
+                        floorData.addAreaByEnclosure(roomData[AreaCalculationType.kReal], categoryFactoryData.RoomEnclosure);
                     }
                 }
 
@@ -907,12 +907,12 @@ namespace Jalranix.DrxDataManagers
                     DrxDeuFloorDataBaseDIN277_2016 floorData = flaNFADataArray.mTotals.CustomDataArray.getAt(0) as DrxDeuFloorDataBaseDIN277_2016;
                     if(null != floorData)
                     {
-                        floorData.addAreaByEnclosure(roomData[AreaCalculationType.kAreaCalc_WD], categoryFactoryData.RoomEnclosure);
+                        floorData.addAreaByEnclosure(roomData[AreaCalculationType.kReal], categoryFactoryData.RoomEnclosure);
                     }
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.UI;
-using System.Windows.Media.Media3D;
 
 using Jalranix.DrxEnums;
 using Jalranix.DrxGeometry;
 using Jalranix.DrxUtils;
-using Jalranix.DrxUtils.Uis;
 using Jalranix.DrxData;
 using Jalranix.DrxData.DrxDeu;
 
@@ -48,7 +46,7 @@ namespace Jalranix.DrxUi
     #region public
     public static String getTextForHeightLess(Boolean forOutput)
     {
-      DrxResourceManager lIDSManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+      DrxResourceManager lIDSManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (lIDSManager == null) return null;
 
       String lString = "";
@@ -69,12 +67,12 @@ namespace Jalranix.DrxUi
 
       Double lDoubleHeightForDisplay = DrxContext.currentContext().units().getScaleLength() * lDoubleHeight;
 
-      return String.Format(lString, lDoubleHeightForDisplay.ToString("0.00"), DrxUtilDb.unitConverter.getUnitSymbol(Jalranix.DrxEnums.Units.distance));
+      return String.Format(lString, lDoubleHeightForDisplay.ToString("0.00"), DrxUtilDb.unitConverter.getUnitSymbol(Jalranix.DrxEnums.Units.kLength));
     }
 
     public static String getTextForHeightMore(Boolean forOutput)
     {
-      DrxResourceManager lIDSManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+      DrxResourceManager lIDSManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (lIDSManager == null) return null;
 
       String lString = "";
@@ -93,7 +91,7 @@ namespace Jalranix.DrxUi
       }
       Double lDoubleHeightForDisplay = DrxContext.currentContext().units().getScaleLength() * lDoubleHeight;
 
-      return String.Format(lString, lDoubleHeightForDisplay.ToString("0.00"), DrxUtilDb.unitConverter.getUnitSymbol(Jalranix.DrxEnums.Units.distance));
+      return String.Format(lString, lDoubleHeightForDisplay.ToString("0.00"), DrxUtilDb.unitConverter.getUnitSymbol(Jalranix.DrxEnums.Units.kLength));
     }
 
     /// <summary>
@@ -104,12 +102,12 @@ namespace Jalranix.DrxUi
     public static Boolean checkIfAreaCalculated(ref Result uiResult)
     {
       DrxResourceManager lResourceManager;
-      YesNo lAreaCalculated = YesNo.No;
+      YesNo lAreaCalculated = YesNo.kNo;
       String lCommandName = null;
 
       Int32 lDummyI = 0;
 
-      EDIN277_2016Status lDummyDIN = EDIN277_2016Status.DIN277_2016_UNSPECIFED;
+      EDIN277_2016Status lDummyDIN = EDIN277_2016Status.kNotActivated;
 
       // Try to get the calculation parameters.
       uiResult = Result.Failed;
@@ -118,9 +116,9 @@ namespace Jalranix.DrxUi
         ref lDummyI,
         ref lDummyDIN);
 
-      if (lAreaCalculated == YesNo.No)
+      if (lAreaCalculated == YesNo.kNo)
       {
-        lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+        lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
         if (lResourceManager == null) return false;
 
         if (TaskDialogButtons.Yes == DrxUiManager.instance().showTaskDialog_InstructionContent(DrxUiManager.instance().getCurrentDialog(),
@@ -146,13 +144,13 @@ namespace Jalranix.DrxUi
     public static Boolean checkAreaCalculationOnDIN277_2016(ref Result uiResult)
     {
       DrxResourceManager lResourceManager;
-      YesNo lAreaCalculated = YesNo.No;
+      YesNo lAreaCalculated = YesNo.kNo;
 
       Boolean lReturnValue = true;
 
       int lCurrentStandard = 0;
 
-      EDIN277_2016Status lDIN277Status = EDIN277_2016Status.DIN277_2016_UNSPECIFED;
+      EDIN277_2016Status lDIN277Status = EDIN277_2016Status.kNotActivated;
 
       // Try to get the calculation parameters.
       DrxRoomManagerBase.instanceBase().getAreaCalculationParameters(
@@ -160,9 +158,9 @@ namespace Jalranix.DrxUi
         ref lCurrentStandard,
         ref lDIN277Status);
 
-      if (lAreaCalculated == YesNo.Yes && lDIN277Status == EDIN277_2016Status.DIN277_2016_UNSPECIFED)
+      if (lAreaCalculated == YesNo.kYes && lDIN277Status == EDIN277_2016Status.kNotActivated)
       {
-        lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+        lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
         // Create Persistency context
         using (DrxPersistencyContext lContext = new DrxPersistencyContext(PersistencyType.ProjectPersistency))
@@ -201,7 +199,7 @@ namespace Jalranix.DrxUi
               if (null != lDrxData)
               {
                 lDrxData.CurrentStandard = 153;
-                lDrxData.DIN277_2016Status = EDIN277_2016Status.DIN277_2016_YES_CALCULATED;
+                lDrxData.DIN277_2016Status = EDIN277_2016Status.kActivated;
               }
               uiResult = DrxAreaCalculationCmd.runCommand(ref lDummyString, true);
               lReturnValue = false;
@@ -216,7 +214,7 @@ namespace Jalranix.DrxUi
           // stops the prompt from returning.
           if (true == lReturnValue && null != lDrxData)
           {
-            lDrxData.DIN277_2016Status = EDIN277_2016Status.DIN277_2016_NO_CALCULATED;
+            lDrxData.DIN277_2016Status = EDIN277_2016Status.kNotActivated;
           }
           // commit parameters
           if (null != lDrxData)
@@ -239,9 +237,9 @@ namespace Jalranix.DrxUi
     {
       // When the file was found nothing is shown and the check passes. When it is missing, true
       // means the user agreed to continue.
-      if (DrxRoomManager.instance().RoomAssignmentsFileFound == YesNo.No)
+      if (DrxRoomManager.instance().RoomAssignmentsFileFound == YesNo.kNo)
       {
-        DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+        DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
         if (lResourceManager == null) return false;
 
         String lRooms = "", lItems = "";
@@ -278,7 +276,7 @@ namespace Jalranix.DrxUi
     /// </summary>
     public static ResultStatus highlightContoursAndElements(ElementSet firstContourElements, List<DrxGeRing> contours, List<ElementId> elementIds)
     {
-      ResultStatus lResult = ResultStatus.Succeeded;
+      ResultStatus lResult = ResultStatus.kOk;
 
       // Change the active view to the floor plan foe the elements.
       ViewPlan lViewPlan = null;
@@ -303,7 +301,7 @@ namespace Jalranix.DrxUi
             lViewPlan = null;
 
             // Switch to the best view
-            if (ResultStatus.Succeeded == DrxUtil.getLevel(lElement, true, ref lLevel))
+            if (ResultStatus.kOk == DrxUtil.getLevel(lElement, true, ref lLevel))
             {
               // Get the optimal view.
               DrxAreaCalculationOptionsData lOptData = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
@@ -329,15 +327,15 @@ namespace Jalranix.DrxUi
         {
           lListIdsToHighlightContour.Clear();
           // The id list is cleared for each ring so only that ring's new elements are collected.
-          ring.displayRing(Colors.red_l1, Colors.red_l1, 0, DrxContext.currentContext().document().ActiveView, lListIdsToHighlightContour);
+          ring.displayRing(Colors.kRed, Colors.kRed, 0, DrxContext.currentContext().document().ActiveView, lListIdsToHighlightContour);
 
           foreach (ElementId lID in lListIdsToHighlightContour)
           {
             // Returning here skips the deletion below, so temporary elements drawn so far remain
             // in the document.
-            if (lID == null) return ResultStatus.eError;
+            if (lID == null) return ResultStatus.kError;
             Element lElement = DrxContext.currentContext().document().GetElement(lID);
-            if (null == lElement) return ResultStatus.eError;
+            if (null == lElement) return ResultStatus.kError;
             lSetToDelete.Insert(lElement);
             lListIdsToHighlight.Add(lElement.Id);
           }
@@ -372,8 +370,8 @@ namespace Jalranix.DrxUi
     public static ResultStatus checkForClonedElements(Boolean bAddOptions, String strCmdName, ref TaskDialogButtons dialogResult)
     {
       //First of all, check for cloned IDs
-      DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
-      ResultStatus lResult = ResultStatus.Succeeded;
+      DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
+      ResultStatus lResult = ResultStatus.kOk;
 
       String lMainInstruction = String.Empty;
       String lContentText = String.Empty;
@@ -382,8 +380,8 @@ namespace Jalranix.DrxUi
       DrxClonedElementsInstance lInstance = DrxClonedElementsInstance.currentInstance();
       Boolean lClonesFixed = false;
       dialogResult = TaskDialogButtons.Undefined;
-      if (lResourceManager == null) return ResultStatus.eError;
-      if (null == lInstance) return ResultStatus.eError;
+      if (lResourceManager == null) return ResultStatus.kError;
+      if (null == lInstance) return ResultStatus.kError;
 
       // Add all instances that should be checked.
       lInstance.add(DrxRoomManager.instance());
@@ -537,7 +535,7 @@ namespace Jalranix.DrxUi
     {
       List<DrxFamily> lListFamilies = new List<DrxFamily>();
       String lMissingFamilies = String.Empty;
-      ResultStatus lResult = ResultStatus.Succeeded;
+      ResultStatus lResult = ResultStatus.kOk;
 
       // Get the DrxFamilyGroup for the Room Assignment Style and 
       // take the default family to show the user which family is used.
@@ -586,22 +584,22 @@ namespace Jalranix.DrxUi
           lMissingFamilies += lDrxFamily.Name;
           if (lDrxFamily.isFamilyLoaded() == false)
           {
-            lResult = lDrxFamily.familyFileExist() ? lResult :  ResultStatus.fileNotFound;
+            lResult = lDrxFamily.familyFileExist() ? lResult :  ResultStatus.kFileNotFound;
           }
           lFamilyCount++;
         }
       }
 
       // Check if any family is missing and show it to the user.
-      if(lResult == ResultStatus.fileNotFound)
+      if(lResult == ResultStatus.kFileNotFound)
       {
-        DrxResourceManager lResourceManager_Drx = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
-        DrxResourceManager lResourceManager_InterD = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxInterD);
+        DrxResourceManager lResourceManager_Drx = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
+        DrxResourceManager lResourceManager_InterD = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
         IDictionary<string, string> pathsInfo = DrxContext.currentContext().application().GetLibraryPaths();
 
         if (null == lResourceManager_InterD || null == lResourceManager_Drx || null == pathsInfo)
-          return ResultStatus.eError;
+          return ResultStatus.kError;
 
         // The path under this library name goes into the message; without it a different message
         // asks for the library to be configured.
@@ -633,11 +631,11 @@ namespace Jalranix.DrxUi
         /// <returns></returns>
         public static ResultStatus checkRoomsNotEnclosedAtLevelElevation()
         {
-          DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
-          if (null == lResourceManager) return ResultStatus.eError;
+          DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
+          if (null == lResourceManager) return ResultStatus.kError;
 
           String lTitle = lResourceManager.getString("TaskDialog_Warning_RoomsNotEclosedAtLevelElevation_Format");
-          if (null == lTitle) return ResultStatus.eError;
+          if (null == lTitle) return ResultStatus.kError;
 
           // iterate through the rooms and check for the room not enclosed at level elevation flag.
 
@@ -648,7 +646,7 @@ namespace Jalranix.DrxUi
           String lDetails = String.Empty;
           int count = 0;
 
-          ResultStatus result = ResultStatus.Succeeded;
+          ResultStatus result = ResultStatus.kOk;
           object cache = null;
           // Rooms are listed only when they have an element, cache data and room data and carry
           // the not-enclosed flag.
@@ -672,7 +670,7 @@ namespace Jalranix.DrxUi
             }
           }
           // Nothing is shown when no room is affected.
-          if (count == 0) return ResultStatus.Succeeded;
+          if (count == 0) return ResultStatus.kOk;
           // we have some issues, so generate a resulting message
           String lDialogTitle = lResourceManager.getString("TaskDialog_Warning_RoomsNotEclosedAtLevelElevation");
           String lInstruction = lResourceManager.getString("TaskDialog_Title_RoomsNotEclosedAtLevelElevation");
@@ -701,7 +699,7 @@ namespace Jalranix.DrxUi
     /// </summary>
     void GFA_AutomaticDetection(object sender, EventArgs e)
     {
-      DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.name_DrxDataManagers);
+      DrxResourceManager lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (null != lResourceManager)
       {
         String lStatusString = lResourceManager.getString("PROMPT_GFA_Contour");
@@ -737,7 +735,7 @@ namespace Jalranix.DrxUi
                 ElementArray lElementToBeDeleted = new ElementArray();
                 DrxGeRing lContourRing = null;
                 if (DrxContourDetectionManager.instance().detectWallCountour(lElement,
-                  lElementToBeDeleted, ref lContourRing) == ResultStatus.Succeeded)
+                  lElementToBeDeleted, ref lContourRing) == ResultStatus.kOk)
                 {
                   mFloorData.GFASelectionData.addData(lContourRing, lElementToBeDeleted);
                   lStatusString = lResourceManager.getString("PROMPT_GFA_Contour");
@@ -752,7 +750,7 @@ namespace Jalranix.DrxUi
                 DrxGeRing lContourRing = null;
 
                 if (DrxContourDetectionManager.instance().detectCurveCountour(lElement,
-                  lElementToBeDeleted, ref lContourRing,DrxRoomManagerBase.instanceBase()) == ResultStatus.Succeeded)
+                  lElementToBeDeleted, ref lContourRing,DrxRoomManagerBase.instanceBase()) == ResultStatus.kOk)
                 {
                   mFloorData.GFASelectionData.addData(lContourRing, lElementToBeDeleted);
 

@@ -4,13 +4,11 @@ using System.Drawing;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using Microsoft.CSharp;
-using CodeGuru;
 
 using Autodesk.Revit.DB;
 
 using Jalranix.DrxData;
 using Jalranix.DrxData.DrxProperties;
-using Jalranix.DrxData.DrxUiProperties.Widgets;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
@@ -151,7 +149,7 @@ namespace Jalranix.DrxUi
             {
                 DrxAreaCalculationOptionsData areaCalculationOptions = mData as DrxAreaCalculationOptionsData;
                 if (areaCalculationOptions == null)
-                    return ResultStatus.eInvalidParam;
+                    return ResultStatus.kInvalidInput;
 
                 using(DrxPropertiesContext propCont = new DrxPropertiesContext(mGrdOptions.PropertyArrayArray))
                 {
@@ -186,7 +184,7 @@ namespace Jalranix.DrxUi
         ///	"DrxPropertyString data" as is into the argument "data".</summary>
         public virtual ResultStatus getCurrentData(ref DrxIDataProperties data)
         {
-            return ResultStatus.eNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
         /// <summary>This method is called when a subdialog must be started from a property list view
         ///	control.  The implementation of this interface should bring up
@@ -197,7 +195,7 @@ namespace Jalranix.DrxUi
         ///	this request to the equivalent method depending on the ctrl.</summary>
         public virtual ResultStatus startSubdialog(Object value)
         {
-            return ResultStatus.eNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
         /// <summary>This method is called when an item in the list view control
         ///	changes.  The implementation of this interface method should
@@ -212,7 +210,7 @@ namespace Jalranix.DrxUi
             {
                 DrxPropertyBase propB = obj as DrxPropertyBase;
                 if (propB == null)
-                    return ResultStatus.eInvalidParam;
+                    return ResultStatus.kInvalidInput;
 
                 // Only events from the calculation options grid are handled; events from other
                 // controls return eSuccess without changes.
@@ -233,12 +231,12 @@ namespace Jalranix.DrxUi
                                 arr);
                             DrxPropertyBase propHeightLine2 = arr.get(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightLine2)) as DrxPropertyBase;
                             if (propHeightLine2 == null)
-                                return ResultStatus.eInvalidParam;
+                                return ResultStatus.kInvalidInput;
                             // The height line 2 values are editable only while "use height line 2"
                             // is set to yes; otherwise they are read-only.
                             byte bAreHeightLine2ValuesReadonly = bUseHeightLine2 ? (byte)0
                                                                                  : (byte)1;
-                            mGrdOptions.setStatus(propHeightLine2, PropertyStatus.kReadonly, bAreHeightLine2ValuesReadonly != 0 ? true : false);
+                            mGrdOptions.setStatus(propHeightLine2, PropertyStatus.kUiReadOnly, bAreHeightLine2ValuesReadonly != 0 ? true : false);
                         }
                         #endregion
                         #endregion
@@ -260,19 +258,19 @@ namespace Jalranix.DrxUi
                         #region group area min
                         {
                             bool bIgnoreByArea = false;
-                            if (ResultStatus.eSuccess == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByArea,
+                            if (ResultStatus.kOk == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByArea,
                                 DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore),
                                 arr))
                             {
                                 DrxPropertyBase propIgnoreByAreaMin = arr.get(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAreaMin)) as DrxPropertyBase;
                                 if (propIgnoreByAreaMin == null)
-                                    return ResultStatus.eInvalidParam;
+                                    return ResultStatus.kInvalidInput;
                                 // When ignore is set to yes, the minimum can be edited; when it is
                                 // set to no, the minimum is read-only. The same rule applies to
                                 // the height, riser number and niche depth groups below.
                                 byte bApproximateByAreaMin = bIgnoreByArea ? (byte)0
                                                                            : (byte)1;
-                                mGrdOptions.setStatus(propIgnoreByAreaMin, PropertyStatus.kReadonly, bApproximateByAreaMin != 0 ? true : false);
+                                mGrdOptions.setStatus(propIgnoreByAreaMin, PropertyStatus.kUiReadOnly, bApproximateByAreaMin != 0 ? true : false);
                             }
                         }
                         #endregion
@@ -283,16 +281,16 @@ namespace Jalranix.DrxUi
                         #region group height min
                         {
                             bool bIgnoreByHeight = false;
-                            if (ResultStatus.eSuccess == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByHeight,
+                            if (ResultStatus.kOk == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByHeight,
                                 DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore),
                                 arr))
                             {
                                 DrxPropertyBase propIgnoreByHeightMin = arr.get(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightMin)) as DrxPropertyBase;
                                 if (propIgnoreByHeightMin == null)
-                                    return ResultStatus.eInvalidParam;
+                                    return ResultStatus.kInvalidInput;
                                 byte bApproximateByHeightMin = bIgnoreByHeight ? (byte)0
                                                                                : (byte)1;
-                                mGrdOptions.setStatus(propIgnoreByHeightMin, PropertyStatus.kReadonly, bApproximateByHeightMin != 0 ? true : false);
+                                mGrdOptions.setStatus(propIgnoreByHeightMin, PropertyStatus.kUiReadOnly, bApproximateByHeightMin != 0 ? true : false);
                             }
                         }
                         #endregion
@@ -303,16 +301,16 @@ namespace Jalranix.DrxUi
                         #region group riser number min
                         {
                             bool bIgnoreByRiserNumber = false;
-                            if (ResultStatus.eSuccess == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByRiserNumber,
+                            if (ResultStatus.kOk == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByRiserNumber,
                                 DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore),
                                 arr))
                             {
                                 DrxPropertyBase propIgnoreByRiserNumberMin = arr.get(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropRiserNumberMin)) as DrxPropertyBase;
                                 if (propIgnoreByRiserNumberMin == null)
-                                    return ResultStatus.eInvalidParam;
+                                    return ResultStatus.kInvalidInput;
                                 byte bApproximateByRiserNumberMin = bIgnoreByRiserNumber ? (byte)0
                                                                                          : (byte)1;
-                                mGrdOptions.setStatus(propIgnoreByRiserNumberMin, PropertyStatus.kReadonly, bApproximateByRiserNumberMin != 0 ? true : false);
+                                mGrdOptions.setStatus(propIgnoreByRiserNumberMin, PropertyStatus.kUiReadOnly, bApproximateByRiserNumberMin != 0 ? true : false);
                             }
                         }
                         #endregion
@@ -323,16 +321,16 @@ namespace Jalranix.DrxUi
                         #region group niche depth min
                         {
                             bool bIgnoreByNicheDepth = false;
-                            if (ResultStatus.eSuccess == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByNicheDepth,
+                            if (ResultStatus.kOk == DrxPropertyUtil.getPropertyValueStringListYesNo(ref bIgnoreByNicheDepth,
                                 DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore),
                                 arr))
                             {
                                 DrxPropertyBase propIgnoreByNicheDepthMin = arr.get(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationOptions_PropNicheDepthMin)) as DrxPropertyBase;
                                 if (propIgnoreByNicheDepthMin == null)
-                                    return ResultStatus.eInvalidParam;
+                                    return ResultStatus.kInvalidInput;
                                 byte bApproximateByNicheDepthMin = bIgnoreByNicheDepth ? (byte)0
                                                                                        : (byte)1;
-                                mGrdOptions.setStatus(propIgnoreByNicheDepthMin, PropertyStatus.kReadonly, bApproximateByNicheDepthMin != 0 ? true : false);
+                                mGrdOptions.setStatus(propIgnoreByNicheDepthMin, PropertyStatus.kUiReadOnly, bApproximateByNicheDepthMin != 0 ? true : false);
                             }
                         }
                         #endregion
@@ -342,7 +340,7 @@ namespace Jalranix.DrxUi
                     #endregion
                 }
             }
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
         /// <summary>This method is called when an item in the list view control
         ///	must be editable.  The implementation of this interface should place
@@ -352,7 +350,7 @@ namespace Jalranix.DrxUi
         public virtual ResultStatus getSubDataArray(DrxIDataProperties data, ref DrxArray dataArr)
         {
             dataArr = null;
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>Called when the combo box changes its values and also when a list item is changed.</summary>
@@ -381,7 +379,7 @@ namespace Jalranix.DrxUi
                     using (DrxPropertiesContext propCont = new DrxPropertiesContext(mGrdOptions.PropertyArrayArray))
                     {
                         areaCalculationOptions.createProperties(propCont);
-                        mGrdOptions.PropertyArrayArray.EditMode = EditMode.kEdit;
+                        mGrdOptions.PropertyArrayArray.EditMode = EditMode.kListSingleEdit;
                         mGrdOptions.PropertyArrayArray.WorkWithData = areaCalculationOptions;
                         mGrdOptions.PropertyArrayArray.DataPropertyEditor = this;
                         // The level plan views are synchronized with the project before they are
@@ -406,9 +404,9 @@ namespace Jalranix.DrxUi
         {
             DrxAreaCalculationOptionsData areaCalculationOptions = mData as DrxAreaCalculationOptionsData;
             if (areaCalculationOptions == null)
-                return ResultStatus.eInvalidParam;
+                return ResultStatus.kInvalidInput;
 
-            ResultStatus rs = ResultStatus.eSuccess;
+            ResultStatus rs = ResultStatus.kOk;
 
             Autodesk.Revit.DB.View v = null;
 
@@ -463,10 +461,10 @@ namespace Jalranix.DrxUi
         /// </summary>
         private ResultStatus checkDiscardManualSettings()
         {
-            ResultStatus rs = ResultStatus.eSuccess;
+            ResultStatus rs = ResultStatus.kOk;
             YesNo bPreserve = YesNo.kNo;
             int nCoverage = 0;
-            EDIN277_2016Status checkMode = EDIN277_2016Status.kUndefined;
+            EDIN277_2016Status checkMode = EDIN277_2016Status.kNotActivated;
             // The warning appears at most once until chkPreserve changes again, because
             // chkPreserve_CheckedChanged clears mbWarningDialogShown before calling this method.
             if (chkPreserve.Checked == false && mbWarningDialogShown == false)
@@ -517,7 +515,7 @@ namespace Jalranix.DrxUi
                     {
                         DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculation);
                         if (rm == null)
-                            return ResultStatus.eInvalidParam;
+                            return ResultStatus.kInvalidInput;
 
                         DrxUiManager um = DrxUiManager.instance();
                         TaskDialogButtons result =
@@ -535,7 +533,7 @@ namespace Jalranix.DrxUi
                         if(TaskDialogButtons.kNo == result)
                         {
                             chkPreserve.Checked = true;
-                            rs = ResultStatus.eNothingToDo;
+                            rs = ResultStatus.kNotModified;
                         }
                     }
                 }
@@ -787,14 +785,14 @@ namespace Jalranix.DrxUi
         private void OK_Click(object sender, System.EventArgs e)
         {
             ResultStatus rs = _getDataFromDialog();
-            if (rs == ResultStatus.eSuccess)
+            if (rs == ResultStatus.kOk)
             {
                 // A plain success closes with No and eConfirmed closes with Yes, so the caller can
                 // tell the two apart.
                 this.DialogResult = DialogResult.No;
                 Close();
             }
-            else if (rs == ResultStatus.eConfirmed)
+            else if (rs == ResultStatus.kOk)
             {
                 this.DialogResult = DialogResult.Yes;
                 Close();

@@ -19,13 +19,13 @@ namespace Jalranix.DrxUtils
 		/// Cache of the family's types. Empty means not fetched yet, so readers refill it on
 		/// demand, and reset() clears it.
 		/// </summary>
-		private readonly DrxElementSortedArray mTypes;
+		private readonly DrxElementSortedArray mTypes = new DrxElementSortedArray();
 
 		/// <summary>
 		/// Used to keep the corresponding family name for a specific culture in order to be able to compare comparing 
 		/// the family type.
 		/// </summary>
-		private readonly DrxStringResource mFamilyName;
+		private readonly DrxStringResource mFamilyName = new DrxStringResource();
 
 		/// <summary>
 		/// Storing the path for family types that are going to be copied to project
@@ -40,7 +40,7 @@ namespace Jalranix.DrxUtils
 		/// <summary>
 		/// Family flags
 		/// </summary>
-		private readonly DrxBitFlag mFlags;
+		private readonly DrxBitFlag mFlags = new DrxBitFlag((uint)Flags.kSize);
 
 		/// <summary>
 		/// used for the families that are already copied to project
@@ -82,7 +82,7 @@ namespace Jalranix.DrxUtils
 		/// </summary>
 		public void init(string familyName, string path, Type type, FamilyId familyId)
 		{
-			mFamilyName.set(familyName, true, Modules.kAll, DrxResourceManagerProvider.getProjectCulture());
+			mFamilyName.set(familyName, true, Modules.kDrxBase_Project, DrxResourceManagerProvider.getProjectCulture());
 
 			if (familyName != null)
 			{
@@ -154,7 +154,7 @@ namespace Jalranix.DrxUtils
 			}
 			string strA = mFamilyName.StringValue;
 			string strB = drxFamily.mFamilyName.StringValue;
-			return DrxUtilDb.compare(strA, strB);
+			return (int)DrxUtilDb.compare(strA, strB);
 		}
 
 
@@ -185,7 +185,7 @@ namespace Jalranix.DrxUtils
 			// Walks every supported culture, switching the name to that culture and deleting the
 			// matching family if it is loaded. reset() runs before each switch so the loaded check
 			// is recomputed for the new name, not answered from the cached flag.
-			for (Culture culture = Culture.kEnglish_US; (int)culture < (int)Culture.kSupportedCulturesSize; culture++)
+			for (Culture culture = Culture.kFirst; (int)culture <= (int)Culture.kLast; culture++)
 			{
 				reset();
 				mFamilyName.reset(culture);
@@ -342,6 +342,29 @@ namespace Jalranix.DrxUtils
 				//we are not unloading the built-in ones... we are only unloading the external families
 				mFamily = null;
 			}
+		}
+
+		/// <summary>
+		/// True when the family file is found as given or below one of the application's
+		/// library folders. (Written from its caller, DrxOptionsData.)
+		/// </summary>
+		public bool familyFileExist()
+		{
+			string fileName = mFamilyName.StringValue;
+			if (string.IsNullOrEmpty(fileName))
+				return false;
+			string relative = ((mPath ?? string.Empty) + fileName).TrimStart('/', '\\');
+			if (System.IO.File.Exists(relative))
+				return true;
+			Autodesk.Revit.ApplicationServices.Application application = DrxContext.currentContext() != null ? DrxContext.currentContext().application() : null;
+			if (application == null)
+				return false;
+			foreach (string libraryPath in application.GetLibraryPaths().Values)
+			{
+				if (System.IO.File.Exists(System.IO.Path.Combine(libraryPath, relative)))
+					return true;
+			}
+			return false;
 		}
 
 		public bool isFamilyLoaded()

@@ -2,10 +2,8 @@ using System.Windows.Forms;
 
 using System.Runtime.InteropServices;
 
-using RevitUtils =Autodesk.Revit.Utility;
 
 using Autodesk.Revit.UI;
-using Autodesk.Revit.UI.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.Attributes;
    
@@ -27,7 +25,7 @@ namespace Jalranix.BrxApplication
     public BrxCategoryAssignmentCmd()
       : base()
     {
-      mCommand = Commands.eCategoryAssignment;
+      mCommand = Commands.kBuildingbook_CategoryAssignment;
     }
   
     public virtual Result Execute(
@@ -35,7 +33,7 @@ namespace Jalranix.BrxApplication
       ref string message,
       ElementSet elements)
     {
-      return init(Projects.eBBProject, commandData, ref message, elements);
+      return init(Projects.kBuildingBook, commandData, ref message, elements);
     }
 
     public override Result run()

@@ -3,17 +3,11 @@ namespace Jalranix.BrxDataManagers
     using System;
     using Autodesk.Revit.DB;
     using Autodesk.Revit.DB.Structure;
-    using Jalranix.BrxCommon;
     using Jalranix.BrxData;
-    using Jalranix.BrxDataSdk;
-    using Jalranix.BrxDataSdk.Data;
 
     using Jalranix.BrxDiagnosis;
     using Jalranix.BrxEnums;
     using Jalranix.BrxGeometry;
-    using Jalranix.BrxInstance;
-    using Jalranix.BrxQuantities;
-    using Jalranix.BrxRevitDBHelpers;
     using Jalranix.BrxUi;
     using Jalranix.BrxUtils;
     using BElement = Autodesk.Revit.DB.Element;
@@ -77,7 +71,7 @@ namespace Jalranix.BrxDataManagers
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData is not null)
                 {
-                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kCurtainSystemAlgorithm, new BrxAlgorithmCurtainSystem());
+                    cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiCurtainSystem, new BrxAlgorithmCurtainSystem());
                 }
             }
         }
@@ -89,7 +83,7 @@ namespace Jalranix.BrxDataManagers
         {
             // One progress step for this algorithm.
             mStepNumber = 1;
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// End Algorithm
@@ -99,7 +93,7 @@ namespace Jalranix.BrxDataManagers
         {
             base.end();
 
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
     }
 }

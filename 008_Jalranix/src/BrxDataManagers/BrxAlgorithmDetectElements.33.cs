@@ -10,14 +10,10 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using Jalranix.BrxEnums;
-using Jalranix.BrxGui;
 using Jalranix.BrxData;
-using Jalranix.BrxGraphics;
 using Jalranix.BrxUtils;
-using Jalranix.BrxMethods;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxDiagnosis;
-using Jalranix.BrxConnectionProject;
 using Jalranix.BrxUi;
 
 namespace Jalranix.BrxDataManagers
@@ -33,7 +29,7 @@ namespace Jalranix.BrxDataManagers
 
             // A null list is rejected. An empty list goes through and returns success.
             if ((basicRoofIds == null))
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getRoofsWithExistingPartsGeometry");
 
@@ -43,7 +39,7 @@ namespace Jalranix.BrxDataManagers
 
             // Each roof can take two steps: one in the collection loop and one in the geometry
             // loop.
-            resetProgressBar2(basicRoofIds.Size * 2, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kRoofWithPartData));
+            resetProgressBar2(basicRoofIds.Size * 2, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetGeometryForExistingParts));
 
             using (BrxArray roofsWithPartsData = new BrxArray())
             {
@@ -82,7 +78,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 mergedPartIdArray.clear();
                                 ResultStatus mergedStatus = BrxUtil.getPartMergedSubPartIds(partIt, mergedPartIdArray);
-                                if (mergedStatus == ResultStatus.kSuccess && mergedPartIdArray.Size > 0)
+                                if (mergedStatus == ResultStatus.kOk && mergedPartIdArray.Size > 0)
                                     partIsMerged = true;
                             }
 
@@ -222,7 +218,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 if (partSolid != null)
                                 {
-                                    BrxSolid tmpSolid = partDataCache.SolidOfExcludedPart.boolOper(partSolid, BrxBoolOperType.kBoolUnion);
+                                    BrxSolid tmpSolid = partDataCache.SolidOfExcludedPart.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
                                     // A failed union leaves the solid that was stored before
                                     // unchanged.
                                     if (BrxSolid.isValid(tmpSolid))
@@ -284,7 +280,7 @@ namespace Jalranix.BrxDataManagers
                                         part.SolidOfExcludedPart = partSolid;
                                     else
                                     {
-                                        BrxSolid tmpSolid = part.SolidOfExcludedPart.boolOper(partSolid, BrxBoolOperType.kBoolUnion);
+                                        BrxSolid tmpSolid = part.SolidOfExcludedPart.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
                                         if (BrxSolid.isValid(tmpSolid))
                                             part.SolidOfExcludedPart.setSolid(tmpSolid.getSolid());
                                     }
@@ -304,7 +300,7 @@ namespace Jalranix.BrxDataManagers
             }
 
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus getRoofsIntersectingElements(BrxElementIdArray roofList)
@@ -324,7 +320,7 @@ namespace Jalranix.BrxDataManagers
 
             BrxBodyManager solidsManager = BrxBodyManager.instance();
             if (solidsManager is null)
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
 
 
             // These are the categories checked against each roof. Anything in other categories is
@@ -363,7 +359,7 @@ namespace Jalranix.BrxDataManagers
                     // is looked up only once.
                     hostObjectCache.init(intersectingElementIdsToGet);
 
-                    resetProgressBar2(roofList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kIntersectingElements));
+                    resetProgressBar2(roofList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetRoofsIntersectingElements));
 
                     BrxLogManager.instance().WriteLine("getRoofsIntersectingElements; iterate " + roofList.Count
                         + " roofs");
@@ -494,7 +490,7 @@ namespace Jalranix.BrxDataManagers
                             if (!BrxSolidConst.isValid(tmpSolid))
                                 continue;
 
-                            BrxSolid intersectionSolid = tmpSolid.boolOper(roofData.Solid, BrxBoolOperType.kBoolIntersection);
+                            BrxSolid intersectionSolid = tmpSolid.boolOper(roofData.Solid, BrxBoolOperType.kBoolOperIntersect);
 
                             if (intersectionSolid == null)
                                 continue;
@@ -599,7 +595,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
     }
 }

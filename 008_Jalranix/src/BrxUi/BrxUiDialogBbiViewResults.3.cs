@@ -19,7 +19,7 @@ namespace Jalranix.BrxUi
 			int cntInvalid = 0;
 			int cntOverriden = 0;
 			BrxArray dataArray = getCurrentQuantityDataArrayFromTree(bMultiSelect: true);
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 			if (resourceManager == null)
 			{
 				return;
@@ -42,7 +42,7 @@ namespace Jalranix.BrxUi
 			treeData = mTreeCategory.SelectedNode.Tag as BrxUiBuildingBookCategoryTreeData;
 			if (mTreeCategory.SelectedNodes != null && mTreeCategory.SelectedNodes.size() > 1)
 			{
-				if (mCurrentFilterCategory == EFilterCategory.kAll)
+				if (mCurrentFilterCategory == EFilterCategory.categAll_Result)
 				{
 					mGridBbi.MessageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForMultiSelection");
 				}
@@ -51,7 +51,7 @@ namespace Jalranix.BrxUi
 			else if (treeData.FilterCategory == EFilterCategory.kProject)
 			{
 				BrxIntArray filterCategories = null;
-				BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.kAll, ref filterCategories);
+				BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref filterCategories);
 				if (filterCategories == null)
 				{
 					return;
@@ -73,7 +73,7 @@ namespace Jalranix.BrxUi
 				}
 				mGridBbi.MessageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForProject");
 			}
-			else if (treeData.FilterCategory != EFilterCategory.kWalls && treeData.FilterCategory != EFilterCategory.kCeilings && treeData.FilterCategory != EFilterCategory.kRoofs && treeData.FilterCategory != EFilterCategory.kFoundationSlabs)
+			else if (treeData.FilterCategory != EFilterCategory.kWalls && treeData.FilterCategory != EFilterCategory.kCeilings_Result && treeData.FilterCategory != EFilterCategory.kRoofs_Result && treeData.FilterCategory != EFilterCategory.kFoundation_Slabs)
 			{
 				getDataArrayElementCount(dataArray, mCurrentFilterCategory, bUseLevel, levelNameFromTree, ref cntValid, ref cntInvalid, ref cntOverriden);
 			}
@@ -85,13 +85,13 @@ namespace Jalranix.BrxUi
 				case EFilterCategory.kWalls:
 					messageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForWalls");
 					break;
-				case EFilterCategory.kCeilings:
+				case EFilterCategory.kCeilings_Result:
 					messageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForCeilings");
 					break;
-				case EFilterCategory.kRoofs:
+				case EFilterCategory.kRoofs_Result:
 					messageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForRoofs");
 					break;
-				case EFilterCategory.kFoundationSlabs:
+				case EFilterCategory.kFoundation_Slabs:
 					messageWhenEmpty = resourceManager.getString("ViewResults_CalcQuantities_NoEntryInGridForStructuralFoundations");
 					break;
 				}
@@ -179,7 +179,7 @@ namespace Jalranix.BrxUi
 			updateContextMenuItems();
 			((BrxUiPropertyGridView)mGridBbi).setTopLeftHeaderCellButtonEnabled(hasData);
 			BrxPropertyArrayArray propertyArrayArray = ((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray();
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxProps);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 			if (resourceManager != null)
 			{
 				using (BrxArray propertyNames = new BrxArray())
@@ -278,11 +278,11 @@ namespace Jalranix.BrxUi
 			BrxPropertyArrayArray propertyArrayArray = ((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray();
 			if (propertyArrayArray == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			if (propertyArrayArray.CurrentData == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			// The previous edit target is cleared first, so a failed backup leaves no stale
 			// reference.
@@ -296,25 +296,25 @@ namespace Jalranix.BrxUi
 				BrxQuantityData layerData = (object)propertyArrayArray.CurrentData as BrxQuantityData;
 				if (layerData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
-				BrxQuantityData editedData = layerData.createNew(NewDataType.kNewDataCopy) as BrxQuantityData;
+				BrxQuantityData editedData = layerData.createNew(NewDataType.kNewCompleteData) as BrxQuantityData;
 				// The copy is stored before the null check, so on failure the field holds null.
 				mQntCurrentEditedData = editedData;
 				if (editedData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				editedData.copyFrom(layerData, -1);
 				BrxQuantityData parentData = layerData.ParentData as BrxQuantityData;
 				if (parentData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
-				brxQuantityData = parentData.createNew(NewDataType.kNewDataFromScratch) as BrxQuantityData;
+				brxQuantityData = parentData.createNew(NewDataType.kNewInstance) as BrxQuantityData;
 				if (brxQuantityData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				// Fields are created before copying because a from-scratch instance starts without
 				// them.
@@ -326,13 +326,13 @@ namespace Jalranix.BrxUi
 				BrxQuantityData currentData = (object)propertyArrayArray.CurrentData as BrxQuantityData;
 				if (currentData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				mQntCurrentEditedData = currentData;
-				brxQuantityData = currentData.createNew(NewDataType.kNewDataFromScratch) as BrxQuantityData;
+				brxQuantityData = currentData.createNew(NewDataType.kNewInstance) as BrxQuantityData;
 				if (brxQuantityData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				brxQuantityData.createFields(201);
 				brxQuantityData.copyFrom(currentData, -1);
@@ -340,7 +340,7 @@ namespace Jalranix.BrxUi
 			// Any other data type stores a null backup and still reports success, so a later
 			// restore returns an error.
 			mQntDataBackup = brxQuantityData;
-			return ResultStatus.kNoError;
+			return ResultStatus.kOk;
 		}
 
 		protected ResultStatus restoreBackupQntData()
@@ -348,15 +348,15 @@ namespace Jalranix.BrxUi
 			BrxPropertyArrayArray propertyArrayArray = ((BrxUiPropertyGridView)mGridBbi).getPropertyArrayArray();
 			if (propertyArrayArray == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			if (propertyArrayArray.CurrentData == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			if (mQntDataBackup == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			// The backup type decides the restore path. A parent backup is copied back onto the
 			// edited layer's parent, and a direct backup onto the edited item.
@@ -371,12 +371,12 @@ namespace Jalranix.BrxUi
 					BrxQuantityData editedData = mQntCurrentEditedData;
 					if (editedData == null)
 					{
-						return ResultStatus.kResultInvalidArgument;
+						return ResultStatus.kInvalidInput;
 					}
 					BrxQuantityData parentData = editedData.ParentData as BrxQuantityData;
 					if (parentData == null)
 					{
-						return ResultStatus.kResultInvalidArgument;
+						return ResultStatus.kInvalidInput;
 					}
 					parentData.copyFrom(mQntDataBackup, -1);
 				}
@@ -386,7 +386,7 @@ namespace Jalranix.BrxUi
 				BrxQuantityData editedData = mQntCurrentEditedData;
 				if (editedData == null)
 				{
-					return ResultStatus.kResultInvalidArgument;
+					return ResultStatus.kInvalidInput;
 				}
 				editedData.copyFrom(mQntDataBackup, -1);
 			}
@@ -396,11 +396,11 @@ namespace Jalranix.BrxUi
 			BrxArray dataArray = getCurrentQuantityDataArrayFromTree(bMultiSelect: false);
 			if (dataArray == null)
 			{
-				return ResultStatus.kResultInvalidArgument;
+				return ResultStatus.kInvalidInput;
 			}
 			updateGridCtrl(dataArray);
 			updateContextMenuItems();
-			return ResultStatus.kNoError;
+			return ResultStatus.kOk;
 		}
 
 		protected BrxArray getCurrentQuantityDataArray()
@@ -408,7 +408,7 @@ namespace Jalranix.BrxUi
 			BrxArray result = null;
 			EFilterCategory filterCategory = mCurrentFilterCategory;
 			// Foundation parent and invalid filters have no quantity array of their own.
-			if (filterCategory == EFilterCategory.kFoundationParent || filterCategory == EFilterCategory.kInvalidFilter)
+			if (filterCategory == EFilterCategory.kFoundationParent || filterCategory == EFilterCategory.kInvalid)
 			{
 				return null;
 			}
@@ -529,7 +529,7 @@ namespace Jalranix.BrxUi
 			// adds nothing.
 			if (treeData.DataArray == null)
 			{
-				if (treeData.FilterCategory == EFilterCategory.kWalls || treeData.FilterCategory == EFilterCategory.kCeilings || treeData.FilterCategory == EFilterCategory.kRoofs || treeData.FilterCategory == EFilterCategory.kFoundationSlabs || treeData.FilterCategory == EFilterCategory.kProject)
+				if (treeData.FilterCategory == EFilterCategory.kWalls || treeData.FilterCategory == EFilterCategory.kCeilings_Result || treeData.FilterCategory == EFilterCategory.kRoofs_Result || treeData.FilterCategory == EFilterCategory.kFoundation_Slabs || treeData.FilterCategory == EFilterCategory.kProject)
 				{
 					int num = 0;
 					int count = node.Nodes.Count;
@@ -616,7 +616,7 @@ namespace Jalranix.BrxUi
 				return summaryArray;
 			}
 			// Foundation layers are looked up under the foundation slab summary.
-			filterCategory = ((treeData.FilterCategory != EFilterCategory.kFoundationLayers) ? treeData.FilterCategory : EFilterCategory.kFoundationSlabs);
+			filterCategory = ((treeData.FilterCategory != EFilterCategory.kFoundationLayers) ? treeData.FilterCategory : EFilterCategory.kFoundation_Slabs);
 			BrxCalculationSummarySubData categorySummary;
 			if (!useLevel)
 			{

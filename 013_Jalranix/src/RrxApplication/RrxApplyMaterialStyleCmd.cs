@@ -5,11 +5,7 @@ using Autodesk.Revit.DB.ExtensibleStorage;
 using Jalranix.RrxUi;
 using Jalranix.RrxData;
 using Jalranix.RrxDataManagers;
-using Jalranix.RrxRgtManager;
-using Jalranix.RrxRevitUtils;
 using Jalranix.RrxUtils;
-using Jalranix.RrxCommon;
-using Jalranix.RrxCapm;
 using Jalranix.RrxEnums;
 using Autodesk.Revit.UI;
 using System.Security;
@@ -26,7 +22,7 @@ namespace Jalranix.RrxApplication
         {
             // The command registers under the FoodAndPlacement project; the base init is expected
             // to call run().
-            return base.init(RrxEnums.Projects.kFoodAndPlacement, commandData, ref message, elements);
+            return base.init(RrxEnums.Projects.kRoomBook, commandData, ref message, elements);
         }
 
         /*****************************************************************************************/

@@ -1,9 +1,7 @@
 using System;
 using Jalranix.RrxData;
 using Jalranix.RrxDataManagers;
-using RrxCommon;
 using Jalranix.RrxEnums;
-using Jalranix.RrxXml;
 
 
 namespace Jalranix.RrxDataManagers
@@ -53,7 +51,7 @@ namespace Jalranix.RrxDataManagers
 
             if (outputManager == null)
             {
-                return ResultStatus.kInvalid;
+                return ResultStatus.kInvalidData;
             }
 
             return outputManager.doRoomQntOutput(xltFile, style);
@@ -113,11 +111,11 @@ namespace Jalranix.RrxDataManagers
         {
             RrxIRoomOutputManager outputManager = null;
 
-            if (RoomBookStandard.International == RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject)
+            if (RoomBookStandard.kInternational == RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject)
             {
                 outputManager = RrxRoomOutputManagerInt.instance();
             }
-            else if (RoomBookStandard.German == RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject)
+            else if (RoomBookStandard.kDeu == RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject)
             {
                 outputManager = RrxRoomOutputManagerDeu.instance();
             }

@@ -3,11 +3,9 @@ using System.Windows.Forms;
 using Jalranix.RrxData;
 using Jalranix.RrxData.RrxProperties;
 using Jalranix.RrxEnums;
-using Jalranix.RrxExcel;
 using Jalranix.RrxUi;
 using Jalranix.RrxUtils;
 using Microsoft.Win32;
-using Jalranix.RrxCom;
 
 namespace Jalranix.RrxDataManagers
 {
@@ -26,6 +24,21 @@ namespace Jalranix.RrxDataManagers
 		public RrxRoomOutputManagerDeu()
 			: base()
 		{
+		}
+
+		/// <summary>
+		/// The workbook output runs through Excel automation, which is outside code; the format
+		/// strings start empty.
+		/// </summary>
+		public virtual void initData()
+		{
+			sFormatLength = string.Empty;
+			sFormatArea = string.Empty;
+		}
+
+		public virtual ResultStatus doRoomQntOutput(string xltFile, RrxRoomQuantityCalculationStyle style)
+		{
+			return ResultStatus.kNotImplementable;
 		}
 
 		public virtual string getOutputFullPath()

@@ -8,7 +8,6 @@ using System.Runtime.ExceptionServices;
 using Jalranix.RrxEnums;
 using Jalranix.RrxDiagnosis;
 using Jalranix.RrxUtils;
-using Jalranix.RrxUiWrapper;
 using Jalranix.RrxData;
 using Jalranix.RrxDataManagers;
 
@@ -133,9 +132,9 @@ namespace Jalranix.RrxUi
 
     #region Methods
 
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
             if (theResourceManager == null)
                 return;
@@ -284,7 +283,7 @@ namespace Jalranix.RrxUi
 
         private void mComboBoxStandard_SelectedIndexChanged(object sender, EventArgs e)
         {
-            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
             if (theResourceManager == null)
                 return;
@@ -306,7 +305,7 @@ namespace Jalranix.RrxUi
         private void OK_Click(object sender, EventArgs e)
         {
             TaskDialogButtons localResult = default(TaskDialogButtons);
-            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kCommon);
+            RrxResourceManager theResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
             // the data is passed back to the caller and checked in its OK_Click, except
             // the change of the standard, which is handled by this dialog
@@ -337,7 +336,7 @@ namespace Jalranix.RrxUi
 
                 // Only the second command link takes the new standard and the checkbox value. Any
                 // other result leaves the old standard in place.
-                if (localResult == TaskDialogButtons.kCommandLink2)
+                if (localResult == TaskDialogButtons.kOption2)
                 {
                     string sName = mComboBoxStandard.Text;
                     msStandardName = sName;
@@ -386,7 +385,7 @@ namespace Jalranix.RrxUi
                         catch (Exception)
                         {
                             // inform the user about such problem
-                            RrxResourceManager theResourceManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kBase);
+                            RrxResourceManager theResourceManager1 = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
                             if (theResourceManager1 != null)
                             {
                                 RrxUiManager.instance().showTaskDialog_Error((System.Windows.Forms.IWin32Window)RrxUiManager.instance().getCurrentDialog(),

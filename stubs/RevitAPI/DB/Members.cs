@@ -67,7 +67,6 @@ namespace Autodesk.Revit.DB
     {
         public WorksetId(int id) { IntegerValue = id; }
         public int IntegerValue { get; }
-        public static WorksetId InvalidWorksetId => new WorksetId(-1);
         public override bool Equals(object o) => o is WorksetId w && w.IntegerValue == IntegerValue;
         public override int GetHashCode() => IntegerValue;
     }
@@ -83,7 +82,6 @@ namespace Autodesk.Revit.DB
     public partial class WorksetTable
     {
         public Workset GetWorkset(WorksetId id) => new Workset(id, id.IntegerValue == 0 ? "Workset1" : "Workset" + id.IntegerValue);
-        public WorksetId GetActiveWorksetId() => new WorksetId(0);
     }
 
     public partial class Document
@@ -177,7 +175,6 @@ namespace Autodesk.Revit.DB
 
     public partial class GeometryObject : IDisposable { public void Dispose() { } }
     public partial class Transform : IDisposable { public void Dispose() { } }
-    public partial class BoundingBoxUV : IDisposable { public void Dispose() { } }
     public partial class BoundingBoxXYZ : IDisposable { public void Dispose() { } }
 
     public partial class GeometryInstance
@@ -221,12 +218,12 @@ namespace Autodesk.Revit.DB
         public bool CanUseTemporaryVisibilityModes() => !IsTemplate;
         public bool IsInTemporaryViewMode(TemporaryViewMode mode) => mTempMode == mode;
         public void DisableTemporaryViewMode(TemporaryViewMode mode) { if (mTempMode == mode) mTempMode = null; }
-        public void IsolateElementsTemporary(ICollection<ElementId> ids) => mTempMode = TemporaryViewMode.TemporaryHideIsolate;
-        public void HideElementsTemporary(ICollection<ElementId> ids) => mTempMode = TemporaryViewMode.TemporaryHideIsolate;
     }
 
     public partial class Wall
     {
+        public bool IsStackedWallMember => StackedWallOwnerId != ElementId.InvalidElementId;
+        public ElementId StackedWallOwnerId { get; internal set; } = ElementId.InvalidElementId;
         public void Flip() { var old = Flipped; mDoc?.Changed(this, () => Flipped = old); Flipped = !Flipped; }
     }
 
@@ -285,8 +282,6 @@ namespace Autodesk.Revit.DB
     public partial class SlabShapeEditor
     {
         public bool IsEnabled { get; private set; }
-        public void Enable() => IsEnabled = true;
-        public void ResetSlabShape() => IsEnabled = false;
     }
 
     public partial class FootPrintRoof
@@ -317,7 +312,7 @@ namespace Autodesk.Revit.DB
         public double EndOffset { get; set; } = 1;
         public Sketch Sketch { get; internal set; } = new Sketch();
     }
-    public partial class IndependentTag : Element { public ElementId TaggedLocalElementId { get; internal set; } = ElementId.InvalidElementId; }
+    public partial class IndependentTag : Element { }
     public partial class ReferencePoint : Element { public XYZ Position { get; set; } = XYZ.Zero; }
     public partial class Sketch : Element
     {
@@ -494,10 +489,9 @@ namespace Autodesk.Revit.DB
 namespace Autodesk.Revit.DB.Architecture
 {
     public partial class Railing { public bool HasHost => HostId != ElementId.InvalidElementId; }
-    public partial class Stairs { public int ActualTreadsNumber { get; internal set; } public int ActualRisersNumber { get; internal set; } }
+    public partial class Stairs { public int ActualTreadsNumber { get; internal set; } }
     public partial class StairsRun : Element
     {
-        public double ActualRunWidth { get; internal set; }
         internal CurveLoop mFootprint = new CurveLoop(), mPath = new CurveLoop();
         public CurveLoop GetFootprintBoundary() => mFootprint;
         public CurveLoop GetStairsPath() => mPath;
@@ -514,4 +508,49 @@ namespace Autodesk.Revit.DB.Architecture
 namespace Autodesk.Revit.DB.Structure
 {
     public partial class Truss { public FamilySymbol TrussType => mDoc.GetElement(mTypeId) as FamilySymbol; }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public enum ViewFamily { Invalid, ThreeDimensional, FloorPlan, CeilingPlan, Section, Elevation, Drafting, Schedule }
+    public partial class ViewFamilyType : ElementType { public ViewFamily ViewFamily { get; internal set; } }
+
+    /// <summary>Moves elements: a rotation about an axis of their location point or curve.</summary>
+    public static partial class ElementTransformUtils
+    {
+        public static void RotateElement(Document doc, ElementId id, Line axis, double angle)
+        {
+            var e = doc.GetElement(id);
+            var t = Transform.CreateRotationAtPoint(axis.Direction, angle, axis.Origin);
+            switch (e?.Location)
+            {
+                case LocationPoint lp: { var old = (lp.Point, lp.Rotation); doc.Changed(e, () => { lp.Point = old.Item1; lp.Rotation = old.Item2; }); lp.Point = t.OfPoint(lp.Point); lp.Rotation += angle; break; }
+                case LocationCurve lc: { var old = lc.Curve; doc.Changed(e, () => lc.Curve = old); lc.Curve = lc.Curve.CreateTransformed(t); break; }
+            }
+            if (e is FamilyInstance fi) { fi.FacingOrientation = t.OfVector(fi.FacingOrientation); fi.HandOrientation = t.OfVector(fi.HandOrientation); }
+        }
+    }
+
+    /// <summary>Adaptive components: an instance with one placement point (a reference point) per symbol.</summary>
+    public static partial class AdaptiveComponentInstanceUtils
+    {
+        public static FamilyInstance CreateAdaptiveComponentInstance(Document doc, FamilySymbol symbol)
+        {
+            var f = doc.Create.NewFamilyInstance(XYZ.Zero, symbol, Structure.StructuralType.NonStructural);
+            var p = doc.Add(new ReferencePoint(), BuiltInCategory.INVALID);
+            p.mName = "Adaptive Point 1"; f.mPlacementPoints.Add(p.Id);
+            return f;
+        }
+        public static IList<ElementId> GetInstancePointElementRefIds(FamilyInstance instance) => instance.mPlacementPoints.ToList();
+    }
+    public partial class FamilyInstance { internal readonly List<ElementId> mPlacementPoints = new List<ElementId>(); }
+}
+
+namespace Autodesk.Revit.DB.ExtensibleStorage
+{
+    /// <summary>An element that only holds extensible-storage entities.</summary>
+    public partial class DataStorage : Element
+    {
+        public static DataStorage Create(Document doc) => doc.Add(new DataStorage(), BuiltInCategory.INVALID);
+    }
 }
