@@ -82,7 +82,7 @@ namespace Jalranix.BrxData
             if (context == -1)
             {
                 BrxOptionsData optionsData = obj as BrxOptionsData;
-                if (mDataModel == InternationalizationDataModel.kStandardEnum)
+                if (mDataModel == InternationalizationDataModel.kStandardCustom)
                 {
                     if (mStandardData != null)
                     {
@@ -119,7 +119,7 @@ namespace Jalranix.BrxData
             BrxOptionsData optionsData = obj as BrxOptionsData;
             if (optionsData != null)
             {
-                if (mDataModel == InternationalizationDataModel.kStandardEnum)
+                if (mDataModel == InternationalizationDataModel.kStandardCustom)
                 {
                     if (mStandardData != null)
                     {
@@ -378,7 +378,7 @@ namespace Jalranix.BrxData
 
             if (bDefaultFamilyModified == true)
             {
-                BrxExternalApplication externalApplication = BrxApplicationManager.instance()[mModule];
+                BrxExternalApplication externalApplication = Jalranix.CyvivikApplication.CyvivikApplicationManager.instance()[mModule];
                 if (externalApplication == null)
                 {
                     return ResultStatus.kFail;

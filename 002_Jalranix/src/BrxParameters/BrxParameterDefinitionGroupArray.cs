@@ -129,7 +129,7 @@ namespace Jalranix.BrxParameters
 			parameterDefinitionGroup = new BrxParameterDefinitionGroup();
 			// This name is a localised resource in the parameters module, using the current
 			// project culture.
-			parameterDefinitionGroup.ResourceName.set(groupName, true, BrxEnums.Modules.Parameters, BrxDataManagers.BrxResourceManagerProvider.getProjectCulture());
+			parameterDefinitionGroup.ResourceName.set(groupName, true, BrxEnums.Modules.kBrxBase, BrxDataManagers.BrxResourceManagerProvider.getProjectCulture());
 			parameterDefinitionGroup.ParameterGroup = group;
 			Add(parameterDefinitionGroup);
 

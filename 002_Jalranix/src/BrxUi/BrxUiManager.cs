@@ -722,7 +722,7 @@ namespace Jalranix.BrxUi
                                             SharedParametersFilename;
 
                 BrxProjectResourceManager.instance().init();
-                ResultStatus eRes = BrxProjectResourceManager.instance().areProjectResourceCreated(Modules.eAssembly);
+                ResultStatus eRes = BrxProjectResourceManager.instance().areProjectResourceCreated(Modules.kBrxBase);
                 
                 // Purge is offered only when the project resources for the assembly module report
                 // an error, read here as not created; any other status disables the ribbon item.

@@ -516,10 +516,10 @@ namespace Jalranix.BrxUtils
 		static public Location getLocation(XYZ vector, XYZ axis)
 		{
 			if (vector == null)
-				return Location.kUnknown;
+				return Location.kInvalid;
 
 			if (axis == null)
-				return Location.kUnknown;
+				return Location.kInvalid;
 
 			double angle;
 			CompareStatus status;
@@ -531,12 +531,12 @@ namespace Jalranix.BrxUtils
 			angle = vector.AngleOnPlaneTo(axis, XYZ.BasisZ);
 
 			if (compare(angle, 0) == CompareStatus.kEquals)
-				return Location.kExternal;
+				return Location.kOnAxis;
 
 			status = compare(angle, Math.PI);
 
 			if (status == CompareStatus.kEquals)
-				return Location.kExternal;
+				return Location.kOnAxis;
 			else if (status == CompareStatus.kBigger)
 				return Location.kRight;
 			else

@@ -178,7 +178,7 @@ namespace Jalranix.BrxUtils
 			string text = null;
 			if (elem == null)
 			{
-				BrxDataManagers.BrxResourceManager fieldResourceManager = BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.Field);
+				BrxDataManagers.BrxResourceManager fieldResourceManager = BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBrxBase);
 				if (fieldResourceManager != null)
 				{
 					text = fieldResourceManager.getString("FieldValue_DeletedElement");

@@ -425,7 +425,7 @@ namespace Jalranix.BrxUtils
             if (!isElementInPlace(elem))
                 return false;
 
-            using (BrxSolidConst sc = BrxBodyManager.instance().getSolidConst(elem))
+            using (BrxSolidConst sc = BrxBodyManager.instance().getSolidConst(elem, false))
             {
                 if (sc == null)
                     return false;

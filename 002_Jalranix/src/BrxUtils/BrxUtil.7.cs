@@ -221,9 +221,9 @@ namespace Jalranix.BrxUtils
 
                 // Families, types and constructions are gathered into arrays and joined with ","
                 // once at the end. Category text is built by hand with ", " separators.
-                using (var families = new Jalranix.BrxUtils.BrxArray(false, true))
-                using (var types = new Jalranix.BrxUtils.BrxArray(false, true))
-                using (var constructionList = new Jalranix.BrxUtils.BrxArray(false, true))
+                using (var families = new Jalranix.BrxUtils.BrxArray(false, true, -1))
+                using (var types = new Jalranix.BrxUtils.BrxArray(false, true, -1))
+                using (var constructionList = new Jalranix.BrxUtils.BrxArray(false, true, -1))
                 {
                     strConstruction = strType = strFamily = strCategory = System.String.Empty;
                     for (int ii = 0; ii < Size; ++ii)

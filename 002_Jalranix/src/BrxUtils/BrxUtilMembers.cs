@@ -155,5 +155,199 @@ namespace Jalranix.BrxUtils
                 return ResultStatus.kInvalidInput;
             return ResultStatus.kNotFound;
         }
+        /// <summary>
+        /// arrTo gets the elements of arrFrom appended.
+        /// </summary>
+        public static ResultStatus copy(ElementArray arrTo, ElementArray arrFrom)
+        {
+            if (arrTo == null || arrFrom == null)
+                return ResultStatus.kInvalidInput;
+            foreach (Element element in arrFrom)
+                arrTo.Append(element);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Loads the family file into the current document.
+        /// </summary>
+        public static ResultStatus loadFamily(string file, ref Family family)
+        {
+            family = null;
+            if (string.IsNullOrEmpty(file))
+                return ResultStatus.kInvalidInput;
+            if (!System.IO.File.Exists(file))
+                return ResultStatus.kFileNotFound;
+            BrxContext context = BrxContext.currentContext();
+            Document document = (context != null) ? context.document() : null;
+            if (document == null)
+                return ResultStatus.kNullReference;
+            return document.LoadFamily(file, out family) && family != null ? ResultStatus.kOk : ResultStatus.kFamilyNotFound;
+        }
+
+        /// <summary>
+        /// The element of the unique id; kNotFound, element null, when the document has none and
+        /// null references are not allowed.
+        /// </summary>
+        public static ResultStatus convert(string elemUniqueId, Document document, ref Element element, [MarshalAs(UnmanagedType.U1)] bool bAllowNullReferences)
+        {
+            element = null;
+            if (elemUniqueId == null || document == null)
+                return ResultStatus.kInvalidInput;
+            element = document.GetElement(elemUniqueId);
+            if (element == null && !bAllowNullReferences)
+                return ResultStatus.kNotFound;
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// The element's level; with bSearchFurther, an element without a level of its own gets
+        /// the level found through its type, host or location.
+        /// </summary>
+        public static ResultStatus getLevel(Element elem, bool bSearchFurther, ref Level level)
+        {
+            level = null;
+            if (elem == null)
+                return ResultStatus.kInvalidInput;
+            getElementLevel(elem, ref level);
+            if (level == null && bSearchFurther)
+                level = getLevelForElement(elem);
+            return (level != null) ? ResultStatus.kOk : ResultStatus.kNotFound;
+        }
+
+        /// <summary>
+        /// The loaded family of that name; kFamilyNotFound when the document has none.
+        /// </summary>
+        public static ResultStatus isFamilyLoaded(string familyName, ref Family family)
+        {
+            family = null;
+            if (string.IsNullOrEmpty(familyName))
+                return ResultStatus.kInvalidInput;
+            BrxContext context = BrxContext.currentContext();
+            Document document = (context != null) ? context.document() : null;
+            if (document == null)
+                return ResultStatus.kNullReference;
+            foreach (Element element in new FilteredElementCollector(document).OfClass(typeof(Family)))
+            {
+                if (element.Name == familyName)
+                {
+                    family = element as Family;
+                    return ResultStatus.kOk;
+                }
+            }
+            return ResultStatus.kFamilyNotFound;
+        }
+
+        /// <summary>
+        /// Collects the valid solids of a geometry object, going into geometry elements and
+        /// instances (their symbol geometry with bSymbolGeometry, else their placed geometry).
+        /// </summary>
+        public static ResultStatus getSolids(GeometryObject pGeoObj, bool bSymbolGeometry, System.Collections.Generic.List<Solid> solids)
+        {
+            if (pGeoObj == null || solids == null)
+                return ResultStatus.kInvalidInput;
+            Solid solid = pGeoObj as Solid;
+            if (solid != null)
+            {
+                if (solid.isValid())
+                    solids.Add(solid);
+                return ResultStatus.kOk;
+            }
+            GeometryElement geometryElement = pGeoObj as GeometryElement;
+            if (geometryElement != null)
+            {
+                foreach (GeometryObject geometryObject in geometryElement)
+                    getSolids(geometryObject, bSymbolGeometry, solids);
+                return ResultStatus.kOk;
+            }
+            GeometryInstance instance = pGeoObj as GeometryInstance;
+            if (instance != null)
+            {
+                GeometryElement instanceGeometry = bSymbolGeometry ? instance.GetSymbolGeometry() : instance.GetInstanceGeometry();
+                if (instanceGeometry != null)
+                    getSolids(instanceGeometry, bSymbolGeometry, solids);
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Adds a line from point1 to point2 in the color: a detail line in planView when detail
+        /// is set, else a model line. With bTemporary the line is kept among the context's
+        /// temporary elements, to be removed later.
+        /// </summary>
+        public static ResultStatus addLineToProject(XYZ point1, XYZ point2, Colors color, View planView, bool detail, bool bTemporary, ref Element curve)
+        {
+            curve = null;
+            if (point1 == null || point2 == null)
+                return ResultStatus.kNullReference;
+            if (point1.IsAlmostEqualTo(point2))
+                return ResultStatus.kInvalidInput;
+            BrxContext context = BrxContext.currentContext();
+            Document document = (context != null) ? context.document() : null;
+            if (document == null)
+                return ResultStatus.kNullReference;
+
+            Line line = Line.CreateBound(point1, point2);
+            if (detail && planView != null)
+            {
+                curve = document.Create.NewDetailCurve(planView, line);
+            }
+            else
+            {
+                XYZ direction = (point2 - point1).Normalize();
+                XYZ normal = direction.CrossProduct(XYZ.BasisZ);
+                if (normal.IsZeroLength())
+                    normal = direction.CrossProduct(XYZ.BasisX);
+                SketchPlane sketchPlane = SketchPlane.Create(document, Plane.CreateByNormalAndOrigin(normal.Normalize(), point1));
+                curve = document.Create.NewModelCurve(line, sketchPlane);
+            }
+            if (curve == null)
+                return ResultStatus.kFail;
+
+            if (planView != null)
+            {
+                uint rgba = (uint)color;
+                OverrideGraphicSettings settings = new OverrideGraphicSettings();
+                settings.SetProjectionLineColor(new Color((byte)(rgba >> 24), (byte)(rgba >> 16), (byte)(rgba >> 8)));
+                planView.SetElementOverrides(curve.Id, settings);
+            }
+            if (bTemporary)
+                context.TemporaryElements.Add(curve.Id);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Adds each curve as a line in the color (see addLineToProject); the ids of the lines
+        /// made are added to elemIdList.
+        /// </summary>
+        public static ResultStatus addCurvesToProject(CurveArray curves, Colors color, View view, System.Collections.Generic.List<ElementId> elemIdList)
+        {
+            if (curves == null)
+                return ResultStatus.kNullReference;
+            ResultStatus result = ResultStatus.kOk;
+            foreach (Curve c in curves)
+            {
+                Element element = null;
+                ResultStatus status = addLineToProject(c.GetEndPoint(0), c.GetEndPoint(1), color, view, false, false, ref element);
+                if (status != ResultStatus.kOk)
+                    result = status;
+                else if (elemIdList != null)
+                    elemIdList.Add(element.Id);
+            }
+            return result;
+        }
+    }
+
+    /// <summary>
+    /// Checks on Revit solids the BrxUtil parts call as solid.isValid().
+    /// </summary>
+    public static class BrxSolidExtensions
+    {
+        /// <summary>
+        /// A solid that is there and has volume.
+        /// </summary>
+        public static bool isValid(this Solid solid)
+        {
+            return solid != null && solid.Volume > 0.0;
+        }
     }
 }

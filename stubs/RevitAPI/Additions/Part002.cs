@@ -17,3 +17,12 @@ namespace Autodesk.Revit.DB
         public static Solid Clone(Solid solid) => solid.CreateTransformed(Transform.Identity);
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    // Revit's OverrideGraphicSettings is disposable; part 002 uses it in a using block.
+    public partial class OverrideGraphicSettings : System.IDisposable
+    {
+        public void Dispose() { }
+    }
+}
