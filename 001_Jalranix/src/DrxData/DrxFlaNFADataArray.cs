@@ -2,7 +2,6 @@ using System;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Quantities;
 
 using Jalranix.DrxUtils;
 using Jalranix.DrxEnums;
@@ -19,7 +18,7 @@ namespace Jalranix.DrxData
       /// </summary>
       public ResultStatus sort()
       {
-         return ResultStatus.kSuccess;
+         return ResultStatus.kOk;
       }
 
       public void onRelease()

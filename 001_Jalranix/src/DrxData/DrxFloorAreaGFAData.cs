@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Xml.Serialization;
-using Jalranix.DrxGLogger;
 using Jalranix.DrxGeometry;
 using Jalranix.DrxEnums;
 using Jalranix.DrxData.DrxProperties;
@@ -14,8 +13,6 @@ using Jalranix.DrxUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using SpatialElement = Autodesk.Revit.DB.SpatialElement;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Plumbing;
 
 namespace Jalranix.DrxData
 {
@@ -27,7 +24,7 @@ namespace Jalranix.DrxData
     {
         // Производить вычитание или добавление площади
         // к общей сумме
-        private YesNo mSign = YesNo.YES;
+        private YesNo mSign = YesNo.kYes;
 
         /// <summary>
         /// Default constructor of DrxFloorAreaGFAData.
@@ -63,28 +60,28 @@ namespace Jalranix.DrxData
         /// <returns>Result status.</returns>
         public override ResultStatus setParameters(DrxPersistencyContext context)
         {
-            DrxResourceManager rm = DrxResourceManagerProvider.getProjectResourceManager(Modules.NONE);
-            DrxResourceManager englishRm = DrxResourceManagerProvider.getResourceManager(Modules.NONE /* always English */);
+            DrxResourceManager rm = DrxResourceManagerProvider.getProjectResourceManager(Modules.kNone);
+            DrxResourceManager englishRm = DrxResourceManagerProvider.getResourceManager(Modules.kNone /* always English */);
 
             if (rm == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (englishRm == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (context == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             Element element = null;
             DrxSurfacePersistencyContext sc;
             DrxSurfacePersistencyContext childContext = null;
-            ResultStatus status = ResultStatus.SUCCESS;
+            ResultStatus status = ResultStatus.kOk;
 
             // Only kModel contexts do any work. Every other persistency type falls through and
             // returns SUCCESS without touching the schedule tag.
@@ -104,7 +101,7 @@ namespace Jalranix.DrxData
                             if (sc == null 
                                 || sc.AreaCalculationType == null)
                             {
-                                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                                return ResultStatus.kInvalidInput;
                             }
 
                             // In counting mode nothing is written. The item counter is incremented
@@ -160,7 +157,7 @@ namespace Jalranix.DrxData
                                     {
                                         DrxAreaTagManager.instance().createScheduleTag(
                                             sc.Element,
-                                            AreaBookScheduleTagType.FLOOR_AREA,
+                                            AreaBookScheduleTagType.kFloorArea,
                                             ref element);
 
                                         // save element id
@@ -195,13 +192,13 @@ namespace Jalranix.DrxData
 
                                     if (psm == null)
                                     {
-                                        return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                                        return ResultStatus.kInvalidInput;
                                     }
 
                                     // subcategory
                                     psm.setParameter(
                                         element,
-                                        Parameters.ELEMENT_TAG,
+                                        Parameters.kABLabel,
                                         englishRm.getString("ScheduleParamValue_AB_Subcategory_FloorArea"));
 
                                     if (!String.IsNullOrEmpty(Name))
@@ -209,14 +206,14 @@ namespace Jalranix.DrxData
                                         // set tag value
                                         psm.setParameter(
                                             element,
-                                            Parameters.NAME,
+                                            Parameters.kABFloorAreaName,
                                             Name);
                                     }
 
                                     //type 
                                     psm.setParameter(
                                              element,
-                                             Parameters.FLOOR_AREA_TYPE,
+                                             Parameters.kABFloorAreaType,
                                              rm.getString("ScheduleParamValue_AB_FloorAreaType_GFA"));
 
                                     if (!String.IsNullOrEmpty(Name))
@@ -224,7 +221,7 @@ namespace Jalranix.DrxData
                                         // set comment value
                                         psm.setParameter(
                                             element,
-                                            Parameters.FLOOR_AREA_NAME,
+                                            Parameters.kABFloorAreaName,
                                             Name);
                                     }
 
@@ -242,7 +239,7 @@ namespace Jalranix.DrxData
 
                                  psm.setParameter(
                                         element,
-                                        Parameters.FLOOR_AREA_LEVEL_NAME,
+                                        Parameters.kABFloorAreaLevel,
                                         str);
 
                                     // sign
@@ -250,7 +247,7 @@ namespace Jalranix.DrxData
                                     // The "-" sign text is shown only for entries with selected
                                     // elements; entries with no elements always display "+"
                                     // whatever Sign holds.
-                                    if (YesNo.YES != Sign && flag == 0 )
+                                    if (YesNo.kYes != Sign && flag == 0 )
                                     { 
                                         strSign = "-";
                                     }
@@ -261,14 +258,14 @@ namespace Jalranix.DrxData
                                     // set comment value
                                     psm.setParameter(
                                         element,
-                                        Parameters.FLOOR_AREA_SIGN,
+                                        Parameters.kABFloorAreaSign,
                                         strSign);
 
                                     double fArea = Area;
                                     // The exported area is negated only when Sign is NO, and this
                                     // ignores flag. Example: Area 120 with Sign NO exports -120
                                     // even where the sign text above shows "+".
-                                    if (YesNo.NO == Sign)
+                                    if (YesNo.kNo == Sign)
                                     {
                                         fArea = -fArea;
                                     }
@@ -276,7 +273,7 @@ namespace Jalranix.DrxData
                                     // set wall area, revit area
                                     status = psm.setParameter(
                                         element,
-                                        Parameters.FLOOR_AREA,
+                                        Parameters.kABFloorAreaGFA,
                                         fArea);
 
                                     // Only the area write and the comment write assign status, so
@@ -287,7 +284,7 @@ namespace Jalranix.DrxData
                                         // set comment value
                                         status = psm.setParameter(
                                             element,
-                                            Parameters.FLOOR_AREA_COMMENT,
+                                            Parameters.kABComments,
                                             Comment);
                                     }
 
@@ -350,7 +347,7 @@ namespace Jalranix.DrxData
 
             if (context == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxPropertyArrayArray paa = context.Properties;
@@ -358,7 +355,7 @@ namespace Jalranix.DrxData
 
             if (paa == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             DrxPropertyArray pal = null;
@@ -421,7 +418,7 @@ namespace Jalranix.DrxData
                     string strSign;
                     // This uses the same sign rule as the schedule export, so the dialog and the
                     // schedule show the same text.
-                    if (YesNo.YES != Sign && flag  == 0 )
+                    if (YesNo.kYes != Sign && flag  == 0 )
                     {
                         strSign = "-";
                     }
@@ -468,7 +465,7 @@ namespace Jalranix.DrxData
                 }
             }
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -480,7 +477,7 @@ namespace Jalranix.DrxData
         /// <returns>Result status.</returns>
         public override ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
         {
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
         #endregion
 
@@ -556,7 +553,7 @@ namespace Jalranix.DrxData
         {
             // Validation rebuilds the contour from the first selected element and writes Area and
             // the validated contour only when it succeeds.
-            ResultStatus status = ResultStatus.SUCCESS;
+            ResultStatus status = ResultStatus.kOk;
             List<DrxGeRing> contourRingList;
             DrxGeRing validatedContour = null;
             ElementArray contourCurves = null;
@@ -565,12 +562,12 @@ namespace Jalranix.DrxData
             // without elements always fail here.
             if (mElements.Size == 0)
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
 
             if (mLevel.getElement() == null)
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
 
             ElementArray selElements = new ElementArray();
@@ -590,13 +587,13 @@ namespace Jalranix.DrxData
 
                 if (element == null)
                 {
-                    return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                    return ResultStatus.kNoSelection;
                 }
 
                 if (DrxContourDetectionManager.instance().detectWallCountour(element, selElements, ref validatedContour)
-                    != ResultStatus.SUCCESS)
+                    != ResultStatus.kOk)
                 {
-                    return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                    return ResultStatus.kNoSelection;
                 }
             }
             else if (mElements[0].GetType().IsSubclassOf(typeof(ModelCurve))
@@ -615,9 +612,9 @@ namespace Jalranix.DrxData
                         ref validatedContour,
                         DrxRoomManagerBase.instanceBase())
                             !=
-                        ResultStatus.SUCCESS)
+                        ResultStatus.kOk)
                     {
-                        return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                        return ResultStatus.kNoSelection;
                     }
                 }
                 else
@@ -636,9 +633,9 @@ namespace Jalranix.DrxData
                         if (DrxContourDetectionManager.instance().filterCurveCountours(
                             contourCurves,
                             contours,
-                            contourRingList) != ResultStatus.SUCCESS)
+                            contourRingList) != ResultStatus.kOk)
                         {
-                            return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                            return ResultStatus.kNoSelection;
                         }
 
                         // use filtered contour only if it is single, closed and a valid ring
@@ -660,7 +657,7 @@ namespace Jalranix.DrxData
 
             // status is set only by convertToElementArray; a conversion failure is reported even
             // if a contour was found.
-            if (status != ResultStatus.SUCCESS)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
@@ -669,7 +666,7 @@ namespace Jalranix.DrxData
             // and end up here.
             if (validatedContour == null)
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
 
             Area = validatedContour.Area;

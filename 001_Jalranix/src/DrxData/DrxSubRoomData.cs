@@ -13,7 +13,6 @@ using Jalranix.DrxEnums;
 using Jalranix.DrxUi;
 using Jalranix.DrxUtils;
 using Jalranix.DrxGeometry;
-using Jalranix.DrxElements;
 
 #pragma warning disable 1591
 
@@ -60,20 +59,20 @@ namespace Jalranix.DrxData
             kSize
         }
 
-        private YesNo mSignPositive = YesNo.kInvalid;
+        private YesNo mSignPositive = YesNo.kNone;
         private int mAccountability = 100;
         private int mDim = 1;
         private int mnOtherData = (int)SubRoomUnderRoofType.kNone;
-        private YesNo mHeightComputable = YesNo.kInvalid;
+        private YesNo mHeightComputable = YesNo.kNone;
         private readonly DrxElementId mRoom = new DrxElementId();
         private readonly DrxGeProfile mProfile = new DrxGeProfile();
         private readonly DrxElementIdArray mElements = new DrxElementIdArray();
         private readonly DrxElementIdArray mElementTypes = new DrxElementIdArray();
         private readonly DrxElementId mProfileGroup = new DrxElementId();
-        private Modify mModify = Modify.kNoModify;
+        private Modify mModify = Modify.kNone;
         private readonly DrxDisectionDataArray mDisectionDatas = new DrxDisectionDataArray();
         private readonly DrxDisectionDataArray mDisectionDatasWithReduction = new DrxDisectionDataArray();
-        private SubRoomType mSubRoomType = SubRoomType.kNormal;
+        private SubRoomType mSubRoomType = SubRoomType.kSubArea;
         private YesNo mIgnore = YesNo.kNo;
         private readonly DrxGeProfile mProfileWithFixedReduction = new DrxGeProfile();
         private double mdFixedReduction = 0.0f;
@@ -108,11 +107,11 @@ namespace Jalranix.DrxData
 
             ElementArray elements = null;
 
-            result = ResultStatus.kSucceeded;
+            result = ResultStatus.kOk;
 
             if (context == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if ((context.Type == PersistencyType.kSnoop) || (context.Type == PersistencyType.kIdentify))
@@ -198,7 +197,7 @@ namespace Jalranix.DrxData
 
         public virtual ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
         {
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Retrieves stored DataId related from stored info in DrxObjectFactories object 
@@ -282,17 +281,17 @@ namespace Jalranix.DrxData
 
             if (elements == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (subRoomName == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (room == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             mName = subRoomName;
@@ -305,7 +304,7 @@ namespace Jalranix.DrxData
 
             stat = mProfile.addRing(ring);
 
-            if (stat != ResultStatus.kSucceeded)
+            if (stat != ResultStatus.kOk)
             {
                 return stat;
             }
@@ -314,7 +313,7 @@ namespace Jalranix.DrxData
 
             mCircumference = mProfile.Perimeter;
             mSignPositive = YesNo.kNo;
-            mSubRoomType = SubRoomType.kManualCreated;
+            mSubRoomType = SubRoomType.kManualArea;
 
             mRoom.setElement(room);
 
@@ -326,7 +325,7 @@ namespace Jalranix.DrxData
                 if (roomElem != null)
                 {
                     DrxRoomManager.instance().getRoomData(roomElem, ref roomdata);
-                    using (DrxAreaCalculationContext tmpContext = new DrxAreaCalculationContext(AreaCalculationType.kAreaCalcManualSubareas))
+                    using (DrxAreaCalculationContext tmpContext = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
                     {
                         tmpContext.Room = roomdata;
                         stat = validateData(tmpContext);
@@ -344,23 +343,23 @@ namespace Jalranix.DrxData
         /// </summary>
         public ResultStatus initFromProfile(DrxGeProfile profile, SubRoomType type)
         {
-            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalc);
+            DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (profile == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (resourceManager != null)
             {
-                if (type == SubRoomType.kManualHeighUnderRoofType)
+                if (type == SubRoomType.kHeightUnderRoofArea)
                 {
                     mName = resourceManager.getString("StrHeightUnderRoofSubArea");
                 }
-                else if (type == SubRoomType.kManualHeighUnderStairType)
+                else if (type == SubRoomType.kHeightUnderStairArea)
                 {
                     mName = resourceManager.getString("StrHeightUnderStairSubArea");
                 }
-                else if (type == SubRoomType.kManualNicheType)
+                else if (type == SubRoomType.kNicheArea)
                 {
                     mName = resourceManager.getString("StrNicheSubArea");
                 }
@@ -371,7 +370,7 @@ namespace Jalranix.DrxData
             ResultStatus stat;
             // Rings are appended, so mProfile should be empty before this call.
             stat = mProfile.addRingsFrom(profile);
-            if (stat != ResultStatus.kSucceeded)
+            if (stat != ResultStatus.kOk)
             {
                 return stat;
             }
@@ -386,7 +385,7 @@ namespace Jalranix.DrxData
             mLivingArea = mProfile.Area;
             mRealArea = mUnfinishedArea;
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -402,12 +401,12 @@ namespace Jalranix.DrxData
 
             if (subRoomTagType == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (level == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (isProfileGroupUsed() && mProfile.RingCount > 0)
@@ -430,7 +429,7 @@ namespace Jalranix.DrxData
 
             if (tag == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             base.Element = tag as Element;
@@ -443,7 +442,7 @@ namespace Jalranix.DrxData
                 leaders[0].End = pick;
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -457,19 +456,19 @@ namespace Jalranix.DrxData
             XYZ pick;
             if (planView == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             AnnotationSymbol tag = (AnnotationSymbol)Element;
             if (tag == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             LocationPoint loc = (LocationPoint)tag.Location;
             if (loc == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (isProfileGroupUsed() && mProfile.RingCount > 0)
@@ -494,7 +493,7 @@ namespace Jalranix.DrxData
                 leaders[0].End = pick;
             }
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -503,7 +502,7 @@ namespace Jalranix.DrxData
         public ResultStatus validateData(DrxAreaCalculationContext context)
         {
             ResultStatus stat;
-            if (mSubRoomType != SubRoomType.kManualCreated)
+            if (mSubRoomType != SubRoomType.kManualArea)
             {
                 if (mElements.Size > 0)
                 {
@@ -544,7 +543,7 @@ namespace Jalranix.DrxData
                 using (ElementArray arrtmp = new ElementArray())
                 {
                     stat = mElements.convertToElementArray(arrtmp);
-                    if (DrxContourDetectionManager.instance().filterCurveCountours(arrtmp, arrout, ringsout) != ResultStatus.kSucceeded)
+                    if (DrxContourDetectionManager.instance().filterCurveCountours(arrtmp, arrout, ringsout) != ResultStatus.kOk)
                         return ResultStatus.kInvalidData;
 
                     // Take into account only CLOSED and valid profiles!!!!
@@ -553,7 +552,7 @@ namespace Jalranix.DrxData
                         ring = ringsout[0];
                     }
 
-                    if (stat != ResultStatus.kSucceeded)
+                    if (stat != ResultStatus.kOk)
                     {
                         return stat;
                     }
@@ -569,7 +568,7 @@ namespace Jalranix.DrxData
 
                         // If the area is unchanged, the stored profile and areas are kept as they
                         // are.
-                        if (DrxUtilDb.compare(ring.Area, mUnfinishedArea) != CompareStatus.kEqual)
+                        if (DrxUtilDb.compare(ring.Area, mUnfinishedArea) != CompareStatus.kEquals)
                         {
                             // The old total edge count decides whether the per-edge list can be
                             // kept. The values are kept when the count matches, even if the edges
@@ -590,9 +589,9 @@ namespace Jalranix.DrxData
                             mUnfinishedArea = mProfile.Area;
 
                             // The branches follow the room's reduction type:
-                            if (context.Room.ReductionData.ReductionType != RoomReductionType.kRoomReductionGlobal && (context.Room.ReductionData.ReductionType != RoomReductionType.kRoomReductionGlobalByEdges || mbIsReductionByEdges))
+                            if (context.Room.ReductionData.ReductionType != RoomReductionType.kFixedGlobal && (context.Room.ReductionData.ReductionType != RoomReductionType.kFixedBySubareas || mbIsReductionByEdges))
                             {
-                                if (context.Room.ReductionData.ReductionType == RoomReductionType.kRoomReductionGlobalByEdges && mbIsReductionByEdges)
+                                if (context.Room.ReductionData.ReductionType == RoomReductionType.kFixedBySubareas && mbIsReductionByEdges)
                                 {
                                     createProfileWithByEdgesReduction(mByEdgesReduction);
 
@@ -623,7 +622,7 @@ namespace Jalranix.DrxData
                             {
                                 double offset;
 
-                                if (context.Room.ReductionData.ReductionType == RoomReductionType.kRoomReductionGlobal)
+                                if (context.Room.ReductionData.ReductionType == RoomReductionType.kFixedGlobal)
                                     offset = context.Room.ReductionData.FixedReductionGlobal;
                                 else
                                     offset = mdFixedReduction;
@@ -670,18 +669,18 @@ namespace Jalranix.DrxData
         {
             // Don't re-create the same reduced profile
 
-            ResultStatus resStatus = ResultStatus.kSucceeded;
+            ResultStatus resStatus = ResultStatus.kOk;
             // The result is cached by the last offset applied. The NaN start value never compares
             // equal, so the first call always builds the profile. An early return keeps the
             // previous rings, failure flag and area as they are.
-            if (!double.IsNaN(mdLastFixedReductionApplied) && DrxUtilDb.compare(dOffset, mdLastFixedReductionApplied) == CompareStatus.kEqual)
+            if (!double.IsNaN(mdLastFixedReductionApplied) && DrxUtilDb.compare(dOffset, mdLastFixedReductionApplied) == CompareStatus.kEquals)
                 return resStatus;
 
             // Reset before building, so the failure flag describes only this offset.
             mProfileWithFixedReductionFailed = false;
             mProfileWithFixedReduction.removeAllRings();
 
-            if (DrxUtilDb.compare(dOffset, 0.0) != CompareStatus.kEqual && mProfile.RingCount > 0)
+            if (DrxUtilDb.compare(dOffset, 0.0) != CompareStatus.kEquals && mProfile.RingCount > 0)
             {
                 // Grouped profiles can hold several separate outlines, each with its own holes.
                 // The rings are first sorted into nesting groups so that each group's outer ring
@@ -759,7 +758,7 @@ namespace Jalranix.DrxData
 
                             // A ring whose offset fails adds nothing here. The group is still
                             // checked below.
-                            if (resStatus == ResultStatus.kSucceeded)
+                            if (resStatus == ResultStatus.kOk)
                             {
                                 foreach (DrxGeRing ring in offsetRings)
                                 {
@@ -798,7 +797,7 @@ namespace Jalranix.DrxData
                         List<DrxGeRing> offsetRings = null;
                         resStatus = mProfile.get_Ring(iRing).offset_Uniform(dOffset * -1.0, ref offsetRings);
 
-                        if (resStatus == ResultStatus.kSucceeded)
+                        if (resStatus == ResultStatus.kOk)
                         {
                             foreach (DrxGeRing ring in offsetRings)
                             {
@@ -849,7 +848,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public ResultStatus createProfileWithByEdgesReduction(List<double> dOffsets)
         {
-            ResultStatus resStatus = ResultStatus.kSucceeded;
+            ResultStatus resStatus = ResultStatus.kOk;
 
             // Don't re-create the same reduced profile
 
@@ -873,7 +872,7 @@ namespace Jalranix.DrxData
             {
                 if (!allTheSame)
                     break;
-                allTheSame = DrxUtilDb.compare(dOffsets[idEdge], mLastByEdgesReductionApplied[idEdge]) == CompareStatus.kEqual;
+                allTheSame = DrxUtilDb.compare(dOffsets[idEdge], mLastByEdgesReductionApplied[idEdge]) == CompareStatus.kEquals;
             }
 
             if (allTheSame)
@@ -972,7 +971,7 @@ namespace Jalranix.DrxData
                                     lEdgesOffsets.RemoveRange(0, rangeToRemove);
                             }
 
-                            if (resStatus == ResultStatus.kSucceeded)
+                            if (resStatus == ResultStatus.kOk)
                             {
                                 foreach (DrxGeRing ring in offsetRings)
                                 {
@@ -1009,7 +1008,7 @@ namespace Jalranix.DrxData
                         resStatus = mProfile.get_Ring(iRing).offset_NonUniform(lClockwiseOffsets, ref offsetRings);
                         lClockwiseOffsets.RemoveRange(0, mProfile.get_Ring(iRing).SegmentCount);
 
-                        if (resStatus == ResultStatus.kSucceeded)
+                        if (resStatus == ResultStatus.kOk)
                         {
                             foreach (DrxGeRing ring in offsetRings)
                             {
@@ -1233,7 +1232,7 @@ namespace Jalranix.DrxData
         {
             string reductionText = null;
 
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalcUI);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             if (resMgr == null)
             {
                 return reductionText;
@@ -1242,8 +1241,8 @@ namespace Jalranix.DrxData
             bool isGlobalReduction = true;
             if (roomData != null)
             {
-                bool isGlobalReductionByEdges = RoomReductionType.kRoomReductionGlobalByEdges == roomData.ReductionData.ReductionType;
-                isGlobalReduction = RoomReductionType.kRoomReductionGlobal == roomData.ReductionData.ReductionType;
+                bool isGlobalReductionByEdges = RoomReductionType.kFixedBySubareas == roomData.ReductionData.ReductionType;
+                isGlobalReduction = RoomReductionType.kFixedGlobal == roomData.ReductionData.ReductionType;
                 if (isGlobalReductionByEdges)
                 {
                     if (mbIsReductionByEdges)
@@ -1326,7 +1325,7 @@ namespace Jalranix.DrxData
             // and its ignore flag ends up read-only.
             if (prop == EProperty.kIgnore)
             {
-                if (mSubRoomType != SubRoomType.kNormal)
+                if (mSubRoomType != SubRoomType.kSubArea)
                 {
                     return false;
                 }
@@ -1340,7 +1339,7 @@ namespace Jalranix.DrxData
                 }
                 else if (prop == EProperty.kSign)
                 {
-                    if (mSubRoomType != SubRoomType.kNormal)
+                    if (mSubRoomType != SubRoomType.kSubArea)
                     {
                         return false;
                     }
@@ -1360,7 +1359,7 @@ namespace Jalranix.DrxData
             roomData = null;
             DrxRoomManager.instance().getRoomData(room, ref roomData);
             if (room != null && roomData != null)
-                is_global_reduction_by_edges = RoomReductionType.kRoomReductionGlobalByEdges == roomData.ReductionData.ReductionType;
+                is_global_reduction_by_edges = RoomReductionType.kFixedBySubareas == roomData.ReductionData.ReductionType;
 
             if (prop == EProperty.kReduction && is_global_reduction_by_edges)
             {
@@ -1379,7 +1378,7 @@ namespace Jalranix.DrxData
         /// </summary>
         public static string getPropertyName(EProperty prop)
         {
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalcUI);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             if (resMgr == null)
             {
                 return "";
@@ -1442,44 +1441,44 @@ namespace Jalranix.DrxData
         /// </summary>
         public ResultStatus createContextMenu(DrxPropertyArrayArray propertyArrayArray)
         {
-            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalc);
-            DrxResourceManager resMgrUi = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalcUI);
+            DrxResourceManager resMgr = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
+            DrxResourceManager resMgrUi = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
             if (propertyArrayArray == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (propertyArrayArray.DataGridView == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             if (resMgr == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             DrxIUiContextMenu dataGridView = propertyArrayArray.DataGridView as DrxIUiContextMenu;
             if (dataGridView == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
             System.Windows.Forms.ContextMenuStrip menu = new System.Windows.Forms.ContextMenuStrip();
             if (menu == null)
             {
-                return ResultStatus.kFailure;
+                return ResultStatus.kFail;
             }
 
-            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgr.getString("MenuItem_AddManualSubareas"), MenuItems.kAddManualSubareas, true);
-            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgr.getString("MenuItem_DeleteManualSubareas"), MenuItems.kDeleteManualSubareas, true);
+            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgr.getString("MenuItem_AddManualSubareas"), MenuItems.kAdd, true);
+            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgr.getString("MenuItem_DeleteManualSubareas"), MenuItems.kDelete, true);
             DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgr.getString("MenuItem_Highlight"), MenuItems.kHighlight);
 
-            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgrUi.getString("MenuItem_DeleteSubareaOverrides"), MenuItems.kDeleteSubareaOverrides, true);
+            DrxUiMenuItem.addMenuItem(menu, dataGridView, resMgrUi.getString("MenuItem_DeleteSubareaOverrides"), MenuItems.kDeleteOverrides, true);
 
             propertyArrayArray.DataGridView.ContextMenuStrip = menu;
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         #endregion
@@ -1501,7 +1500,7 @@ namespace Jalranix.DrxData
                         mByEdgesReduction.Add(mdFixedReduction);
                 }
             }
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -5,15 +5,10 @@ using Autodesk.Revit.Attributes;
 using Jalranix.BrxApplication;
 using Jalranix.BrxData;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxDb;
 using Jalranix.BrxEnums;
-using Jalranix.BrxGeom;
-using Jalranix.BrxGraph;
-using Jalranix.BrxHost;
 using Jalranix.BrxUi;
 using Jalranix.BrxUtils;
 using Jalranix.BrxParameters;
-using Jalranix.BrxUtilsDb;
 
 namespace Jalranix.BrxApplication
 {
@@ -32,7 +27,7 @@ namespace Jalranix.BrxApplication
             bool completed = false;
             try
             {
-                this.mCommand = Commands.buildingbookCalculationOptions;
+                this.mCommand = Commands.kBuildingbook_CalculationOptions;
 
                 completed = true;
             }
@@ -49,7 +44,7 @@ namespace Jalranix.BrxApplication
         /// </summary>
         virtual public Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements)
         {
-            return this.init(Projects.BuildingBook, commandData, ref message, elements);
+            return this.init(Projects.kBuildingBook, commandData, ref message, elements);
         }
 
         /// <summary>
@@ -78,9 +73,9 @@ namespace Jalranix.BrxApplication
         /// </summary>
         public static Result runCommand(ref string message, bool bCheckForClonedElements)
         {
-            BrxResourceManager resManagerUI = BrxResourceManagerProvider.getResourceManager(Modules.buildingbook);
-            BrxResourceManager resManager   = BrxResourceManagerProvider.getResourceManager(Modules.brxcmn);
-            BrxResourceManager resManagerBB = BrxResourceManagerProvider.getProjectResourceManager(Modules.buildingbookproject, BrxUtil.getCommonAssembly());
+            BrxResourceManager resManagerUI = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
+            BrxResourceManager resManager   = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
+            BrxResourceManager resManagerBB = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBrxBase_Project, BrxUtil.getCommonAssembly());
 
             if (null == resManagerUI)
                 return Result.Failed;
@@ -91,8 +86,8 @@ namespace Jalranix.BrxApplication
 
             Parameter paraCheck = null;
             //When requesting shared parameters, if we detect our rETs, but don't have a file, emit error
-            if (ResultStatus.Shared_Parameter_File_Does_Not_Exist == BrxParametersManager.instance().getSharedParametersFile() &&
-                ResultStatus.Success == BrxUtil.getParameterByName(BrxContext.currentContext().document().ProjectInformation,
+            if (ResultStatus.kSharedParameterFileNotfound == BrxParametersManager.instance().getSharedParametersFile() &&
+                ResultStatus.kOk == BrxUtil.getParameterByName(BrxContext.currentContext().document().ProjectInformation,
                                                                     "AreaCalculationProjectVars", ref paraCheck))
             {
                 // The message detail is the extended application path joined with the expected

@@ -24,7 +24,7 @@ namespace Jalranix.BrxDataManagers
 				BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 				if (cacheAlgorithmData != null)
 				{
-					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kRailings, (BrxAlgorithm)new BrxAlgorithmRailing());
+					cacheAlgorithmData.registerAlgorithm(AlgorithmType.kBbiRailings, (BrxAlgorithm)new BrxAlgorithmRailing());
 				}
 			}
 			else
@@ -58,7 +58,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				return ResultStatus.kOk;
 			}
-			base.resetProgressBar2(railingIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kRailings));
+			base.resetProgressBar2(railingIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kComputeRailings));
 			// The previous railing data is kept here for the merge after the loop.
 			BrxQuantityDataArray railings = calculationContextData.OldCalculationType.BuildingData.Railings;
 			for (int i = 0; i < railingIds.Size; i++)

@@ -8,6 +8,25 @@ namespace Jalranix.RrxUi
 
     public partial class RrxUiRoomSelection : RrxUiDialog, Jalranix.RrxData.RrxProperties.RrxIDataPropertiesEditor
     {
+        /// <summary>
+        /// Rooms and room groups to select, each in its own property grid. (Written from
+        /// the callers: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxUiRoomSelection(RrxIFormatQuantityData prompt)
+            : base("RoomSelection", prompt)
+        {
+            try
+            {
+                InitializeComponent();
+                initValidation(OK, Cancel, Help);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
         public override void setDataToDialog()
         {
             Jalranix.RrxData.RrxRoomQuantitySelectionData data = mData as Jalranix.RrxData.RrxRoomQuantitySelectionData;
@@ -121,9 +140,9 @@ namespace Jalranix.RrxUi
             return;
         }
 
-        public override void getHelpPage(ref string helpFileName, ref string helpPage)
+        public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            Jalranix.RrxDataManagers.RrxResourceManager resourceMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kRrxCommon);
+            Jalranix.RrxDataManagers.RrxResourceManager resourceMgr = Jalranix.RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Jalranix.RrxEnums.Modules.kRrxBase);
             if (resourceMgr != null)
             {
                 string helpFile = resourceMgr.getString("Help_FileName");
@@ -244,7 +263,7 @@ namespace Jalranix.RrxUi
         public virtual Jalranix.RrxEnums.ResultStatus getCurrentData(ref Jalranix.RrxData.RrxProperties.RrxIDataProperties data)
         {
             // Not supported by this dialog; always reports failure.
-            return Jalranix.RrxEnums.ResultStatus.kFailed;
+            return Jalranix.RrxEnums.ResultStatus.kFail;
         }
 
         /// <summary>
@@ -255,7 +274,7 @@ namespace Jalranix.RrxUi
         public virtual Jalranix.RrxEnums.ResultStatus startSubdialog(Object value)
         {
             // No sub dialog exists here; always reports failure.
-            return Jalranix.RrxEnums.ResultStatus.kFailed;
+            return Jalranix.RrxEnums.ResultStatus.kFail;
         }
 
         /// <summary>
@@ -273,7 +292,7 @@ namespace Jalranix.RrxUi
             ref Object result)
         {
 
-            if (Jalranix.RrxEnums.PropertyEvent.kValueChanged == propEvent)
+            if (Jalranix.RrxEnums.PropertyEvent.kPropertyModified == propEvent)
             {
                 // obj is cast straight to the menu enum, so for kValueChanged this editor expects
                 // a menu item value here.
@@ -288,7 +307,7 @@ namespace Jalranix.RrxUi
             }
             
             // Returns success for every event, including ones that are not handled.
-            return Jalranix.RrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -301,7 +320,7 @@ namespace Jalranix.RrxUi
         {
             // This dialog has no nested data, so callers get null with a success status.
             dataArr = null;
-            return Jalranix.RrxEnums.ResultStatus.kSucceeded;
+            return Jalranix.RrxEnums.ResultStatus.kOk;
         }
         #endregion
     

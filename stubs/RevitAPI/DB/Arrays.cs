@@ -9,7 +9,8 @@ namespace Autodesk.Revit.DB
     public abstract class APIObject : IDisposable
     {
         public virtual bool IsReadOnly => false;
-        public void Dispose() { }
+        public void Dispose() { Dispose(true); }
+        protected virtual void Dispose(bool disposing) { }
     }
 
     /// <summary>Common base of the Revit arrays and sets: a list with Revit's members.</summary>
@@ -35,7 +36,6 @@ namespace Autodesk.Revit.DB
         public int Size => mItems.Count;
         public bool IsEmpty => mItems.Count == 0;
         public bool Insert(T item) { if (Contains(item)) return false; mItems.Add(item); return true; }
-        public int Erase(T item) => mItems.Remove(item) ? 1 : 0;
         public virtual bool Contains(T item) => mItems.Contains(item);
         public void Clear() => mItems.Clear();
         public IEnumerator<T> GetEnumerator() => mItems.GetEnumerator();
