@@ -420,14 +420,14 @@ namespace Jalranix.RrxUtils
 
           switch (param1.StorageType)
           {
-            case StorageType.Integer:
+            case Autodesk.Revit.DB.StorageType.Integer:
               if (param1.AsInteger() != param2.AsInteger())
               {
                 return false;
               }
               break;
 
-            case StorageType.Double:
+            case Autodesk.Revit.DB.StorageType.Double:
               // Doubles are compared through RrxUtilDb.isEqual rather than ==, so values that
               // differ only by floating-point noise still count as equal.
               if (!RrxUtilDb.isEqual(param1.AsDouble(), param2.AsDouble()))
@@ -436,7 +436,7 @@ namespace Jalranix.RrxUtils
               }
               break;
 
-            case StorageType.String:
+            case Autodesk.Revit.DB.StorageType.String:
               if (!bConsiderOnlyDoubleAndInteger)
               {
                 // This is an ordinal-culture comparison that is case-sensitive, and two null
@@ -448,7 +448,7 @@ namespace Jalranix.RrxUtils
               }
               break;
 
-            case StorageType.ElementId:
+            case Autodesk.Revit.DB.StorageType.ElementId:
               if (!bConsiderOnlyDoubleAndInteger)
               {
                 ElementId elemId1 = param1.AsElementId();
