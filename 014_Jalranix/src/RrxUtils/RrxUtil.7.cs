@@ -124,6 +124,29 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
+		/// Overrides the projection line colour and the surface foreground pattern colour of the
+		/// elements in view. Null ids are skipped.
+		/// </summary>
+		public static ResultStatus setElementsColor(System.Collections.Generic.List<ElementId> ids, Colors color, View view)
+		{
+			if (view == null || ids == null || ids.Count == 0)
+				return ResultStatus.kInvalidInput;
+
+			using (OverrideGraphicSettings overrideGraphicSettings = new OverrideGraphicSettings())
+			{
+				overrideGraphicSettings.SetProjectionLineColor(RrxColor.getColor(color));
+				overrideGraphicSettings.SetSurfaceForegroundPatternColor(RrxColor.getColor(color));
+				foreach (ElementId elemId in ids)
+				{
+					if (elemId == null)
+						continue;
+					view.SetElementOverrides(elemId, overrideGraphicSettings);
+				}
+			}
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
 		/// The element's parameter of that name, or null with kNotFound.
 		/// </summary>
 		public static ResultStatus getParameterByName(Element element, string parameterName, ref Parameter parameter)

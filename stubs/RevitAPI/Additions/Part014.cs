@@ -1,4 +1,5 @@
 // Revit API stand-in: members part 014 calls.
+using System;
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.UI
@@ -11,5 +12,13 @@ namespace Autodesk.Revit.UI
             foreach (Autodesk.Revit.DB.Element e in elements) ids.Add(e.Id);
             ShowElements(ids);
         }
+    }
+}
+
+namespace Autodesk.Revit.DB
+{
+    public partial class OverrideGraphicSettings : IDisposable
+    {
+        public void Dispose() { }
     }
 }
