@@ -147,6 +147,91 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
+		/// Draws a line from point1 to point2 in the given colour: a detail line in planView (the
+		/// current view when null) or a model line on a plane through it. With bOwnTransaction the
+		/// line is drawn in a transaction of its own when the document is not open for changes.
+		/// </summary>
+		public static ResultStatus addLineToProject(XYZ point1, XYZ point2, Colors color, View planView, bool detail, bool bOwnTransaction, ref Element curve)
+		{
+			if (point1 == null || point2 == null)
+				return ResultStatus.kNullReference;
+			Document document = RrxContext.currentContext().document();
+			View view = planView ?? RrxContext.currentContext().view();
+			if (document == null || view == null)
+				return ResultStatus.kFail;
+			Transaction transaction = null;
+			if (bOwnTransaction && !document.IsModifiable)
+			{
+				transaction = new Transaction(document, "Line");
+				transaction.Start();
+			}
+			try
+			{
+				Line line = Line.CreateBound(point1, point2);
+				if (detail)
+				{
+					curve = document.Create.NewDetailCurve(view, line);
+				}
+				else
+				{
+					XYZ direction = line.Direction;
+					XYZ normal = direction.CrossProduct(XYZ.BasisZ);
+					if (normal.IsZeroLength())
+						normal = direction.CrossProduct(XYZ.BasisX);
+					SketchPlane sketchPlane = SketchPlane.Create(document, Plane.CreateByNormalAndOrigin(normal.Normalize(), point1));
+					curve = document.Create.NewModelCurve(line, sketchPlane);
+				}
+				if (curve == null)
+					return ResultStatus.kFail;
+				System.Collections.Generic.List<ElementId> ids = new System.Collections.Generic.List<ElementId>();
+				ids.Add(curve.Id);
+				setElementsColor(ids, color, view);
+				if (transaction != null)
+					transaction.Commit();
+				return ResultStatus.kOk;
+			}
+			finally
+			{
+				if (transaction != null)
+					transaction.Dispose();
+			}
+		}
+
+		/// <summary>
+		/// Draws every line and arc of the loops as model curves in the given colour and groups
+		/// them; other curve kinds are left out. Without any curve drawn no group is made.
+		/// </summary>
+		public static ResultStatus addCurvesToProject(CurveArrArray curves, Colors color, ref Group group)
+		{
+			if (curves == null)
+				return ResultStatus.kNullReference;
+			System.Collections.Generic.List<ElementId> ids = new System.Collections.Generic.List<ElementId>();
+			foreach (CurveArray loop in curves)
+			{
+				if (loop == null)
+					continue;
+				foreach (Curve curve in loop)
+				{
+					Element elem = null;
+					ResultStatus status = ResultStatus.kFail;
+					if (curve is Line)
+						status = addLineToProject(curve.GetEndPoint(0), curve.GetEndPoint(1), color, RrxContext.currentContext().view(), false, ref elem);
+					else if (curve is Arc)
+						status = addArcToProject((Arc)curve, color, false, ref elem);
+					if (status == ResultStatus.kOk && elem != null)
+						ids.Add(elem.Id);
+				}
+			}
+			if (ids.Count > 0)
+			{
+				group = RrxContext.currentContext().document().Create.NewGroup(ids);
+				if (group == null)
+					return ResultStatus.kFail;
+			}
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
 		/// The element's parameter of that name, or null with kNotFound.
 		/// </summary>
 		public static ResultStatus getParameterByName(Element element, string parameterName, ref Parameter parameter)
