@@ -185,12 +185,12 @@ namespace Jalranix.RrxUtils
 
         public static ResultStatus getSolids(GeometryObject pGeoObj, Transform trans, List<Solid> solids)
         {
-            return getSolids(pGeoObj, false, 1E-06, trans, solids);
+            return RrxGeometryUtils.getSolidsOrdered(pGeoObj, false, 1E-06, trans, solids);
         }
 
         public static ResultStatus getSolids(GeometryObject pGeoObj, List<Solid> solids)
         {
-            return getSolids(pGeoObj, false, 1E-06, solids);
+            return RrxGeometryUtils.getSolidsOrdered(pGeoObj, false, 1E-06, null, solids);
         }
 
         /// <summary>
@@ -272,7 +272,7 @@ namespace Jalranix.RrxUtils
             int count = pointList.Count;
             for (int index = 0; index < count; index++)
             {
-                if (RrxUtilDb.compare(pointList[index], point) == CompareStatus.kEquals)
+                if (RrxUtil.compare(pointList[index], point) == CompareStatus.kEquals)
                 {
                     return index;
                 }

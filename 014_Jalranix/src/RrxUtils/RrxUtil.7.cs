@@ -232,6 +232,68 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
+		/// The level of the element: its own level, for a room the room's level. With
+		/// bFindByHeight an element without one gets the level at the bottom of its bounding box.
+		/// </summary>
+		public static ResultStatus getLevel(Element elem, bool bFindByHeight, ref Level level)
+		{
+			level = null;
+			if (elem == null)
+				return ResultStatus.kInvalidInput;
+			if (elem.LevelId != null && elem.LevelId != ElementId.InvalidElementId)
+				level = elem.Document.GetElement(elem.LevelId) as Level;
+			Autodesk.Revit.DB.Architecture.Room room = elem as Autodesk.Revit.DB.Architecture.Room;
+			if (level == null && room != null)
+				level = room.Level;
+			if (level == null && bFindByHeight)
+			{
+				BoundingBoxXYZ box = elem.get_BoundingBox(null);
+				if (box != null)
+					level = getLevelAtHeight(box.Min.Z);
+			}
+			return level != null ? ResultStatus.kOk : ResultStatus.kNotFound;
+		}
+
+		/// <summary>
+		/// The faces of the solids in the geometry: kTop faces whose normal points up by more than
+		/// value (its Z component), kBottom those pointing down by more than value, kTopAndBottom
+		/// both, kAll every planar face, kAllKind every face. bKeepZeroVolumeSolids also takes the
+		/// faces of solids without volume.
+		/// </summary>
+		public static ResultStatus getFaces(GeometryObject pGeoObj, FaceType faceType, double value, bool bKeepZeroVolumeSolids, FaceArray faces)
+		{
+			if (pGeoObj == null || faces == null)
+				return ResultStatus.kInvalidInput;
+			System.Collections.Generic.List<Solid> solids = new System.Collections.Generic.List<Solid>();
+			ResultStatus status = RrxGeometryUtils.getSolidsOrdered(pGeoObj, bKeepZeroVolumeSolids, 1E-06, null, solids);
+			foreach (Solid solid in solids)
+			{
+				foreach (Face face in solid.Faces)
+				{
+					if (faceType == FaceType.kAllKind)
+					{
+						faces.Append(face);
+						continue;
+					}
+					PlanarFace planarFace = face as PlanarFace;
+					if (planarFace == null)
+						continue;
+					double z = planarFace.FaceNormal.Z;
+					bool bTop = z > value;
+					bool bBottom = z < -value;
+					if (faceType == FaceType.kAll
+						|| (faceType == FaceType.kTop && bTop)
+						|| (faceType == FaceType.kBottom && bBottom)
+						|| (faceType == FaceType.kTopAndBottom && (bTop || bBottom)))
+					{
+						faces.Append(face);
+					}
+				}
+			}
+			return status;
+		}
+
+		/// <summary>
 		/// The element's parameter of that name, or null with kNotFound.
 		/// </summary>
 		public static ResultStatus getParameterByName(Element element, string parameterName, ref Parameter parameter)
