@@ -23,6 +23,14 @@ namespace Jalranix.RrxDataManagers
             }
         }
 
+        public RrxAlgorithm this[int index]
+        {
+            get
+            {
+                return this.mAlgorithms[index];
+            }
+        }
+
         public RrxAlgorithmArray()
         {
             this.mAlgorithms = new List<RrxAlgorithm>();

@@ -51,17 +51,17 @@ namespace Jalranix.RrxGeometry
                 return 1;
 
             // compare midpoints
-            nEqual = RrxUtil.compare(mMidPoint, elem.mMidPoint);
+            nEqual = (int)RrxUtil.compare(mMidPoint, elem.mMidPoint);
             // Midpoints decide first, then perimeters; the curve arrays are compared only when
             // both tie.
             if (nEqual != 0) return nEqual;
 
             // compare perimeters
-            nEqual = RrxUtilDb.compare(mdPerimeter, elem.mdPerimeter);
+            nEqual = (int)RrxUtilDb.compare(mdPerimeter, elem.mdPerimeter);
             if (nEqual != 0) return nEqual;
 
             // compare curve arrays
-            return RrxGeometryUtils.compare(mCurveArray, elem.mCurveArray);
+            return (int)RrxGeometryUtils.compare(mCurveArray, elem.mCurveArray);
         }
 
         /// <summary>

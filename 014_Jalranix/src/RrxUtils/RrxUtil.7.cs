@@ -294,6 +294,27 @@ namespace Jalranix.RrxUtils
 		}
 
 		/// <summary>
+		/// Appends copies of the loops of arrFrom to arrTo without clearing it; a null arrTo is
+		/// allocated.
+		/// </summary>
+		public static ResultStatus copy(ref CurveArrArray arrTo, CurveArrArray arrFrom)
+		{
+			if (arrTo == null)
+				arrTo = new CurveArrArray();
+			if (arrFrom == null)
+				return ResultStatus.kNullReference;
+			foreach (CurveArray loop in arrFrom)
+			{
+				if (loop == null)
+					continue;
+				CurveArray loopCopy = new CurveArray();
+				copy(ref loopCopy, loop);
+				arrTo.Append(loopCopy);
+			}
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
 		/// The element's parameter of that name, or null with kNotFound.
 		/// </summary>
 		public static ResultStatus getParameterByName(Element element, string parameterName, ref Parameter parameter)
