@@ -76,9 +76,9 @@ namespace Jalranix.RrxData
         public ResultStatus addHostedElement(Element elem)
         {
             if (elem == null)
-                return ResultStatus.eBadInput;
+                return ResultStatus.kInvalidInput;
             if (elem.Category == null)
-                return ResultStatus.eBadInput;
+                return ResultStatus.kInvalidInput;
             if (RrxUtil.isDoor(elem))
             {
                 this.mDoors.add(elem);
@@ -99,7 +99,7 @@ namespace Jalranix.RrxData
             {
                 this.mSweeps.add(elem);
             }
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace Jalranix.RrxData
             {
                 if (rrxBody != null)
                     rrxBody.Dispose();
-                return ResultStatus.eSucceeded;
+                return ResultStatus.kOk;
             }
 
             rrxBody.splitInDistinctBodyArray(this.mOpeningBodies);

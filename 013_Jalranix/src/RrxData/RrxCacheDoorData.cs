@@ -69,14 +69,14 @@ namespace Jalranix.RrxData
                 XYZ offset = null;
                 XYZ startPoint = null;
                 if (bodyTouchDataArray == null)
-                    return ResultStatus.eBadInput;
+                    return ResultStatus.kInvalidInput;
                 if (facingOrientation == null)
-                    return ResultStatus.eBadInput;
+                    return ResultStatus.kInvalidInput;
                 if (roomCacheData == null)
-                    return ResultStatus.eBadInput;
+                    return ResultStatus.kInvalidInput;
                 if (body == null)
-                    return ResultStatus.eBadInput;
-                ResultStatus resultStatus = ResultStatus.eSucceeded;
+                    return ResultStatus.kInvalidInput;
+                ResultStatus resultStatus = ResultStatus.kOk;
                 RrxBody unitedBody = null;
                 int count = bodyTouchDataArray.size();
                 for (int index = 0; index < count; index++)
@@ -143,7 +143,7 @@ namespace Jalranix.RrxData
         {
             this.mOpeningBody.op_Assign(pOpeningBody);
             this.mWallOfOpeningBody.setElement(wallId);
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         public RrxElementId Host

@@ -39,9 +39,9 @@ namespace Jalranix.RrxData
         public ResultStatus addHostedElement(Element elem)
         {
             if (elem == null)
-                return ResultStatus.eBadInput;
+                return ResultStatus.kInvalidInput;
             if (elem.Category == null)
-                return ResultStatus.eBadInput;
+                return ResultStatus.kInvalidInput;
             if (RrxUtil.isCeilingOpening(elem) || RrxUtil.isShaftOpening(elem) || RrxUtil.isRoofOpening(elem) || RrxUtil.isFloorOpening(elem))
             {
                 this.mOpenings.add(elem);
@@ -61,7 +61,7 @@ namespace Jalranix.RrxData
                 if (RrxUtil.isWindow(elem) || elem.Category.Id.IntegerValue == -2000151)
                     this.mWindows.add(elem);
             }
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -77,7 +77,7 @@ namespace Jalranix.RrxData
                 {
                     // The element body is scaled by 0.003 and then lifted by 100 before being
                     // stored. Units follow RrxBody.
-                    if (scaledBody.getBodyScaled(0.003, this.mElementId) != ResultStatus.eSucceeded)
+                    if (scaledBody.getBodyScaled(0.003, this.mElementId) != ResultStatus.kOk)
                         return this.mOffsetLiftedBodyWithoutSubtractions;
 
                     RrxBody liftedBody = scaledBody.getLiftedBody(100);

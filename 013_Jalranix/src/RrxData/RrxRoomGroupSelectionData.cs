@@ -96,7 +96,7 @@ namespace Jalranix.RrxData
             RrxPropertyArray rrxPropertyArray = null;
             if (properties == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             createContextMenu(properties);
             // The status of creating the array is returned even when the rows were added, so a
@@ -127,11 +127,11 @@ namespace Jalranix.RrxData
             {
                 if (properties == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (mRoomGroup == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 // Begins the fill before the name, number and level are read, so any early return
                 // below leaves the fill started with no values written.
@@ -141,26 +141,26 @@ namespace Jalranix.RrxData
                 // lookup that leaves them null reports eInvalidInput, not its own status.
                 if (roomName == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 if (roomNumber == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
-                if (roomDataParameters != ResultStatus.eSucceeded)
+                if (roomDataParameters != ResultStatus.kOk)
                 {
                     return roomDataParameters;
                 }
                 // The level is required; without one the row is not filled and eInvalidInput is
                 // returned.
                 ResultStatus level = Jalranix.RrxUtils.RrxUtil.getLevel(mRoomGroup, true, ref level1);
-                if (level != ResultStatus.eSucceeded)
+                if (level != ResultStatus.kOk)
                 {
                     return level;
                 }
                 if (level1 == null)
                 {
-                    return ResultStatus.eInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 properties.getPropertyArray(ref rrxPropertyArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropGroup));
                 // When the group array is not found nothing is written, yet success is still
@@ -176,7 +176,7 @@ namespace Jalranix.RrxData
                     rrxPropertyParameter.setStringValue(level1.Name, bAdd, true, false);
                     RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropLevel), rrxPropertyArray, rrxPropertyParameter);
                 }
-                return ResultStatus.eSucceeded;
+                return ResultStatus.kOk;
             }
         }
 
@@ -189,11 +189,11 @@ namespace Jalranix.RrxData
             RrxPropertyArray rrxPropertyArray = null;
             if (properties == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (mRoomGroup == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             properties.beginGettingData(this);
             properties.getPropertyArray(ref rrxPropertyArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropGroup));
@@ -203,17 +203,17 @@ namespace Jalranix.RrxData
                 // is kept.
                 RrxPropertyCheckBox.getPropertyValue(ref this.mbSelected, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomGroupSelection_PropSelected), rrxPropertyArray);
             }
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
         {
-            return propertyModified == null ? ResultStatus.eInvalidInput : ResultStatus.eSucceeded;
+            return propertyModified == null ? ResultStatus.kInvalidInput : ResultStatus.kOk;
         }
 
         public virtual ResultStatus highlight(object obj)
         {
-            return ResultStatus.eFailedToReadFile;
+            return ResultStatus.kFileNotFound;
         }
 
         /// <summary>
@@ -250,32 +250,32 @@ namespace Jalranix.RrxData
 
             if (propertyArrayArray == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (propertyArrayArray.DataGridView == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (resourceManager == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // The menu item needs the grid to implement RrxIUiContextMenu; a plain grid is
             // rejected with eInvalidInput.
             RrxIUiContextMenu rrxIUiContextMenu = propertyArrayArray.DataGridView as RrxIUiContextMenu;
             if (rrxIUiContextMenu == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             ContextMenuStrip contextMenuStrip = new ContextMenuStrip();
             if (contextMenuStrip == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // The menu item reuses the image registered for the selection checkbox index.
             RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIUiContextMenu, resourceManager.getString("MenuItem_Highlight"), MenuItems.mHighlight, propertyArrayArray.getImageForIndex((int)RrxPropertyBase.EIndex.eRoomSelection_Selected));
             propertyArrayArray.DataGridView.ContextMenuStrip = contextMenuStrip;
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         public Autodesk.Revit.DB.Element RoomGroup

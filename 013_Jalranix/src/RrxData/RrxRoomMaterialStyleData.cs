@@ -196,12 +196,12 @@ namespace Jalranix.RrxData
         /// i.e. group names, property names, property types and create all the UI controls.
         /// </summary>
         /// <param name="properties">RrxPropertyArrayArray in which properties are created to be shown in dialog</param>
-        /// <returns>returns ResultStatus.eSuccess if success, else returns the appropriate status</returns>
+        /// <returns>returns ResultStatus.kOk if success, else returns the appropriate status</returns>
         public virtual ResultStatus     createProperties(
                 RrxPropertyArrayArray           properties)
         {                                                   
             if (properties == null)
-                return(ResultStatus.eInvalidInput);
+                return(ResultStatus.kInvalidInput);
                 
             createContextMenu(properties);                        
                         
@@ -241,7 +241,7 @@ namespace Jalranix.RrxData
                     // This return leaves the room number and name rows already created in the
                     // array while the status reports failure.
                     if (defaultMaterialStyleHandle == null)
-                        return(ResultStatus.eInvalidInput);
+                        return(ResultStatus.kInvalidInput);
                     
                     int thirdRow = rowNumber;
                     ++rowNumber;
@@ -277,7 +277,7 @@ namespace Jalranix.RrxData
         /// </summary>
         /// <param name="properties">RrxPropertyArrayArray in which properties are set to be displayed in dialog</param>
         /// <param name="bAdd">  true - to add data to dialog; false - not to add data to dialog.</param>
-        /// <returns>returns ResultStatus.eSuccess if success, else returns the appropriate status</returns>
+        /// <returns>returns ResultStatus.kOk if success, else returns the appropriate status</returns>
         public virtual ResultStatus     setDataToDialog(
                 RrxPropertyArrayArray           properties, 
                 bool                            bAdd)
@@ -285,13 +285,13 @@ namespace Jalranix.RrxData
             using(RrxPropertyParameters prParams = new RrxPropertyParameters())
             {
                 if (properties == null) 
-                    return(ResultStatus.eInvalidInput);
+                    return(ResultStatus.kInvalidInput);
                 if (mRoomId == null) 
-                    return(ResultStatus.eInvalidInput);
+                    return(ResultStatus.kInvalidInput);
                 
                 Room room = Room;
                 if (room == null) 
-                    return(ResultStatus.eInvalidInput);
+                    return(ResultStatus.kInvalidInput);
                     
                 // Data setting begins only after the room has been resolved, so an invalid row
                 // returns before the grid is told that data is coming.
@@ -301,7 +301,7 @@ namespace Jalranix.RrxData
                 properties.getPropertyArray(ref pPropArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomMaterial_PropGroup));               
                 // A missing property group counts as success; there is simply nothing to fill.
                 if (pPropArray == null) 
-                    return(ResultStatus.eSuccess);   
+                    return(ResultStatus.kOk);   
                
                 if (mStatus == EStatus.kRoomSelection)
                 {
@@ -332,7 +332,7 @@ namespace Jalranix.RrxData
                 // A room without a resolvable material style stops filling here, leaving the level
                 // and phase cells unset for this row.
                 if (materialStyleName == null) 
-                    return(ResultStatus.eInvalidInput);
+                    return(ResultStatus.kInvalidInput);
                 
                 if (mStatus == EStatus.kMaterialStyleSelection)
                 {          
@@ -340,7 +340,7 @@ namespace Jalranix.RrxData
                     // the style name must map back to a known handle.
                     RrxHandle handle = RrxMaterialsManager.instance().getMaterialHandleFromStyleName(materialStyleName);
                     if (handle == null) 
-                       return(ResultStatus.eInvalidInput);
+                       return(ResultStatus.kInvalidInput);
                        
                     RrxPropertyUtil.setPropertyValueStringListDictionaryItems(handle, 
                                                                               RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomMaterial_PropMaterialTypeName), 
@@ -373,17 +373,17 @@ namespace Jalranix.RrxData
                 // the whole row invalid, even though the earlier cells are already written.
                 Parameter phaseParam = room.get_Parameter(BuiltInParameter.ROOM_PHASE);
                 if (phaseParam == null) 
-                    return(ResultStatus.eInvalidInput);
+                    return(ResultStatus.kInvalidInput);
                 
                 Element phaseElement = RrxElementId.getElement(phaseParam.AsElementId());
                 if (phaseElement == null) 
-                    return(ResultStatus.eInvalidInput);
+                    return(ResultStatus.kInvalidInput);
                 
                 prParams.setStringValue(phaseElement.Name, bAdd, true, false);
                 RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomMaterial_PropRoomPhase), pPropArray, prParams);
             }
                 
-            return(ResultStatus.eSuccess);                   
+            return(ResultStatus.kOk);                   
         }
 
         /// <summary>
@@ -392,7 +392,7 @@ namespace Jalranix.RrxData
         /// so this method in turn copies the data from UI.
         /// </summary>
         /// <param name="properties">RrxPropertyArrayArray containing properties to be fetched from dialog</param>
-        /// <returns>returns ResultStatus.eSuccess if success, else returns the appropriate status</returns>
+        /// <returns>returns ResultStatus.kOk if success, else returns the appropriate status</returns>
         public virtual ResultStatus     getDataFromDialog(
                 RrxPropertyArrayArray           properties)
         {
@@ -400,16 +400,16 @@ namespace Jalranix.RrxData
             using(RrxHandle handle = new RrxHandle(true))
             {
                 if (properties == null) 
-                    return(ResultStatus.eInvalidInput);
+                    return(ResultStatus.kInvalidInput);
                 if (mRoomId == null) 
-                    return(ResultStatus.eInvalidInput);
+                    return(ResultStatus.kInvalidInput);
                        
                 properties.beginGettingData(this);
                 
                 RrxPropertyArray pPropArray = null;
                 properties.getPropertyArray(ref pPropArray, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomMaterial_PropGroup));               
                 if (pPropArray == null) 
-                    return(ResultStatus.eSuccess);             
+                    return(ResultStatus.kOk);             
                     
                 // The selected flag is read back only in room-selection mode, because only that
                 // mode creates the checkbox.
@@ -423,12 +423,12 @@ namespace Jalranix.RrxData
                     handle.setHandle(RrxMaterialStyleData.mDefaultData.getHandle());
                     if (RrxPropertyUtil.getPropertyValueStringListDictionaryItems(handle, 
                                                                                   RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomMaterial_PropMaterialTypeName), 
-                                                                                  pPropArray) != ResultStatus.eSuccess)
-                        return(ResultStatus.eSuccess);
+                                                                                  pPropArray) != ResultStatus.kOk)
+                        return(ResultStatus.kOk);
                                             
                     string materialStyleName = RrxMaterialsManager.instance().getMaterialStyleNameFromHandle(handle);
                     if (materialStyleName == null) 
-                        return(ResultStatus.eInvalidInput);
+                        return(ResultStatus.kInvalidInput);
                        
                     // The chosen style is written straight to the room. This runs once per row
                     // that is read back, in material-style mode only.
@@ -436,20 +436,20 @@ namespace Jalranix.RrxData
                 }
             }
                  
-            return(ResultStatus.eSuccess);      
+            return(ResultStatus.kOk);      
         }
 
         /// <summary>
         /// Datagridview cell content change callback function.
         /// </summary>
         /// <param name="propertyModified">property index of the property modified from the dataGridView</param>
-        /// <returns>returns ResultStatus.eSuccess if success, else returns the appropriate status</returns>
+        /// <returns>returns ResultStatus.kOk if success, else returns the appropriate status</returns>
         public virtual ResultStatus     onPropertyModified(
                 RrxPropertyBase                 propertyModified    //the property that has been modified
                 )
         {
             // Edits are accepted without further checks; only a null property is rejected.
-            return (propertyModified != null) ? ResultStatus.eSuccess : ResultStatus.eInvalidInput;
+            return (propertyModified != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
         }
 
         /// <summary>
@@ -458,13 +458,13 @@ namespace Jalranix.RrxData
         /// it tries to highligt the appropriate object.  
         /// </summary>
         /// <param name="obj">object to be highlighted</param>
-        /// <returns>returns ResultStatus.eSuccess if success, else returns the appropriate status</returns>
+        /// <returns>returns ResultStatus.kOk if success, else returns the appropriate status</returns>
         public virtual ResultStatus     highlight(
                 object                          obj)
         {
             // This row type does no highlighting, so eNotHandled lets the caller fall back to
             // other handling.
-            return ResultStatus.eNotHandled;
+            return ResultStatus.kNotImplementable;
         }
 
         /// <summary>
@@ -505,16 +505,16 @@ namespace Jalranix.RrxData
             RrxResourceManager  resourceManger = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
             if (propertyArrayArray == null ||
                 propertyArrayArray.DataGridView == null ||
-                resourceManger == null) return(ResultStatus.eInvalidInput);
+                resourceManger == null) return(ResultStatus.kInvalidInput);
 
             // The grid must also act as a context-menu provider, because the menu item routes its
             // click through it.
             RrxIUiContextMenu contextMenuProvider = propertyArrayArray.DataGridView as RrxIUiContextMenu;
             if (contextMenuProvider == null) 
-                return (ResultStatus.eInvalidInput);
+                return (ResultStatus.kInvalidInput);
 
             ContextMenuStrip contextMenuStrip = new ContextMenuStrip();
-            if (contextMenuStrip == null) return(ResultStatus.eInvalidInput);
+            if (contextMenuStrip == null) return(ResultStatus.kInvalidInput);
 
             RrxUiMenuItem.addMenuItem(contextMenuStrip, contextMenuProvider,
                                       resourceManger.getString("MenuItem_Highlight"),
@@ -523,7 +523,7 @@ namespace Jalranix.RrxData
 
             propertyArrayArray.DataGridView.ContextMenuStrip = contextMenuStrip;
 
-            return ResultStatus.eSuccess;
+            return ResultStatus.kOk;
         }
 
         #endregion

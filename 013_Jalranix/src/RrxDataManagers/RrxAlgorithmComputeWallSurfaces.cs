@@ -152,7 +152,7 @@ namespace Jalranix.RrxDataManagers
             // The second bar is sized at 7 steps per selected room plus one per wall element. For
             // 3 rooms with 10 walls in total, that is 31 steps. Rooms skipped later still count
             // toward this total.
-            resetProgressBar2(calculationStyle.Selection.RoomSelection.Size * 7 + nWalls, RrxUiConvertRmq.roomQuantityOperationString(ERoomQuantityOperations.kChangeWallElementValue));
+            resetProgressBar2(calculationStyle.Selection.RoomSelection.Size * 7 + nWalls, RrxUiConvertRmq.roomQuantityOperationString(ERoomQuantityOperations.eAlgorithmComputeWallSurfaces));
             // The static reference lets the static computeSlabInsideRoomSubareas reach
             // addWallSurface. It is cleared again after the room loop.
             RrxAlgorithmComputeWallSurfaces.mActiveAlgorithm = this;
@@ -473,7 +473,7 @@ namespace Jalranix.RrxDataManagers
                         // Each element joins the first group whose representative body intersects
                         // its opening body, or else starts a new group. The representative is the
                         // opening body of the first member.
-                        while (num < count && list[num].bodyInterfere(doorCacheData.OpeningBody) != RrxBodyInterferenceType.eIntersect)
+                        while (num < count && list[num].bodyInterfere(doorCacheData.OpeningBody) != RrxBodyInterferenceType.kBodiesInterfere)
                         {
                             num++;
                         }
@@ -520,7 +520,7 @@ namespace Jalranix.RrxDataManagers
                                         // in the group, and then its share is removed from that
                                         // remainder. This stops two overlapping openings from
                                         // claiming the same volume.
-                                        RrxBody rrxBody2 = doorCacheData2.OpeningBody.boolOper(rrxBody, RrxBoolOperType.eIntersect);
+                                        RrxBody rrxBody2 = doorCacheData2.OpeningBody.boolOper(rrxBody, RrxBoolOperType.kBoolOperIntersect);
                                         if (rrxBody2 != null)
                                         {
                                             doorCacheData2.setOpeningBody(rrxBody2, cacheWallData.ElementId);
@@ -529,7 +529,7 @@ namespace Jalranix.RrxDataManagers
                                             // its own copy.
                                             rrxBody2.Dispose();
 
-                                            RrxBody rrxBody3 = rrxBody.boolOper(doorCacheData2.OpeningBody, RrxBoolOperType.eSubtract);
+                                            RrxBody rrxBody3 = rrxBody.boolOper(doorCacheData2.OpeningBody, RrxBoolOperType.kBoolOperSubtract);
                                             if (rrxBody3 != null)
                                             {
                                                 if (rrxBody != null)
@@ -650,7 +650,7 @@ namespace Jalranix.RrxDataManagers
                                                 {
                                                     using (RrxBody rrxBody5 = new RrxBody(roomCacheData.FullRoomClosedShell))
                                                     {
-                                                        RrxBody rrxBody4 = rrxBody.boolOper(rrxBody5, RrxBoolOperType.eIntersect);
+                                                        RrxBody rrxBody4 = rrxBody.boolOper(rrxBody5, RrxBoolOperType.kBoolOperIntersect);
                                                         if (rrxBody4 != null)
                                                         {
                                                             rrxBody.op_Assign(rrxBody4);
@@ -665,7 +665,7 @@ namespace Jalranix.RrxDataManagers
                                                     // A touching profile is subtracted only when it lies
                                                     // in the same plane as the face, with an equal
                                                     // origin and normal.
-                                                    if (rrxBodyTouchData2 != null && rrxBodyTouchData2.Profile != null && RrxUtil.compare(rrxBodyTouchData2.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.eEqual && RrxUtil.compare(rrxBodyTouchData2.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.eEqual)
+                                                    if (rrxBodyTouchData2 != null && rrxBodyTouchData2.Profile != null && RrxUtil.compare(rrxBodyTouchData2.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.kEquals && RrxUtil.compare(rrxBodyTouchData2.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.kEquals)
                                                     {
                                                         resultStatus = rrxGeProfile.subtractProfile2(rrxBodyTouchData2.Profile);
                                                         subtractedProfiles.Add(rrxBodyTouchData2.Profile);
@@ -693,7 +693,7 @@ namespace Jalranix.RrxDataManagers
                                                 // The wall body is first removed from the column
                                                 // body, so that only the column's contact on the
                                                 // wall face is left.
-                                                rrxBody6.boolOper2(rrxCacheWallData.Body, RrxBoolOperType.eSubtract);
+                                                rrxBody6.boolOper2(rrxCacheWallData.Body, RrxBoolOperType.kBoolOperSubtract);
                                                 // Columns reaching below or above the room shell are
                                                 // clipped to it before their touching profiles are
                                                 // taken.
@@ -701,7 +701,7 @@ namespace Jalranix.RrxDataManagers
                                                 {
                                                     using (RrxBody rrxBody10 = new RrxBody(roomCacheData.FullRoomClosedShell))
                                                     {
-                                                        RrxBody rrxBody9 = rrxBody6.boolOper(rrxBody10, RrxBoolOperType.eIntersect);
+                                                        RrxBody rrxBody9 = rrxBody6.boolOper(rrxBody10, RrxBoolOperType.kBoolOperIntersect);
                                                         if (rrxBody9 != null)
                                                         {
                                                             rrxBody6.op_Assign(rrxBody9);
@@ -717,7 +717,7 @@ namespace Jalranix.RrxDataManagers
                                                     {
                                                         continue;
                                                     }
-                                                    if (RrxUtil.compare(rrxBodyTouchData3.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.eEqual && RrxUtil.compare(rrxBodyTouchData3.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.eEqual)
+                                                    if (RrxUtil.compare(rrxBodyTouchData3.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.kEquals && RrxUtil.compare(rrxBodyTouchData3.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.kEquals)
                                                     {
                                                         resultStatus = rrxGeProfile.subtractProfile2(rrxBodyTouchData3.Profile);
                                                         subtractedProfiles.Add(rrxBodyTouchData3.Profile);
@@ -928,7 +928,7 @@ namespace Jalranix.RrxDataManagers
                     // Only the part of the slab inside the full room shell is considered. An
                     // invalid intersection is dropped and its result stays false, so the slab can
                     // still become its own surface.
-                    rrxBody2 = roomCacheData.FullRoomClosedShell.boolOper(floorCeilingCacheData.Body, RrxBoolOperType.eIntersect);
+                    rrxBody2 = roomCacheData.FullRoomClosedShell.boolOper(floorCeilingCacheData.Body, RrxBoolOperType.kBoolOperIntersect);
                     if (!RrxGeometryUtils.isValidSolid(rrxBody2))
                     {
                         if (rrxBody2 != null)
@@ -956,12 +956,12 @@ namespace Jalranix.RrxDataManagers
                                 continue;
                             }
                             rrxBodyInterferenceType = wallCacheData.Body.bodyInterfere(rrxBody2);
-                            if (RrxBodyInterferenceType.eNoCommon == rrxBodyInterferenceType)
+                            if (RrxBodyInterferenceType.kBodiesDoNotInterfere == rrxBodyInterferenceType)
                             {
                                 // When there is no contact at default tolerance, a looser check
                                 // with 0.01 is tried before the wall is skipped.
                                 rrxBodyInterferenceType = wallCacheData.Body.bodyInterfere(rrxBody2, 0.01);
-                                if (RrxBodyInterferenceType.eNoCommon == rrxBodyInterferenceType)
+                                if (RrxBodyInterferenceType.kBodiesDoNotInterfere == rrxBodyInterferenceType)
                                 {
                                     continue;
                                 }
@@ -1177,13 +1177,13 @@ namespace Jalranix.RrxDataManagers
                     continue;
                 }
                 RrxBodyInterferenceType rrxBodyInterferenceType = elemBody.bodyInterfere(rrxBody);
-                if (rrxBodyInterferenceType == RrxBodyInterferenceType.eIntersect || rrxBodyInterferenceType == RrxBodyInterferenceType.eOverlap)
+                if (rrxBodyInterferenceType == RrxBodyInterferenceType.kBodiesInterfere || rrxBodyInterferenceType == RrxBodyInterferenceType.eOverlap)
                 {
                     // The first interfering index is recorded even if the boolean intersection
                     // fails. So any interference yields S_True, even when no volume could be
                     // measured.
                     num = ((num >= 0) ? num : i);
-                    RrxBody rrxBody2 = openingBody.boolOper(elemBody, RrxBoolOperType.eIntersect);
+                    RrxBody rrxBody2 = openingBody.boolOper(elemBody, RrxBoolOperType.kBoolOperIntersect);
                     if (rrxBody2 != null)
                     {
                         if (RrxUtilDb.isBigger(rrxBody2.Volume, num2))
@@ -1424,7 +1424,7 @@ namespace Jalranix.RrxDataManagers
             rrxWallSurfaceSubareaData.AreaWoReduction = wallSurfaceData.Area;
             rrxWallSurfaceSubareaData.Type = SurfaceType.ST_Wall;
             rrxWallSurfaceSubareaData.formatName(null, -1);
-            rrxWallSurfaceSubareaData.SignPositive = YesNo.eYes;
+            rrxWallSurfaceSubareaData.SignPositive = YesNo.kYes;
             rrxWallSurfaceSubareaData.ParentData = wallSurfaceData;
             rrxWallSurfaceSubareaData.Height = wallSurfaceData.Height;
             rrxWallSurfaceSubareaData.HeightWoReduction = wallSurfaceData.Height;
@@ -1526,7 +1526,7 @@ namespace Jalranix.RrxDataManagers
             // room.
             if (room == null && room2 == null && rrxCacheDoorData != null && rrxCacheDoorData.OpeningBody != null)
             {
-                if (roomCacheData.RoomClosedShell.bodyInterfere(rrxCacheDoorData.OpeningBody) != RrxBodyInterferenceType.eNoCommon)
+                if (roomCacheData.RoomClosedShell.bodyInterfere(rrxCacheDoorData.OpeningBody) != RrxBodyInterferenceType.kBodiesDoNotInterfere)
                 {
                     Boolean_ = true;
                 }
@@ -1563,7 +1563,7 @@ namespace Jalranix.RrxDataManagers
                                 rrxBody2.switchToAModelerBody();
                             }
                             rrxBody2.stretch(facing, 2.0);
-                            if (roomCacheData.RoomClosedShell.bodyInterfere(rrxBody2) != RrxBodyInterferenceType.eNoCommon)
+                            if (roomCacheData.RoomClosedShell.bodyInterfere(rrxBody2) != RrxBodyInterferenceType.kBodiesDoNotInterfere)
                             {
                                 Boolean_ = true;
                             }
@@ -1586,7 +1586,7 @@ namespace Jalranix.RrxDataManagers
             wallSurfaceSubareaData.Elements.add(elem);
             wallSurfaceSubareaData.Type = SurfaceType.ST_WallOpening;
             // Opening subareas are negative, so they reduce the face area.
-            wallSurfaceSubareaData.SignPositive = YesNo.eNo;
+            wallSurfaceSubareaData.SignPositive = YesNo.kNo;
             wallSurfaceSubareaData.ParentData = wallSurfaceData;
             wallSurfaceSubareaData.formatName(wallSurfaceData.Subareas, -1);
             if (rrxCacheDoorData != null)
@@ -1607,7 +1607,7 @@ namespace Jalranix.RrxDataManagers
                     {
                         if (RrxRoomQuantityCalculationManager.instance().getFaceBody(wallSurfaceData, num, ref rrxBody4) == ResultStatus.kOk && RrxGeometryUtils.isValidSolid(rrxBody4))
                         {
-                            rrxBody.boolOper2(rrxBody4, RrxBoolOperType.eIntersect);
+                            rrxBody.boolOper2(rrxBody4, RrxBoolOperType.kBoolOperIntersect);
                         }
                         // If clipping leaves no valid solid, the unclipped copy is restored.
                         if (!RrxGeometryUtils.isValidSolid(rrxBody))
@@ -1761,7 +1761,7 @@ namespace Jalranix.RrxDataManagers
             // The element body is clipped to the full room shell. If that leaves no valid solid,
             // the unclipped body is used, or for beams and braces, a shell stretched upward by
             // 1.1.
-            rrxBody2 = rrxBody3.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.eIntersect);
+            rrxBody2 = rrxBody3.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
             bodyElemInRoom = rrxBody2;
 
             if (!RrxGeometryUtils.isValidSolid(rrxBody2))
@@ -1776,7 +1776,7 @@ namespace Jalranix.RrxDataManagers
                     using (RrxBody rrxBody9 = new RrxBody(roomCacheData.FullRoomClosedShell))
                     {
                         rrxBody9.stretch(XYZ.BasisZ, 1.1);
-                        bodyElemInRoom = rrxBody3.boolOper(rrxBody9, RrxBoolOperType.eIntersect);
+                        bodyElemInRoom = rrxBody3.boolOper(rrxBody9, RrxBoolOperType.kBoolOperIntersect);
                     }
                 }
                 if (bodyElemInRoom == null)
@@ -1806,12 +1806,12 @@ namespace Jalranix.RrxDataManagers
                         bodiesToDelete.add(bodyElemInRoom);
                         if (rrxBody3.isValid(0))
                         {
-                            bodyRoom = roomCacheData.FullRoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.eSubtract);
+                            bodyRoom = roomCacheData.FullRoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.kBoolOperSubtract);
                             if (bodyRoom == null)
                             {
-                                bodyRoom = roomCacheData.FullRoomClosedShell.boolOperWithFix(bodyElemInRoom, RrxBoolOperType.eSubtract);
+                                bodyRoom = roomCacheData.FullRoomClosedShell.boolOperWithFix(bodyElemInRoom, RrxBoolOperType.kBoolOperSubtract);
                             }
-                            RrxBody rrxBody8 = bodyElemInRoom.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.eIntersect);
+                            RrxBody rrxBody8 = bodyElemInRoom.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
                             bodyElemInRoom = rrxBody8;
                             // If the intersection fails, the full rebuilt column body is used.
                             if (rrxBody8 == null)
@@ -1853,11 +1853,11 @@ namespace Jalranix.RrxDataManagers
                             // for the block.
                             rrxBody10.scale(1.1);
                         }
-                        rrxBody10.boolOper2(roomCacheData.FullRoomClosedShell, RrxBoolOperType.eIntersect);
-                        rrxBody10.boolOper2(roomCacheData.RoomClosedShell, RrxBoolOperType.eUnion);
+                        rrxBody10.boolOper2(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
+                        rrxBody10.boolOper2(roomCacheData.RoomClosedShell, RrxBoolOperType.kBoolOperUnite);
                         if (rrxBody10.isValid(0))
                         {
-                            RrxBody rrxBody5 = rrxBody10.boolOper(bodyElemInRoom, RrxBoolOperType.eSubtract);
+                            RrxBody rrxBody5 = rrxBody10.boolOper(bodyElemInRoom, RrxBoolOperType.kBoolOperSubtract);
                             bodyRoom = rrxBody5;
                             if (rrxBody5 != null)
                             {
@@ -1885,7 +1885,7 @@ namespace Jalranix.RrxDataManagers
                 {
                     rrxBody11 = roomCacheData.FullRoomClosedShell;
                 }
-                rrxBody2 = rrxBody11.boolOper(rrxBody3, RrxBoolOperType.eSubtract);
+                rrxBody2 = rrxBody11.boolOper(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
                 bodyRoom = rrxBody2;
                 if (rrxBody2 != null)
                 {
@@ -1897,14 +1897,14 @@ namespace Jalranix.RrxDataManagers
             // element. Any failure in this step returns E_NullPointer.
             if (bodyRoom == null)
             {
-                RrxBody rrxBody12 = roomCacheData.RoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.eUnion);
+                RrxBody rrxBody12 = roomCacheData.RoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.kBoolOperUnite);
                 bodyRoom = rrxBody12;
                 if (rrxBody12 == null)
                 {
                     return ResultStatus.kNullReference;
                 }
                 bodiesToDelete.add(rrxBody12);
-                RrxBody rrxBody13 = bodyRoom.boolOper(rrxBody3, RrxBoolOperType.eSubtract);
+                RrxBody rrxBody13 = bodyRoom.boolOper(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
                 bodyRoom = rrxBody13;
                 if (rrxBody13 == null)
                 {
@@ -2175,7 +2175,7 @@ namespace Jalranix.RrxDataManagers
                 }
                 // Only columns that interfere with the unsubtracted wall body are considered.
                 RrxBodyInterferenceType rrxBodyInterferenceType = rrxCacheWallBaseData.Body.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions);
-                if (RrxBodyInterferenceType.eNoCommon == rrxBodyInterferenceType)
+                if (RrxBodyInterferenceType.kBodiesDoNotInterfere == rrxBodyInterferenceType)
                 {
                     continue;
                 }
@@ -2185,7 +2185,7 @@ namespace Jalranix.RrxDataManagers
                     {
                         using (CurveArrArray curveArrArray = new CurveArrArray())
                         {
-                            rrxBody.boolOper2(rrxCacheWallBaseData.Body, RrxBoolOperType.eIntersect);
+                            rrxBody.boolOper2(rrxCacheWallBaseData.Body, RrxBoolOperType.kBoolOperIntersect);
                             rrxCurveVectorBox.init(wall);
                             rrxBody.getCurves(curveArrArray, false, null);
                             resultStatus = rrxCurveVectorBox.add(curveArrArray);
@@ -2194,7 +2194,7 @@ namespace Jalranix.RrxDataManagers
                             // an overlap 0.3 deep and 0.5 long reduces the length by 0.5.
                             if (RrxUtilDb.isEqual(wall.Width, rrxCurveVectorBox.RangeY.Distance))
                             {
-                                resultStatus = wallBody.boolOper2(rrxCacheWallBaseData.Body, RrxBoolOperType.eSubtract);
+                                resultStatus = wallBody.boolOper2(rrxCacheWallBaseData.Body, RrxBoolOperType.kBoolOperSubtract);
                                 dLengthNegative -= rrxCurveVectorBox.RangeX.Distance;
                             }
                         }
@@ -2294,11 +2294,11 @@ namespace Jalranix.RrxDataManagers
                                 // the plane normal is used instead, and if that is also zero, the
                                 // vertical.
                                 xyz = rrxBodyTouchData.PlaneDirection.CrossProduct(planarFace.FaceNormal);
-                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.eEqual && rrxBodyTouchData.Plane != null && rrxBodyTouchData.Plane.Normal != null)
+                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.kEquals && rrxBodyTouchData.Plane != null && rrxBodyTouchData.Plane.Normal != null)
                                 {
                                     xyz = rrxBodyTouchData.PlaneDirection.CrossProduct(rrxBodyTouchData.Plane.Normal);
                                 }
-                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.eEqual)
+                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.kEquals)
                                 {
                                     xyz = XYZ.BasisZ;
                                 }
@@ -2482,9 +2482,9 @@ namespace Jalranix.RrxDataManagers
             if (roomCacheData.SpatialGeometry.UseRoomClosedShell)
             {
                 rrxBody2 = (roomBody = roomCacheData.SpatialGeometry.RoomClosedShell);
-                if (rrxBody2 != null && roomBody.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.eIntersect)
+                if (rrxBody2 != null && roomBody.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.kBodiesInterfere)
                 {
-                    rrxBody = roomBody.boolOper(cacheWallData.BodyWithoutSubtractions, RrxBoolOperType.eSubtract);
+                    rrxBody = roomBody.boolOper(cacheWallData.BodyWithoutSubtractions, RrxBoolOperType.kBoolOperSubtract);
                     // The room shell minus the wall is used only when it is a valid solid with
                     // positive volume. It is then handed to objectInstance, which presumably owns
                     // its disposal.
@@ -2513,7 +2513,7 @@ namespace Jalranix.RrxDataManagers
                 roomBody = roomCacheData.RoomClosedShell;
                 if (wallKind == WallKind.Basic)
                 {
-                    if (roomCacheData.FullRoomClosedShell.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.eIntersect)
+                    if (roomCacheData.FullRoomClosedShell.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.kBodiesInterfere)
                     {
                         using (RrxBody rrxBody3 = new RrxBody(cacheWallData.BodyWithoutSubtractions))
                         {
@@ -2522,7 +2522,7 @@ namespace Jalranix.RrxDataManagers
                             // the shell.
                             rrxBody3.stretch(XYZ.BasisZ, 1.1);
                             rrxBody3.stretch(-XYZ.BasisZ, 1.1);
-                            rrxBody = roomCacheData.FullRoomClosedShell.boolOper(rrxBody3, RrxBoolOperType.eSubtract);
+                            rrxBody = roomCacheData.FullRoomClosedShell.boolOper(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
                             roomBody = rrxBody;
                             // The subtraction is kept only when it did not grow the shell.
                             // Otherwise the full shell is used.
@@ -2592,7 +2592,7 @@ namespace Jalranix.RrxDataManagers
                         // elevation and then subtracted. The result replaces the net shell only
                         // when it stays valid.
                         rrxBody.extrude(ringAt, XYZ.BasisZ * roomCacheData.RoomHeight, room.Level.Elevation);
-                        RrxBody rrxBody2 = roomCacheData.FullRoomClosedShellNet.boolOper(rrxBody, RrxBoolOperType.eSubtract);
+                        RrxBody rrxBody2 = roomCacheData.FullRoomClosedShellNet.boolOper(rrxBody, RrxBoolOperType.kBoolOperSubtract);
                         if (rrxBody2 == null)
                         {
                             continue;
@@ -2633,10 +2633,10 @@ namespace Jalranix.RrxDataManagers
                         {
                             continue;
                         }
-                        RrxBody body2_ = roomCacheData.RoomClosedShellRevit.boolOper(rrxBody3, RrxBoolOperType.eIntersect);
+                        RrxBody body2_ = roomCacheData.RoomClosedShellRevit.boolOper(rrxBody3, RrxBoolOperType.kBoolOperIntersect);
                         if (body2_ == null || !body2_.isValid(1))
                         {
-                            resultStatus = roomCacheData.FullRoomClosedShellNet.boolOper2(rrxBody3, RrxBoolOperType.eSubtract);
+                            resultStatus = roomCacheData.FullRoomClosedShellNet.boolOper2(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
                         }
                         if (body2_ != null)
                         {

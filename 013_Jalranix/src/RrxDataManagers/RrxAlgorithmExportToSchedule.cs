@@ -107,7 +107,7 @@ namespace Jalranix.RrxDataManagers
       using (theContext = new RrxPersistencyContext(PersistencyType.kSurface))
         using (surfaceContext = new RrxSurfacePersistencyContext(theContext))
         {
-        resetProgressBar2(10, RrxUiConvertRmq.roomQuantityOperationString(ERoomQuantityOperations.kRQExportReport));
+        resetProgressBar2(10, RrxUiConvertRmq.roomQuantityOperationString(ERoomQuantityOperations.eAlgorithmExportToSchedule));
         // This first setParameters pass only counts items in kCountItems mode so the step size can
         // be computed. No data is written in this pass.
         surfaceContext.ExportToScheduleType = RrxSurfacePersistencyContext.EExportToScheduleType.kCountItems;
@@ -145,7 +145,7 @@ namespace Jalranix.RrxDataManagers
         // count from the first pass now sizes the progress bar.
         surfaceContext.ExportToScheduleType = RrxSurfacePersistencyContext.EExportToScheduleType.kExportData;
         surfaceContext.ExportToScheduleAlgorithm = this;
-        resetProgressBar2(surfaceContext.ExportToScheduleItemNumber, RrxUiConvertRmq.roomQuantityOperationString(ERoomQuantityOperations.kRQExportReport));
+        resetProgressBar2(surfaceContext.ExportToScheduleItemNumber, RrxUiConvertRmq.roomQuantityOperationString(ERoomQuantityOperations.eAlgorithmExportToSchedule));
 
         iCnt = theCalculationStyle.RoomQuantityDataArray.size();
 

@@ -27,16 +27,16 @@ namespace Jalranix.RrxUi
             string result = null;
             switch (value)
             {
-                case MaterialType.eWall:
+                case MaterialType.kWall:
                     result = "Wall";
                     break;
-                case MaterialType.eFloor:
+                case MaterialType.kFloor:
                     result = "Floor";
                     break;
-                case MaterialType.eSlab:
+                case MaterialType.kSlab:
                     result = "Slab";
                     break;
-                case MaterialType.eCircumference:
+                case MaterialType.kCircumference:
                     result = "Circumference";
                     break;
             }
@@ -49,17 +49,17 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static MaterialType stringToMaterialType(string value)
         {
-            MaterialType result = MaterialType.eInvalid;
+            MaterialType result = MaterialType.kInvalid;
             if (null != value)
             {
                 if (value == "Wall")
-                    result = MaterialType.eWall;
+                    result = MaterialType.kWall;
                 else if (value == "Floor")
-                    result = MaterialType.eFloor;
+                    result = MaterialType.kFloor;
                 else if (value == "Slab")
-                    result = MaterialType.eSlab;
+                    result = MaterialType.kSlab;
                 else if (value == "Circumference")
-                    result = MaterialType.eCircumference;
+                    result = MaterialType.kCircumference;
             }
             return result;
         }
@@ -90,10 +90,10 @@ namespace Jalranix.RrxUi
             string result = null;
             switch (value)
             {
-                case MaterialSource.eByElement:
+                case MaterialSource.kByElement:
                     result = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialSource_ByElement);
                     break;
-                case MaterialSource.eCustom:
+                case MaterialSource.kCustom:
                     result = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialSource_Custom);
                     break;
             }
@@ -106,13 +106,13 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static MaterialSource stringToMaterialSource(string value)
         {
-            MaterialSource result = MaterialSource.eInvalid;
+            MaterialSource result = MaterialSource.kInvalid;
             if (null != value)
             {
                 if (value == RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialSource_ByElement))
-                    result = MaterialSource.eByElement;
+                    result = MaterialSource.kByElement;
                 else if (value == RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialSource_Custom))
-                    result = MaterialSource.eCustom;
+                    result = MaterialSource.kCustom;
             }
             return result;
         }
@@ -138,22 +138,22 @@ namespace Jalranix.RrxUi
             string result = null;
             switch (value)
             {
-                case RoomSurfaceType.eWall:
+                case RoomSurfaceType.kWall:
                     result = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceType_Wall);
                     break;
-                case RoomSurfaceType.eFloor:
+                case RoomSurfaceType.kFloor:
                     result = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceType_Floor);
                     break;
-                case RoomSurfaceType.eCeiling:
+                case RoomSurfaceType.kCeiling:
                     result = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceType_Ceiling);
                     break;
-                case RoomSurfaceType.eRoomCircumference:
+                case RoomSurfaceType.kRoomCircumference:
                     result = RrxUiStringResources.getString
                     (
                         RrxUiStringResources.EStrings.kRoomSurfaceType_RoomCircumference
                     );
                     break;
-                case RoomSurfaceType.eFurnitureObjects:
+                case RoomSurfaceType.kFurnitureObjects:
                     result = RrxUiStringResources.getString
                     (
                         RrxUiStringResources.EStrings.kRoomSurfaceType_FurnitureObjects
@@ -172,18 +172,18 @@ namespace Jalranix.RrxUi
             string rrxUiStringResources;
             switch (value)
             {
-                case RoomSurfaceType.eWall:
-                case RoomSurfaceType.eFloor:
-                case RoomSurfaceType.eCeiling:
+                case RoomSurfaceType.kWall:
+                case RoomSurfaceType.kFloor:
+                case RoomSurfaceType.kCeiling:
                     rrxUiStringResources = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceTypeCategory_Construction);
                     break;
-                case RoomSurfaceType.eRoomCircumference:
+                case RoomSurfaceType.kRoomCircumference:
                     rrxUiStringResources = RrxUiStringResources.getString
                     (
                         RrxUiStringResources.EStrings.kRoomSurfaceTypeCategory_RoomCircumference
                     );
                     break;
-                case RoomSurfaceType.eFurnitureObjects:
+                case RoomSurfaceType.kFurnitureObjects:
                     rrxUiStringResources = RrxUiStringResources.getString
                     (
                         RrxUiStringResources.EStrings.kRoomSurfaceTypeCategory_FurnitureObjects
@@ -205,25 +205,25 @@ namespace Jalranix.RrxUi
             string result = null;
             switch (value)
             {
-                case RoomSurfaceType.eWall:
+                case RoomSurfaceType.kWall:
                     result = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceTypeShort_Wall);
                     break;
-                case RoomSurfaceType.eFloor:
+                case RoomSurfaceType.kFloor:
                     result = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceTypeShort_Floor);
                     break;
-                case RoomSurfaceType.eCeiling:
+                case RoomSurfaceType.kCeiling:
                     result = RrxUiStringResources.getString
                     (
                         RrxUiStringResources.EStrings.kRoomSurfaceTypeShort_Ceiling
                     );
                     break;
-                case RoomSurfaceType.eRoomCircumference:
+                case RoomSurfaceType.kRoomCircumference:
                     result = RrxUiStringResources.getString
                     (
                         RrxUiStringResources.EStrings.kRoomSurfaceTypeShort_RoomCircumference
                     );
                     break;
-                case RoomSurfaceType.eFurnitureObjects:
+                case RoomSurfaceType.kFurnitureObjects:
                     result = RrxUiStringResources.getString
                     (
                         RrxUiStringResources.EStrings.kRoomSurfaceTypeShort_FurnitureObjects
@@ -238,11 +238,11 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static RoomSurfaceType stringToRoomSurfaceType(string value)
         {
-            RoomSurfaceType result = RoomSurfaceType.eUNDEFINED;
+            RoomSurfaceType result = RoomSurfaceType.kInvalid;
             if (null != value)
             {
                 if (value == RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceType_Wall))
-                    result = RoomSurfaceType.eWall;
+                    result = RoomSurfaceType.kWall;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -250,7 +250,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kRoomSurfaceType_Floor
                     )
                 )
-                    result = RoomSurfaceType.eFloor;
+                    result = RoomSurfaceType.kFloor;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -258,7 +258,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kRoomSurfaceType_Ceiling
                     )
                 )
-                    result = RoomSurfaceType.eCeiling;
+                    result = RoomSurfaceType.kCeiling;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -266,7 +266,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kRoomSurfaceType_RoomCircumference
                     )
                 )
-                    result = RoomSurfaceType.eRoomCircumference;
+                    result = RoomSurfaceType.kRoomCircumference;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -274,7 +274,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kRoomSurfaceType_FurnitureObjects
                     )
                 )
-                    result = RoomSurfaceType.eFurnitureObjects;
+                    result = RoomSurfaceType.kFurnitureObjects;
             }
             return result;
         }
@@ -347,7 +347,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static SurfaceType stringToSurfaceType(string value)
         {
-            var result = SurfaceType.eInvalid;
+            var result = SurfaceType.kInvalid;
             if (value != null)
             {
                 if (value == RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceType_Automatic))
@@ -567,12 +567,12 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static string computationHeightToString(ComputationHeight value)
         {
-            if (ComputationHeight.eByLevel == value)
+            if (ComputationHeight.kByLevel == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kCalculationType_PropComputationHeightByLevel
                 );
-            if (ComputationHeight.eByFloor == value)
+            if (ComputationHeight.kByFloor == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kCalculationType_PropComputationHeightByFloor
@@ -595,7 +595,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kCalculationType_PropComputationHeightByLevel
                     )
                 )
-                    result = ComputationHeight.eByLevel;
+                    result = ComputationHeight.kByLevel;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -603,7 +603,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kCalculationType_PropComputationHeightByFloor
                     )
                 )
-                    result = ComputationHeight.eByFloor;
+                    result = ComputationHeight.kByFloor;
             }
             return result;
         }
@@ -635,12 +635,12 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static string consideredHeightWidthToString(ConsideredHeightWidth value)
         {
-            if (ConsideredHeightWidth.eHeightWidth == value)
+            if (ConsideredHeightWidth.kHeightWidth == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kCalculationType_PropConsideredHeightWidthHeightWidth
                 );
-            if (ConsideredHeightWidth.eRoughHeightWidth == value)
+            if (ConsideredHeightWidth.kRoughHeightWidth == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kCalculationType_PropConsideredHeightWidthRoughHeightWidth
@@ -663,7 +663,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kCalculationType_PropConsideredHeightWidthHeightWidth
                     )
                 )
-                    result = ConsideredHeightWidth.eHeightWidth;
+                    result = ConsideredHeightWidth.kHeightWidth;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -671,7 +671,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kCalculationType_PropConsideredHeightWidthRoughHeightWidth
                     )
                 )
-                    result = ConsideredHeightWidth.eRoughHeightWidth;
+                    result = ConsideredHeightWidth.kRoughHeightWidth;
             }
             return result;
         }
@@ -703,12 +703,12 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static string considerMaterialsToString(ConsiderMaterials value)
         {
-            if (ConsiderMaterials.eAllMaterials == value)
+            if (ConsiderMaterials.kAllMaterials == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kCalculationType_PropConsiderMaterialsAllMaterials
                 );
-            if (ConsiderMaterials.eFinishMaterials == value)
+            if (ConsiderMaterials.kFinishMaterials == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kCalculationType_PropConsiderMaterialsFinishMaterials
@@ -731,7 +731,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kCalculationType_PropConsiderMaterialsAllMaterials
                     )
                 )
-                    result = ConsiderMaterials.eAllMaterials;
+                    result = ConsiderMaterials.kAllMaterials;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -739,7 +739,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kCalculationType_PropConsiderMaterialsFinishMaterials
                     )
                 )
-                    result = ConsiderMaterials.eFinishMaterials;
+                    result = ConsiderMaterials.kFinishMaterials;
             }
             return result;
         }
@@ -776,12 +776,12 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static string standardToString(RoomBookStandard value)
         {
-            if (RoomBookStandard.eInternational == value)
+            if (RoomBookStandard.kInternational == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kStandard_PropInternational
                 );
-            if (RoomBookStandard.eDeu == value)
+            if (RoomBookStandard.kDeu == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kStandard_PropDeu);
             return null;
         }
@@ -791,7 +791,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static RoomBookStandard stringToStandard(string value)
         {
-            RoomBookStandard result = RoomBookStandard.eInvalid;
+            RoomBookStandard result = RoomBookStandard.kInvalid;
             if (null != value)
             {
                 if
@@ -801,7 +801,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kStandard_PropInternational
                     )
                 )
-                    result = RoomBookStandard.eInternational;
+                    result = RoomBookStandard.kInternational;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -809,7 +809,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kStandard_PropDeu
                     )
                 )
-                    result = RoomBookStandard.eDeu;
+                    result = RoomBookStandard.kDeu;
             }
             return result;
         }
@@ -843,7 +843,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static string roomQuantityOperationString(RrxData.ERoomQuantityOperations value)
         {
-            var rrxResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.eRoomBook);
+            var rrxResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             if (null == rrxResourceManager)
                 return string.Empty;
             switch (value)
@@ -984,7 +984,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static string signYesNoToString(YesNo value)
         {
-            if (YesNo.eYes == value)
+            if (YesNo.kYes == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMeasurements_Positive);
             return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMeasurements_Negative);
         }
@@ -995,20 +995,20 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static string exportToScheduleTypeToString(RoomBookExportToScheduleType value)
         {
-            var rrxResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.eRoomBook);
+            var rrxResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
             if (null == rrxResourceManager)
                 return null;
-            if (RoomBookExportToScheduleType.eWall == value)
+            if (RoomBookExportToScheduleType.kWall == value)
                 return rrxResourceManager.getString("Schedule_MaterialId_Wall");
-            if (RoomBookExportToScheduleType.eFloor == value)
+            if (RoomBookExportToScheduleType.kFloor == value)
                 return rrxResourceManager.getString("Schedule_MaterialId_Floor");
-            if (RoomBookExportToScheduleType.eCeiling == value)
+            if (RoomBookExportToScheduleType.kCeiling == value)
                 return rrxResourceManager.getString("Schedule_MaterialId_Ceiling");
-            if (RoomBookExportToScheduleType.eRoomCircumference == value)
+            if (RoomBookExportToScheduleType.kRoomCircumference == value)
                 return rrxResourceManager.getString("Schedule_MaterialId_Circumference");
-            if (RoomBookExportToScheduleType.eFurnishing == value)
+            if (RoomBookExportToScheduleType.kFurnitureObjects == value)
                 return rrxResourceManager.getString("Schedule_MaterialId_Furnishing");
-            if (RoomBookExportToScheduleType.eAllRoomQuantities == value)
+            if (RoomBookExportToScheduleType.kAllRoomQuantities == value)
                 return rrxResourceManager.getString("Schedule_MaterialId_AllRoomQuantities");
             return null;
         }
@@ -1019,23 +1019,23 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static string ARQScheduleQntTypeToString(AllRoomQuantitiesScheduleQntType value)
         {
-            if (AllRoomQuantitiesScheduleQntType.eWall == value)
+            if (AllRoomQuantitiesScheduleQntType.kWall == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceType_Wall);
-            if (AllRoomQuantitiesScheduleQntType.eFloor == value)
+            if (AllRoomQuantitiesScheduleQntType.kFloor == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceType_Floor);
-            if (AllRoomQuantitiesScheduleQntType.eCeiling == value)
+            if (AllRoomQuantitiesScheduleQntType.kCeiling == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceType_Ceiling);
-            if (AllRoomQuantitiesScheduleQntType.eRoomCircumference == value)
+            if (AllRoomQuantitiesScheduleQntType.kRoomCircumference == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kRoomSurfaceType_RoomCircumference
                 );
-            if (AllRoomQuantitiesScheduleQntType.eFurnitureObjects == value)
+            if (AllRoomQuantitiesScheduleQntType.kFurnitureObjects == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kRoomSurfaceType_FurnitureObjects
                 );
-            if (AllRoomQuantitiesScheduleQntType.eDoorThreshold == value)
+            if (AllRoomQuantitiesScheduleQntType.kDoorThreshold == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kRoomSurfaceType_DoorThreshold
@@ -1050,28 +1050,28 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static string ARQScheduleQntTypeToShortName(AllRoomQuantitiesScheduleQntType value)
         {
-            if (AllRoomQuantitiesScheduleQntType.eWall == value)
+            if (AllRoomQuantitiesScheduleQntType.kWall == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceTypeShort_Wall);
-            if (AllRoomQuantitiesScheduleQntType.eFloor == value)
+            if (AllRoomQuantitiesScheduleQntType.kFloor == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceTypeShort_Floor);
-            if (AllRoomQuantitiesScheduleQntType.eCeiling == value)
+            if (AllRoomQuantitiesScheduleQntType.kCeiling == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kRoomSurfaceTypeShort_Ceiling
                 );
-            if (AllRoomQuantitiesScheduleQntType.eRoomCircumference == value) {
+            if (AllRoomQuantitiesScheduleQntType.kRoomCircumference == value) {
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kRoomSurfaceTypeShort_RoomCircumference
                 );
             }
-            if (AllRoomQuantitiesScheduleQntType.eFurnitureObjects == value) {
+            if (AllRoomQuantitiesScheduleQntType.kFurnitureObjects == value) {
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kRoomSurfaceTypeShort_FurnitureObjects
                 );
             }
-            if (AllRoomQuantitiesScheduleQntType.eDoorThreshold == value) {
+            if (AllRoomQuantitiesScheduleQntType.kDoorThreshold == value) {
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kRoomSurfaceTypeShort_DoorThreshold
@@ -1086,11 +1086,11 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static AllRoomQuantitiesScheduleQntType stringToARQScheduleQntType(string value)
         {
-            AllRoomQuantitiesScheduleQntType result = AllRoomQuantitiesScheduleQntType.eInvalid;
+            AllRoomQuantitiesScheduleQntType result = AllRoomQuantitiesScheduleQntType.kInvalid;
             if (null != value)
             {
                 if (value == RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRoomSurfaceType_Wall))
-                    result = AllRoomQuantitiesScheduleQntType.eWall;
+                    result = AllRoomQuantitiesScheduleQntType.kWall;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1098,7 +1098,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kRoomSurfaceType_Floor
                     )
                 )
-                    result = AllRoomQuantitiesScheduleQntType.eFloor;
+                    result = AllRoomQuantitiesScheduleQntType.kFloor;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1106,7 +1106,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kRoomSurfaceType_Ceiling
                     )
                 )
-                    result = AllRoomQuantitiesScheduleQntType.eCeiling;
+                    result = AllRoomQuantitiesScheduleQntType.kCeiling;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1115,7 +1115,7 @@ namespace Jalranix.RrxUi
                     )
                 )
                 {
-                    result = AllRoomQuantitiesScheduleQntType.eRoomCircumference;
+                    result = AllRoomQuantitiesScheduleQntType.kRoomCircumference;
                 }
                 else
                 {
@@ -1129,7 +1129,7 @@ namespace Jalranix.RrxUi
                         )
                     )
                     {
-                        return AllRoomQuantitiesScheduleQntType.eFurnitureObjects;
+                        return AllRoomQuantitiesScheduleQntType.kFurnitureObjects;
                     }
                     // Door threshold has its own resource text, but stringToRoomSurfaceType does
                     // not recognise it, so this value parses only here.
@@ -1141,7 +1141,7 @@ namespace Jalranix.RrxUi
                         )
                     )
                     {
-                        result = AllRoomQuantitiesScheduleQntType.eDoorThreshold;
+                        result = AllRoomQuantitiesScheduleQntType.kDoorThreshold;
                     }
                 }
             }
@@ -1155,49 +1155,49 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static string furnitureTypeToString(FurnitureType value)
         {
-            if (FurnitureType.eCasework == value)
+            if (FurnitureType.kCasework == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kFurnitureType_Casework);
-            if (FurnitureType.eElectricalEquipment == value)
+            if (FurnitureType.kElectricalEquipment == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kFurnitureType_ElectricalEquipment
                 );
-            if (FurnitureType.eElectricalFixtures == value)
+            if (FurnitureType.kElectricalFixtures == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kFurnitureType_ElectricalFixtures
                 );
-            if (FurnitureType.eEntourage == value)
+            if (FurnitureType.kEntourage == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kFurnitureType_Entourage);
-            if (FurnitureType.eFurniture == value)
+            if (FurnitureType.kFurniture == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kFurnitureType_Furniture);
-            if (FurnitureType.eFurnitureSystems == value)
+            if (FurnitureType.kFurnitureSystems == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kFurnitureType_FurnitureSystems
                 );
-            if (FurnitureType.eLightningFixtures == value)
+            if (FurnitureType.kLightningFixtures == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kFurnitureType_LightningFixtures
                 );
-            if (FurnitureType.eMechanicalEquipment == value)
+            if (FurnitureType.kMechanicalEquipment == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kFurnitureType_MechanicalEquipment
                 );
-            if (FurnitureType.eParking == value)
+            if (FurnitureType.kParking == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kFurnitureType_Parking);
-            if (FurnitureType.ePlanting == value)
+            if (FurnitureType.kPlanting == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kFurnitureType_Planting);
-            if (FurnitureType.ePlumbingFixtures == value)
+            if (FurnitureType.kPlumbingFixtures == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kFurnitureType_PlumbingFixtures
                 );
-            if (FurnitureType.eSite == value)
+            if (FurnitureType.kSite == value)
                 return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kFurnitureType_Site);
-            if (FurnitureType.eSpecialityEquipment == value)
+            if (FurnitureType.kSpecialityEquipment == value)
                 return RrxUiStringResources.getString
                 (
                     RrxUiStringResources.EStrings.kFurnitureType_SpecialityEquipment
@@ -1211,11 +1211,11 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static FurnitureType stringToFurnitureType(string value)
         {
-            FurnitureType result = FurnitureType.eInvalid;
+            FurnitureType result = FurnitureType.kInvalid;
             if (null != value)
             {
                 if (value == RrxUiStringResources.getString(RrxUiStringResources.EStrings.kFurnitureType_Casework))
-                    result = FurnitureType.eCasework;
+                    result = FurnitureType.kCasework;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1223,7 +1223,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_ElectricalEquipment
                     )
                 )
-                    result = FurnitureType.eElectricalEquipment;
+                    result = FurnitureType.kElectricalEquipment;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1231,7 +1231,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_ElectricalFixtures
                     )
                 )
-                    result = FurnitureType.eElectricalFixtures;
+                    result = FurnitureType.kElectricalFixtures;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1239,7 +1239,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_Entourage
                     )
                 )
-                    result = FurnitureType.eEntourage;
+                    result = FurnitureType.kEntourage;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1247,7 +1247,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_Furniture
                     )
                 )
-                    result = FurnitureType.eFurniture;
+                    result = FurnitureType.kFurniture;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1255,7 +1255,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_FurnitureSystems
                     )
                 )
-                    result = FurnitureType.eFurnitureSystems;
+                    result = FurnitureType.kFurnitureSystems;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1263,7 +1263,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_LightningFixtures
                     )
                 )
-                    result = FurnitureType.eLightningFixtures;
+                    result = FurnitureType.kLightningFixtures;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1271,7 +1271,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_MechanicalEquipment
                     )
                 )
-                    result = FurnitureType.eMechanicalEquipment;
+                    result = FurnitureType.kMechanicalEquipment;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1279,7 +1279,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_Parking
                     )
                 )
-                    result = FurnitureType.eParking;
+                    result = FurnitureType.kParking;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1287,7 +1287,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_Planting
                     )
                 )
-                    result = FurnitureType.ePlanting;
+                    result = FurnitureType.kPlanting;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1295,7 +1295,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_PlumbingFixtures
                     )
                 )
-                    result = FurnitureType.ePlumbingFixtures;
+                    result = FurnitureType.kPlumbingFixtures;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1303,7 +1303,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_Site
                     )
                 )
-                    result = FurnitureType.eSite;
+                    result = FurnitureType.kSite;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -1311,7 +1311,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kFurnitureType_SpecialityEquipment
                     )
                 )
-                    result = FurnitureType.eSpecialityEquipment;
+                    result = FurnitureType.kSpecialityEquipment;
             }
             return result;
         }
