@@ -9,3 +9,11 @@ namespace Autodesk.Revit.DB
         public new virtual void Insert(Element item, int index) => base.Insert(item, index);
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    public static partial class SolidUtils
+    {
+        public static Solid Clone(Solid solid) => solid.CreateTransformed(Transform.Identity);
+    }
+}

@@ -1,6 +1,4 @@
 // Revit API stand-in: members part 010 calls
-using System;
-
 namespace Autodesk.Revit.DB
 {
     public abstract partial class Location
