@@ -15,6 +15,16 @@ namespace Jalranix.RrxData {
 	public partial class RrxCalculationRangeStyle : RrxDictionaryItemData, RrxIDataProperties
     {
 		/// <summary>
+		/// Creates the member containers. (Written from the callers, which create it with no
+		/// arguments: the decompiled class came without a constructor.)
+		/// </summary>
+		public RrxCalculationRangeStyle()
+		{
+			mCalculate = new RrxBitFlag((uint)RoomSurfaceType.kSize);
+			mCalculateFurnitureTypes = new RrxBitFlag((uint)FurnitureType.kSize);
+		}
+
+		/// <summary>
 		/// Shared default instance created at type load.
 		/// </summary>
 		public static RrxCalculationRangeStyle mDefaultData = new RrxCalculationRangeStyle();

@@ -17,6 +17,16 @@ namespace Jalranix.RrxData
     : RrxSurfaceBaseData
     , RrxProperties.RrxIDataProperties
   {
+    /// <summary>
+    /// Creates the member containers. (Written from the callers, which create it with no
+    /// arguments: the decompiled class came without a constructor.)
+    /// </summary>
+    public RrxFaceData()
+    {
+      mSubareas = new RrxSurfaceSubareaDataArray();
+      mAttachedDataArray = new RrxUtils.RrxArray();
+    }
+
     #region Declarations
     protected RrxSurfaceData mParentData;
     protected readonly RrxSurfaceSubareaDataArray mSubareas;

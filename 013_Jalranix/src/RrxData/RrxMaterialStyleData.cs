@@ -18,6 +18,18 @@ namespace Jalranix.RrxData
 	public class RrxMaterialStyleData : RrxDictionaryItemData, RrxProperties.RrxIDataProperties
 	{
 		/// <summary>
+		/// Creates the member containers. (Written from the callers, which create it with no
+		/// arguments: the decompiled class came without a constructor.)
+		/// </summary>
+		public RrxMaterialStyleData()
+		{
+			mWallMaterials = new RrxMaterialsData();
+			mFloorMaterials = new RrxMaterialsData();
+			mSlabMaterials = new RrxMaterialsData();
+			mCircumferenceMaterials = new RrxMaterialsData();
+		}
+
+		/// <summary>
 		/// Shared static instance; all code that reads it sees the same object.
 		/// </summary>
 		public static RrxMaterialStyleData mDefaultData = new RrxMaterialStyleData();

@@ -13,6 +13,15 @@ namespace Jalranix.RrxData
     public class RrxMaterialsData : RrxIPersistency, IDisposable
     {
         /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxMaterialsData()
+        {
+            mMaterials = new RrxElementIdArray();
+        }
+
+        /// <summary>
         /// Readonly so the same array object lives for the whole instance; copies refill it instead
         /// of replacing it.
         /// </summary>

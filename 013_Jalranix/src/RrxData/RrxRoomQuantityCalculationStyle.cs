@@ -19,6 +19,19 @@ namespace Jalranix.RrxData
     public class RrxRoomQuantityCalculationStyle : RrxDictionaryItemData, Jalranix.RrxData.RrxProperties.RrxIDataProperties
     {
         /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxRoomQuantityCalculationStyle()
+        {
+            mRoomQuantityDataArray = new RrxRoomQuantityDataArray();
+            mSelection = new RrxRoomQuantitySelectionData();
+            mCalculationRangeStyle = new RrxCalculationRangeStyle();
+            mExportViewSelection = new RrxViewSelectionData();
+            mExportToScheduleType = new RrxBitFlag((uint)RoomBookExportToScheduleType.kSize);
+        }
+
+        /// <summary>
         /// This is a shared default instance. It is created by the plain constructor, so it does
         /// not get the "Standard" template that createNew sets.
         /// </summary>

@@ -19,6 +19,19 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxRoomQuantityData : RrxIPersistency, RrxIData, Jalranix.RrxData.RrxProperties.RrxIHighlight, IDisposable
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxRoomQuantityData()
+        {
+            mWallSurfaces = new RrxSurfaceDataArray();
+            mFloorSurfaces = new RrxSurfaceDataArray();
+            mSlabSurfaces = new RrxSurfaceDataArray();
+            mCircumferences = new RrxSurfaceDataArray();
+            mFurnishingObjects = new RrxSurfaceDataArray();
+        }
+
         private double mdWallHeightReduction;
         //
         // room of this quantity data

@@ -12,6 +12,18 @@ namespace Jalranix.RrxData {
     /// </summary>
     public class RrxRoomQuantitySelectionData : RrxIPersistency, IDisposable
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxRoomQuantitySelectionData()
+        {
+            mRooms = new ElementArray();
+            mRoomGroups = new ElementArray();
+            mRoomSelection = new ElementArray();
+            mLinkedRooms = new Dictionary<RevitLinkInstance, List<Element>>();
+        }
+
         readonly private ElementArray mRooms;
         readonly private ElementArray mRoomGroups;
         readonly private ElementArray mRoomSelection;

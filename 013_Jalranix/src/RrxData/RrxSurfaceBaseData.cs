@@ -22,6 +22,19 @@ namespace Jalranix.RrxData
 
   public abstract partial class RrxSurfaceBaseData : RrxStandardData, RrxIMembers
   {
+    /// <summary>
+    /// Creates the member containers. (Written from the callers, which create it with no
+    /// arguments: the decompiled class came without a constructor.)
+    /// </summary>
+    protected RrxSurfaceBaseData()
+    {
+      mElements = new RrxElementIdArray();
+      mMaterialsData = new RrxMaterialsData();
+      mQuantityIds = new List<int>();
+      mModifiedMembers = new RrxBitFlag((uint)EProperty.kSize);
+      mOriginalMaterials = new RrxElementIdArray();
+    }
+
     public enum EProperty
     {
       kInvalid = -1,

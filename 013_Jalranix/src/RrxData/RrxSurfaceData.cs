@@ -18,6 +18,15 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxSurfaceData : RrxSurfaceBaseData, RrxIDataProperties
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxSurfaceData()
+        {
+            mFaceArray = new RrxFaceDataArray();
+        }
+
         #region Data
 
         protected RrxRoomQuantityData mParentData;
