@@ -126,6 +126,32 @@ namespace Jalranix.RrxUi
         private readonly List<RrxViewData> mViews;
         
 
+        /// <summary>
+        /// skipCalculation shows the stored quantities of the style without calculating them
+        /// again. (Written from the callers: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxUiRoomQuantities(RrxIFormatQuantityData prompt, bool skipCalculation)
+            : base("RoomQuantities", prompt)
+        {
+            mCurrentData = new RrxUiRoomQuantitiesTreeData();
+            mLastData = new RrxUiRoomQuantitiesTreeData();
+            mGrdDatas = new RrxMap();
+            mMaterials = new RrxElementIdArray();
+            mHighlightContext = new RrxHighlightContext();
+            mViews = new List<RrxViewData>();
+            mbSkipCalculation = skipCalculation;
+            try
+            {
+                InitializeComponent();
+                initValidation(mBtnOK, mBtnCancel, mBtnHelp);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
         #region RrxIDataPropertiesEditor Members
 
         /// <summary>
