@@ -68,6 +68,25 @@ namespace Jalranix.RrxUi
         RrxUiDialog mDialogParent = null;
         #endregion
 
+        /// <summary>
+        /// Shows the subarea rows of one face, given as Data. (Written from the callers: the
+        /// decompiled class came without a constructor.)
+        /// </summary>
+        public RrxUiDialogSurfaceSubAreas(RrxIFormatQuantityData prompt)
+            : base("SurfaceSubAreas", prompt)
+        {
+            try
+            {
+                InitializeComponent();
+                initValidation(btnOK, btnCancel, btnHelp);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
         #region IDataPropertiesEditor Members
 
         public override void setDataToDialog()

@@ -373,6 +373,66 @@ namespace Jalranix.RrxUi
             }
         }
 
+        /// <summary>
+        /// The edit button of a face opens its subareas (a copy, so Cancel leaves the face as it
+        /// was), the materials button the material selection; subdialogClosed takes the result
+        /// back. (Written from subdialogClosed: the decompiled class came without it.)
+        /// </summary>
+        public virtual ResultStatus startSubdialog(object value)
+        {
+            RrxPropertyBase property = value as RrxPropertyBase;
+            if (property == null)
+            {
+                return ResultStatus.kNullReference;
+            }
+            if (property is RrxPropertyButton && property.Name == RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropEdit))
+            {
+                RrxFaceData face = mGrdQuatities.PropertyArrayArray.getCurrentData(null) as RrxFaceData;
+                if (face == null)
+                {
+                    return ResultStatus.kNullReference;
+                }
+                mLastSurfaceDataSubareasEdited = face;
+                RrxSurfaceSubareaDataArray subareas = new RrxSurfaceSubareaDataArray();
+                subareas.copyFrom(face.Subareas, -1);
+                mDialogSubAreas = new RrxUiDialogSurfaceSubAreas(RrxPrompt.mDefaultData);
+                mDialogSubAreas.RoomQuantityCalculationStyle = RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle;
+                mDialogSubAreas.DialogParent = this;
+                mDialogSubAreas.Data = subareas;
+                mDialogSubAreas.showDialog();
+                return ResultStatus.kOk;
+            }
+            RrxPropertyStringButton stringButton = property as RrxPropertyStringButton;
+            if (stringButton != null && stringButton.Name == RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropMaterials))
+            {
+                RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
+                RrxResourceManager generalResourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
+                if (resourceManager == null || generalResourceManager == null)
+                {
+                    return ResultStatus.kInvalidInput;
+                }
+                mPropertyStringButton = stringButton;
+                // mMaterials keeps the opening selection so subdialogClosed can tell whether the
+                // user changed it.
+                mMaterials.Clear();
+                RrxMaterialsManager.instance().convertMaterialNamesToElementArray(stringButton.Value.ValueCurrent as string, mMaterials);
+                using (RrxElementIdArray materials = new RrxElementIdArray())
+                {
+                    materials.add(mMaterials);
+                    mDialogMaterialsSelection = new RrxUiDialogElementSelection(
+                        RrxPrompt.mDefaultData,
+                        resourceManager.getString("Dialog_MaterialSelection_Title"),
+                        resourceManager.getString("Dialog_MaterialSelection_TitleAll"),
+                        resourceManager.getString("Dialog_MaterialSelection_TitleSelection"),
+                        resourceManager.getString("Help_FileName"),
+                        generalResourceManager.getString("Help_MaterialSelection"));
+                    mDialogMaterialsSelection.Data = materials;
+                    mDialogMaterialsSelection.showDialog();
+                }
+            }
+            return ResultStatus.kOk;
+        }
+
         public override void subdialogClosed(Jalranix.RrxUi.RrxUiDialog dlg, System.Windows.Forms.DialogResult res)
         {
             RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomQuantities);
