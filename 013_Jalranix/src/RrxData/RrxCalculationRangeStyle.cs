@@ -151,7 +151,7 @@ namespace Jalranix.RrxData {
 
                 // The factor is entered as an integer percent and checked against 0 to 100.
                 RrxPropertyBase property = RrxPropertyInteger.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropTopCeilingFactor), pa, 7, false);
-			    RrxDataValidationIntRange validation = new RrxDataValidationIntRange(0, 100, ValidationRangeType.kMinMaxRange, true, RrxEnums.Units.kPercent);
+			    RrxDataValidationIntRange validation = new RrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, RrxEnums.Units.kPercent);
                 validation.ErrorProvider = RrxErrorProvider.instance();
                 property.ValidationArray.add(validation, property);
 
@@ -283,11 +283,11 @@ namespace Jalranix.RrxData {
 				case FurnitureType.kShelving:
 				case FurnitureType.kAccessory:
 				case FurnitureType.kUnknownFixture:
-				case FurnitureType.kFurnitureSystem:
-				case FurnitureType.kParkingBounds:
+				case FurnitureType.kFurnitureSystems:
+				case FurnitureType.kParking:
 				case FurnitureType.kLandscaping:
 				case FurnitureType.kMechanicalEquipment:
-				case FurnitureType.kPlumbingFixture:
+				case FurnitureType.kPlumbingFixtures:
 				case FurnitureType.kDoor:
 				case FurnitureType.kWindow:
 				case FurnitureType.kUnknownTag: {
@@ -304,11 +304,11 @@ namespace Jalranix.RrxData {
 				case FurnitureType.kShelving:
 				case FurnitureType.kAccessory:
 				case FurnitureType.kUnknownFixture:
-				case FurnitureType.kFurnitureSystem:
-				case FurnitureType.kParkingBounds:
+				case FurnitureType.kFurnitureSystems:
+				case FurnitureType.kParking:
 				case FurnitureType.kLandscaping:
 				case FurnitureType.kMechanicalEquipment:
-				case FurnitureType.kPlumbingFixture:
+				case FurnitureType.kPlumbingFixtures:
 				case FurnitureType.kDoor:
 				case FurnitureType.kWindow:
 				case FurnitureType.kUnknownTag: {

@@ -269,7 +269,7 @@ namespace Jalranix.RrxData
     }
     public virtual Jalranix.RrxEnums.MaterialType getMaterialType()
     {
-      return Jalranix.RrxEnums.MaterialType.kUnknown;
+      return Jalranix.RrxEnums.MaterialType.kInvalid;
     }
     public virtual RoomSurfaceType getRoomSurfaceType()
     {
@@ -907,9 +907,9 @@ namespace Jalranix.RrxData
       // expand and collapse stay available.
       enabled &= RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle.Updated;
 
-      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_AddRowSelectElements"), MenuItems.kAddElements1, 
+      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_AddRowSelectElements"), MenuItems.kAddSelection, 
                                 enabled, propertyArrayArray.getImageForIndex(13));
-      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_AddRowSelectFace"), MenuItems.kAddElements2, 
+      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_AddRowSelectFace"), MenuItems.kAddFaceSelection, 
                                 enabled, propertyArrayArray.getImageForIndex(12));
       RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_DeleteRow"), MenuItems.kDelete, 
                                 enabled, propertyArrayArray.getImageForIndex(4));

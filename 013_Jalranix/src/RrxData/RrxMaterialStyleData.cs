@@ -309,19 +309,19 @@ namespace Jalranix.RrxData
 			{
 				switch (type)
 				{
-					case MaterialType.kWallMaterial:
+					case MaterialType.kWall:
 						{
 							return mWallMaterials;
 						}
-					case MaterialType.kFloorMaterial:
+					case MaterialType.kFloor:
 						{
 							return mFloorMaterials;
 						}
-					case MaterialType.kSlabMaterial:
+					case MaterialType.kSlab:
 						{
 							return mSlabMaterials;
 						}
-					case MaterialType.kMaxMaterial:
+					case MaterialType.kSize:
 						{
 							return mCircumferenceMaterials;
 						}

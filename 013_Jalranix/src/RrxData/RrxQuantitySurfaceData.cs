@@ -92,7 +92,7 @@ namespace Jalranix.RrxData
       
                 // Sign
                 RrxPropertyUtil.setPropertyValueStringListSign((mSignPositive == YesNo.kYes), RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kSurfaceSubarea_PropSign),
-                        propArray, bAdd, getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kSign), false);
+                        propArray, bAdd, getPropertyReadOnly(RrxSurfaceBaseData.EProperty.kSign, false, false), false);
 
                 // Length
                 properyParameter.setFloatValue(mdLength, bAdd);

@@ -146,7 +146,7 @@ namespace Jalranix.RrxData
         /// Slab faces are reported as room ceilings, and RrxFloorFaceData overrides this to
         /// kRoomFloor.
         /// </summary>
-        public override RxCmnEnums.RoomSurfaceType getRoomSurfaceType() { return RxCmnEnums.RoomSurfaceType.kRoomCeiling; }
+        public override RxCmnEnums.RoomSurfaceType getRoomSurfaceType() { return RxCmnEnums.RoomSurfaceType.kCeiling; }
         /// <summary>
         /// Builds floor or ceiling sub-areas from manually picked elements. Walls, columns, floors,
         /// ceilings and structural framing each give one sub-area with their own measured area;
@@ -252,7 +252,7 @@ namespace Jalranix.RrxData
                             // requested surface type: floor data for kRoomFloor, and slab data for
                             // every other type.
                             RrxFaceData faceData = null;
-                            if (roomSurfaceType == RxCmnEnums.RoomSurfaceType.kRoomFloor)
+                            if (roomSurfaceType == RxCmnEnums.RoomSurfaceType.kFloor)
                             {
                                 faceData = new RrxFloorFaceData();
                             }
@@ -773,7 +773,7 @@ namespace Jalranix.RrxData
 
                 // The threshold area is an extra float property in m², added to the same group
                 // after the common slab properties.
-                RxDbp.RrxPropertyFloat.createProperty(RxCmnUi.RrxUiStringResources.getString(RxCmnUi.RrxUiStringResources.EStrings.kFloorSurface_PropThresholdArea), pArray, 5, RxCmnEnums.Units.kUnitM2, true);
+                RxDbp.RrxPropertyFloat.createProperty(RxCmnUi.RrxUiStringResources.getString(RxCmnUi.RrxUiStringResources.EStrings.kFloorSurface_PropThresholdArea), pArray, 5, RxCmnEnums.Units.kArea, true);
             }
 
             return RxCmnEnums.ResultStatus.kOk;
@@ -836,7 +836,7 @@ namespace Jalranix.RrxData
         // main routines                                                -
         // --------------------------------------------------------------
         public override RxCmnEnums.MaterialType getMaterialType() { return RxCmnEnums.MaterialType.kMaterialTypeFloor; }
-        public override RxCmnEnums.RoomSurfaceType getRoomSurfaceType() { return RxCmnEnums.RoomSurfaceType.kRoomFloor; }
+        public override RxCmnEnums.RoomSurfaceType getRoomSurfaceType() { return RxCmnEnums.RoomSurfaceType.kFloor; }
 
         //class RrxFaceData:
         public override RxCmnEnums.ResultStatus adjustQuantityParameters()
@@ -845,7 +845,7 @@ namespace Jalranix.RrxData
             base.adjustQuantityParameters();
 
             // The threshold area is adjusted as an m² quantity after the base parameters.
-            RrxSurfaceBaseData.adjustQuantityParameters(ref this.mdThresholdArea, RxCmnEnums.Units.kUnitM2);
+            RrxSurfaceBaseData.adjustQuantityParameters(ref this.mdThresholdArea, RxCmnEnums.Units.kArea);
 
             return RxCmnEnums.ResultStatus.kOk;
         }

@@ -309,7 +309,7 @@ namespace Jalranix.RrxData
 
         public virtual MaterialType getMaterialType()
         {
-            return MaterialType.kUnknown;
+            return MaterialType.kInvalid;
         }
 
         public virtual RoomSurfaceType getRoomSurfaceType()

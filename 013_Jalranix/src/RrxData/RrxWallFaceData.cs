@@ -177,7 +177,7 @@ namespace Jalranix.RrxData
 
 		public override MaterialType getMaterialType()
 		{
-			return MaterialType.kNone;
+			return MaterialType.kInvalid;
 		}
 		public override RoomSurfaceType getRoomSurfaceType()
 		{

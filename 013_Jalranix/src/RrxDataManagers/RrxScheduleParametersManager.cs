@@ -168,7 +168,7 @@ namespace Jalranix.RrxDataManagers
         {
             // The return value is dropped, so the call only matters for its side effects.
             RrxResourceManagerProvider.getProjectResourceManager(Jalranix.RrxEnums.Modules.kRrxBase_Project);
-            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
+            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kRoombookSchedule);
             if (pGroup != null)
             {
                 // The loop relies on the enum being contiguous from CompletePaint to
@@ -188,7 +188,7 @@ namespace Jalranix.RrxDataManagers
         /// </summary>
         public Jalranix.RrxEnums.ResultStatus resetProjectResource()
         {
-            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
+            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kRoombookSchedule);
             if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             // Parameters that are not shared definitions are skipped silently.
             for (Jalranix.RrxEnums.Parameters param = Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint; param <= Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintTrimPaintProductId; param++)
@@ -207,7 +207,7 @@ namespace Jalranix.RrxDataManagers
         /// </summary>
         public Jalranix.RrxEnums.ResultStatus setCultureToProjectResource(Jalranix.RrxEnums.Culture culture)
         {
-            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
+            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kRoombookSchedule);
             if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             // The culture is set on the group first and then on each shared definition in the
             // range.
@@ -272,7 +272,7 @@ namespace Jalranix.RrxDataManagers
             }
 
 
-            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
+            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kRoombookSchedule);
             if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
 
             // The definitions are created in list order; entries missing from the group or not

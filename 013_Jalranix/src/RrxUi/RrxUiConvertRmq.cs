@@ -585,7 +585,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static ComputationHeight stringToComputationHeight(string value)
         {
-            ComputationHeight result = ComputationHeight.eInvalid;
+            ComputationHeight result = ComputationHeight.kUndefined;
             if (null != value)
             {
                 if
@@ -653,7 +653,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static ConsideredHeightWidth stringToConsideredHeightWidth(string value)
         {
-            ConsideredHeightWidth result = ConsideredHeightWidth.eInvalid;
+            ConsideredHeightWidth result = ConsideredHeightWidth.kUndefined;
             if (null != value)
             {
                 if

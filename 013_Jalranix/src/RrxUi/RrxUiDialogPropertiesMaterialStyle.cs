@@ -420,7 +420,7 @@ namespace Jalranix.RrxUi
                 if( data != null )
                 {
                     // Walls.
-                    int all = ( data[MaterialType.kMaterialType_Walls].Source == MaterialSource.kMaterialSource_Custom ) ? 0 : 1;
+                    int all = ( data[MaterialType.kWall].Source == MaterialSource.kCustom ) ? 0 : 1;
                     propArrArr.getPropertyArray( ref propArr, RrxUiStringResources.getString( RrxUiStringResources.EStrings.kMaterialType_PropGroupWall ) );
                     if( propArr == null )
                     {
@@ -441,7 +441,7 @@ namespace Jalranix.RrxUi
                     }
 
                     // Floors.
-                    all = ( data[MaterialType.kMaterialType_Floors].Source == MaterialSource.kMaterialSource_Custom ) ? 0 : 1;
+                    all = ( data[MaterialType.kFloor].Source == MaterialSource.kCustom ) ? 0 : 1;
                     propArrArr.getPropertyArray( ref propArr, RrxUiStringResources.getString( RrxUiStringResources.EStrings.kMaterialType_PropGroupFloor ) );
                     if( propArr == null )
                     {
@@ -462,7 +462,7 @@ namespace Jalranix.RrxUi
                     }
 
                     // Ceilings.
-                    all = ( data[MaterialType.kMaterialType_Ceilings].Source == MaterialSource.kMaterialSource_Custom ) ? 0 : 1;
+                    all = ( data[MaterialType.kSlab].Source == MaterialSource.kCustom ) ? 0 : 1;
                     propArrArr.getPropertyArray( ref propArr, RrxUiStringResources.getString( RrxUiStringResources.EStrings.kMaterialType_PropGroupCeiling ) );
                     if( propArr == null )
                     {
@@ -483,7 +483,7 @@ namespace Jalranix.RrxUi
                     }
 
                     // Circumference.
-                    all = ( data[MaterialType.kMaterialType_RoomCircumference].Source == MaterialSource.kMaterialSource_Custom ) ? 0 : 1;
+                    all = ( data[MaterialType.kCircumference].Source == MaterialSource.kCustom ) ? 0 : 1;
                     propArrArr.getPropertyArray( ref propArr, RrxUiStringResources.getString( RrxUiStringResources.EStrings.kMaterialType_PropGroupRoomCircumference ) );
                     if( propArr != null )
                     {

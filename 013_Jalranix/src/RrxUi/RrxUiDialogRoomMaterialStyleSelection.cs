@@ -218,7 +218,7 @@ namespace Jalranix.RrxUi
     public virtual RrxEnums.ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
     {
       // Highlight Button event
-      if (propEvent == PropertyEvent.kButtonClicked && (MenuItems)obj == MenuItems.kPropHighlightStart)
+      if (propEvent == PropertyEvent.kButtonClicked && (MenuItems)obj == MenuItems.kHighlight)
       {
         btnRoomHighlight_Click(this, null);
       }

@@ -860,7 +860,7 @@ namespace Jalranix.RrxUi
                     RoomSurfaceType.kFloor, wallSubAreaList, ref index);
                 break;
 
-            case MaterialType.kCeiling:
+            case MaterialType.kSlab:
                 res = RrxSlabFaceData.createManualSubareas(
                     faceArray, elems, descrSubArea,
                     RoomSurfaceType.kCeiling, wallSubAreaList, ref index);
@@ -1150,7 +1150,7 @@ namespace Jalranix.RrxUi
                 }
 
             case MaterialType.kFloor:
-            case MaterialType.kCeiling:
+            case MaterialType.kSlab:
                 {
                     RrxFloorSlabSurfaceSubareaData parentSlabSubArea = null;
                     RrxFloorSlabSurfaceSubareaData subAreaSlab = null;
@@ -1184,7 +1184,7 @@ namespace Jalranix.RrxUi
                         case MaterialType.kFloor:
                             componentData = new RrxFloorFaceData();
                             break;
-                        case MaterialType.kCeiling:
+                        case MaterialType.kSlab:
                             componentData = new RrxSlabFaceData();
                             break;
                         default:
@@ -2031,7 +2031,7 @@ namespace Jalranix.RrxUi
                     result = floorSubArea;
                     break;
 
-                case MaterialType.kCeiling:
+                case MaterialType.kSlab:
                     RrxFloorSlabSurfaceSubareaData ceilingSubArea = null;
                     RrxSlabFaceData.addSubarea(
                         columnD, null, null, null,

@@ -3345,7 +3345,7 @@ namespace Jalranix.RrxUi
             string hi, lo ;
             hi = lo = null;
             string text;
-            using (var range2 = new RrxDataValidationFloatRange( -1000000 / RrxContext.currentContext().units().getScaleLength() , 1000000 / RrxContext.currentContext().units().getScaleLength(), ValidationRangeType.kStrictRange, true, Units.kLength))
+            using (var range2 = new RrxDataValidationFloatRange( -1000000 / RrxContext.currentContext().units().getScaleLength() , 1000000 / RrxContext.currentContext().units().getScaleLength(), ValidationRangeType.kLeftOpenedRightOpened, true, Units.kLength))
             {
               object val = null;
                 range = range2;
@@ -3356,7 +3356,7 @@ namespace Jalranix.RrxUi
                     RrxUtilDb.unitConverter.toString( Units.kLength, -1000000 / RrxContext.currentContext().units().getScaleLength(), ref lo ); 
                     RrxUtilDb.unitConverter.toString( Units.kLength, 1000000 / RrxContext.currentContext().units().getScaleLength(), ref hi ); 
                     result = new RrxTaskDlgResult();
-                    result.toString(status, lo, hi, ValidationRangeType.kStrictRange);
+                    result.toString(status, lo, hi, ValidationRangeType.kLeftOpenedRightOpened);
                     RrxUiManager.instance().showTaskDialog_InstructionContent(RrxUiManager.instance().getCurrentDialog(), result.Title, result.MainInstruction, result.ContentText, TaskDialogButtons.kOk);
                     e.Cancel = true;
                 }

@@ -138,7 +138,7 @@ namespace Jalranix.RrxData.RrxDeu
         // The upper bound is 1,000,000 divided by the area scale, so the same limit holds in
         // whatever display unit is active. For example, with a scale of 10,000 (cm² to m²) the
         // bound becomes 100 in displayed units. It matches the raw check in process().
-        RrxDataValidationFloatRange validateMinArea = new RrxDataValidationFloatRange(0, 1000000 / RrxContext.currentContext().units().getScaleArea(), ValidationRangeType.kBetweenInclusiveValues, true/*applyAfterUnitConversionWithHighPrecision*/, Units.kArea);
+        RrxDataValidationFloatRange validateMinArea = new RrxDataValidationFloatRange(0, 1000000 / RrxContext.currentContext().units().getScaleArea(), ValidationRangeType.kLeftClosedRightClosed, true/*applyAfterUnitConversionWithHighPrecision*/, Units.kArea);
         validateMinArea.ErrorProvider = RrxErrorProvider.instance();
         // Passing the property itself ties any range error to this property's cell through the
         // shared error provider.
