@@ -41,6 +41,25 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxCacheWallData : RrxCacheWallBaseData
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxCacheWallData()
+        {
+            mWindows = new RrxElementIdArray();
+            mDoors = new RrxElementIdArray();
+            mOpenings = new RrxElementIdArray();
+            mEmbededCurtainWalls = new RrxElementIdArray();
+            mSweeps = new RrxElementIdArray();
+            mReveals = new RrxElementIdArray();
+            mNiches = new RrxElementIdArray();
+            mBodyWithoutSubtractions = new RrxBody();
+            mBodyWithRevealsSweeps = new RrxBody();
+            mBodyWithoutRoofs = new RrxBody();
+            mOpeningBodies = new RrxArray();
+        }
+
         private readonly RrxElementIdArray mWindows;
         private readonly RrxElementIdArray mDoors;
         private readonly RrxElementIdArray mOpenings;

@@ -17,6 +17,18 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxBoxData : IDisposable
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxBoxData()
+        {
+            mSolid = new RrxSolid();
+            mElementIds = new RrxElementIdArray();
+            mRoomCheckIntersectionIds = new RrxElementIdArray();
+            mDistinctSolidArray = new List<RrxSolid>();
+        }
+
         #region Members
 
         protected bool mbInitDistinctSolidArray;

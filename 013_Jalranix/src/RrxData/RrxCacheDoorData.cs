@@ -10,6 +10,20 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxCacheDoorData : RrxCacheElementData
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxCacheDoorData()
+        {
+            mHost = new RrxElementId();
+            mOpeningBody = new RrxBody();
+            mWallOfOpeningBody = new RrxElementId();
+            mRoomInnerReveal1 = new RrxElementId();
+            mRoomInnerReveal2 = new RrxElementId();
+            mNicheData = new RrxSurfaceSubareaHiddenData();
+        }
+
         private readonly RrxElementId mHost;
         private readonly RrxBody mOpeningBody;
         private readonly RrxElementId mWallOfOpeningBody;

@@ -16,6 +16,15 @@ namespace Jalranix.RrxData
   /// </summary>
   public class RrxCacheElementData : RrxUpdaterElementBodyData
   {
+    /// <summary>
+    /// Creates the member containers. (Written from the callers, which create it with no
+    /// arguments: the decompiled class came without a constructor.)
+    /// </summary>
+    public RrxCacheElementData()
+    {
+      mElementOnRoomDataArray = new RrxArray();
+    }
+
     protected readonly RrxArray mElementOnRoomDataArray;
     protected Boolean bBodyInitialized;
     protected RrxCacheElementData mExtraData;
@@ -87,6 +96,15 @@ namespace Jalranix.RrxData
   /// </summary>
   public class RrxCacheWallBaseData : RrxCacheElementData
   {
+    /// <summary>
+    /// Creates the member containers. (Written from the callers, which create it with no
+    /// arguments: the decompiled class came without a constructor.)
+    /// </summary>
+    public RrxCacheWallBaseData()
+    {
+      mLength = new RrxMap();
+    }
+
     private readonly RrxMap mLength;
     private double mdArea;
     private double mdHeight;

@@ -10,6 +10,23 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxCacheFloorCeilingData : RrxCacheElementData
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxCacheFloorCeilingData()
+        {
+            mOpenings = new RrxElementIdArray();
+            mRoofs = new RrxElementIdArray();
+            mWindows = new RrxElementIdArray();
+            mBeamsColumns = new RrxElementIdArray();
+            mBodyWithoutSubtractions = new RrxBody();
+            mLiftedBodyWithoutSubtractions = new RrxBody();
+            mLiftedBodyWithoutSubtractionsAsFloor = new RrxBody();
+            mBodyWithoutColumns = new RrxBody();
+            mOffsetLiftedBodyWithoutSubtractions = new RrxBody();
+        }
+
         private readonly RrxElementIdArray mOpenings;
         private readonly RrxElementIdArray mRoofs;
         private readonly RrxElementIdArray mWindows;

@@ -8,6 +8,15 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxCacheRevealSweepData : RrxCacheElementData
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxCacheRevealSweepData()
+        {
+            mBody = new RrxBody();
+        }
+
         private ElementArray mHosts;
         private readonly RrxBody mBody;
 

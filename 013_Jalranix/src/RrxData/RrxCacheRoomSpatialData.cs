@@ -14,6 +14,16 @@ namespace Jalranix.RrxData
   /// </summary>
   public class RrxCacheRoomSpatialData : System.IDisposable
   {
+    /// <summary>
+    /// Creates the member containers. (Written from the callers, which create it with no
+    /// arguments: the decompiled class came without a constructor.)
+    /// </summary>
+    public RrxCacheRoomSpatialData()
+    {
+      mSlabElements = new RrxElementIdArray();
+      mRoomClosedShell = new RrxBody();
+    }
+
     private RrxRoomCacheData mRoomCacheData;
     private readonly RrxElementIdArray mSlabElements;
     private SpatialElementGeometryResults mSpatialGeometry;

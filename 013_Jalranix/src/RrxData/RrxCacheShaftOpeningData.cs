@@ -10,6 +10,16 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxCacheShaftOpeningData : RrxCacheElementData
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxCacheShaftOpeningData()
+        {
+            mOpeningBody = new RrxBody();
+            mOpeningBodyHigher = new RrxBody();
+        }
+
         private ElementArray mHosts;
         private readonly RrxBody mOpeningBody;
         private readonly RrxBody mOpeningBodyHigher;

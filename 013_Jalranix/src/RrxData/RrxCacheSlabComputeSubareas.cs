@@ -13,6 +13,16 @@ namespace Jalranix.RrxData
 	/// </summary>
 	public class RrxCacheSlabComputeSubareas : IDisposable
 	{
+		/// <summary>
+		/// Creates the member containers. (Written from the callers, which create it with no
+		/// arguments: the decompiled class came without a constructor.)
+		/// </summary>
+		public RrxCacheSlabComputeSubareas()
+		{
+			mOpeningBodies = new RrxArray();
+			mElemSlabSubareaArray = new RrxIntInfoSortedArray();
+		}
+
 		public readonly RrxArray mOpeningBodies;
 
 		public RrxBody mBodyWithoutSubtractions;

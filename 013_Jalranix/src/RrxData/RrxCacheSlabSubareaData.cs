@@ -13,6 +13,15 @@ namespace Jalranix.RrxData
 	/// </summary>
 	public class RrxCacheSlabSubareaData : IDisposable
 	{
+		/// <summary>
+		/// Creates the member containers. (Written from the callers, which create it with no
+		/// arguments: the decompiled class came without a constructor.)
+		/// </summary>
+		public RrxCacheSlabSubareaData()
+		{
+			mBox = new RrxCurveVectorBox();
+		}
+
 		public RrxArray mBodyTouchDataArray;
 
 		public readonly RrxCurveVectorBox mBox;

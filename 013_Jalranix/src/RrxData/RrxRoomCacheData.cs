@@ -19,6 +19,33 @@ namespace Jalranix.RrxData
   public partial class RrxRoomCacheData : RrxIData, System.IDisposable
   {
     /// <summary>
+    /// Creates the member containers. (Written from the callers, which create it with no
+    /// arguments: the decompiled class came without a constructor.)
+    /// </summary>
+    public RrxRoomCacheData()
+    {
+      mRoom = new RrxElementId();
+      mWallElements = new RrxElementIdArray();
+      mTWallElements = new RrxArray();
+      mHWallElements = new RrxArray();
+      mSWallElements = new RrxElementIdArray();
+      mXTWallElements = new RrxElementIdArray();
+      mFWallElements = new RrxElementIdArray();
+      mNotRoomBoundingElements = new RrxElementIdArray();
+      mColumnElements = new RrxElementIdArray();
+      mBeamBraceElements = new RrxElementIdArray();
+      mFloorElements = new RrxElementIdArray();
+      mSlabElements = new RrxElementIdArray();
+      mSlabInsideRoomElements = new RrxElementIdArray();
+      mWallIdsToComputeWithFullRoomClosedShellNet = new RrxElementIdArray();
+      mWallOnOuterContourIds = new RrxElementIdArray();
+      mStatus = new RrxBitFlag((uint)EStatus.kGenerateFullRoomProfile + 1);
+      mFullRoomProfile = new RrxGeRoomProfile();
+      mInitialRoomProfile = new RrxGeRoomProfile();
+      mSpatialGeometry = new RrxCacheRoomSpatialData();
+    }
+
+    /// <summary>
     /// Enum to indicate calculation status.
     /// </summary>
     public enum EStatus : int

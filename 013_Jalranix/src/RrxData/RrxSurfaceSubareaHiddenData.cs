@@ -9,6 +9,15 @@ namespace Jalranix.RrxData
 {
   public class RrxSurfaceSubareaHiddenData : IComparable, IDisposable
   {
+    /// <summary>
+    /// Creates the member containers. (Written from the callers, which create it with no
+    /// arguments: the decompiled class came without a constructor.)
+    /// </summary>
+    public RrxSurfaceSubareaHiddenData()
+    {
+      mSubareaArray = new RrxArray();
+    }
+
     #region Fields and Constructors
 
     /// <summary>

@@ -14,6 +14,16 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxWallTData : IComparable, IDisposable
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxWallTData()
+        {
+            mWallTId = new RrxElementId();
+            mWallOwnerTId = new RrxElementId();
+        }
+
         private readonly RrxElementId mWallTId;
         private readonly RrxElementId mWallOwnerTId;
 

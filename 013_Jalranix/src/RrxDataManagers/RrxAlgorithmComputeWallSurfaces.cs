@@ -15,6 +15,16 @@ namespace Jalranix.RrxDataManagers
 {
     public partial class RrxAlgorithmComputeWallSurfaces : RrxAlgorithmStandard
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxAlgorithmComputeWallSurfaces()
+        {
+            mRoomToSegmentCountMap = new RrxMap();
+            mRoomToWallCountMap = new RrxMap();
+        }
+
         protected static RrxAlgorithmComputeWallSurfaces mActiveAlgorithm = null;
         protected Boolean mbComputeWallSurfaces;
         protected Boolean mbComputeDataForFloorSurface;

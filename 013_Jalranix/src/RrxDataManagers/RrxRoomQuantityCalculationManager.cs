@@ -27,6 +27,16 @@ namespace Jalranix.RrxDataManagers
     public partial class RrxRoomQuantityCalculationManager 
         : RrxIEvents, RrxIStandardManager, RrxIProjectResourceHandler, IDisposable
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxRoomQuantityCalculationManager()
+        {
+            mRoomCacheData = new RrxArray();
+            mCacheElementDataMap = new RrxDocumentMap();
+        }
+
         public enum ECacheDataType
         {
             kElement = 0,

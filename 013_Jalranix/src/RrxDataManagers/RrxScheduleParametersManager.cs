@@ -13,6 +13,16 @@ namespace Jalranix.RrxDataManagers
     ********************************************************************/
     public class RrxScheduleParametersManager : IDisposable
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxScheduleParametersManager()
+        {
+            mParameterDefinitions = new Jalranix.RrxUtils.RrxArray();
+            mScheduleSharedParameterGroupName = new Jalranix.RrxUtils.RrxStringResource();
+        }
+
         #region Fields
         /*****************************************************************************************/
         // Singleton representing Room Parameters

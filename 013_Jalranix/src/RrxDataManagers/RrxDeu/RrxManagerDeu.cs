@@ -19,6 +19,16 @@ namespace Jalranix.RrxDataManagers.RrxDeu
     /// </summary>
     public class RrxManagerDeu : RrxICustomManager, RrxIProjectResourceHandler, IDisposable
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxManagerDeu()
+        {
+            mAlgorithmMap = new RrxMap();
+            mOptionsDataArray = new RrxArray();
+        }
+
         private static RrxManagerDeu mInstance = null;
         protected readonly RrxMap mAlgorithmMap;
         protected readonly RrxArray mOptionsDataArray;
