@@ -218,7 +218,7 @@ namespace Jalranix.RrxApplication
             RrxParameterDefinitionArray pdefArray = RrxParametersManager.instance().ParameterDefinitionGroupArray.ParameterDefinitionArray;
             // The project resource manager for the RoomQuantities module gives the localized name
             // of the RoomQuantities material-type parameter further down.
-            RrxResourceManager pdefResMgr = RrxResourceManagerProvider.getProjectResourceManager( Modules.kRoomQuantities );
+            RrxResourceManager pdefResMgr = RrxResourceManagerProvider.getProjectResourceManager( Modules.kRrxBase_Project );
             RrxLocalisation.getUiCulture();
             // Any failed lookup before the first parameter is added ends registration with
             // INTERNAL_ERROR and leaves no parameters registered.

@@ -194,7 +194,7 @@ namespace Jalranix.RrxData
         /// </summary>
         public static string getSourceParameterName(MaterialType materialType, Culture culture)
         {
-            RrxResourceManager mgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.roomQuantitiesMgd, RrxUtil.getCommonAssembly(), culture);
+            RrxResourceManager mgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase_Project, RrxUtil.getCommonAssembly(), culture);
             if (mgr == null)
             {
                 return null;
@@ -230,7 +230,7 @@ namespace Jalranix.RrxData
         }
         public static string getMaterialParameterName(MaterialType materialType, Culture culture)
         {
-            RrxResourceManager mgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.roomQuantitiesMgd, RrxUtil.getCommonAssembly(), culture);
+            RrxResourceManager mgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase_Project, RrxUtil.getCommonAssembly(), culture);
             if (mgr == null)
             {
                 return null;

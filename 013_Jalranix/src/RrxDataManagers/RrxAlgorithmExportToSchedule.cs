@@ -206,7 +206,7 @@ namespace Jalranix.RrxDataManagers
 
       AktFI = null;
 
-      propRM = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRoomQuantities, RrxUtil.getCommonAssembly());
+      propRM = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase_Project, RrxUtil.getCommonAssembly());
       myRM = RrxResourceManagerProvider.getResourceManager(Modules.kRrxBase);
 
       // Without a project resource manager the parameter name is empty, and the lookup for each

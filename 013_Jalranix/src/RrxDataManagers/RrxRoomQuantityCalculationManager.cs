@@ -868,7 +868,7 @@ namespace Jalranix.RrxDataManagers
         public ResultStatus updateCultureToProjectResource(Culture culture)
         {
             RrxParameterDefinitionShared parameterDefinition = null;
-            RrxResourceManager projectResourceManager = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase, RrxUtil.getCommonAssembly(), culture);
+            RrxResourceManager projectResourceManager = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase_Project, RrxUtil.getCommonAssembly(), culture);
             RrxDictionaryFamilyGroupData dictionary = RrxDictionaryManager.instance().getDictionary("DACH_DICTIONARY_RBI_MATERIAL_STYLE", -1, false) as RrxDictionaryFamilyGroupData;
             if (dictionary != null)
             {
