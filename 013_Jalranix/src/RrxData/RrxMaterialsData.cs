@@ -146,13 +146,13 @@ namespace Jalranix.RrxData
             string propValueStr = null;
             if (properties == null)
             {
-                return ResultStatus.rsFailed;
+                return ResultStatus.kFail;
             }
             if (propName == null)
             {
-                return ResultStatus.rsFailed;
+                return ResultStatus.kFail;
             }
-            if (RrxPropertyStringButton.getPropertyValue(ref propValueStr, propName, properties) == ResultStatus.rsSuccess)
+            if (RrxPropertyStringButton.getPropertyValue(ref propValueStr, propName, properties) == ResultStatus.kOk)
             {
                 //convert string names to elementids
                 if (propValueStr != null)
@@ -161,7 +161,7 @@ namespace Jalranix.RrxData
                     RrxMaterialsManager.instance().convertMaterialNamesToElementArray(propValueStr, mMaterials);
                 }
             }
-            return ResultStatus.rsSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -173,11 +173,11 @@ namespace Jalranix.RrxData
             {
                 if (properties == null)
                 {
-                    return ResultStatus.rsFailed;
+                    return ResultStatus.kFail;
                 }
                 if (propName == null)
                 {
-                    return ResultStatus.rsFailed;
+                    return ResultStatus.kFail;
                 }
                 string matNames = null;
                 RrxMaterialsManager.instance().convertMaterialElementArrayToNames(mMaterials, ref matNames);

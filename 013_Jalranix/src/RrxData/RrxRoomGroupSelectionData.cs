@@ -246,7 +246,7 @@ namespace Jalranix.RrxData
         {
             // The resource manager is looked up before the input checks, so it is fetched even
             // when the input is rejected.
-            RrxResourceManager resourceManager = RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Modules.mModuleMvpRoomManager);
+            RrxResourceManager resourceManager = RrxDataManagers.RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
 
             if (propertyArrayArray == null)
             {

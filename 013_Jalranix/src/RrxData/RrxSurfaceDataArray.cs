@@ -38,7 +38,7 @@ namespace Jalranix.RrxData
             if (!(key is RrxSurfaceData))
             {
                 RrxUtil.dbgMessage("Surface Data Array add only surface data objects!");
-                return ResultStatus.failureWrongType;
+                return ResultStatus.kNotThatKindOfElement;
             }
             return base.add(key);
         }
@@ -103,32 +103,32 @@ namespace Jalranix.RrxData
                                 RrxElementId id = (RrxElementId) data2.Elements.getAt(position);
                                 if ((id != null) && (id.ElementId.IntegerValue == elemIntegerId))
                                 {
-                                    return ResultStatus.success;
+                                    return ResultStatus.kOk;
                                 }
                             }
                         }
                     }
                     else if (surfaceData.Elements.find(elemIntegerId, ref position))
                     {
-                        return ResultStatus.success;
+                        return ResultStatus.kOk;
                     }
                 }
             }
             // On failure the ref argument is always null, so callers can test it instead of the
             // status.
             surfaceData = null;
-            return ResultStatus.failureCouldNotFind;
+            return ResultStatus.kNotFound;
         }
 
         public ResultStatus getSurfaceDataByElement(RrxElementId elemId, ref RrxSurfaceData surfaceData)
         {
             if (elemId == null)
             {
-                return ResultStatus.failureInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (elemId.ElementId == null)
             {
-                return ResultStatus.failureInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             return this.getSurfaceDataByElement(elemId.ElementId.IntegerValue, ref surfaceData);
         }
@@ -137,11 +137,11 @@ namespace Jalranix.RrxData
         {
             if (elem == null)
             {
-                return ResultStatus.failureInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (elem.Id == null)
             {
-                return ResultStatus.failureInvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             return this.getSurfaceDataByElement(elem.Id.IntegerValue, ref surfaceData);
         }
@@ -160,15 +160,15 @@ namespace Jalranix.RrxData
                     for (int position = 0; position < data.FaceArray.size(); position++)
                     {
                         RrxFaceData data2 = data.FaceArray.getAt(position) as RrxFaceData;
-                        if ((data2 != null) && (data2.getSubareaDataByElement(elemIntegerId, ref subareaData) == ResultStatus.success))
+                        if ((data2 != null) && (data2.getSubareaDataByElement(elemIntegerId, ref subareaData) == ResultStatus.kOk))
                         {
-                            return ResultStatus.success;
+                            return ResultStatus.kOk;
                         }
                     }
                 }
             }
             subareaData = null;
-            return ResultStatus.failureCouldNotFind;
+            return ResultStatus.kNotFound;
         }
 
         public void listAllParameters(RrxStreamWriterText stream)
@@ -210,20 +210,20 @@ namespace Jalranix.RrxData
         /// </summary>
         public ResultStatus process(ProcessType processType, object data)
         {
-            ResultStatus status = ResultStatus.successNoAction;
+            ResultStatus status = ResultStatus.kNotModified;
             RrxMap map = null;
             if (processType == ProcessType.kContainerEntry)
             {
                 map = data as RrxMap;
                 if (map == null)
                 {
-                    return ResultStatus.failureInvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
             }
             else if (processType == ProcessType.kRoombookSpaceFaceSubAreaDelete)
             {
                 // Subarea deletion is not passed on to the surfaces.
-                return ResultStatus.successNoAction;
+                return ResultStatus.kNotModified;
             }
             for (int i = 0; i < base.size(); i++)
             {

@@ -31,21 +31,21 @@ namespace Jalranix.RrxDataManagers
 			ResultStatus result;
 			if (currentRoomQuantityCalculationStyle == null)
 			{
-				result = ResultStatus.failure;
+				result = ResultStatus.kFail;
 			}
 			else
 			{
 				bool bCalculate = currentRoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.floor);
 				if (!bCalculate)
 				{
-					result = ResultStatus.success;
+					result = ResultStatus.kOk;
 				}
 				else
 				{
 					// Two progress steps are reserved per selected room; when floor calculation is
 					// switched off the step count is left untouched.
 					mStepNumber = currentRoomQuantityCalculationStyle.Selection.RoomSelection.Size * 2;
-					result = ResultStatus.success;
+					result = ResultStatus.kOk;
 				}
 			}
 			return result;
@@ -54,7 +54,7 @@ namespace Jalranix.RrxDataManagers
 		public override ResultStatus end()
 		{
 			base.end();
-			return ResultStatus.success;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -70,37 +70,37 @@ namespace Jalranix.RrxDataManagers
 			bool flag = false;
 			if (floorElem == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			if (room == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			RrxCacheFloorCeilingData floorCeilingCacheData = RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(floorElem);
 			if (floorCeilingCacheData == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			if (floorCeilingCacheData.Body == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			if (floorCeilingCacheData.BodyWithoutSubtractions == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			if (floorCeilingCacheData.LiftedBodyWithoutSubtractionsAsFloor == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			RrxRoomCacheData roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
 			if (roomCacheData == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			if (roomCacheData.RoomExtrusionForFloor == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			// Reset before the Floor branch so non-Floor elements fall through to the boolean
 			// subtraction below.
@@ -111,7 +111,7 @@ namespace Jalranix.RrxDataManagers
 				rrxGeProfile = RrxFullGeometryManager.instance().getProjectedProfile(floorElem, true);
 				if (rrxGeProfile == null)
 				{
-					return ResultStatus.failure;
+					return ResultStatus.kFail;
 				}
 				// Any step in this chain can yield null; the plane is built only when a point, its
 				// projection onto the top face and the normal all exist.
@@ -149,7 +149,7 @@ namespace Jalranix.RrxDataManagers
 			}
 			if (roomCutByFloor == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			ResultStatus result;
 			// The element body is computed on a copy, so the cached BodyWithoutSubtractions stays
@@ -175,38 +175,38 @@ namespace Jalranix.RrxDataManagers
 		protected ResultStatus computeThresholdArea(Element floorElem, RrxBody floorBody, Room room, bool isOfTypeFloorInsideRoom, RrxBody roomCutByFloor, RrxElementIdArray computedDoors, ref double dThresholdArea)
 		{
 			RrxBody liftedFloorBody = null;
-			ResultStatus result = ResultStatus.success;
+			ResultStatus result = ResultStatus.kOk;
 			RrxGeProfile rrxGeProfile = null;
 			RrxGeProfile rrxGeProfile2 = new RrxGeProfile();
 			dThresholdArea = 0.0;
 			if (floorElem == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			if (floorBody == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			if (room == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			if (rrxGeProfile2 == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			if (roomCutByFloor == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			Floor floor = floorElem as Floor;
 			if (floor == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			if (RrxRoomQuantityCalculationManager.instance().getFloorCeilingCacheData(floorElem) == null)
 			{
-				return ResultStatus.failure;
+				return ResultStatus.kFail;
 			}
 			RrxRoomCacheData roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
 			foreach (Element current in roomCacheData.WallElements)
@@ -337,9 +337,9 @@ namespace Jalranix.RrxDataManagers
 					// If the upward section fails but the downward one keeps the whole opening
 					// volume, the opening lies wholly on one side, and an empty body stands in for
 					// the upper half.
-					if (resultStatus != ResultStatus.success)
+					if (resultStatus != ResultStatus.kOk)
 					{
-						if (resultStatus2 != ResultStatus.success || RrxUtilDb.compare(rrxBody3.Volume, doorCacheData.OpeningBody.Volume) != CompareStatus.equalTo)
+						if (resultStatus2 != ResultStatus.kOk || RrxUtilDb.compare(rrxBody3.Volume, doorCacheData.OpeningBody.Volume) != CompareStatus.equalTo)
 						{
 							bSectionsValid = false;
 						}
@@ -348,7 +348,7 @@ namespace Jalranix.RrxDataManagers
 							rrxBody2 = new RrxBody();
 						}
 					}
-					else if (resultStatus2 != ResultStatus.success)
+					else if (resultStatus2 != ResultStatus.kOk)
 					{
 						bSectionsValid = false;
 					}
@@ -409,11 +409,11 @@ namespace Jalranix.RrxDataManagers
 			{
 				if (floorElem == null)
 				{
-					return ResultStatus.failure;
+					return ResultStatus.kFail;
 				}
 				if (bodyTouchDataArray == null)
 				{
-					return ResultStatus.failure;
+					return ResultStatus.kFail;
 				}
 				dArea = 0.0;
 				for (int num = bodyTouchDataArray.size() - 1; num >= 0; num--)

@@ -29,7 +29,7 @@ namespace Jalranix.RrxDataManagers
 		public override ResultStatus end()
 		{
 			base.end();
-			return ResultStatus.success;
+			return ResultStatus.kOk;
 		}
 
 		[HandleProcessCorruptedStateExceptions]

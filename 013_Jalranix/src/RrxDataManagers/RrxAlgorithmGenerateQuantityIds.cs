@@ -21,7 +21,7 @@ namespace Jalranix.RrxDataManagers
 		{
 			// One progress step for each room boundary segment.
 			mStepNumber = RrxRoomQuantityCalculationManager.instance().ProgressRoomBoundarySegmentNumber;
-			return ResultStatus.success;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus run()
@@ -44,7 +44,7 @@ namespace Jalranix.RrxDataManagers
 		public override ResultStatus end()
 		{
 			base.end();
-			return ResultStatus.success;
+			return ResultStatus.kOk;
 		}
 
 		[HandleProcessCorruptedStateExceptions]

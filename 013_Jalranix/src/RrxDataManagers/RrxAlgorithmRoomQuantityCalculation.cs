@@ -26,7 +26,7 @@ namespace Jalranix.RrxDataManagers
 			ResultStatus result;
 			if (rrxAlgorithmDetectRoomElements == null)
 			{
-				result = ResultStatus.failure;
+				result = ResultStatus.kFail;
 			}
 			else
 			{
@@ -37,7 +37,7 @@ namespace Jalranix.RrxDataManagers
 				RrxAlgorithmComputeRoomCircumference rrxAlgorithmComputeRoomCircumference = new RrxAlgorithmComputeRoomCircumference();
 				if (rrxAlgorithmComputeRoomCircumference == null)
 				{
-					result = ResultStatus.failure;
+					result = ResultStatus.kFail;
 				}
 				else
 				{
@@ -45,7 +45,7 @@ namespace Jalranix.RrxDataManagers
 					RrxAlgorithmComputeWallSurfaces rrxAlgorithmComputeWallSurfaces = new RrxAlgorithmComputeWallSurfaces();
 					if (rrxAlgorithmComputeWallSurfaces == null)
 					{
-						result = ResultStatus.failure;
+						result = ResultStatus.kFail;
 					}
 					else
 					{
@@ -53,7 +53,7 @@ namespace Jalranix.RrxDataManagers
 						RrxAlgorithmComputeFloorSurfaces rrxAlgorithmComputeFloorSurfaces = new RrxAlgorithmComputeFloorSurfaces();
 						if (rrxAlgorithmComputeFloorSurfaces == null)
 						{
-							result = ResultStatus.failure;
+							result = ResultStatus.kFail;
 						}
 						else
 						{
@@ -61,7 +61,7 @@ namespace Jalranix.RrxDataManagers
 							RrxAlgorithmComputeSlabSurfaces rrxAlgorithmComputeSlabSurfaces = new RrxAlgorithmComputeSlabSurfaces();
 							if (rrxAlgorithmComputeSlabSurfaces == null)
 							{
-								result = ResultStatus.failure;
+								result = ResultStatus.kFail;
 							}
 							else
 							{
@@ -69,7 +69,7 @@ namespace Jalranix.RrxDataManagers
 								RrxAlgorithmComputeFurnishingObjects rrxAlgorithmComputeFurnishingObjects = new RrxAlgorithmComputeFurnishingObjects();
 								if (rrxAlgorithmComputeFurnishingObjects == null)
 								{
-									result = ResultStatus.failure;
+									result = ResultStatus.kFail;
 								}
 								else
 								{
@@ -77,7 +77,7 @@ namespace Jalranix.RrxDataManagers
 									RrxAlgorithmGenerateQuantityIds rrxAlgorithmGenerateQuantityIds = new RrxAlgorithmGenerateQuantityIds();
 									if (rrxAlgorithmGenerateQuantityIds == null)
 									{
-										result = ResultStatus.failure;
+										result = ResultStatus.kFail;
 									}
 									else
 									{
@@ -85,7 +85,7 @@ namespace Jalranix.RrxDataManagers
 										RrxAlgorithmExportToSchedule rrxAlgorithmExportToSchedule = new RrxAlgorithmExportToSchedule();
 										if (rrxAlgorithmExportToSchedule == null)
 										{
-											result = ResultStatus.failure;
+											result = ResultStatus.kFail;
 										}
 										else
 										{
@@ -95,7 +95,7 @@ namespace Jalranix.RrxDataManagers
 											// the progress dialog is set up.
 											base.init();
 											RrxUiManager.instance().UpdateProgressDialog(false, null, 0, mStepNumber, 0);
-											result = ResultStatus.success;
+											result = ResultStatus.kOk;
 										}
 									}
 								}
@@ -113,7 +113,7 @@ namespace Jalranix.RrxDataManagers
 			base.end();
 			// Finishing the calculation in the manager comes after the step teardown.
 			RrxRoomQuantityCalculationManager.instance().completeRoomQuantityCalculation();
-			return ResultStatus.success;
+			return ResultStatus.kOk;
 		}
 
 		[HandleProcessCorruptedStateExceptions]
