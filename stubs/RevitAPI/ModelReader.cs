@@ -81,7 +81,7 @@ namespace Autodesk.Revit.DB
             return t;
         }
 
-        static Element Make(Document doc, XmlElement x)
+        internal static Element Make(Document doc, XmlElement x)
         {
             switch (x.Name)
             {

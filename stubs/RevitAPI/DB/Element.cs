@@ -43,7 +43,7 @@ namespace Autodesk.Revit.DB
         public string UniqueId => "stub-" + Id.IntegerValue.ToString("D8");
         public ElementId LevelId { get; internal set; } = ElementId.InvalidElementId;
         Location mLocation;
-        public Location Location { get => mLocation; internal set { mLocation = value; if (value is LocationCurve lc) lc.mOwner = this; } }
+        public Location Location { get => mLocation; internal set { mLocation = value; if (value != null) value.mOwner = this; } }
         public ElementId GroupId { get; internal set; } = ElementId.InvalidElementId;
         public ElementId OwnerViewId { get; internal set; } = ElementId.InvalidElementId;
         public bool ViewSpecific => OwnerViewId != ElementId.InvalidElementId;

@@ -20,5 +20,6 @@ namespace Autodesk.Revit.DB
         public IList<ElementId> GetBeamIds() => new List<ElementId>();
         public CurveArray Profile { get; internal set; } = new CurveArray();
         public double Elevation { get; set; }
+        public XYZ Direction { get; set; } = XYZ.BasisX;
     }
 }

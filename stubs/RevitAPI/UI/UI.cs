@@ -251,6 +251,7 @@ namespace Autodesk.Revit.UI
         internal PulldownButton(string name, RibbonItemType type) : base(name, type) { }
         /// <summary>The buttons in the pull-down, in order: read by the host.</summary>
         public List<PushButton> Buttons { get; } = new List<PushButton>();
+        public PushButton AddPushButton(PushButtonData data) { var b = (PushButton)data.Create(); Buttons.Add(b); return b; }
         public IList<PushButton> GetItems() => Buttons.ToList();
         public void AddSeparator() { }
     }
