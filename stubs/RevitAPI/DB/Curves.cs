@@ -40,7 +40,7 @@ namespace Autodesk.Revit.DB
             return tr;
         }
         /// <summary>Closest point by sampling then refining the parameter.</summary>
-        public IntersectionResult Project(XYZ p)
+        public virtual IntersectionResult Project(XYZ p)
         {
             int n = 200; double best = mStart, bd = double.MaxValue;
             double lo = mBound ? mStart : mStart - 1e4, hi = mBound ? mEnd : mEnd + 1e4;
@@ -61,6 +61,12 @@ namespace Autodesk.Revit.DB
         public SetComparisonResult Intersect(Curve other, out IntersectionResultArray results)
         {
             results = new IntersectionResultArray();
+            if (this is Line && other is Arc || this is Arc && other is Line)
+            {
+                var line = this as Line ?? (Line)other; var arc = this as Arc ?? (Arc)other;
+                foreach (var q in LineArc(line, arc)) Add(results, q);
+                return results.Size == 0 ? SetComparisonResult.Disjoint : SetComparisonResult.Overlap;
+            }
             IList<XYZ> a = Tessellate(), b = other.Tessellate();
             bool overlap = false;
             for (int i = 0; i + 1 < a.Count; i++)
@@ -87,6 +93,25 @@ namespace Autodesk.Revit.DB
             if (overlap) return SetComparisonResult.Equal;
             return results.Size == 0 ? SetComparisonResult.Disjoint : SetComparisonResult.Overlap;
         }
+        /// <summary>Points where a line crosses an arc, both in the arc's plane.</summary>
+        static IEnumerable<XYZ> LineArc(Line line, Arc arc)
+        {
+            XYZ n = arc.Normal, o = line.Origin - arc.Center, d = line.Direction;
+            if (Math.Abs(d.DotProduct(n)) > 1e-9 || Math.Abs(o.DotProduct(n)) > 1e-6) yield break;
+            double b = o.DotProduct(d), c = o.DotProduct(o) - arc.Radius * arc.Radius, disc = b * b - c;
+            if (disc < -1e-12) yield break;
+            double r = Math.Sqrt(Math.Max(0, disc));
+            foreach (double t in disc < 1e-12 ? new[] { -b } : new[] { -b - r, -b + r })
+            {
+                if (line.IsBound && !line.IsInside(t)) continue;
+                XYZ p = line.EvaluateRaw(t), v = p - arc.Center;
+                double ang = Math.Atan2(v.DotProduct(arc.YDirection), v.DotProduct(arc.XDirection));
+                double s0 = arc.GetEndParameter(0), s1 = arc.GetEndParameter(1);
+                while (ang < s0 - 1e-9) ang += 2 * Math.PI;
+                while (ang > s0 + 2 * Math.PI + 1e-9) ang -= 2 * Math.PI;
+                if (!arc.IsBound || ang <= s1 + 1e-9) yield return p;
+            }
+        }
         void Add(IntersectionResultArray res, XYZ p)
         {
             foreach (var r in res) if (r.XYZPoint.IsAlmostEqualTo(p, 1e-6)) return;
@@ -104,6 +129,13 @@ namespace Autodesk.Revit.DB
         public XYZ Direction => mDir;
         public override XYZ EvaluateRaw(double t) => mOrigin + mDir * t;
         public override double Length => mBound ? mEnd - mStart : double.PositiveInfinity;
+        public override IntersectionResult Project(XYZ p)
+        {
+            double t = (p - mOrigin).DotProduct(mDir);
+            if (mBound) t = Math.Max(mStart, Math.Min(mEnd, t));
+            XYZ q = EvaluateRaw(t);
+            return new IntersectionResult { XYZPoint = q, Parameter = t, Distance = q.DistanceTo(p) };
+        }
         protected override int Segments => 1;
         protected override Curve Reversed() => CreateBound(GetEndPoint(1), GetEndPoint(0));
         public override Curve CreateTransformed(Transform t)
