@@ -81,7 +81,7 @@ namespace Autodesk.Revit.DB
             return t;
         }
 
-        internal static Element Make(Document doc, XmlElement x)
+        static Element Make(Document doc, XmlElement x)
         {
             switch (x.Name)
             {

@@ -10,14 +10,6 @@ namespace Autodesk.Revit.DB
     public abstract partial class Location
     {
         internal Element mOwner;
-        /// <summary>Moves the element's point or curve by a vector.</summary>
-        public bool Move(XYZ v)
-        {
-            var t = Transform.CreateTranslation(v);
-            if (this is LocationPoint lp) { var old = lp.Point; mOwner?.Document?.Changed(mOwner, () => lp.Point = old); lp.Point = lp.Point + v; return true; }
-            if (this is LocationCurve lc) { var old = lc.Curve; mOwner?.Document?.Changed(mOwner, () => lc.Curve = old); lc.Curve = lc.Curve.CreateTransformed(t); return true; }
-            return false;
-        }
     }
     public partial class LocationCurve : Location
     {
@@ -81,7 +73,6 @@ namespace Autodesk.Revit.DB
         public double Width => WallType?.Width ?? 0;
         public bool Flipped { get; internal set; }
         public bool IsStackedWall => WallType?.Kind == WallKind.Stacked;
-        public IList<ElementId> GetStackedWallMemberIds() => mDoc.mElements.Values.OfType<Wall>().Where(w => w.StackedWallOwnerId == Id).Select(w => w.Id).ToList();
         public XYZ Orientation { get { var c = (Location as LocationCurve)?.Curve; if (c == null) return XYZ.BasisY; XYZ d = (c.GetEndPoint(1) - c.GetEndPoint(0)).Normalize(); var o = new XYZ(d.Y, -d.X, 0); return Flipped ? -o : o; } }
         public CurtainGrid CurtainGrid { get; internal set; }
         public Structure.StructuralWallUsage StructuralUsage { get; set; }

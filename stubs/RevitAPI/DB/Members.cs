@@ -91,26 +91,6 @@ namespace Autodesk.Revit.DB
         public ProjectLocation ActiveProjectLocation => mLocation ?? (mLocation = Add(new ProjectLocation { mName = "Internal" }, BuiltInCategory.INVALID));
         ProjectLocation mLocation;
         /// <summary>A family's own document (a family document holding nothing but the family).</summary>
-        /// <summary>
-        /// Loads a family file: a model-format XML file whose root is a &lt;family&gt; element, or any other
-        /// file as a family of that file's name with one type of the same name. False when the file is
-        /// missing or a family of that name is loaded already.
-        /// </summary>
-        public bool LoadFamily(string path, out Family family)
-        {
-            family = null;
-            if (!System.IO.File.Exists(path)) return false;
-            string name = System.IO.Path.GetFileNameWithoutExtension(path);
-            System.Xml.XmlElement root = null;
-            try { var x = new System.Xml.XmlDocument(); x.Load(path); root = x.DocumentElement?.Name == "family" ? x.DocumentElement : null; } catch (System.Xml.XmlException) { }
-            if (root != null && root.HasAttribute("name")) name = root.GetAttribute("name");
-            if (mElements.Values.OfType<Family>().Any(f => f.Name == name)) return false;
-            if (root != null) { root.RemoveAttribute("id"); foreach (System.Xml.XmlElement s in root.GetElementsByTagName("symbol")) s.RemoveAttribute("id"); family = (Family)ModelReader.Make(this, root); family.mName = name; return true; }
-            family = Add(new Family { mName = name, mFamilyCategory = Settings.Categories.get_Item(BuiltInCategory.OST_GenericModel) }, BuiltInCategory.INVALID);
-            var sym = Add(new FamilySymbol { mName = name, FamilyName = name, mFamilyId = family.Id }, BuiltInCategory.OST_GenericModel);
-            family.mSymbols.Add(sym.Id);
-            return true;
-        }
         public Document EditFamily(Family family) => new Document(Application, null) { Title = family.Name, IsFamilyDocument = true, FamilyManager = new FamilyManager() };
     }
 

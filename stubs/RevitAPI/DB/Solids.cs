@@ -199,7 +199,6 @@ namespace Autodesk.Revit.DB
     public static partial class SolidUtils
     {
         public static Solid CreateTransformed(Solid s, Transform t) => s.CreateTransformed(t);
-        public static Solid Clone(Solid s) => s.CreateTransformed(Transform.Identity);
     }
 
     public partial class GeometryElement : GeometryObject, IEnumerable<GeometryObject>
