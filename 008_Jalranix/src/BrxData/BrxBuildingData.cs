@@ -16,6 +16,16 @@ namespace Jalranix.BrxData
 {
 	public class BrxBuildingData : BrxIPersistency, IDisposable
 	{
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
       protected readonly List<BrxQuantityDataArray> mQuantityDataArrayArray;
 		protected readonly BrxIntInfoSortedArray mQuantityDataArraySortByQuantityId;
 		protected readonly BrxArray mQuantityDataArraySortById;

@@ -357,6 +357,16 @@ namespace Jalranix.BrxData
 
 	public class BrxSharedStringsData : BrxIPersistency, IDisposable
 	{
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
 		#region Private
 		private void onDispose0()
 		{

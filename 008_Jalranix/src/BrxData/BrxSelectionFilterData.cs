@@ -14,6 +14,16 @@ namespace Jalranix.BrxData
 {
     public partial class BrxSelectionFilterData : BrxIPersistency, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
         /// <summary>
         /// Copies every filter setting from another BrxSelectionFilterData. If obj is null or of
         /// another type, nothing changes and no error is reported.
