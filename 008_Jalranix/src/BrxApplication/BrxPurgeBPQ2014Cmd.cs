@@ -60,7 +60,7 @@ namespace Jalranix.BrxApplication
 				{
 					// The build number is read from the project information element of the current
 					// document.
-					BrxPersistencyContext brxPersistencyContext = new BrxPersistencyContext(PersistencyType.ePersistencyDwg);
+					BrxPersistencyContext brxPersistencyContext = new BrxPersistencyContext(PersistencyType.kElementParameters);
 					try
 					{
 						brxPersistencyContext.Element = BrxContext.currentContext().document().ProjectInformation;

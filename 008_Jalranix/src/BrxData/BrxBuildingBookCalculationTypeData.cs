@@ -279,6 +279,77 @@ namespace Jalranix.BrxData
 			return resultStatus;
 		}
 
+		/// <summary>
+		/// Writes the member values into the groups createProperties made; the counterpart of
+		/// getDataFromDialog.
+		/// </summary>
+		public virtual ResultStatus setDataToDialog( BrxPropertiesContext context )
+		{
+			BrxPropertyArray propertyArray = null;
+
+			if ( context == null )
+				return ResultStatus.kInvalidInput;
+
+			BrxPropertyArrayArray propertyArrayArray = context.Properties;
+			if ( propertyArrayArray == null )
+				return ResultStatus.kInvalidInput;
+
+			mSelectionFilter.setDataToDialog( propertyArrayArray, false );
+
+			using ( BrxPropertyParameters properties = new BrxPropertyParameters() )
+			{
+				propertyArrayArray.getPropertyArray( ref propertyArray, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropGroupRange ) );
+				if ( propertyArray != null )
+				{
+					properties.setStringValue( BrxUiConvertBuildingBook.detailLevelToString( mDetailLevel ), false, false, false );
+					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropDetailLevel ), propertyArray, properties );
+
+					properties.setStringValue( BrxUiConvertBuildingBook.consideredHeightWidthToString( mConsideredHeightWidth ), false, false, false );
+					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsideredHeightWidth ), propertyArray, properties );
+
+					properties.setValue( mbConsiderExistingParts, false, false, false, null );
+					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderExistingParts ), propertyArray, properties );
+
+					properties.setValue( mbReverseDoorStop, false, false, false, null );
+					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropReverseDoorStop ), propertyArray, properties );
+
+					properties.setValue( mbConsiderWallWrap, false, false, false, null );
+					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderWallWrap ), propertyArray, properties );
+
+					properties.setValue( mbConsiderStructuralDeck, false, false, false, null );
+					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropConsiderStructuralDeck ), propertyArray, properties );
+				}
+
+				propertyArrayArray.getPropertyArray( ref propertyArray, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropGroupOutput ) );
+				if ( propertyArray != null )
+				{
+					properties.setStringValue( BrxUiConvertBuildingBook.outputFormatToString( mOutputFormat ), false, false, false );
+					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropOutputFormat ), propertyArray, properties );
+
+					if ( propertyArray.@get( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropOutput ) ) is BrxPropertyMultiple propertyMultiple && !string.IsNullOrEmpty( mOutputTemplate.Path ) )
+					{
+						properties.setStringValue( mOutputTemplate.Path, false, false, false );
+						BrxPropertyBase.setPropertyValue( "Template_Excel", propertyMultiple.Properties, properties );
+					}
+
+					properties.setValue( mbIncludeSketch, false, false, false, null );
+					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropOutputIncludeSketch ), propertyArray, properties );
+				}
+
+				propertyArrayArray.getPropertyArray( ref propertyArray, BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropGroupExportToSchedule ) );
+				if ( propertyArray != null )
+				{
+					properties.setValue( mbExportToSchedule, false, false, false, null );
+					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropExportToSchedule ), propertyArray, properties );
+
+					properties.setTextButtonValue( getSelectedScheduleCategorieFilterAsString(), false, false, false, true, true );
+					BrxPropertyBase.setPropertyValue( BrxUiStringResources.getString( BrxUiStringResources.EStrings.kBuildingBookType_PropExportToSchedule_CategoryFilter ), propertyArray, properties );
+				}
+			}
+
+			return ResultStatus.kOk;
+		}
+
 		public virtual ResultStatus getDataFromDialog( BrxPropertiesContext context )
 		{
 			// Load dialog data into member variables
@@ -355,7 +426,7 @@ namespace Jalranix.BrxData
 					ResultStatus outputTemplateExport = BrxPropertyStringList.getPropertyValue( ref str, "Template_Excel", propertyMultiple.Properties );
 					// An eStringToken result is accepted as well as eOK. Only the Excel template
 					// list is read back into the path.
-					if ( ( outputTemplateExport == ResultStatus.eStringToken ) ||
+					if ( ( outputTemplateExport == ResultStatus.kNotModified ) ||
 						 ( outputTemplateExport == ResultStatus.kOk ) )
 					{
 						mOutputTemplate.Path = str;
@@ -496,7 +567,7 @@ namespace Jalranix.BrxData
 				// context that is disposed right after.
 				if ( !mBuildingExtensibleStorageDataHandler.DataGetParameters )
 				{
-					using ( BrxPersistencyContext context = new BrxPersistencyContext( PersistencyType.eDialog ) )
+					using ( BrxPersistencyContext context = new BrxPersistencyContext( PersistencyType.kElementParameters ) )
 					{
 						mBuildingExtensibleStorageDataHandler.getDataParameters( context );
 					}

@@ -131,7 +131,7 @@ namespace Jalranix.BrxDataManagers
                     {
                         defaultPJ.GetProjectPosition(vector);
                     }
-                    context.Type = PersistencyType.BuildingBookInformation;
+                    context.Type = PersistencyType.kElementParameters;
                     type.setParameters(context);
                     completeProgressBar2();
                     BrxBbiTagsVisibilityChecker pvc = new BrxBbiTagsVisibilityChecker();
