@@ -8,6 +8,25 @@ namespace Jalranix.RrxUi
 
     public partial class RrxUiRoomSelection : RrxUiDialog, Jalranix.RrxData.RrxProperties.RrxIDataPropertiesEditor
     {
+        /// <summary>
+        /// Rooms and room groups to select, each in its own property grid. (Written from
+        /// the callers: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxUiRoomSelection(RrxIFormatQuantityData prompt)
+            : base("RoomSelection", prompt)
+        {
+            try
+            {
+                InitializeComponent();
+                initValidation(OK, Cancel, Help);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
         public override void setDataToDialog()
         {
             Jalranix.RrxData.RrxRoomQuantitySelectionData data = mData as Jalranix.RrxData.RrxRoomQuantitySelectionData;
@@ -273,7 +292,7 @@ namespace Jalranix.RrxUi
             ref Object result)
         {
 
-            if (Jalranix.RrxEnums.PropertyEvent.kValueChanged == propEvent)
+            if (Jalranix.RrxEnums.PropertyEvent.kPropertyModified == propEvent)
             {
                 // obj is cast straight to the menu enum, so for kValueChanged this editor expects
                 // a menu item value here.

@@ -49,3 +49,4 @@ namespace Autodesk.Revit.DB
         }
     }
 }
+

@@ -1,11 +1,15 @@
 // Revit API stand-in: members part 014 calls.
-namespace Autodesk.Revit.DB
-{
-    public partial class Wall
-    {
-        /// <summary>The stacked wall this wall is a member of; InvalidElementId for a wall on its own.</summary>
-        public ElementId StackedWallOwnerId { get; internal set; } = ElementId.InvalidElementId;
+using System.Collections.Generic;
 
-        public bool IsStackedWallMember => StackedWallOwnerId != null && StackedWallOwnerId != ElementId.InvalidElementId;
+namespace Autodesk.Revit.UI
+{
+    public partial class UIDocument
+    {
+        public void ShowElements(Autodesk.Revit.DB.ElementSet elements)
+        {
+            var ids = new List<Autodesk.Revit.DB.ElementId>();
+            foreach (Autodesk.Revit.DB.Element e in elements) ids.Add(e.Id);
+            ShowElements(ids);
+        }
     }
 }
