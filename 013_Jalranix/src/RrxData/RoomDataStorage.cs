@@ -41,6 +41,25 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxCacheWallData : RrxCacheWallBaseData
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxCacheWallData()
+        {
+            mWindows = new RrxElementIdArray();
+            mDoors = new RrxElementIdArray();
+            mOpenings = new RrxElementIdArray();
+            mEmbededCurtainWalls = new RrxElementIdArray();
+            mSweeps = new RrxElementIdArray();
+            mReveals = new RrxElementIdArray();
+            mNiches = new RrxElementIdArray();
+            mBodyWithoutSubtractions = new RrxBody();
+            mBodyWithRevealsSweeps = new RrxBody();
+            mBodyWithoutRoofs = new RrxBody();
+            mOpeningBodies = new RrxArray();
+        }
+
         private readonly RrxElementIdArray mWindows;
         private readonly RrxElementIdArray mDoors;
         private readonly RrxElementIdArray mOpenings;
@@ -76,9 +95,9 @@ namespace Jalranix.RrxData
         public ResultStatus addHostedElement(Element elem)
         {
             if (elem == null)
-                return ResultStatus.eBadInput;
+                return ResultStatus.kInvalidInput;
             if (elem.Category == null)
-                return ResultStatus.eBadInput;
+                return ResultStatus.kInvalidInput;
             if (RrxUtil.isDoor(elem))
             {
                 this.mDoors.add(elem);
@@ -99,7 +118,7 @@ namespace Jalranix.RrxData
             {
                 this.mSweeps.add(elem);
             }
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -116,7 +135,7 @@ namespace Jalranix.RrxData
             {
                 if (rrxBody != null)
                     rrxBody.Dispose();
-                return ResultStatus.eSucceeded;
+                return ResultStatus.kOk;
             }
 
             rrxBody.splitInDistinctBodyArray(this.mOpeningBodies);
