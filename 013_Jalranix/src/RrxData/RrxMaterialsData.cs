@@ -13,6 +13,15 @@ namespace Jalranix.RrxData
     public class RrxMaterialsData : RrxIPersistency, IDisposable
     {
         /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxMaterialsData()
+        {
+            mMaterials = new RrxElementIdArray();
+        }
+
+        /// <summary>
         /// Readonly so the same array object lives for the whole instance; copies refill it instead
         /// of replacing it.
         /// </summary>
@@ -137,13 +146,13 @@ namespace Jalranix.RrxData
             string propValueStr = null;
             if (properties == null)
             {
-                return ResultStatus.rsFailed;
+                return ResultStatus.kFail;
             }
             if (propName == null)
             {
-                return ResultStatus.rsFailed;
+                return ResultStatus.kFail;
             }
-            if (RrxPropertyStringButton.getPropertyValue(ref propValueStr, propName, properties) == ResultStatus.rsSuccess)
+            if (RrxPropertyStringButton.getPropertyValue(ref propValueStr, propName, properties) == ResultStatus.kOk)
             {
                 //convert string names to elementids
                 if (propValueStr != null)
@@ -152,7 +161,7 @@ namespace Jalranix.RrxData
                     RrxMaterialsManager.instance().convertMaterialNamesToElementArray(propValueStr, mMaterials);
                 }
             }
-            return ResultStatus.rsSuccess;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -164,11 +173,11 @@ namespace Jalranix.RrxData
             {
                 if (properties == null)
                 {
-                    return ResultStatus.rsFailed;
+                    return ResultStatus.kFail;
                 }
                 if (propName == null)
                 {
-                    return ResultStatus.rsFailed;
+                    return ResultStatus.kFail;
                 }
                 string matNames = null;
                 RrxMaterialsManager.instance().convertMaterialElementArrayToNames(mMaterials, ref matNames);
@@ -185,7 +194,7 @@ namespace Jalranix.RrxData
         /// </summary>
         public static string getSourceParameterName(MaterialType materialType, Culture culture)
         {
-            RrxResourceManager mgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.roomQuantitiesMgd, RrxUtil.getCommonAssembly(), culture);
+            RrxResourceManager mgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase_Project, RrxUtil.getCommonAssembly(), culture);
             if (mgr == null)
             {
                 return null;
@@ -221,7 +230,7 @@ namespace Jalranix.RrxData
         }
         public static string getMaterialParameterName(MaterialType materialType, Culture culture)
         {
-            RrxResourceManager mgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.roomQuantitiesMgd, RrxUtil.getCommonAssembly(), culture);
+            RrxResourceManager mgr = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase_Project, RrxUtil.getCommonAssembly(), culture);
             if (mgr == null)
             {
                 return null;

@@ -13,6 +13,16 @@ namespace Jalranix.RrxDataManagers
     ********************************************************************/
     public class RrxScheduleParametersManager : IDisposable
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxScheduleParametersManager()
+        {
+            mParameterDefinitions = new Jalranix.RrxUtils.RrxArray();
+            mScheduleSharedParameterGroupName = new Jalranix.RrxUtils.RrxStringResource();
+        }
+
         #region Fields
         /*****************************************************************************************/
         // Singleton representing Room Parameters
@@ -168,7 +178,7 @@ namespace Jalranix.RrxDataManagers
         {
             // The return value is dropped, so the call only matters for its side effects.
             RrxResourceManagerProvider.getProjectResourceManager(Jalranix.RrxEnums.Modules.kRrxBase_Project);
-            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
+            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kRoombookSchedule);
             if (pGroup != null)
             {
                 // The loop relies on the enum being contiguous from CompletePaint to
@@ -188,7 +198,7 @@ namespace Jalranix.RrxDataManagers
         /// </summary>
         public Jalranix.RrxEnums.ResultStatus resetProjectResource()
         {
-            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
+            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kRoombookSchedule);
             if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             // Parameters that are not shared definitions are skipped silently.
             for (Jalranix.RrxEnums.Parameters param = Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint; param <= Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintTrimPaintProductId; param++)
@@ -207,7 +217,7 @@ namespace Jalranix.RrxDataManagers
         /// </summary>
         public Jalranix.RrxEnums.ResultStatus setCultureToProjectResource(Jalranix.RrxEnums.Culture culture)
         {
-            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
+            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kRoombookSchedule);
             if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             // The culture is set on the group first and then on each shared definition in the
             // range.
@@ -272,7 +282,7 @@ namespace Jalranix.RrxDataManagers
             }
 
 
-            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kScheduleRoomBook);
+            Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kRoombookSchedule);
             if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
 
             // The definitions are created in list order; entries missing from the group or not
