@@ -15,10 +15,3 @@ namespace Autodesk.Revit.UI
     }
 }
 
-namespace Autodesk.Revit.DB
-{
-    public partial class OverrideGraphicSettings : IDisposable
-    {
-        public void Dispose() { }
-    }
-}

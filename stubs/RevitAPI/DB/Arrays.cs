@@ -22,8 +22,8 @@ namespace Autodesk.Revit.DB
         [System.Runtime.CompilerServices.IndexerName("Items")] public T this[int index] { get => mItems[index]; set => mItems[index] = value; }
         public T get_Item(int index) => mItems[index];
         public void set_Item(int index, T item) => mItems[index] = item;
-        public void Append(T item) => mItems.Add(item);
-        public void Insert(T item, int index) => mItems.Insert(index, item);
+        public virtual void Append(T item) => mItems.Add(item);
+        public virtual void Insert(T item, int index) => mItems.Insert(index, item);
         public void Clear() => mItems.Clear();
         public IEnumerator<T> GetEnumerator() => mItems.GetEnumerator();
         IEnumerator IEnumerable.GetEnumerator() => mItems.GetEnumerator();

@@ -274,7 +274,7 @@ namespace Autodesk.Revit.DB
     public partial class TableView : View { }
     public partial class ViewSchedule : TableView { }
 
-    public partial class OverrideGraphicSettings
+    public partial class OverrideGraphicSettings : APIObject
     {
         public Color ProjectionLineColor { get; private set; } = Color.InvalidColorValue;
         public ElementId SurfaceForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
