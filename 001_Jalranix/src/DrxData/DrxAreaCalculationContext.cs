@@ -1,5 +1,7 @@
 using Jalranix.DrxEnums;
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxData
 {
     /// <summary>
@@ -8,7 +10,7 @@ namespace Jalranix.DrxData
     /// </summary>
     public class DrxAreaCalculationContext : System.IDisposable
     {
-        protected DrxRoomData mRoom;
+        protected PrilavelRoomData mRoom;
         protected SubRoomType mSubRoomType;
         protected DrxRoomGroupData mRoomGroupData;
         protected readonly DrxElementId mRoomGroup;
@@ -35,7 +37,7 @@ namespace Jalranix.DrxData
             }
         }
 
-        public DrxRoomData Room
+        public PrilavelRoomData Room
         {
             get { return mRoom; }
             set { mRoom = value; }

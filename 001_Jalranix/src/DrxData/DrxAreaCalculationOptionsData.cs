@@ -53,7 +53,7 @@ namespace Jalranix.DrxData
                 {
                     return ResultStatus.kInvalidInput;
                 }
-                if (context.Type == PersistencyType.PERSISTENCY_XML)
+                if (context.Type == PersistencyType.kXML)
                 {
                     if (context.XMLParser == null)
                     {
@@ -178,7 +178,7 @@ namespace Jalranix.DrxData
                     // so it can read its own settings such as the working families.
                     status = base.getParameters(context);
                 }
-                else if (context.Type == PersistencyType.PERSISTENCY_MANAGED)
+                else if (context.Type == PersistencyType.kElementParameters)
                 {
                     // DataType 0 covers the base class's share of the storage. Any other type is
                     // handled by the room manager, which writes straight into these fields by

@@ -9,6 +9,8 @@ using Jalranix.DrxUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxData
 {
     public class DrxCacheRoomStairData : IDisposable
@@ -62,7 +64,7 @@ namespace Jalranix.DrxData
     {
         public readonly DrxElementId mRoom;
 
-        public DrxRoomData mRoomData;
+        public PrilavelRoomData mRoomData;
 
         public double mdBaseOffset;
 
@@ -315,7 +317,7 @@ namespace Jalranix.DrxData
 {
     public class DrxCacheLevelRoomData : IDisposable
     {
-        public DrxRoomData mRoomData;
+        public PrilavelRoomData mRoomData;
 
         public readonly DrxSubRoomDataArray mSubRoomDataArray;
 

@@ -89,7 +89,7 @@ namespace Jalranix.DrxData
             if (context is null) return ResultStatus.kFail;
             // Only the schedule persistency type does any work here. Every other type,
             // kPersistency included, returns success without changes.
-            if (context.Type == PersistencyType.kPersistency || context.Type != PersistencyType.kPersistencySchedule)
+            if (context.Type == PersistencyType.kElementParameters || context.Type != PersistencyType.kSchedule)
             {
                 return ResultStatus.kOk;
             }
@@ -252,7 +252,7 @@ namespace Jalranix.DrxData
 
                 // The type is set before the properties are built, so custom data below sees the
                 // schedule type.
-                context.Type = (int)PersistencyType.kPersistencySchedule;
+                context.Type = (int)PersistencyType.kSchedule;
                 pdata.createPropertyArray(ref parray, getPropertyName(EProperty.kPropertyGroup), ItemId: 0);
                 if (parray != null)
                 {
@@ -299,7 +299,7 @@ namespace Jalranix.DrxData
 
             using (DrxPropertyParameters parameters = new DrxPropertyParameters())
             {
-                context.Type = (int)PersistencyType.kPersistencySchedule;
+                context.Type = (int)PersistencyType.kSchedule;
                 pdata.beginSetingData(this, context.Add);
                 pdata.getPropertyArray(ref parray, getPropertyName(EProperty.kPropertyGroup));
                 if (parray != null)
@@ -356,7 +356,7 @@ namespace Jalranix.DrxData
 
                 parray = null;
                 value = null;
-                context.Type = (int)PersistencyType.kPersistencySchedule;
+                context.Type = (int)PersistencyType.kSchedule;
                 pdata.getPropertyArray(ref parray, getPropertyName(EProperty.kPropertyGroup));
                 if (parray != null)
                 {

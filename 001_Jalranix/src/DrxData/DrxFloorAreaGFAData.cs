@@ -87,12 +87,12 @@ namespace Jalranix.DrxData
             // returns SUCCESS without touching the schedule tag.
             switch (context.Type)
             {
-                case PersistencyType.kModel: // create new elements
+                case PersistencyType.kElementParameters: // create new elements
                     // This inner switch tests the same value as the outer one, so inside the outer
                     // kModel case it always takes its kModel branch.
                     switch (context.Type)
                     {
-                        case PersistencyType.kModel: // create new elements
+                        case PersistencyType.kElementParameters: // create new elements
                             element = null;
                             // The context must be a surface context carrying an area calculation
                             // type; any other context is rejected before any schedule element is

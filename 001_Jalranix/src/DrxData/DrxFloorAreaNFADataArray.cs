@@ -12,6 +12,8 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using SpatialElement = Autodesk.Revit.DB.SpatialElement;
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxData
 {
     /// <summary>
@@ -29,7 +31,7 @@ namespace Jalranix.DrxData
             try
             {
                 // NFA entries are room data, so the room default serves as the template.
-                mDefaultData = DrxRoomData.getDefaultData();
+                mDefaultData = PrilavelRoomData.getDefaultData();
             }
             catch
             {
@@ -68,7 +70,7 @@ namespace Jalranix.DrxData
         /// <returns></returns>
         public ResultStatus addFormulaData(double area)
         {
-            DrxRoomData newData = new DrxRoomData();
+            PrilavelRoomData newData = new PrilavelRoomData();
 
             DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 
@@ -124,7 +126,7 @@ namespace Jalranix.DrxData
         /// <returns></returns>
         public ResultStatus updateFormulaData(double area)
         {
-            DrxRoomData stored_data = null;
+            PrilavelRoomData stored_data = null;
 
             // if size > 1
             if (size() != 1)
@@ -133,7 +135,7 @@ namespace Jalranix.DrxData
 
                 if (size() > 0)
                 {
-                    stored_data = getAt(0) as DrxRoomData;
+                    stored_data = getAt(0) as PrilavelRoomData;
                 }
 
                 // remove all data
@@ -151,7 +153,7 @@ namespace Jalranix.DrxData
                 // before it is copied.
                 if (stored_data != null && size() > 0)
                 {
-                    DrxRoomData data = getAt(0) as DrxRoomData;
+                    PrilavelRoomData data = getAt(0) as PrilavelRoomData;
 
                     if (data == null)
                     {
@@ -171,7 +173,7 @@ namespace Jalranix.DrxData
                 }
             }
 
-            DrxRoomData formula_data = getAt(0) as DrxRoomData;
+            PrilavelRoomData formula_data = getAt(0) as PrilavelRoomData;
 
             if (formula_data == null)
             {
@@ -192,7 +194,7 @@ namespace Jalranix.DrxData
         /// <returns></returns>
         public ResultStatus initFromRooms(ElementArray rooms)
         {
-            DrxRoomData data = null;
+            PrilavelRoomData data = null;
 
             if (rooms == null)
             {
@@ -210,7 +212,7 @@ namespace Jalranix.DrxData
                     continue;
                 }
 
-                data = new DrxRoomData();
+                data = new PrilavelRoomData();
 
                 if (data == null)
                 {
@@ -235,7 +237,7 @@ namespace Jalranix.DrxData
         /// </summary>
         /// <param name="roomData">Data from rooms.</param>
         /// <returns>Result status.</returns>
-        public static ResultStatus validateData(DrxRoomData roomData)
+        public static ResultStatus validateData(PrilavelRoomData roomData)
         {
             // roomData must not be null. A room counts as valid only if it has a location, which
             // rules out unplaced rooms.

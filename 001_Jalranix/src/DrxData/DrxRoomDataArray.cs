@@ -1,5 +1,7 @@
 using System;
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxData
 {
 /// <summary>
@@ -15,7 +17,7 @@ public class DrxRoomDataArray : Jalranix.DrxUtils.DrxArray
 
 	/// <summary>
 	/// Rebuilds the array in ascending room-number order using the shared string comparer. Entries
-	/// that are not DrxRoomData are dropped, because only rooms are put back after removeAll.
+	/// that are not PrilavelRoomData are dropped, because only rooms are put back after removeAll.
 	/// </summary>
 	public Jalranix.DrxEnums.ResultStatus sort()
 	{
@@ -25,7 +27,7 @@ public class DrxRoomDataArray : Jalranix.DrxUtils.DrxArray
 
 		for (int i = 0; i < size(); ++i)
 		{
-			DrxRoomData roomData = getAt( i ) as DrxRoomData;
+			PrilavelRoomData roomData = getAt( i ) as PrilavelRoomData;
 			if (roomData != null)
 				result = sortInfoArray.insertSorted(roomData.Number, roomData, Jalranix.DrxUtils.DrxStringArray.getStringComparer());
 		}
@@ -40,7 +42,7 @@ public class DrxRoomDataArray : Jalranix.DrxUtils.DrxArray
 			object tag = null;
 			result = sortInfoArray.getAt(j, ref data, ref tag);
 
-			DrxRoomData room = tag as DrxRoomData;
+			PrilavelRoomData room = tag as PrilavelRoomData;
 			if (room != null)
 				add( room );
 		}
@@ -63,7 +65,7 @@ public class DrxRoomDataArray : Jalranix.DrxUtils.DrxArray
 
 		for (int i = 0; i < size(); ++i)
 		{
-			DrxRoomData room = getAt(i) as DrxRoomData;
+			PrilavelRoomData room = getAt(i) as PrilavelRoomData;
 			if ((room != null) && (room.Element != null))
 				rooms.Append(room.Element);
 		}
@@ -75,7 +77,7 @@ public class DrxRoomDataArray : Jalranix.DrxUtils.DrxArray
 /// <summary>
 /// Room data for export.
 /// </summary>
-public class DrxRoomDataForExport : DrxRoomData
+public class DrxRoomDataForExport : PrilavelRoomData
 {
 	#region Members
 

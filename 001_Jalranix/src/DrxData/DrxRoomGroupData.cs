@@ -47,8 +47,8 @@ namespace Jalranix.DrxData
 			//
 			// get the data
 			//
-			if(context.Type == DrxEnums.PersistencyType.Parameters ||
-			   context.Type == DrxEnums.PersistencyType.Elements)
+			if(context.Type == DrxEnums.PersistencyType.kElementParameters ||
+			   context.Type == DrxEnums.PersistencyType.kElementParameters)
 			{
 				// get the element ids associted with this room group
 				//

@@ -18,10 +18,12 @@ using Jalranix.DrxGeometry;
 
 
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxData
 {
     [Guid("759AC3A2-725D-4c4b-B789-2AD6E5CF6243")]
-    public class DrxSubRoomData : DrxRoomBaseData, DrxIDataProperties
+    public class DrxSubRoomData : DrxRoomBaseData
     {
         public static DrxSubRoomData mDefaultData = new DrxSubRoomData();
 
@@ -319,7 +321,7 @@ namespace Jalranix.DrxData
 
             using (DrxAreaCalculationContext context = new DrxAreaCalculationContext())
             {
-                DrxRoomData roomdata = null;
+                PrilavelRoomData roomdata = null;
 
                 Room roomElem = room as Room;
                 if (roomElem != null)
@@ -1228,7 +1230,7 @@ namespace Jalranix.DrxData
         /// reduction is shown. Only this case can be edited. In every other case the field is
         /// read-only and shows the global or none label.
         /// </summary>
-        private string getReductionText(DrxRoomData roomData, bool forSchedule, ref bool readOnly, ref bool textBtnEnabled)
+        private string getReductionText(PrilavelRoomData roomData, bool forSchedule, ref bool readOnly, ref bool textBtnEnabled)
         {
             string reductionText = null;
 
@@ -1320,7 +1322,7 @@ namespace Jalranix.DrxData
         [return: MarshalAs(UnmanagedType.U1)]
         public bool getPropertyReadOnly(EProperty prop, [MarshalAs(UnmanagedType.U1)] bool bForRead)
         {
-            DrxRoomData roomData = null;
+            PrilavelRoomData roomData = null;
             // Only non-normal subareas take the early return here. A normal subarea falls through,
             // and its ignore flag ends up read-only.
             if (prop == EProperty.kIgnore)

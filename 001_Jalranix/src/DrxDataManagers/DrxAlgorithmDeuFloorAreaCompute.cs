@@ -1,5 +1,7 @@
 using System;
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxDataManagers
 {
     /// <summary>
@@ -259,8 +261,8 @@ namespace Jalranix.DrxDataManagers
                         makeStep2();
                     }
 
-                    Jalranix.DrxData.DrxRoomData roomItemData =
-                       floorAreaData.NFASelectionData.getAt(i) as Jalranix.DrxData.DrxRoomData;
+                    Jalranix.PrilavelData.PrilavelRoomData roomItemData =
+                       floorAreaData.NFASelectionData.getAt(i) as Jalranix.PrilavelData.PrilavelRoomData;
 
                     if (null != roomItemData)
                     {
@@ -405,8 +407,8 @@ namespace Jalranix.DrxDataManagers
                     return Jalranix.DrxEnums.ResultStatus.kOk;
                 }
 
-                Jalranix.DrxData.DrxRoomData roomItemData = 
-                    floorAreaData.NFASelectionData.getAt(0) as Jalranix.DrxData.DrxRoomData;
+                Jalranix.PrilavelData.PrilavelRoomData roomItemData = 
+                    floorAreaData.NFASelectionData.getAt(0) as Jalranix.PrilavelData.PrilavelRoomData;
                 if (null != roomItemData)
                 {
                     double roomRealArea = roomItemData[Jalranix.DrxEnums.AreaCalculationType.kReal];
@@ -445,7 +447,7 @@ namespace Jalranix.DrxDataManagers
                     Jalranix.DrxData.DrxFloorAreaGFAData gfaSelectionSample = null;
                     Jalranix.DrxData.DrxFloorAreaGFAData gfaDataSample = null;
                     Jalranix.DrxData.DrxFloorAreaCFAData cfaDataSample = null;
-                    Jalranix.DrxData.DrxRoomData nfaDataSample = null;
+                    Jalranix.PrilavelData.PrilavelRoomData nfaDataSample = null;
                     Autodesk.Revit.DB.Level tempLevel = null;
 
                     if (Jalranix.DrxEnums.YesNo.kNo == gfaData.UseSelection)
@@ -533,7 +535,7 @@ namespace Jalranix.DrxDataManagers
                                 makeStep2();
                             }
 
-                            nfaDataSample = floorAreaData.NFASelectionData.getAt(i) as Jalranix.DrxData.DrxRoomData;
+                            nfaDataSample = floorAreaData.NFASelectionData.getAt(i) as Jalranix.PrilavelData.PrilavelRoomData;
                             if (null != nfaDataSample && null != nfaDataSample.Element)
                             {
                                 // The level comes from the room's element. The status of this call
@@ -638,7 +640,7 @@ namespace Jalranix.DrxDataManagers
                     Jalranix.DrxData.DrxFloorAreaCFAData cfaSelectionSample = null;
                     Jalranix.DrxData.DrxFloorAreaGFAData gfaDataSample = null;
                     Jalranix.DrxData.DrxFloorAreaCFAData cfaDataSample = null;
-                    Jalranix.DrxData.DrxRoomData nfaDataSample = null;
+                    Jalranix.PrilavelData.PrilavelRoomData nfaDataSample = null;
                     Autodesk.Revit.DB.Level tempLevel = null;
 
                     if (Jalranix.DrxEnums.YesNo.kNo == cfaData.UseSelection)
@@ -727,7 +729,7 @@ namespace Jalranix.DrxDataManagers
                                 makeStep2();
                             }
 
-                            nfaDataSample = floorAreaData.NFASelectionData.getAt(i) as Jalranix.DrxData.DrxRoomData;
+                            nfaDataSample = floorAreaData.NFASelectionData.getAt(i) as Jalranix.PrilavelData.PrilavelRoomData;
                             if (null != nfaDataSample && null != nfaDataSample.Element)
                             {
                                 result = Jalranix.DrxUtils.DrxUtil.getLevel(nfaDataSample.Element, ref tempLevel);
@@ -823,10 +825,10 @@ namespace Jalranix.DrxDataManagers
 
                 // NFA
                 {
-                    Jalranix.DrxData.DrxRoomData nfaSelectionSample = null;
+                    Jalranix.PrilavelData.PrilavelRoomData nfaSelectionSample = null;
                     Jalranix.DrxData.DrxFloorAreaGFAData gfaDataSample = null;
                     Jalranix.DrxData.DrxFloorAreaCFAData cfaDataSample = null;
-                    Jalranix.DrxData.DrxRoomData nfaDataSample = null;
+                    Jalranix.PrilavelData.PrilavelRoomData nfaDataSample = null;
 
                     if (Jalranix.DrxEnums.YesNo.kNo == nfaData.UseSelection)
                     {
@@ -834,7 +836,7 @@ namespace Jalranix.DrxDataManagers
                         {
                             // The first selected room serves as a template for the category name,
                             // comments and range of new per-level NFA entries.
-                            nfaSelectionSample = floorAreaData.NFASelectionData.getAt(0) as Jalranix.DrxData.DrxRoomData;
+                            nfaSelectionSample = floorAreaData.NFASelectionData.getAt(0) as Jalranix.PrilavelData.PrilavelRoomData;
                         }
                         
                         floorAreaData.NFAFormulaData.removeAll();
@@ -853,13 +855,13 @@ namespace Jalranix.DrxDataManagers
                             {
                                 if (levelMap.ContainsKey(gfaDataSample.Level.UniqueId))
                                 {
-                                    nfaDataSample = levelMap[gfaDataSample.Level.UniqueId] as Jalranix.DrxData.DrxRoomData;
+                                    nfaDataSample = levelMap[gfaDataSample.Level.UniqueId] as Jalranix.PrilavelData.PrilavelRoomData;
                                 }
                                 else
                                 {
                                     // Per-level NFA entries are new room data objects whose
                                     // Element is the level itself, not a room.
-                                    nfaDataSample = new Jalranix.DrxData.DrxRoomData();
+                                    nfaDataSample = new Jalranix.PrilavelData.PrilavelRoomData();
                                     levelMap.Add(gfaDataSample.Level.UniqueId, nfaDataSample);
                                     
                                     nfaDataSample.Element = gfaDataSample.Level;
@@ -910,11 +912,11 @@ namespace Jalranix.DrxDataManagers
                             {
                                 if (levelMap.ContainsKey(cfaDataSample.Level.UniqueId))
                                 {
-                                    nfaDataSample = levelMap[cfaDataSample.Level.UniqueId] as Jalranix.DrxData.DrxRoomData;
+                                    nfaDataSample = levelMap[cfaDataSample.Level.UniqueId] as Jalranix.PrilavelData.PrilavelRoomData;
                                 }
                                 else
                                 {
-                                    nfaDataSample = new Jalranix.DrxData.DrxRoomData();
+                                    nfaDataSample = new Jalranix.PrilavelData.PrilavelRoomData();
                                     levelMap.Add(cfaDataSample.Level.UniqueId, nfaDataSample);
 
                                     nfaDataSample.Element = cfaDataSample.Level;
@@ -962,7 +964,7 @@ namespace Jalranix.DrxDataManagers
                         // list as they are.
                         for (int i = 0, nCount = floorAreaData.NFASelectionData.size(); i < nCount; ++i)
                         {
-                            nfaDataSample = floorAreaData.NFASelectionData.getAt(i) as Jalranix.DrxData.DrxRoomData;
+                            nfaDataSample = floorAreaData.NFASelectionData.getAt(i) as Jalranix.PrilavelData.PrilavelRoomData;
                             if (null != nfaDataSample)
                             {
                                 floorAreaData.NFAFormulaData.add(nfaDataSample);

@@ -5,6 +5,8 @@ using Jalranix.DrxData.DrxDeu;
 using Autodesk.Revit.DB;
 using System.Collections.Generic;
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxDataManagers
 {
     public class DrxAlgorithmDeuFloorAreaComputeDIN277_2016 : DrxAlgorithmCustom
@@ -245,7 +247,7 @@ namespace Jalranix.DrxDataManagers
                 {
                     makeStep();
                     makeStep2();
-                    DrxRoomData drxRoomData = floorAreaData.NFASelectionData.getAt(k) as DrxRoomData;
+                    PrilavelRoomData drxRoomData = floorAreaData.NFASelectionData.getAt(k) as PrilavelRoomData;
                     if (drxRoomData == null)
                     {
                         continue;
@@ -316,7 +318,7 @@ namespace Jalranix.DrxDataManagers
 
             DrxFloorAreaGFAData drxFloorAreaGFAData2 = null;
             DrxFloorAreaCFAData drxFloorAreaCFAData2 = null;
-            DrxRoomData drxRoomData2 = null;
+            PrilavelRoomData drxRoomData2 = null;
             Level level = null;
             // For a derived figure, the enclosure area is recomputed for the unknown bucket and
             // for the enclosure of the first selection item only. The first item stands for the
@@ -369,7 +371,7 @@ namespace Jalranix.DrxDataManagers
                     return ResultStatus.kOk;
                 }
 
-                DrxRoomData drxRoomData3 = floorAreaData.NFASelectionData.getAt(0) as DrxRoomData;
+                PrilavelRoomData drxRoomData3 = floorAreaData.NFASelectionData.getAt(0) as PrilavelRoomData;
                 if (drxRoomData3 != null)
                 {
                     // The net figure is handled differently from the other two. The first room's
@@ -395,7 +397,7 @@ namespace Jalranix.DrxDataManagers
                 Dictionary<string, object> dictionary = new Dictionary<string, object>();
                 DrxFloorAreaGFAData gFAFormulaItem = null;
                 DrxFloorAreaCFAData cFAFormulaItem = null;
-                DrxRoomData nFAFormulaItem = null;
+                PrilavelRoomData nFAFormulaItem = null;
                 drxFloorAreaGFAData2 = null;
                 drxFloorAreaCFAData2 = null;
                 drxRoomData2 = null;
@@ -467,7 +469,7 @@ namespace Jalranix.DrxDataManagers
                     {
                         makeStep();
                         makeStep2();
-                        DrxRoomData drxRoomData4 = floorAreaData.NFASelectionData.getAt(m) as DrxRoomData;
+                        PrilavelRoomData drxRoomData4 = floorAreaData.NFASelectionData.getAt(m) as PrilavelRoomData;
                         if (drxRoomData4 == null || drxRoomData4.Element == null)
                         {
                             continue;
@@ -626,7 +628,7 @@ namespace Jalranix.DrxDataManagers
                     {
                         makeStep();
                         makeStep2();
-                        DrxRoomData drxRoomData5 = floorAreaData.NFASelectionData.getAt(num3) as DrxRoomData;
+                        PrilavelRoomData drxRoomData5 = floorAreaData.NFASelectionData.getAt(num3) as PrilavelRoomData;
                         if (drxRoomData5 == null || drxRoomData5.Element == null)
                         {
                             continue;
@@ -721,7 +723,7 @@ namespace Jalranix.DrxDataManagers
                         // The first net selection room serves as the template for category name,
                         // comments and enclosure. A generated net entry uses the Level itself as
                         // its Element.
-                        drxRoomData2 = floorAreaData.NFASelectionData.getAt(0) as DrxRoomData;
+                        drxRoomData2 = floorAreaData.NFASelectionData.getAt(0) as PrilavelRoomData;
                     }
 
                     floorAreaData.NFAFormulaData.removeAll();
@@ -737,11 +739,11 @@ namespace Jalranix.DrxDataManagers
 
                         if (dictionary.ContainsKey(drxFloorAreaGFAData6.Level.UniqueId))
                         {
-                            nFAFormulaItem = dictionary[drxFloorAreaGFAData6.Level.UniqueId] as DrxRoomData;
+                            nFAFormulaItem = dictionary[drxFloorAreaGFAData6.Level.UniqueId] as PrilavelRoomData;
                         }
                         else
                         {
-                            nFAFormulaItem = new DrxRoomData();
+                            nFAFormulaItem = new PrilavelRoomData();
                             dictionary.Add(drxFloorAreaGFAData6.Level.UniqueId, nFAFormulaItem);
                             nFAFormulaItem.Element = drxFloorAreaGFAData6.Level;
                             if (drxRoomData2 != null)
@@ -787,11 +789,11 @@ namespace Jalranix.DrxDataManagers
 
                         if (dictionary.ContainsKey(drxFloorAreaCFAData6.Level.UniqueId))
                         {
-                            nFAFormulaItem = dictionary[drxFloorAreaCFAData6.Level.UniqueId] as DrxRoomData;
+                            nFAFormulaItem = dictionary[drxFloorAreaCFAData6.Level.UniqueId] as PrilavelRoomData;
                         }
                         else
                         {
-                            nFAFormulaItem = new DrxRoomData();
+                            nFAFormulaItem = new PrilavelRoomData();
                             dictionary.Add(drxFloorAreaCFAData6.Level.UniqueId, nFAFormulaItem);
                             nFAFormulaItem.Element = drxFloorAreaCFAData6.Level;
                             if (drxRoomData2 != null)
@@ -833,7 +835,7 @@ namespace Jalranix.DrxDataManagers
                     // When net is selected, its rooms become the formula entries unchanged.
                     for (int num7 = 0; num7 < floorAreaData.NFASelectionData.size(); num7++)
                     {
-                        drxRoomData2 = floorAreaData.NFASelectionData.getAt(num7) as DrxRoomData;
+                        drxRoomData2 = floorAreaData.NFASelectionData.getAt(num7) as PrilavelRoomData;
                         if (drxRoomData2 != null)
                         {
                             floorAreaData.NFAFormulaData.add(drxRoomData2);

@@ -5,6 +5,8 @@ using Jalranix.DrxData;
 using Jalranix.DrxUi;
 using Jalranix.DrxUtils;
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxDataManagers
 {
 	/// <summary>
@@ -207,7 +209,7 @@ namespace Jalranix.DrxDataManagers
 			{
 				// The using block disposes the write context right after the parameters are set.
 				using(DrxPersistencyContext persistencyContext2 =
-							new DrxPersistencyContext(PersistencyType.pt_Write))
+							new DrxPersistencyContext(PersistencyType.kElementParameters))
 				{
 					persistencyContext = persistencyContext2;
 					persistencyContext.Element = floorElement;
@@ -335,8 +337,8 @@ namespace Jalranix.DrxDataManagers
             {
                 for (int x = 0; x < floorData.NFASelectionData.size(); ++x)
                 {
-                    DrxRoomData itemNow =
-                                floorData.NFASelectionData.getAt(x) as DrxRoomData;
+                    PrilavelRoomData itemNow =
+                                floorData.NFASelectionData.getAt(x) as PrilavelRoomData;
                     if (itemNow != null)
                     {
                         // Rooms contribute their area under the standard calculation type.
@@ -420,7 +422,7 @@ namespace Jalranix.DrxDataManagers
 
                     DrxFloorAreaGFAData sampleGfaData = null;
                     DrxFloorAreaCFAData sampleCfaData = null;
-                    DrxRoomData sampleNFAData = null;
+                    PrilavelRoomData sampleNFAData = null;
                     Level aLevel = null;
 
                     //GFA
@@ -478,8 +480,8 @@ namespace Jalranix.DrxDataManagers
                         //Retain all the things we need about the NFA
                         for (int x = 0; x < floorData.NFASelectionData.size(); ++x)
                         {
-                            DrxRoomData itemNow =
-                                        floorData.NFASelectionData.getAt(x) as DrxRoomData;
+                            PrilavelRoomData itemNow =
+                                        floorData.NFASelectionData.getAt(x) as PrilavelRoomData;
                             if (itemNow != null)
                             {
                                 if (itemNow.Element != null)
@@ -613,8 +615,8 @@ namespace Jalranix.DrxDataManagers
                         //Retain all the things we need about the NFA
                         for (int x = 0; x < floorData.NFASelectionData.size(); ++x)
                         {
-                            DrxRoomData itemNow =
-                                        floorData.NFASelectionData.getAt(x) as DrxRoomData;
+                            PrilavelRoomData itemNow =
+                                        floorData.NFASelectionData.getAt(x) as PrilavelRoomData;
                             if (itemNow != null)
                             {
                                 if (itemNow.Element != null)
@@ -686,7 +688,7 @@ namespace Jalranix.DrxDataManagers
                     {
                         if (floorData.NFASelectionData.size() > 0)
                         {
-                            sampleNFAData = floorData.NFASelectionData.getAt(0) as DrxRoomData;
+                            sampleNFAData = floorData.NFASelectionData.getAt(0) as PrilavelRoomData;
                         }
 
                         //Reset the current formulae
@@ -701,14 +703,14 @@ namespace Jalranix.DrxDataManagers
                                             floorData.GFASelectionData.getAt(x) as DrxFloorAreaGFAData;
                             if ((itemNow != null) && (itemNow.Level != null))
                             {
-                                DrxRoomData nfaData;
+                                PrilavelRoomData nfaData;
                                 if (levelAreaDico.ContainsKey(itemNow.Level.UniqueId))
                                 {
-                                    nfaData = levelAreaDico[itemNow.Level.UniqueId] as DrxRoomData;
+                                    nfaData = levelAreaDico[itemNow.Level.UniqueId] as PrilavelRoomData;
                                 }
                                 else
                                 {
-                                    nfaData = new DrxRoomData();
+                                    nfaData = new PrilavelRoomData();
                                     levelAreaDico.Add(itemNow.Level.UniqueId, nfaData);
                                     // Room entries hold the level as their Element.
                                     nfaData.Element = itemNow.Level;
@@ -747,14 +749,14 @@ namespace Jalranix.DrxDataManagers
                                         floorData.CFASelectionData.getAt(x) as DrxFloorAreaCFAData;
                             if ((itemNow != null) && (itemNow.Level != null))
                             {
-                                DrxRoomData nfaData;
+                                PrilavelRoomData nfaData;
                                 if (levelAreaDico.ContainsKey(itemNow.Level.UniqueId))
                                 {
-                                    nfaData = levelAreaDico[itemNow.Level.UniqueId] as DrxRoomData;
+                                    nfaData = levelAreaDico[itemNow.Level.UniqueId] as PrilavelRoomData;
                                 }
                                 else
                                 {
-                                    nfaData = new DrxRoomData();
+                                    nfaData = new PrilavelRoomData();
                                     levelAreaDico.Add(itemNow.Level.UniqueId, nfaData);
                                     nfaData.Element = itemNow.Level;
 
@@ -786,8 +788,8 @@ namespace Jalranix.DrxDataManagers
                     {
                         for (int x = 0; x < floorData.NFASelectionData.size(); ++x)
                         {
-                            DrxRoomData itemNow =
-                                            floorData.NFASelectionData.getAt(x) as DrxRoomData;
+                            PrilavelRoomData itemNow =
+                                            floorData.NFASelectionData.getAt(x) as PrilavelRoomData;
                             if (itemNow != null)
                             {
                                 floorData.NFAFormulaData.add(itemNow);

@@ -16,6 +16,8 @@ using Jalranix.DrxUi;
 using Jalranix.DrxUtils;
 
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxDataManagers
 {
   /// <summary>
@@ -197,7 +199,7 @@ namespace Jalranix.DrxDataManagers
             //
             // set default data
             //
-            DrxRoomData.setDefaultData(null);
+            PrilavelRoomData.setDefaultData(null);
             // Default data for rooms, categories and CFA/GFA floor areas is cleared after every
             // switch so values from the old standard are not reused.
             DrxRoomCategoryData.setDefaultData(null); ;

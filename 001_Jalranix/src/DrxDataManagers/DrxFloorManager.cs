@@ -145,7 +145,7 @@ namespace Jalranix.DrxDataManagers {
                     // stays null and the persistency context gets a null element.
                     createFloorArea(data.Location, parameters, ref LoElement, null, data.OwnerViewId.getElementView());
 
-                    using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.revit)) {
+                    using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters)) {
                         loPersistencyContext = persistencyContext;
                         loPersistencyContext.Element = LoElement;
                         loPersistencyContext.AdditionalData = mFloorAreaFamily;
@@ -239,7 +239,7 @@ namespace Jalranix.DrxDataManagers {
             // Remembers the last created tag, which is then exposed through FloorAreaValid.
             mFloorAreaValid.setElement(loFloorAreaTag);
 
-            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.revit)) {
+            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters)) {
                 loPersistencyContext = persistencyContext;
 
                 // init persistency parameters

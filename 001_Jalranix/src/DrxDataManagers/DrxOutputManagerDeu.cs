@@ -7,6 +7,8 @@ using Jalranix.DrxData.DrxDeu;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxDataManagers
 {
     public class DrxOutputManagerDeu : DrxIAreasOutputManager
@@ -465,7 +467,7 @@ namespace Jalranix.DrxDataManagers
 
             for (int i = 0; i < floorData.NFAFormulaData.size(); ++i)
             {
-                DrxRoomData aRoomData = floorData.NFAFormulaData.getAt(i) as DrxRoomData;
+                PrilavelRoomData aRoomData = floorData.NFAFormulaData.getAt(i) as PrilavelRoomData;
                 if (null == aRoomData)
                 {
                     continue;
@@ -779,7 +781,7 @@ namespace Jalranix.DrxDataManagers
         /// <param name="flaNFAData">The FLA NFA data.</param>
         /// <param name="flaNFADataArray">The FLA NFA data array.</param>
         /// <returns>Operation result.</returns>
-        protected virtual ResultStatus computeFlaNFATotalsData(DrxRoomData roomData, DrxFlaNFAData flaNFAData, DrxFlaNFADataArray flaNFADataArray)
+        protected virtual ResultStatus computeFlaNFATotalsData(PrilavelRoomData roomData, DrxFlaNFAData flaNFAData, DrxFlaNFADataArray flaNFADataArray)
         {
             if (null == roomData)
             {

@@ -10,6 +10,8 @@ using Jalranix.DrxUtils;
 using Jalranix.DrxData.DrxDeu;
 
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxDataManagers
 {
     public class DrxOutputManagerDeu_DIN277_2016 : DrxOutputManagerDeu
@@ -466,7 +468,7 @@ namespace Jalranix.DrxDataManagers
             floorData.NFAFormulaData.sort();
             for (int k = 0; k < floorData.NFAFormulaData.size(); k++)
             {
-                DrxRoomData roomData = floorData.NFAFormulaData.getAt(k) as DrxRoomData;
+                PrilavelRoomData roomData = floorData.NFAFormulaData.getAt(k) as PrilavelRoomData;
                 if (null == roomData)
                 {
                     continue;
@@ -791,7 +793,7 @@ namespace Jalranix.DrxDataManagers
         /// the room's own data and for the whole array. The plain totals are updated only for rooms
         /// in state 0.
         /// </summary>
-        protected override ResultStatus computeFlaNFATotalsData(DrxRoomData roomData, DrxFlaNFAData flaNFAData, DrxFlaNFADataArray flaNFADataArray)
+        protected override ResultStatus computeFlaNFATotalsData(PrilavelRoomData roomData, DrxFlaNFAData flaNFAData, DrxFlaNFADataArray flaNFADataArray)
         {
             DrxDeuRoomCategoryDataDIN277_2016 categoryFactoryData = null;
             if (roomData.CategoryData.CustomDataArray.size() > 0)

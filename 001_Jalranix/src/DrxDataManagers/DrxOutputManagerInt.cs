@@ -5,6 +5,8 @@ using Jalranix.DrxUtils;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxDataManagers
 {
     /// <summary>
@@ -279,7 +281,7 @@ namespace Jalranix.DrxDataManagers
             floorData.NFAFormulaData.sort();
             for (int jjj = 0; jjj < floorData.NFAFormulaData.size(); ++jjj)
             {
-                DrxRoomData roomData = floorData.NFAFormulaData.getAt(jjj) as DrxRoomData;
+                PrilavelRoomData roomData = floorData.NFAFormulaData.getAt(jjj) as PrilavelRoomData;
 
                 if ((object)null == roomData || (object)null == roomData.Element)
                 {
@@ -458,7 +460,7 @@ namespace Jalranix.DrxDataManagers
         /// <param name="flaNFAData"></param>
         /// <param name="flaNFADataArray"></param>
         /// <returns></returns>
-        protected ResultStatus computeFlaNFATotalsData(DrxRoomData roomData,
+        protected ResultStatus computeFlaNFATotalsData(PrilavelRoomData roomData,
                                                         DrxFlaNFAData flaNFAData,
                                                         DrxFlaNFADataArray flaNFADataArray)
         {

@@ -14,6 +14,8 @@ using Jalranix.DrxEnums;
 using Jalranix.DrxGeometry;
 
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxDataManagers
 {
    /// <summary>
@@ -150,7 +152,7 @@ namespace Jalranix.DrxDataManagers
                                 // handled above. The block therefore runs for every VT request.
                                 if (context == WorkingElementDataContext.wedcGetVTElement)
                                 {
-                                    using (DrxPersistencyContext persistencyContext1 = new DrxPersistencyContext(PersistencyType.fromElement))
+                                    using (DrxPersistencyContext persistencyContext1 = new DrxPersistencyContext(PersistencyType.kElementParameters))
                                     {
                                         persistencyContext1.Element = elem;
                                         resultStatus = importData.getParameters(persistencyContext1);
@@ -172,7 +174,7 @@ namespace Jalranix.DrxDataManagers
                 {
                     if (elem.GetType() == typeof(AnnotationSymbol))
                     {
-                        using (persistencyContext = new DrxPersistencyContext(PersistencyType.fromClonedElement))
+                        using (persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParametersImport))
                         {
                             AnnotationSymbol annotSymbol = elem as AnnotationSymbol;
 
@@ -353,7 +355,7 @@ namespace Jalranix.DrxDataManagers
                         // and the registry name, so the next group continues from this number.
                         saveLastUsedRoomGroupNameAndNumber(roomGroupData, false);
 
-                        using (DrxPersistencyContext persistencyContext1 = new DrxPersistencyContext(PersistencyType.fromElement))
+                        using (DrxPersistencyContext persistencyContext1 = new DrxPersistencyContext(PersistencyType.kElementParameters))
                         {
                             // The parameters are written onto the new symbol, not the clone.
                             // roomGroupData.Element still points at the clone that is deleted
@@ -699,7 +701,7 @@ namespace Jalranix.DrxDataManagers
          }
 
          //general data
-         using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.fromElement))
+         using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
          {
             persistencyContext.Element = roomGroup;
             status = roomGroupData.setParameters(persistencyContext);
@@ -978,7 +980,7 @@ namespace Jalranix.DrxDataManagers
 
             areaCalculationOptionsData.RoomGroupLastUsedNumber = roomGroupData.Number;
 
-            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.fromElement))
+            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
             {
                status = areaCalculationOptionsData.setParameters(persistencyContext);
             }
@@ -1048,7 +1050,7 @@ namespace Jalranix.DrxDataManagers
       {
          DrxAreaCalculationContext areaCalculationContext = null;
          DrxCacheTreeRoomGroupData roomGroupCachedData;
-         DrxRoomData data = null;
+         PrilavelRoomData data = null;
 
          Level level = null;
 

@@ -120,7 +120,7 @@ namespace Jalranix.DrxDataManagers
 			}
 			else if (context == WorkingElementDataContext.kImportData)
 			{
-				using (DrxPersistencyContext metContext_ = new DrxPersistencyContext(PersistencyType.Revit))
+				using (DrxPersistencyContext metContext_ = new DrxPersistencyContext(PersistencyType.kElementParameters))
 				{
 					drxPersistencyContext = metContext_;
 					// In the import context only detail lines and arcs produce import data.

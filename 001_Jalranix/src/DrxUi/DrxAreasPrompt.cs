@@ -14,6 +14,8 @@ using Jalranix.DrxDataManagers;
 using Jalranix.DrxDataManagers.DrxDeu;
 using Jalranix.DrxApplication;
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxUi
 {
   /// <summary>
@@ -163,7 +165,7 @@ namespace Jalranix.DrxUi
         lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
         // Create Persistency context
-        using (DrxPersistencyContext lContext = new DrxPersistencyContext(PersistencyType.ProjectPersistency))
+        using (DrxPersistencyContext lContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
         {
           if (lResourceManager == null) return false;
 
@@ -440,7 +442,7 @@ namespace Jalranix.DrxUi
       DrxElementIdArray lIds = new DrxElementIdArray();
       using (lIds)
       {
-        using (DrxPersistencyContext lPersistencyContext = new DrxPersistencyContext(PersistencyType.ProjectPersistency))
+        using (DrxPersistencyContext lPersistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
         {
           // Rooms are visited in cache order, so which of two duplicates keeps its id depends on
           // that order.
@@ -450,7 +452,7 @@ namespace Jalranix.DrxUi
             DrxCacheRoomData lBase = lObject as DrxCacheRoomData;
             if (lBase != null)
             {
-              DrxRoomData lRoomData = lBase.mRoomData;
+              PrilavelRoomData lRoomData = lBase.mRoomData;
               if (null != lRoomData && lElement != null)
               {
                 Boolean lElementChanged = false;

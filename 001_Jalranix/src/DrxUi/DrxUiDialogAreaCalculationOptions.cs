@@ -145,7 +145,7 @@ namespace Jalranix.DrxUi
         /// state.</summary>
         public ResultStatus _getDataFromDialog()
         {
-            using (DrxPersistencyContext persistContext = new DrxPersistencyContext(PersistencyType.kTransient))
+            using (DrxPersistencyContext persistContext = new DrxPersistencyContext(PersistencyType.kInvalid))
             {
                 DrxAreaCalculationOptionsData areaCalculationOptions = mData as DrxAreaCalculationOptionsData;
                 if (areaCalculationOptions == null)
@@ -165,7 +165,7 @@ namespace Jalranix.DrxUi
                     {
                         // The transient save has already run; switching the same context to
                         // permanent and saving again writes the settings as defaults as well.
-                        persistContext.Type = PersistencyType.kPermanent;
+                        persistContext.Type = PersistencyType.kElementParameters;
                         areaCalculationOptions.setParameters(persistContext);
                     }
 

@@ -780,7 +780,7 @@ namespace Jalranix.DrxUi
                             // The task carries no persistency and is only a holder for the group
                             // element. It is disposed in the finally blocks below together with
                             // the other temporary arrays.
-                            task = new DrxPersistencyContext(DrxEnums.PersistencyType.NONE);
+                            task = new DrxPersistencyContext(DrxEnums.PersistencyType.kInvalid);
                             try
                             {
                                 task.Element = group;

@@ -19,6 +19,8 @@ using Jalranix.DrxData.DrxProperties;
 using Jalranix.DrxData.DrxDeu;
 using Units = Jalranix.DrxEnums.Units;
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxUi
 {
   public class DrxUiEditRoom : DrxUiDialog, DrxIDataPropertiesEditor
@@ -51,7 +53,7 @@ namespace Jalranix.DrxUi
     protected System.Windows.Forms.ImageList bitBtnImgList;
     private System.Windows.Forms.Button buttonDelete;
 
-    private DrxRoomData mRoomData;
+    private PrilavelRoomData mRoomData;
     private bool mInitialised;
     private bool mbAfterSetDataInDialog;
     private bool mbUpdating;
@@ -367,7 +369,7 @@ namespace Jalranix.DrxUi
     /// <summary>
     /// rmData is not read; the number and name always come from the dialog controls into mRoomData.
     /// </summary>
-    public ResultStatus getDataFromDialog(bool bGetAccountabilityFromMainPage, DrxRoomData rmData)
+    public ResultStatus getDataFromDialog(bool bGetAccountabilityFromMainPage, PrilavelRoomData rmData)
     {
       mRoomData.Number = (edtNumber.Text);
       mRoomData.CategoryData.Name = (cmbName.Text);
@@ -872,7 +874,7 @@ namespace Jalranix.DrxUi
 
             DrxPropertyArray pRoomReductionArray = null;
             grdList.PropertyArrayArray.getPropertyArray(ref pRoomReductionArray, pResMgr.getString("PropGrid_Category_Reduction"));
-            RoomReductionType eTypState = DrxRoomReductionData.getReductionTypeFromName(pProperty.Value.ValueCurrent as String);
+            RoomReductionType eTypState = PrilavelRoomReductionData.getReductionTypeFromName(pProperty.Value.ValueCurrent as String);
             if (eTypState == RoomReductionType.kProportional)
             {
               bEnableProportional = true;
@@ -1114,10 +1116,10 @@ namespace Jalranix.DrxUi
       }
 
       // Reductions
-      mReductionTypes.add(DrxRoomReductionData.getReductionNameFromType(RoomReductionType.MIXED));
-      mReductionTypes.add(DrxRoomReductionData.getReductionNameFromType(RoomReductionType.kProportional));
-      mReductionTypes.add(DrxRoomReductionData.getReductionNameFromType(RoomReductionType.kFixedGlobal));
-      mReductionTypes.add(DrxRoomReductionData.getReductionNameFromType(RoomReductionType.INTERIOR_INNER_WALL));
+      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.MIXED));
+      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.kProportional));
+      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.kFixedGlobal));
+      mReductionTypes.add(PrilavelRoomReductionData.getReductionNameFromType(RoomReductionType.INTERIOR_INNER_WALL));
 
       mReductionProp.add(0.0);
       mReductionProp.add(0.01);

@@ -13,6 +13,8 @@ using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
 using Jalranix.DrxGeometry;
 using Jalranix.DrxUtils;
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxUi
 {
 	/// <summary>
@@ -1324,7 +1326,7 @@ namespace Jalranix.DrxUi
 				int i = 0;
 				for (int size = mFloorData.NFASelectionData.size(); i < size; i++)
 				{
-					if (mFloorData.NFASelectionData.getAt(i) is DrxRoomData item)
+					if (mFloorData.NFASelectionData.getAt(i) is PrilavelRoomData item)
 					{
 						drxFloorAreaNFADataArray.add(item);
 					}
@@ -1342,7 +1344,7 @@ namespace Jalranix.DrxUi
 				int j = 0;
 				for (int size2 = drxFloorAreaNFADataArray.size(); j < size2; j++)
 				{
-					if (!(drxFloorAreaNFADataArray.getAt(j) is DrxRoomData drxRoomData))
+					if (!(drxFloorAreaNFADataArray.getAt(j) is PrilavelRoomData drxRoomData))
 					{
 						continue;
 					}

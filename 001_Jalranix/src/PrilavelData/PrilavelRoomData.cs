@@ -6,16 +6,18 @@ using System.Security;
 using System.Security.Permissions;
 
 // Internal
-using Jalranix.PrilavelEnums;
+using Jalranix.DrxEnums;
 using System.Drawing;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
-using Jalranix.PrilavelDataManagers;
+using Jalranix.DrxDataManagers;
 using System.Runtime.InteropServices;
-using Jalranix.PrilavelParameters;
-using Jalranix.PrilavelDrawing;
-using Jalranix.PrilavelUtils;
-using Jalranix.PrilavelGeometry;
+using Jalranix.DrxParameters;
+using Jalranix.DrxUtils;
+using Jalranix.DrxGeometry;
+
+using Jalranix.DrxData;
+using Jalranix.DrxData.DrxProperties;
 
 namespace Jalranix.PrilavelData
 {
@@ -24,7 +26,7 @@ namespace Jalranix.PrilavelData
     /// </summary>
 #pragma warning disable 1591
     [Guid("63A222C1-6821-45f4-A1DD-5FB3762E9FDB")]
-    public class PrilavelRoomData : PrilavelRoomBaseData, PrilavelProperties.PrilavelIDataProperties
+    public class PrilavelRoomData : DrxRoomBaseData
     {
         // Static members shared by all instances
         static PrilavelRoomData mDefaultRoomData = null;
@@ -33,29 +35,29 @@ namespace Jalranix.PrilavelData
         /// All readonly members are owned by this object and released in Dispose; the bitmaps are
         /// shared by reference and not disposed here.
         /// </summary>
-        private PrilavelRoomCategoryData mCategoryData;
+        private DrxRoomCategoryData mCategoryData;
         private string mNumber;
-        private readonly PrilavelElementIdArray mRoomGroupIds;
+        private readonly DrxElementIdArray mRoomGroupIds;
         private readonly PrilavelRoomReductionData mReductionData;
-        private readonly PrilavelSubRoomDataArray mSubRoomDatas;
-        private readonly PrilavelElementIdArray mSubRoomElements;
-        private readonly PrilavelHeightUnderRoofDataArray mHeightUnderRoofDataArray;
+        private readonly DrxSubRoomDataArray mSubRoomDatas;
+        private readonly DrxElementIdArray mSubRoomElements;
+        private readonly DrxHeightUnderRoofDataArray mHeightUnderRoofDataArray;
         private System.Drawing.Bitmap mBitmap;
         private System.Drawing.Bitmap mBitmapWithReduction;
-        private readonly PrilavelElementId mDissectionGroup;
-        private readonly PrilavelElementMap mOldRoomTagTypes;
-        private readonly PrilavelElementId mRoomTag;
+        private readonly DrxElementId mDissectionGroup;
+        private readonly DrxElementMap mOldRoomTagTypes;
+        private readonly DrxElementId mRoomTag;
         private int mnID;
-        private PrilavelEnums.YesNo mUseSelection;
-        private readonly PrilavelElementId mScheduleElementId4FloorArea;
+        private YesNo mUseSelection;
+        private readonly DrxElementId mScheduleElementId4FloorArea;
 
         /// <summary>
         /// Mirrored property changed.
         /// </summary>
         /// <param name="propertyModified">Mirrored property changed.</param>
-        public virtual ResultStatus onPropertyModified(PrilavelProperties.PrilavelPropertyBase propertyModified)
+        public virtual ResultStatus onPropertyModified(DrxPropertyBase propertyModified)
         {
-            return PrilavelEnums.ResultStatus.kOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -82,7 +84,7 @@ namespace Jalranix.PrilavelData
         /// </summary>
         /// <param name="context">Context from which the information should be read</param>
         /// <returns>The status of the operation</returns>
-        public override ResultStatus getParameters(PrilavelPersistencyContext context)
+        public override ResultStatus getParameters(DrxPersistencyContext context)
         {
             // Rooms saved with a version below this number stored the proportional reduction as a
             // fraction instead of a percentage.
@@ -118,7 +120,7 @@ namespace Jalranix.PrilavelData
             if (context == null)
                 return ResultStatus.kNullReference;
 
-            if (context.Type == PersistencyType.PersistencyType_SHARED_PARAMETERS)
+            if (context.Type == PersistencyType.kElementParameters)
             {
                 removeRoomLineUseSelection = -1;
                 version = 0;
@@ -127,7 +129,7 @@ namespace Jalranix.PrilavelData
 
                 // The version is read first because the scaling of the proportional reduction
                 // depends on it.
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomVersion, ref version);
+                DrxParametersManager.instance().getParameter(elem, Parameters.kParACLRoomVersion, ref version);
 
                 base.Element = elem;
                 // Sub-room data needs a main area entry before getAt(0) below can give the main
@@ -142,9 +144,9 @@ namespace Jalranix.PrilavelData
 
                 // A failed read leaves the previous area value, so data from another room can
                 // remain if this object is reused.
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomLivingArea, ref mLivingArea);
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomUnfinishedArea, ref mUnfinishedArea);
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomRealArea, ref mRealArea);
+                DrxParametersManager.instance().getParameter(elem, Parameters.kParACLRoomLivingArea, ref mLivingArea);
+                DrxParametersManager.instance().getParameter(elem, Parameters.kParACLRoomUnfinishedArea, ref mUnfinishedArea);
+                DrxParametersManager.instance().getParameter(elem, Parameters.kParACLRoomRealArea, ref mRealArea);
                 // This scaling runs before mReductionData.getParameters reads the import value, so
                 // it scales the value held before the read, and that read overwrites it. Example:
                 // 0.15 becomes 15.
@@ -154,11 +156,11 @@ namespace Jalranix.PrilavelData
                     // old DB used number in [0,1]; the new DB should use percents ([0,100])
                     mReductionData.ProportionalReduction = mReductionData.ProportionalReduction * 100;
                 }
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomCircumference, ref mCircumference);
+                DrxParametersManager.instance().getParameter(elem, Parameters.kParACLRoomCircumference, ref mCircumference);
                 // The accountability is read into reductionType and applied only at the end, after
                 // the sub-rooms are loaded, because the Accountability setter writes to the first
                 // sub-room.
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomAccountability, ref reductionType);
+                DrxParametersManager.instance().getParameter(elem, Parameters.kParACLRoomAccountability, ref reductionType);
 
                 mCategoryData.getParameters(context);
 
@@ -169,11 +171,11 @@ namespace Jalranix.PrilavelData
                 {
                     readerror = true;
                 }
-                PrilavelSubRoomData mainSubroom = null;
+                DrxSubRoomData mainSubroom = null;
 
                 if (mSubRoomDatas.size() > 0)
                 {
-                    mainSubroom = mSubRoomDatas.getAt(0) as PrilavelSubRoomData;
+                    mainSubroom = mSubRoomDatas.getAt(0) as DrxSubRoomData;
                 }
                 else
                 {
@@ -214,20 +216,20 @@ namespace Jalranix.PrilavelData
                     // The category name is kept and all other category values are reset to the
                     // defaults.
                     name = mCategoryData.Name;
-                    mCategoryData.copyFrom(PrilavelRoomCategoryData.getDefaultData(), -1);
+                    mCategoryData.copyFrom(DrxRoomCategoryData.getDefaultData(), -1);
                     mCategoryData.Name = name;
 
                     // Keeps the current accountability so the assignment after this block does not
                     // apply the value just read.
                     reductionType = Accountability;
-                    mReductionData.ReductionType = RoomReductionType.RoomReductionType_NONE;
+                    mReductionData.ReductionType = RoomReductionType.kNone;
                     eResult = ResultStatus.kEmptyString;
                 }
 
                 // Runs after sub-room loading; with no sub-rooms this has no effect.
                 Accountability = reductionType;
             }
-            else if (context.Type == PersistencyType.PersistencyType_SCHEMA)
+            else if (context.Type == PersistencyType.kXML)
             {
                 // nReductionTypeId starts at the sentinel so a numeric id counts only if the
                 // sub-room read supplies one.
@@ -242,26 +244,26 @@ namespace Jalranix.PrilavelData
                     mNumber = param.AsString();
                 }
 
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACIRoomLivingArea, ref mLivingArea);
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACIRoomUnfinishedArea, ref mUnfinishedArea);
+                DrxParametersManager.instance().getParameter(elem, Parameters.kParACIRoomLivingArea, ref mLivingArea);
+                DrxParametersManager.instance().getParameter(elem, Parameters.kParACIRoomUnfinishedArea, ref mUnfinishedArea);
                 // Under the MF_AR standard the real area comes from the calculated parameter
                 // rather than the stored one.
-                PrilavelAreaCalculationOptionsData options = PrilavelAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
+                DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
                 Parameters areaType = Parameters.kParACIRoomRealArea;
                 if (options != null)
                 {
-                    if (options.CurrentStandard == PrilavelEnums.AreaCalculationStandard.AreaCalculationStandard_MF_AR)
+                    if (options.CurrentStandard == AreaCalculationStandard.AreaCalculationStandard_MF_AR)
                     {
                         areaType = Parameters.kParACIRoomRealArea;
                     }
                 }
-                PrilavelParametersManager.instance().getParameter(elem, areaType, ref mRealArea);
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACIRoomCircumference, ref mCircumference);
+                DrxParametersManager.instance().getParameter(elem, areaType, ref mRealArea);
+                DrxParametersManager.instance().getParameter(elem, Parameters.kParACIRoomCircumference, ref mCircumference);
                 // An empty accountability counts as a read error and causes the reset to defaults
                 // below.
-                if (PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACIRoomAccountability, ref nAccountability) ==
+                if (DrxParametersManager.instance().getParameter(elem, Parameters.kParACIRoomAccountability, ref nAccountability) ==
                     ResultStatus.kEmptyString) readerror = true;
-                PrilavelParametersManager.instance().getParameter(elem, Parameters.kParACLRoomReductionType, ref name);
+                DrxParametersManager.instance().getParameter(elem, Parameters.kParACLRoomReductionType, ref name);
 
                 mCategoryData.getParameters(context);
 
@@ -270,11 +272,11 @@ namespace Jalranix.PrilavelData
                 {
                     readerror = true;
                 }
-                PrilavelSubRoomData mainSubRoom = null;
+                DrxSubRoomData mainSubRoom = null;
 
                 if (mSubRoomDatas.size() > 0)
                 {
-                    mainSubRoom = mSubRoomDatas.getAt(0) as PrilavelSubRoomData;
+                    mainSubRoom = mSubRoomDatas.getAt(0) as DrxSubRoomData;
                 }
                 else
                 {
@@ -306,7 +308,7 @@ namespace Jalranix.PrilavelData
 
                         // When the name gave no known type, the numeric id from the sub-room read
                         // is cast straight to the enum.
-                        if (mReductionData.ReductionType == PrilavelEnums.RoomReductionType._ENUM_ERROR_REPRESENTATIVE &&
+                        if (mReductionData.ReductionType == RoomReductionType.kInvalid &&
                             nReductionTypeId != invalidRoomReductionType)
                             mReductionData.ReductionType = (RoomReductionType)nReductionTypeId;
                     }
@@ -316,10 +318,10 @@ namespace Jalranix.PrilavelData
                 if ((int)mReductionData.ReductionType == invalidRoomReductionType || readerror == true)
                 {
                     name = mCategoryData.Name;
-                    mCategoryData.copyFrom(PrilavelRoomCategoryData.getDefaultData(), -1);
+                    mCategoryData.copyFrom(DrxRoomCategoryData.getDefaultData(), -1);
                     mCategoryData.Name = name;
                     nAccountability = Accountability;
-                    mReductionData.ReductionType = RoomReductionType.RoomReductionType_NONE;
+                    mReductionData.ReductionType = RoomReductionType.kNone;
                     eResult = ResultStatus.kEmptyString;
                 }
 
@@ -333,7 +335,7 @@ namespace Jalranix.PrilavelData
         /// Copy complete structure with deep copy.
         /// </summary>
         /// <param name="data">Source data for copying.</param>
-        public override void copyFrom(PrilavelParametersData data)
+        public override void copyFrom(DrxParametersData data)
         {
             PrilavelRoomData otherData = data as PrilavelRoomData;
             if (otherData != null)
@@ -439,8 +441,8 @@ namespace Jalranix.PrilavelData
         /// <param name="repType">the representation type</param>
         /// <param name="heightLines">the height lines of subrooms</param>
         /// <returns>Completion status of the operation.</returns>
-        public ResultStatus computeHeightUnderRoofData(Room room, PrilavelGeProfile profile, PrilavelGeProfile mainSubroomProfile,
-            double dHeightLine, PrilavelHeightUnderRoofRepData.HeightUnderRoofRepTypes repType, CurveArray heightLines)
+        public ResultStatus computeHeightUnderRoofData(Room room, DrxGeProfile profile, DrxGeProfile mainSubroomProfile,
+            double dHeightLine, DrxHeightUnderRoofRepData.HeightUnderRoofRepTypes repType, CurveArray heightLines)
         {
             if (room == null)
                 return ResultStatus.kNullReference;
@@ -451,7 +453,7 @@ namespace Jalranix.PrilavelData
             if (heightLines == null)
                 return ResultStatus.kNullReference;
 
-            PrilavelHeightUnderRoofData data = new PrilavelHeightUnderRoofData();
+            DrxHeightUnderRoofData data = new DrxHeightUnderRoofData();
 
             // The area is taken from the profile before the exterior rings are made non-void.
             data.Area = profile.Area;
@@ -466,9 +468,9 @@ namespace Jalranix.PrilavelData
             if (mSubRoomDatas.size() == 0)
                 return ResultStatus.kEmptyString;
 
-            PrilavelSubRoomData subRoom = mSubRoomDatas.getAt(0) as PrilavelSubRoomData;
+            DrxSubRoomData subRoom = mSubRoomDatas.getAt(0) as DrxSubRoomData;
             // Height-under-roof data is added only when the first sub-room is the main one.
-            if (subRoom == null || subRoom.SubRoomType != SubRoomType.SubRoomType_MAIN)
+            if (subRoom == null || subRoom.SubRoomType != SubRoomType.kMainArea)
                 return ResultStatus.kEmptyString;
 
             data.BottomProfile = mainSubroomProfile;
@@ -507,13 +509,13 @@ namespace Jalranix.PrilavelData
             base.reset();
 
             int index = 0;
-            PrilavelSubRoomData subroom;
+            DrxSubRoomData subroom;
             int n = mSubRoomDatas.size();
-            // Each sub-room is reset on its own; entries that are not PrilavelSubRoomData are
+            // Each sub-room is reset on its own; entries that are not DrxSubRoomData are
             // skipped.
             for (; index < n; index++)
             {
-                subroom = mSubRoomDatas.getAt(index) as PrilavelSubRoomData;
+                subroom = mSubRoomDatas.getAt(index) as DrxSubRoomData;
 
                 if (subroom != null)
                     subroom.reset();
@@ -527,21 +529,21 @@ namespace Jalranix.PrilavelData
         {
             // NONE and proportional reduction leave the profiles unchanged and still return
             // success.
-            if (mReductionData.ReductionType == PrilavelEnums.RoomReductionType.RoomReductionType_FIXED_GLOBAL ||
-                mReductionData.ReductionType == PrilavelEnums.RoomReductionType.RoomReductionType_FIXED_BY_SUBAREAS)
+            if (mReductionData.ReductionType == RoomReductionType.kFixedGlobal ||
+                mReductionData.ReductionType == RoomReductionType.kFixedBySubareas)
             {
-                PrilavelSubRoomData subRoom;
+                DrxSubRoomData subRoom;
                 List<double> byEdgesReduction = new List<double>();
 
                 for (int i = 0; i < mSubRoomDatas.size(); ++i)
                 {
-                    subRoom = mSubRoomDatas.getAt(i) as PrilavelSubRoomData;
+                    subRoom = mSubRoomDatas.getAt(i) as DrxSubRoomData;
 
                     if (subRoom != null)
                     {
                         // Per-edge values are used only in by-sub-areas mode; in global mode the
                         // global value applies to every sub-room, even one marked by edges.
-                        if (PrilavelEnums.RoomReductionType.RoomReductionType_FIXED_GLOBAL != mReductionData.ReductionType
+                        if (RoomReductionType.kFixedGlobal != mReductionData.ReductionType
                             && subRoom.IsReductionByEdges)
                         {
                             // Reduction by edges
@@ -552,7 +554,7 @@ namespace Jalranix.PrilavelData
 
                             // A negative sign flips every edge value. Example: 0.015 becomes
                             // -0.015.
-                            if (subRoom.SignPositive == PrilavelEnums.YesNo.YesNo_No)
+                            if (subRoom.SignPositive == YesNo.kNo)
                             {
                                 for (int j = 0; j < byEdgesReduction.Count; ++j)
                                     byEdgesReduction[j] = byEdgesReduction[j] * -1;
@@ -564,13 +566,13 @@ namespace Jalranix.PrilavelData
                         {
                             // Fixed reduction
                             double dReduction;
-                            if (PrilavelEnums.RoomReductionType.RoomReductionType_FIXED_GLOBAL == mReductionData.ReductionType)
+                            if (RoomReductionType.kFixedGlobal == mReductionData.ReductionType)
                                 dReduction = mReductionData.FixedReductionGlobal;
                             else dReduction = subRoom.FixedReduction;
 
                             // Example: a global reduction of 0.015 on a sub-room with the negative
                             // sign gives -0.015.
-                            if (subRoom.SignPositive == PrilavelEnums.YesNo.YesNo_No)
+                            if (subRoom.SignPositive == YesNo.kNo)
                                 dReduction = dReduction * -1.0;
 
                             subRoom.createProfileWithFixedReduction(dReduction);
@@ -579,7 +581,7 @@ namespace Jalranix.PrilavelData
                 }
             }
 
-            return PrilavelEnums.ResultStatus.kOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -627,7 +629,7 @@ namespace Jalranix.PrilavelData
         }
 
         #region Properties
-        public PrilavelRoomCategoryData CategoryData
+        public DrxRoomCategoryData CategoryData
         {
             get { return mCategoryData; }
             set
@@ -658,7 +660,7 @@ namespace Jalranix.PrilavelData
                 // With no sub-rooms the value is dropped without notice.
                 if (mSubRoomDatas.size() > 0)
                 {
-                    PrilavelSubRoomData tmp = mSubRoomDatas.getAt(0) as PrilavelSubRoomData;
+                    DrxSubRoomData tmp = mSubRoomDatas.getAt(0) as DrxSubRoomData;
                     if (tmp != null)
                     {
                         tmp.Accountability = value;
@@ -669,7 +671,7 @@ namespace Jalranix.PrilavelData
             {
                 if (mSubRoomDatas.size() > 0)
                 {
-                    PrilavelSubRoomData tmp = mSubRoomDatas.getAt(0) as PrilavelSubRoomData;
+                    DrxSubRoomData tmp = mSubRoomDatas.getAt(0) as DrxSubRoomData;
                     if (tmp != null)
                     {
                         return tmp.Accountability;
@@ -695,7 +697,7 @@ namespace Jalranix.PrilavelData
             set { mBitmapWithReduction = value; }
         }
 
-        public PrilavelElementId DissectionGroup
+        public DrxElementId DissectionGroup
         {
             get { return mDissectionGroup; }
         }
@@ -708,28 +710,28 @@ namespace Jalranix.PrilavelData
             set { mRoomTag.setElement(value); }
         }
 
-        public PrilavelElementIdArray SubRoomElements
+        public DrxElementIdArray SubRoomElements
         {
             get { return mSubRoomElements; }
         }
 
-        public PrilavelElementId ScheduleElementId4FloorArea
+        public DrxElementId ScheduleElementId4FloorArea
         {
             get { return mScheduleElementId4FloorArea; }
         }
 
-        public PrilavelEnums.YesNo UseSelection
+        public YesNo UseSelection
         {
             get { return mUseSelection; }
             set { mUseSelection = value; }
         }
 
-        public PrilavelSubRoomDataArray SubRoomDatas
+        public DrxSubRoomDataArray SubRoomDatas
         {
             get { return mSubRoomDatas; }
         }
 
-        public PrilavelHeightUnderRoofDataArray HeightUnderRoofDataArray
+        public DrxHeightUnderRoofDataArray HeightUnderRoofDataArray
         {
             get { return mHeightUnderRoofDataArray; }
         }
@@ -739,12 +741,12 @@ namespace Jalranix.PrilavelData
             get { return mReductionData; }
         }
 
-        public PrilavelElementMap OldRoomTagTypes
+        public DrxElementMap OldRoomTagTypes
         {
             get { return mOldRoomTagTypes; }
         }
 
-        public PrilavelElementIdArray RoomGroupIds
+        public DrxElementIdArray RoomGroupIds
         {
             get { return mRoomGroupIds; }
         }

@@ -1,19 +1,22 @@
+using Jalranix.DrxData;
+using Jalranix.DrxData.DrxProperties;
+
 namespace Jalranix.PrilavelData
 {
     using System;
     using System.Collections.Generic;
 
     // Internal
-    using PrilavelEnums;
-    using PrilavelDataManagers;
-    using PrilavelParameters;
-    using PrilavelUtils;
+    using Jalranix.DrxEnums;
+    using Jalranix.DrxDataManagers;
+    using Jalranix.DrxParameters;
+    using Jalranix.DrxUtils;
     using Autodesk.Revit.DB;
 
     /// <summary>
     /// Room's specific data (parameters)
     /// </summary>
-    public class PrilavelRoomReductionData : PrilavelParametersData
+    public class PrilavelRoomReductionData : DrxParametersData
     {
         /// <summary>
         /// Stored as read from or written to the room; the unit of the proportional value depends
@@ -37,7 +40,7 @@ namespace Jalranix.PrilavelData
             {
                 mdProportionalReduction = 0.0;
                 mdFixedReductionGlobal = 0.0;
-                mReductionType = RoomReductionType.RoomReductionType_NONE;
+                mReductionType = RoomReductionType.kNone;
                 
                 // Set as the last statement so that only a fully built object escapes the disposal
                 // in finally.
@@ -61,7 +64,7 @@ namespace Jalranix.PrilavelData
         /// </summary>
         /// <param name="context">This object contains the information required for getting the parameters.</param>
         /// <returns>Completion status of the operation.</returns>
-        public override ResultStatus getParameters(PrilavelPersistencyContext context)
+        public override ResultStatus getParameters(DrxPersistencyContext context)
         {
             // Stays success when the context type is neither schema nor shared parameters; in that
             // case nothing is read and the fields keep their values.
@@ -71,7 +74,7 @@ namespace Jalranix.PrilavelData
             if (context == null)
                 return ResultStatus.kNullReference;
 
-            if (context.Type == PersistencyType.PersistencyType_SCHEMA)
+            if (context.Type == PersistencyType.kXML)
             {
                 name = null;
                 Element room = context.Element;
@@ -83,20 +86,20 @@ namespace Jalranix.PrilavelData
                 base.Element = room;
                 // The return status of the two numeric reads is ignored; a missing value leaves
                 // the current field unchanged, and only the type read decides the result.
-                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACIRoomProportionalReduction, ref mdProportionalReduction);
-                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACIRoomFixedReductionGlobal, ref mdFixedReductionGlobal);
-                result = PrilavelParametersManager.instance().getParameter(room, Parameters.kParACIRoomReductionType, ref name);
+                DrxParametersManager.instance().getParameter(room, Parameters.kParACIRoomProportionalReduction, ref mdProportionalReduction);
+                DrxParametersManager.instance().getParameter(room, Parameters.kParACIRoomFixedReductionGlobal, ref mdFixedReductionGlobal);
+                result = DrxParametersManager.instance().getParameter(room, Parameters.kParACIRoomReductionType, ref name);
                 // An empty or null type name is reported as EMPTY_STRING so the caller can treat
                 // the room as unreadable and reset it to defaults.
                 if (string.IsNullOrEmpty(name) == false)
                     mReductionType = getReductionTypeFromName(name);
                 else
                 {
-                    mReductionType = RoomReductionType.RoomReductionType_NONE;
+                    mReductionType = RoomReductionType.kNone;
                     result = ResultStatus.kEmptyString;
                 }
             }
-            else if (context.Type == PersistencyType.PersistencyType_SHARED_PARAMETERS)
+            else if (context.Type == PersistencyType.kElementParameters)
             {
                 nameImport = null;
                 Element room = context.Element as Element;
@@ -106,14 +109,14 @@ namespace Jalranix.PrilavelData
                 base.Element = room;
                 // Shared-parameter imports use their own parameter set and the import name lookup,
                 // which also accepts fixed English and German labels.
-                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACLRoomProportionalReduction, ref mdProportionalReduction);
-                PrilavelParametersManager.instance().getParameter(room, Parameters.kParACLRoomFixedReductionGlobal, ref mdFixedReductionGlobal);
-                result = PrilavelParametersManager.instance().getParameter(room, Parameters.kParACLRoomReductionType, ref nameImport);
+                DrxParametersManager.instance().getParameter(room, Parameters.kParACLRoomProportionalReduction, ref mdProportionalReduction);
+                DrxParametersManager.instance().getParameter(room, Parameters.kParACLRoomFixedReductionGlobal, ref mdFixedReductionGlobal);
+                result = DrxParametersManager.instance().getParameter(room, Parameters.kParACLRoomReductionType, ref nameImport);
                 if (string.IsNullOrEmpty(nameImport) == false)
                     mReductionType = getReductionTypeFromNameImport(nameImport);
                 else
                 {
-                    mReductionType = RoomReductionType.RoomReductionType_NONE;
+                    mReductionType = RoomReductionType.kNone;
                     result = ResultStatus.kEmptyString;
                 }
             }
@@ -126,7 +129,7 @@ namespace Jalranix.PrilavelData
         /// </summary>
         /// <param name="context">This object contains the information required for setting the parameters.</param>
         /// <returns>Completion status of the operation.</returns>
-        public override ResultStatus setParameters(PrilavelPersistencyContext context)
+        public override ResultStatus setParameters(DrxPersistencyContext context)
         {
             // Only the schema context is written; for any other context this returns success
             // without touching the room.
@@ -136,21 +139,21 @@ namespace Jalranix.PrilavelData
             if (context == null)
                 return ResultStatus.kNullReference;
 
-            if (context.Type == PersistencyType.PersistencyType_SCHEMA)
+            if (context.Type == PersistencyType.kXML)
             {
                 Element room = context.Element;
                 if (room == null)
                     return ResultStatus.kNullReference;
 
-                PrilavelParametersManager.instance().setParameter(room, Parameters.kParACIRoomProportionalReduction, mdProportionalReduction);
-                PrilavelParametersManager.instance().setParameter(room, Parameters.kParACIRoomFixedReductionGlobal, mdFixedReductionGlobal);
+                DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomProportionalReduction, mdProportionalReduction);
+                DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomFixedReductionGlobal, mdFixedReductionGlobal);
                 // The type is stored as a localised name in the current UI culture, so reading it
                 // back has to search every culture.
                 name = getReductionNameFromType(mReductionType);
                 // A null name means no resource manager or an unmapped type; the type parameter is
                 // then left unwritten and OUT_OF_INDEX is returned.
                 if (name != null)
-                    result = PrilavelParametersManager.instance().setParameter(room, Parameters.kParACIRoomReductionType, name);
+                    result = DrxParametersManager.instance().setParameter(room, Parameters.kParACIRoomReductionType, name);
                 else
                     result = ResultStatus.kOutOfRange;
             }
@@ -162,7 +165,7 @@ namespace Jalranix.PrilavelData
         /// Copy method of the class.
         /// </summary>
         /// <param name="data">Data to be copied from.</param>
-        public virtual void copyFrom(PrilavelParametersData data)
+        public virtual void copyFrom(DrxParametersData data)
         {
             // The base part is copied even when the source is of another type; the reduction
             // fields are copied only from a PrilavelRoomReductionData.
@@ -187,20 +190,20 @@ namespace Jalranix.PrilavelData
         /// <returns>The reduction type.</returns>
         public static RoomReductionType getReductionTypeFromName(string name)
         {
-            Culture culture = Culture.Culture_ENGLISH;
-            PrilavelResourceManager resManager;
+            Culture culture = Culture.kNeutral;
+            DrxResourceManager resManager;
 
             List<Culture> cultures = new List<Culture>();
             // The UI culture goes first because it matches in most cases and ends the search
             // early.
-            Culture uiCulture = PrilavelLocalisation.getUiCulture();
+            Culture uiCulture = DrxLocalisation.getUiCulture();
 
             cultures.Add(uiCulture);
 
             // Find localisation for given name. Itterate over all cultures (including the UI-culture, which
             //  in most cases will be the right one. However, there can be cultures where names are not syntactically acceptable, so we have
             //  to check all cultures.)
-            for (culture = Culture.Culture_ENGLISH; culture <= Culture.Culture_CHINESE_SIMPLIFIED; ++culture)
+            for (culture = Culture.kNeutral; culture <= Culture.kNeutral; ++culture)
             {
                 if (culture != uiCulture)
                     cultures.Add(culture);
@@ -209,23 +212,23 @@ namespace Jalranix.PrilavelData
             for (int i = 0; i < cultures.Count; i++)
             {
                 culture = cultures[i];
-                resManager = PrilavelResourceManagerProvider.getResourceManager(Modules.Module_ROOMS, culture);
+                resManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational, culture);
                 // A culture without room resources is skipped instead of ending the search.
                 if (resManager == null)
                     continue;
 
                 if (name == resManager.getString("StrRoomReductionTypeNone"))
-                    return RoomReductionType.RoomReductionType_NONE;
+                    return RoomReductionType.kNone;
                 if (name == resManager.getString("StrRoomReductionTypeProportional"))
-                    return RoomReductionType.RoomReductionType_PROPORTIONAL;
+                    return RoomReductionType.kProportional;
                 if (name == resManager.getString("StrRoomReductionTypeFixedGlobal"))
-                    return RoomReductionType.RoomReductionType_FIXED_GLOBAL;
+                    return RoomReductionType.kFixedGlobal;
                 if (name == resManager.getString("StrRoomReductionTypeFixedBySubareas"))
-                    return RoomReductionType.RoomReductionType_FIXED_BY_SUBAREAS;
+                    return RoomReductionType.kFixedBySubareas;
             }
 
             // No culture matched; callers check for this value to tell an unknown name from NONE.
-            return RoomReductionType._ENUM_ERROR_REPRESENTATIVE;
+            return RoomReductionType.kInvalid;
         }
 
         /// <summary>
@@ -238,20 +241,20 @@ namespace Jalranix.PrilavelData
             // Localised names are tried first; the fixed literals below only catch labels that are
             // not in the resources.
             RoomReductionType eType = getReductionTypeFromName(name);
-            if (eType != RoomReductionType._ENUM_ERROR_REPRESENTATIVE)
+            if (eType != RoomReductionType.kInvalid)
                 return eType;
 
             // Each type accepts one English and one German label, compared with exact case.
             if (name == "No reduction" || name == "kein Putzabzug")
-                return RoomReductionType.RoomReductionType_NONE;
+                return RoomReductionType.kNone;
             else if (name == "Proportional" || name == "Putzabzug in Prozent")
-                return RoomReductionType.RoomReductionType_PROPORTIONAL;
+                return RoomReductionType.kProportional;
             else if (name == "Fixed Global" || name == "Putzabzug Fertigmaß global")
-                return RoomReductionType.RoomReductionType_FIXED_GLOBAL;
+                return RoomReductionType.kFixedGlobal;
             else if (name == "Fixed By Subareas" || name == "Putzabzug Fertigmaß nach Teilflächen")
-                return RoomReductionType.RoomReductionType_FIXED_BY_SUBAREAS;
+                return RoomReductionType.kFixedBySubareas;
 
-            return RoomReductionType._ENUM_ERROR_REPRESENTATIVE;
+            return RoomReductionType.kInvalid;
         }
 
         /// <summary>
@@ -263,19 +266,19 @@ namespace Jalranix.PrilavelData
         {
             // Uses the current UI culture only, so the name written depends on the language active
             // at save time.
-            PrilavelResourceManager resManager = PrilavelResourceManagerProvider.getResourceManager(Modules.Module_ROOMS);
+            DrxResourceManager resManager = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
             if (resManager == null)
                 return null;
 
             switch (type)
             {
-                case RoomReductionType.RoomReductionType_NONE:
+                case RoomReductionType.kNone:
                     return resManager.getString("StrRoomReductionTypeNone");
-                case RoomReductionType.RoomReductionType_PROPORTIONAL:
+                case RoomReductionType.kProportional:
                     return resManager.getString("StrRoomReductionTypeProportional");
-                case RoomReductionType.RoomReductionType_FIXED_GLOBAL:
+                case RoomReductionType.kFixedGlobal:
                     return resManager.getString("StrRoomReductionTypeFixedGlobal");
-                case RoomReductionType.RoomReductionType_FIXED_BY_SUBAREAS:
+                case RoomReductionType.kFixedBySubareas:
                     return resManager.getString("StrRoomReductionTypeFixedBySubareas");
                 // _ENUM_ERROR_REPRESENTATIVE and any other value have no name and give null.
                 default:

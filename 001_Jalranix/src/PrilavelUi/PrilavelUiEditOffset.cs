@@ -3,22 +3,21 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Windows.Forms;
-using Jalranix.PrilavelEnums;
-using Jalranix.PrilavelGeometry;
+using Jalranix.DrxEnums;
+using Jalranix.DrxGeometry;
 using Jalranix.PrilavelData;
-using Jalranix.PrilavelUtils;
-using Jalranix.PrilavelDataManagers;
-using Jalranix.PrilavelDbManager;
-using Jalranix.PrilavelData.PrilavelProperties;
+using Jalranix.DrxUtils;
+using Jalranix.DrxDataManagers;
+using Jalranix.DrxData.DrxProperties;
 
 namespace Jalranix.PrilavelUi
 {
-    public class PrilavelUiEditOffset : PrilavelUiDialog, PrilavelIDataPropertiesEditor
+    public class PrilavelUiEditOffset : DrxUiDialog, DrxIDataPropertiesEditor
     {
         private System.ComponentModel.IContainer components;
         private System.Windows.Forms.ToolTip toolTipImageButtons;
-        private PrilavelUiInvisibleSplitContainer prilavelUiInvisibleSplitContainer1;
-        private PrilavelUiPropertyGridView grdOffset;
+        private DrxUiInvisibleSplitContainer prilavelUiInvisibleSplitContainer1;
+        private DrxUiPropertyGridView grdOffset;
         private System.Windows.Forms.Button Help;
         private System.Windows.Forms.Button btnOK;
         private System.Windows.Forms.Button btnCancel;
@@ -28,7 +27,7 @@ namespace Jalranix.PrilavelUi
         private System.Windows.Forms.Button buttonPreview;
         private System.Windows.Forms.HScrollBar hScrollBar1;
         private System.Windows.Forms.VScrollBar vScrollBar1;
-        private PrilavelUiComboBoxExtended cmbGlobal;
+        private DrxUiComboBoxExtended cmbGlobal;
         private System.Windows.Forms.GroupBox groupBox1;
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.Label label3;
@@ -40,8 +39,8 @@ namespace Jalranix.PrilavelUi
         private System.Windows.Forms.ToolStripMenuItem zoomOutToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem zoomToFitToolStripMenuItem;
 
-        PrilavelSubRoomData mSubRoomData;
-        PrilavelUiDrawPreview drPrew;
+        DrxSubRoomData mSubRoomData;
+        DrxUiDrawPreview drPrew;
         bool mInitialised;
         bool mbUpdating;
         bool mOkClicked;
@@ -51,12 +50,12 @@ namespace Jalranix.PrilavelUi
         Point mMousePanPosition;
         int mHVal, mVVal;
 
-        PrilavelArray mEdgesOffsetDataArray;
+        DrxArray mEdgesOffsetDataArray;
         readonly Dictionary<int, int> mOffsetTable = new Dictionary<int, int>();
         RoomState mRoomState;
         bool mCancelRetry;
 
-        public PrilavelUiEditOffset(ref PrilavelSubRoomData rmData, RoomState roomState, PrilavelIFormatQuantityData prompt) : base("EditOffset", prompt)
+        public PrilavelUiEditOffset(ref DrxSubRoomData rmData, RoomState roomState, DrxIFormatQuantityData prompt) : base("EditOffset", prompt)
         {
             // If any setup step throws, the finally block disposes the partly built form;
             // completed is set only after all steps succeed.
@@ -72,7 +71,7 @@ namespace Jalranix.PrilavelUi
                 mHVal = 0;
                 mVVal = 0;
                 mEdgesOffsetDataArray = null;
-                drPrew = new PrilavelUiDrawPreview();
+                drPrew = new DrxUiDrawPreview();
                 InitializeComponent();
                 this.ActiveControl = radioButtonGlobal;
 
@@ -80,7 +79,7 @@ namespace Jalranix.PrilavelUi
                 mRoomState = roomState;
 
                 DataGridView grid = grdOffset;
-                PrilavelUiUtil.fixDataGridView(ref grid);
+                DrxUiUtil.fixDataGridView(ref grid);
 
                 // The grid and preview are filled before mInitialised is set, so the initial fill
                 // raises no property events.
@@ -99,22 +98,22 @@ namespace Jalranix.PrilavelUi
                 // Presets of 0, 1, 2 and 3 cm are converted to feet and shown in feet and inches.
                 string strQty = null;
                 cmbGlobal.Items.Clear();                
-                PrilavelUtilDb.unitConverter.toString(Units.FeetAndInches, 0.0, ref strQty);
+                DrxUtilDb.unitConverter.toString(Units.kLength, 0.0, ref strQty);
                 cmbGlobal.Items.Add(strQty);
-                PrilavelUtilDb.unitConverter.toString(Units.FeetAndInches, PrilavelContext.currentContext().units().convertMeterToFeetLength(0.01), ref strQty);
+                DrxUtilDb.unitConverter.toString(Units.kLength, DrxContext.currentContext().units().convertMeterToFeetLength(0.01), ref strQty);
                 cmbGlobal.Items.Add(strQty);
-                PrilavelUtilDb.unitConverter.toString(Units.FeetAndInches, PrilavelContext.currentContext().units().convertMeterToFeetLength(0.02), ref strQty);
+                DrxUtilDb.unitConverter.toString(Units.kLength, DrxContext.currentContext().units().convertMeterToFeetLength(0.02), ref strQty);
                 cmbGlobal.Items.Add(strQty);
-                PrilavelUtilDb.unitConverter.toString(Units.FeetAndInches, PrilavelContext.currentContext().units().convertMeterToFeetLength(0.03), ref strQty);
+                DrxUtilDb.unitConverter.toString(Units.kLength, DrxContext.currentContext().units().convertMeterToFeetLength(0.03), ref strQty);
                 cmbGlobal.Items.Add(strQty);
 
                 if (grdOffset.PropertyArrayArray != null)
                 {
                     // The dialog receives grid property events through
-                    // PrilavelIDataPropertiesEditor, for example EPropertyItemChanged.
+                    // DrxIDataPropertiesEditor, for example EPropertyItemChanged.
                     grdOffset.PropertyArrayArray.DataPropertyEditor = this;
 
-                    PrilavelResourceManager rm = PrilavelResourceManagerProvider.getResourceManager(Modules.EElements);
+                    DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
                     if (rm != null)
                     {
                         string defaultColWidths = rm.getString("GRID_Default_RoomEditOffset");
@@ -133,7 +132,7 @@ namespace Jalranix.PrilavelUi
         {
         }
 
-        public ResultStatus getDataFromDialog(ref PrilavelSubRoomData srData)
+        public ResultStatus getDataFromDialog(ref DrxSubRoomData srData)
         {
             // Returns the same sub-room object the dialog edited, so changes have already been
             // applied to it.
@@ -147,7 +146,7 @@ namespace Jalranix.PrilavelUi
         public override void dialogShown()
         {     
                
-            PrilavelResourceManager rm = PrilavelResourceManagerProvider.getResourceManager(Modules.EElements);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             buttonPreview.Text = rm.getString("DLG_OPEN_PREVIEW");
 
             Size size = this.MinimumSize;           
@@ -155,7 +154,7 @@ namespace Jalranix.PrilavelUi
         
         public override void getHelpPage(ref string helpFileName, ref string helpPage)
         {
-            PrilavelResourceManager rm = PrilavelResourceManagerProvider.getResourceManager(Modules.EElements);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             if (rm == null)
                 return;
 
@@ -175,16 +174,16 @@ namespace Jalranix.PrilavelUi
             mWindowState.setSaveCollapseState(true);
             mWindowState.AddControlForAutoSave(prilavelUiInvisibleSplitContainer1);
         }
-        public override void onPropertyGridViewEvent(PrilavelUiPropertyGridView propertyGridView, object data, ControlEvent @event)
+        public override void onPropertyGridViewEvent(DrxUiPropertyGridView propertyGridView, object data, ControlEvent @event)
         {
             // A grid row edit refreshes the outlines without recreating the grid, so the selection
             // and current cell are kept.
-            if ((@event == ControlEvent.ERTModified))
+            if ((@event == ControlEvent.kPropertyGridViewCellEndEdit))
             {
                 this.showDataInDialog(false);
             }
         }
-        public virtual ResultStatus getCurrentData(ref PrilavelIDataProperties data)
+        public virtual ResultStatus getCurrentData(ref DrxIDataProperties data)
         {
             return ResultStatus.kOk;
         }
@@ -212,7 +211,7 @@ namespace Jalranix.PrilavelUi
                 grdOffset.PropertyArrayArray.getDataFromDialog(mEdgesOffsetDataArray);
                 for (int i = 0; i < mEdgesOffsetDataArray.size(); i++)
                 {
-                    PrilavelRoomEditOffsetData ofstData = mEdgesOffsetDataArray.getAt(i) as PrilavelRoomEditOffsetData;
+                    DrxRoomEditOffsetData ofstData = mEdgesOffsetDataArray.getAt(i) as DrxRoomEditOffsetData;
                     // Tags outside the current edge list are skipped, so the write-back never
                     // indexes past ByEdgesReduction.
                     if (ofstData != null && ofstData.Tag < mSubRoomData.ByEdgesReduction.Count)
@@ -224,7 +223,7 @@ namespace Jalranix.PrilavelUi
             }
             return ResultStatus.kOk;
         }
-        public virtual ResultStatus getSubDataArray(PrilavelIDataProperties data, ref PrilavelArray dataArr)
+        public virtual ResultStatus getSubDataArray(DrxIDataProperties data, ref DrxArray dataArr)
         {
             dataArr = null;
             return ResultStatus.kOk;
@@ -242,7 +241,7 @@ namespace Jalranix.PrilavelUi
             
             string offsetStr = null;
 
-            PrilavelUtilDb.unitConverter.toString(Units.FeetAndInches, mSubRoomData.FixedReduction, ref offsetStr);
+            DrxUtilDb.unitConverter.toString(Units.kLength, mSubRoomData.FixedReduction, ref offsetStr);
             cmbGlobal.Text = offsetStr;
             if (mSubRoomData.IsReductionByEdges)           
             {
@@ -254,18 +253,18 @@ namespace Jalranix.PrilavelUi
                     List<double> mByEdgesdata = mSubRoomData.ByEdgesReduction;
                     int cnt = mByEdgesdata.Count;
 
-                    PrilavelArray elemArr = new PrilavelArray();
+                    DrxArray elemArr = new DrxArray();
                     mEdgesOffsetDataArray = elemArr;
 
                     elemArr.IsSorted = false;
                     long i = 0;
                     // Grid rows are created only when the room state is ENotComputed; in any other
                     // state the grid starts empty.
-                    if (mRoomState == RoomState.ENotComputed)
+                    if (mRoomState == RoomState.kInvalid)
                     {
                         foreach (double ofstVal in mByEdgesdata)
                         {
-                            PrilavelRoomEditOffsetData ofstData = new PrilavelRoomEditOffsetData();
+                            DrxRoomEditOffsetData ofstData = new DrxRoomEditOffsetData();
                             ofstData.OffsetValue = ofstVal;
                             // Tag holds the index into ByEdgesReduction, so edits can be written
                             // back to the right edge even if the grid reorders rows.
@@ -274,7 +273,7 @@ namespace Jalranix.PrilavelUi
                             i++;
                         }
                     }
-                    mEdgesOffsetDataArray.DefaultData = PrilavelRoomEditOffsetData.mDefaultData;
+                    mEdgesOffsetDataArray.DefaultData = DrxRoomEditOffsetData.mDefaultData;
                     grdOffset.init(mEdgesOffsetDataArray);
                 }
             }
@@ -290,7 +289,7 @@ namespace Jalranix.PrilavelUi
             if (!mSubRoomData.IsReductionByEdges)
             {
                 double fixedOffset = mSubRoomData.FixedReduction;
-                if (mSubRoomData.SignPositive == YesNo.ENo)
+                if (mSubRoomData.SignPositive == YesNo.kNo)
                     fixedOffset *= -1;
                 mSubRoomData.createProfileWithFixedReduction(fixedOffset);
             }
@@ -301,7 +300,7 @@ namespace Jalranix.PrilavelUi
                 if (iByEdgesReduction == null)
                     return ResultStatus.kNullReference;
 
-                if (mSubRoomData.SignPositive == YesNo.ENo)
+                if (mSubRoomData.SignPositive == YesNo.kNo)
                     sign = -1;
 
                 for (int i = 0; i < mSubRoomData.ByEdgesReduction.Count; i++)
@@ -319,7 +318,7 @@ namespace Jalranix.PrilavelUi
 
         void toglePreviewState()
         {
-            PrilavelResourceManager rm = PrilavelResourceManagerProvider.getResourceManager(Modules.EElements);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
 
             Size size = this.MinimumSize;           
             Size size1 = this.Size;
@@ -362,16 +361,16 @@ namespace Jalranix.PrilavelUi
         {
             if (this.drPrew != null)
             {
-                PrilavelArray profSelection = new PrilavelArray();
+                DrxArray profSelection = new DrxArray();
                 profSelection.IsSorted = false;
                 if (grdOffset.SelectedCells.Count > 0)
                 {
-                    PrilavelArray arr = new PrilavelArray();
+                    DrxArray arr = new DrxArray();
                     grdOffset.getSelectedData_Cells(mEdgesOffsetDataArray, arr);
 
                     for (int i = 0; i < arr.size(); i++)
                     {
-                        PrilavelRoomEditOffsetData offstData = arr.getAt(i) as PrilavelRoomEditOffsetData;
+                        DrxRoomEditOffsetData offstData = arr.getAt(i) as DrxRoomEditOffsetData;
                         if (offstData != null)
                         {
                             profSelection.add(offstData.Tag);
@@ -379,7 +378,7 @@ namespace Jalranix.PrilavelUi
                     }
                 }
                 //update selection's preview               
-                PrilavelArray selection = new PrilavelArray();
+                DrxArray selection = new DrxArray();
                 selection.IsSorted = false;
                 Size canvasSize = pictureBoxCtrl.Size;
                 // The scroll bars overlap the picture box, so the drawing area excludes their
@@ -395,14 +394,14 @@ namespace Jalranix.PrilavelUi
                 drPrew.canvasTransformation(mPreviewScale, ref mvH, ref mvV, mPreviewPoint);
                 hScrollBar1.Value = mvH;
                 vScrollBar1.Value = mvV;
-                if (RoomState.ENotComputed == mRoomState)
+                if (RoomState.kInvalid == mRoomState)
                 {
                     Pen selPen = new Pen(Color.Blue, 1.5f);
                     Pen pen = new Pen(Color.FromArgb(85, 85, 85), 1.0f);
 
-                    PrilavelGeProfile mProfile = mSubRoomData.Profile;
+                    DrxGeProfile mProfile = mSubRoomData.Profile;
                     drPrew.checkScale(ref mProfile);
-                    PrilavelGeProfile mProfileWithFixedReduction = mSubRoomData.ProfileWithFixedReduction;
+                    DrxGeProfile mProfileWithFixedReduction = mSubRoomData.ProfileWithFixedReduction;
                     drPrew.checkScale(ref mProfileWithFixedReduction);
                     for (int i = 0; i < profSelection.size(); i++)
                     {
@@ -417,11 +416,11 @@ namespace Jalranix.PrilavelUi
                     }
 
                     drPrew.DrawPen = selPen;
-                    PrilavelGeProfile pr3 = mSubRoomData.ProfileWithFixedReduction;
+                    DrxGeProfile pr3 = mSubRoomData.ProfileWithFixedReduction;
                     drPrew.drawProfile(ref pr3, selection);
 
                     drPrew.DrawPen = pen;
-                    PrilavelGeProfile pr = mSubRoomData.Profile;
+                    DrxGeProfile pr = mSubRoomData.Profile;
                     drPrew.drawProfile(ref pr, profSelection);
                 }
                 pictureBoxCtrl.Image = drPrew.Bitmap;
@@ -441,7 +440,7 @@ namespace Jalranix.PrilavelUi
             mOffsetTable.Clear();
             int ringCnt = 0;
             int rowOffset = 0;
-            PrilavelSubRoomData room = mSubRoomData;
+            DrxSubRoomData room = mSubRoomData;
             if (room != null && room.Profile != null && room.ProfileWithFixedReduction != null && radioButtonEdges.Checked && grdOffset.Enabled)
             {
                 if (mSubRoomData.Profile.ringCount() > 0 && mSubRoomData.ProfileWithFixedReduction.ringCount() > 0)
@@ -456,11 +455,11 @@ namespace Jalranix.PrilavelUi
                             int rowIndx = i + rowOffset;
                             if (rowIndx < grdOffset.Rows.Count)
                             {
-                                PrilavelUtilDb.unitConverter.fromString(Units.Feet, grdOffset.Rows[rowIndx].Cells[0].Value.ToString(), ref val);
+                                DrxUtilDb.unitConverter.fromString(Units.kLength, grdOffset.Rows[rowIndx].Cells[0].Value.ToString(), ref val);
                                 // For sub-room types other than custom-area and perimeter kinds,
                                 // the offset goes the other way, so the sign is flipped before
                                 // matching curves.
-                                if (mSubRoomData.SubRoomType != PrilavelEnums.SubRoomType.ECustomAreaSubRoom && mSubRoomData.SubRoomType != PrilavelEnums.SubRoomType.EPerimeterSubRoom && mSubRoomData.SubRoomType != PrilavelEnums.SubRoomType.EPerimeterStandardSubRoom)
+                                if (mSubRoomData.SubRoomType != SubRoomType.ECustomAreaSubRoom && mSubRoomData.SubRoomType != SubRoomType.EPerimeterSubRoom && mSubRoomData.SubRoomType != SubRoomType.EPerimeterStandardSubRoom)
                                     val *= -1;
 
                                 int acumulator = 0;
@@ -469,14 +468,14 @@ namespace Jalranix.PrilavelUi
                                     List<long> indxies = new List<long>();
                                     // Collects candidate offset segments of ring j that may derive
                                     // from original segment i at distance val.
-                                    PrilavelGeRing.getIndexOfCorrespondingOffsetCurveFrom((long)i, mSubRoomData.Profile.ring(r), mSubRoomData.ProfileWithFixedReduction.ring(j), indxies, val);
+                                    DrxGeRing.getIndexOfCorrespondingOffsetCurveFrom((long)i, mSubRoomData.Profile.ring(r), mSubRoomData.ProfileWithFixedReduction.ring(j), indxies, val);
                                     foreach (long indx in indxies)
                                     {
                                         int indxI = (int)indx;
                                         // A candidate is kept only if mapping it back with the
                                         // opposite distance gives the same original segment, so a
                                         // segment that merely touches another edge is not added.
-                                        long rslt = PrilavelGeRing.getIndexOfCorrespondingOffsetCurve(indxI, mSubRoomData.ProfileWithFixedReduction.ring(j), mSubRoomData.Profile.ring(r), val * -1);
+                                        long rslt = DrxGeRing.getIndexOfCorrespondingOffsetCurve(indxI, mSubRoomData.ProfileWithFixedReduction.ring(j), mSubRoomData.Profile.ring(r), val * -1);
                                         // The first matching original edge wins; a later match for
                                         // the same offset segment is ignored.
                                         if ((int)rslt == i && !mOffsetTable.ContainsKey(indxI + acumulator))
@@ -531,7 +530,7 @@ namespace Jalranix.PrilavelUi
             this.components = new System.ComponentModel.Container();
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PrilavelUiEditOffset));
             this.toolTipImageButtons = new System.Windows.Forms.ToolTip(this.components);
-            this.prilavelUiInvisibleSplitContainer1 = new PrilavelUiInvisibleSplitContainer();
+            this.prilavelUiInvisibleSplitContainer1 = new DrxUiInvisibleSplitContainer();
             this.label3 = new System.Windows.Forms.Label();
             this.groupBox3 = new System.Windows.Forms.GroupBox();
             this.label2 = new System.Windows.Forms.Label();
@@ -545,9 +544,9 @@ namespace Jalranix.PrilavelUi
             this.zoomInRegionToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.zoomOutToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
             this.zoomToFitToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-            this.cmbGlobal = new PrilavelUiComboBoxExtended();
+            this.cmbGlobal = new DrxUiComboBoxExtended();
             this.buttonPreview = new System.Windows.Forms.Button();
-            this.grdOffset = new PrilavelUiPropertyGridView();
+            this.grdOffset = new DrxUiPropertyGridView();
             this.Help = new System.Windows.Forms.Button();
             this.btnOK = new System.Windows.Forms.Button();
             this.btnCancel = new System.Windows.Forms.Button();
@@ -775,7 +774,7 @@ namespace Jalranix.PrilavelUi
 
         void grdSubareas_RowPostPaint(object sender, DataGridViewRowPostPaintEventArgs e)
         {
-            PrilavelUiUtil.gridHandler_OnRowPostPaint(grdOffset, sender, e, true);
+            DrxUiUtil.gridHandler_OnRowPostPaint(grdOffset, sender, e, true);
         }
 
         void btnOK_Click(object sender, EventArgs e)
@@ -793,7 +792,7 @@ namespace Jalranix.PrilavelUi
                     grdOffset.PropertyArrayArray.getDataFromDialog(mEdgesOffsetDataArray);
                     for (int i = 0; i < mEdgesOffsetDataArray.size(); i++)
                     {
-                        PrilavelRoomEditOffsetData ofstData = mEdgesOffsetDataArray.getAt(i) as PrilavelRoomEditOffsetData;
+                        DrxRoomEditOffsetData ofstData = mEdgesOffsetDataArray.getAt(i) as DrxRoomEditOffsetData;
                         if (ofstData != null && ofstData.Tag < mSubRoomData.ByEdgesReduction.Count)
                         {
                             mSubRoomData.ByEdgesReduction[ofstData.Tag] = ofstData.OffsetValue;
@@ -805,7 +804,7 @@ namespace Jalranix.PrilavelUi
             {
                 double val = 0.0;
                 // In global mode, the combo text is parsed as feet and replaces the fixed offset.
-                PrilavelUtilDb.unitConverter.fromString(Units.Feet, cmbGlobal.Text, ref val);
+                DrxUtilDb.unitConverter.fromString(Units.kLength, cmbGlobal.Text, ref val);
                 mSubRoomData.FixedReduction = val;
             }
         }
@@ -829,11 +828,11 @@ namespace Jalranix.PrilavelUi
 
         private void PrilavelUiEditOffset_HelpRequested(object sender, HelpEventArgs hlpevent)
         {
-            PrilavelResourceManager rm = PrilavelResourceManagerProvider.getResourceManager(Modules.EElements);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             if (rm != null)
             {
                 String hfile = rm.getString("HELP_FILENAME");
-                PrilavelUtilDb.showHelpPage(this, hfile, (String)rm.getString("HELP_PAGE_ROOM_EDIT_OFFSET"));
+                DrxUtilDb.showHelpPage(this, hfile, (String)rm.getString("HELP_PAGE_ROOM_EDIT_OFFSET"));
             }
         }
 
@@ -909,7 +908,7 @@ namespace Jalranix.PrilavelUi
 
         private void cmbGlobal_Validating(object sender, CancelEventArgs e)
         {
-            PrilavelDataValidationFloatRange valRange = null;
+            DrxDataValidationFloatRange valRange = null;
             if (cmbGlobal.Enabled || mInitialised)
             {
                 object resultValue = null;
@@ -919,14 +918,14 @@ namespace Jalranix.PrilavelUi
                 {
                     // Entered values are checked against ±1e6 in feet and inches before being
                     // parsed as feet.
-                    PrilavelDataValidationRange val = new PrilavelDataValidationFloatRange(-1e+06, 1e+06, ValidationRangeType.EAjustedToMinMaxRange, true, Units.FeetAndInches);
+                    DrxDataValidationRange val = new DrxDataValidationFloatRange(-1e+06, 1e+06, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
 
                     // The do/while(false) block lets each failure or no-change case break out to
                     // the shared Dispose.
                     do
                     {
-                        valRange = val as PrilavelDataValidationFloatRange;
-                        valRange.ErrorProvider = new PrilavelErrorProvider();
+                        valRange = val as DrxDataValidationFloatRange;
+                        valRange.ErrorProvider = new DrxErrorProvider();
 
                         if (valRange.validateAndProvideError(wrkStr, true, ref resultValue) != ResultStatus.kOk)
                         {
@@ -935,7 +934,7 @@ namespace Jalranix.PrilavelUi
                         }
 
                         double strVal = 0.0;
-                        PrilavelUtilDb.unitConverter.fromString(Units.Feet, cmbGlobal.Text, ref strVal);
+                        DrxUtilDb.unitConverter.fromString(Units.kLength, cmbGlobal.Text, ref strVal);
 
                         // Leaving the value unchanged skips the costly profile and grid rebuild.
                         if (mSubRoomData.FixedReduction == strVal)
@@ -994,7 +993,7 @@ namespace Jalranix.PrilavelUi
         {
             // A fresh preview object drops the accumulated zoom and pan; the bars return to their
             // middle value of 50.
-            drPrew = new PrilavelUiDrawPreview();
+            drPrew = new DrxUiDrawPreview();
             hScrollBar1.Value = 50;
             vScrollBar1.Value = 50;
             updatePreview();

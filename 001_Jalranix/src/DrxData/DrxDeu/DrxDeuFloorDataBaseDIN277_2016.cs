@@ -125,8 +125,8 @@ namespace Jalranix.DrxData.DrxDeu
             //
             // Persistency Context/Element - the result depends from  this setting!
             //
-            if (context.Type == PersistencyType.kRevitElement || 
-                    context.Type == PersistencyType.kRevitIdElement)
+            if (context.Type == PersistencyType.kElementParameters || 
+                    context.Type == PersistencyType.kElementParameters)
             {
                 // The GFA type of the parent chooses which parameter pair is read; without a
                 // parent it falls back to CFA.
@@ -202,7 +202,7 @@ namespace Jalranix.DrxData.DrxDeu
             ResultStatus eResultStatus = ResultStatus.kOk;
 
             // Only kRevitElement is written, whereas reading also accepts kRevitIdElement.
-            if (context.Type == PersistencyType.kRevitElement)
+            if (context.Type == PersistencyType.kElementParameters)
             {
                 DrxResourceManager     DrxResMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation);
                 if (DrxResMgr == null)
