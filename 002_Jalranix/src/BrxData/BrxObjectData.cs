@@ -10,6 +10,29 @@ namespace Jalranix.BrxData
     /// </summary>
     public abstract partial class BrxObjectData : BrxIData, BrxIPersistency, IDisposable
     {
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        /// <summary>
+        /// Orders object data by their handles.
+        /// </summary>
+        public virtual int CompareTo(object obj)
+        {
+            BrxObjectData other = obj as BrxObjectData;
+            if (other != null)
+            {
+                return mHandle.CompareTo(other.mHandle);
+            }
+            return mHandle.CompareTo(obj);
+        }
+
         /// <summary>
         /// Constructor
         /// </summary>
@@ -17,7 +40,7 @@ namespace Jalranix.BrxData
         {
             // Every object data owns a fresh handle and an empty list of handles that refer to it;
             // both are readonly and are released together in Dispose.
-            mHandle = new BrxHandle();
+            mHandle = new BrxHandle(false);
             mReferencesToMe = new BrxHandleArray();
         }
 
@@ -84,7 +107,7 @@ namespace Jalranix.BrxData
         {
             // The base class holds no GUID-keyed data, so callers must check for rsNotSupported
             // rather than rsOk.
-            return ResultStatus.rsNotSupported;
+            return ResultStatus.kNotImplementable;
         }
 
         /// <summary>
@@ -103,17 +126,17 @@ namespace Jalranix.BrxData
             // reference failure.
             if (null == ownedHandle)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (null == objectData)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // An object may not reference itself, either by passing its own handle or its own
             // data.
             if (object.ReferenceEquals(mHandle, ownedHandle) || object.ReferenceEquals(this, objectData))
             {
-                return ResultStatus.rsFailedToUpdateReference;
+                return ResultStatus.kFail;
             }
             // A non-null handle means this object already referenced something; its back-reference
             // to us is dropped first so that it does not keep a stale entry.
@@ -123,12 +146,12 @@ namespace Jalranix.BrxData
                 // update is refused before anything is changed.
                 if (null == ownedHandle.ObjectData)
                 {
-                    return ResultStatus.rsInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 BrxHandleArray array = ownedHandle.ObjectData.mReferencesToMe;
                 if (null == array)
                 {
-                    return ResultStatus.rsInvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 array.remove(mHandle);
             }
@@ -137,13 +160,13 @@ namespace Jalranix.BrxData
             BrxHandleArray handleArray = objectData.mReferencesToMe;
             if (null == handleArray)
             {
-                return ResultStatus.rsInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             // The handle is added through its IComparable form, which is the element type the
             // handle array stores.
             IComparable comparable = mHandle;
             handleArray.add(comparable);
-            return ResultStatus.rsOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

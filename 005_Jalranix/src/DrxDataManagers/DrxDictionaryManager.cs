@@ -81,9 +81,7 @@ namespace Jalranix.DrxDataManagers
 			DrxDictionaryBaseData dictionary = mDictionaries.get(dictionaryName) as DrxDictionaryBaseData;
 			if (dictionary != null)
 			{
-				Culture culture = Culture.Undefined;
-				// Asks about a single culture, starting from Undefined.
-				return dictionary.isCreated(true, ref culture);
+				return dictionary.isCreated();
 			}
 			return false;
 		}
@@ -110,17 +108,9 @@ namespace Jalranix.DrxDataManagers
 		{
 			if (dictionary == null)
 			{
-				return ResultStatus.BadParms;
+				return ResultStatus.kInvalidInput;
 			}
-			// For extensible-storage dictionaries the parameter definition is resolved, and
-			// created if absent, at registration. Its status replaces the status of the add.
 			ResultStatus resultStatus = mDictionaries.add(dictionary);
-
-			DrxDictionaryData extensibleStorageDictionary = dictionary as DrxDictionaryData;
-			if (extensibleStorageDictionary != null)
-			{
-				resultStatus = extensibleStorageDictionary.checkParameterDefinition(true);
-			}
 
 			return resultStatus;
 		}
@@ -145,7 +135,7 @@ namespace Jalranix.DrxDataManagers
 		#endregion
 
 		#region Class Member
-		private readonly DrxArray mDictionaries;
+		private readonly DrxArray mDictionaries = new DrxArray();
 		static DrxDictionaryManager mInstance = null;
 		#endregion
 	}
