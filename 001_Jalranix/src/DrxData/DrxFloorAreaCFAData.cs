@@ -423,7 +423,7 @@ namespace Jalranix.DrxData
             }
 
             DrxStandardData outData = null;
-            mManager.createData(ref outData, DrxAreaCalculationInternationalizationManager.DataIndexes.kFloorAreaCFAData);
+            mManager.createData(ref outData, (int)DrxAreaCalculationInternationalizationManager.DataIndexes.kFloorAreaCFAData);
             if (!(outData is DrxFloorAreaCFAData mData))
             {
                 DrxUtil.dbgMessage(string.Format("{0}::createInstance; failed!", nameof(DrxFloorAreaCFAData)));
@@ -537,7 +537,7 @@ namespace Jalranix.DrxData
             else if (mCustomDataArray.size() <= 0)
             {
                 // Create without content. For EvaluationMode, Viewer and ExportNNN.
-                mManager.createData(this, ref customData, DrxAreaCalculationInternationalizationManager.DataIndexes.kCustomCommonData);
+                mManager.createData(this, ref customData, (int)DrxAreaCalculationInternationalizationManager.DataIndexes.kCustomCommonData);
             }
         }
 

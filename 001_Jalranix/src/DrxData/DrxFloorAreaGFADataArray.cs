@@ -174,7 +174,7 @@ namespace Jalranix.DrxData
             // DIN 277-2016 uses its own resource name for formula entries.
             if (options != null
                 && 
-                (int)DrxEnums.ParkGarageStandardType.kDIN_277_2016  ==  options.CurrentStandard)
+                (int)DrxEnums.AreaCalculationStandard.kDeuDIN277_2016  ==  options.CurrentStandard)
             {
                 str = "StrGFAFormulaDIN277-2016";
             }

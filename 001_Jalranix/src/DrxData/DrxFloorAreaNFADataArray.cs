@@ -93,7 +93,7 @@ namespace Jalranix.DrxData
             string str;
             if (options != null
                 &&
-                (int)DrxEnums.ParkGarageStandardType.kDIN_277_2016 == options.CurrentStandard)
+                (int)DrxEnums.AreaCalculationStandard.kDeuDIN277_2016 == options.CurrentStandard)
             {
                 str = "StrNRAFormulaDIN277-2016";
             }

@@ -102,7 +102,7 @@ namespace Jalranix.DrxData
 			DrxAreaCalculationOptionsData pData = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 			// With no options data the non-DIN families are chosen, the same as for any other
 			// standard.
-			if(pData != null && DrxAreaCalculationOptionsData.AreaCalculationStandard.DIN277_2016 == pData.CurrentStandard)
+			if(pData != null && (int)AreaCalculationStandard.kDeuDIN277_2016 == pData.CurrentStandard)
 			{
 				// DIN
 				//

@@ -67,7 +67,7 @@ namespace Jalranix.DrxDataManagers
             {
                 // Niche settings are read only under the two DIN 277 standards; under any other
                 // standard, or without options, the defaults from the constructor stay in force.
-                if ((int)ETypeNormes.kDIN277_2005_02_05 == apoOptions.CurrentStandard || (int)ETypeNormes.kDIN277_2016_01 == apoOptions.CurrentStandard)
+                if ((int)AreaCalculationStandard.kDeu == apoOptions.CurrentStandard || (int)AreaCalculationStandard.kDeuDIN277_2016 == apoOptions.CurrentStandard)
                 {
                     laoData = null;
                     DrxManagerDeu.instance().getCustomDataParameter(apoOptions, DeuParameters.kIgnoreNiches, ref laoData);

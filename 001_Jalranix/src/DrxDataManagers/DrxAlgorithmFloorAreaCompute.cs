@@ -112,8 +112,8 @@ namespace Jalranix.DrxDataManagers
 				// added.
 				if(
 					(aOptionsData == null) ||
-					((aOptionsData.CurrentStandard != DrxAreaCalculationStandardType.normDIN277) &&
-						(aOptionsData.CurrentStandard != DrxAreaCalculationStandardType.normDIN277_2016))
+					((aOptionsData.CurrentStandard != (int)AreaCalculationStandard.kDeu) &&
+						(aOptionsData.CurrentStandard != (int)AreaCalculationStandard.kDeuDIN277_2016))
 				  )
 				{
 					// The two steps match the two makeStep calls made for each derived area while
@@ -409,8 +409,8 @@ namespace Jalranix.DrxDataManagers
             if
             (
                 (aOptionsData == null) ||
-                ((aOptionsData.CurrentStandard != DrxAreaCalculationStandardType.normDIN277) &&
-                    (aOptionsData.CurrentStandard != DrxAreaCalculationStandardType.normDIN277_2016))
+                ((aOptionsData.CurrentStandard != (int)AreaCalculationStandard.kDeu) &&
+                    (aOptionsData.CurrentStandard != (int)AreaCalculationStandard.kDeuDIN277_2016))
             )
             {
                 if (mContext.FloorAreaCalculationType ==

@@ -29,6 +29,20 @@ namespace Jalranix.DrxDataManagers
 
     private static DrxAreaCalculationInternationalizationManager mInstance = null;
 
+    /// <summary>
+    /// The kinds of standard data the standard manager creates (createData's dataType); the custom
+    /// manager gets the same index for the country data it attaches (DrxDeuDataType).
+    /// </summary>
+    public enum DataIndexes
+    {
+      kAreaCalculationOptions = 0,
+      kFloorData,
+      kRoomCategoryData,
+      kFloorAreaCFAData,
+      kFloorAreaGFAData,
+      kCustomCommonData
+    }
+
     // area calculation standards
     private const int kStandardNRA         = 151;
     /// <summary>

@@ -63,23 +63,23 @@ namespace Jalranix.DrxDataManagers
             ref DrxStandardData standardData,
             int dataType)
         {
-            if (dataType == (int)DrxData.DrxStandardData.EType.eAreaCalculationOptions)
+            if (dataType == (int)DrxAreaCalculationInternationalizationManager.DataIndexes.kAreaCalculationOptions)
             {
                 standardData = new DrxData.DrxAreaCalculationOptionsData();
             }
-            else if (dataType == (int)DrxData.DrxStandardData.EType.eAreaCalculationFloor)
+            else if (dataType == (int)DrxAreaCalculationInternationalizationManager.DataIndexes.kFloorData)
             {
                 standardData = new DrxData.DrxFloorDataBase();
             }
-            else if (dataType == (int)DrxData.DrxStandardData.EType.eAreaCalculationRoomCategory)
+            else if (dataType == (int)DrxAreaCalculationInternationalizationManager.DataIndexes.kRoomCategoryData)
             {
                 standardData = new DrxData.DrxRoomCategoryData();
             }
-            else if (dataType == (int)DrxData.DrxStandardData.EType.eAreaCalculationFloorAreaCFA)
+            else if (dataType == (int)DrxAreaCalculationInternationalizationManager.DataIndexes.kFloorAreaCFAData)
             {
                 standardData = new DrxData.DrxFloorAreaCFAData();
             }
-            else if (dataType == (int)DrxData.DrxStandardData.EType.eAreaCalculationFloorAreaGFA)
+            else if (dataType == (int)DrxAreaCalculationInternationalizationManager.DataIndexes.kFloorAreaGFAData)
             {
                 standardData = new DrxData.DrxFloorAreaGFAData();
             }
@@ -112,11 +112,11 @@ namespace Jalranix.DrxDataManagers
             ref DrxAlgorithmStandard standardAlgorithm,
             int algorithmType)
         {
-            if (algorithmType == (int)DrxAlgorithmStandard.EType.eAreaCalculationFloorAreaCompute)
+            if (algorithmType == (int)AlgorithmType.kFloorData)
             {
                 standardAlgorithm = new DrxAlgorithmFloorAreaCompute();
             }
-            else if (algorithmType == (int)DrxAlgorithmStandard.EType.eAreaCalculationMainSubRoom)
+            else if (algorithmType == (int)AlgorithmType.kMainSubRoom)
             {
                 standardAlgorithm = new DrxAlgorithmMainSubRoom();
             }

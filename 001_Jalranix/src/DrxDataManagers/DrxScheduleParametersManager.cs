@@ -254,9 +254,9 @@ namespace Jalranix.DrxDataManagers
       bool isDIN2016 = false;
       if (acOptionsData != null)
       {
-        isDIN = acOptionsData.CurrentStandard == DrxEnums.CalculationTypes.eDrxDIN277_1 ? true : false;
-        isDIN2 = acOptionsData.CurrentStandard == DrxEnums.CalculationTypes.eDrxDIN277_2 ? true : false;
-        isDIN2016 = acOptionsData.CurrentStandard == DrxEnums.CalculationTypes.eDrxDIN277_2016 ? true : false;
+        isDIN = acOptionsData.CurrentStandard == (int)DrxEnums.AreaCalculationStandard.kDeu ? true : false;
+        isDIN2 = acOptionsData.CurrentStandard == (int)DrxEnums.AreaCalculationStandard.kDeu ? true : false;
+        isDIN2016 = acOptionsData.CurrentStandard == (int)DrxEnums.AreaCalculationStandard.kDeuDIN277_2016 ? true : false;
       }
       // The DIN 277-1 set carries only the total, above and below area values, with no
       // per-category areas.

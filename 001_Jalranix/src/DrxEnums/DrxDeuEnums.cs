@@ -11,3 +11,19 @@ namespace Jalranix.DrxEnums.DrxDeu
       kNicheHeightMin
    }
 }
+
+namespace Jalranix.DrxEnums.DrxDeu
+{
+   /// <summary>
+   /// The German data DrxManagerDeu.createData attaches to a standard data, by the standard
+   /// manager's data index (DrxAreaCalculationInternationalizationManager.DataIndexes).
+   /// </summary>
+   public enum DrxDeuDataType
+   {
+      AreaCalcOptions = 0,
+      FloorDataBase,
+      RoomCategoryData,
+      CFAData,
+      NFAData
+   }
+}

@@ -252,7 +252,7 @@ namespace Jalranix.PrilavelData
                 Parameters areaType = Parameters.kParACIRoomRealArea;
                 if (options != null)
                 {
-                    if (options.CurrentStandard == AreaCalculationStandard.AreaCalculationStandard_MF_AR)
+                    if (options.CurrentStandard == (int)AreaCalculationStandard.kInternational)
                     {
                         areaType = Parameters.kParACIRoomRealArea;
                     }

@@ -100,7 +100,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 			else if(DrxDeuDataType.FloorDataBase == (DrxDeuDataType)dataType)
 			{
 				DrxAreaCalculationOptionsData standardDesignation = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
-				if(null != standardDesignation && standardDesignation.CurrentStandard == (int)StandardType.DIN277_2016)
+				if(null != standardDesignation && standardDesignation.CurrentStandard == (int)AreaCalculationStandard.kDeuDIN277_2016)
 				{
 					data = new DrxDeuFloorDataBaseDIN277_2016();
 				}
@@ -112,7 +112,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 			else if(DrxDeuDataType.RoomCategoryData == (DrxDeuDataType)dataType)
 			{
 				DrxAreaCalculationOptionsData standardDesignation = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
-				if(null != standardDesignation && standardDesignation.CurrentStandard == (int)StandardType.DIN277_2016)
+				if(null != standardDesignation && standardDesignation.CurrentStandard == (int)AreaCalculationStandard.kDeuDIN277_2016)
 				{
 					data = new DrxDeuRoomCategoryDataDIN277_2016();
 				}
@@ -124,7 +124,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 			else if(DrxDeuDataType.CFAData == (DrxDeuDataType)dataType)
             {
 				DrxAreaCalculationOptionsData standardDesignation = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
-				if(null != standardDesignation && standardDesignation.CurrentStandard == (int)StandardType.DIN277_2016)
+				if(null != standardDesignation && standardDesignation.CurrentStandard == (int)AreaCalculationStandard.kDeuDIN277_2016)
 				{
 					data = new DrxDeuFloorAreaCFADataDIN277_2016();
 				}
@@ -136,7 +136,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
 			else if(DrxDeuDataType.NFAData == (DrxDeuDataType)dataType)
 			{
 				DrxAreaCalculationOptionsData standardDesignation = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
-				if(null != standardDesignation && standardDesignation.CurrentStandard == (int)StandardType.DIN277_2016)
+				if(null != standardDesignation && standardDesignation.CurrentStandard == (int)AreaCalculationStandard.kDeuDIN277_2016)
 				{
 					// NFA data uses the same CFA classes as CFAData for both standards.
 					data = new DrxDeuFloorAreaCFADataDIN277_2016();
@@ -171,10 +171,10 @@ namespace Jalranix.DrxDataManagers.DrxDeu
         /// </summary>
         public virtual ResultStatus createAlgorithm(DrxAlgorithmStandard standardAlgorithm, ref DrxAlgorithmCustom algorithm, int algorithmType)
         {
-            if (DrxDeuAlgorithmType.FloorAreaComp == (DrxDeuAlgorithmType)algorithmType)
+            if ((int)AlgorithmType.kFloorData == algorithmType)
             {
                 DrxAreaCalculationOptionsData standardDesignation = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
-                if(null != standardDesignation && standardDesignation.CurrentStandard == (int)StandardType.DIN277_2016)
+                if(null != standardDesignation && standardDesignation.CurrentStandard == (int)AreaCalculationStandard.kDeuDIN277_2016)
                 {
                     // The algorithm is created and written to the ref parameter before the null
                     // check on standardAlgorithm, so the caller may receive an algorithm that was
@@ -200,7 +200,7 @@ namespace Jalranix.DrxDataManagers.DrxDeu
                 algorithmCustom.AlgorithmStandard = standardAlgorithm;
                 standardAlgorithm.AlgorithmCustomArray.addAlgorithm(algorithm);
             }
-            else if (DrxDeuAlgorithmType.MainSubRoom == (DrxDeuAlgorithmType)algorithmType)
+            else if ((int)AlgorithmType.kMainSubRoom == algorithmType)
             {
                 DrxAlgorithmDeuMainSubRoom algorithmMainSubroom = new DrxAlgorithmDeuMainSubRoom();
 
