@@ -1,2 +1,3 @@
 // The Drx family's joins to a class that stands in another family under another prefix.
 global using DrxIntIntId = Jalranix.BrxUtils.BrxIntIntId;
+global using DrxLogManager = Jalranix.RrxDiagnosis.RrxLogManager;
