@@ -16,6 +16,8 @@ using Jalranix.DrxUi;
 using Jalranix.DrxUtils;
 
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxDataManagers
 {
   /// <summary>
@@ -26,6 +28,20 @@ namespace Jalranix.DrxDataManagers
   {
 
     private static DrxAreaCalculationInternationalizationManager mInstance = null;
+
+    /// <summary>
+    /// The kinds of standard data the standard manager creates (createData's dataType); the custom
+    /// manager gets the same index for the country data it attaches (DrxDeuDataType).
+    /// </summary>
+    public enum DataIndexes
+    {
+      kAreaCalculationOptions = 0,
+      kFloorData,
+      kRoomCategoryData,
+      kFloorAreaCFAData,
+      kFloorAreaGFAData,
+      kCustomCommonData
+    }
 
     // area calculation standards
     private const int kStandardNRA         = 151;
@@ -197,7 +213,7 @@ namespace Jalranix.DrxDataManagers
             //
             // set default data
             //
-            DrxRoomData.setDefaultData(null);
+            PrilavelRoomData.setDefaultData(null);
             // Default data for rooms, categories and CFA/GFA floor areas is cleared after every
             // switch so values from the old standard are not reused.
             DrxRoomCategoryData.setDefaultData(null); ;
