@@ -39,7 +39,6 @@ namespace Autodesk.Revit.DB
 {
     public partial class Wall
     {
-        public bool IsStackedWall => WallType?.Kind == WallKind.Stacked;
 
         /// <summary>
         /// The member walls of a stacked wall; the stand-in's models hold stacked walls without
