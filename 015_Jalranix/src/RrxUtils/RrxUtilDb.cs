@@ -290,6 +290,23 @@ namespace Jalranix.RrxUtils
             return ResultStatus.kOk;
         }
 
+        // --------------------------------------------------------------------
+        /// <summary>
+        /// text followed by the first number from startNumber on ("Office 2", "Office 3", ...) that
+        /// names does not hold yet.
+        /// </summary>
+        public static string getNextNumberedText(string text, RrxArray names, int startNumber)
+        {
+            int nr = startNumber;
+            string candidate = text + " " + nr;
+            while (names != null && names.find(candidate))
+            {
+                nr++;
+                candidate = text + " " + nr;
+            }
+            return candidate;
+        }
+
         // -------------------------------------------------------------------
         public static RrxBitFlag getDebugFlags()
         {
