@@ -118,7 +118,7 @@ namespace Jalranix
           BrxUtil.dbgMessage ( string.Format ( "{0}::createInstance; standard manager not set!", "BrxCurtainWallData" ) );
           return null;
         }
-        standardManagerIntf.createData ( ref data, DataType.kCurtainWall );
+        standardManagerIntf.createData ( ref data, DataType.kBbiCurtainWallData );
         BrxCurtainWallData curtainWallData = data as BrxCurtainWallData;
         if (curtainWallData == null)
         {
@@ -324,14 +324,14 @@ namespace Jalranix
           // The order of these fields follows the EFields slots: name/count first, then
           // components, area, circumference, length, height, ignore and the two id arrays.
           newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallComponentCount );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallComponentsExt );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallArea );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallCircumference );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallLength );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallHeight );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kCurtainWallElementIgnore );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kQuantityIdExt );
-          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kHostQuantityIdExt );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallComponents );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallArea );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallCircumference );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallLength );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallHeight );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallIgnore );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallQuantityId );
+          newQuantityConfigurationData.addField ( BuildingBookStandard.kInvalid, Fields.kBbiCurtainWallHostQuantityId );
         }
         registerData ( registerContextData, newQuantityConfigurationData );
         registerFields ();
@@ -362,14 +362,14 @@ namespace Jalranix
       }
       public override DataType getDataType ()
       {
-        return DataType.kCurtainWall;
+        return DataType.kBbiCurtainWallData;
       }
 
       public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref string sValue )
       {
         // The structural flag is read from the wall instance parameter. When the element is not a
         // Wall or has no such parameter, the result is an empty string with kOK.
-        if (nIndex == (int)Fields.kElementStructural)
+        if (nIndex == (int)Fields.kBbiStructural)
         {
           sValue = "";
           Wall wallElement = mElementId.getElement () as Wall;
@@ -418,12 +418,12 @@ namespace Jalranix
       }
       public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref bool bValue )
       {
-        if (nIndex == (int)Fields.kIgnore)
+        if (nIndex == (int)Fields.kBbiCurtainWallIgnore)
         {
           return base.getFieldValueExt ( (int)EFields.kIgnore, ref bValue );
         }
 
-        if (nIndex == (int)Fields.kElementStructural)
+        if (nIndex == (int)Fields.kBbiStructural)
         {
           Wall wallElement = mElementId.getElement () as Wall;
           if (wallElement != null)
@@ -444,7 +444,7 @@ namespace Jalranix
       }
       public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref BrxQuantityDataArray arr )
       {
-        if (nIndex == (int)Fields.kComponents)
+        if (nIndex == (int)Fields.kBbiCurtainWallComponents)
         {
           return getFieldValue ( (int)EFields.kComponents, ref arr );
         } 
@@ -464,7 +464,7 @@ namespace Jalranix
       }
       public override ResultStatus getGeneralFieldValueExt ( int nIndex, ref double dValue )
       {
-        if (nIndex == (int)Fields.kArea)
+        if (nIndex == (int)Fields.kBbiCurtainWallArea)
         {
           return getFieldValueExt ( (int)EFields.kArea, ref dValue );
         }         
@@ -524,7 +524,7 @@ namespace Jalranix
       /// </summary>
       public static BrxCurtainWallData createInstance ()
       {
-        BrxCurtainWallData e = BrxCacheManager.getObject ( DataType.kCurtainWall ) as BrxCurtainWallData;
+        BrxCurtainWallData e = BrxCacheManager.getObject ( DataType.kBbiCurtainWallData ) as BrxCurtainWallData;
         if (e == null)
         {
           return null;
@@ -551,7 +551,7 @@ namespace Jalranix
           fieldDefinitionGroupData.Name.set ( "FieldGroupBbiCurtainWall", false );
           fieldDefinitionGroupData.Index = 0;
           fieldDefinitionGroupData.TreeLevels = 0;
-          status = fieldsManager.addFieldDefinitionGroup ( FieldGroups.kCurtainWallElement, DataType.kCurtainWall, fieldDefinitionGroupData );
+          status = fieldsManager.addFieldDefinitionGroup ( FieldGroups.kCurtainWallElement, DataType.kBbiCurtainWallData, fieldDefinitionGroupData );
           BrxFieldDefinitionDataString data1 = new BrxFieldDefinitionDataString ();
           if (data1 != null)
           {
@@ -581,10 +581,10 @@ namespace Jalranix
             data2.UiIndex = 1;
             data2.DataIndex = 1;
             data2.UiEditable = true;
-            data2.DefaultDataType = DataType.kCurtainWallComponent;
+            data2.DefaultDataType = DataType.kBbiCurtainWallData;
             data2.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kDefault;
             data2.UIColumnCanBeHidden = false;
-            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallComponentsExt, data2 );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallComponents, data2 );
           }
           BrxFieldDefinitionDataDouble data3 = new BrxFieldDefinitionDataDouble ();
           if (data3 != null)
@@ -601,7 +601,7 @@ namespace Jalranix
             data3.UiCanBeOverriden = true;
             data3.UiReadOnly = true;
             data3.UiValidationArray.add ( fieldsManager.ValidatorArea );
-            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallArea, data3 );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallArea, data3 );
           }
           BrxFieldDefinitionDataBoolean data4 = new BrxFieldDefinitionDataBoolean ();
           if (data4 != null)
@@ -618,7 +618,7 @@ namespace Jalranix
             data4.UiValidationArray.add ( fieldsManager.ValidatorBool );
             data4.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo; 
             data4.UIColumnCanBeHidden = false;
-            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallElementIgnore, data4 );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallIgnore, data4 );
             // The group uses this definition to recognise the ignore column of its entries.
             fieldDefinitionGroupData.IgnoreFieldDefinitionData = data4;
           }
@@ -646,7 +646,7 @@ namespace Jalranix
             // When no length has been computed, the "StrValueNotAvailable" resource is shown
             // instead of a number.
             data5.UiShowWhenValueNotSet = strValueNotAvailable;
-            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallLength, data5 );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallLength, data5 );
           }
           BrxFieldDefinitionDataDouble data6 = new BrxFieldDefinitionDataDouble ();
           if (data6 != null)
@@ -670,7 +670,7 @@ namespace Jalranix
             }
             strValueNotAvailable.set ( "StrValueNotAvailable");
             data6.UiShowWhenValueNotSet = strValueNotAvailable;
-            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallHeight, data6 );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallHeight, data6 );
           }
           BrxFieldDefinitionDataDouble data7 = new BrxFieldDefinitionDataDouble ();
           if (data7 != null)
@@ -687,7 +687,7 @@ namespace Jalranix
             data7.UiUnits = Units.kLength;
             data7.UiProcessNotAvailable = true;
             data7.UiValidationArray.add ( fieldsManager.ValidatorLength );
-            status = fieldsManager.addFieldDefinition ( Fields.kCurtainWallCircumference, data7 );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallCircumference, data7 );
           }
           BrxFieldDefinitionDataIntegerArray data8 = new BrxFieldDefinitionDataIntegerArray ();
           if (data8 != null)
@@ -706,7 +706,7 @@ namespace Jalranix
             }
             strValueNotAvailable.set ( "StrValueNotAvailable");
             data8.UiShowWhenValueNotSet = strValueNotAvailable;
-            status = fieldsManager.addFieldDefinition ( Fields.kQuantityIdExt, data8 );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallQuantityId, data8 );
           }
           BrxFieldDefinitionDataIntegerArray data9 = new BrxFieldDefinitionDataIntegerArray ();
           if (data9 != null)
@@ -723,7 +723,7 @@ namespace Jalranix
             }
             strValueNotAvailable.set ( "StrValueNotAvailable");
             data9.UiShowWhenValueNotSet = strValueNotAvailable;
-            status = fieldsManager.addFieldDefinition ( Fields.kHostQuantityIdExt, data9 );
+            status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallHostQuantityId, data9 );
           }
         }
         return status;

@@ -143,7 +143,7 @@ namespace Jalranix.BrxData
                return null;
             }
 
-            standardManager.createData(ref subareaData, DataType.kBbiCeilingSubarea);
+            standardManager.createData(ref subareaData, DataType.kBbiBasicCeilingSubareaData);
             BrxBasicCeilingSubareaData newSubareaData = subareaData as BrxBasicCeilingSubareaData;
             // The manager's result for kBbiCeilingSubarea must be this type or a subclass;
             // anything else yields null.
@@ -617,7 +617,7 @@ namespace Jalranix.BrxData
       /// <returns>Has no documentation.<!DOCLINK REF="BrxBasicCeilingSubareaData.getDataType">getDataType</!DOCLINK>().</returns>
       public override DataType getDataType()
       {
-         return DataType.kBbiCeilingSubarea;
+         return DataType.kBbiBasicCeilingSubareaData;
       }
 
       /// <summary>
@@ -691,7 +691,7 @@ namespace Jalranix.BrxData
       {
          // The cached object for kBbiCeilingSubarea serves as a prototype, so the result takes the
          // type the standard manager registered; null when none is cached.
-         BrxBasicCeilingSubareaData memberData = BrxCacheManager.getObject(DataType.kBbiCeilingSubarea) as BrxBasicCeilingSubareaData;
+         BrxBasicCeilingSubareaData memberData = BrxCacheManager.getObject(DataType.kBbiBasicCeilingSubareaData) as BrxBasicCeilingSubareaData;
          if (memberData == null)
          {
             return null;
@@ -723,7 +723,7 @@ namespace Jalranix.BrxData
             // overwritten.
             ceilingSubareaFieldGroup.Index = 0;
             ceilingSubareaFieldGroup.TreeLevels = 0;
-            eResult = memberFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiBasicCeilingSubarea, DataType.kBbiCeilingSubarea, ceilingSubareaFieldGroup);
+            eResult = memberFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiBasicCeilingSubarea, DataType.kBbiBasicCeilingSubareaData, ceilingSubareaFieldGroup);
 
             // One shared text is shown when the quantity id or circumference has no value.
             BrxStringResource strNotAvailable = new BrxStringResource();

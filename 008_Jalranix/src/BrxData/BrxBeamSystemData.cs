@@ -135,7 +135,7 @@ namespace Jalranix.BrxData
       }
       // The result status is not checked; a failed creation shows up as a null or wrong-typed
       // idata and is caught by the cast below.
-      ResultStatus rs = standardManager.createData(ref idata, DataType.kBeamSystem);
+      ResultStatus rs = standardManager.createData(ref idata, DataType.kBbiBeamSystemData);
       BrxBeamSystemData data = idata as BrxBeamSystemData;
       if (data == null)
       {
@@ -274,15 +274,15 @@ namespace Jalranix.BrxData
       {
         // These fields are added in a different order from EFields (width comes before length);
         // the configuration is keyed by field id, not by position.
-        config.addField(BuildingBookStandard.kInternational, Fields.kName);
-        config.addField(BuildingBookStandard.kInternational, Fields.kComponents);
-        config.addField(BuildingBookStandard.kInternational, Fields.kArea);
-        config.addField(BuildingBookStandard.kInternational, Fields.kCircumference);
-        config.addField(BuildingBookStandard.kInternational, Fields.kWidth);
-        config.addField(BuildingBookStandard.kInternational, Fields.kLength);
-        config.addField(BuildingBookStandard.kInternational, Fields.kQuantityId);
-        config.addField(BuildingBookStandard.kInternational, Fields.kHostQuantityId);
-        config.addField(BuildingBookStandard.kInternational, Fields.kIgnore);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Name);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Components);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Area);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Circumference);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Width);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Length);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_QuantityId);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_HostQuantityId);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Ignore);
       }
       registerData(registerContextData, config);
       registerFields();
@@ -319,7 +319,7 @@ namespace Jalranix.BrxData
     }
     public override DataType getDataType()
     {
-      return DataType.kBeamSystem;
+      return DataType.kBbiBeamSystemData;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
     {
@@ -390,7 +390,7 @@ namespace Jalranix.BrxData
     {
       // The cached object acts only as a prototype for a new kNotInitialized instance, which goes
       // through the standard manager; the cached object itself is never returned.
-      BrxBeamSystemData data = BrxCacheManager.getObject(DataType.kBeamSystem) as BrxBeamSystemData;
+      BrxBeamSystemData data = BrxCacheManager.getObject(DataType.kBbiBeamSystemData) as BrxBeamSystemData;
       if (data == null)
         return null;
       BrxBeamSystemData newData = data.createNew(NewDataType.kNewInstance) as BrxBeamSystemData;
@@ -411,7 +411,7 @@ namespace Jalranix.BrxData
       // the dialog would read and write the wrong slot.
       fieldDefinitionGroup.Index = 0;
       fieldDefinitionGroup.TreeLevels = 0;
-      fm.addFieldDefinitionGroup(FieldGroups.kBbiBeamSystem, DataType.kBeamSystem, fieldDefinitionGroup);
+      fm.addFieldDefinitionGroup(FieldGroups.kBbiBeamSystem, DataType.kBbiBeamSystemData, fieldDefinitionGroup);
 
       BrxFieldDefinitionData fName = new BrxFieldDefinitionDataString();
       fName.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -427,7 +427,7 @@ namespace Jalranix.BrxData
       fName.UiMultiEdit = true;
       fName.UIColumnCanBeHidden = false;
       ((BrxFieldDefinitionDataString)fName).UiFormatType = BrxFieldDefinitionDataString.EFormatType.kEllipsis;
-      fm.addFieldDefinition(Fields.kName, fName);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Name, fName);
 
       // The component field gets no UiIndex here, so it keeps the definition's default position.
       BrxFieldDefinitionQuantityDataArray compArr = new BrxFieldDefinitionQuantityDataArray();
@@ -438,7 +438,7 @@ namespace Jalranix.BrxData
       compArr.DefaultDataType = DataType.kInvalid;
       compArr.UIColumnCanBeHidden = false;
       compArr.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kEllipsis;
-      fm.addFieldDefinition(Fields.kComponents, compArr);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Components, compArr);
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();
       fieldDefinitionData.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -453,7 +453,7 @@ namespace Jalranix.BrxData
       fieldDefinitionData.UiUnits = Units.kArea;
       fieldDefinitionData.UiValidationArray.add(fm.ValidatorArea);
       fieldDefinitionData.UiProcessNotAvailable = true;
-      fm.addFieldDefinition(Fields.kArea, fieldDefinitionData);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Area, fieldDefinitionData);
 
       BrxFieldDefinitionDataBoolean fIgnore = new BrxFieldDefinitionDataBoolean();
       fIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -469,7 +469,7 @@ namespace Jalranix.BrxData
       fIgnore.UiValidationArray.add(fm.ValidatorBool);
       fIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kEllipsis;
       fIgnore.UIColumnCanBeHidden = false;
-      fm.addFieldDefinition(Fields.kIgnore, fIgnore);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Ignore, fIgnore);
       // Setting this marks the ignore field as the group's ignore flag, which is the same field
       // returned for the kIgnoreField query.
       fieldDefinitionGroup.IgnoreFieldDefinitionData = fIgnore;
@@ -487,7 +487,7 @@ namespace Jalranix.BrxData
       fieldDefinitionData.UiUnits = Units.kLength;
       fieldDefinitionData.UiValidationArray.add(fm.ValidatorLength);
       fieldDefinitionData.UiProcessNotAvailable = true;
-      fm.addFieldDefinition(Fields.kCircumference, fieldDefinitionData);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Circumference, fieldDefinitionData);
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();
       fieldDefinitionData.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -507,7 +507,7 @@ namespace Jalranix.BrxData
       BrxStringResource notAvailable = new BrxStringResource();
       notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiShowWhenValueNotSet = notAvailable;
-      fm.addFieldDefinition(Fields.kLength, fieldDefinitionData);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Length, fieldDefinitionData);
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();
       fieldDefinitionData.Name.set("FieldWidth", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -525,7 +525,7 @@ namespace Jalranix.BrxData
       notAvailable = new BrxStringResource();
       notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiShowWhenValueNotSet = notAvailable;
-      fm.addFieldDefinition(Fields.kWidth, fieldDefinitionData);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Width, fieldDefinitionData);
 
       BrxFieldDefinitionDataIntegerArray intData = new BrxFieldDefinitionDataIntegerArray();
       intData.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -538,7 +538,7 @@ namespace Jalranix.BrxData
       notAvailable = new BrxStringResource();
       notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       intData.UiShowWhenValueNotSet = notAvailable;
-      fm.addFieldDefinition(Fields.kQuantityId, intData);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_QuantityId, intData);
 
       intData = new BrxFieldDefinitionDataIntegerArray();
       intData.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -551,7 +551,7 @@ namespace Jalranix.BrxData
       notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       intData.UiShowWhenValueNotSet = notAvailable;
       // Only this last add's status is returned; failures of the earlier adds are not reported.
-      return fm.addFieldDefinition(Fields.kHostQuantityId, intData);
+      return fm.addFieldDefinition(Fields.kBbiBeamSystem_HostQuantityId, intData);
     }
     public static void setSubcomponentProperName(BrxSubcomponentData subcomponentData)
     {

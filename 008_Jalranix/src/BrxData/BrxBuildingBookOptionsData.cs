@@ -331,16 +331,16 @@ return 1;
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData quantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
             // Caches a prototype built without fields, taken from the void path of createNew.
-            BrxCacheManager.registerObject(DataType.kOptionsData, createNew(Jalranix.BrxEnums.NewDataType.kNewInstance));
+            BrxCacheManager.registerObject(DataType.kBbiOptionsData, createNew(Jalranix.BrxEnums.NewDataType.kNewInstance));
 
             if ((null != registerContextData) && (null != registerContextData.InternationalizationManager))
             {
-                registerContextData.InternationalizationManager.registerQuantityData(Jalranix.BrxEnums.DataType.kOptionsData);
+                registerContextData.InternationalizationManager.registerQuantityData(Jalranix.BrxEnums.DataType.kBbiOptionsData);
             }
 
             // The configuration is registered before the fields are added. This relies on the
             // manager keeping the same instance, so the later addField calls still reach it.
-            Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(DataType.kOptionsData, quantityConfigurationData);
+            Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(DataType.kBbiOptionsData, quantityConfigurationData);
 
             if (null != quantityConfigurationData)
             {
@@ -435,7 +435,7 @@ return 1;
                 // The group Index values 0 to 3 set the display order of the four groups.
                 fieldDefinitionGroup.Index = 0;
 
-                eStatus = pFieldsManager.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiDeuOptionsWallIgnoreByArea, Jalranix.BrxEnums.DataType.kOptionsData, fieldDefinitionGroup);
+                eStatus = pFieldsManager.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiDeuOptionsWallIgnoreByArea, Jalranix.BrxEnums.DataType.kBbiOptionsData, fieldDefinitionGroup);
 
                 BrxFieldDefinitionData fieldDefinition = new BrxFieldDefinitionDataBoolean();
                 if (null != fieldDefinition)
@@ -482,7 +482,7 @@ return 1;
                 fieldDefinitionGroup.Index = 1;
 
                 // Registered with kUnknown, unlike the area groups, which use kOptionsData.
-                eStatus = pFieldsManager.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiDeuOptionsWallIgnoreByVolume, Jalranix.BrxEnums.DataType.kUnknown, fieldDefinitionGroup);
+                eStatus = pFieldsManager.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiDeuOptionsWallIgnoreByVolume, Jalranix.BrxEnums.DataType.kInvalid, fieldDefinitionGroup);
 
                 BrxFieldDefinitionData fieldDefinition = new BrxFieldDefinitionDataBoolean();
                 if (null != fieldDefinition)
@@ -525,7 +525,7 @@ return 1;
 
                 fieldDefinitionGroup.Index = 2;
 
-                eStatus = pFieldsManager.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiDeuOptionsFloorIgnoreByArea, Jalranix.BrxEnums.DataType.kOptionsData, fieldDefinitionGroup);
+                eStatus = pFieldsManager.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiDeuOptionsFloorIgnoreByArea, Jalranix.BrxEnums.DataType.kBbiOptionsData, fieldDefinitionGroup);
 
                 BrxFieldDefinitionData fieldDefinition = new BrxFieldDefinitionDataBoolean();
                 if (null != fieldDefinition)
@@ -568,7 +568,7 @@ return 1;
                 fieldDefinitionGroup.Index = 3;
 
                 // Registered with kUnknown, like the wall volume group.
-                eStatus = pFieldsManager.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiDeuOptionsFloorIgnoreByVolume, Jalranix.BrxEnums.DataType.kUnknown, fieldDefinitionGroup);
+                eStatus = pFieldsManager.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiDeuOptionsFloorIgnoreByVolume, Jalranix.BrxEnums.DataType.kInvalid, fieldDefinitionGroup);
 
                 BrxFieldDefinitionData fieldDefinition = new BrxFieldDefinitionDataBoolean();
                 if (null != fieldDefinition)

@@ -70,7 +70,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.eBuildingBook_DataTypeOptionsQuantityData;
+            return DataType.kBbiOptionsQuantityData;
         }
     }
 }

@@ -95,7 +95,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.kBrxBuildingbookCategoryAssignment;
+            return DataType.kBbiBuildingbookCategoryAssignmentDataArray;
         }
 
         // ####### static functions
@@ -118,7 +118,7 @@ namespace Jalranix.BrxData
                 groupData.Index = 0;
                 groupData.TreeLevels = 0; // don't show this group in the UI tree
 
-                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiBuildingbookCategoryAssignmentArray, DataType.kBrxBuildingbookCategoryAssignment, groupData);
+                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiBuildingbookCategoryAssignmentArray, DataType.kBbiBuildingbookCategoryAssignmentDataArray, groupData);
 
                 BrxFieldDefinitionQuantityDataArray pArrayField = new BrxFieldDefinitionQuantityDataArray();
 
@@ -127,7 +127,7 @@ namespace Jalranix.BrxData
                     pArrayField.UiGroupData = groupData;
                     pArrayField.DataIndex = 0;
                     pArrayField.UiEditable = false;
-                    pArrayField.DefaultDataType = DataType.kBrxCategoryAssignmentArray;
+                    pArrayField.DefaultDataType = DataType.kBbiCategoryAssignmentDataArray;
 
                     res = fieldManager.addFieldDefinition(Fields.kBbiFieldCategoryAssignmentArrayArray, pArrayField);
                 }

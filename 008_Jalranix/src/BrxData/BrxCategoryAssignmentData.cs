@@ -87,7 +87,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.kBrxCategoryAssignment;
+            return DataType.kBbiCategoryAssignmentData;
         }
 
         // ####### static functions
@@ -113,7 +113,7 @@ namespace Jalranix.BrxData
                 groupData.Index = 0;
                 groupData.TreeLevels = 0; // don't show this group in the UI tree
 
-                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiCategoryAssignment, DataType.kBrxCategoryAssignment, groupData);
+                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiCategoryAssignment, DataType.kBbiCategoryAssignmentData, groupData);
 
                 BrxFieldDefinitionDataString pFamilyField = new BrxFieldDefinitionDataString();
 

@@ -86,7 +86,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.kBrxCategoryAssignmentArray;
+            return DataType.kBbiCategoryAssignmentDataArray;
         }
 
         // ####### static functions
@@ -110,7 +110,7 @@ namespace Jalranix.BrxData
                 groupData.Index = 0;
                 groupData.TreeLevels = 0; // don't show this group in the UI tree
 
-                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiCategoryAssignmentArray, DataType.kBrxCategoryAssignmentArray, groupData);
+                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiCategoryAssignmentArray, DataType.kBbiCategoryAssignmentDataArray, groupData);
 
                 BrxFieldDefinitionDataInteger pRvtCategoryField = new BrxFieldDefinitionDataInteger();
 
@@ -140,7 +140,7 @@ namespace Jalranix.BrxData
                     pSubareasField.DataIndex = 1;
                     pSubareasField.UiEditable = false;
                     // New entries in this list default to assignment records.
-                    pSubareasField.DefaultDataType = DataType.kBrxCategoryAssignment;
+                    pSubareasField.DefaultDataType = DataType.kBbiCategoryAssignmentData;
 
                     res = fieldManager.addFieldDefinition(Fields.kBbiFieldCategoryAssignmentArraySubAreas, pSubareasField);
                 }

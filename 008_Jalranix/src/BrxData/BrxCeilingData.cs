@@ -509,7 +509,7 @@ namespace Jalranix.BrxData
     /// <returns>the new instance</returns>
     public static BrxCeilingData createInstance()
     {
-      BrxCeilingData pCeilingData = BrxCacheManager.getObject(DataType.Ceiling) as BrxCeilingData;
+      BrxCeilingData pCeilingData = BrxCacheManager.getObject(DataType.kBbiCompoundCeilingData) as BrxCeilingData;
       if (pCeilingData == null)
         return null;
       // A cached prototype is asked for an abstract instance. This returns null if the cache has
@@ -540,7 +540,7 @@ namespace Jalranix.BrxData
         return null;
       }
 
-      pStandardManager.createData(ref data, DataType.Ceiling);
+      pStandardManager.createData(ref data, DataType.kBbiCompoundCeilingData);
 
       BrxCeilingData pCeilingData = data as BrxCeilingData;
       if (pCeilingData == null)
@@ -589,7 +589,7 @@ namespace Jalranix.BrxData
     /// <returns>return the <see cref="BrxCeilingData" /> the classe's datatype</returns>
     public override DataType getDataType()
     {
-      return DataType.Ceiling;
+      return DataType.kBbiCompoundCeilingData;
     }
 
     /// <summary>
@@ -951,7 +951,7 @@ namespace Jalranix.BrxData
         // pFieldDefinitionGroupData as their UI group.
         pFieldDefinitionGroupData.Index = 0;
         pFieldDefinitionGroupData.TreeLevels = 0;
-        resultStatus = pFieldManager.addFieldDefinitionGroup(FieldGroups.CeilingData, DataType.Ceiling, pFieldDefinitionGroupData);
+        resultStatus = pFieldManager.addFieldDefinitionGroup(FieldGroups.CeilingData, DataType.kBbiCompoundCeilingData, pFieldDefinitionGroupData);
       }
 
       {
@@ -989,7 +989,7 @@ namespace Jalranix.BrxData
           pFieldDefinitionDataArrayQuantityItem.UiIndex = (int)BrxCeilingData.EFields.kLayers;
           pFieldDefinitionDataArrayQuantityItem.DataIndex = (int)BrxCeilingData.EFields.kLayers;
           pFieldDefinitionDataArrayQuantityItem.UiEditable = true;
-          pFieldDefinitionDataArrayQuantityItem.DefaultDataType = DataType.CeilingLayer;
+          pFieldDefinitionDataArrayQuantityItem.DefaultDataType = DataType.kBbiCompoundCeilingLayerData;
           pFieldDefinitionDataArrayQuantityItem.UIColumnCanBeHidden = false;
           pFieldDefinitionDataArrayQuantityItem.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.Normal;
 

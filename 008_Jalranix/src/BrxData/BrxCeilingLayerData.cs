@@ -309,7 +309,7 @@ namespace Jalranix.BrxData
 					return null;
 				}
 
-				standardManager.createData(ref data, DataType.eCeilingLayerData);
+				standardManager.createData(ref data, DataType.kBbiCompoundCeilingLayerData);
 				//get a ceilingLayerData
 				BrxCeilingLayerData ceilingLayerData = data as BrxCeilingLayerData;
 				if (ceilingLayerData == null)
@@ -816,8 +816,8 @@ namespace Jalranix.BrxData
 					// Volume or side area was edited. The parent ceiling recalculates its fields
 					// and the grid is refreshed from the ceiling's row. The caller's current row
 					// is restored afterwards.
-					if ((int)propertyModified.DataField == (int)Fields.eCeilingLayerVolume ||
-						(int)propertyModified.DataField == (int)Fields.eCeilingLayerSideArea)
+					if ((int)propertyModified.DataField == (int)Fields.kBbiCeilingLayerVolume ||
+						(int)propertyModified.DataField == (int)Fields.kBbiCeilingLayerSideArea)
 					{
 						// if the dialog is multi-edit, get the data from dialog
 						if (context.Type == PropertiesContextType.eMultiEditProperties)
@@ -860,14 +860,14 @@ namespace Jalranix.BrxData
 				Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (configurationData != null)
 				{
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerMaterial);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerSubareas);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerSurface);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerVolume);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerSideArea);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerCircumference);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerIgnore);
-					configurationData.addField(BuildingBookStandard.kDeu, Fields.eCeilingLayerQuantityType);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerMaterial);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerSubareas);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerSurface);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerVolume);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerSideArea);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerCircumference);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerIgnore);
+					configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiCeilingLayerQuantityType);
 				}
 				registerData(registerContextData, configurationData);
 
@@ -925,7 +925,7 @@ namespace Jalranix.BrxData
 
 		override public Jalranix.BrxEnums.DataType getDataType()
 		{
-			return DataType.eCeilingLayerData;
+			return DataType.kBbiCompoundCeilingLayerData;
 		}
 
 		override public ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -1156,7 +1156,7 @@ namespace Jalranix.BrxData
 				groupFieldDefinitionData.Index = 1;
 				groupFieldDefinitionData.TreeLevels = 1;
 
-				eStatus = fm.addFieldDefinitionGroup(FieldGroups.eCeilingLayer, DataType.eCeilingLayerData, groupFieldDefinitionData);
+				eStatus = fm.addFieldDefinitionGroup(FieldGroups.eCeilingLayer, DataType.kBbiCompoundCeilingLayerData, groupFieldDefinitionData);
 
 				// add the field definitions to the group
 
@@ -1173,7 +1173,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataElementId.UiReadOnly = true;
 					fieldDefinitionDataElementId.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.eCategoryName;
 
-					eStatus = fm.addFieldDefinition(Fields.eCeilingLayerMaterial, fieldDefinitionDataElementId);
+					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerMaterial, fieldDefinitionDataElementId);
 				}
 
 				// subareas
@@ -1186,14 +1186,14 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataQuantityArray.UiIndex = 5;
 					fieldDefinitionDataQuantityArray.DataIndex = (int)EFields.kSubareas;
 					fieldDefinitionDataQuantityArray.UiEditable = true;
-					fieldDefinitionDataQuantityArray.DefaultDataType = DataType.eCeilingLayerSubareaData;
+					fieldDefinitionDataQuantityArray.DefaultDataType = DataType.kBbiCompoundCeilingLayerSubareaData;
 					fieldDefinitionDataQuantityArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.eDataString;
 					fieldDefinitionDataQuantityArray.UiReadOnly = false;
 					fieldDefinitionDataQuantityArray.UiProcessReadOnly = true;
 					fieldDefinitionDataQuantityArray.UIColumnCanBeHidden = false;
 					fieldDefinitionDataQuantityArray.UiText.set("...", false, Modules.kBaseUi, Culture.kInvalid);
 
-					eStatus = fm.addFieldDefinition(Fields.eCeilingLayerSubareas, fieldDefinitionDataQuantityArray);
+					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerSubareas, fieldDefinitionDataQuantityArray);
 
 
 					// The subarea field is the group's child array, so subarea rows appear under
@@ -1230,7 +1230,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
 					fieldDefinitionData.FieldCalculationData = cdArea;
 
-					eStatus = fm.addFieldDefinition(Fields.eCeilingLayerSurface, fieldDefinitionData);
+					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerSurface, fieldDefinitionData);
 				}
 
 				// volume
@@ -1260,7 +1260,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.FieldCalculationData = cdVolume;
 					fieldDefinitionData.UiShowWhenValueNotSet = stErrorNotAvailable;
 					
-					eStatus = fm.addFieldDefinition(Fields.eCeilingLayerVolume, fieldDefinitionData);
+					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerVolume, fieldDefinitionData);
 				}
 
 				// side area
@@ -1290,7 +1290,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.FieldCalculationData = cdSideArea;
 					fieldDefinitionData.UiShowWhenValueNotSet = stErrorNotAvailable;
 						
-					eStatus = fm.addFieldDefinition(Fields.eCeilingLayerSideArea, fieldDefinitionData);
+					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerSideArea, fieldDefinitionData);
 				}
 
 				// circumference
@@ -1318,7 +1318,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorLength);
 					fieldDefinitionData.FieldCalculationData = cdCircumference;
 
-					eStatus = fm.addFieldDefinition(Fields.eCeilingLayerCircumference, fieldDefinitionData);
+					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerCircumference, fieldDefinitionData);
 				}
 
 
@@ -1341,7 +1341,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataBoolean.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
 					fieldDefinitionDataBoolean.UIColumnCanBeHidden = false;
 
-					eStatus = fm.addFieldDefinition(Fields.eCeilingLayerIgnore, fieldDefinitionDataBoolean);
+					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerIgnore, fieldDefinitionDataBoolean);
 
 					// This field is the group's ignore flag, which is used to exclude the whole
 					// layer.
@@ -1361,7 +1361,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionDataInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.eEnumHandle;
 					fieldDefinitionDataInteger.EnumHandleData = quantityTypeEnumHandleData;
 
-					eStatus = fm.addFieldDefinition(Fields.eCeilingLayerQuantityType, fieldDefinitionDataInteger);
+					eStatus = fm.addFieldDefinition(Fields.kBbiCeilingLayerQuantityType, fieldDefinitionDataInteger);
 				}
 			}
 
@@ -1372,7 +1372,7 @@ namespace Jalranix.BrxData
 		{
 			// New instances are created through the cached prototype, so the type that fits the
 			// standard is returned. This is null when nothing is cached.
-			BrxCeilingLayerData cacheData = BrxCacheManager.getObject(DataType.eCeilingLayerData) as BrxCeilingLayerData;
+			BrxCeilingLayerData cacheData = BrxCacheManager.getObject(DataType.kBbiCompoundCeilingLayerData) as BrxCeilingLayerData;
 			if (cacheData == null)
 				return null;
 			return cacheData.createNew(NewDataType.kNewInstance) as BrxCeilingLayerData;

@@ -199,7 +199,7 @@ namespace Jalranix.BrxData
                 BrxUtil.dbgMessage($"{nameof(BrxCeilingLayerSubareaData)}::createInstance; standard manager not set!");
                 return null;
             }
-            pSM.createData(ref pData, DataType.kBrxCeilingLayerSubareaData);
+            pSM.createData(ref pData, DataType.kBbiCompoundCeilingLayerSubareaData);
 
             if (pData is not BrxCeilingLayerSubareaData pSubareaItem)
             {
@@ -533,7 +533,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.kBrxCeilingLayerSubareaData;
+            return DataType.kBbiCompoundCeilingLayerSubareaData;
         }
 
         /// <summary>
@@ -832,7 +832,7 @@ namespace Jalranix.BrxData
             {
                 pGroupDefinitionData.Name.set("FieldGroupBbiCeilingLayerSubarea", false, Modules.kNone, Culture.kLast);
                 pGroupDefinitionData.Index = 0;
-                status = pFieldsManager.addFieldDefinitionGroup(FieldGroups.FieldGroupBbiCeilingLayerSubarea, DataType.kBrxCeilingLayerSubareaData, pGroupDefinitionData);
+                status = pFieldsManager.addFieldDefinitionGroup(FieldGroups.FieldGroupBbiCeilingLayerSubarea, DataType.kBbiCompoundCeilingLayerSubareaData, pGroupDefinitionData);
 
                 var pFieldDefinitionData = new BrxFieldDefinitionDataInteger();
                 if (pFieldDefinitionData != null)
@@ -1035,7 +1035,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionDataDouble? pFieldDefinitionDataDouble2 = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kFieldVolume, BrxFieldCalculationData.EType.kQuantityArea);
+                var pFieldCalculation2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaVolume, BrxFieldCalculationData.EType.kQuantityArea);
                 if (pFieldCalculation2 != null)
                 {
                     pFieldCalculation2.ChildFieldDefinitionData = pFieldDefinitionDataDouble2;
@@ -1064,7 +1064,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionDataDouble? pFieldDefinitionDataDouble3 = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kFieldSideArea, BrxFieldCalculationData.EType.kQuantityLength);
+                var pFieldCalculation3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaSideArea, BrxFieldCalculationData.EType.kQuantityLength);
                 if (pFieldCalculation3 != null)
                 {
                     pFieldCalculation3.ChildFieldDefinitionData = pFieldDefinitionDataDouble3;
@@ -1095,7 +1095,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionDataDouble? pFieldDefinitionDataDouble4 = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation4 = BrxFieldCalculationData.getFieldCalculationData(Fields.kFieldCircumference, BrxFieldCalculationData.EType.kQuantityLength);
+                var pFieldCalculation4 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaCircumference, BrxFieldCalculationData.EType.kQuantityLength);
                 if (pFieldCalculation4 != null)
                 {
                     pFieldCalculation4.ChildFieldDefinitionData = pFieldDefinitionDataDouble4;
@@ -1133,7 +1133,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public static BrxCeilingLayerSubareaData? createInstance()
         {
-            if (BrxCacheManager.getObject(DataType.kBrxCeilingLayerSubareaData) is not BrxCeilingLayerSubareaData pCachedSubarea)
+            if (BrxCacheManager.getObject(DataType.kBbiCompoundCeilingLayerSubareaData) is not BrxCeilingLayerSubareaData pCachedSubarea)
                 return null;
 
             return pCachedSubarea.createNew(NewDataType.kNewCompleteData) as BrxCeilingLayerSubareaData;

@@ -144,7 +144,7 @@ namespace Jalranix.BrxData
                 BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", "BrxCurtainMullionData"));
                 return null;
             }
-            standardManager.createData(ref outData, DataType.DTId_BrxCurtainMullionData);
+            standardManager.createData(ref outData, DataType.kBbiCurtainMullionData);
             data = outData as BrxCurtainMullionData;
             if (data == null)
             {
@@ -343,14 +343,14 @@ namespace Jalranix.BrxData
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configurationData != null)
                 {
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionName);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionMaterial);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionName);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionMaterial);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionSubareaNumerical);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionLength);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionVolume);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionQuantityId);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionIgnore);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldCurtainMullionHostQuantityId);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionVolume);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionQuantityId);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionIgnore);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionHostQuantityId);
                 }
                 this.registerData(registerContextData, configurationData);
                 registerFields();
@@ -418,7 +418,7 @@ namespace Jalranix.BrxData
 
         public override Jalranix.BrxEnums.DataType getDataType()
         {
-            return Jalranix.BrxEnums.DataType.DTId_BrxCurtainMullionData;
+            return Jalranix.BrxEnums.DataType.kBbiCurtainMullionData;
         }
 
         /// <summary>
@@ -575,7 +575,7 @@ namespace Jalranix.BrxData
                 definition.Name.set("FieldGroupBbiCurtainMullion", false, Modules.kNone, Culture.kInvalid);
                 definition.Index = 0;
                 definition.TreeLevels = 0;
-                kSucceeded = manager.addFieldDefinitionGroup(FieldGroups.kFieldGroupCurtainMullion, Jalranix.BrxEnums.DataType.DTId_BrxCurtainMullionData, definition);
+                kSucceeded = manager.addFieldDefinitionGroup(FieldGroups.kFieldGroupCurtainMullion, Jalranix.BrxEnums.DataType.kBbiCurtainMullionData, definition);
                 BrxStringResource resource = new BrxStringResource();
                 if (resource == null)
                 {
@@ -596,7 +596,7 @@ namespace Jalranix.BrxData
                     definition2.UiMultiEdit = true;
                     ((BrxFieldDefinitionDataString) definition2).UiFormatType = BrxFieldDefinitionDataString.EFormatType.STRING;
                     definition2.UIColumnCanBeHidden = false;
-                    kSucceeded = manager.addFieldDefinition(Fields.kFieldCurtainMullionName, definition2);
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionName, definition2);
                 }
                 
                 BrxFieldDefinitionData data2 = new BrxFieldDefinitionDataElementId();
@@ -609,7 +609,7 @@ namespace Jalranix.BrxData
                     data2.UiEditable = true;
                     ((BrxFieldDefinitionDataElementId) data2).UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.CATEGORY;
                     data2.UiShowWhenValueNotSet = resource;
-                    kSucceeded = manager.addFieldDefinition(Fields.kFieldCurtainMullionMaterial, data2);
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionMaterial, data2);
                 }
                 
                 BrxFieldDefinitionData data3 = new BrxFieldDefinitionQuantityDataArray();
@@ -620,7 +620,7 @@ namespace Jalranix.BrxData
                     data3.UiIndex = 2;
                     data3.DataIndex = 2;
                     data3.UiEditable = true;
-                    ((BrxFieldDefinitionQuantityDataArray) data3).DefaultDataType = DataType.DTId_BrxCurtainMullionSubareaData;
+                    ((BrxFieldDefinitionQuantityDataArray) data3).DefaultDataType = DataType.kBbiCurtainMullionSubareaData;
                     ((BrxFieldDefinitionQuantityDataArray) data3).FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.EditForm;
                     data3.UiReadOnly = false;
                     data3.UiProcessReadOnly = true;
@@ -657,7 +657,7 @@ namespace Jalranix.BrxData
                     data4.UiValidationArray.add(manager.ValidatorLength);
                     data4.FieldCalculationData = fieldCalculationData;
                     double2 = (BrxFieldDefinitionDataDouble) data4;
-                    kSucceeded = manager.addFieldDefinition(Fields.kFieldCurtainMullionLength, double2);
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionLength, double2);
                 }
                 BrxFieldDefinitionData pFieldDefinitionData = new BrxFieldDefinitionDataDouble();
                 // Volume follows the same pattern as length, with its own calculation and the
@@ -682,7 +682,7 @@ namespace Jalranix.BrxData
                     pFieldDefinitionData.UiValidationArray.add(manager.ValidatorVolume);
                     pFieldDefinitionData.FieldCalculationData = data8;
                     double3 = (BrxFieldDefinitionDataDouble) pFieldDefinitionData;
-                    kSucceeded = manager.addFieldDefinition(Fields.kFieldCurtainMullionVolume, double3);
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionVolume, double3);
                 }
                 
                 BrxFieldDefinitionData pFieldDefinition = new BrxFieldDefinitionDataBoolean();
@@ -703,7 +703,7 @@ namespace Jalranix.BrxData
                     pFieldDefinition.UiValidationArray.add(manager.ValidatorBool);
                     ((BrxFieldDefinitionDataBoolean) pFieldDefinition).UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.CHECK_BOX;
                     pFieldDefinition.UIColumnCanBeHidden = false;
-                    kSucceeded = manager.addFieldDefinition(Fields.kFieldCurtainMullionIgnore, pFieldDefinition);
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionIgnore, pFieldDefinition);
                     // The group's ignore field points at this definition.
                     definition.IgnoreFieldDefinitionData = pFieldDefinition;
                 }
@@ -724,7 +724,7 @@ namespace Jalranix.BrxData
                     }
                     resource2.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     data9.UiShowWhenValueNotSet = resource2;
-                    kSucceeded = manager.addFieldDefinition(Fields.kFieldCurtainMullionQuantityId, data9);
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionQuantityId, data9);
                 }
                 
                 BrxFieldDefinitionData data10 = new BrxFieldDefinitionDataIntegerArray();
@@ -742,7 +742,7 @@ namespace Jalranix.BrxData
                     }
                     resource3.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kNeutral);
                     data10.UiShowWhenValueNotSet = resource3;
-                    kSucceeded = manager.addFieldDefinition(Fields.kFieldCurtainMullionHostQuantityId, data10);
+                    kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionHostQuantityId, data10);
                 }
             }
             // Only the status of the last registration is returned. Earlier failures are
@@ -754,7 +754,7 @@ namespace Jalranix.BrxData
         {
             // A copy is made from the cached prototype of this type. The result is null when no
             // prototype is cached.
-            return (BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.DTId_BrxCurtainMullionData) as BrxCurtainMullionData)?.createNew(NewDataType.kNewCompleteData) as BrxCurtainMullionData;
+            return (BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.kBbiCurtainMullionData) as BrxCurtainMullionData)?.createNew(NewDataType.kNewCompleteData) as BrxCurtainMullionData;
         }
 
         public override ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)

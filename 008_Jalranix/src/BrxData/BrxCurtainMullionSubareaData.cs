@@ -78,7 +78,7 @@ namespace Jalranix.BrxData
         return null;
       }
 
-      standardManager.createData(ref realData, DataType.BrxCurtainMullionSubareaData);
+      standardManager.createData(ref realData, DataType.kBbiCurtainMullionSubareaData);
 
       // Returns null if the manager produced nothing or produced a different data type.
       BrxCurtainMullionSubareaData newInstance = realData as BrxCurtainMullionSubareaData;
@@ -183,14 +183,14 @@ namespace Jalranix.BrxData
       if (nConf != null)
       {
         // The fields are added to the configuration in this order.
-        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldCount);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaCount);
         nConf.addField(BuildingBookStandard.kInternational, Fields.FieldElement);
-        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldSign);
-        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldLength);
-        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldVolume);
-        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldQuantityId);
-        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldIgnore);
-        nConf.addField(BuildingBookStandard.kInternational, Fields.FieldQuantityType);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaSign);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaLength);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaVolume);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaQuantityId);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaIgnore);
+        nConf.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainMullionSubareaQuantityType);
       }
 
       registerData(registerContextData, nConf);
@@ -342,7 +342,7 @@ namespace Jalranix.BrxData
     //--------------------------------------------------------------------------------------------------
     public override DataType getDataType()
     {
-      return DataType.BrxCurtainMullionSubareaData;
+      return DataType.kBbiCurtainMullionSubareaData;
     }
 
     public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
@@ -393,14 +393,14 @@ namespace Jalranix.BrxData
         // any other type IntValue keeps whatever value the caller set.
         if (curtainSubareaType == 5)
         {
-          if(context.FieldDefinitionData.DataField == Fields.FieldLength)
+          if(context.FieldDefinitionData.DataField == Fields.kBbiCurtainMullionSubareaLength)
             context.IntValue = 1; // kEditableState_Editable
           else
             context.IntValue = 0; // kEditableState_ReadOnly
         }
         else if (curtainSubareaType == 3)
         {
-          if (context.FieldDefinitionData.DataField == Fields.FieldIgnore)
+          if (context.FieldDefinitionData.DataField == Fields.kBbiCurtainMullionSubareaIgnore)
             context.IntValue = 1; // kEditableState_Editable
           else
             context.IntValue = 0; // kEditableState_ReadOnly
@@ -438,7 +438,7 @@ namespace Jalranix.BrxData
           if (fieldDefinitionData == null)
             return ResultStatus.kError;
 
-          if (fieldDefinitionData.DataField == Fields.FieldLength || fieldDefinitionData.DataField == Fields.FieldVolume)
+          if (fieldDefinitionData.DataField == Fields.kBbiCurtainMullionSubareaLength || fieldDefinitionData.DataField == Fields.kBbiCurtainMullionSubareaVolume)
             context.IntValue = 1; // kEditableState_Editable
           else
             context.IntValue = 0; // kEditableState_ReadOnly
@@ -524,7 +524,7 @@ namespace Jalranix.BrxData
 
         // The result is overwritten by each later addFieldDefinition, so only the last call's
         // status is returned.
-        result = manager.addFieldDefinitionGroup(FieldGroups.FieldGroupBbiSubareaAreaEngineering, DataType.BrxCurtainMullionSubareaData, fieldsGroup);
+        result = manager.addFieldDefinitionGroup(FieldGroups.FieldGroupBbiSubareaAreaEngineering, DataType.kBbiCurtainMullionSubareaData, fieldsGroup);
 
         // count
         BrxFieldDefinitionDataInteger fieldCount1 = new BrxFieldDefinitionDataInteger();
@@ -539,7 +539,7 @@ namespace Jalranix.BrxData
           fieldCount1.UiEditable = true;
           fieldCount1.UIColumnCanBeHidden = false;
 
-          result = manager.addFieldDefinition(Fields.FieldCount, fieldCount1);
+          result = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareaCount, fieldCount1);
         }
 
         // element
@@ -578,7 +578,7 @@ namespace Jalranix.BrxData
 
           fieldSign.UiMultiEdit = true;
 
-          result = manager.addFieldDefinition(Fields.FieldSign, fieldSign);
+          result = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareaSign, fieldSign);
         }
 
         // element id
@@ -592,7 +592,7 @@ namespace Jalranix.BrxData
           fieldQuantityId.UiEditable = true;
           fieldQuantityId.Sorted = true;
 
-          result = manager.addFieldDefinition(Fields.FieldQuantityId, fieldQuantityId);
+          result = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareaQuantityId, fieldQuantityId);
         }
 
         // ignore
@@ -617,7 +617,7 @@ namespace Jalranix.BrxData
 
           fieldIgnore.UIColumnCanBeHidden = false;
 
-          result = manager.addFieldDefinition(Fields.FieldIgnore, fieldIgnore);
+          result = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareaIgnore, fieldIgnore);
           // The ignore definition is also recorded on the group, which lets the group find its
           // ignore column.
           fieldsGroup.IgnoreFieldDefinitionData = fieldIgnore;
@@ -638,7 +638,7 @@ namespace Jalranix.BrxData
           // group's child data type field below.
           fieldQuantityType.MainDataIdValue = 3;
 
-          result = manager.addFieldDefinition(Fields.FieldQuantityType, fieldQuantityType);
+          result = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareaQuantityType, fieldQuantityType);
           fieldsGroup.ChildDataTypeFieldDefinitionData = fieldQuantityType;
         }
 
@@ -673,7 +673,7 @@ namespace Jalranix.BrxData
           fieldlength.UiUnits = BrxEnums.Units.kLength;
 
           fieldlength.FieldCalculationData = fieldLengthCalculationData;
-          result = manager.addFieldDefinition(Fields.FieldLength, fieldlength);
+          result = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareaLength, fieldlength);
         }
 
         // volume
@@ -703,7 +703,7 @@ namespace Jalranix.BrxData
 
           fieldVolume.UiMultiEdit = true;
           fieldVolume.FieldCalculationData = fieldVolumeCalculationData;
-          result = manager.addFieldDefinition(Fields.FieldVolume, fieldVolume);
+          result = manager.addFieldDefinition(Fields.kBbiCurtainMullionSubareaVolume, fieldVolume);
         }
       }
 
@@ -713,7 +713,7 @@ namespace Jalranix.BrxData
     public static BrxCurtainMullionSubareaData createInstance()
     {
       // Needs the cached prototype of this type, and returns null when none is cached.
-      BrxCurtainMullionSubareaData prototype = BrxCacheManager.getObject(DataType.BrxCurtainMullionSubareaData) as BrxCurtainMullionSubareaData;
+      BrxCurtainMullionSubareaData prototype = BrxCacheManager.getObject(DataType.kBbiCurtainMullionSubareaData) as BrxCurtainMullionSubareaData;
       if (prototype == null)
         return null;
 

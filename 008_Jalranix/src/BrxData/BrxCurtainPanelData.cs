@@ -316,7 +316,7 @@ namespace Jalranix.BrxData
                     return null;
                 }
 
-                standardManager.createData(ref data, Jalranix.BrxEnums.DataType.eBrxCurtainPanel);
+                standardManager.createData(ref data, Jalranix.BrxEnums.DataType.kBbiCurtainPanelData);
 
                 BrxCurtainPanelData result = data as BrxCurtainPanelData;
                 if (result == (BrxCurtainPanelData)null)
@@ -683,7 +683,7 @@ namespace Jalranix.BrxData
         /// <returns>Type of this instance of the class. In this case, eBrxCurtainPanel.</returns>
         public override Jalranix.BrxEnums.DataType getDataType()
         {
-            return Jalranix.BrxEnums.DataType.eBrxCurtainPanel;
+            return Jalranix.BrxEnums.DataType.kBbiCurtainPanelData;
         }
         /// <summary>
         /// Get a data array field value from the object data array's ElementId.
@@ -955,7 +955,7 @@ namespace Jalranix.BrxData
             //
             // get object from cache
             //
-            BrxCurtainPanelData _obj = Jalranix.BrxUtils.BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.eBrxCurtainPanel) as BrxCurtainPanelData;
+            BrxCurtainPanelData _obj = Jalranix.BrxUtils.BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.kBbiCurtainPanelData) as BrxCurtainPanelData;
             if (_obj == (BrxCurtainPanelData)null)
                 return null;
             // The cached instance serves only as a prototype. The caller receives a new object
@@ -995,7 +995,7 @@ namespace Jalranix.BrxData
                 // points to it through UiGroupData.
                 resultStatus = fieldsManager.addFieldDefinitionGroup(
                     Jalranix.BrxEnums.FieldGroups.eBrxCurtainPanel,
-                    Jalranix.BrxEnums.DataType.eBrxCurtainPanel,
+                    Jalranix.BrxEnums.DataType.kBbiCurtainPanelData,
                     groupFieldDefinition);
 
                 BrxStringResource invalidValueResourceString = new BrxStringResource();
@@ -1060,7 +1060,7 @@ namespace Jalranix.BrxData
                     fieldSubareas.UiIndex = 4;
                     fieldSubareas.DataIndex = (int)BrxCurtainPanelData.EFields.kSubareas;
                     fieldSubareas.UiEditable = true;
-                    fieldSubareas.DefaultDataType = Jalranix.BrxEnums.DataType.eBrxCurtainPanelSubarea;
+                    fieldSubareas.DefaultDataType = Jalranix.BrxEnums.DataType.kBbiCurtainPanelSubareaData;
                     fieldSubareas.FormatType = Jalranix.BrxData.BrxFieldDefinitionQuantityDataArray.EFormatType.eArrayOfItems;
                     fieldSubareas.UiReadOnly = false;
                     fieldSubareas.UiProcessReadOnly = true;

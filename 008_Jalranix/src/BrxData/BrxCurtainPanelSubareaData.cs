@@ -159,7 +159,7 @@ namespace Jalranix.BrxData
 			}
 			
 			//Create
-			standardManager.createData(ref dataNew, DataType.kBrxCurtainPanelSubareaData);
+			standardManager.createData(ref dataNew, DataType.kBbiCurtainPanelSubareaData);
 			BrxCurtainPanelSubareaData dataNewTyped = dataNew as BrxCurtainPanelSubareaData;
 			// The manager may hand back null or another data type. Both cases are reported as
 			// null.
@@ -623,7 +623,7 @@ namespace Jalranix.BrxData
 		/// <returns>Database access data type</returns>
 		public override DataType getDataType()
 		{
-			return DataType.kBrxCurtainPanelSubareaData;
+			return DataType.kBbiCurtainPanelSubareaData;
 		}
 
 		/// <summary>
@@ -704,7 +704,7 @@ namespace Jalranix.BrxData
 		{
 			// The cached prototype is used to build a new instance. When no prototype of this type
 			// is cached, null is returned.
-			BrxCurtainPanelSubareaData data = BrxCacheManager.getObject(DataType.kBrxCurtainPanelSubareaData) as BrxCurtainPanelSubareaData;
+			BrxCurtainPanelSubareaData data = BrxCacheManager.getObject(DataType.kBbiCurtainPanelSubareaData) as BrxCurtainPanelSubareaData;
 			if (data == null)
 				return null;
 
@@ -729,7 +729,7 @@ namespace Jalranix.BrxData
 				groupData.Name.set("FieldGroupBbiCurtainPanelSubarea", false, BrxEnums.Modules.kNone, BrxEnums.Culture.kInvalid);
 				groupData.Index = 0;
 				groupData.TreeLevels = 0;
-				methodResultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBrxCurtainPanelSubareaData, DataType.kBrxCurtainPanelSubareaData, groupData);
+				methodResultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBrxCurtainPanelSubareaData, DataType.kBbiCurtainPanelSubareaData, groupData);
 
 				//Helper stuff
 				BrxStringResource resNA = new BrxStringResource();

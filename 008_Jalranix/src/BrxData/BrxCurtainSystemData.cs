@@ -157,7 +157,7 @@ namespace Jalranix.BrxData
                 return null;
             }
 
-            standardManager.createData(ref data, DataType.kBrxCurtainSystemData);
+            standardManager.createData(ref data, DataType.kBbiCurtainSystemData);
 
             BrxCurtainSystemData curtainPanelData = data as BrxCurtainSystemData;
             if (curtainPanelData == null)
@@ -363,15 +363,15 @@ namespace Jalranix.BrxData
 
             if (data != null)
             {
-                data.addField(BuildingBookStandard.kInternational, Fields.kBbiName);
-                data.addField(BuildingBookStandard.kInternational, Fields.kBbiComponents);
-                data.addField(BuildingBookStandard.kInternational, Fields.kBbiArea);
-                data.addField(BuildingBookStandard.kInternational, Fields.kBbiCircumference);
-                data.addField(BuildingBookStandard.kInternational, Fields.kBbiLength);
-                data.addField(BuildingBookStandard.kInternational, Fields.kBbiHeight);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemName);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemComponents);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemArea);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemCircumference);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemLength);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemHeight);
                 data.addField(BuildingBookStandard.kInternational, Fields.kBbiIgnoreTotalling);
-                data.addField(BuildingBookStandard.kInternational, Fields.kBbiQuantityId);
-                data.addField(BuildingBookStandard.kInternational, Fields.kBbiHostQuantityId);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemQuantityId);
+                data.addField(BuildingBookStandard.kInternational, Fields.kBbiCurtainSystemHostQuantityId);
             }
 
             base.registerData(registerContextData, data);
@@ -406,7 +406,7 @@ namespace Jalranix.BrxData
 
         override public DataType getDataType()
         {
-            return DataType.kBrxCurtainSystemData;
+            return DataType.kBbiCurtainSystemData;
         }
 
         /// <summary>
@@ -494,7 +494,7 @@ namespace Jalranix.BrxData
         {
             // The cached object serves only as a prototype; the new instance comes from createNew
             // with kNew, which goes through the standard manager.
-            BrxCurtainSystemData curtainPanelData = BrxCacheManager.getObject(DataType.kBrxCurtainSystemData) as BrxCurtainSystemData;
+            BrxCurtainSystemData curtainPanelData = BrxCacheManager.getObject(DataType.kBbiCurtainSystemData) as BrxCurtainSystemData;
             if (curtainPanelData == null)
                 return null;
 
@@ -528,7 +528,7 @@ namespace Jalranix.BrxData
                 // The group is registered before its fields, and every field keeps a reference to
                 // it through UiGroupData.
                 resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiCurtainSystem,
-                    DataType.kBrxCurtainSystemData,
+                    DataType.kBbiCurtainSystemData,
                     groupData);
 
 
@@ -554,7 +554,7 @@ namespace Jalranix.BrxData
 
                     fieldDataElement.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatReadOnlyTextBox;
 
-                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiName, fieldDataElement);
+                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiCurtainSystemName, fieldDataElement);
                 }
 
 
@@ -568,12 +568,12 @@ namespace Jalranix.BrxData
                     fieldComponents.UiGroupData = groupData;
                     fieldComponents.DataIndex = (int)EFields.kComponents;
                     fieldComponents.UiEditable = true;
-                    fieldComponents.DefaultDataType = DataType.kBrxCurtainSystemQuantityData;
+                    fieldComponents.DefaultDataType = DataType.kBbiCurtainSystemData;
                     fieldComponents.UIColumnCanBeHidden = false;
 
                     fieldComponents.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kFormatReadOnlyTextBox;
 
-                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiComponents, fieldComponents);
+                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiCurtainSystemComponents, fieldComponents);
                 }
 
 
@@ -596,7 +596,7 @@ namespace Jalranix.BrxData
 
                     fieldArea.UiValidationArray.add(fieldsManager.ValidatorArea);
 
-                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiArea, fieldArea);
+                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiCurtainSystemArea, fieldArea);
                 }
 
                 //boolean data - FieldIgnore
@@ -655,7 +655,7 @@ namespace Jalranix.BrxData
                     // number. Height and the quantity id arrays do the same.
                     fieldLength.UiShowWhenValueNotSet = valueNotAvailable;
 
-                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiLength, fieldLength);
+                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiCurtainSystemLength, fieldLength);
                 }
 
                 //double data - FieldHeight
@@ -683,7 +683,7 @@ namespace Jalranix.BrxData
                     valueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldHeight.UiShowWhenValueNotSet = valueNotAvailable;
 
-                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiHeight, fieldHeight);
+                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiCurtainSystemHeight, fieldHeight);
                 }
 
 
@@ -706,7 +706,7 @@ namespace Jalranix.BrxData
                     fieldCircumference.UiValidationArray.add(fieldsManager.ValidatorLength);
                     fieldCircumference.UiProcessNotAvailable = true;
 
-                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiCircumference, fieldCircumference);
+                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiCurtainSystemCircumference, fieldCircumference);
                 }
 
 
@@ -729,7 +729,7 @@ namespace Jalranix.BrxData
                     valueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     dataIntegerArray.UiShowWhenValueNotSet = valueNotAvailable;
 
-                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiQuantityId, dataIntegerArray);
+                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiCurtainSystemQuantityId, dataIntegerArray);
                 }
 
                 //Int array data
@@ -749,7 +749,7 @@ namespace Jalranix.BrxData
                     valueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     dataIntegerHostArray.UiShowWhenValueNotSet = valueNotAvailable;
 
-                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiHostQuantityId, dataIntegerHostArray);
+                    resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiCurtainSystemHostQuantityId, dataIntegerHostArray);
                 }
 
             }

@@ -148,7 +148,7 @@ namespace Jalranix.BrxData
           BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", MethodInfo.GetCurrentMethod().DeclaringType.Name));
           return null;
         }
-        standardManager.createData(ref data, DataType.kBbiFloor);
+        standardManager.createData(ref data, DataType.kBbiFloorData);
         BrxFloorData brxData = data as BrxFloorData;
         if (null == brxData)
         {
@@ -423,14 +423,14 @@ namespace Jalranix.BrxData
       if (null != quantityDesign)
       {
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kCommonElement);
-        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorLayers);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorLayers);
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorSurface);
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorSideArea);
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorCircumference);
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorVolume);
         quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorIgnore);
-        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorQuantityId);
-        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kFloorHostQuantityId);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorQuantityId);
+        quantityDesign.addField(BuildingBookStandard.kInternational, Fields.kBbiFloorHostQuantityId);
       }
 
       base.registerData(registerContextData, quantityDesign);
@@ -575,7 +575,7 @@ namespace Jalranix.BrxData
 
     public override DataType getDataType()
     {
-      return DataType.kBbiFloor;
+      return DataType.kBbiFloorData;
     }
 
     /// <summary>
@@ -753,7 +753,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public static BrxFloorData createInstance()
     {
-      BrxFloorData brxFloorData = Jalranix.BrxUtils.BrxCacheManager.getObject(DataType.kBbiFloor) as BrxFloorData;
+      BrxFloorData brxFloorData = Jalranix.BrxUtils.BrxCacheManager.getObject(DataType.kBbiFloorData) as BrxFloorData;
       if (null == brxFloorData)
         return null;
 
@@ -789,7 +789,7 @@ namespace Jalranix.BrxData
         }
         brxGroup.Index = 0;
         brxGroup.TreeLevels = 0;
-        status = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kFloorGroup, DataType.kBbiFloor, brxGroup);
+        status = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kFloorGroup, DataType.kBbiFloorData, brxGroup);
 
         BrxFieldDefinitionDataString brxElementDefinition = new BrxFieldDefinitionDataString();
         if (null != brxElementDefinition)
@@ -817,10 +817,10 @@ namespace Jalranix.BrxData
           brxLayerHeadersDefinition.UiIndex = (int)EFields.kLayers;
           brxLayerHeadersDefinition.DataIndex = (int)EFields.kLayers;
           brxLayerHeadersDefinition.UiEditable = true;
-          brxLayerHeadersDefinition.DefaultDataType = DataType.kBbiFloorLayer;
+          brxLayerHeadersDefinition.DefaultDataType = DataType.kBbiFloorLayerData;
           brxLayerHeadersDefinition.UIColumnCanBeHidden = false; // no name column
           brxLayerHeadersDefinition.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kFormatHeaderNone;
-          status = brxFieldsManager.addFieldDefinition(Fields.kFloorLayers, brxLayerHeadersDefinition);
+          status = brxFieldsManager.addFieldDefinition(Fields.kBbiFloorLayers, brxLayerHeadersDefinition);
         }
 
         BrxFieldDefinitionDataIntegerArray brxQuantityIdDefinition = new BrxFieldDefinitionDataIntegerArray();
@@ -835,7 +835,7 @@ namespace Jalranix.BrxData
           brxQuantityIdDefinition.UiEditable = true;
           brxQuantityIdDefinition.Sorted = true;
           brxQuantityIdDefinition.UiShowWhenValueNotSet = resValueNotAvailable;
-          status = brxFieldsManager.addFieldDefinition(Fields.kFloorQuantityId, brxQuantityIdDefinition);
+          status = brxFieldsManager.addFieldDefinition(Fields.kBbiFloorQuantityId, brxQuantityIdDefinition);
         }
 
         BrxFieldDefinitionDataIntegerArray brxHostQuantityIdDefinition = new BrxFieldDefinitionDataIntegerArray();
@@ -848,7 +848,7 @@ namespace Jalranix.BrxData
           brxHostQuantityIdDefinition.DataIndex = (int)EFields.kHostQuantityId;
           brxHostQuantityIdDefinition.UiEditable = true;
           brxHostQuantityIdDefinition.UiShowWhenValueNotSet = resValueNotAvailable;
-          status = brxFieldsManager.addFieldDefinition(Fields.kFloorHostQuantityId, brxHostQuantityIdDefinition);
+          status = brxFieldsManager.addFieldDefinition(Fields.kBbiFloorHostQuantityId, brxHostQuantityIdDefinition);
         }
       }
 

@@ -299,7 +299,7 @@ namespace Jalranix.BrxData
                 return null;
             }
 
-            standardManager.createData(ref obj, DataType.kBbiFloorLayerQuantity);
+            standardManager.createData(ref obj, DataType.kBbiFloorLayerData);
 
             BrxFloorLayerData instanceBFLD = obj as BrxFloorLayerData;
             if (instanceBFLD == null)
@@ -963,7 +963,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.kBbiFloorLayerQuantity;
+            return DataType.kBbiFloorLayerData;
         }
 
         /// <summary>
@@ -1220,7 +1220,7 @@ namespace Jalranix.BrxData
                 groupData.Name.set("FieldGroupBbiFloorLayer", false, Modules.kNone, Culture.kInvalid);
                 groupData.Index = 1;
                 groupData.TreeLevels = 1;
-                result = rxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiFloorLayer, DataType.kBbiFloorLayerQuantity, groupData);
+                result = rxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiFloorLayer, DataType.kBbiFloorLayerData, groupData);
 
                 BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId = new BrxFieldDefinitionDataElementId();
                 if (brxFieldDefinitionDataElementId != null)
@@ -1244,7 +1244,7 @@ namespace Jalranix.BrxData
                     definitionQuantityDataArray.UiIndex = 5;
                     definitionQuantityDataArray.DataIndex = 1;
                     definitionQuantityDataArray.UiEditable = true;
-                    definitionQuantityDataArray.DefaultDataType = DataType.kBbiFloorLayerSubareaNumericalQuantity;
+                    definitionQuantityDataArray.DefaultDataType = DataType.kBbiFloorLayerSubareaData;
                     definitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kQuantityDataList;
                     definitionQuantityDataArray.UiReadOnly = false;
                     definitionQuantityDataArray.UiProcessReadOnly = true;
@@ -1408,7 +1408,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public static BrxFloorLayerData createInstance()
         {
-            BrxFloorLayerData floorLayerData = BrxCacheManager.getObject(DataType.kBbiFloorLayerQuantity) as BrxFloorLayerData;
+            BrxFloorLayerData floorLayerData = BrxCacheManager.getObject(DataType.kBbiFloorLayerData) as BrxFloorLayerData;
             if (floorLayerData == null)
                 return null;
             return floorLayerData.createNew(NewDataType.kNewCompleteData) as BrxFloorLayerData;

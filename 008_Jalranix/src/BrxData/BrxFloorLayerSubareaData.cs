@@ -123,7 +123,7 @@ namespace Jalranix.BrxData
 				return null;
 			}
 
-			pStandardManager.createData(ref pData, DataType.kFloorLayerSubareaData);
+			pStandardManager.createData(ref pData, DataType.kBbiFloorLayerSubareaData);
 			var pThis = pData as BrxFloorLayerSubareaData;
 			if (null == pThis)
 			{
@@ -322,7 +322,7 @@ namespace Jalranix.BrxData
 				return ResultStatus.kFail;
 			}
 
-			if (Fields.kFloorLayerSubareaIgnore == propertyModified.DataField)
+			if (Fields.kBbiFloorLayerSubareaIgnore == propertyModified.DataField)
 			{
 				///////////////////////////////////////////
 				// check if this is occurence of object
@@ -400,21 +400,21 @@ namespace Jalranix.BrxData
 				var pQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (null != pQuantityConfigurationData)
 				{
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaCount);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaName);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaSign);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaThickness);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaSurface);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaVolume);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaSideArea);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaCircumference);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaQuantityId);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaIgnore);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaQuantityType);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaHostQuantityId);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaCount);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaName);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaSign);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaThickness);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaSurface);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaVolume);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaSideArea);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaCircumference);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaQuantityId);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaIgnore);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaQuantityType);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaHostQuantityId);
 					// DEU
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaSurfaceVOB);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kFloorLayerSubareaVolumeVOB);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaSurfaceVOB);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiFloorLayerSubareaVolumeVOB);
 				}
 
 				registerData(registerContextData, pQuantityConfigurationData);
@@ -612,7 +612,7 @@ namespace Jalranix.BrxData
 
 		public override DataType getDataType()
 		{
-			return DataType.kFloorLayerSubareaData;
+			return DataType.kBbiFloorLayerSubareaData;
 		}
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
@@ -708,11 +708,11 @@ namespace Jalranix.BrxData
 					Fields eItemModifiedField = p_pFieldDefinition.DataField;
 					switch (eItemModifiedField)
 					{
-						case Fields.kFloorLayerSubareaSideArea:
-						case Fields.kFloorLayerSubareaSurface:
-						case Fields.kFloorLayerSubareaCircumference:
-						case Fields.kFloorLayerSubareaThickness:
-						case Fields.kFloorLayerSubareaVolume:
+						case Fields.kBbiFloorLayerSubareaSideArea:
+						case Fields.kBbiFloorLayerSubareaSurface:
+						case Fields.kBbiFloorLayerSubareaCircumference:
+						case Fields.kBbiFloorLayerSubareaThickness:
+						case Fields.kBbiFloorLayerSubareaVolume:
 							{
 								context.IntValue = 1;
 								return ResultStatus.kOk;
@@ -747,7 +747,7 @@ namespace Jalranix.BrxData
 				// field, and any other type leaves IntValue as the caller set it.
 				if (nTopParentId == kQuantityTypeOccurence)
 				{
-					if (Fields.kFloorLayerSubareaThickness == eField)
+					if (Fields.kBbiFloorLayerSubareaThickness == eField)
 					{
 						context.IntValue = 1;
 					}
@@ -758,7 +758,7 @@ namespace Jalranix.BrxData
 				}
 				else if (nTopParentId == kQuantityTypeSubarea)
 				{
-					if (Fields.kFloorLayerSubareaIgnore == eField)
+					if (Fields.kBbiFloorLayerSubareaIgnore == eField)
 					{
 						context.IntValue = 1;
 					}
@@ -776,7 +776,7 @@ namespace Jalranix.BrxData
 				}
 				// A surface stored as the -9999 marker makes the surface field read-only, whatever
 				// the type check above decided.
-				if (Fields.kFloorLayerSubareaSurface == eField &&
+				if (Fields.kBbiFloorLayerSubareaSurface == eField &&
 					BrxUtilDb.compare(dSurface, -9999.0) == CompareStatus.kEquals)
 				{
 					context.IntValue = 1;
@@ -945,7 +945,7 @@ namespace Jalranix.BrxData
 				pGroupDefinition.Index = 0;
 
 				// add connection fieldgroup with this data
-				eStatus = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldGroupBbiFloorLayerSubarea, DataType.kFloorLayerSubareaData, pGroupDefinition);
+				eStatus = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldGroupBbiFloorLayerSubarea, DataType.kBbiFloorLayerSubareaData, pGroupDefinition);
 
 				// now add fields with registered kFieldGroupBbiFloorLayerSubarea
 				var pDefinitionDataCount = new BrxFieldDefinitionDataInteger();
@@ -957,7 +957,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataCount.DataIndex = (int)BrxFloorLayerSubareaData.EFields.kCount;
 					pDefinitionDataCount.UiEditable = true;
 					pDefinitionDataCount.UIColumnCanBeHidden = false;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaCount, pDefinitionDataCount);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaCount, pDefinitionDataCount);
 				}
 
 				var pDefinitionDataString = new BrxFieldDefinitionDataString();
@@ -974,7 +974,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataString.UiProcessReadOnly = true;
 					pDefinitionDataString.UiMultiEdit = true;
 					pDefinitionDataString.UIColumnCanBeHidden = false;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaName, pDefinitionDataString);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaName, pDefinitionDataString);
 				}
 
 				var pDefinitionDataBoolean = new BrxFieldDefinitionDataBoolean();
@@ -989,7 +989,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataBoolean.UiReadOnly = false;
 					pDefinitionDataBoolean.UiProcessReadOnly = true;
 					pDefinitionDataBoolean.UiMultiEdit = true;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaSign, pDefinitionDataBoolean);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaSign, pDefinitionDataBoolean);
 				}
 
 				var pDefinitionDataThickness = new BrxFieldDefinitionDataDouble();
@@ -1023,7 +1023,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataThickness.UiShowWhenFilteredValue = strVariableFilterValue;
 
 					// add to manager
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaThickness, pDefinitionDataThickness);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaThickness, pDefinitionDataThickness);
 				}
 
 				var pDefinitionDataQuantityId = new BrxFieldDefinitionDataIntegerArray();
@@ -1037,7 +1037,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataQuantityId.UiEditable = true;
 					pDefinitionDataQuantityId.Sorted = true;
 					// add to manager
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaQuantityId, pDefinitionDataQuantityId);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaQuantityId, pDefinitionDataQuantityId);
 				}
 
 				var pDefinitionDataIgnore = new BrxFieldDefinitionDataBoolean();
@@ -1056,7 +1056,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataIgnore.UiValidationArray.add(pFieldsManager.ValidatorBool);
 					pDefinitionDataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kOnOff;
 					pDefinitionDataIgnore.UIColumnCanBeHidden = false;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaIgnore, pDefinitionDataIgnore);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaIgnore, pDefinitionDataIgnore);
 					// Marks this boolean as the group's ignore field, the one handleIgnore writes
 					// to.
 					pGroupDefinition.IgnoreFieldDefinitionData = pDefinitionDataIgnore;
@@ -1075,7 +1075,7 @@ namespace Jalranix.BrxData
 					// The quantity-type field doubles as the child-type selector, with the subarea
 					// type as the value for main data.
 					pDefinitionDataQuantityType.MainDataIdValue = kQuantityTypeSubarea;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaQuantityType, pDefinitionDataQuantityType);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaQuantityType, pDefinitionDataQuantityType);
 					pGroupDefinition.ChildDataTypeFieldDefinitionData = pDefinitionDataQuantityType;
 				}
 
@@ -1089,7 +1089,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataHostQuantityId.UiEditable = false;
 					// add validators
 					pDefinitionDataHostQuantityId.UiShowWhenValueNotSet = strValueNotAvailable;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaHostQuantityId, pDefinitionDataHostQuantityId);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaHostQuantityId, pDefinitionDataHostQuantityId);
 				}
 
 				var pDefinitionDataSurfaceVOB = new BrxFieldDefinitionDataBoolean();
@@ -1103,7 +1103,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataSurfaceVOB.UiReadOnly = false;
 					pDefinitionDataSurfaceVOB.UiProcessReadOnly = true;
 					pDefinitionDataSurfaceVOB.UiMultiEdit = true;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaSurfaceVOB, pDefinitionDataSurfaceVOB);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaSurfaceVOB, pDefinitionDataSurfaceVOB);
 				}
 
 				var pDefinitionDataVolumeVOB = new BrxFieldDefinitionDataBoolean();
@@ -1117,7 +1117,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataVolumeVOB.UiReadOnly = false;
 					pDefinitionDataVolumeVOB.UiProcessReadOnly = true;
 					pDefinitionDataVolumeVOB.UiMultiEdit = true;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaVolumeVOB, pDefinitionDataVolumeVOB);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaVolumeVOB, pDefinitionDataVolumeVOB);
 				}
 
 				//////////////////////////////////////////////////////////
@@ -1127,7 +1127,7 @@ namespace Jalranix.BrxData
 				// circumference are averaged. Each uses the sign and count fields, and a VOB
 				// boolean works as its filter; side area and circumference reuse the surface VOB
 				// flag.
-				BrxFieldCalculationData pDefinitionFieldSurfaceCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kFloorLayerSurface, BrxFieldCalculationData.EType.kDoubleSum);
+				BrxFieldCalculationData pDefinitionFieldSurfaceCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSurface, BrxFieldCalculationData.EType.kDoubleSum);
 				if (null != pDefinitionFieldSurfaceCalculationData)
 				{
 					pDefinitionFieldSurfaceCalculationData.ChildFieldDefinitionData = pDefinitionDataFieldSurface;
@@ -1153,11 +1153,11 @@ namespace Jalranix.BrxData
 					pDefinitionDataFieldSurface.UiMultiEdit = true;
 					// add calculation data to field definition
 					pDefinitionDataFieldSurface.FieldCalculationData = pDefinitionFieldSurfaceCalculationData;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaSurface, pDefinitionDataFieldSurface);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaSurface, pDefinitionDataFieldSurface);
 				}
 
 				var pDefinitionDataFieldVolume = new BrxFieldDefinitionDataDouble();
-				BrxFieldCalculationData pDefinitionFieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kFloorLayerVolume, BrxFieldCalculationData.EType.kDoubleSum);
+				BrxFieldCalculationData pDefinitionFieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerVolume, BrxFieldCalculationData.EType.kDoubleSum);
 				if (null != pDefinitionFieldVolumeCalculationData)
 				{
 					pDefinitionFieldVolumeCalculationData.ChildFieldDefinitionData = pDefinitionDataFieldVolume;
@@ -1182,11 +1182,11 @@ namespace Jalranix.BrxData
 					pDefinitionDataFieldVolume.UiMultiEdit = true;
 					// add calculation data to field definition
 					pDefinitionDataFieldVolume.FieldCalculationData = pDefinitionFieldVolumeCalculationData;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaVolume, pDefinitionDataFieldVolume);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaVolume, pDefinitionDataFieldVolume);
 				}
 
 				var pDefinitionDataFieldSideArea = new BrxFieldDefinitionDataDouble();
-				BrxFieldCalculationData pDefinitionFieldSideAreaCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kFloorLayerSideArea, BrxFieldCalculationData.EType.kDoubleAvg);
+				BrxFieldCalculationData pDefinitionFieldSideAreaCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSideArea, BrxFieldCalculationData.EType.kDoubleAvg);
 				if (null != pDefinitionFieldSideAreaCalculationData)
 				{
 					pDefinitionFieldSideAreaCalculationData.ChildFieldDefinitionData = pDefinitionDataFieldSideArea;
@@ -1211,11 +1211,11 @@ namespace Jalranix.BrxData
 					pDefinitionDataFieldSideArea.UiMultiEdit = true;
 					// add calculation data to field definition
 					pDefinitionDataFieldSideArea.FieldCalculationData = pDefinitionFieldSideAreaCalculationData;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaSideArea, pDefinitionDataFieldSideArea);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaSideArea, pDefinitionDataFieldSideArea);
 				}
 
 				var pDefinitionDataFieldCircumference = new BrxFieldDefinitionDataDouble();
-				BrxFieldCalculationData pDefinitionFieldCircumferenceCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kFloorLayerCircumference, BrxFieldCalculationData.EType.kDoubleAvg);
+				BrxFieldCalculationData pDefinitionFieldCircumferenceCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerCircumference, BrxFieldCalculationData.EType.kDoubleAvg);
 				if (null != pDefinitionFieldCircumferenceCalculationData)
 				{
 					pDefinitionFieldCircumferenceCalculationData.ChildFieldDefinitionData = pDefinitionDataFieldCircumference;
@@ -1240,7 +1240,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataFieldCircumference.UiShowWhenValueNotSet = strValueNotAvailable;
 					pDefinitionDataFieldCircumference.UiValidationArray.add(pFieldsManager.ValidatorLength);
 					pDefinitionDataFieldCircumference.FieldCalculationData = pDefinitionFieldCircumferenceCalculationData;
-					eStatus = pFieldsManager.addFieldDefinition(Fields.kFloorLayerSubareaCircumference, pDefinitionDataFieldCircumference);
+					eStatus = pFieldsManager.addFieldDefinition(Fields.kBbiFloorLayerSubareaCircumference, pDefinitionDataFieldCircumference);
 				}
 			}
 
@@ -1251,7 +1251,7 @@ namespace Jalranix.BrxData
 
 		public static BrxFloorLayerSubareaData createInstance()
 		{
-			var pThis = BrxCacheManager.getObject(DataType.kFloorLayerSubareaData) as BrxFloorLayerSubareaData;
+			var pThis = BrxCacheManager.getObject(DataType.kBbiFloorLayerSubareaData) as BrxFloorLayerSubareaData;
 			if (null == pThis)
 			{
 				return null;
@@ -1459,7 +1459,7 @@ namespace Jalranix.BrxData
 										pFloorLayerSubareaData.setFieldValue((int)BrxFloorLayerSubareaData.EFields.kIgnore, bIgnore);
 										// Recording the field as modified lets the subarea's
 										// change be seen alongside this row's own edit.
-										pFloorLayerSubareaData.ModifiedFields.addSorted((int)Fields.kFloorLayerSubareaIgnore);
+										pFloorLayerSubareaData.ModifiedFields.addSorted((int)Fields.kBbiFloorLayerSubareaIgnore);
 										break;
 									}
 								}

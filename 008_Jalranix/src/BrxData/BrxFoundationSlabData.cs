@@ -170,7 +170,7 @@ namespace Jalranix.BrxData
 				BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", "BrxFoundationSlabData"));
 				return null;
 			}
-			standardManager.createData(ref data, DataType.kFoundationSlab);
+			standardManager.createData(ref data, DataType.kBbiFoundationSlabData);
 			if (null == data)
 			{
 				BrxUtil.dbgMessage(string.Format("{0}::createInstance; failed!", "BrxFoundationSlabData"));
@@ -595,7 +595,7 @@ namespace Jalranix.BrxData
         #endregion
         public override DataType getDataType()
         {
-            return DataType.kFoundationSlab;
+            return DataType.kBbiFoundationSlabData;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -749,7 +749,7 @@ namespace Jalranix.BrxData
         {
             // The cached object is used only as a factory, so the result is a new instance made
             // through the standard manager.
-            BrxFoundationSlabData dataManager = BrxCacheManager.getObject(DataType.kFoundationSlab) as BrxFoundationSlabData;
+            BrxFoundationSlabData dataManager = BrxCacheManager.getObject(DataType.kBbiFoundationSlabData) as BrxFoundationSlabData;
 
             if (null == dataManager)
                 return null;
@@ -779,7 +779,7 @@ namespace Jalranix.BrxData
                 fieldGroup.Index = 0;
                 fieldGroup.TreeLevels = 0;
 
-                result = fieldManager.addFieldDefinitionGroup(FieldGroups.kFoundationSlab, DataType.kFoundationSlab, fieldGroup);
+                result = fieldManager.addFieldDefinitionGroup(FieldGroups.kFoundationSlab, DataType.kBbiFoundationSlabData, fieldGroup);
 
                 BrxFieldDefinitionDataString nameField = new BrxFieldDefinitionDataString();
                 if (null != nameField)
@@ -806,7 +806,7 @@ namespace Jalranix.BrxData
                     layerFieldContainer.UiIndex = 1;
                     layerFieldContainer.DataIndex = 1;
                     layerFieldContainer.UiEditable = true;
-                    layerFieldContainer.DefaultDataType = DataType.kFoundationSlabLayer;
+                    layerFieldContainer.DefaultDataType = DataType.kBbiFoundationSlabLayerData;
                     layerFieldContainer.UIColumnCanBeHidden = false;
                     layerFieldContainer.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kMultiValues;
 

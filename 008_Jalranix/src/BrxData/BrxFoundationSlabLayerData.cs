@@ -351,7 +351,7 @@ namespace Jalranix.BrxData
       }
 
       // create copy
-      sm.createData(ref copy, DataType.eBuildingSlabLayer);
+      sm.createData(ref copy, DataType.kBbiFoundationSlabLayerData);
       var cpy = copy as BrxFoundationSlabLayerData;
       if (cpy == null)
       {
@@ -1069,7 +1069,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public override DataType getDataType()
     {
-      return DataType.eBuildingSlabLayer;
+      return DataType.kBbiFoundationSlabLayerData;
     }// getDataType()
 
     /// <summary>
@@ -1342,7 +1342,7 @@ namespace Jalranix.BrxData
         groupData.Index = 1;
         groupData.TreeLevels = 1;
 
-        er = fm.addFieldDefinitionGroup(FieldGroups.eBuildingSlabLayer, DataType.eBuildingSlabLayer, groupData);
+        er = fm.addFieldDefinitionGroup(FieldGroups.eBuildingSlabLayer, DataType.kBbiFoundationSlabLayerData, groupData);
 
         // element id
         BrxFieldDefinitionDataElementId fieldDefinitionDataElementId = new();
@@ -1367,7 +1367,7 @@ namespace Jalranix.BrxData
           fieldDefinitionQuantityDataArray.UiIndex = 5;
           fieldDefinitionQuantityDataArray.DataIndex = (int)EFields.kSubareas;
           fieldDefinitionQuantityDataArray.UiEditable = true;
-          fieldDefinitionQuantityDataArray.DefaultDataType = DataType.eBuildingSlabLayerSubarea;
+          fieldDefinitionQuantityDataArray.DefaultDataType = DataType.kBbiFoundationSlabLayerSubareaData;
           fieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.eQuantityArray;
           fieldDefinitionQuantityDataArray.UiReadOnly = false;
           fieldDefinitionQuantityDataArray.UiProcessReadOnly = true;
@@ -1540,7 +1540,7 @@ namespace Jalranix.BrxData
       // Takes the cached prototype for eBuildingSlabLayer and asks it for a dynamic copy, so the
       // instance comes from the standard manager. Returns null when the cache holds no prototype
       // of this type or the copy fails.
-      return BrxCacheManager.getObject(DataType.eBuildingSlabLayer) is not BrxFoundationSlabLayerData wallLayerData ? null : (wallLayerData.createNew(NewDataType.kNewInstance) as BrxFoundationSlabLayerData);
+      return BrxCacheManager.getObject(DataType.kBbiFoundationSlabLayerData) is not BrxFoundationSlabLayerData wallLayerData ? null : (wallLayerData.createNew(NewDataType.kNewInstance) as BrxFoundationSlabLayerData);
     } // createInstance()
 
     /// <summary>

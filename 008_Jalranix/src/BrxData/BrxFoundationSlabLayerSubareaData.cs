@@ -192,7 +192,7 @@ namespace Jalranix.BrxData
                 BrxUtil.dbgMessage(String.Format("{0}::createInstance; standard manager not set!", nameof(BrxFoundationSlabLayerSubareaData)));
                 return null;
             }
-            sman.createData(ref idat, DataType.DATA_TYPE_QUANTITY_FOUNDATION_SLAB_LAYER_SUBAREA);
+            sman.createData(ref idat, DataType.kBbiFoundationSlabLayerSubareaData);
 
             BrxFoundationSlabLayerSubareaData dat = idat as BrxFoundationSlabLayerSubareaData;
             if (dat == null)
@@ -572,7 +572,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.DATA_TYPE_QUANTITY_FOUNDATION_SLAB_LAYER_SUBAREA;
+            return DataType.kBbiFoundationSlabLayerSubareaData;
         }
 
         /// <summary>
@@ -1068,7 +1068,7 @@ namespace Jalranix.BrxData
                 {
                     groupData.Name.set("FieldGroupBbiSlabLayerSubarea", false, Modules.kNone, Culture.kInvalid);
                     groupData.Index = 0;
-                    retStat = fieldManager.addFieldDefinitionGroup(FieldGroups.FIELD_GROUP_SLAB_LAYER_SUBAREA, DataType.DATA_TYPE_QUANTITY_FOUNDATION_SLAB_LAYER_SUBAREA, groupData);
+                    retStat = fieldManager.addFieldDefinitionGroup(FieldGroups.FIELD_GROUP_SLAB_LAYER_SUBAREA, DataType.kBbiFoundationSlabLayerSubareaData, groupData);
 
                     BrxFieldDefinitionDataInteger fieldCount = new BrxFieldDefinitionDataInteger();
                     if (fieldCount != null)
@@ -1374,7 +1374,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public new static BrxFoundationSlabLayerSubareaData createInstance()
         {
-            BrxFoundationSlabLayerSubareaData dat = BrxCacheManager.getObject(DataType.DATA_TYPE_QUANTITY_FOUNDATION_SLAB_LAYER_SUBAREA) as BrxFoundationSlabLayerSubareaData;
+            BrxFoundationSlabLayerSubareaData dat = BrxCacheManager.getObject(DataType.kBbiFoundationSlabLayerSubareaData) as BrxFoundationSlabLayerSubareaData;
             if (dat == null)
                 return null;
 

@@ -151,7 +151,7 @@ namespace Jalranix.BrxData
                 return null;
             }
 
-            standardManager.createData(ref data, DataType.dtBbiGlazingRoof);
+            standardManager.createData(ref data, DataType.kBbiGlazingRoofData);
             BrxGlazingRoofData brxGlazingRoofData = data as BrxGlazingRoofData;
             if (brxGlazingRoofData == null)
             {
@@ -541,7 +541,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.dtBbiGlazingRoof;
+            return DataType.kBbiGlazingRoofData;
         }
 
         /// <summary>
@@ -682,7 +682,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public static BrxGlazingRoofData createInstance()
         {
-            BrxGlazingRoofData brxGlazingRoofData = BrxCacheManager.getObject(DataType.dtBbiGlazingRoof) as BrxGlazingRoofData;
+            BrxGlazingRoofData brxGlazingRoofData = BrxCacheManager.getObject(DataType.kBbiGlazingRoofData) as BrxGlazingRoofData;
             if (brxGlazingRoofData == null)
             {
                 return null;
@@ -722,7 +722,7 @@ namespace Jalranix.BrxData
                 groupData.Name.set("FieldGroupBbiGlazingRoof", addToLocalCache: false, Modules.kNone, Culture.kInvalid);
                 groupData.Index = 0;
                 groupData.TreeLevels = 0;
-                resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiGlazingRoof, DataType.dtBbiGlazingRoof, groupData);
+                resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiGlazingRoof, DataType.kBbiGlazingRoofData, groupData);
                 BrxFieldDefinitionDataString nameField = new BrxFieldDefinitionDataString();
                 if (nameField != null)
                 {

@@ -157,7 +157,7 @@ namespace Jalranix.BrxData
 				BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", "BrxIsolatedFoundationData"));
 				return null;
 			}
-			standardManager.createData(ref data, DataType.kBrxIsolatedFoundationData);
+			standardManager.createData(ref data, DataType.kBbiIsolatedFoundationData);
 			brxIsolatedFoundationData = data as BrxIsolatedFoundationData;
 			if (brxIsolatedFoundationData == null)
 			{
@@ -625,7 +625,7 @@ namespace Jalranix.BrxData
 
 		public override DataType getDataType()
 		{
-			return DataType.kBrxIsolatedFoundationData;
+			return DataType.kBbiIsolatedFoundationData;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -745,7 +745,7 @@ namespace Jalranix.BrxData
 		{
 			// A new instance is made from the cached prototype. Without a cached object of this
 			// type, the result is null.
-			if (!(BrxCacheManager.getObject(DataType.kBrxIsolatedFoundationData) is BrxIsolatedFoundationData brxIsolatedFoundationData))
+			if (!(BrxCacheManager.getObject(DataType.kBbiIsolatedFoundationData) is BrxIsolatedFoundationData brxIsolatedFoundationData))
 			{
 				return null;
 			}
@@ -778,7 +778,7 @@ namespace Jalranix.BrxData
 				brxFieldDefinitionGroupData.TreeLevels = 0;
 				// Each addition overwrites the result, so only the status of the last registration
 				// is returned.
-				result = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.bbiGroup, DataType.kBrxIsolatedFoundationData, brxFieldDefinitionGroupData);
+				result = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.bbiGroup, DataType.kBbiIsolatedFoundationData, brxFieldDefinitionGroupData);
 				BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 				if (brxFieldDefinitionDataString != null)
 				{
@@ -805,7 +805,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionQuantityDataArray.UiEditable = true;
 					// New component rows default to subcomponent data. The collapsed format shows
 					// them as one expandable entry.
-					brxFieldDefinitionQuantityDataArray.DefaultDataType = DataType.kBrxSubIsolatedFoundationData;
+					brxFieldDefinitionQuantityDataArray.DefaultDataType = DataType.kBbiIsolatedFoundationSubcomponentData;
 					brxFieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kFormatTypeCollapsed;
 					brxFieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
 					result = brxFieldsManager.addFieldDefinition(Fields.bbiIsolatedFoundationComponents, brxFieldDefinitionQuantityDataArray);

@@ -198,7 +198,7 @@ namespace Jalranix.BrxData
                     typeof(BrxIsolatedFoundationSubcomponentData).Name));
                 return null;
             }
-            pManager.createData(ref pTmp, DataType.kIsolatedFoudationSubcomponentData);
+            pManager.createData(ref pTmp, DataType.kBbiIsolatedFoundationSubcomponentData);
             BrxIsolatedFoundationSubcomponentData pData = pTmp as BrxIsolatedFoundationSubcomponentData;
             if (pData == null)
             {
@@ -588,7 +588,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.kIsolatedFoudationSubcomponentData;
+            return DataType.kBbiIsolatedFoundationSubcomponentData;
         }
 
         /// <summary>
@@ -672,7 +672,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public static BrxIsolatedFoundationSubcomponentData createInstance()
         {
-            var pManager = BrxCacheManager.getObject(DataType.kIsolatedFoudationSubcomponentData);
+            var pManager = BrxCacheManager.getObject(DataType.kBbiIsolatedFoundationSubcomponentData);
             var pCacheData = pManager as BrxIsolatedFoundationSubcomponentData;
             if (pCacheData == null)
             {
@@ -710,7 +710,7 @@ namespace Jalranix.BrxData
             // The group sits at index 1 with a single tree level.
             pGroupSession.Index = 1;
             pGroupSession.TreeLevels = 1;
-            pFieldsManager.addFieldDefinitionGroup(FieldGroups.kIsolateFoundationGroup, DataType.kIsolatedFoudationSubcomponentData, pGroupSession);
+            pFieldsManager.addFieldDefinitionGroup(FieldGroups.kIsolateFoundationGroup, DataType.kBbiIsolatedFoundationSubcomponentData, pGroupSession);
 
             BrxFieldDefinitionDataInteger pField;		
 
@@ -869,7 +869,7 @@ namespace Jalranix.BrxData
 
             // The ignore field is registered last, so its add result becomes the result of the
             // whole method. Failures of the earlier adds are not reported.
-            var retVal = pFieldsManager.addFieldDefinition(Fields.kIgnore, pField4);
+            var retVal = pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Ignore, pField4);
 
             // Set after registration so the group points at the same ignore definition the manager
             // now holds.

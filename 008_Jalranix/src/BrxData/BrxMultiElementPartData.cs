@@ -210,7 +210,7 @@ namespace Jalranix.BrxData
                 // null here.
                 return null;
             }
-            standardManager.createData(ref dataInstance, DataType.kBrx_MultiElementPart);
+            standardManager.createData(ref dataInstance, DataType.kBbiMultiElementPartData);
             BrxMultiElementPartData data = dataInstance as BrxMultiElementPartData;
             // A null result or an instance of another type is treated as failure and returned as
             // null.
@@ -426,7 +426,7 @@ namespace Jalranix.BrxData
         public override DataType getDataType() {
             // Must match the type passed to the standard manager and the cache manager, or their
             // casts to this class fail.
-            return DataType.kBrx_MultiElementPart;
+            return DataType.kBbiMultiElementPartData;
         }
 
         /// <summary>
@@ -515,7 +515,7 @@ namespace Jalranix.BrxData
         public static BrxMultiElementPartData createInstance() {
             // The cached object is used only as a prototype; the returned instance comes from
             // createNew with the static kind.
-            BrxMultiElementPartData data = BrxCacheManager.getObject(DataType.kBrx_MultiElementPart) as BrxMultiElementPartData;
+            BrxMultiElementPartData data = BrxCacheManager.getObject(DataType.kBbiMultiElementPartData) as BrxMultiElementPartData;
             if (data == null)
                 return null;
             return data.createNew(NewDataType.kNewInstance) as BrxMultiElementPartData;

@@ -247,7 +247,7 @@ namespace Jalranix.BrxData
             if (pHaveElementOverrideDefDataEx != null)
             {
                 pHaveElementOverrideDefDataEx.UiEditable = true;
-                pBrxFieldsManager.addFieldDefinition(Fields.eHaveElementOverride, pHaveElementOverrideDefDataEx);
+                pBrxFieldsManager.addFieldDefinition(Fields.kBbiHaveOverride, pHaveElementOverrideDefDataEx);
             }
 
             BrxFieldDefinitionDataString pBrxStructuralFieldDefDataEx = new BrxFieldDefinitionDataString();
@@ -261,7 +261,7 @@ namespace Jalranix.BrxData
             if (pBrxHaveSubelementsFieldDefDataEx != null)
             {
                 pBrxHaveSubelementsFieldDefDataEx.UiEditable = true;
-                pBrxFieldsManager.addFieldDefinition(Fields.eHaveSubelements, pBrxHaveSubelementsFieldDefDataEx);
+                pBrxFieldsManager.addFieldDefinition(Fields.kBbiHaveSubelements, pBrxHaveSubelementsFieldDefDataEx);
             }
         }
 
@@ -686,7 +686,7 @@ namespace Jalranix.BrxData
                 BrxBuildingbookUtil.stringParameterCreateProperty(context, "FieldFamilyAndType", groupName, kSortIndexFamilyAndType, false);
             }
 
-            BrxBuildingbookUtil.boolParameterCreateProperty(context, "FieldHaveOverride", groupName, kSortIndexHaveOverride, Fields.eHaveElementOverride, false, true);
+            BrxBuildingbookUtil.boolParameterCreateProperty(context, "FieldHaveOverride", groupName, kSortIndexHaveOverride, Fields.kBbiHaveOverride, false, true);
 
             if (invisibleColumns.AddStructural == true)
             {
@@ -705,7 +705,7 @@ namespace Jalranix.BrxData
 
             if (invisibleColumns.AddHaveSubelements == true)
             {
-                BrxBuildingbookUtil.boolParameterCreateProperty(context, "FieldHaveSubElements", groupName, kSortIndexHaveSubElements, Fields.eHaveSubelements, false, true);
+                BrxBuildingbookUtil.boolParameterCreateProperty(context, "FieldHaveSubElements", groupName, kSortIndexHaveSubElements, Fields.kBbiHaveSubelements, false, true);
             }
 
             return ResultStatus.kOk;

@@ -105,7 +105,7 @@ namespace Jalranix.BrxData
 					return null;
 				}
 
-				standardManager.createData(ref data, DataType.kDT_Railings);
+				standardManager.createData(ref data, DataType.kBbiRailingData);
 
 				BrxRailingData railingData = data as BrxRailingData;
 				if (railingData == null)
@@ -344,7 +344,7 @@ namespace Jalranix.BrxData
 
 		public override DataType getDataType() 
 		{
-			return DataType.kDT_Railings;
+			return DataType.kBbiRailingData;
 		}
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue) 
@@ -442,7 +442,7 @@ namespace Jalranix.BrxData
 		{
 			// The cached prototype acts as a factory. Null is returned when no railing prototype
 			// is cached.
-			BrxRailingData data = BrxCacheManager.getObject(DataType.kDT_Railings) as BrxRailingData;
+			BrxRailingData data = BrxCacheManager.getObject(DataType.kBbiRailingData) as BrxRailingData;
 			if (data == null) 
 			{
 				return null;
@@ -466,7 +466,7 @@ namespace Jalranix.BrxData
 			fieldGroupDefinition.Index = 0;
 			fieldGroupDefinition.TreeLevels = 0;
 
-			fieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldGroupBbiRailings, DataType.kDT_Railings, fieldGroupDefinition);
+			fieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldGroupBbiRailings, DataType.kBbiRailingData, fieldGroupDefinition);
 			        
 			BrxStringResource strResourceValueNotAvailable = new BrxStringResource();
 			strResourceValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);

@@ -142,7 +142,7 @@ namespace Jalranix.BrxData
         return null;
       }
 
-      stdManager.createData(ref newData, DataType.kRamp);
+      stdManager.createData(ref newData, DataType.kBbiRampData);
 
       ramp = newData as BrxRampData;
 
@@ -427,7 +427,7 @@ namespace Jalranix.BrxData
       fieldGroupDefRamp.Name.set("FieldGroupBbiRamp", false);
       fieldGroupDefRamp.Index = 0;
       fieldGroupDefRamp.TreeLevels = 0;
-      stdManager.addFieldDefinitionGroup(FieldGroups.kRamp, DataType.kRamp, fieldGroupDefRamp);
+      stdManager.addFieldDefinitionGroup(FieldGroups.kRamp, DataType.kBbiRampData, fieldGroupDefRamp);
 
       // Element
       BrxFieldDefinitionDataString fieldDefAssemblyName = new BrxFieldDefinitionDataString();
@@ -642,7 +642,7 @@ namespace Jalranix.BrxData
     }
     public override DataType getDataType()
     {
-      return DataType.kRamp;
+      return DataType.kBbiRampData;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex,
                                                               ref string sValue)
@@ -717,7 +717,7 @@ namespace Jalranix.BrxData
       ref double dValue)
     {
       // The shared footprint area index is mapped to the ramp's own field 0.
-      if ((int)Fields.kFootprintArea == nIndex)
+      if ((int)Fields.kBbiRamp_FootprintArea == nIndex)
       {
         return base.getFieldValueExt((int)EFields.kFootprintArea, ref dValue);
       }
@@ -802,7 +802,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public static BrxRampData createInstance()
     {
-      BrxRampData ramp = BrxCacheManager.getObject(DataType.kRamp) as BrxRampData;
+      BrxRampData ramp = BrxCacheManager.getObject(DataType.kBbiRampData) as BrxRampData;
 
       if (ramp == null)
         return null;

@@ -178,7 +178,7 @@ namespace Jalranix.BrxData
                 BrxUtil.dbgMessage($"{ "BrxRoofData"}::createInstance; standard manager not set!");
                 return null;
             }
-            standardManager.createData(ref dataObj, DataType.BuildingBook_Roof);
+            standardManager.createData(ref dataObj, DataType.kBbiBasicRoofData);
             if ((data = dataObj as BrxRoofData) == null)
             {
                 BrxUtil.dbgMessage($"{ "BrxRoofData"}::createInstance; failed!");
@@ -638,7 +638,7 @@ namespace Jalranix.BrxData
         public static BrxRoofData createInstance()
         {
             BrxRoofData data;
-            if ((data = BrxCacheManager.getObject(DataType.BuildingBook_Roof) as BrxRoofData) == null)
+            if ((data = BrxCacheManager.getObject(DataType.kBbiBasicRoofData) as BrxRoofData) == null)
             {
                 return null;
             }
@@ -830,7 +830,7 @@ namespace Jalranix.BrxData
                 definition.Name.set("FieldGroupBbiRoof", false, Modules.kNone, Culture.kNeutral);
                 definition.Index = 0;
                 definition.TreeLevels = 0;
-                status = manager.addFieldDefinitionGroup(FieldGroups.GROUP_ROOF, DataType.BuildingBook_Roof, definition);
+                status = manager.addFieldDefinitionGroup(FieldGroups.GROUP_ROOF, DataType.kBbiBasicRoofData, definition);
                 BrxFieldDefinitionDataString dataDef = new BrxFieldDefinitionDataString();
                 if (dataDef != null)
                 {
@@ -855,7 +855,7 @@ namespace Jalranix.BrxData
                     layersDefinition.UiIndex = 1;
                     layersDefinition.DataIndex = 1;
                     layersDefinition.UiEditable = true;
-                    layersDefinition.DefaultDataType = DataType.BuildingBook_RoofLayer;
+                    layersDefinition.DefaultDataType = DataType.kBbiBasicRoofLayerData;
                     layersDefinition.UIColumnCanBeHidden = false;
                     layersDefinition.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.AnyData;
                     status = manager.addFieldDefinition(Fields.ROOF_LAYERS, layersDefinition);
@@ -1082,7 +1082,7 @@ namespace Jalranix.BrxData
             this.mFaceValleyLength;
 
         public override DataType getDataType() => 
-            DataType.BuildingBook_Roof;
+            DataType.kBbiBasicRoofData;
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
         {

@@ -300,7 +300,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             return null;
         }
 
-        standardManager.createData(ref data, DataType.kRoofLayer);
+        standardManager.createData(ref data, DataType.kBbiBasicRoofLayerData);
         if (data is not BrxRoofLayerData wallLayerData)
         {
             BrxUtil.dbgMessage($"{nameof(BrxRoofLayerData)}::createInstance; failed!");
@@ -1026,7 +1026,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
 
     public override DataType getDataType()
     {
-        return DataType.kRoofLayer;
+        return DataType.kBbiBasicRoofLayerData;
     }
 
     /// <summary>
@@ -1249,7 +1249,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             brxFieldDefinitionGroupData.Index = 1;
             brxFieldDefinitionGroupData.TreeLevels = 1;
             resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kRoofLayerGroup,
-                DataType.kRoofLayer, brxFieldDefinitionGroupData);
+                DataType.kBbiBasicRoofLayerData, brxFieldDefinitionGroupData);
             BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId =
                 new BrxFieldDefinitionDataElementId();
             if (brxFieldDefinitionDataElementId != null)
@@ -1275,7 +1275,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionQuantityDataArray.UiIndex = 5;
                 brxFieldDefinitionQuantityDataArray.DataIndex = 1;
                 brxFieldDefinitionQuantityDataArray.UiEditable = true;
-                brxFieldDefinitionQuantityDataArray.DefaultDataType = DataType.kRoofLayerSubarea;
+                brxFieldDefinitionQuantityDataArray.DefaultDataType = DataType.kBbiBasicRoofLayerSubareaData;
                 brxFieldDefinitionQuantityDataArray.FormatType =
                     BrxFieldDefinitionQuantityDataArray.EFormatType.kFormatTypeName;
                 brxFieldDefinitionQuantityDataArray.UiReadOnly = false;
@@ -1441,7 +1441,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
     /// </summary>
     public static BrxRoofLayerData createInstance()
     {
-        if (BrxCacheManager.getObject(DataType.kRoofLayer) is not BrxRoofLayerData brxRoofLayerData)
+        if (BrxCacheManager.getObject(DataType.kBbiBasicRoofLayerData) is not BrxRoofLayerData brxRoofLayerData)
         {
             return null;
         }

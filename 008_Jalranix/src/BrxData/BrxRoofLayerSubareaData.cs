@@ -225,7 +225,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     }
 
     pData = null;
-    pStandardManager.createData(ref pData, BrxEnums.DataType.kRoofLayerSubareaData);
+    pStandardManager.createData(ref pData, BrxEnums.DataType.kBbiBasicRoofLayerSubareaData);
     // If the manager creates nothing, or something that is not this type, the method logs the
     // problem and returns null. It never returns a wrong type.
     BrxRoofLayerSubareaData pResult = pData as BrxRoofLayerSubareaData;
@@ -310,7 +310,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
 
   public override BrxEnums.DataType getDataType()
   {
-    return BrxEnums.DataType.kRoofLayerSubareaData;
+    return BrxEnums.DataType.kBbiBasicRoofLayerSubareaData;
   } // getDataType()
 
   #endregion // 12. getDataId()
@@ -898,7 +898,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       pUiPropertyGroupData.Index = 0;
       eRetVal = pFieldManager.addFieldDefinitionGroup(
         BrxEnums.FieldGroups.kLayerSubarea, // eFieldGroup for any group: Must be matched with the pUiPropertyGroupData's name.
-        BrxEnums.DataType.kRoofLayerSubareaData, pUiPropertyGroupData);
+        BrxEnums.DataType.kBbiBasicRoofLayerSubareaData, pUiPropertyGroupData);
 
       // Count
       BrxFieldDefinitionDataInteger pUiPropertyCount = new BrxFieldDefinitionDataInteger();
@@ -1179,7 +1179,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
   /// </summary>
   public static BrxRoofLayerSubareaData createInstance()
   {
-    BrxRoofLayerSubareaData pObject = BrxCacheManager.getObject(BrxEnums.DataType.kRoofLayerSubareaData) as BrxRoofLayerSubareaData;
+    BrxRoofLayerSubareaData pObject = BrxCacheManager.getObject(BrxEnums.DataType.kBbiBasicRoofLayerSubareaData) as BrxRoofLayerSubareaData;
     if (pObject == null)
       return null;
 

@@ -195,7 +195,7 @@ namespace Jalranix.BrxData
 				return null;
 			}
 
-			standardManager.createData(ref brxIData, DataType.kROOF_SOFFIT);
+			standardManager.createData(ref brxIData, DataType.kBbiRoofSoffitData);
 
 			BrxRoofSoffitData brxRoofSoffitData = brxIData as BrxRoofSoffitData;
 
@@ -745,7 +745,7 @@ namespace Jalranix.BrxData
 
 		public override BrxEnums.DataType getDataType()
 		{
-			return BrxEnums.DataType.kROOF_SOFFIT;
+			return BrxEnums.DataType.kBbiRoofSoffitData;
 		}
 
 		public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -920,7 +920,7 @@ namespace Jalranix.BrxData
 
 			// The cached prototype creates the instance; without a cached roof soffit no instance
 			// can be made.
-			brxRoofSoffitData = BrxCacheManager.getObject(BrxEnums.DataType.kROOF_SOFFIT) as BrxRoofSoffitData;
+			brxRoofSoffitData = BrxCacheManager.getObject(BrxEnums.DataType.kBbiRoofSoffitData) as BrxRoofSoffitData;
 
 			if(brxRoofSoffitData == null)
 			{
@@ -962,7 +962,7 @@ namespace Jalranix.BrxData
 				brxFieldDefinitionGroupData.Index = 0;
 				brxFieldDefinitionGroupData.TreeLevels = 0;
 
-                resultStatus = brxFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.FIELD_GROUP_CHANGEABLE, BrxEnums.DataType.kROOF_SOFFIT, brxFieldDefinitionGroupData);
+                resultStatus = brxFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.FIELD_GROUP_CHANGEABLE, BrxEnums.DataType.kBbiRoofSoffitData, brxFieldDefinitionGroupData);
 
 				BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 
@@ -995,7 +995,7 @@ namespace Jalranix.BrxData
 					// layers.
 					brxFieldDefinitionQuantityDataArray.DataIndex = 1;
 					brxFieldDefinitionQuantityDataArray.UiEditable = true;
-					brxFieldDefinitionQuantityDataArray.DefaultDataType = BrxEnums.DataType.kROOF_SOFFIT_LAYER;
+					brxFieldDefinitionQuantityDataArray.DefaultDataType = BrxEnums.DataType.kBbiRoofSoffitLayerData;
 					brxFieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kMULTILINE_NO_SERIAL;
 					brxFieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
 

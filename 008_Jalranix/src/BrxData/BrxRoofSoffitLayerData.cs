@@ -362,7 +362,7 @@ namespace Jalranix.BrxData
 				BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", "BrxRoofSoffitLayerData"));
 				return null;
 			}
-			standardManager.createData(ref brxRoofSoffitLayerDatum, DataType.eRoofSoffitLayerData);
+			standardManager.createData(ref brxRoofSoffitLayerDatum, DataType.kBbiRoofSoffitLayerData);
 			BrxRoofSoffitLayerData brxRoofSoffitLayerDatum1 = brxRoofSoffitLayerDatum as BrxRoofSoffitLayerData;
 			if (brxRoofSoffitLayerDatum1 == null)
 			{
@@ -966,7 +966,7 @@ namespace Jalranix.BrxData
 
 		public override DataType getDataType()
 		{
-			return DataType.eRoofSoffitLayerData;
+			return DataType.kBbiRoofSoffitLayerData;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -1189,7 +1189,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionGroupDatum.Name.set("FieldGroupBbiRoofSoffitLayer", false, Modules.kNone, Culture.kInvalid);
 					brxFieldDefinitionGroupDatum.Index = 1;
 					brxFieldDefinitionGroupDatum.TreeLevels = 1;
-					resultStatu = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.eRoofSoffitLayer, DataType.eRoofSoffitLayerData, brxFieldDefinitionGroupDatum);
+					resultStatu = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.eRoofSoffitLayer, DataType.kBbiRoofSoffitLayerData, brxFieldDefinitionGroupDatum);
 					BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId1 = new BrxFieldDefinitionDataElementId();
 					if (brxFieldDefinitionDataElementId1 != null)
 					{
@@ -1210,7 +1210,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionQuantityDataArray.UiIndex = 5;
 						brxFieldDefinitionQuantityDataArray.DataIndex = 1;
 						brxFieldDefinitionQuantityDataArray.UiEditable = true;
-						brxFieldDefinitionQuantityDataArray.DefaultDataType = DataType.eRoofSoffitLayerSubareaData;
+						brxFieldDefinitionQuantityDataArray.DefaultDataType = DataType.kBbiRoofSoffitLayerSubareaData;
 						brxFieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kSize;
 						brxFieldDefinitionQuantityDataArray.UiReadOnly = false;
 						brxFieldDefinitionQuantityDataArray.UiProcessReadOnly = true;
@@ -1367,7 +1367,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static BrxRoofSoffitLayerData createInstance()
 		{
-			BrxRoofSoffitLayerData brxRoofSoffitLayerDatum = BrxCacheManager.getObject(DataType.eRoofSoffitLayerData) as BrxRoofSoffitLayerData;
+			BrxRoofSoffitLayerData brxRoofSoffitLayerDatum = BrxCacheManager.getObject(DataType.kBbiRoofSoffitLayerData) as BrxRoofSoffitLayerData;
 			if (brxRoofSoffitLayerDatum == null)
 			{
 				return null;

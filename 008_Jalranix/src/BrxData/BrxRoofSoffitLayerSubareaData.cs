@@ -178,7 +178,7 @@ namespace Jalranix.BrxData
 				BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", "BrxRoofSoffitLayerSubareaData"));
 				return null;
 			}
-			standardManager.createData(ref data, DataType.kBuildingBookRoofSoffitLayerSubareaData);
+			standardManager.createData(ref data, DataType.kBbiRoofSoffitLayerSubareaData);
 			// The standard manager may hand back a different data type. A result that is not this
 			// class is rejected with null instead of being cast.
 			if (!(data is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaData))
@@ -258,7 +258,7 @@ namespace Jalranix.BrxData
 			{
 				return ResultStatus.kFail;
 			}
-			if (propertyModified.DataField == Fields.kIgnore)
+			if (propertyModified.DataField == Fields.kBbiRoofSoffitLayerSubareaIgnore)
 			{
 				if (!(brxPropertyArrayArray.CurrentData is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaData))
 				{
@@ -487,18 +487,18 @@ namespace Jalranix.BrxData
 			{
 				// Only the Austrian ÖNORM B 2061 standard gets a field configuration here. kSize
 				// and the DEU fields are not added.
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kCount);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kName);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kSign);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kThickness);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kSurface);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kVolume);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kSideArea);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kCircumference);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kQuantityId);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kIgnore);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kQuantityType);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kHostQuantityId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaCount);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaName);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaSign);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaThickness);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaSurface);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaVolume);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaSideArea);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaCircumference);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaQuantityId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaIgnore);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaQuantityType);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiRoofSoffitLayerSubareaHostQuantityId);
 			}
 			registerData(registerContextData, brxQuantityConfigurationData);
 			registerFields();
@@ -649,7 +649,7 @@ namespace Jalranix.BrxData
 
 		public override DataType getDataType()
 		{
-			return DataType.kBuildingBookRoofSoffitLayerSubareaData;
+			return DataType.kBbiRoofSoffitLayerSubareaData;
 		}
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
@@ -740,11 +740,11 @@ namespace Jalranix.BrxData
 					}
 					switch (fieldDefinitionData.DataField)
 					{
-					case Fields.kThickness:
-					case Fields.kVolume:
-					case Fields.kSurface:
-					case Fields.kSideArea:
-					case Fields.kCircumference:
+					case Fields.kBbiRoofSoffitLayerSubareaThickness:
+					case Fields.kBbiRoofSoffitLayerSubareaVolume:
+					case Fields.kBbiRoofSoffitLayerSubareaSurface:
+					case Fields.kBbiRoofSoffitLayerSubareaSideArea:
+					case Fields.kBbiRoofSoffitLayerSubareaCircumference:
 						context.IntValue = 1;
 						break;
 					default:
@@ -775,7 +775,7 @@ namespace Jalranix.BrxData
 				// IntValue is left as it came in, unless the surface rule below sets it.
 				if (quantityType == 5)
 				{
-					if (dataField == Fields.kThickness)
+					if (dataField == Fields.kBbiRoofSoffitLayerSubareaThickness)
 					{
 						context.IntValue = 1;
 					}
@@ -786,7 +786,7 @@ namespace Jalranix.BrxData
 				}
 				else if (quantityType == 3)
 				{
-					if (dataField == Fields.kIgnore)
+					if (dataField == Fields.kBbiRoofSoffitLayerSubareaIgnore)
 					{
 						context.IntValue = 1;
 					}
@@ -803,7 +803,7 @@ namespace Jalranix.BrxData
 				}
 				// A surface equal to the sentinel -9999.0 always flags the surface field, whatever
 				// the quantity type.
-				if (dataField == Fields.kSurface && BrxUtilDb.compare(surface, -9999.0) == CompareStatus.kEquals)
+				if (dataField == Fields.kBbiRoofSoffitLayerSubareaSurface && BrxUtilDb.compare(surface, -9999.0) == CompareStatus.kEquals)
 				{
 					context.IntValue = 1;
 				}
@@ -952,7 +952,7 @@ namespace Jalranix.BrxData
 			{
 				brxFieldDefinitionGroupData.Name.set("FieldGroupBbiRoofSoffitLayerSubarea", false, Modules.kNone, Culture.kInvalid);
 				brxFieldDefinitionGroupData.Index = 0;
-				resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldsBbiRoofSoffitLayerSubarea, DataType.kBuildingBookRoofSoffitLayerSubareaData, brxFieldDefinitionGroupData);
+				resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldsBbiRoofSoffitLayerSubarea, DataType.kBbiRoofSoffitLayerSubareaData, brxFieldDefinitionGroupData);
 				BrxFieldDefinitionDataInteger countField = new BrxFieldDefinitionDataInteger();
 				if (countField != null)
 				{
@@ -962,7 +962,7 @@ namespace Jalranix.BrxData
 					countField.DataIndex = 0;
 					countField.UiEditable = true;
 					countField.UIColumnCanBeHidden = false;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kCount, countField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaCount, countField);
 				}
 				BrxFieldDefinitionDataString nameField = new BrxFieldDefinitionDataString();
 				if (nameField != null)
@@ -977,7 +977,7 @@ namespace Jalranix.BrxData
 					nameField.UiProcessReadOnly = true;
 					nameField.UiMultiEdit = true;
 					nameField.UIColumnCanBeHidden = false;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kName, nameField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaName, nameField);
 				}
 				BrxFieldDefinitionDataBoolean signField = new BrxFieldDefinitionDataBoolean();
 				if (signField != null)
@@ -991,7 +991,7 @@ namespace Jalranix.BrxData
 					signField.UiReadOnly = false;
 					signField.UiProcessReadOnly = true;
 					signField.UiMultiEdit = true;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kSign, signField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaSign, signField);
 				}
 				BrxFieldDefinitionData thicknessField = new BrxFieldDefinitionDataDouble();
 				if (thicknessField != null)
@@ -1020,7 +1020,7 @@ namespace Jalranix.BrxData
 					}
 					variableResource.set("Variable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					thicknessField.UiShowWhenFilteredValue = variableResource;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kThickness, thicknessField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaThickness, thicknessField);
 				}
 				BrxFieldDefinitionDataIntegerArray quantityIdField = new BrxFieldDefinitionDataIntegerArray();
 				if (quantityIdField != null)
@@ -1033,7 +1033,7 @@ namespace Jalranix.BrxData
 					// Quantity ids are kept sorted. This matters because matching subareas
 					// compares the ids as strings, which depend on their order.
 					quantityIdField.Sorted = true;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kQuantityId, quantityIdField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaQuantityId, quantityIdField);
 				}
 				BrxFieldDefinitionDataBoolean ignoreField = new BrxFieldDefinitionDataBoolean();
 				if (ignoreField != null)
@@ -1051,7 +1051,7 @@ namespace Jalranix.BrxData
 					ignoreField.UiValidationArray.add(brxFieldsManager.ValidatorBool);
 					ignoreField.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kDirect;
 					ignoreField.UIColumnCanBeHidden = false;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kIgnore, ignoreField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaIgnore, ignoreField);
 					// The ignore field is also linked to the group, so the group knows which field
 					// holds the ignore state.
 					brxFieldDefinitionGroupData.IgnoreFieldDefinitionData = ignoreField;
@@ -1069,7 +1069,7 @@ namespace Jalranix.BrxData
 					// The quantity type field is the group's child-type field. Its values are
 					// shown through the building part type enum handler.
 					quantityTypeField.MainDataIdValue = 3;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kQuantityType, quantityTypeField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaQuantityType, quantityTypeField);
 					brxFieldDefinitionGroupData.ChildDataTypeFieldDefinitionData = quantityTypeField;
 				}
 				BrxFieldDefinitionDataIntegerArray hostQuantityIdField = new BrxFieldDefinitionDataIntegerArray();
@@ -1081,7 +1081,7 @@ namespace Jalranix.BrxData
 					hostQuantityIdField.DataIndex = 11;
 					hostQuantityIdField.UiEditable = false;
 					hostQuantityIdField.UiShowWhenValueNotSet = brxStringResource;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kHostQuantityId, hostQuantityIdField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaHostQuantityId, hostQuantityIdField);
 				}
 				BrxFieldDefinitionData surfaceField = new BrxFieldDefinitionDataDouble();
 				// The calculation for surface and volume is divided by the count, and also uses
@@ -1112,7 +1112,7 @@ namespace Jalranix.BrxData
 					surfaceField.UiUnits = global::Jalranix.BrxEnums.Units.kArea;
 					surfaceField.UiMultiEdit = true;
 					surfaceField.FieldCalculationData = surfaceCalculation;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kSurface, surfaceField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaSurface, surfaceField);
 				}
 				BrxFieldDefinitionData volumeField = new BrxFieldDefinitionDataDouble();
 				BrxFieldCalculationData volumeCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kVolumeCalculationData, BrxFieldCalculationData.EType.kDiv);
@@ -1138,7 +1138,7 @@ namespace Jalranix.BrxData
 					volumeField.UiUnits = global::Jalranix.BrxEnums.Units.kVolume;
 					volumeField.UiMultiEdit = true;
 					volumeField.FieldCalculationData = volumeCalculation;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kVolume, volumeField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaVolume, volumeField);
 				}
 				BrxFieldDefinitionData sideAreaField = new BrxFieldDefinitionDataDouble();
 				BrxFieldCalculationData sideAreaCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kSideAreaCalculationData, BrxFieldCalculationData.EType.kSurfaceDiv);
@@ -1164,7 +1164,7 @@ namespace Jalranix.BrxData
 					sideAreaField.UiUnits = global::Jalranix.BrxEnums.Units.kArea;
 					sideAreaField.UiMultiEdit = true;
 					sideAreaField.FieldCalculationData = sideAreaCalculation;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kSideArea, sideAreaField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaSideArea, sideAreaField);
 				}
 				BrxFieldDefinitionData circumferenceField = new BrxFieldDefinitionDataDouble();
 				BrxFieldCalculationData circumferenceCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kCircumferenceCalculationData, BrxFieldCalculationData.EType.kSurfaceDiv);
@@ -1192,7 +1192,7 @@ namespace Jalranix.BrxData
 					circumferenceField.UiShowWhenValueNotSet = brxStringResource;
 					circumferenceField.UiValidationArray.add(brxFieldsManager.ValidatorLength);
 					circumferenceField.FieldCalculationData = circumferenceCalculation;
-					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kCircumference, circumferenceField);
+					resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitLayerSubareaCircumference, circumferenceField);
 				}
 			}
 			// Only the status of the last registration call is returned. Earlier failures are
@@ -1204,7 +1204,7 @@ namespace Jalranix.BrxData
 		{
 			// The cached prototype is used only as a factory. The instance it returns is a new
 			// temporary object from createNew.
-			if (!(BrxCacheManager.getObject(DataType.kBuildingBookRoofSoffitLayerSubareaData) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaData))
+			if (!(BrxCacheManager.getObject(DataType.kBbiRoofSoffitLayerSubareaData) is BrxRoofSoffitLayerSubareaData brxRoofSoffitLayerSubareaData))
 			{
 				return null;
 			}

@@ -101,7 +101,7 @@ namespace Jalranix.BrxData
 
             // The standard manager may produce data of a different type. The cast below turns that
             // case into a null result.
-            standardManager.createData(ref data, Jalranix.BrxEnums.DataType.kDataBibStackedWall);
+            standardManager.createData(ref data, Jalranix.BrxEnums.DataType.kBbiStackedWallData);
             BrxStackedWallData stackedWallData = data as BrxStackedWallData;
             if (stackedWallData == null)
             {
@@ -523,16 +523,16 @@ namespace Jalranix.BrxData
                 // These field registrations belong to the DIN 276 BIM standard. They map the
                 // standard's stacked-wall fields onto this data type.
                 dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallElement);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallArea);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallVolume);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallHeight);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallLength);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallArea);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallVolume);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallHeight);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallLength);
 
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallIgnore);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallQuantityId);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallIgnore);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallQuantityId);
 
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallSubElements);
-                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kStackedWallHostQuantityId);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallSubElements);
+                dataDesc.addField(BuildingBookStandard.kDeu, Fields.kBbiStackedWallHostQuantityId);
             }
 
             registerData(registerContextData, dataDesc);
@@ -556,7 +556,7 @@ namespace Jalranix.BrxData
             {
                 BrxIntArray subelementTypes = new BrxIntArray();
                 
-                subelementTypes.Add((int)Jalranix.BrxEnums.DataType.kDataBibSubLayer);
+                subelementTypes.Add((int)Jalranix.BrxEnums.DataType.kBbiWallLayerData);
                 subelementTypes.Add((int)Jalranix.BrxEnums.DataType.kDataBibWallArea);
 
                 if (context.FoundData)
@@ -577,7 +577,7 @@ namespace Jalranix.BrxData
         /// <returns>data type</returns>
         public override Jalranix.BrxEnums.DataType getDataType()
         {
-            return Jalranix.BrxEnums.DataType.kDataBibStackedWall;
+            return Jalranix.BrxEnums.DataType.kBbiStackedWallData;
         }
 
         /// <summary>
@@ -681,7 +681,7 @@ namespace Jalranix.BrxData
         {
             // The cached prototype is used as a factory. A default-kind instance is created
             // through the standard manager.
-            BrxStackedWallData stackedData = Jalranix.BrxUtils.BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.kDataBibStackedWall) as BrxStackedWallData;
+            BrxStackedWallData stackedData = Jalranix.BrxUtils.BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.kBbiStackedWallData) as BrxStackedWallData;
             if (stackedData == null)
                 return null;
 
@@ -709,7 +709,7 @@ namespace Jalranix.BrxData
                 uiGroup.TreeLevels = 0;
                 // The group name is registered without localization, under
                 // FieldGroups.kStackedWall. The field definitions below attach to this group.
-                result = fieldManager.addFieldDefinitionGroup(FieldGroups.kStackedWall, DataType.kDataBibStackedWall, uiGroup);
+                result = fieldManager.addFieldDefinitionGroup(FieldGroups.kStackedWall, DataType.kBbiStackedWallData, uiGroup);
             }
 
             BrxFieldDefinitionDataString fieldDefString = new BrxFieldDefinitionDataString();
@@ -748,7 +748,7 @@ namespace Jalranix.BrxData
                 areaProp.UiProcessNotAvailable = true;
 
                 areaProp.UiValidationArray.add(fieldManager.ValidatorArea);
-                result = fieldManager.addFieldDefinition(Fields.kStackedWallArea, areaProp);
+                result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallArea, areaProp);
             }
             BrxFieldDefinitionDataDouble volumeProp = new BrxFieldDefinitionDataDouble();
             if (volumeProp != null)
@@ -766,7 +766,7 @@ namespace Jalranix.BrxData
                 volumeProp.UiProcessNotAvailable = true;
 
                 volumeProp.UiValidationArray.add(fieldManager.ValidatorVolume);
-                result = fieldManager.addFieldDefinition(Fields.kStackedWallVolume, volumeProp);
+                result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallVolume, volumeProp);
             }
             BrxFieldDefinitionDataDouble heightProp = new BrxFieldDefinitionDataDouble();
             if (heightProp != null)
@@ -783,7 +783,7 @@ namespace Jalranix.BrxData
                 heightProp.UiUnits = Jalranix.BrxEnums.Units.kLength;
 
                 heightProp.UiValidationArray.add(fieldManager.ValidatorLength);
-                result = fieldManager.addFieldDefinition(Fields.kStackedWallHeight, heightProp);
+                result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallHeight, heightProp);
             }
             BrxFieldDefinitionDataDouble lengthProp = new BrxFieldDefinitionDataDouble();
             if (lengthProp != null)
@@ -800,7 +800,7 @@ namespace Jalranix.BrxData
                 lengthProp.UiUnits = Jalranix.BrxEnums.Units.kLength;
 
                 lengthProp.UiValidationArray.add(fieldManager.ValidatorLength);
-                result = fieldManager.addFieldDefinition(Fields.kStackedWallLength, lengthProp);
+                result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallLength, lengthProp);
             }
 
             BrxFieldDefinitionDataBoolean gpIgnore = new BrxFieldDefinitionDataBoolean();
@@ -818,7 +818,7 @@ namespace Jalranix.BrxData
                 gpIgnore.UiValidationArray.add(fieldManager.ValidatorBool);
                 gpIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.ECheckBox;
                 gpIgnore.UIColumnCanBeHidden = false;
-                result = fieldManager.addFieldDefinition(Fields.kStackedWallIgnore, gpIgnore);
+                result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallIgnore, gpIgnore);
 
                 // The ignore field is linked to the group, so the group can reach the entry's
                 // ignore flag.
@@ -843,7 +843,7 @@ namespace Jalranix.BrxData
                 strResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 gpQuantityId.UiShowWhenValueNotSet = strResource;
 
-                result = fieldManager.addFieldDefinition(Fields.kStackedWallQuantityId, gpQuantityId);
+                result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallQuantityId, gpQuantityId);
             }
 
             BrxFieldDefinitionDataIntegerArray gpHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
@@ -861,7 +861,7 @@ namespace Jalranix.BrxData
 
                 strResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 gpHostQuantityId.UiShowWhenValueNotSet = strResource;
-                result = fieldManager.addFieldDefinition(Fields.kStackedWallHostQuantityId, gpHostQuantityId);
+                result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallHostQuantityId, gpHostQuantityId);
             }
 
             BrxFieldDefinitionQuantityDataArray arr = new BrxFieldDefinitionQuantityDataArray();
@@ -874,10 +874,10 @@ namespace Jalranix.BrxData
                 arr.UiIndex = 8;
                 arr.DataIndex = (int)EFields.kSubElements;
                 arr.UiEditable = true;
-                arr.DefaultDataType = Jalranix.BrxEnums.DataType.kDataBibSubcomponent;
+                arr.DefaultDataType = Jalranix.BrxEnums.DataType.kBbiSubcomponentData;
                 arr.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.EExternalLink;
                 arr.UIColumnCanBeHidden = false;
-                result = fieldManager.addFieldDefinition(Fields.kStackedWallSubElements, arr);
+                result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallSubElements, arr);
             }
 
             return result;

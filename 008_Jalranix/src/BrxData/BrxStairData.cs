@@ -140,7 +140,7 @@ namespace Jalranix.BrxData
                 return null;
             }
 
-            pStandardManager.createData(ref pData, DataType.kStair);
+            pStandardManager.createData(ref pData, DataType.kBbiStairData);
 
             // The standard manager may hand back data of another type; anything that is not a
             // stair is treated as a failure and null is returned.
@@ -399,15 +399,15 @@ namespace Jalranix.BrxData
                 {
                     // Only these fields are included for the DIN 276 standard; kSize has no entry
                     // here and no field definition below.
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Name);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Components);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Height);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Length);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Width);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.Ignore);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.QuantityId);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.HostQuantityId);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.FootprintArea);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Name);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Components);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Height);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Length);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Width);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_Ignore);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_QuantityId);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_HostQuantityId);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_FootprintArea);
                     pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.StairsRiserHeight);
                     pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.StairsTreadDepth);
                     pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.StairsStepsCount);
@@ -477,7 +477,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.kStair;
+            return DataType.kBbiStairData;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -629,7 +629,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public static BrxStairData createInstance()
         {
-            var pOriginal = BrxCacheManager.getObject(DataType.kStair) as BrxStairData;
+            var pOriginal = BrxCacheManager.getObject(DataType.kBbiStairData) as BrxStairData;
             if (pOriginal == null)
             {
                 return null;
@@ -656,7 +656,7 @@ namespace Jalranix.BrxData
 
             // The group is added before the fields so every field below can refer to it as its UI
             // group.
-            pFieldsManager.addFieldDefinitionGroup(FieldGroups.kStair, DataType.kStair, pStairGroup);
+            pFieldsManager.addFieldDefinitionGroup(FieldGroups.kStair, DataType.kBbiStairData, pStairGroup);
 
             // String Value not available
 
@@ -669,10 +669,10 @@ namespace Jalranix.BrxData
             pField3.UiGroupData = pStairGroup;
             pField3.DataIndex = (int)EFields.kComponents;
             pField3.UiEditable = true;
-            pField3.DefaultDataType = DataType.kStairSubcomponent;
+            pField3.DefaultDataType = DataType.kBbiStairSubcomponentData;
             pField3.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kNone;
             pField3.UIColumnCanBeHidden = false;
-            pFieldsManager.addFieldDefinition(Fields.Components, pField3);
+            pFieldsManager.addFieldDefinition(Fields.kBbiStair_Components, pField3);
 
             // Footprint area
             var pField4 = new BrxFieldDefinitionDataDouble();
@@ -690,7 +690,7 @@ namespace Jalranix.BrxData
             pField4.UiUnits = Units.kArea;
             pField4.UiProcessNotAvailable = true;
             pField4.UiValidationArray.add(pFieldsManager.ValidatorArea);
-            pFieldsManager.addFieldDefinition(Fields.FootprintArea, pField4);
+            pFieldsManager.addFieldDefinition(Fields.kBbiStair_FootprintArea, pField4);
 
             // Height
             var pField5 = new BrxFieldDefinitionDataDouble();
@@ -706,7 +706,7 @@ namespace Jalranix.BrxData
             pField5.UiUnits = Units.kLength;
             pField5.UiProcessNotAvailable = true;
             pField5.UiValidationArray.add(pFieldsManager.ValidatorLength);
-            pFieldsManager.addFieldDefinition(Fields.Height, pField5);
+            pFieldsManager.addFieldDefinition(Fields.kBbiStair_Height, pField5);
 
             // Width
             var pField6 = new BrxFieldDefinitionDataDouble();
@@ -723,7 +723,7 @@ namespace Jalranix.BrxData
             pField6.UiProcessNotAvailable = true;
             pField6.UiValidationArray.add(pFieldsManager.ValidatorLength);
             pField6.UiShowWhenValueNotSet = strValueNotAvailable;
-            pFieldsManager.addFieldDefinition(Fields.Width, pField6);
+            pFieldsManager.addFieldDefinition(Fields.kBbiStair_Width, pField6);
 
             // Length
             var pField7 = new BrxFieldDefinitionDataDouble();
@@ -740,7 +740,7 @@ namespace Jalranix.BrxData
             pField7.UiProcessNotAvailable = true;
             pField7.UiValidationArray.add(pFieldsManager.ValidatorLength);
             pField7.UiShowWhenValueNotSet = strValueNotAvailable;
-            pFieldsManager.addFieldDefinition(Fields.Length, pField7);
+            pFieldsManager.addFieldDefinition(Fields.kBbiStair_Length, pField7);
 
             // Component is ignored in quantity take-off
             var pField8 = new BrxFieldDefinitionDataBoolean();
@@ -757,7 +757,7 @@ namespace Jalranix.BrxData
             pField8.UiValidationArray.add(pFieldsManager.ValidatorBool);
             pField8.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
             pField8.UIColumnCanBeHidden = false;
-            pFieldsManager.addFieldDefinition(Fields.Ignore, pField8);
+            pFieldsManager.addFieldDefinition(Fields.kBbiStair_Ignore, pField8);
             // The ignore field is linked to the group so the group can find which field marks a
             // stair as excluded from the takeoff.
             pStairGroup.IgnoreFieldDefinitionData = pField8;
@@ -774,7 +774,7 @@ namespace Jalranix.BrxData
             BrxStringResource strHostValueNotAvailable = new BrxStringResource();
             strHostValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField9.UiShowWhenValueNotSet = strHostValueNotAvailable;
-            pFieldsManager.addFieldDefinition(Fields.HostQuantityId, pField9);
+            pFieldsManager.addFieldDefinition(Fields.kBbiStair_HostQuantityId, pField9);
 
             // Count of risers
             var pField10 = new BrxFieldDefinitionDataInteger();

@@ -119,7 +119,7 @@ namespace Jalranix.BrxData
 				return null;
 			}
 
-			pStandardManager.createData(ref pData, DataType.ePartSlab);
+			pStandardManager.createData(ref pData, DataType.kBbiFoundationSlabData);
 			BrxStairSubcomponentData pSubcomponentData = pData as BrxStairSubcomponentData;
 			if (pSubcomponentData == null)
 			{
@@ -269,10 +269,10 @@ namespace Jalranix.BrxData
 				Jalranix.CyvivikData.CyvivikQuantityConfigurationData pQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 				if (pQuantityConfigurationData != null)
 				{
-					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldElementName);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldQuantityId);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_Name);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_QuantityId);
 					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldQuantityVolume);
-					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldMaterial);
+					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiStairSubcomponent_Material);
 					pQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.eFieldQuantityArea);
 				}
 
@@ -283,7 +283,7 @@ namespace Jalranix.BrxData
 
 		public override DataType getDataType()
 		{
-			return DataType.ePartSlab;
+			return DataType.kBbiFoundationSlabData;
 		}
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
@@ -367,7 +367,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		new public static BrxStairSubcomponentData createInstance()
 		{
-			BrxStairSubcomponentData pData = BrxCacheManager.getObject(DataType.ePartSlab) as BrxStairSubcomponentData;
+			BrxStairSubcomponentData pData = BrxCacheManager.getObject(DataType.kBbiFoundationSlabData) as BrxStairSubcomponentData;
 
 			if (pData == null)
 				return null;
@@ -389,7 +389,7 @@ namespace Jalranix.BrxData
 			pFieldGroup.Name.set("FieldGroupBbiSubcomponent", false, Modules.kNone, Culture.kInvalid);
 			pFieldGroup.Index = 1;
 			pFieldGroup.TreeLevels = 1;
-			pManager.addFieldDefinitionGroup(FieldGroups.eFieldGroupBbiSubcomponent, DataType.eStair, pFieldGroup);
+			pManager.addFieldDefinitionGroup(FieldGroups.eFieldGroupBbiSubcomponent, DataType.kBbiStairData, pFieldGroup);
 
 			BrxStringResource pStrValueNotAvailable = new BrxStringResource();
 			if (pStrValueNotAvailable == null)
@@ -409,7 +409,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.UiMultiEdit = true;
 				pFieldDefinitionData.UIColumnCanBeHidden = false;
 				pFieldDefinitionData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.eNone;
-				pManager.addFieldDefinition(Fields.eFieldElementName, pFieldDefinitionData);
+				pManager.addFieldDefinition(Fields.kBbiStairSubcomponent_Name, pFieldDefinitionData);
 			}
 
 			{
@@ -425,7 +425,7 @@ namespace Jalranix.BrxData
 					return ResultStatus.kFail;
 				pStrValueInvalid.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 				pFieldDefinitionData.UiShowWhenValueNotSet = pStrValueInvalid;
-				pManager.addFieldDefinition(Fields.eFieldQuantityId, pFieldDefinitionData);
+				pManager.addFieldDefinition(Fields.kBbiStairSubcomponent_QuantityId, pFieldDefinitionData);
 			}
 
 			{
@@ -461,7 +461,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.UiProcessNotAvailable = true;
 				pFieldDefinitionData.UiShowWhenValueNotSet = pStrValueNone;
 				pFieldDefinitionData.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.eString;
-				pManager.addFieldDefinition(Fields.eFieldMaterial, pFieldDefinitionData);
+				pManager.addFieldDefinition(Fields.kBbiStairSubcomponent_Material, pFieldDefinitionData);
 			}
 
 			{

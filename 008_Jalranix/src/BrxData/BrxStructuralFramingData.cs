@@ -262,7 +262,7 @@ namespace Jalranix.BrxData
         return null;
       }
 
-      standardManager.createData(ref iData, DataType.kBbiStructFramingData);
+      standardManager.createData(ref iData, DataType.kBbiStructuralFramingData);
       BrxStructuralFramingData iNewData = iData as BrxStructuralFramingData;
 
       if (iNewData == null)
@@ -607,16 +607,16 @@ namespace Jalranix.BrxData
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFieldName);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kIgnoreStructFraming);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kLevelOrViewName);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kLayers);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kLength);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kWidth);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kDepth);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLayers);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLength);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingWidth);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingDepth);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFreeFacesArea);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kUpperFacesArea);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFacesGirthedArea);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFrontFacesArea);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kCircumference);
-          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kQuantityId);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingCircumference);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingQuantityId);
           iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kElementQuantityIds);
         }
 
@@ -688,14 +688,14 @@ namespace Jalranix.BrxData
         {
           switch (context.FieldDefinitionData.DataField)
           {
-            case Fields.kLength:
-            case Fields.kDepth:
-            case Fields.kWidth:
+            case Fields.kBbiStructuralFramingLength:
+            case Fields.kBbiStructuralFramingDepth:
+            case Fields.kBbiStructuralFramingWidth:
             case Fields.kFreeFacesArea:
             case Fields.kUpperFacesArea:
             case Fields.kFacesGirthedArea:
             case Fields.kFrontFacesArea:
-            case Fields.kCircumference:
+            case Fields.kBbiStructuralFramingCircumference:
               context.IntValue = 1;
               break;
             default:
@@ -735,7 +735,7 @@ namespace Jalranix.BrxData
 
     public override DataType getDataType()
     {
-      return DataType.kBbiStructFramingData;
+      return DataType.kBbiStructuralFramingData;
     }
 
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -890,7 +890,7 @@ namespace Jalranix.BrxData
     {
       // The cached object serves as a prototype; creating from it goes through the standard
       // manager, and either step may yield null.
-      BrxStructuralFramingData structuralFloorData = BrxCacheManager.getObject(DataType.kBbiStructFramingData)
+      BrxStructuralFramingData structuralFloorData = BrxCacheManager.getObject(DataType.kBbiStructuralFramingData)
                                                       as BrxStructuralFramingData;
 
       if (structuralFloorData == null)
@@ -953,7 +953,7 @@ namespace Jalranix.BrxData
         groupData.Index = 0;
         groupData.TreeLevels = 0;
 
-        resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kFramingGroup, DataType.kBbiStructFramingData, groupData);
+        resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kFramingGroup, DataType.kBbiStructuralFramingData, groupData);
 
         BrxFieldDefinitionDataString fieldElementName = new BrxFieldDefinitionDataString();
         if (fieldElementName != null)
@@ -984,7 +984,7 @@ namespace Jalranix.BrxData
           fieldLayers.UIColumnCanBeHidden = false;
           fieldLayers.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kTable;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kLayers, fieldLayers);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingLayers, fieldLayers);
 
           // The layer field becomes the group's child table, which is what layer rows are shown
           // in.
@@ -1010,7 +1010,7 @@ namespace Jalranix.BrxData
           fieldLength.UiValidationArray.add(fieldsManager.ValidatorLength);
           fieldLength.UiShowWhenValueNotSet = strNA;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kLength, fieldLength);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingLength, fieldLength);
         }
 
         BrxFieldDefinitionDataDouble fieldWidth = new BrxFieldDefinitionDataDouble();
@@ -1030,7 +1030,7 @@ namespace Jalranix.BrxData
           fieldWidth.UiValidationArray.add(fieldsManager.ValidatorLength);
           fieldWidth.UiShowWhenValueNotSet = strNA;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kWidth, fieldWidth);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingWidth, fieldWidth);
         }
 
         BrxFieldDefinitionDataDouble fieldDepth = new BrxFieldDefinitionDataDouble();
@@ -1050,7 +1050,7 @@ namespace Jalranix.BrxData
           fieldDepth.UiValidationArray.add(fieldsManager.ValidatorLength);
           fieldDepth.UiShowWhenValueNotSet = strNA;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kDepth, fieldDepth);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingDepth, fieldDepth);
         }
 
         BrxFieldDefinitionDataDouble fieldGirthed = new BrxFieldDefinitionDataDouble();
@@ -1070,7 +1070,7 @@ namespace Jalranix.BrxData
           fieldGirthed.UiValidationArray.add(fieldsManager.ValidatorLength);
           fieldGirthed.UiShowWhenValueNotSet = strNA;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kCircumference, fieldGirthed);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingCircumference, fieldGirthed);
         }
 
         BrxFieldDefinitionDataDouble fieldFrontFaces = new BrxFieldDefinitionDataDouble();
@@ -1160,7 +1160,7 @@ namespace Jalranix.BrxData
           fieldID.UiEditable = true;
           fieldID.Sorted = true;
           fieldID.UiShowWhenValueNotSet = strNA;
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kQuantityId, fieldID);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingQuantityId, fieldID);
         }
 
         BrxFieldDefinitionDataIntegerArray fieldIDWhereInserted = new BrxFieldDefinitionDataIntegerArray();

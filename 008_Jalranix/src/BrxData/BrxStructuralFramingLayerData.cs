@@ -306,7 +306,7 @@ namespace Jalranix.BrxData
                 return null;
             }
             BrxIData lpData = null;
-            lpStandardManager.createData(ref lpData, DataType.eStructuralFrameLayer);
+            lpStandardManager.createData(ref lpData, DataType.kBbiStructuralFramingLayerData);
             BrxStructuralFramingLayerData lpStructuralFramingData = lpData as BrxStructuralFramingLayerData;
             if (lpStructuralFramingData == null)
             {
@@ -474,7 +474,7 @@ namespace Jalranix.BrxData
                         // Editing a layer volume in multi-edit override mode recalculates the
                         // parent and refreshes its row. The context type is left at ePostProcess
                         // afterwards.
-                        if ((Fields)propertyModified.DataField == Fields.eVolume)
+                        if ((Fields)propertyModified.DataField == Fields.kBbiStructuralFramingLayerVolume)
                         {
                             BrxQuantityElementBaseData lpData = ParentData as BrxQuantityElementBaseData;
                             if (lpData != null)
@@ -520,9 +520,9 @@ namespace Jalranix.BrxData
                     // matches EFields, with the material stored as an element id and the area as a
                     // geometric area.
                     lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eElementId);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eVolume);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eIgnore);
-                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eQuantityType);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerVolume);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerIgnore);
+                    lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiStructuralFramingLayerQuantityType);
                     lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eGeometricArea);
                     lpQuantityConfigurationData.addField(BuildingBookStandard.kDeu, Fields.eComponentCount);
                 }
@@ -572,7 +572,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.eStructuralFrameLayer;
+            return DataType.kBbiStructuralFramingLayerData;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -677,7 +677,7 @@ namespace Jalranix.BrxData
                 lpGroup.TreeLevels = 1;
 
                 // The group is registered before the fields that reference it through UiGroupData.
-                lStatus = lpDefaultFields.addFieldDefinitionGroup(FieldGroups.eBbiStructuralFrameLayers, DataType.eStructuralFrameLayer, lpGroup);
+                lStatus = lpDefaultFields.addFieldDefinitionGroup(FieldGroups.eBbiStructuralFrameLayers, DataType.kBbiStructuralFramingLayerData, lpGroup);
 
                 BrxFieldDefinitionDataElementId lpNewElementIdField = new BrxFieldDefinitionDataElementId();
                 if (lpNewElementIdField != null)
@@ -722,7 +722,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble lpNewFieldVolume = new BrxFieldDefinitionDataDouble();
                 // The volume calculation data is linked back to its field definition, so the
                 // calculator can reach the definition it fills.
-                lpFieldCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.eVolume,
+                lpFieldCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiStructuralFramingLayerVolume,
                                                                                 BrxFieldCalculationData.EType.eVolume);
                 if (lpFieldCalculationData != null)
                 {
@@ -746,7 +746,7 @@ namespace Jalranix.BrxData
 
                     lpNewFieldVolume.UiShowWhenValueNotSet = lpStrNotAvailable;
 
-                    lStatus = lpDefaultFields.addFieldDefinition(Fields.eVolume, lpNewFieldVolume);
+                    lStatus = lpDefaultFields.addFieldDefinition(Fields.kBbiStructuralFramingLayerVolume, lpNewFieldVolume);
                 }
 
                 BrxFieldDefinitionDataBoolean lpNewFieldBoolean = new BrxFieldDefinitionDataBoolean();
@@ -766,9 +766,9 @@ namespace Jalranix.BrxData
                     // The ignore flag is applied to the structural framing layers sub-field, and
                     // its column cannot be hidden. The group also stores it as its ignore
                     // definition.
-                    lpNewFieldBoolean.UiApplyToSubDataField = Fields.eStructuralFramingLayers;
+                    lpNewFieldBoolean.UiApplyToSubDataField = Fields.kBbiStructuralFramingLayers;
                     lpNewFieldBoolean.UIColumnCanBeHidden = false;
-                    lStatus = lpDefaultFields.addFieldDefinition(Fields.eIgnore, lpNewFieldBoolean);
+                    lStatus = lpDefaultFields.addFieldDefinition(Fields.kBbiStructuralFramingLayerIgnore, lpNewFieldBoolean);
                     // Set after registration so the group points at the same instance the manager
                     // holds.
                     lpGroup.IgnoreFieldDefinitionData = lpNewFieldBoolean;
@@ -790,7 +790,7 @@ namespace Jalranix.BrxData
                     BrxBuildingPartTypeEnumHandleData lBuildingPartTypeEnumHandle = new BrxBuildingPartTypeEnumHandleData();
                     lpNewFieldQuantityGrossCount.EnumHandleData = lBuildingPartTypeEnumHandle;
 
-                    lStatus = lpDefaultFields.addFieldDefinition(Fields.eQuantityType, lpNewFieldQuantityGrossCount);
+                    lStatus = lpDefaultFields.addFieldDefinition(Fields.kBbiStructuralFramingLayerQuantityType, lpNewFieldQuantityGrossCount);
                 }
 
                 BrxFieldDefinitionDataInteger lpNewFieldInteger = new BrxFieldDefinitionDataInteger();
@@ -815,7 +815,7 @@ namespace Jalranix.BrxData
             // The cached object serves only as a prototype. The returned instance comes from
             // createNew with eInstance, so it goes through the standard manager. Null is returned
             // if no prototype is cached or the creation fails.
-            lpData = BrxCacheManager.getObject(DataType.eStructuralFrameLayer) as BrxStructuralFramingLayerData;
+            lpData = BrxCacheManager.getObject(DataType.kBbiStructuralFramingLayerData) as BrxStructuralFramingLayerData;
             if (lpData == null)
             {
                 return null;

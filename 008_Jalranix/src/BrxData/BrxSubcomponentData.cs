@@ -102,7 +102,7 @@ namespace Jalranix.BrxData
 						return null;
 					}
 
-					standardManager.createData(ref createdData, DataType.kSubcomponentData);
+					standardManager.createData(ref createdData, DataType.kBbiSubcomponentData);
 					// When the standard manager produces data that is not a BrxSubcomponentData,
 					// the cast yields null and the caller gets null rather than a wrong type.
 					subcomponentData = createdData as BrxSubcomponentData;
@@ -123,7 +123,7 @@ namespace Jalranix.BrxData
 		{
 			// The cached object serves only as a prototype. Callers receive a fresh instance made
 			// from it, never the cached object itself.
-			var data = BrxCacheManager.getObject(DataType.kSubcomponentData) as BrxSubcomponentData;
+			var data = BrxCacheManager.getObject(DataType.kBbiSubcomponentData) as BrxSubcomponentData;
 			if (data == null)
 				return null;
 
@@ -517,7 +517,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionGroupData.TreeLevels = 1;
 				// res is overwritten by each later add, so the method returns the status of the
 				// last field definition registered.
-				res = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kContextCategorySubcomponentData, DataType.kSubcomponentData, pFieldDefinitionGroupData);
+				res = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kContextCategorySubcomponentData, DataType.kBbiSubcomponentData, pFieldDefinitionGroupData);
 
 				var pFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 				if (pFieldDefinitionDataString != null)
@@ -573,7 +573,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override Jalranix.BrxEnums.DataType getDataType()
 		{
-			return DataType.kSubcomponentData;
+			return DataType.kBbiSubcomponentData;
 		}
 
 		/// <summary>

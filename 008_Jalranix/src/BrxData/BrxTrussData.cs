@@ -184,7 +184,7 @@ namespace Jalranix.BrxData
                 BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", "BrxTrussData"));
                 return null;
             }
-            standardManager.createData(ref data, DataType.kDataTruss);
+            standardManager.createData(ref data, DataType.kBbiTrussData);
 
             // The standard manager may hand back data of another type or none at all. That case is
             // logged and null is returned, so callers must check for null.
@@ -366,10 +366,10 @@ namespace Jalranix.BrxData
                 configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameWorkset);
                 // Height is one of the BNL-standard fields. Its definition comes from
                 // registerFields, which is called after the configuration is registered.
-                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameHeight);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiTruss_Height);
                 configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameRoofFlagImage);
                 configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameRoofFlag);
-                configurationData.addField(BuildingBookStandard.kInternational, Fields.kFieldNameRoofSlope);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSlope);
             }
 
             registerData(registerContextData, configurationData);
@@ -409,7 +409,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.kDataTruss;
+            return DataType.kBbiTrussData;
         }
 
         public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -517,7 +517,7 @@ namespace Jalranix.BrxData
         {
             // The cached object acts as a prototype. A deep new instance is made from it, which
             // uses the standard manager unless the request is kNewInstance.
-            BrxTrussData scheduleBeamData = BrxCacheManager.getObject(DataType.kDataTruss) as BrxTrussData;
+            BrxTrussData scheduleBeamData = BrxCacheManager.getObject(DataType.kBbiTrussData) as BrxTrussData;
             if (scheduleBeamData == null)
             {
                 return null;
@@ -542,7 +542,7 @@ namespace Jalranix.BrxData
 
             // The truss group is built from the footprint-roof group, and the height field is
             // shown in that same roof UI group.
-            fieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldGroupTruss, DataType.kDataTruss, fieldDefinitionGroupFootprintRoof);
+            fieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldGroupTruss, DataType.kBbiTrussData, fieldDefinitionGroupFootprintRoof);
 
             // kFieldNameHeight
             BrxFieldDefinitionData fieldDefinitionDataHeight = new BrxFieldDefinitionDataDouble();
@@ -570,7 +570,7 @@ namespace Jalranix.BrxData
             ResultStatus resultStatus;
 
             // kFieldHeight
-            resultStatus = fieldsManager.addFieldDefinition(Fields.kFieldNameHeight, fieldDefinitionDataHeight);
+            resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiTruss_Height, fieldDefinitionDataHeight);
 
             return resultStatus;
         }

@@ -117,7 +117,7 @@ namespace Jalranix.BrxData
       }
 
       pStdManager.createData(ref clone,
-      DataType.kWDODoor);
+      DataType.kBbiDoors);
       // The manager may return data of another type. That case is reported as a failure with null,
       // not returned as a wrong type.
       BrxWDODoorData pData = clone as BrxWDODoorData;
@@ -480,7 +480,7 @@ namespace Jalranix.BrxData
 
     public override DataType getDataType()
     {
-      return DataType.kWDODoor;
+      return DataType.kBbiDoors;
     }
 
     public static ResultStatus registerFields()
@@ -506,7 +506,7 @@ namespace Jalranix.BrxData
         ficheBbiWDODoorData.TreeLevels = 0; // flat
 
         eRetVal = pMgr.addFieldDefinitionGroup(FieldGroups.kBbiSourceData,
-        Jalranix.BrxEnums.DataType.kWDODoor, ficheBbiWDODoorData);
+        Jalranix.BrxEnums.DataType.kBbiDoors, ficheBbiWDODoorData);
 
         BrxFieldDefinitionDataElementIdArray pFieldElementId = new BrxFieldDefinitionDataElementIdArray();
         if (pFieldElementId != null)
@@ -587,7 +587,7 @@ namespace Jalranix.BrxData
     {
       // This uses the cached prototype of this type, and returns null when nothing of this type is
       // cached.
-      BrxWDODoorData pData = BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.kWDODoor) as BrxWDODoorData;
+      BrxWDODoorData pData = BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.kBbiDoors) as BrxWDODoorData;
       if (pData == null)
         return null;
 

@@ -336,7 +336,7 @@ namespace Jalranix.BrxData
                 return null;
             }
 
-            manager.createData(ref data, Jalranix.BrxEnums.DataType.kWDOWindow);
+            manager.createData(ref data, Jalranix.BrxEnums.DataType.kBbiWindows);
             BrxWDOWindowData wdoW = data as BrxWDOWindowData;
             if (wdoW == null)
             {
@@ -403,7 +403,7 @@ namespace Jalranix.BrxData
             return ret;
         }
 
-        public override Jalranix.BrxEnums.DataType getDataType() { return Jalranix.BrxEnums.DataType.kWDOWindow; }
+        public override Jalranix.BrxEnums.DataType getDataType() { return Jalranix.BrxEnums.DataType.kBbiWindows; }
 
         /// <summary>
         /// Registers the window field group and its host, materials and comments fields. Only the
@@ -424,7 +424,7 @@ namespace Jalranix.BrxData
                 groupDefinition.Name.set("FieldGroupBbiWDOWindow", false, Jalranix.BrxEnums.Modules.kNone, Jalranix.BrxEnums.Culture.kInvalid);
                 groupDefinition.Index = (int)Jalranix.BrxEnums.EOptionsGroupsIndex.kGeneral;
                 groupDefinition.TreeLevels = 0;
-                ret = mgr.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiCommon, Jalranix.BrxEnums.DataType.kWDOWindow, groupDefinition);
+                ret = mgr.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiCommon, Jalranix.BrxEnums.DataType.kBbiWindows, groupDefinition);
 
                 hostDef = new BrxFieldDefinitionDataElementIdArray();
                 if (hostDef != null)
@@ -475,7 +475,7 @@ namespace Jalranix.BrxData
         {
             // The cached object serves only as a prototype; the caller receives a new record from
             // createNew.
-            BrxWDOWindowData wData = Jalranix.BrxUtils.BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.kWDOWindow) as BrxWDOWindowData;
+            BrxWDOWindowData wData = Jalranix.BrxUtils.BrxCacheManager.getObject(Jalranix.BrxEnums.DataType.kBbiWindows) as BrxWDOWindowData;
             if (wData == null)
                 return null;
 

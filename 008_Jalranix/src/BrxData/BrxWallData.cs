@@ -225,7 +225,7 @@ namespace Jalranix.BrxData
 							return null;
 						}
 
-						mgr.createData(ref data, DataType.kWallData);
+						mgr.createData(ref data, DataType.kBbiWallData);
 
 						BrxWallData d = data as BrxWallData;
 						if (d == null)
@@ -460,8 +460,8 @@ namespace Jalranix.BrxData
 			{
 				if (qcd != null)
 				{
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kName);
-					qcd.addField(BuildingBookStandard.kInternational, Fields.kLayers);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallName);
+					qcd.addField(BuildingBookStandard.kInternational, Fields.kBbiWallLayers);
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kCode);
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kClass);
 					qcd.addField(BuildingBookStandard.kInternational, Fields.kSubClass);
@@ -633,7 +633,7 @@ namespace Jalranix.BrxData
 
 		public override DataType getDataType()
 		{
-			return DataType.kWallData;
+			return DataType.kBbiWallData;
 		}
 
 		#region Extended retrieval of general field
@@ -842,7 +842,7 @@ namespace Jalranix.BrxData
 		{
 			// Goes through the cached prototype, so that new instances come from the standard
 			// manager path in createNew.
-			BrxWallData prototype = BrxCacheManager.getObject(DataType.kWallData) as BrxWallData;
+			BrxWallData prototype = BrxCacheManager.getObject(DataType.kBbiWallData) as BrxWallData;
 			if (prototype == null)
 			{
 				return null;
@@ -870,7 +870,7 @@ namespace Jalranix.BrxData
 				dg.TreeLevels = 0;
 				// Each field is added with its status held, and a later add overwrites an earlier
 				// one. Only the last status is returned, apart from the early failures.
-				status = f.addFieldDefinitionGroup(FieldGroups.kGroup0, DataType.kWallData, dg);
+				status = f.addFieldDefinitionGroup(FieldGroups.kGroup0, DataType.kBbiWallData, dg);
 
 				BrxFieldDefinitionDataString ws = new BrxFieldDefinitionDataString();
 				if (ws != null)
@@ -887,7 +887,7 @@ namespace Jalranix.BrxData
 					ws.UIColumnCanBeHidden = false;
 					ws.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatOutdated;
 
-					status = f.addFieldDefinition(Fields.kName, ws);
+					status = f.addFieldDefinition(Fields.kBbiWallName, ws);
 				}
 
 
@@ -899,10 +899,10 @@ namespace Jalranix.BrxData
 					layers.UiIndex = 1;
 					layers.DataIndex = (int)EFields.kLayers;
 					layers.UiEditable = true;
-					layers.DefaultDataType = DataType.kWallLayerData;
+					layers.DefaultDataType = DataType.kBbiWallLayerData;
 					layers.UIColumnCanBeHidden = false;
 					layers.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kFormatDefaultQuantity;
-					status = f.addFieldDefinition(Fields.kLayers, layers);
+					status = f.addFieldDefinition(Fields.kBbiWallLayers, layers);
 				}
 
 

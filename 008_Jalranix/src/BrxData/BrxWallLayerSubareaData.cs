@@ -139,7 +139,7 @@ namespace Jalranix.BrxData
         BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", nameof(BrxWallLayerSubareaData)));
         return null;
       }
-      pStandardManager.createData(ref pData, BrxEnums.DataType.kWallLayerSubarea);
+      pStandardManager.createData(ref pData, BrxEnums.DataType.kBbiWallLayerSubareaData);
       BrxWallLayerSubareaData pWallLayerSubareaData = pData as BrxWallLayerSubareaData;
       if (pWallLayerSubareaData == null)
       {
@@ -544,7 +544,7 @@ namespace Jalranix.BrxData
 
     public override BrxEnums.DataType getDataType()
     {
-      return BrxEnums.DataType.kWallLayerSubarea;
+      return BrxEnums.DataType.kBbiWallLayerSubareaData;
     }
 
     /// <summary>
@@ -884,7 +884,7 @@ namespace Jalranix.BrxData
 
         pFdgUiWallLayerSubarea.Name.set("FieldGroupBbiWallLayerSubarea", false, BrxEnums.Modules.kNone, BrxEnums.Culture.kInvalid);
         pFdgUiWallLayerSubarea.Index = 0;
-        retVal = pFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.kUiGroup, BrxEnums.DataType.kWallLayerSubarea, pFdgUiWallLayerSubarea);
+        retVal = pFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.kUiGroup, BrxEnums.DataType.kBbiWallLayerSubareaData, pFdgUiWallLayerSubarea);
 
         //Standard layer subarea
         // kCount
@@ -1050,7 +1050,7 @@ namespace Jalranix.BrxData
           pFddQuantityType.UiEditable = true;
           pFddQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kUiNoExpansion;
           pFddQuantityType.EnumHandleData = new BrxUi.BrxBuildingPartTypeEnumHandleData();
-          pFddQuantityType.MainDataIdValue = (int)BrxEnums.DataType.kWallLayerSubarea;
+          pFddQuantityType.MainDataIdValue = (int)BrxEnums.DataType.kBbiWallLayerSubareaData;
           retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kQuantityType, pFddQuantityType);
           // The quantity type definition also marks the child data type of the group. Its value is
           // compared with the ET_ constants below.
@@ -1244,7 +1244,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public static BrxWallLayerSubareaData createInstance()
     {
-      BrxWallLayerSubareaData wallLayerSubareaData = BrxCacheManager.getObject(BrxEnums.DataType.kWallLayerSubarea) as BrxWallLayerSubareaData;
+      BrxWallLayerSubareaData wallLayerSubareaData = BrxCacheManager.getObject(BrxEnums.DataType.kBbiWallLayerSubareaData) as BrxWallLayerSubareaData;
       if (wallLayerSubareaData == null)
         return null;
       return wallLayerSubareaData.createNew(BrxEnums.NewDataType.kNewInstance) as BrxWallLayerSubareaData;

@@ -95,7 +95,7 @@ namespace Jalranix.BrxData
 				BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", "BrxSubcomponentWithMaterialData"));
 				return null;
 			}
-			standardManager.createData(ref obj, DataType.kSubcomponentWithMaterial);
+			standardManager.createData(ref obj, DataType.kBbiSubcomponentWithMaterialData);
 			BrxSubcomponentWithMaterialData brxSubcomponentWithMaterialData = obj as BrxSubcomponentWithMaterialData;
 			if (brxSubcomponentWithMaterialData == null)
 			{
@@ -355,7 +355,7 @@ namespace Jalranix.BrxData
 
 		public override DataType getDataType()
 		{
-			return DataType.kSubcomponentWithMaterial;
+			return DataType.kBbiSubcomponentWithMaterialData;
 		}
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
@@ -420,7 +420,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static BrxSubcomponentWithMaterialData createInstance()
 		{
-			if (!(BrxCacheManager.getObject(DataType.kSubcomponentWithMaterial) is BrxSubcomponentWithMaterialData brxSubcomponentWithMaterialData))
+			if (!(BrxCacheManager.getObject(DataType.kBbiSubcomponentWithMaterialData) is BrxSubcomponentWithMaterialData brxSubcomponentWithMaterialData))
 			{
 				return null;
 			}
@@ -446,7 +446,7 @@ namespace Jalranix.BrxData
 				TreeLevels = 1
 			};
 			obj.Name.set("FieldGroupBbiSubcomponentWithMaterial", sensitive: false);
-			resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kSubcomponentWithMaterial, DataType.kSubcomponentWithMaterial, obj);
+			resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kSubcomponentWithMaterial, DataType.kBbiSubcomponentWithMaterialData, obj);
 			BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString
 			{
 				UiFormatType = BrxFieldDefinitionDataString.EFormatType.kHyperlink,

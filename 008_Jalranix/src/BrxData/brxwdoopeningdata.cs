@@ -123,7 +123,7 @@ namespace Jalranix.BrxData
               return null;
           }
 
-          standardManager.createData(ref newBrxIData, DataType.kOpening);
+          standardManager.createData(ref newBrxIData, DataType.kBbiOpenings);
           newOpening = newBrxIData as BrxWDOOpeningData;
 
           // Null is also returned when the standard produces data that is not an opening.
@@ -201,9 +201,9 @@ namespace Jalranix.BrxData
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningArea);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningWidth);
             quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningHeight);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningElementCut);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningDepth);
-            quantityData.addField(BuildingBookStandard.kInternational, Fields.kOpeningVolume);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiOpeningElementCut);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiOpeningDepth);
+            quantityData.addField(BuildingBookStandard.kInternational, Fields.kBbiOpeningVolume);
         }
         registerData(registerContextData, quantityData);
         // The field definitions are registered every time registration passes this point, not just
@@ -238,7 +238,7 @@ namespace Jalranix.BrxData
 
     public override DataType getDataType()
     {
-        return DataType.kOpening;
+        return DataType.kBbiOpenings;
     }
 
     /// <summary>
@@ -271,7 +271,7 @@ namespace Jalranix.BrxData
             definedGroup.Name.set("FieldGroupBbiWDOOpening", false, Modules.kNone, Culture.kInvalid);
             definedGroup.Index = 1;
             definedGroup.TreeLevels = 0;
-            status = fieldsManager.addFieldDefinitionGroup(FieldGroups.kGroupGeometria, DataType.kOpening, definedGroup);
+            status = fieldsManager.addFieldDefinitionGroup(FieldGroups.kGroupGeometria, DataType.kBbiOpenings, definedGroup);
 
             definedData             = new BrxFieldDefinitionDataDouble();
             if(definedData!=null)
@@ -290,7 +290,7 @@ namespace Jalranix.BrxData
                 definedData.UiProcessNotAvailable = true;
                 definedData.UiUnits = Units.kLength;
                 definedData.UiValidationArray.add(fieldsManager.ValidatorLength);
-                status = fieldsManager.addFieldDefinition(Fields.kOpeningDepth, definedData);
+                status = fieldsManager.addFieldDefinition(Fields.kBbiOpeningDepth, definedData);
             }
 
             definedData             = new BrxFieldDefinitionDataDouble();
@@ -308,7 +308,7 @@ namespace Jalranix.BrxData
                 definedData.UiProcessNotAvailable = true;
                 definedData.UiUnits = Units.kVolume;
                 definedData.UiValidationArray.add(fieldsManager.ValidatorVolume);
-                status = fieldsManager.addFieldDefinition(Fields.kOpeningVolume, definedData);
+                status = fieldsManager.addFieldDefinition(Fields.kBbiOpeningVolume, definedData);
             }
 
             definedFieldData = new BrxFieldDefinitionDataElementId();
@@ -321,7 +321,7 @@ namespace Jalranix.BrxData
                 definedFieldData.DataIndex = (int)EFields.kElementCut;
                 definedFieldData.UiEditable = true;
                 definedFieldData.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kTreated;
-                status = fieldsManager.addFieldDefinition(Fields.kOpeningElementCut, definedFieldData);
+                status = fieldsManager.addFieldDefinition(Fields.kBbiOpeningElementCut, definedFieldData);
             }
         }
         return status;
@@ -333,7 +333,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public static BrxWDOOpeningData createInstance()
     {
-        BrxWDOOpeningData opening = BrxCacheManager.getObject(DataType.kOpening) as BrxWDOOpeningData;
+        BrxWDOOpeningData opening = BrxCacheManager.getObject(DataType.kBbiOpenings) as BrxWDOOpeningData;
         if (opening == null)
             return null;
 

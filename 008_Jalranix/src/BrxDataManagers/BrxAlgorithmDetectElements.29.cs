@@ -3,8 +3,6 @@ using System.Linq;
 
 using Jalranix.BrxEnums;
 
-using PF = Jalranix.BrxData.BrxPostingFilterData;
-using PFT = Jalranix.BrxData.BrxPostingFilterData.EPostingFilterType;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;

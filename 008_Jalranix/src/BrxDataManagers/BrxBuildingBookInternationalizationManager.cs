@@ -49,7 +49,7 @@ namespace Jalranix.BrxDataManagers
                 msModuleXMLStandardFileName = "BuildingbookStandards.xml";
 
                 mOptionsParameter = Jalranix.BrxEnums.Parameters.kBuildingBooksStandard;
-                mOptionsDataType = Jalranix.BrxEnums.DataType.kOptionsData;
+                mOptionsDataType = Jalranix.BrxEnums.DataType.kBbiOptionsData;
 
                 bCheckOut = true;
             }

@@ -141,7 +141,7 @@ namespace Jalranix.BrxDataManagers
         return ResultStatus.kInvalidInput;
       }
 
-      if (dataType == DataType.kBuildingBookOptions)
+      if (dataType == DataType.kBbiOptionsData)
       {
         BrxBuildingBookOptionsData options = data as BrxBuildingBookOptionsData;
         if (options == null)

@@ -76,7 +76,7 @@ namespace Jalranix.BrxUi
 
         /// <summary>
         /// Usable without an instance because all tables are static. A category outside 0..30 gives
-        /// DataType.INVALID.
+        /// DataType.kInvalid.
         /// </summary>
         public static Jalranix.BrxEnums.DataType getDataTypeFromElementCategory(Jalranix.BrxData.EElementCategory elemCategory)
         {
@@ -85,7 +85,7 @@ namespace Jalranix.BrxUi
             // convertEnumItemToString.
             if (((int)elemCategory) >= 0 && ((int)elemCategory) < CategoryCount)
                 return mDataTypeList[(int)elemCategory];
-            return Jalranix.BrxEnums.DataType.INVALID;
+            return Jalranix.BrxEnums.DataType.kInvalid;
         }
 
         public bool UsePlural
@@ -113,7 +113,7 @@ namespace Jalranix.BrxUi
                 // The table length must equal CategoryCount. Every category enum value used below
                 // must be less than 31, or the assignment throws ArgumentOutOfRangeException.
                 for (uint i = 0; i < CategoryCount; i++)
-                    mDataTypeList.Add(Jalranix.BrxEnums.DataType.INVALID);
+                    mDataTypeList.Add(Jalranix.BrxEnums.DataType.kInvalid);
 
                 // general
                 mDataTypeList[(int)Jalranix.BrxData.EElementCategory.BUILDING_CATEGORY_GENERAL_DATA_MODULES] = Jalranix.BrxEnums.DataType.CONFIGURATION;

@@ -159,28 +159,28 @@ namespace Jalranix.BrxUi
         {
             // kDummy stays the type for any category not listed below, so group entries still
             // reach the cache lookup with kDummy.
-            DataType type = DataType.kDummy;
-            // Both kColumns and kStructuralColumns map to DataType.kColumn, and every specific
+            DataType type = DataType.kInvalid;
+            // Both kColumns and kStructuralColumns map to DataType.kBbiColumnData, and every specific
             // opening category shares kOpenings, so the reverse mapping from data type back to
             // filter category is not one to one.
             if (surfType == EFilterCategory.kBasic_Walls)
-                type = DataType.kWall;
+                type = DataType.kBbiWallData;
             else if (surfType == EFilterCategory.kCurtain_Walls)
-                type = DataType.kCurtainWall;
+                type = DataType.kBbiCurtainWallData;
             else if (surfType == EFilterCategory.kStacked_Walls)
-                type = DataType.kStackedWall;
+                type = DataType.kBbiStackedWallData;
             else if (surfType == EFilterCategory.kWindows)
-                type = DataType.kWindow;
+                type = DataType.kBbiWindows;
             else if (surfType == EFilterCategory.kDoors)
-                type = DataType.kDoor;
+                type = DataType.kBbiDoors;
             else if (surfType == EFilterCategory.kCurtain_Systems)
-                type = DataType.kCurtainSystem;
+                type = DataType.kBbiCurtainSystemData;
             else if (surfType == EFilterCategory.kPanels)
-                type = DataType.kHOST_CurtainPanel;
+                type = DataType.kBbiCurtainPanelData;
             else if (surfType == EFilterCategory.kMullions)
-                type = DataType.kCurtainMullion;
+                type = DataType.kBbiCurtainMullionData;
             else if (surfType == EFilterCategory.kMultiElments)
-                type = DataType.kMultiElements;
+                type = DataType.kBbiMultiElementPartData;
             else if ((surfType == EFilterCategory.kOpenings) ||
                      (surfType == EFilterCategory.kFloor_Openings) ||
                      (surfType == EFilterCategory.kShaft_Openings) ||
@@ -189,39 +189,39 @@ namespace Jalranix.BrxUi
                      (surfType == EFilterCategory.kStringerCut_Openings) ||
                      (surfType == EFilterCategory.kRoofOpening_Openings) ||
                      (surfType == EFilterCategory.kSlab_Edge_Openings))
-                type = DataType.kOpenings;
+                type = DataType.kBbiOpenings;
             else if (surfType == EFilterCategory.kFloors)
-                type = DataType.kFloor;
+                type = DataType.kBbiFloorData;
             else if (surfType == EFilterCategory.kColumns)
-                type = DataType.kColumn;
+                type = DataType.kBbiColumnData;
             else if (surfType == EFilterCategory.kStructuralColumns)
-                type = DataType.kColumn;
+                type = DataType.kBbiColumnData;
             else if (surfType == EFilterCategory.kStructuralFramings)
-                type = DataType.kStructuralFraming;
+                type = DataType.kBbiStructuralFramingData;
             else if (surfType == EFilterCategory.kTrusses)
-                type = DataType.kTruss;
+                type = DataType.kBbiTrussData;
             else if (surfType == EFilterCategory.kBeamSystems)
-                type = DataType.kBeamSystem;
+                type = DataType.kBbiBeamSystemData;
             else if (surfType == EFilterCategory.kCeilings_Basic)
-                type = DataType.kCeilingBasic;
+                type = DataType.kBbiBasicCeilingData;
             else if (surfType == EFilterCategory.kCeilings_Compound)
-                type = DataType.kCeilingCompound;
+                type = DataType.kBbiCompoundCeilingData;
             else if (surfType == EFilterCategory.kRoofs_Basic)
-                type = DataType.kRoofBasic;
+                type = DataType.kBbiBasicRoofData;
             else if (surfType == EFilterCategory.kRoofs_Glazing)
-                type = DataType.kRoofGlazing;
+                type = DataType.kBbiGlazingRoofData;
             else if (surfType == EFilterCategory.kRoofs_Soffit)
-                type = DataType.kRoofSoffit;
+                type = DataType.kBbiRoofSoffitData;
             else if (surfType == EFilterCategory.kStairs)
-                type = DataType.kStair;
+                type = DataType.kBbiStairData;
             else if (surfType == EFilterCategory.kRamps)
-                type = DataType.kRamp;
+                type = DataType.kBbiRampData;
             else if (surfType == EFilterCategory.kRailings)
-                type = DataType.kHOST_Railing;
+                type = DataType.kBbiRailingData;
             else if (surfType == EFilterCategory.kFoundation_Slabs)
-                type = DataType.kFoundationSlabs;
+                type = DataType.kBbiFoundationSlabData;
             else if (surfType == EFilterCategory.kIsolated_Foundations)
-                type = DataType.kFoundationIsolated;
+                type = DataType.kBbiIsolatedFoundationData;
 
             // instance() is called for its effect of making the cache manager exist before the
             // static getObject call reads from it; removing it may leave getObject working on an

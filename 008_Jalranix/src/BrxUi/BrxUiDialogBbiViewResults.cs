@@ -470,7 +470,7 @@ namespace Jalranix.BrxUi
 				{
 					return ResultStatus.kOk;
 				}
-				DataType dataType = DataType.kNONE;
+				DataType dataType = DataType.kInvalid;
 				// Flushes the current grid state and filters to the registry first, so the detail
 				// dialog and this dialog start from the same saved settings.
 				getDataFromDialog();
@@ -542,7 +542,7 @@ namespace Jalranix.BrxUi
 				// The subdialog gets a cached prototype object for the data type; with kNONE the
 				// cast result may be null.
 				mDialogSubareas.WorkWithData = BrxCacheManager.getObject(dataType) as BrxQuantityElementBaseData;
-				bool flag2 = dataType != DataType.kNONE;
+				bool flag2 = dataType != DataType.kInvalid;
 				if (flag2)
 				{
 					// Recalculates every field of the row's quantity data before the dialog opens,

@@ -4,6 +4,7 @@ using Jalranix.BrxData;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
 using Jalranix.BrxGeometry;
+using Jalranix.BrxEnums.BrxDeu;
 
 namespace Jalranix.BrxDataManagers.BrxDeu
 {
@@ -38,7 +39,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
         /// </summary>
         public virtual ResultStatus createData(BrxIData data, ref BrxCustomData customData, DataType dataType)
         {
-            if ((dataType) == DataType.buildingBookOptionDataType)
+            if ((dataType) == DataType.kBbiOptionsData)
             {
                 BrxBuildingBookOptionsData buildingBookOptionsData = (object)data as BrxBuildingBookOptionsData;
                 if ((object)buildingBookOptionsData == null)
@@ -52,11 +53,11 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             }
             else
             {
-                if ((dataType) == DataType.buildingBookWallDataType || (dataType) == DataType.guidebookWallDataType ||
-                    (dataType) == DataType.buildingBookSlabDataType || (dataType) == DataType.guidebookSlabDataType ||
-                    (dataType) == DataType.buildingBookOpeningDataType || (dataType) == DataType.guidebookOpeningDataType ||
+                if ((dataType) == DataType.kBbiWallData || (dataType) == DataType.kBbiWallData ||
+                    (dataType) == DataType.kBbiFoundationSlabData || (dataType) == DataType.kBbiFoundationSlabData ||
+                    (dataType) == DataType.kBbiOpenings || (dataType) == DataType.kBbiOpenings ||
                     (dataType) == DataType.buildingBookOobDataType || (dataType) == DataType.guidebookOobDataType ||
-                    (dataType) == DataType.buildingBookCurtainWallDataType || (dataType) == DataType.guidebookCurtainWallDataType)
+                    (dataType) == DataType.kBbiCurtainWallData || (dataType) == DataType.kBbiCurtainWallData)
                 {
                     BrxQuantityData quantityData = (object)data as BrxQuantityData;
                     if ((object)quantityData == null)
