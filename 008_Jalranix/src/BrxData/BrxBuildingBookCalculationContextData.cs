@@ -365,7 +365,7 @@ namespace Jalranix.BrxData
             if (elemId == null)
                 return ResultStatus.kNullReference;
 
-            if (elemCategory == EElementCategory.kNone)
+            if (elemCategory == EElementCategory.kInvalid)
             {
                 elemCategory = BrxBuildingBookManager.getElementCategory(BrxElementId.getElement(elemId));
             }
@@ -378,7 +378,7 @@ namespace Jalranix.BrxData
             {
                 mCurtainWallIds.add(elemId);
             }
-            else if (elemCategory == EElementCategory.kWalls)
+            else if (elemCategory == EElementCategory.kFirst)
             {
                 mWallIds.add(elemId);
             }

@@ -280,10 +280,10 @@ namespace Jalranix.BrxData
          Element foundElem = null;
 
          // Each category slot searched here must exist and be non-null, or size() throws.
-         int wallCount = mQuantityDataArrayArray[(int)EElementCategory.WALL].size();
+         int wallCount = mQuantityDataArrayArray[(int)EElementCategory.kFirst].size();
          for (int i = 0; i < wallCount; i++)
          {
-            BrxWallData data = mQuantityDataArrayArray[(int)EElementCategory.WALL].getAt(i) as BrxWallData;
+            BrxWallData data = mQuantityDataArrayArray[(int)EElementCategory.kFirst].getAt(i) as BrxWallData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiWallFieldName.LAYERS, ref quantityDataArray);
@@ -326,11 +326,11 @@ namespace Jalranix.BrxData
             }
          }
 
-         int curtainMullionCount = mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_MULLION].size();
+         int curtainMullionCount = mQuantityDataArrayArray[(int)EElementCategory.kCurtainMullions].size();
 
          for (int i = 0; i < curtainMullionCount; i++)
          {
-            BrxCurtainMullionData data = mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_MULLION].getAt(i) as BrxCurtainMullionData;
+            BrxCurtainMullionData data = mQuantityDataArrayArray[(int)EElementCategory.kCurtainMullions].getAt(i) as BrxCurtainMullionData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiCurtainMullionFieldName.SUBAREAS, ref quantityDataArray2);
@@ -359,10 +359,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int curtainPanelCount = mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_PANEL].size();
+         int curtainPanelCount = mQuantityDataArrayArray[(int)EElementCategory.kCurtainPanels].size();
          for (int i = 0; i < curtainPanelCount; i++)
          {
-            BrxCurtainPanelData data = mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_PANEL].getAt(i) as BrxCurtainPanelData;
+            BrxCurtainPanelData data = mQuantityDataArrayArray[(int)EElementCategory.kCurtainPanels].getAt(i) as BrxCurtainPanelData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiCurtainPanelFieldName.SUBAREAS, ref quantityDataArray2);
@@ -391,10 +391,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int basicCeilingCount = mQuantityDataArrayArray[(int)EElementCategory.CEILING_BASIC].size();
+         int basicCeilingCount = mQuantityDataArrayArray[(int)EElementCategory.kCeilingsBasic].size();
          for (int i = 0; i < basicCeilingCount; i++)
          {
-            BrxBasicCeilingData data = mQuantityDataArrayArray[(int)EElementCategory.CEILING_BASIC].getAt(i) as BrxBasicCeilingData;
+            BrxBasicCeilingData data = mQuantityDataArrayArray[(int)EElementCategory.kCeilingsBasic].getAt(i) as BrxBasicCeilingData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiBasicCeilingFieldName.SUBAREAS, ref quantityDataArray2);
@@ -423,10 +423,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int floorCount = mQuantityDataArrayArray[(int)EElementCategory.FLOOR].size();
+         int floorCount = mQuantityDataArrayArray[(int)EElementCategory.kFloors].size();
          for (int i = 0; i < floorCount; i++)
          {
-            BrxFloorData data = mQuantityDataArrayArray[(int)EElementCategory.FLOOR].getAt(i) as BrxFloorData;
+            BrxFloorData data = mQuantityDataArrayArray[(int)EElementCategory.kFloors].getAt(i) as BrxFloorData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiFloorFieldName.LAYERS, ref quantityDataArray);
@@ -468,10 +468,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int compoundCeilingCount = mQuantityDataArrayArray[(int)EElementCategory.CEILING_COMPOUND].size();
+         int compoundCeilingCount = mQuantityDataArrayArray[(int)EElementCategory.kCeilingsCompound].size();
          for (int i = 0; i < compoundCeilingCount; i++)
          {
-            BrxCeilingData data = mQuantityDataArrayArray[(int)EElementCategory.CEILING_COMPOUND].getAt(i) as BrxCeilingData;
+            BrxCeilingData data = mQuantityDataArrayArray[(int)EElementCategory.kCeilingsCompound].getAt(i) as BrxCeilingData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiCeilingFieldName.LAYERS, ref quantityDataArray);
@@ -513,10 +513,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int foundationSlabCount = mQuantityDataArrayArray[(int)EElementCategory.FOUNDATION_SLAB].size();
+         int foundationSlabCount = mQuantityDataArrayArray[(int)EElementCategory.kFoundationSlabs].size();
          for (int i = 0; i < foundationSlabCount; i++)
          {
-            BrxFoundationSlabData data = mQuantityDataArrayArray[(int)EElementCategory.FOUNDATION_SLAB].getAt(i) as BrxFoundationSlabData;
+            BrxFoundationSlabData data = mQuantityDataArrayArray[(int)EElementCategory.kFoundationSlabs].getAt(i) as BrxFoundationSlabData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiFoundationSlabFieldName.LAYERS, ref quantityDataArray);
@@ -558,10 +558,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int roofCount = mQuantityDataArrayArray[(int)EElementCategory.ROOF_BASIC].size();
+         int roofCount = mQuantityDataArrayArray[(int)EElementCategory.kRoofsBasic].size();
          for (int i = 0; i < roofCount; i++)
          {
-            BrxRoofData data = mQuantityDataArrayArray[(int)EElementCategory.ROOF_BASIC].getAt(i) as BrxRoofData;
+            BrxRoofData data = mQuantityDataArrayArray[(int)EElementCategory.kRoofsBasic].getAt(i) as BrxRoofData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiRoofFieldName.LAYERS, ref quantityDataArray);
@@ -603,10 +603,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int roofSoffitCount = mQuantityDataArrayArray[(int)EElementCategory.ROOF_SOFFIT].size();
+         int roofSoffitCount = mQuantityDataArrayArray[(int)EElementCategory.kRoofsSoffit].size();
          for (int i = 0; i < roofSoffitCount; i++)
          {
-            BrxRoofSoffitData data = mQuantityDataArrayArray[(int)EElementCategory.ROOF_SOFFIT].getAt(i) as BrxRoofSoffitData;
+            BrxRoofSoffitData data = mQuantityDataArrayArray[(int)EElementCategory.kRoofsSoffit].getAt(i) as BrxRoofSoffitData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiRoofSoffitFieldName.LAYERS, ref quantityDataArray);
@@ -695,7 +695,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.WALL];
+				return mQuantityDataArrayArray[(int)EElementCategory.kFirst];
 			}
 		}
 
@@ -704,7 +704,7 @@ namespace Jalranix.BrxData
       {
          get
          {
-            return mQuantityDataArrayArray[(int)EElementCategory.MULTI_ELEMENT_PART];
+            return mQuantityDataArrayArray[(int)EElementCategory.kMultiElementParts];
          }
       }
 
@@ -713,7 +713,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.WINDOW];
+				return mQuantityDataArrayArray[(int)EElementCategory.kWindows];
 			}
 		}
 
@@ -722,7 +722,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.DOOR];
+				return mQuantityDataArrayArray[(int)EElementCategory.kDoors];
 			}
 		}
 
@@ -731,7 +731,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.OPENING];
+				return mQuantityDataArrayArray[(int)EElementCategory.kOpenings];
 			}
 		}
 
@@ -740,7 +740,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_WALL];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCurtainWalls];
 			}
 		}
 
@@ -749,7 +749,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_MULLION];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCurtainMullions];
 			}
 		}
 
@@ -758,7 +758,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_SYSTEM];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCurtainSystems];
 			}
 		}
 
@@ -767,7 +767,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_PANEL];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCurtainPanels];
 			}
 		}
 
@@ -776,7 +776,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.STACKED_WALL];
+				return mQuantityDataArrayArray[(int)EElementCategory.kStackedWalls];
 			}
 		}
 
@@ -785,7 +785,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.FLOOR];
+				return mQuantityDataArrayArray[(int)EElementCategory.kFloors];
 			}
 		}
 
@@ -794,7 +794,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.COLUMN];
+				return mQuantityDataArrayArray[(int)EElementCategory.kColumns];
 			}
 		}
 
@@ -803,7 +803,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.STRUCTURAL_COLUMN];
+				return mQuantityDataArrayArray[(int)EElementCategory.kStructuralColumns];
 			}
 		}
 
@@ -812,7 +812,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.STRUCTURAL_FRAMING];
+				return mQuantityDataArrayArray[(int)EElementCategory.kStructuralFramings];
 			}
 		}
 
@@ -821,7 +821,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.TRUSS];
+				return mQuantityDataArrayArray[(int)EElementCategory.kTrusses];
 			}
 		}
 
@@ -830,7 +830,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.BEAM_SYSTEM];
+				return mQuantityDataArrayArray[(int)EElementCategory.kBeamSystems];
 			}
 		}
 
@@ -839,7 +839,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CEILING_BASIC];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCeilingsBasic];
 			}
 		}
 
@@ -848,7 +848,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CEILING_COMPOUND];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCeilingsCompound];
 			}
 		}
 
@@ -857,7 +857,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.ROOF_BASIC];
+				return mQuantityDataArrayArray[(int)EElementCategory.kRoofsBasic];
 			}
 		}
 
@@ -866,7 +866,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.ROOF_GLAZING];
+				return mQuantityDataArrayArray[(int)EElementCategory.kRoofsGlazing];
 			}
 		}
 
@@ -875,7 +875,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.ROOF_SOFFIT];
+				return mQuantityDataArrayArray[(int)EElementCategory.kRoofsSoffit];
 			}
 		}
 
@@ -884,7 +884,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.FOUNDATION_SLAB];
+				return mQuantityDataArrayArray[(int)EElementCategory.kFoundationSlabs];
 			}
 		}
 
@@ -893,7 +893,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.FOUNDATION_ISOLATED];
+				return mQuantityDataArrayArray[(int)EElementCategory.kIsolatedFoundations];
 			}
 		}
 
@@ -902,7 +902,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.STAIR];
+				return mQuantityDataArrayArray[(int)EElementCategory.kStairs];
 			}
 		}
 
@@ -911,7 +911,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.RAMP];
+				return mQuantityDataArrayArray[(int)EElementCategory.kRamps];
 			}
 		}
 
@@ -920,7 +920,7 @@ namespace Jalranix.BrxData
       {
          get
          {
-            return mQuantityDataArrayArray[(int)EElementCategory.RAILING];
+            return mQuantityDataArrayArray[(int)EElementCategory.kRailings];
          }
       }
 

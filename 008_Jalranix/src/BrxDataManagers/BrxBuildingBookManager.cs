@@ -853,7 +853,7 @@ namespace Jalranix.BrxDataManagers
     {
       if (elem == null)
       {
-        return EElementCategory.kNone;
+        return EElementCategory.kInvalid;
       }
       if (BrxUtil.isElementStackedWall(elem))
       {
@@ -925,7 +925,7 @@ namespace Jalranix.BrxDataManagers
       }
       if (BrxUtil.isRoof(elem))
       {
-        return (BrxUtil.isElementGlazingRoof(elem) ? EElementCategory.kDaylightingSystems : EElementCategory.kRoofs);
+        return (BrxUtil.isElementGlazingRoof(elem) ? EElementCategory.kDaylightingSystems : EElementCategory.kRoofsBasic);
       }
       if (BrxUtil.isIsolatedFoundation(elem))
       {
@@ -972,9 +972,9 @@ namespace Jalranix.BrxDataManagers
       // Basic ceilings map to kCeilings, all other ceilings to kSoffits.
       if (BrxUtil.isCeiling(elem))
       {
-        return (BrxUtil.isBasicCeiling(elem)) ? EElementCategory.kCeilings : EElementCategory.kSoffits;
+        return (BrxUtil.isBasicCeiling(elem)) ? EElementCategory.kCeilingsCompound : EElementCategory.kRoofsSoffit;
       }
-      return EElementCategory.kNone;
+      return EElementCategory.kInvalid;
     }
 
     #endregion

@@ -250,20 +250,20 @@ namespace Jalranix.BrxUtils
 
                 // This adds kNbr - 1 entries, so the valid indices run from 0 to kNbr - 2. Each
                 // category assigned below must fall inside that range.
-                for (uint i = (uint)EElementCategory.kNbr - 1; i > 0; --i)	// i > 0 because all elements (index = 0) must be to manually fill
+                for (uint i = (uint)EElementCategory.kLast - 1; i > 0; --i)	// i > 0 because all elements (index = 0) must be to manually fill
                     mElementFamilyName.Add(BrxUiCmnStringResources.EStrings.kNONE);
 
-                mElementFamilyName[(int)EElementCategory.kWallStandard] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_WALLS;
-                mElementFamilyName[(int)EElementCategory.kWallStacked] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_STACKED_WALL;
-                mElementFamilyName[(int)EElementCategory.kWallCurtain] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALLS;
-                mElementFamilyName[(int)EElementCategory.kDoor] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_DOORS;
-                mElementFamilyName[(int)EElementCategory.kFloor] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_FLOORS;
+                mElementFamilyName[(int)EElementCategory.kFirst] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_WALLS;
+                mElementFamilyName[(int)EElementCategory.kStackedWalls] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_STACKED_WALL;
+                mElementFamilyName[(int)EElementCategory.kCurtainWalls] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALLS;
+                mElementFamilyName[(int)EElementCategory.kDoors] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_DOORS;
+                mElementFamilyName[(int)EElementCategory.kFloors] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_FLOORS;
                 mElementFamilyName[(int)EElementCategory.kOpenings] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_WALL_OPENING;
                 mElementFamilyName[(int)EElementCategory.kStairs] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_STAIRS;
-                mElementFamilyName[(int)EElementCategory.kCurtainSystem] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_SYSTEM;
+                mElementFamilyName[(int)EElementCategory.kCurtainSystems] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_SYSTEM;
                 mElementFamilyName[(int)EElementCategory.kCurtainGrid] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALL_GRIDS;
-                mElementFamilyName[(int)EElementCategory.kCurtainPanel] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALL_PANELS;
-                mElementFamilyName[(int)EElementCategory.kCurtainMullion] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALL_MULLIONS;
+                mElementFamilyName[(int)EElementCategory.kCurtainPanels] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALL_PANELS;
+                mElementFamilyName[(int)EElementCategory.kCurtainMullions] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALL_MULLIONS;
                 mElementFamilyName[(int)EElementCategory.kTopologyCeiling] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CEILING;
                 mElementFamilyName[(int)EElementCategory.kTopologyMassFloor] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_MASS_FLOOR;
                 mElementFamilyName[(int)EElementCategory.kTopologyRoofFloor] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_ROOF;
@@ -292,7 +292,7 @@ namespace Jalranix.BrxUtils
 
                 // kNone means "work out the category from the element". The resolved value is
                 // reused for the family lookup further down.
-                if (elementCategory == EElementCategory.kNone)
+                if (elementCategory == EElementCategory.kInvalid)
                 {
                     // get category category
                     BrxBuildingBookManager.instance(); //the utilities is in the manager
@@ -319,7 +319,7 @@ namespace Jalranix.BrxUtils
                 else
                 {
                     // get category category
-                    if (elementCategory == EElementCategory.kNone)
+                    if (elementCategory == EElementCategory.kInvalid)
                     {
                         BrxBuildingBookManager.instance(); //the utilities is in the manager
                         elementCategory = BrxBuildingBookManager.getElementCategory(element);
@@ -377,7 +377,7 @@ namespace Jalranix.BrxUtils
                 cardName = elementType.Name;
             }
 
-            if (elementCategory == EElementCategory.kNone)
+            if (elementCategory == EElementCategory.kInvalid)
             {
                 // Get category category
                 BrxBuildingBookManager.instance();
