@@ -365,7 +365,7 @@ namespace Jalranix.BrxData
             if (elemId == null)
                 return ResultStatus.kNullReference;
 
-            if (elemCategory == EElementCategory.kInvalid)
+            if (elemCategory == EElementCategory.kNone)
             {
                 elemCategory = BrxBuildingBookManager.getElementCategory(BrxElementId.getElement(elemId));
             }

@@ -294,7 +294,7 @@ namespace Jalranix.BrxDataManagers {
 			// Falls back to a category and type name when no family and type name can be
 			// formatted.
 			if (name == null) {
-				name = BrxBuildingbookUtil.formatNameParameterCategoryType(element, EElementCategory.kInvalid);
+				name = BrxBuildingbookUtil.formatNameParameterCategoryType(element, EElementCategory.kNone);
 			}
 			subcomponentData.setFieldValue((int)ESubcomponent.kName, name);
 			BrxIntSortedArray quantityIds;

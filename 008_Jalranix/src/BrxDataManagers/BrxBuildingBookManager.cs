@@ -853,7 +853,7 @@ namespace Jalranix.BrxDataManagers
     {
       if (elem == null)
       {
-        return EElementCategory.kInvalid;
+        return EElementCategory.kNone;
       }
       if (BrxUtil.isElementStackedWall(elem))
       {
@@ -974,7 +974,7 @@ namespace Jalranix.BrxDataManagers
       {
         return (BrxUtil.isBasicCeiling(elem)) ? EElementCategory.kCeilingsCompound : EElementCategory.kRoofsSoffit;
       }
-      return EElementCategory.kInvalid;
+      return EElementCategory.kNone;
     }
 
     #endregion

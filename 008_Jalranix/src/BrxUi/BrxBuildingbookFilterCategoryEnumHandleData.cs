@@ -294,7 +294,7 @@ namespace Jalranix.BrxUi
             else if (filterCateg == EFilterCategory.kRailings)
                 return EElementCategory.kRailings;
             else
-                return EElementCategory.kInvalid;
+                return EElementCategory.kNone;
         }
 
         /// <summary>

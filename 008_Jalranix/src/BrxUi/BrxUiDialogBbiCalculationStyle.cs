@@ -954,14 +954,14 @@ namespace Jalranix.BrxUi
 								// Counts invalid elements over every category index below kLast.
 								// The dialog appears only when the total is positive, listing each
 								// category with a nonzero count.
-								for (int i = 0; i < (int)BrxData.EElementCategory.kLast; i++)
+								for (int i = 0; i < (int)BrxData.EElementCategory.kSize; i++)
 									returnElem += context.InvalidElements[i];
 
 								//Show Dialog if there are any
 								if (returnElem > 0)
 								{
 									instruction = resourceManager.getString("TaskDialog_InvalidElements_Context");
-									for (int j = 0; j < (int)BrxData.EElementCategory.kLast; j++)
+									for (int j = 0; j < (int)BrxData.EElementCategory.kSize; j++)
 									{
 										if (context.InvalidElements[j] > 0)
 										{
@@ -1278,7 +1278,7 @@ namespace Jalranix.BrxUi
 
 			// Walks the categories from kFirst up to kLast, excluding kLast. Any non-empty
 			// quantity array counts as data; a null array counts as empty.
-			for (BrxData.EElementCategory i = Jalranix.BrxData.EElementCategory.kFirst; i != Jalranix.BrxData.EElementCategory.kLast; i++)
+			for (BrxData.EElementCategory i = Jalranix.BrxData.EElementCategory.kFirst; i != Jalranix.BrxData.EElementCategory.kSize; i++)
 			{
 				BrxQuantityDataArray array = typeData.BuildingData[i];
 				if (array != null && array.size() > 0)

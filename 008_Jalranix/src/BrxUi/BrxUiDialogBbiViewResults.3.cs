@@ -426,7 +426,7 @@ namespace Jalranix.BrxUi
 			else
 			{
 				EElementCategory eElementCategory = BrxBuildingbookFilterCategoryEnumHandleData.filterCategoryToElementCategory(filterCategory);
-				result = ((EElementCategory.kInvalid != eElementCategory) ? buildingData[eElementCategory] : null);
+				result = ((EElementCategory.kNone != eElementCategory) ? buildingData[eElementCategory] : null);
 			}
 			return result;
 		}

@@ -422,7 +422,7 @@ namespace Jalranix.BrxUi
 			{
 				EElementCategory elementCategory = BrxBuildingbookFilterCategoryEnumHandleData.filterCategoryToElementCategory(surfType);
 				// mData is cast with as, so a non-building data object makes this indexer throw.
-				brxArray = ((elementCategory != EElementCategory.kInvalid) ? brxBuildingData[elementCategory] : null);
+				brxArray = ((elementCategory != EElementCategory.kNone) ? brxBuildingData[elementCategory] : null);
 				break;
 			}
 			}

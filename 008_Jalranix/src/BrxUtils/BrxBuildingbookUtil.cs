@@ -250,7 +250,7 @@ namespace Jalranix.BrxUtils
 
                 // This adds kNbr - 1 entries, so the valid indices run from 0 to kNbr - 2. Each
                 // category assigned below must fall inside that range.
-                for (uint i = (uint)EElementCategory.kLast - 1; i > 0; --i)	// i > 0 because all elements (index = 0) must be to manually fill
+                for (uint i = (uint)EElementCategory.kSize - 1; i > 0; --i)	// i > 0 because all elements (index = 0) must be to manually fill
                     mElementFamilyName.Add(BrxUiCmnStringResources.EStrings.kNONE);
 
                 mElementFamilyName[(int)EElementCategory.kFirst] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_WALLS;
@@ -292,7 +292,7 @@ namespace Jalranix.BrxUtils
 
                 // kNone means "work out the category from the element". The resolved value is
                 // reused for the family lookup further down.
-                if (elementCategory == EElementCategory.kInvalid)
+                if (elementCategory == EElementCategory.kNone)
                 {
                     // get category category
                     BrxBuildingBookManager.instance(); //the utilities is in the manager
@@ -319,7 +319,7 @@ namespace Jalranix.BrxUtils
                 else
                 {
                     // get category category
-                    if (elementCategory == EElementCategory.kInvalid)
+                    if (elementCategory == EElementCategory.kNone)
                     {
                         BrxBuildingBookManager.instance(); //the utilities is in the manager
                         elementCategory = BrxBuildingBookManager.getElementCategory(element);
@@ -377,7 +377,7 @@ namespace Jalranix.BrxUtils
                 cardName = elementType.Name;
             }
 
-            if (elementCategory == EElementCategory.kInvalid)
+            if (elementCategory == EElementCategory.kNone)
             {
                 // Get category category
                 BrxBuildingBookManager.instance();
