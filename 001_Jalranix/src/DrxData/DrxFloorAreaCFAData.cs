@@ -257,12 +257,12 @@ namespace Jalranix.DrxData
                 if (parray != null)
                 {
                     // Level and name use the fixed ItemIds 1 and 2, which equal kLevel and kName.
-                    DrxPropertyStringList.createProperty(getPropertyName(EProperty.kLevel), parray, 1, mDrxArray);
-                    DrxPropertyString.createProperty(getPropertyName(EProperty.kName), parray, 2);
+                    DrxPropertyStringList.createProperty(getPropertyName(EProperty.kLevel), parray, 1, mDrxArray, false);
+                    DrxPropertyString.createProperty(getPropertyName(EProperty.kName), parray, 2, false);
                     // CFA is passed false here, in line with getPropertyReadOnly reporting it as
                     // read-only.
                     DrxPropertyString.createProperty(getPropertyName(EProperty.kCFA), parray, (int)EProperty.kCFA, false);
-                    DrxPropertyString.createProperty(getPropertyName(EProperty.kComment), parray, (int)EProperty.kComment);
+                    DrxPropertyString.createProperty(getPropertyName(EProperty.kComment), parray, (int)EProperty.kComment, false);
                 }
                 for (int i = 0, iN = CustomDataArray.size(); i < iN; i++)
                 {

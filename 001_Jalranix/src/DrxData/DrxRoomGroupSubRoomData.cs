@@ -64,17 +64,17 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 		if (propertyArray != null)
 		{
 			// Number
-			DrxPropertyString.createProperty(getPropertyName(EProperty.kNumber), propertyArray, (int)EProperty.kNumber);
+			DrxPropertyString.createProperty(getPropertyName(EProperty.kNumber), propertyArray, (int)EProperty.kNumber, false);
 
 			// Name
-			DrxPropertyString.createProperty(getPropertyName(EProperty.kName), propertyArray, (int)EProperty.kName);
+			DrxPropertyString.createProperty(getPropertyName(EProperty.kName), propertyArray, (int)EProperty.kName, false);
 
 			// Living Area
 			DrxPropertyFloat.createProperty(getPropertyName(EProperty.kLArea), propertyArray, (int)EProperty.kLArea, 
-				(DrxEnums.Units.kArea));
+				(DrxEnums.Units.kArea), false);
 
 			// Level Name
-			DrxPropertyString.createProperty(getPropertyName(EProperty.kLevel), propertyArray, (int)EProperty.kLevel);
+			DrxPropertyString.createProperty(getPropertyName(EProperty.kLevel), propertyArray, (int)EProperty.kLevel, false);
 		}
 		
 		return DrxEnums.ResultStatus.kOk;
@@ -127,10 +127,10 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 			propertiesArray.getPropertyArray(ref propertyArray, getPropertyName(EProperty.kPropertyGroup));
 			if (propertyArray != null)
 			{
-				dataPointParameters.setStringValue(Number, add, getPropertyReadOnly(EProperty.kNumber));
+				dataPointParameters.setStringValue(Number, add, getPropertyReadOnly(EProperty.kNumber), false);
 				DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kNumber), propertyArray, dataPointParameters);
 
-				dataPointParameters.setStringValue(Name, add, getPropertyReadOnly(EProperty.kName));
+				dataPointParameters.setStringValue(Name, add, getPropertyReadOnly(EProperty.kName), false);
 				DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kName), propertyArray, dataPointParameters);
 
 				string status;
@@ -142,7 +142,7 @@ public class DrxRoomGroupSubRoomData : DrxRoomBaseData, DrxProperties.DrxIDataPr
 				dataPointParameters.setFloatValue(LivingArea, add, getPropertyReadOnly(EProperty.kLArea), false, status);
 				DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kLArea), propertyArray, dataPointParameters);
 
-				dataPointParameters.setStringValue(Level, add, getPropertyReadOnly(EProperty.kLevel));
+				dataPointParameters.setStringValue(Level, add, getPropertyReadOnly(EProperty.kLevel), false);
 				DrxPropertyBase.setPropertyValue(getPropertyName(EProperty.kLevel), propertyArray, dataPointParameters);
 			}
 		}

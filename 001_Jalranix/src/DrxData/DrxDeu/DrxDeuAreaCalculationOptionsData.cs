@@ -158,7 +158,7 @@ namespace Jalranix.DrxData.DrxDeu
             // niche group rows 6 and 7.
             lPos = 2;
             DrxPropertyBase p;
-            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAreaMin), pa, 1, Units.kArea);
+            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAreaMin), pa, 1, Units.kArea, false);
             // Accepts values from 0 to 1000000 in square feet, with the end of the range included
             // as the range type and flag are set.
             DrxDataValidationFloatRange vAreaRange = new DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kArea);
@@ -175,7 +175,7 @@ namespace Jalranix.DrxData.DrxDeu
 
             int lPos1 = lPos++;
             DrxPropertyBase p;
-            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightMin), pa, lPos1, Units.kLength);
+            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightMin), pa, lPos1, Units.kLength, false);
             DrxDataValidationFloatRange vHeightRange = new DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
             DrxErrorProvider lEp1 = new DrxErrorProvider();
             vHeightRange.ErrorProvider = lEp1;
@@ -190,7 +190,7 @@ namespace Jalranix.DrxData.DrxDeu
 
             int lPos1 = lPos++;
             DrxPropertyBase p;
-            p = DrxPropertyInteger.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropRiserNumberMin), pa, (Int32)lPos1);
+            p = DrxPropertyInteger.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropRiserNumberMin), pa, (Int32)lPos1, false);
             // Integer range from 0 to 1000000, with no unit because the value is a count.
             DrxDataValidationIntRange vRiserRange = new DrxDataValidationIntRange((Int32)0, (Int32)1000000, ValidationRangeType.kLeftClosedRightClosed, true, Units.kGeneric);
             DrxErrorProvider lEp1 = new DrxErrorProvider();
@@ -206,7 +206,7 @@ namespace Jalranix.DrxData.DrxDeu
             DrxPropertyUtil.createPropertyStringListYesNo(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore), pa, lPos, false);
 
             DrxPropertyBase p;
-            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropNicheDepthMin), pa, (Int32)lPos + 1, Units.kLength);
+            p = DrxPropertyFloat.createProperty(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropNicheDepthMin), pa, (Int32)lPos + 1, Units.kLength, false);
             // The validator uses decimal-inch units while the property itself is created with feet
             // length.
             DrxDataValidationFloatRange vNicheDepthRange = new DrxDataValidationFloatRange(0.0, 1000000.0, ValidationRangeType.kLeftClosedRightClosed, true, Units.kLength);
@@ -270,7 +270,7 @@ namespace Jalranix.DrxData.DrxDeu
             {
                DrxPropertyUtil.setPropertyValueStringListYesNo(mbIgnoreStairRiserNumber, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore), vPropArray, vAdd);
                byte lUserInput = (Byte)(mbIgnoreStairRiserNumber ? 0 : 1);
-               lPar.setIntValue(mStairRiserNumber, vAdd, lUserInput == 1);
+               lPar.setIntValue(mStairRiserNumber, vAdd, lUserInput == 1, false, null);
                DrxPropertyBase.setPropertyValue(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropRiserNumberMin), vPropArray, lPar);
             }
 
