@@ -276,7 +276,7 @@ namespace Jalranix.BrxData
 			ResultStatus resultStatus = ResultStatus.kOk;
 			if (eventType == EventType.kDocumentOpened
 				|| eventType == EventType.kFileImported
-				|| eventType == EventType.onFamilyLoaded
+				|| eventType == EventType.kDocumentChanged
 				|| eventType == EventType.kDocumentCreated)
 			{
 				Autodesk.Revit.DB.Events.DocumentOpenedEventArgs eventArgs = args as Autodesk.Revit.DB.Events.DocumentOpenedEventArgs;

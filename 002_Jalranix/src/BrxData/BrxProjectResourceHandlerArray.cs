@@ -100,11 +100,11 @@ namespace Jalranix.BrxData
                         handler2.resetProjectResource();
                     }
                 }
-                // This relies on the enum values from ENU to JPN being consecutive.
+                // This relies on the enum values from the first to the last culture being consecutive.
                 culture2++;
             }
-            while (culture2 <= BrxEnums.Culture.JPN);
-            // An Invalid starting culture is not restored, so the manager is left on JPN.
+            while (culture2 <= BrxEnums.Culture.kLast);
+            // An Invalid starting culture is not restored, so the manager is left on the last culture.
             if (projectCulture != BrxEnums.Culture.kInvalid)
             {
                 BrxParametersManager.instance().reset(true);

@@ -90,7 +90,7 @@ namespace Jalranix.BrxDataManagers
             mValidatorForArrayLength.ErrorProvider.Validator = mValidatorForArrayLength;
 
             mValidatorForArraySlope = new BrxDataValidationForArray();
-            mValidatorForArraySlope.Unit = BrxEnums.Units.kuMinute;
+            mValidatorForArraySlope.Unit = BrxEnums.Units.kSlope;
             mValidatorForArraySlope.ErrorProvider = new BrxErrorProvider();
             mValidatorForArraySlope.ErrorProvider.Validator = mValidatorForArraySlope;
         }

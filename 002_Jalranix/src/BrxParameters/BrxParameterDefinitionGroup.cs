@@ -19,6 +19,20 @@ namespace Jalranix.BrxParameters
 		private int mnId;
 		private BrxEnums.ParameterGroups mParameterGroup;
 
+		public BrxParameterDefinitionGroup() : this(-1)
+		{
+		}
+
+		/// <summary>
+		/// A group with the id, an empty name and no parameter group yet.
+		/// </summary>
+		public BrxParameterDefinitionGroup(int nId)
+		{
+			mnId = nId;
+			mName = new BrxUtils.BrxStringResource();
+			mParameterGroup = BrxEnums.ParameterGroups.kInvalid;
+		}
+
 		public int Id
 		{
 			get

@@ -161,7 +161,7 @@ namespace Jalranix.BrxParameters
             try
             {
                 this.msName = null;
-                this.mFamilyId = FamilyId.NULLFAMILY;
+                this.mFamilyId = FamilyId.kInvalid;
                 flag = true;
             }
             finally

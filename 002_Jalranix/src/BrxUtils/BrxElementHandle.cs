@@ -50,7 +50,7 @@ namespace Jalranix.BrxUtils
                     elementIds = ids;
                     BrxCacheManager.instance();
                     // Only the status of the last type searched is returned.
-                    rStatus = BrxCacheManager.getElementsByClass(mTypes[i], bProfile: true, bUseSegregatedCache: false, elementIds);
+                    rStatus = BrxCacheManager.getElementsByClass(mTypes[i], true, false, elementIds);
                     for (int j = 0; j < elementIds.Size; j++)
                     {
                         elements.Append(elementIds.getElementAt(j));

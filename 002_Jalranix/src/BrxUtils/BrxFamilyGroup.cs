@@ -275,7 +275,7 @@ namespace Jalranix.BrxUtils
                 elementIds = ids;
                 BrxCacheManager.instance();
                 // Collects every Family element in the project through the shared cache.
-                BrxCacheManager.getElementsByClass(typeof(Autodesk.Revit.DB.Family), bProfile: true, bUseSegregatedCache: false, elementIds);
+                BrxCacheManager.getElementsByClass(typeof(Autodesk.Revit.DB.Family), true, false, elementIds);
                 for (int i = 0; i < elementIds.Size; i++)
                 {
                     if (elementIds.getElementAt(i) is Autodesk.Revit.DB.Family family
