@@ -1,3 +1,5 @@
 // The Drx family's joins to a class that stands in another family under another prefix.
 global using DrxIntIntId = Jalranix.BrxUtils.BrxIntIntId;
 global using DrxLogManager = Jalranix.RrxDiagnosis.RrxLogManager;
+global using DrxIContourDetection = Jalranix.BrxDataManagers.BrxIContourDetection;
+global using DrxCurveCore = Jalranix.RrxGeometry.RrxCurveCore;

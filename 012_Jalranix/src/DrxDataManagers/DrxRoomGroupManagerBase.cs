@@ -5,9 +5,7 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 
 using Jalranix.DrxEnums;
-using Jalranix.DrxActions;
 using Jalranix.DrxUtils;
-using Jalranix.DrxGui;
 using Jalranix.DrxData;
 using Jalranix.DrxParameters;
 

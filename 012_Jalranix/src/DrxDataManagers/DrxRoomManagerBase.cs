@@ -9,7 +9,6 @@ using Autodesk.Revit.DB.Architecture;
 
 using Jalranix.DrxUtils;
 using Jalranix.DrxEnums;
-using Jalranix.DrxGui;
 using Jalranix.DrxData;
 using Jalranix.DrxParameters;
 using System.Collections;
