@@ -66,6 +66,7 @@ namespace AModeler
 
     public unsafe struct Body
     {
+        public Entity mEntity;
         public Face* mFaces;
         public Body* mNext;
         public double mdVolume;
