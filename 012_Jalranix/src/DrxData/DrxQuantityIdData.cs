@@ -16,14 +16,14 @@ namespace Jalranix.DrxData
         #region Members
 
         private int mId;
-        private readonly DrxElementId mOwningElement;
-        private readonly DrxElementId mOwningRoom;
+        private readonly DrxElementId mOwningElement = new DrxElementId();
+        private readonly DrxElementId mOwningRoom = new DrxElementId();
         private DrxCurveCore mOwningSegment;
         private XYZ mTagPosition;
         private XYZ mLeaderPosition;
-        private readonly DrxElementId mTagElement;
-        private readonly DrxElementId mTagType;
-        private readonly DrxElementId mPlanView;
+        private readonly DrxElementId mTagElement = new DrxElementId();
+        private readonly DrxElementId mTagType = new DrxElementId();
+        private readonly DrxElementId mPlanView = new DrxElementId();
         DrxIdTagState mState;
         #endregion
 
@@ -140,19 +140,19 @@ namespace Jalranix.DrxData
                             View planView = mPlanView.getElementView();
 
 
-                            context = new DrxPersistencyContext(PersistencyType.kCreating);
+                            context = new DrxPersistencyContext(PersistencyType.kElementParameters);
                             // Each early return below still disposes the creation context.
                             using (context)
                             {
                                 if (mTagPosition == null || mLeaderPosition == null || tagType == null || planView == null)
                                 {
-                                    return ResultStatus.kInvalidArgument;
+                                    return ResultStatus.kInvalidInput;
                                 }
 
                                 tag = DrxContext.currentContext().document().Create.NewFamilyInstance(mTagPosition, tagType, planView) as AnnotationSymbol;
                                 if (tag == null)
                                 {
-                                    return ResultStatus.kInternalError;
+                                    return ResultStatus.kError;
                                 }
                                 // The added leader is reached through GetLeaders so its end can be
                                 // pinned to the owner point. The tag itself sits at mTagPosition.
@@ -178,7 +178,7 @@ namespace Jalranix.DrxData
                 View view = mPlanView.getElementView();
                 // A tag is only turned when the view's right direction differs from world X. Views
                 // aligned with X leave the tag as it was placed.
-                if (DrxUtil.compare(view.RightDirection, XYZ.BasisX) != CompareStatus.eEqual)
+                if (DrxUtil.compare(view.RightDirection, XYZ.BasisX) != CompareStatus.kEquals)
                 {
                     if (tag == null)
                     {
@@ -187,7 +187,7 @@ namespace Jalranix.DrxData
                         tag = tagElement as AnnotationSymbol;
                         if (tag == null)
                         {
-                            return ResultStatus.kInternalError;
+                            return ResultStatus.kError;
                         }
                     }
 
@@ -207,18 +207,18 @@ namespace Jalranix.DrxData
 
                 }
 
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
 
             }
             else if (tagElement != null)
             {
 
                 DrxUtil.deleteElement(tagElement, false);
-                return ResultStatus.kElementDeleted;
+                return ResultStatus.kRemoved;
 
             }
 
-            return ResultStatus.kInternalError;
+            return ResultStatus.kError;
         }
 
 
@@ -230,7 +230,7 @@ namespace Jalranix.DrxData
         {
             if (curve == null)
             {
-                return ResultStatus.kInternalError;
+                return ResultStatus.kError;
             }
 
             Transform transform = null;
@@ -250,14 +250,14 @@ namespace Jalranix.DrxData
 
             if (transform == null)
             {
-                return ResultStatus.kInternalError;
+                return ResultStatus.kError;
             }
 
             // BasisX of the derivative transform is the tangent. Its perpendicular points the tag
             // away from the curve.
             direction = DrxUtil.perpendicular(transform.BasisX).Normalize();
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
 
         }
 
@@ -289,7 +289,7 @@ namespace Jalranix.DrxData
             if (OwningRoom != null)
             {
                 Level level = null;
-                if (DrxUtil.getLevel(OwningRoom, ref level) == ResultStatus.kSucceeded && level != null)
+                if (DrxUtil.getLevel(OwningRoom, ref level) == ResultStatus.kOk && level != null)
                 {
                     level_Z = level.Elevation;
                 }
@@ -332,7 +332,7 @@ namespace Jalranix.DrxData
                         location = new XYZ(owningSegmentMidpoint.X, owningSegmentMidpoint.Y, location.Z);
                         direction = planeForYaxis;
                     }
-                    return ResultStatus.kSucceeded;
+                    return ResultStatus.kOk;
                 }
 
                 LocationCurve location_curve = wall.Location as LocationCurve;
@@ -351,14 +351,14 @@ namespace Jalranix.DrxData
                         location = new XYZ(owningSegmentMidpoint.X, owningSegmentMidpoint.Y, mtagLoc.Z);
                         direction = planeForYaxis;
                     }
-                    return ResultStatus.kSucceeded;
+                    return ResultStatus.kOk;
                 }
 
                 View tmpView = null;
                 DrxViewsManager.instance().getTemporary3DView(ref tmpView);
                 if (tmpView == null)
                 {
-                    return ResultStatus.kInternalError;
+                    return ResultStatus.kError;
                 }
 
                 // The bounding box is read from a temporary 3D view. Its centre in X and Y and its
@@ -378,7 +378,7 @@ namespace Jalranix.DrxData
                         location = new XYZ(owningSegmentMidpoint.X, owningSegmentMidpoint.Y, originInZeroLevel.Z);
                         direction = planeForYaxis;
                     }
-                    return ResultStatus.kSucceeded;
+                    return ResultStatus.kOk;
 
                 }
 

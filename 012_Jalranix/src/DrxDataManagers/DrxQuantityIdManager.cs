@@ -30,22 +30,22 @@ namespace Jalranix.DrxDataManagers
             {
                 if (elementHandlerManagerData == null)
                 {
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 }
                 // Add the element handler for the quantity op id data
                 elementHandlerManagerData.add(mQuantityIdFamily, null);
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getData(WorkingElementDataContext context, Element elem, ref object data)
         {
             if (elem == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
-            ResultStatus status = ResultStatus.kSuccess;
+            ResultStatus status = ResultStatus.kOk;
             if (context == WorkingElementDataContext.kInitCache)
             {
                 // Only an exact AnnotationSymbol is read; derived types fall through to
@@ -53,15 +53,15 @@ namespace Jalranix.DrxDataManagers
                 if (elem.GetType() == typeof(AnnotationSymbol))
                 {
                     DrxQuantityIdData qidData = new DrxQuantityIdData();
-                    using (DrxPersistencyContext persCxt = new DrxPersistencyContext(PersistencyType.kElement))
+                    using (DrxPersistencyContext persCxt = new DrxPersistencyContext(PersistencyType.kElementParameters))
                     {
                         if (qidData == null)
                         {
-                            return ResultStatus.kInvalidArgument;
+                            return ResultStatus.kInvalidInput;
                         }
                         persCxt.Element = elem;
                         status = qidData.getParameters(persCxt);
-                        if (status != ResultStatus.kSuccess)
+                        if (status != ResultStatus.kOk)
                         {
                             return status;
                         }
@@ -70,13 +70,13 @@ namespace Jalranix.DrxDataManagers
                 }
                 else
                 {
-                    status = ResultStatus.kInvalidType;
+                    status = ResultStatus.kNotThatKindOfElement;
                     data = null;
                 }
             }
             else
             {
-                status = ResultStatus.kNotImplemented;
+                status = ResultStatus.kNotImplementedYet;
             }
             return status;
         }
@@ -85,11 +85,11 @@ namespace Jalranix.DrxDataManagers
         {
             if (data == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             if (data.Element == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             ResultStatus status;
             if (data.GetType() == typeof(DrxQuantityIdData))
@@ -97,31 +97,31 @@ namespace Jalranix.DrxDataManagers
                 DrxQuantityIdData qidData = data as DrxQuantityIdData;
                 if (qidData == null)
                 {
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 // The replacement tag uses the first type of the family, at the old tag's point,
                 // in the current view.
                 AnnotationSymbolType symbolType = mQuantityIdFamily.FirstAnnotationSymbolType;
-                using (DrxPersistencyContext persCxt = new DrxPersistencyContext(PersistencyType.kElement))
+                using (DrxPersistencyContext persCxt = new DrxPersistencyContext(PersistencyType.kElementParameters))
                 {
                     // Clone the tag element to restore onto newly created element
                     AnnotationSymbol tagElem = qidData.Element as AnnotationSymbol;
                     if (tagElem == null)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
                     XYZ pt = (tagElem.Location as LocationPoint).Point;
                     if (symbolType == null)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     // Create a new family instance for the new born tag
                     FamilyInstance newTagElem = DrxContext.currentContext().document().Create.NewFamilyInstance(pt, symbolType, DrxContext.currentContext().view());
                     if (newTagElem == null)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     // Get a next available id for the new tag
@@ -138,7 +138,7 @@ namespace Jalranix.DrxDataManagers
             }
             else
             {
-                status = ResultStatus.kInvalidType;
+                status = ResultStatus.kNotThatKindOfElement;
             }
             return status;
         }
@@ -162,7 +162,7 @@ namespace Jalranix.DrxDataManagers
             quantityIdData = new DrxQuantityIdData();
             if (quantityIdData == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             mQuantityIdFamily.getFamilyTypes();
             AnnotationSymbolType symbolType = mQuantityIdFamily.FirstAnnotationSymbolType;
@@ -176,7 +176,7 @@ namespace Jalranix.DrxDataManagers
 
             if (symbolType == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             quantityIdData.OwningElement = owningElement;
             quantityIdData.OwningRoom = owningRoom;
@@ -190,11 +190,11 @@ namespace Jalranix.DrxDataManagers
 
             if (orientation == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             else if (center == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             // Get Location of tag (slightly offseted)
@@ -203,13 +203,13 @@ namespace Jalranix.DrxDataManagers
             // Get floor plan view to set tags into
             ResultStatus status = DrxUtil.getFirstFloorPlanViewByHeight(location.Z, ref view);
 
-            if (status != ResultStatus.kSuccess)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
             else if (view == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             // Set parameters for new quantity id data
             quantityIdData.setTagParameters(location, center, symbolType, view);
@@ -226,7 +226,7 @@ namespace Jalranix.DrxDataManagers
                     var newIdsCache = enumer.Current;
                     if (newIdsCache == null)
                     {
-                        return ResultStatus.kInvalidArgument;
+                        return ResultStatus.kInvalidInput;
                     }
                     newIdsCache.Add(quantityIdData);
                 } while (enumer.MoveNext());
@@ -234,7 +234,7 @@ namespace Jalranix.DrxDataManagers
             // The element reference is dropped after the tag is recorded; endRecordingNewIds
             // deletes a project element for an entry only while its Element is still set.
             quantityIdData.Element = null; // Release
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Reuses an existing new tag of the element when one is found; otherwise creates a tag
@@ -244,24 +244,24 @@ namespace Jalranix.DrxDataManagers
         {
             if (owningSegment == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (owningElement == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             Curve actualCurve = getActualCurveFromRing(owningSegment, ring, owningElement, owningRoom);
             if (actualCurve == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             // Check first of all if not already created for current floor instance
             checkIdsCache();
             if (mIdsCache == null)
             {
-                return ResultStatus.kNotImplemented;
+                return ResultStatus.kNotImplementedYet;
             }
             // Entries are matched on the owning element id before any new tag is created, so
             // repeated calls for the same element return the same tag instead of using up another
@@ -280,7 +280,7 @@ namespace Jalranix.DrxDataManagers
                         }
                         qidData.OwningSegment = new DrxCurveCore(actualCurve);
                         quantityIdData = qidData;
-                        return ResultStatus.kSuccess;
+                        return ResultStatus.kOk;
                     }
                 }
             }
@@ -294,7 +294,7 @@ namespace Jalranix.DrxDataManagers
 
             if (owningElement == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             if (quantityIdDataArray == null)
@@ -321,16 +321,16 @@ namespace Jalranix.DrxDataManagers
             AnnotationSymbolType symbolType = mQuantityIdFamily.FirstAnnotationSymbolType;
             if (symbolType == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             Family family = symbolType.Family;
             if (family == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
             DrxUtil.deleteElement(family, true);
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// The next cache access reloads everything from the project.
@@ -352,7 +352,7 @@ namespace Jalranix.DrxDataManagers
         {
             List<DrxQuantityIdData> cache = new List<DrxQuantityIdData>();
             mStackNewIdsCache.Add(cache);
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         public ResultStatus endRecordingNewIds([MarshalAs(UnmanagedType.U1)] bool bDeleteFromProject)
         {
@@ -371,7 +371,7 @@ namespace Jalranix.DrxDataManagers
             // without popping anything.
             if (cache == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             // Entries are removed from the caches and deleted only when bDeleteFromProject is
@@ -391,7 +391,7 @@ namespace Jalranix.DrxDataManagers
                         List<DrxQuantityIdData> stackNewIdsCache = mStackNewIdsCache[stackNum];
                         if (stackNewIdsCache == null)
                         {
-                            return ResultStatus.kInvalidArgument;
+                            return ResultStatus.kInvalidInput;
                         }
                         stackNewIdsCache.Remove(qid);
                     }
@@ -411,7 +411,7 @@ namespace Jalranix.DrxDataManagers
                 mStackNewIdsCache.RemoveAt(mStackNewIdsCache.Count - 1);
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         /// <summary>
         /// Looks up a valid cached tag by number; when none matches the result is kNotFound and qid
@@ -422,7 +422,7 @@ namespace Jalranix.DrxDataManagers
             qid = null;
             ResultStatus status = ResultStatus.kNotFound;
             ResultStatus cacheStatus = checkIdsCache();
-            if (cacheStatus != ResultStatus.kSuccess)
+            if (cacheStatus != ResultStatus.kOk)
             {
                 return cacheStatus;
             }
@@ -432,7 +432,7 @@ namespace Jalranix.DrxDataManagers
                 if (mIdsCache[i].IsValid && (mIdsCache[i].Id == id))
                 {
                     qid = mIdsCache[i].Element;
-                    status = ResultStatus.kSuccess;
+                    status = ResultStatus.kOk;
                     break;
                 }
             }
@@ -443,7 +443,7 @@ namespace Jalranix.DrxDataManagers
             qidData = null;
             ResultStatus status = ResultStatus.kNotFound;
             ResultStatus cacheStatus = checkIdsCache();
-            if (cacheStatus != ResultStatus.kSuccess)
+            if (cacheStatus != ResultStatus.kOk)
             {
                 return cacheStatus;
             }
@@ -453,7 +453,7 @@ namespace Jalranix.DrxDataManagers
                 if (mIdsCache[i].IsValid && (mIdsCache[i].Id == id))
                 {
                     qidData = mIdsCache[i];
-                    status = ResultStatus.kSuccess;
+                    status = ResultStatus.kOk;
                     break;
                 }
             }
@@ -461,11 +461,11 @@ namespace Jalranix.DrxDataManagers
         }
         public ResultStatus flushTagData(List<int> qidsToFlush)
         {
-            ResultStatus status = ResultStatus.kSuccess;
+            ResultStatus status = ResultStatus.kOk;
             checkIdsCache();
             if (mIdsCache == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             for (int i = 0, num = mIdsCache.Count; i < num; i++)
@@ -496,7 +496,7 @@ namespace Jalranix.DrxDataManagers
                         // The returned status is the result of the last valid tag flushed, so an
                         // earlier failure can be hidden by a later success.
                         status = qid.flushData();
-                        if (status == ResultStatus.kElementNotFound)
+                        if (status == ResultStatus.kRemoved)
                         {
                             // Tag element has been removed from project
                             // Remove also this tagging element data
@@ -525,7 +525,7 @@ namespace Jalranix.DrxDataManagers
             DrxQuantityIdData qidData = null;
 
             ResultStatus status = checkIdsCache();
-            if (status != ResultStatus.kSuccess)
+            if (status != ResultStatus.kOk)
             {
                 return status;
             }
@@ -553,7 +553,7 @@ namespace Jalranix.DrxDataManagers
                 }
             }
 
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         public ResultStatus updateQidsForManualAreas(List<int> qidNumbers, Element element, int elementCount, Element room)
         {
@@ -562,7 +562,7 @@ namespace Jalranix.DrxDataManagers
                 int numField = 0;
 
                 ResultStatus status = checkIdsCache();
-                if (status != ResultStatus.kSuccess)
+                if (status != ResultStatus.kOk)
                 {
                     return status;
                 }
@@ -669,7 +669,7 @@ namespace Jalranix.DrxDataManagers
         {
             if (qidData == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             // The number is derived only from the cache, so the cache is loaded first; a tag not
@@ -677,7 +677,7 @@ namespace Jalranix.DrxDataManagers
             checkIdsCache();
             if (mIdsCache == null)
             {
-                return ResultStatus.kInvalidArgument;
+                return ResultStatus.kInvalidInput;
             }
 
             // Extract all qid
@@ -714,20 +714,20 @@ namespace Jalranix.DrxDataManagers
                 }
             }
             qidData.Id = nextid;
-            return ResultStatus.kSuccess;
+            return ResultStatus.kOk;
         }
         private ResultStatus checkIdsCache()
         {
-            ResultStatus status = ResultStatus.kSuccess;
+            ResultStatus status = ResultStatus.kOk;
             ElementArray tagElemList = null;
 
             // Check elements
             if (mIdsCache == null)
             {
-                DrxResourceManager rm = DrxResourceManagerProvider.getProjectResourceManager(Modules.kJoinery);
+                DrxResourceManager rm = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
                 if (rm == null)
                 {
-                    return ResultStatus.kInvalidArgument;
+                    return ResultStatus.kInvalidInput;
                 }
 
                 mIdsCache = new List<DrxQuantityIdData>();
@@ -736,7 +736,7 @@ namespace Jalranix.DrxDataManagers
                 using (tagElemList = new ElementArray())
                 {
                     status = mQuantityIdFamily.getAllElementsInProject(tagElemList);
-                    if (status != ResultStatus.kSuccess)
+                    if (status != ResultStatus.kOk)
                     {
                         return status;
                     }
@@ -748,7 +748,7 @@ namespace Jalranix.DrxDataManagers
                         {
                             DrxQuantityIdData qidData = new DrxQuantityIdData();
                             AnnotationSymbol tagElem = (AnnotationSymbol)it.Current;
-                            using (DrxPersistencyContext persCxt = new DrxPersistencyContext(PersistencyType.kElement))
+                            using (DrxPersistencyContext persCxt = new DrxPersistencyContext(PersistencyType.kElementParameters))
                             {
                                 // The cast above would already throw for a non-annotation element,
                                 // so this only skips a null entry.
@@ -766,13 +766,13 @@ namespace Jalranix.DrxDataManagers
                                 }
 
                                 // Last chance to update id number if necessary
-                                if (status == ResultStatus.kParameterNotFound)
+                                if (status == ResultStatus.kNotFound)
                                 {
                                     status = DrxParametersManager.instance().setParameter(tagElem, rm.getString("ParamQuantityID"), qidData.Id);
                                 }
                                 // Cache element
                                 // And cleanup parameters and update from file if still valid data
-                                if (status != ResultStatus.kSuccess)
+                                if (status != ResultStatus.kOk)
                                 {
                                     break;
                                 }

@@ -53,12 +53,12 @@ namespace Jalranix.DrxDataManagers
         /// </summary>
         public ResultStatus getRoomGroupDataParameters(Element group, ref string name, ref string number)
         {
-            DrxResourceManager pResource = DrxResourceManagerProvider.getProjectResourceManager(Modules.kJALRANIX_VINTM);
+            DrxResourceManager pResource = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
             if (group == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (pResource == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // The parameter names come from the project resources, so they follow the resource
             // strings rather than fixed names.
@@ -82,13 +82,13 @@ namespace Jalranix.DrxDataManagers
         {
             DrxRoomManagerBase roomMgr = DrxRoomManagerBase.instanceBase();
             if (roomMgr != null
-            && roomMgr.getCurrentAreaCalculationStandard() == AreaCalculationStandard.kDIN277_2016)
+            && roomMgr.getCurrentAreaCalculationStandard() == AreaCalculationStandard.kDeuDIN277_2016)
             {
-                mRoomGroupFamily.init("FileFamilyRoomGroupTagDIN277-2016", "", DrxUtils.DrxFamily.Type.kSystem, FamilyId.kRoomGroupTag);
+                mRoomGroupFamily.init("FileFamilyRoomGroupTagDIN277-2016", "", DrxUtils.DrxFamily.Type.kAnnotationSymbolType, FamilyId.kACIRoomGroup);
             }
             else
             {
-                mRoomGroupFamily.init("FileFamilyRoomGroupTag", "", DrxUtils.DrxFamily.Type.kSystem, FamilyId.kRoomGroupTag);
+                mRoomGroupFamily.init("FileFamilyRoomGroupTag", "", DrxUtils.DrxFamily.Type.kAnnotationSymbolType, FamilyId.kACIRoomGroup);
             }
         }
 
@@ -107,8 +107,8 @@ namespace Jalranix.DrxDataManagers
 
         }
 
-        readonly protected DrxUtils.DrxFamily mRoomGroupFamily;
-        readonly protected DrxUtils.DrxFamily mRoomGroupFamilyACL;
+        readonly protected DrxUtils.DrxFamily mRoomGroupFamily = new DrxUtils.DrxFamily();
+        readonly protected DrxUtils.DrxFamily mRoomGroupFamilyACL = new DrxUtils.DrxFamily();
 
         protected static DrxRoomGroupManagerBase mpManager = null;
         #region IDisposable Members

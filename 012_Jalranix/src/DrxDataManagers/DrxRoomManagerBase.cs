@@ -63,7 +63,7 @@ namespace Jalranix.DrxDataManagers
             using (DrxElementIdArray rooms = new DrxElementIdArray())
             {
                 if (elements == null)
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
 
                 int nRoomsInGroup = 0;
 
@@ -87,7 +87,7 @@ namespace Jalranix.DrxDataManagers
 
                     // Grouped rooms are counted but left out of the result, so the status can tell
                     // an empty project from one holding only grouped rooms.
-                    if (DrxUtil.getGroup(ro, ref group) == ResultStatus.kSucceeded && group != null)
+                    if (DrxUtil.getGroup(ro, ref group) == ResultStatus.kOk && group != null)
                     {
                         ++nRoomsInGroup;
                         continue;
@@ -101,19 +101,19 @@ namespace Jalranix.DrxDataManagers
                 if (elements.Size == 0)
                 {
                     if (nRoomsInGroup == 0)
-                        return ResultStatus.kRoomNoRoomsFoundEmptyProject;
+                        return ResultStatus.kNoRoomsInProject;
 
-                    return ResultStatus.kRoomNoRoomsFoundOnlyRoomGroups;
+                    return ResultStatus.kAllRoomsInProjectAreGrouped;
                 }
 
                 // Ungrouped rooms were found, but a non-success status still reports that some
                 // rooms sit in groups.
                 if (nRoomsInGroup > 0)
                 {
-                    return ResultStatus.kRoomFoundRoomsGroups;
+                    return ResultStatus.kSomeRoomsInProjectAreGrouped;
                 }
 
-                return ResultStatus.kSucceeded;
+                return ResultStatus.kOk;
             }
         }
 
@@ -192,7 +192,7 @@ namespace Jalranix.DrxDataManagers
         {
             mbRepresentationCacheOfLinesAndGroupsIsDirty = false;
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public void addToRepresentationCacheOfLinesAndGroups(ElementId elId)
@@ -206,16 +206,16 @@ namespace Jalranix.DrxDataManagers
         // Sets an empty string for parameter "SubAreaNumberName" of selected sub-room.
         public ResultStatus setSubRoomDataParameters(Element elem, ref string sName)
         {
-            DrxResourceManager pResource = DrxResourceManagerProvider.getProjectResourceManager(Modules.kJALRANIX_VINTM);
+            DrxResourceManager pResource = DrxResourceManagerProvider.getProjectResourceManager(Modules.kDrxBase_Project);
             if (elem == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             if (pResource == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             // An empty string is accepted; only null is rejected.
             if (sName == null)
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
 
             return DrxParametersManager.instance().setParameter(elem, pResource.getString("ParamSubRoomTagName"), sName);
         }
@@ -224,13 +224,13 @@ namespace Jalranix.DrxDataManagers
         virtual public RoomState getRoomState(Room room)
         {
             if (room == null)
-                return RoomState.kInvalidEmpty;
+                return RoomState.kInvalid;
 
             RoomState state;
             // A missing location marks a deleted room, checked before any area parameter is read.
             if (room.Location == null)
             {
-                state = RoomState.kInvalidDeleted;
+                state = RoomState.kNotPlaced;
             }
             else
             {
@@ -239,23 +239,23 @@ namespace Jalranix.DrxDataManagers
                 // Get the parameters of the room to test if the room is valid or not.
                 Autodesk.Revit.DB.Parameter par = room.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.ROOM_AREA);
                 if (par == null)
-                    return RoomState.kInvalidEmpty;
+                    return RoomState.kInvalid;
 
                 // Only when area is zero is the perimeter checked; a room with non-zero area is
                 // valid whatever its perimeter.
-                if (DrxUtilDb.compare(par.AsDouble(), 0.0) == CompareStatus.kEqual)
+                if (DrxUtilDb.compare(par.AsDouble(), 0.0) == CompareStatus.kEquals)
                 {
 
                     par = room.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.ROOM_PERIMETER);
                     if (par == null)
-                        return RoomState.kInvalidEmpty;
+                        return RoomState.kInvalid;
 
-                    if (DrxUtilDb.compare(par.AsDouble(), 0.0) == CompareStatus.kEqual)
+                    if (DrxUtilDb.compare(par.AsDouble(), 0.0) == CompareStatus.kEquals)
                     {
                         // A room with no area and perimeter is most likely a temporary or a redundant room.
                         SpatialElementBoundaryOptions opt = DrxGeometryUtils.getSpatialElementBoundaryOptions();
                         if (opt == null)
-                            return RoomState.kInvalidEmpty;
+                            return RoomState.kInvalid;
 
                         IList<IList<Autodesk.Revit.DB.BoundarySegment>> aBoundSegment = room.GetBoundarySegments(opt);
 
@@ -263,11 +263,11 @@ namespace Jalranix.DrxDataManagers
                         // room; with no segments it is unenclosed.
                         if (aBoundSegment != null && aBoundSegment.Count > 0)
                         {
-                            state = RoomState.kInvalidRedundant;
+                            state = RoomState.kRedundant;
                         }
                         else
                         {
-                            state = RoomState.kInvalidRoomNotEnclosed;
+                            state = RoomState.kNotEnclosed;
                         }
                     }
                 }
@@ -286,7 +286,7 @@ namespace Jalranix.DrxDataManagers
         public static string getRoomStateName(RoomState state)
         {
             string sRoomStateName;
-            DrxResourceManager pResource = DrxResourceManagerProvider.getResourceManager(Modules.kJALRANIX_DRXCOMMON);
+            DrxResourceManager pResource = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
             sRoomStateName = null;
 
             if (pResource == null)
@@ -294,10 +294,10 @@ namespace Jalranix.DrxDataManagers
 
             // Only not-enclosed, redundant and valid have names; valid gives an empty string and
             // any other state returns null.
-            if (state == RoomState.kInvalidRoomNotEnclosed)
+            if (state == RoomState.kNotEnclosed)
                 sRoomStateName = pResource.getString("StrRoomNotEnclosed");
 
-            else if (state == RoomState.kInvalidRedundant)
+            else if (state == RoomState.kRedundant)
                 sRoomStateName = pResource.getString("StrRedundant");
 
             else if (state == RoomState.kValid)
@@ -309,7 +309,7 @@ namespace Jalranix.DrxDataManagers
         // Gets settings for DIN/CIB dialog or help dialog from Jalranix_DrxData.kOptions data with id parameter kDuplicateAreaCalcStdDlg regardless of id description "Options".
         public ResultStatus getAreaCalculationParameters(ref YesNo firstTimeExecuted, ref int nCurrentStandard, ref EDIN277_2016Status DIN277_2016Status)
         {
-            using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kReadOnly))
+            using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 using (DrxOptionsData options = new DrxOptionsData())
                 {
@@ -326,11 +326,11 @@ namespace Jalranix.DrxDataManagers
 
                         // Both outputs are reset before the read, so they hold these defaults if
                         // the call does not set them.
-                        firstTimeExecuted = YesNo.kInvalid;
+                        firstTimeExecuted = YesNo.kNone;
 
-                        DIN277_2016Status = EDIN277_2016Status.kNotEvaluatingDIN277;
+                        DIN277_2016Status = EDIN277_2016Status.kNotActivated;
 
-                        options.Parameter = Parameters.kDuplicateAreaCalcStdDlg;
+                        options.Parameter = Parameters.kParACIAreaCalculationOptions;
 
                         ResultStatus resStatus = getAreaCalculationOptionsDataParameters(context, options, ref VolRoomCeilHt, ref VolRoomCeilHt, ref walls_to_be_placed,
                                                                                             vd, ref tolerance, ref tolerance, ref tolerance, ref sName, ref firstTimeExecuted,
