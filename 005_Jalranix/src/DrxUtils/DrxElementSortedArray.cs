@@ -31,11 +31,11 @@ namespace Jalranix.DrxUtils
     /// Append and Insert both route to addSorted, so the array stays ordered by id and the given
     /// index is ignored.
     /// </summary>
-    public new void Append(Element item)
+    public override void Append(Element item)
     {
       addSorted(item);
     }
-    public new void Insert(Element item, int index)
+    public override void Insert(Element item, int index)
     {
       addSorted(item);
     }
