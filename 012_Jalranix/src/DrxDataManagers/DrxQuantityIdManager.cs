@@ -26,7 +26,7 @@ namespace Jalranix.DrxDataManagers
         /// </summary>
         public virtual ResultStatus getWorkingElementData(WorkingElementDataContext context, DrxElementHandlerManagerData elementHandlerManagerData)
         {
-            if (context == WorkingElementDataContext.kInitCache)
+            if (context == WorkingElementDataContext.kClonedElements)
             {
                 if (elementHandlerManagerData == null)
                 {
@@ -46,7 +46,7 @@ namespace Jalranix.DrxDataManagers
                 return ResultStatus.kInvalidInput;
             }
             ResultStatus status = ResultStatus.kOk;
-            if (context == WorkingElementDataContext.kInitCache)
+            if (context == WorkingElementDataContext.kClonedElements)
             {
                 // Only an exact AnnotationSymbol is read; derived types fall through to
                 // kInvalidType.
