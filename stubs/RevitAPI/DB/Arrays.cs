@@ -6,10 +6,12 @@ using System.Collections.Generic;
 
 namespace Autodesk.Revit.DB
 {
+    /// <summary>Base of Revit's API objects, with the dispose pattern their subclasses override.</summary>
     public abstract class APIObject : IDisposable
     {
         public virtual bool IsReadOnly => false;
-        public void Dispose() { }
+        public void Dispose() { Dispose(true); GC.SuppressFinalize(this); }
+        protected virtual void Dispose(bool disposing) { }
     }
 
     /// <summary>Common base of the Revit arrays and sets: a list with Revit's members.</summary>

@@ -173,9 +173,10 @@ namespace Autodesk.Revit.DB
         }
     }
 
-    public partial class GeometryObject : IDisposable { public void Dispose() { } }
-    public partial class Transform : IDisposable { public void Dispose() { } }
-    public partial class BoundingBoxXYZ : IDisposable { public void Dispose() { } }
+    public partial class GeometryObject : APIObject { }
+    public partial class Transform : APIObject { }
+    public partial class BoundingBoxXYZ : APIObject { }
+    public partial class BoundingBoxUV : APIObject { }
 
     public partial class GeometryInstance
     {
