@@ -2,19 +2,17 @@ using System;
 using System.Runtime.InteropServices;
 using System.Runtime.ExceptionServices;
 using System.Xml.Serialization;
-using Jalranix.DrxGLogger;
 using Jalranix.DrxGeometry;
 using Jalranix.DrxData;
 using Jalranix.DrxUtils;
 using Jalranix.DrxEnums;
-using Jalranix.DrxDataSerialization;
 using Jalranix.DrxDataManagers;
 
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 using SpatialElement = Autodesk.Revit.DB.SpatialElement;
-using Autodesk.Revit.DB.Mechanical;
-using Autodesk.Revit.DB.Plumbing;
+
+using Jalranix.PrilavelData;
 
 namespace Jalranix.DrxData
 {
@@ -33,7 +31,7 @@ namespace Jalranix.DrxData
             try
             {
                 // NFA entries are room data, so the room default serves as the template.
-                mDefaultData = DrxRoomData.getDefaultData();
+                mDefaultData = PrilavelRoomData.getDefaultData();
             }
             catch
             {
@@ -72,20 +70,20 @@ namespace Jalranix.DrxData
         /// <returns></returns>
         public ResultStatus addFormulaData(double area)
         {
-            DrxRoomData newData = new DrxRoomData();
+            PrilavelRoomData newData = new PrilavelRoomData();
 
-            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.AREA_CALCULATION);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kAreaCalculationInternational);
 
             DrxAreaCalculationOptionsData options = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 
             if (rm == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             if (newData == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             removeAll();
@@ -95,7 +93,7 @@ namespace Jalranix.DrxData
             string str;
             if (options != null
                 &&
-                (int)DrxEnums.ParkGarageStandardType.kDIN_277_2016 == options.CurrentStandard)
+                (int)DrxEnums.AreaCalculationStandard.kDeuDIN277_2016 == options.CurrentStandard)
             {
                 str = "StrNRAFormulaDIN277-2016";
             }
@@ -111,14 +109,14 @@ namespace Jalranix.DrxData
             // Set comment parameter
             newData.CategoryData.Comments = String.Empty;
             // Set reduction type
-            newData.ReductionData.ReductionType = RoomReductionType.ROOM_REDUCTION_TYPE_NONE;
+            newData.ReductionData.ReductionType = RoomReductionType.kNone;
             // Set use selection
-            newData.UseSelection = YesNo.NO;
+            newData.UseSelection = YesNo.kNo;
             newData.setDataId(size());
 
             add(newData);
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -128,7 +126,7 @@ namespace Jalranix.DrxData
         /// <returns></returns>
         public ResultStatus updateFormulaData(double area)
         {
-            DrxRoomData stored_data = null;
+            PrilavelRoomData stored_data = null;
 
             // if size > 1
             if (size() != 1)
@@ -137,7 +135,7 @@ namespace Jalranix.DrxData
 
                 if (size() > 0)
                 {
-                    stored_data = getAt(0) as DrxRoomData;
+                    stored_data = getAt(0) as PrilavelRoomData;
                 }
 
                 // remove all data
@@ -146,7 +144,7 @@ namespace Jalranix.DrxData
                 // add formula data
                 ResultStatus status = addFormulaData(area);
 
-                if (status != ResultStatus.SUCCESS)
+                if (status != ResultStatus.kOk)
                 {
                     return status;
                 }
@@ -155,16 +153,16 @@ namespace Jalranix.DrxData
                 // before it is copied.
                 if (stored_data != null && size() > 0)
                 {
-                    DrxRoomData data = getAt(0) as DrxRoomData;
+                    PrilavelRoomData data = getAt(0) as PrilavelRoomData;
 
                     if (data == null)
                     {
-                        return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     if (data.CategoryData == null)
                     {
-                        return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                        return ResultStatus.kInvalidInput;
                     }
 
                     // copy name and comment from save data
@@ -175,18 +173,18 @@ namespace Jalranix.DrxData
                 }
             }
 
-            DrxRoomData formula_data = getAt(0) as DrxRoomData;
+            PrilavelRoomData formula_data = getAt(0) as PrilavelRoomData;
 
             if (formula_data == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             formula_data.RealArea = area;
             // After the area update the entry is forced back to not following the selection.
-            formula_data.UseSelection = YesNo.NO;
+            formula_data.UseSelection = YesNo.kNo;
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -196,11 +194,11 @@ namespace Jalranix.DrxData
         /// <returns></returns>
         public ResultStatus initFromRooms(ElementArray rooms)
         {
-            DrxRoomData data = null;
+            PrilavelRoomData data = null;
 
             if (rooms == null)
             {
-                return ResultStatus.ERR_WRONG_PARAMETER_VALUE;
+                return ResultStatus.kInvalidInput;
             }
 
             removeAll();
@@ -214,7 +212,7 @@ namespace Jalranix.DrxData
                     continue;
                 }
 
-                data = new DrxRoomData();
+                data = new PrilavelRoomData();
 
                 if (data == null)
                 {
@@ -223,7 +221,7 @@ namespace Jalranix.DrxData
 
                 // Rooms whose data cannot be read are skipped, and ids stay consecutive because
                 // they come from the current size.
-                if (DrxRoomManager.instance().getRoomData(room, ref data) == ResultStatus.SUCCESS)
+                if (DrxRoomManager.instance().getRoomData(room, ref data) == ResultStatus.kOk)
                 {
                     data.setDataId(size());
 
@@ -231,7 +229,7 @@ namespace Jalranix.DrxData
                 }
             }
 
-            return ResultStatus.SUCCESS;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -239,24 +237,24 @@ namespace Jalranix.DrxData
         /// </summary>
         /// <param name="roomData">Data from rooms.</param>
         /// <returns>Result status.</returns>
-        public static ResultStatus validateData(DrxRoomData roomData)
+        public static ResultStatus validateData(PrilavelRoomData roomData)
         {
             // roomData must not be null. A room counts as valid only if it has a location, which
             // rules out unplaced rooms.
             if (roomData.Element == null)
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
 
             Room room = roomData.Element as Room;
 
             if (room != null && room.Location != null)
             {
-                return ResultStatus.SUCCESS;
+                return ResultStatus.kOk;
             }
             else
             {
-                return ResultStatus.ERR_NO_ELEMENT_SELECTED;
+                return ResultStatus.kNoSelection;
             }
         }
         /// <summary>

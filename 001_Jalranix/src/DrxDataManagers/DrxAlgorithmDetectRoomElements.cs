@@ -13,7 +13,6 @@ using Jalranix.DrxEnums;
 using Jalranix.DrxEnums.DrxDeu;
 using Jalranix.DrxUtils;
 using Jalranix.DrxDataManagers.DrxDeu;
-using Jalranix.DrxDiagnosis;
 using Jalranix.DrxUi;
 
 namespace Jalranix.DrxDataManagers
@@ -60,7 +59,7 @@ namespace Jalranix.DrxDataManagers
             // set must be called with a non-null array before init.
             if (this.mRoomIdArray == null)
             {
-                return ResultStatus.kInvalidArguments;
+                return ResultStatus.kInvalidInput;
             }
             //niches
             apoOptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
@@ -68,7 +67,7 @@ namespace Jalranix.DrxDataManagers
             {
                 // Niche settings are read only under the two DIN 277 standards; under any other
                 // standard, or without options, the defaults from the constructor stay in force.
-                if ((int)ETypeNormes.kDIN277_2005_02_05 == apoOptions.CurrentStandard || (int)ETypeNormes.kDIN277_2016_01 == apoOptions.CurrentStandard)
+                if ((int)AreaCalculationStandard.kDeu == apoOptions.CurrentStandard || (int)AreaCalculationStandard.kDeuDIN277_2016 == apoOptions.CurrentStandard)
                 {
                     laoData = null;
                     DrxManagerDeu.instance().getCustomDataParameter(apoOptions, DeuParameters.kIgnoreNiches, ref laoData);
@@ -76,7 +75,7 @@ namespace Jalranix.DrxDataManagers
                     // in place.
                     if (laoData == null)
                     {
-                        return ResultStatus.kInvalidArguments;
+                        return ResultStatus.kInvalidInput;
                     }
                     mbIgnoreNichesByDepth = (bool)laoData;
                     // laoData still holds the previous value when passed by ref, so the null check
@@ -84,7 +83,7 @@ namespace Jalranix.DrxDataManagers
                     DrxManagerDeu.instance().getCustomDataParameter(apoOptions, DeuParameters.kNicheHeightMin, ref laoData);
                     if (laoData == null)
                     {
-                        return ResultStatus.kInvalidArguments;
+                        return ResultStatus.kInvalidInput;
                     }
                     mdNichesHeightMin = (double)laoData;
                 }
@@ -120,7 +119,7 @@ namespace Jalranix.DrxDataManagers
             leRes = base.run();
             // A cast failure in the base run is treated as success and skips niche detection
             // entirely.
-            if (leRes == Jalranix.DrxEnums.ResultStatus.kExceptionCast)
+            if (leRes == Jalranix.DrxEnums.ResultStatus.kNotCompatible)
             {
                 return Jalranix.DrxEnums.ResultStatus.kOk;
             }

@@ -43,17 +43,17 @@ namespace Jalranix.DrxDataManagers
 
         public override ResultStatus init()
         {
-            return ResultStatus.msSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus run()
         {
-            return ResultStatus.msSucceeded;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
-            return ResultStatus.msSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -63,15 +63,15 @@ namespace Jalranix.DrxDataManagers
         public override ResultStatus process(ProcessType processType, object data)
         {
             if (data == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
-            ResultStatus returnStatus = ResultStatus.msFailed;
+            ResultStatus returnStatus = ResultStatus.kFail;
 
             DrxDeuAreaCalculationOptionsData deuAreaCalculationOptionsData =
                 DrxManagerDeu.instance().getDeuAreaCalculationOptionsData(null);
 
             if (deuAreaCalculationOptionsData == null)
-                return ResultStatus.msBadInput;
+                return ResultStatus.kInvalidInput;
 
             if (processType == ProcessType.msMainCriteria)
             {
@@ -82,11 +82,11 @@ namespace Jalranix.DrxDataManagers
                     if (algorithmContextData.mSubRoomType == SubRoomType.msBalcony)
                         algorithmContextData.mb = false;
                     else
-                        algorithmContextData.mb = DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.msEqual ||
-                                                DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.msLess ?
+                        algorithmContextData.mb = DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.kEquals ||
+                                                DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.kSmaller ?
                                                 deuAreaCalculationOptionsData.IgnoreSubRoomAreaMin : false;
 
-                    returnStatus = ResultStatus.msSucceeded;
+                    returnStatus = ResultStatus.kOk;
                 }
             }
             else if (processType == ProcessType.msSecondaryCriteria)
@@ -102,12 +102,12 @@ namespace Jalranix.DrxDataManagers
                         cpr = DrxUtilDb.compare(algorithmContextData.md, DrxContext.currentContext().units().convertMeterToFeetLength(1.5));
 
                     // True when md is at or below the chosen height.
-                    algorithmContextData.mb = cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess ? true : false;
+                    algorithmContextData.mb = cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller ? true : false;
 
-                    returnStatus = ResultStatus.msSucceeded;
+                    returnStatus = ResultStatus.kOk;
                 }
             }
-            else if (processType == ProcessType.msHeightCorrection)
+            else if (processType == ProcessType.kRuledComputationHeightValue)
             {
                 DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
                 if (algorithmContextData != null)
@@ -116,13 +116,13 @@ namespace Jalranix.DrxDataManagers
                     // IgnoreStairRiserNumber.
                     CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, (Double)deuAreaCalculationOptionsData.StairRiserNumber);
 
-                    algorithmContextData.mb = cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess ?
+                    algorithmContextData.mb = cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller ?
                         deuAreaCalculationOptionsData.IgnoreStairRiserNumber : false;
 
-                    returnStatus = ResultStatus.msSucceeded;
+                    returnStatus = ResultStatus.kOk;
                 }
             }
-            else if (processType == ProcessType.msHeightCorrectionUnderRoof)
+            else if (processType == ProcessType.kRuledComputationHeightValue)
             {
                 DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
                 if (algorithmContextData != null)
@@ -130,13 +130,13 @@ namespace Jalranix.DrxDataManagers
                     CompareStatus cpr = DrxUtilDb.compare(algorithmContextData.md, (Double)deuAreaCalculationOptionsData.StairRiserNumber);
 
                     // Under a roof the comparison is strict: equal to the riser count gives false.
-                    algorithmContextData.mb = cpr == CompareStatus.msLess && deuAreaCalculationOptionsData.IgnoreStairRiserNumber ?
+                    algorithmContextData.mb = cpr == CompareStatus.kSmaller && deuAreaCalculationOptionsData.IgnoreStairRiserNumber ?
                         true : false;
 
-                    returnStatus = ResultStatus.msSucceeded;
+                    returnStatus = ResultStatus.kOk;
                 }
             }
-            else if (processType == ProcessType.msNicheHeightCorrection)
+            else if (processType == ProcessType.kIncludeNichesGreater)
             {
                 DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
                 if (algorithmContextData != null)
@@ -145,10 +145,10 @@ namespace Jalranix.DrxDataManagers
 
                     // True only when the niche is at or below NichesHeightMin and
                     // IncludeNichesGreater is set.
-                    algorithmContextData.mb = (cpr == CompareStatus.msEqual || cpr == CompareStatus.msLess) && deuAreaCalculationOptionsData.IncludeNichesGreater ?
+                    algorithmContextData.mb = (cpr == CompareStatus.kEquals || cpr == CompareStatus.kSmaller) && deuAreaCalculationOptionsData.IncludeNichesGreater ?
                         true : false;
 
-                    returnStatus = ResultStatus.msSucceeded;
+                    returnStatus = ResultStatus.kOk;
                 }
             }
 

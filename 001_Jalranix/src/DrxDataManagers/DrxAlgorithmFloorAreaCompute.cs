@@ -1,12 +1,11 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.DrxEnums;
-using Jalranix.DrxConstants;
 using Jalranix.DrxData;
-using Jalranix.DrxDiagnosis;
 using Jalranix.DrxUi;
 using Jalranix.DrxUtils;
-using Jalranix.DrxUiUtils;
+
+using Jalranix.PrilavelData;
 
 namespace Jalranix.DrxDataManagers
 {
@@ -79,7 +78,7 @@ namespace Jalranix.DrxDataManagers
 				// per selection item, and NFA adds one. Example: GFA from 3 selected items with
 				// validation gives 4 steps; CFA and NFA derived on solid walls add 2 each, for 8
 				// in all.
-				if(floorData.GFAData.UseSelection == YesNo.yn_yes)
+				if(floorData.GFAData.UseSelection == YesNo.kYes)
 				{
 					if(mbValidateData)
 					{
@@ -87,7 +86,7 @@ namespace Jalranix.DrxDataManagers
 					}
 					++mStepNumber;
 				}
-				if(floorData.CFAData.UseSelection == YesNo.yn_yes)
+				if(floorData.CFAData.UseSelection == YesNo.kYes)
 				{
 					if(mbValidateData)
 					{
@@ -95,7 +94,7 @@ namespace Jalranix.DrxDataManagers
 					}
 					++mStepNumber;
 				}
-				if(floorData.NFAData.UseSelection == YesNo.yn_yes)
+				if(floorData.NFAData.UseSelection == YesNo.kYes)
 				{
 					if(mbValidateData)
 					{
@@ -113,24 +112,24 @@ namespace Jalranix.DrxDataManagers
 				// added.
 				if(
 					(aOptionsData == null) ||
-					((aOptionsData.CurrentStandard != DrxAreaCalculationStandardType.normDIN277) &&
-						(aOptionsData.CurrentStandard != DrxAreaCalculationStandardType.normDIN277_2016))
+					((aOptionsData.CurrentStandard != (int)AreaCalculationStandard.kDeu) &&
+						(aOptionsData.CurrentStandard != (int)AreaCalculationStandard.kDeuDIN277_2016))
 				  )
 				{
 					// The two steps match the two makeStep calls made for each derived area while
 					// building the per-level formula lists.
 					if(mContext.FloorAreaCalculationType ==
-						FloorAreaCalculationType.fact_CalculationFromSolidWalls)
+						FloorAreaCalculationType.kForEdit)
 					{
-						if(floorData.GFAData.UseSelection == YesNo.yn_no)
+						if(floorData.GFAData.UseSelection == YesNo.kNo)
 						{
 							mStepNumber +=2;
 						}
-						if(floorData.CFAData.UseSelection == YesNo.yn_no)
+						if(floorData.CFAData.UseSelection == YesNo.kNo)
 						{
 							mStepNumber +=2;
 						}
-						if(floorData.NFAData.UseSelection == YesNo.yn_no)
+						if(floorData.NFAData.UseSelection == YesNo.kNo)
 						{
 							mStepNumber +=2;
 						}
@@ -138,7 +137,7 @@ namespace Jalranix.DrxDataManagers
 				}
 			}
 
-			return ResultStatus.ok;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -157,10 +156,10 @@ namespace Jalranix.DrxDataManagers
 			if(
 				floorElement == null &&
 				(mContext.FloorAreaCalculationType ==
-						FloorAreaCalculationType.fact_CalculationFromSolidWalls)
+						FloorAreaCalculationType.kForEdit)
 			  )
 			{
-				return ResultStatus.ok;
+				return ResultStatus.kOk;
 			}
 			else
 			{
@@ -180,7 +179,7 @@ namespace Jalranix.DrxDataManagers
 				completeProgressBar2();
 			}
 
-			return ResultStatus.ok;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -202,7 +201,7 @@ namespace Jalranix.DrxDataManagers
 			if(
 				(
 					mContext.FloorAreaCalculationType ==
-						FloorAreaCalculationType.fact_CalculationFromSolidWalls
+						FloorAreaCalculationType.kForEdit
 				) &&
 				(floorData != null) &&
 				(floorElement != null)
@@ -210,7 +209,7 @@ namespace Jalranix.DrxDataManagers
 			{
 				// The using block disposes the write context right after the parameters are set.
 				using(DrxPersistencyContext persistencyContext2 =
-							new DrxPersistencyContext(PersistencyType.pt_Write))
+							new DrxPersistencyContext(PersistencyType.kElementParameters))
 				{
 					persistencyContext = persistencyContext2;
 					persistencyContext.Element = floorElement;
@@ -218,7 +217,7 @@ namespace Jalranix.DrxDataManagers
 				}
 			}
 
-			return ResultStatus.ok;
+			return ResultStatus.kOk;
 		}
 
         /// <summary>
@@ -261,12 +260,12 @@ namespace Jalranix.DrxDataManagers
 
 			// Returns failed without floor data; otherwise this holds the status of the last
 			// validateData or getLevel call.
-			ResultStatus computeStatus = ResultStatus.ok;
+			ResultStatus computeStatus = ResultStatus.kOk;
 
             DrxFloorData floorData = DrxFloorManager.instance().FloorAreaData;
             if (floorData == null)
             {
-                return ResultStatus.failed;
+                return ResultStatus.kFail;
             }
 
             // Totals are built with addArea below, so they are cleared first; otherwise a repeated
@@ -291,7 +290,7 @@ namespace Jalranix.DrxDataManagers
             //
             //Computes the values coming from the selection lists
             //
-            if (floorData.GFAData.UseSelection == YesNo.yn_yes)
+            if (floorData.GFAData.UseSelection == YesNo.kYes)
             {
                 for (int x = 0; x < floorData.GFASelectionData.size(); ++x)
                 {
@@ -302,7 +301,7 @@ namespace Jalranix.DrxDataManagers
                         // Sign yn_yes adds the item and anything else subtracts it. Example: items
                         // of 120 (yes) and 15 (no) give 105.
                         float Sign;
-                        if (itemNow.Sign == YesNo.yn_yes)
+                        if (itemNow.Sign == YesNo.kYes)
                         {
                             Sign = 1.0f;
                         }
@@ -318,7 +317,7 @@ namespace Jalranix.DrxDataManagers
                 makeStep2();
             }
 
-            if (floorData.CFAData.UseSelection == YesNo.yn_yes)
+            if (floorData.CFAData.UseSelection == YesNo.kYes)
             {
                 for (int x = 0; x < floorData.CFASelectionData.size(); ++x)
                 {
@@ -334,16 +333,16 @@ namespace Jalranix.DrxDataManagers
                 makeStep2();
             }
 
-            if (floorData.NFAData.UseSelection == YesNo.yn_yes)
+            if (floorData.NFAData.UseSelection == YesNo.kYes)
             {
                 for (int x = 0; x < floorData.NFASelectionData.size(); ++x)
                 {
-                    DrxRoomData itemNow =
-                                floorData.NFASelectionData.getAt(x) as DrxRoomData;
+                    PrilavelRoomData itemNow =
+                                floorData.NFASelectionData.getAt(x) as PrilavelRoomData;
                     if (itemNow != null)
                     {
                         // Rooms contribute their area under the standard calculation type.
-                        floorData.NFAData.addArea(itemNow[AreaCalculationType.act_Standard]);
+                        floorData.NFAData.addArea(itemNow[AreaCalculationType.kReal]);
                     }
                 }
                 makeStep();
@@ -353,18 +352,18 @@ namespace Jalranix.DrxDataManagers
             //
             //Compute the mutual exclusive values
             //
-            if (floorData.GFAData.UseSelection == YesNo.yn_no)
+            if (floorData.GFAData.UseSelection == YesNo.kNo)
             {
                 // Only areas not taken from a selection are derived from the other two. Because
                 // GFA is derived first, a derived GFA is already in place when CFA or NFA are
                 // derived from it.
                 floorData.GFAData.addAreas(floorData.CFAData, floorData.NFAData, true);
             }
-            if (floorData.CFAData.UseSelection == YesNo.yn_no)
+            if (floorData.CFAData.UseSelection == YesNo.kNo)
             {
                 floorData.CFAData.addAreas(floorData.GFAData, floorData.NFAData, false);
             }
-            if (floorData.NFAData.UseSelection == YesNo.yn_no)
+            if (floorData.NFAData.UseSelection == YesNo.kNo)
             {
                 floorData.NFAData.addAreas(floorData.GFAData, floorData.CFAData, false);
             }
@@ -372,7 +371,7 @@ namespace Jalranix.DrxDataManagers
             //
             //Computes the percentages
             //
-            if (DrxUtilDb.compare(floorData.GFAData.Area, 0.0) != CompareStatus.equal)
+            if (DrxUtilDb.compare(floorData.GFAData.Area, 0.0) != CompareStatus.kEquals)
             {
                 // Guarded against a zero GFA, compared through DrxUtilDb; otherwise the
                 // percentages keep their current values. Example: GFA 200 and CFA 30 give a CFA
@@ -385,17 +384,17 @@ namespace Jalranix.DrxDataManagers
             //
             //Computes the formula lists
             //
-            if (floorData.GFAData.UseSelection == YesNo.yn_no)
+            if (floorData.GFAData.UseSelection == YesNo.kNo)
             {
                 // Only derived areas get formula data from their total; selected areas keep their
                 // own items.
                 floorData.GFASelectionData.updateFormulaData(floorData.GFAData.Area);
             }
-            if (floorData.CFAData.UseSelection == YesNo.yn_no)
+            if (floorData.CFAData.UseSelection == YesNo.kNo)
             {
                 floorData.CFASelectionData.updateFormulaData(floorData.CFAData.Area);
             }
-            if (floorData.NFAData.UseSelection == YesNo.yn_no)
+            if (floorData.NFAData.UseSelection == YesNo.kNo)
             {
                 floorData.NFASelectionData.updateFormulaData(floorData.NFAData.Area);
             }
@@ -410,12 +409,12 @@ namespace Jalranix.DrxDataManagers
             if
             (
                 (aOptionsData == null) ||
-                ((aOptionsData.CurrentStandard != DrxAreaCalculationStandardType.normDIN277) &&
-                    (aOptionsData.CurrentStandard != DrxAreaCalculationStandardType.normDIN277_2016))
+                ((aOptionsData.CurrentStandard != (int)AreaCalculationStandard.kDeu) &&
+                    (aOptionsData.CurrentStandard != (int)AreaCalculationStandard.kDeuDIN277_2016))
             )
             {
                 if (mContext.FloorAreaCalculationType ==
-                                    FloorAreaCalculationType.fact_CalculationFromSolidWalls)
+                                    FloorAreaCalculationType.kForEdit)
                 {
                     // One entry per level, keyed by Level.UniqueId. The dictionary is shared by
                     // the GFA, CFA and NFA sections below.
@@ -423,11 +422,11 @@ namespace Jalranix.DrxDataManagers
 
                     DrxFloorAreaGFAData sampleGfaData = null;
                     DrxFloorAreaCFAData sampleCfaData = null;
-                    DrxRoomData sampleNFAData = null;
+                    PrilavelRoomData sampleNFAData = null;
                     Level aLevel = null;
 
                     //GFA
-                    if (floorData.GFAData.UseSelection == YesNo.yn_no)
+                    if (floorData.GFAData.UseSelection == YesNo.kNo)
                     {
                         // The first item of this area's own selection list lends its name and
                         // comment to each new per-level entry.
@@ -481,8 +480,8 @@ namespace Jalranix.DrxDataManagers
                         //Retain all the things we need about the NFA
                         for (int x = 0; x < floorData.NFASelectionData.size(); ++x)
                         {
-                            DrxRoomData itemNow =
-                                        floorData.NFASelectionData.getAt(x) as DrxRoomData;
+                            PrilavelRoomData itemNow =
+                                        floorData.NFASelectionData.getAt(x) as PrilavelRoomData;
                             if (itemNow != null)
                             {
                                 if (itemNow.Element != null)
@@ -557,7 +556,7 @@ namespace Jalranix.DrxDataManagers
                     }
 
                     //CFA
-                    if (floorData.CFAData.UseSelection == YesNo.yn_no)
+                    if (floorData.CFAData.UseSelection == YesNo.kNo)
                     {
                         bool bSample = false;
                         if (floorData.CFASelectionData.size() > 0)
@@ -599,7 +598,7 @@ namespace Jalranix.DrxDataManagers
                                 }
                                 if (gfaData != null)
                                 {
-                                    if (YesNo.yn_no == itemNow.Sign)
+                                    if (YesNo.kNo == itemNow.Sign)
                                     {
                                         gfaData.Area = gfaData.Area - itemNow.Area;
                                     }
@@ -616,8 +615,8 @@ namespace Jalranix.DrxDataManagers
                         //Retain all the things we need about the NFA
                         for (int x = 0; x < floorData.NFASelectionData.size(); ++x)
                         {
-                            DrxRoomData itemNow =
-                                        floorData.NFASelectionData.getAt(x) as DrxRoomData;
+                            PrilavelRoomData itemNow =
+                                        floorData.NFASelectionData.getAt(x) as PrilavelRoomData;
                             if (itemNow != null)
                             {
                                 if (itemNow.Element != null)
@@ -685,11 +684,11 @@ namespace Jalranix.DrxDataManagers
                     }
 
                     //NFA
-                    if (floorData.NFAData.UseSelection == YesNo.yn_no)
+                    if (floorData.NFAData.UseSelection == YesNo.kNo)
                     {
                         if (floorData.NFASelectionData.size() > 0)
                         {
-                            sampleNFAData = floorData.NFASelectionData.getAt(0) as DrxRoomData;
+                            sampleNFAData = floorData.NFASelectionData.getAt(0) as PrilavelRoomData;
                         }
 
                         //Reset the current formulae
@@ -704,14 +703,14 @@ namespace Jalranix.DrxDataManagers
                                             floorData.GFASelectionData.getAt(x) as DrxFloorAreaGFAData;
                             if ((itemNow != null) && (itemNow.Level != null))
                             {
-                                DrxRoomData nfaData;
+                                PrilavelRoomData nfaData;
                                 if (levelAreaDico.ContainsKey(itemNow.Level.UniqueId))
                                 {
-                                    nfaData = levelAreaDico[itemNow.Level.UniqueId] as DrxRoomData;
+                                    nfaData = levelAreaDico[itemNow.Level.UniqueId] as PrilavelRoomData;
                                 }
                                 else
                                 {
-                                    nfaData = new DrxRoomData();
+                                    nfaData = new PrilavelRoomData();
                                     levelAreaDico.Add(itemNow.Level.UniqueId, nfaData);
                                     // Room entries hold the level as their Element.
                                     nfaData.Element = itemNow.Level;
@@ -726,7 +725,7 @@ namespace Jalranix.DrxDataManagers
                                 if (nfaData != null)
                                 {
                                     float Sign;
-                                    if (itemNow.Sign == YesNo.yn_yes)
+                                    if (itemNow.Sign == YesNo.kYes)
                                     {
                                         Sign = 1.0f;
                                     }
@@ -750,14 +749,14 @@ namespace Jalranix.DrxDataManagers
                                         floorData.CFASelectionData.getAt(x) as DrxFloorAreaCFAData;
                             if ((itemNow != null) && (itemNow.Level != null))
                             {
-                                DrxRoomData nfaData;
+                                PrilavelRoomData nfaData;
                                 if (levelAreaDico.ContainsKey(itemNow.Level.UniqueId))
                                 {
-                                    nfaData = levelAreaDico[itemNow.Level.UniqueId] as DrxRoomData;
+                                    nfaData = levelAreaDico[itemNow.Level.UniqueId] as PrilavelRoomData;
                                 }
                                 else
                                 {
-                                    nfaData = new DrxRoomData();
+                                    nfaData = new PrilavelRoomData();
                                     levelAreaDico.Add(itemNow.Level.UniqueId, nfaData);
                                     nfaData.Element = itemNow.Level;
 
@@ -789,8 +788,8 @@ namespace Jalranix.DrxDataManagers
                     {
                         for (int x = 0; x < floorData.NFASelectionData.size(); ++x)
                         {
-                            DrxRoomData itemNow =
-                                            floorData.NFASelectionData.getAt(x) as DrxRoomData;
+                            PrilavelRoomData itemNow =
+                                            floorData.NFASelectionData.getAt(x) as PrilavelRoomData;
                             if (itemNow != null)
                             {
                                 floorData.NFAFormulaData.add(itemNow);

@@ -16,6 +16,8 @@ using Jalranix.DrxUi;
 using Jalranix.DrxUtils;
 
 
+using Jalranix.PrilavelData;
+
 namespace Jalranix.DrxDataManagers
 {
   /// <summary>
@@ -26,6 +28,20 @@ namespace Jalranix.DrxDataManagers
   {
 
     private static DrxAreaCalculationInternationalizationManager mInstance = null;
+
+    /// <summary>
+    /// The kinds of standard data the standard manager creates (createData's dataType); the custom
+    /// manager gets the same index for the country data it attaches (DrxDeuDataType).
+    /// </summary>
+    public enum DataIndexes
+    {
+      kAreaCalculationOptions = 0,
+      kFloorData,
+      kRoomCategoryData,
+      kFloorAreaCFAData,
+      kFloorAreaGFAData,
+      kCustomCommonData
+    }
 
     // area calculation standards
     private const int kStandardNRA         = 151;
@@ -56,7 +72,7 @@ namespace Jalranix.DrxDataManagers
             //
             mnModuleUID                    = 2; // area calculation module
             msModuleXMLStandardFileName    = "AreabookStandards.xml";
-            mOptionsParameter              = Parameters.kNRAAreaCalculationStandard;
+            mOptionsParameter              = Parameters.kParACIAreaCalculationOptions;
 
             bConstructed = true;
         }
@@ -123,7 +139,7 @@ namespace Jalranix.DrxDataManagers
                 // Without a last edited calculation type there is nothing to compute, so the
                 // command stops here and options data is not synchronized.
                 if (lAreaCalculationType == null)
-                    return ResultStatus.kInvalidParameters;
+                    return ResultStatus.kInvalidInput;
 
                 lAreaCalculationType.Selection.updateRoomSelection();
 
@@ -138,12 +154,12 @@ namespace Jalranix.DrxDataManagers
             // reported as invalid.
             DrxAreaCalculationOptionsData      lOptionsData            = mOptionsData as DrxAreaCalculationOptionsData;
             if (lOptionsData == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             // update view plan data (via UI)
             lOptionsData.LevelPlanViewData.synchronizeToProject(); 
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
         finally
         {
@@ -197,7 +213,7 @@ namespace Jalranix.DrxDataManagers
             //
             // set default data
             //
-            DrxRoomData.setDefaultData(null);
+            PrilavelRoomData.setDefaultData(null);
             // Default data for rooms, categories and CFA/GFA floor areas is cleared after every
             // switch so values from the old standard are not reused.
             DrxRoomCategoryData.setDefaultData(null); ;
@@ -300,7 +316,7 @@ namespace Jalranix.DrxDataManagers
         // overwrite
         base.resetStandardByProject(standardNew);
 
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
     }
     
     /// <summary>
@@ -344,7 +360,7 @@ namespace Jalranix.DrxDataManagers
             lAreaCalculationType.Selection.RoomGroups.Clear();
 
         // Always reports kNotImplemented even though all handlers were reset.
-        return ResultStatus.kNotImplemented;
+        return ResultStatus.kNotImplementedYet;
     }
     
     /// <summary>
@@ -381,7 +397,7 @@ namespace Jalranix.DrxDataManagers
             lOptionsData.LevelPlanViewData.synchronizeToProject(); // update view plan data (via UI)
         }
 
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
     }
 
 
@@ -392,22 +408,22 @@ namespace Jalranix.DrxDataManagers
     /// </summary>
     public override ResultStatus detectPreviousVersion(ref Modules previousModuleVersion, ref Culture culture, ref int standard)
     {
-        if (DrxAreaCalculationManager.instance().getProjectCulture(Modules.kArea, ref culture) == ResultStatus.kSucceeded)
+        if (DrxAreaCalculationManager.instance().getProjectCulture(Modules.kAreaCalculationInternational, ref culture) == ResultStatus.kOk)
         {
-            ResultStatus eResultStatus = ResultStatus.kNotAvailable;
+            ResultStatus eResultStatus = ResultStatus.kNotSet;
 
-            previousModuleVersion = Modules.kArea;
+            previousModuleVersion = Modules.kAreaCalculationInternational;
             switch((int)culture)
             {
-                case (int)Culture.kEN:
+                case (int)Culture.kNeutral:
                     standard  = kStandardNRA;
                     break;
-                case (int)Culture.kDE:
+                case (int)Culture.kGerman:
                     standard  =  kStandardDIN;
                     break;
                 default:
                     DrxUtil.dbgMessage("DrxAreaCalculationInternationalizationManager::detectPreviousVersion - Invalid project culture for previous module version!");
-                    return ResultStatus.kUndefined;
+                    return ResultStatus.kNotSet;
             }
 
             // On a recognized culture this returns kNotAvailable, not kSucceeded, while
@@ -416,7 +432,7 @@ namespace Jalranix.DrxDataManagers
         }
 
 
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
     }
 
 
@@ -439,7 +455,7 @@ namespace Jalranix.DrxDataManagers
     {
         try
         {
-            return ResultStatus.kNotImplemented;
+            return ResultStatus.kNotImplementedYet;
         }
         finally
         {

@@ -19,17 +19,17 @@ namespace Jalranix.DrxDataManagers
 
         public virtual ResultStatus fixClonedElementData(DrxParametersData data)
         {
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getWorkingElementData(WorkingElementDataContext context, DrxElementHandlerManagerData elementHandlerManagerData)
         {
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus getData(WorkingElementDataContext context, Element elem, ref object data)
         {
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// ***** singleton *****
@@ -68,19 +68,19 @@ namespace Jalranix.DrxDataManagers
         {
             if (null == owningElement)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             DrxResourceManager resManager = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation);
             if (null == resManager)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             FamilyInstance tag = null;
 
             ResultStatus status = mFinishMaterialFamily.getFamilyTypes();
-            if (ResultStatus.kSucceeded != status)
+            if (ResultStatus.kOk != status)
             {
                 return status;
             }
@@ -98,7 +98,7 @@ namespace Jalranix.DrxDataManagers
             {
                 mFinishMaterialFamily.getFamilyTypeByName(resManager.getString("FamilyType_AB_RoomGroup"), ref element);
             }
-            else if (AreaBookScheduleTagType.kSubRoom == tagType)
+            else if (AreaBookScheduleTagType.kSubArea == tagType)
             {
                 mFinishMaterialFamily.getFamilyTypeByName(resManager.getString("FamilyType_AB_SubRoom"), ref element);
             }
@@ -109,7 +109,7 @@ namespace Jalranix.DrxDataManagers
             type = element as FamilySymbol;
             if (null == type)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             // The location is computed before the new tag is recorded, so a floor-area tag is not
@@ -142,12 +142,12 @@ namespace Jalranix.DrxDataManagers
         {
             if (null == owningElement)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             if (null == exportToScheduleElement)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             XYZ schedTagLocation = XYZ.Zero;
@@ -164,7 +164,7 @@ namespace Jalranix.DrxDataManagers
                 }
 
                 // No move is issued when the shift is zero within DrxUtil.compare tolerance.
-                if (CompareStatus.kSucceeded != DrxUtil.compare(movingVector, XYZ.Zero))
+                if (CompareStatus.kEquals != DrxUtil.compare(movingVector, XYZ.Zero))
                 {
                     bool bCanMove = exportToScheduleElement.Location.Move(movingVector);
                 }
@@ -181,7 +181,7 @@ namespace Jalranix.DrxDataManagers
         {
             if (null == owningElement)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             DrxAreaCalculationOptionsData areaCalculationData = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
@@ -194,19 +194,19 @@ namespace Jalranix.DrxDataManagers
             LocationPoint locationPoint = owningElement.Location as LocationPoint;
             if (null == locationPoint)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             // An owner sitting exactly at the origin is itself moved 0.001 along X, so the model
             // changes as a side effect of asking for a location. Its location is then read again.
-            if (CompareStatus.kSucceeded == DrxUtil.compare(locationPoint.Point, XYZ.Zero))
+            if (CompareStatus.kEquals == DrxUtil.compare(locationPoint.Point, XYZ.Zero))
             {
                 XYZ tempOffset = new XYZ(0.001, 0, 0);
                 owningElement.Location.Move(tempOffset);
                 locationPoint = owningElement.Location as LocationPoint;
                 if (null == locationPoint)
                 {
-                    return ResultStatus.kFailed;
+                    return ResultStatus.kFail;
                 }
             }
 
@@ -249,7 +249,7 @@ namespace Jalranix.DrxDataManagers
                         location = location + offset;
                     }
                 }
-                else if (AreaBookScheduleTagType.kSubRoom == tagType)
+                else if (AreaBookScheduleTagType.kSubArea == tagType)
                 {
                     // Sub-room offsets depend on both the area standard and whether this is the
                     // main area. Example: international main area gives Y -4.9, other standards
@@ -323,7 +323,7 @@ namespace Jalranix.DrxDataManagers
                 } //floor area
             }//using ownerViewId dispose
 
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         } //getScheduleTagLocation
 
         public ResultStatus toggleHide()
@@ -336,7 +336,7 @@ namespace Jalranix.DrxDataManagers
         {
             mFinishMaterialFamily.reset();
             mTemporaryAnnotationTagFamily.reset();
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         private readonly DrxFamily mFinishMaterialFamily = null;
@@ -363,14 +363,14 @@ namespace Jalranix.DrxDataManagers
             mExportedRooms.removeAll();
             mFloorAreaTags.removeAll();
             mViewPlanElevations.removeAll();
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus markRoomExported(Element room)
         {
             if (null == room)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
 
             // Rooms are keyed by their integer element id.
@@ -391,10 +391,10 @@ namespace Jalranix.DrxDataManagers
         {
             if (null == scheduleTag)
             {
-                return ResultStatus.kFailed;
+                return ResultStatus.kFail;
             }
             mFloorAreaTags.add(scheduleTag.Id.IntegerValue);
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

@@ -27,17 +27,17 @@ namespace Jalranix.DrxDataManagers {
         /// </summary>
         public virtual DrxEnums.ResultStatus getWorkingElementData(DrxEnums.WorkingElementDataContext context, DrxElementHandlerManagerData elementHandlerManagerData) {
             if (elementHandlerManagerData == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
             if (context == DrxEnums.WorkingElementDataContext.creationData) {
                 elementHandlerManagerData.add(mFloorAreaFamily, null);
-            } else if (context == DrxEnums.WorkingElementDataContext.cloneData) {
+            } else if (context == DrxEnums.WorkingElementDataContext.kClonedElements) {
                 DrxFamily RuleBase = mFloorAreaFamily;
                 elementHandlerManagerData.add(RuleBase, RuleBase);
             } else if (context == DrxEnums.WorkingElementDataContext.legacyData) {
                 elementHandlerManagerData.add(mFloorAreaFamilyACL, mFloorAreaFamily);
             }
-            return DrxEnums.ResultStatus.ok;
+            return DrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Deletes the cloned element only when the data is exactly DrxFloorData, not a subclass.
@@ -45,16 +45,16 @@ namespace Jalranix.DrxDataManagers {
         /// </summary>
         public virtual DrxEnums.ResultStatus fixClonedElementData(DrxParametersData data) {
             if (data == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
             if (data.Element == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
             DrxEnums.ResultStatus LoFloorBase;
             if (data.GetType() == typeof(DrxFloorData)) {
                 LoFloorBase = DrxUtil.deleteElement(data.Element, true);
             } else {
-                LoFloorBase = DrxEnums.ResultStatus.invalidParameter;
+                LoFloorBase = DrxEnums.ResultStatus.kInvalidInput;
             }
             return LoFloorBase;
         }
@@ -65,7 +65,7 @@ namespace Jalranix.DrxDataManagers {
         public virtual DrxEnums.ResultStatus validateData(DrxEnums.WorkingElementDataContext context, object data) {
             if (context == DrxEnums.WorkingElementDataContext.legacyData) {
                 DrxArray loArray = data as DrxArray;
-                DrxResourceManager prResourceManager = DrxResourceManagerProvider.getProjectResourceManager(DrxEnums.Modules.areaCalculation);
+                DrxResourceManager prResourceManager = DrxResourceManagerProvider.getProjectResourceManager(DrxEnums.Modules.kAreaCalculationInternational);
 
                 DrxAreaCalculationOptionsData acoptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 
@@ -73,18 +73,18 @@ namespace Jalranix.DrxDataManagers {
                 // than this. A missing array, resource manager, frame name or options all give
                 // invalidElement.
                 if (loArray == null) {
-                    return DrxEnums.ResultStatus.invalidElement;
+                    return DrxEnums.ResultStatus.kInvalidData;
                 }
                 if (prResourceManager == null) {
-                    return DrxEnums.ResultStatus.invalidElement;
+                    return DrxEnums.ResultStatus.kInvalidData;
                 }
 
                 string brFloorFrameStr = prResourceManager.getString("ParamFloorAreaTagTypeFrameHeight");
                 if (brFloorFrameStr == null) {
-                    return DrxEnums.ResultStatus.invalidElement;
+                    return DrxEnums.ResultStatus.kInvalidData;
                 }
                 if (acoptions == null) {
-                    return DrxEnums.ResultStatus.invalidElement;
+                    return DrxEnums.ResultStatus.kInvalidData;
                 }
 
                 //security because remove works on internal iterator and so index is incremented, on some collection it crashes (example element.AvailableDrxParameterName), we use at + removeAt (instead of remove) in this function.
@@ -95,10 +95,10 @@ namespace Jalranix.DrxDataManagers {
                     DrxParameterDataArray loParameter = loArray.getAt(loIndex) as DrxParameterDataArray;
                     if (loParameter != null) {
                         // legacy
-                        if (loParameter.FamilyId == DrxEnums.FamilyId.floorAreaLegacy) {
+                        if (loParameter.FamilyId == DrxEnums.FamilyId.kACLFloorArea) {
                             if (acoptions.CurrentStandard == 151) {
-                                if ((DrxUtilDb.compare(loParameter.Name, "FloorArea_Left_m2_%") == DrxEnums.CompareStatus.equal)
-                                    || (DrxUtilDb.compare(loParameter.Name, "FloorArea_Left_Sectors_abc") == DrxEnums.CompareStatus.equal)
+                                if ((DrxUtilDb.compare(loParameter.Name, "FloorArea_Left_m2_%") == DrxEnums.CompareStatus.kEquals)
+                                    || (DrxUtilDb.compare(loParameter.Name, "FloorArea_Left_Sectors_abc") == DrxEnums.CompareStatus.kEquals)
                                     ) {
                                     loArray.removeAt(loIndex);
                                     // Decrements here as well because continue skips the decrement
@@ -113,7 +113,7 @@ namespace Jalranix.DrxDataManagers {
                     loIndex--;
                 }
             }
-            return DrxEnums.ResultStatus.ok;
+            return DrxEnums.ResultStatus.kOk;
         }
         /// <summary>
         /// Rebuilds a floor area tag from imported or cloned data at its stored location and owner
@@ -121,20 +121,20 @@ namespace Jalranix.DrxDataManagers {
         /// </summary>
         public virtual DrxEnums.ResultStatus setData(DrxEnums.WorkingElementDataContext context, DrxImportData data) {
             DrxPersistencyContext loPersistencyContext = null;
-            DrxEnums.ResultStatus lrStatus = DrxEnums.ResultStatus.ok;
+            DrxEnums.ResultStatus lrStatus = DrxEnums.ResultStatus.kOk;
             if (data == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
-            if ((context == DrxEnums.WorkingElementDataContext.cloneData) || (context == DrxEnums.WorkingElementDataContext.legacyData)) {
+            if ((context == DrxEnums.WorkingElementDataContext.kClonedElements) || (context == DrxEnums.WorkingElementDataContext.legacyData)) {
                 //FILLS RESULT DATA
                 DrxFloorData parameters = data.ParametersData as DrxFloorData;
                 DrxAreaCalculationOptionsData acoptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
 
                 if (parameters == null) {
-                    return DrxEnums.ResultStatus.invalidElement;
+                    return DrxEnums.ResultStatus.kInvalidData;
                 }
 
-                if ((context != DrxEnums.WorkingElementDataContext.cloneData) || (acoptions == null) || (153 != acoptions.CurrentStandard)) {
+                if ((context != DrxEnums.WorkingElementDataContext.kClonedElements) || (acoptions == null) || (153 != acoptions.CurrentStandard)) {
                     parameters.checkCustomData();
 
                     //reinit familly and elements
@@ -145,7 +145,7 @@ namespace Jalranix.DrxDataManagers {
                     // stays null and the persistency context gets a null element.
                     createFloorArea(data.Location, parameters, ref LoElement, null, data.OwnerViewId.getElementView());
 
-                    using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.revit)) {
+                    using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters)) {
                         loPersistencyContext = persistencyContext;
                         loPersistencyContext.Element = LoElement;
                         loPersistencyContext.AdditionalData = mFloorAreaFamily;
@@ -156,7 +156,7 @@ namespace Jalranix.DrxDataManagers {
             return lrStatus;
         }
         public virtual DrxEnums.ResultStatus endSetData(DrxEnums.WorkingElementDataContext context) {
-            return DrxEnums.ResultStatus.ok;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         /// <summary>
@@ -186,7 +186,7 @@ namespace Jalranix.DrxDataManagers {
             AnnotationSymbol loFloorAreaTag = null;
 
             if (floorAreaData == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
 
             if (floorAreaTag != null) {
@@ -200,7 +200,7 @@ namespace Jalranix.DrxDataManagers {
                 loAnnotationSymbolType = mFloorAreaFamily.FirstAnnotationSymbolType;
             }
             if (loAnnotationSymbolType == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
             // With no existing tag and no tagLocation, the tag is placed at the origin.
             if (tagLocation != null) {
@@ -227,19 +227,19 @@ namespace Jalranix.DrxDataManagers {
             if (view != null) {
                 // An explicit view places the tag there. Otherwise the factory's default view is
                 // used.
-                lrStatus = DrxElementFactory.instance().newInstance(loPointXYZ, loAnnotationSymbolType, loLevel, DrxEnums.Colors.bluePurple, view, ref loFloorAreaTag);
+                lrStatus = DrxElementFactory.instance().newInstance(loPointXYZ, loAnnotationSymbolType, loLevel, DrxEnums.Colors.kMagenta, view, ref loFloorAreaTag);
             } else {
-                lrStatus = DrxElementFactory.instance().newInstance(loPointXYZ, loAnnotationSymbolType, loLevel, DrxEnums.Colors.bluePurple, ref loFloorAreaTag);
+                lrStatus = DrxElementFactory.instance().newInstance(loPointXYZ, loAnnotationSymbolType, loLevel, DrxEnums.Colors.kMagenta, ref loFloorAreaTag);
             }
             if (loFloorAreaTag == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
 
             floorArea = loFloorAreaTag;
             // Remembers the last created tag, which is then exposed through FloorAreaValid.
             mFloorAreaValid.setElement(loFloorAreaTag);
 
-            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.revit)) {
+            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters)) {
                 loPersistencyContext = persistencyContext;
 
                 // init persistency parameters
@@ -264,12 +264,12 @@ namespace Jalranix.DrxDataManagers {
         /// </summary>
         public unsafe DrxEnums.ResultStatus getElementConstructionArea(Element element, double* area) {
             if (element == null) {
-                return DrxEnums.ResultStatus.invalidElement;
+                return DrxEnums.ResultStatus.kInvalidData;
             }
 
             DrxGeProfile LoProfile = DrxFullGeometryManager.instance().getProjectedProfile(element, true);
             if (LoProfile == null) {
-                return DrxEnums.ResultStatus.invalidParameter;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             DrxGeProfile LoOuterContour;
@@ -282,12 +282,12 @@ namespace Jalranix.DrxDataManagers {
             }
 
             if (LoOuterContour == null) {
-                return DrxEnums.ResultStatus.invalidParameter;
+                return DrxEnums.ResultStatus.kInvalidInput;
             }
 
             *area = LoOuterContour.Area;
 
-            return DrxEnums.ResultStatus.ok;
+            return DrxEnums.ResultStatus.kOk;
         }
 
         public void reset() {
@@ -310,9 +310,9 @@ namespace Jalranix.DrxDataManagers {
         public void init() {
             DrxAreaCalculationOptionsData acoptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
             if ((acoptions != null) && (153 == acoptions.CurrentStandard)) {
-                mFloorAreaFamily.init("FileFamilyFloorAreaTagDIN277-2016", "", DrxFamily.Type.legacy, FamilyId.floorArea);
+                mFloorAreaFamily.init("FileFamilyFloorAreaTagDIN277-2016", "", DrxFamily.Type.legacy, FamilyId.kACIFloorArea);
             } else {
-                mFloorAreaFamily.init("FileFamilyFloorAreaTag", "", DrxFamily.Type.legacy, FamilyId.floorArea);
+                mFloorAreaFamily.init("FileFamilyFloorAreaTag", "", DrxFamily.Type.legacy, FamilyId.kACIFloorArea);
             }
         }
 

@@ -19,6 +19,20 @@ namespace Jalranix.BrxParameters
 		private int mnId;
 		private BrxEnums.ParameterGroups mParameterGroup;
 
+		public BrxParameterDefinitionGroup() : this(-1)
+		{
+		}
+
+		/// <summary>
+		/// A group with the id, an empty name and no parameter group yet.
+		/// </summary>
+		public BrxParameterDefinitionGroup(int nId)
+		{
+			mnId = nId;
+			mName = new BrxUtils.BrxStringResource();
+			mParameterGroup = BrxEnums.ParameterGroups.kInvalid;
+		}
+
 		public int Id
 		{
 			get
@@ -110,12 +124,12 @@ namespace Jalranix.BrxParameters
 		public virtual BrxEnums.ResultStatus resetProjectResource()
 		{
 			reset();
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		public virtual BrxEnums.ResultStatus purgeProjectResource()
 		{
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -125,7 +139,7 @@ namespace Jalranix.BrxParameters
 		public virtual BrxEnums.ResultStatus setCultureToProjectResource(BrxEnums.Culture culture)
 		{
 			mName.reset(culture);
-			return BrxEnums.ResultStatus.Succeeded;
+			return BrxEnums.ResultStatus.kOk;
 		}
 
 		[return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.U1)]

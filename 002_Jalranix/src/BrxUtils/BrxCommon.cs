@@ -7,11 +7,7 @@ using System.Collections;
 using System.Windows;
 using Jalranix.BrxApplication;
 using Jalranix.BrxEnums;
-using Jalranix.BrxDatabaseDocument;
-using Jalranix.BrxRevitApi;
 using Autodesk.Revit.DB.Structure;
-using Autodesk.Revit.DB.Electrical;
-using BrxCommonDb;
 using System.Runtime.InteropServices;
 
 namespace Jalranix.BrxUtils
@@ -55,7 +51,7 @@ namespace Jalranix.BrxUtils
         /// </summary>
         public static ResultStatus supressWarnings(Transaction t)
         {
-            ResultStatus res = ResultStatus.eOk;
+            ResultStatus res = ResultStatus.kOk;
             try
             {
                 FailureHandlingOptions failOptions = t.GetFailureHandlingOptions();
@@ -66,7 +62,7 @@ namespace Jalranix.BrxUtils
             }
             catch (Exception)
             {
-                res = ResultStatus.eFailed;
+                res = ResultStatus.kFail;
             }
             return res;
         }

@@ -39,7 +39,7 @@ namespace Jalranix.BrxUtils
         public virtual ResultStatus getAllElementsInProject(ElementArray elements)
         {
             BrxElementIdArray elementIds = null;
-            ResultStatus rStatus = ResultStatus.RsSuccess;
+            ResultStatus rStatus = ResultStatus.kOk;
             // Elements of both types are gathered into one array; results from an earlier call are
             // cleared first.
             elements.Clear();
@@ -50,7 +50,7 @@ namespace Jalranix.BrxUtils
                     elementIds = ids;
                     BrxCacheManager.instance();
                     // Only the status of the last type searched is returned.
-                    rStatus = BrxCacheManager.getElementsByClass(mTypes[i], bProfile: true, bUseSegregatedCache: false, elementIds);
+                    rStatus = BrxCacheManager.getElementsByClass(mTypes[i], true, false, elementIds);
                     for (int j = 0; j < elementIds.Size; j++)
                     {
                         elements.Append(elementIds.getElementAt(j));

@@ -37,7 +37,7 @@ namespace Jalranix.DrxApplication
 			mResult = Autodesk.Revit.UI.Result.Succeeded;
 			// One below the first command value marks "no command assigned" until a derived
 			// command sets its own.
-			mCommand = DrxE.Commands.JalranixCommandFirst - 1;
+			mCommand = DrxE.Commands.kAreabook_AreaCalculation - 1;
 		}
 
 		#region handle disposable items
@@ -76,6 +76,17 @@ namespace Jalranix.DrxApplication
 		public virtual DrxExternalApplication externalApplication()
 		{
 			return null;
+		}
+
+		/// <summary>
+		/// Whether the commands' transactions drop warnings (after the Rrx family's
+		/// RrxExternalCommand; nothing in the Drx family turns it on).
+		/// </summary>
+		protected static bool mDisableWarnings = false;
+
+		public static bool isWarningsDisabled()
+		{
+			return mDisableWarnings;
 		}
 
 		/// <summary>

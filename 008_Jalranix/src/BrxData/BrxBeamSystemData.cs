@@ -1,14 +1,10 @@
 using Jalranix.BrxUtils;
-using Jalranix.BrxUtils.BrxDataProperties;
-using Jalranix.BrxUtils.BrxDataRegistrationProperties;
 using Jalranix.BrxEnums;
 using Jalranix.BrxDataManagers;
-using Jalranix.BrxRendererDtM;
 using Jalranix.BrxData;
 using Jalranix.BrxData.BrxProperties;
 using System.Runtime.InteropServices;
 using System;
-using Jalranix.BrxUtils.BrxDataReports;
 
 namespace Jalranix.BrxData
 {
@@ -77,7 +73,7 @@ namespace Jalranix.BrxData
         double value = 0.0, valueData = 0.0;
         getFieldValue(i, ref value);
         data.getFieldValue(i, ref valueData);
-        if (BrxUtilDb.compare(value, valueData) != CompareStatus.kEqual)
+        if (BrxUtilDb.compare(value, valueData) != CompareStatus.kEquals)
           return retVal;
       }
       // Systems whose Revit types differ are kept apart even when their measurements match.
@@ -91,7 +87,7 @@ namespace Jalranix.BrxData
         {
           Autodesk.Revit.DB.Element type1Element = BrxElementId.getElement(bbiElement.GetTypeId());
           Autodesk.Revit.DB.Element type2Element = BrxElementId.getElement(otherElement.GetTypeId());
-          if (BrxUtil.compare(type1Element, type2Element) != CompareStatus.kEqual)
+          if (BrxUtil.compare(type1Element, type2Element) != CompareStatus.kEquals)
             return retVal;
         }
       }
@@ -106,7 +102,7 @@ namespace Jalranix.BrxData
         return -1;
       // Components are matched by position, so equal lists in a different order still count as
       // different.
-      if (BrxUtilDb.compare(l1.size(), l2.size()) != CompareStatus.kEqual)
+      if (BrxUtilDb.compare(l1.size(), l2.size()) != CompareStatus.kEquals)
         return retVal;
       BrxQuantityData c1, c2;
       for (int i = 0; i < l1.size(); i++)
@@ -128,7 +124,7 @@ namespace Jalranix.BrxData
     {
       // kEmpty gives a bare instance; every other kind goes through the standard manager, so it
       // depends on that manager being set.
-      if (newDataType == NewDataType.kEmpty)
+      if (newDataType == NewDataType.kNewInstance)
         return new BrxBeamSystemData();
       BrxIData idata = null;
       BrxIStandardManager standardManager = BrxBuildingBookInternationalizationManager.instance().StandardManager;
@@ -139,7 +135,7 @@ namespace Jalranix.BrxData
       }
       // The result status is not checked; a failed creation shows up as a null or wrong-typed
       // idata and is caught by the cast below.
-      ResultStatus rs = standardManager.createData(ref idata, DataType.kBeamSystem);
+      ResultStatus rs = standardManager.createData(ref idata, DataType.kBbiBeamSystemData);
       BrxBeamSystemData data = idata as BrxBeamSystemData;
       if (data == null)
       {
@@ -180,9 +176,9 @@ namespace Jalranix.BrxData
 
     public override ResultStatus createProperties(BrxPropertiesContext context)
     {
-      if (context == null) return ResultStatus.kNullPtr;
-      if (context.Properties == null) return ResultStatus.kNullPtr;
-      if (context.Properties.DataGridView == null) return ResultStatus.kNullPtr;
+      if (context == null) return ResultStatus.kNullReference;
+      if (context.Properties == null) return ResultStatus.kNullReference;
+      if (context.Properties.DataGridView == null) return ResultStatus.kNullReference;
 
       // The context menu comes first; if it fails, none of the base or field-group properties are
       // added.
@@ -217,13 +213,13 @@ namespace Jalranix.BrxData
       if (rs != ResultStatus.kOk)
         return rs;
 
-      if (propertyModified == null) return ResultStatus.kNullPtr;
-      if (propertyModified.Parent == null) return ResultStatus.kNullPtr;
-      if (propertyModified.Parent.Parent == null) return ResultStatus.kNullPtr;
+      if (propertyModified == null) return ResultStatus.kNullReference;
+      if (propertyModified.Parent == null) return ResultStatus.kNullReference;
+      if (propertyModified.Parent.Parent == null) return ResultStatus.kNullReference;
       if (propertyModified.Parent.Parent.DataGridView == null)
-        return ResultStatus.kNullPtr;
-      if (propertyModified.Value == null) return ResultStatus.kNullPtr;
-      if (propertyModified.Value.ValueCurrent == null) return ResultStatus.kNullPtr;
+        return ResultStatus.kNullReference;
+      if (propertyModified.Value == null) return ResultStatus.kNullReference;
+      if (propertyModified.Value.ValueCurrent == null) return ResultStatus.kNullReference;
 
       return ResultStatus.kOk;
     }
@@ -232,7 +228,7 @@ namespace Jalranix.BrxData
 
       BrxHighlightContext context = obj as BrxHighlightContext;
       if (context == null)
-        return ResultStatus.kNullPtr;
+        return ResultStatus.kNullReference;
       BrxElementIdArray resultElements = null;
       BrxElementIdArray resultElementsIsolate = null;
       // Highlighting and isolating each build their own set of related elements for the same
@@ -273,20 +269,20 @@ namespace Jalranix.BrxData
         return;
       }
 
-      BrxQuantityConfigurationData config = new BrxQuantityConfigurationData();
+      Jalranix.CyvivikData.CyvivikQuantityConfigurationData config = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
       if (config != null)
       {
         // These fields are added in a different order from EFields (width comes before length);
         // the configuration is keyed by field id, not by position.
-        config.addField(BuildingBookStandard.kBbi, Fields.kName);
-        config.addField(BuildingBookStandard.kBbi, Fields.kComponents);
-        config.addField(BuildingBookStandard.kBbi, Fields.kArea);
-        config.addField(BuildingBookStandard.kBbi, Fields.kCircumference);
-        config.addField(BuildingBookStandard.kBbi, Fields.kWidth);
-        config.addField(BuildingBookStandard.kBbi, Fields.kLength);
-        config.addField(BuildingBookStandard.kBbi, Fields.kQuantityId);
-        config.addField(BuildingBookStandard.kBbi, Fields.kHostQuantityId);
-        config.addField(BuildingBookStandard.kBbi, Fields.kIgnore);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Name);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Components);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Area);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Circumference);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Width);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Length);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_QuantityId);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_HostQuantityId);
+        config.addField(BuildingBookStandard.kInternational, Fields.kBbiBeamSystem_Ignore);
       }
       registerData(registerContextData, config);
       registerFields();
@@ -323,19 +319,19 @@ namespace Jalranix.BrxData
     }
     public override DataType getDataType()
     {
-      return DataType.kBeamSystem;
+      return DataType.kBbiBeamSystemData;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
     {
       if (nIndex == (int)BrxBuildingBookManager.EQueryId.kIgnoreField)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kIgnore, ref bValue);
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxQuantityDataArray arr)
     {
       if (nIndex == (int)BrxBuildingBookManager.EQueryId.kElementComponents)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kComponents, ref arr);
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
     {
@@ -343,20 +339,20 @@ namespace Jalranix.BrxData
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kQuantityId, ref intArray);
       if (nIndex == (int)BrxBuildingBookManager.EQueryId.kHostQuantityIdField)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kHostQuantityId, ref intArray);
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
     {
       // The element quantity for a beam system is its area.
       if (nIndex == (int)BrxBuildingBookManager.EQueryId.kElementQuantityField)
         return base.getFieldValueExt((int)BrxBeamSystemData.EFields.kArea, ref dValue);
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
     public override ResultStatus update(BrxQuantityData oldData, BrxPropertiesContext context)
     {
       BrxBeamSystemData bbiOldData = oldData as BrxBeamSystemData;
       if (bbiOldData == null)
-        return ResultStatus.kNullPtr;
+        return ResultStatus.kNullReference;
       // When the element type has changed, the update is skipped but still reports kOk, so callers
       // cannot tell it was skipped.
       if (mElementTypeId.CompareTo(bbiOldData.mElementTypeId) != 0)
@@ -370,7 +366,7 @@ namespace Jalranix.BrxData
     }
     public override ResultStatus setAdditionalDataToDialog(BrxPropertiesContext context)
     {
-      if (context == null) return ResultStatus.kNullPtr;
+      if (context == null) return ResultStatus.kNullReference;
       BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, "FieldGroupBbiBeamSystem", (int)EFields.kComponents, true, true);
       BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiBeamSystem", mElementId.getElement(), true);
 
@@ -384,7 +380,7 @@ namespace Jalranix.BrxData
       // place.
       if (!string.IsNullOrWhiteSpace(family))
         return family;
-      BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBook);
+      BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
       // If the resource manager is missing, an empty string is returned rather than null.
       if (resourceManager == null)
         return "";
@@ -394,10 +390,10 @@ namespace Jalranix.BrxData
     {
       // The cached object acts only as a prototype for a new kNotInitialized instance, which goes
       // through the standard manager; the cached object itself is never returned.
-      BrxBeamSystemData data = BrxCacheManager.getObject(DataType.kBeamSystem) as BrxBeamSystemData;
+      BrxBeamSystemData data = BrxCacheManager.getObject(DataType.kBbiBeamSystemData) as BrxBeamSystemData;
       if (data == null)
         return null;
-      BrxBeamSystemData newData = data.createNew(NewDataType.kNotInitialized) as BrxBeamSystemData;
+      BrxBeamSystemData newData = data.createNew(NewDataType.kNewInstance) as BrxBeamSystemData;
       return newData;
     }
     /// <summary>
@@ -407,18 +403,18 @@ namespace Jalranix.BrxData
     public static ResultStatus registerFields()
     {
       BrxFieldsManager fm = BrxFieldsManager.instance();
-      if (fm == null) return ResultStatus.kNullPtr;
+      if (fm == null) return ResultStatus.kNullReference;
       BrxFieldDefinitionData fieldDefinitionData;
       BrxFieldDefinitionGroupData fieldDefinitionGroup = new BrxFieldDefinitionGroupData();
-      fieldDefinitionGroup.Name.set("FieldGroupBbiBeamSystem", false, Modules.kNone, Culture.kNone);
+      fieldDefinitionGroup.Name.set("FieldGroupBbiBeamSystem", false, Modules.kNone, Culture.kInvalid);
       // Each DataIndex must match the EFields value that getFieldValue uses for the same field, or
       // the dialog would read and write the wrong slot.
       fieldDefinitionGroup.Index = 0;
       fieldDefinitionGroup.TreeLevels = 0;
-      fm.addFieldDefinitionGroup(FieldGroups.kBbiBeamSystem, DataType.kBeamSystem, fieldDefinitionGroup);
+      fm.addFieldDefinitionGroup(FieldGroups.kBbiBeamSystem, DataType.kBbiBeamSystemData, fieldDefinitionGroup);
 
       BrxFieldDefinitionData fName = new BrxFieldDefinitionDataString();
-      fName.Name.set("FieldElement", true, Modules.kBuildingBook, Culture.kSystem);
+      fName.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fName.UiGroupData = fieldDefinitionGroup;
       // The UiIndex values (2, 4, 5, 6, 7, 9, 11, 12) set the row order in the dialog, which
       // differs from the EFields order; for example, ignore at 11 comes after quantity id at 9.
@@ -431,21 +427,21 @@ namespace Jalranix.BrxData
       fName.UiMultiEdit = true;
       fName.UIColumnCanBeHidden = false;
       ((BrxFieldDefinitionDataString)fName).UiFormatType = BrxFieldDefinitionDataString.EFormatType.kEllipsis;
-      fm.addFieldDefinition(Fields.kName, fName);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Name, fName);
 
       // The component field gets no UiIndex here, so it keeps the definition's default position.
       BrxFieldDefinitionQuantityDataArray compArr = new BrxFieldDefinitionQuantityDataArray();
-      compArr.Name.set("FieldComponents", true, Modules.kBuildingBook, Culture.kSystem);
+      compArr.Name.set("FieldComponents", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       compArr.UiGroupData = fieldDefinitionGroup;
       compArr.DataIndex = (int)EFields.kComponents;
       compArr.UiEditable = true;
       compArr.DefaultDataType = DataType.kInvalid;
       compArr.UIColumnCanBeHidden = false;
       compArr.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kEllipsis;
-      fm.addFieldDefinition(Fields.kComponents, compArr);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Components, compArr);
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-      fieldDefinitionData.Name.set("FieldArea", true, Modules.kBuildingBook, Culture.kSystem);
+      fieldDefinitionData.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiGroupData = fieldDefinitionGroup;
       fieldDefinitionData.UiIndex = 4;
       fieldDefinitionData.DataIndex = (int)EFields.kArea;
@@ -454,13 +450,13 @@ namespace Jalranix.BrxData
       fieldDefinitionData.UiCanBeOverriden = true;
       fieldDefinitionData.UiReadOnly = true;
       fieldDefinitionData.UiProcessReadOnly = true;
-      fieldDefinitionData.UiUnits = Units.kMeterSquared;
+      fieldDefinitionData.UiUnits = Units.kArea;
       fieldDefinitionData.UiValidationArray.add(fm.ValidatorArea);
       fieldDefinitionData.UiProcessNotAvailable = true;
-      fm.addFieldDefinition(Fields.kArea, fieldDefinitionData);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Area, fieldDefinitionData);
 
       BrxFieldDefinitionDataBoolean fIgnore = new BrxFieldDefinitionDataBoolean();
-      fIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBook, Culture.kSystem);
+      fIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fIgnore.UiGroupData = fieldDefinitionGroup;
       fIgnore.UiIndex = 11;
       fIgnore.DataIndex = (int)EFields.kIgnore;
@@ -473,13 +469,13 @@ namespace Jalranix.BrxData
       fIgnore.UiValidationArray.add(fm.ValidatorBool);
       fIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kEllipsis;
       fIgnore.UIColumnCanBeHidden = false;
-      fm.addFieldDefinition(Fields.kIgnore, fIgnore);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Ignore, fIgnore);
       // Setting this marks the ignore field as the group's ignore flag, which is the same field
       // returned for the kIgnoreField query.
       fieldDefinitionGroup.IgnoreFieldDefinitionData = fIgnore;
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-      fieldDefinitionData.Name.set("FieldCircumference", true, Modules.kBuildingBook, Culture.kSystem);
+      fieldDefinitionData.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiGroupData = fieldDefinitionGroup;
       fieldDefinitionData.UiIndex = 5;
       fieldDefinitionData.DataIndex = (int)EFields.kCircumference;
@@ -488,18 +484,18 @@ namespace Jalranix.BrxData
       fieldDefinitionData.UiCanBeOverriden = true;
       fieldDefinitionData.UiReadOnly = true;
       fieldDefinitionData.UiProcessReadOnly = true;
-      fieldDefinitionData.UiUnits = Units.kMeter;
+      fieldDefinitionData.UiUnits = Units.kLength;
       fieldDefinitionData.UiValidationArray.add(fm.ValidatorLength);
       fieldDefinitionData.UiProcessNotAvailable = true;
-      fm.addFieldDefinition(Fields.kCircumference, fieldDefinitionData);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Circumference, fieldDefinitionData);
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-      fieldDefinitionData.Name.set("FieldLength", true, Modules.kBuildingBook, Culture.kSystem);
+      fieldDefinitionData.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiGroupData = fieldDefinitionGroup;
       fieldDefinitionData.UiIndex = 6;
       fieldDefinitionData.DataIndex = (int)EFields.kLength;
       fieldDefinitionData.UiEditable = true;
-      fieldDefinitionData.UiUnits = Units.kMeter;
+      fieldDefinitionData.UiUnits = Units.kLength;
       fieldDefinitionData.UiProcessModified = true;
       fieldDefinitionData.UiCanBeOverriden = true;
       fieldDefinitionData.UiReadOnly = true;
@@ -509,12 +505,12 @@ namespace Jalranix.BrxData
       // Length, width and both id arrays show this text when no value is set; area and
       // circumference do not set it.
       BrxStringResource notAvailable = new BrxStringResource();
-      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBook, Culture.kSystem);
+      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiShowWhenValueNotSet = notAvailable;
-      fm.addFieldDefinition(Fields.kLength, fieldDefinitionData);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Length, fieldDefinitionData);
 
       fieldDefinitionData = new BrxFieldDefinitionDataDouble();
-      fieldDefinitionData.Name.set("FieldWidth", true, Modules.kBuildingBook, Culture.kSystem);
+      fieldDefinitionData.Name.set("FieldWidth", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiGroupData = fieldDefinitionGroup;
       fieldDefinitionData.UiIndex = 7;
       fieldDefinitionData.DataIndex = (int)EFields.kWidth;
@@ -523,16 +519,16 @@ namespace Jalranix.BrxData
       fieldDefinitionData.UiCanBeOverriden = true;
       fieldDefinitionData.UiReadOnly = true;
       fieldDefinitionData.UiProcessReadOnly = true;
-      fieldDefinitionData.UiUnits = Units.kMeter;
+      fieldDefinitionData.UiUnits = Units.kLength;
       fieldDefinitionData.UiProcessNotAvailable = true;
       fieldDefinitionData.UiValidationArray.add(fm.ValidatorLength);
       notAvailable = new BrxStringResource();
-      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBook, Culture.kSystem);
+      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       fieldDefinitionData.UiShowWhenValueNotSet = notAvailable;
-      fm.addFieldDefinition(Fields.kWidth, fieldDefinitionData);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_Width, fieldDefinitionData);
 
       BrxFieldDefinitionDataIntegerArray intData = new BrxFieldDefinitionDataIntegerArray();
-      intData.Name.set("FieldQuantityId", true, Modules.kBuildingBook, Culture.kSystem);
+      intData.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       intData.UiGroupData = fieldDefinitionGroup;
       intData.UiIndex = 9;
       intData.DataIndex = (int)EFields.kQuantityId;
@@ -540,22 +536,22 @@ namespace Jalranix.BrxData
       // Sorted is set for both id arrays.
       intData.Sorted = true;
       notAvailable = new BrxStringResource();
-      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBook, Culture.kSystem);
+      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       intData.UiShowWhenValueNotSet = notAvailable;
-      fm.addFieldDefinition(Fields.kQuantityId, intData);
+      fm.addFieldDefinition(Fields.kBbiBeamSystem_QuantityId, intData);
 
       intData = new BrxFieldDefinitionDataIntegerArray();
-      intData.Name.set("FieldHostQuantityId", true, Modules.kBuildingBook, Culture.kSystem);
+      intData.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       intData.UiGroupData = fieldDefinitionGroup;
       intData.UiIndex = 12;
       intData.DataIndex = (int)EFields.kHostQuantityId;
       intData.UiEditable = true;
       intData.Sorted = true;
       notAvailable = new BrxStringResource();
-      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBook, Culture.kSystem);
+      notAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
       intData.UiShowWhenValueNotSet = notAvailable;
       // Only this last add's status is returned; failures of the earlier adds are not reported.
-      return fm.addFieldDefinition(Fields.kHostQuantityId, intData);
+      return fm.addFieldDefinition(Fields.kBbiBeamSystem_HostQuantityId, intData);
     }
     public static void setSubcomponentProperName(BrxSubcomponentData subcomponentData)
     {

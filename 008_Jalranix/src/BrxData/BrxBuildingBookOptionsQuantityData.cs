@@ -1,4 +1,3 @@
-using Jalranix.BrxConstants;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
@@ -37,12 +36,12 @@ namespace Jalranix.BrxData
             // The data type is fetched once so the cache, internationalization and configuration
             // registrations all use the same key.
             DataType eDataType = getDataType();
-            BrxQuantityConfigurationData configuration = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData configuration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
             // The cache gets its own new instance, not this object.
             BrxCacheManager.registerObject(
                 eDataType,
-                this.createNew(NewDataType.eCache));
+                this.createNew(NewDataType.kNewCompleteData));
 
             if (registerContextData != null)
             {
@@ -52,26 +51,26 @@ namespace Jalranix.BrxData
             
             // Configuration is registered before fields are added, so the manager holds the same
             // object that later receives the fields.
-            BrxBrxQuantityConfigurationManager.instance().registerQuantityData(eDataType, configuration);
+            Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(eDataType, configuration);
 
             // Adds the quantity fields plus the inclusion switches and thresholds that the floor
             // algorithm reads; removing one makes its getFieldValue calls fail.
             if (configuration != null)
             {
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eSingleQuantity);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eGrossQuantity);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eNetQuantity);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eVolumeQuantity);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldIncRentalOat);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldVOBThresholdRentable);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldIncUsableOat);
-							configuration.addField(BuildingBookStandard.eBuildingBook_DefaultStandard, Fields.eBuildingBook_FieldVOBThresholdUsable);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eSingleQuantity);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eGrossQuantity);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eNetQuantity);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eVolumeQuantity);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldIncRentalOat);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldVOBThresholdRentable);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldIncUsableOat);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldVOBThresholdUsable);
             }
         }
 
         public override DataType getDataType()
         {
-            return DataType.eBuildingBook_DataTypeOptionsQuantityData;
+            return DataType.kBbiOptionsQuantityData;
         }
     }
 }

@@ -7,8 +7,6 @@ using System.Runtime.InteropServices;
 using Jalranix.BrxData;
 using Jalranix.BrxUtils;
 using Jalranix.BrxEnums;
-using Jalranix.BrxCadDb;
-using Jalranix.Units;
 using Jalranix.BrxGeometry;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB;
@@ -18,6 +16,16 @@ namespace Jalranix.BrxData
 {
 	public class BrxBuildingData : BrxIPersistency, IDisposable
 	{
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
       protected readonly List<BrxQuantityDataArray> mQuantityDataArrayArray;
 		protected readonly BrxIntInfoSortedArray mQuantityDataArraySortByQuantityId;
 		protected readonly BrxArray mQuantityDataArraySortById;
@@ -80,7 +88,7 @@ namespace Jalranix.BrxData
 		{
 			if (oldData == null)
 			{
-				return ResultStatus.INVALID_INPUT;
+				return ResultStatus.kInvalidInput;
 			}
 
 			for (int iElement = 0; iElement < 31; iElement++)
@@ -101,7 +109,7 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
       /// <summary>
@@ -147,7 +155,7 @@ namespace Jalranix.BrxData
 				}
 			}
 
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
       //!< Add a specific piece of quantity data to one of the arrays based on its element type, but ignoring whether
@@ -158,7 +166,7 @@ namespace Jalranix.BrxData
 
 			if (quantityData == null)
 			{
-				return ResultStatus.INVALID_INPUT;
+				return ResultStatus.kInvalidInput;
 			}
 
 			// Indexing with the category value throws when the list is shorter than that slot.
@@ -166,7 +174,7 @@ namespace Jalranix.BrxData
 			BrxQuantityDataArray quantityDataArray = (BrxQuantityDataArray)mQuantityDataArrayArray[(int)elementCategory];
 			if (quantityDataArray == null)
 			{
-				return ResultStatus.INVALID_INPUT;
+				return ResultStatus.kInvalidInput;
 			}
 
 			// The item goes into the category array before any lookup, so a later failure leaves
@@ -199,7 +207,7 @@ namespace Jalranix.BrxData
 				// getElementByElementID builds.
 				mQuantityDataArraySortByElementId.insertSorted(elemId.IntegerValue, quantityData);
 			}
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
       //!< Remove all data including sorted string data and reset settings to default
@@ -243,10 +251,10 @@ namespace Jalranix.BrxData
 			quantityData = element;
 			if (element == null)
 			{
-				return ResultStatus.KEY_NOT_FOUND;
+				return ResultStatus.kNotFound;
 			}
 
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -272,10 +280,10 @@ namespace Jalranix.BrxData
          Element foundElem = null;
 
          // Each category slot searched here must exist and be non-null, or size() throws.
-         int wallCount = mQuantityDataArrayArray[(int)EElementCategory.WALL].size();
+         int wallCount = mQuantityDataArrayArray[(int)EElementCategory.kFirst].size();
          for (int i = 0; i < wallCount; i++)
          {
-            BrxWallData data = mQuantityDataArrayArray[(int)EElementCategory.WALL].getAt(i) as BrxWallData;
+            BrxWallData data = mQuantityDataArrayArray[(int)EElementCategory.kFirst].getAt(i) as BrxWallData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiWallFieldName.LAYERS, ref quantityDataArray);
@@ -306,7 +314,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -318,11 +326,11 @@ namespace Jalranix.BrxData
             }
          }
 
-         int curtainMullionCount = mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_MULLION].size();
+         int curtainMullionCount = mQuantityDataArrayArray[(int)EElementCategory.kCurtainMullions].size();
 
          for (int i = 0; i < curtainMullionCount; i++)
          {
-            BrxCurtainMullionData data = mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_MULLION].getAt(i) as BrxCurtainMullionData;
+            BrxCurtainMullionData data = mQuantityDataArrayArray[(int)EElementCategory.kCurtainMullions].getAt(i) as BrxCurtainMullionData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiCurtainMullionFieldName.SUBAREAS, ref quantityDataArray2);
@@ -342,7 +350,7 @@ namespace Jalranix.BrxData
                            if (foundElem != null)
                            {
                               element = foundElem;
-                              return ResultStatus.SUCCESS;
+                              return ResultStatus.kOk;
                            }
                         }
                      }
@@ -351,10 +359,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int curtainPanelCount = mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_PANEL].size();
+         int curtainPanelCount = mQuantityDataArrayArray[(int)EElementCategory.kCurtainPanels].size();
          for (int i = 0; i < curtainPanelCount; i++)
          {
-            BrxCurtainPanelData data = mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_PANEL].getAt(i) as BrxCurtainPanelData;
+            BrxCurtainPanelData data = mQuantityDataArrayArray[(int)EElementCategory.kCurtainPanels].getAt(i) as BrxCurtainPanelData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiCurtainPanelFieldName.SUBAREAS, ref quantityDataArray2);
@@ -374,7 +382,7 @@ namespace Jalranix.BrxData
                            if (foundElem != null)
                            {
                               element = foundElem;
-                              return ResultStatus.SUCCESS;
+                              return ResultStatus.kOk;
                            }
                         }
                      }
@@ -383,10 +391,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int basicCeilingCount = mQuantityDataArrayArray[(int)EElementCategory.CEILING_BASIC].size();
+         int basicCeilingCount = mQuantityDataArrayArray[(int)EElementCategory.kCeilingsBasic].size();
          for (int i = 0; i < basicCeilingCount; i++)
          {
-            BrxBasicCeilingData data = mQuantityDataArrayArray[(int)EElementCategory.CEILING_BASIC].getAt(i) as BrxBasicCeilingData;
+            BrxBasicCeilingData data = mQuantityDataArrayArray[(int)EElementCategory.kCeilingsBasic].getAt(i) as BrxBasicCeilingData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiBasicCeilingFieldName.SUBAREAS, ref quantityDataArray2);
@@ -406,7 +414,7 @@ namespace Jalranix.BrxData
                            if (foundElem != null)
                            {
                               element = foundElem;
-                              return ResultStatus.SUCCESS;
+                              return ResultStatus.kOk;
                            }
                         }
                      }
@@ -415,10 +423,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int floorCount = mQuantityDataArrayArray[(int)EElementCategory.FLOOR].size();
+         int floorCount = mQuantityDataArrayArray[(int)EElementCategory.kFloors].size();
          for (int i = 0; i < floorCount; i++)
          {
-            BrxFloorData data = mQuantityDataArrayArray[(int)EElementCategory.FLOOR].getAt(i) as BrxFloorData;
+            BrxFloorData data = mQuantityDataArrayArray[(int)EElementCategory.kFloors].getAt(i) as BrxFloorData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiFloorFieldName.LAYERS, ref quantityDataArray);
@@ -448,7 +456,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -460,10 +468,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int compoundCeilingCount = mQuantityDataArrayArray[(int)EElementCategory.CEILING_COMPOUND].size();
+         int compoundCeilingCount = mQuantityDataArrayArray[(int)EElementCategory.kCeilingsCompound].size();
          for (int i = 0; i < compoundCeilingCount; i++)
          {
-            BrxCeilingData data = mQuantityDataArrayArray[(int)EElementCategory.CEILING_COMPOUND].getAt(i) as BrxCeilingData;
+            BrxCeilingData data = mQuantityDataArrayArray[(int)EElementCategory.kCeilingsCompound].getAt(i) as BrxCeilingData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiCeilingFieldName.LAYERS, ref quantityDataArray);
@@ -493,7 +501,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -505,10 +513,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int foundationSlabCount = mQuantityDataArrayArray[(int)EElementCategory.FOUNDATION_SLAB].size();
+         int foundationSlabCount = mQuantityDataArrayArray[(int)EElementCategory.kFoundationSlabs].size();
          for (int i = 0; i < foundationSlabCount; i++)
          {
-            BrxFoundationSlabData data = mQuantityDataArrayArray[(int)EElementCategory.FOUNDATION_SLAB].getAt(i) as BrxFoundationSlabData;
+            BrxFoundationSlabData data = mQuantityDataArrayArray[(int)EElementCategory.kFoundationSlabs].getAt(i) as BrxFoundationSlabData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiFoundationSlabFieldName.LAYERS, ref quantityDataArray);
@@ -538,7 +546,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -550,10 +558,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int roofCount = mQuantityDataArrayArray[(int)EElementCategory.ROOF_BASIC].size();
+         int roofCount = mQuantityDataArrayArray[(int)EElementCategory.kRoofsBasic].size();
          for (int i = 0; i < roofCount; i++)
          {
-            BrxRoofData data = mQuantityDataArrayArray[(int)EElementCategory.ROOF_BASIC].getAt(i) as BrxRoofData;
+            BrxRoofData data = mQuantityDataArrayArray[(int)EElementCategory.kRoofsBasic].getAt(i) as BrxRoofData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiRoofFieldName.LAYERS, ref quantityDataArray);
@@ -583,7 +591,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -595,10 +603,10 @@ namespace Jalranix.BrxData
             }
          }
 
-         int roofSoffitCount = mQuantityDataArrayArray[(int)EElementCategory.ROOF_SOFFIT].size();
+         int roofSoffitCount = mQuantityDataArrayArray[(int)EElementCategory.kRoofsSoffit].size();
          for (int i = 0; i < roofSoffitCount; i++)
          {
-            BrxRoofSoffitData data = mQuantityDataArrayArray[(int)EElementCategory.ROOF_SOFFIT].getAt(i) as BrxRoofSoffitData;
+            BrxRoofSoffitData data = mQuantityDataArrayArray[(int)EElementCategory.kRoofsSoffit].getAt(i) as BrxRoofSoffitData;
             if (data != null)
             {
                data.getFieldValue((int)EBbiRoofSoffitFieldName.LAYERS, ref quantityDataArray);
@@ -628,7 +636,7 @@ namespace Jalranix.BrxData
                                     if (foundElem != null)
                                     {
                                        element = foundElem;
-                                       return ResultStatus.SUCCESS;
+                                       return ResultStatus.kOk;
                                     }
                                  }
                               }
@@ -640,7 +648,7 @@ namespace Jalranix.BrxData
             }
          }
 
-         return ResultStatus.KEY_NOT_FOUND;
+         return ResultStatus.kNotFound;
 		}
 
       //!< Get the quantity data with the given Id from the appropriate array
@@ -653,10 +661,10 @@ namespace Jalranix.BrxData
 			quantityData = element;
 			if (element == null)
 			{
-				return ResultStatus.KEY_NOT_FOUND;
+				return ResultStatus.kNotFound;
 			}
 
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
       //!< Get whether or not a specific quantity data object is stored for the given Revit element
@@ -668,7 +676,7 @@ namespace Jalranix.BrxData
 			// throw.
 			if (elemId == null)
 			{
-				return ResultStatus.INVALID_INPUT;
+				return ResultStatus.kInvalidInput;
 			}
 
 			BrxQuantityElementBaseData element = mQuantityDataArraySortByElementId.getAt(elemId.IntegerValue, ref insertIndex) as BrxQuantityElementBaseData;
@@ -676,10 +684,10 @@ namespace Jalranix.BrxData
 			quantityData = element;
 			if (element == null)
 			{
-				return ResultStatus.KEY_NOT_FOUND;
+				return ResultStatus.kNotFound;
 			}
 
-			return ResultStatus.SUCCESS;
+			return ResultStatus.kOk;
 		}
 
       //!< Get the data array of wall types
@@ -687,7 +695,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.WALL];
+				return mQuantityDataArrayArray[(int)EElementCategory.kFirst];
 			}
 		}
 
@@ -696,7 +704,7 @@ namespace Jalranix.BrxData
       {
          get
          {
-            return mQuantityDataArrayArray[(int)EElementCategory.MULTI_ELEMENT_PART];
+            return mQuantityDataArrayArray[(int)EElementCategory.kMultiElementParts];
          }
       }
 
@@ -705,7 +713,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.WINDOW];
+				return mQuantityDataArrayArray[(int)EElementCategory.kWindows];
 			}
 		}
 
@@ -714,7 +722,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.DOOR];
+				return mQuantityDataArrayArray[(int)EElementCategory.kDoors];
 			}
 		}
 
@@ -723,7 +731,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.OPENING];
+				return mQuantityDataArrayArray[(int)EElementCategory.kOpenings];
 			}
 		}
 
@@ -732,7 +740,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_WALL];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCurtainWalls];
 			}
 		}
 
@@ -741,7 +749,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_MULLION];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCurtainMullions];
 			}
 		}
 
@@ -750,7 +758,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_SYSTEM];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCurtainSystems];
 			}
 		}
 
@@ -759,7 +767,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CURTAIN_PANEL];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCurtainPanels];
 			}
 		}
 
@@ -768,7 +776,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.STACKED_WALL];
+				return mQuantityDataArrayArray[(int)EElementCategory.kStackedWalls];
 			}
 		}
 
@@ -777,7 +785,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.FLOOR];
+				return mQuantityDataArrayArray[(int)EElementCategory.kFloors];
 			}
 		}
 
@@ -786,7 +794,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.COLUMN];
+				return mQuantityDataArrayArray[(int)EElementCategory.kColumns];
 			}
 		}
 
@@ -795,7 +803,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.STRUCTURAL_COLUMN];
+				return mQuantityDataArrayArray[(int)EElementCategory.kStructuralColumns];
 			}
 		}
 
@@ -804,7 +812,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.STRUCTURAL_FRAMING];
+				return mQuantityDataArrayArray[(int)EElementCategory.kStructuralFramings];
 			}
 		}
 
@@ -813,7 +821,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.TRUSS];
+				return mQuantityDataArrayArray[(int)EElementCategory.kTrusses];
 			}
 		}
 
@@ -822,7 +830,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.BEAM_SYSTEM];
+				return mQuantityDataArrayArray[(int)EElementCategory.kBeamSystems];
 			}
 		}
 
@@ -831,7 +839,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CEILING_BASIC];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCeilingsBasic];
 			}
 		}
 
@@ -840,7 +848,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.CEILING_COMPOUND];
+				return mQuantityDataArrayArray[(int)EElementCategory.kCeilingsCompound];
 			}
 		}
 
@@ -849,7 +857,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.ROOF_BASIC];
+				return mQuantityDataArrayArray[(int)EElementCategory.kRoofsBasic];
 			}
 		}
 
@@ -858,7 +866,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.ROOF_GLAZING];
+				return mQuantityDataArrayArray[(int)EElementCategory.kRoofsGlazing];
 			}
 		}
 
@@ -867,7 +875,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.ROOF_SOFFIT];
+				return mQuantityDataArrayArray[(int)EElementCategory.kRoofsSoffit];
 			}
 		}
 
@@ -876,7 +884,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.FOUNDATION_SLAB];
+				return mQuantityDataArrayArray[(int)EElementCategory.kFoundationSlabs];
 			}
 		}
 
@@ -885,7 +893,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.FOUNDATION_ISOLATED];
+				return mQuantityDataArrayArray[(int)EElementCategory.kIsolatedFoundations];
 			}
 		}
 
@@ -894,7 +902,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.STAIR];
+				return mQuantityDataArrayArray[(int)EElementCategory.kStairs];
 			}
 		}
 
@@ -903,7 +911,7 @@ namespace Jalranix.BrxData
 		{
 			get
 			{
-				return mQuantityDataArrayArray[(int)EElementCategory.RAMP];
+				return mQuantityDataArrayArray[(int)EElementCategory.kRamps];
 			}
 		}
 
@@ -912,7 +920,7 @@ namespace Jalranix.BrxData
       {
          get
          {
-            return mQuantityDataArrayArray[(int)EElementCategory.RAILING];
+            return mQuantityDataArrayArray[(int)EElementCategory.kRailings];
          }
       }
 

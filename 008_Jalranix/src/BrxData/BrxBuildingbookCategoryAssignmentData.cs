@@ -2,9 +2,7 @@ using System;
 using System.Linq;
 using Jalranix.BrxEnums;
 using Jalranix.BrxData;
-using Jalranix.BrxMath;
 using Jalranix.BrxUtils;
-using Jalranix.BrxGeom;
 using Jalranix.BrxParameters;
 using Jalranix.BrxDataManagers;
 
@@ -63,7 +61,7 @@ namespace Jalranix.BrxData
 
         public override object createNew(NewDataType newDataType)
         {
-            if (newDataType == NewDataType.kDefault)
+            if (newDataType == NewDataType.kNewInstance)
                 return new BrxBuildingbookCategoryAssignmentData();
             return createInstance();
         }
@@ -79,17 +77,17 @@ namespace Jalranix.BrxData
 
             DataType type = getDataType();
 
-            BrxQuantityConfigurationData configuration = new BrxQuantityConfigurationData();
+            Jalranix.CyvivikData.CyvivikQuantityConfigurationData configuration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 
-            BrxUtils.BrxCacheManager.registerObject(type, createNew(NewDataType.kDefault));
+            BrxUtils.BrxCacheManager.registerObject(type, createNew(NewDataType.kNewInstance));
             if (registerContextData != null && registerContextData.InternationalizationManager != null)
                 registerContextData.InternationalizationManager.registerQuantityData(type);
 
-            BrxBrxQuantityConfigurationManager.instance().registerQuantityData(type, configuration);
+            Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().registerQuantityData(type, configuration);
 
             if (configuration != null)
             {
-                configuration.addField(BuildingBookStandard.kDefault, Fields.kBbiFieldCategoryAssignmentArrayArray);
+                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiFieldCategoryAssignmentArrayArray);
             }
 
             registerFields();
@@ -97,30 +95,30 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.kBrxBuildingbookCategoryAssignment;
+            return DataType.kBbiBuildingbookCategoryAssignmentDataArray;
         }
 
         // ####### static functions
 
         public static ResultStatus registerFields()
         {
-            ResultStatus res = ResultStatus.kSuccess;
+            ResultStatus res = ResultStatus.kOk;
 
             BrxFieldsManager fieldManager = BrxFieldsManager.instance();
             if (null == fieldManager)
             {
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
             }
 
             // create the group data
             BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
             if (groupData != null)
             {
-                groupData.Name.set("FieldGroupBbiCategoryAssignmentArray", true, Modules.kGlobal, Culture.kDefault);
+                groupData.Name.set("FieldGroupBbiCategoryAssignmentArray", true, Modules.kBrxBase, Culture.kInvalid);
                 groupData.Index = 0;
                 groupData.TreeLevels = 0; // don't show this group in the UI tree
 
-                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiBuildingbookCategoryAssignmentArray, DataType.kBrxBuildingbookCategoryAssignment, groupData);
+                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiBuildingbookCategoryAssignmentArray, DataType.kBbiBuildingbookCategoryAssignmentDataArray, groupData);
 
                 BrxFieldDefinitionQuantityDataArray pArrayField = new BrxFieldDefinitionQuantityDataArray();
 
@@ -129,7 +127,7 @@ namespace Jalranix.BrxData
                     pArrayField.UiGroupData = groupData;
                     pArrayField.DataIndex = 0;
                     pArrayField.UiEditable = false;
-                    pArrayField.DefaultDataType = DataType.kBrxCategoryAssignmentArray;
+                    pArrayField.DefaultDataType = DataType.kBbiCategoryAssignmentDataArray;
 
                     res = fieldManager.addFieldDefinition(Fields.kBbiFieldCategoryAssignmentArrayArray, pArrayField);
                 }
@@ -146,7 +144,7 @@ namespace Jalranix.BrxData
             if (null == result)
                 return null;
 
-            result.createFields((int)BuildingBookStandard.kDefault);
+            result.createFields((int)BuildingBookStandard.kInternational);
 
             // Without the list field the instance is unusable, so null is returned instead of a
             // half-built object.
@@ -215,14 +213,14 @@ namespace Jalranix.BrxData
             pCategoryAssignmentArrayArray = null;
 
             if (contextData == null)
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
 
             BrxIntInfoSortedArray pBrxIntInfoSortedArray = contextData.CategoryAssignmentMap;
             if (null == pBrxIntInfoSortedArray)
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
 
             if (null == pBuildingBookCategoryAssignmentData)
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
 
             // get data from project
             ResultStatus sts = pBuildingBookCategoryAssignmentData.getDataFromProject();
@@ -259,7 +257,7 @@ namespace Jalranix.BrxData
 
             BrxElementIdArray pOpeningIds = contextData.OpeningIds;
             if (null == pOpeningIds)
-                return ResultStatus.kNoAccess;
+                return ResultStatus.kNullReference;
             // Goes backwards so that removeAt(i) does not shift elements not yet visited.
             for (int i = pOpeningIds.Size - 1; i >= 0; --i)
             {

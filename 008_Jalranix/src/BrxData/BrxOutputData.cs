@@ -182,7 +182,7 @@ namespace Jalranix.BrxData
 			{
 				do
 				{
-					if (strArr.getAt(index, ref text, ref oId) == ResultStatus.kSucceeded)
+					if (strArr.getAt(index, ref text, ref oId) == ResultStatus.kOk)
 					{
 						// Null, empty and single-space entries are skipped.
 						if (!string.IsNullOrEmpty(text) && text != " ")
@@ -357,6 +357,16 @@ namespace Jalranix.BrxData
 
 	public class BrxSharedStringsData : BrxIPersistency, IDisposable
 	{
+        public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
+        public virtual Jalranix.BrxEnums.ResultStatus setParameters(BrxPersistencyContext context)
+        {
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
+        }
+
 		#region Private
 		private void onDispose0()
 		{
@@ -386,7 +396,7 @@ namespace Jalranix.BrxData
 			if (index >= 0 && index < mStringsList.Count)
 			{
 				strVal = mStringsList[index];
-				return ResultStatus.kSucceeded;
+				return ResultStatus.kOk;
 			}
 			else
 			{

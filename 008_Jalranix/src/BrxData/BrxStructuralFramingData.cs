@@ -244,7 +244,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public override object createNew(NewDataType newDataType)
     {
-      if (newDataType == NewDataType.kRead)
+      if (newDataType == NewDataType.kNewCompleteData)
       {
         return new BrxStructuralFramingData();
       }
@@ -262,7 +262,7 @@ namespace Jalranix.BrxData
         return null;
       }
 
-      standardManager.createData(ref iData, DataType.kBbiStructFramingData);
+      standardManager.createData(ref iData, DataType.kBbiStructuralFramingData);
       BrxStructuralFramingData iNewData = iData as BrxStructuralFramingData;
 
       if (iNewData == null)
@@ -332,17 +332,17 @@ namespace Jalranix.BrxData
 
       if (null == context)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == context.Properties)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == context.Properties.DataGridView)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // The context menu is built before the base properties, and a failure there stops property
@@ -381,34 +381,34 @@ namespace Jalranix.BrxData
 
       if (null == propertyModified)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == propertyModified.Parent)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       BrxPropertyArrayArray brxPropertyArrayArray = propertyModified.Parent.Parent;
 
       if (null == brxPropertyArrayArray)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == brxPropertyArrayArray.DataGridView)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == propertyModified.Value)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (null == propertyModified.Value.ValueCurrent)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // After the base check passes, an edit made in a layer table row is passed on to that layer.
@@ -437,7 +437,7 @@ namespace Jalranix.BrxData
       {
         if (null == hlContext)
         {
-          return ResultStatus.kBadParameter;
+          return ResultStatus.kInvalidInput;
         }
 
         // Counting mode only tallies faces and draws nothing: the circumference counts as one face
@@ -599,25 +599,25 @@ namespace Jalranix.BrxData
 
         // Creates query element to create data context
 
-        BrxQuantityConfigurationData iConfigData = new BrxQuantityConfigurationData();
+        Jalranix.CyvivikData.CyvivikQuantityConfigurationData iConfigData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (null != iConfigData)
         {
           // This list of fields is what the query element asks for, so a field left out here never
           // reaches the data.
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kFieldName);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kIgnoreStructFraming);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kLevelOrViewName);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kLayers);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kLength);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kWidth);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kDepth);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kFreeFacesArea);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kUpperFacesArea);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kFacesGirthedArea);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kFrontFacesArea);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kCircumference);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kQuantityId);
-          iConfigData.addField(BuildingBookStandard.kNone, Fields.kElementQuantityIds);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFieldName);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kIgnoreStructFraming);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kLevelOrViewName);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLayers);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingLength);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingWidth);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingDepth);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFreeFacesArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kUpperFacesArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFacesGirthedArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kFrontFacesArea);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingCircumference);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kBbiStructuralFramingQuantityId);
+          iConfigData.addField(BuildingBookStandard.kInvalid, Fields.kElementQuantityIds);
         }
 
         // General method to add context data
@@ -647,7 +647,7 @@ namespace Jalranix.BrxData
         // volume unchanged.
         if (null == arrBrxData)
         {
-          return ResultStatus.kBadParameter;
+          return ResultStatus.kInvalidInput;
         }
 
         for (int i = 0; i < arrBrxData.size(); ++i)
@@ -688,14 +688,14 @@ namespace Jalranix.BrxData
         {
           switch (context.FieldDefinitionData.DataField)
           {
-            case Fields.kLength:
-            case Fields.kDepth:
-            case Fields.kWidth:
+            case Fields.kBbiStructuralFramingLength:
+            case Fields.kBbiStructuralFramingDepth:
+            case Fields.kBbiStructuralFramingWidth:
             case Fields.kFreeFacesArea:
             case Fields.kUpperFacesArea:
             case Fields.kFacesGirthedArea:
             case Fields.kFrontFacesArea:
-            case Fields.kCircumference:
+            case Fields.kBbiStructuralFramingCircumference:
               context.IntValue = 1;
               break;
             default:
@@ -735,7 +735,7 @@ namespace Jalranix.BrxData
 
     public override DataType getDataType()
     {
-      return DataType.kBbiStructFramingData;
+      return DataType.kBbiStructuralFramingData;
     }
 
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -778,7 +778,7 @@ namespace Jalranix.BrxData
         return getFieldValueExt((int)EFields.kLayers, ref arr);
       }
 
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
@@ -793,7 +793,7 @@ namespace Jalranix.BrxData
         return getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
       }
 
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
@@ -836,7 +836,7 @@ namespace Jalranix.BrxData
         return getFieldValueExt((int)EFields.kCircumference, ref dValue);
       }
 
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
@@ -847,7 +847,7 @@ namespace Jalranix.BrxData
         return getFieldValueExt((int)EFields.kIgnore, ref bValue);
       }
 
-      return ResultStatus.kNotImplemented;
+      return ResultStatus.kNotImplementedYet;
     }
 
     public override ResultStatus update(BrxQuantityData oldData,
@@ -857,7 +857,7 @@ namespace Jalranix.BrxData
       BrxStructuralFramingData iItem = oldData as BrxStructuralFramingData;
       if (null == iItem)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // An update from a different element type is skipped and reports success, so the old values
@@ -890,7 +890,7 @@ namespace Jalranix.BrxData
     {
       // The cached object serves as a prototype; creating from it goes through the standard
       // manager, and either step may yield null.
-      BrxStructuralFramingData structuralFloorData = BrxCacheManager.getObject(DataType.kBbiStructFramingData)
+      BrxStructuralFramingData structuralFloorData = BrxCacheManager.getObject(DataType.kBbiStructuralFramingData)
                                                       as BrxStructuralFramingData;
 
       if (structuralFloorData == null)
@@ -898,7 +898,7 @@ namespace Jalranix.BrxData
         return null;
       }
 
-      return structuralFloorData.createNew(NewDataType.kCreateNew) as BrxStructuralFramingData;
+      return structuralFloorData.createNew(NewDataType.kNewInstance) as BrxStructuralFramingData;
     }
 
     /// <summary>
@@ -936,14 +936,14 @@ namespace Jalranix.BrxData
       // returned.
       if (strNA == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
       // Fields showing this resource display a not-available text in place of an unset value.
       strNA.set("StrValueNotAvailable", true);
 
       if (null == fieldsManager)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
@@ -953,7 +953,7 @@ namespace Jalranix.BrxData
         groupData.Index = 0;
         groupData.TreeLevels = 0;
 
-        resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kFramingGroup, DataType.kBbiStructFramingData, groupData);
+        resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kFramingGroup, DataType.kBbiStructuralFramingData, groupData);
 
         BrxFieldDefinitionDataString fieldElementName = new BrxFieldDefinitionDataString();
         if (fieldElementName != null)
@@ -984,7 +984,7 @@ namespace Jalranix.BrxData
           fieldLayers.UIColumnCanBeHidden = false;
           fieldLayers.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kTable;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kLayers, fieldLayers);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingLayers, fieldLayers);
 
           // The layer field becomes the group's child table, which is what layer rows are shown
           // in.
@@ -1010,7 +1010,7 @@ namespace Jalranix.BrxData
           fieldLength.UiValidationArray.add(fieldsManager.ValidatorLength);
           fieldLength.UiShowWhenValueNotSet = strNA;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kLength, fieldLength);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingLength, fieldLength);
         }
 
         BrxFieldDefinitionDataDouble fieldWidth = new BrxFieldDefinitionDataDouble();
@@ -1030,7 +1030,7 @@ namespace Jalranix.BrxData
           fieldWidth.UiValidationArray.add(fieldsManager.ValidatorLength);
           fieldWidth.UiShowWhenValueNotSet = strNA;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kWidth, fieldWidth);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingWidth, fieldWidth);
         }
 
         BrxFieldDefinitionDataDouble fieldDepth = new BrxFieldDefinitionDataDouble();
@@ -1050,7 +1050,7 @@ namespace Jalranix.BrxData
           fieldDepth.UiValidationArray.add(fieldsManager.ValidatorLength);
           fieldDepth.UiShowWhenValueNotSet = strNA;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kDepth, fieldDepth);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingDepth, fieldDepth);
         }
 
         BrxFieldDefinitionDataDouble fieldGirthed = new BrxFieldDefinitionDataDouble();
@@ -1070,7 +1070,7 @@ namespace Jalranix.BrxData
           fieldGirthed.UiValidationArray.add(fieldsManager.ValidatorLength);
           fieldGirthed.UiShowWhenValueNotSet = strNA;
 
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kCircumference, fieldGirthed);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingCircumference, fieldGirthed);
         }
 
         BrxFieldDefinitionDataDouble fieldFrontFaces = new BrxFieldDefinitionDataDouble();
@@ -1160,7 +1160,7 @@ namespace Jalranix.BrxData
           fieldID.UiEditable = true;
           fieldID.Sorted = true;
           fieldID.UiShowWhenValueNotSet = strNA;
-          resultStatus = fieldsManager.addFieldDefinition(Fields.kQuantityId, fieldID);
+          resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiStructuralFramingQuantityId, fieldID);
         }
 
         BrxFieldDefinitionDataIntegerArray fieldIDWhereInserted = new BrxFieldDefinitionDataIntegerArray();
@@ -1185,13 +1185,13 @@ namespace Jalranix.BrxData
     {
       if (face == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       BrxFaceData iFaceData = new BrxFaceData();
       if (iFaceData == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       ResultStatus status = iFaceData.setGeometry(face);
@@ -1213,12 +1213,12 @@ namespace Jalranix.BrxData
       BrxFaceData iFaceData = new BrxFaceData();
       if (cvArr == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (iFaceData == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // The face is listed before its loops are built, so it stays in the list even if the
@@ -1255,12 +1255,12 @@ namespace Jalranix.BrxData
       BrxFaceData iFaceData = new BrxFaceData();
       if (cvArr == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (iFaceData == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // The face is listed before its loops are built, so it stays in the list even if the
@@ -1296,12 +1296,12 @@ namespace Jalranix.BrxData
       BrxFaceData iFaceData = new BrxFaceData();
       if (cvArr == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       if (iFaceData == null)
       {
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
       }
 
       // The face is listed before its loops are built, so it stays in the list even if the

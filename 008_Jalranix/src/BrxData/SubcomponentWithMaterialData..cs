@@ -5,8 +5,6 @@ using Jalranix.BrxEnums;
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxUtils;
-using Jalranix.BrxDialogs;
-using Jalranix.BrxWrappers;
 using Jalranix.BrxUi;
 
 namespace Jalranix.BrxData
@@ -86,7 +84,7 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override object createNew(NewDataType newDataType)
 		{
-			if (newDataType == NewDataType.kDuplicate)
+			if (newDataType == NewDataType.kNewCompleteData)
 			{
 				return new BrxSubcomponentWithMaterialData();
 			}
@@ -97,7 +95,7 @@ namespace Jalranix.BrxData
 				BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", "BrxSubcomponentWithMaterialData"));
 				return null;
 			}
-			standardManager.createData(ref obj, DataType.kSubcomponentWithMaterial);
+			standardManager.createData(ref obj, DataType.kBbiSubcomponentWithMaterialData);
 			BrxSubcomponentWithMaterialData brxSubcomponentWithMaterialData = obj as BrxSubcomponentWithMaterialData;
 			if (brxSubcomponentWithMaterialData == null)
 			{
@@ -185,13 +183,13 @@ namespace Jalranix.BrxData
 		{
 			if (context == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			if ((object)context.Properties == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
-			return (context.Properties.DataGridView != null) ? ResultStatus.kSucceeded : ResultStatus.kInvalidArg;
+			return (context.Properties.DataGridView != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
 		}
 
 		public override ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context)
@@ -203,15 +201,15 @@ namespace Jalranix.BrxData
 			}
 			if (propertyModified == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
-			return (propertyModified.Parent != null) ? ResultStatus.kSucceeded : ResultStatus.kInvalidArg;
+			return (propertyModified.Parent != null) ? ResultStatus.kOk : ResultStatus.kInvalidInput;
 		}
 
 		public override ResultStatus setDataToDialog(BrxPropertiesContext context)
 		{
 			base.setDataToDialog(context);
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -225,7 +223,7 @@ namespace Jalranix.BrxData
 			BrxIntArray array = null;
 			if (brxHighlightContext == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxBuildingData brxBuildingData = BrxBuildingBookManager.instance().CurrentEditedCalculationType?.BuildingData;
 			if (brxBuildingData != null)
@@ -238,7 +236,7 @@ namespace Jalranix.BrxData
 				{
 					for (int j = 0; j < array.Count; j = checked(j + 1))
 					{
-						if (brxBuildingData.getElementByQuantityID(array[j], ref element) == ResultStatus.kSucceeded && element != null)
+						if (brxBuildingData.getElementByQuantityID(array[j], ref element) == ResultStatus.kOk && element != null)
 						{
 							element.highlight(obj);
 						}
@@ -283,7 +281,7 @@ namespace Jalranix.BrxData
 					BrxBuildingBookManager.instance().getElementsForIsolate(brxElementIdArray, brxHighlightContext.ElementToIsolateIds);
 				}
 			}
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public override ResultStatus getGeneralFieldValueExt(int nIndex, ref string sValue)
@@ -343,12 +341,12 @@ namespace Jalranix.BrxData
 				registerContextData.Priority = BrxRegisterContextData.EPriority.kLower;
 				return;
 			}
-			BrxQuantityConfigurationData brxQuantityConfigurationData = new BrxQuantityConfigurationData();
+			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (brxQuantityConfigurationData != null)
 			{
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kNone, Fields.kPartOfFieldSubcomponentWithMaterialElement);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kNone, Fields.kPartOfFieldSubcomponentWithMaterialQuantityIds);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kNone, Fields.kPartOfFieldSubcomponentWithMaterialType);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kPartOfFieldSubcomponentWithMaterialElement);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kPartOfFieldSubcomponentWithMaterialQuantityIds);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInvalid, Fields.kPartOfFieldSubcomponentWithMaterialType);
 			}
 			// The configuration must be registered before the field definitions are added.
 			registerData(registerContextData, brxQuantityConfigurationData);
@@ -357,7 +355,7 @@ namespace Jalranix.BrxData
 
 		public override DataType getDataType()
 		{
-			return DataType.kSubcomponentWithMaterial;
+			return DataType.kBbiSubcomponentWithMaterialData;
 		}
 
 		public override ResultStatus process(ProcessType processType, BrxProcessContextData context)
@@ -374,10 +372,10 @@ namespace Jalranix.BrxData
 					{
 						if (mElementIds.getElementIdAt(i) != null)
 						{
-							return ResultStatus.kSucceeded;
+							return ResultStatus.kOk;
 						}
 					}
-					return ResultStatus.kDataEmpty;
+					return ResultStatus.kEmptyArray;
 				}
 				return base.process(processType, context);
 			}
@@ -390,7 +388,7 @@ namespace Jalranix.BrxData
 			{
 				if (context == null)
 				{
-					return ResultStatus.kInvalidArg;
+					return ResultStatus.kInvalidInput;
 				}
 				// The component count shown is the number of element ids; zero is shown as is.
 				int size = mElementIds.Size;
@@ -422,11 +420,11 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static BrxSubcomponentWithMaterialData createInstance()
 		{
-			if (!(BrxCacheManager.getObject(DataType.kSubcomponentWithMaterial) is BrxSubcomponentWithMaterialData brxSubcomponentWithMaterialData))
+			if (!(BrxCacheManager.getObject(DataType.kBbiSubcomponentWithMaterialData) is BrxSubcomponentWithMaterialData brxSubcomponentWithMaterialData))
 			{
 				return null;
 			}
-			return brxSubcomponentWithMaterialData.createNew(NewDataType.kNew) as BrxSubcomponentWithMaterialData;
+			return brxSubcomponentWithMaterialData.createNew(NewDataType.kNewInstance) as BrxSubcomponentWithMaterialData;
 		}
 
 		/// <summary>
@@ -436,11 +434,11 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public static ResultStatus registerFields()
 		{
-			ResultStatus resultStatus = ResultStatus.kSucceeded;
+			ResultStatus resultStatus = ResultStatus.kOk;
 			BrxFieldsManager brxFieldsManager = BrxFieldsManager.instance();
 			if (brxFieldsManager == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			BrxFieldDefinitionGroupData obj = new BrxFieldDefinitionGroupData
 			{
@@ -448,7 +446,7 @@ namespace Jalranix.BrxData
 				TreeLevels = 1
 			};
 			obj.Name.set("FieldGroupBbiSubcomponentWithMaterial", sensitive: false);
-			resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kSubcomponentWithMaterial, DataType.kSubcomponentWithMaterial, obj);
+			resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kSubcomponentWithMaterial, DataType.kBbiSubcomponentWithMaterialData, obj);
 			BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString
 			{
 				UiFormatType = BrxFieldDefinitionDataString.EFormatType.kHyperlink,
@@ -476,7 +474,7 @@ namespace Jalranix.BrxData
 			BrxStringResource brxStringResource = new BrxStringResource();
 			if (brxStringResource == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			brxStringResource.set("StrValueNotAvailable");
 			brxFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = brxStringResource;
@@ -493,7 +491,7 @@ namespace Jalranix.BrxData
 			BrxStringResource brxStringResource2 = new BrxStringResource();
 			if (brxStringResource2 == null)
 			{
-				return ResultStatus.kInvalidArg;
+				return ResultStatus.kInvalidInput;
 			}
 			brxStringResource2.set("StrValueNotAvailable");
 			brxFieldDefinitionDataElementId.UiShowWhenValueNotSet = brxStringResource2;

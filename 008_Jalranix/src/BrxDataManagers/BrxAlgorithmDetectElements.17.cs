@@ -9,10 +9,8 @@ using Autodesk.Revit.DB;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxData;
 using Jalranix.BrxDiagnosis;
-using Jalranix.BrxDatabase;
 using Jalranix.BrxUtils;
 using Jalranix.BrxEnums;
-using Jalranix.BrxData.DataManagers;
 using Jalranix.BrxUi;
 
 namespace Jalranix.BrxDataManagers
@@ -36,18 +34,18 @@ namespace Jalranix.BrxDataManagers
             List<Autodesk.Revit.DB.ElementId> referencesSource = null;
 
             // Three steps are reserved per slab, one for each pass that advances the progress bar.
-            base.resetProgressBar2(contextData.FoundationSlabIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kCalculatingFloorExistingGeometry));
+            base.resetProgressBar2(contextData.FoundationSlabIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetGeometryForExistingParts));
 
             // The inputs are checked only after the progress bar is reset, so an invalid call
             // still leaves the bar reset. Both lists are filled by this method, so neither may be
             // null.
             if (pSubAreaIDs == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if (floorList == null)
             {
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // Collect floors from the all from all type of floors and put them in floorList
@@ -140,7 +138,7 @@ namespace Jalranix.BrxDataManagers
                                 // A part that is not merged itself still counts as merged when it
                                 // has merged sub-parts. The buffer is cleared first because it is
                                 // reused across parts.
-                                isMerged = BrxUtil.getPartMergedSubPartIds(part, mergedPartDescendants) == ResultStatus.eOK && mergedPartDescendants.Size > 0;
+                                isMerged = BrxUtil.getPartMergedSubPartIds(part, mergedPartDescendants) == ResultStatus.kOk && mergedPartDescendants.Size > 0;
                             }
 
                             // merged parts are only kept when they come from a single original element
@@ -284,7 +282,7 @@ namespace Jalranix.BrxDataManagers
                                 // Joining accumulates the solid when more than one part feeds the
                                 // same cache entry. If the joined result is invalid, the earlier
                                 // solid is kept unchanged rather than being cleared.
-                                BrxSolid tempSolid = eachPartCacheData.SolidOfExcludedPart.boolOper(solidPart, BrxBoolOperType.kJoin);
+                                BrxSolid tempSolid = eachPartCacheData.SolidOfExcludedPart.boolOper(solidPart, BrxBoolOperType.kBoolOperUnite);
                                 if (BrxSolid.isValid(tempSolid))
                                 {
                                     eachPartCacheData.SolidOfExcludedPart.setSolid(tempSolid.getSolid());
@@ -301,7 +299,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 // Same accumulation as for excluded parts. A failed join keeps the
                                 // previous solid.
-                                BrxSolid tempSolid = eachPartCacheData.Solid.boolOper(solidPart, BrxBoolOperType.kJoin);
+                                BrxSolid tempSolid = eachPartCacheData.Solid.boolOper(solidPart, BrxBoolOperType.kBoolOperUnite);
                                 if (BrxSolid.isValid(tempSolid))
                                 {
                                     eachPartCacheData.Solid.setSolid(tempSolid.getSolid());
@@ -382,7 +380,7 @@ namespace Jalranix.BrxDataManagers
                                     }
                                     else
                                     {
-                                        BrxSolid tempSolid = eachPartData.SolidOfExcludedPart.boolOper(solidPart, BrxBoolOperType.kJoin);
+                                        BrxSolid tempSolid = eachPartData.SolidOfExcludedPart.boolOper(solidPart, BrxBoolOperType.kBoolOperUnite);
                                         if (BrxSolid.isValid(tempSolid))
                                         {
                                             eachPartData.SolidOfExcludedPart.setSolid(tempSolid.getSolid());
@@ -403,7 +401,7 @@ namespace Jalranix.BrxDataManagers
                 base.completeProgressBar2();
                 BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getFloorsWithExistingPartsGeometry done");
             }
-            return ResultStatus.eOK;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -412,7 +410,7 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus getFloorsIntersectingElements(List<ElementId> floorList)
         {
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getFloorsIntersectingElements");
-            ResultStatus resultStatus = ResultStatus.eOK;
+            ResultStatus resultStatus = ResultStatus.kOk;
             Autodesk.Revit.DB.Document cADHostDocument = BrxContext.currentContext().document();
             BrxBuildingBookCalculationContextData buildingBookContextData = BrxBuildingBookManager.instance().CalculationContextData;
             // Collect all elements which will calculate intersection with floor
@@ -441,7 +439,7 @@ namespace Jalranix.BrxDataManagers
 
             if (eidsList == null || eidsList.Count == 0)
             {
-                return ResultStatus.eOK;
+                return ResultStatus.kOk;
             }
 
             using (BrxHostObjectCache objCache = new BrxHostObjectCache())
@@ -449,7 +447,7 @@ namespace Jalranix.BrxDataManagers
                 // The cache is filled once from the category filter and reused for every floor, so
                 // the collector runs a single time.
                 objCache.init(eidsList);
-                base.resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kCalculatingIntersectingElements));
+                base.resetProgressBar2(floorList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetFloorsIntersectingElements));
                 BrxLogManager.instance().WriteLine("getFloorsIntersectingElements; iterate " + floorList.Count + " floors");
 
                 // iterate floor list to get intersecting elements
@@ -586,7 +584,7 @@ namespace Jalranix.BrxDataManagers
                         BrxSolidConst hostSolidConst = BrxBodyManager.instance().getSolidConst(hostElement, false);
                         if (Jalranix.BrxGeometry.BrxSolidConst.isValid(hostSolidConst))
                         {
-                            BrxSolid solidIntersection = hostSolidConst.boolOper(floorCacheData.Solid, BrxBoolOperType.kIntersect);
+                            BrxSolid solidIntersection = hostSolidConst.boolOper(floorCacheData.Solid, BrxBoolOperType.kBoolOperIntersect);
                             if (solidIntersection != null && !(solidIntersection.Volume > 1e-07))
                             {
                                 // The host is recorded for the floor here. Its joins and cuts with

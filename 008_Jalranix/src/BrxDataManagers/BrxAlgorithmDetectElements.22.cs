@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jalranix.BrxBuildingBook;
 using Jalranix.BrxGeometry;
 using Jalranix.BrxUtils;
 using Jalranix.BrxData;
@@ -11,7 +10,6 @@ using Jalranix.BrxUi;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using Jalranix.BrxDiagnosis;
-using Jalranix.BrxApp;
 using System.Runtime.ExceptionServices;
 using System.Security;
 using Autodesk.Revit.UI.Selection;
@@ -54,10 +52,10 @@ namespace Jalranix.BrxDataManagers
             // subtracted and the call counts as success.
             if (!calcType.ConsiderStructuralDeck)
             {
-                return (ResultStatus.kSucceeded);
+                return (ResultStatus.kOk);
             }
 
-            ResultStatus rcRes = ResultStatus.kSucceeded;
+            ResultStatus rcRes = ResultStatus.kOk;
 
             foreach (ElementId id in floorList)
             {
@@ -115,10 +113,10 @@ namespace Jalranix.BrxDataManagers
             // subtracted and the call counts as success.
             if (!calcType.ConsiderStructuralDeck)
             {
-                return (ResultStatus.kSucceeded);
+                return (ResultStatus.kOk);
             }
 
-            ResultStatus rcRes = ResultStatus.kSucceeded;
+            ResultStatus rcRes = ResultStatus.kOk;
 
             foreach (ElementId id in floorList)
             {
@@ -173,13 +171,13 @@ namespace Jalranix.BrxDataManagers
 
             if (floorList.Count == 0)
             {
-                return (ResultStatus.kNullResult);
+                return (ResultStatus.kNullReference);
             }
 
             //some elements cause exceptions, trap around it
             if (!PartUtils.AreElementsValidForCreateParts(doc, floorList))
             {
-                return (ResultStatus.kSucceeded);
+                return (ResultStatus.kOk);
             }
 
             BrxLogManager.instance().WriteLine("create parts for " + floorList.Count + " floors;");
@@ -251,11 +249,11 @@ namespace Jalranix.BrxDataManagers
                                 if (floorData1.Layers.Count == 1)
                                 {
                                     indexLayer = 0;
-                                    commonStatus = ResultStatus.kTrue;
+                                    commonStatus = ResultStatus.kOk;
                                 }
                                 else
                                 {
-                                    commonStatus = ResultStatus.kFalse;
+                                    commonStatus = ResultStatus.kFail;
                                     continue;
                                 }
                             }
@@ -264,7 +262,7 @@ namespace Jalranix.BrxDataManagers
                                 // Non-in-place floors pick the layer by the part's material. Parts
                                 // whose material matches no layer are skipped.
                                 commonStatus = floorData1.findLayerByMaterial(materialAttachedByPart.Id, out indexLayer);
-                                if (commonStatus != ResultStatus.kTrue)
+                                if (commonStatus != ResultStatus.kOk)
                                 {
                                     continue;
                                 }
@@ -319,7 +317,7 @@ namespace Jalranix.BrxDataManagers
                                         BrxSolid partSolid = BrxBodyManager.instance().getSolid(part);
                                         if (BrxSolid.isValid(partSolid))
                                         {
-                                            BrxSolid unionSolid = partData.SolidWithoutSubstraction.boolOper(partSolid, BrxBoolOperType.BrxBoolUnion);
+                                            BrxSolid unionSolid = partData.SolidWithoutSubstraction.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
                                             if (BrxSolid.isValid(unionSolid))
                                             {
                                                 partData.SolidWithoutSubstraction = unionSolid;
@@ -395,7 +393,7 @@ namespace Jalranix.BrxDataManagers
             }
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getVoidFloorsGeometry done");
-            return (ResultStatus.kSucceeded);
+            return (ResultStatus.kOk);
         }
 
         /// <summary>
@@ -426,13 +424,13 @@ namespace Jalranix.BrxDataManagers
 
             if (floorList.Count == 0)
             {
-                return (ResultStatus.kNullResult);
+                return (ResultStatus.kNullReference);
             }
 
             //some elements cause exceptions, trap around it
             if (!PartUtils.AreElementsValidForCreateParts(doc, floorList))
             {
-                return (ResultStatus.kSucceeded);
+                return (ResultStatus.kOk);
             }
 
             BrxLogManager.instance().WriteLine("create parts for " + floorList.Count + " floors;");
@@ -501,18 +499,18 @@ namespace Jalranix.BrxDataManagers
                                 if (floorData1.Layers.Count == 1)
                                 {
                                     indexLayer = 0;
-                                    commonStatus = ResultStatus.kTrue;
+                                    commonStatus = ResultStatus.kOk;
                                 }
                                 else
                                 {
-                                    commonStatus = ResultStatus.kFalse;
+                                    commonStatus = ResultStatus.kFail;
                                     continue;
                                 }
                             }
                             else
                             {
                                 commonStatus = floorData1.findLayerByMaterial(materialAttachedByPart.Id, out indexLayer);
-                                if (commonStatus != ResultStatus.kTrue)
+                                if (commonStatus != ResultStatus.kOk)
                                 {
                                     continue;
                                 }
@@ -562,7 +560,7 @@ namespace Jalranix.BrxDataManagers
                                         BrxSolid partSolid = BrxBodyManager.instance().getSolid(part);
                                         if (BrxSolid.isValid(partSolid))
                                         {
-                                            BrxSolid unionSolid = partData.SolidWithoutSubstraction.boolOper(partSolid, BrxBoolOperType.BrxBoolUnion);
+                                            BrxSolid unionSolid = partData.SolidWithoutSubstraction.boolOper(partSolid, BrxBoolOperType.kBoolOperUnite);
                                             if (BrxSolid.isValid(unionSolid))
                                             {
                                                 partData.SolidWithoutSubstraction = unionSolid;
@@ -629,7 +627,7 @@ namespace Jalranix.BrxDataManagers
             }
 
             BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getVoidFloorsGeometry done");
-            return (ResultStatus.kSucceeded);
+            return (ResultStatus.kOk);
         }
 
         /// <summary>
@@ -652,7 +650,7 @@ namespace Jalranix.BrxDataManagers
             // example, 4 ceilings give 12 steps. The first pass steps once per ceiling, and the
             // others step only for ceilings that pass their checks, so the bar can end short of
             // full before completeProgressBar2 closes it.
-            resetProgressBar2(calcData.BasicCeilingIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kBasicCeiling_MERRY));
+            resetProgressBar2(calcData.BasicCeilingIds.Size * 3, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetBasicCeilingGeometry));
             if (pSubAreaIDs == null)
             {
                 return (ResultStatus.kInvalidInput);
@@ -767,7 +765,7 @@ namespace Jalranix.BrxDataManagers
                 BrxLogManager.instance().WriteLine("BrxAlgorithmDetectElements::getBasicCeilingsGeometry done");
             }
             
-            return (ResultStatus.kSucceeded);
+            return (ResultStatus.kOk);
         }
     } // class BrxAlgorithmDetectElements : BrxAlgorithmStandard
 } // namespace Jalranix.BrxDataManagers

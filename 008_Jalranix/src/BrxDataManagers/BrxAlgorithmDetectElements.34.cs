@@ -56,7 +56,7 @@ namespace Jalranix.BrxDataManagers
       // beams' IntersectingElements lists are left as they are.
       ICollection<ElementId> elementIds = collector.ToElementIds();
       if (elementIds == null || elementIds.Count == 0)
-        return ResultStatus.kSuccess;
+        return ResultStatus.kOk;
 
       // The cache is disposed in the finally block, so it is released even if the geometry calls
       // throw part way through.
@@ -65,7 +65,7 @@ namespace Jalranix.BrxDataManagers
       {
         structuralConnectionsCache.init(elementIds);
 
-        resetProgressBar2(frameList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectElementsCache));
+        resetProgressBar2(frameList.Count, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kGetStructuralFramingIntersectingElements));
         BrxLogManager.instance().WriteLine("getStructuralFramingIntersectingElements; iterate " + frameList.Count + " structural framings");
         foreach (ElementId frameId in frameList)
         {
@@ -128,7 +128,7 @@ namespace Jalranix.BrxDataManagers
                 structuralFramingData.Solid.bodyInterfere(securedStructuralConnectionDataSolid) == BrxBodyInterferenceType.kNoneType)
               continue;
 
-            BrxSolid securedStructuralConnectionDataIntersectingSolid = securedStructuralConnectionDataSolid.boolOper(structuralFramingData.Solid, BrxBoolOperType.kBoolIntersect);
+            BrxSolid securedStructuralConnectionDataIntersectingSolid = securedStructuralConnectionDataSolid.boolOper(structuralFramingData.Solid, BrxBoolOperType.kBoolOperIntersect);
             // Overlaps smaller than 1e-7 in volume count as touching, not intersecting. A null
             // result from the boolean intersection is not skipped, so the element is still
             // recorded.
@@ -145,7 +145,7 @@ namespace Jalranix.BrxDataManagers
       {
         structuralConnectionsCache.Dispose();
       }
-      return ResultStatus.kSuccess;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Fills WallIds, StackedWallIds and CurtainWallIds from the selection filter. bGoodRange,
@@ -158,21 +158,21 @@ namespace Jalranix.BrxDataManagers
       ref bool bGoodSelection,
       ref bool bGoodLevels)
     {
-      ResultStatus eResultStatus = ResultStatus.kSuccess;
+      ResultStatus eResultStatus = ResultStatus.kOk;
       if (contextData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
       if (calculationTypeData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxSelectionFilterData selectionFilterData = calculationTypeData.SelectionFilter;
       if (selectionFilterData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxElementIdArray itemIds = contextData.WallIds;
       if (itemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       // All three output lists are cleared up front, so results from an earlier run never leak in,
       // even when no wall types are selected.
@@ -180,13 +180,13 @@ namespace Jalranix.BrxDataManagers
 
       BrxElementIdArray stackedWallItemIds = contextData.StackedWallIds;
       if (stackedWallItemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       stackedWallItemIds.clear();
 
       BrxElementIdArray curtainWallIds = contextData.CurtainWallIds;
       if (curtainWallIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       curtainWallIds.clear();
 
@@ -202,7 +202,7 @@ namespace Jalranix.BrxDataManagers
 
       if (itemIds.Size > 0)
       {
-        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectElements));
+        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectWallElements));
 
         int itemId = 0,
             itemsCount = 0;
@@ -227,7 +227,7 @@ namespace Jalranix.BrxDataManagers
           // Walls that sit inside a stacked wall are dropped unless the kDoNotUseStackedWalls flag
           // is set.
           if (BrxUtil.isWallInsideStackedWall(wall) &&
-            !selectionFilterData[EFilterCategory.kDoNotUseStackedWalls])
+            !selectionFilterData[EFilterCategory.kNbr])
           {
             itemIds.removeAt(itemId);
             makeStep2();
@@ -361,21 +361,21 @@ namespace Jalranix.BrxDataManagers
       ref bool bGoodSelection,
       ref bool bGoodLevels)
     {
-      ResultStatus eResultStatus = ResultStatus.kSuccess;
+      ResultStatus eResultStatus = ResultStatus.kOk;
       if (contextData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
       if (calculationTypeData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxSelectionFilterData selectionFilterData = calculationTypeData.SelectionFilter;
       if (selectionFilterData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxElementIdArray itemIds = contextData.CurtainMullionIds;
       if (itemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       itemIds.clear();
 
@@ -387,7 +387,7 @@ namespace Jalranix.BrxDataManagers
       }
       if (itemIds.Size > 0)
       {
-        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectCurtainMullions));
+        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectCurtainMullionElements));
 
         int itemId = itemIds.Size - 1;
         for (; itemId >= 0; --itemId)
@@ -445,19 +445,19 @@ namespace Jalranix.BrxDataManagers
       ref bool bGoodLevels)
     {
       if (contextData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
       if (calculationTypeData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxSelectionFilterData selectionFilterData = calculationTypeData.SelectionFilter;
       if (selectionFilterData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxElementIdArray itemIds = contextData.WindowIds;
       if (itemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       itemIds.clear();
 
@@ -466,7 +466,7 @@ namespace Jalranix.BrxDataManagers
       View temporary3DView = null;
       ResultStatus eResultStatus = BrxViewsManager.instance().getTemporary3DView(out temporary3DView);
       if (temporary3DView == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       if (selectionFilterData.SelectedWindowFamiliesAndTypes != null &&
         selectionFilterData.SelectedWindowFamiliesAndTypes.Size > 0)
@@ -477,7 +477,7 @@ namespace Jalranix.BrxDataManagers
 
       if (itemIds.Size > 0)
       {
-        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectWindows));
+        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectWindowElements));
 
         int itemId = 0,
             itemsCount = 0;
@@ -564,26 +564,26 @@ namespace Jalranix.BrxDataManagers
       ref bool bGoodLevels)
     {
       if (contextData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
       if (calculationTypeData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxSelectionFilterData selectionFilterData = calculationTypeData.SelectionFilter;
       if (selectionFilterData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxElementIdArray itemIds = contextData.DoorIds;
       if (itemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       itemIds.clear();
 
       View temporary3DView = null;
       ResultStatus eResultStatus = BrxViewsManager.instance().getTemporary3DView(out temporary3DView);
       if (temporary3DView == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       if (selectionFilterData.SelectedDoorFamiliesAndTypes != null &&
         selectionFilterData.SelectedDoorFamiliesAndTypes.Size > 0)
@@ -593,7 +593,7 @@ namespace Jalranix.BrxDataManagers
       }
       if (itemIds.Size > 0)
       {
-        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectDoors));
+        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectDoorElements));
 
         int i = itemIds.Size - 1;
         for (; i >= 0; --i)
@@ -670,52 +670,52 @@ namespace Jalranix.BrxDataManagers
       ref bool bGoodSelection,
       ref bool bGoodLevels)
     {
-      ResultStatus eResultStatus = ResultStatus.kSuccess;
+      ResultStatus eResultStatus = ResultStatus.kOk;
       if (contextData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxBuildingBookCalculationTypeData calculationTypeData = contextData.CurrentCalculationType;
       if (calculationTypeData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxSelectionFilterData selectionFilterData = calculationTypeData.SelectionFilter;
       if (selectionFilterData == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       BrxElementIdArray itemIds = contextData.OpeningIds;
       if (itemIds == null)
-        return ResultStatus.kBadParameter;
+        return ResultStatus.kInvalidInput;
 
       itemIds.clear();
 
-      if (selectionFilterData[EFilterCategory.kShaftOpenings])
+      if (selectionFilterData[EFilterCategory.kShaft_Openings])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_ShaftOpening, true, false, itemIds);
       }
-      if (selectionFilterData[EFilterCategory.kFloorOpenings])
+      if (selectionFilterData[EFilterCategory.kFloor_Openings])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_FloorOpening, true, false, itemIds);
       }
-      if (selectionFilterData[EFilterCategory.kFaceOpenings])
+      if (selectionFilterData[EFilterCategory.kNbr])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_FaceOpening, true, false, itemIds);
       }
-      if (selectionFilterData[EFilterCategory.kCeilingOpenings])
+      if (selectionFilterData[EFilterCategory.kRoofOpening_Openings])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_RoofOpening, true, false, itemIds);
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_CeilingOpening, true, false, itemIds);
       }
-      if (selectionFilterData[EFilterCategory.kElectricalHoles])
+      if (selectionFilterData[EFilterCategory.kNbr])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_ElectricalCircuitHole, true, false, itemIds);
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_ElectricalFixtureHole, true, false, itemIds);
       }
-      if (selectionFilterData[EFilterCategory.kMechanicalOpenings])
+      if (selectionFilterData[EFilterCategory.kNbr])
       {
         bGoodRange = true;
         BrxCacheManager.getElementsByCategory(BuiltInCategory.OST_MechanicalEquipmentHole, true, false, itemIds);
@@ -729,7 +729,7 @@ namespace Jalranix.BrxDataManagers
 
       if (itemIds.Size > 0)
       {
-        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectOpenings));
+        resetProgressBar2(itemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectOpeningElements));
 
         int itemId = 0,
             itemsCount = 0;

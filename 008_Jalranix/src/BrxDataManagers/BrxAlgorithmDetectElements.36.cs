@@ -4,7 +4,6 @@ using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
 using Autodesk.Revit.DB.Architecture;
 using Autodesk.Revit.DB.ExtensibleStorage;
-using Autodesk.Revit.DB.Analysis;
 using Jalranix.BrxApplication;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
@@ -26,20 +25,20 @@ namespace Jalranix.BrxDataManagers
             int selFamTypePos = 0;
 
             if (contextData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             var calcType = contextData.CurrentCalculationType;
 
             if (calcType == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData filter = calcType.SelectionFilter;
             if (filter == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             BrxElementIdArray beamSystemIds = contextData.BeamSystemIds;
             if (beamSystemIds == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
             // Cleared first so that nothing from an earlier calculation type survives, even when
             // no beam system types are selected.
             beamSystemIds.clear();
@@ -54,7 +53,7 @@ namespace Jalranix.BrxDataManagers
 
             if (beamSystemIds.Size > 0)
             {
-                resetProgressBar2(beamSystemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.BeamsystemDetection));
+                resetProgressBar2(beamSystemIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectBeamSystemElements));
 
                 // Count is re-read on every pass because removals shrink the array while the loop
                 // is running.
@@ -124,7 +123,7 @@ namespace Jalranix.BrxDataManagers
                 bGoodSelection = true;
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -153,9 +152,9 @@ namespace Jalranix.BrxDataManagers
                 // Without selected stair types nothing is collected, and the method returns before
                 // the progress bar is reset.
                 if (stairEleIds.Size == 0)
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
 
-                resetProgressBar2(stairEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.StairDetection));
+                resetProgressBar2(stairEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectStairElements));
 
                 List<ElementId> foundElements = new List<ElementId>();
 
@@ -207,7 +206,7 @@ namespace Jalranix.BrxDataManagers
                 contextData.StairIds.add(foundElements);
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -233,9 +232,9 @@ namespace Jalranix.BrxDataManagers
                 }
 
                 if (eleIds.Size == 0)
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
 
-                resetProgressBar2(eleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.RampDetection));
+                resetProgressBar2(eleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectRampElements));
 
                 List<ElementId> foundElements = new List<ElementId>();
 
@@ -281,7 +280,7 @@ namespace Jalranix.BrxDataManagers
                 contextData.RampIds.add(foundElements);
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -329,9 +328,9 @@ namespace Jalranix.BrxDataManagers
                 }
 
                 if (railingEleIds.Size == 0)
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
 
-                resetProgressBar2(railingEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.RailingDetection));
+                resetProgressBar2(railingEleIds.Size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectRailingElements));
 
                 List<ElementId> foundElements = new List<ElementId>();
 
@@ -377,7 +376,7 @@ namespace Jalranix.BrxDataManagers
                 contextData.RailingIds.add(foundElements);
             }
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -387,80 +386,80 @@ namespace Jalranix.BrxDataManagers
         protected ResultStatus detectGraphicallySelection(BrxBuildingBookCalculationContextData contextData, ref bool bGoodGraphSel)
         {
             if (contextData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             var calcType = contextData.CurrentCalculationType;
             if (calcType == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             BrxSelectionFilterData filter = calcType.SelectionFilter;
             if (filter == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             {
                 BrxElementIdArray tmpWallIds = contextData.WallIds;
                 if (tmpWallIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpWallIds.clear();
 
                 BrxElementIdArray tmpStackedWallIds = contextData.StackedWallIds;
                 if (tmpStackedWallIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpStackedWallIds.clear();
 
                 BrxElementIdArray tmpCurtainWallIds = contextData.CurtainWallIds;
                 if (tmpCurtainWallIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpCurtainWallIds.clear();
 
                 BrxElementIdArray tmpCurtainSystemIds = contextData.CurtainSystemIds;
                 if (tmpCurtainSystemIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpCurtainSystemIds.clear();
 
                 BrxElementIdArray tmpCurtainMullionIds = contextData.CurtainMullionIds;
                 if (tmpCurtainMullionIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpCurtainMullionIds.clear();
 
                 BrxElementIdArray tmpCurtainPanelIds = contextData.CurtainPanelIds;
                 if (tmpCurtainPanelIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpCurtainPanelIds.clear();
 
                 BrxElementIdArray tmpMultiElementPartIds = contextData.MultiElementPartIds;
                 if (tmpMultiElementPartIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpMultiElementPartIds.clear();
 
                 BrxElementIdArray tmpWindowIds = contextData.WindowIds;
                 if (tmpWindowIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpWindowIds.clear();
 
                 BrxElementIdArray tmpDoorIds = contextData.DoorIds;
                 if (tmpDoorIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpDoorIds.clear();
 
                 BrxElementIdArray tmpOpeningIds = contextData.OpeningIds;
                 if (tmpOpeningIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpOpeningIds.clear();
 
                 BrxElementIdArray tmpFloorIds = contextData.FloorIds;
                 if (tmpFloorIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpFloorIds.clear();
 
                 BrxElementIdArray tmpFoundationSlabIds = contextData.FoundationSlabIds;
                 if (tmpFoundationSlabIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpFoundationSlabIds.clear();
 
                 BrxElementIdArray tmpIsolatedFoundationIds = contextData.IsolatedFoundationIds;
                 if (tmpIsolatedFoundationIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpIsolatedFoundationIds.clear();
 
                 BrxElementIdArray tmpBeamSystemIds = contextData.BeamSystemIds;
@@ -468,48 +467,48 @@ namespace Jalranix.BrxDataManagers
 
                 BrxElementIdArray tmpTrussIds = contextData.TrussIds;
                 if (tmpTrussIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpTrussIds.clear();
 
                 BrxElementIdArray tmpStructuralFramingIds = contextData.StructuralFramingIds;
                 if (tmpStructuralFramingIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpStructuralFramingIds.clear();
 
                 BrxElementIdArray tmpColumnIds = contextData.ColumnIds;
                 if (tmpColumnIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpColumnIds.clear();
 
                 BrxElementIdArray tmpStructuralColumnIds = contextData.StructuralColumnIds;
                 if (tmpStructuralColumnIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpStructuralColumnIds.clear();
 
                 BrxElementIdArray tmpRoofIds = contextData.BasicCeilingIds;
                 if (tmpRoofIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpRoofIds.clear();
 
                 BrxElementIdArray tmpCompoundCeilingIds = contextData.CompoundCeilingIds;
                 if (tmpCompoundCeilingIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpCompoundCeilingIds.clear();
 
 
                 BrxElementIdArray tmpBasicRoofIds = contextData.BasicRoofIds;
                 if (tmpBasicRoofIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpBasicRoofIds.clear();
 
                 BrxElementIdArray tmpGlazingIds = contextData.GlazingRoofIds;
                 if (tmpGlazingIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpGlazingIds.clear();
 
                 BrxElementIdArray tmpRoofSoffitIds = contextData.RoofSoffitIds;
                 if (tmpRoofSoffitIds == null)
-                    return ResultStatus.Failed;
+                    return ResultStatus.kFail;
                 tmpRoofSoffitIds.clear();
 
                 BrxElementIdArray tmpStairs = contextData.StairIds;
@@ -525,10 +524,10 @@ namespace Jalranix.BrxDataManagers
 
                 if (size == 0)
                 {
-                    return ResultStatus.Succeeded;
+                    return ResultStatus.kOk;
                 }
 
-                resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.PrognosisSelectiion));
+                resetProgressBar2(size, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectGraphicallySelectionElements));
 
                 for (int i = 0; i < size; i++)
                 {
@@ -727,7 +726,7 @@ namespace Jalranix.BrxDataManagers
 
             completeProgressBar2();
 
-            return ResultStatus.Succeeded;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -743,7 +742,7 @@ namespace Jalranix.BrxDataManagers
             List<ElementId> createdElementList = new List<ElementId>();
 
             if (contextData == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             var curtainWallPanelIds = contextData.CurtainPanelIds;
             var windowIds = contextData.WindowIds;
@@ -751,16 +750,16 @@ namespace Jalranix.BrxDataManagers
             var openingIds = contextData.OpeningIds;
 
             if (curtainWallPanelIds == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (windowIds == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (doorIds == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             if (openingIds == null)
-                return ResultStatus.Failed;
+                return ResultStatus.kFail;
 
             makeStep();
 
@@ -778,7 +777,7 @@ namespace Jalranix.BrxDataManagers
             // Continuing the example, 2 + 16 = 18 and then 3 + 18 = 21, for a total of 5 + 3 * 3 +
             // 21 = 35 steps.
             int totalSteps = windowIds.Size + tmpNumReserved * 3 + tmpNumDoorWoDOpeningsAndCurWallPanel;
-            resetProgressBar2(totalSteps, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.OpeningPreprocessing));
+            resetProgressBar2(totalSteps, BrxUiConvertBuildingBook.progressOperationString(EProgressOperations.kDetectOpeningElements));
             // Runs before the sub-transaction starts. Elements it creates are recorded in
             // createdElementList so they can be deleted inside the transaction.
             getElementsGeometryAndAddToCache(createdElementList);

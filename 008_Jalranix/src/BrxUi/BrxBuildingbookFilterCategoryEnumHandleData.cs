@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Jalranix.BrxCmnUi;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
@@ -78,7 +77,7 @@ namespace Jalranix.BrxUi
         {
             // Grid widths come from the building book module resources rather than the common UI
             // strings used for names.
-            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.BrxModuleBuildingBook);
+            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
             // Without a resource manager there is no width to give, so the caller gets an empty
             // string, the same as for an unlisted category.
             if (resMgr == null)
@@ -160,28 +159,28 @@ namespace Jalranix.BrxUi
         {
             // kDummy stays the type for any category not listed below, so group entries still
             // reach the cache lookup with kDummy.
-            DataType type = DataType.kDummy;
-            // Both kColumns and kStructuralColumns map to DataType.kColumn, and every specific
+            DataType type = DataType.kInvalid;
+            // Both kColumns and kStructuralColumns map to DataType.kBbiColumnData, and every specific
             // opening category shares kOpenings, so the reverse mapping from data type back to
             // filter category is not one to one.
             if (surfType == EFilterCategory.kBasic_Walls)
-                type = DataType.kWall;
+                type = DataType.kBbiWallData;
             else if (surfType == EFilterCategory.kCurtain_Walls)
-                type = DataType.kCurtainWall;
+                type = DataType.kBbiCurtainWallData;
             else if (surfType == EFilterCategory.kStacked_Walls)
-                type = DataType.kStackedWall;
+                type = DataType.kBbiStackedWallData;
             else if (surfType == EFilterCategory.kWindows)
-                type = DataType.kWindow;
+                type = DataType.kBbiWindows;
             else if (surfType == EFilterCategory.kDoors)
-                type = DataType.kDoor;
+                type = DataType.kBbiDoors;
             else if (surfType == EFilterCategory.kCurtain_Systems)
-                type = DataType.kCurtainSystem;
+                type = DataType.kBbiCurtainSystemData;
             else if (surfType == EFilterCategory.kPanels)
-                type = DataType.kHOST_CurtainPanel;
+                type = DataType.kBbiCurtainPanelData;
             else if (surfType == EFilterCategory.kMullions)
-                type = DataType.kCurtainMullion;
+                type = DataType.kBbiCurtainMullionData;
             else if (surfType == EFilterCategory.kMultiElments)
-                type = DataType.kMultiElements;
+                type = DataType.kBbiMultiElementPartData;
             else if ((surfType == EFilterCategory.kOpenings) ||
                      (surfType == EFilterCategory.kFloor_Openings) ||
                      (surfType == EFilterCategory.kShaft_Openings) ||
@@ -190,39 +189,39 @@ namespace Jalranix.BrxUi
                      (surfType == EFilterCategory.kStringerCut_Openings) ||
                      (surfType == EFilterCategory.kRoofOpening_Openings) ||
                      (surfType == EFilterCategory.kSlab_Edge_Openings))
-                type = DataType.kOpenings;
+                type = DataType.kBbiOpenings;
             else if (surfType == EFilterCategory.kFloors)
-                type = DataType.kFloor;
+                type = DataType.kBbiFloorData;
             else if (surfType == EFilterCategory.kColumns)
-                type = DataType.kColumn;
+                type = DataType.kBbiColumnData;
             else if (surfType == EFilterCategory.kStructuralColumns)
-                type = DataType.kColumn;
+                type = DataType.kBbiColumnData;
             else if (surfType == EFilterCategory.kStructuralFramings)
-                type = DataType.kStructuralFraming;
+                type = DataType.kBbiStructuralFramingData;
             else if (surfType == EFilterCategory.kTrusses)
-                type = DataType.kTruss;
+                type = DataType.kBbiTrussData;
             else if (surfType == EFilterCategory.kBeamSystems)
-                type = DataType.kBeamSystem;
+                type = DataType.kBbiBeamSystemData;
             else if (surfType == EFilterCategory.kCeilings_Basic)
-                type = DataType.kCeilingBasic;
+                type = DataType.kBbiBasicCeilingData;
             else if (surfType == EFilterCategory.kCeilings_Compound)
-                type = DataType.kCeilingCompound;
+                type = DataType.kBbiCompoundCeilingData;
             else if (surfType == EFilterCategory.kRoofs_Basic)
-                type = DataType.kRoofBasic;
+                type = DataType.kBbiBasicRoofData;
             else if (surfType == EFilterCategory.kRoofs_Glazing)
-                type = DataType.kRoofGlazing;
+                type = DataType.kBbiGlazingRoofData;
             else if (surfType == EFilterCategory.kRoofs_Soffit)
-                type = DataType.kRoofSoffit;
+                type = DataType.kBbiRoofSoffitData;
             else if (surfType == EFilterCategory.kStairs)
-                type = DataType.kStair;
+                type = DataType.kBbiStairData;
             else if (surfType == EFilterCategory.kRamps)
-                type = DataType.kRamp;
+                type = DataType.kBbiRampData;
             else if (surfType == EFilterCategory.kRailings)
-                type = DataType.kHOST_Railing;
+                type = DataType.kBbiRailingData;
             else if (surfType == EFilterCategory.kFoundation_Slabs)
-                type = DataType.kFoundationSlabs;
+                type = DataType.kBbiFoundationSlabData;
             else if (surfType == EFilterCategory.kIsolated_Foundations)
-                type = DataType.kFoundationIsolated;
+                type = DataType.kBbiIsolatedFoundationData;
 
             // instance() is called for its effect of making the cache manager exist before the
             // static getObject call reads from it; removing it may leave getObject working on an
@@ -295,7 +294,7 @@ namespace Jalranix.BrxUi
             else if (filterCateg == EFilterCategory.kRailings)
                 return EElementCategory.kRailings;
             else
-                return EElementCategory.kInvalid;
+                return EElementCategory.kNone;
         }
 
         /// <summary>
@@ -381,11 +380,11 @@ namespace Jalranix.BrxUi
                 // In C# a "new" expression never yields null, so this check and the similar ones
                 // below never return eOutOfMemory.
                 if (mCategoryIndex == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
 
                 BrxIntArray eAll = new BrxIntArray();
                 if (eAll == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 // The "all" group is the models group followed by the sub-category group, in that
                 // same order.
                 eAll.Add((int)EFilterCategory.kWalls); eAll.Add((int)EFilterCategory.kWindows); eAll.Add((int)EFilterCategory.kDoors);
@@ -408,7 +407,7 @@ namespace Jalranix.BrxUi
 
                 BrxIntArray eModels = new BrxIntArray();
                 if (eModels == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 // The models group holds group and top-level entries such as kWalls,
                 // kCeilings_Result and kStructural_Result, not the leaf categories under them.
                 eModels.Add((int)EFilterCategory.kWalls); eModels.Add((int)EFilterCategory.kWindows); eModels.Add((int)EFilterCategory.kDoors);
@@ -422,7 +421,7 @@ namespace Jalranix.BrxUi
 
                 BrxIntArray eSubCategories = new BrxIntArray();
                 if (eSubCategories == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 // The sub-category group is the concatenation of the walls, openings, ceilings,
                 // roofs and structural groups, 3 + 7 + 2 + 2 + 2 = 16 entries. It must be kept in
                 // step with those groups.
@@ -446,7 +445,7 @@ namespace Jalranix.BrxUi
 
                 BrxIntArray eWalls = new BrxIntArray();
                 if (eWalls == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 eWalls.Add((int)EFilterCategory.kBasic_Walls);
                 eWalls.Add((int)EFilterCategory.kCurtain_Walls);
                 eWalls.Add((int)EFilterCategory.kStacked_Walls);
@@ -454,7 +453,7 @@ namespace Jalranix.BrxUi
 
                 BrxIntArray eOpenings = new BrxIntArray();
                 if (eOpenings == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 eOpenings.Add((int)EFilterCategory.kFloor_Openings);
                 eOpenings.Add((int)EFilterCategory.kShaft_Openings);
                 eOpenings.Add((int)EFilterCategory.kWall_Openings);
@@ -466,21 +465,21 @@ namespace Jalranix.BrxUi
 
                 BrxIntArray eCeilings = new BrxIntArray();
                 if (eCeilings == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 eCeilings.Add((int)EFilterCategory.kCeilings_Basic);
                 eCeilings.Add((int)EFilterCategory.kCeilings_Compound);
                 mCategoryIndex.Add(eCeilings);
 
                 BrxIntArray eRoofs = new BrxIntArray();
                 if (eRoofs == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 eRoofs.Add((int)EFilterCategory.kRoofs_Basic);
                 eRoofs.Add((int)EFilterCategory.kRoofs_Glazing);
                 mCategoryIndex.Add(eRoofs);
 
                 BrxIntArray eStructurals = new BrxIntArray();
                 if (eStructurals == null)
-                    return ResultStatus.eOutOfMemory;
+                    return ResultStatus.kError;
                 eStructurals.Add((int)EFilterCategory.kFoundation_Slabs);
                 eStructurals.Add((int)EFilterCategory.kIsolated_Foundations);
                 mCategoryIndex.Add(eStructurals);
@@ -505,10 +504,10 @@ namespace Jalranix.BrxUi
             else if (elementCateg == EFilterCategory.kStructural_Result)
                 categoryIndexArray = mCategoryIndex[7];
             else
-                return ResultStatus.eInvalidInput;
+                return ResultStatus.kInvalidInput;
 
             // On success categoryIndexArray refers to the cached group itself, not to a copy.
-            return ResultStatus.eOk;
+            return ResultStatus.kOk;
         }
 
         /// <summary>

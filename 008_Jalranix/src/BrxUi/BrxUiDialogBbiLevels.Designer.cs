@@ -8,8 +8,6 @@ using System.Runtime.ExceptionServices;
 
 using Autodesk.Revit.DB;
 
-using Jalranix.BrxAlert;
-using Jalranix.BrxCommon;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
 using Jalranix.BrxDataManagers;
@@ -117,7 +115,7 @@ namespace Jalranix.BrxUi
 
         public override void setDataToDialog()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 
 			if (resourceManager == null)
 				return;
@@ -201,7 +199,7 @@ namespace Jalranix.BrxUi
 
         public override string getHelpContextId()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 
 			if (resourceManager == null)
 				return null;
@@ -468,7 +466,7 @@ namespace Jalranix.BrxUi
 			if (DialogResult == DialogResult.OK &&
 				!mButtonCheckNone.Enabled)
 			{
-				BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kModuleBuildingBook);
+				BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
 				
 				if (resourceManager != null)
 				{

@@ -35,7 +35,7 @@ namespace Jalranix.BrxUi
 
 		protected TabPage tabMatTotals;
 
-		protected BrxUiComboBoxExtended cmbHighlightIsolateType;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbHighlightIsolateType;
 
 		protected Label lblIsolate;
 
@@ -51,11 +51,11 @@ namespace Jalranix.BrxUi
 
 		protected Button mBtnRemoveOveride;
 
-		protected BrxUiComboBoxExtended cmbUseView;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbUseView;
 
 		protected Label lblUseView;
 
-		protected BrxUiComboBoxExtended cmbHighlightType;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbHighlightType;
 
 		protected Label lblHighlight;
 
@@ -87,7 +87,7 @@ namespace Jalranix.BrxUi
 
 		protected Label mLblTreeFilter;
 
-		protected BrxUiComboBoxExtended mCmbTreeFilter;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended mCmbTreeFilter;
 
 		protected Button mBtnHighlightTreeItem;
 
@@ -99,23 +99,23 @@ namespace Jalranix.BrxUi
 
 		protected Label lblFilter;
 
-		protected BrxUiComboBoxExtended cmbFilterField;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterField;
 
-		protected BrxUiComboBoxExtended cmbFilterValue;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterValue;
 
-		protected BrxUiComboBoxExtended cmbFilterOperator;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterOperator;
 
-		protected BrxUiComboBoxExtended cmbFilterLevel;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterLevel;
 
 		protected Label lblFilter2;
 
-		protected BrxUiComboBoxExtended cmbFilterField2;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterField2;
 
-		protected BrxUiComboBoxExtended cmbFilterValue2;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterValue2;
 
-		protected BrxUiComboBoxExtended cmbFilterOperator2;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterOperator2;
 
-		protected BrxUiComboBoxExtended cmbFilterLevel2;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended cmbFilterLevel2;
 
 		protected Button btnFilter;
 
@@ -131,7 +131,7 @@ namespace Jalranix.BrxUi
 
 		protected BrxUiExpandableGroupBox grpHighlight;
 
-		protected BrxUiComboBoxExtended mCmbViewDisplayStyle;
+		protected Jalranix.CyvivikUi.CyvivikUiComboBoxExtended mCmbViewDisplayStyle;
 
 		protected Label mLblOptionsDisplayStyle;
 
@@ -189,7 +189,7 @@ namespace Jalranix.BrxUi
 
 		public override void setDataToDialog()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBB);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
 
 			if (resourceManager != null)
 			{
@@ -221,7 +221,7 @@ namespace Jalranix.BrxUi
 					// the combo items, so index i in one matches index i in the other.
 					foreach (BrxViewData view in BrxViewsManager.instance().Views)
 					{
-						if (BrxViewsManager.instance().checkViewSupportByModule(view.viewType, Jalranix.BrxEnums.Modules.kBB) == ResultStatus.eOk)
+						if (BrxViewsManager.instance().checkViewSupportByModule(view.viewType, Jalranix.BrxEnums.Modules.kBuildingBookInternational) == ResultStatus.kOk)
 						{
 							cmbUseView.Items.Add(view.nameForUi);
 							mViews.Add(view);
@@ -244,7 +244,7 @@ namespace Jalranix.BrxUi
 						cmbUseView.SelectedIndex = 0;
 					}
 					BrxBuildingbookElementCategoryEnumHandleData brxBuildingbookElementCategoryEnumHandleData = new BrxBuildingbookElementCategoryEnumHandleData();
-					mCurrentFilterCategory = EFilterCategory.kMulti;
+					mCurrentFilterCategory = EFilterCategory.kMultiElments;
 					BrxBuildingBookManager.instance().CalculationContextData.CurrentCalculationType = currentEditedCalculationType;
 					// Set before the tree filter index changes, so handlers triggered by that
 					// change see the dialog as initialized.
@@ -306,7 +306,7 @@ namespace Jalranix.BrxUi
 			BrxIntArray list = null;
 			// Fills list with every filter category index; each one gets its grid state and filter
 			// saved under a key built from the grid name and the category name.
-			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.eAllTypes, ref list);
+			BrxBuildingbookFilterCategoryEnumHandleData.getFirstLastIndexByElementCategory(EFilterCategory.categAll_Result, ref list);
 			if (list != null)
 			{
 				for (int i = 0; i < list.Count; i++)
@@ -333,7 +333,7 @@ namespace Jalranix.BrxUi
 
 		public override string getHelpContextId()
 		{
-			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBB);
+			BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Jalranix.BrxEnums.Modules.kBuildingBookInternational);
 			if (resourceManager == null)
 			{
 				return null;
@@ -409,13 +409,13 @@ namespace Jalranix.BrxUi
 			// an element category, and kNone yields null.
 			switch (surfType)
 			{
-			case EFilterCategory.kOpening:
-			case EFilterCategory.kOpeningCanRefresh:
-			case EFilterCategory.kOpeningDoorAll:
-			case EFilterCategory.kOpeningWindowAll:
-			case EFilterCategory.kOpeningWindowCurtainAll:
-			case EFilterCategory.kOpeningOpeningAll:
-			case EFilterCategory.kOpeningCurtain:
+			case EFilterCategory.kOpenings:
+			case EFilterCategory.kFloor_Openings:
+			case EFilterCategory.kShaft_Openings:
+			case EFilterCategory.kWall_Openings:
+			case EFilterCategory.kCornice_Openings:
+			case EFilterCategory.kStringerCut_Openings:
+			case EFilterCategory.kRoofOpening_Openings:
 				brxArray = getOpeningsByCategory(surfType);
 				break;
 			default:
@@ -442,7 +442,7 @@ namespace Jalranix.BrxUi
 
 		public virtual ResultStatus getCurrentData(ref BrxIDataProperties data)
 		{
-			return ResultStatus.eNotApplicable;
+			return ResultStatus.kNotExecutable;
 		}
 
 		public virtual ResultStatus startSubdialog(object value)
@@ -453,31 +453,31 @@ namespace Jalranix.BrxUi
 				// otherwise the input is rejected.
 				if (brxPropertyBase.Parent == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				BrxPropertyArrayArray parent = brxPropertyBase.Parent.Parent;
 				if (parent == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				if (!(brxPropertyBase is BrxPropertyButton brxPropertyButton))
 				{
-					return ResultStatus.eOk;
+					return ResultStatus.kOk;
 				}
 				// Only quantity summary buttons open the subareas dialog; any other button click
 				// is accepted without action.
 				if (((BrxPropertyBase)brxPropertyButton).DataField != Fields.AreaQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.SlopedLengthQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.VolumeQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrElemsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrInvalidPartsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.DimensionsQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrHaveOverridesQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrComputedQTO && ((BrxPropertyBase)brxPropertyButton).DataField != Fields.NrLayersQTO)
 				{
-					return ResultStatus.eOk;
+					return ResultStatus.kOk;
 				}
-				DataType dataType = DataType.kNONE;
+				DataType dataType = DataType.kInvalid;
 				// Flushes the current grid state and filters to the registry first, so the detail
 				// dialog and this dialog start from the same saved settings.
 				getDataFromDialog();
 				mDialogSubareas = new BrxUiDialogSubareas(BrxPrompt.mDefaultData, BrxUtil.getHelpExecutor());
 				if (mDialogSubareas == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				mDialogSubareas.DialogParent = this;
 				mDialogSubareas.ShowGridOverrideDifferentColor = chkShowGridOverrideDifferentColor.Checked;
@@ -542,7 +542,7 @@ namespace Jalranix.BrxUi
 				// The subdialog gets a cached prototype object for the data type; with kNONE the
 				// cast result may be null.
 				mDialogSubareas.WorkWithData = BrxCacheManager.getObject(dataType) as BrxQuantityElementBaseData;
-				bool flag2 = dataType != DataType.kNONE;
+				bool flag2 = dataType != DataType.kInvalid;
 				if (flag2)
 				{
 					// Recalculates every field of the row's quantity data before the dialog opens,
@@ -552,7 +552,7 @@ namespace Jalranix.BrxUi
 					{
 						if (brxQuantityData == null)
 						{
-							return ResultStatus.eInvalidInput;
+							return ResultStatus.kInvalidInput;
 						}
 						brxQuantityData.calculateAllFieldValues((BrxQuantityDataArray)null, context);
 					}
@@ -560,14 +560,14 @@ namespace Jalranix.BrxUi
 				mBackupBackup = new BrxIntInfoSortedArray();
 				if (mBackupBackup == null)
 				{
-					return ResultStatus.eInvalidInput;
+					return ResultStatus.kInvalidInput;
 				}
 				// Takes a copy of the current property value backups so they survive changes made
 				// while the subdialog is open.
 				mBackupBackup.copyFrom(getPropertyValueBackupArray());
 				mDialogSubareas.showDialog();
 			}
-			return ResultStatus.eOk;
+			return ResultStatus.kOk;
 		}
 	}
 }

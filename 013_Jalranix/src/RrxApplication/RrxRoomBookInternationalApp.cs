@@ -4,7 +4,6 @@ using System.Reflection;
 using Autodesk.Revit.Attributes;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
-using Jalranix.RrxCommon;
 using Jalranix.RrxData;
 using Jalranix.RrxDataManagers;
 using Jalranix.RrxEnums;
@@ -22,13 +21,56 @@ namespace Jalranix.RrxApplication
     public class RrxRoomBookInternationalApp : RrxExternalApplication, IExternalApplication
     {
         /// <summary>
-        /// Nothing in this class assigns this field, so getApplication returns whatever other code
-        /// has stored here, and it may be null.
+        /// Set in OnStartup; getApplication returns null before it.
         /// </summary>
         private static RrxRoomBookInternationalApp mApplication = null;
 
         // Does the current Revit document have work data created by the RoomQuantities module.
         private bool mbCurrentDocumentHasWorkToRoomQuantitiesModule = false;
+
+        //----------------------------------------------------------------------
+        public virtual Result OnStartup( UIControlledApplication application )
+        {
+            if( application == null ) return Result.Failed;
+
+            using( RrxContext startupContext = new RrxContext( Projects.kRoomBook, application, false ) )
+            {
+                // Register this module with the framework; registerApplication only lists it.
+                mApplication = this;
+                RrxApplicationManager.instance().registerApplication( this );
+                RrxApplicationEvents.instance().initApplicationEvents( application );
+                registerObjects();
+
+                // The module's panel on the quantification tab, its buttons named by command class.
+                RrxResourceManager ibpres = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational, Assembly.GetExecutingAssembly() );
+                RibbonPanel panel = null;
+                if( ibpres == null || RrxUiUtil.getApplicationRibbonPannel( "RIBBON_PANEL_ROOMBOOK", ibpres.getString( "RibbonPannelTitle" ), ref panel ) != ResultStatus.kOk || panel == null )
+                    return Result.Failed;
+
+                string path = Assembly.GetExecutingAssembly().Location;
+                string ns = typeof( RrxRoomBookInternationalApp ).Namespace + ".";
+                Func<string, PushButtonData> button = cmd =>
+                {
+                    PushButtonData data = new PushButtonData( cmd, cmd, path, ns + cmd );
+                    if( Type.GetType( ns + cmd + "Availability" ) != null )
+                        data.AvailabilityClassName = ns + cmd + "Availability";
+                    return data;
+                };
+                panel.AddItem( button( "RrxCalculationStyleCmd" ) );
+                panel.AddItem( button( "RrxCalculationOptionsCmd" ) );
+                PulldownButton surfMat = panel.AddItem( new PulldownButtonData( "RIBBON_RMQ_SurfMat_Lvl1", "RIBBON_RMQ_SurfMat_Lvl1" ) ) as PulldownButton;
+                surfMat.AddPushButton( button( "RrxApplyMaterialStyleCmd" ) );
+                surfMat.AddPushButton( button( "RrxMaterialStyleCmd" ) );
+                PulldownButton toggleSym = panel.AddItem( new PulldownButtonData( "RIBBON_RMQ_ToggleSym_Lvl1", "RIBBON_RMQ_ToggleSym_Lvl1" ) ) as PulldownButton;
+                toggleSym.AddPushButton( button( "RrxCalculationToggleQIDCmd" ) );
+                toggleSym.AddPushButton( button( "RrxCalculationToggleFinishSymCmd" ) );
+                panel.AddItem( button( "RrxChangeUILanguageRBICmd" ) );
+
+                foreach( RibbonItem item in panel.GetItems() )
+                    translateRibbonItem( item );
+            }
+            return Result.Succeeded;
+        }
 
         //----------------------------------------------------------------------
         public virtual Result OnShutdown( UIControlledApplication application )
@@ -49,7 +91,7 @@ namespace Jalranix.RrxApplication
             // Check if active command belongs to this module.
             if( ( RrxExternalCommand.getActiveCommand() != null ) &&
                 ( RrxExternalCommand.getActiveCommand().externalApplication() != null ) &&
-                ( RrxExternalCommand.getActiveCommand().externalApplication().module() == Modules.ROOMBOOKINTERNATIONAL ) )
+                ( RrxExternalCommand.getActiveCommand().externalApplication().module() == Modules.kRoomBookInternational ) )
             {
                 // Check if this document has work created by the RoomQuantities module.
                 if( RrxUpdaterElementBodyData.mDefaultData != null )
@@ -64,7 +106,7 @@ namespace Jalranix.RrxApplication
                 RrxRoomQuantityCalculationManager.instance().checkProjectResourceLanguage();
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         //----------------------------------------------------------------------
@@ -83,7 +125,7 @@ namespace Jalranix.RrxApplication
             if( ( RrxExternalCommand.getActiveCommand() != null ) &&
                 ( RrxExternalCommand.getActiveCommand().Result == Result.Succeeded ) &&
                 ( RrxExternalCommand.getActiveCommand().externalApplication() != null ) &&
-                ( RrxExternalCommand.getActiveCommand().externalApplication().module() == Modules.ROOMBOOKINTERNATIONAL ) )
+                ( RrxExternalCommand.getActiveCommand().externalApplication().module() == Modules.kRoomBookInternational ) )
             {
                 // Check if this document has work created by the RoomQuantities module.
                 if( RrxUpdaterElementBodyData.mDefaultData != null )
@@ -106,12 +148,12 @@ namespace Jalranix.RrxApplication
                         RrxUpdaterManager.instance().onEvent(
                             RrxContext.currentContext().document(),
                             null,
-                            EventType.DOCUMENT_WORK_CREATED );
+                            EventType.kDACHCommandExecutedFirstTime );
                     }
                 }
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         //----------------------------------------------------------------------
@@ -119,7 +161,7 @@ namespace Jalranix.RrxApplication
         {
             // Use combined resource manager to find correct (culture sensitive) name for module.
             RrxResourceManager resMgr = RrxResourceManagerProvider.getResourceManager(
-                Modules.COMMON );
+                Modules.kRrxBase );
 
             // A missing common resource manager gives a null name and no exception, so callers
             // must handle a null module name.
@@ -131,7 +173,7 @@ namespace Jalranix.RrxApplication
         //----------------------------------------------------------------------
         public override Modules module()
         {
-            return Modules.ROOMBOOKINTERNATIONAL;
+            return Modules.kRoomBookInternational;
         }
 
         //----------------------------------------------------------------------
@@ -176,16 +218,16 @@ namespace Jalranix.RrxApplication
             RrxParameterDefinitionArray pdefArray = RrxParametersManager.instance().ParameterDefinitionGroupArray.ParameterDefinitionArray;
             // The project resource manager for the RoomQuantities module gives the localized name
             // of the RoomQuantities material-type parameter further down.
-            RrxResourceManager pdefResMgr = RrxResourceManagerProvider.getProjectResourceManager( Modules.ROOMQUANTITIES );
+            RrxResourceManager pdefResMgr = RrxResourceManagerProvider.getProjectResourceManager( Modules.kRrxBase_Project );
             RrxLocalisation.getUiCulture();
             // Any failed lookup before the first parameter is added ends registration with
             // INTERNAL_ERROR and leaves no parameters registered.
-            if( pdefResMgr == null ) return ResultStatus.INTERNAL_ERROR;
-            if( pdefArray == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pdefResMgr == null ) return ResultStatus.kError;
+            if( pdefArray == null ) return ResultStatus.kError;
             // The second argument is true, so the lookup is allowed to create the group if it is
             // missing; a null result still means failure.
             pgroupDef = RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroupByName( "RoomBookInternational", true );
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // Addresses issue TFS#48825 - 2633 - label and group name for "measurements" parameter, resource language is not changing
             // Hereby: switch from getting resource string for parameter name (i.e., the label of the parameter) to use no-culture-
@@ -193,7 +235,7 @@ namespace Jalranix.RrxApplication
 
             // We need a shared parameter for the wall surface material type group parameter,
             // otherwise it does not show up in schedules.
-            pdefArray.addParameterDefinitionShared( "ParamRoomMaterialType", true, Parameters.ROOM_MATERIAL_TYPE,
+            pdefArray.addParameterDefinitionShared( "ParamRoomMaterialType", true, Parameters.kParRbiRoomMaterialType,
                 0, pgroupDef, true, Autodesk.Revit.DB.ParameterType.Text, BuiltInCategory.OST_Rooms, out psharedDef );
 
             // Set the Texts de and en as Guid
@@ -202,16 +244,16 @@ namespace Jalranix.RrxApplication
                 // German and English use the same GUID here, so the parameter keeps one identity
                 // in every interface language and schedules find it after a language switch.
                 Guid guid_de = new Guid( "045d5346-f7c1-41ee-b872-8a61be0cace4" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
 
                 Guid guid_en = new Guid( "045d5346-f7c1-41ee-b872-8a61be0cace4" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // Add parameter for storing the room book international options as a persistent string in the document.
             pdefArray.addParameterDefinitionShared(
                 "RoomBookInternationalOptions",
-                Parameters.ROOM_BOOK_INTERNATIONAL_OPTIONS,
+                Parameters.kParRbiOptions,
                 pgroupDef,
                 BuiltInCategory.OST_ProjectInformation,
                 out psharedDef );
@@ -222,16 +264,16 @@ namespace Jalranix.RrxApplication
                 // The options string is stored on Project Information under one GUID for both
                 // cultures, so a document saved in one language reads its options in the other.
                 Guid guid_de = new Guid( "a87b56d2-48ac-43b8-a244-535ee90ca65e" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
 
                 Guid guid_en = new Guid( "a87b56d2-48ac-43b8-a244-535ee90ca65e" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // Add parameter for storing the room book international build number as a persistent string in the document.
             pdefArray.addParameterDefinitionShared(
                 "RoomBookInternationalBuildNumber",
-                Parameters.ROOM_BOOK_INTERNATIONAL_BUILD_NUMBER,
+                Parameters.kParRbiBuildNumber,
                 pgroupDef,
                 BuiltInCategory.OST_ProjectInformation,
                 out psharedDef );
@@ -242,16 +284,16 @@ namespace Jalranix.RrxApplication
                 // The build number uses the same single GUID in both cultures, so a stored value
                 // is found in every language.
                 Guid guid_de = new Guid( "def84f6b-cf95-4eb0-826f-a2f9dcebd0a2" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
 
                 Guid guid_en = new Guid( "def84f6b-cf95-4eb0-826f-a2f9dcebd0a2" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // Add document level extended data other modules can add data to.
             pdefArray.addParameterDefinitionShared(
                 "RoomBookQIDExtendedData",
-                Parameters.ROOM_BOOK_QID_EXT_DATA,
+                Parameters.kParRbiQuantityIdExtendedData,
                 pgroupDef,
                 BuiltInCategory.OST_SpecialityEquipment,
                 out psharedDef );
@@ -262,22 +304,22 @@ namespace Jalranix.RrxApplication
                 // This extended-data parameter keeps one GUID in every culture so that other
                 // modules can write to it without regard to the language.
                 Guid guid_de = new Guid( "6ade2624-48e9-46ae-8ee4-35bacb8a0eea" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
 
                 Guid guid_en = new Guid( "6ade2624-48e9-46ae-8ee4-35bacb8a0eea" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The following parameters belong to the RoomQuantities group and are registered here
             // too, so documents made by that module can be read.
             pgroupDef = RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroupByName( "RoomQuantities", true );
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pgroupDef == null ) return ResultStatus.kError;
             // bShared is false, so this material-type parameter is not shared, unlike the one
             // above. Its name comes from a localized resource rather than a fixed English key.
             pdefArray.addParameterDefinitionShared(
                 pdefResMgr.getString( "ParamRoomMaterialType" ),
                 bShared,
-                Parameters.ROOM_MATERIAL_TYPE_ROOMQUANTITIES,
+                Parameters.kParRmqRoomMaterialType,
                 0,
                 pgroupDef,
                 true,
@@ -291,16 +333,16 @@ namespace Jalranix.RrxApplication
                 // Only German has a GUID; English is given Guid.Empty, so this parameter has no
                 // English GUID.
                 Guid guid_de = new Guid( "d91024f0-2b2a-4a68-9e28-9ac2bf251110" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 // Guid.Empty is deliberate for en_US; this same pattern is used for the other
                 // RoomQuantities parameters below.
-                psharedDef.set_Guid( Culture.en_US, Guid.Empty );
+                psharedDef.set_Guid( Culture.kNeutral, Guid.Empty );
             }
 
             // Add parameter for storing the room quantities build number as a persistent string in the document.
             pdefArray.addParameterDefinitionShared(
                 "RoomQuantitiesBuildNumber",
-                Parameters.ROOM_QUANTITIES_BUILD_NUMBER,
+                Parameters.kParRmqBuildNumber,
                 pgroupDef,
                 BuiltInCategory.OST_ProjectInformation,
                 out psharedDef );
@@ -310,14 +352,14 @@ namespace Jalranix.RrxApplication
                 // As above, the build number gets a GUID only for German, and English is
                 // Guid.Empty.
                 Guid guid_de = new Guid( "46b09e94-8f3d-4279-a032-f1772c03d933" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
-                psharedDef.set_Guid( Culture.en_US, Guid.Empty );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef.set_Guid( Culture.kNeutral, Guid.Empty );
             }
 
             // Add parameter for storing the room quantities options as a persistent string in the document.
             pdefArray.addParameterDefinitionShared(
                 "RoomQuantitiesOptions",
-                Parameters.ROOM_QUANTITIES_OPTIONS,
+                Parameters.kParRmqOptions,
                 pgroupDef,
                 BuiltInCategory.OST_ProjectInformation,
                 out psharedDef );
@@ -327,23 +369,23 @@ namespace Jalranix.RrxApplication
                 // The RoomQuantities options get a GUID only for German, and English is
                 // Guid.Empty.
                 Guid guid_de = new Guid( "d97003eb-a107-4933-9b81-720cc49c3eaa" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
-                psharedDef.set_Guid( Culture.en_US, Guid.Empty );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef.set_Guid( Culture.kNeutral, Guid.Empty );
             }
 
             // Create new parameter group for parameters which should only be applied to Room Quantity Schedules.
             RrxParametersManager.instance().ParameterDefinitionGroupArray.createGroup(
-                ParameterGroups.SCHEDULE, "ParamGroupRoombookSchedule", out pgroupDef );
+                ParameterGroups.kRoombookSchedule, "ParamGroupRoombookSchedule", out pgroupDef );
             // createGroup returns the group through its out argument. A null here stops
             // registration, and every schedule parameter below stays unregistered.
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // Schedule parameters used for all 2012 schedules.
             // The Element ID of the room quantity in the model.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_QuantityElementId",
                 true,
-                Parameters.HIDDEN_QUANTITY_ELEMENT_ID,
+                Parameters.kRbiScheduleQuantityElementId,
                 0,
                 pgroupDef,
                 true,
@@ -359,16 +401,16 @@ namespace Jalranix.RrxApplication
                 // own parameter definition. Existing documents rely on these values, so a changed
                 // GUID disconnects the schedules that use it.
                 Guid guid_de = new Guid( "6ebc651b-cd37-4751-acfd-982726c9a51c" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "f5659911-71fc-4c83-9c3d-0960a433fc7d" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The Element ID of the host.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_HostElementId",
                 true,
-                Parameters.HIDDEN_HOST_ID,
+                Parameters.kRbiScheduleHostElementId,
                 0,
                 pgroupDef,
                 true,
@@ -379,16 +421,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "eba4a8fc-c1d1-4853-91e7-be56e94e602e" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "98490f30-044b-4c0f-b462-80bdd44684bc" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The face ID of the host.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_HostFaceId",
                 true,
-                Parameters.HIDDEN_HOST_FACE_ID,
+                Parameters.kRbiScheduleHostFaceId,
                 0,
                 pgroupDef,
                 true,
@@ -399,16 +441,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "149de73a-049b-4494-a2ab-5f55c9b77f95" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "532cd848-fe5d-400b-93ba-b1c4fe15724b" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The name of the host element , e.g. Put Level/Type here.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_HostElementName",
                 true,
-                Parameters.HIDDEN_HOST_NAME,
+                Parameters.kRbiScheduleHostElementName,
                 0,
                 pgroupDef,
                 true,
@@ -419,16 +461,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "2ab1e325-b904-4d7b-b887-bb0a83919b22" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "d9b47c45-ff67-4878-a9ca-31ee8dc5c45e" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The name of the host face , e.g. Ceiling.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_HostElementSurfaceName",
                 true,
-                Parameters.HIDDEN_HOST_FACE_NAME,
+                Parameters.kRbiScheduleHostElementSurfaceName,
                 0,
                 pgroupDef,
                 true,
@@ -439,16 +481,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "0ea94aa1-908a-46f5-8400-9209c548fc06" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "74b571a2-3e1a-4aae-b24b-b988245aed0e" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The name of the sub area.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_SubareaName",
                 true,
-                Parameters.HIDDEN_SUBAREA_NAME,
+                Parameters.kRbiScheduleSubareaName,
                 0,
                 pgroupDef,
                 true,
@@ -459,16 +501,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "b7a890cb-f6d5-4c92-8fe0-9a39acc8d80c" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "d9f4167d-3f8e-48e3-aef7-e6b15fbf873f" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The name of the sub area face (may change as a region).
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_SubareaSurfaceName",
                 true,
-                Parameters.HIDDEN_SUBAREA_FACE_NAME,
+                Parameters.kRbiScheduleSubareaSurfaceName,
                 0,
                 pgroupDef,
                 true,
@@ -479,16 +521,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "2c6d2cab-f5f9-4fed-8e49-f7a1f8cd305f" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "15dfdda9-9e54-4b55-bb6b-44cfc579a4fe" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The building category name.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_MainCategory",
                 true,
-                Parameters.SCHEDULE_PARAM_MAIN_CATEGORY,
+                Parameters.kRbiScheduleMainCategory,
                 0,
                 pgroupDef,
                 true,
@@ -499,16 +541,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "ffb674c2-f448-46e2-adb3-2800ac1d6be0" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "24b0aa70-d326-4f1a-b8db-cbc0cca49f3d" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The building subcategory name.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Subcategory",
                 true,
-                Parameters.SCHEDULE_PARAM_SUBCATEGORY,
+                Parameters.kRbiScheduleSubcategory,
                 0,
                 pgroupDef,
                 true,
@@ -519,16 +561,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "aa98002d-cc6b-4532-9799-7b6aa6ee1734" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "25f50746-7115-47f5-8390-61b03eecc218" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The building material name.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_MaterialFinishing",
                 true,
-                Parameters.SCHEDULE_PARAM_MATERIAL_FINISHING,
+                Parameters.kRbiScheduleMaterialFinishing,
                 0,
                 pgroupDef,
                 true,
@@ -542,16 +584,16 @@ namespace Jalranix.RrxApplication
                 // the BPQ and BBQ quantity IDs are set up the same way.
                 psharedDef.SetAsProjectParameter = true;
                 Guid guid_de = new Guid( "7a555122-81f8-40f6-8224-1add7ceac7d9" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "961cc2ac-87ef-4c83-8705-1352e838facf" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The room number.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomNumber",
                 true,
-                Parameters.SCHEDULE_PARAM_ROOM_NUMBER,
+                Parameters.kRbiScheduleRoomNumber,
                 0,
                 pgroupDef,
                 true,
@@ -562,16 +604,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "3e88fed8-8abd-4e40-90e2-75db2132d7c8" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "a479e678-767a-490c-ae53-42c98779adff" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The room name.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomName",
                 true,
-                Parameters.SCHEDULE_PARAM_ROOM_NAME,
+                Parameters.kRbiScheduleRoomName,
                 0,
                 pgroupDef,
                 true,
@@ -582,16 +624,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "935c1b9f-745e-4076-b075-eb9a07e662dd" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "fd660a83-34ac-443c-9cde-d596fddc89e0" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The room department.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomGroup",
                 true,
-                Parameters.SCHEDULE_PARAM_ROOM_GROUP,
+                Parameters.kRbiScheduleRoomGroup,
                 0,
                 pgroupDef,
                 true,
@@ -602,16 +644,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "b9e5e26f-9c80-4628-b325-bc72768f53cf" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "7f396151-8157-4fe6-b103-899e45f80e2b" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The room building category name.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomCategory",
                 true,
-                Parameters.SCHEDULE_PARAM_ROOM_CATEGORY_NAME,
+                Parameters.kRbiScheduleRoomCategory,
                 0,
                 pgroupDef,
                 true,
@@ -622,16 +664,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "52403268-07dc-490e-9af3-2650d2e95e0c" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "b1c66949-8289-4b4b-a61b-247ca5200b92" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The room level.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomLevel",
                 true,
-                Parameters.SCHEDULE_PARAM_ROOM_LEVEL,
+                Parameters.kRbiScheduleRoomLevel,
                 0,
                 pgroupDef,
                 true,
@@ -642,16 +684,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "5b3adb11-bac8-4b13-a31b-d5f2ec313d7f" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "9776d434-cf8d-4538-8f67-f6ecbba4a6a2" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The Element ID of the room.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_RoomId",
                 true,
-                Parameters.HIDDEN_ROOM_ID,
+                Parameters.kRbiScheduleRoomId,
                 0,
                 pgroupDef,
                 true,
@@ -662,16 +704,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "cda58772-9ddd-4079-aafb-ac8e474e7965" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "9a157508-382b-40e6-b098-09cbbb461ed1" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // HIDDEN: The Element ID of the quantity in the model.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_QuantityId",
                 true,
-                Parameters.HIDDEN_QUANTITY_ID,
+                Parameters.kRbiScheduleQuantityId,
                 0,
                 pgroupDef,
                 true,
@@ -684,16 +726,16 @@ namespace Jalranix.RrxApplication
                 // These two GUIDs are written in upper case; Guid parsing ignores case, so they
                 // give the same values as the lower-case spelling.
                 Guid guid_de = new Guid( "CBBE49D7-D3E3-4d74-A86E-3964A7CD70A7" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "146BB9E9-B7B7-4b26-B82D-888AC13D790A" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The building material id.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_MaterialId",
                 true,
-                Parameters.SCHEDULE_PARAM_MATERIAL_ID,
+                Parameters.kRbiScheduleMaterialId,
                 0,
                 pgroupDef,
                 true,
@@ -707,16 +749,16 @@ namespace Jalranix.RrxApplication
                 // parameter.
                 psharedDef.SetAsProjectParameter = true;
                 Guid guid_de = new Guid( "6548b8c1-29d3-4303-828f-682853a3b9f6" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "7f63bf6f-0fe6-4ed0-8fdd-e78f4334ddde" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The quantity type
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_QuantityType",
                 true,
-                Parameters.SCHEDULE_PARAM_QUANTITY_TYPE,
+                Parameters.kRbiScheduleQuantityType,
                 0,
                 pgroupDef,
                 true,
@@ -727,16 +769,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "96c34518-3b1a-47d8-bdf8-b37a3ebe2590" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "0ddc7037-b224-4f56-a8c6-8e4b01077321" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The quantity detection type
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_QuantityDetectionType",
                 true,
-                Parameters.SCHEDULE_PARAM_QUANTITY_DETECTION_TYPE,
+                Parameters.kRbiScheduleQuantityDetectionType,
                 0,
                 pgroupDef,
                 true,
@@ -747,16 +789,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "5b954b44-2502-4e69-ab91-89e745a31851" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "f659db89-9306-4ea1-b5ac-1e05c4ae35ee" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The height/depth of a wall or column.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_HeightDepth",
                 true,
-                Parameters.SCHEDULE_PARAM_HEIGHT_DEPTH,
+                Parameters.kRbiScheduleHeightDepth,
                 0,
                 pgroupDef,
                 true,
@@ -767,16 +809,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "643a2eab-8968-424f-a3a9-53d2aa06c6cb" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "2bf2149a-2407-4204-805f-6d13a43d74e8" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The diameter of a column.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Diameter",
                 true,
-                Parameters.SCHEDULE_PARAM_DIAMETER,
+                Parameters.kRbiScheduleDiameter,
                 0,
                 pgroupDef,
                 true,
@@ -787,16 +829,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "41759cd7-31f9-44dc-b3ab-9a9a1f8601d6" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "22b78174-a3b3-43b2-83dd-1f428e0a4913" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The quantity measured surface net area.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_SurfaceNet",
                 true,
-                Parameters.SCHEDULE_PARAM_SURFACE_NET,
+                Parameters.kRbiScheduleSurfaceNet,
                 0,
                 pgroupDef,
                 true,
@@ -807,16 +849,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "9a62f4d7-da6e-4840-8d5c-3d1b8ffef520" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "a6b4fb74-25fc-4872-ac8d-5a6cf3a74fc1" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The quantity measured surface gross area.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_SurfaceGross",
                 true,
-                Parameters.SCHEDULE_PARAM_SURFACE_GROSS,
+                Parameters.kRbiScheduleSurfaceGross,
                 0,
                 pgroupDef,
                 true,
@@ -827,16 +869,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "6e21dcc0-ed95-453d-9a77-763390853733" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "d5ae2855-5f3d-49f6-9847-1fc79ca27a00" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The quantity measured surface volume area.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_SurfaceVob",
                 true,
-                Parameters.SCHEDULE_PARAM_SURFACE_VOB,
+                Parameters.kRbiScheduleSurfaceVob,
                 0,
                 pgroupDef,
                 true,
@@ -847,16 +889,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "9bacaa77-fbcc-416a-8af2-c2a05cd4688d" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "d2f45387-9d50-4d99-9ccf-097f9c17697b" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The measurements used to derive the room quantity.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Measurements",
                 true,
-                Parameters.SCHEDULE_PARAM_MEASUREMENTS,
+                Parameters.kRbiScheduleMeasurements,
                 0,
                 pgroupDef,
                 true,
@@ -867,16 +909,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "12f6d876-aa93-472f-b34a-762f355dc788" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "e3f8831e-1e12-4b37-bc92-eaa72f69ceb8" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The inner reveals area.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_InnerReveals",
                 true,
-                Parameters.SCHEDULE_PARAM_INNER_REVEALS,
+                Parameters.kRbiScheduleInnerReveals,
                 0,
                 pgroupDef,
                 true,
@@ -887,16 +929,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "fbf97afb-6d05-46e7-8969-36f5c188a955" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "575ced2f-1abc-47fa-95e2-9732c2aeb54c" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The threshold area.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_ThresholdArea",
                 true,
-                Parameters.SCHEDULE_PARAM_THRESHOLD_AREA,
+                Parameters.kRbiScheduleThresholdArea,
                 0,
                 pgroupDef,
                 true,
@@ -907,16 +949,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "d931eeb0-287a-4322-9175-f179e0f96c6b" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "601f4284-b257-4fd2-afb5-75d1fd0de6f7" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The comments.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Comments",
                 true,
-                Parameters.SCHEDULE_PARAM_COMMENTS,
+                Parameters.kRbiScheduleComments,
                 0,
                 pgroupDef,
                 true,
@@ -927,16 +969,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "7324e1ac-5f3b-4560-8b9e-9694555f7810" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "4157e97e-3c34-4b23-ae76-e7e4352fe360" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The description.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Description",
                 true,
-                Parameters.SCHEDULE_PARAM_DESCRIPTION,
+                Parameters.kRbiScheduleDescription,
                 0,
                 pgroupDef,
                 true,
@@ -947,16 +989,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "94dc1296-45fe-41c7-86f3-a43c2316a58e" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "697cf987-a59f-4ab1-b537-17e90ed7ac03" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The count.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Count",
               true,
-              Parameters.SCHEDULE_PARAM_COUNT,
+              Parameters.kRbiScheduleCount,
               0,
               pgroupDef,
               true,
@@ -967,16 +1009,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "01a656b2-cfed-4b4e-a524-c18e976b0b16" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "a01f331c-84db-475d-b735-9a1c25cb807e" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The length/width.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_LengthWidth",
               true,
-              Parameters.SCHEDULE_PARAM_LENGTH_WIDTH,
+              Parameters.kRbiScheduleLengthWidth,
               0,
               pgroupDef,
               true,
@@ -987,16 +1029,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "24e58504-5181-4911-9102-c3bf35ca8b7f" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "c441b20f-26af-499b-bd3d-3a2f6d4e2b0a" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The project name.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Project",
               true,
-              Parameters.SCHEDULE_PARAM_PROJECT_NAME,
+              Parameters.kRbiScheduleProject,
               0,
               pgroupDef,
               true,
@@ -1007,16 +1049,16 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "c151876d-cf1f-44ff-9706-8e0ab7ab79f2" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "b1799f4b-66a7-4aa6-a85b-48bfd5360f5f" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The link name.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_Link",
               true,
-              Parameters.SCHEDULE_PARAM_LINK_NAME,
+              Parameters.kRbiScheduleLink,
               0,
               pgroupDef,
               true,
@@ -1027,15 +1069,15 @@ namespace Jalranix.RrxApplication
             {
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
                 Guid guid_de = new Guid( "fa5f1a17-e8c0-43be-bf4d-7714c37a567c" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "d6ffab03-b2a2-447a-9a25-55f87463ec25" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // The area calculation options.
             pdefArray.addParameterDefinitionShared(
                 "AreaCalculationOptions",
-                Parameters.AREA_CALCULATION_OPTIONS,
+                Parameters.kParACIAreaCalculationOptions,
                 pgroupDef,
                 BuiltInCategory.OST_ProjectInformation,
                 out psharedDef );
@@ -1044,22 +1086,22 @@ namespace Jalranix.RrxApplication
                 // The area calculation options live on Project Information with the same GUID for
                 // both cultures, like the other options strings.
                 Guid guid_de = new Guid( "2521E50D-21B9-4c00-987C-EEFB8E9A91B4" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "2521E50D-21B9-4c00-987C-EEFB8E9A91B4" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // Add ACI material and style extended data parameter.
             pdefArray.addParameterDefinitionExtended(
                 "JALRANIX_EXTENDED_DATA_ACI_GENERICANNOTATION",
-                Parameters.ACI_EXT_DATA,
+                Parameters.kParACIRoomExtendedData,
                 pgroupDef,
                 BuiltInCategory.OST_GenericAnnotation );
 
             // Add material and style extended data parameter.
             pdefArray.addParameterDefinitionExtended(
                 "RoomExtendedData",
-                Parameters.ROOM_EXT_DATA,
+                Parameters.kParRoomExtendedData,
                 pgroupDef,
                 BuiltInCategory.OST_Rooms );
             // Register parameter groups.
@@ -1067,18 +1109,18 @@ namespace Jalranix.RrxApplication
                 "BuildingPartQuantities", true );
             // The BuildingPartQuantities group is fetched or created first. pgroupDef is then
             // replaced by the schedule group created next.
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // Create schedule parameter group.
             RrxParametersManager.instance().ParameterDefinitionGroupArray.createGroup(
-                ParameterGroups.BUILDING_PART_SCHEDULE, "ParamGroupBPQSchedule", out pgroupDef );
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+                ParameterGroups.kBuildingPartsSchedule, "ParamGroupBPQSchedule", out pgroupDef );
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // The quantity element id of a building part quantities schedule entry.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQQuantityID",
               true,
-              Parameters.SCHEDULE_PARAM_BPQ_QUANTITY_ID,
+              Parameters.kBPQScheduleQuantityID,
               0,
               pgroupDef,
               true,
@@ -1092,26 +1134,26 @@ namespace Jalranix.RrxApplication
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.BUILDING_PART_DATA;
                 psharedDef.SetAsProjectParameter = true;
                 Guid guid_de = new Guid( "968D211D-44B8-4126-A5D8-8F87E1D4CC46" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "310be0bd-6647-4446-935f-9a6e913cd56c" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // Register parameter groups.
             pgroupDef = RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroupByName(
                 "BuildingBookQuantities", true );
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // Create schedule parameter group.
             RrxParametersManager.instance().ParameterDefinitionGroupArray.createGroup(
-                ParameterGroups.BUILDING_BOOK_SCHEDULE, "ParamGroupBBQSchedule", out pgroupDef );
-            if( pgroupDef == null ) return ResultStatus.INTERNAL_ERROR;
+                ParameterGroups.kBuildingBookSchedule, "ParamGroupBBQSchedule", out pgroupDef );
+            if( pgroupDef == null ) return ResultStatus.kError;
 
             // The quantity element id of a building book quantities schedule entry.
             pdefArray.addParameterDefinitionShared(
                 "ScheduleParam_BBQQuantityID",
               true,
-              Parameters.SCHEDULE_PARAM_BBQ_QUANTITY_ID,
+              Parameters.kBBQScheduleQuantityID,
               0,
               pgroupDef,
               true,
@@ -1125,20 +1167,20 @@ namespace Jalranix.RrxApplication
                 psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.BUILDING_PART_DATA;
                 psharedDef.SetAsProjectParameter = true;
                 Guid guid_de = new Guid( "a5462065-bd2f-49c1-90ff-3d9848de5511" );
-                psharedDef.set_Guid( Culture.de_DE, guid_de );
+                psharedDef.set_Guid( Culture.kGerman, guid_de );
                 Guid guid_en = new Guid( "0D8C8344-03B4-4CD0-AB17-7264CFEA3E0F" );
-                psharedDef.set_Guid( Culture.en_US, guid_en );
+                psharedDef.set_Guid( Culture.kNeutral, guid_en );
             }
 
             // Everything seems ok.
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         //----------------------------------------------------------------------
         public override ResultStatus UILanguageChanged()
         {
             // Only in external applications
-            if( RrxResourceManagerProvider.getCurrentProject() != Projects.EXTERNAL ) return ResultStatus.NOT_ACCEPTED;
+            if( RrxResourceManagerProvider.getCurrentProject() != Projects.kRoomBook ) return ResultStatus.kNotExecutable;
 
             // Reset local language resources Common module
             RrxUiCmnStringResources.instance().resetStrings();
@@ -1156,12 +1198,12 @@ namespace Jalranix.RrxApplication
 
             // Get resources
 
-            RrxResourceManager ibpres = RrxResourceManagerProvider.getResourceManager( Modules.ROOMBOOKINTERNATIONAL, RrxUtil.getCommonAssembly() );
+            RrxResourceManager ibpres = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational, RrxUtil.getCommonAssembly() );
             // The resource managers are fetched before any ribbon change, so a missing one leaves
             // all panels untouched.
-            if( ibpres == null ) return ResultStatus.INTERNAL_ERROR;
-            RrxResourceManager cmnres = RrxResourceManagerProvider.getStartupResourceManager( Modules.COMMON );
-            if( cmnres == null ) return ResultStatus.INTERNAL_ERROR;
+            if( ibpres == null ) return ResultStatus.kError;
+            RrxResourceManager cmnres = RrxResourceManagerProvider.getStartupResourceManager( Modules.kRrxBase );
+            if( cmnres == null ) return ResultStatus.kError;
             // The tab name itself comes from the startup resources, so panels are found by the tab
             // title they were created with.
             string RibbonTabQuan = cmnres.getString( "RibbonTabQuantification" );
@@ -1193,7 +1235,7 @@ namespace Jalranix.RrxApplication
                 }
             }
 
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
 
         //----------------------------------------------------------------------
@@ -1207,21 +1249,21 @@ namespace Jalranix.RrxApplication
         {
             // Resource managers are fetched on every call, recursive calls included, and a missing
             // one makes this item fail without any change to it.
-            if( rbnItm == null ) return ResultStatus.INTERNAL_ERROR;
+            if( rbnItm == null ) return ResultStatus.kError;
 
             PushButton rbnBtn;
             PulldownButton rbnPBtn;
-            RrxResourceManager ribbonres = RrxResourceManagerProvider.getResourceManager( Modules.ROOMBOOKINTERNATIONAL, Assembly.GetExecutingAssembly() );
-            RrxResourceManager cmnRibbonres = RrxResourceManagerProvider.getResourceManager( Modules.COMMON, RrxUtil.getCommonAssembly() );
-            if( ribbonres == null ) return ResultStatus.INTERNAL_ERROR;
-            if( cmnRibbonres == null ) return ResultStatus.INTERNAL_ERROR;
+            RrxResourceManager ribbonres = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational, Assembly.GetExecutingAssembly() );
+            RrxResourceManager cmnRibbonres = RrxResourceManagerProvider.getResourceManager( Modules.kRrxBase, RrxUtil.getCommonAssembly() );
+            if( ribbonres == null ) return ResultStatus.kError;
+            if( cmnRibbonres == null ) return ResultStatus.kError;
 
             // Push buttons are matched by the full name of their command class, so renaming a
             // command class stops its button from being relabelled.
             if( rbnItm.ItemType == RibbonItemType.PushButton )
             {
                 rbnBtn = rbnItm as PushButton;
-                if( rbnBtn == null ) return ResultStatus.INTERNAL_ERROR;
+                if( rbnBtn == null ) return ResultStatus.kError;
 
                 // Each button gets five values from the resources: a label, a tooltip, a long
                 // description, and a small and a large image. Lvl1 to Lvl3 are the three text
@@ -1288,7 +1330,7 @@ namespace Jalranix.RrxApplication
             else if( rbnItm.ItemType == RibbonItemType.PulldownButton )
             {
                 rbnPBtn = rbnItm as PulldownButton;
-                if( rbnPBtn == null ) return ResultStatus.INTERNAL_ERROR;
+                if( rbnPBtn == null ) return ResultStatus.kError;
 
                 // Pulldown buttons have no command class, so they are matched by their Name, which
                 // is the same key as their Lvl1 label resource.
@@ -1312,7 +1354,7 @@ namespace Jalranix.RrxApplication
                 // The child buttons of every pulldown are translated, matched or not. A null child
                 // list makes this call fail after the pulldown has already been relabelled.
                 IList<PushButton> rbnPBtnItems = rbnPBtn.GetItems();
-                if( rbnPBtnItems == null ) return ResultStatus.INTERNAL_ERROR;
+                if( rbnPBtnItems == null ) return ResultStatus.kError;
 
                 foreach( RibbonItem rbnItem in rbnPBtnItems )
                 {
@@ -1325,7 +1367,7 @@ namespace Jalranix.RrxApplication
 
             // Item types other than push and pulldown buttons are left unchanged and still return
             // SUCCEEDED.
-            return ResultStatus.SUCCEEDED;
+            return ResultStatus.kOk;
         }
     }
 }

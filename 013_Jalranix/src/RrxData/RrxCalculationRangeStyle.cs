@@ -5,19 +5,25 @@ using System.Runtime.ExceptionServices;
 using System.Security;
 using System.Windows.Forms;
 using Autodesk.Revit.DB;
-using Jalranix.Rrx.DirectXRendererRevitWrapper;
-using Jalranix.RrxData.Db;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
 using Jalranix.RrxUi;
 using Jalranix.RrxData.RrxProperties;
-using Jalranix.RrxWrap.Db;
-using Jalranix.RrxWrap;
 
 namespace Jalranix.RrxData {
 	[Guid("4BEDF9D7-A771-4324-85E2-3BCB70B04D87")]
 	public partial class RrxCalculationRangeStyle : RrxDictionaryItemData, RrxIDataProperties
     {
+		/// <summary>
+		/// Creates the member containers. (Written from the callers, which create it with no
+		/// arguments: the decompiled class came without a constructor.)
+		/// </summary>
+		public RrxCalculationRangeStyle()
+		{
+			mCalculate = new RrxBitFlag((uint)RoomSurfaceType.kSize);
+			mCalculateFurnitureTypes = new RrxBitFlag((uint)FurnitureType.kSize);
+		}
+
 		/// <summary>
 		/// Shared default instance created at type load.
 		/// </summary>
@@ -145,7 +151,7 @@ namespace Jalranix.RrxData {
 
                 // The factor is entered as an integer percent and checked against 0 to 100.
                 RrxPropertyBase property = RrxPropertyInteger.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropTopCeilingFactor), pa, 7, false);
-			    RrxDataValidationIntRange validation = new RrxDataValidationIntRange(0, 100, ValidationRangeType.kMinMaxRange, true, RrxEnums.Units.kPercent);
+			    RrxDataValidationIntRange validation = new RrxDataValidationIntRange(0, 100, ValidationRangeType.kLeftClosedRightClosed, true, RrxEnums.Units.kPercent);
                 validation.ErrorProvider = RrxErrorProvider.instance();
                 property.ValidationArray.add(validation, property);
 
@@ -170,7 +176,7 @@ namespace Jalranix.RrxData {
 				}
 			}
 
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -190,11 +196,11 @@ namespace Jalranix.RrxData {
 			if (propertyModified == null)
 				return ResultStatus.kInvalidData;
 
-		    return ResultStatus.kSucceeded;
+		    return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus highlight(object obj) {
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		// Utilities
@@ -277,11 +283,11 @@ namespace Jalranix.RrxData {
 				case FurnitureType.kShelving:
 				case FurnitureType.kAccessory:
 				case FurnitureType.kUnknownFixture:
-				case FurnitureType.kFurnitureSystem:
-				case FurnitureType.kParkingBounds:
+				case FurnitureType.kFurnitureSystems:
+				case FurnitureType.kParking:
 				case FurnitureType.kLandscaping:
 				case FurnitureType.kMechanicalEquipment:
-				case FurnitureType.kPlumbingFixture:
+				case FurnitureType.kPlumbingFixtures:
 				case FurnitureType.kDoor:
 				case FurnitureType.kWindow:
 				case FurnitureType.kUnknownTag: {
@@ -298,11 +304,11 @@ namespace Jalranix.RrxData {
 				case FurnitureType.kShelving:
 				case FurnitureType.kAccessory:
 				case FurnitureType.kUnknownFixture:
-				case FurnitureType.kFurnitureSystem:
-				case FurnitureType.kParkingBounds:
+				case FurnitureType.kFurnitureSystems:
+				case FurnitureType.kParking:
 				case FurnitureType.kLandscaping:
 				case FurnitureType.kMechanicalEquipment:
-				case FurnitureType.kPlumbingFixture:
+				case FurnitureType.kPlumbingFixtures:
 				case FurnitureType.kDoor:
 				case FurnitureType.kWindow:
 				case FurnitureType.kUnknownTag: {

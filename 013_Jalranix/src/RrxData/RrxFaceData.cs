@@ -17,6 +17,16 @@ namespace Jalranix.RrxData
     : RrxSurfaceBaseData
     , RrxProperties.RrxIDataProperties
   {
+    /// <summary>
+    /// Creates the member containers. (Written from the callers, which create it with no
+    /// arguments: the decompiled class came without a constructor.)
+    /// </summary>
+    public RrxFaceData()
+    {
+      mSubareas = new RrxSurfaceSubareaDataArray();
+      mAttachedDataArray = new RrxUtils.RrxArray();
+    }
+
     #region Declarations
     protected RrxSurfaceData mParentData;
     protected readonly RrxSurfaceSubareaDataArray mSubareas;
@@ -66,7 +76,7 @@ namespace Jalranix.RrxData
     {
       if (properties == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       ResultStatus status = createProperties(properties, 
@@ -87,7 +97,7 @@ namespace Jalranix.RrxData
     }
     public override ResultStatus createProperties(RrxProperties.RrxPropertyArrayArray properties)
     {
-      return ResultStatus.kUnknown;
+      return ResultStatus.kNotSet;
     }
     public ResultStatus setDataToDialog(RrxProperties.RrxPropertyArray properties, bool bAdd)
     {
@@ -95,7 +105,7 @@ namespace Jalranix.RrxData
       {
         if (properties == null)
         {
-          return ResultStatus.kFailed;
+          return ResultStatus.kFail;
         }
 
         base.setDataToDialog(properties, bAdd);
@@ -111,11 +121,11 @@ namespace Jalranix.RrxData
         }
         RrxProperties.RrxPropertyButton.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropEdit), properties, propParams);
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public override ResultStatus setDataToDialog(RrxProperties.RrxPropertyArrayArray properties, bool bAdd)
     {
-      return ResultStatus.kUnknown;
+      return ResultStatus.kNotSet;
     }
     public ResultStatus getDataFromDialog(RrxProperties.RrxPropertyArray properties)
     {
@@ -124,7 +134,7 @@ namespace Jalranix.RrxData
 
       if (properties == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       base.getDataFromDialog(properties);
       // The override flag is only cleared here, never set. Text that exactly equals the names of
@@ -133,7 +143,7 @@ namespace Jalranix.RrxData
       if (getPropertyEnabled(EProperty.kMaterials) &&
           !getPropertyReadOnly(EProperty.kMaterials, false, false))
       {
-        if (RrxProperties.RrxPropertyStringButton.getPropertyValue(ref sMaterials, getPropertyName(EProperty.kMaterials), properties) == ResultStatus.kSucceeded)
+        if (RrxProperties.RrxPropertyStringButton.getPropertyValue(ref sMaterials, getPropertyName(EProperty.kMaterials), properties) == ResultStatus.kOk)
         {
           if (sMaterials != null)
           {
@@ -145,18 +155,18 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public override ResultStatus getDataFromDialog(RrxProperties.RrxPropertyArrayArray properties)
     {
-      return ResultStatus.kUnknown;
+      return ResultStatus.kNotSet;
     }
     #endregion
 
     #region public RrxSurfaceData implementation
     public override ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
     {
-      return ResultStatus.kUnknown;
+      return ResultStatus.kNotSet;
     }
     public override ResultStatus highlight(Object obj)
     {
@@ -166,13 +176,13 @@ namespace Jalranix.RrxData
       selectedData = obj as RrxSelectionData;
       if (selectedData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       highlightContext = selectedData.HighlightContext;
       if (highlightContext == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       // A room selection with face counting turned off skips the highlight once, resetting
@@ -182,7 +192,7 @@ namespace Jalranix.RrxData
           AlreadyHighlighted)
       {
         AlreadyHighlighted = false;
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
       }
 
       if (highlightContext.HighlightElements)
@@ -194,7 +204,7 @@ namespace Jalranix.RrxData
           RrxSurfaceSubareaData subareaData = getSubAreaAutomaticMain();
           if (subareaData == null)
           {
-            return ResultStatus.kFailed;
+            return ResultStatus.kFail;
           }
           subareaData.highlight(obj);
         }
@@ -206,11 +216,11 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public override ResultStatus process(ProcessType processType, Object data)
     {
-      ResultStatus status = ResultStatus.kUnknown;
+      ResultStatus status = ResultStatus.kNotSet;
       switch (processType)
       {
         // Reinitialize and post-owner-update also run the base handling. Finalize only reaches the
@@ -259,11 +269,11 @@ namespace Jalranix.RrxData
     }
     public virtual Jalranix.RrxEnums.MaterialType getMaterialType()
     {
-      return Jalranix.RrxEnums.MaterialType.kUnknown;
+      return Jalranix.RrxEnums.MaterialType.kInvalid;
     }
     public virtual RoomSurfaceType getRoomSurfaceType()
     {
-      return RoomSurfaceType.kUnknown;
+      return RoomSurfaceType.kInvalid;
     }
     /// <summary>
     /// A bound curve is evaluated at its normalized midpoint (parameter 0.5). An unbound curve is
@@ -277,15 +287,15 @@ namespace Jalranix.RrxData
 
       if (curve == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (location == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (direction == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (curve.IsBound)
       {
@@ -299,11 +309,11 @@ namespace Jalranix.RrxData
       }
       if (tmpTransform == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       direction = RrxUtil.perpendicular(tmpTransform.BasisX).Normalize();
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     /// <summary>
     /// Point-located elements tag at their point along the X axis. Curve-located elements tag at
@@ -323,7 +333,7 @@ namespace Jalranix.RrxData
         {
           location = locationPoint.Point;
           direction = Autodesk.Revit.DB.XYZ.BasisX;
-          return ResultStatus.kSucceeded;
+          return ResultStatus.kOk;
         }
         
         else
@@ -332,7 +342,7 @@ namespace Jalranix.RrxData
           if (locationCurve != null)
           {
             getTagLocation(locationCurve.Curve, ref location, ref direction);
-            return ResultStatus.kSucceeded;
+            return ResultStatus.kOk;
           }
           else
           {
@@ -340,7 +350,7 @@ namespace Jalranix.RrxData
             RrxViewsManager.instance().getTemporary3DView(ref view);
             if (view == null)
             {
-              return ResultStatus.kFailed;
+              return ResultStatus.kFail;
             }
 
             BoundingBoxXYZ bbox = element.get_BoundingBox(view);
@@ -352,7 +362,7 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kUnknown;
+      return ResultStatus.kNotSet;
     }
     public override ResultStatus setQuantityId()
     {
@@ -396,7 +406,7 @@ namespace Jalranix.RrxData
     {
       RrxIntIntId id = null;
       int row;
-      ResultStatus status = ResultStatus.kSucceeded;
+      ResultStatus status = ResultStatus.kOk;
       double area = 0;
       bool first = false;
       int count;
@@ -487,15 +497,15 @@ namespace Jalranix.RrxData
       int count;
       RrxSurfaceSubareaData subSubAreaData;
       int nextId;
-      ResultStatus status = ResultStatus.kSucceeded;
+      ResultStatus status = ResultStatus.kOk;
 
       if (arrayTo == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (arrayFrom == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       for (toRow = arrayTo.size() - 1; toRow >= 0; --toRow)
@@ -609,7 +619,7 @@ namespace Jalranix.RrxData
       RrxRoomQuantityData ownerRoomQuantityData = getOwnerRoomQuantityData();
       if (ownerRoomQuantityData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       using (id = new RrxIntIntId())
@@ -662,7 +672,7 @@ namespace Jalranix.RrxData
           // Only subareas that validate are given quantity IDs, owner fixups and a place in
           // arrayTo. One that fails validation is dropped from the result.
           status = subareaData1.validateData();
-          if (status == ResultStatus.kSucceeded)
+          if (status == ResultStatus.kOk)
           {
             RrxQuantityIdManager.instance().updateQidsForManualAreas(subareaData1.QuantityIds, subareaData1.Element, 
                                                                      subareaData1.Elements.Count, subareaData1.getOwnerRoomQuantityData().Room);
@@ -701,13 +711,13 @@ namespace Jalranix.RrxData
     public virtual ResultStatus update(RrxFaceData surfaceData, bool bUpdateArea, bool bUpdateSubareas, RrxUtils.RrxMap surfaceMap)
     {
       bool bTmpValue;
-      ResultStatus status = ResultStatus.kSucceeded;
+      ResultStatus status = ResultStatus.kOk;
 
       if (bUpdateArea == false)
       {
         if (surfaceData == null)
         {
-          return ResultStatus.kFailed;
+          return ResultStatus.kFail;
         }
 
         if (surfaceData[RoomSurfaceModifiedFields.kFirst])
@@ -748,11 +758,11 @@ namespace Jalranix.RrxData
     {
       int subSubRow, subSubCount;
       RrxSurfaceSubareaData subSubAreaData;
-      ResultStatus status = ResultStatus.kSucceeded;
+      ResultStatus status = ResultStatus.kOk;
 
       if (getOwnerRoomQuantityData() == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       // Only an automatic component area validates its subareas. The returned status reflects the
       // last subarea validated.
@@ -787,18 +797,18 @@ namespace Jalranix.RrxData
           subareaData.adjustQuantityParameters();
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public override ResultStatus getMaterials(RrxElementIdArray materials)
     {
       RrxRoomQuantityData roomQuantityData = getOwnerRoomQuantityData();
       if (materials == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (roomQuantityData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       return base.getMaterials(materials);
     }
@@ -844,7 +854,7 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public override RrxRoomQuantityData getOwnerRoomQuantityData()
     {
@@ -865,48 +875,48 @@ namespace Jalranix.RrxData
     {
       ContextMenuStrip contextMenu;
       RrxIUiContextMenu ownerNode;
-      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kUnknown);
+      RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kNone);
 
       bool enabled = true;
       if (propertyArrayArray == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       else if (propertyArrayArray.DataGridView == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       else if (resourceManager == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       ownerNode = propertyArrayArray.DataGridView as RrxIUiContextMenu;
       if (ownerNode == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       contextMenu = new ContextMenuStrip();
       if (contextMenu == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       // The editing items are disabled until the edited calculation style is updated. Highlight,
       // expand and collapse stay available.
       enabled &= RrxRoomQuantityCalculationManager.instance().EditedRoomQuantityCalculationStyle.Updated;
 
-      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_AddRowSelectElements"), MenuItems.kAddElements1, 
+      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_AddRowSelectElements"), MenuItems.kAddSelection, 
                                 enabled, propertyArrayArray.getImageForIndex(13));
-      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_AddRowSelectFace"), MenuItems.kAddElements2, 
+      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_AddRowSelectFace"), MenuItems.kAddFaceSelection, 
                                 enabled, propertyArrayArray.getImageForIndex(12));
-      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_DeleteRow"), MenuItems.kDeleteRows, 
+      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_DeleteRow"), MenuItems.kDelete, 
                                 enabled, propertyArrayArray.getImageForIndex(4));
 
-      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_Highlight"), MenuItems.kHighlightRows, 
+      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_Highlight"), MenuItems.kHighlight, 
                                 propertyArrayArray.getImageForIndex(0));
-      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_DeleteOverrides"), MenuItems.kRestoreOverridenValues, 
+      RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_DeleteOverrides"), MenuItems.kDeleteOverrides, 
                                 enabled, propertyArrayArray.getImageForIndex(5));
 
       RrxUiMenuItem.addMenuItem(contextMenu, ownerNode, resourceManager.getString("MenuItem_ExpandAll"), MenuItems.kExpandAll, 
@@ -917,7 +927,7 @@ namespace Jalranix.RrxData
 
       propertyArrayArray.DataGridView.ContextMenuStrip = contextMenu;
 
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     public ResultStatus renameSubareas()
     {
@@ -937,7 +947,7 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -1263,7 +1273,7 @@ namespace Jalranix.RrxData
           }
         }
       }
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
 
     public ResultStatus groupSubareas()
@@ -1289,15 +1299,15 @@ namespace Jalranix.RrxData
       subareaData = getSubAreaAutomaticMain();
       if (subareaData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (subareaData.ComponentData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (roomQuantityData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
 
       for (subareaRow = 0, subareaCount = mSubareas.size(); subareaRow < subareaCount; ++subareaRow)
@@ -1318,11 +1328,11 @@ namespace Jalranix.RrxData
       }
       if (mParentData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       subareaData.ID = roomQuantityData.NextSurfaceID;
       mSubareas.add(subareaData);
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -1342,7 +1352,7 @@ namespace Jalranix.RrxData
       outputArray = new RrxSurfaceSubareaDataArray(false, true, -1);
       if (outputArray == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       outputArray.ParentData = this;
       subareas = outputArray;
@@ -1350,7 +1360,7 @@ namespace Jalranix.RrxData
       subareaData = getSubAreaAutomaticMain();
       if (subareaData == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       status = subareas.add(subareaData);
       for (row = 0; row < count; ++row)
@@ -1403,14 +1413,14 @@ namespace Jalranix.RrxData
 
       if (hiddenBodyTouchDataArray == null)
       {
-        return ResultStatus.kFailed;
+        return ResultStatus.kFail;
       }
       if (mainSubareaData == null)
       {
         mainSubareaData = getSubAreaAutomaticMain();
         if (mainSubareaData == null)
         {
-          return ResultStatus.kFailed;
+          return ResultStatus.kFail;
         }
       }
       RrxBodyTouchData.subtractFaces(mTouchingProfile, hiddenBodyTouchDataArray);
@@ -1418,7 +1428,7 @@ namespace Jalranix.RrxData
       RrxAlgorithmComputeWallSurfaces.getElementSurfaceArea(ref area, null, ref mTouchingProfile, null, ref geoError);
       mainSubareaData.Area = area;
       mainSubareaData.AreaWoReduction = area;
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
     #endregion
     #endregion
@@ -1476,7 +1486,7 @@ namespace Jalranix.RrxData
       /*
       * by default system should not export anything to the schedule.
       */
-      return ResultStatus.kNotProcessed;
+      return ResultStatus.kNotModified;
     }
     /// <summary>
     /// Subareas are removed first, and the base, attached array and subarea array are disposed in

@@ -18,6 +18,18 @@ namespace Jalranix.RrxData
 	public class RrxMaterialStyleData : RrxDictionaryItemData, RrxProperties.RrxIDataProperties
 	{
 		/// <summary>
+		/// Creates the member containers. (Written from the callers, which create it with no
+		/// arguments: the decompiled class came without a constructor.)
+		/// </summary>
+		public RrxMaterialStyleData()
+		{
+			mWallMaterials = new RrxMaterialsData();
+			mFloorMaterials = new RrxMaterialsData();
+			mSlabMaterials = new RrxMaterialsData();
+			mCircumferenceMaterials = new RrxMaterialsData();
+		}
+
+		/// <summary>
 		/// Shared static instance; all code that reads it sees the same object.
 		/// </summary>
 		public static RrxMaterialStyleData mDefaultData = new RrxMaterialStyleData();
@@ -89,7 +101,7 @@ namespace Jalranix.RrxData
 
 			if (properties == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			RrxPropertyArray pArray = null;
 
@@ -175,7 +187,7 @@ namespace Jalranix.RrxData
 					// buttons.
 					if (multiProperty == null)
 					{
-						return ResultStatus.kSuccess;
+						return ResultStatus.kOk;
 					}
 					int nTagMenu = nTag++;
 					RrxPropertyStringButton.createProperty("_Custom_", multiProperty.Properties, nTagMenu, "...", false);
@@ -184,7 +196,7 @@ namespace Jalranix.RrxData
 				}
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		/// <summary>
@@ -202,7 +214,7 @@ namespace Jalranix.RrxData
 
 			if (properties == null)
 			{
-				return ResultStatus.kInternalError;
+				return ResultStatus.kError;
 			}
 			properties.beginGettingData(this);
 
@@ -210,13 +222,13 @@ namespace Jalranix.RrxData
 			if (pArray != null)
 			{
 				//Get source of material
-				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kOk)
 				{
 					mWallMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
 				}
 				//Get element id array
 				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
-				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kOk)
 				{
 					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mWallMaterials.Materials);
 				}
@@ -226,13 +238,13 @@ namespace Jalranix.RrxData
 			if (pArray != null)
 			{
 				//Get source of material
-				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kOk)
 				{
 					mFloorMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
 				}
 				//Get element id array
 				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
-				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kOk)
 				{
 					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mFloorMaterials.Materials);
 				}
@@ -242,14 +254,14 @@ namespace Jalranix.RrxData
 			if (pArray != null)
 			{
 				//Get source of material
-				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kOk)
 				{
 					// The ceiling group is stored in the slab material set.
 					mSlabMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
 				}
 				//Get element id array
 				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
-				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kOk)
 				{
 					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mSlabMaterials.Materials);
 				}
@@ -259,29 +271,29 @@ namespace Jalranix.RrxData
 			if (pArray != null)
 			{
 				//Get source of material
-				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kSuccess)
+				if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray) == ResultStatus.kOk)
 				{
 					mCircumferenceMaterials.Source = RrxUiConvertRmq.stringToMaterialSource(sValue);
 				}
 				//Get element id array
 				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
-				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kSuccess)
+				if (multiProperty != null && RrxPropertyStringButton.getPropertyValue(ref sValue, "_Custom_", multiProperty.Properties) == ResultStatus.kOk)
 				{
 					RrxMaterialsManager.instance().convertMaterialNamesToElementArray(sValue, mCircumferenceMaterials.Materials);
 				}
 			}
 
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
 		{
-			return ResultStatus.kSuccess;
+			return ResultStatus.kOk;
 		}
 
 		public virtual ResultStatus highlight(object obj)
 		{
-			return ResultStatus.kNotImplemented;
+			return ResultStatus.kNotImplementedYet;
 		}
 		#endregion
 
@@ -297,19 +309,19 @@ namespace Jalranix.RrxData
 			{
 				switch (type)
 				{
-					case MaterialType.kWallMaterial:
+					case MaterialType.kWall:
 						{
 							return mWallMaterials;
 						}
-					case MaterialType.kFloorMaterial:
+					case MaterialType.kFloor:
 						{
 							return mFloorMaterials;
 						}
-					case MaterialType.kSlabMaterial:
+					case MaterialType.kSlab:
 						{
 							return mSlabMaterials;
 						}
-					case MaterialType.kMaxMaterial:
+					case MaterialType.kSize:
 						{
 							return mCircumferenceMaterials;
 						}

@@ -15,6 +15,16 @@ namespace Jalranix.RrxDataManagers
 {
     public partial class RrxAlgorithmComputeWallSurfaces : RrxAlgorithmStandard
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxAlgorithmComputeWallSurfaces()
+        {
+            mRoomToSegmentCountMap = new RrxMap();
+            mRoomToWallCountMap = new RrxMap();
+        }
+
         protected static RrxAlgorithmComputeWallSurfaces mActiveAlgorithm = null;
         protected Boolean mbComputeWallSurfaces;
         protected Boolean mbComputeDataForFloorSurface;
@@ -33,22 +43,22 @@ namespace Jalranix.RrxDataManagers
 
             if (roomQuantityCalculationStyle == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             // Wall computation takes precedence over floor data. The floor-surface opening search
             // runs only when walls are not being computed, while ceiling data is decided
             // independently of both.
-            if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.RST_Wall))
+            if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kWall))
             {
                 mbComputeWallSurfaces = true;
             }
-            else if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.RST_Floor))
+            else if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kFloor))
             {
                 mbComputeDataForFloorSurface = true;
             }
 
-            if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.RST_Ceiling))
+            if (roomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kCeiling))
             {
                 mbComputeDataForCeilingSurface = true;
             }
@@ -57,7 +67,7 @@ namespace Jalranix.RrxDataManagers
             // untouched.
             if (!mbComputeWallSurfaces && !mbComputeDataForFloorSurface && !mbComputeDataForCeilingSurface)
             {
-                return ResultStatus.S_Success; // nothing to compute
+                return ResultStatus.kOk; // nothing to compute
             }
 
             mStepNumber = 0;
@@ -86,14 +96,14 @@ namespace Jalranix.RrxDataManagers
                 mRoomToSegmentCountMap.add(element.Id.IntegerValue, nStepsPerRoom);
             }
 
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus end()
         {
             base.end();
             mRoomToSegmentCountMap.deleteAll();
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         public override ResultStatus runAlgorithmStandard()
@@ -103,14 +113,14 @@ namespace Jalranix.RrxDataManagers
             
             if (calculationStyle == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             // A cancelled base run is reported as success, so callers do not treat a user cancel
             // as an error.
             resultStatus = base.run();
-            if (resultStatus == ResultStatus.S_Cancel)
+            if (resultStatus == ResultStatus.kTransactionAborted)
             {
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
 
             int i, size;
@@ -152,7 +162,7 @@ namespace Jalranix.RrxDataManagers
             // The second bar is sized at 7 steps per selected room plus one per wall element. For
             // 3 rooms with 10 walls in total, that is 31 steps. Rooms skipped later still count
             // toward this total.
-            resetProgressBar2(calculationStyle.Selection.RoomSelection.Size * 7 + nWalls, RrxUiConvertRmq.roomQuantityOperationString(ERoomQuantityOperations.kChangeWallElementValue));
+            resetProgressBar2(calculationStyle.Selection.RoomSelection.Size * 7 + nWalls, RrxUiConvertRmq.roomQuantityOperationString(ERoomQuantityOperations.eAlgorithmComputeWallSurfaces));
             // The static reference lets the static computeSlabInsideRoomSubareas reach
             // addWallSurface. It is cleared again after the room loop.
             RrxAlgorithmComputeWallSurfaces.mActiveAlgorithm = this;
@@ -268,7 +278,7 @@ namespace Jalranix.RrxDataManagers
 
             if (openings == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             foreach (Element element in elems)
@@ -305,7 +315,7 @@ namespace Jalranix.RrxDataManagers
                     // The cached door body is tried first. A box built around the placement point
                     // is used only when no opening body interferes with it.
                     resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(doorCacheData.Body, openings, ref openingBody);
-                    if (resultStatus == ResultStatus.S_False)
+                    if (resultStatus == ResultStatus.kNotFound)
                     {
                         resultStatus = RrxAlgorithmComputeWallSurfaces.getFamilyInstanceVirtualBody(element, ref virtualBody);
                         if (virtualBody == null)
@@ -314,7 +324,7 @@ namespace Jalranix.RrxDataManagers
                         }
                         resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(virtualBody, openings, ref openingBody);
                     }
-                    if (resultStatus == ResultStatus.S_True)
+                    if (resultStatus == ResultStatus.kFound)
                     {
                         if (openingBody == null)
                         {
@@ -334,7 +344,7 @@ namespace Jalranix.RrxDataManagers
                     virtualBody = new RrxBody();
                     resultStatus = virtualBody.extrude(points, null);
                     resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(virtualBody, openings, ref openingBody);
-                    if (resultStatus == ResultStatus.S_True)
+                    if (resultStatus == ResultStatus.kFound)
                     {
                         if (openingBody == null)
                         {
@@ -368,7 +378,7 @@ namespace Jalranix.RrxDataManagers
                         doorCacheData3.Body = virtualBody;
                     }
                     resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(doorCacheData3.Body, openings, ref openingBody);
-                    if (resultStatus == ResultStatus.S_True)
+                    if (resultStatus == ResultStatus.kFound)
                     {
                         if (openingBody == null)
                         {
@@ -381,7 +391,7 @@ namespace Jalranix.RrxDataManagers
                         RrxBody body = doorCacheData3.Body;
                         if (body == null)
                         {
-                            return ResultStatus.E_NullPointer;
+                            return ResultStatus.kNullReference;
                         }
                         // The body is lifted by minus the elevation. For an elevation of -0.5, it
                         // moves up by 0.5. The translation changes the cached body itself, not a
@@ -389,7 +399,7 @@ namespace Jalranix.RrxDataManagers
                         Transform transform = Transform.CreateTranslation(new XYZ(0.0, 0.0, -num));
                         body.transform(transform);
                         resultStatus = RrxAlgorithmComputeWallSurfaces.findIntersectingBodies(body, openings, ref openingBody);
-                        if (resultStatus == ResultStatus.S_True)
+                        if (resultStatus == ResultStatus.kFound)
                         {
                             if (openingBody == null)
                             {
@@ -400,7 +410,7 @@ namespace Jalranix.RrxDataManagers
                     }
                 }
             }
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         public ResultStatus findOpeningsForElements(RrxCacheWallData cacheWallData)
@@ -413,7 +423,7 @@ namespace Jalranix.RrxDataManagers
 
                 if (cacheWallData == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
 
                 // Openings are matched only once per wall, unless some element is hosted by
@@ -473,7 +483,7 @@ namespace Jalranix.RrxDataManagers
                         // Each element joins the first group whose representative body intersects
                         // its opening body, or else starts a new group. The representative is the
                         // opening body of the first member.
-                        while (num < count && list[num].bodyInterfere(doorCacheData.OpeningBody) != RrxBodyInterferenceType.eIntersect)
+                        while (num < count && list[num].bodyInterfere(doorCacheData.OpeningBody) != RrxBodyInterferenceType.kBodiesInterfere)
                         {
                             num++;
                         }
@@ -520,7 +530,7 @@ namespace Jalranix.RrxDataManagers
                                         // in the group, and then its share is removed from that
                                         // remainder. This stops two overlapping openings from
                                         // claiming the same volume.
-                                        RrxBody rrxBody2 = doorCacheData2.OpeningBody.boolOper(rrxBody, RrxBoolOperType.eIntersect);
+                                        RrxBody rrxBody2 = doorCacheData2.OpeningBody.boolOper(rrxBody, RrxBoolOperType.kBoolOperIntersect);
                                         if (rrxBody2 != null)
                                         {
                                             doorCacheData2.setOpeningBody(rrxBody2, cacheWallData.ElementId);
@@ -529,7 +539,7 @@ namespace Jalranix.RrxDataManagers
                                             // its own copy.
                                             rrxBody2.Dispose();
 
-                                            RrxBody rrxBody3 = rrxBody.boolOper(doorCacheData2.OpeningBody, RrxBoolOperType.eSubtract);
+                                            RrxBody rrxBody3 = rrxBody.boolOper(doorCacheData2.OpeningBody, RrxBoolOperType.kBoolOperSubtract);
                                             if (rrxBody3 != null)
                                             {
                                                 if (rrxBody != null)
@@ -553,13 +563,13 @@ namespace Jalranix.RrxDataManagers
                     // search.
                     return resultStatus;
                 }
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
         }
 
         public ResultStatus splitFaceWithTWalls(Element elem, RrxRoomQuantityData roomQuantityData, RrxRoomCacheData roomCacheData, bool bHasSubAreas, ref RrxArray touchingProfileList, RrxWallSurfaceData wallSurfaceData)
         {
-            ResultStatus resultStatus = ResultStatus.S_Success;
+            ResultStatus resultStatus = ResultStatus.kOk;
             Curve locationCurve = null;
             // T-wall and H-wall entries are kept only when their owner is this element.
             int size = roomCacheData.TWallElements.size();
@@ -568,7 +578,7 @@ namespace Jalranix.RrxDataManagers
 
             if (touchingProfileList == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             RrxCacheWallData rrxCacheWallData = RrxRoomQuantityCalculationManager.instance().getElementCacheData(elem) as RrxCacheWallData;
@@ -588,7 +598,7 @@ namespace Jalranix.RrxDataManagers
             // T walls are collected but before the H walls are.
             if (locationCurve != null && locationCurve.GetType() != typeof(Line))
             {
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
             for (int j = 0; j < size2; j++)
             {
@@ -650,7 +660,7 @@ namespace Jalranix.RrxDataManagers
                                                 {
                                                     using (RrxBody rrxBody5 = new RrxBody(roomCacheData.FullRoomClosedShell))
                                                     {
-                                                        RrxBody rrxBody4 = rrxBody.boolOper(rrxBody5, RrxBoolOperType.eIntersect);
+                                                        RrxBody rrxBody4 = rrxBody.boolOper(rrxBody5, RrxBoolOperType.kBoolOperIntersect);
                                                         if (rrxBody4 != null)
                                                         {
                                                             rrxBody.op_Assign(rrxBody4);
@@ -665,7 +675,7 @@ namespace Jalranix.RrxDataManagers
                                                     // A touching profile is subtracted only when it lies
                                                     // in the same plane as the face, with an equal
                                                     // origin and normal.
-                                                    if (rrxBodyTouchData2 != null && rrxBodyTouchData2.Profile != null && RrxUtil.compare(rrxBodyTouchData2.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.eEqual && RrxUtil.compare(rrxBodyTouchData2.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.eEqual)
+                                                    if (rrxBodyTouchData2 != null && rrxBodyTouchData2.Profile != null && RrxUtil.compare(rrxBodyTouchData2.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.kEquals && RrxUtil.compare(rrxBodyTouchData2.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.kEquals)
                                                     {
                                                         resultStatus = rrxGeProfile.subtractProfile2(rrxBodyTouchData2.Profile);
                                                         subtractedProfiles.Add(rrxBodyTouchData2.Profile);
@@ -693,7 +703,7 @@ namespace Jalranix.RrxDataManagers
                                                 // The wall body is first removed from the column
                                                 // body, so that only the column's contact on the
                                                 // wall face is left.
-                                                rrxBody6.boolOper2(rrxCacheWallData.Body, RrxBoolOperType.eSubtract);
+                                                rrxBody6.boolOper2(rrxCacheWallData.Body, RrxBoolOperType.kBoolOperSubtract);
                                                 // Columns reaching below or above the room shell are
                                                 // clipped to it before their touching profiles are
                                                 // taken.
@@ -701,7 +711,7 @@ namespace Jalranix.RrxDataManagers
                                                 {
                                                     using (RrxBody rrxBody10 = new RrxBody(roomCacheData.FullRoomClosedShell))
                                                     {
-                                                        RrxBody rrxBody9 = rrxBody6.boolOper(rrxBody10, RrxBoolOperType.eIntersect);
+                                                        RrxBody rrxBody9 = rrxBody6.boolOper(rrxBody10, RrxBoolOperType.kBoolOperIntersect);
                                                         if (rrxBody9 != null)
                                                         {
                                                             rrxBody6.op_Assign(rrxBody9);
@@ -717,7 +727,7 @@ namespace Jalranix.RrxDataManagers
                                                     {
                                                         continue;
                                                     }
-                                                    if (RrxUtil.compare(rrxBodyTouchData3.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.eEqual && RrxUtil.compare(rrxBodyTouchData3.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.eEqual)
+                                                    if (RrxUtil.compare(rrxBodyTouchData3.Plane.Origin, rrxBodyTouchData.Plane.Origin) == CompareStatus.kEquals && RrxUtil.compare(rrxBodyTouchData3.Plane.Normal, rrxBodyTouchData.Plane.Normal) == CompareStatus.kEquals)
                                                     {
                                                         resultStatus = rrxGeProfile.subtractProfile2(rrxBodyTouchData3.Profile);
                                                         subtractedProfiles.Add(rrxBodyTouchData3.Profile);
@@ -824,19 +834,19 @@ namespace Jalranix.RrxDataManagers
         {
             if (room == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (wallIds == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             // Each wall consumes one second-bar step before it is checked.
@@ -847,7 +857,7 @@ namespace Jalranix.RrxDataManagers
                 if (elementAt != null)
                 {
                     RrxWallFaceData rrxWallFaceData = null;
-                    if (this.addWallSurface(elementAt, roomQuantityData, roomCacheData, true, null, ref rrxWallFaceData) == ResultStatus.S_Skip)
+                    if (this.addWallSurface(elementAt, roomQuantityData, roomCacheData, true, null, ref rrxWallFaceData) == ResultStatus.kIgnoreElement)
                     {
                         // A skipped wall is removed from the caller's list. Decrementing i means
                         // the element that shifts into this slot is visited next, while num keeps
@@ -862,7 +872,7 @@ namespace Jalranix.RrxDataManagers
                     }
                 }
             }
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus computeSlabInsideRoomSubareas(Room room)
@@ -879,29 +889,29 @@ namespace Jalranix.RrxDataManagers
             double num = 0.0;
             bool result = false;
 
-            resultStatus = ResultStatus.S_Success;
+            resultStatus = ResultStatus.kOk;
             RrxRoomQuantityCalculationStyle rrxRoomQuantityCalculationStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
             if (room == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (rrxRoomQuantityCalculationStyle == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxRoomCacheData roomCacheData = RrxRoomQuantityCalculationManager.instance().getRoomCacheData(room, false);
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData.FullRoomClosedShell == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxRoomQuantityData roomQuantityData = rrxRoomQuantityCalculationStyle.getRoomQuantityData(room, false);
             if (roomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             foreach (Element element in roomCacheData.SlabInsideRoomElements)
             {
@@ -928,7 +938,7 @@ namespace Jalranix.RrxDataManagers
                     // Only the part of the slab inside the full room shell is considered. An
                     // invalid intersection is dropped and its result stays false, so the slab can
                     // still become its own surface.
-                    rrxBody2 = roomCacheData.FullRoomClosedShell.boolOper(floorCeilingCacheData.Body, RrxBoolOperType.eIntersect);
+                    rrxBody2 = roomCacheData.FullRoomClosedShell.boolOper(floorCeilingCacheData.Body, RrxBoolOperType.kBoolOperIntersect);
                     if (!RrxGeometryUtils.isValidSolid(rrxBody2))
                     {
                         if (rrxBody2 != null)
@@ -956,12 +966,12 @@ namespace Jalranix.RrxDataManagers
                                 continue;
                             }
                             rrxBodyInterferenceType = wallCacheData.Body.bodyInterfere(rrxBody2);
-                            if (RrxBodyInterferenceType.eNoCommon == rrxBodyInterferenceType)
+                            if (RrxBodyInterferenceType.kBodiesDoNotInterfere == rrxBodyInterferenceType)
                             {
                                 // When there is no contact at default tolerance, a looser check
                                 // with 0.01 is tried before the wall is skipped.
                                 rrxBodyInterferenceType = wallCacheData.Body.bodyInterfere(rrxBody2, 0.01);
-                                if (RrxBodyInterferenceType.eNoCommon == rrxBodyInterferenceType)
+                                if (RrxBodyInterferenceType.kBodiesDoNotInterfere == rrxBodyInterferenceType)
                                 {
                                     continue;
                                 }
@@ -1075,7 +1085,7 @@ namespace Jalranix.RrxDataManagers
                     string message2 = ex2.Message;
                 }
             }
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         public static ResultStatus getFamilyInstanceVirtualBody(Element elem, ref RrxBody body)
@@ -1088,21 +1098,21 @@ namespace Jalranix.RrxDataManagers
                 Element host = null;
                 if (familyInstance == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 XYZ facing = familyInstance.FacingOrientation;
                 if (facing == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 XYZ hand = familyInstance.HandOrientation;
                 if (hand == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (locationPoint == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 // The host width sets the size of the box. Hosts that are not walls get the fixed
                 // fallback.
@@ -1120,7 +1130,7 @@ namespace Jalranix.RrxDataManagers
                 XYZ start = locationPoint.Point;
                 if (start == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 // The box is a square of side equal to the width, centred on the placement point,
                 // with the same height. For a width of 0.2, the corner lies 0.1 back along facing
@@ -1138,7 +1148,7 @@ namespace Jalranix.RrxDataManagers
                     RrxGeometryUtils.createNewLine(start, end, ref line);
                     if (line == null)
                     {
-                        return ResultStatus.E_NullPointer;
+                        return ResultStatus.kNullReference;
                     }
                     curveArray.Append(line);
                     start = end;
@@ -1157,11 +1167,11 @@ namespace Jalranix.RrxDataManagers
             double num2 = 0.0;
             if (elemBody == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (openingBodies == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             int num3 = openingBodies.size();
             // Every opening body is tested. The one whose intersection with the element has the
@@ -1177,13 +1187,13 @@ namespace Jalranix.RrxDataManagers
                     continue;
                 }
                 RrxBodyInterferenceType rrxBodyInterferenceType = elemBody.bodyInterfere(rrxBody);
-                if (rrxBodyInterferenceType == RrxBodyInterferenceType.eIntersect || rrxBodyInterferenceType == RrxBodyInterferenceType.eOverlap)
+                if (rrxBodyInterferenceType == RrxBodyInterferenceType.kBodiesInterfere || rrxBodyInterferenceType == RrxBodyInterferenceType.eOverlap)
                 {
                     // The first interfering index is recorded even if the boolean intersection
                     // fails. So any interference yields S_True, even when no volume could be
                     // measured.
                     num = ((num >= 0) ? num : i);
-                    RrxBody rrxBody2 = openingBody.boolOper(elemBody, RrxBoolOperType.eIntersect);
+                    RrxBody rrxBody2 = openingBody.boolOper(elemBody, RrxBoolOperType.kBoolOperIntersect);
                     if (rrxBody2 != null)
                     {
                         if (RrxUtilDb.isBigger(rrxBody2.Volume, num2))
@@ -1199,9 +1209,9 @@ namespace Jalranix.RrxDataManagers
             if (num >= 0)
             {
                 openingBody = openingBodies.getAt(num) as RrxBody;
-                return ResultStatus.S_True;
+                return ResultStatus.kFound;
             }
-            return ResultStatus.S_False;
+            return ResultStatus.kNotFound;
         }
 
         public static bool isFamilyInstanceRelatedToRoom(FamilyInstance familyInstance, Room room, bool asFromRoom)
@@ -1324,7 +1334,7 @@ namespace Jalranix.RrxDataManagers
         public static ResultStatus getElementSurfaceArea(ref double area, RrxCurveVectorBox box, ref RrxArray bodyTouchDataArray, Element elem, ref bool bSurfaceAreaIntersectElemCurve)
         {
             Curve curve = null;
-            ResultStatus result = ResultStatus.S_Success;
+            ResultStatus result = ResultStatus.kOk;
             FamilyInstance familyInstance;
             RrxFaceBodyTouchData rrxFaceBodyTouchData;
 
@@ -1335,7 +1345,7 @@ namespace Jalranix.RrxDataManagers
                 area = 0.0;
                 if (bodyTouchDataArray == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 // Face entries recurse into their own touch arrays. Plain touch data adds its
                 // profile area and extends the box.
@@ -1397,16 +1407,16 @@ namespace Jalranix.RrxDataManagers
             RrxCacheWallData rrxCacheWallData = null;
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (wallSurfaceData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxRoomQuantityData ownerRoomQuantityData = wallSurfaceData.getOwnerRoomQuantityData();
             if (ownerRoomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             // The subarea type passed to createData is expected to give wall subarea data. Any
             // other result aborts with E_NullPointer.
@@ -1414,7 +1424,7 @@ namespace Jalranix.RrxDataManagers
             RrxWallSurfaceSubareaData rrxWallSurfaceSubareaData = standardData as RrxWallSurfaceSubareaData;
             if (rrxWallSurfaceSubareaData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxCacheWallBaseData columnCacheData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(wallSurfaceData.Element);
             rrxWallSurfaceSubareaData.Elements.add(wallSurfaceData.Element);
@@ -1424,7 +1434,7 @@ namespace Jalranix.RrxDataManagers
             rrxWallSurfaceSubareaData.AreaWoReduction = wallSurfaceData.Area;
             rrxWallSurfaceSubareaData.Type = SurfaceType.ST_Wall;
             rrxWallSurfaceSubareaData.formatName(null, -1);
-            rrxWallSurfaceSubareaData.SignPositive = YesNo.eYes;
+            rrxWallSurfaceSubareaData.SignPositive = YesNo.kYes;
             rrxWallSurfaceSubareaData.ParentData = wallSurfaceData;
             rrxWallSurfaceSubareaData.Height = wallSurfaceData.Height;
             rrxWallSurfaceSubareaData.HeightWoReduction = wallSurfaceData.Height;
@@ -1459,7 +1469,7 @@ namespace Jalranix.RrxDataManagers
             rrxCacheWallData = (columnCacheData as RrxCacheWallData);
             if (rrxCacheWallData == null)
             {
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
             // Openings are matched to this wall before their subareas are built.
             this.findOpeningsForElements(rrxCacheWallData);
@@ -1479,7 +1489,7 @@ namespace Jalranix.RrxDataManagers
             {
                 resultStatus = this.addSubarea(elem4, roomCacheData, wallSurfaceData);
             }
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus addSubarea(Element elem, RrxRoomCacheData roomCacheData, RrxWallFaceData wallSurfaceData)
@@ -1498,16 +1508,16 @@ namespace Jalranix.RrxDataManagers
 
             if (wallSurfaceData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxRoomQuantityData ownerRoomQuantityData = wallSurfaceData.getOwnerRoomQuantityData();
             if (ownerRoomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             RrxCacheDoorData rrxCacheDoorData = RrxRoomQuantityCalculationManager.instance().getDoorCacheData(elem);
             if (familyInstance != null)
@@ -1526,7 +1536,7 @@ namespace Jalranix.RrxDataManagers
             // room.
             if (room == null && room2 == null && rrxCacheDoorData != null && rrxCacheDoorData.OpeningBody != null)
             {
-                if (roomCacheData.RoomClosedShell.bodyInterfere(rrxCacheDoorData.OpeningBody) != RrxBodyInterferenceType.eNoCommon)
+                if (roomCacheData.RoomClosedShell.bodyInterfere(rrxCacheDoorData.OpeningBody) != RrxBodyInterferenceType.kBodiesDoNotInterfere)
                 {
                     Boolean_ = true;
                 }
@@ -1563,7 +1573,7 @@ namespace Jalranix.RrxDataManagers
                                 rrxBody2.switchToAModelerBody();
                             }
                             rrxBody2.stretch(facing, 2.0);
-                            if (roomCacheData.RoomClosedShell.bodyInterfere(rrxBody2) != RrxBodyInterferenceType.eNoCommon)
+                            if (roomCacheData.RoomClosedShell.bodyInterfere(rrxBody2) != RrxBodyInterferenceType.kBodiesDoNotInterfere)
                             {
                                 Boolean_ = true;
                             }
@@ -1574,19 +1584,19 @@ namespace Jalranix.RrxDataManagers
             // Elements not related to this room produce no subarea and still report success.
             if (!Boolean_)
             {
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
 
             RrxRoomQuantityCalculationManager.instance().createData(ref standardData, 2);
             RrxWallSurfaceSubareaData wallSurfaceSubareaData = standardData as RrxWallSurfaceSubareaData;
             if (wallSurfaceSubareaData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             wallSurfaceSubareaData.Elements.add(elem);
             wallSurfaceSubareaData.Type = SurfaceType.ST_WallOpening;
             // Opening subareas are negative, so they reduce the face area.
-            wallSurfaceSubareaData.SignPositive = YesNo.eNo;
+            wallSurfaceSubareaData.SignPositive = YesNo.kNo;
             wallSurfaceSubareaData.ParentData = wallSurfaceData;
             wallSurfaceSubareaData.formatName(wallSurfaceData.Subareas, -1);
             if (rrxCacheDoorData != null)
@@ -1605,9 +1615,9 @@ namespace Jalranix.RrxDataManagers
                     }
                     using (RrxBody rrxBody3 = new RrxBody(rrxBody))
                     {
-                        if (RrxRoomQuantityCalculationManager.instance().getFaceBody(wallSurfaceData, num, ref rrxBody4) == ResultStatus.S_Success && RrxGeometryUtils.isValidSolid(rrxBody4))
+                        if (RrxRoomQuantityCalculationManager.instance().getFaceBody(wallSurfaceData, num, ref rrxBody4) == ResultStatus.kOk && RrxGeometryUtils.isValidSolid(rrxBody4))
                         {
-                            rrxBody.boolOper2(rrxBody4, RrxBoolOperType.eIntersect);
+                            rrxBody.boolOper2(rrxBody4, RrxBoolOperType.kBoolOperIntersect);
                         }
                         // If clipping leaves no valid solid, the unclipped copy is restored.
                         if (!RrxGeometryUtils.isValidSolid(rrxBody))
@@ -1670,7 +1680,7 @@ namespace Jalranix.RrxDataManagers
                     if (RrxUtilDb.isEqual(wallSurfaceSubareaData.Area, 0.0))
                     {
                         wallSurfaceSubareaData.Dispose();
-                        return ResultStatus.S_Success;
+                        return ResultStatus.kOk;
                     }
                     // Inner reveals are measured only for real openings that have a valid reveal
                     // body. Niches are excluded.
@@ -1698,11 +1708,11 @@ namespace Jalranix.RrxDataManagers
                         RrxSurfaceSubareaData subAreaAutomaticMain = wallSurfaceData.getSubAreaAutomaticMain();
                         if (subAreaAutomaticMain == null)
                         {
-                            return ResultStatus.E_NullPointer;
+                            return ResultStatus.kNullReference;
                         }
                         if (wallCacheData == null)
                         {
-                            return ResultStatus.E_NullPointer;
+                            return ResultStatus.kNullReference;
                         }
                         wallCacheData.Niches.add(elem);
                         wallSurfaceData.subtractHiddenSubarea(wallSurfaceSubareaData.TouchingProfile, subAreaAutomaticMain);
@@ -1716,7 +1726,7 @@ namespace Jalranix.RrxDataManagers
             }
             // S_False means the opening produced no touching profile on this face.
             wallSurfaceSubareaData.Dispose();
-            return ResultStatus.S_False;
+            return ResultStatus.kNotFound;
         }
 
         protected ResultStatus getStructuralElementAndRoomBodies(Element elem, RrxRoomCacheData roomCacheData, RrxArray bodiesToDelete, bool bWorkingWithBeamBraces, ref RrxBody bodyElemInRoom, ref RrxBody bodyRoom, ref RrxCacheWallBaseData cacheColumnData)
@@ -1726,18 +1736,18 @@ namespace Jalranix.RrxDataManagers
 
             if (elem == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             // The cache entry is also returned to the caller through the ref argument.
             RrxCacheWallBaseData rrxCacheWallBaseData = (cacheColumnData = RrxRoomQuantityCalculationManager.instance().getColumnCacheData(elem));
             if (rrxCacheWallBaseData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             // The caller owns the bodies placed in this list, and it is cleared first. A body
             // freshly built for the cache is stored there and not added, while copies and
@@ -1748,7 +1758,7 @@ namespace Jalranix.RrxDataManagers
                 rrxBody3 = RrxBodyManager.instance().getBody(elem);
                 if (rrxBody3 == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 cacheColumnData.Body = rrxBody3;
             }
@@ -1761,7 +1771,7 @@ namespace Jalranix.RrxDataManagers
             // The element body is clipped to the full room shell. If that leaves no valid solid,
             // the unclipped body is used, or for beams and braces, a shell stretched upward by
             // 1.1.
-            rrxBody2 = rrxBody3.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.eIntersect);
+            rrxBody2 = rrxBody3.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
             bodyElemInRoom = rrxBody2;
 
             if (!RrxGeometryUtils.isValidSolid(rrxBody2))
@@ -1776,7 +1786,7 @@ namespace Jalranix.RrxDataManagers
                     using (RrxBody rrxBody9 = new RrxBody(roomCacheData.FullRoomClosedShell))
                     {
                         rrxBody9.stretch(XYZ.BasisZ, 1.1);
-                        bodyElemInRoom = rrxBody3.boolOper(rrxBody9, RrxBoolOperType.eIntersect);
+                        bodyElemInRoom = rrxBody3.boolOper(rrxBody9, RrxBoolOperType.kBoolOperIntersect);
                     }
                 }
                 if (bodyElemInRoom == null)
@@ -1806,12 +1816,12 @@ namespace Jalranix.RrxDataManagers
                         bodiesToDelete.add(bodyElemInRoom);
                         if (rrxBody3.isValid(0))
                         {
-                            bodyRoom = roomCacheData.FullRoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.eSubtract);
+                            bodyRoom = roomCacheData.FullRoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.kBoolOperSubtract);
                             if (bodyRoom == null)
                             {
-                                bodyRoom = roomCacheData.FullRoomClosedShell.boolOperWithFix(bodyElemInRoom, RrxBoolOperType.eSubtract);
+                                bodyRoom = roomCacheData.FullRoomClosedShell.boolOperWithFix(bodyElemInRoom, RrxBoolOperType.kBoolOperSubtract);
                             }
-                            RrxBody rrxBody8 = bodyElemInRoom.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.eIntersect);
+                            RrxBody rrxBody8 = bodyElemInRoom.boolOper(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
                             bodyElemInRoom = rrxBody8;
                             // If the intersection fails, the full rebuilt column body is used.
                             if (rrxBody8 == null)
@@ -1853,11 +1863,11 @@ namespace Jalranix.RrxDataManagers
                             // for the block.
                             rrxBody10.scale(1.1);
                         }
-                        rrxBody10.boolOper2(roomCacheData.FullRoomClosedShell, RrxBoolOperType.eIntersect);
-                        rrxBody10.boolOper2(roomCacheData.RoomClosedShell, RrxBoolOperType.eUnion);
+                        rrxBody10.boolOper2(roomCacheData.FullRoomClosedShell, RrxBoolOperType.kBoolOperIntersect);
+                        rrxBody10.boolOper2(roomCacheData.RoomClosedShell, RrxBoolOperType.kBoolOperUnite);
                         if (rrxBody10.isValid(0))
                         {
-                            RrxBody rrxBody5 = rrxBody10.boolOper(bodyElemInRoom, RrxBoolOperType.eSubtract);
+                            RrxBody rrxBody5 = rrxBody10.boolOper(bodyElemInRoom, RrxBoolOperType.kBoolOperSubtract);
                             bodyRoom = rrxBody5;
                             if (rrxBody5 != null)
                             {
@@ -1885,7 +1895,7 @@ namespace Jalranix.RrxDataManagers
                 {
                     rrxBody11 = roomCacheData.FullRoomClosedShell;
                 }
-                rrxBody2 = rrxBody11.boolOper(rrxBody3, RrxBoolOperType.eSubtract);
+                rrxBody2 = rrxBody11.boolOper(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
                 bodyRoom = rrxBody2;
                 if (rrxBody2 != null)
                 {
@@ -1897,46 +1907,46 @@ namespace Jalranix.RrxDataManagers
             // element. Any failure in this step returns E_NullPointer.
             if (bodyRoom == null)
             {
-                RrxBody rrxBody12 = roomCacheData.RoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.eUnion);
+                RrxBody rrxBody12 = roomCacheData.RoomClosedShell.boolOper(bodyElemInRoom, RrxBoolOperType.kBoolOperUnite);
                 bodyRoom = rrxBody12;
                 if (rrxBody12 == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 bodiesToDelete.add(rrxBody12);
-                RrxBody rrxBody13 = bodyRoom.boolOper(rrxBody3, RrxBoolOperType.eSubtract);
+                RrxBody rrxBody13 = bodyRoom.boolOper(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
                 bodyRoom = rrxBody13;
                 if (rrxBody13 == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 bodiesToDelete.add(rrxBody13);
             }
             bodyRoom.deleteEmptyFaces();
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus computeTWallSubareas(RrxRoomCacheData roomCacheData, RrxRoomQuantityData roomQuantityData)
         {
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData.Room == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData.RoomProfile == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData.FullRoomProfile == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             // T walls are processed before H walls. Only the status of the H-wall pass is
             // returned.
@@ -1946,7 +1956,7 @@ namespace Jalranix.RrxDataManagers
 
         protected ResultStatus addTWallSubareas(RrxRoomCacheData roomCacheData, RrxRoomQuantityData roomQuantityData, bool bComputeTWalls)
         {
-            ResultStatus resultStatus = ResultStatus.S_Success;
+            ResultStatus resultStatus = ResultStatus.kOk;
             RrxArray array;
             Element element;
             Element element2;
@@ -1954,11 +1964,11 @@ namespace Jalranix.RrxDataManagers
 
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomQuantityData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (bComputeTWalls)
             {
@@ -1970,7 +1980,7 @@ namespace Jalranix.RrxDataManagers
             }
             if (array == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             int num = array.size();
@@ -2010,7 +2020,7 @@ namespace Jalranix.RrxDataManagers
 
             if (wallSurfaceData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             int subareaCount = wallSurfaceData.Subareas.size();
             for (int i = 0; i < subareaCount; i++)
@@ -2059,7 +2069,7 @@ namespace Jalranix.RrxDataManagers
                 {
                     for (int m = 0; m < quantityIdCount; m++)
                     {
-                        if (ResultStatus.S_Success == RrxQuantityIdManager.instance().getQuantityIdDataFromId(rrxSurfaceSubareaData.QuantityIds[m], ref rrxQuantityIdData) && rrxQuantityIdData != null && rrxQuantityIdData.OwningSegment != null)
+                        if (ResultStatus.kOk == RrxQuantityIdManager.instance().getQuantityIdDataFromId(rrxSurfaceSubareaData.QuantityIds[m], ref rrxQuantityIdData) && rrxQuantityIdData != null && rrxQuantityIdData.OwningSegment != null)
                         {
                             XYZ midPoint = rrxQuantityIdData.OwningSegment.midPoint;
                             if (midPoint != null)
@@ -2084,7 +2094,7 @@ namespace Jalranix.RrxDataManagers
                 }
             }
 
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         protected void makeStep(int roomId)
@@ -2139,19 +2149,19 @@ namespace Jalranix.RrxDataManagers
 
         protected ResultStatus checkWallJoinToColumns(RrxRoomCacheData roomCacheData, RrxCacheWallData cacheWallData, RrxBody wallBody, ref double dLengthNegative)
         {
-            ResultStatus resultStatus = ResultStatus.S_Success;
+            ResultStatus resultStatus = ResultStatus.kOk;
             Wall wall;
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (cacheWallData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if ((wall = (cacheWallData.Element as Wall)) == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
 
             foreach (Element element2 in roomCacheData.ColumnElements)
@@ -2175,7 +2185,7 @@ namespace Jalranix.RrxDataManagers
                 }
                 // Only columns that interfere with the unsubtracted wall body are considered.
                 RrxBodyInterferenceType rrxBodyInterferenceType = rrxCacheWallBaseData.Body.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions);
-                if (RrxBodyInterferenceType.eNoCommon == rrxBodyInterferenceType)
+                if (RrxBodyInterferenceType.kBodiesDoNotInterfere == rrxBodyInterferenceType)
                 {
                     continue;
                 }
@@ -2185,7 +2195,7 @@ namespace Jalranix.RrxDataManagers
                     {
                         using (CurveArrArray curveArrArray = new CurveArrArray())
                         {
-                            rrxBody.boolOper2(rrxCacheWallBaseData.Body, RrxBoolOperType.eIntersect);
+                            rrxBody.boolOper2(rrxCacheWallBaseData.Body, RrxBoolOperType.kBoolOperIntersect);
                             rrxCurveVectorBox.init(wall);
                             rrxBody.getCurves(curveArrArray, false, null);
                             resultStatus = rrxCurveVectorBox.add(curveArrArray);
@@ -2194,7 +2204,7 @@ namespace Jalranix.RrxDataManagers
                             // an overlap 0.3 deep and 0.5 long reduces the length by 0.5.
                             if (RrxUtilDb.isEqual(wall.Width, rrxCurveVectorBox.RangeY.Distance))
                             {
-                                resultStatus = wallBody.boolOper2(rrxCacheWallBaseData.Body, RrxBoolOperType.eSubtract);
+                                resultStatus = wallBody.boolOper2(rrxCacheWallBaseData.Body, RrxBoolOperType.kBoolOperSubtract);
                                 dLengthNegative -= rrxCurveVectorBox.RangeX.Distance;
                             }
                         }
@@ -2206,7 +2216,7 @@ namespace Jalranix.RrxDataManagers
 
         protected ResultStatus addFacesToWallSurface(Element elem, RrxRoomQuantityData roomQuantityData, RrxRoomCacheData roomCacheData, bool bHasSubAreas, RrxArray touchingProfileList, RrxWallSurfaceData wallSurfaceData, ref RrxWallFaceData wallFaceData)
         {
-            ResultStatus resultStatus = ResultStatus.S_Success;
+            ResultStatus resultStatus = ResultStatus.kOk;
             RrxBodyTouchData rrxBodyTouchData = null;
             XYZ xyz = null;
 
@@ -2218,23 +2228,23 @@ namespace Jalranix.RrxDataManagers
 
                 if (elem == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (roomQuantityData == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (roomCacheData == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (touchingProfileList == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
                 if (wallSurfaceData == null)
                 {
-                    return ResultStatus.E_NullPointer;
+                    return ResultStatus.kNullReference;
                 }
 
                 // Room boundary lines become a single model-curve surface with only a length. That
@@ -2294,11 +2304,11 @@ namespace Jalranix.RrxDataManagers
                                 // the plane normal is used instead, and if that is also zero, the
                                 // vertical.
                                 xyz = rrxBodyTouchData.PlaneDirection.CrossProduct(planarFace.FaceNormal);
-                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.eEqual && rrxBodyTouchData.Plane != null && rrxBodyTouchData.Plane.Normal != null)
+                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.kEquals && rrxBodyTouchData.Plane != null && rrxBodyTouchData.Plane.Normal != null)
                                 {
                                     xyz = rrxBodyTouchData.PlaneDirection.CrossProduct(rrxBodyTouchData.Plane.Normal);
                                 }
-                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.eEqual)
+                                if (RrxUtil.compare(xyz, XYZ.Zero) == CompareStatus.kEquals)
                                 {
                                     xyz = XYZ.BasisZ;
                                 }
@@ -2455,19 +2465,19 @@ namespace Jalranix.RrxDataManagers
 
             if (elem == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (cacheWallData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomProfile == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData.WallOnOuterContourIds.find(elem, ref num))
             {
@@ -2477,14 +2487,14 @@ namespace Jalranix.RrxDataManagers
             if (roomCacheData.WallIdsToComputeWithFullRoomClosedShellNet.find(elem, ref num))
             {
                 roomBody = roomCacheData.FullRoomClosedShellNet;
-                return ResultStatus.S_Success;
+                return ResultStatus.kOk;
             }
             if (roomCacheData.SpatialGeometry.UseRoomClosedShell)
             {
                 rrxBody2 = (roomBody = roomCacheData.SpatialGeometry.RoomClosedShell);
-                if (rrxBody2 != null && roomBody.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.eIntersect)
+                if (rrxBody2 != null && roomBody.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.kBodiesInterfere)
                 {
-                    rrxBody = roomBody.boolOper(cacheWallData.BodyWithoutSubtractions, RrxBoolOperType.eSubtract);
+                    rrxBody = roomBody.boolOper(cacheWallData.BodyWithoutSubtractions, RrxBoolOperType.kBoolOperSubtract);
                     // The room shell minus the wall is used only when it is a valid solid with
                     // positive volume. It is then handed to objectInstance, which presumably owns
                     // its disposal.
@@ -2513,7 +2523,7 @@ namespace Jalranix.RrxDataManagers
                 roomBody = roomCacheData.RoomClosedShell;
                 if (wallKind == WallKind.Basic)
                 {
-                    if (roomCacheData.FullRoomClosedShell.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.eIntersect)
+                    if (roomCacheData.FullRoomClosedShell.bodyInterfereConst(cacheWallData.BodyWithoutSubtractions) == RrxBodyInterferenceType.kBodiesInterfere)
                     {
                         using (RrxBody rrxBody3 = new RrxBody(cacheWallData.BodyWithoutSubtractions))
                         {
@@ -2522,7 +2532,7 @@ namespace Jalranix.RrxDataManagers
                             // the shell.
                             rrxBody3.stretch(XYZ.BasisZ, 1.1);
                             rrxBody3.stretch(-XYZ.BasisZ, 1.1);
-                            rrxBody = roomCacheData.FullRoomClosedShell.boolOper(rrxBody3, RrxBoolOperType.eSubtract);
+                            rrxBody = roomCacheData.FullRoomClosedShell.boolOper(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
                             roomBody = rrxBody;
                             // The subtraction is kept only when it did not grow the shell.
                             // Otherwise the full shell is used.
@@ -2551,7 +2561,7 @@ namespace Jalranix.RrxDataManagers
                     }
                 }
             }
-            return ResultStatus.S_Success;
+            return ResultStatus.kOk;
         }
 
         protected ResultStatus detectAndEliminateInteriorRoomVolumes(Room room, RrxRoomCacheData roomCacheData)
@@ -2561,11 +2571,11 @@ namespace Jalranix.RrxDataManagers
 
             if (room == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             if (roomCacheData == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             Plane plane = Plane.CreateByNormalAndOrigin(XYZ.BasisZ, XYZ.Zero);
             // The net shell is projected to plan and its rings are united. Areas of the room
@@ -2573,7 +2583,7 @@ namespace Jalranix.RrxDataManagers
             roomCacheData.FullRoomClosedShellNet.projectOnPlane(plane, false, ref projectedProfile);
             if (projectedProfile == null)
             {
-                return ResultStatus.E_NullPointer;
+                return ResultStatus.kNullReference;
             }
             projectedProfile.uniteAllRings2();
             RrxGeProfile interiorProfile = roomCacheData.RoomProfile.subtractProfile(projectedProfile);
@@ -2592,7 +2602,7 @@ namespace Jalranix.RrxDataManagers
                         // elevation and then subtracted. The result replaces the net shell only
                         // when it stays valid.
                         rrxBody.extrude(ringAt, XYZ.BasisZ * roomCacheData.RoomHeight, room.Level.Elevation);
-                        RrxBody rrxBody2 = roomCacheData.FullRoomClosedShellNet.boolOper(rrxBody, RrxBoolOperType.eSubtract);
+                        RrxBody rrxBody2 = roomCacheData.FullRoomClosedShellNet.boolOper(rrxBody, RrxBoolOperType.kBoolOperSubtract);
                         if (rrxBody2 == null)
                         {
                             continue;
@@ -2633,10 +2643,10 @@ namespace Jalranix.RrxDataManagers
                         {
                             continue;
                         }
-                        RrxBody body2_ = roomCacheData.RoomClosedShellRevit.boolOper(rrxBody3, RrxBoolOperType.eIntersect);
+                        RrxBody body2_ = roomCacheData.RoomClosedShellRevit.boolOper(rrxBody3, RrxBoolOperType.kBoolOperIntersect);
                         if (body2_ == null || !body2_.isValid(1))
                         {
-                            resultStatus = roomCacheData.FullRoomClosedShellNet.boolOper2(rrxBody3, RrxBoolOperType.eSubtract);
+                            resultStatus = roomCacheData.FullRoomClosedShellNet.boolOper2(rrxBody3, RrxBoolOperType.kBoolOperSubtract);
                         }
                         if (body2_ != null)
                         {

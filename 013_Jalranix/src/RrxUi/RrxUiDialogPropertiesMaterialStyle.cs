@@ -14,6 +14,34 @@ namespace Jalranix.RrxUi
 {
     public partial class RrxUiDialogPropertiesMaterialStyle : RrxUiDialog, RrxIDataPropertiesEditor
     {
+        #region Constructor
+
+        /// <summary>
+        /// The dialog edits the material style dictionary through its properties data editor; if setup
+        /// throws, the partly built form is disposed before the exception is rethrown. (Written
+        /// from the callers and the other families' properties dialogs: the decompiled class came
+        /// without a constructor.)
+        /// </summary>
+        public RrxUiDialogPropertiesMaterialStyle(RrxIFormatQuantityData prompt)
+            : base("PropertiesMaterialStyle", prompt)
+        {
+            try
+            {
+                InitializeComponent();
+                dlgPropsData = new RrxUiDialogPropertiesData(this, this);
+                dlgPropsData.setDialogControls(OK, Cancel, Help, mComboBoxFamily, mComboBoxType,
+                                               mButtonLoad, mButtonDuplicate, mButtonRename, mButtonDelete,
+                                               mDataGridView);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
+        #endregion
+
         #region Implementation
 
         //===========================================================
@@ -34,7 +62,7 @@ namespace Jalranix.RrxUi
             // close that arrives without it is ignored.
             if( mPropertyButton != null )
             {
-                RrxResourceManager rrxResManMat = RrxResourceManagerProvider.getResourceManager( Modules.kModuleMaterials );
+                RrxResourceManager rrxResManMat = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
                 if( rrxResManMat != null )
                 {
                     if( res == DialogResult.OK )
@@ -91,7 +119,7 @@ namespace Jalranix.RrxUi
             }
 
             // Set data to embedded properties editor.
-            RrxResourceManager rrxResMan = RrxResourceManagerProvider.getResourceManager( Modules.kModuleMaterials );
+            RrxResourceManager rrxResMan = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
             RrxUiDialogPropertiesData dataDlg = dlgPropsData;
             if( ( rrxResMan != null ) && ( dataDlg != null ) )
             {
@@ -130,9 +158,9 @@ namespace Jalranix.RrxUi
 
         #region Help Handling
 
-        public override void getHelpPage( ref string helpFileName, ref string helpPage )
+        public virtual void getHelpPage( ref string helpFileName, ref string helpPage )
         {
-            RrxResourceManager rrxResMan = RrxResourceManagerProvider.getResourceManager( Modules.kModuleMaterials );
+            RrxResourceManager rrxResMan = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
             if( rrxResMan != null )
             {
                 string fileName = rrxResMan.getString( "Help_FileName" );
@@ -176,7 +204,7 @@ namespace Jalranix.RrxUi
             {
                 return dataDlg.getCurrentData( ref data );
             }
-            return ResultStatus.kRrxStatus_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -199,15 +227,15 @@ namespace Jalranix.RrxUi
                         if( ( mPropertyMultiple.Name == RrxUiStringResources.getString( RrxUiStringResources.EStrings.kMaterialType_PropMaterials ) ) &&
                                 ( mPropertyButton.Name == "_Custom_" ) )
                         {
-                            RrxResourceManager resManMat = RrxResourceManagerProvider.getResourceManager( Modules.kModuleMaterials );
-                            RrxResourceManager resManCmd = RrxResourceManagerProvider.getResourceManager( Modules.kModuleCommands );
+                            RrxResourceManager resManMat = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
+                            RrxResourceManager resManCmd = RrxResourceManagerProvider.getResourceManager( Modules.kRrxBase );
                             if( resManMat == null )
                             {
-                                return ResultStatus.kRrxStatus_Undefined;
+                                return ResultStatus.kNotSet;
                             }
                             if( resManCmd == null )
                             {
-                                return ResultStatus.kRrxStatus_Undefined;
+                                return ResultStatus.kNotSet;
                             }
                             materials = new RrxElementIdArray();
                             string title;
@@ -238,11 +266,11 @@ namespace Jalranix.RrxUi
                                 mDialogMaterialsSelection.showDialog();
                                 return result;
                             }
-                            return ResultStatus.kRrxStatus_Undefined;
+                            return ResultStatus.kNotSet;
                         }
                     }
                 }
-                return ResultStatus.kRrxStatus_Success;
+                return ResultStatus.kOk;
             }
             finally
             {
@@ -260,12 +288,12 @@ namespace Jalranix.RrxUi
         {
             switch( propEvent )
             {
-                case PropertyEvent.kChildState:
+                case PropertyEvent.kPropertyModified:
                     {
                         RrxPropertyBase prop = obj as RrxPropertyBase;
                         if( prop == null )
                         {
-                            return ResultStatus.kRrxStatus_Undefined;
+                            return ResultStatus.kNotSet;
                         }
                         // Only a change of the Source property can switch a group between
                         // by-element and custom materials, so other child states leave the buttons
@@ -277,16 +305,16 @@ namespace Jalranix.RrxUi
                     }
                     break;
 
-                case PropertyEvent.kVisible:
-                case PropertyEvent.kActive:
-                case PropertyEvent.kEnable:
-                case PropertyEvent.kExecute:
+                case PropertyEvent.kPropertyDialogComboBoxFamilyChanged:
+                case PropertyEvent.kPropertyDialogComboBoxTypeChanged:
+                case PropertyEvent.kPropertyDialogButtonDuplicateClick:
+                case PropertyEvent.kPropertyDialogButtonDeleteClick:
                     updateButtonStates();
                     break;
 
                 // Writes the new style name to the rooms collected by kDataChange. With an empty
                 // type name or no collected rooms, nothing is written.
-                case PropertyEvent.kAdd:
+                case PropertyEvent.kPropertyDialogButtonRenameClick:
                     {
                         string familyTypeName = result as string;
                         string family         = mComboBoxFamily.Text;
@@ -307,7 +335,7 @@ namespace Jalranix.RrxUi
                 // Renaming is done in two events: this one collects the rooms that use the old
                 // "family : type" name, and kAdd below writes the new name to them. The room list
                 // is cleared first so rooms from an earlier change are not renamed again.
-                case PropertyEvent.kDataChange:
+                case PropertyEvent.kPropertyDialogButtonClick_BeforeRename:
                     {
                         mRooms.Clear();
                         string familyTypeName = result as string;
@@ -321,7 +349,7 @@ namespace Jalranix.RrxUi
                     }
                     break;
 
-                case PropertyEvent.kRemove:
+                case PropertyEvent.kPropertyDialogButtonClick_BeforeDelete:
                     {
                         // Uses the type shown in the combo box, the one being removed, not the
                         // event result as the other branches do.
@@ -332,16 +360,16 @@ namespace Jalranix.RrxUi
                         // kRrxStatus_Cancel is returned so the removal does not go ahead.
                         if( RrxMaterialsManager.instance().isMaterialStyleApplied( materialStyle ) == true )
                         {
-                            RrxResourceManager resMan = RrxResourceManagerProvider.getResourceManager( Modules.kModuleMaterials );
+                            RrxResourceManager resMan = RrxResourceManagerProvider.getResourceManager( Modules.kRoomBookInternational );
                             if( resMan == null )
                             {
-                                return ResultStatus.kRrxStatus_Undefined;
+                                return ResultStatus.kNotSet;
                             }
                             string title        = resMan.getString( "TaskDialog_Title_MaterialAlreadyApplied" );
                             string instructions = resMan.getString( "TaskDialog_Instr_MaterialAlreadyApplied" );
                             // Display warning dialog on not allowed removing a Material Style which is already applied to rooms.
-                            RrxUiManager.instance().showTaskDialog_Instruction( RrxUiManager.instance().getCurrentDialog(), title, instructions, TaskDialogButtons.kButtonOK );
-                            return ResultStatus.kRrxStatus_Cancel;
+                            RrxUiManager.instance().showTaskDialog_Instruction( RrxUiManager.instance().getCurrentDialog(), title, instructions, TaskDialogButtons.kOk );
+                            return ResultStatus.kTransactionAborted;
                         }
                         else
                         {
@@ -353,7 +381,7 @@ namespace Jalranix.RrxUi
                 default:
                     break;
             }
-            return ResultStatus.kRrxStatus_Success;
+            return ResultStatus.kOk;
         }
 
         /// <summary>
@@ -362,7 +390,7 @@ namespace Jalranix.RrxUi
         public virtual ResultStatus getSubDataArray( RrxIDataProperties data, ref RrxArray dataArr )
         {
             dataArr = null;
-            return ResultStatus.kRrxStatus_Success;
+            return ResultStatus.kOk;
         }
 
         #endregion // Dialog Editor
@@ -392,7 +420,7 @@ namespace Jalranix.RrxUi
                 if( data != null )
                 {
                     // Walls.
-                    int all = ( data[MaterialType.kMaterialType_Walls].Source == MaterialSource.kMaterialSource_Custom ) ? 0 : 1;
+                    int all = ( data[MaterialType.kWall].Source == MaterialSource.kCustom ) ? 0 : 1;
                     propArrArr.getPropertyArray( ref propArr, RrxUiStringResources.getString( RrxUiStringResources.EStrings.kMaterialType_PropGroupWall ) );
                     if( propArr == null )
                     {
@@ -413,7 +441,7 @@ namespace Jalranix.RrxUi
                     }
 
                     // Floors.
-                    all = ( data[MaterialType.kMaterialType_Floors].Source == MaterialSource.kMaterialSource_Custom ) ? 0 : 1;
+                    all = ( data[MaterialType.kFloor].Source == MaterialSource.kCustom ) ? 0 : 1;
                     propArrArr.getPropertyArray( ref propArr, RrxUiStringResources.getString( RrxUiStringResources.EStrings.kMaterialType_PropGroupFloor ) );
                     if( propArr == null )
                     {
@@ -434,7 +462,7 @@ namespace Jalranix.RrxUi
                     }
 
                     // Ceilings.
-                    all = ( data[MaterialType.kMaterialType_Ceilings].Source == MaterialSource.kMaterialSource_Custom ) ? 0 : 1;
+                    all = ( data[MaterialType.kSlab].Source == MaterialSource.kCustom ) ? 0 : 1;
                     propArrArr.getPropertyArray( ref propArr, RrxUiStringResources.getString( RrxUiStringResources.EStrings.kMaterialType_PropGroupCeiling ) );
                     if( propArr == null )
                     {
@@ -455,7 +483,7 @@ namespace Jalranix.RrxUi
                     }
 
                     // Circumference.
-                    all = ( data[MaterialType.kMaterialType_RoomCircumference].Source == MaterialSource.kMaterialSource_Custom ) ? 0 : 1;
+                    all = ( data[MaterialType.kCircumference].Source == MaterialSource.kCustom ) ? 0 : 1;
                     propArrArr.getPropertyArray( ref propArr, RrxUiStringResources.getString( RrxUiStringResources.EStrings.kMaterialType_PropGroupRoomCircumference ) );
                     if( propArr != null )
                     {

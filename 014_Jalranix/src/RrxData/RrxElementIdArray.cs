@@ -441,6 +441,25 @@ namespace Jalranix.RrxData
 			return result;
 		}
 
+		/// <summary> Removes an element id number; kNotFound when it is not held.</summary>
+		public ResultStatus remove(int item)
+		{
+			int index = 0;
+			if (!mIds.find(item, ref index))
+			{
+				return ResultStatus.kNotFound;
+			}
+			mIds.RemoveAt(index);
+			return ResultStatus.kOk;
+		}
+
+		/// <summary> Adds an element id number at its sorted place; a number already held is not
+		/// added again and gives kAlreadyInList.</summary>
+		public ResultStatus add(int item)
+		{
+			return (mIds.addSorted(item) < 0) ? ResultStatus.kAlreadyInList : ResultStatus.kOk;
+		}
+
 		/// <summary> Append an element id	to this class														<para>
 		/// The array is packed, no gaps appear within!</summary>
 		/// <param name="item">The element id to insert</param>

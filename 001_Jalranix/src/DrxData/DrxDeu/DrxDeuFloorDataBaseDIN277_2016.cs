@@ -120,13 +120,13 @@ namespace Jalranix.DrxData.DrxDeu
     {
         {
             if (context == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
             //
             // Persistency Context/Element - the result depends from  this setting!
             //
-            if (context.Type == PersistencyType.kRevitElement || 
-                    context.Type == PersistencyType.kRevitIdElement)
+            if (context.Type == PersistencyType.kElementParameters || 
+                    context.Type == PersistencyType.kElementParameters)
             {
                 // The GFA type of the parent chooses which parameter pair is read; without a
                 // parent it falls back to CFA.
@@ -135,7 +135,7 @@ namespace Jalranix.DrxData.DrxDeu
 
                 DrxResourceManager     DrxResMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation);
                 if (DrxResMgr == null)
-                    return ResultStatus.kInvalidParameters;
+                    return ResultStatus.kInvalidInput;
 
 
                 string strEnclosureParameter;
@@ -184,7 +184,7 @@ namespace Jalranix.DrxData.DrxDeu
             }
         }
 
-        return ResultStatus.kSucceeded;
+        return ResultStatus.kOk;
     }
 
 
@@ -197,16 +197,16 @@ namespace Jalranix.DrxData.DrxDeu
     {
         {
             if (context == null)
-                return ResultStatus.kInvalidParameters;
+                return ResultStatus.kInvalidInput;
 
-            ResultStatus eResultStatus = ResultStatus.kSucceeded;
+            ResultStatus eResultStatus = ResultStatus.kOk;
 
             // Only kRevitElement is written, whereas reading also accepts kRevitIdElement.
-            if (context.Type == PersistencyType.kRevitElement)
+            if (context.Type == PersistencyType.kElementParameters)
             {
                 DrxResourceManager     DrxResMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation);
                 if (DrxResMgr == null)
-                    return ResultStatus.kInvalidParameters;
+                    return ResultStatus.kInvalidInput;
 
 
                 string strEnclosureParameter;
@@ -333,10 +333,10 @@ namespace Jalranix.DrxData.DrxDeu
         //
         // add area based by enclosure
         //
-        if (enclosure == RoomEnclosure.kEnclouseR)
+        if (enclosure == RoomEnclosure.kRegularCaseR)
             mdAreaEnclosureR += area;
         else
-        if (enclosure == RoomEnclosure.kEnclouseS)
+        if (enclosure == RoomEnclosure.kSpecialCaseS)
             mdAreaEnclosureS += area;
     }
 
@@ -407,10 +407,10 @@ namespace Jalranix.DrxData.DrxDeu
             mdAreaEnclosureR = 0.0;
             mdAreaEnclosureS = 0.0;
 
-            if (enclosure == RoomEnclosure.kEnclouseR)
+            if (enclosure == RoomEnclosure.kRegularCaseR)
                 mdAreaEnclosureR = lDEUData.Area;
             else
-            if (enclosure == RoomEnclosure.kEnclouseS)
+            if (enclosure == RoomEnclosure.kSpecialCaseS)
                 mdAreaEnclosureS = lDEUData.Area;
         }
     }
@@ -420,10 +420,10 @@ namespace Jalranix.DrxData.DrxDeu
     {
         switch (enclosure)
         {
-            case RoomEnclosure.kEnclouseR: return mdAreaEnclosureR;
-            case RoomEnclosure.kEnclouseS: return mdAreaEnclosureS;
+            case RoomEnclosure.kRegularCaseR: return mdAreaEnclosureR;
+            case RoomEnclosure.kSpecialCaseS: return mdAreaEnclosureS;
             // RS returns the sum of both sub areas; unknown values give 0.
-            case RoomEnclosure.kEnclouseRS: return mdAreaEnclosureS + mdAreaEnclosureR;
+            case RoomEnclosure.kTotal: return mdAreaEnclosureS + mdAreaEnclosureR;
             default: return 0.0;
         }
     }
@@ -453,7 +453,7 @@ namespace Jalranix.DrxData.DrxDeu
       if (parameterType == kFloorAreaEnclosureSDIN277_2016)
           mdAreaEnclosureS  = (double)parameterValue;
 
-      return ResultStatus.kSucceeded;
+      return ResultStatus.kOk;
     }
 
 
@@ -484,7 +484,7 @@ namespace Jalranix.DrxData.DrxDeu
     }
     public YesNo UseSelection
     {
-        get { DrxFloorDataBase lDEUData = mParentStandardData as DrxFloorDataBase; return (lDEUData == null) ? YesNo.kUndefined : lDEUData.UseSelection; }      
+        get { DrxFloorDataBase lDEUData = mParentStandardData as DrxFloorDataBase; return (lDEUData == null) ? YesNo.kNone : lDEUData.UseSelection; }      
         set { DrxFloorDataBase lDEUData = mParentStandardData as DrxFloorDataBase; if (lDEUData != null) lDEUData.UseSelection = value; }      
     }
     public DrxFloorDataBase.EGFAType GFAType

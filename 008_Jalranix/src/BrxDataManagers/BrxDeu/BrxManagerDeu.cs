@@ -2,9 +2,9 @@ using System;
 using System.Runtime.InteropServices;
 using Jalranix.BrxData;
 using Jalranix.BrxEnums;
-using Jalranix.BrxEnums.BrxDeu;
 using Jalranix.BrxUtils;
 using Jalranix.BrxGeometry;
+using Jalranix.BrxEnums.BrxDeu;
 
 namespace Jalranix.BrxDataManagers.BrxDeu
 {
@@ -20,17 +20,17 @@ namespace Jalranix.BrxDataManagers.BrxDeu
 
         public virtual ResultStatus registerProjectResourceHandler(BrxProjectResourceHandlerArray projectResourceHandlerArray)
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus purgeProjectResourceData(Modules module)
         {
-            return ResultStatus.ErrorInput;
+            return ResultStatus.kInvalidInput;
         }
 
         public virtual ResultStatus areProjectResourceCreated([MarshalAs(UnmanagedType.U1)] bool bCheckForCurrentCulture, Culture culture)
         {
-            return ResultStatus.ErrorInput;
+            return ResultStatus.kInvalidInput;
         }
 
         /// <summary>
@@ -39,12 +39,12 @@ namespace Jalranix.BrxDataManagers.BrxDeu
         /// </summary>
         public virtual ResultStatus createData(BrxIData data, ref BrxCustomData customData, DataType dataType)
         {
-            if ((dataType) == DataType.buildingBookOptionDataType)
+            if ((dataType) == DataType.kBbiOptionsData)
             {
                 BrxBuildingBookOptionsData buildingBookOptionsData = (object)data as BrxBuildingBookOptionsData;
                 if ((object)buildingBookOptionsData == null)
                 {
-                    return ResultStatus.InvalidInput;
+                    return ResultStatus.kInvalidInput;
                 }
                 else
                 {
@@ -53,16 +53,16 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             }
             else
             {
-                if ((dataType) == DataType.buildingBookWallDataType || (dataType) == DataType.guidebookWallDataType ||
-                    (dataType) == DataType.buildingBookSlabDataType || (dataType) == DataType.guidebookSlabDataType ||
-                    (dataType) == DataType.buildingBookOpeningDataType || (dataType) == DataType.guidebookOpeningDataType ||
+                if ((dataType) == DataType.kBbiWallData || (dataType) == DataType.kBbiWallData ||
+                    (dataType) == DataType.kBbiFoundationSlabData || (dataType) == DataType.kBbiFoundationSlabData ||
+                    (dataType) == DataType.kBbiOpenings || (dataType) == DataType.kBbiOpenings ||
                     (dataType) == DataType.buildingBookOobDataType || (dataType) == DataType.guidebookOobDataType ||
-                    (dataType) == DataType.buildingBookCurtainWallDataType || (dataType) == DataType.guidebookCurtainWallDataType)
+                    (dataType) == DataType.kBbiCurtainWallData || (dataType) == DataType.kBbiCurtainWallData)
                 {
                     BrxQuantityData quantityData = (object)data as BrxQuantityData;
                     if ((object)quantityData == null)
                     {
-                        return ResultStatus.InvalidInput;
+                        return ResultStatus.kInvalidInput;
                     }
                     else
                     {
@@ -70,7 +70,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
                     }
                 }
             }
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus createAlgorithm(BrxAlgorithmStandard standardAlgorithm, ref BrxAlgorithmCustom algorithm, int algorithmType)
@@ -78,7 +78,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
             if ((object)cacheAlgorithmData == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             AlgorithmType innerAlgorithmType;
@@ -87,15 +87,15 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             // caller passed it.
             if ((algorithmType) == 1)
             {
-                innerAlgorithmType = AlgorithmType.wallDeuAlgo;
+                innerAlgorithmType = AlgorithmType.kBbiDeuWall;
             }
             else if ((algorithmType) == 14 || (algorithmType) == 15 || (algorithmType) == 21 || (algorithmType) == 22)
             {
-                innerAlgorithmType = AlgorithmType.deuBuildingBookStandardAlgo;
+                innerAlgorithmType = AlgorithmType.kBbiDeuFloor;
             }
             else
             {
-                return ResultStatus.Success;
+                return ResultStatus.kOk;
             }
 
             // From here, algorithm is cleared first, so every failure below leaves it null.
@@ -103,29 +103,29 @@ namespace Jalranix.BrxDataManagers.BrxDeu
             BrxAlgorithm algoDeu = cacheAlgorithmData.getAlgorithm(innerAlgorithmType);
             if ((object)algoDeu != null)
             {
-                algorithm = algoDeu.createNew(NewDataType.nonMandatoryData) as BrxAlgorithmCustom;
+                algorithm = algoDeu.createNew(NewDataType.kNewInstance) as BrxAlgorithmCustom;
             }
             // The null check on standardAlgorithm comes after the clone is made. Success therefore
             // needs both a registered prototype and a standard algorithm.
             if ((object)standardAlgorithm == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
             if ((object)algorithm == null)
             {
-                return ResultStatus.InvalidInput;
+                return ResultStatus.kInvalidInput;
             }
 
             // The link goes both ways. The custom algorithm points at its standard, and the
             // standard lists the custom algorithm in its array.
             algorithm.AlgorithmStandard = standardAlgorithm;
             standardAlgorithm.AlgorithmCustomArray.addAlgorithm((BrxAlgorithm)algorithm);
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public virtual ResultStatus checkCustomDataDependencies()
         {
-            return ResultStatus.Success;
+            return ResultStatus.kOk;
         }
 
         public virtual void reset()
@@ -134,7 +134,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
 
         public virtual ResultStatus readOptionsDataFromPreviousVersion(ref Modules previousModuleVersion)
         {
-            return ResultStatus.ErrorInput;
+            return ResultStatus.kInvalidInput;
         }
 
         public BrxCustomData getOptionData(DeuComponents type)
@@ -164,7 +164,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
 
         public ResultStatus getCustomDataParameter(BrxStandardData standardData, DeuParameters param, ref object value)
         {
-            return (object)standardData != null ? ResultStatus.Success : ResultStatus.InvalidInput;
+            return (object)standardData != null ? ResultStatus.kOk : ResultStatus.kInvalidInput;
         }
 
         /// <summary>
