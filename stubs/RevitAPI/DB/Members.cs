@@ -176,7 +176,6 @@ namespace Autodesk.Revit.DB
     public partial class GeometryObject : APIObject { }
     public partial class Transform : APIObject { }
     public partial class BoundingBoxXYZ : APIObject { }
-    public partial class BoundingBoxUV : APIObject { }
 
     public partial class GeometryInstance
     {
