@@ -25,7 +25,7 @@ namespace Jalranix.BrxData
         {
             // One Undo-type persistency context is shared by every item; only its Element is
             // swapped before each read.
-            using (BrxPersistencyContext ctx = new BrxPersistencyContext(PersistencyType.Undo))
+            using (BrxPersistencyContext ctx = new BrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 // Checked inside the using block so the context is still disposed on the early
                 // return.
@@ -77,7 +77,7 @@ namespace Jalranix.BrxData
         /// <returns>Success if passed; otherwise, error code</returns>
         public override ResultStatus save()
         {
-            using (BrxPersistencyContext ctx = new BrxPersistencyContext(PersistencyType.Undo))
+            using (BrxPersistencyContext ctx = new BrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 // Refuses to save when the family has no type list, even if items are already
                 // held.

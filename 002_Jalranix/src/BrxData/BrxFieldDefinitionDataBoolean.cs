@@ -251,7 +251,7 @@ namespace Jalranix.BrxData
                         return BrxEnums.ResultStatus.kInvalidInput;
                     }
 
-                    BrxFieldDataBoolean fieldDataBoolean = qtyData.FieldArray[mnDataIndex];
+                    BrxFieldDataBoolean fieldDataBoolean = qtyData.FieldArray[mnDataIndex] as BrxFieldDataBoolean;
 
                     if (fieldDataBoolean == null)
                     {
@@ -357,7 +357,7 @@ namespace Jalranix.BrxData
                 return BrxEnums.ResultStatus.kInvalidInput;
             }
 
-            BrxFieldDataBoolean fieldDataBoolean = qtyData.FieldArray[mnDataIndex];
+            BrxFieldDataBoolean fieldDataBoolean = qtyData.FieldArray[mnDataIndex] as BrxFieldDataBoolean;
             if (fieldDataBoolean == null)
             {
                 return BrxEnums.ResultStatus.kNullReference;
@@ -448,7 +448,7 @@ namespace Jalranix.BrxData
                 BrxFieldData fieldData = qtyData.FieldArray[mnDataIndex];
                 if (fieldData != null && fieldData.GetType() == typeof(BrxFieldDataBoolean))
                 {
-                    BrxFieldDataBoolean fieldDataBoolean = qtyData.FieldArray[mnDataIndex];
+                    BrxFieldDataBoolean fieldDataBoolean = qtyData.FieldArray[mnDataIndex] as BrxFieldDataBoolean;
 
                     if (fieldDataBoolean == null)
                     {
@@ -510,7 +510,7 @@ namespace Jalranix.BrxData
 
                     if (fieldData != null && fieldData.GetType() == typeof(BrxFieldDataBoolean))
                     {
-                        BrxFieldDataBoolean fieldDataBoolean = qtyData.FieldArray[mnDataIndex];
+                        BrxFieldDataBoolean fieldDataBoolean = qtyData.FieldArray[mnDataIndex] as BrxFieldDataBoolean;
 
                         if (fieldDataBoolean == null)
                         {

@@ -94,6 +94,25 @@ namespace Jalranix.BrxDataManagers
         /// <param name="attributeName">Attribute name.</param>
         /// <param name="value">Output value.</param>
         /// <returns>The <c>ResultStatus</c>.</returns>
+        /// <summary>
+        /// The attribute as an integer; value changes only when the attribute exists and is a
+        /// number.
+        /// </summary>
+        public ResultStatus getAttributeValue(string attributeName, ref int value)
+        {
+            string tempValue = null;
+            ResultStatus retVal = getAttributeValue(attributeName, ref tempValue);
+            if (tempValue == null)
+                return ResultStatus.kInvalidInput;
+
+            int parsed;
+            if (!int.TryParse(tempValue, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out parsed))
+                return ResultStatus.kNotNumeric;
+            value = parsed;
+
+            return retVal;
+        }
+
         public ResultStatus getAttributeValue(string attributeName, ref bool value)
         {
             string tempValue = null;

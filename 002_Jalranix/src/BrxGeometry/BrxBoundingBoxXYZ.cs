@@ -38,9 +38,9 @@ namespace Jalranix.BrxGeometry
         {
             if (box != null)
             {
-                mRangeX.op_Assign(box.mRangeX);
-                mRangeY.op_Assign(box.mRangeY);
-                mRangeZ.op_Assign(box.mRangeZ);
+                mRangeX.reset(); mRangeX.add(box.mRangeX);
+                mRangeY.reset(); mRangeY.add(box.mRangeY);
+                mRangeZ.reset(); mRangeZ.add(box.mRangeZ);
                 mMin = box.mMin;
                 mMax = box.mMax;
             }
@@ -65,9 +65,9 @@ namespace Jalranix.BrxGeometry
 
         public void add(double x, double y, double z)
         {
-            mRangeX.Include(x);
-            mRangeY.Include(y);
-            mRangeZ.Include(z);
+            mRangeX.add(x);
+            mRangeY.add(y);
+            mRangeZ.add(z);
         }
 
         public virtual ResultStatus add(XYZ point)
@@ -247,17 +247,17 @@ namespace Jalranix.BrxGeometry
 
         public void addX(double x)
         {
-            mRangeX.Include(x);
+            mRangeX.add(x);
         }
 
         public void addY(double y)
         {
-            mRangeY.Include(y);
+            mRangeY.add(y);
         }
 
         public void addZ(double z)
         {
-            mRangeZ.Include(z);
+            mRangeZ.add(z);
         }
 
         public void scale(double dValue)
@@ -486,9 +486,9 @@ namespace Jalranix.BrxGeometry
         private void csl()
         {
         }
-        private readonly BrxRange mRangeX = new BrxRange();
-        private readonly BrxRange mRangeY = new BrxRange();
-        private readonly BrxRange mRangeZ = new BrxRange();
+        internal readonly BrxRange mRangeX = new BrxRange();
+        internal readonly BrxRange mRangeY = new BrxRange();
+        internal readonly BrxRange mRangeZ = new BrxRange();
         private XYZ mMin;
         private XYZ mMax;
         #endregion "Member Variables"

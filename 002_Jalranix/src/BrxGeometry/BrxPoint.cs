@@ -57,7 +57,7 @@ namespace Jalranix.BrxGeometry
       if (context == 3)
       {
         BrxPoint data = obj as BrxPoint;
-        using (BrxUtils.BrxTolerance kTolerance = new Jalranix.BrxUtils.BrxTolerance(0.003))
+        using (BrxTolerance kTolerance = new BrxTolerance(0.003))
         {
           if (data == null)
             return 1;

@@ -73,7 +73,7 @@ namespace Jalranix.BrxParameters
             {
                 // Doubles go through BrxUtilDb.compare rather than a plain CompareTo, so the
                 // tolerance rule lives in that helper.
-                number = BrxUtilDb.compare(this.mdValue, parameter.mdValue);
+                number = (int)BrxUtilDb.compare(this.mdValue, parameter.mdValue);
                 return number;
             }
             else if (mnStorageType == (byte)StorageType.Integer)
@@ -83,7 +83,7 @@ namespace Jalranix.BrxParameters
             }
             else if (mnStorageType == (byte)StorageType.String)
             {
-                number = BrxUtilDb.compare(this.msValue, parameter.msValue);
+                number = (int)BrxUtilDb.compare(this.msValue, parameter.msValue);
                 return number;
             }
             else if (mnStorageType == (byte)StorageType.ElementId)

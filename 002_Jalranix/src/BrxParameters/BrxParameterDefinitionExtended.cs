@@ -203,7 +203,7 @@ namespace Jalranix.BrxParameters
 			{
 				int nIndex = mnParameterDefinitionIndex;	  
 				// An entry that is already cached and has a definition skips the name lookup.
-				if ( nIndex < mParameterDefinitionArray.Count && mParameterDefinitionArray[nIndex].mDefinition == null )
+				if ( nIndex < mParameterDefinitionArray.Count && mParameterDefinitionArray[nIndex].Definition == null )
 				{
 					string strParameterName = mName.StringValue;
 					strParameterName = strParameterName + Convert.ToString(mnParameterDefinitionIndex + (mbFirstParameterNameSuffixIs1 ? 2 : 1));
@@ -211,7 +211,7 @@ namespace Jalranix.BrxParameters
 					if ( parameter != null )
 					{
 						Definition definition = parameter.Definition;
-						mParameterDefinitionArray[mnParameterDefinitionIndex].mDefinition = definition; // cache the definition in the array
+						mParameterDefinitionArray[mnParameterDefinitionIndex].Definition = definition; // cache the definition in the array
 					}
 				}
 			}

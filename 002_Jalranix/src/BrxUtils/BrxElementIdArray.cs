@@ -45,5 +45,27 @@ namespace Jalranix.BrxData
             mIds.RemoveAt(index);
             return Jalranix.BrxEnums.ResultStatus.kOk;
         }
+
+        /// <summary>
+        /// Adds the ids of the other array; kInvalidInput for null.
+        /// </summary>
+        public Jalranix.BrxEnums.ResultStatus add(BrxElementIdArray item)
+        {
+            if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+            foreach (int id in item.mIds) mIds.addSorted(id);
+            return Jalranix.BrxEnums.ResultStatus.kOk;
+        }
+
+        public Jalranix.BrxEnums.ResultStatus remove(Autodesk.Revit.DB.ElementId item)
+        {
+            if (item == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+            return remove(item.IntegerValue);
+        }
+
+        public Jalranix.BrxEnums.ResultStatus remove(Autodesk.Revit.DB.Element item)
+        {
+            if (item == null || item.Id == null) return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
+            return remove(item.Id.IntegerValue);
+        }
     }
 }

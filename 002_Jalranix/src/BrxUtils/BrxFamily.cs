@@ -147,7 +147,7 @@ namespace Jalranix.BrxUtils
         this.resetProjectResource();
         ++culture;
       }
-      while (culture <= Culture.kDutch);
+      while (culture <= Culture.kLast);
       // Leaves no cached types or flags; the name stays set to the last culture tried.
       this.reset();
       return BrxEnums.ResultStatus.kOk;
@@ -230,13 +230,13 @@ namespace Jalranix.BrxUtils
         while (BrxEnums.ResultStatus.kOk != BrxUtil.isFamilyLoaded(this.mFamilyName.StringValue, ref pFamily) || pFamily == null)
         {
           ++culture2;
-          if (culture2 > BrxEnums.Culture.kDutch)
+          if (culture2 > BrxEnums.Culture.kLast)
             break;
           this.mFamilyName.reset(culture2);
         }
         // culture2 exceeds kDutch only when the loop ran out, so this tells "found" from "not
         // found".
-        if (culture2 <= BrxEnums.Culture.kDutch)
+        if (culture2 <= BrxEnums.Culture.kLast)
         {
           culture = culture2;
           flag1 = true;

@@ -50,7 +50,7 @@ namespace Jalranix.BrxUtils
             }
 
             // Groups are ordered by the names of their default families.
-            return BrxUtilDb.compare(mDefaultFamily.Name, otherGroup.mDefaultFamily.Name);
+            return (int)BrxUtilDb.compare(mDefaultFamily.Name, otherGroup.mDefaultFamily.Name);
         }
 
         /// <summary>
@@ -303,7 +303,7 @@ namespace Jalranix.BrxUtils
             {
                 try
                 {
-                    base.Dispose(A_0: true);
+                    base.Dispose(true);
                 }
                 finally
                 {
@@ -321,7 +321,7 @@ namespace Jalranix.BrxUtils
             }
             else
             {
-                base.Dispose(A_0: false);
+                base.Dispose(false);
             }
         }
     }

@@ -173,7 +173,7 @@ namespace Jalranix.BrxUtils
                     return tmpValue.ToString(format);
                 }
 
-                value = round(value, rounding);
+                value = BrxUtil.RoundNumber(value, rounding, false);
                 if (Jalranix.BrxUtils.BrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
                 {
                     format = format + ".";
@@ -229,7 +229,7 @@ namespace Jalranix.BrxUtils
                     double tmpValue = val;
                     return tmpValue.ToString(format);
                 }
-                val = round(val, rounding);
+                val = BrxUtil.RoundNumber(val, rounding, false);
                 if (BrxUtilDb.compare(rounding, 1.0) == CompareStatus.kSmaller)
                 {
                     format = format + name;
