@@ -145,7 +145,7 @@ namespace Jalranix.BrxDataManagers
 						if( element.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Walls )
 						{
 							references = null;
-							BrxCacheManager.instance().getReferences( element, ref references );
+							BrxCacheManager.instance().getElementReferences( element, ref references );
 							if( references == null )
 								continue;
 

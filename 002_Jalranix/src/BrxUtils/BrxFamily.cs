@@ -32,6 +32,39 @@ namespace Jalranix.BrxUtils
     private Autodesk.Revit.DB.Family mFamily;
     private bool isInternalFamily;
     private FamilyId mFamilyId;
+
+    /// <summary>
+    /// A family shipped as a file: its name is the project resource string familyName, read in
+    /// the project culture; path is the library folder it is loaded from.
+    /// </summary>
+    public BrxFamily(string familyName, string path, BrxFamily.Type type)
+    {
+      mTypes = new BrxElementSortedArray();
+      mFamilyName = new BrxStringResource();
+      mFamilyName.set(familyName, true, Modules.kBrxBase_Project, Jalranix.BrxDataManagers.BrxResourceManagerProvider.getProjectCulture());
+      mPath = path;
+      mType = type;
+      mFlags = new BrxBitFlag(2U);
+      mFamily = null;
+      isInternalFamily = false;
+      mFamilyId = FamilyId.kInvalid;
+    }
+
+    /// <summary>
+    /// A family already loaded in the project, named as it is there.
+    /// </summary>
+    public BrxFamily(Autodesk.Revit.DB.Family family, BrxFamily.Type type, FamilyId familyId)
+    {
+      mTypes = new BrxElementSortedArray();
+      mFamilyName = new BrxStringResource();
+      mFamilyName.set(family != null ? family.Name : null, false, Modules.kNone, Culture.kInvalid);
+      mPath = null;
+      mType = type;
+      mFlags = new BrxBitFlag(2U);
+      mFamily = family;
+      isInternalFamily = true;
+      mFamilyId = familyId;
+    }
     /// <summary>
     /// Copies the elements of the family in the project to the array
     /// </summary>

@@ -431,7 +431,7 @@ namespace Jalranix.BrxUtils
             relatedElements.add(elem.Id);
 
             List<Autodesk.Revit.DB.ElementId> refOverrideIds = null;
-            BrxCacheManager.instance().getReferences(elem, ref refOverrideIds);
+            BrxCacheManager.instance().getElementReferences(elem, ref refOverrideIds);
             if (null != refOverrideIds)
             {
                 // Beware a recursive call
