@@ -89,7 +89,7 @@ namespace Jalranix.DrxData
             if (context is null) return ResultStatus.kFail;
             // Only the schedule persistency type does any work here. Every other type,
             // kPersistency included, returns success without changes.
-            if (context.Type == PersistencyType.kPersistency || context.Type != PersistencyType.kPersistencySchedule)
+            if (context.Type == PersistencyType.kElementParameters || context.Type != PersistencyType.kSchedule)
             {
                 return ResultStatus.kOk;
             }
@@ -252,17 +252,17 @@ namespace Jalranix.DrxData
 
                 // The type is set before the properties are built, so custom data below sees the
                 // schedule type.
-                context.Type = (int)PersistencyType.kPersistencySchedule;
+                context.Type = (int)PersistencyType.kSchedule;
                 pdata.createPropertyArray(ref parray, getPropertyName(EProperty.kPropertyGroup), ItemId: 0);
                 if (parray != null)
                 {
                     // Level and name use the fixed ItemIds 1 and 2, which equal kLevel and kName.
-                    DrxPropertyStringList.createProperty(getPropertyName(EProperty.kLevel), parray, 1, mDrxArray);
-                    DrxPropertyString.createProperty(getPropertyName(EProperty.kName), parray, 2);
+                    DrxPropertyStringList.createProperty(getPropertyName(EProperty.kLevel), parray, 1, mDrxArray, false);
+                    DrxPropertyString.createProperty(getPropertyName(EProperty.kName), parray, 2, false);
                     // CFA is passed false here, in line with getPropertyReadOnly reporting it as
                     // read-only.
                     DrxPropertyString.createProperty(getPropertyName(EProperty.kCFA), parray, (int)EProperty.kCFA, false);
-                    DrxPropertyString.createProperty(getPropertyName(EProperty.kComment), parray, (int)EProperty.kComment);
+                    DrxPropertyString.createProperty(getPropertyName(EProperty.kComment), parray, (int)EProperty.kComment, false);
                 }
                 for (int i = 0, iN = CustomDataArray.size(); i < iN; i++)
                 {
@@ -299,7 +299,7 @@ namespace Jalranix.DrxData
 
             using (DrxPropertyParameters parameters = new DrxPropertyParameters())
             {
-                context.Type = (int)PersistencyType.kPersistencySchedule;
+                context.Type = (int)PersistencyType.kSchedule;
                 pdata.beginSetingData(this, context.Add);
                 pdata.getPropertyArray(ref parray, getPropertyName(EProperty.kPropertyGroup));
                 if (parray != null)
@@ -356,7 +356,7 @@ namespace Jalranix.DrxData
 
                 parray = null;
                 value = null;
-                context.Type = (int)PersistencyType.kPersistencySchedule;
+                context.Type = (int)PersistencyType.kSchedule;
                 pdata.getPropertyArray(ref parray, getPropertyName(EProperty.kPropertyGroup));
                 if (parray != null)
                 {
@@ -423,7 +423,7 @@ namespace Jalranix.DrxData
             }
 
             DrxStandardData outData = null;
-            mManager.createData(ref outData, DrxAreaCalculationInternationalizationManager.DataIndexes.kFloorAreaCFAData);
+            mManager.createData(ref outData, (int)DrxAreaCalculationInternationalizationManager.DataIndexes.kFloorAreaCFAData);
             if (!(outData is DrxFloorAreaCFAData mData))
             {
                 DrxUtil.dbgMessage(string.Format("{0}::createInstance; failed!", nameof(DrxFloorAreaCFAData)));
@@ -537,7 +537,7 @@ namespace Jalranix.DrxData
             else if (mCustomDataArray.size() <= 0)
             {
                 // Create without content. For EvaluationMode, Viewer and ExportNNN.
-                mManager.createData(this, ref customData, DrxAreaCalculationInternationalizationManager.DataIndexes.kCustomCommonData);
+                mManager.createData(this, ref customData, (int)DrxAreaCalculationInternationalizationManager.DataIndexes.kCustomCommonData);
             }
         }
 

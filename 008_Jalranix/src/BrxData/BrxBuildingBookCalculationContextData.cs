@@ -378,7 +378,7 @@ namespace Jalranix.BrxData
             {
                 mCurtainWallIds.add(elemId);
             }
-            else if (elemCategory == EElementCategory.kWalls)
+            else if (elemCategory == EElementCategory.kFirst)
             {
                 mWallIds.add(elemId);
             }

@@ -10,6 +10,20 @@ namespace Jalranix.RrxData
     /// </summary>
     public class RrxCacheDoorData : RrxCacheElementData
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxCacheDoorData()
+        {
+            mHost = new RrxElementId();
+            mOpeningBody = new RrxBody();
+            mWallOfOpeningBody = new RrxElementId();
+            mRoomInnerReveal1 = new RrxElementId();
+            mRoomInnerReveal2 = new RrxElementId();
+            mNicheData = new RrxSurfaceSubareaHiddenData();
+        }
+
         private readonly RrxElementId mHost;
         private readonly RrxBody mOpeningBody;
         private readonly RrxElementId mWallOfOpeningBody;
@@ -69,14 +83,14 @@ namespace Jalranix.RrxData
                 XYZ offset = null;
                 XYZ startPoint = null;
                 if (bodyTouchDataArray == null)
-                    return ResultStatus.eBadInput;
+                    return ResultStatus.kInvalidInput;
                 if (facingOrientation == null)
-                    return ResultStatus.eBadInput;
+                    return ResultStatus.kInvalidInput;
                 if (roomCacheData == null)
-                    return ResultStatus.eBadInput;
+                    return ResultStatus.kInvalidInput;
                 if (body == null)
-                    return ResultStatus.eBadInput;
-                ResultStatus resultStatus = ResultStatus.eSucceeded;
+                    return ResultStatus.kInvalidInput;
+                ResultStatus resultStatus = ResultStatus.kOk;
                 RrxBody unitedBody = null;
                 int count = bodyTouchDataArray.size();
                 for (int index = 0; index < count; index++)
@@ -143,7 +157,7 @@ namespace Jalranix.RrxData
         {
             this.mOpeningBody.op_Assign(pOpeningBody);
             this.mWallOfOpeningBody.setElement(wallId);
-            return ResultStatus.eSucceeded;
+            return ResultStatus.kOk;
         }
 
         public RrxElementId Host

@@ -27,6 +27,16 @@ namespace Jalranix.RrxDataManagers
     public partial class RrxRoomQuantityCalculationManager 
         : RrxIEvents, RrxIStandardManager, RrxIProjectResourceHandler, IDisposable
     {
+        /// <summary>
+        /// Creates the member containers. (Written from the callers, which create it with no
+        /// arguments: the decompiled class came without a constructor.)
+        /// </summary>
+        public RrxRoomQuantityCalculationManager()
+        {
+            mRoomCacheData = new RrxArray();
+            mCacheElementDataMap = new RrxDocumentMap();
+        }
+
         public enum ECacheDataType
         {
             kElement = 0,
@@ -858,7 +868,7 @@ namespace Jalranix.RrxDataManagers
         public ResultStatus updateCultureToProjectResource(Culture culture)
         {
             RrxParameterDefinitionShared parameterDefinition = null;
-            RrxResourceManager projectResourceManager = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase, RrxUtil.getCommonAssembly(), culture);
+            RrxResourceManager projectResourceManager = RrxResourceManagerProvider.getProjectResourceManager(Modules.kRrxBase_Project, RrxUtil.getCommonAssembly(), culture);
             RrxDictionaryFamilyGroupData dictionary = RrxDictionaryManager.instance().getDictionary("DACH_DICTIONARY_RBI_MATERIAL_STYLE", -1, false) as RrxDictionaryFamilyGroupData;
             if (dictionary != null)
             {

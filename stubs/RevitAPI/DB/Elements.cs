@@ -7,7 +7,10 @@ using System.Linq;
 
 namespace Autodesk.Revit.DB
 {
-    public abstract partial class Location { }
+    public abstract partial class Location
+    {
+        internal Element mOwner;
+    }
     public partial class LocationCurve : Location
     {
         internal LocationCurve(Curve c) { Curve = c; }
@@ -69,6 +72,7 @@ namespace Autodesk.Revit.DB
         public WallType WallType { get => mDoc.GetElement(mTypeId) as WallType; set => ChangeTypeId(value.Id); }
         public double Width => WallType?.Width ?? 0;
         public bool Flipped { get; internal set; }
+        public bool IsStackedWall => WallType?.Kind == WallKind.Stacked;
         public XYZ Orientation { get { var c = (Location as LocationCurve)?.Curve; if (c == null) return XYZ.BasisY; XYZ d = (c.GetEndPoint(1) - c.GetEndPoint(0)).Normalize(); var o = new XYZ(d.Y, -d.X, 0); return Flipped ? -o : o; } }
         public CurtainGrid CurtainGrid { get; internal set; }
         public Structure.StructuralWallUsage StructuralUsage { get; set; }
@@ -270,7 +274,7 @@ namespace Autodesk.Revit.DB
     public partial class TableView : View { }
     public partial class ViewSchedule : TableView { }
 
-    public partial class OverrideGraphicSettings
+    public partial class OverrideGraphicSettings : APIObject
     {
         public Color ProjectionLineColor { get; private set; } = Color.InvalidColorValue;
         public ElementId SurfaceForegroundPatternId { get; private set; } = ElementId.InvalidElementId;
