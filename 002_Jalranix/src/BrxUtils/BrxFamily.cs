@@ -32,6 +32,39 @@ namespace Jalranix.BrxUtils
     private Autodesk.Revit.DB.Family mFamily;
     private bool isInternalFamily;
     private FamilyId mFamilyId;
+
+    /// <summary>
+    /// A family shipped as a file: its name is the project resource string familyName, read in
+    /// the project culture; path is the library folder it is loaded from.
+    /// </summary>
+    public BrxFamily(string familyName, string path, BrxFamily.Type type)
+    {
+      mTypes = new BrxElementSortedArray();
+      mFamilyName = new BrxStringResource();
+      mFamilyName.set(familyName, true, Modules.kBrxBase_Project, Jalranix.BrxDataManagers.BrxResourceManagerProvider.getProjectCulture());
+      mPath = path;
+      mType = type;
+      mFlags = new BrxBitFlag(2U);
+      mFamily = null;
+      isInternalFamily = false;
+      mFamilyId = FamilyId.kInvalid;
+    }
+
+    /// <summary>
+    /// A family already loaded in the project, named as it is there.
+    /// </summary>
+    public BrxFamily(Autodesk.Revit.DB.Family family, BrxFamily.Type type, FamilyId familyId)
+    {
+      mTypes = new BrxElementSortedArray();
+      mFamilyName = new BrxStringResource();
+      mFamilyName.set(family != null ? family.Name : null, false, Modules.kNone, Culture.kInvalid);
+      mPath = null;
+      mType = type;
+      mFlags = new BrxBitFlag(2U);
+      mFamily = family;
+      isInternalFamily = true;
+      mFamilyId = familyId;
+    }
     /// <summary>
     /// Copies the elements of the family in the project to the array
     /// </summary>
@@ -147,7 +180,7 @@ namespace Jalranix.BrxUtils
         this.resetProjectResource();
         ++culture;
       }
-      while (culture <= Culture.kDutch);
+      while (culture <= Culture.kLast);
       // Leaves no cached types or flags; the name stays set to the last culture tried.
       this.reset();
       return BrxEnums.ResultStatus.kOk;
@@ -230,13 +263,13 @@ namespace Jalranix.BrxUtils
         while (BrxEnums.ResultStatus.kOk != BrxUtil.isFamilyLoaded(this.mFamilyName.StringValue, ref pFamily) || pFamily == null)
         {
           ++culture2;
-          if (culture2 > BrxEnums.Culture.kDutch)
+          if (culture2 > BrxEnums.Culture.kLast)
             break;
           this.mFamilyName.reset(culture2);
         }
         // culture2 exceeds kDutch only when the loop ran out, so this tells "found" from "not
         // found".
-        if (culture2 <= BrxEnums.Culture.kDutch)
+        if (culture2 <= BrxEnums.Culture.kLast)
         {
           culture = culture2;
           flag1 = true;
