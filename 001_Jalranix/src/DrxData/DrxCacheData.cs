@@ -11,6 +11,8 @@ using Autodesk.Revit.DB.Architecture;
 
 using Jalranix.PrilavelData;
 
+using Jalranix.PrilavelGeometry;
+
 namespace Jalranix.DrxData
 {
     public class DrxCacheRoomStairData : IDisposable
@@ -421,7 +423,7 @@ namespace Jalranix.DrxData
 
         protected int mnIndex;
 
-        protected readonly DrxSolid mSolid;
+        protected readonly PrilavelSolid mSolid;
 
         protected DrxGeProfile mProfile;
 
@@ -478,7 +480,7 @@ namespace Jalranix.DrxData
             }
         }
 
-        public static ResultStatus getBodyRoomData(DrxArray arr, DrxSolid originalBody, double dRoomElevation, double dComputeElevation, int nIndex, bool bCheckWindowBottomTrim, ref DrxBodyRoomData bodyRoomData)
+        public static ResultStatus getBodyRoomData(DrxArray arr, PrilavelSolid originalBody, double dRoomElevation, double dComputeElevation, int nIndex, bool bCheckWindowBottomTrim, ref DrxBodyRoomData bodyRoomData)
         {
             DrxGeProfile drxGeProfile = null;
             XYZ xYZ = null;
@@ -670,7 +672,7 @@ namespace Jalranix.DrxData
             }
         }
 
-        public DrxSolid Solid
+        public PrilavelSolid Solid
         {
             get
             {
@@ -734,7 +736,7 @@ namespace Jalranix.DrxData
     {
         protected readonly DrxElementId mElementId;
 
-        protected readonly DrxSolid mSolid;
+        protected readonly PrilavelSolid mSolid;
 
         private void cleanup()
         {
@@ -763,7 +765,7 @@ namespace Jalranix.DrxData
             }
         }
 
-        public DrxSolid Solid
+        public PrilavelSolid Solid
         {
             get
             {

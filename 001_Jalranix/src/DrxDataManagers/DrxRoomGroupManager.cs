@@ -25,7 +25,7 @@ namespace Jalranix.DrxDataManagers
    /// </summary>
    public class DrxRoomGroupManager : DrxRoomGroupManagerBase, DrxIClonedElements, DrxIImportData
    {
-      private readonly DrxSortedArray mCacheRoomGroups;
+      private readonly DrxSortedElementMap mCacheRoomGroups;
       private string mRegPath;
       private bool mbFixClonedElementDataCompleteNew;
 
@@ -1033,7 +1033,7 @@ namespace Jalranix.DrxDataManagers
             // the cache.
             getCachedRoomGroupData(roomGroup);
 
-            DrxSortedArray pArray = mCacheRoomGroups;
+            DrxSortedElementMap pArray = mCacheRoomGroups;
             int index = 0;
             if (pArray.find(roomGroup, ref index))
             {
@@ -1254,7 +1254,7 @@ namespace Jalranix.DrxDataManagers
       }
 
 
-      public DrxSortedArray CacheRoomGroups
+      public DrxSortedElementMap CacheRoomGroups
       {
          get { return mCacheRoomGroups; }
       }

@@ -22,7 +22,7 @@ namespace Jalranix.DrxDataManagers
 
 		private string hiddenLineStyleName;
 
-		private readonly aq mCacheHeightUnderRoofRepData;
+		private readonly DrxIntInfoSortedArray mCacheHeightUnderRoofRepData;
 
 		private readonly DrxArray mCacheHeightUnderRoofLineData;
 
@@ -271,7 +271,8 @@ namespace Jalranix.DrxDataManagers
 			// The symbol cache is keyed by the element id's integer value. A hit returns the
 			// cached object without re-reading parameters. If the stored object is not rep data,
 			// the result is Failed and cacheData is left null.
-			object obj = mCacheHeightUnderRoofRepData.getAt(element.Id.IntegerValue);
+			int index = 0;
+			object obj = mCacheHeightUnderRoofRepData.getAt(element.Id.IntegerValue, ref index);
 			if (obj != null)
 			{
 				DrxHeightUnderRoofRepData drxHeightUnderRoofRepData = obj as DrxHeightUnderRoofRepData;

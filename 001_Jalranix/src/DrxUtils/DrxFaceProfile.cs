@@ -7,6 +7,8 @@ using System.Linq;
 using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
 
+using Jalranix.PrilavelGeometry;
+
 namespace Jalranix.DrxUtils
 {
     /// <summary>
@@ -19,7 +21,7 @@ namespace Jalranix.DrxUtils
         public DrxGeProfile mProfile = null;
         public DrxGeProfile mProfileVoid = null;
         public DrxGeProfile mProfileFinal = null;
-        public DrxBoundingBoxUV mProfileBox = null;
+        public PrilavelBoundingBoxUV mProfileBox = null;
         public Autodesk.Revit.DB.Face mFace = null;
         public int mIndex = 0;
         public bool mbFindParalelFace = false;

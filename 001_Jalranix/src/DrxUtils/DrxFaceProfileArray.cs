@@ -12,6 +12,8 @@ using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Architecture;
 
+using Jalranix.PrilavelGeometry;
+
 namespace Jalranix.DrxUtils
 {
 	/// <summary>
@@ -68,7 +70,7 @@ namespace Jalranix.DrxUtils
 				return ResultStatus.kNullReference;
 
 			ResultStatus nResult = ResultStatus.kOk;
-			DrxSolid solid = null;
+			PrilavelSolid solid = null;
 
 			int nAtMin = roofsAtHeight.size() - 1;
 
@@ -82,7 +84,7 @@ namespace Jalranix.DrxUtils
 				nResult = roofsAtHeight.getAt(a, ref key, ref value);
 				Element roof = DrxElementId.getElement((int)key);
 				if (roof != null) {
-					using(solid = new DrxSolid()) {
+					using(solid = new PrilavelSolid()) {
 						solid.getSolid(roof);
 						foreach (Curve cHL in roofHeightLines) {
 							if (cHL == null)
