@@ -68,6 +68,25 @@ namespace Jalranix.RrxUi
         RrxUiDialog mDialogParent = null;
         #endregion
 
+        /// <summary>
+        /// Shows the subarea rows of one face, given as Data. (Written from the callers: the
+        /// decompiled class came without a constructor.)
+        /// </summary>
+        public RrxUiDialogSurfaceSubAreas(RrxIFormatQuantityData prompt)
+            : base("SurfaceSubAreas", prompt)
+        {
+            try
+            {
+                InitializeComponent();
+                initValidation(btnOK, btnCancel, btnHelp);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
         #region IDataPropertiesEditor Members
 
         public override void setDataToDialog()
@@ -841,7 +860,7 @@ namespace Jalranix.RrxUi
                     RoomSurfaceType.kFloor, wallSubAreaList, ref index);
                 break;
 
-            case MaterialType.kCeiling:
+            case MaterialType.kSlab:
                 res = RrxSlabFaceData.createManualSubareas(
                     faceArray, elems, descrSubArea,
                     RoomSurfaceType.kCeiling, wallSubAreaList, ref index);
@@ -1131,7 +1150,7 @@ namespace Jalranix.RrxUi
                 }
 
             case MaterialType.kFloor:
-            case MaterialType.kCeiling:
+            case MaterialType.kSlab:
                 {
                     RrxFloorSlabSurfaceSubareaData parentSlabSubArea = null;
                     RrxFloorSlabSurfaceSubareaData subAreaSlab = null;
@@ -1165,7 +1184,7 @@ namespace Jalranix.RrxUi
                         case MaterialType.kFloor:
                             componentData = new RrxFloorFaceData();
                             break;
-                        case MaterialType.kCeiling:
+                        case MaterialType.kSlab:
                             componentData = new RrxSlabFaceData();
                             break;
                         default:
@@ -2012,7 +2031,7 @@ namespace Jalranix.RrxUi
                     result = floorSubArea;
                     break;
 
-                case MaterialType.kCeiling:
+                case MaterialType.kSlab:
                     RrxFloorSlabSurfaceSubareaData ceilingSubArea = null;
                     RrxSlabFaceData.addSubarea(
                         columnD, null, null, null,

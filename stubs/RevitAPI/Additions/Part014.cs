@@ -1,4 +1,5 @@
 // Revit API stand-in: members part 014 calls.
+using System;
 using System.Collections.Generic;
 
 namespace Autodesk.Revit.UI
@@ -13,3 +14,4 @@ namespace Autodesk.Revit.UI
         }
     }
 }
+

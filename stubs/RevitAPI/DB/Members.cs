@@ -186,7 +186,6 @@ namespace Autodesk.Revit.DB
     public partial class LocationCurve
     {
         /// <summary>Walls whose location curves meet this one's end.</summary>
-        internal Element mOwner;
         public ElementArray get_ElementsAtJoin(int end)
         {
             var a = new ElementArray();
