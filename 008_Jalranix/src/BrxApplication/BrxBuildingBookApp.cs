@@ -193,7 +193,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             // The same para variable is passed by ref to every registration below. Each block
             // reads only what the preceding call just wrote into it. A null result skips the
             // identifiers for that one parameter and registration continues with the next.
-            paraArray.addParameterDefinitionShared("BuildingbookInternationalOptions", Parameters.BuildingbookInternationalOptions, groupLumpInt, BuiltInCategory.OST_ProjectInformation, ref para);
+            paraArray.addParameterDefinitionShared("BuildingbookInternationalOptions", Parameters.kBbiOptions, groupLumpInt, BuiltInCategory.OST_ProjectInformation, ref para);
             if (para != null)
             {
                 // This parameter uses the same identifier for English and German. A project saved
@@ -206,7 +206,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            paraArray.addParameterDefinitionShared("BuildingbookQIDExtendedData", Parameters.BuildingbookQIDExtendedData, groupLumpInt, BuiltInCategory.OST_GenericModel, ref para);
+            paraArray.addParameterDefinitionShared("BuildingbookQIDExtendedData", Parameters.kParBbiQuantityIdExtendedData, groupLumpInt, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 Guid paramGuid = new Guid("e76de7cf-77c8-4d76-bce0-cffa9d46eca7");
@@ -216,7 +216,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            paraArray.addParameterDefinitionShared("BuildingbookInternationalBuildNumber", Parameters.BuildingbookInternationalBuildNumber, groupLumpInt, BuiltInCategory.OST_ProjectInformation, ref para);
+            paraArray.addParameterDefinitionShared("BuildingbookInternationalBuildNumber", Parameters.kBbiBuildNumber, groupLumpInt, BuiltInCategory.OST_ProjectInformation, ref para);
             if (para != null)
             {
                 Guid paramGuid = new Guid("FE4A46A9-9E4C-4E65-9E95-BB5657682045");
@@ -226,8 +226,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleQuantityID
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityID", true, Parameters.BbiParam_ScheduleQuantityID, 0, group111, true
+            //Parameters.kBbiScheduleQuantityID
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityID", true, Parameters.kBbiScheduleQuantityID, 0, group111, true
                 , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -243,8 +243,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleAddin
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleAddin", true, Parameters.BbiParam_ScheduleAddin, 0, group111, true
+            //Parameters.kBbiScheduleAddin
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleAddin", true, Parameters.kBbiScheduleAddin, 0, group111, true
                 , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -256,8 +256,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleAddinID
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleAddinID", true, Parameters.BbiParam_ScheduleAddinID, 0, group111, true
+            //Parameters.kBbiScheduleAddinID
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleAddinID", true, Parameters.kBbiScheduleAddinID, 0, group111, true
                 , SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -269,8 +269,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleMaterialID
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleMaterialID", true, Parameters.BbiParam_ScheduleMaterialID, 0, group111, true
+            //Parameters.kBbiSheduleMaterialLabel
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleMaterialID", true, Parameters.kBbiSheduleMaterialLabel, 0, group111, true
                 , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -282,8 +282,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleMaterial
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleMaterial", true, Parameters.BbiParam_ScheduleMaterial, 0, group111, true
+            //Parameters.kBbiScheduleMaterial
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleMaterial", true, Parameters.kBbiScheduleMaterial, 0, group111, true
                 , SpecTypeId.Reference.Material, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -295,8 +295,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleMaterialText
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleMaterialText", true, Parameters.BbiParam_ScheduleMaterialText, 0, group111, true
+            //Parameters.kBbiScheduleMaterialText
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleMaterialText", true, Parameters.kBbiScheduleMaterialText, 0, group111, true
                 , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -308,8 +308,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleAreaNet
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleAreaNet", true, Parameters.BbiParam_ScheduleAreaNet, 0, group111, true
+            //Parameters.kBbiScheduleAreaNet
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleAreaNet", true, Parameters.kBbiScheduleAreaNet, 0, group111, true
                 , SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -321,8 +321,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleAreaGross
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleAreaGross", true, Parameters.BbiParam_ScheduleAreaGross, 0, group111, true
+            //Parameters.kBbiScheduleAreaGross
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleAreaGross", true, Parameters.kBbiScheduleAreaGross, 0, group111, true
                 , SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -334,8 +334,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleVolumeNet
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleVolumeNet", true, Parameters.BbiParam_ScheduleVolumeNet, 0, group111, true
+            //Parameters.kBbiScheduleVolumeNet
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleVolumeNet", true, Parameters.kBbiScheduleVolumeNet, 0, group111, true
                 , SpecTypeId.Volume, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -347,8 +347,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleVolumeGross
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleVolumeGross", true, Parameters.BbiParam_ScheduleVolumeGross, 0, group111, true
+            //Parameters.kBbiScheduleVolumeGross
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleVolumeGross", true, Parameters.kBbiScheduleVolumeGross, 0, group111, true
                 , SpecTypeId.Volume, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -360,8 +360,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleMeasurements
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleMeasurements", true, Parameters.BbiParam_ScheduleMeasurements, 0, group111, true
+            //Parameters.kBbiScheduleMeasurements
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleMeasurements", true, Parameters.kBbiScheduleMeasurements, 0, group111, true
                 , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -373,8 +373,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleLength
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleLength", true, Parameters.BbiParam_ScheduleLength, 0, group111, true
+            //Parameters.kBbiScheduleLength
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleLength", true, Parameters.kBbiScheduleLength, 0, group111, true
                 , SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -386,8 +386,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleHeight
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleHeight", true, Parameters.BbiParam_ScheduleHeight, 0, group111, true
+            //Parameters.kBbiScheduleHeight
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleHeight", true, Parameters.kBbiScheduleHeight, 0, group111, true
                 , SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -399,8 +399,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleThickness
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleThickness", true, Parameters.BbiParam_ScheduleThickness, 0, group111, true
+            //Parameters.kBbiScheduleThickness
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleThickness", true, Parameters.kBbiScheduleThickness, 0, group111, true
                 , SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -411,8 +411,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("58963A93-42B8-44FC-8B21-0F7B5E909356");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleFunction
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleFunction", true, Parameters.BbiParam_ScheduleFunction, 0, group111, true
+            //Parameters.kBbiScheduleFunction
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleFunction", true, Parameters.kBbiScheduleFunction, 0, group111, true
                 , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -424,8 +424,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleStructuralUsage
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleStructuralUsage", true, Parameters.BbiParam_ScheduleStructuralUsage, 0, group111, true
+            //Parameters.kBbiScheduleStructuralUsage
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleStructuralUsage", true, Parameters.kBbiScheduleStructuralUsage, 0, group111, true
                 , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -436,8 +436,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("DA7852E3-C8D0-4308-AF7C-E635DFC79AE8");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleHostElementName
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleHostElementName", true, Parameters.BbiParam_ScheduleHostElementName, 0, group111, true
+            //Parameters.kBbiScheduleHostElementName
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleHostElementName", true, Parameters.kBbiScheduleHostElementName, 0, group111, true
                 , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -449,8 +449,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleHostElementID
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleHostElementID", true, Parameters.BbiParam_ScheduleHostElementID, 0, group111, true
+            //Parameters.kBbiScheduleHostElementID
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleHostElementID", true, Parameters.kBbiScheduleHostElementID, 0, group111, true
                 , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -462,8 +462,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleHostQuantityID
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleHostQuantityID", true, Parameters.BbiParam_ScheduleHostQuantityID, 0, group111, true
+            //Parameters.kBbiScheduleHostQuantityID
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleHostQuantityID", true, Parameters.kBbiScheduleHostQuantityID, 0, group111, true
                 , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -474,8 +474,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("BB051747-8614-45A1-9CA2-1157EDDBB72B");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleCircumference
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleCircumference", true, Parameters.BbiParam_ScheduleCircumference, 0, group111
+            //Parameters.kBbiScheduleCircumference
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleCircumference", true, Parameters.kBbiScheduleCircumference, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -485,8 +485,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("620A1411-46AA-4E48-AEE7-321B215D577C");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleComponentName
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentName", true, Parameters.BbiParam_ScheduleComponentName, 0, group111
+            //Parameters.kBbiScheduleComponentName
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentName", true, Parameters.kBbiScheduleComponentName, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -496,8 +496,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("BF9C1157-AF33-4DDB-AD2B-786142702035");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleComponentFunction
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentFunction", true, Parameters.BbiParam_ScheduleComponentFunction, 0, group111
+            //Parameters.kBbiScheduleComponentFunction
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentFunction", true, Parameters.kBbiScheduleComponentFunction, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -507,8 +507,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("DB451BFE-B674-4D02-854C-454901D90B80");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleFamily
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleFamily", true, Parameters.BbiParam_ScheduleFamily, 0, group111
+            //Parameters.kBbiScheduleFamily
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleFamily", true, Parameters.kBbiScheduleFamily, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -518,8 +518,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("F904FF1A-370A-44A3-9F12-71DB7D2F778F");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleType
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleType", true, Parameters.BbiParam_ScheduleType, 0, group111
+            //Parameters.kBbiScheduleType
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleType", true, Parameters.kBbiScheduleType, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -529,8 +529,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("B3FC6FB9-0CF3-41CC-A82C-B2FB9CAA7206");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleSubelementFamily
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementFamily", true, Parameters.BbiParam_ScheduleSubelementFamily, 0, group111
+            //Parameters.kBbiScheduleSubelementFamily
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementFamily", true, Parameters.kBbiScheduleSubelementFamily, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -540,8 +540,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("35317D9B-E4E3-4C84-A84A-F65BDE8E21DB");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleSubelementType
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementType", true, Parameters.BbiParam_ScheduleSubelementType, 0, group111
+            //Parameters.kBbiScheduleSubelementType
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementType", true, Parameters.kBbiScheduleSubelementType, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -551,8 +551,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("6AC981FE-58A3-4004-978F-0DDDCA92DAD1");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleSubelementName
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementName", true, Parameters.BbiParam_ScheduleSubelementName, 0, group111
+            //Parameters.kBbiScheduleSubelementName
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementName", true, Parameters.kBbiScheduleSubelementName, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -562,8 +562,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("9D119530-4075-43AB-AF31-9FE1164B41FA");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleSubelementID
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementID", true, Parameters.BbiParam_ScheduleSubelementID, 0, group111
+            //Parameters.kBbiScheduleSubelementID
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementID", true, Parameters.kBbiScheduleSubelementID, 0, group111
                 , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -573,8 +573,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("506A4396-21A7-469B-B003-CC2A04850702");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleCategory
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleCategory", true, Parameters.BbiParam_ScheduleCategory, 0, group111
+            //Parameters.kBbiScheduleCategory
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleCategory", true, Parameters.kBbiScheduleCategory, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -584,8 +584,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("AA0A5727-8CD2-46E4-8F17-6DFEB71C6594");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleCategoryID
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleCategoryID", true, Parameters.BbiParam_ScheduleCategoryID, 0, group111
+            //Parameters.kBbiScheduleCategoryID
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleCategoryID", true, Parameters.kBbiScheduleCategoryID, 0, group111
                 , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -595,8 +595,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("B821125D-92E8-4154-9C77-C02E78370748");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleSubcategory
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubcategory", true, Parameters.BbiParam_ScheduleSubcategory, 0, group111
+            //Parameters.kBbiScheduleSubcategory
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubcategory", true, Parameters.kBbiScheduleSubcategory, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -606,8 +606,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("4FA6E2D3-5E10-4EF9-907F-C731407EF1A4");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleSubcategoryID
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubcategoryID", true, Parameters.BbiParam_ScheduleSubcategoryID, 0, group111
+            //Parameters.kBbiScheduleSubcategoryID
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubcategoryID", true, Parameters.kBbiScheduleSubcategoryID, 0, group111
                 , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -617,8 +617,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("1D27F1FB-0A5E-4409-98C8-0E3073B51B7C");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleQuantityType
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityType", true, Parameters.BbiParam_ScheduleQuantityType, 0, group111
+            //Parameters.kBbiScheduleQuantityType
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityType", true, Parameters.kBbiScheduleQuantityType, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -628,8 +628,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("A451149F-1BEA-4C8F-B5BF-5E1E80B89FBE");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleQuantityTypeID
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityTypeID", true, Parameters.BbiParam_ScheduleQuantityTypeID, 0, group111
+            //Parameters.kBbiScheduleQuantityTypeID
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityTypeID", true, Parameters.kBbiScheduleQuantityTypeID, 0, group111
                 , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -639,7 +639,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("85381A00-10C7-4606-BD71-3B2C5FF890BF");
                 para[Culture.kGerman] = paramGuid;
             }
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityDetectionType", true, Parameters.BbiParam_ScheduleQuantityDetectionType, 0, group111
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityDetectionType", true, Parameters.kBbiScheduleQuantityDetectionType, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -649,8 +649,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("A018EA2F-D221-4572-B8A9-495D1ED6E263");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleComments
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleComments", true, Parameters.BbiParam_ScheduleComments, 0, group111
+            //Parameters.kBbiScheduleComments
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleComments", true, Parameters.kBbiScheduleComments, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -660,8 +660,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("D4C0DB59-53F2-46A1-8E7E-EDD094C18364");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleDescription
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleDescription", true, Parameters.BbiParam_ScheduleDescription, 0, group111
+            //Parameters.kBbiScheduleDescription
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleDescription", true, Parameters.kBbiScheduleDescription, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -671,8 +671,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("A3C45D24-35E1-4128-82FE-C3CE3F324E53");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleProject
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleProject", true, Parameters.BbiParam_ScheduleProject, 0, group111
+            //Parameters.kBbiScheduleProject
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleProject", true, Parameters.kBbiScheduleProject, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -682,8 +682,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("C7FD545B-C8B5-4624-A675-6F88F64A6E8F");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleLevel
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleLevel", true, Parameters.BbiParam_ScheduleLevel, 0, group111
+            //Parameters.kBbiScheduleLevel
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleLevel", true, Parameters.kBbiScheduleLevel, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -693,8 +693,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("B52BD02C-F404-4A28-A431-5CD331B87672");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleConstruction
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleConstruction", true, Parameters.BbiParam_ScheduleConstruction, 0, group111
+            //Parameters.kBbiScheduleConstruction
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleConstruction", true, Parameters.kBbiScheduleConstruction, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -704,8 +704,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("B5081B17-F943-4022-831D-D2BED987C65A");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleElementName
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleElementName", true, Parameters.BbiParam_ScheduleElementName, 0, group111
+            //Parameters.kBbiScheduleElementName
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleElementName", true, Parameters.kBbiScheduleElementName, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -715,8 +715,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("5581AB1F-D4F3-49C6-BCC3-CEE6825496DC");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleOriginalCategory
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalCategory", true, Parameters.BbiParam_ScheduleOriginalCategory, 0, group111
+            //Parameters.kBbiScheduleOriginalCategory
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalCategory", true, Parameters.kBbiScheduleOriginalCategory, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -726,8 +726,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("CD365E9C-2F3F-45F7-A32A-435BB80CB692");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleOriginalFamily
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalFamily", true, Parameters.BbiParam_ScheduleOriginalFamily, 0, group111
+            //Parameters.kBbiScheduleOriginalFamily
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalFamily", true, Parameters.kBbiScheduleOriginalFamily, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -737,8 +737,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("819CDCBE-3752-486D-81B7-DD7D3F13CC14");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleOriginalType
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalType", true, Parameters.BbiParam_ScheduleOriginalType, 0, group111
+            //Parameters.kBbiScheduleOriginalType
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalType", true, Parameters.kBbiScheduleOriginalType, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -748,8 +748,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("D77B1607-5C5F-488F-805F-6562D296F701");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleOriginalElementRevitIDs
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalElementRevitIDs", true, Parameters.BbiParam_ScheduleOriginalElementRevitIDs, 0, group111
+            //Parameters.kBbiScheduleOriginalElementRevitIDs
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalElementRevitIDs", true, Parameters.kBbiScheduleOriginalElementRevitIDs, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -759,8 +759,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("EF6766E0-EFFF-41D3-A4E9-42ABFEB20507");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleInnerReveal
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleInnerReveal", true, Parameters.BbiParam_ScheduleInnerReveal, 0, group111
+            //Parameters.kBbiScheduleInnerReveals
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleInnerReveal", true, Parameters.kBbiScheduleInnerReveals, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -770,8 +770,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("C038603C-290F-43C2-B71F-E7BAA816D107");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleOuterReveal
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleOuterReveal", true, Parameters.BbiParam_ScheduleOuterReveal, 0, group111
+            //Parameters.kBbiScheduleOuterReveals
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleOuterReveal", true, Parameters.kBbiScheduleOuterReveals, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -782,7 +782,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleLocationFunction", true, Parameters.BbiParam_ScheduleLocationFunction, 0, group111
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleLocationFunction", true, Parameters.kBbiScheduleLocationFunction, 0, group111
                 , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -793,8 +793,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleElementID
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleElementID", true, Parameters.BbiParam_ScheduleElementID, 0, group111
+            //Parameters.kBbiScheduleElementID
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleElementID", true, Parameters.kBbiScheduleElementID, 0, group111
                 , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -804,8 +804,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("B54BAE6D-2AB2-4219-B3A7-070CC71C7949");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleWidth
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleWidth", true, Parameters.BbiParam_ScheduleWidth, 0, group111
+            //Parameters.kBbiScheduleWidth
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleWidth", true, Parameters.kBbiScheduleWidth, 0, group111
                 , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -815,8 +815,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("8FE23777-1325-40B9-A22D-3FB7274D1E92");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleStop
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleStop", true, Parameters.BbiParam_ScheduleStop, 0, group111
+            //Parameters.kBbiScheduleStop
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleStop", true, Parameters.kBbiScheduleStop, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -826,8 +826,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("7953CCAE-DF31-4066-97A2-C476B718B6E2");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleDepth
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleDepth", true, Parameters.BbiParam_ScheduleDepth, 0, group111
+            //Parameters.kBbiScheduleDepth
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleDepth", true, Parameters.kBbiScheduleDepth, 0, group111
                 , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -837,8 +837,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("FE9E0CB4-DFB0-4D24-962C-10DE82CB1B09");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_SchedulePhaseCreated
-            paraArray.addParameterDefinitionShared("BbiParam_SchedulePhaseCreated", true, Parameters.BbiParam_SchedulePhaseCreated, 0, group111
+            //Parameters.kBbiSchedulePhaseCreated
+            paraArray.addParameterDefinitionShared("BbiParam_SchedulePhaseCreated", true, Parameters.kBbiSchedulePhaseCreated, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -848,8 +848,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("9B21DC79-FDBF-4A7F-B46A-35A680855FA2");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_SchedulePhaseDemolished
-            paraArray.addParameterDefinitionShared("BbiParam_SchedulePhaseDemolished", true, Parameters.BbiParam_SchedulePhaseDemolished, 0, group111
+            //Parameters.kBbiSchedulePhaseDemolished
+            paraArray.addParameterDefinitionShared("BbiParam_SchedulePhaseDemolished", true, Parameters.kBbiSchedulePhaseDemolished, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -859,8 +859,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("4165351B-8C33-4B2D-B300-5459E93FAB00");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleHaveOverrides
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleHaveOverrides", true, Parameters.BbiParam_ScheduleHaveOverrides, 0, group111
+            //Parameters.kBbiScheduleHaveOverrides
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleHaveOverrides", true, Parameters.kBbiScheduleHaveOverrides, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -870,8 +870,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("CB118406-657C-4B8C-9E8A-A4DBD3675FB2");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleColumnStyle
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleColumnStyle", true, Parameters.BbiParam_ScheduleColumnStyle, 0, group111
+            //Parameters.kBbiScheduleColumnStyle
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleColumnStyle", true, Parameters.kBbiScheduleColumnStyle, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -881,8 +881,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("01CDEBB5-A533-468D-9C6F-765B3BC20F23");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleSideArea
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSideArea", true, Parameters.BbiParam_ScheduleSideArea, 0, group111
+            //Parameters.kBbiScheduleSideArea
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleSideArea", true, Parameters.kBbiScheduleSideArea, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -892,8 +892,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("C324F54E-EAAD-4EDC-B502-53327BE828B8");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleIsStructure
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleIsStructure", true, Parameters.BbiParam_ScheduleIsStructure, 0, group111
+            //Parameters.kBbiScheduleIsStructure
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleIsStructure", true, Parameters.kBbiScheduleIsStructure, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -904,8 +904,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleDEUAreaVOB
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleDEUAreaVOB", true, Parameters.BbiParam_ScheduleDEUAreaVOB, 0, group111
+            //Parameters.kBbiScheduleAreaVOB
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleDEUAreaVOB", true, Parameters.kBbiScheduleAreaVOB, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -915,8 +915,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleDEUVolumeVOB
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleDEUVolumeVOB", true, Parameters.BbiParam_ScheduleDEUVolumeVOB, 0, group111
+            //Parameters.kBbiScheduleVolumeVOB
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleDEUVolumeVOB", true, Parameters.kBbiScheduleVolumeVOB, 0, group111
                 , true, SpecTypeId.Volume, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -927,8 +927,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            //Parameters.BbiParam_ScheduleElementCount
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleElementCount", true, Parameters.BbiParam_ScheduleElementCount, 0, group111
+            //Parameters.kBbiScheduleElementCount
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleElementCount", true, Parameters.kBbiScheduleElementCount, 0, group111
                 , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -938,8 +938,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("C5DC4FC8-6B68-460D-8FC9-9E12BEF9237A");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_ScheduleComponentCount
-            paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentCount", true, Parameters.BbiParam_ScheduleComponentCount, 0, group111
+            //Parameters.kBbiScheduleComponentCount
+            paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentCount", true, Parameters.kBbiScheduleComponentCount, 0, group111
                 , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -949,8 +949,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("B245DAF8-AABA-4BEF-AD22-259788CBF21C");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_EaveLength
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_EaveLength", true, Parameters.BbiParam_Schedule_EaveLength, 0, group111
+            //Parameters.kBbiScheduleEaveLength
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_EaveLength", true, Parameters.kBbiScheduleEaveLength, 0, group111
                 , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -960,8 +960,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("e10a408f-0b10-443c-805c-3f1976c1b4ea");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_Overhang
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_Overhang", true, Parameters.BbiParam_Schedule_Overhang, 0, group111
+            //Parameters.kBbiScheduleOverhang
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_Overhang", true, Parameters.kBbiScheduleOverhang, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -971,8 +971,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("18871ead-7c84-43c6-aa52-6800e746aae5");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_ExteriorSurfaceGross
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_ExteriorSurfaceGross", true, Parameters.BbiParam_Schedule_ExteriorSurfaceGross, 0, group111
+            //Parameters.kBbiScheduleExteriorSurfaceGross
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_ExteriorSurfaceGross", true, Parameters.kBbiScheduleExteriorSurfaceGross, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -982,8 +982,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("9303123e-21b6-4e39-8ff6-43afc2cfd6fa");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_ExteriorSurfaceNet
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_ExteriorSurfaceNet", true, Parameters.BbiParam_Schedule_ExteriorSurfaceNet, 0, group111
+            //Parameters.kBbiScheduleExteriorSurfaceNet
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_ExteriorSurfaceNet", true, Parameters.kBbiScheduleExteriorSurfaceNet, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -993,8 +993,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("d327005c-7867-4261-a2fa-f8beb26dba65");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_FootingArea
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_FootingArea", true, Parameters.BbiParam_Schedule_FootingArea, 0, group111
+            //Parameters.kBbiScheduleFootingArea
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_FootingArea", true, Parameters.kBbiScheduleFootingArea, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1004,8 +1004,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("702cfe5f-e01f-43f5-b8b2-991c76988809");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_FootprintArea
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_FootprintArea", true, Parameters.BbiParam_Schedule_FootprintArea, 0, group111
+            //Parameters.kBbiScheduleFootprintArea
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_FootprintArea", true, Parameters.kBbiScheduleFootprintArea, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1015,8 +1015,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("734d7cbd-3c4e-41f0-a92a-58b0935ca43c");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_FreeSurface
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_FreeSurface", true, Parameters.BbiParam_Schedule_FreeSurface, 0, group111
+            //Parameters.kBbiScheduleFreeSurface
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_FreeSurface", true, Parameters.kBbiScheduleFreeSurface, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1026,8 +1026,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("fc89bd2c-b8d8-41a5-8d9a-8c4819161aae");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_FrontFacesArea
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_FrontFacesArea", true, Parameters.BbiParam_Schedule_FrontFacesArea, 0, group111
+            //Parameters.kBbiScheduleFrontFacesArea
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_FrontFacesArea", true, Parameters.kBbiScheduleFrontFacesArea, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1037,8 +1037,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("0549ce0b-e6f5-433a-b35f-8b842298e01f");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_GableOverhang
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_GableOverhang", true, Parameters.BbiParam_Schedule_GableOverhang, 0, group111
+            //Parameters.kBbiScheduleGableOverhang
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_GableOverhang", true, Parameters.kBbiScheduleGableOverhang, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1048,8 +1048,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("3e76bf4e-aa2a-4e75-b0ca-080edfd22859");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_GableLength
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_GableLength", true, Parameters.BbiParam_Schedule_GableLength, 0, group111
+            //Parameters.kBbiScheduleGableLength
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_GableLength", true, Parameters.kBbiScheduleGableLength, 0, group111
                 , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1059,8 +1059,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("110ae120-3bef-4322-9766-0e68476fa864");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_GirthedArea
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_GirthedArea", true, Parameters.BbiParam_Schedule_GirthedArea, 0, group111
+            //Parameters.kBbiScheduleGirthedArea
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_GirthedArea", true, Parameters.kBbiScheduleGirthedArea, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1070,8 +1070,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("a7dc5421-1082-4cc0-8965-75ea7eaac771");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_HipRafterLength
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_HipRafterLength", true, Parameters.BbiParam_Schedule_HipRafterLength, 0, group111
+            //Parameters.kBbiScheduleHipRafterLength
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_HipRafterLength", true, Parameters.kBbiScheduleHipRafterLength, 0, group111
                 , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1081,8 +1081,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("c3cac38b-a5de-426c-aa29-f5a08159ef0f");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_InteriorSurfaceGross
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_InteriorSurfaceGross", true, Parameters.BbiParam_Schedule_InteriorSurfaceGross, 0, group111
+            //Parameters.kBbiScheduleInteriorSurfaceGross
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_InteriorSurfaceGross", true, Parameters.kBbiScheduleInteriorSurfaceGross, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1092,8 +1092,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("05b73903-c4fb-421f-956a-8fd502cb1150");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_InteriorSurfaceNet
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_InteriorSurfaceNet", true, Parameters.BbiParam_Schedule_InteriorSurfaceNet, 0, group111
+            //Parameters.kBbiScheduleInteriorSurfaceNet
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_InteriorSurfaceNet", true, Parameters.kBbiScheduleInteriorSurfaceNet, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1103,8 +1103,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("fd187998-b359-4e57-91a4-41cf9f27989b");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_RidgeHeight
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_RidgeHeight", true, Parameters.BbiParam_Schedule_RidgeHeight, 0, group111
+            //Parameters.kBbiScheduleRidgeHeight
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_RidgeHeight", true, Parameters.kBbiScheduleRidgeHeight, 0, group111
                 , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1114,8 +1114,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("991edda9-d503-40b0-9eb3-c39522bbe96b");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_RidgeLength
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_RidgeLength", true, Parameters.BbiParam_Schedule_RidgeLength, 0, group111
+            //Parameters.kBbiScheduleRidgeLength
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_RidgeLength", true, Parameters.kBbiScheduleRidgeLength, 0, group111
                 , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1125,8 +1125,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("ce6063d1-bd34-4f9e-8f5a-df75f3e06655");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_RiserHeight
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_RiserHeight", true, Parameters.BbiParam_Schedule_RiserHeight, 0, group111
+            //Parameters.kBbiScheduleRiserHeight
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_RiserHeight", true, Parameters.kBbiScheduleRiserHeight, 0, group111
                 , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1136,8 +1136,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("58d3afab-d4be-4bfd-be0e-e1e69034fed8");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_Slope
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_Slope", true, Parameters.BbiParam_Schedule_Slope, 0, group111
+            //Parameters.kBbiScheduleSlope
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_Slope", true, Parameters.kBbiScheduleSlope, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1147,8 +1147,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("1d01a3a0-e405-465c-a605-0eab94231448");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_Steps
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_Steps", true, Parameters.BbiParam_Schedule_Steps, 0, group111
+            //Parameters.kBbiScheduleSteps
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_Steps", true, Parameters.kBbiScheduleSteps, 0, group111
                 , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1158,8 +1158,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("8da1fddb-28bd-41c0-a7da-55e61368eaac");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_TreadDepth
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_TreadDepth", true, Parameters.BbiParam_Schedule_TreadDepth, 0, group111
+            //Parameters.kBbiScheduleTreadDepth
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_TreadDepth", true, Parameters.kBbiScheduleTreadDepth, 0, group111
                 , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1169,8 +1169,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("7531563a-3ea5-4e2c-a819-8742a49a56f6");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_TouchingFaceArea
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_TouchingFaceArea", true, Parameters.BbiParam_Schedule_TouchingFaceArea, 0, group111
+            //Parameters.kBbiScheduleTouchingFaceArea
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_TouchingFaceArea", true, Parameters.kBbiScheduleTouchingFaceArea, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1180,8 +1180,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("2f3c071d-4d96-4ad3-899b-c002a87c8d25");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_ValleyLength
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_ValleyLength", true, Parameters.BbiParam_Schedule_ValleyLength, 0, group111
+            //Parameters.kBbiScheduleValleyLength
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_ValleyLength", true, Parameters.kBbiScheduleValleyLength, 0, group111
                 , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1191,8 +1191,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("bbd39bea-1170-4ca0-9a4f-8f16fa740e14");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_VerticalArea
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_VerticalArea", true, Parameters.BbiParam_Schedule_VerticalArea, 0, group111
+            //Parameters.kBbiScheduleVerticalArea
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_VerticalArea", true, Parameters.kBbiScheduleVerticalArea, 0, group111
                 , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
@@ -1202,8 +1202,8 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 paramGuid = new Guid("dd89ee5d-2c8c-40fb-9622-46823227d88f");
                 para[Culture.kGerman] = paramGuid;
             }
-            //Parameters.BbiParam_Schedule_MultistoryTopLevel
-            paraArray.addParameterDefinitionShared("BbiParam_Schedule_MultistoryTopLevel", true, Parameters.BbiParam_Schedule_MultistoryTopLevel, 0, group111
+            //Parameters.kBbiScheduleMultistoryTopLevel
+            paraArray.addParameterDefinitionShared("BbiParam_Schedule_MultistoryTopLevel", true, Parameters.kBbiScheduleMultistoryTopLevel, 0, group111
                 , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
