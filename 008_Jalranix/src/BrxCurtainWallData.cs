@@ -313,9 +313,9 @@ namespace Jalranix
       {
         // A data-set registration only raises the priority and returns; fields are not registered
         // on that path.
-        if (registerContextData != null && (registerContextData.Type == BrxRegisterContextData.EType.kRegisterDataSet))
+        if (registerContextData != null && (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority))
         {
-          registerContextData.Priority = BrxRegisterContextData.EPriority.kElementPriority;
+          registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
           return;
         }
         Jalranix.CyvivikData.CyvivikQuantityConfigurationData newQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData ();

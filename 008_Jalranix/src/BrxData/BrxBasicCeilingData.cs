@@ -499,9 +499,9 @@ namespace Jalranix.BrxData
     /// </summary>
     public override void registerData(BrxRegisterContextData registerContextData)
     {
-      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.ENormal)
+      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.ELevel2;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
       }
       else
       {

@@ -428,9 +428,9 @@ namespace Jalranix.BrxData
       {
          // Rule registration only lowers the priority; fields and configuration are registered
          // only for the other types.
-         if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kRule)
+         if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
          {
-            registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
+            registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
          }
          else
          {

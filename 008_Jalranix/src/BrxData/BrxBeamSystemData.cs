@@ -263,9 +263,9 @@ namespace Jalranix.BrxData
       // A registration pass only asks for the priority, and it returns before the fields are set
       // up; the configuration and field definitions are built only on the other passes.
       if (registerContextData != null &&
-          registerContextData.Type == BrxRegisterContextData.EType.kRegistration)
+          registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.kHighest;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
         return;
       }
 

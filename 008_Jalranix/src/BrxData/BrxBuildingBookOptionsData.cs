@@ -319,11 +319,11 @@ return 1;
         public override void registerData(BrxRegisterContextData registerContextData)
         {
             // never register on base migration priority if destination manager is an old client
-            if ((null != registerContextData) && (BrxRegisterContextData.EType.kDestinationManager == registerContextData.Type))
+            if ((null != registerContextData) && (BrxRegisterContextData.EType.kGetRegistrationPriority == registerContextData.Type))
             {
                 // A destination manager only gets its priority set to two above kBase, and nothing
                 // else is registered.
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kBase + 2;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData + 2;
                 return;
             }
 

@@ -29,8 +29,8 @@ namespace Jalranix.BrxData
         {
             if (registerContextData != null)
             {
-                if(registerContextData.Type == BrxRegisterContextData.EType.eData)
-                    registerContextData.Priority = BrxRegisterContextData.EPriority.ePriority2;
+                if(registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
+                    registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
             }
 
             // The data type is fetched once so the cache, internationalization and configuration

@@ -68,10 +68,10 @@ namespace Jalranix.BrxData
 
         public override void registerData(BrxRegisterContextData registerContextData)
         {
-            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kOnlyCreateObject)
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
                 // Very high priority, above the arrays and records it contains.
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kVeryHigh;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                 return;
             }
 

@@ -56,9 +56,9 @@ namespace Jalranix.BrxData
         public override void registerData(BrxRegisterContextData registerContextData)
         {
             // A create-only pass just reports priority and skips all registration.
-            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kOnlyCreateObject)
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kDefault;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                 return;
             }
 

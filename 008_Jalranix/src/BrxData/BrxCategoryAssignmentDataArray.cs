@@ -58,10 +58,10 @@ namespace Jalranix.BrxData
 
         public override void registerData(BrxRegisterContextData registerContextData)
         {
-            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kOnlyCreateObject)
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
                 // High priority, above the default priority of the record type this array holds.
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kHigh;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                 return;
             }
 

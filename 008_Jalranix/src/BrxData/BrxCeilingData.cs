@@ -339,9 +339,9 @@ namespace Jalranix.BrxData
     {
       // A priority query only sets the priority to High. Every other request, including a null
       // context, registers the configuration and the fields.
-      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.GetPriority)
+      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.High;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
       }
       else
       {

@@ -853,8 +853,8 @@ namespace Jalranix.BrxData
 
 		override public void registerData(BrxRegisterContextData registerContextData)
 		{
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.GetQdspCeilingLayerElementData)
-				registerContextData.Priority = BrxRegisterContextData.EPriority.eLow;
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kLayerData;
 			else
 			{
 				Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();

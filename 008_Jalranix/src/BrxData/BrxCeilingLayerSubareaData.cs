@@ -332,8 +332,8 @@ namespace Jalranix.BrxData
         /// </summary>
         public override void registerData(BrxRegisterContextData? registerContextData)
         {
-            if (null != registerContextData && registerContextData.Type == BrxRegisterContextData.EType.kPriority)
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kDefault;
+            if (null != registerContextData && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
             else
             {
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData pConfiguration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();

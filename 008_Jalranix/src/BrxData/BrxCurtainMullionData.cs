@@ -332,9 +332,9 @@ namespace Jalranix.BrxData
         {
             // A priority query only sets the priority to low and returns. Fields are registered
             // only on the other path.
-            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.Priority))
+            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority))
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
             }
             else
             {

@@ -172,9 +172,9 @@ namespace Jalranix.BrxData
     {
       // A register-only request just sets the priority and returns, so no configuration is built
       // and no fields are registered.
-      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kRegisterOnly)
+      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.kDefault;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
         return;
       }
 

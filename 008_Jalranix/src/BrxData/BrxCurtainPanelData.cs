@@ -575,11 +575,11 @@ namespace Jalranix.BrxData
         public override void registerData(BrxRegisterContextData registerContextData)
         {
             if (registerContextData != (BrxRegisterContextData)null &&
-                registerContextData.Type == BrxRegisterContextData.EType.ePriority)
+                registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
                 // A priority request only reports eHigh. Fields and configuration are registered
                 // only on the non-priority path, and that path also covers a null context.
-                registerContextData.Priority = BrxRegisterContextData.EPriority.eHigh;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
             }
             else
             {

@@ -415,10 +415,10 @@ namespace Jalranix.BrxData
 			// Thumbnail registration only lowers the priority. The fields below are not registered
 			// for it.
 			if (registerContextData != null &&
-				registerContextData.Type == BrxRegisterContextData.EType.kRegisterThumbnailData)
+				registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
 				//Set low priority
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
 				return;
 			}
 

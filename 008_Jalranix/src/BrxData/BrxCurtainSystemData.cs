@@ -351,9 +351,9 @@ namespace Jalranix.BrxData
             // configuration is registered.
             if (registerContextData != null)
             {
-                if (registerContextData.Type == BrxRegisterContextData.EType.kFields)
+                if (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
                 {
-                    registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
+                    registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                     return;
                 }
             }

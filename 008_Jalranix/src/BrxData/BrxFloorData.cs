@@ -411,9 +411,9 @@ namespace Jalranix.BrxData
     {
       // A registration by extension only raises the priority and adds no fields. The full field
       // set is added only for other registration types.
-      if (null != registerContextData && registerContextData.Type == BrxRegisterContextData.EType.kByExtension)
+      if (null != registerContextData && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.kBbi;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
         return;
       }
 

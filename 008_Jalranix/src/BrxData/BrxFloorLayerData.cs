@@ -894,9 +894,9 @@ namespace Jalranix.BrxData
         public override void registerData(BrxRegisterContextData registerContextData)
         {
             if (registerContextData != null
-                && registerContextData.Type == BrxRegisterContextData.EType.kHandleModifiedFields)
+                && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kExtreme;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kLayerData;
                 return;
             }
 

@@ -391,9 +391,9 @@ namespace Jalranix.BrxData
 		{
 			// Data-type registration only raises priority; any other context, a null one included,
 			// registers the field list and the field definitions.
-			if (null != registerContextData && registerContextData.Type == BrxRegisterContextData.EType.kData)
+			if (null != registerContextData && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kDataPriorityHigh;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
 			}
 			else
 			{

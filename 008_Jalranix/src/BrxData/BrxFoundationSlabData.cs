@@ -438,8 +438,8 @@ namespace Jalranix.BrxData
         {
             // The excluded-type-mask pass only raises the priority. Registering the fields and the
             // configuration happens only in the other passes.
-            if (null != registerContextData && registerContextData.Type == BrxRegisterContextData.EType.kExcludedDataTypeMask)
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kHigh;
+            if (null != registerContextData && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
             else
             {
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData data = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();

@@ -982,9 +982,9 @@ namespace Jalranix.BrxData
     public override void registerData(BrxRegisterContextData registerContextData)
     {
       // A priority query only reports eMiddle and registers nothing.
-      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.ePriority)
+      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.eMiddle;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kLayerData;
         return;
       }
 

@@ -342,9 +342,9 @@ namespace Jalranix.BrxData
         {
             if (registerContextData != null)
             {
-                if (registerContextData.Type == BrxRegisterContextData.EType.kLink) //Link
+                if (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority) //Link
                 {
-                    registerContextData.Priority = BrxRegisterContextData.EPriority.kNone;
+                    registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
                     return;
                 }
             }

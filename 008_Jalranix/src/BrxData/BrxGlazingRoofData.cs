@@ -208,9 +208,9 @@ namespace Jalranix.BrxData
         /// </summary>
         public override void registerData(BrxRegisterContextData registerContextData)
         {
-            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kUpdateEnvironmentForComponentEditor)
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kData;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
             }
             else
             {

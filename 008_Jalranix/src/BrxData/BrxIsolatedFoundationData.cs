@@ -456,9 +456,9 @@ namespace Jalranix.BrxData
 		public override void registerData(BrxRegisterContextData registerContextData)
 		{
 			// Link registration only raises the priority; fields are not registered in that case.
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kBrxLinkRegisterContext)
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kBrxHighPriority;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
 				return;
 			}
 			// Fields are added in the same order as the data indices 0 through 10 in EFields.

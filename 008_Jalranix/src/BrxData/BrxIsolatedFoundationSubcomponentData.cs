@@ -504,11 +504,11 @@ namespace Jalranix.BrxData
         {
             //Registers a quantity object if the criterion is met.
             if (registerContextData != null &&
-                registerContextData.Type == BrxRegisterContextData.EType.kRegister)
+                registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
                 //there is no need to go further, we have only data that is quantity, once registered the register context should contain highest priority record
                 //if the priority is lower, this means that already is_registered
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kHighest;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
                 return;
             }
 

@@ -366,8 +366,8 @@ namespace Jalranix.BrxData
             // During registration only the priority is set; the configuration and fields are built
             // on the other passes, including a null context.
             if (registerContextData != null &&
-                registerContextData.Type == BrxRegisterContextData.EType.kRegistration) {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.Standard;
+                registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority) {
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                 return;
             }
 

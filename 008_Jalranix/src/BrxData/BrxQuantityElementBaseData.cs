@@ -230,9 +230,9 @@ namespace Jalranix.BrxData
         {
             // A priority query only reports the reserved P0 priority and returns before any
             // registration. Field definitions are therefore never added during that pass.
-            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.eGetPriority_0)
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.eRESERVED_P0;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                 return;
             }
 

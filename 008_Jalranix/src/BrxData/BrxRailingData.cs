@@ -287,9 +287,9 @@ namespace Jalranix.BrxData
 		{
 			// On pass 2 only the priority is set; fields and configuration are registered on the
 			// first pass only.
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kPass2) 
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority) 
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kForTransactionsAndRules;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
 				return;
 			}
 

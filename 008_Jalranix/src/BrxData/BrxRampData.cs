@@ -373,11 +373,11 @@ namespace Jalranix.BrxData
     {
       // We will be called later if somebody needs us. This is usefull only for
       // anchor data, because they are always loaded.
-      if (registerContextData != null && (registerContextData.Type == BrxRegisterContextData.EType.kAnchor))
+      if (registerContextData != null && (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority))
       {
         // Anchor registration only sets the priority and returns, so no fields are registered on
         // that path.
-        registerContextData.Priority = BrxRegisterContextData.EPriority.kBrxDataOther;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
         return;
       }
 

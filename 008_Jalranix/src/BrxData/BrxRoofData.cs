@@ -600,9 +600,9 @@ namespace Jalranix.BrxData
         {
             // Registering to the standard manager only raises the priority. Every other context
             // registers the field configuration and the field definitions.
-            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.RegisterToStandardManager))
+            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority))
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.HigherPriority;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
             }
             else
             {

@@ -940,9 +940,9 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
     /// </summary>
     public override void registerData(BrxRegisterContextData registerContextData)
     {
-        if (registerContextData is { Type: BrxRegisterContextData.EType.kRegisterModuleId })
+        if (registerContextData is { Type: BrxRegisterContextData.EType.kGetRegistrationPriority })
         {
-            registerContextData.Priority = BrxRegisterContextData.EPriority.kPriorityLowest;
+            registerContextData.Priority = BrxRegisterContextData.EPriority.kLayerData;
             return;
         }
 

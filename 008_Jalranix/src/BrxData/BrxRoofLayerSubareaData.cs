@@ -446,9 +446,9 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
   {
     // For UI registration this type asks for no registration priority and registers no fields.
     if ((registerContextData != null) &&
-        (BrxRegisterContextData.EType.kUi == registerContextData.Type))
+        (BrxRegisterContextData.EType.kGetRegistrationPriority == registerContextData.Type))
     {
-      registerContextData.Priority = BrxRegisterContextData.EPriority.kNoRegistrationPriority;
+      registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
       return;
     }
 

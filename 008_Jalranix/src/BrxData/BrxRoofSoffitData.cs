@@ -524,9 +524,9 @@ namespace Jalranix.BrxData
 		{
 			// A default-data add only raises the priority and returns, and no fields are
 			// registered in that case.
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kDefaultDataAdd)
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kAbove;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
 
 				return;
 			}

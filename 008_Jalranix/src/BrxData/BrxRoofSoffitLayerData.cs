@@ -894,9 +894,9 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override void registerData(BrxRegisterContextData registerContextData)
 		{
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.eQuantity)
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.eAfter;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kLayerData;
 				return;
 			}
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationDatum = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();

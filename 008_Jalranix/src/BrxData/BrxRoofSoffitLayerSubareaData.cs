@@ -477,9 +477,9 @@ namespace Jalranix.BrxData
 		{
 			// When registering from a file, only the priority is lowered. The field configuration
 			// and field definitions are not registered in that pass.
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kFile)
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
 				return;
 			}
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();

@@ -512,9 +512,9 @@ namespace Jalranix.BrxData
         public override void registerData(BrxRegisterContextData registerContextData)
         {
             // Unregistering only sets the priority. No fields are described or registered.
-            if (registerContextData!=null && registerContextData.Type == BrxRegisterContextData.EType.EUnregister)
+            if (registerContextData!=null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.EMedium;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                 return;
             }
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData dataDesc = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();

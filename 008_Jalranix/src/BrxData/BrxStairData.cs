@@ -387,9 +387,9 @@ namespace Jalranix.BrxData
         {
             // Data-type registration only lowers the priority; fields are configured and
             // registered on every other call, including a null context.
-            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kData)
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.Low;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
             }
             else
             {

@@ -260,9 +260,9 @@ namespace Jalranix.BrxData
 		{
 			// A data-creator registration only sets computation priority; any other context
 			// registers the quantity columns and the field definitions.
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.eDataCreator)
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.eComputation;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
 			}
 			else
 			{

@@ -589,9 +589,9 @@ namespace Jalranix.BrxData
     {
       // A quantity registration only sets the priority; every other call, null included, builds
       // the query fields and registers them.
-      if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kQuantity))
+      if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority))
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.kMediumLow;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
       }
       else
       {

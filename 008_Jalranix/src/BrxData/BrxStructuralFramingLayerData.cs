@@ -507,9 +507,9 @@ namespace Jalranix.BrxData
         {
             // The internalization pass only marks that the data loads from resources. Field
             // definitions are registered on every other call, including a null context.
-            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.eInternalization))
+            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority))
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.eLoadFromResources;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kLayerData;
             }
             else
             {

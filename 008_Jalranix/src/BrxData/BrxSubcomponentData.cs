@@ -475,9 +475,9 @@ namespace Jalranix.BrxData
 			{
 				// The kRegister pass only raises the priority and stops there. A null context and
 				// every other pass go on to register the configuration and the fields.
-				if(registerContextData.Type == BrxRegisterContextData.EType.kRegister)
+				if(registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 				{
-					registerContextData.Priority = BrxRegisterContextData.EPriority.kHigh;
+					registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
 					return;
 				}
 			}

@@ -350,9 +350,9 @@ namespace Jalranix.BrxData
             // A data-type registration only records this type's priority and returns early. The
             // field configuration and field registration below run only for other registration
             // types, including a null context.
-            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kData))
+            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority))
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kDataTruss000;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                 return;
             }
 

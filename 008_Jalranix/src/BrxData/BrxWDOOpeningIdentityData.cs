@@ -420,9 +420,9 @@ namespace Jalranix.BrxData
       {
         // A schedule registration only lowers the priority to secondary and registers no fields. A
         // null context falls through to full registration.
-        if (registerContextData.Type == BrxRegisterContextData.EType.kSchedule)
+        if (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
         {
-          registerContextData.Priority = BrxRegisterContextData.EPriority.kSecondary;
+          registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
           return;
         }
 

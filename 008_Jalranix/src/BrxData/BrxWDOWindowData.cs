@@ -351,9 +351,9 @@ namespace Jalranix.BrxData
         public override void registerData(BrxRegisterContextData registerContextData)
         {
             // On the init pass only the priority is set; fields are registered on later passes.
-            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kInit)
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kHigh;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                 return;
             }
 

@@ -451,9 +451,9 @@ namespace Jalranix.BrxData
 			// A standard-manager registration only sets a low priority. Fields and configuration
 			// are registered in every other context.
 			if (registerContextData != null &&
-				registerContextData.Type == BrxRegisterContextData.EType.kStandardManager)
+				registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
 				return;
 			}
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData qcd = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();

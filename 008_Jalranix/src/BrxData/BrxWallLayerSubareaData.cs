@@ -287,9 +287,9 @@ namespace Jalranix.BrxData
     /// </summary>
     public override void registerData(BrxRegisterContextData registerContextData)
     {
-      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kPlugin)
+      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.kBase;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
         return;
       }
       // The kBbs1Lv1 list sets which fields the standard shows and in what order. The two VOB

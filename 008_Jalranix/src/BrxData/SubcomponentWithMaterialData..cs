@@ -336,9 +336,9 @@ namespace Jalranix.BrxData
 		/// </summary>
 		public override void registerData(BrxRegisterContextData registerContextData)
 		{
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kRegister)
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kLower;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
 				return;
 			}
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();

@@ -179,9 +179,9 @@ namespace Jalranix.BrxData
     public override void registerData(BrxRegisterContextData registerContextData)
     {
         // Validation requests only raise the priority to fix level. They register no fields.
-        if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kValidate)
+        if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
         {
-            registerContextData.Priority = BrxRegisterContextData.EPriority.kFixLevel;
+            registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
             return;
         }
 

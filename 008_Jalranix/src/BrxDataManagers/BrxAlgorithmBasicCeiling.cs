@@ -22,9 +22,9 @@ namespace Jalranix.BrxDataManagers
 		{
 			// In the data registration context only the priority is set; otherwise the algorithm
 			// is registered in the cache for basic ceilings.
-			if (registerContextData != null && registerContextData.Type == global::Jalranix.BrxData.BrxRegisterContextData.EType.kData)
+			if (registerContextData != null && registerContextData.Type == global::Jalranix.BrxData.BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = global::Jalranix.BrxData.BrxRegisterContextData.EPriority.kMedium;
+				registerContextData.Priority = global::Jalranix.BrxData.BrxRegisterContextData.EPriority.kAlgorithm;
 				return;
 			}
 			BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();

@@ -31,8 +31,8 @@ namespace Jalranix.BrxDataManagers {
 		public override void registerData(BrxRegisterContextData registerContextData) {
 			// During the priority query this only sets the priority. Any other call, including a
 			// null argument, registers a new instance with the algorithm cache.
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kAlgorithm) {
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithmStandard;
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority) {
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
 				return;
 			}
 			else {

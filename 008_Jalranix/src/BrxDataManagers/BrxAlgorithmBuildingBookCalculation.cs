@@ -41,7 +41,7 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         public override void registerData(BrxRegisterContextData registerContextData)
         {
-            if (registerContextData == null || registerContextData.Type != BrxRegisterContextData.EType.UpgradeActive)
+            if (registerContextData == null || registerContextData.Type != BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData != null)
@@ -51,7 +51,7 @@ namespace Jalranix.BrxDataManagers
             }
             else
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.BrxLast;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
             }
         }
 

@@ -37,9 +37,9 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         public override void registerData(BrxRegisterContextData registerContextData)
         {
-            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kPlugInManager))
+            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority))
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kCalculation_3;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
             }
             else
             {

@@ -33,9 +33,9 @@ namespace Jalranix.BrxDataManagers
             {
 		// A database registration only raises its priority; every other context registers a new
 		// instance with the algorithm cache.
-		if ( registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kDatabase )
+		if ( registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority )
                 {
-		         registerContextData.Priority = BrxRegisterContextData.EPriority.kOverride_2;
+		         registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
                 }
 		else
 		{

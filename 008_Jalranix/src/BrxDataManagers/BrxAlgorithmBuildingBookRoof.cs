@@ -25,9 +25,9 @@ namespace Jalranix.BrxDataManagers
 
         public override void registerData(Jalranix.BrxData.BrxRegisterContextData registerContextData)
         {
-            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kContextInitOrUpdate)
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kPriority3;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
                 return;
             }
             else

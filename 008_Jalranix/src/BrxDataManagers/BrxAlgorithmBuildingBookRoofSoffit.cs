@@ -26,9 +26,9 @@ namespace Jalranix.BrxDataManagers
 		{
 			// During execution registration only the priority is set. The algorithm is registered
 			// in the cache in every other case.
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kExecution)
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kAMObject;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
 				return;
 			}
 			BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();

@@ -67,7 +67,7 @@ namespace Jalranix.BrxDataManagers
 				// registration happens on a different call.
 				if (registerContextData.Type == BrxRegisterContextData.EType.kRegisterData)
 				{
-					registerContextData.Priority = BrxRegisterContextData.EPriority.kPriorityTheLastOne;
+					registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
 					return;
 				}
 			}

@@ -36,7 +36,7 @@ namespace Jalranix.BrxDataManagers
             // context, or a null one, registers a fresh instance with the cache instead.
             if (registerContextData != null && registerContextData.Type == 0)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.VERY_HIGH;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
             }
             else
             {

@@ -55,9 +55,9 @@ namespace Jalranix.BrxDataManagers
 
 		public override void registerData(BrxRegisterContextData registerContextData)
 		{
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.eInit)
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.eHigh;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
 				return;
 			}
 			BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();

@@ -35,7 +35,7 @@ namespace Jalranix.BrxDataManagers
             // registers a fresh instance with the algorithm cache.
             if (registerContextData != null && registerContextData.Type == 0)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.VERY_HIGH;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
             }
             else
             {

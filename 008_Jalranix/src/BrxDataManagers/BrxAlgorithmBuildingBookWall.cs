@@ -21,9 +21,9 @@ namespace Jalranix.BrxDataManagers
 
 		public override void registerData(BrxRegisterContextData registerContextData)
 		{
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kAlgorithm)
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
 				return;
 			}
 			BrxCacheAlgorithmData brxCacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();

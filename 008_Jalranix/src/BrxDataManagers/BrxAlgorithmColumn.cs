@@ -34,7 +34,7 @@ namespace Jalranix.BrxDataManagers
 
         public override void registerData(BrxRegisterContextData registerContextData)
         {
-            if (registerContextData == null || registerContextData.Type != BrxRegisterContextData.EType.UpgradeActive)
+            if (registerContextData == null || registerContextData.Type != BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData != null)
@@ -44,7 +44,7 @@ namespace Jalranix.BrxDataManagers
             }
             else
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.BrxLast;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
             }
         }
 

@@ -66,9 +66,9 @@ namespace Jalranix.BrxDataManagers
             // self-registration with the algorithm cache under the curtain mullion type.
             if (registerContextData is not null)
             {
-                if (registerContextData.Type == BrxRegisterContextData.EType.eCreate)
+                if (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
                 {
-                    registerContextData.Priority = BrxRegisterContextData.EPriority.eDefault;
+                    registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
                 }
             }
             else

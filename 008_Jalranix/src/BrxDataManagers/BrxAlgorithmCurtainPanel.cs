@@ -80,9 +80,9 @@ namespace Jalranix.BrxDataManagers
             // class under kCurtainPanel.
             if (registerContextData is not null)
             {
-                if (registerContextData.Type == BrxRegisterContextData.EType.eCreate)
+                if (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
                 {
-                    registerContextData.Priority = BrxRegisterContextData.EPriority.eDefault;
+                    registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
                 }
             }
             else

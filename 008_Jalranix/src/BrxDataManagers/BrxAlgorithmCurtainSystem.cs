@@ -61,9 +61,9 @@ namespace Jalranix.BrxDataManagers
             // create context only sets the default priority.
             if (registerContextData is not null)
             {
-                if (registerContextData.Type == BrxRegisterContextData.EType.eCreate)
+                if (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
                 {
-                    registerContextData.Priority = BrxRegisterContextData.EPriority.eDefault;
+                    registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
                 }
             }
             else

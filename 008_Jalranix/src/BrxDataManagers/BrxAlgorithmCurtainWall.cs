@@ -32,8 +32,8 @@ namespace Jalranix.BrxDataManagers {
 		}
 
 		public override void registerData(BrxRegisterContextData registerContextData) {
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kAlgorithm) {
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithmStandard;
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority) {
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
 				return;
 			}
 			else {

@@ -45,10 +45,10 @@ namespace Jalranix.BrxDataManagers
             // When registered in a calculation context, only the priority is set. Any other
             // context registers a new instance with the cache as the collect-data algorithm.
             if (registerContextData != null && 
-                registerContextData.Type == BrxRegisterContextData.EType.kCalculationContext)
+                registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
                 // high priority helps performance. 
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kVeryHigh;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
             }
             else
             {

@@ -26,8 +26,8 @@ namespace Jalranix.BrxDataManagers
     public override void registerData(BrxRegisterContextData registerContextData)
     {
       if (registerContextData != null)
-        if (registerContextData.Type == BrxRegisterContextData.EType.eData)
-          registerContextData.Priority = BrxRegisterContextData.EPriority.ePriority2;
+        if (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
+          registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
 
       // Registers a fresh instance rather than this one, so the cache owns its own object; a
       // missing cache silently skips registration.

@@ -200,9 +200,9 @@ namespace Jalranix.BrxDataManagers
         /// </summary>
         public override void registerData(BrxRegisterContextData registerContextData)
         {
-            if ((object)registerContextData != null && (registerContextData.Type) == BrxRegisterContextData.EType.Priority)
+            if ((object)registerContextData != null && (registerContextData.Type) == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.PriorityDefault;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
             }
             else
             {

@@ -26,7 +26,7 @@ namespace Jalranix.BrxDataManagers
 
         public override void registerData(BrxRegisterContextData registerContextData)
         {
-            if (registerContextData == null || registerContextData.Type != BrxRegisterContextData.EType.UpgradeActive)
+            if (registerContextData == null || registerContextData.Type != BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
                 BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
                 if (cacheAlgorithmData != null)
@@ -36,7 +36,7 @@ namespace Jalranix.BrxDataManagers
             }
             else
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.BrxLast;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
             }
         }
 

@@ -36,9 +36,9 @@ namespace Jalranix.BrxDataManagers
         {
             if (registerContextData != null)
             {
-                if (registerContextData.Type == BrxRegisterContextData.EType.kAlgorithmData)
+                if (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
                 {
-                    registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithmGenerateQuantity;
+                    registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
                     return;
                 }
             }

@@ -26,9 +26,9 @@ namespace Jalranix.BrxDataManagers
         {
             if (registerContextData != null)
             {
-                if (registerContextData.Type == BrxRegisterContextData.EType.kAlgorithmData)
+                if (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
                 {
-                    registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithmGenerateQuantity;
+                    registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
                     return;
                 }
             }

@@ -27,9 +27,9 @@ namespace Jalranix.BrxDataManagers
         {
             if (registerContextData != null)
             {
-                if (registerContextData.Type == BrxRegisterContextData.EType.kLast)
+                if (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
                 {
-                    registerContextData.Priority = BrxRegisterContextData.EPriority.kIsolatedFoundationAlgorithm;
+                    registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
                     return;
                 }
             }

@@ -34,7 +34,7 @@ namespace Jalranix.BrxDataManagers
 		{
 			// A null context or any type other than kCreate registers a new instance in the
 			// algorithm cache; a kCreate context only gets its priority set.
-			if (registerContextData == null || registerContextData.Type != BrxRegisterContextData.EType.kCreate)
+			if (registerContextData == null || registerContextData.Type != BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
 				BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 				if (cacheAlgorithmData != null)
@@ -44,7 +44,7 @@ namespace Jalranix.BrxDataManagers
 			}
 			else
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kNormal;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
 			}
 		}
 

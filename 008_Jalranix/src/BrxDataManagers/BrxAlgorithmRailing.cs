@@ -19,7 +19,7 @@ namespace Jalranix.BrxDataManagers
 
 		public override void registerData(BrxRegisterContextData registerContextData)
 		{
-			if (registerContextData == null || registerContextData.Type != BrxRegisterContextData.EType.kCreate)
+			if (registerContextData == null || registerContextData.Type != BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
 				BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();
 				if (cacheAlgorithmData != null)
@@ -29,7 +29,7 @@ namespace Jalranix.BrxDataManagers
 			}
 			else
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kNormal;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
 			}
 		}
 

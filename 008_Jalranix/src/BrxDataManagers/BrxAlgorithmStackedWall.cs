@@ -53,7 +53,7 @@ namespace Jalranix.BrxDataManagers
 				// into the cache happens on a later call with another type or a null context.
 				if (registerContextData.Type == BrxRegisterContextData.EType.kRegisterData)
 				{
-					registerContextData.Priority = BrxRegisterContextData.EPriority.kPriorityTheLastOne;
+					registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
 					return;
 				}
 			}

@@ -29,9 +29,9 @@ namespace Jalranix.BrxDataManagers
         {
             // A priority query only sets the priority and returns. The algorithm is registered
             // only on the other calls.
-            if (registerContextData != null && registerContextData.Type == Jalranix.BrxData.BrxRegisterContextData.EType.kPriority)
+            if (registerContextData != null && registerContextData.Type == Jalranix.BrxData.BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = Jalranix.BrxData.BrxRegisterContextData.EPriority.kHigh_2;
+                registerContextData.Priority = Jalranix.BrxData.BrxRegisterContextData.EPriority.kAlgorithm;
                 return;
             }
 

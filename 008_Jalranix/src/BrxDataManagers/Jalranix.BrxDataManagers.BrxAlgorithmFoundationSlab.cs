@@ -32,9 +32,9 @@ namespace Jalranix.BrxDataManagers
 
 		public override void registerData(BrxRegisterContextData registerContextData)
 		{
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kRegisterAlgorithms)
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kBuildingBookPriority;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm;
 				return;
 			}
 			BrxCacheAlgorithmData cacheAlgorithmData = BrxCacheManager.instance().getCacheAlgorithmData();

@@ -75,7 +75,7 @@ namespace Jalranix.BrxDataManagers
 			{
 				if (registerContextData.Type == BrxRegisterContextData.EType.kRegisterData) 
 				{
-					registerContextData.Priority = BrxRegisterContextData.EPriority.kPriorityTheLastOne; 
+					registerContextData.Priority = BrxRegisterContextData.EPriority.kAlgorithm; 
 					return;
 				}
 			}
