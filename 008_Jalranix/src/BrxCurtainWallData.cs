@@ -243,7 +243,7 @@ namespace Jalranix
         }
         if ( highlightContext.CountFacesForHighlightEnabled )
         {
-          if ( highlightContext.HighlightMethod == HighlightMethod.kNone || highlightContext.HighlightMethod == HighlightMethod.kCurve)
+          if ( highlightContext.HighlightMethod == HighlightMethod.kUndefined || highlightContext.HighlightMethod == HighlightMethod.kCurve)
           {
             base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
             highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
@@ -253,7 +253,7 @@ namespace Jalranix
         }
         if ( highlightContext.HighlightElements )
         {
-          if ( highlightContext.HighlightMethod == HighlightMethod.kNone || highlightContext.HighlightMethod == HighlightMethod.kCurve)
+          if ( highlightContext.HighlightMethod == HighlightMethod.kUndefined || highlightContext.HighlightMethod == HighlightMethod.kCurve)
           {
             base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
             highlightContext.highlightQuantityDataArray ( arrComponents, false, false );

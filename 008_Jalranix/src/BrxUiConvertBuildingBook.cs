@@ -760,12 +760,12 @@ namespace Jalranix
         resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBookInternational );
         if ( value == null )
         {
-          return ( BrxEnums.HighlightMethod.kInvalidMethod );
+          return ( BrxEnums.HighlightMethod.kUndefined );
         }
 
         if ( resman == null )
         {
-          return ( BrxEnums.HighlightMethod.kInvalidMethod );
+          return ( BrxEnums.HighlightMethod.kUndefined );
         }
 
         // This must be the same key as the one used in highlightMethodToString for kArea, so the
@@ -896,7 +896,7 @@ namespace Jalranix
           return ( BrxEnums.HighlightMethod.kVerticalArea );
         }
 
-        return ( BrxEnums.HighlightMethod.kInvalidMethod );
+        return ( BrxEnums.HighlightMethod.kUndefined );
       }
 
       /// <summary>

@@ -309,7 +309,7 @@ namespace Jalranix.BrxData
          {
             if (highlightContext.HighlightElements == true)
             {
-               if (highlightContext.HighlightMethod == HighlightMethod.kHighlightElements)
+               if (highlightContext.HighlightMethod == HighlightMethod.kElement)
                {
                   // Element highlighting is handled fully here, so the base highlight is skipped
                   // for this subarea.
@@ -346,11 +346,11 @@ namespace Jalranix.BrxData
                   }
                }
 
-               if (highlightContext.HighlightMethod != HighlightMethod.kHighlightElements)
+               if (highlightContext.HighlightMethod != HighlightMethod.kElement)
                {
                   // kNotSet marks the call from the dialog, where the subarea's elements only
                   // collect into the transparency list.
-                  if (highlightContext.HighlightMethod == HighlightMethod.kNotSet)    // then this is the gui element
+                  if (highlightContext.HighlightMethod == HighlightMethod.kUndefined)    // then this is the gui element
                   {
                      BrxBuildingBookManager.instance().getElementsForIsolate(mElementIds, highlightContext.ElementToSetTransparencyIds);
                   }
@@ -362,7 +362,7 @@ namespace Jalranix.BrxData
                         // isolating; method and isolate flag must be restored afterwards, since
                         // the same context continues with this subarea.
                         HighlightMethod eOldHighlightMethod = highlightContext.HighlightMethod;
-                        highlightContext.HighlightMethod = HighlightMethod.kNotSet;
+                        highlightContext.HighlightMethod = HighlightMethod.kUndefined;
 
                         bool bOldIsolateElements = highlightContext.IsolateElements;
                         highlightContext.IsolateElements = false;
@@ -487,7 +487,7 @@ namespace Jalranix.BrxData
                      return ResultStatus.kNotSet;
                   }
 
-                  if (eHighlightMethod == HighlightMethod.kHighlightElements)
+                  if (eHighlightMethod == HighlightMethod.kElement)
                   {
                      // Element highlighting needs the parent's Revit element to exist;
                      // kElementNotFound tells the caller the method cannot be used.
@@ -558,7 +558,7 @@ namespace Jalranix.BrxData
                {
                   // The offered methods in this order: elements, bounding box, faces.
                   BrxIntArray highlightMethods = new BrxIntArray();
-                  highlightMethods.Add((int)HighlightMethod.kHighlightElements);
+                  highlightMethods.Add((int)HighlightMethod.kElement);
                   highlightMethods.Add((int)HighlightMethod.kHighlightBoundingBox);
                   highlightMethods.Add((int)HighlightMethod.kHighlightFaces);
                   context.ExtraData = highlightMethods;

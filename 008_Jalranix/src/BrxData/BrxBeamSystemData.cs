@@ -233,7 +233,7 @@ namespace Jalranix.BrxData
       BrxElementIdArray resultElementsIsolate = null;
       // Highlighting and isolating each build their own set of related elements for the same
       // element, and each set goes only to its own id list in the context.
-      if (context.HighlightElements && context.HighlightMethod != HighlightMethod.kNone)
+      if (context.HighlightElements && context.HighlightMethod != HighlightMethod.kUndefined)
       {
         // The arrays are disposed when each block ends, so resultElements and
         // resultElementsIsolate are only valid inside them; they must not be read after these

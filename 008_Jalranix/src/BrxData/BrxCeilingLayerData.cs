@@ -383,7 +383,7 @@ namespace Jalranix.BrxData
 				if (highlightContext.CountFacesForHighlightEnabled)
 				{
 					//get count of all entities
-					if (highlightContext.HighlightMethod == HighlightMethod.eSideAreas)
+					if (highlightContext.HighlightMethod == HighlightMethod.kSideArea)
 					{
 						BrxQuantityDataArray totalQuantityDataArray = null;
 						getFieldValue((int)BrxCeilingLayerData.EFields.kSubareas, ref totalQuantityDataArray);
@@ -403,7 +403,7 @@ namespace Jalranix.BrxData
 						}
 					}
 
-					else if (highlightContext.HighlightMethod == HighlightMethod.eCircumference)
+					else if (highlightContext.HighlightMethod == HighlightMethod.kCircumference)
 					{
 						BrxQuantityDataArray totalQuantityDataArray = null;
 						getFieldValue((int)BrxCeilingLayerData.EFields.kSubareas, ref totalQuantityDataArray);
@@ -442,7 +442,7 @@ namespace Jalranix.BrxData
 						shouldPutSolidsAsFaces = buildingBookOptionsData.CurrentStandard == (int)BuildingBookStandard.kDeu;
 					}
 
-					if (highlightContext.HighlightMethod == HighlightMethod.eElements)
+					if (highlightContext.HighlightMethod == HighlightMethod.kElement)
 					{
 						// Element highlighting adds one whole element and skips the base
 						// highlight. The element is the original part for core layers; otherwise
@@ -672,7 +672,7 @@ namespace Jalranix.BrxData
 						}
 					}
 
-					else if (highlightContext.HighlightMethod == HighlightMethod.eSideAreas)
+					else if (highlightContext.HighlightMethod == HighlightMethod.kSideArea)
 					{
 						BrxQuantityDataArray totalQuantityDataArray = null;
 						getFieldValue((int)BrxCeilingLayerData.EFields.kSubareas, ref totalQuantityDataArray);
@@ -701,7 +701,7 @@ namespace Jalranix.BrxData
 							}
 						}
 					}
-					else if (highlightContext.HighlightMethod == HighlightMethod.eCircumference)
+					else if (highlightContext.HighlightMethod == HighlightMethod.kCircumference)
 					{
 						BrxQuantityDataArray totalQuantityDataArray = null;
 						getFieldValue((int)BrxCeilingLayerData.EFields.kSubareas, ref totalQuantityDataArray);
@@ -728,13 +728,13 @@ namespace Jalranix.BrxData
 						}
 					}
 
-					if (highlightContext.HighlightMethod != HighlightMethod.eElements)
+					if (highlightContext.HighlightMethod != HighlightMethod.kElement)
 					{
 						// The subareas and the parent ceiling are highlighted with method eNone
 						// and isolation off, so they do not repeat the current drawing. Method and
 						// isolate flag are restored after each call.
 						HighlightMethod currentHighlightMethod = highlightContext.HighlightMethod;
-						highlightContext.HighlightMethod = HighlightMethod.eNone;
+						highlightContext.HighlightMethod = HighlightMethod.kUndefined;
 
 						bool bHighlightIsolate = highlightContext.IsolateElements;
 						highlightContext.IsolateElements = false;
@@ -749,13 +749,13 @@ namespace Jalranix.BrxData
 
 						// Restoring the method makes it non-None again, unless the caller passed
 						// eNone in the first place.
-						if (highlightContext.HighlightMethod != HighlightMethod.eNone)
+						if (highlightContext.HighlightMethod != HighlightMethod.kUndefined)
 						{
 							BrxCeilingData ceilingData = mParentData as BrxCeilingData;
 							if (ceilingData != null)
 							{
 								currentHighlightMethod = highlightContext.HighlightMethod;
-								highlightContext.HighlightMethod = HighlightMethod.eNone;
+								highlightContext.HighlightMethod = HighlightMethod.kUndefined;
 
 								bHighlightIsolate = highlightContext.IsolateElements;
 								highlightContext.IsolateElements = false;

@@ -408,7 +408,7 @@ namespace Jalranix.BrxData
             {
                 switch (highlightContext.HighlightMethod)
                 {
-                    case HighlightMethod.kRevitElementHighlight:
+                    case HighlightMethod.kElement:
                         {
                             bHighlightElements = false;
 
@@ -463,14 +463,14 @@ namespace Jalranix.BrxData
                 // For line and face drawing the parent layer is drawn too; its method and
                 // isolation flags are switched off during that call and put back afterwards, so
                 // the parent only highlights its elements.
-                if (highlightContext.HighlightMethod != HighlightMethod.kRevitElementHighlight)
+                if (highlightContext.HighlightMethod != HighlightMethod.kElement)
                 {
-                    if (highlightContext.HighlightMethod != HighlightMethod.kNone)
+                    if (highlightContext.HighlightMethod != HighlightMethod.kUndefined)
                     {
                         if (base.ParentData is BrxCeilingLayerData pParentData)
                         {
                             HighlightMethod tempMethod = highlightContext.HighlightMethod;
-                            highlightContext.HighlightMethod = HighlightMethod.kNone;
+                            highlightContext.HighlightMethod = HighlightMethod.kUndefined;
                             bool bIsolateElements = highlightContext.IsolateElements;
                             highlightContext.IsolateElements = false;
                             pParentData.highlight(highlightContext);
@@ -557,7 +557,7 @@ namespace Jalranix.BrxData
                     return ResultStatus.kNotExecutable;
 
                 // retrieve the corresponding parent element
-                if (eMethod == HighlightMethod.kRevitElementHighlight)
+                if (eMethod == HighlightMethod.kElement)
                 {
                     Element? pParent = null;
                     // For type 3 the element is taken from the grandparent, the ceiling, because

@@ -218,7 +218,7 @@ namespace Jalranix.BrxData
           if ((highlightContext.CountFacesForHighlightEnabled == false)
             && (highlightContext.HighlightElements))
           {
-            if(highlightContext.HighlightMethod == HighlightMethod.kElements)
+            if(highlightContext.HighlightMethod == HighlightMethod.kElement)
             {
               // In element mode the ids go straight into the context, and the base highlight is
               // skipped later on.
@@ -244,9 +244,9 @@ namespace Jalranix.BrxData
               }
             }
 
-            if (highlightContext.HighlightMethod != HighlightMethod.kElements)
+            if (highlightContext.HighlightMethod != HighlightMethod.kElement)
             {
-              if (highlightContext.HighlightMethod != HighlightMethod.kDefault)
+              if (highlightContext.HighlightMethod != HighlightMethod.kUndefined)
               {
                 BrxCurtainMullionData parent = this.ParentData as BrxCurtainMullionData;
                 if(parent != null)
@@ -255,7 +255,7 @@ namespace Jalranix.BrxData
                   // default method and without isolating. Both are restored afterwards, leaving
                   // the shared context as it was passed in.
                   HighlightMethod oldHighlightMethod = highlightContext.HighlightMethod;
-                  highlightContext.HighlightMethod = HighlightMethod.kDefault;
+                  highlightContext.HighlightMethod = HighlightMethod.kUndefined;
                   bool bIsolateElements = highlightContext.IsolateElements;
                   highlightContext.IsolateElements = false;
                   parent.highlight(highlightContext);
@@ -361,7 +361,7 @@ namespace Jalranix.BrxData
         if (curtainSubareaType == 5)
           return ResultStatus.kNotExecutable;
 
-        if (highlightMethod == HighlightMethod.kElements)
+        if (highlightMethod == HighlightMethod.kElement)
         {
           BrxQuantityElementBaseData parent = mParentData as BrxQuantityElementBaseData;
           if (parent == null)

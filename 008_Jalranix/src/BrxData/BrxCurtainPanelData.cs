@@ -533,7 +533,7 @@ namespace Jalranix.BrxData
                         // highlighted, so the subareas do not apply transparency or isolation of
                         // their own. Both values are restored right after, before the isolate
                         // block below reads IsolateElements again.
-                        highlightContext.HighlightMethod = Jalranix.BrxEnums.HighlightMethod.eNone;
+                        highlightContext.HighlightMethod = Jalranix.BrxEnums.HighlightMethod.kUndefined;
                         bool isolateElements = highlightContext.IsolateElements;
                         highlightContext.IsolateElements = false;
                         BrxQuantityDataArray subareas = null;

@@ -344,13 +344,13 @@ namespace Jalranix.BrxData
 						// The parent panel does the highlighting. Its method and isolate flag are
 						// set to off for the call and then put back, so the caller's context is
 						// unchanged when this method continues.
-						if (context.HighlightMethod != HighlightMethod.kNone)
+						if (context.HighlightMethod != HighlightMethod.kUndefined)
 						{
 							BrxCurtainPanelData parent = mParentData as BrxCurtainPanelData;
 							if (parent != null)
 							{
 								HighlightMethod originalHighlightMethod = context.HighlightMethod;
-								context.HighlightMethod = HighlightMethod.kNone;
+								context.HighlightMethod = HighlightMethod.kUndefined;
 
 								bool bOriginalContextIsolate = context.IsolateElements;
 								context.IsolateElements = false;

@@ -314,7 +314,7 @@ namespace Jalranix.BrxData
                         Jalranix.BrxDataManagers.BrxBuildingBookManager.instance().getElementsForIsolate(relatedElements, context.ElementToSetTransparencyIds);
 
                         HighlightMethod savedHighlightMethod = context.HighlightMethod;
-                        context.HighlightMethod = HighlightMethod.kUnknown;
+                        context.HighlightMethod = HighlightMethod.kUndefined;
                         bool savedIsolateElements = context.IsolateElements;
                         context.IsolateElements = false;
                         getFieldValue((int)EFields.kComponents, ref quantityDataArray);

@@ -767,7 +767,7 @@ namespace Jalranix.BrxData
                         // isolation flag are put back afterwards so the layer's own branch and the
                         // later isolation step still see the caller's values.
                         HighlightMethod savedHighlightMethod = context.HighlightMethod;
-                        context.HighlightMethod = HighlightMethod.kDummy;
+                        context.HighlightMethod = HighlightMethod.kUndefined;
 
                         bool savedIsolateElements = context.IsolateElements;
                         context.IsolateElements = false;
@@ -781,14 +781,14 @@ namespace Jalranix.BrxData
 
                         // The floor highlight runs only when the caller's method was not already
                         // kDummy, which stops this recursion from feeding back on itself.
-                        if (context.HighlightMethod != HighlightMethod.kDummy)
+                        if (context.HighlightMethod != HighlightMethod.kUndefined)
                         {
                             BrxFloorData brxFloorData = this.mParentData as BrxFloorData;
 
                             if (brxFloorData != null)
                             {
                                 savedHighlightMethod = context.HighlightMethod;
-                                context.HighlightMethod = HighlightMethod.kDummy;
+                                context.HighlightMethod = HighlightMethod.kUndefined;
 
                                 savedIsolateElements = context.IsolateElements;
                                 context.IsolateElements = false;

@@ -516,7 +516,7 @@ namespace Jalranix.BrxData
 						if (HighlightMethod.kQuantity != pHighlightContext.HighlightMethod)
 						{
 							// stop recursion
-							if (HighlightMethod.kUnknown != pHighlightContext.HighlightMethod)
+							if (HighlightMethod.kUndefined != pHighlightContext.HighlightMethod)
 							{
 								// check if object is inside object was already highlighted
 								var pParentFloorLayer = ParentData as BrxFloorLayerData;
@@ -529,7 +529,7 @@ namespace Jalranix.BrxData
 									// layer highlights its children, this subarea takes the
 									// kUnknown branch instead of calling the parent again; method
 									// and isolation are restored afterwards.
-									pHighlightContext.HighlightMethod = HighlightMethod.kUnknown;
+									pHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
 									bool bIsolateMethod = pHighlightContext.IsolateElements;
 									pHighlightContext.IsolateElements = false;
 									pParentFloorLayer.highlight(pHighlightContext);

@@ -845,7 +845,7 @@ namespace Jalranix.BrxData
         {
           // save method
           HighlightMethod savedMethod = context.HighlightMethod;
-          context.HighlightMethod = HighlightMethod.eNone;
+          context.HighlightMethod = HighlightMethod.kUndefined;
 
           // save isolateElements
           bool savedIsolateElements = context.IsolateElements;
@@ -861,14 +861,14 @@ namespace Jalranix.BrxData
           context.IsolateElements = savedIsolateElements;
 
           // highlight parent
-          if (context.HighlightMethod != HighlightMethod.eNone)
+          if (context.HighlightMethod != HighlightMethod.kUndefined)
           {
             var parentData = mParentData as BrxFoundationSlabData;
             if (parentData != null)
             {
               // save method
               savedMethod = context.HighlightMethod;
-              context.HighlightMethod = HighlightMethod.eNone;
+              context.HighlightMethod = HighlightMethod.kUndefined;
 
               // save isolateElements
               savedIsolateElements = context.IsolateElements;

@@ -390,7 +390,7 @@ namespace Jalranix.BrxData
             {
                 if (context.CountFacesForHighlightEnabled == true)
                 {
-                    if (context.HighlightMethod == HighlightMethod.HIGHLIGHT_METHOD_SIDEAREA)
+                    if (context.HighlightMethod == HighlightMethod.kSideArea)
                     {
                         // Side-area highlighting draws one hatch per side face, so each face adds
                         // one to the total.
@@ -400,7 +400,7 @@ namespace Jalranix.BrxData
 
                     // The area method draws the single circumference outline, so it adds at most
                     // one, and only when grid lines exist.
-                    if (context.HighlightMethod == HighlightMethod.HIGHLIGHT_METHOD_AREA)
+                    if (context.HighlightMethod == HighlightMethod.kArea)
                     {
                         if (mFaceCircumference.GridLines == null ||
                            mFaceCircumference.GridLines.Size <= 0)
@@ -416,7 +416,7 @@ namespace Jalranix.BrxData
 
                 if (context.HighlightElements == true)
                 {
-                    if (context.HighlightMethod == HighlightMethod.HIGHLIGHT_METHOD_MODEL_ELEMENT)
+                    if (context.HighlightMethod == HighlightMethod.kElement)
                     {
                         // In model-element mode the base highlight at the end is skipped. In
                         // isolate mode the parent's result is returned instead of the base result.
@@ -456,7 +456,7 @@ namespace Jalranix.BrxData
                             }
                         }
                     }
-                    else if (context.HighlightMethod == HighlightMethod.HIGHLIGHT_METHOD_SIDEAREA)
+                    else if (context.HighlightMethod == HighlightMethod.kSideArea)
                     {
                         foreach (BrxFaceData data in mFacesSideArea)
                         {
@@ -464,7 +464,7 @@ namespace Jalranix.BrxData
                             context.addCurves(arrCurve, 1);
                         }
                     }
-                    else if (context.HighlightMethod == HighlightMethod.HIGHLIGHT_METHOD_AREA)
+                    else if (context.HighlightMethod == HighlightMethod.kArea)
                     {
                         if (mFaceCircumference.GridLines != null)
                             context.addCurves(mFaceCircumference.GridLines, true, 1);
@@ -474,15 +474,15 @@ namespace Jalranix.BrxData
                     // is set to NONE and isolation is switched off for that call, so the parent
                     // adds its base highlight but does not redraw curves or isolate. Both values
                     // are restored afterwards so the caller's context is unchanged.
-                    if (context.HighlightMethod != HighlightMethod.HIGHLIGHT_METHOD_MODEL_ELEMENT)
+                    if (context.HighlightMethod != HighlightMethod.kElement)
                     {
-                        if (context.HighlightMethod != HighlightMethod.HIGHLIGHT_METHOD_NONE)
+                        if (context.HighlightMethod != HighlightMethod.kUndefined)
                         {
                             BrxFoundationSlabLayerData parent = ParentData as BrxFoundationSlabLayerData;
                             if (parent != null)
                             {
                                 BrxEnums.HighlightMethod eSaveMethod = context.HighlightMethod;
-                                context.HighlightMethod = BrxEnums.HighlightMethod.HIGHLIGHT_METHOD_NONE;
+                                context.HighlightMethod = BrxEnums.HighlightMethod.kUndefined;
 
                                 bool bCacheIsolate = context.IsolateElements;
                                 context.IsolateElements = false;
@@ -597,7 +597,7 @@ namespace Jalranix.BrxData
                 if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolume) //kVolume
                     return ResultStatus.RESULT_STATUS_HILIGHT_NO;
 
-                if (highlightMethod == HighlightMethod.HIGHLIGHT_METHOD_MODEL_ELEMENT)
+                if (highlightMethod == HighlightMethod.kElement)
                 {
                     Autodesk.Revit.DB.Element element = null;
 
@@ -730,12 +730,12 @@ namespace Jalranix.BrxData
                 // Lists the highlight methods this entry offers in reports. The found-data method
                 // is included only when the context has found data.
                 BrxIntArray intArray = new BrxIntArray();
-                intArray.Add((int)HighlightMethod.HIGHLIGHT_METHOD_MODEL_ELEMENT);
+                intArray.Add((int)HighlightMethod.kElement);
                 intArray.Add((int)HighlightMethod.HIGHLIGHT_METHOD_ELEMENT);
                 if (context.FoundData == true)
                     intArray.Add((int)HighlightMethod.HIGHLIGHT_METHOD_FOUND_DATA);
-                intArray.Add((int)HighlightMethod.HIGHLIGHT_METHOD_SIDEAREA);
-                intArray.Add((int)HighlightMethod.HIGHLIGHT_METHOD_AREA);
+                intArray.Add((int)HighlightMethod.kSideArea);
+                intArray.Add((int)HighlightMethod.kArea);
                 context.ExtraData = intArray;
             }
             return ResultStatus.kOk;

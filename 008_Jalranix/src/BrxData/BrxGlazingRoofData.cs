@@ -355,7 +355,7 @@ namespace Jalranix.BrxData
                 {
                     highlightBase = false;
                     getFieldValue(1, ref components);
-                    brxHighlightContext.HighlightMethod = HighlightMethod.kNone;
+                    brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
                     brxHighlightContext.highlightQuantityDataArray(components, relationsIgnored: false, overriding: false);
                     brxHighlightContext.HighlightMethod = HighlightMethod.kByAll;
                 }
@@ -398,11 +398,11 @@ namespace Jalranix.BrxData
                 {
                     highlightBase = false;
                     getFieldValue(1, ref components);
-                    brxHighlightContext.HighlightMethod = HighlightMethod.kNone;
+                    brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
                     brxHighlightContext.highlightQuantityDataArray(components, relationsIgnored: false, overriding: false);
                     brxHighlightContext.HighlightMethod = HighlightMethod.kByAll;
                 }
-                else if (brxHighlightContext.HighlightMethod == HighlightMethod.kByElement)
+                else if (brxHighlightContext.HighlightMethod == HighlightMethod.kElement)
                 {
                     // By element, this roof's own id is added and its components are highlighted
                     // as well, and the base highlight is skipped.
@@ -448,7 +448,7 @@ namespace Jalranix.BrxData
                 // hierarchy are collected for transparency. The components are then highlighted
                 // with method kUndefined and isolation off. Both settings are saved first and
                 // restored afterwards, so the caller's context comes back unchanged.
-                if (brxHighlightContext.HighlightMethod != HighlightMethod.kByElement)
+                if (brxHighlightContext.HighlightMethod != HighlightMethod.kElement)
                 {
                     using (BrxElementIdArray relatedElements = new BrxElementIdArray())
                     {

@@ -147,7 +147,7 @@ namespace Jalranix.BrxData
                 if (pContext.HighlightElements == false)
                     return ResultStatus.kOk;
 
-                if (pContext.HighlightMethod == HighlightMethod.eHighlightElements)
+                if (pContext.HighlightMethod == HighlightMethod.kElement)
                 {
                     pContext.ElementIds.add(mElementId.ElementId);
                     return ResultStatus.kOk;
@@ -294,7 +294,7 @@ namespace Jalranix.BrxData
 
                 switch (eHiglightMethod)
                 {
-                    case HighlightMethod.eHighlightElements:
+                    case HighlightMethod.kElement:
                     case HighlightMethod.eHighlightByMaterial:
                     case HighlightMethod.eHighlightByCuts:
                     case HighlightMethod.eHighlightByLayers:
@@ -428,7 +428,7 @@ namespace Jalranix.BrxData
                     // Element highlighting needs no parameter check. It only needs the model
                     // element to still resolve, so the Id and IsValid checks below are skipped for
                     // this method.
-                    case HighlightMethod.eHighlightElements:
+                    case HighlightMethod.kElement:
                         if (ElementId.getElement() == null) return ResultStatus.kFilterOut;
                         return rsRet;
                 }

@@ -396,7 +396,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
         // total, and nothing is drawn.
         if (brxHighlightContext.CountFacesForHighlightEnabled)
         {
-            if (brxHighlightContext.HighlightMethod == HighlightMethod.kHighlightExteriorSurface)
+            if (brxHighlightContext.HighlightMethod == HighlightMethod.kExteriorSurface)
             {
                 BrxQuantityDataArray value = null;
                 base.getFieldValue(1, ref value);
@@ -414,7 +414,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 }
             }
 
-            if (brxHighlightContext.HighlightMethod == HighlightMethod.kHighlightInteriorSurface)
+            if (brxHighlightContext.HighlightMethod == HighlightMethod.kInteriorSurface)
             {
                 BrxQuantityDataArray value = null;
                 base.getFieldValue(1, ref value);
@@ -460,7 +460,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                     brxHighlightContext.ElementIds.add(brxRoofData.ElementId.ElementId);
                 }
             }
-            else if (brxHighlightContext.HighlightMethod == HighlightMethod.kHighlightExteriorSurface)
+            else if (brxHighlightContext.HighlightMethod == HighlightMethod.kExteriorSurface)
             {
                 BrxQuantityDataArray subareas = null;
                 base.getFieldValue(1, ref subareas);
@@ -632,7 +632,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                     }
                 }
             }
-            else if (brxHighlightContext.HighlightMethod == HighlightMethod.kHighlightInteriorSurface)
+            else if (brxHighlightContext.HighlightMethod == HighlightMethod.kInteriorSurface)
             {
                 BrxQuantityDataArray subareas = null;
                 base.getFieldValue(1, ref subareas);
@@ -830,7 +830,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 HighlightMethod.kHighlightWhole)
             {
                 HighlightMethod highlightMethod = brxHighlightContext.HighlightMethod;
-                brxHighlightContext.HighlightMethod = HighlightMethod.kNone;
+                brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
                 bool isolateElements = brxHighlightContext.IsolateElements;
                 brxHighlightContext.IsolateElements = false;
                 BrxQuantityDataArray value = null;
@@ -838,11 +838,11 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxHighlightContext.highlightQuantityDataArray(value, false, false);
                 brxHighlightContext.HighlightMethod = highlightMethod;
                 brxHighlightContext.IsolateElements = isolateElements;
-                if (brxHighlightContext.HighlightMethod != HighlightMethod.kNone &&
+                if (brxHighlightContext.HighlightMethod != HighlightMethod.kUndefined &&
                     mParentData is BrxRoofData brxRoofData2)
                 {
                     highlightMethod = brxHighlightContext.HighlightMethod;
-                    brxHighlightContext.HighlightMethod = HighlightMethod.kNone;
+                    brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
                     isolateElements = brxHighlightContext.IsolateElements;
                     brxHighlightContext.IsolateElements = false;
                     brxRoofData2.highlight(brxHighlightContext);

@@ -495,16 +495,16 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       // exterior faces adds 3 to the total.
       if (pContext.CountFacesForHighlightEnabled)
       {
-        if (pContext.HighlightMethod == BrxEnums.HighlightMethod.kExteriorFaces)
+        if (pContext.HighlightMethod == BrxEnums.HighlightMethod.kExteriorSurface)
           pContext.TotalCountOfFacesForHighlight += mFacesExteriorSurface.Count;
-        if (pContext.HighlightMethod == BrxEnums.HighlightMethod.kInteriorFaces)
+        if (pContext.HighlightMethod == BrxEnums.HighlightMethod.kInteriorSurface)
           pContext.TotalCountOfFacesForHighlight += mFacesInteriorSurface.Count;
         return BrxEnums.ResultStatus.kOk;
       }
 
       if (pContext.HighlightElements)
       {
-        if (pContext.HighlightMethod == BrxEnums.HighlightMethod.kElements)
+        if (pContext.HighlightMethod == BrxEnums.HighlightMethod.kElement)
         {
           // Highlighting by elements replaces the base highlight, so base.highlight is skipped at
           // the end.
@@ -533,7 +533,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
             }
           }
         }
-        else if (pContext.HighlightMethod == BrxEnums.HighlightMethod.kExteriorFaces)
+        else if (pContext.HighlightMethod == BrxEnums.HighlightMethod.kExteriorSurface)
         {
           foreach (Jalranix.BrxGeometry.BrxFaceData pFace in mFacesExteriorSurface)
           {
@@ -541,7 +541,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
             pContext.addCurves(pCurves, 1);
           }
         }
-        else if (pContext.HighlightMethod == BrxEnums.HighlightMethod.kInteriorFaces)
+        else if (pContext.HighlightMethod == BrxEnums.HighlightMethod.kInteriorSurface)
         {
           foreach (Jalranix.BrxGeometry.BrxFaceData pFace in mFacesInteriorSurface)
           {
@@ -553,15 +553,15 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         // For face methods, the parent layer is highlighted as well. Method and isolation are
         // switched off during that call, so the layer neither draws its own faces nor isolates,
         // and both are restored afterwards.
-        if (pContext.HighlightMethod != BrxEnums.HighlightMethod.kElements)
+        if (pContext.HighlightMethod != BrxEnums.HighlightMethod.kElement)
         {
-          if (pContext.HighlightMethod != BrxEnums.HighlightMethod.kNone)
+          if (pContext.HighlightMethod != BrxEnums.HighlightMethod.kUndefined)
           {
             BrxRoofLayerData pLayerData = ParentData as BrxRoofLayerData;
             if (pLayerData != null)
             {
               BrxEnums.HighlightMethod eMethod = pContext.HighlightMethod;
-              pContext.HighlightMethod = BrxEnums.HighlightMethod.kNone;
+              pContext.HighlightMethod = BrxEnums.HighlightMethod.kUndefined;
               bool bIsolate = pContext.IsolateElements;
               pContext.IsolateElements = false;
               pLayerData.highlight(pContext);
@@ -647,7 +647,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       if ((int)BrxEnums.BuildingPartType.kVoid == iQuantityType)
         return BrxEnums.ResultStatus.kNotExecutable;
 
-      if (eMethod != BrxEnums.HighlightMethod.kElements)
+      if (eMethod != BrxEnums.HighlightMethod.kElement)
         return base.process(BrxEnums.ProcessType.kCheckHighlight, context);
 
       Autodesk.Revit.DB.Element pElement = null;
@@ -756,9 +756,9 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     else if (processType == BrxEnums.ProcessType.kGetHighlightMethods)
     {
       BrxIntArray pMethods = new BrxIntArray();
-      pMethods.Add((int)BrxEnums.HighlightMethod.kElements);
-      pMethods.Add((int)BrxEnums.HighlightMethod.kExteriorFaces);
-      pMethods.Add((int)BrxEnums.HighlightMethod.kInteriorFaces);
+      pMethods.Add((int)BrxEnums.HighlightMethod.kElement);
+      pMethods.Add((int)BrxEnums.HighlightMethod.kExteriorSurface);
+      pMethods.Add((int)BrxEnums.HighlightMethod.kInteriorSurface);
       // Highlighting by solids is offered only when the caller reports found data.
       if (context.FoundData)
         pMethods.Add((int)BrxEnums.HighlightMethod.kSolids);

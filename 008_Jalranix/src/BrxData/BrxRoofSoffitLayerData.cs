@@ -788,7 +788,7 @@ namespace Jalranix.BrxData
 							if (brxHighlightContext.HighlightMethod != HighlightMethod.eMatPerElement)
 							{
 								HighlightMethod highlightMethod = brxHighlightContext.HighlightMethod;
-								brxHighlightContext.HighlightMethod = HighlightMethod.eNone;
+								brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
 								bool isolateElements = brxHighlightContext.IsolateElements;
 								brxHighlightContext.IsolateElements = false;
 								BrxQuantityDataArray brxQuantityDataArray6 = null;
@@ -798,13 +798,13 @@ namespace Jalranix.BrxData
 								brxHighlightContext.IsolateElements = isolateElements;
 								// Highlighting the subareas may have changed the method. The
 								// parent is only highlighted while a method is still set.
-								if (brxHighlightContext.HighlightMethod != HighlightMethod.eNone)
+								if (brxHighlightContext.HighlightMethod != HighlightMethod.kUndefined)
 								{
 									BrxRoofSoffitData parentData1 = this.mParentData as BrxRoofSoffitData;
 									if (parentData1 != null)
 									{
 										highlightMethod = brxHighlightContext.HighlightMethod;
-										brxHighlightContext.HighlightMethod = HighlightMethod.eNone;
+										brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
 										isolateElements = brxHighlightContext.IsolateElements;
 										brxHighlightContext.IsolateElements = false;
 										parentData1.highlight(brxHighlightContext);

@@ -577,13 +577,13 @@ namespace Jalranix.BrxData
 					// them unchanged.
 					if (brxHighlightContext.HighlightMethod != HighlightMethod.kTransparency)
 					{
-						if (brxHighlightContext.HighlightMethod != HighlightMethod.kNone)
+						if (brxHighlightContext.HighlightMethod != HighlightMethod.kUndefined)
 						{
 							BrxRoofSoffitLayerData brxRoofSoffitLayerData2 = mParentData as BrxRoofSoffitLayerData;
 							if (brxRoofSoffitLayerData2 != null)
 							{
 								HighlightMethod highlightMethod = brxHighlightContext.HighlightMethod;
-								brxHighlightContext.HighlightMethod = HighlightMethod.kNone;
+								brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
 								bool isolateElements = brxHighlightContext.IsolateElements;
 								brxHighlightContext.IsolateElements = false;
 								brxRoofSoffitLayerData2.highlight(brxHighlightContext);

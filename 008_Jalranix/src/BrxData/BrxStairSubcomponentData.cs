@@ -193,13 +193,13 @@ namespace Jalranix.BrxData
 			{
 				// Element highlighting feeds this entry's own ids to the context and skips the
 				// base highlight; the other methods keep the base call.
-				if (pContext.HighlightMethod == HighlightMethod.eHighlightElement)
+				if (pContext.HighlightMethod == HighlightMethod.kElement)
 				{
 					bCallBaseHighlight = false;
 					pContext.ElementIds.add(mElementIds);
 				}
 
-				if (pContext.HighlightMethod != HighlightMethod.eHighlightElement)
+				if (pContext.HighlightMethod != HighlightMethod.kElement)
 				{
 					// Related elements are gathered into a copy of the existing transparency set,
 					// then the existing ids are removed, so only newly found ids go on to the

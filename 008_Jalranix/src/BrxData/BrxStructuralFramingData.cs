@@ -463,7 +463,7 @@ namespace Jalranix.BrxData
         {
           // kNone and kFace, like any method not listed here, go to the layers; each area method
           // draws its own face list.
-          if (hlContext.HighlightMethod != HighlightMethod.kNone && hlContext.HighlightMethod != HighlightMethod.kFace)
+          if (hlContext.HighlightMethod != HighlightMethod.kUndefined && hlContext.HighlightMethod != HighlightMethod.kFace)
           {
             if (hlContext.HighlightMethod == HighlightMethod.kAreaFrontFaces)
             {

@@ -409,12 +409,12 @@ namespace Jalranix.BrxData
                 if (lpContextData.HighlightMethod != HighlightMethod.eSelect)
                 {
                     HighlightMethod leMethod = lpContextData.HighlightMethod;
-                    lpContextData.HighlightMethod = HighlightMethod.eNone;
+                    lpContextData.HighlightMethod = HighlightMethod.kUndefined;
                     bool lbIsolate = lpContextData.IsolateElements;
                     lpContextData.IsolateElements = false;
                     lpContextData.HighlightMethod = leMethod;
                     lpContextData.IsolateElements = lbIsolate;
-                    if (lpContextData.HighlightMethod != HighlightMethod.eNone)
+                    if (lpContextData.HighlightMethod != HighlightMethod.kUndefined)
                     {
                         // The parent is called with method eNone and isolation off, so it
                         // contributes its elements without drawing or isolating. The real drawing
@@ -423,7 +423,7 @@ namespace Jalranix.BrxData
                         if (lpParentData != null)
                         {
                             leMethod = lpContextData.HighlightMethod;
-                            lpContextData.HighlightMethod = HighlightMethod.eNone;
+                            lpContextData.HighlightMethod = HighlightMethod.kUndefined;
                             lbIsolate = lpContextData.IsolateElements;
                             lpContextData.IsolateElements = false;
                             lpParentData.highlight(lpContextData);

@@ -457,7 +457,7 @@ namespace Jalranix.BrxData
 
             // With no method set, the related elements of every own element are gathered for
             // transparency.
-            if (pHighlightContext.HighlightMethod == BrxEnums.HighlightMethod.kNone)
+            if (pHighlightContext.HighlightMethod == BrxEnums.HighlightMethod.kUndefined)
             {
               using (BrxElementIdArray pSetTransparencyIdsOther = new BrxElementIdArray())
               {
@@ -479,7 +479,7 @@ namespace Jalranix.BrxData
               if (pWallLayerData != null)
               {
                 BrxEnums.HighlightMethod eHighlightMethod = pHighlightContext.HighlightMethod;
-                pHighlightContext.HighlightMethod = BrxEnums.HighlightMethod.kNone;
+                pHighlightContext.HighlightMethod = BrxEnums.HighlightMethod.kUndefined;
                 bool bIsolateElements = pHighlightContext.IsolateElements;
                 pHighlightContext.IsolateElements = false;
 

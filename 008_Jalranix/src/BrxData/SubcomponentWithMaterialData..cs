@@ -245,7 +245,7 @@ namespace Jalranix.BrxData
 			}
 			if (brxHighlightContext.HighlightElements)
 			{
-				if (brxHighlightContext.HighlightMethod == HighlightMethod.kElements)
+				if (brxHighlightContext.HighlightMethod == HighlightMethod.kElement)
 				{
 					brxHighlightContext.ElementIds.add(mElementIds);
 				}
