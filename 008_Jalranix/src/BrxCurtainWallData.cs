@@ -243,7 +243,7 @@ namespace Jalranix
         }
         if ( highlightContext.CountFacesForHighlightEnabled )
         {
-          if ( highlightContext.HighlightMethod == HighlightMethod.kNone || highlightContext.HighlightMethod == HighlightMethod.kCurve)
+          if ( highlightContext.HighlightMethod == HighlightMethod.kUndefined || highlightContext.HighlightMethod == HighlightMethod.kCurve)
           {
             base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
             highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
@@ -253,7 +253,7 @@ namespace Jalranix
         }
         if ( highlightContext.HighlightElements )
         {
-          if ( highlightContext.HighlightMethod == HighlightMethod.kNone || highlightContext.HighlightMethod == HighlightMethod.kCurve)
+          if ( highlightContext.HighlightMethod == HighlightMethod.kUndefined || highlightContext.HighlightMethod == HighlightMethod.kCurve)
           {
             base.getFieldValue ( (int)EFields.kComponents, ref arrComponents );
             highlightContext.highlightQuantityDataArray ( arrComponents, false, false );
@@ -313,9 +313,9 @@ namespace Jalranix
       {
         // A data-set registration only raises the priority and returns; fields are not registered
         // on that path.
-        if (registerContextData != null && (registerContextData.Type == BrxRegisterContextData.EType.kRegisterDataSet))
+        if (registerContextData != null && (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority))
         {
-          registerContextData.Priority = BrxRegisterContextData.EPriority.kElementPriority;
+          registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
           return;
         }
         Jalranix.CyvivikData.CyvivikQuantityConfigurationData newQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData ();

@@ -147,7 +147,7 @@ namespace Jalranix.BrxData
                 if (pContext.HighlightElements == false)
                     return ResultStatus.kOk;
 
-                if (pContext.HighlightMethod == HighlightMethod.eHighlightElements)
+                if (pContext.HighlightMethod == HighlightMethod.kElement)
                 {
                     pContext.ElementIds.add(mElementId.ElementId);
                     return ResultStatus.kOk;
@@ -230,9 +230,9 @@ namespace Jalranix.BrxData
         {
             // A priority query only reports the reserved P0 priority and returns before any
             // registration. Field definitions are therefore never added during that pass.
-            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.eGetPriority_0)
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.eRESERVED_P0;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                 return;
             }
 
@@ -294,7 +294,7 @@ namespace Jalranix.BrxData
 
                 switch (eHiglightMethod)
                 {
-                    case HighlightMethod.eHighlightElements:
+                    case HighlightMethod.kElement:
                     case HighlightMethod.eHighlightByMaterial:
                     case HighlightMethod.eHighlightByCuts:
                     case HighlightMethod.eHighlightByLayers:
@@ -428,7 +428,7 @@ namespace Jalranix.BrxData
                     // Element highlighting needs no parameter check. It only needs the model
                     // element to still resolve, so the Id and IsValid checks below are skipped for
                     // this method.
-                    case HighlightMethod.eHighlightElements:
+                    case HighlightMethod.kElement:
                         if (ElementId.getElement() == null) return ResultStatus.kFilterOut;
                         return rsRet;
                 }

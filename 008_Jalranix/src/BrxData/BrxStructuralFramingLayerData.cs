@@ -409,12 +409,12 @@ namespace Jalranix.BrxData
                 if (lpContextData.HighlightMethod != HighlightMethod.eSelect)
                 {
                     HighlightMethod leMethod = lpContextData.HighlightMethod;
-                    lpContextData.HighlightMethod = HighlightMethod.eNone;
+                    lpContextData.HighlightMethod = HighlightMethod.kUndefined;
                     bool lbIsolate = lpContextData.IsolateElements;
                     lpContextData.IsolateElements = false;
                     lpContextData.HighlightMethod = leMethod;
                     lpContextData.IsolateElements = lbIsolate;
-                    if (lpContextData.HighlightMethod != HighlightMethod.eNone)
+                    if (lpContextData.HighlightMethod != HighlightMethod.kUndefined)
                     {
                         // The parent is called with method eNone and isolation off, so it
                         // contributes its elements without drawing or isolating. The real drawing
@@ -423,7 +423,7 @@ namespace Jalranix.BrxData
                         if (lpParentData != null)
                         {
                             leMethod = lpContextData.HighlightMethod;
-                            lpContextData.HighlightMethod = HighlightMethod.eNone;
+                            lpContextData.HighlightMethod = HighlightMethod.kUndefined;
                             lbIsolate = lpContextData.IsolateElements;
                             lpContextData.IsolateElements = false;
                             lpParentData.highlight(lpContextData);
@@ -507,9 +507,9 @@ namespace Jalranix.BrxData
         {
             // The internalization pass only marks that the data loads from resources. Field
             // definitions are registered on every other call, including a null context.
-            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.eInternalization))
+            if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority))
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.eLoadFromResources;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kLayerData;
             }
             else
             {
