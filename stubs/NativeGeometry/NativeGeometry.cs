@@ -162,6 +162,9 @@ public static unsafe class NativeGeometry
         }
     }
 
+    /// <summary>The Rrx rings pass the flag as 0 or 1.</summary>
+    public static void joinCollinearCurvesOnContour(contour2d* c, int bCheckInfo) { joinCollinearCurvesOnContour(c, bCheckInfo != 0); }
+
     /// <summary>Joins consecutive segments that lie on one line into one.</summary>
     public static void joinCollinearCurvesOnContour(contour2d* c, bool bCheckInfo)
     {
