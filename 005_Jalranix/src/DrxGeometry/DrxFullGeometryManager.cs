@@ -85,7 +85,7 @@ namespace Jalranix.DrxGeometry
         public EDrx.PlaneSectionType sectionCurveAtZ(Curve curve, double zHeight, bool keepUpper, ref CurveArray result)
         {
             if (!curve.IsBound)
-                return EDrx.PlaneSectionType.PS_Error;
+                return EDrx.PlaneSectionType.kError;
 
             if (result == null )
             {
@@ -96,7 +96,7 @@ namespace Jalranix.DrxGeometry
             XYZ pt1 = curve.GetEndPoint(0);
             XYZ pt2 = curve.GetEndPoint(1);
 
-            EDrx.PlaneSectionType retType = EDrx.PlaneSectionType.PS_Error;
+            EDrx.PlaneSectionType retType = EDrx.PlaneSectionType.kError;
 
             if (curve.GetType() == typeof(Line))
             {
@@ -116,7 +116,7 @@ namespace Jalranix.DrxGeometry
                 if (!(Math.Abs(dot) < 0.000001) && !(parameter >= 1) && !(parameter <= 0))
                 {
                     XYZ point = pt1;
-                    retType = EDrx.PlaneSectionType.PS_Trimmed;
+                    retType = EDrx.PlaneSectionType.kIntersect;
 
                     XYZ pointAtParameter = curve.Evaluate(parameter, true);
                     
@@ -134,7 +134,7 @@ namespace Jalranix.DrxGeometry
                 XYZ mid = (pt1 + pt2) / 2;
                 if (mid.Z > zHeight)
                 {
-                    retType = EDrx.PlaneSectionType.PS_Upper;
+                    retType = EDrx.PlaneSectionType.kAbove;
                     if (keepUpper)
                     {
                         result.Append(curve);
@@ -142,7 +142,7 @@ namespace Jalranix.DrxGeometry
                 }
                 else
                 {
-                    retType = EDrx.PlaneSectionType.PS_Lower;
+                    retType = EDrx.PlaneSectionType.kBelow;
                     if (!keepUpper)
                     {
                         result.Append(curve);
@@ -186,7 +186,7 @@ namespace Jalranix.DrxGeometry
                     {
                         if (center.Z > zHeight)
                         {
-                            retType = EDrx.PlaneSectionType.PS_Upper;
+                            retType = EDrx.PlaneSectionType.kAbove;
                             if (keepUpper)
                             {
                                 result.Append(curve);
@@ -194,7 +194,7 @@ namespace Jalranix.DrxGeometry
                         }
                         else
                         {
-                            retType = EDrx.PlaneSectionType.PS_Lower;
+                            retType = EDrx.PlaneSectionType.kBelow;
                             if (!keepUpper)
                             {
                                 result.Append(curve);
@@ -204,7 +204,7 @@ namespace Jalranix.DrxGeometry
                     }
 
                     if (results == null)
-                        return EDrx.PlaneSectionType.PS_Error;
+                        return EDrx.PlaneSectionType.kError;
 
                     // One crossing: the result arc runs from the endpoint on the kept side to the
                     // crossing point. If neither endpoint is strictly on the kept side, PS_Error
@@ -223,7 +223,7 @@ namespace Jalranix.DrxGeometry
                                 pt = pt2;
                             }
                             else
-                                return EDrx.PlaneSectionType.PS_Error;
+                                return EDrx.PlaneSectionType.kError;
                         }
                         else
                         {
@@ -236,7 +236,7 @@ namespace Jalranix.DrxGeometry
                                 pt = pt2;
                             }
                             else
-                                return EDrx.PlaneSectionType.PS_Error;
+                                return EDrx.PlaneSectionType.kError;
                         }
 
                         //splitting arc in 2 to create return
@@ -248,7 +248,7 @@ namespace Jalranix.DrxGeometry
                         Arc newArc = Arc.Create(pt, pt3, point3);
                         result.Append(newArc);
 
-                        return EDrx.PlaneSectionType.PS_Trimmed;
+                        return EDrx.PlaneSectionType.kIntersect;
                     }
                     else
                         if (results.Size == 2)
@@ -295,7 +295,7 @@ namespace Jalranix.DrxGeometry
                             Arc newArc2 = Arc.Create(pt2, pt6, projected2.XYZPoint);
                             result.Append(newArc1);
                             result.Append(newArc2);
-                            return EDrx.PlaneSectionType.PS_Trimmed;
+                            return EDrx.PlaneSectionType.kIntersect;
                         }
                         XYZ pt6_1 = results.get_Item(0).XYZPoint;
                         XYZ pt7_1 = results.get_Item(1).XYZPoint;
@@ -303,14 +303,14 @@ namespace Jalranix.DrxGeometry
                         XYZ point5 = arc.Project(xyz).XYZPoint;
                         Arc arc1 = Arc.Create(pt6_1, pt7_1, point5);
                         result.Append(arc1);
-                        return EDrx.PlaneSectionType.PS_Trimmed;
+                        return EDrx.PlaneSectionType.kIntersect;
                     }
                 }
                 else
                 {
                     if (center.Z > zHeight)
                     {
-                        retType = EDrx.PlaneSectionType.PS_Upper;
+                        retType = EDrx.PlaneSectionType.kAbove;
                         if (keepUpper)
                         {
                             result.Append(curve);
@@ -318,7 +318,7 @@ namespace Jalranix.DrxGeometry
                     }
                     else
                     {
-                        retType = EDrx.PlaneSectionType.PS_Lower;
+                        retType = EDrx.PlaneSectionType.kBelow;
                         if (!keepUpper)
                         {
                             result.Append(curve);
@@ -328,7 +328,7 @@ namespace Jalranix.DrxGeometry
                 }
             }
 
-            return EDrx.PlaneSectionType.PS_Error;
+            return EDrx.PlaneSectionType.kError;
         }
 
         /// <summary>
@@ -353,7 +353,7 @@ namespace Jalranix.DrxGeometry
                           // array.
                           result = null;
                           EDrx.PlaneSectionType retType = sectionCurveAtZ(curve, zHeight, keepUpper, ref result);
-                          if (retType != EDrx.PlaneSectionType.PS_Error)
+                          if (retType != EDrx.PlaneSectionType.kError)
                           {
                               foreach (Curve resCurve in result)
                               {
@@ -437,7 +437,7 @@ namespace Jalranix.DrxGeometry
             if (geometryElement != null)
             {
                 FaceArray pFaces = new FaceArray();
-                DrxUtil.getFaces(geometryElement, EDrx.FaceType.ALL, 0, pFaces);
+                DrxUtil.getFaces(geometryElement, EDrx.FaceType.kAll, 0, pFaces);
 
                 FaceArray newFaces = new FaceArray();
 
@@ -745,7 +745,7 @@ namespace Jalranix.DrxGeometry
 
             if (point.Z > zHeight)
             {
-                ret = EDrx.PlaneSectionType.PS_Upper;
+                ret = EDrx.PlaneSectionType.kAbove;
                 if (keepUpper)
                 {
                     result.Append(curve);
@@ -753,7 +753,7 @@ namespace Jalranix.DrxGeometry
             }
             else
             {
-                ret = EDrx.PlaneSectionType.PS_Lower;
+                ret = EDrx.PlaneSectionType.kBelow;
                 if (!keepUpper)
                 {
                     result.Append(curve);

@@ -129,7 +129,7 @@ namespace Jalranix.DrxUtils
             {
                 return A_0;
             }
-            return A_0.boolOper(A_1, DrxBoolOperType.kUnion);
+            return A_0.boolOper(A_1, DrxBoolOperType.kBoolOperUnite);
         }
 
         // operator-
@@ -140,7 +140,7 @@ namespace Jalranix.DrxUtils
             {
                 return A_0;
             }
-            return A_0.boolOper(A_1, DrxBoolOperType.kSubtract);
+            return A_0.boolOper(A_1, DrxBoolOperType.kBoolOperSubtract);
         }
 
         // operator-
@@ -160,7 +160,7 @@ namespace Jalranix.DrxUtils
             {
                 return A_0;
             }
-            return A_0.boolOper(A_1, DrxBoolOperType.kIntersect);
+            return A_0.boolOper(A_1, DrxBoolOperType.kBoolOperIntersect);
         }
 
         public ResultStatus extrude(DrxGeRing ring, XYZ extrusionVector, double elevation)
@@ -340,7 +340,7 @@ namespace Jalranix.DrxUtils
                 { 
                     if(rs == ResultStatus.kOk)
                     {
-                        rs = boolOper2(body, DrxBoolOperType.kUnion);
+                        rs = boolOper2(body, DrxBoolOperType.kBoolOperUnite);
                     }
                     body.Dispose();
                 }
@@ -481,7 +481,7 @@ namespace Jalranix.DrxUtils
                 DrxBody tempBody;
                 DrxBodyInterferenceType bit;
                 DrxBodyInterferenceType bitReturn;
-                bitReturn = DrxBodyInterferenceType.kNoInterference;
+                bitReturn = DrxBodyInterferenceType.kBodiesDoNotInterfere;
                 int nCount = bodyArray.size();
                 for (index = 0; index < nCount; ++index)
                 {
@@ -491,17 +491,17 @@ namespace Jalranix.DrxUtils
                         bit = this.bodyInterfere(tempBody, 0.000001);
                         switch (bit)
                         {
-                            case DrxBodyInterferenceType.kIntersect:
-                                return DrxBodyInterferenceType.kIntersect;
-                            case DrxBodyInterferenceType.kTouching:
-                                bitReturn = DrxBodyInterferenceType.kTouching;
+                            case DrxBodyInterferenceType.kBodiesInterfere:
+                                return DrxBodyInterferenceType.kBodiesInterfere;
+                            case DrxBodyInterferenceType.kBodiesTouch:
+                                bitReturn = DrxBodyInterferenceType.kBodiesTouch;
                                 break;
                         }
                     }
                 }
                 return bitReturn;
             }
-            return DrxBodyInterferenceType.kNoInterference;
+            return DrxBodyInterferenceType.kBodiesDoNotInterfere;
         }
 
         public DrxBodyInterferenceType bodyInterfere(DrxBody body)
@@ -539,7 +539,7 @@ namespace Jalranix.DrxUtils
         {
             Body* a = null;
             int nIndex;
-            bool bWriteProfileInFile = (computeMode & (BodyTouchComputeMode.kWriteProfilesInFIle)) == BodyTouchComputeMode.kWriteProfilesInFIle ? true : false;
+            bool bWriteProfileInFile = (computeMode & (BodyTouchComputeMode.kDefault)) == BodyTouchComputeMode.kDefault ? true : false;
             ResultStatus rs = ResultStatus.kOk;
 
             if (profiles == null)
@@ -629,7 +629,7 @@ namespace Jalranix.DrxUtils
 
         public ResultStatus getTouchingProfiles(DrxBody body, DrxArray bodyTouchDataArray)
         {
-            return getTouchingProfiles(body, bodyTouchDataArray, BodyTouchComputeMode.kMergeFaces);
+            return getTouchingProfiles(body, bodyTouchDataArray, BodyTouchComputeMode.kIgnoreHorizontal);
         }
 
         public ResultStatus getTouchingProfiles(object obj, DrxArray bodyTouchDataArray, BodyTouchComputeMode computeMode)
@@ -642,7 +642,7 @@ namespace Jalranix.DrxUtils
             DrxBodyTouchDataOptions changedOptions = null;
 
             // In count-only mode obj may be null; otherwise both arguments are required.
-            if ((computeMode & BodyTouchComputeMode.kJustCountTouching) != BodyTouchComputeMode.kJustCountTouching)
+            if ((computeMode & BodyTouchComputeMode.kDefault) != BodyTouchComputeMode.kDefault)
             {
                 if (obj == null || bodyTouchDataArray == null)
                 {
@@ -722,15 +722,15 @@ namespace Jalranix.DrxUtils
                 return ResultStatus.kInvalidInput;
             }
 
-            BodyTouchComputeMode computeMode = BodyTouchComputeMode.kNone;
+            BodyTouchComputeMode computeMode = BodyTouchComputeMode.kDefault;
 
-            // Ignoring horizontal profiles selects kMergeFaces, and ignoring vertical profiles
-            // adds kNeedZBody. Results from every body accumulate in bodyTouchDataArray, but the
+            // Ignoring horizontal profiles selects kIgnoreHorizontal, and ignoring vertical profiles
+            // adds kIgnoreVertical. Results from every body accumulate in bodyTouchDataArray, but the
             // status is that of the last body.
-            computeMode = !ignoreHorizontalProfiles ? BodyTouchComputeMode.kNone : BodyTouchComputeMode.kMergeFaces;
+            computeMode = !ignoreHorizontalProfiles ? BodyTouchComputeMode.kDefault : BodyTouchComputeMode.kIgnoreHorizontal;
             if (ignoreVerticalProfiles)
             {
-                computeMode |= (BodyTouchComputeMode.kNeedZBody);
+                computeMode |= (BodyTouchComputeMode.kIgnoreVertical);
             }
 
             int nCount = bodyArray.size();

@@ -647,20 +647,20 @@ namespace Jalranix.DrxUtils
                 double angle = XYZ.BasisZ.AngleTo( mPlane.Normal );
 
                 // skip horizontal faces if requested
-                if ((computeMode & BodyTouchComputeMode.ExcludeHorizontal) != 0 &&
+                if ((computeMode & BodyTouchComputeMode.kIgnoreHorizontal) != 0 &&
                     (DrxUtilDb.isEqual( angle, 0.0)   ||	DrxUtilDb.isEqual( angle, Math.PI)))
                 {
                     return ResultStatus.kNotImplementable;
                 }
 
                 // skip vertical faces if requested
-                if ((computeMode & BodyTouchComputeMode.ExcludeVertical) != 0 && 
+                if ((computeMode & BodyTouchComputeMode.kIgnoreVertical) != 0 && 
                     (DrxUtilDb.isEqual( angle, Math.PI/2.0) 
                     || DrxUtilDb.isEqual( angle, 3.0*Math.PI/2.0) ))
                     return ResultStatus.kNotImplementable;
 
                 // skip faces that do not face downwards if requested
-                if ((computeMode & (BodyTouchComputeMode.BottomFacesOnly | BodyTouchComputeMode.FirstFaceOnly)) != 0 && 
+                if ((computeMode & (BodyTouchComputeMode.kGetDownFaces | BodyTouchComputeMode.kIgnoreUpFaces)) != 0 && 
                     (DrxUtilDb.isSmaller( angle, Math.PI/2.0) || DrxUtilDb.isEqual( angle, Math.PI/2.0)))
                     return ResultStatus.kNotImplementable;
 
@@ -718,7 +718,7 @@ namespace Jalranix.DrxUtils
                 // In FirstFaceOnly mode the opposite faces are ignored, and ownership of the
                 // profile passes to mProfile, so prof is cleared to stop the caller from disposing
                 // it.
-                if ((computeMode & BodyTouchComputeMode.FirstFaceOnly) != 0)
+                if ((computeMode & BodyTouchComputeMode.kIgnoreUpFaces) != 0)
                 {
                     // the outer rings profiles must not be void
                     // so make sure we have no void exterior rings
@@ -829,7 +829,7 @@ namespace Jalranix.DrxUtils
 
                 mProfile.makeAllExteriorRingsNonVoid();
 
-                if ((computeMode & BodyTouchComputeMode.OuterContourOnly) != 0)
+                if ((computeMode & BodyTouchComputeMode.kGetOuterContour) != 0)
                 {
                     //we are only interested in the outer contour; throw away the voids - they should be present in both planes anyway
                     DrxGeometry.DrxGeProfile outerIntersectContour = mProfile.getOuterContour();

@@ -464,7 +464,7 @@ namespace Jalranix.PrilavelGeometry
                     resultStatus = prilavelSolid.extrude(current, extrusionVector, zOffset);
                     if (resultStatus == ResultStatus.kOk)
                     {
-                        resultStatus = boolOper(prilavelSolid, DrxBoolOperType.Unite);
+                        resultStatus = boolOper(prilavelSolid, DrxBoolOperType.kBoolOperUnite);
                     }
                 }
             }
