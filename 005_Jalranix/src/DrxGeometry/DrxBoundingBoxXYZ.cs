@@ -76,12 +76,12 @@ namespace Jalranix.DrxGeometry
             }
             // Adding both the min and the max of each overlap range rebuilds that range exactly.
             // For example, an X overlap of 2..5 gives an X range of 2..5.
-            intersectionBox.mRangeX.add(rangeX.Min);
-            intersectionBox.mRangeX.add(rangeX.Max);
-            intersectionBox.mRangeY.add(rangeY.Min);
-            intersectionBox.mRangeY.add(rangeY.Max);
-            intersectionBox.mRangeZ.add(rangeZ.Min);
-            intersectionBox.mRangeZ.add(rangeZ.Max);
+            intersectionBox.mRangeX.Include(rangeX.Min);
+            intersectionBox.mRangeX.Include(rangeX.Max);
+            intersectionBox.mRangeY.Include(rangeY.Min);
+            intersectionBox.mRangeY.Include(rangeY.Max);
+            intersectionBox.mRangeZ.Include(rangeZ.Min);
+            intersectionBox.mRangeZ.Include(rangeZ.Max);
             return true;
         }
 
@@ -135,9 +135,9 @@ namespace Jalranix.DrxGeometry
         /// </summary>
         public void add(double x, double y, double z)
         {
-            mRangeX.add(x);
-            mRangeY.add(y);
-            mRangeZ.add(z);
+            mRangeX.Include(x);
+            mRangeY.Include(y);
+            mRangeZ.Include(z);
         }
 
         public virtual ResultStatus add(XYZ point)
@@ -444,17 +444,17 @@ namespace Jalranix.DrxGeometry
         public void addX(double x)
         {
             // Widens only the X range, so the other axes stay as they are, possibly uninitialized.
-            mRangeX.add(x);
+            mRangeX.Include(x);
         }
 
         public void addY(double y)
         {
-            mRangeY.add(y);
+            mRangeY.Include(y);
         }
 
         public void addZ(double z)
         {
-            mRangeZ.add(z);
+            mRangeZ.Include(z);
         }
 
         public void reset()

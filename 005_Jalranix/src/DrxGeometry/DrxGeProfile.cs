@@ -310,7 +310,7 @@ namespace Jalranix.DrxGeometry
 			uniteAllRings(false);
 
 			if (isSelfIntersecting())
-				rs = validateSelfIntersecting();
+				rs = validateSelfIntersecting2();
 
 			return rs;
 		}
@@ -1338,7 +1338,7 @@ public void uniteAllRings2()
 		/// <returns>ResultStatus value</returns>
 		public ResultStatus getHeightAndWidth(XYZ verticalAxis, ref double dHeight, ref double dWidth)
 		{
-			Jalranix.PrilavelGeometry.PrilavelBoundingBoxUV box = new DrxBoundingBoxUV();
+			Jalranix.PrilavelGeometry.PrilavelBoundingBoxUV box = new Jalranix.PrilavelGeometry.PrilavelBoundingBoxUV();
 			if (verticalAxis == null)
 				return ResultStatus.kInvalidInput;
 
@@ -1385,11 +1385,11 @@ public void uniteAllRings2()
 			return XYZ.BasisY;
 		}
 
-		public bool isSelfIntersecting()
+		public unsafe bool isSelfIntersecting()
 		{
 			// Only the first ring is tested.
 			if (mRings.Count > 0 && mRings[0] != null && mRings[0].Segments != null)
-				return (DrxUtilMarshal.isContourSelfIntersecting(mRings[0].Segments) == 1);
+				return (NativeGeometry.isContourSelfIntersecting((contour2d*)mRings[0].Segments) == 1);
 			else
 				return false;
 		}

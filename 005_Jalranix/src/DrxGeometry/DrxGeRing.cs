@@ -81,7 +81,7 @@ namespace Jalranix.DrxGeometry
         {
             // The native API takes 0 or 1 instead of a bool.
             int val = bCheckInfo ? 1 : 0;
-            NativeGeometry.joinCollinearCurvesOnContour(mSegments, val);
+            NativeGeometry.joinCollinearCurvesOnContour(mSegments, val != 0);
             
         }
         
@@ -235,7 +235,7 @@ namespace Jalranix.DrxGeometry
             if (null == orientation)
                 return ResultStatus.kInvalidData;
             
-            DrxBoundingBoxUV bbox = new DrxBoundingBoxUV();
+            Jalranix.PrilavelGeometry.PrilavelBoundingBoxUV bbox = new Jalranix.PrilavelGeometry.PrilavelBoundingBoxUV();
             if (null == bbox)
                 return ResultStatus.kInvalidData;
             

@@ -777,8 +777,8 @@ namespace Jalranix.DrxUtils
                 // The range is 5° to 175°. A vertical profile counts when its horizontal direction
                 // is at least 5° away from parallel to the curve's plan direction, in either
                 // sense.
-                horizontalCurveRange.add(5.0 * Math.PI / 180.0);
-                horizontalCurveRange.add(175.0 * Math.PI / 180.0);
+                horizontalCurveRange.Include(5.0 * Math.PI / 180.0);
+                horizontalCurveRange.Include(175.0 * Math.PI / 180.0);
 
                 DrxBodyTouchData data;
                 for (int index = 0; index < mTouchingProfiles.size(); index++)

@@ -532,7 +532,7 @@ namespace Jalranix.DrxUtils
                                         // the original profile is however sufficient for B-R calculations.
                                         if (pData.mProfile.isSelfIntersecting())
                                         {
-                                            pData.mProfile.validateSelfIntersecting();
+                                            pData.mProfile.validateSelfIntersecting2();
                                         }
                                     }
 
@@ -770,14 +770,14 @@ namespace Jalranix.DrxUtils
                 // the original profile is however sufficient for B-R calculations.
                 if (prof.isSelfIntersecting())
                 {
-                    prof.validateSelfIntersecting();
+                    prof.validateSelfIntersecting2();
                 }
 
                 prof1.makeAllExteriorRingsNonVoid();
 
                 if (prof1.isSelfIntersecting())
                 {
-                    prof1.validateSelfIntersecting();
+                    prof1.validateSelfIntersecting2();
                 }
 
                 // do the intersect of A&B and set intersect to mProfile

@@ -1250,7 +1250,7 @@ namespace Jalranix.DrxUtils
                         var planarFace = face as PlanarFace;
                         if (planarFace == null) continue;
                         if (DrxUtil.compare(planarFace.FaceNormal, downVec) != DrxEnums.CompareStatus.kEquals) continue;
-                        range.add(planarFace.Origin.Z);
+                        range.Include(planarFace.Origin.Z);
                     }
                 }
                 // When no downward face is found, the range's default Max is returned with

@@ -1,0 +1,62 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Jalranix.DrxGeometry;
+using Xunit;
+
+namespace Jalranix.Tests.p005
+{
+    public class DrxGeometryTests
+    {
+        private static DrxGeRing Rect(double x0, double y0, double x1, double y1)
+        {
+            return DrxGeRing.createFromSortedSegmentCurves(new List<XYZ> {
+                new XYZ(x0, y0, 0), new XYZ(x1, y0, 0), new XYZ(x1, y1, 0), new XYZ(x0, y1, 0) });
+        }
+
+        // A ring built from its corners: closed, its area by the shoelace formula, and which
+        // points lie inside it.
+        [Fact]
+        public void RingFromCornersHasItsAreaAndContainsItsInside()
+        {
+            using (DrxGeRing ring = Rect(0, 0, 4, 3))
+            {
+                Assert.True(ring.isClosed());
+                Assert.Equal(4, ring.SegmentCount);
+                Assert.Equal(12.0, ring.Area, 9);
+                Assert.Equal(14.0, ring.Perimeter, 9);
+                Assert.True(ring.isPointInsideRing(new UV(1, 1)));
+                Assert.False(ring.isPointInsideRing(new UV(5, 1)));
+            }
+        }
+
+        // A hole lowers the profile's area, and a point in the hole is outside the profile.
+        [Fact]
+        public void ProfileWithHoleSubtractsItsArea()
+        {
+            using (DrxGeProfile profile = new DrxGeProfile())
+            {
+                profile.addRing(Rect(0, 0, 10, 10));
+                DrxGeRing hole = Rect(2, 2, 4, 4);
+                hole.IsVoid = true;
+                profile.addRing(hole);
+                Assert.Equal(96.0, profile.Area, 9);
+                Assert.False(profile.isPointInsideContour2(new UV(3, 3)));
+                Assert.True(profile.isPointInsideContour2(new UV(6, 6)));
+            }
+        }
+
+        // Two overlapping squares unite into one ring; cutting one from the other leaves the rest.
+        [Fact]
+        public void ProfilesUniteAndSubtract()
+        {
+            DrxGeProfile a = new DrxGeProfile(), b = new DrxGeProfile();
+            a.addRing(Rect(0, 0, 2, 2));
+            b.addRing(Rect(1, 1, 3, 3));
+            DrxGeProfile union = a.unionWith(b);
+            Assert.Equal(1, union.RingCount);
+            Assert.Equal(7.0, union.Area, 6);
+            Assert.Equal(3.0, a.subtractProfile(b).Area, 6);
+            Assert.Equal(1.0, a.intersectWith(b).Area, 6);
+        }
+    }
+}
