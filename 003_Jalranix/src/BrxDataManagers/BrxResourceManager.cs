@@ -145,6 +145,21 @@ public class BrxResourceManager : IDisposable
         return getString(true, resID);
     }
 
+    /// <summary>
+    /// A bitmap resource, looked up in the same culture as the strings; null when it is missing.
+    /// </summary>
+    public System.Drawing.Bitmap getBitmap(string resID)
+    {
+        try
+        {
+            return mResMgr?.GetObject(resID, mCultInfo) as System.Drawing.Bitmap;
+        }
+        catch (Exception)
+        {
+            return null;
+        }
+    }
+
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)]
     bool disposing)
     {

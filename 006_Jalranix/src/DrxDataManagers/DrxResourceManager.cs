@@ -146,6 +146,21 @@ public class DrxResourceManager : IDisposable
     }
 
     /// <summary>
+    /// A bitmap resource, looked up in the same culture as the strings; null when it is missing.
+    /// </summary>
+    public System.Drawing.Bitmap getBitmap(string resID)
+    {
+        try
+        {
+            return mResMgr?.GetObject(resID, mCultInfo) as System.Drawing.Bitmap;
+        }
+        catch (Exception)
+        {
+            return null;
+        }
+    }
+
+    /// <summary>
     /// An icon resource, looked up in the same culture as the strings; null when it is missing.
     /// </summary>
     public System.Drawing.Icon getIcon(string resID)

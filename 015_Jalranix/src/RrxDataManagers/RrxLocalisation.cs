@@ -380,6 +380,21 @@ namespace Jalranix.RrxDataManagers
 			return getString(true, resID);
 		}
 
+		/// <summary>
+		/// A bitmap resource, looked up in the same culture as the strings; null when it is missing.
+		/// </summary>
+		public System.Drawing.Bitmap getBitmap(string resID)
+		{
+			try
+			{
+				return mResMgr == null ? null : mResMgr.GetObject(resID, mCultInfo) as System.Drawing.Bitmap;
+			}
+			catch (Exception)
+			{
+				return null;
+			}
+		}
+
         /// <summary>
         /// Releases owned objects only when called through Dispose(), not from a finalizer path.
         /// </summary>

@@ -39,7 +39,7 @@ namespace Jalranix.BrxData.BrxProperties
         ResultStatus startSubdialog(object value);
         ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result);
         ResultStatus getSubDataArray(BrxIDataProperties data, ref BrxArray dataArr);
-        BrxInt64InfoSortedArray getPropertyValueBackupArray();
+        BrxIntInfoSortedArray getPropertyValueBackupArray();
     }
 
     /// <summary>
