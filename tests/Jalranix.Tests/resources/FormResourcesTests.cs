@@ -6,6 +6,8 @@ using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Windows.Forms;
+using Jalranix.DrxDataManagers;
+using Jalranix.DrxEnums;
 using Xunit;
 
 namespace Jalranix.Tests.resources
@@ -23,6 +25,7 @@ namespace Jalranix.Tests.resources
             return new[]
             {
                 "Jalranix.RrxUi.RrxDialogSimpleData",
+                "Jalranix.DrxUi.DrxUiProgressTaskDialog",
                 "Jalranix.RrxUi.RrxUiDialogDuplicate",
                 "Jalranix.RrxUi.RrxUiDialogRename",
             }.Select(n => new object[] { n });
@@ -44,6 +47,9 @@ namespace Jalranix.Tests.resources
         public void ControlsGetTheirTextsFromTheResources(string typeName)
         {
             Type type = sAssembly.GetType(typeName, true);
+            // The Drx dialogs read their strings through these modules, registered as the host does.
+            DrxResourceManagerProvider.setResourceAssembly(Modules.kDrxBase, sAssembly);
+            DrxResourceManagerProvider.setResourceAssembly(Modules.kBaseUi, sAssembly);
             ResourceSet set = new ResourceManager(type).GetResourceSet(CultureInfo.InvariantCulture, true, false);
             using (Form form = Create(type))
             {
