@@ -203,7 +203,7 @@ namespace Jalranix.BrxData
                                 {
                                     if (this.mUiShowWhenFilteredValue.GetType() != typeof(double))
                                     {
-                                        brxPropertyParameters.set_Status(PropertyParametersStatus.NotNumeric, true);
+                                        brxPropertyParameters[PropertyParametersStatus.NotNumeric] = true;
                                     }
                                 }
                                 flag2 = true;
@@ -236,7 +236,7 @@ namespace Jalranix.BrxData
                                 if ((this.mUiShowWhenFilteredValue != null && this.mUiShowWhenFilteredValue.GetType() != typeof(double))
                                     || (this.mUiShowWhenValueNotSet != null && this.mUiShowWhenValueNotSet.GetType() != typeof(double)))
                                 {
-                                    brxPropertyParameters.set_Status(PropertyParametersStatus.NotNumeric, true);
+                                    brxPropertyParameters[PropertyParametersStatus.NotNumeric] = true;
                                 }
                             }
                             else
@@ -249,13 +249,13 @@ namespace Jalranix.BrxData
                             // Empty text, read-only, not available and not overridable, plus the
                             // explicit NotAvailable status.
                             brxPropertyParameters.setValue("", context.Add, true, true, false, null);
-                            brxPropertyParameters.set_Status(PropertyParametersStatus.kNotAvailable, true);
+                            brxPropertyParameters[PropertyParametersStatus.kNotAvailable] = true;
                         }
                         // ValueNotSet is flagged whenever the field is unset, whichever display
                         // branch ran above.
                         if (brxFieldDataDouble.ValueNotSet)
                         {
-                            brxPropertyParameters.set_Status(PropertyParametersStatus.ValueNotSet, true);
+                            brxPropertyParameters[PropertyParametersStatus.kInitialValueNotSet] = true;
                         }
                     }
                     if (this.mbUiProcessModified)
@@ -266,17 +266,17 @@ namespace Jalranix.BrxData
                         brxQuantityData.getGeneralFieldValueExt(490, ref valueInt);
                         if (valueInt != 5)
                         {
-                            brxPropertyParameters.set_Status(PropertyParametersStatus.NotProcessed, true);
+                            brxPropertyParameters[PropertyParametersStatus.NotProcessed] = true;
                         }
                         // A field listed as modified is flagged Modified. Read-only is cleared
                         // only when overriding is allowed, calculation is not skipped and
                         // read-only is not forced.
                         if (brxQuantityData.ModifiedFields.find((int)this.mDataField, 0, ref fieldIndex))
                         {
-                            brxPropertyParameters.set_Status(PropertyParametersStatus.Modified, true);
+                            brxPropertyParameters[PropertyParametersStatus.Modified] = true;
                             if (this.mbUiCanBeOverriden && !context.SkipCalculation && !this.mbUiProcessReadOnly)
                             {
-                                brxPropertyParameters.set_Status(PropertyParametersStatus.kReadOnly, false);
+                                brxPropertyParameters[PropertyParametersStatus.kReadOnly] = false;
                             }
                         }
                     }

@@ -235,7 +235,7 @@ namespace Jalranix.BrxData
                                         null);
                     }
 
-                    prop.set_Status(PropertyParametersStatus.kValueOverridden, true);
+                    prop[PropertyParametersStatus.kValueOverridden] = true;
                 }
                 else
                 {

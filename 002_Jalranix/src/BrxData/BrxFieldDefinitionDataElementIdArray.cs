@@ -119,7 +119,7 @@ namespace Jalranix.BrxData
 							}
 							else
 							{
-								brxPropertyString.DataField = (short)this.mDataField;
+								brxPropertyString.DataField = this.mDataField;
 								// Only entries that are data validations are copied onto the
 								// property; anything else in the list is skipped.
 								int i = 0;

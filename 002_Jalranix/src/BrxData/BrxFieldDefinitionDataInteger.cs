@@ -231,7 +231,7 @@ namespace Jalranix.BrxData
                         }
                         else
                         {
-                            oField = oQuantities.FieldArray[mnDataIndex];
+                            oField = oQuantities.FieldArray[mnDataIndex] as BrxFieldDataInteger;
 
                             if (oField == null)
                             {
@@ -357,7 +357,7 @@ namespace Jalranix.BrxData
                 }
                 else
                 {
-                    oData = oQuantities.FieldArray[mnDataIndex];
+                    oData = oQuantities.FieldArray[mnDataIndex] as BrxFieldDataInteger;
 
                     if (oData == null)
                     {
@@ -473,7 +473,7 @@ namespace Jalranix.BrxData
                     }
                     else
                     {
-                        oField = oQuantities.FieldArray[mnDataIndex];
+                        oField = oQuantities.FieldArray[mnDataIndex] as BrxFieldDataInteger;
 
                         if (oField == null)
                         {
@@ -550,7 +550,7 @@ namespace Jalranix.BrxData
                     }
                     else
                     {
-                        oField = oQuantities.FieldArray[mnDataIndex];
+                        oField = oQuantities.FieldArray[mnDataIndex] as BrxFieldDataInteger;
 
                         if (oField == null)
                         {

@@ -176,7 +176,7 @@ namespace Jalranix.BrxData
                     // as invalid data.
                     if( null != fieldData2 && fieldData2.GetType() == typeof( BrxFieldDataString ) )
                     {
-                        BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex];
+                        BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex] as BrxFieldDataString;
 
                         if( null == fieldStringData )
                             return ResultStatus.kFail;
@@ -207,7 +207,7 @@ namespace Jalranix.BrxData
                                 // always raises it.
                                 if ( (mUiShowWhenFilteredValue != null && mUiShowWhenFilteredValue.GetType() != typeof(double)) ||
                                     (placeholder != null && placeholder.GetType()!=typeof(double) ) )
-                                    propParams.set_Status(PropertyParametersStatus.kBPProperty, true);
+                                    propParams[PropertyParametersStatus.kBPProperty] = true;
 
                             }
 
@@ -220,7 +220,7 @@ namespace Jalranix.BrxData
                         if(mbUiProcessModified)
                         { 
                             // put grayish (modified)
-                            propParams.set_Status(PropertyParametersStatus.kPropertyModified, true);
+                            propParams[PropertyParametersStatus.kPropertyModified] = true;
                             int loc = 0;
                             // The overridden marker is set only when this field's id is found in
                             // the item's ModifiedFields, which getDataFromDialog fills after an
@@ -228,13 +228,13 @@ namespace Jalranix.BrxData
                             if(quantityData.ModifiedFields.find((int)mDataField, 0, ref loc))
                             {
                                 // ring around (overridden)
-                                propParams.set_Status(PropertyParametersStatus.kPropertyOverRidden, true);
+                                propParams[PropertyParametersStatus.kPropertyOverRidden] = true;
                                 if(mbUiCanBeOverriden)
                                 {
                                     // An overridden field that may be overridden has kCanBeReset
                                     // cleared here; the status is only ever set to false in this
                                     // method.
-                                    propParams.set_Status(PropertyParametersStatus.kCanBeReset, false);
+                                    propParams[PropertyParametersStatus.kCanBeReset] = false;
                                 }
                             }
                         }
@@ -246,7 +246,7 @@ namespace Jalranix.BrxData
                         }
                         else
                         {
-                            propParams.set_Status(PropertyParametersStatus.kRing, mbUiCanBeOverriden);
+                            propParams[PropertyParametersStatus.kRing] = mbUiCanBeOverriden;
 
                         }
                     }
@@ -325,7 +325,7 @@ namespace Jalranix.BrxData
 
             if( null != fieldData2 && fieldData2.GetType() == typeof( BrxFieldDataString ) )
             {
-                BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex];
+                BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex] as BrxFieldDataString;
 
                 if( null == fieldStringData )
                     return ResultStatus.kFail;
@@ -348,7 +348,7 @@ namespace Jalranix.BrxData
                 // change but the cell is available and the field can be overridden; in that second
                 // case the cell's current value is used instead, so an override is kept even if
                 // the user did not retype it.
-                if( ResultStatus.kOk == status || (!prop.Value.get_Status( PropertyStatus.kNotAvailable) && mbUiCanBeOverriden))
+                if( ResultStatus.kOk == status || (!prop.Value[PropertyStatus.kNotAvailable] && mbUiCanBeOverriden))
                 {
                     if( ResultStatus.kNotModified == status )
                     {
@@ -411,7 +411,7 @@ namespace Jalranix.BrxData
 
                 if( null != fieldData2 && fieldData2.GetType() == typeof( BrxFieldDataString ) )
                 {
-                    BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex];
+                    BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex] as BrxFieldDataString;
 
                     if( null == fieldStringData )
                         return ResultStatus.kFail;
@@ -467,7 +467,7 @@ namespace Jalranix.BrxData
 
                 if( null != fieldData2 && fieldData2.GetType() == typeof( BrxFieldDataString ) )
                 {
-                    BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex];
+                    BrxFieldDataString fieldStringData = quantityData.FieldArray[mnDataIndex] as BrxFieldDataString;
 
                     if( null == fieldStringData )
                         return ResultStatus.kFail;

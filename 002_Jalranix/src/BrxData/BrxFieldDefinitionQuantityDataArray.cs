@@ -118,7 +118,7 @@ namespace Jalranix.BrxData
                             // multiple values.
                             if (fd.Value != null && fd.Value.size() > 1)
                             {
-                                param.set_Status(PropertyParametersStatus.eMultipleValues, true);
+                                param[PropertyParametersStatus.eMultipleValues] = true;
                             }
                             break;
                         }

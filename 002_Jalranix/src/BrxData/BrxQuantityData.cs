@@ -715,7 +715,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
                   if (propertyValue != null)
                   {
-                    if (!propertyValue.get_Status(PropertyStatus.kModified) && !propertyValue.get_Status(PropertyStatus.kModified))
+                    if (!propertyValue[PropertyStatus.kModified] && !propertyValue[PropertyStatus.kModified])
                       context.IntValue = 1;
                   }
                 }
@@ -2690,7 +2690,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         // When the value came from the model (kCadModified), the record is re-read from the
         // dialog. Dependent fields then use the precise internal value rather than the rounded
         // display value.
-        if (propertyValue2 != null && propertyValue2.get_Status(PropertyStatus.kModified))
+        if (propertyValue2 != null && propertyValue2[PropertyStatus.kModified])
         {
           BrxQuantityData currQuantityData = properties.CurrentData as BrxQuantityData;
           if (currQuantityData == null)
