@@ -392,6 +392,20 @@ namespace Jalranix.BrxParameters
         /// The key is chosen from this instance: its GUID if set, else its built-in parameter, else
         /// its name. When the other side lacks that key, -1 is returned.
         /// </summary>
+        /// <summary>
+        /// Takes the definition's identity: its name, the GUID of a shared definition and the
+        /// built-in parameter of an internal one (the other two stay empty/INVALID).
+        /// </summary>
+        public void set(Definition definition)
+        {
+            mDefinition = definition;
+            msName = (definition != null) ? definition.Name : null;
+            ExternalDefinition externalDefinition = definition as ExternalDefinition;
+            mGuid = (externalDefinition != null) ? externalDefinition.GUID : System.Guid.Empty;
+            InternalDefinition internalDefinition = definition as InternalDefinition;
+            mBuiltInParameter = (internalDefinition != null) ? internalDefinition.BuiltInParameter : BuiltInParameter.INVALID;
+        }
+
         public virtual int CompareTo(object obj)
         {
             BrxParameterDefinitionId mObj = obj as BrxParameterDefinitionId;

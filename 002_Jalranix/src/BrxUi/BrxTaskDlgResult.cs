@@ -1,0 +1,202 @@
+using System;
+
+
+using BrxEnums = Jalranix.BrxEnums;
+using BrxDataMgrs = Jalranix.BrxDataManagers;
+using System.Windows.Forms;
+
+namespace Jalranix.BrxUi
+{
+	/// <summary>
+	/// Maps a ResultStatus to the title, instruction and content text of a task dialog.
+	/// </summary>
+	public class BrxTaskDlgResult
+	{
+		public void toString(BrxEnums.ResultStatus status, Object minVal, Object maxVal, BrxEnums.ValidationRangeType rangeType)
+		{
+			BrxDataMgrs.BrxResourceManager resMgr = BrxDataMgrs.BrxResourceManagerProvider.getResourceManager((BrxEnums.Modules)BrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
+
+			// These defaults remain for any status not handled by the switch, including kSuccess.
+			this.msTitle = "ErRoR";
+			this.msMainInstruction = "";
+			this.msContentText = "NoTiMpLeMeNtEdYeT";
+			this.msDetailText = "---";
+			switch (status)
+			{
+				case BrxEnums.ResultStatus.kInvalidInput:
+				{
+					this.Title = resMgr.getString("TaskDialog_InvalidValue_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_InvalidValue_Instr");
+					this.ContentText = resMgr.getString("TaskDialog_InvalidValue_Content");
+					break;
+				}
+				case BrxEnums.ResultStatus.kFail:
+					// Only the instruction is set for this status, so the title and content keep
+					// their defaults.
+					this.MainInstruction = "kFail";
+					break;
+				case BrxEnums.ResultStatus.kConversionFailed:
+					this.MainInstruction = "kConversionFailed";
+					break;
+				case BrxEnums.ResultStatus.kConvertWrongUnitType:
+					this.Title = resMgr.getString("TaskDialog_ConvertWrongUnit_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_ConvertWrongUnit_Instr");
+					string temp = resMgr.getString("TaskDialog_ConvertWrongUnit_Content");
+					// The unit name comes from UnitType, which must be set before calling;
+					// otherwise the field's default value is used.
+					this.ContentText = string.Format(temp, getStringFromUnitType(mUnitType));
+					break;
+				case BrxEnums.ResultStatus.kOutOfRange:
+				{
+					this.Title = resMgr.getString("TaskDialog_OutOfRange_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_OutOfRange_Instr");
+					// The content lists the allowed bounds, formatted according to the range type.
+					this.ContentText = getStringForRange(minVal, maxVal, rangeType);
+					break;
+				}
+				case BrxEnums.ResultStatus.kAlreadyInList:
+				{
+					this.Title = resMgr.getString("TaskDialog_TypeDuplicate_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_TypeDuplicate_Instr");	
+					this.ContentText = resMgr.getString("TaskDialog_TypeDuplicate_Content");
+					break;
+				}
+				case BrxEnums.ResultStatus.kNotNumeric:
+					this.MainInstruction = "kNotNumeric";
+					break;
+				case BrxEnums.ResultStatus.kNotInteger:
+				{
+					this.Title = resMgr.getString("TaskDialog_NotInteger_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_NotInteger_Instr");
+					this.ContentText = resMgr.getString("TaskDialog_NotInteger_Content");
+					break;
+				}
+				case BrxEnums.ResultStatus.kNotAlphaNumeric:
+					this.MainInstruction = "kNotAlphaNumeric";
+					break;
+				case BrxEnums.ResultStatus.kEmptyString:
+				{
+					this.Title = resMgr.getString("TaskDialog_EmptyString_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_EmptyString_Instr");
+					this.ContentText = resMgr.getString("TaskDialog_EmptyString_Content");
+					break;
+				}
+				case BrxEnums.ResultStatus.kContainsSpecialChars:
+				{
+					this.Title = resMgr.getString("TaskDialog_SpecialChars_Title");
+					this.MainInstruction = resMgr.getString("TaskDialog_SpecialChars_Instr");
+					// The content is cleared so the default placeholder text is not shown for this
+					// status.
+					this.ContentText = "";
+					break;
+				}
+			}
+		}
+
+		//////////////////////////////////////////////////////////////////////
+		//						protected members implementation			//
+		//////////////////////////////////////////////////////////////////////
+
+		protected string getStringForRange(Object minVal, Object maxVal, BrxEnums.ValidationRangeType rangeType)
+		{
+			string sTemp;
+			BrxDataMgrs.BrxResourceManager resMgr = BrxDataMgrs.BrxResourceManagerProvider.getResourceManager((BrxEnums.Modules)BrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
+			if (BrxEnums.ValidationRangeType.kLeftClosedRightClosed == rangeType)
+			{
+				sTemp = resMgr.getString("ERROR_NotInRange_LeftClosedRightClosed");
+			}
+			else if (BrxEnums.ValidationRangeType.kLeftClosedRightOpened == rangeType)
+			{
+				sTemp = resMgr.getString("ERROR_NotInRange_LeftClosedRightOpened");	
+			}
+			else if (BrxEnums.ValidationRangeType.kLeftOpenedRightClosed == rangeType)
+			{
+				sTemp = resMgr.getString("ERROR_NotInRange_LeftOpenedRightClosed");	
+			}
+			else if (BrxEnums.ValidationRangeType.kLeftOpenedRightOpened == rangeType)
+			{
+				sTemp = resMgr.getString("ERROR_NotInRange_LeftOpenedRightOpened");
+			}
+			else
+			{
+				sTemp = resMgr.getString("ERROR_NotInRange");
+			}
+			// The resource string is expected to use {0} for the minimum and {1} for the maximum.
+			return string.Format(sTemp, minVal, maxVal);
+		}
+
+		protected string getStringFromUnitType(BrxEnums.Units type)
+		{
+			string strUnit;
+			BrxDataMgrs.BrxResourceManager resMgr = BrxDataMgrs.BrxResourceManagerProvider.getResourceManager((BrxEnums.Modules)BrxEnums.Modules.kBaseUi, System.Reflection.Assembly.GetExecutingAssembly());
+
+			// Any unit other than length, area or volume yields an empty string.
+			strUnit = "";
+			if (BrxEnums.Units.kLength == type)
+			{
+				strUnit = resMgr.getString("UnitType_Length");
+			}
+			else if (BrxEnums.Units.kArea == type)
+			{
+				strUnit = resMgr.getString("UnitType_Area");
+			}
+			else if (BrxEnums.Units.kVolume == type)
+			{
+				strUnit = resMgr.getString("UnitType_Volume");
+			}
+			return strUnit;
+		}
+
+		private string msTitle;
+		private string msMainInstruction;
+		private string msContentText;
+		private string msDetailText;
+		private BrxEnums.Units mUnitType;
+
+		public string Title
+		{
+			get {
+				return msTitle;
+			}
+			set {
+				msTitle = value;
+			}
+		}
+		public string MainInstruction
+		{
+			get {
+				return msMainInstruction;
+			}
+			set {
+				msMainInstruction = value;
+			}
+		}
+		public string ContentText
+		{
+			get {
+				return msContentText;
+			}
+			set {
+				msContentText = value;
+			}
+		}
+		public string DetailText
+		{
+			get {
+				return msDetailText;
+			}
+			set {
+				msDetailText = value;
+			}
+		}
+		public BrxEnums.Units UnitType
+		{
+			get {
+				return mUnitType;
+			}
+			set {
+				mUnitType = value;
+			}
+		}
+	}
+}
