@@ -765,7 +765,7 @@ namespace Jalranix.DrxData
             get
             {
                 DrxAlgorithmContextData context = new DrxAlgorithmContextData();
-                this.process(Jalranix.DrxEnums.ProcessType.kEvaluateFormula, context);
+                this.process(Jalranix.DrxEnums.ProcessType.kRuledComputationHeightValue, context);
                 return context.md;
             }
         }

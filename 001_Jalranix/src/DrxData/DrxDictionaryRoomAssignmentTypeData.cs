@@ -125,7 +125,7 @@ namespace Jalranix.DrxData
                     {
                         // Existing names are updated in place; new names are cloned from the
                         // default item and then take over the imported object itself.
-                        loItem.RoomCategoryData.copyFrom(loData);
+                        loItem.RoomCategoryData.copyFrom(loData, -1);
                     }
                     else
                     {

@@ -61,7 +61,7 @@ namespace Jalranix.DrxData
         return -10;
       // Objects of another type are compared through DrxUtil.compare against this entry's element.
       if (!(obj is DrxRoomGroupSelectionData data))
-        return DrxUtil.compare(mRoomGroup, obj);
+        return (int)DrxUtil.compare(mRoomGroup, obj);
       Element roomGroup = data.mRoomGroup;
       if (roomGroup == null)
         return -10;
@@ -127,7 +127,7 @@ namespace Jalranix.DrxData
           return ResultStatus.kFail;
         // Setting must be opened on the grid before any value is written, passing this entry and
         // the add flag from the context.
-        properties.beginSetingData((object) this, context.Add);
+        properties.beginSetingData(this, context.Add);
         string str1 = null;
         string str2 = null;
         // The manager fills str1 with the description and str2 with the number, so the order of
@@ -175,7 +175,7 @@ namespace Jalranix.DrxData
       DrxResourceManager resourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
       if (resourceManager == null)
         return ResultStatus.kFail;
-      properties.beginGettingData((object) this);
+      properties.beginGettingData(this);
       DrxPropertyArray propertyArray = (DrxPropertyArray) null;
       properties.getPropertyArray(ref propertyArray, resourceManager.getString("RoomGroupSelectionData_PropGroup"));
       // Only the selection flag is read back; the other rows are never copied into this entry.

@@ -107,10 +107,10 @@ namespace Jalranix.DrxData
 				// DIN
 				//
 				mRoomFamily.init("FileFamilyRoomTagDIN277-2016", "", 
-								 DrxFamily.Type.Room,
+								 DrxFamily.Type.kRoomTagType,
 								 DrxEnums.FamilyId.kACIRoom);
 				mSubRoomFamily.init("FileFamilySubRoomTagDIN277-2016", "", 
-									DrxFamily.Type.SubRoom,
+									DrxFamily.Type.kAnnotationSymbolType,
 									DrxEnums.FamilyId.kACISubRoom);
 			}
 			else
@@ -118,10 +118,10 @@ namespace Jalranix.DrxData
 				// all others
 				//
 				mRoomFamily.init("FileFamilyRoomTag", "", 
-								 DrxFamily.Type.Room,
+								 DrxFamily.Type.kRoomTagType,
 								 DrxEnums.FamilyId.kACIRoom);
 				mSubRoomFamily.init("FileFamilySubRoomTag", "", 
-									DrxFamily.Type.SubRoom,
+									DrxFamily.Type.kAnnotationSymbolType,
 									DrxEnums.FamilyId.kACISubRoom);
 			}
 		}

@@ -73,7 +73,7 @@ namespace Jalranix.DrxDataManagers
             if (deuAreaCalculationOptionsData == null)
                 return ResultStatus.kInvalidInput;
 
-            if (processType == ProcessType.msMainCriteria)
+            if (processType == ProcessType.kIgnoreSubRoomAreaMin)
             {
                 DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
                 if (algorithmContextData != null)
@@ -89,7 +89,7 @@ namespace Jalranix.DrxDataManagers
                     returnStatus = ResultStatus.kOk;
                 }
             }
-            else if (processType == ProcessType.msSecondaryCriteria)
+            else if (processType == ProcessType.kIgnoreSubRoomHeightMin)
             {
                 DrxAlgorithmContextData algorithmContextData = data as DrxAlgorithmContextData;
                 if (algorithmContextData != null)

@@ -27,3 +27,14 @@ namespace Jalranix.DrxEnums.DrxDeu
       NFAData
    }
 }
+
+namespace Jalranix.DrxEnums
+{
+   /// <summary>
+   /// What a custom data's type (DrxCustomData.Type) marks it as.
+   /// </summary>
+   public enum CustomDataType
+   {
+      kDataToMonitor = 0
+   }
+}

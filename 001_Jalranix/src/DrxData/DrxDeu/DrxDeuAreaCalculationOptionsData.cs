@@ -46,7 +46,7 @@ namespace Jalranix.DrxData.DrxDeu
          // block ends.
          using (Jalranix.DrxUtils.DrxTolerance lTol = new Jalranix.DrxUtils.DrxTolerance(1e-12))
          {
-            mnType = Jalranix.DrxEnums.CustomDataType.kDataToMonitor;
+            mnType = (int)Jalranix.DrxEnums.CustomDataType.kDataToMonitor;
             // This reads the current context when the object is built, so the context must already
             // exist. This applies to the static default as well.
             mdSubRoomAreaMin = Jalranix.DrxUtils.DrxContext.currentContext().units().convertMeterToFeetArea(0.1);
@@ -94,7 +94,7 @@ namespace Jalranix.DrxData.DrxDeu
       /// </summary>
       public override Jalranix.DrxEnums.ResultStatus process(Jalranix.DrxEnums.ProcessType processType, Object data)
       {
-         if (processType == Jalranix.DrxEnums.ProcessType.kReadAttributs)
+         if (processType == Jalranix.DrxEnums.ProcessType.kIgnoreSubRoomHeightMin)
          {
             // The caller must pass DrxAlgorithmContextData. Any other type, or null, gives
             // kInvalidParameter.
@@ -251,7 +251,7 @@ namespace Jalranix.DrxData.DrxDeu
                // A threshold row is flagged as user input only while its Ignore flag is false.
                // This appears to tie the row's editability to the yes/no choice.
                byte lUserInput = (Byte)(mbIgnoreSubRoomAreaMin ? 0 : 1);
-               lPar.setFloatValue(mdSubRoomAreaMin, vAdd, lUserInput == 1);
+               lPar.setFloatValue(mdSubRoomAreaMin, vAdd, lUserInput == 1, false, null);
                DrxPropertyBase.setPropertyValue(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropAreaMin), vPropArray, lPar);
             }
 
@@ -261,7 +261,7 @@ namespace Jalranix.DrxData.DrxDeu
 
                DrxPropertyUtil.setPropertyValueStringListYesNo(mbIgnoreSubRoomHeightMin, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore), vPropArray, vAdd);
                byte lUserInput = (Byte)(mbIgnoreSubRoomHeightMin ? 0 : 1);
-               lPar.setFloatValue(mdSubRoomHeightMin, vAdd, lUserInput == 1);
+               lPar.setFloatValue(mdSubRoomHeightMin, vAdd, lUserInput == 1, false, null);
                DrxPropertyBase.setPropertyValue(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropHeightMin), vPropArray, lPar);
             }
 
@@ -281,7 +281,7 @@ namespace Jalranix.DrxData.DrxDeu
                // maps onto the yes/no row the same way the ignore flags do for the other groups.
                DrxPropertyUtil.setPropertyValueStringListYesNo(mbIncludeNichesGreater, Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropIgnore), vPropArray, vAdd);
                byte lUserInput = (Byte)(mbIncludeNichesGreater ? 0 : 1);
-               lPar.setFloatValue(mdNichesHeightMin, vAdd, lUserInput == 1);
+               lPar.setFloatValue(mdNichesHeightMin, vAdd, lUserInput == 1, false, null);
                DrxPropertyBase.setPropertyValue(Jalranix.DrxUi.DrxUiStringResources.getString(Jalranix.DrxUi.DrxUiStringResources.EStrings.kAreaCalculationOptions_PropNicheDepthMin), vPropArray, lPar);
             }
          }
