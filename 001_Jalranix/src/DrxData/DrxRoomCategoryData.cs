@@ -171,7 +171,7 @@ namespace Jalranix.DrxData {
             ParametersType qParametersType = (ParametersType)context.Type;
             // Comments only: reuses the existing comments group and adds a string list with one
             // row per group entry, seeded from the room edit context.
-            if (ParametersType.kCommentsEdit == qParametersType) //comments only edit, in room edit dialog
+            if (ParametersType.kDlgRoomEdit == qParametersType) //comments only edit, in room edit dialog
             {
                 DrxPropertiesContextRoomEdit o = context as DrxPropertiesContextRoomEdit;
                 DrxUtils.DrxArray sExistingComments = null;
@@ -197,7 +197,7 @@ namespace Jalranix.DrxData {
                     }
                 }
             }
-            else if(ParametersType.kNonFunctionalAssignment == qParametersType)
+            else if(ParametersType.kDlgNFA == qParametersType)
             {
                 DrxPropertyArray pPropertyArray = null;
                 DrxResourceManager qResourceMgr = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
@@ -261,7 +261,7 @@ namespace Jalranix.DrxData {
             if ( null == properties )
                 return ResultStatus.kInvalidInput;
             ParametersType qType = (ParametersType)context.Type;
-            if(ParametersType.kCommentsEdit == qType)
+            if(ParametersType.kDlgRoomEdit == qType)
             {
                 DrxPropertyArray pPropertyArray = null;
                 properties.getPropertyArray(ref pPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatComments));
@@ -272,7 +272,7 @@ namespace Jalranix.DrxData {
                     DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditPropComments), pPropertyArray, parameters);
                 }
             }
-            else if(ParametersType.kNonFunctionalAssignment == qType)
+            else if(ParametersType.kDlgNFA == qType)
             {
                 DrxPropertyArray pPropertyArray = null;
                 // The non functional group is looked up but nothing is written to it.
@@ -320,7 +320,7 @@ namespace Jalranix.DrxData {
                 return ResultStatus.kInvalidInput;
             
             ParametersType qType = (ParametersType)context.Type;
-            if(ParametersType.kCommentsEdit == qType)
+            if(ParametersType.kDlgRoomEdit == qType)
             {
                 properties.getPropertyArray(ref pPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatComments));
                 if(null != pPropertyArray)
@@ -331,7 +331,7 @@ namespace Jalranix.DrxData {
                     }
                 }
             }
-            else if(ParametersType.kNonFunctionalAssignment == qType)
+            else if(ParametersType.kDlgNFA == qType)
             {
                 properties.getPropertyArray(ref pPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup));
                 if(null != pPropertyArray)
@@ -425,7 +425,7 @@ namespace Jalranix.DrxData {
             DrxStandardData sd = null;
             // The manager creates the object for the category id; anything that is not a room
             // category counts as failure.
-            mngr.createData(ref sd, (int)DefaultData.kCategoryId);
+            mngr.createData(ref sd, (int)DrxAreaCalculationInternationalizationManager.DataIndexes.kRoomCategoryData);
             DrxRoomCategoryData rcd = sd as DrxRoomCategoryData;
             if (null == rcd) {
                 DrxUtil.dbgMessage(string.Format("{0}::createInstance; failed!", "DrxRoomCategoryData"));

@@ -206,7 +206,7 @@ namespace Jalranix.DrxData.DrxDeu
         drxArray.add("b");
         drxArray.add("c");
         ParametersType type = (ParametersType)context.Type;
-        if (type == ParametersType.kRoom)
+        if (type == ParametersType.kDlgRoomEdit)
         {
           DrxArray obj = null;
           DrxArray obj2 = null;
@@ -286,7 +286,7 @@ namespace Jalranix.DrxData.DrxDeu
             }
           }
         }
-        else if (type == ParametersType.kNFA)
+        else if (type == ParametersType.kDlgNFA)
         {
           drxPropertyArray2 = null;
           int count6 = drxPropertyArrayArray.size();
@@ -370,7 +370,7 @@ namespace Jalranix.DrxData.DrxDeu
           return ResultStatus.kInvalidInput;
         }
         ParametersType type = (ParametersType)context.Type;
-        if (type == ParametersType.kRoom)
+        if (type == ParametersType.kDlgRoomEdit)
         {
           drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom));
           if (drxPropertyArray != null)
@@ -400,7 +400,7 @@ namespace Jalranix.DrxData.DrxDeu
             DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditProp_DIN277_2_NFADiv), drxPropertyArray, drxPropertyParameters);
           }
         }
-        else if (type == ParametersType.kNFA)
+        else if (type == ParametersType.kDlgNFA)
         {
           drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup));
           if (drxPropertyArray != null)
@@ -473,7 +473,7 @@ namespace Jalranix.DrxData.DrxDeu
       // read left in it.
       string empty = string.Empty;
       ParametersType type = (ParametersType)context.Type;
-      if (type == ParametersType.kRoom)
+      if (type == ParametersType.kDlgRoomEdit)
       {
         drxPropertyArrayArray.getPropertyArray(ref drxPropertyArray, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom));
         if (drxPropertyArray != null && DrxPropertyStringList.getPropertyValue(ref empty, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditPropRoomSector), drxPropertyArray) == ResultStatus.kOk)
@@ -504,7 +504,7 @@ namespace Jalranix.DrxData.DrxDeu
           return ResultStatus.kOk;
         }
       }
-      else if (type == ParametersType.kNFA)
+      else if (type == ParametersType.kDlgNFA)
       {
         // The NFA panel reads back only the sector; its three text rows are not read back into the
         // fields.
