@@ -282,7 +282,7 @@ namespace Jalranix.DrxData.DrxDeu
         //! AAMLGroup import without any intervention from the user
         //! \param parameterType [in]	type of adjustable parameter
         //! \param parameterValue [in]	new value of parameter
-        public override ResultStatus importParameter(int parameterType, object parameterValue)
+        public ResultStatus importParameter(int parameterType, object parameterValue)
         {
 	        // Only the area range parameter is applied, and its value must be a RoomAreaRange or
 	        // the cast throws. Other parameter types are ignored and still succeed.

@@ -240,7 +240,7 @@ namespace Jalranix.DrxData.DrxDeu
 		/// Only parameter type 8 is taken, and its value must be a boxed RoomEnclosure or the cast
 		/// throws; any other type is ignored with success.
 		/// </summary>
-		public override ResultStatus importParameter(int parameterType, object parameterValue)
+		public ResultStatus importParameter(int parameterType, object parameterValue)
 		{
 			if (parameterType == 8)
 			{

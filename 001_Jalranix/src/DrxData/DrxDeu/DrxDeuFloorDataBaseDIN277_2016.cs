@@ -445,7 +445,7 @@ namespace Jalranix.DrxData.DrxDeu
     /// parameterValue must be a boxed double for ids 9 and 10, or the cast throws; other ids
     /// succeed without changes.
     /// </summary>
-    public override ResultStatus importParameter(int parameterType, object parameterValue)
+    public ResultStatus importParameter(int parameterType, object parameterValue)
     {
       if (parameterType == kFloorAreaEnclosureRDIN277_2016)
           mdAreaEnclosureR  = (double)parameterValue;

@@ -568,7 +568,7 @@ namespace Jalranix.DrxData.DrxDeu
     /// Parameter codes: 0 sector, 1 area type, 2 use type, 3 NFA division; other codes are ignored.
     /// A non-string value makes the text field null, and for 0 sets sector a.
     /// </summary>
-    public override ResultStatus importParameter(int parameterType, object parameterValue)
+    public ResultStatus importParameter(int parameterType, object parameterValue)
     {
       if (parameterType == 1)
       {

@@ -548,7 +548,7 @@ namespace Jalranix.DrxData.DrxDeu
         /// <param name="parameterType">Parameter type.</param>
         /// <param name="parameterValue">Parameter value. Caller is responsible for casting to correct type.</param>
         /// <returns>Task status.</returns>
-        public override ResultStatus importParameter(int parameterType, object parameterValue)
+        public ResultStatus importParameter(int parameterType, object parameterValue)
         {
             // eNotDone signals that no parameter type is imported into this data.
             return ResultStatus.kNotModified; // do nothing
