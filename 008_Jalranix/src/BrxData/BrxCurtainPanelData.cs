@@ -533,7 +533,7 @@ namespace Jalranix.BrxData
                         // highlighted, so the subareas do not apply transparency or isolation of
                         // their own. Both values are restored right after, before the isolate
                         // block below reads IsolateElements again.
-                        highlightContext.HighlightMethod = Jalranix.BrxEnums.HighlightMethod.eNone;
+                        highlightContext.HighlightMethod = Jalranix.BrxEnums.HighlightMethod.kUndefined;
                         bool isolateElements = highlightContext.IsolateElements;
                         highlightContext.IsolateElements = false;
                         BrxQuantityDataArray subareas = null;
@@ -575,11 +575,11 @@ namespace Jalranix.BrxData
         public override void registerData(BrxRegisterContextData registerContextData)
         {
             if (registerContextData != (BrxRegisterContextData)null &&
-                registerContextData.Type == BrxRegisterContextData.EType.ePriority)
+                registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
                 // A priority request only reports eHigh. Fields and configuration are registered
                 // only on the non-priority path, and that path also covers a null context.
-                registerContextData.Priority = BrxRegisterContextData.EPriority.eHigh;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
             }
             else
             {

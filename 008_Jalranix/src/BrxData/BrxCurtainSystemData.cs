@@ -314,7 +314,7 @@ namespace Jalranix.BrxData
                         Jalranix.BrxDataManagers.BrxBuildingBookManager.instance().getElementsForIsolate(relatedElements, context.ElementToSetTransparencyIds);
 
                         HighlightMethod savedHighlightMethod = context.HighlightMethod;
-                        context.HighlightMethod = HighlightMethod.kUnknown;
+                        context.HighlightMethod = HighlightMethod.kUndefined;
                         bool savedIsolateElements = context.IsolateElements;
                         context.IsolateElements = false;
                         getFieldValue((int)EFields.kComponents, ref quantityDataArray);
@@ -351,9 +351,9 @@ namespace Jalranix.BrxData
             // configuration is registered.
             if (registerContextData != null)
             {
-                if (registerContextData.Type == BrxRegisterContextData.EType.kFields)
+                if (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
                 {
-                    registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
+                    registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                     return;
                 }
             }

@@ -391,9 +391,9 @@ namespace Jalranix.BrxData
 		{
 			// Data-type registration only raises priority; any other context, a null one included,
 			// registers the field list and the field definitions.
-			if (null != registerContextData && registerContextData.Type == BrxRegisterContextData.EType.kData)
+			if (null != registerContextData && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kDataPriorityHigh;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
 			}
 			else
 			{
@@ -516,7 +516,7 @@ namespace Jalranix.BrxData
 						if (HighlightMethod.kQuantity != pHighlightContext.HighlightMethod)
 						{
 							// stop recursion
-							if (HighlightMethod.kUnknown != pHighlightContext.HighlightMethod)
+							if (HighlightMethod.kUndefined != pHighlightContext.HighlightMethod)
 							{
 								// check if object is inside object was already highlighted
 								var pParentFloorLayer = ParentData as BrxFloorLayerData;
@@ -529,7 +529,7 @@ namespace Jalranix.BrxData
 									// layer highlights its children, this subarea takes the
 									// kUnknown branch instead of calling the parent again; method
 									// and isolation are restored afterwards.
-									pHighlightContext.HighlightMethod = HighlightMethod.kUnknown;
+									pHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
 									bool bIsolateMethod = pHighlightContext.IsolateElements;
 									pHighlightContext.IsolateElements = false;
 									pParentFloorLayer.highlight(pHighlightContext);

@@ -477,9 +477,9 @@ namespace Jalranix.BrxData
 		{
 			// When registering from a file, only the priority is lowered. The field configuration
 			// and field definitions are not registered in that pass.
-			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kFile)
+			if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
 				return;
 			}
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData brxQuantityConfigurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
@@ -577,13 +577,13 @@ namespace Jalranix.BrxData
 					// them unchanged.
 					if (brxHighlightContext.HighlightMethod != HighlightMethod.kTransparency)
 					{
-						if (brxHighlightContext.HighlightMethod != HighlightMethod.kNone)
+						if (brxHighlightContext.HighlightMethod != HighlightMethod.kUndefined)
 						{
 							BrxRoofSoffitLayerData brxRoofSoffitLayerData2 = mParentData as BrxRoofSoffitLayerData;
 							if (brxRoofSoffitLayerData2 != null)
 							{
 								HighlightMethod highlightMethod = brxHighlightContext.HighlightMethod;
-								brxHighlightContext.HighlightMethod = HighlightMethod.kNone;
+								brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
 								bool isolateElements = brxHighlightContext.IsolateElements;
 								brxHighlightContext.IsolateElements = false;
 								brxRoofSoffitLayerData2.highlight(brxHighlightContext);

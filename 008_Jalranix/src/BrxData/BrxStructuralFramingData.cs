@@ -463,7 +463,7 @@ namespace Jalranix.BrxData
         {
           // kNone and kFace, like any method not listed here, go to the layers; each area method
           // draws its own face list.
-          if (hlContext.HighlightMethod != HighlightMethod.kNone && hlContext.HighlightMethod != HighlightMethod.kFace)
+          if (hlContext.HighlightMethod != HighlightMethod.kUndefined && hlContext.HighlightMethod != HighlightMethod.kFace)
           {
             if (hlContext.HighlightMethod == HighlightMethod.kAreaFrontFaces)
             {
@@ -589,9 +589,9 @@ namespace Jalranix.BrxData
     {
       // A quantity registration only sets the priority; every other call, null included, builds
       // the query fields and registers them.
-      if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kQuantity))
+      if ((registerContextData != null) && (registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority))
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.kMediumLow;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
       }
       else
       {

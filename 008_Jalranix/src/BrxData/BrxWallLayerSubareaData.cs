@@ -287,9 +287,9 @@ namespace Jalranix.BrxData
     /// </summary>
     public override void registerData(BrxRegisterContextData registerContextData)
     {
-      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kPlugin)
+      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.kBase;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
         return;
       }
       // The kBbs1Lv1 list sets which fields the standard shows and in what order. The two VOB
@@ -457,7 +457,7 @@ namespace Jalranix.BrxData
 
             // With no method set, the related elements of every own element are gathered for
             // transparency.
-            if (pHighlightContext.HighlightMethod == BrxEnums.HighlightMethod.kNone)
+            if (pHighlightContext.HighlightMethod == BrxEnums.HighlightMethod.kUndefined)
             {
               using (BrxElementIdArray pSetTransparencyIdsOther = new BrxElementIdArray())
               {
@@ -479,7 +479,7 @@ namespace Jalranix.BrxData
               if (pWallLayerData != null)
               {
                 BrxEnums.HighlightMethod eHighlightMethod = pHighlightContext.HighlightMethod;
-                pHighlightContext.HighlightMethod = BrxEnums.HighlightMethod.kNone;
+                pHighlightContext.HighlightMethod = BrxEnums.HighlightMethod.kUndefined;
                 bool bIsolateElements = pHighlightContext.IsolateElements;
                 pHighlightContext.IsolateElements = false;
 
