@@ -6,7 +6,7 @@ namespace Jalranix.DrxData
 {	
 	//----------------------------------------------------------------------------------
 	//
-	public class DrxAreaCalculationSelectionData : DrxIPersistency, IDisposable
+	public class DrxAreaCalculationSelectionData : IDisposable
 	{		
 		// protected
 		//
