@@ -76,3 +76,15 @@ namespace Jalranix.DrxEnums
       File = 0
    };
 }
+
+namespace Jalranix.DrxEnums
+{
+   /// <summary>
+   /// The kinds of body DrxBodyManager.BodyType selects; normal, 0, is the default (written from
+   /// the caller: DrxBody.getBodyFromUpdaterManager).
+   /// </summary>
+   public enum BodyType
+   {
+      kBodyTypeNormal = 0
+   };
+}

@@ -461,7 +461,7 @@ namespace Jalranix.DrxUtils
             while (pEnumFace != null)
             {
                 sFace = null;
-                DrxUtilDb.unitConverter.toString(Units.kInches, pEnumFace->getArea(), ref sFace);
+                DrxUtilDb.unitConverter.toString(Jalranix.DrxEnums.Units.kArea, pEnumFace->getArea(), ref sFace);
                 sa[idx, 0] = idx.ToString();
                 sa[idx, 1] = sFace;
                 pEnumFace = (AModeler.Face*)pEnumFace->getNext();
@@ -2066,7 +2066,7 @@ namespace Jalranix.DrxUtils
             // The updater cache is consulted only for the normal body type or for the listed
             // categories. Otherwise pData stays null and the result is kNotFound, so the caller
             // builds the geometry itself.
-            if(DrxBodyManager.instance().BodyType == BodyType.kBodyTypeNormal ||
+            if(DrxBodyManager.instance().BodyType == (int)BodyType.kBodyTypeNormal ||
                 (pElem.Category != null && 
                 (
                 pElem.Category.Id.IntegerValue == (int)BuiltInCategory.OST_Windows

@@ -942,23 +942,23 @@ namespace Jalranix.DrxUtils
         /// <param name="tolerance">Out. Tolerance used for curve comparisons.</param>
         /// <param name="infoArray">Optional. Sorted Info array</param>
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
-        public static unsafe DrxEnums.ResultStatus sortCurves(CurveArray* curves, double* tolerance, List<int> infoArray) {
-            // Pointer-based in/out form: the caller's CurveArray is replaced by the sorted chain
-            // and the computed tolerance is written through the second pointer.
+        public static unsafe DrxEnums.ResultStatus sortCurves(ref CurveArray curves, ref double tolerance, List<int> infoArray) {
+            // In/out form: the caller's CurveArray is refilled with the sorted chain
+            // and the computed tolerance is written back through the second argument.
             int i, j, cnt;
 
-            if (((CurveArray) *curves) == null)  return DrxEnums.ResultStatus.kInvalidInput;
+            if (curves == null)  return DrxEnums.ResultStatus.kInvalidInput;
             cnt = 0;
-            foreach (Curve curve in ((CurveArray) * curves)) {
+            foreach (Curve curve in curves) {
                 if (curve == null) return DrxEnums.ResultStatus.kInvalidInput;
                 if (curve.GetType() != typeof(Line)) cnt++;
             }
-            if (((CurveArray) *curves).Size >= 2) {
+            if (curves.Size >= 2) {
                 // Two lines alone are not sorted; two curves are sorted only when at least one is
                 // not a Line.
-                if (((CurveArray) *curves).Size >= 3 || cnt != 0) {
-                    CurveArrayIterator iter1 = ((CurveArray) *curves).ForwardIterator();
-                    CurveArrayIterator iter2 = ((CurveArray) *curves).ForwardIterator();
+                if (curves.Size >= 3 || cnt != 0) {
+                    CurveArrayIterator iter1 = curves.ForwardIterator();
+                    CurveArrayIterator iter2 = curves.ForwardIterator();
                     double tol = double.MinValue;
 
                     // calculate optimal tolerance based on the set's geometry, this is overkill for most sets
@@ -1022,21 +1022,21 @@ namespace Jalranix.DrxUtils
                         tol *= 1.0001;
                     }
 
-                    *tolerance = tol;
+                    tolerance = tol;
                     var sortedCurves = new CurveArray();
                     List<int> sortedInfoArray = null;
                     if (infoArray != null)
                         sortedInfoArray = new List<int>();  // nb need keep a list aligned with sortedCurves - which are the same as curves only sorted
                     // The chain is seeded with the first curve and walked from its end point 1;
                     // the source slot is set to null so it is never picked again.
-                    sortedCurves.Append(((CurveArray) *curves)[0]);
+                    sortedCurves.Append(curves[0]);
                     if (sortedInfoArray != null) sortedInfoArray.Add(infoArray[0]);
-                    var pt = ((CurveArray) *curves)[0].GetEndPoint(1);
-                    ((CurveArray) *curves)[0] = null;
+                    var pt = curves[0].GetEndPoint(1);
+                    curves[0] = null;
                     j = 1;
-                    if (sortedCurves.Size != ((CurveArray) *curves).Size) {
-                        while (j < ((CurveArray) *curves).Size) {
-                            var curve2 = ((CurveArray) *curves)[j];
+                    if (sortedCurves.Size != curves.Size) {
+                        while (j < curves.Size) {
+                            var curve2 = curves[j];
                             if (curve2 == null) {
                                 ++j;
                                 continue;
@@ -1045,17 +1045,17 @@ namespace Jalranix.DrxUtils
                             // A curve joins the chain when either of its ends lies within the
                             // tolerance of the current chain end; the chain end then moves to its
                             // far end.
-                            if (DrxUtilDb.compare(dist, *tolerance) != DrxEnums.CompareStatus.kBigger) {
+                            if (DrxUtilDb.compare(dist, tolerance) != DrxEnums.CompareStatus.kBigger) {
                                 sortedCurves.Append(curve2);
                                 if (sortedInfoArray != null)
                                     sortedInfoArray.Add(infoArray[j]);
-                                if (DrxUtilDb.compare(curve2.GetEndPoint(0).DistanceTo(pt), *tolerance) !=
+                                if (DrxUtilDb.compare(curve2.GetEndPoint(0).DistanceTo(pt), tolerance) !=
                                     DrxEnums.CompareStatus.kBigger) {
                                     pt = curve2.GetEndPoint(1);
                                 }
                                 else
                                     pt = curve2.GetEndPoint(0);
-                                ((CurveArray) *curves)[j] = null;
+                                curves[j] = null;
                                  // Restart the scan from index 1 after each match, because a curve
                                  // skipped earlier may now touch the new chain end.
                                  j = 1;
@@ -1064,7 +1064,7 @@ namespace Jalranix.DrxUtils
                                 ++j;
 
                             // Stop once every input curve has been moved into the chain.
-                            if (sortedCurves.Size == ((CurveArray) *curves).Size) break;
+                            if (sortedCurves.Size == curves.Size) break;
                         }
                     }
                     
@@ -1074,9 +1074,9 @@ namespace Jalranix.DrxUtils
                     // the last curve, i.e. the chain does not close; the input array is left
                     // holding nulls in the taken slots.
                     if (DrxUtilDb.compare(sortedCurves[0].GetEndPoint(0).DistanceTo(sortedCurves[cnt - 1].
-                            GetEndPoint(0)), *tolerance) == DrxEnums.CompareStatus.kBigger && DrxUtilDb.compare( sortedCurves[0].GetEndPoint(1).DistanceTo(sortedCurves[cnt-1].GetEndPoint(0)), *tolerance) == DrxEnums.CompareStatus.kBigger &&  DrxUtilDb.compare(sortedCurves[0].GetEndPoint(0).DistanceTo(sortedCurves[cnt-1].GetEndPoint(1)),*tolerance) == DrxEnums.CompareStatus.kBigger && DrxUtilDb.compare(sortedCurves[0].GetEndPoint(1).DistanceTo(sortedCurves[cnt-1].GetEndPoint(1)),*tolerance) == DrxEnums.CompareStatus.kBigger)
+                            GetEndPoint(0)), tolerance) == DrxEnums.CompareStatus.kBigger && DrxUtilDb.compare( sortedCurves[0].GetEndPoint(1).DistanceTo(sortedCurves[cnt-1].GetEndPoint(0)), tolerance) == DrxEnums.CompareStatus.kBigger &&  DrxUtilDb.compare(sortedCurves[0].GetEndPoint(0).DistanceTo(sortedCurves[cnt-1].GetEndPoint(1)),tolerance) == DrxEnums.CompareStatus.kBigger && DrxUtilDb.compare(sortedCurves[0].GetEndPoint(1).DistanceTo(sortedCurves[cnt-1].GetEndPoint(1)),tolerance) == DrxEnums.CompareStatus.kBigger)
                         return DrxEnums.ResultStatus.kNotImplementable;
-                    ((CurveArray) *curves).Clear();
+                    curves.Clear();
                  
                     if (infoArray != null)
                         infoArray.Clear();
@@ -1085,7 +1085,7 @@ namespace Jalranix.DrxUtils
                     for (i = 0; i < cnt; ++i) {
                         var crv = sortedCurves[i];
                         if (crv == null) continue;
-                        ((CurveArray) *curves).Append(crv);
+                        curves.Append(crv);
                         if (sortedInfoArray != null)
                             infoArray.Add(sortedInfoArray[i]);
                     }
@@ -1103,8 +1103,8 @@ namespace Jalranix.DrxUtils
         /// <param name="curves">In/Out. Curves to sort, and sorted curves when the function returns</param>
         /// <param name="tolerance">Out. Tolerance used for curve comparisons.</param>
         /// <returns>Success if all goes well, InvalidInput otherwise</returns>
-        public static unsafe DrxEnums.ResultStatus sortCurves(CurveArray* curves, double* tolerance) {
-            return sortCurves(curves, tolerance,null);
+        public static unsafe DrxEnums.ResultStatus sortCurves(ref CurveArray curves, ref double tolerance) {
+            return sortCurves(ref curves, ref tolerance, null);
         }
 
         /// <summary>

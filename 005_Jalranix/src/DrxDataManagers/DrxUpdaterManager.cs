@@ -1,0 +1,37 @@
+using Autodesk.Revit.DB;
+using Jalranix.DrxData;
+using Jalranix.DrxEnums;
+
+namespace Jalranix.DrxDataManagers
+{
+    /// <summary>
+    /// The updater's element data lookup (written after the Rrx family's RrxUpdaterManager, with
+    /// only the members the Drx callers use).
+    /// </summary>
+    public class DrxUpdaterManager
+    {
+        public enum EDataType
+        {
+            kElementBodyData = 0,
+            kSize
+        }
+
+        static DrxUpdaterManager mpInstance;
+
+        public static DrxUpdaterManager instance()
+        {
+            if (mpInstance == null)
+                mpInstance = new DrxUpdaterManager();
+            return mpInstance;
+        }
+
+        /// <summary>
+        /// Nothing in the Drx family records element data (its updater is never switched on), so
+        /// the lookup succeeds and leaves elementData unset, as the Rrx copy does while off.
+        /// </summary>
+        public ResultStatus getElementData(Element elem, EDataType dataType, ref DrxUpdaterElementData elementData)
+        {
+            return ResultStatus.kOk;
+        }
+    }
+}
