@@ -1,0 +1,80 @@
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Jalranix.DrxApplication;
+using Jalranix.DrxDataManagers;
+using Jalranix.DrxEnums;
+using Jalranix.DrxUtils;
+using Xunit;
+
+namespace Jalranix.Tests.p005
+{
+    public class DrxApplicationTests
+    {
+        private class CountingApp : DrxExternalApplication
+        {
+            public int Registered, Started, Ended;
+            public override ResultStatus commandStarted() { Started++; return ResultStatus.kOk; }
+            public override ResultStatus commandEnded() { Ended++; return ResultStatus.kOk; }
+            public override string name() { return "counting"; }
+            public override Modules module() { return Modules.kAreaCalculation; }
+            public override ResultStatus registerObjects() { Registered++; return ResultStatus.kOk; }
+            public override ResultStatus UILanguageChanged() { return ResultStatus.kOk; }
+            public override DrxInternationalizationManager getInternationalizationManager() { return null; }
+            public override ResultStatus checkFamilyFiles() { return ResultStatus.kOk; }
+        }
+
+        // A registered application is found by its module, is told when commands start and end,
+        // and registers its objects only with the first command.
+        [Fact]
+        public void RegisteredApplicationIsFoundAndNotifiedOfCommands()
+        {
+            DrxApplicationManager manager = DrxApplicationManager.instance();
+            CountingApp app = new CountingApp();
+            try
+            {
+                Assert.Equal(ResultStatus.kOk, manager.registerApplication(app));
+                manager.registerApplication(app);
+                Assert.Single(manager.Applications.FindAll(a => a == app));
+                Assert.Same(app, manager[Modules.kAreaCalculation]);
+
+                bool firstRun = !manager.FirstJALRANIXCommandStarted;
+                manager.commandStarted(app);
+                manager.commandEnded(app);
+                manager.commandStarted(app);
+                manager.commandEnded(app);
+                Assert.Equal(2, app.Started);
+                Assert.Equal(2, app.Ended);
+                Assert.Equal(firstRun ? 1 : 0, app.Registered);
+                Assert.Equal(ResultStatus.kInvalidInput, manager.commandStarted(null));
+            }
+            finally
+            {
+                manager.unregisterApplication(app);
+            }
+            Assert.Null(manager[Modules.kAreaCalculation]);
+        }
+
+        // An extruded body has the prism's volume; its copy is independent of it, and bodies
+        // whose extents overlap interfere while distant ones do not.
+        [Fact]
+        public void ExtrudedBodiesHaveVolumeAndInterfere()
+        {
+            List<XYZ> square = new List<XYZ> { new XYZ(0, 0, 0), new XYZ(2, 0, 0), new XYZ(2, 2, 0), new XYZ(0, 2, 0) };
+            List<XYZ> far = new List<XYZ> { new XYZ(10, 0, 0), new XYZ(12, 0, 0), new XYZ(12, 2, 0), new XYZ(10, 2, 0) };
+            using (DrxBody a = new DrxBody())
+            using (DrxBody b = new DrxBody())
+            using (DrxBody c = new DrxBody())
+            {
+                Assert.Equal(ResultStatus.kOk, a.extrude(square, new XYZ(0, 0, 3)));
+                Assert.True(a.isValid(1));
+                List<XYZ> corners = new List<XYZ>();
+                a.getVertices(corners);
+                Assert.Contains(corners, p => p.IsAlmostEqualTo(new XYZ(2, 2, 3)));
+                b.op_Assign(a);
+                Assert.Equal(DrxBodyInterferenceType.kBodiesInterfere, a.bodyInterfere(b));
+                c.extrude(far, new XYZ(0, 0, 3));
+                Assert.Equal(DrxBodyInterferenceType.kBodiesDoNotInterfere, a.bodyInterfere(c));
+            }
+        }
+    }
+}
