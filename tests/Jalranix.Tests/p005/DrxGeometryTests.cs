@@ -58,5 +58,28 @@ namespace Jalranix.Tests.p005
             Assert.Equal(3.0, a.subtractProfile(b).Area, 6);
             Assert.Equal(1.0, a.intersectWith(b).Area, 6);
         }
+            // The plan projection of an element's faces: the loops' union as one profile, and the
+        // vertical span of the faces as its height.
+        [Fact]
+        public void FacesProjectToTheirPlanProfileAndHeight()
+        {
+            List<CurveArrArray> faces = new List<CurveArrArray>();
+            foreach (double z in new[] { 0.0, 3.0 })
+            {
+                CurveArray loop = new CurveArray();
+                XYZ[] p = { new XYZ(0, 0, z), new XYZ(2, 0, z), new XYZ(2, 2, z), new XYZ(0, 2, z) };
+                for (int i = 0; i < 4; i++)
+                    loop.Append(Line.CreateBound(p[i], p[(i + 1) % 4]));
+                CurveArrArray face = new CurveArrArray();
+                face.Append(loop);
+                faces.Add(face);
+            }
+            DrxGeProfile profile = null;
+            double height = 0;
+            DrxFullGeometryManager.instance().projectCurvesToProfile(faces, ref profile, ref height);
+            Assert.Equal(1, profile.RingCount);
+            Assert.Equal(4.0, profile.Area, 6);
+            Assert.Equal(3.0, height, 9);
+        }
     }
 }
