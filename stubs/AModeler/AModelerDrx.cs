@@ -181,6 +181,45 @@ namespace AModeler
             return gap;
         }
 
+        /// <summary>
+        /// The boolean operation of a with b (0 unite, 1 subtract, 2 intersect), in place of a.
+        /// Unite appends b's lumps (copied) to a's chain; intersecting bodies whose extents do not
+        /// meet gives nothing; otherwise a is kept as it is (no solid boolean in the stand-in).
+        /// </summary>
+        public static Body* boolOper(Body* a, Body* b, int type)
+        {
+            if (type == 0)
+                return unite(a, b);
+            if (type == 2 && (b == null || extentsGap(a, b) >= 0.0))
+            {
+                deleteBody(a);
+                return null;
+            }
+            return a;
+        }
+
+        /// <summary>
+        /// Sections the body by the plane (through origin, with normal), keeping the part below it:
+        /// nothing when every corner lies above, the body as it is otherwise.
+        /// </summary>
+        public static Body* section(Body* body, Point3d origin, Vector3d normal)
+        {
+            foreach (Point3d p in vertices(body))
+                if ((p.x - origin.x) * normal.x + (p.y - origin.y) * normal.y + (p.z - origin.z) * normal.z < 0.0)
+                    return body;
+            deleteBody(body);
+            return null;
+        }
+
+        /// <summary>Interference by extents: 0 apart (gap over tol), 1 touching (within tol), 2 overlapping.</summary>
+        public static int interfere(Body* a, Body* b, double tol)
+        {
+            if (a == null || b == null)
+                return 0;
+            double gap = extentsGap(a, b);
+            return gap > tol ? 0 : gap >= -tol ? 1 : 2;
+        }
+
         /// <summary>Appends the lumps of b (copied) to the chain a.</summary>
         public static Body* unite(Body* a, Body* b)
         {

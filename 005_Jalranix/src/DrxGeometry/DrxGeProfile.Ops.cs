@@ -97,8 +97,8 @@ namespace Jalranix.DrxGeometry
                 return false;
             DrxGeProfile a = subtractProfile(profile), b = profile.subtractProfile(this);
             bool equal = Math.Abs(a.Area) < 0.0001 && Math.Abs(b.Area) < 0.0001;
-            a.mRings.Clear();
-            b.mRings.Clear();
+            a.Dispose();
+            b.Dispose();
             return equal;
         }
 

@@ -148,47 +148,32 @@ namespace Jalranix.DrxUtils
         {
             if (body == null)
                 return ResultStatus.kInvalidInput;
-            switch (type)
-            {
-                case DrxBoolOperType.kBoolOperUnite:
-                    m_Body = Kernel.unite(m_Body, body.m_Body);
-                    break;
-                case DrxBoolOperType.kBoolOperIntersect:
-                    if (body.m_Body == null || Kernel.extentsGap(m_Body, body.m_Body) >= 0.0)
-                        removeAmodelerBody(m_Body);
-                    break;
-                case DrxBoolOperType.kBoolOperSubtract:
-                    break;
-            }
+            m_Body = Kernel.boolOper(m_Body, body.m_Body, (int)type);
             return ResultStatus.kOk;
         }
 
-        /// <summary>Cuts the body by the plane, keeping what lies below it (nothing when it lies wholly above).</summary>
+        /// <summary>Sections the body by the plane, keeping the part below it.</summary>
         public unsafe ResultStatus section(Autodesk.Revit.DB.Plane plane)
         {
             if (plane == null)
                 return ResultStatus.kInvalidInput;
-            List<Point3d> points = Kernel.vertices(m_Body);
-            bool below = false;
-            foreach (Point3d p in points)
-                if (plane.Normal.DotProduct(toXYZ(p) - plane.Origin) < 0.0)
-                    below = true;
-            if (!below)
-                removeAmodelerBody(m_Body);
+            Vector3d normal = new Vector3d();
+            normal.set(plane.Normal.X, plane.Normal.Y, plane.Normal.Z);
+            m_Body = Kernel.section(m_Body, toPoint(plane.Origin), normal);
             return ResultStatus.kOk;
         }
 
-        /// <summary>Whether the bodies' extents overlap (interfere), meet within dTol (touch) or not.</summary>
+        /// <summary>Whether the bodies interfere, touch (within dTol) or not.</summary>
         public unsafe DrxBodyInterferenceType bodyInterfere(DrxBody body, double dTol)
         {
-            if (body == null || m_Body == null || body.m_Body == null)
+            if (body == null)
                 return DrxBodyInterferenceType.kBodiesDoNotInterfere;
-            double gap = Kernel.extentsGap(m_Body, body.m_Body);
-            if (gap > dTol)
-                return DrxBodyInterferenceType.kBodiesDoNotInterfere;
-            if (gap >= -dTol)
-                return DrxBodyInterferenceType.kBodiesTouch;
-            return DrxBodyInterferenceType.kBodiesInterfere;
+            switch (Kernel.interfere(m_Body, body.m_Body, dTol))
+            {
+                case 2: return DrxBodyInterferenceType.kBodiesInterfere;
+                case 1: return DrxBodyInterferenceType.kBodiesTouch;
+                default: return DrxBodyInterferenceType.kBodiesDoNotInterfere;
+            }
         }
 
         /// <summary>The least distance between the bodies' corners; the two nearest corners go to arrPerpendicular.</summary>
