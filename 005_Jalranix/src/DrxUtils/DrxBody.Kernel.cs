@@ -208,14 +208,7 @@ namespace Jalranix.DrxUtils
         {
             if (edge == null || face == null)
                 return null;
-            List<UV> points = new List<UV>();
-            foreach (XYZ p in edge.Tessellate())
-            {
-                IntersectionResult r = face.Project(p);
-                if (r != null)
-                    points.Add(r.UVPoint);
-            }
-            return points;
+            return new List<UV>(edge.TessellateOnFace(face));
         }
 
         /// <summary>A kernel face through the points (aNorm is the face normal the kernel orients by).</summary>

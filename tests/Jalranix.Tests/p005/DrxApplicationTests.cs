@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.DrxApplication;
+using Jalranix.DrxData;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
@@ -74,6 +75,38 @@ namespace Jalranix.Tests.p005
                 Assert.Equal(DrxBodyInterferenceType.kBodiesInterfere, a.bodyInterfere(b));
                 c.extrude(far, new XYZ(0, 0, 3));
                 Assert.Equal(DrxBodyInterferenceType.kBodiesDoNotInterfere, a.bodyInterfere(c));
+            }
+        }
+    
+        // The body manager builds an element's body from its geometry (the floor's slab, 1 below
+        // its level) and hands out copies of the cached body.
+        [Fact]
+        public void BodyManagerBuildsAndCachesAnElementsBody()
+        {
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p005_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, "<model title=\"p005\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/>"
+                + "<floor id=\"20\" level=\"10\" thickness=\"1\"><loop><line from=\"0,0,0\" to=\"10,0,0\"/><line from=\"10,0,0\" to=\"10,5,0\"/>"
+                + "<line from=\"10,5,0\" to=\"0,5,0\"/><line from=\"0,5,0\" to=\"0,0,0\"/></loop></floor></model>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (new DrxContext(document))
+                {
+                    Element floor = document.GetElement(new ElementId(20));
+                    DrxBody first = DrxBodyManager.instance().getBody(floor);
+                    DrxBody second = DrxBodyManager.instance().getBody(floor);
+                    Assert.NotSame(first, second);
+                    List<XYZ> corners = new List<XYZ>();
+                    second.getVertices(corners);
+                    Assert.Contains(corners, p => System.Math.Abs(p.X - 10) < 1e-6 && System.Math.Abs(p.Y - 5) < 1e-6 && System.Math.Abs(p.Z + 1) < 1e-6);
+                    Assert.Equal(DrxBodyInterferenceType.kBodiesInterfere, first.bodyInterfere(second));
+                    first.Dispose();
+                    second.Dispose();
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
             }
         }
     }
