@@ -5,4 +5,7 @@ internal partial class Module1
 {
     /// <summary>The id of the analysis display schema registered for painting; -1 until one is registered.</summary>
     internal static int mnPaintSchemaId = -1;
+
+    /// <summary>The shortest curve length a line is built with (1/32 inch in feet, the host's short-curve tolerance).</summary>
+    internal static double bdz = 1.0 / 384.0;
 }
