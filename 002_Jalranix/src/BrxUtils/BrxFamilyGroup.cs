@@ -50,7 +50,7 @@ namespace Jalranix.BrxUtils
             }
 
             // Groups are ordered by the names of their default families.
-            return BrxUtilDb.compare(mDefaultFamily.Name, otherGroup.mDefaultFamily.Name);
+            return (int)BrxUtilDb.compare(mDefaultFamily.Name, otherGroup.mDefaultFamily.Name);
         }
 
         /// <summary>
@@ -275,7 +275,7 @@ namespace Jalranix.BrxUtils
                 elementIds = ids;
                 BrxCacheManager.instance();
                 // Collects every Family element in the project through the shared cache.
-                BrxCacheManager.getElementsByClass(typeof(Autodesk.Revit.DB.Family), bProfile: true, bUseSegregatedCache: false, elementIds);
+                BrxCacheManager.getElementsByClass(typeof(Autodesk.Revit.DB.Family), true, false, elementIds);
                 for (int i = 0; i < elementIds.Size; i++)
                 {
                     if (elementIds.getElementAt(i) is Autodesk.Revit.DB.Family family
@@ -303,7 +303,7 @@ namespace Jalranix.BrxUtils
             {
                 try
                 {
-                    base.Dispose(A_0: true);
+                    base.Dispose(true);
                 }
                 finally
                 {
@@ -321,7 +321,7 @@ namespace Jalranix.BrxUtils
             }
             else
             {
-                base.Dispose(A_0: false);
+                base.Dispose(false);
             }
         }
     }

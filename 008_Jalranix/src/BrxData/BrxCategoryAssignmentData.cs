@@ -56,9 +56,9 @@ namespace Jalranix.BrxData
         public override void registerData(BrxRegisterContextData registerContextData)
         {
             // A create-only pass just reports priority and skips all registration.
-            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kOnlyCreateObject)
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kDefault;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
                 return;
             }
 
@@ -87,7 +87,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.kBrxCategoryAssignment;
+            return DataType.kBbiCategoryAssignmentData;
         }
 
         // ####### static functions
@@ -113,7 +113,7 @@ namespace Jalranix.BrxData
                 groupData.Index = 0;
                 groupData.TreeLevels = 0; // don't show this group in the UI tree
 
-                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiCategoryAssignment, DataType.kBrxCategoryAssignment, groupData);
+                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiCategoryAssignment, DataType.kBbiCategoryAssignmentData, groupData);
 
                 BrxFieldDefinitionDataString pFamilyField = new BrxFieldDefinitionDataString();
 

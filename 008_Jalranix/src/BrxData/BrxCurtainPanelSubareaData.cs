@@ -159,7 +159,7 @@ namespace Jalranix.BrxData
 			}
 			
 			//Create
-			standardManager.createData(ref dataNew, DataType.kBrxCurtainPanelSubareaData);
+			standardManager.createData(ref dataNew, DataType.kBbiCurtainPanelSubareaData);
 			BrxCurtainPanelSubareaData dataNewTyped = dataNew as BrxCurtainPanelSubareaData;
 			// The manager may hand back null or another data type. Both cases are reported as
 			// null.
@@ -344,13 +344,13 @@ namespace Jalranix.BrxData
 						// The parent panel does the highlighting. Its method and isolate flag are
 						// set to off for the call and then put back, so the caller's context is
 						// unchanged when this method continues.
-						if (context.HighlightMethod != HighlightMethod.kNone)
+						if (context.HighlightMethod != HighlightMethod.kUndefined)
 						{
 							BrxCurtainPanelData parent = mParentData as BrxCurtainPanelData;
 							if (parent != null)
 							{
 								HighlightMethod originalHighlightMethod = context.HighlightMethod;
-								context.HighlightMethod = HighlightMethod.kNone;
+								context.HighlightMethod = HighlightMethod.kUndefined;
 
 								bool bOriginalContextIsolate = context.IsolateElements;
 								context.IsolateElements = false;
@@ -415,10 +415,10 @@ namespace Jalranix.BrxData
 			// Thumbnail registration only lowers the priority. The fields below are not registered
 			// for it.
 			if (registerContextData != null &&
-				registerContextData.Type == BrxRegisterContextData.EType.kRegisterThumbnailData)
+				registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
 			{
 				//Set low priority
-				registerContextData.Priority = BrxRegisterContextData.EPriority.kLow;
+				registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
 				return;
 			}
 
@@ -623,7 +623,7 @@ namespace Jalranix.BrxData
 		/// <returns>Database access data type</returns>
 		public override DataType getDataType()
 		{
-			return DataType.kBrxCurtainPanelSubareaData;
+			return DataType.kBbiCurtainPanelSubareaData;
 		}
 
 		/// <summary>
@@ -704,7 +704,7 @@ namespace Jalranix.BrxData
 		{
 			// The cached prototype is used to build a new instance. When no prototype of this type
 			// is cached, null is returned.
-			BrxCurtainPanelSubareaData data = BrxCacheManager.getObject(DataType.kBrxCurtainPanelSubareaData) as BrxCurtainPanelSubareaData;
+			BrxCurtainPanelSubareaData data = BrxCacheManager.getObject(DataType.kBbiCurtainPanelSubareaData) as BrxCurtainPanelSubareaData;
 			if (data == null)
 				return null;
 
@@ -729,7 +729,7 @@ namespace Jalranix.BrxData
 				groupData.Name.set("FieldGroupBbiCurtainPanelSubarea", false, BrxEnums.Modules.kNone, BrxEnums.Culture.kInvalid);
 				groupData.Index = 0;
 				groupData.TreeLevels = 0;
-				methodResultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBrxCurtainPanelSubareaData, DataType.kBrxCurtainPanelSubareaData, groupData);
+				methodResultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBrxCurtainPanelSubareaData, DataType.kBbiCurtainPanelSubareaData, groupData);
 
 				//Helper stuff
 				BrxStringResource resNA = new BrxStringResource();

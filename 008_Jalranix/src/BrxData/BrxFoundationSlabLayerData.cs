@@ -351,7 +351,7 @@ namespace Jalranix.BrxData
       }
 
       // create copy
-      sm.createData(ref copy, DataType.eBuildingSlabLayer);
+      sm.createData(ref copy, DataType.kBbiFoundationSlabLayerData);
       var cpy = copy as BrxFoundationSlabLayerData;
       if (cpy == null)
       {
@@ -845,7 +845,7 @@ namespace Jalranix.BrxData
         {
           // save method
           HighlightMethod savedMethod = context.HighlightMethod;
-          context.HighlightMethod = HighlightMethod.eNone;
+          context.HighlightMethod = HighlightMethod.kUndefined;
 
           // save isolateElements
           bool savedIsolateElements = context.IsolateElements;
@@ -861,14 +861,14 @@ namespace Jalranix.BrxData
           context.IsolateElements = savedIsolateElements;
 
           // highlight parent
-          if (context.HighlightMethod != HighlightMethod.eNone)
+          if (context.HighlightMethod != HighlightMethod.kUndefined)
           {
             var parentData = mParentData as BrxFoundationSlabData;
             if (parentData != null)
             {
               // save method
               savedMethod = context.HighlightMethod;
-              context.HighlightMethod = HighlightMethod.eNone;
+              context.HighlightMethod = HighlightMethod.kUndefined;
 
               // save isolateElements
               savedIsolateElements = context.IsolateElements;
@@ -982,9 +982,9 @@ namespace Jalranix.BrxData
     public override void registerData(BrxRegisterContextData registerContextData)
     {
       // A priority query only reports eMiddle and registers nothing.
-      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.ePriority)
+      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.eMiddle;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kLayerData;
         return;
       }
 
@@ -1069,7 +1069,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public override DataType getDataType()
     {
-      return DataType.eBuildingSlabLayer;
+      return DataType.kBbiFoundationSlabLayerData;
     }// getDataType()
 
     /// <summary>
@@ -1342,7 +1342,7 @@ namespace Jalranix.BrxData
         groupData.Index = 1;
         groupData.TreeLevels = 1;
 
-        er = fm.addFieldDefinitionGroup(FieldGroups.eBuildingSlabLayer, DataType.eBuildingSlabLayer, groupData);
+        er = fm.addFieldDefinitionGroup(FieldGroups.eBuildingSlabLayer, DataType.kBbiFoundationSlabLayerData, groupData);
 
         // element id
         BrxFieldDefinitionDataElementId fieldDefinitionDataElementId = new();
@@ -1367,7 +1367,7 @@ namespace Jalranix.BrxData
           fieldDefinitionQuantityDataArray.UiIndex = 5;
           fieldDefinitionQuantityDataArray.DataIndex = (int)EFields.kSubareas;
           fieldDefinitionQuantityDataArray.UiEditable = true;
-          fieldDefinitionQuantityDataArray.DefaultDataType = DataType.eBuildingSlabLayerSubarea;
+          fieldDefinitionQuantityDataArray.DefaultDataType = DataType.kBbiFoundationSlabLayerSubareaData;
           fieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.eQuantityArray;
           fieldDefinitionQuantityDataArray.UiReadOnly = false;
           fieldDefinitionQuantityDataArray.UiProcessReadOnly = true;
@@ -1540,7 +1540,7 @@ namespace Jalranix.BrxData
       // Takes the cached prototype for eBuildingSlabLayer and asks it for a dynamic copy, so the
       // instance comes from the standard manager. Returns null when the cache holds no prototype
       // of this type or the copy fails.
-      return BrxCacheManager.getObject(DataType.eBuildingSlabLayer) is not BrxFoundationSlabLayerData wallLayerData ? null : (wallLayerData.createNew(NewDataType.kNewInstance) as BrxFoundationSlabLayerData);
+      return BrxCacheManager.getObject(DataType.kBbiFoundationSlabLayerData) is not BrxFoundationSlabLayerData wallLayerData ? null : (wallLayerData.createNew(NewDataType.kNewInstance) as BrxFoundationSlabLayerData);
     } // createInstance()
 
     /// <summary>

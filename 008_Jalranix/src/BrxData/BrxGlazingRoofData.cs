@@ -151,7 +151,7 @@ namespace Jalranix.BrxData
                 return null;
             }
 
-            standardManager.createData(ref data, DataType.dtBbiGlazingRoof);
+            standardManager.createData(ref data, DataType.kBbiGlazingRoofData);
             BrxGlazingRoofData brxGlazingRoofData = data as BrxGlazingRoofData;
             if (brxGlazingRoofData == null)
             {
@@ -208,9 +208,9 @@ namespace Jalranix.BrxData
         /// </summary>
         public override void registerData(BrxRegisterContextData registerContextData)
         {
-            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kUpdateEnvironmentForComponentEditor)
+            if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
             {
-                registerContextData.Priority = BrxRegisterContextData.EPriority.kData;
+                registerContextData.Priority = BrxRegisterContextData.EPriority.kElementData;
             }
             else
             {
@@ -355,7 +355,7 @@ namespace Jalranix.BrxData
                 {
                     highlightBase = false;
                     getFieldValue(1, ref components);
-                    brxHighlightContext.HighlightMethod = HighlightMethod.kNone;
+                    brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
                     brxHighlightContext.highlightQuantityDataArray(components, relationsIgnored: false, overriding: false);
                     brxHighlightContext.HighlightMethod = HighlightMethod.kByAll;
                 }
@@ -398,11 +398,11 @@ namespace Jalranix.BrxData
                 {
                     highlightBase = false;
                     getFieldValue(1, ref components);
-                    brxHighlightContext.HighlightMethod = HighlightMethod.kNone;
+                    brxHighlightContext.HighlightMethod = HighlightMethod.kUndefined;
                     brxHighlightContext.highlightQuantityDataArray(components, relationsIgnored: false, overriding: false);
                     brxHighlightContext.HighlightMethod = HighlightMethod.kByAll;
                 }
-                else if (brxHighlightContext.HighlightMethod == HighlightMethod.kByElement)
+                else if (brxHighlightContext.HighlightMethod == HighlightMethod.kElement)
                 {
                     // By element, this roof's own id is added and its components are highlighted
                     // as well, and the base highlight is skipped.
@@ -448,7 +448,7 @@ namespace Jalranix.BrxData
                 // hierarchy are collected for transparency. The components are then highlighted
                 // with method kUndefined and isolation off. Both settings are saved first and
                 // restored afterwards, so the caller's context comes back unchanged.
-                if (brxHighlightContext.HighlightMethod != HighlightMethod.kByElement)
+                if (brxHighlightContext.HighlightMethod != HighlightMethod.kElement)
                 {
                     using (BrxElementIdArray relatedElements = new BrxElementIdArray())
                     {
@@ -541,7 +541,7 @@ namespace Jalranix.BrxData
 
         public override DataType getDataType()
         {
-            return DataType.dtBbiGlazingRoof;
+            return DataType.kBbiGlazingRoofData;
         }
 
         /// <summary>
@@ -682,7 +682,7 @@ namespace Jalranix.BrxData
         /// </summary>
         public static BrxGlazingRoofData createInstance()
         {
-            BrxGlazingRoofData brxGlazingRoofData = BrxCacheManager.getObject(DataType.dtBbiGlazingRoof) as BrxGlazingRoofData;
+            BrxGlazingRoofData brxGlazingRoofData = BrxCacheManager.getObject(DataType.kBbiGlazingRoofData) as BrxGlazingRoofData;
             if (brxGlazingRoofData == null)
             {
                 return null;
@@ -722,7 +722,7 @@ namespace Jalranix.BrxData
                 groupData.Name.set("FieldGroupBbiGlazingRoof", addToLocalCache: false, Modules.kNone, Culture.kInvalid);
                 groupData.Index = 0;
                 groupData.TreeLevels = 0;
-                resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiGlazingRoof, DataType.dtBbiGlazingRoof, groupData);
+                resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiGlazingRoof, DataType.kBbiGlazingRoofData, groupData);
                 BrxFieldDefinitionDataString nameField = new BrxFieldDefinitionDataString();
                 if (nameField != null)
                 {

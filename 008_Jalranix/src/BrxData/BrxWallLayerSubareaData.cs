@@ -139,7 +139,7 @@ namespace Jalranix.BrxData
         BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", nameof(BrxWallLayerSubareaData)));
         return null;
       }
-      pStandardManager.createData(ref pData, BrxEnums.DataType.kWallLayerSubarea);
+      pStandardManager.createData(ref pData, BrxEnums.DataType.kBbiWallLayerSubareaData);
       BrxWallLayerSubareaData pWallLayerSubareaData = pData as BrxWallLayerSubareaData;
       if (pWallLayerSubareaData == null)
       {
@@ -287,9 +287,9 @@ namespace Jalranix.BrxData
     /// </summary>
     public override void registerData(BrxRegisterContextData registerContextData)
     {
-      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kPlugin)
+      if (registerContextData != null && registerContextData.Type == BrxRegisterContextData.EType.kGetRegistrationPriority)
       {
-        registerContextData.Priority = BrxRegisterContextData.EPriority.kBase;
+        registerContextData.Priority = BrxRegisterContextData.EPriority.kSubelementData;
         return;
       }
       // The kBbs1Lv1 list sets which fields the standard shows and in what order. The two VOB
@@ -457,7 +457,7 @@ namespace Jalranix.BrxData
 
             // With no method set, the related elements of every own element are gathered for
             // transparency.
-            if (pHighlightContext.HighlightMethod == BrxEnums.HighlightMethod.kNone)
+            if (pHighlightContext.HighlightMethod == BrxEnums.HighlightMethod.kUndefined)
             {
               using (BrxElementIdArray pSetTransparencyIdsOther = new BrxElementIdArray())
               {
@@ -479,7 +479,7 @@ namespace Jalranix.BrxData
               if (pWallLayerData != null)
               {
                 BrxEnums.HighlightMethod eHighlightMethod = pHighlightContext.HighlightMethod;
-                pHighlightContext.HighlightMethod = BrxEnums.HighlightMethod.kNone;
+                pHighlightContext.HighlightMethod = BrxEnums.HighlightMethod.kUndefined;
                 bool bIsolateElements = pHighlightContext.IsolateElements;
                 pHighlightContext.IsolateElements = false;
 
@@ -544,7 +544,7 @@ namespace Jalranix.BrxData
 
     public override BrxEnums.DataType getDataType()
     {
-      return BrxEnums.DataType.kWallLayerSubarea;
+      return BrxEnums.DataType.kBbiWallLayerSubareaData;
     }
 
     /// <summary>
@@ -884,7 +884,7 @@ namespace Jalranix.BrxData
 
         pFdgUiWallLayerSubarea.Name.set("FieldGroupBbiWallLayerSubarea", false, BrxEnums.Modules.kNone, BrxEnums.Culture.kInvalid);
         pFdgUiWallLayerSubarea.Index = 0;
-        retVal = pFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.kUiGroup, BrxEnums.DataType.kWallLayerSubarea, pFdgUiWallLayerSubarea);
+        retVal = pFieldsManager.addFieldDefinitionGroup(BrxEnums.FieldGroups.kUiGroup, BrxEnums.DataType.kBbiWallLayerSubareaData, pFdgUiWallLayerSubarea);
 
         //Standard layer subarea
         // kCount
@@ -1050,7 +1050,7 @@ namespace Jalranix.BrxData
           pFddQuantityType.UiEditable = true;
           pFddQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kUiNoExpansion;
           pFddQuantityType.EnumHandleData = new BrxUi.BrxBuildingPartTypeEnumHandleData();
-          pFddQuantityType.MainDataIdValue = (int)BrxEnums.DataType.kWallLayerSubarea;
+          pFddQuantityType.MainDataIdValue = (int)BrxEnums.DataType.kBbiWallLayerSubareaData;
           retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kQuantityType, pFddQuantityType);
           // The quantity type definition also marks the child data type of the group. Its value is
           // compared with the ET_ constants below.
@@ -1244,7 +1244,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public static BrxWallLayerSubareaData createInstance()
     {
-      BrxWallLayerSubareaData wallLayerSubareaData = BrxCacheManager.getObject(BrxEnums.DataType.kWallLayerSubarea) as BrxWallLayerSubareaData;
+      BrxWallLayerSubareaData wallLayerSubareaData = BrxCacheManager.getObject(BrxEnums.DataType.kBbiWallLayerSubareaData) as BrxWallLayerSubareaData;
       if (wallLayerSubareaData == null)
         return null;
       return wallLayerSubareaData.createNew(BrxEnums.NewDataType.kNewInstance) as BrxWallLayerSubareaData;

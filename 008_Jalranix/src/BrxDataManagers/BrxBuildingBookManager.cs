@@ -141,7 +141,7 @@ namespace Jalranix.BrxDataManagers
         return ResultStatus.kInvalidInput;
       }
 
-      if (dataType == DataType.kBuildingBookOptions)
+      if (dataType == DataType.kBbiOptionsData)
       {
         BrxBuildingBookOptionsData options = data as BrxBuildingBookOptionsData;
         if (options == null)
@@ -925,7 +925,7 @@ namespace Jalranix.BrxDataManagers
       }
       if (BrxUtil.isRoof(elem))
       {
-        return (BrxUtil.isElementGlazingRoof(elem) ? EElementCategory.kDaylightingSystems : EElementCategory.kRoofs);
+        return (BrxUtil.isElementGlazingRoof(elem) ? EElementCategory.kDaylightingSystems : EElementCategory.kRoofsBasic);
       }
       if (BrxUtil.isIsolatedFoundation(elem))
       {
@@ -972,7 +972,7 @@ namespace Jalranix.BrxDataManagers
       // Basic ceilings map to kCeilings, all other ceilings to kSoffits.
       if (BrxUtil.isCeiling(elem))
       {
-        return (BrxUtil.isBasicCeiling(elem)) ? EElementCategory.kCeilings : EElementCategory.kSoffits;
+        return (BrxUtil.isBasicCeiling(elem)) ? EElementCategory.kCeilingsCompound : EElementCategory.kRoofsSoffit;
       }
       return EElementCategory.kNone;
     }
