@@ -141,6 +141,24 @@ namespace Jalranix.RrxGeometry
             return ResultStatus.kOk;
         }
 
+        /// <summary>Widens the box by the solid's edge points.</summary>
+        public ResultStatus add(Solid solid)
+        {
+            if (solid == null)
+                return ResultStatus.kNullReference;
+            foreach (Edge edge in solid.Edges)
+                foreach (XYZ p in edge.Tessellate())
+                    add(p);
+            return ResultStatus.kOk;
+        }
+
+        public ResultStatus add(RrxSolid solid)
+        {
+            if (solid == null)
+                return ResultStatus.kNullReference;
+            return add(solid.getSolid());
+        }
+
         public ResultStatus add(RrxBoundingBoxXYZ box)
         {
             if (box == null)

@@ -193,6 +193,19 @@ namespace Jalranix.RrxGeometry
             return ResultStatus.kOk;
         }
 
+        public ResultStatus getCurves(List<Curve> curves)
+        {
+            if (curves == null)
+                return ResultStatus.kInvalidInput;
+            for (int i = 0; i < SegmentCount; i++)
+            {
+                Curve c = get_Segment(i);
+                if (c != null)
+                    curves.Add(c);
+            }
+            return ResultStatus.kOk;
+        }
+
         /// <summary>The segments are straight already: nothing to put back.</summary>
         public void untessellate()
         {

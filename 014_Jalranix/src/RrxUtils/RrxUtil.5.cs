@@ -252,16 +252,18 @@ namespace Jalranix.RrxUtils
                 return false;
             string mark = null;
             int tagNumber = 0;
-            RrxParameterDefinitionGroup paramGroup = RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup( ParameterGroups.RrxIdentityData );
+            // The first commit's enums hold no identity-data group nor Mark/TagNumber entries:
+            // kInvalid stands for them, so no group is found and the element counts as unmarked.
+            RrxParameterDefinitionGroup paramGroup = RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup( ParameterGroups.kInvalid );
             if ( null == paramGroup )
                 return false;
 
-            RrxParameterDefinitionShared paramDef = paramGroup.get_ItemById( Parameters.Mark ) as RrxParameterDefinitionShared;
+            RrxParameterDefinitionShared paramDef = paramGroup.get_ItemById( Parameters.kParInvalid ) as RrxParameterDefinitionShared;
             if ( ( null != paramDef ) && ( ResultStatus.kOk == paramDef.getParameter( elem, ref mark ) ) && ( null != mark ) && ( 0 != mark.Length ) )
                 return true;
 
-            paramDef = paramGroup.get_ItemById( Parameters.TagNumber ) as RrxParameterDefinitionShared;
-            if ( ( null != paramDef ) && ( ResultStatus.kOk == paramDef.getParameter( elem, ref tagNumber ) ) && ( 0 != tagNumber ) )
+            paramDef = paramGroup.get_ItemById( Parameters.kParInvalid ) as RrxParameterDefinitionShared;
+            if ( ( null != paramDef ) && ( ResultStatus.kOk == paramDef.getParameter( elem, true, ref tagNumber ) ) && ( 0 != tagNumber ) )
                 return true;
             return false;
         }
