@@ -130,6 +130,41 @@ namespace Jalranix.RrxDataManagers
 			return this.getBody(elem, approx, 0);
 		}
 
+		/// <summary>The options the bodies read element geometry with: the manager's detail level, with references.</summary>
+		public Options getGeometryOptions()
+		{
+			Options options = new Options();
+			options.ComputeReferences = true;
+			options.DetailLevel = this.mDetailLevel;
+			return options;
+		}
+
+		/// <summary>
+		/// The element's body of the given type from the cache (a copy); built from the element
+		/// and cached the first time. approx is the body's approximation.
+		/// </summary>
+		public RrxBody getBody(Element elem, int approx, int type)
+		{
+			if (elem == null)
+			{
+				return null;
+			}
+			RrxCacheBodyData key = new RrxCacheBodyData(elem.Id.IntegerValue, type);
+			int index = 0;
+			if (this.mBodyCache.find(key, ref index))
+			{
+				RrxCacheBodyData cached = this.mBodyCache.getAt(index) as RrxCacheBodyData;
+				key.Dispose();
+				return cached.Body;
+			}
+			RrxBody body = new RrxBody();
+			body.Approx = approx;
+			body.setGeometry(elem);
+			key.Body = body;
+			this.mBodyCache.add(key, ref index);
+			return key.Body;
+		}
+
 		public void reset()
 		{
 			int i;

@@ -283,7 +283,7 @@ namespace Jalranix.RrxUtils
 
                 createBodyFromIdset(pElem.Id, pPathReferenceSet, options);
             }
-            RrxBodyManager.instance().ActiveElementsForSetGeometry.remove(pElem);
+            RrxBodyManager.instance().ActiveElementsForSetGeometry.remove(pElem.Id.IntegerValue);
             return ResultStatus.kOk;
         }
 
@@ -300,7 +300,7 @@ namespace Jalranix.RrxUtils
             mbUseSolid = true;
             if (makeSolidCopy)
             {
-                setSolid(RrxUtil.copySolid(solid));
+                setSolid(RrxSolid.copySolid(solid));
             }
             else
             {
@@ -427,11 +427,11 @@ namespace Jalranix.RrxUtils
                     {
                         if (this.m_Solid != null && solid.m_Solid == null)
                         {
-                            myresult = RrxUtil.copySolid(this.m_Solid);
+                            myresult = RrxSolid.copySolid(this.m_Solid);
                         }
                         else if (this.m_Solid == null && solid.m_Solid != null)
                         {
-                            myresult = RrxUtil.copySolid(solid.m_Solid);
+                            myresult = RrxSolid.copySolid(solid.m_Solid);
                         }
                     }
 
@@ -2335,7 +2335,7 @@ namespace Jalranix.RrxUtils
 
                     if (solidTemp == null)
                     {
-                        solidTemp = RrxUtil.copySolid(solid);
+                        solidTemp = RrxSolid.copySolid(solid);
                     }
                     else
                     {
@@ -2385,7 +2385,7 @@ namespace Jalranix.RrxUtils
 
                             if (revitSolid != null)
                             {
-                                setSolid(RrxUtil.copySolid(revitSolid));
+                                setSolid(RrxSolid.copySolid(revitSolid));
                                 bSolidCopied = true;
                             }
                         }
@@ -2398,7 +2398,7 @@ namespace Jalranix.RrxUtils
                                 // The union is accepted only if it has more volume than the
                                 // current body, so a failed or degenerate union cannot shrink it.
                                 if (retBody.mbUseSolid && retBody.m_Solid != null && RrxUtilDb.isBigger(retBody.Volume, Volume))
-                                    setSolid(RrxUtil.copySolid(retBody.m_Solid));
+                                    setSolid(RrxSolid.copySolid(retBody.m_Solid));
 
                                 retBody.Dispose();
                                 retBody = null;
@@ -2942,7 +2942,7 @@ namespace Jalranix.RrxUtils
 
         /// <summary>
         /// Nested finally blocks make sure each later member is still disposed when an earlier
-        /// disposal throws. ctq runs first. With disposing false nothing is released.
+        /// disposal throws. The modeler body is let go first. With disposing false nothing is released.
         /// </summary>
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool disposing)
@@ -2951,7 +2951,7 @@ namespace Jalranix.RrxUtils
             {
                 try
                 {
-                    ctq();
+                    removeAmodelerBody();
                 }
                 finally
                 {

@@ -13,7 +13,7 @@ namespace Jalranix.RrxUtils {
     /// Copies base body state first, then the planar fields only when the source is also planar; a
     /// null source or self-copy leaves this body unchanged.
     /// </summary>
-    public void copyFrom( RrxBody body ) {
+    public override void copyFrom( RrxBody body ) {
       if( body != null && this != body ) {
         op_Assign( body );
         RrxBodyPlanar bodyPlanar = body as RrxBodyPlanar;

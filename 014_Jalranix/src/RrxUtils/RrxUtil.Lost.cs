@@ -74,6 +74,40 @@ namespace Jalranix.RrxUtils
             return ResultStatus.kOk;
         }
 
+        /// <summary>
+        /// The faces of a modeler body projected onto the plane, as rings of profile (united into
+        /// one when bUniteAllRings); profile is created when null.
+        /// </summary>
+        public static unsafe ResultStatus projectOnPlane(AModeler.Body* pBody, Plane plane, bool bUniteAllRings, ref Jalranix.RrxGeometry.RrxGeProfile profile)
+        {
+            if (pBody == null || plane == null)
+                return ResultStatus.kError;
+            if (profile == null)
+                profile = new Jalranix.RrxGeometry.RrxGeProfile();
+            for (AModeler.Face* pFace = global::Module1.cox(pBody); pFace != null; pFace = global::Module1.cpl(pFace))
+            {
+                List<XYZ> pts = new List<XYZ>();
+                for (AModeler.Edge* pEdge = global::Module1.cpk(pFace); pEdge != null; pEdge = global::Module1.cpf(pEdge))
+                {
+                    AModeler.Vertex* pVertex = global::Module1.cpe(pEdge);
+                    if (pVertex == null)
+                        continue;
+                    AModeler.Point3d* p = global::Module1.cpo(pVertex);
+                    XYZ q = new XYZ(p->x, p->y, p->z) - plane.Origin;
+                    pts.Add(new XYZ(q.DotProduct(plane.XVec), q.DotProduct(plane.YVec), 0));
+                }
+                if (pts.Count < 3)
+                    continue;
+                pts.Add(pts[0]);
+                Jalranix.RrxGeometry.RrxGeRing ring = Jalranix.RrxGeometry.RrxGeRing.createFromSortedSegmentCurves(pts);
+                if (System.Math.Abs(ring.Area) > 1e-9)
+                    profile.addRing(ring);
+            }
+            if (bUniteAllRings)
+                profile.uniteAllRings(true);
+            return ResultStatus.kOk;
+        }
+
         /// <summary>Gives the current view an analysis display style (coloured surfaces) when it has none.</summary>
         static void createAVFDisplayStyle()
         {

@@ -1,0 +1,362 @@
+//============================================================================//
+// Members of RrxBody that its callers use and the first commit does not hold, written from the
+// callers. In solid mode they work on the host's solid; in modeler mode on the AModeler kernel
+// body (whose stand-in builds no bodies of its own).
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Jalranix.RrxData;
+using Jalranix.RrxDataManagers;
+using Jalranix.RrxEnums;
+using Jalranix.RrxGeometry;
+
+namespace Jalranix.RrxUtils
+{
+    public partial class RrxBody
+    {
+        public RrxBody()
+        {
+        }
+
+        /// <summary>A body holding a copy of body's solid.</summary>
+        public RrxBody(RrxBody body)
+        {
+            copyFrom(body);
+        }
+
+        /// <summary>Takes body's geometry as it is (the solid is shared, not copied).</summary>
+        public unsafe void op_Assign(RrxBody body)
+        {
+            if (body == null || body == this)
+                return;
+            if (body.mbUseSolid)
+            {
+                op_Assign(body.m_Solid);
+            }
+            else
+            {
+                removeAmodelerBody();
+                mbUseSolid = false;
+                m_Body = body.m_Body;
+                setSolid(null);
+            }
+        }
+
+        /// <summary>Takes a copy of body's solid.</summary>
+        public virtual void copyFrom(RrxBody body)
+        {
+            if (body == null || body == this)
+                return;
+            op_Assign(body);
+            if (mbUseSolid && m_Solid != null)
+                setSolid(RrxSolid.copySolid(m_Solid));
+        }
+
+        public unsafe double Volume
+        {
+            get
+            {
+                if (mbUseSolid)
+                    return m_Solid == null ? 0 : m_Solid.Volume;
+                return m_Body == null ? 0 : global::Module1.cqt((AModeler.Entity*)m_Body);
+            }
+        }
+
+        public unsafe double SurfaceArea
+        {
+            get
+            {
+                if (mbUseSolid)
+                    return m_Solid == null ? 0 : m_Solid.SurfaceArea;
+                double area = 0;
+                if (m_Body != null)
+                    for (AModeler.Face* pFace = global::Module1.cox(m_Body); pFace != null; pFace = global::Module1.cpl(pFace))
+                        area += global::Module1.cqq(pFace);
+                return area;
+            }
+        }
+
+        /// <summary>The box of the body's vertices, kept until the geometry changes.</summary>
+        public RrxBoundingBoxXYZ BoundingBox
+        {
+            get
+            {
+                if (!mBoundingBox.RangeX.Init)
+                {
+                    mBoundingBox.reset();
+                    List<XYZ> list = new List<XYZ>();
+                    getVertices(list);
+                    foreach (XYZ p in list)
+                        mBoundingBox.add(p);
+                }
+                return mBoundingBox;
+            }
+        }
+
+        /// <summary>The points of the body's edges.</summary>
+        public unsafe void getVertices(List<XYZ> list)
+        {
+            if (list == null)
+                return;
+            if (mbUseSolid)
+            {
+                if (m_Solid != null)
+                    foreach (Edge edge in m_Solid.Edges)
+                        list.AddRange(edge.Tessellate());
+                return;
+            }
+            if (m_Body != null)
+                for (AModeler.Face* pFace = global::Module1.cox(m_Body); pFace != null; pFace = global::Module1.cpl(pFace))
+                    for (AModeler.Edge* pEdge = global::Module1.cpk(pFace); pEdge != null; pEdge = global::Module1.cpf(pEdge))
+                    {
+                        AModeler.Vertex* pVertex = global::Module1.cpe(pEdge);
+                        if (pVertex == null)
+                            continue;
+                        AModeler.Point3d* p = global::Module1.cpo(pVertex);
+                        list.Add(new XYZ(p->x, p->y, p->z));
+                    }
+        }
+
+        /// <summary>A copy of the body moved up by dElevation.</summary>
+        public RrxBody getLiftedBody(double dElevation)
+        {
+            RrxBody body = new RrxBody();
+            if (m_Solid != null)
+                body.op_Assign(SolidUtils.CreateTransformed(m_Solid, Transform.CreateTranslation(new XYZ(0, 0, dElevation))));
+            return body;
+        }
+
+        /// <summary>The point of the body's faces nearest to point.</summary>
+        public XYZ closestPointOnBody(XYZ point)
+        {
+            XYZ best = null;
+            double dMin = double.MaxValue;
+            FaceArray faces = getSolidFaces();
+            if (faces == null || point == null)
+                return null;
+            foreach (Face face in faces)
+            {
+                IntersectionResult r = face.Project(point);
+                if (r != null && r.Distance < dMin)
+                {
+                    dMin = r.Distance;
+                    best = r.XYZPoint;
+                }
+            }
+            return best;
+        }
+
+        /// <summary>The direction of the line the two planes meet in; point gets a point of it.</summary>
+        public static XYZ getPlanesIntersectionVector(Plane plane1, Plane plane2, ref XYZ point)
+        {
+            XYZ dir = null;
+            RrxGeometryUtils.getPlanesIntersectionVector(plane1, plane2, ref dir, ref point);
+            return dir;
+        }
+
+        /// <summary>
+        /// The element's own geometry: the updater's up-to-date body when there is one, otherwise
+        /// the union of the element's solids.
+        /// </summary>
+        public ResultStatus setGeometry(Element pElem, RrxUpdateContextData updateContext)
+        {
+            if (pElem == null)
+                return ResultStatus.kInvalidData;
+            mElementId.setElement(pElem.Id);
+            if (getBodyFromUpdaterManager(pElem) == ResultStatus.kOk)
+                return ResultStatus.kOk;
+
+            GeometryElement ge = pElem.get_Geometry(RrxBodyManager.instance().getGeometryOptions());
+            if (ge == null)
+                return ResultStatus.kInvalidInput;
+            List<Solid> solids = new List<Solid>();
+            RrxGeometryUtils.getSolidsOrdered(ge, false, 1e-6, null, solids);
+            Solid united = null;
+            foreach (Solid solid in solids)
+            {
+                if (solid == null)
+                    continue;
+                united = united == null ? RrxSolid.copySolid(solid)
+                    : BooleanOperationsUtils.ExecuteBooleanOperation(united, solid, BooleanOperationsType.Union);
+            }
+            mbUseSolid = true;
+            setSolid(united);
+            return united == null ? ResultStatus.kNotFound : ResultStatus.kOk;
+        }
+
+        /// <summary>Lets go of the modeler body.</summary>
+        public unsafe void removeAmodelerBody()
+        {
+            m_Body = null;
+        }
+
+        /// <summary>
+        /// A modeler body from the faces. The kernel stand-in builds no bodies, so this reports
+        /// kFail and the body stays without a modeler body.
+        /// </summary>
+        protected ResultStatus setGeometryFromFaceArray(FaceArray faces)
+        {
+            if (faces == null)
+                return ResultStatus.kInvalidData;
+            return ResultStatus.kFail;
+        }
+
+        /// <summary>A modeler body counts as valid when the kernel finds it so and it has volume.</summary>
+        protected unsafe bool isValidByIntersect(AModeler.Body* pBody)
+        {
+            if (pBody == null)
+                return false;
+            return global::Module1.cqp((AModeler.Entity*)pBody, 1) && RrxUtilDb.isBigger(global::Module1.cqt((AModeler.Entity*)pBody), 0);
+        }
+
+        /// <summary>Combines body into this one (solid mode); modeler bodies have no booleans here.</summary>
+        public ResultStatus boolOper2(RrxBody body, RrxBoolOperType boolOperType)
+        {
+            if (body == null)
+                return ResultStatus.kInvalidData;
+            if (mbUseSolid && m_Solid == null && boolOperType == RrxBoolOperType.kBoolOperUnite && body.m_Solid != null)
+            {
+                setSolid(RrxSolid.copySolid(body.m_Solid));
+                return ResultStatus.kOk;
+            }
+            return boolOperSolid2(body, boolOperType);
+        }
+
+        /// <summary>A new body: this one combined with body; both stay as they are.</summary>
+        public RrxBody boolOper(RrxBody body, RrxBoolOperType boolOperType)
+        {
+            if (body == null)
+                return null;
+            RrxBody result = new RrxBody(this);
+            if (result.boolOper2(body, boolOperType) != ResultStatus.kOk)
+            {
+                result.Dispose();
+                return null;
+            }
+            return result;
+        }
+
+        public ResultStatus extrude(CurveArray arr, XYZ extrusionVector, double zOffset, bool bSortCurves, bool bUnite)
+        {
+            CurveArrArray curves = new CurveArrArray();
+            curves.Append(arr);
+            return extrude(curves, extrusionVector, zOffset, bSortCurves, bUnite);
+        }
+
+        public ResultStatus extrude(List<XYZ> xyzArray, XYZ extrusionVector, bool bClose)
+        {
+            using (RrxSolid solid = new RrxSolid())
+            {
+                ResultStatus rs = solid.extrude(xyzArray, extrusionVector, bClose);
+                if (rs == ResultStatus.kOk)
+                    op_Assign(solid.getSolid());
+                return rs;
+            }
+        }
+
+        /// <summary>The loops, moved up by zOffset, extruded along extrusionVector (see RrxSolid.extrude).</summary>
+        public ResultStatus extrude(CurveArrArray arr, XYZ extrusionVector, double zOffset, bool bSortCurves, bool bUnite)
+        {
+            RrxSolid solid = new RrxSolid();
+            ResultStatus rs = solid.extrude(arr, extrusionVector, zOffset, bSortCurves, false);
+            if (rs != ResultStatus.kOk)
+                return rs;
+            if (bUnite && m_Solid != null)
+            {
+                RrxBody other = new RrxBody();
+                other.op_Assign(solid.getSolid());
+                return boolOper2(other, RrxBoolOperType.kBoolOperUnite);
+            }
+            op_Assign(solid.getSolid());
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// How the two bodies meet: they interfere where they share volume, touch where they are
+        /// no farther apart than dTol. With bModifyBody false neither body is changed (the
+        /// common part is worked out on copies).
+        /// </summary>
+        public RrxBodyInterferenceType bodyInterfere(RrxBody body, double dTol, int approx, bool bModifyBody, bool bIgnoreTouch)
+        {
+            if (body == null || m_Solid == null || body.m_Solid == null)
+                return RrxBodyInterferenceType.kBodiesDoNotInterfere;
+            if (!BoundingBox.intersect(body.BoundingBox))
+                return RrxBodyInterferenceType.kBodiesDoNotInterfere;
+            Solid common = null;
+            try
+            {
+                common = BooleanOperationsUtils.ExecuteBooleanOperation(m_Solid, body.m_Solid, BooleanOperationsType.Intersect);
+            }
+            catch (Exception) { }
+            if (common != null && common.Volume > dTol)
+                return RrxBodyInterferenceType.kBodiesInterfere;
+            if (bIgnoreTouch)
+                return RrxBodyInterferenceType.kBodiesDoNotInterfere;
+            double dDist = 0;
+            if (getMinimumDistance(body, false, ref dDist, null) == ResultStatus.kOk && dDist <= dTol)
+                return RrxBodyInterferenceType.kBodiesTouch;
+            return RrxBodyInterferenceType.kBodiesDoNotInterfere;
+        }
+
+        /// <summary>The distance between the bodies' solids and (when pnts is given) the two nearest points.</summary>
+        public ResultStatus getMinimumDistance(RrxBody body, bool bModifyBody, ref double dMinDistance, List<XYZ> pnts)
+        {
+            if (body == null || m_Solid == null || body.m_Solid == null)
+                return ResultStatus.kInvalidInput;
+            RrxSolid a = new RrxSolid(), b = new RrxSolid();
+            a.setSolidNoCheck(m_Solid);
+            b.setSolidNoCheck(body.m_Solid);
+            return a.getMinimumDistance(b, ref dMinDistance, pnts);
+        }
+
+        /// <summary>The edges of a modeler face as model lines; their ids go into elementIDs.</summary>
+        protected unsafe void drawAModelerFace(AModeler.Face* pFace, Colors color, List<ElementId> elementIDs, bool groupFaces)
+        {
+            CurveArray curves = new CurveArray();
+            List<XYZ> pts = new List<XYZ>();
+            for (AModeler.Edge* pEdge = global::Module1.cpk(pFace); pEdge != null; pEdge = global::Module1.cpf(pEdge))
+            {
+                AModeler.Vertex* pVertex = global::Module1.cpe(pEdge);
+                if (pVertex == null)
+                    continue;
+                AModeler.Point3d* p = global::Module1.cpo(pVertex);
+                pts.Add(new XYZ(p->x, p->y, p->z));
+            }
+            if (pts.Count < 3)
+                return;
+            for (int i = 0; i < pts.Count; i++)
+                if (pts[i].DistanceTo(pts[(i + 1) % pts.Count]) > 1e-9)
+                    curves.Append(Line.CreateBound(pts[i], pts[(i + 1) % pts.Count]));
+            XYZ normal = (pts[1] - pts[0]).CrossProduct(pts[2] - pts[0]);
+            if (normal.GetLength() < 1e-12)
+                return;
+            RrxUtil.addCurvesToProject(curves, Plane.CreateByNormalAndOrigin(normal.Normalize(), pts[0]), color, elementIDs, null);
+        }
+
+        /// <summary>The edge's points in the face's UV frame.</summary>
+        protected List<UV> tessellateEdge(Edge edge, Face face)
+        {
+            List<UV> points = new List<UV>();
+            foreach (XYZ p in edge.Tessellate())
+            {
+                IntersectionResult r = face.Project(p);
+                if (r != null)
+                    points.Add(r.UVPoint);
+            }
+            return points;
+        }
+
+        /// <summary>Stitches the faces of a modeler body; the kernel stand-in holds no open faces to stitch.</summary>
+        protected unsafe ResultStatus stitchFacesTolerant(RrxArray faces, AModeler.Body* pBody)
+        {
+            return pBody == null ? ResultStatus.kInvalidData : ResultStatus.kOk;
+        }
+
+        /// <summary>A modeler face from 3D points; the kernel stand-in builds none.</summary>
+        protected unsafe ResultStatus pointListToAModelerFace(List<XYZ> points, Face face, AModeler.Vector3d aNorm, AModeler.Face** pFace)
+        {
+            *pFace = null;
+            return points == null || points.Count < 3 ? ResultStatus.kInvalidData : ResultStatus.kFail;
+        }
+    }
+}
