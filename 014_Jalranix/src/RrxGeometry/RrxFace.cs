@@ -19,6 +19,26 @@ namespace Jalranix.RrxGeometry
         private XYZ mMidPoint;               // midpoint of 1st curve
         private double mdPerimeter;             // perimeter of face
 
+        public RrxFace()
+        {
+        }
+
+        /// <summary>A face bounded by copies of the curves; the midpoint and perimeter are taken from them.</summary>
+        public RrxFace(CurveArray curves)
+        {
+            if (curves == null)
+                return;
+            foreach (Curve c in curves)
+            {
+                if (c == null)
+                    continue;
+                if (mMidPoint == null)
+                    mMidPoint = c.Evaluate(0.5, true);
+                mdPerimeter += c.Length;
+                mCurveArray.Append(c.Clone());
+            }
+        }
+
         // destructor
         private void destroy()
         {

@@ -1582,7 +1582,7 @@ namespace Jalranix.RrxUtils {
 		protected virtual void Dispose(bool disposing) {
 			if (disposing) {
 				try {
-					cto();
+					releasePlane();
 				} finally {
 					try {
 						mFaceGeometry1.Dispose();
