@@ -115,6 +115,34 @@ namespace Jalranix.RrxGeometry
         /// <param name="result">A resulting curve to output, after the cut is done.
         /// Either that or a null CurveArray is returned on error.</param>
         /// <returns>The position of the curve relative to the plane.</returns>
+        /// <summary>
+        /// Returns the projection of an element's geometry onto the XY plane; maxHeight gets the
+        /// height its curves span. With a section box only the part below the box's top is taken.
+        /// </summary>
+        public RrxGeProfile getProjectedProfile(Element elem, bool getFrom3DView, BoundingBoxXYZ sectionBox, ref double maxHeight)
+        {
+            if (elem == null)
+            {
+                mLastOperationResultStatus = ResultStatus.kInvalidInput;
+                return null;
+            }
+            Options options = new Options();
+            if (getFrom3DView)
+            {
+                View view = null;
+                RrxDataManagers.RrxViewsManager.instance().getTemporary3DView(ref view);
+                options.View = view;
+            }
+            List<CurveArrArray> curvesArr = new List<CurveArrArray>();
+            getCurvesFromGeometry(elem, options, ref curvesArr);
+            if (sectionBox != null)
+                curvesArr = sectionCurvesAtZ(curvesArr, sectionBox.Max.Z, false);
+            RrxGeProfile profile = null;
+            projectCurvesToProfile(curvesArr, ref profile, ref maxHeight);
+            mLastOperationResultStatus = profile == null ? ResultStatus.kNotFound : ResultStatus.kOk;
+            return profile;
+        }
+
         public PlaneSectionType sectionCurveAtZ(Curve curve, double zHeight, bool keepUpper, ref CurveArray result)
         {
             double param = 0;

@@ -313,6 +313,20 @@ namespace Jalranix.RrxGeometry
 
         #endregion
 
+        /// <summary>The profile of loose curves: they are gathered into loops first (bConsiderBridges: not through bridge curves).</summary>
+        public static RrxGeProfile createFromCurves(CurveArray curves, bool bConsiderBridges)
+        {
+            if (curves == null)
+                return null;
+            CurveArrArray loops = new CurveArrArray();
+            CurveArray all = new CurveArray();
+            foreach (Curve c in curves)
+                all.Append(c);
+            loops.Append(all);
+            RrxGeometryUtils.getCurveLoops(loops, bConsiderBridges);
+            return createFromCurves(loops);
+        }
+
         /// <summary>The solid rings that lie in no other solid ring, copied.</summary>
         public RrxGeProfile getOuterContour()
         {

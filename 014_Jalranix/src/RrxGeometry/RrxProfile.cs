@@ -623,6 +623,38 @@ namespace Jalranix.RrxGeometry
     }
 
     /// <summary>
+    /// The points where curve meets the profile's curves, in the profile's order; distances,
+    /// when given, gets for each point its length along the profile from the profile's start.
+    /// </summary>
+    public ResultStatus intersect(Curve curve, ref IntersectionResultArray result, List<double> distances)
+    {
+      if (curve == null)
+        return ResultStatus.kInvalidInput;
+      result = new IntersectionResultArray();
+      if (distances != null)
+        distances.Clear();
+      double lengthSoFar = 0.0;
+      foreach (Curve crv in mCurves)
+      {
+        IntersectionResultArray hits;
+        if (crv.Intersect(curve, out hits) == SetComparisonResult.Overlap && hits != null)
+        {
+          foreach (IntersectionResult hit in hits)
+          {
+            result.Append(hit);
+            if (distances != null)
+            {
+              IntersectionResult onCurve = crv.Project(hit.XYZPoint);
+              distances.Add(lengthSoFar + crv.ComputeNormalizedParameter(onCurve.Parameter) * crv.Length);
+            }
+          }
+        }
+        lengthSoFar += crv.Length;
+      }
+      return ResultStatus.kOk;
+    }
+
+    /// <summary>
     /// Interesect with one curve
     /// </summary>
     public ResultStatus intersect(Curve curve, ref IntersectionResultArray result)
