@@ -110,7 +110,21 @@ namespace Jalranix.RrxGeometry
                 if (loop.Count >= 3)
                     loops.Add(loop);
             }
-            return loops;
+            // The walk may run either way round: a loop that lies in another is a hole and turns
+            // clockwise, every other loop counter-clockwise.
+            List<List<UV>> oriented = new List<List<UV>>();
+            for (int i = 0; i < loops.Count; i++)
+            {
+                bool bHole = false;
+                for (int j = 0; j < loops.Count && !bHole; j++)
+                    if (j != i && inside(centroid(loops[i]), loops[j]) && allInside(loops[i], loops[j]))
+                        bHole = true;
+                List<UV> o = ccw(loops[i]);
+                if (bHole)
+                    o.Reverse();
+                oriented.Add(o);
+            }
+            return oriented;
         }
 
         static void insertSorted(List<Node> nodes, List<double> ts, Node n, double t)
