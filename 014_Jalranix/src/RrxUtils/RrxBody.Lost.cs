@@ -272,11 +272,11 @@ namespace Jalranix.RrxUtils
         }
 
         /// <summary>
-        /// How the two bodies meet: they interfere where they share volume, touch where they are
-        /// no farther apart than dTol. With bModifyBody false neither body is changed (the
-        /// common part is worked out on copies).
+        /// How the two bodies' solids meet: they interfere where they share more than dVolumeTol
+        /// of volume, touch where they are no farther apart than dTol. Neither body is changed
+        /// (the common part is a new solid), whatever bModifyBody says.
         /// </summary>
-        public RrxBodyInterferenceType bodyInterfere(RrxBody body, double dTol, int approx, bool bModifyBody, bool bIgnoreTouch)
+        public RrxBodyInterferenceType bodyInterfere(RrxBody body, double dTol, double dVolumeTol, bool bModifyBody, bool bIgnoreTouch)
         {
             if (body == null || m_Solid == null || body.m_Solid == null)
                 return RrxBodyInterferenceType.kBodiesDoNotInterfere;
@@ -288,7 +288,7 @@ namespace Jalranix.RrxUtils
                 common = BooleanOperationsUtils.ExecuteBooleanOperation(m_Solid, body.m_Solid, BooleanOperationsType.Intersect);
             }
             catch (Exception) { }
-            if (common != null && common.Volume > dTol)
+            if (common != null && common.Volume > dVolumeTol)
                 return RrxBodyInterferenceType.kBodiesInterfere;
             if (bIgnoreTouch)
                 return RrxBodyInterferenceType.kBodiesDoNotInterfere;
