@@ -11,7 +11,7 @@ public static unsafe class NativeGeometry
     {
         public readonly List<double[]> Segments = new List<double[]>(); // x0, y0, x1, y1
         public bool Closed;
-        public bool Void;
+        public bool? Void; // unset: a clockwise contour is void
     }
 
     static readonly Dictionary<IntPtr, Contour> sContours = new Dictionary<IntPtr, Contour>();
@@ -138,10 +138,15 @@ public static unsafe class NativeGeometry
         return (contour != null && contour.Segments.Count > 0 && isContourSelfIntersecting(c) == 0) ? 1 : 0;
     }
 
+    /// <summary>Void as set; a contour never set is void when it runs clockwise (holes of a boundary do).</summary>
     public static int isContourVoid(contour2d* c)
     {
         Contour contour = get(c);
-        return (contour != null && contour.Void) ? 1 : 0;
+        if (contour == null) return 0;
+        if (contour.Void.HasValue) return contour.Void.Value ? 1 : 0;
+        double a = 0.0;
+        foreach (double[] s in contour.Segments) a += s[0] * s[3] - s[2] * s[1];
+        return a < 0.0 ? 1 : 0;
     }
 
     public static void setContourVoid(contour2d* c, int value)

@@ -113,14 +113,6 @@ namespace Jalranix.DrxGeometry
             return solid > holes;
         }
 
-        static bool onRings(List<DrxGeRing> rings, UV p)
-        {
-            foreach (DrxGeRing r in rings)
-                if (r.distanceFromPointToRing(p) <= kBoolTol * 10)
-                    return true;
-            return false;
-        }
-
         /// <summary>
         /// The rings' edges, solids counterclockwise and holes clockwise, so the covered area is
         /// always on an edge's left.
@@ -188,62 +180,57 @@ namespace Jalranix.DrxGeometry
             return result;
         }
 
-        /// <summary>Whether the other set holds an edge on top of this one running the same way.</summary>
-        static bool sameWayOn(List<UV[]> others, UV[] e)
+        static bool inResult(List<DrxGeRing> a, List<DrxGeRing> b, List<DrxGeRing> both, DrxBoolOperType type, UV p)
         {
-            UV d = (e[1] - e[0]).Normalize();
-            UV mid = new UV((e[0].U + e[1].U) * 0.5, (e[0].V + e[1].V) * 0.5);
-            foreach (UV[] o in others)
+            switch (type)
             {
-                UV od = o[1] - o[0];
-                double l = od.GetLength();
-                if (l <= 0.0)
-                    continue;
-                od = od / l;
-                double t = (mid.U - o[0].U) * od.U + (mid.V - o[0].V) * od.V;
-                double c = Math.Abs((mid.U - o[0].U) * od.V - (mid.V - o[0].V) * od.U);
-                if (t > 0 && t < l && c <= kBoolTol * 10)
-                    return d.U * od.U + d.V * od.V > 0;
+                case DrxBoolOperType.kBoolOperIntersect:
+                    return insideRings(a, p) && insideRings(b, p);
+                case DrxBoolOperType.kBoolOperSubtract:
+                    return insideRings(a, p) && !insideRings(b, p);
+                default:
+                    return insideRings(both, p);
             }
-            return false;
         }
 
         /// <summary>
-        /// Union, subtraction (a less b) or intersection of two sets of rings: the edges of each
-        /// are cut where the other's cross them, the pieces on the result's boundary are kept
-        /// and joined into rings; counterclockwise rings come out solid, clockwise ones as holes.
+        /// Union, subtraction (a less b) or intersection of two sets of rings, where a point lies
+        /// in a set when more of its solid rings than of its void rings hold it (as
+        /// isPointInsideContour2 counts); the union counts the rings of both sets together, so
+        /// void rings stay holes. The edges of each set are cut where the other's cross them;
+        /// a piece with the result on one side only is kept, running with the result on its left,
+        /// and the pieces are joined into rings: counterclockwise ones solid, clockwise ones holes.
         /// </summary>
         internal static DrxGeProfile booleanOperation(List<DrxGeRing> a, List<DrxGeRing> b, DrxBoolOperType type)
         {
+            List<DrxGeRing> both = new List<DrxGeRing>(a);
+            both.AddRange(b);
             List<UV[]> ea = orientedEdges(a), eb = orientedEdges(b);
-            List<UV[]> pa = splitEdges(ea, eb), pb = splitEdges(eb, ea);
+            List<UV[]> pieces = splitEdges(ea, eb);
+            pieces.AddRange(splitEdges(eb, ea));
             List<UV[]> kept = new List<UV[]>();
-            foreach (UV[] e in pa)
+            foreach (UV[] e in pieces)
             {
-                UV mid = new UV((e[0].U + e[1].U) * 0.5, (e[0].V + e[1].V) * 0.5);
-                if (onRings(b, mid))
-                {
-                    bool same = sameWayOn(pb, e);
-                    if (type == DrxBoolOperType.kBoolOperSubtract ? !same : same)
-                        kept.Add(e);
+                UV d = e[1] - e[0];
+                double len = d.GetLength();
+                if (len <= kBoolTol)
                     continue;
-                }
-                bool inB = insideRings(b, mid);
-                if (type == DrxBoolOperType.kBoolOperIntersect ? inB : !inB)
-                    kept.Add(e);
-            }
-            foreach (UV[] e in pb)
-            {
                 UV mid = new UV((e[0].U + e[1].U) * 0.5, (e[0].V + e[1].V) * 0.5);
-                if (onRings(a, mid))
+                UV left = new UV(-d.V / len, d.U / len) * Math.Min(len * 0.25, 1e-4);
+                bool inLeft = inResult(a, b, both, type, mid + left);
+                bool inRight = inResult(a, b, both, type, mid - left);
+                if (inLeft == inRight)
                     continue;
-                bool inA = insideRings(a, mid);
-                if (type == DrxBoolOperType.kBoolOperUnite && !inA)
-                    kept.Add(e);
-                else if (type == DrxBoolOperType.kBoolOperIntersect && inA)
-                    kept.Add(e);
-                else if (type == DrxBoolOperType.kBoolOperSubtract && inA)
-                    kept.Add(new UV[] { e[1], e[0] });
+                UV[] piece = inLeft ? e : new UV[] { e[1], e[0] };
+                bool seen = false;
+                foreach (UV[] k in kept)
+                    if (k[0].DistanceTo(piece[0]) <= kBoolTol * 10 && k[1].DistanceTo(piece[1]) <= kBoolTol * 10)
+                    {
+                        seen = true;
+                        break;
+                    }
+                if (!seen)
+                    kept.Add(piece);
             }
             return chainEdges(kept);
         }

@@ -56,8 +56,7 @@ namespace Jalranix.DrxGeometry
             }
             if (points.Count > 0)
                 NativeGeometry.setContourClosed(mSegments);
-            if (bVoid)
-                NativeGeometry.setContourVoid(mSegments, 1);
+            NativeGeometry.setContourVoid(mSegments, bVoid ? 1 : 0);
         }
 
         internal static DrxGeRing fromPoints(IList<UV> points, bool bVoid)
@@ -171,7 +170,7 @@ namespace Jalranix.DrxGeometry
             return a * 0.5;
         }
 
-        /// <summary>Area by the shoelace formula; a void ring counts negative.</summary>
+        /// <summary>Area by the shoelace formula; a void ring (by default one running clockwise) counts negative.</summary>
         public double Area
         {
             get
@@ -212,7 +211,7 @@ namespace Jalranix.DrxGeometry
         {
             if (pnt == null || SegmentCount == 0)
                 return false;
-            if (distanceFromPointToRing(pnt) <= kAlignTol * 0.01)
+            if (distanceFromPointToRing(pnt) <= 1e-6)
                 return true;
             bool inside = false;
             for (int i = 0; i < SegmentCount; i++)

@@ -81,7 +81,7 @@ namespace Jalranix.DrxGeometry
         {
             // The native API takes 0 or 1 instead of a bool.
             int val = bCheckInfo ? 1 : 0;
-            NativeGeometry.joinCollinearCurvesOnContour(mSegments, val != 0);
+            NativeGeometry.joinCollinearCurvesOnContour(mSegments, val);
             
         }
         

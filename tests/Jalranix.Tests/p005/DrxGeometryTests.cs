@@ -81,5 +81,36 @@ namespace Jalranix.Tests.p005
             Assert.Equal(4.0, profile.Area, 6);
             Assert.Equal(3.0, height, 9);
         }
+            // A room's boundary becomes its profile: the clockwise inner loop (a column) is a hole
+        // and is taken off the area.
+        [Fact]
+        public void RoomBoundaryProfileKeepsItsHole()
+        {
+            string Seg(double x0, double y0, double x1, double y1)
+            {
+                return "<segment><line from=\"" + x0 + "," + y0 + ",0\" to=\"" + x1 + "," + y1 + ",0\"/></segment>";
+            }
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p005_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, "<model title=\"p005\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/><room id=\"20\" level=\"10\" name=\"Hall\" number=\"1\">"
+                + "<loop>" + Seg(0, 0, 10, 0) + Seg(10, 0, 10, 10) + Seg(10, 10, 0, 10) + Seg(0, 10, 0, 0) + "</loop>"
+                + "<loop>" + Seg(4, 4, 4, 6) + Seg(4, 6, 6, 6) + Seg(6, 6, 6, 4) + Seg(6, 4, 4, 4) + "</loop></room></model>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (new Jalranix.DrxUtils.DrxContext(document))
+                using (DrxGeProfile profile = new DrxGeProfile())
+                {
+                    Autodesk.Revit.DB.Architecture.Room room = (Autodesk.Revit.DB.Architecture.Room)document.GetElement(new ElementId(20));
+                    Assert.Equal(Jalranix.DrxEnums.ResultStatus.kOk, profile.addRingsFrom(room.GetBoundarySegments(new SpatialElementBoundaryOptions())));
+                    Assert.Equal(2, profile.RingCount);
+                    Assert.Equal(96.0, profile.Area, 6);
+                    Assert.False(profile.isPointInsideContour2(new UV(5, 5)));
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
     }
 }
