@@ -112,5 +112,31 @@ namespace Jalranix.Tests.p005
                 System.IO.File.Delete(path);
             }
         }
+            // Curves of two separate squares handed over in one mixed-up array come back as two
+        // closed loops.
+        [Fact]
+        public void CurvesAreSortedIntoTheirLoops()
+        {
+            CurveArray mixed = new CurveArray();
+            foreach (double x in new[] { 0.0, 5.0 })
+            {
+                XYZ[] p = { new XYZ(x, 0, 0), new XYZ(x + 1, 0, 0), new XYZ(x + 1, 1, 0), new XYZ(x, 1, 0) };
+                mixed.Append(Line.CreateBound(p[2], p[3]));
+                mixed.Append(Line.CreateBound(p[0], p[1]));
+                mixed.Append(Line.CreateBound(p[3], p[0]));
+                mixed.Append(Line.CreateBound(p[1], p[2]));
+            }
+            CurveArrArray curves = new CurveArrArray();
+            curves.Append(mixed);
+            Assert.Equal(Jalranix.DrxEnums.ResultStatus.kOk, Jalranix.DrxUtils.DrxGeometryUtils.getCurveLoops(curves, false));
+            Assert.Equal(2, curves.Size);
+            foreach (CurveArray loop in curves)
+            {
+                Assert.Equal(4, loop.Size);
+                CurveArrArray single = new CurveArrArray();
+                single.Append(loop);
+                Assert.Equal(1.0, DrxGeProfile.createFromCurves(single).Area, 6);
+            }
+        }
     }
 }
