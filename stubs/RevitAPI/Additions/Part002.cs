@@ -6,5 +6,3 @@ namespace Autodesk.Revit.DB
         public static Solid Clone(Solid solid) => solid.CreateTransformed(Transform.Identity);
     }
 }
-
-
