@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using BrxCom = BrxCommon;
 using Jalranix.BrxUtils;
 using Jalranix.BrxEnums;
 
@@ -91,7 +90,7 @@ namespace Jalranix.BrxData
       try
       {
         if (arr == null)
-          return ResultStatus.kEFailed;
+          return ResultStatus.kInvalidInput;
 
         tdTarget.OwnerType = type;
         tdTarget.ElementId.setElement(element);
@@ -101,10 +100,10 @@ namespace Jalranix.BrxData
         if (arr.find(tdTarget, ref idx))
         {
           data = arr.getAt(idx) as BrxBbiFinishMaterialData;
-          result = ResultStatus.kEOK;
+          result = ResultStatus.kOk;
         }
         else
-          result = ResultStatus.kEWarning;
+          result = ResultStatus.kNotFound;
       }
       finally
       {
@@ -120,9 +119,9 @@ namespace Jalranix.BrxData
     /// </summary>
     public static ResultStatus deleteElements(BrxArray arr)
     {
-      ResultStatus result = ResultStatus.kENull;
+      ResultStatus result = ResultStatus.kNotFound;
       if (arr == null)
-        return ResultStatus.kEFailed;
+        return ResultStatus.kInvalidInput;
 
       for (int i = 0; i < arr.size(); i++)
       {
@@ -132,6 +131,31 @@ namespace Jalranix.BrxData
       }
 
       return result;
+    }
+
+    /// <summary>
+    /// As in the Rrx copy, a material tag record is not persisted on its own: the quantity id
+    /// data it belongs to writes it with its own parameters.
+    /// </summary>
+    public virtual ResultStatus getParameters(BrxPersistencyContext context)
+    {
+      return ResultStatus.kNotImplementedYet;
+    }
+
+    public virtual ResultStatus setParameters(BrxPersistencyContext context)
+    {
+      return ResultStatus.kNotImplementedYet;
+    }
+
+    /// <summary>
+    /// Deletes the material tag element of this record, if it still exists.
+    /// </summary>
+    public ResultStatus deleteMaterialTag()
+    {
+      Autodesk.Revit.DB.Element element = mElementId.getElement();
+      if (element == null)
+        return ResultStatus.kNotFound;
+      return BrxUtil.deleteElement(element);
     }
 
     [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
@@ -163,7 +187,7 @@ namespace Jalranix.BrxData
     }
 
     private EOwnerType mOwnerType;
-    private readonly BrxElementId mElementId;
+    private readonly BrxElementId mElementId = new BrxElementId();
     private int mnOwningUniqueId;
     private int mnIndex;
 

@@ -8,31 +8,32 @@ using Autodesk.Revit.UI;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
 using Jalranix.BrxUtils;
+using Jalranix.BrxParameters;
 
 namespace Jalranix.BrxData
 {
 	// MODEL DATA ITEM
 
 	[Guid("134bf805-a66f-4b3b-9540-bb8fc8ef5e40")]
-	public class BrxBbiQuantityIdData : BrxIData, BrxIPersistency, IDisposable
+	public class BrxBbiQuantityIdData : BrxParametersData
 	{
-		private readonly BrxElementId mElementId;
+		private readonly BrxElementId mElementId = new BrxElementId();
 		private int mId;
 		public static double angleBetweenProjectNorthAndTrueNorth = 0.0;
-		private readonly BrxElementId mOwningElementId;
+		private readonly BrxElementId mOwningElementId = new BrxElementId();
 		private XYZ mTagPosition;
 		private XYZ mLeaderPosition;
-		private readonly BrxElementId mTagElement;
-		private readonly BrxElementId mTagType;
-		private readonly BrxElementId mFinishSurfaceSymbolType;
-		private readonly BrxElementId mFinishMaterialSymbolType;
-		private readonly BrxElementId mPlanView;
+		private readonly BrxElementId mTagElement = new BrxElementId();
+		private readonly BrxElementId mTagType = new BrxElementId();
+		private readonly BrxElementId mFinishSurfaceSymbolType = new BrxElementId();
+		private readonly BrxElementId mFinishMaterialSymbolType = new BrxElementId();
+		private readonly BrxElementId mPlanView = new BrxElementId();
 		private BrxIdTagState mState;
-		private BrxArray mMaterialTags;
+		private BrxArray mMaterialTags = new BrxArray();
 		private bool mbIsImported = false;
 		private XYZ mBodyCentroid = null;
 		
-		public virtual int CompareTo(object obj, int context)
+		public override int CompareTo(object obj, int context)
 		{
 			// Context 6 orders by owning element id, context 9 by leader position in plan; any
 			// other context falls back to ordering by tag id.
@@ -94,7 +95,7 @@ namespace Jalranix.BrxData
 			}
 		}
 
-		public virtual int CompareTo(object obj)
+		public override int CompareTo(object obj)
 		{
 			if (obj == null)
 				return 1;
@@ -116,7 +117,7 @@ namespace Jalranix.BrxData
 		/// <summary>
 		/// Context 6 keys by element id, all other contexts by the tag id.
 		/// </summary>
-		public virtual object getDataId(int context)
+		public override object getDataId(int context)
 		{
 			if (context == 6)
 			{
@@ -126,12 +127,12 @@ namespace Jalranix.BrxData
 			return this.mId;
 		}
 
-		public virtual object createNew(BrxEnums.NewDataType newDataType)
+		public override object createNew(BrxEnums.NewDataType newDataType)
 		{
 			return new BrxBbiQuantityIdData();
 		}
 
-		public virtual void copyFrom(object obj, int context)
+		public override void copyFrom(object obj, int context)
 		{
 			// Only id, element id, centroid and material tags are copied; positions, types, view
 			// and state stay unchanged.
@@ -202,7 +203,7 @@ namespace Jalranix.BrxData
 		private ResultStatus getTagLocation(Curve curve, ref XYZ location, ref XYZ direction)
 		{
 			if (curve == null)
-				return ResultStatus.kFalse;
+				return ResultStatus.kError;
 
 			Transform transform;
 
@@ -220,11 +221,11 @@ namespace Jalranix.BrxData
 			}
 
 			if (transform == null)
-				return ResultStatus.kFalse;
+				return ResultStatus.kError;
 
 			// The tag direction is perpendicular to the curve tangent at the evaluated point.
 			direction = BrxUtil.perpendicular(transform.BasisX).Normalize();
-			return ResultStatus.kSucceeded;
+			return ResultStatus.kOk;
 		}
 
 		public ResultStatus getTagLocation(ref XYZ location, ref XYZ direction)
@@ -266,7 +267,7 @@ namespace Jalranix.BrxData
 								BrxViewsManager.instance().getTemporary3DView(ref checkView);
 
 								if (checkView == null)
-									return ResultStatus.kFalse;
+									return ResultStatus.kError;
 
 								BoundingBoxXYZ itemBBox3D = owningFI.get_BoundingBox(checkView);
 								XYZ itemCenter = null;
@@ -310,7 +311,7 @@ namespace Jalranix.BrxData
 
 						BrxBbiQuantityIdManager.instance().resolveTagLocation(ref location, BrxUtil.perpendicular(direction), this);
 
-						return ResultStatus.kSucceeded;
+						return ResultStatus.kOk;
 					}
 				}
 
@@ -343,7 +344,7 @@ namespace Jalranix.BrxData
 
 						BrxBbiQuantityIdManager.instance().resolveTagLocation(ref location, BrxUtil.perpendicular(direction), this);
 
-						return ResultStatus.kSucceeded;
+						return ResultStatus.kOk;
 					}
 				}
 
@@ -353,7 +354,7 @@ namespace Jalranix.BrxData
 				BrxViewsManager.instance().getTemporary3DView(ref temp3DView);
 
 				if (temp3DView == null)
-					return ResultStatus.kFalse;
+					return ResultStatus.kError;
 
 				BoundingBoxXYZ bbox3D = owningElement.get_BoundingBox(temp3DView);
 				if (bbox3D != null)
@@ -390,7 +391,7 @@ namespace Jalranix.BrxData
 
 					BrxBbiQuantityIdManager.instance().resolveTagLocation(ref location, BrxUtil.perpendicular(direction), this);
 
-					return ResultStatus.kSucceeded;
+					return ResultStatus.kOk;
 				}
 			}
 
@@ -592,6 +593,200 @@ namespace Jalranix.BrxData
 			}
 		}
 
+		/// <summary>
+		/// Reads the tag data from the element in context: the fields from the extended-data shared
+		/// parameter (written by setParameters), the id from the quantity id parameter. Data read
+		/// back is in state kOld until a calculation marks it as existing. Returns kNotFound when the
+		/// quantity id parameter is missing on the element (older tags).
+		/// </summary>
+		public override ResultStatus getParameters(BrxPersistencyContext context)
+		{
+			if (context == null || context.Element == null)
+				return ResultStatus.kInvalidInput;
+
+			Element element = context.Element;
+			this.Element = element;
+			this.mElementId.setElement(element);
+
+			BrxParameterDefinitionShared extended = null;
+			BrxParameterDefinitionShared idDefinition = null;
+			BrxBbiQuantityIdManager.instance().getSharedParameterDefinitionBBIQuantityIdExtended(ref extended);
+			if (extended == null)
+				return ResultStatus.kSharedParameterDefinitionNotFound;
+
+			string text = null;
+			ResultStatus result = extended.getParameter(element, ref text);
+			if (result != ResultStatus.kOk)
+				return result;
+
+			// Fields in setParameters' order, separated by '|'.
+			string[] fields = text.Split('|');
+			if (fields.Length < 11)
+				return ResultStatus.kInvalidData;
+
+			int.TryParse(fields[0], out this.mId);
+			setElementFromText(this.mOwningElementId, fields[1]);
+			this.mTagPosition = pointFromText(fields[2]);
+			this.mLeaderPosition = pointFromText(fields[3]);
+			setElementFromText(this.mTagType, fields[4]);
+			setElementFromText(this.mFinishSurfaceSymbolType, fields[5]);
+			setElementFromText(this.mFinishMaterialSymbolType, fields[6]);
+			setElementFromText(this.mPlanView, fields[7]);
+			this.mbIsImported = fields[8] == "1";
+			this.mBodyCentroid = pointFromText(fields[9]);
+			if (this.mMaterialTags == null)
+				this.mMaterialTags = new BrxArray();
+			this.mMaterialTags.removeAll();
+			foreach (string tag in fields[10].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+			{
+				string[] parts = tag.Split(':');
+				if (parts.Length < 4)
+					continue;
+				BrxBbiFinishMaterialData materialData = new BrxBbiFinishMaterialData();
+				materialData.OwnerType = (BrxBbiFinishMaterialData.EOwnerType)int.Parse(parts[0]);
+				setElementFromText(materialData.ElementId, parts[1]);
+				materialData.OwningUniqueId = int.Parse(parts[2]);
+				materialData.Index = int.Parse(parts[3]);
+				this.mMaterialTags.add(materialData);
+			}
+			this.mState = BrxIdTagState.kOld;
+
+			BrxBbiQuantityIdManager.instance().getSharedParameterDefinitionBBIQuantityId(ref idDefinition);
+			string idText = null;
+			if (idDefinition == null || idDefinition.getParameter(element, ref idText) != ResultStatus.kOk)
+				return ResultStatus.kNotFound;
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
+		/// Writes the tag data onto the element in context: all fields as one text into the
+		/// extended-data shared parameter, the id into the quantity id parameter.
+		/// </summary>
+		public override ResultStatus setParameters(BrxPersistencyContext context)
+		{
+			if (context == null || context.Element == null)
+				return ResultStatus.kInvalidInput;
+
+			Element element = context.Element;
+			this.Element = element;
+			this.mElementId.setElement(element);
+
+			BrxParameterDefinitionShared extended = null;
+			BrxParameterDefinitionShared idDefinition = null;
+			BrxBbiQuantityIdManager.instance().getSharedParameterDefinitionBBIQuantityIdExtended(ref extended);
+			if (extended == null)
+				return ResultStatus.kSharedParameterDefinitionNotFound;
+
+			var tags = new System.Text.StringBuilder();
+			for (int i = 0; this.mMaterialTags != null && i < this.mMaterialTags.size(); i++)
+			{
+				BrxBbiFinishMaterialData materialData = this.mMaterialTags.getAt(i) as BrxBbiFinishMaterialData;
+				if (materialData == null)
+					continue;
+				if (tags.Length > 0)
+					tags.Append(',');
+				tags.Append((int)materialData.OwnerType).Append(':').Append(elementText(materialData.ElementId)).Append(':')
+					.Append(materialData.OwningUniqueId).Append(':').Append(materialData.Index);
+			}
+			string text = string.Join("|", new[] {
+				this.mId.ToString(), elementText(this.mOwningElementId), pointText(this.mTagPosition), pointText(this.mLeaderPosition),
+				elementText(this.mTagType), elementText(this.mFinishSurfaceSymbolType), elementText(this.mFinishMaterialSymbolType),
+				elementText(this.mPlanView), this.mbIsImported ? "1" : "0", pointText(this.mBodyCentroid), tags.ToString() });
+
+			ResultStatus result = extended.setParameter(element, text);
+			if (result != ResultStatus.kOk)
+				return result;
+
+			BrxBbiQuantityIdManager.instance().getSharedParameterDefinitionBBIQuantityId(ref idDefinition);
+			if (idDefinition != null)
+				result = idDefinition.setParameter(element, this.mId);
+			return result;
+		}
+
+		/// <summary>
+		/// Writes the cached state to the model, following the Drx and Rrx copies: a new tag gets
+		/// its anchor and tag instances and its parameters, an existing one has its parameters
+		/// written back. Invalid data, or data read from the model that no calculation marked as
+		/// existing (kOld), has its elements deleted and returns kRemoved, so the manager drops it.
+		/// </summary>
+		public ResultStatus flushData()
+		{
+			Element element = this.mElementId.getElement();
+			// A tag recorded as existing whose element is gone is created again.
+			if (element == null && this.mState == BrxIdTagState.kExisting)
+				this.mState = BrxIdTagState.kNew;
+
+			if (!this.IsValid || this.mState == BrxIdTagState.kOld)
+			{
+				BrxBbiQuantityIdManager.instance().deleteQidElements(this, true);
+				return ResultStatus.kRemoved;
+			}
+			if (this.mState == BrxIdTagState.kUndefined)
+				return ResultStatus.kOk;
+
+			using (BrxPersistencyContext context = new BrxPersistencyContext(PersistencyType.kElementParameters))
+			{
+				if (this.mState == BrxIdTagState.kNew)
+				{
+					View planView = this.mPlanView.getElementView();
+					FamilySymbol anchorType = this.mFinishSurfaceSymbolType.getElementFamilySymbol();
+					FamilySymbol tagType = this.mTagType.getElementFamilySymbol();
+					if (planView == null || anchorType == null || tagType == null || this.mTagPosition == null || this.mLeaderPosition == null)
+						return ResultStatus.kInvalidInput;
+
+					FamilyInstance anchor = null;
+					FamilyInstance tag = null;
+					BrxUtil.createFamilyInstance(this.mLeaderPosition, anchorType, planView.GenLevel, StructuralType.NonStructural, ref anchor);
+					if (anchor == null)
+						return ResultStatus.kError;
+					BrxUtil.createFamilyInstance(this.mTagPosition, tagType, planView.GenLevel, StructuralType.NonStructural, ref tag);
+					if (tag == null)
+						return ResultStatus.kError;
+					this.mTagElement.setElement(tag);
+
+					// The tag shows the id, so it gets the quantity id parameter as well.
+					BrxParameterDefinitionShared idDefinition = null;
+					BrxBbiQuantityIdManager.instance().getSharedParameterDefinitionBBIQuantityId(ref idDefinition);
+					if (idDefinition != null)
+						idDefinition.setParameter(tag, this.mId);
+
+					element = anchor;
+					this.mState = BrxIdTagState.kExisting;
+				}
+				context.Element = element;
+				return this.setParameters(context);
+			}
+		}
+
+		private static string elementText(BrxElementId id)
+		{
+			return (id == null || id.isNull()) ? "" : id.ElementId.IntegerValue.ToString();
+		}
+
+		private static void setElementFromText(BrxElementId id, string text)
+		{
+			int value;
+			if (int.TryParse(text, out value))
+				id.setElement(new ElementId(value));
+			else
+				id.reset();
+		}
+
+		private static string pointText(XYZ point)
+		{
+			var c = System.Globalization.CultureInfo.InvariantCulture;
+			return point == null ? "" : point.X.ToString("R", c) + "," + point.Y.ToString("R", c) + "," + point.Z.ToString("R", c);
+		}
+
+		private static XYZ pointFromText(string text)
+		{
+			var c = System.Globalization.CultureInfo.InvariantCulture;
+			string[] xyz = text.Split(',');
+			if (xyz.Length != 3)
+				return null;
+			return new XYZ(double.Parse(xyz[0], c), double.Parse(xyz[1], c), double.Parse(xyz[2], c));
+		}
+
 		public void markForDelete()
 		{
 			this.mState = BrxIdTagState.kDelete;
@@ -669,7 +864,7 @@ namespace Jalranix.BrxData
 		#region IDisposable
 
 		[HandleProcessCorruptedStateExceptions]
-		protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
+		protected override void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
 		{
 			// Nested finally blocks make sure each element id is disposed even when an earlier
 			// Dispose throws.

@@ -50,7 +50,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
             if (mParameterQidExtendedData == null)
             {
                 BrxParameterDefinition definition = null;
-                BrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.BBIQuantityIDExtendedData, ref definition);
+                BrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.kParBbiQuantityIdExtendedData, ref definition);
                 mParameterQidExtendedData = definition as BrxParameterDefinitionShared;
             }
             return mParameterQidExtendedData;
@@ -129,15 +129,17 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     /// </summary>
     public virtual ResultStatus getWorkingElementData(WorkingElementDataContext context, BrxElementHandlerManagerData handlerData)
     {
-        if (context == WorkingElementDataContext.Cloning)
+        if (context == WorkingElementDataContext.kClonedElements)
         {
             if (handlerData == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
-            handlerData.add(mQuantityIdFamily, null);
+            BrxElementHandlerData elementHandlerData = new BrxElementHandlerData();
+            elementHandlerData.ElementHandler = mQuantityIdFamily;
+            handlerData.ElementHandlerArray.add(elementHandlerData);
         }
-        return ResultStatus.RS_Ok;
+        return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -150,24 +152,24 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         ResultStatus result;
         if (element == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
-        if (context != WorkingElementDataContext.Cloning)
+        if (context != WorkingElementDataContext.kClonedElements)
         {
-            return ResultStatus.RS_Skip;
+            return ResultStatus.kNotImplementedYet;
         }
         if (element.GetType() == typeof(AnnotationSymbol))
         {
             BrxBbiQuantityIdData quantityIdData = new BrxBbiQuantityIdData();
-            using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.Default))
+            using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 if (quantityIdData == null)
                 {
-                    return ResultStatus.RS_InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
                 persistencyContext.Element = element;
                 result = quantityIdData.getParameters(persistencyContext);
-                if (result != ResultStatus.RS_Ok)
+                if (result != ResultStatus.kOk)
                 {
                     return result;
                 }
@@ -176,7 +178,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         }
         else
         {
-            result = ResultStatus.RS_UnsupportedOperation;
+            result = ResultStatus.kNotThatKindOfElement;
             data = null;
         }
         return result;
@@ -193,41 +195,41 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         Level level = null;
         if (data == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         if (data.Element == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         if (data.GetType() != typeof(BrxBbiQuantityIdData))
         {
-            return ResultStatus.RS_UnsupportedOperation;
+            return ResultStatus.kNotThatKindOfElement;
         }
         BrxBbiQuantityIdData quantityIdData = data as BrxBbiQuantityIdData;
         if (quantityIdData == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         FamilySymbol firstSymbol = mQuantityIdFamily.FirstSymbol;
-        using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.Default))
+        using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kElementParameters))
         {
             // The old instance must be point-based, because its LocationPoint gives the position
             // for the new tag.
             FamilyInstance oldInstance = quantityIdData.ElementId.getElement() as FamilyInstance;
             if (oldInstance == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             XYZ point = ((LocationPoint)oldInstance.Location).Point;
             if (firstSymbol == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             BrxUtil.getLevel(BrxContext.currentContext().view(), ref level);
             BrxUtil.createFamilyInstance(point, firstSymbol, level, StructuralType.NonStructural, ref newInstance);
             if (newInstance == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             // The data is reset before it is renumbered, so nothing from the source tag other than
             // the position carries over.
@@ -246,6 +248,127 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     {
         if (mpManager == null) { mpManager = new BrxBbiQuantityIdManager(); }
         return mpManager;
+    }
+
+    /// <summary>
+    /// The families are bound by their resource names; the cache is ordered by tag id and keyed
+    /// as well by owning element (selector 6) and by leader position in plan (selector 9).
+    /// </summary>
+    private BrxBbiQuantityIdManager()
+    {
+        mQuantityIdFamily = new BrxBbiQuantityIDFamily();
+        mFinishAnchorFamily = new BrxBbiFinishAnchorFamily();
+        mFinishMaterialFamily = new BrxFamily("BbiFileFamily_MaterialLabel", "", BrxFamily.Type.kSpecialtyEquipmentType);
+        mIdsCache = new BrxArrayContext(true, 0, false, 6, false, 9);
+        mUsedMaterialTags = new BrxElementIdArray();
+        mQIDTypeToQIDArrayMap = new BrxElementIdToElementIdArrayMap();
+    }
+
+    /// <summary>
+    /// Finds the cached tag of owningElement; with a body centroid, only a tag made for that
+    /// centroid matches. A match returns kAlreadyInList, so the caller reuses it instead of
+    /// creating another; otherwise kNotFound and quantityIdData is left as it was.
+    /// </summary>
+    public ResultStatus getQuantityId(Element owningElement, XYZ bodyCentroid, ref BrxBbiQuantityIdData quantityIdData)
+    {
+        if (owningElement == null)
+        {
+            return ResultStatus.kInvalidInput;
+        }
+        ResultStatus result = checkIdsCache();
+        if (result != ResultStatus.kOk)
+        {
+            return result;
+        }
+        int count = ((BrxArray)mIdsCache).size();
+        for (int index = 0; index < count; index++)
+        {
+            BrxBbiQuantityIdData data = ((BrxArray)mIdsCache).getAt(index) as BrxBbiQuantityIdData;
+            if (data == null || data.State == BrxIdTagState.kDelete || !owningElement.Id.Equals(data.OwningElementId.ElementId))
+            {
+                continue;
+            }
+            if (bodyCentroid != null && (data.BodyCentroid == null || !data.BodyCentroid.IsAlmostEqualTo(bodyCentroid)))
+            {
+                continue;
+            }
+            quantityIdData = data;
+            return ResultStatus.kAlreadyInList;
+        }
+        return ResultStatus.kNotFound;
+    }
+
+    /// <summary>
+    /// Shows or hides the tags in the current view. Quantity id tags (anchor and tag element)
+    /// follow the checker's answer for their owning element; material tags follow the options'
+    /// material id visibility for the owner's filter category (an owner without one counts as
+    /// walls, as in the checker). Each flag says whether that kind of tag is touched at all.
+    /// </summary>
+    public unsafe ResultStatus applyVisibility(bool bMaterialIds, bool bQuantityIds, BrxTagsVisibilityChecker checker)
+    {
+        if (checker == null)
+        {
+            return ResultStatus.kInvalidInput;
+        }
+        View view = BrxContext.currentContext().view();
+        if (view == null)
+        {
+            return ResultStatus.kInvalidInput;
+        }
+        ResultStatus result = checkIdsCache();
+        if (result != ResultStatus.kOk)
+        {
+            return result;
+        }
+        BrxBuildingBookOptionsData options = BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData;
+        BrxVisibilityIds ids = new BrxVisibilityIds();
+        int count = ((BrxArray)mIdsCache).size();
+        for (int index = 0; index < count; index++)
+        {
+            BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).getAt(index) as BrxBbiQuantityIdData;
+            Element owner = quantityIdData?.OwningElement;
+            if (owner == null)
+            {
+                continue;
+            }
+            if (bQuantityIds)
+            {
+                bool visible = true;
+                checker.checkQIDVisibility(owner, &visible);
+                addVisibilityId(ids, visible, quantityIdData.ElementId.getElement());
+                addVisibilityId(ids, visible, quantityIdData.TagElement);
+            }
+            if (bMaterialIds && options != null && quantityIdData.MaterialTags != null)
+            {
+                EFilterCategory category = BrxBuildingbookUtil.getElementFilterCategory(owner);
+                bool visible = options[(-1 == (int)category) ? EFilterCategory.kBasic_Walls : category];
+                for (int tagIndex = 0; tagIndex < quantityIdData.MaterialTags.size(); tagIndex++)
+                {
+                    BrxBbiFinishMaterialData materialData = quantityIdData.MaterialTags.getAt(tagIndex) as BrxBbiFinishMaterialData;
+                    if (materialData != null)
+                    {
+                        addVisibilityId(ids, visible, materialData.ElementId.getElement());
+                    }
+                }
+            }
+        }
+        if (ids.idsVisibleOff.Count > 0)
+        {
+            view.HideElements(ids.idsVisibleOff);
+        }
+        if (ids.idsVisibleOn.Count > 0)
+        {
+            view.UnhideElements(ids.idsVisibleOn);
+        }
+        return ResultStatus.kOk;
+    }
+
+    private static void addVisibilityId(BrxVisibilityIds ids, bool visible, Element element)
+    {
+        if (element != null)
+        {
+            (visible ? ids.idsVisibleOn : ids.idsVisibleOff).Add(element.Id);
+        }
     }
 
     public ResultStatus getQuantityId(Element owningElement, ref BrxBbiQuantityIdData quantityIdData)
@@ -267,22 +390,22 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         View planView = null;
         XYZ direction = null;
         XYZ anchorPoint = null;
-        BrxResourceManager resourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.BrxQuantitytresources, BrxUtil.getCommonAssembly());
+        BrxResourceManager resourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBuildingBookInternational, BrxUtil.getCommonAssembly());
         if (resourceManager == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         BrxBbiQuantityIdData newData = new BrxBbiQuantityIdData();
         quantityIdData = newData;
         if (newData == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         mFinishAnchorFamily.getFamilyTypes();
         FamilySymbol anchorSymbol = mFinishAnchorFamily.FirstSymbol;
         if (anchorSymbol == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         quantityIdData.OwningElement = owningElement;
         quantityIdData.BodyCentroid = bodyCentroid;
@@ -314,7 +437,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         }
         if (typeName == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         mQuantityIdFamily.getFamilyTypes();
         mQuantityIdFamily.getFamilyType(typeName, ref typeElement);
@@ -330,17 +453,17 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
             }
             if (tagSymbol == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
         }
         quantityIdData.getTagLocation(ref anchorPoint, ref direction);
         if (direction == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         if (anchorPoint == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         // The tag sits 1.3123359580052494 ft (0.4 m) out from the anchor along the direction, then
         // 0.0492125984 ft (0.015 m) along +Y.
@@ -392,16 +515,16 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         // The plan view is looked up from the final Z, so this has to run after the elevation is
         // settled.
         ResultStatus result = BrxUtil.getFirstFloorPlanViewByHeight(tagPoint.Z, ref planView);
-        if (result != ResultStatus.RS_Ok)
+        if (result != ResultStatus.kOk)
         {
             return result;
         }
         if (planView == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         quantityIdData.setTagParameters(tagPoint, anchorPoint, tagSymbol, anchorSymbol, planView);
-        quantityIdData.State = BrxIdTagState.Created;
+        quantityIdData.State = BrxIdTagState.kNew;
         result = mIdsCache.add(quantityIdData);
         // The element id is cleared after the data is cached. Until it is flushed, the data refers
         // to no tag element.
@@ -430,7 +553,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
                 break;
             }
         }
-        return ResultStatus.RS_Ok;
+        return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -445,14 +568,14 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         }
         if (mQuantityIdFamily.FirstSymbol == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         if (mQuantityIdFamily.FirstSymbol.Family == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         BrxUtil.deleteElement(mQuantityIdFamily.FirstSymbol.Family);
-        return ResultStatus.RS_Ok;
+        return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -477,38 +600,38 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     public ResultStatus getQuantityIdFromId(int id, ref Element qid)
     {
         qid = null;
-        if (checkIdsCache() != ResultStatus.RS_Ok)
+        if (checkIdsCache() != ResultStatus.kOk)
         {
             return checkIdsCache();
         }
         BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).get(id) as BrxBbiQuantityIdData;
         if (quantityIdData == null)
         {
-            return ResultStatus.RS_Expired;
+            return ResultStatus.kNotFound;
         }
         qid = quantityIdData.ElementId.getElement();
-        return ResultStatus.RS_Ok;
+        return ResultStatus.kOk;
     }
 
     public ResultStatus getOwningElementFromId(int id, ref Element elem)
     {
         elem = null;
-        if (checkIdsCache() != ResultStatus.RS_Ok)
+        if (checkIdsCache() != ResultStatus.kOk)
         {
             return checkIdsCache();
         }
         BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).get(id) as BrxBbiQuantityIdData;
         if (quantityIdData == null)
         {
-            return ResultStatus.RS_Expired;
+            return ResultStatus.kNotFound;
         }
         elem = quantityIdData.OwningElement;
-        return ResultStatus.RS_Ok;
+        return ResultStatus.kOk;
     }
 
     public ResultStatus getQuantityIdDataFromId(int id, ref BrxBbiQuantityIdData qidData)
     {
-        if (checkIdsCache() != ResultStatus.RS_Ok)
+        if (checkIdsCache() != ResultStatus.kOk)
         {
             return checkIdsCache();
         }
@@ -516,18 +639,18 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         ResultStatus result;
         if (qidData != null)
         {
-            result = ResultStatus.RS_Ok;
+            result = ResultStatus.kOk;
         }
         else
         {
-            result = ResultStatus.RS_Expired;
+            result = ResultStatus.kNotFound;
         }
         return result;
     }
 
     public ResultStatus getQuantityIdDataFromElementId(ElementId elemId, ref BrxBbiQuantityIdData qidData)
     {
-        if (checkIdsCache() != ResultStatus.RS_Ok)
+        if (checkIdsCache() != ResultStatus.kOk)
         {
             return checkIdsCache();
         }
@@ -536,11 +659,11 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         ResultStatus result;
         if (qidData != null)
         {
-            result = ResultStatus.RS_Ok;
+            result = ResultStatus.kOk;
         }
         else
         {
-            result = ResultStatus.RS_Expired;
+            result = ResultStatus.kNotFound;
         }
         return result;
     }
@@ -555,7 +678,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     public ResultStatus flushTagData(List<int> qidsToFlush, List<int> idList)
     {
         Element typeElement = null;
-        ResultStatus result = ResultStatus.RS_Ok;
+        ResultStatus result = ResultStatus.kOk;
         int stepCount = 0;
         int processedCount = 0;
         checkIdsCache();
@@ -567,7 +690,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         BrxLogManager.instance().WriteLine("START Flush qid tags; Count: " + count);
         if (mAlgorithm != null)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.BrxQuantityIdresources);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             mAlgorithm.resetProgressBar2(count, resourceManager.getString("Progress_GenerateBbiQuantityIds"));
         }
         for (int index = 0; index < count; index++)
@@ -618,7 +741,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
                 // RS_Ok_Regenerate removes the entry from the cache. The next entry then shifts
                 // into this slot, so stepping the index back and re-reading the size keeps it from
                 // being skipped.
-                if (result == ResultStatus.RS_Ok_Regenerate)
+                if (result == ResultStatus.kRemoved)
                 {
                     mIdsCache.remove(quantityIdData);
                     index--;
@@ -671,7 +794,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
                 quantityIdData.deleteMaterialTags();
             }
         }
-        return ResultStatus.RS_Ok;
+        return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -680,7 +803,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     public ResultStatus setQidTagState(List<int> qidNumbers, BrxIdTagState tagState)
     {
         ResultStatus result = checkIdsCache();
-        if (result != ResultStatus.RS_Ok)
+        if (result != ResultStatus.kOk)
         {
             return result;
         }
@@ -692,7 +815,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
                 quantityIdData.State = tagState;
             }
         }
-        return ResultStatus.RS_Ok;
+        return ResultStatus.kOk;
     }
 
     public ResultStatus resetProjectResource()
@@ -717,14 +840,14 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     /// </summary>
     public ResultStatus createMaterialTag(BrxQuantityIntIdData intIdData, int quantityId, BuildingBookExportToSchedule materialType, BrxBbiFinishMaterialData.EOwnerType ownerType, ref BrxBbiFinishMaterialData finishMaterialData, bool bIsSubareaTag)
     {
-        ResultStatus result = ResultStatus.RS_Ok;
+        ResultStatus result = ResultStatus.kOk;
         BrxBbiQuantityIdData quantityIdData = null;
         Element typeElement = null;
         checkIdsCache();
         getQuantityIdDataFromId(quantityId, ref quantityIdData);
         if (quantityIdData == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         for (int index = 0; index < quantityIdData.MaterialTags.size(); index++)
         {
@@ -744,109 +867,109 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         }
         if (finishMaterialData == null)
         {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.BrxQuantitytresources, BrxUtil.getCommonAssembly());
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBuildingBookInternational, BrxUtil.getCommonAssembly());
             if (resourceManager == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             mFinishMaterialFamily.getFamilyTypes();
             string key = resourceManager.getString("BbiFamilyType_MaterialLabel_Walls");
-            if (materialType == BuildingBookExportToSchedule.MultiElementParts)
+            if (materialType == BuildingBookExportToSchedule.kMultiElementPartData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_MultiElementParts");
             }
-            else if (materialType == BuildingBookExportToSchedule.Windows)
+            else if (materialType == BuildingBookExportToSchedule.kWindowData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_Windows");
             }
-            else if (materialType == BuildingBookExportToSchedule.Doors)
+            else if (materialType == BuildingBookExportToSchedule.kDoorData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_Doors");
             }
-            else if (materialType == BuildingBookExportToSchedule.Openings)
+            else if (materialType == BuildingBookExportToSchedule.kOpeningData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_Openings");
             }
-            else if (materialType == BuildingBookExportToSchedule.CurtainWallMullions)
+            else if (materialType == BuildingBookExportToSchedule.kCurtailWallMullionData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_CurtainWallMullions");
             }
-            else if (materialType == BuildingBookExportToSchedule.CurtainPanels)
+            else if (materialType == BuildingBookExportToSchedule.kCurtailPanelsData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_CurtainCurtainPanels");
             }
-            else if (materialType == BuildingBookExportToSchedule.CurtainSystems)
+            else if (materialType == BuildingBookExportToSchedule.kCurtainSystemsData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_CurtainCurtainSystems");
             }
-            else if (materialType == BuildingBookExportToSchedule.StructuralFraming)
+            else if (materialType == BuildingBookExportToSchedule.kStructuralFramingData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_StructuralFraming");
             }
-            else if (materialType == BuildingBookExportToSchedule.BeamSystems)
+            else if (materialType == BuildingBookExportToSchedule.kBeamSystemData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_BeamSystems");
             }
-            else if (materialType == BuildingBookExportToSchedule.StructuralTrusses)
+            else if (materialType == BuildingBookExportToSchedule.kTrussData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_StructuralTrusses");
             }
-            else if (materialType == BuildingBookExportToSchedule.Floors)
+            else if (materialType == BuildingBookExportToSchedule.kFloorData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_Floors");
             }
-            else if (materialType == BuildingBookExportToSchedule.Columns)
+            else if (materialType == BuildingBookExportToSchedule.kColumnData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_Columns");
             }
-            else if (materialType == BuildingBookExportToSchedule.StructuralColumns)
+            else if (materialType == BuildingBookExportToSchedule.kStructuralColumnData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_StructuralColumns");
             }
-            else if (materialType == BuildingBookExportToSchedule.Ceilings)
+            else if (materialType == BuildingBookExportToSchedule.kCeilingData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_Ceilings");
             }
-            else if (materialType == BuildingBookExportToSchedule.Roofs)
+            else if (materialType == BuildingBookExportToSchedule.kRoofData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_Roofs");
             }
-            else if (materialType == BuildingBookExportToSchedule.RoofsSoffit)
+            else if (materialType == BuildingBookExportToSchedule.kRoofSoffitData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_RoofsSoffit");
             }
-            else if (materialType == BuildingBookExportToSchedule.StructuralFoundations)
+            else if (materialType == BuildingBookExportToSchedule.kStructuralFoundationSlabData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_StructuralFoundations");
             }
-            else if (materialType == BuildingBookExportToSchedule.Stairs)
+            else if (materialType == BuildingBookExportToSchedule.kStairData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_Stairs");
             }
-            else if (materialType == BuildingBookExportToSchedule.Ramps)
+            else if (materialType == BuildingBookExportToSchedule.kRampData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_Ramps");
             }
-            else if (materialType == BuildingBookExportToSchedule.Railings)
+            else if (materialType == BuildingBookExportToSchedule.kRailingData)
             {
                 key = resourceManager.getString("BbiFamilyType_MaterialLabel_Railings");
             }
             if (key == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             mFinishMaterialFamily.getFamilyType(key, ref typeElement);
             FamilySymbol materialSymbol = typeElement as FamilySymbol;
             if (materialSymbol == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             if (quantityIdData.createNewMaterialTag(ref finishMaterialData, materialSymbol, bIsSubareaTag) == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             finishMaterialData.Index = intIdData.Id;
-            using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.Default))
+            using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kElementParameters))
             {
                 persistencyContext.Element = quantityIdData.ElementId.getElement();
                 result = quantityIdData.setParameters(persistencyContext);
@@ -868,23 +991,23 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         int last = 0;
         if (location == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         if (direction == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         UV point = new UV(location.X, location.Y);
         double step = BrxContext.currentContext().units().convertMeterToFeetLength(0.0287);
         checkIdsCache();
         if (point == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         while (true)
         {
             result = mIdsCache.getInterval(point, ref first, ref last, 9);
-            if (result != ResultStatus.RS_Ok || first > last)
+            if (result != ResultStatus.kOk || first > last)
             {
                 return result;
             }
@@ -905,7 +1028,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
             location = location + direction * step;
             if (location == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             point = new UV(location.X, location.Y);
         }
@@ -936,21 +1059,21 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     {
         if (mParameterDefinitionSharedBBIQuantityId == null)
         {
-            BrxParameterDefinitionGroup group = BrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.BBIParameters);
+            BrxParameterDefinitionGroup group = BrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.kBuildingBookSchedule);
             if (group == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
-            BrxParameterDefinitionShared definition = ((BrxParameterDefinitionArray)group).get_ItemById(Parameters.BBIQuantityID) as BrxParameterDefinitionShared;
+            BrxParameterDefinitionShared definition = ((BrxParameterDefinitionArray)group).get_ItemById(Parameters.kBbiScheduleQuantityID) as BrxParameterDefinitionShared;
             parameterDefinitionShared = definition;
             if (definition == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             mParameterDefinitionSharedBBIQuantityId = definition;
         }
         parameterDefinitionShared = mParameterDefinitionSharedBBIQuantityId;
-        return ResultStatus.RS_Ok;
+        return ResultStatus.kOk;
     }
 
     public ResultStatus getSharedParameterDefinitionBBIQuantityIdExtended(ref BrxParameterDefinitionShared parameterDefinitionShared)
@@ -958,17 +1081,17 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         if (mParameterDefinitionSharedBBIQuantityIdExtended == null)
         {
             BrxParameterDefinition definition = null;
-            BrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.BBIQuantityIDExtendedData, ref definition);
+            BrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.kParBbiQuantityIdExtendedData, ref definition);
             BrxParameterDefinitionShared sharedDefinition = definition as BrxParameterDefinitionShared;
             parameterDefinitionShared = sharedDefinition;
             if (sharedDefinition == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             mParameterDefinitionSharedBBIQuantityIdExtended = sharedDefinition;
         }
         parameterDefinitionShared = mParameterDefinitionSharedBBIQuantityIdExtended;
-        return ResultStatus.RS_Ok;
+        return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -984,12 +1107,12 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
             for (int index = 0; index < count; index++)
             {
                 BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).getAt(index) as BrxBbiQuantityIdData;
-                if (quantityIdData != null && quantityIdData.State == BrxIdTagState.MarkedForDelete)
+                if (quantityIdData != null && quantityIdData.State == BrxIdTagState.kDelete)
                 {
                     deleteQidElements(quantityIdData, true);
                 }
             }
-            return ResultStatus.RS_Ok;
+            return ResultStatus.kOk;
         }
     }
 
@@ -1000,10 +1123,10 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     /// </summary>
     public ResultStatus deleteQidElements(BrxBbiQuantityIdData data, bool removeFromCache)
     {
-        ResultStatus result = ResultStatus.RS_Ok;
+        ResultStatus result = ResultStatus.kOk;
         if (data == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         Element element = data.ElementId.getElement();
         if (element != null)
@@ -1028,12 +1151,12 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
         for (int index = 0; index < count; index++)
         {
             BrxBbiQuantityIdData quantityIdData = ((BrxArray)mIdsCache).getAt(index) as BrxBbiQuantityIdData;
-            if (quantityIdData != null && quantityIdData.State == BrxIdTagState.MarkedForDelete)
+            if (quantityIdData != null && quantityIdData.State == BrxIdTagState.kDelete)
             {
-                quantityIdData.State = BrxIdTagState.Normal;
+                quantityIdData.State = BrxIdTagState.kOld;
             }
         }
-        return ResultStatus.RS_Ok;
+        return ResultStatus.kOk;
     }
 
     /// <summary>
@@ -1044,13 +1167,13 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     private ResultStatus checkIdsCache(bool flushOldQids)
     {
         BrxParameterDefinitionShared definition = null;
-        ResultStatus result = ResultStatus.RS_Ok;
+        ResultStatus result = ResultStatus.kOk;
         if (!mbIdsCacheChecked)
         {
-            BrxResourceManager projectResourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.BrxQuantitytresources, BrxUtil.getCommonAssembly(), Culture.Invariant);
+            BrxResourceManager projectResourceManager = BrxResourceManagerProvider.getProjectResourceManager(Modules.kBuildingBookInternational, BrxUtil.getCommonAssembly(), Culture.kNeutral);
             if (projectResourceManager == null)
             {
-                return ResultStatus.RS_InvalidParameter;
+                return ResultStatus.kInvalidInput;
             }
             mbIdsCacheChecked = true;
             using (ElementArray elemArray = new ElementArray())
@@ -1058,10 +1181,10 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
                 instance().getSharedParameterDefinitionBBIQuantityId(ref definition);
                 if (definition == null)
                 {
-                    return ResultStatus.RS_InvalidParameter;
+                    return ResultStatus.kInvalidInput;
                 }
                 result = mFinishAnchorFamily.getAllElementsInProject(elemArray);
-                if (result != ResultStatus.RS_Ok)
+                if (result != ResultStatus.kOk)
                 {
                     return result;
                 }
@@ -1070,7 +1193,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
                 {
                     BrxBbiQuantityIdData quantityIdData = new BrxBbiQuantityIdData();
                     FamilyInstance familyInstance = (FamilyInstance)iterator.Current;
-                    using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.Default))
+                    using (BrxPersistencyContext persistencyContext = new BrxPersistencyContext(PersistencyType.kElementParameters))
                     {
                         if (familyInstance == null)
                         {
@@ -1085,11 +1208,11 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
                         }
                         // Older tags without the quantity id parameter get it written from the
                         // data read, and are then accepted.
-                        if (result == ResultStatus.BRX_PP_ParameterDoesNotExist)
+                        if (result == ResultStatus.kNotFound)
                         {
                             result = ((BrxParameterDefinition)definition).setParameter(familyInstance, quantityIdData.Id);
                         }
-                        if (result != ResultStatus.RS_Ok)
+                        if (result != ResultStatus.kOk)
                         {
                             return result;
                         }
@@ -1115,7 +1238,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
     {
         if (qidData == null)
         {
-            return ResultStatus.RS_InvalidParameter;
+            return ResultStatus.kInvalidInput;
         }
         checkIdsCache();
         int nextId = 1;
@@ -1130,7 +1253,7 @@ public partial class BrxBbiQuantityIdManager : BrxIClonedElements, IDisposable
             nextId++;
         }
         qidData.Id = nextId;
-        return ResultStatus.RS_Ok;
+        return ResultStatus.kOk;
     }
 }
 

@@ -19,7 +19,7 @@ namespace Jalranix.BrxUtils
     /// The anchor is a non-parametric family named BbiFileFamily_Anchor, with an empty second
     /// argument.
     /// </summary>
-    public BrxBbiFinishAnchorFamily() : base("BbiFileFamily_Anchor", "", BrxFamily.Type.kNonParametric)
+    public BrxBbiFinishAnchorFamily() : base("BbiFileFamily_Anchor", "", BrxFamily.Type.kSpecialtyEquipmentType)
     {
     }
 

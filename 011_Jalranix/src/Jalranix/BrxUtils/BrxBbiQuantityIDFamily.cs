@@ -8,7 +8,7 @@ namespace Jalranix.BrxUtils
         /// <summary>
         /// Binds this family to the quantity id tag family name.
         /// </summary>
-        public BrxBbiQuantityIDFamily() : base("BbiFileFamily_QuantityIdTag", "", Type.kIn)
+        public BrxBbiQuantityIDFamily() : base("BbiFileFamily_QuantityIdTag", "", Type.kAnnotationSymbolType)
         {
         }
     }
