@@ -706,8 +706,9 @@ namespace Jalranix.BrxData
 		/// <summary>
 		/// Writes the cached state to the model, following the Drx and Rrx copies: a new tag gets
 		/// its anchor and tag instances and its parameters, an existing one has its parameters
-		/// written back. Invalid data, or data read from the model that no calculation marked as
-		/// existing (kOld), has its elements deleted and returns kRemoved, so the manager drops it.
+		/// written back; data read from the model and not touched since (kOld) has nothing pending.
+		/// Invalid data (no id or owner, or marked kDelete) has its elements deleted and returns
+		/// kRemoved, so the manager drops it.
 		/// </summary>
 		public ResultStatus flushData()
 		{
@@ -716,12 +717,12 @@ namespace Jalranix.BrxData
 			if (element == null && this.mState == BrxIdTagState.kExisting)
 				this.mState = BrxIdTagState.kNew;
 
-			if (!this.IsValid || this.mState == BrxIdTagState.kOld)
+			if (!this.IsValid)
 			{
 				BrxBbiQuantityIdManager.instance().deleteQidElements(this, true);
 				return ResultStatus.kRemoved;
 			}
-			if (this.mState == BrxIdTagState.kUndefined)
+			if (this.mState == BrxIdTagState.kUndefined || this.mState == BrxIdTagState.kOld)
 				return ResultStatus.kOk;
 
 			using (BrxPersistencyContext context = new BrxPersistencyContext(PersistencyType.kElementParameters))
