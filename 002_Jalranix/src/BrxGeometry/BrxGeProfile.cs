@@ -815,7 +815,7 @@ namespace Jalranix.BrxGeometry
                 // Only the first ring's contour is tested. Intersections in later rings, or
                 // between rings, are not detected here.
                 if (mRings.Count > 0 && mRings[0] != null && mRings[0].Segments != null &&
-                    Module1.isContourSelfIntersecting((contour2d*)mRings[0].Segments) == 1)
+                    NativeGeometry.isContourSelfIntersecting((contour2d*)mRings[0].Segments) == 1)
                     retInt = 1;
                 else
                     retInt = 0;

@@ -55,25 +55,25 @@ public partial class BrxGeRing : IDisposable
     public unsafe void joinCollinearSegments([MarshalAs(UnmanagedType.U1)] bool bCheckInfo)
     {
         int bCheckInfo2 = (bCheckInfo) ? 1 : 0;
-        NativeMethods.joinCollinearCurvesOnContour(this.mSegments, bCheckInfo2);
+        NativeGeometry.joinCollinearCurvesOnContour(this.mSegments, bCheckInfo2);
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe bool isClosed()
     {
-        return NativeMethods.isContourClosed(this.mSegments) != 0;
+        return NativeGeometry.isContourClosed(this.mSegments) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe bool isSelfIntersecting()
     {
-        return NativeMethods.isContourSelfIntersecting(this.mSegments) != 0;
+        return NativeGeometry.isContourSelfIntersecting(this.mSegments) != 0;
     }
 
     [return: MarshalAs(UnmanagedType.U1)]
     public unsafe bool isValidRing()
     {
-        return NativeMethods.isContourValid(this.mSegments) != 0;
+        return NativeGeometry.isContourValid(this.mSegments) != 0;
     }
 
     public unsafe ResultStatus addSegment(Curve segment)
@@ -96,8 +96,8 @@ public partial class BrxGeRing : IDisposable
         BrxGeRing ringReturn = new BrxGeRing();
 
         //Make sure tolerance is set to the ring's tolerance
-        double dLocalTolLen = NativeMethods.getTolLen();
-        NativeMethods.setTolerance(ringReturn.dRevitCurvesTol, NativeMethods.getTolAng());
+        double dLocalTolLen = NativeGeometry.getTolLen();
+        NativeGeometry.setTolerance(ringReturn.dRevitCurvesTol, NativeGeometry.getTolAng());
 
         List<XYZ> segment = new List<XYZ>();
         for (int i = 0; i < curves.Count - 1; ++i)
@@ -114,7 +114,7 @@ public partial class BrxGeRing : IDisposable
         ringReturn.closeRing();
 
         //restore the tolerances
-       NativeMethods.setTolerance(dLocalTolLen, NativeMethods.getTolAng());
+       NativeGeometry.setTolerance(dLocalTolLen, NativeGeometry.getTolAng());
 
         return ringReturn;
     }
@@ -128,7 +128,7 @@ public partial class BrxGeRing : IDisposable
 
     public unsafe ResultStatus rearangeContour()
     {
-        NativeMethods.setStartEqualToEndOfCurvesOnContour(this.mSegments);
+        NativeGeometry.setStartEqualToEndOfCurvesOnContour(this.mSegments);
 
         return ResultStatus.kOk;
     }
@@ -148,7 +148,7 @@ public partial class BrxGeRing : IDisposable
 
     public unsafe void setClosed()
     {
-        NativeMethods.setContourClosed(this.mSegments);
+        NativeGeometry.setContourClosed(this.mSegments);
     }
 
     // Get width, depth and diameter for a convenient location.
@@ -213,16 +213,16 @@ public partial class BrxGeRing : IDisposable
     /////////////////////////////
 
     // Properties
-    public unsafe int SegmentCount => NativeMethods.getCurveCountOfContour(this.mSegments);
+    public unsafe int SegmentCount => NativeGeometry.getCurveCountOfContour(this.mSegments);
 
     public unsafe double Perimeter
     {
         get
         {
             if (mSegmentsUntessellated != null)
-                return NativeMethods.getContourPerimeter(this.mSegmentsUntessellated);
+                return NativeGeometry.getContourPerimeter(this.mSegmentsUntessellated);
 
-            return NativeMethods.getContourPerimeter(this.mSegments);
+            return NativeGeometry.getContourPerimeter(this.mSegments);
         }
     }
 
@@ -237,26 +237,26 @@ public partial class BrxGeRing : IDisposable
         [return: MarshalAs(UnmanagedType.U1)]
         get
         {
-            double dLocalTolLen = NativeMethods.getTolLen();
-            NativeMethods.setTolerance(dRevitCurvesTol, NativeMethods.getTolAng());
+            double dLocalTolLen = NativeGeometry.getTolLen();
+            NativeGeometry.setTolerance(dRevitCurvesTol, NativeGeometry.getTolAng());
 
-            bool ret = NativeMethods.isContourVoid(this.mSegments) != 0;
+            bool ret = NativeGeometry.isContourVoid(this.mSegments) != 0;
 
             //restore the tolerances
-            NativeMethods.setTolerance(dLocalTolLen, NativeMethods.getTolAng());
+            NativeGeometry.setTolerance(dLocalTolLen, NativeGeometry.getTolAng());
 
             return ret;
         }
         [param: MarshalAs(UnmanagedType.U1)]
         set
         {
-            double dLocalTolLen = NativeMethods.getTolLen();
-            NativeMethods.setTolerance(dRevitCurvesTol, NativeMethods.getTolAng());
+            double dLocalTolLen = NativeGeometry.getTolLen();
+            NativeGeometry.setTolerance(dRevitCurvesTol, NativeGeometry.getTolAng());
 
-            NativeMethods.setContourVoid(this.mSegments, value ? 1 : 0);
+            NativeGeometry.setContourVoid(this.mSegments, value ? 1 : 0);
 
             //restore the tolerances
-            NativeMethods.setTolerance(dLocalTolLen, NativeMethods.getTolAng());
+            NativeGeometry.setTolerance(dLocalTolLen, NativeGeometry.getTolAng());
         }
     }
     public double RevitCurvesTol => dRevitCurvesTol;
@@ -264,7 +264,7 @@ public partial class BrxGeRing : IDisposable
     protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool bO)
     {
         if (bO)
-            this.px();
+            this.releaseSegments();
     }
     public void Dispose()
     {
