@@ -7,7 +7,7 @@ using Jalranix.BrxUtils;
 
 namespace Jalranix.BrxGeometry
 {
-    public class BrxBoundingBoxXYZ : IDisposable
+    public partial class BrxBoundingBoxXYZ : IDisposable
     {
         /// <summary>
         /// Boxes overlap only when all three axis ranges overlap; the first axis that fails ends
@@ -77,6 +77,17 @@ namespace Jalranix.BrxGeometry
                 return ResultStatus.kNullReference;
             }
             add(point.X, point.Y, point.Z);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>Widens the box by the solid's edge points (after the Rrx copy).</summary>
+        public ResultStatus add(Solid solid)
+        {
+            if (solid == null)
+                return ResultStatus.kNullReference;
+            foreach (Edge edge in solid.Edges)
+                foreach (XYZ p in edge.Tessellate())
+                    add(p);
             return ResultStatus.kOk;
         }
 

@@ -172,5 +172,63 @@ namespace Jalranix.BrxGeometry
             setSolid(solid);
             return mSolid != null ? ResultStatus.kOk : ResultStatus.kFail;
         }
+    
+        /// <summary>Takes the first solid of the element's geometry (with volume) as this solid.</summary>
+        public ResultStatus getSolid(Element elem)
+        {
+            if (elem == null)
+                return ResultStatus.kInvalidInput;
+            List<Solid> solids = BrxUtil.getSolids(elem);
+            if (solids == null)
+                return ResultStatus.kNotFound;
+            foreach (Solid solid in solids)
+            {
+                if (solid == null || solid.Volume <= 0)
+                    continue;
+                setSolid(solid);
+                return ResultStatus.kOk;
+            }
+            return ResultStatus.kNotFound;
+        }
+
+        /// <summary>A ray from the point along X crosses the solid's faces an odd number of times.</summary>
+        public bool isPointInsideSolid(XYZ point)
+        {
+            if (mSolid == null || point == null)
+                return false;
+            Line ray = Line.CreateBound(point, point + XYZ.BasisX * 1.0e4);
+            int crossings = 0;
+            foreach (Face face in mSolid.Faces)
+            {
+                IntersectionResultArray results;
+                if (face.Intersect(ray, out results) == SetComparisonResult.Overlap && results != null)
+                    crossings += results.Size;
+            }
+            return crossings % 2 == 1;
+        }
+
+        /// <summary>
+        /// The faces of this solid that touch faces of solid: their overlap areas and outlines, and
+        /// the faces lying wholly on the other solid (extraFaces). With bReverse the faces of solid
+        /// are tested against this one. extraAreas and extraCurves receive nothing more here.
+        /// </summary>
+        public ResultStatus getTouchingAreaOfFaces(BrxSolid solid, HatchDetailLevel hatchDetails, bool bReverse,
+            List<double> areas, List<CurveArrArray> profiles, List<double> extraAreas, List<CurveArrArray> extraCurves, FaceArray extraFaces)
+        {
+            if (solid == null || solid.getSolid() == null || mSolid == null)
+                return ResultStatus.kInvalidInput;
+            return bReverse
+                ? BrxGeometryUtils.keepFirstFacesThatAreOnSecondFacesTouching(solid, mSolid.Faces, areas, profiles, extraFaces)
+                : BrxGeometryUtils.keepFirstFacesThatAreOnSecondFacesTouching(this, solid.getSolid().Faces, areas, profiles, extraFaces);
+        }
+
+        /// <summary>Draws the solid's triangulation in the current view.</summary>
+        public ResultStatus drawSolid(Colors color)
+        {
+            if (mSolid == null)
+                return ResultStatus.kInvalidInput;
+            BrxGeometryUtils.DrawSolidTesselated(mSolid, 0.5, color);
+            return ResultStatus.kOk;
+        }
     }
 }
