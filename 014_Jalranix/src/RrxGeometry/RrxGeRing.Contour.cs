@@ -252,13 +252,9 @@ namespace Jalranix.RrxGeometry
         {
             if (box == null)
                 return ResultStatus.kInvalidInput;
-            Transform t = box.Transform;
+            // The box maps each point through its own transform, if it has one.
             foreach (UV p in vertices())
-            {
-                XYZ q = new XYZ(p.U, p.V, 0);
-                if (t != null) q = t.Inverse.OfPoint(q);
-                box.Include(q.X, q.Y);
-            }
+                box.Include(p);
             return SegmentCount > 0 ? ResultStatus.kOk : ResultStatus.kInvalidData;
         }
 
