@@ -27,7 +27,7 @@ namespace Jalranix.BrxGeometry
             mCurve = null;
             mNormal = null;
             mbUpdateGeometryPrecision = false;
-            mFaceType = FaceType.kFaceTypeUnknown;
+            mFaceType = FaceType.kNone;
             mGridLines = null;
             mInfo = 0;
         }
@@ -346,7 +346,7 @@ namespace Jalranix.BrxGeometry
             // as the one run.
             mbUpdateGeometryPrecision = false;
 
-            if (mFaceType == FaceType.kFaceTypeCylindrical)
+            if (mFaceType == FaceType.kCylindrical)
             {
                 arc = mCurve as Arc;
                 if (arc == null)
