@@ -150,7 +150,7 @@ namespace Jalranix.BrxGeometry
                 return null;
 
             bodyFullSolid = BrxBodyManager.instance().getSolid(elem);
-            bodyCore1Solid = BrxBodyManager.instance().getSolid(elem, DefinitionBodyType.Core1);
+            bodyCore1Solid = BrxBodyManager.instance().getSolid(elem, 1);
             if (null == bodyFullSolid)
                 return null;
 
@@ -645,12 +645,12 @@ namespace Jalranix.BrxGeometry
             
             if (null != geomObject)
             {
-                BrxUtil.getFaces(geomObject, FilterFaceType.SKETCH_FACE, 0.0, fcArr);
+                BrxUtil.getFaces(geomObject, FilterFaceType.kAllKind, 0.0, fcArr);
 
                 using (BrxPropertiesContext logContext = new BrxPropertiesContext())
                 {
                     propertiesContext = logContext;
-                    propertiesContext.Type = PropertiesContextType.FIRST_ERROR;
+                    propertiesContext.Type = PropertiesContextType.kEventValidating;
 
                     FaceArray safeFcs = new FaceArray();
 

@@ -230,5 +230,33 @@ namespace Jalranix.BrxGeometry
             BrxGeometryUtils.DrawSolidTesselated(mSolid, 0.5, color);
             return ResultStatus.kOk;
         }
+    
+        /// <summary>
+        /// The section of the solid at height z as a profile: the solid's plan outline when z lies
+        /// within its height (the bodies here stand vertically), else null.
+        /// </summary>
+        public ResultStatus elevationSectionProfile(double z, ref BrxGeProfile profile)
+        {
+            profile = null;
+            BrxBoundingBoxXYZ box = BoundingBox;
+            if (mSolid == null || box == null || box.Min == null || z < box.Min.Z || z > box.Max.Z)
+                return ResultStatus.kNotFound;
+            profile = BrxFullGeometryManager.instance().getProjectedProfile(this);
+            return profile == null ? ResultStatus.kNotFound : ResultStatus.kOk;
+        }
+
+        /// <summary>The solid's separate volumes into solids, each as a BrxSolid.</summary>
+        public ResultStatus splitInDistinctBodyArray(BrxArray solids)
+        {
+            if (solids == null || mSolid == null)
+                return ResultStatus.kInvalidInput;
+            foreach (Solid piece in SolidUtils.SplitVolumes(mSolid))
+            {
+                BrxSolid brxSolid = new BrxSolid();
+                brxSolid.setSolid(piece);
+                solids.add(brxSolid);
+            }
+            return ResultStatus.kOk;
+        }
     }
 }

@@ -1,8 +1,32 @@
 // Revit API stand-in: members part 002 calls.
+using System.Collections.Generic;
+using System.Linq;
+
 namespace Autodesk.Revit.DB
 {
     public static partial class SolidUtils
     {
         public static Solid Clone(Solid solid) => solid.CreateTransformed(Transform.Identity);
+
+        /// <summary>The solid's separate volumes: its faces grouped by shared corners.</summary>
+        public static IList<Solid> SplitVolumes(Solid solid)
+        {
+            var faces = solid.mFaces;
+            var group = Enumerable.Range(0, faces.Count).ToArray();
+            int root(int i) { while (group[i] != i) i = group[i] = group[group[i]]; return i; }
+            var pts = faces.Select(f => f.mLoops.SelectMany(l => l).ToList()).ToList();
+            for (int i = 0; i < faces.Count; i++)
+                for (int j = i + 1; j < faces.Count; j++)
+                    if (root(i) != root(j) && pts[i].Any(p => pts[j].Any(q => p.IsAlmostEqualTo(q))))
+                        group[root(i)] = root(j);
+            var result = new List<Solid>();
+            foreach (var g in Enumerable.Range(0, faces.Count).GroupBy(root))
+            {
+                var s = new Solid();
+                s.mFaces.AddRange(g.Select(i => faces[i]));
+                result.Add(s);
+            }
+            return result;
+        }
     }
 }
