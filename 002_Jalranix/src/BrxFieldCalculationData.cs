@@ -794,7 +794,7 @@ namespace Jalranix
                 ResultStatus result;
                 if (bIsFieldOverride && mainChildData != null)
                 {
-                    BrxInt64InfoSortedArray brxIntInfoSortedArray = null;
+                    BrxIntInfoSortedArray brxIntInfoSortedArray = null;
                     double num = 0.0;
                     if (context != null && context.Properties != null && context.Properties.DataPropertyEditor != null)
                     {

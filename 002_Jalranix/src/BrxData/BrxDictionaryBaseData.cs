@@ -16,13 +16,13 @@ namespace Jalranix.BrxData
       // members
       //
       protected bool mbIsReadOnly;
-      protected string msDictionaryName;
+      protected internal string msDictionaryName;
       protected Parameters mParameterId;
       protected BrxDictionaryItemData mWorkWithData;
       protected readonly BrxArrayContext mDictionaryItems;
       protected bool mbHasDefaultDictionaryItem;
       protected bool mbOpened;
-      protected string msDefaultItemName;
+      protected internal string msDefaultItemName;
       protected string msActiveFamilyDictionary;
 
       //

@@ -15,6 +15,15 @@ namespace Jalranix.BrxData
         /// </summary>
         protected readonly BrxFamily mFamily;
 
+        /// <summary>The dictionary of the family's types, named dictionaryName (after the Rrx copy).</summary>
+        public BrxDictionaryFamilyTypeData(string dictionaryName, BrxDictionaryItemData workWithData, BrxFamily family)
+        {
+            msDictionaryName = dictionaryName;
+            mWorkWithData = workWithData;
+            if (family != null)
+                mFamily = family;
+        }
+
 
         /// <summary>
         /// Opens the dictionary

@@ -519,7 +519,7 @@ namespace Jalranix.BrxData
 		{
 			// When calculation is skipped, every field except a calculated one is locked. Context
 			// must not be null.
-			if (context.SkipCalculation && mFieldType != FieldTypes.eCalculated)
+			if (context.SkipCalculation && mFieldCalculationData == null)
 			{
 				return true;
 			}

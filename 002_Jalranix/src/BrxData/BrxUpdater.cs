@@ -99,7 +99,12 @@ namespace Jalranix.BrxData
               // by, so changing it yields a different updater.
               Guid updaterGuid = new Guid(
     "1668C408-8A49-4159-9842-832DAFB2ABC8");
-            updaterId = new UpdaterId(BrxCommonApp.getApplication().AddInId, 
+            // The family has no common application holding the add-in id: it is read from the
+            // host application of the current context (the start's or a command's).
+            BrxContext context = BrxContext.currentContext();
+            AddInId addInId = context.uiControlledApplication() != null
+                ? context.uiControlledApplication().ActiveAddInId : context.uiApplication().ActiveAddInId;
+            updaterId = new UpdaterId(addInId, 
                 updaterGuid);
             if (updaterId != null)
             {

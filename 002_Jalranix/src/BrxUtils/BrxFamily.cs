@@ -442,6 +442,27 @@ namespace Jalranix.BrxUtils
     /// <summary>
     /// Returns true if the family has been loaded
     /// </summary>
+    /// <summary>
+    /// True when the family file is found as given or below one of the application's library
+    /// folders (after the Drx copy; written from its caller, BrxOptionsData).
+    /// </summary>
+    public bool familyFileExist()
+    {
+      string fileName = mFamilyName.StringValue;
+      if (string.IsNullOrEmpty(fileName))
+        return false;
+      string relative = ((mPath ?? string.Empty) + fileName).TrimStart('/', '\\');
+      if (System.IO.File.Exists(relative))
+        return true;
+      Autodesk.Revit.ApplicationServices.Application application = BrxContext.currentContext() != null ? BrxContext.currentContext().application() : null;
+      if (application == null)
+        return false;
+      foreach (string libraryPath in application.GetLibraryPaths().Values)
+        if (System.IO.File.Exists(System.IO.Path.Combine(libraryPath, relative)))
+          return true;
+      return false;
+    }
+
     public bool isFamilyLoaded()
     {
       var culture = unchecked((Culture) (-1));

@@ -150,6 +150,61 @@ namespace Jalranix.BrxUtils
         /// <param name="fam">The family to check</param>
         /// 
         /// <returns>True if compatible; otherwise, false</returns>
+        /// <summary>
+        /// True when a family of that name is loaded in the document and fits the group (after the
+        /// Drx copy; written from its caller, BrxOptionsData).
+        /// </summary>
+        public bool isFamilyLoadedAndCompatibleWithTheGroup(string familyName)
+        {
+            Autodesk.Revit.DB.Family family = null;
+            if (BrxUtil.isFamilyLoaded(familyName, ref family) != ResultStatus.kOk || family == null)
+                return false;
+            return isFamilyCompatibleWithTheGroup(family);
+        }
+
+        /// <summary>
+        /// Loads the family file into the document inside a sub-transaction and takes it into the
+        /// group when it fits (after the Rrx copy): kAlreadyInList when already loaded,
+        /// kNotCompatible (rolled back) when it does not fit.
+        /// </summary>
+        public virtual ResultStatus loadFamily(string familyPath, ref Autodesk.Revit.DB.Family family)
+        {
+            ResultStatus status = ResultStatus.kOk;
+            Autodesk.Revit.DB.SubTransaction subTransaction = new Autodesk.Revit.DB.SubTransaction(BrxContext.currentContext().document());
+            Autodesk.Revit.DB.TransactionStatus subTransStatus = Autodesk.Revit.DB.TransactionStatus.Uninitialized;
+            try
+            {
+                subTransStatus = subTransaction.Start();
+                if (subTransStatus != Autodesk.Revit.DB.TransactionStatus.Started)
+                    return status = ResultStatus.kTransactionAborted;
+                if (BrxUtil.isFamilyLoaded(familyPath, ref family) == ResultStatus.kOk)
+                    return status = isFamilyCompatibleWithTheGroup(family) ? ResultStatus.kAlreadyInList : ResultStatus.kNotCompatible;
+                BrxUtil.loadFamily(familyPath, ref family);
+                if (family == null)
+                    return status = ResultStatus.kAlreadyInList;
+                if (!isFamilyCompatibleWithTheGroup(family))
+                    return status = ResultStatus.kNotCompatible;
+                reset();
+                init();
+                getFamilies();
+                return status = ResultStatus.kOk;
+            }
+            catch (Exception)
+            {
+                return status = ResultStatus.kFail;
+            }
+            finally
+            {
+                if (subTransStatus == Autodesk.Revit.DB.TransactionStatus.Started)
+                {
+                    if (status != ResultStatus.kNotCompatible && status != ResultStatus.kFail)
+                        subTransaction.Commit();
+                    else
+                        subTransaction.RollBack();
+                }
+            }
+        }
+
         public virtual bool isFamilyCompatibleWithTheGroup(Autodesk.Revit.DB.Family fam)
         {
             if (fam == null)

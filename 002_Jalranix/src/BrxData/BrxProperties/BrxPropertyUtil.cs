@@ -334,7 +334,7 @@ namespace Jalranix.BrxData.BrxProperties
             }
             // An invalid current value reports InvalidValue. Every other failure here reports
             // NotApplicable.
-            if (!brxPropertyStringList.Value[PropertyStatus.Valid])
+            if (brxPropertyStringList.Value[PropertyStatus.kNotAvailable])
             {
                 return ResultStatus.kInvalidInput;
             }
