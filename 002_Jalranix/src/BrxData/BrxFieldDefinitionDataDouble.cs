@@ -153,7 +153,8 @@ namespace Jalranix.BrxData
                 // shown, and the read-only and overridable checks receive a null quantity.
                 if (context.DefaultData || context.DataNotAvailable)
                 {
-                    brxPropertyParameters.setFloatValue(this.mdDefaultValue, context.Add, this.isUiReadOnly(brxQuantityData, context), context.DataNotAvailable, this.isUiOverridable(brxQuantityData, context), null);
+                    brxPropertyParameters.setFloatValue(this.mdDefaultValue, context.Add, this.isUiReadOnly(brxQuantityData, context), context.DataNotAvailable, null);
+                    brxPropertyParameters[PropertyParametersStatus.kCanBeOverriden] = this.isUiOverridable(brxQuantityData, context);
                 }
                 else
                 {
@@ -203,7 +204,7 @@ namespace Jalranix.BrxData
                                 {
                                     if (this.mUiShowWhenFilteredValue.GetType() != typeof(double))
                                     {
-                                        brxPropertyParameters[PropertyParametersStatus.NotNumeric] = true;
+                                        brxPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                                     }
                                 }
                                 flag2 = true;
@@ -223,12 +224,14 @@ namespace Jalranix.BrxData
                                 BrxStringResource brxStringResource = uiShowWhenValueNotSet as BrxStringResource;
                                 if (brxStringResource != null)
                                 {
-                                    brxPropertyParameters.setValue(brxStringResource.StringValue, context.Add, this.isUiReadOnly(brxQuantityData, context), context.DataNotAvailable, this.isUiOverridable(brxQuantityData, context), null);
+                                    brxPropertyParameters.setValue(brxStringResource.StringValue, context.Add, this.isUiReadOnly(brxQuantityData, context), context.DataNotAvailable, null);
+                                    brxPropertyParameters[PropertyParametersStatus.kCanBeOverriden] = this.isUiOverridable(brxQuantityData, context);
                                 }
                                 else
                                 {
                                     object obj = uiShowWhenValueNotSet;
-                                    brxPropertyParameters.setValue(obj, context.Add, this.isUiReadOnly(brxQuantityData, context), context.DataNotAvailable, this.isUiOverridable(brxQuantityData, context), null);
+                                    brxPropertyParameters.setValue(obj, context.Add, this.isUiReadOnly(brxQuantityData, context), context.DataNotAvailable, null);
+                                    brxPropertyParameters[PropertyParametersStatus.kCanBeOverriden] = this.isUiOverridable(brxQuantityData, context);
                                 }
                                 // NotNumeric is also raised here when the filtered substitute is
                                 // non-double, even though that substitute is not shown in this
@@ -236,19 +239,21 @@ namespace Jalranix.BrxData
                                 if ((this.mUiShowWhenFilteredValue != null && this.mUiShowWhenFilteredValue.GetType() != typeof(double))
                                     || (this.mUiShowWhenValueNotSet != null && this.mUiShowWhenValueNotSet.GetType() != typeof(double)))
                                 {
-                                    brxPropertyParameters[PropertyParametersStatus.NotNumeric] = true;
+                                    brxPropertyParameters[PropertyParametersStatus.kIgnoreValidation] = true;
                                 }
                             }
                             else
                             {
-                                brxPropertyParameters.setFloatValue(brxFieldDataDouble.Value, context.Add, this.isUiReadOnly(brxQuantityData, context), this.isUiNotAvailable(brxQuantityData), this.isUiOverridable(brxQuantityData, context), null);
+                                brxPropertyParameters.setFloatValue(brxFieldDataDouble.Value, context.Add, this.isUiReadOnly(brxQuantityData, context), this.isUiNotAvailable(brxQuantityData), null);
+                                brxPropertyParameters[PropertyParametersStatus.kCanBeOverriden] = this.isUiOverridable(brxQuantityData, context);
                             }
                         }
                         else
                         {
                             // Empty text, read-only, not available and not overridable, plus the
                             // explicit NotAvailable status.
-                            brxPropertyParameters.setValue("", context.Add, true, true, false, null);
+                            brxPropertyParameters.setValue("", context.Add, true, true, null);
+                            brxPropertyParameters[PropertyParametersStatus.kCanBeOverriden] = false;
                             brxPropertyParameters[PropertyParametersStatus.kNotAvailable] = true;
                         }
                         // ValueNotSet is flagged whenever the field is unset, whichever display
@@ -266,14 +271,14 @@ namespace Jalranix.BrxData
                         brxQuantityData.getGeneralFieldValueExt(490, ref valueInt);
                         if (valueInt != 5)
                         {
-                            brxPropertyParameters[PropertyParametersStatus.NotProcessed] = true;
+                            brxPropertyParameters[PropertyParametersStatus.kInitialValueNotSet] = true;
                         }
                         // A field listed as modified is flagged Modified. Read-only is cleared
                         // only when overriding is allowed, calculation is not skipped and
                         // read-only is not forced.
                         if (brxQuantityData.ModifiedFields.find((int)this.mDataField, 0, ref fieldIndex))
                         {
-                            brxPropertyParameters[PropertyParametersStatus.Modified] = true;
+                            brxPropertyParameters[PropertyParametersStatus.kShowModifiedValue] = true;
                             if (this.mbUiCanBeOverriden && !context.SkipCalculation && !this.mbUiProcessReadOnly)
                             {
                                 brxPropertyParameters[PropertyParametersStatus.kReadOnly] = false;
@@ -286,7 +291,7 @@ namespace Jalranix.BrxData
                 BrxPropertyBase.setPropertyValue(this.mName.StringValue, brxPropertyArray, brxPropertyParameters);
                 // Only data-grid contexts bind the property to the grid control, and only after
                 // its value has been set.
-                if (context.Type == PropertiesContextType.DataGrid)
+                if (context.Type == PropertiesContextType.kRedisplayGridData)
                 {
                     BrxPropertyBase brxPropertyBase = brxPropertyArray.get(this.mName.StringValue) as BrxPropertyBase;
                     if (brxPropertyBase != null)

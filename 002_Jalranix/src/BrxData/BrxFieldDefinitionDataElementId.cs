@@ -194,7 +194,7 @@ namespace Jalranix.BrxData
                     pc = new BrxProcessContextData();
                     pc.IntValue = (int)mDataField;
                     pc.StringValue = str;
-                    uiQuantity.process(ProcessType.kPostGetLayerMaterial, pc);
+                    uiQuantity.process(ProcessType.kGetUiFormatFieldData, pc);
                     if (pc.StringValue != null)
                     {
                         str = pc.StringValue;
@@ -235,7 +235,7 @@ namespace Jalranix.BrxData
                                         null);
                     }
 
-                    prop[PropertyParametersStatus.kValueOverridden] = true;
+                    prop[PropertyParametersStatus.kForceValueModified] = true;
                 }
                 else
                 {

@@ -112,7 +112,7 @@ namespace Jalranix.BrxData
 									return result;
 								}
 							}
-							BrxPropertyString brxPropertyString = BrxPropertyString.createProperty(this.mName.StringValue, ref brxPropertyArray, this.mnUiIndex, this.mbUiMultiEdit) as BrxPropertyString;
+							BrxPropertyString brxPropertyString = BrxPropertyString.createProperty(this.mName.StringValue, brxPropertyArray, this.mnUiIndex, this.mbUiMultiEdit) as BrxPropertyString;
 							if (brxPropertyString == null)
 							{
 								result = ResultStatus.kInvalidInput;
@@ -255,23 +255,23 @@ namespace Jalranix.BrxData
 										BrxStringResource brxStringResource = defaultValue as BrxStringResource;
 										if (brxStringResource != null)
 										{
-											brxPropertyParameters.setValue(brxStringResource.StringValue, context.Add, isUiReadOnly(brxQuantityData, context), context.DataNotAvailable);
+											brxPropertyParameters.setValue(brxStringResource.StringValue, context.Add, isUiReadOnly(brxQuantityData, context), context.DataNotAvailable, null);
 										}
 										else
 										{
-											brxPropertyParameters.setValue(defaultValue, context.Add, isUiReadOnly(brxQuantityData, context), context.DataNotAvailable);
+											brxPropertyParameters.setValue(defaultValue, context.Add, isUiReadOnly(brxQuantityData, context), context.DataNotAvailable, null);
 										}
 										// The status is set after the value so that the panel
 										// treats the placeholder as an empty entry rather than as
 										// real data.
-										brxPropertyParameters.Status = PropertyParametersStatus.Empty;
+										brxPropertyParameters[PropertyParametersStatus.kInitialValueNotSet] = true;
 									}
 									else
 									{
 										bool isNull = context.DataNotAvailable || isUiNotAvailable(brxQuantityData);
 										brxPropertyParameters.setStringValue(strData, context.Add, isUiReadOnly(brxQuantityData, context), isNull);
 									}
-									BrxPropertyBase.setPropertyValue(this.mName.StringValue, ref brxPropertyArray, brxPropertyParameters);
+									BrxPropertyBase.setPropertyValue(this.mName.StringValue, brxPropertyArray, brxPropertyParameters);
 									result = ResultStatus.kOk;
 								}
 							}
@@ -309,7 +309,7 @@ namespace Jalranix.BrxData
 						return result;
 					}
 				}
-				else if (context.Type == PersistencyType.CBBOutput)
+				else if (context.Type == PersistencyType.kElementParameters)
 				{
 					BrxParameterBufferData bufferData = context.BufferData;
 					// This is a direct cast, so additional data of another type throws instead of
@@ -365,7 +365,7 @@ namespace Jalranix.BrxData
 			{
 				if (context.Type != PersistencyType.kXML)
 				{
-					if (context.Type == PersistencyType.CBBOutput)
+					if (context.Type == PersistencyType.kElementParameters)
 					{
 						BrxParameterBufferData bufferData = context.BufferData;
 						BrxQuantityData brxQuantityData = (BrxQuantityData)context.AdditionalData;

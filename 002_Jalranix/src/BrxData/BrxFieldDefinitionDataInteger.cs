@@ -198,8 +198,8 @@ namespace Jalranix.BrxData
                                                     context.Add,
                                                     isUiReadOnly(oQuantities, context),
                                                     context.DataNotAvailable,
-                                                    isUiOverridable(oQuantities, context),
                                                     null);
+                    oPropertyParameters[PropertyParametersStatus.kCanBeOverriden] = isUiOverridable(oQuantities, context);
                 }
                 else
                 {
@@ -247,8 +247,8 @@ namespace Jalranix.BrxData
                                                                             context.Add,
                                                                             isUiReadOnly(oQuantities, context),
                                                                             isUiNotAvailable(oQuantities),
-                                                                            isUiOverridable(oQuantities, context),
                                                                             null);
+                                            oPropertyParameters[PropertyParametersStatus.kCanBeOverriden] = isUiOverridable(oQuantities, context);
                                             break;
                                         }
                                     case EFormatType.kEnumItem:
@@ -432,7 +432,7 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            else if (context.Type == PersistencyType.kDynamicProperties)
+            else if (context.Type == PersistencyType.kXML)
             {
                 // In dynamic-properties mode only the parser's presence is checked. No value is
                 // read.
@@ -519,7 +519,7 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kInvalidInput;
             }
-            else if (context.Type == PersistencyType.kDynamicProperties)
+            else if (context.Type == PersistencyType.kXML)
             {
                 // do nothing here
             }

@@ -330,7 +330,7 @@ namespace Jalranix.BrxData
 					return ResultStatus.kInvalidInput;
 				}
 			}
-			else if (context.Type == PersistencyType.kOwnerData)
+			else if (context.Type == PersistencyType.kElementParameters)
 			{
 				BrxParameterBufferData bufferData = context.BufferData;
 				checked
@@ -388,7 +388,7 @@ namespace Jalranix.BrxData
 			}
 			if (context.Type != PersistencyType.kXML)
 			{
-				if (context.Type == PersistencyType.kOwnerData)
+				if (context.Type == PersistencyType.kElementParameters)
 				{
 					BrxParameterBufferData bufferData = context.BufferData;
 					BrxQuantityData brxQuantityData = (BrxQuantityData)context.AdditionalData;

@@ -195,19 +195,19 @@ namespace Jalranix.BrxData
                                 if (placeholder is BrxStringResource)
                                 {
                                     BrxStringResource placeholderResource = placeholder as BrxStringResource;
-                                    propParams.setValue(placeholderResource.StringValue, context.Add, isUiReadOnly(quantityData,context), context.DataNotAvailable);
+                                    propParams.setValue(placeholderResource.StringValue, context.Add, isUiReadOnly(quantityData,context), context.DataNotAvailable, null);
                                 }
                                 else
                                 {
                                     object bjPlaceholder = placeholder;
-                                    propParams.setValue(bjPlaceholder, context.Add, isUiReadOnly(quantityData,context), context.DataNotAvailable);
+                                    propParams.setValue(bjPlaceholder, context.Add, isUiReadOnly(quantityData,context), context.DataNotAvailable, null);
                                 }
                                 // The BP status is raised when either the filtered value or the
                                 // placeholder is not a double, so a string resource placeholder
                                 // always raises it.
                                 if ( (mUiShowWhenFilteredValue != null && mUiShowWhenFilteredValue.GetType() != typeof(double)) ||
                                     (placeholder != null && placeholder.GetType()!=typeof(double) ) )
-                                    propParams[PropertyParametersStatus.kBPProperty] = true;
+                                    propParams[PropertyParametersStatus.kIgnoreValidation] = true;
 
                             }
 
@@ -220,7 +220,7 @@ namespace Jalranix.BrxData
                         if(mbUiProcessModified)
                         { 
                             // put grayish (modified)
-                            propParams[PropertyParametersStatus.kPropertyModified] = true;
+                            propParams[PropertyParametersStatus.kShowModifiedValue] = true;
                             int loc = 0;
                             // The overridden marker is set only when this field's id is found in
                             // the item's ModifiedFields, which getDataFromDialog fills after an
@@ -228,13 +228,13 @@ namespace Jalranix.BrxData
                             if(quantityData.ModifiedFields.find((int)mDataField, 0, ref loc))
                             {
                                 // ring around (overridden)
-                                propParams[PropertyParametersStatus.kPropertyOverRidden] = true;
+                                propParams[PropertyParametersStatus.kForceValueModified] = true;
                                 if(mbUiCanBeOverriden)
                                 {
                                     // An overridden field that may be overridden has kCanBeReset
                                     // cleared here; the status is only ever set to false in this
                                     // method.
-                                    propParams[PropertyParametersStatus.kCanBeReset] = false;
+                                    propParams[PropertyParametersStatus.kCanBeOverriden] = false;
                                 }
                             }
                         }
@@ -246,7 +246,7 @@ namespace Jalranix.BrxData
                         }
                         else
                         {
-                            propParams[PropertyParametersStatus.kRing] = mbUiCanBeOverriden;
+                            propParams[PropertyParametersStatus.kCanBeOverriden] = mbUiCanBeOverriden;
 
                         }
                     }
@@ -269,7 +269,7 @@ namespace Jalranix.BrxData
 
                 // Only smart tooltips attach the property to the grid control; the ordinary dialog
                 // does not connect it here.
-                if ( context.Type == BrxEnums.PropertiesContextType.kBPCSmartToolTip )
+                if ( context.Type == BrxEnums.PropertiesContextType.kRedisplayGridData )
                 {
                     BrxPropertyBase property = groupPropAry.get( mName.StringValue ) as BrxPropertyBase;
 
@@ -389,7 +389,7 @@ namespace Jalranix.BrxData
                 if( null == context.XMLParser )
                     return ResultStatus.kFail;
             }
-            else if (context.Type == PersistencyType.kDatabaseWrapper)
+            else if (context.Type == PersistencyType.kElementParameters)
             {
                 BrxParameterBufferData bufferData = context.BufferData;
                 string sValue = null;
@@ -448,7 +448,7 @@ namespace Jalranix.BrxData
 
             // Only the database wrapper writes data; any other persistency type returns kSuccess
             // and writes nothing.
-            if (context.Type == PersistencyType.kDatabaseWrapper)
+            if (context.Type == PersistencyType.kElementParameters)
             {
                 BrxParameterBufferData bufferData = context.BufferData;
 

@@ -118,7 +118,7 @@ namespace Jalranix.BrxData
                             // multiple values.
                             if (fd.Value != null && fd.Value.size() > 1)
                             {
-                                param[PropertyParametersStatus.eMultipleValues] = true;
+                                param[PropertyParametersStatus.kInitialValueNotSet] = true;
                             }
                             break;
                         }
@@ -218,12 +218,12 @@ namespace Jalranix.BrxData
             if (context == null)
                 return ResultStatus.kInvalidInput;
 
-            if (context.Type == PersistencyType.kPreview)
+            if (context.Type == PersistencyType.kXML)
             {
                 if (context.XMLParser == null)
                     return ResultStatus.kInvalidInput;
             }
-            else if (context.Type == PersistencyType.kAuditing)
+            else if (context.Type == PersistencyType.kElementParameters)
             {
                 BrxParameterBufferData bu = context.BufferData;
 
@@ -263,11 +263,11 @@ namespace Jalranix.BrxData
             if (context == null)
                 return ResultStatus.kInvalidInput;
 
-            if (context.Type == PersistencyType.kPreview)
+            if (context.Type == PersistencyType.kXML)
             {
 
             }
-            else if (context.Type == PersistencyType.kAuditing)
+            else if (context.Type == PersistencyType.kElementParameters)
             {
                 BrxParameterBufferData bu = context.BufferData;
 
