@@ -14,9 +14,9 @@ namespace Jalranix.BrxData
     public partial class BrxHighlightContext : IDisposable
     {
         protected          BrxAlgorithm              mAlgorithm                  = null;
-        protected          HighlightMethod           mHighlightMethod            = HighlightMethod.kProjection;
-        protected          HighlightIsolateMethod    mHighlightIsolateMethod     = HighlightIsolateMethod.kTemporaryIsolation;
-        protected          HatchDetailLevel          mHatchDetailLevel           = HatchDetailLevel.kCourse;
+        protected          HighlightMethod           mHighlightMethod            = HighlightMethod.kArea;
+        protected          HighlightIsolateMethod    mHighlightIsolateMethod     = HighlightIsolateMethod.kRelatedElements;
+        protected          HatchDetailLevel          mHatchDetailLevel           = HatchDetailLevel.kHatchDensity0;
         protected readonly BrxElementIdArray         mElementIds                 = new BrxElementIdArray();
         protected readonly BrxElementIdArray         mElementToDeleteIds         = new BrxElementIdArray();
         protected readonly BrxElementIdArray         mElementToIsolateIds        = new BrxElementIdArray();
@@ -65,7 +65,7 @@ namespace Jalranix.BrxData
           CurveArray curveArray = mHighlightLines;
           // Generated lines go into mHighlightLines by reference, and the ids of the new elements
           // come back in ids.
-          ResultStatus stat = addCurvesToStream(curves, BrxUtils.Colors.kBlue,  null, wideLine, numSteps, ids, ref curveArray);
+          ResultStatus stat = BrxUtils.BrxUtil.addCurvesToStream(curves, BrxUtils.Colors.kBlue,  null, wideLine, numSteps, ids, ref curveArray);
 
           // New line elements are both shown and scheduled for deletion, so they are removed again
           // when the highlight ends.
@@ -74,7 +74,7 @@ namespace Jalranix.BrxData
 
           // The line ids are isolated only when isolation is on and the isolate method is
           // projection; with other methods the lines are not added to the isolate list.
-          if (mbIsolateElements && (mHighlightIsolateMethod == HighlightIsolateMethod.kProjection))
+          if (mbIsolateElements && (mHighlightIsolateMethod == HighlightIsolateMethod.kRelatedElements))
           {
               mElementToIsolateIds.add(ids);
           }
@@ -128,7 +128,7 @@ namespace Jalranix.BrxData
         {
           if (mCancel == YesNo.kNone && mHighlightLines.Size + mElementIds.Size > 10000)
           {
-            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kData);
+            BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             // The resource manager is used here before the null check below, so a null manager
             // fails at this line.
             string text = string.Format(resourceManager.getString("TaskDialog_Highlight_Lines_Limit_MainInstructions"), 10000);
@@ -170,9 +170,9 @@ namespace Jalranix.BrxData
           mAlgorithm                      = null;
           mbHighlightElements             = true;
           mbIsolateElements               = true;
-          mHighlightMethod                = HighlightMethod.kInvalid;
-          mHighlightIsolateMethod         = HighlightIsolateMethod.kInvalid;
-          mHatchDetailLevel               = HatchDetailLevel.kInvalid;
+          mHighlightMethod                = HighlightMethod.kUndefined;
+          mHighlightIsolateMethod         = HighlightIsolateMethod.kUndefined;
+          mHatchDetailLevel               = HatchDetailLevel.kUndefined;
           mDialog                         = null;
           mCancel                         = YesNo.kNone;
           mbCountFacesForHighlightEnabled = false;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Events;
 using Autodesk.Revit.UI.Events;
@@ -28,17 +29,17 @@ namespace Jalranix.BrxDataManagers
         return ResultStatus.kOk;
       // An idle-time tick with nothing pending does no work, so the idle handler's repeated calls
       // stay cheap.
-      if (eventType == EventType.kUpdateMaxTime && mUpdateStatus == UpdateStatus.kUpdated)
+      if (eventType == EventType.kIdling && mUpdateStatus == UpdateStatus.kUpdated)
         return ResultStatus.kOk;
       Document Doc3 = null;
       var resultStatus = ResultStatus.kOk;
       switch      (eventType)
       {
-        case EventType.kDocumentCreated:   
-        case EventType.kDocumentOpened: 
-        case EventType.kViewActivated:   
+        case EventType.kJALRANIXCommandExecutedFirstTime:
+        case EventType.kDocumentClosing:
+        case EventType.kDocumentClosed:
         case EventType.kViewActivated:
-        case EventType.kElementsChanged:
+        case EventType.kDocumentSavedAs:
         {
           var postDocEventArgs = args as PostDocEventArgs;
           var revitApipDocEventArgs = args as RevitAPIPostDocEventArgs;
@@ -46,12 +47,12 @@ namespace Jalranix.BrxDataManagers
             Doc3 = postDocEventArgs.Document;
           else if (revitApipDocEventArgs != null)
             Doc3 = revitApipDocEventArgs.Document;
-          else if (eventType == EventType.kElementsChanged)
+          else if (eventType == EventType.kDocumentSavedAs)
             Doc3 = obj as Document;
-          // Opening, switching and deleting always re-arm idle updates; view activation does so
-          // only when the new view allows it. A null document on these paths returns before any
+          // Closing and save-as always re-arm idle updates; view activation does so only when the
+          // new view allows it. A null document on these paths returns before any
           // map is touched.
-          if (eventType == EventType.kDocumentOpened || eventType == EventType.kViewActivated || eventType == EventType.kElementsChanged || (eventType == EventType.kViewActivated && canRegisterIdlingEventHandler(Doc3, args)))
+          if (eventType == EventType.kDocumentClosing || eventType == EventType.kDocumentClosed || eventType == EventType.kDocumentSavedAs || (eventType == EventType.kViewActivated && canRegisterIdlingEventHandler(Doc3, args)))
           {
             if (Doc3 == null)
               return ResultStatus.kNullReference;
@@ -62,21 +63,21 @@ namespace Jalranix.BrxDataManagers
           for (var size = mUpdaterElementDataArray.size(); index1 < size; ++index1)
           {
             var data = mUpdaterElementDataArray.getAt(index1) as BrxDocumentMap;
-            // A newly created document is forwarded even to maps whose default element data is not
+            // The first command start is forwarded even to maps whose default element data is not
             // yet available; every other event needs isAvailable.
-            if (data != null && (eventType == EventType.kDocumentCreated || isAvailable(data)))
+            if (data != null && (eventType == EventType.kJALRANIXCommandExecutedFirstTime || isAvailable(data)))
             {
               resultStatus = data.onEvent(obj, args, eventType);
               // After the map has handled the event, its per-document records are rebuilt from
               // scratch for these three event types.
-              if (eventType == EventType.kDocumentOpened || eventType == EventType.kViewActivated || eventType == EventType.kElementsChanged)
+              if (eventType == EventType.kDocumentClosing || eventType == EventType.kDocumentClosed || eventType == EventType.kDocumentSavedAs)
                 resultStatus = onDocumentOpened(Doc3, data);
             }
           }
           break;
         }
         case EventType.kElementsChanged:
-        case EventType.kElementsChanged:
+        case EventType.kDocumentChanged:
         {
           var updaterData = obj as UpdaterData;
           var documentChangedEventArgs = args as DocumentChangedEventArgs;
@@ -123,7 +124,7 @@ namespace Jalranix.BrxDataManagers
           }
           break;
         }
-        case EventType.kUpdateMaxTime:
+        case EventType.kIdling:
           var updateContext = new BrxUpdateContextData();
           resultStatus = update(updateContext);
           break;
@@ -279,6 +280,58 @@ namespace Jalranix.BrxDataManagers
     /// working element, each parented to the document's array, which is marked as needing an
     /// update.
     /// </summary>
+    /// <summary>
+    /// Brings the document's element data up to date with one change (after the Rrx copy): data
+    /// is created for the working elements among the added ones, the data of modified elements is
+    /// marked for the next update, and the data of deleted elements is dropped.
+    /// </summary>
+    protected ResultStatus onElementsChanged(Document document, BrxDocumentMap map, ElementArray addedElements,
+                                             ICollection<ElementId> modifiedElementIds, ICollection<ElementId> deletedElementIds)
+    {
+      if (!mbOn)
+        return ResultStatus.kOk;
+      if (document == null || map == null)
+        return ResultStatus.kFail;
+      var elementDataArray = map.getDocumentValue(document) as BrxUpdaterElementDataArray;
+      if (elementDataArray == null)
+        return ResultStatus.kFail;
+      var defaultData = elementDataArray.DefaultData as BrxUpdaterElementData;
+      if (defaultData == null)
+        return ResultStatus.kFail;
+      var resultStatus = ResultStatus.kOk;
+      if (addedElements != null && addedElements.Size > 0)
+      {
+        using (var workingElements = new ElementArray())
+        {
+          resultStatus = defaultData.getWorkingElements(addedElements, workingElements);
+          foreach (Element elem in workingElements)
+          {
+            if (elem == null)
+              continue;
+            var newData = defaultData.createNew(NewDataType.kNewCompleteData) as BrxUpdaterElementData;
+            if (newData == null)
+              return ResultStatus.kFail;
+            newData.ElementId = elem.Id;
+            newData.setUpdateParent(elementDataArray);
+            newData.setUpdateStatus(UpdateStatus.kNotUpdated);
+            resultStatus = elementDataArray.setElementData(newData);
+          }
+        }
+      }
+      if (modifiedElementIds != null)
+        foreach (ElementId elementId in modifiedElementIds)
+        {
+          BrxUpdaterElementData data = elementDataArray.getElementData(document.GetElement(elementId));
+          if (data != null)
+            data.setUpdateStatus(UpdateStatus.kNotUpdated);
+        }
+      if (deletedElementIds != null)
+        foreach (ElementId elementId in deletedElementIds)
+          if (elementId != null)
+            elementDataArray.remove(elementId.IntegerValue);
+      return resultStatus;
+    }
+
     protected ResultStatus onDocumentOpened(Document document, BrxDocumentMap map)
     {
       if (!mbOn)

@@ -1,5 +1,5 @@
-// BrxUtil.getFaces, which its callers use and the first commit does not hold, after the Drx copy
-// (DrxUtil.getFaces).
+// BrxUtil.getFaces and BrxUtil.addCurvesToStream, which their callers use and the first commit does
+// not hold, after the Drx copy (DrxUtil.getFaces) and the Rrx copy (RrxUtil.addCurvesToStream).
 using System.Collections.Generic;
 using Autodesk.Revit.DB;
 using Jalranix.BrxEnums;
@@ -36,6 +36,59 @@ namespace Jalranix.BrxUtils
                         (faceType == FilterFaceType.kBottom && bBottom) || (faceType == FilterFaceType.kTopAndBottom && (bTop || bBottom)))
                         faces.Append(face);
                 }
+            return ResultStatus.kOk;
+        }
+    }
+}
+
+namespace Jalranix.BrxUtils
+{
+    public partial class BrxUtil
+    {
+        /// <summary>
+        /// After the Rrx copy (RrxUtil.addCurvesToStream): bound lines are collected into
+        /// highlightLines for the caller to draw; unbound lines, arcs and ellipses are drawn at once
+        /// and other curves as numSteps chords, the new elements' ids going into elemIdList. The
+        /// drawn curves here have one line weight, whatever wideLine asks.
+        /// </summary>
+        public static ResultStatus addCurvesToStream(CurveArray curves, Colors color, View view, bool wideLine, int numSteps,
+            List<ElementId> elemIdList, ref CurveArray highlightLines)
+        {
+            if (curves == null || elemIdList == null)
+                return ResultStatus.kNullReference;
+            if (highlightLines == null)
+                highlightLines = new CurveArray();
+            foreach (Curve curve in curves)
+            {
+                if (curve == null)
+                    continue;
+                Element elem = null;
+                Line line = curve as Line;
+                if (line != null && line.IsBound)
+                {
+                    highlightLines.Append(line);
+                    continue;
+                }
+                if (line != null)
+                    addLineToProject(line.Origin, line.Origin + line.Direction * 10000.0, color, view, false, ref elem);
+                else if (curve is Arc arc)
+                    addArcToProject(arc, color, false, ref elem);
+                else if (curve is Ellipse ellipse)
+                    addEllipseToProject(ellipse, color, false, ref elem);
+                else
+                {
+                    int steps = numSteps > 0 ? numSteps : 1;
+                    for (int i = 0; i < steps; i++)
+                    {
+                        Element segment = null;
+                        addLineToProject(curve.Evaluate((double)i / steps, true), curve.Evaluate((double)(i + 1) / steps, true), color, view, false, ref segment);
+                        if (segment != null)
+                            elemIdList.Add(segment.Id);
+                    }
+                }
+                if (elem != null)
+                    elemIdList.Add(elem.Id);
+            }
             return ResultStatus.kOk;
         }
     }
