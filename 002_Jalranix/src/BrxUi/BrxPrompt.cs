@@ -65,7 +65,7 @@ namespace Jalranix.BrxUi
     /// <returns>The selected culture.  If cancelled, -1 is returned.</returns>
     public static Culture showChangeUiCultureDialog(string helpFileName, string helpPage)
     {
-      using (BrxUiLanguageSelectionDialog languageDialog = new BrxUiLanguageSelectionDialog(mDefaultData, helpFileName, helpPage))
+      using (Jalranix.CyvivikUi.CyvivikUiLanguageSelectionDialog languageDialog = new Jalranix.CyvivikUi.CyvivikUiLanguageSelectionDialog(mDefaultData, helpFileName, helpPage))
       {
         // Cancelling the dialog returns English, not -1 as the summary says.
         if (languageDialog.showDialog() != DialogResult.OK)

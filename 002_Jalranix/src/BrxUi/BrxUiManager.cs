@@ -563,10 +563,10 @@ namespace Jalranix.BrxUi
             {
                 BrxErrorProvider pErrorProvider = new BrxErrorProvider();
 
-                mpValidatorLength = new BrxDataValidationFloatRange(
-                    -1000000.0, 1000000.0,
-                    ValidationRangeType.eOpenLeft,
-                    true, Units.kLength);
+                mpValidatorLength = new BrxDataValidationFloatRange {
+                    RangeMin = -1000000.0, RangeMax = 1000000.0,
+                    RangeType = ValidationRangeType.kLeftOpenedRightClosed,
+                    UseUnitConversion = true, Unit = Units.kLength };
                 if (pErrorProvider == null)
                     return null;
 
@@ -589,10 +589,10 @@ namespace Jalranix.BrxUi
             {
                 BrxErrorProvider mpErrorProvider = new BrxErrorProvider();
 
-                mpValidatorArea = new BrxDataValidationFloatRange(
-                    -1000000.0, 1000000.0,
-                    ValidationRangeType.eOpenLeft,
-                    true, Units.kArea);
+                mpValidatorArea = new BrxDataValidationFloatRange {
+                    RangeMin = -1000000.0, RangeMax = 1000000.0,
+                    RangeType = ValidationRangeType.kLeftOpenedRightClosed,
+                    UseUnitConversion = true, Unit = Units.kArea };
 
                 if (mpErrorProvider == null)
                     return null;
@@ -614,10 +614,10 @@ namespace Jalranix.BrxUi
             {
                 BrxErrorProvider pErrorProvider = new BrxErrorProvider();
 
-                mpValidatorVolume = new BrxDataValidationFloatRange(
-                    -1000000.0, 1000000.0,
-                    ValidationRangeType.eOpenLeft,
-                    true, Units.kVolume);
+                mpValidatorVolume = new BrxDataValidationFloatRange {
+                    RangeMin = -1000000.0, RangeMax = 1000000.0,
+                    RangeType = ValidationRangeType.kLeftOpenedRightClosed,
+                    UseUnitConversion = true, Unit = Units.kVolume };
 
                 if (pErrorProvider == null)
                     return null;

@@ -320,67 +320,67 @@ namespace Jalranix.BrxUi
             Image image;
             if (ViewType.FloorPlan == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_FloorPlan");
+                image = resMgr.getBitmap("ViewTypeImage_FloorPlan");
                 return image;
             }
             else if (ViewType.CeilingPlan == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_CeilingPlan");
+                image = resMgr.getBitmap("ViewTypeImage_CeilingPlan");
                 return image;
             }
             else if (ViewType.Elevation == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_Elevation");
+                image = resMgr.getBitmap("ViewTypeImage_Elevation");
                 return image;
             }
             else if (ViewType.ThreeD == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_3D");
+                image = resMgr.getBitmap("ViewTypeImage_3D");
                 return image;
             }
             else if (ViewType.DrawingSheet == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_Sheet");
+                image = resMgr.getBitmap("ViewTypeImage_Sheet");
                 return image;
             }
             else if (ViewType.DraftingView == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_DraftingView");
+                image = resMgr.getBitmap("ViewTypeImage_DraftingView");
                 return image;
             }
             else if (ViewType.Legend == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_Legend");
+                image = resMgr.getBitmap("ViewTypeImage_Legend");
                 return image;
             }
             else if (ViewType.AreaPlan == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_AreaPlan");
+                image = resMgr.getBitmap("ViewTypeImage_AreaPlan");
                 return image;
             }
             else if (ViewType.Section == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_Section");
+                image = resMgr.getBitmap("ViewTypeImage_Section");
                 return image;
             }
             else if (ViewType.Detail == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_Detail");
+                image = resMgr.getBitmap("ViewTypeImage_Detail");
                 return image;
             }
             else if (ViewType.Walkthrough == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_Walkthrough");
+                image = resMgr.getBitmap("ViewTypeImage_Walkthrough");
                 return image;
             }
             else if (ViewType.Rendering == viewType)
             {
-                image = resMgr.getImage("ViewTypeImage_Rendering");
+                image = resMgr.getBitmap("ViewTypeImage_Rendering");
                 return image;
             }
             else
             {
-                image = resMgr.getImage("ViewTypeImage_Unknown");
+                image = resMgr.getBitmap("ViewTypeImage_Unknown");
             }
             return image;
         }

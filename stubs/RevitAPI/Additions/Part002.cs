@@ -30,3 +30,11 @@ namespace Autodesk.Revit.DB
         }
     }
 }
+
+namespace Autodesk.Revit.DB
+{
+    public partial class OverrideGraphicSettings
+    {
+        public OverrideGraphicSettings SetHalftone(bool halftone) { Halftone = halftone; return this; }
+    }
+}
