@@ -121,8 +121,8 @@ namespace Jalranix.BrxParameters
                 bParamNameIsResourceName, Modules.kBrxBase, 
                 BrxResourceManagerProvider.getProjectCulture());
 
-            if (paramId < Parameters.ParamSymbol ||
-                paramId > Parameters.ParamSheetName)
+            if (paramId < Parameters.kParFirst ||
+                paramId > Parameters.kParLast)
             {
                 BrxUtil.dbgMessage("BrxParameterDefinitionArray::addParameterDefinitionShared(); invalid parameter id!");
                 return (ResultStatus.kInvalidInput);

@@ -294,7 +294,7 @@ namespace Jalranix.BrxParameters
         public virtual ResultStatus purgeProjectResource()
         {
             Culture cul;
-            if (mName.Type == ResourceType.Resource)
+            if (mName.Type == BrxStringResource.EType.kStringResource)
             {
                 resetProjectResource();
             }
