@@ -133,7 +133,7 @@ namespace Jalranix.BrxDataManagers
                     }
 
                     // Get the data from the family types
-                    if (loFamilyElementHandler != null && loElementHandler.ElementTypeSetDataHandler != null && context == WorkingElementDataContext.eElements)
+                    if (loFamilyElementHandler != null && loElementHandler.ElementTypeSetDataHandler != null && context == WorkingElementDataContext.kImportData)
                     {
                       // If we didnt get the family types, try reload it and try to get the family types
                       if ((loFamilyElementHandler as BrxFamily).DBFamily == null)
@@ -146,7 +146,7 @@ namespace Jalranix.BrxDataManagers
                       }
 
                       BrxParameterUtil.getParametersFromFamilyTypes((loFamilyElementHandler as BrxFamily).DBFamily, (loFamilyElementHandler as BrxFamily).FamilyId, loElementHandler.ElementTypeDataArray);
-                      resultStatus = loImportData.validateData(WorkingElementDataContext.eElements, loElementHandler.ElementTypeDataArray);
+                      resultStatus = loImportData.validateData(WorkingElementDataContext.kImportData, loElementHandler.ElementTypeDataArray);
                     }
                   }
                 }
@@ -286,7 +286,7 @@ namespace Jalranix.BrxDataManagers
                 {
                   BrxImportData loImportData = loElementHandler.ElementDataArray.getAt(liElementDataIndex) as BrxImportData;
                   if (loImportData != null)
-                    resultStatus = loIImportData.setData(WorkingElementDataContext.eRepeat, loImportData);
+                    resultStatus = loIImportData.setData(WorkingElementDataContext.kImportData, loImportData);
                 }
               }
             }

@@ -14,6 +14,58 @@ namespace Jalranix.BrxParameters
         {
         }
 
+        /// <summary>
+        /// Reads the parameters of each type of the family into one BrxParameterDataArray per type
+        /// (named after the type), added to typeDataArray (after the Drx copy; written from its
+        /// caller, BrxImportDataInstance).
+        /// </summary>
+        public static ResultStatus getParametersFromFamilyTypes(Family family, FamilyId familyId, BrxArray typeDataArray)
+        {
+            if (family == null || typeDataArray == null)
+                return ResultStatus.kInvalidInput;
+            Document document = family.Document;
+            foreach (ElementId symbolId in family.GetFamilySymbolIds())
+            {
+                Element symbol = document.GetElement(symbolId);
+                if (symbol == null)
+                    continue;
+                BrxParameterDataArray typeData = new BrxParameterDataArray();
+                typeData.Name = symbol.Name;
+                typeData.FamilyId = familyId;
+                using (BrxPersistencyContext context = new BrxPersistencyContext(PersistencyType.kElementParametersImport))
+                {
+                    context.Element = symbol;
+                    typeData.getParameters(context);
+                }
+                typeDataArray.add(typeData);
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Writes the saved parameters back to the family type of the same name (after the Drx
+        /// copy; written from its caller, BrxImportDataInstance).
+        /// </summary>
+        public static ResultStatus setParametersFromFamilyTypes(BrxIElementHandler elementHandler, BrxParameterDataArray typeData)
+        {
+            BrxFamily family = elementHandler as BrxFamily;
+            if (family == null || family.DBFamily == null || typeData == null)
+                return ResultStatus.kInvalidInput;
+            Document document = family.DBFamily.Document;
+            foreach (ElementId symbolId in family.DBFamily.GetFamilySymbolIds())
+            {
+                Element symbol = document.GetElement(symbolId);
+                if (symbol == null || symbol.Name != typeData.Name)
+                    continue;
+                using (BrxPersistencyContext context = new BrxPersistencyContext(PersistencyType.kElementParametersImport))
+                {
+                    context.Element = symbol;
+                    return typeData.setParameters(context);
+                }
+            }
+            return ResultStatus.kNotFound;
+        }
+
         private void ReleaseResources()
         {
         }
