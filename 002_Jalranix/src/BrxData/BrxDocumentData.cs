@@ -26,6 +26,16 @@ namespace Jalranix.BrxData
 		public YesNo AreProjectResourcesCreatedOnDocumentOpen { get { return mAreProjectResourcesCreatedOnDocumentOpen; } }
 		#endregion
 
+		/// <summary>
+		/// Records whether the project resources were checked and whether they exist (written
+		/// from its callers, BrxModuleProjectResourceData).
+		/// </summary>
+		public void setProjectResources(bool bChecked, bool bCreated)
+		{
+			mbAreProjectResourcesChecked = bChecked;
+			mbAreProjectResourcesCreated = bCreated;
+		}
+
 		#region Private Class Member
 		private Modules mModule;
 		private bool mbAreProjectResourcesChecked;       // project resources have been checked for creation
