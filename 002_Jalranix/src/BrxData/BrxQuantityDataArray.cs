@@ -121,7 +121,7 @@ namespace Jalranix.BrxData
           theData = getAt(i) as BrxQuantityData;
           if (theData != null)
           {
-            dataMap.add(theData.getDataId(BrxIndexes.GuidData), theData);
+            dataMap.add(theData.getDataId(BrxIndexes.GuidData) as IComparable, theData);
           }
         }
 

@@ -18,35 +18,35 @@ namespace Jalranix.BrxUi
 	            return null;
             }
 
-            if (item == ((int)BrxFilterFieldDataManager.EOperator.kEqual))
+            if (item == ((int)Jalranix.BrxEnums.FilterOperator.kEquals))
             {
 	            return resourceManager.getString("Filter_Operator_Equals");
             }
-            else if (item == ((int)BrxFilterFieldDataManager.EOperator.kDiffer))
+            else if (item == ((int)Jalranix.BrxEnums.FilterOperator.kDiffers))
             {
 	            return resourceManager.getString("Filter_Operator_Differs");
             }
-            else if (item == ((int)BrxFilterFieldDataManager.EOperator.kContain))
+            else if (item == ((int)Jalranix.BrxEnums.FilterOperator.kContains))
             {
 	            return resourceManager.getString("Filter_Operator_Contains");
             }
-            else if (item == ((int)BrxFilterFieldDataManager.EOperator.kDoesNotContain))
+            else if (item == ((int)Jalranix.BrxEnums.FilterOperator.kDoesNotContain))
             {
 	            return resourceManager.getString("Filter_Operator_DoesNotContain");
             }
-            else if (item == ((int)BrxFilterFieldDataManager.EOperator.kLess))
+            else if (item == ((int)Jalranix.BrxEnums.FilterOperator.kLess))
             {
 	            return resourceManager.getString("Filter_Operator_Less");
             }
-            else if (item == ((int)BrxFilterFieldDataManager.EOperator.kLessOrEqual))
+            else if (item == ((int)Jalranix.BrxEnums.FilterOperator.kLessOrEqual))
             {
 	            return resourceManager.getString("Filter_Operator_LessOrEqual");
             }
-            else if (item == ((int)BrxFilterFieldDataManager.EOperator.kBigger))
+            else if (item == ((int)Jalranix.BrxEnums.FilterOperator.kBigger))
             {
 	            return resourceManager.getString("Filter_Operator_Bigger");
             }
-            else if (item == ((int)BrxFilterFieldDataManager.EOperator.kBiggerOrEqual))
+            else if (item == ((int)Jalranix.BrxEnums.FilterOperator.kBiggerOrEqual))
             {
 	            return resourceManager.getString("Filter_Operator_BiggerOrEqual");
             }
@@ -71,35 +71,35 @@ namespace Jalranix.BrxUi
             // matching operator wins.
             if (resourceManager.getString("Filter_Operator_Equals") == str)
             {
-	            return (int)BrxFilterFieldDataManager.EOperator.kEqual;
+	            return (int)Jalranix.BrxEnums.FilterOperator.kEquals;
             }
             else if (resourceManager.getString("Filter_Operator_Differs") == str)
             {
-	            return (int)BrxFilterFieldDataManager.EOperator.kDiffer;
+	            return (int)Jalranix.BrxEnums.FilterOperator.kDiffers;
             }
             else if (resourceManager.getString("Filter_Operator_Contains") == str)
             {
-	            return (int)BrxFilterFieldDataManager.EOperator.kContain;
+	            return (int)Jalranix.BrxEnums.FilterOperator.kContains;
             }
             else if (resourceManager.getString("Filter_Operator_DoesNotContain") == str)
             {
-	            return (int)BrxFilterFieldDataManager.EOperator.kDoesNotContain;
+	            return (int)Jalranix.BrxEnums.FilterOperator.kDoesNotContain;
             }
             else if (resourceManager.getString("Filter_Operator_Less") == str)
             {
-	            return (int)BrxFilterFieldDataManager.EOperator.kLess;
+	            return (int)Jalranix.BrxEnums.FilterOperator.kLess;
             }
             else if (resourceManager.getString("Filter_Operator_LessOrEqual") == str)
             {
-	            return (int)BrxFilterFieldDataManager.EOperator.kLessOrEqual;
+	            return (int)Jalranix.BrxEnums.FilterOperator.kLessOrEqual;
             }
             else if (resourceManager.getString("Filter_Operator_Bigger") == str)
             {
-	            return (int)BrxFilterFieldDataManager.EOperator.kBigger;
+	            return (int)Jalranix.BrxEnums.FilterOperator.kBigger;
             }
             else if (resourceManager.getString("Filter_Operator_BiggerOrEqual") == str)
             {
-	            return (int)BrxFilterFieldDataManager.EOperator.kBiggerOrEqual;
+	            return (int)Jalranix.BrxEnums.FilterOperator.kBiggerOrEqual;
             }
 	        return -1;
         }
