@@ -69,7 +69,7 @@ namespace Jalranix.BrxDataManagers
                 this.mProjectResourceHandlerArray.add(lDictionaryData);
                 // ParameterId is assigned before registerDictionary, so the dictionary is already
                 // linked to its parameter when the manager receives it.
-                lDictionaryData.ParameterId = Parameters.kParamBpqCalculationStyle;
+                lDictionaryData.ParameterId = Parameters.kParBPQDictionaryCalculationType;
                 BrxDictionaryManager.instance().registerDictionary(lDictionaryData);
             }
             // The three families differ only in name and type. One is an annotation symbol and two
@@ -148,7 +148,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQElementName",
                 true,
-                Parameters.kParamBpqElementName,
+                Parameters.kBPQScheduleElementName,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -178,7 +178,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQLevel",
                 true,
-                Parameters.kParamBpqLevel,
+                Parameters.kBPQScheduleLevel,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -203,7 +203,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQQuantityID",
                 true,
-                Parameters.kParamBpqQuantityID,
+                Parameters.kBPQScheduleQuantityID,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -233,7 +233,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQElement",
                 true,
-                Parameters.kParamBpqElement,
+                Parameters.kBPQScheduleQuntityElementID,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -262,7 +262,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQFamily",
                 true,
-                Parameters.kParamBpqFamily,
+                Parameters.kBPQScheduleFamily,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -287,7 +287,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQType",
                 true,
-                Parameters.kParamBpqType,
+                Parameters.kBPQScheduleType,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -313,7 +313,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQMaterials",
                 true,
-                Parameters.kParamBpqMaterials,
+                Parameters.kBPQScheduleMaterials,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -339,7 +339,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQCount",
                 true,
-                Parameters.kParamBpqCount,
+                Parameters.kBPQScheduleCount,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -367,7 +367,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQHeight",
                 true,
-                Parameters.kParamBpqHeight,
+                Parameters.kBPQScheduleHeight,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -392,7 +392,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQWidth",
                 true,
-                Parameters.kParamBpqWidth,
+                Parameters.kBPQScheduleWidth,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -417,7 +417,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQArea",
                 true,
-                Parameters.kParamBpqArea,
+                Parameters.kBPQScheduleArea,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -442,7 +442,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQCircumference",
                 true,
-                Parameters.kParamBpqCircumference,
+                Parameters.kBPQScheduleCircumference,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -469,7 +469,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQStopLeftRight",
                 true,
-                Parameters.kParamBpqLeftRight,
+                Parameters.kBPQScheduleStopLeftRight,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -494,7 +494,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQDepth",
                 true,
-                Parameters.kParamBpqDepth,
+                Parameters.kBPQScheduleDepth,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -519,7 +519,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQOpeningCategory",
                 true,
-                Parameters.kParamBpqOpeningCategory,
+                Parameters.kBPQScheduleOpeningCategory,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -544,7 +544,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQVolume",
                 true,
-                Parameters.kParamBpqVolume,
+                Parameters.kBPQScheduleVolume,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -569,7 +569,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQHostElementName",
                  true,
-                 Parameters.kParamBpqHostElementName,
+                 Parameters.kBPQScheduleHostElementName,
                  0,
                  lParameterDefinitionGroup,
                  true,
@@ -594,7 +594,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQHostElementID",
                 true,
-                Parameters.kParamBpqHostElementID,
+                Parameters.kBPQScheduleHostElementID,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -619,7 +619,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQElementCutName",
                 true,
-                Parameters.kParamBpqElementCutName,
+                Parameters.kBPQScheduleElementCutName,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -644,7 +644,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "ScheduleParam_BPQElementCutID",
                 true,
-                Parameters.kParamBpqElementCutID,
+                Parameters.kBPQScheduleElementCutID,
                 0,
                 lParameterDefinitionGroup,
                 true,
@@ -670,7 +670,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                  "ScheduleParam_BPQCategory",
                  true,
-                 Parameters.kParamBpqCategory,
+                 Parameters.kBPQScheduleCategory,
                  0,
                  lParameterDefinitionGroup,
                  true,
@@ -695,7 +695,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                  "ScheduleParam_BPQCategoryID",
                  true,
-                 Parameters.kParamBpqCategoryID,
+                 Parameters.kBPQScheduleCategoryID,
                  0,
                  lParameterDefinitionGroup,
                  true,
@@ -720,7 +720,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                  "ScheduleParam_BPQLabel",
                  true,
-                 Parameters.kParamBpqLabel,
+                 Parameters.kBPQScheduleLabel,
                  0,
                  lParameterDefinitionGroup,
                  true,
@@ -747,7 +747,7 @@ namespace Jalranix.BrxDataManagers
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "BPQQIDExtendedData",
                 false,
-                Parameters.kParamBpqExtendedData,
+                Parameters.kParBPQQuantityIdExtendedData,
                 0,
                 lParameterDefinitionGroup,
                 false,
@@ -771,13 +771,17 @@ namespace Jalranix.BrxDataManagers
             }
 
             
-            // This call uses the shorter overload and the OST_ProjectInformation category, so it
+            // This call uses the OST_ProjectInformation category, so it
             // attaches to project information rather than to equipment elements. As above, both
             // cultures use the same GUID.
             lParameterDefinitionArray.addParameterDefinitionShared(
                 "BuildingPartsQuantitiesBuildNumber",
-                Parameters.kParamBuildingPartsQuantitiesBuildNumber,
+                false,
+                Parameters.kParBPQBuildNumber,
+                0,
                 lParameterDefinitionGroup,
+                false,
+                ParameterType.Text,
                 BuiltInCategory.OST_ProjectInformation,
                 ref
                 lParameterDefinitionShared
