@@ -3,3 +3,5 @@ global using DrxIntIntId = Jalranix.BrxUtils.BrxIntIntId;
 global using DrxLogManager = Jalranix.RrxDiagnosis.RrxLogManager;
 global using DrxIContourDetection = Jalranix.BrxDataManagers.BrxIContourDetection;
 global using DrxCurveCore = Jalranix.RrxGeometry.RrxCurveCore;
+global using DrxUiInvisibleSplitContainer = Jalranix.RrxUi.RrxUiInvisibleSplitContainer;
+global using DrxUiComboBoxExtended = Jalranix.RrxUi.RrxUiComboBoxExtended;
