@@ -168,7 +168,7 @@ namespace Jalranix.DrxDataManagers
 				resetProgressBar2
 								(
 									mStepNumber,
-									DrxUiConvertAreas.progressOperationString(EProgressOperations.epo_floorAreaComputeSolidWalls)
+									DrxUiConvertAreas.progressOperationString(EProgressOperations.kComputeWallSection)
 								);
 
 				// The areas are filled in before base.run is called.

@@ -463,7 +463,7 @@ namespace Jalranix.DrxDataManagers
     }
 
 
-    public override ResultStatus importData(Modules previousModuleVersion)
+    protected override ResultStatus importData(Modules previousModuleVersion)
     {
         try
         {

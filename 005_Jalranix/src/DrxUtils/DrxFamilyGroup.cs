@@ -324,7 +324,7 @@ namespace Jalranix.DrxUtils
         //     Resets the group, all projectVertices are deleted and only the default family
         //     is added to the list.
         //     组已经重置了, 全部 projectVertices 被删除和默认族已被添加到列表中
-        public void reset()
+        public virtual void reset()
         {
             // Clearing the flag forces the next init to rescan the project.
             mbInitialized = false;
