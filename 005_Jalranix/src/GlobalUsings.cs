@@ -5,3 +5,4 @@ global using DrxIContourDetection = Jalranix.BrxDataManagers.BrxIContourDetectio
 global using DrxCurveCore = Jalranix.RrxGeometry.RrxCurveCore;
 global using DrxUiInvisibleSplitContainer = Jalranix.RrxUi.RrxUiInvisibleSplitContainer;
 global using DrxUiComboBoxExtended = Jalranix.RrxUi.RrxUiComboBoxExtended;
+global using DrxFileInfo = Jalranix.RrxUi.RrxFileInfo;

@@ -57,7 +57,7 @@ namespace Jalranix.DrxData
             string emptyPreviewFile = "";
             // The same empty string is passed for both file fields, so a new type starts with no
             // output template.
-            loItemData.OutputTemplate = (new DrxFileInfo(emptyPreviewFile, emptyPreviewFile));
+            loItemData.OutputTemplate = (new DrxFileInfo(emptyPreviewFile, emptyPreviewFile, emptyPreviewFile));
             return loItemData;            
         }
 
