@@ -27,6 +27,16 @@ namespace Jalranix.DrxData
 		//
 		//--------------------------------------------------------------------------
 		//
+		// The decompiled class came without its constructor: it makes the empty arrays the
+		// readonly fields hold.
+		public DrxAreaCalculationSelectionData()
+		{
+			mRooms = new Autodesk.Revit.DB.ElementArray();
+			mRoomGroups = new Autodesk.Revit.DB.ElementArray();
+			mRoomSelection = new Autodesk.Revit.DB.ElementArray();
+			mRoomGroupIds = new DrxElementIdArray();
+		}
+
 		public void copyFrom(DrxAreaCalculationSelectionData data)
 		{
 			// do not forget the transient data
