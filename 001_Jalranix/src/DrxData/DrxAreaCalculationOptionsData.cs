@@ -95,7 +95,7 @@ namespace Jalranix.DrxData
                         // the language is converted to a culture.
                         if ((context.XMLParser.getAttributeValue("ProjectLanguage", ref pStandard) == ResultStatus.kOk) && (pStandard != null))
                         {
-                            this.mFirstProjectCulture = DrxUiConvert.stringToCulture(pStandard);
+                            this.mFirstProjectCulture = DrxLocalisation.getCultureFromText(pStandard);
                         }
                     }
                     else if (context.XMLParser.isStatus((int)EXMLStatus.kAreaCalculationStandard) && (context.XMLParser.CurrentRecordName == "Item"))

@@ -12,7 +12,6 @@ using Jalranix.DrxData.DrxProperties;
 using Jalranix.DrxDataManagers;
 using Jalranix.DrxEnums;
 using Jalranix.DrxUtils;
-using Colors = Jalranix.DrxData.DrxEntityDatabase.Colors;
 #endregion
 namespace Jalranix.DrxUi
 {
