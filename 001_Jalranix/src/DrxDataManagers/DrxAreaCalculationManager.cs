@@ -449,6 +449,15 @@ namespace Jalranix.DrxDataManagers
             }
         }
 
+        /// <summary>
+        /// The area calculation keeps no options of a previous module version to read (as the
+        /// Brx family's BrxBuildingBookManager does).
+        /// </summary>
+        public virtual ResultStatus readOptionsDataFromPreviousVersion(ref Modules previousModuleVersion)
+        {
+            return ResultStatus.kOk;
+        }
+
         public string getXMLStandardsFile()
         {
             string revitExtendedApplicationFullPath = DrxUtilDb.getRevitExtendedApplicationPath();

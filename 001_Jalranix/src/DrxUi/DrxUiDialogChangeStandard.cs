@@ -156,7 +156,7 @@ namespace Jalranix.DrxUi
             this.Cancel = new System.Windows.Forms.Button();
             this.OK = new System.Windows.Forms.Button();
             this.Help = new System.Windows.Forms.Button();
-            this.mComboBoxStandard = new Jalranix.DrxUi.DrxUiComboBoxExtended();
+            this.mComboBoxStandard = new DrxUiComboBoxExtended();
             this.mLblStandard = new System.Windows.Forms.Label();
             this.txtStandardDescription = new System.Windows.Forms.TextBox();
             this.chkDefaultStandard = new System.Windows.Forms.CheckBox();

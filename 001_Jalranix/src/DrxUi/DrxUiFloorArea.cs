@@ -584,7 +584,7 @@ namespace Jalranix.DrxUi
 			pageConstructionFa = new System.Windows.Forms.TabPage();
 			btnCFAHighlight = new System.Windows.Forms.Button();
 			groupBox2 = new System.Windows.Forms.GroupBox();
-			cbCFAUseView = new Jalranix.DrxUi.DrxUiComboBoxExtended();
+			cbCFAUseView = new DrxUiComboBoxExtended();
 			butCFASelAutomaticDetection = new System.Windows.Forms.Button();
 			label1 = new System.Windows.Forms.Label();
 			butCFASelConstructionElements = new System.Windows.Forms.Button();
@@ -626,7 +626,7 @@ namespace Jalranix.DrxUi
 			tabCtrl = new System.Windows.Forms.TabControl();
 			pageGrossFA = new System.Windows.Forms.TabPage();
 			groupBox1 = new System.Windows.Forms.GroupBox();
-			cbGFAUseView = new Jalranix.DrxUi.DrxUiComboBoxExtended();
+			cbGFAUseView = new DrxUiComboBoxExtended();
 			butGFASelContours = new System.Windows.Forms.Button();
 			lblUseView = new System.Windows.Forms.Label();
 			butGFASelAutomaticDetection = new System.Windows.Forms.Button();
@@ -646,7 +646,7 @@ namespace Jalranix.DrxUi
 			pageNetFa = new System.Windows.Forms.TabPage();
 			btnNFAHighlight = new System.Windows.Forms.Button();
 			groupBox3 = new System.Windows.Forms.GroupBox();
-			cbNFAUseView = new Jalranix.DrxUi.DrxUiComboBoxExtended();
+			cbNFAUseView = new DrxUiComboBoxExtended();
 			label2 = new System.Windows.Forms.Label();
 			butNFASel = new System.Windows.Forms.Button();
 			labelNFA_Total_A = new System.Windows.Forms.Label();

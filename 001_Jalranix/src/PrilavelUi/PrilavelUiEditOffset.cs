@@ -8,7 +8,9 @@ using Jalranix.DrxGeometry;
 using Jalranix.PrilavelData;
 using Jalranix.DrxUtils;
 using Jalranix.DrxDataManagers;
+using Jalranix.DrxData;
 using Jalranix.DrxData.DrxProperties;
+using Jalranix.DrxUi;
 
 namespace Jalranix.PrilavelUi
 {
