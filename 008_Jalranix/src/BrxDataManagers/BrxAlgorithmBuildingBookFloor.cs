@@ -195,7 +195,7 @@ namespace Jalranix.BrxDataManagers
 						count++;
 						floorFaceData = BrxUtils.BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType( fd, EElementCategory.kFloors, true, count );
 					}
-					floorData.setFieldValue( (int)EFloorElements.kFieldName, floorFaceData );
+					floorData.setFieldValue( (int)BrxFloorData.EFields.kName, floorFaceData );
 					floorData.setFieldValue((int)EFloorElements.kFieldAdjustArea,(double)EFloorAreaAdjust.kDefaultAdjust);
 					floorData.setSharedStringLevelType( fd, lvl, null, calcTypeData.BuildingData );
 					floorData.ParentData = calcTypeData.BuildingData;
@@ -230,10 +230,10 @@ namespace Jalranix.BrxDataManagers
 					count++;
 					floorFaceData = BrxUtils.BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType( floorElem, EElementCategory.kFloors, false, count );
 				}
-				computedFloorData.setFieldValue( (int)EFloorElements.kFieldName, floorFaceData );
+				computedFloorData.setFieldValue( (int)BrxFloorData.EFields.kName, floorFaceData );
 				computedFloorData.setSharedStringLevelType( floorElem, lvl, null, calcTypeData.BuildingData, ref structure );
 				computedFloorData.setQuantityId( floorElem, true );
-				computedFloorData.getFieldValue( (int)EFloorElements.kFieldQuantityIds, ref floorQIds );
+				computedFloorData.getFieldValue( (int)BrxFloorData.EFields.kQuantityId, ref floorQIds );
 
 				// The flag is read before it is set so that only the first run over this cache
 				// entry adds synthetic membrane parts; later runs see true and do not add them
@@ -330,24 +330,24 @@ namespace Jalranix.BrxDataManagers
 			{
 				double areaTop1 = 0.0,
 					areaTop2 = 0.0;
-				floorLayerSubareaData.getFieldValue( (int)EFloorLayerSubareaElements.kFieldThickness, ref areaTop1 );
-				subArea.getFieldValue( (int)EFloorLayerSubareaElements.kFieldThickness, ref areaTop2 );
+				floorLayerSubareaData.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kThickness, ref areaTop1 );
+				subArea.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kThickness, ref areaTop2 );
 				if ( Math.Abs( areaTop1 - areaTop2 ) > 1e-05 )
 					continue;
-				floorLayerSubareaData.getFieldValue( (int)EFloorLayerSubareaElements.kFieldNetArea, ref areaTop1 );
-				subArea.getFieldValue( (int)EFloorLayerSubareaElements.kFieldNetArea, ref areaTop2 );
+				floorLayerSubareaData.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSurface, ref areaTop1 );
+				subArea.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSurface, ref areaTop2 );
 				if ( Math.Abs( areaTop1 - areaTop2 ) > 1e-05 )
 					continue;
-				floorLayerSubareaData.getFieldValue( (int)EFloorLayerSubareaElements.kFieldGrossVolume, ref areaTop1 );
-				subArea.getFieldValue( (int)EFloorLayerSubareaElements.kFieldGrossVolume, ref areaTop2 );
+				floorLayerSubareaData.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kVolume, ref areaTop1 );
+				subArea.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kVolume, ref areaTop2 );
 				if ( Math.Abs( areaTop1 - areaTop2 ) > 0.0001 )
 					continue;
-				floorLayerSubareaData.getFieldValue( (int)EFloorLayerSubareaElements.kFieldBottomOutsideArea, ref areaTop1 );
-				subArea.getFieldValue( (int)EFloorLayerSubareaElements.kFieldBottomOutsideArea, ref areaTop2 );
+				floorLayerSubareaData.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSideArea, ref areaTop1 );
+				subArea.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSideArea, ref areaTop2 );
 				if ( Math.Abs( areaTop1 - areaTop2 ) > 1e-05 )
 					continue;
-				floorLayerSubareaData.getFieldValue( (int)EFloorLayerSubareaElements.kFieldTopOutsideArea, ref areaTop1 );
-				subArea.getFieldValue( (int)EFloorLayerSubareaElements.kFieldTopOutsideArea, ref areaTop2 );
+				floorLayerSubareaData.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kCircumference, ref areaTop1 );
+				subArea.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kCircumference, ref areaTop2 );
 				if ( Math.Abs( areaTop1 - areaTop2 ) > 1e-05 )
 					continue;
 
@@ -359,8 +359,8 @@ namespace Jalranix.BrxDataManagers
 				BrxUtils.BrxIntArray compoundLayerNumbers, floorLayerNumbers;
 				compoundLayerNumbers = null;
 				floorLayerNumbers = null;
-				floorLayerSubareaData.getFieldValue( (int)EFloorLayerSubareaElements.kFieldCompoundLayerLayerNumbers, ref compoundLayerNumbers );
-				subArea.getFieldValue( (int)EFloorLayerSubareaElements.kFieldCompoundLayerLayerNumbers, ref floorLayerNumbers );
+				floorLayerSubareaData.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kQuantityId, ref compoundLayerNumbers );
+				subArea.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kQuantityId, ref floorLayerNumbers );
 				if ( compoundLayerNumbers != null && floorLayerNumbers != null )
 				{
 					// A sorted array keeps its ordering through addSorted; any other array just
@@ -410,9 +410,9 @@ namespace Jalranix.BrxDataManagers
 				}
 
 				int nCount = 0;
-				subArea.getFieldValue( (int)EFloorLayerSubareaElements.kFieldAreaId, ref nCount );
+				subArea.getFieldValue( (int)BrxFloorLayerSubareaData.EFields.kCount, ref nCount );
 				nCount++;
-				subArea.setFieldValue( (int)EFloorLayerSubareaElements.kFieldAreaId, nCount );
+				subArea.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kCount, nCount );
 				return ( Jalranix.BrxEnums.ResultStatus.kDataGrouped );
 			}
 		}
@@ -427,7 +427,7 @@ namespace Jalranix.BrxDataManagers
 			nSize = totalSubareaData.Count + 1;
 			totalSubareaData.Count = nSize;
 			BrxBuildingBookManager.instance().formatElementName(elem, nSize, ref areaName);
-			floorLayerSubareaData.setFieldValue( (int)EFloorLayerSubareaElements.kFieldName, areaName );
+			floorLayerSubareaData.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kName, areaName );
 		}
 		addSubarea( floorLayerSubareaData, quantityDataArray );
 		return ( Jalranix.BrxEnums.ResultStatus.kAdded );
@@ -483,7 +483,7 @@ namespace Jalranix.BrxDataManagers
 			// This variable is reused: it first holds the floor's layer array and is then
 			// overwritten with the new layer's subarea array, so it must be fetched again at the
 			// start of every part.
-			floorData.getFieldValue( (int)EFloorElements.kFieldLayers, ref floorLayerQIds );
+			floorData.getFieldValue( (int)BrxFloorData.EFields.kLayers, ref floorLayerQIds );
 			if ( floorLayerQIds == null )
 				continue;
 
@@ -509,13 +509,13 @@ namespace Jalranix.BrxDataManagers
 			{
 				if ( cachePartData.Material != null )
 				{
-					floorLayerData.setFieldValue( (int)EFloorLayerElements.kFieldMaterialId, cachePartData.Material.ElementId );
+					floorLayerData.setFieldValue( (int)BrxFloorLayerData.EFields.kMaterial, cachePartData.Material.ElementId );
 				}
 			}
 			else 
 			if ( cacheFloorData.IsInPlace == true && cachePartData.Material != null )
 			{
-				floorLayerData.setFieldValue( (int)EFloorLayerElements.kFieldMaterialId, cachePartData.Material.ElementId );
+				floorLayerData.setFieldValue( (int)BrxFloorLayerData.EFields.kMaterial, cachePartData.Material.ElementId );
 			}
 			else
 			{
@@ -525,9 +525,9 @@ namespace Jalranix.BrxDataManagers
 				else
 					materialId = cacheLayerData.TypeLayerData.MaterialId.ElementId;
 
-				floorLayerData.setFieldValue( (int)EFloorLayerElements.kFieldMaterialId, materialId );
+				floorLayerData.setFieldValue( (int)BrxFloorLayerData.EFields.kMaterial, materialId );
 			}
-			floorLayerData.setFieldValue( (int)EFloorLayerElements.kFieldExcludeMaterial, false );
+			floorLayerData.setFieldValue( (int)BrxFloorLayerData.EFields.kIgnore, false );
 
 			floorLayerData.setFieldValue( (int)EFloorLayerElements.kFieldStructure, (int)FloorStructure.kDefaultStructure);
 
@@ -536,7 +536,7 @@ namespace Jalranix.BrxDataManagers
 			floorLayerData.ParentData = floorData;
 
 			floorLayerQIds.add( floorLayerData );
-			floorLayerData.getFieldValue( (int)EFloorLayerElements.kFieldSubareas, ref floorLayerQIds );			
+			floorLayerData.getFieldValue( (int)BrxFloorLayerData.EFields.kSubareas, ref floorLayerQIds );			
 
 			if ( floorLayerQIds != null )
 			{
@@ -827,13 +827,13 @@ namespace Jalranix.BrxDataManagers
 		int nCountInstance = floorIndex;
 		string floorFaceData = BrxUtils.BrxBuildingbookUtil.formatNameParameterCategoryIndexFamilyType(elem, Jalranix.BrxData.EElementCategory.kFloors, false, nCountInstance);
 
-		floorData.setFieldValue( (int)EFloorElements.kFieldName, floorFaceData );
+		floorData.setFieldValue( (int)BrxFloorData.EFields.kName, floorFaceData );
 
 		Revit.Level lvl = null;
 		BrxUtils.BrxUtil.getLevel( elem, ref lvl );
 		floorData.setSharedStringLevelType( elem, lvl, null, buildingData, ref structure );
 		floorData.setQuantityId( elem, true );
-		floorData.getFieldValue( (int)EFloorElements.kFieldQuantityIds, ref floorQIds );
+		floorData.getFieldValue( (int)BrxFloorData.EFields.kQuantityId, ref floorQIds );
             Revit.Parameter prmAutoCalcThicknessByStruturalLayer = elem.get_Parameter(Autodesk.Revit.DB.BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL);
 
 		int i, nCount;
@@ -848,7 +848,7 @@ namespace Jalranix.BrxDataManagers
 			if ( floorLayerData == null )
 				continue;
 
-			floorData.getFieldValue( (int)EFloorElements.kFieldLayers, ref floorQuantityDataArray );
+			floorData.getFieldValue( (int)BrxFloorData.EFields.kLayers, ref floorQuantityDataArray );
 			if ( floorQuantityDataArray == null )
 				continue;
 
@@ -863,16 +863,16 @@ namespace Jalranix.BrxDataManagers
 				floorLayerData.LayerFunction = (byte)cacheLayerData.TypeLayerData.Function;
 
                     if (cacheLayerData.TypeLayerData != null)
-                        floorLayerData.setFieldValue((int)EFloorLayerElements.kFieldMaterialId, cacheLayerData.TypeLayerData.MaterialId.ElementId);
+                        floorLayerData.setFieldValue((int)BrxFloorLayerData.EFields.kMaterial, cacheLayerData.TypeLayerData.MaterialId.ElementId);
 
-            floorLayerData.setFieldValue( (int)EFloorLayerElements.kFieldExcludeMaterial, false );
+            floorLayerData.setFieldValue( (int)BrxFloorLayerData.EFields.kIgnore, false );
             
             floorLayerData.setFieldValue( (int)EFloorLayerElements.kFieldStructure, (int)FloorStructure.kDefaultStructure);
 			floorLayerData.ParentData = floorData;
 
 				floorQuantityDataArray.add( floorLayerData );
 
-				floorLayerData.getFieldValue( (int)EFloorLayerElements.kFieldSubareas, ref floorQuantityDataArray );			
+				floorLayerData.getFieldValue( (int)BrxFloorLayerData.EFields.kSubareas, ref floorQuantityDataArray );			
 
 				if ( floorQuantityDataArray != null )
 				{
@@ -913,19 +913,19 @@ namespace Jalranix.BrxDataManagers
 
 						// Each invalid layer gets exactly one subarea with count 1, marked as the
 						// invalid face class with zero bottom area.
-						sub.setFieldValue( (int)EFloorLayerSubareaElements.kFieldAreaId, 1 );
+						sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kCount, 1 );
 						BrxUi.BrxUiCmnStringResources.instance();
-						sub.setFieldValue((int)EFloorLayerSubareaElements.kFieldName, BrxUi.BrxUiCmnStringResources.getString( BrxUi.BrxUiCmnStringResources.EStrings.kNoNameFloorLayerSubareaSubareaOne ));
-						sub.setFieldValue( (int)EFloorLayerSubareaElements.kFieldAutoCalcSolids, true );
-						sub.setFieldValue( (int)EFloorLayerSubareaElements.kFieldThickness, dThickness );
-						sub.setFieldValue( (int)EFloorLayerSubareaElements.kFieldNetArea, dNetArea );
-						sub.setFieldValue( (int)EFloorLayerSubareaElements.kFieldGrossVolume, dGrossVolume );
-						sub.setFieldValue( (int)EFloorLayerSubareaElements.kFieldBottomOutsideArea, 0.0 );
-						sub.setFieldValue( (int)EFloorLayerSubareaElements.kFieldTopOutsideArea, dTopArea );
-						sub.setFieldValue( (int)EFloorLayerSubareaElements.kFieldCompoundLayerLayerNumbers, floorQIds );
-						sub.setFieldValue( (int)EFloorLayerSubareaElements.kFieldExcludeSubarea, false );
+						sub.setFieldValue((int)BrxFloorLayerSubareaData.EFields.kName, BrxUi.BrxUiCmnStringResources.getString( BrxUi.BrxUiCmnStringResources.EStrings.kNoNameFloorLayerSubareaSubareaOne ));
+						sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSign, true );
+						sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kThickness, dThickness );
+						sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSurface, dNetArea );
+						sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kVolume, dGrossVolume );
+						sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kSideArea, 0.0 );
+						sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kCircumference, dTopArea );
+						sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kQuantityId, floorQIds );
+						sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kIgnore, false );
 
-						sub.setFieldValue( (int)EFloorLayerSubareaElements.kFieldFaceClass, (int)EFloorFaceClass.kInvalid );
+						sub.setFieldValue( (int)BrxFloorLayerSubareaData.EFields.kQuantityType, (int)EFloorFaceClass.kInvalid );
 
 						sub.ParentData = floorLayerData;
 

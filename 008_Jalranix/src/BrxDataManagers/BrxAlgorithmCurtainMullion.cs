@@ -239,15 +239,15 @@ namespace Jalranix.BrxDataManagers
                     {
                         resultStatus = BrxQuantityElementBaseData.getElementMaterial(familyInstance, true, ref material);
                     }
-                    resultStatus = curtainMullionData.setFieldValue((int)EFieldIndex.kCurtainMullionName, name);
+                    resultStatus = curtainMullionData.setFieldValue((int)BrxCurtainMullionData.EFields.kName, name);
                     // No null check on material; a failed lookup throws here, the catch below
                     // swallows it, and the mullion is skipped.
-                    resultStatus = curtainMullionData.setFieldValue((int)EFieldIndex.kCurtainMullionTypeMaterialId, material.Id);
-                    resultStatus = curtainMullionData.setFieldValue((int)EFieldIndex.kCurtainMullionAutoFlag, false);
+                    resultStatus = curtainMullionData.setFieldValue((int)BrxCurtainMullionData.EFields.kMaterial, material.Id);
+                    resultStatus = curtainMullionData.setFieldValue((int)BrxCurtainMullionData.EFields.kIgnore, false);
                     // set solid
                     curtainMullionData.setGeometry(pCacheHostElementData.Solid, false);
 
-                    resultStatus = curtainMullionData.getFieldValue((int)EFieldIndex.kCurtainMullionSubareas, ref quantityDataArray);
+                    resultStatus = curtainMullionData.getFieldValue((int)BrxCurtainMullionData.EFields.kSubareas, ref quantityDataArray);
                     if (quantityDataArray is null)
                     {
                         continue;
@@ -339,8 +339,8 @@ namespace Jalranix.BrxDataManagers
                         {
                             double dWidth = 0, dHeight = 0;
                             curtainMullionSubareaData.getFieldValue(
-                                (int)EFieldIndex.kCurtainMullionSubareaFaceLength, ref dWidth);
-                            pSubarea.getFieldValue((int)EFieldIndex.kCurtainMullionSubareaFaceLength,
+                                (int)BrxCurtainMullionSubareaData.EFields.kLength, ref dWidth);
+                            pSubarea.getFieldValue((int)BrxCurtainMullionSubareaData.EFields.kLength,
                                 ref dHeight);
                             if (Math.Abs(dWidth - dHeight) <= 1e-05)
                             {

@@ -171,9 +171,9 @@ namespace Jalranix.BrxDataManagers
                                 if (Math.Abs(dWidth - dHeight) <= 1e-05)
                                 {
                                     wallLayerSubareaData.getFieldValue(
-                                       (int)EFieldIndex.kCurtainPanelSubareaFaceWidth, ref dWidth);
+                                       (int)BrxCurtainPanelSubareaData.EFields.kWidth, ref dWidth);
                                     pSubarea.getFieldValue(
-                                       (int)EFieldIndex.kCurtainPanelSubareaFaceWidth, ref dHeight);
+                                       (int)BrxCurtainPanelSubareaData.EFields.kWidth, ref dHeight);
                                     if (Math.Abs(dWidth - dHeight) <= 1e-05)
                                     {
                                         wallLayerSubareaData.getFieldValue(
@@ -183,9 +183,9 @@ namespace Jalranix.BrxDataManagers
                                         if (Math.Abs(dWidth - dHeight) <= 1e-05)
                                         {
                                             wallLayerSubareaData.getFieldValue(
-                                                (int)EFieldIndex.kCurtainPanelSubareaFaceArea, ref dWidth);
+                                                (int)BrxCurtainPanelSubareaData.EFields.kArea, ref dWidth);
                                             pSubarea.getFieldValue(
-                                                (int)EFieldIndex.kCurtainPanelSubareaFaceArea, ref dHeight);
+                                                (int)BrxCurtainPanelSubareaData.EFields.kArea, ref dHeight);
                                             if (Math.Abs(dWidth - dHeight) <= 0.0001)
                                             {
                                                 break;
