@@ -117,12 +117,12 @@ namespace Jalranix.BrxDataManagers
             {
                 addAlgorithm(subOp);
             }
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeDoor);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiWDODoor);
             if (subOp != null)
             {
                 addAlgorithm(subOp);
             }
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeWindow);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiWDOWindow);
             if (subOp != null)
             {
                 addAlgorithm(subOp);
@@ -132,7 +132,7 @@ namespace Jalranix.BrxDataManagers
             {
                 addAlgorithm(subOp);
             }
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeOpening);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiWDOOpening);
             if (subOp != null)
             {
                 addAlgorithm(subOp);
@@ -142,12 +142,12 @@ namespace Jalranix.BrxDataManagers
             {
                 addAlgorithm(subOp);
             }
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeWall);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiWall);
             if (subOp != null)
             {
                 addAlgorithm(subOp);
             }
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeColumn);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiColumn);
             if (subOp != null)
             {
                 addAlgorithm(subOp);
@@ -155,7 +155,7 @@ namespace Jalranix.BrxDataManagers
             // ComputeColumn is created a second time with ComputeColumns set to false, so the
             // chain holds two column steps. The cast check makes sure the flag is set only on a
             // BrxAlgorithmColumn.
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeColumn);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiColumn);
             if ((subOp as BrxAlgorithmColumn) != null)
             {
                 (subOp as BrxAlgorithmColumn).ComputeColumns = false;
@@ -168,7 +168,7 @@ namespace Jalranix.BrxDataManagers
                 addAlgorithm(subOp);
             }
 
-            if (BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeCeiling) == ResultStatus.kOk)
+            if (BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiCeiling) == ResultStatus.kOk)
             {
                 addAlgorithm(subOp);
             }
@@ -183,7 +183,7 @@ namespace Jalranix.BrxDataManagers
             {
                 addAlgorithm(subOp);
             }
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ComputeRoof);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiRoof);
             if (subOp != null)
             {
                 addAlgorithm(subOp);
@@ -214,7 +214,7 @@ namespace Jalranix.BrxDataManagers
                 addAlgorithm(subOp);
             }
             // Export to schedule
-            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)BrxAlgorithmDynamicData.SubOperation.ExportToSchedule);
+            BrxBuildingBookManager.instance().createAlgorithm(ref subOp, (int)AlgorithmType.kBbiScheduleExport);
             if (subOp != null)
             {
                 addAlgorithm(subOp);

@@ -56,7 +56,7 @@ namespace Jalranix.BrxUi
             }
         }
 
-        private readonly System.Collections.Generic.List<Jalranix.BrxDataManagers.BrxViewData> mViews = null;
+        private readonly System.Collections.Generic.List<BrxViewData> mViews = null;
         private readonly Jalranix.BrxData.BrxElementIdArray mSelectedElements = null;
         private readonly BrxBbiGraphSelCategoryDataArray mSelectionData = null;
 

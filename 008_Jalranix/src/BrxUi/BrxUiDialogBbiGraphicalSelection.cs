@@ -355,6 +355,11 @@ namespace Jalranix.BrxUi
             return ResultStatus.kOk;
         }
 
+        public virtual Jalranix.BrxEnums.ResultStatus onPropertyEvent(System.Windows.Forms.Control ctrl, object obj, Jalranix.BrxEnums.PropertyEvent propEvent, ref object result)
+        {
+            return ResultStatus.kOk;
+        }
+
         public virtual Jalranix.BrxEnums.ResultStatus getSubDataArray(BrxIDataProperties data, ref BrxArray dataArr)
         {
             // This editor has no sub-data; callers get a null array with a success status.

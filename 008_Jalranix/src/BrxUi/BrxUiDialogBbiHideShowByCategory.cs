@@ -327,6 +327,11 @@ namespace Jalranix.BrxUi
             return ResultStatus.kEmptyArray;
         }
 
+        virtual public ResultStatus onPropertyEvent(System.Windows.Forms.Control ctrl, object obj, Jalranix.BrxEnums.PropertyEvent propEvent, ref object result)
+        {
+            return ResultStatus.kEmptyArray;
+        }
+
         virtual public ResultStatus getSubDataArray(BrxIDataProperties data, ref BrxArray dataArr)
         {
             dataArr = null;
