@@ -290,11 +290,11 @@ namespace Jalranix.BrxDataManagers
 			if (BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData == null)
 				return null;
 
-			if (Standard.kInternational == BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard)
+			if ((int)BuildingBookStandard.kInternational == BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard)
 			{
 				instance = BrxOutputManagerInt.instance();
 			}
-			else if (Standard.kGermany == BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard)
+			else if ((int)BuildingBookStandard.kDeu == BrxBuildingBookInternationalizationManager.instance().BuildingBookOptionsData.CurrentStandard)
 			{
 				instance = BrxOutputManagerDeu.instance();
 			}

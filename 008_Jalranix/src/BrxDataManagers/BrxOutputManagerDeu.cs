@@ -40,6 +40,22 @@ namespace Jalranix.BrxDataManagers
 		#endregion
 
 		#region BrxIBuildingBookOutputManager implementation
+		public virtual void initData()
+		{
+			sFormatLength = string.Empty;
+			sFormatArea = string.Empty;
+			mbHasOverrides = false;
+		}
+
+		/// <summary>
+		/// The output is the international one, as every export here.
+		/// </summary>
+		public virtual ResultStatus doOutput(string fileName, BrxBuildingBookCalculationTypeData typeData, BrxCalculationSummaryData summaryData)
+		{
+			BrxOutputManagerInt outManInt = new BrxOutputManagerInt();
+			return outManInt.doOutput(fileName, typeData, summaryData);
+		}
+
 		/// <summary>
 		/// Each delegating call builds its own BrxOutputManagerInt rather than reusing the shared
 		/// international instance, so no state carries between calls.

@@ -1,4 +1,5 @@
                  using Jalranix.BrxUtils;
+using Jalranix.BrxEnums;
 using Jalranix.BrxData;
 using Autodesk.Revit.DB.Architecture;
 using Jalranix.BrxGeometry;
@@ -17,6 +18,7 @@ namespace Jalranix.BrxDataManagers
     private bool mbIncludeSketch;
     private bool mbHasOverrides;
     private static BrxIBuildingBookOutputManager mInstance;
+    private int mRow;
 
     public BrxOutputManagerInt()
     {
@@ -38,6 +40,295 @@ namespace Jalranix.BrxDataManagers
 			}
 			return mInstance;
 		}
+
+    /// <summary>
+    /// The format strings start empty; the workbook formats are Excel's, outside code.
+    /// </summary>
+    public virtual void initData()
+    {
+      sFormatLength = string.Empty;
+      sFormatArea = string.Empty;
+      mbHasOverrides = false;
+    }
+
+    /// <summary>
+    /// Writes the calculation type's output, one section per element kind and the project summary
+    /// last. The workbook is written through Excel automation, outside code; the CSV output (the
+    /// calculation style dialog sets IsCSVOutput and CSVPath) is written to the file named by
+    /// fileName (under CSVPath when it has no folder).
+    /// </summary>
+    public virtual ResultStatus doOutput(string fileName, BrxBuildingBookCalculationTypeData typeData, BrxCalculationSummaryData summaryData)
+    {
+      if (typeData == null)
+        return ResultStatus.kInvalidInput;
+
+      BrxCSVExportManager csv = BrxCSVExportManager.instance();
+      if (!csv.IsCSVOutput)
+        return ResultStatus.kNotImplementable;
+
+      csv.init();
+      mRow = 0;
+      BrxOutputManager outMan = BrxOutputManager.instance();
+
+      BrxOutputLevelDataArray aStackedWall = new BrxOutputLevelDataArray();
+      outMan.computeStackedWallOutputData(typeData, aStackedWall);
+      exportStackedWallData(aStackedWall);
+
+      BrxOutputLevelDataArray aMultielem = new BrxOutputLevelDataArray();
+      outMan.computeMultielemOutputData(typeData, aMultielem);
+      exportMultielemData(aMultielem);
+
+      BrxOutputLevelDataArray aWindow = new BrxOutputLevelDataArray();
+      outMan.computeWindowOutputData(typeData, aWindow);
+      exportWindowData(aWindow);
+
+      BrxOutputLevelDataArray aDoor = new BrxOutputLevelDataArray();
+      outMan.computeDoorOutputData(typeData, aDoor);
+      exportDoorData(aDoor);
+
+      BrxOutputLevelDataArray aOpening = new BrxOutputLevelDataArray();
+      outMan.computeOpeningOutputData(typeData, aOpening);
+      exportOpeningData(aOpening);
+
+      BrxOutputLevelDataArray aCurtainWall = new BrxOutputLevelDataArray();
+      outMan.computeCurtainWallOutputData(typeData, aCurtainWall);
+      exportCurtainWallData(aCurtainWall);
+
+      BrxOutputLevelDataArray aCurtainSystem = new BrxOutputLevelDataArray();
+      outMan.computeCurtainSystemOutputData(typeData, aCurtainSystem);
+      exportCurtainSystemData(aCurtainSystem);
+
+      BrxOutputLevelDataArray aCurtainPanel = new BrxOutputLevelDataArray();
+      outMan.computeCurtainPanelOutputData(typeData, aCurtainPanel);
+      exportCurtainPanelData(aCurtainPanel);
+
+      BrxOutputLevelDataArray aBeamSystem = new BrxOutputLevelDataArray();
+      outMan.computeBeamSystemOutputData(typeData, aBeamSystem);
+      exportBeamSystemData(aBeamSystem);
+
+      BrxOutputLevelDataArray aTruss = new BrxOutputLevelDataArray();
+      outMan.computeTrussOutputData(typeData, aTruss);
+      exportTrussData(aTruss);
+
+      BrxOutputLevelDataArray aStructuralFraming = new BrxOutputLevelDataArray();
+      outMan.computeStructuralFramingOutputData(typeData, aStructuralFraming);
+      exportStructuralFramingData(aStructuralFraming);
+
+      BrxOutputLevelDataArray aRoofBasic = new BrxOutputLevelDataArray();
+      outMan.computeRoofBasicOutputData(typeData, aRoofBasic);
+      exportRoofBasicData(aRoofBasic);
+
+      BrxOutputLevelDataArray aRoofGlazing = new BrxOutputLevelDataArray();
+      outMan.computeRoofGlazingOutputData(typeData, aRoofGlazing);
+      exportRoofGlazingData(aRoofGlazing);
+
+      BrxOutputLevelDataArray aRoofSoffit = new BrxOutputLevelDataArray();
+      outMan.computeRoofSoffitOutputData(typeData, aRoofSoffit);
+      exportRoofSoffitData(aRoofSoffit);
+
+      BrxOutputLevelDataArray aStructuralFoundationIsolated = new BrxOutputLevelDataArray();
+      outMan.computeStructuralFoundationIsolatedOutputData(typeData, aStructuralFoundationIsolated);
+      exportStructuralFoundationIsolatedData(aStructuralFoundationIsolated);
+
+      BrxOutputLevelDataArray aStair = new BrxOutputLevelDataArray();
+      outMan.computeStairOutputData(typeData, aStair);
+      exportStairData(aStair);
+
+      BrxOutputLevelDataArray aRamp = new BrxOutputLevelDataArray();
+      outMan.computeRampOutputData(typeData, aRamp);
+      exportRampData(aRamp);
+
+      BrxOutputLevelDataArray aRailing = new BrxOutputLevelDataArray();
+      outMan.computeRailingOutputData(typeData, aRailing);
+      exportRailingData(aRailing);
+
+      BrxOutputLevelDataArray aColumn = new BrxOutputLevelDataArray();
+      outMan.computeColumnOutputData(typeData, false, aColumn);
+      exportColumnData(false, aColumn);
+      BrxOutputLevelDataArray aStructuralColumn = new BrxOutputLevelDataArray();
+      outMan.computeColumnOutputData(typeData, true, aStructuralColumn);
+      exportColumnData(true, aStructuralColumn);
+
+      BrxOutputItemDataArray aCurtainMullion = new BrxOutputItemDataArray();
+      outMan.computeCurtainMullionOutputData(typeData, aCurtainMullion);
+      exportCurtainMullionData(aCurtainMullion);
+
+      if (summaryData != null)
+        exportProjectSummary(summaryData);
+
+      if (csv.setOutputFilename(fileName) != ResultStatus.kOk)
+        return ResultStatus.kInvalidInput;
+      csv.CSVFiler.writeToStringBuilder();
+      System.IO.File.WriteAllText(csv.CSVFileName, csv.CSVFiler.StringBuilderContent.ToString());
+      return ResultStatus.kOk;
+    }
+
+    public ResultStatus exportStackedWallData(BrxOutputLevelDataArray stackedWallDataArr)
+    {
+      return exportLevels("StackedWall", stackedWallDataArr);
+    }
+
+    public ResultStatus exportMultielemData(BrxOutputLevelDataArray multielemDataArr)
+    {
+      return exportLevels("Multielem", multielemDataArr);
+    }
+
+    public ResultStatus exportWindowData(BrxOutputLevelDataArray windowDataArr)
+    {
+      return exportLevels("Window", windowDataArr);
+    }
+
+    public ResultStatus exportDoorData(BrxOutputLevelDataArray doorDataArr)
+    {
+      return exportLevels("Door", doorDataArr);
+    }
+
+    public ResultStatus exportOpeningData(BrxOutputLevelDataArray openingDataArr)
+    {
+      return exportLevels("Opening", openingDataArr);
+    }
+
+    public ResultStatus exportCurtainWallData(BrxOutputLevelDataArray cwDataArr)
+    {
+      return exportLevels("CurtainWall", cwDataArr);
+    }
+
+    public ResultStatus exportCurtainSystemData(BrxOutputLevelDataArray csDataArr)
+    {
+      return exportLevels("CurtainSystem", csDataArr);
+    }
+
+    public ResultStatus exportCurtainPanelData(BrxOutputLevelDataArray cpDataArr)
+    {
+      return exportLevels("CurtainPanel", cpDataArr);
+    }
+
+    public ResultStatus exportBeamSystemData(BrxOutputLevelDataArray beamSystemDataArr)
+    {
+      return exportLevels("BeamSystem", beamSystemDataArr);
+    }
+
+    public ResultStatus exportTrussData(BrxOutputLevelDataArray trussDataArr)
+    {
+      return exportLevels("Truss", trussDataArr);
+    }
+
+    public ResultStatus exportStructuralFramingData(BrxOutputLevelDataArray structuralFramingDataArr)
+    {
+      return exportLevels("StructuralFraming", structuralFramingDataArr);
+    }
+
+    public ResultStatus exportRoofBasicData(BrxOutputLevelDataArray elemDataArr)
+    {
+      return exportLevels("RoofBasic", elemDataArr);
+    }
+
+    public ResultStatus exportRoofGlazingData(BrxOutputLevelDataArray elemDataArr)
+    {
+      return exportLevels("RoofGlazing", elemDataArr);
+    }
+
+    public ResultStatus exportRoofSoffitData(BrxOutputLevelDataArray elemDataArr)
+    {
+      return exportLevels("RoofSoffit", elemDataArr);
+    }
+
+    public ResultStatus exportStructuralFoundationIsolatedData(BrxOutputLevelDataArray elemDataArr)
+    {
+      return exportLevels("StructuralFoundationIsolated", elemDataArr);
+    }
+
+    public ResultStatus exportStairData(BrxOutputLevelDataArray elemDataArr)
+    {
+      return exportLevels("Stair", elemDataArr);
+    }
+
+    public ResultStatus exportRampData(BrxOutputLevelDataArray elemDataArr)
+    {
+      return exportLevels("Ramp", elemDataArr);
+    }
+
+    public ResultStatus exportRailingData(BrxOutputLevelDataArray elemDataArr)
+    {
+      return exportLevels("Railing", elemDataArr);
+    }
+
+    public ResultStatus exportColumnData(bool bStructuralColumn, BrxOutputLevelDataArray columnDataArr)
+    {
+      return exportLevels(bStructuralColumn ? "StructuralColumn" : "Column", columnDataArr);
+    }
+
+    public ResultStatus exportCurtainMullionData(BrxOutputItemDataArray cmDataArr)
+    {
+      if (cmDataArr == null)
+        return ResultStatus.kInvalidInput;
+      BrxCSVExportManager.instance().insertStr(mRow++, 0, "CurtainMullion");
+      return exportItems(cmDataArr);
+    }
+
+    /// <summary>
+    /// One row per category of the project summary: name, count, area, volume and length.
+    /// </summary>
+    public ResultStatus exportProjectSummary(BrxCalculationSummaryData summaryData)
+    {
+      if (summaryData == null || summaryData.SummaryDataByProjectPt == null)
+        return ResultStatus.kInvalidInput;
+      BrxCSVExportManager csv = BrxCSVExportManager.instance();
+      foreach (BrxCalculationSummarySubData sub in summaryData.SummaryDataByProjectPt)
+      {
+        if (sub == null)
+          continue;
+        csv.insertStr(mRow, 0, sub.Name);
+        csv.insertStr(mRow, 1, sub.Count.ToString());
+        csv.insertStr(mRow, 2, sub.Area.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        csv.insertStr(mRow, 3, sub.Volume.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        csv.insertStr(mRow, 4, sub.Length.ToString(System.Globalization.CultureInfo.InvariantCulture));
+        mRow++;
+      }
+      return ResultStatus.kOk;
+    }
+
+    /// <summary>
+    /// A section: its title row, then per level a row with the level name and one row per item.
+    /// </summary>
+    private ResultStatus exportLevels(string section, BrxOutputLevelDataArray levels)
+    {
+      if (levels == null)
+        return ResultStatus.kInvalidInput;
+      BrxCSVExportManager csv = BrxCSVExportManager.instance();
+      csv.insertStr(mRow++, 0, section);
+      for (int i = 0; i < levels.size(); i++)
+      {
+        BrxOutputLevelData level = levels.getAt(i) as BrxOutputLevelData;
+        if (level == null)
+          continue;
+        csv.insertStr(mRow++, 0, level.LevelName);
+        exportItems(level.Items);
+      }
+      return ResultStatus.kOk;
+    }
+
+    /// <summary>
+    /// One row per item: name, description, function and the number of quantities it holds.
+    /// </summary>
+    private ResultStatus exportItems(BrxOutputItemDataArray items)
+    {
+      if (items == null)
+        return ResultStatus.kInvalidInput;
+      BrxCSVExportManager csv = BrxCSVExportManager.instance();
+      for (int i = 0; i < items.size(); i++)
+      {
+        BrxOutputItemData item = items.getAt(i) as BrxOutputItemData;
+        if (item == null)
+          continue;
+        csv.insertStr(mRow, 1, item.Name);
+        csv.insertStr(mRow, 2, item.Description);
+        csv.insertStr(mRow, 3, item.Function);
+        csv.insertStr(mRow, 4, item.QuantityDataArray == null ? "0" : item.QuantityDataArray.size().ToString());
+        mRow++;
+      }
+      return ResultStatus.kOk;
+    }
 
     public bool IncludeSketch
     {
