@@ -34,7 +34,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
-            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_CurtainSystems);
+            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCurtainSystems);
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
@@ -218,7 +218,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
-            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_CurtainPanels);
+            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCurtainPanels);
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
@@ -445,7 +445,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
-            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_Mullions);
+            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCurtainMullions);
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager == null)
             {
@@ -646,7 +646,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kEmptyArray;
             }
             BrxUiCmnStringResources.instance();
-            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.Str_Components_MultiElements);
+            string text = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryMultiElementParts);
             BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (resourceManager == null)
             {

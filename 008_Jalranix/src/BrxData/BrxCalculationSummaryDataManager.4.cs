@@ -46,7 +46,7 @@ namespace Jalranix.BrxData
             BrxUiCmnStringResources.instance();
 
             var categoryName = BrxUiCmnStringResources.getString(
-                BrxUiCmnStringResources.EStrings.kCategory_Floors
+                BrxUiCmnStringResources.EStrings.kElementCategoryFloors
             );
 
             var resourceManagerEnglish = BrxResourceManagerProvider.getResourceManager(
@@ -702,7 +702,7 @@ namespace Jalranix.BrxData
             BrxUiCmnStringResources.instance();
 
             var categoryName = BrxUiCmnStringResources.getString(
-                BrxUiCmnStringResources.EStrings.kCategory_StructuralFraming
+                BrxUiCmnStringResources.EStrings.kElementCategoryStructuralFramings
             );
 
             var resourceManagerEnglish = BrxResourceManagerProvider.getResourceManager(
@@ -962,7 +962,7 @@ namespace Jalranix.BrxData
             BrxUiCmnStringResources.instance();
 
             var categoryName = BrxUiCmnStringResources.getString(
-                BrxUiCmnStringResources.EStrings.kCategory_BeamSystems
+                BrxUiCmnStringResources.EStrings.kElementCategoryBeamSystems
             );
 
             var beamSystemsNode = new BrxCalculationSummarySubData(

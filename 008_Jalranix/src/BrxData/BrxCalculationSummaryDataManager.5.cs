@@ -54,7 +54,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kFail;
 
             BrxUiCmnStringResources.instance();
-            string sCategoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrTrusses);
+            string sCategoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryTrusses);
 
             //Create new category
             trussesNode = new BrxCalculationSummarySubData(sCategoryName, 1);
@@ -356,14 +356,14 @@ namespace Jalranix.BrxData
             {
                 columns = typeData.BuildingData.StructuralColumns;
                 BrxUiCmnStringResources.instance();
-                sCategoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrStructuralColumns);
+                sCategoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryStructuralColumns);
                 eFilterCategory = EFilterCategory.kStructuralColumns;
             }                
             else
             {
                 columns = typeData.BuildingData.Columns;
                 BrxUiCmnStringResources.instance();
-                sCategoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrColumns);
+                sCategoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryColumns);
                 eFilterCategory = EFilterCategory.kColumns;
             }
 
@@ -465,7 +465,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kFail;
 
             BrxUiCmnStringResources.instance();
-            BrxCalculationSummarySubData generalNode = new BrxCalculationSummarySubData(BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrCeilings),1);
+            BrxCalculationSummarySubData generalNode = new BrxCalculationSummarySubData(BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCeilings),1);
             parentNode.Components.add(generalNode);
             generalNode[BrxCalculationSummarySubData.EColumns.kCount] = true;
             summaryData.SummaryDataByProjectPt[(int)EFilterCategory.kCeilings_Result] = generalNode;
@@ -662,7 +662,7 @@ namespace Jalranix.BrxData
             string sSummaryBasicCeilings = resourceManagerData.getString("FamilyCeilingBasic");
             string sSummaryAllTypes = resourceManagerUi.getString("Summary_CeilingBasic_AllTypes");
             BrxUiCmnStringResources.instance();
-            string sCategoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrCeilings);
+            string sCategoryName = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCeilings);
 
             // add category-level for basic ceilings
             ceilingBasicsNode = new BrxCalculationSummarySubData(sSummaryBasicCeilings, 2);

@@ -36,7 +36,7 @@ namespace Jalranix.BrxData
             }
 
             BrxUiCmnStringResources.instance();
-            string roofSoffitString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kRoofSoffit);
+            string roofSoffitString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementRoofSoffit);
 
             BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
@@ -391,7 +391,7 @@ namespace Jalranix.BrxData
             }
 
             BrxUiCmnStringResources.instance();
-            string rampString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kRamp);
+            string rampString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementRamp);
 
             BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
@@ -684,7 +684,7 @@ namespace Jalranix.BrxData
             }
 
             BrxUiCmnStringResources.instance();
-            string stairsString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStairs);
+            string stairsString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryStairs);
 
             BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)
@@ -960,7 +960,7 @@ namespace Jalranix.BrxData
             }
 
             BrxUiCmnStringResources.instance();
-            string railingsString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kRailings);
+            string railingsString = BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryRailings);
 
             BrxResourceManager resourceManager2 = BrxResourceManagerProvider.getResourceManager(Modules.kBuildingBookInternational);
             if (resourceManager2 == null)

@@ -176,7 +176,7 @@ namespace Jalranix.BrxData
                 return BrxEnums.ResultStatus.kNotFound;
 
             BrxUi.BrxUiCmnStringResources.instance();
-            string strSlabs = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kSlabs);
+            string strSlabs = BrxUi.BrxUiCmnStringResources.getString(BrxUi.BrxUiCmnStringResources.EStrings.kElementCategorySlabs);
 
             Jalranix.BrxDataManagers.BrxResourceManager arch_resourceMgr = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager(BrxEnums.Modules.kBuildingBookInternational);
             if (arch_resourceMgr == null)

@@ -331,7 +331,7 @@ namespace Jalranix.BrxData
             // Called first so the string table is loaded before the static lookups below.
             BrxUiCmnStringResources.instance();
             string strType = (mbIsPart) ?
-                BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kPart) :
+                BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrPart) :
                 BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElement);
             return string.Format("{0} {1}", strType, mnSubcomponentIndex);
         }

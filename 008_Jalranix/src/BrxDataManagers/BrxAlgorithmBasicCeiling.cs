@@ -373,7 +373,7 @@ namespace Jalranix.BrxDataManagers
 					subarea.setGeometry(cacheBasicCeilingData.SolidWithoutSubtractions, false);
 					subarea.setFieldValue(0, 1);
 					BrxUiCmnStringResources.instance();
-					subarea.setFieldValue(1, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kCeilingsBasic));
+					subarea.setFieldValue(1, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementCategoryCeilingsBasic));
 					subarea.setFieldValue(2, pQIds);
 					subarea.setFieldValue(3, area);
 					// The perimeter is written as zero at first and replaced once the loops are

@@ -1442,7 +1442,7 @@ namespace Jalranix.BrxDataManagers
 				}
 				subareaData.setFieldValue(0, 1);
 				BrxUiCmnStringResources.instance();
-				subareaData.setFieldValue(1, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kInvalidElement));
+				subareaData.setFieldValue(1, BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementInvalid));
 				subareaData.setFieldValue(2, true);
 				subareaData.setFieldValue(3, thickness);
 				subareaData.setFieldValue(4, length);

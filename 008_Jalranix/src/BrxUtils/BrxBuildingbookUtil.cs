@@ -253,14 +253,14 @@ namespace Jalranix.BrxUtils
                 for (uint i = (uint)EElementCategory.kSize - 1; i > 0; --i)	// i > 0 because all elements (index = 0) must be to manually fill
                     mElementFamilyName.Add(BrxUiCmnStringResources.EStrings.kNONE);
 
-                mElementFamilyName[(int)EElementCategory.kFirst] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_WALLS;
-                mElementFamilyName[(int)EElementCategory.kStackedWalls] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_STACKED_WALL;
-                mElementFamilyName[(int)EElementCategory.kCurtainWalls] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALLS;
+                mElementFamilyName[(int)EElementCategory.kFirst] = BrxUiCmnStringResources.EStrings.kElementFamilyWallBasic;
+                mElementFamilyName[(int)EElementCategory.kStackedWalls] = BrxUiCmnStringResources.EStrings.kElementFamilyWallStacked;
+                mElementFamilyName[(int)EElementCategory.kCurtainWalls] = BrxUiCmnStringResources.EStrings.kElementFamilyWallCurtain;
                 mElementFamilyName[(int)EElementCategory.kDoors] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_DOORS;
-                mElementFamilyName[(int)EElementCategory.kFloors] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_FLOORS;
+                mElementFamilyName[(int)EElementCategory.kFloors] = BrxUiCmnStringResources.EStrings.kElementFamilyFloor;
                 mElementFamilyName[(int)EElementCategory.kOpenings] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_WALL_OPENING;
                 mElementFamilyName[(int)EElementCategory.kStairs] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_STAIRS;
-                mElementFamilyName[(int)EElementCategory.kCurtainSystems] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_SYSTEM;
+                mElementFamilyName[(int)EElementCategory.kCurtainSystems] = BrxUiCmnStringResources.EStrings.kElementFamilyCurtainSystem;
                 mElementFamilyName[(int)EElementCategory.kCurtainGrid] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALL_GRIDS;
                 mElementFamilyName[(int)EElementCategory.kCurtainPanels] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALL_PANELS;
                 mElementFamilyName[(int)EElementCategory.kCurtainMullions] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALL_MULLIONS;
@@ -339,7 +339,7 @@ namespace Jalranix.BrxUtils
             if (bPrefixElementInvalid)
             {
                 BrxUiCmnStringResources.instance();
-                toBeReturned = string.Format("{0} - {1}{2}: {3}: {4}", BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_INVALID),
+                toBeReturned = string.Format("{0} - {1}{2}: {3}: {4}", BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElementInvalid),
                                                                           sElementCategory,
                                                                           nIndex,
                                                                           sElementFamily,
