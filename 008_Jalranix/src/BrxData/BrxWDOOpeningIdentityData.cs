@@ -279,13 +279,13 @@ namespace Jalranix.BrxData
         }
         if (string.IsNullOrEmpty(sVal))
           sVal = brxRootResourceManager.getString("BuildingBookSelection_StrSelectedLevels_NON_ASSOCIATED");
-        stStdMgr.setParameter(pTargetElt, Parameters.kLevelName, sVal);
+        stStdMgr.setParameter(pTargetElt, Parameters.kBbiScheduleLevel, sVal);
 
         int emQuantityId = idQID;
         stStdMgr.setParameter(pTargetElt, Parameters.kUniqueIdRevit, emQuantityId.ToString());
 
         base.getFieldValue(12, ref sVal);
-        stStdMgr.setParameter(pTargetElt, Parameters.kComments, sVal);
+        stStdMgr.setParameter(pTargetElt, Parameters.kBbiScheduleComments, sVal);
 
         if (!bIsBodyBased)
         {
@@ -294,7 +294,7 @@ namespace Jalranix.BrxData
           // whatever its sign, so a user override of 0 still reaches the schedule.
           if ((eStatus == ResultStatus.kOk && dVal > 0) || eStatus == ResultStatus.kValueOverridden)
           {
-            stStdMgr.setParameter(pTargetElt, Parameters.kWindowWidth, dVal);
+            stStdMgr.setParameter(pTargetElt, Parameters.kBbiScheduleWidth, dVal);
           }
 
           eRetVal = base.getFieldValueExt(3, ref dVal);
@@ -334,7 +334,7 @@ namespace Jalranix.BrxData
         // Body-based doors keep an empty host name, and all others get the "not associated" label.
         if (string.IsNullOrEmpty(sFromName) && !bIsBodyBased)
           sFromName = brxRootResourceManager.getString("BuildingBookSelection_StrSelectedLevels_NON_ASSOCIATED");
-        stStdMgr.setParameter(pTargetElt, Parameters.kHostElementName, sFromName);
+        stStdMgr.setParameter(pTargetElt, Parameters.kBbiScheduleHostElementName, sFromName);
 
         string sRequiresSurfaceTreatment = string.Empty;
         base.getFieldValue(0, ref sRequiresSurfaceTreatment);
@@ -380,12 +380,12 @@ namespace Jalranix.BrxData
           sType = pParType.AsString();
         }
 
-        stStdMgr.setParameter(pTargetElt, Parameters.kTypeName, sFamily);
+        stStdMgr.setParameter(pTargetElt, Parameters.kBbiScheduleType, sFamily);
         stStdMgr.setParameter(pTargetElt, Parameters.kInstanceName, sType);
 
         sVal = "";
         sVal = BrxUi.BrxUiCmnStringResources.instance().getElementNameByCategory(pElt);
-        stStdMgr.setParameter(pTargetElt, Parameters.kCategory, sVal);
+        stStdMgr.setParameter(pTargetElt, Parameters.kBbiScheduleCategory, sVal);
 
         stStdMgr.setParameter(pTargetElt, Parameters.kObjectCategoryIndex, 1);
         BrxBuildingPartTypeEnumHandleData pBuildingPartTypeEnum = new BrxBuildingPartTypeEnumHandleData();
@@ -400,12 +400,12 @@ namespace Jalranix.BrxData
         {
           sVal = pPhaseCreated.Name;
         }
-        stStdMgr.setParameter(pTargetElt, Parameters.kPhaseCreated, sVal);
+        stStdMgr.setParameter(pTargetElt, Parameters.kBbiSchedulePhaseCreated, sVal);
 
         sVal = BrxBuildingbookUtil.getDemolishedPhaseName(pElt, brxRootResourceManager);
         // The method returns the status of the last write only. Earlier writes do not change the
         // result.
-        eRetVal = stStdMgr.setParameter(pTargetElt, Parameters.kPhaseDemolished, sVal);
+        eRetVal = stStdMgr.setParameter(pTargetElt, Parameters.kBbiSchedulePhaseDemolished, sVal);
 
         return eRetVal;
       }

@@ -123,7 +123,7 @@ namespace Jalranix.BrxData
                     base.getOverridenFieldsAsString(ref strLogicInfo);
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kLogicInfo, strLogicInfo);
 
-                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kCategory, resourceManager.getString("Bbi_ScheduleAddinName"));
+                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleCategory, resourceManager.getString("Bbi_ScheduleAddinName"));
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kSummaryLevel, (int)Jalranix.BrxEnums.ESummaryLevel.GROUPED);
 
                     string category = string.Empty;
@@ -143,7 +143,7 @@ namespace Jalranix.BrxData
                     if (string.IsNullOrEmpty(levelName))
                         levelName = resourceManagerMgr.getString("BuildingBookSelection_StrSelectedLevels_NON_ASSOCIATED");
 
-                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kLevel, levelName);
+                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleLevel, levelName);
 
 
                     // The materials field is read into levelName after the level parameter has
@@ -161,13 +161,13 @@ namespace Jalranix.BrxData
                         // not found, in which case val still holds whatever the previous read left
                         // in it (0 on the first read).
                         if ((ret == Jalranix.BrxEnums.ResultStatus.kOk && val > 0) || ret == Jalranix.BrxEnums.ResultStatus.kNotFound)
-                            mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kWidth, val);
+                            mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleWidth, val);
 
                         ret = getFieldValueExt((int)BrxWDOBaseData.EFields.kMeasuredHeight, ref val);
                         // Same rule as the width: a non-positive stored height is not written,
                         // while a missing one is.
                         if ((ret == Jalranix.BrxEnums.ResultStatus.kOk && val > 0) || ret == Jalranix.BrxEnums.ResultStatus.kNotFound)
-                            mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kHeight, val);
+                            mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleHeight, val);
                     }
 
                     getFieldValue((int)BrxWDOBaseData.EFields.kQuantity, ref val);
@@ -191,7 +191,7 @@ namespace Jalranix.BrxData
                     getFieldValue((int)BrxWDOBaseData.EFields.kType, ref typeName);
 
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kComplexSchedule, typeName);
-                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kId, host.Id.IntegerValue);
+                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleElementID, host.Id.IntegerValue);
 
                     BrxElementIdArray host2idArray = null;
 
@@ -222,15 +222,15 @@ namespace Jalranix.BrxData
                             getHostNameIdQID(hostElem.Id, ref hostName, ref hostId, ref hostQId);
                     }
 
-                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kHostId, hostId);
-                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kHostName, hostName);
+                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleHostElementID, hostId);
+                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleHostElementName, hostName);
 
                     // In-place windows keep an empty host QId instead of the non-associated text.
                     if (string.IsNullOrEmpty(hostQId) && !inPlaceWindow)
                         hostQId = resourceManagerMgr.getString("BuildingBookSelection_StrSelectedLevels_NON_ASSOCIATED");
 
-                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kHostQId, hostQId);
-                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kQIdOrginal, bbQId.ToString());
+                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleHostQuantityID, hostQId);
+                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleQuantityID, bbQId.ToString());
                     str = "";
                     getGeneralFieldValue((int)Jalranix.BrxEnums.Fields.kWindowProductionRatePerDay, ref str);
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kWindowProductionRatePerDay, str);
@@ -241,7 +241,7 @@ namespace Jalranix.BrxData
 
                     var strRes = Jalranix.BrxUi.BrxUiCmnStringResources.instance();
                     string strFamilySymbol = Jalranix.BrxUi.BrxUiCmnStringResources.getString(Jalranix.BrxUi.BrxUiCmnStringResources.EStrings.kFamilySymbol);
-                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kFamilyName, strFamilySymbol);
+                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiScheduleFamily, strFamilySymbol);
                     mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kFilterCategory, (int)Jalranix.BrxEnums.FilterCategories.kWindow);
 
                     string typeId = string.Empty;
@@ -276,12 +276,12 @@ namespace Jalranix.BrxData
                     Autodesk.Revit.DB.Element phElementCreated = BrxElementId.getElement(host.CreatedPhaseId);
                     if (phElementCreated != null)
                         str = phElementCreated.Name;
-                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kPhaseCreated, str);
+                    mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiSchedulePhaseCreated, str);
 
                     str = Jalranix.BrxUtils.BrxBuildingbookUtil.getDemolishedPhaseName(host, resourceManagerMgr);
 
                     // The result of the last parameter write is the result of the whole call.
-                    return mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kPhaseDemolished, str);
+                    return mgr.setParameter(qId, Jalranix.BrxEnums.Parameters.kBbiSchedulePhaseDemolished, str);
                 }
 
                 return Jalranix.BrxEnums.ResultStatus.kOk;

@@ -70,7 +70,7 @@ namespace Jalranix.BrxDataManagers
       {
         projectResourceHandlerArray.add(pParameterDefinitionGroup);
       }
-      for (Parameters parameterID = Parameters.kMin; parameterID <= Parameters.kMax; parameterID++)
+      for (Parameters parameterID = Parameters.kBuildingBookFirst; parameterID <= Parameters.kBuildingBookLast; parameterID++)
       {
         BrxParametersManager.instance().getParameterDefinition(parameterID, ref parameterDefinition);
         if (parameterDefinition != null)
@@ -97,7 +97,7 @@ namespace Jalranix.BrxDataManagers
         BrxBbiQuantityIdManager.instance().FinishSymbolFamily.purgeProjectResource();
 
         BrxParameterDefinitionShared parameterDefinition = null;
-        for (Parameters parameterID = Parameters.kMin; parameterID <= Parameters.kMax; parameterID++)
+        for (Parameters parameterID = Parameters.kBuildingBookFirst; parameterID <= Parameters.kBuildingBookLast; parameterID++)
         {
           retValue = BrxParametersManager.instance().getParameterDefinition(parameterID, ref parameterDefinition);
           if (parameterDefinition != null)
