@@ -54,8 +54,7 @@ namespace Jalranix.BrxDataManagers
     /// <summary>
     /// Writes the calculation type's output, one section per element kind and the project summary
     /// last. The workbook is written through Excel automation, outside code; the CSV output (the
-    /// calculation style dialog sets IsCSVOutput and CSVPath) is written to the file named by
-    /// fileName (under CSVPath when it has no folder).
+    /// calculation style dialog sets IsCSVOutput and CSVPath) is written to one file.
     /// </summary>
     public virtual ResultStatus doOutput(string fileName, BrxBuildingBookCalculationTypeData typeData, BrxCalculationSummaryData summaryData)
     {
@@ -156,7 +155,9 @@ namespace Jalranix.BrxDataManagers
       if (summaryData != null)
         exportProjectSummary(summaryData);
 
-      if (csv.setOutputFilename(fileName) != ResultStatus.kOk)
+      // The calculation style dialog passes no file name for CSV: CSVPath is then the chosen
+      // file's base path, and the output goes to that path with the .csv extension.
+      if (csv.setOutputFilename(string.IsNullOrEmpty(fileName) ? ".csv" : fileName) != ResultStatus.kOk)
         return ResultStatus.kInvalidInput;
       csv.CSVFiler.writeToStringBuilder();
       System.IO.File.WriteAllText(csv.CSVFileName, csv.CSVFiler.StringBuilderContent.ToString());
