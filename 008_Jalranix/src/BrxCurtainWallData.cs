@@ -582,7 +582,7 @@ namespace Jalranix
             data2.DataIndex = 1;
             data2.UiEditable = true;
             data2.DefaultDataType = DataType.kBbiCurtainWallData;
-            data2.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kDefault;
+            data2.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
             data2.UIColumnCanBeHidden = false;
             status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallComponents, data2 );
           }

@@ -865,7 +865,7 @@ namespace Jalranix.BrxData
         field_kName.UiProcessReadOnly = true;
         field_kName.UiMultiEdit = true;
         field_kName.UIColumnCanBeHidden = false;
-        field_kName.UiFormatType = BrxFieldDefinitionDataString.EFormatType.EStringValue;
+        field_kName.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
         result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicElement, field_kName);
       }
@@ -904,7 +904,7 @@ namespace Jalranix.BrxData
         field_kMaterial.UiIndex = 1;
         field_kMaterial.DataIndex = (int)EFields.kMaterial;
         field_kMaterial.UiEditable = true;
-        field_kMaterial.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.EMaterial;
+        field_kMaterial.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kStringLayerMaterial;
         field_kMaterial.UiShowWhenValueNotSet = strValueNotAvailable;
 
         result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicMaterial, field_kMaterial);
@@ -1008,7 +1008,7 @@ namespace Jalranix.BrxData
         field_kIgnore.UiProcessModified = true;
         field_kIgnore.UiMultiEdit = true;
         field_kIgnore.UiValidationArray.add(fieldsManager.ValidatorBool);
-        field_kIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.EYesNo;
+        field_kIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
         field_kIgnore.UIColumnCanBeHidden = false;
 
         result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicIgnore, field_kIgnore);

@@ -758,7 +758,7 @@ namespace Jalranix.BrxData
                fieldName.UiProcessReadOnly = true;
                fieldName.UiMultiEdit = true;
                fieldName.UIColumnCanBeHidden = false;
-               fieldName.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kDefault;
+               fieldName.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                eResult = memberFieldsManager.addFieldDefinition(Fields.kBbiBasicCeilingSubareaName, fieldName);
             }
 
@@ -821,7 +821,7 @@ namespace Jalranix.BrxData
                quantityTypeField.UiIndex = 8;
                quantityTypeField.DataIndex = (int)EFields.kQuantityType;
                quantityTypeField.UiEditable = true;
-               quantityTypeField.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnum;
+               quantityTypeField.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
                quantityTypeField.EnumHandleData = new BrxBuildingPartTypeEnumHandleData();
                quantityTypeField.MainDataIdValue = 3;
                eResult = memberFieldsManager.addFieldDefinition(Fields.kBbiBasicCeilingSubareaQuantityType, quantityTypeField);

@@ -594,7 +594,7 @@ namespace Jalranix.BrxData
                     definition2.UiReadOnly = false;
                     definition2.UiProcessReadOnly = true;
                     definition2.UiMultiEdit = true;
-                    ((BrxFieldDefinitionDataString) definition2).UiFormatType = BrxFieldDefinitionDataString.EFormatType.STRING;
+                    ((BrxFieldDefinitionDataString) definition2).UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     definition2.UIColumnCanBeHidden = false;
                     kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionName, definition2);
                 }
@@ -701,7 +701,7 @@ namespace Jalranix.BrxData
                     pFieldDefinition.UiProcessModified = true;
                     pFieldDefinition.UiMultiEdit = true;
                     pFieldDefinition.UiValidationArray.add(manager.ValidatorBool);
-                    ((BrxFieldDefinitionDataBoolean) pFieldDefinition).UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.CHECK_BOX;
+                    ((BrxFieldDefinitionDataBoolean) pFieldDefinition).UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
                     pFieldDefinition.UIColumnCanBeHidden = false;
                     kSucceeded = manager.addFieldDefinition(Fields.kBbiCurtainMullionIgnore, pFieldDefinition);
                     // The group's ignore field points at this definition.

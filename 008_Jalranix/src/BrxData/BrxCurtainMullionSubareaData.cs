@@ -571,7 +571,7 @@ namespace Jalranix.BrxData
           fieldSign.DataIndex = (int)EFields.kSign;
           fieldSign.UiEditable = true;
 
-          fieldSign.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kSignFormat;
+          fieldSign.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kSign;
 
           fieldSign.UiReadOnly = false;
           fieldSign.UiProcessReadOnly = true;
@@ -632,7 +632,7 @@ namespace Jalranix.BrxData
           fieldQuantityType.UiIndex = 9;
           fieldQuantityType.DataIndex = (int)EFields.kQuantityType;
           fieldQuantityType.UiEditable = true;
-          fieldQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumFormat;
+          fieldQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
           fieldQuantityType.EnumHandleData = bbptehd;
           // The quantity type is displayed through the building part enum and serves as the
           // group's child data type field below.

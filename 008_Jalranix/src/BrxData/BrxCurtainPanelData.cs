@@ -1033,7 +1033,7 @@ namespace Jalranix.BrxData
                     fieldDefinitionName.UiProcessReadOnly = true;
                     fieldDefinitionName.UiMultiEdit = true;
                     fieldDefinitionName.UIColumnCanBeHidden = false;
-                    fieldDefinitionName.UiFormatType = Jalranix.BrxData.BrxFieldDefinitionDataString.EFormatType.STRING;
+                    fieldDefinitionName.UiFormatType = Jalranix.BrxData.BrxFieldDefinitionDataString.EFormatType.kString;
                     // Each addFieldDefinition overwrites resultStatus. Only the outcome of the
                     // last registration, the host quantity ID, is returned, and earlier failures
                     // are not reported.

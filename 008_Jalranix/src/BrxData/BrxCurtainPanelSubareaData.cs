@@ -764,7 +764,7 @@ namespace Jalranix.BrxData
 						data.UiProcessReadOnly = true;
 						data.UiMultiEdit = true;
 						data.UIColumnCanBeHidden = false;
-						data.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kStandard;
+						data.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
 						methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityPanelSubareaName, data);
 					}
@@ -977,7 +977,7 @@ namespace Jalranix.BrxData
 					dataQuantityType.UiIndex = 12;
 					dataQuantityType.DataIndex = (int)EFields.kQuantityType;
 					dataQuantityType.UiEditable = true;
-					dataQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnum;
+					dataQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
 					dataQuantityType.EnumHandleData = enumHandleData;
 					// The quantity type is shown as an enum through the building part type
 					// handler. Its main data id points at the quantity data type.

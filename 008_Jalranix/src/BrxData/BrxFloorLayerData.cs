@@ -1394,7 +1394,7 @@ namespace Jalranix.BrxData
                     fieldDefinitionDataInteger.UiIndex = 13;
                     fieldDefinitionDataInteger.DataIndex = 7;
                     fieldDefinitionDataInteger.UiEditable = false;
-                    fieldDefinitionDataInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kAsEnum;
+                    fieldDefinitionDataInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
                     fieldDefinitionDataInteger.EnumHandleData = buildingPartTypeEnumHandleData;
                     result = rxFieldsManager.addFieldDefinition(Fields.kBrxQuantityType_ID, fieldDefinitionDataInteger);
                 }

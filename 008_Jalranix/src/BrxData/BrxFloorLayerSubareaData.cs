@@ -1070,7 +1070,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataQuantityType.UiIndex = 16;
 					pDefinitionDataQuantityType.DataIndex = (int)BrxFloorLayerSubareaData.EFields.kQuantityType;
 					pDefinitionDataQuantityType.UiEditable = true;
-					pDefinitionDataQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnum;
+					pDefinitionDataQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
 					pDefinitionDataQuantityType.EnumHandleData = new BrxBuildingPartTypeEnumHandleData();
 					// The quantity-type field doubles as the child-type selector, with the subarea
 					// type as the value for main data.

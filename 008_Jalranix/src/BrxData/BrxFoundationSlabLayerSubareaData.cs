@@ -1106,7 +1106,7 @@ namespace Jalranix.BrxData
                         fieldSign.UiIndex = (int)3;
                         fieldSign.DataIndex = (int)EFields.kSign;
                         fieldSign.UiEditable = true;
-                        fieldSign.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.FORMAT_TYPE_SIGN;
+                        fieldSign.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kSign;
                         fieldSign.UiReadOnly = false;
                         fieldSign.UiProcessReadOnly = true;
                         fieldSign.UiMultiEdit = true;
@@ -1168,7 +1168,7 @@ namespace Jalranix.BrxData
                         fieldIgnore.UiProcessNotAvailable = true;
                         fieldIgnore.UiMultiEdit = true;
                         fieldIgnore.UiValidationArray.add(fieldManager.ValidatorBool);
-                        fieldIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.FORMAT_TYPE_CHECK_BOX;
+                        fieldIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
                         fieldIgnore.UIColumnCanBeHidden = false;
 
                         retStat = fieldManager.addFieldDefinition(Fields.FIELD_359, fieldIgnore);

@@ -566,7 +566,7 @@ namespace Jalranix.BrxData
                     beFieldElementData.UiProcessReadOnly = true;
                     beFieldElementData.UiMultiEdit = true;
                     beFieldElementData.UIColumnCanBeHidden = false;
-                    beFieldElementData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatTypeNothing;
+                    beFieldElementData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Element, beFieldElementData);
                 }
 
@@ -580,7 +580,7 @@ namespace Jalranix.BrxData
                     rowFieldConstructionData.UiReadOnly = true;
                     rowFieldConstructionData.UiProcessReadOnly = true;
                     rowFieldConstructionData.UiMultiEdit = true;
-                    rowFieldConstructionData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatTypeNothing;
+                    rowFieldConstructionData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Construction, rowFieldConstructionData);
                 }
 
@@ -591,7 +591,7 @@ namespace Jalranix.BrxData
                     beFieldMaterialData.UiIndex = 2;
                     beFieldMaterialData.DataIndex = (int)EFields.kMaterial;
                     beFieldMaterialData.UiEditable = true;
-                    beFieldMaterialData.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kFormatTypeRevitMaterial;
+                    beFieldMaterialData.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kStringLayerMaterial;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Material, beFieldMaterialData);
                 }
 
@@ -707,7 +707,7 @@ namespace Jalranix.BrxData
                     rowFieldLevelData.UiEditable = true;
                     rowFieldLevelData.UiReadOnly = true;
                     rowFieldLevelData.UiMultiEdit = true;
-                    rowFieldLevelData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatTypeNothing;
+                    rowFieldLevelData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Level, rowFieldLevelData);
                 }
 
@@ -724,7 +724,7 @@ namespace Jalranix.BrxData
                     beFieldIgnoreData.UiProcessNotAvailable = true;
                     beFieldIgnoreData.UiMultiEdit = true;
                     beFieldIgnoreData.UiValidationArray.add(fieldsManager.ValidatorBool);
-                    beFieldIgnoreData.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kFormatTypeCheckBox;
+                    beFieldIgnoreData.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
                     beFieldIgnoreData.UIColumnCanBeHidden = false;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Ignore, beFieldIgnoreData);
                     // This definition also becomes the group's ignore field, so the group's ignore
@@ -741,7 +741,7 @@ namespace Jalranix.BrxData
                     beFieldOriginalCategoryData.UiEditable = true;
                     beFieldOriginalCategoryData.UiReadOnly = true;
                     beFieldOriginalCategoryData.UiMultiEdit = true;
-                    beFieldOriginalCategoryData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatTypeNothing;
+                    beFieldOriginalCategoryData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_OriginalCategory, beFieldOriginalCategoryData);
                 }
 
@@ -754,7 +754,7 @@ namespace Jalranix.BrxData
                     beFieldOriginalFamilyData.UiEditable = true;
                     beFieldOriginalFamilyData.UiReadOnly = true;
                     beFieldOriginalFamilyData.UiMultiEdit = true;
-                    beFieldOriginalFamilyData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatTypeNothing;
+                    beFieldOriginalFamilyData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_OriginalFamily, beFieldOriginalFamilyData);
                 }
 
@@ -767,7 +767,7 @@ namespace Jalranix.BrxData
                     beFieldOriginalTypeData.UiEditable = true;
                     beFieldOriginalTypeData.UiReadOnly = true;
                     beFieldOriginalTypeData.UiMultiEdit = true;
-                    beFieldOriginalTypeData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatTypeNothing;
+                    beFieldOriginalTypeData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_OriginalType, beFieldOriginalTypeData);
                 }
             }

@@ -483,7 +483,7 @@ namespace Jalranix.BrxData
 			fieldElement.UiReadOnly = false;
 			fieldElement.UiProcessReadOnly = true;
 			fieldElement.UiMultiEdit = true;
-			fieldElement.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kFormatDefault;
+			fieldElement.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 			fieldElement.UIColumnCanBeHidden = false;
 			fieldsManager.addFieldDefinition(Fields.kRailingsElementFamilyAndTypeName, fieldElement);
 
@@ -551,7 +551,7 @@ namespace Jalranix.BrxData
 			fieldIgnore.UiProcessReadOnly = true;
 			fieldIgnore.UiProcessModified = true;
 			fieldIgnore.UiMultiEdit = true;
-			fieldIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kFormatBooleanYesNo;
+			fieldIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
 			fieldIgnore.UIColumnCanBeHidden = false;
 			fieldIgnore.UiValidationArray.add(fieldsManager.ValidatorBool);
 			

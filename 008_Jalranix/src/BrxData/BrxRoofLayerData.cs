@@ -1425,7 +1425,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataInteger.DataIndex = 6;
                 brxFieldDefinitionDataInteger.UiEditable = false;
                 brxFieldDefinitionDataInteger.UiFormatType =
-                    BrxFieldDefinitionDataInteger.EFormatType.kFormatTypeEnum;
+                    BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
                 brxFieldDefinitionDataInteger.EnumHandleData = enumHandleData;
                 resultStatus = brxFieldsManager.addFieldDefinition(Fields.kRoofLayers_QuantityType,
                     brxFieldDefinitionDataInteger);

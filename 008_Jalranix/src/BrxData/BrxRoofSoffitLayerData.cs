@@ -1199,7 +1199,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataElementId1.DataIndex = 0;
 						brxFieldDefinitionDataElementId1.UiEditable = true;
 						brxFieldDefinitionDataElementId1.UiReadOnly = true;
-						brxFieldDefinitionDataElementId1.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kText;
+						brxFieldDefinitionDataElementId1.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
 						resultStatu = brxFieldsManager.addFieldDefinition(Fields.kMat_ElementName, brxFieldDefinitionDataElementId1);
 					}
 					BrxFieldDefinitionQuantityDataArray brxFieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();

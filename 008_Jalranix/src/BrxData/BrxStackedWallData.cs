@@ -816,7 +816,7 @@ namespace Jalranix.BrxData
                 gpIgnore.UiProcessModified = true;
                 gpIgnore.UiMultiEdit = true;
                 gpIgnore.UiValidationArray.add(fieldManager.ValidatorBool);
-                gpIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.ECheckBox;
+                gpIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
                 gpIgnore.UIColumnCanBeHidden = false;
                 result = fieldManager.addFieldDefinition(Fields.kBbiStackedWallIgnore, gpIgnore);
 

@@ -460,7 +460,7 @@ namespace Jalranix.BrxData
 				pFieldDefinitionData.UiReadOnly = true;
 				pFieldDefinitionData.UiProcessNotAvailable = true;
 				pFieldDefinitionData.UiShowWhenValueNotSet = pStrValueNone;
-				pFieldDefinitionData.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.eString;
+				pFieldDefinitionData.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kString;
 				pManager.addFieldDefinition(Fields.kBbiStairSubcomponent_Material, pFieldDefinitionData);
 			}
 

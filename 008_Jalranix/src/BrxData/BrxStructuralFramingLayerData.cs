@@ -785,7 +785,7 @@ namespace Jalranix.BrxData
                     lpNewFieldQuantityGrossCount.UiEditable = false;
                     // The quantity type is shown as an enum through the building part type handle
                     // and cannot be edited.
-                    lpNewFieldQuantityGrossCount.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.eEnum;
+                    lpNewFieldQuantityGrossCount.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
 
                     BrxBuildingPartTypeEnumHandleData lBuildingPartTypeEnumHandle = new BrxBuildingPartTypeEnumHandleData();
                     lpNewFieldQuantityGrossCount.EnumHandleData = lBuildingPartTypeEnumHandle;
@@ -802,7 +802,7 @@ namespace Jalranix.BrxData
                     lpNewFieldInteger.DataIndex = (int)EFields.kComponentCount;
                     lpNewFieldInteger.UiEditable = true;
                     lpNewFieldInteger.UiReadOnly = true;
-                    lpNewFieldInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.eNumieric;
+                    lpNewFieldInteger.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kNumber;
                     lStatus = lpDefaultFields.addFieldDefinition(Fields.eComponentCount, lpNewFieldInteger);
                 }
             }

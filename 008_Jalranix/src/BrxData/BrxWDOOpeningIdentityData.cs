@@ -535,7 +535,7 @@ namespace Jalranix.BrxData
           pField.UiMultiEdit = true;
           pField.UiShowWhenValueNotSet = strDefaultNotAvailable;
 
-          pField.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kText;
+          pField.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
           eRetVal = pMgr.addFieldDefinition(Fields.kBbiMaterialTags, (BrxFieldDefinitionData)pField);
         }
@@ -552,7 +552,7 @@ namespace Jalranix.BrxData
           prtDesc.UiProcessReadOnly = true;
           prtDesc.UiMultiEdit = true;
 
-          prtDesc.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kText;
+          prtDesc.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
           eRetVal = pMgr.addFieldDefinition((Fields)BrxBbiKeys.kBbiDescriptionKey, (BrxFieldDefinitionData)prtDesc);
         }
@@ -566,7 +566,7 @@ namespace Jalranix.BrxData
           prtCateg.DataIndex = (int)EFields.kDIN;
           prtCateg.UiEditable = true;
 
-          prtCateg.UiFormatType = (BrxFieldDefinitionDataInteger.EFormatType.kEnum);
+          prtCateg.UiFormatType = (BrxFieldDefinitionDataInteger.EFormatType.kEnumItem);
           // The DIN field is an integer displayed through the same enum handler that setParameters
           // uses to turn the stored value into text.
           prtCateg.EnumHandleData = pEnum;

@@ -447,7 +447,7 @@ namespace Jalranix.BrxData
                     strDef.DataIndex = (int)EFields.kMaterials;
                     strDef.UiEditable = true;
                     strDef.UiMultiEdit = true;
-                    strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kMultiline;
+                    strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kWDOWindowMaterials, strDef);
                 }
 
@@ -462,7 +462,7 @@ namespace Jalranix.BrxData
                     // Comments are not editable in the panel but are writable by processing.
                     strDef.UiProcessReadOnly = true;
                     strDef.UiMultiEdit = true;
-                    strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kMultiline;
+                    strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kWDOWindowComments, strDef);
                 }
             }

@@ -901,7 +901,7 @@ namespace Jalranix.BrxData
 					layers.UiEditable = true;
 					layers.DefaultDataType = DataType.kBbiWallLayerData;
 					layers.UIColumnCanBeHidden = false;
-					layers.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kFormatDefaultQuantity;
+					layers.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
 					status = f.addFieldDefinition(Fields.kBbiWallLayers, layers);
 				}
 

@@ -926,7 +926,7 @@ namespace Jalranix.BrxData
           pFddSign.UiIndex = 3;
           pFddSign.DataIndex = (int)BrxWallLayerSubareaData.EFields.kSign;
           pFddSign.UiEditable = true;
-          pFddSign.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kUiSign;
+          pFddSign.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kSign;
           pFddSign.UiReadOnly = false;
           pFddSign.UiProcessReadOnly = true;
           pFddSign.UiMultiEdit = true;
@@ -1031,7 +1031,7 @@ namespace Jalranix.BrxData
           pFddIgnore.UiProcessNotAvailable = true;
           pFddIgnore.UiMultiEdit = true;
           pFddIgnore.UiValidationArray.add(pFieldsManager.ValidatorBool);
-          pFddIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kUiCheckBox;
+          pFddIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
           pFddIgnore.UIColumnCanBeHidden = false;
           retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kIgnore, pFddIgnore);
           // The group keeps the ignore definition so that the group can find which field marks a
