@@ -214,7 +214,7 @@ namespace Jalranix.BrxData
 
       // Without the building book resource manager, the group strings cannot be resolved, so the
       // dialog stops here.
-      if (BrxResourceManagerProvider.getResourceManager(Enums.Modules.EBuildingBook, Enums.Culture.EDefault) == null)
+      if (BrxResourceManagerProvider.getResourceManager(Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid) == null)
       {
         return Enums.ResultStatus.kInvalidInput;
       }
@@ -785,7 +785,7 @@ namespace Jalranix.BrxData
 
     public override string getFamily()
     {
-      BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Enums.Modules.EBuildingBook);
+      BrxResourceManager resourceManager = BrxResourceManagerProvider.getResourceManager(Enums.Modules.kBuildingBookInternational);
 
       if (resourceManager == null)
       {
@@ -834,7 +834,7 @@ namespace Jalranix.BrxData
       BrxFieldDefinitionGroupData fieldGroupBbiBasicCeiling = new BrxFieldDefinitionGroupData();
       if (fieldGroupBbiBasicCeiling != null)
       {
-        fieldGroupBbiBasicCeiling.Name.set("FieldGroupBbiBasicCeiling", false, Enums.Modules.ENone, Enums.Culture.ENone);
+        fieldGroupBbiBasicCeiling.Name.set("FieldGroupBbiBasicCeiling", false, Enums.Modules.kNone, Enums.Culture.kInvalid);
         fieldGroupBbiBasicCeiling.Index = 0;
         fieldGroupBbiBasicCeiling.TreeLevels = 0;
         result = fieldsManager.addFieldDefinitionGroup(Enums.FieldGroups.EBrxCeilingBasic, Enums.DataType.ECeiling, fieldGroupBbiBasicCeiling);
@@ -848,14 +848,14 @@ namespace Jalranix.BrxData
       {
         return Enums.ResultStatus.kInvalidInput;
       }
-      strValueNotAvailable.set("StrValueNotAvailable", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
+      strValueNotAvailable.set("StrValueNotAvailable", true, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
 
 
       /* 2) BrxFieldDefinitionDataString: FieldName. */
       BrxFieldDefinitionDataString field_kName = new BrxFieldDefinitionDataString();
       if (field_kName != null)
       {
-        field_kName.Name.set("FieldElement", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
+        field_kName.Name.set("FieldElement", true, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
         field_kName.UiGroupData = fieldGroupBbiBasicCeiling;
         field_kName.UiIndex = (int)EFields.kName;
         field_kName.DataIndex = (int)EFields.kName;
@@ -876,7 +876,7 @@ namespace Jalranix.BrxData
       BrxFieldDefinitionQuantityDataArray field_kSubareas = new BrxFieldDefinitionQuantityDataArray();
       if (field_kSubareas != null)
       {
-        field_kSubareas.Name.set("FieldSubareas", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
+        field_kSubareas.Name.set("FieldSubareas", true, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
         field_kSubareas.UiGroupData = fieldGroupBbiBasicCeiling;
         field_kSubareas.UiIndex = 2;
         field_kSubareas.DataIndex = (int)EFields.kSubareas;
@@ -886,7 +886,7 @@ namespace Jalranix.BrxData
         field_kSubareas.UiReadOnly = false;
         field_kSubareas.UiProcessReadOnly = true;
         field_kSubareas.UIColumnCanBeHidden = false;
-        field_kSubareas.UiText.set("...", false, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
+        field_kSubareas.UiText.set("...", false, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
 
         result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicSubareas, field_kSubareas);
         // The group shows the subarea array as its child rows.
@@ -899,7 +899,7 @@ namespace Jalranix.BrxData
       BrxFieldDefinitionDataElementId field_kMaterial = new BrxFieldDefinitionDataElementId();
       if (field_kMaterial != null)
       {
-        field_kMaterial.Name.set("FieldMaterial", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
+        field_kMaterial.Name.set("FieldMaterial", true, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
         field_kMaterial.UiGroupData = fieldGroupBbiBasicCeiling;
         field_kMaterial.UiIndex = 1;
         field_kMaterial.DataIndex = (int)EFields.kMaterial;
@@ -916,7 +916,7 @@ namespace Jalranix.BrxData
       BrxFieldDefinitionDataIntegerArray field_kQuantityIds = new BrxFieldDefinitionDataIntegerArray();
       if (field_kQuantityIds != null)
       {
-        field_kQuantityIds.Name.set("FieldQuantityId", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
+        field_kQuantityIds.Name.set("FieldQuantityId", true, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
         field_kQuantityIds.UiGroupData = fieldGroupBbiBasicCeiling;
         field_kQuantityIds.UiIndex = 5;
         field_kQuantityIds.DataIndex = (int)EFields.kQuantityId;
@@ -943,7 +943,7 @@ namespace Jalranix.BrxData
 
       if (field_kSurface != null)
       {
-        field_kSurface.Name.set("FieldSurface", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
+        field_kSurface.Name.set("FieldSurface", true, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
         field_kSurface.UiGroupData = fieldGroupBbiBasicCeiling;
         field_kSurface.UiIndex = 3;
         field_kSurface.DataIndex = (int)EFields.kSurface;
@@ -974,7 +974,7 @@ namespace Jalranix.BrxData
 
       if (field_kCircumference != null)
       {
-        field_kCircumference.Name.set("FieldCircumference", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
+        field_kCircumference.Name.set("FieldCircumference", true, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
         field_kCircumference.UiGroupData = fieldGroupBbiBasicCeiling;
         field_kCircumference.UiIndex = 4;
         field_kCircumference.DataIndex = (int)EFields.kCircumference;
@@ -998,7 +998,7 @@ namespace Jalranix.BrxData
       BrxFieldDefinitionDataBoolean field_kIgnore = new BrxFieldDefinitionDataBoolean();
       if (field_kIgnore != null)
       {
-        field_kIgnore.Name.set("FieldIgnore", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
+        field_kIgnore.Name.set("FieldIgnore", true, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
         field_kIgnore.UiGroupData = fieldGroupBbiBasicCeiling;
         field_kIgnore.UiIndex = 7;
         field_kIgnore.DataIndex = (int)EFields.kIgnore;
@@ -1022,7 +1022,7 @@ namespace Jalranix.BrxData
       BrxFieldDefinitionDataIntegerArray field_kHostQuantityIds = new BrxFieldDefinitionDataIntegerArray();
       if (field_kHostQuantityIds != null)
       {
-        field_kHostQuantityIds.Name.set("FieldHostQuantityId", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
+        field_kHostQuantityIds.Name.set("FieldHostQuantityId", true, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
         field_kHostQuantityIds.UiGroupData = fieldGroupBbiBasicCeiling;
         field_kHostQuantityIds.UiIndex = 8;
         field_kHostQuantityIds.DataIndex = (int)EFields.kHostQuantityId;
@@ -1032,7 +1032,7 @@ namespace Jalranix.BrxData
         {
           return Enums.ResultStatus.kInvalidInput;
         }
-        showOnEmpty.set("StrValueNotAvailable", true, Enums.Modules.EBuildingBook, Enums.Culture.EDefault);
+        showOnEmpty.set("StrValueNotAvailable", true, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
         field_kHostQuantityIds.UiShowWhenValueNotSet = showOnEmpty;
 
         result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicHostQuantityId, field_kHostQuantityIds);
