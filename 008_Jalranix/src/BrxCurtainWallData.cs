@@ -551,7 +551,7 @@ namespace Jalranix
           fieldDefinitionGroupData.Name.set ( "FieldGroupBbiCurtainWall", false );
           fieldDefinitionGroupData.Index = 0;
           fieldDefinitionGroupData.TreeLevels = 0;
-          status = fieldsManager.addFieldDefinitionGroup ( FieldGroups.kCurtainWallElement, DataType.kBbiCurtainWallData, fieldDefinitionGroupData );
+          status = fieldsManager.addFieldDefinitionGroup ( FieldGroups.kBbiCurtainWall, DataType.kBbiCurtainWallData, fieldDefinitionGroupData );
           BrxFieldDefinitionDataString data1 = new BrxFieldDefinitionDataString ();
           if (data1 != null)
           {

@@ -575,7 +575,7 @@ namespace Jalranix.BrxData
                 definition.Name.set("FieldGroupBbiCurtainMullion", false, Modules.kNone, Culture.kInvalid);
                 definition.Index = 0;
                 definition.TreeLevels = 0;
-                kSucceeded = manager.addFieldDefinitionGroup(FieldGroups.kFieldGroupCurtainMullion, Jalranix.BrxEnums.DataType.kBbiCurtainMullionData, definition);
+                kSucceeded = manager.addFieldDefinitionGroup(FieldGroups.kBbiCurtainMullion, Jalranix.BrxEnums.DataType.kBbiCurtainMullionData, definition);
                 BrxStringResource resource = new BrxStringResource();
                 if (resource == null)
                 {

@@ -729,7 +729,7 @@ namespace Jalranix.BrxData
 				groupData.Name.set("FieldGroupBbiCurtainPanelSubarea", false, BrxEnums.Modules.kNone, BrxEnums.Culture.kInvalid);
 				groupData.Index = 0;
 				groupData.TreeLevels = 0;
-				methodResultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBrxCurtainPanelSubareaData, DataType.kBbiCurtainPanelSubareaData, groupData);
+				methodResultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiCurtainPanelSubarea, DataType.kBbiCurtainPanelSubareaData, groupData);
 
 				//Helper stuff
 				BrxStringResource resNA = new BrxStringResource();

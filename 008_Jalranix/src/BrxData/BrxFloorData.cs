@@ -789,7 +789,7 @@ namespace Jalranix.BrxData
         }
         brxGroup.Index = 0;
         brxGroup.TreeLevels = 0;
-        status = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kFloorGroup, DataType.kBbiFloorData, brxGroup);
+        status = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiFloor, DataType.kBbiFloorData, brxGroup);
 
         BrxFieldDefinitionDataString brxElementDefinition = new BrxFieldDefinitionDataString();
         if (null != brxElementDefinition)

@@ -945,7 +945,7 @@ namespace Jalranix.BrxData
 				pGroupDefinition.Index = 0;
 
 				// add connection fieldgroup with this data
-				eStatus = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldGroupBbiFloorLayerSubarea, DataType.kBbiFloorLayerSubareaData, pGroupDefinition);
+				eStatus = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiFloorLayerSubarea, DataType.kBbiFloorLayerSubareaData, pGroupDefinition);
 
 				// now add fields with registered kFieldGroupBbiFloorLayerSubarea
 				var pDefinitionDataCount = new BrxFieldDefinitionDataInteger();

@@ -779,7 +779,7 @@ namespace Jalranix.BrxData
                 fieldGroup.Index = 0;
                 fieldGroup.TreeLevels = 0;
 
-                result = fieldManager.addFieldDefinitionGroup(FieldGroups.kFoundationSlab, DataType.kBbiFoundationSlabData, fieldGroup);
+                result = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiSlab, DataType.kBbiFoundationSlabData, fieldGroup);
 
                 BrxFieldDefinitionDataString nameField = new BrxFieldDefinitionDataString();
                 if (null != nameField)

@@ -710,7 +710,7 @@ namespace Jalranix.BrxData
             // The group sits at index 1 with a single tree level.
             pGroupSession.Index = 1;
             pGroupSession.TreeLevels = 1;
-            pFieldsManager.addFieldDefinitionGroup(FieldGroups.kIsolateFoundationGroup, DataType.kBbiIsolatedFoundationSubcomponentData, pGroupSession);
+            pFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiIsolatedFoundation, DataType.kBbiIsolatedFoundationSubcomponentData, pGroupSession);
 
             BrxFieldDefinitionDataInteger pField;		
 

@@ -466,7 +466,7 @@ namespace Jalranix.BrxData
 			fieldGroupDefinition.Index = 0;
 			fieldGroupDefinition.TreeLevels = 0;
 
-			fieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldGroupBbiRailings, DataType.kBbiRailingData, fieldGroupDefinition);
+			fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiRail, DataType.kBbiRailingData, fieldGroupDefinition);
 			        
 			BrxStringResource strResourceValueNotAvailable = new BrxStringResource();
 			strResourceValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);

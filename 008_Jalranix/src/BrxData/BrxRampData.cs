@@ -427,7 +427,7 @@ namespace Jalranix.BrxData
       fieldGroupDefRamp.Name.set("FieldGroupBbiRamp", false);
       fieldGroupDefRamp.Index = 0;
       fieldGroupDefRamp.TreeLevels = 0;
-      stdManager.addFieldDefinitionGroup(FieldGroups.kRamp, DataType.kBbiRampData, fieldGroupDefRamp);
+      stdManager.addFieldDefinitionGroup(FieldGroups.kBbiRamp, DataType.kBbiRampData, fieldGroupDefRamp);
 
       // Element
       BrxFieldDefinitionDataString fieldDefAssemblyName = new BrxFieldDefinitionDataString();

@@ -1248,7 +1248,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             brxFieldDefinitionGroupData.Name.set("FieldGroupBbiRoofLayer", false, Modules.kNone, Culture.kInvalid);
             brxFieldDefinitionGroupData.Index = 1;
             brxFieldDefinitionGroupData.TreeLevels = 1;
-            resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kRoofLayerGroup,
+            resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiBasicRoofLayer,
                 DataType.kBbiBasicRoofLayerData, brxFieldDefinitionGroupData);
             BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId =
                 new BrxFieldDefinitionDataElementId();

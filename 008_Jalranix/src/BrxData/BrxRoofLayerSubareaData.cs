@@ -897,7 +897,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       // through UiGroupData.
       pUiPropertyGroupData.Index = 0;
       eRetVal = pFieldManager.addFieldDefinitionGroup(
-        BrxEnums.FieldGroups.kLayerSubarea, // eFieldGroup for any group: Must be matched with the pUiPropertyGroupData's name.
+        BrxEnums.FieldGroups.kBbiBasicRoofLayerSubarea, // eFieldGroup for any group: Must be matched with the pUiPropertyGroupData's name.
         BrxEnums.DataType.kBbiBasicRoofLayerSubareaData, pUiPropertyGroupData);
 
       // Count

@@ -952,7 +952,7 @@ namespace Jalranix.BrxData
 			{
 				brxFieldDefinitionGroupData.Name.set("FieldGroupBbiRoofSoffitLayerSubarea", false, Modules.kNone, Culture.kInvalid);
 				brxFieldDefinitionGroupData.Index = 0;
-				resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldsBbiRoofSoffitLayerSubarea, DataType.kBbiRoofSoffitLayerSubareaData, brxFieldDefinitionGroupData);
+				resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiRoofSoffitLayerSubarea, DataType.kBbiRoofSoffitLayerSubareaData, brxFieldDefinitionGroupData);
 				BrxFieldDefinitionDataInteger countField = new BrxFieldDefinitionDataInteger();
 				if (countField != null)
 				{

@@ -708,8 +708,8 @@ namespace Jalranix.BrxData
                 uiGroup.Index = 0;
                 uiGroup.TreeLevels = 0;
                 // The group name is registered without localization, under
-                // FieldGroups.kStackedWall. The field definitions below attach to this group.
-                result = fieldManager.addFieldDefinitionGroup(FieldGroups.kStackedWall, DataType.kBbiStackedWallData, uiGroup);
+                // FieldGroups.kBbiStackedWall. The field definitions below attach to this group.
+                result = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiStackedWall, DataType.kBbiStackedWallData, uiGroup);
             }
 
             BrxFieldDefinitionDataString fieldDefString = new BrxFieldDefinitionDataString();

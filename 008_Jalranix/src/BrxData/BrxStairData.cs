@@ -656,7 +656,7 @@ namespace Jalranix.BrxData
 
             // The group is added before the fields so every field below can refer to it as its UI
             // group.
-            pFieldsManager.addFieldDefinitionGroup(FieldGroups.kStair, DataType.kBbiStairData, pStairGroup);
+            pFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiStair, DataType.kBbiStairData, pStairGroup);
 
             // String Value not available
 

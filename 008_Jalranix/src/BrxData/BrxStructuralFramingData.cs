@@ -953,7 +953,7 @@ namespace Jalranix.BrxData
         groupData.Index = 0;
         groupData.TreeLevels = 0;
 
-        resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kFramingGroup, DataType.kBbiStructuralFramingData, groupData);
+        resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiStructuralFraming, DataType.kBbiStructuralFramingData, groupData);
 
         BrxFieldDefinitionDataString fieldElementName = new BrxFieldDefinitionDataString();
         if (fieldElementName != null)

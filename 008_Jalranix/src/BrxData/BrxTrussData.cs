@@ -542,7 +542,7 @@ namespace Jalranix.BrxData
 
             // The truss group is built from the footprint-roof group, and the height field is
             // shown in that same roof UI group.
-            fieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldGroupTruss, DataType.kBbiTrussData, fieldDefinitionGroupFootprintRoof);
+            fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiTruss, DataType.kBbiTrussData, fieldDefinitionGroupFootprintRoof);
 
             // kFieldNameHeight
             BrxFieldDefinitionData fieldDefinitionDataHeight = new BrxFieldDefinitionDataDouble();

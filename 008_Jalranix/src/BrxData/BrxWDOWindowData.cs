@@ -424,7 +424,7 @@ namespace Jalranix.BrxData
                 groupDefinition.Name.set("FieldGroupBbiWDOWindow", false, Jalranix.BrxEnums.Modules.kNone, Jalranix.BrxEnums.Culture.kInvalid);
                 groupDefinition.Index = (int)Jalranix.BrxEnums.EOptionsGroupsIndex.kGeneral;
                 groupDefinition.TreeLevels = 0;
-                ret = mgr.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiCommon, Jalranix.BrxEnums.DataType.kBbiWindows, groupDefinition);
+                ret = mgr.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiWDOWindow, Jalranix.BrxEnums.DataType.kBbiWindows, groupDefinition);
 
                 hostDef = new BrxFieldDefinitionDataElementIdArray();
                 if (hostDef != null)

@@ -446,7 +446,7 @@ namespace Jalranix.BrxData
 				TreeLevels = 1
 			};
 			obj.Name.set("FieldGroupBbiSubcomponentWithMaterial", sensitive: false);
-			resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kSubcomponentWithMaterial, DataType.kBbiSubcomponentWithMaterialData, obj);
+			resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiSubcomponentWithMaterial, DataType.kBbiSubcomponentWithMaterialData, obj);
 			BrxFieldDefinitionDataString brxFieldDefinitionDataString = new BrxFieldDefinitionDataString
 			{
 				UiFormatType = BrxFieldDefinitionDataString.EFormatType.kHyperlink,

@@ -271,7 +271,7 @@ namespace Jalranix.BrxData
             definedGroup.Name.set("FieldGroupBbiWDOOpening", false, Modules.kNone, Culture.kInvalid);
             definedGroup.Index = 1;
             definedGroup.TreeLevels = 0;
-            status = fieldsManager.addFieldDefinitionGroup(FieldGroups.kGroupGeometria, DataType.kBbiOpenings, definedGroup);
+            status = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiWDOOpening, DataType.kBbiOpenings, definedGroup);
 
             definedData             = new BrxFieldDefinitionDataDouble();
             if(definedData!=null)
