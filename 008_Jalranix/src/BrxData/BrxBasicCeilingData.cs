@@ -140,7 +140,7 @@ namespace Jalranix.BrxData
           BrxUtil.dbgMessage(string.Format("{0}::createInstance; standard manager not set!", nameof(BrxBasicCeilingData)));
           return null;
         }
-        standardManager.createData(ref newData, Enums.DataType.ECeiling);
+        standardManager.createData(ref newData, Enums.DataType.kBbiBasicCeilingData);
 
         BrxBasicCeilingData newCeilingBase = newData as BrxBasicCeilingData;
         if (newCeilingBase == null)
@@ -595,7 +595,7 @@ namespace Jalranix.BrxData
 
     public override Enums.DataType getDataType()
     {
-      return Enums.DataType.ECeiling;
+      return Enums.DataType.kBbiBasicCeilingData;
     }
 
     /// <summary>
@@ -801,7 +801,7 @@ namespace Jalranix.BrxData
     /// </summary>
     public static BrxBasicCeilingData createInstance()
     {
-      BrxBasicCeilingData data = BrxCacheManager.getObject(Enums.DataType.ECeiling) as BrxBasicCeilingData;
+      BrxBasicCeilingData data = BrxCacheManager.getObject(Enums.DataType.kBbiBasicCeilingData) as BrxBasicCeilingData;
       if (data == null)
       {
         return null;
@@ -837,7 +837,7 @@ namespace Jalranix.BrxData
         fieldGroupBbiBasicCeiling.Name.set("FieldGroupBbiBasicCeiling", false, Enums.Modules.kNone, Enums.Culture.kInvalid);
         fieldGroupBbiBasicCeiling.Index = 0;
         fieldGroupBbiBasicCeiling.TreeLevels = 0;
-        result = fieldsManager.addFieldDefinitionGroup(Enums.FieldGroups.EBrxCeilingBasic, Enums.DataType.ECeiling, fieldGroupBbiBasicCeiling);
+        result = fieldsManager.addFieldDefinitionGroup(Enums.FieldGroups.kBbiBasicCeiling, Enums.DataType.kBbiBasicCeilingData, fieldGroupBbiBasicCeiling);
       }
 
       /*

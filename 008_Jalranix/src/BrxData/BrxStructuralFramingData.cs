@@ -980,7 +980,7 @@ namespace Jalranix.BrxData
           fieldLayers.UiGroupData = groupData;
           fieldLayers.DataIndex = (int)EFields.kLayers;
           fieldLayers.UiEditable = true;
-          fieldLayers.DefaultDataType = DataType.kLayerData;
+          fieldLayers.DefaultDataType = DataType.kBbiStructuralFramingLayerData;
           fieldLayers.UIColumnCanBeHidden = false;
           fieldLayers.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kTable;
 
