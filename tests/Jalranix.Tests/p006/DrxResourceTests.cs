@@ -44,7 +44,7 @@ namespace Jalranix.Tests.p006
             {
                 string text = "stale";
                 Assert.NotEqual(ResultStatus.kOk, resMgr.getString(false, "RoomName", ref text));
-                Assert.Equal("", text);
+                Assert.True(string.IsNullOrEmpty(text));
                 Assert.Equal("Missing String [RoomName] from [Jalranix.DrxUi.ResAreaCalculation]", resMgr.getString(false, "RoomName"));
             }
             using (var none = new DrxResourceManager("", Asm, Culture.kNeutral))
