@@ -1035,7 +1035,7 @@ namespace Jalranix.RrxData
             }
             bool result = false;
             RrxGeRoomProfile rrxGeRoomProfile = new RrxGeRoomProfile();
-            if (rrxGeRoomProfile.createFromRoom(room) == ResultStatus.kOk)
+            if (rrxGeRoomProfile.addRingsFrom(room.GetBoundarySegments(new SpatialElementBoundaryOptions())) == ResultStatus.kOk)
             {
                 bool flag = result;
 
