@@ -602,35 +602,44 @@ namespace Jalranix.DrxGeometry
             return result;
         }
 
-        /// <summary>Draws the ring as model lines at the given height (voids in voidColor; the stand-in has no colours).</summary>
+        List<Curve> modelCurves(Transform matTrans)
+        {
+            List<Curve> list = new List<Curve>();
+            for (int i = 0; i < SegmentCount; i++)
+            {
+                Curve c = get_Segment(i);
+                if (c != null)
+                    list.Add(matTrans == null ? c : c.CreateTransformed(matTrans));
+            }
+            return list;
+        }
+
+        /// <summary>The ring's outline as detail lines in the view, raised by height (after the Rrx copy).</summary>
         public void displayRing(Colors ringColor, Colors voidColor, double height, View view, List<ElementId> elemIdList)
         {
-            createModelCurves(new XYZ(0.0, 0.0, height), XYZ.BasisZ, null, false, view, elemIdList);
+            Document doc = DrxContext.currentContext().document();
+            foreach (Curve c in modelCurves(Transform.CreateTranslation(new XYZ(0, 0, height))))
+            {
+                DetailCurve dc = doc.Create.NewDetailCurve(view, c);
+                if (dc != null && elemIdList != null)
+                    elemIdList.Add(dc.Id);
+            }
         }
 
         /// <summary>
-        /// Makes a model line for each segment on the plane through insertPoint with the given
-        /// normal (after matTrans); with a view, detail lines are made in it instead. The new
-        /// elements' ids go to elemIdList.
+        /// The ring's outline as model lines in the plane through insertPoint with normal; matTrans
+        /// takes the ring's frame into the model (after the Rrx copy, where the hatch at the
+        /// density these callers use is the outline itself, so drawHatch and profile add nothing).
         /// </summary>
-        public void createModelCurves(XYZ insertPoint, XYZ normal, Transform matTrans, bool drawHatch, View view, List<ElementId> elemIdList)
+        public void createModelCurves(XYZ insertPoint, XYZ normal, Transform matTrans, bool drawHatch, DrxGeProfile profile, List<ElementId> elemIdList)
         {
             Document doc = DrxContext.currentContext().document();
-            if (doc == null || insertPoint == null || normal == null)
-                return;
-            SketchPlane plane = view == null ? SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(normal, insertPoint)) : null;
-            for (int i = 0; i < SegmentCount; i++)
+            SketchPlane plane = SketchPlane.Create(doc, Plane.CreateByNormalAndOrigin(normal, insertPoint));
+            foreach (Curve c in modelCurves(matTrans))
             {
-                double[] s = NativeGeometry.getSegment(mSegments, i);
-                XYZ a = new XYZ(s[0], s[1], insertPoint.Z), b = new XYZ(s[2], s[3], insertPoint.Z);
-                if (matTrans != null) { a = matTrans.OfPoint(a); b = matTrans.OfPoint(b); }
-                if (a.DistanceTo(b) <= dRevitCurvesTol)
-                    continue;
-                Element created = view == null
-                    ? (Element)doc.Create.NewModelCurve(Line.CreateBound(a, b), plane)
-                    : doc.Create.NewDetailCurve(view, Line.CreateBound(a, b));
-                if (elemIdList != null && created != null)
-                    elemIdList.Add(created.Id);
+                ModelCurve mc = doc.Create.NewModelCurve(c, plane);
+                if (mc != null && elemIdList != null)
+                    elemIdList.Add(mc.Id);
             }
         }
     }
