@@ -715,7 +715,7 @@ namespace Jalranix.DrxUtils
                 if ( profile == null )
                     return ResultStatus.kInvalidInput;
 
-                // In FirstFaceOnly mode the opposite faces are ignored, and ownership of the
+                // In kIgnoreUpFaces mode the opposite faces are ignored, and ownership of the
                 // profile passes to mProfile, so prof is cleared to stop the caller from disposing
                 // it.
                 if ((computeMode & BodyTouchComputeMode.kIgnoreUpFaces) != 0)
