@@ -29,7 +29,7 @@ namespace Jalranix.DrxUi
             //custom init
             mHelpID = helpID;
             mHelpFile = helpFile;
-            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxUi);
+            DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (rm != null)
             {
                 cmbViewTypes.Items.Add(rm.getString("ViewType_CurrentViewOnly"));
@@ -153,7 +153,7 @@ namespace Jalranix.DrxUi
                 // The current grid state is saved into the data before the mode flag changes, so
                 // checks made in the picked list survive a switch to current-view-only and back.
                 getDataFromDialog();
-                DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxUi);
+                DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
                 if (rm != null)
                 {
                     // The mode is found by comparing the shown text with the localized resource
@@ -196,7 +196,7 @@ namespace Jalranix.DrxUi
                 {
                     mbCurrentViewOnly = viewData.CurrentViewOnly;
 
-                    DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxUi);
+                    DrxResourceManager rm = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
                     if (rm != null)
                     {
                         if (mbCurrentViewOnly)
@@ -432,7 +432,7 @@ namespace Jalranix.DrxUi
         {
             DrxResourceManager rm;
             DrxPropertyArray cheakArray = null;
-            rm = DrxResourceManagerProvider.getResourceManager(Modules.kDrxUi);
+            rm = DrxResourceManagerProvider.getResourceManager(Modules.kBaseUi);
             if (rm != null)
             {
                 if (grdViews.PropertyArrayArray != null && grdViews.PropertyArrayArray.size() > 0)
