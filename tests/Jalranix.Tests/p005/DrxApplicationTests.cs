@@ -55,8 +55,8 @@ namespace Jalranix.Tests.p005
             Assert.Null(manager[Modules.kAreaCalculation]);
         }
 
-        // An extruded body has the prism's volume; its copy is independent of it, and bodies
-        // whose extents overlap interfere while distant ones do not.
+        // An extruded body is valid (it has volume) and has the prism's corners; a copy of it
+        // interferes with it, a distant body does not.
         [Fact]
         public void ExtrudedBodiesHaveVolumeAndInterfere()
         {
