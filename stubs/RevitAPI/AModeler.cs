@@ -41,12 +41,12 @@ namespace AModeler
         public double distanceTo(Vector3d* p) => Math.Sqrt((x - p->x) * (x - p->x) + (y - p->y) * (y - p->y) + (z - p->z) * (z - p->z));
     }
 
-    /// <summary>Plane n·p = d.</summary>
+    /// <summary>Plane through mPoint with normal mNormal.</summary>
     public unsafe struct Plane
     {
-        public Vector3d normal;
-        public double d;
-        public double distanceTo(Point3d* p) => normal.x * p->x + normal.y * p->y + normal.z * p->z - d;
+        public Point3d mPoint;
+        public Vector3d mNormal;
+        public double distanceTo(Point3d* p) => mNormal.x * (p->x - mPoint.x) + mNormal.y * (p->y - mPoint.y) + mNormal.z * (p->z - mPoint.z);
     }
 
     public unsafe struct Vertex
@@ -168,7 +168,8 @@ namespace AModeler
                     nz += (poly[3 * i] - poly[3 * j]) * (poly[3 * i + 1] + poly[3 * j + 1]);
                 }
                 double len = Math.Sqrt(nx * nx + ny * ny + nz * nz);
-                if (len > 0) { f->mPlane.normal.set(nx / len, ny / len, nz / len); f->mPlane.d = (nx * poly[0] + ny * poly[1] + nz * poly[2]) / len; }
+                f->mPlane.mPoint.set(poly[0], poly[1], poly[2]);
+                if (len > 0) f->mPlane.mNormal.set(nx / len, ny / len, nz / len);
                 if (last == null) body->mFaces = f; else last->mEntity.mNext = (Entity*)f;
                 last = f;
             }
