@@ -58,5 +58,85 @@ namespace Jalranix.Tests.p005
             Assert.Equal(3.0, a.subtractProfile(b).Area, 6);
             Assert.Equal(1.0, a.intersectWith(b).Area, 6);
         }
+            // The plan projection of an element's faces: the loops' union as one profile, and the
+        // vertical span of the faces as its height.
+        [Fact]
+        public void FacesProjectToTheirPlanProfileAndHeight()
+        {
+            List<CurveArrArray> faces = new List<CurveArrArray>();
+            foreach (double z in new[] { 0.0, 3.0 })
+            {
+                CurveArray loop = new CurveArray();
+                XYZ[] p = { new XYZ(0, 0, z), new XYZ(2, 0, z), new XYZ(2, 2, z), new XYZ(0, 2, z) };
+                for (int i = 0; i < 4; i++)
+                    loop.Append(Line.CreateBound(p[i], p[(i + 1) % 4]));
+                CurveArrArray face = new CurveArrArray();
+                face.Append(loop);
+                faces.Add(face);
+            }
+            DrxGeProfile profile = null;
+            double height = 0;
+            DrxFullGeometryManager.instance().projectCurvesToProfile(faces, ref profile, ref height);
+            Assert.Equal(1, profile.RingCount);
+            Assert.Equal(4.0, profile.Area, 6);
+            Assert.Equal(3.0, height, 9);
+        }
+            // A room's boundary becomes its profile: the clockwise inner loop (a column) is a hole
+        // and is taken off the area.
+        [Fact]
+        public void RoomBoundaryProfileKeepsItsHole()
+        {
+            string Seg(double x0, double y0, double x1, double y1)
+            {
+                return "<segment><line from=\"" + x0 + "," + y0 + ",0\" to=\"" + x1 + "," + y1 + ",0\"/></segment>";
+            }
+            string path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "p005_" + System.Guid.NewGuid().ToString("N") + ".xml");
+            System.IO.File.WriteAllText(path, "<model title=\"p005\"><level id=\"10\" name=\"Level 1\" elevation=\"0\"/><room id=\"20\" level=\"10\" name=\"Hall\" number=\"1\">"
+                + "<loop>" + Seg(0, 0, 10, 0) + Seg(10, 0, 10, 10) + Seg(10, 10, 0, 10) + Seg(0, 10, 0, 0) + "</loop>"
+                + "<loop>" + Seg(4, 4, 4, 6) + Seg(4, 6, 6, 6) + Seg(6, 6, 6, 4) + Seg(6, 4, 4, 4) + "</loop></room></model>");
+            try
+            {
+                Document document = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path);
+                using (new Jalranix.DrxUtils.DrxContext(document))
+                using (DrxGeProfile profile = new DrxGeProfile())
+                {
+                    Autodesk.Revit.DB.Architecture.Room room = (Autodesk.Revit.DB.Architecture.Room)document.GetElement(new ElementId(20));
+                    Assert.Equal(Jalranix.DrxEnums.ResultStatus.kOk, profile.addRingsFrom(room.GetBoundarySegments(new SpatialElementBoundaryOptions())));
+                    Assert.Equal(2, profile.RingCount);
+                    Assert.Equal(96.0, profile.Area, 6);
+                    Assert.False(profile.isPointInsideContour2(new UV(5, 5)));
+                }
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
+            // Curves of two separate squares handed over in one mixed-up array come back as two
+        // closed loops.
+        [Fact]
+        public void CurvesAreSortedIntoTheirLoops()
+        {
+            CurveArray mixed = new CurveArray();
+            foreach (double x in new[] { 0.0, 5.0 })
+            {
+                XYZ[] p = { new XYZ(x, 0, 0), new XYZ(x + 1, 0, 0), new XYZ(x + 1, 1, 0), new XYZ(x, 1, 0) };
+                mixed.Append(Line.CreateBound(p[2], p[3]));
+                mixed.Append(Line.CreateBound(p[0], p[1]));
+                mixed.Append(Line.CreateBound(p[3], p[0]));
+                mixed.Append(Line.CreateBound(p[1], p[2]));
+            }
+            CurveArrArray curves = new CurveArrArray();
+            curves.Append(mixed);
+            Assert.Equal(Jalranix.DrxEnums.ResultStatus.kOk, Jalranix.DrxUtils.DrxGeometryUtils.getCurveLoops(curves, false));
+            Assert.Equal(2, curves.Size);
+            foreach (CurveArray loop in curves)
+            {
+                Assert.Equal(4, loop.Size);
+                CurveArrArray single = new CurveArrArray();
+                single.Append(loop);
+                Assert.Equal(1.0, DrxGeProfile.createFromCurves(single).Area, 6);
+            }
+        }
     }
 }
