@@ -243,7 +243,6 @@ namespace Autodesk.Revit.DB
         public XYZ Origin { get; internal set; } = XYZ.Zero;
         public BoundingBoxXYZ CropBox { get; set; }
         public bool CropBoxActive { get; set; }
-        public ElementId AnalysisDisplayStyleId { get; set; } = ElementId.InvalidElementId;
         readonly HashSet<ElementId> mHidden = new HashSet<ElementId>();
         readonly HashSet<int> mHiddenCategories = new HashSet<int>();
         readonly Dictionary<ElementId, OverrideGraphicSettings> mOverrides = new Dictionary<ElementId, OverrideGraphicSettings>();

@@ -109,7 +109,6 @@ namespace Autodesk.Revit.DB
 
     public partial class Edge
     {
-        public IList<UV> TessellateOnFace(Face face) => mCurve.Tessellate().Select(p => { XYZ d = p - face.mOrigin; return new UV(d.DotProduct(face.mXVec), d.DotProduct(face.mYVec)); }).ToList();
         /// <summary>The edge point at a normalized parameter, in the face's UV.</summary>
         public UV EvaluateOnFace(double param, Face face)
         {

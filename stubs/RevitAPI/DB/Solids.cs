@@ -161,18 +161,6 @@ namespace Autodesk.Revit.DB
                 return Math.Abs(v);
             }
         }
-        /// <summary>Centre of mass of the polyhedron (signed tetrahedra from the origin).</summary>
-        public XYZ ComputeCentroid()
-        {
-            double v = 0; XYZ c = XYZ.Zero;
-            foreach (var f in mFaces) foreach (var l in f.mLoops.Take(1))
-                    for (int i = 1; i + 1 < l.Count; i++)
-                    {
-                        double t = l[0].DotProduct(l[i].CrossProduct(l[i + 1])) / 6;
-                        v += t; c = c + (l[0] + l[i] + l[i + 1]) * (t / 4);
-                    }
-            return v == 0 ? XYZ.Zero : c / v;
-        }
         public BoundingBoxXYZ GetBoundingBox()
         {
             var pts = mFaces.SelectMany(f => f.mLoops.SelectMany(l => l)).ToList();
