@@ -495,7 +495,7 @@ namespace Jalranix.BrxData
 									bool bIgnoreSubarea = false;
 									//tag 4484095423841868, check if highlight is active
 									bool highlight = true;
-									wallLayerSubareaData.getFieldValue((int)BrxQuantityData.EFields.kIgnore, ref bIgnoreSubarea);
+									wallLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, ref bIgnoreSubarea);
 									if (shouldPutSolidsAsFaces)
 										wallLayerSubareaData.getFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kHatchLine, ref highlight);
 									if (!bIgnoreSubarea && highlight && wallLayerSubareaData.Faces != null)
@@ -654,7 +654,7 @@ namespace Jalranix.BrxData
 										bool bIgnoreSubarea = false;
 										//tag 4484095423841868, check if highlight is active
 										bool highlight = true;
-										wallLayerSubareaData.getFieldValue((int)BrxQuantityData.EFields.kIgnore, ref bIgnoreSubarea);
+										wallLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, ref bIgnoreSubarea);
 										if (shouldPutSolidsAsFaces)
 											wallLayerSubareaData.getFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kOverride, ref highlight);
 										if (!bIgnoreSubarea && highlight)
@@ -687,7 +687,7 @@ namespace Jalranix.BrxData
 								bool bIgnoreSubarea = false;
 								//tag 4484095423841868, check if highlight is active
 								bool highlight = true;
-								ceilingLayerSubareaData.getFieldValue((int)BrxQuantityData.EFields.kIgnore, ref bIgnoreSubarea);
+								ceilingLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, ref bIgnoreSubarea);
 								if (shouldPutSolidsAsFaces)
 									ceilingLayerSubareaData.getFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kOverride, ref highlight);
 								if (!bIgnoreSubarea && highlight)
@@ -716,7 +716,7 @@ namespace Jalranix.BrxData
 								bool bIgnoreSubarea = false;
 								//tag 4484095423841868, check if highlight is active
 								bool highlight = true;
-								ceilingLayerSubareaData.getFieldValue((int)BrxQuantityData.EFields.kIgnore, ref bIgnoreSubarea);
+								ceilingLayerSubareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, ref bIgnoreSubarea);
 								if (shouldPutSolidsAsFaces)
 									ceilingLayerSubareaData.getFieldValue((int)CeilingLayerSubareaDataDEU.EFields.kHatchLine, ref highlight);
 								if (!bIgnoreSubarea && highlight)
@@ -1092,16 +1092,16 @@ namespace Jalranix.BrxData
 			qIds.Add(nQantityId);
 
 			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kFormat, 1);
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kName, sName);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kName, sName);
 			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kHide, false);
 			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kQuantityArea, (double)0);
 			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kGrossQuantityArea, (double)0);
 			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kQuantityVolume, (double)0);
 			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kQuantityWeight, (double)0);
 			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kQuantityLength, (double)0);
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kQuantityIds, qIds);
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kIgnore, false);
-			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kQuantityType, (int)QuantityType.eUserDefined);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityId, qIds);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kIgnore, false);
+			wallLayerSubareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityType, (int)QuantityType.eUserDefined);
 			wallLayerSubareaData.setFieldValue((int)BrxQuantityData.EFields.kElementIds, elementIds);
 			// For the German standard, new subareas start with hatch line and override on, so they
 			// are drawn right away.
@@ -1412,7 +1412,7 @@ namespace Jalranix.BrxData
 				BrxCeilingLayerSubareaData subareaData = thisSubareasArray.getAt(nIndex) as BrxCeilingLayerSubareaData;
 				if (subareaData != null)
 				{
-					eStatus=subareaData.getFieldValue((int)BrxQuantityData.EFields.kQuantityType, ref nQuantityType);
+					eStatus=subareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityType, ref nQuantityType);
 					// manual area
 					if (nQuantityType == (int)QuantityType.eUserDefined)
 					{
@@ -1424,7 +1424,7 @@ namespace Jalranix.BrxData
 						allSubareasArray.add(subareaData);
 
 						BrxIntArray qIds = null;
-						subareaData.getFieldValue((int)BrxQuantityData.EFields.kQuantityIds, ref qIds);
+						subareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kQuantityId, ref qIds);
 						if (qIds != null && qIds.Count > 0)
 						{
 							BrxBbiQuantityIdData quantityIdData = null;
@@ -1438,7 +1438,7 @@ namespace Jalranix.BrxData
 						}
 						if(!subareaData.ModifiedFields.find((int)Fields.eQuantityName, 0, ref nFoundIndex))
 						{
-							subareaData.getFieldValue((int)BrxQuantityData.EFields.kName, ref currentSubareaName);
+							subareaData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kName, ref currentSubareaName);
 							// Only subareas whose name the user never edited are renamed here: the
 							// first run of digits in the old name is kept and the localized
 							// user-area prefix is put in front of it, so "Area 3" becomes the
@@ -1449,7 +1449,7 @@ namespace Jalranix.BrxData
 							if (match.Success)
 							{
 								currentSubareaName = BrxUiStringResources.getString(BrxUiStringResources.EStrings.kCalculationResults_UserArea) + " " + match.Groups[1].Value;
-								subareaData.setFieldValue((int)BrxQuantityData.EFields.kName, currentSubareaName);
+								subareaData.setFieldValue((int)BrxCeilingLayerSubareaData.EFields.kName, currentSubareaName);
 							}
 						}
 						
@@ -1548,7 +1548,7 @@ namespace Jalranix.BrxData
 					if (quantityData != null)
 					{
 						sSubareaName=null;
-						quantityData.getFieldValue((int)BrxQuantityData.EFields.kName, ref sSubareaName);
+						quantityData.getFieldValue((int)BrxCeilingLayerSubareaData.EFields.kName, ref sSubareaName);
 						// The comparison is ordinal and case-sensitive, so a name that differs
 						// only in case does not count as taken.
 						if (String.Compare(sExpectedQuantityName, sSubareaName) == 0)

@@ -1621,14 +1621,14 @@ namespace Jalranix.BrxData
             // name with no digits is kept as it is.
             if (!updSub.ModifiedFields.find((int)BrxQuantityDataProperties.EFields.kUsedName, 0, ref foundIndex))
             {
-              updSub.getFieldValue((int)BrxQuantityData.EFields.kName, ref str0);
+              updSub.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref str0);
               // Regex.Match throws on a null input, so this depends on kName always being set for
               // manually added subareas, which addSubareaNumerical does.
               match = Regex.Match(str0, @"(\d+)");
               if (match.Success)
               {
                 str0 = BrxUiStringResources.getString(BrxUiStringResources.EStrings.kCalculationResults_UserArea) + " " + match.Groups[1].Value;
-                updSub.setFieldValue((int)BrxQuantityData.EFields.kName, str0);
+                updSub.setFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, str0);
               }
             }
             // The moved subarea still points to the old layer, so it is re-parented here before
@@ -1713,7 +1713,7 @@ namespace Jalranix.BrxData
           if (data != null)
           {
             str0 = "";
-            data.getFieldValue((int)BrxQuantityData.EFields.kName, ref str0);
+            data.getFieldValue((int)BrxFoundationSlabLayerSubareaData.EFields.kName, ref str0);
             if (string.Compare(str, str0) == 0)   // name already used
             {
               found = true;
