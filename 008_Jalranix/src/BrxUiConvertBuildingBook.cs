@@ -918,7 +918,7 @@ namespace Jalranix
           return ( resman.getString ( "HIGHTLIGHT_ISOLATE_NONE" ) );
         }
 
-        else if ( BrxEnums.HighlightIsolateMethod.kIsolateVisibleRelatedElements == value )
+        else if ( BrxEnums.HighlightIsolateMethod.kRelatedElements == value )
         {
           return ( resman.getString ( "HIGHTLIGHT_ISOLATE_RELATED_ELEMENTS" ) );
         }
@@ -937,12 +937,12 @@ namespace Jalranix
         resman = Jalranix.BrxDataManagers.BrxResourceManagerProvider.getResourceManager ( BrxEnums.Modules.kBuildingBookInternational );
         if ( value == null )
         {
-          return ( BrxEnums.HighlightIsolateMethod.kInvalid );
+          return ( BrxEnums.HighlightIsolateMethod.kUndefined );
         }
 
         if ( resman == null )
         {
-          return ( BrxEnums.HighlightIsolateMethod.kInvalid );
+          return ( BrxEnums.HighlightIsolateMethod.kUndefined );
         }
 
         if ( value == resman.getString ( "HIGHTLIGHT_ISOLATE_NONE" ) )
@@ -952,10 +952,10 @@ namespace Jalranix
 
         if ( value == resman.getString ( "HIGHTLIGHT_ISOLATE_RELATED_ELEMENTS" ) )
         {
-          return ( BrxEnums.HighlightIsolateMethod.kIsolateVisibleRelatedElements );
+          return ( BrxEnums.HighlightIsolateMethod.kRelatedElements );
         }
 
-        return ( BrxEnums.HighlightIsolateMethod.kInvalid );
+        return ( BrxEnums.HighlightIsolateMethod.kUndefined );
       }
 
     }
