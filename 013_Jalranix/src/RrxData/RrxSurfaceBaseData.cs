@@ -96,7 +96,15 @@ namespace Jalranix.RrxData
 
     [MethodImpl(MethodImplOptions.Synchronized)]
     [return: MarshalAs(UnmanagedType.U1)]
-    public abstract bool getPropertyReadOnly(EProperty prop, [MarshalAs(UnmanagedType.U1)] bool bFromDialog, [MarshalAs(UnmanagedType.U1)] bool bIgnore);
+    public virtual bool getPropertyReadOnly(EProperty prop, [MarshalAs(UnmanagedType.U1)] bool bFromDialog, [MarshalAs(UnmanagedType.U1)] bool bIgnore)
+    {
+      // Written from the callers (the decompiled class came without it): an ignored surface's
+      // properties are read-only, all but Ignore itself. The dialogs pass their Ignore check box,
+      // the data's own property lists use the surface's flag.
+      if (prop == EProperty.kIgnore)
+        return false;
+      return bFromDialog ? bIgnore : mbIgnore;
+    }
 
     [MethodImpl(MethodImplOptions.Synchronized)]
     protected abstract string getPropertyName(EProperty prop);

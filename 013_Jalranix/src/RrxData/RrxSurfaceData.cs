@@ -521,6 +521,24 @@ namespace Jalranix.RrxData
             return ResultStatus.kOk;
         }
 
+        /// <summary>
+        /// Validates each face of the surface; the status is the last face's. Written from the
+        /// callers, following the face's validation: the decompiled class came without it.
+        /// </summary>
+        public override ResultStatus validateData()
+        {
+            ResultStatus status = ResultStatus.kOk;
+            if (getOwnerRoomQuantityData() == null)
+                return ResultStatus.kFail;
+            for (int row = 0, count = mFaceArray.size(); row < count; ++row)
+            {
+                RrxFaceData faceData = mFaceArray.getAt(row) as RrxFaceData;
+                if (faceData != null)
+                    status = faceData.validateData();
+            }
+            return status;
+        }
+
         public override ResultStatus adjustQuantityParameters()
         {
             base.adjustQuantityParameters();

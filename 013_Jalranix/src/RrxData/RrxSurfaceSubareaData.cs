@@ -587,6 +587,28 @@ namespace Jalranix.RrxData
             return ResultStatus.kNotFound;
         }
 
+        /// <summary>
+        /// Takes over the fields the other subarea marks as modified (description, sign, ignore),
+        /// then its modified flags and its materials override. Written from the callers, following
+        /// the face and surface updates: the decompiled class came without it.
+        /// </summary>
+        public virtual ResultStatus update(RrxSurfaceSubareaData surfaceSubareaData, RrxMap surfaceMap)
+        {
+            if (surfaceSubareaData == null)
+                return ResultStatus.kFail;
+            if (surfaceSubareaData[RoomSurfaceModifiedFields.kDescription])
+                msDescription = surfaceSubareaData.msDescription;
+            if (surfaceSubareaData[RoomSurfaceModifiedFields.kSign])
+                mSignPositive = surfaceSubareaData.mSignPositive;
+            if (surfaceSubareaData[RoomSurfaceModifiedFields.kIgnore])
+                mbIgnore = surfaceSubareaData.mbIgnore;
+            mModifiedMembers.op_Assign(surfaceSubareaData.mModifiedMembers);
+            mbHasMaterialsDataOverride = surfaceSubareaData.mbHasMaterialsDataOverride;
+            if (mbHasMaterialsDataOverride)
+                mMaterialsData.copyFrom(surfaceSubareaData.mMaterialsData);
+            return ResultStatus.kOk;
+        }
+
         public override ResultStatus validateData()
         {
             return ResultStatus.kOk;

@@ -1,0 +1,11 @@
+namespace Jalranix.RrxDataManagers.RrxDeu
+{
+    // The German option records RrxManagerDeu answers for, by their index in the options array
+    // (createData adds the wall record as Type 0 and the floor record as Type 1). Written from
+    // the callers: the decompiled part came without it.
+    public enum DeuComponents
+    {
+        kWallOpenings = 0,
+        kFloorOpenings = 1
+    }
+}
