@@ -331,7 +331,7 @@ namespace Jalranix.BrxData
             // Called first so the string table is loaded before the static lookups below.
             BrxUiCmnStringResources.instance();
             string strType = (mbIsPart) ?
-                BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kPart) :
+                BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kStrPart) :
                 BrxUiCmnStringResources.getString(BrxUiCmnStringResources.EStrings.kElement);
             return string.Format("{0} {1}", strType, mnSubcomponentIndex);
         }
@@ -710,7 +710,7 @@ namespace Jalranix.BrxData
             // The group sits at index 1 with a single tree level.
             pGroupSession.Index = 1;
             pGroupSession.TreeLevels = 1;
-            pFieldsManager.addFieldDefinitionGroup(FieldGroups.kIsolateFoundationGroup, DataType.kBbiIsolatedFoundationSubcomponentData, pGroupSession);
+            pFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiIsolatedFoundation, DataType.kBbiIsolatedFoundationSubcomponentData, pGroupSession);
 
             BrxFieldDefinitionDataInteger pField;		
 
