@@ -236,7 +236,7 @@ namespace Jalranix.RrxApplication
             // We need a shared parameter for the wall surface material type group parameter,
             // otherwise it does not show up in schedules.
             pdefArray.addParameterDefinitionShared( "ParamRoomMaterialType", true, Parameters.kParRbiRoomMaterialType,
-                0, pgroupDef, true, Autodesk.Revit.DB.ParameterType.Text, BuiltInCategory.OST_Rooms, out psharedDef );
+                0, pgroupDef, true, Autodesk.Revit.DB.ParameterType.Text, BuiltInCategory.OST_Rooms, ref psharedDef );
 
             // Set the Texts de and en as Guid
             if( psharedDef != null )
@@ -244,19 +244,14 @@ namespace Jalranix.RrxApplication
                 // German and English use the same GUID here, so the parameter keeps one identity
                 // in every interface language and schedules find it after a language switch.
                 Guid guid_de = new Guid( "045d5346-f7c1-41ee-b872-8a61be0cace4" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
 
                 Guid guid_en = new Guid( "045d5346-f7c1-41ee-b872-8a61be0cace4" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // Add parameter for storing the room book international options as a persistent string in the document.
-            pdefArray.addParameterDefinitionShared(
-                "RoomBookInternationalOptions",
-                Parameters.kParRbiOptions,
-                pgroupDef,
-                BuiltInCategory.OST_ProjectInformation,
-                out psharedDef );
+            pdefArray.addParameterDefinitionShared("RoomBookInternationalOptions", false, Parameters.kParRbiOptions, 0, pgroupDef, false, Autodesk.Revit.DB.ParameterType.Text, BuiltInCategory.OST_ProjectInformation, ref psharedDef);
 
             // Set the Texts de and en as Guid
             if( psharedDef != null )
@@ -264,19 +259,14 @@ namespace Jalranix.RrxApplication
                 // The options string is stored on Project Information under one GUID for both
                 // cultures, so a document saved in one language reads its options in the other.
                 Guid guid_de = new Guid( "a87b56d2-48ac-43b8-a244-535ee90ca65e" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
 
                 Guid guid_en = new Guid( "a87b56d2-48ac-43b8-a244-535ee90ca65e" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // Add parameter for storing the room book international build number as a persistent string in the document.
-            pdefArray.addParameterDefinitionShared(
-                "RoomBookInternationalBuildNumber",
-                Parameters.kParRbiBuildNumber,
-                pgroupDef,
-                BuiltInCategory.OST_ProjectInformation,
-                out psharedDef );
+            pdefArray.addParameterDefinitionShared("RoomBookInternationalBuildNumber", false, Parameters.kParRbiBuildNumber, 0, pgroupDef, false, Autodesk.Revit.DB.ParameterType.Text, BuiltInCategory.OST_ProjectInformation, ref psharedDef);
 
             // Set the Texts de and en as Guid
             if( psharedDef != null )
@@ -284,19 +274,14 @@ namespace Jalranix.RrxApplication
                 // The build number uses the same single GUID in both cultures, so a stored value
                 // is found in every language.
                 Guid guid_de = new Guid( "def84f6b-cf95-4eb0-826f-a2f9dcebd0a2" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
 
                 Guid guid_en = new Guid( "def84f6b-cf95-4eb0-826f-a2f9dcebd0a2" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // Add document level extended data other modules can add data to.
-            pdefArray.addParameterDefinitionShared(
-                "RoomBookQIDExtendedData",
-                Parameters.kParRbiQuantityIdExtendedData,
-                pgroupDef,
-                BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+            pdefArray.addParameterDefinitionShared("RoomBookQIDExtendedData", false, Parameters.kParRbiQuantityIdExtendedData, 0, pgroupDef, false, Autodesk.Revit.DB.ParameterType.Text, BuiltInCategory.OST_SpecialityEquipment, ref psharedDef);
 
             // Set the Texts de and en as Guid
             if( psharedDef != null )
@@ -304,10 +289,10 @@ namespace Jalranix.RrxApplication
                 // This extended-data parameter keeps one GUID in every culture so that other
                 // modules can write to it without regard to the language.
                 Guid guid_de = new Guid( "6ade2624-48e9-46ae-8ee4-35bacb8a0eea" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
 
                 Guid guid_en = new Guid( "6ade2624-48e9-46ae-8ee4-35bacb8a0eea" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The following parameters belong to the RoomQuantities group and are registered here
@@ -325,7 +310,7 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_Rooms, // adding proper category for parameter type of text
-                out psharedDef );
+                ref psharedDef );
 
             // Set the Texts de and en as Guid
             if( psharedDef != null )
@@ -333,44 +318,34 @@ namespace Jalranix.RrxApplication
                 // Only German has a GUID; English is given Guid.Empty, so this parameter has no
                 // English GUID.
                 Guid guid_de = new Guid( "d91024f0-2b2a-4a68-9e28-9ac2bf251110" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 // Guid.Empty is deliberate for en_US; this same pattern is used for the other
                 // RoomQuantities parameters below.
-                psharedDef.set_Guid( Culture.kNeutral, Guid.Empty );
+                psharedDef[Culture.kNeutral] = Guid.Empty;
             }
 
             // Add parameter for storing the room quantities build number as a persistent string in the document.
-            pdefArray.addParameterDefinitionShared(
-                "RoomQuantitiesBuildNumber",
-                Parameters.kParRmqBuildNumber,
-                pgroupDef,
-                BuiltInCategory.OST_ProjectInformation,
-                out psharedDef );
+            pdefArray.addParameterDefinitionShared("RoomQuantitiesBuildNumber", false, Parameters.kParRmqBuildNumber, 0, pgroupDef, false, Autodesk.Revit.DB.ParameterType.Text, BuiltInCategory.OST_ProjectInformation, ref psharedDef);
 
             if( psharedDef != null )
             {
                 // As above, the build number gets a GUID only for German, and English is
                 // Guid.Empty.
                 Guid guid_de = new Guid( "46b09e94-8f3d-4279-a032-f1772c03d933" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
-                psharedDef.set_Guid( Culture.kNeutral, Guid.Empty );
+                psharedDef[Culture.kGerman] = guid_de;
+                psharedDef[Culture.kNeutral] = Guid.Empty;
             }
 
             // Add parameter for storing the room quantities options as a persistent string in the document.
-            pdefArray.addParameterDefinitionShared(
-                "RoomQuantitiesOptions",
-                Parameters.kParRmqOptions,
-                pgroupDef,
-                BuiltInCategory.OST_ProjectInformation,
-                out psharedDef );
+            pdefArray.addParameterDefinitionShared("RoomQuantitiesOptions", false, Parameters.kParRmqOptions, 0, pgroupDef, false, Autodesk.Revit.DB.ParameterType.Text, BuiltInCategory.OST_ProjectInformation, ref psharedDef);
 
             if( psharedDef != null )
             {
                 // The RoomQuantities options get a GUID only for German, and English is
                 // Guid.Empty.
                 Guid guid_de = new Guid( "d97003eb-a107-4933-9b81-720cc49c3eaa" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
-                psharedDef.set_Guid( Culture.kNeutral, Guid.Empty );
+                psharedDef[Culture.kGerman] = guid_de;
+                psharedDef[Culture.kNeutral] = Guid.Empty;
             }
 
             // Create new parameter group for parameters which should only be applied to Room Quantity Schedules.
@@ -391,19 +366,19 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Integer,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
                 // Every schedule parameter in this group is placed under the DATA parameter group,
                 // so all of them appear together in the element properties.
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 // From here on, German and English use different GUIDs, so each culture gets its
                 // own parameter definition. Existing documents rely on these values, so a changed
                 // GUID disconnects the schedules that use it.
                 Guid guid_de = new Guid( "6ebc651b-cd37-4751-acfd-982726c9a51c" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "f5659911-71fc-4c83-9c3d-0960a433fc7d" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The Element ID of the host.
@@ -416,14 +391,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Integer,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "eba4a8fc-c1d1-4853-91e7-be56e94e602e" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "98490f30-044b-4c0f-b462-80bdd44684bc" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The face ID of the host.
@@ -436,14 +411,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Integer,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "149de73a-049b-4494-a2ab-5f55c9b77f95" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "532cd848-fe5d-400b-93ba-b1c4fe15724b" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The name of the host element , e.g. Put Level/Type here.
@@ -456,14 +431,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "2ab1e325-b904-4d7b-b887-bb0a83919b22" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "d9b47c45-ff67-4878-a9ca-31ee8dc5c45e" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The name of the host face , e.g. Ceiling.
@@ -476,14 +451,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "0ea94aa1-908a-46f5-8400-9209c548fc06" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "74b571a2-3e1a-4aae-b24b-b988245aed0e" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The name of the sub area.
@@ -496,14 +471,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "b7a890cb-f6d5-4c92-8fe0-9a39acc8d80c" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "d9f4167d-3f8e-48e3-aef7-e6b15fbf873f" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The name of the sub area face (may change as a region).
@@ -516,14 +491,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "2c6d2cab-f5f9-4fed-8e49-f7a1f8cd305f" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "15dfdda9-9e54-4b55-bb6b-44cfc579a4fe" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The building category name.
@@ -536,14 +511,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "ffb674c2-f448-46e2-adb3-2800ac1d6be0" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "24b0aa70-d326-4f1a-b8db-cbc0cca49f3d" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The building subcategory name.
@@ -556,14 +531,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "aa98002d-cc6b-4532-9799-7b6aa6ee1734" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "25f50746-7115-47f5-8390-61b03eecc218" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The building material name.
@@ -576,17 +551,17 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Material,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 // This parameter is also set up as a project parameter. The material ID below and
                 // the BPQ and BBQ quantity IDs are set up the same way.
                 psharedDef.SetAsProjectParameter = true;
                 Guid guid_de = new Guid( "7a555122-81f8-40f6-8224-1add7ceac7d9" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "961cc2ac-87ef-4c83-8705-1352e838facf" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The room number.
@@ -599,14 +574,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "3e88fed8-8abd-4e40-90e2-75db2132d7c8" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "a479e678-767a-490c-ae53-42c98779adff" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The room name.
@@ -619,14 +594,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "935c1b9f-745e-4076-b075-eb9a07e662dd" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "fd660a83-34ac-443c-9cde-d596fddc89e0" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The room department.
@@ -639,14 +614,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "b9e5e26f-9c80-4628-b325-bc72768f53cf" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "7f396151-8157-4fe6-b103-899e45f80e2b" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The room building category name.
@@ -659,14 +634,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "52403268-07dc-490e-9af3-2650d2e95e0c" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "b1c66949-8289-4b4b-a61b-247ca5200b92" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The room level.
@@ -679,14 +654,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "5b3adb11-bac8-4b13-a31b-d5f2ec313d7f" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "9776d434-cf8d-4538-8f67-f6ecbba4a6a2" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The Element ID of the room.
@@ -699,14 +674,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Integer,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "cda58772-9ddd-4079-aafb-ac8e474e7965" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "9a157508-382b-40e6-b098-09cbbb461ed1" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // HIDDEN: The Element ID of the quantity in the model.
@@ -719,16 +694,16 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Integer,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 // These two GUIDs are written in upper case; Guid parsing ignores case, so they
                 // give the same values as the lower-case spelling.
                 Guid guid_de = new Guid( "CBBE49D7-D3E3-4d74-A86E-3964A7CD70A7" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "146BB9E9-B7B7-4b26-B82D-888AC13D790A" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The building material id.
@@ -741,17 +716,17 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 // Like the finishing material, the material ID is also set up as a project
                 // parameter.
                 psharedDef.SetAsProjectParameter = true;
                 Guid guid_de = new Guid( "6548b8c1-29d3-4303-828f-682853a3b9f6" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "7f63bf6f-0fe6-4ed0-8fdd-e78f4334ddde" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The quantity type
@@ -764,14 +739,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "96c34518-3b1a-47d8-bdf8-b37a3ebe2590" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "0ddc7037-b224-4f56-a8c6-8e4b01077321" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The quantity detection type
@@ -784,14 +759,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "5b954b44-2502-4e69-ab91-89e745a31851" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "f659db89-9306-4ea1-b5ac-1e05c4ae35ee" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The height/depth of a wall or column.
@@ -804,14 +779,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Length,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "643a2eab-8968-424f-a3a9-53d2aa06c6cb" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "2bf2149a-2407-4204-805f-6d13a43d74e8" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The diameter of a column.
@@ -824,14 +799,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Length,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "41759cd7-31f9-44dc-b3ab-9a9a1f8601d6" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "22b78174-a3b3-43b2-83dd-1f428e0a4913" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The quantity measured surface net area.
@@ -844,14 +819,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Area,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "9a62f4d7-da6e-4840-8d5c-3d1b8ffef520" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "a6b4fb74-25fc-4872-ac8d-5a6cf3a74fc1" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The quantity measured surface gross area.
@@ -864,14 +839,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Area,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "6e21dcc0-ed95-453d-9a77-763390853733" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "d5ae2855-5f3d-49f6-9847-1fc79ca27a00" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The quantity measured surface volume area.
@@ -884,14 +859,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Area,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "9bacaa77-fbcc-416a-8af2-c2a05cd4688d" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "d2f45387-9d50-4d99-9ccf-097f9c17697b" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The measurements used to derive the room quantity.
@@ -904,14 +879,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "12f6d876-aa93-472f-b34a-762f355dc788" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "e3f8831e-1e12-4b37-bc92-eaa72f69ceb8" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The inner reveals area.
@@ -924,14 +899,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Area,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "fbf97afb-6d05-46e7-8969-36f5c188a955" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "575ced2f-1abc-47fa-95e2-9732c2aeb54c" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The threshold area.
@@ -944,14 +919,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Area,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "d931eeb0-287a-4322-9175-f179e0f96c6b" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "601f4284-b257-4fd2-afb5-75d1fd0de6f7" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The comments.
@@ -964,14 +939,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "7324e1ac-5f3b-4560-8b9e-9694555f7810" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "4157e97e-3c34-4b23-ae76-e7e4352fe360" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The description.
@@ -984,14 +959,14 @@ namespace Jalranix.RrxApplication
                 true,
                 Autodesk.Revit.DB.ParameterType.Text,
                 BuiltInCategory.OST_SpecialityEquipment,
-                out psharedDef );
+                ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "94dc1296-45fe-41c7-86f3-a43c2316a58e" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "697cf987-a59f-4ab1-b537-17e90ed7ac03" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The count.
@@ -1004,14 +979,14 @@ namespace Jalranix.RrxApplication
               true,
               Autodesk.Revit.DB.ParameterType.Integer,
               BuiltInCategory.OST_SpecialityEquipment,
-              out psharedDef );
+              ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "01a656b2-cfed-4b4e-a524-c18e976b0b16" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "a01f331c-84db-475d-b735-9a1c25cb807e" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The length/width.
@@ -1024,14 +999,14 @@ namespace Jalranix.RrxApplication
               true,
               Autodesk.Revit.DB.ParameterType.Length,
               BuiltInCategory.OST_SpecialityEquipment,
-              out psharedDef );
+              ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "24e58504-5181-4911-9102-c3bf35ca8b7f" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "c441b20f-26af-499b-bd3d-3a2f6d4e2b0a" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The project name.
@@ -1044,14 +1019,14 @@ namespace Jalranix.RrxApplication
               true,
               Autodesk.Revit.DB.ParameterType.Text,
               BuiltInCategory.OST_SpecialityEquipment,
-              out psharedDef );
+              ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "c151876d-cf1f-44ff-9706-8e0ab7ab79f2" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "b1799f4b-66a7-4aa6-a85b-48bfd5360f5f" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The link name.
@@ -1064,31 +1039,26 @@ namespace Jalranix.RrxApplication
               true,
               Autodesk.Revit.DB.ParameterType.Text,
               BuiltInCategory.OST_SpecialityEquipment,
-              out psharedDef );
+              ref psharedDef );
             if( psharedDef != null )
             {
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_DATA;
                 Guid guid_de = new Guid( "fa5f1a17-e8c0-43be-bf4d-7714c37a567c" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "d6ffab03-b2a2-447a-9a25-55f87463ec25" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // The area calculation options.
-            pdefArray.addParameterDefinitionShared(
-                "AreaCalculationOptions",
-                Parameters.kParACIAreaCalculationOptions,
-                pgroupDef,
-                BuiltInCategory.OST_ProjectInformation,
-                out psharedDef );
+            pdefArray.addParameterDefinitionShared("AreaCalculationOptions", false, Parameters.kParACIAreaCalculationOptions, 0, pgroupDef, false, Autodesk.Revit.DB.ParameterType.Text, BuiltInCategory.OST_ProjectInformation, ref psharedDef);
             if( psharedDef != null )
             {
                 // The area calculation options live on Project Information with the same GUID for
                 // both cultures, like the other options strings.
                 Guid guid_de = new Guid( "2521E50D-21B9-4c00-987C-EEFB8E9A91B4" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "2521E50D-21B9-4c00-987C-EEFB8E9A91B4" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // Add ACI material and style extended data parameter.
@@ -1126,17 +1096,17 @@ namespace Jalranix.RrxApplication
               true,
               Autodesk.Revit.DB.ParameterType.Text,
               BuiltInCategory.OST_SpecialityEquipment,
-              out psharedDef );
+              ref psharedDef );
             if( psharedDef != null )
             {
                 // Building-part entries go under BUILDING_PART_DATA, not DATA, which keeps them
                 // apart from the room-quantity schedule parameters.
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.BUILDING_PART_DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 psharedDef.SetAsProjectParameter = true;
                 Guid guid_de = new Guid( "968D211D-44B8-4126-A5D8-8F87E1D4CC46" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "310be0bd-6647-4446-935f-9a6e913cd56c" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // Register parameter groups.
@@ -1159,17 +1129,17 @@ namespace Jalranix.RrxApplication
               true,
               Autodesk.Revit.DB.ParameterType.Text,
               BuiltInCategory.OST_SpecialityEquipment,
-              out psharedDef );
+              ref psharedDef );
             if( psharedDef != null )
             {
                 // The building-book quantity ID also uses BUILDING_PART_DATA and is set up as a
                 // project parameter.
-                psharedDef.RevitParameterGroup = (BuiltInParameterGroup)ERevitParameterGroup.BUILDING_PART_DATA;
+                psharedDef.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
                 psharedDef.SetAsProjectParameter = true;
                 Guid guid_de = new Guid( "a5462065-bd2f-49c1-90ff-3d9848de5511" );
-                psharedDef.set_Guid( Culture.kGerman, guid_de );
+                psharedDef[Culture.kGerman] = guid_de;
                 Guid guid_en = new Guid( "0D8C8344-03B4-4CD0-AB17-7264CFEA3E0F" );
-                psharedDef.set_Guid( Culture.kNeutral, guid_en );
+                psharedDef[Culture.kNeutral] = guid_en;
             }
 
             // Everything seems ok.

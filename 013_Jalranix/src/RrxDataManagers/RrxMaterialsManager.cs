@@ -426,7 +426,7 @@ namespace Jalranix.RrxDataManagers
 			if (mParameterDefinitionRoomMaterialStyle == null)
 			{
 				RrxParameterDefinition def = null;
-				RrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.kRbiRoomMaterialsStyle, ref def);
+				RrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.kParRbiRoomMaterialType, ref def);
 				mParameterDefinitionRoomMaterialStyle = def as RrxParameterDefinitionShared;
 			}
 		}
@@ -434,7 +434,7 @@ namespace Jalranix.RrxDataManagers
 		private RrxParameterDefinitionShared getRmqParameterDefinitionRoomMaterialType()
 		{
 			RrxParameterDefinition def = null;
-			RrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.kRmqRoomMaterialsStyle, ref def);
+			RrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.kParRmqRoomMaterialType, ref def);
 			return def as RrxParameterDefinitionShared;
 		}
 

@@ -8,7 +8,7 @@ using Jalranix.RrxEnums;
 
 namespace Jalranix.RrxApplication
 {
-    public class RrxExternalCommand : IDisposable
+    public partial class RrxExternalCommand : IDisposable
     {
         /// <summary>
         /// Static, so one active command and one warnings switch are shared by every instance.

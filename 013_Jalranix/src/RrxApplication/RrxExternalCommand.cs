@@ -1,0 +1,44 @@
+using Autodesk.Revit.DB;
+using Autodesk.Revit.UI;
+using Jalranix.RrxEnums;
+using Jalranix.RrxUtils;
+
+namespace Jalranix.RrxApplication
+{
+    /// <summary>
+    /// The command driver of the module commands (the rest of the class stands in 014). Written
+    /// from the callers, following the Brx command driver: the decompiled part came without it.
+    /// </summary>
+    public partial class RrxExternalCommand
+    {
+        /// <summary>
+        /// Runs the command as the host calls it: sets up the context of the project, tells the
+        /// applications that a command starts, runs run() and tells them that it ended.
+        /// </summary>
+        protected Result init(Projects project, ExternalCommandData commandData, ref string message, ElementSet elements)
+        {
+            mCommandData = commandData;
+            msMessage = message;
+            mElements = elements;
+            mApplication = externalApplication();
+            mActiveCommand = this;
+
+            using (RrxContext context = new RrxContext(project, commandData.Application, true))
+            {
+                RrxApplicationManager.instance().commandStarted(mApplication);
+                try
+                {
+                    mResult = run();
+                }
+                finally
+                {
+                    RrxApplicationManager.instance().commandEnded(mApplication);
+                    mActiveCommand = null;
+                }
+            }
+
+            message = msMessage;
+            return mResult;
+        }
+    }
+}
