@@ -945,7 +945,7 @@ namespace Jalranix.BrxData
 				pGroupDefinition.Index = 0;
 
 				// add connection fieldgroup with this data
-				eStatus = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kFieldGroupBbiFloorLayerSubarea, DataType.kBbiFloorLayerSubareaData, pGroupDefinition);
+				eStatus = pFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiFloorLayerSubarea, DataType.kBbiFloorLayerSubareaData, pGroupDefinition);
 
 				// now add fields with registered kFieldGroupBbiFloorLayerSubarea
 				var pDefinitionDataCount = new BrxFieldDefinitionDataInteger();
@@ -1070,7 +1070,7 @@ namespace Jalranix.BrxData
 					pDefinitionDataQuantityType.UiIndex = 16;
 					pDefinitionDataQuantityType.DataIndex = (int)BrxFloorLayerSubareaData.EFields.kQuantityType;
 					pDefinitionDataQuantityType.UiEditable = true;
-					pDefinitionDataQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnum;
+					pDefinitionDataQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
 					pDefinitionDataQuantityType.EnumHandleData = new BrxBuildingPartTypeEnumHandleData();
 					// The quantity-type field doubles as the child-type selector, with the subarea
 					// type as the value for main data.

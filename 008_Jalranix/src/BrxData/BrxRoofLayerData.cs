@@ -1248,7 +1248,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             brxFieldDefinitionGroupData.Name.set("FieldGroupBbiRoofLayer", false, Modules.kNone, Culture.kInvalid);
             brxFieldDefinitionGroupData.Index = 1;
             brxFieldDefinitionGroupData.TreeLevels = 1;
-            resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kRoofLayerGroup,
+            resultStatus = brxFieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiBasicRoofLayer,
                 DataType.kBbiBasicRoofLayerData, brxFieldDefinitionGroupData);
             BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId =
                 new BrxFieldDefinitionDataElementId();
@@ -1425,7 +1425,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataInteger.DataIndex = 6;
                 brxFieldDefinitionDataInteger.UiEditable = false;
                 brxFieldDefinitionDataInteger.UiFormatType =
-                    BrxFieldDefinitionDataInteger.EFormatType.kFormatTypeEnum;
+                    BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
                 brxFieldDefinitionDataInteger.EnumHandleData = enumHandleData;
                 resultStatus = brxFieldsManager.addFieldDefinition(Fields.kRoofLayers_QuantityType,
                     brxFieldDefinitionDataInteger);
