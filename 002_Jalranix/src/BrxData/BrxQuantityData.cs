@@ -176,9 +176,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         // During an update, calculated fields are not copied, so they keep the values computed for
         // this record.
         if (context == (int)NewDataAdditionalContext.kUpdateInProgress &&
-              (fieldDataSrc.FieldDefinitionData.FieldType == FieldTypes.CalculationField ||
-                fieldDataSrc.FieldDefinitionData.FieldType == FieldTypes.CalculationFieldExt ||
-                  fieldDataSrc.FieldDefinitionData.FieldType == FieldTypes.CalculationFieldExtNotRecursive))
+              fieldDataSrc.FieldDefinitionData.FieldCalculationData != null)
           continue;
 
         // The copy stops at the first definition mismatch, and fields before it remain copied. In
@@ -318,7 +316,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
           if (fieldDefinitionQuantityDataArray != null &&
-                fieldDefinitionQuantityDataArray.FormatType == DataArrayFormat.kWorkBook)
+                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
             continue;
         }
 
@@ -391,7 +389,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             {
               BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
               if (fieldDefinitionQuantityDataArray != null &&
-                    fieldDefinitionQuantityDataArray.FormatType == DataArrayFormat.kWorkBook)
+                    fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
               {
                 fieldDefinitionData.setDataToDialog(context);
               }
@@ -447,7 +445,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
           if (fieldDefinitionQuantityDataArray != null &&
-                fieldDefinitionQuantityDataArray.FormatType == DataArrayFormat.kWorkBook)
+                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
             continue;
         }
 
@@ -471,7 +469,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
           if (fieldDefinitionQuantityDataArray != null &&
-                fieldDefinitionQuantityDataArray.FormatType == DataArrayFormat.kWorkBook)
+                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
             fieldDefinitionData.getDataFromDialog(context);
         }
       }
@@ -667,7 +665,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         if (dataPropertiesContext.SkipCalculation)
         {
           BrxFieldDefinitionData fieldDefinitionDataTemp = context.FieldDefinitionData;
-          if(fieldDefinitionDataTemp != null && fieldDefinitionDataTemp.FieldType == FieldTypes.CalculationField && !dataPropertiesContext.IgnoreData)
+          if(fieldDefinitionDataTemp != null && fieldDefinitionDataTemp.FieldCalculationData != null && !dataPropertiesContext.IgnoreData)
               context.IntValue = 0;
             else
               context.IntValue = 1;
