@@ -324,14 +324,14 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       }
 
       // Backfill and the workbook pass are skipped while a command is initializing.
-      if (context.Type != PropertiesContextType.kInitCommand)
+      if (context.Type != PropertiesContextType.kInitContext)
       {
         setAdditionalDataToDialog(context);
 
         var contextBackup = new BrxPropertiesContext(context.Properties);
         try
         {
-          contextBackup.Type = PropertiesContextType.kCmnBackupLoad;
+          contextBackup.Type = PropertiesContextType.kPropertyRestoreOldData;
           groupSize = dataInfoArray.DataInfoArray.size();
           // DataNotAvailable is raised while properties with fewer values than rows are refilled.
           // This stops sub-data propagation in updateFieldPropertyValue from firing on partial
@@ -361,7 +361,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
                   }
 
                   // Every processed property is replayed through onPropertyModified with a
-                  // kCmnBackupLoad context. This lets dependent state be rebuilt from the loaded
+                  // restore-old-data context. This lets dependent state be rebuilt from the loaded
                   // values.
                   if(fieldDefinitionData != null || (fieldDefinitionData = BrxFieldsManager.instance().getFieldDefinition(propertyField.DataField)) != null)
                     if(fieldDefinitionData.UiProcessModified)
@@ -516,19 +516,18 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         if (context == null)
           return ResultStatus.kInvalidInput;
 
-        // Override handling is staged by context.Type. kCmnChangeStatus detects a conflict,
-        // kCmnOverrideConfirmDialog asks the user, and kCmnOverrideConfirmApply records the
-        // override. These stages are meant to run in this order for a single edit.
-        if (context.Type == PropertiesContextType.kCmnChangeStatus)
+        // Override handling is staged by context.Type: the conflict check detects a conflict,
+        // the conflict dialog asks the user, and setting the override records it. These stages are meant to run in this order for a single edit.
+        if (context.Type == PropertiesContextType.kEventMenuItemSetOverride_CheckFieldOverrideConflict)
         {
           if (fieldCalculationData != null && fieldCalculationData.isChildMainToParentNetSyncronized())
             result = checkCalculatedFieldOverrideConflict(fieldDefinitionData, context);
         }
-        else if (context.Type == PropertiesContextType.kCmnOverrideConfirmDialog)
+        else if (context.Type == PropertiesContextType.kEventMenuItemSetOverride_ShowDialogFieldOverrideConflict)
         {
           result = showDialogCalculatedFieldOverrideConflict(context);
         }
-        else if (context.Type == PropertiesContextType.kCmnOverrideConfirmApply)
+        else if (context.Type == PropertiesContextType.kEventMenuItemSetOverride)
         {
           // The field is looked up by the definition's DataIndex, so DataIndex must be a valid
           // position in mFieldArray.
@@ -557,11 +556,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
           if (fieldData != null)
             fieldData.ValueNotSet = false;
         }
-        else if (context.Type == PropertiesContextType.kCmnOverrideResetField)
+        else if (context.Type == PropertiesContextType.kEventMenuItemRemoveOverride)
         {
           result = removeFieldOverride(fieldDefinitionData, propertyModified, context);
         }
-        else if (context.Type == PropertiesContextType.kCmnUpdateField)
+        else if (context.Type == PropertiesContextType.kPropertyModifiedSetDataToDialog)
         {
           result = updateFieldPropertyValue(propertyModified, context);
         }
@@ -650,7 +649,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus process(ProcessType processType, BrxProcessContextData context)
     {
-      if (processType == ProcessType.kUiPropertyModifiable)
+      if (processType == ProcessType.kUiReadOnly)
       {
         if (context == null)
           return ResultStatus.kInvalidInput;
@@ -763,7 +762,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             context.IntValue = 0;
         }
       }
-      else if (processType == ProcessType.kUiPropertyResettable)
+      else if (processType == ProcessType.kUiCanBeOverriden)
       {
         int contextOverride = -1;
 
@@ -1897,16 +1896,16 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
               consultContext.FieldDefinitionData = fieldDefinitionData;
 
-              result = process(ProcessType.kUiPropertyModifiable, consultContext);
+              result = process(ProcessType.kUiReadOnly, consultContext);
               if (result == ResultStatus.kOk)
               {
                 // The read-only mark follows the modifiable query. The overridden mark is set only
                 // when the edited boolean value is false and the field is resettable. ValueCurrent
                 // must be a bool or the cast throws.
                 uiPropertyGridView.setStatus(property, PropertyStatus.kUiReadOnly, (consultContext.IntValue == 1));
-                result = process(ProcessType.kUiPropertyResettable, consultContext);
+                result = process(ProcessType.kUiCanBeOverriden, consultContext);
 
-                uiPropertyGridView.setStatus(property, PropertyStatus.kUiOverriden, (((bool)propertyValue.ValueCurrent) == false && consultContext.IntValue == 1));
+                uiPropertyGridView.setStatus(property, PropertyStatus.kForceValueModified, (((bool)propertyValue.ValueCurrent) == false && consultContext.IntValue == 1));
               }
             }
           }
@@ -2398,7 +2397,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         if (uiPropertyGridView == null)
           return ResultStatus.kInvalidInput;
 
-        propertiesContext.Type = PropertiesContextType.kCmnUpdateAllFields;
+        propertiesContext.Type = PropertiesContextType.kRedisplayGridData;
 
         if (childDataArray == null)
         {
@@ -2561,7 +2560,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             properties.setCurrentRowById(currQuantityData.getDataId((int)NewDataAdditionalContext.kUpdateDataChange));
 
             currQuantityData.getFieldValue(parentFieldDefinitionData.DataIndex, ref percentageValue);
-            propertiesContext.Type = PropertiesContextType.kCmnUpdateAllFields;
+            propertiesContext.Type = PropertiesContextType.kRedisplayGridData;
             result = propertyModified.setValueCurrent(percentageValue, propertiesContext);
 
             // restore current row
@@ -2605,7 +2604,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
                 if (dataCollection == null)
                   return ResultStatus.kInvalidInput;
 
-                additonalPropertiesContext.Type = PropertiesContextType.kCmnUpdateAllFields;
+                additonalPropertiesContext.Type = PropertiesContextType.kRedisplayGridData;
 
                 // read data and put it into dialog one
                 properties.getDataFromDialog(dataCollection);
