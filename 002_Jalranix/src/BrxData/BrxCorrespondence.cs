@@ -1,5 +1,5 @@
-// No copy of these classes stands in any family: written from their caller
-// (BrxQuantityDataArray), which copies and matches quantity data under these contexts.
+// No copy of these types stands in any family: written from their callers (BrxQuantityDataArray,
+// BrxQuantityData), which copy and match quantity data under these contexts.
 namespace Jalranix.BrxData
 {
     /// <summary>The contexts copyFrom takes.</summary>
@@ -14,5 +14,14 @@ namespace Jalranix.BrxData
     {
         /// <summary>The data's own id (not the layer-index context 2).</summary>
         public const int GuidData = 0;
+    }
+
+    /// <summary>The contexts quantity data is copied and identified under during an update.</summary>
+    public enum NewDataAdditionalContext
+    {
+        /// <summary>The id a record's grid row is found by (context -1).</summary>
+        kUpdateDataChange = -1,
+        /// <summary>A copy made while an update runs: calculated fields are not copied.</summary>
+        kUpdateInProgress = 1,
     }
 }

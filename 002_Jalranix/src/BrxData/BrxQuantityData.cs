@@ -595,7 +595,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       BrxFieldsManager fieldManager;
 
       var dataType = getDataType();
-      var qcd = BrxBrxQuantityConfigurationManager.instance().getQuantityConfigurationData(dataType);
+      var qcd = Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().getQuantityConfigurationData(dataType);
       if ( qcd == null )
         return ResultStatus.kNotFound;
 
