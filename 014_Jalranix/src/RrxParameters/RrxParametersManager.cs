@@ -87,6 +87,40 @@ namespace Jalranix.RrxParameters
             return ResultStatus.kOk;
         }
 
+        /// <summary>
+        /// The element's parameter of that name; kNotFound when it has none.
+        /// </summary>
+        public ResultStatus getParameter(Element elem, string name, ref string value)
+        {
+            Parameter parameter = elem == null ? null : elem.LookupParameter(name);
+            if (parameter == null)
+                return ResultStatus.kNotFound;
+            value = parameter.AsString();
+            if (value == null)
+                value = string.Empty;
+            return ResultStatus.kOk;
+        }
+
+        public ResultStatus getParameter(Element elem, string name, ref double value)
+        {
+            Parameter parameter = elem == null ? null : elem.LookupParameter(name);
+            if (parameter == null)
+                return ResultStatus.kNotFound;
+            value = parameter.AsDouble();
+            return ResultStatus.kOk;
+        }
+
+        public ResultStatus setParameter(Element elem, string name, string value)
+        {
+            Parameter parameter = elem == null ? null : elem.LookupParameter(name);
+            if (parameter == null)
+                return ResultStatus.kNotFound;
+            if (parameter.IsReadOnly)
+                return ResultStatus.kNotModified;
+            parameter.Set(value);
+            return ResultStatus.kOk;
+        }
+
         public ResultStatus checkParameterDefinition(Element elem, Parameters parameterId)
         {
             return checkParameterDefinitions(elem, parameterId, parameterId);

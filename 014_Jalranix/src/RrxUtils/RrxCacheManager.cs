@@ -108,6 +108,46 @@ namespace Jalranix.RrxUtils
         }
 
         /// <summary>
+        /// Appends the elements (and types) of the category to elements, with those of the linked
+        /// documents where bIncludeLinks is set.
+        /// </summary>
+        public static ResultStatus getElementsByCategory(BuiltInCategory category, bool bIncludeElements, bool bIncludeTypes, bool bIncludeLinks, ref List<Element> elements)
+        {
+            if (elements == null)
+            {
+                elements = new List<Element>();
+            }
+            Document document = RrxContext.currentContext().document();
+            if (document == null)
+            {
+                return ResultStatus.kInvalidInput;
+            }
+            List<Document> documents = new List<Document> { document };
+            if (bIncludeLinks)
+            {
+                foreach (RevitLinkInstance link in new FilteredElementCollector(document).OfClass(typeof(RevitLinkInstance)))
+                {
+                    if (link.GetLinkDocument() != null)
+                    {
+                        documents.Add(link.GetLinkDocument());
+                    }
+                }
+            }
+            foreach (Document doc in documents)
+            {
+                if (bIncludeElements)
+                {
+                    elements.AddRange(new FilteredElementCollector(doc).WhereElementIsNotElementType().OfCategory(category).ToElements());
+                }
+                if (bIncludeTypes)
+                {
+                    elements.AddRange(new FilteredElementCollector(doc).WhereElementIsElementType().OfCategory(category).ToElements());
+                }
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
         /// Appends the ids of the elements and/or element types of the given class to elements.
         /// </summary>
         public static ResultStatus getElementsByClass(Type type, bool bIncludeElements, bool bIncludeTypes, RrxElementIdArray elements)
