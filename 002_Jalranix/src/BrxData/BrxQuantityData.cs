@@ -245,7 +245,10 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         BrxPropertyArray propertyField = properties.getAt(i) as BrxPropertyArray;
         if (propertyField != null)
-          properties.add(propertyField, propertyField.Index);
+        {
+          int index = propertyField.Index;
+          properties.add(propertyField, ref index);
+        }
       }
 
       return ResultStatus.kOk;
@@ -721,7 +724,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             else if (context.FoundData)
             {
               // Value is always enabled in search dialog
-              if (fieldDefinitionData.FieldType == FieldTypes.TypeName)
+              if ((int)fieldDefinitionData.DataField == (int)GeneralFields.kTypeName)
                 context.IntValue = 1;
             }
 
@@ -743,11 +746,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
           int genericOverride = -1;
 
-          getGeneralFieldValueExt((int)Fields.Overriden, ref genericOverride);
+          getGeneralFieldValueExt((int)Fields.kBbiHaveOverride, ref genericOverride);
 
           // A record whose Overriden field holds the TypeId code is editable only in fields
           // already overridden. Fields that are not yet overridden stay read-only.
-          if (genericOverride == (int)Fields.TypeId)
+          if (genericOverride == (int)YesNo.kNo)
           {
             int modifiedFieldsPos = 0;
             if (mModifiedFields.find((int)fieldDefinitionData.DataField, 0, ref modifiedFieldsPos))
@@ -758,7 +761,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
           // InstanceId in Overriden makes every field editable unless the data is ignored. This
           // applies after the rules above.
-          if((genericOverride == (int)Fields.InstanceId) && !dataPropertiesContext.IgnoreData)
+          if((genericOverride == (int)YesNo.kYes) && !dataPropertiesContext.IgnoreData)
             context.IntValue = 0;
         }
       }
@@ -766,11 +769,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       {
         int contextOverride = -1;
 
-        getGeneralFieldValueExt((int)Fields.Overriden, ref contextOverride);
+        getGeneralFieldValueExt((int)Fields.kBbiHaveOverride, ref contextOverride);
 
         // For InstanceId-level overrides no field offers a reset. Otherwise the definition
         // decides. context must be non-null here because it is not checked in this branch.
-        if (contextOverride == (int)Fields.InstanceId)
+        if (contextOverride == (int)YesNo.kYes)
         {
           context.IntValue = 0;
         }
@@ -1968,7 +1971,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             // levelName is reused across iterations. If a record's getter leaves it unchanged, the
             // previous record's level is compared instead. String.Compare treats two nulls as
             // equal, so a null sLevelName matches records whose level stays null.
-            quantityData.getGeneralFieldValueExt((int)Fields.Level, ref levelName);
+            quantityData.getGeneralFieldValueExt((int)GeneralFields.kLevel, ref levelName);
             if (String.Compare(levelName, sLevelName) != 0)
               continue;
           }
@@ -1989,7 +1992,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             // The hidden check runs only while validData is still true. Once one record returns a
             // status other than kOK, kOverriden or kValueNotSet, validData stays false for the
             // rest of the loop, and later records are counted even if they are hidden.
-            result = quantityData.getGeneralFieldValueExt((int)Fields.Hide, ref hide);
+            result = quantityData.getGeneralFieldValueExt((int)GeneralFields.kIgnore, ref hide);
             switch (result)
             {
               case ResultStatus.kOk:
@@ -2069,11 +2072,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       if (mModifiedFields == null)
         return ResultStatus.kInvalidInput;
 
-      result = getGeneralFieldValueExt((int)Fields.Overriden, ref genericOverride);
+      result = getGeneralFieldValueExt((int)Fields.kBbiHaveOverride, ref genericOverride);
 
       // InstanceId-level overrides report an empty list, matching isOverriden returning false.
       if(result == ResultStatus.kOk || result == ResultStatus.kValueOverridden)
-        if (genericOverride == (int)Fields.InstanceId)
+        if (genericOverride == (int)YesNo.kYes)
         {
           overridenFields = "";
           return result;
@@ -2138,10 +2141,10 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       // Do not read overriden fields for quantity data
       int genericOverride = -1;
 
-      result = getGeneralFieldValueExt((int)Fields.Overriden, ref genericOverride);
+      result = getGeneralFieldValueExt((int)Fields.kBbiHaveOverride, ref genericOverride);
 
       if (result == ResultStatus.kOk || result == ResultStatus.kValueOverridden)
-        if (genericOverride == (int)Fields.InstanceId)
+        if (genericOverride == (int)YesNo.kYes)
         {
           overrideList.Clear();
           return result;
@@ -2174,10 +2177,10 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       // Do not read overriden fields for quantity data
       int contextOverride = -1;
 
-      getGeneralFieldValueExt((int)Fields.Overriden, ref contextOverride);
+      getGeneralFieldValueExt((int)Fields.kBbiHaveOverride, ref contextOverride);
 
       // InstanceId-level overrides never count as overridden fields.
-      if (contextOverride == (int)Fields.InstanceId)
+      if (contextOverride == (int)YesNo.kYes)
         return false;
 
       // Any of our properties are overriden
@@ -2207,7 +2210,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         if (fieldDefinitionGroupData != null && fieldDefinitionGroupData.ChildDataArrayFieldDefinitionData != null)
           getChildDataArray(ref childDataArray);
         else
-          getGeneralFieldValueExt((int)Fields.ChildDataArray, ref childDataArray);
+          getGeneralFieldValueExt((int)GeneralFields.kSubDataArray, ref childDataArray);
 
         if (childDataArray != null)
         {
@@ -2671,7 +2674,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
         // If data is not available, several other properties depend
         // on the one that got the data
-        if (fieldDefinitionData.UiApplyToSubDataField != FieldTypes.kInvalid && context.DataNotAvailable == false)
+        if (fieldDefinitionData.UiApplyToSubDataField != Fields.kInvalid && context.DataNotAvailable == false)
           result = fieldDefinitionData.applyToSubDataField(propertyModified, context);
 
         properties = context.Properties;

@@ -116,13 +116,13 @@ namespace Jalranix.CyvivikUi
                 return 0;
             if (cult == Culture.kGerman)
                 return 1;
-            if (cult == Culture.eRussian)
+            if (cult == Culture.kRussian)
                 return 2;
-            if (cult == Culture.ePolish)
+            if (cult == Culture.kPolish)
                 return 3;
-            if (cult == Culture.ePortugueseBrazil)
+            if (cult == Culture.kBrazil)
                 return 4;
-            if (cult == Culture.eFrench)
+            if (cult == Culture.kFrench)
                 return 5;
             return 0;
         }

@@ -184,6 +184,11 @@ namespace Jalranix.BrxUi
          return null;
       }
 
+      /// <summary>Help file and page of the dialog; none by default.</summary>
+      public virtual void getHelpPage(ref string helpFileName, ref string helpPage)
+      {
+      }
+
       /// <summary>
       /// This runs the dialog modally. If a highlight or selection prompt closes the dialog chain,
       /// the loop performs the prompt and shows the dialog again. Cleanup and the callbacks to the

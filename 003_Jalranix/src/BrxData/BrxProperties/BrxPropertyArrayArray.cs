@@ -82,6 +82,7 @@ namespace Jalranix.BrxData.BrxProperties
         protected System.Windows.Forms.DataGridView mDataGridView;
         protected int mnInfo;
         protected System.Windows.Forms.ImageList mImageList;
+        protected int mnPropertyGroupSize;
 
         /// <summary>
         /// Groups sort by name (context -1) and by their Index (context 0); the row info stays in
@@ -740,6 +741,14 @@ namespace Jalranix.BrxData.BrxProperties
                 System.GC.KeepAlive(this);
                 return null;
             }
+        }
+
+        /// <summary>
+        /// Sets the number of property groups, taken once all fields have made their groups.
+        /// </summary>
+        public void setPropertyGroupSize(int size)
+        {
+            this.mnPropertyGroupSize = size;
         }
 
         /// <summary>
