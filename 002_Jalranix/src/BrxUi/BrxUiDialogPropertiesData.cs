@@ -5,13 +5,14 @@ using Jalranix.BrxUtils;
 using Jalranix.BrxData.BrxProperties;
 using Jalranix.BrxDataManagers;
 using Jalranix.BrxEnums;
+using Jalranix.CyvivikUi;
 
 namespace Jalranix.BrxUi
 {
     public class BrxUiDialogPropertiesData : BrxIDataPropertiesEditor, IDisposable
     {
-        protected BrxUiComboBoxExtended mDlgProp_ComboBoxFamily;    // Controls.
-        protected BrxUiComboBoxExtended mDlgProp_ComboBoxType;      // Controls.
+        protected CyvivikUiComboBoxExtended mDlgProp_ComboBoxFamily;    // Controls.
+        protected CyvivikUiComboBoxExtended mDlgProp_ComboBoxType;      // Controls.
         protected Button mDlgProp_ButtonLoad;                       // Controls.
         protected Button mDlgProp_ButtonDuplicate;                  // Controls.
         protected Button mDlgProp_ButtonRename;                     // Controls.
@@ -319,12 +320,12 @@ namespace Jalranix.BrxUi
             {
                 mDialog.addControlToWindowState(dataGridView);
             }
-            BrxUiComboBoxExtended comboBoxFamily = mDlgProp_ComboBoxFamily;
+            CyvivikUiComboBoxExtended comboBoxFamily = mDlgProp_ComboBoxFamily;
             if (comboBoxFamily != null)
             {
                 mDialog.addControlToWindowState(comboBoxFamily);
             }
-            BrxUiComboBoxExtended comboBoxType = mDlgProp_ComboBoxType;
+            CyvivikUiComboBoxExtended comboBoxType = mDlgProp_ComboBoxType;
             if (comboBoxType != null && mbAddControlToWindowState_ComboBoxType)
             {
                 mDialog.addControlToWindowState(comboBoxType);
@@ -407,7 +408,7 @@ namespace Jalranix.BrxUi
         }    
 
         // BrxUiDialogPropertiesData.
-        public void setDialogControls(Button OK, Button Cancel, Button Help, BrxUiComboBoxExtended comboBoxFamily, BrxUiComboBoxExtended comboBoxType, Button buttonLoad, Button buttonDuplicate, Button buttonRename, Button buttonDelete, BrxUiPropertyListView dataGridView, bool loadButtonDisabled)
+        public void setDialogControls(Button OK, Button Cancel, Button Help, CyvivikUiComboBoxExtended comboBoxFamily, CyvivikUiComboBoxExtended comboBoxType, Button buttonLoad, Button buttonDuplicate, Button buttonRename, Button buttonDelete, BrxUiPropertyListView dataGridView, bool loadButtonDisabled)
         {
             // Sets this class' controls. Overwrite this and the called methods if you need more controls.
             BrxUiDialog dlg = mDialog;
@@ -463,7 +464,7 @@ namespace Jalranix.BrxUi
             }
         }
 
-        public void setDialogControls(Button OK, Button Cancel, Button Help, BrxUiComboBoxExtended comboBoxFamily, BrxUiComboBoxExtended comboBoxType, Button buttonLoad, Button buttonDuplicate, Button buttonRename, Button buttonDelete, BrxUiPropertyListView dataGridView)
+        public void setDialogControls(Button OK, Button Cancel, Button Help, CyvivikUiComboBoxExtended comboBoxFamily, CyvivikUiComboBoxExtended comboBoxType, Button buttonLoad, Button buttonDuplicate, Button buttonRename, Button buttonDelete, BrxUiPropertyListView dataGridView)
         {
             setDialogControls(OK, Cancel, Help, comboBoxFamily, comboBoxType, buttonLoad, buttonDuplicate, buttonRename, buttonDelete, dataGridView,false);
         }
@@ -741,7 +742,7 @@ namespace Jalranix.BrxUi
             if (null == sFamily)
                 return ResultStatus.eNoDialog;
 
-            BrxUiComboBoxExtended cbFam = mDlgProp_ComboBoxFamily;
+            CyvivikUiComboBoxExtended cbFam = mDlgProp_ComboBoxFamily;
             if (null == cbFam)
                 return ResultStatus.eNoDialog;
 
@@ -761,7 +762,7 @@ namespace Jalranix.BrxUi
             if (null == sTbl1000)
                 return sFamName;
 
-            BrxUiComboBoxExtended cbFam = mDlgProp_ComboBoxFamily;
+            CyvivikUiComboBoxExtended cbFam = mDlgProp_ComboBoxFamily;
             if (null == cbFam)
                 return sFamName;
 
