@@ -286,6 +286,49 @@ namespace Jalranix.RrxData
 			return ResultStatus.kOk;
 		}
 
+		/// <summary>
+		/// Fills the four groups createProperties builds: the source of each material set and its
+		/// material names in the "_Custom_" entry. Written from the callers, the reverse of
+		/// getDataFromDialog: the decompiled class came without it.
+		/// </summary>
+		public virtual ResultStatus setDataToDialog(RrxPropertyArrayArray properties, bool bAdd)
+		{
+			if (properties == null)
+			{
+				return ResultStatus.kError;
+			}
+			properties.beginSetingData(this, bAdd);
+			setMaterialsToDialog(properties, RrxUiStringResources.EStrings.kMaterialType_PropGroupWall, mWallMaterials, bAdd);
+			setMaterialsToDialog(properties, RrxUiStringResources.EStrings.kMaterialType_PropGroupFloor, mFloorMaterials, bAdd);
+			// The ceiling group shows the slab material set.
+			setMaterialsToDialog(properties, RrxUiStringResources.EStrings.kMaterialType_PropGroupCeiling, mSlabMaterials, bAdd);
+			setMaterialsToDialog(properties, RrxUiStringResources.EStrings.kMaterialType_PropGroupRoomCircumference, mCircumferenceMaterials, bAdd);
+			return ResultStatus.kOk;
+		}
+
+		private static void setMaterialsToDialog(RrxPropertyArrayArray properties, RrxUiStringResources.EStrings group, RrxMaterialsData materials, bool bAdd)
+		{
+			RrxPropertyArray pArray = null;
+			properties.getPropertyArray(ref pArray, RrxUiStringResources.getString(group));
+			if (pArray == null)
+			{
+				return;
+			}
+			using (RrxPropertyParameters parameters = new RrxPropertyParameters())
+			{
+				parameters.setStringValue(RrxUiConvertRmq.materialSourceToString(materials.Source), bAdd, false, false);
+				RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropSource), pArray, parameters);
+				RrxPropertyMultiple multiProperty = pArray.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_PropMaterials)) as RrxPropertyMultiple;
+				if (multiProperty != null)
+				{
+					string names = string.Empty;
+					RrxMaterialsManager.instance().convertMaterialElementArrayToNames(materials.Materials, ref names);
+					parameters.setStringValue(names, bAdd, false, false);
+					RrxPropertyBase.setPropertyValue("_Custom_", multiProperty.Properties, parameters);
+				}
+			}
+		}
+
 		public virtual ResultStatus onPropertyModified(RrxPropertyBase propertyModified)
 		{
 			return ResultStatus.kOk;

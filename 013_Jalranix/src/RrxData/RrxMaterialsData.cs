@@ -37,6 +37,45 @@ namespace Jalranix.RrxData
         }
         #endregion
         #region RrxIPersistency interface implementation
+        /// <summary>
+        /// Reads the type, the source and the materials in the order setParameters writes them.
+        /// Written from the interface and the other persistent data (the element id array): the
+        /// decompiled class came without it.
+        /// </summary>
+        public virtual ResultStatus getParameters(RrxPersistencyContext context)
+        {
+            if (context == null || context.BufferData == null)
+                return ResultStatus.kInvalidInput;
+            int type = (int)mType;
+            int source = (int)mSource;
+            ResultStatus status = context.BufferData.getParameter(ref type);
+            if (status != ResultStatus.kOk)
+                return status;
+            status = context.BufferData.getParameter(ref source);
+            if (status != ResultStatus.kOk)
+                return status;
+            mType = (MaterialType)type;
+            mSource = (MaterialSource)source;
+            mMaterials.Clear();
+            return mMaterials.getParameters(context);
+        }
+
+        /// <summary>
+        /// Writes the type, the source and the materials.
+        /// </summary>
+        public virtual ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            if (context == null || context.BufferData == null)
+                return ResultStatus.kInvalidInput;
+            ResultStatus status = context.BufferData.addParameter((int)mType);
+            if (status != ResultStatus.kOk)
+                return status;
+            status = context.BufferData.addParameter((int)mSource);
+            if (status != ResultStatus.kOk)
+                return status;
+            return mMaterials.setParameters(context);
+        }
+
         public virtual int CompareTo(object obj, int context)
         {
             return this.CompareTo(obj);
@@ -199,21 +238,21 @@ namespace Jalranix.RrxData
             {
                 return null;
             }
-            if (materialType == MaterialType.mtWall)
+            if (materialType == MaterialType.kWall)
             {
 
                 return mgr.getString("ParamRoomMaterialTypeWallSource");
 
             }
-            else if (materialType == MaterialType.mtFloor)
+            else if (materialType == MaterialType.kFloor)
             {
                 return mgr.getString("ParamRoomMaterialTypeFloorSource");
             }
-            else if (materialType == MaterialType.mtCeilling)
+            else if (materialType == MaterialType.kSlab)
             {
                 return mgr.getString("ParamRoomMaterialTypeCeilingSource");
             }
-            else if (materialType == MaterialType.mtDoorWindow)
+            else if (materialType == MaterialType.kCircumference)
             {
                 return mgr.getString("ParamRoomMaterialTypeCircumferenceSource");
             }
@@ -235,21 +274,21 @@ namespace Jalranix.RrxData
             {
                 return null;
             }
-            if (materialType == MaterialType.mtWall)
+            if (materialType == MaterialType.kWall)
             {
 
                 return mgr.getString("ParamRoomMaterialTypeWallMaterial");
 
             }
-            else if (materialType == MaterialType.mtFloor)
+            else if (materialType == MaterialType.kFloor)
             {
                 return mgr.getString("ParamRoomMaterialTypeFloorMaterial");
             }
-            else if (materialType == MaterialType.mtCeilling)
+            else if (materialType == MaterialType.kSlab)
             {
                 return mgr.getString("ParamRoomMaterialTypeCeilingMaterial");
             }
-            else if (materialType == MaterialType.mtDoorWindow)
+            else if (materialType == MaterialType.kCircumference)
             {
                 return mgr.getString("ParamRoomMaterialTypeCircumferenceMaterial");
             }

@@ -222,7 +222,7 @@ namespace Jalranix.RrxData
             if (array != null)
             {
                 using (RrxUtils.RrxArray outputs = new RrxUtils.RrxArray())
-                using (RrxUtils.RrxArray types = new RrxUtils.RrxArray())
+                using (RrxUtils.RrxArray types = new RrxUtils.RrxArray(false, true, -1))
                 {
                     RrxUiConvertRmq.outputTypes(types);
                     RrxPropertyStringList.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropOutputType), array, index++, types, false);
@@ -344,7 +344,7 @@ namespace Jalranix.RrxData
                 if (array != null)
                 {
                     using (RrxUtils.RrxArray outputs = new RrxUtils.RrxArray())
-                    using (RrxUtils.RrxArray types = new RrxUtils.RrxArray())
+                    using (RrxUtils.RrxArray types = new RrxUtils.RrxArray(false, true, -1))
                     {
                         RrxUiConvertRmq.outputTypes(types);
 

@@ -2,6 +2,7 @@ using Autodesk.Revit.DB;
 using Jalranix.RrxDataManagers;
 
 using System;
+using System.Collections.Generic;
 using Jalranix.RrxEnums;
 using Jalranix.RrxUtils;
 using Jalranix.RrxParameters;
@@ -341,6 +342,45 @@ namespace Jalranix.RrxDataManagers
 				names = pManager.getString("Str_Material_NotAvailable");
 			}
 
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
+		/// The reverse of convertMaterialElementArrayToNames: the names, joined by "; ", are looked
+		/// up among the materials of the document and the ones found make up the array, which is
+		/// cleared first. Written from the callers: the decompiled part came without it.
+		/// </summary>
+		public ResultStatus convertMaterialNamesToElementArray(string names, RrxElementIdArray materials)
+		{
+			if (materials == null)
+			{
+				return ResultStatus.kError;
+			}
+			materials.clear();
+			if (string.IsNullOrEmpty(names))
+			{
+				return ResultStatus.kOk;
+			}
+			Document document = RrxContext.currentContext() == null ? null : RrxContext.currentContext().document();
+			if (document == null)
+			{
+				return ResultStatus.kError;
+			}
+			List<string> wanted = new List<string>();
+			foreach (string name in names.Split(';'))
+			{
+				if (name.Trim().Length > 0)
+				{
+					wanted.Add(name.Trim());
+				}
+			}
+			foreach (Element material in new FilteredElementCollector(document).OfClass(typeof(Material)))
+			{
+				if (material.Name != null && wanted.Contains(material.Name))
+				{
+					materials.add(material);
+				}
+			}
 			return ResultStatus.kOk;
 		}
 		#endregion

@@ -309,28 +309,28 @@ namespace Jalranix.RrxUi
         }
 
         /// <summary>
-        /// Many surface kinds share one display text: the interior, exterior, stacked wall, floor,
-        /// ceiling and circumference kinds all show as Automatic, and the user, by element, swept
-        /// and reveal kinds all show as By Object. The mapping loses information, so a value does
+        /// Many surface kinds share one display text: the automatic surface, subarea, area
+        /// calculation, component and room separation kinds all show as Automatic, and the by
+        /// object surface, subarea and component kinds all show as By Object. The mapping loses information, so a value does
         /// not survive a trip to text and back.
         /// </summary>
         public static string surfaceTypeToString(SurfaceType value)
         {
             switch (value)
             {
-                case SurfaceType.eWallInterior:
-                case SurfaceType.eWallExterior:
-                case SurfaceType.eWallStack:
-                case SurfaceType.eFloor:
-                case SurfaceType.eCeiling:
-                case SurfaceType.eRoomCircumference:
+                case SurfaceType.kSurfaceAreaAutomatic:
+                case SurfaceType.kSubAreaAutomaticMain:
+                case SurfaceType.kSubAreaAutomatic:
+                case SurfaceType.kSubAreaAutomaticAreaCalculation:
+                case SurfaceType.kComponentAreaAutomatic:
+                case SurfaceType.kSurfaceAreaAutomaticRoomSeparation:
                     return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceType_Automatic);
-                case SurfaceType.eUserByElement:
-                case SurfaceType.eUser:
-                case SurfaceType.eSwept:
-                case SurfaceType.eReveal:
+                case SurfaceType.kSurfaceAreaByObject:
+                case SurfaceType.kSubAreaByObject:
+                case SurfaceType.kSubAreaByObjectMain:
+                case SurfaceType.kComponentAreaByObject:
                     return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceType_ByObject);
-                case SurfaceType.eNumerical:
+                case SurfaceType.kSubAreaNumerical:
                     return RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceType_Numerical);
                 default:
                     break;
@@ -341,9 +341,9 @@ namespace Jalranix.RrxUi
         }
 
         /// <summary>
-        /// Each shared text parses back to one representative kind: Automatic gives eWallInterior
-        /// and By Object gives eUserByElement. For example, eFloor becomes Automatic and then
-        /// eWallInterior, so code that needs the exact kind must not take it from this text.
+        /// Each shared text parses back to one representative kind: Automatic gives
+        /// kSurfaceAreaAutomatic and By Object gives kSurfaceAreaByObject. For example,
+        /// kSubAreaAutomatic becomes Automatic and then kSurfaceAreaAutomatic, so code that needs the exact kind must not take it from this text.
         /// </summary>
         public static SurfaceType stringToSurfaceType(string value)
         {
@@ -351,7 +351,7 @@ namespace Jalranix.RrxUi
             if (value != null)
             {
                 if (value == RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceType_Automatic))
-                    result = SurfaceType.eWallInterior;
+                    result = SurfaceType.kSurfaceAreaAutomatic;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -359,7 +359,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kSurfaceType_ByObject
                     )
                 )
-                    result = SurfaceType.eUserByElement;
+                    result = SurfaceType.kSurfaceAreaByObject;
                 else if
                 (
                     value == RrxUiStringResources.getString
@@ -367,7 +367,7 @@ namespace Jalranix.RrxUi
                         RrxUiStringResources.EStrings.kSurfaceType_Numerical
                     )
                 )
-                    result = SurfaceType.eNumerical;
+                    result = SurfaceType.kSubAreaNumerical;
             }
             return result;
         }
@@ -460,10 +460,8 @@ namespace Jalranix.RrxUi
             if (null != arr)
             {
                 arr.removeAll();
-                // Sorting is switched off so the output types keep the order Excel, CSV, QTO
-                // instead of being ordered by their localized text. The other list fillers leave
-                // the existing IsSorted setting unchanged.
-                arr.IsSorted = false;
+                // The callers pass an unsorted array, so the output types keep the order Excel,
+                // CSV, QTO instead of being ordered by their localized text.
                 arr.add
                 (
                     RrxUiStringResources.getString
@@ -721,7 +719,7 @@ namespace Jalranix.RrxUi
         /// </summary>
         public static ConsiderMaterials stringToConsiderMaterials(string value)
         {
-            ConsiderMaterials result = ConsiderMaterials.eInvalid;
+            ConsiderMaterials result = ConsiderMaterials.kUndefined;
             if (null != value)
             {
                 if
