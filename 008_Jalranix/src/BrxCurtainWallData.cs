@@ -551,7 +551,7 @@ namespace Jalranix
           fieldDefinitionGroupData.Name.set ( "FieldGroupBbiCurtainWall", false );
           fieldDefinitionGroupData.Index = 0;
           fieldDefinitionGroupData.TreeLevels = 0;
-          status = fieldsManager.addFieldDefinitionGroup ( FieldGroups.kCurtainWallElement, DataType.kBbiCurtainWallData, fieldDefinitionGroupData );
+          status = fieldsManager.addFieldDefinitionGroup ( FieldGroups.kBbiCurtainWall, DataType.kBbiCurtainWallData, fieldDefinitionGroupData );
           BrxFieldDefinitionDataString data1 = new BrxFieldDefinitionDataString ();
           if (data1 != null)
           {
@@ -582,7 +582,7 @@ namespace Jalranix
             data2.DataIndex = 1;
             data2.UiEditable = true;
             data2.DefaultDataType = DataType.kBbiCurtainWallData;
-            data2.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kDefault;
+            data2.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kAddDataToDialog;
             data2.UIColumnCanBeHidden = false;
             status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallComponents, data2 );
           }

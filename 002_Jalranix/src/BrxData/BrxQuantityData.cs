@@ -176,9 +176,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         // During an update, calculated fields are not copied, so they keep the values computed for
         // this record.
         if (context == (int)NewDataAdditionalContext.kUpdateInProgress &&
-              (fieldDataSrc.FieldDefinitionData.FieldType == FieldTypes.CalculationField ||
-                fieldDataSrc.FieldDefinitionData.FieldType == FieldTypes.CalculationFieldExt ||
-                  fieldDataSrc.FieldDefinitionData.FieldType == FieldTypes.CalculationFieldExtNotRecursive))
+              fieldDataSrc.FieldDefinitionData.FieldCalculationData != null)
           continue;
 
         // The copy stops at the first definition mismatch, and fields before it remain copied. In
@@ -318,7 +316,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
           if (fieldDefinitionQuantityDataArray != null &&
-                fieldDefinitionQuantityDataArray.FormatType == DataArrayFormat.kWorkBook)
+                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
             continue;
         }
 
@@ -326,14 +324,14 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       }
 
       // Backfill and the workbook pass are skipped while a command is initializing.
-      if (context.Type != PropertiesContextType.kInitCommand)
+      if (context.Type != PropertiesContextType.kInitContext)
       {
         setAdditionalDataToDialog(context);
 
         var contextBackup = new BrxPropertiesContext(context.Properties);
         try
         {
-          contextBackup.Type = PropertiesContextType.kCmnBackupLoad;
+          contextBackup.Type = PropertiesContextType.kPropertyRestoreOldData;
           groupSize = dataInfoArray.DataInfoArray.size();
           // DataNotAvailable is raised while properties with fewer values than rows are refilled.
           // This stops sub-data propagation in updateFieldPropertyValue from firing on partial
@@ -363,7 +361,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
                   }
 
                   // Every processed property is replayed through onPropertyModified with a
-                  // kCmnBackupLoad context. This lets dependent state be rebuilt from the loaded
+                  // restore-old-data context. This lets dependent state be rebuilt from the loaded
                   // values.
                   if(fieldDefinitionData != null || (fieldDefinitionData = BrxFieldsManager.instance().getFieldDefinition(propertyField.DataField)) != null)
                     if(fieldDefinitionData.UiProcessModified)
@@ -391,7 +389,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             {
               BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
               if (fieldDefinitionQuantityDataArray != null &&
-                    fieldDefinitionQuantityDataArray.FormatType == DataArrayFormat.kWorkBook)
+                    fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
               {
                 fieldDefinitionData.setDataToDialog(context);
               }
@@ -447,7 +445,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
           if (fieldDefinitionQuantityDataArray != null &&
-                fieldDefinitionQuantityDataArray.FormatType == DataArrayFormat.kWorkBook)
+                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
             continue;
         }
 
@@ -471,7 +469,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         {
           BrxFieldDefinitionQuantityDataArray fieldDefinitionQuantityDataArray = fieldDefinitionData as BrxFieldDefinitionQuantityDataArray;
           if (fieldDefinitionQuantityDataArray != null &&
-                fieldDefinitionQuantityDataArray.FormatType == DataArrayFormat.kWorkBook)
+                fieldDefinitionQuantityDataArray.FormatType == BrxFieldDefinitionQuantityDataArray.EFormatType.kButton)
             fieldDefinitionData.getDataFromDialog(context);
         }
       }
@@ -518,19 +516,18 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         if (context == null)
           return ResultStatus.kInvalidInput;
 
-        // Override handling is staged by context.Type. kCmnChangeStatus detects a conflict,
-        // kCmnOverrideConfirmDialog asks the user, and kCmnOverrideConfirmApply records the
-        // override. These stages are meant to run in this order for a single edit.
-        if (context.Type == PropertiesContextType.kCmnChangeStatus)
+        // Override handling is staged by context.Type: the conflict check detects a conflict,
+        // the conflict dialog asks the user, and setting the override records it. These stages are meant to run in this order for a single edit.
+        if (context.Type == PropertiesContextType.kEventMenuItemSetOverride_CheckFieldOverrideConflict)
         {
           if (fieldCalculationData != null && fieldCalculationData.isChildMainToParentNetSyncronized())
             result = checkCalculatedFieldOverrideConflict(fieldDefinitionData, context);
         }
-        else if (context.Type == PropertiesContextType.kCmnOverrideConfirmDialog)
+        else if (context.Type == PropertiesContextType.kEventMenuItemSetOverride_ShowDialogFieldOverrideConflict)
         {
           result = showDialogCalculatedFieldOverrideConflict(context);
         }
-        else if (context.Type == PropertiesContextType.kCmnOverrideConfirmApply)
+        else if (context.Type == PropertiesContextType.kEventMenuItemSetOverride)
         {
           // The field is looked up by the definition's DataIndex, so DataIndex must be a valid
           // position in mFieldArray.
@@ -559,11 +556,11 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
           if (fieldData != null)
             fieldData.ValueNotSet = false;
         }
-        else if (context.Type == PropertiesContextType.kCmnOverrideResetField)
+        else if (context.Type == PropertiesContextType.kEventMenuItemRemoveOverride)
         {
           result = removeFieldOverride(fieldDefinitionData, propertyModified, context);
         }
-        else if (context.Type == PropertiesContextType.kCmnUpdateField)
+        else if (context.Type == PropertiesContextType.kPropertyModifiedSetDataToDialog)
         {
           result = updateFieldPropertyValue(propertyModified, context);
         }
@@ -598,7 +595,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
       BrxFieldsManager fieldManager;
 
       var dataType = getDataType();
-      var qcd = BrxBrxQuantityConfigurationManager.instance().getQuantityConfigurationData(dataType);
+      var qcd = Jalranix.CyvivikDataManagers.CyvivikCyvivikQuantityConfigurationManager.instance().getQuantityConfigurationData(dataType);
       if ( qcd == null )
         return ResultStatus.kNotFound;
 
@@ -652,7 +649,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
     /// <returns>ResultStatus</returns>
     public virtual ResultStatus process(ProcessType processType, BrxProcessContextData context)
     {
-      if (processType == ProcessType.kUiPropertyModifiable)
+      if (processType == ProcessType.kUiReadOnly)
       {
         if (context == null)
           return ResultStatus.kInvalidInput;
@@ -667,7 +664,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         if (dataPropertiesContext.SkipCalculation)
         {
           BrxFieldDefinitionData fieldDefinitionDataTemp = context.FieldDefinitionData;
-          if(fieldDefinitionDataTemp != null && fieldDefinitionDataTemp.FieldType == FieldTypes.CalculationField && !dataPropertiesContext.IgnoreData)
+          if(fieldDefinitionDataTemp != null && fieldDefinitionDataTemp.FieldCalculationData != null && !dataPropertiesContext.IgnoreData)
               context.IntValue = 0;
             else
               context.IntValue = 1;
@@ -765,7 +762,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             context.IntValue = 0;
         }
       }
-      else if (processType == ProcessType.kUiPropertyResettable)
+      else if (processType == ProcessType.kUiCanBeOverriden)
       {
         int contextOverride = -1;
 
@@ -1899,16 +1896,16 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
 
               consultContext.FieldDefinitionData = fieldDefinitionData;
 
-              result = process(ProcessType.kUiPropertyModifiable, consultContext);
+              result = process(ProcessType.kUiReadOnly, consultContext);
               if (result == ResultStatus.kOk)
               {
                 // The read-only mark follows the modifiable query. The overridden mark is set only
                 // when the edited boolean value is false and the field is resettable. ValueCurrent
                 // must be a bool or the cast throws.
                 uiPropertyGridView.setStatus(property, PropertyStatus.kUiReadOnly, (consultContext.IntValue == 1));
-                result = process(ProcessType.kUiPropertyResettable, consultContext);
+                result = process(ProcessType.kUiCanBeOverriden, consultContext);
 
-                uiPropertyGridView.setStatus(property, PropertyStatus.kUiOverriden, (((bool)propertyValue.ValueCurrent) == false && consultContext.IntValue == 1));
+                uiPropertyGridView.setStatus(property, PropertyStatus.kForceValueModified, (((bool)propertyValue.ValueCurrent) == false && consultContext.IntValue == 1));
               }
             }
           }
@@ -2400,7 +2397,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
         if (uiPropertyGridView == null)
           return ResultStatus.kInvalidInput;
 
-        propertiesContext.Type = PropertiesContextType.kCmnUpdateAllFields;
+        propertiesContext.Type = PropertiesContextType.kRedisplayGridData;
 
         if (childDataArray == null)
         {
@@ -2563,7 +2560,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
             properties.setCurrentRowById(currQuantityData.getDataId((int)NewDataAdditionalContext.kUpdateDataChange));
 
             currQuantityData.getFieldValue(parentFieldDefinitionData.DataIndex, ref percentageValue);
-            propertiesContext.Type = PropertiesContextType.kCmnUpdateAllFields;
+            propertiesContext.Type = PropertiesContextType.kRedisplayGridData;
             result = propertyModified.setValueCurrent(percentageValue, propertiesContext);
 
             // restore current row
@@ -2607,7 +2604,7 @@ public class BrxQuantityData : BrxIPersistency, BrxIDataProperties, BrxIRegister
                 if (dataCollection == null)
                   return ResultStatus.kInvalidInput;
 
-                additonalPropertiesContext.Type = PropertiesContextType.kCmnUpdateAllFields;
+                additonalPropertiesContext.Type = PropertiesContextType.kRedisplayGridData;
 
                 // read data and put it into dialog one
                 properties.getDataFromDialog(dataCollection);

@@ -424,7 +424,7 @@ namespace Jalranix.BrxData
                 groupDefinition.Name.set("FieldGroupBbiWDOWindow", false, Jalranix.BrxEnums.Modules.kNone, Jalranix.BrxEnums.Culture.kInvalid);
                 groupDefinition.Index = (int)Jalranix.BrxEnums.EOptionsGroupsIndex.kGeneral;
                 groupDefinition.TreeLevels = 0;
-                ret = mgr.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiCommon, Jalranix.BrxEnums.DataType.kBbiWindows, groupDefinition);
+                ret = mgr.addFieldDefinitionGroup(Jalranix.BrxEnums.FieldGroups.kBbiWDOWindow, Jalranix.BrxEnums.DataType.kBbiWindows, groupDefinition);
 
                 hostDef = new BrxFieldDefinitionDataElementIdArray();
                 if (hostDef != null)
@@ -447,7 +447,7 @@ namespace Jalranix.BrxData
                     strDef.DataIndex = (int)EFields.kMaterials;
                     strDef.UiEditable = true;
                     strDef.UiMultiEdit = true;
-                    strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kMultiline;
+                    strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kWDOWindowMaterials, strDef);
                 }
 
@@ -462,7 +462,7 @@ namespace Jalranix.BrxData
                     // Comments are not editable in the panel but are writable by processing.
                     strDef.UiProcessReadOnly = true;
                     strDef.UiMultiEdit = true;
-                    strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kMultiline;
+                    strDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
                     ret = mgr.addFieldDefinition(Jalranix.BrxEnums.Fields.kWDOWindowComments, strDef);
                 }
             }
