@@ -136,9 +136,9 @@ namespace Jalranix.RrxData
                 createProperties(surfaceSubareaPropertyArray, (int)EIndex.kIndexArea, (int)EIndex.kIndexType, (int)EIndex.kIndexDescription, (int)EIndex.kIndexMaterials, (int)EIndex.kIndexQuantityIds, (int)EIndex.kIndexNumber, (int)EIndex.kIndexSign, (int)EIndex.kIndexCalculationVOB, (int)EIndex.kIndexAttached, (int)EIndex.kIndexIgnore, true);
                 // The Width label is stored under kIndexLength, so the width shares the length
                 // slot from the two-sided subarea layout.
-                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceFloorSlabSubarea_PropWidth), surfaceSubareaPropertyArray, (int)RrxFloorSlabSurfaceSubareaData.EIndex.kIndexLength, Jalranix.RrxEnums.Units.LEN_DECIMETER, true);
-                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceFloorSlabSubarea_PropDepth), surfaceSubareaPropertyArray, (int)RrxFloorSlabSurfaceSubareaData.EIndex.kIndexDepth, Jalranix.RrxEnums.Units.LEN_DECIMETER, true);
-                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceFloorSlabSubarea_PropDiameter), surfaceSubareaPropertyArray, (int)RrxFloorSlabSurfaceSubareaData.EIndex.kIndexDiameter, Jalranix.RrxEnums.Units.LEN_DECIMETER, true);
+                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceFloorSlabSubarea_PropWidth), surfaceSubareaPropertyArray, (int)RrxFloorSlabSurfaceSubareaData.EIndex.kIndexLength, Jalranix.RrxEnums.Units.kLength, true);
+                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceFloorSlabSubarea_PropDepth), surfaceSubareaPropertyArray, (int)RrxFloorSlabSurfaceSubareaData.EIndex.kIndexDepth, Jalranix.RrxEnums.Units.kLength, true);
+                RrxPropertyFloat.createProperty(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurfaceFloorSlabSubarea_PropDiameter), surfaceSubareaPropertyArray, (int)RrxFloorSlabSurfaceSubareaData.EIndex.kIndexDiameter, Jalranix.RrxEnums.Units.kLength, true);
             }
 
             // The whole property set is marked read-only before the base adds its own properties.
@@ -256,11 +256,11 @@ namespace Jalranix.RrxData
             base.adjustQuantityParameters();
 
             // Adjust quantity parameters if required, especially determine area
-            RrxSurfaceBaseData.adjustQuantityParameters(ref mdWidth, Units.LEN_DECIMETER);
+            RrxSurfaceBaseData.adjustQuantityParameters(ref mdWidth, Units.kLength);
             // Each dimension is adjusted on its own in decimeters after the base has adjusted its
             // quantities.
-            RrxSurfaceBaseData.adjustQuantityParameters(ref mdDepth, Units.LEN_DECIMETER);
-            RrxSurfaceBaseData.adjustQuantityParameters(ref mdDiameter, Units.LEN_DECIMETER);
+            RrxSurfaceBaseData.adjustQuantityParameters(ref mdDepth, Units.kLength);
+            RrxSurfaceBaseData.adjustQuantityParameters(ref mdDiameter, Units.kLength);
 
             return ResultStatus.kOk;
         }

@@ -449,7 +449,7 @@ namespace Jalranix.RrxDataManagers
                 resultStatus = roomQuantityCalculationStyle.updateCalculationOptions(CalculationOptions);
                 mCurrentRoomQuantityCalculationStyle = roomQuantityCalculationStyle;
 
-                if (roomQuantityCalculationStyle.OutputType == RrxRoomQuantityCalculationStyle.EOutputType.kNone ||
+                if (roomQuantityCalculationStyle.OutputType == RrxRoomQuantityCalculationStyle.EOutputType.kInvalid ||
                     roomQuantityCalculationStyle.OutputType == RrxRoomQuantityCalculationStyle.EOutputType.kCSV ||
                     roomQuantityCalculationStyle.OutputType == RrxRoomQuantityCalculationStyle.EOutputType.kQTO)
                 {
@@ -930,7 +930,7 @@ namespace Jalranix.RrxDataManagers
             Element elementType = RrxContext.currentContext().document().GetElement(elem.GetTypeId());
             if (elementType == null)
                 return 0.0;
-            if (mCurrentRoomQuantityCalculationStyle != null && mCurrentRoomQuantityCalculationStyle.CalculationRangeStyle.ConsideredHeightWidth == ConsideredHeightWidth.kConstructionDependent)
+            if (mCurrentRoomQuantityCalculationStyle != null && mCurrentRoomQuantityCalculationStyle.CalculationRangeStyle.ConsideredHeightWidth == ConsideredHeightWidth.kHeightWidth)
             {
                 parameter = elementType.get_Parameter(BuiltInParameter.WINDOW_HEIGHT);
                 if (parameter != null && RrxUtilDb.isBigger(parameter.AsDouble(), 0.0))
@@ -980,7 +980,7 @@ namespace Jalranix.RrxDataManagers
                 {
                     ElementType elementType = RrxUtil.getElementType(elem);
                     Parameter parameter;
-                    if (mCurrentRoomQuantityCalculationStyle != null && mCurrentRoomQuantityCalculationStyle.CalculationRangeStyle.ConsideredHeightWidth == ConsideredHeightWidth.kConstructionDependent)
+                    if (mCurrentRoomQuantityCalculationStyle != null && mCurrentRoomQuantityCalculationStyle.CalculationRangeStyle.ConsideredHeightWidth == ConsideredHeightWidth.kHeightWidth)
                     {
                         parameter = elem.get_Parameter(BuiltInParameter.WINDOW_WIDTH);
                         if (parameter == null || RrxUtilDb.compare(parameter.AsDouble(), 0.0) == CompareStatus.kEquals || parameter == null)
@@ -1405,8 +1405,15 @@ namespace Jalranix.RrxDataManagers
                 return ResultStatus.kInvalidInput;
 
             roomGroupQuantityData.RoomDataArray.Context = -4;
+            // The array's sort mode is fixed when it is made, so an unsorted one is replaced by a
+            // sorted one holding the same rooms.
             if (roomGroupQuantityData.RoomDataArray.IsSorted == false)
-                roomGroupQuantityData.RoomDataArray.IsSorted = true;
+            {
+                RrxArray sortedRooms = new RrxArray(true, false, -4);
+                for (int n = 0; n < roomGroupQuantityData.RoomDataArray.size(); n++)
+                    sortedRooms.add(roomGroupQuantityData.RoomDataArray.getAt(n) as IComparable);
+                roomGroupQuantityData.RoomDataArray = sortedRooms;
+            }
 
             for (int m = 0, size = roomsToCompute.Size; m < size; m++)
             {
