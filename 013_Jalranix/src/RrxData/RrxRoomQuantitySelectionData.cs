@@ -222,6 +222,49 @@ namespace Jalranix.RrxData {
 
         #region additional methods used for support, debug
 
+        /// <summary>
+        /// Reads what setParameters writes: the flag for new rooms, the rooms, the room groups and
+        /// the selection. Written from the interface, in the order the class lists its members:
+        /// the decompiled class came without it.
+        /// </summary>
+        public virtual ResultStatus getParameters(RrxPersistencyContext context)
+        {
+            if (context == null || context.BufferData == null)
+                return ResultStatus.kInvalidInput;
+            RrxParameterBufferData buffer = context.BufferData;
+            bool bAddAll = mbAddAllNewRoomsToSelection;
+            ResultStatus status = buffer.getParameter(ref bAddAll);
+            if (status != ResultStatus.kOk)
+                return status;
+            mbAddAllNewRoomsToSelection = bAddAll;
+            foreach (ElementArray elements in new ElementArray[] { mRooms, mRoomGroups, mRoomSelection })
+            {
+                ElementArray read = elements;
+                status = buffer.getParameter(ref read);
+                if (status != ResultStatus.kOk)
+                    return status;
+            }
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Writes the flag for new rooms, the rooms, the room groups and the selection.
+        /// </summary>
+        public virtual ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            if (context == null || context.BufferData == null)
+                return ResultStatus.kInvalidInput;
+            RrxParameterBufferData buffer = context.BufferData;
+            ResultStatus status = buffer.addParameter(mbAddAllNewRoomsToSelection);
+            foreach (ElementArray elements in new ElementArray[] { mRooms, mRoomGroups, mRoomSelection })
+            {
+                if (status != ResultStatus.kOk)
+                    return status;
+                status = buffer.addParameter(elements);
+            }
+            return status;
+        }
+
         //================================================================
         #region method listAllParaeters
         //================================================================
