@@ -6,3 +6,4 @@ global using DrxCurveCore = Jalranix.RrxGeometry.RrxCurveCore;
 global using DrxUiInvisibleSplitContainer = Jalranix.RrxUi.RrxUiInvisibleSplitContainer;
 global using DrxUiComboBoxExtended = Jalranix.RrxUi.RrxUiComboBoxExtended;
 global using DrxFileInfo = Jalranix.RrxUi.RrxFileInfo;
+global using DrxUiUtil = Jalranix.BrxUi.BrxUiUtil;

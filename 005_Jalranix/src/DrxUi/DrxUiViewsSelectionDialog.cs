@@ -559,7 +559,7 @@ namespace Jalranix.DrxUi
             this.btnCancel = new System.Windows.Forms.Button();
             this.btnHelp = new System.Windows.Forms.Button();
             this.grdViews = new Jalranix.DrxUi.DrxUiPropertyGridView();
-            this.cmbViewTypes = new Jalranix.DrxUi.DrxUiComboBoxExtended();
+            this.cmbViewTypes = new DrxUiComboBoxExtended();
             this.lblViewTypes = new System.Windows.Forms.Label();
             ((System.ComponentModel.ISupportInitialize)(this.grdViews)).BeginInit();
             this.SuspendLayout();
