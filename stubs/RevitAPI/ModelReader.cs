@@ -141,6 +141,10 @@ namespace Autodesk.Revit.DB
                     var r = Add(doc, x, new Room { mHeight = D(x, "height", 10) }, BuiltInCategory.OST_Rooms);
                     foreach (var l in Kids(x, "loop"))
                         r.mBoundary.Add(Kids(l, "segment").Select(s => new BoundarySegment(FirstCurve(s), Id(s, "element")) { mDoc = doc }).ToList());
+                    // A placed room stands at the middle of its outer boundary; a room with none is not placed.
+                    var outer = r.mBoundary.FirstOrDefault()?.Select(s => s.GetCurve().GetEndPoint(0)).ToList();
+                    if (outer != null && outer.Count > 0)
+                        r.Location = new LocationPoint(new XYZ(outer.Average(q => q.X), outer.Average(q => q.Y), outer.Average(q => q.Z)));
                     r.InitParameters();
                     r.SetBuiltIn(BuiltInParameter.ROOM_NAME, x.GetAttribute("name"));
                     r.SetBuiltIn(BuiltInParameter.ROOM_NUMBER, x.GetAttribute("number"));
