@@ -3,3 +3,4 @@ global using BrxBitFlag = Jalranix.RrxUtils.RrxBitFlag;
 global using BrxTolerance = Jalranix.RrxUtils.RrxTolerance;
 global using BrxIHelpExecutor = Jalranix.RrxUtils.RrxIHelpExecutor;
 global using BrxViewData = Jalranix.DrxDataManagers.DrxViewData;
+global using BrxJournal = Jalranix.RrxUtils.RrxJournal;

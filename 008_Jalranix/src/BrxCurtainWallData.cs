@@ -548,14 +548,14 @@ namespace Jalranix
         BrxFieldDefinitionGroupData fieldDefinitionGroupData = new BrxFieldDefinitionGroupData ();
         if (fieldDefinitionGroupData != null)
         {
-          fieldDefinitionGroupData.Name.set ( "FieldGroupBbiCurtainWall", false );
+          fieldDefinitionGroupData.Name.set("FieldGroupBbiCurtainWall", false, Modules.kNone, Culture.kInvalid);
           fieldDefinitionGroupData.Index = 0;
           fieldDefinitionGroupData.TreeLevels = 0;
           status = fieldsManager.addFieldDefinitionGroup ( FieldGroups.kBbiCurtainWall, DataType.kBbiCurtainWallData, fieldDefinitionGroupData );
           BrxFieldDefinitionDataString data1 = new BrxFieldDefinitionDataString ();
           if (data1 != null)
           {
-            data1.Name.set ( "FieldElement" );
+            data1.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data1.UiGroupData = fieldDefinitionGroupData;
             // UiIndex controls the column position in the dialog and DataIndex the storage slot.
             // For example, components show first (UiIndex 1) while the name shows second (UiIndex
@@ -576,7 +576,7 @@ namespace Jalranix
           BrxFieldDefinitionQuantityDataArray data2 = new BrxFieldDefinitionQuantityDataArray ();
           if (data2 != null)
           {
-            data2.Name.set ( "FieldComponents" );
+            data2.Name.set("FieldComponents", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data2.UiGroupData = fieldDefinitionGroupData;
             data2.UiIndex = 1;
             data2.DataIndex = 1;
@@ -589,13 +589,13 @@ namespace Jalranix
           BrxFieldDefinitionDataDouble data3 = new BrxFieldDefinitionDataDouble ();
           if (data3 != null)
           {
-            data3.Name.set ( "FieldArea" );
+            data3.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data3.UiGroupData = fieldDefinitionGroupData;
             data3.UiIndex = 4;
             data3.DataIndex = 2;
             data3.UiEditable = true;
             data3.UiProcessReadOnly = true;
-            data3.UiUnits = Units.kArea;
+            data3.UiUnits = Jalranix.BrxEnums.Units.kArea;
             data3.UiProcessNotAvailable = true;
             data3.UiProcessModified = true;
             data3.UiCanBeOverriden = true;
@@ -606,7 +606,7 @@ namespace Jalranix
           BrxFieldDefinitionDataBoolean data4 = new BrxFieldDefinitionDataBoolean ();
           if (data4 != null)
           {
-            data4.Name.set ( "FieldIgnore" );
+            data4.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data4.UiGroupData = fieldDefinitionGroupData;
             data4.UiIndex = 11;
             data4.DataIndex = 6;
@@ -625,12 +625,12 @@ namespace Jalranix
           BrxFieldDefinitionDataDouble data5 = new BrxFieldDefinitionDataDouble ();
           if (data5 != null)
           {
-            data5.Name.set ( "FieldLength" );
+            data5.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data5.UiGroupData = fieldDefinitionGroupData;
             data5.UiIndex = 6;
             data5.DataIndex = 4;
             data5.UiEditable = true;
-            data5.UiUnits = Units.kLength;
+            data5.UiUnits = Jalranix.BrxEnums.Units.kLength;
             data5.UiProcessNotAvailable = true;
             data5.UiProcessModified = true;
             data5.UiCanBeOverriden = true;
@@ -642,7 +642,7 @@ namespace Jalranix
             {
               return ResultStatus.kNullReference;
             }
-            strValueNotAvailable.set ( "StrValueNotAvailable");
+            strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             // When no length has been computed, the "StrValueNotAvailable" resource is shown
             // instead of a number.
             data5.UiShowWhenValueNotSet = strValueNotAvailable;
@@ -651,12 +651,12 @@ namespace Jalranix
           BrxFieldDefinitionDataDouble data6 = new BrxFieldDefinitionDataDouble ();
           if (data6 != null)
           {
-            data6.Name.set ( "FieldHeight");
+            data6.Name.set("FieldHeight", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data6.UiGroupData = fieldDefinitionGroupData;
             data6.UiIndex = 7;
             data6.DataIndex = 5;
             data6.UiEditable = true;
-            data6.UiUnits = Units.kLength;
+            data6.UiUnits = Jalranix.BrxEnums.Units.kLength;
             data6.UiProcessNotAvailable = true;
             data6.UiProcessModified = true;
             data6.UiCanBeOverriden = true;
@@ -668,14 +668,14 @@ namespace Jalranix
             {
               return ResultStatus.kNullReference;
             }
-            strValueNotAvailable.set ( "StrValueNotAvailable");
+            strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data6.UiShowWhenValueNotSet = strValueNotAvailable;
             status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallHeight, data6 );
           }
           BrxFieldDefinitionDataDouble data7 = new BrxFieldDefinitionDataDouble ();
           if (data7 != null)
           {
-            data7.Name.set ( "FieldCircumference");
+            data7.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data7.UiGroupData = fieldDefinitionGroupData;
             data7.UiIndex = 5;
             data7.DataIndex = 3;
@@ -684,7 +684,7 @@ namespace Jalranix
             data7.UiCanBeOverriden = true;
             data7.UiReadOnly = true;
             data7.UiProcessReadOnly = true;
-            data7.UiUnits = Units.kLength;
+            data7.UiUnits = Jalranix.BrxEnums.Units.kLength;
             data7.UiProcessNotAvailable = true;
             data7.UiValidationArray.add ( fieldsManager.ValidatorLength );
             status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallCircumference, data7 );
@@ -692,7 +692,7 @@ namespace Jalranix
           BrxFieldDefinitionDataIntegerArray data8 = new BrxFieldDefinitionDataIntegerArray ();
           if (data8 != null)
           {
-            data8.Name.set ( "FieldQuantityId");
+            data8.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data8.UiGroupData = fieldDefinitionGroupData;
             data8.UiIndex = 9;
             data8.DataIndex = 7;
@@ -704,14 +704,14 @@ namespace Jalranix
             {
               return ResultStatus.kNullReference;
             }
-            strValueNotAvailable.set ( "StrValueNotAvailable");
+            strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data8.UiShowWhenValueNotSet = strValueNotAvailable;
             status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallQuantityId, data8 );
           }
           BrxFieldDefinitionDataIntegerArray data9 = new BrxFieldDefinitionDataIntegerArray ();
           if (data9 != null)
           {
-            data9.Name.set ( "FieldHostQuantityId");
+            data9.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data9.UiGroupData = fieldDefinitionGroupData;
             data9.UiIndex = 12;
             data9.DataIndex = 8;
@@ -721,7 +721,7 @@ namespace Jalranix
             {
               return ResultStatus.kNullReference;
             }
-            strValueNotAvailable.set ( "StrValueNotAvailable");
+            strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             data9.UiShowWhenValueNotSet = strValueNotAvailable;
             status = fieldsManager.addFieldDefinition ( Fields.kBbiCurtainWallHostQuantityId, data9 );
           }

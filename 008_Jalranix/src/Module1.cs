@@ -438,7 +438,7 @@ internal partial class Module1
 		foreach (BuiltInParameter parameterId in RailingHeightParameters)
 		{
 			Parameter parameter = railingType.get_Parameter(parameterId);
-			if (parameter != null && parameter.StorageType == StorageType.Double)
+			if (parameter != null && parameter.StorageType == Autodesk.Revit.DB.StorageType.Double)
 			{
 				double height = parameter.AsDouble();
 				// BrxUtilDb.compare is used so near-zero heights are rejected with tolerance.
@@ -487,7 +487,7 @@ internal partial class Module1
 		// parameter is missing or not a double.
 		Parameter lengthParameter = railing.get_Parameter(CurveLengthParameter);
 		double length = 0d;
-		if (lengthParameter != null && lengthParameter.StorageType == StorageType.Double)
+		if (lengthParameter != null && lengthParameter.StorageType == Autodesk.Revit.DB.StorageType.Double)
 		{
 			length = lengthParameter.AsDouble();
 		}
@@ -521,7 +521,7 @@ internal partial class Module1
 				if (adjustmentEnabled != null && adjustmentEnabled.AsInteger() != 0)
 				{
 					Parameter adjustment = railingType.get_Parameter(RailingHeightAdjustmentParameter);
-					if (adjustment != null && adjustment.StorageType == StorageType.Double)
+					if (adjustment != null && adjustment.StorageType == Autodesk.Revit.DB.StorageType.Double)
 						heightAdjustment = adjustment.AsDouble();
 				}
 			}
@@ -1423,11 +1423,11 @@ internal partial class Module1
 		else
 		{
 			Parameter lengthParameter = trussElement.get_Parameter(TrussLengthParameter);
-			if (lengthParameter != null && lengthParameter.StorageType == StorageType.Double)
+			if (lengthParameter != null && lengthParameter.StorageType == Autodesk.Revit.DB.StorageType.Double)
 				trussGeomData.Length = lengthParameter.AsDouble();
 
 			Parameter heightParameter = trussElement.get_Parameter(TrussHeightParameter);
-			if (heightParameter != null && heightParameter.StorageType == StorageType.Double)
+			if (heightParameter != null && heightParameter.StorageType == Autodesk.Revit.DB.StorageType.Double)
 				trussGeomData.Height = heightParameter.AsDouble();
 
 			double length = trussGeomData.Length;

@@ -53,6 +53,14 @@ namespace Jalranix.BrxDataManagers
 		}
 
 		/// <summary>
+		/// Default reports kNotImplementedYet; subclasses override it to take part in processing.
+		/// </summary>
+		public virtual ResultStatus process(ProcessType processType, object data)
+		{
+			return ResultStatus.kNotImplementedYet;
+		}
+
+		/// <summary>
 		/// The base has no options and returns null; callers must handle null.
 		/// </summary>
 		public virtual BrxCustomData getOptionsData()

@@ -31,6 +31,16 @@ namespace Jalranix.BrxDataManagers
         protected Parameters mOptionsParameter;
         protected DataType mOptionsDataType;
         protected Modules mPreviousModuleVersion;
+        protected readonly System.Collections.Generic.List<DataType> mQuantityDataTypes = new System.Collections.Generic.List<DataType>();
+
+        /// <summary>
+        /// Records a data type as one of this module's quantity data, each type once.
+        /// </summary>
+        public void registerQuantityData(DataType dataType)
+        {
+            if (!mQuantityDataTypes.Contains(dataType))
+                mQuantityDataTypes.Add(dataType);
+        }
 
         #region Properties
 

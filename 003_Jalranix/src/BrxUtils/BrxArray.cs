@@ -577,6 +577,10 @@ namespace Jalranix.BrxUtils
                 {
                     return mbIsSorted;
                 }
+                set
+                {
+                    mbIsSorted = value;
+                }
             }
 
             public string toString(string delimitator)

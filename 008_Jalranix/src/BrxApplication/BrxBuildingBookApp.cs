@@ -193,7 +193,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             // The same para variable is passed by ref to every registration below. Each block
             // reads only what the preceding call just wrote into it. A null result skips the
             // identifiers for that one parameter and registration continues with the next.
-            paraArray.addParameterDefinitionShared("BuildingbookInternationalOptions", Parameters.kBbiOptions, groupLumpInt, BuiltInCategory.OST_ProjectInformation, ref para);
+            paraArray.addParameterDefinitionShared("BuildingbookInternationalOptions", false, Parameters.kBbiOptions, 0, groupLumpInt, false, ParameterType.Text, BuiltInCategory.OST_ProjectInformation, ref para);
             if (para != null)
             {
                 // This parameter uses the same identifier for English and German. A project saved
@@ -206,7 +206,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            paraArray.addParameterDefinitionShared("BuildingbookQIDExtendedData", Parameters.kParBbiQuantityIdExtendedData, groupLumpInt, BuiltInCategory.OST_GenericModel, ref para);
+            paraArray.addParameterDefinitionShared("BuildingbookQIDExtendedData", false, Parameters.kParBbiQuantityIdExtendedData, 0, groupLumpInt, false, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 Guid paramGuid = new Guid("e76de7cf-77c8-4d76-bce0-cffa9d46eca7");
@@ -216,7 +216,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
 
-            paraArray.addParameterDefinitionShared("BuildingbookInternationalBuildNumber", Parameters.kBbiBuildNumber, groupLumpInt, BuiltInCategory.OST_ProjectInformation, ref para);
+            paraArray.addParameterDefinitionShared("BuildingbookInternationalBuildNumber", false, Parameters.kBbiBuildNumber, 0, groupLumpInt, false, ParameterType.Text, BuiltInCategory.OST_ProjectInformation, ref para);
             if (para != null)
             {
                 Guid paramGuid = new Guid("FE4A46A9-9E4C-4E65-9E95-BB5657682045");
@@ -228,7 +228,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleQuantityID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityID", true, Parameters.kBbiScheduleQuantityID, 0, group111, true
-                , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 // Each schedule parameter is placed in Revit's General parameter group.
@@ -245,7 +245,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleAddin
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleAddin", true, Parameters.kBbiScheduleAddin, 0, group111, true
-                , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -258,7 +258,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleAddinID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleAddinID", true, Parameters.kBbiScheduleAddinID, 0, group111, true
-                , SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -271,7 +271,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiSheduleMaterialLabel
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleMaterialID", true, Parameters.kBbiSheduleMaterialLabel, 0, group111, true
-                , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -284,7 +284,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleMaterial
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleMaterial", true, Parameters.kBbiScheduleMaterial, 0, group111, true
-                , SpecTypeId.Reference.Material, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Material, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -297,7 +297,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleMaterialText
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleMaterialText", true, Parameters.kBbiScheduleMaterialText, 0, group111, true
-                , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -310,7 +310,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleAreaNet
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleAreaNet", true, Parameters.kBbiScheduleAreaNet, 0, group111, true
-                , SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -323,7 +323,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleAreaGross
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleAreaGross", true, Parameters.kBbiScheduleAreaGross, 0, group111, true
-                , SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -336,7 +336,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleVolumeNet
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleVolumeNet", true, Parameters.kBbiScheduleVolumeNet, 0, group111, true
-                , SpecTypeId.Volume, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Volume, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -349,7 +349,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleVolumeGross
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleVolumeGross", true, Parameters.kBbiScheduleVolumeGross, 0, group111, true
-                , SpecTypeId.Volume, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Volume, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -362,7 +362,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleMeasurements
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleMeasurements", true, Parameters.kBbiScheduleMeasurements, 0, group111, true
-                , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -375,7 +375,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleLength
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleLength", true, Parameters.kBbiScheduleLength, 0, group111, true
-                , SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -388,7 +388,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleHeight
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleHeight", true, Parameters.kBbiScheduleHeight, 0, group111, true
-                , SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -401,7 +401,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleThickness
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleThickness", true, Parameters.kBbiScheduleThickness, 0, group111, true
-                , SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -413,7 +413,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleFunction
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleFunction", true, Parameters.kBbiScheduleFunction, 0, group111, true
-                , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -426,7 +426,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleStructuralUsage
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleStructuralUsage", true, Parameters.kBbiScheduleStructuralUsage, 0, group111, true
-                , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -438,7 +438,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleHostElementName
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleHostElementName", true, Parameters.kBbiScheduleHostElementName, 0, group111, true
-                , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -451,7 +451,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleHostElementID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleHostElementID", true, Parameters.kBbiScheduleHostElementID, 0, group111, true
-                , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -464,7 +464,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleHostQuantityID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleHostQuantityID", true, Parameters.kBbiScheduleHostQuantityID, 0, group111, true
-                , SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -476,7 +476,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleCircumference
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleCircumference", true, Parameters.kBbiScheduleCircumference, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -487,7 +487,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleComponentName
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentName", true, Parameters.kBbiScheduleComponentName, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -498,7 +498,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleComponentFunction
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentFunction", true, Parameters.kBbiScheduleComponentFunction, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -509,7 +509,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleFamily
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleFamily", true, Parameters.kBbiScheduleFamily, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -520,7 +520,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleType
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleType", true, Parameters.kBbiScheduleType, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -531,7 +531,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleSubelementFamily
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementFamily", true, Parameters.kBbiScheduleSubelementFamily, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -542,7 +542,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleSubelementType
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementType", true, Parameters.kBbiScheduleSubelementType, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -553,7 +553,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleSubelementName
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementName", true, Parameters.kBbiScheduleSubelementName, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -564,7 +564,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleSubelementID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubelementID", true, Parameters.kBbiScheduleSubelementID, 0, group111
-                , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -575,7 +575,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleCategory
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleCategory", true, Parameters.kBbiScheduleCategory, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -586,7 +586,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleCategoryID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleCategoryID", true, Parameters.kBbiScheduleCategoryID, 0, group111
-                , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -597,7 +597,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleSubcategory
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubcategory", true, Parameters.kBbiScheduleSubcategory, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -608,7 +608,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleSubcategoryID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSubcategoryID", true, Parameters.kBbiScheduleSubcategoryID, 0, group111
-                , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -619,7 +619,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleQuantityType
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityType", true, Parameters.kBbiScheduleQuantityType, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -630,7 +630,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleQuantityTypeID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityTypeID", true, Parameters.kBbiScheduleQuantityTypeID, 0, group111
-                , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -640,7 +640,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
                 para[Culture.kGerman] = paramGuid;
             }
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleQuantityDetectionType", true, Parameters.kBbiScheduleQuantityDetectionType, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -651,7 +651,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleComments
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleComments", true, Parameters.kBbiScheduleComments, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -662,7 +662,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleDescription
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleDescription", true, Parameters.kBbiScheduleDescription, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -673,7 +673,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleProject
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleProject", true, Parameters.kBbiScheduleProject, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -684,7 +684,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleLevel
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleLevel", true, Parameters.kBbiScheduleLevel, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -695,7 +695,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleConstruction
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleConstruction", true, Parameters.kBbiScheduleConstruction, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -706,7 +706,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleElementName
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleElementName", true, Parameters.kBbiScheduleElementName, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -717,7 +717,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleOriginalCategory
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalCategory", true, Parameters.kBbiScheduleOriginalCategory, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -728,7 +728,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleOriginalFamily
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalFamily", true, Parameters.kBbiScheduleOriginalFamily, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -739,7 +739,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleOriginalType
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalType", true, Parameters.kBbiScheduleOriginalType, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -750,7 +750,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleOriginalElementRevitIDs
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleOriginalElementRevitIDs", true, Parameters.kBbiScheduleOriginalElementRevitIDs, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -761,7 +761,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleInnerReveals
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleInnerReveal", true, Parameters.kBbiScheduleInnerReveals, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -772,7 +772,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleOuterReveals
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleOuterReveal", true, Parameters.kBbiScheduleOuterReveals, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -783,7 +783,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
 
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleLocationFunction", true, Parameters.kBbiScheduleLocationFunction, 0, group111
-                , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -795,7 +795,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleElementID
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleElementID", true, Parameters.kBbiScheduleElementID, 0, group111
-                , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -806,7 +806,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleWidth
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleWidth", true, Parameters.kBbiScheduleWidth, 0, group111
-                , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -817,7 +817,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleStop
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleStop", true, Parameters.kBbiScheduleStop, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -828,7 +828,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleDepth
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleDepth", true, Parameters.kBbiScheduleDepth, 0, group111
-                , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -839,7 +839,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiSchedulePhaseCreated
             paraArray.addParameterDefinitionShared("BbiParam_SchedulePhaseCreated", true, Parameters.kBbiSchedulePhaseCreated, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -850,7 +850,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiSchedulePhaseDemolished
             paraArray.addParameterDefinitionShared("BbiParam_SchedulePhaseDemolished", true, Parameters.kBbiSchedulePhaseDemolished, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -861,7 +861,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleHaveOverrides
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleHaveOverrides", true, Parameters.kBbiScheduleHaveOverrides, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -872,7 +872,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleColumnStyle
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleColumnStyle", true, Parameters.kBbiScheduleColumnStyle, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -883,7 +883,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleSideArea
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleSideArea", true, Parameters.kBbiScheduleSideArea, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -894,7 +894,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleIsStructure
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleIsStructure", true, Parameters.kBbiScheduleIsStructure, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -906,7 +906,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleAreaVOB
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleDEUAreaVOB", true, Parameters.kBbiScheduleAreaVOB, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -917,7 +917,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleVolumeVOB
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleDEUVolumeVOB", true, Parameters.kBbiScheduleVolumeVOB, 0, group111
-                , true, SpecTypeId.Volume, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Volume, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -929,7 +929,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
 
             //Parameters.kBbiScheduleElementCount
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleElementCount", true, Parameters.kBbiScheduleElementCount, 0, group111
-                , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -940,7 +940,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleComponentCount
             paraArray.addParameterDefinitionShared("BbiParam_ScheduleComponentCount", true, Parameters.kBbiScheduleComponentCount, 0, group111
-                , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -951,7 +951,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleEaveLength
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_EaveLength", true, Parameters.kBbiScheduleEaveLength, 0, group111
-                , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -962,7 +962,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleOverhang
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_Overhang", true, Parameters.kBbiScheduleOverhang, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -973,7 +973,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleExteriorSurfaceGross
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_ExteriorSurfaceGross", true, Parameters.kBbiScheduleExteriorSurfaceGross, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -984,7 +984,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleExteriorSurfaceNet
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_ExteriorSurfaceNet", true, Parameters.kBbiScheduleExteriorSurfaceNet, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -995,7 +995,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleFootingArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_FootingArea", true, Parameters.kBbiScheduleFootingArea, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1006,7 +1006,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleFootprintArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_FootprintArea", true, Parameters.kBbiScheduleFootprintArea, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1017,7 +1017,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleFreeSurface
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_FreeSurface", true, Parameters.kBbiScheduleFreeSurface, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1028,7 +1028,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleFrontFacesArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_FrontFacesArea", true, Parameters.kBbiScheduleFrontFacesArea, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1039,7 +1039,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleGableOverhang
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_GableOverhang", true, Parameters.kBbiScheduleGableOverhang, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1050,7 +1050,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleGableLength
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_GableLength", true, Parameters.kBbiScheduleGableLength, 0, group111
-                , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1061,7 +1061,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleGirthedArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_GirthedArea", true, Parameters.kBbiScheduleGirthedArea, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1072,7 +1072,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleHipRafterLength
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_HipRafterLength", true, Parameters.kBbiScheduleHipRafterLength, 0, group111
-                , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1083,7 +1083,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleInteriorSurfaceGross
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_InteriorSurfaceGross", true, Parameters.kBbiScheduleInteriorSurfaceGross, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1094,7 +1094,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleInteriorSurfaceNet
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_InteriorSurfaceNet", true, Parameters.kBbiScheduleInteriorSurfaceNet, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1105,7 +1105,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleRidgeHeight
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_RidgeHeight", true, Parameters.kBbiScheduleRidgeHeight, 0, group111
-                , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1116,7 +1116,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleRidgeLength
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_RidgeLength", true, Parameters.kBbiScheduleRidgeLength, 0, group111
-                , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1127,7 +1127,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleRiserHeight
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_RiserHeight", true, Parameters.kBbiScheduleRiserHeight, 0, group111
-                , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1138,7 +1138,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleSlope
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_Slope", true, Parameters.kBbiScheduleSlope, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1149,7 +1149,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleSteps
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_Steps", true, Parameters.kBbiScheduleSteps, 0, group111
-                , true, SpecTypeId.Int.Integer, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Integer, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1160,7 +1160,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleTreadDepth
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_TreadDepth", true, Parameters.kBbiScheduleTreadDepth, 0, group111
-                , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1171,7 +1171,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleTouchingFaceArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_TouchingFaceArea", true, Parameters.kBbiScheduleTouchingFaceArea, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1182,7 +1182,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleValleyLength
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_ValleyLength", true, Parameters.kBbiScheduleValleyLength, 0, group111
-                , true, SpecTypeId.Length, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Length, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1193,7 +1193,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleVerticalArea
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_VerticalArea", true, Parameters.kBbiScheduleVerticalArea, 0, group111
-                , true, SpecTypeId.Area, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Area, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;
@@ -1204,7 +1204,7 @@ public class BrxBuildingBookApp : BrxExternalApplication, IExternalApplication
             }
             //Parameters.kBbiScheduleMultistoryTopLevel
             paraArray.addParameterDefinitionShared("BbiParam_Schedule_MultistoryTopLevel", true, Parameters.kBbiScheduleMultistoryTopLevel, 0, group111
-                , true, SpecTypeId.String.Text, BuiltInCategory.OST_GenericModel, ref para);
+                , true, ParameterType.Text, BuiltInCategory.OST_GenericModel, ref para);
             if (para != null)
             {
                 para.RevitParameterGroup = BuiltInParameterGroup.PG_GENERAL;

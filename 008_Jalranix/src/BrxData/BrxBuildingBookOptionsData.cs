@@ -271,16 +271,16 @@ return 1;
                 return eStatus;
 
             // DataField, DataIndex and UiEditable are used for properties activation management
-            if ((Jalranix.BrxEnums.Fields.kWallIgnoreByAreaEnabledDeu == propertyModified.DataField)
-                || (Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeEnabledDeu == propertyModified.DataField)
-                || (Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaEnabledDeu == propertyModified.DataField)
-                || (Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeEnabledDeu == propertyModified.DataField))
+            if ((Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByAreaEnabled == propertyModified.DataField)
+                || (Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByVolumeEnabled == propertyModified.DataField)
+                || (Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByAreaEnabled == propertyModified.DataField)
+                || (Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByVolumeEnabled == propertyModified.DataField))
             {
                 // The new value comes as a yes/no string from the grid and is turned into a bool
                 // here.
                 Boolean bEnabled = BrxUiConvert.yesNoToBool(propertyModified.Value.ValueCurrent as String);
 
-                if (Jalranix.BrxEnums.Fields.kWallIgnoreByAreaEnabledDeu == propertyModified.DataField)
+                if (Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByAreaEnabled == propertyModified.DataField)
                 {
                     // The value is inverted: when the flag is enabled, ucEnabled is 0, so the max
                     // value field becomes editable, and when it is disabled the field becomes
@@ -291,19 +291,19 @@ return 1;
                     mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsWallIgnoreByArea", "FieldIgnoreByAreaMaxValue", Jalranix.BrxEnums.PropertyStatus.kUiReadOnly, Convert.ToBoolean(ucEnabled));
                 }
 
-                else if (Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeEnabledDeu == propertyModified.DataField)
+                else if (Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByVolumeEnabled == propertyModified.DataField)
                 {
                     Byte ucEnabled = (Byte)(bEnabled ? 0 : 1);
                     mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsWallIgnoreByVolume", "FieldIgnoreByVolumeMaxValue", Jalranix.BrxEnums.PropertyStatus.kUiReadOnly, Convert.ToBoolean(ucEnabled));
                 }
 
-                else if (Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaEnabledDeu == propertyModified.DataField)
+                else if (Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByAreaEnabled == propertyModified.DataField)
                 {
                     Byte ucEnabled = (Byte)(bEnabled ? 0 : 1);
                     mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsFloorIgnoreByArea", "FieldIgnoreByAreaMaxValue", Jalranix.BrxEnums.PropertyStatus.kUiReadOnly, Convert.ToBoolean(ucEnabled));
                 }
 
-                else if (Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeEnabledDeu == propertyModified.DataField)
+                else if (Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByVolumeEnabled == propertyModified.DataField)
                 {
                     Byte ucEnabled = (Byte)(bEnabled ? 0 : 1);
                     mQuantityData.setFieldStatus(propertyModified, "FieldGroupBbiDeuOptionsFloorIgnoreByVolume", "FieldIgnoreByVolumeMaxValue", Jalranix.BrxEnums.PropertyStatus.kUiReadOnly, Convert.ToBoolean(ucEnabled));
@@ -347,15 +347,15 @@ return 1;
 
                 // Only the German standard gets these eight fields; the international standard
                 // adds none here.
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kWallIgnoreByAreaEnabledDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kWallIgnoreByAreaMaxValueDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeEnabledDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeMaxValueDeu);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByAreaEnabled);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByAreaMaxValue);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByVolumeEnabled);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByVolumeMaxValue);
 
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaEnabledDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaMaxValueDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeEnabledDeu);
-                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeMaxValueDeu);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByAreaEnabled);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByAreaMaxValue);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByVolumeEnabled);
+                quantityConfigurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kDeu, Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByVolumeMaxValue);
             }
 
             // Field definitions are registered on every non-destination call, not only once.
@@ -430,7 +430,7 @@ return 1;
             fieldDefinitionGroup = new BrxFieldDefinitionGroupData();
             if (null != fieldDefinitionGroup)
             {
-                fieldDefinitionGroup.Name.set("FieldGroupBbiDeuOptionsWallIgnoreByArea");
+                fieldDefinitionGroup.Name.set("FieldGroupBbiDeuOptionsWallIgnoreByArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
                 // The group Index values 0 to 3 set the display order of the four groups.
                 fieldDefinitionGroup.Index = 0;
@@ -441,7 +441,7 @@ return 1;
                 if (null != fieldDefinition)
                 {
                     // DEU Field Wall Ignore By Area Enabled
-                    fieldDefinition.Name.set("FieldIgnore");
+                    fieldDefinition.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldDefinition.UiGroupData = fieldDefinitionGroup;
                     fieldDefinition.UiIndex = 0;
                     // The DataIndex must match the slot that restoreDefaults writes for this flag.
@@ -451,14 +451,14 @@ return 1;
                     // UiProcessModified sends changes to onPropertyModified, which turns the max
                     // value field on or off.
                     fieldDefinition.UiProcessModified = true;
-                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kWallIgnoreByAreaEnabledDeu, fieldDefinition);
+                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByAreaEnabled, fieldDefinition);
                 }
 
                 BrxFieldDefinitionData fieldDefinitionDouble = new BrxFieldDefinitionDataDouble();
                 if (null != fieldDefinitionDouble)
                 {
                     // DEU Field Wall Ignore By Area Max Value
-                    fieldDefinitionDouble.Name.set("FieldIgnoreByAreaMaxValue");
+                    fieldDefinitionDouble.Name.set("FieldIgnoreByAreaMaxValue", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldDefinitionDouble.UiGroupData = fieldDefinitionGroup;
                     fieldDefinitionDouble.UiIndex = 1;
                     fieldDefinitionDouble.DataIndex = (int)EFieldsDEU.kWallIgnoreByAreaMaxValue;
@@ -467,7 +467,7 @@ return 1;
                     // The value is checked as an area, so it is entered in display area units.
                     fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kArea;
                     fieldDefinitionDouble.UiValidationArray.add(pFieldsManager.ValidatorArea);
-                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kWallIgnoreByAreaMaxValueDeu, fieldDefinitionDouble);
+                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByAreaMaxValue, fieldDefinitionDouble);
                 }
             }
 
@@ -477,7 +477,7 @@ return 1;
             fieldDefinitionGroup = new BrxFieldDefinitionGroupData();
             if (null != fieldDefinitionGroup)
             {
-                fieldDefinitionGroup.Name.set("FieldGroupBbiDeuOptionsWallIgnoreByVolume");
+                fieldDefinitionGroup.Name.set("FieldGroupBbiDeuOptionsWallIgnoreByVolume", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
                 fieldDefinitionGroup.Index = 1;
 
@@ -488,21 +488,21 @@ return 1;
                 if (null != fieldDefinition)
                 {
                     // DEU Field Wall Ignore By Volume Enabled
-                    fieldDefinition.Name.set("FieldIgnore");
+                    fieldDefinition.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldDefinition.UiGroupData = fieldDefinitionGroup;
                     fieldDefinition.UiIndex = 0;
                     fieldDefinition.DataIndex = (int)EFieldsDEU.kWallIgnoreByVolumeEnabled;
                     fieldDefinition.UiEditable = true;
                     fieldDefinition.UiReadOnly = false; // so the default value will be written to the database.
                     fieldDefinition.UiProcessModified = true;
-                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeEnabledDeu, fieldDefinition);
+                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByVolumeEnabled, fieldDefinition);
                 }
 
                 BrxFieldDefinitionData fieldDefinitionDouble = new BrxFieldDefinitionDataDouble();
                 if (null != fieldDefinitionDouble)
                 {
                     // DEU Field Wall Ignore By Volume Max Value
-                    fieldDefinitionDouble.Name.set("FieldIgnoreByVolumeMaxValue");
+                    fieldDefinitionDouble.Name.set("FieldIgnoreByVolumeMaxValue", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldDefinitionDouble.UiGroupData = fieldDefinitionGroup;
                     fieldDefinitionDouble.UiIndex = 1;
                     fieldDefinitionDouble.DataIndex = (int)EFieldsDEU.kWallIgnoreByVolumeMaxValue;
@@ -511,7 +511,7 @@ return 1;
                     // The value is checked as a volume, in display volume units.
                     fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kVolume;
                     fieldDefinitionDouble.UiValidationArray.add(pFieldsManager.ValidatorVolume);
-                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kWallIgnoreByVolumeMaxValueDeu, fieldDefinitionDouble);
+                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiDeuOptionsWallIgnoreByVolumeMaxValue, fieldDefinitionDouble);
                 }
             }
 
@@ -521,7 +521,7 @@ return 1;
             fieldDefinitionGroup = new BrxFieldDefinitionGroupData();
             if (null != fieldDefinitionGroup)
             {
-                fieldDefinitionGroup.Name.set("FieldGroupBbiDeuOptionsFloorIgnoreByArea");
+                fieldDefinitionGroup.Name.set("FieldGroupBbiDeuOptionsFloorIgnoreByArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
                 fieldDefinitionGroup.Index = 2;
 
@@ -531,21 +531,21 @@ return 1;
                 if (null != fieldDefinition)
                 {
                     // DEU Field Floor Ignore By Area Enabled
-                    fieldDefinition.Name.set("FieldIgnore");
+                    fieldDefinition.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldDefinition.UiGroupData = fieldDefinitionGroup;
                     fieldDefinition.UiIndex = 0;
                     fieldDefinition.DataIndex = (int)EFieldsDEU.kFloorIgnoreByAreaEnabled;
                     fieldDefinition.UiEditable = true;
                     fieldDefinition.UiReadOnly = false; // so the default value will be written to the database.
                     fieldDefinition.UiProcessModified = true;
-                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaEnabledDeu, fieldDefinition);
+                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByAreaEnabled, fieldDefinition);
                 }
 
                 BrxFieldDefinitionData fieldDefinitionDouble = new BrxFieldDefinitionDataDouble();
                 if (null != fieldDefinitionDouble)
                 {
                     // DEU Field Floor Ignore By Area Max Value
-                    fieldDefinitionDouble.Name.set("FieldIgnoreByAreaMaxValue");
+                    fieldDefinitionDouble.Name.set("FieldIgnoreByAreaMaxValue", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldDefinitionDouble.UiGroupData = fieldDefinitionGroup;
                     fieldDefinitionDouble.UiIndex = 1;
                     fieldDefinitionDouble.DataIndex = (int)EFieldsDEU.kFloorIgnoreByAreaMaxValue;
@@ -553,7 +553,7 @@ return 1;
                     fieldDefinitionDouble.UiReadOnly = false; // so the default value will be written to the database.
                     fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kArea;
                     fieldDefinitionDouble.UiValidationArray.add(pFieldsManager.ValidatorArea);
-                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kFloorIgnoreByAreaMaxValueDeu, fieldDefinitionDouble);
+                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByAreaMaxValue, fieldDefinitionDouble);
                 }
             }
 
@@ -563,7 +563,7 @@ return 1;
             fieldDefinitionGroup = new BrxFieldDefinitionGroupData();
             if (null != fieldDefinitionGroup)
             {
-                fieldDefinitionGroup.Name.set("FieldGroupBbiDeuOptionsFloorIgnoreByVolume");
+                fieldDefinitionGroup.Name.set("FieldGroupBbiDeuOptionsFloorIgnoreByVolume", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
                 fieldDefinitionGroup.Index = 3;
 
@@ -574,21 +574,21 @@ return 1;
                 if (null != fieldDefinition)
                 {
                     // DEU Field Floor Ignore By Volume Enabled
-                    fieldDefinition.Name.set("FieldIgnore");
+                    fieldDefinition.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldDefinition.UiGroupData = fieldDefinitionGroup;
                     fieldDefinition.UiIndex = 0;
                     fieldDefinition.DataIndex = (int)EFieldsDEU.kFloorIgnoreByVolumeEnabled;
                     fieldDefinition.UiEditable = true;
                     fieldDefinition.UiReadOnly = false; // so the default value will be written to the database.
                     fieldDefinition.UiProcessModified = true;
-                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeEnabledDeu, fieldDefinition);
+                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByVolumeEnabled, fieldDefinition);
                 }
 
                 BrxFieldDefinitionData fieldDefinitionDouble = new BrxFieldDefinitionDataDouble();
                 if (null != fieldDefinitionDouble)
                 {
                     // DEU Field Floor Ignore By Volume Max Value
-                    fieldDefinitionDouble.Name.set("FieldIgnoreByVolumeMaxValue");
+                    fieldDefinitionDouble.Name.set("FieldIgnoreByVolumeMaxValue", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                     fieldDefinitionDouble.UiGroupData = fieldDefinitionGroup;
                     fieldDefinitionDouble.UiIndex = 1;
                     fieldDefinitionDouble.DataIndex = (int)EFieldsDEU.kFloorIgnoreByVolumeMaxValue;
@@ -596,7 +596,7 @@ return 1;
                     fieldDefinitionDouble.UiReadOnly = false; // so the default value will be written to the database.
                     fieldDefinitionDouble.UiUnits = Jalranix.BrxEnums.Units.kVolume;
                     fieldDefinitionDouble.UiValidationArray.add(pFieldsManager.ValidatorVolume);
-                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kFloorIgnoreByVolumeMaxValueDeu, fieldDefinitionDouble);
+                    eStatus = pFieldsManager.addFieldDefinition(Jalranix.BrxEnums.Fields.kBbiDeuOptionsFloorIgnoreByVolumeMaxValue, fieldDefinitionDouble);
                 }
             }
 

@@ -57,14 +57,14 @@ namespace Jalranix.BrxData
             // algorithm reads; removing one makes its getFieldValue calls fail.
             if (configuration != null)
             {
-							configuration.addField(BuildingBookStandard.kInternational, Fields.eSingleQuantity);
-							configuration.addField(BuildingBookStandard.kInternational, Fields.eGrossQuantity);
-							configuration.addField(BuildingBookStandard.kInternational, Fields.eNetQuantity);
-							configuration.addField(BuildingBookStandard.kInternational, Fields.eVolumeQuantity);
-							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldIncRentalOat);
-							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldVOBThresholdRentable);
-							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldIncUsableOat);
-							configuration.addField(BuildingBookStandard.kInternational, Fields.eBuildingBook_FieldVOBThresholdUsable);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiDeuOptionsWallIgnoreByAreaEnabled);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiDeuOptionsWallIgnoreByAreaMaxValue);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiDeuOptionsWallIgnoreByVolumeEnabled);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiDeuOptionsWallIgnoreByVolumeMaxValue);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiDeuOptionsFloorIgnoreByAreaEnabled);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiDeuOptionsFloorIgnoreByAreaMaxValue);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiDeuOptionsFloorIgnoreByVolumeEnabled);
+							configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiDeuOptionsFloorIgnoreByVolumeMaxValue);
             }
         }
 

@@ -40,7 +40,7 @@ namespace Jalranix.BrxData
             if (obj.GetType() == typeof(BrxCacheElementData) ||
                obj.GetType().IsSubclassOf(typeof(BrxCacheElementData)))
             {
-                elementIdInt = ((BrxCacheElementData)obj).mElementId.ElementId.IntegerValue;
+                elementIdInt = ((BrxCacheElementData)obj).ElementId.ElementId.IntegerValue;
             }
             else if (obj.GetType() == typeof(Element) ||
                      obj.GetType().IsSubclassOf(typeof(Element)))

@@ -96,7 +96,8 @@ namespace Jalranix.BrxData
                         continue;
 
                     // Get or built node for this level
-                    if (levelNode.Components.find(sCategoryName, out int iFoundIndex))
+                    int iFoundIndex = 0;
+                    if (levelNode.Components.find(sCategoryName, ref iFoundIndex))
                     {
                         allTypesNode = levelNode.Components.getAt(iFoundIndex) as BrxCalculationSummarySubData;
                     }
@@ -171,7 +172,8 @@ namespace Jalranix.BrxData
             BrxCalculationSummarySubData familyNode;
             // Family nodes sit at depth 2 and are keyed by family name, so columns of the same
             // family share one node within this category.
-            if (!columnsNode.Components.find(sFamily, out int iFoundIndex))
+            int iFoundIndex = 0;
+            if (!columnsNode.Components.find(sFamily, ref iFoundIndex))
             {
                 familyNode = new BrxCalculationSummarySubData(sFamily, 2);
                 columnsNode.Components.add(familyNode);
@@ -191,7 +193,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kFail;
 
             BrxCalculationSummarySubData typeNode;
-            if (!familyNode.Components.find(sType, out iFoundIndex))
+            if (!familyNode.Components.find(sType, ref iFoundIndex))
             {
                 typeNode = new BrxCalculationSummarySubData(sType, 3);
                 familyNode.Components.add(typeNode);
@@ -260,7 +262,7 @@ namespace Jalranix.BrxData
                 }
                     
                 BrxCalculationSummarySubData layerNode;
-                if (!typeNode.Components.find(sRefMatName, out iFoundIndex))
+                if (!typeNode.Components.find(sRefMatName, ref iFoundIndex))
                 {
                     layerNode = new BrxCalculationSummarySubData(sRefMatName, 4);
                     typeNode.Components.add(layerNode);
@@ -403,7 +405,8 @@ namespace Jalranix.BrxData
                         continue;
 
                     // Get or built node for this level
-                    if (levelNode.Components.find(sCategoryName, out int iFoundIndex))
+                    int iFoundIndex = 0;
+                    if (levelNode.Components.find(sCategoryName, ref iFoundIndex))
                     {
                         allTypesNode = levelNode.Components.getAt(iFoundIndex) as BrxCalculationSummarySubData;
                     }
@@ -521,7 +524,8 @@ namespace Jalranix.BrxData
             // Get type and create or retreive node
             string sType = ceilingBasicData.getType();
             // Type nodes here are not null-checked after lookup, unlike the material nodes below.
-            if (!ceilingBasicsNode.Components.find(sType, out int iFoundIndex))
+            int iFoundIndex = 0;
+            if (!ceilingBasicsNode.Components.find(sType, ref iFoundIndex))
             {
                 typeNode = new BrxCalculationSummarySubData(sType, 3);
                 ceilingBasicsNode.Components.add(typeNode);
@@ -565,7 +569,7 @@ namespace Jalranix.BrxData
 
             //////////////////////////////////////////////////////////////////////////
             // Compute allTypes
-            if (!allTypesNode.Components.find(sLayerRefMatName, out iFoundIndex))
+            if (!allTypesNode.Components.find(sLayerRefMatName, ref iFoundIndex))
             {
                 layerNode = new BrxCalculationSummarySubData(sLayerRefMatName, 4);
                 allTypesNode.Components.add(layerNode);
@@ -590,7 +594,7 @@ namespace Jalranix.BrxData
 
             //////////////////////////////////////////////////////////////////////////
             // Compute type
-            if (!typeNode.Components.find(sLayerRefMatName, out iFoundIndex))
+            if (!typeNode.Components.find(sLayerRefMatName, ref iFoundIndex))
             {
                 layerNode = new BrxCalculationSummarySubData(sLayerRefMatName, 4);
                 typeNode.Components.add(layerNode);
@@ -706,7 +710,8 @@ namespace Jalranix.BrxData
                         if (NodesByPt == null)
                             continue;
 
-                        if (levelNode.Components.find(sCategoryName, out int iFoundIndex))
+                        int iFoundIndex = 0;
+                        if (levelNode.Components.find(sCategoryName, ref iFoundIndex))
                         {
                             categoryNode = levelNode.Components.getAt(iFoundIndex) as BrxCalculationSummarySubData;
                         }
@@ -724,7 +729,7 @@ namespace Jalranix.BrxData
 
                         if (categoryNode != null)
                         {
-                            if (categoryNode.Components.find(sSummaryBasicCeilings, out iFoundIndex))
+                            if (categoryNode.Components.find(sSummaryBasicCeilings, ref iFoundIndex))
                             {
                                 levelTypeNode = categoryNode.Components.getAt(iFoundIndex) as BrxCalculationSummarySubData;
                             }
@@ -742,7 +747,7 @@ namespace Jalranix.BrxData
                                 // The level's All Types name is the same resource string as
                                 // sSummaryAllTypes, read again per ceiling.
                                 sTypeName = resourceManagerUi.getString("Summary_CeilingBasic_AllTypes");
-                                if (levelTypeNode.Components.find(sTypeName, out iFoundIndex))
+                                if (levelTypeNode.Components.find(sTypeName, ref iFoundIndex))
                                 {
                                     sTypeNode = levelTypeNode.Components.getAt(iFoundIndex) as BrxCalculationSummarySubData;
                                 }
@@ -813,7 +818,8 @@ namespace Jalranix.BrxData
 
             // Get type and create or retreive node
             string sType = ceilingData.getType();
-            if (!ceilingsNode.Components.find(sType, out int iFoundIndex))
+            int iFoundIndex = 0;
+            if (!ceilingsNode.Components.find(sType, ref iFoundIndex))
             {
                 typeNode = new BrxCalculationSummarySubData(sType, 3);
                 ceilingsNode.Components.add(typeNode);
@@ -874,7 +880,7 @@ namespace Jalranix.BrxData
 
                 // Compound material nodes do not enable the count column and their count is never
                 // raised. Only area, side area, volume and circumference are summed per material.
-                if (!allTypesNode.Components.find(sRefMatName, out iFoundIndex))
+                if (!allTypesNode.Components.find(sRefMatName, ref iFoundIndex))
                 {
                     layerNode = new BrxCalculationSummarySubData(sRefMatName, 4);
                     allTypesNode.Components.add(layerNode);
@@ -898,7 +904,7 @@ namespace Jalranix.BrxData
 
                     // The type's material node is looked up only when the all-types node was
                     // found. A null all-types node skips the per-type sums for this layer.
-                    if (!typeNode.Components.find(sRefMatName, out iFoundIndex))
+                    if (!typeNode.Components.find(sRefMatName, ref iFoundIndex))
                     {
                         layerNode = new BrxCalculationSummarySubData(sRefMatName, 4);
                         typeNode.Components.add(layerNode);

@@ -119,7 +119,7 @@ namespace Jalranix.BrxData
                 // Nodes are looked up by their display text, so one node per label is reused
                 // across elements. Two different categories that share a label would merge into
                 // one node.
-                if (levelSummaryData.Components.find(roofSoffitString, out index1))
+                if (levelSummaryData.Components.find(roofSoffitString, ref index1))
                 {
                     levelRoofSoffitNode = levelSummaryData.Components.getAt(index1) as BrxCalculationSummarySubData;
                 }
@@ -140,7 +140,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxCalculationSummarySubData levelsRoofSoffitNode;
-                if (levelRoofSoffitNode.Components.find(resourceManager2.getString("FamilyRoofSoffit"), out index1))
+                if (levelRoofSoffitNode.Components.find(resourceManager2.getString("FamilyRoofSoffit"), ref index1))
                 {
                     levelsRoofSoffitNode = levelRoofSoffitNode.Components.getAt(index1) as BrxCalculationSummarySubData;
                 }
@@ -157,7 +157,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxCalculationSummarySubData levelsAllTypesRoofSoffitNode;
-                if (levelsRoofSoffitNode.Components.find(resourceManager10.getString("Summary_RoofSoffit_AllTypes"), out index1))
+                if (levelsRoofSoffitNode.Components.find(resourceManager10.getString("Summary_RoofSoffit_AllTypes"), ref index1))
                 {
                     levelsAllTypesRoofSoffitNode = levelsRoofSoffitNode.Components.getAt(index1) as BrxCalculationSummarySubData;
                 }
@@ -232,7 +232,7 @@ namespace Jalranix.BrxData
 
             int index;
             BrxCalculationSummarySubData roofSoffitTypeNode;
-            if (roofsSoffitNode.Components.find(familyAndType, out index))
+            if (roofsSoffitNode.Components.find(familyAndType, ref index))
             {
                 roofSoffitTypeNode = roofsSoffitNode.Components.getAt(index) as BrxCalculationSummarySubData;
             }
@@ -315,7 +315,7 @@ namespace Jalranix.BrxData
 
                 int index1;
                 BrxCalculationSummarySubData allRoofsMaterialNode;
-                if (allTypesNode.Components.find(materialString, out index1))
+                if (allTypesNode.Components.find(materialString, ref index1))
                 {
                     allRoofsMaterialNode = allTypesNode.Components.getAt(index1) as BrxCalculationSummarySubData;
                 }
@@ -341,7 +341,7 @@ namespace Jalranix.BrxData
                     allRoofsMaterialNode.Circumference = allRoofsMaterialNode.Circumference + circumference;
 
                     BrxCalculationSummarySubData roofsMaterialNode;
-                    if (roofSoffitTypeNode.Components.find(materialString, out index1))
+                    if (roofSoffitTypeNode.Components.find(materialString, ref index1))
                     {
                         roofsMaterialNode = roofSoffitTypeNode.Components.getAt(index1) as BrxCalculationSummarySubData;
                     }
@@ -453,7 +453,7 @@ namespace Jalranix.BrxData
 
                 int index1;
                 BrxCalculationSummarySubData levelRampNode;
-                if (levelSummaryData.Components.find(rampString, out index1))
+                if (levelSummaryData.Components.find(rampString, ref index1))
                 {
                     levelRampNode = levelSummaryData.Components.getAt(index1) as BrxCalculationSummarySubData;
                 }
@@ -517,7 +517,7 @@ namespace Jalranix.BrxData
 
             int index;
             BrxCalculationSummarySubData rampsFamilyNode;
-            if (rampsNode.Components.find(familyString, out index))
+            if (rampsNode.Components.find(familyString, ref index))
             {
                 rampsFamilyNode = rampsNode.Components.getAt(index) as BrxCalculationSummarySubData;
             }
@@ -536,7 +536,7 @@ namespace Jalranix.BrxData
             }
 
             BrxCalculationSummarySubData rampsTypeNode;
-            if (rampsFamilyNode.Components.find(typeString, out index))
+            if (rampsFamilyNode.Components.find(typeString, ref index))
             {
                 rampsTypeNode = rampsFamilyNode.Components.getAt(index) as BrxCalculationSummarySubData;
             }
@@ -611,7 +611,7 @@ namespace Jalranix.BrxData
 
                 int index2;
                 BrxCalculationSummarySubData rampsMaterialNode;
-                if (rampsTypeNode.Components.find(materialString, out index2))
+                if (rampsTypeNode.Components.find(materialString, ref index2))
                 {
                     rampsMaterialNode = rampsTypeNode.Components.getAt(index2) as BrxCalculationSummarySubData;
                 }
@@ -746,7 +746,7 @@ namespace Jalranix.BrxData
 
                 int index1;
                 BrxCalculationSummarySubData levelsStairNode;
-                if (levelSummaryData.Components.find(stairsString, out index1))
+                if (levelSummaryData.Components.find(stairsString, ref index1))
                 {
                     levelsStairNode = levelSummaryData.Components.getAt(index1) as BrxCalculationSummarySubData;
                 }
@@ -808,7 +808,7 @@ namespace Jalranix.BrxData
 
             int index;
             BrxCalculationSummarySubData stairsFamilyNode;
-            if (stairsNode.Components.find(familyString, out index))
+            if (stairsNode.Components.find(familyString, ref index))
             {
                 stairsFamilyNode = stairsNode.Components.getAt(index) as BrxCalculationSummarySubData;
             }
@@ -826,7 +826,7 @@ namespace Jalranix.BrxData
             }
 
             BrxCalculationSummarySubData stairsTypeNode;
-            if (stairsFamilyNode.Components.find(typeString, out index))
+            if (stairsFamilyNode.Components.find(typeString, ref index))
             {
                 stairsTypeNode = stairsFamilyNode.Components.getAt(index) as BrxCalculationSummarySubData;
             }
@@ -888,7 +888,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxCalculationSummarySubData stairsMaterialNode;
-                if (stairsTypeNode.Components.find(materialString, out index))
+                if (stairsTypeNode.Components.find(materialString, ref index))
                 {
                     stairsMaterialNode = stairsTypeNode.Components.getAt(index) as BrxCalculationSummarySubData;
                 }
@@ -1024,7 +1024,7 @@ namespace Jalranix.BrxData
 
                 int index1;
                 BrxCalculationSummarySubData levelsRailingNode;
-                if (levelSummaryData.Components.find(railingsString, out index1))
+                if (levelSummaryData.Components.find(railingsString, ref index1))
                 {
                     levelsRailingNode = levelSummaryData.Components.getAt(index1) as BrxCalculationSummarySubData;
                 }

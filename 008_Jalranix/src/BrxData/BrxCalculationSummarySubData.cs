@@ -127,6 +127,17 @@ namespace Jalranix.BrxData
         {
         }
 
+        /// <summary>
+        /// A row named sName at grid depth nGridLevel, with no column filled and no sub-rows.
+        /// </summary>
+        public BrxCalculationSummarySubData(string sName, int nGridLevel)
+        {
+            msName = sName;
+            mnGridLevel = nGridLevel;
+            mFilledColumns = new BrxBitFlag((uint)EColumns.kSize);
+            mComponents = new BrxCalculationSummarySubDataArray();
+        }
+
 
         /// <summary>
         /// This ordering always goes by name, unlike the one-argument overload, which can order by

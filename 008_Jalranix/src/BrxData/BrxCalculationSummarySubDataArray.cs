@@ -56,7 +56,7 @@ namespace Jalranix.BrxData
             }
             int tmpCurRecordIndex;
             BrxCalculationSummarySubData tmpCurRecord;
-            if (!find(tmpSrcRecordC, out tmpCurRecordIndex))
+            if (!find(tmpSrcRecordC, ref tmpCurRecordIndex))
             {
                // A new row starts from the source name with zero totals; the sums below then copy
                // the source's area and volume into it.

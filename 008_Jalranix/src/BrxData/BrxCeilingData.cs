@@ -946,7 +946,7 @@ namespace Jalranix.BrxData
       BrxFieldDefinitionGroupData pFieldDefinitionGroupData = new BrxFieldDefinitionGroupData();
       if (pFieldDefinitionGroupData != null)
       {
-        pFieldDefinitionGroupData.Name.set("FieldGroupBbiCeiling", false);
+        pFieldDefinitionGroupData.Name.set("FieldGroupBbiCeiling", false, Modules.kNone, Culture.kInvalid);
         // The group is registered before the field definitions, which all refer to
         // pFieldDefinitionGroupData as their UI group.
         pFieldDefinitionGroupData.Index = 0;

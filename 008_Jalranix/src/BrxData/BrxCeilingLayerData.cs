@@ -1223,7 +1223,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiCanBeOverriden = true;
 					fieldDefinitionData.UiProcessCanBeOverriden = true;
 					fieldDefinitionData.UiReadOnly = true;
-					fieldDefinitionData.UiUnits = Units.kArea;
+					fieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kArea;
 					fieldDefinitionData.UiProcessNotAvailable = true;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorArea);
 					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
@@ -1253,7 +1253,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiProcessCanBeOverriden = true;
 					fieldDefinitionData.UiReadOnly = true;
 					fieldDefinitionData.UiProcessReadOnly = true;
-					fieldDefinitionData.UiUnits = Units.kVolume;
+					fieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kVolume;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorVolume);
 					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
 					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
@@ -1283,7 +1283,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiProcessCanBeOverriden = true;
 					fieldDefinitionData.UiReadOnly = true;
 					fieldDefinitionData.UiProcessReadOnly = true;
-					fieldDefinitionData.UiUnits = Units.kArea;
+					fieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kArea;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorArea);
 					fieldDefinitionData.UiApplyToSubDataField = Fields.eQuantityAreaScalar;
 					fieldDefinitionData.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
@@ -1312,7 +1312,7 @@ namespace Jalranix.BrxData
 					fieldDefinitionData.UiCanBeOverriden = true;
 					fieldDefinitionData.UiReadOnly = true;
 					fieldDefinitionData.UiProcessReadOnly = true;
-					fieldDefinitionData.UiUnits = Units.kLength;
+					fieldDefinitionData.UiUnits = Jalranix.BrxEnums.Units.kLength;
 					fieldDefinitionData.UiProcessNotAvailable = true;
 					fieldDefinitionData.UiShowWhenValueNotSet = stErrorNotAvailable;
 					fieldDefinitionData.UiValidationArray.add(fm.ValidatorLength);

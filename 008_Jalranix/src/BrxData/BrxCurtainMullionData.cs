@@ -652,7 +652,7 @@ namespace Jalranix.BrxData
                     data4.UiCanBeOverriden = true;
                     data4.UiReadOnly = true;
                     data4.UiProcessReadOnly = true;
-                    ((BrxFieldDefinitionDataDouble) data4).UiUnits = Units.kLength;
+                    ((BrxFieldDefinitionDataDouble) data4).UiUnits = Jalranix.BrxEnums.Units.kLength;
                     data4.UiProcessNotAvailable = true;
                     data4.UiValidationArray.add(manager.ValidatorLength);
                     data4.FieldCalculationData = fieldCalculationData;
@@ -678,7 +678,7 @@ namespace Jalranix.BrxData
                     pFieldDefinitionData.UiCanBeOverriden = true;
                     pFieldDefinitionData.UiReadOnly = true;
                     pFieldDefinitionData.UiProcessReadOnly = true;
-                    ((BrxFieldDefinitionDataDouble) pFieldDefinitionData).UiUnits = Units.kVolume;
+                    ((BrxFieldDefinitionDataDouble) pFieldDefinitionData).UiUnits = Jalranix.BrxEnums.Units.kVolume;
                     pFieldDefinitionData.UiValidationArray.add(manager.ValidatorVolume);
                     pFieldDefinitionData.FieldCalculationData = data8;
                     double3 = (BrxFieldDefinitionDataDouble) pFieldDefinitionData;

@@ -589,7 +589,7 @@ namespace Jalranix.BrxData
                     fieldArea.UiCanBeOverriden = true;
                     fieldArea.UiReadOnly = true;
                     fieldArea.UiProcessReadOnly = true;
-                    fieldArea.UiUnits = Units.kArea;
+                    fieldArea.UiUnits = Jalranix.BrxEnums.Units.kArea;
                     fieldArea.UiProcessNotAvailable = true;
 
                     fieldArea.DataIndex = (int)EFields.kArea;
@@ -640,7 +640,7 @@ namespace Jalranix.BrxData
                     fieldLength.UiCanBeOverriden = true;
                     fieldLength.UiReadOnly = true;
                     fieldLength.UiProcessReadOnly = true;
-                    fieldLength.UiUnits = Units.kLength;
+                    fieldLength.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     fieldLength.UiProcessNotAvailable = true;
 
                     fieldLength.DataIndex = (int)EFields.kLength;
@@ -670,7 +670,7 @@ namespace Jalranix.BrxData
                     fieldHeight.UiCanBeOverriden = true;
                     fieldHeight.UiReadOnly = true;
                     fieldHeight.UiProcessReadOnly = true;
-                    fieldHeight.UiUnits = Units.kLength;
+                    fieldHeight.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     fieldHeight.UiProcessNotAvailable = true;
 
                     fieldHeight.DataIndex = (int)EFields.kHeight;
@@ -699,7 +699,7 @@ namespace Jalranix.BrxData
                     fieldCircumference.UiCanBeOverriden = true;
                     fieldCircumference.UiReadOnly = true;
                     fieldCircumference.UiProcessReadOnly = true;
-                    fieldCircumference.UiUnits = Units.kLength;
+                    fieldCircumference.UiUnits = Jalranix.BrxEnums.Units.kLength;
 
                     fieldCircumference.DataIndex = (int)EFields.kCircumference;
 

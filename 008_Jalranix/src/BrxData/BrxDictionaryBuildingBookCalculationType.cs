@@ -24,7 +24,7 @@ namespace Jalranix.BrxData
 				// set below.
 				this.mbHasDefaultDictionaryItem = true;
 				this.msDefaultItemName = BrxUiStringResources.getString(BrxUiStringResources.EStrings.kBuildingBookType_DefaultDictionaryItemName);
-				this.mParameterId = Parameters.COMMANDS_WITH_ARGS_ID_SEPARATOR;
+				this.mParameterId = Parameters.kBbiDictionaryCalculationType;
 				flag = true;
 			}
 			finally

@@ -75,7 +75,7 @@ namespace Jalranix.BrxData
             // A negative index is not checked and would throw from SetValue.
             if (iIndex >= array.Length)
             {
-                return Jalranix.BrxEnums.ResultStatus.kTooManyElementTypes;
+                return Jalranix.BrxEnums.ResultStatus.kInvalidInput;
             }
             array.SetValue(pSolid, iIndex);
             return Jalranix.BrxEnums.ResultStatus.kOk;

@@ -785,7 +785,7 @@ namespace Jalranix.BrxData
       {
         unchecked
         {
-          brxGroup.Name.set("FieldGroupBbiFloor", false);
+          brxGroup.Name.set("FieldGroupBbiFloor", false, Modules.kNone, Culture.kInvalid);
         }
         brxGroup.Index = 0;
         brxGroup.TreeLevels = 0;

@@ -775,7 +775,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionGroupData fieldGroup = new BrxFieldDefinitionGroupData();
             if (null != fieldGroup)
             {
-                fieldGroup.Name.set("FieldGroupBbiSlab", false);
+                fieldGroup.Name.set("FieldGroupBbiSlab", false, Modules.kNone, Culture.kInvalid);
                 fieldGroup.Index = 0;
                 fieldGroup.TreeLevels = 0;
 

@@ -1326,7 +1326,7 @@ namespace Jalranix.BrxData
         return ResultStatus.kError;
       }
 
-      valueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational);
+      valueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
       if (fm == null)
       {
@@ -1337,7 +1337,7 @@ namespace Jalranix.BrxData
       BrxFieldDefinitionGroupData groupData = new();
       if (groupData != null)
       {
-        groupData.Name.set("FieldGroupBbiSlabLayer", false); // element
+        groupData.Name.set("FieldGroupBbiSlabLayer", false, Modules.kNone, Culture.kInvalid); // element
         // The group is one tree level deep, and its child array is the subarea field set below.
         groupData.Index = 1;
         groupData.TreeLevels = 1;
@@ -1348,7 +1348,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataElementId fieldDefinitionDataElementId = new();
         if (fieldDefinitionDataElementId != null)
         {
-          fieldDefinitionDataElementId.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational);
+          fieldDefinitionDataElementId.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldDefinitionDataElementId.UiGroupData = groupData;
           fieldDefinitionDataElementId.UiIndex = 4;
           fieldDefinitionDataElementId.DataIndex = (int)EFields.kMaterial;
@@ -1362,7 +1362,7 @@ namespace Jalranix.BrxData
         var fieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
         if (fieldDefinitionQuantityDataArray != null)
         {
-          fieldDefinitionQuantityDataArray.Name.set("FieldSubareas", true, Modules.kBuildingBookInternational);
+          fieldDefinitionQuantityDataArray.Name.set("FieldSubareas", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldDefinitionQuantityDataArray.UiGroupData = groupData;
           fieldDefinitionQuantityDataArray.UiIndex = 5;
           fieldDefinitionQuantityDataArray.DataIndex = (int)EFields.kSubareas;
@@ -1372,7 +1372,7 @@ namespace Jalranix.BrxData
           fieldDefinitionQuantityDataArray.UiReadOnly = false;
           fieldDefinitionQuantityDataArray.UiProcessReadOnly = true;
           fieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
-          fieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kBuildingBookInternational);
+          fieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kBuildingBookInternational, Culture.kInvalid);
 
           er = fm.addFieldDefinition(Fields.kBuildingSlabLayerSubareas, fieldDefinitionQuantityDataArray);
           // Linking the subarea field as the group's child array lets the grid expand a layer into
@@ -1389,7 +1389,7 @@ namespace Jalranix.BrxData
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
 
-          fieldDefinitionDataDouble.Name.set("FieldSurface", true, Modules.kBuildingBookInternational);
+          fieldDefinitionDataDouble.Name.set("FieldSurface", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldDefinitionDataDouble.UiGroupData = groupData;
           fieldDefinitionDataDouble.UiIndex = 6;
           fieldDefinitionDataDouble.DataIndex = (int)EFields.kSurface;
@@ -1417,7 +1417,7 @@ namespace Jalranix.BrxData
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
 
-          fieldDefinitionDataDouble.Name.set("FieldVolume", true, Modules.kBuildingBookInternational);
+          fieldDefinitionDataDouble.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldDefinitionDataDouble.UiGroupData = groupData;
           fieldDefinitionDataDouble.UiIndex = 7;
           fieldDefinitionDataDouble.DataIndex = (int)EFields.kVolume;
@@ -1443,7 +1443,7 @@ namespace Jalranix.BrxData
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
 
-          fieldDefinitionDataDouble.Name.set("FieldSideArea", true, Modules.kBuildingBookInternational);
+          fieldDefinitionDataDouble.Name.set("FieldSideArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldDefinitionDataDouble.UiGroupData = groupData;
           fieldDefinitionDataDouble.UiIndex = 8;
           fieldDefinitionDataDouble.DataIndex = (int)EFields.kSideArea;
@@ -1469,7 +1469,7 @@ namespace Jalranix.BrxData
         {
           fc.ParentFieldDefinitionData = fieldDefinitionDataDouble;
 
-          fieldDefinitionDataDouble.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational);
+          fieldDefinitionDataDouble.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldDefinitionDataDouble.UiGroupData = groupData;
           fieldDefinitionDataDouble.UiIndex = 9;
           fieldDefinitionDataDouble.DataIndex = (int)EFields.kCircumference;
@@ -1491,7 +1491,7 @@ namespace Jalranix.BrxData
         var fieldDefinitionDataIgnore = new BrxFieldDefinitionDataBoolean();
         if (fieldDefinitionDataIgnore != null)
         {
-          fieldDefinitionDataIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational);
+          fieldDefinitionDataIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldDefinitionDataIgnore.UiGroupData = groupData;
           fieldDefinitionDataIgnore.UiIndex = 12;
           fieldDefinitionDataIgnore.DataIndex = (int)EFields.kIgnore;
@@ -1514,7 +1514,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataInteger fieldDefinitionDataInt = new();
         if (fieldDefinitionDataInt != null)
         {
-          fieldDefinitionDataInt.Name.set("FieldQuantityType", true, Modules.kBuildingBookInternational);
+          fieldDefinitionDataInt.Name.set("FieldQuantityType", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldDefinitionDataInt.UiGroupData = groupData;
           fieldDefinitionDataInt.UiIndex = 13;
           fieldDefinitionDataInt.DataIndex = (int)EFields.kQuantityType;

@@ -709,7 +709,7 @@ namespace Jalranix.BrxData
 
             // This single not-available text is shared by the slope and overhang fields below. The
             // other fields each build their own copy.
-            valueNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+            valueNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
             if (fieldsManager == null)
             {
                 return ResultStatus.kNotExecutable;
@@ -719,14 +719,14 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
             if (groupData != null)
             {
-                groupData.Name.set("FieldGroupBbiGlazingRoof", addToLocalCache: false, Modules.kNone, Culture.kInvalid);
+                groupData.Name.set("FieldGroupBbiGlazingRoof", false, Modules.kNone, Culture.kInvalid);
                 groupData.Index = 0;
                 groupData.TreeLevels = 0;
                 resultStatus = fieldsManager.addFieldDefinitionGroup(FieldGroups.kBbiGlazingRoof, DataType.kBbiGlazingRoofData, groupData);
                 BrxFieldDefinitionDataString nameField = new BrxFieldDefinitionDataString();
                 if (nameField != null)
                 {
-                    nameField.Name.set("FieldElement", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    nameField.Name.set("FieldElement", true, Modules.kBrxBase, Culture.kInvalid);
                     nameField.UiGroupData = groupData;
                     nameField.UiIndex = 2;
                     nameField.DataIndex = 0;
@@ -743,7 +743,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionQuantityDataArray componentsField = new BrxFieldDefinitionQuantityDataArray();
                 if (componentsField != null)
                 {
-                    componentsField.Name.set("FieldComponents", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    componentsField.Name.set("FieldComponents", true, Modules.kBrxBase, Culture.kInvalid);
                     componentsField.UiGroupData = groupData;
                     componentsField.DataIndex = 1;
                     componentsField.UiEditable = true;
@@ -759,7 +759,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData surfaceField = new BrxFieldDefinitionDataDouble();
                 if (surfaceField != null)
                 {
-                    surfaceField.Name.set("FieldSurface", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    surfaceField.Name.set("FieldSurface", true, Modules.kBrxBase, Culture.kInvalid);
                     surfaceField.UiGroupData = groupData;
                     surfaceField.UiIndex = 4;
                     surfaceField.DataIndex = 2;
@@ -768,7 +768,7 @@ namespace Jalranix.BrxData
                     surfaceField.UiCanBeOverriden = true;
                     surfaceField.UiReadOnly = true;
                     surfaceField.UiProcessReadOnly = true;
-                    surfaceField.UiUnits = Units.kArea;
+                    surfaceField.UiUnits = Jalranix.BrxEnums.Units.kArea;
                     surfaceField.UiProcessNotAvailable = true;
                     surfaceField.UiValidationArray.add(fieldsManager.ValidatorArea);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofSurface, surfaceField);
@@ -777,7 +777,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataBoolean ignoreField = new BrxFieldDefinitionDataBoolean();
                 if (ignoreField != null)
                 {
-                    ignoreField.Name.set("FieldIgnore", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    ignoreField.Name.set("FieldIgnore", true, Modules.kBrxBase, Culture.kInvalid);
                     ignoreField.UiGroupData = groupData;
                     ignoreField.UiIndex = 13;
                     ignoreField.DataIndex = 3;
@@ -799,7 +799,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataIntegerArray quantityIdField = new BrxFieldDefinitionDataIntegerArray();
                 if (quantityIdField != null)
                 {
-                    quantityIdField.Name.set("FieldQuantityId", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    quantityIdField.Name.set("FieldQuantityId", true, Modules.kBrxBase, Culture.kInvalid);
                     quantityIdField.UiGroupData = groupData;
                     quantityIdField.UiIndex = 11;
                     quantityIdField.DataIndex = 4;
@@ -811,7 +811,7 @@ namespace Jalranix.BrxData
                         return ResultStatus.kNotExecutable;
                     }
 
-                    quantityIdNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    quantityIdNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
                     quantityIdField.UiShowWhenValueNotSet = quantityIdNotAvailable;
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofQuantityId, quantityIdField);
                 }
@@ -819,7 +819,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataIntegerArray hostQuantityIdField = new BrxFieldDefinitionDataIntegerArray();
                 if (hostQuantityIdField != null)
                 {
-                    hostQuantityIdField.Name.set("FieldHostQuantityId", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    hostQuantityIdField.Name.set("FieldHostQuantityId", true, Modules.kBrxBase, Culture.kInvalid);
                     hostQuantityIdField.UiGroupData = groupData;
                     hostQuantityIdField.UiIndex = 14;
                     hostQuantityIdField.DataIndex = 5;
@@ -830,7 +830,7 @@ namespace Jalranix.BrxData
                         return ResultStatus.kNotExecutable;
                     }
 
-                    hostQuantityIdNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    hostQuantityIdNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
                     hostQuantityIdField.UiShowWhenValueNotSet = hostQuantityIdNotAvailable;
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofHostQuantityId, hostQuantityIdField);
                 }
@@ -838,7 +838,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData ridgeHeightField = new BrxFieldDefinitionDataDouble();
                 if (ridgeHeightField != null)
                 {
-                    ridgeHeightField.Name.set("FieldRidgeHeight", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    ridgeHeightField.Name.set("FieldRidgeHeight", true, Modules.kBrxBase, Culture.kInvalid);
                     ridgeHeightField.UiGroupData = groupData;
                     ridgeHeightField.UiIndex = 5;
                     ridgeHeightField.DataIndex = 6;
@@ -847,7 +847,7 @@ namespace Jalranix.BrxData
                     ridgeHeightField.UiCanBeOverriden = true;
                     ridgeHeightField.UiReadOnly = true;
                     ridgeHeightField.UiProcessReadOnly = true;
-                    ridgeHeightField.UiUnits = Units.kLength;
+                    ridgeHeightField.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     ridgeHeightField.UiProcessNotAvailable = true;
                     BrxStringResource ridgeHeightNotAvailable = new BrxStringResource();
                     if (ridgeHeightNotAvailable == null)
@@ -855,7 +855,7 @@ namespace Jalranix.BrxData
                         return ResultStatus.kNotExecutable;
                     }
 
-                    ridgeHeightNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    ridgeHeightNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
                     ridgeHeightField.UiShowWhenValueNotSet = ridgeHeightNotAvailable;
                     ridgeHeightField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofRidgeHeight, ridgeHeightField);
@@ -864,7 +864,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData gableLengthField = new BrxFieldDefinitionDataDouble();
                 if (gableLengthField != null)
                 {
-                    gableLengthField.Name.set("FieldGableLength", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    gableLengthField.Name.set("FieldGableLength", true, Modules.kBrxBase, Culture.kInvalid);
                     gableLengthField.UiGroupData = groupData;
                     gableLengthField.UiIndex = 6;
                     gableLengthField.DataIndex = 7;
@@ -873,7 +873,7 @@ namespace Jalranix.BrxData
                     gableLengthField.UiCanBeOverriden = true;
                     gableLengthField.UiReadOnly = true;
                     gableLengthField.UiProcessReadOnly = true;
-                    gableLengthField.UiUnits = Units.kLength;
+                    gableLengthField.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     gableLengthField.UiProcessNotAvailable = true;
                     BrxStringResource gableLengthNotAvailable = new BrxStringResource();
                     if (gableLengthNotAvailable == null)
@@ -881,7 +881,7 @@ namespace Jalranix.BrxData
                         return ResultStatus.kNotExecutable;
                     }
 
-                    gableLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    gableLengthNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
                     gableLengthField.UiShowWhenValueNotSet = gableLengthNotAvailable;
                     gableLengthField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofGableLength, gableLengthField);
@@ -890,7 +890,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData eaveLengthField = new BrxFieldDefinitionDataDouble();
                 if (eaveLengthField != null)
                 {
-                    eaveLengthField.Name.set("FieldEaveLength", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    eaveLengthField.Name.set("FieldEaveLength", true, Modules.kBrxBase, Culture.kInvalid);
                     eaveLengthField.UiGroupData = groupData;
                     eaveLengthField.UiIndex = 7;
                     eaveLengthField.DataIndex = 8;
@@ -899,7 +899,7 @@ namespace Jalranix.BrxData
                     eaveLengthField.UiCanBeOverriden = true;
                     eaveLengthField.UiReadOnly = true;
                     eaveLengthField.UiProcessReadOnly = true;
-                    eaveLengthField.UiUnits = Units.kLength;
+                    eaveLengthField.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     eaveLengthField.UiProcessNotAvailable = true;
                     BrxStringResource eaveLengthNotAvailable = new BrxStringResource();
                     if (eaveLengthNotAvailable == null)
@@ -907,7 +907,7 @@ namespace Jalranix.BrxData
                         return ResultStatus.kNotExecutable;
                     }
 
-                    eaveLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    eaveLengthNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
                     eaveLengthField.UiShowWhenValueNotSet = eaveLengthNotAvailable;
                     eaveLengthField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofEaveLength, eaveLengthField);
@@ -916,7 +916,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData ridgeLengthField = new BrxFieldDefinitionDataDouble();
                 if (ridgeLengthField != null)
                 {
-                    ridgeLengthField.Name.set("FieldRidgeLength", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    ridgeLengthField.Name.set("FieldRidgeLength", true, Modules.kBrxBase, Culture.kInvalid);
                     ridgeLengthField.UiGroupData = groupData;
                     ridgeLengthField.UiIndex = 8;
                     ridgeLengthField.DataIndex = 9;
@@ -925,7 +925,7 @@ namespace Jalranix.BrxData
                     ridgeLengthField.UiCanBeOverriden = true;
                     ridgeLengthField.UiReadOnly = true;
                     ridgeLengthField.UiProcessReadOnly = true;
-                    ridgeLengthField.UiUnits = Units.kLength;
+                    ridgeLengthField.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     ridgeLengthField.UiProcessNotAvailable = true;
                     BrxStringResource ridgeLengthNotAvailable = new BrxStringResource();
                     if (ridgeLengthNotAvailable == null)
@@ -933,7 +933,7 @@ namespace Jalranix.BrxData
                         return ResultStatus.kNotExecutable;
                     }
 
-                    ridgeLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    ridgeLengthNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
                     ridgeLengthField.UiShowWhenValueNotSet = ridgeLengthNotAvailable;
                     ridgeLengthField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofRidgeLength, ridgeLengthField);
@@ -942,7 +942,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData hipRafterLengthField = new BrxFieldDefinitionDataDouble();
                 if (hipRafterLengthField != null)
                 {
-                    hipRafterLengthField.Name.set("FieldHipRafterLength", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    hipRafterLengthField.Name.set("FieldHipRafterLength", true, Modules.kBrxBase, Culture.kInvalid);
                     hipRafterLengthField.UiGroupData = groupData;
                     hipRafterLengthField.UiIndex = 9;
                     hipRafterLengthField.DataIndex = 10;
@@ -951,7 +951,7 @@ namespace Jalranix.BrxData
                     hipRafterLengthField.UiCanBeOverriden = true;
                     hipRafterLengthField.UiReadOnly = true;
                     hipRafterLengthField.UiProcessReadOnly = true;
-                    hipRafterLengthField.UiUnits = Units.kLength;
+                    hipRafterLengthField.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     hipRafterLengthField.UiProcessNotAvailable = true;
                     BrxStringResource hipRafterLengthNotAvailable = new BrxStringResource();
                     if (hipRafterLengthNotAvailable == null)
@@ -959,7 +959,7 @@ namespace Jalranix.BrxData
                         return ResultStatus.kNotExecutable;
                     }
 
-                    hipRafterLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    hipRafterLengthNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
                     hipRafterLengthField.UiShowWhenValueNotSet = hipRafterLengthNotAvailable;
                     hipRafterLengthField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofHipRafterLength, hipRafterLengthField);
@@ -968,7 +968,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionData valleyLengthField = new BrxFieldDefinitionDataDouble();
                 if (valleyLengthField != null)
                 {
-                    valleyLengthField.Name.set("FieldValleyLength", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    valleyLengthField.Name.set("FieldValleyLength", true, Modules.kBrxBase, Culture.kInvalid);
                     valleyLengthField.UiGroupData = groupData;
                     valleyLengthField.UiIndex = 10;
                     valleyLengthField.DataIndex = 11;
@@ -977,7 +977,7 @@ namespace Jalranix.BrxData
                     valleyLengthField.UiCanBeOverriden = true;
                     valleyLengthField.UiReadOnly = true;
                     valleyLengthField.UiProcessReadOnly = true;
-                    valleyLengthField.UiUnits = Units.kLength;
+                    valleyLengthField.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     valleyLengthField.UiProcessNotAvailable = true;
                     BrxStringResource valleyLengthNotAvailable = new BrxStringResource();
                     if (valleyLengthNotAvailable == null)
@@ -985,7 +985,7 @@ namespace Jalranix.BrxData
                         return ResultStatus.kNotExecutable;
                     }
 
-                    valleyLengthNotAvailable.set("StrValueNotAvailable", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    valleyLengthNotAvailable.set("StrValueNotAvailable", true, Modules.kBrxBase, Culture.kInvalid);
                     valleyLengthField.UiShowWhenValueNotSet = valleyLengthNotAvailable;
                     valleyLengthField.UiValidationArray.add(fieldsManager.ValidatorLength);
                     resultStatus = fieldsManager.addFieldDefinition(Fields.kBbiGlazingRoofValleyLength, valleyLengthField);
@@ -996,9 +996,9 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDoubleArray slopeField = new BrxFieldDefinitionDataDoubleArray();
                 if (slopeField != null)
                 {
-                    slopeField.Name.set("FieldSlope", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    slopeField.Name.set("FieldSlope", true, Modules.kBrxBase, Culture.kInvalid);
                     slopeField.DataIndex = 12;
-                    slopeField.UiUnits = Units.kGeneric;
+                    slopeField.UiUnits = Jalranix.BrxEnums.Units.kGeneric;
                     slopeField.Sorted = true;
                     slopeField.UiIndex = 50;
                     slopeField.UiEditable = true;
@@ -1015,9 +1015,9 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDoubleArray overhangField = new BrxFieldDefinitionDataDoubleArray();
                 if (overhangField != null)
                 {
-                    overhangField.Name.set("FieldOverhang", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    overhangField.Name.set("FieldOverhang", true, Modules.kBrxBase, Culture.kInvalid);
                     overhangField.DataIndex = 13;
-                    overhangField.UiUnits = Units.kLength;
+                    overhangField.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     overhangField.Sorted = true;
                     overhangField.UiIndex = 51;
                     overhangField.UiEditable = true;
@@ -1034,9 +1034,9 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDoubleArray gableOverhangField = new BrxFieldDefinitionDataDoubleArray();
                 if (gableOverhangField != null)
                 {
-                    gableOverhangField.Name.set("FieldGableOverhang", addToLocalCache: true, Modules.kBrxBase, Culture.kInvalid);
+                    gableOverhangField.Name.set("FieldGableOverhang", true, Modules.kBrxBase, Culture.kInvalid);
                     gableOverhangField.DataIndex = 14;
-                    gableOverhangField.UiUnits = Units.kLength;
+                    gableOverhangField.UiUnits = Jalranix.BrxEnums.Units.kLength;
                     gableOverhangField.Sorted = true;
                     gableOverhangField.UiIndex = 52;
                     gableOverhangField.UiEditable = true;

@@ -698,7 +698,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kInvalidData;
             }
             // Shared by every field here as the text shown when a value is not set.
-            pStrValueNotAvailable.set("StrValueNotAvailable", true);
+            pStrValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
             if (pFieldsManager == null)
             {
@@ -706,7 +706,7 @@ namespace Jalranix.BrxData
             }
 
             BrxFieldDefinitionGroupData pGroupSession = new BrxFieldDefinitionGroupData();
-            pGroupSession.Name.set("FieldGroupBbiSubcomponent", false);
+            pGroupSession.Name.set("FieldGroupBbiSubcomponent", false, Modules.kNone, Culture.kInvalid);
             // The group sits at index 1 with a single tree level.
             pGroupSession.Index = 1;
             pGroupSession.TreeLevels = 1;
@@ -715,7 +715,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataInteger pField;		
 
             pField = new BrxFieldDefinitionDataInteger();
-            pField.Name.set("FieldComponentCount", true);
+            pField.Name.set("FieldComponentCount", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField.UiGroupData = pGroupSession;
             pField.UiIndex = 1;
             // The count field is kept editable and can never be hidden from the grid.
@@ -741,7 +741,7 @@ namespace Jalranix.BrxData
                 pCalcDataNew.ParentFieldDefinitionData = pField1;
             }
 
-            pField1.Name.set("FieldVolume", true);
+            pField1.Name.set("FieldVolume", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField1.UiGroupData = pGroupSession;
             pField1.UiIndex = 4;
             pField1.DataIndex = (int)EFields.kVolume;
@@ -763,7 +763,7 @@ namespace Jalranix.BrxData
             pFieldsManager.addFieldDefinition(Fields.kDataVolume, pField1);
 
             BrxFieldDefinitionDataElementId pFieldType = new BrxFieldDefinitionDataElementId();
-            pFieldType.Name.set("FieldMaterial", true);
+            pFieldType.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pFieldType.UiGroupData = pGroupSession;
             pFieldType.UiIndex = 2;
             pFieldType.DataIndex = (int)EFields.kMaterial;
@@ -776,7 +776,7 @@ namespace Jalranix.BrxData
             pFieldsManager.addFieldDefinition(Fields.kElementTypeMaterial, pFieldType);
 
             BrxFieldDefinitionDataDouble pFieldArea = new BrxFieldDefinitionDataDouble();
-            pFieldArea.Name.set("FieldArea", true);
+            pFieldArea.Name.set("FieldArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pFieldArea.UiGroupData = pGroupSession;
             pFieldArea.UiIndex = 3;
             pFieldArea.DataIndex = (int)EFields.kArea;
@@ -793,7 +793,7 @@ namespace Jalranix.BrxData
             pFieldsManager.addFieldDefinition(Fields.kDataArea, pFieldArea);
 
             BrxFieldDefinitionDataDouble pField5 = new BrxFieldDefinitionDataDouble();
-            pField5.Name.set("FieldThickness", true);
+            pField5.Name.set("FieldThickness", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField5.UiGroupData = pGroupSession;
             pField5.UiIndex = 5;
             pField5.DataIndex = (int)EFields.kThickness;
@@ -814,7 +814,7 @@ namespace Jalranix.BrxData
 
             BrxFieldDefinitionDataDouble pField2 = new BrxFieldDefinitionDataDouble();
 
-            pField2.Name.set("FieldWidth", true);
+            pField2.Name.set("FieldWidth", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField2.UiGroupData = pGroupSession;
             pField2.UiIndex = 6;
             pField2.DataIndex = (int)EFields.kWidth;
@@ -832,7 +832,7 @@ namespace Jalranix.BrxData
 
             BrxFieldDefinitionDataDouble pField3 = new BrxFieldDefinitionDataDouble();
 
-            pField3.Name.set("FieldLength", true);
+            pField3.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField3.UiGroupData = pGroupSession;
             pField3.UiIndex = 7;
             pField3.DataIndex = (int)EFields.kLength;
@@ -850,7 +850,7 @@ namespace Jalranix.BrxData
 
             BrxFieldDefinitionDataBoolean pField4 = new BrxFieldDefinitionDataBoolean();
 
-            pField4.Name.set("FieldIgnore", true);
+            pField4.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             pField4.UiGroupData = pGroupSession;
             pField4.UiIndex = 10;
             pField4.DataIndex = (int)EFields.kIgnore;

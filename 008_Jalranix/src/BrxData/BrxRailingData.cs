@@ -500,7 +500,7 @@ namespace Jalranix.BrxData
 			// but can be overridden.
 			fieldArea.UiReadOnly = true;			
 			fieldArea.UiProcessReadOnly = true;
-			fieldArea.UiUnits = Units.kArea;
+			fieldArea.UiUnits = Jalranix.BrxEnums.Units.kArea;
 			fieldArea.UiProcessNotAvailable = true;
 			fieldArea.UiValidationArray.add(fieldsManager.ValidatorArea);			
 			fieldArea.UiShowWhenValueNotSet = strResourceValueNotAvailable;
@@ -517,7 +517,7 @@ namespace Jalranix.BrxData
 			fieldHeight.UiProcessCanBeOverriden = true;
 			fieldHeight.UiReadOnly = true;
 			fieldHeight.UiProcessReadOnly = true;
-			fieldHeight.UiUnits = Units.kLength;
+			fieldHeight.UiUnits = Jalranix.BrxEnums.Units.kLength;
 			fieldHeight.UiProcessNotAvailable = true;
 			fieldHeight.UiValidationArray.add(fieldsManager.ValidatorLength);
 			fieldHeight.UiShowWhenValueNotSet = strResourceValueNotAvailable;
@@ -529,7 +529,7 @@ namespace Jalranix.BrxData
 			fieldLength.UiIndex = 10;
 			fieldLength.DataIndex = (int) EFields.kLength;
 			fieldLength.UiEditable = true;
-			fieldLength.UiUnits = Units.kLength;
+			fieldLength.UiUnits = Jalranix.BrxEnums.Units.kLength;
 			fieldLength.UiProcessModified = true;
 			fieldLength.UiCanBeOverriden = true;
 			fieldLength.UiProcessCanBeOverriden = true;

@@ -424,7 +424,7 @@ namespace Jalranix.BrxData
 
       // Field group definition.
       BrxFieldDefinitionGroupData fieldGroupDefRamp = new BrxFieldDefinitionGroupData();
-      fieldGroupDefRamp.Name.set("FieldGroupBbiRamp", false);
+      fieldGroupDefRamp.Name.set("FieldGroupBbiRamp", false, Modules.kNone, Culture.kInvalid);
       fieldGroupDefRamp.Index = 0;
       fieldGroupDefRamp.TreeLevels = 0;
       stdManager.addFieldDefinitionGroup(FieldGroups.kBbiRamp, DataType.kBbiRampData, fieldGroupDefRamp);
@@ -466,7 +466,7 @@ namespace Jalranix.BrxData
       fieldDefFootprintArea.UiCanBeOverriden = true;
       fieldDefFootprintArea.UiReadOnly = true;
       fieldDefFootprintArea.UiProcessReadOnly = true;
-      fieldDefFootprintArea.UiUnits = Units.kArea;
+      fieldDefFootprintArea.UiUnits = Jalranix.BrxEnums.Units.kArea;
       fieldDefFootprintArea.UiProcessNotAvailable = true;
       fieldDefFootprintArea.UiValidationArray.add(stdManager.ValidatorArea);
       stdManager.addFieldDefinition(Fields.kRampFootprintArea, fieldDefFootprintArea);
@@ -482,7 +482,7 @@ namespace Jalranix.BrxData
       fieldDefRampHeight.UiCanBeOverriden = true;
       fieldDefRampHeight.UiReadOnly = true;
       fieldDefRampHeight.UiProcessReadOnly = true;
-      fieldDefRampHeight.UiUnits = Units.kLength;
+      fieldDefRampHeight.UiUnits = Jalranix.BrxEnums.Units.kLength;
       fieldDefRampHeight.UiProcessNotAvailable = true;
       fieldDefRampHeight.UiValidationArray.add(stdManager.ValidatorLength);
       stdManager.addFieldDefinition(Fields.kRampHeight, fieldDefRampHeight);
@@ -498,7 +498,7 @@ namespace Jalranix.BrxData
       fieldDefWidth.UiCanBeOverriden = true;
       fieldDefWidth.UiReadOnly = true;
       fieldDefWidth.UiProcessReadOnly = true;
-      fieldDefWidth.UiUnits = Units.kLength;
+      fieldDefWidth.UiUnits = Jalranix.BrxEnums.Units.kLength;
       fieldDefWidth.UiProcessNotAvailable = true;
       fieldDefWidth.UiValidationArray.add(stdManager.ValidatorLength);
       stdManager.addFieldDefinition(Fields.kRampWidth, fieldDefWidth);
@@ -510,7 +510,7 @@ namespace Jalranix.BrxData
       fieldDefLength.UiIndex = 10;
       fieldDefLength.DataIndex = (int)EFields.kLength;
       fieldDefLength.UiEditable = true;
-      fieldDefLength.UiUnits = Units.kLength;
+      fieldDefLength.UiUnits = Jalranix.BrxEnums.Units.kLength;
       fieldDefLength.UiProcessModified = true;
       fieldDefLength.UiCanBeOverriden = true;
       fieldDefLength.UiReadOnly = true;
@@ -529,7 +529,7 @@ namespace Jalranix.BrxData
       fieldDefThickness.UiIndex = 11;
       fieldDefThickness.DataIndex = (int)EFields.kThickness;
       fieldDefThickness.UiEditable = true;
-      fieldDefThickness.UiUnits = Units.kLength;
+      fieldDefThickness.UiUnits = Jalranix.BrxEnums.Units.kLength;
       fieldDefThickness.UiProcessModified = true;
       fieldDefThickness.UiCanBeOverriden = true;
       fieldDefThickness.UiReadOnly = true;

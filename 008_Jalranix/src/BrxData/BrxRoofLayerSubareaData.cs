@@ -892,7 +892,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     BrxFieldDefinitionGroupData pUiPropertyGroupData = new BrxFieldDefinitionGroupData();
     if (pUiPropertyGroupData != null)
     {
-      pUiPropertyGroupData.Name.set("FieldGroupBbiRoofLayerSubarea");
+      pUiPropertyGroupData.Name.set("FieldGroupBbiRoofLayerSubarea", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
       // The field group is registered first, because every field definition below refers to it
       // through UiGroupData.
       pUiPropertyGroupData.Index = 0;

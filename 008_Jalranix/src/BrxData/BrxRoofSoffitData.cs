@@ -968,7 +968,7 @@ namespace Jalranix.BrxData
 
 				if (brxFieldDefinitionDataString != null)
 				{
-					brxFieldDefinitionDataString.Name.set("FieldElement");
+					brxFieldDefinitionDataString.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionDataString.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionDataString.UiIndex = 0;
 					// DataIndex 0 is EFields.kName.
@@ -988,7 +988,7 @@ namespace Jalranix.BrxData
 
 				if (brxFieldDefinitionQuantityDataArray != null)
 				{
-					brxFieldDefinitionQuantityDataArray.Name.set("FieldLayers");
+					brxFieldDefinitionQuantityDataArray.Name.set("FieldLayers", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionQuantityDataArray.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionQuantityDataArray.UiIndex = 1;
 					// DataIndex 1 is EFields.kLayers, whose entries are created as roof soffit
@@ -1006,7 +1006,7 @@ namespace Jalranix.BrxData
 
 				if (brxFieldDefinitionDataIntegerArray != null)
 				{
-					brxFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId");
+					brxFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionDataIntegerArray.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionDataIntegerArray.UiIndex = 11;
 					// DataIndex 7 is EFields.kQuantityId.
@@ -1022,7 +1022,7 @@ namespace Jalranix.BrxData
 
 				if (brxFieldDefinitionDataIntegerArray2 != null)
 				{
-					brxFieldDefinitionDataIntegerArray2.Name.set("FieldHostQuantityId");
+					brxFieldDefinitionDataIntegerArray2.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					brxFieldDefinitionDataIntegerArray2.UiGroupData = brxFieldDefinitionGroupData;
 					brxFieldDefinitionDataIntegerArray2.UiIndex = 14;
 					// DataIndex 8 is EFields.kHostQuantityId.

@@ -1239,7 +1239,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble.UiCanBeOverriden = true;
 						brxFieldDefinitionDataDouble.UiProcessCanBeOverriden = true;
 						brxFieldDefinitionDataDouble.UiReadOnly = true;
-						brxFieldDefinitionDataDouble.UiUnits = Units.kArea;
+						brxFieldDefinitionDataDouble.UiUnits = Jalranix.BrxEnums.Units.kArea;
 						brxFieldDefinitionDataDouble.UiProcessNotAvailable = true;
 						brxFieldDefinitionDataDouble.UiValidationArray.add(brxFieldsManager.ValidatorArea);
 						brxFieldDefinitionDataDouble.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
@@ -1265,7 +1265,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble1.UiProcessCanBeOverriden = true;
 						brxFieldDefinitionDataDouble1.UiReadOnly = true;
 						brxFieldDefinitionDataDouble1.UiProcessReadOnly = true;
-						brxFieldDefinitionDataDouble1.UiUnits = Units.kVolume;
+						brxFieldDefinitionDataDouble1.UiUnits = Jalranix.BrxEnums.Units.kVolume;
 						brxFieldDefinitionDataDouble1.UiValidationArray.add(brxFieldsManager.ValidatorVolume);
 						brxFieldDefinitionDataDouble1.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
 						brxFieldDefinitionDataDouble1.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
@@ -1291,7 +1291,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble2.UiProcessCanBeOverriden = true;
 						brxFieldDefinitionDataDouble2.UiReadOnly = true;
 						brxFieldDefinitionDataDouble2.UiProcessReadOnly = true;
-						brxFieldDefinitionDataDouble2.UiUnits = Units.kArea;
+						brxFieldDefinitionDataDouble2.UiUnits = Jalranix.BrxEnums.Units.kArea;
 						brxFieldDefinitionDataDouble2.UiValidationArray.add(brxFieldsManager.ValidatorArea);
 						brxFieldDefinitionDataDouble2.UiApplyToSubDataField = Fields.kMat_SubAreaCumulative;
 						brxFieldDefinitionDataDouble2.UiApplyToSubDataProcessType = ProcessType.eCalculateFields;
@@ -1316,7 +1316,7 @@ namespace Jalranix.BrxData
 						brxFieldDefinitionDataDouble3.UiCanBeOverriden = true;
 						brxFieldDefinitionDataDouble3.UiReadOnly = true;
 						brxFieldDefinitionDataDouble3.UiProcessReadOnly = true;
-						brxFieldDefinitionDataDouble3.UiUnits = Units.kLength;
+						brxFieldDefinitionDataDouble3.UiUnits = Jalranix.BrxEnums.Units.kLength;
 						brxFieldDefinitionDataDouble3.UiProcessNotAvailable = true;
 						brxFieldDefinitionDataDouble3.UiShowWhenValueNotSet = brxStringResource;
 						brxFieldDefinitionDataDouble3.UiValidationArray.add(brxFieldsManager.ValidatorLength);

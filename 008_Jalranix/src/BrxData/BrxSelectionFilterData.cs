@@ -927,41 +927,41 @@ namespace Jalranix.BrxData
         /// the first time the dialog is filled.
         /// </summary>
         protected BuildingBookSelectionMethod mSelectionMethod = BuildingBookSelectionMethod.eNone;
-        protected readonly BrxElementIdArray mSelectedWallFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCurtainWallFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedStackedWallFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCurtainSystemFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCurtainPanelFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCurtainMullionFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedWindowFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedDoorFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedOpeningGenericModelFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedFloorFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedColumnFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedStructuralColumnFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedStructuralFramingFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedTrussesFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedBeamSystemFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCeilingBasicFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedCeilingCompoundFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedRoofBasicFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedRoofGlazingFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedRoofSoffitFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedFoundationSlabFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedIsolatedFoundationFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedStairFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedRampFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedRailingFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedLevels = new BrxElementIdArray(false);
+        protected readonly BrxElementIdArray mSelectedWallFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCurtainWallFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedStackedWallFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCurtainSystemFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCurtainPanelFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCurtainMullionFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedWindowFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedDoorFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedOpeningGenericModelFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedFloorFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedColumnFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedStructuralColumnFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedStructuralFramingFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedTrussesFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedBeamSystemFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCeilingBasicFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedCeilingCompoundFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedRoofBasicFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedRoofGlazingFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedRoofSoffitFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedFoundationSlabFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedIsolatedFoundationFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedStairFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedRampFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedRailingFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedLevels = new BrxElementIdArray();
         protected bool mbAutocheckNewUsedElementFamiliesAndTypes = true;
         protected bool mbAutocheckNewLevels = true;
         /// <summary>
         /// Union of the used types of all categories, rebuilt by setDataToDialog. It is the
         /// reference set for checkSelectedElementFamilyAndTypes.
         /// </summary>
-        protected readonly BrxElementIdArray mAllUsedElementFamiliesAndTypes = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mAllLevels = new BrxElementIdArray(false);
-        protected readonly BrxElementIdArray mSelectedElements = new BrxElementIdArray(false);
+        protected readonly BrxElementIdArray mAllUsedElementFamiliesAndTypes = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mAllLevels = new BrxElementIdArray();
+        protected readonly BrxElementIdArray mSelectedElements = new BrxElementIdArray();
         protected bool mbHideUncheckedTypes = true;
         /// <summary>
         /// 37 bits, matching the index limit of 36 in the indexer. Changing one requires changing

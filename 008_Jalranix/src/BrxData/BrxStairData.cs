@@ -687,7 +687,7 @@ namespace Jalranix.BrxData
             pField4.UiCanBeOverriden = true;
             pField4.UiReadOnly = true;
             pField4.UiProcessReadOnly = true;
-            pField4.UiUnits = Units.kArea;
+            pField4.UiUnits = Jalranix.BrxEnums.Units.kArea;
             pField4.UiProcessNotAvailable = true;
             pField4.UiValidationArray.add(pFieldsManager.ValidatorArea);
             pFieldsManager.addFieldDefinition(Fields.kBbiStair_FootprintArea, pField4);
@@ -703,7 +703,7 @@ namespace Jalranix.BrxData
             pField5.UiCanBeOverriden = true;
             pField5.UiReadOnly = true;
             pField5.UiProcessReadOnly = true;
-            pField5.UiUnits = Units.kLength;
+            pField5.UiUnits = Jalranix.BrxEnums.Units.kLength;
             pField5.UiProcessNotAvailable = true;
             pField5.UiValidationArray.add(pFieldsManager.ValidatorLength);
             pFieldsManager.addFieldDefinition(Fields.kBbiStair_Height, pField5);
@@ -715,7 +715,7 @@ namespace Jalranix.BrxData
             pField6.UiIndex = 9;
             pField6.DataIndex = (int)EFields.kWidth;
             pField6.UiEditable = true;
-            pField6.UiUnits = Units.kLength;
+            pField6.UiUnits = Jalranix.BrxEnums.Units.kLength;
             pField6.UiProcessModified = true;
             pField6.UiCanBeOverriden = true;
             pField6.UiReadOnly = true;
@@ -732,7 +732,7 @@ namespace Jalranix.BrxData
             pField7.UiIndex = 10;
             pField7.DataIndex = (int)EFields.kLength;
             pField7.UiEditable = true;
-            pField7.UiUnits = Units.kLength;
+            pField7.UiUnits = Jalranix.BrxEnums.Units.kLength;
             pField7.UiProcessModified = true;
             pField7.UiCanBeOverriden = true;
             pField7.UiReadOnly = true;
@@ -793,7 +793,7 @@ namespace Jalranix.BrxData
             pField11.UiIndex = 12;
             pField11.DataIndex = (int)EFields.kRiserHeight;
             pField11.UiEditable = true;
-            pField11.UiUnits = Units.kLength;
+            pField11.UiUnits = Jalranix.BrxEnums.Units.kLength;
             pField11.UiProcessModified = true;
             pField11.UiCanBeOverriden = true;
             pField11.UiReadOnly = true;
@@ -810,7 +810,7 @@ namespace Jalranix.BrxData
             pField12.UiIndex = 13;
             pField12.DataIndex = (int)EFields.kTreadDepth;
             pField12.UiEditable = true;
-            pField12.UiUnits = Units.kLength;
+            pField12.UiUnits = Jalranix.BrxEnums.Units.kLength;
             pField12.UiProcessModified = true;
             pField12.UiCanBeOverriden = true;
             pField12.UiReadOnly = true;

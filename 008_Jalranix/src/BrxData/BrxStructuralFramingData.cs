@@ -939,7 +939,7 @@ namespace Jalranix.BrxData
         return ResultStatus.kInvalidInput;
       }
       // Fields showing this resource display a not-available text in place of an unset value.
-      strNA.set("StrValueNotAvailable", true);
+      strNA.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
       if (null == fieldsManager)
       {
@@ -949,7 +949,7 @@ namespace Jalranix.BrxData
       BrxFieldDefinitionGroupData groupData = new BrxFieldDefinitionGroupData();
       if (null != groupData)
       {
-        groupData.Name.set("FieldGroupBbiStructuralFrame", false);
+        groupData.Name.set("FieldGroupBbiStructuralFrame", false, Modules.kNone, Culture.kInvalid);
         groupData.Index = 0;
         groupData.TreeLevels = 0;
 
@@ -958,7 +958,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataString fieldElementName = new BrxFieldDefinitionDataString();
         if (fieldElementName != null)
         {
-          fieldElementName.Name.set("FieldElement", true);
+          fieldElementName.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldElementName.UiGroupData = groupData;
           fieldElementName.UiIndex = (int)EFields.kName;
           fieldElementName.DataIndex = (int)EFields.kName;
@@ -976,7 +976,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionQuantityDataArray fieldLayers = new BrxFieldDefinitionQuantityDataArray();
         if (fieldLayers != null)
         {
-          fieldLayers.Name.set("FieldLayers", true);
+          fieldLayers.Name.set("FieldLayers", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldLayers.UiGroupData = groupData;
           fieldLayers.DataIndex = (int)EFields.kLayers;
           fieldLayers.UiEditable = true;
@@ -994,7 +994,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble fieldLength = new BrxFieldDefinitionDataDouble();
         if (fieldLength != null)
         {
-          fieldLength.Name.set("FieldLength", true);
+          fieldLength.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldLength.UiGroupData = groupData;
           // UI indices set column order apart from the data indices; for example the area fields
           // sit at 5 to 8 before length at 9.
@@ -1003,7 +1003,7 @@ namespace Jalranix.BrxData
           fieldLength.UiEditable = true;
           fieldLength.UiCanBeOverriden = true;
           fieldLength.UiProcessCanBeOverriden = true;
-          fieldLength.UiUnits = Units.kLength;
+          fieldLength.UiUnits = Jalranix.BrxEnums.Units.kLength;
           fieldLength.UiReadOnly = true;
           fieldLength.UiProcessReadOnly = true;
           fieldLength.UiProcessModified = true;
@@ -1016,14 +1016,14 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble fieldWidth = new BrxFieldDefinitionDataDouble();
         if (fieldWidth != null)
         {
-          fieldWidth.Name.set("FieldWidth", true);
+          fieldWidth.Name.set("FieldWidth", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldWidth.UiGroupData = groupData;
           fieldWidth.UiIndex = 10;
           fieldWidth.DataIndex = (int)EFields.kWidth;
           fieldWidth.UiEditable = true;
           fieldWidth.UiCanBeOverriden = true;
           fieldWidth.UiProcessCanBeOverriden = true;
-          fieldWidth.UiUnits = Units.kLength;
+          fieldWidth.UiUnits = Jalranix.BrxEnums.Units.kLength;
           fieldWidth.UiReadOnly = true;
           fieldWidth.UiProcessReadOnly = true;
           fieldWidth.UiProcessModified = true;
@@ -1036,14 +1036,14 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble fieldDepth = new BrxFieldDefinitionDataDouble();
         if (fieldDepth != null)
         {
-          fieldDepth.Name.set("FieldDepth", true);
+          fieldDepth.Name.set("FieldDepth", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldDepth.UiGroupData = groupData;
           fieldDepth.UiIndex = 11;
           fieldDepth.DataIndex = (int)EFields.kDepth;
           fieldDepth.UiEditable = true;
           fieldDepth.UiCanBeOverriden = true;
           fieldDepth.UiProcessCanBeOverriden = true;
-          fieldDepth.UiUnits = Units.kLength;
+          fieldDepth.UiUnits = Jalranix.BrxEnums.Units.kLength;
           fieldDepth.UiReadOnly = true;
           fieldDepth.UiProcessReadOnly = true;
           fieldDepth.UiProcessModified = true;
@@ -1056,12 +1056,12 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble fieldGirthed = new BrxFieldDefinitionDataDouble();
         if (fieldGirthed != null)
         {
-          fieldGirthed.Name.set("FieldCircumference", true);
+          fieldGirthed.Name.set("FieldCircumference", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldGirthed.UiGroupData = groupData;
           fieldGirthed.UiIndex = 12;
           fieldGirthed.DataIndex = (int)EFields.kCircumference;
           fieldGirthed.UiEditable = true;
-          fieldGirthed.UiUnits = Units.kLength;
+          fieldGirthed.UiUnits = Jalranix.BrxEnums.Units.kLength;
           fieldGirthed.UiReadOnly = true;
           fieldGirthed.UiCanBeOverriden = true;
           fieldGirthed.UiProcessCanBeOverriden = true;
@@ -1076,12 +1076,12 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble fieldFrontFaces = new BrxFieldDefinitionDataDouble();
         if (fieldFrontFaces != null)
         {
-          fieldFrontFaces.Name.set("FieldFrontFaces", true);
+          fieldFrontFaces.Name.set("FieldFrontFaces", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldFrontFaces.UiGroupData = groupData;
           fieldFrontFaces.UiIndex = 8;
           fieldFrontFaces.DataIndex = (int)EFields.kFrontFacesArea;
           fieldFrontFaces.UiEditable = true;
-          fieldFrontFaces.UiUnits = Units.kArea;
+          fieldFrontFaces.UiUnits = Jalranix.BrxEnums.Units.kArea;
           fieldFrontFaces.UiReadOnly = true;
           fieldFrontFaces.UiCanBeOverriden = true;
           fieldFrontFaces.UiProcessCanBeOverriden = true;
@@ -1095,12 +1095,12 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble fieldGirthedArea = new BrxFieldDefinitionDataDouble();
         if (fieldGirthedArea != null)
         {
-          fieldGirthedArea.Name.set("FieldGirthedArea", true);
+          fieldGirthedArea.Name.set("FieldGirthedArea", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldGirthedArea.UiGroupData = groupData;
           fieldGirthedArea.UiIndex = 7;
           fieldGirthedArea.DataIndex = (int)EFields.kGirthedArea;
           fieldGirthedArea.UiEditable = true;
-          fieldGirthedArea.UiUnits = Units.kArea;
+          fieldGirthedArea.UiUnits = Jalranix.BrxEnums.Units.kArea;
           fieldGirthedArea.UiReadOnly = true;
           fieldGirthedArea.UiCanBeOverriden = true;
           fieldGirthedArea.UiProcessCanBeOverriden = true;
@@ -1114,13 +1114,13 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble fieldTouchingFaces = new BrxFieldDefinitionDataDouble();
         if (fieldTouchingFaces != null)
         {
-          fieldTouchingFaces.Name.set("FieldTouchingFace", true);
+          fieldTouchingFaces.Name.set("FieldTouchingFace", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldTouchingFaces.UiGroupData = groupData;
           fieldTouchingFaces.UiIndex = 6;
           // The touching face label is shown for the upper faces data.
           fieldTouchingFaces.DataIndex = (int)EFields.kUpperFacesArea;
           fieldTouchingFaces.UiEditable = true;
-          fieldTouchingFaces.UiUnits = Units.kArea;
+          fieldTouchingFaces.UiUnits = Jalranix.BrxEnums.Units.kArea;
           fieldTouchingFaces.UiReadOnly = true;
           fieldTouchingFaces.UiCanBeOverriden = true;
           fieldTouchingFaces.UiProcessCanBeOverriden = true;
@@ -1134,12 +1134,12 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble fieldFreeFaces = new BrxFieldDefinitionDataDouble();
         if (fieldFreeFaces != null)
         {
-          fieldFreeFaces.Name.set("FieldFreeSurface", true);
+          fieldFreeFaces.Name.set("FieldFreeSurface", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldFreeFaces.UiGroupData = groupData;
           fieldFreeFaces.UiIndex = 5;
           fieldFreeFaces.DataIndex = (int)EFields.kFreeFacesArea;
           fieldFreeFaces.UiEditable = true;
-          fieldFreeFaces.UiUnits = Units.kArea;
+          fieldFreeFaces.UiUnits = Jalranix.BrxEnums.Units.kArea;
           fieldFreeFaces.UiReadOnly = true;
           fieldFreeFaces.UiCanBeOverriden = true;
           fieldFreeFaces.UiProcessCanBeOverriden = true;
@@ -1153,7 +1153,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataIntegerArray fieldID = new BrxFieldDefinitionDataIntegerArray();
         if (fieldID != null)
         {
-          fieldID.Name.set("FieldQuantityId", true);
+          fieldID.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldID.UiGroupData = groupData;
           fieldID.UiIndex = 13;
           fieldID.DataIndex = (int)EFields.kQuantityId;
@@ -1166,7 +1166,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataIntegerArray fieldIDWhereInserted = new BrxFieldDefinitionDataIntegerArray();
         if (fieldIDWhereInserted != null)
         {
-          fieldIDWhereInserted.Name.set("FieldHostQuantityId", true);
+          fieldIDWhereInserted.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
           fieldIDWhereInserted.UiGroupData = groupData;
           fieldIDWhereInserted.UiIndex = 17;
           fieldIDWhereInserted.DataIndex = (int)EFields.kHostQuantityId;

@@ -663,7 +663,7 @@ namespace Jalranix.BrxData
             {
                 return ResultStatus.kNullReference;
             }
-            lpStrNotAvailable.set("StrValueNotAvailable", true, Modules.kBaseUi);
+            lpStrNotAvailable.set("StrValueNotAvailable", true, Modules.kBaseUi, Culture.kInvalid);
             if (lpDefaultFields == null)
             {
                 return ResultStatus.kNullReference;
@@ -672,7 +672,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionGroupData lpGroup = new BrxFieldDefinitionGroupData();
             if (lpGroup != null)
             {
-                lpGroup.Name.set("FieldGroupBbiStructuralFramingLayer");
+                lpGroup.Name.set("FieldGroupBbiStructuralFramingLayer", true, Modules.kBuildingBookInternational, Culture.kInvalid);
                 lpGroup.Index = 1;
                 lpGroup.TreeLevels = 1;
 
@@ -682,7 +682,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataElementId lpNewElementIdField = new BrxFieldDefinitionDataElementId();
                 if (lpNewElementIdField != null)
                 {
-                    lpNewElementIdField.Name.set("FieldMaterial", true, Modules.kBaseUi);
+                    lpNewElementIdField.Name.set("FieldMaterial", true, Modules.kBaseUi, Culture.kInvalid);
                     lpNewElementIdField.UiGroupData = lpGroup;
                     // UiIndex sets the column order in the grid: component count 1, material 2,
                     // area 3, volume 4, ignore 16, quantity type 17. DataIndex maps each column to
@@ -700,7 +700,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataDouble lpNewField = new BrxFieldDefinitionDataDouble();
                 if (lpNewField != null)
                 {
-                    lpNewField.Name.set("FieldArea", true, Modules.kBaseUi);
+                    lpNewField.Name.set("FieldArea", true, Modules.kBaseUi, Culture.kInvalid);
                     lpNewField.UiGroupData = lpGroup;
                     lpNewField.UiIndex = 3;
                     lpNewField.DataIndex = (int)EFields.kArea;
@@ -709,7 +709,7 @@ namespace Jalranix.BrxData
                     lpNewField.UiProcessModified = true;
                     lpNewField.UiCanBeOverriden = true;
                     lpNewField.UiProcessCanBeOverriden = true;
-                    lpNewField.UiUnits = Units.kArea;
+                    lpNewField.UiUnits = Jalranix.BrxEnums.Units.kArea;
                     lpNewField.UiProcessNotAvailable = true;
                     lpNewField.UiReadOnly = true;
                     lpNewField.UiValidationArray.add(lpDefaultFields.ValidatorArea);
@@ -730,7 +730,7 @@ namespace Jalranix.BrxData
                 }
                 if (lpNewFieldVolume != null)
                 {
-                    lpNewFieldVolume.Name.set("FieldVolume", true, Modules.kBaseUi);
+                    lpNewFieldVolume.Name.set("FieldVolume", true, Modules.kBaseUi, Culture.kInvalid);
                     lpNewFieldVolume.UiGroupData = lpGroup;
                     lpNewFieldVolume.UiIndex = 4;
                     lpNewFieldVolume.DataIndex = (int)EFields.kVolume;
@@ -740,7 +740,7 @@ namespace Jalranix.BrxData
                     lpNewFieldVolume.UiProcessCanBeOverriden = true;
                     lpNewFieldVolume.UiReadOnly = true;
                     lpNewFieldVolume.UiProcessReadOnly = true;
-                    lpNewFieldVolume.UiUnits = Units.kVolume;
+                    lpNewFieldVolume.UiUnits = Jalranix.BrxEnums.Units.kVolume;
                     lpNewFieldVolume.UiValidationArray.add(lpDefaultFields.ValidatorVolume);
                     lpNewFieldVolume.FieldCalculationData = lpFieldCalculationData;
 
@@ -752,7 +752,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataBoolean lpNewFieldBoolean = new BrxFieldDefinitionDataBoolean();
                 if (lpNewFieldBoolean != null)
                 {
-                    lpNewFieldBoolean.Name.set("FieldIgnore", true, Modules.kBaseUi);
+                    lpNewFieldBoolean.Name.set("FieldIgnore", true, Modules.kBaseUi, Culture.kInvalid);
                     lpNewFieldBoolean.UiGroupData = lpGroup;
                     lpNewFieldBoolean.UiIndex = 16;
                     lpNewFieldBoolean.DataIndex = (int)EFields.kIgnore;
@@ -778,7 +778,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataInteger lpNewFieldQuantityGrossCount = new BrxFieldDefinitionDataInteger();
                 if (lpNewFieldQuantityGrossCount != null)
                 {
-                    lpNewFieldQuantityGrossCount.Name.set("FieldQuantityType", true, Modules.kBaseUi);
+                    lpNewFieldQuantityGrossCount.Name.set("FieldQuantityType", true, Modules.kBaseUi, Culture.kInvalid);
                     lpNewFieldQuantityGrossCount.UiGroupData = lpGroup;
                     lpNewFieldQuantityGrossCount.UiIndex = 17;
                     lpNewFieldQuantityGrossCount.DataIndex = (int)EFields.kQuantityType;
@@ -796,7 +796,7 @@ namespace Jalranix.BrxData
                 BrxFieldDefinitionDataInteger lpNewFieldInteger = new BrxFieldDefinitionDataInteger();
                 if (lpNewFieldInteger != null)
                 {
-                    lpNewFieldInteger.Name.set("FieldComponentCount", true, Modules.kBaseUi);
+                    lpNewFieldInteger.Name.set("FieldComponentCount", true, Modules.kBaseUi, Culture.kInvalid);
                     lpNewFieldInteger.UiGroupData = lpGroup;
                     lpNewFieldInteger.UiIndex = 1;
                     lpNewFieldInteger.DataIndex = (int)EFields.kComponentCount;

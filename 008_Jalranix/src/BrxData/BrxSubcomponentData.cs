@@ -512,7 +512,7 @@ namespace Jalranix.BrxData
 			var pFieldDefinitionGroupData = new BrxFieldDefinitionGroupData();
 			if (pFieldDefinitionGroupData != null)
 			{
-				pFieldDefinitionGroupData.Name.set("FieldGroupBbiSubcomponent");
+				pFieldDefinitionGroupData.Name.set("FieldGroupBbiSubcomponent", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 				pFieldDefinitionGroupData.Index = 0;
 				pFieldDefinitionGroupData.TreeLevels = 1;
 				// res is overwritten by each later add, so the method returns the status of the
@@ -522,7 +522,7 @@ namespace Jalranix.BrxData
 				var pFieldDefinitionDataString = new BrxFieldDefinitionDataString();
 				if (pFieldDefinitionDataString != null)
 				{
-					pFieldDefinitionDataString.Name.set("FieldElement");
+					pFieldDefinitionDataString.Name.set("FieldElement", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					pFieldDefinitionDataString.UiGroupData = pFieldDefinitionGroupData;
 					pFieldDefinitionDataString.UiIndex = 20;
 					// DataIndex ties the column to EFields, so reordering EFields changes which
@@ -545,7 +545,7 @@ namespace Jalranix.BrxData
 				var pFieldDefinitionDataIntegerArray = new BrxFieldDefinitionDataIntegerArray();
 				if (pFieldDefinitionDataIntegerArray != null)
 				{
-					pFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId");
+					pFieldDefinitionDataIntegerArray.Name.set("FieldQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 					pFieldDefinitionDataIntegerArray.UiGroupData = pFieldDefinitionGroupData;
 					pFieldDefinitionDataIntegerArray.UiIndex = 21;
 					pFieldDefinitionDataIntegerArray.DataIndex = (int)EFields.kQuantityId;
@@ -555,7 +555,7 @@ namespace Jalranix.BrxData
 					var strValueNotAvailable = new BrxStringResource();
 					if (strValueNotAvailable == null)
 						return ResultStatus.kFail;
-					strValueNotAvailable.set("StrValueNotAvailable");
+					strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 
 
 					// When no quantity id is set, the grid shows this resource string instead of

@@ -546,7 +546,7 @@ namespace Jalranix.BrxData
 
             // kFieldNameHeight
             BrxFieldDefinitionData fieldDefinitionDataHeight = new BrxFieldDefinitionDataDouble();
-            fieldDefinitionDataHeight.Name.set("FieldHeight", true, Modules.kBuildingBookInternational);
+            fieldDefinitionDataHeight.Name.set("FieldHeight", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             fieldDefinitionDataHeight.UiGroupData = fieldDefinitionGroupFootprintRoof;
             // The height field is placed at position 7 in the footprint-roof group.
             fieldDefinitionDataHeight.UiIndex = 7;
@@ -560,11 +560,11 @@ namespace Jalranix.BrxData
             // can be overridden. When it has no value it shows the "not available" text.
             fieldDefinitionDataHeight.UiReadOnly = true; // Computed
             fieldDefinitionDataHeight.UiProcessReadOnly = true;
-            fieldDefinitionDataHeight.UiUnits = Units.kLength;
+            fieldDefinitionDataHeight.UiUnits = Jalranix.BrxEnums.Units.kLength;
             fieldDefinitionDataHeight.UiProcessNotAvailable = true;
             fieldDefinitionDataHeight.UiValidationArray.add(fieldsManager.ValidatorLength);
             BrxStringResource strValueNotAvailable = new BrxStringResource();
-            strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational);
+            strValueNotAvailable.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
             fieldDefinitionDataHeight.UiShowWhenValueNotSet = strValueNotAvailable;
 
             ResultStatus resultStatus;

@@ -26,7 +26,7 @@ namespace Jalranix.BrxData
             FamilyInstance famInst = elem as FamilyInstance;
             if (null == famInst)
             {
-                return Jalranix.BrxEnums.ResultStatus.GcBaseFilter;
+                return Jalranix.BrxEnums.ResultStatus.kNotThatKindOfElement;
             }
 
             if (null == famManager)

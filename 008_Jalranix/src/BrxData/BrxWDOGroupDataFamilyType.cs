@@ -38,10 +38,10 @@ namespace Jalranix.BrxData
             FamilyInstance famInst = elem as FamilyInstance;
             if (null == famInst)
             {
-                return Jalranix.BrxEnums.ResultStatus.GcBaseFilter;
+                return Jalranix.BrxEnums.ResultStatus.kNotThatKindOfElement;
             }
 
-            BrxParameterArray elemParams = new BrxParameterArray(false);
+            BrxParameterArray elemParams = new BrxParameterArray();
             if (null == elemParams)
             {
                 return Jalranix.BrxEnums.ResultStatus.kInvalidInput;

@@ -865,7 +865,7 @@ namespace Jalranix.BrxData
 			BrxFieldDefinitionGroupData dg = new BrxFieldDefinitionGroupData();
 			if (dg != null)
 			{
-				dg.Name.set("FieldGroupBbiWall", false); // non localized
+				dg.Name.set("FieldGroupBbiWall", false, Modules.kNone, Culture.kInvalid); // non localized
 				dg.Index = 0;
 				dg.TreeLevels = 0;
 				// Each field is added with its status held, and a later add overwrites an earlier

@@ -476,7 +476,7 @@ namespace Jalranix.BrxData
 			{
 				return ResultStatus.kInvalidInput;
 			}
-			brxStringResource.set("StrValueNotAvailable");
+			brxStringResource.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			brxFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = brxStringResource;
 			resultStatus = brxFieldsManager.addFieldDefinition(Fields.kPartOfFieldSubcomponentWithMaterialQuantityIds, brxFieldDefinitionDataIntegerArray);
 			BrxFieldDefinitionDataElementId brxFieldDefinitionDataElementId = new BrxFieldDefinitionDataElementId
@@ -493,7 +493,7 @@ namespace Jalranix.BrxData
 			{
 				return ResultStatus.kInvalidInput;
 			}
-			brxStringResource2.set("StrValueNotAvailable");
+			brxStringResource2.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			brxFieldDefinitionDataElementId.UiShowWhenValueNotSet = brxStringResource2;
 			return brxFieldsManager.addFieldDefinition(Fields.kPartOfFieldSubcomponentWithMaterialType, brxFieldDefinitionDataElementId);
 		}

@@ -288,7 +288,7 @@ namespace Jalranix.BrxData
                 definedData.UiReadOnly = true;
                 definedData.UiProcessReadOnly = true;
                 definedData.UiProcessNotAvailable = true;
-                definedData.UiUnits = Units.kLength;
+                definedData.UiUnits = Jalranix.BrxEnums.Units.kLength;
                 definedData.UiValidationArray.add(fieldsManager.ValidatorLength);
                 status = fieldsManager.addFieldDefinition(Fields.kBbiOpeningDepth, definedData);
             }
@@ -306,7 +306,7 @@ namespace Jalranix.BrxData
                 definedData.UiReadOnly = true;
                 definedData.UiProcessReadOnly = true;
                 definedData.UiProcessNotAvailable = true;
-                definedData.UiUnits = Units.kVolume;
+                definedData.UiUnits = Jalranix.BrxEnums.Units.kVolume;
                 definedData.UiValidationArray.add(fieldsManager.ValidatorVolume);
                 status = fieldsManager.addFieldDefinition(Fields.kBbiOpeningVolume, definedData);
             }

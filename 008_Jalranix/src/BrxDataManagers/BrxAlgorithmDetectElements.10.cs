@@ -171,7 +171,7 @@ namespace Jalranix.BrxDataManagers
       }
       else
       {
-        Location loc = el.Location;
+        Autodesk.Revit.DB.Location loc = el.Location;
         if (loc == null) return ResultStatus.kInvalidInput;
 
         if (loc.GetType() == typeof(Autodesk.Revit.DB.LocationPoint))
@@ -353,7 +353,7 @@ namespace Jalranix.BrxDataManagers
           }
           else
           {
-            Location loc = elNext.Location;
+            Autodesk.Revit.DB.Location loc = elNext.Location;
             if (loc == null) return ResultStatus.kInvalidInput;
 
             if (loc.GetType() == typeof(Autodesk.Revit.DB.LocationPoint))

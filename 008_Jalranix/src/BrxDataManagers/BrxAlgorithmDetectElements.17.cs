@@ -646,7 +646,7 @@ namespace Jalranix.BrxDataManagers
                         // Only in-place floors that have intersecting elements are nudged.
                         if (floorCacheData.IsInPlace && floorCacheData.IntersectingElements != null && floorCacheData.IntersectingElements.Count > 0)
                         {
-                            Location location = element.Location;
+                            Autodesk.Revit.DB.Location location = element.Location;
                             // The move by one unit along X and back leaves the in-place floor
                             // where it was, but marks it as changed so that the next regeneration
                             // rebuilds its geometry without the joins and cuts just removed. The

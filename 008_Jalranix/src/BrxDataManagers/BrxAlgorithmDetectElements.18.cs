@@ -224,7 +224,7 @@ namespace Jalranix.BrxDataManagers
                         // Only in-place slabs that have intersecting elements are nudged.
                         if (floorElement != null && calculationContextData.getElementCacheData(floorId, BrxBuildingBookCalculationContextData.ECacheDataType.kElement) is BrxCacheFloorData floorData && floorData.IsInPlace && floorData.IntersectingElements != null && floorData.IntersectingElements.Count != 0)
                         {
-                            Location location = floorElement.Location;
+                            Autodesk.Revit.DB.Location location = floorElement.Location;
                             // Moving one unit along X and back leaves the position unchanged but
                             // marks the element as changed. The move back is only made when the
                             // first move succeeds.

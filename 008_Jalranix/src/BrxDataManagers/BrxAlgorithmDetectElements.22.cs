@@ -261,7 +261,7 @@ namespace Jalranix.BrxDataManagers
                             {
                                 // Non-in-place floors pick the layer by the part's material. Parts
                                 // whose material matches no layer are skipped.
-                                commonStatus = floorData1.findLayerByMaterial(materialAttachedByPart.Id, out indexLayer);
+                                commonStatus = floorData1.findLayerByMaterial(materialAttachedByPart.Id, ref indexLayer);
                                 if (commonStatus != ResultStatus.kOk)
                                 {
                                     continue;
@@ -509,7 +509,7 @@ namespace Jalranix.BrxDataManagers
                             }
                             else
                             {
-                                commonStatus = floorData1.findLayerByMaterial(materialAttachedByPart.Id, out indexLayer);
+                                commonStatus = floorData1.findLayerByMaterial(materialAttachedByPart.Id, ref indexLayer);
                                 if (commonStatus != ResultStatus.kOk)
                                 {
                                     continue;

@@ -702,7 +702,7 @@ namespace Jalranix.BrxDataManagers
                             // Moving the element one unit along X and back forces an in-place
                             // family to update its geometry. The move is undone only when the
                             // first move succeeded.
-                            Location elementLocation = pElement.Location;
+                            Autodesk.Revit.DB.Location elementLocation = pElement.Location;
                             if (elementLocation.Move(XYZ.BasisX))
                             {
                                 elementLocation.Move(-XYZ.BasisX);

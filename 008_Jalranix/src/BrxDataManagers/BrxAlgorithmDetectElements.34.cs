@@ -235,7 +235,7 @@ namespace Jalranix.BrxDataManagers
           }
 
           Level level = null;
-          eResultStatus = BrxUtil.getLevel(wall, out level);
+          eResultStatus = BrxUtil.getLevel(wall, ref level);
           // Elements with no level are kept only when NonAssociatedLevelChecked is set. Elements
           // with a level must be in SelectedLevels.
           if (level == null)
@@ -249,7 +249,8 @@ namespace Jalranix.BrxDataManagers
           }
           else
           {
-            if (!selectionFilterData.SelectedLevels.find(wall.LevelId, out int levelIndex))
+            int levelIndex = 0;
+            if (!selectionFilterData.SelectedLevels.find(wall.LevelId, ref levelIndex))
             {
               itemIds.removeAt(itemId);
               makeStep2();
@@ -261,8 +262,9 @@ namespace Jalranix.BrxDataManagers
           bGoodLevels = true;
           // A wall is kept if its type is in either the wall list or the curtain-wall list. Both
           // lists are dereferenced without a null check here.
-          if (!selectionFilterData.SelectedWallFamiliesAndTypes.find(wall.GetTypeId(), out int familyAndTypeIndex) &&
-            !selectionFilterData.SelectedCurtainWallFamiliesAndTypes.find(wall.GetTypeId(), out familyAndTypeIndex))
+          int familyAndTypeIndex = 0;
+          if (!selectionFilterData.SelectedWallFamiliesAndTypes.find(wall.GetTypeId(), ref familyAndTypeIndex) &&
+            !selectionFilterData.SelectedCurtainWallFamiliesAndTypes.find(wall.GetTypeId(), ref familyAndTypeIndex))
           {
             itemIds.removeAt(itemId);
             makeStep2();
@@ -319,7 +321,7 @@ namespace Jalranix.BrxDataManagers
           }
 
           Level level = null;
-          eResultStatus = BrxUtil.getLevel(wall, out level);
+          eResultStatus = BrxUtil.getLevel(wall, ref level);
           if (level == null)
           {
             if (!selectionFilterData.NonAssociatedLevelChecked)
@@ -330,7 +332,8 @@ namespace Jalranix.BrxDataManagers
           }
           else
           {
-            if (!selectionFilterData.SelectedLevels.find(wall.LevelId, out int levelIndex))
+            int levelIndex = 0;
+            if (!selectionFilterData.SelectedLevels.find(wall.LevelId, ref levelIndex))
             {
               stackedWallItemIds.removeAt(i);
               continue;
@@ -340,7 +343,8 @@ namespace Jalranix.BrxDataManagers
           // Stacked walls moved over from the wall loop must also match
           // SelectedStackedWallFamiliesAndTypes. If that list is null this call is reached only
           // when the list is not empty, which happens when walls were moved over.
-          if (!selectionFilterData.SelectedStackedWallFamiliesAndTypes.find(wall.GetTypeId(), out int familyAndTypeIndex))
+          int familyAndTypeIndex = 0;
+          if (!selectionFilterData.SelectedStackedWallFamiliesAndTypes.find(wall.GetTypeId(), ref familyAndTypeIndex))
           {
             stackedWallItemIds.removeAt(i);
             continue;
@@ -401,7 +405,7 @@ namespace Jalranix.BrxDataManagers
           }
 
           Level level = null;
-          eResultStatus = BrxUtil.getLevel(curtainMullion, out level);
+          eResultStatus = BrxUtil.getLevel(curtainMullion, ref level);
           if (level == null)
           {
             if (!selectionFilterData.NonAssociatedLevelChecked)
@@ -413,7 +417,8 @@ namespace Jalranix.BrxDataManagers
           }
           else
           {
-            if (!selectionFilterData.SelectedLevels.find(curtainMullion.LevelId, out int index))
+            int index = 0;
+            if (!selectionFilterData.SelectedLevels.find(curtainMullion.LevelId, ref index))
             {
               itemIds.removeAt(itemId);
               makeStep2();
@@ -421,7 +426,8 @@ namespace Jalranix.BrxDataManagers
             }
           }
           bGoodLevels = true;
-          if (!selectionFilterData.SelectedCurtainMullionFamiliesAndTypes.find(curtainMullion.GetTypeId(), out int index2))
+          int index2 = 0;
+          if (!selectionFilterData.SelectedCurtainMullionFamiliesAndTypes.find(curtainMullion.GetTypeId(), ref index2))
           {
             itemIds.removeAt(itemId);
             makeStep2();
@@ -464,7 +470,7 @@ namespace Jalranix.BrxDataManagers
       // A temporary 3D view is required; without one the method fails, even when no windows are
       // selected.
       View temporary3DView = null;
-      ResultStatus eResultStatus = BrxViewsManager.instance().getTemporary3DView(out temporary3DView);
+      ResultStatus eResultStatus = BrxViewsManager.instance().getTemporary3DView(ref temporary3DView);
       if (temporary3DView == null)
         return ResultStatus.kInvalidInput;
 
@@ -503,7 +509,7 @@ namespace Jalranix.BrxDataManagers
           Level pElementLevel = null;
           // Windows, doors and openings use getElementLevel, while walls and mullions use
           // getLevel.
-          eResultStatus = BrxUtil.getElementLevel(element, out pElementLevel);
+          eResultStatus = BrxUtil.getElementLevel(element, ref pElementLevel);
           if (pElementLevel == null)
           {
             if (!selectionFilterData.NonAssociatedLevelChecked)
@@ -515,7 +521,8 @@ namespace Jalranix.BrxDataManagers
           }
           else
           {
-            if (!selectionFilterData.SelectedLevels.find(pElementLevel.Id, out int indexFind))
+            int indexFind = 0;
+            if (!selectionFilterData.SelectedLevels.find(pElementLevel.Id, ref indexFind))
             {
               itemIds.removeAt(itemId);
               makeStep2();
@@ -523,7 +530,8 @@ namespace Jalranix.BrxDataManagers
             }
           }
           bGoodLevels = true;
-          if (!selectionFilterData.SelectedWindowFamiliesAndTypes.find(element.GetTypeId(), out int indexFilterData))
+          int indexFilterData = 0;
+          if (!selectionFilterData.SelectedWindowFamiliesAndTypes.find(element.GetTypeId(), ref indexFilterData))
           {
             itemIds.removeAt(itemId);
             makeStep2();
@@ -581,7 +589,7 @@ namespace Jalranix.BrxDataManagers
       itemIds.clear();
 
       View temporary3DView = null;
-      ResultStatus eResultStatus = BrxViewsManager.instance().getTemporary3DView(out temporary3DView);
+      ResultStatus eResultStatus = BrxViewsManager.instance().getTemporary3DView(ref temporary3DView);
       if (temporary3DView == null)
         return ResultStatus.kInvalidInput;
 
@@ -614,7 +622,7 @@ namespace Jalranix.BrxDataManagers
           }
 
           Level level = null;
-          eResultStatus = BrxUtil.getElementLevel(element, out level);
+          eResultStatus = BrxUtil.getElementLevel(element, ref level);
           if (level == null)
           {
             if (!selectionFilterData.NonAssociatedLevelChecked)
@@ -626,7 +634,8 @@ namespace Jalranix.BrxDataManagers
           }
           else
           {
-            if (!selectionFilterData.SelectedLevels.find(level.Id, out int index))
+            int index = 0;
+            if (!selectionFilterData.SelectedLevels.find(level.Id, ref index))
             {
               itemIds.removeAt(i);
               makeStep2();
@@ -634,7 +643,8 @@ namespace Jalranix.BrxDataManagers
             }
           }
           bGoodLevels = true;
-          if (!selectionFilterData.SelectedDoorFamiliesAndTypes.find(element.GetTypeId(), out int index2))
+          int index2 = 0;
+          if (!selectionFilterData.SelectedDoorFamiliesAndTypes.find(element.GetTypeId(), ref index2))
           {
             itemIds.removeAt(i);
             makeStep2();
@@ -746,7 +756,7 @@ namespace Jalranix.BrxDataManagers
           }
 
           Level level = null;
-          eResultStatus = BrxUtil.getElementLevel(opening, out level);
+          eResultStatus = BrxUtil.getElementLevel(opening, ref level);
           // Unlike the walls, the test for a missing level and the test for a selected level are
           // written as separate conditions here.
           if (level == null && !selectionFilterData.NonAssociatedLevelChecked)
@@ -757,7 +767,7 @@ namespace Jalranix.BrxDataManagers
           }
           int index = 0;
           // Shaft openings bypass the level selection, since they may span several levels.
-          if (!BrxUtil.isShaftOpening(opening) && level != null && !selectionFilterData.SelectedLevels.find(level.Id, out index))
+          if (!BrxUtil.isShaftOpening(opening) && level != null && !selectionFilterData.SelectedLevels.find(level.Id, ref index))
           {
             itemIds.removeAt(itemId);
             makeStep2();
@@ -768,7 +778,7 @@ namespace Jalranix.BrxDataManagers
           // category flags are accepted by category alone.
           if (BrxUtil.isGenericModelOpening(opening))
           {
-            if (!selectionFilterData.SelectedOpeningGenericModelFamiliesAndTypes.find(opening.GetTypeId(), out index))
+            if (!selectionFilterData.SelectedOpeningGenericModelFamiliesAndTypes.find(opening.GetTypeId(), ref index))
             {
               itemIds.removeAt(itemId);
               makeStep2();

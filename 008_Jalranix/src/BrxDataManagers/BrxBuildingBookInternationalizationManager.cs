@@ -48,7 +48,7 @@ namespace Jalranix.BrxDataManagers
                 mnModuleUID = 3;
                 msModuleXMLStandardFileName = "BuildingbookStandards.xml";
 
-                mOptionsParameter = Jalranix.BrxEnums.Parameters.kBuildingBooksStandard;
+                mOptionsParameter = Jalranix.BrxEnums.Parameters.kBbiOptions;
                 mOptionsDataType = Jalranix.BrxEnums.DataType.kBbiOptionsData;
 
                 bCheckOut = true;

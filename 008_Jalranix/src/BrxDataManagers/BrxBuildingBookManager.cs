@@ -111,7 +111,7 @@ namespace Jalranix.BrxDataManagers
 
     public virtual ResultStatus areProjectResourceCreated(bool bCheckForCurrentCulture, Culture culture)
     {
-      return ResultStatus.kUnknownOutput;
+      return ResultStatus.kInvalidInput;
     }
 
     /*! <summary>
@@ -135,7 +135,7 @@ namespace Jalranix.BrxDataManagers
       {
         return ResultStatus.kInvalidInput;
       }
-      data = sourceData.createNew() as BrxIData; // create new object as source creation type
+      data = sourceData.createNew(NewDataType.kNewInstance) as BrxIData; // create new object as source creation type
       if (data == null)
       {
         return ResultStatus.kInvalidInput;
@@ -148,7 +148,7 @@ namespace Jalranix.BrxDataManagers
         {
           return ResultStatus.kInvalidInput;
         }
-        options.createFields((int)(FieldIncludeCreationFlag.kClass1Settings | FieldIncludeCreationFlag.kClass2Settings | FieldIncludeCreationFlag.kValuesSettings));
+        options.createFields((int)BuildingBookStandard.kInternational);
       }
       else
       {
@@ -157,7 +157,7 @@ namespace Jalranix.BrxDataManagers
         {
           return ResultStatus.kInvalidInput;
         }
-        qty.createFields(((int)(FieldIncludeCreationFlag.kClass1Settings | FieldIncludeCreationFlag.kClass2Settings | FieldIncludeCreationFlag.kValuesSettings)));
+        qty.createFields(((int)BuildingBookStandard.kInternational));
         qty.FieldDefinitionGroupData = BrxFieldsManager.instance().getFieldDefinitionGroupByDataType(dataType);
       }
 
@@ -181,11 +181,11 @@ namespace Jalranix.BrxDataManagers
       BrxAlgorithm whAlgo = cacheAlgorithmData.getAlgorithm((AlgorithmType)algorithmType);
       if (whAlgo != null)
       {
-        standardAlgorithm = whAlgo.createNew() as BrxAlgorithmStandard;
+        standardAlgorithm = whAlgo.createNew(NewDataType.kNewInstance) as BrxAlgorithmStandard;
       }
       if (standardAlgorithm == null)
       {
-        return ResultStatus.kUnknownAlgorithm;
+        return ResultStatus.kNotFound;
       }
       // Allow a renaming
       BrxAlgorithmCustom pCustomAlgorithm = null;

@@ -64,7 +64,7 @@ namespace Jalranix.BrxDataManagers
 
                 if (aBeamData == null) continue;
 
-                status = aBeamData.getFieldValue(2, out isDeleted);
+                status = aBeamData.getFieldValue(2, ref isDeleted);
                 if (isDeleted) continue;
 
                 Element element = aBeamData.ElementId.getElement();
@@ -88,7 +88,7 @@ namespace Jalranix.BrxDataManagers
                 }
 
                 // level
-                if (structuralFramingDataArr.find(groupBy, out index2))
+                if (structuralFramingDataArr.find(groupBy, ref index2))
                 {
                     outputLevelData = structuralFramingDataArr.getAt(index2) as BrxOutputLevelData;
                 }
@@ -101,7 +101,7 @@ namespace Jalranix.BrxDataManagers
                 if (outputLevelData == null || outputLevelData.Items == null) continue;
 
                 // family
-                if (outputLevelData.Items.find(builtinParameters, out index2))
+                if (outputLevelData.Items.find(builtinParameters, ref index2))
                 {
                     familyItemData = outputLevelData.Items.getAt(index2) as BrxOutputItemData;
                 }
@@ -113,7 +113,7 @@ namespace Jalranix.BrxDataManagers
                 }
 
                 // type
-                if (familyItemData.QuantityDataArray.find(elementType, out index2))
+                if (familyItemData.QuantityDataArray.find(elementType, ref index2))
                 {
                     typeItemData = familyItemData.QuantityDataArray.getAt(index2) as BrxOutputItemData;
                 }
@@ -140,7 +140,7 @@ namespace Jalranix.BrxDataManagers
                 // When add fails, the beam matches an item already in the type group, and index2
                 // points at that item. When it succeeds, the beam itself becomes the group's
                 // representative and keeps the running totals in its own ExtraData.
-                status = typeItemData.QuantityDataArray.add(aBeamData, out index2);
+                status = typeItemData.QuantityDataArray.add(aBeamData, ref index2);
 
                 BrxStructuralFramingData aData;
                 bool isNewItem = false;
@@ -189,8 +189,8 @@ namespace Jalranix.BrxDataManagers
                 // level, family and type leave Count at 3 on the first beam's extra data.
                 extraData.Count++;
 
-                aBeamData.getFieldValue(13, out hostIds);
-                aBeamData.getFieldValue(12, out ids);
+                aBeamData.getFieldValue(13, ref hostIds);
+                aBeamData.getFieldValue(12, ref ids);
 
                 // The first beam of a group replaces the id lists. Later beams append to them.
                 // When a later beam has no ids, the whole list is cleared, not left alone.
@@ -236,11 +236,12 @@ namespace Jalranix.BrxDataManagers
 
                 string mark, phaseName;
 
-                aBeamData.getFieldValue(0, out mark);
+                aBeamData.getFieldValue(0, ref mark);
                 // This status is overwritten here, and it decides whether the mark and comment are
                 // stored under the quantity id. When no id is found, the mark is still stored
                 // under null, but the comment is skipped.
-                status = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(aBeamData.ElementId.ElementId, out BrxBbiQuantityIdData QintityIdData);
+                BrxBbiQuantityIdData QintityIdData = null;
+                status = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(aBeamData.ElementId.ElementId, ref QintityIdData);
                 // for assembly
                 if (status == ResultStatus.kOk && QintityIdData != null)
                     extraData.Strings.insertSorted(mark, QintityIdData.Id, BrxStringArray.getStringComparer());
@@ -265,13 +266,13 @@ namespace Jalranix.BrxDataManagers
                 // The layers of this beam are matched by position to the layers of the
                 // representative. This relies on beams in the same group having their layers in
                 // the same order.
-                status = aBeamData.getFieldValue(3, out qtyAry);
+                status = aBeamData.getFieldValue(3, ref qtyAry);
 
                 if ((qtyAry != null))
                 {
                     if ((aData != null))
                     {
-                        status = aData.getFieldValue(3, out qtyAry2);
+                        status = aData.getFieldValue(3, ref qtyAry2);
                         // If the representative has no layer array, the layer totals for this beam
                         // are skipped. Its count and ids have already been merged above.
                         if ((qtyAry2 == null))
@@ -306,10 +307,10 @@ namespace Jalranix.BrxDataManagers
                                 // it was. After this loop, the variable no longer points at the
                                 // beam totals.
                                 extraData = new BrxOutputExtraData();
-                                aBeamData.getFieldValue(12, out ids);
+                                aBeamData.getFieldValue(12, ref ids);
 
                                 int count;
-                                status = layerData.getFieldValue(5, out count);
+                                status = layerData.getFieldValue(5, ref count);
                                 extraData.Count = count;
                                 if ((ids != null))
                                 {
@@ -335,10 +336,10 @@ namespace Jalranix.BrxDataManagers
                                 if (extraData == null)
                                     continue;
 
-                                aBeamData.getFieldValue(12, out ids);
+                                aBeamData.getFieldValue(12, ref ids);
 
                                 int count;
-                                status = layerData.getFieldValue(5, out count);
+                                status = layerData.getFieldValue(5, ref count);
                                 // For example, layer counts of 2 and 3 from two beams of the same
                                 // type give a total of 5.
                                 extraData.Count += count;
@@ -415,7 +416,7 @@ namespace Jalranix.BrxDataManagers
 
                 if (aBeamSystemData == null) continue;
 
-                status = aBeamSystemData.getFieldValue(6, out isDeleted);
+                status = aBeamSystemData.getFieldValue(6, ref isDeleted);
                 if (isDeleted) continue;
 
                 Element element = aBeamSystemData.ElementId.getElement();
@@ -430,7 +431,7 @@ namespace Jalranix.BrxDataManagers
                     levelStr = mgr.getString("FieldValue_DeletedElement");
                 }
 
-                if (beamSystemDataArr.find(levelStr, out index))
+                if (beamSystemDataArr.find(levelStr, ref index))
                 {
                     outputLevelData = beamSystemDataArr.getAt(index) as BrxOutputLevelData;
                 }
@@ -457,7 +458,7 @@ namespace Jalranix.BrxDataManagers
                         name_str = mgr.getString("FieldValue_DeletedElement");
                     }
 
-                    if (outputLevelData.Items.find(name_str, out index))
+                    if (outputLevelData.Items.find(name_str, ref index))
                     {
                         outputItemData = outputLevelData.Items.getAt(index) as BrxOutputItemData;
                     }
@@ -471,7 +472,7 @@ namespace Jalranix.BrxDataManagers
                     // When add fails, the system merges into the existing representative at index.
                     // When it succeeds, aBeamSystemData becomes the representative that holds the
                     // group totals.
-                    status = outputItemData.QuantityDataArray.add(aBeamSystemData, out index);
+                    status = outputItemData.QuantityDataArray.add(aBeamSystemData, ref index);
 
                     BrxBeamSystemData aData;
                     bool isNewItem = false;
@@ -514,8 +515,8 @@ namespace Jalranix.BrxDataManagers
                     extraData.Count++;
 
                     // Ids (aBeamSystemData)
-                    aBeamSystemData.getFieldValue(7, out ids);
-                    aBeamSystemData.getFieldValue(8, out ids2);
+                    aBeamSystemData.getFieldValue(7, ref ids);
+                    aBeamSystemData.getFieldValue(8, ref ids2);
 
                     if (isNewItem)
                     {
@@ -563,8 +564,9 @@ namespace Jalranix.BrxDataManagers
 
                     // Mark, PhaseName
                     string mark, phaseName;
-                    aBeamSystemData.getFieldValue(0, out mark);
-                    status = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(aBeamSystemData.ElementId.ElementId, out BrxBbiQuantityIdData QintityIdData);
+                    aBeamSystemData.getFieldValue(0, ref mark);
+                    BrxBbiQuantityIdData QintityIdData = null;
+                    status = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(aBeamSystemData.ElementId.ElementId, ref QintityIdData);
                     // for assembly
                     if (status == ResultStatus.kOk && QintityIdData != null)
                         extraData.Strings.insertSorted(mark, QintityIdData.Id, BrxStringArray.getStringComparer());
@@ -585,13 +587,13 @@ namespace Jalranix.BrxDataManagers
 
 
                     // Compute
-                    status = aBeamSystemData.getFieldValue(1, out qtyAry);
+                    status = aBeamSystemData.getFieldValue(1, ref qtyAry);
 
                     if ((qtyAry != null))
                     {
                         if ((aData != null))
                         {
-                            status = aData.getFieldValue(1, out qtyAry2);
+                            status = aData.getFieldValue(1, ref qtyAry2);
                             // If the representative has no part array, this system's part totals
                             // are skipped. Its own count and ids have already been merged.
                             if ((qtyAry2 == null))
@@ -648,7 +650,7 @@ namespace Jalranix.BrxDataManagers
                                     extraData.reset();
                                 }
 
-                                status = partData.getFieldValue(1, out ids);
+                                status = partData.getFieldValue(1, ref ids);
                                 if ((ids != null))
                                 {
                                     // The part count is the number of ids it holds. For example,

@@ -106,7 +106,7 @@ namespace Jalranix.BrxDataManagers
                 }
 
                 // Find the element level
-                if (elemDataArr.find(levelString, out tempInt))
+                if (elemDataArr.find(levelString, ref tempInt))
                     levelData = elemDataArr.getAt(tempInt) as BrxOutputLevelData;
                 else
                 {
@@ -119,7 +119,7 @@ namespace Jalranix.BrxDataManagers
                 if (levelData != null && levelData.Items != null)
                 {
                     // Add the item to list
-                    if (levelData.Items.find(sValue, out tempInt))
+                    if (levelData.Items.find(sValue, ref tempInt))
                         outputItemData_l = levelData.Items.getAt(tempInt) as BrxOutputItemData;
                     else
                     {
@@ -134,7 +134,7 @@ namespace Jalranix.BrxDataManagers
                             if (funcParamter != null)
                             {
                                 if (funcParamter.HasValue)
-                                    BrxUtil.convertWallFunctionToString((WallFunction)funcParamter.AsInteger(), out structureUsage);
+                                    BrxUtil.convertWallFunctionToString((WallFunction)funcParamter.AsInteger(), ref structureUsage);
                                 else
                                     structureUsage = string.Empty;
                             }
@@ -166,14 +166,14 @@ namespace Jalranix.BrxDataManagers
                         var slabStructuralUsageParameter = floor.get_Parameter(BuiltInParameter.FLOOR_PARAM_IS_STRUCTURAL);
                         if (slabStructuralUsageParameter != null)
                         {
-                            BrxUtil.convertSlabStructuralToString(slabStructuralUsageParameter.AsInteger(), out layerFunction);
+                            BrxUtil.convertSlabStructuralToString(slabStructuralUsageParameter.AsInteger(), ref layerFunction);
                         }
                     }
                     else
                         layerFunction = "---";
 
                     // Add the element to item
-                    if (outputItemData_l.QuantityDataArray.find(layerFunction, out tempInt))
+                    if (outputItemData_l.QuantityDataArray.find(layerFunction, ref tempInt))
                         outputItemData_t = outputItemData_l.QuantityDataArray.getAt(tempInt) as BrxOutputItemData;
                     else
                     {
@@ -183,7 +183,7 @@ namespace Jalranix.BrxDataManagers
                     // add reports a non-success status when an equal slab already exists, and
                     // tempInt then points at that existing entry. The new slab is merged into it
                     // instead of being listed on its own.
-                    retStatus = outputItemData_t.QuantityDataArray.add(foundationSlab, out tempInt);
+                    retStatus = outputItemData_t.QuantityDataArray.add(foundationSlab, ref tempInt);
 
                     // Update the extra item data
                     if (retStatus != ResultStatus.kOk)
@@ -265,7 +265,7 @@ namespace Jalranix.BrxDataManagers
 
                     // Get quantity id
                     BrxBbiQuantityIdData pQuantityIdData = null;
-                    retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(foundationSlab.ElementId.ElementId, out pQuantityIdData);
+                    retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(foundationSlab.ElementId.ElementId, ref pQuantityIdData);
                     if (retStatus == ResultStatus.kOk && pQuantityIdData != null)
                         extraData.Strings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
                     else
@@ -440,7 +440,7 @@ namespace Jalranix.BrxDataManagers
                                         else
                                             sValue = " ";
 
-                                        retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, out pQuantityIdData);
+                                        retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, ref pQuantityIdData);
                                         if (retStatus == ResultStatus.kOk && pQuantityIdData != null)
                                             pExtraData.Strings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
                                     }
@@ -523,7 +523,7 @@ namespace Jalranix.BrxDataManagers
                     levelString = resourceManager.getString("FieldValue_DeletedElement");
                 }
                 // Find the element level
-                if (elemDataArr.find(levelString, out tValue))
+                if (elemDataArr.find(levelString, ref tValue))
                     levelData = elemDataArr.getAt(tValue) as BrxOutputLevelData;
                 else
                 {
@@ -539,7 +539,7 @@ namespace Jalranix.BrxDataManagers
                     sValue = isolatedFoundation.getFamily();
 
                     // Add the item to list
-                    if (levelData.Items.find(sValue, out tValue))
+                    if (levelData.Items.find(sValue, ref tValue))
                         outputItemData_l = levelData.Items.getAt(tValue) as BrxOutputItemData;
                     else
                     {
@@ -561,7 +561,7 @@ namespace Jalranix.BrxDataManagers
                         sValue = resourceManager.getString("FieldValue_DeletedElement");
                     }
                     // Add the element to item
-                    if (outputItemData_l.QuantityDataArray.find(sValue, out tValue))
+                    if (outputItemData_l.QuantityDataArray.find(sValue, ref tValue))
                         outputItemData_t = outputItemData_l.QuantityDataArray.getAt(tValue) as BrxOutputItemData;
                     else
                     {
@@ -583,7 +583,7 @@ namespace Jalranix.BrxDataManagers
 
                     // As with slabs, a non-success add means an equal footing already exists at
                     // tValue, and the footing is merged into it.
-                    retStatus = outputItemData_t.QuantityDataArray.add(isolatedFoundation, out tValue);
+                    retStatus = outputItemData_t.QuantityDataArray.add(isolatedFoundation, ref tValue);
 
                     // Update the extra item data
                     if (retStatus != ResultStatus.kOk)
@@ -652,7 +652,7 @@ namespace Jalranix.BrxDataManagers
                     isolatedFoundation.getFieldValue((int)BrxQuantityData.Field.eName, out sValue);
                     // Get quantity id
                     BrxBbiQuantityIdData pQuantityIdData = null;
-                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(isolatedFoundation.ElementId.ElementId, out pQuantityIdData) == ResultStatus.kOk && pQuantityIdData != null)
+                    if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(isolatedFoundation.ElementId.ElementId, ref pQuantityIdData) == ResultStatus.kOk && pQuantityIdData != null)
                         extraData.Strings.insertSorted(sValue, pQuantityIdData.Id, BrxStringArray.getStringComparer());
                     else
                         extraData.Strings.insertSorted(sValue, null, BrxStringArray.getStringComparer());
@@ -663,7 +663,7 @@ namespace Jalranix.BrxDataManagers
 
                     if (foundationStructuralElement != null)
                     {
-                        retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(foundationStructuralElement.Id, out pQuantityIdData);
+                        retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(foundationStructuralElement.Id, ref pQuantityIdData);
 
                         if (pQuantityIdData == null)
                             continue;
@@ -761,7 +761,7 @@ namespace Jalranix.BrxDataManagers
                                 if (elem == null)
                                     continue;
 
-                                retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, out pQuantityIdData);
+                                retStatus = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(elem.Id, ref pQuantityIdData);
                                 if (pQuantityIdData != null)
                                 {
                                     var paramerter = elem.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);

@@ -101,7 +101,7 @@ namespace Jalranix.BrxDataManagers
 						}
 
 						// find level node
-						if (elemDataArr.find(lLevelName, out lDeleteMe))
+						if (elemDataArr.find(lLevelName, ref lDeleteMe))
 						{
 							lLevelElement = elemDataArr.getAt(lDeleteMe) as BrxData.BrxOutputLevelData;
 						}
@@ -127,7 +127,7 @@ namespace Jalranix.BrxDataManagers
 							}
 
 							// find the level category for this level
-							if (lLevelElement.Items.find(lCategoryName, out lDeleteMe))
+							if (lLevelElement.Items.find(lCategoryName, ref lDeleteMe))
 							{
 								lRoofTypeItem = lLevelElement.Items.getAt(lDeleteMe) as BrxData.BrxOutputItemData;
 							}
@@ -146,7 +146,7 @@ namespace Jalranix.BrxDataManagers
 										// The function parameter of a roof type is read through
 										// the wall function enumeration, so the text depends on
 										// the two sharing integer values.
-										BrxUtil.convertWallFunctionToString((WallFunction)lFunctionParameter.AsInteger(), out lHostCategoryName);
+										BrxUtil.convertWallFunctionToString((WallFunction)lFunctionParameter.AsInteger(), ref lHostCategoryName);
 									}
 
 									lMaterialParameter = lTypeElement.get_Parameter(BuiltInParameter.ALL_MODEL_DESCRIPTION);
@@ -171,7 +171,7 @@ namespace Jalranix.BrxDataManagers
 							// A status other than Succeeded means an equal entry is already stored
 							// at lDeleteMe; this roof is then merged into that entry instead of
 							// being added.
-							lRes = lRoofTypeItem.QuantityDataArray.add(lGlazingRoofData, out lDeleteMe);
+							lRes = lRoofTypeItem.QuantityDataArray.add(lGlazingRoofData, ref lDeleteMe);
 
 							BrxData.BrxGlazingRoofData lStoredGlazingRoofData = null;
 							BrxOutputExtraData lGlazingRoofData2 = null;
@@ -256,7 +256,7 @@ namespace Jalranix.BrxDataManagers
 
 							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofModelMark, out lString);
 
-							if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lGlazingRoofData.ElementId.ElementId, out lQuantityIdData) == BrxEnums.ResultStatus.kOk &&
+							if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lGlazingRoofData.ElementId.ElementId, ref lQuantityIdData) == BrxEnums.ResultStatus.kOk &&
 								lQuantityIdData != null)
 							{
 								// The model mark is kept sorted together with its quantity id, or
@@ -273,7 +273,7 @@ namespace Jalranix.BrxDataManagers
 
 							if (lCategoryElement != null)
 							{
-								lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lCategoryElement.Id, out lQuantityIdData);
+								lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lCategoryElement.Id, ref lQuantityIdData);
 
 								// An element without quantity id data ends this roof here, so its
 								// subcomponent values are never added.
@@ -387,7 +387,7 @@ namespace Jalranix.BrxDataManagers
 
 											if (lCategoryElement != null)
 											{
-												lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lCategoryElement.Id, out lQuantityIdData);
+												lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lCategoryElement.Id, ref lQuantityIdData);
 
 												if (lQuantityIdData == null)
 													continue;

@@ -123,7 +123,7 @@ namespace Jalranix.BrxDataManagers
 
 						// find level node
 						int lPos;
-						if (elemDataArr.find(lLevelName, out lPos))
+						if (elemDataArr.find(lLevelName, ref lPos))
 						{
 							lLevelElement = elemDataArr.getAt(lPos) as BrxData.BrxOutputLevelData;
 						}
@@ -138,7 +138,7 @@ namespace Jalranix.BrxDataManagers
 							BrxData.BrxOutputItemData lSoffitTypeItem;
 
 							// find the Soffit category for this level
-							if (lLevelElement.Items.find(lCategoryName, out lPos))
+							if (lLevelElement.Items.find(lCategoryName, ref lPos))
 							{
 								lSoffitTypeItem = lLevelElement.Items.getAt(lPos) as BrxData.BrxOutputItemData;
 							}
@@ -156,7 +156,7 @@ namespace Jalranix.BrxDataManagers
 									if (lFunctionParameter != null)
 									{
 										if (lFunctionParameter.HasValue)
-											BrxUtil.convertWallFunctionToString((WallFunction)lFunctionParameter.AsInteger(), out lHostCategoryName);
+											BrxUtil.convertWallFunctionToString((WallFunction)lFunctionParameter.AsInteger(), ref lHostCategoryName);
 										else
 											lHostCategoryName = "";
 									}
@@ -187,7 +187,7 @@ namespace Jalranix.BrxDataManagers
 
 							// A status other than Succeeded means an equal soffit is already
 							// stored at lPos, and this one is merged into it.
-							lRes = lSoffitTypeItem.QuantityDataArray.add(lRoofSoffitData, out lPos);
+							lRes = lSoffitTypeItem.QuantityDataArray.add(lRoofSoffitData, ref lPos);
 
 							BrxData.BrxRoofSoffitData lStoredRoofSoffitData;
 							bool lMod;
@@ -279,7 +279,7 @@ namespace Jalranix.BrxDataManagers
 
 							// lRes and lQuantityIdData from this lookup are reused below for the
 							// comment string, so nothing may run between them that changes either.
-							lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lRoofSoffitData.ElementId.ElementId, out lQuantityIdData);
+							lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lRoofSoffitData.ElementId.ElementId, ref lQuantityIdData);
 							if (lRes == BrxEnums.ResultStatus.kOk && lQuantityIdData != null)
 							{
 								lStoredExtraData.Strings.insertSorted(lString, lQuantityIdData.Id, BrxUtils.BrxStringArray.getStringComparer());
@@ -453,7 +453,7 @@ namespace Jalranix.BrxDataManagers
 																else
 																	lString = " ";
 
-																lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lCategoryElement.Id, out lQuantityIdData);
+																lRes = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lCategoryElement.Id, ref lQuantityIdData);
 
 																// Subarea comments go into Strings, not
 																// ExtraStrings, and elements without quantity id

@@ -91,7 +91,7 @@ namespace Jalranix.BrxDataManagers
                     // A stair flagged as deleted is skipped before any grouping, so it creates no
                     // level, family or type entry.
                     retVal = stairData.getFieldValue(StairDeleteElementField,
-                                                     out bDeleteElement);
+                                                     ref bDeleteElement);
                     if (bDeleteElement == true)
                         continue;
 
@@ -106,7 +106,7 @@ namespace Jalranix.BrxDataManagers
                     BrxOutputLevelData levelData = null;
                     // find reports the matching index through count; count is reused for every
                     // later lookup, so it is only meaningful right after its own find call.
-                    if (elemDataArr.find(strDeletedElement, out count) == false)
+                    if (elemDataArr.find(strDeletedElement, ref count) == false)
                     {
                         levelData = new BrxOutputLevelData(strDeletedElement);
                         elemDataArr.add(levelData);
@@ -123,7 +123,7 @@ namespace Jalranix.BrxDataManagers
 
                             BrxOutputItemData itemDataExist;
 
-                            if (levelData.Items.find(strFamily, out count) == true)
+                            if (levelData.Items.find(strFamily, ref count) == true)
                                 itemDataExist = (levelData.Items.getAt(count) as BrxOutputItemData);
                             else
                             {
@@ -144,7 +144,7 @@ namespace Jalranix.BrxDataManagers
                                 strType = rmRes.getString("FieldValue_DeletedElement");
 
                             BrxOutputItemData itemData = null;
-                            if (itemDataExist.QuantityDataArray.find(strType, out count) == true)
+                            if (itemDataExist.QuantityDataArray.find(strType, ref count) == true)
                                 itemData = (itemDataExist.QuantityDataArray.getAt(count) as BrxOutputItemData);
                             else
                             {
@@ -160,7 +160,7 @@ namespace Jalranix.BrxDataManagers
                                     // with the wall function conversion.
                                     param = elemType.get_Parameter(BuiltInParameter.FUNCTION_PARAM);
                                     if (param != null)
-                                        BrxUtil.convertWallFunctionToString((Autodesk.Revit.DB.WallFunction)param.AsInteger(), out strCompoundStructureFunction);
+                                        BrxUtil.convertWallFunctionToString((Autodesk.Revit.DB.WallFunction)param.AsInteger(), ref strCompoundStructureFunction);
 
                                     param = elemType.get_Parameter(BuiltInParameter.ALL_MODEL_MODEL);
                                     if (param != null)
@@ -182,7 +182,7 @@ namespace Jalranix.BrxDataManagers
 
                             typeElemId = null;
                             stairData.getFieldValue(StairElementTypeIdField,
-                                                     out typeElemId);
+                                                     ref typeElemId);
                             // A missing type id puts the stair under the "!!!" key.
                             if (typeElemId != null)
                                 strTypeIdName = Jalranix.BrxData.BrxElementId.getElement(typeElemId).Name;
@@ -190,7 +190,7 @@ namespace Jalranix.BrxDataManagers
                                 strTypeIdName = "!!!";
 
                             BrxOutputItemData itemType = null;
-                            if (itemData.QuantityDataArray.find(strTypeIdName, out count) == true)
+                            if (itemData.QuantityDataArray.find(strTypeIdName, ref count) == true)
                                 itemType = (itemData.QuantityDataArray.getAt(count) as BrxOutputItemData);
                             else
                             {
@@ -202,7 +202,7 @@ namespace Jalranix.BrxDataManagers
                             // add returns Succeeded when stairData is stored as a new entry; any
                             // other result means an equal entry already exists and count is its
                             // index, so the stair is merged into that entry.
-                            retVal = itemType.QuantityDataArray.add(stairData, out count);
+                            retVal = itemType.QuantityDataArray.add(stairData, ref count);
                             //
                             // ---------------
                             //
@@ -254,9 +254,9 @@ namespace Jalranix.BrxDataManagers
                             goData.Count += addVal;
 
                             stairData.getFieldValue(StairElementHostIdsField,
-                                                    out hostIDs);
+                                                    ref hostIDs);
                             stairData.getFieldValue(StairElementIdsField,
-                                                    out elemIDs);
+                                                    ref elemIDs);
                             // A new entry replaces its id lists with this stair's ids; a merged
                             // entry appends them, so the ids of all equal stairs accumulate.
                             if (adding == true)
@@ -293,10 +293,10 @@ namespace Jalranix.BrxDataManagers
                             }
 
                             stairData.getFieldValue(StairGroupIdField,
-                                                    out strCode);
+                                                    ref strCode);
                             // The group id is stored sorted with the element's quantity id, or
                             // with null when no quantity id is found.
-                            if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(stairData.ElementId.ElementId, out idData) == ResultStatus.kOk &&
+                            if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(stairData.ElementId.ElementId, ref idData) == ResultStatus.kOk &&
                                 idData != null)
                                 goData.Strings.insertSorted(strCode, idData.Id, BrxStringArray.getStringComparer());
                             else
@@ -308,7 +308,7 @@ namespace Jalranix.BrxDataManagers
                             levelElems = (stairData.ElementId.getElement() as Autodesk.Revit.DB.Element);
                             if (levelElems != null)
                             {
-                                retVal = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(levelElems.Id, out idData);
+                                retVal = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(levelElems.Id, ref idData);
                                 // Without a quantity id for the host element, the rest of this
                                 // stair, including its subcomponents, is skipped.
                                 if (idData == null)
@@ -328,7 +328,7 @@ namespace Jalranix.BrxDataManagers
                             }
 
                             retVal = stairData.getFieldValue(StairSubcomponentsField,
-                                                             out structArr);
+                                                             ref structArr);
                             if (structArr != null)
                             {
                                 // Subcomponents of a merged stair are matched by position with
@@ -337,7 +337,7 @@ namespace Jalranix.BrxDataManagers
                                 if (rightStairData != null)
                                 {
                                     retVal = rightStairData.getFieldValue(StairSubcomponentsField,
-                                                                          out extraStructArr);
+                                                                          ref extraStructArr);
                                     if (extraStructArr == null)
                                         continue;
                                 }
@@ -376,7 +376,7 @@ namespace Jalranix.BrxDataManagers
                                             goData.reset();
 
                                         structure.getFieldValue(SubcomponentElementIdsField,
-                                                                out elemIDs);
+                                                                ref elemIDs);
                                         // Subcomponent ids are appended even on a new entry; the
                                         // reset above is what clears them.
                                         if (elemIDs != null)
@@ -392,7 +392,7 @@ namespace Jalranix.BrxDataManagers
                                         // ---------------
                                         //
                                         retVal = structure.getFieldValue(SubcomponentFunctionField,
-                                                                        out strSubFunction);
+                                                                        ref strSubFunction);
                                         // A missing function is recorded as an empty string, not
                                         // skipped.
                                         if (strSubFunction == null)
@@ -411,7 +411,7 @@ namespace Jalranix.BrxDataManagers
                                             levelElems = structure.ElementIds.getElementAt(kk);
                                             if (levelElems != null)
                                             {
-                                                retVal = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(levelElems.Id, out idData);
+                                                retVal = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(levelElems.Id, ref idData);
 
                                                 Parameter modelElemCode = levelElems.get_Parameter(BuiltInParameter.ALL_MODEL_INSTANCE_COMMENTS);
 
@@ -502,7 +502,7 @@ namespace Jalranix.BrxDataManagers
 
                     // A ramp flagged as deleted is skipped before any grouping.
                     retVal = rampData.getFieldValue(RampDeleteElementField,
-                                                    out bDeleteElement);
+                                                    ref bDeleteElement);
                     if (bDeleteElement == true)
                         continue;
 
@@ -515,7 +515,7 @@ namespace Jalranix.BrxDataManagers
                         strDeletedElement = rmRes.getString("FieldValue_DeletedElement");
 
                     BrxOutputLevelData levelData = null;
-                    if (elemDataArr.find(strDeletedElement, out count) == false)
+                    if (elemDataArr.find(strDeletedElement, ref count) == false)
                     {
                         levelData = new BrxOutputLevelData(strDeletedElement);
                         elemDataArr.add(levelData);
@@ -539,7 +539,7 @@ namespace Jalranix.BrxDataManagers
                                 strType = rmRes.getString("FieldValue_DeletedElement");
 
                             BrxOutputItemData itemDataExist;
-                            if (levelData.Items.find(strType, out count) == true)
+                            if (levelData.Items.find(strType, ref count) == true)
                                 itemDataExist = (levelData.Items.getAt(count) as BrxOutputItemData);
                             else
                             {
@@ -549,7 +549,7 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     param = elemType.get_Parameter(BuiltInParameter.FUNCTION_PARAM);
                                     if (param != null)
-                                        BrxUtil.convertWallFunctionToString((Autodesk.Revit.DB.WallFunction)param.AsInteger(), out strCompoundStructureFunction);
+                                        BrxUtil.convertWallFunctionToString((Autodesk.Revit.DB.WallFunction)param.AsInteger(), ref strCompoundStructureFunction);
 
                                     param = elemType.get_Parameter(BuiltInParameter.ALL_MODEL_MODEL);
                                     if (param != null)
@@ -568,7 +568,7 @@ namespace Jalranix.BrxDataManagers
 
                             typeElemId = null;
                             rampData.getFieldValue(RampElementTypeIdField,
-                                                     out typeElemId);
+                                                     ref typeElemId);
                             // A missing type id puts the ramp under the "!!!" key.
                             if (typeElemId != null)
                                 strTypeIdName = Jalranix.BrxData.BrxElementId.getElement(typeElemId).Name;
@@ -576,7 +576,7 @@ namespace Jalranix.BrxDataManagers
                                 strTypeIdName = "!!!";
 
                             BrxOutputItemData itemType = null;
-                            if (itemDataExist.QuantityDataArray.find(strTypeIdName, out count) == true)
+                            if (itemDataExist.QuantityDataArray.find(strTypeIdName, ref count) == true)
                                 itemType = (itemDataExist.QuantityDataArray.getAt(count) as BrxOutputItemData);
                             else
                             {
@@ -585,7 +585,7 @@ namespace Jalranix.BrxDataManagers
                             }
                             // A non-Succeeded result means an equal ramp entry exists at index
                             // count and this ramp merges into it.
-                            retVal = itemType.QuantityDataArray.add(rampData, out count);
+                            retVal = itemType.QuantityDataArray.add(rampData, ref count);
                             //
                             // ---------------
                             //
@@ -631,9 +631,9 @@ namespace Jalranix.BrxDataManagers
                             goData.Count += addVal;
 
                             rampData.getFieldValue(RampElementHostIdsField,
-                                                    out hostIDs);
+                                                    ref hostIDs);
                             rampData.getFieldValue(RampElementIdsField,
-                                                    out elemIDs);
+                                                    ref elemIDs);
                             // A new entry replaces its id lists; a merged entry appends.
                             if (adding == true)
                             {
@@ -669,8 +669,8 @@ namespace Jalranix.BrxDataManagers
                             }
 
                             rampData.getFieldValue(RampGroupIdField,
-                                                    out strCode);
-                            if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(rampData.ElementId.ElementId, out idData) == ResultStatus.kOk &&
+                                                    ref strCode);
+                            if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(rampData.ElementId.ElementId, ref idData) == ResultStatus.kOk &&
                                 idData != null)
                                 goData.Strings.insertSorted(strCode, idData.Id, BrxStringArray.getStringComparer());
                             else
@@ -682,7 +682,7 @@ namespace Jalranix.BrxDataManagers
                             levelElems = (rampData.ElementId.getElement() as Autodesk.Revit.DB.Element);
                             if (levelElems != null)
                             {
-                                retVal = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(levelElems.Id, out idData);
+                                retVal = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(levelElems.Id, ref idData);
                                 // Without a quantity id for the host element, the ramp's
                                 // subcomponents are not recorded.
                                 if (idData == null)
@@ -700,7 +700,7 @@ namespace Jalranix.BrxDataManagers
                             }
 
                             retVal = rampData.getFieldValue(RampSubcomponentsField,
-                                                             out structArr);
+                                                             ref structArr);
                             if (structArr != null)
                             {
                                 // Subcomponents of a merged ramp are matched by position with the
@@ -708,7 +708,7 @@ namespace Jalranix.BrxDataManagers
                                 if (rightRampData != null)
                                 {
                                     retVal = rightRampData.getFieldValue(RampSubcomponentsField,
-                                                                         out extraStructArr);
+                                                                         ref extraStructArr);
                                     if (extraStructArr == null)
                                         continue;
                                 }
@@ -746,7 +746,7 @@ namespace Jalranix.BrxDataManagers
                                             goData.reset();
 
                                         structure.getFieldValue(SubcomponentElementIdsField,
-                                                                out elemIDs);
+                                                                ref elemIDs);
                                         if (elemIDs != null)
                                             goData.IDs.addRange(elemIDs, true);
                                         else
@@ -762,7 +762,7 @@ namespace Jalranix.BrxDataManagers
                                         // ---------------
                                         //
                                         retVal = structure.getFieldValue(SubcomponentFunctionField,
-                                                                        out strSubFunction);
+                                                                        ref strSubFunction);
                                         if (strSubFunction == null)
                                             strSubFunction = "";
                                         goData.Strings.insertSorted(strSubFunction, null, BrxStringArray.getStringComparer());
@@ -777,7 +777,7 @@ namespace Jalranix.BrxDataManagers
                                             levelElems = structure.ElementIds.getElementAt(kk);
                                             if (levelElems != null)
                                             {
-                                                retVal = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(levelElems.Id, out idData);
+                                                retVal = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(levelElems.Id, ref idData);
                                                 // Unlike stairs, elements without a quantity id or
                                                 // with an empty comment add no entry at all.
                                                 if (idData != null)

@@ -251,7 +251,7 @@ namespace Jalranix.BrxUi {
         }
 
         public virtual Jalranix.BrxEnums.ResultStatus highlight(object obj) {
-            return Jalranix.BrxEnums.ResultStatus.ePassThrough;
+            return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
         }
         
         /// <summary>

@@ -307,7 +307,7 @@ namespace Jalranix.BrxUi
 		public virtual ResultStatus highlight(object obj)
 		{
 			// Highlighting is not supported by this data type.
-			return ResultStatus.ResultStatusInvalidProject;
+			return ResultStatus.kNotImplementedYet;
 		}
 
 		private void Destructor()

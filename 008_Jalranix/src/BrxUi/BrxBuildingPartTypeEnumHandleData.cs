@@ -31,15 +31,15 @@ namespace Jalranix.BrxUi
             switch (item)
             {
                 // avoid to show "Automatic (Concrete)" when the part type is defined automatically
-                case (int)(Jalranix.BrxData.EPartTypeGnrc.PART_TYPE_CONCRETE):
+                case (int)(Jalranix.BrxEnums.BuildingPartType.kElementAutomatic):
                 // All four of these cases share the one "automatic" label. The concrete type
                 // counts as automatic here, so no separate concrete text is shown.
-                case (int)(Jalranix.BrxData.EPartTypeGnrc.PART_TYPE_DEFINED_BY_CUSTOM):
-                case (int)(Jalranix.BrxData.EPartTypeGnrc.PART_TYPE_DEFINED_BY_MATERIAL):
-                case (int)(Jalranix.BrxData.EPartTypeGnrc.PART_TYPE_STEEL):
+                case (int)(Jalranix.BrxEnums.BuildingPartType.kLayerAutomatic):
+                case (int)(Jalranix.BrxEnums.BuildingPartType.kMainSubAreaAutomatic):
+                case (int)(Jalranix.BrxEnums.BuildingPartType.kSubAreaAutomatic):
                     return stringResourcesManager.getString("BuildingPartTypeAutomatic");
 
-                case (int)(Jalranix.BrxData.EPartTypeGnrc.PART_TYPE_NUMERICAL):
+                case (int)(Jalranix.BrxEnums.BuildingPartType.kSubAreaNumerical):
                     return stringResourcesManager.getString("BuildingPartTypeNumerical");
 
                 default:

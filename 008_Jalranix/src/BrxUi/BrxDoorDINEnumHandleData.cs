@@ -26,11 +26,11 @@ namespace Jalranix.BrxUi
             if (resourceManager == null)
                 return null;
 
-            switch ((EDoorDINItem)item)
+            switch ((WDODoorDIN)item)
             {
-                case EDoorDINItem.DOOR_DIN_Left:
+                case WDODoorDIN.kLeft:
                     return resourceManager.getString("DOOR_DIN_Left");
-                case EDoorDINItem.DOOR_DIN_Right:
+                case WDODoorDIN.kRight:
                     return resourceManager.getString("DOOR_DIN_Right");
                 // Any value outside the two hinge sides yields null.
                 default: return null;
@@ -42,7 +42,7 @@ namespace Jalranix.BrxUi
         /// </summary>
         public override int convertStringToEnumItem(String str)
         {
-            return (int)EDoorDINItem.DOOR_DIN_Right;
+            return (int)WDODoorDIN.kRight;
         }
     }
 }

@@ -1184,7 +1184,7 @@ namespace Jalranix.BrxUtils
             if (resMgr == null)
                 return res;
             Level level = null;
-            BrxUtil.getLevel(elem, out level);
+            BrxUtil.getLevel(elem, ref level);
             if (level != null) //invalid element is also none
             {
                 res = level.Name;

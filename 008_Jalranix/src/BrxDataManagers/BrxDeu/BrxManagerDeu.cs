@@ -56,7 +56,7 @@ namespace Jalranix.BrxDataManagers.BrxDeu
                 if ((dataType) == DataType.kBbiWallData || (dataType) == DataType.kBbiWallData ||
                     (dataType) == DataType.kBbiFoundationSlabData || (dataType) == DataType.kBbiFoundationSlabData ||
                     (dataType) == DataType.kBbiOpenings || (dataType) == DataType.kBbiOpenings ||
-                    (dataType) == DataType.buildingBookOobDataType || (dataType) == DataType.guidebookOobDataType ||
+                    (dataType) == DataType.kBbiWindows || (dataType) == DataType.kBbiDoors ||
                     (dataType) == DataType.kBbiCurtainWallData || (dataType) == DataType.kBbiCurtainWallData)
                 {
                     BrxQuantityData quantityData = (object)data as BrxQuantityData;
