@@ -569,7 +569,7 @@ namespace Jalranix.BrxData
 				{
 					using ( BrxPersistencyContext context = new BrxPersistencyContext( PersistencyType.kElementParameters ) )
 					{
-						mBuildingExtensibleStorageDataHandler.getDataParameters( context );
+						mBuildingExtensibleStorageDataHandler.getParameters( context );
 					}
 				}
 

@@ -87,7 +87,7 @@ namespace Jalranix.BrxData
 
             if (configuration != null)
             {
-                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiFieldCategoryAssignmentArrayArray);
+                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiCategoryAssignmentArrayArrayCategoryAssignments);
             }
 
             registerFields();
@@ -118,7 +118,7 @@ namespace Jalranix.BrxData
                 groupData.Index = 0;
                 groupData.TreeLevels = 0; // don't show this group in the UI tree
 
-                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiBuildingbookCategoryAssignmentArray, DataType.kBbiBuildingbookCategoryAssignmentDataArray, groupData);
+                res = fieldManager.addFieldDefinitionGroup(FieldGroups.kBbiBuildingbookCategoryAssignment, DataType.kBbiBuildingbookCategoryAssignmentDataArray, groupData);
 
                 BrxFieldDefinitionQuantityDataArray pArrayField = new BrxFieldDefinitionQuantityDataArray();
 
@@ -129,7 +129,7 @@ namespace Jalranix.BrxData
                     pArrayField.UiEditable = false;
                     pArrayField.DefaultDataType = DataType.kBbiCategoryAssignmentDataArray;
 
-                    res = fieldManager.addFieldDefinition(Fields.kBbiFieldCategoryAssignmentArrayArray, pArrayField);
+                    res = fieldManager.addFieldDefinition(Fields.kBbiCategoryAssignmentArrayArrayCategoryAssignments, pArrayField);
                 }
 
             }
@@ -223,7 +223,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kNullReference;
 
             // get data from project
-            ResultStatus sts = pBuildingBookCategoryAssignmentData.getDataFromProject();
+            ResultStatus sts = pBuildingBookCategoryAssignmentData.getParameters(null);
 
             // also map family IDs (default)
             BrxCategoryAssignmentDataArray pOldDataArray = pBuildingBookCategoryAssignmentData.getCategoryAssignmentDataArray(ECategoryAssignment.kIdNoSubarea);

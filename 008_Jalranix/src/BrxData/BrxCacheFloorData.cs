@@ -150,7 +150,7 @@ namespace Jalranix.BrxData
         {
             foreach (var insertCache in mInserts)
             {
-                if (insertCache != null && insertCache.mElementId.CompareTo(elemId) == 0)
+                if (insertCache != null && insertCache.ElementId.CompareTo(elemId) == 0)
                 {
                     return insertCache;
                 }
@@ -169,7 +169,7 @@ namespace Jalranix.BrxData
             foreach (var insertCache in mInserts)
             {
                 ++index;
-                if (insertCache != null && insertCache.mElementId.CompareTo(elemId) == 0)
+                if (insertCache != null && insertCache.ElementId.CompareTo(elemId) == 0)
                 {
                     bFound = true;
                     break;

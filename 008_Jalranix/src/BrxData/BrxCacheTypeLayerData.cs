@@ -74,6 +74,16 @@ namespace Jalranix.BrxData
                    this.mFunction == MaterialFunctionAssignment.StructuralDeck;
         }
 
+        /// <summary>
+        /// A plain layer with the Membrane function (written from its callers, after isStructuralDeck).
+        /// </summary>
+        [return: MarshalAs(UnmanagedType.U1)]
+        public bool isMembraneLayer()
+        {
+            return this.mType == EType.kLayer &&
+                   this.mFunction == MaterialFunctionAssignment.Membrane;
+        }
+
         public string Name
         {
             get => msName;

@@ -114,7 +114,7 @@ namespace Jalranix.BrxData
                     continue;
                 }
 
-                int index1;
+                int index1 = 0;
                 BrxCalculationSummarySubData levelRoofSoffitNode;
                 // Nodes are looked up by their display text, so one node per label is reused
                 // across elements. Two different categories that share a label would merge into
@@ -230,7 +230,7 @@ namespace Jalranix.BrxData
 
             string familyAndType = roofSoffitData.getType();
 
-            int index;
+            int index = 0;
             BrxCalculationSummarySubData roofSoffitTypeNode;
             if (roofsSoffitNode.Components.find(familyAndType, ref index))
             {
@@ -313,7 +313,7 @@ namespace Jalranix.BrxData
                 roofSoffitLayerData.getFieldValue(4, ref sideArea);
                 status = roofSoffitLayerData.getFieldValue(5, ref circumference);
 
-                int index1;
+                int index1 = 0;
                 BrxCalculationSummarySubData allRoofsMaterialNode;
                 if (allTypesNode.Components.find(materialString, ref index1))
                 {
@@ -451,7 +451,7 @@ namespace Jalranix.BrxData
                     continue;
                 }
 
-                int index1;
+                int index1 = 0;
                 BrxCalculationSummarySubData levelRampNode;
                 if (levelSummaryData.Components.find(rampString, ref index1))
                 {
@@ -515,7 +515,7 @@ namespace Jalranix.BrxData
             string familyString = rampData.getFamily();
             string typeString = rampData.getType();
 
-            int index;
+            int index = 0;
             BrxCalculationSummarySubData rampsFamilyNode;
             if (rampsNode.Components.find(familyString, ref index))
             {
@@ -609,7 +609,7 @@ namespace Jalranix.BrxData
                     continue;
                 }
 
-                int index2;
+                int index2 = 0;
                 BrxCalculationSummarySubData rampsMaterialNode;
                 if (rampsTypeNode.Components.find(materialString, ref index2))
                 {
@@ -744,7 +744,7 @@ namespace Jalranix.BrxData
                     continue;
                 }
 
-                int index1;
+                int index1 = 0;
                 BrxCalculationSummarySubData levelsStairNode;
                 if (levelSummaryData.Components.find(stairsString, ref index1))
                 {
@@ -806,7 +806,7 @@ namespace Jalranix.BrxData
             string familyString = stairData.getFamily();
             string typeString = stairData.getType();
 
-            int index;
+            int index = 0;
             BrxCalculationSummarySubData stairsFamilyNode;
             if (stairsNode.Components.find(familyString, ref index))
             {
@@ -1022,7 +1022,7 @@ namespace Jalranix.BrxData
                     continue;
                 }
 
-                int index1;
+                int index1 = 0;
                 BrxCalculationSummarySubData levelsRailingNode;
                 if (levelSummaryData.Components.find(railingsString, ref index1))
                 {

@@ -54,7 +54,7 @@ namespace Jalranix.BrxData
                // the merge.
                continue;
             }
-            int tmpCurRecordIndex;
+            int tmpCurRecordIndex = 0;
             BrxCalculationSummarySubData tmpCurRecord;
             if (!find(tmpSrcRecordC, ref tmpCurRecordIndex))
             {

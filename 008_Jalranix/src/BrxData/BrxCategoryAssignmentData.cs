@@ -78,8 +78,8 @@ namespace Jalranix.BrxData
             {
                 // Only family name and category are listed for the default standard;
                 // IsUsedInProject is not a stored field.
-                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiFieldCategoryAssignmentFamilyName);
-                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiFieldCategoryAssignmentJALRANIXCategory);
+                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiCategoryAssignmentFamilyName);
+                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiCategoryAssignmentJALRANIXCategory);
             }
 
             registerFields();
@@ -128,7 +128,7 @@ namespace Jalranix.BrxData
                     // cannot change it.
                     pFamilyField.UiReadOnly = true;
 
-                    res = fieldManager.addFieldDefinition(Fields.kBbiFieldCategoryAssignmentFamilyName, pFamilyField);
+                    res = fieldManager.addFieldDefinition(Fields.kBbiCategoryAssignmentFamilyName, pFamilyField);
                 }
 
                 BrxFieldDefinitionDataInteger pEnumField = new BrxFieldDefinitionDataInteger();
@@ -144,10 +144,10 @@ namespace Jalranix.BrxData
                     pEnumField.UiMultiEdit = true;
                     // The category is stored as an integer and shown through the assignment enum
                     // handler, so stored values must be ECategoryAssignment values.
-                    pEnumField.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumType;
+                    pEnumField.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
                     pEnumField.EnumHandleData = enumHandleData;
 
-                    res = fieldManager.addFieldDefinition(Fields.kBbiFieldCategoryAssignmentJALRANIXCategory, pEnumField);
+                    res = fieldManager.addFieldDefinition(Fields.kBbiCategoryAssignmentJALRANIXCategory, pEnumField);
                 }
             }
 

@@ -77,8 +77,8 @@ namespace Jalranix.BrxData
 
             if (configuration != null)
             {
-                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiFieldCategoryAssignmentArrayRevitCategory);
-                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiFieldCategoryAssignmentArraySubAreas);
+                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiCategoryAssignmentArrayRevitCategory);
+                configuration.addField(BuildingBookStandard.kInternational, Fields.kBbiCategoryAssignmentArrayCategoryAssignments);
             }
 
             registerFields();
@@ -124,10 +124,10 @@ namespace Jalranix.BrxData
                     pRvtCategoryField.UiReadOnly = false;
                     // Although formatted as a category, the key also takes ECategoryAssignment
                     // values such as kIdNoSubarea.
-                    pRvtCategoryField.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kCategory;
+                    pRvtCategoryField.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
                     pRvtCategoryField.EnumHandleData = enumHandleData;
 
-                    res = fieldManager.addFieldDefinition(Fields.kBbiFieldCategoryAssignmentArrayRevitCategory, pRvtCategoryField);
+                    res = fieldManager.addFieldDefinition(Fields.kBbiCategoryAssignmentArrayRevitCategory, pRvtCategoryField);
                 }
 
 
@@ -142,7 +142,7 @@ namespace Jalranix.BrxData
                     // New entries in this list default to assignment records.
                     pSubareasField.DefaultDataType = DataType.kBbiCategoryAssignmentData;
 
-                    res = fieldManager.addFieldDefinition(Fields.kBbiFieldCategoryAssignmentArraySubAreas, pSubareasField);
+                    res = fieldManager.addFieldDefinition(Fields.kBbiCategoryAssignmentArrayCategoryAssignments, pSubareasField);
                 }
 
             }

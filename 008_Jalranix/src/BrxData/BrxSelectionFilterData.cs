@@ -14,6 +14,14 @@ namespace Jalranix.BrxData
 {
     public partial class BrxSelectionFilterData : BrxIPersistency, IDisposable
     {
+        /// <summary>
+        /// Every element category starts checked.
+        /// </summary>
+        public BrxSelectionFilterData()
+        {
+            mElementCategoryChecked.setAllModified(true);
+        }
+
         public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
         {
             return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;
@@ -272,9 +280,9 @@ namespace Jalranix.BrxData
                     // A filter that never had a method gets the bounding-box method here. The
                     // dialog therefore never shows eNone, and the stored value is changed as a
                     // side effect of showing the dialog.
-                    if (mSelectionMethod == BuildingBookSelectionMethod.eNone)
+                    if (mSelectionMethod == BuildingBookSelectionMethod.kUndefined)
                     {
-                        mSelectionMethod = BuildingBookSelectionMethod.eBounadryBox;
+                        mSelectionMethod = BuildingBookSelectionMethod.kFilterElementsOnDialog;
                     }
 
                     // The same parameter object is reused for every row. Each set call overwrites
@@ -926,7 +934,7 @@ namespace Jalranix.BrxData
         /// A new filter starts with eNone. setDataToDialog replaces it with the bounding-box method
         /// the first time the dialog is filled.
         /// </summary>
-        protected BuildingBookSelectionMethod mSelectionMethod = BuildingBookSelectionMethod.eNone;
+        protected BuildingBookSelectionMethod mSelectionMethod = BuildingBookSelectionMethod.kUndefined;
         protected readonly BrxElementIdArray mSelectedWallFamiliesAndTypes = new BrxElementIdArray();
         protected readonly BrxElementIdArray mSelectedCurtainWallFamiliesAndTypes = new BrxElementIdArray();
         protected readonly BrxElementIdArray mSelectedStackedWallFamiliesAndTypes = new BrxElementIdArray();
@@ -967,7 +975,7 @@ namespace Jalranix.BrxData
         /// 37 bits, matching the index limit of 36 in the indexer. Changing one requires changing
         /// the other.
         /// </summary>
-        protected readonly BrxBitFlag mElementCategoryChecked = new BrxBitFlag(37, true);
+        protected readonly BrxBitFlag mElementCategoryChecked = new BrxBitFlag(37);
         protected bool mbNonAssociatedLevelChecked = true;
         /// <summary>
         /// Stays true until initData finds isolated foundation types. copyFrom carries it over.

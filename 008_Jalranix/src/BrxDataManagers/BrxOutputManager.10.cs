@@ -53,7 +53,7 @@ namespace Jalranix.BrxDataManagers
 					continue;
 
 				// Skip deleted elements
-				status = baseData.getFieldValue((int)EnumRailingDataFields.kIsErased, ref isValueNull);
+				status = baseData.getFieldValue((int)BrxRailingData.EFields.kIgnore, ref isValueNull);
 				if (isValueNull == true)
 					continue;
 
@@ -157,7 +157,7 @@ namespace Jalranix.BrxDataManagers
 				int count = 0;
 				// Without a count field each railing counts as one; with it, two railings of 3 and
 				// 2 give 5.
-				if (baseData.getFieldValue((int)EnumRailingDataFields.kCount, ref count) == ResultStatus.kOk)
+				if (baseData.getFieldValue((int)BrxRailingData.EFields.kElementCount, ref count) == ResultStatus.kOk)
 				{
 					extraData.Count += count;
 				}
@@ -167,8 +167,8 @@ namespace Jalranix.BrxDataManagers
 					extraData.Count = valInt;
 				}
 
-				baseData.getFieldValue((int)EnumRailingDataFields.kHostIDs, ref hostIds);
-				baseData.getFieldValue((int)EnumRailingDataFields.kIDs, ref ids);
+				baseData.getFieldValue((int)BrxRailingData.EFields.kHostQuantityId, ref hostIds);
+				baseData.getFieldValue((int)BrxRailingData.EFields.kQuantityId, ref ids);
 				if (isNewItem)
 				{
 					if (hostIds != null)
@@ -213,7 +213,7 @@ namespace Jalranix.BrxDataManagers
 					}
 				}
 
-				baseData.getFieldValue((int)EnumQuantityDataFields.kName, ref quantityText);
+				baseData.getFieldValue((int)BrxRailingData.EFields.kName, ref quantityText);
 				status = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(baseData.ElementId.ElementId, ref quantityIdData);
 				if (status == ResultStatus.kOk && quantityIdData != null)
 					extraData.Strings.insertSorted(quantityText, quantityIdData.Id, BrxStringArray.getStringComparer());

@@ -234,7 +234,7 @@ namespace Jalranix.BrxDataManagers
 
                 }
 
-                string mark, phaseName;
+                string mark = null, phaseName;
 
                 aBeamData.getFieldValue(0, ref mark);
                 // This status is overwritten here, and it decides whether the mark and comment are
@@ -309,7 +309,7 @@ namespace Jalranix.BrxDataManagers
                                 extraData = new BrxOutputExtraData();
                                 aBeamData.getFieldValue(12, ref ids);
 
-                                int count;
+                                int count = 0;
                                 status = layerData.getFieldValue(5, ref count);
                                 extraData.Count = count;
                                 if ((ids != null))
@@ -338,7 +338,7 @@ namespace Jalranix.BrxDataManagers
 
                                 aBeamData.getFieldValue(12, ref ids);
 
-                                int count;
+                                int count = 0;
                                 status = layerData.getFieldValue(5, ref count);
                                 // For example, layer counts of 2 and 3 from two beams of the same
                                 // type give a total of 5.
@@ -563,7 +563,7 @@ namespace Jalranix.BrxDataManagers
                     ids2 = ids;
 
                     // Mark, PhaseName
-                    string mark, phaseName;
+                    string mark = null, phaseName;
                     aBeamSystemData.getFieldValue(0, ref mark);
                     BrxBbiQuantityIdData QintityIdData = null;
                     status = BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(aBeamSystemData.ElementId.ElementId, ref QintityIdData);

@@ -89,7 +89,7 @@ namespace Jalranix.BrxDataManagers
 
 					if (!lIsOpening) // no opening inside this glazing roof
 					{
-						int lDeleteMe;
+						int lDeleteMe = 0;
 						lCategoryElement = lGlazingRoofData.ElementId.getElement();
 						if (lCategoryElement != null)
 						{

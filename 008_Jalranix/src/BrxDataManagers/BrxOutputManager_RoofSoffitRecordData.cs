@@ -122,7 +122,7 @@ namespace Jalranix.BrxDataManagers
 						}
 
 						// find level node
-						int lPos;
+						int lPos = 0;
 						if (elemDataArr.find(lLevelName, ref lPos))
 						{
 							lLevelElement = elemDataArr.getAt(lPos) as BrxData.BrxOutputLevelData;

@@ -524,7 +524,7 @@ namespace Jalranix.BrxUi
             // string id. Any slot left unassigned keeps it, and convertEnumItemToString would pass
             // it to getString.
             for (int i = 37; i > 0; --i)
-                mCategoryNames.Add(BrxUiCmnStringResources.EStrings.first - 1);
+                mCategoryNames.Add(BrxUiCmnStringResources.EStrings.kInvalid);
 
 
             // Each slot index is the integer value of the filter category. This assumes every
@@ -557,16 +557,16 @@ namespace Jalranix.BrxUi
             mCategoryNames[(int)EFilterCategory.kFloor_Openings] = BrxUiCmnStringResources.EStrings.kOpeningsFloor;
             mCategoryNames[(int)EFilterCategory.kShaft_Openings] = BrxUiCmnStringResources.EStrings.kOpeningsShaft;
             mCategoryNames[(int)EFilterCategory.kWall_Openings] = BrxUiCmnStringResources.EStrings.kOpeningsWall;
-            mCategoryNames[(int)EFilterCategory.kCornice_Openings] = BrxUiCmnStringResources.EStrings.kFilterCategoryCorniceOpenings;
-            mCategoryNames[(int)EFilterCategory.kStringerCut_Openings] = BrxUiCmnStringResources.EStrings.kFilterCategoryStringerCutOpenings;
+            mCategoryNames[(int)EFilterCategory.kCornice_Openings] = BrxUiCmnStringResources.EStrings.kOpeningsStructural;
+            mCategoryNames[(int)EFilterCategory.kStringerCut_Openings] = BrxUiCmnStringResources.EStrings.kElementCategoryStairStringerCarriage;
             mCategoryNames[(int)EFilterCategory.kRoofOpening_Openings] = BrxUiCmnStringResources.EStrings.kOpeningsRoof;
-            mCategoryNames[(int)EFilterCategory.kSlab_Edge_Openings] = BrxUiCmnStringResources.EStrings.kFilterCategorySlabEdgeOpenings;
+            mCategoryNames[(int)EFilterCategory.kSlab_Edge_Openings] = BrxUiCmnStringResources.EStrings.kElementEdgeSlab;
             mCategoryNames[(int)EFilterCategory.kCeilings_Basic] = BrxUiCmnStringResources.EStrings.kElementCategoryCeilingsBasic;
             mCategoryNames[(int)EFilterCategory.kCeilings_Compound] = BrxUiCmnStringResources.EStrings.kElementCategoryCeilingsCompound;
             mCategoryNames[(int)EFilterCategory.kRoofs_Basic] = BrxUiCmnStringResources.EStrings.kElementCategoryRoofsBasic;
             mCategoryNames[(int)EFilterCategory.kRoofs_Glazing] = BrxUiCmnStringResources.EStrings.kElementCategoryRoofsGlazing;
             mCategoryNames[(int)EFilterCategory.kFoundation_Slabs] = BrxUiCmnStringResources.EStrings.kElementCategoryStructuralFoundationSlabs;
-            mCategoryNames[(int)EFilterCategory.kIsolated_Foundations] = BrxUiCmnStringResources.EStrings.kFilterCategoryIsolatedFoundations;
+            mCategoryNames[(int)EFilterCategory.kIsolated_Foundations] = BrxUiCmnStringResources.EStrings.kElementStructuralIsolatedFoundation;
         }
 
         /// <summary>

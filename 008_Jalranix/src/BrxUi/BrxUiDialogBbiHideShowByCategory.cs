@@ -38,6 +38,22 @@ namespace Jalranix.BrxUi
 
         }
 
+        public BrxUiDialogBbiHideShowByCategory(BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor)
+            : base("DialogHideShowByCategory", prompt, helpExecutor)
+        {
+            try
+            {
+                InitializeComponent();
+
+                initValidation(btnOk, btnCancel, btnHelp);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         protected override void Dispose(bool A_0)
         {
