@@ -145,7 +145,7 @@ namespace Jalranix.BrxData
         {
             foreach (var insert in mInserts)
             {
-                if (insert != null && insert.mElementId.CompareTo(elemId) == 0)
+                if (insert != null && insert.ElementId.CompareTo(elemId) == 0)
                     return insert;
             }
             return null;
@@ -161,7 +161,7 @@ namespace Jalranix.BrxData
             foreach (var insert in mInserts)
             {
                 index++;
-                if (insert != null && insert.mElementId.CompareTo(elemId) == 0)
+                if (insert != null && insert.ElementId.CompareTo(elemId) == 0)
                 {
                     found = true;
                     break;

@@ -71,7 +71,7 @@ namespace Jalranix.BrxData
                 if (trussData == null)
                     continue;
 
-                trussData.getFieldValue(BrxTrussData.EDataIds.kHidden, out bIsHidden);
+                trussData.getFieldValue(BrxTrussData.EDataIds.kHidden, ref bIsHidden);
                 // Hidden trusses, and those whose Id is at or above
                 // ReservedId.kFirstViewportFormsId, are left out of both the level and project
                 // totals.
@@ -216,7 +216,7 @@ namespace Jalranix.BrxData
 
             // Add layers
             BrxQuantityDataArray layers = null;
-            columnData.getFieldValue(BrxColumnData.EDataIds.kLayers, out layers);
+            columnData.getFieldValue(BrxColumnData.EDataIds.kLayers, ref layers);
             // A column without a layer array fails before any count is taken. Family and type
             // nodes created above may remain, with zero count.
             if (layers == null)
@@ -241,13 +241,13 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool bLayerIsHidden = false;
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kHidden, out bLayerIsHidden);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kHidden, ref bLayerIsHidden);
                 // Hidden layers add neither to the material node nor to the family and type area
                 // and volume.
                 if (bLayerIsHidden)
                     continue;
 
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kRefMatId, out layerRefMatId);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kRefMatId, ref layerRefMatId);
                 Element eRefMatEle = new BrxElementId(layerRefMatId).getElement();
                 string sRefMatName;
                 // Layers whose material element cannot be resolved are pooled under a shared
@@ -278,8 +278,8 @@ namespace Jalranix.BrxData
                 if (layerNode == null)
                     return ResultStatus.kFail;
 
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kArea, out dLayerArea);
-                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kVolume, out dLayerVolume);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kArea, ref dLayerArea);
+                layerData.getFieldValue(BrxStructuralFramingLayerData.EDataIds.kVolume, ref dLayerVolume);
 
                 // Add type area
                 familyNode.Area = familyNode.Area + dLayerArea;
@@ -299,9 +299,9 @@ namespace Jalranix.BrxData
 
             // Girthed area, footing area and circumference are read once per column, not per
             // layer, and are added whether or not the column has layers.
-            columnData.getFieldValue(BrxColumnData.EDataIds.kGirthedArea, out dLayerGirthedArea);
-            columnData.getFieldValue(BrxColumnData.EDataIds.kFootingArea, out dLayerFootingArea);
-            ResultStatus rStatus = columnData.getFieldValue(BrxColumnData.EDataIds.kCircumference, out dLayerCircumference);
+            columnData.getFieldValue(BrxColumnData.EDataIds.kGirthedArea, ref dLayerGirthedArea);
+            columnData.getFieldValue(BrxColumnData.EDataIds.kFootingArea, ref dLayerFootingArea);
+            ResultStatus rStatus = columnData.getFieldValue(BrxColumnData.EDataIds.kCircumference, ref dLayerCircumference);
 
             typeNode.GirthedArea    += dLayerGirthedArea;
             typeNode.FootingArea    += dLayerFootingArea;
@@ -385,7 +385,7 @@ namespace Jalranix.BrxData
                 if (columnData == null)
                     continue;
 
-                columnData.getFieldValue(BrxColumnData.EDataIds.kHidden, out bIsHidden);
+                columnData.getFieldValue(BrxColumnData.EDataIds.kHidden, ref bIsHidden);
                 // Hidden columns and those with Id at or above ReservedId.kFirstViewportFormsId
                 // are skipped.
                 if (!bIsHidden && columnData.Id < ReservedId.kFirstViewportFormsId)
@@ -688,7 +688,7 @@ namespace Jalranix.BrxData
                 if (ceilingData == null)
                     continue;
 
-                ceilingData.getFieldValue(BrxBasicCeilingData.EDataIds.kHidden, out bIsHidden);
+                ceilingData.getFieldValue(BrxBasicCeilingData.EDataIds.kHidden, ref bIsHidden);
                 if (!bIsHidden && ceilingData.Id < ReservedId.kFirstViewportFormsId)
                 {
                     // Get general node from level
@@ -844,7 +844,7 @@ namespace Jalranix.BrxData
             // rStatus is overwritten by each later read. The returned status is the one from the
             // last hidden-flag or circumference read, or from the layer-array read when no layer
             // is non-null.
-            ResultStatus rStatus = ceilingData.getFieldValue(BrxCeilingData.EDataIds.kLayers, out layers);
+            ResultStatus rStatus = ceilingData.getFieldValue(BrxCeilingData.EDataIds.kLayers, ref layers);
             if (layers == null)
                 return ResultStatus.kFail;
 
@@ -855,13 +855,13 @@ namespace Jalranix.BrxData
                     continue;
 
                 bool bLayerIsHidden = false;
-                rStatus = layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kHidden, out bLayerIsHidden);
+                rStatus = layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kHidden, ref bLayerIsHidden);
                 if (bLayerIsHidden)
                     continue;
 
                 // Get Material name
                 ElementId layerRefMatId = null;
-                layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kRefMatId, out layerRefMatId);
+                layerData.getFieldValue(BrxCeilingLayerData.EDataIds.kRefMatId, ref layerRefMatId);
                 Element eRefMatEle = new BrxElementId(layerRefMatId).getElement();
                 string sRefMatName;
                 if (eRefMatEle != null)

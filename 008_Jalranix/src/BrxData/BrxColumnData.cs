@@ -945,7 +945,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataDouble.UiProcessCanBeOverriden = true;
 					brxFieldDefinitionDataDouble.UiReadOnly = true;
 					brxFieldDefinitionDataDouble.UiProcessReadOnly = true;
-					brxFieldDefinitionDataDouble.UiUnits = (Units)7;
+					brxFieldDefinitionDataDouble.UiUnits = (Jalranix.BrxEnums.Units)7;
 					brxFieldDefinitionDataDouble.UiProcessNotAvailable = true;
 					brxFieldDefinitionDataDouble.UiShowWhenValueNotSet = brxStringResource;
 					// Length fields use the length validator and units 7, while the area fields
@@ -966,7 +966,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataDouble2.UiCanBeOverriden = true;
 					brxFieldDefinitionDataDouble2.UiProcessCanBeOverriden = true;
 					brxFieldDefinitionDataDouble2.UiReadOnly = true;
-					brxFieldDefinitionDataDouble2.UiUnits = (Units)8;
+					brxFieldDefinitionDataDouble2.UiUnits = (Jalranix.BrxEnums.Units)8;
 					brxFieldDefinitionDataDouble2.UiProcessNotAvailable = true;
 					brxFieldDefinitionDataDouble2.UiShowWhenValueNotSet = brxStringResource;
 					brxFieldDefinitionDataDouble2.UiValidationArray.add(brxFieldsManager.ValidatorArea);
@@ -985,7 +985,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataDouble3.UiCanBeOverriden = true;
 					brxFieldDefinitionDataDouble3.UiProcessCanBeOverriden = true;
 					brxFieldDefinitionDataDouble3.UiReadOnly = true;
-					brxFieldDefinitionDataDouble3.UiUnits = (Units)8;
+					brxFieldDefinitionDataDouble3.UiUnits = (Jalranix.BrxEnums.Units)8;
 					brxFieldDefinitionDataDouble3.UiProcessNotAvailable = true;
 					brxFieldDefinitionDataDouble3.UiShowWhenValueNotSet = brxStringResource;
 					brxFieldDefinitionDataDouble3.UiValidationArray.add(brxFieldsManager.ValidatorArea);
@@ -1028,7 +1028,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataDouble4.UiProcessCanBeOverriden = true;
 					brxFieldDefinitionDataDouble4.UiReadOnly = true;
 					brxFieldDefinitionDataDouble4.UiProcessReadOnly = true;
-					brxFieldDefinitionDataDouble4.UiUnits = (Units)7;
+					brxFieldDefinitionDataDouble4.UiUnits = (Jalranix.BrxEnums.Units)7;
 					brxFieldDefinitionDataDouble4.UiProcessModified = true;
 					brxFieldDefinitionDataDouble4.UiShowWhenValueNotSet = brxStringResource;
 					brxFieldDefinitionDataDouble4.UiValidationArray.add(brxFieldsManager.ValidatorLength);
@@ -1046,7 +1046,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataDouble5.UiProcessCanBeOverriden = true;
 					brxFieldDefinitionDataDouble5.UiReadOnly = true;
 					brxFieldDefinitionDataDouble5.UiProcessReadOnly = true;
-					brxFieldDefinitionDataDouble5.UiUnits = (Units)7;
+					brxFieldDefinitionDataDouble5.UiUnits = (Jalranix.BrxEnums.Units)7;
 					brxFieldDefinitionDataDouble5.UiProcessModified = true;
 					brxFieldDefinitionDataDouble5.UiShowWhenValueNotSet = brxStringResource;
 					brxFieldDefinitionDataDouble5.UiValidationArray.add(brxFieldsManager.ValidatorLength);
@@ -1064,7 +1064,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataDouble6.UiProcessCanBeOverriden = true;
 					brxFieldDefinitionDataDouble6.UiReadOnly = true;
 					brxFieldDefinitionDataDouble6.UiProcessReadOnly = true;
-					brxFieldDefinitionDataDouble6.UiUnits = (Units)7;
+					brxFieldDefinitionDataDouble6.UiUnits = (Jalranix.BrxEnums.Units)7;
 					brxFieldDefinitionDataDouble6.UiProcessModified = true;
 					brxFieldDefinitionDataDouble6.UiShowWhenValueNotSet = brxStringResource;
 					brxFieldDefinitionDataDouble6.UiValidationArray.add(brxFieldsManager.ValidatorLength);

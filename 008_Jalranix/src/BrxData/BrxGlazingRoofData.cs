@@ -657,7 +657,7 @@ namespace Jalranix.BrxData
                 return ResultStatus.kNotExecutable;
             }
 
-            BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, "FieldGroupBbiGlazingRoof", 1, visible: true, onlySetupReadData: true);
+            BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, "FieldGroupBbiGlazingRoof", 1, true, true);
             BrxBuildingbookUtil.levelParameterSetDataToDialog(context, "FieldGroupBbiGlazingRoof", mElementId.getElement(), visible: true);
             return addInvisiblePropertiesToDialog("FieldGroupBbiGlazingRoof", context);
         }

@@ -649,7 +649,7 @@ namespace Jalranix.BrxData
             if (context == null) return ResultStatus.kInvalidData;
             int nCountElement = mElementIds.Size;
             ResultStatus nResult =
-                BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, nCountElement);
+                BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, nCountElement, false, false);
             // pEId is filled from the first id only when one exists, and it is disposed when the
             // method ends.
             if (nCountElement > 0)

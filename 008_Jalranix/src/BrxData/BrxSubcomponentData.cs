@@ -628,14 +628,14 @@ namespace Jalranix.BrxData
 
 				// The component count is written before the parent group is checked, so it appears
 				// even when the method returns early below.
-				Jalranix.BrxUtils.BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, componentCount);
+				Jalranix.BrxUtils.BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, componentCount, false, false);
 
 				if (componentCount > 0)
 				{
 					pRefElementId.setElement(mElementIds.getElementIdAt(0));
 				}
 
-				var res = Jalranix.BrxUtils.BrxBuildingbookUtil.notAvailableSetDataToDialog(context, "FieldLevel");
+				var res = Jalranix.BrxUtils.BrxBuildingbookUtil.notAvailableSetDataToDialog(context, "FieldLevel", null, false);
 
 				var quantityData = mParentData as BrxQuantityElementBaseData;
 				BrxFieldDefinitionGroupData pFieldDefinitionGroupData = null;

@@ -8,6 +8,14 @@ namespace Jalranix.BrxData
 {
     public class BrxWDOGroupDataFamily : IDisposable
     {
+        public BrxWDOGroupDataFamily()
+        {
+            mFamilyTypes = new List<BrxWDOGroupDataFamilyType>();
+            mAllElements = new BrxElementIdArray();
+            mParameterDefinitionIdArray = new Jalranix.BrxUtils.BrxArray();
+            mFamilyManagerParameterNames = new Jalranix.BrxUtils.BrxStringSortedArray();
+        }
+
         void denit()
         {
         }

@@ -392,12 +392,12 @@ namespace Jalranix.BrxData
 				}
 				// The component count shown is the number of element ids; zero is shown as is.
 				int size = mElementIds.Size;
-				BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, size);
+				BrxBuildingbookUtil.componentCountParameterSetDataToDialog(context, null, size, false, false);
 				if (size > 0)
 				{
 					brxElementId.setElement(mElementIds.getElementIdAt(0));
 				}
-				ResultStatus resultStatus = BrxBuildingbookUtil.notAvailableSetDataToDialog(context, "FieldLevel", null);
+				ResultStatus resultStatus = BrxBuildingbookUtil.notAvailableSetDataToDialog(context, "FieldLevel", null, false);
 				if (!(mParentData is BrxQuantityElementBaseData brxQuantityElementBaseData))
 				{
 					return resultStatus;

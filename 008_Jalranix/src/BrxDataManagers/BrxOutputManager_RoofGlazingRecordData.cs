@@ -84,8 +84,8 @@ namespace Jalranix.BrxDataManagers
 
 				if (lGlazingRoofData != null)
 				{
-					bool lIsOpening;
-					lRes = lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofIsOpening, out lIsOpening);
+					bool lIsOpening = false;
+					lRes = lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kIgnore, ref lIsOpening);
 
 					if (!lIsOpening) // no opening inside this glazing roof
 					{
@@ -215,8 +215,8 @@ namespace Jalranix.BrxDataManagers
 							// the first roof makes it one.
 							++lStoredExtraData.Count;
 
-							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofAllHostElementIDs, out lHostIDs);
-							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofAllElementIDs, out lIDs);
+							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kHostQuantityId, ref lHostIDs);
+							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kQuantityId, ref lIDs);
 
 							if (lMod)
 							{
@@ -254,7 +254,7 @@ namespace Jalranix.BrxDataManagers
 									lStoredExtraData.IDs.addRange(lIDs, true);
 							}
 
-							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofModelMark, out lString);
+							lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kName, ref lString);
 
 							if (BrxBbiQuantityIdManager.instance().getQuantityIdDataFromElementId(lGlazingRoofData.ElementId.ElementId, ref lQuantityIdData) == BrxEnums.ResultStatus.kOk &&
 								lQuantityIdData != null)
@@ -294,13 +294,13 @@ namespace Jalranix.BrxDataManagers
 									lStoredExtraData.ExtraStrings.insertSorted(lString, lQuantityIdData.Id, BrxUtils.BrxStringArray.getStringComparer());
 							}
 
-							lRes = lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofSubValues, out lValues);
+							lRes = lGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kComponents, ref lValues);
 
 							if (lValues != null)
 							{
 								if (lStoredGlazingRoofData != null)
 								{
-									lRes = lStoredGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.Fields.GlazingRoofSubValues, out lStoredValues);
+									lRes = lStoredGlazingRoofData.getFieldValue((int)BrxData.BrxGlazingRoofData.EFields.kComponents, ref lStoredValues);
 									// A stored entry without sub values stops this roof before its
 									// subcomponents are merged.
 									if (lStoredValues == null)
@@ -356,7 +356,7 @@ namespace Jalranix.BrxDataManagers
 										if (lMod)
 											lGlazingRoofData2.reset();
 
-										lGlazingRoofSubData.getFieldValue((int)BrxData.BrxSubcomponentData.Fields.SubcomponentAllElementIDs, out lIDs);
+										lGlazingRoofSubData.getFieldValue((int)BrxData.BrxSubcomponentData.EFields.kQuantityId, ref lIDs);
 										if (lIDs != null)
 										{
 											// Count adds the number of element ids, so two merged
@@ -373,7 +373,7 @@ namespace Jalranix.BrxDataManagers
 											lGlazingRoofData2.IDs.Clear();
 										}
 
-										lRes = lGlazingRoofSubData.getFieldValue((int)BrxData.BrxQuantityData.Fields.ModelMark, out lString);
+										lRes = lGlazingRoofSubData.getFieldValue((int)BrxData.BrxSubcomponentData.EFields.kName, ref lString);
 										// A null mark becomes an empty string so the sorted insert
 										// always receives a string.
 										if (lString == null)

@@ -97,8 +97,8 @@ namespace Jalranix.BrxDataManagers
 
 				if (lRoofSoffitData != null)
 				{
-					bool lShouldBeIgnored;
-					lRes = lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitShouldBeIgnored, out lShouldBeIgnored);
+					bool lShouldBeIgnored = false;
+					lRes = lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitShouldBeIgnored, ref lShouldBeIgnored);
 
 					if (!lShouldBeIgnored) // don't ignore soffit
 					{
@@ -226,8 +226,8 @@ namespace Jalranix.BrxDataManagers
 							// Count is the number of soffits merged into this row.
 							++lStoredExtraData.Count;
 
-							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitAllHostElementIDs, out lHostIDs);
-							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitAllElementIDs, out lIDs);
+							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitAllHostElementIDs, ref lHostIDs);
+							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitAllElementIDs, ref lIDs);
 
 							if (lMod)
 							{
@@ -275,7 +275,7 @@ namespace Jalranix.BrxDataManagers
 								}
 							}
 
-							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitModelMark, out lString);
+							lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitModelMark, ref lString);
 
 							// lRes and lQuantityIdData from this lookup are reused below for the
 							// comment string, so nothing may run between them that changes either.
@@ -303,13 +303,13 @@ namespace Jalranix.BrxDataManagers
 							if (lRes == BrxEnums.ResultStatus.kOk && lQuantityIdData != null)
 								lStoredExtraData.ExtraStrings.insertSorted(lString, lQuantityIdData.Id, BrxUtils.BrxStringArray.getStringComparer());
 
-							lRes = lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitSubValues, out lValues4);
+							lRes = lRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitSubValues, ref lValues4);
 
 							if (lValues4 != null)
 							{
 								if (lStoredRoofSoffitData != null)
 								{
-									lRes = lStoredRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitSubValues, out lStoredValues);
+									lRes = lStoredRoofSoffitData.getFieldValue((int)BrxData.BrxRoofSoffitData.Fields.RoofSoffitSubValues, ref lStoredValues);
 									// A stored soffit without layer values stops this soffit
 									// before any layers are merged.
 									if (lStoredValues == null)
@@ -343,13 +343,13 @@ namespace Jalranix.BrxDataManagers
 										else
 											lStoredSoffitLayerData = null;
 
-										lRes = lExtraSoffitLayerData.getFieldValue((int)BrxData.BrxQuantityData.Fields.SubValues, out lValues3);
+										lRes = lExtraSoffitLayerData.getFieldValue((int)BrxData.BrxQuantityData.Fields.SubValues, ref lValues3);
 
 										if (lValues3 != null)
 										{
 											if (lStoredSoffitLayerData != null)
 											{
-												lRes = lStoredSoffitLayerData.getFieldValue((int)BrxData.BrxQuantityData.Fields.SubValues, out lStoredValues2);
+												lRes = lStoredSoffitLayerData.getFieldValue((int)BrxData.BrxQuantityData.Fields.SubValues, ref lStoredValues2);
 												if (lStoredValues2 == null)
 													continue;
 											}
@@ -384,7 +384,7 @@ namespace Jalranix.BrxDataManagers
 													{
 														lStoredExtraData = new BrxData.BrxOutputExtraData();
 
-														lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.Fields.RoofSoffitAllElementIDs, out lIDs);
+														lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.Fields.RoofSoffitAllElementIDs, ref lIDs);
 														if (lIDs != null)
 														{
 															// For a new entry Count is the number of element ids
@@ -411,7 +411,7 @@ namespace Jalranix.BrxDataManagers
 														if (lStoredExtraData == null)
 															continue;
 
-														lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.Fields.RoofSoffitAllElementIDs, out lIDs);
+														lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.Fields.RoofSoffitAllElementIDs, ref lIDs);
 														if (lIDs != null)
 														{
 															lStoredExtraData.Count += lIDs.Count;
@@ -427,7 +427,7 @@ namespace Jalranix.BrxDataManagers
 													}
 
 													// the bottom face finish is a temporary enum, and one of its values is 3 when all the elements are omitted.
-													lRes = lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.Fields.RoofSoffitLayerSubareaBottomFaceFinish, out lBottomFaceFinish);
+													lRes = lExtraSoffitLayerSubareaData.getFieldValue((int)BrxData.BrxRoofSoffitLayerSubareaData.Fields.RoofSoffitLayerSubareaBottomFaceFinish, ref lBottomFaceFinish);
 													// When every element is omitted, a dash with the
 													// quantity id -1 is stored in place of the element
 													// comments.

@@ -96,7 +96,7 @@ namespace Jalranix.BrxDataManagers
                                 {
                                     for (int i = 0; i < profileResult.RingCount; ++i)
                                     {
-                                        Jalranix.BrxGeometry.BrxGeRing ringIt = profileResult.get_Ring(i);
+                                        Jalranix.BrxGeometry.BrxGeRing ringIt = profileResult[i];
                                         int j = 0;
                                         for (; j < rings.Count; ++j)
                                         {
@@ -148,7 +148,7 @@ namespace Jalranix.BrxDataManagers
                         {
                             for (int i = 0; i < profileResult.RingCount; ++i)
                             {
-                                Jalranix.BrxGeometry.BrxGeRing ringIt = profileResult.get_Ring(i);
+                                Jalranix.BrxGeometry.BrxGeRing ringIt = profileResult[i];
                                 int j = 0;
                                 for (; j < rings.Count; ++j)
                                 {
@@ -245,11 +245,6 @@ namespace Jalranix.BrxDataManagers
                 case Jalranix.BrxEnums.WDOElementType.kWindow:
                 case Jalranix.BrxEnums.WDOElementType.kDoor:
                 case Jalranix.BrxEnums.WDOElementType.kOpeningGenericModel:
-                case Jalranix.BrxEnums.WDOElementType.kElemTypeCurtainWallPanel:
-                case Jalranix.BrxEnums.WDOElementType.kElemTypeCasework:
-                case Jalranix.BrxEnums.WDOElementType.kElemTypeMechanicalEquipment:
-                case Jalranix.BrxEnums.WDOElementType.kElemTypeTailingWallpaper:
-                case Jalranix.BrxEnums.WDOElementType.kElemTypeBaseboard:
                     return true;
                 default:
                     return false;
@@ -426,7 +421,7 @@ namespace Jalranix.BrxDataManagers
                 }
             }
 
-            return Jalranix.BrxEnums.ResultStatus.kNoEntity;
+            return Jalranix.BrxEnums.ResultStatus.kNotFound;
         }
 
         // other methods

@@ -70,7 +70,7 @@ namespace Jalranix.BrxUtils
 
 
             //1. Focus the corresponding properties for the current Revit element
-            var parameterProperty = propertyGroup[resourceManager.getString(sPropertyName)] as BrxPropertyBase;
+            var parameterProperty = propertyGroup.get(resourceManager.getString(sPropertyName)) as BrxPropertyBase;
             if (parameterProperty == null)
                 return ResultStatus.kInvalidInput;
 
@@ -220,6 +220,34 @@ namespace Jalranix.BrxUtils
         #region Helper Methods
 
         /// <summary>
+        /// Splits the ids into groups of one category and one type each (written from its callers),
+        /// appended to sorted in the order the groups are first met; ids of no element are skipped.
+        /// </summary>
+        public static void sortElementsByCategoryAndType(BrxElementIdArray elementIds, List<BrxElementIdArray> sorted)
+        {
+            if (elementIds == null || sorted == null)
+                return;
+
+            Dictionary<string, BrxElementIdArray> groups = new Dictionary<string, BrxElementIdArray>();
+            for (int i = 0; i < elementIds.Count; i++)
+            {
+                Element element = elementIds.getElementAt(i);
+                if (element == null)
+                    continue;
+
+                string key = (element.Category != null ? element.Category.Id.IntegerValue : -1) + ":" + element.GetTypeId().IntegerValue;
+                BrxElementIdArray group;
+                if (!groups.TryGetValue(key, out group))
+                {
+                    group = new BrxElementIdArray();
+                    groups.Add(key, group);
+                    sorted.Add(group);
+                }
+                group.add(element.Id);
+            }
+        }
+
+        /// <summary>
         /// Short form: the category and family text are derived from the element rather than
         /// supplied.
         /// </summary>
@@ -251,27 +279,20 @@ namespace Jalranix.BrxUtils
                 // This adds kNbr - 1 entries, so the valid indices run from 0 to kNbr - 2. Each
                 // category assigned below must fall inside that range.
                 for (uint i = (uint)EElementCategory.kSize - 1; i > 0; --i)	// i > 0 because all elements (index = 0) must be to manually fill
-                    mElementFamilyName.Add(BrxUiCmnStringResources.EStrings.kNONE);
+                    mElementFamilyName.Add(BrxUiCmnStringResources.EStrings.kInvalid);
 
                 mElementFamilyName[(int)EElementCategory.kFirst] = BrxUiCmnStringResources.EStrings.kElementFamilyWallBasic;
                 mElementFamilyName[(int)EElementCategory.kStackedWalls] = BrxUiCmnStringResources.EStrings.kElementFamilyWallStacked;
                 mElementFamilyName[(int)EElementCategory.kCurtainWalls] = BrxUiCmnStringResources.EStrings.kElementFamilyWallCurtain;
-                mElementFamilyName[(int)EElementCategory.kDoors] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_DOORS;
+                mElementFamilyName[(int)EElementCategory.kDoors] = BrxUiCmnStringResources.EStrings.kElementDoor;
                 mElementFamilyName[(int)EElementCategory.kFloors] = BrxUiCmnStringResources.EStrings.kElementFamilyFloor;
-                mElementFamilyName[(int)EElementCategory.kOpenings] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_WALL_OPENING;
-                mElementFamilyName[(int)EElementCategory.kStairs] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_STAIRS;
+                mElementFamilyName[(int)EElementCategory.kOpenings] = BrxUiCmnStringResources.EStrings.kElementWallOpening;
+                mElementFamilyName[(int)EElementCategory.kStairs] = BrxUiCmnStringResources.EStrings.kElementStair;
                 mElementFamilyName[(int)EElementCategory.kCurtainSystems] = BrxUiCmnStringResources.EStrings.kElementFamilyCurtainSystem;
-                mElementFamilyName[(int)EElementCategory.kCurtainGrid] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALL_GRIDS;
-                mElementFamilyName[(int)EElementCategory.kCurtainPanels] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALL_PANELS;
-                mElementFamilyName[(int)EElementCategory.kCurtainMullions] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CURTAIN_WALL_MULLIONS;
-                mElementFamilyName[(int)EElementCategory.kTopologyCeiling] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_CEILING;
-                mElementFamilyName[(int)EElementCategory.kTopologyMassFloor] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_MASS_FLOOR;
-                mElementFamilyName[(int)EElementCategory.kTopologyRoofFloor] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_ROOF;
-                mElementFamilyName[(int)EElementCategory.kTopologySite] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_TOPOGRAPHY;
-                mElementFamilyName[(int)EElementCategory.kTopologySubRegion] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_TOPOGRAPHY_SUBREGION;
-                mElementFamilyName[(int)EElementCategory.kAny] = BrxUiCmnStringResources.EStrings.kCOMMON_CHARACTER_Any;
-                mElementFamilyName[(int)EElementCategory.kAssemblyInstance] = BrxUiCmnStringResources.EStrings.kAPPLICATIONMENU_QUANTITIES_IFCASSEMBLIESEXTRACTION;
-                mElementFamilyName[(int)EElementCategory.kMass] = BrxUiCmnStringResources.EStrings.kBuildingBookTableColumnFamilyType_Value_MASS;
+                mElementFamilyName[(int)EElementCategory.kCurtainPanels] = BrxUiCmnStringResources.EStrings.kElementCategoryCurtainPanels;
+                mElementFamilyName[(int)EElementCategory.kCurtainMullions] = BrxUiCmnStringResources.EStrings.kElementCategoryCurtainMullions;
+                mElementFamilyName[(int)EElementCategory.kCeilingsBasic] = BrxUiCmnStringResources.EStrings.kElementFamilyCeilingBasic;
+                mElementFamilyName[(int)EElementCategory.kRoofsBasic] = BrxUiCmnStringResources.EStrings.kElementFamilyRoofBasic;
             }
 
             // The table is still built for a null element, but the name is then the empty string.
@@ -326,7 +347,7 @@ namespace Jalranix.BrxUtils
                     }
 
                     // get element family name
-                    if (mElementFamilyName[(int)elementCategory] != BrxUiCmnStringResources.EStrings.kNONE)
+                    if (mElementFamilyName[(int)elementCategory] != BrxUiCmnStringResources.EStrings.kInvalid)
                     {
                         // The string resources must be initialised before the static getString is
                         // called.
@@ -631,7 +652,7 @@ namespace Jalranix.BrxUtils
             // If the group is not found, nothing is created but kSuccess is still returned.
             if (propertyGroup != null)
             {
-                var newProperty = BrxPropertyString.createProperty(resourceManager.getString(sPropertyName), propertyGroup, nPropertyIndex);
+                var newProperty = BrxPropertyString.createProperty(resourceManager.getString(sPropertyName), propertyGroup, nPropertyIndex, false);
                 if (newProperty == null)
                 {
                     return ResultStatus.kInvalidInput;
@@ -686,7 +707,7 @@ namespace Jalranix.BrxUtils
                 return ResultStatus.kInvalidInput;
 
             //1. Focus the corresponding properties for the current Revit element
-            var parameterProperty = propertyGroup[resourceManager.getString(sPropertyName)] as BrxPropertyBase;
+            var parameterProperty = propertyGroup.get(resourceManager.getString(sPropertyName)) as BrxPropertyBase;
             if (parameterProperty == null)
                 return ResultStatus.kInvalidInput;
 
@@ -732,7 +753,7 @@ namespace Jalranix.BrxUtils
 
             if (propertyGroup != null)
             {
-                var prop = BrxPropertyCheckBox.createProperty(resourceManager.getString(sPropertyName), propertyGroup, nPropertyIndex);
+                var prop = BrxPropertyCheckBox.createProperty(resourceManager.getString(sPropertyName), propertyGroup, nPropertyIndex, false);
                 if (prop == null)
                 {
                     return ResultStatus.kInvalidInput;
@@ -770,7 +791,7 @@ namespace Jalranix.BrxUtils
                 return ResultStatus.kInvalidInput;
 
             //1. Focus the corresponding properties for the current Revit element
-            var parameterProperty = propertyGroup[resourceManager.getString(sPropertyName)] as BrxPropertyBase;
+            var parameterProperty = propertyGroup.get(resourceManager.getString(sPropertyName)) as BrxPropertyBase;
             if (parameterProperty == null)
                 return ResultStatus.kInvalidInput;
 
@@ -782,7 +803,7 @@ namespace Jalranix.BrxUtils
             //2. add this value to the table and set the data
             using (BrxPropertyParameters ppv = new BrxPropertyParameters())
             {
-                ppv.setValue(bValue, bAdd);
+                ppv.setValue(bValue, bAdd, false, false, null);
                 return parameterProperty.setValue(ppv);
             }
         }
