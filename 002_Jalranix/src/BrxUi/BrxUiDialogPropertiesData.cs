@@ -37,6 +37,18 @@ namespace Jalranix.BrxUi
         protected bool mbGetCurrentDataFromDialog = true;		// If true, getCurrentData reads from dialog instead of old data. Default: true.
 
         protected readonly BrxIntInfoSortedArray mPropertyValueBackupArray;
+
+        /// <summary>
+        /// dialog is the dialog whose Data (a dictionary or a persistent data) is edited, editor
+        /// the data properties editor that gets the dialog's property events. (Following the Rrx
+        /// copy: the decompiled class came without its constructor.)
+        /// </summary>
+        public BrxUiDialogPropertiesData(BrxUiDialog dialog, BrxIDataPropertiesEditor editor)
+        {
+            mDialog = dialog;
+            mDataPropertyEditor = editor;
+            mPropertyValueBackupArray = new BrxIntInfoSortedArray();
+        }
         
         // BrxUiDialog.
         private void sk()
@@ -91,7 +103,7 @@ namespace Jalranix.BrxUi
                     return;
                 }
 
-                prArr.EditMode = EditMode.eEdit;
+                prArr.EditMode = EditMode.kListSingleEdit;
                 prArr.WorkWithData = mDictionary.WorkWithData as BrxIDataProperties;
 
                 // Add the family.
@@ -218,7 +230,7 @@ namespace Jalranix.BrxUi
                 // the persistent data's current parameters.
                 pd.getParameters(null);
 
-                prArr.EditMode = EditMode.eEdit;
+                prArr.EditMode = EditMode.kListSingleEdit;
                 prArr.WorkWithData = data;
 
                 mDlgProp_ComboBoxType.clear();
@@ -348,21 +360,21 @@ namespace Jalranix.BrxUi
                 // The dialog is required only on this path; the other path checks for it inside
                 // getDictionaryDataFromDialog.
                 if (null == mDlgProp_DataGridView)
-                    return ResultStatus.eNoDialog;
+                    return ResultStatus.kNullReference;
 
                 if (mDictionary != null)
                 {
                     // The data in the dialog is related to a dictionary.
                     data = mDictionary.getDictionaryItems().get(msCurrentTypeName) as BrxIDataProperties;
                     if (data == null)
-                        return ResultStatus.eNoDialog;
+                        return ResultStatus.kNullReference;
                 }
                 else if (mPersistentData != null)
                 {
                     // The data in the dialog is related to a persistency.
                     data = mPersistentData as BrxIDataProperties;
                     if (data == null)
-                        return ResultStatus.eNoDialog;
+                        return ResultStatus.kNullReference;
                 }
             }
 
@@ -394,7 +406,7 @@ namespace Jalranix.BrxUi
         }
 
         /// <summary>
-        /// This editor has no sub data; dataArr is always set to null and eOk returned.
+        /// This editor has no sub data; dataArr is always set to null and kOk returned.
         /// </summary>
         public virtual ResultStatus getSubDataArray(BrxIDataProperties data, ref BrxArray dataArr)
         {
@@ -554,23 +566,23 @@ namespace Jalranix.BrxUi
             // Do the same for persistcy data set.
             if (null == mDlgProp_DataGridView)
             {
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
             }
 
             if (null == mDlgProp_ComboBoxFamily)
             {
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
             }
 
             if (null == mDlgProp_ComboBoxType)
             {
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
             }
 
             BrxPropertyArrayArray prArr = mDlgProp_DataGridView.getPropertyArrayArray();
             if (null == prArr)
             {
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
             }
 
             if (mDictionary != null)
@@ -586,19 +598,19 @@ namespace Jalranix.BrxUi
                     BrxArray arrDictItems = mDictionary.getDictionaryItems();
                     if (arrDictItems == null)
                     {
-                        return ResultStatus.eNoDialog;
+                        return ResultStatus.kNullReference;
                     }
 
                     BrxDictionaryItemData item = arrDictItems.get(name) as BrxDictionaryItemData;
                     if (item == null)
                     {
-                        return ResultStatus.eNoDialog;
+                        return ResultStatus.kNullReference;
                     }
 
                     BrxIDataProperties data = item as BrxIDataProperties;
                     if (null == data)
                     {
-                        return ResultStatus.eNoDialog;
+                        return ResultStatus.kNullReference;
                     }
 
                     // Properties are created before the values are set, so every value has a row
@@ -640,7 +652,7 @@ namespace Jalranix.BrxUi
                     BrxIDataProperties data = mPersistentData as BrxIDataProperties;
                     if (null == data)
                     {
-                        return ResultStatus.eNoDialog;
+                        return ResultStatus.kNullReference;
                     }
 
                     data.createProperties(ctx);
@@ -656,12 +668,12 @@ namespace Jalranix.BrxUi
 
         /// <summary>
         /// For a dictionary, dataProperty is set even when the lookup fails, so the caller receives
-        /// null together with eNoDialog.
+        /// null together with kNullReference.
         /// </summary>
         protected ResultStatus getDictionaryDataFromDialog(string name, ref BrxIDataProperties dataProperty)
         {
             if(null == mDlgProp_DataGridView)
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
 
             using (BrxPropertiesContext ctx = new BrxPropertiesContext(mDlgProp_DataGridView.getPropertyArrayArray()))
             {
@@ -672,7 +684,7 @@ namespace Jalranix.BrxUi
                     BrxIDataProperties data = mDictionary.getDictionaryItems().get(name) as BrxIDataProperties;
                     dataProperty = data;
                     if (data == null)
-                        return ResultStatus.eNoDialog;
+                        return ResultStatus.kNullReference;
 
                     data.getDataFromDialog(ctx);
                 }
@@ -682,7 +694,7 @@ namespace Jalranix.BrxUi
 
                     dataProperty = mPersistentData as BrxIDataProperties;
                     if (dataProperty == null)
-                        return ResultStatus.eNoDialog;
+                        return ResultStatus.kNullReference;
 
                     dataProperty.getDataFromDialog(ctx);
                 }
@@ -698,25 +710,25 @@ namespace Jalranix.BrxUi
         protected ResultStatus addFamilyItem(string familyName)
         {
             if (null == familyName)
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
 
-            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.eTblRm);
+            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (null == resMgr)
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
 
             string sFamily;
             string sTbl1000 = resMgr.getString("StrAreabookFamily");
             if (null == sTbl1000)
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
 
             // Concatenation never yields null, so this check never returns.
             sFamily = sTbl1000 + familyName;
             if (null == sFamily)
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
 
             if (null == mDlgProp_ComboBoxFamily)
             {
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
             }
 
             mDlgProp_ComboBoxFamily.addItem(sFamily);
@@ -727,24 +739,24 @@ namespace Jalranix.BrxUi
         protected ResultStatus setFamilyCurrentItem(string familyName)
         {
             if (null == familyName)
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
 
-            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.eTblRm);
+            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (null == resMgr)
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
 
             string sFamily;
             string sTbl1000 = resMgr.getString("StrAreabookFamily");
             if (null == sTbl1000)
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
 
             sFamily = sTbl1000 + familyName;
             if (null == sFamily)
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
 
             CyvivikUiComboBoxExtended cbFam = mDlgProp_ComboBoxFamily;
             if (null == cbFam)
-                return ResultStatus.eNoDialog;
+                return ResultStatus.kNullReference;
 
             cbFam.Text = sFamily;
             return ResultStatus.kOk;
@@ -754,7 +766,7 @@ namespace Jalranix.BrxUi
         {
             string sFamName = string.Empty;
 
-            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.eTblRm);
+            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
             if (null == resMgr)
                 return sFamName;
 
@@ -813,7 +825,7 @@ namespace Jalranix.BrxUi
                 if (mDataPropertyEditor != null)
                 {
                     object result = e;
-                    mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.eView, ref result);
+                    mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.kPropertyDialogComboBoxFamilyChanged, ref result);
                 }
             }
         }
@@ -836,7 +848,7 @@ namespace Jalranix.BrxUi
                     if (mDataPropertyEditor != null)
                     {
                         object result = e;
-                        mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.eViewEnd, ref result);
+                        mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.kPropertyDialogComboBoxTypeChanged, ref result);
                     }
                 }
             }
@@ -850,7 +862,7 @@ namespace Jalranix.BrxUi
                 // nothing.
                 if (mDictionary.isFamilyGroup())
                 {
-                    BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.eTblRm);
+                    BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
                     if (null == resMgr)
                         return;
 
@@ -880,10 +892,10 @@ namespace Jalranix.BrxUi
                                 if (mDataPropertyEditor != null)
                                 {
                                     object result = e;
-                                    mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.eLoad, ref result);
+                                    mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.kPropertyDialogButtonLoadClick, ref result);
                                 }
                             }
-                            else if (rSt == ResultStatus.eFamilyNotApplicable || rSt == ResultStatus.eUnknownTemplate)
+                            else if (rSt == ResultStatus.kNotCompatible || rSt == ResultStatus.kFail)
                             {
                                 BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog()
                                                                                  , resMgr.getString("TaskDialog_Title_InvalidFamily")
@@ -957,12 +969,12 @@ namespace Jalranix.BrxUi
                             if (mDataPropertyEditor != null)
                             {
                                 object result = e;
-                                mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.eDuplication, ref result);
+                                mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.kPropertyDialogButtonDuplicateClick, ref result);
                             }
                         }
-                        else if (rSt == ResultStatus.eNameExists)
+                        else if (rSt == ResultStatus.kAlreadyInList)
                         {
-                            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.eTblRm);
+                            BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
 
                             BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog()
                                                                              , resMgr.getString("TaskDialog_Title_SameName")
@@ -1016,7 +1028,7 @@ namespace Jalranix.BrxUi
                             // The old name is captured before getDataFromDialog and the rename, so
                             // the editor sees the type as it still exists; a result other than eOk
                             // cancels the rename before anything is written back or renamed.
-                            rSt = mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.eRename, ref oldNameValue);    // This .onPropertyEvent must not redraw the dialog, so if you do editor related actions, do them before the getting of the old data, otherwise these actions will be overwritten by getting of the old data.
+                            rSt = mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.kPropertyDialogButtonClick_BeforeRename, ref oldNameValue);    // This .onPropertyEvent must not redraw the dialog, so if you do editor related actions, do them before the getting of the old data, otherwise these actions will be overwritten by getting of the old data.
                             if (rSt != ResultStatus.kOk)
                             {
                                 mbEventsSuspended = false;
@@ -1092,7 +1104,7 @@ namespace Jalranix.BrxUi
                             object newNameValue = dlgRenm.NewName;
                             // eRenaming is sent only after the list shows the new name, so the
                             // editor's own changes are not overwritten by the refill above.
-                            mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.eRenaming, ref newNameValue);     // Call the editor like this, because we want to do our editor-related changes.
+                            mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.kPropertyDialogButtonRenameClick, ref newNameValue);     // Call the editor like this, because we want to do our editor-related changes.
                         }
 
                         mbEventsSuspended = false;
@@ -1117,7 +1129,7 @@ namespace Jalranix.BrxUi
                         object result = e;
                         // The editor can veto the deletion by returning anything other than eOk;
                         // nothing has been removed at that point.
-                        rSt = mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.eDelete, ref result);
+                        rSt = mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.kPropertyDialogButtonClick_BeforeDelete, ref result);
                         if (rSt != ResultStatus.kOk)
                         {
                             mbEventsSuspended = false;
@@ -1149,7 +1161,7 @@ namespace Jalranix.BrxUi
                         if (mDataPropertyEditor != null)
                         {
                             object result = e;
-                            mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.eDeletion, ref result);
+                            mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.kPropertyDialogButtonDeleteClick, ref result);
                         }
 
                         // After removal the first remaining type is shown. For example, with types
@@ -1159,14 +1171,14 @@ namespace Jalranix.BrxUi
                         if (mDataPropertyEditor != null)
                         {
                             object result = e;
-                            mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.eViewEnd, ref result);
+                            mDataPropertyEditor.onPropertyEvent(null, this, PropertyEvent.kPropertyDialogComboBoxTypeChanged, ref result);
                         }
                     }
                 }
                 else
                 {
                     // The last type cannot be deleted.
-                    BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.eTblRm);
+                    BrxResourceManager resMgr = BrxResourceManagerProvider.getResourceManager(Modules.kBrxBase);
                     BrxUiManager.instance().showTaskDialog_Instruction(BrxUiManager.instance().getCurrentDialog()
                                                                      , resMgr.getString("TaskDialog_ErrorDelete")
                                                                      , resMgr.getString("TaskDialog_CannotDeleteLastType")

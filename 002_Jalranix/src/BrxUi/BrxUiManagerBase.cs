@@ -124,6 +124,27 @@ namespace Jalranix.BrxUi
 			return (TaskDialogButtons)(-10);
 		}
 
+		// conversions
+		/// <summary>
+		/// The combo box items as a BrxArray, null items left out. (Following the Rrx copy.)
+		/// </summary>
+		public virtual Jalranix.BrxUtils.BrxArray convertFromComboListToArray(ComboBox.ObjectCollection items)
+		{
+			if (items == null)
+				return null;
+
+			Jalranix.BrxUtils.BrxArray brxArray = new Jalranix.BrxUtils.BrxArray();
+			for (int i = 0, max = items.Count; i < max; i++)
+			{
+				object o = items[i];
+				if (o != null)
+				{
+					brxArray.add(o as IComparable);
+				}
+			}
+			return brxArray;
+		}
+
 		// protected implementation
 		// localization support
 		public virtual string getCommonString(string strName)
