@@ -15,7 +15,7 @@ namespace Jalranix.CyvivikUi
     /// </summary>
     public class CyvivikUiDialogElementSelection : CyvivikUiDialogElementSelectionBase
     {
-        private readonly BrxMap mDocumentMaterialsMap = null;
+        private readonly BrxMap mDocumentMaterialsMap = new BrxMap();
         public override void setDataToDialog()
         {
             //IMPORTANT
