@@ -114,6 +114,8 @@ namespace Autodesk.Revit.DB
         OST_Walls = -2000011,
         OST_Windows = -2000014,
     }
+    // The wall constraints carry the raw numbers the parts compare parameter ids with
+    // (isWallReplacementOfDemolishedFilling, isWallInsideStackedWall).
     public enum BuiltInParameter
     {
         ALL_MODEL_DESCRIPTION = -1000000,
@@ -184,15 +186,15 @@ namespace Autodesk.Revit.DB
         UNIFIED_CONSTRUCTION_TYPE_PARAM = -1000062,
         VIEW_SCALE = -1000063,
         WALL_ATTR_ROOM_BOUNDING = -1000064,
-        WALL_BASE_CONSTRAINT = -1000065,
+        WALL_BASE_CONSTRAINT = -1001107,
         WALL_BASE_OFFSET = -1000066,
         WALL_FUNCTION_PARAM = -1000067,
-        WALL_HEIGHT_TYPE = -1000068,
-        WALL_KEY_REF_PARAM = -1000069,
+        WALL_HEIGHT_TYPE = -1001108,
+        WALL_KEY_REF_PARAM = -1001103,
         WALL_STRUCTURAL_SIGNIFICANT = -1000070,
         WALL_STRUCTURAL_USAGE_PARAM = -1000071,
         WALL_SWEEP_OFFSET_PARAM = -1000072,
-        WALL_TOP_OFFSET = -1000073,
+        WALL_TOP_OFFSET = -1001109,
         WALL_USER_HEIGHT_PARAM = -1000074,
         WINDOW_HEIGHT = -1000075,
         WINDOW_TYPE_ID = -1000076,

@@ -172,6 +172,24 @@ namespace Jalranix.Tests.p005
                 File.Delete(path);
             }
         }
+
+        // A wall that carries its constraints is a wall of its own, no infill of a demolished door.
+        [Fact]
+        public void ConstrainedWallIsNoInfill()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "p005_" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, "<model title=\"p005\"><level id=\"20\" name=\"Level 1\" elevation=\"0\"/><wallType id=\"30\" name=\"W\"/>"
+                + "<wall id=\"100\" type=\"30\" level=\"20\" height=\"10\"><line from=\"0,0,0\" to=\"30,0,0\"/></wall></model>");
+            try
+            {
+                Element wall = new Autodesk.Revit.ApplicationServices.Application().OpenDocumentFile(path).GetElement(new ElementId(100));
+                Assert.False(DrxUtil.isWallReplacementOfDemolishedFilling(wall));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
     }
 }
 
