@@ -19,7 +19,7 @@ namespace Jalranix.BrxData
       protected internal string msDictionaryName;
       protected Parameters mParameterId;
       protected BrxDictionaryItemData mWorkWithData;
-      protected readonly BrxArrayContext mDictionaryItems;
+      protected readonly BrxArrayContext mDictionaryItems = new BrxArrayContext(true, -1, true, -2);
       protected bool mbHasDefaultDictionaryItem;
       protected bool mbOpened;
       protected internal string msDefaultItemName;

@@ -415,8 +415,8 @@ namespace Jalranix.BrxData
 
 		protected BrxParameterDefinitionGroupArray mParameterDefinitionGroupArray;
 		protected BrxParameterDefinitionExtended mParameterDefinition;
-		protected readonly BrxHandle mLastItemEditedHandle;                // Last item that was edited with the property inspector
-		protected readonly BrxHandle mLastItemCalculatedHandle;            // Last item that was calculated when the property inspector was not active
+		protected readonly BrxHandle mLastItemEditedHandle = new BrxHandle(true);                // Last item that was edited with the property inspector
+		protected readonly BrxHandle mLastItemCalculatedHandle = new BrxHandle(true);            // Last item that was calculated when the property inspector was not active
 																				   //  (document loaded and board/panel data needed by apps that monitor board by processing database events)
 		#endregion
 	}

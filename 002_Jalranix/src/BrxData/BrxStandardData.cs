@@ -314,7 +314,7 @@ namespace Jalranix.BrxData
         /// <summary>
         /// Each standard custom data has a custom data array
         /// </summary>
-        protected readonly BrxArray mCustomDataArray;
+        protected readonly BrxArray mCustomDataArray = new BrxArray();
         /// <summary>
         /// Each standard custom data has a parent object or data, eg. database data
         /// </summary>

@@ -285,7 +285,7 @@ namespace Jalranix.BrxUi
                 if (dictData != null)
                 {
                     // Remember the current item as the last edited one.
-                    BrxDictionaryItemData item = dictData.getDictionaryItems().get(msCurrentTypeName) as BrxDictionaryItemData;
+                    BrxDictionaryItemData item = dictData.getDictionaryItems().get(msCurrentTypeName, -2) as BrxDictionaryItemData;
                     if (item != null)
                     {
                         // The handle, not the name, is stored, so the last edited item is still
@@ -365,7 +365,7 @@ namespace Jalranix.BrxUi
                 if (mDictionary != null)
                 {
                     // The data in the dialog is related to a dictionary.
-                    data = mDictionary.getDictionaryItems().get(msCurrentTypeName) as BrxIDataProperties;
+                    data = mDictionary.getDictionaryItems().get(msCurrentTypeName, -2) as BrxIDataProperties;
                     if (data == null)
                         return ResultStatus.kNullReference;
                 }
@@ -512,7 +512,7 @@ namespace Jalranix.BrxUi
                 // Check the code in getDataFromDialog.
                 if (dictData != null)
                 {
-                    BrxDictionaryItemData item = dictData.getDictionaryItems().get(msCurrentTypeName) as BrxDictionaryItemData;
+                    BrxDictionaryItemData item = dictData.getDictionaryItems().get(msCurrentTypeName, -2) as BrxDictionaryItemData;
                     if (item != null)
                     {
                         dictData.LastItemCalculatedHandle.setHandle(item.getHandle());
@@ -595,13 +595,13 @@ namespace Jalranix.BrxUi
                     // cheap; from then on the list reuses the rows created by that first call.
                     ctx.Add = mbFirstDataSetToDialog;	// If this is the first time we're setting the data for this type, do add possibly missing properties. For any furrther calls just skip this step for better performance with large lists of properties.
 
-                    BrxArray arrDictItems = mDictionary.getDictionaryItems();
+                    BrxArrayContext arrDictItems = mDictionary.getDictionaryItems();
                     if (arrDictItems == null)
                     {
                         return ResultStatus.kNullReference;
                     }
 
-                    BrxDictionaryItemData item = arrDictItems.get(name) as BrxDictionaryItemData;
+                    BrxDictionaryItemData item = arrDictItems.get(name, -2) as BrxDictionaryItemData;
                     if (item == null)
                     {
                         return ResultStatus.kNullReference;
@@ -681,7 +681,7 @@ namespace Jalranix.BrxUi
                 {
                     // The data is related to a dictionary.
 
-                    BrxIDataProperties data = mDictionary.getDictionaryItems().get(name) as BrxIDataProperties;
+                    BrxIDataProperties data = mDictionary.getDictionaryItems().get(name, -2) as BrxIDataProperties;
                     dataProperty = data;
                     if (data == null)
                         return ResultStatus.kNullReference;

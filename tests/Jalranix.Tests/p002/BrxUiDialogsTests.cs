@@ -89,6 +89,78 @@ namespace Jalranix.Tests.p002
             }
         }
 
+        /// <summary>A dictionary item with one text property.</summary>
+        private sealed class Finish : BrxDictionaryItemData, BrxIDataProperties
+        {
+            public string Colour = "";
+            public override object createNew(NewDataType newDataType) => new Finish();
+            public override void copyFrom(object obj, int context) { base.copyFrom(obj, context); Colour = ((Finish)obj).Colour; }
+            public ResultStatus onPropertyModified(BrxPropertyBase propertyModified, BrxPropertiesContext context) => ResultStatus.kOk;
+            public ResultStatus highlight(object obj) => ResultStatus.kOk;
+
+            public ResultStatus createProperties(BrxPropertiesContext context)
+            {
+                BrxPropertyArray list = null;
+                context.Properties.getPropertyArray(ref list, "Finish");
+                if (list == null)
+                {
+                    context.Properties.createPropertyArray(ref list, "Finish", 0);
+                    BrxPropertyString.createProperty("Colour", list, 0, false);
+                }
+                return ResultStatus.kOk;
+            }
+
+            public ResultStatus setDataToDialog(BrxPropertiesContext context)
+            {
+                context.Properties.beginSetingData(this, context.Add);
+                BrxPropertyArray list = null;
+                context.Properties.getPropertyArray(ref list, "Finish");
+                using (var parameters = new BrxPropertyParameters())
+                {
+                    parameters.setStringValue(Colour, context.Add, false, false);
+                    return BrxPropertyBase.setPropertyValue("Colour", list, parameters);
+                }
+            }
+
+            public ResultStatus getDataFromDialog(BrxPropertiesContext context)
+            {
+                context.Properties.beginGettingData(this);
+                BrxPropertyArray list = null;
+                context.Properties.getPropertyArray(ref list, "Finish");
+                return BrxPropertyString.getPropertyValue(ref Colour, "Colour", list);
+            }
+        }
+
+        // With a dictionary, the type box lists its types; choosing another type keeps the edit in
+        // the type left and shows the values of the type chosen.
+        [Fact]
+        public void PropertiesDialogKeepsTheEditWhenTheTypeChanges()
+        {
+            var dictionary = new BrxDictionaryData("p002", new Finish());
+            dictionary.addItem("Oak", new Finish { Colour = "brown" });
+            dictionary.addItem("Pine", new Finish { Colour = "yellow" });
+            using (var dialog = new BrxUiDialog("p002test", null, null) { Data = dictionary })
+            using (var list = new BrxUiPropertyListView())
+            using (var family = new CyvivikUiComboBoxExtended())
+            using (var type = new CyvivikUiComboBoxExtended())
+            using (var properties = new BrxUiDialogPropertiesData(dialog, null) { FamilyName = "Finishes" })
+            {
+                properties.setDialogControls(new Button(), new Button(), new Button(), family, type,
+                    new Button(), new Button(), new Button(), new Button(), list);
+                properties.setDataToDialog();
+                Assert.Equal(new object[] { "Oak", "Pine" }, new System.Collections.ArrayList(type.Items).ToArray());
+                Assert.Equal("Oak", properties.CurrentTypeName);
+                Assert.Equal("brown", list.Rows[1].Cells[1].Value);
+
+                list.Rows[1].Cells[1].Value = "red";
+                type.SelectedIndex = 1;
+
+                Assert.Equal("Pine", properties.CurrentTypeName);
+                Assert.Equal("yellow", list.Rows[1].Cells[1].Value);
+                Assert.Equal("red", ((Finish)dictionary.getDictionaryItems().get("Oak", -2)).Colour);
+            }
+        }
+
         // The material picker lists the document's materials not yet picked on the left and the
         // picked ones on the right; one added and OK pressed, the caller's array holds both.
         [Fact]
