@@ -374,9 +374,9 @@ namespace Jalranix.RrxData
             }
 
             // Depth is written to the Length parameter, and width to Width.
-            schedule.setParameter(exportToScheduleElement, Jalranix.RrxEnums.Parameters.kParameterLength, mdDepth);
-            schedule.setParameter(exportToScheduleElement, Jalranix.RrxEnums.Parameters.kParameterWidth, mdWidth);
-            schedule.setParameter(exportToScheduleElement, Jalranix.RrxEnums.Parameters.kParameterDiameter, mdDiameter);
+            schedule.setParameter(exportToScheduleElement, Jalranix.RrxEnums.Parameters.kRbiScheduleHeightDepth, mdDepth);
+            schedule.setParameter(exportToScheduleElement, Jalranix.RrxEnums.Parameters.kRbiScheduleLengthWidth, mdWidth);
+            schedule.setParameter(exportToScheduleElement, Jalranix.RrxEnums.Parameters.kRbiScheduleDiameter, mdDiameter);
 
             return ResultStatus.kOk;
         }

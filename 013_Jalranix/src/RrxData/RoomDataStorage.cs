@@ -128,7 +128,7 @@ namespace Jalranix.RrxData
         /// </summary>
         public ResultStatus getOpeningBodies()
         {
-            RrxBody rrxBody = this.mBodyWithRevealsSweeps.boolOper(this.mBody, RrxBoolOperType.eSubtractionSet);
+            RrxBody rrxBody = this.mBodyWithRevealsSweeps.boolOper(this.mBody, RrxBoolOperType.kBoolOperSubtract);
             // An empty or invalid difference means the wall has no openings; that counts as
             // success and leaves mOpeningBodies unchanged.
             if (!RrxGeometryUtils.isValidSolid(rrxBody))

@@ -122,7 +122,7 @@ namespace Jalranix.RrxData
                 calculateWallSurfaces(roomData);
             }
 
-            bool calcFloors = style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.floor);
+            bool calcFloors = style.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kFloor);
 
             if (calcFloors && (roomData.LinkInstance == null))
             {

@@ -114,7 +114,7 @@ namespace Jalranix.RrxData
                         if (roomBoxFaces.Count == 0)
                             return ResultStatus.kFail;
                         ResultStatus eFaceFacesStatus = RrxGeometryUtils.findTouchingAreaOfPlanarFaces(faces, roomBoxFaces, plane);
-                        if (eFaceFacesStatus == ResultStatus.RrxIntersect)
+                        if (eFaceFacesStatus == ResultStatus.kFail)
                         {
                             List<RrxSolid> subdividedBoxes = new List<RrxSolid>();
                             boxData.checkIntersectionWithRoomSeparationLines(this, i, subdividedBoxes);

@@ -134,7 +134,7 @@ namespace Jalranix.RrxData
                     }
                     else
                     {
-                        unitedBody.boolOper2(extrudedBody, RrxBoolOperType.eUnionSet);
+                        unitedBody.boolOper2(extrudedBody, RrxBoolOperType.kBoolOperUnite);
                         extrudedBody.Dispose();
                     }
                 }
@@ -142,7 +142,7 @@ namespace Jalranix.RrxData
                 // last curve fetch.
                 if (unitedBody != null)
                 {
-                    resultStatus = body.boolOper2(unitedBody, RrxBoolOperType.eIntersectionSet);
+                    resultStatus = body.boolOper2(unitedBody, RrxBoolOperType.kBoolOperIntersect);
                     unitedBody.Dispose();
                 }
                 return resultStatus;

@@ -130,7 +130,7 @@ namespace Jalranix.RrxData
     public override ResultStatus resetToDefault()
     {
       mCalculationDetailLevel = ViewDetailLevel.Medium;
-      mComputationHeight = ComputationHeight.RoomHeight;
+      mComputationHeight = ComputationHeight.kByLevel;
       mdSolidMinimVolume = (RrxContext.currentContext().units().convertMeterToFeetVolume(2e-05));
 
       // The standards are loaded before the base reset, and their status becomes this method's
@@ -319,7 +319,7 @@ namespace Jalranix.RrxData
     {
       RrxParameterDefinitionShared _rpds;
       RrxParameterDefinition _rpd = null;
-      RrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.RoomBookStandard, ref _rpd);
+      RrxParametersManager.instance().ParameterDefinitionGroupArray.getDefinition(Parameters.kParRbiOptions, ref _rpd);
       _rpds = _rpd as RrxParameterDefinitionShared;
       if (_rpds == null)
       {

@@ -190,6 +190,90 @@ namespace Jalranix.RrxData {
 		}
 
 		/// <summary>
+		/// Fills the range group that createProperties builds (written from the callers, in the
+		/// order createProperties lists the properties: the decompiled class came without it).
+		/// The one group and its eleven properties advance the indices.
+		/// </summary>
+		public virtual ResultStatus setDataToDialog(RrxPropertyArrayArray properties, bool bAdd, ref int groupIndex, ref int propertyIndex) {
+			if (properties == null)
+				return ResultStatus.kInvalidData;
+
+			RrxPropertyArray pa = null;
+			properties.getPropertyArray(ref pa, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropGroupRange));
+			if (pa == null)
+				return ResultStatus.kNullReference;
+
+			using (RrxPropertyParameters parameters = new RrxPropertyParameters()) {
+				RrxUiStringResources.EStrings[] calculate = {
+					RrxUiStringResources.EStrings.kRangeType_PropCalculateWall, RrxUiStringResources.EStrings.kRangeType_PropCalculateFloor,
+					RrxUiStringResources.EStrings.kRangeType_PropCalculateCeiling, RrxUiStringResources.EStrings.kRangeType_PropCalculateRoomCircumference,
+					RrxUiStringResources.EStrings.kRangeType_PropCalculateFurnitureObjects };
+				for (int i = 0; i < calculate.Length; i++) {
+					parameters.setValue(get_Calculate((RoomSurfaceType) i), bAdd, false, false, null);
+					RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(calculate[i]), pa, parameters);
+				}
+				parameters.setStringValue(RrxUiConvertRmq.detailLevelToString(mDetailLevel), bAdd, false, false);
+				RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropDetailLevel), pa, parameters);
+				parameters.setStringValue(RrxUiConvertRmq.computationHeightToString(mComputationHeight), bAdd, false, false);
+				RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropComputationHeight), pa, parameters);
+				// The factor is shown as an integer percent (0.5 shows as 50).
+				parameters.setIntValue((int) Math.Round(mdTopCeilingFactor * 100.0), bAdd, false, false, null);
+				RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropTopCeilingFactor), pa, parameters);
+				parameters.setStringValue(RrxUiConvertRmq.consideredHeightWidthToString(mConsideredHeightWidth), bAdd, false, false);
+				RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropConsideredHeightWidth), pa, parameters);
+				parameters.setStringValue(RrxUiConvertRmq.considerMaterialsToString(mConsiderMaterials), bAdd, false, false);
+				RrxPropertyBase.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropConsiderMaterials), pa, parameters);
+				RrxStructuralElementsOverrideMaterialsTypeEnumHandleData data = new RrxStructuralElementsOverrideMaterialsTypeEnumHandleData();
+				parameters.setStringValue(data.convertEnumItemToString((int) mStructuralElementsOverrideMaterialsType), bAdd, false, false);
+				RrxPropertyBase.setPropertyValue(data.enumDescription(), pa, parameters);
+			}
+			groupIndex += 1;
+			propertyIndex += 11;
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
+		/// Reads back what setDataToDialog wrote; a value is taken only where its read succeeds.
+		/// </summary>
+		public virtual unsafe ResultStatus getDataFromDialog(RrxPropertyArrayArray properties) {
+			if (properties == null)
+				return ResultStatus.kInvalidData;
+
+			RrxPropertyArray pa = null;
+			properties.getPropertyArray(ref pa, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropGroupRange));
+			if (pa == null)
+				return ResultStatus.kNullReference;
+
+			bool bValue = false;
+			RrxUiStringResources.EStrings[] calculate = {
+				RrxUiStringResources.EStrings.kRangeType_PropCalculateWall, RrxUiStringResources.EStrings.kRangeType_PropCalculateFloor,
+				RrxUiStringResources.EStrings.kRangeType_PropCalculateCeiling, RrxUiStringResources.EStrings.kRangeType_PropCalculateRoomCircumference };
+			for (int i = 0; i < calculate.Length; i++) {
+				if (RrxPropertyCheckBox.getPropertyValue(ref bValue, RrxUiStringResources.getString(calculate[i]), pa) == ResultStatus.kOk)
+					set_Calculate((RoomSurfaceType) i, bValue);
+			}
+			if (RrxPropertyCheckBoxButton.getPropertyValue(&bValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kRangeType_PropCalculateFurnitureObjects), pa) == ResultStatus.kOk)
+				set_Calculate(RoomSurfaceType.kFurnitureObjects, bValue);
+
+			string sValue = null;
+			if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropDetailLevel), pa) == ResultStatus.kOk)
+				mDetailLevel = RrxUiConvertRmq.stringToDetailLevel(sValue);
+			if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropComputationHeight), pa) == ResultStatus.kOk)
+				mComputationHeight = RrxUiConvertRmq.stringToComputationHeight(sValue);
+			RrxPropertyBase factor = pa.get(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropTopCeilingFactor)) as RrxPropertyBase;
+			if (factor != null && factor.Value != null && factor.Value[PropertyStatus.kModified])
+				mdTopCeilingFactor = Convert.ToInt32(factor.Value.ValueCurrent) / 100.0;
+			if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropConsideredHeightWidth), pa) == ResultStatus.kOk)
+				mConsideredHeightWidth = RrxUiConvertRmq.stringToConsideredHeightWidth(sValue);
+			if (RrxPropertyStringList.getPropertyValue(ref sValue, RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_PropConsiderMaterials), pa) == ResultStatus.kOk)
+				mConsiderMaterials = RrxUiConvertRmq.stringToConsiderMaterials(sValue);
+			RrxStructuralElementsOverrideMaterialsTypeEnumHandleData data = new RrxStructuralElementsOverrideMaterialsTypeEnumHandleData();
+			if (RrxPropertyStringList.getPropertyValue(ref sValue, data.enumDescription(), pa) == ResultStatus.kOk)
+				mStructuralElementsOverrideMaterialsType = (StructuralElementsOverrideMaterialsType) data.convertStringToEnumItem(sValue);
+			return ResultStatus.kOk;
+		}
+
+		/// <summary>
 		/// Null gives kInvalidData; any other property is accepted with no further action.
 		/// </summary>
 		public virtual ResultStatus onPropertyModified(RrxPropertyBase propertyModified) {
@@ -245,7 +329,7 @@ namespace Jalranix.RrxData {
 			case RoomSurfaceType.kWall:
 			case RoomSurfaceType.kFloor:
 			case RoomSurfaceType.kRoomCircumference:
-			case RoomSurfaceType.kFurnishedFloor:
+			case RoomSurfaceType.kFurnitureObjects:
 			case RoomSurfaceType.kCeiling: {
 				return mCalculate.isModified((uint) type);
 			}
@@ -262,7 +346,7 @@ namespace Jalranix.RrxData {
 			case RoomSurfaceType.kWall:
 			case RoomSurfaceType.kFloor:
 			case RoomSurfaceType.kRoomCircumference:
-			case RoomSurfaceType.kFurnishedFloor:
+			case RoomSurfaceType.kFurnitureObjects:
 			case RoomSurfaceType.kCeiling: {
 				mCalculate.setModified((uint) type, value);
 				break;
@@ -279,18 +363,18 @@ namespace Jalranix.RrxData {
 			get {
 				switch (type) {
 				case FurnitureType.kFurniture:
-				case FurnitureType.kIndirectLight:
-				case FurnitureType.kShelving:
-				case FurnitureType.kAccessory:
-				case FurnitureType.kUnknownFixture:
+				case FurnitureType.kLightningFixtures:
+				case FurnitureType.kCasework:
+				case FurnitureType.kSpecialityEquipment:
+				case FurnitureType.kElectricalFixtures:
 				case FurnitureType.kFurnitureSystems:
 				case FurnitureType.kParking:
-				case FurnitureType.kLandscaping:
+				case FurnitureType.kPlanting:
 				case FurnitureType.kMechanicalEquipment:
 				case FurnitureType.kPlumbingFixtures:
-				case FurnitureType.kDoor:
-				case FurnitureType.kWindow:
-				case FurnitureType.kUnknownTag: {
+				case FurnitureType.kSite:
+				case FurnitureType.kEntourage:
+				case FurnitureType.kElectricalEquipment: {
 					return mCalculateFurnitureTypes.isModified((uint) type);
 				}
 				default:
@@ -300,18 +384,18 @@ namespace Jalranix.RrxData {
 			set {
 				switch (type) {
 				case FurnitureType.kFurniture:
-				case FurnitureType.kIndirectLight:
-				case FurnitureType.kShelving:
-				case FurnitureType.kAccessory:
-				case FurnitureType.kUnknownFixture:
+				case FurnitureType.kLightningFixtures:
+				case FurnitureType.kCasework:
+				case FurnitureType.kSpecialityEquipment:
+				case FurnitureType.kElectricalFixtures:
 				case FurnitureType.kFurnitureSystems:
 				case FurnitureType.kParking:
-				case FurnitureType.kLandscaping:
+				case FurnitureType.kPlanting:
 				case FurnitureType.kMechanicalEquipment:
 				case FurnitureType.kPlumbingFixtures:
-				case FurnitureType.kDoor:
-				case FurnitureType.kWindow:
-				case FurnitureType.kUnknownTag: {
+				case FurnitureType.kSite:
+				case FurnitureType.kEntourage:
+				case FurnitureType.kElectricalEquipment: {
 					mCalculateFurnitureTypes.setModified((uint) type, value);
 					break;
 				}

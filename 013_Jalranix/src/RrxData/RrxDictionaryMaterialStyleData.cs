@@ -38,11 +38,11 @@ namespace Jalranix.RrxData
         // The parameter depend of the Module
         if (dictionaryName.Equals("DACH_DICTIONARY_RMQ_MATERIAL_STYLE"))
         {
-          mParameterId = Parameters.RMQMaterialStyle;
+          mParameterId = Parameters.kParRmqDictionaryMaterialType;
           return;
         }
 
-        mParameterId = Parameters.MaterialStyle;
+        mParameterId = Parameters.kParRbiDictionaryMaterialType;
       }
       catch { base.Dispose(true); throw; }
     }
@@ -64,7 +64,7 @@ namespace Jalranix.RrxData
         msDefaultItemName = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kMaterialType_DefaultDictionaryItemName);
 
         // The parameter depend of the Module
-        mParameterId = Parameters.MaterialStyle;
+        mParameterId = Parameters.kParRbiDictionaryMaterialType;
       }
       catch { base.Dispose(true); throw; }
     }
@@ -148,10 +148,10 @@ namespace Jalranix.RrxData
           mDefaultMaterialStyleData.Name = msDefaultItemName;
 
           // All four material slots of the default style are set to the standard source.
-          mDefaultMaterialStyleData[Jalranix.RrxEnums.MaterialType.kRMQMaterialArea].Source = Jalranix.RrxEnums.MaterialSource.kStandard;
-          mDefaultMaterialStyleData[Jalranix.RrxEnums.MaterialType.kRMQMaterialUnit1].Source = Jalranix.RrxEnums.MaterialSource.kStandard;
-          mDefaultMaterialStyleData[Jalranix.RrxEnums.MaterialType.kRMQMaterialUnit2].Source = Jalranix.RrxEnums.MaterialSource.kStandard;
-          mDefaultMaterialStyleData[Jalranix.RrxEnums.MaterialType.kRMQMaterialUnit3].Source = Jalranix.RrxEnums.MaterialSource.kStandard;
+          mDefaultMaterialStyleData[Jalranix.RrxEnums.MaterialType.kWall].Source = Jalranix.RrxEnums.MaterialSource.kByElement;
+          mDefaultMaterialStyleData[Jalranix.RrxEnums.MaterialType.kFloor].Source = Jalranix.RrxEnums.MaterialSource.kByElement;
+          mDefaultMaterialStyleData[Jalranix.RrxEnums.MaterialType.kSlab].Source = Jalranix.RrxEnums.MaterialSource.kByElement;
+          mDefaultMaterialStyleData[Jalranix.RrxEnums.MaterialType.kCircumference].Source = Jalranix.RrxEnums.MaterialSource.kByElement;
 
         }
       }

@@ -22,11 +22,11 @@ namespace Jalranix.RrxData
                 msDefaultItemName = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_DefaultDictionaryItemName);
                 if (dictionaryName.Equals("DACH_DICTIONARY_RMQ_CALCULATION_STYLE"))
                 {
-                    mParameterId = Parameters.kEWParamsRMQRoomCalculationStyle;                    
+                    mParameterId = Parameters.kParRmqDictionaryCalculationType;                    
                 }
                 else
                 {
-                    mParameterId = Parameters.kEWParamsRBIRoomCalculationStyle;
+                    mParameterId = Parameters.kParRbiDictionaryCalculationType;
                 }
                 bSuccess = true;
             }
@@ -48,7 +48,7 @@ namespace Jalranix.RrxData
             {
                 mbHasDefaultDictionaryItem = true;
                 msDefaultItemName = RrxUiStringResources.getString(RrxUiStringResources.EStrings.kCalculationType_DefaultDictionaryItemName);
-                mParameterId = Parameters.kEWParamsRBIRoomCalculationStyle;
+                mParameterId = Parameters.kParRbiDictionaryCalculationType;
                 bSuccess = true;
             }
             finally

@@ -117,7 +117,7 @@ namespace Jalranix.RrxData
         // More than one subarea shows the edit button as a duplicated, multi-value entry.
         if (mSubareas.size() > 1)
         {
-          propParams.set_Status(PropertyParametersStatus.kDupelicated, true);
+          propParams.set_Status(PropertyParametersStatus.kAdd, true);
         }
         RrxProperties.RrxPropertyButton.setPropertyValue(RrxUiStringResources.getString(RrxUiStringResources.EStrings.kSurface_PropEdit), properties, propParams);
       }
@@ -210,7 +210,7 @@ namespace Jalranix.RrxData
         }
         else
         {
-          if (highlightContext.HighlightMethod == HighlightMethod.kPolygon)
+          if (highlightContext.HighlightMethod == HighlightMethod.kArea)
           {
             selectedData.ElementIds.add(Elements);
           }
@@ -225,12 +225,12 @@ namespace Jalranix.RrxData
       {
         // Reinitialize and post-owner-update also run the base handling. Finalize only reaches the
         // subareas. Any other process type returns kUnknown and does nothing.
-        case ProcessType.kReinitializeCalculation:
-        case ProcessType.kPostOwnerUpdate:
+        case ProcessType.kUpdate:
+        case ProcessType.kSetSurfaceNextID:
           base.process(processType, data);
           status = mSubareas.process(processType, data);
           break;
-        case ProcessType.kFinalizeCalculation:
+        case ProcessType.kAdjustQuantityParameters:
           status = mSubareas.process(processType, data);
           break;
       }
@@ -377,7 +377,7 @@ namespace Jalranix.RrxData
     {
       bool applyBIM360AndQuantityIDSettings = true;
 
-      if (RoomSurfaceType.kExterior == this.getRoomSurfaceType())
+      if (RoomSurfaceType.kInvalid == this.getRoomSurfaceType())
       {
         if (RrxUtil.isElementEmbededCurtainWall(this.Element) == true)
         {
@@ -427,7 +427,7 @@ namespace Jalranix.RrxData
               // An ignored component subarea that has its own subareas is zeroed so that a stale
               // component total does not remain on it. Other ignored subareas keep their Area and
               // only stay out of the sum.
-              if (subareaData.Type == SurfaceType.kComponent &&
+              if (subareaData.Type == SurfaceType.kComponentAreaByObject &&
                   subareaData.ComponentData != null &&
                   subareaData.ComponentData.Subareas.size() > 0)
               {
@@ -441,7 +441,7 @@ namespace Jalranix.RrxData
               // Id1 is reset before each call because the subarea reports back through it. When it
               // comes back as 21, this subarea is initialized and its component area refreshed,
               // but it is not added to mdArea.
-              status = subareaData.process(ProcessType.kInitializeCalculation, id);
+              status = subareaData.process(ProcessType.kUpdate, id);
 
               if (id.Id1 == 21)
               {
@@ -649,7 +649,7 @@ namespace Jalranix.RrxData
           id.Id1 = -1;
           // kReinitializeCalculation with Id1 = -1 returns the highest manually entered ID of this
           // subarea in Id1. It stays -1 when the subarea has none, so nextId is then 0.
-          subareaData1.process(ProcessType.kReinitializeCalculation, id);
+          subareaData1.process(ProcessType.kUpdate, id);
 
           /*
             Update next ID next to the last (i.e. max) manually entered ID.
@@ -694,7 +694,7 @@ namespace Jalranix.RrxData
               }
             }
 
-            subareaData1.process(ProcessType.kPostOwnerUpdate, surfaceMap);
+            subareaData1.process(ProcessType.kSetSurfaceNextID, surfaceMap);
 
             // A user-set name (the kFirst modified flag) is kept. Otherwise a name is generated
             // relative to the subareas already in arrayTo.
@@ -838,7 +838,7 @@ namespace Jalranix.RrxData
               subareaData2 = subareaData.ComponentData.Subareas.getAt(row2) as RrxSurfaceSubareaData;
               if (subareaData2 != null)
               {
-                if (subareaData2.HasMaterialsDataOverride == false && subareaData2.Type != SurfaceType.kHiddenArea)
+                if (subareaData2.HasMaterialsDataOverride == false && subareaData2.Type != SurfaceType.kDoNotUse_ComponentAreaAutomaticHidden)
                 {
                   subareaData2.MaterialsData.copyFrom(mMaterialsData);
                 }
@@ -958,10 +958,10 @@ namespace Jalranix.RrxData
     {
       RrxSurfaceSubareaData returnSubAreaData;
 
-      returnSubAreaData = RrxFaceData.getSubAreaByType(mSubareas, SurfaceType.kAlgorithmArea);
+      returnSubAreaData = RrxFaceData.getSubAreaByType(mSubareas, SurfaceType.kSubAreaAutomaticAreaCalculation);
       if (returnSubAreaData == null)
       {
-        returnSubAreaData = RrxFaceData.getSubAreaByType(mSubareas, SurfaceType.kComponentAreaAutomaticFaceVisible);
+        returnSubAreaData = RrxFaceData.getSubAreaByType(mSubareas, SurfaceType.kComponentAreaAutomatic);
       }
       return returnSubAreaData;
     }
@@ -1099,9 +1099,9 @@ namespace Jalranix.RrxData
 
               /* Do not look at the main surface */
               if (subareaData.Type == SurfaceType.kComponentAreaAutomatic ||
-                  subareaData.Type == SurfaceType.kDependentAlgorithmArea ||
-                  subareaData.Type == SurfaceType.kDependentAlgorithmAreaHost ||
-                  subareaData.Type == SurfaceType.kWallTotalBoundingRegion)
+                  subareaData.Type == SurfaceType.kSubAreaAutomaticAreaCalculation ||
+                  subareaData.Type == SurfaceType.kDoNotUse_ComponentAreaAutomaticShared ||
+                  subareaData.Type == SurfaceType.kSurfaceAreaAutomatic)
               {
                 positiveSubareas.add(subareaData);
                 continue;
@@ -1160,8 +1160,8 @@ namespace Jalranix.RrxData
                     switch (subareaData2.Type)
                     {
                       case SurfaceType.kComponentAreaAutomatic:
-                      case SurfaceType.kDependentAlgorithmArea:
-                      case SurfaceType.kDependentAlgorithmAreaHost:
+                      case SurfaceType.kSubAreaAutomaticAreaCalculation:
+                      case SurfaceType.kDoNotUse_ComponentAreaAutomaticShared:
                         continue;
                     }
 
@@ -1263,7 +1263,7 @@ namespace Jalranix.RrxData
               {
                 // Each kept entry is renamed against the rebuilt array as it is added, except the
                 // bounding region, which keeps its name.
-                if (subareaData.Type != SurfaceType.kWallTotalBoundingRegion)
+                if (subareaData.Type != SurfaceType.kSurfaceAreaAutomatic)
                 {
                   subareaData.formatName(subareasArray, -1);
                 }

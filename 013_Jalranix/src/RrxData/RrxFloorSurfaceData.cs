@@ -79,7 +79,7 @@ namespace Jalranix.RrxData
 				Elements.add(RoomData.Elements);
 
 				// Add the roomdata to the surface array.
-				if (mType != SurfaceType.kStraightLine)
+				if (mType != SurfaceType.kNone)
 					Result = mFaceArray.add(RoomData);
 				// For a straight line this is the status from reading the face. Otherwise it is
 				// the status from adding the face to the array.

@@ -68,7 +68,7 @@ namespace Jalranix.RrxData
 
                 // Length
                 RrxPropertyFloat.createProperty(RrxUi.RrxUiStringResources.getString(RrxUi.RrxUiStringResources.EStrings.kCircumferenceSurface_PropLength),
-                        propArray, (int)RrxSurfaceBaseData.EProperty.kArea, Jalranix.RrxEnums.Units.ROOM_CIRCUMFERENCE_UNITS, true);
+                        propArray, (int)RrxSurfaceBaseData.EProperty.kArea, Jalranix.RrxEnums.Units.kLength, true);
             }
             return ret;
         }
@@ -132,7 +132,7 @@ namespace Jalranix.RrxData
 
             if (hgltContext.HighlightElements == true)
             {
-                if (hgltContext.HighlightMethod == HighlightMethod.ACTUAL)
+                if (hgltContext.HighlightMethod == HighlightMethod.kArea)
                 {
                     CurveElement curveElement;
                     if (Profile != null)
@@ -212,7 +212,7 @@ namespace Jalranix.RrxData
                     }
                     
                 }
-                else if (hgltContext.HighlightMethod == HighlightMethod.IDS)
+                else if (hgltContext.HighlightMethod == HighlightMethod.kElement)
                 {
                     // The ids method highlights only the first element, while isolation below adds
                     // every element.
@@ -290,7 +290,7 @@ namespace Jalranix.RrxData
 
             // Only general surfaces are checked; any other type returns Succeeded without touching
             // length or quantity ids.
-            if (mType == SurfaceType.GENERAL)
+            if (mType == SurfaceType.kNone)
             {
                 if (pElem == null)
                     return ResultStatus.kInvalidData;
@@ -340,7 +340,7 @@ namespace Jalranix.RrxData
             base.adjustQuantityParameters();
             // Length is rounded or converted in circumference units after the base parameters are
             // adjusted.
-            adjustQuantityParameters(ref mdLength, Jalranix.RrxEnums.Units.ROOM_CIRCUMFERENCE_UNITS);
+            adjustQuantityParameters(ref mdLength, Jalranix.RrxEnums.Units.kLength);
             return ResultStatus.kOk;
         }
 
@@ -640,14 +640,14 @@ namespace Jalranix.RrxData
 
         public override RoomSurfaceType getRoomSurfaceType()
         {
-            return RoomSurfaceType.LEVEL_OBJECT;
+            return RoomSurfaceType.kInvalid;
         }
 
           public override ResultStatus validateData()
         {
             // A general furnishing object is valid as soon as its first element resolves; other
             // types always pass.
-            if (mType == SurfaceType.GENERAL)
+            if (mType == SurfaceType.kNone)
             {
                 if (Element == null)
                     return ResultStatus.kInvalidData;

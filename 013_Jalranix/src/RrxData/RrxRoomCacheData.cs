@@ -196,7 +196,7 @@ namespace Jalranix.RrxData
         }
         // A null element geometry is accepted only when the compute mode says the body of geometry
         // is valid.
-        if ((((computeMode & BodyTouchComputeMode.kBodyOfGeometryValid) == 0)) && (elemGeometry == null))
+        if ((((computeMode & BodyTouchComputeMode.kGetFaceMaterial) == 0)) && (elemGeometry == null))
         {
           return (ResultStatus.kFail);
         }
@@ -290,7 +290,7 @@ namespace Jalranix.RrxData
         bool bSurfaceAreaIntersectElemCurve = false;
         RrxArray touchDataArray = bodyTouchDataArray;
         ResultStatus resultStatus
-          = getElementSurfaceArea(bodyRoom, bodyElem, BodyTouchComputeMode.kTouchProfileOnly, ref area, box,
+          = getElementSurfaceArea(bodyRoom, bodyElem, BodyTouchComputeMode.kGetOuterContour, ref area, box,
             ref touchDataArray, null, ref bSurfaceAreaIntersectElemCurve);
         bodyTouchDataArray.deleteAll();
         return (resultStatus);

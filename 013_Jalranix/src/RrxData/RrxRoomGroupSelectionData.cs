@@ -273,7 +273,7 @@ namespace Jalranix.RrxData
                 return ResultStatus.kInvalidInput;
             }
             // The menu item reuses the image registered for the selection checkbox index.
-            RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIUiContextMenu, resourceManager.getString("MenuItem_Highlight"), MenuItems.mHighlight, propertyArrayArray.getImageForIndex((int)RrxPropertyBase.EIndex.eRoomSelection_Selected));
+            RrxUiMenuItem.addMenuItem(contextMenuStrip, rrxIUiContextMenu, resourceManager.getString("MenuItem_Highlight"), MenuItems.kHighlight, propertyArrayArray.getImageForIndex((int)RrxPropertyBase.EIndex.eRoomSelection_Selected));
             propertyArrayArray.DataGridView.ContextMenuStrip = contextMenuStrip;
             return ResultStatus.kOk;
         }

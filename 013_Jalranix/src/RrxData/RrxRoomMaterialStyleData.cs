@@ -318,8 +318,8 @@ namespace Jalranix.RrxData
                 RoomState roomState = RrxRoomManagerBase.instanceBase().getRoomState(room);
                 // Complex and conflicting rooms get their state name appended to the displayed
                 // name, for example "Office (…)", so the user can tell them apart in the grid.
-                if ((roomState == RoomState.E_ROOM_STATE_COMPLEX) ||
-                    (roomState == RoomState.E_ROOM_STATE_CONFLICT))
+                if ((roomState == RoomState.kRedundant) ||
+                    (roomState == RoomState.kNotEnclosed))
                 {
                     zName += ("" + " (" + RrxRoomManagerBase.getRoomStateName(roomState) + ")" + "");
                 }

@@ -708,7 +708,7 @@ namespace Jalranix.RrxData
             if (bUpdateArea == false)
             {
                 mbUpdated = true;
-                mProjectVersion = ProjectVersion.PrjVersion2016;
+                mProjectVersion = ProjectVersion.kRBI2012;
             }
 
             int i = mRoomQuantityDataArray.size() - 1;

@@ -421,7 +421,7 @@ namespace Jalranix.RrxData
                         {
                             RrxFurnishingObjectData furnishingObjectData = null;
                             //
-                            if (ResultStatus.kOk == addFurnishingObjects(elem, SurfaceType.kManual, ref furnishingObjectData))
+                            if (ResultStatus.kOk == addFurnishingObjects(elem, SurfaceType.kSurfaceAreaAutomatic, ref furnishingObjectData))
                             {
                                 //
                                 // the code behind the 'manual areas dialog' expects the qids!
@@ -450,7 +450,7 @@ namespace Jalranix.RrxData
                                 if (ResultStatus.kOk == addWallSurface(
                                         elem,
                                         null,
-                                        SurfaceType.kManual,
+                                        SurfaceType.kSurfaceAreaAutomatic,
                                         0D,
                                         length,
                                         0D,
@@ -552,7 +552,7 @@ namespace Jalranix.RrxData
                                                 resultStatus = addWallSurface(
                                                             elem,
                                                             null,
-                                                            SurfaceType.kManual,
+                                                            SurfaceType.kSurfaceAreaAutomatic,
                                                             area,
                                                             perimeter,
                                                             dHeight,
@@ -619,7 +619,7 @@ namespace Jalranix.RrxData
                                                 resultStatus = addWallSurface(
                                                     elem,
                                                     null,
-                                                    SurfaceType.kManual,
+                                                    SurfaceType.kSurfaceAreaAutomatic,
                                                     area,
                                                     perimeter,
                                                     dHeight,
@@ -690,7 +690,7 @@ namespace Jalranix.RrxData
                                     //
                                     if (floorSurfaceData == null)
                                     {
-                                        resultStatus = addFloorSurfaceData(elem, null, SurfaceType.kManual, ref floorSurfaceData);
+                                        resultStatus = addFloorSurfaceData(elem, null, SurfaceType.kSurfaceAreaAutomatic, ref floorSurfaceData);
                                         // Openings area is added only when a new floor surface is
                                         // created, not when an existing one is reused.
                                         floorSurfaceData.Area += openingsArea;
@@ -742,7 +742,7 @@ namespace Jalranix.RrxData
                                                 //
                                                 resultStatus = addFloorFaceData(
                                                     floorSurfaceData,
-                                                    SurfaceType.kManual,
+                                                    SurfaceType.kSurfaceAreaAutomatic,
                                                     area,
                                                     frameLength,
                                                     width,
@@ -814,7 +814,7 @@ namespace Jalranix.RrxData
 
                                                     resultStatus = addFloorFaceData(
                                                         floorSurfaceData,
-                                                        SurfaceType.kManual,
+                                                        SurfaceType.kSurfaceAreaAutomatic,
                                                         area,
                                                         frameLength,
                                                         width,
@@ -902,7 +902,7 @@ namespace Jalranix.RrxData
                                                     resultStatus = addSlabSurface(
                                                         elem,
                                                         null,
-                                                        SurfaceType.kManual,
+                                                        SurfaceType.kSurfaceAreaAutomatic,
                                                         area,
                                                         width,
                                                         depth,
@@ -971,7 +971,7 @@ namespace Jalranix.RrxData
                                                     resultStatus = addSlabSurface(
                                                         elem,
                                                         null,
-                                                        SurfaceType.kManual,
+                                                        SurfaceType.kSurfaceAreaAutomatic,
                                                         area,
                                                         width,
                                                         depth,
@@ -1029,7 +1029,7 @@ namespace Jalranix.RrxData
                             {
                                 RrxRoomCircumferenceData circumferenceData = null;
                                 length = curve.Length;
-                                if (ResultStatus.kOk == addRoomCircumference(elem, SurfaceType.kManual, length, ref circumferenceData))
+                                if (ResultStatus.kOk == addRoomCircumference(elem, SurfaceType.kSurfaceAreaAutomatic, length, ref circumferenceData))
                                 {
                                     ids.add((IComparable)circumferenceData.getDataId(-1));
                                     quantityIds.AddRange(circumferenceData.QuantityIds);
@@ -1071,7 +1071,7 @@ namespace Jalranix.RrxData
                                 if (ResultStatus.kOk == addWallSurface(
                                     remainderArray[j][0],
                                     remainderArray[j],
-                                    SurfaceType.kManual,
+                                    SurfaceType.kSurfaceAreaAutomatic,
                                     Math.Abs(contourList[j].Area),
                                     contourList[j].Perimeter,
                                     0.0,
@@ -1098,14 +1098,14 @@ namespace Jalranix.RrxData
                                         // Here the return status is not checked; a null floor
                                         // surface then makes addFloorFaceData return
                                         // kNullParameter.
-                                        addFloorSurfaceData(remainderArray[j][0], remainderArray[j], SurfaceType.kManual, ref floorSurfaceData);
+                                        addFloorSurfaceData(remainderArray[j][0], remainderArray[j], SurfaceType.kSurfaceAreaAutomatic, ref floorSurfaceData);
                                     }
                                     //
                                     // update quantity
                                     //
                                     if (ResultStatus.kOk == addFloorFaceData(
                                             floorSurfaceData,
-                                            SurfaceType.kManual,
+                                            SurfaceType.kSurfaceAreaAutomatic,
                                             Math.Abs(contourList[j].Area),
                                             0.0,
                                             contourWidth,
@@ -1136,7 +1136,7 @@ namespace Jalranix.RrxData
                                         if (ResultStatus.kOk == addSlabSurface(
                                                 remainderArray[j][0],
                                                 remainderArray[j],
-                                                SurfaceType.kManual,
+                                                SurfaceType.kSurfaceAreaAutomatic,
                                                 Math.Abs(contourList[j].Area),
                                                 contourWidth,
                                                 contourDepth,
@@ -1273,7 +1273,7 @@ namespace Jalranix.RrxData
             wallFaceData.HeightWoReduction = dHeight;
 
             wallFaceData.Type = eSurfaceType;
-            if (eSurfaceType == SurfaceType.kManual)
+            if (eSurfaceType == SurfaceType.kSurfaceAreaAutomatic)
             {
                 wallFaceData.DataModifiedInDialog = true;
             }
@@ -1285,11 +1285,11 @@ namespace Jalranix.RrxData
                 wallFaceData.Elements.add(pAdditionalElems);
             }
             wallFaceData.TouchingProfile = touchingProfileArray;
-            if (SurfaceType.kMaxHeightReduction == eSurfaceType)
+            if (SurfaceType.kSurfaceAreaAutomaticRoomSeparation == eSurfaceType)
             {
                 wallFaceData.setMaterials((Face)null);
             }
-            if (SurfaceType.kManual == eSurfaceType &&
+            if (SurfaceType.kSurfaceAreaAutomatic == eSurfaceType &&
                 !RrxUtil.isRoomBoundary(pElem))
             {
                 // The face number is the current face count plus 1, taken before the face is
@@ -1316,8 +1316,8 @@ namespace Jalranix.RrxData
             //
             switch (eSurfaceType)
             {
-                case SurfaceType.kManual:
-                case SurfaceType.kMaxHeightReduction:
+                case SurfaceType.kSurfaceAreaAutomatic:
+                case SurfaceType.kSurfaceAreaAutomaticRoomSeparation:
                     {
                         if (bSetQuantityIds)
                         {
@@ -1326,10 +1326,10 @@ namespace Jalranix.RrxData
                         subareaData = null;
                         // Manual faces get an automatic main subarea, and height-reduction faces
                         // get a plain main subarea. Small cutouts get none.
-                        subareaType = SurfaceType.kFloorSubareaAutomaticMain;
-                        if (SurfaceType.kMaxHeightReduction == eSurfaceType)
+                        subareaType = SurfaceType.kSubAreaAutomaticMain;
+                        if (SurfaceType.kSurfaceAreaAutomaticRoomSeparation == eSurfaceType)
                         {
-                            subareaType = SurfaceType.kFloorSubareaMain;
+                            subareaType = SurfaceType.kSubAreaByObjectMain;
                         }
                         status = wallFaceData.addSubarea(pElem, pAdditionalElems, subareaType, wallFaceData.Area, dLength, dHeight, YesNo.kYes, ref subareaData);
                         // Subareas are grouped after each addition so the face stays grouped as
@@ -1351,7 +1351,7 @@ namespace Jalranix.RrxData
                         }
                         break;
                     }
-                case SurfaceType.kSmallCutouts:
+                case SurfaceType.kSurfaceAreaByObject:
                     break;
                 default:
                     // Any other surface type still leaves the face in the surface, but with no
@@ -1456,7 +1456,7 @@ namespace Jalranix.RrxData
                 floorFace.Area = dArea;
                 floorFace.ThresholdArea = dThresholdArea;
                 floorFace.Type = eSurfaceType;
-                if (eSurfaceType == SurfaceType.kManual)
+                if (eSurfaceType == SurfaceType.kSurfaceAreaAutomatic)
                 {
                     floorFace.DataModifiedInDialog = true;
                 }
@@ -1503,10 +1503,10 @@ namespace Jalranix.RrxData
                 floorFace.setMaterials(geFace);
                 RrxFloorSlabSurfaceSubareaData subareaData = null;
 
-                subareaType = SurfaceType.kFloorSubareaMain;
-                if (SurfaceType.kManual == eSurfaceType)
+                subareaType = SurfaceType.kSubAreaByObjectMain;
+                if (SurfaceType.kSurfaceAreaAutomatic == eSurfaceType)
                 {
-                    subareaType = SurfaceType.kFloorSubareaAutomaticMain;
+                    subareaType = SurfaceType.kSubAreaAutomaticMain;
                 }
 
                 // The subarea receives every element of the surface, not just the first.
@@ -1531,7 +1531,7 @@ namespace Jalranix.RrxData
                 subareaData.TouchingProfile =
                     faceBodyTouchData == null ? null : faceBodyTouchData.BodyTouchDataArray;
                 ResultStatus status = surfaceData.FaceArray.@add(floorFace);
-                if (eSurfaceType == SurfaceType.kManual)
+                if (eSurfaceType == SurfaceType.kSurfaceAreaAutomatic)
                 {
                     surfaceData.Ignore = false;
                 }
@@ -1740,7 +1740,7 @@ namespace Jalranix.RrxData
                 slabFaceData.Elements.add(surfaceData.Element);
                 slabFaceData.Area = dArea;
                 slabFaceData.Type = eSurfaceType;
-                if (eSurfaceType == SurfaceType.kManual)
+                if (eSurfaceType == SurfaceType.kSurfaceAreaAutomatic)
                 {
                     slabFaceData.DataModifiedInDialog = true;
                 }
@@ -1787,10 +1787,10 @@ namespace Jalranix.RrxData
                 slabFaceData.setMaterials(geFace);
                 RrxFloorSlabSurfaceSubareaData subareaData = null;
 
-                subareaType = SurfaceType.kFloorSubareaMain;
-                if (SurfaceType.kManual == eSurfaceType)
+                subareaType = SurfaceType.kSubAreaByObjectMain;
+                if (SurfaceType.kSurfaceAreaAutomatic == eSurfaceType)
                 {
-                    subareaType = SurfaceType.kFloorSubareaAutomaticMain;
+                    subareaType = SurfaceType.kSubAreaAutomaticMain;
                 }
                 surfaceData.Elements.convertToElementArray(elements);
                 slabFaceData.addSubarea(
@@ -1815,7 +1815,7 @@ namespace Jalranix.RrxData
 
                 // The face joins the surface before quantity ids are set.
                 ResultStatus status = surfaceData.FaceArray.@add(slabFaceData);
-                if (eSurfaceType == SurfaceType.kManual)
+                if (eSurfaceType == SurfaceType.kSurfaceAreaAutomatic)
                 {
                     surfaceData.Ignore = false;
                 }
@@ -1917,14 +1917,14 @@ namespace Jalranix.RrxData
                 return ResultStatus.kNullReference;
             }
             // A surface without a usable type adopts the type of its first face.
-            if (surfaceData.Type == SurfaceType.kUndefined ||
-               surfaceData.Type == SurfaceType.kNoType)
+            if (surfaceData.Type == SurfaceType.kInvalid ||
+               surfaceData.Type == SurfaceType.kNone)
             {
                 surfaceData.Type = eSurfaceType;
             }
             slabFaceData.Area = dArea;
             slabFaceData.Type = eSurfaceType;
-            if (eSurfaceType == SurfaceType.kManual)
+            if (eSurfaceType == SurfaceType.kSurfaceAreaAutomatic)
             {
                 slabFaceData.DataModifiedInDialog = true;
             }
@@ -1952,10 +1952,10 @@ namespace Jalranix.RrxData
             }
             RrxFloorSlabSurfaceSubareaData subareaData = null;
 
-            subareaType = SurfaceType.kFloorSubareaMain;
-            if (SurfaceType.kManual == eSurfaceType)
+            subareaType = SurfaceType.kSubAreaByObjectMain;
+            if (SurfaceType.kSurfaceAreaAutomatic == eSurfaceType)
             {
-                subareaType = SurfaceType.kFloorSubareaAutomaticMain;
+                subareaType = SurfaceType.kSubAreaAutomaticMain;
             }
             slabFaceData.addSubarea(
                 pElem,
@@ -1973,7 +1973,7 @@ namespace Jalranix.RrxData
 
             ResultStatus status;
             status = surfaceData.FaceArray.@add(slabFaceData);
-            if (eSurfaceType == SurfaceType.kManual)
+            if (eSurfaceType == SurfaceType.kSurfaceAreaAutomatic)
             {
                 surfaceData.Ignore = false;
             }
@@ -2233,7 +2233,7 @@ namespace Jalranix.RrxData
                             continue;
                         }
                         localpair.Id1 = -1;
-                        data.process(ProcessType.kCompile, localpair);
+                        data.process(ProcessType.kComputeMaxId, localpair);
                         //
                         // raise the next surface id above the highest id in use
                         //
@@ -2277,7 +2277,7 @@ namespace Jalranix.RrxData
                                          data.Element, data.Elements.Count,
                                     obtainedRoom);
                                 }
-                                data.process(ProcessType.kProperty, surfaceMap);
+                                data.process(ProcessType.kSetSurfaceNextID, surfaceMap);
                                 // A user-edited name is kept; otherwise a name is generated
                                 // against the target array.
                                 if (!data[RoomSurfaceModifiedFields.kFirst])
@@ -2327,11 +2327,11 @@ namespace Jalranix.RrxData
                     surfaceMap = map;
                     // Ids of all recalculated arrays are compiled into one map before merging, so
                     // stored entries can be matched and corrected.
-                    mWallSurfaces.process(ProcessType.kCompileIds, surfaceMap);
-                    mFloorSurfaces.process(ProcessType.kCompileIds, surfaceMap);
-                    mSlabSurfaces.process(ProcessType.kCompileIds, surfaceMap);
-                    mCircumferences.process(ProcessType.kCompileIds, surfaceMap);
-                    mFurnishingObjects.process(ProcessType.kCompileIds, surfaceMap);
+                    mWallSurfaces.process(ProcessType.kComputeSurfaceMap, surfaceMap);
+                    mFloorSurfaces.process(ProcessType.kComputeSurfaceMap, surfaceMap);
+                    mSlabSurfaces.process(ProcessType.kComputeSurfaceMap, surfaceMap);
+                    mCircumferences.process(ProcessType.kComputeSurfaceMap, surfaceMap);
+                    mFurnishingObjects.process(ProcessType.kComputeSurfaceMap, surfaceMap);
 
                     update(mWallSurfaces, roomQuantityData.mWallSurfaces, false, surfaceMap);
                     update(mFloorSurfaces, roomQuantityData.mFloorSurfaces, false, surfaceMap);
@@ -2402,14 +2402,14 @@ namespace Jalranix.RrxData
                                             // Only main, automatic main and block-out subareas
                                             // take the reduction; other subarea types keep their
                                             // values.
-                                            if (SurfaceType.kFloorSubareaMain == wallSubareaData.Type ||
-                                                SurfaceType.kFloorSubareaAutomaticMain == wallSubareaData.Type ||
-                                                SurfaceType.kWallSubareaBlockOut == wallSubareaData.Type)
+                                            if (SurfaceType.kSubAreaByObjectMain == wallSubareaData.Type ||
+                                                SurfaceType.kSubAreaAutomaticMain == wallSubareaData.Type ||
+                                                SurfaceType.kSubAreaByObject == wallSubareaData.Type)
                                             {
                                                 // Block-outs caused by anything other than a wall or
                                                 // column only get their unreduced area back, and
                                                 // their height is not lowered.
-                                                if (SurfaceType.kWallSubareaBlockOut == wallSubareaData.Type &&
+                                                if (SurfaceType.kSubAreaByObject == wallSubareaData.Type &&
                                                     !RrxUtil.isWall(wallSubareaData.Element) &&
                                                     !RrxUtil.isColumn(wallSubareaData.Element))
                                                 {
@@ -2586,6 +2586,48 @@ namespace Jalranix.RrxData
         /// Dump
         /// </summary>
         /// <param name="stream"></param>
+        /// <summary>
+        /// RrxIPersistency: reads the surfaces of this room in a surface context, which is told
+        /// the room and then each surface in turn. (Written from the interface and the surfaces'
+        /// readers, which take the room from the context: the decompiled class came without it.)
+        /// </summary>
+        public virtual ResultStatus getParameters(RrxPersistencyContext context)
+        {
+            return forEachSurface(context, false);
+        }
+
+        /// <summary>
+        /// RrxIPersistency: writes (or exports to the schedule) the surfaces of this room, as
+        /// getParameters reads them.
+        /// </summary>
+        public virtual ResultStatus setParameters(RrxPersistencyContext context)
+        {
+            return forEachSurface(context, true);
+        }
+
+        private ResultStatus forEachSurface(RrxPersistencyContext context, bool bWrite)
+        {
+            RrxSurfacePersistencyContext surfaceContext = context as RrxSurfacePersistencyContext;
+            if (surfaceContext == null)
+                return ResultStatus.kInvalidInput;
+            surfaceContext.RoomQuantityData = this;
+            ResultStatus status = ResultStatus.kOk;
+            foreach (RrxSurfaceDataArray surfaces in new RrxSurfaceDataArray[] { mWallSurfaces, mFloorSurfaces, mSlabSurfaces, mCircumferences, mFurnishingObjects })
+            {
+                for (int i = 0; i < surfaces.size(); i++)
+                {
+                    RrxSurfaceData surfaceData = surfaces.getAt(i) as RrxSurfaceData;
+                    if (surfaceData == null)
+                        continue;
+                    surfaceContext.SurfaceData = surfaceData;
+                    status = bWrite ? surfaceData.setParameters(context) : surfaceData.getParameters(context);
+                    if (status != ResultStatus.kOk && status != ResultStatus.kNotImplementedYet)
+                        return status;
+                }
+            }
+            return ResultStatus.kOk;
+        }
+
         public void listAllParameters(RrxStreamWriterText stream)
         {
             using (RrxElementIdArray t = new RrxElementIdArray())
@@ -2638,8 +2680,8 @@ namespace Jalranix.RrxData
         public ResultStatus process(ProcessType processType, object data)
         {
             ResultStatus status = ResultStatus.kNotModified;
-            if (processType == ProcessType.kCompile ||
-               processType == ProcessType.kCompileIds)
+            if (processType == ProcessType.kComputeMaxId ||
+               processType == ProcessType.kComputeSurfaceMap)
             {
                 mWallSurfaces.process(processType, data);
                 mFloorSurfaces.process(processType, data);

@@ -141,7 +141,7 @@ namespace Jalranix.RrxData
         // --------------------------------------------------------------
         // main routines                                                -
         // --------------------------------------------------------------
-        public override RxCmnEnums.MaterialType getMaterialType() { return RxCmnEnums.MaterialType.kMaterialTypeConcrete; }
+        public override RxCmnEnums.MaterialType getMaterialType() { return RxCmnEnums.MaterialType.kSlab; }
         /// <summary>
         /// Slab faces are reported as room ceilings, and RrxFloorFaceData overrides this to
         /// kRoomFloor.
@@ -227,7 +227,7 @@ namespace Jalranix.RrxData
                                      , null // Hosting / parent
                                      , elem
                                      , null // no additional elements
-                                     , RxCmnEnums.SurfaceType.kSurfaceFloor
+                                     , RxCmnEnums.SurfaceType.kSurfaceAreaAutomatic
                                      , dArea
                                      , dWidth
                                      , dDepth
@@ -263,7 +263,7 @@ namespace Jalranix.RrxData
 
                             status = floorSlabSubareaData.addFacesAsComponentAreas(elem
                                                                                  , touchingProfile
-                                                                                 , RxCmnEnums.SurfaceType.kSurfaceComponent
+                                                                                 , RxCmnEnums.SurfaceType.kComponentAreaAutomatic
                                                                                  , faceData
                                                                                  , true
                                                                                  , ref itemCount);
@@ -311,7 +311,7 @@ namespace Jalranix.RrxData
                                     , null // Hosting / parent
                                     , profileElements[i][0]
                                     , profileElements[i]
-                                    , RxCmnEnums.SurfaceType.kSurfaceFloor
+                                    , RxCmnEnums.SurfaceType.kSurfaceAreaAutomatic
                                     , Math.Abs(rings[i].Area)
                                     , dWidth
                                     , dDepth
@@ -326,7 +326,7 @@ namespace Jalranix.RrxData
 
                                 if (floorSlabSubareaData != null)
                                 {
-                                    floorSlabSubareaData.setQuantityId(profileElements[i][0], room, roomSurfaceType, RxCmnEnums.SurfaceType.kSurfaceFloor, true, floorSlabSubareaData.QuantityIds);
+                                    floorSlabSubareaData.setQuantityId(profileElements[i][0], room, roomSurfaceType, RxCmnEnums.SurfaceType.kSurfaceAreaAutomatic, true, floorSlabSubareaData.QuantityIds);
                                     newDataArray.add(floorSlabSubareaData);
                                     itemCount++;
                                     qtyIds.AddRange(floorSlabSubareaData.QuantityIds);
@@ -390,8 +390,8 @@ namespace Jalranix.RrxData
             status = RxCmnEnums.ResultStatus.kOk;
             standardData = null;
 
-            // pElem is null possible if surfaceType == RrxCmnEnums.SurfaceType.kSurfacegenericElement, make sure not to call it with null pElem
-            if (eSurfaceType != RxCmnEnums.SurfaceType.kSurfacegenericElement && pElem == null)
+            // pElem is null possible if surfaceType == RrxCmnEnums.SurfaceType.kSurfaceAreaByObject, make sure not to call it with null pElem
+            if (eSurfaceType != RxCmnEnums.SurfaceType.kSurfaceAreaByObject && pElem == null)
                 return RxCmnEnums.ResultStatus.kInvalidInput;
 
             if (subAreas == null)
@@ -450,7 +450,7 @@ namespace Jalranix.RrxData
 
             // Floor and generic sub-areas are flagged as modified in the dialog. They are also the
             // only types that take their materials from the parent further below.
-            if (eSurfaceType == RxCmnEnums.SurfaceType.kSurfaceFloor || eSurfaceType == RxCmnEnums.SurfaceType.kSurfacegenericElement)
+            if (eSurfaceType == RxCmnEnums.SurfaceType.kSurfaceAreaAutomatic || eSurfaceType == RxCmnEnums.SurfaceType.kSurfaceAreaByObject)
             {
                 floorSlabSurfaceSubareaData.DataModifiedInDialog = true;                    
             }
@@ -473,15 +473,15 @@ namespace Jalranix.RrxData
             switch (eSurfaceType)
             {
                 // Sub areas representing a list of components shall also be added to qatys in order to support feature suppress components
-                case RxCmnEnums.SurfaceType.kSurfaceWallComponents:
-                case RxCmnEnums.SurfaceType.kSurfaceAllComponents:
-                case RxCmnEnums.SurfaceType.kSurfaceFloorOpening:
+                case RxCmnEnums.SurfaceType.kComponentAreaByObject:
+                case RxCmnEnums.SurfaceType.kComponentAreaAutomatic:
+                case RxCmnEnums.SurfaceType.kSubAreaByObject:
                 {
                     // get Ids from parent
                     floorSlabSurfaceSubareaData.QuantityIds.AddRange(parentData.QuantityIds);
                     break;
                 }
-                case RxCmnEnums.SurfaceType.kSurfacegenericElement:
+                case RxCmnEnums.SurfaceType.kSurfaceAreaByObject:
                 {
                     // no quantity ids for this subarea
                     break;
@@ -498,7 +498,7 @@ namespace Jalranix.RrxData
                 }
             }
 
-            if (floorSlabSurfaceSubareaData.Type == RxCmnEnums.SurfaceType.kSurfaceFloor || floorSlabSurfaceSubareaData.Type == RxCmnEnums.SurfaceType.kSurfacegenericElement)
+            if (floorSlabSurfaceSubareaData.Type == RxCmnEnums.SurfaceType.kSurfaceAreaAutomatic || floorSlabSurfaceSubareaData.Type == RxCmnEnums.SurfaceType.kSurfaceAreaByObject)
                 floorSlabSurfaceSubareaData.ParentData.getMaterials(floorSlabSurfaceSubareaData.MaterialsData.Materials);
 
             subAreas.add(floorSlabSurfaceSubareaData);
@@ -646,9 +646,9 @@ namespace Jalranix.RrxData
             }
 
             // The wall schedule parameters are used for floor and slab values as well.
-            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kWallWidth, width);
-            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kWallDepth, depth);
-            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kWallDiameter, diameter);
+            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kRbiScheduleLengthWidth, width);
+            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kRbiScheduleHeightDepth, depth);
+            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kRbiScheduleDiameter, diameter);
 
             return RxCmnEnums.ResultStatus.kOk;
         }
@@ -835,7 +835,7 @@ namespace Jalranix.RrxData
         // --------------------------------------------------------------
         // main routines                                                -
         // --------------------------------------------------------------
-        public override RxCmnEnums.MaterialType getMaterialType() { return RxCmnEnums.MaterialType.kMaterialTypeFloor; }
+        public override RxCmnEnums.MaterialType getMaterialType() { return RxCmnEnums.MaterialType.kFloor; }
         public override RxCmnEnums.RoomSurfaceType getRoomSurfaceType() { return RxCmnEnums.RoomSurfaceType.kFloor; }
 
         //class RrxFaceData:
@@ -880,13 +880,13 @@ namespace Jalranix.RrxData
                 diameter = fsSData.Diameter;
             }
 
-            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kWallWidth, width);
-            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kWallDepth, depth);
-            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kWallDiameter, diameter);
+            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kRbiScheduleLengthWidth, width);
+            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kRbiScheduleHeightDepth, depth);
+            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kRbiScheduleDiameter, diameter);
 
             // Floor faces also write the threshold area, in addition to the three values written
             // by the slab export.
-            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kWallThresholdArea, mdThresholdArea);
+            schedulerParameterManager.setParameter(exportToScheduleElement, RxCmnEnums.Parameters.kRbiScheduleThresholdArea, mdThresholdArea);
 
             return RxCmnEnums.ResultStatus.kOk;
         }

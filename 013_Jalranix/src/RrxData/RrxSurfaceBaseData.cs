@@ -324,7 +324,7 @@ namespace Jalranix.RrxData
       ResultStatus resultStatus = ResultStatus.kNotImplementedYet;
       // Renumbering quantity IDs only collects a running maximum. Id1 ends up holding the largest
       // surface ID seen across all calls.
-      if (processType == ProcessType.RenumerateQuantityIds)
+      if (processType == ProcessType.kComputeMaxId)
       {
         RrxIntIntId rrxIntIntId = data as RrxIntIntId;
         if (rrxIntIntId == null)
@@ -334,7 +334,7 @@ namespace Jalranix.RrxData
           rrxIntIntId.Id1 = mnId;
         resultStatus = ResultStatus.kOk;
       }
-      else if (processType == ProcessType.RenumerateSurfaceIds)
+      else if (processType == ProcessType.kSetSurfaceNextID)
       {
         RrxRoomQuantityData oOwnerRoomQuantityData = getOwnerRoomQuantityData();
         int out1;
@@ -373,8 +373,8 @@ namespace Jalranix.RrxData
         }
         resultStatus = ResultStatus.kOk;
       }
-      else if (processType != ProcessType.RefreshSurfaceData && processType == ProcessType.ResetPrimaryFields)
-        resultStatus = base.process(ProcessType.ResetPrimaryFields, data);
+      else if (processType != ProcessType.kUpdate && processType == ProcessType.kIsValid)
+        resultStatus = base.process(ProcessType.kIsValid, data);
       return resultStatus;
     }
 
@@ -436,13 +436,13 @@ namespace Jalranix.RrxData
       RrxResourceManager resourceManager = RrxResourceManagerProvider.getResourceManager(Modules.kRoomBookInternational);
       if (resourceManager == null)
         return null;
-      if (mType == SurfaceType.Invalid)
+      if (mType == SurfaceType.kInvalid)
         return null;
       // The main subarea takes precedence over the surface type, so it is named as the main
       // profile even when it is a user area.
       if (IsMainSubarea)
         return RrxUiCmnStringResources.instance().getString(RrxUiCmnStringResources.EStrings.Surface_MainProfile);
-      if (mType == SurfaceType.UserArea)
+      if (mType == SurfaceType.kSubAreaNumerical)
         return resourceManager.getString("Calculation_Results_UserArea");
       Element element = Element;
       if (element == null)
@@ -717,16 +717,16 @@ namespace Jalranix.RrxData
     {
       switch (type)
       {
-        case RoomSurfaceType.CeilingVOB:
+        case RoomSurfaceType.kCeiling:
           return RoomBookExportToScheduleType.kCeiling;
-        case RoomSurfaceType.FloorVOB:
+        case RoomSurfaceType.kFloor:
           return RoomBookExportToScheduleType.kFloor;
-        case RoomSurfaceType.WallVOB:
+        case RoomSurfaceType.kWall:
           return RoomBookExportToScheduleType.kWall;
-        case RoomSurfaceType.VoidVOBin:
-          return RoomBookExportToScheduleType.Void;
-        case RoomSurfaceType.VoidVOBout:
-          return RoomBookExportToScheduleType.Pilaster;
+        case RoomSurfaceType.kRoomCircumference:
+          return RoomBookExportToScheduleType.kRoomCircumference;
+        case RoomSurfaceType.kFurnitureObjects:
+          return RoomBookExportToScheduleType.kFurnitureObjects;
         default:
           return RoomBookExportToScheduleType.kInvalid;
       }

@@ -218,14 +218,14 @@ namespace Jalranix.RrxData
 
             switch (processType)
             {
-                case ProcessType.kResizeSubarea:
-                case ProcessType.kGenerateMaterialData:
-                case ProcessType.kUpdateSubareas:
+                case ProcessType.kUpdateHeightReduction:
+                case ProcessType.kAdjustQuantityParameters:
+                case ProcessType.kUpdate:
                     {
                         // Material data generation does not go through the base class; the other
                         // two process types let the base class handle the surface itself before
                         // its faces.
-                        if (processType != ProcessType.kGenerateMaterialData)
+                        if (processType != ProcessType.kAdjustQuantityParameters)
                         {
                             resultStatus = base.process(processType, data);
                         }
@@ -234,7 +234,7 @@ namespace Jalranix.RrxData
 
                         // For material data generation the caller must pass a map; each face is
                         // recorded in it together with the array that holds it.
-                        if (processType == ProcessType.kGenerateMaterialData)
+                        if (processType == ProcessType.kAdjustQuantityParameters)
                         {
                             resultStatus = ResultStatus.kOk;
                             map = data as RrxMap;
@@ -254,7 +254,7 @@ namespace Jalranix.RrxData
                             if (faceData != null)
                             {
                                 if (processType ==
-                                    ProcessType.kGenerateMaterialData)
+                                    ProcessType.kAdjustQuantityParameters)
                                 {
                                     map.add(faceData, mFaceArray);
                                 }
@@ -269,7 +269,7 @@ namespace Jalranix.RrxData
                     }
                 // Evaluating modified parameters is always left to the fallback handling, so faces
                 // are not visited for it.
-                case ProcessType.kEvaluateModifiedParameters:
+                case ProcessType.kIsValid:
                     {
                         return ResultStatus.kNotImplementable;
                     }
@@ -506,7 +506,7 @@ namespace Jalranix.RrxData
                     if (subareaFrom != null
                         &&
                         subareaFrom.Type ==
-                        SurfaceType.kSurfaceSubareaTypeAdditional)
+                        SurfaceType.kSubAreaNumerical)
                     {
                         RrxQuantityIdData quantityId = null;
                         RrxQuantityIdManager.instance().getQuantityId(
@@ -710,39 +710,39 @@ namespace Jalranix.RrxData
             // The element's own id is written first, before any check on the owning room, so it is
             // always set once the managers are available.
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportReferenceId,
+                Parameters.kRbiScheduleQuantityElementId,
                 exportToScheduleElement.Id.IntegerValue);
 
             if (surfaceData != null)
             {
                 scheduleParameterManager.setParameter(exportToScheduleElement,
-                    Parameters.kExportSurfaceDescription,
+                    Parameters.kRbiScheduleHostElementSurfaceName,
                     surfaceData.Description);
             }
 
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportObjectType,
+                Parameters.kRbiScheduleMainCategory,
                 roomBookStringResources.getString("Str_Rooms"));
 
             if (surfaceData != null)
             {
                 scheduleParameterManager.setParameter(exportToScheduleElement,
-                    Parameters.kExportRoomSurfaceType,
+                    Parameters.kRbiScheduleSubcategory,
                     RrxUiConvertRmq.roomSurfaceTypeToString(
                         surfaceData.getRoomSurfaceType()));
             }
 
             // Only the first quantity id is exported; a surface without ids writes zero.
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportQuantityId,
+                Parameters.kRbiScheduleQuantityId,
                 mQuantityIds.Count > 0 ? mQuantityIds[0] : 0);
 
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportSurfaceRoomSurfaceType,
+                Parameters.kRbiScheduleQuantityType,
                 RrxUiConvertRmq.roomSurfaceTypeToString(
                     surfaceData.getRoomSurfaceType()));
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportSurfaceType,
+                Parameters.kRbiScheduleQuantityDetectionType,
                 RrxUiConvertRmq.surfaceTypeToString(Type));
 
             // Room-related values below need an owning room; without one the surface values above
@@ -759,13 +759,13 @@ namespace Jalranix.RrxData
             }
 
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportRoomNumber,
+                Parameters.kRbiScheduleRoomNumber,
                room.Number);
 
             RrxParametersManager.instance().getParameterRoomName(
                 room, ref roomName);
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportRoomName,
+                Parameters.kRbiScheduleRoomName,
                 roomName);
 
             level = null;
@@ -782,7 +782,7 @@ namespace Jalranix.RrxData
             }
             scheduleParameterManager.setParameter(
                 exportToScheduleElement,
-                Parameters.kExportLevel,
+                Parameters.kRbiScheduleRoomLevel,
                 levelName);
 
             // The document title defaults to an empty string when the element or its document is
@@ -795,7 +795,7 @@ namespace Jalranix.RrxData
                 value = Element.Document.Title;
             }
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportDocumentTitle, value);
+                Parameters.kRbiScheduleProject, value);
 
             linkFileName = null;
             htmlString = null;
@@ -808,9 +808,9 @@ namespace Jalranix.RrxData
                     ref htmlString,
                     ref linkFileName);
                 scheduleParameterManager.setParameter(exportToScheduleElement,
-                   Parameters.kExportLinkTitle, linkFileName);
+                   Parameters.kRbiScheduleLink, linkFileName);
                 scheduleParameterManager.setParameter(exportToScheduleElement,
-                   Parameters.kExportDocumentTitle, htmlString);
+                   Parameters.kRbiScheduleProject, htmlString);
             }
 
             // An empty group description is exported as the localized "none" string, and the same
@@ -825,18 +825,18 @@ namespace Jalranix.RrxData
                        RrxUiCmnStringResources.EStrings.kStrNone);
             }
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportRoomGroup,
+                Parameters.kRbiScheduleRoomGroup,
                 value);
 
             RrxParametersManager.instance().getParameter(room,
-                Parameters.kGroup, ref value);
+                Parameters.kParRoomCategory, ref value);
             if (string.IsNullOrEmpty(value))
             {
                 value = RrxUiCmnStringResources.instance().getString(
                     RrxUiCmnStringResources.EStrings.kStrNone);
             }
             scheduleParameterManager.setParameter(exportToScheduleElement,
-                Parameters.kExportProjectRoomGroup,
+                Parameters.kRbiScheduleRoomCategory,
                 value);
 
             using (
@@ -872,7 +872,7 @@ namespace Jalranix.RrxData
                 }
 
                 scheduleParameterManager.setParameter(exportToScheduleElement,
-                    Parameters.kExportProjectRoomQuantityId,
+                    Parameters.kRbiScheduleRoomId,
                     quantityId);
             }
             return ResultStatus.kOk;

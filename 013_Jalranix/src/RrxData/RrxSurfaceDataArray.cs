@@ -212,7 +212,7 @@ namespace Jalranix.RrxData
         {
             ResultStatus status = ResultStatus.kNotModified;
             RrxMap map = null;
-            if (processType == ProcessType.kContainerEntry)
+            if (processType == ProcessType.kComputeSurfaceMap)
             {
                 map = data as RrxMap;
                 if (map == null)
@@ -220,7 +220,7 @@ namespace Jalranix.RrxData
                     return ResultStatus.kInvalidInput;
                 }
             }
-            else if (processType == ProcessType.kRoombookSpaceFaceSubAreaDelete)
+            else if (processType == ProcessType.kInvalid)
             {
                 // Subarea deletion is not passed on to the surfaces.
                 return ResultStatus.kNotModified;
@@ -230,7 +230,7 @@ namespace Jalranix.RrxData
                 RrxSurfaceData data2 = base.getAt(i) as RrxSurfaceData;
                 if (data2 != null)
                 {
-                    if (processType == ProcessType.kContainerEntry)
+                    if (processType == ProcessType.kComputeSurfaceMap)
                     {
                         map.add(data2, this);
                     }

@@ -330,7 +330,7 @@ namespace Jalranix.RrxData
                 }
                 if (highlightContext.HighlightElements)
                 {
-                    if (highlightContext.HighlightMethod == HighlightMethod.ByHashLines)
+                    if (highlightContext.HighlightMethod == HighlightMethod.kArea)
                     {
                         // A touching profile takes precedence. Room boundaries and curve elements
                         // draw their own curves only when there is no profile.
@@ -360,7 +360,7 @@ namespace Jalranix.RrxData
                                             // other modes it is grouped by the sketch plane of the
                                             // element, and curves without a sketch plane are
                                             // skipped.
-                                            if (highlightContext.HighlightMode == HighlightMode.Highlight3D)
+                                            if (highlightContext.HighlightMode == HighlightMode.kLines)
                                             {
                                                 curveArraySelector.addCurves(curveArray);
                                             }
@@ -385,7 +385,7 @@ namespace Jalranix.RrxData
                             }
                         }
                     }
-                    else if (highlightContext.HighlightMethod == HighlightMethod.ByIdArray)
+                    else if (highlightContext.HighlightMethod == HighlightMethod.kElement)
                     {
                         // The single element, if there is one, is added first, followed by every
                         // element in the collection.
@@ -449,18 +449,18 @@ namespace Jalranix.RrxData
             bool flag = false;
             switch (processType)
             {
-                case ProcessType.Copy:
-                case ProcessType.ImportFromFile:
+                case ProcessType.kUpdate:
+                case ProcessType.kUpdateHeightReduction:
                     resultStatus = base.process(processType, data);
                     flag = true;
                     break;
-                case ProcessType.ProcessedForEvent:
+                case ProcessType.kIsValid:
                     resultStatus = ResultStatus.kOk;
                     flag = true;
                     break;
-                case ProcessType.CreateNew:
+                case ProcessType.kInvalid:
                     return ResultStatus.kNotFound;
-                case ProcessType.Print:
+                case ProcessType.kListNameAndID:
                     resultStatus = base.process(processType, data);
                     break;
             }
@@ -632,7 +632,7 @@ namespace Jalranix.RrxData
         {
             if (prop == RrxSurfaceBaseData.EProperty.kMaterials)
             {
-                if ((this.Type == SurfaceType.SurfaceSubareaArea || this.mType == SurfaceType.SurfaceSubareaPerimeter) && this.ComponentData != null && this.ComponentData.Subareas != null && this.ComponentData.Subareas.size() != 0)
+                if ((this.Type == SurfaceType.kComponentAreaAutomatic || this.mType == SurfaceType.kComponentAreaByObject) && this.ComponentData != null && this.ComponentData.Subareas != null && this.ComponentData.Subareas.size() != 0)
                     return false;
                 return true;
             }
@@ -766,7 +766,7 @@ namespace Jalranix.RrxData
                             if (faceSubareaData.QuantityIds.Count > 0)
                                 this.mQuantityIds.Add(faceSubareaData.QuantityIds[0]);
                         }
-                        if (surfaceType == SurfaceType.SurfaceSubareaComponentArea)
+                        if (surfaceType == SurfaceType.kComponentAreaAutomatic)
                         {
                             // The split face is used when there is one, so the materials come from
                             // the touched part of the face.
@@ -824,7 +824,7 @@ namespace Jalranix.RrxData
                                 this.mQuantityIds.Add(bodySubareaData.QuantityIds[0]);
                         }
                         // Component areas made from bodies start with no materials.
-                        if (bodySubareaData.mType == SurfaceType.SurfaceSubareaComponentArea)
+                        if (bodySubareaData.mType == SurfaceType.kComponentAreaAutomatic)
                             bodySubareaData.mMaterialsData.Materials.clear();
                         bodySubareaData.TouchingProfile = touchingProfile;
                         ++itemCount;

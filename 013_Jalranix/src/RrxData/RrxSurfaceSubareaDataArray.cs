@@ -145,20 +145,20 @@ namespace Jalranix.RrxData
             RrxMap rrxMap = (RrxMap)null;
             // Area collection requires the data argument to be an RrxMap; anything else fails
             // before any subarea is visited.
-            if (processType == ProcessType.kCollectArea)
+            if (processType == ProcessType.kComputeSurfaceMap)
             {
                 rrxMap = data as RrxMap;
                 if (rrxMap == null)
                     return ResultStatus.kInvalidInput;
             }
-            else if (processType == ProcessType.kReportArea)
+            else if (processType == ProcessType.kSumSubarea)
                 return ResultStatus.kFail;
             for (int index = 0; index <= this.size() - 1; ++index)
             {
                 RrxSurfaceSubareaData at = this.getAt(index) as RrxSurfaceSubareaData;
                 if (at != null)
                 {
-                    if (processType == ProcessType.kCollectArea)
+                    if (processType == ProcessType.kComputeSurfaceMap)
                         rrxMap.add((object)at, (object)this);
                     resultStatus = at.process(processType, data);
                 }

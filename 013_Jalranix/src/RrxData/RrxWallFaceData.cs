@@ -327,7 +327,7 @@ namespace Jalranix.RrxData
 									// manager. Its status is overwritten and not checked, so a
 									// failed calculation still creates a subarea, with whatever
 									// values the ref arguments hold.
-									retStatus = createSubarea(subAreas, null, pElem, null, SurfaceType.kManual_Component,
+									retStatus = createSubarea(subAreas, null, pElem, null, SurfaceType.kComponentAreaByObject,
 										dArea, dLength, 0.0, YesNo.kYes,
 										propertyName, newDataArray, null, false, ref pSubData);
 									// itemCount counts the component subarea itself.
@@ -337,7 +337,7 @@ namespace Jalranix.RrxData
 									// pSubData is used without a null check. A failed
 									// createSubarea would therefore throw at this point.
 									newDataArray.add(pSubData);
-									retStatus = pSubData.addFacesAsComponentAreas(pElem, pPolygons, SurfaceType.kFace,
+									retStatus = pSubData.addFacesAsComponentAreas(pElem, pPolygons, SurfaceType.kComponentAreaAutomatic,
 										mDefaultData, true, ref itemCount);
 
 									lQuantityIds.AddRange(pSubData.QuantityIds);
@@ -362,7 +362,7 @@ namespace Jalranix.RrxData
 									// and the whole group is stored as its overlapped elements.
 									// The area is taken as an absolute value because a ring's area
 									// can be signed by its orientation.
-									createSubarea(subAreas, null, elementArrayList[i][0], elementArrayList[i], SurfaceType.kManual_Component,
+									createSubarea(subAreas, null, elementArrayList[i][0], elementArrayList[i], SurfaceType.kComponentAreaByObject,
 										Math.Abs(Bboxes[i].Area), Bboxes[i].Perimeter, 0.0, YesNo.kYes,
 										propertyName, newDataArray, null, false, ref pSubData);
 
@@ -371,7 +371,7 @@ namespace Jalranix.RrxData
 										// Quantity ids are assigned here explicitly because
 										// createSubarea was called with bSetQuantityId false.
 										pSubData.setQuantityId(elementArrayList[i][0], room, 
-											RoomSurfaceType.kWall, SurfaceType.kManual_Component, true, pSubData.QuantityIds);
+											RoomSurfaceType.kWall, SurfaceType.kComponentAreaByObject, true, pSubData.QuantityIds);
 										newDataArray.add(pSubData);
 										itemCount++;
 
@@ -516,7 +516,7 @@ namespace Jalranix.RrxData
 		{
 			// Only pseudo subareas may have no element. A missing subAreas collection is always
 			// rejected.
-			if ((eSurfaceType != SurfaceType.kPseudoSubArea && pElem == null) ||
+			if ((eSurfaceType != SurfaceType.kSubAreaAutomatic && pElem == null) ||
 				subAreas == null)
 				return ResultStatus.kInvalidInput;
 
@@ -566,8 +566,8 @@ namespace Jalranix.RrxData
 				wallSurfaceSubareaData.Type = eSurfaceType;
 				// Manual and pseudo subareas are marked as edited in the dialog, and they take
 				// over the parent face's materials further below.
-				if (eSurfaceType == SurfaceType.kPseudoSubArea ||
-					eSurfaceType == SurfaceType.kManual_Component)
+				if (eSurfaceType == SurfaceType.kSubAreaAutomatic ||
+					eSurfaceType == SurfaceType.kComponentAreaByObject)
 					wallSurfaceSubareaData.DataModifiedInDialog = true;
 				wallSurfaceSubareaData.SignPositive = signPositive;
 				wallSurfaceSubareaData.ParentData = parentData;
@@ -583,12 +583,12 @@ namespace Jalranix.RrxData
                 // bSetQuantityId is set.
                 switch (eSurfaceType)
                 {
-                    case SurfaceType.kFinishFace:
-                    case SurfaceType.kRrxDuct:
-                    case SurfaceType.kStructuralFramingHoleArea:
+                    case SurfaceType.kSubAreaByObject:
+                    case SurfaceType.kComponentAreaByObject:
+                    case SurfaceType.kSubAreaAutomaticAreaCalculation:
                         wallSurfaceSubareaData.QuantityIds.AddRange(parentData.QuantityIds);
                         break;
-                    case SurfaceType.kPseudoSubArea:
+                    case SurfaceType.kSubAreaAutomatic:
                         break;
                     default:
                         if (bSetQuantityId)
@@ -596,8 +596,8 @@ namespace Jalranix.RrxData
                         break;
                 }
 
-                if (wallSurfaceSubareaData.Type == SurfaceType.kPseudoSubArea ||
-					wallSurfaceSubareaData.Type == SurfaceType.kManual_Component)
+                if (wallSurfaceSubareaData.Type == SurfaceType.kSubAreaAutomatic ||
+					wallSurfaceSubareaData.Type == SurfaceType.kComponentAreaByObject)
 					wallSurfaceSubareaData.ParentData.getMaterials(wallSurfaceSubareaData.MaterialsData.Materials);
 			}
 
@@ -667,9 +667,9 @@ namespace Jalranix.RrxData
 				return ResultStatus.kInvalidInput;
 			// The perimeter and height are written into the kHoststhickness and kTotalThickness
 			// schedule parameters, and kCladcount is always set to 0.
-			parameterManager.setParameter(exportToScheduleElement, Parameters.kHoststhickness, dPerimeter);
-			parameterManager.setParameter(exportToScheduleElement, Parameters.kTotalThickness, mdHeight);
-			parameterManager.setParameter(exportToScheduleElement, Parameters.kCladcount, 0.0);
+			parameterManager.setParameter(exportToScheduleElement, Parameters.kRbiScheduleMeasurements, dPerimeter);
+			parameterManager.setParameter(exportToScheduleElement, Parameters.kRbiScheduleHeightDepth, mdHeight);
+			parameterManager.setParameter(exportToScheduleElement, Parameters.kRbiScheduleCount, 0.0);
 
 			return ResultStatus.kOk;
 		}

@@ -74,7 +74,7 @@ namespace Jalranix.RrxData
 				Elements.add(RoomData.Elements);
 
 				// Add the roomdata to the surface array.
-				if (mType != SurfaceType.kStraightLine)
+				if (mType != SurfaceType.kNone)
 					Result = mFaceArray.add(RoomData);
 				// For straight-line surfaces no face is added, and the face read status is
 				// returned.

@@ -472,10 +472,10 @@ namespace Jalranix.RrxData
 
             // Only height, side length, diameter and reveals are written here; room ID and rise
             // are not.
-            pScheduleParamManager.setParameter(exportToScheduleElement, RrxEnums.Parameters.kParameterHeightSurface, mdHeight);
-            pScheduleParamManager.setParameter(exportToScheduleElement, RrxEnums.Parameters.kParamSideLength, mdLengthWidth);
-            pScheduleParamManager.setParameter(exportToScheduleElement, RrxEnums.Parameters.kDiameter, mdDiameter);
-            pScheduleParamManager.setParameter(exportToScheduleElement, RrxEnums.Parameters.kReveals, mdInnerReveals);
+            pScheduleParamManager.setParameter(exportToScheduleElement, RrxEnums.Parameters.kRbiScheduleHeightDepth, mdHeight);
+            pScheduleParamManager.setParameter(exportToScheduleElement, RrxEnums.Parameters.kRbiScheduleLengthWidth, mdLengthWidth);
+            pScheduleParamManager.setParameter(exportToScheduleElement, RrxEnums.Parameters.kRbiScheduleDiameter, mdDiameter);
+            pScheduleParamManager.setParameter(exportToScheduleElement, RrxEnums.Parameters.kRbiScheduleInnerReveals, mdInnerReveals);
 
             return RrxEnums.ResultStatus.kOk;
         }

@@ -35,7 +35,7 @@ namespace Jalranix.RrxDataManagers
 			}
 			else
 			{
-				bool bCalculate = currentRoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.floor);
+				bool bCalculate = currentRoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate(RoomSurfaceType.kFloor);
 				if (!bCalculate)
 				{
 					result = ResultStatus.kOk;
@@ -145,7 +145,7 @@ namespace Jalranix.RrxDataManagers
 			{
 				// Without a top-face plane the room is cut by subtracting the lifted floor body
 				// instead.
-				roomCutByFloor = roomCacheData.RoomExtrusionForFloor.boolOper(floorCeilingCacheData.LiftedBodyWithoutSubtractionsAsFloor, RrxBoolOperType.subtraction);
+				roomCutByFloor = roomCacheData.RoomExtrusionForFloor.boolOper(floorCeilingCacheData.LiftedBodyWithoutSubtractionsAsFloor, RrxBoolOperType.kBoolOperSubtract);
 			}
 			if (roomCutByFloor == null)
 			{
@@ -158,7 +158,7 @@ namespace Jalranix.RrxDataManagers
 			{
 				RrxBody elementBody = rrxBody;
 				RrxRoomQuantityCalculationManager.instance().computeElementBody(ref elementBody, floorElem.Id, null, roomCacheData.WallElements);
-				result = roomCutByFloor.getTouchingProfilesConsideringSplitFaceRegions(rrxBody, BodyTouchComputeMode.None, faceBodyTouchDataArray, ref flag);
+				result = roomCutByFloor.getTouchingProfilesConsideringSplitFaceRegions(rrxBody, BodyTouchComputeMode.kDefault, faceBodyTouchDataArray, ref flag);
 				if (rrxGeProfile != null)
 				{
 					rrxGeProfile.Dispose();
@@ -257,7 +257,7 @@ namespace Jalranix.RrxDataManagers
 					// A door that misses the floor is tried again against the floor lifted by
 					// 0.656167979 internal units (feet, about 0.2 m), and the threshold plane is
 					// then raised by the same amount.
-					if (floorBody.bodyInterfere(doorCacheData.OpeningBody, 0.001, 0.0, false, false) == RrxBodyInterferenceType.disjoint)
+					if (floorBody.bodyInterfere(doorCacheData.OpeningBody, 0.001, 0.0, false, false) == RrxBodyInterferenceType.kBodiesDoNotInterfere)
 					{
 						flag = true;
 						if (liftedFloorBody == null)
@@ -267,7 +267,7 @@ namespace Jalranix.RrxDataManagers
 							liftedFloorBody.op_Assign(floorBody);
 							liftedFloorBody.transform(translation);
 						}
-						if (liftedFloorBody.bodyInterfere(doorCacheData.OpeningBody, 0.001, 0.0, false, false) == RrxBodyInterferenceType.disjoint)
+						if (liftedFloorBody.bodyInterfere(doorCacheData.OpeningBody, 0.001, 0.0, false, false) == RrxBodyInterferenceType.kBodiesDoNotInterfere)
 						{
 							// 1.0 exceeds the 0.2 cutoff, so on straight walls a door that misses
 							// the lifted floor is always skipped; only doors in arc walls get a
@@ -339,7 +339,7 @@ namespace Jalranix.RrxDataManagers
 					// the upper half.
 					if (resultStatus != ResultStatus.kOk)
 					{
-						if (resultStatus2 != ResultStatus.kOk || RrxUtilDb.compare(rrxBody3.Volume, doorCacheData.OpeningBody.Volume) != CompareStatus.equalTo)
+						if (resultStatus2 != ResultStatus.kOk || RrxUtilDb.compare(rrxBody3.Volume, doorCacheData.OpeningBody.Volume) != CompareStatus.kEquals)
 						{
 							bSectionsValid = false;
 						}
@@ -357,7 +357,7 @@ namespace Jalranix.RrxDataManagers
 						// When the halves do not touch, the opening is mirrored across the floor
 						// plane so the touching profile becomes the opening's footprint on that
 						// plane.
-						if (rrxBody2.bodyInterfere(rrxBody3, 0.001, 0.0, false, false) == RrxBodyInterferenceType.disjoint)
+						if (rrxBody2.bodyInterfere(rrxBody3, 0.001, 0.0, false, false) == RrxBodyInterferenceType.kBodiesDoNotInterfere)
 						{
 							rrxBody2.Dispose();
 							rrxBody3.Dispose();
@@ -366,7 +366,7 @@ namespace Jalranix.RrxDataManagers
 							rrxBody3.mirror(floorPlane);
 						}
 						RrxArray rrxArray = new RrxArray(false, false, -1);
-						result = rrxBody2.getTouchingProfiles(rrxBody3, rrxArray, BodyTouchComputeMode.None, false);
+						result = rrxBody2.getTouchingProfiles(rrxBody3, rrxArray, BodyTouchComputeMode.kDefault, false);
 						if (rrxArray.size() > 0)
 						{
 							computedDoors.add(familyInstance.Id);

@@ -30,7 +30,7 @@ namespace Jalranix.RrxDataManagers
             }
             // When base surfaces are switched off, init still reports success but leaves
             // mStepNumber untouched, so no per-room steps are planned.
-            if (oCalcStyle.CalculationRangeStyle.get_Calculate(Jalranix.RrxEnums.RoomSurfaceType.kSurfaceBase) == false)
+            if (oCalcStyle.CalculationRangeStyle.get_Calculate(Jalranix.RrxEnums.RoomSurfaceType.kCeiling) == false)
             {
                 return Jalranix.RrxEnums.ResultStatus.kOk;
             }
@@ -149,10 +149,10 @@ namespace Jalranix.RrxDataManagers
                 return Jalranix.RrxEnums.ResultStatus.kNullReference;
             }
             // After this the body holds only the part of the slab inside the room extrusion.
-            pBodyModified.boolOper2(pRoomExtr, (RrxEnums.RrxBoolOperType.kIntersectType));
+            pBodyModified.boolOper2(pRoomExtr, (RrxEnums.RrxBoolOperType.kBoolOperIntersect));
 
             // get the face area for this body inside the room extrusion
-            RrxData.RrxRoomCacheData.getElementSurfaceArea(pBodyModified, null, RrxEnums.BodyTouchComputeMode.kCheckForFloorCeilingComputing, ref dArea, //For FloorBase there can be only one face
+            RrxData.RrxRoomCacheData.getElementSurfaceArea(pBodyModified, null, RrxEnums.BodyTouchComputeMode.kIgnoreVertical, ref dArea, //For FloorBase there can be only one face
                 null, ref bodyTouchDataArray, null, ref bBodyTooSmall);
 
             if (pBodyModified != null)

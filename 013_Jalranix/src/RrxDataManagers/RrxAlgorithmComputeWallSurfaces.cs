@@ -189,7 +189,7 @@ namespace Jalranix.RrxDataManagers
                                 // Wall surfaces from an earlier run are cleared before
                                 // recomputation, and even when the room is not ON.
                                 roomQuantityData.WallSurfaces.removeAll();
-                                if (RrxRoomManagerBase.instanceBase().getRoomState(room2) == RoomState.ON)
+                                if (RrxRoomManagerBase.instanceBase().getRoomState(room2) == RoomState.kValid)
                                 {
                                     this.makeStep(room2.Id.IntegerValue);
                                     int structuralElementsNumber = roomCacheData2.WallElements.Size;
@@ -1187,7 +1187,7 @@ namespace Jalranix.RrxDataManagers
                     continue;
                 }
                 RrxBodyInterferenceType rrxBodyInterferenceType = elemBody.bodyInterfere(rrxBody);
-                if (rrxBodyInterferenceType == RrxBodyInterferenceType.kBodiesInterfere || rrxBodyInterferenceType == RrxBodyInterferenceType.eOverlap)
+                if (rrxBodyInterferenceType == RrxBodyInterferenceType.kBodiesInterfere || rrxBodyInterferenceType == RrxBodyInterferenceType.kBodiesTouch)
                 {
                     // The first interfering index is recorded even if the boolean intersection
                     // fails. So any interference yields S_True, even when no volume could be
@@ -1432,7 +1432,7 @@ namespace Jalranix.RrxDataManagers
             // afterwards as negative subareas.
             rrxWallSurfaceSubareaData.Area = wallSurfaceData.Area;
             rrxWallSurfaceSubareaData.AreaWoReduction = wallSurfaceData.Area;
-            rrxWallSurfaceSubareaData.Type = SurfaceType.ST_Wall;
+            rrxWallSurfaceSubareaData.Type = SurfaceType.kSubAreaAutomatic;
             rrxWallSurfaceSubareaData.formatName(null, -1);
             rrxWallSurfaceSubareaData.SignPositive = YesNo.kYes;
             rrxWallSurfaceSubareaData.ParentData = wallSurfaceData;
@@ -1594,7 +1594,7 @@ namespace Jalranix.RrxDataManagers
                 return ResultStatus.kNullReference;
             }
             wallSurfaceSubareaData.Elements.add(elem);
-            wallSurfaceSubareaData.Type = SurfaceType.ST_WallOpening;
+            wallSurfaceSubareaData.Type = SurfaceType.kSubAreaByObject;
             // Opening subareas are negative, so they reduce the face area.
             wallSurfaceSubareaData.SignPositive = YesNo.kNo;
             wallSurfaceSubareaData.ParentData = wallSurfaceData;
@@ -1636,7 +1636,7 @@ namespace Jalranix.RrxDataManagers
             // instead of with the stored touching profiles.
             if (RrxUtil.isElementCurvedWall(wallSurfaceData.Element))
             {
-                rrxCacheDoorData.OpeningBody.getTouchingProfiles(wallSurfaceData.GeoFace, rrxArray2, BodyTouchComputeMode.BTCM_FIXED, true);
+                rrxCacheDoorData.OpeningBody.getTouchingProfiles(wallSurfaceData.GeoFace, rrxArray2, BodyTouchComputeMode.kDefault, true);
             }
             else
             {
@@ -2026,7 +2026,7 @@ namespace Jalranix.RrxDataManagers
             for (int i = 0; i < subareaCount; i++)
             {
                 RrxSurfaceSubareaData rrxSurfaceSubareaData = wallSurfaceData.Subareas.getAt(i) as RrxSurfaceSubareaData;
-                if (rrxSurfaceSubareaData == null || rrxSurfaceSubareaData.Type != SurfaceType.ST_TWall || rrxSurfaceSubareaData.TouchingProfile == null)
+                if (rrxSurfaceSubareaData == null || rrxSurfaceSubareaData.Type != SurfaceType.kSubAreaAutomatic || rrxSurfaceSubareaData.TouchingProfile == null)
                 {
                     continue;
                 }
@@ -2267,7 +2267,7 @@ namespace Jalranix.RrxDataManagers
                     }
                     RrxWallFaceData result = null;
                     roomQuantityData.WallSurfaces.add(wallSurfaceData);
-                    resultStatus = roomQuantityData.addWallSurface(elem, null, SurfaceType.ST_ModelCurve, 0.0, num2, 0.0, null, null, true, true, ref result);
+                    resultStatus = roomQuantityData.addWallSurface(elem, null, SurfaceType.kSurfaceAreaAutomaticRoomSeparation, 0.0, num2, 0.0, null, null, true, true, ref result);
                     // The parent's quantity ids also receive the first id of the new entry,
                     // without duplicates.
                     if (result != null && result.QuantityIds.Count > 0 && result.ParentData != null && !result.ParentData.QuantityIds.Contains(result.QuantityIds[0]))
@@ -2373,7 +2373,7 @@ namespace Jalranix.RrxDataManagers
 
                     wallFaceData = new RrxWallFaceData();
                     wallFaceData.Elements.add(elem);
-                    wallFaceData.Type = SurfaceType.ST_WallFace;
+                    wallFaceData.Type = SurfaceType.kSurfaceAreaAutomatic;
                     wallFaceData.Area = num3;
                     wallFaceData.AreaWoReduction = num3;
                     // The face height is the vertical extent of the measuring box.
@@ -2401,7 +2401,7 @@ namespace Jalranix.RrxDataManagers
                         {
                             rrxRoomQuantityCalculationStyle = RrxRoomQuantityCalculationManager.instance().CurrentRoomQuantityCalculationStyle;
                         }
-                        if (rrxRoomQuantityCalculationStyle != null && rrxRoomQuantityCalculationStyle.CalculationRangeStyle.StructuralElementsOverrideMaterialsType == StructuralElementsOverrideMaterialsType.ESEO_AdaptedMaterials)
+                        if (rrxRoomQuantityCalculationStyle != null && rrxRoomQuantityCalculationStyle.CalculationRangeStyle.StructuralElementsOverrideMaterialsType == StructuralElementsOverrideMaterialsType.kOverride)
                         {
                             wallFaceData.MaterialsData.Materials.add(RrxSurfaceSubareaHiddenData.mCurrentData.FaceData.MaterialsData.Materials);
                             materialsAdapted = true;
@@ -2506,7 +2506,7 @@ namespace Jalranix.RrxDataManagers
                         // computation to fixed mode.
                         if (cacheWallData.BodyWithoutSubtractions.BoundingBox.RangeZ.Max > roomBody.BoundingBox.RangeZ.Max)
                         {
-                            bodyTouchComputeMode = BodyTouchComputeMode.BTCM_FIXED;
+                            bodyTouchComputeMode = BodyTouchComputeMode.kDefault;
                         }
                     }
                     else

@@ -45,15 +45,15 @@ public class RrxAlgorithmDetectRoomElements :
     // seven fixed steps. Example: 4 rooms give 27 steps.
     mStepNumber = a_RoomQuantityCalculationStyle.Selection.RoomSelection.Size * 5 + 7;
 
-    bool bSubtractAreaDiv = !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.Area) &&
+    bool bSubtractAreaDiv = !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kRoomCircumference) &&
                             !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kFloor) &&
                             !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kCeiling) &&
                             !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kWall);
 
-    bool bSubtractWallDiv = !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.Area) &&
+    bool bSubtractWallDiv = !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kRoomCircumference) &&
                             !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kFloor) &&
                             !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kCeiling) &&
-                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.Wall_Sub);
+                            !a_RoomQuantityCalculationStyle.CalculationRangeStyle.get_Calculate (RoomSurfaceType.kWall);
 
     // When none of the area-related quantities are calculated, two steps per room plus three fixed
     // steps are skipped. Example: 4 rooms reduce 27 to 16.
@@ -278,7 +278,7 @@ public class RrxAlgorithmDetectRoomElements :
           // If the T body lies inside the owner's box, a copy of the whole T body is used.
           // Otherwise the part of T outside the owner is used. Either way the new body is owned
           // here and must be disposed or stored.
-          if (eTOverlapsTOwner == RrxBodyInterferenceType.InBox)
+          if (eTOverlapsTOwner == RrxBodyInterferenceType.kBodiesInterfere)
             a_BodyOverlapTs = new RrxBody (a_CacheWallDataTs.Body);
           else
             a_BodyOverlapTs = a_CacheWallDataTs.Body.boolOper (a_CacheWallDataTOwner.Body, RrxBoolOperType.kBoolOperSubtract);

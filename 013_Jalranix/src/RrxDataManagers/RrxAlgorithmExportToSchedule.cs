@@ -104,7 +104,7 @@ namespace Jalranix.RrxDataManagers
           }
 
       // setParameters for export item number
-      using (theContext = new RrxPersistencyContext(PersistencyType.kSurface))
+      using (theContext = new RrxPersistencyContext(PersistencyType.kSchedule))
         using (surfaceContext = new RrxSurfacePersistencyContext(theContext))
         {
         resetProgressBar2(10, RrxUiConvertRmq.roomQuantityOperationString(ERoomQuantityOperations.eAlgorithmExportToSchedule));

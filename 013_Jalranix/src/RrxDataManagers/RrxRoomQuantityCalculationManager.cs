@@ -100,8 +100,8 @@ namespace Jalranix.RrxDataManagers
                 RrxMaterialsManager.instance().RoomMaterialStyleFamilyGroupDefaultFamily.resetProjectResource();
             RrxQuantityIdManager.instance().resetProjectResource();
             RrxParameterDefinitionShared parameterDefinition = null;
-            RrxParametersManager.instance().getDefinitionParameter(Parameters.kTextNoteType_Composed, ref parameterDefinition);
-            if (RrxParametersManager.instance().getDefinitionParameter(Parameters.kTextNoteType_ComputedByRoomGroup, ref parameterDefinition) == ResultStatus.kOk && parameterDefinition != null)
+            RrxParametersManager.instance().getDefinitionParameter(Parameters.kParRbiQuantityIdExtendedData, ref parameterDefinition);
+            if (RrxParametersManager.instance().getDefinitionParameter(Parameters.kParRbiQuantityIdExtendedData, ref parameterDefinition) == ResultStatus.kOk && parameterDefinition != null)
                 parameterDefinition.resetProjectResource();
             RrxScheduleParametersManager.instance().resetProjectResource();
 
@@ -878,7 +878,7 @@ namespace Jalranix.RrxDataManagers
             }
             RrxQuantityIdManager.instance().setCultureToProjectResource(culture);
             parameterDefinition = null;
-            if (RrxParametersManager.instance().getDefinitionParameter(Parameters.kTextNoteType_ComputedByRoomGroup, ref parameterDefinition) == ResultStatus.kOk && parameterDefinition != null && projectResourceManager != null)
+            if (RrxParametersManager.instance().getDefinitionParameter(Parameters.kParRbiQuantityIdExtendedData, ref parameterDefinition) == ResultStatus.kOk && parameterDefinition != null && projectResourceManager != null)
                 parameterDefinition.setCultureToProjectResource(culture);
             RrxScheduleParametersManager.instance().setCultureToProjectResource(culture);
             return ResultStatus.kOk;

@@ -53,7 +53,7 @@ namespace Jalranix.RrxDataManagers
             if (materialSpecialty == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             // Only the type name is accepted for an ElementId value; every other parameter returns
             // kFalse.
-            if (param != Jalranix.RrxEnums.Parameters.kRoomMaterial_TypeName) { return Jalranix.RrxEnums.ResultStatus.kNotFound; }
+            if (param != Jalranix.RrxEnums.Parameters.kRbiScheduleMaterialId) { return Jalranix.RrxEnums.ResultStatus.kNotFound; }
             // The definitions are loaded lazily on the first set. If the group was missing, the
             // array stays empty and loading is tried again on every call.
             if (mParameterDefinitions.size() == 0)
@@ -61,11 +61,9 @@ namespace Jalranix.RrxDataManagers
                 // create size
                 initParameterDefinitions();
             }
-            // The index is the enum offset from kRoomMaterial_CompletePaint, which matches the
-            // order initParameterDefinitions fills the array in. This holds only while every
-            // parameter handled here falls inside the
-            // CompletePaint..CompletePaintTrimPaintProductId range.
-            Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int)param - (int)Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint) as Jalranix.RrxParameters.RrxParameterDefinition;
+            // The index is the enum offset from the first schedule parameter, which matches the
+            // order initParameterDefinitions fills the array in.
+            Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int)param - (int)Jalranix.RrxEnums.Parameters.kRbiScheduleQuantityElementId) as Jalranix.RrxParameters.RrxParameterDefinition;
             if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             return (pParamDef.setParameter(materialSpecialty, val));
         }
@@ -78,21 +76,23 @@ namespace Jalranix.RrxDataManagers
             // parameter returns kFalse without touching the element.
             switch (param)
             {
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_MaterialThickness:
-                case Jalranix.RrxEnums.Parameters.kRoomBase_Height:
-                case Jalranix.RrxEnums.Parameters.kRoomBase_HeightVariation:
-                case Jalranix.RrxEnums.Parameters.kRoomBase_HeightVariationFactor:
-                case Jalranix.RrxEnums.Parameters.kRoom_Height:
-                case Jalranix.RrxEnums.Parameters.kRoom_HeightVariation:
-                case Jalranix.RrxEnums.Parameters.kRoomBase_Length:
-                case Jalranix.RrxEnums.Parameters.kRoomBase_Waste:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleHeightDepth:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleDiameter:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleSurfaceNet:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleSurfaceGross:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleSurfaceVob:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleMeasurements:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleInnerReveals:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleThresholdArea:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleCount:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleLengthWidth:
                     if (mParameterDefinitions.size() == 0)
                     {
                         // create size
                         initParameterDefinitions();
                     }
                     // Same offset indexing as the ElementId overload.
-                    Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int) param - (int)Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint) as Jalranix.RrxParameters.RrxParameterDefinition;
+                    Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int) param - (int)Jalranix.RrxEnums.Parameters.kRbiScheduleQuantityElementId) as Jalranix.RrxParameters.RrxParameterDefinition;
                     if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
                     return (pParamDef.setParameter(materialSpecialty, val));
                 default:
@@ -106,19 +106,18 @@ namespace Jalranix.RrxDataManagers
             if (materialSpecialty == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             switch (param)
             {
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_BowedWalls:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_Pattern:
-                case Jalranix.RrxEnums.Parameters.kRoomBase_tangentTreatment:
-                case Jalranix.RrxEnums.Parameters.kRoomBase_MaterialCategory:
-                case Jalranix.RrxEnums.Parameters.kRoomBase_Pattern:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleQuantityElementId:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleHostElementId:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleHostFaceId:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleRoomId:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleQuantityId:
                     if (mParameterDefinitions.size() == 0)
                     {
                         // create size
                         initParameterDefinitions();
                     }
                     // Same offset indexing as the ElementId overload.
-                    Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int)param - (int)Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint) as Jalranix.RrxParameters.RrxParameterDefinition;
+                    Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int)param - (int)Jalranix.RrxEnums.Parameters.kRbiScheduleQuantityElementId) as Jalranix.RrxParameters.RrxParameterDefinition;
                     if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
                     return (pParamDef.setParameter(materialSpecialty, val));
                 default:
@@ -132,32 +131,31 @@ namespace Jalranix.RrxDataManagers
             if (materialSpecialty == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             switch (param)
             {
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_Project_StyleName:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CWStyleName:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CWStyleDescription:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_SpecTypeName:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_SpecTypeDescription:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_WallCoveringBaseName:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_WallCoveringBaseColor:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_WallCoveringBaseSnippetId:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_WallCoveringBaseType:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_WallCoveringBasePattern:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintWallPaintName:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintWallPaintBrand:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintWallPaintProductId:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintCeilingPaintName:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintCeilingPaintBrand:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintCeilingPaintProductId:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintTrimPaintName:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintTrimPaintBrand:
-                case Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintTrimPaintProductId:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleHostElementName:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleMainCategory:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleSubcategory:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleMaterialFinishing:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleRoomNumber:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleRoomName:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleRoomGroup:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleRoomCategory:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleRoomLevel:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleHostElementSurfaceName:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleSubareaName:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleSubareaSurfaceName:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleQuantityType:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleQuantityDetectionType:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleComments:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleDescription:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleProject:
+                case Jalranix.RrxEnums.Parameters.kRbiScheduleLink:
                     if (mParameterDefinitions.size() == 0)
                     {
                         // create size
                         initParameterDefinitions();
                     }
                     // Same offset indexing as the ElementId overload.
-                    Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int)param - (int)Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint) as Jalranix.RrxParameters.RrxParameterDefinition;
+                    Jalranix.RrxParameters.RrxParameterDefinition pParamDef = mParameterDefinitions.getAt((int)param - (int)Jalranix.RrxEnums.Parameters.kRbiScheduleQuantityElementId) as Jalranix.RrxParameters.RrxParameterDefinition;
                     if (pParamDef == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
                     return (pParamDef.setParameter(materialSpecialty, val));
                 default:
@@ -181,9 +179,9 @@ namespace Jalranix.RrxDataManagers
             Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kRoombookSchedule);
             if (pGroup != null)
             {
-                // The loop relies on the enum being contiguous from CompletePaint to
-                // CompletePaintTrimPaintProductId; array index i corresponds to CompletePaint + i.
-                for (Jalranix.RrxEnums.Parameters param = Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint; param <= Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintTrimPaintProductId; param++)
+                // The loop relies on the schedule parameters being contiguous from the first to the
+                // last one; array index i corresponds to the first + i.
+                for (Jalranix.RrxEnums.Parameters param = Jalranix.RrxEnums.Parameters.kRbiScheduleQuantityElementId; param <= Jalranix.RrxEnums.Parameters.kRbiScheduleLink; param++)
                 {
                     Jalranix.RrxParameters.RrxParameterDefinition pDefinition = pGroup.get_ItemById(param); // no dynamic_cast, this is a container normally
                     // Null definitions are added as well, so the positions stay aligned with the
@@ -201,7 +199,7 @@ namespace Jalranix.RrxDataManagers
             Jalranix.RrxParameters.RrxParameterDefinitionGroup pGroup = Jalranix.RrxParameters.RrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(Jalranix.RrxEnums.ParameterGroups.kRoombookSchedule);
             if (pGroup == null) { return Jalranix.RrxEnums.ResultStatus.kNullReference; }
             // Parameters that are not shared definitions are skipped silently.
-            for (Jalranix.RrxEnums.Parameters param = Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint; param <= Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintTrimPaintProductId; param++)
+            for (Jalranix.RrxEnums.Parameters param = Jalranix.RrxEnums.Parameters.kRbiScheduleQuantityElementId; param <= Jalranix.RrxEnums.Parameters.kRbiScheduleLink; param++)
             {
                 Jalranix.RrxParameters.RrxParameterDefinitionShared pDefinition = pGroup.get_ItemById(param) as Jalranix.RrxParameters.RrxParameterDefinitionShared; // no dynamic_cast, this is a container normally
                 if (pDefinition != null)
@@ -222,7 +220,7 @@ namespace Jalranix.RrxDataManagers
             // The culture is set on the group first and then on each shared definition in the
             // range.
             pGroup.setCultureToProjectResource(culture);
-            for (Jalranix.RrxEnums.Parameters param = Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaint; param <= Jalranix.RrxEnums.Parameters.kRoomMaterial_CompletePaintTrimPaintProductId; param++)
+            for (Jalranix.RrxEnums.Parameters param = Jalranix.RrxEnums.Parameters.kRbiScheduleQuantityElementId; param <= Jalranix.RrxEnums.Parameters.kRbiScheduleLink; param++)
             {
                 Jalranix.RrxParameters.RrxParameterDefinitionShared pDefinition = pGroup.get_ItemById(param) as Jalranix.RrxParameters.RrxParameterDefinitionShared; // no dynamic_cast, this is a container normally
                 if (pDefinition != null)
@@ -240,45 +238,46 @@ namespace Jalranix.RrxDataManagers
         public ResultStatus checkDefinitionParameter()
         {
             List<Parameters> params_to_init = new List<Parameters>();
-            params_to_init.Add(Parameters.kRoomMaterial_SpecTypeName);
-            params_to_init.Add(Parameters.kRoomMaterial_TypeName);
-            params_to_init.Add(Parameters.kRoomBase_HeightVariationFactor);
-            params_to_init.Add(Parameters.kRoom_Height);
-            params_to_init.Add(Parameters.kRoomMaterial_CompletePaintWallPaintBrand);
-            params_to_init.Add(Parameters.kRoomMaterial_MaterialThickness);
-            params_to_init.Add(Parameters.kRoomBase_Height);
-            params_to_init.Add(Parameters.kRoomBase_HeightVariation);
-            params_to_init.Add(Parameters.kRoomBase_Length);
-            params_to_init.Add(Parameters.kRoomBase_Waste);
-            params_to_init.Add(Parameters.kRoomBase_Pattern);
-            params_to_init.Add(Parameters.kRoomMaterial_Project_StyleName);
-            params_to_init.Add(Parameters.kRoomMaterial_CompletePaintCeilingPaintBrand);
-            params_to_init.Add(Parameters.kRoomMaterial_CompletePaintCeilingPaintProductId);
-            params_to_init.Add(Parameters.kRoomMaterial_CompletePaintTrimPaintName);
-            params_to_init.Add(Parameters.kRoomMaterial_CWStyleName);
-            params_to_init.Add(Parameters.kRoomMaterial_CWStyleDescription);
-            params_to_init.Add(Parameters.kRoomMaterial_SpecTypeDescription);
-            params_to_init.Add(Parameters.kRoomMaterial_WallCoveringBaseName);
-            params_to_init.Add(Parameters.kRoomMaterial_CompletePaintWallPaintProductId);
-            params_to_init.Add(Parameters.kRoomMaterial_CompletePaintCeilingPaintName);
-            params_to_init.Add(Parameters.kRoomMaterial_WallCoveringBaseColor);
-            params_to_init.Add(Parameters.kRoomMaterial_WallCoveringBaseSnippetId);
-            params_to_init.Add(Parameters.kRoomMaterial_WallCoveringBaseType);
-            params_to_init.Add(Parameters.kRoomMaterial_CompletePaintWallPaintName);
-            params_to_init.Add(Parameters.kRoomMaterial_WallCoveringBasePattern);
-            params_to_init.Add(Parameters.kRoomBase_MaterialCategory);
-            params_to_init.Add(Parameters.kRoomBase_tangentTreatment);
-            params_to_init.Add(Parameters.kRoomMaterial_BowedWalls);
-            params_to_init.Add(Parameters.kRoomMaterial_Pattern);
-            params_to_init.Add(Parameters.kRoomMaterial_CompletePaint);
-            params_to_init.Add(Parameters.kRoomMaterial_CompletePaintTrimPaintBrand);
-            params_to_init.Add(Parameters.kRoomMaterial_CompletePaintTrimPaintProductId);
+            params_to_init.Add(Parameters.kRbiScheduleQuantityElementId);
+            params_to_init.Add(Parameters.kRbiScheduleHostElementId);
+            params_to_init.Add(Parameters.kRbiScheduleHostFaceId);
+            params_to_init.Add(Parameters.kRbiScheduleHostElementName);
+            params_to_init.Add(Parameters.kRbiScheduleMainCategory);
+            params_to_init.Add(Parameters.kRbiScheduleSubcategory);
+            params_to_init.Add(Parameters.kRbiScheduleMaterialFinishing);
+            params_to_init.Add(Parameters.kRbiScheduleRoomNumber);
+            params_to_init.Add(Parameters.kRbiScheduleRoomName);
+            params_to_init.Add(Parameters.kRbiScheduleRoomGroup);
+            params_to_init.Add(Parameters.kRbiScheduleRoomCategory);
+            params_to_init.Add(Parameters.kRbiScheduleRoomLevel);
+            params_to_init.Add(Parameters.kRbiScheduleRoomId);
+            params_to_init.Add(Parameters.kRbiScheduleQuantityId);
+            params_to_init.Add(Parameters.kRbiScheduleMaterialId);
+            params_to_init.Add(Parameters.kRbiScheduleHostElementSurfaceName);
+            params_to_init.Add(Parameters.kRbiScheduleSubareaName);
+            params_to_init.Add(Parameters.kRbiScheduleSubareaSurfaceName);
+            params_to_init.Add(Parameters.kRbiScheduleQuantityType);
+            params_to_init.Add(Parameters.kRbiScheduleQuantityDetectionType);
+            params_to_init.Add(Parameters.kRbiScheduleHeightDepth);
+            params_to_init.Add(Parameters.kRbiScheduleDiameter);
+            params_to_init.Add(Parameters.kRbiScheduleSurfaceNet);
+            params_to_init.Add(Parameters.kRbiScheduleSurfaceGross);
+            params_to_init.Add(Parameters.kRbiScheduleSurfaceVob);
+            params_to_init.Add(Parameters.kRbiScheduleMeasurements);
+            params_to_init.Add(Parameters.kRbiScheduleInnerReveals);
+            params_to_init.Add(Parameters.kRbiScheduleThresholdArea);
+            params_to_init.Add(Parameters.kRbiScheduleComments);
+            params_to_init.Add(Parameters.kRbiScheduleDescription);
+            params_to_init.Add(Parameters.kRbiScheduleCount);
+            params_to_init.Add(Parameters.kRbiScheduleLengthWidth);
+            params_to_init.Add(Parameters.kRbiScheduleProject);
+            params_to_init.Add(Parameters.kRbiScheduleLink);
 
-            // For the Gasa standard, room height variation is inserted at position 4, which shifts
+            // For the international standard, the height is inserted at position 4 again, which shifts
             // every later entry in the creation order by one.
-            if ( RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject == RoomBookStandard.kRoomBookStandardGasa )
+            if ( RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject == RoomBookStandard.kInternational )
             {
-                params_to_init.Insert(4, Parameters.kRoom_HeightVariation);
+                params_to_init.Insert(4, Parameters.kRbiScheduleHeightDepth);
             }
 
 

@@ -290,7 +290,7 @@ namespace Jalranix.RrxUi
 
             // Only kRomsDeu2004 gets the German description; every other standard shows the
             // international text.
-            if (RrxUiConvertRmq.stringToStandard(mComboBoxStandard.Text) == RrxEnums.RoomBookStandard.kRomsDeu2004)
+            if (RrxUiConvertRmq.stringToStandard(mComboBoxStandard.Text) == RrxEnums.RoomBookStandard.kDeu)
             {
                 txtStandardDescription.Text = theResourceManager.getString("Standard_PropDeuDetailed");
                 return;

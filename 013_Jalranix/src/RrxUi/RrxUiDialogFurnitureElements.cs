@@ -145,7 +145,7 @@ namespace Jalranix.RrxUi
             // Unknown marks the end of the range and gets no list entry. The list is filled from
             // the first type in order, so item index equals (int)ft, and every other method
             // depends on that mapping.
-            for (FurnitureType ft = FurnitureType.Arm_Chair; ft < FurnitureType.kInvalid; ft++)
+            for (FurnitureType ft = FurnitureType.kFirst; ft < FurnitureType.kInvalid; ft++)
             {
                 // Items are only ever added here, so this should run once per dialog; a second
                 // call would append a duplicate set of entries.
@@ -469,7 +469,7 @@ namespace Jalranix.RrxUi
             // Writes every checkbox back into the style on OK only, so Cancel leaves
             // m_CurrentCalculationType unchanged. Index (int)ft relies on the same order used in
             // setDataToDialog.
-            for (FurnitureType ft = FurnitureType.Arm_Chair; ft < FurnitureType.kInvalid; ft++)
+            for (FurnitureType ft = FurnitureType.kFirst; ft < FurnitureType.kInvalid; ft++)
             {
                 var value = mCheckListFurnitureElements.GetItemChecked((int)ft);
                 m_CurrentCalculationType.CalculationRangeStyle[ft] = value;

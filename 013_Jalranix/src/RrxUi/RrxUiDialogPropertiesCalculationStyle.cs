@@ -223,7 +223,7 @@ namespace Jalranix.RrxUi
                             {
                                 // The selection button is put back to editable after the subdialog
                                 // closes.
-                                propertyButton.Value.set_Status(RrxEnums.PropertyStatus.kEditable, true);
+                                propertyButton.Value.set_Status(RrxEnums.PropertyStatus.kUiTextBoxBtnEnableButton, true);
 
                                 RrxRoomQuantitySelectionData roomQuantitySelectionData = mDialogRoomSelection.Data as RrxRoomQuantitySelectionData;
 
@@ -246,13 +246,13 @@ namespace Jalranix.RrxUi
                                     {
                                         RrxUtil.copy(selectedRooms, roomQuantitySelectionData.Rooms);
 
-                                        bool bSelectionChanged = mSelectedRooms.compare(selectedRooms) != RrxEnums.CompareStatus.kSame;
+                                        bool bSelectionChanged = mSelectedRooms.compare(selectedRooms) != RrxEnums.CompareStatus.kEquals;
 
                                         if (!bSelectionChanged)
                                         {
                                             RrxUtil.copy(selectedRoomGroups, roomQuantitySelectionData.RoomGroups);
 
-                                            bSelectionChanged = mSelectedRoomGroups.compare(selectedRoomGroups) != RrxEnums.CompareStatus.kSame;
+                                            bSelectionChanged = mSelectedRoomGroups.compare(selectedRoomGroups) != RrxEnums.CompareStatus.kEquals;
                                         }
 
                                         // A different room or room group selection makes earlier
@@ -379,7 +379,7 @@ namespace Jalranix.RrxUi
                     // results are marked as calculated and the project uses the new version;
                     // results and output start disabled on both paths until the skip box is
                     // checked or a value is set.
-                    if (calcStyle.RoomQuantityDataArray.size() != 0 && calcStyle.CalculationUpdated && calcStyle.ProjectVersion == RrxEnums.ProjectVersion.New)
+                    if (calcStyle.RoomQuantityDataArray.size() != 0 && calcStyle.CalculationUpdated && calcStyle.ProjectVersion == RrxEnums.ProjectVersion.kRBI2012)
                     {
                         mCmbSkipCalculation.Enabled = true;
 
@@ -668,7 +668,7 @@ namespace Jalranix.RrxUi
 
                     mButtonCompute.Enabled = true;
 
-                    if (calcStyle.RoomQuantityDataArray.size() != 0 && calcStyle.CalculationUpdated && calcStyle.ProjectVersion == RrxEnums.ProjectVersion.New)
+                    if (calcStyle.RoomQuantityDataArray.size() != 0 && calcStyle.CalculationUpdated && calcStyle.ProjectVersion == RrxEnums.ProjectVersion.kRBI2012)
                     {
                         if (calcStyle.Updated)
                         {
@@ -877,7 +877,7 @@ namespace Jalranix.RrxUi
             parameter = null;
 
             //Warning from RrxBC v. 19.0.302: Old dictionary will be deleted
-            if (RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject == RrxEnums.RoomBookStandard.NewRoomBook)
+            if (RrxRoomQuantityCalculationManager.instance().RoomBookStandardByProject == RrxEnums.RoomBookStandard.kInternational)
             {
                 // Merging happens only for the new room book standard and only when the project
                 // information still holds the old dictionary parameter.
@@ -886,7 +886,7 @@ namespace Jalranix.RrxUi
                 if (parameter != null)
                 {
                     //******convert the parameter value to RrxDictionaryBaseData, then copy to the calculation style*******
-                    RrxDictionaryBaseData fromData = RrxDictionaryManager.instance().getDictionary("DACH_DICTIONARY_RMQ_CALCULATION_STYLE", (int)RrxEnums.RoomBookStandard.NewRoomBook);
+                    RrxDictionaryBaseData fromData = RrxDictionaryManager.instance().getDictionary("DACH_DICTIONARY_RMQ_CALCULATION_STYLE", (int)RrxEnums.RoomBookStandard.kInternational);
 
                     if (fromData != null)
                     {

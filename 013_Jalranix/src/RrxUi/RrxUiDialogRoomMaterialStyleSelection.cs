@@ -178,8 +178,8 @@ namespace Jalranix.RrxUi
               {
                 // Set criteria data
                 highlightContext.ViewId.setElement(Jalranix.RrxUtils.RrxContext.currentContext().view());
-                highlightContext.HighlightMethod = HighlightMethod.kHalftone;
-                highlightContext.HatchDetailLevel = HatchDetailLevel.kCouldBeVisible;
+                highlightContext.HighlightMethod = HighlightMethod.kElement;
+                highlightContext.HatchDetailLevel = HatchDetailLevel.kOnlyOuterContour;
                 // Visibility is not checked, so rooms hidden in the view are still passed to the
                 // highlight.
                 highlightContext.CheckViewVisibility = false;
@@ -218,7 +218,7 @@ namespace Jalranix.RrxUi
     public virtual RrxEnums.ResultStatus onPropertyEvent(Control ctrl, object obj, PropertyEvent propEvent, ref object result)
     {
       // Highlight Button event
-      if (propEvent == PropertyEvent.kButtonClicked && (MenuItems)obj == MenuItems.kHighlight)
+      if (propEvent == PropertyEvent.kMenuItemStart && (MenuItems)obj == MenuItems.kHighlight)
       {
         btnRoomHighlight_Click(this, null);
       }

@@ -238,9 +238,9 @@ namespace Jalranix.RrxUi
                         // A room selection is added only for the two room-based section box modes
                         // and only if at least one subarea was selected.
                         if (context.IsolateAndSectionBox ==
-                            IsolateAndSectionBox.kSectionBoxLowRoom ||
+                            IsolateAndSectionBox.kRoomIsolateAndSectionBox ||
                             context.IsolateAndSectionBox ==
-                            IsolateAndSectionBox.kSectionBoxOneRoom)
+                            IsolateAndSectionBox.kRoomSectionBoxOnly)
                         {
                             if (rrxRoomQuantityData != null)
                             {
@@ -564,7 +564,7 @@ namespace Jalranix.RrxUi
             if (Module1.ly == false)
                 return ResultStatus.kOk;
 
-            if ( propEvent == PropertyEvent.kPropertyItemMenuClick )
+            if ( propEvent == PropertyEvent.kMenuItemStart )
             {
                 MenuItems index = (MenuItems)obj;
                 if (index == MenuItems.kAdd)
@@ -604,7 +604,7 @@ namespace Jalranix.RrxUi
 
             }
             else
-            if ( propEvent == PropertyEvent.kPropertyItemRefresh )
+            if ( propEvent == PropertyEvent.kMenuItemFinish )
             {
                 MenuItems index = (MenuItems)obj;
                 if (index == MenuItems.kDelete)
@@ -613,7 +613,7 @@ namespace Jalranix.RrxUi
                 }
             }
             else
-            if ( propEvent == PropertyEvent.kPropertyItemValueChanged )
+            if ( propEvent == PropertyEvent.kPropertyModified )
             {
                 RrxPropertyBase property = obj as RrxPropertyBase;
                 if (property == null)
@@ -1072,7 +1072,7 @@ namespace Jalranix.RrxUi
                         RrxFaceData componentData = null;
 
                         parentWallSubArea = RrxFaceData.getSubAreaByElementAndType(
-                            faceArray, elem, SurfaceType.kByElement ) as
+                            faceArray, elem, SurfaceType.kSubAreaByObject ) as
                             RrxWallSurfaceSubareaData;
                         // Picked faces of the same element are grouped under one kByElement parent
                         // row. That parent is created only for the first face picked on the
@@ -1084,7 +1084,7 @@ namespace Jalranix.RrxUi
                                 null,
                                 elem,
                                 null,
-                                SurfaceType.kByElement,
+                                SurfaceType.kSubAreaByObject,
                                 faceArea,
                                 height,
                                 depth,
@@ -1122,7 +1122,7 @@ namespace Jalranix.RrxUi
                                 wallFace,
                                 elem,
                                 null,
-                                SurfaceType.kSubAreaNonBasic,
+                                SurfaceType.kSubAreaAutomatic,
                                 faceArea,
                                 height,
                                 depth,
@@ -1158,7 +1158,7 @@ namespace Jalranix.RrxUi
                     RrxSurfaceSubareaData subArea = null;
                     subArea = faceArray.getAt( 0 ) as RrxSurfaceSubareaData;
                     parentSlabSubArea = RrxFaceData.getSubAreaByElementAndType(
-                        faceArray, elem, SurfaceType.kByElement ) as
+                        faceArray, elem, SurfaceType.kSubAreaByObject ) as
                         RrxFloorSlabSurfaceSubareaData;
                     if ( parentSlabSubArea == null )
                     {
@@ -1167,7 +1167,7 @@ namespace Jalranix.RrxUi
                             null,
                             elem,
                             null,
-                            SurfaceType.kByElement,
+                            SurfaceType.kSubAreaByObject,
                             faceArea,
                             profileWidth,
                             profileDepth,
@@ -1209,7 +1209,7 @@ namespace Jalranix.RrxUi
                             subArea.ParentData,
                             elem,
                             null,
-                            SurfaceType.kSubAreaNonBasic,
+                            SurfaceType.kSubAreaAutomatic,
                             faceArea,
                             profileWidth,
                             profileDepth,
@@ -1272,7 +1272,7 @@ namespace Jalranix.RrxUi
                 // isManual ends up true as soon as any selected row is of a type other than kUser,
                 // so rows added by hand alone are never highlighted.
                 if (sub != null)
-                    isManual = (sub.Type == SurfaceType.kUser)
+                    isManual = (sub.Type == SurfaceType.kSubAreaNumerical)
                                ? isManual
                                : true;
             }
@@ -1417,7 +1417,7 @@ namespace Jalranix.RrxUi
                             // The area is converted as a value in feet, so sumOfAreas is taken to
                             // be in internal feet-based units.
                             RrxUtilDb.unitConverter.toString(
-                                Jalranix.RrxEnums.Units.kFeet, sumOfAreas, ref strNew );
+                                Jalranix.RrxEnums.Units.kLength, sumOfAreas, ref strNew );
 
                             property.setValueCurrent(strNew);
                         }
@@ -1699,7 +1699,7 @@ namespace Jalranix.RrxUi
                         if (subArea2 != null)
                         {
                             if (subArea2.IsAutomatic == false &&
-                                subArea2.Type != SurfaceType.kByElementMain)
+                                subArea2.Type != SurfaceType.kSubAreaByObjectMain)
                             {
                                 hasManual = true;
                             }
@@ -1708,7 +1708,7 @@ namespace Jalranix.RrxUi
                                 // Only a kByElementMain row sets this flag; once true it stays
                                 // true for the rest of the loop.
                                 isNotTootheSelectionCeiling =
-                                    subArea2.Type != SurfaceType.kByElementMain
+                                    subArea2.Type != SurfaceType.kSubAreaByObjectMain
                                     ? isNotTootheSelectionCeiling : true;
 
                                 // Automatic and kByElementMain rows are taken out of the deletion
@@ -1724,7 +1724,7 @@ namespace Jalranix.RrxUi
                             // A kSubAreaNonBasic row is a child of a kByElement parent, so its
                             // parent's quantity ids and the grid have to be refreshed after the
                             // loop.
-                            if (subArea2.Type == SurfaceType.kSubAreaNonBasic)
+                            if (subArea2.Type == SurfaceType.kSubAreaAutomatic)
                             {
                                 needToRefreshPropertyGrid = true;
                                 continue;
@@ -1782,7 +1782,7 @@ namespace Jalranix.RrxUi
                                     as RrxSurfaceSubareaData;
 
                             if ( subAreaParent == null ||
-                                 subAreaParent.Type != SurfaceType.kByElement)
+                                 subAreaParent.Type != SurfaceType.kSubAreaByObject)
                                 continue;
 
                             bool deleted = true;
@@ -1949,10 +1949,10 @@ namespace Jalranix.RrxUi
                             subArea.getMaterialNames(ref materialResetString);
 
                             bool needParentResetMaterials = false;
-                            if (subArea.Type == SurfaceType.kMain ||
-                                subArea.Type == SurfaceType.kByElementMain)
+                            if (subArea.Type == SurfaceType.kSubAreaAutomaticMain ||
+                                subArea.Type == SurfaceType.kSubAreaByObjectMain)
                                 needParentResetMaterials = true;
-                            if (subArea.Type != SurfaceType.kByElementMain)
+                            if (subArea.Type != SurfaceType.kSubAreaByObjectMain)
                                 test = -1;
 
                             if (needParentResetMaterials == true)
@@ -2016,7 +2016,7 @@ namespace Jalranix.RrxUi
                     // a quantity id are attached to them below.
                     RrxWallFaceData.createSubarea(
                         columnD, null, null, null,
-                        SurfaceType.kUser, 0, 0, 0,
+                        SurfaceType.kSubAreaNumerical, 0, 0, 0,
                         YesNo.kNo, descrSubArea, null, ref wallSubArea);
                     result = wallSubArea;
                     break;
@@ -2025,7 +2025,7 @@ namespace Jalranix.RrxUi
                     RrxFloorSlabSurfaceSubareaData floorSubArea = null;
                     RrxSlabFaceData.addSubarea(
                         columnD, null, null, null,
-                        SurfaceType.kUser, 0, 0, 0, 0,
+                        SurfaceType.kSubAreaNumerical, 0, 0, 0, 0,
                         YesNo.kNo, descrSubArea, null, ref floorSubArea);
 
                     result = floorSubArea;
@@ -2035,7 +2035,7 @@ namespace Jalranix.RrxUi
                     RrxFloorSlabSurfaceSubareaData ceilingSubArea = null;
                     RrxSlabFaceData.addSubarea(
                         columnD, null, null, null,
-                        SurfaceType.kUser, 0, 0, 0, 0,
+                        SurfaceType.kSubAreaNumerical, 0, 0, 0, 0,
                         YesNo.kNo, descrSubArea, null, ref ceilingSubArea);
 
                     result = ceilingSubArea;

@@ -495,7 +495,7 @@ namespace Jalranix.RrxUi
                                 {
                                     materialNames = resourceManager.getString("Str_Material_NotAvailable");
                                 }
-                                mGrdQuatities.setMultiEditValue(mPropertyStringButton, materialNames, ControlEvent.kText, 1);
+                                mGrdQuatities.setMultiEditValue(mPropertyStringButton, materialNames, ControlEvent.kPropertyGridViewCellEndEdit, 1);
                                 using (dataArray = new RrxArray())
                                 {
                                     mGrdQuatities.getSelectedData(getCurrentDataForGrid(false), dataArray);
@@ -572,7 +572,7 @@ namespace Jalranix.RrxUi
 
         public virtual ResultStatus onPropertyEvent(System.Windows.Forms.Control ctrl, object obj, PropertyEvent propEvent, ref object result)
         {
-            if (propEvent == PropertyEvent.kButton)
+            if (propEvent == PropertyEvent.kMenuItemStart)
             {
                 MenuItems poMenuItem = (MenuItems)obj;
                 if (poMenuItem == MenuItems.kAddSelection)
@@ -599,7 +599,7 @@ namespace Jalranix.RrxUi
                     doDeleteMaterialOverrides();
                 }
             }
-            else if (propEvent == PropertyEvent.kMessage)
+            else if (propEvent == PropertyEvent.kMenuItemFinish)
             {
                 if ((MenuItems)obj == MenuItems.kDelete)
                 {
@@ -608,7 +608,7 @@ namespace Jalranix.RrxUi
                     updateSurfaceData(false);
                 }
             }
-            else if (propEvent == PropertyEvent.kTextChanged)
+            else if (propEvent == PropertyEvent.kPropertyModified)
             {
                 if (Module1.lz)
                 {
@@ -822,7 +822,7 @@ namespace Jalranix.RrxUi
         {
             List<ElementId> toShowIds = new List<ElementId>();
             View view = getSelectedView();
-            if (mHighlightContext.HighlightMode == HighlightMode.kHatches)
+            if (mHighlightContext.HighlightMode == HighlightMode.kFill)
             {
                 this.toggleFillHatch(true);
             }
@@ -2350,7 +2350,7 @@ namespace Jalranix.RrxUi
                     }
                     if (bHasData || outArray.Size > 0)
                     {
-                        if (mHighlightContext.HighlightMode == HighlightMode.kHatches && RrxAlgorithmHighlight.mHatchInstance != null && viewElements.Contains(RrxAlgorithmHighlight.mHatchInstance.Id))
+                        if (mHighlightContext.HighlightMode == HighlightMode.kFill && RrxAlgorithmHighlight.mHatchInstance != null && viewElements.Contains(RrxAlgorithmHighlight.mHatchInstance.Id))
                         {
                             outArray.Append(RrxAlgorithmHighlight.mHatchInstance);
                         }
@@ -3695,7 +3695,7 @@ namespace Jalranix.RrxUi
         private void mCmbHighlightMode_SelectedIndexChanged(object sender, EventArgs e)
         {
             updateHighlightOnPreviewControl(true, false);
-            bool flag = RrxUiConvert.stringToHighlightMode(mCmbHighlightMode.Text) != HighlightMode.kHatches;
+            bool flag = RrxUiConvert.stringToHighlightMode(mCmbHighlightMode.Text) != HighlightMode.kFill;
             this.mTrack.Enabled = flag;
             this.lblTrackLess.Enabled = flag;
             this.lblTrackMore.Enabled = flag;

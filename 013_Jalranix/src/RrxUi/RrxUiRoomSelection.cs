@@ -232,8 +232,8 @@ namespace Jalranix.RrxUi
                 if (hcontext.hasSelection())
                 {
                     hcontext.ViewId.setElement(RrxContext.currentContext().view());
-                    hcontext.HighlightMethod = Jalranix.RrxEnums.HighlightMethod.kFill;
-                    hcontext.HatchDetailLevel = Jalranix.RrxEnums.HatchDetailLevel.kDetailFineHS;
+                    hcontext.HighlightMethod = Jalranix.RrxEnums.HighlightMethod.kArea;
+                    hcontext.HatchDetailLevel = Jalranix.RrxEnums.HatchDetailLevel.kHatchDensity9;
                     // Highlighting is done without first checking visibility in the view.
                     hcontext.CheckViewVisibility = false; 
                     // do the highlight.
@@ -338,7 +338,7 @@ namespace Jalranix.RrxUi
             // make sure the proper data is received
             if (null != propertyGridView && null != lProp && false == mbUpdatingUi)
             {
-                if (Jalranix.RrxEnums.ControlEvent.kValueChanged == @event)
+                if (Jalranix.RrxEnums.ControlEvent.kPropertyGridViewCellEndEdit == @event)
                 {
                     if (propertyGridView.Name == grdRooms.Name)
                     {

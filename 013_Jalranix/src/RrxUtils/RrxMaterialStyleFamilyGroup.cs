@@ -79,7 +79,7 @@ namespace Jalranix.RrxUtils
             /*
              * Need full compatibility in one of the cultures to accept the family.
              */
-            for (Culture c = Culture.DACH_ENGLISH; c <= Culture.INTERNATIONAL_CHINESE; ++c)
+            for (Culture c = Culture.kFirst; c <= Culture.kLast; ++c)
             {
                 if (isFamilyParamsCompatibleWithTheGroupInCulture(familySymbol, c))
                 {

@@ -135,7 +135,7 @@ namespace Jalranix.RrxData.RrxDeu
 
         public override ResultStatus process(ProcessType processType, object data)
         {
-            if (processType == ProcessType.kGetDataTypeToShow || processType == ProcessType.kGetDataTypeToConfigure)
+            if (processType == ProcessType.kListNameAndID || processType == ProcessType.kListNameAndID)
             {
                 RrxIntIntId myStrings = data as RrxIntIntId;
 

@@ -420,7 +420,7 @@ namespace Jalranix.RrxData.RrxDeu
     {
       switch (processType)
       {
-        case Jalranix.RrxEnums.ProcessType.kPropertyValidation:
+        case Jalranix.RrxEnums.ProcessType.kIsValid:
 
           // This checks the raw stored value against 0..1,000,000 inclusive with no unit scaling,
           // unlike the scaled bound used in the dialog validator.
