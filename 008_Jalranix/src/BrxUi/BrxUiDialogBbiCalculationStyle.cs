@@ -52,16 +52,33 @@ namespace Jalranix.BrxUi
 		private Jalranix.BrxUi.BrxUiDialogBbiViewResults mDialogViewResults = null;
 		private Jalranix.BrxUi.BrxUiDialogBbiEditFilter mDialogEditFilter = null;
 		private Jalranix.BrxUi.BrxUiDialogBbiScheduleEditFilter mDialogScheduleEditFilter = null;
-		private readonly Jalranix.BrxData.BrxElementIdArray mPreviousSelectedLevels = null;
-		private readonly Jalranix.BrxData.BrxElementIdArray mPreviousSelectedElementFamilyAndTypes = null;
-		private readonly BrxBitFlag mPreviousElementCategoryChecked = null;
-		private readonly Jalranix.BrxData.BrxElementIdArray mPreviousSelectedElements = null;
+		private readonly Jalranix.BrxData.BrxElementIdArray mPreviousSelectedLevels = new Jalranix.BrxData.BrxElementIdArray();
+		private readonly Jalranix.BrxData.BrxElementIdArray mPreviousSelectedElementFamilyAndTypes = new Jalranix.BrxData.BrxElementIdArray();
+		private readonly BrxBitFlag mPreviousElementCategoryChecked = new BrxBitFlag(37);
+		private readonly Jalranix.BrxData.BrxElementIdArray mPreviousSelectedElements = new Jalranix.BrxData.BrxElementIdArray();
 		private Jalranix.BrxData.BrxBuildingBookCalculationTypeData mTypeDataBackup = null;
 		private Jalranix.BrxUtils.BrxIntInfoSortedArray mBackupBackup = null;
 		private Jalranix.BrxData.BrxCalculationSummaryData mCalculationSummary;
 
 		private void releaseResources()
 		{
+		}
+
+		public BrxUiDialogBbiCalculationStyle(BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor)
+			: base("DialogCalculationStyle", prompt, helpExecutor)
+		{
+			try
+			{
+				InitializeComponent();
+
+				initValidation(OK, Cancel, Help);
+				mCalculationSummary = new Jalranix.BrxData.BrxCalculationSummaryData();
+			}
+			catch
+			{
+				Dispose(true);
+				throw;
+			}
 		}
 
 		public override void doHighlight(object obj){}

@@ -13,6 +13,22 @@ namespace Jalranix.BrxUi
     // BrxUiDialogBbiEditFilter class implementation
     public partial class BrxUiDialogBbiEditFilter : Jalranix.BrxUi.BrxUiDialog, Jalranix.BrxData.BrxProperties.BrxIDataPropertiesEditor
     {
+        public BrxUiDialogBbiEditFilter(BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor)
+            : base("DialogEditFilter", prompt, helpExecutor)
+        {
+            try
+            {
+                InitializeComponent();
+
+                initValidation(btnOK, btnCancel, btnHelp);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
         enum CheckType
         {
             kNone = 0,

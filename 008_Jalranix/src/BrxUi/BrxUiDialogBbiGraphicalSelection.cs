@@ -16,6 +16,22 @@ namespace Jalranix.BrxUi
     */
     public partial class BrxUiDialogBbiGraphicalSelection : BrxUiDialog, BrxIDataPropertiesEditor
     {
+        public BrxUiDialogBbiGraphicalSelection(BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor)
+            : base("DialogGraphicalSelection", prompt, helpExecutor)
+        {
+            try
+            {
+                InitializeComponent();
+
+                initValidation(btnOk, btnCancel, btnHelp);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
         #region --- Event implementations ---
 
         private void OK_Click(object sender, EventArgs e)

@@ -17,6 +17,22 @@ namespace Jalranix.BrxUi
     /// </summary>
     public class BrxUiDialogBbiScheduleEditFilter : BrxUiDialog, BrxIDataPropertiesEditor
     {
+        public BrxUiDialogBbiScheduleEditFilter(BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor)
+            : base("DialogScheduleEditFilter", prompt, helpExecutor)
+        {
+            try
+            {
+                InitializeComponent();
+
+                initValidation(btnOK, btnCancel, btnHelp);
+            }
+            catch
+            {
+                Dispose(true);
+                throw;
+            }
+        }
+
         protected Button btnOK;
         protected Button btnHelp;
         protected Button btnCancel;

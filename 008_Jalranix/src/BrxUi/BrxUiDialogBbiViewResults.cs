@@ -13,6 +13,22 @@ namespace Jalranix.BrxUi
 {
 	public partial class BrxUiDialogBbiViewResults : BrxUiDialog, BrxIDataPropertiesEditor
 	{
+		public BrxUiDialogBbiViewResults(BrxIFormatQuantityData prompt, BrxIHelpExecutor helpExecutor)
+			: base("DialogViewResults", prompt, helpExecutor)
+		{
+			try
+			{
+				InitializeComponent();
+
+				initValidation(btnOK, btnCancel, btnHelp);
+			}
+			catch
+			{
+				Dispose(true);
+				throw;
+			}
+		}
+
 		public readonly List<BrxPropertyFilterSet> mFilters;
 
 		public BrxCalculationSummaryData mCalculationSummary;
