@@ -287,7 +287,7 @@ namespace Jalranix.BrxData
             if (propertyGridView == null)
                 return ResultStatus.kInvalidInput;
 
-            if (propertyModified.DataField == Fields.FIELD_359)
+            if (propertyModified.DataField == Fields.kBbiSlabLayerSubareaIgnore)
             {
                 /*modify the same data field ignore for the other components*/
                 BrxFoundationSlabLayerSubareaData currentPropertyData = propertyArrayArray.CurrentData as BrxFoundationSlabLayerSubareaData;
@@ -352,20 +352,20 @@ namespace Jalranix.BrxData
             Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
             if (configurationData != null)
             {
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_350);
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_351);
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_352);
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_353);
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_354);
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_355);
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_356);
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_357);
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_358);
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_359);
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_360);
-                configurationData.addField(BuildingBookStandard.kDeu, Fields.FIELD_361);
-                configurationData.addField(BuildingBookStandard.kInternational, Fields.FIELD_362);
-                configurationData.addField(BuildingBookStandard.kInternational, Fields.FIELD_363);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaCount);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaName);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaSign);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaThickness);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaSurface);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaVolume);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaSideArea);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaCircumference);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaQuantityId);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaIgnore);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaQuantityType);
+                configurationData.addField(BuildingBookStandard.kDeu, Fields.kBbiSlabLayerSubareaHostQuantityId);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerSubareaSurfaceVOB);
+                configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiSlabLayerSubareaVolumeVOB);
             }
 
             registerData(registerContextData, configurationData);
@@ -661,11 +661,11 @@ namespace Jalranix.BrxData
                     Fields field = fieldDefinition.DataField;
                     switch (field)
                     {
-                        case Fields.FIELD_353:
-                        case Fields.FIELD_355:
-                        case Fields.FIELD_354:
-                        case Fields.FIELD_356:
-                        case Fields.FIELD_357:
+                        case Fields.kBbiSlabLayerSubareaThickness:
+                        case Fields.kBbiSlabLayerSubareaVolume:
+                        case Fields.kBbiSlabLayerSubareaSurface:
+                        case Fields.kBbiSlabLayerSubareaSideArea:
+                        case Fields.kBbiSlabLayerSubareaCircumference:
                             {
                                 context.IntValue = (int)1;
                             } break;
@@ -697,14 +697,14 @@ namespace Jalranix.BrxData
 
                 if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolume) //kVolume
                 {
-                    if (field == Fields.FIELD_353) //FIELD_THICKNESS - 353
+                    if (field == Fields.kBbiSlabLayerSubareaThickness) //FIELD_THICKNESS - 353
                         context.IntValue = (int)1;
                     else
                         context.IntValue = (int)0;
                 }
                 else if (nFieldIgnore == (int)BrxQuantityData.EQuantityTypeValues.kVolumeFilter) //kVolumeFilter
                 {
-                    if (field == Fields.FIELD_359) //FIELD_IGNORE - 359
+                    if (field == Fields.kBbiSlabLayerSubareaIgnore) //FIELD_IGNORE - 359
                         context.IntValue = (int)1;
                     else
                         context.IntValue = (int)0;
@@ -717,7 +717,7 @@ namespace Jalranix.BrxData
 
                 // For the surface field, the stored surface marker overrides the answer above and
                 // sets it to 1. Any other surface value keeps the earlier result.
-                if (field == Fields.FIELD_354)//FIELD_SURFACE - 354
+                if (field == Fields.kBbiSlabLayerSubareaSurface)//FIELD_SURFACE - 354
                 {
                     if (BrxUtilDb.compare(dNominalSize, -9999) == CompareStatus.kEquals) //-9999 missing max
                     {
@@ -949,7 +949,7 @@ namespace Jalranix.BrxData
                                         // Only the first matching subarea in each layer is
                                         // updated, the same as in the counting loop.
                                         sub.setFieldValue((int)EFields.kIgnore, bIgnore);
-                                        sub.ModifiedFields.addSorted((int)Fields.FIELD_359);
+                                        sub.ModifiedFields.addSorted((int)Fields.kBbiSlabLayerSubareaIgnore);
                                         break;
                                     }
                                 }
@@ -1079,7 +1079,7 @@ namespace Jalranix.BrxData
                         fieldCount.DataIndex = (int)EFields.kCount;
                         fieldCount.UiEditable = true;
                         fieldCount.UIColumnCanBeHidden = false;
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_350, fieldCount);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaCount, fieldCount);
                     }
 
                     BrxFieldDefinitionDataString fieldName = new BrxFieldDefinitionDataString();
@@ -1095,7 +1095,7 @@ namespace Jalranix.BrxData
                         fieldName.UiProcessReadOnly = true;
                         fieldName.UiMultiEdit = true;
                         fieldName.UIColumnCanBeHidden = false;
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_351, fieldName);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaName, fieldName);
                     }
 
                     BrxFieldDefinitionDataBoolean fieldSign = new BrxFieldDefinitionDataBoolean();
@@ -1110,7 +1110,7 @@ namespace Jalranix.BrxData
                         fieldSign.UiReadOnly = false;
                         fieldSign.UiProcessReadOnly = true;
                         fieldSign.UiMultiEdit = true;
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_352, fieldSign);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaSign, fieldSign);
                     }
 
                     BrxFieldDefinitionDataDouble fieldThickness = new BrxFieldDefinitionDataDouble();
@@ -1138,7 +1138,7 @@ namespace Jalranix.BrxData
                             return ResultStatus.kInvalidInput;
                         filteredResource.set("Variable", true, Modules.kBaseUi, Culture.kNeutral);
                         fieldThickness.UiShowWhenFilteredValue = filteredResource;
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_353, fieldThickness);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaThickness, fieldThickness);
                     }
 
                     BrxFieldDefinitionDataIntegerArray fieldQuantityId = new BrxFieldDefinitionDataIntegerArray();
@@ -1151,7 +1151,7 @@ namespace Jalranix.BrxData
                         fieldQuantityId.UiEditable = true;
                         fieldQuantityId.Sorted = true;
 
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_358, fieldQuantityId);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaQuantityId, fieldQuantityId);
                     }
 
                     BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean();
@@ -1171,7 +1171,7 @@ namespace Jalranix.BrxData
                         fieldIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
                         fieldIgnore.UIColumnCanBeHidden = false;
 
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_359, fieldIgnore);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaIgnore, fieldIgnore);
                         // Marks this field as the group's ignore flag. onPropertyModified and
                         // handleIgnore act on this same field, FIELD_359.
                         groupData.IgnoreFieldDefinitionData = fieldIgnore;
@@ -1190,7 +1190,7 @@ namespace Jalranix.BrxData
                         // The quantity type is the field that selects child data types. The
                         // volume-filter value marks the main data id.
                         fieldQuantityType.MainDataIdValue = (int)BrxQuantityData.EQuantityTypeValues.kVolumeFilter;
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_360, fieldQuantityType);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaQuantityType, fieldQuantityType);
 
                         groupData.ChildDataTypeFieldDefinitionData = fieldQuantityType;
                     }
@@ -1205,7 +1205,7 @@ namespace Jalranix.BrxData
                         fieldHostQuantityId.UiEditable = false;
                         fieldHostQuantityId.UiShowWhenValueNotSet = strNotAvailableResource;
 
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_361, fieldHostQuantityId);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaHostQuantityId, fieldHostQuantityId);
                     }
 
                     BrxFieldDefinitionDataBoolean fieldSurfaceVOB = new BrxFieldDefinitionDataBoolean();
@@ -1220,7 +1220,7 @@ namespace Jalranix.BrxData
                         fieldSurfaceVOB.UiProcessReadOnly = true;
                         fieldSurfaceVOB.UiMultiEdit = true;
 
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_362, fieldSurfaceVOB);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaSurfaceVOB, fieldSurfaceVOB);
                     }
 
                     BrxFieldDefinitionDataBoolean fieldVolumeVOB = new BrxFieldDefinitionDataBoolean();
@@ -1235,7 +1235,7 @@ namespace Jalranix.BrxData
                         fieldVolumeVOB.UiProcessReadOnly = true;
                         fieldVolumeVOB.UiMultiEdit = true;
 
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_363, fieldVolumeVOB);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaVolumeVOB, fieldVolumeVOB);
                     }
 
                     BrxFieldDefinitionDataDouble fieldSurface = new BrxFieldDefinitionDataDouble();
@@ -1243,7 +1243,7 @@ namespace Jalranix.BrxData
                     // kOr, while side area and circumference sum into FIELD_346 and FIELD_347.
                     // Each roll-up uses sign and count. Side area and circumference are filtered
                     // by the surface VOB flag, not the volume one.
-                    BrxFieldCalculationData fieldCalculationDataSurface = BrxFieldCalculationData.getFieldCalculationData(Fields.FIELD_344, BrxFieldCalculationData.EType.kOr);
+                    BrxFieldCalculationData fieldCalculationDataSurface = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerSurface, BrxFieldCalculationData.EType.kOr);
                     if (fieldCalculationDataSurface != null)
                     {
                         // The calculation is wired to fieldSurface before that field is
@@ -1270,11 +1270,11 @@ namespace Jalranix.BrxData
                         fieldSurface.UiUnits = BrxEnums.Units.kArea;
                         fieldSurface.UiMultiEdit = true;
                         fieldSurface.FieldCalculationData = fieldCalculationDataSurface;
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_354, fieldSurface);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaSurface, fieldSurface);
                     }
 
                     BrxFieldDefinitionDataDouble fieldVolume = new BrxFieldDefinitionDataDouble();
-                    BrxFieldCalculationData fieldCalculationDataVolume = BrxFieldCalculationData.getFieldCalculationData(Fields.FIELD_345, BrxFieldCalculationData.EType.kOr);
+                    BrxFieldCalculationData fieldCalculationDataVolume = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerVolume, BrxFieldCalculationData.EType.kOr);
                     if (fieldCalculationDataVolume != null)
                     {
                         fieldCalculationDataVolume.ChildFieldDefinitionData = fieldVolume;
@@ -1298,11 +1298,11 @@ namespace Jalranix.BrxData
                         fieldVolume.UiUnits = BrxEnums.Units.kVolume;
                         fieldVolume.UiMultiEdit = true;
                         fieldVolume.FieldCalculationData = fieldCalculationDataVolume;
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_355, fieldVolume);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaVolume, fieldVolume);
                     }
 
                     BrxFieldDefinitionDataDouble fieldArea = new BrxFieldDefinitionDataDouble();
-                    BrxFieldCalculationData fieldCalculationDataArea = BrxFieldCalculationData.getFieldCalculationData(Fields.FIELD_346, BrxFieldCalculationData.EType.kSum);
+                    BrxFieldCalculationData fieldCalculationDataArea = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerSideArea, BrxFieldCalculationData.EType.kSum);
                     if (fieldCalculationDataArea != null)
                     {
                         fieldCalculationDataArea.ChildFieldDefinitionData = fieldArea;
@@ -1326,11 +1326,11 @@ namespace Jalranix.BrxData
                         fieldArea.UiUnits = BrxEnums.Units.kArea;
                         fieldArea.UiMultiEdit = true;
                         fieldArea.FieldCalculationData = fieldCalculationDataArea;
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_356, fieldArea);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaSideArea, fieldArea);
                     }
 
                     BrxFieldDefinitionDataDouble fieldCircumferenc = new BrxFieldDefinitionDataDouble();
-                    BrxFieldCalculationData fieldCalculationDataCircumferenc = BrxFieldCalculationData.getFieldCalculationData(Fields.FIELD_347, BrxFieldCalculationData.EType.kSum);
+                    BrxFieldCalculationData fieldCalculationDataCircumferenc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerCircumference, BrxFieldCalculationData.EType.kSum);
                     if (fieldCalculationDataCircumferenc != null)
                     {
                         fieldCalculationDataCircumferenc.ChildFieldDefinitionData = fieldCircumferenc;
@@ -1355,7 +1355,7 @@ namespace Jalranix.BrxData
                         fieldCircumferenc.UiShowWhenValueNotSet = strNotAvailableResource;
                         fieldCircumferenc.UiValidationArray.add(fieldManager.ValidatorLength);
                         fieldCircumferenc.FieldCalculationData = fieldCalculationDataCircumferenc;
-                        retStat = fieldManager.addFieldDefinition(Fields.FIELD_357, fieldCircumferenc);
+                        retStat = fieldManager.addFieldDefinition(Fields.kBbiSlabLayerSubareaCircumference, fieldCircumferenc);
                     }
                 }
             }

@@ -22,6 +22,74 @@ namespace Jalranix.BrxData
             mElementCategoryChecked.setAllModified(true);
         }
 
+        /// <summary>
+        /// Clears the arrays and fills each with the types the model's elements of that category
+        /// use (written from its callers); the argument order is the callers' order.
+        /// </summary>
+        public void readAvailableElementFamilyAndTypes(BrxElementIdArray walls, BrxElementIdArray curtainWalls, BrxElementIdArray stackedWalls, BrxElementIdArray curtainSystems, BrxElementIdArray curtainPanels, BrxElementIdArray curtainMullions, BrxElementIdArray windows, BrxElementIdArray doors, BrxElementIdArray openingGenericModels, BrxElementIdArray floors, BrxElementIdArray columns, BrxElementIdArray structuralColumns, BrxElementIdArray structuralFramings, BrxElementIdArray trusses, BrxElementIdArray beamSystems, BrxElementIdArray ceilingsBasic, BrxElementIdArray ceilingsCompound, BrxElementIdArray roofsBasic, BrxElementIdArray roofsGlazing, BrxElementIdArray roofsSoffit, BrxElementIdArray foundationSlabs, BrxElementIdArray isolatedFoundations, BrxElementIdArray stairs, BrxElementIdArray ramps, BrxElementIdArray railings)
+        {
+            BrxElementIdArray[] all = { walls, curtainWalls, stackedWalls, curtainSystems, curtainPanels, curtainMullions, windows, doors, openingGenericModels, floors, columns, structuralColumns, structuralFramings, trusses, beamSystems, ceilingsBasic, ceilingsCompound, roofsBasic, roofsGlazing, roofsSoffit, foundationSlabs, isolatedFoundations, stairs, ramps, railings };
+            foreach (BrxElementIdArray arr in all)
+                arr?.clear();
+
+            foreach (Element element in elementsOf(BuiltInCategory.OST_Walls))
+            {
+                if (BrxUtil.isElementStackedWall(element)) addType(stackedWalls, element);
+                else if (BrxUtil.isElementCurtainWall(element)) addType(curtainWalls, element);
+                else if (!BrxUtil.isWallInsideStackedWall(element)) addType(walls, element);
+            }
+            addTypes(curtainSystems, BuiltInCategory.OST_CurtaSystem);
+            addTypes(curtainPanels, BuiltInCategory.OST_CurtainWallPanels);
+            addTypes(curtainMullions, BuiltInCategory.OST_CurtainWallMullions);
+            addTypes(windows, BuiltInCategory.OST_Windows);
+            addTypes(doors, BuiltInCategory.OST_Doors);
+            foreach (Element element in elementsOf(BuiltInCategory.OST_GenericModel))
+                if (BrxUtil.isGenericModelOpening(element)) addType(openingGenericModels, element);
+            addTypes(floors, BuiltInCategory.OST_Floors);
+            addTypes(columns, BuiltInCategory.OST_Columns);
+            addTypes(structuralColumns, BuiltInCategory.OST_StructuralColumns);
+            addTypes(structuralFramings, BuiltInCategory.OST_StructuralFraming);
+            addTypes(trusses, BuiltInCategory.OST_StructuralTruss);
+            addTypes(beamSystems, BuiltInCategory.OST_StructuralFramingSystem);
+            foreach (Element element in elementsOf(BuiltInCategory.OST_Ceilings))
+                addType(BrxUtil.isBasicCeiling(element) ? ceilingsBasic : ceilingsCompound, element);
+            foreach (Element element in elementsOf(BuiltInCategory.OST_Roofs))
+                addType(BrxUtil.isElementGlazingRoof(element) ? roofsGlazing : roofsBasic, element);
+            addTypes(roofsSoffit, BuiltInCategory.OST_RoofSoffit);
+            foreach (Element element in elementsOf(BuiltInCategory.OST_StructuralFoundation))
+                addType(element is Floor ? foundationSlabs : isolatedFoundations, element);
+            addTypes(stairs, BuiltInCategory.OST_Stairs);
+            addTypes(ramps, BuiltInCategory.OST_Ramps);
+            addTypes(railings, BuiltInCategory.OST_StairsRailing);
+        }
+
+        private static IEnumerable<Element> elementsOf(BuiltInCategory category)
+        {
+            using (BrxElementIdArray ids = new BrxElementIdArray())
+            {
+                BrxCacheManager.getElementsByCategory(category, true, false, ids);
+                for (int i = 0; i < ids.Count; i++)
+                {
+                    Element element = ids.getElementAt(i);
+                    if (element != null)
+                        yield return element;
+                }
+            }
+        }
+
+        private static void addTypes(BrxElementIdArray arr, BuiltInCategory category)
+        {
+            foreach (Element element in elementsOf(category))
+                addType(arr, element);
+        }
+
+        private static void addType(BrxElementIdArray arr, Element element)
+        {
+            ElementId typeId = element.GetTypeId();
+            if (arr != null && typeId != null && typeId != ElementId.InvalidElementId)
+                arr.add(typeId);
+        }
+
         public virtual Jalranix.BrxEnums.ResultStatus getParameters(BrxPersistencyContext context)
         {
             return Jalranix.BrxEnums.ResultStatus.kNotImplementedYet;

@@ -536,14 +536,14 @@ namespace Jalranix.BrxData {
             } else {
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData configuration = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configuration != null) {
-                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.Fields_7);
-                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.Fields_8);
+                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.kBbiWallLayerMaterial);
+                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.kBbiWallLayerSubareas);
                     configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, (Jalranix.BrxEnums.Fields)9);
-                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.Fields_10);
-                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.Fields_94);
-                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.Fields_95);
-                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.Fields_12);
-                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.Fields_13);
+                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.kBbiWallLayerVolume);
+                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.kBbiWallLayerInnerReveals);
+                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.kBbiWallLayerOuterReveals);
+                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.kBbiWallLayerIgnore);
+                    configuration.addField((Jalranix.BrxEnums.BuildingBookStandard)201, Jalranix.BrxEnums.Fields.kBbiWallLayerQuantityType);
                 }
                 registerData(registerContextData, configuration);
                 registerFields();
