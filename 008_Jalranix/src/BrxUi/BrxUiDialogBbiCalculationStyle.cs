@@ -393,7 +393,7 @@ namespace Jalranix.BrxUi
 			if (resourceManager == null)
 				return BrxEnums.ResultStatus.kFail;
 
-			if (propEvent == BrxEnums.PropertyEvent.kPropertyEditEnd)
+			if (propEvent == BrxEnums.PropertyEvent.kPropertyModified)
 			{
 				Jalranix.BrxData.BrxProperties.BrxPropertyBase propertyBase = obj as Jalranix.BrxData.BrxProperties.BrxPropertyBase;
 				if (propertyBase == null)
@@ -643,7 +643,7 @@ namespace Jalranix.BrxUi
 									// kAll locks the graphical selection row, and kGraphically
 									// locks the level and family rows. For any other method both
 									// flags stay false and all three rows stay editable.
-									if (data.SelectionFilter.SelectionMethod == BrxEnums.BuildingBookSelectionMethod.kAll)
+									if (data.SelectionFilter.SelectionMethod == BrxEnums.BuildingBookSelectionMethod.kFilterElementsOnDialog)
 									{
 										// Enable selection by element family type and level
 										bEnable = false;
@@ -651,7 +651,7 @@ namespace Jalranix.BrxUi
 										// Disable graphical selection
 										bEnableGraphicalSelection = true;
 									}
-									else if (data.SelectionFilter.SelectionMethod == BrxEnums.BuildingBookSelectionMethod.kGraphically)
+									else if (data.SelectionFilter.SelectionMethod == BrxEnums.BuildingBookSelectionMethod.kSelectGraphicallyInProject)
 									{
 										// Disable selection by element family type
 										bEnable = true;
@@ -724,7 +724,7 @@ namespace Jalranix.BrxUi
 						using (BrxPropertiesContext context = new BrxPropertiesContext())
 						{
 							// We do a general Update as we can't access the filter after we close the dialog
-							context.Type = BrxEnums.PropertiesContextType.kUpdate;
+							context.Type = BrxEnums.PropertiesContextType.kPropertyModifiedSetDataToDialog;
 							if (updateSelectedLevels)
 							{
 								string levels = data.SelectionFilter.getSelectedLevelsAsString();
