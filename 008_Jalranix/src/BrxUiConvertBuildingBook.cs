@@ -340,9 +340,9 @@ namespace Jalranix
           switch ( value )
           {
             case BrxEnums.SubRoomType.kMainArea :
-            case BrxEnums.SubRoomType.kHeightUnderRoofSubArea :
-            case BrxEnums.SubRoomType.kHeightUnderStairSubArea :
-            case BrxEnums.SubRoomType.kNicheSubArea :
+            case BrxEnums.SubRoomType.kHeightUnderRoofArea :
+            case BrxEnums.SubRoomType.kHeightUnderStairArea :
+            case BrxEnums.SubRoomType.kNicheArea :
               return ( resman.getString ( "DLG_SubRoom_Automatic" ) );
           }
         }
@@ -352,17 +352,17 @@ namespace Jalranix
           return ( resman1.getString ( "StrMainArea" ) );
         }
 
-        else if ( value == BrxEnums.SubRoomType.kHeightUnderRoofSubArea )
+        else if ( value == BrxEnums.SubRoomType.kHeightUnderRoofArea )
         {
           return ( resman1.getString ( "StrHeightUnderRoofSubArea" ) );
         }
 
-        else if ( value == BrxEnums.SubRoomType.kHeightUnderStairSubArea )
+        else if ( value == BrxEnums.SubRoomType.kHeightUnderStairArea )
         {
           return ( resman1.getString ( "StrHeightUnderStairSubArea" ) );
         }
 
-        else if ( value == BrxEnums.SubRoomType.kNicheSubArea )
+        else if ( value == BrxEnums.SubRoomType.kNicheArea )
         {
           return ( resman1.getString ( "StrNicheSubArea" ) );
         }

@@ -509,13 +509,13 @@ namespace Jalranix.BrxData
         if (configurationData != null)
         {
           configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.ECeilingBasicElement);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.ECeilingBasicSubareas);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.ECeilingBasicMaterial);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.ECeilingBasicQuantityId);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.ECeilingBasicSurface);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.ECeilingBasicCircumference);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.ECeilingBasicIgnore);
-          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.ECeilingBasicHostQuantityId);
+          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingSubareas);
+          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingMaterial);
+          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingQuantityId);
+          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingSurface);
+          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingCircumference);
+          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingIgnore);
+          configurationData.addField(Enums.BuildingBookStandard.EBrxTimberStandard, Enums.Fields.kBbiBasicCeilingHostQuantityId);
         }
         registerData(registerContextData, configurationData);
         registerFields();
@@ -888,7 +888,7 @@ namespace Jalranix.BrxData
         field_kSubareas.UIColumnCanBeHidden = false;
         field_kSubareas.UiText.set("...", false, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
 
-        result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicSubareas, field_kSubareas);
+        result = fieldsManager.addFieldDefinition(Enums.Fields.kBbiBasicCeilingSubareas, field_kSubareas);
         // The group shows the subarea array as its child rows.
         fieldGroupBbiBasicCeiling.ChildDataArrayFieldDefinitionData = field_kSubareas;
       }
@@ -907,7 +907,7 @@ namespace Jalranix.BrxData
         field_kMaterial.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kStringLayerMaterial;
         field_kMaterial.UiShowWhenValueNotSet = strValueNotAvailable;
 
-        result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicMaterial, field_kMaterial);
+        result = fieldsManager.addFieldDefinition(Enums.Fields.kBbiBasicCeilingMaterial, field_kMaterial);
       }
 
       /*
@@ -924,7 +924,7 @@ namespace Jalranix.BrxData
         field_kQuantityIds.Sorted = true;
         field_kQuantityIds.UiShowWhenValueNotSet = strValueNotAvailable;
 
-        result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicQuantityId, field_kQuantityIds);
+        result = fieldsManager.addFieldDefinition(Enums.Fields.kBbiBasicCeilingQuantityId, field_kQuantityIds);
       }
 
       /*
@@ -934,7 +934,7 @@ namespace Jalranix.BrxData
       BrxFieldDefinitionDataDouble field_kSurface = new BrxFieldDefinitionDataDouble();
       // Surface and circumference are calculated from the subarea fields. Each calculation gets
       // its parent definition before being attached.
-      BrxFieldCalculationData calcSurface = BrxFieldCalculationData.getFieldCalculationData(Enums.Fields.ECeilingBasicSubareaSurface, BrxFieldCalculationData.EType.ESurface);
+      BrxFieldCalculationData calcSurface = BrxFieldCalculationData.getFieldCalculationData(Enums.Fields.kBbiBasicCeilingSubareaSurface, BrxFieldCalculationData.EType.ESurface);
 
       if (calcSurface != null)
       {
@@ -958,7 +958,7 @@ namespace Jalranix.BrxData
         field_kSurface.UiValidationArray.add(fieldsManager.ValidatorArea);
         field_kSurface.FieldCalculationData = calcSurface;
 
-        result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicSurface, field_kSurface);
+        result = fieldsManager.addFieldDefinition(Enums.Fields.kBbiBasicCeilingSurface, field_kSurface);
       }
 
       /*
@@ -966,7 +966,7 @@ namespace Jalranix.BrxData
        */
 
       BrxFieldDefinitionDataDouble field_kCircumference = new BrxFieldDefinitionDataDouble();
-      BrxFieldCalculationData calcCircumferenceData = BrxFieldCalculationData.getFieldCalculationData(Enums.Fields.ECeilingBasicSubareaCircumference, BrxFieldCalculationData.EType.ECircumference);
+      BrxFieldCalculationData calcCircumferenceData = BrxFieldCalculationData.getFieldCalculationData(Enums.Fields.kBbiBasicCeilingSubareaCircumference, BrxFieldCalculationData.EType.ECircumference);
       if (calcCircumferenceData != null)
       {
         calcCircumferenceData.ParentFieldDefinitionData = field_kCircumference;
@@ -989,7 +989,7 @@ namespace Jalranix.BrxData
         field_kCircumference.UiValidationArray.add(fieldsManager.ValidatorLength);
         field_kCircumference.FieldCalculationData = calcCircumferenceData;
 
-        result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicCircumference, field_kCircumference);
+        result = fieldsManager.addFieldDefinition(Enums.Fields.kBbiBasicCeilingCircumference, field_kCircumference);
       }
 
       /*
@@ -1011,7 +1011,7 @@ namespace Jalranix.BrxData
         field_kIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kYesNo;
         field_kIgnore.UIColumnCanBeHidden = false;
 
-        result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicIgnore, field_kIgnore);
+        result = fieldsManager.addFieldDefinition(Enums.Fields.kBbiBasicCeilingIgnore, field_kIgnore);
         // The group uses this field to tell which rows are ignored.
         fieldGroupBbiBasicCeiling.IgnoreFieldDefinitionData = field_kIgnore;
       }
@@ -1035,7 +1035,7 @@ namespace Jalranix.BrxData
         showOnEmpty.set("StrValueNotAvailable", true, Enums.Modules.kBuildingBookInternational, Enums.Culture.kInvalid);
         field_kHostQuantityIds.UiShowWhenValueNotSet = showOnEmpty;
 
-        result = fieldsManager.addFieldDefinition(Enums.Fields.ECeilingBasicHostQuantityId, field_kHostQuantityIds);
+        result = fieldsManager.addFieldDefinition(Enums.Fields.kBbiBasicCeilingHostQuantityId, field_kHostQuantityIds);
       }
 
       return result;

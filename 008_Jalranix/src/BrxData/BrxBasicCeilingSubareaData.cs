@@ -442,7 +442,7 @@ namespace Jalranix.BrxData
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaCount);
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaName);
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaQuantityId);
-               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaArea);
+               memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaSurface);
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaCircumference);
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaIgnore);
                memberData.addField(BuildingBookStandard.kDeu, Fields.kBbiBasicCeilingSubareaSign);
@@ -541,7 +541,7 @@ namespace Jalranix.BrxData
                   // the answer to 1 for that field.
                   double dValue = -1.0;
                   getFieldValue((int)BrxBasicCeilingSubareaData.EFields.kSurface, ref dValue);
-                  if (((int)context.FieldDefinitionData.DataField == (int)Fields.kBbiBasicCeilingSubareaArea) && dValue < 0.0)
+                  if (((int)context.FieldDefinitionData.DataField == (int)Fields.kBbiBasicCeilingSubareaSurface) && dValue < 0.0)
                   {
                      context.IntValue = 1;
                   }
@@ -591,7 +591,7 @@ namespace Jalranix.BrxData
 
                      switch (fieldDefinitionData.DataField)
                      {
-                        case Fields.kBbiBasicCeilingSubareaArea:
+                        case Fields.kBbiBasicCeilingSubareaSurface:
                         case Fields.kBbiBasicCeilingSubareaCircumference:
                            {
                               context.IntValue = 1;
@@ -874,7 +874,7 @@ namespace Jalranix.BrxData
                surfaceField.UiProcessNotAvailable = true;
                surfaceField.UiValidationArray.add(memberFieldsManager.ValidatorArea);
                surfaceField.FieldCalculationData = fieldCalculationDataForSurface;
-               eResult = memberFieldsManager.addFieldDefinition(Fields.kBbiBasicCeilingSubareaArea, surfaceField);
+               eResult = memberFieldsManager.addFieldDefinition(Fields.kBbiBasicCeilingSubareaSurface, surfaceField);
             }
 
             BrxFieldDefinitionDataDouble circumferenceField = new BrxFieldDefinitionDataDouble();

@@ -652,11 +652,11 @@ namespace Jalranix.BrxData
     /// <returns>the result of the operation</returns>
     public override ResultStatus getGeneralFieldValueExt(int nIndex, ref BrxIntArray intArray)
     {
-      if (nIndex == (int)Fields.GENERAL_QUANTITY_ID)
+      if (nIndex == (int)Fields.kBbiCeilingQuantityId)
       {
         return getFieldValueExt((int)EFields.kQuantityId, ref intArray);
       }
-      if (nIndex == (int)Fields.GENERAL_HOSTQUANTITY_ID)
+      if (nIndex == (int)Fields.kBbiCeilingHostQuantityId)
       {
         return getFieldValueExt((int)EFields.kHostQuantityId, ref intArray);
       }

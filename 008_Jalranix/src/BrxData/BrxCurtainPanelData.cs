@@ -587,17 +587,17 @@ namespace Jalranix.BrxData
                 if (configurationData != (Jalranix.CyvivikData.CyvivikQuantityConfigurationData)null)
                 {
                     configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelElement);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelSubareas);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelMaterial);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelQuantityId);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelWidth);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelHeight);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelThickness);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelArea);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelVolume);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelCircumference);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelIgnore);
-                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostQuantityId);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelSubareas);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelMaterial);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelQuantityId);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelWidth);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelHeight);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelThickness);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelArea);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelVolume);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelCircumference);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelIgnore);
+                    configurationData.addField(Jalranix.BrxEnums.BuildingBookStandard.kInternational, Jalranix.BrxEnums.Fields.kBbiCurtainPanelHostQuantityId);
                 }
                 // The field order in the configuration above follows the EFields order from kName
                 // through kHostQuantityId.
@@ -1072,7 +1072,7 @@ namespace Jalranix.BrxData
                         Jalranix.BrxEnums.Modules.kBrxBase,
                         Jalranix.BrxEnums.Culture.kNeutral);
                     resultStatus = fieldsManager.addFieldDefinition
-                        (Jalranix.BrxEnums.Fields.eBrxCurtainPanelSubareas,
+                        (Jalranix.BrxEnums.Fields.kBbiCurtainPanelSubareas,
                         fieldSubareas);
                     // The subarea field is made the group's child array. Its DefaultDataType
                     // decides that entries created in this array are curtain panel subareas.
@@ -1097,7 +1097,7 @@ namespace Jalranix.BrxData
                     fieldMaterial.UiFormatType = Jalranix.BrxData.BrxFieldDefinitionDataElementId.EFormatType.ePickList;
                     fieldMaterial.UiShowWhenValueNotSet = invalidValueResourceString;
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelMaterial,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelMaterial,
                         fieldMaterial);
                 }
                 //
@@ -1122,7 +1122,7 @@ namespace Jalranix.BrxData
                     fieldDefinitionQuantityId.UiShowWhenValueNotSet = invalidValueResourceString;
 
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelQuantityId,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelQuantityId,
                         fieldDefinitionQuantityId);
                 }
                 //
@@ -1150,7 +1150,7 @@ namespace Jalranix.BrxData
                     fieldWidth.UiProcessNotAvailable = true;
                     fieldWidth.UiShowWhenValueNotSet = invalidValueResourceString;
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelWidth,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelWidth,
                         fieldWidth);
                 }
                 //
@@ -1176,7 +1176,7 @@ namespace Jalranix.BrxData
                     fieldHeight.UiProcessNotAvailable = true;
                     fieldHeight.UiShowWhenValueNotSet = invalidValueResourceString;
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelHeight,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelHeight,
                         fieldHeight);
                 }
                 //
@@ -1202,7 +1202,7 @@ namespace Jalranix.BrxData
                     fieldThickness.UiProcessNotAvailable = true;
                     fieldThickness.UiShowWhenValueNotSet = invalidValueResourceString;
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelThickness,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelThickness,
                         fieldThickness);
                 }
 
@@ -1244,7 +1244,7 @@ namespace Jalranix.BrxData
                     fieldArea.UiValidationArray.add(fieldsManager.ValidatorArea);
                     fieldArea.FieldCalculationData = fieldAreaCalculationData;
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelArea,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelArea,
                         fieldArea);
                 }
 
@@ -1284,7 +1284,7 @@ namespace Jalranix.BrxData
                     fieldVolume.UiValidationArray.add(fieldsManager.ValidatorVolume);
                     fieldVolume.FieldCalculationData = fieldVolumeCalculationData;
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelVolume,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelVolume,
                         fieldVolume);
                 }
 
@@ -1324,7 +1324,7 @@ namespace Jalranix.BrxData
                     fieldCircumference.UiValidationArray.add(fieldsManager.ValidatorLength);
                     fieldCircumference.FieldCalculationData = fieldCircumferenceCalculationData;
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelCircumference,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelCircumference,
                         fieldCircumference);
                 }
 
@@ -1357,7 +1357,7 @@ namespace Jalranix.BrxData
                     fieldIgnore.UiFormatType = Jalranix.BrxData.BrxFieldDefinitionDataBoolean.EFormatType.eOn;
                     fieldIgnore.UIColumnCanBeHidden = false;
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelIgnore,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelIgnore,
                         fieldIgnore);
 
                     //
@@ -1393,7 +1393,7 @@ namespace Jalranix.BrxData
                         Jalranix.BrxEnums.Culture.kNeutral);
                     fieldDefinitionHostQuantityId.UiShowWhenValueNotSet = showResource;
                     resultStatus = fieldsManager.addFieldDefinition(
-                        Jalranix.BrxEnums.Fields.eBrxCurtainPanelHostQuantityId,
+                        Jalranix.BrxEnums.Fields.kBbiCurtainPanelHostQuantityId,
                         fieldDefinitionHostQuantityId);
                 }
             }

@@ -426,18 +426,18 @@ namespace Jalranix.BrxData
 			Jalranix.CyvivikData.CyvivikQuantityConfigurationData data = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
 			if (data != null)
 			{
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityCount);
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaName);
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityId);
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaWidth);
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaHeight);
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaThickness);
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityArea);
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityVolume);
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityCircumference);
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityIgnore);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaCount);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaName);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaQuantityId);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaWidth);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaHeight);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaThickness);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaArea);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaVolume);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaCircumference);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaIgnore);
 				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityIsTypeSet);
-				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiQuantityType);
+				data.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiCurtainPanelSubareaQuantityType);
 			}
 
 			//Register
@@ -509,16 +509,16 @@ namespace Jalranix.BrxData
 						// in until the checks below.
 						if (nSubtype == (int)BbiElementQuantityType.kPanelSubareaOpening)
 						{
-							if ((context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiQuantityPanelSubareaWidth) || 
-								(context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiQuantityPanelSubareaHeight) || 
-								(context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiQuantityPanelSubareaThickness))
+							if ((context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiCurtainPanelSubareaWidth) || 
+								(context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiCurtainPanelSubareaHeight) || 
+								(context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiCurtainPanelSubareaThickness))
 								context.IntValue = 1;
 							else
 								context.IntValue = 0;
 						}
 						else if (nSubtype == (int)BbiElementQuantityType.kPanelSubareaMullion)
 						{
-							if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityIgnore)
+							if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiCurtainPanelSubareaIgnore)
 								context.IntValue = 1;
 							else
 								context.IntValue = 0;
@@ -529,34 +529,34 @@ namespace Jalranix.BrxData
 						methodResultStatus = getFieldValue((int)EFields.kArea, ref dLength);
 						if (methodResultStatus != ResultStatus.kOk)
 							return methodResultStatus;
-						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityArea &&
+						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiCurtainPanelSubareaArea &&
 							dLength < 0)
 							context.IntValue = 1;
 						// Each field is reset to -1 before it is read, so a read that fails counts
 						// as "no value" and not as the previous field's value.
 						dLength = -1;
 						getFieldValue((int)EFields.kWidth, ref dLength);
-						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiQuantityPanelSubareaWidth &&
+						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiCurtainPanelSubareaWidth &&
 							dLength < 0)
 							context.IntValue = 1;
 						dLength = -1;
 						getFieldValue((int)EFields.kHeight, ref dLength);
-						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiQuantityPanelSubareaHeight &&
+						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiCurtainPanelSubareaHeight &&
 							dLength < 0)
 							context.IntValue = 1;
 						dLength = -1;
 						getFieldValue((int)EFields.kThickness, ref dLength);
-						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiQuantityPanelSubareaThickness &&
+						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiCurtainPanelSubareaThickness &&
 							dLength < 0)
 							context.IntValue = 1;
 						dLength = -1;
 						getFieldValue((int)EFields.kCircumference, ref dLength);
-						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityCircumference &&
+						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiCurtainPanelSubareaCircumference &&
 							dLength < 0)
 							context.IntValue = 1;
 						dLength = -1;
 						getFieldValue((int)EFields.kVolume, ref dLength);
-						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityVolume &&
+						if (context.FieldDefinitionData.DataField == BrxEnums.Fields.kBbiCurtainPanelSubareaVolume &&
 							dLength < 0)
 							context.IntValue = 1;
 					}
@@ -595,12 +595,12 @@ namespace Jalranix.BrxData
 							// editable. Every other field is not editable.
 							switch (definitionData.DataField)
 							{
-								case BrxEnums.Fields.kBbiQuantityPanelSubareaWidth:
-								case BrxEnums.Fields.kBbiQuantityPanelSubareaHeight:
-								case BrxEnums.Fields.kBbiQuantityPanelSubareaThickness:
-								case BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityArea:
-								case BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityVolume:
-								case BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityCircumference:
+								case BrxEnums.Fields.kBbiCurtainPanelSubareaWidth:
+								case BrxEnums.Fields.kBbiCurtainPanelSubareaHeight:
+								case BrxEnums.Fields.kBbiCurtainPanelSubareaThickness:
+								case BrxEnums.Fields.kBbiCurtainPanelSubareaArea:
+								case BrxEnums.Fields.kBbiCurtainPanelSubareaVolume:
+								case BrxEnums.Fields.kBbiCurtainPanelSubareaCircumference:
 									{
 										context.IntValue = 1;
 										return ResultStatus.kOk;
@@ -748,7 +748,7 @@ namespace Jalranix.BrxData
 					dataCount.UiEditable = true;
 					dataCount.UIColumnCanBeHidden = false;
 
-					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityCount, dataCount);
+					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaCount, dataCount);
 				}
 				{
 					BrxFieldDefinitionDataString data = new BrxFieldDefinitionDataString();
@@ -766,7 +766,7 @@ namespace Jalranix.BrxData
 						data.UIColumnCanBeHidden = false;
 						data.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
 
-						methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityPanelSubareaName, data);
+						methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaName, data);
 					}
 				}
 				// The sign field is created before area, volume and circumference because their
@@ -805,7 +805,7 @@ namespace Jalranix.BrxData
 					dataWidth.UiShowWhenValueNotSet = resNA;
 					dataWidth.UiValidationArray.add(fieldsManager.ValidatorLength);
 
-					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityPanelSubareaWidth, dataWidth);
+					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaWidth, dataWidth);
 				}
 				BrxFieldDefinitionDataDouble dataHeight = new BrxFieldDefinitionDataDouble();
 				if (dataHeight != null)
@@ -824,7 +824,7 @@ namespace Jalranix.BrxData
 					dataHeight.UiShowWhenValueNotSet = resNA;
 					dataHeight.UiValidationArray.add(fieldsManager.ValidatorLength);
 
-					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityPanelSubareaHeight, dataHeight);
+					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaHeight, dataHeight);
 				}
 				BrxFieldDefinitionDataDouble dataThickness = new BrxFieldDefinitionDataDouble();
 				if (dataThickness != null)
@@ -843,13 +843,13 @@ namespace Jalranix.BrxData
 					dataThickness.UiShowWhenValueNotSet = resNA;
 					dataThickness.UiValidationArray.add(fieldsManager.ValidatorLength);
 
-					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityPanelSubareaThickness, dataThickness);
+					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaThickness, dataThickness);
 				}
 				BrxFieldDefinitionDataDouble dataArea = new BrxFieldDefinitionDataDouble();
 				// The calculation data ties the panel-level area to this subarea's area and sign
 				// fields. The link is made only when the lookup returns data. The field itself is
 				// registered in either case.
-				BrxFieldCalculationData fieldCalcDataArea = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiQuantityCurtainPanelQuantityArea, BrxFieldCalculationData.EType.kBbiCurtainPanelArea);
+				BrxFieldCalculationData fieldCalcDataArea = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiCurtainPanelArea, BrxFieldCalculationData.EType.kBbiCurtainPanelArea);
 				if (fieldCalcDataArea != null)
 				{
 					fieldCalcDataArea.ChildFieldDefinitionData = dataArea;
@@ -873,10 +873,10 @@ namespace Jalranix.BrxData
 					dataArea.UiValidationArray.add(fieldsManager.ValidatorArea);
 					dataArea.FieldCalculationData = fieldCalcDataArea;
 
-					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityArea, dataArea);
+					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaArea, dataArea);
 				}
 				BrxFieldDefinitionDataDouble dataVolume = new BrxFieldDefinitionDataDouble();
-				BrxFieldCalculationData fieldCalcDataVolume = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiQuantityCurtainPanelQuantityVolume, BrxFieldCalculationData.EType.kBbiCurtainPanelArea);
+				BrxFieldCalculationData fieldCalcDataVolume = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiCurtainPanelVolume, BrxFieldCalculationData.EType.kBbiCurtainPanelArea);
 				if (fieldCalcDataVolume != null)
 				{
 					fieldCalcDataVolume.ChildFieldDefinitionData = dataVolume;
@@ -900,12 +900,12 @@ namespace Jalranix.BrxData
 					dataVolume.UiValidationArray.add(fieldsManager.ValidatorVolume);
 					dataVolume.FieldCalculationData = fieldCalcDataVolume;
 
-					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityVolume, dataVolume);
+					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaVolume, dataVolume);
 				}
 				BrxFieldDefinitionDataDouble dataCircumference = new BrxFieldDefinitionDataDouble();
 				// Circumference also links the count field, so the calculation can take the count
 				// into account.
-				BrxFieldCalculationData fieldCalcDataCircumference = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiQuantityCurtainPanelQuantityCircumference, BrxFieldCalculationData.EType.kBbiCurtainPanelCircumference);
+				BrxFieldCalculationData fieldCalcDataCircumference = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiCurtainPanelCircumference, BrxFieldCalculationData.EType.kBbiCurtainPanelCircumference);
 				if (fieldCalcDataCircumference != null)
 				{
 					fieldCalcDataCircumference.ChildFieldDefinitionData = dataCircumference;
@@ -930,7 +930,7 @@ namespace Jalranix.BrxData
 					dataCircumference.UiValidationArray.add(fieldsManager.ValidatorLength);
 					dataCircumference.FieldCalculationData = fieldCalcDataCircumference;
 
-					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityCircumference, dataCircumference);
+					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaCircumference, dataCircumference);
 				}
 				BrxFieldDefinitionDataIntegerArray dataQuantityId = new BrxFieldDefinitionDataIntegerArray();
 				if (dataQuantityId != null)
@@ -944,7 +944,7 @@ namespace Jalranix.BrxData
 					dataQuantityId.Sorted = true;
 					dataQuantityId.UiShowWhenValueNotSet = resNA;
 
-					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityId, dataQuantityId);
+					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaQuantityId, dataQuantityId);
 				}
 				BrxFieldDefinitionDataBoolean dataIgnore = new BrxFieldDefinitionDataBoolean();
 				if (dataIgnore != null)
@@ -963,7 +963,7 @@ namespace Jalranix.BrxData
 					dataIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kEnabledDisabled;
 					dataIgnore.UIColumnCanBeHidden = false;
 
-					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityPanelSubareaQuantityIgnore, dataIgnore);
+					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaIgnore, dataIgnore);
 					// Marks this field as the group's ignore field, so the group knows which
 					// column stands for ignore.
 					groupData.IgnoreFieldDefinitionData = dataIgnore;
@@ -983,7 +983,7 @@ namespace Jalranix.BrxData
 					// handler. Its main data id points at the quantity data type.
 					dataQuantityType.MainDataIdValue = (int)BrxEnums.DataType.kBrxQuantityData;
 
-					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiQuantityType, dataQuantityType);
+					methodResultStatus = fieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiCurtainPanelSubareaQuantityType, dataQuantityType);
 					// This field is what tells the group which child data type an entry holds.
 					groupData.ChildDataTypeFieldDefinitionData = dataQuantityType;
 				}

@@ -466,16 +466,16 @@ namespace Jalranix.BrxData
 			if (brxQuantityConfigurationData != null)
 			{
 				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationElement);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationComponentCount);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationThickness);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationLength);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationWidth);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationVolume);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationArea);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationIgnore);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationComponents);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationQuantityId);
-				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.bbiIsolatedFoundationHostQuantityId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationComponentCount);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationThickness);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationLength);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationWidth);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationVolume);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationArea);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationIgnore);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationComponents);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationQuantityId);
+				brxQuantityConfigurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiIsolatedFoundationHostQuantityId);
 			}
 			registerData(registerContextData, brxQuantityConfigurationData);
 			registerFields();
@@ -553,7 +553,7 @@ namespace Jalranix.BrxData
 			{
 				// Only area, thickness, width, length and component count are reported as visible
 				// columns.
-				if (context.FieldDefinitionData.DataField != Fields.bbiIsolatedFoundationArea && context.FieldDefinitionData.DataField != Fields.bbiIsolatedFoundationThickness && context.FieldDefinitionData.DataField != Fields.bbiIsolatedFoundationWidth && context.FieldDefinitionData.DataField != Fields.bbiIsolatedFoundationLength && context.FieldDefinitionData.DataField != Fields.bbiIsolatedFoundationComponentCount)
+				if (context.FieldDefinitionData.DataField != Fields.kBbiIsolatedFoundationArea && context.FieldDefinitionData.DataField != Fields.kBbiIsolatedFoundationThickness && context.FieldDefinitionData.DataField != Fields.kBbiIsolatedFoundationWidth && context.FieldDefinitionData.DataField != Fields.kBbiIsolatedFoundationLength && context.FieldDefinitionData.DataField != Fields.kBbiIsolatedFoundationComponentCount)
 				{
 					context.IntValue = 0;
 				}
@@ -808,7 +808,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionQuantityDataArray.DefaultDataType = DataType.kBbiIsolatedFoundationSubcomponentData;
 					brxFieldDefinitionQuantityDataArray.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kFormatTypeCollapsed;
 					brxFieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
-					result = brxFieldsManager.addFieldDefinition(Fields.bbiIsolatedFoundationComponents, brxFieldDefinitionQuantityDataArray);
+					result = brxFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationComponents, brxFieldDefinitionQuantityDataArray);
 				}
 				// Marking the components array as the group's child array makes rows under this
 				// group come from it.
@@ -824,7 +824,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataIntegerArray.Sorted = true;
 					// Quantity id fields with no value show the not-available text.
 					brxFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = brxStringResource;
-					result = brxFieldsManager.addFieldDefinition(Fields.bbiIsolatedFoundationQuantityId, brxFieldDefinitionDataIntegerArray);
+					result = brxFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationQuantityId, brxFieldDefinitionDataIntegerArray);
 				}
 				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray2 = new BrxFieldDefinitionDataIntegerArray();
 				if (brxFieldDefinitionDataIntegerArray2 != null)
@@ -835,7 +835,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataIntegerArray2.DataIndex = 10;
 					brxFieldDefinitionDataIntegerArray2.UiEditable = true;
 					brxFieldDefinitionDataIntegerArray2.UiShowWhenValueNotSet = brxStringResource;
-					result = brxFieldsManager.addFieldDefinition(Fields.bbiIsolatedFoundationHostQuantityId, brxFieldDefinitionDataIntegerArray2);
+					result = brxFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationHostQuantityId, brxFieldDefinitionDataIntegerArray2);
 				}
 			}
 			return result;

@@ -555,7 +555,7 @@ namespace Jalranix.BrxData
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kIgnore
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationIgnore
                 );
 
             }

@@ -295,17 +295,6 @@ namespace Jalranix.BrxData
                 switch (eHiglightMethod)
                 {
                     case HighlightMethod.kElement:
-                    case HighlightMethod.eHighlightByMaterial:
-                    case HighlightMethod.eHighlightByCuts:
-                    case HighlightMethod.eHighlightByLayers:
-                    case HighlightMethod.eHighlightByFinishes:
-                    case HighlightMethod.eHighlightByCategory:
-                    case HighlightMethod.eHighlightByZones:
-                    case HighlightMethod.eHighlightByPhases:
-                    case HighlightMethod.eHighlightByWorksets:
-                    case HighlightMethod.eHighlightByGroups:
-                    case HighlightMethod.eHighlightByAssemblies:
-                    case HighlightMethod.eHighlightByOpenings:
                         break;
                     default:
                         {

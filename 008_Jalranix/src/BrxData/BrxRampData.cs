@@ -387,25 +387,25 @@ namespace Jalranix.BrxData
       config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampSlope);
       config.addField(BuildingBookStandard.kInternational,
-                      Fields.kRampComponents);
+                      Fields.kBbiRamp_Components);
       config.addField(BuildingBookStandard.kInternational,
-                      Fields.kRampHeight);
+                      Fields.kBbiRamp_Height);
       config.addField(BuildingBookStandard.kInternational,
-                      Fields.kRampLength);
+                      Fields.kBbiRamp_Length);
       config.addField(BuildingBookStandard.kInternational,
-                      Fields.kRampWidth);
+                      Fields.kBbiRamp_Width);
       config.addField(BuildingBookStandard.kInternational,
-                      Fields.kRampIgnore);
+                      Fields.kBbiRamp_Ignore);
       config.addField(BuildingBookStandard.kInternational,
                       Fields.kRampMark);
       config.addField(BuildingBookStandard.kInternational,
-                      Fields.kRampHostQuantityId);
+                      Fields.kBbiRamp_HostQuantityId);
       config.addField(BuildingBookStandard.kInternational,
-                      Fields.kRampFootprintArea);
+                      Fields.kBbiRamp_FootprintArea);
       config.addField(BuildingBookStandard.kInternational,
-                      Fields.kRampThickness);
+                      Fields.kBbiRamp_Thickness);
       config.addField(BuildingBookStandard.kInternational,
-                      Fields.kRampMultistoryTopLevel);
+                      Fields.kBbiRamp_MultistoryTopLevel);
 
       // This call registers the listed fields with the base data, using the configuration built
       // above.
@@ -442,7 +442,7 @@ namespace Jalranix.BrxData
       fieldDefAssemblyName.UiMultiEdit = true;
       fieldDefAssemblyName.UIColumnCanBeHidden = false;
       fieldDefAssemblyName.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kLocal;
-      stdManager.addFieldDefinition(Fields.kRampName, fieldDefAssemblyName);
+      stdManager.addFieldDefinition(Fields.kBbiRamp_Name, fieldDefAssemblyName);
 
       // Subcomponent array
       BrxFieldDefinitionQuantityDataArray fieldDefRampEdges = new BrxFieldDefinitionQuantityDataArray();
@@ -453,7 +453,7 @@ namespace Jalranix.BrxData
       fieldDefRampEdges.DefaultDataType = DataType.kRampEdgeSub;
       fieldDefRampEdges.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.kTypeAndProperName;
       fieldDefRampEdges.UIColumnCanBeHidden = false;
-      stdManager.addFieldDefinition(Fields.kRampComponents, fieldDefRampEdges);
+      stdManager.addFieldDefinition(Fields.kBbiRamp_Components, fieldDefRampEdges);
 
       // Footprint area.
       BrxFieldDefinitionDataDouble fieldDefFootprintArea = new BrxFieldDefinitionDataDouble();
@@ -469,7 +469,7 @@ namespace Jalranix.BrxData
       fieldDefFootprintArea.UiUnits = Jalranix.BrxEnums.Units.kArea;
       fieldDefFootprintArea.UiProcessNotAvailable = true;
       fieldDefFootprintArea.UiValidationArray.add(stdManager.ValidatorArea);
-      stdManager.addFieldDefinition(Fields.kRampFootprintArea, fieldDefFootprintArea);
+      stdManager.addFieldDefinition(Fields.kBbiRamp_FootprintArea, fieldDefFootprintArea);
 
       // Height.
       BrxFieldDefinitionDataDouble fieldDefRampHeight = new BrxFieldDefinitionDataDouble();
@@ -485,7 +485,7 @@ namespace Jalranix.BrxData
       fieldDefRampHeight.UiUnits = Jalranix.BrxEnums.Units.kLength;
       fieldDefRampHeight.UiProcessNotAvailable = true;
       fieldDefRampHeight.UiValidationArray.add(stdManager.ValidatorLength);
-      stdManager.addFieldDefinition(Fields.kRampHeight, fieldDefRampHeight);
+      stdManager.addFieldDefinition(Fields.kBbiRamp_Height, fieldDefRampHeight);
 
       // Width
       BrxFieldDefinitionDataDouble fieldDefWidth = new BrxFieldDefinitionDataDouble();
@@ -501,7 +501,7 @@ namespace Jalranix.BrxData
       fieldDefWidth.UiUnits = Jalranix.BrxEnums.Units.kLength;
       fieldDefWidth.UiProcessNotAvailable = true;
       fieldDefWidth.UiValidationArray.add(stdManager.ValidatorLength);
-      stdManager.addFieldDefinition(Fields.kRampWidth, fieldDefWidth);
+      stdManager.addFieldDefinition(Fields.kBbiRamp_Width, fieldDefWidth);
 
       // Length.
       BrxFieldDefinitionDataDouble fieldDefLength = new BrxFieldDefinitionDataDouble();
@@ -520,7 +520,7 @@ namespace Jalranix.BrxData
       // Length and thickness show the not-available text when no value is set; footprint area,
       // height and width do not set this.
       fieldDefLength.UiShowWhenValueNotSet = StrValueNotAvailable;
-      stdManager.addFieldDefinition(Fields.kRampLength, fieldDefLength);
+      stdManager.addFieldDefinition(Fields.kBbiRamp_Length, fieldDefLength);
 
       // Thickness
       BrxFieldDefinitionDataDouble fieldDefThickness = new BrxFieldDefinitionDataDouble();
@@ -537,7 +537,7 @@ namespace Jalranix.BrxData
       fieldDefThickness.UiProcessNotAvailable = true;
       fieldDefThickness.UiValidationArray.add(stdManager.ValidatorLength);
       fieldDefThickness.UiShowWhenValueNotSet = StrValueNotAvailable;
-      stdManager.addFieldDefinition(Fields.kRampThickness, fieldDefThickness);
+      stdManager.addFieldDefinition(Fields.kBbiRamp_Thickness, fieldDefThickness);
 
       // Ignore field
       BrxFieldDefinitionDataBoolean fieldDefIgnore = new BrxFieldDefinitionDataBoolean();
@@ -554,7 +554,7 @@ namespace Jalranix.BrxData
       fieldDefIgnore.UiValidationArray.add(stdManager.ValidatorBool);
       fieldDefIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kLocal;
       fieldDefIgnore.UIColumnCanBeHidden = false;
-      stdManager.addFieldDefinition(Fields.kRampIgnore, fieldDefIgnore);
+      stdManager.addFieldDefinition(Fields.kBbiRamp_Ignore, fieldDefIgnore);
       // Attaching the ignore field to the group marks this field as the group's ignore flag.
       fieldGroupDefRamp.IgnoreFieldDefinitionData = fieldDefIgnore;
 
@@ -574,7 +574,7 @@ namespace Jalranix.BrxData
                                         Modules.kBuildingBookInternational,
                                         Culture.kNeutral);
       fieldDefIdsEdgesSketch.UiShowWhenValueNotSet = strValueNotAvailable;
-      stdManager.addFieldDefinition(Fields.kRampQuantityId, fieldDefIdsEdgesSketch);
+      stdManager.addFieldDefinition(Fields.kBbiRamp_QuantityId, fieldDefIdsEdgesSketch);
 
       // Host Quantity Id
       BrxFieldDefinitionDataIntegerArray fieldDefIdsRampHost = new BrxFieldDefinitionDataIntegerArray();
@@ -591,7 +591,7 @@ namespace Jalranix.BrxData
                                         Modules.kBuildingBookInternational,
                                         Culture.kNeutral);
       fieldDefIdsRampHost.UiShowWhenValueNotSet = strValueNotAvailableHostQuantity;
-      stdManager.addFieldDefinition(Fields.kRampHostQuantityId, fieldDefIdsRampHost);
+      stdManager.addFieldDefinition(Fields.kBbiRamp_HostQuantityId, fieldDefIdsRampHost);
 
       var strValueNone = new BrxStringResource();
       strValueNone.set("StrValueNone",
@@ -609,7 +609,7 @@ namespace Jalranix.BrxData
       fieldDefMultistoryTopLevel.UiShowWhenValueNotSet = strValueNone;
       // The result of the last definition is returned, so failures in the earlier
       // addFieldDefinition calls are not reported.
-      return stdManager.addFieldDefinition(Fields.kRampMultistoryTopLevel, fieldDefMultistoryTopLevel);
+      return stdManager.addFieldDefinition(Fields.kBbiRamp_MultistoryTopLevel, fieldDefMultistoryTopLevel);
     }
     #endregion
 

@@ -609,21 +609,21 @@ namespace Jalranix.BrxData
                 Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
                 if (configurationData != null)
                 {
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_NAME);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_LAYERS);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofName);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofLayers);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_1);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_2);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_3);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_FILTER_VALUE_4);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_QUANTITY_ID);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_HOST_QUANTITY_ID);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_RIDGE_HEIGHT);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_GABLE_LENGTH);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_EAVE_LENGTH);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_RIDGE_LENGTH);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_HIP_RAFTER_LENGTH);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_VALLEY_LENGTH);
-                    configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_SLOPE);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofQuantityId);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofHostQuantityId);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofRidgeHeight);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofGableLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofEaveLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofRidgeLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofHipRafterLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofValleyLength);
+                    configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiRoofSlope);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_OVERHANG);
                     configurationData.addField(BuildingBookStandard.kInternational, Fields.ROOF_GABLE_OVERHANG);
                 }
@@ -845,7 +845,7 @@ namespace Jalranix.BrxData
                     dataDef.UiMultiEdit = true;
                     dataDef.UIColumnCanBeHidden = false;
                     dataDef.UiFormatType = BrxFieldDefinitionDataString.EFormatType.Internal;
-                    status = manager.addFieldDefinition(Fields.ROOF_NAME, dataDef);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofName, dataDef);
                 }
                 BrxFieldDefinitionQuantityDataArray layersDefinition = new BrxFieldDefinitionQuantityDataArray();
                 if (layersDefinition != null)
@@ -858,7 +858,7 @@ namespace Jalranix.BrxData
                     layersDefinition.DefaultDataType = DataType.kBbiBasicRoofLayerData;
                     layersDefinition.UIColumnCanBeHidden = false;
                     layersDefinition.FormatType = BrxFieldDefinitionQuantityDataArray.EFormatType.AnyData;
-                    status = manager.addFieldDefinition(Fields.ROOF_LAYERS, layersDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofLayers, layersDefinition);
                 }
                 BrxFieldDefinitionDataDouble ridgeHeightDefinition = new BrxFieldDefinitionDataDouble();
                 if (ridgeHeightDefinition != null)
@@ -881,7 +881,7 @@ namespace Jalranix.BrxData
                     ridgeHeightDefinition.UiProcessNotAvailable = true;
                     ridgeHeightDefinition.UiShowWhenValueNotSet = resource;
                     ridgeHeightDefinition.UiValidationArray.add(manager.ValidatorLength);
-                    status = manager.addFieldDefinition(Fields.ROOF_RIDGE_HEIGHT, ridgeHeightDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofRidgeHeight, ridgeHeightDefinition);
                 }
                 BrxFieldDefinitionDataDouble gableLengthDefinition = new BrxFieldDefinitionDataDouble();
                 if (gableLengthDefinition != null)
@@ -900,7 +900,7 @@ namespace Jalranix.BrxData
                     gableLengthDefinition.UiProcessNotAvailable = true;
                     gableLengthDefinition.UiShowWhenValueNotSet = resource;
                     gableLengthDefinition.UiValidationArray.add(manager.ValidatorLength);
-                    status = manager.addFieldDefinition(Fields.ROOF_GABLE_LENGTH, gableLengthDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofGableLength, gableLengthDefinition);
                 }
                 BrxFieldDefinitionDataDouble eaveLengthDefinition = new BrxFieldDefinitionDataDouble();
                 if (eaveLengthDefinition != null)
@@ -919,7 +919,7 @@ namespace Jalranix.BrxData
                     eaveLengthDefinition.UiProcessNotAvailable = true;
                     eaveLengthDefinition.UiShowWhenValueNotSet = resource;
                     eaveLengthDefinition.UiValidationArray.add(manager.ValidatorLength);
-                    status = manager.addFieldDefinition(Fields.ROOF_EAVE_LENGTH, eaveLengthDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofEaveLength, eaveLengthDefinition);
                 }
                 BrxFieldDefinitionDataDouble ridgeLengthDefinition = new BrxFieldDefinitionDataDouble();
                 if (ridgeLengthDefinition != null)
@@ -938,7 +938,7 @@ namespace Jalranix.BrxData
                     ridgeLengthDefinition.UiProcessNotAvailable = true;
                     ridgeLengthDefinition.UiShowWhenValueNotSet = resource;
                     ridgeLengthDefinition.UiValidationArray.add(manager.ValidatorLength);
-                    status = manager.addFieldDefinition(Fields.ROOF_RIDGE_LENGTH, ridgeLengthDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofRidgeLength, ridgeLengthDefinition);
                 }
                 BrxFieldDefinitionDataDouble hipRafterLengthDefinition = new BrxFieldDefinitionDataDouble();
                 if (hipRafterLengthDefinition != null)
@@ -957,7 +957,7 @@ namespace Jalranix.BrxData
                     hipRafterLengthDefinition.UiProcessNotAvailable = true;
                     hipRafterLengthDefinition.UiShowWhenValueNotSet = resource;
                     hipRafterLengthDefinition.UiValidationArray.add(manager.ValidatorLength);
-                    status = manager.addFieldDefinition(Fields.ROOF_HIP_RAFTER_LENGTH, hipRafterLengthDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofHipRafterLength, hipRafterLengthDefinition);
                 }
                 BrxFieldDefinitionDataDouble valleyLengthDefinition = new BrxFieldDefinitionDataDouble();
                 if (valleyLengthDefinition != null)
@@ -976,7 +976,7 @@ namespace Jalranix.BrxData
                     valleyLengthDefinition.UiProcessNotAvailable = true;
                     valleyLengthDefinition.UiShowWhenValueNotSet = resource;
                     valleyLengthDefinition.UiValidationArray.add(manager.ValidatorLength);
-                    status = manager.addFieldDefinition(Fields.ROOF_VALLEY_LENGTH, valleyLengthDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofValleyLength, valleyLengthDefinition);
                 }
                 BrxFieldDefinitionDataIntegerArray quantityIdDefinition = new BrxFieldDefinitionDataIntegerArray();
                 if (quantityIdDefinition != null)
@@ -990,7 +990,7 @@ namespace Jalranix.BrxData
                     quantityIdDefinition.UiEditable = true;
                     quantityIdDefinition.Sorted = true;
                     quantityIdDefinition.UiShowWhenValueNotSet = resource;
-                    status = manager.addFieldDefinition(Fields.ROOF_QUANTITY_ID, quantityIdDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofQuantityId, quantityIdDefinition);
                 }
                 BrxFieldDefinitionDataIntegerArray hostQuantityIdDefinition = new BrxFieldDefinitionDataIntegerArray();
                 if (hostQuantityIdDefinition != null)
@@ -1001,7 +1001,7 @@ namespace Jalranix.BrxData
                     hostQuantityIdDefinition.DataIndex = 7;
                     hostQuantityIdDefinition.UiEditable = true;
                     hostQuantityIdDefinition.UiShowWhenValueNotSet = resource;
-                    status = manager.addFieldDefinition(Fields.ROOF_HOST_QUANTITY_ID, hostQuantityIdDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofHostQuantityId, hostQuantityIdDefinition);
                 }
                 BrxFieldDefinitionDataDoubleArray slopeDefinition = new BrxFieldDefinitionDataDoubleArray();
                 if (slopeDefinition != null)
@@ -1022,7 +1022,7 @@ namespace Jalranix.BrxData
                     slopeDefinition.UiProcessModified = true;
                     slopeDefinition.UiProcessReadOnly = true;
                     slopeDefinition.UiValidationArray.add(manager.ValidatorForArraySlope);
-                    status = manager.addFieldDefinition(Fields.ROOF_SLOPE, slopeDefinition);
+                    status = manager.addFieldDefinition(Fields.kBbiRoofSlope, slopeDefinition);
                 }
                 BrxFieldDefinitionDataDoubleArray overhangDefinition = new BrxFieldDefinitionDataDoubleArray();
                 if (overhangDefinition != null)

@@ -383,7 +383,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
 
     // Changes to the Ignore field go through handleIgnore first, so matching subareas on other
     // layers can follow the same choice. Every other field goes straight to the base handling.
-    if (BrxEnums.Fields.kQuantitySubareaIgnore == propertyModified.DataField)
+    if (BrxEnums.Fields.kBbiRoofLayerSubareaIgnore == propertyModified.DataField)
     {
       BrxRoofLayerSubareaData pContextData = pPropertyEntries.CurrentData as BrxRoofLayerSubareaData;
       if (pContextData == null)
@@ -455,16 +455,16 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
     Jalranix.CyvivikData.CyvivikQuantityConfigurationData pData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
     if (pData != null)
     {
-      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaCount);
-      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaName);
-      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaSign);
-      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaThickness);
-      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaExteriorSurface);
-      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaInteriorSurface);
-      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaVolume);
-      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaQuantityId);
-      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaIgnore);
-      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaQuantityType);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaCount);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaName);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaSign);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaThickness);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaExteriorSurface);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaInteriorSurface);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaVolume);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaQuantityId);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaIgnore);
+      pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofLayerSubareaQuantityType);
       pData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantitySubareaHostId);
 
     }
@@ -702,10 +702,10 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
 
         switch (pFieldDefinitionData.DataField)
         {
-          case BrxEnums.Fields.kQuantitySubareaThickness:
-          case BrxEnums.Fields.kQuantitySubareaVolume:
-          case BrxEnums.Fields.kQuantitySubareaExteriorSurface:
-          case BrxEnums.Fields.kQuantitySubareaInteriorSurface:
+          case BrxEnums.Fields.kBbiRoofLayerSubareaThickness:
+          case BrxEnums.Fields.kBbiRoofLayerSubareaVolume:
+          case BrxEnums.Fields.kBbiRoofLayerSubareaExteriorSurface:
+          case BrxEnums.Fields.kBbiRoofLayerSubareaInteriorSurface:
             context.IntValue = 1;
             break;
           default:
@@ -731,9 +731,9 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       // In kCheckNotAvailable, IntValue 1 means the value is shown as not available. Void marks
       // only thickness and element marks only ignore. Other types leave IntValue unchanged.
       if ((int)BrxEnums.BuildingPartType.kVoid == iQuantityType)
-        context.IntValue = (eField == BrxEnums.Fields.kQuantitySubareaThickness) ? 1 : 0;
+        context.IntValue = (eField == BrxEnums.Fields.kBbiRoofLayerSubareaThickness) ? 1 : 0;
       else if ((int)BrxEnums.BuildingPartType.kElement == iQuantityType)
-        context.IntValue = (eField == BrxEnums.Fields.kQuantitySubareaIgnore) ? 1 : 0;
+        context.IntValue = (eField == BrxEnums.Fields.kBbiRoofLayerSubareaIgnore) ? 1 : 0;
 
       double dValue = -1.0;
       eRes = getFieldValue((int)EFields.kExteriorSurface, ref dValue);
@@ -741,7 +741,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         return eRes;
       // A stored surface of -9999.0 also marks that surface field as not available. This is
       // checked after the type rule above and can override it.
-      if ((eField == BrxEnums.Fields.kQuantitySubareaExteriorSurface) &&
+      if ((eField == BrxEnums.Fields.kBbiRoofLayerSubareaExteriorSurface) &&
           (BrxUtilDb.compare(dValue, -9999.0) == BrxEnums.CompareStatus.kEquals))
         context.IntValue = 1;
 
@@ -749,7 +749,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       eRes = getFieldValue((int)EFields.kInteriorSurface, ref dValue);
       if (eRes != BrxEnums.ResultStatus.kOk)
         return eRes;
-      if ((eField == BrxEnums.Fields.kQuantitySubareaInteriorSurface) &&
+      if ((eField == BrxEnums.Fields.kBbiRoofLayerSubareaInteriorSurface) &&
           (BrxUtilDb.compare(dValue, -9999.0) == BrxEnums.CompareStatus.kEquals))
         context.IntValue = 1;
     }
@@ -774,25 +774,25 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
   /// </summary>
   public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref double dValue)
   {
-    if ((int)BrxEnums.Fields.kGeneralExteriorSurface == nIndex)
+    if ((int)BrxEnums.Fields.kBbiRoofLayerSubareaExteriorSurface == nIndex)
       return getFieldValueExt((int)EFields.kExteriorSurface, ref dValue);
-    if ((int)BrxEnums.Fields.kGeneralInteriorSurface == nIndex)
+    if ((int)BrxEnums.Fields.kBbiRoofLayerSubareaInteriorSurface == nIndex)
       return getFieldValueExt((int)EFields.kInteriorSurface, ref dValue);
-    if ((int)BrxEnums.Fields.kGeneralVolume == nIndex)
+    if ((int)BrxEnums.Fields.kBbiRoofLayerSubareaVolume == nIndex)
       return getFieldValueExt((int)EFields.kVolume, ref dValue);
     return BrxEnums.ResultStatus.kOutOfRange;
   } // getGeneralFieldValueExt()
 
   public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref int dValue)
   {
-    if ((int)BrxEnums.Fields.kGeneralQuantityType == nIndex)
+    if ((int)BrxEnums.Fields.kBbiRoofLayerSubareaQuantityType == nIndex)
       return getFieldValueExt((int)EFields.kQuantityType, ref dValue);
     return BrxEnums.ResultStatus.kOutOfRange;
   } // getGeneralFieldValueExt()
 
   public override BrxEnums.ResultStatus getGeneralFieldValueExt(int nIndex, ref bool bValue)
   {
-    if ((int)BrxEnums.Fields.kGeneralIgnore == nIndex)
+    if ((int)BrxEnums.Fields.kBbiRoofLayerSubareaIgnore == nIndex)
       return getFieldValueExt((int)EFields.kIgnore, ref bValue);
     return BrxEnums.ResultStatus.kOutOfRange;
   } // getGeneralFieldValueExt()
@@ -912,7 +912,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pUiPropertyCount.UiEditable = true;
         pUiPropertyCount.UIColumnCanBeHidden = false;
         eRetVal = pFieldManager.addFieldDefinition(
-          BrxEnums.Fields.kQuantitySubareaCount,
+          BrxEnums.Fields.kBbiRoofLayerSubareaCount,
           pUiPropertyCount);
       }
       // Name
@@ -931,7 +931,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pFieldName.UiMultiEdit = true;
         pFieldName.UIColumnCanBeHidden = false;
         eRetVal = pFieldManager.addFieldDefinition(
-          BrxEnums.Fields.kQuantitySubareaName,
+          BrxEnums.Fields.kBbiRoofLayerSubareaName,
           pFieldName);
       }
       // Sign
@@ -949,7 +949,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pSign.UiProcessReadOnly = true;
         pSign.UiMultiEdit = true;
         eRetVal = pFieldManager.addFieldDefinition(
-          BrxEnums.Fields.kQuantitySubareaSign,
+          BrxEnums.Fields.kBbiRoofLayerSubareaSign,
           pSign);
       }
       // thickness
@@ -981,7 +981,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pFiltered.set("Variable", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kNeutral);
         pUiPropertyThickness.UiShowWhenFilteredValue = pFiltered;
         eRetVal = pFieldManager.addFieldDefinition(
-          BrxEnums.Fields.kQuantitySubareaThickness,
+          BrxEnums.Fields.kBbiRoofLayerSubareaThickness,
           pUiPropertyThickness);
       }
       // Quantity Id
@@ -996,7 +996,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pUiPropertyQuantityId.UiEditable = true;
         pUiPropertyQuantityId.Sorted = true;
         eRetVal = pFieldManager.addFieldDefinition(
-          BrxEnums.Fields.kQuantitySubareaQuantityId,
+          BrxEnums.Fields.kBbiRoofLayerSubareaQuantityId,
           pUiPropertyQuantityId);
       }
       // Ignore
@@ -1018,7 +1018,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pUiPropertyIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
         pUiPropertyIgnore.UIColumnCanBeHidden = false;
         eRetVal = pFieldManager.addFieldDefinition(
-          BrxEnums.Fields.kQuantitySubareaIgnore,
+          BrxEnums.Fields.kBbiRoofLayerSubareaIgnore,
           pUiPropertyIgnore);
         // The group keeps the Ignore field as its ignore marker. The type field is set in the same
         // way as the group's child-type field.
@@ -1041,7 +1041,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         // kElement is the type that counts as the main data id value for this field.
         pUiPropertyQuantityType.MainDataIdValue = (int)BrxEnums.BuildingPartType.kElement;
         eRetVal = pFieldManager.addFieldDefinition(
-          BrxEnums.Fields.kQuantitySubareaQuantityType,
+          BrxEnums.Fields.kBbiRoofLayerSubareaQuantityType,
           pUiPropertyQuantityType);
         pUiPropertyGroupData.ChildDataTypeFieldDefinitionData = pUiPropertyQuantityType;
       }
@@ -1067,7 +1067,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
       // its count. This lets the layer value be built from the subarea values. If no calculation
       // data is returned, no link is made and the field is still defined.
       BrxFieldCalculationData pFieldCalculationData =
-        BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kQuantityRoofLayerExteriorSurface,
+        BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiRoofLayerExteriorSurface,
         BrxFieldCalculationData.EType.kNoForce);
       if (pFieldCalculationData != null)
       {
@@ -1094,13 +1094,13 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pUiPropertyExteriorSurface.UiMultiEdit = true;
         pUiPropertyExteriorSurface.FieldCalculationData = pFieldCalculationData;
         eRetVal = pFieldManager.addFieldDefinition(
-          BrxEnums.Fields.kQuantitySubareaExteriorSurface,
+          BrxEnums.Fields.kBbiRoofLayerSubareaExteriorSurface,
           pUiPropertyExteriorSurface);
       }
 
       BrxFieldDefinitionDataDouble pUiPropertyInteriorSurface = new BrxFieldDefinitionDataDouble();
       BrxFieldCalculationData pFieldCalculationDataInterior =
-        BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kQuantityRoofLayerInteriorSurface,
+        BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiRoofLayerInteriorSurface,
         BrxFieldCalculationData.EType.kNoForce);
       if (pFieldCalculationDataInterior != null)
       {
@@ -1127,14 +1127,14 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pUiPropertyInteriorSurface.UiMultiEdit = true;
         pUiPropertyInteriorSurface.FieldCalculationData = pFieldCalculationDataInterior;
         eRetVal = pFieldManager.addFieldDefinition(
-          BrxEnums.Fields.kQuantitySubareaInteriorSurface,
+          BrxEnums.Fields.kBbiRoofLayerSubareaInteriorSurface,
           pUiPropertyInteriorSurface);
       }
 
       // volume
       BrxFieldDefinitionDataDouble pUiPropertyVolume = new BrxFieldDefinitionDataDouble();
       BrxFieldCalculationData pFieldCalculationDataVolume =
-        BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kQuantityRoofLayerVolume,
+        BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiRoofLayerVolume,
         BrxFieldCalculationData.EType.kNoForce);
       if (pFieldCalculationDataVolume != null)
       {
@@ -1160,7 +1160,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
         pUiPropertyVolume.UiMultiEdit = true;
         pUiPropertyVolume.FieldCalculationData = pFieldCalculationDataVolume;
         eRetVal = pFieldManager.addFieldDefinition(
-          BrxEnums.Fields.kQuantitySubareaVolume,
+          BrxEnums.Fields.kBbiRoofLayerSubareaVolume,
           pUiPropertyVolume);
       }
     }
@@ -1325,7 +1325,7 @@ public class BrxRoofLayerSubareaData : BrxQuantityElementBaseData
             pSubareaData.setFieldValue((int)EFields.kIgnore, bIgnore);
             // Adding the field to ModifiedFields makes the changed subareas show up as modified.
             // Without it, they would take the new value but not be reported as changed.
-            pSubareaData.ModifiedFields.addSorted((int)BrxEnums.Fields.kQuantitySubareaIgnore);
+            pSubareaData.ModifiedFields.addSorted((int)BrxEnums.Fields.kBbiRoofLayerSubareaIgnore);
             // Like the counting pass, this updates only the first matching subarea in each layer.
             break;
           }

@@ -535,15 +535,15 @@ namespace Jalranix.BrxData
 
 			if (brxQuantityConfigurationData != null)
 			{
-				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kNAME);
+				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitName);
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCONSIST_OF_LAYERS);
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSURFACE);
 				brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kVOLUME);
                 brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSIDE_AREA_FRAMING);
                 brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSIDE_AREA);
                 brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCIRCUMFERENCE);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQUANTITY_ID);
-                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kHOST_QUANTITY_ID);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitQuantityId);
+                brxQuantityConfigurationData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiRoofSoffitHostQuantityId);
             }
 
 			// The configuration is registered before the field definitions are added.
@@ -981,7 +981,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataString.UIColumnCanBeHidden = false;
 					brxFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kTRIM_SERIAL;
 					
-                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kNAME, brxFieldDefinitionDataString);
+                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiRoofSoffitName, brxFieldDefinitionDataString);
 				}
 
 				BrxFieldDefinitionQuantityDataArray brxFieldDefinitionQuantityDataArray = new BrxFieldDefinitionQuantityDataArray();
@@ -1015,7 +1015,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataIntegerArray.Sorted = true;
 					brxFieldDefinitionDataIntegerArray.UiShowWhenValueNotSet = brxStringResource;
 
-                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kQUANTITY_ID, brxFieldDefinitionDataIntegerArray);
+                    resultStatus = brxFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiRoofSoffitQuantityId, brxFieldDefinitionDataIntegerArray);
                 }
 
 				BrxFieldDefinitionDataIntegerArray brxFieldDefinitionDataIntegerArray2 = new BrxFieldDefinitionDataIntegerArray();
@@ -1030,7 +1030,7 @@ namespace Jalranix.BrxData
 					brxFieldDefinitionDataIntegerArray2.UiEditable = true;
 					brxFieldDefinitionDataIntegerArray2.UiShowWhenValueNotSet = brxStringResource;
 
-                    resultStatus = brxFieldsManager.addFieldDefinition(Fields.kHOST_QUANTITY_ID, brxFieldDefinitionDataIntegerArray2);
+                    resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofSoffitHostQuantityId, brxFieldDefinitionDataIntegerArray2);
 				}
 			}
 

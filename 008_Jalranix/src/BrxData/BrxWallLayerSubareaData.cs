@@ -237,7 +237,7 @@ namespace Jalranix.BrxData
 
       // Only the ignore field of a part construction gets the extra handling. All other edits go
       // straight to the base.
-      if (propertyModified.DataField == BrxEnums.Fields.kIgnore)
+      if (propertyModified.DataField == BrxEnums.Fields.kBbiWallLayerSubareaIgnore)
       {
         BrxWallLayerSubareaData wallLayerSubareaData = pParentArray.CurrentData as BrxWallLayerSubareaData;
         if (wallLayerSubareaData == null)
@@ -299,23 +299,23 @@ namespace Jalranix.BrxData
       {
         //======================================================
         // Standard lv1_sum
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kCount);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kName);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kSign);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kThickness);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaCount);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaName);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaSign);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaThickness);
         pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kLengthWidth);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kHeight);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kArea);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kVolume);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kInnerReveals);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kOuterReveals);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantityId);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kIgnore);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kQuantityType);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kHostQuantityId);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaHeight);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaArea);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaVolume);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaInnerReveals);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaOuterReveals);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaQuantityId);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaIgnore);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaQuantityType);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaHostQuantityId);
         // Standard lv1_mul
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kAreaVOB);
-        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kVolumeVOB);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaAreaVOB);
+        pContextCfgData.addField(BrxEnums.BuildingBookStandard.kInternational, BrxEnums.Fields.kBbiWallLayerSubareaVolumeVOB);
         //======================================================
       }
 
@@ -578,13 +578,13 @@ namespace Jalranix.BrxData
           BrxEnums.Fields eField = pFieldDefinitionData.DataField;
           switch (eField)
           {
-            case BrxEnums.Fields.kThickness:
+            case BrxEnums.Fields.kBbiWallLayerSubareaThickness:
             case BrxEnums.Fields.kLengthWidth:
-            case BrxEnums.Fields.kHeight:
-            case BrxEnums.Fields.kVolume:
-            case BrxEnums.Fields.kArea:
-            case BrxEnums.Fields.kInnerReveals:
-            case BrxEnums.Fields.kOuterReveals:
+            case BrxEnums.Fields.kBbiWallLayerSubareaHeight:
+            case BrxEnums.Fields.kBbiWallLayerSubareaVolume:
+            case BrxEnums.Fields.kBbiWallLayerSubareaArea:
+            case BrxEnums.Fields.kBbiWallLayerSubareaInnerReveals:
+            case BrxEnums.Fields.kBbiWallLayerSubareaOuterReveals:
               context.IntValue = 1;
               break;
 
@@ -617,14 +617,14 @@ namespace Jalranix.BrxData
         // the value already in the context.
         if (ePropertyLevel == ET_DatWallLayerSubarea)
         {
-          if (eField == BrxEnums.Fields.kThickness || eField == BrxEnums.Fields.kLengthWidth || eField == BrxEnums.Fields.kHeight)
+          if (eField == BrxEnums.Fields.kBbiWallLayerSubareaThickness || eField == BrxEnums.Fields.kLengthWidth || eField == BrxEnums.Fields.kBbiWallLayerSubareaHeight)
             context.IntValue = 1;
           else
             context.IntValue = 0;
         }
         else if (ePropertyLevel == ET_CatWallLayerSubarea)
         {
-          if (eField == BrxEnums.Fields.kIgnore)
+          if (eField == BrxEnums.Fields.kBbiWallLayerSubareaIgnore)
             context.IntValue = 1;
           else
             context.IntValue = 0;
@@ -643,13 +643,13 @@ namespace Jalranix.BrxData
         BrxEnums.ResultStatus retVal4 = getFieldValue((int)BrxWallLayerSubareaData.EFields.kHeight, ref dValue);
         if (retVal4 != BrxEnums.ResultStatus.kOk)
           return retVal4;
-        if (eField == BrxEnums.Fields.kHeight && dValue < 0.0)
+        if (eField == BrxEnums.Fields.kBbiWallLayerSubareaHeight && dValue < 0.0)
           context.IntValue = 1;
 
         BrxEnums.ResultStatus retVal5 = getFieldValue((int)BrxWallLayerSubareaData.EFields.kArea, ref dValue);
         if (retVal5 != BrxEnums.ResultStatus.kOk)
           return retVal5;
-        if (eField == BrxEnums.Fields.kArea && BrxUtilDb.compare(dValue, -9999.0) == BrxEnums.CompareStatus.kEquals)
+        if (eField == BrxEnums.Fields.kBbiWallLayerSubareaArea && BrxUtilDb.compare(dValue, -9999.0) == BrxEnums.CompareStatus.kEquals)
           context.IntValue = 1;
         return BrxEnums.ResultStatus.kOk;
       }
@@ -897,7 +897,7 @@ namespace Jalranix.BrxData
           pFddCount.DataIndex = (int)BrxWallLayerSubareaData.EFields.kCount;
           pFddCount.UiEditable = true;
           pFddCount.UIColumnCanBeHidden = false;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kCount, pFddCount);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaCount, pFddCount);
         }
 
         // kName
@@ -914,7 +914,7 @@ namespace Jalranix.BrxData
           pFddName.UiProcessReadOnly = true;
           pFddName.UiMultiEdit = true;
           pFddName.UIColumnCanBeHidden = false;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kName, pFddName);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaName, pFddName);
         }
 
         // kSign
@@ -930,7 +930,7 @@ namespace Jalranix.BrxData
           pFddSign.UiReadOnly = false;
           pFddSign.UiProcessReadOnly = true;
           pFddSign.UiMultiEdit = true;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kSign, pFddSign);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaSign, pFddSign);
         }
 
         // kThickness
@@ -960,7 +960,7 @@ namespace Jalranix.BrxData
           pStrShowWhenIgnored.set("Variable", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddThickness.UiShowWhenFilteredValue = pStrShowWhenIgnored;
 
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kThickness, pFddThickness);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaThickness, pFddThickness);
         }
 
         // kLength Width
@@ -998,7 +998,7 @@ namespace Jalranix.BrxData
           pFddHeight.UiProcessNotAvailable = true;
           pFddHeight.UiUnits = BrxEnums.Units.kLength;
           pFddHeight.UiValidationArray.add(pFieldsManager.ValidatorLength);
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kHeight, pFddHeight);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaHeight, pFddHeight);
         }
 
         // kQuantityId
@@ -1013,7 +1013,7 @@ namespace Jalranix.BrxData
           // Quantity ids are kept sorted. handleIgnore matches subareas by their ids converted to
           // strings, so the order matters there.
           pFddQuantityId.Sorted = true;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kQuantityId, pFddQuantityId);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaQuantityId, pFddQuantityId);
         }
 
         // kIgnore
@@ -1033,7 +1033,7 @@ namespace Jalranix.BrxData
           pFddIgnore.UiValidationArray.add(pFieldsManager.ValidatorBool);
           pFddIgnore.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
           pFddIgnore.UIColumnCanBeHidden = false;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kIgnore, pFddIgnore);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaIgnore, pFddIgnore);
           // The group keeps the ignore definition so that the group can find which field marks a
           // subarea as ignored.
           pFdgUiWallLayerSubarea.IgnoreFieldDefinitionData = pFddIgnore;
@@ -1051,7 +1051,7 @@ namespace Jalranix.BrxData
           pFddQuantityType.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kUiNoExpansion;
           pFddQuantityType.EnumHandleData = new BrxUi.BrxBuildingPartTypeEnumHandleData();
           pFddQuantityType.MainDataIdValue = (int)BrxEnums.DataType.kBbiWallLayerSubareaData;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kQuantityType, pFddQuantityType);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaQuantityType, pFddQuantityType);
           // The quantity type definition also marks the child data type of the group. Its value is
           // compared with the ET_ constants below.
           pFdgUiWallLayerSubarea.ChildDataTypeFieldDefinitionData = pFddQuantityType;
@@ -1073,7 +1073,7 @@ namespace Jalranix.BrxData
           pStrValueNotAvailable.set("StrValueNotAvailable", true, BrxEnums.Modules.kBuildingBookInternational, BrxEnums.Culture.kInvalid);
           pFddHostQuantityId.UiShowWhenValueNotSet = pStrValueNotAvailable;
 
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kHostQuantityId, pFddHostQuantityId);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaHostQuantityId, pFddHostQuantityId);
         }
         //======================================================
         // German VOB
@@ -1089,7 +1089,7 @@ namespace Jalranix.BrxData
           pFddAreaVOB.UiReadOnly = false;
           pFddAreaVOB.UiProcessReadOnly = true;
           pFddAreaVOB.UiMultiEdit = true;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kAreaVOB, pFddAreaVOB);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaAreaVOB, pFddAreaVOB);
         }
 
         // kVolumeVOB
@@ -1104,7 +1104,7 @@ namespace Jalranix.BrxData
           pFddVolumeVOB.UiReadOnly = false;
           pFddVolumeVOB.UiProcessReadOnly = true;
           pFddVolumeVOB.UiMultiEdit = true;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kVolumeVOB, pFddVolumeVOB);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaVolumeVOB, pFddVolumeVOB);
         }
         //======================================================
 
@@ -1137,7 +1137,7 @@ namespace Jalranix.BrxData
           pFddArea.UiUnits = BrxEnums.Units.kArea;
           pFddArea.UiMultiEdit = true;
           pFddArea.FieldCalculationData = pFieldAreaCalculationData;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kArea, pFddArea);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaArea, pFddArea);
         }
 
         // kVolume
@@ -1167,7 +1167,7 @@ namespace Jalranix.BrxData
           pFddVolume.UiUnits = BrxEnums.Units.kVolume;
           pFddVolume.UiMultiEdit = true;
           pFddVolume.FieldCalculationData = pFieldVolumeCalculationData;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kVolume, pFddVolume);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaVolume, pFddVolume);
         }
 
         // kInnerReveals
@@ -1198,7 +1198,7 @@ namespace Jalranix.BrxData
           pFddInnerReveals.UiUnits = BrxEnums.Units.kArea;
           pFddInnerReveals.UiMultiEdit = true;
           pFddInnerReveals.FieldCalculationData = pFieldInnerRevealsCalculationData;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kInnerReveals, pFddInnerReveals);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaInnerReveals, pFddInnerReveals);
         }
 
         // kOuterReveals
@@ -1227,7 +1227,7 @@ namespace Jalranix.BrxData
           pFddOuterReveals.UiUnits = BrxEnums.Units.kArea;
           pFddOuterReveals.UiMultiEdit = true;
           pFddOuterReveals.FieldCalculationData = pFieldOuterRevealsCalculationData;
-          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kOuterReveals, pFddOuterReveals);
+          retVal = pFieldsManager.addFieldDefinition(BrxEnums.Fields.kBbiWallLayerSubareaOuterReveals, pFddOuterReveals);
         }
       }
 
@@ -1417,7 +1417,7 @@ namespace Jalranix.BrxData
               if (string.Compare(pIdArray.ToString(), pIdArrayOther.ToString()) == 0)
               {
                 wallLayerSubareaData.setFieldValue((int)BrxWallLayerSubareaData.EFields.kIgnore, bIgnore);
-                wallLayerSubareaData.ModifiedFields.addSorted((int)BrxEnums.Fields.kIgnore);
+                wallLayerSubareaData.ModifiedFields.addSorted((int)BrxEnums.Fields.kBbiWallLayerSubareaIgnore);
                 break;
               }
             }
