@@ -348,15 +348,15 @@ namespace Jalranix.BrxData
         Jalranix.CyvivikData.CyvivikQuantityConfigurationData configurationData = new Jalranix.CyvivikData.CyvivikQuantityConfigurationData();
         if (configurationData != null)
         {
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Name);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingName);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_ArrayLayers);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Surface);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Volume);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_SideArea);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Circumference);
           configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_Ignore);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_QuantityId);
-          configurationData.addField(BuildingBookStandard.kInternational, Fields.CeilingData_HostQuantityId);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingQuantityId);
+          configurationData.addField(BuildingBookStandard.kInternational, Fields.kBbiCeilingHostQuantityId);
         }
         // registerData receives the configuration before registerFields runs. This happens on
         // every call that is not a priority query.
@@ -974,7 +974,7 @@ namespace Jalranix.BrxData
           // The name is formatted as a URL in the dialog.
           pFieldDefinitionDataString.UiFormatType = BrxFieldDefinitionDataString.EFormatType.Url;
 
-          resultStatus = pFieldManager.addFieldDefinition(Fields.CeilingData_Name, pFieldDefinitionDataString);
+          resultStatus = pFieldManager.addFieldDefinition(Fields.kBbiCeilingName, pFieldDefinitionDataString);
         }
       }
       {
@@ -1013,7 +1013,7 @@ namespace Jalranix.BrxData
           pFieldDefinitionDataInteger.Sorted = true;
           pFieldDefinitionDataInteger.UiShowWhenValueNotSet = pStrNotAvailable;
 
-          resultStatus = pFieldManager.addFieldDefinition(Fields.CeilingData_QuantityId, pFieldDefinitionDataInteger);
+          resultStatus = pFieldManager.addFieldDefinition(Fields.kBbiCeilingQuantityId, pFieldDefinitionDataInteger);
         }
       }
       {
@@ -1030,7 +1030,7 @@ namespace Jalranix.BrxData
           pFieldDefinitionDataInteger.UiEditable = true;
           pFieldDefinitionDataInteger.UiShowWhenValueNotSet = pStrNotAvailable;
 
-          resultStatus = pFieldManager.addFieldDefinition(Fields.CeilingData_HostQuantityId, pFieldDefinitionDataInteger);
+          resultStatus = pFieldManager.addFieldDefinition(Fields.kBbiCeilingHostQuantityId, pFieldDefinitionDataInteger);
         }
       }
       // resultStatus holds only the status of the last definition added. Earlier failures are

@@ -283,7 +283,7 @@ namespace Jalranix.BrxData
                 if (context.Type == PropertiesContextType.kCommon ||
                     context.Type == PropertiesContextType.kEditHost)
                 {
-                    if ((Fields)propertyModified.DataField == Fields.kDataVolume)
+                    if ((Fields)propertyModified.DataField == Fields.kBbiIsolatedFoundationSubcomponent_Volume)
                     {
                         BrxIsolatedFoundationData pParentData = ParentData as BrxIsolatedFoundationData;
                         if (pParentData != null)
@@ -530,27 +530,27 @@ namespace Jalranix.BrxData
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kDataThickness
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Thickness
                 );
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kDataLength
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Length
                 );
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kDataWidth
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Width
                 );
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kDataVolume
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Volume
                 );
                 pConfigurationData.addField
                 (
                     Jalranix.BrxEnums.BuildingBookStandard.kInternational,
-                    Jalranix.BrxEnums.Fields.kDataArea
+                    Jalranix.BrxEnums.Fields.kBbiIsolatedFoundationSubcomponent_Area
                 );
                 pConfigurationData.addField
                 (
@@ -734,7 +734,7 @@ namespace Jalranix.BrxData
             // Volume is computed by a multiply calculation. Its parent definition is linked back
             // to this field before the field is registered.
             BrxFieldCalculationData pCalcDataNew =
-                BrxFieldCalculationData.getFieldCalculationData(Fields.kDataVolume, BrxFieldCalculationData.EType.kMultiply);
+                BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiIsolatedFoundationSubcomponent_Volume, BrxFieldCalculationData.EType.kMultiply);
             
             if (pCalcDataNew != null)
             {
@@ -760,7 +760,7 @@ namespace Jalranix.BrxData
             pField1.UiShowWhenValueNotSet = pStrValueNotAvailable;
             pField1.UiValidationArray.add(pFieldsManager.ValidatorVolume);
 
-            pFieldsManager.addFieldDefinition(Fields.kDataVolume, pField1);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Volume, pField1);
 
             BrxFieldDefinitionDataElementId pFieldType = new BrxFieldDefinitionDataElementId();
             pFieldType.Name.set("FieldMaterial", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -790,7 +790,7 @@ namespace Jalranix.BrxData
             pFieldArea.UiValidationArray.add(pFieldsManager.ValidatorArea);
             pFieldArea.UiShowWhenValueNotSet = pStrValueNotAvailable;
 
-            pFieldsManager.addFieldDefinition(Fields.kDataArea, pFieldArea);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Area, pFieldArea);
 
             BrxFieldDefinitionDataDouble pField5 = new BrxFieldDefinitionDataDouble();
             pField5.Name.set("FieldThickness", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -810,7 +810,7 @@ namespace Jalranix.BrxData
             pField5.UiShowWhenValueNotSet = pStrValueNotAvailable;
             pField5.UiValidationArray.add(pFieldsManager.ValidatorLength);
 
-            pFieldsManager.addFieldDefinition(Fields.kDataThickness, pField5);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Thickness, pField5);
 
             BrxFieldDefinitionDataDouble pField2 = new BrxFieldDefinitionDataDouble();
 
@@ -828,7 +828,7 @@ namespace Jalranix.BrxData
             pField2.UiValidationArray.add(pFieldsManager.ValidatorLength);
             pField2.UiShowWhenValueNotSet = pStrValueNotAvailable;
 
-            pFieldsManager.addFieldDefinition(Fields.kDataWidth, pField2);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Width, pField2);
 
             BrxFieldDefinitionDataDouble pField3 = new BrxFieldDefinitionDataDouble();
 
@@ -846,7 +846,7 @@ namespace Jalranix.BrxData
             pField3.UiValidationArray.add(pFieldsManager.ValidatorLength);
             pField3.UiShowWhenValueNotSet = pStrValueNotAvailable;
 
-            pFieldsManager.addFieldDefinition(Fields.kDataLength, pField3);
+            pFieldsManager.addFieldDefinition(Fields.kBbiIsolatedFoundationSubcomponent_Length, pField3);
 
             BrxFieldDefinitionDataBoolean pField4 = new BrxFieldDefinitionDataBoolean();
 

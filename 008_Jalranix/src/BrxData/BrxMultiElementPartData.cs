@@ -377,19 +377,19 @@ namespace Jalranix.BrxData
                 // Only the IFC2x3 standard gets fields here; Size has an EFields entry but none is
                 // added.
                 configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Element);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Material);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Area);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Volume);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Length);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Height);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Thickness);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_QuantityId);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Ignore);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_OriginalCategory);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_OriginalFamily);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_OriginalType);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Level);
-                configData.addField(BuildingBookStandard.kInternational, Fields.kBrxMultiElementPartData_Construction);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartMaterial);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartArea);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartVolume);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartLength);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartHeight);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartThickness);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartQuantityId);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartIgnore);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartOriginalCategory);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartOriginalFamily);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartOriginalType);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartLevel);
+                configData.addField(BuildingBookStandard.kInternational, Fields.kBbiMultiElementPartConstruction);
             }
 
             // The configuration is registered before the field definitions it refers to are added.
@@ -581,7 +581,7 @@ namespace Jalranix.BrxData
                     rowFieldConstructionData.UiProcessReadOnly = true;
                     rowFieldConstructionData.UiMultiEdit = true;
                     rowFieldConstructionData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Construction, rowFieldConstructionData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartConstruction, rowFieldConstructionData);
                 }
 
                 BrxFieldDefinitionDataElementId beFieldMaterialData = new BrxFieldDefinitionDataElementId();
@@ -592,7 +592,7 @@ namespace Jalranix.BrxData
                     beFieldMaterialData.DataIndex = (int)EFields.kMaterial;
                     beFieldMaterialData.UiEditable = true;
                     beFieldMaterialData.UiFormatType = BrxFieldDefinitionDataElementId.EFormatType.kStringLayerMaterial;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Material, beFieldMaterialData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartMaterial, beFieldMaterialData);
                 }
 
                 BrxFieldDefinitionDataDouble beFieldLengthData = new BrxFieldDefinitionDataDouble();
@@ -610,7 +610,7 @@ namespace Jalranix.BrxData
                     beFieldLengthData.UiUnits = Units.kLength;
                     beFieldLengthData.UiValidationArray.add(fieldsManager.ValidatorLength);
                     beFieldLengthData.UiShowWhenValueNotSet = strDoesntApply;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Length, beFieldLengthData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartLength, beFieldLengthData);
                 }
 
                 BrxFieldDefinitionDataDouble beFieldHeightData = new BrxFieldDefinitionDataDouble();
@@ -628,7 +628,7 @@ namespace Jalranix.BrxData
                     beFieldHeightData.UiUnits = Units.kLength;
                     beFieldHeightData.UiValidationArray.add(fieldsManager.ValidatorLength);
                     beFieldHeightData.UiShowWhenValueNotSet = strDoesntApply;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Height, beFieldHeightData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartHeight, beFieldHeightData);
                 }
 
                 BrxFieldDefinitionDataDouble beFieldThicknessData = new BrxFieldDefinitionDataDouble();
@@ -646,7 +646,7 @@ namespace Jalranix.BrxData
                     beFieldThicknessData.UiUnits = Units.kLength;
                     beFieldThicknessData.UiValidationArray.add(fieldsManager.ValidatorLength);
                     beFieldThicknessData.UiShowWhenValueNotSet = strDoesntApply;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Thickness, beFieldThicknessData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartThickness, beFieldThicknessData);
                 }
 
                 BrxFieldDefinitionDataDouble beFieldAreaData = new BrxFieldDefinitionDataDouble();
@@ -664,7 +664,7 @@ namespace Jalranix.BrxData
                     beFieldAreaData.UiUnits = Units.kArea;
                     beFieldAreaData.UiShowWhenValueNotSet = strDoesntApply;
                     beFieldAreaData.UiMultiEdit = true;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Area, beFieldAreaData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartArea, beFieldAreaData);
                 }
 
                 BrxFieldDefinitionDataDouble beFieldVolumeData = new BrxFieldDefinitionDataDouble();
@@ -682,7 +682,7 @@ namespace Jalranix.BrxData
                     beFieldVolumeData.UiUnits = Units.kVolume;
                     beFieldVolumeData.UiShowWhenValueNotSet = strDoesntApply;
                     beFieldVolumeData.UiMultiEdit = true;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Volume, beFieldVolumeData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartVolume, beFieldVolumeData);
                 }
 
                 BrxFieldDefinitionDataIntegerArray rowFieldQuantityIdData = new BrxFieldDefinitionDataIntegerArray();
@@ -695,7 +695,7 @@ namespace Jalranix.BrxData
                     rowFieldQuantityIdData.UiEditable = true;
                     // The quantity ids are kept sorted in this field.
                     rowFieldQuantityIdData.Sorted = true;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_QuantityId, rowFieldQuantityIdData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartQuantityId, rowFieldQuantityIdData);
                 }
 
                 BrxFieldDefinitionDataString rowFieldLevelData = new BrxFieldDefinitionDataString();
@@ -708,7 +708,7 @@ namespace Jalranix.BrxData
                     rowFieldLevelData.UiReadOnly = true;
                     rowFieldLevelData.UiMultiEdit = true;
                     rowFieldLevelData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Level, rowFieldLevelData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartLevel, rowFieldLevelData);
                 }
 
                 BrxFieldDefinitionDataBoolean beFieldIgnoreData = new BrxFieldDefinitionDataBoolean();
@@ -726,7 +726,7 @@ namespace Jalranix.BrxData
                     beFieldIgnoreData.UiValidationArray.add(fieldsManager.ValidatorBool);
                     beFieldIgnoreData.UiFormatType = BrxFieldDefinitionDataBoolean.EFormatType.kCheckBox;
                     beFieldIgnoreData.UIColumnCanBeHidden = false;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_Ignore, beFieldIgnoreData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartIgnore, beFieldIgnoreData);
                     // This definition also becomes the group's ignore field, so the group's ignore
                     // handling uses this column.
                     group.IgnoreFieldDefinitionData = beFieldIgnoreData;
@@ -742,7 +742,7 @@ namespace Jalranix.BrxData
                     beFieldOriginalCategoryData.UiReadOnly = true;
                     beFieldOriginalCategoryData.UiMultiEdit = true;
                     beFieldOriginalCategoryData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_OriginalCategory, beFieldOriginalCategoryData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartOriginalCategory, beFieldOriginalCategoryData);
                 }
 
                 BrxFieldDefinitionDataString beFieldOriginalFamilyData = new BrxFieldDefinitionDataString();
@@ -755,7 +755,7 @@ namespace Jalranix.BrxData
                     beFieldOriginalFamilyData.UiReadOnly = true;
                     beFieldOriginalFamilyData.UiMultiEdit = true;
                     beFieldOriginalFamilyData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_OriginalFamily, beFieldOriginalFamilyData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartOriginalFamily, beFieldOriginalFamilyData);
                 }
 
                 BrxFieldDefinitionDataString beFieldOriginalTypeData = new BrxFieldDefinitionDataString();
@@ -768,7 +768,7 @@ namespace Jalranix.BrxData
                     beFieldOriginalTypeData.UiReadOnly = true;
                     beFieldOriginalTypeData.UiMultiEdit = true;
                     beFieldOriginalTypeData.UiFormatType = BrxFieldDefinitionDataString.EFormatType.kString;
-                    eResult = fieldsManager.addFieldDefinition(Fields.kBrxMultiElementPartData_OriginalType, beFieldOriginalTypeData);
+                    eResult = fieldsManager.addFieldDefinition(Fields.kBbiMultiElementPartOriginalType, beFieldOriginalTypeData);
                 }
             }
 

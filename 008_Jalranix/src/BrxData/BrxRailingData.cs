@@ -298,11 +298,11 @@ namespace Jalranix.BrxData
 			{
 				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsElementFamilyAndTypeName);
 				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsAreaVerticalProjection);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsHeight);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsHostQuantityId);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Height);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_HostQuantityId);
 				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsElementIgnored);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsLength);
-				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsQuantityId);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_Length);
+				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiRailing_QuantityId);
 				dataConfiguration.addField(BuildingBookStandard.kDeu, Fields.kRailingsNumberOfInstances);
 			}
 
@@ -521,7 +521,7 @@ namespace Jalranix.BrxData
 			fieldHeight.UiProcessNotAvailable = true;
 			fieldHeight.UiValidationArray.add(fieldsManager.ValidatorLength);
 			fieldHeight.UiShowWhenValueNotSet = strResourceValueNotAvailable;
-			fieldsManager.addFieldDefinition(Fields.kRailingsHeight, fieldHeight);
+			fieldsManager.addFieldDefinition(Fields.kBbiRailing_Height, fieldHeight);
 			
 			BrxFieldDefinitionDataDouble fieldLength = new BrxFieldDefinitionDataDouble();
 			fieldLength.Name.set("FieldLength", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -538,7 +538,7 @@ namespace Jalranix.BrxData
 			fieldLength.UiProcessNotAvailable = true;
 			fieldLength.UiValidationArray.add(fieldsManager.ValidatorLength);
 			fieldLength.UiShowWhenValueNotSet = strResourceValueNotAvailable;
-			fieldsManager.addFieldDefinition(Fields.kRailingsLength, fieldLength);
+			fieldsManager.addFieldDefinition(Fields.kBbiRailing_Length, fieldLength);
             
 			BrxFieldDefinitionDataBoolean fieldIgnore = new BrxFieldDefinitionDataBoolean();
 			fieldIgnore.Name.set("FieldIgnore", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -571,7 +571,7 @@ namespace Jalranix.BrxData
 			BrxStringResource strResourceValueNotAvailableQIDs = new BrxStringResource();
 			strResourceValueNotAvailableQIDs.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldQuantityId.UiShowWhenValueNotSet = strResourceValueNotAvailableQIDs;
-			fieldsManager.addFieldDefinition(Fields.kRailingsQuantityId, fieldQuantityId);
+			fieldsManager.addFieldDefinition(Fields.kBbiRailing_QuantityId, fieldQuantityId);
 			            
 			BrxFieldDefinitionDataIntegerArray fieldHostQuantityId = new BrxFieldDefinitionDataIntegerArray();
 			fieldHostQuantityId.Name.set("FieldHostQuantityId", true, Modules.kBuildingBookInternational, Culture.kInvalid);
@@ -583,7 +583,7 @@ namespace Jalranix.BrxData
 			BrxStringResource strResourceValueNotAvailableHQIDs = new BrxStringResource();
 			strResourceValueNotAvailableHQIDs.set("StrValueNotAvailable", true, Modules.kBuildingBookInternational, Culture.kInvalid);
 			fieldHostQuantityId.UiShowWhenValueNotSet = strResourceValueNotAvailableHQIDs;
-			fieldsManager.addFieldDefinition(Fields.kRailingsHostQuantityId, fieldHostQuantityId);
+			fieldsManager.addFieldDefinition(Fields.kBbiRailing_HostQuantityId, fieldHostQuantityId);
 
 			BrxFieldDefinitionDataInteger fieldElementCount = new BrxFieldDefinitionDataInteger();
 			fieldElementCount.Name.set("FieldElementCount", true, Modules.kBuildingBookInternational, Culture.kInvalid);

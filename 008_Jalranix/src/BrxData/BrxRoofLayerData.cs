@@ -901,7 +901,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
             if (context.Type is PropertiesContextType.kPropertiesContextRoofLayersDialog
                     or PropertiesContextType.kPropertiesContextRoofLayersDialogExt)
             {
-                if (propertyModified.DataField == Fields.kRoofLayers_Volume)
+                if (propertyModified.DataField == Fields.kBbiRoofLayerVolume)
                 {
                     if (context.Type == PropertiesContextType.kPropertiesContextRoofLayersDialogExt)
                     {
@@ -950,19 +950,19 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
         if (brxQuantityConfigurationData != null)
         {
             brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
-                Fields.kRoofLayers_Material);
+                Fields.kBbiRoofLayerMaterial);
             brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
-                Fields.kRoofLayers_Subareas);
+                Fields.kBbiRoofLayerSubareas);
             brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
-                Fields.kRoofLayers_ExteriorSurface);
+                Fields.kBbiRoofLayerExteriorSurface);
             brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
-                Fields.kRoofLayers_InteriorSurface);
+                Fields.kBbiRoofLayerInteriorSurface);
             brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
-                Fields.kRoofLayers_Volume);
+                Fields.kBbiRoofLayerVolume);
             brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
-                Fields.kRoofLayers_Ignore);
+                Fields.kBbiRoofLayerIgnore);
             brxQuantityConfigurationData.addField(BuildingBookStandard.kDeu,
-                Fields.kRoofLayers_QuantityType);
+                Fields.kBbiRoofLayerQuantityType);
         }
 
         registerData(registerContextData, brxQuantityConfigurationData);
@@ -996,10 +996,8 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
 
             if (processType == ProcessType.kFieldIsValueModifiable)
             {
-                if (context.FieldDefinitionData.DataField is not (Fields.kWallLayers_ExteriorSurface
-                        or Fields.kWallLayers_InteriorSurface or Fields.kWallLayers_Volume
-                        or Fields.kWallLayers_Length or Fields.kWallLayers_Height
-                        or Fields.kWallLayers_Thickness))
+                if (context.FieldDefinitionData.DataField is not (Fields.kBbiRoofLayerExteriorSurface
+                        or Fields.kBbiRoofLayerInteriorSurface or Fields.kBbiRoofLayerVolume))
                 {
                     return base.process(ProcessType.kFieldIsValueModifiable, context);
                 }
@@ -1262,7 +1260,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataElementId.UiReadOnly = true;
                 brxFieldDefinitionDataElementId.UiFormatType =
                     BrxFieldDefinitionDataElementId.EFormatType.kFormatTypeName;
-                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kRoofLayers_Material,
+                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofLayerMaterial,
                     brxFieldDefinitionDataElementId);
             }
 
@@ -1282,7 +1280,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionQuantityDataArray.UiProcessReadOnly = true;
                 brxFieldDefinitionQuantityDataArray.UIColumnCanBeHidden = false;
                 brxFieldDefinitionQuantityDataArray.UiText.set("...", false, Modules.kBuildingBookInternational, Culture.kNeutral);
-                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kRoofLayers_Subareas,
+                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofLayerSubareas,
                     brxFieldDefinitionQuantityDataArray);
                 // Making the subarea field the group's child array gives the layers their subarea
                 // rows in the tree.
@@ -1315,11 +1313,11 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataDouble1.UiUnits = Units.kArea;
                 brxFieldDefinitionDataDouble1.UiProcessNotAvailable = true;
                 brxFieldDefinitionDataDouble1.UiValidationArray.add(brxFieldsManager.ValidatorArea);
-                brxFieldDefinitionDataDouble1.UiApplyToSubDataField = Fields.kWallLayers_Subareas;
+                brxFieldDefinitionDataDouble1.UiApplyToSubDataField = Fields.kBbiRoofLayerSubareas;
                 brxFieldDefinitionDataDouble1.UiApplyToSubDataProcessType =
                     ProcessType.kCalculateAllFieldValues;
                 brxFieldDefinitionDataDouble1.FieldCalculationData = fieldCalculationData;
-                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kRoofLayers_ExteriorSurface,
+                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofLayerExteriorSurface,
                     brxFieldDefinitionDataDouble1);
             }
 
@@ -1348,11 +1346,11 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataDouble2.UiUnits = Units.kArea;
                 brxFieldDefinitionDataDouble2.UiProcessNotAvailable = true;
                 brxFieldDefinitionDataDouble2.UiValidationArray.add(brxFieldsManager.ValidatorArea);
-                brxFieldDefinitionDataDouble2.UiApplyToSubDataField = Fields.kWallLayers_Subareas;
+                brxFieldDefinitionDataDouble2.UiApplyToSubDataField = Fields.kBbiRoofLayerSubareas;
                 brxFieldDefinitionDataDouble2.UiApplyToSubDataProcessType =
                     ProcessType.kCalculateAllFieldValues;
                 brxFieldDefinitionDataDouble2.FieldCalculationData = fieldCalculationData2;
-                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kRoofLayers_InteriorSurface,
+                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofLayerInteriorSurface,
                     brxFieldDefinitionDataDouble2);
             }
 
@@ -1380,13 +1378,13 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataDouble3.UiProcessReadOnly = true;
                 brxFieldDefinitionDataDouble3.UiUnits = Units.kVolume;
                 brxFieldDefinitionDataDouble3.UiValidationArray.add(brxFieldsManager.ValidatorVolume);
-                brxFieldDefinitionDataDouble3.UiApplyToSubDataField = Fields.kWallLayers_Subareas;
+                brxFieldDefinitionDataDouble3.UiApplyToSubDataField = Fields.kBbiRoofLayerSubareas;
                 brxFieldDefinitionDataDouble3.UiApplyToSubDataProcessType =
                     ProcessType.kCalculateAllFieldValues;
                 brxFieldDefinitionDataDouble3.FieldCalculationData = fieldCalculationData3;
                 // When the volume is not set, "value not available" is shown instead of a number.
                 brxFieldDefinitionDataDouble3.UiShowWhenValueNotSet = brxStringResource;
-                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kRoofLayers_Volume,
+                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofLayerVolume,
                     brxFieldDefinitionDataDouble3);
             }
 
@@ -1406,9 +1404,9 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataBoolean.UiValidationArray.add(brxFieldsManager.ValidatorBool);
                 brxFieldDefinitionDataBoolean.UiFormatType =
                     BrxFieldDefinitionDataBoolean.EFormatType.kFormatTypeFalseTrue;
-                brxFieldDefinitionDataBoolean.UiApplyToSubDataField = Fields.kWallLayers_Subareas;
+                brxFieldDefinitionDataBoolean.UiApplyToSubDataField = Fields.kBbiRoofLayerSubareas;
                 brxFieldDefinitionDataBoolean.UIColumnCanBeHidden = false;
-                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kRoofLayers_Ignore,
+                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofLayerIgnore,
                     brxFieldDefinitionDataBoolean);
                 // This field becomes the group's ignore flag.
                 brxFieldDefinitionGroupData.IgnoreFieldDefinitionData =
@@ -1427,7 +1425,7 @@ public class BrxRoofLayerData : BrxQuantityElementBaseData
                 brxFieldDefinitionDataInteger.UiFormatType =
                     BrxFieldDefinitionDataInteger.EFormatType.kEnumItem;
                 brxFieldDefinitionDataInteger.EnumHandleData = enumHandleData;
-                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kRoofLayers_QuantityType,
+                resultStatus = brxFieldsManager.addFieldDefinition(Fields.kBbiRoofLayerQuantityType,
                     brxFieldDefinitionDataInteger);
             }
         }

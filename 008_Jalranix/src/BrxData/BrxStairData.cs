@@ -408,9 +408,9 @@ namespace Jalranix.BrxData
                     pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_QuantityId);
                     pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_HostQuantityId);
                     pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_FootprintArea);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.StairsRiserHeight);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.StairsTreadDepth);
-                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.StairsStepsCount);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_RiserHeight);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_TreadDepth);
+                    pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.kBbiStair_StepsCount);
                     pQuantityConfiguration.addField(BuildingBookStandard.kDeu, Fields.QuantityMultiStageTopFloor);
                 }
 
@@ -784,7 +784,7 @@ namespace Jalranix.BrxData
             pField10.DataIndex = (int)EFields.kStepsCount;
             pField10.UiEditable = true;
             pField10.UiFormatType = BrxFieldDefinitionDataInteger.EFormatType.kNone;
-            pFieldsManager.addFieldDefinition(Fields.StairsStepsCount, pField10);
+            pFieldsManager.addFieldDefinition(Fields.kBbiStair_StepsCount, pField10);
 
             // Height of a riser
             var pField11 = new BrxFieldDefinitionDataDouble();
@@ -801,7 +801,7 @@ namespace Jalranix.BrxData
             pField11.UiProcessNotAvailable = true;
             pField11.UiValidationArray.add(pFieldsManager.ValidatorLength);
             pField11.UiShowWhenValueNotSet = strValueNotAvailable;
-            pFieldsManager.addFieldDefinition(Fields.StairsRiserHeight, pField11);
+            pFieldsManager.addFieldDefinition(Fields.kBbiStair_RiserHeight, pField11);
 
             // Depth of a tread
             var pField12 = new BrxFieldDefinitionDataDouble();
@@ -818,7 +818,7 @@ namespace Jalranix.BrxData
             pField12.UiProcessNotAvailable = true;
             pField12.UiValidationArray.add(pFieldsManager.ValidatorLength);
             pField12.UiShowWhenValueNotSet = strValueNotAvailable;
-            pFieldsManager.addFieldDefinition(Fields.StairsTreadDepth, pField12);
+            pFieldsManager.addFieldDefinition(Fields.kBbiStair_TreadDepth, pField12);
 
             // Multistory top level
             BrxStringResource sNoTopLevel = new BrxStringResource();
