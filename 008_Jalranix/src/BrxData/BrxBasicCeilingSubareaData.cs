@@ -849,7 +849,7 @@ namespace Jalranix.BrxData
             // The sign, count and VOB fields must already exist, since the surface result is
             // linked to them: the value is multiplied by count and sign and filtered by the VOB
             // flag, so 12.5 m² with count 2 and minus sign gives -25 m².
-            BrxFieldCalculationData fieldCalculationDataForSurface = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiBasicCeilingSubareaSurface, BrxFieldCalculationData.EType.kTimesSignMultiplier);
+            BrxFieldCalculationData fieldCalculationDataForSurface = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiBasicCeilingSubareaSurface, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
             if (fieldCalculationDataForSurface != null)
             {
                fieldCalculationDataForSurface.ChildFieldDefinitionData = surfaceField;
@@ -880,7 +880,7 @@ namespace Jalranix.BrxData
             BrxFieldDefinitionDataDouble circumferenceField = new BrxFieldDefinitionDataDouble();
             // The circumference takes its calculation from the ceiling circumference field, in the
             // additional kind, with the same sign, count and VOB links as the surface.
-            BrxFieldCalculationData fieldCalculationDataForCircumference = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiBasicCeilingCircumference, BrxFieldCalculationData.EType.kAdditionalTimesSignMultiplier);
+            BrxFieldCalculationData fieldCalculationDataForCircumference = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiBasicCeilingCircumference, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
             if (fieldCalculationDataForCircumference != null)
             {
                fieldCalculationDataForCircumference.ChildFieldDefinitionData = circumferenceField;

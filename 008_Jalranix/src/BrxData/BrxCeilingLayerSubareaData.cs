@@ -1005,7 +1005,7 @@ namespace Jalranix.BrxData
                 // multiplier and the sign field for plus or minus, and their VOB flag decides
                 // whether a row is included.
                 var pFieldDefinitionDouble = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kFieldArea, BrxFieldCalculationData.EType.kQuantityArea);
+                var pFieldCalculation = BrxFieldCalculationData.getFieldCalculationData(Fields.kFieldArea, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                 if (pFieldCalculation != null)
                 {
                     pFieldCalculation.ChildFieldDefinitionData = pFieldDefinitionDouble;
@@ -1035,7 +1035,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionDataDouble? pFieldDefinitionDataDouble2 = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaVolume, BrxFieldCalculationData.EType.kQuantityArea);
+                var pFieldCalculation2 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaVolume, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                 if (pFieldCalculation2 != null)
                 {
                     pFieldCalculation2.ChildFieldDefinitionData = pFieldDefinitionDataDouble2;
@@ -1064,7 +1064,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionDataDouble? pFieldDefinitionDataDouble3 = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaSideArea, BrxFieldCalculationData.EType.kQuantityLength);
+                var pFieldCalculation3 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaSideArea, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                 if (pFieldCalculation3 != null)
                 {
                     pFieldCalculation3.ChildFieldDefinitionData = pFieldDefinitionDataDouble3;
@@ -1095,7 +1095,7 @@ namespace Jalranix.BrxData
                 }
 
                 BrxFieldDefinitionDataDouble? pFieldDefinitionDataDouble4 = new BrxFieldDefinitionDataDouble();
-                var pFieldCalculation4 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaCircumference, BrxFieldCalculationData.EType.kQuantityLength);
+                var pFieldCalculation4 = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiCeilingLayerSubareaCircumference, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                 if (pFieldCalculation4 != null)
                 {
                     pFieldCalculation4.ChildFieldDefinitionData = pFieldDefinitionDataDouble4;

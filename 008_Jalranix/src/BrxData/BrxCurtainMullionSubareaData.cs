@@ -646,7 +646,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionDataDouble fieldlength = new BrxFieldDefinitionDataDouble();
         // Length is totalled as a sum over children, using each child's length together with its
         // sign and count fields.
-        BrxFieldCalculationData fieldLengthCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.FieldSize, BrxFieldCalculationData.EType.kSum);
+        BrxFieldCalculationData fieldLengthCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.FieldSize, BrxFieldCalculationData.EType.kIgnoreSignCount);
         if (fieldLengthCalculationData != null)
         {
           fieldLengthCalculationData.ChildFieldDefinitionData = fieldlength;
@@ -678,7 +678,7 @@ namespace Jalranix.BrxData
 
         // volume
         BrxFieldDefinitionDataDouble fieldVolume = new BrxFieldDefinitionDataDouble();
-        BrxFieldCalculationData fieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.FieldWidth, BrxFieldCalculationData.EType.kSum);
+        BrxFieldCalculationData fieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.FieldWidth, BrxFieldCalculationData.EType.kIgnoreSignCount);
         if (fieldVolumeCalculationData != null)
         {
           fieldVolumeCalculationData.ChildFieldDefinitionData = fieldVolume;

@@ -905,7 +905,7 @@ namespace Jalranix.BrxData
 				BrxFieldDefinitionDataDouble dataCircumference = new BrxFieldDefinitionDataDouble();
 				// Circumference also links the count field, so the calculation can take the count
 				// into account.
-				BrxFieldCalculationData fieldCalcDataCircumference = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiCurtainPanelCircumference, BrxFieldCalculationData.EType.kBbiCurtainPanelCircumference);
+				BrxFieldCalculationData fieldCalcDataCircumference = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kBbiCurtainPanelCircumference, BrxFieldCalculationData.EType.kIgnoreSignCount);
 				if (fieldCalcDataCircumference != null)
 				{
 					fieldCalcDataCircumference.ChildFieldDefinitionData = dataCircumference;

@@ -1127,7 +1127,7 @@ namespace Jalranix.BrxData
 				// circumference are averaged. Each uses the sign and count fields, and a VOB
 				// boolean works as its filter; side area and circumference reuse the surface VOB
 				// flag.
-				BrxFieldCalculationData pDefinitionFieldSurfaceCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSurface, BrxFieldCalculationData.EType.kDoubleSum);
+				BrxFieldCalculationData pDefinitionFieldSurfaceCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSurface, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
 				if (null != pDefinitionFieldSurfaceCalculationData)
 				{
 					pDefinitionFieldSurfaceCalculationData.ChildFieldDefinitionData = pDefinitionDataFieldSurface;
@@ -1157,7 +1157,7 @@ namespace Jalranix.BrxData
 				}
 
 				var pDefinitionDataFieldVolume = new BrxFieldDefinitionDataDouble();
-				BrxFieldCalculationData pDefinitionFieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerVolume, BrxFieldCalculationData.EType.kDoubleSum);
+				BrxFieldCalculationData pDefinitionFieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerVolume, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
 				if (null != pDefinitionFieldVolumeCalculationData)
 				{
 					pDefinitionFieldVolumeCalculationData.ChildFieldDefinitionData = pDefinitionDataFieldVolume;
@@ -1186,7 +1186,7 @@ namespace Jalranix.BrxData
 				}
 
 				var pDefinitionDataFieldSideArea = new BrxFieldDefinitionDataDouble();
-				BrxFieldCalculationData pDefinitionFieldSideAreaCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSideArea, BrxFieldCalculationData.EType.kDoubleAvg);
+				BrxFieldCalculationData pDefinitionFieldSideAreaCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerSideArea, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
 				if (null != pDefinitionFieldSideAreaCalculationData)
 				{
 					pDefinitionFieldSideAreaCalculationData.ChildFieldDefinitionData = pDefinitionDataFieldSideArea;
@@ -1215,7 +1215,7 @@ namespace Jalranix.BrxData
 				}
 
 				var pDefinitionDataFieldCircumference = new BrxFieldDefinitionDataDouble();
-				BrxFieldCalculationData pDefinitionFieldCircumferenceCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerCircumference, BrxFieldCalculationData.EType.kDoubleAvg);
+				BrxFieldCalculationData pDefinitionFieldCircumferenceCalculationData = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiFloorLayerCircumference, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
 				if (null != pDefinitionFieldCircumferenceCalculationData)
 				{
 					pDefinitionFieldCircumferenceCalculationData.ChildFieldDefinitionData = pDefinitionDataFieldCircumference;

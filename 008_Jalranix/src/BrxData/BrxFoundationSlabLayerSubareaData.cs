@@ -1243,7 +1243,7 @@ namespace Jalranix.BrxData
                     // kOr, while side area and circumference sum into FIELD_346 and FIELD_347.
                     // Each roll-up uses sign and count. Side area and circumference are filtered
                     // by the surface VOB flag, not the volume one.
-                    BrxFieldCalculationData fieldCalculationDataSurface = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerSurface, BrxFieldCalculationData.EType.kOr);
+                    BrxFieldCalculationData fieldCalculationDataSurface = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerSurface, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                     if (fieldCalculationDataSurface != null)
                     {
                         // The calculation is wired to fieldSurface before that field is
@@ -1274,7 +1274,7 @@ namespace Jalranix.BrxData
                     }
 
                     BrxFieldDefinitionDataDouble fieldVolume = new BrxFieldDefinitionDataDouble();
-                    BrxFieldCalculationData fieldCalculationDataVolume = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerVolume, BrxFieldCalculationData.EType.kOr);
+                    BrxFieldCalculationData fieldCalculationDataVolume = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerVolume, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                     if (fieldCalculationDataVolume != null)
                     {
                         fieldCalculationDataVolume.ChildFieldDefinitionData = fieldVolume;
@@ -1302,7 +1302,7 @@ namespace Jalranix.BrxData
                     }
 
                     BrxFieldDefinitionDataDouble fieldArea = new BrxFieldDefinitionDataDouble();
-                    BrxFieldCalculationData fieldCalculationDataArea = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerSideArea, BrxFieldCalculationData.EType.kSum);
+                    BrxFieldCalculationData fieldCalculationDataArea = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerSideArea, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                     if (fieldCalculationDataArea != null)
                     {
                         fieldCalculationDataArea.ChildFieldDefinitionData = fieldArea;
@@ -1330,7 +1330,7 @@ namespace Jalranix.BrxData
                     }
 
                     BrxFieldDefinitionDataDouble fieldCircumferenc = new BrxFieldDefinitionDataDouble();
-                    BrxFieldCalculationData fieldCalculationDataCircumferenc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerCircumference, BrxFieldCalculationData.EType.kSum);
+                    BrxFieldCalculationData fieldCalculationDataCircumferenc = BrxFieldCalculationData.getFieldCalculationData(Fields.kBbiSlabLayerCircumference, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
                     if (fieldCalculationDataCircumferenc != null)
                     {
                         fieldCalculationDataCircumferenc.ChildFieldDefinitionData = fieldCircumferenc;

@@ -1112,7 +1112,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionData pFddArea = new BrxFieldDefinitionDataDouble();
         // The area is calculated with the sign and count of the subarea, and the area VOB flag
         // acts as its calculation filter.
-        BrxFieldCalculationData pFieldAreaCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcArea, BrxFieldCalculationData.EType.kNormal);
+        BrxFieldCalculationData pFieldAreaCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcArea, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
         if (pFieldAreaCalculationData != null)
         {
           pFieldAreaCalculationData.ChildFieldDefinitionData = pFddArea;
@@ -1143,7 +1143,7 @@ namespace Jalranix.BrxData
         // kVolume
         BrxFieldDefinitionData pFddVolume = new BrxFieldDefinitionDataDouble();
         // The volume uses the same sign and count, but is filtered by the volume VOB flag.
-        BrxFieldCalculationData pFieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcVolume, BrxFieldCalculationData.EType.kNormal);
+        BrxFieldCalculationData pFieldVolumeCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcVolume, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
         if (pFieldVolumeCalculationData != null)
         {
           pFieldVolumeCalculationData.ChildFieldDefinitionData = pFddVolume;
@@ -1174,7 +1174,7 @@ namespace Jalranix.BrxData
         BrxFieldDefinitionData pFddInnerReveals = new BrxFieldDefinitionDataDouble();
         // The reveals are calculated with the kMinus type and are filtered by the area VOB flag,
         // not by a reveal flag of their own.
-        BrxFieldCalculationData pFieldInnerRevealsCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcInnerReveals, BrxFieldCalculationData.EType.kMinus);
+        BrxFieldCalculationData pFieldInnerRevealsCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcInnerReveals, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
         if (pFieldInnerRevealsCalculationData != null)
         {
           pFieldInnerRevealsCalculationData.ChildFieldDefinitionData = pFddInnerReveals;
@@ -1203,7 +1203,7 @@ namespace Jalranix.BrxData
 
         // kOuterReveals
         BrxFieldDefinitionData pFddOuterReveals = new BrxFieldDefinitionDataDouble();
-        BrxFieldCalculationData pFieldOuterRevealsCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcOuterReveals, BrxFieldCalculationData.EType.kMinus);
+        BrxFieldCalculationData pFieldOuterRevealsCalculationData = BrxFieldCalculationData.getFieldCalculationData(BrxEnums.Fields.kCalcOuterReveals, BrxFieldCalculationData.EType.kIgnoreSignCountFilter);
         if (pFieldOuterRevealsCalculationData != null)
         {
           pFieldOuterRevealsCalculationData.ChildFieldDefinitionData = pFddOuterReveals;
