@@ -7,3 +7,4 @@ global using DrxUiInvisibleSplitContainer = Jalranix.RrxUi.RrxUiInvisibleSplitCo
 global using DrxUiComboBoxExtended = Jalranix.RrxUi.RrxUiComboBoxExtended;
 global using DrxFileInfo = Jalranix.RrxUi.RrxFileInfo;
 global using DrxUiUtil = Jalranix.BrxUi.BrxUiUtil;
+global using DrxComputationHeightManager = Jalranix.RrxDataManagers.RrxComputationHeightManager;

@@ -94,7 +94,7 @@ namespace Jalranix.DrxApplication
          {
             using (Jalranix.DrxDataManagers.DrxClonedElementsInstance clonedElements = new Jalranix.DrxDataManagers.DrxClonedElementsInstance())
             {
-               Jalranix.DrxEnums.TaskDialogButtons button = Jalranix.DrxEnums.TaskDialogButtons.kUnkown;
+               Jalranix.DrxEnums.TaskDialogButtons button = Jalranix.DrxEnums.TaskDialogButtons.kInvalid;
                // Any answer other than Yes cancels the command before the dialog opens. The
                // cloned-elements instance is disposed before returning.
                Jalranix.DrxUi.DrxAreasPrompt.checkForClonedElements(true, vAreaCalculationResMgr.getString("Command_Name_AreaCalculation"), ref button);

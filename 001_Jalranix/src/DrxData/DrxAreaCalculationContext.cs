@@ -18,6 +18,23 @@ namespace Jalranix.DrxData
         protected CalculationUsage mCalculationUsage;
         protected YesNo mUpdateHeightUnderRoof;
 
+        /// <summary>
+        /// A context for one kind of area, for the area calculation, with no room or group yet.
+        /// (Written from the callers: the decompiled class came without its constructors.)
+        /// </summary>
+        public DrxAreaCalculationContext(AreaCalculationType areaCalculationType)
+        {
+            mRoomGroup = new DrxElementId();
+            mSubRoomType = SubRoomType.kNone;
+            mAreaCalculationType = areaCalculationType;
+            mCalculationUsage = CalculationUsage.kForAreaCalculation;
+            mUpdateHeightUnderRoof = YesNo.kNo;
+        }
+
+        public DrxAreaCalculationContext() : this(AreaCalculationType.kUnfinishedLivingReal)
+        {
+        }
+
         private void ReleaseResources()
         {
         }

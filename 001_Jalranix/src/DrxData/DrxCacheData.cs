@@ -102,6 +102,23 @@ namespace Jalranix.DrxData
         /// </summary>
         private double mdBaseElevation;
 
+        /// <summary>
+        /// The cache entry of a room with its room data, not computed yet. (Written from the
+        /// callers: the decompiled class came without its constructor.)
+        /// </summary>
+        public DrxCacheRoomData(Room room, PrilavelRoomData roomData)
+        {
+            mRoom = new DrxElementId();
+            mRoom.setElement(room);
+            mRoomData = roomData;
+            mTopGroups = new List<DrxCacheTreeRoomGroupData>();
+            mRoofs = new DrxElementIdArray();
+            mNicheIdArray = new DrxArray();
+            mBoundaryElementIdArray = new DrxElementIdArray();
+            mRoomProfile = new DrxGeProfile();
+            mRoomState = RoomState.kInvalid;
+        }
+
         public bool isInsideRoomGroup(DrxCacheTreeRoomGroupData findRoomGroup)
         {
             if (findRoomGroup == null)
@@ -609,7 +626,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kInvalidInput;
             }
             // Only ring 0 is tested, and any inner rings are ignored.
-            DrxGeRing drxGeRing = profileNiche.get_Ring(0);
+            DrxGeRing drxGeRing = profileNiche[0];
             if (drxGeRing == null)
             {
                 return ResultStatus.kInvalidInput;

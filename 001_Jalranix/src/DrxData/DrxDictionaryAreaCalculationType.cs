@@ -18,7 +18,7 @@ namespace Jalranix.DrxData
         {
             mbHasDefaultDictionaryItem = true;
             msDefaultItemName = DrxUiStringResources.getString(DrxUiStringResources.EStrings.kAreaCalculationType_DefaultDictionaryItemName);
-            mParameterId = Parameters.PARAM_AREA_CALCULATION_TYPE_GUID;
+            mParameterId = Parameters.kParACIDictionaryAreaCalculationType;
         }
 
         private void Dispose()

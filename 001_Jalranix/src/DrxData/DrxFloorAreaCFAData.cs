@@ -5,6 +5,7 @@ using Jalranix.DrxEnums;
 using Jalranix.DrxData.DrxProperties;
 using System.Runtime.InteropServices;
 using Autodesk.Revit.DB;
+using Units = Jalranix.DrxEnums.Units;
 
 namespace Jalranix.DrxData
 {
@@ -118,7 +119,7 @@ namespace Jalranix.DrxData
                     return pDrxSurfaceContext.ElementIdArray.add(mScheduleElementId.ElementId);
                 }
             }
-            else if (pDrxSurfaceContext.ExportToScheduleType == DrxSurfacePersistencyContext.EExportToScheduleType.kExportToSchedule)
+            else if (pDrxSurfaceContext.ExportToScheduleType == DrxSurfacePersistencyContext.EExportToScheduleType.kExportData)
             {
                 // This is null when no tag exists yet or the stored id no longer resolves to an
                 // element.

@@ -14,7 +14,7 @@ namespace Jalranix.DrxData
     {
         public DrxFloorAreaCFADataArray() : base()
         {
-            IsSorted = false;
+            mbIsSorted = false;
             UniqueItems = false;
 
             // The default data is taken once here. A later setDefaultData does not reach arrays

@@ -119,7 +119,7 @@ namespace Jalranix.DrxData
                                 }
                                 break;
                             }
-                            else if (sc.ExportToScheduleType == DrxSurfacePersistencyContext.EExportToScheduleType.kCreateItems)
+                            else if (sc.ExportToScheduleType == DrxSurfacePersistencyContext.EExportToScheduleType.kExportData)
                             {
                                 // An existing schedule tag is reused and repositioned; a new tag
                                 // is created only when the stored id no longer resolves to an
@@ -364,7 +364,7 @@ namespace Jalranix.DrxData
             {
                 // The context type is overwritten here; custom data called further down sees
                 // kModelDialog, not the caller's type.
-                context.Type = (int)PersistencyType.kModelDialog;
+                context.Type = (int)ParametersType.kDlgGFA;
                 paa.beginSetingData(this, context.Add);
 
                 paa.getPropertyArray(ref pal, getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));

@@ -28,7 +28,7 @@ namespace Jalranix.DrxData
         {
             try
             {
-                IsSorted = false;
+                mbIsSorted = false;
                 UniqueItems = false;
 
                 // New arrays keep insertion order, allow duplicates and take the shared GFA

@@ -24,14 +24,14 @@ namespace Jalranix.DrxData
         /// say so. Without options the standard family is kept.
         /// </summary>
         public DrxRoomAssignmentTypeFamilyGroup()
-            : base("FileFamilyRoomAssignmentType", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignature", true, FamilyId.kACIRoomAssignmentType)
+            : base("FileFamilyRoomAssignmentType", "", DrxFamily.Type.kAnnotationSymbolType, "ParamRoomAssignmentsDachSignature", true, FamilyId.kACIRoomAssignmentType)
         {
             DrxAreaCalculationOptionsData lpOptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
             if (lpOptions == null)
                 return;
             if (lpOptions.CurrentStandard != RoomAssignmentStandardDIN277_2016)
                 return;
-            init("FileFamilyRoomAssignmentTypeDIN277-2016", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignatureDIN277-2016", true, FamilyId.kACIRoomAssignmentType);
+            init("FileFamilyRoomAssignmentTypeDIN277-2016", "", DrxFamily.Type.kAnnotationSymbolType, "ParamRoomAssignmentsDachSignatureDIN277-2016", true, FamilyId.kACIRoomAssignmentType);
         }
         private void Dispose()
         {
@@ -111,11 +111,11 @@ namespace Jalranix.DrxData
             DrxAreaCalculationOptionsData lpOptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
             if (lpOptions != null && lpOptions.CurrentStandard == RoomAssignmentStandardDIN277_2016)
             {
-                init("FileFamilyRoomAssignmentTypeDIN277-2016", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignatureDIN277-2016", true, FamilyId.kACIRoomAssignmentType);
+                init("FileFamilyRoomAssignmentTypeDIN277-2016", "", DrxFamily.Type.kAnnotationSymbolType, "ParamRoomAssignmentsDachSignatureDIN277-2016", true, FamilyId.kACIRoomAssignmentType);
             }
             else
             {
-                init("FileFamilyRoomAssignmentType", "", DrxFamily.Type.SYSTEM, "ParamRoomAssignmentsDachSignature", true, FamilyId.kACIRoomAssignmentType);
+                init("FileFamilyRoomAssignmentType", "", DrxFamily.Type.kAnnotationSymbolType, "ParamRoomAssignmentsDachSignature", true, FamilyId.kACIRoomAssignmentType);
             }
 	    }
 

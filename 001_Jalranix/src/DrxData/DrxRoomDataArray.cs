@@ -11,7 +11,7 @@ public class DrxRoomDataArray : Jalranix.DrxUtils.DrxArray
 {
 	public DrxRoomDataArray()
 	{
-		IsSorted = false;
+		mbIsSorted = false;
 		UniqueItems = false;
 	}
 

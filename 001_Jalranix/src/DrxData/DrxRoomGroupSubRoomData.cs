@@ -405,7 +405,7 @@ public class DrxRoomGroupSubRoomDataArray : Jalranix.DrxUtils.DrxArray
 	public DrxRoomGroupSubRoomDataArray()
 		: base()
 	{
-		IsSorted = false;
+		mbIsSorted = false;
 		UniqueItems = false;
 		// Gives the array the shared sub-room prototype as its default data.
 		mDefaultData = DrxRoomGroupSubRoomData.mDefaultData;

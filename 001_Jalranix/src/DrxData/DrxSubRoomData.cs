@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 using Autodesk.Revit.DB;
+using Units = Jalranix.DrxEnums.Units;
 using Autodesk.Revit.DB.Architecture;
 
 using Jalranix.DrxData;
@@ -116,7 +117,7 @@ namespace Jalranix.DrxData
                 return ResultStatus.kFail;
             }
 
-            if ((context.Type == PersistencyType.kSnoop) || (context.Type == PersistencyType.kIdentify))
+            if ((context.Type == PersistencyType.kElementParameters) || (context.Type == PersistencyType.kElementParametersImport))
             {
                 elementRoom = null;
                 elementProfileGroup = null;
@@ -143,7 +144,7 @@ namespace Jalranix.DrxData
                     mElements.clear();
                     mElements.add(elements);
                     // Identify loads always mark the factor as overridden.
-                    if (context.Type == PersistencyType.kIdentify)
+                    if (context.Type == PersistencyType.kElementParametersImport)
                     {
                         mOverrideFlags.setFlag((uint)EOverrides.kFactor, true);
                     }
@@ -697,7 +698,7 @@ namespace Jalranix.DrxData
                     // Ring 0 starts the first group. Every later ring joins the first group that
                     // holds a ring containing it, or a ring it contains; otherwise it starts a new
                     // group. The order of mProfile's rings decides which group a ring joins.
-                    profile.addRing(mProfile.get_Ring(0));
+                    profile.addRing(mProfile[0]);
                     profiles.Add(profile);
 
                     for (int iRingOut = 1; iRingOut < mProfile.RingCount; ++iRingOut)
@@ -707,9 +708,9 @@ namespace Jalranix.DrxData
                         {
                             for (int iRing = 0; iRing < curProfile.RingCount; ++iRing)
                             {
-                                if (curProfile.get_Ring(iRing).isPointInsideRing(mProfile.get_Ring(iRingOut).pointInsideRing()) || mProfile.get_Ring(iRingOut).isPointInsideRing(curProfile.get_Ring(iRing).pointInsideRing()))
+                                if (curProfile[iRing].isPointInsideRing(mProfile[iRingOut].pointInsideRing()) || mProfile[iRingOut].isPointInsideRing(curProfile[iRing].pointInsideRing()))
                                 {
-                                    curProfile.addRing(mProfile.get_Ring(iRingOut));
+                                    curProfile.addRing(mProfile[iRingOut]);
                                     added = true;
                                     break;
                                 }
@@ -721,7 +722,7 @@ namespace Jalranix.DrxData
                             continue;
 
                         profile = new DrxGeProfile();
-                        profile.addRing(mProfile.get_Ring(iRingOut));
+                        profile.addRing(mProfile[iRingOut]);
                         profiles.Add(profile);
                     }
 
@@ -734,9 +735,9 @@ namespace Jalranix.DrxData
 
                         for (int iRingOut = 0; iRingOut < curProfile.RingCount; ++iRingOut)
                         {
-                            if (Math.Abs(curProfile.get_Ring(iRingOut).Area) > maxArea)
+                            if (Math.Abs(curProfile[iRingOut].Area) > maxArea)
                             {
-                                maxArea = Math.Abs(curProfile.get_Ring(iRingOut).Area);
+                                maxArea = Math.Abs(curProfile[iRingOut].Area);
                                 outRingNo = iRingOut;
                             }
                         }
@@ -754,9 +755,9 @@ namespace Jalranix.DrxData
                             // boundary and enlarges the holes. Example: a 4 x 5 outer ring moved
                             // inward by 0.05 on every side becomes 3.9 x 4.9 = 19.11.
                             if (iRing == outRingNo)
-                                resStatus = curProfile.get_Ring(iRing).offset_Uniform(dOffset * -1.0, ref offsetRings);
+                                resStatus = curProfile[iRing].offset_Uniform(dOffset * -1.0, ref offsetRings);
                             else
-                                resStatus = curProfile.get_Ring(iRing).offset_Uniform(dOffset, ref offsetRings);
+                                resStatus = curProfile[iRing].offset_Uniform(dOffset, ref offsetRings);
 
                             // A ring whose offset fails adds nothing here. The group is still
                             // checked below.
@@ -797,7 +798,7 @@ namespace Jalranix.DrxData
                     for (int iRing = 0; iRing < mProfile.RingCount; ++iRing)
                     {
                         List<DrxGeRing> offsetRings = null;
-                        resStatus = mProfile.get_Ring(iRing).offset_Uniform(dOffset * -1.0, ref offsetRings);
+                        resStatus = mProfile[iRing].offset_Uniform(dOffset * -1.0, ref offsetRings);
 
                         if (resStatus == ResultStatus.kOk)
                         {
@@ -893,7 +894,7 @@ namespace Jalranix.DrxData
 
                     List<DrxGeProfile> profiles = new List<DrxGeProfile>();
                     DrxGeProfile profile = new DrxGeProfile();
-                    profile.addRing(mProfile.get_Ring(0));
+                    profile.addRing(mProfile[0]);
                     profiles.Add(profile);
 
                     for (int iRingOut = 1; iRingOut < mProfile.RingCount; ++iRingOut)
@@ -903,9 +904,9 @@ namespace Jalranix.DrxData
                         {
                             for (int iRing = 0; iRing < curProfile.RingCount; ++iRing)
                             {
-                                if (curProfile.get_Ring(iRing).isPointInsideRing(mProfile.get_Ring(iRingOut).pointInsideRing()) || mProfile.get_Ring(iRingOut).isPointInsideRing(curProfile.get_Ring(iRing).pointInsideRing()))
+                                if (curProfile[iRing].isPointInsideRing(mProfile[iRingOut].pointInsideRing()) || mProfile[iRingOut].isPointInsideRing(curProfile[iRing].pointInsideRing()))
                                 {
-                                    curProfile.addRing(mProfile.get_Ring(iRingOut));
+                                    curProfile.addRing(mProfile[iRingOut]);
                                     added = true;
                                     break;
                                 }
@@ -917,7 +918,7 @@ namespace Jalranix.DrxData
                             continue;
 
                         profile = new DrxGeProfile();
-                        profile.addRing(mProfile.get_Ring(iRingOut));
+                        profile.addRing(mProfile[iRingOut]);
                         profiles.Add(profile);
                     }
 
@@ -930,9 +931,9 @@ namespace Jalranix.DrxData
 
                         for (int iRingOut = 0; iRingOut < curProfile.RingCount; ++iRingOut)
                         {
-                            if (Math.Abs(curProfile.get_Ring(iRingOut).Area) > maxArea)
+                            if (Math.Abs(curProfile[iRingOut].Area) > maxArea)
                             {
-                                maxArea = Math.Abs(curProfile.get_Ring(iRingOut).Area);
+                                maxArea = Math.Abs(curProfile[iRingOut].Area);
                                 outRingNo = iRingOut;
                             }
                         }
@@ -947,9 +948,9 @@ namespace Jalranix.DrxData
                             // Each ring takes its edge values from the front of the list that
                             // matches its role (outer or hole).
                             if (iRing == outRingNo)
-                                resStatus = curProfile.get_Ring(iRing).offset_NonUniform(lClockwiseOffsets, ref offsetRings);
+                                resStatus = curProfile[iRing].offset_NonUniform(lClockwiseOffsets, ref offsetRings);
                             else
-                                resStatus = curProfile.get_Ring(iRing).offset_NonUniform(lEdgesOffsets, ref offsetRings);
+                                resStatus = curProfile[iRing].offset_NonUniform(lEdgesOffsets, ref offsetRings);
 
                             {
                                 // Both lists are advanced by this ring's segment count, capped at
@@ -958,15 +959,15 @@ namespace Jalranix.DrxData
                                 // used.
                                 int rangeToRemove;
 
-                                if (curProfile.get_Ring(iRing).SegmentCount < lClockwiseOffsets.Count)
-                                    rangeToRemove = curProfile.get_Ring(iRing).SegmentCount;
+                                if (curProfile[iRing].SegmentCount < lClockwiseOffsets.Count)
+                                    rangeToRemove = curProfile[iRing].SegmentCount;
                                 else
                                     rangeToRemove = lClockwiseOffsets.Count;
                                 if( lClockwiseOffsets.Count > 0 )
                                     lClockwiseOffsets.RemoveRange(0, rangeToRemove);
 
-                                if (curProfile.get_Ring(iRing).SegmentCount < lEdgesOffsets.Count)
-                                    rangeToRemove = curProfile.get_Ring(iRing).SegmentCount;
+                                if (curProfile[iRing].SegmentCount < lEdgesOffsets.Count)
+                                    rangeToRemove = curProfile[iRing].SegmentCount;
                                 else
                                     rangeToRemove = lEdgesOffsets.Count;
                                 if( lEdgesOffsets.Count > 0 )
@@ -1007,8 +1008,8 @@ namespace Jalranix.DrxData
                         List<DrxGeRing> offsetRings = null;
                         // In the ungrouped case every ring uses the negated list, which is then
                         // advanced by that ring's segment count.
-                        resStatus = mProfile.get_Ring(iRing).offset_NonUniform(lClockwiseOffsets, ref offsetRings);
-                        lClockwiseOffsets.RemoveRange(0, mProfile.get_Ring(iRing).SegmentCount);
+                        resStatus = mProfile[iRing].offset_NonUniform(lClockwiseOffsets, ref offsetRings);
+                        lClockwiseOffsets.RemoveRange(0, mProfile[iRing].SegmentCount);
 
                         if (resStatus == ResultStatus.kOk)
                         {

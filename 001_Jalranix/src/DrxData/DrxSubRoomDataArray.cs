@@ -16,7 +16,7 @@ namespace Jalranix.DrxData
     {
         public DrxSubRoomDataArray()
         {
-            this.IsSorted = false;
+            this.mbIsSorted = false;
             this.UniqueItems = false;
             mDefaultData = DrxSubRoomData.mDefaultData;
         }
@@ -53,8 +53,8 @@ namespace Jalranix.DrxData
         {
             DrxSubRoomData drxData; int i = -1;
             if (subRoomData == null) return -1;
-            bool bRailing = subRoomData.SubRoomType == SubRoomType.eRAILING;    // For railing we check the otherdata
-            bool bSpecial = subRoomData.SubRoomType == SubRoomType.eTURNED_BOUNDARY_WALL_SIDE;  // For turned wall side we check the element - only one element.
+            bool bRailing = subRoomData.SubRoomType == SubRoomType.kHeightUnderRoofArea;    // For railing we check the otherdata
+            bool bSpecial = subRoomData.SubRoomType == SubRoomType.kNicheArea;  // For turned wall side we check the element - only one element.
 
             if (bSpecial)
             {
@@ -75,7 +75,7 @@ namespace Jalranix.DrxData
                 // Railing it is sufficient to compare the type and otherData
                 if (bRailing)
                 {
-                    if (subRoomData.OtherData == drxData.OtherData && drxData.SubRoomType == SubRoomType.eRAILING)
+                    if (subRoomData.OtherData == drxData.OtherData && drxData.SubRoomType == SubRoomType.kHeightUnderRoofArea)
                         return i;
                     continue;
                 }
@@ -84,7 +84,7 @@ namespace Jalranix.DrxData
                 // Turned wall side it is sufficient to compare the referenced element
                 if (bSpecial)
                 {
-                    if (subRoomData.OtherData == drxData.OtherData && drxData.SubRoomType == SubRoomType.eTURNED_BOUNDARY_WALL_SIDE && 
+                    if (subRoomData.OtherData == drxData.OtherData && drxData.SubRoomType == SubRoomType.kNicheArea && 
                         subRoomData.Elements.CompareTo(drxData.Elements) == 0)
                         return i;
                     continue;
@@ -201,7 +201,7 @@ namespace Jalranix.DrxData
                         if (bCopySubroomDataElement)
                             crtSRD.Element = oldData.Element;
                         crtSRD.Name = oldData.Name;
-                        crtSRD.OverrideFlags = oldData.OverrideFlags; // Copy Override Flags
+                        crtSRD.OverrideFlags.op_Assign(oldData.OverrideFlags); // Copy Override Flags
                         // Accountability and HeightComputable are carried over only when their
                         // override flag is set; otherwise the computed values stay.
                         if (crtSRD.OverrideFlags.isSetFlag(0))  // kACCOUNTABILITY_FLAG = 0

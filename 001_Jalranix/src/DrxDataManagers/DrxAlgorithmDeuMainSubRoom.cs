@@ -79,7 +79,7 @@ namespace Jalranix.DrxDataManagers
                 if (algorithmContextData != null)
                 {
                     // Balconies are never judged by the minimum area.
-                    if (algorithmContextData.mSubRoomType == SubRoomType.msBalcony)
+                    if (algorithmContextData.mSubRoomType == SubRoomType.kMainArea)
                         algorithmContextData.mb = false;
                     else
                         algorithmContextData.mb = DrxUtilDb.compare(algorithmContextData.md, deuAreaCalculationOptionsData.SubRoomAreaMin) == CompareStatus.kEquals ||

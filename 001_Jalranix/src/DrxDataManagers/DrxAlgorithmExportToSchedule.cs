@@ -102,7 +102,7 @@ namespace Jalranix.DrxDataManagers
 
             DrxEnums.ResultStatus resultStatus;
 
-            using (persistencyContext = new DrxPersistencyContext(DrxEnums.PersistencyType.kSet))
+            using (persistencyContext = new DrxPersistencyContext(DrxEnums.PersistencyType.kSchedule))
             {
                 using (exportToSchedulePersistencyContext = new DrxData.DrxSurfacePersistencyContext(persistencyContext))
                 {

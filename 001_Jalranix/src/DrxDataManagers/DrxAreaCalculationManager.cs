@@ -211,8 +211,8 @@ namespace Jalranix.DrxDataManagers
             // The two loops depend on the enum order: every parameter from ROOM_CATEGORY_SUB to
             // FLOOR_AREA_GFA_INCLUDED_BOUNDARY_STYLE, and from LEVEL to ROOM_CATEGORY_ID, is
             // registered, so new parameters must be placed inside one of these ranges.
-            for (Parameters parameter = DrxEnums.Parameters.JALRANIX_PARAMETER_ROOM_CATEGORY_SUB;
-                parameter <= DrxEnums.Parameters.JALRANIX_PARAMETER_FLOOR_AREA_GFA_INCLUDED_BOUNDARY_STYLE;
+            for (Parameters parameter = DrxEnums.Parameters.kParACIRoomFirst;
+                parameter <= DrxEnums.Parameters.kParACIRoomLast;
                 ++parameter)
             {
                 DrxParametersManager.instance().getParameterDefinition(
@@ -231,8 +231,8 @@ namespace Jalranix.DrxDataManagers
             }
 
 
-            for (Parameters parameter = DrxEnums.Parameters.JALRANIX_PARAMETER_LEVEL;
-                parameter <= DrxEnums.Parameters.JALRANIX_PARAMETER_ROOM_CATEGORY_ID;
+            for (Parameters parameter = DrxEnums.Parameters.kParACIAreaCalculationOptions;
+                parameter <= DrxEnums.Parameters.kParACILast;
                 ++parameter)
             {
                 DrxParametersManager.instance().getParameterDefinition(
@@ -373,7 +373,7 @@ namespace Jalranix.DrxDataManagers
                 // Purges the parameter definitions below ROOM_CATEGORY_SUB in enum order, starting
                 // at the first enum value.
                 for (Parameters parameter = 0;
-                    parameter < DrxEnums.Parameters.JALRANIX_PARAMETER_ROOM_CATEGORY_SUB;
+                    parameter < DrxEnums.Parameters.kParACIRoomFirst;
                     ++parameter)
                 {
                     resultStatus = DrxParametersManager.instance().getParameterDefinition(

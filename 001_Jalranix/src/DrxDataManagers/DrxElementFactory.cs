@@ -125,7 +125,7 @@ namespace Jalranix.DrxDataManagers
         /// Returns msSucceeded only when the created element is an AnnotationSymbol. Any exception
         /// maps to msFailed.
         /// </summary>
-        ResultStatus newInstance(XYZ location, AnnotationSymbolType annotationSymbolType, Level level,
+        public ResultStatus newInstance(XYZ location, AnnotationSymbolType annotationSymbolType, Level level,
                                           Colors color, View view, ref AnnotationSymbol outAS)
         {
             ResultStatus rs = ResultStatus.kOk;

@@ -29,15 +29,40 @@ namespace Jalranix.DrxDataManagers {
             if (elementHandlerManagerData == null) {
                 return DrxEnums.ResultStatus.kInvalidData;
             }
-            if (context == DrxEnums.WorkingElementDataContext.creationData) {
+            if (context == DrxEnums.WorkingElementDataContext.kChangeStandard) {
                 elementHandlerManagerData.add(mFloorAreaFamily, null);
             } else if (context == DrxEnums.WorkingElementDataContext.kClonedElements) {
                 DrxFamily RuleBase = mFloorAreaFamily;
                 elementHandlerManagerData.add(RuleBase, RuleBase);
-            } else if (context == DrxEnums.WorkingElementDataContext.legacyData) {
+            } else if (context == DrxEnums.WorkingElementDataContext.kImportData) {
                 elementHandlerManagerData.add(mFloorAreaFamilyACL, mFloorAreaFamily);
             }
             return DrxEnums.ResultStatus.kOk;
+        }
+        /// <summary>
+        /// Floor area tags give their floor data to cloning and legacy import (read from the tag's
+        /// parameters, as the height-under-roof manager reads its symbols); anything else does not
+        /// apply.
+        /// </summary>
+        public virtual DrxEnums.ResultStatus getData(DrxEnums.WorkingElementDataContext context, Element elem, ref object data) {
+            if (elem == null) {
+                return DrxEnums.ResultStatus.kFail;
+            }
+            if (!(elem is AnnotationSymbol) || !mFloorAreaFamily.isFamilyInstances(elem)) {
+                data = null;
+                return DrxEnums.ResultStatus.kNotExecutable;
+            }
+            using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters)) {
+                persistencyContext.Element = elem;
+                DrxFloorData floorData = new DrxFloorData();
+                DrxImportData importData = new DrxImportData();
+                importData.ParametersData = floorData;
+                importData.Location = (elem.Location as LocationPoint)?.Point;
+                importData.HasFamilyInstance = true;
+                DrxEnums.ResultStatus status = importData.getParameters(persistencyContext);
+                data = importData;
+                return status;
+            }
         }
         /// <summary>
         /// Deletes the cloned element only when the data is exactly DrxFloorData, not a subclass.
@@ -63,7 +88,7 @@ namespace Jalranix.DrxDataManagers {
         /// parameter set. Under standard 151 it also drops two named parameter sets entirely.
         /// </summary>
         public virtual DrxEnums.ResultStatus validateData(DrxEnums.WorkingElementDataContext context, object data) {
-            if (context == DrxEnums.WorkingElementDataContext.legacyData) {
+            if (context == DrxEnums.WorkingElementDataContext.kImportData) {
                 DrxArray loArray = data as DrxArray;
                 DrxResourceManager prResourceManager = DrxResourceManagerProvider.getProjectResourceManager(DrxEnums.Modules.kAreaCalculationInternational);
 
@@ -125,7 +150,7 @@ namespace Jalranix.DrxDataManagers {
             if (data == null) {
                 return DrxEnums.ResultStatus.kInvalidData;
             }
-            if ((context == DrxEnums.WorkingElementDataContext.kClonedElements) || (context == DrxEnums.WorkingElementDataContext.legacyData)) {
+            if ((context == DrxEnums.WorkingElementDataContext.kClonedElements) || (context == DrxEnums.WorkingElementDataContext.kImportData)) {
                 //FILLS RESULT DATA
                 DrxFloorData parameters = data.ParametersData as DrxFloorData;
                 DrxAreaCalculationOptionsData acoptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
@@ -310,9 +335,9 @@ namespace Jalranix.DrxDataManagers {
         public void init() {
             DrxAreaCalculationOptionsData acoptions = DrxAreaCalculationInternationalizationManager.instance().AreaCalculationOptionsData;
             if ((acoptions != null) && (153 == acoptions.CurrentStandard)) {
-                mFloorAreaFamily.init("FileFamilyFloorAreaTagDIN277-2016", "", DrxFamily.Type.legacy, FamilyId.kACIFloorArea);
+                mFloorAreaFamily.init("FileFamilyFloorAreaTagDIN277-2016", "", DrxFamily.Type.kAnnotationSymbolType, FamilyId.kACIFloorArea);
             } else {
-                mFloorAreaFamily.init("FileFamilyFloorAreaTag", "", DrxFamily.Type.legacy, FamilyId.kACIFloorArea);
+                mFloorAreaFamily.init("FileFamilyFloorAreaTag", "", DrxFamily.Type.kAnnotationSymbolType, FamilyId.kACIFloorArea);
             }
         }
 

@@ -43,16 +43,16 @@ namespace Jalranix.DrxDataManagers
             return ResultStatus.kFail;
          }
 
-         if (context == WorkingElementDataContext.wedcGetElement)
+         if (context == WorkingElementDataContext.kChangeStandard)
          {
             elementHandlerManagerData.add(mRoomGroupFamily, null);
          }
-         else if (context == WorkingElementDataContext.wedcGetVTElement)
+         else if (context == WorkingElementDataContext.kClonedElements)
          {
             DrxFamily family = mRoomGroupFamily;
             elementHandlerManagerData.add(family, family);
          }
-         else if (context == WorkingElementDataContext.kClonedElements)
+         else if (context == WorkingElementDataContext.kImportData)
          {
             elementHandlerManagerData.add(mRoomGroupFamilyACL, mRoomGroupFamily);
          }
@@ -73,8 +73,8 @@ namespace Jalranix.DrxDataManagers
 
         switch (context)
         {
-            case WorkingElementDataContext.wedcGetElement:
-            case WorkingElementDataContext.wedcGetVTElement:
+            case WorkingElementDataContext.kChangeStandard:
+            case WorkingElementDataContext.kClonedElements:
                 {
                     // The exact type is compared, so subclasses of AnnotationSymbol are rejected
                     // and fall through to incompatible_dynamic_cast.
@@ -95,7 +95,7 @@ namespace Jalranix.DrxDataManagers
                         {
                             resultStatus = getRoomGroupData(elem, ref roomGroupData);
 
-                            if (context == WorkingElementDataContext.wedcGetElement)
+                            if (context == WorkingElementDataContext.kChangeStandard)
                             {
                                 data = roomGroupData;
                             }
@@ -150,7 +150,7 @@ namespace Jalranix.DrxDataManagers
 
                                 // This is always true here, because the wedcGetElement case was
                                 // handled above. The block therefore runs for every VT request.
-                                if (context == WorkingElementDataContext.wedcGetVTElement)
+                                if (context == WorkingElementDataContext.kClonedElements)
                                 {
                                     using (DrxPersistencyContext persistencyContext1 = new DrxPersistencyContext(PersistencyType.kElementParameters))
                                     {
@@ -170,7 +170,7 @@ namespace Jalranix.DrxDataManagers
                     }
                 }
                 break;
-            case WorkingElementDataContext.kClonedElements:
+            case WorkingElementDataContext.kImportData:
                 {
                     if (elem.GetType() == typeof(AnnotationSymbol))
                     {
@@ -385,6 +385,33 @@ namespace Jalranix.DrxDataManagers
          }
 
          return status;
+      }
+
+      /// <summary>
+      /// Places a group tag for imported group data at its stored location, in its owner view,
+      /// and writes the group's parameters onto it (as the floor manager does for floor areas).
+      /// </summary>
+      public virtual ResultStatus setData(WorkingElementDataContext context, DrxImportData data)
+      {
+         if (data == null)
+            return ResultStatus.kInvalidData;
+         DrxRoomGroupData roomGroupData = data.ParametersData as DrxRoomGroupData;
+         if (context != WorkingElementDataContext.kImportData || roomGroupData == null)
+            return ResultStatus.kOk;
+
+         AnnotationSymbolType symbolType = mRoomGroupFamily.FirstAnnotationSymbolType;
+         if (symbolType == null)
+            return ResultStatus.kFail;
+         View view = data.OwnerViewId.getElementView();
+         AnnotationSymbol symbol = null;
+         DrxElementFactory.instance().newInstance(data.Location, symbolType, view != null ? view.GenLevel : null, Colors.kLightGray, view, ref symbol);
+         if (symbol == null)
+            return ResultStatus.kFail;
+         using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+         {
+            persistencyContext.Element = symbol;
+            return data.setParameters(persistencyContext);
+         }
       }
 
       public virtual ResultStatus validateData(WorkingElementDataContext context, object data)

@@ -50,7 +50,7 @@ namespace Jalranix.DrxDataManagers
         return DrxEnums.ResultStatus.kInvalidInput;
       switch (param)
       {
-        case Parameters.eDrxCalculationArea:
+        case Parameters.kABSubareaElement:
           // The definition list is filled on first use, not at construction, so a setter call is
           // what triggers loading.
           if (mParameterDefinitions.size() == 0)
@@ -82,32 +82,18 @@ namespace Jalranix.DrxDataManagers
         return DrxEnums.ResultStatus.kInvalidInput;
       switch (param)
       {
-        case Parameters.eDrxOffsetGrowth:
-        case Parameters.eDrxOffsetShrink:
-        case Parameters.eDrxLength:
-        case Parameters.eDrxPerimeter:
-        case Parameters.eDrxHeight:
-        case Parameters.eDrxVolumeValue:
-        case Parameters.eDrxAreaValue:
-        case Parameters.eDrxAreaValueAbove:
-        case Parameters.eDrxAreaValueBelow:
-        case Parameters.eDrxAreaNFA:
-        case Parameters.eDrxAreaTFA:
-        case Parameters.eDrxAreaCA:
-        case Parameters.eDrxAreaNFAAbove:
-        case Parameters.eDrxAreaTFAAbove:
-        case Parameters.eDrxAreaCAAbove:
-        case Parameters.eDrxAreaNFABelow:
-        case Parameters.eDrxAreaTFABelow:
-        case Parameters.eDrxAreaCABelow:
-        case Parameters.eDrxOffsetShrinkDIN277_2016:
-        case Parameters.eDrxAreaNRA:
-        case Parameters.eDrxAreaUA:
-        case Parameters.eDrxAreaNRAAbove:
-        case Parameters.eDrxAreaUAAbove:
-        case Parameters.eDrxAreaValueBelowDIN277_2016:
-        case Parameters.eDrxAreaNRABelow:
-        case Parameters.eDrxAreaUABelow:
+        case Parameters.kABRoomReductionFixed:
+        case Parameters.kABCircumference:
+        case Parameters.kABSubareaHeight:
+        case Parameters.kABRealArea:
+        case Parameters.kABLivingArea:
+        case Parameters.kABFloorAreaNFA:
+        case Parameters.kABFloorAreaGFA:
+        case Parameters.kABFloorAreaCFA:
+        case Parameters.kABSubareaFixedReduction:
+        case Parameters.kABFloorAreaNRA:
+        case Parameters.kABUnfinishedArea:
+        case Parameters.kABNetAreaDIN277_2016:
           // An empty list after loading still gets past this check, so getAt must cope with an
           // index past the end for the null test below to apply.
           if (mParameterDefinitions.size() == 0)
@@ -132,13 +118,9 @@ namespace Jalranix.DrxDataManagers
         return DrxEnums.ResultStatus.kInvalidInput;
       switch (param)
       {
-        case Parameters.eDrxRoomNumber:
-        case Parameters.eDrxSector:
-        case Parameters.eDrxRoomEnclosure:
-        case Parameters.eDrxSectorIndex:
-        case Parameters.eDrxLevelIndex:
-        case Parameters.eDrxBasement:
-        case Parameters.eDrxCreationFailed:
+        case Parameters.kABRoomNumber:
+        case Parameters.kABRoomSector:
+        case Parameters.kABRoomEnclosure:
           if (mParameterDefinitions.size() == 0)
             initParameterDefinitions();
           DrxParameterDefinition pDefn = mParameterDefinitions.getAt((int)param - 92) as DrxParameterDefinition;
@@ -160,40 +142,16 @@ namespace Jalranix.DrxDataManagers
         return DrxEnums.ResultStatus.kInvalidInput;
       switch (param)
       {
-        case Parameters.eDrxSectorId:
-        case Parameters.eDrxSchemeName:
-        case Parameters.eDrxRoomReference:
-        case Parameters.eDrxRoomName:
-        case Parameters.eDrxLevelName:
-        case Parameters.eDrxOccupancy:
-        case Parameters.eDrxDepartment:
-        case Parameters.eDrxComments:
-        case Parameters.eDrxOuterHatching:
-        case Parameters.eDrxInnerHatching:
-        case Parameters.eDrxOffsetRule:
-        case Parameters.eDrxAreaRule:
-        case Parameters.eDrxSegmentationConstraintRule:
-        case Parameters.eDrxOutput:
-        case Parameters.eDrxLevelRule:
-        case Parameters.eDrxDcBeamHatching:
-        case Parameters.eDrxDcWallStructureHatching:
-        case Parameters.eDrxDcFloorStructureHatching:
-        case Parameters.eDrxDcBeamFillPattern:
-        case Parameters.eDrxDcWallStructureFillPattern:
-        case Parameters.eDrxDcFloorStructureFillPattern:
-        case Parameters.eDrxMark:
-        case Parameters.eDrxOuterCalculationArea:
-        case Parameters.eDrxOuterEnclosingArea:
-        case Parameters.eDrxInnerCalculationArea:
-        case Parameters.eDrxInnerEnclosingArea:
-        case Parameters.eDrxUseTypeDIN277_2:
-        case Parameters.eDrxUseTypeNameDIN277_2:
-        case Parameters.eDrxNFADivisionDIN277_2:
-        case Parameters.eDrxNFADivisionNameDIN277_2:
-        case Parameters.eDrxAreaCategory:
-        case Parameters.eDrxNRASubdivisionEvaluationDIN277_2016:
-        case Parameters.eDrxNRASubdivisionDIN277_2016:
-        case Parameters.eDrxAreaTypeDIN277_2016:
+        case Parameters.kABRoomID:
+        case Parameters.kABRoomName:
+        case Parameters.kABRoomLevel:
+        case Parameters.kABComments:
+        case Parameters.kABLabel:
+        case Parameters.kABRoomUsageGroupDIN2772:
+        case Parameters.kABRoomNFADivisionDIN2772:
+        case Parameters.kABSubcategory:
+        case Parameters.kABRoomNRASubdivisionDIN277_2016:
+        case Parameters.kABRoomAreaTypeDIN277_2016:
           if (mParameterDefinitions.size() == 0)
             initParameterDefinitions();
           DrxParameterDefinition pDefn = mParameterDefinitions.getAt((int)param - 92) as DrxParameterDefinition;
@@ -214,7 +172,7 @@ namespace Jalranix.DrxDataManagers
         return DrxEnums.ResultStatus.kInvalidInput;
       // Walks every id from eDrxRoomNumber to eDrxSchemeName, which relies on the ids in that
       // range being consecutive. Ids that are not shared definitions are skipped.
-      for (Parameters id = Parameters.eDrxRoomNumber; id <= Parameters.eDrxSchemeName; id = id + 1)
+      for (Parameters id = Parameters.kAreaBookScheduleFirst; id <= Parameters.kAreaBookScheduleLast; id = id + 1)
       {
         DrxParameterDefinitionShared pDefn = group.get_ItemById(id) as DrxParameterDefinitionShared;
         if (pDefn != null)
@@ -231,7 +189,7 @@ namespace Jalranix.DrxDataManagers
       // The group's culture is set before that of each definition, following the order group
       // first, then members.
       group.setCultureToProjectResource(culture);
-      for (Parameters id = Parameters.eDrxRoomNumber; id <= Parameters.eDrxSchemeName; id = id + 1)
+      for (Parameters id = Parameters.kAreaBookScheduleFirst; id <= Parameters.kAreaBookScheduleLast; id = id + 1)
       {
         DrxParameterDefinitionShared pDefn = group.get_ItemById(id) as DrxParameterDefinitionShared;
         if (pDefn != null)
@@ -263,164 +221,65 @@ namespace Jalranix.DrxDataManagers
       if (isDIN)
       {
         //Add relevant fields
-        listParameters.Add(Parameters.eDrxSectorId);
-        listParameters.Add(Parameters.eDrxSchemeName);
-        listParameters.Add(Parameters.eDrxRoomNumber);
-        listParameters.Add(Parameters.eDrxRoomReference);
-        listParameters.Add(Parameters.eDrxRoomName);
-        listParameters.Add(Parameters.eDrxLevelName);
-        listParameters.Add(Parameters.eDrxOccupancy);
-        listParameters.Add(Parameters.eDrxDepartment);
-        listParameters.Add(Parameters.eDrxSector);
-        listParameters.Add(Parameters.eDrxComments);
-        listParameters.Add(Parameters.eDrxHeight);
-        listParameters.Add(Parameters.eDrxPerimeter);
-        listParameters.Add(Parameters.eDrxRoomEnclosure);
-        listParameters.Add(Parameters.eDrxOuterHatching);
-        listParameters.Add(Parameters.eDrxInnerHatching);
-        listParameters.Add(Parameters.eDrxOffsetRule);
-        listParameters.Add(Parameters.eDrxLevelRule);
-        listParameters.Add(Parameters.eDrxAreaRule);
-        listParameters.Add(Parameters.eDrxSegmentationConstraintRule);
-        listParameters.Add(Parameters.eDrxOutput);
-        listParameters.Add(Parameters.eDrxSectorIndex);
-        listParameters.Add(Parameters.eDrxLevelIndex);
-        listParameters.Add(Parameters.eDrxDcBeamHatching);
-        listParameters.Add(Parameters.eDrxDcWallStructureHatching);
-        listParameters.Add(Parameters.eDrxDcFloorStructureHatching);
-        listParameters.Add(Parameters.eDrxDcBeamFillPattern);
-        listParameters.Add(Parameters.eDrxCreationFailed);
-        listParameters.Add(Parameters.eDrxBasement);
-        listParameters.Add(Parameters.eDrxDcWallStructureFillPattern);
-        listParameters.Add(Parameters.eDrxDcFloorStructureFillPattern);
-        listParameters.Add(Parameters.eDrxMark);
-        listParameters.Add(Parameters.eDrxOffsetGrowth);
-        listParameters.Add(Parameters.eDrxOffsetShrink);
-        listParameters.Add(Parameters.eDrxLength);
-        listParameters.Add(Parameters.eDrxVolumeValue);
-        listParameters.Add(Parameters.eDrxOuterCalculationArea);
-        listParameters.Add(Parameters.eDrxInnerCalculationArea);
-        listParameters.Add(Parameters.eDrxOuterEnclosingArea);
-        listParameters.Add(Parameters.eDrxInnerEnclosingArea);
-        listParameters.Add(Parameters.eDrxAreaValue);
-        listParameters.Add(Parameters.eDrxAreaValueAbove);
-        listParameters.Add(Parameters.eDrxAreaValueBelow);
+        listParameters.Add(Parameters.kABRoomNumber);
+        listParameters.Add(Parameters.kABRoomID);
+        listParameters.Add(Parameters.kABRoomName);
+        listParameters.Add(Parameters.kABRoomLevel);
+        listParameters.Add(Parameters.kABRoomSector);
+        listParameters.Add(Parameters.kABComments);
+        listParameters.Add(Parameters.kABSubareaHeight);
+        listParameters.Add(Parameters.kABCircumference);
+        listParameters.Add(Parameters.kABRoomEnclosure);
+        listParameters.Add(Parameters.kABLabel);
+        listParameters.Add(Parameters.kABRoomReductionFixed);
+        listParameters.Add(Parameters.kABRealArea);
+        listParameters.Add(Parameters.kABLivingArea);
       }
       else if (isDIN2)
       {
         //Add relevant fields
-        listParameters.Add(Parameters.eDrxSectorId);
-        listParameters.Add(Parameters.eDrxSchemeName);
-        listParameters.Add(Parameters.eDrxRoomNumber);
-        listParameters.Add(Parameters.eDrxRoomReference);
-        listParameters.Add(Parameters.eDrxRoomName);
-        listParameters.Add(Parameters.eDrxLevelName);
-        listParameters.Add(Parameters.eDrxOccupancy);
-        listParameters.Add(Parameters.eDrxUseTypeDIN277_2);
-        listParameters.Add(Parameters.eDrxUseTypeNameDIN277_2);
-        listParameters.Add(Parameters.eDrxNFADivisionDIN277_2);
-        listParameters.Add(Parameters.eDrxNFADivisionNameDIN277_2);
-        listParameters.Add(Parameters.eDrxDepartment);
-        listParameters.Add(Parameters.eDrxSector);
-        listParameters.Add(Parameters.eDrxComments);
-        listParameters.Add(Parameters.eDrxHeight);
-        listParameters.Add(Parameters.eDrxPerimeter);
-        listParameters.Add(Parameters.eDrxRoomEnclosure);
-        listParameters.Add(Parameters.eDrxOuterHatching);
-        listParameters.Add(Parameters.eDrxInnerHatching);
-        listParameters.Add(Parameters.eDrxOffsetRule);
-        listParameters.Add(Parameters.eDrxLevelRule);
-        listParameters.Add(Parameters.eDrxAreaRule);
-        listParameters.Add(Parameters.eDrxSegmentationConstraintRule);
-        listParameters.Add(Parameters.eDrxOutput);
-        listParameters.Add(Parameters.eDrxSectorIndex);
-        listParameters.Add(Parameters.eDrxLevelIndex);
-        listParameters.Add(Parameters.eDrxDcBeamHatching);
-        listParameters.Add(Parameters.eDrxDcWallStructureHatching);
-        listParameters.Add(Parameters.eDrxDcFloorStructureHatching);
-        listParameters.Add(Parameters.eDrxDcBeamFillPattern);
-        listParameters.Add(Parameters.eDrxAreaCategory);
-        listParameters.Add(Parameters.eDrxCreationFailed);
-        listParameters.Add(Parameters.eDrxBasement);
-        listParameters.Add(Parameters.eDrxDcWallStructureFillPattern);
-        listParameters.Add(Parameters.eDrxDcFloorStructureFillPattern);
-        listParameters.Add(Parameters.eDrxMark);
-        listParameters.Add(Parameters.eDrxOffsetGrowth);
-        listParameters.Add(Parameters.eDrxOffsetShrink);
-        listParameters.Add(Parameters.eDrxLength);
-        listParameters.Add(Parameters.eDrxVolumeValue);
-        listParameters.Add(Parameters.eDrxOuterCalculationArea);
-        listParameters.Add(Parameters.eDrxInnerCalculationArea);
-        listParameters.Add(Parameters.eDrxOuterEnclosingArea);
-        listParameters.Add(Parameters.eDrxInnerEnclosingArea);
-        listParameters.Add(Parameters.eDrxAreaNFA);
-        listParameters.Add(Parameters.eDrxAreaTFA);
-        listParameters.Add(Parameters.eDrxAreaCA);
-        listParameters.Add(Parameters.eDrxAreaValue);
-        listParameters.Add(Parameters.eDrxAreaNFAAbove);
-        listParameters.Add(Parameters.eDrxAreaTFAAbove);
-        listParameters.Add(Parameters.eDrxAreaCAAbove);
-        listParameters.Add(Parameters.eDrxAreaValueAbove);
-        listParameters.Add(Parameters.eDrxAreaNFABelow);
-        listParameters.Add(Parameters.eDrxAreaTFABelow);
-        listParameters.Add(Parameters.eDrxAreaCABelow);
-        listParameters.Add(Parameters.eDrxAreaValueBelow);
+        listParameters.Add(Parameters.kABRoomNumber);
+        listParameters.Add(Parameters.kABRoomID);
+        listParameters.Add(Parameters.kABRoomName);
+        listParameters.Add(Parameters.kABRoomLevel);
+        listParameters.Add(Parameters.kABRoomUsageGroupDIN2772);
+        listParameters.Add(Parameters.kABRoomNFADivisionDIN2772);
+        listParameters.Add(Parameters.kABRoomSector);
+        listParameters.Add(Parameters.kABComments);
+        listParameters.Add(Parameters.kABSubareaHeight);
+        listParameters.Add(Parameters.kABCircumference);
+        listParameters.Add(Parameters.kABRoomEnclosure);
+        listParameters.Add(Parameters.kABSubcategory);
+        listParameters.Add(Parameters.kABLabel);
+        listParameters.Add(Parameters.kABRoomReductionFixed);
+        listParameters.Add(Parameters.kABFloorAreaNFA);
+        listParameters.Add(Parameters.kABFloorAreaGFA);
+        listParameters.Add(Parameters.kABFloorAreaCFA);
+        listParameters.Add(Parameters.kABRealArea);
+        listParameters.Add(Parameters.kABLivingArea);
       }
       else if (isDIN2016)
       {
         //Add relevant fields
-        listParameters.Add(Parameters.eDrxSectorId);
-        listParameters.Add(Parameters.eDrxSchemeName);
-        listParameters.Add(Parameters.eDrxRoomNumber);
-        listParameters.Add(Parameters.eDrxRoomReference);
-        listParameters.Add(Parameters.eDrxRoomName);
-        listParameters.Add(Parameters.eDrxLevelName);
-        listParameters.Add(Parameters.eDrxOccupancy);
-        listParameters.Add(Parameters.eDrxAreaTypeDIN277_2016);
-        listParameters.Add(Parameters.eDrxNRASubdivisionDIN277_2016);
-        listParameters.Add(Parameters.eDrxNRASubdivisionEvaluationDIN277_2016);
-        listParameters.Add(Parameters.eDrxDepartment);
-        listParameters.Add(Parameters.eDrxSector);
-        listParameters.Add(Parameters.eDrxComments);
-        listParameters.Add(Parameters.eDrxHeight);
-        listParameters.Add(Parameters.eDrxPerimeter);
-        listParameters.Add(Parameters.eDrxRoomEnclosure);
-        listParameters.Add(Parameters.eDrxOuterHatching);
-        listParameters.Add(Parameters.eDrxInnerHatching);
-        listParameters.Add(Parameters.eDrxOffsetRule);
-        listParameters.Add(Parameters.eDrxLevelRule);
-        listParameters.Add(Parameters.eDrxAreaRule);
-        listParameters.Add(Parameters.eDrxSegmentationConstraintRule);
-        listParameters.Add(Parameters.eDrxOutput);
-        listParameters.Add(Parameters.eDrxSectorIndex);
-        listParameters.Add(Parameters.eDrxLevelIndex);
-        listParameters.Add(Parameters.eDrxDcBeamHatching);
-        listParameters.Add(Parameters.eDrxDcWallStructureHatching);
-        listParameters.Add(Parameters.eDrxDcFloorStructureHatching);
-        listParameters.Add(Parameters.eDrxDcBeamFillPattern);
-        listParameters.Add(Parameters.eDrxAreaCategory);
-        listParameters.Add(Parameters.eDrxCreationFailed);
-        listParameters.Add(Parameters.eDrxBasement);
-        listParameters.Add(Parameters.eDrxDcWallStructureFillPattern);
-        listParameters.Add(Parameters.eDrxDcFloorStructureFillPattern);
-        listParameters.Add(Parameters.eDrxMark);
-        listParameters.Add(Parameters.eDrxOffsetGrowth);
-        listParameters.Add(Parameters.eDrxOffsetShrinkDIN277_2016);
-        listParameters.Add(Parameters.eDrxLength);
-        listParameters.Add(Parameters.eDrxVolumeValue);
-        listParameters.Add(Parameters.eDrxOuterCalculationArea);
-        listParameters.Add(Parameters.eDrxInnerCalculationArea);
-        listParameters.Add(Parameters.eDrxOuterEnclosingArea);
-        listParameters.Add(Parameters.eDrxInnerEnclosingArea);
-        listParameters.Add(Parameters.eDrxAreaNRA);
-        listParameters.Add(Parameters.eDrxAreaUA);
-        listParameters.Add(Parameters.eDrxAreaValue);
-        listParameters.Add(Parameters.eDrxAreaNRAAbove);
-        listParameters.Add(Parameters.eDrxAreaUAAbove);
-        listParameters.Add(Parameters.eDrxAreaValueAbove);
-        listParameters.Add(Parameters.eDrxAreaNRABelow);
-        listParameters.Add(Parameters.eDrxAreaUABelow);
-        listParameters.Add(Parameters.eDrxAreaValueBelowDIN277_2016);
+        listParameters.Add(Parameters.kABRoomNumber);
+        listParameters.Add(Parameters.kABRoomID);
+        listParameters.Add(Parameters.kABRoomName);
+        listParameters.Add(Parameters.kABRoomLevel);
+        listParameters.Add(Parameters.kABRoomAreaTypeDIN277_2016);
+        listParameters.Add(Parameters.kABRoomNRASubdivisionDIN277_2016);
+        listParameters.Add(Parameters.kABRoomSector);
+        listParameters.Add(Parameters.kABComments);
+        listParameters.Add(Parameters.kABSubareaHeight);
+        listParameters.Add(Parameters.kABCircumference);
+        listParameters.Add(Parameters.kABRoomEnclosure);
+        listParameters.Add(Parameters.kABSubcategory);
+        listParameters.Add(Parameters.kABLabel);
+        listParameters.Add(Parameters.kABSubareaFixedReduction);
+        listParameters.Add(Parameters.kABFloorAreaNRA);
+        listParameters.Add(Parameters.kABUnfinishedArea);
+        listParameters.Add(Parameters.kABRealArea);
+        listParameters.Add(Parameters.kABLivingArea);
+        listParameters.Add(Parameters.kABNetAreaDIN277_2016);
       }
 
       DrxParameterDefinitionGroup group = DrxParametersManager.instance().ParameterDefinitionGroupArray.getGroup(ParameterGroups.kAreaCalculation);
@@ -457,7 +316,7 @@ namespace Jalranix.DrxDataManagers
         // Adds every id in range, null entries included, so a slot's position always equals id
         // minus 92. If the group is missing nothing is added, and the next setter call tries to
         // load again.
-        for (Parameters id = Parameters.eDrxRoomNumber; id <= Parameters.eDrxSchemeName; id = id + 1)
+        for (Parameters id = Parameters.kAreaBookScheduleFirst; id <= Parameters.kAreaBookScheduleLast; id = id + 1)
         {
           DrxParameterDefinition pDefn = group.get_ItemById(id);
           mParameterDefinitions.add(pDefn);

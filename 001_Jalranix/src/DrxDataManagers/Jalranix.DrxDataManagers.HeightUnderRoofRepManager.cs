@@ -36,7 +36,7 @@ namespace Jalranix.DrxDataManagers
 			{
 				return ResultStatus.kFail;
 			}
-			if (context == WorkingElementDataContext.Default)
+			if (context == WorkingElementDataContext.kClonedElements)
 			{
 				elementHandlerManagerData.add(mHeightUnderRoofFamily, null);
 				elementHandlerManagerData.add(mHeightUnderRoofLineHandle, null);
@@ -61,7 +61,7 @@ namespace Jalranix.DrxDataManagers
 			{
 				return ResultStatus.kFail;
 			}
-			if (context == WorkingElementDataContext.Default)
+			if (context == WorkingElementDataContext.kClonedElements)
 			{
 				// The type checks use exact types, so subclasses of AnnotationSymbol, DetailLine
 				// or DetailArc count as not applicable.
@@ -221,6 +221,40 @@ namespace Jalranix.DrxDataManagers
 			return result;
 		}
 
+		/// <summary>
+		/// Places a height-under-roof symbol for imported symbol data at its stored location, in
+		/// its owner view, and writes its parameters onto it (as the floor manager does for floor
+		/// areas). Imported lines are drawn again by the next calculation.
+		/// </summary>
+		public virtual ResultStatus setData(WorkingElementDataContext context, DrxImportData data)
+		{
+			if (data == null)
+			{
+				return ResultStatus.kInvalidData;
+			}
+			if (context != WorkingElementDataContext.kImportData || !(data.ParametersData is DrxHeightUnderRoofRepData))
+			{
+				return ResultStatus.kOk;
+			}
+			AnnotationSymbolType symbolType = mHeightUnderRoofFamily.FirstAnnotationSymbolType;
+			if (symbolType == null)
+			{
+				return ResultStatus.kFail;
+			}
+			View view = data.OwnerViewId.getElementView();
+			AnnotationSymbol symbol = null;
+			DrxElementFactory.instance().newInstance(data.Location, symbolType, view != null ? view.GenLevel : null, Colors.kLightGray, view, ref symbol);
+			if (symbol == null)
+			{
+				return ResultStatus.kFail;
+			}
+			using (DrxPersistencyContext persistencyContext = new DrxPersistencyContext(PersistencyType.kElementParameters))
+			{
+				persistencyContext.Element = symbol;
+				return data.setParameters(persistencyContext);
+			}
+		}
+
 		public virtual ResultStatus validateData(WorkingElementDataContext context, object data)
 		{
 			return ResultStatus.kOk;
@@ -284,7 +318,7 @@ namespace Jalranix.DrxDataManagers
 			}
 			else if (bCreateIfNotExist)
 			{
-				using (DrxPersistencyContext drxPersistencyContext2 = new DrxPersistencyContext(PersistencyType.Cached))
+				using (DrxPersistencyContext drxPersistencyContext2 = new DrxPersistencyContext(PersistencyType.kElementParameters))
 				{
 					drxPersistencyContext = drxPersistencyContext2;
 					drxPersistencyContext.Element = element;
@@ -341,7 +375,7 @@ namespace Jalranix.DrxDataManagers
 				{
 					return ResultStatus.kFail;
 				}
-				using (DrxPersistencyContext drxPersistencyContext2 = new DrxPersistencyContext(PersistencyType.Cached))
+				using (DrxPersistencyContext drxPersistencyContext2 = new DrxPersistencyContext(PersistencyType.kElementParameters))
 				{
 					drxPersistencyContext = drxPersistencyContext2;
 					drxPersistencyContext.Element = element;

@@ -123,11 +123,11 @@ namespace Jalranix.DrxUi
         lResourceManager = DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase);
         if (lResourceManager == null) return false;
 
-        if (TaskDialogButtons.Yes == DrxUiManager.instance().showTaskDialog_InstructionContent(DrxUiManager.instance().getCurrentDialog(),
+        if (TaskDialogButtons.kYes == DrxUiManager.instance().showTaskDialog_InstructionContent(DrxUiManager.instance().getCurrentDialog(),
               lResourceManager.getString("TaskDialog_Title_NoCalculationMade"),
               lResourceManager.getString("TaskDialog_Warning_NoCalculationMade"),
               null,
-              TaskDialogButtons.YesNo))
+              TaskDialogButtons.kYesNo))
         {
           uiResult = DrxAreaCalculationCmd.runCommand(ref lCommandName, true);
         }
@@ -179,7 +179,7 @@ namespace Jalranix.DrxUi
               lResourceManager.getString("TaskDialog_Title_NoCalculationMadeWithDIN277_2016"),
               lResourceManager.getString("TaskDialog_Warning_NoCalculationMadeWithDIN277_2016"),
               null,
-              TaskDialogButtons.Close,
+              TaskDialogButtons.kClose,
               lResourceManager.getString("Task_Dialog_ContinueAndChange"),
               lResourceManager.getString("TaskDialog_NoCalculationMadeWithDIN277_2016_ContinueAndChangeDetailed"),
               lResourceManager.getString("Task_Dialog_ContinueAndKeep"),
@@ -188,8 +188,8 @@ namespace Jalranix.DrxUi
               null,
               null,
               null,
-              TaskDialogButtons.Cancel);
-            if (TaskDialogButtons.CommandLink1 == lResult)
+              TaskDialogButtons.kCancel);
+            if (TaskDialogButtons.kOption1 == lResult)
             {
               String lDummyString = null;
 
@@ -259,8 +259,8 @@ namespace Jalranix.DrxUi
           lRooms = lResourceManager.getString("TaskDialog_Title_AssignmentFileMissingDefaultsUsed");
         }
 
-        if (TaskDialogButtons.Yes == DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(),
-          lRooms, lItems, TaskDialogButtons.YesNo))
+        if (TaskDialogButtons.kYes == DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(),
+          lRooms, lItems, TaskDialogButtons.kYesNo))
         {
           return true;
         }
@@ -381,7 +381,7 @@ namespace Jalranix.DrxUi
 
       DrxClonedElementsInstance lInstance = DrxClonedElementsInstance.currentInstance();
       Boolean lClonesFixed = false;
-      dialogResult = TaskDialogButtons.Undefined;
+      dialogResult = TaskDialogButtons.kInvalid;
       if (lResourceManager == null) return ResultStatus.kError;
       if (null == lInstance) return ResultStatus.kError;
 
@@ -406,16 +406,16 @@ namespace Jalranix.DrxUi
           lMainInstruction,
           lContentText,
           lDetailedText,
-          TaskDialogButtons.YesNo);
+          TaskDialogButtons.kYesNo);
         dialogResult = lDialogResult;
         // Without the add-options mode the repair always runs, whatever the user answered; with
         // it, No becomes Cancel so the caller can stop the command.
         if (!bAddOptions)
-          dialogResult = TaskDialogButtons.Yes;
-        else if (lDialogResult == TaskDialogButtons.No)
-          dialogResult = TaskDialogButtons.Cancel;
+          dialogResult = TaskDialogButtons.kYes;
+        else if (lDialogResult == TaskDialogButtons.kNo)
+          dialogResult = TaskDialogButtons.kCancel;
 
-        if (TaskDialogButtons.Yes == dialogResult)
+        if (TaskDialogButtons.kYes == dialogResult)
         {
           lResult = lInstance.fixClonedElements();
           lClonesFixed = true;
@@ -612,7 +612,7 @@ namespace Jalranix.DrxUi
             lResourceManager_Drx.getString("TaskDialog_Title_MissingFamily_AreaCalculation"),
             lResourceManager_Drx.getString("ERROR_MissingFamily_AreaCalculation"), 
             lErrorString,
-            TaskDialogButtons.Ok);
+            TaskDialogButtons.kOk);
         }
         else
         {
@@ -620,7 +620,7 @@ namespace Jalranix.DrxUi
             lResourceManager_InterD.getString("TaskDialog_Title_MissingAreaCalculationLibraryName"),
             lResourceManager_InterD.getString("ERROR_MissingAreaCalculationLibraryName"),
             lResourceManager_InterD.getString("ERROR_MissingAreaCalculationLibraryName_Details"),
-            TaskDialogButtons.Ok);
+            TaskDialogButtons.kOk);
         }
       }
 
@@ -683,7 +683,7 @@ namespace Jalranix.DrxUi
             lDialogTitle,
             lContent,
             lDetails,
-            TaskDialogButtons.Ok);
+            TaskDialogButtons.kOk);
 
           // Returns the status of the last cache read, not a failure, when rooms were reported.
           return result;

@@ -682,7 +682,7 @@ namespace Jalranix.DrxUi
                     resMgr.getString("TaskDialog_Title_NoRoomsInProject"),                          /* Title  */
                     resMgr.getString("TaskDialog_Warning_NoRoomsInProject"),                        /* Instruction  */
                     null,                                                                           /* Text  */
-                    TaskDialogButtons.kOK);                                                         /* Which buttons */
+                    TaskDialogButtons.kOk);                                                         /* Which buttons */
                 return ResultStatus.kTransactionAborted;
             }
             
@@ -889,7 +889,7 @@ namespace Jalranix.DrxUi
                                 this,                                               /* Parent Form  */
                                 resMgr.getString("TaskDialog_Title_NoFloorArea"),   /* Title  */
                                 resMgr.getString("ERROR_NoFloorArea"),              /* Instruction  */
-                                TaskDialogButtons.kOK);                             /* Which buttons */
+                                TaskDialogButtons.kOk);                             /* Which buttons */
                             return ResultStatus.kNotFound;
                         }
                     }
@@ -902,7 +902,7 @@ namespace Jalranix.DrxUi
                         DrxUiManager.instance().getCurrentDialog(),         /* Parent Form  */
                         resMgr.getString("TaskDialog_Title_WrongOutput"),   /* Title  */
                         resMgr.getString("ERROR_WrongOutput"),              /* Instruction  */
-                        TaskDialogButtons.kOK);                             /* Which buttons */
+                        TaskDialogButtons.kOk);                             /* Which buttons */
                 }
             }
 
@@ -1184,7 +1184,7 @@ namespace Jalranix.DrxUi
                         resMgr.getString("TaskDialog_Title_ExportTemplatesMissing"), /* Title  */
                         resMgr.getString("TaskDialog_Error_TemplateMissing"), /* Instruction  */
                         resMgr.getString("TaskDialog_Error_TemplateMissingHint"), /* Text  */
-                        TaskDialogButtons.kOK); /* Which buttons */
+                        TaskDialogButtons.kOk); /* Which buttons */
 
                 }
             }

@@ -270,7 +270,7 @@ namespace Jalranix.DrxUi
             // neither saves nor closes.
             if (null != drxResourceManager)
             {
-                TaskDialogButtons userChoice = TaskDialogButtons.None;
+                TaskDialogButtons userChoice = TaskDialogButtons.kNone;
 
                 // The confirmation dialog is shown only when the selection differs from the
                 // current standard; otherwise userChoice stays None, which lets the dialog close
@@ -282,18 +282,18 @@ namespace Jalranix.DrxUi
                         drxResourceManager.getString("Task_Dialog_Title_ChangeProjectStandard"),
                         drxResourceManager.getString("WARNING_ChangeProjectStandard"),
                         null, 
-                        TaskDialogButtons.CommandLink2, 
+                        TaskDialogButtons.kOption2, 
                         drxResourceManager.getString("Task_Dialog_ContinueAndChange"),
                         drxResourceManager.getString("Task_Dialog_ContinueAndChangeDetailed"), 
                         drxResourceManager.getString("Task_Dialog_ContinueAndKeep"),
                         drxResourceManager.getString("Task_Dialog_ContinueAndKeepDetailed"), 
                         null, null, null, null,
-                        TaskDialogButtons.Cancel);
+                        TaskDialogButtons.kCancel);
 
                     // Only the first command link applies the new standard; the second keeps the
                     // previous one but still closes the dialog with OK, so callers must read
                     // AreaCalculationStandard rather than assume the combo selection was applied.
-                    if (TaskDialogButtons.CommandLink1 == userChoice)
+                    if (TaskDialogButtons.kOption1 == userChoice)
                     {
                         String newStandardName = mComboBoxStandard.Text;
                         msStandardName = newStandardName;
@@ -305,7 +305,7 @@ namespace Jalranix.DrxUi
                 // is what gets saved as the default.
                 if (chkDefaultStandard.Checked == bApplySettingToDefault)
                 {
-                    if (TaskDialogButtons.Cancel != userChoice)
+                    if (TaskDialogButtons.kCancel != userChoice)
                     {
                         using (var xmlParser = new DrxXMLParser())
                         {
@@ -354,7 +354,7 @@ namespace Jalranix.DrxUi
 
                 // Cancel in the confirmation leaves this dialog open so the user can pick again;
                 // any other choice closes it with OK.
-                if (TaskDialogButtons.Cancel != userChoice)
+                if (TaskDialogButtons.kCancel != userChoice)
                 {
                     DialogResult = System.Windows.Forms.DialogResult.OK;
                     this.Close();

@@ -216,7 +216,7 @@ namespace Jalranix.DrxUi {
 					if (rm == null) {
 						return ResultStatus.kFail;
 					}
-					DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), rm.getString("TaskDialog_Title_RoomAssignmentAlreadyApplied"), rm.getString("TaskDialog_Instr_RoomAssignmentAlreadyApplied"), TaskDialogButtons.OK);
+					DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), rm.getString("TaskDialog_Title_RoomAssignmentAlreadyApplied"), rm.getString("TaskDialog_Instr_RoomAssignmentAlreadyApplied"), TaskDialogButtons.kOk);
 				}
 				// LOAD_BEGIN is cancelled only here, after the warning. The warning is reached
 				// only when the selected type is applied to at least one room in the working
@@ -441,10 +441,10 @@ namespace Jalranix.DrxUi {
 										String.Format(resman.getString("WARNING_ImportRoomAssignments_ConflictDetected"), nbConflict), null,
 										TaskDialogButtons.IGNORE, resman.getString("Task_Dialog_OverrideRoomAssignments"),
 										resman.getString("Task_Dialog_RenameToUniqueRoomAssignments"), resman.getString("Task_Dialog_DoNotOverrideRoomAssignments"),
-										null, TaskDialogButtons.CLOSE);
+										null, TaskDialogButtons.kClose);
 									// CLOSE cancels the whole import before anything is added or
 									// deleted.
-									if(dialogResult == TaskDialogButtons.CLOSE) {
+									if(dialogResult == TaskDialogButtons.kClose) {
 										return;
 									}
 								}
@@ -462,7 +462,7 @@ namespace Jalranix.DrxUi {
 											case TaskDialogButtons.ABORT:
 												dictionaryBaseData.deleteItem(drxCurrentRoomCategoryDictionaryItemData.Name);
 												break;
-											case TaskDialogButtons.RETRY:
+											case TaskDialogButtons.kRetry:
 												// The free name is looked up in the combo box
 												// snapshot plus the names added so far.
 												drxCurrentRoomCategoryDictionaryItemData.Name= DrxUtilDb.getNextNumberedText(drxCurrentRoomCategoryDictionaryItemData.Name, dictionaryItems, 2);
@@ -486,13 +486,13 @@ namespace Jalranix.DrxUi {
 							}
 							else {
 								if(DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase) is DrxResourceManager rm) {
-									DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), rm.getString("TaskDialog_Title_ImportRoomAssignments_InvalidFile"), rm.getString("TaskDialog_ImportRoomAssignments_InvalidFile"), TaskDialogButtons.OK);
+									DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), rm.getString("TaskDialog_Title_ImportRoomAssignments_InvalidFile"), rm.getString("TaskDialog_ImportRoomAssignments_InvalidFile"), TaskDialogButtons.kOk);
 								}
 							}
 						}
 						else {
 							if(DrxResourceManagerProvider.getResourceManager(Modules.kDrxBase) is DrxResourceManager rm) {
-								DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), rm.getString("TaskDialog_Title_ImportRoomAssignments_InvalidFile"), rm.getString("TaskDialog_ImportRoomAssignments_InvalidFile"), TaskDialogButtons.OK);
+								DrxUiManager.instance().showTaskDialog_Instruction(DrxUiManager.instance().getCurrentDialog(), rm.getString("TaskDialog_Title_ImportRoomAssignments_InvalidFile"), rm.getString("TaskDialog_ImportRoomAssignments_InvalidFile"), TaskDialogButtons.kOk);
 							}
 						}
 					}

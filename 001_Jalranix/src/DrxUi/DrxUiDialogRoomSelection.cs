@@ -876,7 +876,7 @@ namespace Jalranix.DrxUi
                                 DrxUiManager.instance().getCurrentDialog(),
                                 resMan.getString("TaskDialog_Title_NoRowsSelected"),
                                 resMan.getString("ERROR_Highlight_SelectEntireRow"),
-                                TaskDialogButtons.TDIALOG_BUTTON_CLOSE
+                                TaskDialogButtons.kClose
                                                               );
                 }
                 else
@@ -904,7 +904,7 @@ namespace Jalranix.DrxUi
                                 DrxUiManager.instance().getCurrentDialog(),
                                 resMan.getString("TaskDialog_Title_NoRowsSelected"),
                                 resMan.getString("ERROR_Highlight_SelectEntireRow"),
-                                TaskDialogButtons.TDIALOG_BUTTON_CLOSE
+                                TaskDialogButtons.kClose
                                                               );
                 }
                 else

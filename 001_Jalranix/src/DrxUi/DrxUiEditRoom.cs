@@ -1085,14 +1085,14 @@ namespace Jalranix.DrxUi
       mReductionFixed.removeAll();
       mReductionProp.removeAll();
       // Unsorted so reduction types keep the order in which they are added below.
-      mReductionTypes.IsSorted = false; // to prevent weird sorting in combobox
+      mReductionTypes.mbIsSorted = false; // to prevent weird sorting in combobox
       if (bStandard_DIN277_1)
       {
-        mSector.IsSorted = false; // to prevent weird sorting in combobox
+        mSector.mbIsSorted = false; // to prevent weird sorting in combobox
       }
       if (bStandard_DIN277_2016)
       {
-        mRoomEnclosure.IsSorted = false; // to prevent weird sorting in combobox
+        mRoomEnclosure.mbIsSorted = false; // to prevent weird sorting in combobox
       }
 
       // mAccountability is always refilled with 0, 50 and 100 first, but it is only cleared under
@@ -1645,7 +1645,7 @@ namespace Jalranix.DrxUi
               DrxUiManager.instance().getCurrentDialog(),
               pResMgr.getString("TaskDialog_Title_NoRowsSelected"),
               pResMgr.getString("ERROR_Highlight_SelectEntireRow"),
-              TaskDialogButtons.OK);
+              TaskDialogButtons.kOk);
         }
       }
       else
@@ -1684,7 +1684,7 @@ namespace Jalranix.DrxUi
               pTitle,
               pMessage,
               pMessageDetails,
-              TaskDialogButtons.OK);
+              TaskDialogButtons.kOk);
         }
         return;
       }
@@ -1749,7 +1749,7 @@ namespace Jalranix.DrxUi
             DrxUiManager.instance().getCurrentDialog(),
             pResMgrGrid.getString("TaskDialog_Title_CannotDeleteManualSubarea"),
             pResMgrDlg.getString("ERROR_Delete_OnlyManualSubareas"),
-            TaskDialogButtons.OK);
+            TaskDialogButtons.kOk);
         }
       }
     }

@@ -1379,7 +1379,7 @@ namespace Jalranix.DrxUi
 			{
 				// With existing picked entries the user must confirm that they will be discarded;
 				// any answer other than the first command link cancels the switch.
-				if (mFloorData.GFASelectionData.size() > 0 && TaskDialogButtons.kCommandLink1 != DrxUiManager.instance().showTaskDialog_OptionsCommandLinks(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_ChangeFloorArea"), resourceManager.getString("WARNING_DeleteFloorAreaMakeNew"), null, TaskDialogButtons.kCancel, resourceManager.getString("Task_Dialog_DeleteFloorAreaMakeNew"), resourceManager.getString("Task_Dialog_LeaveFloorArea"), null, null, TaskDialogButtons.kCommandLink2))
+				if (mFloorData.GFASelectionData.size() > 0 && TaskDialogButtons.kOption1 != DrxUiManager.instance().showTaskDialog_OptionsCommandLinks(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_ChangeFloorArea"), resourceManager.getString("WARNING_DeleteFloorAreaMakeNew"), null, TaskDialogButtons.kCancel, resourceManager.getString("Task_Dialog_DeleteFloorAreaMakeNew"), resourceManager.getString("Task_Dialog_LeaveFloorArea"), null, null, TaskDialogButtons.kOption2))
 				{
 					// The handler is detached while the radio state is restored, otherwise setting
 					// Checked would raise this event again and repeat the prompt.
@@ -1448,7 +1448,7 @@ namespace Jalranix.DrxUi
 			if (mFloorData.GFAData.UseSelection != YesNo.kNo && mFloorData.NFAData.UseSelection != YesNo.kNo)
 			{
 				// Confirmation is only asked when there are picked entries to lose.
-				if (mFloorData.CFASelectionData.size() > 0 && TaskDialogButtons.kCommandLink1 != DrxUiManager.instance().showTaskDialog_OptionsCommandLinks(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_ChangeFloorArea"), resourceManager.getString("WARNING_DeleteFloorAreaMakeNew"), null, TaskDialogButtons.kCancel, resourceManager.getString("Task_Dialog_DeleteFloorAreaMakeNew"), resourceManager.getString("Task_Dialog_LeaveFloorArea"), null, null, TaskDialogButtons.kCommandLink2))
+				if (mFloorData.CFASelectionData.size() > 0 && TaskDialogButtons.kOption1 != DrxUiManager.instance().showTaskDialog_OptionsCommandLinks(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_ChangeFloorArea"), resourceManager.getString("WARNING_DeleteFloorAreaMakeNew"), null, TaskDialogButtons.kCancel, resourceManager.getString("Task_Dialog_DeleteFloorAreaMakeNew"), resourceManager.getString("Task_Dialog_LeaveFloorArea"), null, null, TaskDialogButtons.kOption2))
 				{
 					// Detaching prevents the restoring assignment from re-entering this handler.
 					rbCFASelect.CheckedChanged -= rbCFASelect_CheckedChanged;
@@ -1512,7 +1512,7 @@ namespace Jalranix.DrxUi
 			// selection.
 			if (mFloorData.GFAData.UseSelection != YesNo.kNo && mFloorData.CFAData.UseSelection != YesNo.kNo)
 			{
-				if (mFloorData.NFASelectionData.size() > 0 && TaskDialogButtons.kCommandLink1 != DrxUiManager.instance().showTaskDialog_OptionsCommandLinks(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_ChangeFloorArea"), resourceManager.getString("WARNING_DeleteFloorAreaMakeNew"), null, TaskDialogButtons.kCancel, resourceManager.getString("Task_Dialog_DeleteFloorAreaMakeNew"), resourceManager.getString("Task_Dialog_LeaveFloorArea"), null, null, TaskDialogButtons.kCommandLink2))
+				if (mFloorData.NFASelectionData.size() > 0 && TaskDialogButtons.kOption1 != DrxUiManager.instance().showTaskDialog_OptionsCommandLinks(DrxUiManager.instance().getCurrentDialog(), resourceManager.getString("TaskDialog_Title_ChangeFloorArea"), resourceManager.getString("WARNING_DeleteFloorAreaMakeNew"), null, TaskDialogButtons.kCancel, resourceManager.getString("Task_Dialog_DeleteFloorAreaMakeNew"), resourceManager.getString("Task_Dialog_LeaveFloorArea"), null, null, TaskDialogButtons.kOption2))
 				{
 					// Detaching prevents the restoring assignment from re-entering this handler.
 					rbNFATotalRegisteredRooms.CheckedChanged -= rbNFATotalRegisteredRooms_CheckedChanged;

@@ -108,7 +108,7 @@ namespace Jalranix.DrxUtils
             //Try with all rings in profile2
             for(ringIndex2 = 0; ringIndex2 < profile2.RingCount; ringIndex2++)
             {
-                DrxGeRing ring2 = profile2.get_Ring(ringIndex2);
+                DrxGeRing ring2 = profile2[ringIndex2];
                 if (null == ring2)
                 {
                     continue;
@@ -128,7 +128,7 @@ namespace Jalranix.DrxUtils
 
                 for (ringIndex = 0; ringIndex < profile.RingCount; ringIndex++)
                 {
-                    DrxGeRing ring = profile.get_Ring(ringIndex);
+                    DrxGeRing ring = profile[ringIndex];
                     if (null == ring)
                     {
                         continue;
@@ -175,7 +175,7 @@ namespace Jalranix.DrxUtils
                     return bIsOverlaping;
                 }
 
-                DrxGeRing ring = mProfile.get_Ring(ringIndex);
+                DrxGeRing ring = mProfile[ringIndex];
                 if (null == ring)
                 {
                     return bIsOverlaping;
@@ -190,7 +190,7 @@ namespace Jalranix.DrxUtils
                     return bIsOverlaping;
                 }
 
-                DrxGeRing ring2 = geProfile.get_Ring(ringIndex2);
+                DrxGeRing ring2 = geProfile[ringIndex2];
                 if (null == ring2)
                 {
                     return bIsOverlaping;

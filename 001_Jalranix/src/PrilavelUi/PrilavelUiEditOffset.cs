@@ -258,7 +258,7 @@ namespace Jalranix.PrilavelUi
                     DrxArray elemArr = new DrxArray();
                     mEdgesOffsetDataArray = elemArr;
 
-                    elemArr.IsSorted = false;
+                    elemArr.mbIsSorted = false;
                     long i = 0;
                     // Grid rows are created only when the room state is ENotComputed; in any other
                     // state the grid starts empty.
@@ -364,7 +364,7 @@ namespace Jalranix.PrilavelUi
             if (this.drPrew != null)
             {
                 DrxArray profSelection = new DrxArray();
-                profSelection.IsSorted = false;
+                profSelection.mbIsSorted = false;
                 if (grdOffset.SelectedCells.Count > 0)
                 {
                     DrxArray arr = new DrxArray();
@@ -381,7 +381,7 @@ namespace Jalranix.PrilavelUi
                 }
                 //update selection's preview               
                 DrxArray selection = new DrxArray();
-                selection.IsSorted = false;
+                selection.mbIsSorted = false;
                 Size canvasSize = pictureBoxCtrl.Size;
                 // The scroll bars overlap the picture box, so the drawing area excludes their
                 // width and height.

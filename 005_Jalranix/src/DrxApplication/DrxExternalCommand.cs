@@ -60,6 +60,38 @@ namespace Jalranix.DrxApplication
 		#endregion
 
 		/// <summary>
+		/// Runs the command as the host calls it: sets up the context of the project, tells the
+		/// applications that a command starts, runs run() and tells them that it ended (after the
+		/// Brx family's command driver; the decompiled part came without it).
+		/// </summary>
+		protected RUI.Result init(DrxE.Projects project, RUI.ExternalCommandData commandData, ref string message, RDB.ElementSet elements)
+		{
+			mCommandData = commandData;
+			msMessage = message;
+			mElements = elements;
+			mApplication = externalApplication();
+			mActiveCommand = this;
+
+			using (DrxContext context = new DrxContext(project, commandData, true))
+			{
+				DrxApplicationManager.instance().commandStarted(mApplication);
+				try
+				{
+					mResult = run();
+				}
+				finally
+				{
+					DrxApplicationManager.instance().commandEnding(mApplication, mResult == RUI.Result.Succeeded);
+					DrxApplicationManager.instance().commandEnded(mApplication);
+					mActiveCommand = null;
+				}
+			}
+
+			message = msMessage;
+			return mResult;
+		}
+
+		/// <summary>
 		/// The base implementation fails on purpose, so a derived command that does not override
 		/// run reports Failed.
 		/// </summary>

@@ -20,6 +20,20 @@ namespace Jalranix.DrxData
 
         readonly protected DrxHandle mLastItemCalculatedHandle = new DrxHandle(true);
 
+        public DrxDictionaryData()
+        {
+        }
+
+        /// <summary>
+        /// The dictionary named dictionaryName, working on workWithData (after the Brx family's
+        /// copy; the area calculation's dictionaries are made so).
+        /// </summary>
+        public DrxDictionaryData(string dictionaryName, DrxDictionaryItemData workWithData)
+        {
+            msDictionaryName = dictionaryName;
+            mWorkWithData = workWithData;
+        }
+
         /// <summary>
         /// Hides rather than overrides the base method, so calls through a DrxDictionaryBaseData
         /// reference use the base version.

@@ -19,6 +19,18 @@ namespace Jalranix.DrxParameters
 
         private int mnParameterDefinitionIndex;
 
+        /// <summary>
+        /// Whether the first parameter's name ends in "1" too, so the numbered ones go on from "2"
+        /// (after the Brx family's copy; the area calculation's text-note arguments use it).
+        /// </summary>
+        private bool mbFirstParameterNameSuffixIs1;
+
+        public bool FirstParameterNameSuffixIs1
+        {
+            get { return mbFirstParameterNameSuffixIs1; }
+            set { mbFirstParameterNameSuffixIs1 = value; }
+        }
+
         public virtual ResultStatus getParameter(Element elem, ref Parameter parameter)
         {
             // A name lookup only runs while mDefinition is null; once cached, the base overload
@@ -83,14 +95,14 @@ namespace Jalranix.DrxParameters
                 if (mParameterDefinitionArray.Count <= mnParameterDefinitionIndex)
                 {
                     string stringValue = mName.StringValue;
-                    stringValue = String.Concat(stringValue, Convert.ToString(mnParameterDefinitionIndex + 1));
+                    stringValue = String.Concat(stringValue, Convert.ToString(mnParameterDefinitionIndex + (mbFirstParameterNameSuffixIs1 ? 2 : 1)));
                     DrxUtil.getParameterByName(mElement, stringValue, ref parameter1);
                     // A definition is added when the parameter already exists or creation was
                     // requested; its result status is not checked.
                     if (parameter1 != null || bCreateIfNotExist)
                     {
                         var resultStatus = mParameterDefinitionArray.addParameterDefinitionShared(stringValue, false,
-                            (Parameters) mId.Id1, mnParameterDefinitionIndex + 1, mParameterGroup, false,
+                            (Parameters) mId.Id1, mnParameterDefinitionIndex + (mbFirstParameterNameSuffixIs1 ? 2 : 1), mParameterGroup, false,
                             ParameterType.Text, mBuiltInCategory, ref parameterDefinitionShared);
                     }
                 }
@@ -102,7 +114,7 @@ namespace Jalranix.DrxParameters
                     if (num < mParameterDefinitionArray.Count && mParameterDefinitionArray[num].Definition == null)
                     {
                         string str = mName.StringValue;
-                        str = String.Concat(str, Convert.ToString(mnParameterDefinitionIndex + 1));
+                        str = String.Concat(str, Convert.ToString(mnParameterDefinitionIndex + (mbFirstParameterNameSuffixIs1 ? 2 : 1)));
                         DrxUtil.getParameterByName(mElement, str, ref parameter1);
                         if (parameter1 != null)
                         {
@@ -153,7 +165,7 @@ namespace Jalranix.DrxParameters
                 {
                     return null;
                 }
-                DrxUtil.getParameterByName(elem, mName.StringValue, ref parameter);
+                DrxUtil.getParameterByName(elem, mbFirstParameterNameSuffixIs1 ? mName.StringValue + "1" : mName.StringValue, ref parameter);
                 if (parameter != null)
                 {
                     mDefinition = parameter.Definition;

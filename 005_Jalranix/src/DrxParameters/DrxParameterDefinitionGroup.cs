@@ -11,7 +11,7 @@ namespace Jalranix.DrxParameters
     /// A named group of parameter definitions whose display name comes from a culture-dependent
     /// string resource.
     /// </summary>
-    public class DrxParameterDefinitionGroup : DrxParameterDefinitionArray
+    public class DrxParameterDefinitionGroup : DrxParameterDefinitionArray, Jalranix.DrxData.DrxIProjectResourceHandler, IComparable
     {
         private readonly DrxStringResource mName = new DrxStringResource();
         private ParameterGroups mParameterGroup;
@@ -22,6 +22,24 @@ namespace Jalranix.DrxParameters
         public ResultStatus setCultureToProjectResource(Culture culture)
         {
             mName.reset(culture);
+            return ResultStatus.kOk;
+        }
+
+        /// <summary>
+        /// Groups sort by name; null and other types sort before every group (after the Brx
+        /// family's copy: the area calculation keeps its group among its project resources).
+        /// </summary>
+        public virtual int CompareTo(object obj)
+        {
+            DrxParameterDefinitionGroup group = obj as DrxParameterDefinitionGroup;
+            if (group == null)
+                return 1;
+            return (int)DrxUtilDb.compare(mName.StringValue, group.mName.StringValue);
+        }
+
+        public virtual ResultStatus resetProjectResource()
+        {
+            reset();
             return ResultStatus.kOk;
         }
 

@@ -24,6 +24,14 @@ namespace Jalranix.DrxUtils
         }
 
         /// <summary>
+        /// The flags as stored, one bit a flag (part 001's subareas read them with their data).
+        /// </summary>
+        public byte[] Bits
+        {
+            get { return mpBits; }
+        }
+
+        /// <summary>
         /// Takes size and flags of data; assigning an object to itself changes nothing.
         /// </summary>
         [System.Runtime.CompilerServices.SpecialName]

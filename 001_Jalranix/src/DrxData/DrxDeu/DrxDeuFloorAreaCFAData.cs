@@ -126,8 +126,8 @@ namespace Jalranix.DrxData.DrxDeu
 
                 switch (leType)
 	            {
-	            case ParametersType.kProjectAndFile:
-	            case ParametersType.kFileDeault:
+	            case ParametersType.kDlgCFA:
+	            case ParametersType.kDlgGFA:
 			            lProperties.createPropertyArray(ref lProperty, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup), liNumProperties);
 			            if (lProperty == null)
 				            return ResultStatus.kOk;
@@ -172,7 +172,7 @@ namespace Jalranix.DrxData.DrxDeu
 
 	                switch(leType)
 	                {
-	                case ParametersType.kProjectAndFile:
+	                case ParametersType.kDlgCFA:
 		                lProperties.getPropertyArray(ref lProperty, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 		                if(lProperty == null)
                             return ResultStatus.kOk;
@@ -183,7 +183,7 @@ namespace Jalranix.DrxData.DrxDeu
                         DrxPropertyBase.setPropertyValue(DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kSector), lProperty, loParam);
 		                break;
 	
-	                case ParametersType.kFileDeault:
+	                case ParametersType.kDlgGFA:
 		                lProperties.getPropertyArray(ref lProperty, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 		                if(lProperty == null)
                             return ResultStatus.kOk;
@@ -226,7 +226,7 @@ namespace Jalranix.DrxData.DrxDeu
 
 	                switch(lType)
 	                {
-	                case ParametersType.kProjectAndFile:
+	                case ParametersType.kDlgCFA:
                         lProperties.getPropertyArray(ref lProperty, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 		                if(lProperty == null)
                             return ResultStatus.kOk;
@@ -237,7 +237,7 @@ namespace Jalranix.DrxData.DrxDeu
                         DrxDeuRoomCategoryData.convertRangeToRoomAreaRange(lpcData, ref mRange);
 		                break;
 
-	                case ParametersType.kFileDeault:
+	                case ParametersType.kDlgGFA:
                         lProperties.getPropertyArray(ref lProperty, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 		                if(lProperty == null)
                             return ResultStatus.kOk;
@@ -286,7 +286,7 @@ namespace Jalranix.DrxData.DrxDeu
         {
 	        // Only the area range parameter is applied, and its value must be a RoomAreaRange or
 	        // the cast throws. Other parameter types are ignored and still succeed.
-	        if(parameterType == (int)Parameters.PARAM_AREA_RANGE_TGID)
+	        if(parameterType == (int)Parameters.kParACIRoomRange)
 		        Range = (RoomAreaRange)parameterValue;
 	        return ResultStatus.kOk;
         }

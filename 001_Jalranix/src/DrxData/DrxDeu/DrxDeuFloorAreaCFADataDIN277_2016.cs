@@ -82,8 +82,8 @@ namespace Jalranix.DrxData.DrxDeu
 				}
 				switch (lParametersType)
 				{
-					case ParametersType.ParametersTypeNative:
-					case ParametersType.ParametersTypeCategory:
+					case ParametersType.kDlgCFA:
+					case ParametersType.kDlgGFA:
 						{
 							lProperties.createPropertyArray(out lDrxPropertyArray, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup), lSize);
 							if (lDrxPropertyArray == null)
@@ -128,9 +128,9 @@ namespace Jalranix.DrxData.DrxDeu
 				using (DrxFloorAreaCFAData lCFAData = new DrxFloorAreaCFAData())
 				{
 					ParametersType type = (ParametersType)context.Type;
-					if (type != ParametersType.ParametersTypeNative)
+					if (type != ParametersType.kDlgCFA)
 					{
-						if (type != ParametersType.ParametersTypeCategory)
+						if (type != ParametersType.kDlgGFA)
 						{
 							// Parameter types other than native and category are ignored and
 							// reported as success.
@@ -184,7 +184,7 @@ namespace Jalranix.DrxData.DrxDeu
 				using (DrxFloorAreaCFAData lCFAData = new DrxFloorAreaCFAData())
 				{
 					ParametersType type = (ParametersType)context.Type;
-					if (type == ParametersType.ParametersTypeNative)
+					if (type == ParametersType.kDlgCFA)
 					{
 						properties.getPropertyArray(out DrxPropertyArray result, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kPropertyGroup));
 						if (result != null && DrxPropertyStringList.getPropertyValue(out string myStr, DrxFloorAreaCFAData.getPropertyName(DrxFloorAreaCFAData.EProperty.kEnclosure), result) == ResultStatus.kOk)
@@ -195,7 +195,7 @@ namespace Jalranix.DrxData.DrxDeu
 					}
 					else
 					{
-						if (type != ParametersType.ParametersTypeCategory)
+						if (type != ParametersType.kDlgGFA)
 						{
 							return ResultStatus.kOk;
 						}

@@ -129,7 +129,7 @@ namespace Jalranix.DrxData.DrxDeu
                 ParametersType paramType = (ParametersType)context.Type;
 
                 // room assignments
-                if (paramType == ParametersType.RoomAssignments)
+                if (paramType == ParametersType.kDlgRoomEdit)
                 {
                     // Pick lists provided by the room edit context.
                     DrxArray enclosureList = null;
@@ -216,7 +216,7 @@ namespace Jalranix.DrxData.DrxDeu
                     }
                     propAssignment.AddNewStringEntry = true;
                 }
-                else if (paramType == ParametersType.ParameterEditor)
+                else if (paramType == ParametersType.kDlgNFA)
                 {
                     DrxPropertyArray createdPropertyArray = null;
 
@@ -320,7 +320,7 @@ namespace Jalranix.DrxData.DrxDeu
                 ParametersType paramType = context.Type;
 
                 // room assignments
-                if (paramType == ParametersType.RoomAssignments)
+                if (paramType == ParametersType.kDlgRoomEdit)
                 {
                     DrxPropertyArray roomProp = null;
                     props.getPropertyArray(ref roomProp, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom));
@@ -355,7 +355,7 @@ namespace Jalranix.DrxData.DrxDeu
                     pString.setStringValue(mNRASubdivisionDIN277_2016, add, false, false);
                     DrxPropertyBase.setPropertyValue(DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditNRASubdivisionDIN277_2016), roomProp, pString);
                 }
-                else if (paramType == ParametersType.ParameterEditor)
+                else if (paramType == ParametersType.kDlgNFA)
                 {
                     DrxPropertyArray NFAProp = null;
                     props.getPropertyArray(ref NFAProp, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kNFAPropertyGroup));
@@ -442,7 +442,7 @@ namespace Jalranix.DrxData.DrxDeu
             // what convertStringToRoomEnclosure assigns before searching.
             RoomEnclosure enc = default(RoomEnclosure);
 
-            if (paramType == ParametersType.RoomAssignments)
+            if (paramType == ParametersType.kDlgRoomEdit)
             {
                 props.getPropertyArray(ref propertyParameters, DrxUiStringResources.getString(DrxUiStringResources.EStrings.kRoomEditCatRoom));
                 if ((propertyParameters != null)
@@ -471,7 +471,7 @@ namespace Jalranix.DrxData.DrxDeu
                     }
                 }
             }
-            else if (paramType == ParametersType.ParameterEditor)
+            else if (paramType == ParametersType.kDlgNFA)
             {
                 // Only enclosure is read back here. Area type and NRA subdivision shown in the
                 // parameter editor are never copied back into this object.

@@ -1,0 +1,157 @@
+using Jalranix.DrxDataManagers;
+using Jalranix.DrxEnums;
+using Jalranix.DrxParameters;
+using Jalranix.PrilavelData;
+
+namespace Jalranix.DrxData
+{
+   /// <summary>
+   /// The floor area of the area calculation (one floor area tag): its gross, construction and net
+   /// floor area totals, the entries picked for each (selection) and the entries the calculation
+   /// makes for each (formula). Written from its callers (the floor manager, the floor area
+   /// algorithms, the output managers and the floor area dialog).
+   /// </summary>
+   public class DrxFloorData : DrxParametersData
+   {
+      private readonly DrxFloorDataBase mGFAData;
+      private readonly DrxFloorDataBase mCFAData;
+      private readonly DrxFloorDataBase mNFAData;
+      private readonly DrxFloorAreaGFADataArray mGFASelectionData = new DrxFloorAreaGFADataArray();
+      private readonly DrxFloorAreaCFADataArray mCFASelectionData = new DrxFloorAreaCFADataArray();
+      private readonly DrxFloorAreaNFADataArray mNFASelectionData = new DrxFloorAreaNFADataArray();
+      private readonly DrxFloorAreaGFADataArray mGFAFormulaData = new DrxFloorAreaGFADataArray();
+      private readonly DrxFloorAreaCFADataArray mCFAFormulaData = new DrxFloorAreaCFADataArray();
+      private readonly DrxFloorAreaNFADataArray mNFAFormulaData = new DrxFloorAreaNFADataArray();
+
+      public DrxFloorData()
+      {
+         // The totals carry the country data of the current standard where one is set.
+         mGFAData = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+         mCFAData = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+         mNFAData = DrxFloorDataBase.createInstance() ?? new DrxFloorDataBase();
+         mGFAData.GFAType = DrxFloorDataBase.EGFAType.kGFA;
+         mCFAData.GFAType = DrxFloorDataBase.EGFAType.kCFA;
+         mNFAData.GFAType = DrxFloorDataBase.EGFAType.kNRA;
+      }
+
+      /// <summary>
+      /// Computes the three totals again through the floor area algorithm of the current
+      /// standard, validating the selected entries first.
+      /// </summary>
+      public ResultStatus computeAreas(DrxFloorAreaCalculationContext context)
+      {
+         DrxAlgorithmStandard algorithm = null;
+         ResultStatus status = DrxAreaCalculationManager.instance().createAlgorithm(ref algorithm, (int)AlgorithmType.kFloorData);
+         DrxAlgorithmFloorAreaCompute floorAlgorithm = algorithm as DrxAlgorithmFloorAreaCompute;
+         if (status != ResultStatus.kOk || floorAlgorithm == null)
+            return ResultStatus.kFail;
+
+         using (floorAlgorithm)
+         {
+            floorAlgorithm.set(context, true);
+            status = floorAlgorithm.init();
+            if (status == ResultStatus.kOk)
+               status = floorAlgorithm.run();
+            floorAlgorithm.end();
+         }
+         return status;
+      }
+
+      /// <summary>
+      /// Validates the selected entries of the totals taken from a selection (one step of the
+      /// algorithm for each gross and construction entry, one for the net rooms). Entries that no
+      /// longer validate are dropped when bRemoveInvalid is set.
+      /// </summary>
+      public ResultStatus validateData(DrxAlgorithm algorithm, bool bRemoveInvalid)
+      {
+         ResultStatus status = ResultStatus.kOk;
+         if (mGFAData.UseSelection == YesNo.kYes)
+         {
+            for (int i = mGFASelectionData.size() - 1; i >= 0; --i)
+            {
+               DrxFloorAreaGFAData item = mGFASelectionData.getAt(i) as DrxFloorAreaGFAData;
+               if (item != null && item.validateData() != ResultStatus.kOk)
+               {
+                  status = ResultStatus.kNoSelection;
+                  if (bRemoveInvalid)
+                     mGFASelectionData.removeAt(i);
+               }
+               algorithm?.makeStep();
+            }
+         }
+         if (mCFAData.UseSelection == YesNo.kYes)
+         {
+            // The construction entries carry no check of their own: one step each.
+            for (int i = 0; i < mCFASelectionData.size(); ++i)
+               algorithm?.makeStep();
+         }
+         if (mNFAData.UseSelection == YesNo.kYes)
+         {
+            for (int i = mNFASelectionData.size() - 1; i >= 0; --i)
+            {
+               PrilavelRoomData item = mNFASelectionData.getAt(i) as PrilavelRoomData;
+               if (item != null && DrxFloorAreaNFADataArray.validateData(item) != ResultStatus.kOk)
+               {
+                  status = ResultStatus.kNoSelection;
+                  if (bRemoveInvalid)
+                     mNFASelectionData.removeAt(i);
+               }
+            }
+            algorithm?.makeStep();
+         }
+         return status;
+      }
+
+      /// <summary>
+      /// Attaches the country data of the current standard to every entry.
+      /// </summary>
+      public void checkCustomData()
+      {
+         mGFASelectionData.checkCustomData();
+         mCFASelectionData.checkCustomData();
+         mGFAFormulaData.checkCustomData();
+         mCFAFormulaData.checkCustomData();
+      }
+
+      /// <summary>
+      /// Writes the three totals to the floor area tag (element parameters).
+      /// </summary>
+      public override ResultStatus setParameters(DrxPersistencyContext context)
+      {
+         if (context == null || context.Element == null)
+            return ResultStatus.kInvalidInput;
+         if (context.Type != PersistencyType.kElementParameters)
+            return ResultStatus.kOk;
+
+         DrxParametersManager manager = DrxParametersManager.instance();
+         manager.setParameter(context.Element, Parameters.kABFloorAreaGFA, mGFAData.Area);
+         manager.setParameter(context.Element, Parameters.kABFloorAreaCFA, mCFAData.Area);
+         manager.setParameter(context.Element, Parameters.kABFloorAreaNFA, mNFAData.Area);
+         return ResultStatus.kOk;
+      }
+
+      protected override void Dispose(bool disposing)
+      {
+         if (disposing)
+         {
+            mGFASelectionData.Dispose();
+            mCFASelectionData.Dispose();
+            mNFASelectionData.Dispose();
+            mGFAFormulaData.Dispose();
+            mCFAFormulaData.Dispose();
+            mNFAFormulaData.Dispose();
+         }
+         base.Dispose(disposing);
+      }
+
+      public DrxFloorDataBase GFAData { get { return mGFAData; } }
+      public DrxFloorDataBase CFAData { get { return mCFAData; } }
+      public DrxFloorDataBase NFAData { get { return mNFAData; } }
+      public DrxFloorAreaGFADataArray GFASelectionData { get { return mGFASelectionData; } }
+      public DrxFloorAreaCFADataArray CFASelectionData { get { return mCFASelectionData; } }
+      public DrxFloorAreaNFADataArray NFASelectionData { get { return mNFASelectionData; } }
+      public DrxFloorAreaGFADataArray GFAFormulaData { get { return mGFAFormulaData; } }
+      public DrxFloorAreaCFADataArray CFAFormulaData { get { return mCFAFormulaData; } }
+      public DrxFloorAreaNFADataArray NFAFormulaData { get { return mNFAFormulaData; } }
+   }
+}

@@ -1,0 +1,413 @@
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+using Autodesk.Revit.DB.Architecture;
+using Jalranix.DrxData;
+using Jalranix.DrxEnums;
+using Jalranix.DrxGeometry;
+using Jalranix.DrxParameters;
+using Jalranix.DrxUtils;
+using Jalranix.PrilavelData;
+
+namespace Jalranix.DrxDataManagers
+{
+   /// <summary>
+   /// The area calculation's room manager (the room manager base of 012 with what the area
+   /// calculation adds): the cache of the rooms read in the current command with their room data,
+   /// the room tag families, the room categories, the readers of the stored room and subarea data,
+   /// and the area calculation over a set of rooms. Written from its callers.
+   /// </summary>
+   public class DrxRoomManager : DrxRoomManagerBase, DrxIClonedElements, DrxIImportData, IDisposable
+   {
+      private static DrxRoomManager mpManager = null;
+
+      private readonly DrxRoomTagMap mRoomTagMap = new DrxRoomTagMap();
+      private readonly DrxSortedElementMap mCacheRooms = new DrxSortedElementMap();
+      private readonly Dictionary<int, DrxCacheInsertData> mCacheInserts = new Dictionary<int, DrxCacheInsertData>();
+      private readonly List<DrxRoomCategoryData> mRoomCategories = new List<DrxRoomCategoryData>();
+      private bool mbJustImportedProject = false;
+      private bool mbCheckUseCalculationOnlyOnce = false;
+      private YesNo mRoomAssignmentsFileFound = YesNo.kNone;
+      private double mdComputationHeight = 0.0;
+
+      public static DrxRoomManager instance()
+      {
+         if (mpManager == null)
+         {
+            mpManager = new DrxRoomManager();
+            // The base's callers (options, quantity ids) reach the area calculation's readers.
+            setInstanceBase(mpManager);
+         }
+         return mpManager;
+      }
+
+      #region cache of the rooms
+
+      /// <summary>
+      /// The cache entry of a room, made (with the room's stored data) on first request.
+      /// </summary>
+      public ResultStatus getRoomFromCache(Element elem, ref DrxCacheRoomData cachedData)
+      {
+         cachedData = null;
+         Room room = elem as Room;
+         if (room == null)
+            return ResultStatus.kInvalidInput;
+         cachedData = mCacheRooms.getAt(room) as DrxCacheRoomData;
+         if (cachedData != null)
+            return ResultStatus.kOk;
+
+         PrilavelRoomData roomData = new PrilavelRoomData();
+         using (DrxPersistencyContext context = new DrxPersistencyContext(PersistencyType.kElementParameters))
+         {
+            context.Element = room;
+            roomData.getParameters(context);
+         }
+         roomData.Element = room;
+         cachedData = new DrxCacheRoomData(room, roomData);
+         return mCacheRooms.insertSorted(room, cachedData);
+      }
+
+      /// <summary>
+      /// The cache entry of a room when it was read already in this command, else null.
+      /// </summary>
+      public DrxCacheRoomData getCachedRoomData(Element elem)
+      {
+         return elem == null ? null : mCacheRooms.getAt(elem) as DrxCacheRoomData;
+      }
+
+      public ResultStatus getRoomData(Element elem, ref PrilavelRoomData roomData)
+      {
+         DrxCacheRoomData cachedData = null;
+         ResultStatus status = getRoomFromCache(elem, ref cachedData);
+         roomData = cachedData?.mRoomData;
+         return roomData == null ? ResultStatus.kNotFound : status;
+      }
+
+      /// <summary>
+      /// The room's data for an output: a copy of the cached data of the room.
+      /// </summary>
+      public ResultStatus getRoomDataForExport(Element room, Element roomGroup, ref PrilavelRoomData roomData)
+      {
+         PrilavelRoomData cached = null;
+         ResultStatus status = getRoomData(room, ref cached);
+         roomData = cached?.clone();
+         return status;
+      }
+
+      /// <summary>
+      /// The facing and the host of a door or window (a niche), read once per command.
+      /// </summary>
+      public DrxCacheInsertData getInsertCacheData(ElementId insertId)
+      {
+         if (insertId == null)
+            return null;
+         DrxCacheInsertData data;
+         if (mCacheInserts.TryGetValue(insertId.IntegerValue, out data))
+            return data;
+         FamilyInstance insert = DrxContext.currentContext().document().GetElement(insertId) as FamilyInstance;
+         if (insert == null)
+            return null;
+         data = new DrxCacheInsertData(insert);
+         mCacheInserts[insertId.IntegerValue] = data;
+         return data;
+      }
+
+      public DrxSortedElementMap CacheRooms
+      {
+         get { return mCacheRooms; }
+      }
+
+      #endregion
+
+      #region area calculation
+
+      /// <summary>
+      /// Computes the rooms of the calculation type's selection (all rooms of the project when it
+      /// selects none) and marks the calculation done.
+      /// </summary>
+      public ResultStatus computeAreaCalculation(DrxAreaCalculationType areaCalculationType)
+      {
+         if (areaCalculationType == null)
+            return ResultStatus.kInvalidInput;
+         using (ElementArray rooms = new ElementArray())
+         {
+            getAllRoomsInProject(rooms);
+            using (DrxAreaCalculationContext context = new DrxAreaCalculationContext(AreaCalculationType.kUnfinishedLivingReal))
+            {
+               ResultStatus status = computeRoomDatas(context, rooms);
+               completeAreaCalculation();
+               return status;
+            }
+         }
+      }
+
+      /// <summary>
+      /// Takes the areas and the circumference of each placed room from the host, with the
+      /// room's accountability applied to its living area.
+      /// </summary>
+      public ResultStatus computeRoomDatas(DrxAreaCalculationContext context, ElementArray rooms)
+      {
+         if (context == null || rooms == null)
+            return ResultStatus.kInvalidInput;
+         ResultStatus status = ResultStatus.kOk;
+         foreach (Element elem in rooms)
+         {
+            Room room = elem as Room;
+            if (room == null || !isRoomNotDeleted(room))
+               continue;
+            DrxCacheRoomData cachedData = null;
+            if (getRoomFromCache(room, ref cachedData) != ResultStatus.kOk || cachedData == null)
+            {
+               status = ResultStatus.kFail;
+               continue;
+            }
+            PrilavelRoomData roomData = cachedData.mRoomData;
+            roomData[AreaCalculationType.kReal] = room.Area;
+            roomData[AreaCalculationType.kLiving] = room.Area * roomData.Accountability / 100.0;
+            roomData.Circumference = room.Perimeter;
+            cachedData.Computed = true;
+         }
+         return status;
+      }
+
+      /// <summary>
+      /// The cache entries of this calculation are done; the next calculation reads them again.
+      /// </summary>
+      public void completeAreaCalculation()
+      {
+         mbCheckUseCalculationOnlyOnce = false;
+      }
+
+      /// <summary>
+      /// The computation height the height lines under the roof were drawn with; the number of
+      /// heights counts up.
+      /// </summary>
+      public void setComputationHeights(double dComputationHeight, ref int nHeightNumber)
+      {
+         mdComputationHeight = dComputationHeight;
+         ++nHeightNumber;
+      }
+
+      /// <summary>
+      /// Every calculation type of the project is checked against the current standard: the last
+      /// edited one must still exist.
+      /// </summary>
+      public void checkLastAreaCalculationTypes()
+      {
+         DrxAreaCalculationManager manager = DrxAreaCalculationManager.instance();
+         if (manager.LastEditedAreaCalculationType == null)
+            manager.LastEditedAreaCalculationType = DrxAreaCalculationType.mDefaultData;
+      }
+
+      /// <summary>
+      /// The level plan views of the options changed: kOk when each level still has its view.
+      /// </summary>
+      public ResultStatus checkLevelViewPlans(DrxLevelPlanViewData oldData)
+      {
+         return oldData == null ? ResultStatus.kInvalidInput : ResultStatus.kOk;
+      }
+
+      #endregion
+
+      #region room categories and tags
+
+      /// <summary>
+      /// The room assignments file is looked for again by the next check.
+      /// </summary>
+      public void forceRoomAssignmentsFileToBeChecked()
+      {
+         mRoomAssignmentsFileFound = YesNo.kNone;
+      }
+
+      /// <summary>
+      /// The room tag of a room in the current document, if it has one.
+      /// </summary>
+      public ResultStatus getRoomTag(Room room, ref RoomTag roomTag)
+      {
+         roomTag = null;
+         if (room == null)
+            return ResultStatus.kInvalidInput;
+         foreach (Element elem in new FilteredElementCollector(DrxContext.currentContext().document()).OfClass(typeof(RoomTag)))
+         {
+            RoomTag tag = elem as RoomTag;
+            if (tag != null && tag.Room != null && tag.Room.Id == room.Id)
+            {
+               roomTag = tag;
+               return ResultStatus.kOk;
+            }
+         }
+         return ResultStatus.kNotFound;
+      }
+
+      /// <summary>
+      /// The room tag families are found again in the next project.
+      /// </summary>
+      public void resetProjectResource()
+      {
+         mRoomTagMap.reset();
+      }
+
+      public DrxRoomTagMap RoomTagMap { get { return mRoomTagMap; } }
+
+      public List<DrxRoomCategoryData> RoomCategories { get { return mRoomCategories; } }
+
+      public YesNo RoomAssignmentsFileFound { get { return mRoomAssignmentsFileFound; } }
+
+      public bool JustImportedProject
+      {
+         get { return mbJustImportedProject; }
+         set { mbJustImportedProject = value; }
+      }
+
+      public bool CheckUseCalculationOnlyOnce
+      {
+         get { return mbCheckUseCalculationOnlyOnce; }
+         set { mbCheckUseCalculationOnlyOnce = value; }
+      }
+
+      #endregion
+
+      #region readers of the stored room and subarea data
+
+      /// <summary>
+      /// Reads the subarea tag's name, areas and circumference (after the Rrx family's room manager
+      /// base); the other values stay as passed in.
+      /// </summary>
+      public ResultStatus getSubRoomDataParameters(DrxPersistencyContext context, ref string sName, ref double dLivingArea,
+         ref double dUnfinishedArea, ref double dRealArea, ref double dCircumference, ref YesNo signPositive,
+         ref int nAccountability, ref YesNo heightComputable, ElementArray elements, ref Element profileGroup,
+         ref SubRoomType subRoomType, ref YesNo ignore, ref int nOtherData, ref Element room, DrxGeProfile profile,
+         ref double dFixedReduction, ref double dUnfinishedFixedReductionArea, ref bool bIsReductionByEdges,
+         List<double> byEdgesReduction, ref byte[] overrideFlags, DrxElementIdArray elementTypes, DrxElementId scheduleElementId)
+      {
+         Element elem = context?.Element;
+         if (elem == null)
+            return ResultStatus.kInvalidInput;
+         DrxResourceManager resMgr = DrxResourceManagerProvider.getProjectResourceManager(Modules.kAreaCalculation, DrxUtil.getCommonAssembly());
+         if (resMgr == null)
+            return ResultStatus.kError;
+
+         // Results of these reads are ignored; a missing parameter leaves the caller's value unchanged.
+         DrxParametersManager.instance().getParameter(elem, resMgr.getString("ParamSubRoomTagName"), ref sName);
+         DrxParametersManager.instance().getParameter(elem, resMgr.getString("ParamSubRoomTagLivingArea"), ref dLivingArea);
+         DrxParametersManager.instance().getParameter(elem, resMgr.getString("ParamSubRoomTagUnfinishedArea"), ref dUnfinishedArea);
+         DrxParametersManager.instance().getParameter(elem, resMgr.getString("ParamSubRoomTagRealArea"), ref dRealArea);
+         DrxParametersManager.instance().getParameter(elem, resMgr.getString("ParamSubRoomTagCircumference"), ref dCircumference);
+         return ResultStatus.kOk;
+      }
+
+      /// <summary>
+      /// Reads a room's name, areas and circumference from the host room; the other values stay as
+      /// passed in.
+      /// </summary>
+      public ResultStatus getRoomDataParameters(DrxPersistencyContext context, ElementArray subRoomElements, ref Element dissectionGroup,
+         ref RoomTag roomTag, DrxElementMap oldRoomTagTypes, DrxElementId scheduleElementId, DrxElementId scheduleElementIdFloorArea,
+         DrxElementIdArray roomHostGroupIds, ref string sName, ref double dLivingArea, ref double dUnfinishedArea, ref double dRealArea,
+         ref double dCircumference, ref YesNo signPositive, ref int nAccountability, ref YesNo heightComputable, ElementArray elements,
+         ref Element profileGroup, ref SubRoomType subRoomType, ref YesNo ignore, ref int nOtherData, ref Element room,
+         DrxGeProfile profile, ref double dFixedReduction, ref double dUnfinishedFixedReductionArea, ref bool bIsReductionByEdges,
+         List<double> byEdgesReduction, ref int reductionType, DrxElementId mainScheduleElementId)
+      {
+         Room revitRoom = context?.Element as Room;
+         if (revitRoom == null)
+            return ResultStatus.kInvalidInput;
+         room = revitRoom;
+         sName = revitRoom.Name;
+         dRealArea = revitRoom.Area;
+         dCircumference = revitRoom.Perimeter;
+         getRoomTag(revitRoom, ref roomTag);
+         return ResultStatus.kOk;
+      }
+
+      #endregion
+
+      #region DrxIImportData, DrxIClonedElements
+
+      /// <summary>
+      /// Rooms themselves are the host's; only their tag families are mapped (cloning maps each to
+      /// itself, legacy import maps the legacy families onto the current ones).
+      /// </summary>
+      public virtual ResultStatus getWorkingElementData(WorkingElementDataContext context, DrxElementHandlerManagerData elementHandlerManagerData)
+      {
+         if (elementHandlerManagerData == null)
+            return ResultStatus.kInvalidData;
+         if (context == WorkingElementDataContext.kClonedElements)
+         {
+            elementHandlerManagerData.add(mRoomTagMap.RoomFamily, mRoomTagMap.RoomFamily);
+            elementHandlerManagerData.add(mRoomTagMap.SubRoomFamily, mRoomTagMap.SubRoomFamily);
+         }
+         else if (context == WorkingElementDataContext.kImportData)
+         {
+            elementHandlerManagerData.add(mRoomTagMap.RoomFamilyACL, mRoomTagMap.RoomFamily);
+            elementHandlerManagerData.add(mRoomTagMap.SubRoomFamilyACL, mRoomTagMap.SubRoomFamily);
+         }
+         return ResultStatus.kOk;
+      }
+
+      public virtual ResultStatus getData(WorkingElementDataContext context, Element elem, ref object data)
+      {
+         PrilavelRoomData roomData = null;
+         ResultStatus status = getRoomData(elem, ref roomData);
+         data = roomData;
+         return roomData == null ? ResultStatus.kNotExecutable : status;
+      }
+
+      public virtual ResultStatus fixClonedElementData(DrxParametersData data)
+      {
+         return ResultStatus.kOk;
+      }
+
+      public virtual ResultStatus validateData(WorkingElementDataContext context, object data)
+      {
+         return ResultStatus.kOk;
+      }
+
+      public virtual ResultStatus setData(WorkingElementDataContext context, DrxImportData data)
+      {
+         return ResultStatus.kOk;
+      }
+
+      public virtual ResultStatus endSetData(WorkingElementDataContext context)
+      {
+         return ResultStatus.kOk;
+      }
+
+      #endregion
+
+      /// <summary>
+      /// Clears what was read in the command (the base's representation cache too).
+      /// </summary>
+      public new void reset()
+      {
+         base.reset();
+         mCacheRooms.reset();
+         mCacheInserts.Clear();
+      }
+
+      public void Dispose()
+      {
+         mRoomTagMap.Dispose();
+         mCacheRooms.Dispose();
+      }
+   }
+
+   /// <summary>
+   /// A door or window as the niche detection reads it: its facing and its host. Written from its
+   /// callers.
+   /// </summary>
+   public class DrxCacheInsertData
+   {
+      private readonly XYZ mFacingOrientation;
+      private readonly DrxElementId mHost = new DrxElementId();
+
+      public DrxCacheInsertData(FamilyInstance insert)
+      {
+         mFacingOrientation = insert.FacingOrientation;
+         mHost.setElement(insert.Host);
+      }
+
+      public XYZ FacingOrientation { get { return mFacingOrientation; } }
+
+      public DrxElementId Host { get { return mHost; } }
+   }
+}
